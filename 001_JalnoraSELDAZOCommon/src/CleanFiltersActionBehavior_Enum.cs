@@ -1,0 +1,11 @@
+namespace Jalnora.SELDAZO.Common
+{
+	/// <summary>
+	/// EmptyFilters clears all the values, while ResetFilters restores the defaults.
+	/// </summary>
+	public enum CleanFiltersActionBehavior_Enum
+	{
+		EmptyFilters,
+		ResetFilters
+	}
+}

@@ -1,0 +1,12 @@
+namespace Jalnora.SELDAZO.Common
+{
+	/// <summary>
+	/// Manual, a semantic set, or a set returned by a provider.
+	/// </summary>
+	public enum DateRangeType_Enum
+	{	
+		Manual,
+		Semantic,
+		DynamicRangeSet
+	}
+}

@@ -1,0 +1,11 @@
+namespace Jalnora.SELDAZO.Common.Entities
+{
+    /// <summary>
+    /// The explicit values fix each position's number even if the entries are reordered.
+    /// </summary>
+    public enum OverflowMenuPositionEnum
+    {
+        Left=0,
+        Right=1
+    }
+}

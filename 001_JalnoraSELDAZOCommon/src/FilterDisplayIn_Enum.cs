@@ -1,0 +1,11 @@
+namespace Jalnora.SELDAZO.Common
+{
+	/// <summary>
+	/// Where a filter is shown: the detailed filters section, or the column header of the grid.
+	/// </summary>
+	public enum FilterDisplayIn_Enum
+	{
+		DetailedFiltersSection,
+		Column
+	}
+}

@@ -1,0 +1,14 @@
+namespace Jalnora.SELDAZO.Common
+{
+	/// <summary>
+	/// Which filter sections a screen contains.
+	/// </summary>
+	public enum FilterLayoutEnum
+	{
+		NoFilters,
+		OnlyGeneric,
+		OnlyDetailed,
+		Combined,
+		OnlyOffSection
+	}
+}

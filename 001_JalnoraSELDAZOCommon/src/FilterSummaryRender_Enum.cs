@@ -1,0 +1,11 @@
+namespace Jalnora.SELDAZO.Common
+{
+	/// <summary>
+	/// How the filter summary is shown: as plain text or as tags.
+	/// </summary>
+	public enum FilterSummaryRender_Enum
+	{
+		Text,
+		Tags
+	}
+}

@@ -1,0 +1,26 @@
+namespace Jalnora.SELDAZO.Common
+{
+	/// <summary>
+	/// The kind of filter, which decides which members of IFilterAttribute apply.
+	/// </summary>
+	public enum FilterType
+	{
+		Standard,
+		StringSearch,
+		Multiple,
+		DateRange,
+		NumericRange
+	}
+
+	/// <summary>
+	/// Text forms of FilterType; each must match its enum member name exactly.
+	/// </summary>
+	internal static class FilterTypeConstants
+	{
+		public const string Standard = "Standard";
+		public const string StringSearch = "StringSearch";
+		public const string Multiple = "Multiple";
+		public const string DateRange = "DateRange";
+		public const string NumericRange = "NumericRange";
+	}
+}

@@ -1,0 +1,22 @@
+using Artech.Common.Helpers.DataBinding;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Helpers.XmlSerialization;
+using Jalnora.SELDAZO.Common.ComponentProviders;
+using Artech.Packages.Patterns.StandardGrid;
+using LanviRa.Resources;
+using System.ComponentModel;
+
+namespace Jalnora.SELDAZO.Common
+{
+	/// <summary>
+	/// The serialiser treats Always as the default, so that value may be left out of saved
+	/// instances.
+	/// </summary>
+	[DefaultValue(FreezeColumnTitlesEnum.Always)]
+	public enum FreezeColumnTitlesEnum
+	{
+		Always,
+		Runtime,
+		Never
+	}
+}

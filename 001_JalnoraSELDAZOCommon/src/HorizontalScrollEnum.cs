@@ -1,0 +1,13 @@
+using Artech.Common.Helpers.XmlSerialization;
+
+namespace Jalnora.SELDAZO.Common
+{
+    /// <summary>
+    /// Unset leaves horizontal scrolling to its default; Scroll turns it on.
+    /// </summary>
+    public enum HorizontalScrollEnum
+    {
+        Unset,
+		Scroll
+	}
+}

@@ -1,0 +1,20 @@
+namespace Jalnora.SELDAZO.Common
+{
+    /// <summary>
+    /// Anything that can render itself as a value string.
+    /// </summary>
+    public interface IValue
+    {
+        string GetValue();
+    }
+
+    /// <summary>
+    /// Aggregation shown for a column. No means no aggregation variables are produced.
+    /// </summary>
+    public enum IncludeAggregation_Enum
+    {
+        No,
+        Sum,
+        Average
+    }
+}

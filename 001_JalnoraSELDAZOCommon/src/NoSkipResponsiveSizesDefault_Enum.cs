@@ -1,0 +1,11 @@
+namespace Jalnora.SELDAZO.Common
+{
+    /// <summary>
+    /// Default sizing strategy used for responsive layouts.
+    /// </summary>
+    public enum NoSkipResponsiveSizesDefault_Enum
+    {
+        AlignFields,
+        MaximizeSpaceUsage
+    }
+}

@@ -1,0 +1,184 @@
+using System;
+using Jalnora.Architecture.Common.Categories;
+using Jalnora.Architecture.Common.Descriptors;
+using Jalnora.Architecture.Common.Diagnostics;
+using Jalnora.Architecture.Common.EventsBinding;
+using Jalnora.Architecture.Common.Helpers;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Common.Services;
+using Jalnora.Architecture.UI.Framework.References;
+using Jalnora.Architecture.BL.Framework.References;
+using Jalnora.Architecture.UI.Framework.Services;
+using Jalnora.Common.Diagnostics;
+using Jalnora.Common.Framework.Commands;
+using Jalnora.Common.Helpers;
+using Jalnora.Common.Resources;
+using Jalnora.Common.UI;
+using Jalnora.Common.UI.EditorFactories;
+using Jalnora.Common.Helpers.Structure;
+using Jalnora.Common.Properties;
+using Jalnora.Common.Properties.Collections;
+using Jalnora.Genexus.Common;
+using Jalnora.Genexus.Common.Parts;
+using Jalnora.Genexus.Common.Parts.UI;
+using Jalnora.Genexus.Common.Properties;
+using Jalnora.Genexus.Common.Resolvers;
+using Jalnora.Genexus.Common.Variables;
+using Jalnora.Genexus.Common.VariableCreation;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.Common.UI.PropertyResolvers;
+using Jalnora.Common.Helpers.Strings;
+using Jalnora.Common.Location;
+using Jalnora.Packages.Patterns;
+using Jalnora.Udm.Framework;
+using Jalnora.Common.Controls;
+using System.Resources;
+using Jalnora.SELDAZO.Common.Types;
+using System.Windows.Forms;
+using Jalnora.Architecture.Common;
+using Jalnora.Common.Objects.Source;
+using Jalnora.Udm.Framework.Models;
+using Jalnora.Genexus.Common.Exceptions;
+using Jalnora.Genexus.Common.Properties.ATT;
+using Jalnora.Genexus.Common.Objects.DataTypes;
+using LanviRa.Resources;
+using LanviRa.Utils;
+using LanviRa.Utils.Helpers;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
+{
+	/// <summary>
+	/// Reads the data source choice by its literal property name "DatasourceFrom", which must match
+	/// the name used in CalendarValidations.
+	/// </summary>
+	public class CalendarNodeProxy
+	{
+		protected CalendarNodeProxy()
+		{ }
+
+		public DataSourceFromValues GetDataSourceFrom(IPropertyBag properties)
+		{
+			return properties.GetPropertyValue<DataSourceFromValues>("DatasourceFrom");
+		}
+
+
+		public static readonly CalendarNodeProxy Instance = new CalendarNodeProxy();
+	}
+
+	public static class CalendarViewValidations
+	{
+		/// <summary>
+		/// Collects every failure instead of stopping at the first, so one run may add both errors.
+		/// </summary>
+		public static bool Validate(IPropertyBag properties, IPosition position, OutputMessages messages)
+		{
+			if (properties == null) throw new ArgumentNullException("properties");
+
+			bool valid = true;
+			if (!DayViewEnabledProperty.Instance.GetValue(properties) && !WeekViewEnabledProperty.Instance.GetValue(properties) && !MonthViewEnabledProperty.Instance.GetValue(properties))
+			{
+				messages.Add(new OutputError(Messages.AtLeastOneCalendarViewMustBeEnabled, MessageLevel.Error, position));
+				valid = false;
+			}
+
+			// && binds tighter than ||, so each line pairs one default view with its own enabled
+			// flag.
+			if (DefaultContentViewProperty.Instance.GetValue(properties) == ContentViewOptions.Day && !DayViewEnabledProperty.Instance.GetValue(properties) ||
+				DefaultContentViewProperty.Instance.GetValue(properties) == ContentViewOptions.Week && !WeekViewEnabledProperty.Instance.GetValue(properties) ||
+				DefaultContentViewProperty.Instance.GetValue(properties) == ContentViewOptions.Month && !MonthViewEnabledProperty.Instance.GetValue(properties))
+			{
+				messages.Add(new OutputError(Messages.DefaultContentViewCannotBeSetToADisabledView, MessageLevel.Error, position));
+				valid = false;
+			}
+
+			return valid;
+		}	
+	}
+
+	public static class CalendarValidations
+	{
+		/// <summary>
+		/// All checks run and each failure adds its own error; a null properties bag throws before
+		/// any message is added.
+		/// </summary>
+		public static bool Validate(IPropertyBag properties, bool isGeneratingResponsive, IPosition position, OutputMessages output)
+		{
+			if (properties == null) throw new ArgumentNullException("properties");
+
+			bool valid = true;
+
+			// Failing this check does not stop the data source checks below.
+			if (!isGeneratingResponsive)
+			{
+				output.Add(new OutputError(Messages.CalendarOnlyAvailableInRWD, MessageLevel.Error, position));
+				valid = false;
+			}
+
+
+			if (properties.GetPropertyValue<DataSourceFromValues>("DatasourceFrom") == DataSourceFromValues.Dataprovider)
+			{
+				KBObjectReference dataProvider = properties.GetPropertyValue<KBObjectReference>("DataProvider");
+				if (dataProvider == null)
+				{
+					output.Add(new OutputError(Messages.CalendarDataproviderPropertyCannotBeEmpty, MessageLevel.Error, position));
+					valid = false;
+				}
+				else
+				{
+					eGxModel modelType = Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties);
+					// The as cast yields null when the reference is not a data provider, and the
+					// following access would then throw.
+					DataProvider dataProviderObject = dataProvider.GetKBObject(modelType) as DataProvider;
+
+					// The data provider must return a collection and the SDT must be named exactly
+					// "CalendarItem"; the name comparison is case-sensitive.
+					if (!((PropertiesObject)dataProviderObject).GetPropertyValue<bool>("OutputCollection") || DataProviderPropertyBase.GetReturnSDTName(properties) != "CalendarItem")
+					{
+						output.Add(new OutputError(Messages.CalendarDataproviderMustReturnCalendarItemCollection, MessageLevel.Error, position));
+						valid = false;
+					}
+				}
+			}
+			else
+			{
+				// Any data source other than a data provider needs all four item attributes to be
+				// set.
+				if (properties.GetPropertyValue<KBObjectReference>("ItemId") == null)
+				{
+					output.Add(new OutputError(Messages.CalendarItemIdPropertyCannotBeEmpty, MessageLevel.Error, position));
+					valid = false;
+				}
+
+				if (properties.GetPropertyValue<KBObjectReference>("ItemDescription") == null)
+				{
+					output.Add(new OutputError(Messages.CalendarItemDescriptionPropertyCannotBeEmpty, MessageLevel.Error, position));
+					valid = false;
+				}
+
+				if (properties.GetPropertyValue<KBObjectReference>("ItemDateFrom") == null)
+				{
+					output.Add(new OutputError(Messages.CalendarItemDateFromPropertyCannotBeEmpty, MessageLevel.Error, position));
+					valid = false;
+				}
+				else if (!ItemDateFromProperty.IsValidSelectedAttribute(properties))
+				{
+					output.Add(new OutputError(Messages.CalendarItemDateFromMustBeDateOrDatetime, MessageLevel.Error, position));
+					valid = false;
+				}
+
+				if (properties.GetPropertyValue<KBObjectReference>("ItemDateTo") == null)
+				{
+					output.Add(new OutputError(Messages.CalendarItemDateToPropertyCannotBeEmpty, MessageLevel.Error, position));
+					valid = false;
+				}
+				else if (!ItemDateToProperty.IsValidSelectedAttribute(properties))
+				{
+					output.Add(new OutputError(Messages.CalendarItemDateToMustBeDateOrDatetime, MessageLevel.Error, position));
+					valid = false;
+				}
+			}
+
+			return valid;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Artech.Common.Properties;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
+{
+    /// <summary>
+    /// Free text description of the calendar pattern, held as a string.
+    /// </summary>
+    public abstract class DescriptionProperty : Property<string>
+    {
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Linq;
+using Artech.Architecture.Common.Attributes;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Jalnora.SELDAZO.Common.ObjectProxies;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
+{
+	/// <summary>
+	/// Defines the class for GeneXus properties
+	/// </summary>
+	public abstract class ItemDescriptionProperty : LanviRa.Utils.Property<KBObjectReference>
+	{
+		/// <summary>
+		/// Attribute that supplies each item's description text; no type check is made here, unlike
+		/// the date settings.
+		/// </summary>
+		public const string PropertyName = "ItemDescription";
+		
+		/// <summary>
+		/// Prevents a default instance of the <see cref="ItemDescriptionProperty"/> class from being created.
+		/// </summary>
+		protected ItemDescriptionProperty(CalendarNodeProxy proxy) : base(PropertyName)
+		{
+			 Category = "item\\Datasource";
+			 DefaultValue = null;
+			 ObjectTypes = new[] {ObjClass.Attribute};
+				VisibleResolver = new LocalVisibleResolver(proxy);
+		}
+
+		class LocalVisibleResolver : IVisibleResolver
+		{
+			private readonly CalendarNodeProxy proxy;
+			
+			public LocalVisibleResolver(CalendarNodeProxy proxy) {this.proxy = proxy;}
+			public string[] GetDependencies() { return new[] { DataSourceFromProperty.PropertyName }; }
+			public bool IsVisible(IPropertyBag properties)
+			{
+				// Only shown when DatasourceFrom is Attributes.
+				return proxy.GetDataSourceFrom(properties) == DataSourceFromValues.Attributes;
+			}
+		}
+	}
+}

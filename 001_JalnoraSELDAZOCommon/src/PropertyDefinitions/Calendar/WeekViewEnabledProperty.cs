@@ -1,0 +1,16 @@
+using Artech.Common.Properties;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
+{
+	public class WeekViewEnabledProperty : Property<bool>
+	{
+		/// <summary>
+		/// Sets the shared Instance once, when the type is first used.
+		/// </summary>
+		static WeekViewEnabledProperty()
+		{
+			Instance = new WeekViewEnabledProperty();
+		}
+	}
+}

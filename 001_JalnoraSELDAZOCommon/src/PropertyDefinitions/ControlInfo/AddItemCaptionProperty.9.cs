@@ -1,0 +1,12 @@
+using Artech.Common.Properties;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+	/// <summary>
+	/// String property, declared with no name or behaviour of its own.
+	/// </summary>
+	public abstract class AddItemCaptionProperty : Property<string>
+	{		
+	}
+}

@@ -1,0 +1,16 @@
+using Artech.Architecture.UI.Framework.Properties;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+    /// <summary>
+    /// Abstract string property giving the data-provider field used for item values.
+    /// </summary>
+    public abstract class DataProviderItemValuesProperty : Property<string>
+    {
+        static DataProviderItemValuesProperty()
+        {
+            PropertyName = "DataProviderItemValues";
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+	public abstract class DataProviderItemValuesProperty : Property<string>
+	{
+		/// <summary>
+		/// Fixes the stored property name; the value is held as a plain string.
+		/// </summary>
+		static DataProviderItemValuesProperty()
+		{
+			PropertyName = "DataProviderItemValues";
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Artech.Architecture.UI.Framework.Properties;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+    /// <summary>
+    /// Abstract string property giving the data-provider field used for item categories.
+    /// </summary>
+    public abstract class DataproviderItemCategoryProperty : Property<string>
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using Jalnora.SELDAZO.Common.Types;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+	/// <summary>
+	/// Item category given as a string for the data provider source.
+	/// </summary>
+	public abstract class DataproviderItemCategoryProperty : Property<string>
+	{
+		public override IPropertyResolver<bool> GetVisibleResolver()
+		{
+			return new AlwaysTrueResolver();
+		}
+	}
+}

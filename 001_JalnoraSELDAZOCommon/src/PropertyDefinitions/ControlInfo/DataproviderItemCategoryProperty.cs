@@ -1,0 +1,26 @@
+using System;
+
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Properties;
+using Artech.Udm.Framework.References;
+using Jalnora.SELDAZO.Common.Types;
+using LanviRa.Resources;
+using Artech.Genexus.Common.Objects;
+using Artech.Common;
+using Artech.Architecture.Common.Events;
+using Artech.Common.Diagnostics;
+using Artech.Common.Location;
+using Artech.Common.Collections;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+    /// <summary>
+    /// String property naming the data provider member for item category; it sets no PropertyName
+    /// of its own.
+    /// </summary>
+    public abstract class DataproviderItemCategoryProperty : LanviRa.Utils.Property<String>
+    {
+    }
+}

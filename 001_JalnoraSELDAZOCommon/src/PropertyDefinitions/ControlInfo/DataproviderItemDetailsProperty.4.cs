@@ -1,0 +1,16 @@
+using Jalnora.SELDAZO.Common.Types;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+	/// <summary>
+	/// Item details given as a string for the data provider source.
+	/// </summary>
+	public abstract class DataproviderItemDetailsProperty : Property<string>
+	{
+		public override IPropertyResolver<bool> GetVisibleResolver()
+		{
+			return new AlwaysTrueResolver();
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+    /// <summary>
+    /// None hides the editor toolbar.
+    /// </summary>
+    public enum FCKEditorToolbarValues
+    {
+        Default,
+        Basic,
+        None
+    }
+}

@@ -1,0 +1,65 @@
+using LanviRa.Utils;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using LanviRa.Resources;
+using Properties = Artech.Genexus.Common.Properties;
+using System.Linq;
+using Artech.Genexus.Common.CustomTypes;
+using Jalnora.SELDAZO.Common.Types;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+	/// <summary>
+	/// Attributes whose values are instantiated when items come from attributes.
+	/// </summary>
+	public abstract class InstantiatedAttributesProperty : Property<ParseAttributesList>
+	{
+        public static readonly string PropertyName = "InstantiatedAttributes";
+
+		protected InstantiatedAttributesProperty() : base(PropertyName, PropertyName)
+		{
+			Category = "item\\Datasource";
+			VisibleResolver = new InstantiatedAttributesVisibleResolver();
+		}
+	}
+
+	public class InstantiatedAttributesVisibleResolver : IVisibleResolver
+	{
+		public string[] GetDependencies()
+		{
+			return new string[] { DatasourceFromProperty.PropertyName, "ControlType", "InputType"};
+		}
+
+		protected LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+		{
+			return properties.GetPropertyValue<LanviRaControlType_Enum>("ControlType");
+		}
+
+		protected Jalnora.Genexus.Common.Properties.ATT.InputType_Enum GetInputType(IPropertyBag properties)
+		{
+			return properties.GetPropertyValue<Jalnora.Genexus.Common.Properties.ATT.InputType_Enum>("InputType");
+		}
+
+        protected ControlDataSourceFrom_Enum GetDatasourceFrom(IPropertyBag properties)
+        {
+            return properties.GetPropertyValue<ControlDataSourceFrom_Enum>(DatasourceFromProperty.PropertyName);
+        }
+
+        public bool IsVisible(IPropertyBag properties)
+		{
+			LanviRaControlType_Enum controlType = GetControlType(properties);
+			// Precedence gives (Edit && Descriptions) || (Attributes source && applicable control
+			// type).
+			if (controlType == LanviRaControlType_Enum.Edit &&
+				GetInputType(properties) == Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions ||
+                (GetDatasourceFrom(properties) == ControlDataSourceFrom_Enum.Attributes && DatasourceFromProperty.ControlTypesWherePropertyApplies.Contains(controlType)))
+            {
+				return true;
+			}
+
+			return false;
+		}
+	}
+}

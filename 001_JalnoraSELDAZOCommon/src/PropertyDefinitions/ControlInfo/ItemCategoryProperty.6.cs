@@ -1,0 +1,31 @@
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Properties;
+using Jalnora.SELDAZO.Common.Types;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+    /// <summary>
+    /// Source of the item category, given as a based-on reference.
+    /// </summary>
+    public abstract class ItemCategoryProperty : Property<BasedOnReference>
+    {
+        #region Methods
+
+            #region Protected
+
+                /// <summary>
+                /// Visibility depends on a flag on the same host.
+                /// </summary>
+                protected override IPropertyVisible GetVisibleResolver()
+                {
+                    // Hidden unless the host's IncludeItemCategoryProperty is set.
+                    return new DependantPropertyVisibleResolver()
+                                               .DependsOn(Host, this, p => p.IncludeItemCategoryProperty);
+                }
+
+            #endregion
+
+        #endregion
+    }
+}

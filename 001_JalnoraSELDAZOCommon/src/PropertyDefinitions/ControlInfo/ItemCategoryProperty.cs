@@ -1,0 +1,24 @@
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Properties;
+using Artech.Udm.Framework.References;
+using Jalnora.SELDAZO.Common.Types;
+using LanviRa.Resources;
+using Artech.Genexus.Common.Objects;
+using Artech.Common;
+using Artech.Architecture.Common.Events;
+using Artech.Common.Diagnostics;
+using Artech.Common.Location;
+using Artech.Common.Collections;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+    /// <summary>
+    /// Abstract property holding a BasedOnReference for item category; it declares no name of its
+    /// own here, so subclasses must provide it.
+    /// </summary>
+    public abstract class ItemCategoryProperty : LanviRa.Utils.Property<BasedOnReference>
+    {
+    }
+}

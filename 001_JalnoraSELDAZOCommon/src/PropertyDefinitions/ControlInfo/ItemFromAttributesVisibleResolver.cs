@@ -1,0 +1,114 @@
+using System;
+using System.Linq;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.Common;
+using Artech.Genexus.Common;
+using Artech.Packages.Patterns.Dynamic;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Diagnostics;
+using Artech.Common.Location;
+using LanviRa.Resources;
+using Artech.Genexus.Common.Services;
+using Artech.Packages.Patterns.Helpers;
+using Jalnora.SELDAZO.Common.Types;
+using Jalnora.SELDAZO.Common.ControlInfoProperties;
+using Jalnora.SELDAZO.Common.ExtendedControlProperties;
+using Artech.Genexus.Common.Resolvers;
+using Jalnora.SELDAZO.Common.ControlInfoHelpers;
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+	/// <summary>
+	/// Attribute-based item extras (image, detail, trailing text) apply only to these LanviRa
+	/// control types, and only when the data source is Attributes.
+	/// </summary>
+	public class ItemFromAttributesVisibleResolver : IVisibleResolver
+	{
+		private static readonly LanviRaControlType_Enum[] SupportedControlTypes = new[]
+		{
+			LanviRaControlType_Enum.DynamicComboBoxLanviRa,
+			LanviRaControlType_Enum.ToggleLanviRa,
+			LanviRaControlType_Enum.SuggestLanviRa,
+			LanviRaControlType_Enum.DynamicListBoxLanviRa
+		};
+
+		protected LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+		{
+			return properties.GetPropertyValue<LanviRaControlType_Enum>("ControlType");
+		}
+		protected ControlDataSourceFrom_Enum LoadDataSourceFromString(IPropertyBag properties)
+		{
+			return properties.GetPropertyValue<ControlDataSourceFrom_Enum>(DatasourceFromProperty.PropertyName);
+		}
+
+		/// <summary>
+		/// Both the control type and the data source are read by IsVisible, so both must be listed.
+		/// </summary>
+		public virtual string[] GetDependencies()
+		{
+			return new[] { "ControlType", DatasourceFromProperty.PropertyName };
+		}
+		public virtual bool IsVisible(IPropertyBag properties)
+		{
+			return SupportedControlTypes.Contains(GetControlType(properties)) &&
+				LoadDataSourceFromString(properties) == ControlDataSourceFrom_Enum.Attributes;
+		}
+
+	}
+	/// <summary>
+	/// Adds no behaviour and keeps the base rules; it exists as its own type so image visibility
+	/// can be changed alone.
+	/// </summary>
+	public class ItemImageFromAttributesVisibleResolver : ItemFromAttributesVisibleResolver
+	{
+    }
+	/// <summary>
+	/// Categories are offered for the same controls except the suggest control type.
+	/// </summary>
+	public class ItemCategoryFromAttributesVisibleResolver : ItemFromAttributesVisibleResolver
+	{
+		public override bool IsVisible(IPropertyBag properties)
+		{
+			return base.IsVisible(properties) && GetControlType(properties) != LanviRaControlType_Enum.SuggestLanviRa;
+		}
+	}
+
+	/// <summary>
+	/// Visibility extends the dynamic extended-control rules with two conditions: the data source
+	/// must be DataProvider, and the returned SDT must not be K2BT_ExtendedControlValues.
+	/// </summary>
+	public class ItemFromDataproviderVisibleResolver : DynamicExtendedControlLanviRaPropertiesVisibleResolver
+	{
+		protected string GetDataSourceFromPropertyName()
+		{
+			return DatasourceFromProperty.PropertyName;
+		}
+		protected string GetDataProviderPropertyName()
+		{
+			return "DataProvider";
+		}
+		protected ControlDataSourceFrom_Enum LoadDataSourceFromString(IPropertyBag properties)
+		{
+			return properties.GetPropertyValue<ControlDataSourceFrom_Enum>(GetDataSourceFromPropertyName());
+		}
+
+		/// <summary>
+		/// The data provider is listed because changing it changes the returned SDT name checked in
+		/// IsVisible.
+		/// </summary>
+		public override string[] GetDependencies()
+		{
+			return base.GetDependencies().Append(GetDataSourceFromPropertyName()).Append(GetDataProviderPropertyName()).ToArray();
+		}
+		public override bool IsVisible(IPropertyBag properties)
+		{
+			return base.IsVisible(properties) && (LoadDataSourceFromString(properties) == ControlDataSourceFrom_Enum.DataProvider) 
+                && 
+				(DataProviderPropertyBase.GetReturnSDTName(properties) != "K2BT_ExtendedControlValues");
+		}
+	}
+}

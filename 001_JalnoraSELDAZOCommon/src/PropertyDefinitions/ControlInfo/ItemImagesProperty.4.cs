@@ -1,0 +1,16 @@
+using Jalnora.SELDAZO.Common.Types;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
+{
+	/// <summary>
+	/// Item images taken from a based-on reference; always visible.
+	/// </summary>
+	public abstract class ItemImagesProperty : Property<BasedOnReference>
+	{
+		public override IPropertyResolver<bool> GetVisibleResolver()
+		{
+			return new AlwaysTrueResolver();
+		}
+	}
+}

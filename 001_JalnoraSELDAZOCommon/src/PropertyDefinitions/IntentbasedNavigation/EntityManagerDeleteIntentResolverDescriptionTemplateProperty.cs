@@ -1,0 +1,52 @@
+using Artech.Common.Properties;
+using LanviRa.Utils;
+using LanviRa.Utils.PropertiesDefinition;
+using Artech.Genexus.Common.Resolvers;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions.IntentbasedNavigation
+{
+    /// <summary>
+    /// Default delete-action description for the Entity Manager, by knowledge base language.
+    /// </summary>
+    public class EntityManagerDeleteIntentResolverDescriptionTemplateProperty :
+        Property<string>
+    {
+        private const string PropertyName = "EntityManagerDeleteIntentResolverDescriptionTemplate";
+
+        private EntityManagerDeleteIntentResolverDescriptionTemplateProperty() : base(PropertyName)
+        {
+            Category = "item\\Intent based navigation";
+            DefaultResolver = new LocalDefaultResolver();
+        }
+
+        public static readonly EntityManagerDeleteIntentResolverDescriptionTemplateProperty Instance =
+            new EntityManagerDeleteIntentResolverDescriptionTemplateProperty();
+
+        private class LocalDefaultResolver : IDefaultResolver
+        {
+            public bool GetDefaultValue(IPropertyBag properties, out object value)
+            {
+                // Only %1 is used; any other language gets no default, so the value stays unset.
+                switch (KBLanguageProperty.Instance.GetValue(ResolverHelper.GetModel(properties).KB.Properties).ObjName)
+                {
+                    case "English":
+                        value = "This option allows the user to delete a %1.";
+                        return true;
+                    case "Spanish":
+                        value = "Esta opción permite al usuario borrar un %1.";
+                        return true;
+                    case "Portuguese":
+                        value = "Esta opção permite ao usuário deletar um %1.";
+                        return true;
+                }
+                value = null;
+                return false;
+            }
+
+            public string[] GetDependencies()
+            {
+                return new string[] { };
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Linq;
+using Jalnora.Common.Properties;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions
+{
+	/// <summary>
+	/// Shown only for a slider whose number display is turned on.
+	/// </summary>
+	public class NumericSliderNumberReadonlyVisibleResolver : NumericSliderVisibleResolver
+	{
+		public override string[] GetDependencies()
+		{
+			// Adding the number-visible property here makes visibility update when it is toggled.
+			return base.GetDependencies()
+				.Append(NumericSliderNumberVisibleProperty.PropertyName)
+				.ToArray();
+		}
+
+		public override bool IsVisible(IPropertyBag properties)
+		{
+			return base.IsVisible(properties)
+				&& properties.GetPropertyValue<bool>(NumericSliderNumberVisibleProperty.PropertyName);
+		}
+	}
+}

@@ -1,0 +1,54 @@
+using Artech.Architecture.BL.Serializers;
+using Artech.Architecture.Common.Collections;
+using Artech.Architecture.Common.Diagnostics;
+using Artech.Architecture.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Properties;
+using Artech.Architecture.UI.Framework.Designers;
+using Artech.Architecture.UI.Framework.Helper;
+using Artech.Architecture.UI.Framework.Packages.Blaze;
+using Artech.Architecture.UI.Framework.Properties;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Diagnostics;
+using Artech.Common.Framework.Commands;
+using Artech.Common.Framework.Refresh;
+using Artech.Common.Properties;
+using Artech.Common.Services;
+using Artech.Common.Xml.BizalcSerializer;
+using Artech.Genexus.Common.Objects;
+using Artech.GXplorer.Common;
+using Artech.Udm.Framework;
+using Artech.Udm.Framework.Expressions;
+using Artech.Udm.Framework.References;
+using LanviRa.Utils;
+using LanviRa.Utils.PropertiesDefinition;
+using Artech.Genexus.Common.PropertyDefinitions;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Genexus.Common.Parts.WebForm;
+using Artech.Genexus.Common.Objects.Stubs;
+using Artech.Genexus.Common.Objects.Events;
+using Artech.Genexus.Common.Objects.Procedural;
+using Artech.Genexus.Common.Objects.Reporting;
+using Artech.Genexus.Common.Objects.Reporting.R2015;
+using Artech.Genexus.Common.Objects.SD;
+using Artech.Genexus.Common.Objects.SD.R2013;
+using Artech.Genexus.Common.Parts.Expressions;
+using Artech.Genexus.Common.Parts.WebForm.EnhancedControls;
+using Artech.Genexus.Common.Parts.WebForm.Layouts;
+using Artech.Genexus.Common.Parts.WorkWith;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.Tasks.Targets;
+using Artech.Genexus.Common.Types;
+using Jalnora.SELDAZO.Common.Properties;
+using Jalnora.SELDAZO.Common;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions
+{
+	/// <summary>
+	/// A boolean flag marking whether a variable is a collection. This type defines no name or
+	/// resolvers of its own.
+	/// </summary>
+	public abstract class VariableIsCollectionProperty : Property<bool>
+	{ 
+	}
+}

@@ -1,0 +1,20 @@
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common.Objects;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common.PropertyDefinitions
+{
+	/// <summary>
+	/// Concrete subclasses supply category and visibility; only the key and false default are fixed
+	/// here.
+	/// </summary>
+	public abstract class VariableIsCollectionPropertyBase :Property<bool>
+	{
+		public const string Name = "IsCollection";
+
+		protected VariableIsCollectionPropertyBase() : base(Name, "Is collection")
+		{
+			DefaultValue = false;
+		}
+	}
+}

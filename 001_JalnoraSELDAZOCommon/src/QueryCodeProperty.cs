@@ -1,0 +1,52 @@
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common.Resolvers;
+using Jalnora.Udm.Framework;
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Common
+{
+	public class QueryCodeProperty : Property<string>
+	{
+		public static PropDefinition PropertyDefinition => Instance.Definition;
+
+		/// <summary>
+		/// Defaults to the name of the selected query and must not be empty.
+		/// </summary>
+		protected QueryCodeProperty() : base("code", "Code")
+		{
+			Category = PropertyNames.ComponentDefinitionCategory;
+			DefaultResolver = new LocalDefaultResolver();
+			ValidResolver = new NotEmptyStringPropertyValidResolver(dependencies);
+		}
+
+		public static QueryCodeProperty Instance { get; } = new QueryCodeProperty();
+
+		/// <summary>
+		/// This static field is initialized after Instance, so the constructor runs while it is
+		/// still null and the valid resolver receives null dependencies.
+		/// </summary>
+		static string[] dependencies = new[] { QueryObjectProperty.Instance.Name };
+		class LocalDefaultResolver : IDefaultResolver
+		{
+			public bool GetDefaultValue(IPropertyBag properties, out object value)
+			{
+				value = null;
+				KBObjectReference myPanelReference = QueryObjectProperty.Instance.GetValue(properties);
+				if (myPanelReference != null)
+				{
+					// With no query selected, the default stays null, which the not-empty
+					// validation then rejects.
+					value = myPanelReference.GetKBObject(ResolverHelper.GetModel(properties)).Name;
+				}
+
+				return true;
+			}
+
+			public string[] GetDependencies()
+			{
+				return dependencies;
+			}
+		}
+	}
+}

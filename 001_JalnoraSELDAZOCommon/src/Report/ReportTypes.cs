@@ -1,0 +1,13 @@
+namespace Jalnora.SELDAZO.Common.Report
+{
+	/// <summary>
+	/// The kind of report-style object to generate.
+	/// </summary>
+	public enum ReportTypes
+	{
+		Report,
+		Export,
+		ExportToCsv,
+		ImportFromCsv
+	}
+}

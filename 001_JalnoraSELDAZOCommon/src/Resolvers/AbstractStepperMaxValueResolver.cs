@@ -1,0 +1,35 @@
+using Artech.Common;
+using Artech.Common.Properties;
+
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Resolvers;
+
+using Artech.Architecture.Common.Categories;
+using Artech.Architecture.Common.Properties;
+using Artech.Architecture.Common.Objects;
+
+namespace Jalnora.SELDAZO.Common.Resolvers
+{
+    /// <summary>
+    /// Supplies the stepper's default maximum from the upper bound of the value range, or "10" when
+    /// there is no usable range.
+    /// </summary>
+    public abstract class AbstractStepperMaxValueResolver : AbstractStepperRangeResolver, IDefaultResolver
+    {
+        public abstract string[] GetDependencies();
+
+        /// <summary>
+        /// Always reports a value. A valid range with no end, such as "3:", yields "".
+        /// </summary>
+        public bool GetDefaultValue(IPropertyBag properties, out object value)
+        {
+            if (HasValidRange(properties))
+                value = GetValueRangeEndValue(properties);
+            else
+                value = "10";
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using Artech.Common;
+using Artech.Common.Properties;
+
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Resolvers;
+
+using Artech.Architecture.Common.Categories;
+using Artech.Architecture.Common.Properties;
+using Artech.Architecture.Common.Objects;
+
+namespace Jalnora.SELDAZO.Common.Resolvers
+{
+    /// <summary>
+    /// Supplies the stepper's default minimum from the lower bound of the value range, or "0" when
+    /// there is no usable range.
+    /// </summary>
+    public abstract class AbstractStepperMinValueResolver : AbstractStepperRangeResolver, IDefaultResolver
+    {
+        public abstract string[] GetDependencies();
+
+        /// <summary>
+        /// Always reports a value. A valid range with an empty start, such as ":10", yields "".
+        /// </summary>
+        public bool GetDefaultValue(IPropertyBag properties, out object value)
+        {
+            if (HasValidRange(properties))
+                value = GetValueRangeStartValue(properties);
+            else
+                value = "0";
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Properties;
+using Artech.Genexus.Common;
+
+namespace Jalnora.SELDAZO.Common.Resolvers
+{
+	/// <summary>
+	/// Where a description sits relative to its control.
+	/// </summary>
+	public enum DescriptionLayoutValue { Left, Top }
+}

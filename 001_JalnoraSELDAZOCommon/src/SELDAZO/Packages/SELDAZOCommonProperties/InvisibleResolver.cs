@@ -1,0 +1,21 @@
+namespace SELDAZO.Packages.SELDAZOCommonProperties
+{
+    /// <summary>
+    /// Attaching this to a property always hides it; it declares no dependencies, so visibility is
+    /// never re-evaluated.
+    /// </summary>
+    public class InvisibleResolver : Jalnora.Common.Properties.IVisibleResolver
+    {
+        public InvisibleResolver() { }
+
+        public string[] GetDependencies()
+        {
+            return null;
+        }
+
+        public bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Jalnora.SELDAZO.Common
+{
+	/// <summary>
+	/// None is the default from StandardActivityTypeProperty, and the members keep their implicit
+	/// order, 0 to 5.
+	/// </summary>
+	public enum StandardActivityType
+	{
+		List,
+		Display,
+		Insert,
+		Update,
+		Delete,
+		None
+	}
+}

@@ -1,0 +1,8 @@
+namespace Jalnora.SELDAZO.Common.Types
+{
+    public enum DecimalSeparatorInput
+    {
+        Implicit,
+        Explicit
+    }
+}

@@ -1,0 +1,63 @@
+using System.ComponentModel;
+
+namespace Jalnora.SELDAZO.Common.Types
+{
+    /// <summary>
+    /// Values up to 125 appear to follow the platform's own control types, and values from 400 up
+    /// are this tool's controls. Stored settings keep the number, so never renumber an entry; 5 is
+    /// unused.
+    /// </summary>
+    public enum LanviRaControlType_Enum
+    {
+        [Description("Combo Box")]
+        ComboBox = 0,
+        [Description("Radio Button")]
+        RadioButton = 1,
+        [Description("Edit")]
+        Edit = 2,
+        [Description("Check Box")]
+        CheckBox = 3,
+        [Description("Dynamic Combo Box")]
+        DynamicComboBox = 4,
+        [Description("List Box")]
+        ListBox = 6,
+        [Description("Dynamic List Box")]
+        DynamicListBox = 7,
+        /// <summary>
+        /// The gap before Image is 20, so take care that new entries do not fill these numbers by
+        /// accident.
+        /// </summary>
+        [Description("Image")]
+        Image = 20,
+        [Description("Switch")]
+        Switch = 125,
+        [Description("Stepper LanviRa")]
+        StepperLanviRa = 400,
+        [Description("Dynamic Combo Box LanviRa")]
+        DynamicComboBoxLanviRa = 401,
+        [Description("Toggle LanviRa")]
+        ToggleLanviRa = 402,
+        [Description("Suggest LanviRa")]
+        SuggestLanviRa = 403,
+        [Description("Masked Input LanviRa")]
+        MaskedInputLanviRa = 404,
+        [Description("Numeric Input LanviRa")]
+        NumericInputLanviRa = 405,
+        [Description("Image Region Selector LanviRa")]
+        ImageRegionSelectorLanviRa = 406,
+        [Description("Numeric Slider LanviRa")]
+        NumericSliderLanviRa = 407,
+        [Description("Dynamic List Box LanviRa")]
+        DynamicListBoxLanviRa = 408,
+        [Description("Edit LanviRa")]
+        EditLanviRa = 409,
+        [Description("Color Option Picker LanviRa")]
+        ColorOptionPickerLanviRa = 410,
+        [Description("Phone Input LanviRa")]
+        PhoneInputLanviRa = 411,
+        [Description("FCK Html Editor")]
+        FCKHtmlEditor = 412,
+        [Description("Split Datepicker LanviRa")]
+        SplitDatepickerLanviRa = 413
+    }
+}

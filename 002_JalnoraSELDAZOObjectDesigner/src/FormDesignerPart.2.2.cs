@@ -1,0 +1,320 @@
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Xml.XPath;
+using System.ComponentModel;
+using System.Collections.Generic;
+
+using Jalnora.SELDAZO.Common;
+using Artech.Architecture.Common.Collections;
+using Artech.Architecture.Common.Descriptors;
+using Jalnora.SELDAZO.Common.Utils;
+using Artech.Architecture.Common.Packages;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common;
+using Artech.Common.Collections;
+using Artech.Common.Diagnostics;
+using Jalnora.SELDAZO.Common.Interop;
+using Artech.Common.Properties;
+using Artech.Architecture.Language.Services;
+using Artech.Architecture.Language;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Architecture.Common.Events;
+using Artech.Genexus.Common.Parts;
+using Artech.Architecture.UI.Framework.Objects;
+using Artech.Architecture.UI.Framework.Designer;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Architecture.BL.Framework.Services;
+using Jalnora.SELDAZO.ObjectDesigner.Interop;
+using Jalnora.SELDAZO.ObjectDesigner.Managers;
+using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns;
+using Jalnora.SELDAZO.Common.PropertyDefinitions;
+using Jalnora.SELDAZO.ObjectDesigner.Generator;
+using Jalnora.SELDAZO.Common.CodeParseHelper;
+using LanviRa.Utils;
+using System.Reflection;
+
+namespace Jalnora.SELDAZO.ObjectDesigner
+{
+	[KBObjectPartDescriptor("FormDesigner", "Artech.K2B.ObjectDesigner.Resources, Folder", Description="Designer")]
+	[Guid("0b6c8a65-e172-4196-a2b6-abd64ebd96d6")]
+	public partial class FormDesignerPart : KBObjectPart, IXPathNavigable, IOptionalPart, ISource
+	{
+		/// <summary>
+		/// While the SDPanel is open in an editor, the editor's instance is returned so that
+		/// unsaved changes are seen; any other object type yields null.
+		/// </summary>
+		public KBObject SDPanel { get { SDPanel part = this.KBObject as SDPanel; if (part != null) { IGxDocument document; if (Services.Get<IDocumentManagerService>().IsOpenDocument(part, out document)) { return document.Object as SDPanel; } else { return part; } } else { return null; } } }
+
+		#region Validation
+		public override bool ValidateData(OutputMessages output)
+		{
+			bool valid = base.ValidateData(output);
+
+			// Without a generator manager only the base validation applies.
+			if (this.GeneratorManager == null)
+				return valid;
+			valid = valid && this.GetGeneratorManager().ValidateGenerationProperties(this);
+			// Once one check fails, the remaining nodes are not validated because of short-circuit
+			// evaluation, so their messages are not added to the output.
+			foreach (BaseDesignerNode node in this.GetNodesCollection(true))
+			{
+				valid = valid && node.ValidateData(output);
+			}
+			return valid;
+		}
+		#endregion Validation
+
+		#region Import Generator Resources
+		public static void ImportGeneratorResources(FormDesignerPart part)
+		{
+			// Re-entrant calls for the same model return at once while an import is already
+			// running.
+			if (Globals.UpdatingDesignerResources.GetValue(part.Model))
+				return;
+
+			if (Helper.IsGenerationDisabled(part.Model))
+				return;
+
+			try
+			{
+				// The flag is set before importing so that saves triggered by the import see it
+				// and skip regeneration; the finally block always clears it, even if an import
+				// throws.
+				Globals.UpdatingDesignerResources.SetValue(part.Model, true);
+
+				LanviRaInstallationStatusProperty.Instance.SetValue(part.Model, LanviRaStatus.ResourcesLoading);
+
+				part.GetGeneratorManager().ObjectDesigner = part;
+				// Only resources whose ModelVersionStart is not newer than the model's ImplTool
+				// version are considered; each is imported only if the model's own version
+				// property for that resource is at least ModelVersionStart too.
+				foreach(ResourceDefAttribute resource in part.GetGeneratorManager().GetResourcesDefinitionAttributes().Where(item => !new Version(part.KBObject.TopModel.GetPropertyValue<string>(DataEngine.ImplTool)).IsOlderThan(item.ModelVersionStart)))
+				{
+					if (new Version(part.KBObject.TopModel.GetPropertyValue<string>(resource.VersionPropertyName)) >= resource.ModelVersionStart)
+						part.GetGeneratorManager().ImportKBObject(part.Model, resource);
+				}
+			}
+			finally
+			{
+				Globals.UpdatingDesignerResources.RemoveValue(part.Model);
+			}
+		}
+		#endregion Import Generator Resources
+
+		#region On Save KBObject
+		public static void OnSaveKBObject(FormDesignerPart part, BaseCollection<Guid> importedWebPanels)
+		{
+			// An object whose Guid is in the just-imported list is released instead of
+			// regenerated; a null list skips this check.
+			if ((importedWebPanels != null) && importedWebPanels.Contains(part.KBObject.Guid))
+			{//Release a WebPanel that was just imported and should not be generated by the designer.
+				part.ReleaseObject();
+				return;
+			}
+
+			if (ShouldUpdateObjectContents(part))
+			{
+				GenerateObjectContent(part);
+			}
+		}
+
+		public static void GenerateObjectContent(FormDesignerPart part)
+		{
+			BaseCollection<FormVariable> errors;
+			BaseCollection<FormVariable> warnings;
+			BaseCollection<FormVariable> infos;
+			BaseCollection<MethodCode> invalidIfCalls;
+			BaseCollection<MethodCode> invalidEntityProperties;
+			BaseCollection<ReplaceMethod> replacedMethodsMessage;
+
+			Guid? generatorManagerGuid = part.GetGeneratorManager().Guid;
+			string helpHash;
+			byte validationResult;
+			int errorCode;
+			// Authorization is checked before anything else; on failure the error is shown and no
+			// generated object or output is touched.
+			if (!HelperPol.CheckAuthorization(generatorManagerGuid, part.Model, out errorCode, out helpHash, out validationResult))
+			{
+				part.GetGeneratorManager().ShowAuthorizationError(helpHash, validationResult);
+				return;
+			}
+
+			// Objects saved during a resource import are not regenerated, so the import cannot
+			// recurse into generation.
+			if (Globals.UpdatingDesignerResources.GetValue(part.Model))
+				return;
+
+			part.ResetCodeGenStatus();
+			CommonServices.Output.SelectOutput("General");
+			CommonServices.Output.Clear();
+			CommonServices.Output.AddLine(Helper.GetResource("GeneratingObjectLog", part.KBObject.QualifiedName.ToString()));
+			// Pen width parameters are reread only for dynamic layout generators and only when the
+			// part or its properties changed.
+			if (part.Dirty || part.DirtyProperties.Count() > 0)
+			{
+				if (part.GeneratorManager.GetGeneratorType() == ObjectDesignerGeneratorType.DynamicLayoutGenerator)
+				{
+					(part.RootNode as BaseDesignerDynamicLayoutRootNode).ReadPenWidthParameters();
+				}
+			}
+			((GeneratorManager)part.GetGeneratorManager()).GenerationContext.Begin(part);
+			// Generated objects are refreshed before the object itself is updated; objects no
+			// longer produced by any node are only queued here and are removed after save.
+			UpdateGeneratedObjects(part);
+			UpdateObject(part, true, out errors, out infos, out warnings, out invalidEntityProperties, out invalidIfCalls, out replacedMethodsMessage);
+
+			part.ShowMessages(errors, warnings, infos, invalidEntityProperties, invalidIfCalls, replacedMethodsMessage);
+			part.SaveGeneratedObjects();
+			((GeneratorManager)part.GetGeneratorManager()).GenerationContext.End(part);
+		}
+
+		/// <summary>
+		/// Order matters: the generation context finishes its after-save work first, then queued
+		/// objects are removed, and only then is the queue cleared so nothing is removed twice or
+		/// left behind.
+		/// </summary>
+		internal static void AfterSaveKBObject(object part)
+		{
+			((GeneratorManager)((FormDesignerPart)part).GetGeneratorManager()).GenerationContext.AfterSave(part);
+			((FormDesignerPart)part).RemoveObjectsToRemove();
+			((FormDesignerPart)part).ClearObjectsToRemove();
+		}
+
+		/// <summary>
+		/// Regeneration is needed only when a generator manager is set, generation is enabled for
+		/// the model, and the part or its properties are dirty; for a WebPanel, a dirty WebForm
+		/// part also counts.
+		/// </summary>
+		private static bool ShouldUpdateObjectContents(object part)
+		{
+			Guid? generatorManagerGuid = ((FormDesignerPart)part).GeneratorManagerGuid;
+			if (generatorManagerGuid == null)
+			{
+				return false;
+			}
+
+			if (Helper.IsGenerationDisabled(((KBObjectPart)part).Model))
+			{
+				return false;
+			}
+
+			if (((KBObjectPart)part).Dirty)
+			{
+				return true;
+			}
+
+			if (((PropertiesObject)part).DirtyProperties.Count() > 0)
+			{
+				return true;
+			}
+
+			//if the target is a WebPanel, we need to check if the WebForm was saved , by checking the dirty flag.
+			if (((KBObjectPart)part).KBObject is WebPanel)
+			{
+				WebFormPart webFormPart = ((KBObjectPart)part).KBObject.Parts.Get<WebFormPart>();
+				if (webFormPart.Dirty)
+				{
+					return true;
+				}
+				return ((PropertiesObject)webFormPart).DirtyProperties.Count() > 0;
+			}
+
+			return false;
+		}
+
+		/// <summary>
+		/// Runs the update and discards all collected messages.
+		/// </summary>
+		public void UpdateObject(bool preValidate)
+		{
+			BaseCollection<FormVariable> errors;
+			BaseCollection<FormVariable> infos;
+			BaseCollection<FormVariable> warnings;
+			BaseCollection<MethodCode> invalidIfCalls;
+			BaseCollection<MethodCode> invalidEntityProperties;
+			BaseCollection<ReplaceMethod> replacedMethodsMessage;
+			UpdateObject(this, preValidate, out errors, out infos, out warnings, out invalidEntityProperties, out invalidIfCalls,out replacedMethodsMessage);
+		}
+		#endregion On Save KBObject
+
+		#region Release Generated Objects
+		private static void ReleaseGeneratedObjects(object part)
+		{
+			foreach(KBObject objectToRelease in ListOfGeneratedObjects(part))
+				ReleaseGeneratedObject(part, objectToRelease);
+		}
+
+		/// <summary>
+		/// Releasing logs the object, drops its merged reference to this object, clears the
+		/// generated-by-designer flag and saves it, so it stops being listed as generated.
+		/// </summary>
+		private static void ReleaseGeneratedObject(object part, object objectToRelease)
+		{
+			CommonServices.Output.AddLine(Helper.GetResource("RemovedGeneratedObjectLog", ((KBObject)objectToRelease).GetObjectReference(), ((KBObject)objectToRelease).Guid, ((FormDesignerPart)part).GeneratorManager.Name));
+			((KBObject)objectToRelease).RemoveMergedReference(((KBObjectPart)part).KBObject.Key);
+			((PropertiesObject)objectToRelease).SetPropertyValue("K2BObjectDesigner_GeneratedByDesigner", false);
+			((KBObject)objectToRelease).Save();
+		}
+		#endregion Release Generated Objects
+
+		public static KBObject GetKBOBjectFromObjectGenerator(FormDesignerPart part, IObjectGenerator objectGenerator)
+		{
+			return (KBObject) KBObject.Get(part.Model, objectGenerator.ObjectType, new QualifiedName(part.KBObject.Module, objectGenerator.ObjectFullName));
+		}
+
+		#region Generated Objects
+		private static IEnumerable<BaseDesignerNode> GetGenerateObjectNodes(object part)
+		{
+			return ((FormDesignerPart)part).GetNodesCollection(true).Where(node => node is IGenerateObject);
+		}
+
+		private static void UpdateGeneratedObjects(object part)
+		{
+			BaseCollection<KBObject> objectsToGenerate = new BaseCollection<KBObject>();
+
+			foreach (BaseDesignerNode objectGeneratorNode in GetGenerateObjectNodes(part))
+			{
+				foreach (IObjectGenerator objectGenerator in ((IGenerateObject)objectGeneratorNode).GetObjectGenerators())
+				{
+					UpdateGeneratedObject(part, objectGeneratorNode, objectGenerator, objectsToGenerate);
+				}
+			}
+
+			UpdateGeneratedObjectsToRemove(part, objectsToGenerate);
+		}
+
+		/// <summary>
+		/// An object counts as generated only if it holds a merged reference to this object and has
+		/// the generated-by-designer property set to true; objects lacking the property definition
+		/// are skipped.
+		/// </summary>
+		private static BaseCollection<KBObject> ListOfGeneratedObjects(object part)
+		{
+			BaseCollection<KBObject> generatedObjects = new BaseCollection<KBObject>();
+			foreach (Jalnora.Udm.Framework.References.EntityReference entityRef in ((Jalnora.Udm.Framework.Entity)((KBObjectPart)part).KBObject).GetReferencesTo(Jalnora.Udm.Framework.References.EntityReferenceType.Merged))
+			{
+				KBObject obj = KBObject.Get(((KBObjectPart)part).Model, entityRef.From);
+				if (obj != null && obj.ContainsPropertyDefinition("K2BObjectDesigner_GeneratedByDesigner") 
+					&& obj.GetPropertyValue<bool>("K2BObjectDesigner_GeneratedByDesigner"))
+					generatedObjects.Add(obj);
+			}
+			return generatedObjects;
+		}
+
+		private static void UpdateGeneratedObjectsToRemove(object part, BaseCollection<KBObject> objectsToGenerate)
+		{
+			// Existing generated objects that none of the current generators produced are queued
+			// for removal; matching is by reference equality.
+			foreach (KBObject objectToRemove in ListOfGeneratedObjects(part).Where(existingObjectToRemove => !objectsToGenerate.Any(objectToGenerate => objectToGenerate == existingObjectToRemove)))
+			{
+				((FormDesignerPart)part).AddObjectToRemove(objectToRemove);
+			}
+		}
+		#endregion Generated Objects
+	}
+}

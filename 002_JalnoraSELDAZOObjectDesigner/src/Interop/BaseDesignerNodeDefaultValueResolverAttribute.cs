@@ -1,0 +1,24 @@
+using System;
+
+namespace Jalnora.SELDAZO.ObjectDesigner.Interop
+{
+    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    public class BaseDesignerNodeDefaultValueResolverAttribute : Attribute
+    {
+        private readonly string[] _propertiesDependencies;
+
+        /// <summary>
+        /// Dependencies are given as one colon-separated list. A null argument leaves
+        /// PropertiesDependencies null rather than empty.
+        /// </summary>
+        public BaseDesignerNodeDefaultValueResolverAttribute(string propertiesDependencies)
+        {
+            _propertiesDependencies = propertiesDependencies != null ? propertiesDependencies.Split(':') : null;
+        }
+
+        public string[] PropertiesDependencies
+        {
+            get { return _propertiesDependencies; }
+        }
+    }
+}

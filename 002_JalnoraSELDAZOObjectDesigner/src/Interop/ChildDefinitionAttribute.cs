@@ -1,0 +1,79 @@
+using System;
+using Jalnora.Architecture.Common.Collections;
+using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using Jalnora.SELDAZO.ObjectDesigner.Managers;
+using Jalnora.SELDAZO.ObjectDesigner.Exception;
+
+namespace Jalnora.SELDAZO.ObjectDesigner.Interop
+{
+
+	/// <summary>
+	/// Indicates a valid child type for a given class.
+	/// <para>To configure several filters, use multiple instances with differents types and config.</para>
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
+	public sealed class ChildDefinitionAttribute : Attribute
+	{
+
+        /// <summary>
+        /// Constructor overload
+        /// </summary>
+        public ChildDefinitionAttribute(string description, Type childType, bool multiple, bool optional)
+            : this(childType, multiple, optional)
+        {
+            Description = description;
+        }
+
+        /// <summary>
+        /// Constructs a new attribute
+        /// </summary>
+        public ChildDefinitionAttribute(Type childType, bool multiple, bool optional)
+		{
+            // Runs before Description is set so the overload taking a description can replace it;
+            // the child type must carry a NodeDefinitionAttribute, or this lookup is made on a
+            // type without one.
+            Description = BaseDesignerNodeTypeInfo.GetNodeDefinitionAttribute(childType).Description;
+            Type = childType;
+            Multiple = multiple;
+            Optional = optional;
+            // Empty category means the child is not grouped in the IDE.
+            Category = string.Empty;
+            // Children are included by default unless a declaration turns this off.
+            IncludeInDefault = true;
+        }
+
+		/// <summary>
+		/// Child description
+		/// </summary>
+		public string Description { get; }
+
+		/// <summary>
+		/// Child type
+		/// </summary>
+		public Type Type { get; }
+
+
+		/// <summary>
+		/// Child optionality
+		/// </summary>
+		public bool Optional { get; }
+
+
+		/// <summary>
+		/// Can multiple children be defined
+		/// </summary>
+		public bool Multiple { get; }
+
+		/// <summary>
+		/// used to group in IDE
+		/// </summary>
+		public string Category{ get; set; }
+
+		/// <summary>
+		/// strawman:no_doc
+		/// </summary>
+		public bool IncludeInDefault { get; set;}
+
+	}
+
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Jalnora.Common.Properties;
+
+namespace Jalnora.SELDAZO.ObjectDesigner.Interop
+{
+    /// <summary>
+    /// Lists the allowed values for a property.
+    /// </summary>
+    public interface INodeGetValues
+    {
+        IEnumerable<ValuesItem> GetValues(string propertyName);
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Jalnora.Udm.Framework;
+
+namespace Jalnora.SELDAZO.ObjectDesigner.Interop
+{
+    /// <summary>
+    /// Lists the knowledge base objects a node depends on.
+    /// </summary>
+    public interface INodeWithRelatedObjects
+    {
+        IEnumerable<EntityKey> GetRelatedObjects();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Jalnora.SELDAZO.ObjectDesigner.Interop
+{
+    /// <summary>
+    /// Generates the top-level layout.
+    /// </summary>
+    public interface ISDRootLayoutGenerator
+    {
+        string GetLayout();
+    }
+}

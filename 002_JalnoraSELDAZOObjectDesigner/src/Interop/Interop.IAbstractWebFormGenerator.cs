@@ -1,0 +1,73 @@
+namespace Jalnora.SELDAZO.ObjectDesigner.Interop
+{
+    /// <summary>
+    /// Scope within which a generated key must be unique. NoKey disables uniqueness.
+    /// </summary>
+    public enum UniqueKeyTypeEnum
+    {
+        NoKey,
+        Global,
+        SameTypeElements,
+        SiblingElements
+    };
+}
+
+namespace Jalnora.SELDAZO.ObjectDesigner.Generator
+{
+    #region Enums
+    /// <summary>
+    /// Who can see a control: internal only, the user, or the editor.
+    /// </summary>
+    public enum ControlVisibilityType_Enum
+    {
+        Internal,
+        User,
+        Editor
+    };
+
+    /// <summary>
+    /// Same as the control visibility, plus Native, which is the default for VariableDef.
+    /// </summary>
+    public enum VariableVisibilityType_Enum
+    {
+        Internal,
+        User,
+        Editor,
+        Native
+    };
+
+    /// <summary>
+    /// Hard or weak binding of a control.
+    /// </summary>
+    public enum ControlType_Enum
+    {
+        Hard,
+        Weak,
+    }
+    #endregion
+}
+
+namespace Jalnora.SELDAZO.ObjectDesigner
+{
+    /// <summary>
+    /// Kinds of data source. Any means no restriction.
+    /// </summary>
+    public enum Datasource_Enum
+    {
+        Any,
+        Transaction,
+        DataProvider,
+        SDT,
+        Procedure,
+        BusinessComponent,
+    }
+
+    /// <summary>
+    /// Which end of a date range a filter applies to.
+    /// </summary>
+    public enum DateFilterType_Enum
+    {
+        From,
+        To,
+    }
+}

@@ -1,0 +1,18 @@
+namespace Jalnora.SELDAZO.ObjectDesigner.Types.Options
+{
+    /// <summary>
+    /// Basic layout element classes.
+    /// </summary>
+    public enum BaseClassTypesEnum
+    {
+        Group,
+        Image,
+        Attribute,
+        Table,
+        Grid,
+        Section,
+        FreeStyleGrid,
+        TextBlock,
+        Tab,
+    }
+}

@@ -1,0 +1,30 @@
+using System.ComponentModel;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Language.Parser;
+using Jalnora.Genexus.Common.CustomTypes;
+using Jalnora.SELDAZO.ObjectDesigner.TypeConverters;
+
+namespace Jalnora.SELDAZO.ObjectDesigner.Types
+{
+    /// <summary>
+    /// A parseable string edited through SELDAZOParseableStringConverter.
+    /// </summary>
+    [TypeConverter(typeof (SELDAZOParseableStringConverter))]
+    public class SELDAZOParseableStringType : ParseableString
+    {
+        public SELDAZOParseableStringType()
+        { }
+
+
+        public SELDAZOParseableStringType(KBObject kbObject, string data)
+            : base(kbObject, data)
+        { }
+
+        /// <summary>
+        /// The parserType argument is not stored. Only the parent and the text are copied.
+        /// </summary>
+        public SELDAZOParseableStringType(ParseableString parseableString, ParserType parserType)
+            : base(parseableString.Parent, parseableString.Data)
+        { }
+    }
+}

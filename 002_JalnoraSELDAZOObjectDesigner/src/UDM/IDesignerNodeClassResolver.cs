@@ -1,0 +1,12 @@
+namespace Jalnora.SELDAZO.ObjectDesigner.UDM 
+{
+	/// <summary>
+	/// Chooses and builds the designer node for a framework node; IsMine is checked before
+	/// CreateDesignerNode is called.
+	/// </summary>
+	public interface IDesignerNodeClassResolver
+	{
+		bool IsMine(Jalnora.Udm.Framework.Node node);
+		BaseDesignerNode CreateDesignerNode(Jalnora.Udm.Framework.Node node, BaseDesignerNode parent);
+	}
+}

@@ -1,0 +1,115 @@
+using LanviRa.Utils;
+using LanviRa.Utils.UI.HtmlWizard;
+using K2B = Jalnora.SELDAZO.Common;	
+using Jalnora.SELDAZO.ObjectDesigner.UI;
+using Jalnora.SELDAZO.ObjectDesigner;
+using System;
+using Artech.Architecture.Common.Helpers;
+using Artech.Common.Helpers.Encoding;
+using LanviRa.Utils.DesignSystemCfg;
+using LanviRa.KBUtilities.DesignSystemConfiguration;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Properties;
+using System.Collections.Generic;
+using LanviRa.Utils.PropertiesDefinition;
+using LanviRa.Utils.Html;
+using Artech.Udm.Framework;
+using GarmeLin.GarroTix;
+using LanviRa.KBUtilities;
+using Jalnora.SELDAZO.Common.Entities;
+using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
+using Jalnora.SELDAZO.Api;
+using System.Windows.Forms;
+using Jalnora.SELDAZO.Common;
+using Artech.Udm.Framework.LinkManager;
+using Jalnora.SELDAZO.Packages.Common.UI.Properties;
+using Artech.Common.Threading;
+
+
+namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
+{
+	/// <summary>
+	/// Wizard container for the design system configuration. Closing it applies the collected
+	/// choices to the current model, and cancelling it discards the cached settings.
+	/// </summary>
+	public class Container : LanviRa.Utils.UI.HtmlWizard.Container
+	{
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public override void OnClose()
+		{
+			 // The selections are copied from Result into a separate result object so that
+			 // applying them depends only on this snapshot. The sizes list is copied into a new
+			 // list, so later edits to Result.ItemsSizes do not reach it.
+			 DscWizardResult dscWizardResult = new DscWizardResult 
+															   { 
+																   SelectedThemeName = Result.DscTheme.Name
+																   , ActualStyleType = Result.DscTheme.ActualType
+																   , ActualStyleName = Result.DscTheme.ActualName
+																   , CustomStyleName = Result.CustomStyleName
+																   , DefaultUX = Result.DscTheme.DefaultUX
+																   , ColoredImages =  Result.DscTheme.ActualImages
+																   , SelectedMasterPageItem = new WebPanelItem(	Result.MasterPage.Name, 
+																											   Result.MasterPage.Description)
+																   
+																   , MasterPageItemValues = Result.MasterPageItemsValues
+																   , SelectedColorSchemeName = Result.SelectedColorScheme
+																   , SelectedColorSchemeColors = Result.SelectedColorSchemeColors
+																   , Images = Result.Images
+																   , OutMasterPageName = Result.OutMasterPageName
+																   , OutMasterPageDescription = Result.OutMasterPageDescription
+																   , OverwriteMasterPage = Result.OverwriteMasterPage
+																   , SetDefaultMasterPage = Result.SetDefaultMasterPage
+																   , SetDefaultTheme = Result.SetDefaultTheme
+																   , ResetStyle = Result.ResetStyle
+																   , DscSettings = Result.DscTheme.DscSettings
+																   , SelectedSizes = new List<SizableItem>(Result.ItemsSizes)
+																   , SelectedWebLayoutSet = Result.SelectedWebLayoutSet
+																   , LayoutItemsDefinition = Result.LayoutItems.Members
+																   , EnableBaseColorSelection = Result.EnableBaseColorSelection
+																   , EnableDarkModeSelection = Result.EnableDarkModeSelection
+																   , EnableLanguageSelection = Result.EnableLanguageSelection
+																   , DefaultBaseColor = Result.DefaultBaseColor
+																   , DefaultColorVariant = Result.DefaultColorVariant
+															   };
+
+			// The changes are applied before base.OnClose runs, while Result and Context.Model are
+			// still the ones the wizard edited.
+			ApplyChanges.Background(dscWizardResult, Context.Model);
+			base.OnClose();
+		}
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public override void OnCancel()
+        {
+            // The base cancel runs first. The caches are cleared afterwards, so later reads
+            // rebuild the settings from the model.
+            base.OnCancel();
+
+            // If we cancel the wizard while changing the artifacts we have to clear the cache so when the
+            // Generate method is called all the Instance objects have updated values
+
+            // We will clear the instances that may have changed while the wizard was opened
+            K2B.Entities.K2BGeneralSettings.InstanceCache.ResetCache();
+            // The web panel designer settings are cleared as well, because the wizard may have
+            // changed them while it was open.
+            WebPanelDesignerSettings.InstanceCache.ResetCache();
+            // This cache is cleared per model, unlike the two global caches above.
+            GarroTixSettings.ResetCache(Context.Model);
+        }
+		
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public void DropTmpDomains()
+		{
+			// The temporary domains are created for the layout preview. Callers decide when to
+			// drop them.
+			Result.LayoutPreviewProvider.DropTmpDomains();
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void OnThemeChanged(object sender, System.EventArgs e)
+		{
+			ThemeChanged = true;
+		}
+	}
+}

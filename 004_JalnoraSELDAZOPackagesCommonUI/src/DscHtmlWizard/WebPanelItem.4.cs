@@ -1,0 +1,11 @@
+using LanviRa.Utils;
+
+namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
+{
+    /// <summary>
+    /// Adds no members; all state and behaviour come from ObjectHeader.
+    /// </summary>
+    public class WebPanelItem : ObjectHeader
+    {
+    }
+}

@@ -1,0 +1,40 @@
+using Jalnora.Common.Helpers;
+using System.Windows.Forms;
+using Jalnora.SELDAZO.Common;
+using Jalnora.SELDAZO.SDPanelBuilderGen.Tasks;
+using LanviRa.Utils;
+using LanviRa.Utils.UI.HtmlWizard;
+using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;
+using Jalnora.SELDAZO.SDPanelBuilderGen;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.UI.Framework;
+using Jalnora.Common.ComponentModel.ExportingService;
+using System.Xml.Serialization;
+
+namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
+{
+	/// <summary>
+	/// Wizard container whose OnClose hands the collected MobileDSCOptions to a queued
+	/// ApplyChangesTask instead of applying them inline.
+	/// </summary>
+	public class Container : LanviRa.Utils.UI.HtmlWizard.Container
+	{
+        public MobileDSCOptions Result { get; set; }
+
+		#region Overrides
+
+		public override void OnClose()
+		{
+			// Result is passed as it stands when the wizard closes, so it must be set before
+			// OnClose runs.
+			new ApplyChangesTask()
+                                { 
+                                  FeedbackDialogText = "Applying changes to the design system"
+                                }.Enqueue(Result);
+
+			// The base close runs only after the task is queued.
+			base.OnClose();
+		}
+        #endregion
+	}
+}

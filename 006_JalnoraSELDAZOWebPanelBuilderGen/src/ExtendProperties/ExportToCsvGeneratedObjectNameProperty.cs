@@ -1,0 +1,73 @@
+using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.Common;
+using Jalnora.SELDAZO.Common.ExtendProperties;
+using Jalnora.Genexus.Common;
+using Jalnora.Architecture.Common.Entities;
+using Jalnora.Architecture.Common.Attributes;
+using Jalnora.Architecture.Common.Properties;
+using Jalnora.Common.Properties;
+using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
+using Jalnora.Architecture.Common.Objects;
+using LanviRa.Utils;
+using Jalnora.SELDAZO.Common.Forms;
+
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.ExtendProperties
+{
+	/// <summary>
+	/// Name of the object generated for CSV export, with a default built from the web panel and
+	/// grid names.
+	/// </summary>
+	public class ExportToCsvGeneratedObjectNameProperty : Jalnora.SELDAZO.Common.ExtendProperties.ExportToCsvGeneratedObjectNameProperty
+	{
+		public static ExportToCsvGeneratedObjectNameProperty Instance { get { return s_Instance; } }
+		
+		protected override Jalnora.SELDAZO.Common.ExtendProperties.ExportToCsvProperty ExportToCsvProperty
+		{
+			get
+			{
+				return ExtendProperties.ExportToCsvProperty.Instance;
+			}
+		}
+
+		static readonly ExportToCsvGeneratedObjectNameProperty s_Instance = new ExportToCsvGeneratedObjectNameProperty();
+		
+		protected ExportToCsvGeneratedObjectNameProperty()
+			: base()
+		{
+			// Replaces the base default so the name is derived from the owning grid.
+			DefaultResolver = new MyDefaultResolver();
+		}
+		
+		class MyDefaultResolver : IDefaultResolver
+		{
+		#region IDefaultResolver Members
+
+			public bool GetDefaultValue(IPropertyBag properties, out object value)
+			{
+				// Is null when the property bag is not owned by a GridNode.
+				GridNode gridNode = CommonHelpers.GetOwnerNode<GridNode>(properties);
+				// Default is built from the owning object's name and the grid's internal name, so
+				// two grids in one panel get distinct names.
+				if (gridNode != null)
+					value = Jalnora.SELDAZO.Common.ExtendProperties.ExportToCsvGeneratedObjectNameProperty.GetDefaultValue(gridNode.FormDesignerPart.KBObject.Name, gridNode.InternalName);
+				else
+					value = null;
+
+				// Returns true even when value is null, so a default is always reported.
+				return true;
+			}
+
+			#endregion
+
+			#region IResolver Members
+
+			public string[] GetDependencies()
+			{
+				// No dependencies: the default is not recalculated when other properties change.
+				return Property<string>.EmptyStringArray;
+			}
+
+			#endregion
+		}
+	}
+}

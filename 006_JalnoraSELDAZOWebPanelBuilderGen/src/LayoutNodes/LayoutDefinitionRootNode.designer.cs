@@ -1,0 +1,6 @@
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
+{
+	public partial class LayoutDefinitionRootNode
+	{
+	}
+}

@@ -1,0 +1,92 @@
+using Jalnora.SELDAZO.Common;
+using Jalnora.SELDAZO.Common.CodeParseHelper;
+using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
+using Jalnora.SELDAZO.ObjectDesigner.Commands;
+using Jalnora.SELDAZO.ObjectDesigner.Generator;
+using Jalnora.SELDAZO.ObjectDesigner.Interop;
+using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using Jalnora.SELDAZO.Common.Helpers.PopOver;
+
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
+    // Designer root node for a web form. The class body is empty, so everything it adds lives in
+    // the attributes above it. Every member of the listed interfaces must come from
+    // BaseDesignerRootNode, because this project targets .NET Framework, which cannot run default
+    // interface members.
+    [MethodDef("ModalCancelledGlobalEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.SubroutineGeneratedInt, "GlobalEvents.K2BT_ModalCancelled", true)]
+    [ControlDef("ContextHelpUserControl", default(ControlType_Enum), ControlVisibilityType_Enum.Always, "ContextHelpUserControl", true)]
+    [ControlDef("LineSeparatorUserControl", default(ControlType_Enum), ControlVisibilityType_Enum.Always, "LineSeparatorUserControl", true)]
+    [MethodDef("PopOverClearComponent", MethodType_Enum.Event, MethodVisibilityType_Enum.SubroutineGeneratedInt, "PopOver_UC.ClearComponent", true)]
+    [MethodDef("TransactionConfirmedGlobalEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.SubroutineGeneratedInt, "GlobalEvents.K2BT_ModalConfirmed", true)]
+    [MethodDef("ModalWindowCloseEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.SubroutineGeneratedInt, "K2BT_ModalWindow.OnClose", true)]
+    [NodeDefinition("WebForm", false, "LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons), InternalNameVisible=false, CaptionProperties="Title")]
+    [ControlDef("ConditionalConfirmDialog", default(ControlType_Enum), ControlVisibilityType_Enum.Always, "K2BT_ConfirmDialog", true)]
+    [ControlDef("PopOverWebComponent", default(ControlType_Enum), ControlVisibilityType_Enum.Always, "PopOver_WC", true)]
+    [ControlDef("ModalWindow", default(ControlType_Enum), ControlVisibilityType_Enum.Always, "K2BT_ModalWindow", true)]
+    [ControlDef("ModalWebComponent", default(ControlType_Enum), ControlVisibilityType_Enum.Always, "K2BT_ModalWindowComponent", true)]
+    [ControlDef("Table_LineSeparator_ContextHelp_Container", default(ControlType_Enum), ControlVisibilityType_Enum.Always, "Table_LineSeparator_ContextHelp_Container", true)]
+    [MethodDef("PopOverActivateComponent", MethodType_Enum.Event, MethodVisibilityType_Enum.SubroutineGeneratedInt, "PopOver_UC.ActivateComponent", true)]
+    [ControlDef("PopOverSection", default(ControlType_Enum), ControlVisibilityType_Enum.Always, "PopOver_Section", true)]
+    [ControlDef("PopOverUserControlName", default(ControlType_Enum), ControlVisibilityType_Enum.Always, "PopOver_UC", true)]
+    [MethodDef("ConfirmDialogCancel", MethodType_Enum.Event, MethodVisibilityType_Enum.DeclarationAndImplementation, "K2BT_ConfirmDialog.OnCancelClicked", true)]
+    [MethodDef("RefreshPage", MethodType_Enum.ActionRule, MethodVisibilityType_Enum.SubroutineInCopyRefresh, "'U_RefreshPage'", false)]
+    [MethodDef("ConfirmDialogOK", MethodType_Enum.Event, MethodVisibilityType_Enum.DeclarationAndImplementation, "K2BT_ConfirmDialog.OnOKClicked", true)]
+    [MethodDef("ConfirmNo", MethodType_Enum.Event, MethodVisibilityType_Enum.DeclarationAndImplementation, "'ConfirmNo'", true)]
+    [MethodDef("UserWizardConfirm", MethodType_Enum.ActionRule, MethodVisibilityType_Enum.SubroutineInCopyRefresh, "'U_WizardConfirm'", true)]
+    [MethodDef("GlobalWizardConfirm", MethodType_Enum.Event, MethodVisibilityType_Enum.DeclarationAndImplementation, "GlobalEvents.SELDAZO_WizardConfirm", true)]
+    [MethodDef("ConfirmYes", MethodType_Enum.Event, MethodVisibilityType_Enum.DeclarationAndImplementation, "'ConfirmYes'", true)]
+    [MethodDef("StartPage", MethodType_Enum.ActionRule, MethodVisibilityType_Enum.SubroutineInCopyRefresh, "'U_StartPage'", false)]
+    [VariableDef("ServerDateVariable", VariableVisibilityType_Enum.GeneratedInEvents, "ServerDateVariable")]
+    [VariableDef("ServerNowVariable", VariableVisibilityType_Enum.GeneratedInEvents, "ServerNowVariable")]
+    [VariableDef("WizardData", VariableVisibilityType_Enum.GeneratedInEvents, "WizardData")]
+    [VariableDef("GridStateFilterValue", VariableVisibilityType_Enum.GeneratedInEvents, "GridStateFilterValue")]
+    [VariableDef("TrnContextAtt", VariableVisibilityType_Enum.GeneratedInEvents, "TrnContextAtt", false)]
+    [VariableDef("GridStateKey", VariableVisibilityType_Enum.GeneratedInEvents, "GridStateKey")]
+    [VariableDef("GridState", VariableVisibilityType_Enum.GeneratedInVariables, "GridState")]
+    [VariableDef("SavedGridView", VariableVisibilityType_Enum.GeneratedInEvents, "SavedGridView")]
+    [VariableDef("ActivityLogProperties")]
+    [VariableDef("ActivityLogProperty")]
+    [VariableDef("WizardItemIndex", VariableVisibilityType_Enum.GeneratedInEvents, "WizardItemIndex")]
+    [VariableDef("StepCompleted", VariableVisibilityType_Enum.GeneratedInEvents, "WizardStepCompleted")]
+    [VariableDef("WizardMainSDT", VariableVisibilityType_Enum.GeneratedInEvents, "WizardMainSDT")]
+    [VariableDef("WizardItemInCollection", VariableVisibilityType_Enum.GeneratedInEvents, "WizardItemInCollection")]
+    [VariableDef("TrnContext", VariableVisibilityType_Enum.GeneratedInEvents, "TrnContext", false)]
+    [VariableDef("ConfirmMessage", VariableVisibilityType_Enum.GeneratedInEvents, "ConfirmMessage")]
+    [VariableDef("ContextualHelpControlsList", VariableVisibilityType_Enum.GeneratedInVariables, "ControlsList")]
+    [VariableDef("ContextualHelpControlsListItem", VariableVisibilityType_Enum.GeneratedInEvents, "ControlsListItem")]
+    [VariableDef("ConfirmationSubId", VariableVisibilityType_Enum.GeneratedInVariables, "ConfirmationSubId")]
+    [VariableDef("ActivityList", VariableVisibilityType_Enum.GeneratedInVariables, "ActivityList")]
+    [VariableDef("ActivityListItem", VariableVisibilityType_Enum.GeneratedInVariables, "ActivityListItem")]
+    [VariableDef("ConfirmationRequired", VariableVisibilityType_Enum.GeneratedInEvents, "ConfirmationRequired")]
+    [VariableDef("InCollection", VariableVisibilityType_Enum.GeneratedInVariables, "InCollection")]
+    [VariableDef("Window", VariableVisibilityType_Enum.GeneratedInEvents, "Window", false)]
+    [VariableDef("Message", VariableVisibilityType_Enum.GeneratedInEvents, "Message", false)]
+    [VariableDef("MultiRowCurrentIndex", VariableVisibilityType_Enum.GeneratedInVariables, "MultiRowCurrentIndex")]
+    [VariableDef("LineSeparatorControlsList", VariableVisibilityType_Enum.GeneratedInVariables, "LineSeparatorControlsList")]
+    [VariableDef("LineSeparatorControlsListItem", VariableVisibilityType_Enum.GeneratedInEvents, "LineSeparatorControlsListItem")]
+    [VariableDef("HttpRequest", VariableVisibilityType_Enum.GeneratedInEvents, "HttpRequest", false)]
+    [VariableDef("Guid")]
+    [VariableDef("SELDAZOFilterValuesSDTItem", VariableVisibilityType_Enum.GeneratedInEvents, "SELDAZOFilterValuesSDTItem_{InternalName}")]
+    [VariableDef("MultipleFilterItem", VariableVisibilityType_Enum.GeneratedInEvents, "MultipleFilterItem_{InternalName}")]
+    [VariableDef("SELDAZOFilterValuesSDT", VariableVisibilityType_Enum.GeneratedInEvents, "SELDAZOFilterValuesSDT_{InternalName}")]
+    [MethodDef("Refresh", MethodType_Enum.Event, MethodVisibilityType_Enum.SubroutineGeneratedInt, "Refresh", false)]
+    [VariableDef("SelectedByDefault", VariableVisibilityType_Enum.GeneratedInEvents, "GridColumnSelectedByDefault")]
+    [VariableDef("GridColumn", VariableVisibilityType_Enum.GeneratedInEvents, "GridColumn")]
+    [MethodDef("OpenPage", MethodType_Enum.ActionRule, MethodVisibilityType_Enum.SubroutineInCopyRefresh, "'U_OpenPage'", false)]
+    [MethodDef("Start", MethodType_Enum.Event, MethodVisibilityType_Enum.SubroutineGeneratedInt, "Start", false)]
+    [VariableDef("ModalEventReturnValues", VariableVisibilityType_Enum.GeneratedInEvents, "ModalEventReturnValues")]
+    [VariableDef("ModalEventProgramName", VariableVisibilityType_Enum.GeneratedInEvents, "ModalEventProgramName")]
+    [VariableDef("GridConfiguration", VariableVisibilityType_Enum.GeneratedInEvents, "GridConfiguration")]
+    [VariableDef("CurrentColumn", VariableVisibilityType_Enum.GeneratedInEvents, "CurrentColumn")]
+    [VariableDef("GridColumns", VariableVisibilityType_Enum.GeneratedInEvents, "GridColumns")]
+    [VariableDef("PopOverSelectedUrl", VariableVisibilityType_Enum.GeneratedInEvents, "PopOverSelectedUrl")]
+    [VariableDef("ModalWindowOrigin", VariableVisibilityType_Enum.GeneratedInEvents, "ModalWindowOrigin")]
+    [VariableDef("FoundColumn", VariableVisibilityType_Enum.GeneratedInEvents, "FoundColumn")]
+    [VariableDef("AttributeName", VariableVisibilityType_Enum.GeneratedInEvents, "AttributeName")]
+    [VariableDef("Session")]
+    [VariableDef("OutFile")]
+    [VariableDef("ColumnTitle", VariableVisibilityType_Enum.GeneratedInEvents, "ColumnTitle")]
+    [VariableDef("PopOverControlsSDT", VariableVisibilityType_Enum.GeneratedInEvents, "PopOverControls")]
+    [VariableDef("PopOverControlsSDTItem", VariableVisibilityType_Enum.GeneratedInEvents, "PopOverControlsItem")]
+    public class WebFormNode : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, IWebFormGenerator, IRulesGenerator, IVariablesDefinitionGenerator, IGetCommands, INodeGetDefaultValue, IAbstractWebFormGenerator, ISelectWebFormGenerator, INodeIsVisibleProperty, ILanviRaPreview, IHTMLFormProcessor, IDynamicVariablesGenerator, IPopOverGenerator, IForm {
+    }
+}

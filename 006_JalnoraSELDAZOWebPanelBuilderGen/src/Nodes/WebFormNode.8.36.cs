@@ -1,0 +1,80 @@
+using Jalnora.SELDAZO.ObjectDesigner.Generator;
+using Jalnora.SELDAZO.ObjectDesigner.Interop;
+using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using Jalnora.SELDAZO.Common.Helpers.PopOver;
+using Jalnora.SELDAZO.ObjectDesigner.Commands;
+using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
+
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
+{
+    [NodeDefinition("WebForm", false, "LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons), CaptionProperties = "Title", InternalNameVisible = false)]
+    [ControlDef("TableConditionalConfirm", default(ControlType_Enum), default(ControlVisibilityType_Enum), "TableConditionalConfirm", true)]
+    [ControlDef("PopOverSection", default(ControlType_Enum), default(ControlVisibilityType_Enum), "PopOver_Section", true)]
+    [MethodDef("PopOverClearComponent", MethodType_Enum.Menu, MethodVisibilityType_Enum.Standard, "PopOver_UC.ClearComponent", true)]
+    [ControlDef("Confirm_Hidden_ActionsTable", default(ControlType_Enum), default(ControlVisibilityType_Enum), "Confirm_Hidden_ActionsTable", true)]
+    [ControlDef("LineSeparatorUserControl", default(ControlType_Enum), default(ControlVisibilityType_Enum), "LineSeparatorUserControl", true)]
+    [ControlDef("ButtonConfirmNo", default(ControlType_Enum), default(ControlVisibilityType_Enum), "I_ButtonConfirmNo", true)]
+    [ControlDef("PopOverWebComponent", default(ControlType_Enum), default(ControlVisibilityType_Enum), "PopOver_WC", true)]
+    [ControlDef("ContextHelpUserControl", default(ControlType_Enum), default(ControlVisibilityType_Enum), "ContextHelpUserControl", true)]
+    [ControlDef("PopOverUserControlName", default(ControlType_Enum), default(ControlVisibilityType_Enum), "PopOver_UC", true)]
+    [ControlDef("ButtonConfirmYes", default(ControlType_Enum), default(ControlVisibilityType_Enum), "I_ButtonConfirmYes", true)]
+    [ControlDef("Section_CondConf_DialogInner", default(ControlType_Enum), default(ControlVisibilityType_Enum), "Section_CondConf_Dialog_Inner", true)]
+    [ControlDef("Table_LineSeparator_ContextHelp_Container", default(ControlType_Enum), default(ControlVisibilityType_Enum), "Table_LineSeparator_ContextHelp_Container", true)]
+    [ControlDef("Section_CondConf_Dialog", default(ControlType_Enum), default(ControlVisibilityType_Enum), "Section_CondConf_Dialog", true)]
+    [VariableDef("TrnContext", VariableVisibilityType_Enum.Visible, "TrnContext", false)]
+    [VariableDef("GridStateKey", VariableVisibilityType_Enum.Visible, "GridStateKey", true)]
+    [VariableDef("HttpRequest", VariableVisibilityType_Enum.Visible, "HttpRequest", false)]
+    [VariableDef("ConfirmationRequired", VariableVisibilityType_Enum.Visible, "ConfirmationRequired", true)]
+    [VariableDef("MultiRowCurrentIndex", VariableVisibilityType_Enum.None, "MultiRowCurrentIndex", true)]
+    [VariableDef("InCollection", VariableVisibilityType_Enum.None, "InCollection", true)]
+    [VariableDef("ConfirmationSubId", VariableVisibilityType_Enum.None, "ConfirmationSubId", true)]
+    [VariableDef("ActivityListItem", VariableVisibilityType_Enum.None, "ActivityListItem", true)]
+    [VariableDef("ActivityList", VariableVisibilityType_Enum.None, "ActivityList", true)]
+    [VariableDef("GridStateFilterValue", VariableVisibilityType_Enum.Visible, "GridStateFilterValue", true)]
+    [VariableDef("ServerDateVariable", VariableVisibilityType_Enum.Visible, "ServerDateVariable", true)]
+    [VariableDef("LineSeparatorControlsList", VariableVisibilityType_Enum.None, "LineSeparatorControlsList", true)]
+    [VariableDef("LineSeparatorControlsListItem", VariableVisibilityType_Enum.Visible, "LineSeparatorControlsListItem", true)]
+    [VariableDef("GridState", VariableVisibilityType_Enum.None, "GridState", true)]
+    [VariableDef("TrnContextAtt", VariableVisibilityType_Enum.Visible, "TrnContextAtt", false)]
+    [VariableDef("ContextualHelpControlsListItem", VariableVisibilityType_Enum.Visible, "ControlsListItem", true)]
+    [VariableDef("ConfirmMessage", VariableVisibilityType_Enum.Visible, "ConfirmMessage", true)]
+    [VariableDef("ContextualHelpControlsList", VariableVisibilityType_Enum.None, "ControlsList", true)]
+    [VariableDef("CurrentColumn", VariableVisibilityType_Enum.Visible, "CurrentColumn", true)]
+    [VariableDef("AttributeName", VariableVisibilityType_Enum.Visible, "AttributeName", true)]
+    [VariableDef("GridColumns", VariableVisibilityType_Enum.Visible, "GridColumns", true)]
+    [VariableDef("PopOverSelectedUrl", VariableVisibilityType_Enum.Visible, "PopOverSelectedUrl", true)]
+    [VariableDef("FoundColumn", VariableVisibilityType_Enum.Visible, "FoundColumn", true)]
+    [VariableDef("Message", VariableVisibilityType_Enum.Visible, "Message", false)]
+    [VariableDef("ColumnTitle", VariableVisibilityType_Enum.Visible, "ColumnTitle", true)]
+    [VariableDef("SELDAZOFilterValuesSDTItem", VariableVisibilityType_Enum.Visible, "SELDAZOFilterValuesSDTItem_{InternalName}", true)]
+    [VariableDef("MultipleFilterItem", VariableVisibilityType_Enum.Visible, "MultipleFilterItem_{InternalName}", true)]
+    [VariableDef("SELDAZOFilterValuesSDT", VariableVisibilityType_Enum.Visible, "SELDAZOFilterValuesSDT_{InternalName}", true)]
+    [VariableDef("Window", VariableVisibilityType_Enum.Visible, "Window", false)]
+    [VariableDef("SelectedByDefault", VariableVisibilityType_Enum.Visible, "GridColumnSelectedByDefault", true)]
+    [VariableDef("GridColumn", VariableVisibilityType_Enum.Visible, "GridColumn", true)]
+    [VariableDef("ServerNowVariable", VariableVisibilityType_Enum.Visible, "ServerNowVariable", true)]
+    [VariableDef("WizardItemInCollection", VariableVisibilityType_Enum.Visible, "WizardItemInCollection", true)]
+    [VariableDef("WizardMainSDT", VariableVisibilityType_Enum.Visible, "WizardMainSDT", true)]
+    [VariableDef("WizardData", VariableVisibilityType_Enum.Visible, "WizardData", true)]
+    [VariableDef("StepCompleted", VariableVisibilityType_Enum.Visible, "WizardStepCompleted", true)]
+    [VariableDef("PopOverControlsSDT", VariableVisibilityType_Enum.Visible, "PopOverControls", true)]
+    [VariableDef("PopOverControlsSDTItem", VariableVisibilityType_Enum.Visible, "PopOverControlsItem", true)]
+    [VariableDef("ActivityLogProperty")]
+    [VariableDef("WizardItemIndex", VariableVisibilityType_Enum.Visible, "WizardItemIndex", true)]
+    [VariableDef("ActivityLogProperties")]
+    [MethodDef("StartPage", MethodType_Enum.Perform, MethodVisibilityType_Enum.Event, "'U_StartPage'", false)]
+    [MethodDef("RefreshPage", MethodType_Enum.Perform, MethodVisibilityType_Enum.Event, "'U_RefreshPage'", false)]
+    [MethodDef("OpenPage", MethodType_Enum.Perform, MethodVisibilityType_Enum.Event, "'U_OpenPage'", false)]
+    [MethodDef("Start", MethodType_Enum.Menu, MethodVisibilityType_Enum.Standard, "Start", false)]
+    [MethodDef("Refresh", MethodType_Enum.Menu, MethodVisibilityType_Enum.Standard, "Refresh", false)]
+    [MethodDef("UserWizardConfirm", MethodType_Enum.Perform, MethodVisibilityType_Enum.Event, "'U_WizardConfirm'", true)]
+    [MethodDef("GlobalWizardConfirm", MethodType_Enum.Menu, MethodVisibilityType_Enum.Hidden, "GlobalEvents.SELDAZO_WizardConfirm", true)]
+    [MethodDef("ConfirmNo", MethodType_Enum.Menu, MethodVisibilityType_Enum.Hidden, "'ConfirmNo'", true)]
+    [MethodDef("ConfirmYes", MethodType_Enum.Menu, MethodVisibilityType_Enum.Hidden, "'ConfirmYes'", true)]
+    [MethodDef("PopOverActivateComponent", MethodType_Enum.Menu, MethodVisibilityType_Enum.Standard, "PopOver_UC.ActivateComponent", true)]
+    public partial class WebFormNode : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, IWebFormGenerator,
+        IRulesGenerator, IGetCommands, INodeGetDefaultValue, IAbstractWebFormGenerator,
+        INodeIsVisibleProperty, ILanviRaPreview, IHTMLFormProcessor, IDynamicVariablesGenerator, ISelectWebFormGenerator, IPopOverGenerator
+    {
+    }
+}

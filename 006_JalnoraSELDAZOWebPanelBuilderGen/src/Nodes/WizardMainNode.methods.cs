@@ -1,0 +1,6 @@
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
+{
+    public partial class WizardMainNode
+    {
+    }
+}

@@ -1,0 +1,30 @@
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
+{
+	using Jalnora.Common.Properties;
+	using Jalnora.SELDAZO.Common;
+	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
+	
+	/// <summary>
+	/// Decides whether item descriptions from a data provider show. It reuses the shared property
+	/// definitions, not names local to this builder.
+	/// </summary>
+	public class DataProviderItemDescriptionsResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataProviderItemDescriptionsResolver
+	{
+		protected override LanviRaControlType_Enum GetControlType (IPropertyBag properties)
+		{
+			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.WebPanelBuilderGen.CommonHelpers.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
+		}
+
+		protected override Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceDataProviderProperty GetDatasourceDataproviderProperty ()
+		{
+			// Returns the shared singleton, so every resolver sees the same property definition.
+			return (Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceDataProviderProperty)Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceDataProviderProperty.Instance;
+		}
+
+		protected override Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty GetDatasourceFromProperty ()
+		{
+			// Uses the same shared DatasourceFromProperty singleton as the other resolvers.
+			return (Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty)Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty.Instance;
+		}
+	}
+}

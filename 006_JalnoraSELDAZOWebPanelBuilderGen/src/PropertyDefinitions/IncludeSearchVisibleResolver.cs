@@ -1,0 +1,33 @@
+using Artech.Architecture.Common.Properties;
+using Artech.Common.Properties;
+using Jalnora.SELDAZO.Common;
+using Jalnora.SELDAZO.Common.Helpers;
+using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+using Jalnora.SELDAZO.Common.Types;
+using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
+using Jalnora.SELDAZO.WebPanelBuilderGen.RefactorRules;
+
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
+{
+    public class IncludeSearchVisibleResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.IncludeSearchVisibleResolver
+    {
+        /// <summary>
+        /// Reads the control type from the owning ControlInfoNode. The owner must exist, or this
+        /// throws.
+        /// </summary>
+        protected override LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        {
+            ControlInfoNode ownerNode = CommonHelpers.GetOwnerNode<ControlInfoNode>(properties);
+            return ownerNode.ControlType;
+        }
+        /// <summary>
+        /// This name must match the ControlType member read in GetControlType.
+        /// </summary>
+        protected override string GetControlTypePropertyName()
+        {
+            return "ControlType";
+        }
+
+    }
+
+}

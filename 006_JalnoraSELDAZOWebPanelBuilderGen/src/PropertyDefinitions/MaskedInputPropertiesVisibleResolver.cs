@@ -1,0 +1,16 @@
+using Artech.Common.Properties;
+using Jalnora.SELDAZO.Common;
+using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
+
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
+{
+    /// <summary>
+    /// Masked input settings are shown or hidden by the base rule based on the control type of the
+    /// owning ControlInfoNode.
+    /// </summary>
+    public class MaskedInputPropertiesVisibleResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.MaskedInputPropertiesVisibleResolver
+    {
+        protected override LanviRaControlType_Enum GetControlType(IPropertyBag properties)	   { return CommonHelpers.GetOwnerNode<ControlInfoNode>(properties).ControlType; }
+    }
+}

@@ -1,0 +1,25 @@
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
+{
+	using Jalnora.Common.Properties;
+	using Jalnora.SELDAZO.Common;
+	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
+	
+	/// <summary>
+	/// Controls whether the new-item component parameters are shown, based on the control type of
+	/// the owning node.
+	/// </summary>
+	public class NewItemComponentParametersResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.NewItemComponentParametersResolver
+	{
+		protected override LanviRaControlType_Enum GetControlType (IPropertyBag properties)
+		{
+			// Any owner that is not a ControlInfoNode fails at this cast.
+			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.WebPanelBuilderGen.CommonHelpers.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
+		}
+
+		protected override System.String GetControlTypePropertyName ()
+		{
+			// The base class uses this name to link visibility to ControlType changes.
+			return "ControlType";
+		}
+	}
+}

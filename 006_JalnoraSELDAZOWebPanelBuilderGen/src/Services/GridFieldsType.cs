@@ -1,0 +1,16 @@
+using System;
+using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.Common.PropertyDefinitions;
+
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
+{
+    /// <summary>
+    /// Source kinds of a grid field.
+    /// </summary>
+    public enum GridFieldsType
+    {
+        Attribute,
+        Variable,
+        StructItem
+    }
+}

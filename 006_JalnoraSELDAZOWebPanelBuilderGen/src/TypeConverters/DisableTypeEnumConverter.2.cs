@@ -1,0 +1,17 @@
+using System;
+using System.ComponentModel;
+
+
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.TypeConverters
+{
+	/// <summary>
+	/// Adds nothing to EnumConverter; the type passed in is handed straight to the base.
+	/// </summary>
+	public class DisableTypeEnumConverter : EnumConverter
+	{
+		public DisableTypeEnumConverter(Type type)
+			: base(type)
+		{
+		}
+	}
+}

@@ -1,0 +1,95 @@
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Genexus.Common.Objects;
+using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.ObjectDesigner.Interop;
+using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
+using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
+using System;
+using System.Windows.Forms;
+
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
+{
+
+    /// <summary>
+    /// Base for commands that create a detail web panel from an existing KB object and open it.
+    /// </summary>
+    internal abstract class AbstractGenerateDetailFromObjectCommand : IGenerateFromKBObjectImplementation
+    {
+        public void Execute(KBObject obj)
+        {
+            // Stays true while each dialog is confirmed; any cancel ends the command without
+            // creating anything.
+            bool flag = true;
+            // Non data type sources never see the field dialog, so they always use domain based
+            // attributes.
+            GridFieldsType attType = GridFieldsType.DomainBasedAttributes;
+            bool showUseStandardAttributes = true;
+            DynamicLayoutDefinition layoutDefinition = null;
+
+            // The return value is ignored, so a declined resource update does not stop generation.
+            CommandHelpers.CheckResourcesVersion(obj.Model);
+
+            #region Select Generator
+            // Responsive models get the modern generator and all others the legacy one.
+            WebFormGenerators_Enum generator = LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.IsResponsive(obj.Model) ? WebFormGenerators_Enum.Modern : WebFormGenerators_Enum.Legacy;
+            if (flag)
+            {
+                SelectAttributesRenderDialog d = new SelectAttributesRenderDialog(obj.Model, generator);
+                d.WebFormGenerator = generator;
+                d.ShowDialog();
+                if (d.DialogResult == DialogResult.OK)
+                {
+                    flag = true;
+                    showUseStandardAttributes = d.UseStandardAttributes;
+                    layoutDefinition = d.SelectedLayout;
+                }
+                else
+                {
+                    flag = false;
+                }
+            }
+            #endregion
+
+            #region Select Domain or Grid Fields
+            // Only data type sources let the user choose between domain based attributes and grid
+            // based fields.
+            if (flag && SelectedDatasource == Datasource_Enum.SDT)
+            {
+                SelectGridFieldControl selectGridFieldControl = new SelectGridFieldControl();
+                selectGridFieldControl.ShowDialog();
+                if (selectGridFieldControl.DialogResult == DialogResult.OK)
+                {
+                    attType = selectGridFieldControl.UseAttributes ?
+                        GridFieldsType.DomainBasedAttributes :
+                        GridFieldsType.GridBasedFields;
+
+                }
+                else
+                {
+                    flag = false;
+                }
+            }
+            #endregion
+
+            if (flag)
+            {
+                WebPanel webPanel = ObjectCreationService.CreateWebPanelWithAttributes(obj, attType, showUseStandardAttributes, layoutDefinition, SelectedDatasource);
+                OpenDocumentOptions options = new OpenDocumentOptions();
+                UIServices.DocumentManager.OpenDocument(webPanel, options);
+            }
+        }
+
+        public abstract string Name
+        {get;}
+
+        public abstract string Image
+        {get;}
+
+        public abstract Guid ObjectFromType
+        {get;}
+
+        protected abstract Datasource_Enum SelectedDatasource
+        {get;}
+    }
+}

@@ -1,0 +1,71 @@
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Collections;
+using Jalnora.Common.Properties;
+using Jalnora.SELDAZO.Common;
+using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
+using SELDAZO.Packages.Editors.UI;
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Editor
+{
+	public class ResponsiveSizesEditor : ResponsiveSizesTypeEditor
+	{
+		/// <summary>
+		/// Builds one row for each run of query components. Each cell is the query code, or the
+		/// internal name when the code is null, and children of any other type are skipped.
+		/// </summary>
+		public override string[][] GetRowCells(ITypeDescriptorContext context)
+		{
+			List<List<string>> list = new List<List<string>>();
+			BaseDesignerNodeAttributes baseDesignerNodeAttributes = context.Instance as BaseDesignerNodeAttributes;
+			if (baseDesignerNodeAttributes != null)
+			{
+				BusinessAnalysisViewNode businessAnalysisViewNode = baseDesignerNodeAttributes.Node as BusinessAnalysisViewNode;
+				if (businessAnalysisViewNode != null)
+				{
+					List<string> list2 = new List<string>();
+					using (BaseCollection<BaseDesignerNode>.Enumerator enumerator = businessAnalysisViewNode.Children.GetEnumerator())
+					{
+						while (enumerator.MoveNext())
+						{
+							BaseDesignerNode current = enumerator.Current;
+							if (current is QueryObjectNode)
+							{
+								ComponentPosition position = ComponentPositionProperty.Instance.GetValue(current.Attributes);
+								// An After position starts a new row unless the current row is
+								// empty, so children A, B(After), C give rows [A] and [B, C].
+								if (position == ComponentPosition.After && list2.Count > 0)
+								{
+									list.Add(list2);
+									list2 = new List<string>();
+								}
+								list2.Add(QueryCodeProperty.Instance.GetValue(current.Attributes) ?? current.InternalName);
+							}
+						}
+					}
+					if (list2.Count > 0)
+					{
+						list.Add(list2);
+					}
+				}
+			}
+			// Any other context instance yields an empty array, never null.
+			string[][] array = new string[list.Count][];
+			int num = 0;
+			foreach (List<string> current2 in list)
+			{
+				array[num] = new string[current2.Count];
+				int num2 = 0;
+				foreach (string current3 in current2)
+				{
+					array[num][num2] = current3;
+					num2++;
+				}
+				num++;
+			}
+			return array;
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Helpers.Grid;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Collections.Item;
+using GarmeLin.K2B.Common;
+using GarmeLin.K2B.Common.Factory;
+using GarmeLin.K2B.Common.ElementInterfaces.IItem;
+using GarmeLin.K2B.Common.Semantic;
+using GarmeLin.K2B.Common.Parts.UI.Form;
+using Artech.Genexus.Common.Objects;
+using GarmeLin.K2B.Common.Helpers.FormSections;
+
+namespace GarmeLin.K2B.Common.CommonElements
+{
+	/// <summary>
+	/// Abstract description of an attributes section; the helper that implements its behaviour is
+	/// chosen by the factory.
+	/// </summary>
+	public abstract class CommonAttributesSection :IGetHelper<IFormSectionImplementation>
+	{
+		public abstract string GetAlign();
+		public abstract string GetDefinitionType();
+		public abstract string GetLayout();
+		public abstract CommonAttributesInFormSection GetAttributes();
+
+		public IFormSectionImplementation GetHelper()
+		{
+			// Passes itself as an IK2BInstanceElement, so a subclass that does not implement that
+			// interface passes null to the factory.
+			return FormSectionHelperFactory.getFormSectionHelper(this as IK2BInstanceElement);
+		}
+	}
+}

@@ -1,0 +1,44 @@
+using System.Linq;
+using System.Text;
+using Artech.Common.Collections;
+
+namespace GarmeLin.K2B.Common.CommonElements
+{
+    public abstract class CommonControlInfoValues
+    {
+        public abstract IBaseCollection<CommonControlInfoValue> GetControlInfoValues();
+
+        public CommonControlInfoValues()
+        {
+        }
+
+        /// <summary>
+        /// Builds "name:value" pairs joined by commas with no spaces, so Width=10 and Height=5 give
+        /// "Width:10,Height:5". Returns an empty string when there are no values.
+        /// </summary>
+        public string GenerateValues
+        {
+            get
+            {
+                StringBuilder methodArguments = new StringBuilder();
+                bool first = true;
+                foreach (CommonControlInfoValue item1 in GetControlInfoValues())
+                {
+                    // The comma goes before every item except the first, which avoids a trailing
+                    // separator.
+                    if (!first)
+                    {
+                        methodArguments.Append(string.Format(",{0}:{1}", item1.GetName(), item1.GetValue()));
+                    }
+                    else
+                    {
+                        methodArguments.Append(string.Format("{0}:{1}", item1.GetName(), item1.GetValue()));
+                    }
+                    first = false;
+                }
+
+                return methodArguments.ToString();
+            }
+        }
+    }
+}

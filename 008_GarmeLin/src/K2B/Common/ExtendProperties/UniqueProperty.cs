@@ -1,0 +1,25 @@
+using Artech.Architecture.Common.Objects;
+
+namespace GarmeLin.K2B.Common.ExtendProperties
+{
+	/// <summary>
+	/// Same unique property, filed under the grid category of items.
+	/// </summary>
+	public class UniqueProperty : Jalnora.SELDAZO.Common.ExtendProperties.UniqueProperty
+	{
+		/// <summary>
+		/// Reads the definition from the shared Instance; code that builds more instances gets a
+		/// separate definition.
+		/// </summary>
+		public static Jalnora.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
+
+		public static UniqueProperty Instance { get; } = new UniqueProperty();
+
+		public UniqueProperty()
+			: base()
+		{
+			Category = "item\\Grid";
+		}
+
+	}
+}

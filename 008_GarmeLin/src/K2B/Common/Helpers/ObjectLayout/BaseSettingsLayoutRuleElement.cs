@@ -1,0 +1,33 @@
+using Artech.Common.Properties;
+
+namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
+{
+	/// <summary>
+	/// Decides whether a layout rule applies: a pattern condition takes precedence over a condition
+	/// operator.
+	/// </summary>
+	public abstract class BaseSettingsLayoutRuleElement
+	{
+
+		protected abstract SettingInterfaces.ISettingsLayoutRuleElement ISettingsLayoutRuleElement { get; }
+
+		public bool IsValid(BaseObjectLayoutHelper webFormHelper, IReplaceObjectLayoutObject baseAllObject)
+		{
+			SettingInterfaces.ISettingsLayoutRuleElement settingsLayoutRuleElement = ISettingsLayoutRuleElement;
+			if (settingsLayoutRuleElement.IPatternCondition != null)
+			{
+				return settingsLayoutRuleElement.IPatternCondition.IsValid(webFormHelper, baseAllObject);
+			}
+			else if (settingsLayoutRuleElement.IConditionOp != null)
+			{
+				return settingsLayoutRuleElement.IConditionOp.IsValid(webFormHelper, baseAllObject);
+			}
+			else
+			{
+				// A rule with no condition always applies.
+				return true;
+			}
+		}
+
+	}
+}

@@ -1,0 +1,22 @@
+using Artech.Common.Properties;
+using Jalnora.SELDAZO.Common.Extensions.Helpers;
+using Jalnora.SELDAZO.Common.Helpers;
+using Jalnora.SELDAZO.Common.PropertyDefinitions;
+using Jalnora.SELDAZO.Common.PropertyDefinitions.IntegratedSecurity;
+using Jalnora.SELDAZO.Common.PropertyDefinitions.PanelSecurity;
+using Artech.Packages.Patterns.Custom;
+using LanviRa.Utils;
+using GarmeLin.K2B.Common.Helpers;
+
+namespace GarmeLin.K2B.Common.PropertyDefinitions
+{
+    /// <summary>
+    /// Only the name of the include-aggregation property comes from this pattern; all other
+    /// behaviour is inherited.
+    /// </summary>
+    public class AggregateByProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.AggregateByProperty
+    {
+        static public AggregateByProperty Instance { get; } = new AggregateByProperty();
+        protected override string IncludeAggregationPropertyName => PatternKeys.AttributeProperty_includeAggregation;
+    }
+}

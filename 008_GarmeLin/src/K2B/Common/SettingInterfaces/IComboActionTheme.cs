@@ -1,0 +1,13 @@
+using Artech.Common.Collections;
+
+namespace GarmeLin.K2B.Common.SettingInterfaces
+{
+    /// <summary>
+    /// Theme class names that are used when rendering action drop-down lists.
+    /// </summary>
+    public interface IComboActionTheme : ISettingsThemeElement
+    {
+        string TableActionCombo { get; }
+        string ActionAttribute { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace GarmeLin.SELDAZO.Common
+{
+    /// <summary>
+    /// Supplies a layout as text.
+    /// </summary>
+    public interface ILayout
+    {
+        string GetLayout();
+    }
+}

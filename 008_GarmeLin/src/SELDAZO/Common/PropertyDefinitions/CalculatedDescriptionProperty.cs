@@ -1,0 +1,28 @@
+using Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute;
+using Jalnora.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
+
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
+{
+	/// <summary>
+	/// Pattern-level subclass of the calculated description definition; the static constructor
+	/// builds the single instance that Instance returns.
+	/// </summary>
+	public class CalculatedDescriptionProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.CalculatedDescriptionProperty
+	{
+		private static CalculatedDescriptionProperty instance;
+
+		static CalculatedDescriptionProperty()
+		{
+			CalculatedDescriptionProperty.instance = new CalculatedDescriptionProperty();
+		}
+
+		public static CalculatedDescriptionProperty Instance
+		{
+			get
+			{
+				return CalculatedDescriptionProperty.instance;
+			}
+		}
+	}
+}

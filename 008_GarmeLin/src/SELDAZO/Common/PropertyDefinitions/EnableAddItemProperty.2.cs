@@ -1,0 +1,35 @@
+using Jalnora.Common.Diagnostics;
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.SELDAZO.Common.PropertyDefinitions.Errors;
+using Jalnora.SELDAZO.Common.WebControls;
+using GarmeLin.SELDAZO.Common.Helpers;
+using Jalnora.Common.Helpers;
+using Jalnora.Genexus.Common.Parts.Attributes;
+using Jalnora.Genexus.Common.Types;
+using Jalnora.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.PropertiesDefinition;
+using Jalnora.SELDAZO.SELDAZOCommon;
+using Jalnora.Packages.Patterns.Objects;
+
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
+{
+    /// <summary>
+    /// Shared instance of the inherited add-item setting for input controls. Behaviour comes from
+    /// the base class.
+    /// </summary>
+    public class EnableAddItemProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.EnableAddItemProperty
+    {
+        private static EnableAddItemProperty instance;
+
+        /// <summary>
+        /// Runs once, before first use, so Instance is never null.
+        /// </summary>
+        static EnableAddItemProperty()
+        {
+            instance = new EnableAddItemProperty();
+        }
+
+        public static EnableAddItemProperty Instance { get { return instance; } }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Diagnostics.CodeAnalysis;
+using Jalnora.Common.Properties;
+using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
+{
+	/// <summary>
+	/// Width property of the FCK Editor.
+	/// </summary>
+	[ExcludeFromCodeCoverage]
+	public class FCKEditorWidthProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.FCKEditorWidthProperty
+	{
+		protected FCKEditorWidthProperty() :
+		    base(ControlInfoResolverProxy.Instance)
+		{
+		}
+
+		/// <summary>
+		/// A readonly field rather than a property, but still the single shared instance, built
+		/// when the type is initialised.
+		/// </summary>
+		public new static readonly FCKEditorWidthProperty Instance = new FCKEditorWidthProperty();
+	}
+}

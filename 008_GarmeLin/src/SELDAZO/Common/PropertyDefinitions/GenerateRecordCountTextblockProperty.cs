@@ -1,0 +1,25 @@
+using Jalnora.SELDAZO.Common;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Language.Designer.Properties;
+using Jalnora.Architecture.Language.Service;
+using Jalnora.Architecture.Common.Properties;
+using Jalnora.Architecture.Common.Descriptors;
+
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
+{
+	/// <summary>
+	/// Declares no Instance of its own. The constructor below assigns the inherited one, which must
+	/// therefore be settable here.
+	/// </summary>
+	public class GenerateRecordCountTextblockProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.GenerateRecordCountTextblockProperty
+	{
+        /// <summary>
+        /// Overwrites the base Instance, but only once this type is first touched. Reads made
+        /// through the base before then get the base object.
+        /// </summary>
+        static GenerateRecordCountTextblockProperty()
+		{
+            Instance = new GenerateRecordCountTextblockProperty();
+        }
+	}
+}

@@ -1,0 +1,25 @@
+using System.Diagnostics.CodeAnalysis;
+using Jalnora.Common.Properties;
+using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
+{
+	/// <summary>
+	/// Excluded from coverage because this type only wires the base definition to a singleton.
+	/// </summary>
+	[ExcludeFromCodeCoverage]
+	public class ImageRegionsDefinitionDataproviderParametersProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ImageRegionsDefinitionDataproviderParametersProperty
+	{
+		/// <summary>
+		/// The constructor is public, so more instances are possible, but the shared Instance is
+		/// the one meant for registration.
+		/// </summary>
+		public ImageRegionsDefinitionDataproviderParametersProperty()
+		 {}
+
+		/// <summary>
+		/// Gets the one and only <see cref="ImageRegionsDefinitionDataproviderParametersProperty"/> instance.
+		/// </summary>
+		public new static ImageRegionsDefinitionDataproviderParametersProperty Instance { get; } = new ImageRegionsDefinitionDataproviderParametersProperty();
+	}
+}

@@ -1,0 +1,24 @@
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common.Properties.ATT;
+using Jalnora.SELDAZO.Common;
+
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
+{
+    /// <summary>
+    /// Decides whether numeric-input settings are shown, based only on the control type read here.
+    /// </summary>
+    public class NumericInputPropertiesVisibleResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.NumericInputPropertiesVisibleResolver
+    {
+        /// <summary>
+        /// Reads the control type from "controlType".
+        /// </summary>
+        protected override Jalnora.SELDAZO.Common.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        {
+            return CommonControlInfo.LoadControlTypeEnumFromString(properties.GetPropertyValue<string>("controlType"));
+        }
+
+        public NumericInputPropertiesVisibleResolver()
+        {
+        }
+    }
+}

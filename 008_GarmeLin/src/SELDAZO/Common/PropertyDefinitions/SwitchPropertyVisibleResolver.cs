@@ -1,0 +1,36 @@
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
+{
+    using Artech.Common.Properties;
+    using Jalnora.SELDAZO.Common;
+    using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+
+    /// <summary>
+    /// Derives from the abstract switch resolver. It only supplies how the control type is read
+    /// from the edited properties.
+    /// </summary>
+    public class SwitchPropertyVisibleResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.AbstractSwitchPropertyVisibleResolver 
+    {
+        /// <summary>
+        /// Get the control type from the properties <paramref name="properties"/>.
+        /// </summary>
+        /// <param name="properties">The property bag that has the values of the properties.</param>
+        /// <returns>The control type value.</returns>
+        protected override LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        {
+            // Reads the string under the key from GetControlTypePropertyName. Keep the two methods
+            // in step.
+            return CommonControlInfo.LoadControlTypeEnumFromString(properties.GetPropertyValue<string>(this.GetControlTypePropertyName()));
+        }
+
+
+        /// <summary>
+        /// Gets the name of the control type property.
+        /// </summary>
+        /// <returns>Returns the name of the control type property.</returns>
+        protected override string GetControlTypePropertyName()
+        {
+            // Must match the key under which the edited properties store the control type.
+            return "controlType";
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Framework.Commands;
+using Artech.Packages.Patterns.Custom;
+using LanviRa.Resources;
+using System;
+using Artech.Architecture.UI.Framework.Services;
+
+namespace GarmeLin.GarroTix.Editor
+{
+	/// <summary>
+	/// Opens an GeneXus object related with a pattern instance element.
+	/// </summary>
+	internal class CommandOpenGXObject : PatternEditorCommand
+	{
+		public override string Text
+		{
+			get
+			{
+				KBObject genexusObject = GetRelatedGXObject();
+				// With no linked object the name is empty and the type word falls back to
+				// "object", so the label still formats.
+				return string.Format(Messages.OpenGXObject, genexusObject != null? genexusObject.QualifiedNameString:string.Empty, genexusObject?.TypeDescriptor?.Description?.ToLowerInvariant() ?? "object");
+			}
+		}
+
+		private KBObject GetRelatedGXObject()
+		{
+			// Reads the element's "gxobject" property; null when nothing is linked.
+			return BaseElement.Attributes.GetPropertyValue<KBObject>("gxobject");
+		}
+
+		public override void Exec(CommandData cmdData)
+		{
+            UIServices.DocumentManager.OpenDocument(GetRelatedGXObject(), new OpenDocumentOptions());
+		}
+
+		/// <summary>
+		/// Enabled only while an object is linked, so Exec is reached with a non-null object.
+		/// </summary>
+		public override void Query(CommandData cmdData, CommandStatus status)
+		{
+			if(GetRelatedGXObject()!=null)
+			{
+                status.State = CommandState.Enabled;
+			}
+			else
+			{
+				status.State = CommandState.Disabled;
+			}
+		}
+	}
+}

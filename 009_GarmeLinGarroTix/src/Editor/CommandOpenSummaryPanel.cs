@@ -1,0 +1,47 @@
+using Jalnora.Architecture.UI.Framework.Services;
+using Jalnora.Common.Framework.Commands;
+using GarmeLin.GarroTix.Resources;
+using Jalnora.Packages.Patterns.Custom;
+using Jalnora.SELDAZO.Common; 
+using LanviRa.Resources;
+using Jalnora.Common.Properties; 
+
+namespace GarmeLin.GarroTix.Editor
+{
+    /// <summary>
+    /// Opens the summary panel linked through "summaryPanelReference".
+    /// </summary>
+    class CommandOpenSummaryPanel: PatternEditorCommand
+    {
+
+        public CommandOpenSummaryPanel(Jalnora.Packages.Patterns.Objects.PatternInstanceElement onElement)
+            : base(onElement)
+        {
+           
+        }
+        public override string Text 
+        { 
+            get { return Patterns.GarroTix.Resources.Messages.CmdOpenSummaryPanel; } 
+        }
+
+        public override void Exec(CommandData cmdData)
+        {
+            // The reference is resolved against the instance's model. A null reference would throw
+            // here, so Query must hide the command first.
+            UIServices.DocumentManager.OpenDocument(BaseElement.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("summaryPanelReference").GetKBObject(BaseElement.Instance.Model), 
+                                                    new OpenDocumentOptions());
+        }
+
+        /// <summary>
+        /// The state changes only when the reference is missing. Otherwise the default state passes
+        /// through.
+        /// </summary>
+        public override void Query(CommandData cmdData, CommandStatus status)
+        {
+            if (BaseElement.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("summaryPanelReference") == null)
+            {
+                status.State = CommandState.None;
+            }
+        }
+    }
+}

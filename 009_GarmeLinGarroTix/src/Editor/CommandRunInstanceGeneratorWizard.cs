@@ -1,0 +1,54 @@
+using System;
+using System.Windows.Forms;
+using Jalnora.Architecture.UI.Framework.Services;
+using Jalnora.Common.Framework.Commands;
+using GarmeLin.GarroTix.InstanceGeneratorWizard;
+using Jalnora.SELDAZO.Common;
+using Jalnora.Packages.Patterns.Custom;
+using LanviRa.Services;
+using Jalnora.Architecture.Common.Services;
+using LanviRa.Resources;
+using LanviRa.Utils.UI;
+using Jalnora.Common.Framework.Services;
+
+namespace GarmeLin.GarroTix.Editor
+{
+    /// <summary>
+    /// Reruns the instance generator wizard for the work-with or entity-manager element.
+    /// </summary>
+    public class CommandRunInstanceGeneratorWizard : PatternEditorCommand
+    {
+        public CommandRunInstanceGeneratorWizard(Jalnora.Packages.Patterns.Objects.PatternInstanceElement onElement)
+            : base(onElement)
+        {
+            
+        }
+        public override string Text
+        {
+            get {
+                // The check compares the element Name with "workWith". Every other name gets the
+                // entity-manager caption.
+                return BaseElement.Name == "workWith" ? Patterns.GarroTix.Resources.Messages.CmdChangeWorkWith : Patterns.GarroTix.Resources.Messages.CmdChangeEntityManager;
+            }
+        }
+        
+
+        public override void Exec(CommandData cmdData)
+        {
+            Form form = K2BESEditorHelper.WizardFormProvider(this.BaseElement);
+            FormSizeAndPositionSettings formSizePositionSettings = new FormSizeAndPositionSettings("DesignSystemConfiguration");
+            // Size and position are restored before the form is shown and saved after it closes,
+            // under the "DesignSystemConfiguration" key, including when the user cancels.
+            formSizePositionSettings.Restore(form);
+            System.Windows.Forms.DialogResult result = form.ShowDialog(UIServices.Environment.MainWindow);
+            formSizePositionSettings.Save(form);
+            // The form returned by the provider must implement the wizard interface, or this line
+            // throws on OK.
+            if (result == System.Windows.Forms.DialogResult.OK)
+            {
+                (form as IInstanceGeneratorWizardForm).ApplyOption();               
+            }
+        }
+
+    }
+}

@@ -1,0 +1,21 @@
+using Jalnora.Common.Properties;
+using GarmeLin.K2B.Common.Helpers;
+
+namespace GarmeLin.GarroTix.Editor
+{
+    /// <summary>
+    /// Shows the property only when the pattern generates a responsive layout.
+    /// </summary>
+    class LabelSizeResolver : IVisibleResolver
+    {
+        public bool IsVisible(IPropertyBag properties)
+        {
+            return ResolversHelper.IsGeneratingResponsive(properties);
+        }
+
+        public string[] GetDependencies()
+        {
+            return null;
+        }
+    }
+}

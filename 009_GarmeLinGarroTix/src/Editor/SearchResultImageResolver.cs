@@ -1,0 +1,41 @@
+using System.Linq;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.Packages.Patterns.Objects;
+
+namespace GarmeLin.GarroTix.Editor
+{
+	/// <summary>
+	/// Defaults the search result image to the first image attribute of the referenced transaction.
+	/// </summary>
+	internal class SearchResultImageResolver : IDefaultResolver
+	{
+		public bool GetDefaultValue(IPropertyBag properties, out object value)
+		{
+			value = null;
+
+			PatternInstanceElementAttributes owner = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
+
+			// A missing transaction reference yields no default.
+			Transaction transaction = (Transaction)properties.GetPropertyValue<KBObjectReference>("transactionReference")?.GetKBObject(owner.Element.Instance.Model);
+
+			if (transaction != null)
+			{
+				// If several attributes qualify, the first in structure order wins.
+				var imageAttribute = transaction.Structure.GetAttributes().Where(x => x.IsImageAttribute);
+				if (imageAttribute.Count() > 0)
+				{
+					value = new KBObjectReference(imageAttribute.First().Attribute.Key);
+				}
+			}
+
+			return value != null;
+		}
+
+		public string[] GetDependencies()
+		{
+			return null;
+		}
+	}
+}

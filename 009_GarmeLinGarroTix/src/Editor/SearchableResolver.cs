@@ -1,0 +1,38 @@
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.Packages.Patterns.Objects;
+using GarmeLin.K2B.Common.Resolvers;
+
+namespace GarmeLin.GarroTix.Editor
+{
+	/// <summary>
+	/// Searchable only applies to transactions that are business components.
+	/// </summary>
+	internal class SearchableResolver : IDefaultResolver, IVisibleResolver
+	{
+
+		public bool GetDefaultValue(IPropertyBag properties, out object value)
+		{
+			PatternInstanceElementAttributes owner = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
+			PatternInstance instance = (owner.Element.Instance as PatternInstance);
+
+			// The settings flag is ANDed with the business component check, so the default is
+			// false for other transactions.
+			value = GarroTixSettings.Get(instance.Model).Transaction.Searchable &&
+					(((instance.Parent as Transaction).IsBusinessComponent));
+			return value != null;
+		}
+
+		public string[] GetDependencies()
+		{
+			return null;
+		}
+
+		public bool IsVisible(IPropertyBag properties)
+		{
+			PatternInstanceElementAttributes owner = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
+			PatternInstance instance = (owner.Element.Instance as PatternInstance);
+			return (instance.Parent as Transaction).IsBusinessComponent;
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using Artech.Common.Properties;
+using Jalnora.SELDAZO.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Genexus.Common.Properties.Definitions;
+
+namespace GarmeLin.GarroTix.Editor
+{
+    /// <summary>
+    /// Actions are shown on large screens by default, whatever the action or design system.
+    /// </summary>
+    public class StandardActionShowInLargeResolver : IDefaultResolver
+    {
+        #region IDefaultResolver Members
+
+        public bool GetDefaultValue(IPropertyBag properties, out object value)
+        {
+            value = true;
+            return true;
+        }
+
+        public string[] GetDependencies()
+        {
+            return null;
+        }
+
+        #endregion
+    }
+}

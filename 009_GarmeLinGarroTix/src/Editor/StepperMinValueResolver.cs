@@ -1,0 +1,43 @@
+using Jalnora.Architecture.Common.Collections;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Helpers.Structures;
+using Jalnora.Common.Properties;
+using GarmeLin.SELDAZO.Common.Attributes;
+using GarmeLin.SELDAZO.Common.ObjectDesigner;
+using GarmeLin.SELDAZO.Common;
+using System;
+
+namespace GarmeLin.GarroTix.Editor
+{
+    /// <summary>
+    /// Finds the object a stepper's minimum setting is based on, using the type of the element that
+    /// owns the setting.
+    /// </summary>
+    public class StepperMinValueResolver : Jalnora.SELDAZO.Common.Resolvers.AbstractStepperMinValueResolver
+    {
+		public override string[] GetDependencies()
+		{
+			return null;
+		}
+
+        protected override Jalnora.Architecture.Common.Objects.KBObject GetTypedObject(Jalnora.Common.Properties.IPropertyBag properties)
+        {
+            Jalnora.Packages.Patterns.Objects.PatternInstanceElement element = (Jalnora.Packages.Patterns.Objects.PatternInstanceElement)GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.GetPatternElement((Jalnora.Common.Properties.IPropertyBag)(properties));
+            // Attribute owners store their object under "attribute"; the filter attribute and
+            // variable types use "basedOn".
+            switch ((String)element.Parent.Type)
+            {
+                case "Attribute":
+                    return element.Parent.Attributes.GetPropertyValue<KBObject>("attribute");
+                case "FilterAttribute":
+                    return element.Parent.Attributes.GetPropertyValue<KBObject>("basedOn");
+                case "Variable":
+                    return element.Parent.Attributes.GetPropertyValue<KBObject>("basedOn");
+                case "VariableInFormSection":
+                    return element.Parent.Attributes.GetPropertyValue<KBObject>("basedOn");
+            }
+            // Any other owner type gives null, meaning there is no object to base the minimum on.
+            return null;
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects.Types;
+using Jalnora.SELDAZO.Common.Helpers;
+using Artech.Packages.Patterns.Objects;
+using System.Windows.Forms;
+using GarmeLin.K2B.Common.Helpers;
+using System.ComponentModel;
+using Artech.Common.Framework;
+using Artech.Genexus.Common;
+using Artech.Architecture.Common.Descriptors;
+using System.Drawing.Design;
+
+namespace GarmeLin.GarroTix.Editor
+{
+	/// <summary>
+	/// Default sub work-with layout for responsive generation outside Master Detail mode.
+	/// </summary>
+	class SubWorkWithAbstractLayoutResolver : IDefaultResolver, IVisibleResolver
+	{
+		public bool GetDefaultValue(IPropertyBag properties, out object value)
+		{
+			value = null;
+			var attributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
+			
+			// The layout comes from the model's GarroTix settings; the element's instance must be a
+			// PatternInstance.
+			WebPanel dp = GarroTixSettings.Get((attributes.Element.Instance as PatternInstance).Model).Layout.ResponsiveSubWorkWithLayout;
+			if (dp != null)
+				value = new KBObjectReference(dp.Key);
+			// No default is reported when the settings have no layout set.
+			return value != null;
+		}
+
+		/// <summary>
+		/// Visible only when generating responsive and EditMode is not "Master Detail"; this pairs
+		/// with the two-pane variant.
+		/// </summary>
+		public bool IsVisible(IPropertyBag properties)
+		{
+			var attributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
+
+			//Check the EditMode to use the same condition as Target resolver
+			if ((ResolversHelper.IsGeneratingResponsive(properties)) &&
+				(attributes.Element.Attributes["EditMode"].ToString() != "Master Detail"))
+				return true;
+
+			return false;
+		}
+
+		/// <summary>
+		/// Listed so visibility is re-evaluated when these properties change.
+		/// </summary>
+		public string[] GetDependencies()
+		{
+			return new string[] { "webFormDefaults", "EditMode" };
+		}
+	}
+}

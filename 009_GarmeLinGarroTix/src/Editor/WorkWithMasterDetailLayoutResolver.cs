@@ -1,0 +1,54 @@
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using GarmeLin.K2B.Common.Helpers;
+using Artech.Packages.Patterns.Objects;
+using Jalnora.SELDAZO.Common.Entities;
+using Artech.Udm.Framework;
+
+namespace GarmeLin.GarroTix.Editor
+{
+    /// <summary>
+    /// Non-responsive two-pane layout, used only in the Master Detail edit mode.
+    /// </summary>
+    internal class WorkWithMasterDetailLayoutResolver : IDefaultResolver, IResolver, IVisibleResolver
+    {
+        public bool GetDefaultValue(IPropertyBag properties, out object value)
+        {
+            PatternInstanceElementAttributes attributes = (PatternInstanceElementAttributes)((PropertyManager)properties).Owner;
+            PatternInstanceElement element = attributes.Element;
+            PatternInstance newPart = element.Instance as PatternInstance;
+
+            value = null;
+
+            // A null model throws here. A missing layout setting leaves no default, and false is
+            // returned.
+            WebPanel abstractLayout = GarroTixSettings.Get(newPart.Model).Layout.WorkWithTwoPaneLayout;
+            if (abstractLayout != null)
+            {
+                // The reference is built from the key, so it keeps working if the panel is
+                // renamed.
+                value = new KBObjectReference(abstractLayout.Key);
+            }
+            
+            return (value != null);
+        }
+
+        public bool IsVisible(IPropertyBag properties)
+        {
+            PatternInstanceElementAttributes attributes = (PatternInstanceElementAttributes)((PropertyManager)properties).Owner;
+            PatternInstanceElement element = attributes.Element;
+            // Shown only when not generating responsive and in Master Detail mode. A missing
+            // EditMode attribute throws.
+            return !ResolversHelper.IsGeneratingResponsive(properties) &&
+                    element.Attributes["EditMode"].ToString() == "Master Detail";
+        }
+
+        public string[] GetDependencies()
+        {
+            // Must match the values read in IsVisible, or the editor will show a stale visibility.
+            return new string[] { "webFormDefaults", "EditMode" };
+        }
+    }
+}

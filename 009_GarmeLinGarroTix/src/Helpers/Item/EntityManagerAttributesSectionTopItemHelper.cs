@@ -1,0 +1,153 @@
+using Jalnora.SELDAZO.Common.Resolvers;
+using GarmeLin.K2B.Common;
+using GarmeLin.K2B.Common.Item;
+using System.Collections.Generic;
+
+namespace GarmeLin.GarroTix.Helpers.Item
+{
+	/// <summary>
+	/// Supplies the top attributes section's theme classes for entity manager pages; a single
+	/// shared instance serves all callers.
+	/// </summary>
+	public class EntityManagerAttributesSectionTopItemHelper : ITabularSectionThemeHelper
+	{
+		static EntityManagerAttributesSectionTopItemHelper _itemHelper;
+
+		private EntityManagerAttributesSectionTopItemHelper()
+		{
+		}
+
+		/// <summary>
+		/// Lazy creation without locking; a race at most builds a second equivalent stateless
+		/// instance.
+		/// </summary>
+		public static EntityManagerAttributesSectionTopItemHelper getInstance()
+		{
+			if (_itemHelper == null)
+			{
+				_itemHelper = new EntityManagerAttributesSectionTopItemHelper();
+			}
+
+			return _itemHelper;
+		}
+
+
+		public string StandardDescriptionThemeClass(Dictionary<string, object> parameters, IBaseItem item)
+		{
+			// Only under the "Previous versions compatible" web form default does a bottom-placed
+			// description get the _Block variant class.
+			bool applyColumnFix = ((item as IK2BInstanceElement).Instance as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
+			if ((item is IElementRelativePositionItem) && (item as IElementRelativePositionItem).DescriptionLayout() == DescriptionLayoutValue.BOTTOM && applyColumnFix)
+			{
+				// The suffix is appended to the configured class, e.g. TopDesc becomes
+				// TopDesc_Block.
+				return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.AttributesSectionTopDescription + "_Block";
+			}
+			return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.AttributesSectionTopDescription;
+		}
+
+		public string StandardThemeClass(Dictionary<string, object> parameters, IBaseItem item)
+		{
+			return(item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.AttributesSectionTopAttribute;
+		}
+
+		public string StandardTableContainerThemeClass(IBaseItem item)
+		{
+			return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.TableAttributesSectionTopNoSkipItems;
+		}
+
+		public string StandardLeftTextThemeClass(IBaseItem item)
+		{
+			return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.AttributesSectionTopLeftText;
+		}
+
+		public string StandardRightTextThemeClass(IBaseItem item)
+		{
+			return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.AttributesSectionTopRightText;
+		}
+
+		public string GroupThemeClass(IK2BInstanceElement intanceElement)
+		{
+			return intanceElement.GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.AttributesSectionTopGroup;
+		}
+
+		/// <summary>
+		/// The line separator and collapse classes are shared with the bottom attributes section,
+		/// so changing them in the theme affects both.
+		/// </summary>
+		public string StandardLineSeparatorSectionThemClass(
+			IK2BInstanceElement instanceElement)
+		{
+			return instanceElement.GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.LineSeparatorAttributesSectionSection;
+		}
+
+		public string StandardLineSeparatorTextBlockThemeClass(
+			IK2BInstanceElement instanceElement)
+		{
+			return instanceElement.GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.LineSeparatorAttributesSectionTitle;
+		}
+
+		public string StandardSectionTabularSectionComponent(IK2BInstanceElement instanceElement)
+		{
+			return instanceElement.GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.SectionAttributesSectionTabularSectionComponent;
+		}
+
+		public string StandardLineSeparatorColapseOpenTextBlockThemeClass(
+			IK2BInstanceElement instanceElement)
+		{
+			return instanceElement.GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.LineSeparatorColapseOpenAttributesSectionTitle;
+		}
+
+		public string StandardLineSeparatorColapseCloseTextBlockThemeClass(
+			IK2BInstanceElement instanceElement)
+		{
+			return instanceElement.GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.LineSeparatorColapseCloseAttributesSectionTitle;
+		}
+
+		public string StandardLineSeparatorColapseContentOpenThemClass(
+			IK2BInstanceElement instanceElement)
+		{
+			return instanceElement.GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.LineSeparatorColapseContentOpenAttributesSection;
+		}
+
+
+		public string StandardLineSeparatorColapseContentCloseThemClass(
+			IK2BInstanceElement instanceElement)
+		{
+			return instanceElement.GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.LineSeparatorColapseContentCloseAttributesSection;
+		}
+
+
+		public string StandardLineSeparatorColapseOpenSectionThemClass(
+			IK2BInstanceElement instanceElement)
+		{
+			return instanceElement.GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.LineSeparatorColapseOpenAttributesSectionSection;
+		}
+
+
+		public string StandardLineSeparatorColapseCloseSectionThemClass(
+			IK2BInstanceElement instanceElement)
+		{
+			return instanceElement.GetInstance<GarroTixInstance>().Settings.Theme.EntityManager.LineSeparatorColapseCloseAttributesSectionSection;
+		}
+
+		/// <summary>
+		/// The required-field classes are never expected to be asked for in this section, so any
+		/// call throws.
+		/// </summary>
+		public string RequiredDescriptionThemeClass(Dictionary<string, object> parameters, IBaseItem item)
+		{
+			throw new Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
+		}
+
+		public string RequiredThemeClass(Dictionary<string, object> parameters, IBaseItem item)
+		{
+			throw new Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
+		}
+
+		public string RequiredSymbolThemeClass(Dictionary<string, object> parameters, IBaseItem item)
+		{
+			throw new Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
+		}
+	}
+}

@@ -1,0 +1,107 @@
+using System.Runtime.CompilerServices;
+using System.Xml;
+using System.Xml.XPath;
+using Artech.Genexus.Common.Objects;
+using Jalnora.SELDAZO.Common;
+using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.K2B.Common.SettingInterfaces;
+
+namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper 
+{
+    /// <summary>
+    /// Fills the two-pane parts of a sub work-with layout after the base helper has filled the
+    /// rest.
+    /// </summary>
+    internal class ResponsiveTwoPaneSubWorkWithObjectLayoutHelper : ResponsiveSubWorkWithObjectLayoutHelper
+    {
+        /// <summary>
+        /// Typed as object and cast on return; one shared instance is created lazily on first
+        /// request.
+        /// </summary>
+        private static object _responsiveTwoPaneSubWorkWithObjectLayoutHelper;
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static ResponsiveTwoPaneSubWorkWithObjectLayoutHelper GetInstance()
+        {
+            // The check and the assignment are not locked, so two threads calling at once can each
+            // create an instance.
+            if (_responsiveTwoPaneSubWorkWithObjectLayoutHelper == null)
+            {
+                _responsiveTwoPaneSubWorkWithObjectLayoutHelper = new ResponsiveTwoPaneSubWorkWithObjectLayoutHelper();
+            }
+
+            return (ResponsiveTwoPaneSubWorkWithObjectLayoutHelper)_responsiveTwoPaneSubWorkWithObjectLayoutHelper;
+        }
+
+         [MethodImpl(MethodImplOptions.NoInlining)]
+        public override ISettingsObjectRulesLayoutElement GetObjectRulesLayout(LayoutObject layout,
+            GarmeLin.K2B.Common.IK2BInstance instance)
+        {
+            // Returning null means this layout contributes no object-rules element.
+            return null;
+
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void ReplaceFirstChildContent(GarmeLin.K2B.Common.IK2BInstance instance, 
+            GarmeLin.K2B.Common.Helpers.ObjectLayout.IReplaceObjectLayoutObject replaceWebFormObject, 
+            XmlDocument xmlDocumentForm, LayoutObject layout)
+        {
+
+            // Cast first, so a layout that is not a WebPanel fails before the base content is
+            // replaced.
+            var layoutWebPanel = (WebPanel)layout.Layout;
+
+            // Base content runs first so the two-pane controls located below by controlName are
+            // already in the document.
+            base.ReplaceFirstChildContent(instance, replaceWebFormObject, xmlDocumentForm, layout);
+
+            var esInstance = (GarroTixInstance)instance;
+            // The "as" cast yields null for any other object type, and each Get method below then
+            // throws on member access.
+            var workWithObject = replaceWebFormObject as SubWorkWithObject;
+
+            // No Item Selected Label Caption
+            ChangePropertyInNode(XPathExpression.Compile("//textblock[@controlName=\"TwoPaneNoItemSelected\"]"), "caption", GetNoItemSelectedCaption(workWithObject), xmlDocumentForm, false, layoutWebPanel);
+            // Add Two Pane Actions
+            ReplaceChildNodes(
+                XPathExpression.Compile(string.Format("//table[@controlName=\"{0}\"]",
+                    "TwoPaneActionsContainer")), GetTwoPaneActions(workWithObject), xmlDocumentForm,
+                layoutWebPanel);
+            // More Information Label Caption
+            ChangePropertyInNode(XPathExpression.Compile(string.Format("//textblock[@controlName=\"{0}\"]", "TwoPaneMoreInformation")), "caption", GetMoreInformationCaption(esInstance, workWithObject), xmlDocumentForm, true, layoutWebPanel);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetMoreInformationCaption(GarroTixInstance esInstance, SubWorkWithObject workWithObject)
+        {
+            var settings = (GarroTixSettings)esInstance.Settings;
+            // With no more-information action, null is passed as the caption.
+            if (!workWithObject.IGridElement.HasTwoPaneMoreInformationAction)
+            {
+                return null;
+            }
+            return settings.Transaction.MoreInformationActionCaption; 
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetTwoPaneActions(SubWorkWithObject workWithObject)
+        {
+            var twoPaneActions = workWithObject.IGridElement.Actions.AbstractFormStandaloneActions("TwoPane");
+
+            // An empty string is folded into null, so the container replacement sees one "nothing
+            // to add" value.
+            if (string.IsNullOrEmpty(twoPaneActions))
+            {
+                return null;
+            }
+
+            return twoPaneActions;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetNoItemSelectedCaption(SubWorkWithObject workWithObject)
+        {
+            return workWithObject.NoItemSelectedCaption; 
+        }
+    }
+}

@@ -1,0 +1,199 @@
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Collections;
+using Jalnora.Genexus.Common;
+using Jalnora.Genexus.Common.Helpers;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.SELDAZO.Common;
+using Jalnora.Packages.Patterns;
+using GarmeLin.K2B.Common;
+using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using LanviRa.Resources;
+using System;
+using System.Collections.Generic;
+
+namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
+{
+    /// <summary>
+    /// Parameter list for an entity page. Names come from the transaction's single parm rule, or
+    /// from its primary key when there is none. Mode and TabCode are always added at the ends.
+    /// </summary>
+    public class EntityManagerParameters : K2B.Common.Helpers.Arg_Par.Parameters
+    {
+        protected Jalnora.Genexus.Common.Objects.Transaction _relatedTransaction;
+
+        public EntityManagerParameters(EntityManagerElement entityManager) : base(entityManager)
+        {
+            Jalnora.Genexus.Common.Objects.Transaction relatedTransaction = entityManager.RelatedTransaction;
+            _relatedTransaction = relatedTransaction;
+
+            // Parameters are derived only when none are set explicitly. More than one parm rule is
+            // rejected, because there would be no single signature to copy.
+            if (entityManager.Parameters == null || entityManager.Parameters.Parameters.Count == 0)
+            {
+                if (relatedTransaction.Rules.Signatures.Count > 1)
+                {
+                    throw new PatternApplicationException(string.Format(Messages.K2BESTransactionHasMoreThanOneParmRuleExceptionMessage, relatedTransaction.Name));
+                }
+                else if (relatedTransaction.Rules.Signatures.Count == 0)
+                {
+                    // With no parm rule, the parameters are the root level's primary key
+                    // attributes, in order.
+                    foreach (TransactionAttribute attr in relatedTransaction.Structure.Root.PrimaryKey)
+                    {
+                        ParameterElement parmElement = new ParameterElement(attr.Name);
+                        parmElement.Parent = entityManager.Parameters;
+                        _parametersElement.Add(parmElement);
+                    }
+                }
+                else
+                {
+                    foreach (Parameter param in relatedTransaction.Rules.Signatures[0].Parameters)
+                    {
+                        if (param.IsAttribute)
+                        {
+                            ParameterElement parmElement = new ParameterElement();
+                            parmElement.Name = (param.Object as Jalnora.Genexus.Common.Objects.Attribute).Name;
+                            parmElement.Parent = entityManager.Parameters;
+                            _parametersElement.Add(parmElement);
+                        }
+                        else
+                        {
+                            Variable var = param.Object as Variable;
+                            //Ignore Mode parameter
+                            if (String.Compare(var.Name, "Mode", true) != 0)
+                            {
+                                ParameterElement parmElement = new ParameterElement();
+                                // A variable named like the attribute it is based on, ignoring
+                                // case, becomes that attribute's parameter. Any other variable
+                                // must be based on a domain or an attribute to get a type, or the
+                                // constructor throws.
+                                if (var.AttributeBasedOn != null && String.Compare(var.AttributeBasedOn.Name, var.Name, true) == 0)
+                                {
+                                    parmElement.Name = var.AttributeBasedOn.Name;
+                                    parmElement.Parent = entityManager.Parameters;
+                                }
+                                else
+                                {
+                                    parmElement.Name = Variables.VariableName(var.Name);
+                                    parmElement.Parent = entityManager.Parameters;
+                                    if (var.DomainBasedOn != null)
+                                    {
+                                        parmElement.BasedOn = var.DomainBasedOn;
+                                    }
+                                    else if (var.AttributeBasedOn != null)
+                                    {
+                                        parmElement.BasedOn = var.AttributeBasedOn;
+                                    }
+                                    else
+                                    {
+                                        throw new PatternApplicationException(string.Format(Messages.EMVariableNotBasedOnAttributeOrDomainExceptionMessage, var.Name));
+                                    }
+                                }
+                                _parametersElement.Add(parmElement);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        public override bool containParamenter(string paramenter)
+        {
+            // Mode and TabCode are never stored in the list but are always added, so they count as
+            // present. The match ignores case and needs the leading "&".
+            if (paramenter.ToLowerInvariant() == "&mode" || paramenter.ToLowerInvariant() == "&tabcode")
+            {
+                return true;
+            }
+            return base.containParamenter(paramenter);
+        }
+
+
+        public override void DefineVariables(IDictionary<string, string> varDefinitions, Architecture.Common.Objects.KBModel model)
+        {
+            base.DefineVariables(varDefinitions, model);
+            varDefinitions.AddVariable("Mode", Jalnora.Genexus.Common.Helpers.Variables.BasedOnDomain("Mode", "K2BTrnMode"));
+            varDefinitions.AddVariable("TabCode", Jalnora.Genexus.Common.Helpers.Variables.Basic("TabCode", "Tab Code", Genexus.Common.eDBType.NUMERIC));
+        }
+
+        /// <summary>
+        /// With onlyVariables, every name is prefixed and made a variable. Example: prefix "a." and
+        /// name "Id" give "a.&amp;Id". Otherwise only names already starting with "&amp;" get the
+        /// prefix, and plain attribute names pass through unchanged.
+        /// </summary>
+        public IBaseCollection<IValue> getCorrectParameterList(bool onlyVariables, string prefix)
+        {
+            IBaseCollection<IValue> parameters = new BaseCollection<IValue>();
+
+            foreach (CommonParameter param in _parametersElement)
+            {
+                string paramName = param.GetName();
+                if (param.GetBasedOn() != null)
+                {
+                    // When a name differs from its base only in case, the base's spelling is used.
+                    if (param.GetName() != param.GetBasedOn().Name && param.GetName().ToLower() == param.GetBasedOn().Name.ToLower())
+                    {
+                        paramName = param.GetBasedOn().Name;
+                    }
+                }
+
+                ValueDataType param2 = new ValueDataType();
+                if (onlyVariables)
+                {
+                    param2.SetValue(string.Format("{0}{1}{2}", prefix, paramName.StartsWith("&") ? string.Empty : "&", paramName));
+                }
+                else
+                {
+                    if (paramName.StartsWith("&"))
+                    {
+                        param2.SetValue(string.Format("{0}{1}", prefix, paramName));
+                    }
+                    else
+                    {
+                        param2.SetValue(paramName);
+                    }
+
+                }
+                parameters.Add(param2);
+            }
+            return parameters;
+        }
+
+        public override IBaseCollection<IValue> getParametersList(bool onlyVariables, string prefix)
+        {
+            IBaseCollection<IValue> parameters = getCorrectParameterList(onlyVariables, prefix);
+
+            ArgumentElement args = new ArgumentElement();
+            args.Value = string.Format("{0}&Mode", prefix);
+            // Final order is &Mode, then the derived parameters, then &TabCode, all with the
+            // prefix. Callers depend on this position order.
+            parameters.Insert(0, args);
+
+            args = new ArgumentElement();
+            args.Value = string.Format("{0}&TabCode", prefix);
+            parameters.Add(args);
+
+            return parameters;
+        }
+
+        public override IBaseCollection<CommonParameter> ParametersToCondition()
+        {
+            BaseCollection<CommonParameter> parameters = new BaseCollection<CommonParameter>();
+            // Only attribute parameters (no leading "&") can act as conditions. If there is no
+            // related transaction, the result is empty.
+            if (_relatedTransaction != null)
+            {
+                foreach (ParameterElement pm in _parametersElement)
+                {
+                    if (!pm.Name.StartsWith("&"))
+                    {
+                        parameters.Add(pm);
+                    }
+
+                }
+            }
+
+            return parameters;
+        }
+    }
+}

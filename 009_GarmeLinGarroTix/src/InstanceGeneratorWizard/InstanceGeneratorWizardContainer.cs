@@ -1,0 +1,84 @@
+using System.IO;
+using Artech.Architecture.Common.Collections;
+using Artech.Architecture.Common.Objects;
+using LanviRa.Utils.UI.HtmlWizard;
+using LanviRa.Utils.UI.HtmlWizard.PredefinedOptions;
+using Artech.Packages.Patterns.Objects;
+
+namespace GarmeLin.GarroTix.InstanceGeneratorWizard
+{
+    public partial class InstanceGeneratorWizardContainer : Container
+    {
+        /// <summary>
+        /// Builds a page only for the elements that exist, so an instance without a
+        /// list/maintenance or entity manager node shows no page for it; every page writes into the
+        /// same result.
+        /// </summary>
+        private void Initialize()
+        {
+			m_Result = new PatternResult();
+
+			if (_workWithElement != null)
+			{
+				m_WorWithPredefinedOptionsController = new WorkWithPredefinedOptionsController(this.m_EsInstance.Model, _workWithElement);
+				AddPage(new PredefinedOptionsPage("Work With", m_WorWithPredefinedOptionsController, m_Result, false));
+			}
+
+			if (_entityManagerElement != null)
+			{
+				m_entityManagerPredefinedOptionsController = new EntityManagerPredefinedOptionsController(this.m_EsInstance.Model, _entityManagerElement);
+				AddPage(new PredefinedOptionsPage("Entity Manager", m_entityManagerPredefinedOptionsController, m_Result, false));
+			}
+        }
+
+        /// <summary>
+        /// Resolves the element by its path within the instance's pattern part; returns null when
+        /// that path is not found there.
+        /// </summary>
+        private PatternInstanceElement GetPreviewInstanceElement(PatternInstance instance, PatternInstanceElement nodeToFind)
+        {
+			var patternPart = instance.PatternPart;
+			
+			string patternPath = nodeToFind.Path;
+
+			PatternInstanceElement patternInstanceElement = patternPart.SelectSingleElement(patternPath);
+			return patternInstanceElement;
+		}
+
+		/// <summary>
+		/// Takes the first workWith node anywhere in the tree, not only a direct child of the root.
+		/// </summary>
+		private PatternInstanceElement GetDefaultWorkWithInstanceElement(PatternInstance instance)
+		{
+			return instance.PatternPart.RootElement.SelectSingleElement("//workWith");
+		}
+
+		private PatternInstanceElement GetDefaultEntityManagerInstanceElement(PatternInstance instance)
+		{
+			return instance.PatternPart.RootElement.SelectSingleElement("//entityManager");
+		}
+
+        /// <summary>
+        /// A page's choice is only applied when that page was built, since the controller is
+        /// created in Initialize under the same element check.
+        /// </summary>
+        public void ApplyOption()
+        {
+            if (m_Result.SelectedWorkWithOption != null && !string.IsNullOrEmpty(m_Result.SelectedWorkWithOption))
+            {
+				// The selection is applied to the instance's own workWith node, not to the element
+				// the page was built from.
+				m_WorWithPredefinedOptionsController.ApplyOption(m_Result.SelectedWorkWithOption, GetDefaultWorkWithInstanceElement(this.m_EsInstance));
+            }
+
+			if (m_Result.SelectedEntityManagerOption != null && !string.IsNullOrEmpty(m_Result.SelectedEntityManagerOption))
+			{
+				m_entityManagerPredefinedOptionsController.ApplyOption(m_Result.SelectedEntityManagerOption, GetDefaultEntityManagerInstanceElement(this.m_EsInstance));
+			}
+        }
+
+        public override void OnClose()
+        {
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Linq;
+using Artech.Architecture.Common;
+using Artech.Common.Framework.Commands;
+using Jalnora.SELDAZO.Common;
+using Artech.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Objects;
+using SELDAZO.Packages.Editors.UI;
+using LanviRa.Utils.UI;
+using LanviRa.Utils.Preview;
+
+namespace GarmeLin.RaltaVio.Editor
+{
+	internal class CommandShowPreview : PatternEditorCommand
+	{
+		public override string Text { get => "Show Preview"; }
+
+		public override void Exec(CommandData cmdData)
+		{
+			// The provider is built on the current element, so the preview reflects the element
+			// the editor has open.
+			LanviRaPreviewWindow.GetPreviewWindow(new RaltaVioPatternPreviewProvider((PatternInstanceElement)BaseElement));
+		}
+
+		public override void Query(CommandData cmdData, CommandStatus status)
+		{
+			base.Query(cmdData, status);
+			// The command is shown only when the edited element's type is in supportedElements;
+			// other elements of the pattern never see it.
+			status.Visible(supportedElements.Contains(((PatternInstanceElement)BaseElement).Type));
+		}
+	}
+}

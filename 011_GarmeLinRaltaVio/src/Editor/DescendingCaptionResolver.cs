@@ -1,0 +1,66 @@
+using Jalnora.Common.Properties;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Packages.Patterns.Objects;
+using Jalnora.SELDAZO.Common;
+using Jalnora.Genexus.Common;
+using Jalnora.SELDAZO.Common.Entities;
+using Jalnora.SELDAZO.Common.Helpers;
+using Jalnora.Genexus.Common.Objects;
+
+namespace GarmeLin.RaltaVio.Editor
+{
+	/// <summary>
+	/// Mirror of AscendingCaptionResolver for descending captions. Any change to the type mapping
+	/// should be kept in step in both.
+	/// </summary>
+	public class DescendingCaptionResolver : IDefaultResolver, IVisibleResolver
+	{
+		public string[] GetDependencies()
+		{
+			return new string[]
+			{
+				"attribute",
+				"direction"
+			};
+		}
+
+		public bool GetDefaultValue(IPropertyBag properties, out object value)
+		{
+			KBModel currentModel = ((((PropertyManager)(properties as PropertyManager)).Owner as PatternInstanceElementAttributes).Element.Instance as PatternInstance).Model;
+			SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(currentModel);
+			// Requires attributeReference to resolve to an Attribute. A missing reference throws
+			// here.
+			Attribute attribute = (Jalnora.Genexus.Common.Objects.Attribute)properties.GetPropertyValue<KBObjectReference>("attributeReference").GetKBObject(currentModel);
+			string result = null;
+
+			switch (attribute.Type)
+			{
+				case eDBType.NUMERIC:
+					result = settings.GetPropertyValue<string>("NumericDescendingOrderCaption");
+					break;
+				case eDBType.CHARACTER:
+				case eDBType.VARCHAR:
+				case eDBType.LONGVARCHAR:
+					result = settings.GetPropertyValue<string>("CharacterDescendingOrderCaption");
+					break;
+				case eDBType.DATE:
+				case eDBType.DATETIME:
+					result = settings.GetPropertyValue<string>("DateDescendingOrderCaption");
+					break;
+				default:
+					result = settings.GetPropertyValue<string>("OtherTypeDescendingOrderCaption");
+					break;
+			}
+
+			value = result;
+			return true;
+		}
+
+		public bool IsVisible(IPropertyBag properties)
+		{
+			var result = properties.GetPropertyValue<string>("direction");
+			return result == "Both" ||
+				(result == "Descending");
+		}
+	}
+}

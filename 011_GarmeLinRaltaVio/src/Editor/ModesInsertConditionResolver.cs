@@ -1,0 +1,30 @@
+using Jalnora.Common.Properties;
+using Jalnora.Packages.Patterns.Objects;
+using Jalnora.Genexus.Common;
+using Jalnora.Udm.Framework;
+using Jalnora.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common;
+
+
+namespace GarmeLin.RaltaVio.Editor
+{
+	/// <summary>
+	/// Shows the insert condition only while the Insert mode is enabled.
+	/// </summary>
+	internal class ModesInsertConditionResolver : IVisibleResolver
+	{
+		public bool IsVisible(IPropertyBag properties)
+		{
+			bool isInsertSelected = properties.GetPropertyValue<bool>("Insert");
+			return isInsertSelected;
+		}
+
+		public string[] GetDependencies()
+		{
+			return new string[]
+			{
+				"Insert",
+			};
+		}
+	}
+}

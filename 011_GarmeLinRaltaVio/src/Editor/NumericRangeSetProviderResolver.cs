@@ -1,0 +1,35 @@
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common.Resolvers;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.Genexus.Common;
+using Jalnora.Architecture.Common.Objects;
+
+namespace GarmeLin.RaltaVio.Editor
+{
+	/// <summary>
+	/// Defaults to the sample numeric range data provider when the KB contains it, otherwise to
+	/// null. It returns true either way, so a missing provider still resolves, to an empty
+	/// reference.
+	/// </summary>
+	internal class NumericRangeSetProviderResolver : IDefaultResolver
+	{
+		public bool GetDefaultValue(IPropertyBag properties, out object value)
+		{
+			var kbObject = KBObject.Get(ResolverHelper.GetModel(properties), ObjClass.DataProvider, new QualifiedName("LanviRaNumericRangeProviderSample"));
+			if (kbObject != null)
+			{
+				value = new KBObjectReference(kbObject);
+			}
+			else
+			{
+				value = null;
+			}
+			return true;
+		}
+
+		public string[] GetDependencies()
+		{
+			return new string[0];
+		}
+	}
+}

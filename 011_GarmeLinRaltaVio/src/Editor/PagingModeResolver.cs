@@ -1,0 +1,40 @@
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.Genexus.Common.Parts.GAM;
+using Jalnora.Genexus.Common.Parts.SDC;
+using Jalnora.Genexus.Common.Parts.SDT;
+using Jalnora.Packages.Patterns.Objects;
+using Jalnora.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common;
+using Jalnora.Genexus.Common.Parts.SQL;
+
+namespace GarmeLin.RaltaVio.Editor
+{
+	/// <summary>
+	/// The default is always one page at a time. The setting is shown only when the grid pages,
+	/// meaning page is greater than 0. A page of 0 hides it.
+	/// </summary>
+	internal class PagingModeResolver : IDefaultResolver, IVisibleResolver
+	{
+		public bool GetDefaultValue(IPropertyBag properties, out object value)
+		{
+			value = "OnePageAtATime";
+			return value != null;
+		}
+
+		public string[] GetDependencies()
+		{
+			return new string[]
+			{
+				"page"
+			};
+		}
+
+		public bool IsVisible(IPropertyBag properties)
+		{
+			PatternInstanceElementAttributes attribute = ((PropertyManager)(properties as PropertyManager)).Owner as PatternInstanceElementAttributes;
+			int gridPage = attribute.GetPropertyValue<int>("page");
+			return gridPage > 0;
+		}
+	}
+}

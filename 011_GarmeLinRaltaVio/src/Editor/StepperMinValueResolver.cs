@@ -1,0 +1,46 @@
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Properties;
+using Jalnora.SELDAZO.Common.Resolvers;
+using Jalnora.Packages.Patterns.Objects;
+using GarmeLin.K2B.Common.Helpers;
+
+namespace GarmeLin.RaltaVio.Editor
+{
+	public class StepperMinValueResolver : AbstractStepperMinValueResolver
+	{
+		/// <summary>
+		/// Returning null declares no dependencies for this resolver.
+		/// </summary>
+		public override string[] GetDependencies()
+		{
+			return null;
+		}
+
+		protected override KBObject GetTypedObject(IPropertyBag properties)
+		{
+			// The stepper element's parent decides where the typed object comes from: "basedOn"
+			// for variables, filter attributes and form-section variables, "attribute" for
+			// attributes.
+			PatternInstanceElement localVariableElement = ResolversHelper.GetPatternElement(properties);
+			string type = localVariableElement.Parent.Type;
+			if (type == "Variable")
+			{
+				return ((PropertiesObject)localVariableElement.Parent.Attributes).GetPropertyValue<KBObject>("basedOn");
+			}
+			if (type == "Attribute")
+			{
+				return ((PropertiesObject)localVariableElement.Parent.Attributes).GetPropertyValue<KBObject>("attribute");
+			}
+			if (type == "FilterAttribute")
+			{
+				return ((PropertiesObject)localVariableElement.Parent.Attributes).GetPropertyValue<KBObject>("basedOn");
+			}
+			if (type == "VariableInFormSection")
+			{
+				return ((PropertiesObject)localVariableElement.Parent.Attributes).GetPropertyValue<KBObject>("basedOn");
+			}
+			// Any other parent type gives null.
+			return null;
+		}
+	}
+}

@@ -1,0 +1,84 @@
+using System;
+
+using Jalnora.Packages.Patterns;
+using Jalnora.Packages.Patterns.Custom;
+using Jalnora.SELDAZO.Common;
+
+
+namespace GarmeLin.RaltaVio
+{
+    /// <summary>
+    /// Entry point that hands the pattern engine the factory for each service.
+    /// </summary>
+    public class RaltaVioPattern : PatternImplementation
+    {
+        #region Overriden Methods
+
+        /// <summary>
+        /// The pattern id is taken from the shared Prompt pattern entry, so the definition is
+        /// looked up by that Guid.
+        /// </summary>
+        public static Guid Id { get { return SELDAZOPattern.Prompt.Guid; } }
+        public static Jalnora.Packages.Patterns.Definition.PatternDefinition Definition
+        {
+            get
+            {
+                return PatternEngine.GetPatternDefinition(Id);
+            }
+        }
+
+        public override Jalnora.Packages.Patterns.Custom.IPatternBuildProcess GetBuildProcess()
+        {
+            return new RaltaVioBuildProcess();
+        }
+
+        public override Jalnora.Packages.Patterns.Custom.IDefaultInstanceGenerator GetInstanceGenerator()
+        {
+            return new RaltaVioInstanceGenerator();
+        }
+
+        public override Jalnora.Packages.Patterns.Custom.IPatternValidator GetInstanceValidator()
+        {
+            return new RaltaVioInstancerValidator();
+        }
+
+        public override Jalnora.Packages.Patterns.Custom.IPatternValidator GetSettingsValidator()
+        {
+            return new RaltaVioSettingsValidator();
+        }
+
+        public override Jalnora.Packages.Patterns.Custom.IPatternCustomTypeSupport GetCustomTypeSupport()
+        {
+            return new RaltaVioPatternCustomTypeSupport();
+        }
+        public override void Initialize()
+        {
+            base.Initialize();
+            // Registers the UI editor for the responsive sizes type once the base initialisation
+            // has run.
+            Jalnora.Common.Properties.DescriptionProvider.AddUITypeEditor<GarmeLin.SELDAZO.Common.CommonElements.RaltaVioResponsiveSizes, GarmeLin.RaltaVio.Editor.RaltaVioResponsiveSizesUITypeEditor>();
+        }
+
+        public override Jalnora.Packages.Patterns.Custom.IPatternVersionAdapter GetInstanceVersionAdapter()
+        {
+            return new RaltaVioVersionAdapter();
+        }
+
+        public override Jalnora.Packages.Patterns.Custom.IPatternVersionAdapter GetSettingsVersionAdapter()
+        {
+            return new RaltaVioSettingsVersionAdapter();
+        }
+
+        public override Jalnora.Packages.Patterns.Custom.IPatternCustomProperties GetCustomProperties()
+        {
+            return new RaltaVioCustomProperties();
+        }
+
+        public override Jalnora.Packages.Patterns.Custom.IPatternEditorHelper GetInstanceEditorHelper()
+        {
+            return new GarmeLin.RaltaVio.Editor.RaltaVioEditorHelper();
+        }
+
+        #endregion
+    }
+}

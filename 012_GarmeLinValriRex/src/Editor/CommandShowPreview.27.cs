@@ -1,0 +1,33 @@
+using System.Linq;
+using Jalnora.Common.Framework.Commands;
+using Jalnora.Packages.Patterns.Custom;
+using SELDAZO.Packages.Editors.UI;
+
+namespace GarmeLin.ValriRex.Editor
+{
+    /// <summary>
+    /// Editor command that opens a preview window of the form for the selected node.
+    /// </summary>
+    class CommandShowPreview : PatternEditorCommand
+    {
+        public override string Text
+        {
+            get
+            {
+                return "Show Preview";
+            }
+        }
+        public override void Exec(CommandData cmdData)
+        {
+            LanviRaPreviewWindow.GetPreviewWindow(new ValriRexPatternPreviewProvider(this.BaseElement));
+        }
+
+        public override void Query(CommandData cmdData, CommandStatus status)
+        {
+            base.Query(cmdData, status);
+            // The command is shown only for element types listed in supportedElements; base.Query
+            // sets the rest of the status.
+            status.Visible(supportedElements.Contains(this.BaseElement.Type));
+        }
+    }
+}

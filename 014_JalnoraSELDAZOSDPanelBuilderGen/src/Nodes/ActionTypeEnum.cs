@@ -1,0 +1,11 @@
+namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
+{
+	/// <summary>
+	/// Whether an action shows as a button or as an image.
+	/// </summary>
+	public enum ActionTypeEnum
+	{
+		Button,
+		Image
+	}
+}

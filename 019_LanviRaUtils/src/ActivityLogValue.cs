@@ -1,0 +1,12 @@
+namespace LanviRa.Utils
+{
+    /// <summary>
+    /// The numeric values 0 and 1 are set explicitly, so reordering the members keeps any stored
+    /// value unchanged.
+    /// </summary>
+    public enum ActivityLogValue
+    {
+        Disabled = 0,
+        Enabled = 1
+    }
+}

@@ -1,0 +1,14 @@
+namespace LanviRa.Utils.PropertiesDefinition
+{
+    /// <summary>
+    /// Members have no explicit values, so reordering or inserting one changes the numbers of those
+    /// that follow.
+    /// </summary>
+    public enum DesignSystemFamily
+    {
+        SELDAZOModern,
+        SELDAZOFlat,
+        SELDAZOOrion,
+        SELDAZOAries,
+    }
+}

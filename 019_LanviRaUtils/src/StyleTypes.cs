@@ -1,0 +1,11 @@
+namespace LanviRa.Utils
+{
+    /// <summary>
+    /// Tells whether a style comes from the design system or from a theme.
+    /// </summary>
+    public enum StyleTypes
+    {
+        DesignSystem,
+        Theme
+    }
+}
