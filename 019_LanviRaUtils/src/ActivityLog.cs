@@ -132,9 +132,9 @@ namespace LanviRa.Utils
             // web forms, since only those have a grid selection to log.
             foreach (ActivityLogDefaultItems value in System.Enum.GetValues(typeof(ActivityLogDefaultItems)))
             {
-                if ((value == ActivityLogDefaultItems.Parameters) && (owner == PropertiesOwner.Action))
+                if ((value == ActivityLogDefaultItems.ObjectParameters) && (owner == PropertiesOwner.Action))
                     continue;
-                if ((value == ActivityLogDefaultItems.GridSelectionKey) && (owner != PropertiesOwner.Panel && owner != PropertiesOwner.WebForm))
+                if ((value == ActivityLogDefaultItems.GridSelectionKey) && (owner != PropertiesOwner.Object && owner != PropertiesOwner.WebForm))
                     continue;
 
                 ValuesItem item = new ValuesItem(value, Strings.SplitCamelCase(value.ToString()));
@@ -429,8 +429,8 @@ namespace LanviRa.Utils
             {
                 foreach (Parameter parameter in signature.Parameters)
                 {
-                    if (parameter.Accessor == Jalnora.Genexus.Common.CustomTypes.RuleDefinition.ParameterAccess.In
-                        || parameter.Accessor == Jalnora.Genexus.Common.CustomTypes.RuleDefinition.ParameterAccess.InOut)
+                    if (parameter.Accessor == Artech.Genexus.Common.CustomTypes.RuleDefinition.ParameterAccess.In
+                        || parameter.Accessor == Artech.Genexus.Common.CustomTypes.RuleDefinition.ParameterAccess.InOut)
                     {
                         if (parameter.Object != null)
                         {
@@ -454,7 +454,7 @@ namespace LanviRa.Utils
                 AddLogProperty(ActivityLog.Literals.Action, ActivityItems.DelimitString(actionName), sb);
             if (missingPermission != null)
                 AddLogProperty(ActivityLog.Literals.MissingPermission, missingPermission, sb);
-            if (activityLogDefaultItems == ActivityLogDefaultItems.Parameters)
+            if (activityLogDefaultItems == ActivityLogDefaultItems.ObjectParameters)
             {
                 foreach ((string name, string value) in parameters.Values)
                 {
@@ -496,8 +496,8 @@ namespace LanviRa.Utils
             KBObjectUtils.EnumeratedValues values = new KBObjectUtils.EnumeratedValues(d);
             // Values are added or updated, so running this again keeps one entry per name with
             // these fixed numbers.
-            values.AddOrUpdate(new Jalnora.Genexus.Common.CustomTypes.EnumValue { Name = EntryClassUnknown, Value = "1" });
-            values.AddOrUpdate(new Jalnora.Genexus.Common.CustomTypes.EnumValue { Name = EntryClassObjectAccess, Value = "4" });
+            values.AddOrUpdate(new Artech.Genexus.Common.CustomTypes.EnumValue { Name = EntryClassUnknown, Value = "1" });
+            values.AddOrUpdate(new Artech.Genexus.Common.CustomTypes.EnumValue { Name = EntryClassObjectAccess, Value = "4" });
             values.SetTo(d);
             ok &= KBObjectUtils.Save(d);
 

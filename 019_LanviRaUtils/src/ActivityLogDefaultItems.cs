@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Collections;
@@ -7,9 +6,7 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils.Helpers;
 using static LanviRa.Utils.ActivityLogDefaultItems;
-using Artech.Genexus.Common.Objects.Types;
 using LanviRa.Utils.DesignSystemCfg;
-using SELDAZODockablePanel.SettingsFiles;
 using Artech.Common.Helpers.Structure;
 
 namespace LanviRa.Utils

@@ -22,15 +22,15 @@ namespace LanviRa.Utils
 
         public AttributeDefinition(string Name, DataTypes Datatype, int precision, int scale) : base(Name, Datatype, precision, scale) { }
 
-        public AttributeDefinition(string name, Jalnora.Genexus.Common.Objects.Attribute att) : base(name, att) { }
+        public AttributeDefinition(string name, Artech.Genexus.Common.Objects.Attribute att) : base(name, att) { }
 
-        public AttributeDefinition(Jalnora.Genexus.Common.Objects.Attribute att) : base(att.Name, att) { }
+        public AttributeDefinition(Artech.Genexus.Common.Objects.Attribute att) : base(att.Name, att) { }
 
-        public Jalnora.Genexus.Common.Objects.Attribute Get(Jalnora.Architecture.Common.Objects.KBModel model)
+        public Artech.Genexus.Common.Objects.Attribute Get(Artech.Architecture.Common.Objects.KBModel model)
         {
             // Looks up by this definition's name, not by any attribute passed to the constructor,
             // so a different name gives a different result or none.
-            return Jalnora.Genexus.Common.Objects.Attribute.Get(model, Name);
+            return Artech.Genexus.Common.Objects.Attribute.Get(model, Name);
         }
     }
 }

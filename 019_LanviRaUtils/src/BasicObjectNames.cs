@@ -1,34 +1,20 @@
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Common.Types;
 using Artech.Common.Diagnostics;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Helpers;
-using Artech.Common.Util;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Parts.WebPanel;
 using LanviRa.Utils.Helpers;
-using SELDAZODockablePanel.SettingsFiles;
 using System.Web;
-using LanviRa.Utils.CompiledDateUtil;
 using LanviRa.Resources;
-using LanviRa.Utils.Processors;
 using static LanviRa.Utils.BasicObjectNames;
-using SELDAZODockablePanel.ExceptionManager;
 using Artech.Common.Collections;
-using Artech.Genexus.Common.Objects.Types;
-using SELDAZODockablePanel.ContentManagement;
-using Artech.Architecture.Common.Projects.VisualStudio;
 using System.Windows.Forms;
-using Artech.Common.Helpers.Module;
 using LanviRa.Utils.PropertiesDefinition;
-using Artech.Genexus.Common.Objects.Panels;
 using System.Globalization;
 using Artech.Common.Helpers.Structure;
-using Artech.Genexus.Common.Objects.Components;
 
 namespace LanviRa.Utils
 {
@@ -111,12 +97,12 @@ namespace LanviRa.Utils
 			/// </summary>
 			public static bool ProcedureShouldShowNotificationsModuleInUIExists(KBModel model)
 			{
-				return Jalnora.Genexus.Common.Objects.Procedure.Get(model, new QualifiedName(ShouldShowNotificationsModuleInUI)) != null;
+				return Artech.Genexus.Common.Objects.Procedure.Get(model, new QualifiedName(ShouldShowNotificationsModuleInUI)) != null;
 			}
 
 			public static bool ProcedureShouldShowCommentsModuleInUIExists(KBModel model)
 			{
-				return Jalnora.Genexus.Common.Objects.Procedure.Get(model, new QualifiedName(ShouldShowCommentsModuleInUI)) != null;
+				return Artech.Genexus.Common.Objects.Procedure.Get(model, new QualifiedName(ShouldShowCommentsModuleInUI)) != null;
 			}
 		}
 

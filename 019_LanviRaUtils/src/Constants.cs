@@ -1,85 +1,30 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Common.UI;
-using Artech.Architecture.BL.ExtensionEnvironment;
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Linq;
-using Artech.Architecture.Common.Collections.Generic;
-using Artech.Common.Collections.Generic;
-using Artech.Genexus.Common.Collections.Generic;
-using Artech.Architecture.Common.Collections;
-using Artech.Common.UI;
 using Artech.Genexus.Common.Parts;
 using Artech.Architecture.Common.Events;
-using Artech.Common.Threading;
-using Artech.Common.Framework.FormDesigner;
-using Artech.Architecture.Common.Exceptions;
-using Artech.Architecture.Common.Statuses.Transitions;
 using Artech.Genexus.Common;
-using Artech.Architecture.BL.Framework.References.Events;
-using Artech.Genexus.Common.Objects.Actions;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.Properties;
 using Artech.Architecture.Common.Descriptors;
 using System.Drawing;
-using Artech.Common.UI.Layout;
-using LanviRa.Presentation;
 using System.IO;
-using Artech.Common.Exceptions;
-using LanviRa.ModulesUtils.Softfy;
-using Artech.Architecture.Common.Categories;
 using Artech.Common.Helpers;
 using Artech.Common.Diagnostics;
 using LanviRa.Utils;
 using Artech.Common.Properties;
-using Artech.Common.Framework.Services;
-using LanviRa.Webpanel.Logon.General;
 using System.Diagnostics;
-using Artech.Common.Framework.Packaging;
 using Artech.Common.Framework;
 using Artech.Common.Framework.Commands;
-using Artech.Common.Framework.Library;
-using Artech.Common.Helpers.Xml;
-using Artech.Udm.Framework.Constraints;
-using Artech.Architecture.Language.Management;
-using LanviRa.ModulesUtils.Collections;
-using Artech.Common.Helpers.Debug;
-using LanviRa.Views;
-using Artech.Common.Extensions;
-using Artech.Genexus.Common.Properties.RoleTypes;
-using Artech.Genexus.Common.Channels;
-using Artech.Common.Helpers.Packaging;
 using Artech.Architecture.Common.Helpers;
 using Artech.Genexus.Common.Objects;
-using Artech.Common.Helpers.Errors;
-using Artech.Common.Resources;
-using Artech.Common.Properties.Providers;
-using Artech.Architecture.Common.DataTypes;
-using Artech.Common.Associations;
-using Artech.Genexus.Common.DataTypes;
-using LanviRa.ModulesUtils.Extensions;
-using Artech.Genexus.Common.Objects.Types;
-using Artech.Common.Helpers.Forms;
 using Artech.Common;
-using Artech.Architecture.Common.DataTypes.DesignSystems;
-using Artech.Architecture.Common.Helpers.Xml;
-using Artech.Architecture.Common.Helpers.Forms;
-using Artech.Architecture.Common.UserControls.Services;
-using LanviRa.TransactionUserControl;
-using Artech.Architecture.Common.Entities;
-using LanviRa.ModulesUtils.Tools;
 using Artech.Architecture.BL.Framework;
-using Artech.Architecture.BL.Framework.References;
 using System.Diagnostics.CodeAnalysis;
-using Artech.Udm.Framework.Model;
-using Artech.Common.Extensions.CodeDom;
-using Artech.Common.Data;
-using Artech.Udm.Architecture;
 using Artech.Genexus.Common.Helpers;
-using Artech.Genexus.Common.Compatibility;
-using Artech.Common.Properties.Types;
 
 namespace LanviRa.Utils
 {
@@ -97,7 +42,7 @@ namespace LanviRa.Utils
         /// Computed on every read from the environment's install directory. With an install
         /// directory of C:\GX, it gives C:\GX\Packages\LanviRa.
         /// </summary>
-        public static string ToolsDirectory => Path.Combine(Jalnora.Architecture.Common.Services.Context.InstallDirectory, ToolsRelativeDirectory);
+        public static string ToolsDirectory => Path.Combine(Artech.Architecture.Common.Services.Context.InstallDirectory, ToolsRelativeDirectory);
 
 		public const string ImageObjectHtmlAttribute = "data-gx-imageobject";
 
@@ -410,7 +355,7 @@ namespace LanviRa.Utils
             /// <summary>
             /// Matched by qualified name together with the Domain type GUID.
             /// </summary>
-            public static readonly ObjectDefinition EntryClassDomain = new ObjectDefinition("SELDAZOLog.EntryClass", typeof(Jalnora.Genexus.Common.Objects.Domain).GUID);
+            public static readonly ObjectDefinition EntryClassDomain = new ObjectDefinition("SELDAZOLog.EntryClass", typeof(Artech.Genexus.Common.Objects.Domain).GUID);
         }
 
         public static class GlobalEvents

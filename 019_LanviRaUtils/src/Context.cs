@@ -11,14 +11,11 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.ModelParts;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Architecture.Common.Collections;
 using Artech.Common.Properties;
 using Artech.Architecture.Common.Helpers;
-using Artech.Layers.Framework;
 using Artech.Udm.Framework;
 using Artech.Genexus.Common.Commands;
 using Artech.Genexus.Common.Helpers;
-using Artech.Common.Helpers.Generics;
 using Artech.Common.Helpers.IO;
 using Artech.Common.Helpers;
 using LanviRa.Resources;
@@ -100,7 +97,7 @@ namespace LanviRa.Utils
 		{
 			get
 			{
-				return Jalnora.Core.Connector.EnvironmentType == Jalnora.Core.EnvironmentType.MSBuild;
+				return Artech.Core.Connector.EnvironmentType == Artech.Core.EnvironmentType.MSBuild;
 			}
 		}
 
@@ -336,7 +333,7 @@ namespace LanviRa.Utils
 			}
 		}
 
-		public static Jalnora.Architecture.Common.Objects.KnowledgeBase ActiveKnowledgBase
+		public static Artech.Architecture.Common.Objects.KnowledgeBase ActiveKnowledgBase
 		{
 			get { return knowledgebase.ActiveKnowledgeBase; }
 		}

@@ -1,5 +1,5 @@
-using System; using System.Collections.Generic; using System.Text; using Artech.Genexus.Common.Parts.Expressions;
-using Artech.Architecture.Common.Objects; using Artech.Architecture.Common.Properties; using Artech.Udm.Framework;
+using System; using System.Collections.Generic; using System.Text;
+using Artech.Architecture.Common.Objects; using Artech.Udm.Framework;
 using Artech.Common.Diagnostics; using Artech.Genexus.Common.Parts; using Artech.Common.Properties; using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common; using Artech.Udm.Framework.References; using Artech.Architecture.Common.Location;
 using System.Diagnostics; using System.ComponentModel;

@@ -12,7 +12,7 @@ namespace LanviRa.Utils
     {
         //Support for dynamic descriptions: "=AttributeName.Description", "=AttributeName.ContextualTitle", "=AttributeName.Title", "=AttributeName.ColumnTitle" (case insensitive)
         public static readonly Regex DynamicDescriptionRegexp = new Regex(@"^=([A-Za-z][A-Za-z0-9_]*)\.(Title|ColumnTitle|ContextualTitle|Description)$", RegexOptions.IgnoreCase);
-        public static string GetDescriptionValue(Jalnora.Genexus.Common.Objects.Attribute att, string descriptionType)
+        public static string GetDescriptionValue(Artech.Genexus.Common.Objects.Attribute att, string descriptionType)
         {
             // The regex accepts any case, so the type is lowered before the switch. Unknown types
             // return null.
@@ -33,7 +33,7 @@ namespace LanviRa.Utils
             return null;
         }
 
-        public static string GetDescriptionValue(Transaction relatedTransaction, Jalnora.Genexus.Common.Objects.Attribute attribute, bool isTitle)
+        public static string GetDescriptionValue(Transaction relatedTransaction, Artech.Genexus.Common.Objects.Attribute attribute, bool isTitle)
         {
             if (relatedTransaction != null)
             {
@@ -57,7 +57,7 @@ namespace LanviRa.Utils
         }
         public static string GetDescriptionValue(String description, KBModel model)
         {
-            Jalnora.Genexus.Common.Objects.Attribute att;
+            Artech.Genexus.Common.Objects.Attribute att;
             string descriptionType;
             if(GetDynamicDescriptionInformation(description, model, out att, out descriptionType))
             {
@@ -67,7 +67,7 @@ namespace LanviRa.Utils
             // returned as it is.
             return description;
         }
-        private static string GetTitle(Jalnora.Genexus.Common.Objects.Attribute attribute, bool isTitle)
+        private static string GetTitle(Artech.Genexus.Common.Objects.Attribute attribute, bool isTitle)
         {
             if (isTitle)
             {
@@ -75,7 +75,7 @@ namespace LanviRa.Utils
             }
             return attribute.ColumnTitle;
         }
-        private static bool GetDynamicDescriptionInformation(string description, KBModel model, out Jalnora.Genexus.Common.Objects.Attribute att, out string descriptionType)
+        private static bool GetDynamicDescriptionInformation(string description, KBModel model, out Artech.Genexus.Common.Objects.Attribute att, out string descriptionType)
         {
             descriptionType = null;
             att = null;
@@ -90,7 +90,7 @@ namespace LanviRa.Utils
                     descriptionType = m.Groups[2].Value;
                     // The attribute name is looked up as written; whether case matters depends on
                     // Attribute.Get.
-                    att = Jalnora.Genexus.Common.Objects.Attribute.Get(model, m.Groups[1].Value);
+                    att = Artech.Genexus.Common.Objects.Attribute.Get(model, m.Groups[1].Value);
                     if (att != null)
                     {
                         return true;
@@ -99,12 +99,12 @@ namespace LanviRa.Utils
             }
             return false;
         }
-        public static string GetAttributeTitleText(Transaction trn, Jalnora.Genexus.Common.Objects.Attribute att, bool isTitle)
+        public static string GetAttributeTitleText(Transaction trn, Artech.Genexus.Common.Objects.Attribute att, bool isTitle)
         {
             return GetAttributeTitleText(GetAttributeTitleType(trn, att, isTitle), att);
         }
 
-        private static string GetAttributeTitleText(AttributeTitleTypes titleType, Jalnora.Genexus.Common.Objects.Attribute att)
+        private static string GetAttributeTitleText(AttributeTitleTypes titleType, Artech.Genexus.Common.Objects.Attribute att)
         {
             switch(titleType)
             {
@@ -120,7 +120,7 @@ namespace LanviRa.Utils
             // Empty, and any value not handled above, maps to an empty string, not null.
             return string.Empty;
         }
-        public static AttributeTitleTypes GetAttributeTitleType(Transaction trn, Jalnora.Genexus.Common.Objects.Attribute att, bool isTitle)
+        public static AttributeTitleTypes GetAttributeTitleType(Transaction trn, Artech.Genexus.Common.Objects.Attribute att, bool isTitle)
         {
 
             if (trn != null && att != null)
@@ -143,7 +143,7 @@ namespace LanviRa.Utils
             }
             return GetAttributeTitleType(trnAtt.Attribute, isTitle);
         }
-        public static AttributeTitleTypes GetAttributeTitleType(Jalnora.Genexus.Common.Objects.Attribute att, bool isTitle)
+        public static AttributeTitleTypes GetAttributeTitleType(Artech.Genexus.Common.Objects.Attribute att, bool isTitle)
         {
             // A null attribute gives Empty, so GetAttributeTitleText never reads its members.
             if (att == null)

@@ -44,25 +44,25 @@ namespace LanviRa.Utils
             return (T)Enum.Parse(typeof(T), value, true);
         }
 
-        public static bool IsNumericDataType(Jalnora.Genexus.Common.eDBType dataType)
+        public static bool IsNumericDataType(Artech.Genexus.Common.eDBType dataType)
         {
-            return (dataType == Jalnora.Genexus.Common.eDBType.DECIMAL ||
-                   dataType == Jalnora.Genexus.Common.eDBType.INTEGER ||
-                   dataType == Jalnora.Genexus.Common.eDBType.NUMERIC ||
-                   dataType == Jalnora.Genexus.Common.eDBType.FLOAT);
+            return (dataType == Artech.Genexus.Common.eDBType.DECIMAL ||
+                   dataType == Artech.Genexus.Common.eDBType.INTEGER ||
+                   dataType == Artech.Genexus.Common.eDBType.NUMERIC ||
+                   dataType == Artech.Genexus.Common.eDBType.FLOAT);
         }
-        public static bool IsStringDataType(Jalnora.Genexus.Common.eDBType dataType)
+        public static bool IsStringDataType(Artech.Genexus.Common.eDBType dataType)
         {
-            return (dataType == Jalnora.Genexus.Common.eDBType.CHARACTER ||
-                   dataType == Jalnora.Genexus.Common.eDBType.LONGVARCHAR ||
-                   dataType == Jalnora.Genexus.Common.eDBType.VARCHAR);
+            return (dataType == Artech.Genexus.Common.eDBType.CHARACTER ||
+                   dataType == Artech.Genexus.Common.eDBType.LONGVARCHAR ||
+                   dataType == Artech.Genexus.Common.eDBType.VARCHAR);
         }
 
-         public static bool IsDateTimeWithMilliseconds(Jalnora.Genexus.Common.ITypedObject type)
+         public static bool IsDateTimeWithMilliseconds(Artech.Genexus.Common.ITypedObject type)
          {
             // Only DATETIME with Decimals exactly 12 qualifies; any other Decimals value returns
             // false.
-            return (type.Type == Jalnora.Genexus.Common.eDBType.DATETIME && type.Decimals == 12);
+            return (type.Type == Artech.Genexus.Common.eDBType.DATETIME && type.Decimals == 12);
          }
     }
 }

@@ -9,17 +9,12 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
-using Artech.Architecture.BL.Framework.Extensions;
 using Artech.Architecture.BL.Framework.Services;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Language.Services;
-using Artech.Common.Framework.Services;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Objects.Application;
-using Artech.Udm.Common;
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
 
@@ -181,7 +176,7 @@ namespace LanviRa.Utils {
         /// </summary>
         public static bool ExportLanguage(KBModel designModel, string path, string languageName, string messagesPrefix, bool includeGeneXusMessages) {
             var fileName = Path.Combine(path, languageName + ".xml");
-            var language = Language.Get(designModel, languageName);
+            var language = Artech.Genexus.Common.Objects.Language.Get(designModel, languageName);
             var options = new ExportOptions {
                 IncludeGeneXusMessages = includeGeneXusMessages,
                 IncludeUntranslatedMessages = false

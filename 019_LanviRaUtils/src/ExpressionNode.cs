@@ -49,11 +49,11 @@ namespace LanviRa.Utils
 		{
 			Type = tokenType;
 		}
-		public ExpressionNode(Jalnora.Genexus.Common.Objects.Attribute att)
+		public ExpressionNode(Artech.Genexus.Common.Objects.Attribute att)
 			: this(att, TokenPosition.Empty)
 		{
 		}
-		public ExpressionNode(Jalnora.Genexus.Common.Objects.Attribute att, TokenPosition position)
+		public ExpressionNode(Artech.Genexus.Common.Objects.Attribute att, TokenPosition position)
 			: base(att, position)
 		{
 			Type = TokenType.attribute;
@@ -65,15 +65,15 @@ namespace LanviRa.Utils
 			Children.Add(wn);
 		}
 		public bool IsAttributeToken {get { return Type == TokenType.attribute || Type == TokenType.attOrDomain;}}
-		public bool IsAttributeObject { get { return IsAttributeToken && (KBObject is Jalnora.Genexus.Common.Objects.Attribute); } }
-		public IEnumerable<Jalnora.Genexus.Common.Objects.Attribute> Attributes
+		public bool IsAttributeObject { get { return IsAttributeToken && (KBObject is Artech.Genexus.Common.Objects.Attribute); } }
+		public IEnumerable<Artech.Genexus.Common.Objects.Attribute> Attributes
 		{
 			get
 			{
 				if (IsAttributeObject)
-					yield return (Jalnora.Genexus.Common.Objects.Attribute)KBObject;
+					yield return (Artech.Genexus.Common.Objects.Attribute)KBObject;
 				foreach (ExpressionNode child in Children)
-					foreach (Jalnora.Genexus.Common.Objects.Attribute att in child.Attributes)
+					foreach (Artech.Genexus.Common.Objects.Attribute att in child.Attributes)
 						yield return att;
 			}
 		}

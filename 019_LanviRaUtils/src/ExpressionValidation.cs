@@ -8,7 +8,6 @@ using Artech.Common.Diagnostics;
 using Artech.Common.Language.Parser;
 using Artech.Common.Location;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Location;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.Providers;

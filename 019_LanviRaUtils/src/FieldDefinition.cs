@@ -83,7 +83,7 @@ namespace LanviRa.Utils
 				}
 				else if (value?.StartsWith("att:", StringComparison.InvariantCultureIgnoreCase) == true)
 				{
-					Attribute = Jalnora.Genexus.Common.Objects.Attribute.Get(Context.Model, value.Substring(4));
+					Attribute = Artech.Genexus.Common.Objects.Attribute.Get(Context.Model, value.Substring(4));
 				}
 				else
 				{
@@ -156,7 +156,7 @@ namespace LanviRa.Utils
 		/// The length is written as "Type(length)". For Numeric only, the database type and
 		/// precision are also recorded. Datatype is still set, so SetDatatype uses the text form.
 		/// </summary>
-		public FieldDefinition( string Name, DataTypes Datatype, int length) : this( Name, Datatype.ToString() + "(" + Jalnora.Common.Helpers.Strings.Format.FormatInteger( length) + ")" ) 
+		public FieldDefinition( string Name, DataTypes Datatype, int length) : this( Name, Datatype.ToString() + "(" + Artech.Common.Helpers.Strings.Format.FormatInteger( length) + ")" ) 
 		{
 			if (Datatype ==DataTypes.Numeric )
 			{

@@ -9,10 +9,8 @@ using Artech.Common.Helpers.IO;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Artech.Udm.Common;
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
-using Artech.Udm.Framework.Utilities;
 using HttpUtility = System.Web.HttpUtility;
 
 namespace LanviRa.Utils {

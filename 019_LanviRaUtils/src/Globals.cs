@@ -1,25 +1,11 @@
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using Artech.Architecture.BL.Framework;
-using Artech.Architecture.Common.DataTypes;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Helpers;
-using Artech.Architecture.Common.Helpers.Forms;
-using Artech.Architecture.Common.Helpers.Xml;
 using Artech.Architecture.Common.Objects;
-using Artech.Common.Associations;
-using Artech.Common.Collections.Generic;
 using Artech.Common.Diagnostics;
-using Artech.Common.Extensions;
-using Artech.Common.Framework.FormDesigner;
 using Artech.Common.Helpers;
-using Artech.Common.UI.Layout;
-using LanviRa.FormDesignerUserControl;
-using LanviRa.ModulesUtils.Extensions;
-using LanviRa.ModulesUtils.Softfy;
-using LanviRa.TabbedFormUserControl;
-using LanviRa.TransactionUserControl;
-using Artech.Genexus.Common.DataTypes;
 using Artech.Udm.Framework;
 using Newtonsoft.Json.Linq;
 

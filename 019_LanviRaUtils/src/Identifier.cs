@@ -169,7 +169,7 @@ namespace LanviRa.Utils
 			}
 			else
 			{
-				Jalnora.Genexus.Common.Objects.Attribute attribute = item.SolvedObject as Jalnora.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute attribute = item.SolvedObject as Artech.Genexus.Common.Objects.Attribute;
 				if (attribute != null)
 				{
 					// An attribute that is solved but in no table is reported.
@@ -194,7 +194,7 @@ namespace LanviRa.Utils
 			{
 			}
 
-			public Attribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+			public Attribute(Artech.Genexus.Common.Objects.Attribute attribute)
 				: base(attribute, TokenPosition.Empty)
 			{
 			}

@@ -9,6 +9,7 @@ using Artech.Genexus.Common;
 using System.Drawing;
 using System.IO;
 using Artech.Architecture.Common.Objects;
+using Image = Artech.Genexus.Common.Objects.Image;
 
 namespace LanviRa.Utils
 {

@@ -17,7 +17,7 @@ namespace LanviRa.Utils
 		private readonly LanguageReference m_languageReference;
 		public ImportExport.Xpz? ExportFile;
 		private bool m_languageLoaded = false;
-		private Language? m_language;
+		private Artech.Genexus.Common.Objects.Language? m_language;
 		private Dictionary<string, string>? m_translations;
 
 		public K2BTLanguage(LanguageReference languageReference, KBModel model)
@@ -26,7 +26,7 @@ namespace LanviRa.Utils
 			m_model = model;
 		}
 
-		public K2BTLanguage(Language language)
+		public K2BTLanguage(Artech.Genexus.Common.Objects.Language language)
 		{
 			m_language = language;
 			m_model = language.Model;
@@ -52,7 +52,7 @@ namespace LanviRa.Utils
 			return Translations[message];
 		}
 
-		private Language? Language
+		private Artech.Genexus.Common.Objects.Language? Language
 		{
 			get
 			{
@@ -69,13 +69,13 @@ namespace LanviRa.Utils
 						XmlNode lngXml = ExportFile.GetObjectXml(m_languageReference.ObjName, m_languageReference.ObjKey.Type);
 						if (lngXml != null)
 						{
-							m_language = new Language(m_model);
+							m_language = new Artech.Genexus.Common.Objects.Language(m_model);
 							ImportExport.ImportInObject(lngXml.OuterXml, ImportExport.DoNotUpdateToolsImportOptions, m_language);
 						}
 					}
 					else
 					{
-						m_language = KBObject.Get(m_model, m_languageReference.ObjKey) as Language;
+						m_language = KBObject.Get(m_model, m_languageReference.ObjKey) as Artech.Genexus.Common.Objects.Language;
 					}
 				}
 				return m_language;
@@ -96,7 +96,7 @@ namespace LanviRa.Utils
 				if (m_translations == null)
 				{
 					m_translations = new Dictionary<string, string>();
-					foreach (Jalnora.Genexus.Common.Parts.Translation translation in Language!.LNGStructure.Translations)
+					foreach (Artech.Genexus.Common.Parts.Translation translation in Language!.LNGStructure.Translations)
 					{
 						m_translations[translation.Message] = translation.TranslatedMsg;
 					}

@@ -6,7 +6,6 @@ using Artech.Udm.Framework;
 using LanviRa.Utils.Helpers;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Parts;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Diagnostics;
 using Artech.Common.Properties;
@@ -133,7 +132,7 @@ namespace LanviRa.Utils
 		{
 			List<Transaction> subordinates = new List<Transaction>();
 
-			foreach (var rel in Jalnora.Genexus.Common.Services.GenexusBLServices.TransactionRelations.GetRelations(transaction.Model, transaction.Key))
+			foreach (var rel in Artech.Genexus.Common.Services.GenexusBLServices.TransactionRelations.GetRelations(transaction.Model, transaction.Key))
 			{
 				Transaction subordinate = null;
 				// A transaction counts as subordinate when the relation is 1 or 1-N from this

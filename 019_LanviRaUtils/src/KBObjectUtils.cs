@@ -9,14 +9,11 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Artech.Architecture.BL.Framework.Services;
 using Artech.Architecture.Common;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Architecture.Common.Interfaces;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Packages;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Diagnostics;
-using Artech.Common.Framework.Options;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
@@ -32,6 +29,8 @@ using Artech.Genexus.Common.Types;
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
 using LanviRa.Utils.Helpers;
+using Theme = Artech.Genexus.Common.Objects.Theme;
+using TransactionAttribute = Artech.Genexus.Common.Parts.TransactionAttribute;
 
 // ReSharper disable once CheckNamespace
 namespace LanviRa.Utils
@@ -60,7 +59,7 @@ namespace LanviRa.Utils
             /// </summary>
             /// <param name="kb">Knowledge base.</param>
             /// <param name="versionName">Version name.</param>
-            public static KBModel GetVersionModel(KnowledgeBase kb, string versionName) =>
+            public static KBModel GetVersionModel(Artech.Architecture.Common.Objects.KnowledgeBase kb, string versionName) =>
                 KBVersion.Get(kb, versionName)?.Model;
         }
 
@@ -464,7 +463,7 @@ namespace LanviRa.Utils
             KBObject obj = null;
             if (objType == ObjClass.Attribute)
             {
-                obj = new Jalnora.Genexus.Common.Objects.Attribute(model);
+                obj = new Artech.Genexus.Common.Objects.Attribute(model);
             }
             else if (objType == ObjClass.DataView)
             {
@@ -480,7 +479,7 @@ namespace LanviRa.Utils
             }
             else if (objType == ObjClass.Group)
             {
-                obj = new Jalnora.Genexus.Common.Objects.Group(model);
+                obj = new Artech.Genexus.Common.Objects.Group(model);
             }
             else if (objType == ObjClass.Procedure)
             {
@@ -672,7 +671,7 @@ namespace LanviRa.Utils
             /// </summary>
             public int Id => 0;
 
-            public Jalnora.Genexus.Common.Objects.Attribute AttributeBasedOn { get; set; }
+            public Artech.Genexus.Common.Objects.Attribute AttributeBasedOn { get; set; }
             public Domain DomainBasedOn { get; set; }
 
             public eDBType Type
@@ -1163,7 +1162,7 @@ namespace LanviRa.Utils
             return GetCurrenInVersionNames(Context.ActiveKnowledgBase, obj);
         }
 
-        public static string GetCurrenInVersionNames(KnowledgeBase kb, Entity obj)
+        public static string GetCurrenInVersionNames(Artech.Architecture.Common.Objects.KnowledgeBase kb, Entity obj)
         {
             List<string> versionNames = new List<string>();
 
@@ -1228,9 +1227,9 @@ namespace LanviRa.Utils
                     kbobject.ResetProperty(propDef.Name);
         }
 
-        public static bool IsAttributeReferencedByTable(Jalnora.Genexus.Common.Objects.Attribute att)
+        public static bool IsAttributeReferencedByTable(Artech.Genexus.Common.Objects.Attribute att)
         {
-            return att.GetReferencesTo().Any<EntityReference>(er => er.From.Type == Jalnora.Genexus.Common.ObjClass.Table);
+            return att.GetReferencesTo().Any<EntityReference>(er => er.From.Type == Artech.Genexus.Common.ObjClass.Table);
         }
 
         public static bool UpdateSDT(KBModel model, ObjectDefinition sdtInfo, IEnumerable<VariableDefinition> elements)
@@ -1649,15 +1648,15 @@ namespace LanviRa.Utils
 
             // Only ids of tool messages that are still referenced are exported.
             HashSet<int> msgids = new HashSet<int>(ToolsReferencedTranslationMessages(model).Select(y => y.Id));
-            var languages = new List<Jalnora.Genexus.Common.Objects.Language>();
+            var languages = new List<Artech.Genexus.Common.Objects.Language>();
             foreach (string lang in Language.Versioning.SupportedLanguages)
             {
-                var orig = Jalnora.Genexus.Common.Objects.Language.Get(model, lang);
+                var orig = Artech.Genexus.Common.Objects.Language.Get(model, lang);
                 if (orig != null)
                 {
                     // A new language object with only the selected translations is exported; it is
                     // not saved to the model.
-                    var newlang = new Jalnora.Genexus.Common.Objects.Language(model) { Name = lang };
+                    var newlang = new Artech.Genexus.Common.Objects.Language(model) { Name = lang };
                     foreach (Translation trx in orig.LNGStructure.Translations)
                     {
                         if (msgids.Contains(trx.MessageId))

@@ -18,16 +18,16 @@ namespace LanviRa.Utils
         {
             if (typeObject is Attribute)
             {
-                return Variables.BasedOnAttribute(variableName, (typeObject as INamedObject).Name, properties);
+                return Artech.Genexus.Common.Helpers.Variables.BasedOnAttribute(variableName, (typeObject as INamedObject).Name, properties);
             }
             else if (typeObject is Domain)
             {
                 if ((typeObject as Domain).Module.IsRoot)
-                    return Variables.BasedOnDomain(variableName, (typeObject as INamedObject).Name, properties);
+                    return Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(variableName, (typeObject as INamedObject).Name, properties);
                 else
                 {
                     var name = $"{(typeObject as INamedObject).Name},{(typeObject as Domain)?.Module.QualifiedName}";
-                    return Variables.BasedOnDomain(variableName, name, properties);
+                    return Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(variableName, name, properties);
                 }
             }
             throw new ArgumentException(string.Format(UserMessages.BasedonMustBeAttributeOrDomain, variableName));
@@ -36,7 +36,7 @@ namespace LanviRa.Utils
         public static string DefineVariableOnSDTLevel(string variableName, SDT sdt, string level)
         {
             var serialized = GetSerializedSDTName(sdt, level);
-            return Variables.Sdt(variableName, serialized);
+            return Artech.Genexus.Common.Helpers.Variables.Sdt(variableName, serialized);
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace LanviRa.Utils
             var properties = new System.Collections.Generic.Dictionary<string, object>();
             // Setting AttCollection to true makes the variable a collection of the whole SDT type.
             properties["AttCollection"] = true;
-            return Variables.Sdt(variableName, GetSerializedSDTName(sdt, null), properties);
+            return Artech.Genexus.Common.Helpers.Variables.Sdt(variableName, GetSerializedSDTName(sdt, null), properties);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace LanviRa.Utils
 	public class KnowledgeBase
 	{
 		public readonly KBModel Model;
-		private Jalnora.Architecture.Common.Objects.KnowledgeBase KB
+		private Artech.Architecture.Common.Objects.KnowledgeBase KB
 		{
 			get
 			{
@@ -29,11 +29,11 @@ namespace LanviRa.Utils
 			Model.PropertyValueChanged += Model_PropertyValueChanged;
 		}
 
-		public KnowledgeBase(Jalnora.Architecture.Common.Objects.KnowledgeBase knowledgebase) : this(knowledgebase.DesignModel)
+		public KnowledgeBase(Artech.Architecture.Common.Objects.KnowledgeBase knowledgebase) : this(knowledgebase.DesignModel)
 		{
 		}
 
-		private void Model_PropertyValueChanged(object sender, Jalnora.Common.Properties.PropertyValueChangedArgs e)
+		private void Model_PropertyValueChanged(object sender, Artech.Common.Properties.PropertyValueChangedArgs e)
 		{
 			// Only a switch to read-only triggers a model change; going back to writable is
 			// ignored.
@@ -51,15 +51,15 @@ namespace LanviRa.Utils
 		{
 			get { return GetOpenUri(KB); }
 		}
-		public static string GetDirectory(Jalnora.Architecture.Common.Objects.KnowledgeBase knowledgebase)
+		public static string GetDirectory(Artech.Architecture.Common.Objects.KnowledgeBase knowledgebase)
 		{
 			return knowledgebase.Location;
 		}
-		public static string GetOutputLogsDirectory(Jalnora.Architecture.Common.Objects.KnowledgeBase knowledgebase)
+		public static string GetOutputLogsDirectory(Artech.Architecture.Common.Objects.KnowledgeBase knowledgebase)
 		{
 			return Path.Combine(GetDirectory(knowledgebase), "OutputLogs");
 		}
-		public static string GetOpenUri(Jalnora.Architecture.Common.Objects.KnowledgeBase knowledgebase)
+		public static string GetOpenUri(Artech.Architecture.Common.Objects.KnowledgeBase knowledgebase)
 		{
 			// Returns null when the KB directory holds no .gxw file; with several, the first one
 			// listed wins.
@@ -82,11 +82,11 @@ namespace LanviRa.Utils
 		}
 
 
-		public Jalnora.Architecture.Common.Objects.KnowledgeBase ActiveKnowledgeBase
+		public Artech.Architecture.Common.Objects.KnowledgeBase ActiveKnowledgeBase
 		{
 			get { return GetKnowledgeBase(Model); }
 		}
-		public static Jalnora.Architecture.Common.Objects.KnowledgeBase GetKnowledgeBase(KBModel model)
+		public static Artech.Architecture.Common.Objects.KnowledgeBase GetKnowledgeBase(KBModel model)
 		{
 			return model?.KB;
 		}
@@ -183,17 +183,17 @@ namespace LanviRa.Utils
 			return GetKnowledgeBase(model)?.DesignModel;
 		}
 
-		public static KBVersion GetActiveVersion(Jalnora.Architecture.Common.Objects.KnowledgeBase knowledgebase)
+		public static KBVersion GetActiveVersion(Artech.Architecture.Common.Objects.KnowledgeBase knowledgebase)
 		{
 			return KBVersion.GetActive(knowledgebase);
 		}
 
-		public static KBEnvironment GetActiveEnvironment(Jalnora.Architecture.Common.Objects.KnowledgeBase knowledgebase)
+		public static KBEnvironment GetActiveEnvironment(Artech.Architecture.Common.Objects.KnowledgeBase knowledgebase)
 		{
 			return GetActiveVersion(knowledgebase)?.Environment;
 		}
 
-		public static GxDataStore GetDefaultDatastore(Jalnora.Architecture.Common.Objects.KnowledgeBase knowledgebase)
+		public static GxDataStore GetDefaultDatastore(Artech.Architecture.Common.Objects.KnowledgeBase knowledgebase)
 		{
 			return GetActiveEnvironment(knowledgebase)?.TargetModel?.Parts?.Get<DataStoresPart>()?.DataStores?.FirstOrDefault();
 		}
@@ -279,9 +279,9 @@ namespace LanviRa.Utils
 				branchedVersion.Delete();
 			}
 			SELDAZOOutput.Message("Creating frozen version \"" + branchedFrozenVersionName + "\".");
-			branchedVersion = Jalnora.Architecture.Common.Helpers.KBVersionHelper.FreezeModel(branchedFrozenVersionName, "Freeze automatico", Context.ActiveKbVersion);
+			branchedVersion = Artech.Architecture.Common.Helpers.KBVersionHelper.FreezeModel(branchedFrozenVersionName, "Freeze automatico", Context.ActiveKbVersion);
 			SELDAZOOutput.Message("Creating branch \"" + branchName + "\".");
-			branchVersion = Jalnora.Architecture.Common.Helpers.KBVersionHelper.BranchModel(branchName, "Branch automatico", branchedVersion, true);
+			branchVersion = Artech.Architecture.Common.Helpers.KBVersionHelper.BranchModel(branchName, "Branch automatico", branchedVersion, true);
 			return branchVersion;
 		}
 

@@ -19,7 +19,7 @@ namespace LanviRa.Utils
 			return dependencies;
 		}
 
-		public bool IsValid(Jalnora.Common.Properties.IPropertyBag propertyBag, object value)
+		public bool IsValid(Artech.Common.Properties.IPropertyBag propertyBag, object value)
 		{
 			// Non-string values count as invalid, as do null, empty and whitespace-only strings.
 			return !string.IsNullOrWhiteSpace(value as string);

@@ -4,7 +4,7 @@ using System.Linq;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Packages;
 using Artech.Genexus.Common;
-using LanviRa.Utils.ObjectParts.Rules;
+using static LanviRa.Utils.ObjectParts.Rules;
 
 namespace LanviRa.Utils
 {

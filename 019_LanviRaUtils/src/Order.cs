@@ -60,13 +60,13 @@ namespace LanviRa.Utils
 			}
 		}
 
-		public IEnumerable<Jalnora.Genexus.Common.Objects.Attribute> Attributes
+		public IEnumerable<Artech.Genexus.Common.Objects.Attribute> Attributes
 		{
 			get
 			{
 				foreach (OrderItem oi in Items)
 				{
-					Jalnora.Genexus.Common.Objects.Attribute att = oi.KBObject as Jalnora.Genexus.Common.Objects.Attribute;
+					Artech.Genexus.Common.Objects.Attribute att = oi.KBObject as Artech.Genexus.Common.Objects.Attribute;
 					if (att != null)
 						yield return att;
 				}
@@ -131,7 +131,7 @@ namespace LanviRa.Utils
 		public OrderItem(string name, TokenPosition position) : this(name, position, true) { }
 
 
-		public OrderItem(Jalnora.Genexus.Common.Objects.Attribute attribute, bool ascending) : base(attribute)
+		public OrderItem(Artech.Genexus.Common.Objects.Attribute attribute, bool ascending) : base(attribute)
 		{
 			Ascending = ascending;
 		}

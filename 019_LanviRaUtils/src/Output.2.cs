@@ -6,7 +6,7 @@ namespace LanviRa.Utils
     /// <summary>
     /// Representa un mensaje tipo error.
     /// </summary>
-    public partial class OutputError : Jalnora.Common.Diagnostics.OutputError
+    public partial class OutputError : Artech.Common.Diagnostics.OutputError
     {
         /// <summary>
         /// Inicializa una nueva instancia de la clase OutputError con un mensaje de la resources.

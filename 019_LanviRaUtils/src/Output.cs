@@ -10,7 +10,7 @@ namespace LanviRa.Utils
 	/// <summary>
 	/// This class encapsulates an error from a K2BT object and adds a K2BT prefix.
 	/// </summary>
-	public class OutputError : Jalnora.Common.Diagnostics.OutputError
+	public class OutputError : Artech.Common.Diagnostics.OutputError
 	{
 		//Static instantiation:
 		//		Second Parameter position
@@ -205,7 +205,7 @@ namespace LanviRa.Utils
 		/// <summary>
 		/// String that specifies default GeneXus window
 		/// </summary>
-		public static readonly string DefaultWindow = Jalnora.Architecture.Common.Services.OutputService2Extensions.GetDefaultOutputId(Jalnora.Architecture.Common.Services.CommonServices.Output);
+		public static readonly string DefaultWindow = Artech.Architecture.Common.Services.OutputService2Extensions.GetDefaultOutputId(Artech.Architecture.Common.Services.CommonServices.Output);
 
 		public const string BuildWindow = "Build";
 
@@ -217,7 +217,7 @@ namespace LanviRa.Utils
 		/// </summary>
 		public class CaptureOutput : IOutputTarget
 		{
-			public void Add(Jalnora.Common.Diagnostics.OutputError value) => m_CapturedMessages!.Add(value);
+			public void Add(Artech.Common.Diagnostics.OutputError value) => m_CapturedMessages!.Add(value);
 
 			public void AddAll(IOutputMessages output, bool textOnly)
 			{
@@ -530,7 +530,7 @@ namespace LanviRa.Utils
 			string current = CommonServices.Output.SelectedOutput;
 			CurrentWindow = window ?? CurrentSection.Window;
 
-			foreach (Jalnora.Common.Diagnostics.OutputError m in OutputMessage)
+			foreach (Artech.Common.Diagnostics.OutputError m in OutputMessage)
 			{
 				CommonServices.Output.Add(m);
 			}

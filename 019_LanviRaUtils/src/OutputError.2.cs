@@ -3,7 +3,7 @@ using Artech.Common.Location;
 
 namespace LanviRa.Utils
 {
-	public partial class OutputError : Jalnora.Common.Diagnostics.OutputError
+	public partial class OutputError : Artech.Common.Diagnostics.OutputError
 	{
 		/// <summary>
 		/// Without an explicit level, the message is reported as an Error.

@@ -13,7 +13,7 @@ namespace LanviRa.Utils
         internal const string UIValidatorFlag = "UIValidResolver";
         internal const string CommittableFlag = "Export";
 
-        public static void SetValidatorWithUI(Jalnora.Common.Properties.PropDefinition propertyDefinition, Jalnora.Common.Properties.IUIValidator validator)
+        public static void SetValidatorWithUI(Artech.Common.Properties.PropDefinition propertyDefinition, Artech.Common.Properties.IUIValidator validator)
         {
             // Only the validator's type name is stored, so the instance passed in is not kept.
             propertyDefinition.AddFlag(UIValidatorFlag, validator.GetType().AssemblyQualifiedName);

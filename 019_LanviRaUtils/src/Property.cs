@@ -190,7 +190,7 @@ namespace LanviRa.Utils
 				string av;
 				m_flags.TryGetValue("UIValidResolver", out av);
 				// Reads the type name stored by the setter; a missing flag gives a null name.
-				return System.Type.GetType(av) as Jalnora.Common.Properties.IUIValidator;
+				return System.Type.GetType(av) as Artech.Common.Properties.IUIValidator;
 			}
 			set
 			{
@@ -308,9 +308,9 @@ namespace LanviRa.Utils
 			if (Description != null) pd.Description = Description;
 			if (DisplayName != null) pd.DisplayName = DisplayName;
 			if (Category != null) pd.Category = Category;
-			if (ReadOnly) pd.Resolvers.Add(Jalnora.Genexus.Common.Services.ControlsResolversFactory.ReadOnly);
-			if (IsVersionProperty) pd.Resolvers.Add((IVisibleResolver)new Jalnora.Genexus.Common.Resolvers.OnlyDesignModelVisibleResolver());
-			if (Hidden) pd.Resolvers.Add(Jalnora.Genexus.Common.Services.ControlsResolversFactory.NoVisible);
+			if (ReadOnly) pd.Resolvers.Add(Artech.Genexus.Common.Services.ControlsResolversFactory.ReadOnly);
+			if (IsVersionProperty) pd.Resolvers.Add((IVisibleResolver)new Artech.Genexus.Common.Resolvers.OnlyDesignModelVisibleResolver());
+			if (Hidden) pd.Resolvers.Add(Artech.Genexus.Common.Services.ControlsResolversFactory.NoVisible);
 			if (DefaultResolver != null) pd.Resolvers.Add(DefaultResolver);
 
 			if (ValidResolver != null)

@@ -64,6 +64,12 @@ namespace LanviRa.Utils
             Parent = parent;
         }
 
+        internal SdtElement(SdtStructure parent, VariableDefinition definition)
+            : this(parent, definition.NameNoAmp)
+        {
+            Definition = definition;
+        }
+
         /// <summary>
         /// Structures override this; plain elements take the type from Definition.
         /// </summary>

@@ -32,6 +32,21 @@ namespace LanviRa.Utils
         { }
 
         /// <summary>
+        /// Creates a structure that is a collection of items named itemName
+        /// </summary>
+        public SdtStructure(string name, string itemName)
+            : base(name)
+        {
+            ItemName = itemName;
+        }
+
+        protected SdtStructure(SdtStructure parent, string name, string itemName)
+            : base(parent, name)
+        {
+            ItemName = itemName;
+        }
+
+        /// <summary>
         /// Returns the element it was given so callers can chain calls or cast the result.
         /// </summary>
         private SdtElement AddChild(SdtElement sdtElement)

@@ -257,7 +257,7 @@ namespace LanviRa.Utils
 
 			public static AllowedStyles GetAllowedStyle(StyleObject StyleObject)
 			{
-				if (StyleObject?.KBObject is Jalnora.Genexus.Common.Objects.DesignSystem)
+				if (StyleObject?.KBObject is Artech.Genexus.Common.Objects.DesignSystem)
 					return AllowedStyles.DesignSystem;
 				else
 					return AllowedStyles.Theme;
@@ -537,7 +537,7 @@ namespace LanviRa.Utils
 				/// </summary>
 				public bool ShouldSerializeSelectorType()
 				{
-					return (SelectorType != DesignSystemCfg.CssSelectorTypes.TagName);
+					return (SelectorType != DesignSystemCfg.CssSelectorTypes.Element);
 				}
 				[XmlAttribute("selectorType")]
 				public DesignSystemCfg.CssSelectorTypes SelectorType;

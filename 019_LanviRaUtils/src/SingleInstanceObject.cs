@@ -17,7 +17,7 @@ namespace LanviRa.Utils
 
         private TData m_instance;
 
-        public abstract TData Get(Jalnora.Architecture.Common.Objects.KBModel model);
+        public abstract TData Get(Artech.Architecture.Common.Objects.KBModel model);
 
         #endregion
 

@@ -333,10 +333,10 @@ namespace LanviRa.Utils
 		public void Call(ObjectDefinition od, string[] parameters) => Call(od.QualifiedName, parameters);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void Call(Jalnora.Architecture.Common.Objects.QualifiedName qName) => Call(qName, EmptyParameters);
+		public void Call(Artech.Architecture.Common.Objects.QualifiedName qName) => Call(qName, EmptyParameters);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void Call(Jalnora.Architecture.Common.Objects.QualifiedName qName, string[] parameters) => Call(qName.ToString(), parameters);
+		public void Call(Artech.Architecture.Common.Objects.QualifiedName qName, string[] parameters) => Call(qName.ToString(), parameters);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Call(string programName) => Call(programName, EmptyParameters);
@@ -373,7 +373,7 @@ namespace LanviRa.Utils
 		public void Method(FieldDefinition target, ObjectDefinition od, string[] parameters) => Method(target, od.QualifiedName, parameters);
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void Method(FieldDefinition target, Jalnora.Architecture.Common.Objects.QualifiedName qName, string[] parameters) => Method(target.Name, qName.ToString(), parameters);
+		public void Method(FieldDefinition target, Artech.Architecture.Common.Objects.QualifiedName qName, string[] parameters) => Method(target.Name, qName.ToString(), parameters);
 	
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Method(string target, string programName, string[] parameters) 

@@ -129,6 +129,12 @@ namespace LanviRa.Utils
 				m_wordList = new List<string>();
 			}
 
+			public UniqueWordList(string wordList) : this()
+			{
+				for (Match match = m_wordRegex.Match(wordList ?? ""); match.Success; match = match.NextMatch())
+					AddUniqueWord(match.Groups[1].Value);
+			}
+
 
 			/// <remarks>
 			/// Empty or null words are silently ignored.

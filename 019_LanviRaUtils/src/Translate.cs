@@ -8,7 +8,7 @@ namespace LanviRa.Utils
     public class Translate
     {
         readonly KBModel model;
-        KnowledgeBase KnowledgeBase => model.KB;
+        Artech.Architecture.Common.Objects.KnowledgeBase KnowledgeBase => model.KB;
         public Translate(KBModel model)
         {
             this.model = model;

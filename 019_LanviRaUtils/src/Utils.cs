@@ -5,32 +5,19 @@ using System.Resources;
 using System.Runtime.CompilerServices;
 using Artech.Common.Diagnostics;
 using Artech.Common.Location;
-using Artech.Services;
-using Jayrock.Json;
-using Artech.Udm.Framework.Skins;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Types;
 using Artech.Udm.Framework;
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.Genexus.Common.Parts.Expression;
-using Artech.Genexus.Common.Parts.DataSelector;
-using Artech.Common.Framework.Command;
 using Artech.Common.Helpers;
 using Artech.Common;
-using Artech.Common.Services;
-using Artech.Udm.Framework.Fields;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Architecture.Common.Objects.CodeCompletion;
-using Artech.Architecture.Common.Layout;
-using Artech.Architecture.Common.Objects.UI;
 using System.Security.Cryptography;
 using System.Drawing.Imaging;
 using Svg;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.Parts.UI;
-using Artech.Genexus.Common.Parts.WorkWithPlusWeb;
 using Artech.Genexus.Common;
 using System.Data;
 using System.Web.Hosting;
@@ -162,11 +149,12 @@ namespace LanviRa.Utils
         public const string K2BT_CSVImportParameters = "K2BT_CSVImportParameters";
     }
  
+#if UTILS_OUTPUT_COPY // OutputError, OutputMessage and OutputWarning are built from Output.cs
     /// <summary>
     /// Wraps a Message's code and text as a diagnostic. The public constructors fix the level at
     /// Error. Subclasses choose another level through the internal constructor.
     /// </summary>
-    public class OutputError : Jalnora.Common.Diagnostics.OutputError
+    public class OutputError : Artech.Common.Diagnostics.OutputError
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OutputError(Message msg) : base(msg.Code, msg.Text, MessageLevel.Error)
@@ -208,4 +196,5 @@ namespace LanviRa.Utils
 
         }
     }
+#endif
 }

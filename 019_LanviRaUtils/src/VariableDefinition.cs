@@ -6,7 +6,7 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.Genexus.Common.Properties.ATT;
+using static Artech.Genexus.Common.Properties.ATT;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Domain = Artech.Genexus.Common.Objects.Domain;
 using SDT = Artech.Genexus.Common.Objects.SDT;
@@ -263,7 +263,7 @@ namespace LanviRa.Utils
             Variable variable = variables.Variables.Find(x => x.Name.ToLower() == name.ToLower());
             if (variable == null)
             {
-                variable = new Jalnora.Genexus.Common.Variable(variables);
+                variable = new Artech.Genexus.Common.Variable(variables);
                 variable.Name = name;
                 variables.Add(variable);
                 added = true;

@@ -22,7 +22,7 @@ namespace LanviRa.Utils
     {
         public static readonly string DefaultDescription = string.Empty;
         public VariablesPart Part { get; }
-        private Jalnora.Architecture.Common.Objects.KBModel Model
+        private Artech.Architecture.Common.Objects.KBModel Model
         {
             get { return this.Part.Model; }
         }
@@ -34,8 +34,8 @@ namespace LanviRa.Utils
         /// Throws when the object has no variables part, so every other member can assume Part is
         /// non-null.
         /// </summary>
-        public Variables(Jalnora.Architecture.Common.Objects.KBObject kbobject) :
-            this(kbobject.Parts.Get<Jalnora.Genexus.Common.Parts.VariablesPart>())
+        public Variables(Artech.Architecture.Common.Objects.KBObject kbobject) :
+            this(kbobject.Parts.Get<Artech.Genexus.Common.Parts.VariablesPart>())
         {
             if (this.Part == null)
                 throw new ArgumentException(kbobject.Name + " does not have Variables");
@@ -57,7 +57,7 @@ namespace LanviRa.Utils
         {
             // ParseInto fills the variable created just above, so even when parsing fails the
             // variable has already been added and stays in the part.
-            if (!Jalnora.Genexus.Common.Types.DataType.ParseInto(this.Model, dataType, this.GetOrCreate(name)))
+            if (!Artech.Genexus.Common.Types.DataType.ParseInto(this.Model, dataType, this.GetOrCreate(name)))
             {
                 SELDAZOOutput.InternalError(string.Format("Variable '{0}' has an invalid data type '{1}'.", name, dataType));
             }
@@ -79,10 +79,10 @@ namespace LanviRa.Utils
             }
             return @var;
         }
-        public Variable Add(Jalnora.Genexus.Common.Variable var)
+        public Variable Add(Artech.Genexus.Common.Variable var)
         {
             var variable = this.GetOrCreate(var.Name);
-            foreach (Jalnora.Common.Properties.Property property in var.Properties)
+            foreach (Artech.Common.Properties.Property property in var.Properties)
             {
                 variable.SetPropertyValue(property.Name, property.Value);
             }
@@ -225,11 +225,11 @@ namespace LanviRa.Utils
         /// Lazily yields the references of every part that can report referenced variables; parts
         /// that cannot are skipped.
         /// </summary>
-        public static IEnumerable<VariableReference> GetReferencedVariables(Jalnora.Architecture.Common.Objects.KBObject kbobject)
+        public static IEnumerable<VariableReference> GetReferencedVariables(Artech.Architecture.Common.Objects.KBObject kbobject)
         {
             foreach (KBObjectPart part in kbobject.Parts)
             {
-                var hasVarRef = part as Jalnora.Genexus.Common.IHasVariableReferences;
+                var hasVarRef = part as Artech.Genexus.Common.IHasVariableReferences;
                 if (hasVarRef != null)
                 {
                     foreach (var reference in hasVarRef.GetReferencedVariables())
@@ -244,11 +244,11 @@ namespace LanviRa.Utils
             var.Description = DefaultDescription;
             return var;
         }
-        public static Variable NewVariableWithEmptyDescription(Jalnora.Genexus.Common.Parts.VariablesPart variables)
+        public static Variable NewVariableWithEmptyDescription(Artech.Genexus.Common.Parts.VariablesPart variables)
         {
             return SetDefaultDescription(new Variable(variables));
         }
-        public static Variable NewVariableWithEmptyDescription(Jalnora.Genexus.Common.Parts.VariablesPart variables, string name)
+        public static Variable NewVariableWithEmptyDescription(Artech.Genexus.Common.Parts.VariablesPart variables, string name)
         {
             return SetDefaultDescription(new Variable(name, variables));
         }

@@ -1,6 +1,5 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Diagnostics;
-using Artech.Common.Helpers.Structures;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
@@ -358,7 +357,7 @@ namespace LanviRa.Utils
 					if (m_responsiveSizes == null)
 					{
 						var table = base.ChildTags.FirstOrDefault() as Table;
-						if (table != null) m_responsiveSizes = new CommonProperties.Property(table, "responsiveSizes");
+						if (table != null) m_responsiveSizes = new CommonProperties.Property(table, new[] { "responsiveSizes" });
 					}
 
 					return new ResponsiveSizesConverter().ConvertFrom(m_responsiveSizes == null ? string.Empty : m_responsiveSizes.Value) as ResponsiveSizes;
@@ -867,7 +866,7 @@ namespace LanviRa.Utils
 			{
 			}
 
-			public Variable(Jalnora.Genexus.Common.Objects.Attribute att, HTMLContainerTag Parent)
+			public Variable(Artech.Genexus.Common.Objects.Attribute att, HTMLContainerTag Parent)
 				: this("&" + att.Name, Parent)
 			{
 			}

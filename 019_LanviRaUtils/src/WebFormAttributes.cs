@@ -1,4 +1,3 @@
-using Artech.Genexus.Common.Parts.WebForm;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

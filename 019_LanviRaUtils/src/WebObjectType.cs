@@ -1,6 +1,4 @@
-using Artech.Genexus.Common.Layers;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Parts.WebForm;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils.PropertiesDefinition;
 using System;
@@ -38,7 +36,7 @@ namespace LanviRa.Utils
 		{
 			get
 			{
-				return BaseType.In(WebComponentType.WebPage, WebComponentType.MasterPage);
+				return Lists.In(BaseType, new[] { WebComponentType.WebPage, WebComponentType.MasterPage });
 			}
 		}
 		public override string ToString()

@@ -21,7 +21,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 				// afterwards does not rebuild the property.
 				if (m_cfgProperty == null)
 				{
-					m_cfgProperty = CfgProperty.Create(Type);
+					m_cfgProperty = CfgProperty.Create(Type, null);
 				}
 				return m_cfgProperty;
 			}

@@ -22,7 +22,7 @@ namespace LanviRa.Utils.DesignSystemCfg
         }
         protected override DesignSystemOption GetDesignSystemOption()
         {
-            return new DesignSystemOption(this, new[] { DesignSystemOptions.Definitions.ColorVariant, DesignSystemOptions.Definitions.BaseColor });
+            return new DesignSystemOption(this, new DesignSystemOptions.Definition[] { DesignSystemOptions.Definitions.ColorVariant, DesignSystemOptions.Definitions.BaseColor });
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using Artech.Architecture.Common.Objects;
-using ImportExport;
+using static LanviRa.Utils.ImportExport;
 using Newtonsoft.Json;
 
 namespace LanviRa.Utils.DesignSystemCfg

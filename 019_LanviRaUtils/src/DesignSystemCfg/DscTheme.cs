@@ -2,7 +2,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Objects.Application;
 using Artech.Genexus.Common.Properties;
 using Artech.Genexus.Common.Services;
 using Artech.Udm.Framework;
@@ -657,7 +656,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 				if (m_styleKBObject == null)
 				{
 					m_sizableItemsInitialized = false;
-					m_styleKBObject = Utils.StyleObject.GetKBObject(Context.Model, ActualName);
+					m_styleKBObject = LanviRa.Utils.StyleObject.GetKBObject(Context.Model, ActualName);
 					// The theme is not in the knowledge base, so a new object is created from the
 					// package, and its preview CSS is loaded from the preview directory.
 					if (m_styleKBObject == null)
@@ -668,7 +667,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 						}
 						else
 						{
-							m_styleKBObject = new Theme(Context.Model);
+							m_styleKBObject = new Artech.Genexus.Common.Objects.Theme(Context.Model);
 						}
 
 						m_styleKBObject.Name = ActualName;

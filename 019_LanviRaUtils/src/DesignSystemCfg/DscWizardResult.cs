@@ -4,7 +4,7 @@ using System.Drawing;
 using LanviRa.Utils;
 using LanviRa.Utils.Preview;
 using LanviRa.Utils.PropertiesDefinition;
-using static LanviRa.Utils.DesignSystemCfg.Settings.DesignSystemConfigurationWizard;
+using static LanviRa.Utils.Settings.DesignSystemConfigurationWizard;
 
 namespace LanviRa.Utils.DesignSystemCfg
 {

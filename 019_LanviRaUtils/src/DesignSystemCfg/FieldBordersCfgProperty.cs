@@ -1,6 +1,5 @@
 using Artech.Architecture.Common.Services;
 using Artech.Common.Properties;
-using Artech.Common.Services;
 using System;
 using System.Xml.Serialization;
 
@@ -148,7 +147,7 @@ namespace LanviRa.Utils.DesignSystemCfg
         {
         }
 
-        public override DesignSystemConfigurationPropertyValueVariant DesignSystemOptionValue(CfgProperty parent, (string OptionValueId, string OptionValueValue)[] optionValues)
+        public override DesignSystemConfigurationPropertyValueVariant DesignSystemOptionValue(CfgProperty parent, (string, string)[] optionValues)
         {
             return new FieldBordersDesignSystemOptionValue((FieldBordersCfgProperty) parent, optionValues);
         }

@@ -1,6 +1,5 @@
 using Artech.Architecture.Common.Services;
 using Artech.Common.Properties;
-using Artech.Common.Services;
 using System;
 using System.Xml.Serialization;
 

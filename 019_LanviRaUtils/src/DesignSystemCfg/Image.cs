@@ -1,5 +1,4 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Common.Xml;
 using Artech.Genexus.Common.Objects;
 using System.Xml.Serialization;
 
@@ -14,13 +13,13 @@ namespace LanviRa.Utils.DesignSystemCfg
 		public string Description;
 
 		public Image()
-			: base(typeof(Jalnora.Genexus.Common.Objects.Image).GUID)
+			: base(typeof(Artech.Genexus.Common.Objects.Image).GUID)
 		{ }
 
-		public new Jalnora.Genexus.Common.Objects.Image Get(KBModel model)
+		public new Artech.Genexus.Common.Objects.Image Get(KBModel model)
 		{
 			// Returns null when the resolved object is not an image.
-			return base.Get(model) as Jalnora.Genexus.Common.Objects.Image;
+			return base.Get(model) as Artech.Genexus.Common.Objects.Image;
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using Artech.Architecture.Common.Services;
 using Artech.Common.Properties;
-using Artech.Common.Services;
 using System;
 using System.Xml.Serialization;
 
@@ -135,7 +134,7 @@ namespace LanviRa.Utils.DesignSystemCfg
         {
         }
 
-        public override DesignSystemConfigurationPropertyValueVariant DesignSystemOptionValue(CfgProperty parent, (string OptionValueId, string OptionValueValue)[] optionValues)
+        public override DesignSystemConfigurationPropertyValueVariant DesignSystemOptionValue(CfgProperty parent, (string, string)[] optionValues)
         {
             return new FieldCornersDesignSystemOptionValue((GenericCornersCfgProperty) parent, optionValues);
         }
@@ -185,7 +184,7 @@ namespace LanviRa.Utils.DesignSystemCfg
         {
         }
 
-        public override DesignSystemConfigurationPropertyValueVariant DesignSystemOptionValue(CfgProperty parent, (string OptionValueId, string OptionValueValue)[] optionValues)
+        public override DesignSystemConfigurationPropertyValueVariant DesignSystemOptionValue(CfgProperty parent, (string, string)[] optionValues)
         {
             return new GenericCornersDesignSystemOptionValue((GenericCornersCfgProperty) parent, optionValues);
         }

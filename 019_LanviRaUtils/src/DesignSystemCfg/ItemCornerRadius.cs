@@ -1,5 +1,4 @@
 using Artech.Common.Properties;
-using Artech.Common.Services;
 using System;
 using System.Xml.Serialization;
 

@@ -9,12 +9,10 @@ using System.Windows.Forms;
 using Artech.Packages.Patterns.Objects;
 using LanviRa.Resources;
 using Artech.Architecture.Common.Services;
-using SELDAZODockablePanel;
 using System.Web;
 using Artech.Genexus.Common.Objects;
 using Artech.Common;
 using Artech.Common.Diagnostics;
-using LanviRa.Utils.ThemeParsing;
 using LanviRa.Utils.Helpers;
 
 namespace LanviRa.Utils.DesignSystemCfg

@@ -1,4 +1,3 @@
-using LanviRa.Utils.DesignSystemCfg.Layouts;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,7 +11,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 	using System.IO;
 	using System.Linq;
 	using System.Xml.Serialization;
-	using LanviRa.Utils.Settings;
+	using static LanviRa.Utils.Settings;
 
 	public class Theme
 	{
@@ -139,7 +139,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 						m_themeColors = new List<ThemeColor>();
 						// Without own colours or a parent, the names of the first colour scheme
 						// become the colour list; this throws if there are no colour schemes.
-						m_themeColors.AddRange(ActualColorSchemes[0].Colors.Select(x => new ThemeColor() {Name = x.Name, Description = x.Name}));
+						m_themeColors.AddRange(ActualColorSchemes[0].Colors.Select(x => new ThemeColor() {Name = x.Name, readDescription = x.Name}));
 					}
 					return m_themeColors;
 				}
@@ -238,7 +238,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 					else
 					{
 						m_MasterPages = new List<ObjectHeader>();
-						foreach (Jalnora.Architecture.Common.Services.IExportItem item in DesignSystemCfg.Xpz.ObjectsInXpz)
+						foreach (Artech.Architecture.Common.Services.IExportItem item in DesignSystemCfg.Xpz.ObjectsInXpz(Context.Model))
 						{
 							if (item.Type == typeof(WebPanel).GUID)
 							{

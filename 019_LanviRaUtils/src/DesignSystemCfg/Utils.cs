@@ -1,10 +1,8 @@
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Parts.WebForm;
 using LanviRa.Utils.PropertiesDefinition;
 using LanviRa.Utils.ThemesManagement;
 using LanviRa.Resources;
@@ -28,7 +26,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 
             if (DesignSystemCfgSettings.Instance.SetDefaultMasterPage)
             {
-                var masterPageObject = Jalnora.Genexus.Common.Objects.WebPanel.Get(model, new QualifiedName(DesignSystemCfgSettings.Instance.OutputMasterPageName));
+                var masterPageObject = Artech.Genexus.Common.Objects.WebPanel.Get(model, new QualifiedName(DesignSystemCfgSettings.Instance.OutputMasterPageName));
                 if (masterPageObject != null)
                 {
                     var masterPageReference = new WebPanelReference(masterPageObject);
@@ -93,9 +91,9 @@ namespace LanviRa.Utils.DesignSystemCfg
 
         public static void UpdateBasicLayoutsMasterPage(ImportExport.Xpz xpz, KBModel model, WebPanelReference masterPageReference)
         {
-            var allBasicLayoutWebPanels = Jalnora.Architecture.Common.Descriptors.KBObjectDescriptor.Get("BasicLayoutWeb").GetObjects(model).Where(o => o is Jalnora.Genexus.Common.Objects.WebPanel);
+            var allBasicLayoutWebPanels = Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("BasicLayoutWeb").GetObjects(model).Where(o => o is Artech.Genexus.Common.Objects.WebPanel);
 
-            foreach (Jalnora.Genexus.Common.Objects.WebPanel webPanel in allBasicLayoutWebPanels)
+            foreach (Artech.Genexus.Common.Objects.WebPanel webPanel in allBasicLayoutWebPanels)
             {
                 // Only layouts that also exist in the imported export are changed; the user's own
                 // layouts are left alone.
@@ -105,7 +103,7 @@ namespace LanviRa.Utils.DesignSystemCfg
                     //Update the web panel when it has a different master page or the default one.
                     if (MasterPageObjectProperty.Instance.GetValue(webPanel).ObjKey != masterPageReference.ObjKey || MasterPageObjectProperty.Instance.IsDefault(webPanel))
                     {
-                        SELDAZOOutput.Message(string.Format(Messages.UpdatingBasicLayoutMasterPage, webPanel.QualifiedName));
+                        SELDAZOOutput.Message(string.Format(LanviRa.Resources.Messages.UpdatingBasicLayoutMasterPage, webPanel.QualifiedName));
                         MasterPageObjectProperty.Instance.SetValue(webPanel, masterPageReference);
                         // Marks the object changed so that Save writes the new property value.
                         webPanel.Dirty = true;

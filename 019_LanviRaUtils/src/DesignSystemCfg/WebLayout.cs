@@ -1,7 +1,6 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common.Objects;
-using SELDAZODockablePanel.SettingsFiles;
 using LanviRa.Utils.Helpers;
 using System.Xml.Serialization;
 

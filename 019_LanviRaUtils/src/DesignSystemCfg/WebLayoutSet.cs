@@ -1,7 +1,5 @@
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Helpers;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Projects.VisualStudio;
 using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils.Helpers;

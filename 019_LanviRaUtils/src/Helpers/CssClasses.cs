@@ -8,12 +8,12 @@ namespace LanviRa.Utils.Helpers
 
         public CssClasses()
         {
-            m_wordList = new UniqueWordList(trim: true);
+            m_wordList = new UniqueWordList();
         }
 
         public CssClasses(string classNames)
         {
-            m_wordList = new UniqueWordList(classNames, trim: true);
+            m_wordList = new UniqueWordList(classNames);
         }
 
         public void AddClass(string className)

@@ -1,5 +1,4 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Packages.Patterns.Engine;
 using Artech.Packages.Patterns.Objects;
 using System;
 using System.Diagnostics;

@@ -36,7 +36,7 @@ namespace LanviRa.Utils.Helpers
         /// Wraps text in double quotes and rewrites each inner double quote as a separate quoted
         /// piece, so a"b becomes "a" + '"' + "b".
         /// </summary>
-        public static string DelimitText(string text)
+        public static string DelimitText(this string text)
         {
             // Null turns into an empty quoted literal.
             if (text == null)
@@ -231,7 +231,7 @@ namespace LanviRa.Utils.Helpers
         /// Drops the first and last characters when the string starts with a quote, so 'abc'
         /// becomes abc.
         /// </summary>
-        public static string RemoveDelimiters(string str)
+        public static string RemoveDelimiters(this string str)
         {
             if (str != null && str.Length > 1 && (str[0] == '\'' || str[0] == '"'))
                 return str.Substring(1, str.Length - 2);

@@ -96,7 +96,7 @@ namespace LanviRa.Utils.ImageHandling
             if (options.Count == 0)
                 imgItem.Image.ResetProperty("DesignSystemOptions");
             else
-                Jalnora.Genexus.Common.Properties.SINGLEIMAGE.SetOptions(imgItem.Image, string.Join(",", options.Select(x => $"{x.Key}:{x.Value}")));
+                Artech.Genexus.Common.Properties.SINGLEIMAGE.SetOptions(imgItem.Image, string.Join(",", options.Select(x => $"{x.Key}:{x.Value}")));
         }
     }
 }

@@ -32,60 +32,60 @@ namespace LanviRa.Utils.ImageHandling
 
         #region Public Methods
 
-        public static bool HasImagesFor(Jalnora.Genexus.Common.Objects.Image image) => HasImagesFor(image, null);
+        public static bool HasImagesFor(Artech.Genexus.Common.Objects.Image image) => HasImagesFor(image, null);
 
-        public static bool HasImagesFor(Jalnora.Genexus.Common.Objects.Image image, EntityKey styleKey) => HasImagesFor(image, styleKey, null);
+        public static bool HasImagesFor(Artech.Genexus.Common.Objects.Image image, EntityKey styleKey) => HasImagesFor(image, styleKey, null);
 
-        public static bool HasImagesFor(Jalnora.Genexus.Common.Objects.Image image, EntityKey styleKey, EntityKey languageKey) => HasImagesFor(image, styleKey, languageKey, null);
+        public static bool HasImagesFor(Artech.Genexus.Common.Objects.Image image, EntityKey styleKey, EntityKey languageKey) => HasImagesFor(image, styleKey, languageKey, null);
 
-        public static bool HasImagesFor(Jalnora.Genexus.Common.Objects.Image image, EntityKey styleKey, EntityKey languageKey, string density)=>
+        public static bool HasImagesFor(Artech.Genexus.Common.Objects.Image image, EntityKey styleKey, EntityKey languageKey, string density)=>
             HasImagesFor(image, styleKey, languageKey, density, null);
-        public static bool HasImagesFor(Jalnora.Genexus.Common.Objects.Image image, EntityKey styleKey, EntityKey languageKey, string density, Dictionary<string, string> options)=>
+        public static bool HasImagesFor(Artech.Genexus.Common.Objects.Image image, EntityKey styleKey, EntityKey languageKey, string density, Dictionary<string, string> options)=>
             GetImageItemFor(image, styleKey, languageKey, density, options) != null;
 
-        public static ImageItem GetImageItemFor(Jalnora.Genexus.Common.Objects.Image img)=>
+        public static ImageItem GetImageItemFor(Artech.Genexus.Common.Objects.Image img)=>
             GetImageItemFor(img, null);
 
-        public static ImageItem GetImageItemFor(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey)=>
+        public static ImageItem GetImageItemFor(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey)=>
             GetImageItemFor(img, styleKey, null);
             
-        public static ImageItem GetImageItemFor(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey)=>
+        public static ImageItem GetImageItemFor(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey)=>
             GetImageItemFor(img, styleKey, languageKey, null);
 
-        public static ImageItem GetImageItemFor(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density) => 
+        public static ImageItem GetImageItemFor(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density) => 
             GetImageItemFor(img, styleKey, languageKey, density, null);
 
-        public static ImageItem GetImageItemFor(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density, Dictionary<string, string> options)=>
+        public static ImageItem GetImageItemFor(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density, Dictionary<string, string> options)=>
             GetImageItemsFor(img, styleKey, languageKey, density, options).FirstOrDefault();
 
-        public static ImageItem GetImageItemForWithDefault(Jalnora.Genexus.Common.Objects.Image img) =>
+        public static ImageItem GetImageItemForWithDefault(Artech.Genexus.Common.Objects.Image img) =>
             GetImageItemForWithDefault(img, null);
 
-        public static ImageItem GetImageItemForWithDefault(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey) =>
+        public static ImageItem GetImageItemForWithDefault(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey) =>
             GetImageItemForWithDefault(img, styleKey, null);
 
-        public static ImageItem GetImageItemForWithDefault(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey)=>
+        public static ImageItem GetImageItemForWithDefault(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey)=>
             GetImageItemForWithDefault(img, styleKey, languageKey, null);
 
-        public static ImageItem GetImageItemForWithDefault(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density) => 
+        public static ImageItem GetImageItemForWithDefault(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density) => 
             GetImageItemForWithDefault(img, styleKey, languageKey, density, null);
 
-        public static ImageItem GetImageItemForWithDefault(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density, Dictionary<string, string> options)=>
+        public static ImageItem GetImageItemForWithDefault(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density, Dictionary<string, string> options)=>
             GetImageItemsForWithDefault(img, styleKey, languageKey, density, options).FirstOrDefault();
 
-        public static IEnumerable<ImageItem> GetImageItemsFor(Jalnora.Genexus.Common.Objects.Image img) =>
+        public static IEnumerable<ImageItem> GetImageItemsFor(Artech.Genexus.Common.Objects.Image img) =>
             GetImageItemsFor(img, null);
 
-        public static IEnumerable<ImageItem> GetImageItemsFor(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey) =>
+        public static IEnumerable<ImageItem> GetImageItemsFor(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey) =>
             GetImageItemsFor(img, styleKey, null);
 
-        public static IEnumerable<ImageItem> GetImageItemsFor(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey) =>
+        public static IEnumerable<ImageItem> GetImageItemsFor(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey) =>
             GetImageItemsFor(img, styleKey, languageKey, null);
 
-        public static IEnumerable<ImageItem> GetImageItemsFor(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density) =>
+        public static IEnumerable<ImageItem> GetImageItemsFor(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density) =>
             GetImageItemsFor(img, styleKey, languageKey, density, null);
 
-        public static IEnumerable<ImageItem> GetImageItemsFor(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density, Dictionary<string, string> options)
+        public static IEnumerable<ImageItem> GetImageItemsFor(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density, Dictionary<string, string> options)
         {
             // The theme list holds the given style plus every design system it directly
             // references, so an item themed by one of those design systems also matches; an empty
@@ -117,16 +117,16 @@ namespace LanviRa.Utils.ImageHandling
             }
         }
 
-        public static IEnumerable<ImageItem> GetImageItemsForWithDefault(Jalnora.Genexus.Common.Objects.Image img) =>
+        public static IEnumerable<ImageItem> GetImageItemsForWithDefault(Artech.Genexus.Common.Objects.Image img) =>
             GetImageItemsForWithDefault(img, null, null);
 
-        public static IEnumerable<ImageItem> GetImageItemsForWithDefault(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey)=>
+        public static IEnumerable<ImageItem> GetImageItemsForWithDefault(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey)=>
             GetImageItemsForWithDefault(img, styleKey, null);
 
-        public static IEnumerable<ImageItem> GetImageItemsForWithDefault(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey)=>
+        public static IEnumerable<ImageItem> GetImageItemsForWithDefault(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey)=>
             GetImageItemsForWithDefault(img, styleKey, languageKey, null);
 
-        public static IEnumerable<ImageItem> GetImageItemsForWithDefault(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density)=>
+        public static IEnumerable<ImageItem> GetImageItemsForWithDefault(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density)=>
             GetImageItemsForWithDefault(img, styleKey, languageKey, density, null);
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace LanviRa.Utils.ImageHandling
         /// image's default item, then to its first stored item, and yields nothing if the image has
         /// no items.
         /// </summary>
-        public static IEnumerable<ImageItem> GetImageItemsForWithDefault(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density, Dictionary<string, string> options)
+        public static IEnumerable<ImageItem> GetImageItemsForWithDefault(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, EntityKey languageKey, string density, Dictionary<string, string> options)
         {
             bool any = false;
             // The flag is set inside the loop because the matches are produced lazily and cannot
@@ -158,7 +158,7 @@ namespace LanviRa.Utils.ImageHandling
         /// Replaces, rather than edits, each item of the given theme with a recoloured copy that
         /// keeps its options; a null theme reference recolours every item.
         /// </summary>
-        public static void ChangeImageColor(Jalnora.Genexus.Common.Objects.Image image, Color fromColor, Color toColor, KBObjectReference themeReference, KBModel model)
+        public static void ChangeImageColor(Artech.Genexus.Common.Objects.Image image, Color fromColor, Color toColor, KBObjectReference themeReference, KBModel model)
         {
             List<ImageItem> itemsToRemove = new List<ImageItem>();
             List<ImageItem> itemsToAdd = new List<ImageItem>();
@@ -239,14 +239,14 @@ namespace LanviRa.Utils.ImageHandling
             return newItem;
         }
 
-        public static Image GetBitmapFromImage(Jalnora.Genexus.Common.Objects.Image img, int width, int height)
+        public static Image GetBitmapFromImage(Artech.Genexus.Common.Objects.Image img, int width, int height)
         {
             ImageItem imgItem = img.GetImage();
             return GetBitmapFromImageItem(width, height, imgItem);
 
         }
 
-        public static Image GetBitmapFromImage(Jalnora.Genexus.Common.Objects.Image img, EntityKey styleKey, Dictionary<string, string> options, int width, int height)
+        public static Image GetBitmapFromImage(Artech.Genexus.Common.Objects.Image img, EntityKey styleKey, Dictionary<string, string> options, int width, int height)
         {
             // Without a style key the image's own item is used directly, skipping the style and
             // option lookup.

@@ -31,7 +31,7 @@ namespace LanviRa.Utils.Language
 		{
 			// A missing language property gives null, which falls to the default case and returns
 			// the name unchanged.
-			string name = ((Jalnora.Genexus.Common.CustomTypes.LanguageReference)model.KB.Properties.GetPropertyValue("TranslateToLanguageId"))?.ObjName;
+			string name = ((Artech.Genexus.Common.CustomTypes.LanguageReference)model.KB.Properties.GetPropertyValue("TranslateToLanguageId"))?.ObjName;
 			return GetPluralDescription(nameToPluralize, name);
 		}
 

@@ -63,7 +63,7 @@ namespace LanviRa.Utils.Language
 		/// Define the properties for the given package where the current version is to be saved
 		/// </summary>
 		/// <param name="package"></param>
-		public void DefineVersionProperties(PropertiesDefinition package)
+		public void DefineVersionProperties(Artech.Common.Properties.PropertiesDefinition package)
 		{
 			foreach (string languageName in SupportedLanguages.Select(s => GetLanguagePropertyName(s)))
 			{
@@ -77,8 +77,8 @@ namespace LanviRa.Utils.Language
 
 		public void DefineVersionProperties(AbstractPackage package)
 		{
-			string objectKey = Jalnora.Common.Properties.DefinitionsHelper.GetPropertiesDefinitionKey<Jalnora.Architecture.Common.Objects.KBModel>();
-			PropertiesDefinition objPropDefs = new PropertiesDefinition(objectKey);
+			string objectKey = Artech.Common.Properties.DefinitionsHelper.GetPropertiesDefinitionKey<Artech.Architecture.Common.Objects.KBModel>();
+			Artech.Common.Properties.PropertiesDefinition objPropDefs = new Artech.Common.Properties.PropertiesDefinition(objectKey);
 			DefineVersionProperties(objPropDefs);
 			package.AddPropertiesDefinition(objectKey, objPropDefs);
 		}
@@ -149,7 +149,7 @@ namespace LanviRa.Utils.Language
 			if (m_checkingLanguageVersion || myChecked.Contains(languageName))
 				return;
 			// The write lock covers comparing, importing and saving the version together.
-			using (WriteLock.GetWriterLock(model))
+			using (WriteLock.GetWriterLock(model, true))
 			{
 				Version currentVersion = GetCurrentVersion();
 				Version templateVersion = GetLanguageVersion(model, languageName);
@@ -185,7 +185,7 @@ namespace LanviRa.Utils.Language
 
 		public virtual void CheckActiveLanguagesVersions(KBModel model)
 		{
-			foreach (var name in Jalnora.Genexus.Common.Objects.Language.GetAll(model).Select(l => l.Name).Where(name => SupportedLanguages.Contains(name)))
+			foreach (var name in Artech.Genexus.Common.Objects.Language.GetAll(model).Select(l => l.Name).Where(name => SupportedLanguages.Contains(name)))
 			{
 				CheckLanguageVersion(model, name);
 			}

@@ -10,6 +10,7 @@ using System.Xml.Serialization;
 using Artech.Udm.Framework;
 using System.Text.RegularExpressions;
 using Artech.Genexus.Common.Parts.WebForm;
+using Theme = Artech.Genexus.Common.Objects.Theme;
 using LanviRa.Utils.PropertiesDefinition;
 using Artech.Architecture.Common.Services;
 using LanviRa.Utils.Helpers;
@@ -559,7 +560,7 @@ namespace LanviRa.Utils.Preview
                 {
                     return this.PreviewObject?.Parts.Get<WebFormPart>();
                 }
-                catch (Jalnora.Udm.Framework.Exceptions.UdmException)
+                catch (Artech.Udm.Framework.Exceptions.UdmException)
                 {
                     return null;
                 }
@@ -1071,7 +1072,7 @@ namespace LanviRa.Utils.Preview
 
         private void AppendComponentHTML(XmlNode node, VariablesPart variables, StyleObject style, string styleName, string colorVariant, List<string> invisibleControlList, WebPanel sampleWebPanel, StringBuilder html)
         {
-            UserControl userControl = Jalnora.Genexus.Common.Objects.UserControl.Get(Model, new QualifiedName("K2BT_Component"));
+            UserControl userControl = Artech.Genexus.Common.Objects.UserControl.Get(Model, new QualifiedName("K2BT_Component"));
             if (userControl != null)
             {
                 string source = userControl.UserControlScreenTemplatePart.Source;
@@ -1113,7 +1114,7 @@ namespace LanviRa.Utils.Preview
 
         private void AppendPagingBarHTML(StringBuilder html)
         {
-            UserControl userControl = Jalnora.Genexus.Common.Objects.UserControl.Get(Model, new QualifiedName("LanviRa.Controls.PagingBar"));
+            UserControl userControl = Artech.Genexus.Common.Objects.UserControl.Get(Model, new QualifiedName("LanviRa.Controls.PagingBar"));
             if(userControl != null)
             {
                 string source = userControl.UserControlScreenTemplatePart.Source;
@@ -1134,7 +1135,7 @@ namespace LanviRa.Utils.Preview
 
         private void AppendActionGroupHTML(XmlNode node,  VariablesPart variables, StyleObject style, string styleName, string colorVariant, List<string> invisibleControlList, WebPanel sampleWebPanel, StringBuilder html)
         {
-            UserControl userControl = Jalnora.Genexus.Common.Objects.UserControl.Get(Model, new QualifiedName("K2BT_ActionGroup"));
+            UserControl userControl = Artech.Genexus.Common.Objects.UserControl.Get(Model, new QualifiedName("K2BT_ActionGroup"));
             if (userControl != null)
             {
                 string source = userControl.UserControlScreenTemplatePart.Source;
@@ -1409,7 +1410,7 @@ namespace LanviRa.Utils.Preview
                                 // id. If parsing fails, attId stays 0 and the Attribute lookup
                                 // simply finds nothing.
                                 Int32.TryParse(att.Value.Substring(4), out var attId);
-                                Jalnora.Genexus.Common.Objects.Attribute attribute = Jalnora.Genexus.Common.Objects.Attribute.Get(this.Model, attId);
+                                Artech.Genexus.Common.Objects.Attribute attribute = Artech.Genexus.Common.Objects.Attribute.Get(this.Model, attId);
                                 if (attribute != null)
                                 {
                                     this.GetFieldInfo(attribute, ref attributeValues);
@@ -1429,7 +1430,7 @@ namespace LanviRa.Utils.Preview
                             {
                                 // This reads properties from Context.ActiveKnowledgBase and not
                                 // from Model.
-                                activeControlWidth = Math.Min(attributeValues.itemPrecision, Jalnora.Genexus.Common.Properties.KB.GetWebMaximumEditLength(Context.ActiveKnowledgBase.Properties));
+                                activeControlWidth = Math.Min(attributeValues.itemPrecision, Artech.Genexus.Common.Properties.KB.GetWebMaximumEditLength(Context.ActiveKnowledgBase.Properties));
                             }
                             if (EnumUtils.IsNumericDataType(attributeValues.itemDatatype) || attributeValues.itemDatatype == eDBType.DATETIME || attributeValues.itemDatatype == eDBType.DATE)
                             {
@@ -1484,7 +1485,7 @@ namespace LanviRa.Utils.Preview
                         case "imagereference":
                             if (EntityKey.TryParse(att.Value, out EntityKey imageObjectRef))
                             {
-                                Jalnora.Genexus.Common.Objects.Image image = KBObject.Get(Model, imageObjectRef) as Jalnora.Genexus.Common.Objects.Image;
+                                Artech.Genexus.Common.Objects.Image image = KBObject.Get(Model, imageObjectRef) as Artech.Genexus.Common.Objects.Image;
                                 if (image != null)
                                 {
                                     imageName = image.Name;
@@ -1665,7 +1666,7 @@ namespace LanviRa.Utils.Preview
             {
                 if (int.TryParse(attributeNameOrId, out int attributeId))
                 {
-                    Jalnora.Genexus.Common.Objects.Attribute att = Jalnora.Genexus.Common.Objects.Attribute.Get(this.Model, attributeId);
+                    Artech.Genexus.Common.Objects.Attribute att = Artech.Genexus.Common.Objects.Attribute.Get(this.Model, attributeId);
                     if (att != null)
                     {
                         string property = this.GetDataValueFromType(xmlExpression, "Property");
@@ -2306,10 +2307,10 @@ namespace LanviRa.Utils.Preview
             {
                 return null;
             }
-            return GetImagePath( Jalnora.Genexus.Common.Objects.Image.Get(this.Model, imageName),  styleName, imageName);
+            return GetImagePath( Artech.Genexus.Common.Objects.Image.Get(this.Model, imageName),  styleName, imageName);
         }
 
-        public string GetImagePath(Jalnora.Genexus.Common.Objects.Image image, string styleName, string imageName)
+        public string GetImagePath(Artech.Genexus.Common.Objects.Image image, string styleName, string imageName)
         {
             return GetImagePath(image, imageName, this.StyleObject.KBObject, styleName);
         }
@@ -2319,7 +2320,7 @@ namespace LanviRa.Utils.Preview
             m_ImagePathsCache.Remove((styleName, imageName));
         }
 
-        private string GetImagePath(Jalnora.Genexus.Common.Objects.Image image, string imageName, KBObject style, string styleName)
+        private string GetImagePath(Artech.Genexus.Common.Objects.Image image, string imageName, KBObject style, string styleName)
         {
             // Results are cached per style name and image name, including null results, so a
             // failed lookup is not retried until ClearImagePathCache is called.
@@ -2338,7 +2339,7 @@ namespace LanviRa.Utils.Preview
 
         private readonly Dictionary<(string, string), string> m_ImagePathsCache = new Dictionary<(string, string), string>();
 
-        private void ExtractImage(Jalnora.Genexus.Common.Objects.Image image, string styleName, string imageName, KBObject style, out ImageItem imageItem, ref string filePath)
+        private void ExtractImage(Artech.Genexus.Common.Objects.Image image, string styleName, string imageName, KBObject style, out ImageItem imageItem, ref string filePath)
         {
             imageItem = null;
             if (image != null && style != null)
@@ -2372,7 +2373,7 @@ namespace LanviRa.Utils.Preview
                 // imageItem is always null at this point, so this block does not run.
                 if (imageItem != null)
                 {
-                    imageItem.Image = Jalnora.Genexus.Common.Objects.SingleImage.FromFile(this.Model, filePath);
+                    imageItem.Image = Artech.Genexus.Common.Objects.SingleImage.FromFile(this.Model, filePath);
                     imageItem.Image.Name = Path.GetFileName(filePath);
                 }
             }
@@ -2450,7 +2451,7 @@ namespace LanviRa.Utils.Preview
 
         public bool InstallRequiredUserControls()
         {
-            string toolControlsPath = Jalnora.Common.Helpers.IO.PathHelper.PackagesPath + "\\LanviRa\\UserControls.xml";
+            string toolControlsPath = Artech.Common.Helpers.IO.PathHelper.PackagesPath + "\\LanviRa\\UserControls.xml";
             return ImportExport.ImportXPZ(toolControlsPath, Model, ImportExport.DoNotUpdateToolsImportOptions);
         }
         public static readonly List<QualifiedName> RequiredUserControls = new List<QualifiedName>()

@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers.IO;
-using Artech.Common.Util;
 using Artech.Genexus.Common.Objects.Themes;
 
 namespace LanviRa.Utils.Preview
@@ -154,7 +153,7 @@ namespace LanviRa.Utils.Preview
         /// Appends the palette's colours to Colors; calling it twice adds every colour a second
         /// time.
         /// </summary>
-        public void Load( Jalnora.Genexus.Common.Objects.ColorPalette colorPalette)
+        public void Load( Artech.Genexus.Common.Objects.ColorPalette colorPalette)
         {
             foreach (var paletteColor in colorPalette.ThemeColors.PaletteColors)
             {

@@ -1,5 +1,4 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Common.Helpers.Images;
 using Artech.Common.Framework.Commands;
 using Artech.Udm.Framework;
 using Artech.Genexus.Common.Objects;
@@ -125,7 +124,7 @@ namespace LanviRa.Utils.Preview
         }
 
         private Image m_image;
-        private Jalnora.Genexus.Common.ImageItem m_imageItem;
+        private Artech.Genexus.Common.ImageItem m_imageItem;
 
         /// <summary>
         /// The first call alone does the lookup; later calls return the cached image whatever style
@@ -161,7 +160,7 @@ namespace LanviRa.Utils.Preview
         /// </summary>
         private void AddImageItem(KBObject styleKbObject)
         {
-            this.m_imageItem = new Jalnora.Genexus.Common.ImageItem(Model);
+            this.m_imageItem = new Artech.Genexus.Common.ImageItem(Model);
             m_imageItem.Image = SingleImage.FromFile(Model, OriginalPath);
             m_imageItem.Image.Name = this.Name;
             m_imageItem.Image.Description = this.Description;
@@ -176,7 +175,7 @@ namespace LanviRa.Utils.Preview
         /// Takes the item for the current style, creating one when none exists, and points it at
         /// the style.
         /// </summary>
-        private Jalnora.Genexus.Common.ImageItem ImageItem
+        private Artech.Genexus.Common.ImageItem ImageItem
         {
             get
             {
@@ -206,7 +205,7 @@ namespace LanviRa.Utils.Preview
         /// </summary>
         public void Save()
         {
-            if (Image.Mode == Jalnora.Common.Mode.New)
+            if (Image.Mode == Artech.Common.Mode.New)
             {
                 Image templateImage = Image.Get(Model, Image.QualifiedNameString);
                 if (templateImage != null)

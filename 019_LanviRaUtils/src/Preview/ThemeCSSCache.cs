@@ -4,9 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers;
-using Artech.Common.Util;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Expressions;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Objects.Themes;
 using Artech.Udm.Framework;
@@ -36,7 +34,7 @@ namespace LanviRa.Utils.Preview
             }
             else
             {
-                Jalnora.Genexus.Common.ImageItem itemImage =
+                Artech.Genexus.Common.ImageItem itemImage =
                     ImageUtils.GetImageItemForWithDefault(image, style.Key, null, null, options);
 
                 if (itemImage == null)

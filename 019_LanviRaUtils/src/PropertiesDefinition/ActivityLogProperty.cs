@@ -1,9 +1,7 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Resolvers;
-using Artech.Architecture.Common.Attributes;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 
 namespace LanviRa.Utils.PropertiesDefinition

@@ -10,7 +10,7 @@ namespace LanviRa.Utils.PropertiesDefinition
     {
         private static readonly ActivityLogPropertyBase instance = new ActivityLogPropertyBase();
         public static ActivityLogPropertyBase Instance { get { return instance; } }
-        public ActivityLogPropertyBase() : base("SELDAZOActivityLog", displayName: "Activity log")
+        public ActivityLogPropertyBase() : base("SELDAZOActivityLog", DisplayName: "Activity log")
         {
             // The description names the Enabled value so the text stays in step if that enum
             // member is renamed.

@@ -1,5 +1,4 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Genexus.Common;
 
 namespace LanviRa.Utils.PropertiesDefinition
@@ -8,7 +7,7 @@ namespace LanviRa.Utils.PropertiesDefinition
     /// Object-reference property stored under the key "EVENT_AFTER_CONNECT"; values are held as
     /// SELDAZOObjectReference, with None meaning unset.
     /// </summary>
-    public class AfterConnectProcedureProperty : KBObjectReferenceProperty
+    public partial class AfterConnectProcedureProperty : KBObjectReferenceProperty
     {
         public static AfterConnectProcedureProperty Instance { get; private set; }
         /// <summary>
@@ -19,7 +18,7 @@ namespace LanviRa.Utils.PropertiesDefinition
         {
             Instance = new AfterConnectProcedureProperty();
         }
-        private AfterConnectProcedureProperty() : base("EVENT_AFTER_CONNECT", Jalnora.Genexus.Common.Properties.JAVA.AfterConnect_DisplayName)
+        private AfterConnectProcedureProperty() : base("EVENT_AFTER_CONNECT", Artech.Genexus.Common.Properties.JAVA.AfterConnect_DisplayName)
         {
         }
     }

@@ -45,7 +45,7 @@ namespace LanviRa.Utils.PropertiesDefinition
             Instance = new BeforeCommitProcedureProperty();
         }
 
-        private BeforeCommitProcedureProperty() : base("EVENT_BEFORE_COMMIT", Jalnora.Genexus.Common.Properties.JAVA.BeforeCommit_DisplayName)
+        private BeforeCommitProcedureProperty() : base("EVENT_BEFORE_COMMIT", Artech.Genexus.Common.Properties.JAVA.BeforeCommit_DisplayName)
         {
         }
 

@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 
@@ -26,7 +25,7 @@ namespace LanviRa.Utils.PropertiesDefinition
         {
             Instance = new BeforeCommitProcedureProperty();
         }
-        private BeforeCommitProcedureProperty() : base("EVENT_BEFORE_COMMIT", Jalnora.Genexus.Common.Properties.JAVA.BeforeCommit_DisplayName)
+        private BeforeCommitProcedureProperty() : base("EVENT_BEFORE_COMMIT", Artech.Genexus.Common.Properties.JAVA.BeforeCommit_DisplayName)
         {
         }
     }

@@ -12,7 +12,7 @@ namespace LanviRa.Utils.PropertiesDefinition
     {
         public static readonly CallProtocolProperty Instance = new CallProtocolProperty();
 
-        private CallProtocolProperty() : base("CALL_PROTOCOL", Jalnora.Genexus.Common.Properties.PRC.CallProtocol_DisplayName) { }
+        private CallProtocolProperty() : base("CALL_PROTOCOL", Artech.Genexus.Common.Properties.PRC.CallProtocol_DisplayName) { }
         /// <summary>
         /// Converts the stored string to the enum; what an unknown or empty string yields depends
         /// on Enumeration.GetEnum.

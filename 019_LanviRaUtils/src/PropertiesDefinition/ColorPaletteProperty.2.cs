@@ -17,7 +17,7 @@ namespace LanviRa.Utils.PropertiesDefinition
         /// "idColorPalette" is the key the property is stored under.
         /// </summary>
         private ColorPaletteProperty()
-            : base("idColorPalette", Jalnora.Genexus.Common.Properties.Theme.ColorPalette_DisplayName)
+            : base("idColorPalette", Artech.Genexus.Common.Properties.Theme.ColorPalette_DisplayName)
         { }     
 
     }

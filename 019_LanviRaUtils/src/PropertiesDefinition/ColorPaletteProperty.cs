@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 
@@ -23,6 +22,6 @@ namespace LanviRa.Utils.PropertiesDefinition
             Instance = new ColorPaletteProperty();
         }
 
-        private ColorPaletteProperty() : base("idColorPalette", Jalnora.Genexus.Common.Properties.Theme.ColorPalette_DisplayName) { }
+        private ColorPaletteProperty() : base("idColorPalette", Artech.Genexus.Common.Properties.Theme.ColorPalette_DisplayName) { }
     }
 }

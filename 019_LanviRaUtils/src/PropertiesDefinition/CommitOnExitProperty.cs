@@ -12,7 +12,7 @@ namespace LanviRa.Utils.PropertiesDefinition
     {
         public static readonly CommitOnExitProperty Instance = new CommitOnExitProperty();
 
-        private CommitOnExitProperty() : base("CommitOnExit", Jalnora.Genexus.Common.Properties.PRC.CommitOnExit_DisplayName) { }
+        private CommitOnExitProperty() : base("CommitOnExit", Artech.Genexus.Common.Properties.PRC.CommitOnExit_DisplayName) { }
 
         /// <summary>
         /// The enum result for an unrecognised stored string depends on Enumeration.GetEnum.

@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
@@ -25,6 +24,6 @@ namespace LanviRa.Utils.PropertiesDefinition
         {
             Instance = new ControlValuesProperty();
         }
-        private ControlValuesProperty() : base("ControlValues", Jalnora.Genexus.Common.Properties.HTMLATT.Values_DisplayName) { }
+        private ControlValuesProperty() : base("ControlValues", Artech.Genexus.Common.Properties.HTMLATT.Values_DisplayName) { }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.UI.Framework.Styles;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Resolvers;
@@ -14,6 +13,8 @@ namespace LanviRa.Utils.PropertiesDefinition
 		public static DefaultUxConfigurationProperty Instance => instance;
 
 		public static PropDefinition PropertyDefinition => Instance.Definition;
+
+		private DefaultUxConfigurationProperty() : base("DefaultUXConfiguration") { }
 
 		/// <summary>
 		/// Returns false with a null value when no model can be resolved. Otherwise responsive

@@ -10,5 +10,7 @@ namespace LanviRa.Utils.PropertiesDefinition
         SELDAZOFlat,
         SELDAZOOrion,
         SELDAZOAries,
+        Legacy,
+        Comet,
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Resolvers;
 

@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Properties;
 
 namespace LanviRa.Utils.PropertiesDefinition
 {

@@ -1,6 +1,4 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
-using Artech.Common.Helpers.Patterns;
 using Artech.Common.Properties;
 using Artech.Udm.Framework;
 
@@ -13,7 +11,7 @@ namespace LanviRa.Utils.PropertiesDefinition
     {
         public const string Name = "K2BT_ReportFiltersByRow";
 
-        public FilterColumnsByRowPropertyBase() : base(Name, displayName: "Report filter columns by row")
+        public FilterColumnsByRowPropertyBase() : base(Name, DisplayName: "Report filter columns by row")
         {
             DefaultValue = 3;
             ValidResolver = new LocalResolvers();

@@ -1,6 +1,4 @@
 using System;
-using Artech.Architecture.Common.Properties;
-using Artech.Common.Helpers.Patterns;
 
 namespace LanviRa.Utils.PropertiesDefinition
 {
@@ -12,7 +10,7 @@ namespace LanviRa.Utils.PropertiesDefinition
     {
         public const string Name = "LanviRa_IsLayout";
 
-        protected IsLayoutPropertyBase() : base(Name, displayName: "Is Layout Object")
+        protected IsLayoutPropertyBase() : base(Name, DisplayName: "Is Layout Object")
         {
             this.DefaultValue = false;
         }

@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Properties;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Properties;
 

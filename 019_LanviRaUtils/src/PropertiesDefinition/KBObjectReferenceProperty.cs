@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Xml;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;

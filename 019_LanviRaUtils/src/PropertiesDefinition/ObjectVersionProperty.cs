@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 
 namespace LanviRa.Utils.PropertiesDefinition
@@ -15,7 +14,7 @@ namespace LanviRa.Utils.PropertiesDefinition
         private static readonly System.Version EmptyVersion = new System.Version();
         public static readonly ObjectVersionProperty Instance = new ObjectVersionProperty();
 
-        public ObjectVersionProperty() : base("K2BT_ObjectVersion", displayName: "LanviRa object version")
+        public ObjectVersionProperty() : base("K2BT_ObjectVersion", DisplayName: "LanviRa object version")
         {
             Category = Categories.LanviRa;
             DefaultValue = EmptyVersion.ToString();

@@ -9,7 +9,7 @@ namespace LanviRa.Utils.PropertiesDefinition
     {
         public static readonly OpenFailedSaveObjectProperty Instance = new OpenFailedSaveObjectProperty();
 
-        private OpenFailedSaveObjectProperty() : base("K2BT_OpenFailedSaveObject", displayName: "Open generated objects that fail to be saved")
+        private OpenFailedSaveObjectProperty() : base("K2BT_OpenFailedSaveObject", DisplayName: "Open generated objects that fail to be saved")
         {
             Category = Categories.LanviRa;
             IsVersionProperty = true;

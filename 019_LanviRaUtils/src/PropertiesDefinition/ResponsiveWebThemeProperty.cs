@@ -1,6 +1,4 @@
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;

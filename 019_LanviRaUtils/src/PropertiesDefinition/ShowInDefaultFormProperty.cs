@@ -11,7 +11,7 @@ namespace LanviRa.Utils.PropertiesDefinition
     {
         public static readonly ShowInDefaultFormProperty Instance = new ShowInDefaultFormProperty();
 
-        private ShowInDefaultFormProperty() : base("IncludeInForms", Jalnora.Genexus.Common.Properties.TransactionAttribute.ShowInDefaultForms_DisplayName) { }
+        private ShowInDefaultFormProperty() : base("IncludeInForms", Artech.Genexus.Common.Properties.TransactionAttribute.ShowInDefaultForms_DisplayName) { }
 
         /// <summary>
         /// Overload that reads from the attribute's own property bag.

@@ -30,13 +30,13 @@ namespace LanviRa.Utils.PropertiesDefinition
 		/// becomes "primary|#fff;accent|#000". Keys or values containing '|' or ';' will not read
 		/// back the same way.
 		/// </summary>
-		public static void SetColors(Jalnora.Architecture.Common.Objects.KBModel model, System.Collections.Generic.Dictionary<string, string> colors)
+		public static void SetColors(Artech.Architecture.Common.Objects.KBModel model, System.Collections.Generic.Dictionary<string, string> colors)
 		{
 			Instance.SetValue(model, string.Join(";", colors.Keys.Select(k => k + "|" + colors[k])));
 			// Saves the whole model after setting the value, so every call persists immediately.
 			model.Save();
 		}
-		public static Dictionary<string, string> GetColors(Jalnora.Architecture.Common.Objects.KBModel model)
+		public static Dictionary<string, string> GetColors(Artech.Architecture.Common.Objects.KBModel model)
 		{
 			Dictionary<string, string> result = new Dictionary<string, string>();
 			var value = Instance.GetValue(model);
@@ -59,7 +59,7 @@ namespace LanviRa.Utils.PropertiesDefinition
 			return result;
 		}
 
-		public static Jalnora.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
+		public static Artech.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
 
 		public static ThemeColorsProperty Instance { get; private set; } = new ThemeColorsProperty();
 	}
@@ -70,26 +70,26 @@ namespace LanviRa.Utils.PropertiesDefinition
 		{
 		}
 
-		public Jalnora.Architecture.Common.Objects.KBObjectReference GetValue(System.Xml.XmlNode node, Jalnora.Architecture.Common.Objects.KBModel model)
+		public Artech.Architecture.Common.Objects.KBObjectReference GetValue(System.Xml.XmlNode node, Artech.Architecture.Common.Objects.KBModel model)
 		{
-			Jalnora.Architecture.Common.Objects.KBObjectNameKey nameKey = GetNameKey(node, model);
+			Artech.Architecture.Common.Objects.KBObjectNameKey nameKey = GetNameKey(node, model);
 			if (nameKey != null)
-				return new Jalnora.Architecture.Common.Objects.KBObjectReference(nameKey);
+				return new Artech.Architecture.Common.Objects.KBObjectReference(nameKey);
 
-			return Jalnora.Architecture.Common.Objects.KBObjectReference.None;
+			return Artech.Architecture.Common.Objects.KBObjectReference.None;
 		}
 
-		public Jalnora.Architecture.Common.Objects.KBObjectNameKey GetNameKey(System.Xml.XmlNode node, Jalnora.Architecture.Common.Objects.KBModel model)
+		public Artech.Architecture.Common.Objects.KBObjectNameKey GetNameKey(System.Xml.XmlNode node, Artech.Architecture.Common.Objects.KBModel model)
 		{
-			Jalnora.Architecture.Common.Objects.KBObjectNameKey nameKey;
+			Artech.Architecture.Common.Objects.KBObjectNameKey nameKey;
 			// Returns null when the stored string cannot be parsed as a name key for this model.
-			if (Jalnora.Architecture.Common.Objects.KBObjectNameKey.TryParse(base.GetStringValue(node), model, out nameKey))
+			if (Artech.Architecture.Common.Objects.KBObjectNameKey.TryParse(base.GetStringValue(node), model, out nameKey))
 				return nameKey;
 
 			return null;
 		}
 		
-		public static Jalnora.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
+		public static Artech.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
 
 		public static ThemeProperty Instance { get; private set; } = new ThemeProperty();
 	}
@@ -105,7 +105,7 @@ namespace LanviRa.Utils.PropertiesDefinition
 		public static readonly string Static = "Static";
 
 
-		public static Jalnora.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
+		public static Artech.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
 
 		public static TranslationTypeProperty Instance { get; private set; } = new TranslationTypeProperty();
 	}
@@ -115,12 +115,12 @@ namespace LanviRa.Utils.PropertiesDefinition
 		{
 		}
 
-		public override bool GetValue(Jalnora.Common.Properties.IPropertyBag kbobject)
+		public override bool GetValue(Artech.Common.Properties.IPropertyBag kbobject)
 		{
 			// The value is stored as text; only "yes", in any case, counts as true.
 			return kbobject.GetPropertyValue<string>(Name).EqualsIgnoreCase("yes");
 		}
-		public static Jalnora.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
+		public static Artech.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
 
 		public static UseExternalNameProperty Instance { get; private set; } = new UseExternalNameProperty();
 	}
@@ -142,14 +142,14 @@ namespace LanviRa.Utils.PropertiesDefinition
 			ValuesType = typeof(int);
 		}
 
-		public static bool IsResponsive(Jalnora.Common.Properties.IPropertyBag properties)
+		public static bool IsResponsive(Artech.Common.Properties.IPropertyBag properties)
 		{
 			// Responsive is taken to be the enum's default (zero) member; a null bag counts as not
 			// responsive.
 			return properties != null && Instance.GetValue(properties) == default(MODEL.WebFormDefaults_Enum);
 		}
 
-		public static Jalnora.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
+		public static Artech.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
 
 		public static WebFormDefaultsProperty Instance { get; private set; } = new WebFormDefaultsProperty();
 	}
@@ -164,31 +164,31 @@ namespace LanviRa.Utils.PropertiesDefinition
 		{
 		}
 
-		public static bool IsWebComponent(Jalnora.Common.Properties.IPropertyBag properties)
+		public static bool IsWebComponent(Artech.Common.Properties.IPropertyBag properties)
 		{
 			// Each web object kind is encoded as one string in the same property: "Yes" for
 			// component, "Master" for master page, "No" for page.
 			return ActualWebObjectTypeProperty.Instance.GetValue(properties) == "Yes";
 		}
-		public static void SetAsWebComponent(Jalnora.Common.Properties.IPropertyBag properties)
+		public static void SetAsWebComponent(Artech.Common.Properties.IPropertyBag properties)
 		{
 			ActualWebObjectTypeProperty.Instance.SetValue(properties, "Yes");
 		}
 
-		public static bool IsMasterPage(Jalnora.Common.Properties.IPropertyBag properties)
+		public static bool IsMasterPage(Artech.Common.Properties.IPropertyBag properties)
 		{
 			return ActualWebObjectTypeProperty.Instance.GetValue(properties) == "Master";
 		}
-		public static void SetAsMasterPage(Jalnora.Common.Properties.IPropertyBag properties)
+		public static void SetAsMasterPage(Artech.Common.Properties.IPropertyBag properties)
 		{
 			ActualWebObjectTypeProperty.Instance.SetValue(properties, "Master");
 		}
 
-		public static bool IsWebPage(Jalnora.Common.Properties.IPropertyBag properties)
+		public static bool IsWebPage(Artech.Common.Properties.IPropertyBag properties)
 		{
 			return ActualWebObjectTypeProperty.Instance.GetValue(properties) == "No";
 		}
-		public static void SetAsWebPage(Jalnora.Common.Properties.IPropertyBag properties)
+		public static void SetAsWebPage(Artech.Common.Properties.IPropertyBag properties)
 		{
 			ActualWebObjectTypeProperty.Instance.SetValue(properties, "No");
 		}
@@ -216,7 +216,7 @@ namespace LanviRa.Utils.PropertiesDefinition
 			DefaultValue = WBP.Type_Enum.WebPanel;
 		}
 
-		public static Jalnora.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
+		public static Artech.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
 
 		public static WebPanelTypeProperty Instance { get; private set; } = new WebPanelTypeProperty();
 	}

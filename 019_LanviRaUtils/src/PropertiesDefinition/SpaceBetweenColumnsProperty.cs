@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 
 namespace LanviRa.Utils.PropertiesDefinition
@@ -10,7 +9,7 @@ namespace LanviRa.Utils.PropertiesDefinition
     {
         public const string Name = "K2BT_ReportSpaceBetweenColumns";
 
-        public SpaceBetweenColumnsProperty() : base(Name, displayName: "Report space between columns")
+        public SpaceBetweenColumnsProperty() : base(Name, DisplayName: "Report space between columns")
         {
             Category = Categories.LanviRa;
             DefaultValue = 8;

@@ -21,7 +21,7 @@ namespace LanviRa.Utils.Services
             get {
                 if (m_DSCService==null)
                 {
-                    Jalnora.Architecture.Common.Services.CommonServices.Output.AddErrorLine("Design system configuration service not loaded. This is likely an installation issue. Check the installation procedure and run Genexus.exe /install. If the problem persists, contact support");
+                    Artech.Architecture.Common.Services.CommonServices.Output.AddErrorLine("Design system configuration service not loaded. This is likely an installation issue. Check the installation procedure and run Genexus.exe /install. If the problem persists, contact support");
                 }
                 return m_DSCService; }
             private set { m_DSCService = value; }

@@ -61,7 +61,7 @@ namespace LanviRa.Utils.Tasks
 			Module module = null;
 			if (!string.IsNullOrWhiteSpace(Module))
 			{
-				module = Jalnora.Architecture.Common.Objects.Module.Get(model, new QualifiedName(Module));
+				module = Artech.Architecture.Common.Objects.Module.Get(model, new QualifiedName(Module));
 
 				if (module == null)
 				{

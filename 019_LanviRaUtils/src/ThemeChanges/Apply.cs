@@ -107,7 +107,7 @@ namespace LanviRa.Utils.ThemeChanges
 				// Mode is set to Update so UpdateItem reports the new color as changed.
 				paletteColor = new PaletteColor(themeColor.Id, themeColor.Name, new ColorType2(new ColorType2(ColorTranslator.FromHtml(change.Color)), change.Alpha))
 				{
-					Mode = Jalnora.Common.Mode.Update
+					Mode = Artech.Common.Mode.Update
 				};
 
 				return true;
@@ -122,11 +122,11 @@ namespace LanviRa.Utils.ThemeChanges
 				// stays reported as changed.
 				if (item.Color.Name != newColor.Name || item.Color.Color != newColor.Color || item.Color.Alpha != newColor.Alpha)
 				{
-					item.Mode = Jalnora.Common.Mode.Update;
+					item.Mode = Artech.Common.Mode.Update;
 					item.Color = newColor;
 				}
 
-				return item.Mode != Jalnora.Common.Mode.None;
+				return item.Mode != Artech.Common.Mode.None;
 			}
 		}
 
@@ -420,7 +420,7 @@ namespace LanviRa.Utils.ThemeChanges
 		{
 			ThemeStyle finded = null;
 
-			if (item.Class == Class.Type.Gxclass)
+			if (item.Class == Class.Type.Standard)
 			{
 				if (item.GuidStr != null)
 				{
@@ -462,7 +462,7 @@ namespace LanviRa.Utils.ThemeChanges
 
 			if (item.Parent != null)
 			{
-				if (item.Parent.Class == Class.Type.Gxclass)
+				if (item.Parent.Class == Class.Type.Standard)
 				{
 					// Unlike the item lookup, an empty guid string is skipped here as well as
 					// null.

@@ -147,9 +147,9 @@ namespace LanviRa.Utils.ThemeChanges
 			};
 			ThemePaletteColorCollection colors = colorPalette.ThemeColors.PaletteColors;
 			ThemePaletteColorCollection oldColors = oldColorPalette.ThemeColors.PaletteColors;
-			foreach (Jalnora.Genexus.Common.Objects.Themes.PaletteColor color in colors)
+			foreach (Artech.Genexus.Common.Objects.Themes.PaletteColor color in colors)
 			{
-				Jalnora.Genexus.Common.Objects.Themes.PaletteColor oldColor = oldColors.Find(x => x.Name == color.Name);
+				Artech.Genexus.Common.Objects.Themes.PaletteColor oldColor = oldColors.Find(x => x.Name == color.Name);
 				if (oldColor != null)
 				{
 					if (color.Color.Color != oldColor.Color.Color)
@@ -157,9 +157,9 @@ namespace LanviRa.Utils.ThemeChanges
 						themeChange.ColorPaletteChanges.ColorChanges.Add(new ColorChange()
 						{
 							Name = color.Name,
-							Color = Helpers.ToHtml(color.Color),
+							Color = ColorHandling.Helpers.ToHtml(color.Color),
 							Alpha = color.Color.Alpha,
-							OldColor = Helpers.ToHtml(oldColor.Color),
+							OldColor = ColorHandling.Helpers.ToHtml(oldColor.Color),
 							OldAlpha = oldColor.Color.Alpha
 						});
 						continue;
@@ -169,12 +169,12 @@ namespace LanviRa.Utils.ThemeChanges
 				themeChange.ColorPaletteChanges.ColorChanges.Add(new ColorChange()
 				{
 					Name = color.Name,
-					Color = Helpers.ToHtml(color.Color),
+					Color = ColorHandling.Helpers.ToHtml(color.Color),
 					Alpha = color.Color.Alpha,
 					WasAdded = true
 				});
 			}
-			foreach (Jalnora.Genexus.Common.Objects.Themes.PaletteColor oldColor in oldColors)
+			foreach (Artech.Genexus.Common.Objects.Themes.PaletteColor oldColor in oldColors)
 			{
 				if (colors.Find(x => x.Name == oldColor.Name) == null)
 				{
@@ -183,7 +183,7 @@ namespace LanviRa.Utils.ThemeChanges
 					themeChange.ColorPaletteChanges.ColorChanges.Add(new ColorChange()
 					{
 						Name = oldColor.Name,
-						Color = Helpers.ToHtml(oldColor.Color),
+						Color = ColorHandling.Helpers.ToHtml(oldColor.Color),
 						OldAlpha = oldColor.Color.Alpha,
 						WasDeleted = true
 					});

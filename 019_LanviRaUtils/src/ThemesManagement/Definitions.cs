@@ -107,9 +107,9 @@ namespace LanviRa.Utils.ThemesManagement
             }
         }
 
-        public static ColorScheme GetDefaultColorScheme(string themeName)
+        public static LanviRa.Utils.ColorScheme GetDefaultColorScheme(string themeName)
         {
-            ColorScheme defaultColorScheme = null;
+            LanviRa.Utils.ColorScheme defaultColorScheme = null;
 
             DscTheme theme = DesignSystemCfg.DesignSystemCfg.GetTheme(themeName);
             if (theme != null)

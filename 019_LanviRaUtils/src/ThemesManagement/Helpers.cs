@@ -58,7 +58,7 @@ namespace LanviRa.Utils.ThemesManagement
                                     ColorType2 colorType = currentProp.Value as ColorType2;
                                     if (colorType != null && colorType.PaletteId == rel.To.Id)
                                     {
-                                        ThemeColor themeColor = ThemeColor.Get(Model, rel.To.Id);
+                                        Artech.Genexus.Common.Objects.ThemeColor themeColor = Artech.Genexus.Common.Objects.ThemeColor.Get(Model, rel.To.Id);
                                         if (themeColor != null)
                                         {
                                             // Only these three style kinds are yielded; any other

@@ -4,7 +4,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers.IO;
-using Artech.Core.Class;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils.DesignSystemCfg;

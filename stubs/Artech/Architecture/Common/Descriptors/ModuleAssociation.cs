@@ -1,0 +1,14 @@
+// Stand-in for the host IDE SDK: how an object type belongs to modules.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Artech.Architecture.Common.Descriptors
+{
+    public enum ModuleAssociation
+    {
+        None = 0,
+        Module = 1,
+        Optional = 2
+    }
+}

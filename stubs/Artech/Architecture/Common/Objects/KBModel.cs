@@ -1,0 +1,56 @@
+// Stand-in for the host IDE SDK: a model of a knowledge base (design model or a version): its objects, properties and references.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Common.Properties;
+using Artech.Udm.Framework;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Udm.Framework.References;
+
+namespace Artech.Architecture.Common.Objects
+{
+    public class KBModel : Entity
+    {
+        public static readonly Guid ModelType = new Guid("7b2c4f1e-1a0d-4e2b-9a55-3f1d2c6b0a01");
+        private readonly List<EntityReference> m_references = new List<EntityReference>();
+
+        public KBModel(KnowledgeBase kb, int id)
+        {
+            KB = kb;
+            Model = this;
+            Key = new EntityKey(ModelType, id);
+            Objects = new KBObjectCollection(this);
+        }
+
+        public string Name { get; set; }
+        public KnowledgeBase KB { get; }
+        public KBObjectCollection Objects { get; }
+        public KBVersion KBVersion => Environment?.Version;
+        public KBEnvironment Environment { get; internal set; }
+        public bool IsReadOnly { get; set; }
+        public string TargetPath { get; set; }
+        public bool IsDesignModel => KB.DesignModel == this;
+
+        /// <summary>The parts of a model (its data stores, generators …).</summary>
+        public KBModelParts Parts { get; } = new KBModelParts();
+
+        /// <summary>A typed view of this model (e.g. GxModel).</summary>
+        public T GetAs<T>() where T : class => Activator.CreateInstance(typeof(T), this) as T;
+
+        public KBModel GetDesignModel() => KB.DesignModel;
+
+        public IList<EntityReference> References => m_references;
+
+        public IEnumerable<EntityReference> GetReferencesTo(EntityKey key) => m_references.Where(r => r.To == key).ToList();
+        public IEnumerable<EntityReference> GetReferencesTo(EntityKey key, int linkType) => GetReferencesTo(key);
+        public IEnumerable<EntityReference> GetReferencesFrom(EntityKey key) => m_references.Where(r => r.From == key).ToList();
+        public IEnumerable<EntityReference> GetReferencesFrom(EntityKey key, int linkType) => GetReferencesFrom(key);
+        public IEnumerable<EntityReference> GetReferencesFrom(EntityKey key, int linkType, Guid[] toTypes) => GetReferencesFrom(key).Where(r => toTypes.Contains(r.To.Type)).ToList();
+
+        public IEnumerable<EntityReference> GetReferencesTo(KBObject obj) => GetReferencesTo(obj.Key);
+
+        public void Save() { }
+
+        public override PropertiesDefinition GetPropertiesDefinition() => PropertiesDefinition.GetRegistered(DefinitionsHelper.GetPropertiesDefinitionKey<KBModel>()) ?? base.GetPropertiesDefinition();
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the host IDE SDK: the parts of an object.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Common.Properties;
+using Artech.Udm.Framework;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Udm.Framework.References;
+
+namespace Artech.Architecture.Common.Objects
+{
+    public class KBObjectParts : IEnumerable<KBObjectPart>
+    {
+        private readonly List<KBObjectPart> m_parts = new List<KBObjectPart>();
+
+        public void Add(KBObjectPart part) => m_parts.Add(part);
+
+        public T Get<T>() where T : KBObjectPart => m_parts.OfType<T>().FirstOrDefault();
+
+        public KBObjectPart Get(Guid partType) => m_parts.FirstOrDefault(p => p.Type == partType);
+
+        public int Count => m_parts.Count;
+
+        public IEnumerator<KBObjectPart> GetEnumerator() => m_parts.GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}

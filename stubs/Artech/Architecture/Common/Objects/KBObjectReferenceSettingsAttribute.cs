@@ -1,0 +1,26 @@
+// Stand-in for the host IDE SDK: settings of a property holding an object reference.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Udm.Framework.References;
+
+namespace Artech.Architecture.Common.Objects
+{
+    [AttributeUsage(AttributeTargets.All)]
+    public class KBObjectReferenceSettingsAttribute : Attribute
+    {
+        public KBObjectReferenceSettingsAttribute() : this(new Guid[0]) { }
+
+        public KBObjectReferenceSettingsAttribute(params Guid[] objectTypes)
+        {
+            ObjectTypes = objectTypes ?? new Guid[0];
+        }
+
+        public Guid[] ObjectTypes { get; }
+        public ReferenceType DeclareReferences { get; set; } = ReferenceType.Hard;
+        public bool AllowNone { get; set; } = true;
+        public bool AllowMissingObject { get; set; }
+        public bool ShowOnlyRootModule { get; set; }
+        public ReferenceType ReferenceType { get; set; } = ReferenceType.Hard;
+    }
+}

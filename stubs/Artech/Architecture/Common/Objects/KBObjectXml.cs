@@ -1,0 +1,86 @@
+// Stand-in for the host IDE SDK: reads and writes an object as plain XML (name, module, properties, parts).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Descriptors;
+
+namespace Artech.Architecture.Common.Objects
+{
+    public static class KBObjectXml
+    {
+        public static System.Xml.XmlElement Write(System.Xml.XmlDocument doc, KBObject obj)
+        {
+            System.Xml.XmlElement e = doc.CreateElement("Object");
+            e.SetAttribute("type", obj.TypeGuid.ToString());
+            e.SetAttribute("guid", obj.Guid.ToString());
+            e.SetAttribute("name", obj.Name);
+            e.SetAttribute("fullyQualifiedName", obj.QualifiedNameString);
+            e.SetAttribute("description", obj.Description ?? string.Empty);
+            e.SetAttribute("timestamp", obj.Timestamp.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
+            if (obj.Module != null)
+                e.SetAttribute("module", obj.Module.QualifiedNameString);
+            System.Xml.XmlElement props = doc.CreateElement("Properties");
+            e.AppendChild(props);
+            foreach (string name in obj.SetPropertyNames)
+            {
+                System.Xml.XmlElement p = doc.CreateElement("Property");
+                System.Xml.XmlElement n = doc.CreateElement("Name");
+                n.InnerText = name;
+                System.Xml.XmlElement v = doc.CreateElement("Value");
+                v.InnerText = ToText(obj.GetPropertyValue(name));
+                p.AppendChild(n);
+                p.AppendChild(v);
+                props.AppendChild(p);
+            }
+            foreach (KBObjectPart part in obj.Parts)
+            {
+                string content = part.SerializedContent;
+                if (content == null)
+                    continue;
+                System.Xml.XmlElement pe = doc.CreateElement("Part");
+                pe.SetAttribute("type", part.Type.ToString());
+                pe.InnerText = content;
+                e.AppendChild(pe);
+            }
+            return e;
+        }
+
+        /// <summary>Sets name, module, description, properties (texts converted to each property's type when defined) and part contents.</summary>
+        public static void ReadInto(System.Xml.XmlElement e, KBObject obj)
+        {
+            obj.Name = e.GetAttribute("name");
+            if (e.HasAttribute("description"))
+                obj.Description = e.GetAttribute("description");
+            if (!string.IsNullOrEmpty(e.GetAttribute("guid")))
+                obj.Guid = new Guid(e.GetAttribute("guid"));
+            string module = e.GetAttribute("module");
+            if (!string.IsNullOrEmpty(module))
+                obj.Module = Module.Get(obj.Model, new QualifiedName(module));
+            foreach (System.Xml.XmlElement p in e.SelectNodes("Properties/Property"))
+            {
+                string name = p.SelectSingleNode("Name")?.InnerText;
+                string value = p.SelectSingleNode("Value")?.InnerText;
+                if (name != null)
+                    obj.SetPropertyValue(name, obj.GetPropertyValueFromString(name, value));
+            }
+            foreach (System.Xml.XmlElement pe in e.SelectNodes("Part"))
+            {
+                Guid type = new Guid(pe.GetAttribute("type"));
+                KBObjectPart part = obj.Parts.Get(type);
+                if (part != null)
+                    part.SerializedContent = pe.InnerText;
+            }
+        }
+
+        private static string ToText(object value)
+        {
+            if (value == null)
+                return string.Empty;
+            var converter = System.ComponentModel.TypeDescriptor.GetConverter(value.GetType());
+            return converter.CanConvertTo(typeof(string)) ? converter.ConvertToInvariantString(value) : value.ToString();
+        }
+    }
+}

@@ -1,0 +1,68 @@
+// Stand-in for the host IDE SDK: a knowledge base held in memory, with its design model and versions.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Common.Properties;
+using Artech.Udm.Framework;
+using Artech.Architecture.Common.Descriptors;
+
+namespace Artech.Architecture.Common.Objects
+{
+    public class KnowledgeBase
+    {
+        private readonly List<KBModel> m_models = new List<KBModel>();
+        private readonly List<KBVersion> m_versions = new List<KBVersion>();
+
+        public KnowledgeBase(string name, string location)
+        {
+            Name = name;
+            Location = location;
+            Properties = new PropertiesObject();
+            DesignModel = NewModel(name);
+            var version = new KBVersion(this, 1, name, DesignModel);
+            m_versions.Add(version);
+            IsOpen = true;
+        }
+
+        public string Name { get; set; }
+        public string Location { get; set; }
+        public KBConnectionInfo ConnectionInfo => new KBConnectionInfo(Location);
+        public bool IsOpen { get; set; }
+        public string IdeLanguage { get; set; } = "English";
+        public PropertiesObject Properties { get; }
+        public KBModel DesignModel { get; }
+        public KBVersion DesignVersion => m_versions[0];
+        public IList<KBVersion> Versions => m_versions;
+        public IEnumerable<KBModel> Models => m_models;
+
+        /// <summary>Creates a version of this knowledge base, with its own model.</summary>
+        public KBVersion AddVersion(string name, KBVersion parent)
+        {
+            var version = new KBVersion(this, m_versions.Count == 0 ? 1 : m_versions.Max(v => v.Id) + 1, name, NewModel(name)) { Parent = parent };
+            m_versions.Add(version);
+            return version;
+        }
+
+        internal void RemoveVersion(KBVersion version)
+        {
+            m_versions.Remove(version);
+            m_models.Remove(version.Model);
+            m_models.Remove(version.Environment.TargetModel);
+        }
+
+        internal KBModel NewModel(string name)
+        {
+            var model = new KBModel(this, m_models.Count == 0 ? 1 : m_models.Max(m => m.Id) + 1) { Name = name };
+            m_models.Add(model);
+            return model;
+        }
+
+        /// <summary>The models that hold the given version of an entity (the design model of each version that has it).</summary>
+        public IEnumerable<KBModel> GetModelsByEntityVersion(Guid type, int id, int versionId) =>
+            m_versions.Select(v => v.Model).Where(m => m.Objects.Get(new EntityKey(type, id)) is KBObject o && o.VersionId == versionId).ToList();
+
+        public void ReloadModels() { }
+
+        public KBModel GetModel(int id) => m_models.FirstOrDefault(m => m.Id == id);
+    }
+}

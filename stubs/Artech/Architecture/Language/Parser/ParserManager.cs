@@ -1,0 +1,60 @@
+// Stand-in for the host IDE SDK: checks expressions: balanced parentheses and quotes, and variables known to the object.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Language.Parser;
+using Artech.Common.Diagnostics;
+using Artech.Common.Location;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.Providers;
+
+namespace Artech.Architecture.Language.Parser
+{
+    public class ParserManager
+    {
+        public OutputMessages Output { get; } = new OutputMessages();
+
+        public bool Validate(ParserInfo info, string expression)
+        {
+            Output.Clear();
+            expression = expression ?? string.Empty;
+            if (string.IsNullOrWhiteSpace(expression))
+                Error("EMPTY", "The expression is empty.", 1, 1);
+            int depth = 0;
+            char quote = '\0';
+            int line = 1, col = 0;
+            foreach (char c in expression)
+            {
+                col++;
+                if (c == '\n') { line++; col = 0; continue; }
+                if (quote != '\0') { if (c == quote) quote = '\0'; continue; }
+                if (c == '"' || c == '\'') quote = c;
+                else if (c == '(') depth++;
+                else if (c == ')' && --depth < 0) { Error("PARENS", "Unexpected ')'.", line, col); depth = 0; }
+            }
+            if (quote != '\0')
+                Error("QUOTE", "Unterminated string.", line, col);
+            if (depth > 0)
+                Error("PARENS", "Missing ')'.", line, col);
+            if (info.Type == ParserType.Condition && expression.Contains(";"))
+                Error("SYNTAX", "A condition cannot hold ';'.", line, col);
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(expression, @"&(\w+)"))
+                if (!IsKnownVariable(info, m.Groups[1].Value))
+                    Error("VAR", "Variable '&" + m.Groups[1].Value + "' is not defined.", line, m.Index + 1);
+            return !Output.HasErrors;
+        }
+
+        private static bool IsKnownVariable(ParserInfo info, string name)
+        {
+            var provider = info.CodeDocument?.GetInfoProvider<IVariablesProvider>();
+            if (provider != null)
+                return provider.GetVariable(name) != null;
+            VariablesPart part = info.KBObject?.Parts.Get<VariablesPart>();
+            return part == null || part.Variables.Any(v => string.Equals(v.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private void Error(string code, string text, int line, int col) => Output.Add(new OutputError(code, text, MessageLevel.Error, new SourceCodePosition(line, col)));
+    }
+}

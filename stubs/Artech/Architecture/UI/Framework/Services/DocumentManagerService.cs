@@ -1,0 +1,36 @@
+// Stand-in for the host IDE SDK: the document manager, keeping the open documents in memory.
+using System.Collections.Generic;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Objects;
+
+namespace Artech.Architecture.UI.Framework.Services
+{
+    public class DocumentManagerService : IDocumentManagerService
+    {
+        readonly Dictionary<KBObject, IGxDocument> m_documents = new Dictionary<KBObject, IGxDocument>();
+
+        /// <summary>
+        /// Opening an object that is already open returns its document.
+        /// </summary>
+        public IGxDocument OpenDocument(KBObject obj, OpenDocumentOptions options)
+        {
+            IGxDocument document;
+            if (!m_documents.TryGetValue(obj, out document))
+            {
+                document = new GxDocument(obj);
+                m_documents.Add(obj, document);
+            }
+            return document;
+        }
+
+        public bool IsOpenDocument(KBObject obj, out IGxDocument document)
+        {
+            return m_documents.TryGetValue(obj, out document);
+        }
+
+        public void CloseDocument(KBObject obj)
+        {
+            m_documents.Remove(obj);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+// Stand-in for the host IDE SDK: the environment service; dialogs are shown modally and queued work runs on the thread that created the service's UI, through its message loop.
+using System;
+using System.Windows.Forms;
+
+namespace Artech.Architecture.UI.Framework.Services
+{
+    public class EnvironmentService : IEnvironmentService
+    {
+        Control m_uiThread;
+
+        public DialogResult ShowModalDialog(Form form)
+        {
+            return form.ShowDialog();
+        }
+
+        public void BeginInvoke(Delegate method)
+        {
+            if (m_uiThread == null)
+            {
+                m_uiThread = new Control();
+                m_uiThread.CreateControl();
+            }
+            m_uiThread.BeginInvoke(method);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the host IDE SDK: the IDE environment that shows dialogs and runs work on its UI thread.
+using System;
+using System.Windows.Forms;
+
+namespace Artech.Architecture.UI.Framework.Services
+{
+    public interface IEnvironmentService
+    {
+        DialogResult ShowModalDialog(Form form);
+
+        void BeginInvoke(Delegate method);
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the host IDE SDK: a read-write list.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Artech.Common.Collections
+{
+    public class BaseCollection<T> : List<T>, IBaseCollection<T>
+    {
+    }
+}

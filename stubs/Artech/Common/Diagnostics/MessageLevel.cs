@@ -1,0 +1,15 @@
+// Stand-in for the host IDE SDK: the level of an output message.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Artech.Common.Diagnostics
+{
+    public enum MessageLevel
+    {
+        Message = 0,
+        Info = 0,
+        Warning = 1,
+        Error = 2
+    }
+}

@@ -1,0 +1,57 @@
+// Stand-in for the host IDE SDK: definition of a property.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Artech.Common.Properties
+{
+    public class PropDefinition
+    {
+        private readonly Dictionary<string, string> m_flags = new Dictionary<string, string>();
+
+        public PropDefinition(string name, Type type)
+        {
+            Name = name;
+            Type = type;
+            DisplayName = name;
+        }
+
+        public PropDefinition(string name, Type type, string category) : this(name, type)
+        {
+            Category = category;
+        }
+
+        public PropDefinition(string name, Type type, string category, string description, object defaultValue) : this(name, type, category)
+        {
+            Description = description;
+            DefaultValue = defaultValue;
+        }
+
+        public string Name { get; }
+        public Type Type { get; }
+        public string DisplayName { get; set; }
+        public string Description { get; set; }
+        public string Category { get; set; }
+        public object DefaultValue { get; set; }
+        public string ConverterTypeName { get; set; }
+        public string EditorTypeName { get; set; }
+        public Attribute[] Attributes { get; set; } = new Attribute[0];
+        public ResolversCollection Resolvers { get; } = new ResolversCollection();
+        public IDictionary<string, string> Flags => m_flags;
+
+        public IValuesResolver ValuesResolver => Resolvers.Get<IValuesResolver>();
+
+        public void AddFlag(string name, string value) => m_flags[name] = value;
+
+        public string GetFlag(string name) => m_flags.TryGetValue(name, out string v) ? v : null;
+
+        /// <summary>The default value: the first default resolver that answers, else DefaultValue.</summary>
+        public object GetDefaultValue(IPropertyBag bag)
+        {
+            foreach (IDefaultResolver r in Resolvers.OfType<IDefaultResolver>())
+                if (r.GetDefaultValue(bag, out object value))
+                    return value;
+            return DefaultValue;
+        }
+    }
+}

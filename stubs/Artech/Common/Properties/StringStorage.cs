@@ -1,0 +1,18 @@
+// Stand-in for the host IDE SDK: a text value as stored in a property.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Artech.Common.Properties
+{
+    public class StringStorage
+    {
+        public StringStorage(string value)
+        {
+            Value = value;
+        }
+
+        public string Value { get; }
+        public override string ToString() => Value;
+    }
+}

@@ -1,0 +1,47 @@
+// Stand-in for the host IDE SDK: a transaction object.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Genexus.Common.Objects.Themes;
+
+namespace Artech.Genexus.Common.Objects
+{
+    [System.Runtime.InteropServices.Guid("a7e1c0de-0000-4000-8000-000000000010")]
+    public partial class Transaction : KBObject
+    {
+        public Transaction(KBModel model) : base(model) { }
+
+        public static Transaction Get(KBModel model, QualifiedName name) => model?.Objects.GetAll<Transaction>().FirstOrDefault(o => o.QualifiedName.Equals(name));
+
+        public static Transaction Get(KBModel model, string name) => Get(model, new QualifiedName(name));
+
+        public static Transaction Get(KBModel model, EntityKey key) => model?.Objects.Get(key) as Transaction;
+
+        public static Transaction Get(KBModel model, int id) => model?.Objects.GetAll<Transaction>().FirstOrDefault(o => o.Id == id);
+
+        public static Transaction Get(KBModel model, Guid objectGuid) => model?.Objects.GetAll<Transaction>().FirstOrDefault(o => o.Guid == objectGuid);
+
+        public static IEnumerable<Transaction> GetAll(KBModel model) => model.Objects.GetAll<Transaction>();
+
+        protected override void CreateParts()
+        {
+            new StructurePart(this);
+            new RulesPart(this);
+            new EventsPart(this);
+            new VariablesPart(this);
+            new WebFormPart(this);
+        }
+
+        public StructurePart Structure => Parts.Get<StructurePart>();
+        public RulesPart Rules => Parts.Get<RulesPart>();
+        public EventsPart Events => Parts.Get<EventsPart>();
+        public VariablesPart Variables => Parts.Get<VariablesPart>();
+        public WebFormPart WebForm => Parts.Get<WebFormPart>();
+    }
+}

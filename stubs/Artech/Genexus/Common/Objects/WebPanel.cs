@@ -1,0 +1,45 @@
+// Stand-in for the host IDE SDK: a web panel object.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Genexus.Common.Objects.Themes;
+
+namespace Artech.Genexus.Common.Objects
+{
+    [System.Runtime.InteropServices.Guid("a7e1c0de-0000-4000-8000-000000000011")]
+    public partial class WebPanel : KBObject
+    {
+        public WebPanel(KBModel model) : base(model) { }
+
+        public static WebPanel Get(KBModel model, QualifiedName name) => model?.Objects.GetAll<WebPanel>().FirstOrDefault(o => o.QualifiedName.Equals(name));
+
+        public static WebPanel Get(KBModel model, string name) => Get(model, new QualifiedName(name));
+
+        public static WebPanel Get(KBModel model, EntityKey key) => model?.Objects.Get(key) as WebPanel;
+
+        public static WebPanel Get(KBModel model, int id) => model?.Objects.GetAll<WebPanel>().FirstOrDefault(o => o.Id == id);
+
+        public static WebPanel Get(KBModel model, Guid objectGuid) => model?.Objects.GetAll<WebPanel>().FirstOrDefault(o => o.Guid == objectGuid);
+
+        public static IEnumerable<WebPanel> GetAll(KBModel model) => model.Objects.GetAll<WebPanel>();
+
+        protected override void CreateParts()
+        {
+            new WebFormPart(this);
+            new RulesPart(this);
+            new EventsPart(this);
+            new VariablesPart(this);
+        }
+
+        public WebFormPart WebForm => Parts.Get<WebFormPart>();
+        public VariablesPart Variables => Parts.Get<VariablesPart>();
+        public RulesPart Rules => Parts.Get<RulesPart>();
+        public EventsPart Events => Parts.Get<EventsPart>();
+    }
+}

@@ -1,0 +1,31 @@
+// Stand-in for the host IDE SDK: a level of a structured data type.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Parts;
+
+namespace Artech.Genexus.Common.Parts.SDT
+{
+    public class SDTLevel : StructureItem, ISDTStructureItem
+    {
+        public SDTLevel(SDTStructurePart structure)
+        {
+            SDTStructure = structure;
+        }
+
+        public SDTStructurePart SDTStructure { get; }
+        public Artech.Genexus.Common.Objects.SDT SDT => SDTStructure?.KBObject as Artech.Genexus.Common.Objects.SDT;
+        public override bool IsLeafItem => false;
+        public bool IsCollection { get; set; }
+        public string CollectionItemName { get; set; }
+
+        public void AddLevel(SDTLevel level) => AddItem(level);
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the host IDE SDK: the structure part of a transaction.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.CustomTypes;
+
+namespace Artech.Genexus.Common.Parts
+{
+    [System.Runtime.InteropServices.Guid("a7e1c0de-0000-4000-9000-000000000007")]
+    public class StructurePart : KBObjectPart
+    {
+        public StructurePart(KBObject obj) : base(obj)
+        {
+            Root = new TransactionLevel(this) { Name = obj?.Name };
+        }
+
+        public TransactionLevel Root { get; }
+
+        /// <summary>The attribute anywhere in the structure (null when the transaction does not have it).</summary>
+        public TransactionAttribute GetAttribute(Artech.Genexus.Common.Objects.Attribute attribute) => Root.GetAllItems<TransactionAttribute>().FirstOrDefault(a => a.Attribute == attribute);
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for the host IDE SDK: a level of a transaction structure.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.CustomTypes;
+
+namespace Artech.Genexus.Common.Parts
+{
+    public class TransactionLevel : StructureItem
+    {
+        public TransactionLevel(StructurePart structure)
+        {
+            Structure = structure;
+        }
+
+        public StructurePart Structure { get; }
+        public override bool IsLeafItem => false;
+        public string Description { get; set; }
+
+        public IEnumerable<TransactionAttribute> Attributes => GetItems<TransactionAttribute>();
+
+        public IEnumerable<TransactionLevel> Levels => GetItems<TransactionLevel>();
+
+        /// <summary>The attribute of that name directly in this level.</summary>
+        public TransactionAttribute GetAttribute(string name) => Attributes.FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));
+    }
+}

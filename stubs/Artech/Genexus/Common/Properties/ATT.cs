@@ -1,0 +1,91 @@
+// Stand-in for the host IDE SDK: property names and values of attributes and controls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Common.Properties;
+
+namespace Artech.Genexus.Common.Properties
+{
+    public static partial class ATT
+    {
+        public const string ControlType_DisplayName = "ControlType";
+        public const string InputType_DisplayName = "InputType";
+        public const string ItemDescriptions_DisplayName = "ItemDescriptions";
+
+        public enum ControlType_Enum
+        {
+            EDIT = 0,
+            CHECKBOX = 1,
+            COMBO = 2,
+            RADIO = 3,
+            GXDDLISTVALUES = 4,
+            IMAGE = 5,
+            iifCAPTION = 6,
+            DYNAMIC_COMBO = 7,
+            LISTBOX = 8,
+        }
+
+        /// <summary>The stored text of each ControlType_Enum value, in the same order.</summary>
+        public static class ControlType_Values
+        {
+            public const string EDIT = "EDIT";
+            public const string CHECKBOX = "CHECKBOX";
+            public const string COMBO = "COMBO";
+            public const string RADIO = "RADIO";
+            public const string GXDDLISTVALUES = "GXDDLISTVALUES";
+            public const string IMAGE = "IMAGE";
+            public const string iifCAPTION = "iifCAPTION";
+            public const string DYNAMIC_COMBO = "DYNAMIC_COMBO";
+            public const string LISTBOX = "LISTBOX";
+        }
+
+        public enum InputType_Enum
+        {
+            Values = 0,
+            Descriptions = 1,
+        }
+
+        public enum DataSourceFrom_Enum
+        {
+            Attributes = 0,
+            Values = 1,
+        }
+
+        public enum FilterOperator_Enum
+        {
+            Equal = 0,
+            Like = 1,
+            Greater = 2,
+            Less = 3,
+        }
+
+        public enum Format_Enum
+        {
+            Text = 0,
+            HTML = 1,
+            RawHTML = 2,
+        }
+
+        public enum RadioDirection_Enum
+        {
+            Horizontal = 0,
+            Vertical = 1,
+        }
+
+        public enum Suggest_Enum
+        {
+            No = 0,
+            Incremental = 1,
+            OnRequest = 2,
+        }
+
+        public const string EnumValuesName = "idEnumValues";
+
+        /// <summary>The enumerated values of a domain or attribute (null when it has none).</summary>
+        public static EnumValues GetEnumValues(IPropertyBag bag) => bag.GetPropertyValue(EnumValuesName) as EnumValues;
+
+        public static void SetEnumValues(IPropertyBag bag, EnumValues values) => bag.SetPropertyValue(EnumValuesName, values);
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the host IDE SDK: property names of transaction attributes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Common.Properties;
+
+namespace Artech.Genexus.Common.Properties
+{
+    public static partial class TransactionAttribute
+    {
+        public const string ShowInDefaultForms_DisplayName = "ShowInDefaultForms";
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for the host IDE SDK: finds the model and object behind a property bag.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+using Artech.Common.Properties;
+
+namespace Artech.Genexus.Common.Resolvers
+{
+    public static class ResolverHelper
+    {
+        public static KBModel GetModel(IPropertyBag properties)
+        {
+            switch (properties)
+            {
+                case KBModel model: return model;
+                case KBObject obj: return obj.Model;
+                case KBObjectPart part: return part.Model;
+                case KBModelPart modelPart: return modelPart.Model;
+                default: return null;
+            }
+        }
+
+        public static KBObject GetObject(IPropertyBag properties)
+        {
+            switch (properties)
+            {
+                case KBObject obj: return obj;
+                case KBObjectPart part: return part.KBObject;
+                default: return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,46 @@
+// Stand-in for the host IDE SDK: a variable of an object.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Parts;
+
+namespace Artech.Genexus.Common
+{
+    public class Variable : PropertiesObject, ITypedObject, IAttributeTypedObject
+    {
+        private static int s_lastId;
+
+        public Variable(VariablesPart part)
+        {
+            Part = part;
+            Id = ++s_lastId;
+        }
+
+        public int Id { get; }
+
+        public Variable(string name, VariablesPart part) : this(part)
+        {
+            Name = name;
+        }
+
+        public VariablesPart Part { get; }
+        public KBModel Model => Part?.Model;
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public bool IsStandard { get; set; }
+        public bool IsCollection { get; set; }
+        public eDBType Type { get; set; } = eDBType.NUMERIC;
+        public int Length { get; set; } = 4;
+        public int Decimals { get; set; }
+        public bool Signed { get; set; }
+        public Artech.Genexus.Common.Objects.Attribute AttributeBasedOn { get; set; }
+        public Domain DomainBasedOn { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the host IDE SDK: the kind of a reference between entities.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Artech.Udm.Framework.References
+{
+    public enum ReferenceType
+    {
+        None = -1,
+        Hard = 0,
+        Weak = 1,
+        WeakExternal = 2
+    }
+}
