@@ -7,7 +7,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Xml.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Packages;
 
 namespace Host
 {
@@ -37,10 +38,43 @@ namespace Host
             List<Type> packages = FindPackages(loaded);
             Console.WriteLine(packages.Count == 0 ? "No package classes in the loaded parts." : $"Packages: {string.Join(", ", packages.Select(p => p.FullName))}");
 
-            XDocument kb = XDocument.Load(args[0]);
-            int objects = kb.Root.Elements("Object").Count();
-            Console.WriteLine($"Opened knowledge base '{(string)kb.Root.Attribute("Name")}' with {objects} objects.");
+            foreach (Type type in packages)
+                Console.WriteLine($"Created and initialized package {CreatePackage(type).Name}");
+
+            KnowledgeBase kb = KnowledgeBaseFile.Open(args[0]);
+            Console.WriteLine($"Opened knowledge base '{kb.Name}' with {kb.DesignModel.Objects.GetAll().Count()} objects.");
+
+            if (args.Length > 1)
+            {
+                RunCommand(kb, args[1], args.Skip(2).ToArray());
+                KnowledgeBaseFile.Save(kb, args[0]);
+                Console.WriteLine($"Wrote {args[0]}");
+            }
             return 0;
+        }
+
+        /// <summary>Creates a package as the IDE does: by its type, then Initialize and PostInitialize.</summary>
+        public static AbstractPackage CreatePackage(Type type)
+        {
+            var package = (AbstractPackage)Activator.CreateInstance(type);
+            package.Initialize();
+            package.PostInitialize();
+            return package;
+        }
+
+        /// <summary>Runs what the command line names, e.g. "save ObjectName" (saves the object, raising the host's save events).</summary>
+        public static void RunCommand(KnowledgeBase kb, string command, string[] arguments)
+        {
+            switch (command.ToLowerInvariant())
+            {
+                case "save":
+                    KBObject obj = kb.DesignModel.Objects.GetByName(arguments[0]).First();
+                    obj.Save();
+                    Console.WriteLine($"Saved {obj.QualifiedNameString}");
+                    break;
+                default:
+                    throw new ArgumentException($"Unknown command '{command}'");
+            }
         }
 
         public static List<Assembly> LoadParts(string directory)
@@ -65,10 +99,7 @@ namespace Host
 
         private static bool IsPackage(Type t)
         {
-            for (Type b = t.BaseType; b != null; b = b.BaseType)
-                if (b.Name == "AbstractPackage")
-                    return true;
-            return false;
+            return typeof(AbstractPackage).IsAssignableFrom(t);
         }
     }
 }

@@ -1,0 +1,45 @@
+// Stand-in for the host IDE's knowledge base storage: the stand-in's own plain XML file of objects,
+// their properties and parts, read into the SDK stand-in's in-memory knowledge base and written back.
+using System;
+using System.Linq;
+using System.Xml;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+
+namespace Host
+{
+    public static class KnowledgeBaseFile
+    {
+        /// <summary>Opens the file: each Object element (type by name or Guid) becomes an object of the design model.</summary>
+        public static KnowledgeBase Open(string path)
+        {
+            var doc = new XmlDocument();
+            doc.Load(path);
+            XmlElement root = doc.DocumentElement;
+            var kb = new KnowledgeBase(root.GetAttribute("name"), path);
+            foreach (XmlElement e in root.SelectNodes("Object"))
+            {
+                string type = e.GetAttribute("type");
+                KBObjectDescriptor descriptor = Guid.TryParse(type, out Guid id) ? KBObjectDescriptor.Get(id) : KBObjectDescriptor.Get(type);
+                if (descriptor == null)
+                    throw new InvalidOperationException($"Unknown object type '{type}' in {path}");
+                KBObject obj = KBObject.Create(kb.DesignModel, descriptor.Id);
+                KBObjectXml.ReadInto(e, obj);
+                obj.Save();
+            }
+            return kb;
+        }
+
+        /// <summary>Writes every object of the design model back to the file.</summary>
+        public static void Save(KnowledgeBase kb, string path)
+        {
+            var doc = new XmlDocument();
+            XmlElement root = doc.CreateElement("KnowledgeBase");
+            root.SetAttribute("name", kb.Name);
+            doc.AppendChild(root);
+            foreach (KBObject obj in kb.DesignModel.Objects.GetAll().OrderBy(o => o.Name))
+                root.AppendChild(KBObjectXml.Write(doc, obj));
+            doc.Save(path);
+        }
+    }
+}
