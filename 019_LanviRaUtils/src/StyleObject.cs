@@ -274,6 +274,20 @@ namespace LanviRa.Utils
 			}
 		}
 
+		/// <summary>
+		/// The value of the named color: the palette color of a theme (as HTML), or the color
+		/// token of a design system; null when the style has no such color.
+		/// </summary>
+		public string ColorValue(string colorName)
+		{
+			if (Theme != null)
+			{
+				PaletteColor color = Theme.ColorPalette?.ThemeColors.PaletteColors.FirstOrDefault(c => c.Name == colorName);
+				return color == null ? null : System.Drawing.ColorTranslator.ToHtml(color.Color.Color);
+			}
+			return GetToken(CfgProperty.CssVariableName(CfgProperty.TokenSets.Colors, colorName));
+		}
+
 		string GetToken(string tokenName)
 		{
 			return KBObject.GetPropertyValue(tokenName) as string;

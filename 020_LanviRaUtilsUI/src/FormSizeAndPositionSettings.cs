@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using Artech.Common.Helpers;
-using static LanviRa.Utils.UI.Settings;
+using static LanviRa.Utils.Settings;
 
 namespace LanviRa.Utils.UI
 {
@@ -10,7 +10,7 @@ namespace LanviRa.Utils.UI
 	/// Persists one form's bounds and window state through UserSettings, keyed by
 	/// NameAttributeValue, and reapplies them on restore.
 	/// </summary>
-	public class FormSizeAndPositionSettings : UserSettings
+	public partial class FormSizeAndPositionSettings : UserSettings
 	{
 		public void Restore(Form form)
 		{

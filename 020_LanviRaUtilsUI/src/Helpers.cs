@@ -14,7 +14,7 @@ namespace LanviRa.Utils.UI
 	{
 		public static void OpenUnsavedObject(KBObject obj)
 		{
-			Jalnora.Architecture.UI.Framework.Objects.IGxDocument doc;
+			Artech.Architecture.UI.Framework.Objects.IGxDocument doc;
 			// Closing first makes the editor reopen from the object's current state instead of
 			// keeping a document that is already open.
 			UIServices.DocumentManager.CloseDocument(obj);
@@ -28,7 +28,7 @@ namespace LanviRa.Utils.UI
 
 		public class ExportToolWindow
 		{
-			private static Jalnora.Packages.Genexus.UI.Dialogs.ExportToolWindow ToolWindow
+			private static Artech.Packages.Genexus.UI.Dialogs.ExportToolWindow ToolWindow
 			{
 				get
 				{
@@ -36,7 +36,7 @@ namespace LanviRa.Utils.UI
 					// GetExportToolWindow is static, so reflection ignores the CommandManagerClass
 					// target; the result is null when the method was not found.
 					var toolWindow = getToolWindowMethod == null ? null : getToolWindowMethod.Invoke(ToolWindowReference.CommandManagerClass, new object[0]);
-					return toolWindow as Jalnora.Packages.Genexus.UI.Dialogs.ExportToolWindow;
+					return toolWindow as Artech.Packages.Genexus.UI.Dialogs.ExportToolWindow;
 				}
 			}
 
@@ -67,7 +67,7 @@ namespace LanviRa.Utils.UI
 
 			public static void Reset()
 			{
-				((Jalnora.FrameworkDE.AbstractToolWindow)ToolWindow).Reset();
+				((Artech.FrameworkDE.AbstractToolWindow)ToolWindow).Reset();
 			}
 
 			public static Type KBPropertiesItemType
@@ -106,7 +106,7 @@ namespace LanviRa.Utils.UI
 
 				public ExportToolWindowReference()
 				{
-					_exportToolWindowClass = typeof(Jalnora.Packages.Genexus.UI.Dialogs.ExportToolWindow);
+					_exportToolWindowClass = typeof(Artech.Packages.Genexus.UI.Dialogs.ExportToolWindow);
 					// Any failure is logged and swallowed: members assigned before the failure
 					// keep their values, the rest stay null, and IsAvailable is then false unless
 					// the getter method was already found.

@@ -174,7 +174,7 @@ namespace LanviRa.Utils.UI
 				m_lastObject = KBObject.Get(Model, typeof(Transaction).GUID, qn);
 				if (m_lastObject == null)
 				{
-                    m_lastObject = KBObject.Get(Model, typeof(Jalnora.Genexus.Common.Objects.Attribute).GUID, qn);
+                    m_lastObject = KBObject.Get(Model, typeof(Artech.Genexus.Common.Objects.Attribute).GUID, qn);
                 }
 				if (m_lastObject == null)
 				{

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.UI.Framework.Packaging;
 using System.Runtime.CompilerServices;
 using LanviRa.Utils;
 

@@ -1,4 +1,4 @@
-using LanviRa.Utils.UI.Controls.WebPage;
+using static LanviRa.Utils.UI.Controls.WebPage;
 
 namespace LanviRa.Utils.UI.HtmlWizard
 {

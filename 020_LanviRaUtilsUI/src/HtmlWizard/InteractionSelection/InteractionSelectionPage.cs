@@ -9,6 +9,7 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Udm.Framework;
 using LanviRa.Utils.UI.Controls;
+using LanviRa.Utils.PredefinedOptionsWizard;
 
 namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
 {
@@ -16,7 +17,7 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
     {
         string m_html;
         string m_stepDescription;
-        PredefinedOptions.Result m_Result;
+        Result m_Result;
         private PredefinedOptions.PredefinedOptionsController _controller;
         private IEnumerable<PredefinedOptions.WizardPredefinedOption> m_interactionsToShow;
 
@@ -42,7 +43,7 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
             }
         }
 
-        public InteractionSelectionPage(string description, IEnumerable<PredefinedOptions.WizardPredefinedOption> interactionsToShow, PredefinedOptions.PredefinedOptionsController predefinedOptionsController, PredefinedOptions.Result result)
+        public InteractionSelectionPage(string description, IEnumerable<PredefinedOptions.WizardPredefinedOption> interactionsToShow, PredefinedOptions.PredefinedOptionsController predefinedOptionsController, Result result)
             : base(new JavascriptMethods())
         {
             m_stepDescription = description;
@@ -67,7 +68,7 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
             m_Result.BaseObject = baseObject;
         }
 
-        public void SetInteraction(PredefinedOptions.InteractionType interationType)
+        public void SetInteraction(InteractionType interationType)
         {
             m_Result.Interaction = interationType;
         }
@@ -80,7 +81,7 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
         {
             if (m_Result.BaseObject != null)
             {
-                if (m_Result.Interaction != PredefinedOptions.InteractionType.None)
+                if (m_Result.Interaction != InteractionType.NoneSelected)
                 {
                     return _controller.GetSupportedBaseObjects(m_Result).Any(baseObjectType => m_Result.BaseObject.Type == baseObjectType);
                 }
@@ -94,7 +95,7 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
             if (m_Result.BaseObject == null)
                 return false;
 
-            if (m_Result.Interaction == PredefinedOptions.InteractionType.None)
+            if (m_Result.Interaction == InteractionType.NoneSelected)
                 return false;
 
             return IsObjectTypeValid();
@@ -137,16 +138,16 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
                 // The dialog is queued on the environment's UI thread instead of being shown
                 // inside the JavaScript call, so this method returns before the user has chosen
                 // anything.
-                Jalnora.Architecture.UI.Framework.Services.UIServices.Environment.BeginInvoke(
+                Artech.Architecture.UI.Framework.Services.UIServices.Environment.BeginInvoke(
                     new Action(() =>
                     {
-                        SelectObjectDialog selectBaseObject = new Jalnora.Core.UI.Dialogs.SelectObjectDialog();
+                        SelectObjectDialog selectBaseObject = new Artech.Core.UI.Dialogs.SelectObjectDialog();
                         SelectObjectOptions selectObjectOptions = new SelectObjectOptions();
                         (((InteractionSelectionPage)Page).GetSupportedBaseObjects().ToList()).ForEach(supportedObtClass =>
                         {
                             // Only the types the controller supports for the current result are
                             // offered, so the picked object normally passes IsObjectTypeValid.
-                            selectObjectOptions.ObjectTypes.Add(Jalnora.Architecture.Common.Descriptors.KBObjectDescriptor.Get(supportedObtClass));
+                            selectObjectOptions.ObjectTypes.Add(Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get(supportedObtClass));
                         });
                         // Single selection matches the use of SelectedObject below.
                         selectObjectOptions.MultipleSelection = false;
@@ -200,13 +201,13 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
                 // non-null branch.
                 var baseObject = (KBObject)((InteractionSelectionPage)Page).m_Result.BaseObject;
                 var prefix = "objects/";
-                if (baseObject.Type == Jalnora.Genexus.Common.ObjClass.DataProvider)
+                if (baseObject.Type == Artech.Genexus.Common.ObjClass.DataProvider)
                     return prefix + "data-provider";
                 else
-                    if (baseObject.Type == Jalnora.Genexus.Common.ObjClass.Transaction)
+                    if (baseObject.Type == Artech.Genexus.Common.ObjClass.Transaction)
                     return prefix + "transaction";
                 else
-                    if (baseObject.Type == Jalnora.Genexus.Common.ObjClass.SDT)
+                    if (baseObject.Type == Artech.Genexus.Common.ObjClass.SDT)
                     return prefix + "structured-data-type";
                 // Object types other than data provider, transaction and SDT get an empty icon
                 // value.
@@ -222,7 +223,7 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
                 // straight to InteractionType.
                 if (interactionName > 0)
                 {
-                    ((InteractionSelectionPage)Page).SetInteraction((PredefinedOptions.InteractionType)interactionName);
+                    ((InteractionSelectionPage)Page).SetInteraction((InteractionType)interactionName);
 
                     // A new interaction may not support the current base object's type. In that
                     // case the object is cleared, which also makes IsValid false until another

@@ -4,6 +4,7 @@ using Artech.Genexus.Common.Objects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LanviRa.Utils.PredefinedOptionsWizard;
 
 namespace LanviRa.Utils.UI.HtmlWizard.PredefinedOptions
 {

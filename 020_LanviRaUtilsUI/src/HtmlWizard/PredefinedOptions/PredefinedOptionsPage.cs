@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanviRa.Utils.UI.Constants;
+using LanviRa.Utils.PredefinedOptionsWizard;
 
 namespace LanviRa.Utils.UI.HtmlWizard.PredefinedOptions
 {
@@ -95,6 +95,20 @@ namespace LanviRa.Utils.UI.HtmlWizard.PredefinedOptions
 
         private Result m_Result;
         private PredefinedOptionsController m_predefinedOptionsController;
+
+        /// <summary>
+        /// objectsExists is passed by wizards whose earlier pages choose what the options build on
+        /// (the template wizard's interaction and base object); the page is then rebuilt each time it
+        /// is shown instead of being loaded only once.
+        /// </summary>
+        public PredefinedOptionsPage(string stepDescription, PredefinedOptionsController predefinedOptionsController, Result result, bool objectsExists = false)
+            : base(new JavascriptMethods())
+        {
+            m_stepDescription = stepDescription;
+            m_predefinedOptionsController = predefinedOptionsController;
+            m_Result = result;
+            m_forceReload = objectsExists;
+        }
 
         public override string CustomFrame()
         {

@@ -1,12 +1,10 @@
-using LanviRa.Utils.UI.Controls.WebPage;
+using static LanviRa.Utils.UI.Controls.WebPage;
 
 namespace LanviRa.Utils.UI.HtmlWizard.PredefinedOptions
 {
     using System.Runtime.CompilerServices;
     using Artech.Udm.Framework;
     using Artech.Architecture.Common.Objects;
-    using LanviRa.UIControls.WebPage.CefSharp;
-    using LanviRa.Utils.UI.Controls.InfoBox;
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.TextTemplating", "17.0.0.0")]
     public class PredefinedOptionsPageHtml : PredefinedOptionsPageHtmlBase

@@ -25,6 +25,7 @@ namespace Artech.Genexus.Common
         DECIMAL = 15,
         FLOAT = 16,
         LONGCHAR = 17,
-        LONG_VARCHAR = 18
+        LONG_VARCHAR = 18,
+        IMAGE = 19
     }
 }

@@ -1,0 +1,9 @@
+namespace LanviRa.Utils.UI.HtmlWizard
+{
+    /// <summary>
+    /// Base class of the ContainerTabs template.
+    /// </summary>
+    public class ContainerTabsBase : global::LanviRa.Utils.Wizard.HtmlTransormation
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace LanviRa.Utils.UI.HtmlWizard.PredefinedOptions
+{
+    /// <summary>
+    /// Base class of the PredefinedOptionsPageHtml template.
+    /// </summary>
+    public class PredefinedOptionsPageHtmlBase : global::LanviRa.Utils.Wizard.HtmlTransormation
+    {
+    }
+}

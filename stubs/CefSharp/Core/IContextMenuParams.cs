@@ -1,0 +1,7 @@
+// Stand-in for CefSharp: where and on what a context menu was opened.
+namespace CefSharp
+{
+    public interface IContextMenuParams
+    {
+    }
+}

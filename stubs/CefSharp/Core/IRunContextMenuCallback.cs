@@ -1,0 +1,7 @@
+// Stand-in for CefSharp: the callback a custom context menu completes.
+namespace CefSharp
+{
+    public interface IRunContextMenuCallback
+    {
+    }
+}
