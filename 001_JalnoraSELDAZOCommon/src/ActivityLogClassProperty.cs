@@ -81,7 +81,7 @@ namespace Jalnora.SELDAZO.Common
 			{
 				// Options come from the enumerated domain in the current model; value and display
 				// name are both the item name.
-				var Domain = LanviRa.Utils.Constants.ActivityLog.EntryClassDomain.GetExisting<Genexus.Common.Objects.Domain>(ResolverHelper.GetModel(properties));
+				var Domain = LanviRa.Utils.Constants.ActivityLog.EntryClassDomain.GetExisting<Artech.Genexus.Common.Objects.Domain>(ResolverHelper.GetModel(properties));
 
 				foreach (var item in KBObjectUtils.GetEnumeratedDomainValues(Domain))
 				{

@@ -1,16 +1,10 @@
-using Artech.Architecture.Common.Exceptions;
-using Artech.Architecture.Language.Management;
 using Artech.Architecture.Language.Parser;
-using Artech.Architecture.Language.Parser.Symbols;
 using Artech.Common.Collections;
 using Artech.Common.Helpers;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Entities;
-using Artech.Genexus.Common.Expressions;
-using Artech.Genexus.Common.Objects.Procedure;
-using Artech.Genexus.Common.Outputs;
+using static Artech.Genexus.Common.Objects.Procedure;
 using Artech.Udm.Framework;
-using Artech.Udm.Framework.Entities.Constraints;
 using LanviRa.Utils;
 using System;
 using System.Collections.Generic;

@@ -15,15 +15,13 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.GXplorer.Common;
-using Artech.GXplorer.Common.CustomTypes;
-using Artech.GXplorer.Common.Objects;
-using Artech.GXplorer.Common.Parts;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Resources;
 using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = LanviRa.Utils.OutputError;
 
 namespace Jalnora.SELDAZO.Common
 {
@@ -80,7 +78,7 @@ namespace Jalnora.SELDAZO.Common
 			{
 				if (queryReference == null)
 				{
-					output.Add(K2BOutput.GetError(Messages.QueryObjectPropertyMustBeSet, position));
+					output.Add(SELDAZOOutput.GetError(Messages.QueryObjectPropertyMustBeSet, position));
 					return false;
 				}
 				return true;
@@ -90,7 +88,7 @@ namespace Jalnora.SELDAZO.Common
 			{
 				if (!string.IsNullOrEmpty(additionalConditions) && !additionalConditions.TrimEnd().EndsWith(";"))
 				{
-					output.Add(K2BOutput.GetError(Messages.AdditionalConditionsMustEndWithSemicolon, position));
+					output.Add(SELDAZOOutput.GetError(Messages.AdditionalConditionsMustEndWithSemicolon, position));
 					return false;
 				}
 				return true;
@@ -161,7 +159,7 @@ namespace Jalnora.SELDAZO.Common
 		/// </summary>
 		private void UpdateParametersAndConditions(QueryObject query, List<string> allGridConditions, string additionalConditions, IEnumerable<string> queriesConditions)
 		{
-			K2BOutput.Message(string.Format("Updating query {0}", query.QualifiedNameString));
+			SELDAZOOutput.Message(string.Format("Updating query {0}", query.QualifiedNameString));
 
 			if (query.QueryStructurePart.Parameters != null)
 			{
@@ -188,15 +186,15 @@ namespace Jalnora.SELDAZO.Common
 			}
 			catch (Exception ex)
 			{
-				K2BOutput.Error(ex.Message);
-				K2BOutput.Error(string.Format(Messages.QueryConditionsCouldNotBeUpdated, ((Entity)query).Name));
+				SELDAZOOutput.Error(ex.Message);
+				SELDAZOOutput.Error(string.Format(Messages.QueryConditionsCouldNotBeUpdated, ((Entity)query).Name));
 				foreach (QueryElement element in query.QueryStructurePart.Filter.OtherFiltersChilds)
 				{
-					K2BOutput.Message(element.Expression);
+					SELDAZOOutput.Message(element.Expression);
 				}
-				K2BOutput.Message("");
+				SELDAZOOutput.Message("");
 
-				Jalnora.Common.Tracing.TraceManager.Error(Messages.QueryConditionsCouldNotBeUpdatedTrace, ex);
+				Artech.Common.Tracing.TraceManager.Error(Messages.QueryConditionsCouldNotBeUpdatedTrace, ex);
 			}
 		}
 
@@ -300,7 +298,7 @@ namespace Jalnora.SELDAZO.Common
 				QueryParameter parm = new QueryParameter(query.QueryStructurePart)
 				{
 					Name = attName,
-					BasedOn = new QueryParameterBasedOn(query.Model, Jalnora.Genexus.Common.Objects.Attribute.Get(query.Model, attName).Key)
+					BasedOn = new QueryParameterBasedOn(query.Model, Artech.Genexus.Common.Objects.Attribute.Get(query.Model, attName).Key)
 				};
 				AddQueryParameterIfNotExist(query, parm);
 			}
@@ -313,7 +311,7 @@ namespace Jalnora.SELDAZO.Common
 			QueryParameter genericQueryParameter = new QueryParameter(query.QueryStructurePart)
 			{
 				Name = this.businessAnalysisView.GetFilterContext()?.Filters?.GenericFilterVariableName,
-				Type = Jalnora.Genexus.Common.eDBType.VARCHAR,
+				Type = Artech.Genexus.Common.eDBType.VARCHAR,
 				Length = 100
 			};
 			AddQueryParameterIfNotExist(query, genericQueryParameter);
@@ -375,7 +373,7 @@ namespace Jalnora.SELDAZO.Common
 			QueryParameter filterParam = new QueryParameter(query.QueryStructurePart)
 			{
 				Name = filterAtt.Name,
-				Type = Jalnora.Genexus.Common.eDBType.VARCHAR,
+				Type = Artech.Genexus.Common.eDBType.VARCHAR,
 				Length = 20
 			};
 			AddQueryParameterIfNotExist(query, filterParam);
@@ -745,7 +743,7 @@ namespace Jalnora.SELDAZO.Common
 			// Every query viewer binds to this one &Parameters collection, so it holds the union
 			// of all queries' parameters.
 			sb.AppendLine("&Parameters = new()");
-			foreach (var att in businessAnalysisView.AttributesParameters.Select(x => Jalnora.Genexus.Common.Objects.Attribute.Get(model, x)))
+			foreach (var att in businessAnalysisView.AttributesParameters.Select(x => Artech.Genexus.Common.Objects.Attribute.Get(model, x)))
 			{
 				if (att != null)
 				{
@@ -1038,7 +1036,7 @@ namespace Jalnora.SELDAZO.Common
 
 			foreach (string attName in businessAnalysisView.AttributesParameters)
 			{
-				var att = Jalnora.Genexus.Common.Objects.Attribute.Get(model, attName);
+				var att = Artech.Genexus.Common.Objects.Attribute.Get(model, attName);
 				if (att != null)
 				{
 					var variableAtt = new VariableDefinition(attName, att);
@@ -1054,7 +1052,7 @@ namespace Jalnora.SELDAZO.Common
 			{
 				if (ShouldGenerateCollapsibleSection(businessAnalysisItem) && businessAnalysisItem.StartCollapsed)
 				{
-					yield return new VariableDefinition(IsQueryLoaded(businessAnalysisItem), Jalnora.Genexus.Common.eDBType.BOOLEAN);
+					yield return new VariableDefinition(IsQueryLoaded(businessAnalysisItem), Artech.Genexus.Common.eDBType.BOOLEAN);
 				}
 			}
 
@@ -1064,9 +1062,9 @@ namespace Jalnora.SELDAZO.Common
 			}
 		}
 
-		private string GetDataProviderSdtItemTypeName(Jalnora.Genexus.Common.Objects.DataProvider dp)
+		private string GetDataProviderSdtItemTypeName(Artech.Genexus.Common.Objects.DataProvider dp)
 		{
-			var sdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as Jalnora.Genexus.Common.Objects.SDT;
+			var sdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as Artech.Genexus.Common.Objects.SDT;
 			if (dp.GetPropertyValue<bool>("OutputCollection"))
 			{
 				return $"{sdt.Name}.{sdt.SDTStructure.Root.CollectionItemName}, {sdt.Module.QualifiedNameString}";

@@ -5,16 +5,16 @@ using System.Text;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;
 using LanviRa.Utils;
-using LanviRa.Utils.ImportExport;
+using static LanviRa.Utils.ImportExport;
 using LanviRa.Resources;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common;
 using LanviRa.Utils.PropertiesDefinition;
 using Artech.Common.Properties;
-using Artech.Architecture.Common.Collections;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Udm.Framework;
+using Messages = LanviRa.Resources.Messages;
 
 namespace Jalnora.SELDAZO.Common
 {
@@ -98,7 +98,7 @@ namespace Jalnora.SELDAZO.Common
         /// </summary>
         /// <param name="currentModel"></param>
         /// <returns></returns>
-        public static bool UpdateEventTypeInitializationProcedure(Jalnora.Architecture.Common.Objects.KBModel currentModel)
+        public static bool UpdateEventTypeInitializationProcedure(Artech.Architecture.Common.Objects.KBModel currentModel)
         {
             try
             {
@@ -113,9 +113,9 @@ namespace Jalnora.SELDAZO.Common
 
                 // Each entity-services instance is opened without children, since only its pattern
                 // part and parent transaction are read.
-                foreach (Jalnora.Packages.Patterns.Objects.PatternInstance instance in Jalnora.Packages.Patterns.Objects.PatternInstance.GetInstances(currentModel, Jalnora.Packages.Patterns.PatternEngine.GetPatternDefinition(Constants.GarroTixGUID), Jalnora.Packages.Patterns.Objects.PatternInstance.OpenOptions.NotOpenChildren))
+                foreach (Artech.Packages.Patterns.Objects.PatternInstance instance in Artech.Packages.Patterns.Objects.PatternInstance.GetInstances(currentModel, Artech.Packages.Patterns.PatternEngine.GetPatternDefinition(Constants.GarroTixGUID), Artech.Packages.Patterns.Objects.PatternInstance.OpenOptions.NotOpenChildren))
                 {
-                    K2BOutput.Message(string.Format(Messages.ProcessingInstance, instance.Name));
+                    SELDAZOOutput.Message(string.Format(Messages.ProcessingInstance, instance.Name));
 
                     // Only do this for those entities that allow comments
                     Transaction parentTransaction = instance.Parent as Transaction;
@@ -143,18 +143,18 @@ namespace Jalnora.SELDAZO.Common
                 initializeEventTypesBody.AppendLine("commit");
                 initializeEventTypesBody.AppendLine(instanceEventTypeUpdateSubroutines.ToString());
                 Procedure procedure = p;
-                SourcePart sourcePart = procedure.Parts.Get<Jalnora.Genexus.Common.Parts.ProcedurePart>();
+                SourcePart sourcePart = procedure.Parts.Get<Artech.Genexus.Common.Parts.ProcedurePart>();
                 // The whole source is replaced on each run, so manual edits to this procedure are
                 // lost.
                 sourcePart.Source = EventCodeIndenter.IndentEventCode(initializeEventTypesBody.ToString());
                 (sourcePart as Entity).Dirty = true;
-                VariablesPart variablesPart = procedure.Parts.Get<Jalnora.Genexus.Common.Parts.VariablesPart>();
+                VariablesPart variablesPart = procedure.Parts.Get<Artech.Genexus.Common.Parts.VariablesPart>();
                 (variablesPart as Entity).Dirty = true;
                 // Variables are cleared and rebuilt so each run leaves exactly one variable,
                 // CommentIcon, based on the K2BImage domain, which the generated source depends
                 // on.
                 variablesPart.Clear();
-                Jalnora.Genexus.Common.Variable varCommentIcon = new Jalnora.Genexus.Common.Variable(variablesPart) { Name = "CommentIcon", DomainBasedOn = Jalnora.Genexus.Common.Objects.Domain.Get(currentModel, new QualifiedName("K2BImage")) };
+                Artech.Genexus.Common.Variable varCommentIcon = new Artech.Genexus.Common.Variable(variablesPart) { Name = "CommentIcon", DomainBasedOn = Artech.Genexus.Common.Objects.Domain.Get(currentModel, new QualifiedName("K2BImage")) };
                 variablesPart.Add(varCommentIcon);
                 // The procedure is saved as a main program that does not commit on exit, using the
                 // command-line call protocol; its single commit is the one written into the body.
@@ -167,13 +167,13 @@ namespace Jalnora.SELDAZO.Common
             {
                 // Any failure is reported and turned into false; nothing is saved when the
                 // exception comes before the final Save.
-                K2BOutput.Error(e);
+                SELDAZOOutput.Error(e);
                 return false;
             }
             return true;
         }
 
-        private static object GetInstanceEventTypeUpdateSubroutineName(Jalnora.Packages.Patterns.Objects.PatternInstance instance)
+        private static object GetInstanceEventTypeUpdateSubroutineName(Artech.Packages.Patterns.Objects.PatternInstance instance)
         {
             // The subroutine name is built from the instance name, so the same name is used in the
             // Do call and in the Sub header; two instances with the same name would give duplicate
@@ -206,7 +206,7 @@ namespace Jalnora.SELDAZO.Common
     {
         public override bool Task(params object[] parameters)
         {
-            K2BOutput.StartSection(Messages.LanviRaInstallCollaborationModuleSectionName);
+            SELDAZOOutput.StartSection(Messages.LanviRaInstallCollaborationModuleSectionName);
 
             List<string> errors;
             // The first parameter must be the KB model; any other value reaches UpdateVersion as
@@ -217,7 +217,7 @@ namespace Jalnora.SELDAZO.Common
             // separately.
             if (!result)
                 foreach (string d in System.Linq.Enumerable.Cast<string>(errors))
-                    K2BOutput.Error(d);
+                    SELDAZOOutput.Error(d);
 
             return result;
         }

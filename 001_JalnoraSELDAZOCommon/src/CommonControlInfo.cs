@@ -8,8 +8,7 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Genexus.Common.Properties.ATT;
-using Artech.Genexus.Common.Properties.DOM;
+using static Artech.Genexus.Common.Properties.ATT;
 
 namespace Jalnora.SELDAZO.Common
 {
@@ -147,12 +146,12 @@ namespace Jalnora.SELDAZO.Common
 		protected bool m_EnableAddItem = false;
 		protected KBObjectReference m_NewItemComponent = null;
 		protected ObjectParametersType m_NewItemParameters = null;
-		protected Jalnora.Genexus.Common.Objects.Attribute m_ItemValue = null;
-		protected Jalnora.Genexus.Common.Objects.Attribute m_ItemDescription = null;
-		protected Jalnora.Genexus.Common.Objects.Attribute m_ItemImage = null;
-		protected Jalnora.Genexus.Common.Objects.Attribute m_ItemDetail = null;
-		protected Jalnora.Genexus.Common.Objects.Attribute m_ItemTrailingText = null;
-		protected Jalnora.Genexus.Common.Objects.Attribute m_ItemCategory = null;
+		protected Artech.Genexus.Common.Objects.Attribute m_ItemValue = null;
+		protected Artech.Genexus.Common.Objects.Attribute m_ItemDescription = null;
+		protected Artech.Genexus.Common.Objects.Attribute m_ItemImage = null;
+		protected Artech.Genexus.Common.Objects.Attribute m_ItemDetail = null;
+		protected Artech.Genexus.Common.Objects.Attribute m_ItemTrailingText = null;
+		protected Artech.Genexus.Common.Objects.Attribute m_ItemCategory = null;
 		protected string m_Conditions = null;
 		protected string m_InstantiatedAttributes = null;
 		protected bool m_SortDescriptions = true;
@@ -162,7 +161,7 @@ namespace Jalnora.SELDAZO.Common
 		protected string m_DataProviderItemTrailingText;
 		//Toggle
 		protected ToggleStyle m_ToggleStyle = ToggleStyle.Button;
-		protected Jalnora.Genexus.Common.Objects.DataProvider m_DataProvider = null;
+		protected Artech.Genexus.Common.Objects.DataProvider m_DataProvider = null;
 		protected string m_Parameters = null;
 		protected string m_DataProviderItemValue = null;
 		protected string m_DataProviderItemDescription = null;
@@ -173,11 +172,11 @@ namespace Jalnora.SELDAZO.Common
 		protected bool m_IsNumericMask = false;
 		protected string m_Mask = null;
 		protected DecimalSeparatorInput m_DecimalSeparatorInput = DecimalSeparatorInput.UserDefault;
-		private Jalnora.Genexus.Common.Objects.Attribute m_ItemValues;
-		private Jalnora.Genexus.Common.Objects.Attribute m_ItemDetails;
+		private Artech.Genexus.Common.Objects.Attribute m_ItemValues;
+		private Artech.Genexus.Common.Objects.Attribute m_ItemDetails;
 		#endregion
 		//Image Region Selector
-		protected Jalnora.Genexus.Common.Objects.DataProvider m_ImageRegionsDefinitionDataprovider = null;
+		protected Artech.Genexus.Common.Objects.DataProvider m_ImageRegionsDefinitionDataprovider = null;
 		protected string m_ImageRegionsDefinitionDataproviderParameters = null;
 		#region Abstract
 
@@ -211,7 +210,7 @@ namespace Jalnora.SELDAZO.Common
 		
 		public abstract string GetRadioDirection();
 		
-		public abstract Jalnora.Genexus.Common.ITypedObject GetTypedObject();
+		public abstract Artech.Genexus.Common.ITypedObject GetTypedObject();
 
 		public abstract string GetAttributeClass();
 
@@ -364,7 +363,7 @@ namespace Jalnora.SELDAZO.Common
 			return m_DatasourceFrom;
 		}
 
-		public Jalnora.Genexus.Common.Objects.DataProvider GetDataProvider()
+		public Artech.Genexus.Common.Objects.DataProvider GetDataProvider()
 		{
 			return m_DataProvider;
 		}
@@ -399,7 +398,7 @@ namespace Jalnora.SELDAZO.Common
 			return m_EnableAddItem;
 		}
 
-		public Jalnora.Architecture.Common.Objects.KBObjectReference GetNewItemComponent()
+		public Artech.Architecture.Common.Objects.KBObjectReference GetNewItemComponent()
 		{
 			return m_NewItemComponent;
 		}
@@ -419,32 +418,32 @@ namespace Jalnora.SELDAZO.Common
 			return m_SearchFieldInviteMessage;
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute GetItemValue()
+		public Artech.Genexus.Common.Objects.Attribute GetItemValue()
 		{
 			return m_ItemValue;
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute GetItemDescription()
+		public Artech.Genexus.Common.Objects.Attribute GetItemDescription()
 		{
 			return m_ItemDescription;
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute GetItemImage()
+		public Artech.Genexus.Common.Objects.Attribute GetItemImage()
 		{
 			return m_ItemImage;
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute GetItemDetail()
+		public Artech.Genexus.Common.Objects.Attribute GetItemDetail()
 		{
 			return m_ItemDetail;
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute GetItemTrailingText()
+		public Artech.Genexus.Common.Objects.Attribute GetItemTrailingText()
 		{
 			return m_ItemTrailingText;
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute GetItemCategory()
+		public Artech.Genexus.Common.Objects.Attribute GetItemCategory()
 		{
 			return m_ItemCategory;
 		}
@@ -498,7 +497,7 @@ namespace Jalnora.SELDAZO.Common
 		{
 			return m_DecimalSeparatorInput;
 		}
-		public Jalnora.Genexus.Common.Objects.DataProvider GetImageRegionsDefinitionDataprovider()
+		public Artech.Genexus.Common.Objects.DataProvider GetImageRegionsDefinitionDataprovider()
 		{
 			return m_ImageRegionsDefinitionDataprovider;
 		}
@@ -537,13 +536,13 @@ namespace Jalnora.SELDAZO.Common
 			get { return true; }
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute ItemValues
+		public Artech.Genexus.Common.Objects.Attribute ItemValues
 		{
 			get { return m_ItemValues; }
 			set { m_ItemValues = value; }
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute ItemDetails
+		public Artech.Genexus.Common.Objects.Attribute ItemDetails
 		{
 			get { return m_ItemDetails; }
 			set { m_ItemDetails = value; }
@@ -564,7 +563,7 @@ namespace Jalnora.SELDAZO.Common
 			get { return this.GetDataSourceFrom(); }
 		}
 
-		Jalnora.Genexus.Common.Objects.DataProvider IControlInfo.ValuesDataProvider
+		Artech.Genexus.Common.Objects.DataProvider IControlInfo.ValuesDataProvider
 		{
 			get { return this.GetDataProvider(); }
 		}
@@ -607,8 +606,8 @@ namespace Jalnora.SELDAZO.Common
 		/// </summary>
 		public static bool IsDynamicControlInfoWithDescription(ITypedObject typedObject)
 		{
-			int controlType = ((Jalnora.Common.Properties.PropertiesObject)(object)typedObject).GetPropertyValue<int>("ControlType");
-			int inputType = ((Jalnora.Common.Properties.PropertiesObject)(object)typedObject).GetPropertyValue<int>("InputType");
+			int controlType = ((Artech.Common.Properties.PropertiesObject)(object)typedObject).GetPropertyValue<int>("ControlType");
+			int inputType = ((Artech.Common.Properties.PropertiesObject)(object)typedObject).GetPropertyValue<int>("InputType");
 			if (controlType == (int)LanviRaControlType_Enum.DynamicComboBox ||
 				controlType == (int)LanviRaControlType_Enum.DynamicListBox ||
 				(controlType == (int)LanviRaControlType_Enum.Edit && inputType == (int)InputType_Enum.Descriptions))
@@ -738,22 +737,22 @@ namespace Jalnora.SELDAZO.Common
 					while (basedOnDomain)
 					{
 						basedOnDomain = false;
-						if (kbObj is Jalnora.Genexus.Common.Objects.Attribute && (kbObj as Jalnora.Genexus.Common.Objects.Attribute).DomainBasedOn != null)
+						if (kbObj is Artech.Genexus.Common.Objects.Attribute && (kbObj as Artech.Genexus.Common.Objects.Attribute).DomainBasedOn != null)
 						{
-							kbObj = (kbObj as Jalnora.Genexus.Common.Objects.Attribute).DomainBasedOn;
+							kbObj = (kbObj as Artech.Genexus.Common.Objects.Attribute).DomainBasedOn;
 							basedOnDomain = true;
 						}
-						else if (kbObj is Jalnora.Genexus.Common.Objects.Domain && (kbObj as Jalnora.Genexus.Common.Objects.Domain).DomainBasedOn != null)
+						else if (kbObj is Artech.Genexus.Common.Objects.Domain && (kbObj as Artech.Genexus.Common.Objects.Domain).DomainBasedOn != null)
 						{
-							kbObj = (kbObj as Jalnora.Genexus.Common.Objects.Domain).DomainBasedOn;
+							kbObj = (kbObj as Artech.Genexus.Common.Objects.Domain).DomainBasedOn;
 							basedOnDomain = true;
 						}
 					}
-					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("ThousandsSeparator", ((Jalnora.Common.Properties.PropertiesObject)kbObj).GetPropertyValue<Boolean>("idTHOUSANDSEP")));
-					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("Prefix", ((Jalnora.Common.Properties.PropertiesObject)kbObj).GetPropertyValue<string>("idNUMPREFIX")));
+					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("ThousandsSeparator", ((Artech.Common.Properties.PropertiesObject)kbObj).GetPropertyValue<Boolean>("idTHOUSANDSEP")));
+					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("Prefix", ((Artech.Common.Properties.PropertiesObject)kbObj).GetPropertyValue<string>("idNUMPREFIX")));
 					// Only the zero-fill option maps to "Zero"; every other value, including
 					// unset, becomes "Blank".
-					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("LeftFill", ((Jalnora.Common.Properties.PropertiesObject)kbObj).GetPropertyValue<String>("idNUMNUMBERS") == "idNUMNUMBERS_ZERO" ? "Zero" : "Blank"));
+					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("LeftFill", ((Artech.Common.Properties.PropertiesObject)kbObj).GetPropertyValue<String>("idNUMNUMBERS") == "idNUMNUMBERS_ZERO" ? "Zero" : "Blank"));
 				}
 			}
 

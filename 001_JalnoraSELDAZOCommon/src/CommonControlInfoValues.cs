@@ -13,7 +13,7 @@ namespace Jalnora.SELDAZO.Common
 
     public abstract class CommonControlInfoValues
     {
-        public abstract Jalnora.Common.Collections.IBaseCollection<CommonControlInfoValue> GetControlInfoValues();
+        public abstract Artech.Common.Collections.IBaseCollection<CommonControlInfoValue> GetControlInfoValues();
 
         public CommonControlInfoValues()
         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Architecture.Common.Location;
 using Artech.Architecture.BL.Framework.Services;
 using Artech.Common.Location;

@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 
 namespace Jalnora.SELDAZO.Common

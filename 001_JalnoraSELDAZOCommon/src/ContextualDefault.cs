@@ -10,7 +10,6 @@ using Artech.Genexus.Common.Parts.SDT;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
 using System.Linq;
-using Artech.Genexus.Common.Parts.WinForms;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace Jalnora.SELDAZO.Common

@@ -2,7 +2,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.Parts.Structure;
 using LanviRa.Utils;
 using System;
 

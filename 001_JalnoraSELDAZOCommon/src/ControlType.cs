@@ -19,7 +19,7 @@ namespace Jalnora.SELDAZO.Common
         CommonLink ILink { get; set; }
         CommonLink CreateLinkElement();
         string AttributeName { get; }
-        Jalnora.Genexus.Common.Objects.Attribute Attribute { get; }
+        Artech.Genexus.Common.Objects.Attribute Attribute { get; }
         bool IsControlInfoLinkeable();
         CommonControlInfo GetControlInfo();
     }

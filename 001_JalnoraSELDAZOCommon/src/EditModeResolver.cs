@@ -1,5 +1,4 @@
 using System;
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 using SELDAZO.Packages.SELDAZOCommonProperties;
@@ -10,7 +9,7 @@ namespace Jalnora.SELDAZO.Common
 	{
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			PatternInstanceElement node = (PatternInstanceElement)ExtendTransaction.GetSettingsTransactionNode(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
+			PatternInstanceElement node = (PatternInstanceElement)ExtendTransaction.GetSettingsTransactionNode(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
 			// Without a settings transaction node the default is Standard; with one,
 			// DefaultEditMode must name an EditMode_Enum member or Enum.Parse throws.
 			if (node != null)

@@ -1,13 +1,10 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 using SELDAZO.Packages.SELDAZOCommonProperties;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Properties;
 using Artech.Udm.Framework;
-using Artech.Genexus.Common.Common;
-using Jalnora.SELDAZO.WorkWithEntity;
 
 namespace Jalnora.SELDAZO.Common
 {

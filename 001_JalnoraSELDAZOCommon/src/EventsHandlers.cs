@@ -9,13 +9,14 @@ using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
 using LanviRa.Resources;
 using LanviRa.Utils;
-using LanviRa.Utils.ImportExport;
+using static LanviRa.Utils.ImportExport;
 using Microsoft.Practices.CompositeUI.EventBroker;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Context = LanviRa.Utils.Context;
+using Messages = LanviRa.Resources.Messages;
 
 namespace Jalnora.SELDAZO.Common
 {
@@ -41,13 +42,13 @@ namespace Jalnora.SELDAZO.Common
 		}
 
 		[EventSubscription("event://Genexus/BeforeSpecify")]
-		public void BeforeSpecify(object sender, Jalnora.Architecture.Common.Events.KBModelCancelEventArgs args)
+		public void BeforeSpecify(object sender, Artech.Architecture.Common.Events.KBModelCancelEventArgs args)
 		{
 			SetCurrentModel(args.KBModel);
 		}
 
 		[EventSubscription("event://KnowledgeBase/AfterCopyModel")]
-		void OnAfterCopyModel(object sender, Jalnora.Architecture.Common.Events.CopyModelEventArgs args)
+		void OnAfterCopyModel(object sender, Artech.Architecture.Common.Events.CopyModelEventArgs args)
 		{
 			// Only a copy into an extension model becomes the current model; the CSS cache is
 			// refreshed for any target model where the tools are active.
@@ -63,7 +64,7 @@ namespace Jalnora.SELDAZO.Common
 		}
 
 		[EventSubscription("event://KnowledgeBase/AfterSetActiveVersion")]
-		void OnAfterSetActiveVersion(object sender, Jalnora.Architecture.Common.Events.KBVersionEventArgs args)
+		void OnAfterSetActiveVersion(object sender, Artech.Architecture.Common.Events.KBVersionEventArgs args)
 		{
 			SetCurrentModel(args.Model);
 			// Called for its side effect of initialising EntityServices before anything reads
@@ -101,7 +102,7 @@ namespace Jalnora.SELDAZO.Common
 		}
 
 		[EventSubscription("event://KnowledgeBase/BeforeSaveKBObject")]
-		void OnBeforeSaveKBObject(object sender, Jalnora.Architecture.Common.Events.KBObjectEventArgs args)
+		void OnBeforeSaveKBObject(object sender, Artech.Architecture.Common.Events.KBObjectEventArgs args)
 		{
 			// A failed layout validation throws, which stops the save; warnings alone let it go on
 			// and are written to the output.
@@ -111,24 +112,24 @@ namespace Jalnora.SELDAZO.Common
 
 				if (webValidator != null)
 				{
-					Jalnora.Common.Diagnostics.OutputMessages outputMessages = new Jalnora.Common.Diagnostics.OutputMessages();
+					Artech.Common.Diagnostics.OutputMessages outputMessages = new Artech.Common.Diagnostics.OutputMessages();
 					if (!webValidator.Validate(args.KBObject as WebPanel, outputMessages))
 					{
-						throw new Jalnora.Common.Diagnostics.ValidationException(string.Format(Messages.BasicLayoutValidationError, args.KBObject.Name), outputMessages);
+						throw new Artech.Common.Diagnostics.ValidationException(string.Format(Messages.BasicLayoutValidationError, args.KBObject.Name), outputMessages);
 					}
 					else if (outputMessages.Count > 0)
 					{ //If there is any warning
-						Jalnora.Architecture.Common.Services.CommonServices.Output.AddAll(outputMessages, false);
+						Artech.Architecture.Common.Services.CommonServices.Output.AddAll(outputMessages, false);
 					}
 				}
 			}
-			else if (args.KBObject is Jalnora.Genexus.Common.Objects.Procedure && PropertiesDefinition.IsLayoutProcedureProperty.Instance.GetValue((Procedure)args.KBObject))
+			else if (args.KBObject is Artech.Genexus.Common.Objects.Procedure && PropertiesDefinition.IsLayoutProcedureProperty.Instance.GetValue((Procedure)args.KBObject))
 			{
-				var outputMessages = new Jalnora.Common.Diagnostics.OutputMessages();
+				var outputMessages = new Artech.Common.Diagnostics.OutputMessages();
 
 				if (!Report.ReportLayoutValidator.Validate((Procedure)args.KBObject, outputMessages))
 				{
-					throw new Jalnora.Common.Diagnostics.ValidationException(string.Format(Messages.BasicLayoutValidationError, ((Procedure)args.KBObject).QualifiedNameString), outputMessages);
+					throw new Artech.Common.Diagnostics.ValidationException(string.Format(Messages.BasicLayoutValidationError, ((Procedure)args.KBObject).QualifiedNameString), outputMessages);
 				}
 				// No object must be generated for a pdf Procedure
 				((Procedure)args.KBObject).SetPropertyValue("GenerateObject", false);
@@ -143,7 +144,7 @@ namespace Jalnora.SELDAZO.Common
 			}
 		}
 		[EventSubscription("event://KnowledgeBase/AfterSaveKBObject")]
-		void OnAfterSaveKBObject(object sender, Jalnora.Architecture.Common.Events.KBObjectEventArgs args)
+		void OnAfterSaveKBObject(object sender, Artech.Architecture.Common.Events.KBObjectEventArgs args)
 		{
 			Domain domain = args.KBObject as Domain;
 			if (domain != null)
@@ -169,7 +170,7 @@ namespace Jalnora.SELDAZO.Common
 		}
 
 		[EventSubscription("event://KnowledgeBase/AfterSaveKBObject")]
-		public void AfterSaveKBObject(object sender, Jalnora.Architecture.Common.Events.KBObjectEventArgs args)
+		public void AfterSaveKBObject(object sender, Artech.Architecture.Common.Events.KBObjectEventArgs args)
 		{
 			Context.TriggerKBObjectSaved(args);
 
@@ -291,7 +292,7 @@ namespace Jalnora.SELDAZO.Common
 		}
 		
 		[EventSubscription("event://KnowledgeBase/AfterDeleteKBObject")]
-		public void OnAfterDeleteKBObject(object sender, Jalnora.Architecture.Common.Events.KBObjectEventArgs args)
+		public void OnAfterDeleteKBObject(object sender, Artech.Architecture.Common.Events.KBObjectEventArgs args)
 		{
 			// Same guard as on save: no EntityServices definition means there is no metadata to
 			// remove.
@@ -336,7 +337,7 @@ namespace Jalnora.SELDAZO.Common
 
 			// Only object references are followed, so only Procedures and WebPanels are searched
 			// further; other referenced objects count only when named like the stack procedure.
-			IEnumerable<EntityReference> references = obj.Model.GetReferencesFrom(obj.Key, Jalnora.Udm.Framework.References.Enums.ReferenceFilterFlags.Objects); //I don't consider event and bclasssproperties
+			IEnumerable<EntityReference> references = obj.Model.GetReferencesFrom(obj.Key, Artech.Udm.Framework.References.Enums.ReferenceFilterFlags.Objects); //I don't consider event and bclasssproperties
 
 			foreach (EntityReference reference in references)
 			{
@@ -375,12 +376,12 @@ namespace Jalnora.SELDAZO.Common
 			// then nothing below runs.
 			if (GetImportXpz(args, out xpz))
 			{
-				if (xpz.HasReferenceTo(Jalnora.Genexus.Common.Packages.BLPackageGuid.GenexusBL, "UserControl", "QueryViewer", args.Model))
+				if (xpz.HasReferenceTo(Artech.Genexus.Common.Packages.BLPackageGuid.GenexusBL, "UserControl", "QueryViewer", args.Model))
 				{
 					LanviRa.Utils.ImportExport.ImportUserControlResources(args.Model, "QueryViewer");
 				}
 
-				if (xpz.HasReferenceTo(Jalnora.Genexus.Common.Packages.BLPackageGuid.Patterns, "Pattern", "589d4b49-e3f9-4d49-aaf4-fad023028eb1", args.Model))
+				if (xpz.HasReferenceTo(Artech.Genexus.Common.Packages.BLPackageGuid.Patterns, "Pattern", "589d4b49-e3f9-4d49-aaf4-fad023028eb1", args.Model))
 				{
 					Jalnora.SELDAZO.Common.Helpers.GlobalEventsHelper.Instance.UpdateGlobalEvents(args.Model);
 					// Resources and language versions are refreshed only when the import carries

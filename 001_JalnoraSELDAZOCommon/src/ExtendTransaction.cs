@@ -10,7 +10,6 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Packages.Patterns.Objects;
 using SELDAZO.Packages.SELDAZOCommonProperties;
-using SELDAZOPattern;
 using System.Linq;
 
 namespace Jalnora.SELDAZO.Common

@@ -1,10 +1,8 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Extensibility.ServiceLocator;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Udm.Framework.References;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Udm.Framework.References;
 using SELDAZO.Packages.SELDAZOCommonProperties;
-using System.ComponentModel.Composition;
 using System.Linq;
 using static LanviRa.Utils.Constants;
 
@@ -47,7 +45,7 @@ namespace Jalnora.SELDAZO.Common
 			tabbedViewObject.DisplayName = "Tabbed View Component";
 			// Each reference allows only web panels. It declares a Link reference, excludes the
 			// panel itself, allows none, and rejects references to missing objects.
-			KBObjectReferenceSettingsAttribute tabbedViewAttribute = new KBObjectReferenceSettingsAttribute(new[] { Jalnora.Genexus.Common.ObjClass.WebPanel }) { DeclareReferences = ReferenceType.Link, SelfExclude = true, AllowNone = true, AllowMissingObject = false };
+			KBObjectReferenceSettingsAttribute tabbedViewAttribute = new KBObjectReferenceSettingsAttribute(new[] { Artech.Genexus.Common.ObjClass.WebPanel }) { DeclareReferences = ReferenceType.Link, SelfExclude = true, AllowNone = true, AllowMissingObject = false };
 			tabbedViewObject.Attributes = new System.Attribute[] { tabbedViewAttribute };
 			// Shown only under the layout-and-entity-manager condition checked by this resolver,
 			// not under the plain IsLayout check.
@@ -56,14 +54,14 @@ namespace Jalnora.SELDAZO.Common
 
 			PropDefinition dynamicLayout = new PropDefinition("LayoutSelectionDynamicLayoutObject", typeof(KBObjectReference), "item\\SELDAZO Tools\\Layout", "Selection Summary Layout");
 			dynamicLayout.DisplayName = "Selection Summary Layout";
-			KBObjectReferenceSettingsAttribute dynamicLayoutAttribute = new KBObjectReferenceSettingsAttribute(new[] { Jalnora.Genexus.Common.ObjClass.WebPanel }) { DeclareReferences = ReferenceType.Link, SelfExclude = true, AllowNone = true, AllowMissingObject = false };
+			KBObjectReferenceSettingsAttribute dynamicLayoutAttribute = new KBObjectReferenceSettingsAttribute(new[] { Artech.Genexus.Common.ObjClass.WebPanel }) { DeclareReferences = ReferenceType.Link, SelfExclude = true, AllowNone = true, AllowMissingObject = false };
 			dynamicLayout.Attributes = new System.Attribute[] { dynamicLayoutAttribute };
 			dynamicLayout.Resolvers.Add(new VisibleOnlyIfIsPELRETECLayout());
 			Item.Add(dynamicLayout);
 
 			PropDefinition gridSettings = new PropDefinition("GridSettingsLayoutObject", typeof(KBObjectReference), "item\\SELDAZO Tools\\Layout", "Grid Settings Layout");
 			gridSettings.DisplayName = "Grid Settings Layout";
-			KBObjectReferenceSettingsAttribute gridSettingsAttribute = new KBObjectReferenceSettingsAttribute(new[] { Jalnora.Genexus.Common.ObjClass.WebPanel }) { DeclareReferences = ReferenceType.Link, SelfExclude = true, AllowNone = true, AllowMissingObject = false };
+			KBObjectReferenceSettingsAttribute gridSettingsAttribute = new KBObjectReferenceSettingsAttribute(new[] { Artech.Genexus.Common.ObjClass.WebPanel }) { DeclareReferences = ReferenceType.Link, SelfExclude = true, AllowNone = true, AllowMissingObject = false };
 			gridSettings.Attributes = new System.Attribute[] { gridSettingsAttribute };
 			gridSettings.Resolvers.Add(new VisibleOnlyIfIsGridLayout());
 			// The grid-settings reference is the only one here with its own default resolver; the
@@ -84,7 +82,7 @@ namespace Jalnora.SELDAZO.Common
 
 			PropDefinition dynamicLayoutPositionImage = new PropDefinition("LayoutSelectionSummaryPositionImage", typeof(KBObjectReference), "item\\SELDAZO Tools\\Layout", "Selection Summary Position Image");
 			// Unlike the layout references, this one accepts only Image objects.
-			KBObjectReferenceSettingsAttribute dynamicLayoutPositionImageAttribute = new KBObjectReferenceSettingsAttribute(new[] { Jalnora.Genexus.Common.ObjClass.Image }) { DeclareReferences = ReferenceType.Link, SelfExclude = true, AllowNone = true, AllowMissingObject = false };
+			KBObjectReferenceSettingsAttribute dynamicLayoutPositionImageAttribute = new KBObjectReferenceSettingsAttribute(new[] { Artech.Genexus.Common.ObjClass.Image }) { DeclareReferences = ReferenceType.Link, SelfExclude = true, AllowNone = true, AllowMissingObject = false };
 			dynamicLayoutPositionImage.Attributes = new System.Attribute[] { dynamicLayoutPositionImageAttribute };
 			dynamicLayoutPositionImage.DisplayName = "Selection Summary Position Image";
 			dynamicLayoutPositionImage.Resolvers.Add(new VisibleOnlyIfIsPELRETECLayout());
@@ -126,7 +124,7 @@ namespace Jalnora.SELDAZO.Common
 		public override bool IsVisible(IPropertyBag properties)
 		{
 			// Visible only when the panel is a layout and its type is listed in LayoutsWithGrid.
-			return base.IsVisible(properties) && LayoutObject.LayoutsWithGrid.Contains(properties.GetPropertyValue<LayoutType_Enum>("LanviRa_LayoutType"));
+			return base.IsVisible(properties) && LayoutObject.LayoutsWithGrid.Contains(properties.GetPropertyValue<LanviRa.Utils.Constants.LayoutType_Enum>("LanviRa_LayoutType"));
 		}
 	}
 

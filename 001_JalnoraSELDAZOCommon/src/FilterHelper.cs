@@ -3,16 +3,16 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Types;
 
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Location;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Types;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Diagnostics;
+using Artech.Common.Helpers;
+using Artech.Common.Location;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Types;
 
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
@@ -25,7 +25,10 @@ using System.Linq;
 using System.Text;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using Variables = LanviRa.Utils.Variables;
 
 namespace Jalnora.SELDAZO.Common
 {

@@ -1,8 +1,4 @@
-using Artech.Common.Helpers.DataBinding;
 using Artech.Common.Helpers.Structure;
-using Artech.Common.Helpers.XmlSerialization;
-using Jalnora.SELDAZO.Common.ComponentProviders;
-using Artech.Packages.Patterns.StandardGrid;
 using LanviRa.Resources;
 using System.ComponentModel;
 

@@ -1,5 +1,5 @@
 using Artech.Genexus.Common;
-using LanviRa.Utils.ImportExport;
+using static LanviRa.Utils.ImportExport;
 
 namespace Jalnora.SELDAZO.Common
 {

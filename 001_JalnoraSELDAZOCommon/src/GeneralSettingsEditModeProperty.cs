@@ -58,7 +58,7 @@ namespace Jalnora.SELDAZO.Common
 			public bool GetDefaultValue(IPropertyBag properties, out object value)
 			{
 				KBModel model = ResolverHelper.GetModel(properties);
-				Jalnora.Packages.Patterns.Objects.PatternInstanceElement currentSettings = ExtendTransaction.GetSettingsTransactionNode(model);
+				Artech.Packages.Patterns.Objects.PatternInstanceElement currentSettings = ExtendTransaction.GetSettingsTransactionNode(model);
 
 				value = EditMode_Enum.Standard.ToString();
 				if (currentSettings != null)

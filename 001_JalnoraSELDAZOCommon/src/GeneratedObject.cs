@@ -1,10 +1,8 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Common.Helpers.Templates;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Parts;
 using Artech.Packages.Patterns;
-using Artech.Packages.Patterns.Definition;
 using Artech.Packages.Patterns.Objects;
 using LanviRa.Utils;
 using System;
@@ -85,7 +83,7 @@ namespace Jalnora.SELDAZO.Common
             string ConditionsXMLContent = ConditionsFileContent.Replace(VariableXMLContent, "<Variables>");
             ConditionsXMLContent = ConditionsXMLContent.Replace("</Part>", "</Variables>");
 
-            Jalnora.Genexus.Common.VariableTransformation.Deserialize<KMString>(ConditionsXMLContent, obj.Parts.Get<VariablesPart>());
+            Artech.Genexus.Common.VariableTransformation.Deserialize<KMString>(ConditionsXMLContent, obj.Parts.Get<VariablesPart>());
         }
 
 

@@ -1,4 +1,3 @@
-using Artech.Common.Helpers.XmlSerialization;
 
 namespace Jalnora.SELDAZO.Common
 {

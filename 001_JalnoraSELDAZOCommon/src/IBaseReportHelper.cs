@@ -9,7 +9,6 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Report;
 using LanviRa.Utils;
 using Task = System.Threading.Tasks.Task;
-using Jalnora.SELDAZO.Common.Helpers.Model;
 
 namespace Jalnora.SELDAZO.Common
 {

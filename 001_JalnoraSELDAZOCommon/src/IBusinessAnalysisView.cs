@@ -8,10 +8,6 @@ using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Utils;
 using Artech.Common.Helpers.Structure;
-using Artech.GXplorer.Common.Objects;
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.Mdo;
-using Jalnora.SELDAZO.Common.Objects.DataProviders.Types;
 
 namespace Jalnora.SELDAZO.Common
 {

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Mdo;
-using Artech.Architecture.Common.Types.SDT.Elements;
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
@@ -12,17 +9,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.Common.Utilities;
-using Jalnora.SELDAZO.Common.WebFormUCs;
 using LanviRa.Utils;
-using Artech.Architecture.Common.Types.SDT;
-using Artech.Genexus.Common.Organization;
-using Jalnora.SELDAZO.Common.Enums;
-using Jalnora.SELDAZO.Common.Selectors;
-using Jalnora.SELDAZO.Common.Objects.DataProviders.Types;
-using Artech.Packages.Patterns.StandardGrid;
-using Jalnora.SELDAZO.Common.Helpers.Model;
-using Jalnora.SELDAZO.Common.Objects.DataProviders;
 
 namespace Jalnora.SELDAZO.Common
 {

@@ -1,5 +1,4 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Types;
 using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.Types;
 

@@ -1,6 +1,5 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Common.Types.SDT.Elements;
 using Artech.Common.Helpers.Structure;
 using Artech.Core;
 using Artech.Genexus.Common;
@@ -10,10 +9,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.Common.Types;
-using Artech.Packages.Patterns.StandardGrid;
 using LanviRa.Utils;
-using Jalnora.SELDAZO.Common.Objects.DataProviders.Types;
-using Artech.Common.Helpers.Linq;
 using System.Collections.Generic;
 
 namespace Jalnora.SELDAZO.Common
@@ -77,8 +73,8 @@ namespace Jalnora.SELDAZO.Common
 		PropertyDefinitions.FilterAttribute.IncludeInFilterSummary IncludeInFilterSummary { get; }
 		AttributeReferenceList ConditionAttributes { get; }
 		KBObjectReference DateRangeSetProvider { get; }
-		Jalnora.Genexus.Common.Objects.Attribute GetItemValue();
-		Jalnora.Genexus.Common.Objects.Attribute GetItemDescription();
+		Artech.Genexus.Common.Objects.Attribute GetItemValue();
+		Artech.Genexus.Common.Objects.Attribute GetItemDescription();
 		/// <summary>
 		/// Says whether the values come from a fixed list or from a data provider, which in turn
 		/// decides which of the following getters apply.
@@ -87,7 +83,7 @@ namespace Jalnora.SELDAZO.Common
 		bool FilterHasControlInfoValues();
 		string GetControlInfoConditionString();
 		string GetInstantiatedAttributes();
-		Genexus.Common.Objects.DataProvider GetValuesDataProvider();
+		Artech.Genexus.Common.Objects.DataProvider GetValuesDataProvider();
 		/// <summary>
 		/// Argument text passed when calling the values data provider.
 		/// </summary>
@@ -144,7 +140,7 @@ namespace Jalnora.SELDAZO.Common
 		string CaptionControlName { get; }
 		string CaptionExpression { get; }
 		bool IsAdvancedFilter { get; }
-		Genexus.Common.Objects.DataProvider GetColorOptionsDefinitionDataprovider();
+		Artech.Genexus.Common.Objects.DataProvider GetColorOptionsDefinitionDataprovider();
 		string GetColorOptionsDefinitionDataproviderParameters();
 		/// <summary>
 		/// The object this filter acts as the contextual default for.

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Text;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.Report;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Helpers;
 

@@ -1,4 +1,4 @@
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 
 namespace Jalnora.SELDAZO.Common
 {

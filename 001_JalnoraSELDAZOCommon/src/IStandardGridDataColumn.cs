@@ -1,5 +1,5 @@
 using Jalnora.SELDAZO.Common.Report;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 
 namespace Jalnora.SELDAZO.Common
 {

@@ -1,5 +1,5 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 
 namespace Jalnora.SELDAZO.Common
@@ -17,7 +17,7 @@ namespace Jalnora.SELDAZO.Common
         /// control used to render it.
         /// </summary>
         bool IsCollection { get; }
-        Jalnora.Architecture.Common.Objects.KBModel Model { get; }
+        Artech.Architecture.Common.Objects.KBModel Model { get; }
         string Name { get; }
         bool Readonly { get; }
         bool Visible { get; }

@@ -2,7 +2,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns;
-using Artech.Packages.Patterns.Definition;
 using Artech.Packages.Patterns.Engine;
 using Artech.Packages.Patterns.Objects;
 using LanviRa.Resources;

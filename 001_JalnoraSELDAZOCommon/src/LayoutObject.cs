@@ -1,8 +1,7 @@
 using Artech.Common.Properties;
-using Artech.Architecture.Common.Collections;
 using System;
 using Artech.Architecture.Common.Objects;
-using LanviRa.Utils.Constants;
+using static LanviRa.Utils.Constants;
 using Artech.Genexus.Common.Objects;
 using System.Linq;
 using Artech.Genexus.Common;
@@ -11,11 +10,9 @@ using Artech.Genexus.Common.Types;
 using System.Xml;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Jalnora.SELDAZO.Common.BasicLayout;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
-using Artech.Architecture.Common.Properties;
 
 namespace Jalnora.SELDAZO.Common
 {

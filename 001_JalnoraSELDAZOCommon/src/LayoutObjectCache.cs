@@ -54,7 +54,7 @@ namespace Jalnora.SELDAZO.Common
         /// A null key gives null rather than an exception. A cache miss loads and stores the
         /// layout, which throws if the key is not a web panel.
         /// </summary>
-        public static LayoutObject GetLayoutObject(Jalnora.Udm.Framework.EntityKey key, KBModel model)
+        public static LayoutObject GetLayoutObject(Artech.Udm.Framework.EntityKey key, KBModel model)
         {
             if (key == null)
                 return null;
@@ -69,7 +69,7 @@ namespace Jalnora.SELDAZO.Common
             return layout;
         }
 
-        static LayoutObject LoadLayoutObjectFromKB(Jalnora.Udm.Framework.EntityKey key, KBModel model)
+        static LayoutObject LoadLayoutObjectFromKB(Artech.Udm.Framework.EntityKey key, KBModel model)
         {
             if (key == null)
                 throw new ArgumentException($"{nameof(LoadLayoutObjectFromKB)} parameter key cannot be null");
@@ -97,7 +97,7 @@ namespace Jalnora.SELDAZO.Common
         {
             List<LayoutObject> allLayouts = new List<LayoutObject>();
 
-            var layoutDescriptor = Jalnora.Architecture.Common.Descriptors.KBObjectDescriptor.Get("BasicLayoutWeb");
+            var layoutDescriptor = Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("BasicLayoutWeb");
             // Only web panels built by the layout descriptor are loaded, and each one is cached as
             // a side effect.
             foreach (KBObject layoutObject in layoutDescriptor.GetObjects(model).Where(o => o is WebPanel))

@@ -1,14 +1,14 @@
-using Jalnora.Architecture.BL.Framework.Services;
-using Jalnora.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Helpers.IO;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Architecture.BL.Framework.Services;
+using Artech.Common.Collections;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Diagnostics;
+using Artech.Common.Helpers.IO;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 using System;
@@ -18,6 +18,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml;
 using static LanviRa.Utils.ImportExport;
+using Context = LanviRa.Utils.Context;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.Common
 {
@@ -158,9 +160,9 @@ namespace Jalnora.SELDAZO.Common
 			string versionDesc = string.Format("{0}|{1}", interaction, version);
 			// The model is saved only when the value changes, which avoids needless saves on
 			// repeated imports.
-			if (!string.Equals(((Jalnora.Common.Properties.PropertiesObject)model).GetPropertyValueString(Module_PropertyName(moduleName)), versionDesc))
+			if (!string.Equals(((Artech.Common.Properties.PropertiesObject)model).GetPropertyValueString(Module_PropertyName(moduleName)), versionDesc))
 			{
-				((Jalnora.Common.Properties.PropertiesObject)model).SetPropertyValue(Module_PropertyName(moduleName), string.Format("{0}|{1}", interaction, version));
+				((Artech.Common.Properties.PropertiesObject)model).SetPropertyValue(Module_PropertyName(moduleName), string.Format("{0}|{1}", interaction, version));
 				((Entity)model).Save();
 			}
 		}
@@ -450,7 +452,7 @@ namespace Jalnora.SELDAZO.Common
 		private static bool CheckModuleMinorUpdatePreConditions(KBModel model, string moduleName)
 		{
 			if (moduleName == ModulesManager.GAMINTEGRATION_MODULENAME)
-				return ((Jalnora.Common.Properties.PropertiesObject)model).GetPropertyValue<bool>("EnableIntegratedSecurity");
+				return ((Artech.Common.Properties.PropertiesObject)model).GetPropertyValue<bool>("EnableIntegratedSecurity");
 			return true;
 		}
 
@@ -525,14 +527,14 @@ namespace Jalnora.SELDAZO.Common
 			// otherwise the plain warning is given.
 			if (wikiPageId != null && Int32.TryParse(wikiPageId, out page))
 			{
-				var error = new OutputError(string.Format(LanviRa.Resources.Messages.WarningModuleIsNotUpToDate, GetModuleDescription(moduleNode)), Jalnora.Common.Diagnostics.MessageLevel.Warning,
-					new Jalnora.Common.Location.IPosition[] { new Jalnora.Common.Location.UrlPosition(LanviRaPatternsConstants.WikiLinks.GetLinkForPageId(page), LanviRa.Resources.Messages.MoreInformation) }
+				var error = new OutputError(string.Format(LanviRa.Resources.Messages.WarningModuleIsNotUpToDate, GetModuleDescription(moduleNode)), Artech.Common.Diagnostics.MessageLevel.Warning,
+					new Artech.Common.Location.IPosition[] { new Artech.Common.Location.UrlPosition(LanviRaPatternsConstants.WikiLinks.GetLinkForPageId(page), LanviRa.Resources.Messages.MoreInformation) }
 				);
 				output.Add(error);
 			}
 			else
 			{
-				var error = new OutputError(string.Format(LanviRa.Resources.Messages.WarningModuleIsNotUpToDate, GetModuleDescription(moduleNode)), Jalnora.Common.Diagnostics.MessageLevel.Warning);
+				var error = new OutputError(string.Format(LanviRa.Resources.Messages.WarningModuleIsNotUpToDate, GetModuleDescription(moduleNode)), Artech.Common.Diagnostics.MessageLevel.Warning);
 				output.Add(error);
 			}
 		}

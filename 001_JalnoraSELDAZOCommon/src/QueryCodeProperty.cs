@@ -1,7 +1,7 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Udm.Framework;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Common

@@ -1,4 +1,4 @@
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using LanviRa.Utils.PropertiesDefinition;
 
 namespace Jalnora.SELDAZO.Common

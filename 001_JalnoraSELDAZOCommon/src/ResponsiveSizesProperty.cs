@@ -1,5 +1,5 @@
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Udm.Framework;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 using System.ComponentModel;
 

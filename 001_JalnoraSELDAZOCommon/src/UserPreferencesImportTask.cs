@@ -1,6 +1,6 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Udm.Framework;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 using System.Collections.Generic;

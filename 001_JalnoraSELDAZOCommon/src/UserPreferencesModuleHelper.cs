@@ -1,6 +1,6 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;

@@ -17,7 +17,7 @@ namespace Jalnora.SELDAZO.Common
 
 			string attCustomTypeConverterValue;
 			TypeDescriptorContext context;
-			Jalnora.Genexus.Common.CustomTypes.AttCustomType attCustomType;
+			Artech.Genexus.Common.CustomTypes.AttCustomType attCustomType;
 
 			// The type must be SDT before the custom type property is set.
 			var.Type = eDBType.SDT;
@@ -57,15 +57,15 @@ namespace Jalnora.SELDAZO.Common
 			// built from the item's type and length.
 			if (sdtItem.AttributeBasedOn != null)
 			{
-				return Jalnora.Genexus.Common.Helpers.Variables.BasedOnAttribute(name, sdtItem.AttributeBasedOn);
+				return Artech.Genexus.Common.Helpers.Variables.BasedOnAttribute(name, sdtItem.AttributeBasedOn);
 			}
 			else if (sdtItem.DomainBasedOn != null)
 			{
-				return Jalnora.Genexus.Common.Helpers.Variables.BasedOnDomain(name, sdtItem.DomainBasedOn);
+				return Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(name, sdtItem.DomainBasedOn);
 			}
 			else
 			{
-				return Jalnora.Genexus.Common.Helpers.Variables.Basic(name, name, sdtItem.Type, sdtItem.Length);
+				return Artech.Genexus.Common.Helpers.Variables.Basic(name, name, sdtItem.Type, sdtItem.Length);
 			}
 		}
 	}

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Artech.Common.Properties;
 using System.Linq;
-using LanviRa.Utils.Constants;
+using static LanviRa.Utils.Constants;
 
 namespace Jalnora.SELDAZO.Common
 {

@@ -195,7 +195,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			ReleaseGeneratedObjects(this);
 			_RootNode = null;
 			GeneratorManagerGuid = null;
-			Mode = Jalnora.Common.Mode.Create;
+			Mode = Artech.Common.Mode.Create;
 			Reset();
 		}
 
@@ -344,11 +344,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				rootNode.Attributes.Append(version);
 				#endregion
 
-				return Jalnora.Common.Helpers.Convert.ToByteArray(document);
+				return Artech.Common.Helpers.Convert.ToByteArray(document);
 			}
 			else
 			{
-				return Jalnora.Common.Helpers.Convert.ToByteArray(document);
+				return Artech.Common.Helpers.Convert.ToByteArray(document);
 			}
 		}
 
@@ -371,7 +371,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 		protected override void DeserializeData(byte[] data)
 		{
-			XmlDocument xmlDocument = Jalnora.Common.Helpers.Convert.ToXmlDocument(data);
+			XmlDocument xmlDocument = Artech.Common.Helpers.Convert.ToXmlDocument(data);
 			XmlElement dataElement = (XmlElement)xmlDocument.SelectSingleNode(k_DocumentData);
 
 			// The data element is imported into a separate document so the version adapter can
@@ -866,7 +866,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				objectToRemove.Delete();
 				LanviRa.Utils.SELDAZOOutput.Message(string.Format(LanviRa.Resources.Messages.DesignerGeneratedObjectDeleting, objectToRemove.TypeName, objectToRemove.QualifiedName.ToString()));
 			}
-			catch (Jalnora.Common.Diagnostics.GxException)
+			catch (Artech.Common.Diagnostics.GxException)
 			{
 				LanviRa.Utils.SELDAZOOutput.Message(string.Format(LanviRa.Resources.Messages.DesignerGeneratedObjectCannotBeDeleted, objectToRemove.QualifiedName.ToString()));
 				ReleaseGeneratedObject(part, objectToRemove);
@@ -1078,7 +1078,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 			XmlDocument document = new XmlDocument();
 			document.LoadXml(xml.ToString());
-			panel.PatternPart.PanelElement.FromXml(document.DocumentElement, Packages.Patterns.Objects.SerializationFormat.Internal);
+			panel.PatternPart.PanelElement.FromXml(document.DocumentElement, Artech.Packages.Patterns.Objects.SerializationFormat.Internal);
 
 			// SD panels are always validated, unlike web panels, which validate only when
 			// preValidate is true.

@@ -143,8 +143,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
          else
          {
             OutputError error = new OutputError(Messages.ProblemFoundInLicenseValidation,
-               new Jalnora.Common.Location.UrlPosition(licManagerPath, Messages.OpenLicenseManager),
-               new Jalnora.Common.Location.UrlPosition("http://docs.example/wiki/servlet/hwikibypageid?20361",
+               new Artech.Common.Location.UrlPosition(licManagerPath, Messages.OpenLicenseManager),
+               new Artech.Common.Location.UrlPosition("http://docs.example/wiki/servlet/hwikibypageid?20361",
                Messages.LanviRaLicenseDocumentationLink));
             CommonServices.Output.Add(error);
          }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Jalnora.SELDAZO.ObjectDesigner
 {
-    using Jalnora.Common.Properties;
+    using Artech.Common.Properties;
     using System.Collections.Generic;
 
     /// <summary>

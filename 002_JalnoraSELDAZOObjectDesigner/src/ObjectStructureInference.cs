@@ -164,7 +164,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                 Transaction t = o as Transaction;
                 if (t != null)
                 {
-                    foreach (Jalnora.Genexus.Common.Parts.TransactionAttribute att in t.Structure.Root.Attributes.Where(a => !a.IsInferred && !a.Attribute.GetPropertyValue<bool>("idATTISFORMULA")))
+                    foreach (Artech.Genexus.Common.Parts.TransactionAttribute att in t.Structure.Root.Attributes.Where(a => !a.IsInferred && !a.Attribute.GetPropertyValue<bool>("idATTISFORMULA")))
                     {
                         AbstractAttribute abstractAtt = new AbstractAttribute()
                             {
@@ -221,13 +221,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         {
             DataProvider dp = m_Object as DataProvider;
             List<AbstractFilter> filters = new List<AbstractFilter>();
-            foreach (Jalnora.Genexus.Common.Objects.Parameter param in Jalnora.SELDAZO.Common.Helpers.Parameters.DataProviders.NotPredefinedParameters(dp))
+            foreach (Artech.Genexus.Common.Objects.Parameter param in Jalnora.SELDAZO.Common.Helpers.Parameters.DataProviders.NotPredefinedParameters(dp))
             {
                 AbstractFilter af = new AbstractFilter();
                 af.CandidateInternalName = ParametersHelper.CandidateParameterName(param);
                 if (param.IsAttribute)
                 {
-                    var att = Jalnora.Genexus.Common.Objects.Attribute.Get(dp.Model, param.Object.Name);
+                    var att = Artech.Genexus.Common.Objects.Attribute.Get(dp.Model, param.Object.Name);
                     af.Description = att.ContextualTitleProperty;
                     af.BasedOn = new BasedOnReference(att.Key);
                     
@@ -237,7 +237,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                     IAttributeTypedObject iaso = param.Object as IAttributeTypedObject;
                     if (iaso != null)
                     {
-                        Jalnora.Genexus.Common.Objects.Attribute att = iaso.AttributeBasedOn;
+                        Artech.Genexus.Common.Objects.Attribute att = iaso.AttributeBasedOn;
                         if (att != null)
                         {
                             af.Description = att.ContextualTitleProperty;
@@ -245,7 +245,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                         }
                         else
                         {
-                            Jalnora.Genexus.Common.Objects.Domain domain = (param.Object as IDomainTypedObject).DomainBasedOn;
+                            Artech.Genexus.Common.Objects.Domain domain = (param.Object as IDomainTypedObject).DomainBasedOn;
                             if (domain != null)
                             {
                                 af.BasedOn = new BasedOnReference(domain.Key);

@@ -240,7 +240,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 						currentResourceDef.Id, "0.0.0.0");
 
 					currentResourceProp.Resolvers.Add(new ReadOnlyResolver(true));
-					currentResourceProp.Resolvers.Add(new Jalnora.Genexus.Common.Resolvers.OnlyDesignModelVisibleResolver());
+					currentResourceProp.Resolvers.Add(new Artech.Genexus.Common.Resolvers.OnlyDesignModelVisibleResolver());
 					propsModel.Add(currentResourceProp);
 				}
 

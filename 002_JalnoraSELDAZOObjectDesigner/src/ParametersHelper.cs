@@ -1,5 +1,5 @@
 using System.Linq;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using LanviRa.Utils.Helpers;
 
 namespace Jalnora.SELDAZO.ObjectDesigner
@@ -13,7 +13,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         /// Only the first signature is examined. True for either Count and Skip, or PageNumber and
         /// PageSize; &amp;&amp; binds tighter than ||, so each pair must be complete.
         /// </summary>
-        public static bool ContainsPagingParameters(Genexus.Common.Objects.DataProvider dataprovider)
+        public static bool ContainsPagingParameters(Artech.Genexus.Common.Objects.DataProvider dataprovider)
         {
             Signature dpSignature = dataprovider.GetSignatures().First();
 
@@ -26,7 +26,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         /// <summary>
         /// Names are matched case-insensitively; either spelling counts.
         /// </summary>
-        public static bool ContainsOrderByParameters(Genexus.Common.Objects.DataProvider dataprovider)
+        public static bool ContainsOrderByParameters(Artech.Genexus.Common.Objects.DataProvider dataprovider)
         {
             Signature dpSignature = dataprovider.GetSignatures().First();
             return dpSignature.Parameters.Any(p => p.Name.ToLowerInvariant() == "orderby" ||

@@ -1,4 +1,4 @@
-using Jalnora.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts;
 using GarmeLin.WorkWithDevices.Objects;
 
 namespace Jalnora.SELDAZO.ObjectDesigner

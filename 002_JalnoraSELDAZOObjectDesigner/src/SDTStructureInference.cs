@@ -9,9 +9,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner
     /// </summary>
     public class SDTStructureInference : ObjectStructureInferenceBase, IStructureInference
     {
-        private readonly Architecture.Common.Objects.KBObject m_Object;
+        private readonly Artech.Architecture.Common.Objects.KBObject m_Object;
 
-        public SDTStructureInference(Architecture.Common.Objects.KBObject o)
+        public SDTStructureInference(Artech.Architecture.Common.Objects.KBObject o)
         {
             m_Object = o;
         }
@@ -23,11 +23,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         {
             List<AbstractAttribute> candidateAtts = new List<AbstractAttribute>();
 
-            if (m_Object is Genexus.Common.Objects.SDT sdt)
+            if (m_Object is Artech.Genexus.Common.Objects.SDT sdt)
             {
                 // Only leaf items become columns; container items and collections of items are
                 // flattened away.
-                foreach (Genexus.Common.Parts.SDT.SDTItem item in sdt.SDTStructure.Root.GetItems<Genexus.Common.Parts.SDT.SDTItem>().Where(i => i.IsLeafItem))
+                foreach (Artech.Genexus.Common.Parts.SDT.SDTItem item in sdt.SDTStructure.Root.GetItems<Artech.Genexus.Common.Parts.SDT.SDTItem>().Where(i => i.IsLeafItem))
                 {
                     AbstractAttribute abstractAtt = new AbstractAttribute();
 
@@ -48,11 +48,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                     candidateAtts.Add(abstractAtt);
                 }
             }
-            else if(m_Object is Genexus.Common.Objects.Transaction trn)
+            else if(m_Object is Artech.Genexus.Common.Objects.Transaction trn)
             {
                 // Unlike the transaction inference, every root attribute stays visible and no
                 // foreign key analysis is done.
-                foreach (Genexus.Common.Parts.TransactionAttribute tat in trn.Structure.Root.Attributes)
+                foreach (Artech.Genexus.Common.Parts.TransactionAttribute tat in trn.Structure.Root.Attributes)
                 {
                     
                     AbstractAttribute abstractAtt = new AbstractAttribute

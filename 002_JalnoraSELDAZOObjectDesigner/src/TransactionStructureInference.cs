@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 
 namespace Jalnora.SELDAZO.ObjectDesigner
 {
@@ -10,9 +10,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner
     /// </summary>
     public class TransactionStructureInference : ObjectStructureInferenceBase, IStructureInference
     {
-        private readonly Architecture.Common.Objects.KBObject m_Object;
+        private readonly Artech.Architecture.Common.Objects.KBObject m_Object;
 
-        public TransactionStructureInference(Architecture.Common.Objects.KBObject o)
+        public TransactionStructureInference(Artech.Architecture.Common.Objects.KBObject o)
         {
             m_Object = o;
         }
@@ -24,14 +24,14 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         {
             // Only the root level is examined; attributes of nested levels never become
             // candidates.
-            Genexus.Common.Parts.TransactionLevel rootTrn = (m_Object as Genexus.Common.Objects.Transaction).Structure.Root;
+            Artech.Genexus.Common.Parts.TransactionLevel rootTrn = (m_Object as Artech.Genexus.Common.Objects.Transaction).Structure.Root;
 
             // Maps each level attribute to an attribute it relates to; may be null, which skips
             // the first visibility check.
-            var IGDictionary = Genexus.Common.Parts.DefaultFormHelper.CalculateRelations(rootTrn);
+            var IGDictionary = Artech.Genexus.Common.Parts.DefaultFormHelper.CalculateRelations(rootTrn);
 
             List<AbstractAttribute> candidateAtts = new List<AbstractAttribute>();
-            foreach (Genexus.Common.Parts.TransactionAttribute tatt in rootTrn.Attributes)
+            foreach (Artech.Genexus.Common.Parts.TransactionAttribute tatt in rootTrn.Attributes)
             {
                 // Every attribute is returned, hidden ones included; this flag only sets the
                 // default visibility.
@@ -39,7 +39,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                 // Verify if the fk table is in the Level
                 if (IGDictionary != null && IGDictionary.ContainsKey(tatt))
                 {
-                    Genexus.Common.Objects.Attribute att = IGDictionary[tatt];
+                    Artech.Genexus.Common.Objects.Attribute att = IGDictionary[tatt];
                     // The related attribute already sits in this level, so showing this one too
                     // would duplicate information.
                     if (rootTrn.ContainsAttribute(att))
@@ -49,7 +49,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                 // Verify if is a fk to other level
                 if (rootTrn.ForeignKeyAttributes != null && rootTrn.ForeignKeyAttributes.Contains(tatt) && rootTrn.PrimaryKey != null && !rootTrn.PrimaryKey.Contains(tatt) && !tatt.IsDescriptionAttribute)
                 {
-                    Genexus.Common.Parts.TransactionAttribute inferredLevelDA = null;
+                    Artech.Genexus.Common.Parts.TransactionAttribute inferredLevelDA = null;
                     if (tatt.ForeignKeyTo != null && tatt.ForeignKeyTo.RelatedLevel != null)
                     {
                         // Assignment inside the condition; inferredLevelDA stays null when the
@@ -78,18 +78,18 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
         public List<AbstractFilter> GetCandidateFilters()
         {
-            Genexus.Common.Parts.TransactionLevel rootTrn = (m_Object as Genexus.Common.Objects.Transaction).Structure.Root;
+            Artech.Genexus.Common.Parts.TransactionLevel rootTrn = (m_Object as Artech.Genexus.Common.Objects.Transaction).Structure.Root;
 
             List<AbstractFilter> candidateFilters = new List<AbstractFilter>();
             // Date and datetime description attributes are skipped here because the loop below
             // adds every date attribute, which would otherwise add it twice.
-            if (rootTrn.DescriptionAttribute != null && rootTrn.DescriptionAttribute.Attribute.Type != Genexus.Common.eDBType.DATE && rootTrn.DescriptionAttribute.Attribute.Type != Genexus.Common.eDBType.DATETIME)
+            if (rootTrn.DescriptionAttribute != null && rootTrn.DescriptionAttribute.Attribute.Type != Artech.Genexus.Common.eDBType.DATE && rootTrn.DescriptionAttribute.Attribute.Type != Artech.Genexus.Common.eDBType.DATETIME)
             {
                 AbstractFilter abstractFilter = new AbstractFilter()
                 {
                     CandidateInternalName = $"{rootTrn.DescriptionAttribute.Name}_Filter",
                     Description = GetAttributeDescription(rootTrn.DescriptionAttribute,
-                        Genexus.Common.Parts.AttributeTitle.Form),
+                        Artech.Genexus.Common.Parts.AttributeTitle.Form),
                     BasedOn = new Common.Types.BasedOnReference(rootTrn.DescriptionAttribute.Attribute.Key),
                     IsMultiple = false
                 };
@@ -98,9 +98,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
             // Each attribute yields at most one filter per matching foreign key, so an attribute
             // matching two foreign keys gets two filters with the same internal name.
-            foreach (Genexus.Common.Parts.TransactionAttribute tatt in rootTrn.Attributes)
+            foreach (Artech.Genexus.Common.Parts.TransactionAttribute tatt in rootTrn.Attributes)
             {
-                if (tatt.Attribute.Type == Genexus.Common.eDBType.DATE || tatt.Attribute.Type == Genexus.Common.eDBType.DATETIME)
+                if (tatt.Attribute.Type == Artech.Genexus.Common.eDBType.DATE || tatt.Attribute.Type == Artech.Genexus.Common.eDBType.DATETIME)
                 {
                     AbstractFilter abstractFilter = new AbstractFilter()
                     {
@@ -115,7 +115,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                 {
                     // Non-date attributes become filters only when they are, or subtype, the
                     // description of a level referenced by a foreign key.
-                    foreach (Genexus.Common.Parts.TransactionAttribute fkAtt in rootTrn.ForeignKeyAttributes)
+                    foreach (Artech.Genexus.Common.Parts.TransactionAttribute fkAtt in rootTrn.ForeignKeyAttributes)
                     {
                         if (fkAtt?.ForeignKeyTo?.RelatedLevel?.DescriptionAttribute != null)
                         {
@@ -126,7 +126,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                                 {
                                     CandidateInternalName = $"{tatt.Name}_Filter",
                                     Description = GetAttributeDescription(tatt,
-                                        Genexus.Common.Parts.AttributeTitle.Form),
+                                        Artech.Genexus.Common.Parts.AttributeTitle.Form),
                                     BasedOn = new Common.Types.BasedOnReference(tatt.Attribute.Key),
                                     IsMultiple = false
                                 };
@@ -141,15 +141,15 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
         public List<AbstractOrder> GetCandidateOrders()
         {
-            Genexus.Common.Objects.Transaction trn = m_Object as Genexus.Common.Objects.Transaction;
-            Genexus.Common.Parts.TransactionLevel rootTrn = trn.Structure.Root;
+            Artech.Genexus.Common.Objects.Transaction trn = m_Object as Artech.Genexus.Common.Objects.Transaction;
+            Artech.Genexus.Common.Parts.TransactionLevel rootTrn = trn.Structure.Root;
 
             List<AbstractOrder> candidateOrders = new List<AbstractOrder>();
-            foreach (Genexus.Common.Parts.TransactionAttribute tatt in rootTrn.PrimaryKey)
+            foreach (Artech.Genexus.Common.Parts.TransactionAttribute tatt in rootTrn.PrimaryKey)
             {
                 // Long text, blob, boolean and calculated attributes are left out as sort keys;
                 // the same rule applies to the description attribute below.
-                if (tatt.Attribute.Type != Genexus.Common.eDBType.LONGVARCHAR && tatt.Attribute.Type != Genexus.Common.eDBType.BLOB && tatt.Attribute.Type != Genexus.Common.eDBType.Boolean && tatt.Attribute.Class != Genexus.Common.AttributeClass.Calculated && tatt.Attribute.Class != Genexus.Common.AttributeClass.ParametrizedCalculated)
+                if (tatt.Attribute.Type != Artech.Genexus.Common.eDBType.LONGVARCHAR && tatt.Attribute.Type != Artech.Genexus.Common.eDBType.BLOB && tatt.Attribute.Type != Artech.Genexus.Common.eDBType.Boolean && tatt.Attribute.Class != Artech.Genexus.Common.AttributeClass.Calculated && tatt.Attribute.Class != Artech.Genexus.Common.AttributeClass.ParametrizedCalculated)
                 {
                     AbstractOrder order = new AbstractOrder()
                     {
@@ -157,7 +157,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                     };
                     AbstractOrderAttribute abstractOrdAtt = new AbstractOrderAttribute()
                     {
-                        Attribute = new Architecture.Common.Objects.KBObjectReference(tatt),
+                        Attribute = new Artech.Architecture.Common.Objects.KBObjectReference(tatt),
                         Description = tatt.Name
                     };
                     order.Attributes.Add(abstractOrdAtt);
@@ -169,11 +169,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             // already produced an order for it.
             if (rootTrn.DescriptionAttribute != null)
             {
-                if (rootTrn.DescriptionAttribute.Attribute.Type != Genexus.Common.eDBType.LONGVARCHAR &&
-                    rootTrn.DescriptionAttribute.Attribute.Type != Genexus.Common.eDBType.BLOB &&
-                    rootTrn.DescriptionAttribute.Attribute.Type != Genexus.Common.eDBType.Boolean &&
-                    rootTrn.DescriptionAttribute.Attribute.Class != Genexus.Common.AttributeClass.Calculated &&
-                    rootTrn.DescriptionAttribute.Attribute.Class != Genexus.Common.AttributeClass.ParametrizedCalculated
+                if (rootTrn.DescriptionAttribute.Attribute.Type != Artech.Genexus.Common.eDBType.LONGVARCHAR &&
+                    rootTrn.DescriptionAttribute.Attribute.Type != Artech.Genexus.Common.eDBType.BLOB &&
+                    rootTrn.DescriptionAttribute.Attribute.Type != Artech.Genexus.Common.eDBType.Boolean &&
+                    rootTrn.DescriptionAttribute.Attribute.Class != Artech.Genexus.Common.AttributeClass.Calculated &&
+                    rootTrn.DescriptionAttribute.Attribute.Class != Artech.Genexus.Common.AttributeClass.ParametrizedCalculated
                     && !(trn.Structure.Root.PrimaryKey).Contains(rootTrn.DescriptionAttribute)
                 )
                 {
@@ -184,7 +184,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                     };
                     AbstractOrderAttribute abstractOrdAtt = new AbstractOrderAttribute()
                     {
-                        Attribute = new Architecture.Common.Objects.KBObjectReference(tatt),
+                        Attribute = new Artech.Architecture.Common.Objects.KBObjectReference(tatt),
                         Description = tatt.Name
                     };
                     order.Attributes.Add(abstractOrdAtt);
@@ -195,22 +195,22 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
             // Only indexes defined in the database become orders, and any index with a boolean
             // member is dropped whole; each keeps its member order.
-            foreach (Genexus.Common.Parts.TableIndex tableIndex in rootTrn.AssociatedTable.TableIndexes.Indexes)
+            foreach (Artech.Genexus.Common.Parts.TableIndex tableIndex in rootTrn.AssociatedTable.TableIndexes.Indexes)
             {
-                if (tableIndex.Index.Source == Genexus.Common.IndexSource.DataBase)
+                if (tableIndex.Index.Source == Artech.Genexus.Common.IndexSource.DataBase)
                 {
-                    if (tableIndex.Index.IndexStructure.Members.All(iatt => iatt.Attribute.Type != Genexus.Common.eDBType.Boolean))
+                    if (tableIndex.Index.IndexStructure.Members.All(iatt => iatt.Attribute.Type != Artech.Genexus.Common.eDBType.Boolean))
                     {
                         AbstractOrder order = new AbstractOrder()
                         {
                             CandidateInternalName = $"Order_{tableIndex.Index.Name}"
                         };
 
-                        foreach (Genexus.Common.Parts.IndexMember iAtt in tableIndex.Index.IndexStructure.Members)
+                        foreach (Artech.Genexus.Common.Parts.IndexMember iAtt in tableIndex.Index.IndexStructure.Members)
                         {
                             AbstractOrderAttribute abstractOrdAtt = new AbstractOrderAttribute()
                             {
-                                Attribute = new Architecture.Common.Objects.KBObjectReference(iAtt.Attribute),
+                                Attribute = new Artech.Architecture.Common.Objects.KBObjectReference(iAtt.Attribute),
                                 Description = iAtt.Attribute.Name
                             };
                             order.Attributes.Add(abstractOrdAtt);
@@ -226,14 +226,14 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         /// For an inferred attribute, prefers the description of the transaction it ultimately
         /// comes from; otherwise falls back to the attribute's title.
         /// </summary>
-        public static string GetAttributeDescription(Genexus.Common.Parts.TransactionAttribute tAtt,
-            Genexus.Common.Parts.AttributeTitle descType)
+        public static string GetAttributeDescription(Artech.Genexus.Common.Parts.TransactionAttribute tAtt,
+            Artech.Genexus.Common.Parts.AttributeTitle descType)
         {
             if (tAtt.IsInferred && tAtt.InferredIn != null)
             {
                 // ancestor is used without a null check, so the chain must end in a related
                 // transaction.
-                Genexus.Common.Objects.Transaction ancestor = GetInferredRelatedTableMainTransaction(tAtt, 0);
+                Artech.Genexus.Common.Objects.Transaction ancestor = GetInferredRelatedTableMainTransaction(tAtt, 0);
                 if (ancestor.Structure.Root.DescriptionAttribute != null)
                 {
                     // Names are compared, so an inferred copy of the ancestor's description
@@ -257,9 +257,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         /// Follows the chain of inferences to the transaction where the attribute is not itself
         /// inferred.
         /// </summary>
-        private static Genexus.Common.Objects.Transaction GetInferredRelatedTableMainTransaction(Genexus.Common.Parts.TransactionAttribute tAtt, int inCount)
+        private static Artech.Genexus.Common.Objects.Transaction GetInferredRelatedTableMainTransaction(Artech.Genexus.Common.Parts.TransactionAttribute tAtt, int inCount)
         {
-            Genexus.Common.Parts.TransactionAttribute relTrnAtt =
+            Artech.Genexus.Common.Parts.TransactionAttribute relTrnAtt =
                 tAtt.InferredIn.RelatedTransaction.Structure.Root.GetAttribute(tAtt.Attribute.Name);
             if (relTrnAtt != null)
             {
@@ -283,9 +283,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         /// Returns the description of a group holding both the attribute and its supertype; empty
         /// when none does.
         /// </summary>
-        private static string GroupDescription(Genexus.Common.Objects.Attribute att)
+        private static string GroupDescription(Artech.Genexus.Common.Objects.Attribute att)
         {
-            foreach (Genexus.Common.Objects.Group grp in Genexus.Common.Objects.Group.GetWithAttribute(att))
+            foreach (Artech.Genexus.Common.Objects.Group grp in Artech.Genexus.Common.Objects.Group.GetWithAttribute(att))
             {
                 if (grp.GetAttributes().Contains(att.SuperType))
                 {

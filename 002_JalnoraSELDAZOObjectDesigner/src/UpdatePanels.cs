@@ -1,7 +1,7 @@
 using System;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using LanviRa.Resources;
 
@@ -32,7 +32,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
             // Update the panels.
             bool panelSuccess;
-            var formDesignerPanelsFailures = new Jalnora.Common.Collections.BaseCollection<string>();
+            var formDesignerPanelsFailures = new Artech.Common.Collections.BaseCollection<string>();
             // Failed panels are appended to the collection by the package, which is how failure is
             // detected here; the Cancelled flag is only passed through.
             Package.GetPackage.UpdatePanelsForGenerator(genManager, designerModel, formDesignerPanelsFailures, Cancelled);

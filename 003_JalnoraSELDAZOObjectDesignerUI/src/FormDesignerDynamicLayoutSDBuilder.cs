@@ -46,7 +46,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI
             FormDesignerPart formDesignerPart = wp.Parts.Get<FormDesignerPart>();
             // The first generator that targets SDPanel and is of dynamic-layout type is used;
             // others are ignored.
-            IGeneratorManager generatorManager = formDesignerPart.GeneratorManagers.GetGenerators().FirstOrDefault((IGeneratorManager g) => g.GetGeneratedObjectGuid() == ObjClass.SDPanel && g.GeneratorType == ObjectDesignerGeneratorType.DynamicLayout);
+            IGeneratorManager generatorManager = formDesignerPart.GeneratorManagers.GetGenerators().FirstOrDefault((IGeneratorManager g) => g.GetGeneratedObjectGuid() == ObjClass.SDPanel && g.GeneratorType == ObjectDesignerGeneratorType.DynamicLayoutGenerator);
 
             if (generatorManager != null)
             {

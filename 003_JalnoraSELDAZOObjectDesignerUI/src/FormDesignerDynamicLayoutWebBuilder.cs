@@ -45,7 +45,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI
             Helpers.SetDynamicLayoutProperties(wp);
 
             FormDesignerPart formDesignerPart = wp.Parts.Get<FormDesignerPart>();
-            IGeneratorManager generatorManager = formDesignerPart.GeneratorManagers.GetGenerators().FirstOrDefault((IGeneratorManager g) => g.GetGeneratedObjectGuid() == ObjClass.WebPanel && g.GeneratorType == ObjectDesignerGeneratorType.DynamicLayout);
+            IGeneratorManager generatorManager = formDesignerPart.GeneratorManagers.GetGenerators().FirstOrDefault((IGeneratorManager g) => g.GetGeneratedObjectGuid() == ObjClass.WebPanel && g.GeneratorType == ObjectDesignerGeneratorType.DynamicLayoutGenerator);
 
             // Without a matching generator the panel is not returned; creation fails with the
             // no-support message.

@@ -6,7 +6,7 @@ namespace Jalnora.SELDAZO.Common.CodeParseHelper
 {
 	public class BlankLinesAndCommentCode : CodeFragment
 	{
-		internal BlankLinesAndCommentCode(string lines) : this(Jalnora.Common.Helpers.Strings.Indentation.SplitLines(lines)) { }
+		internal BlankLinesAndCommentCode(string lines) : this(Artech.Common.Helpers.Strings.Indentation.SplitLines(lines)) { }
 
 		internal BlankLinesAndCommentCode(string[] lines) : base(FilterBlankLines(lines)) { }
 

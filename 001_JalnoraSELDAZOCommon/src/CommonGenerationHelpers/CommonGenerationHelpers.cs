@@ -1,8 +1,5 @@
-using Jalnora.Genexus.Common.Expressions.Nodes;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-using Jalnora.SELDAZO.Common.DataItemHelpers;
-using Jalnora.SELDAZO.Common.Events;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Utils;

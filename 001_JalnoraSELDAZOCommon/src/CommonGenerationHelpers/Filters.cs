@@ -12,19 +12,13 @@ using Artech.Genexus.Common.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using LanviRa.Utils.Strings;
+using static LanviRa.Utils.Strings;
 using Artech.Genexus.Common.Parts.SDT;
 using Artech.Common.Helpers;
 using Artech.Genexus.Common.Parts.WebForm;
 using System.ComponentModel;
-using Jalnora.SELDAZO.Common.Helpers.Generation;
 using System.Linq;
 using Artech.Genexus.Common.Properties;
-using Artech.Architecture.Common.Collections;
-using Artech.Common.Drawing;
-using Artech.Packages.WorkWithDevices.Framework;
-using Artech.Architecture.Common.Properties;
-using Artech.Architecture.Common.Layout;
 using System.Runtime.CompilerServices;
 
 namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
@@ -445,7 +439,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			StringBuilder sb = new StringBuilder();
 			sb.Append(WebLayoutHelper.BeginSection(rangeFilterMainTableControlName, dateRangeFilterMainTableClass));
 			sb.Append(WebLayoutHelper.BeginSectionItem());
-			sb.Append(WebLayout.Variable(dateRangeVariableName, comboVariableProperties: comboVariableProperties));
+			sb.Append(WebLayoutHelper.Variable(dateRangeVariableName, comboVariableProperties: comboVariableProperties));
 			sb.Append(WebLayoutHelper.EndSectionItem());
 
 			sb.Append(WebLayoutHelper.BeginSectionItem());
@@ -499,7 +493,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			switch (rangeSelectorControl)
 			{
 				case RangeSelectorControl_Enum.Combo:
-					return WebLayout.Variable(rangeVariableName, null, description, null, properties);
+					return WebLayoutHelper.Variable(rangeVariableName, null, description, null, properties);
 
 				case RangeSelectorControl_Enum.List:
 					return GetRangeListUserControl(rangeVariableName, rangeListVariableName, rangeFilterListUCControlName, model);
@@ -526,7 +520,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			sb.Append(WebLayoutHelper.BeginSectionItem());
 			if (rangeSelectorControl == RangeSelectorControl_Enum.Combo)
 			{
-				sb.Append(WebLayout.Variable(rangeSelectorVariable, comboVariableProperties: rangeSelectorVariableProperties));
+				sb.Append(WebLayoutHelper.Variable(rangeSelectorVariable, comboVariableProperties: rangeSelectorVariableProperties));
 			}
 			else
 			{
@@ -539,7 +533,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			if (rangeSelectorControl == RangeSelectorControl_Enum.List)
 			{
 				sb.Append(WebLayoutHelper.BeginSectionItem());
-				sb.Append(WebLayout.TextBlock(rangeFilterOtherTextblock, "K2BT_RangeFilterListManual", rangeManualDefinitionOptionText));
+				sb.Append(WebLayoutHelper.TextBlock(rangeFilterOtherTextblock, "K2BT_RangeFilterListManual", rangeManualDefinitionOptionText));
 				sb.Append(WebLayoutHelper.EndSectionItem());
 			}
 
@@ -563,7 +557,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 				// changes to the dictionary don't affect controls already emitted.
 				rangeVariableProperties["labelPosition"] = "None";
 			}
-			sb.Append(WebLayout.Variable(rangeFromVariable, null, "K2BT_From", null, new Dictionary<string, object>(rangeVariableProperties)));
+			sb.Append(WebLayoutHelper.Variable(rangeFromVariable, null, "K2BT_From", null, new Dictionary<string, object>(rangeVariableProperties)));
 			if (rangeSelectorControl == RangeSelectorControl_Enum.List)
 			{
 				sb.Append(WebLayoutHelper.EndSectionItem());
@@ -575,7 +569,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			if (rangeSelectorControl == RangeSelectorControl_Enum.Combo)
 			{
 				sb.Append(WebLayoutHelper.BeginSectionItem());
-				sb.Append(WebLayout.TextBlock(rangeSeparatorControlName, rangeSeparatorClass, rangeSeparatorText));
+				sb.Append(WebLayoutHelper.TextBlock(rangeSeparatorControlName, rangeSeparatorClass, rangeSeparatorText));
 				sb.Append(WebLayoutHelper.EndSectionItem());
 			}
 
@@ -590,7 +584,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			{
 				rangeVariableProperties["labelPosition"] = "None";
 			}
-			sb.Append(WebLayout.Variable(rangeToVariable, null, "K2BT_To", null, new Dictionary<string, object>(rangeVariableProperties)));
+			sb.Append(WebLayoutHelper.Variable(rangeToVariable, null, "K2BT_To", null, new Dictionary<string, object>(rangeVariableProperties)));
 			if (rangeSelectorControl == RangeSelectorControl_Enum.List)
 			{
 				sb.Append(WebLayoutHelper.EndSectionItem());
@@ -627,7 +621,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 				sb.AppendLine(WebLayoutHelper.BeginSection(dateRangeFromContainer, "LanviRaTable_TopAttributeContainer K2BT_NGA"));
 				sb.AppendLine(WebLayoutHelper.BeginSectionItem());
 			}
-			sb.Append(WebLayout.Variable(rangeFromVariable, null, "K2BT_From", null, new Dictionary<string, object>(variableProperties)));
+			sb.Append(WebLayoutHelper.Variable(rangeFromVariable, null, "K2BT_From", null, new Dictionary<string, object>(variableProperties)));
 			if(displayInValue == FilterDisplayIn_Enum.Column)
 			{
 				// Close the Attribute Container that wraps the From field
@@ -640,7 +634,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			if (displayInValue == FilterDisplayIn_Enum.Detail)
 			{
 				sb.Append(WebLayoutHelper.BeginSectionItem());
-                sb.Append(WebLayout.TextBlock(rangeSeparatorControlName, dateRangeSeparatorClass, dateRangeSeparatorText));
+                sb.Append(WebLayoutHelper.TextBlock(rangeSeparatorControlName, dateRangeSeparatorClass, dateRangeSeparatorText));
 				sb.Append(WebLayoutHelper.EndSectionItem());
 			}
 
@@ -651,7 +645,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 				sb.AppendLine(WebLayoutHelper.BeginSection(dateRangeToContainer, "LanviRaTable_TopAttributeContainer K2BT_NGA"));
 				sb.AppendLine(WebLayoutHelper.BeginSectionItem());
 			}
-			sb.Append(WebLayout.Variable(rangeToVariable, null, "K2BT_To", null, new Dictionary<string, object>(variableProperties)));
+			sb.Append(WebLayoutHelper.Variable(rangeToVariable, null, "K2BT_To", null, new Dictionary<string, object>(variableProperties)));
 			if (displayInValue == FilterDisplayIn_Enum.Column)
 			{
 				// Close the Attribute Container that wraps the To field

@@ -410,7 +410,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			{
 				// The first event whose name equals methodId and that is of type Event is used;
 				// subroutines with the same name are ignored.
-				MethodCode methodCode = CodeFragment.GetParsedEventLines(caller.GridSettingsLayout.Layout.Parts.Get<Genexus.Common.Parts.EventsPart>().Source).FirstOrDefault(codeFragment => codeFragment is MethodCode && ((MethodCode)codeFragment).Name == methodId && ((MethodCode)codeFragment).Type == MethodType_Enum.Event) as MethodCode;
+				MethodCode methodCode = CodeFragment.GetParsedEventLines(caller.GridSettingsLayout.Layout.Parts.Get<Artech.Genexus.Common.Parts.EventsPart>().Source).FirstOrDefault(codeFragment => codeFragment is MethodCode && ((MethodCode)codeFragment).Name == methodId && ((MethodCode)codeFragment).Type == MethodType_Enum.Event) as MethodCode;
 
 				if (methodCode != null)
 				{

@@ -8,11 +8,8 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Objects.UI;
-using Artech.Genexus.Common.Outline;
 using Artech.Genexus.Common.Parts.WebForm;
-using Artech.Genexus.Common.Parts.WebForm.Controls;
-using Artech.Genexus.Common.Properties.ATT;
+using static Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
@@ -83,7 +80,7 @@ namespace Jalnora.SELDAZO.Common.ControlInfoHelpers
         KBObjectReference AddItemComponent { get; }
         ObjectParametersType AddItemParameters { get; }
         string AddItemComponentTitle { get; }
-        Genexus.Common.Objects.Attribute SetAsContextualDefaultForAttribute { get; }
+        Artech.Genexus.Common.Objects.Attribute SetAsContextualDefaultForAttribute { get; }
         
         ToggleStyle ToggleStyle { get; }
         string SwitchOn { get; }

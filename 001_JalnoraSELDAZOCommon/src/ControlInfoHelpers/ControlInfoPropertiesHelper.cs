@@ -237,7 +237,7 @@ namespace Jalnora.SELDAZO.Common.ControlInfoHelpers
             strWebUserControlProperties.Append(Helpers.Helpers.GetPropertyObjectString("MinuteInviteMessage", controlInfo.MinuteInviteMessage));
             strWebUserControlProperties.Append(Helpers.Helpers.GetPropertyObjectString("FieldOrder", controlInfo.DateFieldOrder.ToString()));
             // The time part is shown only for DATETIME types. Plain dates get false.
-            strWebUserControlProperties.Append(Helpers.Helpers.GetPropertyObjectString("ShowTimePart", (controlInfo.GetTypedObject().Type == Genexus.Common.eDBType.DATETIME)));
+            strWebUserControlProperties.Append(Helpers.Helpers.GetPropertyObjectString("ShowTimePart", (controlInfo.GetTypedObject().Type == Artech.Genexus.Common.eDBType.DATETIME)));
             strWebUserControlProperties.Append(Helpers.Helpers.GetPropertyObjectString("HourFormat", HourFormatProperty.GetHourFormatString(controlInfo.HourFormat)));
 
             strWebUserControlProperties.Append("</Properties>");
@@ -344,11 +344,11 @@ namespace Jalnora.SELDAZO.Common.ControlInfoHelpers
             strWebUserControlProperties.Append(Helpers.Helpers.GetPropertyObjectString("Enabled", controlInfo.FieldIsEditable));
             // The typed object's Type is read without a null check, so GetTypedObject must return
             // an object here.
-            Genexus.Common.ITypedObject attTypedObject = controlInfo.GetTypedObject();
+            Artech.Genexus.Common.ITypedObject attTypedObject = controlInfo.GetTypedObject();
 
             // Signed, Decimals, Integers and the formatting entries are written only for NUMERIC
             // types. Any other type gets just Class, DecimalSeparatorInput and Enabled.
-            if (attTypedObject.Type == Genexus.Common.eDBType.NUMERIC)
+            if (attTypedObject.Type == Artech.Genexus.Common.eDBType.NUMERIC)
             {
                 // Integers is derived from the total length by removing one position for the sign
                 // when the type is signed, then the decimal positions. For example, Length 10,

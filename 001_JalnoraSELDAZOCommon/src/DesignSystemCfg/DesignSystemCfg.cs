@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using LanviRa.Utils.ImportExport;
+using static LanviRa.Utils.ImportExport;
 using System.IO;
 
 namespace Jalnora.SELDAZO.Common.DesignSystemCfg

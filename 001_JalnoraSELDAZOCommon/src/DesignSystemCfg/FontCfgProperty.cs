@@ -7,7 +7,7 @@ namespace Jalnora.SELDAZO.Common.DesignSystemCfg
 {
     public class FontCfgProperty : CfgProperty
     {
-        private Jalnora.Genexus.Common.Objects.Theme _theme;
+        private Artech.Genexus.Common.Objects.Theme _theme;
 
         public FontFamilyCfgProperty Family;
         public FontSizeCfgProperty Size;
@@ -56,7 +56,7 @@ namespace Jalnora.SELDAZO.Common.DesignSystemCfg
         /// Setting the theme also passes it on to Family only; Size, Style and Weight keep whatever
         /// theme they already had.
         /// </summary>
-        public Jalnora.Genexus.Common.Objects.Theme Theme
+        public Artech.Genexus.Common.Objects.Theme Theme
         {
             get
             {

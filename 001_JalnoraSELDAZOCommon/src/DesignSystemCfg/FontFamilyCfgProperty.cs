@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Artech.Architecture.Common.Entities;
 using Artech.Common.Collections;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
@@ -21,7 +20,7 @@ namespace Jalnora.SELDAZO.Common.DesignSystemCfg
         {
             get
             {
-                foreach (Jalnora.Genexus.Common.Objects.Themes.ThemeFont font in Theme.ThemeFonts.Fonts)
+                foreach (Artech.Genexus.Common.Objects.Themes.ThemeFont font in Theme.ThemeFonts.Fonts)
                 {
                     yield return font.Name;
                 }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
-using LanviRa.Utils.ImportExport;
+using static LanviRa.Utils.ImportExport;
 
 namespace Jalnora.SELDAZO.Common.DesignSystemConfiguration
 {

@@ -8,19 +8,19 @@ namespace Jalnora.SELDAZO.Common.DesignSystemConfiguration
 	public class Image : RefToXpz
 	{
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public Image() : base(typeof(Jalnora.Genexus.Common.Objects.Image).GUID) {}
+		public Image() : base(typeof(Artech.Genexus.Common.Objects.Image).GUID) {}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public new Jalnora.Genexus.Common.Objects.Image Get(Jalnora.Architecture.Common.Objects.KBModel model)
+		public new Artech.Genexus.Common.Objects.Image Get(Artech.Architecture.Common.Objects.KBModel model)
 		{
 			// Yields null when the referenced object is not an Image.
-			return base.Get(model) as Jalnora.Genexus.Common.Objects.Image;
+			return base.Get(model) as Artech.Genexus.Common.Objects.Image;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public override Jalnora.Architecture.Common.Objects.KBObject GetNew(Jalnora.Architecture.Common.Objects.KBModel model)
+		public override Artech.Architecture.Common.Objects.KBObject GetNew(Artech.Architecture.Common.Objects.KBModel model)
 		{
-			return new Jalnora.Genexus.Common.Objects.Image(model);
+			return new Artech.Genexus.Common.Objects.Image(model);
 		}
 
 	}

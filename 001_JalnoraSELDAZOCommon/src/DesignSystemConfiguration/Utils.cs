@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanviRa.Utils;
-using LanviRa.Utils.Settings;
+using static LanviRa.Utils.Settings;
 using LanviRa.Utils.PropertiesDefinition;
 
 namespace Jalnora.SELDAZO.Common.DesignSystemConfiguration
@@ -14,17 +14,17 @@ namespace Jalnora.SELDAZO.Common.DesignSystemConfiguration
 	public class Utils
 	{
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		static public void ApplyDesignSystemConfiguration(Jalnora.Genexus.Common.Objects.Theme themeObject, Jalnora.Architecture.Common.Objects.KBModel model)
+		static public void ApplyDesignSystemConfiguration(Artech.Genexus.Common.Objects.Theme themeObject, Artech.Architecture.Common.Objects.KBModel model)
 		{
 			UpdateThemeColors(themeObject, model);
 			LanviRa.Utils.Settings.DesignSystemConfigurationWizard settings = (LanviRa.Utils.Settings.DesignSystemConfigurationWizard)Settings.Instance;
 			if (settings.SetDefaultMasterPage)
 			{
 				// Only runs when the configured master page exists in the model.
-				Jalnora.Genexus.Common.Objects.WebPanel masterPage = Jalnora.Genexus.Common.Objects.WebPanel.Get(model, new Jalnora.Architecture.Common.Objects.QualifiedName(settings.OutputMasterPageName));
+				Artech.Genexus.Common.Objects.WebPanel masterPage = Artech.Genexus.Common.Objects.WebPanel.Get(model, new Artech.Architecture.Common.Objects.QualifiedName(settings.OutputMasterPageName));
 				if (masterPage != null)
 				{
-					Jalnora.Genexus.Common.CustomTypes.WebPanelReference masterPageReference = new Jalnora.Genexus.Common.CustomTypes.WebPanelReference(masterPage);
+					Artech.Genexus.Common.CustomTypes.WebPanelReference masterPageReference = new Artech.Genexus.Common.CustomTypes.WebPanelReference(masterPage);
 					// The theme's name doubles as the category name whose layouts receive the
 					// master page.
 					UpdateBasicLayoutsMasterPage(themeObject.Name, LanviRa.Utils.Context.Model, masterPageReference);
@@ -33,7 +33,7 @@ namespace Jalnora.SELDAZO.Common.DesignSystemConfiguration
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		static public void UpdateThemeColors(Jalnora.Genexus.Common.Objects.Theme themeObject, Jalnora.Architecture.Common.Objects.KBModel model)
+		static public void UpdateThemeColors(Artech.Genexus.Common.Objects.Theme themeObject, Artech.Architecture.Common.Objects.KBModel model)
 		{
 			DesignSystemCfg dSC = DesignSystemCfg.Instance;
 			// Themes are matched on the qualified name, ignoring case; an unconfigured theme is
@@ -94,7 +94,7 @@ namespace Jalnora.SELDAZO.Common.DesignSystemConfiguration
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		static public void UpdateThemeColors(Dictionary<string, LanviRa.Utils.HtmlColorMap> SelectedColorSchemeColors, Jalnora.Genexus.Common.Objects.Theme themeObject, IEnumerable<ImageDescription> images, Jalnora.Architecture.Common.Objects.KBModel model)
+		static public void UpdateThemeColors(Dictionary<string, LanviRa.Utils.HtmlColorMap> SelectedColorSchemeColors, Artech.Genexus.Common.Objects.Theme themeObject, IEnumerable<ImageDescription> images, Artech.Architecture.Common.Objects.KBModel model)
 		{
 			// With no mapped colors the palette, styles and images are all left unchanged.
 			if (SelectedColorSchemeColors.Count > 0)
@@ -109,16 +109,16 @@ namespace Jalnora.SELDAZO.Common.DesignSystemConfiguration
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		static public void UpdateBasicLayoutsMasterPage(string categoryName, Jalnora.Architecture.Common.Objects.KBModel model, Jalnora.Genexus.Common.CustomTypes.WebPanelReference masterPageReference)
+		static public void UpdateBasicLayoutsMasterPage(string categoryName, Artech.Architecture.Common.Objects.KBModel model, Artech.Genexus.Common.CustomTypes.WebPanelReference masterPageReference)
 		{
-			Jalnora.Architecture.Common.Objects.KBCategory category = Jalnora.Architecture.Common.Objects.KBCategory.Get(model, categoryName);
-			foreach (Jalnora.Genexus.Common.Objects.WebPanel curWebPanel in Jalnora.Genexus.Common.Objects.WebPanel.GetAll(LanviRa.Utils.Context.Model))
+			Artech.Architecture.Common.Objects.KBCategory category = Artech.Architecture.Common.Objects.KBCategory.Get(model, categoryName);
+			foreach (Artech.Genexus.Common.Objects.WebPanel curWebPanel in Artech.Genexus.Common.Objects.WebPanel.GetAll(LanviRa.Utils.Context.Model))
 			{
 				if (!IsLayoutProperty.Instance.GetValue(curWebPanel))
 				{
 					continue;
 				}
-				if (!System.Linq.Enumerable.Contains(((Jalnora.Udm.Framework.Entity)curWebPanel).Categories, category))
+				if (!System.Linq.Enumerable.Contains(((Artech.Udm.Framework.Entity)curWebPanel).Categories, category))
 				{
 					continue;
 				}
@@ -128,10 +128,10 @@ namespace Jalnora.SELDAZO.Common.DesignSystemConfiguration
 				{
 					continue;
 				}
-				K2BOutput.Message(string.Format(LanviRa.Resources.Messages.UpdatingBasicLayoutMasterPage, curWebPanel.QualifiedName));
+				SELDAZOOutput.Message(string.Format(LanviRa.Resources.Messages.UpdatingBasicLayoutMasterPage, curWebPanel.QualifiedName));
 				MasterPageObjectProperty.Instance.SetValue(curWebPanel, masterPageReference);
-				((Jalnora.Udm.Framework.Entity)curWebPanel).Dirty = true;
-				((Jalnora.Udm.Framework.Entity)curWebPanel).Save();
+				((Artech.Udm.Framework.Entity)curWebPanel).Dirty = true;
+				((Artech.Udm.Framework.Entity)curWebPanel).Save();
 			}
 		}
 	}

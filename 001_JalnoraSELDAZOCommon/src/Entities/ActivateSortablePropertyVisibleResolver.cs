@@ -1,5 +1,5 @@
-using Jalnora.Architecture.BL.Framework;
-using Jalnora.Common.Properties;
+using Artech.Architecture.BL.Framework;
+using Artech.Common.Properties;
 
 namespace Jalnora.SELDAZO.Common.Entities
 {

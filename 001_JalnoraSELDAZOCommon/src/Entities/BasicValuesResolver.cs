@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Jalnora.Architecture.BL.Framework;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Collections;
+using Artech.Architecture.BL.Framework;
+using Artech.Common.Properties;
+using Artech.Common.Collections;
 
 namespace Jalnora.SELDAZO.Common.Entities
 {

@@ -1,6 +1,6 @@
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns;
+using Artech.Architecture.Common.Objects;
 
 namespace Jalnora.SELDAZO.Common.Entities
 {

@@ -1,16 +1,16 @@
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.BL.Framework;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Udm.Framework;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Common.Helpers;
+using Artech.Common.Properties;
+using Artech.Architecture.BL.Framework;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns;
+using Artech.Genexus.Common.Resolvers;
 using LanviRa.Utils;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Resources;
-using Jalnora.Architecture.Common.Services;
+using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.Common.Entities;
 
 namespace Jalnora.SELDAZO.Common.Entities

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Reflection;
+using Artech.Udm.Framework;
 using Artech.Architecture.Common;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
@@ -8,21 +10,15 @@ using Artech.Architecture.Common.Descriptors;
 using System.ComponentModel;
 using Artech.Architecture.Common.Services;
 using Artech.Udm.Framework.References;
-using Artech.Architecture.Common.Collections;
 using Artech.Common.Framework.Commands;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Architecture.Language.Parser;
-using Artech.Architecture.Language.Parsing;
-using Artech.Architecture.Language.Properties;
-using Artech.Architecture.Language.Source;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.Interfaces;
 using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Utils;
-using Artech.Common.Properties.Editors;
 using LanviRa.Utils.PropertiesDefinition;
 
 namespace Jalnora.SELDAZO.Common.Entities
@@ -31,13 +27,302 @@ namespace Jalnora.SELDAZO.Common.Entities
 	[Guid("75a2b955-749a-3f29-99e0-aec666f802a2")]
 	public partial class K2BGeneralSettings : KBObject
 	{
+		// Joined from piece K2BGeneralSettings.9.cs (the constructor from K2BGeneralSettings.23.cs): this base file held only ExtendObjectPropertyDefinition.
+        /// <summary>
+        /// This fixed GUID identifies the single settings object in every model. The resolver below
+        /// looks objects up by it and stamps it onto a stored object whose Guid differs, so
+        /// changing it would stop existing KBs from finding their stored settings.
+        /// </summary>
+        private static readonly Guid _GeneralSettingsObjectGUID = new Guid("bc393282-edd3-4c6d-af0b-ab8f4d28be42");
+
+        /// <summary>
+        /// This is the shared per-model cache. The nested settings class decides how an instance is
+        /// found or created, and every static accessor below reads through it.
+        /// </summary>
+        private static LanviRa.Utils.SingleInstanceObject<K2BGeneralSettings> instance = new K2BGeneralSettings.settings();
+
+		/// <summary>
+		/// This exposes the cache itself, so callers can resolve settings for a model other than
+		/// the current one.
+		/// </summary>
+		public static LanviRa.Utils.SingleInstanceObject<K2BGeneralSettings> InstanceCache
+		{
+			get { return instance; }
+		}
+
+		/// <summary>
+		/// This is the settings of the current context model. Every static property in this class
+		/// reads and writes this instance, never the instance of another model.
+		/// </summary>
+		public static K2BGeneralSettings Instance
+		{
+			get { return instance.Instance; }
+		}
+
+        /// <summary>
+        /// When the model is the context model, the cached Instance is returned and no lookup runs.
+        /// For any other model, the nested settings class resolves the object, and that path may
+        /// return a new, unsaved instance.
+        /// </summary>
+        public static K2BGeneralSettings GetK2BGeneralSettings(KBModel model)
+        {
+            if (model == LanviRa.Utils.Context.Model)
+                return K2BGeneralSettings.Instance;
+            return K2BGeneralSettings.instance.Get(model);
+        }
+
+        /// <summary>
+        /// This goes through the shared property helper, so the value and its default come from the
+        /// definition added in ExtendObjectPropertyDefinition. It always applies to the context
+        /// model's instance.
+        /// </summary>
+        public static LanviRa.Utils.PropertiesDefinition.DefaultUXConfiguration DefaultUXConfiguration
+        {
+            get
+            {
+                return LanviRa.Utils.PropertiesDefinition.DefaultUxConfigurationProperty.Instance.GetValue(K2BGeneralSettings.Instance);
+            }
+            set
+            {
+                LanviRa.Utils.PropertiesDefinition.DefaultUxConfigurationProperty.Instance.SetValue(K2BGeneralSettings.Instance, value);
+            }
+        }
+
+        /// <summary>
+        /// The stored key is "TransactionDescriptionsLayout" (plural). It must match the definition
+        /// name added under General\Transaction. The value is kept as a string and converted back
+        /// to the enum when read.
+        /// </summary>
+        public static DescriptionLayoutValue TransactionDescriptionLayout
+        {
+            get
+            {
+                return LanviRa.Utils.Property<DescriptionLayoutValue>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("TransactionDescriptionsLayout"));
+            }
+            set
+            {
+                // The value is saved as its ToString text, so it has to be one of the names the
+                // BasicValuesResolver offers, "Left" or "Top".
+                K2BGeneralSettings.Instance.SetPropertyValue("TransactionDescriptionsLayout", value.ToString());
+            }
+        }
+
+        /// <summary>
+        /// The stored key is "FiltersDescriptionsLayout", the same name used in the Filters
+        /// definition. It round-trips through strings the same way as the transaction layout.
+        /// </summary>
+        public static DescriptionLayoutValue FilterDescriptionLayout
+        {
+            get
+            {
+                return LanviRa.Utils.Property<DescriptionLayoutValue>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("FiltersDescriptionsLayout"));
+            }
+            set
+            {
+                K2BGeneralSettings.Instance.SetPropertyValue("FiltersDescriptionsLayout", value.ToString());
+            }
+        }
+
+        /// <summary>
+        /// The key has to match the "IncludeGenericFilter" definition, whose default is true.
+        /// Filter nodes read this value as their own default.
+        /// </summary>
+        public static bool IncludeGenericFilter
+        {
+            get
+            {
+                return LanviRa.Utils.Property<bool>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("IncludeGenericFilter"));
+            }
+            set
+            {
+                K2BGeneralSettings.Instance.SetPropertyValue("IncludeGenericFilter", value);
+            }
+        }
+
+        /// <summary>
+        /// The definition for this key has a null default, so the value seen before any edit comes
+        /// from GridActionsVisibilityResolver.
+        /// </summary>
+        public static GridActionsVisibility GridActionsVisibility
+        {
+            get
+            {
+                return LanviRa.Utils.Property<GridActionsVisibility>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("GridActionsVisibility"));
+            }
+            set
+            {
+                K2BGeneralSettings.Instance.SetPropertyValue("GridActionsVisibility", value);
+            }
+        }
+
+        /// <summary>
+        /// Unlike most accessors here, this one is an instance member and reads from "this", not
+        /// the context model's instance.
+        /// </summary>
+        public OverflowMenuPositionEnum OverflowMenuPosition
+        {
+            get
+            {
+                return OverflowMenuPositionProperty.Instance.GetValue(this);
+            }
+            set
+            {
+                OverflowMenuPositionProperty.Instance.SetValue(this, value);
+            }
+        }
+
+        /// <summary>
+        /// This reads the "GenerateRecordCountTextblock" definition, whose default is false.
+        /// </summary>
+        public static bool GenerateRecordCountTextblock
+        {
+            get
+            {
+                return LanviRa.Utils.Property<bool>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("GenerateRecordCountTextblock"));
+            }
+            set
+            {
+                K2BGeneralSettings.Instance.SetPropertyValue("GenerateRecordCountTextblock", value);
+            }
+        }
+
+        /// <summary>
+        /// This goes through the shared property helper rather than a string key, so the name comes
+        /// from that helper's definition.
+        /// </summary>
+        public static bool GeneratePanelTitles
+        {
+            get
+            {
+                return LanviRa.Utils.PropertiesDefinition.GeneratePanelTitlesProperty.Instance.GetValue(K2BGeneralSettings.Instance);
+            }
+            set
+            {
+                LanviRa.Utils.PropertiesDefinition.GeneratePanelTitlesProperty.Instance.SetValue(K2BGeneralSettings.Instance, value);
+            }
+        }
+
+        /// <summary>
+        /// The value is a reference to an image object. When it has not been set, the default comes
+        /// from an ImageResolver for "LanviRaComponentOpen".
+        /// </summary>
+        public static KBObjectReference CollapsibleOpenImage
+        {
+            get
+            {
+                return K2BGeneralSettings.Instance.GetPropertyValue<KBObjectReference>("CollapsibleOpenImage");
+            }
+            set
+            {
+                K2BGeneralSettings.Instance.SetPropertyValue("CollapsibleOpenImage", value);
+            }
+        }
+
+        /// <summary>
+        /// This looks the name up from the reference's EntityKey in the context model. It needs
+        /// CollapsibleOpenImage to hold a reference that resolves to an existing object.
+        /// </summary>
+        public static string CollapsibleOpenImageName
+        {
+            get
+            {
+                return KBObject.Get(K2BGeneralSettings.Instance.Model, K2BGeneralSettings.CollapsibleOpenImage.EntityKey).Name;
+            }
+        }
+
+        /// <summary>
+        /// The CSS class names below are plain strings, and their defaults are set in the
+        /// Appearance section.
+        /// </summary>
+        public static string ComponentContainerCollapsedClass
+        {
+            get
+            {
+                return K2BGeneralSettings.Instance.GetPropertyValue<string>("ComponentContainerCollapsedClass");
+            }
+            set
+            {
+                K2BGeneralSettings.Instance.SetPropertyValue("ComponentContainerCollapsedClass", value);
+            }
+        }
+
+        public static string ComponentContainerClass
+        {
+            get
+            {
+                return K2BGeneralSettings.Instance.GetPropertyValue<string>("ComponentContainerClass");
+            }
+            set
+            {
+                K2BGeneralSettings.Instance.SetPropertyValue("ComponentContainerClass", value);
+            }
+        }
+
+        public static string ComponentIconClass
+        {
+            get
+            {
+                return K2BGeneralSettings.Instance.GetPropertyValue<string>("ComponentIconClass");
+            }
+            set
+            {
+                K2BGeneralSettings.Instance.SetPropertyValue("ComponentIconClass", value);
+            }
+        }
+
+        /// <summary>
+        /// This is the collapse counterpart of CollapsibleOpenImage. When unset, it is resolved
+        /// from "LanviRaComponentCollapse".
+        /// </summary>
+        public static KBObjectReference CollapsibleCollapseImage
+        {
+            get
+            {
+                return K2BGeneralSettings.Instance.GetPropertyValue<KBObjectReference>("CollapsibleCollapseImage");
+            }
+            set
+            {
+                K2BGeneralSettings.Instance.SetPropertyValue("CollapsibleCollapseImage", value);
+            }
+        }
+
+        /// <summary>
+        /// Like the open image name, this needs CollapsibleCollapseImage to resolve to an object in
+        /// the context model.
+        /// </summary>
+        public static string CollapsibleCollapseImageName
+        {
+            get
+            {
+                return KBObject.Get(K2BGeneralSettings.Instance.Model, K2BGeneralSettings.CollapsibleCollapseImage.EntityKey).Name;
+            }
+        }
+
+        /// <summary>
+        /// This reads the first AssemblyInformationalVersionAttribute of this assembly. It throws
+        /// if the assembly has no such attribute, and System.Version throws if the text is not in
+        /// the numeric dotted form, such as "4.2.1".
+        /// </summary>
+        private Version GetLanviRaVersion()
+        {
+            return new Version(
+            (typeof(K2BGeneralSettings).Assembly
+            .GetCustomAttributes(typeof(AssemblyInformationalVersionAttribute), false)[0] as
+            AssemblyInformationalVersionAttribute).InformationalVersion);
+        }
+
+		public K2BGeneralSettings(KBModel model)
+			: base(model)
+		{
+		}
+
 		/// <summary>
 		/// Registers every settings property shown in the IDE property grid for this singleton
 		/// object, after the properties added by the base class. Each block builds one
 		/// PropDefinition, configures it and adds it to props, so the grid lists the properties in
 		/// this order.
 		/// </summary>
-		protected override void ExtendObjectPropertyDefinition (Jalnora.Common.Properties.PropertiesDefinition props)
+		protected override void ExtendObjectPropertyDefinition (Artech.Common.Properties.PropertiesDefinition props)
 		{
 			PropDefinition prop;
 			KBObjectReferenceSettingsAttribute refProcSettings, refImageSettings, refTransSettings, refBCSettings;
@@ -249,7 +534,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			// The default is computed by DefaultWebUserExperienceResolver, so no static value is
 			// passed.
-			prop = new PropDefinition("WebUserExperience", typeof(Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum), "\\General\\UX", "");
+			prop = new PropDefinition("WebUserExperience", typeof(Artech.Genexus.Common.Properties.MODEL.WebUserExperience_Enum), "\\General\\UX", "");
 			prop.DisplayName = "Web User Experience";
 			prop.Resolvers.DefaultValue = new DefaultWebUserExperienceResolver();
 			props.Add(prop);
@@ -968,5 +1253,91 @@ namespace Jalnora.SELDAZO.Common.Entities
 			prop.AddAttributes(refBCSettings);
 			props.Add(prop);
 		}
+
+		/// <summary>
+		/// This returns "SMOOTH" only when the stored value is Smooth. Any other value gives
+		/// "COMPATIBLE".
+		/// </summary>
+		public string GetSmoothUXValue()
+		{
+			return base.GetPropertyValue<Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum.Smooth ? "SMOOTH" : "COMPATIBLE";
+		}
+
+		/// <summary>
+		/// This is true only when GetSmoothUXValue returns "SMOOTH".
+		/// </summary>
+		public bool HasSmoothUX()
+		{
+			return GetSmoothUXValue() == "SMOOTH";
+		}
+
+		#region Image Restriction UDP's
+		/// <summary>
+		/// Defines the behaviour for image objects for <see cref="Property"/>
+		/// </summary>
+		/// <param name="definition">Property or UDP</param>
+		public void ImageRestriction(PropDefinition definition)
+		{
+			// Only Image objects are accepted, and the property cannot be set to none.
+			// BackwardDependentStrong declares a strong reference, and SelfExclude keeps this
+			// object out of the candidates.
+			KBObjectReferenceSettingsAttribute settings = new KBObjectReferenceSettingsAttribute(new Guid[] { Artech.Genexus.Common.ObjClass.Image });
+			settings.DeclareReferences = Artech.Udm.Framework.References.ReferenceType.BackwardDependentStrong;
+			settings.SelfExclude = true;
+			settings.AllowNone = false;
+			settings.AllowMissingObject = false;
+			// This replaces any attributes already on the definition rather than adding to them.
+			definition.Attributes = new System.Attribute[] { settings };
+		}
+		#endregion
+
+        /// <summary>
+        /// Resolves the one settings object of a model, found by the fixed object GUID. When none
+        /// exists yet it returns a new, unsaved instance, so callers always get a non-null object.
+        /// That object only persists if something later saves it.
+        /// </summary>
+        private class settings : LanviRa.Utils.SingleInstanceObject<K2BGeneralSettings>
+        {
+            public override K2BGeneralSettings Get(KBModel model)
+            {
+                K2BGeneralSettings generalSettings = null;
+                // The key is looked up from the fixed GUID, so every caller of one model reaches
+                // the same stored object. If no key exists, the lookup below is skipped and a
+                // fresh instance is built.
+                EntityKey key = KBObject.GetKey(model, K2BGeneralSettings._GeneralSettingsObjectGUID);
+                if (key != null)
+                    generalSettings = KBObject.Get(model, key) as K2BGeneralSettings;
+
+                // The instance returned here is built in memory only and is not saved. Each call
+                // made while nothing is stored gets a distinct new object.
+                if (generalSettings == null)
+                    return new K2BGeneralSettings(model);
+
+                // A stored object whose Guid differs from the fixed one is given that Guid. Later
+                // lookups by GUID then find this same object instead of creating another.
+                if (!generalSettings.Guid.Equals(K2BGeneralSettings._GeneralSettingsObjectGUID))
+                {
+                    generalSettings.Guid = K2BGeneralSettings._GeneralSettingsObjectGUID;
+
+                    // A frozen KB version is not written to. In that case the Guid is changed only
+                    // on the in-memory object and nothing is stored.
+                    KBVersion version = model.KB.DesignModel.KBVersion;
+                    // A null version counts as not frozen, so the save below still runs.
+                    bool isFrozen = version != null && version.IsFrozen;
+                    if (!isFrozen)
+                    {
+                        KBObjectSavePreferences preferences = new KBObjectSavePreferences();
+                        // ForceSave makes the save go through even though only the Guid changed
+                        // and no designer edit marked the object as dirty.
+                        preferences.ForceSave = true;
+                        generalSettings.Save(preferences);
+                    }
+                }
+
+                // Either the stored object is returned, or that object with its Guid brought in
+                // line with the fixed one.
+                return generalSettings;
+            }
+        }
 	}
 }

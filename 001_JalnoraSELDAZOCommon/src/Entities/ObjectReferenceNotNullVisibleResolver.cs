@@ -1,6 +1,6 @@
-using Jalnora.Common.Properties;
-using Jalnora.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Common.Collections;
+using Artech.Architecture.Common.Objects;
 
 namespace Jalnora.SELDAZO.Common.Entities
 {

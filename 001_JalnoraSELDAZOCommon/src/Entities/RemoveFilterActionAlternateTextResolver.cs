@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using Jalnora.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Common.Collections;
 
 namespace Jalnora.SELDAZO.Common.Entities
 {

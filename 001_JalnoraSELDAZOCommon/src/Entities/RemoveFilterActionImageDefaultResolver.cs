@@ -1,10 +1,10 @@
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Udm.Framework;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
 
 namespace Jalnora.SELDAZO.Common.Entities
 {
@@ -18,7 +18,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 			// signals that no default was supplied.
 			if(Image.Get(ResolverHelper.GetModel(properties), "SELDAZOActionDelete") != null)
 			{
-				value = new Jalnora.Architecture.Common.Objects.KBObjectReference(Image.Get(ResolverHelper.GetModel(properties), "SELDAZOActionDelete").Key);
+				value = new Artech.Architecture.Common.Objects.KBObjectReference(Image.Get(ResolverHelper.GetModel(properties), "SELDAZOActionDelete").Key);
 			}
 			return value != null;
 		}

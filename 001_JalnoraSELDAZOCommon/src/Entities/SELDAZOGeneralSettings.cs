@@ -1,27 +1,25 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.GeneralSettings;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Pills;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.IntentbasedNavigation;
 using LanviRa.Resources;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Genexus.Common.Properties.MODEL;
-using Jalnora.Architecture.Common.Events;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Descriptors;
+using static Artech.Genexus.Common.Properties.MODEL;
+using Artech.Architecture.Common.Events;
+using Artech.Common.Properties;
 using LanviRa.Utils;
 using System.Linq;
 using LanviRa.Utils.PropertiesDefinition;
-using Jalnora.Architecture.Common;
-using Jalnora.Genexus.Common;
-using LanviRa.Utils.ExternalObjects;
-using Jalnora.Genexus.Common.Objects;
-using LanviRa.Utils.OverridableErrorDetector;
+using Artech.Architecture.Common;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
 using System.Runtime.InteropServices;
+using Messages = LanviRa.Resources.Messages;
 
 namespace Jalnora.SELDAZO.Common.Entities
 {
@@ -29,9 +27,34 @@ namespace Jalnora.SELDAZO.Common.Entities
     /// SELDAZOGeneralSettings Object class.
     /// </summary>
     [Guid("75a2b955-749a-3f29-99e0-aec666f802a2")]
-    [KBObjectDescriptor("", "SELDAZOGeneralSettings", ".inc", ObjectType = Jalnora.Architecture.Common.ObjectTypeFlags.Publicable | Jalnora.Architecture.Common.ObjectTypeFlags.ModuleAssociation | Jalnora.Architecture.Common.ObjectTypeFlags.Referenceable | Jalnora.Architecture.Common.ObjectTypeFlags.Enabled, ModuleAssociation = Jalnora.Architecture.Common.ModuleAssociation.External, Description = "Settings")]
+    [KBObjectDescriptor("", "SELDAZOGeneralSettings", ".inc", ObjectType = Artech.Architecture.Common.ObjectTypeFlags.Publicable | Artech.Architecture.Common.ObjectTypeFlags.ModuleAssociation | Artech.Architecture.Common.ObjectTypeFlags.Referenceable | Artech.Architecture.Common.ObjectTypeFlags.Enabled, ModuleAssociation = Artech.Architecture.Common.ModuleAssociation.External, Description = "Settings")]
     public class SELDAZOGeneralSettings : KBObject
     {
+        // Joined from piece SELDAZOGeneralSettings.8.cs: the shared Instance, its cache and the static DefaultUXConfiguration that callers use.
+        public static SingleInstanceObject<SELDAZOGeneralSettings> InstanceCache => instance;
+
+        /// <summary>
+        /// Single shared cache for all models. Static accessors below always read through its
+        /// Instance, never through a model passed in.
+        /// </summary>
+        static readonly settings instance = new settings();
+
+        /// <summary>
+        /// All static property accessors in this class read and write this instance, so they
+        /// reflect the current context model only.
+        /// </summary>
+        public static SELDAZOGeneralSettings Instance { get { return instance.Instance; } }
+
+        /// <summary>
+        /// Getter and setter both act on the shared Instance. Values for other models must be read
+        /// from the object returned by GetSELDAZOGeneralSettings.
+        /// </summary>
+        public static DefaultUXConfiguration DefaultUXConfiguration
+        {
+            get { return DefaultUxConfigurationProperty.Instance.GetValue(Instance); }
+            set { DefaultUxConfigurationProperty.Instance.SetValue(Instance, value); }
+        }
+
         /// <summary>
         /// Fixed identity of the single settings object in a model; Load and IsSaved look it up by
         /// this GUID, and the constructor stamps it on every new instance.
@@ -124,7 +147,7 @@ namespace Jalnora.SELDAZO.Common.Entities
                 // least one of the known flat themes is present in the design model; responsive
                 // design with no flat theme leaves the family at its default.
                 if (WebFormDefaultsProperty.Instance.GetValue(designModel) == WebFormDefaults_Enum.ResponsiveWebDesign
-                    && Constants.DefaultThemes.FlatThemes.Any(tn => Genexus.Common.Objects.Theme.Get(designModel, tn) != null))
+                    && Constants.DefaultThemes.FlatThemes.Any(tn => Artech.Genexus.Common.Objects.Theme.Get(designModel, tn) != null))
                 {
                     // This runs before the first save, so the chosen family is stored together
                     // with the new object.
@@ -153,7 +176,7 @@ namespace Jalnora.SELDAZO.Common.Entities
                         settings.Guid = _GeneralSettingsObjectGUID;
                         // ForceSave writes the object even when its properties are unchanged,
                         // because only the GUID differs here.
-                        settings.Save(new Jalnora.Architecture.Common.Objects.KBObjectSavePreferences() { ForceSave = true });
+                        settings.Save(new Artech.Architecture.Common.Objects.KBObjectSavePreferences() { ForceSave = true });
 
                     }
                     // The stored version is compared with the running assembly's version, so
@@ -452,7 +475,7 @@ namespace Jalnora.SELDAZO.Common.Entities
         /// </summary>
         public string GetSmoothUXValue()
         {
-            return GetPropertyValue<Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum.Smooth ? "SMOOTH" : "COMPATIBLE";
+            return GetPropertyValue<Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum.Smooth ? "SMOOTH" : "COMPATIBLE";
         }
 
         /// <summary>
@@ -472,12 +495,12 @@ namespace Jalnora.SELDAZO.Common.Entities
         {
             var refSetting = new KBObjectReferenceSettingsAttribute(ObjClass.Image)
             {
-                DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.Self,
+                DeclareReferences = Artech.Udm.Framework.References.ReferenceType.Self,
                 SelfExclude = true,
                 AllowNone = false,
                 AllowMissingObject = false
             };
-            definition.Attributes = new Attribute[] { refSetting };
+            definition.Attributes = new System.Attribute[] { refSetting };
         }
 
         /// <summary>
@@ -486,7 +509,7 @@ namespace Jalnora.SELDAZO.Common.Entities
         /// allowed values or visibility, and those based on the design-system family override the
         /// plain default given in the constructor.
         /// </summary>
-        protected override void ExtendObjectPropertyDefinition(Jalnora.Common.Properties.PropertiesDefinition props)
+        protected override void ExtendObjectPropertyDefinition(Artech.Common.Properties.PropertiesDefinition props)
         {
             // Base definitions come first, so Name and Description exist when they are hidden
             // below.
@@ -520,7 +543,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             // A string with a standard-values converter, limited to Left or Top by the next
             // resolver. The WPB and Classic families default to Top and Left; other families have
             // no mapped value.
-            propDefinition = new PropDefinition("TransactionDescriptionsLayout", typeof(string), "General\\Transaction", "Descriptions Layout") { DisplayName = "Descriptions Layout", ConverterTypeName = typeof(Jalnora.Common.Properties.StandardValuesConverter).AssemblyQualifiedName };
+            propDefinition = new PropDefinition("TransactionDescriptionsLayout", typeof(string), "General\\Transaction", "Descriptions Layout") { DisplayName = "Descriptions Layout", ConverterTypeName = typeof(Artech.Common.Properties.StandardValuesConverter).AssemblyQualifiedName };
             propDefinition.Resolvers.Add(new BasicValuesResolver(DescriptionLayoutValue.Left.ToString(),
                                                                  DescriptionLayoutValue.Top.ToString()));
             // This mapping must match the one for FiltersDescriptionsLayout so screens and filters
@@ -577,7 +600,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             propDefinition = new PropDefinition("DefaultDateTo", typeof(string), "\\General\\Filters", "", "ServerDate()") { DisplayName = "Default Date To" };
             props.Add(propDefinition);
 
-            propDefinition = new PropDefinition("SearchButtonLayout", typeof(string), "\\General\\Filters", "Specifies search button layout", "Right") { DisplayName = "Search Button Layout", ConverterTypeName = typeof(Jalnora.Common.Properties.StandardValuesConverter).AssemblyQualifiedName };
+            propDefinition = new PropDefinition("SearchButtonLayout", typeof(string), "\\General\\Filters", "Specifies search button layout", "Right") { DisplayName = "Search Button Layout", ConverterTypeName = typeof(Artech.Common.Properties.StandardValuesConverter).AssemblyQualifiedName };
             propDefinition.Resolvers.Add(new BasicValuesResolver("Right", "Bottom"));
             props.Add(propDefinition);
 
@@ -585,7 +608,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             propDefinition = new PropDefinition("StringSearch", typeof(string), "\\General\\Filters", "Default filter condition allows to search all string, you can change default search string", "<attName> like &<varName>") { DisplayName = "String Search" };
             props.Add(propDefinition);
 
-            propDefinition = new PropDefinition("FiltersDescriptionsLayout", typeof(string), "\\General\\Filters", "Filters description layout") { DisplayName = "Descriptions Layout", ConverterTypeName = typeof(Jalnora.Common.Properties.StandardValuesConverter).AssemblyQualifiedName };
+            propDefinition = new PropDefinition("FiltersDescriptionsLayout", typeof(string), "\\General\\Filters", "Filters description layout") { DisplayName = "Descriptions Layout", ConverterTypeName = typeof(Artech.Common.Properties.StandardValuesConverter).AssemblyQualifiedName };
             propDefinition.Resolvers.Add(new BasicValuesResolver(DescriptionLayoutValue.Left.ToString(),
                                                                  DescriptionLayoutValue.Top.ToString()));
             propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<string>(
@@ -598,7 +621,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 
             // AllowNone is true here, unlike the image references, so the summary generator may be
             // left empty.
-            propDefinition = new PropDefinition("DefaultSummaryGenerator", typeof(KBObjectReference), "\\General\\Filters", "Default Summary Generator", null) { DisplayName = "Default Summary Generator", Attributes = new System.Attribute[] { new Jalnora.Architecture.Common.Objects.KBObjectReferenceSettingsAttribute(ObjClass.Procedure) { DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.None, AllowNone = true, AllowMissingObject = false } } };
+            propDefinition = new PropDefinition("DefaultSummaryGenerator", typeof(KBObjectReference), "\\General\\Filters", "Default Summary Generator", null) { DisplayName = "Default Summary Generator", Attributes = new System.Attribute[] { new Artech.Architecture.Common.Objects.KBObjectReferenceSettingsAttribute(ObjClass.Procedure) { DeclareReferences = Artech.Udm.Framework.References.ReferenceType.None, AllowNone = true, AllowMissingObject = false } } };
             propDefinition.Resolvers.Add(new DefaultSummaryGeneratorResolver());
             props.Add(propDefinition);
 
@@ -624,7 +647,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             //*** Flat ***
             props.Add(DesignSystemFamilyProperty.PropertyDefinition);
 
-            propDefinition = new PropDefinition("WebUserExperience", typeof(Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum), "\\General\\UX", "") { DisplayName = "Web User Experience" };
+            propDefinition = new PropDefinition("WebUserExperience", typeof(Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum), "\\General\\UX", "") { DisplayName = "Web User Experience" };
             propDefinition.Resolvers.Add(new DefaultWebUserExperienceResolver());
             props.Add(propDefinition);
 
@@ -644,7 +667,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             propDefinition.Resolvers.Add(new LanguageStringResolver("Maximizar/Minimizar", "Maximize/Minimize", "Maximizar/Minimização"));
             props.Add(propDefinition);
 
-            propDefinition = new PropDefinition("SelectActionInComboImage", typeof(KBObjectReference), "\\General\\Actions") { DisplayName = "SelectActionInComboImage", Attributes = new System.Attribute[] { new Jalnora.Architecture.Common.Objects.KBObjectReferenceSettingsAttribute(ObjClass.Image) { DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.Self, SelfExclude = true, AllowNone = false, AllowMissingObject = false } } };
+            propDefinition = new PropDefinition("SelectActionInComboImage", typeof(KBObjectReference), "\\General\\Actions") { DisplayName = "SelectActionInComboImage", Attributes = new System.Attribute[] { new Artech.Architecture.Common.Objects.KBObjectReferenceSettingsAttribute(ObjClass.Image) { DeclareReferences = Artech.Udm.Framework.References.ReferenceType.Self, SelfExclude = true, AllowNone = false, AllowMissingObject = false } } };
             propDefinition.Resolvers.Add(new DefaultSelectActionInComboImageResolver());
             props.Add(propDefinition);
 
@@ -657,7 +680,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Flat, false }, { DesignSystemFamily.Classic, true } }));
             props.Add(propDefinition);
 
-            propDefinition = new PropDefinition("RowSelectionScope", typeof(string), "\\General\\Actions", "Row Selection Scope", "AllSelectedRows") { DisplayName = "RowSelectionScope", ConverterTypeName = typeof(Jalnora.Common.Properties.StandardValuesConverter).AssemblyQualifiedName };
+            propDefinition = new PropDefinition("RowSelectionScope", typeof(string), "\\General\\Actions", "Row Selection Scope", "AllSelectedRows") { DisplayName = "RowSelectionScope", ConverterTypeName = typeof(Artech.Common.Properties.StandardValuesConverter).AssemblyQualifiedName };
             // Restricted to these two values; the default AllSelectedRows is one of them.
             propDefinition.Resolvers.Add(new BasicValuesResolver("OnlyVisibleRows", "AllSelectedRows"));
             props.Add(propDefinition);
@@ -739,7 +762,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             props.Add(propDefinition);
             props.Add(new PropDefinition("UseGenexusPaging", typeof(bool), "\\General\\Grid", "Use GX Paging in grids with automatic refresh", false) { DisplayName = "UseGenexusPaging" });
 
-            propDefinition = new PropDefinition("UniversalDefaultDataSelector", typeof(KBObjectReference), "\\General\\Filters") { DisplayName = "UniversalDefaultDataSelector", Attributes = new System.Attribute[] { new Jalnora.Architecture.Common.Objects.KBObjectReferenceSettingsAttribute(ObjClass.DataSelector) { DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.Self, SelfExclude = true, AllowNone = false, AllowMissingObject = false } } };
+            propDefinition = new PropDefinition("UniversalDefaultDataSelector", typeof(KBObjectReference), "\\General\\Filters") { DisplayName = "UniversalDefaultDataSelector", Attributes = new System.Attribute[] { new Artech.Architecture.Common.Objects.KBObjectReferenceSettingsAttribute(ObjClass.DataSelector) { DeclareReferences = Artech.Udm.Framework.References.ReferenceType.Self, SelfExclude = true, AllowNone = false, AllowMissingObject = false } } };
             props.Add(propDefinition);
 
             propDefinition = new PropDefinition("CleanFiltersActionBehavior", typeof(CleanFiltersActionBehavior_Enum), "\\General\\Filters", "Determines how the \"Clean filters\" action should behave.", CleanFiltersActionBehavior_Enum.ResetFilters) { DisplayName = "CleanFiltersActionBehavior" };
@@ -866,7 +889,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             props.Add(propDefinition);
 
             // No default image and none may be chosen, so this must be set before it is used.
-            propDefinition = new PropDefinition("AddFilterActionImage", typeof(KBObjectReference), "Grid\\Advanced Filters") { Attributes = new Attribute[] { new KBObjectReferenceSettingsAttribute(ObjClass.Image) { DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.Self, SelfExclude = true, AllowNone = false, AllowMissingObject = false } } };
+            propDefinition = new PropDefinition("AddFilterActionImage", typeof(KBObjectReference), "Grid\\Advanced Filters") { Attributes = new System.Attribute[] { new KBObjectReferenceSettingsAttribute(ObjClass.Image) { DeclareReferences = Artech.Udm.Framework.References.ReferenceType.Self, SelfExclude = true, AllowNone = false, AllowMissingObject = false } } };
             props.Add(propDefinition);
 
             propDefinition = new PropDefinition("AddFilterActionClass", typeof(string), "Grid\\Advanced Filters", "") { DefaultValue = "LanviRaButton_FlatAction" };
@@ -882,7 +905,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             propDefinition = new PropDefinition("RemoveFilterActionCaption", typeof(string), "Grid\\Advanced Filters", null, "K2BT_AdvancedFiltersRemove");
             props.Add(propDefinition);
 
-            propDefinition = new PropDefinition("RemoveFilterActionImage", typeof(KBObjectReference), "Grid\\Advanced Filters") { Attributes = new Attribute[] { new KBObjectReferenceSettingsAttribute(ObjClass.Image) { DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.Self, SelfExclude = true, AllowNone = false, AllowMissingObject = false } } };
+            propDefinition = new PropDefinition("RemoveFilterActionImage", typeof(KBObjectReference), "Grid\\Advanced Filters") { Attributes = new System.Attribute[] { new KBObjectReferenceSettingsAttribute(ObjClass.Image) { DeclareReferences = Artech.Udm.Framework.References.ReferenceType.Self, SelfExclude = true, AllowNone = false, AllowMissingObject = false } } };
             propDefinition.Resolvers.Add(new RemoveFilterActionImageDefaultResolver());
             props.Add(propDefinition);
 
@@ -1155,7 +1178,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             // An empty reference is given as the default, not null; DefaultThemeResolver supplies
             // the real theme.
             KBObjectReference kbObjectReference = new KBObjectReference();
-            propDefinition = new PropDefinition("Theme", typeof(KBObjectReference), "\\General\\Deprecated Web Form", "Theme", kbObjectReference) { DisplayName = "WebTheme", Attributes = new System.Attribute[] { new KBObjectReferenceSettingsAttribute(StyleObject.Types) { DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.None, AllowNone = false, AllowMissingObject = false } } };
+            propDefinition = new PropDefinition("Theme", typeof(KBObjectReference), "\\General\\Deprecated Web Form", "Theme", kbObjectReference) { DisplayName = "WebTheme", Attributes = new System.Attribute[] { new KBObjectReferenceSettingsAttribute(StyleObject.Types) { DeclareReferences = Artech.Udm.Framework.References.ReferenceType.None, AllowNone = false, AllowMissingObject = false } } };
             propDefinition.Resolvers.Add(new DefaultThemeResolver());
             props.Add(propDefinition);
 
@@ -1177,5 +1200,71 @@ namespace Jalnora.SELDAZO.Common.Entities
             props.Add(ParameterExtractionPromptProperty.Instance.Definition);
         }
 
+        /// <summary>
+        /// This is the cache strategy behind InstanceCache and Instance. Get(model) is the only
+        /// place that loads, creates or corrects the stored settings object.
+        /// </summary>
+        private class settings : SingleInstanceObject<SELDAZOGeneralSettings>
+        {
+            /// <summary>
+            /// Finds the one settings object for a model, keyed by the fixed GUID in
+            /// _GeneralSettingsObjectGUID. When none exists, a new object is built in memory and
+            /// returned without saving. A stored object whose Guid differs is moved onto the fixed
+            /// GUID and force-saved. The save is skipped when the design model's KB version is
+            /// frozen.
+            /// </summary>
+            public override SELDAZOGeneralSettings Get(KBModel model)
+            {
+                SELDAZOGeneralSettings instance = null;
+                // The key comes from the fixed GUID, not from a name, so every caller asking about
+                // the same model reaches the same stored object.
+                EntityKey key = KBObject.GetKey(model, _GeneralSettingsObjectGUID);
+
+                // A null key means nothing is stored under the fixed GUID. Loading is skipped, and
+                // the null check below creates the object.
+                if (key != null)
+                {
+                    // The "as" cast yields null when the loaded object is of another type. That
+                    // case is then treated the same as a missing object.
+                    instance = KBObject.Get(model, key) as SELDAZOGeneralSettings;
+                }
+
+                // This path returns an object built only in memory. It is not saved here, so a
+                // caller that edits it must save it for the values to last.
+                if (instance == null)
+                {
+                    // Creation goes through the model-bound constructor, so the new object belongs
+                    // to the requested model and not to the current context model.
+                    instance = new SELDAZOGeneralSettings(model);
+                    return instance;
+                }
+
+                // The stored object was found under the fixed GUID's key, but its Guid can still
+                // differ. Only the mismatch path below writes anything.
+                Guid guid = instance.Guid;
+                if (guid.Equals(_GeneralSettingsObjectGUID))
+                {
+                    // This is the usual path. The object is already keyed correctly and is
+                    // returned without a save.
+                    return instance;
+                }
+
+                // The Guid is reassigned before the frozen check. Even when the save below is
+                // skipped, the returned object in memory carries the fixed GUID.
+                instance.Guid = _GeneralSettingsObjectGUID;
+                // A frozen KB version must not be written to, so the corrected object is returned
+                // unsaved. The same correction is then repeated on each later lookup.
+                if (model.KB.DesignModel.KBVersion != null && model.KB.DesignModel.KBVersion.IsFrozen)
+                {
+                    return instance;
+                }
+                KBObjectSavePreferences saveOptions = new KBObjectSavePreferences();
+                // ForceSave makes the save go through even when the object would not otherwise be
+                // treated as changed, since only its Guid was altered.
+                saveOptions.ForceSave = true;
+                instance.Save(saveOptions);
+                return instance;
+            }
+        }
     }
 }

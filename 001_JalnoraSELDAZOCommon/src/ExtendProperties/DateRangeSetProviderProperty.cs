@@ -1,11 +1,12 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Language.Parser.Expressions;
 using Artech.Common.Diagnostics;
 using Artech.Common.Location;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.Common.ExtendProperties
 {

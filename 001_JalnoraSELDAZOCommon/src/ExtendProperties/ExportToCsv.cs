@@ -8,6 +8,7 @@ using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils.PropertiesDefinition;
 using LanviRa.Resources;
+using Strings = LanviRa.Utils.Strings;
 
 namespace Jalnora.SELDAZO.Common.ExtendProperties
 {
@@ -84,7 +85,7 @@ namespace Jalnora.SELDAZO.Common.ExtendProperties
         protected ExportToCsvLayoutObjectProperty() : base("ExportToCsvLayoutObject", "Export to CSV Layout procedure")
         {
             Category = "item\\Export to CSV";
-            ObjectTypes = new[] { Genexus.Common.ObjClass.Procedure };
+            ObjectTypes = new[] { Artech.Genexus.Common.ObjClass.Procedure };
             Description = "Procedure used to customize Export to CSV generated objects.";
             // This reuses the CSV-name visibility rule, so the layout procedure is shown only
             // while CSV export is enabled.

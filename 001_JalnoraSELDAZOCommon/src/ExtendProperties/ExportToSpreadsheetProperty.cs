@@ -1,5 +1,6 @@
 using LanviRa.Utils;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
 
 namespace Jalnora.SELDAZO.Common.ExtendProperties
 {

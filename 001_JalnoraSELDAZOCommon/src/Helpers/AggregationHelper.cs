@@ -2,16 +2,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Parts.UI;
-using Jalnora.Genexus.Common.Parts.WWP;
-using Jalnora.Genexus.Common;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Genexus.Common.Parts.SDT;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Common.Collections;
-using Jalnora.Udm.Framework;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Architecture.Common.Services;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Common.Collections;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Common.Helpers

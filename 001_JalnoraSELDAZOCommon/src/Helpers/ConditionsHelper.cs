@@ -1,34 +1,32 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Udm.Framework;
+using Artech.Common.Diagnostics;
+using Artech.Common.Helpers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns.Objects;
+using Artech.Udm.Framework;
 using VariableDefinition = LanviRa.Utils.VariableDefinition;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using System.ComponentModel;
 using System.Globalization;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using System.Xml;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common.Entities;
 using System.Text;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.Common.Location;
-using Jalnora.Genexus.Common.Properties.ATT;
+using Artech.Common.Location;
+using static Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.Types.BasedOn;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-using Jalnora.Architecture.Language;
-using Jalnora.Common.Language.IntelliSense;
-using Jalnora.SELDAZO.Common.Language;
+using Artech.Architecture.Language;
 using System.Text.RegularExpressions;
 using LanviRa.Utils;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.Common.Helpers
 {
@@ -722,7 +720,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
     public static KBObject ConvertReferenceToKBObject(KBModel currentModel, string objectReference)
     {
       KBObjectReferenceConverter c = new KBObjectReferenceConverter();
-      ITypeDescriptorContext ctx = new Jalnora.Common.Properties.TypeDescriptorContext(null, currentModel);
+      ITypeDescriptorContext ctx = new Artech.Common.Properties.TypeDescriptorContext(null, currentModel);
       KBObjectReference objRef = c.ConvertFrom(ctx, CultureInfo.InvariantCulture, new StringStorage(objectReference)) as KBObjectReference;
 
       if (objRef == null)

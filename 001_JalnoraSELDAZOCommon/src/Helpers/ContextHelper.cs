@@ -1,6 +1,6 @@
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;
 
 namespace Jalnora.SELDAZO.Common.Helpers

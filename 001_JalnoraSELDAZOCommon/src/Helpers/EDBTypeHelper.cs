@@ -1,9 +1,7 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Objects.Types;
-using Jalnora.Genexus.Common.Parts.Dynamic;
-using Jalnora.Genexus.Common.Parts.SDT;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts.SDT;
 using LanviRa.Utils;
 using System;
 using System.Threading.Tasks;
@@ -43,9 +41,9 @@ namespace Jalnora.SELDAZO.Common.Helpers
                     return IsSelectionUnsupportedDataType((iTypedObject as Domain).Type);
                 }
                 // Any other typed object, and null, counts as supported.
-                if (iTypedObject is Genexus.Common.Objects.Attribute)
+                if (iTypedObject is Artech.Genexus.Common.Objects.Attribute)
                 {
-                    return IsSelectionUnsupportedDataType((iTypedObject as Genexus.Common.Objects.Attribute).Type);
+                    return IsSelectionUnsupportedDataType((iTypedObject as Artech.Genexus.Common.Objects.Attribute).Type);
                 }
             }
             return false;
@@ -58,7 +56,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         public static bool IsSelectionUnsupportedDataType(KBObjectReference attributeReference, KBModel model)
         {
             // A reference that does not resolve to an Attribute counts as supported.
-            Genexus.Common.Objects.Attribute att = attributeReference.GetKBObject(model) as Genexus.Common.Objects.Attribute;
+            Artech.Genexus.Common.Objects.Attribute att = attributeReference.GetKBObject(model) as Artech.Genexus.Common.Objects.Attribute;
             return att != null && IsSelectionUnsupportedDataType(att.Type);
         }
         /// <summary>
@@ -143,8 +141,8 @@ namespace Jalnora.SELDAZO.Common.Helpers
         {
 
             // Unlike GetBasedOnDomain, a Domain is returned as itself, not as its base domain.
-            if (kbobject is Genexus.Common.Objects.Attribute)
-                return ((Genexus.Common.Objects.Attribute)kbobject).DomainBasedOn;
+            if (kbobject is Artech.Genexus.Common.Objects.Attribute)
+                return ((Artech.Genexus.Common.Objects.Attribute)kbobject).DomainBasedOn;
             if (kbobject is Domain)
                 return (Domain)kbobject;
             return null;
@@ -152,7 +150,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
         public static Domain GetBasedOnDomain(ITypedObject type)
         {
-            if (type is Genexus.Common.Objects.Attribute att)
+            if (type is Artech.Genexus.Common.Objects.Attribute att)
                 return att.DomainBasedOn;
             if (type is Domain dom)
                 return dom.DomainBasedOn;

@@ -2,7 +2,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Genexus.Common.Outline;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Pills;
 using Artech.Udm.Framework;
 

@@ -9,6 +9,7 @@ using LanviRa.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.Common.Helpers
 {
@@ -35,9 +36,9 @@ namespace Jalnora.SELDAZO.Common.Helpers
 					OutputError message = new OutputError(
 						string.Format(LanviRa.Resources.Messages.ObjectIsNotInDefaultVersion, obj.Name, part.Name),
 						MessageLevel.Warning,
-						new IPosition[] { new Jalnora.Architecture.Common.Location.KBObjectPosition(part), new UrlPosition("http://wiki.example/docs/servlet/hwikibypageid?20288", LanviRa.Resources.Messages.MoreInformation) }
+						new IPosition[] { new Artech.Architecture.Common.Location.KBObjectPosition(part), new UrlPosition("http://wiki.example/docs/servlet/hwikibypageid?20288", LanviRa.Resources.Messages.MoreInformation) }
 					);
-					Jalnora.Architecture.Common.Services.CommonServices.Output.Add(message);
+					Artech.Architecture.Common.Services.CommonServices.Output.Add(message);
 				}
 			}
 		}
@@ -105,7 +106,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 					{
 						o.Save();
 					}
-					catch (Jalnora.Common.Diagnostics.ValidationException ex)
+					catch (Artech.Common.Diagnostics.ValidationException ex)
 					{
 						ErrorHandler.ExceptionToAllLogs(ex.FullMessage, ex, o.Model);
 						// A validation failure is returned to the caller through errorMessage;

@@ -4,13 +4,10 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Diagnostics;
-using Artech.Common.Exceptions;
 using Artech.Common.Helpers;
 using Artech.Common.Location;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Collections;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
@@ -24,6 +21,8 @@ using Artech.Udm.Framework.References;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.Common.Helpers
 {

@@ -2,7 +2,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Objects.Procedures;
 using Jalnora.SELDAZO.Common.Entities;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;

@@ -28,7 +28,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			/// Yields the parameters of the first signature, leaving out the return value (matched
 			/// without regard to case) and any parameter with no backing object.
 			/// </summary>
-			public static IEnumerable<Genexus.Common.Objects.Parameter> Parameters(DataProvider dataprovider)
+			public static IEnumerable<Artech.Genexus.Common.Objects.Parameter> Parameters(DataProvider dataprovider)
 			{
 				// First() throws when the provider has no signatures, so the null check below only
 				// guards against a null first entry.
@@ -53,9 +53,9 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			/// Yields only the parameters the user must supply, which are the ones that become
 			/// filters.
 			/// </summary>
-			public static IEnumerable<Genexus.Common.Objects.Parameter> NotPredefinedParameters(DataProvider dataprovider)
+			public static IEnumerable<Artech.Genexus.Common.Objects.Parameter> NotPredefinedParameters(DataProvider dataprovider)
 			{
-				foreach (Genexus.Common.Objects.Parameter parameter in Parameters(dataprovider))
+				foreach (Artech.Genexus.Common.Objects.Parameter parameter in Parameters(dataprovider))
 				{
 					if (parametersExcludedList.FirstOrDefault(x => x.EqualsIgnoreCase(parameter.Name)) == null)
 					{
@@ -67,7 +67,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			/// <summary>
 			/// For a parameter whose object is named CustomerId, this gives "DP_Filter_CustomerId".
 			/// </summary>
-			public static string GetInternalId(Genexus.Common.Objects.Parameter parameter)
+			public static string GetInternalId(Artech.Genexus.Common.Objects.Parameter parameter)
 			{
 				return ParameterNamePrefix + parameter.Object.Name;
 			}
@@ -76,7 +76,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			/// The "{InternalName}" placeholder is left in the text for a later substitution, so
 			/// for CustomerId this gives "DP_Filter_CustomerId_{InternalName}".
 			/// </summary>
-			public static string GetParameterNamePattern(Genexus.Common.Objects.Parameter parameter)
+			public static string GetParameterNamePattern(Artech.Genexus.Common.Objects.Parameter parameter)
 			{
 				return ParameterNamePrefix + parameter.Object.Name + "_" + "{InternalName}";
 			}

@@ -3,7 +3,6 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.Genexus.Common.Parts.WebForm.Gizmos;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using System.Collections.Generic;

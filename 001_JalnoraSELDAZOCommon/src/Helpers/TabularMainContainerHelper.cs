@@ -103,7 +103,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
 		public static void AppendContextHelp(StringBuilder sb, KBModel model, string controlName)
 		{
-			Jalnora.Genexus.Common.Objects.Image img = Jalnora.Genexus.Common.Objects.Image.Get(model, "K2BContextHelp");
+			Artech.Genexus.Common.Objects.Image img = Artech.Genexus.Common.Objects.Image.Get(model, "K2BContextHelp");
 			sb.Append(WebLayoutHelper.BeginSectionItem());
 			// The K2BContextHelp image has to exist, because a null image makes Key throw.
 			sb.Append(WebLayoutHelper.Image(controlName, "K2BImage_ContextHelp", img.Key.ToString(), null));

@@ -210,12 +210,12 @@ namespace Jalnora.SELDAZO.Common.Helpers
 		public static string DefineVariableBasedOnSDTItem(string name, SDTItem sdtItem)
 		{
 			if (sdtItem.AttributeBasedOn != null)
-				return Jalnora.Genexus.Common.Helpers.Variables.BasedOnAttribute(name, sdtItem.AttributeBasedOn);
+				return Artech.Genexus.Common.Helpers.Variables.BasedOnAttribute(name, sdtItem.AttributeBasedOn);
 
 			if (sdtItem.DomainBasedOn != null)
-					return Jalnora.Genexus.Common.Helpers.Variables.BasedOnDomain(name, sdtItem.DomainBasedOn);
+					return Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(name, sdtItem.DomainBasedOn);
 
-			return Jalnora.Genexus.Common.Helpers.Variables.Basic(name, LanviRa.Utils.Variables.DefaultDescription, sdtItem.Type, sdtItem.Length);
+			return Artech.Genexus.Common.Helpers.Variables.Basic(name, LanviRa.Utils.Variables.DefaultDescription, sdtItem.Type, sdtItem.Length);
 		}
 
 		/// <summary>
@@ -236,25 +236,25 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
 			if (item.Domain != null)
 			{
-				return Jalnora.Genexus.Common.Helpers.Variables.BasedOnDomain(item.NameNoAmp, item.Domain.QualifiedNameString, dktParameters);
+				return Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(item.NameNoAmp, item.Domain.QualifiedNameString, dktParameters);
 			}
 			else if (item.Attribute != null)
 			{
-				return Jalnora.Genexus.Common.Helpers.Variables.BasedOnAttribute(item.NameNoAmp, item.Attribute.QualifiedNameString, dktParameters);
+				return Artech.Genexus.Common.Helpers.Variables.BasedOnAttribute(item.NameNoAmp, item.Attribute.QualifiedNameString, dktParameters);
 			}
 			else if (item.DbType != null)
 			{
 				// This branch alone passes Name, which may still hold the ampersand, as the first
 				// argument; the others pass NameNoAmp.
-				return Jalnora.Genexus.Common.Helpers.Variables.Basic(item.Name, item.NameNoAmp, item.DbType.Value, item.Precision, item.Scale, dynamicParameters: dktParameters);
+				return Artech.Genexus.Common.Helpers.Variables.Basic(item.Name, item.NameNoAmp, item.DbType.Value, item.Precision, item.Scale, dynamicParameters: dktParameters);
 			}
 			else if (item.SdtType != null)
 			{
-				return Jalnora.Genexus.Common.Helpers.Variables.Sdt(item.NameNoAmp, item.SdtType, dktParameters);
+				return Artech.Genexus.Common.Helpers.Variables.Sdt(item.NameNoAmp, item.SdtType, dktParameters);
 			}
 			else if (item.Datatype != null)
 			{
-				return Jalnora.Genexus.Common.Helpers.Variables.Extended(item.NameNoAmp, item.NameNoAmp, item.Datatype, dktParameters);
+				return Artech.Genexus.Common.Helpers.Variables.Extended(item.NameNoAmp, item.NameNoAmp, item.Datatype, dktParameters);
 			}
 			else if (item.KWMDefinition != null)
 			{
@@ -262,7 +262,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			}
 			else
 			{
-				return Jalnora.Genexus.Common.Helpers.Variables.Basic(item.NameNoAmp, item.NameNoAmp, eDBType.CHARACTER, 1, 0, dynamicParameters: dktParameters);
+				return Artech.Genexus.Common.Helpers.Variables.Basic(item.NameNoAmp, item.NameNoAmp, eDBType.CHARACTER, 1, 0, dynamicParameters: dktParameters);
 			}
 		}
 

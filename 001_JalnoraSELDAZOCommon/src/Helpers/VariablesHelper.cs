@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
 
 namespace Jalnora.SELDAZO.Common.Helpers
 {

@@ -11,17 +11,17 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
         public static string BeginSection()
         {
-	        return Jalnora.Genexus.Common.Helpers.WebForm.BeginSection();
+	        return Artech.Genexus.Common.Helpers.WebForm.BeginSection();
 		}
 
 		public static string BeginSection(string themeClass)
         {
-	        return Jalnora.Genexus.Common.Helpers.WebForm.BeginSection("", themeClass);
+	        return Artech.Genexus.Common.Helpers.WebForm.BeginSection("", themeClass);
         }
 
 		public static string BeginSection(string controlName, string themeClass)
 		{
-			return Jalnora.Genexus.Common.Helpers.WebForm.BeginSection(controlName, themeClass);
+			return Artech.Genexus.Common.Helpers.WebForm.BeginSection(controlName, themeClass);
 		}
 
 
@@ -52,7 +52,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
 		public static string EndSection()
 		{
-			return Jalnora.Genexus.Common.Helpers.WebForm.EndSection();
+			return Artech.Genexus.Common.Helpers.WebForm.EndSection();
 		}
 
 

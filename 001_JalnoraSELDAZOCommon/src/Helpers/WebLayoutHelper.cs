@@ -8,13 +8,15 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Services;
-using GarmeLin.WorkWithDevices.Copy.InstanceAttributes;
-using Artech.Genexus.Common.Properties.MODEL;
+using static Artech.Genexus.Common.Properties.MODEL;
 using Artech.Genexus.Common.Parts;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
+using Strings = LanviRa.Utils.Strings;
+using Variables = LanviRa.Utils.Variables;
 
 namespace Jalnora.SELDAZO.Common.Helpers
 {
@@ -208,17 +210,17 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
         public static string BeginLayout()
         {
-            return WebLayout.BeginLayout();
+            return WebLayoutHelper.BeginLayout();
         }
 
         public static string EndLayout()
         {
-            return WebLayout.EndLayout();
+            return WebLayoutHelper.EndLayout();
         }
 
         public static string BeginTable(string name, string themeClass)
         {
-            return WebLayout.BeginTable(name, themeClass, null);
+            return WebLayoutHelper.BeginTable(name, themeClass, null);
         }
 
         /// <summary>
@@ -231,12 +233,12 @@ namespace Jalnora.SELDAZO.Common.Helpers
             if (string.IsNullOrEmpty(name))
                 throw new System.ApplicationException(Messages.TableNameCannotBeEmpty);
 
-            return WebLayout.BeginTable(name, themeClass, properties);
+            return WebLayoutHelper.BeginTable(name, themeClass, properties);
         }
 
         public static string EndTable()
         {
-            return WebLayout.EndTable();
+            return WebLayoutHelper.EndTable();
         }
 
         /// <summary>
@@ -248,7 +250,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
             if (string.IsNullOrEmpty(name))
                 throw new System.ApplicationException(Messages.TableNameCannotBeEmpty);
 
-            return WebLayout.BeginResponsiveTable(sizes, name, themeClass);
+            return WebLayoutHelper.BeginResponsiveTable(sizes, name, themeClass);
         }
 
         /// <summary>
@@ -256,7 +258,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// alignItems properties. A passed dictionary is modified in place, and any tableType or
         /// alignItems the caller set is overwritten.
         /// </summary>
-        public static string BeginFlexTable(string name, string themeClass, Genexus.Common.Properties.FlexClassThemeStyle.AlignItems_Enum alignItems, Dictionary<string, object> properties)
+        public static string BeginFlexTable(string name, string themeClass, Artech.Genexus.Common.Properties.FlexClassThemeStyle.AlignItems_Enum alignItems, Dictionary<string, object> properties)
         {
             themeClass = GetValidThemeClass(themeClass);
             if (string.IsNullOrEmpty(name))
@@ -266,12 +268,12 @@ namespace Jalnora.SELDAZO.Common.Helpers
             properties[TABLETYPE_PROPERTYNAME] = TABLETYPE_FLEX;
             properties[ALIGNITEMS_PROPERTYNAME] = alignItems.ToString();
 
-            return WebLayout.BeginTable(name, themeClass, properties);
+            return WebLayoutHelper.BeginTable(name, themeClass, properties);
         }
 
         public static string EndFlexTable()
         {
-            return WebLayout.EndTable();
+            return WebLayoutHelper.EndTable();
         }
 
         public static string BeginResponsiveTable(ResponsiveSizes sizes, string name, string themeClass, Dictionary<string, object> properties)
@@ -280,32 +282,32 @@ namespace Jalnora.SELDAZO.Common.Helpers
             if (string.IsNullOrEmpty(name))
                 throw new System.ApplicationException(Messages.TableNameCannotBeEmpty);
 
-            return WebLayout.BeginResponsiveTable(sizes, name, themeClass, properties);
+            return WebLayoutHelper.BeginResponsiveTable(sizes, name, themeClass, properties);
         }
 
         public static string EndResponsiveTable()
         {
-            return WebLayout.EndResponsiveTable();
+            return WebLayoutHelper.EndResponsiveTable();
         }
 
         public static string BeginTableRow()
         {
-            return WebLayout.BeginTableRow();
+            return WebLayoutHelper.BeginTableRow();
         }
 
         public static string BeginTableRow(string classNames)
         {
-            return WebLayout.BeginTableRow(null, classNames);
+            return WebLayoutHelper.BeginTableRow(null, classNames);
         }
 
         public static string EndTableRow()
         {
-            return WebLayout.EndTableRow();
+            return WebLayoutHelper.EndTableRow();
         }
 
         public static string BeginTableCell()
         {
-            return WebLayout.BeginTableCell();
+            return WebLayoutHelper.BeginTableCell();
         }
 
         /// <summary>
@@ -314,7 +316,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// </summary>
         public static string BeginFlexTableCell(int flexGrow, int flexShrink)
         {
-            return WebLayout.BeginTableCell(
+            return WebLayoutHelper.BeginTableCell(
                 new Dictionary<string, object>
                 {
                     {"flexGrow", flexGrow},
@@ -326,69 +328,69 @@ namespace Jalnora.SELDAZO.Common.Helpers
         public static string BeginTableCell(string name, string themeClass)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.BeginTableCell(name, themeClass);
+            return WebLayoutHelper.BeginTableCell(name, themeClass);
         }
 
         public static string BeginTableCell(string name, string themeClass, int? rowSpan, int? colSpan)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.BeginTableCell(name, themeClass, rowSpan, colSpan);
+            return WebLayoutHelper.BeginTableCell(name, themeClass, rowSpan, colSpan);
         }
 
         public static string BeginTableCell(string name, string themeClass, int? rowSpan, int? colSpan, string hAlign, string vAlign)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.BeginTableCell(name, themeClass, rowSpan, colSpan);
+            return WebLayoutHelper.BeginTableCell(name, themeClass, rowSpan, colSpan);
         }
 
         public static string EndTableCell()
         {
-            return WebLayout.EndTableCell();
+            return WebLayoutHelper.EndTableCell();
         }
 
-        public static string Attribute(Genexus.Common.Objects.Attribute att)
+        public static string Attribute(Artech.Genexus.Common.Objects.Attribute att)
         {
-            return WebLayout.Attribute(att);
+            return WebLayoutHelper.Attribute(att);
         }
 
         public static string Attribute(string name)
         {
-            return WebLayout.Attribute(name);
+            return WebLayoutHelper.Attribute(name);
         }
 
         public static string Attribute(string name, string themeClass)
         {
-            return WebLayout.Attribute(name, themeClass);
+            return WebLayoutHelper.Attribute(name, themeClass);
         }
 
         public static string Attribute(string name, string themeClass, string labelCaption)
         {
-            return WebLayout.Attribute(name, themeClass, labelCaption);
+            return WebLayoutHelper.Attribute(name, themeClass, labelCaption);
         }
 
         public static string Attribute(string name, string themeClass, string labelCaption, ControlInfo controlInfo)
         {
-            return WebLayout.Attribute(name, themeClass, labelCaption, controlInfo);
+            return WebLayoutHelper.Attribute(name, themeClass, labelCaption, controlInfo);
         }
 
         public static string Attribute(string name, string themeClass, string labelCaption, ControlInfo controlInfo, Dictionary<string, object> properties)
         {
-            return WebLayout.Attribute(name, themeClass, labelCaption, controlInfo, properties);
+            return WebLayoutHelper.Attribute(name, themeClass, labelCaption, controlInfo, properties);
         }
 
         public static string Variable(string name)
         {
-            return WebLayout.Variable(name);
+            return WebLayoutHelper.Variable(name);
         }
 
         public static string Variable(string name, string themeClass)
         {
-            return WebLayout.Variable(name, themeClass);
+            return WebLayoutHelper.Variable(name, themeClass);
         }
 
         public static string Variable(string name, string themeClass, string labelCaption, ControlInfo controlInfo)
         {
-            return WebLayout.Variable(name, themeClass, labelCaption, controlInfo);
+            return WebLayoutHelper.Variable(name, themeClass, labelCaption, controlInfo);
         }
 
         /// <summary>
@@ -397,38 +399,38 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// </summary>
         public static string Variable(string name, string themeClass, ControlInfo controlInfo, Dictionary<string, object> properties)
         {
-            return WebLayout.Variable(name, themeClass, Variables.DefaultDescription, controlInfo, properties);
+            return WebLayoutHelper.Variable(name, themeClass, Variables.DefaultDescription, controlInfo, properties);
         }
 
         public static string Variable(string name, string themeClass, string labelCaption, ControlInfo controlInfo, Dictionary<string, object> properties)
         {
-            return WebLayout.Variable(name, themeClass, labelCaption, controlInfo, properties);
+            return WebLayoutHelper.Variable(name, themeClass, labelCaption, controlInfo, properties);
         }
 
         public static string BeginGrid(string name, string themeClass)
         {
-            return WebLayout.BeginGrid(name, themeClass);
+            return WebLayoutHelper.BeginGrid(name, themeClass);
         }
 
         public static string BeginGrid(string name, string themeClass, int? rows)
         {
-            return WebLayout.BeginGrid(name, themeClass, rows);
+            return WebLayoutHelper.BeginGrid(name, themeClass, rows);
         }
 
         public static string BeginGrid(string name, string themeClass, int? rows, string conditions, string order)
         {
-            return WebLayout.BeginGrid(name, themeClass, rows, conditions, order);
+            return WebLayoutHelper.BeginGrid(name, themeClass, rows, conditions, order);
         }
 
 
         public static string BeginGrid(string name, string themeClass, int? rows, string conditions, string order, Dictionary<string, object> properties)
         {
-            return WebLayout.BeginGrid(name, themeClass, rows, conditions, order, properties);
+            return WebLayoutHelper.BeginGrid(name, themeClass, rows, conditions, order, properties);
         }
 
         public static string EndGrid()
         {
-            return WebLayout.EndGrid();
+            return WebLayoutHelper.EndGrid();
         }
 
         /// <summary>
@@ -438,28 +440,28 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// </summary>
         public static string BeginSimpleGrid(string name, string themeClass)
         {
-            return WebLayout.BeginSimpleGrid(name, Strings.Prepend(themeClass, "K2BT_SG"));
+            return WebLayoutHelper.BeginSimpleGrid(name, Strings.Prepend(themeClass, "K2BT_SG"));
         }
 
         public static string BeginSimpleGrid(string name, string themeClass, string conditions, string order)
         {
-            return WebLayout.BeginSimpleGrid(name, themeClass, conditions, order);
+            return WebLayoutHelper.BeginSimpleGrid(name, themeClass, conditions, order);
         }
 
         public static string BeginSimpleGrid(string name, string themeClass, string conditions, string order, Dictionary<string, object> properties)
         {
-            return WebLayout.BeginSimpleGrid(name, Strings.Prepend(themeClass, "K2BT_SG"), conditions, order, properties);
+            return WebLayoutHelper.BeginSimpleGrid(name, Strings.Prepend(themeClass, "K2BT_SG"), conditions, order, properties);
         }
 
         public static string EndSimpleGrid()
         {
-            return WebLayout.EndSimpleGrid();
+            return WebLayoutHelper.EndSimpleGrid();
         }
 
         /// <summary>
         /// The attribute is rendered by its name only, so any other data on it is not used here.
         /// </summary>
-        public static string SimpleGridAttribute(Genexus.Common.Objects.Attribute att)
+        public static string SimpleGridAttribute(Artech.Genexus.Common.Objects.Attribute att)
         {
             if (att == null)
                 throw new System.ArgumentNullException(nameof(att));
@@ -484,7 +486,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
         public static string SimpleGridAttribute(string name, string themeClass, string title, ControlInfo controlInfo, Dictionary<string, object> properties)
         {
-            return WebLayout.SimpleGridAttribute(name, themeClass, title, controlInfo, properties);
+            return WebLayoutHelper.SimpleGridAttribute(name, themeClass, title, controlInfo, properties);
         }
 
         public static string SimpleGridVariable(string name)
@@ -504,127 +506,127 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
         public static string SimpleGridVariable(string name, string themeClass, string title, ControlInfo controlInfo, Dictionary<string, object> properties)
         {
-            return WebLayout.SimpleGridVariable(name, themeClass, title, controlInfo, properties);
+            return WebLayoutHelper.SimpleGridVariable(name, themeClass, title, controlInfo, properties);
         }
 
         public static string TextBlock(string name, string themeClass, string text)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.TextBlock(name, themeClass, text);
+            return WebLayoutHelper.TextBlock(name, themeClass, text);
         }
 
         public static string TextBlock(string name, string themeClass, string text, Dictionary<string, object> properties)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.TextBlock(name, themeClass, text, properties);
+            return WebLayoutHelper.TextBlock(name, themeClass, text, properties);
         }
 
         public static string Image(string name, string themeClass, string imageSource)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.Image(name, themeClass, imageSource);
+            return WebLayoutHelper.Image(name, themeClass, imageSource);
         }
 
         public static string Image(string name, string themeClass, string imageName, Dictionary<string, object> properties)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.Image(name, themeClass, imageName, properties);
+            return WebLayoutHelper.Image(name, themeClass, imageName, properties);
         }
 
         public static string Button(string name, string themeClass, string caption, string clickEvent)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.Button(name, themeClass, caption, clickEvent);
+            return WebLayoutHelper.Button(name, themeClass, caption, clickEvent);
         }
 
         public static string Button(string name, string themeClass, string caption, string clickEvent, Dictionary<string, object> properties)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.Button(name, themeClass, caption, clickEvent, properties);
+            return WebLayoutHelper.Button(name, themeClass, caption, clickEvent, properties);
         }
 
         public static string BeginGroup(string name, string themeClass, string caption)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.BeginGroup(name, themeClass, caption);
+            return WebLayoutHelper.BeginGroup(name, themeClass, caption);
         }
 
         public static string BeginGroup(string name, string themeClass, string caption, Dictionary<string, object> properties)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.BeginGroup(name, themeClass, caption, properties);
+            return WebLayoutHelper.BeginGroup(name, themeClass, caption, properties);
         }
 
         public static string EndGroup()
         {
-            return WebLayout.EndGroup();
+            return WebLayoutHelper.EndGroup();
         }
 
         public static string Html(string name, int formId)
         {
-            return WebLayout.Html(name, formId);
+            return WebLayoutHelper.Html(name, formId);
         }
 
         public static string Html(string name, int formId, Dictionary<string, object> properties)
         {
-            return WebLayout.Html(name, formId, properties);
+            return WebLayoutHelper.Html(name, formId, properties);
         }
 
         public static string ErrorViewer(string name)
         {
-            return WebLayout.ErrorViewer(name);
+            return WebLayoutHelper.ErrorViewer(name);
         }
 
         public static string WebComponent(string name, string wcName)
         {
-            return WebLayout.WebComponent(name, wcName);
+            return WebLayoutHelper.WebComponent(name, wcName);
         }
 
         public static string WebComponent(string name, string wcName, string parameters, Dictionary<string, object> properties)
         {
-            return WebLayout.WebComponent(name, wcName, parameters, properties);
+            return WebLayoutHelper.WebComponent(name, wcName, parameters, properties);
         }
 
         public static string EmbeddedPage(string name, string source)
         {
-            return WebLayout.EmbeddedPage(name, source);
+            return WebLayoutHelper.EmbeddedPage(name, source);
         }
 
         public static string EmbeddedPage(string name, string source, Dictionary<string, object> properties)
         {
-            return WebLayout.EmbeddedPage(name, source, properties);
+            return WebLayoutHelper.EmbeddedPage(name, source, properties);
         }
 
         public static string BeginTab(string name, string themeClass)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.BeginTab(name, themeClass);
+            return WebLayoutHelper.BeginTab(name, themeClass);
         }
 
         public static string BeginTab(string name, string themeClass, Dictionary<string, object> properties)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayout.BeginTab(name, themeClass, properties);
+            return WebLayoutHelper.BeginTab(name, themeClass, properties);
         }
 
         public static string EndTab()
         {
-            return WebLayout.EndTab();
+            return WebLayoutHelper.EndTab();
         }
 
         public static string BeginTabPage(string controlName, string caption)
         {
-            return WebLayout.BeginTabPage(controlName, caption);
+            return WebLayoutHelper.BeginTabPage(controlName, caption);
         }
 
         public static string BeginTabPage(string controlName, string caption, Dictionary<string, object> properties)
         {
-            return WebLayout.BeginTabPage(controlName, caption, properties);
+            return WebLayoutHelper.BeginTabPage(controlName, caption, properties);
         }
 
         public static string EndTabPage()
         {
-            return WebLayout.EndTabPage();
+            return WebLayoutHelper.EndTabPage();
         }
         #endregion
 
@@ -634,47 +636,47 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// </summary>
         public static string BeginActionGroups()
         {
-            return WebLayout.BeginActionGroups();
+            return WebLayoutHelper.BeginActionGroups();
         }
 
         public static string EndActionGroups()
         {
-            return WebLayout.EndActionGroups();
+            return WebLayoutHelper.EndActionGroups();
         }
 
         public static string BeginActionGroup(string name)
         {
-            return WebLayout.BeginActionGroup(name);
+            return WebLayoutHelper.BeginActionGroup(name);
         }
 
         public static string EndActionGroup()
         {
-            return WebLayout.EndActionGroup();
+            return WebLayoutHelper.EndActionGroup();
         }
 
         public static string BeginActionGroupItem()
         {
-            return WebLayout.BeginActionGroupItem();
+            return WebLayoutHelper.BeginActionGroupItem();
         }
 
         public static string BeginActionGroupItem(Dictionary<string, object> properties)
         {
-            return WebLayout.BeginActionGroupItem(properties);
+            return WebLayoutHelper.BeginActionGroupItem(properties);
         }
 
         public static string EndActionGroupItem()
         {
-            return WebLayout.EndActionGroupItem();
+            return WebLayoutHelper.EndActionGroupItem();
         }
 
         public static string BeginActionGroupBlock(string name)
         {
-            return WebLayout.BeginActionGroupBlock(name);
+            return WebLayoutHelper.BeginActionGroupBlock(name);
         }
 
         public static string EndActionGroupBlock()
         {
-            return WebLayout.EndActionGroupBlock();
+            return WebLayoutHelper.EndActionGroupBlock();
         }
 
         #region User Controls
@@ -684,12 +686,12 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// </summary>
         public static string UserControl(KBModel model, string name, string userControlName)
         {
-            return WebLayout.UserControl(model, name, userControlName);
+            return WebLayoutHelper.UserControl(model, name, userControlName);
         }
 
         public static string UserControl(KBModel model, string controlName, string userControlName, Dictionary<string, object> properties)
         {
-            return WebLayout.UserControl(model, controlName, userControlName, properties);
+            return WebLayoutHelper.UserControl(model, controlName, userControlName, properties);
         }
 
         /// <summary>

@@ -174,16 +174,16 @@ namespace Jalnora.SELDAZO.Common.Metadata
       return Instances.Values.SelectMany(i => i.Transactions).FirstOrDefault(t => t.Key == trn.Key);
     }
 
-    public InstanceMetadata FindAttributeInMetadata(Jalnora.Genexus.Common.Objects.Attribute attribute)
+    public InstanceMetadata FindAttributeInMetadata(Artech.Genexus.Common.Objects.Attribute attribute)
     {
       // On a miss, metadata is loaded for every transaction that references the attribute and is
       // not cached yet, then the search runs again.
       if (Instances.Values.FirstOrDefault(i => i.Transactions.Any(t => t.DescriptionAttributeName == attribute.Name)) == null)
       {
-        foreach (Transaction t in currentModel.GetReferencesTo(attribute.Key, 1, new Guid[] { Jalnora.Genexus.Common.ObjClass.Transaction })
+        foreach (Transaction t in currentModel.GetReferencesTo(attribute.Key, 1, new Guid[] { Artech.Genexus.Common.ObjClass.Transaction })
                                               .Select((t) => t.From)
                                               .Where((k) => Instances.Values.SelectMany(i => i.Transactions).All((key) => key.Key != k))
-                                              .Select((k) => Jalnora.Architecture.Common.Objects.KBObject.Get(currentModel, k) as Transaction))
+                                              .Select((k) => Artech.Architecture.Common.Objects.KBObject.Get(currentModel, k) as Transaction))
         {
           GetTransactionMetadata(t);
         }
@@ -196,7 +196,7 @@ namespace Jalnora.SELDAZO.Common.Metadata
     {
       if (!Instances.ContainsKey(i))
       {
-        PatternInstance instance = Jalnora.Architecture.Common.Objects.KBObject.Get(currentModel, i) as PatternInstance;
+        PatternInstance instance = Artech.Architecture.Common.Objects.KBObject.Get(currentModel, i) as PatternInstance;
         AddInstance(instance);
       }
       // Throws KeyNotFoundException when the key does not resolve to a pattern instance, because
@@ -222,8 +222,8 @@ namespace Jalnora.SELDAZO.Common.Metadata
         }
         catch (Exception ex)
         {
-          Jalnora.Architecture.Common.Services.CommonServices.Output.AddErrorLine(string.Format(LanviRa.Resources.Messages.ErrorBasedOnNotSetForEMParameter, emParameterMetadata.Name));
-          Jalnora.Architecture.Common.Services.CommonServices.Output.AddErrorLine(string.Format(LanviRa.Resources.Messages.EntityServicesInstanceCannotBeLoadedAdditionalInformation, ex.Message));
+          Artech.Architecture.Common.Services.CommonServices.Output.AddErrorLine(string.Format(LanviRa.Resources.Messages.ErrorBasedOnNotSetForEMParameter, emParameterMetadata.Name));
+          Artech.Architecture.Common.Services.CommonServices.Output.AddErrorLine(string.Format(LanviRa.Resources.Messages.EntityServicesInstanceCannotBeLoadedAdditionalInformation, ex.Message));
         }
       }
     }

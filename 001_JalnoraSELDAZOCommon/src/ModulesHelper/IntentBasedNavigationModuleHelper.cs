@@ -1,28 +1,30 @@
-using Jalnora.Architecture.BL.Framework.Services;
-using Jalnora.Architecture.Common.Cache;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Entities;
-using Jalnora.Genexus.Common.ModelParts;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.BL.Framework.Services;
+using Artech.Architecture.Common.Cache;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Entities;
+using Artech.Genexus.Common.ModelParts;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
-using LanviRa.Utils.ImportExport;
+using static LanviRa.Utils.ImportExport;
 using LanviRa.Utils.PropertiesDefinition;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Messages = LanviRa.Resources.Messages;
+using Strings = LanviRa.Utils.Helpers.Strings;
 
 namespace Jalnora.SELDAZO.Common.ModulesHelper
 {
@@ -97,7 +99,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             public static readonly VariableDefinition Success = new VariableDefinition("Success", eDBType.BOOLEAN);
             public static readonly VariableDefinition Messages = new VariableDefinition("Messages") { SdtType = "Messages, GeneXus.Common" };
 
-            internal static VariableDefinition GetAttributeValueVariable(Jalnora.Genexus.Common.Objects.Attribute att)
+            internal static VariableDefinition GetAttributeValueVariable(Artech.Genexus.Common.Objects.Attribute att)
             {
                 return new VariableDefinition($"Value_{att.Name}") { Attribute  = att};
             }
@@ -172,7 +174,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             return true;
         }
 
-        public static void UpdateGeneratedProcedures(Jalnora.Architecture.Common.Objects.KBModel model)
+        public static void UpdateGeneratedProcedures(Artech.Architecture.Common.Objects.KBModel model)
         {
             // The model object cache is bounded to 1009 entries for the duration of the whole
             // generation run and is released when the using block ends.
@@ -185,11 +187,11 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             }
         }
 
-        private static List<Jalnora.Genexus.Common.Objects.Attribute> UpdateLoadMetadataProcedure(Jalnora.Architecture.Common.Objects.KBModel model)
+        private static List<Artech.Genexus.Common.Objects.Attribute> UpdateLoadMetadataProcedure(Artech.Architecture.Common.Objects.KBModel model)
         {
             // Add pattern instances
-            var referencedAttributes = new List<Jalnora.Genexus.Common.Objects.Attribute>();
-            var referencedDomains = new List<Jalnora.Genexus.Common.Objects.Domain>();
+            var referencedAttributes = new List<Artech.Genexus.Common.Objects.Attribute>();
+            var referencedDomains = new List<Artech.Genexus.Common.Objects.Domain>();
             var invocations = new StringBuilder();
             var subroutines = new StringBuilder();
 
@@ -232,7 +234,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
                 AddDomainParameterRealmMetadata(d, parameterRealmInvocations, subroutines);
             }
 
-            foreach (Jalnora.Genexus.Common.Objects.Attribute att in referencedAttributes)
+            foreach (Artech.Genexus.Common.Objects.Attribute att in referencedAttributes)
             {
                 SELDAZOOutput.Message("Analyzing attribute " + att.Name);
                 AddAttributeParameterRealmMetadata(att, parameterRealmInvocations, subroutines);
@@ -259,13 +261,13 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             source.AppendLine($"LanviRa.IntegrationProcedures.GetAssistants({MetadataProcedureVariables.Assistants.Name})");
             source.AppendLine($"LanviRa.IntentBasedNavigation.IntentResolverWorkWith.Call({MetadataProcedureVariables.Intent.Name})");
             source.AppendLine($"LanviRa.IntentBasedNavigation.IntentResolverEntityManager.Call({MetadataProcedureVariables.Intent.Name})");
-            foreach (Jalnora.Genexus.Common.Objects.Attribute att in referencedAttributes)
+            foreach (Artech.Genexus.Common.Objects.Attribute att in referencedAttributes)
             {
                 source.AppendLine($"{GetDescriptionMapperForAttribute(att)}(\"\", \"\", {DescriptionMapperVariables.ParameterValues.Name}, {DescriptionMapperVariables.Success.Name}, {DescriptionMapperVariables.Messages.Name})");
             }
             source.AppendLine("EndSub");
 
-            Jalnora.Genexus.Common.Objects.Procedure target = KBObjectUtils.Get<Jalnora.Genexus.Common.Objects.Procedure>(model, GeneratedObjects.MetadataLoadProcedure, null);
+            Artech.Genexus.Common.Objects.Procedure target = KBObjectUtils.Get<Artech.Genexus.Common.Objects.Procedure>(model, GeneratedObjects.MetadataLoadProcedure, null);
 
             // Format source
             string formattedSource = EventCodeIndenter.IndentEventCode(source.ToString());
@@ -313,16 +315,16 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             return v1 == v2.Replace("\r", "");
         }
 
-        private static void UpdateAttributeParameterRealmProcedures(KBModel model, List<Genexus.Common.Objects.Attribute> referencedAttributes)
+        private static void UpdateAttributeParameterRealmProcedures(KBModel model, List<Artech.Genexus.Common.Objects.Attribute> referencedAttributes)
         {
             Folder targetFolder = KBObjectUtils.Get<Folder>(model, GeneratedObjects.AttributeParameterRealmFolder, null);
 
             // The folder is saved before the loop because each mapper below is assigned to it as
             // Parent when its source changes.
             targetFolder.Save();
-            foreach (Jalnora.Genexus.Common.Objects.Attribute att in referencedAttributes)
+            foreach (Artech.Genexus.Common.Objects.Attribute att in referencedAttributes)
             {
-                Procedure target = KBObjectUtils.Get<Jalnora.Genexus.Common.Objects.Procedure>(model, GetDescriptionMapperForAttribute(att), null);
+                Procedure target = KBObjectUtils.Get<Artech.Genexus.Common.Objects.Procedure>(model, GetDescriptionMapperForAttribute(att), null);
 
                 SELDAZOOutput.Message("Processing attribute parameter realm " + att.Name);
                 StringBuilder source = new StringBuilder();
@@ -439,7 +441,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
 
 
 
-        private static void AddAttributeParameterRealmMetadata(Jalnora.Genexus.Common.Objects.Attribute att, StringBuilder parameterRealmInvokations, StringBuilder subroutines)
+        private static void AddAttributeParameterRealmMetadata(Artech.Genexus.Common.Objects.Attribute att, StringBuilder parameterRealmInvokations, StringBuilder subroutines)
         {
             // The subroutine name carries an "att:" prefix so that it cannot collide with the
             // domain realm subroutines, which use "dom:". The realm name it registers must equal
@@ -455,7 +457,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             subroutines.AppendLine("EndSub");
         }
 
-        private static string GetDescriptionMapperForAttribute(Jalnora.Genexus.Common.Objects.Attribute att)
+        private static string GetDescriptionMapperForAttribute(Artech.Genexus.Common.Objects.Attribute att)
         {
             return $"{att.Name}_DescriptionMapper";
         }
@@ -477,7 +479,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             // with descriptions quoted through DelimitText.
             subroutines.AppendLine($"{MetadataProcedureVariables.ParameterRealm.Name}.DescriptionMapper = !\"\"");
             subroutines.AppendLine($"{MetadataProcedureVariables.ParameterRealm.Name}.FeedbackMsgUsage = ParameterRealmUsageInFeedbackMessage.MappedDescription");
-            foreach (Jalnora.Genexus.Common.CustomTypes.EnumValue element in ((PropertiesObject)d).GetPropertyValue<Jalnora.Genexus.Common.CustomTypes.EnumValues>("IDEnumDefinedValues").Values)
+            foreach (Artech.Genexus.Common.CustomTypes.EnumValue element in ((PropertiesObject)d).GetPropertyValue<Artech.Genexus.Common.CustomTypes.EnumValues>("IDEnumDefinedValues").Values)
             {
                 subroutines.AppendLine($"{MetadataProcedureVariables.KnownValue.Name} = new()");
                 subroutines.AppendLine($"{MetadataProcedureVariables.KnownValue.Name}.Value = !\"{element.Value}\"");
@@ -488,7 +490,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             subroutines.AppendLine("EndSub");
         }
 
-        private static void AddWorkWithIntentResolver(PatternInstanceElement ww, StringBuilder sb, List<Genexus.Common.Objects.Domain> referencedDomains, List<Genexus.Common.Objects.Attribute> referencedAttributes)
+        private static void AddWorkWithIntentResolver(PatternInstanceElement ww, StringBuilder sb, List<Artech.Genexus.Common.Objects.Domain> referencedDomains, List<Artech.Genexus.Common.Objects.Attribute> referencedAttributes)
         {
             string objectName = new QualifiedName(ww.Instance.Parent.Module, ww.Attributes.GetPropertyValue<string>("name")).ToString();
             // Columns and filters are joined with ", " and embedded inside quoted literals in the
@@ -499,7 +501,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             // Actions that show an image are listed by their tooltip, and actions without one by
             // their caption.
             string actions = string.Join(", ", ww.SelectElements(".//action").Select(att => {if (att.Attributes.GetPropertyValue<object>("image") == null) return att.Attributes.GetPropertyValue<string>("caption"); else return att.Attributes.GetPropertyValue<string>("tooltip");}));
-            Genexus.Common.Objects.Transaction trn = ww.Parent.Attributes.GetPropertyValue<Jalnora.Genexus.Common.Objects.Transaction>("transaction");
+            Artech.Genexus.Common.Objects.Transaction trn = ww.Parent.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Transaction>("transaction");
             sb.AppendLine($"{MetadataProcedureVariables.IntentResolver.Name} = new()");
             sb.AppendLine($"{MetadataProcedureVariables.IntentResolver.Name}.Name = !\"{objectName}\"");
             sb.AppendLine($"{MetadataProcedureVariables.IntentResolver.Name}.Program = !\"{StandardIntentResolvers.WorkWith}\"");
@@ -582,12 +584,12 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             sb.AppendLine($"LanviRaIntentBasedNavigation.InsertOrUpdateIntentResolver({MetadataProcedureVariables.IntentResolver.Name})");
         }
 
-        private static void AddEntityManagerIntentResolver(PatternInstanceElement em, StringBuilder sb, List<Genexus.Common.Objects.Domain> referencedDomains, List<Genexus.Common.Objects.Attribute> referencedAttributes)
+        private static void AddEntityManagerIntentResolver(PatternInstanceElement em, StringBuilder sb, List<Artech.Genexus.Common.Objects.Domain> referencedDomains, List<Artech.Genexus.Common.Objects.Attribute> referencedAttributes)
         {
             string objectName = new QualifiedName(em.Instance.Parent.Module, em.Attributes.GetPropertyValue<string>("name")).ToString();
             // This assumes the instance parent is a Transaction. With any other parent, trn is
             // null and the first access to trn below throws.
-            Genexus.Common.Objects.Transaction trn = em.Instance.Parent as Genexus.Common.Objects.Transaction;
+            Artech.Genexus.Common.Objects.Transaction trn = em.Instance.Parent as Artech.Genexus.Common.Objects.Transaction;
 
             // Each entity manager yields four resolvers, named with the Display, Delete, Update
             // and Insert suffixes. All four share the same ObjectName and take the primary key
@@ -598,7 +600,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             AppendInsertIntentResolver(em, sb, referencedDomains, referencedAttributes, objectName, trn);
         }
 
-        private static void AppendDisplayIntentResolver(PatternInstanceElement em, StringBuilder sb, List<Genexus.Common.Objects.Domain> referencedDomains, List<Genexus.Common.Objects.Attribute> referencedAttributes, string objectName, Genexus.Common.Objects.Transaction trn)
+        private static void AppendDisplayIntentResolver(PatternInstanceElement em, StringBuilder sb, List<Artech.Genexus.Common.Objects.Domain> referencedDomains, List<Artech.Genexus.Common.Objects.Attribute> referencedAttributes, string objectName, Artech.Genexus.Common.Objects.Transaction trn)
         {
             int parameterIndex = 0;
 
@@ -626,7 +628,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             sb.AppendLine($"{MetadataProcedureVariables.IntentResolver.Name}.Constants.Add({ MetadataProcedureVariables.Constant.Name})");
 
             // Add parameters
-            foreach (Genexus.Common.Parts.TransactionAttribute param in trn.Structure.Root.PrimaryKey)
+            foreach (Artech.Genexus.Common.Parts.TransactionAttribute param in trn.Structure.Root.PrimaryKey)
             {
                 string paramName = param.Name ?? "";
                 KBObject basedOn = param.Attribute;
@@ -650,7 +652,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             sb.AppendLine($"LanviRaIntentBasedNavigation.InsertOrUpdateIntentResolver({MetadataProcedureVariables.IntentResolver.Name})");
         }
 
-        private static void AppendDeleteIntentResolver(PatternInstanceElement em, StringBuilder sb, List<Genexus.Common.Objects.Domain> referencedDomains, List<Genexus.Common.Objects.Attribute> referencedAttributes, string objectName, Genexus.Common.Objects.Transaction trn)
+        private static void AppendDeleteIntentResolver(PatternInstanceElement em, StringBuilder sb, List<Artech.Genexus.Common.Objects.Domain> referencedDomains, List<Artech.Genexus.Common.Objects.Attribute> referencedAttributes, string objectName, Artech.Genexus.Common.Objects.Transaction trn)
         {
             int parameterIndex = 0;
 
@@ -678,7 +680,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             sb.AppendLine($"{MetadataProcedureVariables.IntentResolver.Name}.Constants.Add({ MetadataProcedureVariables.Constant.Name})");
 
             // Add parameters
-            foreach (Genexus.Common.Parts.TransactionAttribute param in trn.Structure.Root.PrimaryKey)
+            foreach (Artech.Genexus.Common.Parts.TransactionAttribute param in trn.Structure.Root.PrimaryKey)
             {
                 string paramName = param.Name ?? "";
                 KBObject basedOn = param.Attribute;
@@ -702,7 +704,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             sb.AppendLine($"LanviRaIntentBasedNavigation.InsertOrUpdateIntentResolver({MetadataProcedureVariables.IntentResolver.Name})");
         }
 
-        private static void AppendUpdateIntentResolver(PatternInstanceElement em, StringBuilder sb, List<Genexus.Common.Objects.Domain> referencedDomains, List<Genexus.Common.Objects.Attribute> referencedAttributes, string objectName, Genexus.Common.Objects.Transaction trn)
+        private static void AppendUpdateIntentResolver(PatternInstanceElement em, StringBuilder sb, List<Artech.Genexus.Common.Objects.Domain> referencedDomains, List<Artech.Genexus.Common.Objects.Attribute> referencedAttributes, string objectName, Artech.Genexus.Common.Objects.Transaction trn)
         {
             int parameterIndex = 0;
 
@@ -730,7 +732,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             sb.AppendLine($"{MetadataProcedureVariables.IntentResolver.Name}.Constants.Add({ MetadataProcedureVariables.Constant.Name})");
 
             // Add parameters
-            foreach (Genexus.Common.Parts.TransactionAttribute param in trn.Structure.Root.PrimaryKey)
+            foreach (Artech.Genexus.Common.Parts.TransactionAttribute param in trn.Structure.Root.PrimaryKey)
             {
                 string paramName = param.Name ?? "";
                 KBObject basedOn = param.Attribute;
@@ -754,7 +756,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             sb.AppendLine($"LanviRaIntentBasedNavigation.InsertOrUpdateIntentResolver({MetadataProcedureVariables.IntentResolver.Name})");
         }
 
-        private static void AppendInsertIntentResolver(PatternInstanceElement em, StringBuilder sb, List<Genexus.Common.Objects.Domain> referencedDomains, List<Genexus.Common.Objects.Attribute> referencedAttributes, string objectName, Genexus.Common.Objects.Transaction trn)
+        private static void AppendInsertIntentResolver(PatternInstanceElement em, StringBuilder sb, List<Artech.Genexus.Common.Objects.Domain> referencedDomains, List<Artech.Genexus.Common.Objects.Attribute> referencedAttributes, string objectName, Artech.Genexus.Common.Objects.Transaction trn)
         {
             int parameterIndex = 0;
 
@@ -782,7 +784,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             sb.AppendLine($"{MetadataProcedureVariables.IntentResolver.Name}.Constants.Add({ MetadataProcedureVariables.Constant.Name})");
 
             // Add parameters
-            foreach (Genexus.Common.Parts.TransactionAttribute param in trn.Structure.Root.PrimaryKey)
+            foreach (Artech.Genexus.Common.Parts.TransactionAttribute param in trn.Structure.Root.PrimaryKey)
             {
                 string paramName = param.Name ?? "";
                 KBObject basedOn = param.Attribute;
@@ -805,7 +807,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
 
             // Only the insert resolver also exposes root-level attributes that have a contextual
             // default, as AttributeDefault parameters. They are numbered after the key parameters.
-            foreach (Genexus.Common.Parts.TransactionAttribute param in trn.Structure.Root.Attributes.Where(tAtt => ContextualDefault.HasContextualDefault(tAtt)))
+            foreach (Artech.Genexus.Common.Parts.TransactionAttribute param in trn.Structure.Root.Attributes.Where(tAtt => ContextualDefault.HasContextualDefault(tAtt)))
             {
                 string paramName = param.Name ?? "";
                 KBObject basedOn = param.Attribute;
@@ -834,7 +836,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
         /// referenced is recorded once, with duplicates skipped.
         /// </summary>
         private static void InferParameterRealmFromBasedOn(KBObject basedOn, List<Domain> referencedDomains,
-            List<Genexus.Common.Objects.Attribute> referencedAttributes, out string parameterRealmName, out string dataType)
+            List<Artech.Genexus.Common.Objects.Attribute> referencedAttributes, out string parameterRealmName, out string dataType)
         {
             parameterRealmName = string.Empty;
 
@@ -850,7 +852,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
                     }
                 }
             }
-            else if (basedOn is Genexus.Common.Objects.Attribute baseType)
+            else if (basedOn is Artech.Genexus.Common.Objects.Attribute baseType)
             {
                 // An attribute based on an enumerated domain is resolved as that domain, so it
                 // uses the domain's known values and not a description mapper.
@@ -886,12 +888,12 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             }
         }
 
-        private static IEnumerable<Transaction> GetTransactionsReferencingAttributeAsPK(Genexus.Common.Objects.Attribute baseType)
+        private static IEnumerable<Transaction> GetTransactionsReferencingAttributeAsPK(Artech.Genexus.Common.Objects.Attribute baseType)
         {
             // A transaction counts only when it references the attribute and also has that
             // attribute among its root-level primary key attributes. Key equality is checked, not
             // the name.
-            return baseType.GetReferencesTo().Where(r => r.From.Type == Jalnora.Genexus.Common.ObjClass.Transaction).Select(r => new Jalnora.Architecture.Common.Objects.KBObjectReference(r.From).GetKBObject(baseType.Model) as Genexus.Common.Objects.Transaction).OfType<Genexus.Common.Objects.Transaction>().Where(trn => trn.Structure.Root.PrimaryKey.Any(tAtt => tAtt.Attribute.Key == baseType.Key));
+            return baseType.GetReferencesTo().Where(r => r.From.Type == Artech.Genexus.Common.ObjClass.Transaction).Select(r => new Artech.Architecture.Common.Objects.KBObjectReference(r.From).GetKBObject(baseType.Model) as Artech.Genexus.Common.Objects.Transaction).OfType<Artech.Genexus.Common.Objects.Transaction>().Where(trn => trn.Structure.Root.PrimaryKey.Any(tAtt => tAtt.Attribute.Key == baseType.Key));
         }
 
         /// <summary>
@@ -917,7 +919,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             return $"dom:{dom.QualifiedName}";
         }
 
-        private static string GetParameterRealmNameForAttribute(Genexus.Common.Objects.Attribute baseType)
+        private static string GetParameterRealmNameForAttribute(Artech.Genexus.Common.Objects.Attribute baseType)
         {
             return $"att:{baseType.Name}";
         }

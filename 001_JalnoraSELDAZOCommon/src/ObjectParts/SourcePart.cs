@@ -90,7 +90,7 @@ namespace Jalnora.SELDAZO.Common.ObjectParts
             return this.ValidateData(output);
         }
 
-        public override IEnumerable<Jalnora.Udm.Framework.References.EntityReference> GetPartReferences()
+        public override IEnumerable<Artech.Udm.Framework.References.EntityReference> GetPartReferences()
         {
             yield break;
         }
@@ -136,7 +136,7 @@ namespace Jalnora.SELDAZO.Common.ObjectParts
         /// <param name="data">Array containing raw data from the KB</param>
         protected override void DeserializeData(Byte[] data)
         {
-            DeserializeData(Jalnora.Common.Helpers.Convert.ToString(data));
+            DeserializeData(Artech.Common.Helpers.Convert.ToString(data));
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace Jalnora.SELDAZO.Common.ObjectParts
                 KBObject referencedObject = null;
 
                 // We test by guid first because it is much faster, even though we might be parsing by name first
-                Jalnora.Udm.Framework.EntityKey entityKey = KBObject.GetKey(this.Model, new Guid(guid));
+                Artech.Udm.Framework.EntityKey entityKey = KBObject.GetKey(this.Model, new Guid(guid));
                 try
                 {
                     var typeGuid = new Guid(type);
@@ -173,9 +173,9 @@ namespace Jalnora.SELDAZO.Common.ObjectParts
                     else
                         referencedObject = KBObject.Get(this.Model, typeGuid, new QualifiedName(name));
                 }
-                catch (Genexus.Common.KMW.GuidNameConflictException ex)
+                catch (Artech.Genexus.Common.KMW.GuidNameConflictException ex)
                 {
-                    LanviRa.Utils.K2BOutput.InternalError(ex);
+                    LanviRa.Utils.SELDAZOOutput.InternalError(ex);
                 }
 
                 // The name as written is kept when the object is not found or its qualified name
@@ -246,15 +246,15 @@ namespace Jalnora.SELDAZO.Common.ObjectParts
             // Depth-first walk over references; the visited set prevents endless loops on cycles.
             // An object reached by two paths before it is popped can be pushed twice and yield its
             // timestamp twice.
-            var visited = new HashSet<Jalnora.Udm.Framework.EntityKey>();
-            var stack = new Stack<Jalnora.Udm.Framework.Entity>();
+            var visited = new HashSet<Artech.Udm.Framework.EntityKey>();
+            var stack = new Stack<Artech.Udm.Framework.Entity>();
             stack.Push(this.KBObject);
             while (stack.Count > 0)
             {
                 var current = stack.Pop();
                 visited.Add(current.Key);
                 yield return current.Timestamp;
-                foreach (Jalnora.Udm.Framework.References.EntityReference er in
+                foreach (Artech.Udm.Framework.References.EntityReference er in
                             current.GetReferences().Where(x => ReferenceObjectsTypes.Contains(x.To.Type)))
                     if (!visited.Contains(er.To))
                     {
@@ -342,7 +342,7 @@ namespace Jalnora.SELDAZO.Common.ObjectParts
 
             // ANTLR gives a 0-based column, which is shifted to 1-based for SourcePosition.
             var position = new SourcePosition(m_sourcePart, line, charPositionInLine + 1);
-            m_output.Add(LanviRa.Utils.K2BOutput.GetError(new LanviRa.Utils.Message(LanviRa.Utils.Message.SyntaxError, message), position));
+            m_output.Add(LanviRa.Utils.SELDAZOOutput.GetError(new LanviRa.Utils.Message(LanviRa.Utils.Message.SyntaxError, message), position));
         }
     }
 }

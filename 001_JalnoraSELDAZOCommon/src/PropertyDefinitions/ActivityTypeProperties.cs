@@ -1,9 +1,9 @@
 using System;
 using System.ComponentModel;
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Objects;
 using LanviRa.Utils;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 {

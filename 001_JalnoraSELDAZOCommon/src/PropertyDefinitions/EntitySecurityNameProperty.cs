@@ -86,7 +86,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions {
 				{
 					// Assumes the bag is a PropertyManager owned by a Transaction; any other owner
 					// would fail here.
-					Jalnora.Genexus.Common.Objects.Transaction transaction = (properties as PropertyManager).Owner as Jalnora.Genexus.Common.Objects.Transaction;
+					Artech.Genexus.Common.Objects.Transaction transaction = (properties as PropertyManager).Owner as Artech.Genexus.Common.Objects.Transaction;
 					value = transaction.Name;
 				}
 				else

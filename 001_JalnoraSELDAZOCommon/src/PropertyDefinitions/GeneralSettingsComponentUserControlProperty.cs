@@ -1,14 +1,16 @@
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Location;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Udm.Framework;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Diagnostics;
+using Artech.Common.Location;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 {

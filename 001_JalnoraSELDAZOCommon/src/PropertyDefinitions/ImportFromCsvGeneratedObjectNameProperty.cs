@@ -7,6 +7,7 @@ using LanviRa.Utils.Helpers;
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 {
 	using static GlobalSettings;
+	using Strings = LanviRa.Utils.Strings;
 	/// <summary>
 	/// Name of the object generated for CSV import.
 	/// </summary>

@@ -10,7 +10,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 		protected ImportFromCsvLayoutObjectProperty() : base("ImportFromCsvLayoutObject", "Import from CSV layout procedure")
 		{
 			Category = "item\\Import from CSV";
-			ObjectTypes = [Genexus.Common.ObjClass.Procedure];
+			ObjectTypes = [Artech.Genexus.Common.ObjClass.Procedure];
 			Description = "Procedure used to customize Import from CSV generated objects.";
 			VisibleResolver = new ImportFromCsvProperty.ChildVisibleResolver(ImportFromCsvProperty);
 		}

@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Diagnostics;
 using Artech.Common.Diagnostics;
 using Artech.Common.Location;
 using Artech.Common.Properties;
@@ -6,6 +5,8 @@ using Artech.Genexus.Common.Objects;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 {

@@ -1,8 +1,8 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions

@@ -1,5 +1,5 @@
 using System.Linq;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 {

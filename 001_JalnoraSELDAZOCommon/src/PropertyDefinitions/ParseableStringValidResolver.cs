@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using LanviRa.Utils.Helpers;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions

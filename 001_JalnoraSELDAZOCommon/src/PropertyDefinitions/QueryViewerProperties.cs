@@ -1,7 +1,7 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Properties;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Properties;
 using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 

@@ -1,8 +1,8 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Packages.Patterns;
-using Jalnora.Udm.Framework;
+using Artech.Packages.Patterns;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions

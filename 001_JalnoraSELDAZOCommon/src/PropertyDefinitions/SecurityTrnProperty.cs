@@ -1,7 +1,6 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Properties.Framework;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 

@@ -1,17 +1,17 @@
 using System;
 using System.Linq;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Helpers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Validators;
-using Jalnora.Common.Location;
-using Jalnora.Common.Properties.Framework;
-using Jalnora.Common.Diagnostics;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Location;
+using Artech.Common.Diagnostics;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using LanviRa.Utils.PropertiesDefinition;
+using ControlTypeProperty = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ControlTypeProperty;
+using ItemDescriptionsProperty = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ItemDescriptionsProperty;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 {
@@ -92,14 +92,14 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
                     ItemDescriptions itemDescriptions = m_Owner.ItemDescriptionsProperty.GetValue(properties);
                     if(itemDescriptions?.BasedOn == Jalnora.SELDAZO.Common.Types.BasedOnType.Attribute)
                     { 
-                    Jalnora.Genexus.Common.Objects.Attribute att = KBObject.Get(PropertyBag.Model(properties), itemDescriptions.ObjKey) as Jalnora.Genexus.Common.Objects.Attribute;
+                    Artech.Genexus.Common.Objects.Attribute att = KBObject.Get(PropertyBag.Model(properties), itemDescriptions.ObjKey) as Artech.Genexus.Common.Objects.Attribute;
                     if (att != null)
                     {
                         KBObjectReference addItemObjectReference = m_Owner.AddItemComponentProperty.GetValue(properties);
                         Transaction addItemComponent = addItemObjectReference?.GetKBObject(PropertyBag.Model(properties)) as Transaction;
                         if (addItemComponent != null && ContextualDefault.HasContextualDefault(att, addItemComponent))
                         {
-                            value = new Jalnora.Architecture.Common.Objects.KBObjectReference(att);
+                            value = new Artech.Architecture.Common.Objects.KBObjectReference(att);
                         }
                     }
                 }

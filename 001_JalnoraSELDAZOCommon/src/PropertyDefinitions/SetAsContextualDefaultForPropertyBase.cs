@@ -1,12 +1,11 @@
 using System;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Diagnostics;
+using Artech.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Diagnostics;
 using LanviRa.Utils.PropertiesDefinition;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using LanviRa.Resources;
-using Jalnora.Architecture.Common.Validators;
-using Jalnora.Common.Location;
+using Artech.Common.Location;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 {
@@ -31,7 +30,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         /// structure and its ContextualDefault is set there; each failure adds one error at the
         /// given position.
         /// </summary>
-        public static bool Validate(Jalnora.Genexus.Common.Objects.Attribute att, Jalnora.Genexus.Common.Objects.Transaction trn, IPosition position, OutputMessages output)
+        public static bool Validate(Artech.Genexus.Common.Objects.Attribute att, Artech.Genexus.Common.Objects.Transaction trn, IPosition position, OutputMessages output)
         {
             if (trn != null)
             {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions

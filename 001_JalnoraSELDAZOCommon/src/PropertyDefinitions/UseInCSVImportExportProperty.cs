@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions

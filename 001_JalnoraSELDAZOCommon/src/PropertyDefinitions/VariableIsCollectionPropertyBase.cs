@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions

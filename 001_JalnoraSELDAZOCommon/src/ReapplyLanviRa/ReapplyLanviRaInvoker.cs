@@ -4,12 +4,10 @@ using System.Collections.Generic;
 
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.UI.Framework.Packages;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Helpers;
 using Artech.Common.Helpers.IO;
 using Artech.Common.Helpers.MSBuild;
-using Artech.Common.Helpers.SharedMemory;
 
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
@@ -121,7 +119,7 @@ namespace Jalnora.SELDAZO.Common.ReapplyLanviRa
 			}
 
 			m_waitingProcess = new ProcessRunner(MSBuildHelper.FullMSBuildExePath(), arguments);
-			m_waitingProcess.OutputId = K2BOutput.DefaultWindow;
+			m_waitingProcess.OutputId = SELDAZOOutput.DefaultWindow;
 			m_waitingProcess.Finished += new EventHandler(ProcessExited);
 
 			if (!m_waitingProcess.Run())

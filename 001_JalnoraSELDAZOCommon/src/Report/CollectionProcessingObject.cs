@@ -4,25 +4,20 @@ using System.Collections.Generic;
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Collections;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.SDT;
 using Artech.Common.Collections;
 using Artech.Common.Properties;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.References;
-using Artech.GXplorer.Common;
-using Jalnora.SELDAZO.Common.NewReport;
 using LanviRa.Utils;
 using System.Linq;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using static LanviRa.Utils.ObjectParts.Rules;
-using LanviRa.Resources.Properties;
 using Jalnora.SELDAZO.Common.Constants;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.Helpers.Helpers;
+using static Jalnora.SELDAZO.Common.Helpers.Helpers;
 
 namespace Jalnora.SELDAZO.Common.Report
 {
@@ -446,14 +441,14 @@ namespace Jalnora.SELDAZO.Common.Report
 							var dataProvider = filterAttribute.GetValuesDataProvider();
 							// The output SDT is fetched from the provider's OutputSDT property. A
 							// missing reference or item would fail here, not later.
-							var outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as Jalnora.Genexus.Common.Objects.SDT;
+							var outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as Artech.Genexus.Common.Objects.SDT;
 							SDTItem sdtItemDescription = outputSDT.SDTStructure.Root.GetItem("description") as SDTItem;
 							yield return new VariableDefinition(FilterEnumeratedVariablePrefix + filterAttribute.Name, sdtItemDescription);
 						}
 						else if (filterAttribute.GetDataSourceFrom() == ControlDataSourceFrom_Enum.DataProvider)
 						{
 							var dataProvider = filterAttribute.GetValuesDataProvider();
-							var outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as Jalnora.Genexus.Common.Objects.SDT;
+							var outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as Artech.Genexus.Common.Objects.SDT;
 							SDTItem sdtItemDescription = outputSDT.SDTStructure.Root.GetItem(filterAttribute.GetDataProviderItemDescription()) as SDTItem;
 							yield return new VariableDefinition(FilterEnumeratedVariablePrefix + filterAttribute.Name, sdtItemDescription);
 						}

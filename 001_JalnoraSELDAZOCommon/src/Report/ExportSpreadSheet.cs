@@ -8,10 +8,8 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Objects.Commons;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.Architecture.Common.Collections;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Entities;
@@ -96,7 +94,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				AppendGridData(sb);
 				AppendExportSave(sb);
 				AppendExportSubroutines(sb);
-				return Helpers.EventCodeIndenter.IndentEventCode(sb.ToString());
+				return Jalnora.SELDAZO.Common.Helpers.EventCodeIndenter.IndentEventCode(sb.ToString());
 			}
 			return "";
 		}
@@ -1075,7 +1073,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			{
 				result.AppendLine("parm(" + string.Join(", ", parms.ToArray()) + ");");
 			}
-			return Helpers.EventCodeIndenter.IndentEventCode(result.ToString());
+			return Jalnora.SELDAZO.Common.Helpers.EventCodeIndenter.IndentEventCode(result.ToString());
 		}
 
 		protected static void AddVariablesFromLayoutObject(IList<VariableDefinition> varDefinitions, Procedure layoutReport)

@@ -9,7 +9,8 @@ using Jalnora.SELDAZO.Common.Entities;
 using Artech.Packages.Patterns;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
-using LanviRa.Utils.ObjectParts.Rules;
+using static LanviRa.Utils.ObjectParts.Rules;
+using Strings = LanviRa.Utils.Helpers.Strings;
 
 namespace Jalnora.SELDAZO.Common.Report
 {
@@ -236,7 +237,7 @@ namespace Jalnora.SELDAZO.Common.Report
 
 			public string ExcelFilePath => m_standardAction.ExcelFilePath;
 
-			public Genexus.Common.Objects.Procedure ExportLayout => null;
+			public Artech.Genexus.Common.Objects.Procedure ExportLayout => null;
 
 			public bool ShowContextHeader => false;
 
@@ -250,9 +251,9 @@ namespace Jalnora.SELDAZO.Common.Report
 
 			public string GeneratedObjectNameFormat => m_exportAction.GeneratedObjectNameFormat;
 
-			public Genexus.Common.Objects.Image Image => m_exportAction.Image;
+			public Artech.Genexus.Common.Objects.Image Image => m_exportAction.Image;
 
-			public Genexus.Common.Objects.Image DisabledImage => m_exportAction.DisabledImage;
+			public Artech.Genexus.Common.Objects.Image DisabledImage => m_exportAction.DisabledImage;
 			
 			public string Caption => m_exportAction.Caption;
 

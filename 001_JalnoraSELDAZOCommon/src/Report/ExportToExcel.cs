@@ -15,7 +15,7 @@ public class ExportToExcel : ReportBase
 		}
 	}
 
-	public ExportToExcel(IGrid iGrid, IBaseReportHelper baseReportHelper, Jalnora.Architecture.Common.Objects.KBModel model) : base(iGrid, baseReportHelper, model)
+	public ExportToExcel(IGrid iGrid, IBaseReportHelper baseReportHelper, Artech.Architecture.Common.Objects.KBModel model) : base(iGrid, baseReportHelper, model)
 	{
 	}
 
@@ -112,10 +112,10 @@ public class ExportToExcel : ReportBase
 	/// Resetting these two properties returns the generated object's IsMain and CALL_PROTOCOL to
 	/// their defaults.
 	/// </summary>
-	public override void SetProperties(Jalnora.Architecture.Common.Objects.KBObject generatedObject)
+	public override void SetProperties(Artech.Architecture.Common.Objects.KBObject generatedObject)
 	{
-		((Jalnora.Common.Properties.PropertiesObject)generatedObject).ResetProperty("IsMain");
-		((Jalnora.Common.Properties.PropertiesObject)generatedObject).ResetProperty("CALL_PROTOCOL");
+		((Artech.Common.Properties.PropertiesObject)generatedObject).ResetProperty("IsMain");
+		((Artech.Common.Properties.PropertiesObject)generatedObject).ResetProperty("CALL_PROTOCOL");
 	}
 
 	/// <summary>
@@ -179,7 +179,7 @@ public class ExportToExcel : ReportBase
 	/// special value (for example an enumerated domain description) wins over the type-based forms
 	/// below.
 	/// </summary>
-	public string GetItemValue(string fieldName, Jalnora.Genexus.Common.ITypedObject type, Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum controlType, bool useEnumeratedDomainDescription)
+	public string GetItemValue(string fieldName, Artech.Genexus.Common.ITypedObject type, Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum controlType, bool useEnumeratedDomainDescription)
 	{
 		if (type == null)
 		{
@@ -192,11 +192,11 @@ public class ExportToExcel : ReportBase
 		}
 		switch (type.Type)
 		{
-		case Jalnora.Genexus.Common.eDBType.GX_DATE_TIME:
+		case Artech.Genexus.Common.eDBType.GX_DATE_TIME:
 			// Substr over 1 to 1000 characters turns the date-time into its text form. This
 			// matches the Text cell type that GetItemCellType gives GX_DATE_TIME.
 			return "Substr(" + fieldName + ", 1, 1000)";
-		case Jalnora.Genexus.Common.eDBType.GX_TIME:
+		case Artech.Genexus.Common.eDBType.GX_TIME:
 			return fieldName + ".ToFormattedString()";
 		default:
 			if (Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringDataType(type.Type))
@@ -430,7 +430,7 @@ public class ExportToExcel : ReportBase
 	{
 		StringBuilder stringBuilder = new StringBuilder();
 		string text = "&" + filterItem.Name;
-		Jalnora.Genexus.Common.ITypedObject typedObject = filterItem.TypedObject;
+		Artech.Genexus.Common.ITypedObject typedObject = filterItem.TypedObject;
 		bool flag = true;
 		if (filterItem.FilterType == FilterType.Multiple || filterItem.IsCollection)
 		{
@@ -446,10 +446,10 @@ public class ExportToExcel : ReportBase
 			flag = false;
 			if (filterItem.GetDataSourceFrom() == Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum.DataProvider)
 			{
-				Jalnora.Genexus.Common.Objects.DataProvider valuesDataProvider = filterItem.GetValuesDataProvider();
+				Artech.Genexus.Common.Objects.DataProvider valuesDataProvider = filterItem.GetValuesDataProvider();
 				// For a data provider source, the cell type is taken from the description item of
 				// the provider's output SDT rather than from the filter's own type.
-				typedObject = (((Jalnora.Common.Properties.PropertiesObject)valuesDataProvider).GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(valuesDataProvider.Model) as Jalnora.Genexus.Common.Objects.SDT).SDTStructure.Root.GetItem(filterItem.GetDataProviderItemDescription()) as Jalnora.Genexus.Common.Parts.SDT.SDTItem;
+				typedObject = (((Artech.Common.Properties.PropertiesObject)valuesDataProvider).GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(valuesDataProvider.Model) as Artech.Genexus.Common.Objects.SDT).SDTStructure.Root.GetItem(filterItem.GetDataProviderItemDescription()) as Artech.Genexus.Common.Parts.SDT.SDTItem;
 			}
 			else
 			{
@@ -478,8 +478,8 @@ public class ExportToExcel : ReportBase
 	/// </summary>
 	protected void GetFilterDescriptionValue(IFilterAttribute filterAttribute, StringBuilder result)
 	{
-		Jalnora.Genexus.Common.Objects.Attribute itemValue = filterAttribute.GetItemValue();
-		Jalnora.Genexus.Common.Objects.Attribute itemDescription = filterAttribute.GetItemDescription();
+		Artech.Genexus.Common.Objects.Attribute itemValue = filterAttribute.GetItemValue();
+		Artech.Genexus.Common.Objects.Attribute itemDescription = filterAttribute.GetItemDescription();
 		Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum dataSourceFrom = filterAttribute.GetDataSourceFrom();
 		if (itemValue != null && itemDescription != null && dataSourceFrom != Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum.DataProvider)
 		{
@@ -500,9 +500,9 @@ public class ExportToExcel : ReportBase
 		}
 		if (filterAttribute.ControlInfo?.ControlType == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.SuggestLanviRa)
 		{
-			if (Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(filterAttribute.ControlInfo?.ValuesDataProvider.GetKBObject(filterAttribute.Model) as Jalnora.Genexus.Common.Objects.DataProvider) && Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.DataProviderHasParametersForSuggestControlType(filterAttribute.ControlInfo?.ValuesDataProvider.GetKBObject(filterAttribute.Model) as Jalnora.Genexus.Common.Objects.DataProvider))
+			if (Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(filterAttribute.ControlInfo?.ValuesDataProvider.GetKBObject(filterAttribute.Model) as Artech.Genexus.Common.Objects.DataProvider) && Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.DataProviderHasParametersForSuggestControlType(filterAttribute.ControlInfo?.ValuesDataProvider.GetKBObject(filterAttribute.Model) as Artech.Genexus.Common.Objects.DataProvider))
 			{
-				Jalnora.Genexus.Common.Objects.DataProvider valuesDataProvider = filterAttribute.GetValuesDataProvider();
+				Artech.Genexus.Common.Objects.DataProvider valuesDataProvider = filterAttribute.GetValuesDataProvider();
 				// The suggest lookup receives a new one-item collection holding the current filter
 				// value as its pending values.
 				result.AppendLine("&" + filterAttribute.GetSuggestPendingValuesVariableName() + " = new()");
@@ -520,7 +520,7 @@ public class ExportToExcel : ReportBase
 		}
 		if (Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.ControlTypeSupportsExtendedControlSDT(filterAttribute.ControlInfo?.ControlType) && Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(filterAttribute.GetValuesDataProvider()))
 		{
-			Jalnora.Genexus.Common.Objects.DataProvider valuesDataProvider = filterAttribute.GetValuesDataProvider();
+			Artech.Genexus.Common.Objects.DataProvider valuesDataProvider = filterAttribute.GetValuesDataProvider();
 			// A null parameter string becomes empty, so the call is emitted with no arguments.
 			string text = ((filterAttribute != null) ? filterAttribute.GetDataProviderParameters()?.Trim() : null) ?? string.Empty;
 			result.AppendLine(string.Format("&{0} = {1}({2}.Udp({3}), &{4}.ToString())", new object[]
@@ -565,12 +565,12 @@ public class ExportToExcel : ReportBase
 		}
 	}
 
-	public void PrintFilter(StringBuilder sb, string name, Jalnora.Genexus.Common.ITypedObject type, bool showEnumeratedDomainsDescriptions, Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum controlType)
+	public void PrintFilter(StringBuilder sb, string name, Artech.Genexus.Common.ITypedObject type, bool showEnumeratedDomainsDescriptions, Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum controlType)
 	{
 		sb.AppendLine(string.Format("&ExcelDocument.Cells(&CellRow, &FirstColumn + {0}).{1} = {2}", this._Column, this.GetItemCellType(type, showEnumeratedDomainsDescriptions), this.GetItemValue(name, type, controlType, showEnumeratedDomainsDescriptions)));
 	}
 
-	public string GetItemCellType(Jalnora.Genexus.Common.ITypedObject type)
+	public string GetItemCellType(Artech.Genexus.Common.ITypedObject type)
 	{
 		return this.GetItemCellType(type, true);
 	}
@@ -581,28 +581,28 @@ public class ExportToExcel : ReportBase
 	/// renders them as strings. Any type not listed stops generation with a
 	/// PatternApplicationException.
 	/// </summary>
-	public string GetItemCellType(Jalnora.Genexus.Common.ITypedObject type, bool showEnumeratedDomainsDescriptions)
+	public string GetItemCellType(Artech.Genexus.Common.ITypedObject type, bool showEnumeratedDomainsDescriptions)
 	{
 		if (type == null || (showEnumeratedDomainsDescriptions && Jalnora.SELDAZO.Common.Helpers.EDBTypeHelper.IsBasedOnEnumeratedDomain(type)))
 		{
 			return "Text";
 		}
-		if (type.Type == Jalnora.Genexus.Common.eDBType.CHARACTER || type.Type == Jalnora.Genexus.Common.eDBType.VARCHAR || type.Type == Jalnora.Genexus.Common.eDBType.GX_DATE_TIME || type.Type == Jalnora.Genexus.Common.eDBType.GX_TIME || type.Type == Jalnora.Genexus.Common.eDBType.LONGVARCHAR)
+		if (type.Type == Artech.Genexus.Common.eDBType.CHARACTER || type.Type == Artech.Genexus.Common.eDBType.VARCHAR || type.Type == Artech.Genexus.Common.eDBType.GX_DATE_TIME || type.Type == Artech.Genexus.Common.eDBType.GX_TIME || type.Type == Artech.Genexus.Common.eDBType.LONGVARCHAR)
 		{
 			return "Text";
 		}
-		if (type.Type == Jalnora.Genexus.Common.eDBType.NUMERIC)
+		if (type.Type == Artech.Genexus.Common.eDBType.NUMERIC)
 		{
 			return "Number";
 		}
-		if (type.Type == Jalnora.Genexus.Common.eDBType.DATE)
+		if (type.Type == Artech.Genexus.Common.eDBType.DATE)
 		{
 			return "Date";
 		}
 		throw new PatternApplicationException(string.Format(LanviRa.Resources.Messages.K2BESWrongExcelTypeExceptionMessage, type));
 	}
 
-	public string GetItemValueExpression(string name, Jalnora.Genexus.Common.ITypedObject type, Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum controlType)
+	public string GetItemValueExpression(string name, Artech.Genexus.Common.ITypedObject type, Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum controlType)
 	{
 		return this.GetItemValue(name, type, controlType, true);
 	}
@@ -620,20 +620,20 @@ public class ExportToExcel : ReportBase
 	public void GenerateReportMultipleFilterVariableValueToShowCode(StringBuilder sb, IFilterAttribute filter)
 	{
 		IControlInfo controlInfo = filter.ControlInfo;
-		Jalnora.Architecture.Common.Objects.KBModel kbmodel = filter.Model;
+		Artech.Architecture.Common.Objects.KBModel kbmodel = filter.Model;
 		if (filter.GetDataSourceFrom() == Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum.DataProvider)
 		{
 			string dataProviderItemVariableName = FilterHelper.GetDataProviderItemVariableName(filter.Name);
 			string text = FilterHelper.GetDataProviderCollectionVariableName(filter.Name);
 			string dataProviderItemValue = filter.GetDataProviderItemValue();
 			string dataProviderItemDescription = filter.GetDataProviderItemDescription();
-			Jalnora.Genexus.Common.Objects.DataProvider valuesDataProvider = filter.GetValuesDataProvider();
+			Artech.Genexus.Common.Objects.DataProvider valuesDataProvider = filter.GetValuesDataProvider();
 			string text2 = filter.GetDataProviderParameters();
 			// Trimmed data provider parameters. Null becomes empty.
 			text2 = ((text2 != null) ? text2.Trim() : null) ?? string.Empty;
-			if (Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.ControlTypeSupportsExtendedControlSDT((controlInfo != null) ? new Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum?(controlInfo.ControlType) : null) && Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(((controlInfo != null) ? controlInfo.ValuesDataProvider.GetKBObject(kbmodel) : null) as Jalnora.Genexus.Common.Objects.DataProvider))
+			if (Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.ControlTypeSupportsExtendedControlSDT((controlInfo != null) ? new Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum?(controlInfo.ControlType) : null) && Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(((controlInfo != null) ? controlInfo.ValuesDataProvider.GetKBObject(kbmodel) : null) as Artech.Genexus.Common.Objects.DataProvider))
 			{
-				if (controlInfo != null && controlInfo.ControlType == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.SuggestLanviRa && Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.DataProviderHasParametersForSuggestControlType(((controlInfo != null) ? controlInfo.ValuesDataProvider.GetKBObject(kbmodel) : null) as Jalnora.Genexus.Common.Objects.DataProvider))
+				if (controlInfo != null && controlInfo.ControlType == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.SuggestLanviRa && Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.DataProviderHasParametersForSuggestControlType(((controlInfo != null) ? controlInfo.ValuesDataProvider.GetKBObject(kbmodel) : null) as Artech.Genexus.Common.Objects.DataProvider))
 				{
 					// The pending values are a clone of the selection, so the provider call works
 					// on a separate collection from the filter variable.
@@ -741,8 +741,8 @@ public class ExportToExcel : ReportBase
 
 	private void GenerateReportMultipleFilterVariableValueToShowDynamicCode(StringBuilder sb, IFilterAttribute filterAttribute)
 	{
-		Jalnora.Genexus.Common.Objects.Attribute itemValue = filterAttribute.GetItemValue();
-		Jalnora.Genexus.Common.Objects.Attribute itemDescription = filterAttribute.GetItemDescription();
+		Artech.Genexus.Common.Objects.Attribute itemValue = filterAttribute.GetItemValue();
+		Artech.Genexus.Common.Objects.Attribute itemDescription = filterAttribute.GetItemDescription();
 		// When value and description attributes are known, each selected id is looked up with For
 		// Each. Otherwise the id itself is shown as text.
 		if (itemValue != null && itemDescription != null)
@@ -790,9 +790,9 @@ public class ExportToExcel : ReportBase
 		{
 			yield return new LanviRa.Utils.VariableDefinition("ExcelDocument", LanviRa.Utils.FieldDefinition.DataTypes.ExcelDocument);
 			// CellRow and FirstColumn hold up to 8 digits.
-			yield return new LanviRa.Utils.VariableDefinition("CellRow", Jalnora.Genexus.Common.eDBType.NUMERIC, 8);
-			yield return new LanviRa.Utils.VariableDefinition("FirstColumn", Jalnora.Genexus.Common.eDBType.NUMERIC, 8);
-			yield return new LanviRa.Utils.VariableDefinition(ExportToExcel.ColumnIndex, Jalnora.Genexus.Common.eDBType.NUMERIC);
+			yield return new LanviRa.Utils.VariableDefinition("CellRow", Artech.Genexus.Common.eDBType.NUMERIC, 8);
+			yield return new LanviRa.Utils.VariableDefinition("FirstColumn", Artech.Genexus.Common.eDBType.NUMERIC, 8);
+			yield return new LanviRa.Utils.VariableDefinition(ExportToExcel.ColumnIndex, Artech.Genexus.Common.eDBType.NUMERIC);
 			foreach (LanviRa.Utils.VariableDefinition variableDefinition in base.ImplementationVariablesDefinition)
 			{
 				yield return variableDefinition;

@@ -1,7 +1,6 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using LanviRa.Utils;
-using LanviRa.Utils.ObjectParts.Rules;
+using static LanviRa.Utils.ObjectParts.Rules;
 using System.Collections.Generic;
 
 namespace Jalnora.SELDAZO.Common.Report

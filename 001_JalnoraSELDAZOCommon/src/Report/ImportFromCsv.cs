@@ -4,23 +4,20 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Udm.Framework;
-using Jalnora.Genexus.Common.Objects;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Common.Helpers;
-using Jalnora.Genexus.Common.Parts.Commands;
-using Jalnora.Genexus.Common;
+using Artech.Common.Helpers.Structure;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+using Artech.Genexus.Common.Objects;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using Artech.Genexus.Common.Parts;
+using Artech.Common.Helpers;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.Events;
 using LanviRa.Utils;
-using LanviRa.Utils.ObjectParts.Rules;
-using LanviRa.Utils.ObjectParts.Variables;
+using static LanviRa.Utils.ObjectParts.Rules;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Common.Report

@@ -1,7 +1,7 @@
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Utils;
-using LanviRa.Utils.ObjectParts.Rules;
+using static LanviRa.Utils.ObjectParts.Rules;
 using System.Collections.Generic;
 using System.Text;
 

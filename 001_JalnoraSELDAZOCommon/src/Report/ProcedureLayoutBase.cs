@@ -1,8 +1,7 @@
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using LanviRa.Utils;
 using System.Collections.Generic;

@@ -2,21 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Architecture.Common.Attributes;
-using Jalnora.Architecture.Common.Exceptions;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Rules;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.ObjectParts.Rules;
 using Jalnora.SELDAZO.Common.Types;
-using ITypedObject = Jalnora.Genexus.Common.ITypedObject;
+using ITypedObject = Artech.Genexus.Common.ITypedObject;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils.ObjectParts;
-using LanviRa.Utils.ObjectParts.Rules;
+using static LanviRa.Utils.ObjectParts.Rules;
+using Strings = LanviRa.Utils.Strings;
 
 namespace Jalnora.SELDAZO.Common.Report
 {

@@ -5,12 +5,9 @@ using System.Text.RegularExpressions;
 
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Errors;
 using Artech.Common.Properties;
 using Artech.Common.Diagnostics;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Properties.RPT_LAYOUT;
-using Artech.Genexus.Common.Parts.Layout;
 
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
@@ -121,11 +118,11 @@ namespace Jalnora.SELDAZO.Common.Report
 		/// Only warns when the procedure is not flagged as a layout object; the instance is still
 		/// built and used.
 		/// </summary>
-		internal ReportLayoutDefinition(Jalnora.Genexus.Common.Objects.Procedure layoutProcedure) : base(layoutProcedure)
+		internal ReportLayoutDefinition(Artech.Genexus.Common.Objects.Procedure layoutProcedure) : base(layoutProcedure)
 		{
 			if (!IsLayoutObject)
 			{
-				K2BOutput.Warning("Object '" + m_layoutProcedure.QualifiedNameString + "' used as a report layout is NOT marked as a Layout Object. Results may be unpredictable.");
+				SELDAZOOutput.Warning("Object '" + m_layoutProcedure.QualifiedNameString + "' used as a report layout is NOT marked as a Layout Object. Results may be unpredictable.");
 			}
 		}
 
@@ -133,9 +130,9 @@ namespace Jalnora.SELDAZO.Common.Report
 		/// Returns one shared instance per procedure key, cached per model, so later edits to the
 		/// layout are not seen until CachReset is called.
 		/// </summary>
-		public static ReportLayoutDefinition Get(Jalnora.Genexus.Common.Objects.Procedure layoutProcedure)
+		public static ReportLayoutDefinition Get(Artech.Genexus.Common.Objects.Procedure layoutProcedure)
 		{
-			Dictionary<Jalnora.Udm.Framework.EntityKey, ReportLayoutDefinition> dictionary = instance.GetValue(layoutProcedure.Model);
+			Dictionary<Artech.Udm.Framework.EntityKey, ReportLayoutDefinition> dictionary = instance.GetValue(layoutProcedure.Model);
 
 			if (!dictionary.ContainsKey(layoutProcedure.Key))
 			{
@@ -147,9 +144,9 @@ namespace Jalnora.SELDAZO.Common.Report
 		/// <summary>
 		/// Drops the cached definition so the next Get rebuilds it from the current layout.
 		/// </summary>
-		public static void CachReset(Jalnora.Genexus.Common.Objects.Procedure layoutProcedure)
+		public static void CachReset(Artech.Genexus.Common.Objects.Procedure layoutProcedure)
 		{
-			Dictionary<Jalnora.Udm.Framework.EntityKey, ReportLayoutDefinition> dictionary = instance.GetValue(layoutProcedure.Model);
+			Dictionary<Artech.Udm.Framework.EntityKey, ReportLayoutDefinition> dictionary = instance.GetValue(layoutProcedure.Model);
 			if (dictionary.ContainsKey(layoutProcedure.Key))
 			{
 				dictionary.Remove(layoutProcedure.Key);
@@ -172,7 +169,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			if (PrintBlocksDictionary.ContainsKey(printBlockId))
 				return PrintBlocksDictionary[printBlockId];
 			if (!DisableErrorMessages && PrintBlockNames.RequiredPrintBlocks.Contains(printBlockId))
-				K2BOutput.Error(String.Format("Required printblock '{0}' is not present in Report layout '{1} version {2}'.", printBlockId, m_layoutProcedure.QualifiedNameString, m_layoutProcedure.VersionId));
+				SELDAZOOutput.Error(String.Format("Required printblock '{0}' is not present in Report layout '{1} version {2}'.", printBlockId, m_layoutProcedure.QualifiedNameString, m_layoutProcedure.VersionId));
 			return null;
 		}
 
@@ -216,7 +213,7 @@ namespace Jalnora.SELDAZO.Common.Report
 						if (m_printBlocksDictionary.ContainsKey(component.InternalName))
 						{
 							if (!DisableErrorMessages)
-								K2BOutput.Error("Duplicate print block name '" + component.InternalName + "' in report layout object '" + m_layoutProcedure.QualifiedNameString + "'. Ignored.");
+								SELDAZOOutput.Error("Duplicate print block name '" + component.InternalName + "' in report layout object '" + m_layoutProcedure.QualifiedNameString + "'. Ignored.");
 						}
 						else
 							m_printBlocksDictionary.Add(component.InternalName, new PrintBlockDefinition(reportBand, this));
@@ -330,16 +327,16 @@ namespace Jalnora.SELDAZO.Common.Report
 		/// <summary>
 		/// Keeps one dictionary of definitions per model, stored under a model cache key.
 		/// </summary>
-		private class Cache : CacheInModelProperty<Dictionary<Jalnora.Udm.Framework.EntityKey, ReportLayoutDefinition>>
+		private class Cache : CacheInModelProperty<Dictionary<Artech.Udm.Framework.EntityKey, ReportLayoutDefinition>>
 		{
 			public override string CacheKey
 			{
 				get { return "K2BT_ReportLayoutDefinitionCache"; }
 			}
 
-			public override Dictionary<Jalnora.Udm.Framework.EntityKey, ReportLayoutDefinition> Create(KBModel model)
+			public override Dictionary<Artech.Udm.Framework.EntityKey, ReportLayoutDefinition> Create(KBModel model)
 			{
-				return new Dictionary<Jalnora.Udm.Framework.EntityKey, ReportLayoutDefinition>();
+				return new Dictionary<Artech.Udm.Framework.EntityKey, ReportLayoutDefinition>();
 			}
 		}
 
@@ -403,7 +400,7 @@ namespace Jalnora.SELDAZO.Common.Report
 							if (this.m_ControlsDictionary.ContainsKey(ctl.Name))
 							{
 								if (!this.m_reportLayoutDefinition.DisableErrorMessages)
-									K2BOutput.Error("Duplicate control name '" + ctl.Name + "' in report layout object '" + this.LayoutObject.QualifiedNameString + "', print block '" + this.m_reportBand.Name + "'. Ignored.");
+									SELDAZOOutput.Error("Duplicate control name '" + ctl.Name + "' in report layout object '" + this.LayoutObject.QualifiedNameString + "', print block '" + this.m_reportBand.Name + "'. Ignored.");
 							}
 							else
 								this.m_ControlsDictionary.Add(ctl.Name, new Control(ctl));

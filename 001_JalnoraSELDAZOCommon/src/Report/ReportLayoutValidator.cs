@@ -4,6 +4,7 @@ using Artech.Architecture.Common.Location;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
+using Strings = LanviRa.Utils.Strings;
 
 namespace Jalnora.SELDAZO.Common.Report
 {
@@ -31,7 +32,7 @@ namespace Jalnora.SELDAZO.Common.Report
 					{
 						if (printBlockDef.GetControl(controlName) == null)
 						{
-							outputMessages.Add(K2BOutput.GetError("Missing required control '" + controlName + "' in print block '" + printBlockDef.Name + "'.", new KBObjectPosition(layoutProcedure.Layout)));
+							outputMessages.Add(SELDAZOOutput.GetError("Missing required control '" + controlName + "' in print block '" + printBlockDef.Name + "'.", new KBObjectPosition(layoutProcedure.Layout)));
 							ok = false;
 						}
 					}
@@ -51,7 +52,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				// Every required block is checked, so all missing ones are reported in one pass.
 				ok &= found;
 				if (!found)
-					outputMessages.Add(K2BOutput.GetError("Missing required print block '" + printBlockName + "'.", new KBObjectPosition(layoutProcedure.Layout)));
+					outputMessages.Add(SELDAZOOutput.GetError("Missing required print block '" + printBlockName + "'.", new KBObjectPosition(layoutProcedure.Layout)));
 			}
 
 			foreach (string printBlockName in ReportLayoutDefinition.PrintBlockNames.OptionalPrintBlocks)
@@ -64,7 +65,7 @@ namespace Jalnora.SELDAZO.Common.Report
 						break;
 					}
 				if (!found)
-					outputMessages.Add(K2BOutput.GetWarning("Missing optional print block '" + printBlockName + "'.", new KBObjectPosition(layoutProcedure.Layout)));
+					outputMessages.Add(SELDAZOOutput.GetWarning("Missing optional print block '" + printBlockName + "'.", new KBObjectPosition(layoutProcedure.Layout)));
 			}
 			return ok;
 		}

@@ -5,8 +5,6 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Resolvers;
 
-using Artech.Architecture.Common.Categories;
-using Artech.Architecture.Common.Properties;
 using Artech.Architecture.Common.Objects;
 
 namespace Jalnora.SELDAZO.Common.Resolvers

@@ -2,7 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Resolvers;
-using LanviRa.Utils.Constants;
+using static LanviRa.Utils.Constants;
 
 namespace Jalnora.SELDAZO.Common.Resolvers
 {

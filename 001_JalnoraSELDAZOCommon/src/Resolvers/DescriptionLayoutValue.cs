@@ -1,5 +1,4 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Genexus.Common;
 
 namespace Jalnora.SELDAZO.Common.Resolvers

@@ -22,8 +22,8 @@ namespace Jalnora.SELDAZO.Common.Resolvers
         {
             // Assumes the property bag is a PropertyManager owned by pattern element attributes.
             // Any other owner throws on the cast or on a null member.
-            Image image = Image.Get(((KBObject)((properties as Jalnora.Common.Properties.PropertyManager).
-                Owner as Jalnora.Packages.Patterns.Objects.PatternInstanceElementAttributes).Element.
+            Image image = Image.Get(((KBObject)((properties as Artech.Common.Properties.PropertyManager).
+                Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes).Element.
                 Instance).Model, imageName);
 
             return image != null? new KBObjectReference(image.Key) : null;

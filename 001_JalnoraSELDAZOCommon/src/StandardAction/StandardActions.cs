@@ -1,10 +1,9 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
-using Jalnora.SELDAZO.Common.BasicLayout;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Packages.Patterns.Objects;
-using LanviRa.Utils.Constants;
+using static LanviRa.Utils.Constants;
 using LanviRa.Utils.PropertiesDefinition;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,7 +94,7 @@ namespace Jalnora.SELDAZO.Common.StandardAction
             return ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, System.Func<Image>>
             {
                 [DesignSystemFamily.Bootstrap] = () => null,
-                [DesignSystemFamily.Classic] = () => Jalnora.Genexus.Common.Objects.Image.Get(model, "SELDAZOActionExport"),
+                [DesignSystemFamily.Classic] = () => Artech.Genexus.Common.Objects.Image.Get(model, "SELDAZOActionExport"),
             });
         }
 
@@ -137,7 +136,7 @@ namespace Jalnora.SELDAZO.Common.StandardAction
             return ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, System.Func<Image>>
             {
                 [DesignSystemFamily.Bootstrap] = () => null,
-                [DesignSystemFamily.Classic] = () => Jalnora.Genexus.Common.Objects.Image.Get(model, "SELDAZOActionImport"),
+                [DesignSystemFamily.Classic] = () => Artech.Genexus.Common.Objects.Image.Get(model, "SELDAZOActionImport"),
             });
         }
 

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using LanviRa.Utils.ThemesManagement;
 
 namespace Jalnora.SELDAZO.Common.ThemesManagment

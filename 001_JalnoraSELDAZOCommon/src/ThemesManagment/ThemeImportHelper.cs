@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Linq;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Language.Factory;
 using Artech.Common.Diagnostics;
 using Artech.Common.Location;
 using Artech.Genexus.Common;
@@ -15,32 +14,17 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Objects.Themes;
 using LanviRa.Utils;
 using LanviRa.Utils.DesignSystemCfg;
-using LanviRa.Utils.DesignSystemOptions.Definitions;
-using LanviRa.Utils.ImportExport;
+using static LanviRa.Utils.DesignSystemOptions.Definitions;
+using static LanviRa.Utils.ImportExport;
 using LanviRa.Utils.PropertiesDefinition;
 using LanviRa.Utils.ThemeChanges;
 using LanviRa.Utils.ThemesManagement;
 using Artech.Architecture.BL.Framework.Services;
-using Artech.Architecture.Common.CustomTypes;
-using Artech.Architecture.Common.Entities;
 using Artech.Architecture.Common.Events;
 using Artech.Architecture.Common.Helpers;
-using Artech.Architecture.Common.Search;
-using Artech.Architecture.Common.Sourcers;
-using Artech.Architecture.Common.VersionControl;
-using Artech.Architecture.UI.Framework.Helpers;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Text;
-using Artech.Common.Helpers.Types;
-using Artech.Common.MultiTargeting;
 using LanviRa.Utils.Services;
 using System.Resources;
-using Artech.Architecture.Common.Definition.Properties;
-using Artech.Architecture.Language.Service;
-using Artech.Architecture.UI.Framework.Handlers;
-using Artech.Architecture.UI.Framework.Menu;
-using Artech.Architecture.UI.Framework.Options;
-using Artech.Architecture.UI.Framework.Procedure;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
@@ -48,7 +32,11 @@ using Newtonsoft.Json;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Properties;
+using CommonServices = LanviRa.Utils.Services.CommonServices;
+using Context = LanviRa.Utils.Context;
+using Image = Artech.Genexus.Common.Objects.Image;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 
 
@@ -225,7 +213,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
             importOptions.ImportType = new BasicThemeObjectImportType();
             importOptions.AutomaticBackup = false;
 
-            string xpzFileName = Jalnora.Common.Helpers.IO.PathHelper.PackagesPath + "\\LanviRa\\" + Definitions.GetAuxiliaryResourcesFileName();
+            string xpzFileName = Artech.Common.Helpers.IO.PathHelper.PackagesPath + "\\LanviRa\\" + Definitions.GetAuxiliaryResourcesFileName();
 
             BLServices.KnowledgeManager.ImportFile(xpzFileName, model, importOptions);
         }
@@ -323,7 +311,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                     // Convert to the next version in the sequence.
                     version = string.IsNullOrWhiteSpace(convertion.ToVersionString) ? themeToImport.Version : convertion.ToVersion;
 
-                    K2BOutput.StartSection(string.Format("Upgrading theme '{0}' from version {1} to version {2}. File:{3}.", theme.Name, convertion.FromVersionString, version.ToString(), Path.Combine(Constants.ToolsDirectory, convertion.FileName)));
+                    SELDAZOOutput.StartSection(string.Format("Upgrading theme '{0}' from version {1} to version {2}. File:{3}.", theme.Name, convertion.FromVersionString, version.ToString(), Path.Combine(Constants.ToolsDirectory, convertion.FileName)));
 
                     try
                     {
@@ -350,20 +338,20 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                     }
                     catch (Exception e)
                     {
-                        K2BOutput.InternalError(e);
+                        SELDAZOOutput.InternalError(e);
                         convertionSucceed = false;
                     }
 
-                    K2BOutput.EndSection();
+                    SELDAZOOutput.EndSection();
                 }
 
                 // Save converted theme
                 if (convertionSucceed && updateVersion)
                 {
-                    K2BOutput.Message("Saving upgraded theme " + theme.Name + ".");
+                    SELDAZOOutput.Message("Saving upgraded theme " + theme.Name + ".");
                     // The theme is marked dirty explicitly so Save persists the in-memory changes.
                     theme.Dirty = updateVersion;
-                    K2BOutput.Warning("The following save may take long (up to 5 minutes). Please DO NOT cancel it.");
+                    SELDAZOOutput.Warning("The following save may take long (up to 5 minutes). Please DO NOT cancel it.");
                     theme.Save();
                     // The local version moves forward only when the converted theme was saved.
                     // After a failure or a no-op chain, the comparison below still sees the old
@@ -436,7 +424,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
         /// Only images and wiki files are filled in before conversions, because conversion steps
         /// may reference them.
         /// </summary>
-        private static readonly Guid[] MissingTypesToImport = new[] { ObjClass.Image, typeof(Jalnora.Genexus.Common.Wiki.WikiFileKBObject).GUID };
+        private static readonly Guid[] MissingTypesToImport = new[] { ObjClass.Image, typeof(Artech.Genexus.Common.Wiki.WikiFileKBObject).GUID };
 
         private static void ImportMissingObjectsThatMayBeReferencedInTheme(string themeXPZPath, KBModel model)
         {
@@ -500,7 +488,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
 
         private static void UpdateRaltaVioLayoutRules(KBModel model)
         {
-            Jalnora.Packages.Patterns.Objects.PatternSettings pbSettings = K2BPattern.Prompt.Instance.Get(model);
+            Artech.Packages.Patterns.Objects.PatternSettings pbSettings = K2BPattern.Prompt.Instance.Get(model);
             // Without a Layout element the pattern settings are left unchanged.
             PatternInstanceElement layout = pbSettings.PatternPart.SelectSingleElement("//Layout");
             if (layout != null && AddLayoutRulesToUIHtmlThemeRaltaVio(model, layout))
@@ -512,7 +500,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
 
         private static void UpdateGarroTixLayoutRules(KBModel model)
         {
-            Jalnora.Packages.Patterns.Objects.PatternSettings pbSettings = K2BPattern.EntityServices.Instance.Get(model);
+            Artech.Packages.Patterns.Objects.PatternSettings pbSettings = K2BPattern.EntityServices.Instance.Get(model);
             PatternInstanceElement layout = pbSettings.PatternPart.SelectSingleElement("//Layout");
             if (layout != null && AddLayoutRulesToUIHtmlTheme(model, layout))
             {

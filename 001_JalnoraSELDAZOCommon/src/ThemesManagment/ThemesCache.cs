@@ -1,15 +1,10 @@
-using LanviRa.Utils.Constants;
+using static LanviRa.Utils.Constants;
 using LanviRa.Utils.ThemesManagement;
-using LanviRa.Utils.ThemesManagement.Elements;
-using Artech.Architecture.Common.Diagnostics;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Genexus.Common.Objects.Web;
 using Artech.Genexus.Common.Objects;
 using Artech.Udm.Framework;
-using Jayrock.Json;
-using Jayrock.Json.Conversion;
 using System.Collections.Concurrent;
 using LanviRa.Utils.PropertiesDefinition;
 using Jalnora.SELDAZO.Common.Entities;

@@ -37,7 +37,7 @@ namespace Jalnora.SELDAZO.Common.Types
             {
                 if (ObjKey != null)
                 {
-                    if (ObjKey.Type == typeof(Genexus.Common.Objects.Attribute).GUID)
+                    if (ObjKey.Type == typeof(Artech.Genexus.Common.Objects.Attribute).GUID)
                         return BasedOnType.Attribute;
                     return BasedOnType.Domain;
                 }
@@ -60,29 +60,29 @@ namespace Jalnora.SELDAZO.Common.Types
             return KBObject.Get(model, ObjKey);
         }
 
-        public Genexus.Common.ITypedObject GetTypedObject(KBModel model)
+        public Artech.Genexus.Common.ITypedObject GetTypedObject(KBModel model)
         {
-            return GetKBObject(model) as Genexus.Common.ITypedObject;
+            return GetKBObject(model) as Artech.Genexus.Common.ITypedObject;
         }
 
         /// <summary>
         /// Falls back to CHARACTER when the object cannot be found or has no type.
         /// </summary>
-        public Genexus.Common.eDBType GeteDBType(KBModel model)
+        public Artech.Genexus.Common.eDBType GeteDBType(KBModel model)
         {
-            Genexus.Common.ITypedObject typedObj = GetTypedObject(model);
-            return typedObj != null ? typedObj.Type : Genexus.Common.eDBType.CHARACTER;
+            Artech.Genexus.Common.ITypedObject typedObj = GetTypedObject(model);
+            return typedObj != null ? typedObj.Type : Artech.Genexus.Common.eDBType.CHARACTER;
         }
 
         public bool IsDateTime(KBModel model)
         {
             // DBTIME is treated as the date-time type here.
-            return GeteDBType(model) == Genexus.Common.eDBType.DBTIME;
+            return GeteDBType(model) == Artech.Genexus.Common.eDBType.DBTIME;
         }
 
         public bool IsDate(KBModel model)
         {
-            return GeteDBType(model) == Genexus.Common.eDBType.DATE;
+            return GeteDBType(model) == Artech.Genexus.Common.eDBType.DATE;
         }
     }
 }

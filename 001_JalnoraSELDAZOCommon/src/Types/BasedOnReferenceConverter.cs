@@ -6,10 +6,8 @@ using System.Globalization;
 using Artech.Architecture.Common.Converters;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
-using Artech.Common.Util;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Types;
-using Artech.Udm.Architecture.Common;
 using LanviRa.Utils.Helpers;
 
 namespace Jalnora.SELDAZO.Common.Types
@@ -56,17 +54,17 @@ namespace Jalnora.SELDAZO.Common.Types
         {
             ArrayList arrayList = new ArrayList();
             arrayList.Add(new BasedOnReference(null));
-            Jalnora.Architecture.Common.Objects.KBModel modelFromContext = ConverterHelper.GetModelFromContext(context);
+            Artech.Architecture.Common.Objects.KBModel modelFromContext = ConverterHelper.GetModelFromContext(context);
             foreach (Domain current in DataTypeProvider.GetProvider(modelFromContext).GetDomainsTypes(modelFromContext, PropertiesObject.GetFrom(context.Instance).GetType()))
             {
                 arrayList.Add(new BasedOnReference(current.Key));
             }
-            foreach (Jalnora.Genexus.Common.Objects.Attribute current2 in Jalnora.Genexus.Common.Objects.Attribute.GetAll(modelFromContext))
+            foreach (Artech.Genexus.Common.Objects.Attribute current2 in Artech.Genexus.Common.Objects.Attribute.GetAll(modelFromContext))
             {
 
                 // A null here means the edited object is not an attribute, so every attribute is
                 // listed.
-                var attribute = context.Instance as Jalnora.Genexus.Common.Objects.Attribute;
+                var attribute = context.Instance as Artech.Genexus.Common.Objects.Attribute;
 
                 // Display attribute only if the attribute is different than the current attribute to avoid a cycle
                 if (attribute == null
@@ -86,7 +84,7 @@ namespace Jalnora.SELDAZO.Common.Types
         /// </summary>
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
-            Jalnora.Architecture.Common.Objects.KBModel modelFromContext = ConverterHelper.GetModelFromContext(context);
+            Artech.Architecture.Common.Objects.KBModel modelFromContext = ConverterHelper.GetModelFromContext(context);
             BasedOnReference basedOnReference = value as BasedOnReference;
             if (basedOnReference == null)
             {
@@ -102,7 +100,7 @@ namespace Jalnora.SELDAZO.Common.Types
                 }
                 // The ":" suffix with the full reference is added only where a domain and an
                 // attribute share one name, to tell them apart.
-                if (context.Instance is Jalnora.Genexus.Common.Objects.Attribute || context.Instance is Domain || !this.Duplicate(modelFromContext, basedOnReference))
+                if (context.Instance is Artech.Genexus.Common.Objects.Attribute || context.Instance is Domain || !this.Duplicate(modelFromContext, basedOnReference))
                 {
                     return this.GetName(modelFromContext, basedOnReference);
                 }
@@ -132,7 +130,7 @@ namespace Jalnora.SELDAZO.Common.Types
         {
             string name = this.GetName(model, basedOnRef);
             Domain domain = (basedOnRef.ObjKey != null) ? Domain.Get(model, basedOnRef.ObjKey.Id) : null;
-            Jalnora.Genexus.Common.Objects.Attribute attribute = Jalnora.Genexus.Common.Objects.Attribute.Get(model, name);
+            Artech.Genexus.Common.Objects.Attribute attribute = Artech.Genexus.Common.Objects.Attribute.Get(model, name);
             return domain != null && attribute != null;
         }
 
@@ -166,7 +164,7 @@ namespace Jalnora.SELDAZO.Common.Types
             {
                 return null;
             }
-            Jalnora.Architecture.Common.Objects.KBModel modelFromContext = ConverterHelper.GetModelFromContext(context);
+            Artech.Architecture.Common.Objects.KBModel modelFromContext = ConverterHelper.GetModelFromContext(context);
             if (value is string || value is KMString || value is StringStorage)
             {
                 string[] array;
@@ -181,9 +179,9 @@ namespace Jalnora.SELDAZO.Common.Types
                     array[0] = text.Substring(0, text.LastIndexOf("-", StringComparison.InvariantCulture));
                     array[1] = text.Substring(text.LastIndexOf("-", StringComparison.InvariantCulture) + 1);
                     // An invalid GUID or a non-numeric id throws here rather than returning null.
-                    if (new Guid(array[0]) == typeof(Jalnora.Genexus.Common.Objects.Attribute).GUID)
+                    if (new Guid(array[0]) == typeof(Artech.Genexus.Common.Objects.Attribute).GUID)
                     {
-                        Jalnora.Genexus.Common.Objects.Attribute attribute = Jalnora.Genexus.Common.Objects.Attribute.Get(modelFromContext, Int32.Parse(array[1]));
+                        Artech.Genexus.Common.Objects.Attribute attribute = Artech.Genexus.Common.Objects.Attribute.Get(modelFromContext, Int32.Parse(array[1]));
                         if (attribute == null)
                         {
                             return null;
@@ -237,7 +235,7 @@ namespace Jalnora.SELDAZO.Common.Types
                 }
                 if (array[0].ToLowerInvariant() == "attribute")
                 {
-                    Jalnora.Genexus.Common.Objects.Attribute attribute2 = Jalnora.Genexus.Common.Objects.Attribute.Get(modelFromContext, array[1]);
+                    Artech.Genexus.Common.Objects.Attribute attribute2 = Artech.Genexus.Common.Objects.Attribute.Get(modelFromContext, array[1]);
                     if (attribute2 == null)
                     {
                         return null;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Genexus.Common.Converters;
 
 namespace Jalnora.SELDAZO.Common.Types
 {
@@ -12,9 +11,9 @@ namespace Jalnora.SELDAZO.Common.Types
     /// before it is stored.
     /// </summary>
     [TypeConverter(typeof(ConditionsConverter))]
-    public class ConditionType : Jalnora.Genexus.Common.CustomTypes.ConditionType
+    public class ConditionType : Artech.Genexus.Common.CustomTypes.ConditionType
     {    
-        public ConditionType(Jalnora.Genexus.Common.CustomTypes.ParseableString parseable, Jalnora.Architecture.Language.Parser.ParserType parserType)
+        public ConditionType(Artech.Genexus.Common.CustomTypes.ParseableString parseable, Artech.Architecture.Language.Parser.ParserType parserType)
             : base(parseable, parserType)
         {
         }
@@ -27,11 +26,11 @@ namespace Jalnora.SELDAZO.Common.Types
         /// Turns a base condition into this subtype with the same parent and data; whitespace-only
         /// data becomes null. Returns null when the property is unset or of another type.
         /// </summary>
-        public static ConditionType GetConditionTypePropertyValue(Jalnora.Common.Properties.IPropertyBag ptyBag, string propertyName )
+        public static ConditionType GetConditionTypePropertyValue(Artech.Common.Properties.IPropertyBag ptyBag, string propertyName )
         {
             ConditionType retVal = null;
             object o = ptyBag.GetPropertyValue(propertyName);
-            Jalnora.Genexus.Common.CustomTypes.ConditionType cndTyp = o as Jalnora.Genexus.Common.CustomTypes.ConditionType;
+            Artech.Genexus.Common.CustomTypes.ConditionType cndTyp = o as Artech.Genexus.Common.CustomTypes.ConditionType;
             if (cndTyp != null)
             {
                 retVal = new ConditionType(cndTyp.Parent, cndTyp.Data);
@@ -55,7 +54,7 @@ namespace Jalnora.SELDAZO.Common.Types
 
     }
 
-    public class ConditionsConverter : Jalnora.Genexus.Common.Converters.ConditionsConverter
+    public class ConditionsConverter : Artech.Genexus.Common.Converters.ConditionsConverter
     {
         /// <summary>
         /// Validates the text as conditions and throws ValidationException with the parser messages
@@ -68,18 +67,18 @@ namespace Jalnora.SELDAZO.Common.Types
             {
                 data = value as string;
             }
-            else if(value is Jalnora.Common.Properties.KMString)
+            else if(value is Artech.Common.Properties.KMString)
             {
-                data = (value as Jalnora.Common.Properties.KMString).Data;
+                data = (value as Artech.Common.Properties.KMString).Data;
             }
-            else if (value is Jalnora.Common.Properties.StringStorage)
+            else if (value is Artech.Common.Properties.StringStorage)
             {
                 // Stored values skip validation and go straight to the base converter.
                 return base.ConvertFrom(context, culture, value);
             }
-            else if(value is Jalnora.Genexus.Common.CustomTypes.ConditionType)
+            else if(value is Artech.Genexus.Common.CustomTypes.ConditionType)
             {
-                data = (value as Jalnora.Genexus.Common.CustomTypes.ConditionType).Data;
+                data = (value as Artech.Genexus.Common.CustomTypes.ConditionType).Data;
             }
             else
             {
@@ -95,7 +94,7 @@ namespace Jalnora.SELDAZO.Common.Types
                 codeDoc = Helpers.ConditionsHelper.CachedToolsCodeDocument.Instance.GetValue(LanviRa.Utils.Context.Model);
                 parent = codeDoc.KBObject;
             }
-            else if (parent is Jalnora.Packages.Patterns.Objects.PatternInstance)
+            else if (parent is Artech.Packages.Patterns.Objects.PatternInstance)
             {
                 codeDoc = Helpers.ConditionsHelper.CachedToolsCodeDocument.Instance.GetValue(parent.Model);
 
@@ -109,11 +108,11 @@ namespace Jalnora.SELDAZO.Common.Types
             // A terminating semicolon is added before validation, so input may leave it out.
             data = Helpers.ConditionsHelper.AddSemicolon(data);
             
-            var outputMessages = new Jalnora.Common.Diagnostics.OutputMessages();
+            var outputMessages = new Artech.Common.Diagnostics.OutputMessages();
 
             if (!LanviRa.Utils.ExpressionValidation.ValidConditions(parent.Model, data, codeDoc, outputMessages))
             {
-                throw new Jalnora.Common.Diagnostics.ValidationException(LanviRa.Resources.Messages.ConditionValidationError, outputMessages);
+                throw new Artech.Common.Diagnostics.ValidationException(LanviRa.Resources.Messages.ConditionValidationError, outputMessages);
             }
 
             return new ConditionType(parent, data);

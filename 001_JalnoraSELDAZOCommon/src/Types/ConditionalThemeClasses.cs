@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using Artech.Architecture.Common.Json;
 using Newtonsoft.Json;
 using System.ComponentModel;
 using Artech.Common.Properties;
 using System.Globalization;
-using Artech.Common.Util;
 
 namespace Jalnora.SELDAZO.Common.Types
 {

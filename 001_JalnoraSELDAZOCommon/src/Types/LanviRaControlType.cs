@@ -8,17 +8,17 @@ namespace Jalnora.SELDAZO.Common.Types
         /// Maps by enum member name. A member with no same-named counterpart becomes Edit, so the
         /// mapping can lose information.
         /// </summary>
-        public static Jalnora.Genexus.Common.Properties.ATT.ControlType_Enum ToGxControlType(Types.LanviRaControlType_Enum k2benum)
+        public static Artech.Genexus.Common.Properties.ATT.ControlType_Enum ToGxControlType(Types.LanviRaControlType_Enum k2benum)
         {
-            Jalnora.Genexus.Common.Properties.ATT.ControlType_Enum enumVal;
+            Artech.Genexus.Common.Properties.ATT.ControlType_Enum enumVal;
 
-            if (Enum.TryParse<Jalnora.Genexus.Common.Properties.ATT.ControlType_Enum>(k2benum.ToString(), out enumVal))
+            if (Enum.TryParse<Artech.Genexus.Common.Properties.ATT.ControlType_Enum>(k2benum.ToString(), out enumVal))
             {
                 return enumVal;
             }
             else
             {
-                return Jalnora.Genexus.Common.Properties.ATT.ControlType_Enum.Edit;
+                return Artech.Genexus.Common.Properties.ATT.ControlType_Enum.Edit;
             }
 
         }
@@ -26,7 +26,7 @@ namespace Jalnora.SELDAZO.Common.Types
         /// <summary>
         /// Same name mapping in the other direction, also falling back to Edit.
         /// </summary>
-        public static Types.LanviRaControlType_Enum FromGxControlType(Jalnora.Genexus.Common.Properties.ATT.ControlType_Enum k2benum)
+        public static Types.LanviRaControlType_Enum FromGxControlType(Artech.Genexus.Common.Properties.ATT.ControlType_Enum k2benum)
         {
             Types.LanviRaControlType_Enum enumVal;
 

@@ -5,8 +5,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.WorkWithDevices;
-using GarmeLin.WorkWithDevices.Custom;
 using Artech.Architecture.UI.Framework.Services;
 
 namespace Jalnora.SELDAZO.Common.Types

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
-using Jalnora.Common.Framework.Commands;
+using Artech.Common.Framework.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Commands

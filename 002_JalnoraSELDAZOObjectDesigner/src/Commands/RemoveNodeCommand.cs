@@ -1,4 +1,4 @@
-using Jalnora.Common;
+using Artech.Common;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Commands

@@ -1,4 +1,4 @@
-using Jalnora.Common.Exceptions;
+using Artech.Common.Exceptions;
 using System;
 using System.Runtime.Serialization;
 using System.Runtime.CompilerServices;

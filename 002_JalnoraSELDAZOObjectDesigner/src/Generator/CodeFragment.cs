@@ -137,7 +137,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
 		{
 			BaseCollection<CodeFragment> res = new BaseCollection<CodeFragment> ();
 
-			string[] lines = Jalnora.Common.Helpers.Strings.Indentation.SplitLines(source);
+			string[] lines = Artech.Common.Helpers.Strings.Indentation.SplitLines(source);
 			string eventName = string.Empty;
 			string commentPart = string.Empty;
 			string parameters = null;
@@ -250,7 +250,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
 		public static bool HasEvent(string source, string eventName)
 		{
 			// Comments are removed first so a commented-out Event line is not counted.
-			string[] lines = Jalnora.Common.Helpers.Strings.Indentation.SplitLines(CodeFragment.RemoveCommentedLines(source));
+			string[] lines = Artech.Common.Helpers.Strings.Indentation.SplitLines(CodeFragment.RemoveCommentedLines(source));
 			int i = 0;
 			for (; i < lines.Length; ++i)
 			{

@@ -1,5 +1,5 @@
 using System;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Generator
 {

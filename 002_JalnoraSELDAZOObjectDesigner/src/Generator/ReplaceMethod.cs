@@ -1,4 +1,4 @@
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Generator

@@ -1,4 +1,4 @@
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using System.Text.RegularExpressions;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Generator

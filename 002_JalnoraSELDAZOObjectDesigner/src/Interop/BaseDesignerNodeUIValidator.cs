@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop

@@ -1,7 +1,7 @@
 using System;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Objects;
 using GarmeLin.WorkWithDevices.Objects;
 using GarmeLin.WorkWithDevices;
 using System.Linq;

@@ -1,5 +1,5 @@
 using System;
-using Jalnora.Architecture.Common.Collections;
+using Artech.Architecture.Common.Collections;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;

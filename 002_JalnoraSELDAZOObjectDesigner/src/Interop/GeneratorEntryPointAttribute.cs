@@ -1,5 +1,5 @@
 using System;
-using Jalnora.Common.Helpers.Assemblies;
+using Artech.Common.Helpers.Assemblies;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 {

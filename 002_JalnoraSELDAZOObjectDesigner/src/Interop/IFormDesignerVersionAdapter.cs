@@ -1,6 +1,6 @@
 using System;
 using System.Xml;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 {

@@ -1,4 +1,4 @@
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 {

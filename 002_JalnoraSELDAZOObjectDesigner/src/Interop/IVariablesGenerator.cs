@@ -1,4 +1,4 @@
-using Jalnora.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using System.Collections.Generic;
 

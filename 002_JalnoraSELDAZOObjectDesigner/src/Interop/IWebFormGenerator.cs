@@ -1,4 +1,4 @@
-using Jalnora.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 {    public interface IWebFormGenerator

@@ -1,6 +1,6 @@
 using System;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Architecture.Common.Services.ImportOptions;
+using Artech.Genexus.Common.Objects;
+using static Artech.Architecture.Common.Services.ImportOptions;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 {
@@ -8,7 +8,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
     /// Attribute that defines a resource
     /// </summary>
 	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true, Inherited = false)]
-	public class ResourceDefAttribute : Attribute
+	public class ResourceDefAttribute : System.Attribute
 	{
 		/// <summary>
 		/// Type of attribute import pattern

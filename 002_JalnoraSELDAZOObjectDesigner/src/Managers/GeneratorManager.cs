@@ -3,20 +3,20 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.BL.Framework.Services;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.BL.Framework.Services;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.LayoutExtraction;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.UDM.Settings;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Resources;
-using Jalnora.Common.Helpers.IO;
+using Artech.Common.Helpers.IO;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Managers
 {
@@ -390,7 +390,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Managers
             // Version throw, and no resource is then reported.
             foreach (ResourceDefAttribute att in GetResourcesDefinitionAttributes().Where(r => r.GeneratorId == this.Id))
             {
-                string xpzCurrentVersion = ((Jalnora.Common.Properties.PropertiesObject)model).GetPropertyValue<string>(att.GetResourcePropertyName());
+                string xpzCurrentVersion = ((Artech.Common.Properties.PropertiesObject)model).GetPropertyValue<string>(att.GetResourcePropertyName());
                 if (new Version(xpzCurrentVersion) < att.Version)
                 {
                     outdatedResources.Add(att);

@@ -4,7 +4,7 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;
 using LanviRa.Utils;
 using LanviRa.Resources;
-using Jalnora.Common;
+using Artech.Common;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Managers
 {

@@ -1,9 +1,9 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.UDM.Settings;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using System;
 using System.Collections.Generic;
 

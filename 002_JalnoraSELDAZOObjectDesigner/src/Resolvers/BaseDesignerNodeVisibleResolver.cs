@@ -1,9 +1,9 @@
 using System;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.UDM.Settings;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Resolvers
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;

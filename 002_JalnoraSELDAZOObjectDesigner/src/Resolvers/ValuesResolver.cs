@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Resolvers
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Resolvers

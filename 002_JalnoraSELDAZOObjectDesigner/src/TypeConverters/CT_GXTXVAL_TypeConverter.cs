@@ -6,7 +6,7 @@ using Jalnora.SELDAZO.ObjectDesigner.Types;
 namespace Jalnora.SELDAZO.ObjectDesigner.TypeConverters
 {
 	
-	public class CT_GXTXVAL_TypeConverter : Jalnora.Genexus.Common.CustomTypes.CT_GXTXVAL_TypeConverter
+	public class CT_GXTXVAL_TypeConverter : Artech.Genexus.Common.CustomTypes.CT_GXTXVAL_TypeConverter
 	{
 		/// <summary>
 		/// Wraps the base conversion so the property grid gets this derived type rather than the
@@ -18,7 +18,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.TypeConverters
 
 			if (baseRes != null)
 			{
-				Jalnora.Genexus.Common.CustomTypes.CT_GXTXVAL_type old = baseRes as Jalnora.Genexus.Common.CustomTypes.CT_GXTXVAL_type;
+				Artech.Genexus.Common.CustomTypes.CT_GXTXVAL_type old = baseRes as Artech.Genexus.Common.CustomTypes.CT_GXTXVAL_type;
 				// Only Data is copied to the new instance.
 				Types.CT_GXTXVAL_type newCT = new Types.CT_GXTXVAL_type();
 				newCT.Data = old.Data;

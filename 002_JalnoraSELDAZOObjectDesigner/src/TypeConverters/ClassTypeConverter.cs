@@ -1,8 +1,8 @@
-using Jalnora.Architecture.Common.Converters;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Converters;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
-using Jalnora.Genexus.Common.Objects.Themes;
+using Artech.Genexus.Common.Objects.Themes;
 using Jalnora.SELDAZO.Common.Helpers;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.TypeConverters

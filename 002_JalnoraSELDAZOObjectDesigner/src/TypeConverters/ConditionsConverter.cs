@@ -1,15 +1,15 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Language.Parser;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Converters;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Resources;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.Language.Parser;
+using Artech.Common.Diagnostics;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Converters;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.TypeConverters

@@ -1,13 +1,13 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
-using Jalnora.Architecture.Language.Parser;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Genexus.Common.Converters;
+using Artech.Architecture.Language.Parser;
+using Artech.Common.Diagnostics;
+using Artech.Genexus.Common.Converters;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
-using Jalnora.Genexus.Common.Services;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Services;
+using Artech.Genexus.Common.CustomTypes;
 using System.Collections.Generic;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.TypeConverters

@@ -68,7 +68,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 						return BasedOnType.None;
 					// Any key whose type is not the Attribute type GUID is reported as Domain; the
 					// key type itself is not checked against a domain type.
-					if (this.m_objKey.Type == typeof(Jalnora.Genexus.Common.Objects.Attribute).GUID)
+					if (this.m_objKey.Type == typeof(Artech.Genexus.Common.Objects.Attribute).GUID)
 						return BasedOnType.Attribute;
 					else
 						return BasedOnType.Domain;

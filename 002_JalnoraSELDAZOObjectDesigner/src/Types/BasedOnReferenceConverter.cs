@@ -48,7 +48,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 			list.Add(new BasedOnReference((EntityKey)null));
 			KBModel model = (KBModel)ConverterHelper.GetModelFromContext(context);
 
-			foreach (Domain dom in ((DataTypeProvider) DataTypeProvider.GetProvider(model)).GetDomainsTypes(model,Jalnora.Common.Properties.PropertiesObject.GetFrom(context.Instance).GetType()))
+			foreach (Domain dom in ((DataTypeProvider) DataTypeProvider.GetProvider(model)).GetDomainsTypes(model,Artech.Common.Properties.PropertiesObject.GetFrom(context.Instance).GetType()))
 			{
 				list.Add(new BasedOnReference(dom.Key));
 			}

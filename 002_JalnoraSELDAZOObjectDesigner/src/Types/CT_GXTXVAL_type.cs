@@ -11,7 +11,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 	[Serializable]
 	[CustomPropertyFeel]
 	[System.ComponentModel.TypeConverter(typeof(ObjectDesigner.TypeConverters.CT_GXTXVAL_TypeConverter))]
-	public class CT_GXTXVAL_type : Genexus.Common.CustomTypes.CT_GXTXVAL_type
+	public class CT_GXTXVAL_type : Artech.Genexus.Common.CustomTypes.CT_GXTXVAL_type
 	{
 		public CT_GXTXVAL_type() : base() { }
 		public CT_GXTXVAL_type(string data) : base(data) { }

@@ -1,7 +1,7 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Objects.Themes;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects.Themes;
 using Jalnora.SELDAZO.ObjectDesigner.TypeConverters;
 using System;
 using System.ComponentModel;

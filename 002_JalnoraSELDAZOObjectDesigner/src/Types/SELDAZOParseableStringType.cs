@@ -1,7 +1,7 @@
 using System.ComponentModel;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Language.Parser;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Language.Parser;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.ObjectDesigner.TypeConverters;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Types

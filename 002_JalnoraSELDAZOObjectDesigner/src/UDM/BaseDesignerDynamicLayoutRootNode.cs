@@ -1,11 +1,11 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Properties.Resolvers;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Common.Properties.Resolvers;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using System.Collections.Generic;
 using System.ComponentModel;
 

@@ -92,9 +92,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
             get { return _FormDesignerPart.KBObject; }
         }
 
-        public Jalnora.Genexus.Common.Parts.VariablesPart VariablesPart
+        public Artech.Genexus.Common.Parts.VariablesPart VariablesPart
         {
-            get { return KBObject.Parts.Get<Jalnora.Genexus.Common.Parts.VariablesPart>(); }
+            get { return KBObject.Parts.Get<Artech.Genexus.Common.Parts.VariablesPart>(); }
         }
 
         public Variable DummyVariable
@@ -150,7 +150,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
             }
         }
 
-        private void Attributes_PropertyValueChanged(object sender, Jalnora.Common.Properties.PropertyValueChangedArgs e)
+        private void Attributes_PropertyValueChanged(object sender, Artech.Common.Properties.PropertyValueChangedArgs e)
         {
             // The three bookkeeping properties are skipped. Resetting OnParentChange on the
             // children fires this handler on each child, and without the filter that would report
@@ -443,23 +443,23 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 		{
 			if (propinfo.PropertyType == typeof(ResponsiveSizes))
 			{
-				propDef.EditorTypeName = "Artech.SELDAZO.ObjectDesigner.UI.Editors.ResponsiveSizesUITypeEditor";
+				propDef.EditorTypeName = "Jalnora.SELDAZO.ObjectDesigner.UI.Editors.ResponsiveSizesUITypeEditor";
 			}
 			else if (propinfo.GetCustomAttributes(typeof(EnableTextEditorAttribute), true).Length == 1)
 			{
-				propDef.EditorTypeName = "Artech.SELDAZO.ObjectDesigner.UI.UITypeEditors.SELDAZOTextExpressionEditor";
+				propDef.EditorTypeName = "Jalnora.SELDAZO.ObjectDesigner.UI.UITypeEditors.K2BTextExpressionEditor";
 			}
 			else if (propinfo.PropertyType == typeof(AttributeReferenceList))
 			{
-				propDef.EditorTypeName = "Artech.SELDAZO.ObjectDesigner.UI.Editors.AttributeReferenceListEditor";
+				propDef.EditorTypeName = "Jalnora.SELDAZO.ObjectDesigner.UI.Editors.AttributeReferenceListEditor";
 			}
 			else if (propinfo.PropertyType == typeof(FilterSemanticDateSet))
 			{
-				propDef.EditorTypeName = "Artech.SELDAZO.ObjectDesigner.UI.Editors.FilterSemanticDateSetEditor";
+				propDef.EditorTypeName = "Jalnora.SELDAZO.ObjectDesigner.UI.Editors.FilterSemanticDateSetEditor";
 			}
             else if (propinfo.PropertyType == typeof(ConditionalThemeClasses))
             {
-                propDef.EditorTypeName = "Artech.SELDAZO.ObjectDesigner.UI.Editors.ConditionalThemeClassesEditor";
+                propDef.EditorTypeName = "Jalnora.SELDAZO.ObjectDesigner.UI.Editors.ConditionalThemeClassesEditor";
             }
             else if (propinfo.PropertyType == typeof(ActivityLogItemsCollection))
             {
@@ -609,7 +609,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 				// resolver from being considered.
 				if (readOnlyAttribute.IsReadOnly)
 				{
-					propDef.Resolvers.Add(new Jalnora.Common.Properties.Resolvers.ReadOnlyResolver(true));
+					propDef.Resolvers.Add(new Artech.Common.Properties.Resolvers.ReadOnlyResolver(true));
 				}
 			}
 			else
@@ -664,7 +664,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 						valueItems.Add(new ValuesItem(value, value));
 				}
 
-				propDef.ConverterTypeName = typeof(Jalnora.Common.Properties.StandardValuesConverter).AssemblyQualifiedName;
+				propDef.ConverterTypeName = typeof(Artech.Common.Properties.StandardValuesConverter).AssemblyQualifiedName;
 				propDef.Resolvers.Add(new ValuesResolver(valueItems, unique));
 			}
 			else
@@ -730,7 +730,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 
 			if (nodeDefinition.InternalNameReadonly)
 			{
-				keyPropDef.Resolvers.Add(new Jalnora.Common.Properties.Resolvers.ReadOnlyResolver(true));
+				keyPropDef.Resolvers.Add(new Artech.Common.Properties.Resolvers.ReadOnlyResolver(true));
 			}
 
 			result.Add(keyPropDef);
@@ -743,7 +743,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 
 		public IEnumerable<EntityReference> GetKBObjectReferences()
 		{
-			return Jalnora.Architecture.Common.Helpers.PropertyReferences.GetReferences(FormDesignerPart.Model, FormDesignerPart.KBObject.Key, Attributes);
+			return Artech.Architecture.Common.Helpers.PropertyReferences.GetReferences(FormDesignerPart.Model, FormDesignerPart.KBObject.Key, Attributes);
 		}
 
 		#endregion
@@ -1557,7 +1557,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
             return eventNameUsedInGenerationFromId;
         }
 
-        internal Dictionary<VariableDefAttribute, FormVariable> GetVariablePartGeneratedVariables(Jalnora.Genexus.Common.Parts.VariablesPart varParts)
+        internal Dictionary<VariableDefAttribute, FormVariable> GetVariablePartGeneratedVariables(Artech.Genexus.Common.Parts.VariablesPart varParts)
         {
             List<string> generatedVariables = RootElement.LastGeneratedVariables();
             Dictionary<VariableDefAttribute, FormVariable> variables = new Dictionary<VariableDefAttribute, FormVariable>();
@@ -1934,7 +1934,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
         internal bool ValidateData(OutputMessages output)
         {
             // Attribute state is validated first. The node-specific check runs only if it passes.
-            return Attributes.SELDAZOValidateState(output) && InternalValidateData(output);
+            return Attributes.K2BValidateState(output) && InternalValidateData(output);
         }
 
         internal bool Serializing => m_Serializing;

@@ -80,7 +80,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 				|| format == FormDesignerPart.SerializationFormat.Clipboard)
 				ToXml<KMString>(element, null);
 			else
-				throw new K2BObjectDesignerException("FormatMustBeSpecified");
+				throw new SELDAZOObjectDesignerException("FormatMustBeSpecified");
 		}
 
 		private void ToXml<TSerialization>(XmlElement element, ISerializerFilter serializerFilter)
@@ -119,7 +119,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 				|| format == FormDesignerPart.SerializationFormat.Clipboard)
 				FromXml<KMString>(element, ref disregardNames, ref namesUsedInGenerator);
 			else
-				throw new K2BObjectDesignerException("FormatMustBeSpecified");
+				throw new SELDAZOObjectDesignerException("FormatMustBeSpecified");
 		}
 
 		private void FromXml<TSerialization>(XmlElement element, 
@@ -136,7 +136,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 					// on paste), so a fresh one is taken that avoids every name in disregardNames.
 					string name = _Node.FormDesignerPart.GetNewInternalName(attr.Value, disregardNames);
 					if (!SetPropertyValueString<TSerialization>(attr.Name, name))
-						throw (new K2BObjectDesignerException("Signal invalid value when deserializing."));
+						throw (new SELDAZOObjectDesignerException("Signal invalid value when deserializing."));
 					// Protegerse del caso en que el nodo INTERNAL_NAME haya venido repetido.
 					_Node.Id = name;
 					// The chosen name is added to the shared list so that later nodes in the same
@@ -161,7 +161,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 					}
 					
 					if (!SetPropertyValueString<TSerialization>(attr.Name, name))
-						throw (new K2BObjectDesignerException("Signal invalid value when deserializing."));
+						throw (new SELDAZOObjectDesignerException("Signal invalid value when deserializing."));
 				}
 				else
 				{

@@ -37,17 +37,17 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
             // They are hidden and read-only so users cannot edit them in the property grid, while
             // SilentSetPropertyValue can still write them.
             lastGeneratedVariables.Resolvers.Add(new VisibleResolver(false));
-            lastGeneratedVariables.Resolvers.Add(new Jalnora.Common.Properties.Resolvers.ReadOnlyResolver(true));
+            lastGeneratedVariables.Resolvers.Add(new Artech.Common.Properties.Resolvers.ReadOnlyResolver(true));
             properties.Add(lastGeneratedVariables);
 
             PropDefinition lastGeneratedEvents = new PropDefinition(SupportProperties.LastGeneratedEvents, typeof(string));
             lastGeneratedEvents.Resolvers.Add(new VisibleResolver(false));
-            lastGeneratedEvents.Resolvers.Add(new Jalnora.Common.Properties.Resolvers.ReadOnlyResolver(true));
+            lastGeneratedEvents.Resolvers.Add(new Artech.Common.Properties.Resolvers.ReadOnlyResolver(true));
             properties.Add(lastGeneratedEvents);
 
             PropDefinition lastGeneratedControls = new PropDefinition(SupportProperties.LastGeneratedControls, typeof(string));
             lastGeneratedControls.Resolvers.Add(new VisibleResolver(false));
-            lastGeneratedControls.Resolvers.Add(new Jalnora.Common.Properties.Resolvers.ReadOnlyResolver(true));
+            lastGeneratedControls.Resolvers.Add(new Artech.Common.Properties.Resolvers.ReadOnlyResolver(true));
             properties.Add(lastGeneratedControls);
 
             return properties;

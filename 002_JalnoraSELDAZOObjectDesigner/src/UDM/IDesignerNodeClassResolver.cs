@@ -6,7 +6,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 	/// </summary>
 	public interface IDesignerNodeClassResolver
 	{
-		bool IsMine(Jalnora.Udm.Framework.Node node);
-		BaseDesignerNode CreateDesignerNode(Jalnora.Udm.Framework.Node node, BaseDesignerNode parent);
+		bool IsMine(Artech.Udm.Framework.Node node);
+		BaseDesignerNode CreateDesignerNode(Artech.Udm.Framework.Node node, BaseDesignerNode parent);
 	}
 }

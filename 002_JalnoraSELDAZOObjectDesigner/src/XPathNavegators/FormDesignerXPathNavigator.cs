@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Xml;
 using System.Xml.XPath;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 
@@ -300,7 +300,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.XPathNavegators
                                 // used. Otherwise the value is converted to string as a KMString.
                                 return _CurrentNode.Attributes.GetPropertyValueString(propertyId);
                             }
-                            return _CurrentNode.Attributes.ConvertPropertyValueToString<Jalnora.Common.Properties.KMString>(propertyId, value);
+                            return _CurrentNode.Attributes.ConvertPropertyValueToString<Artech.Common.Properties.KMString>(propertyId, value);
                         }
                         break;
                 }
@@ -339,7 +339,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.XPathNavegators
         /// Builds the result from the nodes that the XPath query selects, starting from the
         /// navigable's navigator.
         /// </summary>
-        static internal Jalnora.Common.Collections.IBaseCollection<BaseDesignerNode> SelectElements(IXPathNavigable xPathNavigable, string xpath)
+        static internal Artech.Common.Collections.IBaseCollection<BaseDesignerNode> SelectElements(IXPathNavigable xPathNavigable, string xpath)
         {
             if (xpath == null)
             {

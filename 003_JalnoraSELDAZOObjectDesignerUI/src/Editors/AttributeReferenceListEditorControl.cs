@@ -20,7 +20,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
     public class AttributeReferenceListEditorControl : Form
     {
         private AttributeReferenceList m_value;
-        private Jalnora.Architecture.Common.Objects.KBModel m_model;
+        private Artech.Architecture.Common.Objects.KBModel m_model;
         private ITypeDescriptorContext m_context;
 
         private System.ComponentModel.IContainer components = null;
@@ -40,7 +40,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             m_context = context;
             // The model must be resolved before InitializeGridValues runs, because
             // AddKBObjectReference uses m_model to turn each reference into a display name.
-            m_model = Jalnora.Architecture.Common.Converters.ConverterHelper.GetModelFromContext(m_context);
+            m_model = Artech.Architecture.Common.Converters.ConverterHelper.GetModelFromContext(m_context);
             this.InitializeComponent();
             this.InitializeGridValues();
         }
@@ -80,7 +80,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             ((Form)selObj).ShowDialog();
             if (((Form)selObj).DialogResult == DialogResult.OK)
             {
-                this.AddKBObjectReference(new Jalnora.Architecture.Common.Objects.KBObjectReference(selObj.SelectedObject));
+                this.AddKBObjectReference(new Artech.Architecture.Common.Objects.KBObjectReference(selObj.SelectedObject));
             }
         }
 

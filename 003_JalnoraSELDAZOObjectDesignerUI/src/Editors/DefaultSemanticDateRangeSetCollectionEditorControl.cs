@@ -79,7 +79,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
                 using (var form = new NewSemanticDateRangeSetDialog())
                 {
                     form.StartPosition = FormStartPosition.CenterParent;
-                    if (Architecture.UI.Framework.Services.UIServices.Environment.ShowModalDialog(form) == DialogResult.OK)
+                    if (Artech.Architecture.UI.Framework.Services.UIServices.Environment.ShowModalDialog(form) == DialogResult.OK)
                     {
                         newName = form.RangeName;
                     }

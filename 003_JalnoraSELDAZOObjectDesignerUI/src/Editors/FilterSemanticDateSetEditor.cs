@@ -11,7 +11,6 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common.Collections;
 using Artech.Architecture.Language.Services;
 using Artech.Architecture.Common;
-using GarmeLin.WorkWithDevices.WorkWith.Data.ConditionRules;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
 using LanviRa.Utils.UI;
@@ -42,12 +41,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
                 }
                 else
                 {
-                    throw new FormDesignerUIException(string.Format(Messages.NodeDoesNotImplementIGetDefaultSemanticDateRangeSetCollection, designerNode.InternalName));
+                    throw new FormDesignerUIException(string.Format(LanviRa.Resources.Messages.NodeDoesNotImplementIGetDefaultSemanticDateRangeSetCollection, designerNode.InternalName));
                 }
             }
             else
             {
-                throw new FormDesignerUIException(Messages.SemanticDateSetPropertyNotInNodeContainer);
+                throw new FormDesignerUIException(LanviRa.Resources.Messages.SemanticDateSetPropertyNotInNodeContainer);
             }
         }
     }

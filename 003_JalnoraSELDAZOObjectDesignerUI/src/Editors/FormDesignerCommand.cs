@@ -1,4 +1,4 @@
-using Jalnora.Common.Controls.Commands;
+using Artech.Common.Controls.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using System.Collections.Generic;

@@ -19,10 +19,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
     internal class FormDesignerTreeViewControl : TreeView
     {
         private readonly FormDesignerEditor _formDesignerEditor;
-        private readonly BaseCollection<SELDAZOTreeNode> _selectedNodes;
-        protected internal SELDAZOTreeNode _lastNode;
-        protected internal SELDAZOTreeNode _firstNode;
-        protected internal SELDAZOTreeNode _lastSelectedNode;
+        private readonly BaseCollection<K2BTreeNode> _selectedNodes;
+        protected internal K2BTreeNode _lastNode;
+        protected internal K2BTreeNode _firstNode;
+        protected internal K2BTreeNode _lastSelectedNode;
         /// <summary>
         /// Set just before a programmatic SelectedNode change so OnBeforeSelect treats it as a user
         /// action instead of cancelling it; OnBeforeSelect clears it again.
@@ -39,7 +39,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             SetStyle(ControlStyles.AllPaintingInWmPaint, true);
             this.UpdateStyles();
 
-            this._selectedNodes = new BaseCollection<SELDAZOTreeNode>();
+            this._selectedNodes = new BaseCollection<K2BTreeNode>();
             this._selectedNodes.ItemRemoved += SelectedNodes_ItemRemoved;
             this._selectedNodes.ItemAdded += SelectedNodes_ItemAdded;
             
@@ -55,7 +55,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             this.SelectedNode = value;
         }
 
-        internal BaseCollection<SELDAZOTreeNode> SelectedNodes
+        internal BaseCollection<K2BTreeNode> SelectedNodes
         {
             get { return this._selectedNodes; }
             // Replaces the selection in place, so the ItemRemoved and ItemAdded handlers repaint
@@ -70,13 +70,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
         /// Selection highlighting is painted by these handlers, which is why nodes must be added to
         /// and removed from the collection rather than coloured directly.
         /// </summary>
-        void SelectedNodes_ItemAdded(object sender, CollectionItemEventArgs<SELDAZOTreeNode> e)
+        void SelectedNodes_ItemAdded(object sender, CollectionItemEventArgs<K2BTreeNode> e)
         {
             e.Data.BackColor = SystemColors.Highlight;
             e.Data.ForeColor = SystemColors.HighlightText;
         }
 
-        void SelectedNodes_ItemRemoved(object sender, CollectionItemEventArgs<SELDAZOTreeNode> e)
+        void SelectedNodes_ItemRemoved(object sender, CollectionItemEventArgs<K2BTreeNode> e)
         {
             e.Data.BackColor = this.BackColor;
             e.Data.ForeColor = this.ForeColor;
@@ -87,7 +87,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
         /// </summary>
         internal void PrintSelectedNodes()
         {
-            foreach (SELDAZOTreeNode treeNode in SelectedNodes)
+            foreach (K2BTreeNode treeNode in SelectedNodes)
             {
                 treeNode.BackColor = SystemColors.Highlight;
                 treeNode.ForeColor = SystemColors.HighlightText;
@@ -116,7 +116,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
         /// A node may join the selection only if it is not already in it and is neither an ancestor
         /// nor a descendant of any selected node; an empty selection accepts anything.
         /// </summary>
-        private bool CanAddToSelectedNodes(SELDAZOTreeNode treeNode)
+        private bool CanAddToSelectedNodes(K2BTreeNode treeNode)
         {
             if (SelectedNodes.Count == 0)
                 return true;
@@ -124,7 +124,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             if (SelectedNodes.Contains(treeNode))
                 return false;
 
-            foreach (SELDAZOTreeNode selectedNode in SelectedNodes)
+            foreach (K2BTreeNode selectedNode in SelectedNodes)
             {
                 // IsParent returns true for the same node, so this check also rejects the node
                 // itself.
@@ -271,7 +271,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             base.OnNodeMouseClick(e);
             if ((e.Button == MouseButtons.Right) && (e.Node != null))
             {
-                SELDAZOTreeNode currentNode = e.Node as SELDAZOTreeNode;
+                K2BTreeNode currentNode = e.Node as K2BTreeNode;
                 // Right-clicking outside the selection first makes that node the only selection,
                 // so the menu acts on it; right-clicking inside keeps the multi-selection.
                 if (!_selectedNodes.Contains(currentNode))
@@ -304,29 +304,29 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 
             // Kept even when a Shift range is rejected, so keyboard navigation and the context
             // menu continue from the clicked node.
-            _lastSelectedNode = e.Node as SELDAZOTreeNode;
+            _lastSelectedNode = e.Node as K2BTreeNode;
             // A Shift click on a non-sibling keeps the old range end and anchor; any other click
             // resets the anchor to the clicked node.
             if (shiftKeyPressed)
             {
                 if (IsSiblingOfSelection(e.Node))
                 {
-                    _lastNode = e.Node as SELDAZOTreeNode;
+                    _lastNode = e.Node as K2BTreeNode;
                     if (_firstNode == null)
                         _firstNode = _lastNode;
                 }
             }
             else
             {
-                _firstNode = e.Node as SELDAZOTreeNode;
+                _firstNode = e.Node as K2BTreeNode;
             }
 
             if (ctrlKeyPressed)
             {
-                if (CanAddToSelectedNodes(e.Node as SELDAZOTreeNode))
-                    SelectedNodes.Add(e.Node as SELDAZOTreeNode);
+                if (CanAddToSelectedNodes(e.Node as K2BTreeNode))
+                    SelectedNodes.Add(e.Node as K2BTreeNode);
                 else
-                    SelectedNodes.Remove(e.Node as SELDAZOTreeNode);
+                    SelectedNodes.Remove(e.Node as K2BTreeNode);
                 SetSelection();
 
             }
@@ -365,14 +365,14 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
                         node = node.NextNode;
                     }
                     SelectedNodes.Clear();
-                    SelectedNodes.AddRange(queue.Cast<SELDAZOTreeNode>());
+                    SelectedNodes.AddRange(queue.Cast<K2BTreeNode>());
                     SetSelection();
                 }
             }
             else
             {
                 SelectedNodes.Clear();
-                SelectedNodes.Add(e.Node as SELDAZOTreeNode);
+                SelectedNodes.Add(e.Node as K2BTreeNode);
                 SetSelection();
             }
 
@@ -390,7 +390,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             Point screenPoint = new Point(drgevent.X, drgevent.Y);
             Point clientPoint = PointToClient(screenPoint);
 
-            SELDAZOTreeNode currentNode = HitTest(clientPoint).Node as SELDAZOTreeNode;
+            K2BTreeNode currentNode = HitTest(clientPoint).Node as K2BTreeNode;
 
             if (currentNode != null)
             {
@@ -407,9 +407,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
                     if (commandStatus.State == CommandState.Enabled)
                         _formDesignerEditor.Exec(CommandKeys.AddTreeNode, commandData);
                 }
-                else if (drgevent.Data.GetDataPresent(typeof(SELDAZOTreeNode)))
+                else if (drgevent.Data.GetDataPresent(typeof(K2BTreeNode)))
                 {
-                    SELDAZOTreeNode elementGroup = (SELDAZOTreeNode)drgevent.Data.GetData(typeof(SELDAZOTreeNode));
+                    K2BTreeNode elementGroup = (K2BTreeNode)drgevent.Data.GetData(typeof(K2BTreeNode));
 
                     // Key state bit 8 is Ctrl; with Ctrl held the dragged node is re-parented
                     // under the drop target.
@@ -439,7 +439,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             }
 
             // Limpiando coloreado de controles posibles para el drop.
-            foreach (SELDAZOTreeNode currentTreeNode in GetAllTreeViewNodes())
+            foreach (K2BTreeNode currentTreeNode in GetAllTreeViewNodes())
             {
                 currentTreeNode.BackColor = this.BackColor;
                 currentTreeNode.ForeColor = this.ForeColor;
@@ -458,7 +458,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 
                 // Highlights in yellow every node that can accept the dragged toolbox item as a
                 // child.
-                foreach (SELDAZOTreeNode currentTreeNode in GetAllTreeViewNodes())
+                foreach (K2BTreeNode currentTreeNode in GetAllTreeViewNodes())
                 {
                     if (currentTreeNode.Data.SupportChildType(toolboxItem.BaseDesignerNodeTypeInfo.Type))
                     {
@@ -467,11 +467,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
                     }
                 }
             }
-            if (drgevent.Data.GetDataPresent(typeof(SELDAZOTreeNode)))
+            if (drgevent.Data.GetDataPresent(typeof(K2BTreeNode)))
             {
-                SELDAZOTreeNode elementGroup = (SELDAZOTreeNode)drgevent.Data.GetData(typeof(SELDAZOTreeNode));
+                K2BTreeNode elementGroup = (K2BTreeNode)drgevent.Data.GetData(typeof(K2BTreeNode));
 
-                foreach (SELDAZOTreeNode currentTreeNode in GetAllTreeViewNodes())
+                foreach (K2BTreeNode currentTreeNode in GetAllTreeViewNodes())
                 {
                     // Highlights possible new parents for a dragged node, leaving out its current
                     // parent.
@@ -489,7 +489,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             base.OnDragLeave(e);
 
             // Limpiando coloreado de controles posibles para el drop.
-            foreach (SELDAZOTreeNode currentElementGroup in GetAllTreeViewNodes())
+            foreach (K2BTreeNode currentElementGroup in GetAllTreeViewNodes())
             {
                 currentElementGroup.BackColor = this.BackColor;
                 currentElementGroup.ForeColor = this.ForeColor;
@@ -508,7 +508,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             Point screenPoint = new Point(drgevent.X, drgevent.Y);
             Point clientPoint = PointToClient(screenPoint);
 
-            SELDAZOTreeNode currentNode = HitTest(clientPoint).Node as SELDAZOTreeNode;
+            K2BTreeNode currentNode = HitTest(clientPoint).Node as K2BTreeNode;
 
             if (currentNode != null)
             {
@@ -521,9 +521,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
                     else
                         drgevent.Effect = DragDropEffects.Copy;
                 }
-                else if (drgevent.Data.GetDataPresent(typeof(SELDAZOTreeNode)))
+                else if (drgevent.Data.GetDataPresent(typeof(K2BTreeNode)))
                 {
-                    SELDAZOTreeNode elementGroup = (SELDAZOTreeNode)drgevent.Data.GetData(typeof(SELDAZOTreeNode));
+                    K2BTreeNode elementGroup = (K2BTreeNode)drgevent.Data.GetData(typeof(K2BTreeNode));
 
                     if ((drgevent.KeyState & 8) == 8) // CTRL key
                     {
@@ -569,9 +569,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
         {
             base.OnItemDrag(e);
 
-            if ((e.Item != null) && (e.Item is SELDAZOTreeNode))
+            if ((e.Item != null) && (e.Item is K2BTreeNode))
             {
-                SELDAZOTreeNode txpElementGroup = (SELDAZOTreeNode)e.Item;
+                K2BTreeNode txpElementGroup = (K2BTreeNode)e.Item;
                 // The dragged payload is the tree node itself, which the drag handlers read back
                 // by its type.
                 DoDragDrop(txpElementGroup, DragDropEffects.Copy | DragDropEffects.Move);
@@ -584,10 +584,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
         /// <summary>
         /// Flattens the tree depth first, parents before their children.
         /// </summary>
-        private IEnumerable<SELDAZOTreeNode> GetAllTreeViewNodes()
+        private IEnumerable<K2BTreeNode> GetAllTreeViewNodes()
         {
-            List<SELDAZOTreeNode> result = new List<SELDAZOTreeNode>();
-            foreach (SELDAZOTreeNode treeNode in Nodes)
+            List<K2BTreeNode> result = new List<K2BTreeNode>();
+            foreach (K2BTreeNode treeNode in Nodes)
             {
                 result.Add(treeNode);
                 GetAllChildNodes(treeNode, result);
@@ -595,9 +595,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             return result;
         }
 
-        private void GetAllChildNodes(SELDAZOTreeNode treeNode, List<SELDAZOTreeNode> result)
+        private void GetAllChildNodes(K2BTreeNode treeNode, List<K2BTreeNode> result)
         {
-            foreach (SELDAZOTreeNode currentTreeNode in treeNode.Nodes)
+            foreach (K2BTreeNode currentTreeNode in treeNode.Nodes)
             {
                 result.Add(currentTreeNode);
                 GetAllChildNodes(currentTreeNode, result);

@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 					doc.XmlResolver = null;
 					doc.LoadXml(aux);
 					BaseDesignerNodeCollection list = new BaseDesignerNodeCollection();
-					if (list.FromXml(doc.DocumentElement, candidateParent, FormDesignerPart.SerializationFormat.LayoutSD))
+					if (list.FromXml(doc.DocumentElement, candidateParent, FormDesignerPart.SerializationFormat.Clipboard))
 					{
 						// Parsing alone is not enough; the parent must also accept these node
 						// kinds as children.
@@ -53,7 +53,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
 			doc.LoadXml((string)Clipboard.GetDataObject().GetData(DataFormats.Text));
-			elements.FromXml(doc.DocumentElement, parent, FormDesignerPart.SerializationFormat.LayoutSD);
+			elements.FromXml(doc.DocumentElement, parent, FormDesignerPart.SerializationFormat.Clipboard);
 		}
 
 		public static void StoreElements(BaseDesignerNodeCollection elements)
@@ -62,7 +62,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 			XmlElement root = doc.CreateElement("Root");
 			doc.AppendChild(root);
 			// The Root wrapper matches the prefix test in CanLoadAsChildrenOf.
-			elements.ToXml(doc.DocumentElement, FormDesignerPart.SerializationFormat.LayoutSD);
+			elements.ToXml(doc.DocumentElement, FormDesignerPart.SerializationFormat.Clipboard);
 			// True keeps the data on the clipboard after the application exits.
 			Clipboard.SetDataObject(doc.OuterXml, true);			
 		}

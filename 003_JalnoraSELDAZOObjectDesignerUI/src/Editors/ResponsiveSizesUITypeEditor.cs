@@ -17,7 +17,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
     {
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            using (ResponsiveSizesEditorControl editor = new ResponsiveSizesEditorControl(value as Jalnora.Genexus.Common.CustomTypes.ResponsiveSizes, GetRowCells(context)))
+            using (ResponsiveSizesEditorControl editor = new ResponsiveSizesEditorControl(value as Artech.Genexus.Common.CustomTypes.ResponsiveSizes, GetRowCells(context)))
             {
                 editor.StartPosition = FormStartPosition.CenterParent;
                 // The value is replaced only on OK; a cancelled dialog returns the original value

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Artech.Common;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.Metadata;
 using Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem;
 using Jalnora.SELDAZO.ObjectDesigner.UDM.Settings;
 using Jalnora.SELDAZO.ObjectDesigner.UI.UITypeEditors;
@@ -42,10 +41,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.GeneratorsManagement
             // assemblies are optional.
             string[] generators = new String[]
             {
-               "Artech.K2B.WebPanelBuilderGen.UI.WebPanelDesignerEntryPoint, Artech.K2B.WebPanelBuilderGen.UI", 
-               "Artech.K2B.SDPanelBuilderGen.UI.SDPanelDesignerEntryPoint, Artech.K2B.SDPanelBuilderGen.UI", 
-               "Artech.K2B.WebPanelBuilderGen.UI.WebPanelDesignerDynamicLayoutEntryPoint, Artech.K2B.WebPanelBuilderGen.UI", 
-               "Artech.K2B.SDPanelBuilderGen.UI.SDPanelDesignerDynamicLayoutEntryPoint, Artech.K2B.SDPanelBuilderGen.UI",
+               "Jalnora.SELDAZO.WebPanelBuilderGen.UI.WebPanelDesignerEntryPoint, Jalnora.SELDAZO.WebPanelBuilderGen.UI", 
+               "Jalnora.SELDAZO.SDPanelBuilderGen.UI.SDPanelDesignerEntryPoint, Jalnora.SELDAZO.SDPanelBuilderGen.UI", 
+               "Jalnora.SELDAZO.WebPanelBuilderGen.UI.WebPanelDesignerDynamicLayoutEntryPoint, Jalnora.SELDAZO.WebPanelBuilderGen.UI", 
+               "Jalnora.SELDAZO.SDPanelBuilderGen.UI.SDPanelDesignerDynamicLayoutEntryPoint, Jalnora.SELDAZO.SDPanelBuilderGen.UI",
             };
 
 			// Each generator loads on its own. A failure is logged and skipped, so the other
@@ -60,7 +59,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.GeneratorsManagement
 					Type generatorUIEntryPointType = Type.GetType(generator);
 
 					if (!typeof(IGeneratorUIEntryPoint).IsAssignableFrom(generatorUIEntryPointType))
-						throw new FormDesignerUIException(Messages.GeneratorEntryPointMustBeSubClass);
+						throw new FormDesignerUIException(LanviRa.Resources.Messages.GeneratorEntryPointMustBeSubClass);
 
 					// A public parameterless constructor is required. Without one, GetConstructor
 					// returns null and the Invoke call throws.
@@ -74,7 +73,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.GeneratorsManagement
 
 					// This is done only after successful registration, so types from a failed
 					// generator are not made known to the type loader.
-					Jalnora.Common.TypeLoader.AddAssembly(generatorUIEntryPointType.Assembly);
+					Artech.Common.TypeLoader.AddAssembly(generatorUIEntryPointType.Assembly);
 
 
 				}

@@ -1,16 +1,14 @@
 using System;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Composition;
-using Jalnora.Common.Diagnostics;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Diagnostics;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM.Settings;
-using Jalnora.LanviRa.ResourcesSELDAZO;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Utils.UI.Icons;
 using LanviRa.Resources;
-using Jalnora.Architecture.UI.Framework.Controls;
-using Jalnora.Architecture.UI.Framework.ModelExplorer.Nodes;
+using Artech.Architecture.UI.Framework.Controls;
+using Artech.Architecture.UI.Framework.ModelExplorer.Nodes;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.UI.Settings
 {

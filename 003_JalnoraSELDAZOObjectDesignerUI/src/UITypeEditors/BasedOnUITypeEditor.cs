@@ -69,7 +69,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.UITypeEditors
 			foreach (var domain in domains)
 				yield return BasedOnReferenceConverter.GetDomainFullName(domain) + ":" + "Domain";
 
-			var attributes = UIServices.Objects.Cache.GetAll(model, typeof(Jalnora.Genexus.Common.Objects.Attribute).GUID);
+			var attributes = UIServices.Objects.Cache.GetAll(model, typeof(Artech.Genexus.Common.Objects.Attribute).GUID);
 
 			foreach (var attribute in attributes)
 				yield return attribute.Name;

@@ -1,20 +1,16 @@
 using System;
 using Artech.Packages.Genexus.UI.TypeEditors;
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.Common.Composites;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.Metadata;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.ConfigurableProperty;
 using System.ComponentModel;
-using Jalnora.SELDAZO.ObjectDesigner.DynamicForms;
 using System.Windows.Forms;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.UI.UITypeEditors
 {
-    public class CT_GXTXVAL_UITypeEditor : Jalnora.Packages.Genexus.UI.TypeEditors.CT_GXTXVAL_UITypeEditor
+    public class CT_GXTXVAL_UITypeEditor : Artech.Packages.Genexus.UI.TypeEditors.CT_GXTXVAL_UITypeEditor
     {
         /// <summary>
         /// When there is no service provider, as in a preview, the value comes back untouched and

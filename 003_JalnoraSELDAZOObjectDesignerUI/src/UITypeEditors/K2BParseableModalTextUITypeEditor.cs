@@ -20,7 +20,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.UITypeEditors
         {
             // The property must carry K2BParseableStringTypeAttribute. Otherwise concreteAttribute
             // is null and reading ParserType throws.
-            K2BParseableStringTypeAttribute concreteAttribute = context.PropertyDescriptor.Attributes[typeof(K2BParseableStringTypeAttribute)] as K2BParseableStringTypeAttribute;
+            SELDAZOParseableStringTypeAttribute concreteAttribute = context.PropertyDescriptor.Attributes[typeof(SELDAZOParseableStringTypeAttribute)] as SELDAZOParseableStringTypeAttribute;
             // This must be set before base.EditValue, because the base asks GetPartType during the
             // edit.
             _parserType = concreteAttribute.ParserType;

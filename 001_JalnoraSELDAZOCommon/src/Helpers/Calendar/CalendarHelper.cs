@@ -5,7 +5,6 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using LanviRa.Utils;
-using LanviRa.UIUtilsCore.Calendar;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -106,7 +106,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.Calendar
             sb.AppendLine("EndEvent");
         }
 
-        public static void AppendLoadCalendarEventsSubroutine(this ICalendarViewNode calendarView, StringBuilder sb, Jalnora.Architecture.Common.Objects.KBModel model)
+        public static void AppendLoadCalendarEventsSubroutine(this ICalendarViewNode calendarView, StringBuilder sb, Artech.Architecture.Common.Objects.KBModel model)
         {
             sb.AppendLine("Sub " + calendarView.GetLoadCalendarEventsSubroutineName());
             calendarView.AppendLoadCalendarEventsSubroutineContents(sb, model);

@@ -88,9 +88,9 @@ namespace Jalnora.SELDAZO.Common.Helpers.PopOver
         {
             if(ShouldGeneratePlainPopOversControls(popOverGenerator))
             {
-                VariableDefinitionHelper.AddVariable(varDefinitions, popOverGenerator.PopOverControlsSDT, Jalnora.Genexus.Common.Helpers.Variables.Sdt(popOverGenerator.PopOverControlsSDT, "K2BPopOver"));
-                VariableDefinitionHelper.AddVariable(varDefinitions, popOverGenerator.PopOverControlsSDTITem, Jalnora.Genexus.Common.Helpers.Variables.Sdt(popOverGenerator.PopOverControlsSDTITem, "K2BPopOver.K2BPopOverItem"));
-                VariableDefinitionHelper.AddVariable(varDefinitions, popOverGenerator.PopOverSelectedUrl, Jalnora.Genexus.Common.Helpers.Variables.BasedOnDomain(popOverGenerator.PopOverSelectedUrl, "GeneXus.Url"));
+                VariableDefinitionHelper.AddVariable(varDefinitions, popOverGenerator.PopOverControlsSDT, Artech.Genexus.Common.Helpers.Variables.Sdt(popOverGenerator.PopOverControlsSDT, "K2BPopOver"));
+                VariableDefinitionHelper.AddVariable(varDefinitions, popOverGenerator.PopOverControlsSDTITem, Artech.Genexus.Common.Helpers.Variables.Sdt(popOverGenerator.PopOverControlsSDTITem, "K2BPopOver.K2BPopOverItem"));
+                VariableDefinitionHelper.AddVariable(varDefinitions, popOverGenerator.PopOverSelectedUrl, Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(popOverGenerator.PopOverSelectedUrl, "GeneXus.Url"));
             }
 
             if (ShouldGeneratePopOverControls(popOverGenerator) && popOverGenerator.GetPopOverGenerators() != null)
@@ -205,7 +205,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.PopOver
         /// Layout order is the K2BPopOver user control bound to the SDT and URL variables, then a
         /// K2BT_PopOverContainer section that holds the web component.
         /// </summary>
-        public static void GetAbstractPopOverPlainControls(StringBuilder sb, IPopOverGenerator popOverGenerator, Jalnora.Architecture.Common.Objects.KBModel model)
+        public static void GetAbstractPopOverPlainControls(StringBuilder sb, IPopOverGenerator popOverGenerator, Artech.Architecture.Common.Objects.KBModel model)
         {
             sb.Append(WebLayoutHelper.BeginSectionItem());
             Dictionary<string, object> properties = new Dictionary<string,object>();
@@ -227,7 +227,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.PopOver
         /// Root generators emit their own controls; child controls are emitted by the parent, so a
         /// child called directly gives an empty string.
         /// </summary>
-        public static string GetAbstractPopOverControls(IPopOverGenerator popOverGenerator, Jalnora.Architecture.Common.Objects.KBModel model)
+        public static string GetAbstractPopOverControls(IPopOverGenerator popOverGenerator, Artech.Architecture.Common.Objects.KBModel model)
         {
             StringBuilder sb = new StringBuilder();
 

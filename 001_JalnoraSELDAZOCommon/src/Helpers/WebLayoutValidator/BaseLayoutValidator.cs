@@ -127,7 +127,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
 		private bool ValidateVariables(WebPanel webPanel, OutputMessages outputMessages)
 		{ 
 			bool bValid = true;
-			Jalnora.Genexus.Common.Parts.VariablesPart variablesPart = webPanel.Variables;
+			Artech.Genexus.Common.Parts.VariablesPart variablesPart = webPanel.Variables;
 
 			// Every required name absent from the panel variables yields its own error, so all
 			// gaps are listed at once.

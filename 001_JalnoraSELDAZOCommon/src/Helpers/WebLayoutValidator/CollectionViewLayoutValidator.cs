@@ -20,7 +20,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
             _containerItems = new System.Collections.Generic.List<ControlToFindInLayout>(); ;
         }
 
-        protected override bool ValidateLayoutRelated(Jalnora.Genexus.Common.Objects.WebPanel webPanel, XmlDocument xmlDocumentWebForm, OutputMessages outputMessages)
+        protected override bool ValidateLayoutRelated(Artech.Genexus.Common.Objects.WebPanel webPanel, XmlDocument xmlDocumentWebForm, OutputMessages outputMessages)
         {
             var isValid = true;
 

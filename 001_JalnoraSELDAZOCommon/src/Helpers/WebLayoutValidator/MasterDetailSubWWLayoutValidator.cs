@@ -26,7 +26,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
 		}
 		#endregion
 
-		protected override bool ValidateLayoutRelated2(Jalnora.Genexus.Common.Objects.WebPanel webPanel, System.Xml.XmlDocument xmlDocumentWebForm, Jalnora.Common.Diagnostics.OutputMessages outputMessages)
+		protected override bool ValidateLayoutRelated2(Artech.Genexus.Common.Objects.WebPanel webPanel, System.Xml.XmlDocument xmlDocumentWebForm, Artech.Common.Diagnostics.OutputMessages outputMessages)
 		{
 			ControlToFindInLayout TwoPaneNoItemSelectedContainer = new ControlToFindInLayout("TABLE", "TwoPaneNoItemSelectedContainer", "Table", false);
 			System.Xml.XmlNode xmlTwoPaneNoItemSelectedContainer = xmlDocumentWebForm.SelectSingleNode(TwoPaneNoItemSelectedContainer.XPath());
@@ -37,7 +37,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
 				ControlToFindInLayout TwoPaneNoItemSelected = new ControlToFindInLayout("gxTextBlock", "TwoPaneNoItemSelected", "TextBlock", false);
 				if (xmlTwoPaneNoItemSelectedContainer.SelectSingleNode(TwoPaneNoItemSelected.XPath()) == null)
 				{
-					outputMessages.Add(new Jalnora.Common.Diagnostics.OutputError(string.Format(LanviRa.Resources.Messages.LayoutValidationErrorMustBeChild, webPanel.Name, TwoPaneNoItemSelected.FriendlyToString(), TwoPaneNoItemSelectedContainer.FriendlyToString())));
+					outputMessages.Add(new Artech.Common.Diagnostics.OutputError(string.Format(LanviRa.Resources.Messages.LayoutValidationErrorMustBeChild, webPanel.Name, TwoPaneNoItemSelected.FriendlyToString(), TwoPaneNoItemSelectedContainer.FriendlyToString())));
 					return false;
 				}
 			}

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Artech.Common.Diagnostics;
 using Artech.Genexus.Common.Objects;
 using System.Xml;
-using Jalnora.SELDAZO.Common.Helpers.BusinessAnalysisView;
 
 namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
 {

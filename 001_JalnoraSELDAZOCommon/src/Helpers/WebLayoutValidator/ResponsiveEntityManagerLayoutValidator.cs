@@ -41,7 +41,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
                 return _responsiveEntityManagerLayoutValidator;
         }
 
-        protected override bool ValidateLayoutRelated(Jalnora.Genexus.Common.Objects.WebPanel webPanel, XmlDocument xmlDocumentWebForm, OutputMessages outputMessages)
+        protected override bool ValidateLayoutRelated(Artech.Genexus.Common.Objects.WebPanel webPanel, XmlDocument xmlDocumentWebForm, OutputMessages outputMessages)
         {
             var hasTabbedView = xmlDocumentWebForm.SelectSingleNode("//textblock[@controlName='TabbedView']") != null;
             var hasComponentSection = xmlDocumentWebForm.SelectSingleNode("//textblock[@controlName='ComponentsSection']") != null;

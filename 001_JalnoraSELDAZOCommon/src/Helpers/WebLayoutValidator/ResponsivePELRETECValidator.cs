@@ -47,7 +47,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
 
        
 
-        protected override bool ValidateLayoutRelated(Jalnora.Genexus.Common.Objects.WebPanel webPanel, XmlDocument xmlDocumentWebForm, OutputMessages outputMessages)
+        protected override bool ValidateLayoutRelated(Artech.Genexus.Common.Objects.WebPanel webPanel, XmlDocument xmlDocumentWebForm, OutputMessages outputMessages)
         {
             // isValid is carried through so that several checks can each add their messages before
             // returning.

@@ -1,4 +1,3 @@
-using Artech.BusinessAnalysisView;
 using Artech.Common.Diagnostics;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Resources;

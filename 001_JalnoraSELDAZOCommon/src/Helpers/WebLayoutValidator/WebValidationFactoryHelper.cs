@@ -1,4 +1,4 @@
-using LanviRa.Utils.Constants;
+using static LanviRa.Utils.Constants;
 using Artech.Genexus.Common.Objects;
 
 namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator

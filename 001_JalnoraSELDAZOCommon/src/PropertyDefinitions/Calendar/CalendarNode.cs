@@ -1,49 +1,33 @@
 using System;
-using Jalnora.Architecture.Common.Categories;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Diagnostics;
-using Jalnora.Architecture.Common.EventsBinding;
-using Jalnora.Architecture.Common.Helpers;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.UI.Framework.References;
-using Jalnora.Architecture.BL.Framework.References;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Resources;
-using Jalnora.Common.UI;
-using Jalnora.Common.UI.EditorFactories;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Properties.Collections;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.UI;
-using Jalnora.Genexus.Common.Properties;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Genexus.Common.Variables;
-using Jalnora.Genexus.Common.VariableCreation;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Common.UI.PropertyResolvers;
-using Jalnora.Common.Helpers.Strings;
-using Jalnora.Common.Location;
-using Jalnora.Packages.Patterns;
-using Jalnora.Udm.Framework;
-using Jalnora.Common.Controls;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Diagnostics;
+using Artech.Common.Framework.Commands;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Properties;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Helpers.Strings;
+using Artech.Common.Location;
+using Artech.Packages.Patterns;
+using Artech.Udm.Framework;
 using System.Resources;
 using Jalnora.SELDAZO.Common.Types;
 using System.Windows.Forms;
-using Jalnora.Architecture.Common;
-using Jalnora.Common.Objects.Source;
-using Jalnora.Udm.Framework.Models;
-using Jalnora.Genexus.Common.Exceptions;
-using Jalnora.Genexus.Common.Properties.ATT;
-using Jalnora.Genexus.Common.Objects.DataTypes;
+using Artech.Architecture.Common;
+using static Artech.Genexus.Common.Properties.ATT;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
 {
@@ -125,7 +109,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
 				}
 				else
 				{
-					eGxModel modelType = Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties);
+					eGxModel modelType = Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties);
 					// The as cast yields null when the reference is not a data provider, and the
 					// following access would then throw.
 					DataProvider dataProviderObject = dataProvider.GetKBObject(modelType) as DataProvider;

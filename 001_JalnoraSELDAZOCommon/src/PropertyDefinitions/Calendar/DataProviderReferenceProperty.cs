@@ -2,8 +2,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Jalnora.SELDAZO.Common.ObjectProxies;
-using Jalnora.SELDAZO.Common.Properties;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
 {

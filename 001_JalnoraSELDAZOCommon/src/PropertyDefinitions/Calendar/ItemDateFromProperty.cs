@@ -1,13 +1,10 @@
 using System;
 using System.Linq;
-using Artech.Architecture.Common.Attributes;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Jalnora.SELDAZO.Common.ObjectProxies;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Properties;
 using Artech.Genexus.Common.Resolvers;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar

@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
-using Artech.Architecture.Common.Attributes;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Jalnora.SELDAZO.Common.ObjectProxies;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
 {

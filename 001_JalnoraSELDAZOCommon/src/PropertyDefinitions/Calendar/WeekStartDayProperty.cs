@@ -4,8 +4,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Jalnora.SELDAZO.Common.ObjectProxies;
-using Jalnora.SELDAZO.Common.Objects;
 using LanviRa.Resources;
 using LanviRa.Utils;
 
@@ -197,7 +195,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
 			/// </summary>
 			public object GetValueFromName(string name) { return Enum.GetValues(typeof(ContentViewOptions)).OfType<ContentViewOptions>().First(v => v.ToString() == name); }
 			public bool GetNonExclusiveValuesSupported() { return false; }
-			public System.Collections.Generic.IEnumerable<Jalnora.Common.Properties.ValuesItem> GetValues(Jalnora.Common.Properties.IPropertyBag properties)
+			public System.Collections.Generic.IEnumerable<Artech.Common.Properties.ValuesItem> GetValues(Artech.Common.Properties.IPropertyBag properties)
 			{
 				// With no view enabled, all four options are offered, so the list is never empty.
 				if( !properties.GetPropertyValue<bool>(DayViewEnabledProperty.PropertyName) && 

@@ -1,5 +1,5 @@
 using Artech.Common.Properties;
-using Artech.Genexus.Common.Properties.ATT;
+using static Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Utils;
 

@@ -25,7 +25,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
             ColorOptionPickerDataproviderProperty.PropertyName,
             ColorOptionPickerDataproviderProperty.PropertyName)
         {
-            ObjectTypes = new Guid[] {Jalnora.Genexus.Common.ObjClass.DataProvider};
+            ObjectTypes = new Guid[] {Artech.Genexus.Common.ObjClass.DataProvider};
             Category = "item\\Color Option Picker LanviRa";
             VisibleResolver = new ColorOptionPickerPropertiesVisibleResolver();
             DefaultResolver = new ColorOptionPickerDataProviderDefaultResolver(VisibleResolver as ColorOptionPickerPropertiesVisibleResolver);
@@ -94,7 +94,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     /// Parameters passed to the data provider chosen above. It has the same category and visibility
     /// rule, so both properties appear and disappear together.
     /// </summary>
-    public class ColorOptionPickerDataproviderParametersProperty : LanviRa.Utils.Property<Jalnora.Genexus.Common.CustomTypes.ObjectParametersType>
+    public class ColorOptionPickerDataproviderParametersProperty : LanviRa.Utils.Property<Artech.Genexus.Common.CustomTypes.ObjectParametersType>
     {
         public static readonly string PropertyName = "ColorOptionPickerDataproviderParameters";
 

@@ -4,21 +4,15 @@ using System.Drawing.Design;
 using System.Globalization;
 using Artech.Common.Diagnostics;
 using Artech.Common.Properties;
-using Artech.Genexus.Common.Converters;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Helpers;
 using Artech.Common.Helpers.IO;
 using Artech.Common.Helpers.Strings;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Collections;
 using Artech.Genexus.Common.Helpers;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Common.Layout;
-using Artech.Architecture.Common.Projections;
-using Artech.Architecture.Common.Helpers.Patterns;
 using Artech.Common.Collections;
-using Artech.Architecture.Common.Objects.Origins;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.SDT;
 
@@ -28,7 +22,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     /// Lenient variant of the base conditions converter: input the base rejects gets one retry
     /// after a semicolon is added.
     /// </summary>
-    public class ConditionsConverter : Jalnora.Genexus.Common.Converters.ConditionsConverter
+    public class ConditionsConverter : Artech.Genexus.Common.Converters.ConditionsConverter
     {
         public ConditionsConverter() : base() {}
 

@@ -45,12 +45,12 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
 		protected Properties.ATT.Suggest_Enum GetSuggestValue(IPropertyBag properties)
 		{
-			return properties.GetPropertyValue<Jalnora.Genexus.Common.Properties.ATT.Suggest_Enum>("Suggest");
+			return properties.GetPropertyValue<Artech.Genexus.Common.Properties.ATT.Suggest_Enum>("Suggest");
 		}
 
-		protected Jalnora.Genexus.Common.Properties.ATT.InputType_Enum GetInputType(IPropertyBag properties)
+		protected Artech.Genexus.Common.Properties.ATT.InputType_Enum GetInputType(IPropertyBag properties)
 		{
-			return properties.GetPropertyValue<Jalnora.Genexus.Common.Properties.ATT.InputType_Enum>("InputType");
+			return properties.GetPropertyValue<Artech.Genexus.Common.Properties.ATT.InputType_Enum>("InputType");
 		}
 
         protected ControlDataSourceFrom_Enum GetDatasourceFrom(IPropertyBag properties)
@@ -64,7 +64,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 			// An Edit qualifies when it shows descriptions or has any suggest mode other than
 			// None.
 			if ((controlType == LanviRaControlType_Enum.Edit &&
-				(GetInputType(properties) == Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions || GetSuggestValue(properties) != Jalnora.Genexus.Common.Properties.ATT.Suggest_Enum.None)) ||
+				(GetInputType(properties) == Artech.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions || GetSuggestValue(properties) != Artech.Genexus.Common.Properties.ATT.Suggest_Enum.None)) ||
                 (GetDatasourceFrom(properties) == ControlDataSourceFrom_Enum.Attributes && DatasourceFromProperty.ControlTypesWherePropertyApplies.Contains(controlType)))
 			{
 				return true;

@@ -1,6 +1,5 @@
 using System.Linq;
 using LanviRa.Utils;
-using Artech.Common.Helpers.Structures;
 using Artech.Common.Properties;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo

@@ -1,12 +1,11 @@
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Location;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Properties;
-using Jalnora.Genexus.Common.Properties.ATT;
-using Jalnora.Genexus.Common.Variables;
-using Jalnora.Udm.Framework;
+using Artech.Common.Diagnostics;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Location;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Properties;
+using static Artech.Genexus.Common.Properties.ATT;
+using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Utils;
 using System;
@@ -15,9 +14,8 @@ using System.Linq;
 using System.ComponentModel;
 using LanviRa.Utils.Helpers;
 using LanviRa.Resources;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Objects.DataTypes;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Objects;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 {

@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.Types;

@@ -1,7 +1,5 @@
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.Common.ControlInfoProperties;
-using Jalnora.SELDAZO.Common.ExtendedControlProperties;
 using Artech.Genexus.Common.Resolvers;
 using LanviRa.Utils;
 

@@ -2,7 +2,6 @@ using Artech.Genexus.Common.CustomTypes;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Outputs;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 {

@@ -2,7 +2,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Resolvers;
-using Artech.Genexus.Properties;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using System.Linq;
 using Jalnora.SELDAZO.Common.Types;

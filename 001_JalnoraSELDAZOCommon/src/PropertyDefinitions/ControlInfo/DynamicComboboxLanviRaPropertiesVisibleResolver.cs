@@ -1,4 +1,3 @@
-using Artech.Common.IO;
 using Artech.Common.Helpers.IO;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Helpers;
@@ -14,9 +13,6 @@ using Artech.Architecture.Common.Events;
 using Artech.Architecture.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.Genexus.Common.Collections;
-using Artech.Common.Properties.Fields;
-using Artech.Architecture.Common.Helpers.Patterns.Features;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 {

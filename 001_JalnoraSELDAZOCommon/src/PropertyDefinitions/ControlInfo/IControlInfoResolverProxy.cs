@@ -1,7 +1,6 @@
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Properties.ATT;
+using static Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common.Types;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo

@@ -5,13 +5,14 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-using Jalnora.SELDAZO.Common.ExtendedControlProperties;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Resources;
 using LanviRa.Utils;
 
 using Artech.Common.Location;
 using Artech.Common.Diagnostics;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 {

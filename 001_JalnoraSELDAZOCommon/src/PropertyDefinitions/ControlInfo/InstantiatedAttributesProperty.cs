@@ -37,9 +37,9 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 			return properties.GetPropertyValue<LanviRaControlType_Enum>("ControlType");
 		}
 
-		protected Jalnora.Genexus.Common.Properties.ATT.InputType_Enum GetInputType(IPropertyBag properties)
+		protected Artech.Genexus.Common.Properties.ATT.InputType_Enum GetInputType(IPropertyBag properties)
 		{
-			return properties.GetPropertyValue<Jalnora.Genexus.Common.Properties.ATT.InputType_Enum>("InputType");
+			return properties.GetPropertyValue<Artech.Genexus.Common.Properties.ATT.InputType_Enum>("InputType");
 		}
 
         protected ControlDataSourceFrom_Enum GetDatasourceFrom(IPropertyBag properties)
@@ -53,7 +53,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 			// Precedence gives (Edit && Descriptions) || (Attributes source && applicable control
 			// type).
 			if (controlType == LanviRaControlType_Enum.Edit &&
-				GetInputType(properties) == Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions ||
+				GetInputType(properties) == Artech.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions ||
                 (GetDatasourceFrom(properties) == ControlDataSourceFrom_Enum.Attributes && DatasourceFromProperty.ControlTypesWherePropertyApplies.Contains(controlType)))
             {
 				return true;

@@ -1,15 +1,11 @@
 using System;
 using System.Linq;
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.Entities;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.SDT;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.Common.ControlInfoProperties;
-using Jalnora.SELDAZO.Common.ExtendedControlProperties;
 using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using LanviRa.Utils;

@@ -1,9 +1,7 @@
-using Artech.Common.Framework.Properties;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
-using LanviRa.Langman;
 using LanviRa.Utils;
 using System;
 using System.Linq;

@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Udm.Framework;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Udm.Framework;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 {

@@ -5,7 +5,6 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.Constants;
-using Jalnora.SELDAZO.Common.Properties;
 using LanviRa.Utils;
 using System.Runtime.CompilerServices;
 

@@ -36,8 +36,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
         {
             // Only attributes and domains carry AttValueRange. A missing object or any other
             // object kind gives null.
-            if (GetTypedObject(properties) == null || (!(GetTypedObject(properties) is Genexus.Common.Objects.Attribute) &&
-                !(GetTypedObject(properties) is Genexus.Common.Objects.Domain)))
+            if (GetTypedObject(properties) == null || (!(GetTypedObject(properties) is Artech.Genexus.Common.Objects.Attribute) &&
+                !(GetTypedObject(properties) is Artech.Genexus.Common.Objects.Domain)))
             {
                 return null;
             }

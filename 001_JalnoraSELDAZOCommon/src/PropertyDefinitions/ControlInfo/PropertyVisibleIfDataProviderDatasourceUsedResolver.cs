@@ -1,7 +1,6 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Properties;
 using Artech.Genexus.Common.Resolvers;
 using System;
 using System.Linq;

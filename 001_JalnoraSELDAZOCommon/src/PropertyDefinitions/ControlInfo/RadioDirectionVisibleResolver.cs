@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Types;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo

@@ -1,6 +1,6 @@
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Location;
-using Jalnora.Common.Properties;
+using Artech.Common.Diagnostics;
+using Artech.Common.Location;
+using Artech.Common.Properties;
 using LanviRa.Utils.Helpers;
 using LanviRa.Resources;
 

@@ -1,5 +1,4 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Datatypes;
 using Artech.Common.Diagnostics;
 using Artech.Common.Location;
 using Artech.Common.Properties;
@@ -9,6 +8,8 @@ using Artech.Genexus.Common.Resolvers;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using System.Linq;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.GeneralSettings
 {

@@ -8,6 +8,8 @@ using Artech.Genexus.Common.Types;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.GridRowDetailComponent
 {

@@ -34,8 +34,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.IntentbasedNavigation
             {
                 // Visible only when IDEnumDefinitedValues holds at least one value; a null
                 // property hides it.
-                return ResolverHelper.GetObject(properties) is Jalnora.Genexus.Common.Objects.Domain domain &&
-                       domain.GetPropertyValue<Jalnora.Genexus.Common.CustomTypes.EnumValues>("IDEnumDefinedValues")?.Values.Any() == true;
+                return ResolverHelper.GetObject(properties) is Artech.Genexus.Common.Objects.Domain domain &&
+                       domain.GetPropertyValue<Artech.Genexus.Common.CustomTypes.EnumValues>("IDEnumDefinedValues")?.Values.Any() == true;
             }
         }
     }

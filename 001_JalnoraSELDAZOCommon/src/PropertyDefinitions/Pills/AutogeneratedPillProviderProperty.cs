@@ -1,6 +1,6 @@
 using System.Linq;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Pills
@@ -19,7 +19,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Pills
 		{
 			ReadOnly = true;
 			VisibleResolver = new LocalVisibleResolver();
-			ReferenceAttribute.DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.None;
+			ReferenceAttribute.DeclareReferences = Artech.Udm.Framework.References.ReferenceType.None;
 		}
 
 		private class LocalVisibleResolver : IVisibleResolver

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using LanviRa.Utils;
-using Artech.Genexus.Common.Parts.Properties;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Resolvers;
 using Artech.Architecture.Common.Objects;

@@ -4,6 +4,7 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Pills
 {
@@ -60,7 +61,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Pills
                 return new string[] { "ConditionalPills", "PillProvider" };
             }
 
-            public bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+            public bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
             {
                 // A provider alone makes the property visible; otherwise at least one conditional
                 // pill is needed.

@@ -1,5 +1,5 @@
 using System;
-using Jalnora.Architecture.Language.Parser;
+using Artech.Architecture.Language.Parser;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Types.Options
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
-using Jalnora.Architecture.Common;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Packages;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Packages;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;

@@ -10,6 +10,8 @@ namespace Artech.Common.Diagnostics
         Message = 0,
         Info = 0,
         Warning = 1,
-        Error = 2
+        Error = 2,
+        DeprecatedApi = 3,
+        LayoutComplianceIssue = 4,
     }
 }

@@ -34,6 +34,7 @@ namespace Artech.Common.Properties
         public string Category { get; set; }
         public object DefaultValue { get; set; }
         public string ConverterTypeName { get; set; }
+        public string TypeConverterName { get => ConverterTypeName; set => ConverterTypeName = value; }
         public string EditorTypeName { get; set; }
         public Attribute[] Attributes { get; set; } = new Attribute[0];
         public ResolversCollection Resolvers { get; } = new ResolversCollection();

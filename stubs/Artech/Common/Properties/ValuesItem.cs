@@ -11,6 +11,7 @@ namespace Artech.Common.Properties
 
         public object Value { get; set; }
         public string Name { get; set; }
+        public string Description => Name;
 
         public override string ToString() => Name;
     }

@@ -32,6 +32,8 @@ namespace Artech.Genexus.Common
         public static readonly Guid TranslationMessage = new Guid("a7e1c0de-0000-4000-8000-000000000024");
         public static readonly Guid ThemeClass = new Guid("a7e1c0de-0000-4000-8000-000000000025");
         public static readonly Guid ThemeColor = new Guid("a7e1c0de-0000-4000-8000-000000000026");
+        public static readonly Guid Query = new Guid("a7e1c0de-0000-4000-8000-000000000040");
+        public static readonly Guid ThemeTransformation = new Guid("a7e1c0de-0000-4000-8000-000000000041");
         public static readonly Guid WikiFileKBObject = new Guid("a7e1c0de-0000-4000-8000-000000000027");
     }
 }

@@ -26,6 +26,22 @@ namespace Artech.Genexus.Common
         FLOAT = 16,
         LONGCHAR = 17,
         LONG_VARCHAR = 18,
-        IMAGE = 19
+        IMAGE = 19,
+        BLOB_TYPE = 20,
+        COLLECTION = 21,
+        CURRENCY = 22,
+        DATE_TIME = 23,
+        DBTIME = 24,
+        EXTERNAL_VARCHAR = 25,
+        GUID = 26,
+        GX_DATE_TIME = 27,
+        GX_TIME = 28,
+        INT8 = 29,
+        SDT = 30,
+        SHORT_INTEGER = 31,
+        UINT64 = 32,
+        UNDEFINED = 33,
+        UNKNOWN = 34,
+        VARBINARY = 35,
     }
 }

@@ -4,7 +4,7 @@ namespace SELDAZO.Packages.SELDAZOCommonProperties
     /// Attaching this to a property always hides it; it declares no dependencies, so visibility is
     /// never re-evaluated.
     /// </summary>
-    public class InvisibleResolver : Jalnora.Common.Properties.IVisibleResolver
+    public class InvisibleResolver : Artech.Common.Properties.IVisibleResolver
     {
         public InvisibleResolver() { }
 
@@ -13,7 +13,7 @@ namespace SELDAZO.Packages.SELDAZOCommonProperties
             return null;
         }
 
-        public bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+        public bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
         {
             return false;
         }

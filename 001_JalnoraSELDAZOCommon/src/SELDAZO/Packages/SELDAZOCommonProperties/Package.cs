@@ -15,6 +15,7 @@ using System.Runtime.InteropServices;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common;
 using Artech.Genexus.Common.Objects;
+using Context = LanviRa.Utils.Context;
 
 namespace SELDAZO.Packages.SELDAZOCommonProperties
 {

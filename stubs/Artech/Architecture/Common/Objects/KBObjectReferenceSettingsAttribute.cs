@@ -21,6 +21,7 @@ namespace Artech.Architecture.Common.Objects
         public bool AllowNone { get; set; } = true;
         public bool AllowMissingObject { get; set; }
         public bool ShowOnlyRootModule { get; set; }
+        public bool SelfExclude { get; set; }
         public ReferenceType ReferenceType { get; set; } = ReferenceType.Hard;
     }
 }

@@ -9,5 +9,12 @@ namespace Artech.Common.Helpers.IO
     {
         public static string StartupPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory;
         public static string PackagesPath { get; set; } = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Packages");
+        public static string DataPathCompanyName { get; set; } = "Artech";
+        public static string DataPathProductName { get; set; } = "GeneXus";
+        public static string DataPathProductVersion { get; set; } = "18";
+        public static string DataProductFlavor { get; set; } = string.Empty;
+
+        /// <summary>The directory with a single trailing separator.</summary>
+        public static string NormalizeDirectory(string path) => string.IsNullOrEmpty(path) ? path : path.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
     }
 }

@@ -25,6 +25,7 @@ namespace Artech.Genexus.Common.Properties
             iifCAPTION = 6,
             DYNAMIC_COMBO = 7,
             LISTBOX = 8,
+            Edit = 9,
         }
 
         /// <summary>The stored text of each ControlType_Enum value, in the same order.</summary>
@@ -45,6 +46,7 @@ namespace Artech.Genexus.Common.Properties
         {
             Values = 0,
             Descriptions = 1,
+            LookupCombo = 2,
         }
 
         public enum DataSourceFrom_Enum
@@ -59,6 +61,9 @@ namespace Artech.Genexus.Common.Properties
             Like = 1,
             Greater = 2,
             Less = 3,
+            BeginsWith = 4,
+            Contains = 5,
+            StartWith = 6,
         }
 
         public enum Format_Enum
@@ -79,6 +84,9 @@ namespace Artech.Genexus.Common.Properties
             No = 0,
             Incremental = 1,
             OnRequest = 2,
+            None = 3,
+            RuntimeAndDesigntime = 4,
+            RuntimeOnly = 5,
         }
 
         public const string EnumValuesName = "idEnumValues";

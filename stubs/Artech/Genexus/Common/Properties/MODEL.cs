@@ -19,6 +19,7 @@ namespace Artech.Genexus.Common.Properties
         {
             Classic_Editor = 0,
             Responsive_Editor = 1,
+            Framework = 2,
         }
 
         /// <summary>The stored text of each DefaultWebFormEditor_Enum value, in the same order.</summary>
@@ -32,6 +33,8 @@ namespace Artech.Genexus.Common.Properties
         {
             Responsive = 0,
             Previous_Versions_Compatible = 1,
+            PreviousVersionsCompatible = 2,
+            ResponsiveWebDesign = 3,
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using Artech.Architecture.Common.Objects;
 using Artech.Udm.Framework;
 using Artech.Common.Properties;
+using Artech.Packages.Patterns;
 
 namespace Artech.Packages.Patterns.Objects
 {
@@ -15,5 +16,25 @@ namespace Artech.Packages.Patterns.Objects
 
         /// <summary>The object the instance applies to.</summary>
         public KBObject KBObject => Parent;
+
+        public enum OpenOptions
+        {
+            Open,
+            NoOpen,
+        }
+
+        /// <summary>The instance's content: the pattern it belongs to and its element tree.</summary>
+        public PatternInstancePart PatternPart { get; } = new PatternInstancePart();
+
+        public PatternDefinition Definition => PatternPart.Definition;
+
+        public static IEnumerable<PatternInstance> GetInstances(KBModel model, PatternDefinition definition) => GetInstances(model, definition, OpenOptions.Open);
+
+        public static IEnumerable<PatternInstance> GetInstances(KBModel model, PatternDefinition definition, OpenOptions options) =>
+            model == null || definition == null ? Enumerable.Empty<PatternInstance>() : model.Objects.OfType<PatternInstance>().Where(i => i.Definition?.Id == definition.Id).ToList();
+
+        /// <summary>The instance of the given pattern applied to an object, if any.</summary>
+        public static PatternInstance Get(KBObject parent, Guid patternId) =>
+            parent?.Model?.Objects.OfType<PatternInstance>().FirstOrDefault(i => i.Parent == parent && i.Definition?.Id == patternId);
     }
 }

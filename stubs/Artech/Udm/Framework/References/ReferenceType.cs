@@ -10,6 +10,11 @@ namespace Artech.Udm.Framework.References
         None = -1,
         Hard = 0,
         Weak = 1,
-        WeakExternal = 2
+        WeakExternal = 2,
+        BackwardDependentStrong = 3,
+        Inherit = 4,
+        Inner = 5,
+        Link = 6,
+        Self = 7,
     }
 }

@@ -14,5 +14,8 @@ namespace Artech.Architecture.BL.Framework.Services
     public interface IKnowledgeManagerImport
     {
         bool Import(IEnumerable<IExportItem> objectsToImport, IList<ExportAction> actions, IList<IdentityMapItem> identityMap);
+        string Filename { get; }
+        bool IsTeamDev { get; }
+        IList<IExportItem> Items { get; }
     }
 }

@@ -139,6 +139,18 @@ namespace Artech.Architecture.BL.Framework.Services
                 m_options = options;
             }
 
+            public string Filename => m_fileName;
+            public bool IsTeamDev => false;
+            public IList<IExportItem> Items
+            {
+                get
+                {
+                    var doc = new System.Xml.XmlDocument();
+                    doc.Load(m_fileName);
+                    return ReadItems(doc).Cast<IExportItem>().ToList();
+                }
+            }
+
             public bool Import(IEnumerable<IExportItem> objectsToImport, IList<ExportAction> actions, IList<IdentityMapItem> identityMap)
             {
                 var doc = new System.Xml.XmlDocument();

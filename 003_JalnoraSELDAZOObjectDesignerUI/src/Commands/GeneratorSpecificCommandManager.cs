@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using Jalnora.SELDAZO.ObjectDesigner.Commands;
+
+namespace Jalnora.SELDAZO.ObjectDesigner.UI.Commands
+{
+	/// <summary>
+	/// Node commands the generators' UI entry points register, kept per generator id and node
+	/// name in the order they are added.
+	/// </summary>
+	public static class GeneratorSpecificCommandManager
+	{
+		private static readonly Dictionary<(Guid, string), List<IBaseDesignerNodeCommand>> m_Commands = new Dictionary<(Guid, string), List<IBaseDesignerNodeCommand>>();
+
+		public static void AddCommand(Guid generatorId, string nodeName, IBaseDesignerNodeCommand command)
+		{
+			if (!m_Commands.TryGetValue((generatorId, nodeName), out List<IBaseDesignerNodeCommand> commands))
+			{
+				commands = new List<IBaseDesignerNodeCommand>();
+				m_Commands.Add((generatorId, nodeName), commands);
+			}
+			commands.Add(command);
+		}
+	}
+}

@@ -1,0 +1,222 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using Artech.Architecture.UI.Framework.Controls;
+using Artech.Architecture.UI.Framework.Editors;
+using Artech.Common.Framework.Commands;
+using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem;
+using Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem.SelectionResolver;
+
+namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
+{
+	/// <summary>
+	/// Editor of the designer part. It shows the part's nodes in a FormDesignerTreeView, records
+	/// every change of the part in a FormDesignerCommandManager for undo and redo, and carries out
+	/// the move and add requests of the tree. Commands it does not handle go to the tree view, then
+	/// to the base editor.
+	/// </summary>
+	public class FormDesignerEditor : BaseEditor
+	{
+		private FormDesignerTreeView m_TreeView;
+		private FormDesignerCommandManager m_CommandManager;
+		private FromDesignerOutlinerSelectionResolver m_OutlinerSelectionResolver;
+
+		internal FormDesignerPart FormDesignerPart
+		{
+			get { return DocumentPart.Part as FormDesignerPart; }
+		}
+
+		/// <summary>
+		/// The null check makes setup run once. The command manager listens to the part before the
+		/// tree exists, so no change made through the tree goes unrecorded.
+		/// </summary>
+		public override void Initialize()
+		{
+			base.Initialize();
+			if (m_TreeView == null)
+			{
+				m_CommandManager = new FormDesignerCommandManager(this, FormDesignerPart);
+				m_CommandManager.Initialize(FormDesignerPart);
+				FormDesignerPart.OnMetadataChange += FormDesignerPart_OnMetadataChange;
+
+				m_TreeView = new FormDesignerTreeView();
+				Controls.Add(m_TreeView);
+				m_TreeView.InitializeFormDesignerTreeView(this);
+				m_OutlinerSelectionResolver = new FromDesignerOutlinerSelectionResolver(this);
+			}
+		}
+
+		public override IOutlinerSelectionResolver OutlinerSelectionResolver
+		{
+			get { return m_OutlinerSelectionResolver; }
+		}
+
+		/// <summary>
+		/// Every change of the part, undo and redo included, is mirrored in the tree from the
+		/// change root down one level. Changes to nodes outside the tree, such as nodes still being
+		/// built, have no tree node and are skipped.
+		/// </summary>
+		private void FormDesignerPart_OnMetadataChange(object sender, OnMetadataChangeEventArgs e)
+		{
+			BaseDesignerNode changeRoot = e.ChangeOperation.GetChangeRoot();
+			if (m_TreeView.GetK2BTreeNode(changeRoot) != null)
+				m_TreeView.RegenerateSubtree(changeRoot, false);
+		}
+
+		#region Selection
+
+		internal void SetSelection(ICollection selectedObjects, ICollection selectableObjects)
+		{
+			m_Selection.SetSelection(selectedObjects, selectableObjects);
+		}
+
+		internal ICollection SelectedObjects
+		{
+			get { return m_Selection.SelectedObjects; }
+		}
+
+		internal object SelectedObject
+		{
+			get { return m_Selection.SelectedObject; }
+		}
+
+		#endregion
+
+		#region Commands
+
+		/// <summary>
+		/// ChangeNodeIndex carries (new index, node), ChangeParent (node, new parent) and
+		/// AddTreeNode (node type, parent). The tree node methods move the designer node first and
+		/// then the tree node.
+		/// </summary>
+		public override bool Exec(CommandKey cmdKey, CommandData commandData)
+		{
+			if (cmdKey == CommandKeys.ChangeNodeIndex)
+			{
+				m_TreeView.GetK2BTreeNode((BaseDesignerNode)commandData.Parameters[1]).MoveToIndex((int)commandData.Parameters[0]);
+				return true;
+			}
+			if (cmdKey == CommandKeys.ChangeParent)
+			{
+				m_TreeView.GetK2BTreeNode((BaseDesignerNode)commandData.Parameters[0]).MoveToParent(m_TreeView.GetK2BTreeNode((BaseDesignerNode)commandData.Parameters[1]));
+				return true;
+			}
+			if (cmdKey == CommandKeys.AddTreeNode)
+			{
+				// The new node and its required children reach the tree through the metadata
+				// change handler.
+				FormDesignerPart.GeneratorManager.CreateNode((BaseDesignerNode)commandData.Parameters[1], (Type)commandData.Parameters[0], true, out int _);
+				return true;
+			}
+			if (cmdKey == Artech.Architecture.UI.Framework.Commands.CommandKeys.Core.Undo)
+			{
+				m_CommandManager.Undo();
+				return true;
+			}
+			if (cmdKey == Artech.Architecture.UI.Framework.Commands.CommandKeys.Core.Redo)
+			{
+				m_CommandManager.Redo();
+				return true;
+			}
+			return m_TreeView.Exec(cmdKey, commandData) || base.Exec(cmdKey, commandData);
+		}
+
+		/// <summary>
+		/// A node may move to an index its parent allows, and under a new parent that accepts its
+		/// type and is neither the node itself nor one of its descendants.
+		/// </summary>
+		public override bool QueryState(CommandKey cmdKey, CommandData commandData, ref CommandStatus status)
+		{
+			if (cmdKey == CommandKeys.ChangeNodeIndex)
+			{
+				BaseDesignerNode node = (BaseDesignerNode)commandData.Parameters[1];
+				status.Enable(node.Parent != null && node.CanChangeNodeIndex((int)commandData.Parameters[0]));
+				return true;
+			}
+			if (cmdKey == CommandKeys.ChangeParent)
+			{
+				BaseDesignerNode node = (BaseDesignerNode)commandData.Parameters[0];
+				BaseDesignerNode newParent = (BaseDesignerNode)commandData.Parameters[1];
+				status.Enable(node.Parent != null && node.Parent != newParent && !IsSelfOrDescendant(newParent, node) && newParent.SupportChildType(node.GetType()));
+				return true;
+			}
+			if (cmdKey == CommandKeys.AddTreeNode)
+			{
+				status.Enable(((BaseDesignerNode)commandData.Parameters[1]).SupportChildType((Type)commandData.Parameters[0]));
+				return true;
+			}
+			if (cmdKey == Artech.Architecture.UI.Framework.Commands.CommandKeys.Core.Undo)
+			{
+				status.Enable(m_CommandManager.CanUndo);
+				return true;
+			}
+			if (cmdKey == Artech.Architecture.UI.Framework.Commands.CommandKeys.Core.Redo)
+			{
+				status.Enable(m_CommandManager.CanRedo);
+				return true;
+			}
+			return m_TreeView.QueryState(cmdKey, commandData, ref status) || base.QueryState(cmdKey, commandData, ref status);
+		}
+
+		private static bool IsSelfOrDescendant(BaseDesignerNode candidate, BaseDesignerNode node)
+		{
+			for (BaseDesignerNode current = candidate; current != null; current = current.Parent)
+			{
+				if (current == node)
+					return true;
+			}
+			return false;
+		}
+
+		#endregion
+
+		#region Document Outliner
+
+		/// <summary>
+		/// Selecting in the outliner selects the same node in the tree, which sets the editor's
+		/// selection.
+		/// </summary>
+		internal void OnDocumentOutlinerNodeSelect(FormDesignerOutlinerItem item)
+		{
+			m_TreeView.TreeView.SetSelectNode(m_TreeView.GetK2BTreeNode(item.DataNode));
+		}
+
+		/// <summary>
+		/// The node under the mouse in the outliner is shown and marked in the tree until the mouse
+		/// leaves it.
+		/// </summary>
+		internal void OnDocumentOutlinerNodeMouseEnter(FormDesignerOutlinerItem item)
+		{
+			K2BTreeNode treeNode = m_TreeView.GetK2BTreeNode(item.DataNode);
+			if (treeNode != null)
+			{
+				treeNode.EnsureVisible();
+				treeNode.BackColor = SystemColors.ControlLight;
+			}
+		}
+
+		internal void OnDocumentOutlinerNodeMouseLeave(FormDesignerOutlinerItem item)
+		{
+			K2BTreeNode treeNode = m_TreeView.GetK2BTreeNode(item.DataNode);
+			if (treeNode != null)
+			{
+				treeNode.BackColor = m_TreeView.TreeView.BackColor;
+				m_TreeView.TreeView.PrintSelectedNodes();
+			}
+		}
+
+		#endregion
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && m_TreeView != null)
+			{
+				FormDesignerPart.OnMetadataChange -= FormDesignerPart_OnMetadataChange;
+				m_CommandManager.Release();
+				m_TreeView.ReleaseCommands();
+			}
+			base.Dispose(disposing);
+		}
+	}
+}

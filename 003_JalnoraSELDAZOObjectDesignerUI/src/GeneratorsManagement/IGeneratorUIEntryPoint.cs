@@ -1,0 +1,19 @@
+using System;
+
+namespace Jalnora.SELDAZO.ObjectDesigner.UI.GeneratorsManagement
+{
+	/// <summary>
+	/// UI side of a designer generator. GeneratorUIManager.LoadGenerators creates it from its type
+	/// name through a public parameterless constructor and keeps it under ObjectGeneratorId.
+	/// </summary>
+	public interface IGeneratorUIEntryPoint
+	{
+		Guid ObjectGeneratorId { get; }
+
+		/// <summary>
+		/// Called once, before the entry point is registered; it registers the generator's node
+		/// commands, object generators and creation processes.
+		/// </summary>
+		void InitializeUIGenerator();
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host IDE SDK: line helpers for source text.
+namespace Artech.Common.Helpers.Strings
+{
+    public static class Indentation
+    {
+        public static string[] SplitLines(string text) => (text ?? string.Empty).Split(new[] { "\r\n", "\n", "\r" }, System.StringSplitOptions.None);
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for the host IDE SDK: the settings object of a pattern in a model.
+using System;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+
+namespace Artech.Packages.Patterns.Objects
+{
+    [System.Runtime.InteropServices.Guid("a7e1c0de-0000-4000-8000-000000000101")]
+    public class PatternSettings : KBObject
+    {
+        public PatternSettings(KBModel model) : base(model) { }
+
+        public Guid PatternId { get; set; }
+
+        public PatternInstanceElement RootElement { get; set; }
+
+        public static PatternSettings Get(KBModel model, Guid patternId) => model?.Objects.OfType<PatternSettings>().FirstOrDefault(s => s.PatternId == patternId);
+    }
+}
