@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Antlr4.Runtime;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Diagnostics;
-using Jalnora.SELDAZO.Common.ObjectParts;
 using LanviRa.GeneXus.Grammar.AntLR;
 
 namespace LanviRa.GeneXus.Grammar

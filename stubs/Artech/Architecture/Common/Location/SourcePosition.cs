@@ -9,15 +9,15 @@ using Artech.Common.Location;
 
 namespace Artech.Architecture.Common.Location
 {
-    public class SourcePosition : KBObjectPosition
+    public class SourcePosition : TextPosition
     {
-        public SourcePosition(KBObjectPart part, int line, int column) : base(part)
+        public SourcePosition(KBObjectPart part, int line, int column) : base(line, column)
         {
-            Line = line;
-            Column = column;
+            Part = part;
         }
 
-        public int Line { get; }
-        public int Column { get; }
+        public KBObjectPart Part { get; }
+        public int Column => Char;
+        public override string Description => Part?.KBObject?.QualifiedNameString + " (" + Part?.Name + "), " + base.Description;
     }
 }
