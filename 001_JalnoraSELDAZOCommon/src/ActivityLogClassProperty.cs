@@ -53,7 +53,7 @@ namespace Jalnora.SELDAZO.Common
 			public bool IsVisible(IPropertyBag properties)
 			{
 				// Shown only when activity logging is set to User.
-				return PropertiesDefinition.ActivityLogProperty.Instance.GetValue(properties) == LanviRa.Utils.ActivityLogValue.User;
+				return LanviRa.Utils.PropertiesDefinition.ActivityLogProperty.Instance.GetValue(properties) == LanviRa.Utils.ActivityLogValue.Enabled;
 			}
 
 			#endregion

@@ -33,7 +33,7 @@ namespace Jalnora.SELDAZO.Common
 			// A hidden property returns Default, not the None set as DefaultValue, so a stale
 			// stored value never applies.
 			if (!IsVisible(kbobject))
-				return ActivityLogDefaultItems.Default;
+				return ActivityLogDefaultItems.ObjectParameters;
 			return base.GetValue(kbobject);
 		}
 
@@ -76,7 +76,7 @@ namespace Jalnora.SELDAZO.Common
 			}
 			public IEnumerable<ValuesItem> GetValues(IPropertyBag properties)
 			{
-				return ActivityLog.GetValues(PropertiesOwner.ActivityLog);
+				return ActivityLog.GetValues(PropertiesOwner.Object);
 			}
 			public bool IsVisible(IPropertyBag properties)
 			{
@@ -87,7 +87,7 @@ namespace Jalnora.SELDAZO.Common
 				if (pi != null)
 					o = pi.KBObject;
 
-				return (o != null) && (PropertiesDefinition.ActivityLogProperty.Instance.GetValue(o) == LanviRa.Utils.ActivityLogValue.User);
+				return (o != null) && (LanviRa.Utils.PropertiesDefinition.ActivityLogProperty.Instance.GetValue(o) == LanviRa.Utils.ActivityLogValue.Enabled);
 			}
 			#endregion
 		}

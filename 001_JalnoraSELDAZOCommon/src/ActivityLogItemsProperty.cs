@@ -55,7 +55,7 @@ namespace Jalnora.SELDAZO.Common
 			public bool IsVisible(IPropertyBag properties)
 			{
 
-				return PropertiesDefinition.ActivityLogProperty.Instance.GetValue(properties) == LanviRa.Utils.ActivityLogValue.User;
+				return LanviRa.Utils.PropertiesDefinition.ActivityLogProperty.Instance.GetValue(properties) == LanviRa.Utils.ActivityLogValue.Enabled;
 			}
 		}
 

@@ -16,7 +16,7 @@ namespace Jalnora.SELDAZO.Common
 
 		public static void AddActivityLogDefaultProperties(PropDefinitionCollection properties)
 		{
-			properties.Add(PropertiesDefinition.ActivityLogProperty.Instance.Definition);
+			properties.Add(LanviRa.Utils.PropertiesDefinition.ActivityLogProperty.Instance.Definition);
 			properties.Add(ActivityLogDefaultItemsProperty.PropertyDefinition);
 			properties.Add(ActivityLogItemsProperty.PropertyDefinition);
 		}
@@ -32,9 +32,9 @@ namespace Jalnora.SELDAZO.Common
 		/// </summary>
 		public static ActivityLogValue ActivityLogValue(IPropertyBag ItemProperties) {
 			if (ItemProperties != null) {
-				return PropertiesDefinition.ActivityLogProperty.Instance.GetValue(ItemProperties);
+				return LanviRa.Utils.PropertiesDefinition.ActivityLogProperty.Instance.GetValue(ItemProperties);
 			} else {
-				return LanviRa.Utils.ActivityLogValue.None;
+				return LanviRa.Utils.ActivityLogValue.Disabled;
 			}
 
 		}
@@ -43,7 +43,7 @@ namespace Jalnora.SELDAZO.Common
 			if (ItemProperties != null) {
 				return ActivityLogDefaultItemsProperty.Instance.GetValue(ItemProperties);
 			} else {
-				return LanviRa.Utils.ActivityLogDefaultItems.Default;
+				return LanviRa.Utils.ActivityLogDefaultItems.ObjectParameters;
 			}
 		}
 			

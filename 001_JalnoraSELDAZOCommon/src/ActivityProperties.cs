@@ -24,6 +24,11 @@ namespace Jalnora.SELDAZO.Common
 				return Instance.Definition;
 			}
 		}
+		private StandardActivityTypeProperty() : base("StandardActivityType")
+		{
+			DefaultResolver = new LocalDefaultResolver();
+		}
+
 		static StandardActivityTypeProperty()
 		{
 			s_instance = new StandardActivityTypeProperty();
@@ -68,6 +73,10 @@ namespace Jalnora.SELDAZO.Common
 				return Instance.Definition;
 			}
 		}
+		private UserActivityProperty() : base("UserActivity")
+		{
+		}
+
 		static UserActivityProperty()
 		{
 			s_instance = new UserActivityProperty();

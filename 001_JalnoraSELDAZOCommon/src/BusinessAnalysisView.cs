@@ -15,6 +15,10 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.SDT;
+using Artech.GXplorer.Common;
+using Artech.GXplorer.Common.CustomTypes;
+using Artech.GXplorer.Common.Objects;
+using Artech.GXplorer.Common.Parts;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Resources;
@@ -96,14 +100,14 @@ namespace Jalnora.SELDAZO.Common
 
 			public static bool WarningMissingViews(WebPanel webPanel, System.Xml.XmlDocument xmlDocumentWebForm, OutputMessages outputMessages)
 			{
-				WebLayoutValidator.ControlToFindInLayout toFind = WebLayoutValidator.BaseLayoutValidator.ControlToFindRWDTextBlock("ContentViewToolbar");
+				Helpers.WebLayoutValidator.ControlToFindInLayout toFind = Helpers.WebLayoutValidator.BaseLayoutValidator.ControlToFindRWDTextBlock("ContentViewToolbar");
 				if (xmlDocumentWebForm.SelectSingleNode(toFind.XPath()) == null)
 				{
 					outputMessages.Add(new OutputWarning(new Message(Messages.ControlNotFoundInLayoutValidationWarning, webPanel.Name, toFind.FriendlyControlTypeName, toFind.ControlName),
 						new UrlPosition("http://wiki.example/servlet/hwikibypageid?21391", Messages.HowToSolveThisProblem)));
 				}
 
-				toFind = WebLayoutValidator.BaseLayoutValidator.ControlToFindRWDTextBlock("BusinessAnalysisViewRegion");
+				toFind = Helpers.WebLayoutValidator.BaseLayoutValidator.ControlToFindRWDTextBlock("BusinessAnalysisViewRegion");
 				if (xmlDocumentWebForm.SelectSingleNode(toFind.XPath()) == null)
 				{
 					outputMessages.Add(new OutputWarning(new Message(Messages.ControlNotFoundInLayoutValidationWarning, webPanel.Name, toFind.FriendlyControlTypeName, toFind.ControlName),
@@ -132,7 +136,7 @@ namespace Jalnora.SELDAZO.Common
 		{
 			// Queries are rewritten only under the EveryTime policy and only outside a server
 			// knowledge base. Otherwise they are left as they are.
-			if (businessAnalysisView.UpdatePolicy == UpdateQueryCondition_Enum.EveryTime && !Context.GetIsServerKnowledgeBase(model))
+			if (businessAnalysisView.UpdatePolicy == BusinessAnalysisQueryUpdatePolicy.ParametersAndConditions && !Context.GetIsServerKnowledgeBase(model))
 			{
 				// Gathers the additional conditions of every query item, not only the current one.
 				// Each query then declares parameters for context fields used by any of the
@@ -673,7 +677,7 @@ namespace Jalnora.SELDAZO.Common
 
 			foreach (var queryObject in businessAnalysisView.QueryObjectItems)
 			{
-				if (queryObject.ComponentPosition == ComponentPosition_Enum.Start && !lstControlColumn.IsEmpty())
+				if (queryObject.ComponentPosition == ComponentPosition.NewRow && lstControlColumn.Any())
 				{
 					result.Add(lstControlColumn);
 					lstControlColumn = new List<IBusinessAnalysisQueryItem>();
@@ -682,7 +686,7 @@ namespace Jalnora.SELDAZO.Common
 				lstControlColumn.Add(queryObject);
 			}
 
-			if (!lstControlColumn.IsEmpty())
+			if (lstControlColumn.Any())
 			{
 				result.Add(lstControlColumn);
 			}
@@ -698,7 +702,7 @@ namespace Jalnora.SELDAZO.Common
 				{ "Collapsible", queryObject.Collapsible },
 				{ "Open", !(queryObject.StartCollapsed) }
 			};
-			sb.Append(WebLayoutHelper.BeginUserControl(queryObject.QueryObject.Model, QueryContainerControlName(queryObject), Entities.K2BGeneralSettings.Get(queryObject.QueryObject.Model).ComponentUserControlName, parms));
+			sb.Append(WebLayoutHelper.BeginUserControl(queryObject.QueryObject.Model, QueryContainerControlName(queryObject), Entities.SELDAZOGeneralSettings.Get(queryObject.QueryObject.Model).ComponentUserControlName, parms));
 
 			sb.Append(WebLayoutHelper.BeginResponsiveTableForUserControlSlot(QueryContainerControlName(queryObject), "Content", "LanviRaTable_TabularContentContainer"));
 			sb.Append(WebLayoutHelper.BeginTableRow());
@@ -890,7 +894,7 @@ namespace Jalnora.SELDAZO.Common
 		{
 			BaseCollection<string> parms = new BaseCollection<string>();
 
-			parms.AddRange(businessAnalysisView.AttributesParameters.ConvertAll(x => "In:&" + x));
+			parms.AddRange(businessAnalysisView.AttributesParameters.Select(x => "In:&" + x));
 
 			this.AddFilterRelatedParameters("In:", parms, true);
 
@@ -1020,7 +1024,7 @@ namespace Jalnora.SELDAZO.Common
 		{
 			// A date range with a single manual field is always treated as whole dates, overriding
 			// the granularity set on the filter.
-			if (filter.FilterType == FilterType.DateRange && (filter.DateRangeType == DateRangeType_Enum.Fixed || filter.DateRangeIncludeManualOption) && filter.DateRangeManualInputType == DateRangeManualInputType_Enum.OneField)
+			if (filter.FilterType == FilterType.DateRange && (filter.DateRangeType == DateRangeType_Enum.Manual || filter.DateRangeIncludeManualOption) && filter.DateRangeManualInputType == DateRangeManualInputType_Enum.OneField)
 			{
 				return DateTimeFilterGranularity_Enum.Date;
 			}
@@ -1100,7 +1104,7 @@ namespace Jalnora.SELDAZO.Common
 		{
 			BaseCollection<string> parms = new BaseCollection<string>();
 
-			parms.AddRange(businessAnalysis.AttributesParameters.ConvertAll(x => "&" + x));
+			parms.AddRange(businessAnalysis.AttributesParameters.Select(x => "&" + x));
 
 			if (businessAnalysis.GetFilterContext()?.Filters?.GetAllFilters() != null)
 			{

@@ -65,7 +65,7 @@ namespace Jalnora.SELDAZO.Common
             // The design system family from the KB settings decides which module variant is
             // checked.
             return ModulesManager.IsModuleInstalled(model, "CollaborationModule",
-                K2BGeneralSettings.Get(model).DesignSystemFamily);
+                SELDAZOGeneralSettings.Get(model).DesignSystemFamily);
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace Jalnora.SELDAZO.Common
         public static bool IsVersionUpdated(KBModel model)
         {
             return ModulesManager.IsModuleUpToDate(model, "CollaborationModule",
-                K2BGeneralSettings.Get(model).DesignSystemFamily);
+                SELDAZOGeneralSettings.Get(model).DesignSystemFamily);
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace Jalnora.SELDAZO.Common
             // Resources are refreshed before the module objects are imported.
             Integration.UpdateAllResources(model);
             return ModulesManager.ImportModule(model, "CollaborationModule",
-                                                    DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(model)), ObjectsImplementedByModule, out errors);
+                                                    DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model)), ObjectsImplementedByModule, out errors);
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace Jalnora.SELDAZO.Common
 
                 // Each entity-services instance is opened without children, since only its pattern
                 // part and parent transaction are read.
-                foreach (Artech.Packages.Patterns.Objects.PatternInstance instance in Artech.Packages.Patterns.Objects.PatternInstance.GetInstances(currentModel, Artech.Packages.Patterns.PatternEngine.GetPatternDefinition(Constants.GarroTixGUID), Artech.Packages.Patterns.Objects.PatternInstance.OpenOptions.NotOpenChildren))
+                foreach (Artech.Packages.Patterns.Objects.PatternInstance instance in Artech.Packages.Patterns.Objects.PatternInstance.GetInstances(currentModel, Artech.Packages.Patterns.PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID), Artech.Packages.Patterns.Objects.PatternInstance.OpenOptions.NotOpenChildren))
                 {
                     SELDAZOOutput.Message(string.Format(Messages.ProcessingInstance, instance.Name));
 
@@ -193,7 +193,7 @@ namespace Jalnora.SELDAZO.Common
             if (model == null)
                 return false;
 
-            return ModulesManager.DesignSystemFamilyIsSupportedByModule(DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(model)), "CollaborationModule");
+            return ModulesManager.DesignSystemFamilyIsSupportedByModule(DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model)), "CollaborationModule");
         }
         #endregion
 

@@ -19,7 +19,7 @@ namespace Jalnora.SELDAZO.Common
 				return true;
 
 			//Include objects implemented by the collaboration module
-			if (CollaborationModuleHelper.ObjectsImplementedByModule.Contains(exportItem.Object.Name))
+			if (LanviRa.Utils.ImportExport.ImportItem.Contained(CollaborationModuleHelper.ObjectsImplementedByModule, current.Type, current.QualifiedNameString))
 				return true;
 
 			//Include if is a Header Only Part

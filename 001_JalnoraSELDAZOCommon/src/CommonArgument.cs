@@ -7,6 +7,7 @@ using Artech.Udm.Framework;
 using Artech.Genexus.Common.Parts.SDT;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
+using Artech.Udm.Architecture.Common;
 using Artech.Genexus.Common.CustomTypes;
 
 namespace Jalnora.SELDAZO.Common

@@ -8,6 +8,8 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
+using LanviRaControlType_Enum = Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum;
+using ControlDataSourceFrom_Enum = Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum;
 using static Artech.Genexus.Common.Properties.ATT;
 
 namespace Jalnora.SELDAZO.Common
@@ -160,18 +162,18 @@ namespace Jalnora.SELDAZO.Common
 		protected string m_DataProviderItemDetails;
 		protected string m_DataProviderItemTrailingText;
 		//Toggle
-		protected ToggleStyle m_ToggleStyle = ToggleStyle.Button;
+		protected ToggleStyle m_ToggleStyle = ToggleStyle.MediumChip;
 		protected Artech.Genexus.Common.Objects.DataProvider m_DataProvider = null;
 		protected string m_Parameters = null;
 		protected string m_DataProviderItemValue = null;
 		protected string m_DataProviderItemDescription = null;
 		protected string m_OnText = null;
 		protected string m_OffText = null;
-		protected OutputValue m_OutputValue = OutputValue.Formatted;
-		protected CasingValue m_Casing = CasingValue.UserDefault;
+		protected OutputValue m_OutputValue = OutputValue.WithMask;
+		protected CasingValue m_Casing = CasingValue.None;
 		protected bool m_IsNumericMask = false;
 		protected string m_Mask = null;
-		protected DecimalSeparatorInput m_DecimalSeparatorInput = DecimalSeparatorInput.UserDefault;
+		protected DecimalSeparatorInput m_DecimalSeparatorInput = DecimalSeparatorInput.Explicit;
 		private Artech.Genexus.Common.Objects.Attribute m_ItemValues;
 		private Artech.Genexus.Common.Objects.Attribute m_ItemDetails;
 		#endregion
@@ -553,9 +555,22 @@ namespace Jalnora.SELDAZO.Common
 			get { return CommonControlInfo.LoadControlTypeEnumFromString(this.GetControlType()); }
 		}
 
-		CommonControlInfoValues IControlInfo.Values
+		/// <summary>
+		/// The name/value pairs of this control info as the interface's value list: each pair's
+		/// name is the Key (the description) and its value the Value, as FilterHelper reads them.
+		/// </summary>
+		CT_GXTXVAL_type IControlInfo.Values
 		{
-			get { return (CommonControlInfoValues)this.GetControlInfoValues(); }
+			get
+			{
+				CommonControlInfoValues values = (CommonControlInfoValues)this.GetControlInfoValues();
+				if (values == null)
+					return null;
+				CT_GXTXVAL_type result = new CT_GXTXVAL_type();
+				foreach (CommonControlInfoValue value in values.GetControlInfoValues())
+					result.Data.Add(new KeyValuePair<string, string>(value.GetName(), value.GetValue()));
+				return result;
+			}
 		}
 
 		ControlDataSourceFrom_Enum IControlInfo.DataSourceFrom
@@ -563,9 +578,9 @@ namespace Jalnora.SELDAZO.Common
 			get { return this.GetDataSourceFrom(); }
 		}
 
-		Artech.Genexus.Common.Objects.DataProvider IControlInfo.ValuesDataProvider
+		KBObjectReference IControlInfo.ValuesDataProvider
 		{
-			get { return this.GetDataProvider(); }
+			get { return this.GetDataProvider() == null ? null : new KBObjectReference(this.GetDataProvider()); }
 		}
 
 		bool IControlInfo.EmptyItem

@@ -2,6 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.Structure;
 using LanviRa.Utils;
 using System;
 
@@ -21,7 +22,7 @@ namespace Jalnora.SELDAZO.Common
 		{
 			this.Description = "When set to true, the default value for this attribute can be set by programs calling this transaction. See also Set as contextual default for property.";
 			this.Category = "item\\SELDAZO Tools";
-			this.ReturnDefault = true;
+			this.ReturnDefault = ReturnDefaultOption.WhenInvisible;
 			this.Visible = true;
 			this.DefaultValue = false;
 

@@ -1,5 +1,6 @@
 namespace Jalnora.SELDAZO.Common
 {
+#if CONTROLTYPE_ENUM_COPY
     /// <summary>
     /// The numeric values may be stored in saved properties, so changing them would alter the
     /// meaning of existing data.
@@ -11,6 +12,7 @@ namespace Jalnora.SELDAZO.Common
         Values = 2,
         Domain = 400
     }
+#endif
 
     public interface ILinkAttribute
     {
@@ -24,6 +26,7 @@ namespace Jalnora.SELDAZO.Common
         CommonControlInfo GetControlInfo();
     }
 
+#if CONTROLTYPE_ENUM_COPY
     /// <summary>
     /// Values from 400 upward belong to this add-on's own controls. The gaps, such as 5 and 8 to
     /// 19, are intentional, and existing numbers must stay as they are.
@@ -47,4 +50,5 @@ namespace Jalnora.SELDAZO.Common
         NumericInputLanviRa = 405,
         ImageRegionSelectorLanviRa = 406
     }
+#endif
 }

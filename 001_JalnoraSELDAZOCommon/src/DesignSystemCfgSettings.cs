@@ -15,6 +15,8 @@ namespace Jalnora.SELDAZO.Common
 		private static Settings m_settings;
 		private static DesignSystemConfigurationWizard m_instance;
 
+		private DesignSystemCfgSettings() : base("DesignSystemConfigurationWizard") { }
+
 		public static DesignSystemConfigurationWizard Instance
 		{
 			get

@@ -123,7 +123,7 @@ namespace Jalnora.SELDAZO.Common
 					}
 				}
 			}
-			else if (args.KBObject is Artech.Genexus.Common.Objects.Procedure && PropertiesDefinition.IsLayoutProcedureProperty.Instance.GetValue((Procedure)args.KBObject))
+			else if (args.KBObject is Artech.Genexus.Common.Objects.Procedure && LanviRa.Utils.PropertiesDefinition.IsLayoutProcedureProperty.Instance.GetValue((Procedure)args.KBObject))
 			{
 				var outputMessages = new Artech.Common.Diagnostics.OutputMessages();
 
@@ -176,7 +176,7 @@ namespace Jalnora.SELDAZO.Common
 
 			// Without an EntityServices definition there is no metadata to maintain, so nothing
 			// else in this handler runs, not even the CSS update.
-			if (SELDAZOPattern.EntityServices.Instance.Definition == null)
+			if (K2BPattern.EntityServices.Instance.Definition == null)
 			{
 				return; // Object created at GeneXus installation.
 			}
@@ -186,7 +186,7 @@ namespace Jalnora.SELDAZO.Common
 				PatternInstancePart instancePart = (args.KBObject as PatternInstance).PatternPart;
 				// Only a changed EntityServices instance updates metadata, and that path returns
 				// before the CSS update at the end.
-				if (instancePart.Dirty && instancePart.Definition.Id == SELDAZOPattern.EntityServices.Guid)
+				if (instancePart.Dirty && instancePart.Definition.Id == K2BPattern.EntityServices.Guid)
 				{
 					UpdateMetadata(args.KBObject, args.Model);
 					Jalnora.SELDAZO.Common.Metadata.K2BESMetadataCache.RefreshCacheForInstance(args.KBObject as PatternInstance, true);
@@ -228,7 +228,7 @@ namespace Jalnora.SELDAZO.Common
 			PatternInstance patternInstance = KBObject as PatternInstance;
 			if (patternInstance != null)
 			{
-				if (patternInstance.Definition.Id == SELDAZOPattern.EntityServices.Guid)
+				if (patternInstance.Definition.Id == K2BPattern.EntityServices.Guid)
 				{
 					Jalnora.SELDAZO.Common.Metadata.MetadataManager.UpdateInstanceMetadata(patternInstance);
 				}
@@ -242,7 +242,7 @@ namespace Jalnora.SELDAZO.Common
 					// its metadata refers to the transaction by name.
 					if (KBObject.DirtyProperties.Contains(KBObject.GetPropertyDescriptor("Name")))
 					{
-						PatternInstance instance = SELDAZOPattern.EntityServices.Instance.GetInstance(transaction);
+						PatternInstance instance = K2BPattern.EntityServices.Instance.GetInstance(transaction);
 						if (instance != null)
 						{
 							Jalnora.SELDAZO.Common.Metadata.MetadataManager.UpdateInstanceMetadata(instance); // It will let the instance dirty so its KBObject will also be dirty
@@ -296,14 +296,14 @@ namespace Jalnora.SELDAZO.Common
 		{
 			// Same guard as on save: no EntityServices definition means there is no metadata to
 			// remove.
-			if (SELDAZOPattern.EntityServices.Instance.Definition == null)
+			if (K2BPattern.EntityServices.Instance.Definition == null)
 			{
 				return;
 			}
 			if (args.KBObject is PatternInstance)
 			{
 				PatternInstance instance = args.KBObject as PatternInstance;
-				if (instance.Definition.Id == SELDAZOPattern.EntityServices.Guid)
+				if (instance.Definition.Id == K2BPattern.EntityServices.Guid)
 				{
 					Jalnora.SELDAZO.Common.Metadata.MetadataManager.DeleteInstanceMetadata(instance);
 				}
@@ -386,7 +386,7 @@ namespace Jalnora.SELDAZO.Common
 					Jalnora.SELDAZO.Common.Helpers.GlobalEventsHelper.Instance.UpdateGlobalEvents(args.Model);
 					// Resources and language versions are refreshed only when the import carries
 					// EntityServices instances, not for any reference to the pattern.
-					if (args.Import.Items.Where(i => i.Type == Constants.GarroTixGUID).Any())
+					if (args.Import.Items.Where(i => i.Type == LanviRa.Utils.Constants.GarroTixGUID).Any())
 					{
 						Integration.UpdateAllResources(args.Model);
 						Jalnora.SELDAZO.Common.LanguageHandling.LanguageImportHelper.Instance.CheckActiveLanguagesVersions(args.Model);

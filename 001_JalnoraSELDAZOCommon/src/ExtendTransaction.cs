@@ -10,6 +10,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Packages.Patterns.Objects;
 using SELDAZO.Packages.SELDAZOCommonProperties;
+using SELDAZO.Packages.K2BCommonProperties;
 using System.Linq;
 
 namespace Jalnora.SELDAZO.Common
@@ -123,7 +124,7 @@ namespace Jalnora.SELDAZO.Common
 		/// </summary>
 		public static PatternInstanceElement GetSettingsTransactionNode(KBModel model)
 		{
-			var settings = SELDAZOPattern.EntityServices.Instance.Get(model);
+			var settings = K2BPattern.EntityServices.Instance.Get(model);
 			return settings?.PatternPart?.RootElement?.SelectSingleElement("Transaction");
 		}
 	}

@@ -1,6 +1,7 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts.Structure;
 using Artech.Udm.Framework.References;
 using System;
 

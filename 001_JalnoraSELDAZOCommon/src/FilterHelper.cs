@@ -236,7 +236,7 @@ namespace Jalnora.SELDAZO.Common
             {
                 // Enum-capable control types count only when their control info carries explicit
                 // values. Missing control info yields false.
-                ControlInfoOptions options = filter.ControlInfo?.Values;
+                CT_GXTXVAL_type options = filter.ControlInfo?.Values;
                 return options != null;
             }
             return false;
@@ -497,6 +497,49 @@ namespace Jalnora.SELDAZO.Common
         }
 
         /// <summary>
+        /// Appends the parm rule entries, each led by prefix (e.g. "In:"), for the filters of a
+        /// filter context, in the order AddFilterRelatedArguments passes them: a multiple or
+        /// collection filter as its JSON variable (or its selected items collection), a range
+        /// filter as its From and To variables, any other filter as its field, and then the
+        /// generic filter variable when the context has one.
+        /// </summary>
+        public static void AddFilterRelatedParameters(IFilterContext filterContext, string prefix, IList<string> result, bool addJsonForMultipleSelectionVariables)
+        {
+            IFiltersComponent filters = filterContext?.Filters;
+            if (filters?.GetAllFilters() != null)
+            {
+                foreach (IFilterAttribute filterAtt in filters.GetAllFilters())
+                {
+                    if (filterAtt.FilterType == FilterType.Multiple || filterAtt.IsCollection)
+                    {
+                        if (addJsonForMultipleSelectionVariables)
+                        {
+                            result.Add(string.Format("{0}&{1}", prefix, MultipleFilterReportJSonCollectionVariable(filterAtt.Name)));
+                        }
+                        else
+                        {
+                            result.Add(string.Format("{0}&{1}", prefix, filterAtt.GetMultipleFilterSelectedItemsCollectionVariableName()));
+                        }
+                    }
+                    else if (filterAtt.FilterType == FilterType.DateRange || filterAtt.FilterType == FilterType.NumericRange)
+                    {
+                        result.Add(string.Format("{0}&{1}", prefix, GetRangeFromVariableName(filterAtt.Name)));
+                        result.Add(string.Format("{0}&{1}", prefix, GetRangeToVariableName(filterAtt.Name)));
+                    }
+                    else
+                    {
+                        result.Add(string.Format("{0}{1}", prefix, filterAtt.FieldName));
+                    }
+                }
+            }
+
+            if (filters?.IncludeGenericFilter == true)
+            {
+                result.Add(prefix + "&" + filters.GenericFilterVariableName);
+            }
+        }
+
+        /// <summary>
         /// Gets the list of paramenters, to be included in a Report for Batch Processing with possibly a changed parameter name as
         /// Tuple element to accomodate multiple, range, and dynamic
         /// </summary>
@@ -624,7 +667,7 @@ namespace Jalnora.SELDAZO.Common
         {
             Attribute itemValue = filter.GetItemValue();
             ControlDataSourceFrom_Enum itemDataSource = filter.GetDataSourceFrom();
-            if (itemValue != null && itemDataSource == ControlDataSourceFrom_Enum.Attribute)
+            if (itemValue != null && itemDataSource == ControlDataSourceFrom_Enum.Attributes)
             {
                 // The current selection is copied to an auxiliary collection and the selected
                 // collection is reset. The loop then re-adds only the values that still exist in
@@ -718,7 +761,7 @@ namespace Jalnora.SELDAZO.Common
             Attribute itemDescription = filter.GetItemDescription();
             ControlDataSourceFrom_Enum itemDataSource = filter.GetDataSourceFrom();
 
-            if (itemDataSource == ControlDataSourceFrom_Enum.Attribute)
+            if (itemDataSource == ControlDataSourceFrom_Enum.Attributes)
             {
                 sb.AppendLine("For Each");
                 ConditionsHelper.AppendConditionsInForEach(sb, ConditionsHelper.GetConditionList(filter.GetControlInfoConditionString()));

@@ -49,7 +49,7 @@ namespace Jalnora.SELDAZO.Common
 			public bool GetDefaultValue(IPropertyBag properties, out object value)
 			{
 				bool generateGridSettings = GetGenerateGridSettings(properties);
-				FreezeColumnTitlesEnum generalSettingsValue = K2BGeneralSettings.Get(ResolverHelper.GetModel(properties)).GetPropertyValue<FreezeColumnTitlesEnum>("FreezeColumnTitles");
+				FreezeColumnTitlesEnum generalSettingsValue = SELDAZOGeneralSettings.Get(ResolverHelper.GetModel(properties)).GetPropertyValue<FreezeColumnTitlesEnum>("FreezeColumnTitles");
 
 				if (IsValidValue(generateGridSettings, generalSettingsValue))
 					value = generalSettingsValue;

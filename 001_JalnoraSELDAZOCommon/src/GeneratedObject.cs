@@ -1,4 +1,5 @@
 using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers.Templates;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Parts;

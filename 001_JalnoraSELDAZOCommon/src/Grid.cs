@@ -74,7 +74,7 @@ namespace Jalnora.SELDAZO.Common
 			StringBuilder sb;
 			// The layout view is only rendered alongside a field list, matching the condition used
 			// when collecting view options.
-			if (grid.BusinessAnalysisView != null || (grid.Fields != null && grid.LayoutContent != null))
+			if (grid.BusinessAnalysisView != null || (grid.StandardGridContent != null && grid.LayoutContent != null))
 			{
 				sb = new StringBuilder();
 				sb.Append(WebLayoutHelper.BeginSection(grid.ControlName + "SecondaryViewsContainer", null));
@@ -88,7 +88,7 @@ namespace Jalnora.SELDAZO.Common
 				}
 
 				// Layout content control
-				if (grid.Fields != null && grid.LayoutContent != null)
+				if (grid.StandardGridContent != null && grid.LayoutContent != null)
 				{
 					sb.Append(WebLayoutHelper.BeginSectionItem());
 					sb.Append(GetLayoutViewHtml(grid.LayoutContent));
@@ -112,7 +112,7 @@ namespace Jalnora.SELDAZO.Common
 		private static string GetBusinessAnalysisViewHtml(object businessAnalysisView)
 		{
 			StringBuilder sb = new StringBuilder();
-			sb.Append(WebLayoutHelper.BeginResponsiveTable(null, ((IGridElementContent)businessAnalysisView).GetContainerTableName(), ""));
+			sb.Append(WebLayoutHelper.BeginResponsiveTable(null, ((IGridElementContent)businessAnalysisView).GetContainerControlName(), ""));
 			sb.Append(WebLayoutHelper.BeginTableRow());
 			sb.Append(WebLayoutHelper.BeginTableCell());
 
@@ -127,7 +127,7 @@ namespace Jalnora.SELDAZO.Common
 		private static string GetLayoutViewHtml(object layoutContent)
 		{
 			StringBuilder sb = new StringBuilder();
-			sb.Append(WebLayoutHelper.BeginResponsiveTable(null, ((IGridElementContent)layoutContent).GetContainerTableName(), ""));
+			sb.Append(WebLayoutHelper.BeginResponsiveTable(null, ((IGridElementContent)layoutContent).GetContainerControlName(), ""));
 			sb.Append(WebLayoutHelper.BeginTableRow());
 			sb.Append(WebLayoutHelper.BeginTableCell());
 			sb.Append(WebLayoutHelper.WebComponent("LayoutContentComponent", ""));
@@ -147,16 +147,16 @@ namespace Jalnora.SELDAZO.Common
 		{
 			if (HasAlternateContentViews(grid))
 			{
-				if (grid.Fields != null)
+				if (grid.StandardGridContent != null)
 				{
 					// The field list always starts as the active view when it exists; with fields
 					// and layout both present, the layout container is hidden here and its toggle
 					// left clickable.
 					sb.AppendLine("&" + viewSelectorVariableName +
-					              " = !\"" + grid.Fields.GetCode() + "\"");
+					              " = !\"" + grid.StandardGridContent.GetCode() + "\"");
 					if (grid.LayoutContent != null)
 					{
-						sb.AppendLine(grid.LayoutContent.GetContainerTableName() + ".Visible = False");
+						sb.AppendLine(grid.LayoutContent.GetContainerControlName() + ".Visible = False");
 						sb.AppendLine(GetContentViewToggleControlName(grid.LayoutContent) + ".Enabled = True");
 					}
 				}
@@ -193,7 +193,7 @@ namespace Jalnora.SELDAZO.Common
 			// When the view has security, the assignment, the visibility toggling and the view's
 			// own on-activate code all sit inside one If block, so a user without access leaves
 			// the current view and all control states untouched.
-			if (gridView.HasSecurity())
+			if (gridView.HasSecurity)
 				sb.AppendLine("If " + gridView.GetOnActiveViewSecurityCondition());
 
 			sb.AppendLine("&" + viewSelectorVariableName + " = !\"" + gridView.GetCode() + "\"");
@@ -202,7 +202,7 @@ namespace Jalnora.SELDAZO.Common
 
 			gridView.AppendOnActiveViewCode(sb);
 
-			if (gridView.HasSecurity())
+			if (gridView.HasSecurity)
 				sb.AppendLine("EndIf");
         }
 
@@ -223,13 +223,13 @@ namespace Jalnora.SELDAZO.Common
 				// view is visible after the event runs.
 				if (c.GetCode() == (string)codeGridElementComponent)
 				{
-					((StringBuilder)sb).AppendLine(c.GetContainerTableName() + ".Visible = True");
+					((StringBuilder)sb).AppendLine(c.GetContainerControlName() + ".Visible = True");
 					((StringBuilder)sb).AppendLine(GetContentViewToggleControlName(c) + ".Enabled= False");
 					AppendHideShowRelatedGridElements((StringBuilder)sb, c, false);
 				}
 				else
 				{
-					((StringBuilder)sb).AppendLine(c.GetContainerTableName() + ".Visible = False");
+					((StringBuilder)sb).AppendLine(c.GetContainerControlName() + ".Visible = False");
 					((StringBuilder)sb).AppendLine(GetContentViewToggleControlName(c) + ".Enabled = True");
 					AppendHideShowRelatedGridElements((StringBuilder)sb, c, true);
 				}
@@ -302,8 +302,8 @@ namespace Jalnora.SELDAZO.Common
 		public static List<IGridElementContent> GetAvailableContentViewOptions(IGrid grid)
 		{
 			var gridViews = new List<IGridElementContent>();
-			if (grid.Fields != null)
-				gridViews.Add(grid.Fields);
+			if (grid.StandardGridContent != null)
+				gridViews.Add(grid.StandardGridContent);
 			if (grid.LayoutContent != null)
 				gridViews.Add(grid.LayoutContent);
 			if (grid.BusinessAnalysisView != null)

@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.Common
         {
             public bool GetDefaultValue(IPropertyBag properties, out object value)
             {
-                K2BGeneralSettings set = K2BGeneralSettings.Get(ResolverHelper.GetModel(properties));
+                SELDAZOGeneralSettings set = SELDAZOGeneralSettings.Get(ResolverHelper.GetModel(properties));
                 value = set.GetPropertyValue<HorizontalScrollEnum>("HorizontalScroll").ToString();
                 return value != null;
             }

@@ -30,6 +30,8 @@ namespace Jalnora.SELDAZO.Common
         /// Data items written in the report body, as opposed to the fixed-data items below.
         /// </summary>
         IEnumerable<IDataItem> ItemsToPrint();
+        bool GenerateForEach();
+        string GetLoadRowCondition();
         void AppendStartLoadDataItemCode(StringBuilder sb);
         void AppendEndLoadDataItemCode(StringBuilder sb);
         void AppendHideShowColumnsCode(StringBuilder sb);

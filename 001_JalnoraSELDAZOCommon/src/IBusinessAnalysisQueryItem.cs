@@ -9,7 +9,7 @@ namespace Jalnora.SELDAZO.Common
 	/// </summary>
 	public interface IBusinessAnalysisQueryItem
 	{
-		GXplorer.Common.Objects.QueryObject QueryObject { get; } 
+		Artech.GXplorer.Common.Objects.QueryObject QueryObject { get; } 
 		string Title { get; }
 		Image Icon { get; }
 		string Code { get; }

@@ -8,6 +8,7 @@ using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Utils;
 using Artech.Common.Helpers.Structure;
+using Artech.GXplorer.Common.Objects;
 
 namespace Jalnora.SELDAZO.Common
 {

@@ -10,6 +10,7 @@ using Artech.Genexus.Common.Types;
 using System.Xml;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using Jalnora.SELDAZO.Common.BasicLayout;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
@@ -23,20 +24,20 @@ namespace Jalnora.SELDAZO.Common
         /// </summary>
         public static readonly LayoutType_Enum[] LayoutsWithGrid = 
         {
-            LayoutType_Enum.List,
-            LayoutType_Enum.Grid,
-            LayoutType_Enum.Grid3,
-            LayoutType_Enum.Chart,
-            LayoutType_Enum.DS,
-            LayoutType_Enum.Document,
-            LayoutType_Enum.Long
+            LayoutType_Enum.WebPanelDesigner,
+            LayoutType_Enum.WorkWith,
+            LayoutType_Enum.SubWorkWith,
+            LayoutType_Enum.TwoPaneWorkWith,
+            LayoutType_Enum.TwoPaneSubWorkWith,
+            LayoutType_Enum.Prompt,
+            LayoutType_Enum.ImportPreview
         };
 
         #region InstanceVariables
         /// <summary>
         /// These are the layout types that get the InGrid action region.
         /// </summary>
-        private readonly LayoutType_Enum[] gridPatternLayouts = new[] { LayoutType_Enum.List, LayoutType_Enum.Map, LayoutType_Enum.Grid5 };
+        private readonly LayoutType_Enum[] gridPatternLayouts = new[] { LayoutType_Enum.WebPanelDesigner, LayoutType_Enum.General, LayoutType_Enum.CollectionView };
 
         private readonly bool m_HasFilterSummaryForOnlyGeneric;
         private readonly bool m_HasFilterSummaryForOnlyDetailed;
@@ -171,6 +172,73 @@ namespace Jalnora.SELDAZO.Common
         #endregion
         #endregion
 
+        /// <summary>
+        /// Reads what a layout web panel offers: its layout type and the properties that the
+        /// layout descriptor sets on it, and the regions found in its web form (filter summaries,
+        /// selection summary, record count, entity manager comments, grid settings and grid
+        /// views, clean filter actions and action regions).
+        /// </summary>
+        public LayoutObject(WebPanel layoutObject)
+        {
+            if (layoutObject == null)
+                throw new ArgumentNullException(nameof(layoutObject));
+
+            Layout = layoutObject;
+            LayoutType = layoutObject.GetPropertyValue<LayoutType_Enum>("LanviRa_LayoutType");
+            IsAbstractLayout = WebLayoutHelper.WebPanelFormRootIsAbstract(layoutObject);
+            HasVariables = layoutObject.GetPropertyValue<bool>("LanviRa_LayoutTypeHasVariables");
+            HasEventsCode = layoutObject.GetPropertyValue<bool>("LanviRa_LayoutTypeHasEventsCode");
+            EventSource = layoutObject.Events?.Source;
+            MasterPageReference = layoutObject.GetPropertyValue<WebPanelReference>("MasterPage");
+            TabbedViewReference = layoutObject.GetPropertyValue<KBObjectReference>("LanviRa_TabbedViewObject");
+            SelectionSummaryContentLayout = layoutObject.GetPropertyValue<KBObjectReference>("LayoutSelectionDynamicLayoutObject");
+            SelectionSummaryPositionPreview = layoutObject.GetPropertyValue<KBObjectReference>("LayoutSelectionSummaryPositionImage");
+
+            m_WebFormContent = new XmlDocument();
+            m_WebPanelDesignerGridLayout = new XmlDocument();
+            string content = layoutObject.WebForm?.EditableContent;
+            if (!string.IsNullOrEmpty(content))
+            {
+                m_WebFormContent.LoadXml(content);
+                m_WebPanelDesignerGridLayout.LoadXml(content);
+            }
+
+            m_HasFilterSummaryForOnlyGeneric = LayoutRegionExists("//table[@controlName='OnlyGenericFilterLayout']//textblock[@controlName='FilterSummary_OnlyGeneric']");
+            m_HasFilterSummaryForOnlyDetailed = LayoutRegionExists("//table[@controlName='OnlyDetailedFilterLayout']//textblock[@controlName='FilterSummary_OnlyDetailed']");
+            m_HasFilterSummaryForCombined = LayoutRegionExists("//table[@controlName='CombinedFilterLayout']//textblock[@controlName='FilterSummary_Combined']");
+            m_HasFilterSummaryForOnlyOffSection = LayoutRegionExists("//table[@controlName='OnlyOffSectionFilterLayout']//textblock[@controlName='FilterSummary_OnlyOffSection']");
+            HasFilterSummary = m_HasFilterSummaryForOnlyGeneric || m_HasFilterSummaryForOnlyDetailed || m_HasFilterSummaryForCombined || m_HasFilterSummaryForOnlyOffSection;
+
+            SupportsGenericFilters = GetSupportsGenericFilters();
+            SupportBusinessAnalysisView = GetSupportBusinessAnalysisView();
+            SupportsContentViews = GetSupportContentViews();
+            SupportsSelectionSummary = GetSupportsSelectionSummary();
+            SupportsSelectionSummaryAllTextblock = GetSupportsSelectionSummaryAllTextblock();
+            SupportsSelectionSummarySelectedTextblock = GetSupportsSelectionSummarySelectedTextblock();
+            SupportsSelectionSummaryAllTab = GetSupportsSelectionSummaryAllTab();
+            SupportsSelectionSummarySelectedTab = GetSupportsSelectionSummarySelectedTab();
+            SupportsSelectionSummarySelectedTabGridContainer = GetSupportSelectionSummarySelectedTabGridContainer();
+
+            SupportsEntityComments = LayoutRegionExists(EntityManagerCommentsImagePath) && LayoutRegionExists(EntityManagerCommentsSectionPath);
+            HasEntityManagerCommentsCloseAction = LayoutRegionExists(EntityManagerCloseCommentsImagePath);
+            SupportsEventSubscription = LayoutRegionExists(EntityManagerEventSubscriptionImagePath);
+
+            HasRecordCountTextblock = LayoutRegionExists(RecordCountTextblockRegionXPath);
+            HasMultirowSelectionCountTextblock = LayoutRegionExists(SelectionCountTextblockRegionXPath);
+            HasFirstRowFixedData = LayoutRegionExists(FirstRowFixedDataRegionXPath);
+            ContainsModalWindowUC = LayoutRegionExists("//*[@controlName='" + ModalWindowHelper.ModalWindowControlName + "']");
+
+            GridSettingsToggleIsTextblock = LayoutRegionExists(GridSettingsToggleTextblockXPath);
+            GridSettingsSupportsGridViews = LayoutRegionExists(GridViewsSectionXPath);
+            ContainsSavedGridViewNameVariable = LayoutRegionExists(SavedGridViewNameVariableXPath);
+            ContainsSavedGridViewNameTextblock = LayoutRegionExists(SavedGridViewNameTextblockXPath);
+            ContainsNoSavedGridViewsSection = LayoutRegionExists(NoSavedGridViewsSectionXPath);
+
+            InfiniteScrollingScrollBarvalue = GetInfiniteScrollBarValue();
+            UpdateCleanFilterActionLayoutSupportForPattern();
+            UpdateAvailableActionRegions(layoutObject);
+        }
+
         #region WebFormContent
 
         private readonly XmlDocument m_WebFormContent;
@@ -188,7 +256,7 @@ namespace Jalnora.SELDAZO.Common
             XmlNode mainGridNode;
             // List layouts name their main grid GridContent, and every other layout type names it
             // MainGrid.
-            if (LayoutType == LayoutType_Enum.List)
+            if (LayoutType == LayoutType_Enum.WebPanelDesigner)
             {
                 mainGridNode = m_WebFormContent.SelectSingleNode("//simplegrid[@controlName='GridContent']");
             }
@@ -369,7 +437,7 @@ namespace Jalnora.SELDAZO.Common
             }
             else
             {
-                if (layoutObject.GetPropertyValue<LayoutType_Enum>("LanviRa_LayoutType") == LayoutType_Enum.List)
+                if (layoutObject.GetPropertyValue<LayoutType_Enum>("LanviRa_LayoutType") == LayoutType_Enum.WebPanelDesigner)
                 {
                     AvailableActionsRegions = new List<string>() { "Grid-Associated (Left)", "Grid-Associated (Right)" };
                 }

@@ -7,6 +7,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Utils.Helpers;
 using System.Collections.Generic;
 using System.Text;
+using Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes;
 
 namespace Jalnora.SELDAZO.Common
 {

@@ -18,7 +18,7 @@ namespace Jalnora.SELDAZO.Common
 		public class ReportEnabledProperty : Property<bool>
 		{
 			private ReportEnabledProperty()
-				: base(name: Name, verboseName: "Report enabled")
+				: base(Name, "Report enabled")
 			{
 				this.Category = "item\\Report";
 				this.DefaultResolver = new LocalResolvers();
@@ -50,7 +50,7 @@ namespace Jalnora.SELDAZO.Common
 		public class ReportLayoutProperty : KBObjectReferenceProperty
 		{
 			private ReportLayoutProperty()
-				: base(name: Name, verboseName: "Report layout")
+				: base(Name, "Report layout")
 			{
 				base.ObjectTypes = new[] { ObjClass.Procedure };
 				this.Category = "item\\Report";
@@ -124,7 +124,7 @@ namespace Jalnora.SELDAZO.Common
 		public class ReportConditionProperty : Property<Code>
 		{
 			private ReportConditionProperty()
-				: base(name: Name, verboseName: "Report condition")
+				: base(Name, "Report condition")
 			{
 				// An empty condition leaves the export action always available.
 				Description = "Condition evaluated to determine whether the user can export records in the grid and view or download them as a pdf format file. If empty, the action will be available.";
@@ -154,7 +154,7 @@ namespace Jalnora.SELDAZO.Common
 		public class PaperSizeProperty : Property<PaperSize_Enum>
 		{
 			private PaperSizeProperty()
-				: base(name : Name, verboseName : "Paper size")
+				: base(Name, "Paper size")
 			{
 				Description = "Selected paper size.";
 				this.Category = "item\\Report";
@@ -200,7 +200,7 @@ namespace Jalnora.SELDAZO.Common
 		public class PaperOrientationProperty : Property<PaperOrientation_Enum>
 		{
 			private PaperOrientationProperty()
-				: base(name: Name, verboseName: "Paper orientation")
+				: base(Name, "Paper orientation")
 			{
 				Description = "Selected paper orientation.";
 				this.Category = "item\\Report";

@@ -25,6 +25,10 @@ namespace Jalnora.SELDAZO.Common
 				return Instance.Definition;
 			}
 		}
+		private TransactioNameProperty() : base("TransactionName")
+		{
+		}
+
 		static TransactioNameProperty()
 		{
 			s_instance = new TransactioNameProperty();
@@ -52,6 +56,11 @@ namespace Jalnora.SELDAZO.Common
 				return Instance.Definition;
 			}
 		}
+		private EntityNameProperty() : base("EntityName")
+		{
+			DefaultResolver = new LocalDefaultResolver();
+		}
+
 		static EntityNameProperty()
 		{
 			s_instance = new EntityNameProperty();

@@ -13,8 +13,8 @@ namespace Jalnora.SELDAZO.Common
 		/// </summary>
 		public static readonly object layoutsWithGrid = new[]
 		{
-			LayoutType_Enum.Form,
-			LayoutType_Enum.Grid
+			LayoutType_Enum.SubWorkWith,
+			LayoutType_Enum.WorkWith
 		};
 
 		/// <summary>
@@ -22,14 +22,14 @@ namespace Jalnora.SELDAZO.Common
 		/// </summary>
 		public string[] GetDependencies()
 		{
-			return new string[] { global::SELDAZO.Packages.K2BCommonProperties.PropertiesConstants.IsLayout, "LanviRa_LayoutType", };
+			return new string[] { global::SELDAZO.Packages.SELDAZOCommonProperties.PropertiesConstants.IsLayout, "LanviRa_LayoutType", };
 		}
 
 		public bool IsVisible(IPropertyBag properties)
 		{
 			var layoutType = properties.GetPropertyValue<LayoutType_Enum>("LanviRa_LayoutType");
 			// Visible only when the object is a layout and its layout type is Form or Grid.
-			return properties.GetPropertyValue<bool>(global::SELDAZO.Packages.K2BCommonProperties.PropertiesConstants.IsLayout)
+			return properties.GetPropertyValue<bool>(global::SELDAZO.Packages.SELDAZOCommonProperties.PropertiesConstants.IsLayout)
 				&& ((IEnumerable<LayoutType_Enum>)layoutsWithGrid).Contains(layoutType);
 		}
 	}

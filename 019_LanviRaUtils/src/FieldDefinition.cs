@@ -31,7 +31,9 @@ namespace LanviRa.Utils
 			HttpRequest,
 			File,
 			ExcelDocument,
-			Window
+			Window,
+			Blob,
+			BlobFile
 		}
 		public enum BasedOnValue{Domain,Attribute}
 		[XmlIgnore]

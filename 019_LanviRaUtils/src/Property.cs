@@ -418,11 +418,11 @@ namespace LanviRa.Utils
 			System.Type type = typeof(PropType);
 			if (type == typeof(bool))
 			{
-				return (PropType)(object)Convert.ToBoolean(value);
+				return (PropType)(object)System.Convert.ToBoolean(value);
 			}
 			if (type == typeof(int))
 			{
-				return (PropType)(object)Convert.ToInt32(value);
+				return (PropType)(object)System.Convert.ToInt32(value);
 			}
 			if (type.IsEnum)
 			{
@@ -520,11 +520,11 @@ namespace LanviRa.Utils
 			{
 				if (ValuesType == typeof(int))
 				{
-					saveValue = Convert.ToInt32(value);
+					saveValue = System.Convert.ToInt32(value);
 				}
 				else
 				{
-					int intValue = Convert.ToInt32(value);
+					int intValue = System.Convert.ToInt32(value);
 					int i = 0;
 					foreach (string s in EnumUtils.InStringClass(ValuesType))
 					{

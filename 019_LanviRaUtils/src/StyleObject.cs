@@ -63,6 +63,40 @@ namespace LanviRa.Utils
 		}
 
 		/// <summary>
+		/// The CSS of the style objects of the open model: built for the whole model when it is opened
+		/// with LanviRa active, and kept in step as style objects are saved or deleted.
+		/// </summary>
+		public static class CssCache
+		{
+			static readonly Dictionary<Artech.Udm.Framework.EntityKey, StyleCss> m_css = new Dictionary<Artech.Udm.Framework.EntityKey, StyleCss>();
+			static bool m_cancelled;
+
+			public static void Update(KBModel model)
+			{
+				m_cancelled = false;
+				foreach (KBObject obj in model.Objects.GetAll())
+				{
+					if (m_cancelled)
+						return;
+					Update(obj);
+				}
+			}
+
+			public static void Update(KBObject obj)
+			{
+				if (obj is Theme || obj is DesignSystem)
+					m_css[obj.Key] = new StyleObject(obj).CSS;
+			}
+
+			public static void Clear(KBObject obj) => m_css.Remove(obj.Key);
+
+			/// <summary>
+			/// Stops a model-wide Update before its next object.
+			/// </summary>
+			public static void CancelUpdate() => m_cancelled = true;
+		}
+
+		/// <summary>
 		/// Finds the Theme, or else the DesignSystem, of that qualified name.
 		/// </summary>
 		public static KBObject GetKBObject(KBModel model, string name)
@@ -189,7 +223,7 @@ namespace LanviRa.Utils
 		/// Recolors the images drawn with a color that changed, from its stored to its selected
 		/// value, for this style.
 		/// </summary>
-		public void UpdateImagesColor(List<ImageDescription> images, Dictionary<string, HtmlColorMap> colors)
+		public void UpdateImagesColor(IEnumerable<ImageDescription> images, Dictionary<string, HtmlColorMap> colors)
 		{
 			if (images == null || colors == null)
 				return;

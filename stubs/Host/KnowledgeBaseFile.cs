@@ -1,6 +1,7 @@
 // Stand-in for the host IDE's knowledge base storage: the stand-in's own plain XML file of objects,
 // their properties and parts, read into the SDK stand-in's in-memory knowledge base and written back.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Artech.Architecture.Common.Descriptors;
@@ -10,6 +11,9 @@ namespace Host
 {
     public static class KnowledgeBaseFile
     {
+        /// <summary>The object kinds the packages declare (e.g. a web panel kind): created as their base type with their properties set.</summary>
+        public static readonly List<KBObjectDerivedDescriptor> DerivedDescriptors = new List<KBObjectDerivedDescriptor>();
+
         /// <summary>Opens the file: each Object element (type by name or Guid) becomes an object of the design model.</summary>
         public static KnowledgeBase Open(string path)
         {
@@ -20,10 +24,14 @@ namespace Host
             foreach (XmlElement e in root.SelectNodes("Object"))
             {
                 string type = e.GetAttribute("type");
-                KBObjectDescriptor descriptor = Guid.TryParse(type, out Guid id) ? KBObjectDescriptor.Get(id) : KBObjectDescriptor.Get(type);
+                KBObjectDerivedDescriptor derived = DerivedDescriptors.FirstOrDefault(d => d.Name == type);
+                KBObjectDescriptor descriptor = derived?.BaseDescriptor ?? (Guid.TryParse(type, out Guid id) ? KBObjectDescriptor.Get(id) : KBObjectDescriptor.Get(type));
                 if (descriptor == null)
                     throw new InvalidOperationException($"Unknown object type '{type}' in {path}");
                 KBObject obj = KBObject.Create(kb.DesignModel, descriptor.Id);
+                if (derived != null)
+                    foreach (KeyValuePair<string, object> property in derived.Properties)
+                        obj.SetPropertyValue(property.Key, property.Value);
                 KBObjectXml.ReadInto(e, obj);
                 obj.Save();
             }

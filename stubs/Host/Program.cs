@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Packages;
 
@@ -42,6 +43,7 @@ namespace Host
                 Console.WriteLine($"Created and initialized package {CreatePackage(type).Name}");
 
             KnowledgeBase kb = KnowledgeBaseFile.Open(args[0]);
+            AbstractPackage.RaiseAfterOpenKB(kb);
             Console.WriteLine($"Opened knowledge base '{kb.Name}' with {kb.DesignModel.Objects.GetAll().Count()} objects.");
 
             if (args.Length > 1)
@@ -57,8 +59,13 @@ namespace Host
         public static AbstractPackage CreatePackage(Type type)
         {
             var package = (AbstractPackage)Activator.CreateInstance(type);
-            package.Initialize();
+            package.Initialize(null);
             package.PostInitialize();
+            foreach (KBObjectDerivedDescriptor descriptor in package.GetKBObjectDerivedDescriptors())
+            {
+                KnowledgeBaseFile.DerivedDescriptors.Add(descriptor);
+                Console.WriteLine($"  object kind {descriptor.Name} ({descriptor.BaseDescriptor.Name})");
+            }
             return package;
         }
 

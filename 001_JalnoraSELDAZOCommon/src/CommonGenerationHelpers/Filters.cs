@@ -104,7 +104,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 							sb.AppendLine("&" + rangeListItemVariableName + ".Value = !\"" + Constants.NumericRangeEmptyValue + "\"");
 							// Here the text goes through DelimitText, while the combo branch
 							// embeds the same text between raw quotes without escaping.
-							sb.AppendLine("&" + rangeListItemVariableName + ".Description = " + numericRangeEmptyItemText.DelimitText());
+							sb.AppendLine("&" + rangeListItemVariableName + ".Description = " + LanviRa.Utils.Helpers.Strings.DelimitText(numericRangeEmptyItemText));
 							sb.AppendLine("&" + rangeListVariableName + ".Add(&" + rangeListItemVariableName + ")");
 						}
 
@@ -169,7 +169,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 						{
 							sb.AppendLine("&" + rangeListItemVariableName + " = new()");
 							sb.AppendLine("&" + rangeListItemVariableName + ".Value = !\"" + Constants.DateRangeEmptyValue + "\"");
-							sb.AppendLine("&" + rangeListItemVariableName + ".Description = " + dateRangeEmptyItemText.DelimitText());
+							sb.AppendLine("&" + rangeListItemVariableName + ".Description = " + LanviRa.Utils.Helpers.Strings.DelimitText(dateRangeEmptyItemText));
 							sb.AppendLine("&" + rangeListVariableName + ".Add(&" + rangeListItemVariableName + ")");
 						}
 
@@ -318,7 +318,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 		{
 			CssClasses rangeFilterMainTableClass = new CssClasses(className);
 			rangeFilterMainTableClass.AddClass("LeftLabel");
-			return rangeFilterMainTableClass.Value;
+			return rangeFilterMainTableClass.GetValueForWebFormProperty();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -332,7 +332,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			switch (numericRangeType)
 			{
 				case NumericRangeType_Enum.Manual:
-					if (manualInputType == ManualInputType_Enum.Manual)
+					if (manualInputType == ManualInputType_Enum.TwoFields)
 					{
 						return GetAbstractWebFormForManualRangeFilter(dateRangeFilterMainTableControlName, rangeSeparatorControlName, rangeFromVariableName, rangeToVariableName, properties, displayIn, rangeFromContainerControlName, rangeToContainerControlName, rangeFilterMainTableClass, rangeSeparatorClass, rangeSeparatorText);
 					}
@@ -374,7 +374,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			switch (dateRangeType)
 			{
 				case DateRangeType_Enum.Manual:
-					if (dateRangeManualInputType == DateRangeManualInputType_Enum.Manual)
+					if (dateRangeManualInputType == DateRangeManualInputType_Enum.TwoFields)
 					{
 						Dictionary<string, object> manualVariablesProperties = new Dictionary<string, object>();
 						// A fresh dictionary is built here, so the caller's properties do not
@@ -396,7 +396,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
                     
 					if (includeManualOption)
 					{
-						if (dateRangeManualInputType == DateRangeManualInputType_Enum.Manual)
+						if (dateRangeManualInputType == DateRangeManualInputType_Enum.TwoFields)
 						{
 							Dictionary<string, object> manualVariablesProperties = new Dictionary<string, object>();
 							manualVariablesProperties["USE_DATEPICKER"] = datePicker;
@@ -439,13 +439,13 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			StringBuilder sb = new StringBuilder();
 			sb.Append(WebLayoutHelper.BeginSection(rangeFilterMainTableControlName, dateRangeFilterMainTableClass));
 			sb.Append(WebLayoutHelper.BeginSectionItem());
-			sb.Append(WebLayoutHelper.Variable(dateRangeVariableName, comboVariableProperties: comboVariableProperties));
+			sb.Append(WebLayoutHelper.Variable(dateRangeVariableName, null, null, null, comboVariableProperties));
 			sb.Append(WebLayoutHelper.EndSectionItem());
 
 			sb.Append(WebLayoutHelper.BeginSectionItem());
 			CssClasses manualDefinitionClass = new CssClasses(manualDefinitionTableClass);
 			manualDefinitionClass.AddClass("K2BT_DRFMDT");
-			sb.Append(WebLayoutHelper.BeginSection(dateRangeFilterManualDefinitionTable, manualDefinitionClass.Value));
+			sb.Append(WebLayoutHelper.BeginSection(dateRangeFilterManualDefinitionTable, manualDefinitionClass.GetValueForWebFormProperty()));
 			sb.Append(WebLayoutHelper.BeginSectionItem());
 			AppendDateRangeUCWebForm(sb, rangeFromVariableName, rangeToVariableName, rangePickerUCControlName, model);
 			sb.Append(WebLayoutHelper.EndSectionItem());
@@ -520,7 +520,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			sb.Append(WebLayoutHelper.BeginSectionItem());
 			if (rangeSelectorControl == RangeSelectorControl_Enum.Combo)
 			{
-				sb.Append(WebLayoutHelper.Variable(rangeSelectorVariable, comboVariableProperties: rangeSelectorVariableProperties));
+				sb.Append(WebLayoutHelper.Variable(rangeSelectorVariable, null, null, null, rangeSelectorVariableProperties));
 			}
 			else
 			{
@@ -542,7 +542,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			// added to it.
 			CssClasses manualDefinitionTableClass = new CssClasses("K2BT_DRFMDT");
 			manualDefinitionTableClass.AddClass((rangeSelectorControl == RangeSelectorControl_Enum.Combo) ? rangeFilterManualDefinitionTableClass : "K2BT_SemanticRangeManualFilter");
-			sb.Append(WebLayoutHelper.BeginSection(rangeManualDefinitionTable, manualDefinitionTableClass.Value));
+			sb.Append(WebLayoutHelper.BeginSection(rangeManualDefinitionTable, manualDefinitionTableClass.GetValueForWebFormProperty()));
 
 			sb.Append(WebLayoutHelper.BeginSectionItem());
 			if (rangeSelectorControl == RangeSelectorControl_Enum.List)
@@ -612,7 +612,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			StringBuilder sb = new StringBuilder();
 			// Only Detail uses the caller's class; Column and any other mode get the semantic list
 			// class.
-			sb.Append(WebLayoutHelper.BeginSection(rangeFilterMainTable, ((displayInValue == FilterDisplayIn_Enum.Detail) ? mainTableClassForDetailedFilter : "K2BT_SemanticRangeListFilter")));
+			sb.Append(WebLayoutHelper.BeginSection(rangeFilterMainTable, ((displayInValue == FilterDisplayIn_Enum.DetailedFiltersSection) ? mainTableClassForDetailedFilter : "K2BT_SemanticRangeListFilter")));
 
 			sb.Append(WebLayoutHelper.BeginSectionItem());
 			if (displayInValue == FilterDisplayIn_Enum.Column)
@@ -631,7 +631,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			sb.Append(WebLayoutHelper.EndSectionItem());
 
 			// The separator text is shown only in Detail mode.
-			if (displayInValue == FilterDisplayIn_Enum.Detail)
+			if (displayInValue == FilterDisplayIn_Enum.DetailedFiltersSection)
 			{
 				sb.Append(WebLayoutHelper.BeginSectionItem());
                 sb.Append(WebLayoutHelper.TextBlock(rangeSeparatorControlName, dateRangeSeparatorClass, dateRangeSeparatorText));
@@ -753,10 +753,10 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			sb.Append(WebLayoutHelper.EndSectionItem());
 			sb.Append(WebLayoutHelper.BeginSectionItem());
 			// The description variable gets an empty caption, while the value variable gets null.
-			sb.Append(WebLayoutHelper.Variable(data.descVariableId, data.descVariableClass, "", comboVariableProperties: data.descVariableProperties));
+			sb.Append(WebLayoutHelper.Variable(data.descVariableId, data.descVariableClass, "", null, data.descVariableProperties));
 			sb.Append(WebLayoutHelper.EndSectionItem());
 			sb.Append(WebLayoutHelper.BeginSectionItem());
-			sb.Append(WebLayoutHelper.Variable(data.valueVariableId, data.valueVariableClass, null, comboVariableProperties: data.valueVariableProperties));
+			sb.Append(WebLayoutHelper.Variable(data.valueVariableId, data.valueVariableClass, null, null, data.valueVariableProperties));
 			sb.Append(WebLayoutHelper.EndSectionItem());
 			sb.Append(WebLayoutHelper.EndSection());
 
@@ -765,7 +765,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 
 			sb.Append(WebLayoutHelper.BeginSection(data.itemsToSelectId, data.itemsToSelectClass));
 			sb.Append(WebLayoutHelper.BeginSectionItem());
-			sb.Append(WebLayoutHelper.Variable(data.actualVariableId, data.actualVariableClass, null, comboVariableProperties: data.actualVariableProperties));
+			sb.Append(WebLayoutHelper.Variable(data.actualVariableId, data.actualVariableClass, null, null, data.actualVariableProperties));
 			sb.Append(WebLayoutHelper.EndSectionItem());
 			sb.Append(WebLayoutHelper.BeginSectionItem());
 			AppendActionAbstractWebForm(sb, data.addItemId, data.addItemImage, data.addItemClass, data.addItemCaption, data.addItemAlternateText, data.addItemTooltip, data.addItemEventName);
@@ -921,7 +921,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 					properties["inviteMessage"] = filterData.ComboSearchInListInviteMessage;
 				}
 
-				sb.Append(WebLayoutHelper.Variable(filterData.ComboListFilterVariable, filterData.ComboListFilterVariableClass, comboVariableProperties: properties));
+				sb.Append(WebLayoutHelper.Variable(filterData.ComboListFilterVariable, filterData.ComboListFilterVariableClass, null, null, properties));
 				sb.Append(WebLayoutHelper.EndSectionItem());
 			}
 
@@ -973,7 +973,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			sb.Append(WebLayoutHelper.BeginSection(filterData.itemContainerControlName, "K2BT_MultipleFilterItem"));
 
 			sb.Append(WebLayoutHelper.BeginSectionItem());
-			sb.Append(WebLayoutHelper.Variable(filterData.ComboSelectedItemVariable, null, null, comboVariableProperties: properties));
+			sb.Append(WebLayoutHelper.Variable(filterData.ComboSelectedItemVariable, null, null, null, properties));
 			sb.Append(WebLayoutHelper.EndSectionItem());
 
 			sb.Append(WebLayoutHelper.BeginSectionItem());
@@ -982,7 +982,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 			// The values variable is shown with the Values input type and no label, next to the
 			// selected-item variable, whose label is placed on the left.
 			variableProperties.Add("InputType", ATT.InputType_Enum.Values);
-			sb.Append(WebLayoutHelper.Variable(filterData.variableName, null, null, comboVariableProperties: variableProperties));
+			sb.Append(WebLayoutHelper.Variable(filterData.variableName, null, null, null, variableProperties));
 			sb.Append(WebLayoutHelper.EndSectionItem());
 
 			sb.Append(WebLayoutHelper.BeginSectionItem());

@@ -60,7 +60,7 @@ namespace Jalnora.SELDAZO.Common.ControlInfoHelpers
         string CheckedValue { get; }
         string UncheckValue { get; }
         RadioDirection_Enum RadioDirection { get; }
-        ConditionType Conditions { get; }
+        Jalnora.SELDAZO.Common.Types.ConditionType Conditions { get; }
         ParseAttributesList InstantiatedAttributes { get; }
         CT_GXTXVAL_type Values { get; }
         /// <summary>

@@ -3,6 +3,7 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using static LanviRa.Utils.ImportExport;
 using System.IO;
+using Jalnora.SELDAZO.Common.DesignSystemConfiguration;
 
 namespace Jalnora.SELDAZO.Common.DesignSystemCfg
 {

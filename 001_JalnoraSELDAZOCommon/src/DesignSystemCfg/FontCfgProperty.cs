@@ -37,7 +37,7 @@ namespace Jalnora.SELDAZO.Common.DesignSystemCfg
         /// Yields the entries of Family, Size, Style and Weight in that fixed order; each of the
         /// four fields must be non-null before enumeration, or a NullReferenceException is thrown.
         /// </summary>
-        public override IEnumerable<(string ClassName, string Property, string Value, string Suffix)> PropertiesToSet
+        public override IEnumerable<(string PropertyName, string ClassPropertyName, string OldValue, string Value)> PropertiesToSet
         {
             get
             {

@@ -4,6 +4,11 @@ namespace Jalnora.SELDAZO.Common.DesignSystemConfiguration
 {
 	public partial class Settings : LanviRa.Utils.VersionSettings
 	{
+		private static readonly Settings m_settings;
+		private static LanviRa.Utils.Settings.DesignSystemConfigurationWizard m_instance;
+
+		private Settings() : base("DesignSystemConfigurationWizard") { }
+
 		public static LanviRa.Utils.Settings.DesignSystemConfigurationWizard Instance
 		{
 			get

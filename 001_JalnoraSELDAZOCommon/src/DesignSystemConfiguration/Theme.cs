@@ -55,7 +55,7 @@ namespace Jalnora.SELDAZO.Common.DesignSystemConfiguration
                 // UX is parsed first; if it is not a valid value, the theme name is tried, and if
                 // both fail the result is the enum's default value, since a failed TryParse
                 // overwrites the initial value.
-                DefaultUXConfiguration value = DefaultUXConfiguration.UXFramework; 
+                DefaultUXConfiguration value = DefaultUXConfiguration.SELDAZOModern; 
                 if (!Enum.TryParse(UX, out value))
                     Enum.TryParse(Name, out value);
                 return value;

@@ -13,7 +13,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 	{
 		private readonly string[] _elements;
 
-		public BasicValuesResolver(string[] elements)
+		public BasicValuesResolver(params string[] elements)
 		{
 			_elements = elements;
 		}

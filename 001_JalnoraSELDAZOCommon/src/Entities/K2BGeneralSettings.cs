@@ -97,7 +97,7 @@ namespace Jalnora.SELDAZO.Common.Entities
         {
             get
             {
-                return LanviRa.Utils.Property<DescriptionLayoutValue>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("TransactionDescriptionsLayout"));
+                return LanviRa.Utils.Property<DescriptionLayoutValue>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("TransactionDescriptionsLayout"), "TransactionDescriptionsLayout");
             }
             set
             {
@@ -115,7 +115,7 @@ namespace Jalnora.SELDAZO.Common.Entities
         {
             get
             {
-                return LanviRa.Utils.Property<DescriptionLayoutValue>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("FiltersDescriptionsLayout"));
+                return LanviRa.Utils.Property<DescriptionLayoutValue>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("FiltersDescriptionsLayout"), "FiltersDescriptionsLayout");
             }
             set
             {
@@ -131,7 +131,7 @@ namespace Jalnora.SELDAZO.Common.Entities
         {
             get
             {
-                return LanviRa.Utils.Property<bool>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("IncludeGenericFilter"));
+                return LanviRa.Utils.Property<bool>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("IncludeGenericFilter"), "IncludeGenericFilter");
             }
             set
             {
@@ -147,7 +147,7 @@ namespace Jalnora.SELDAZO.Common.Entities
         {
             get
             {
-                return LanviRa.Utils.Property<GridActionsVisibility>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("GridActionsVisibility"));
+                return LanviRa.Utils.Property<GridActionsVisibility>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("GridActionsVisibility"), "GridActionsVisibility");
             }
             set
             {
@@ -178,7 +178,7 @@ namespace Jalnora.SELDAZO.Common.Entities
         {
             get
             {
-                return LanviRa.Utils.Property<bool>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("GenerateRecordCountTextblock"));
+                return LanviRa.Utils.Property<bool>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("GenerateRecordCountTextblock"), "GenerateRecordCountTextblock");
             }
             set
             {
@@ -379,7 +379,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 			// The default depends on the design system family: "Top" for Prima and "Left" for
 			// Deprecated. This map has no Default entry, so the value for that family depends on
 			// how the resolver handles a key it does not have.
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Prima, "Top" }, { DesignSystemFamily.Deprecated, "Left" } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Bootstrap, "Top" }, { DesignSystemFamily.Legacy, "Left" } });
 			props.Add(prop);
 
 			// The static default is null, so the image shown comes from the ImageResolver, which
@@ -485,7 +485,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 			prop.DisplayName = "Descriptions Layout";
 			prop.TypeConverterName = typeof(StandardValuesConverter).AssemblyQualifiedName;
 			prop.Resolvers.ValidValues = new BasicValuesResolver(new string[] { "Left", "Top" });
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Prima, "Top" }, { DesignSystemFamily.Deprecated, "Left" } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Bootstrap, "Top" }, { DesignSystemFamily.Legacy, "Left" } });
 			props.Add(prop);
 
 			// The default procedure is provided by DefaultSummaryGeneratorResolver. The reference
@@ -584,7 +584,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 			// and false for Default.
 			prop = new PropDefinition("AddStartEndCaptionInComboActions", typeof(bool), "\\General\\Actions\\TooltipText", "", false);
 			prop.DisplayName = "Add Start/End Captions In Combo Actions";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, false }, { DesignSystemFamily.Deprecated, true } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, false }, { DesignSystemFamily.Legacy, true } });
 			props.Add(prop);
 
 			// The static default "AllSelectedRows" must stay one of the two valid values listed
@@ -619,7 +619,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			prop = new PropDefinition("ConfirmOKClass", typeof(string), "\\General\\Actions", "", null);
 			// The static default is null, so the button class comes entirely from the family map.
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Default, "LanviRaButton_MainAction_Confirm" }, { DesignSystemFamily.Deprecated, "Button_Confirm" } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.SELDAZOFlat, "LanviRaButton_MainAction_Confirm" }, { DesignSystemFamily.Legacy, "Button_Confirm" } });
 			prop.DisplayName = "ConfirmOKClass";
 			props.Add(prop);
 
@@ -630,7 +630,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 			prop = new PropDefinition("ConfirmCancelClass", typeof(string), "\\General\\Actions", "", null);
 			// This is one of the few maps with entries for all three families: Prima, Default and
 			// Deprecated.
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Prima, "Button_Standard" }, { DesignSystemFamily.Default, "LanviRaButton_GreyAction" }, { DesignSystemFamily.Deprecated, "Button_Confirm" } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Bootstrap, "Button_Standard" }, { DesignSystemFamily.SELDAZOFlat, "LanviRaButton_GreyAction" }, { DesignSystemFamily.Legacy, "Button_Confirm" } });
 			prop.DisplayName = "ConfirmCancelClass";
 			props.Add(prop);
 
@@ -651,12 +651,12 @@ namespace Jalnora.SELDAZO.Common.Entities
 			// false for Deprecated, overriding the static false.
 			prop = new PropDefinition("HideSearchButton", typeof(bool), "\\General\\Actions", "Hide Search Button", false);
 			prop.DisplayName = "Hide Search Button";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
 			props.Add(prop);
 
 			prop = new PropDefinition("ExecuteComboActionOnClick", typeof(bool), "\\General\\Actions", "Execute Combo Action On Click", true);
 			prop.DisplayName = "Execute Combo Action On Click";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
 			props.Add(prop);
 
 			prop = new PropDefinition("ImageActionColumnWidth", typeof(int), "\\General\\Actions", "", 20);
@@ -730,7 +730,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			prop = new PropDefinition("ShowActionsOnlyIfAvailable", typeof(bool), "\\General\\Grid", "Show grid actions only if available in patterns", true);
 			prop.DisplayName = "ShowActionsOnlyIfAvailable";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
 			props.Add(prop);
 
 			prop = new PropDefinition("UseGenexusPaging", typeof(bool), "\\General\\Grid", "Use GX Paging in grids with automatic refresh", false);
@@ -759,12 +759,12 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			prop = new PropDefinition("GenerateMessageQueueDisplayCode", typeof(bool), "\\General\\User Feedback", "", true);
 			prop.DisplayName = "GenerateMessageQueueDisplayCode";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
 			props.Add(prop);
 
 			prop = new PropDefinition("UseNewPagination", typeof(bool), "\\General\\Responsive Web Design", "", true);
 			prop.DisplayName = "UsePaginationBar";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
 			props.Add(prop);
 
 			// PageLastCaption is shown as "Page Previous Caption", and the default is the HTML
@@ -817,7 +817,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			prop = new PropDefinition("GenerateGridSettings", typeof(bool), "\\General\\Grid\\GridSettings", "Generate grid settings in K2B Entity Services and K2B Prompt", true);
 			prop.DisplayName = "GenerateGridSettings";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
 			props.Add(prop);
 
 			prop = new PropDefinition("GridSettingsLabel", typeof(string), "\\General\\Grid\\GridSettings", "Title used in grid settings generation");
@@ -829,7 +829,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 			prop.DisplayName = "GridSettingsExpandSymbol";
 			// An empty string for Prima and Deprecated means no expand symbol. Default uses the
 			// HTML entity for the down-pointing triangle.
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Prima, "" }, { DesignSystemFamily.Default, "&#x25BC;" }, { DesignSystemFamily.Deprecated, "" } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Bootstrap, "" }, { DesignSystemFamily.SELDAZOFlat, "&#x25BC;" }, { DesignSystemFamily.Legacy, "" } });
 			props.Add(prop);
 
 			// The default is set through the DefaultValue property instead of the constructor,
@@ -1230,8 +1230,8 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			props.Add(OverflowMenuPositionProperty.Instance.Definition);
 			props.Add(ObjectVersionProperty.Instance.Definition);
-			props.Add(GeneralSettingsComponentUserControlProperty.Instance.Definition);
-			props.Add(GeneralSettingsComboSelectorCaptionProperty.Instance.Definition);
+			props.Add(PropertyDefinitions.GeneralSettings.ComponentUserControlProperty.Instance.Definition);
+			props.Add(PropertyDefinitions.GeneralSettings.ComboSelectorCaptionProperty.Instance.Definition);
 
 			// The two base properties are hidden by replacing their Visible resolvers. This only
 			// works because base.ExtendObjectPropertyDefinition has already added them.

@@ -7,6 +7,7 @@ using Artech.Architecture.Common.Services;
 using Artech.Common;
 using Artech.Common.Diagnostics;
 using Artech.Common.Properties;
+using Artech.Packages.Patterns.WorkWithDevices;
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
 using LanviRa.Utils;

@@ -147,15 +147,15 @@ namespace Jalnora.SELDAZO.Common.Entities
                 // least one of the known flat themes is present in the design model; responsive
                 // design with no flat theme leaves the family at its default.
                 if (WebFormDefaultsProperty.Instance.GetValue(designModel) == WebFormDefaults_Enum.ResponsiveWebDesign
-                    && Constants.DefaultThemes.FlatThemes.Any(tn => Artech.Genexus.Common.Objects.Theme.Get(designModel, tn) != null))
+                    && LanviRa.Utils.Constants.DefaultThemes.FlatThemes.Any(tn => Artech.Genexus.Common.Objects.Theme.Get(designModel, tn) != null))
                 {
                     // This runs before the first save, so the chosen family is stored together
                     // with the new object.
-                    DesignSystemFamilyProperty.Instance.SetValue(settings, DesignSystemFamily.Flat);
+                    DesignSystemFamilyProperty.Instance.SetValue(settings, DesignSystemFamily.SELDAZOFlat);
                 }
                 else if (WebFormDefaultsProperty.Instance.GetValue(designModel) == WebFormDefaults_Enum.PreviousVersionsCompatible)
                 {
-                    DesignSystemFamilyProperty.Instance.SetValue(settings, DesignSystemFamily.Classic);
+                    DesignSystemFamilyProperty.Instance.SetValue(settings, DesignSystemFamily.Legacy);
                 }
                 //As the LanviRaGeneralSettings object is not defined, but a new object was created through the get properties by default, we have to save the changes:
                 if (!settings.IsReadOnly && LanviRaInstallationStatusProperty.Instance.GetValue(model) == LanviRaStatus.Active)
@@ -284,7 +284,7 @@ namespace Jalnora.SELDAZO.Common.Entities
                 {
                     // Responsive models get Flat and all others Classic. Unlike a first Load, this
                     // does not check whether flat themes exist.
-                    DesignSystemFamilyProperty.Instance.SetValue(e.GeneralSettings, WebFormDefaultsProperty.IsResponsive(e.GeneralSettings.Model) ? DesignSystemFamily.Flat : DesignSystemFamily.Classic);
+                    DesignSystemFamilyProperty.Instance.SetValue(e.GeneralSettings, WebFormDefaultsProperty.IsResponsive(e.GeneralSettings.Model) ? DesignSystemFamily.SELDAZOFlat : DesignSystemFamily.Legacy);
                     // Dirty only marks the object as changed; nothing here saves it.
                     e.GeneralSettings.Dirty = true;
                 }
@@ -311,7 +311,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             set { SetPropertyValue("TransactionDescriptionsLayout", value.ToString()); }
             // The stored name must parse as a DescriptionLayoutValue; the property name is passed
             // to ConvertTo, presumably for error reporting.
-            get { return GetPropertyValue("TransactionDescriptionsLayout").ConvertTo<DescriptionLayoutValue>("TransactionDescriptionsLayout"); }
+            get { return LanviRa.Utils.Property<DescriptionLayoutValue>.ConvertTo(GetPropertyValue("TransactionDescriptionsLayout"), "TransactionDescriptionsLayout"); }
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace Jalnora.SELDAZO.Common.Entities
         public DescriptionLayoutValue FilterDescriptionLayout
         {
             set { SetPropertyValue("FiltersDescriptionsLayout", value.ToString()); }
-            get { return GetPropertyValue("FiltersDescriptionsLayout").ConvertTo<DescriptionLayoutValue>("FiltersDescriptionsLayout"); }
+            get { return LanviRa.Utils.Property<DescriptionLayoutValue>.ConvertTo(GetPropertyValue("FiltersDescriptionsLayout"), "FiltersDescriptionsLayout"); }
         }
 
         public bool IncludeGenericFilter
@@ -551,8 +551,8 @@ namespace Jalnora.SELDAZO.Common.Entities
             propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<string>(
                 new Dictionary<DesignSystemFamily, string>
                 {
-                    { DesignSystemFamily.WPB, DescriptionLayoutValue.Top.ToString() },
-                    { DesignSystemFamily.Classic, DescriptionLayoutValue.Left.ToString() },
+                    { DesignSystemFamily.Bootstrap, DescriptionLayoutValue.Top.ToString() },
+                    { DesignSystemFamily.Legacy, DescriptionLayoutValue.Left.ToString() },
                 }));
             props.Add(propDefinition);
 
@@ -614,8 +614,8 @@ namespace Jalnora.SELDAZO.Common.Entities
             propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<string>(
                 new Dictionary<DesignSystemFamily, string>
                 {
-                    { DesignSystemFamily.WPB, DescriptionLayoutValue.Top.ToString() },
-                    { DesignSystemFamily.Classic, DescriptionLayoutValue.Left.ToString() },
+                    { DesignSystemFamily.Bootstrap, DescriptionLayoutValue.Top.ToString() },
+                    { DesignSystemFamily.Legacy, DescriptionLayoutValue.Left.ToString() },
                 }));
             props.Add(propDefinition);
 
@@ -677,7 +677,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             propDefinition = new PropDefinition("AddStartEndCaptionInComboActions", typeof(bool), "\\General\\Actions\\TooltipText", "", false) { DisplayName = "Add Start/End Captions In Combo Actions" };
             // Flat defaults to false and Classic to true, the reverse of most family-based
             // booleans here; other families fall back to false.
-            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Flat, false }, { DesignSystemFamily.Classic, true } }));
+            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, false }, { DesignSystemFamily.Legacy, true } }));
             props.Add(propDefinition);
 
             propDefinition = new PropDefinition("RowSelectionScope", typeof(string), "\\General\\Actions", "Row Selection Scope", "AllSelectedRows") { DisplayName = "RowSelectionScope", ConverterTypeName = typeof(Artech.Common.Properties.StandardValuesConverter).AssemblyQualifiedName };
@@ -703,7 +703,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 
             propDefinition = new PropDefinition("ConfirmOKClass", typeof(string), "\\General\\Actions", "", null) { DisplayName = "ConfirmOKClass" };
             // Null default, so a family without a mapping here, such as WPB, gets no class.
-            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Flat, "LanviRaButton_MainAction_Confirm" }, { DesignSystemFamily.Classic, "Button_Confirm" } }));
+            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.SELDAZOFlat, "LanviRaButton_MainAction_Confirm" }, { DesignSystemFamily.Legacy, "Button_Confirm" } }));
             props.Add(propDefinition);
 
             propDefinition = new PropDefinition("ConfirmCancel", typeof(string), "\\General\\Actions", "", "K2BT_ConfirmCancel") { DisplayName = "ConfirmCancel" };
@@ -711,7 +711,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 
             propDefinition = new PropDefinition("ConfirmCancelClass", typeof(string), "\\General\\Actions", "", null) { DisplayName = "ConfirmCancelClass" };
             // Unlike ConfirmOKClass, this maps WPB too.
-            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.WPB, "Button_Standard" }, { DesignSystemFamily.Flat, "LanviRaButton_GreyAction" }, { DesignSystemFamily.Classic, "Button_Confirm" } }));
+            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Bootstrap, "Button_Standard" }, { DesignSystemFamily.SELDAZOFlat, "LanviRaButton_GreyAction" }, { DesignSystemFamily.Legacy, "Button_Confirm" } }));
             props.Add(propDefinition);
 
             propDefinition = new PropDefinition("PopUpAutoresize", typeof(bool), "\\General\\Actions", "", true);
@@ -726,11 +726,11 @@ namespace Jalnora.SELDAZO.Common.Entities
 
             propDefinition = new PropDefinition("HideSearchButton", typeof(bool), "\\General\\Actions", "Hide Search Button", false) { DisplayName = "Hide Search Button" };
             // Family-based: Flat hides the search button by default and Classic shows it.
-            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Flat, true }, { DesignSystemFamily.Classic, false } }));
+            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } }));
             props.Add(propDefinition);
 
             propDefinition = new PropDefinition("ExecuteComboActionOnClick", typeof(bool), "\\General\\Actions", "Execute Combo Action On Click", true) { DisplayName = "Execute Combo Action On Click" };
-            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Flat, true }, { DesignSystemFamily.Classic, false } }));
+            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } }));
             props.Add(propDefinition);
 
             // Default width 20 for columns that hold image actions.
@@ -758,7 +758,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             // conditional grid classes.
             props.Add(new PropDefinition("AvailableConditionalClasses", typeof(string), "\\General\\Grid", "List of classes that can be used as conditional classes in grids", "Column_OK,Column_NotOK,Column_GreenWithBackground,Column_RedWithBackground,Column_BlueWithBackground,Column_YellowWithBackground,Column_Green,Column_Red,Column_Blue,Column_Yellow") { DisplayName = "AvailableConditionalClasses" });
             propDefinition = new PropDefinition("ShowActionsOnlyIfAvailable", typeof(bool), "\\General\\Grid", "Show grid actions only if available in patterns", true) { DisplayName = "ShowActionsOnlyIfAvailable" };
-            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Flat, true }, { DesignSystemFamily.Classic, false } }));
+            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } }));
             props.Add(propDefinition);
             props.Add(new PropDefinition("UseGenexusPaging", typeof(bool), "\\General\\Grid", "Use GX Paging in grids with automatic refresh", false) { DisplayName = "UseGenexusPaging" });
 
@@ -772,11 +772,11 @@ namespace Jalnora.SELDAZO.Common.Entities
             props.Add(propDefinition);
 
             propDefinition = new PropDefinition("GenerateMessageQueueDisplayCode", typeof(bool), "\\General\\User Feedback", "", true) { DisplayName = "GenerateMessageQueueDisplayCode" };
-            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Flat, true }, { DesignSystemFamily.Classic, false } }));
+            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } }));
             props.Add(propDefinition);
 
             propDefinition = new PropDefinition("UseNewPagination", typeof(bool), "\\General\\Responsive Web Design", "", true) { DisplayName = "UsePaginationBar" };
-            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Flat, true }, { DesignSystemFamily.Classic, false } }));
+            propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } }));
             props.Add(propDefinition);
 
             // Though named PageLastCaption, it is shown as Page Previous Caption; both captions
@@ -823,8 +823,8 @@ namespace Jalnora.SELDAZO.Common.Entities
             propDefinition = new PropDefinition("GenerateGridSettings", typeof(bool), @"\General\Grid\GridSettings", "Generate grid settings in SELDAZO Entity Services and SELDAZO Prompt", true);
             propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool>
             {
-                {DesignSystemFamily.Flat, true},
-                {DesignSystemFamily.Classic, false}
+                {DesignSystemFamily.SELDAZOFlat, true},
+                {DesignSystemFamily.Legacy, false}
             }));
             propDefinition.DisplayName = "GenerateGridSettings";
             props.Add(propDefinition);
@@ -839,9 +839,9 @@ namespace Jalnora.SELDAZO.Common.Entities
             // Both WPB and Classic map to an empty symbol; only Flat gets one.
             propDefinition.Resolvers.Add(new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string>
             {
-                {DesignSystemFamily.WPB, "" },
-                {DesignSystemFamily.Flat, "&#x25BC;"},
-                {DesignSystemFamily.Classic, ""}
+                {DesignSystemFamily.Bootstrap, "" },
+                {DesignSystemFamily.SELDAZOFlat, "&#x25BC;"},
+                {DesignSystemFamily.Legacy, ""}
             }));
             propDefinition.DisplayName = "GridSettingsExpandSymbol";
             props.Add(propDefinition);
@@ -1077,7 +1077,7 @@ namespace Jalnora.SELDAZO.Common.Entities
             propDefinition = new PropDefinition("DefaultSemanticDateRanges", typeof(DefaultSemanticDateRangeSetCollection), dateRangesFiltersCategoryName, "") { DisplayName = "Default Semantic Date Ranges", EditorTypeName = "Jalnora.SELDAZO.ObjectDesigner.UI.Editors.DefaultSemanticDateRangeSetCollectionEditor" };
             // The default date ranges depend on the KB language, taken from RangeFilterHelper's
             // three sets.
-            propDefinition.Resolvers.Add(new LanguageStringResolver(RangeFilterHelper.DefaultDateRangeSetSpanish, RangeFilterHelper.DefaultDateRangeSetEnglish, RangeFilterHelper.DefaultDateRangeSetPortuguese));
+            propDefinition.Resolvers.Add(new LanguageStringResolver(Resources.DefaultDateRangeSetSpanish, Resources.DefaultDateRangeSetEnglish, Resources.DefaultDateRangeSetPortuguese));
             props.Add(propDefinition);
 
             propDefinition = new PropDefinition("DateRangeFilterMainTableClass", typeof(string), dateRangesFiltersCategoryName, "", "LanviRaTable_SideTextContainer") { DisplayName = "Main Table Class" };
@@ -1218,7 +1218,7 @@ namespace Jalnora.SELDAZO.Common.Entities
                 SELDAZOGeneralSettings instance = null;
                 // The key comes from the fixed GUID, not from a name, so every caller asking about
                 // the same model reaches the same stored object.
-                EntityKey key = KBObject.GetKey(model, _GeneralSettingsObjectGUID);
+                Artech.Udm.Framework.EntityKey key = KBObject.GetKey(model, _GeneralSettingsObjectGUID);
 
                 // A null key means nothing is stored under the fixed GUID. Loading is skipped, and
                 // the null check below creates the object.

@@ -25,7 +25,7 @@ namespace Jalnora.SELDAZO.Common.ExtendProperties
             Description = "Enables/Disables generation of export to Comma Separated Values (CSV)";
             // When the value is not set, the property reports its default, so CSV export is
             // enabled unless it is turned off.
-            ReturnDefault = true;
+            ReturnDefault = ReturnDefaultOption.WhenInvisible;
         }
     }
 

@@ -16,7 +16,7 @@ namespace Jalnora.SELDAZO.Common.ExtendProperties
             Description = Messages.ExportCaptionHelper;
             Category = "item\\Export to spreadsheet";
             // When the value is not set, export to spreadsheet is enabled.
-            ReturnDefault = true;
+            ReturnDefault = ReturnDefaultOption.WhenInvisible;
         }
     }
 }

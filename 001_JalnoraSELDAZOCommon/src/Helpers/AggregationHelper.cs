@@ -35,7 +35,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 				AppendClearCollection(sb, agregateSimpleItems);
 				AppendInitializeVariables(sb, agregateSimpleItems, gridContainAverages, aggregationCountVarName);
 				
-				gridWithAggregations.AggregationAppendMainForEach(sb);
+				gridWithAggregations.AggregationAppendMainForEach(sb, null);
 
 				CalculateValues(sb, agregateSimpleItems, gridContainAverages, aggregationCountVarName);
 

@@ -483,8 +483,8 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
     private static Attribute GetItemValueFromControlInfoNode(PatternInstanceElement controlInfo)
     {
-      if (controlInfo.Attributes[ControlInfo.ItemValuesProperty.PropertyName] != null)
-        return controlInfo.Attributes[ControlInfo.ItemValuesProperty.PropertyName] as Attribute;
+      if (controlInfo.Attributes[PropertyDefinitions.ControlInfo.ItemValuesProperty.PropertyName] != null)
+        return controlInfo.Attributes[PropertyDefinitions.ControlInfo.ItemValuesProperty.PropertyName] as Attribute;
 
       return null;
     }
@@ -504,7 +504,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
       }
 
       if (ControlInfoDynamicControlsHelper.IsDynamicControlInfoWithDescription(controlInfo.Attributes.GetPropertyValue<LanviRaControlType_Enum>("ControlType"),
-        controlInfo.Attributes.GetPropertyValue<ControlDataSourceFrom_Enum>(ControlInfo.DatasourceFromProperty.PropertyName),
+        controlInfo.Attributes.GetPropertyValue<ControlDataSourceFrom_Enum>(PropertyDefinitions.ControlInfo.DatasourceFromProperty.PropertyName),
         controlInfo.Attributes.GetPropertyValue<InputType_Enum>("InputType")))
       {
         if (controlInfo.Attributes["ItemDescriptions"] == null)
@@ -534,8 +534,8 @@ namespace Jalnora.SELDAZO.Common.Helpers
         {
           // An item description alone is not enough. The attribute must also be a lookup combo, or
           // a dynamic or conditional control.
-          if (attInputType == (int)InputType_Enum.LookupCombo || attControlType == (int)LanviRaControlType_Enum.DynamicControl
-            || attControlType == (int)LanviRaControlType_Enum.ConditionalControl)
+          if (attInputType == (int)InputType_Enum.LookupCombo || attControlType == (int)LanviRaControlType_Enum.DynamicComboBox
+            || attControlType == (int)LanviRaControlType_Enum.DynamicListBox)
           {
             return Attribute.Get(element.Instance.Model, itemDescription.Name);
           }
@@ -583,7 +583,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
     /// Returns null for blank input. Otherwise it trims trailing whitespace and ends the text with
     /// exactly one ';' unless one is already there, e.g. "A = 1  " gives "A = 1;".
     /// </summary>
-    public static string AddSemicolon(string condition)
+    public static string AddSemicolon(this string condition)
     {
       if (string.IsNullOrWhiteSpace(condition))
       {
@@ -828,7 +828,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
                   Attribute condReferencedAttribute = (Attribute)conditionAttributeRef.GetKBObject(model);
                   if (condReferencedAttribute != null)
                   {
-                      if (EDBTypeHelper.IsBasedOnEnumeratedDomain(condReferencedAttribute, out Domain condReferencedDomain))
+                      if (EDBTypeHelper.IsBasedOnEnumeratedDomain((KBObject)condReferencedAttribute, out Domain condReferencedDomain))
                   {
                     //enumerated domains in strings searches use IN clauses
                     list.Add(condReferencedAttribute.Name + " in &" + GetEnumeratedDomainStringSearchCollectionName(filterName, condReferencedDomain));

@@ -25,7 +25,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
             // normally; the others only when they are header-only.
             if (!(_masterPages.Contains(current.Name)))
             {
-                if (!CollaborationModuleHelper.ObjectsImplementedByModule.Contains(current.Name))
+                if (!LanviRa.Utils.ImportExport.ImportItem.Contained(CollaborationModuleHelper.ObjectsImplementedByModule, current.Type, current.QualifiedNameString))
                     return true;
             }
 

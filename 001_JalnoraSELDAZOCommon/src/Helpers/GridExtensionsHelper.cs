@@ -34,7 +34,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         {
             if (ShouldGenerateGridExtensionUC(grid))
             {
-                K2BGeneralSettings settings = K2BGeneralSettings.Get(model);
+                SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(model);
                 IFiltersComponent filters = grid.Filters;
                 string gridColumnsDefStr = $"&{grid.GetGridMetadataVariableName()}";
 
@@ -211,7 +211,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
                 sb.AppendLine($"{gridColumnDefStr}.ContainsActiveFilter = False");
             }
 
-            if (iGridItem.IncludeAggregation != IncludeAggregation_Enum.None)
+            if (iGridItem.IncludeAggregation != IncludeAggregation_Enum.No)
             {
                 sb.AppendLine($"{gridColumnDefStr}.Aggregations = &{iGridItem.AggregationCollectionVariableName}");
             }
@@ -313,10 +313,10 @@ namespace Jalnora.SELDAZO.Common.Helpers
                 parameters.Add(VariableIds.SelectedColumnOrder, $"&{grid.GetUserControlSelectedColumnOrderVariableName()}");
             }
 
-            K2BGeneralSettings gs = K2BGeneralSettings.Get(grid.Form.Model);
+            SELDAZOGeneralSettings gs = SELDAZOGeneralSettings.Get(grid.Form.Model);
             // The flag is passed only for the filter row position; otherwise the control keeps its
             // default.
-            if (GeneralSettings.ColumnFiltersPositionProperty.Instance.GetValue(gs) == GeneralSettings.ColumnFiltersPosition.FilterRow)
+            if (PropertyDefinitions.GeneralSettings.ColumnFiltersPositionProperty.Instance.GetValue(gs) == PropertyDefinitions.GeneralSettings.ColumnFiltersPosition.FilterRow)
             {
                 parameters.Add("ShowColumnFiltersInFilterRow", true);
             }

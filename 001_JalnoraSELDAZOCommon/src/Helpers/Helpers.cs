@@ -312,7 +312,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 				case DynamicDescriptionResolver.AttributeTitleTypes.Title:
 					return "=" + att.Name + ".Title";
 
-				case DynamicDescriptionResolver.AttributeTitleTypes.ContextTitle:
+				case DynamicDescriptionResolver.AttributeTitleTypes.ContextualTitle:
 					return "=" + att.Name + ".ContextualTitle";
 
 				case DynamicDescriptionResolver.AttributeTitleTypes.ColumnTitle:
@@ -362,11 +362,11 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
 			// The ATT control type enum is passed where the tools enum is expected, so the
 			// conversion between them decides which case applies.
-			ATT.ControlType_Enum controlType = PropertiesDefinition.ControlTypeProperty.Instance.GetValue(att);
-			ATT.InputType_Enum inputType = PropertiesDefinition.InputTypeProperty.Instance.GetValue(att);
-			if (HasItemDescriptions(controlType, inputType))
+			ATT.ControlType_Enum controlType = LanviRa.Utils.PropertiesDefinition.ControlTypeProperty.Instance.GetValue(att);
+			ATT.InputType_Enum inputType = LanviRa.Utils.PropertiesDefinition.InputTypeProperty.Instance.GetValue(att);
+			if (HasItemDescriptions((LanviRaControlType_Enum)controlType, inputType))
 			{
-				CustomTypes.AttributeVariableReference itemDescriptionsType = PropertiesDefinition.ItemDescriptionsProperty.Instance.GetValue(att);
+				CustomTypes.AttributeVariableReference itemDescriptionsType = LanviRa.Utils.PropertiesDefinition.ItemDescriptionsProperty.Instance.GetValue(att);
 				// A missing setting, or one that points at a variable rather than an attribute,
 				// leaves the original attribute in place.
 				Attribute itemDescription = itemDescriptionsType?.TypedObject as Attribute;

@@ -113,7 +113,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
                 sb.AppendLine("&TrnContext.ReturnMode = K2BTrnReturnMode.Modal");
                 sb.AppendLine("K2BSetTrnContextByName.Call(!\"" + trn.QualifiedNameString + "\", &TrnContext)");
             }
-            ModalWindowHelper.AppendOpenModalEventCode(sb, createItemOriginVariableName, createItemOriginValue, modalWindowControlName, modalWebComponentControlName, webComponent, parameters);
+            ModalWindowHelper.AppendOpenModalEventCode(sb, createItemOriginVariableName, createItemOriginValue, modalWindowControlName, modalWebComponentControlName, webComponent, parameters, string.Empty);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -923,14 +923,14 @@ namespace Jalnora.SELDAZO.Common.Helpers
 		{
 			// The values list and the single-item variable are always declared; the other
 			// variables depend on the data source.
-			yield return new VariableDefinition(valuesVariableName) { SdtType = "K2BT_ExtendedControlValues" }.SetDefaultDescription();
-			yield return new VariableDefinition(valueVariableName) { SdtType = "K2BT_ExtendedControlValues.Item" }.SetDefaultDescription();
+			yield return LanviRa.Utils.Variables.SetDefaultDescription(new VariableDefinition(valuesVariableName) { SdtType = "K2BT_ExtendedControlValues" });
+			yield return LanviRa.Utils.Variables.SetDefaultDescription(new VariableDefinition(valueVariableName) { SdtType = "K2BT_ExtendedControlValues.Item" });
 			switch (dataSourceFrom)
 			{
 				case ControlDataSourceFrom_Enum.Attributes:
 					if (controlInfoCategory != null)
 					{
-						yield return new VariableDefinition(categoryValueVariableName) { SdtType = "K2BT_ExtendedControlValues.Item" }.SetDefaultDescription();
+						yield return LanviRa.Utils.Variables.SetDefaultDescription(new VariableDefinition(categoryValueVariableName) { SdtType = "K2BT_ExtendedControlValues.Item" });
 					}
 					break;
 				case ControlDataSourceFrom_Enum.DataProvider:
@@ -942,27 +942,27 @@ namespace Jalnora.SELDAZO.Common.Helpers
 					{
 						if (!dpOutputSDT.SDTStructure.Root.IsCollection)
 						{
-							yield return new VariableDefinition(sourceDPItemVariablename, dpOutputSDT).SetDefaultDescription();
+							yield return LanviRa.Utils.Variables.SetDefaultDescription(new VariableDefinition(sourceDPItemVariablename, dpOutputSDT));
 						}
 						else
 						{
-							yield return new VariableDefinition(sourceDPItemVariablename, dpOutputSDT.SDTStructure.Root).SetDefaultDescription();
+							yield return LanviRa.Utils.Variables.SetDefaultDescription(new VariableDefinition(sourceDPItemVariablename, dpOutputSDT.SDTStructure.Root));
 						}
 					}
 					break;
 				case ControlDataSourceFrom_Enum.Domain:
-					yield return new VariableDefinition(domainElementVariableName, dom).SetDefaultDescription();
+					yield return LanviRa.Utils.Variables.SetDefaultDescription(new VariableDefinition(domainElementVariableName, dom));
 					break;
 			}
 			// The iterator and match-count variables are declared only when the control info asks
 			// for them, and they must exist whenever the suggest code above refers to them.
 			if (ci.ShouldGenerateIteratorVariable())
 			{
-				yield return new VariableDefinition(iteratorVariableName, eDBType.NUMERIC, 10).SetDefaultDescription();
+				yield return LanviRa.Utils.Variables.SetDefaultDescription(new VariableDefinition(iteratorVariableName, eDBType.NUMERIC, 10));
 			}
 			if (ci.ShouldGenerateMatchCountVariable())
 			{
-				yield return new VariableDefinition(matchCountVariableName, eDBType.NUMERIC, 10).SetDefaultDescription();
+				yield return LanviRa.Utils.Variables.SetDefaultDescription(new VariableDefinition(matchCountVariableName, eDBType.NUMERIC, 10));
 			}
 		}
 

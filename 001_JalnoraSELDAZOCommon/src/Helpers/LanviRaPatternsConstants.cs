@@ -103,7 +103,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			/// Only the four patterns listed here are recognised by IsGeneratedByPattern;
 			/// WorkWithGUID is not included, so objects from it return false.
 			/// </summary>
-			public static readonly Guid[] LanviRaPatternsGuids = { SELDAZOPattern.EntityServices.Guid, LanviRa.Utils.Constants.ValriRexGUID, SELDAZOPattern.Prompt.Guid, FendaVioMakerGUID };
+			public static readonly Guid[] LanviRaPatternsGuids = { K2BPattern.EntityServices.Guid, LanviRa.Utils.Constants.ValriRexGUID, K2BPattern.Prompt.Guid, FendaVioMakerGUID };
 		}
 
 		public static class EventViewer

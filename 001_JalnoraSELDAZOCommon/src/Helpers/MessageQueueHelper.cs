@@ -27,7 +27,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
 		public static bool GenerateMessageQueueCode(KBModel model)
 		{
-			var settings = K2BGeneralSettings.Get(model);
+			var settings = SELDAZOGeneralSettings.Get(model);
 			// Reads the setting as a bool; callers use it to decide whether to emit the display
 			// code.
 			return settings.GetPropertyValue<bool>("GenerateMessageQueueDisplayCode");

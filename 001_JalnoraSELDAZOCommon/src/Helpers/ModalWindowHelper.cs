@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 		public static void AppendModalWindowWebForm(StringBuilder sb, KBModel model, string modalWindowControlName, string webComponentControlName)
 		{
 
-			sb.Append(WebLayoutHelper.BeginUserControl(model, modalWindowControlName, ModalWindowControlName));
+			sb.Append(WebLayoutHelper.BeginUserControl(model, modalWindowControlName, ModalWindowControlName, null));
 
 			// The table goes into the user control's ModalContent slot, so the web component shows
 			// inside the modal.

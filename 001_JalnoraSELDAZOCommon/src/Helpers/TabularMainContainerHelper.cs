@@ -33,11 +33,11 @@ namespace Jalnora.SELDAZO.Common.Helpers
 				// Adds to the caller's class set as a side effect; the chosen container only emits
 				// the wrappers.
 				containerItemClasses.AddClass("LanviRaTable_TopAttributeContainer");
-				if (cellType == CellType.GridItem)
+				if (cellType == CellType.OneDescriptionInCell)
 					containerItemClasses.AddClass("K2BT_FormGroup");
 
 			}
-			else if (cellType == CellType.GridItem || ((string.IsNullOrEmpty(currentNodeDescription) && isAttVarControl) || (cellType == CellType.MultipleItems && isMainTable)))
+			else if (cellType == CellType.OneDescriptionInCell || ((string.IsNullOrEmpty(currentNodeDescription) && isAttVarControl) || (cellType == CellType.MultipleItems && isMainTable)))
 			{
 				mainContainerHelper = new ResponsiveTableContainer();
 				containerItemClasses.AddClass("LanviRaTable_AttributeContainer");

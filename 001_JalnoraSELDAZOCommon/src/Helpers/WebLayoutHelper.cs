@@ -8,6 +8,7 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Services;
+using Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes;
 using static Artech.Genexus.Common.Properties.MODEL;
 using Artech.Genexus.Common.Parts;
 using LanviRa.Utils;
@@ -80,7 +81,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
             columnClasses.AddClass(LanviRaGridColumn);
             columnClasses.AddClass(ActionColumn);
 
-            GridActionsVisibility actionsVisibility = K2BGeneralSettings.Get(model).GridActionsVisibility;
+            GridActionsVisibility actionsVisibility = SELDAZOGeneralSettings.Get(model).GridActionsVisibility;
             
             // Row-hover visibility is a model-wide setting, so every action column of the model
             // gets the same class.
@@ -210,17 +211,17 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
         public static string BeginLayout()
         {
-            return WebLayoutHelper.BeginLayout();
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginLayout();
         }
 
         public static string EndLayout()
         {
-            return WebLayoutHelper.EndLayout();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndLayout();
         }
 
         public static string BeginTable(string name, string themeClass)
         {
-            return WebLayoutHelper.BeginTable(name, themeClass, null);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTable(name, themeClass, null);
         }
 
         /// <summary>
@@ -233,12 +234,12 @@ namespace Jalnora.SELDAZO.Common.Helpers
             if (string.IsNullOrEmpty(name))
                 throw new System.ApplicationException(Messages.TableNameCannotBeEmpty);
 
-            return WebLayoutHelper.BeginTable(name, themeClass, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTable(name, themeClass, properties);
         }
 
         public static string EndTable()
         {
-            return WebLayoutHelper.EndTable();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndTable();
         }
 
         /// <summary>
@@ -250,7 +251,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
             if (string.IsNullOrEmpty(name))
                 throw new System.ApplicationException(Messages.TableNameCannotBeEmpty);
 
-            return WebLayoutHelper.BeginResponsiveTable(sizes, name, themeClass);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginResponsiveTable(sizes, name, themeClass);
         }
 
         /// <summary>
@@ -268,12 +269,12 @@ namespace Jalnora.SELDAZO.Common.Helpers
             properties[TABLETYPE_PROPERTYNAME] = TABLETYPE_FLEX;
             properties[ALIGNITEMS_PROPERTYNAME] = alignItems.ToString();
 
-            return WebLayoutHelper.BeginTable(name, themeClass, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTable(name, themeClass, properties);
         }
 
         public static string EndFlexTable()
         {
-            return WebLayoutHelper.EndTable();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndTable();
         }
 
         public static string BeginResponsiveTable(ResponsiveSizes sizes, string name, string themeClass, Dictionary<string, object> properties)
@@ -282,32 +283,32 @@ namespace Jalnora.SELDAZO.Common.Helpers
             if (string.IsNullOrEmpty(name))
                 throw new System.ApplicationException(Messages.TableNameCannotBeEmpty);
 
-            return WebLayoutHelper.BeginResponsiveTable(sizes, name, themeClass, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginResponsiveTable(sizes, name, themeClass, properties);
         }
 
         public static string EndResponsiveTable()
         {
-            return WebLayoutHelper.EndResponsiveTable();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndResponsiveTable();
         }
 
         public static string BeginTableRow()
         {
-            return WebLayoutHelper.BeginTableRow();
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTableRow();
         }
 
         public static string BeginTableRow(string classNames)
         {
-            return WebLayoutHelper.BeginTableRow(null, classNames);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTableRow(null, classNames);
         }
 
         public static string EndTableRow()
         {
-            return WebLayoutHelper.EndTableRow();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndTableRow();
         }
 
         public static string BeginTableCell()
         {
-            return WebLayoutHelper.BeginTableCell();
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTableCell();
         }
 
         /// <summary>
@@ -316,7 +317,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// </summary>
         public static string BeginFlexTableCell(int flexGrow, int flexShrink)
         {
-            return WebLayoutHelper.BeginTableCell(
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTableCell(
                 new Dictionary<string, object>
                 {
                     {"flexGrow", flexGrow},
@@ -328,69 +329,69 @@ namespace Jalnora.SELDAZO.Common.Helpers
         public static string BeginTableCell(string name, string themeClass)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.BeginTableCell(name, themeClass);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTableCell(name, themeClass);
         }
 
         public static string BeginTableCell(string name, string themeClass, int? rowSpan, int? colSpan)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.BeginTableCell(name, themeClass, rowSpan, colSpan);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTableCell(name, themeClass, rowSpan, colSpan);
         }
 
         public static string BeginTableCell(string name, string themeClass, int? rowSpan, int? colSpan, string hAlign, string vAlign)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.BeginTableCell(name, themeClass, rowSpan, colSpan);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTableCell(name, themeClass, rowSpan, colSpan);
         }
 
         public static string EndTableCell()
         {
-            return WebLayoutHelper.EndTableCell();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndTableCell();
         }
 
         public static string Attribute(Artech.Genexus.Common.Objects.Attribute att)
         {
-            return WebLayoutHelper.Attribute(att);
+            return Artech.Genexus.Common.Helpers.WebLayout.Attribute(att);
         }
 
         public static string Attribute(string name)
         {
-            return WebLayoutHelper.Attribute(name);
+            return Artech.Genexus.Common.Helpers.WebLayout.Attribute(name);
         }
 
         public static string Attribute(string name, string themeClass)
         {
-            return WebLayoutHelper.Attribute(name, themeClass);
+            return Artech.Genexus.Common.Helpers.WebLayout.Attribute(name, themeClass);
         }
 
         public static string Attribute(string name, string themeClass, string labelCaption)
         {
-            return WebLayoutHelper.Attribute(name, themeClass, labelCaption);
+            return Artech.Genexus.Common.Helpers.WebLayout.Attribute(name, themeClass, labelCaption);
         }
 
         public static string Attribute(string name, string themeClass, string labelCaption, ControlInfo controlInfo)
         {
-            return WebLayoutHelper.Attribute(name, themeClass, labelCaption, controlInfo);
+            return Artech.Genexus.Common.Helpers.WebLayout.Attribute(name, themeClass, labelCaption, controlInfo);
         }
 
         public static string Attribute(string name, string themeClass, string labelCaption, ControlInfo controlInfo, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.Attribute(name, themeClass, labelCaption, controlInfo, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.Attribute(name, themeClass, labelCaption, controlInfo, properties);
         }
 
         public static string Variable(string name)
         {
-            return WebLayoutHelper.Variable(name);
+            return Artech.Genexus.Common.Helpers.WebLayout.Variable(name);
         }
 
         public static string Variable(string name, string themeClass)
         {
-            return WebLayoutHelper.Variable(name, themeClass);
+            return Artech.Genexus.Common.Helpers.WebLayout.Variable(name, themeClass);
         }
 
         public static string Variable(string name, string themeClass, string labelCaption, ControlInfo controlInfo)
         {
-            return WebLayoutHelper.Variable(name, themeClass, labelCaption, controlInfo);
+            return Artech.Genexus.Common.Helpers.WebLayout.Variable(name, themeClass, labelCaption, controlInfo);
         }
 
         /// <summary>
@@ -399,38 +400,38 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// </summary>
         public static string Variable(string name, string themeClass, ControlInfo controlInfo, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.Variable(name, themeClass, Variables.DefaultDescription, controlInfo, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.Variable(name, themeClass, Variables.DefaultDescription, controlInfo, properties);
         }
 
         public static string Variable(string name, string themeClass, string labelCaption, ControlInfo controlInfo, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.Variable(name, themeClass, labelCaption, controlInfo, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.Variable(name, themeClass, labelCaption, controlInfo, properties);
         }
 
         public static string BeginGrid(string name, string themeClass)
         {
-            return WebLayoutHelper.BeginGrid(name, themeClass);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginGrid(name, themeClass);
         }
 
         public static string BeginGrid(string name, string themeClass, int? rows)
         {
-            return WebLayoutHelper.BeginGrid(name, themeClass, rows);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginGrid(name, themeClass, rows);
         }
 
         public static string BeginGrid(string name, string themeClass, int? rows, string conditions, string order)
         {
-            return WebLayoutHelper.BeginGrid(name, themeClass, rows, conditions, order);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginGrid(name, themeClass, rows, conditions, order);
         }
 
 
         public static string BeginGrid(string name, string themeClass, int? rows, string conditions, string order, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.BeginGrid(name, themeClass, rows, conditions, order, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginGrid(name, themeClass, rows, conditions, order, properties);
         }
 
         public static string EndGrid()
         {
-            return WebLayoutHelper.EndGrid();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndGrid();
         }
 
         /// <summary>
@@ -440,22 +441,22 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// </summary>
         public static string BeginSimpleGrid(string name, string themeClass)
         {
-            return WebLayoutHelper.BeginSimpleGrid(name, Strings.Prepend(themeClass, "K2BT_SG"));
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginSimpleGrid(name, Strings.Prepend(themeClass, "K2BT_SG"));
         }
 
         public static string BeginSimpleGrid(string name, string themeClass, string conditions, string order)
         {
-            return WebLayoutHelper.BeginSimpleGrid(name, themeClass, conditions, order);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginSimpleGrid(name, themeClass, conditions, order);
         }
 
         public static string BeginSimpleGrid(string name, string themeClass, string conditions, string order, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.BeginSimpleGrid(name, Strings.Prepend(themeClass, "K2BT_SG"), conditions, order, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginSimpleGrid(name, Strings.Prepend(themeClass, "K2BT_SG"), conditions, order, properties);
         }
 
         public static string EndSimpleGrid()
         {
-            return WebLayoutHelper.EndSimpleGrid();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndSimpleGrid();
         }
 
         /// <summary>
@@ -486,7 +487,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
         public static string SimpleGridAttribute(string name, string themeClass, string title, ControlInfo controlInfo, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.SimpleGridAttribute(name, themeClass, title, controlInfo, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.SimpleGridAttribute(name, themeClass, title, controlInfo, properties);
         }
 
         public static string SimpleGridVariable(string name)
@@ -506,127 +507,127 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
         public static string SimpleGridVariable(string name, string themeClass, string title, ControlInfo controlInfo, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.SimpleGridVariable(name, themeClass, title, controlInfo, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.SimpleGridVariable(name, themeClass, title, controlInfo, properties);
         }
 
         public static string TextBlock(string name, string themeClass, string text)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.TextBlock(name, themeClass, text);
+            return Artech.Genexus.Common.Helpers.WebLayout.TextBlock(name, themeClass, text);
         }
 
         public static string TextBlock(string name, string themeClass, string text, Dictionary<string, object> properties)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.TextBlock(name, themeClass, text, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.TextBlock(name, themeClass, text, properties);
         }
 
         public static string Image(string name, string themeClass, string imageSource)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.Image(name, themeClass, imageSource);
+            return Artech.Genexus.Common.Helpers.WebLayout.Image(name, themeClass, imageSource);
         }
 
         public static string Image(string name, string themeClass, string imageName, Dictionary<string, object> properties)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.Image(name, themeClass, imageName, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.Image(name, themeClass, imageName, properties);
         }
 
         public static string Button(string name, string themeClass, string caption, string clickEvent)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.Button(name, themeClass, caption, clickEvent);
+            return Artech.Genexus.Common.Helpers.WebLayout.Button(name, themeClass, caption, clickEvent);
         }
 
         public static string Button(string name, string themeClass, string caption, string clickEvent, Dictionary<string, object> properties)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.Button(name, themeClass, caption, clickEvent, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.Button(name, themeClass, caption, clickEvent, properties);
         }
 
         public static string BeginGroup(string name, string themeClass, string caption)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.BeginGroup(name, themeClass, caption);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginGroup(name, themeClass, caption);
         }
 
         public static string BeginGroup(string name, string themeClass, string caption, Dictionary<string, object> properties)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.BeginGroup(name, themeClass, caption, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginGroup(name, themeClass, caption, properties);
         }
 
         public static string EndGroup()
         {
-            return WebLayoutHelper.EndGroup();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndGroup();
         }
 
         public static string Html(string name, int formId)
         {
-            return WebLayoutHelper.Html(name, formId);
+            return Artech.Genexus.Common.Helpers.WebLayout.Html(name, formId);
         }
 
         public static string Html(string name, int formId, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.Html(name, formId, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.Html(name, formId, properties);
         }
 
         public static string ErrorViewer(string name)
         {
-            return WebLayoutHelper.ErrorViewer(name);
+            return Artech.Genexus.Common.Helpers.WebLayout.ErrorViewer(name);
         }
 
         public static string WebComponent(string name, string wcName)
         {
-            return WebLayoutHelper.WebComponent(name, wcName);
+            return Artech.Genexus.Common.Helpers.WebLayout.WebComponent(name, wcName);
         }
 
         public static string WebComponent(string name, string wcName, string parameters, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.WebComponent(name, wcName, parameters, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.WebComponent(name, wcName, parameters, properties);
         }
 
         public static string EmbeddedPage(string name, string source)
         {
-            return WebLayoutHelper.EmbeddedPage(name, source);
+            return Artech.Genexus.Common.Helpers.WebLayout.EmbeddedPage(name, source);
         }
 
         public static string EmbeddedPage(string name, string source, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.EmbeddedPage(name, source, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.EmbeddedPage(name, source, properties);
         }
 
         public static string BeginTab(string name, string themeClass)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.BeginTab(name, themeClass);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTab(name, themeClass);
         }
 
         public static string BeginTab(string name, string themeClass, Dictionary<string, object> properties)
         {
             themeClass = GetValidThemeClass(themeClass);
-            return WebLayoutHelper.BeginTab(name, themeClass, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTab(name, themeClass, properties);
         }
 
         public static string EndTab()
         {
-            return WebLayoutHelper.EndTab();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndTab();
         }
 
         public static string BeginTabPage(string controlName, string caption)
         {
-            return WebLayoutHelper.BeginTabPage(controlName, caption);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTabPage(controlName, caption);
         }
 
         public static string BeginTabPage(string controlName, string caption, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.BeginTabPage(controlName, caption, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginTabPage(controlName, caption, properties);
         }
 
         public static string EndTabPage()
         {
-            return WebLayoutHelper.EndTabPage();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndTabPage();
         }
         #endregion
 
@@ -636,47 +637,47 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// </summary>
         public static string BeginActionGroups()
         {
-            return WebLayoutHelper.BeginActionGroups();
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginActionGroups();
         }
 
         public static string EndActionGroups()
         {
-            return WebLayoutHelper.EndActionGroups();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndActionGroups();
         }
 
         public static string BeginActionGroup(string name)
         {
-            return WebLayoutHelper.BeginActionGroup(name);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginActionGroup(name);
         }
 
         public static string EndActionGroup()
         {
-            return WebLayoutHelper.EndActionGroup();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndActionGroup();
         }
 
         public static string BeginActionGroupItem()
         {
-            return WebLayoutHelper.BeginActionGroupItem();
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginActionGroupItem();
         }
 
         public static string BeginActionGroupItem(Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.BeginActionGroupItem(properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginActionGroupItem(properties);
         }
 
         public static string EndActionGroupItem()
         {
-            return WebLayoutHelper.EndActionGroupItem();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndActionGroupItem();
         }
 
         public static string BeginActionGroupBlock(string name)
         {
-            return WebLayoutHelper.BeginActionGroupBlock(name);
+            return Artech.Genexus.Common.Helpers.WebLayout.BeginActionGroupBlock(name);
         }
 
         public static string EndActionGroupBlock()
         {
-            return WebLayoutHelper.EndActionGroupBlock();
+            return Artech.Genexus.Common.Helpers.WebLayout.EndActionGroupBlock();
         }
 
         #region User Controls
@@ -686,12 +687,12 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// </summary>
         public static string UserControl(KBModel model, string name, string userControlName)
         {
-            return WebLayoutHelper.UserControl(model, name, userControlName);
+            return Artech.Genexus.Common.Helpers.WebLayout.UserControl(model, name, userControlName);
         }
 
         public static string UserControl(KBModel model, string controlName, string userControlName, Dictionary<string, object> properties)
         {
-            return WebLayoutHelper.UserControl(model, controlName, userControlName, properties);
+            return Artech.Genexus.Common.Helpers.WebLayout.UserControl(model, controlName, userControlName, properties);
         }
 
         /// <summary>

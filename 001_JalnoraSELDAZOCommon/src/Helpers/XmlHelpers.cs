@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
             return false;
         }
 
-        public static void SetXmlProperty(XmlNode node, string name, string value)
+        public static void SetXmlProperty(this XmlNode node, string name, string value)
         {
             if (node.Attributes[name] == null)
             {

@@ -33,7 +33,7 @@ namespace Jalnora.SELDAZO.Common.LanguageHandling
 			}
 			
 			// Only the first object of this descriptor type is upgraded.
-			KBObject webPanelDesignerGeneratorSettings = Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get(Constants.WebPanelDesignerGeneratorGUID).GetObjects(model).FirstOrDefault();
+			KBObject webPanelDesignerGeneratorSettings = Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get(LanviRa.Utils.Constants.WebPanelDesignerGeneratorGUID).GetObjects(model).FirstOrDefault();
 			if (webPanelDesignerGeneratorSettings != null && !webPanelDesignerGeneratorSettings.IsReadOnly)
 			{
 				ConvertOrderCaptionProperty(webPanelDesignerGeneratorSettings, "DateAscendingOrderCaption");

@@ -118,7 +118,7 @@ namespace Jalnora.SELDAZO.Common.Metadata
 
         // Takes the timestamp of the last Create entry in the history. With no such entry it uses
         // DateTime.MinValue.
-        instanceMetadata.CreationDate = instance.Model.KB.GetEntityHistoryByKeyModel(instance.Key, instance.Model).Where(i => i.Operation == Udm.Architecture.Common.HistoryOperation.Create).LastOrDefault()?.Timestamp ?? DateTime.MinValue;
+        instanceMetadata.CreationDate = instance.Model.KB.GetEntityHistoryByKeyModel(instance.Key, instance.Model).Where(i => i.Operation == Artech.Udm.Architecture.Common.HistoryOperation.Create).LastOrDefault()?.Timestamp ?? DateTime.MinValue;
 
         // The instance is stored before its transactions are added, so a concurrent reader can see
         // a partly filled entry.

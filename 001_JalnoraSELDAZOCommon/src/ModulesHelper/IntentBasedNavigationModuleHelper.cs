@@ -122,19 +122,19 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
 
         public static bool IsModuleInstalled(KBModel model)
         {
-            return Jalnora.SELDAZO.Common.Helpers.ModulesManager.IsModuleInstalled(model, "IntentBasedNavigation", SELDAZOGeneralSettings.Get(model).DesignSystemFamily);
+            return Jalnora.SELDAZO.Common.ModulesManager.IsModuleInstalled(model, "IntentBasedNavigation", SELDAZOGeneralSettings.Get(model).DesignSystemFamily);
         }
 
         public static bool IsVersionUpdated(KBModel model)
         {
-            return Jalnora.SELDAZO.Common.Helpers.ModulesManager.IsModuleUpToDate(model, "IntentBasedNavigation", SELDAZOGeneralSettings.Get(model).DesignSystemFamily);
+            return Jalnora.SELDAZO.Common.ModulesManager.IsModuleUpToDate(model, "IntentBasedNavigation", SELDAZOGeneralSettings.Get(model).DesignSystemFamily);
         }
 
 
         public static bool UpdateVersion(KBModel model, out List<string> errors)
         {
             LanviRa.Utils.Integration.UpdateAllResources(model);
-            return Jalnora.SELDAZO.Common.Helpers.ModulesManager.ImportModule(model, "IntentBasedNavigation", LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model)), ObjectsImplementedByModule, out errors);
+            return Jalnora.SELDAZO.Common.ModulesManager.ImportModule(model, "IntentBasedNavigation", LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model)), ObjectsImplementedByModule, out errors);
         }
 
         public static bool InstallModule(KBModel model)

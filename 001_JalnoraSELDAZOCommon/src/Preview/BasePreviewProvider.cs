@@ -32,7 +32,7 @@ namespace Jalnora.SELDAZO.Common.Preview
          */
         public override string PreviewVariables(KBModel model)
         {
-            K2BGeneralSettings generalSettings = K2BGeneralSettings.Get(model);
+            SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(model);
             StringBuilder stringBuilder = new StringBuilder(base.PreviewVariables(model));
             // Emits one assignment line per call, so the preview markup can read the overflow menu
             // position from the model's general settings instead of a fixed value.

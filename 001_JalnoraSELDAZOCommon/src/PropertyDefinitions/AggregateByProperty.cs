@@ -16,7 +16,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 		{
 			ObjectTypes = new Guid[] { ObjClass.Attribute };
 			Description = "Sets an attribute that will participate in the aggregation";
-			ReturnDefault = ReferenceReturnType.Quialified;
+			ReturnDefault = ReturnDefaultOption.WhenInvisible;
 			this.Category = "owner\\Form";
 
 			VisibleResolver = new LocalVisibleResolver(this);

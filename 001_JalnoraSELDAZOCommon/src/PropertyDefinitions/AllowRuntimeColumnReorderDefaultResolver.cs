@@ -18,7 +18,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 		/// </summary>
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			K2BGeneralSettings settings = K2BGeneralSettings.Get(ResolverHelper.GetModel(properties));
+			SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(ResolverHelper.GetModel(properties));
 			value = AllowRuntimeColumnReorderSettingsProperty.Instance.GetValue(settings);
 			return true;
 		}

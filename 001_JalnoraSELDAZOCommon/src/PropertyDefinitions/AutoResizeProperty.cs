@@ -15,7 +15,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 
 		protected AutoResizeProperty() : base(Name, "Auto Resize")
 		{
-			this.Category = CategoryOwnerAppearance;
+			this.Category = Categories.Appearance;
 			DefaultResolver = new LocalDefaultResolver(this);
 		}
 

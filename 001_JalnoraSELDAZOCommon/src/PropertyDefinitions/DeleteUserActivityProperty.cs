@@ -14,7 +14,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 
 		private DeleteUserActivityProperty()
 			: base(name: "UserActivityDelete",
-					description: "Delete user activity")
+					displayName: "Delete user activity")
 		{
 		}
 	}

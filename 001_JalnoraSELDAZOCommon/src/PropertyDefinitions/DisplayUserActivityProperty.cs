@@ -14,7 +14,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 
 		private DisplayUserActivityProperty()
 			: base(name: "UserActivityDisplay",
-					description: "Display user activity")
+					displayName: "Display user activity")
 		{
 		}
 	}

@@ -32,7 +32,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions {
 			Description = "Entity Security Name";
 			Category = category;
 			// Forces the default to be returned when no value is set.
-			ReturnDefault = 1;
+			ReturnDefault = ReturnDefaultOption.WhenInvisible;
 			VisibleResolver = SecurityProperty.VisibleWhenHasSecurity;
 			ValidResolver = new LocalValidResolver();
 		}

@@ -84,7 +84,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 			Category = "item\\Import from CSV";
 			Description = "Enables/Disables generation of import from Comma Separated Values (CSV)";
 			// Forces the default to be returned when no value is set.
-			ReturnDefault = 1;
+			ReturnDefault = ReturnDefaultOption.WhenInvisible;
 			VisibleResolver = visibleResolver;
 		}
 	}

@@ -14,7 +14,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 		{
 			this.Category = "owner\\Form";
 			this.DefaultValue = IncludeAggregation_Enum.No;
-			this.ReturnDefault = ReferenceReturnType.Quialified;
+			this.ReturnDefault = ReturnDefaultOption.WhenInvisible;
 		}
 	}
 }

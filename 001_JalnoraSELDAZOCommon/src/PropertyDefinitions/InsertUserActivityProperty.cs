@@ -14,7 +14,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 
 		private InsertUserActivityProperty()
 			: base(name: "UserActivityInsert",
-					description: "Insert user activity")
+					displayName: "Insert user activity")
 		{
 		}
 	}

@@ -85,7 +85,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 
 		public bool IsVisible(IPropertyBag properties)
 		{
-			return NumericControlTypePropertiesConstants.ControlsSupportingRange.Contains(GetControlType(properties));
+			return ((System.Collections.Generic.IEnumerable<LanviRaControlType_Enum>)NumericControlTypePropertiesConstants.ControlsSupportingRange).Contains(GetControlType(properties));
 		}
 	}
 }

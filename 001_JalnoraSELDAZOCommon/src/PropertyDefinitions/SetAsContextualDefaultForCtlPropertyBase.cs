@@ -89,7 +89,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
                 value = null;
                 if (!m_Owner.IsReadOnly(properties))
                 {
-                    ItemDescriptions itemDescriptions = m_Owner.ItemDescriptionsProperty.GetValue(properties);
+                    Jalnora.SELDAZO.Common.Types.BasedOnReference itemDescriptions = m_Owner.ItemDescriptionsProperty.GetValue(properties);
                     if(itemDescriptions?.BasedOn == Jalnora.SELDAZO.Common.Types.BasedOnType.Attribute)
                     { 
                     Artech.Genexus.Common.Objects.Attribute att = KBObject.Get(PropertyBag.Model(properties), itemDescriptions.ObjKey) as Artech.Genexus.Common.Objects.Attribute;

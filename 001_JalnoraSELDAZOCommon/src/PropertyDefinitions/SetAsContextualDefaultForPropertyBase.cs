@@ -22,7 +22,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
             Description = "Set the value of this filter as the default for the referenced attribute. See also " + ContextualDefaultProperty.DisplayName + " property.";
             ObjectTypes = new Guid[] { ObjClass.Attribute };
             ReferenceAttribute.AllowNone = true;
-            ReturnDefault = ReturnDefaults.None;
+            ReturnDefault = ReturnDefaultOption.ActualValue;
         }
 
         /// <summary>

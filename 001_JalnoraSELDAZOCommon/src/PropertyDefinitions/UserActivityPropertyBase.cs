@@ -11,7 +11,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 		{
 			Category = @"item\SELDAZO Tools";
 			// Unset values read as empty rather than null.
-			ReturnDefault = ReturnDefaults.Empty;
+			ReturnDefault = ReturnDefaultOption.WhenInvisible;
 			VisibleResolver = SecurityProperty.VisibleWhenHasSecurity;
 		}
 	}

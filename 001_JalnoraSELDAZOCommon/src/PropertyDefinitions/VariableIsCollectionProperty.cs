@@ -5,6 +5,7 @@ using Artech.Common.Diagnostics;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
+using Artech.GXplorer.Common;
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
 using LanviRa.Utils;
@@ -22,6 +23,9 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 	/// resolvers of its own.
 	/// </summary>
 	public abstract class VariableIsCollectionProperty : Property<bool>
-	{ 
+	{
+		protected VariableIsCollectionProperty() : base(VariableIsCollectionPropertyBase.Name, "Is collection")
+		{
+		} 
 	}
 }

@@ -10,6 +10,7 @@ using Artech.Genexus.Common.Parts.SDT;
 using Artech.Common.Collections;
 using Artech.Common.Properties;
 using Artech.Architecture.Common.Objects;
+using Artech.GXplorer.Common;
 using LanviRa.Utils;
 using System.Linq;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -399,7 +400,7 @@ namespace Jalnora.SELDAZO.Common.Report
 
 		public string SecurityCondition()
 		{
-			return Security.CheckSecurityCode();
+			return Jalnora.SELDAZO.Common.Security.CheckSecurityCode(Security);
 		}
 
 		IEnumerable<VariableDefinition> FilterVariables()

@@ -11,6 +11,7 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.SDT;
 using LanviRa.Utils;
+using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -19,6 +20,7 @@ using LanviRa.Resources;
 using System.IO;
 using Artech.Common.Helpers;
 using Artech.Udm.Framework;
+using Jalnora.SELDAZO.Common.Types;
 
 namespace Jalnora.SELDAZO.Common.Report
 {
@@ -49,15 +51,15 @@ namespace Jalnora.SELDAZO.Common.Report
 			_RestartColumnIndex = true;
 			_iGrid = iGrid;
 			_iSecurity = security;
-			_exportStandardAction = GlobalSettings.ExportStandardAction;
+			_exportStandardAction = (IExportStandardAction)GlobalSettings.GetExportStandardAction(model);
 			_model = model;
-			_exportHelper = (IBaseReportHelper)_iGrid.ExportHelperCode;
+			_exportHelper = (IBaseReportHelper)_iGrid.GetReportHelper(ReportTypes.Export);
 			_IncrementCellRow = true;
 		}
 
 		public IExportStandardAction ExportStandardAction { get { return _exportStandardAction; } }
 
-		public bool ShouldBeGenerated() { return _iGrid.ShouldGenerateExport(); }
+		public bool ShouldBeGenerated() { return _iGrid.GetReportHelper(ReportTypes.Export).ShouldBeGenerated; }
 
 		bool ShouldConsiderColumnSelection()
 		{
@@ -88,7 +90,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				_exportHelper.AppendUserStartBeginCode(sb);
 				// Context variables are loaded before initialization and the header, which may
 				// read them.
-				Helpers.Helpers.ContextHelper.ContextLoadCode(sb);
+				Jalnora.SELDAZO.Common.Helpers.Helpers.ContextHelper.ContextLoadCode(sb, _model);
 				AppendExportInitialization(sb);
 				AppendHeaderInformation(sb);
 				AppendGridData(sb);
@@ -114,7 +116,7 @@ namespace Jalnora.SELDAZO.Common.Report
 					sb.AppendLine("&HttpResponse.AddHeader(!\"Content-Type\", !\"application/vnd.ms-excel\")");
 				// The name offered to the browser is the object name plus the extension, without
 				// the random suffix the file name on disk has.
-				sb.AppendLine("&httpResponse.AddHeader(!\"Content-Disposition\", !\"attachment;filename=" + _exportHelper.GeneratedExportObjectName + "." + _exportStandardAction.ExcelFileType + "\")");
+				sb.AppendLine("&httpResponse.AddHeader(!\"Content-Disposition\", !\"attachment;filename=" + _exportHelper.GeneratedObjectName + "." + _exportStandardAction.ExcelFileType + "\")");
 				if (_exportStandardAction.DenyXFrameOptions)
 					sb.AppendLine("&httpResponse.AddHeader(!\"X-Frame-Options\",!\"sameOrigin\")");
 				sb.AppendLine("&httpResponse.AddHeader(!\"X-Content-Type-Options\",!\"nosniff\")");
@@ -203,7 +205,7 @@ namespace Jalnora.SELDAZO.Common.Report
 					sb.AppendLine(string.Format("using {0}({1})", _iGrid.FormDataSelector.QualifiedName, strParameters));
 				}
 
-				foreach (string parentCondition in _iGrid.AllGridConditions)
+				foreach (string parentCondition in _iGrid.AllContextConditions)
 				{
 					sb.AppendLine("Where " + parentCondition);
 				}
@@ -258,7 +260,7 @@ namespace Jalnora.SELDAZO.Common.Report
 
 		private void AppendPlainItem(StringBuilder sb, IDataItem dataItem)
 		{
-			sb.AppendLine(string.Format("&ExcelDocument.Cells(&CellRow, &FirstColumn + 1).{0} = {1}", GetItemCellType(dataItem.GetTypeInfo()), GetItemValueExpression(dataItem.CompleteName, dataItem.GetTypeInfo(), DataItemHelper.GetControlType(dataItem))));
+			sb.AppendLine(string.Format("&ExcelDocument.Cells(&CellRow, &FirstColumn + 1).{0} = {1}", GetItemCellType(dataItem.GetTypeInfo()), GetItemValueExpression(dataItem.ValueExpression, dataItem.GetTypeInfo(), DataItemHelper.GetControlType(dataItem))));
 		}
 
 		private void AppendPrintGridAttribute(StringBuilder sb, IDataItem gridItem)
@@ -294,7 +296,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			{
 				sb.AppendLine(string.Format("If &{0} = true", GetIsVisibleAttributeVariableName(gridItem)));
 			}
-			sb.AppendLine(string.Format("&ExcelDocument.Cells(&CellRow, &FirstColumn + &{0}).{1} = {2}", ColumnIndex, GetItemCellType(gridItem.GetTypeInfo()), GetItemValueExpression(gridItem.CompleteName, gridItem.GetTypeInfo(), DataItemHelper.GetControlType(gridItem))));
+			sb.AppendLine(string.Format("&ExcelDocument.Cells(&CellRow, &FirstColumn + &{0}).{1} = {2}", ColumnIndex, GetItemCellType(gridItem.GetTypeInfo()), GetItemValueExpression(gridItem.ValueExpression, gridItem.GetTypeInfo(), DataItemHelper.GetControlType(gridItem))));
 			sb.AppendLine(string.Format("&{0}+=1", ColumnIndex));
 
 			if (usedInVisibilityCondition)
@@ -443,11 +445,11 @@ namespace Jalnora.SELDAZO.Common.Report
 
 		public void PrintMainTitle(StringBuilder sb)
 		{
-			if (!string.IsNullOrEmpty(_exportHelper.ExportTitle))
+			if (!string.IsNullOrEmpty(_exportHelper.ReportTitle))
 			{
 				sb.AppendLine("&ExcelDocument.Cells(&CellRow, &FirstColumn).Size = 15");
 				sb.AppendLine("&ExcelDocument.Cells(&CellRow, &FirstColumn).Bold = True");
-				sb.AppendLine("&ExcelDocument.Cells(&CellRow, &FirstColumn).Text = " + _exportHelper.ExportTitle.DelimitText());
+				sb.AppendLine("&ExcelDocument.Cells(&CellRow, &FirstColumn).Text = " + _exportHelper.ReportTitle.DelimitText());
 				// The title is followed by four rows: the title row itself plus a gap before the
 				// fixed data.
 				sb.AppendLine("&CellRow += 4");
@@ -463,11 +465,11 @@ namespace Jalnora.SELDAZO.Common.Report
 			{
 				// ExcelFilePath and BaseLocation are pasted in as raw expressions, not as quoted
 				// text. They must be valid expressions in the generated language.
-				sb.AppendLine("&Filename = " + _exportStandardAction.ExcelFilePath + " + !\"" + _exportHelper.GeneratedExportObjectName + "-\" + &Random.ToString().Trim() + !\"." + _exportStandardAction.ExcelFileType + "\"");
+				sb.AppendLine("&Filename = " + _exportStandardAction.ExcelFilePath + " + !\"" + _exportHelper.GeneratedObjectName + "-\" + &Random.ToString().Trim() + !\"." + _exportStandardAction.ExcelFileType + "\"");
 			}
 			else
 			{
-				sb.AppendLine("&Filename = " + _exportStandardAction.BaseLocation + " + !\"" + _exportHelper.GeneratedExportObjectName + "-\" + &Random.ToString().Trim() + !\"." + _exportStandardAction.ExcelFileType + "\"");
+				sb.AppendLine("&Filename = " + _exportStandardAction.BaseLocation + " + !\"" + _exportHelper.GeneratedObjectName + "-\" + &Random.ToString().Trim() + !\"." + _exportStandardAction.ExcelFileType + "\"");
 			}
 			// A template is set before Open so the file starts from it. Clear runs only when there
 			// is no template, otherwise the template content would be wiped.
@@ -559,7 +561,7 @@ namespace Jalnora.SELDAZO.Common.Report
 
 		public string GetSubroutineCallIfPresentInLayout(string subroutineName)
 		{
-			var layoutReport = _exportHelper.ExportLayoutProcedure;
+			var layoutReport = _exportHelper.LayoutProcedure;
 			if (layoutReport != null)
 			{
 				// A layout without a procedure part, or with empty source, counts as having no
@@ -585,23 +587,23 @@ namespace Jalnora.SELDAZO.Common.Report
 
 		private void PrintFilters(StringBuilder sb)
 		{
-			if (_iGrid.IncludeGenericFilter)
+			if (_iGrid.Filters.IncludeGenericFilter)
 			{
 				AppendGenericFiltersPrintCode(sb);
 			}
-			if (_iGrid.FilterAttributes != null && _iGrid.FilterAttributes.Count() > 0)
+			if (_iGrid.Filters.FilterAttributes != null && _iGrid.Filters.FilterAttributes.Count() > 0)
 				AppendDetailedFiltersPrintCode(sb);
 		}
 
 		private void AppendGenericFiltersPrintCode(StringBuilder sb)
 		{
-			K2BGeneralSettings properties = (K2BGeneralSettings)K2BGeneralSettings.GetK2BGeneralSettings(_model);
+			SELDAZOGeneralSettings properties = (SELDAZOGeneralSettings)SELDAZOGeneralSettings.Get(_model);
 
-			sb.AppendLine("If not &" + _iGrid.GenericFilterVariableName + ".IsEmpty()");
+			sb.AppendLine("If not &" + _iGrid.Filters.GenericFilterVariableName + ".IsEmpty()");
 			sb.AppendLine("&ExcelDocument.Cells(&CellRow, &FirstColumn + 0).Bold = True");
 			// The generic filter is printed on its own row, and only when it is non-empty.
 			sb.AppendLine("&ExcelDocument.Cells(&CellRow, &FirstColumn + 0).Text = " + properties.GetPropertyValue<string>("GenericFilterReportLabel").DelimitText());
-			sb.AppendLine("&ExcelDocument.Cells(&CellRow, &FirstColumn + 1).Text = &" + _iGrid.GenericFilterVariableName);
+			sb.AppendLine("&ExcelDocument.Cells(&CellRow, &FirstColumn + 1).Text = &" + _iGrid.Filters.GenericFilterVariableName);
 			sb.AppendLine("&CellRow += 1");
 			sb.AppendLine("EndIf");
 		}
@@ -609,9 +611,9 @@ namespace Jalnora.SELDAZO.Common.Report
 		private void AppendDetailedFiltersPrintCode(StringBuilder sb)
 		{
 			string delimiter;
-			K2BGeneralSettings properties;
+			SELDAZOGeneralSettings properties;
 
-			foreach (IFilterAttribute item in _iGrid.FilterAttributes.Where(item => item.Visible))
+			foreach (IFilterAttribute item in _iGrid.Filters.FilterAttributes.Where(item => item.Visible))
 			{
 				if (item.FilterType == FilterType.Multiple)
 				{
@@ -625,7 +627,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				}
 				else if (item.FilterType == FilterType.DateRange || item.FilterType == FilterType.NumericRange)
 				{
-					properties = (K2BGeneralSettings)K2BGeneralSettings.GetK2BGeneralSettings(_model);
+					properties = (SELDAZOGeneralSettings)SELDAZOGeneralSettings.Get(_model);
 					delimiter = properties.GetPropertyValue<string>("DateRangeSeparatorText");
 					// The row is printed when either end of the range is set. The other end then
 					// shows as its empty ToString() value.
@@ -664,7 +666,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				showEnumeratedDomainsDescriptions = false;
 			}
 			else if ((filterItem.GetItemValue() != null && filterItem.GetItemDescription() != null)
-				|| filterItem.GetDataSourceFrom() == "DataProvider"
+				|| filterItem.GetDataSourceFrom().ToString() == "DataProvider"
 				|| filterItem.FilterHasControlInfoValues())
 			{
 				GetFilterDescriptionValue(filterItem, sb);
@@ -673,7 +675,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				// description is already text.
 				variableName = "&Filter_" + filterItem.Name;
 				showEnumeratedDomainsDescriptions = false;
-				if (filterItem.GetDataSourceFrom() == "DataProvider")
+				if (filterItem.GetDataSourceFrom().ToString() == "DataProvider")
 				{
 					DataProvider dataProviderItem = filterItem.GetValuesDataProvider();
 					// The cell type comes from the data provider's output SDT item that holds the
@@ -692,7 +694,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			_Column = 0;
 			PrintDescription(DescriptionValue(filterItem), sb);
 			_Column++;
-			PrintFilter(sb, variableName, variableType, showEnumeratedDomainsDescriptions, FilterHelper.GetControlType(filterItem));
+			PrintFilter(sb, variableName, variableType, showEnumeratedDomainsDescriptions, filterItem.GetControlType());
 			sb.AppendLine("&CellRow +=1");
 			return sb.ToString();
 		}
@@ -706,7 +708,7 @@ namespace Jalnora.SELDAZO.Common.Report
 		{
 			Attribute attribute = (Attribute)filterAttribute.GetItemValue();
 			Attribute descriptionAttribute = (Attribute)filterAttribute.GetItemDescription();
-			string dataSourceFrom = filterAttribute.GetDataSourceFrom();
+			string dataSourceFrom = filterAttribute.GetDataSourceFrom().ToString();
 			// Attribute lookup is used only for a value and description attribute pair that is not
 			// data-provider based. The ControlInfo conditions are split on ';', and blank pieces
 			// are dropped.
@@ -747,7 +749,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				result.AppendLine(string.Format("&{0} = {1}({2}.Udp({3}), &{4}.ToString())", "Filter_" + filterAttribute.Name, "K2BT_GetValueFromExtendedControlValuesSDT", dataProviderItem.QualifiedName, parameters, filterAttribute.Name));
 				return;
 			}
-			if (filterAttribute.GetDataSourceFrom() == "DataProvider")
+			if (filterAttribute.GetDataSourceFrom().ToString() == "DataProvider")
 			{
 				string itemVariableName = FilterHelper.GetDataProviderItemVariableName(filterAttribute.Name);
 				result.AppendLine();
@@ -765,17 +767,17 @@ namespace Jalnora.SELDAZO.Common.Report
 			{
 				result.AppendLine("Do Case");
 
-				foreach (CommonControlInfoValue v in ((CommonControlInfoValues)filterAttribute.CommonControlInfoValues).GetControlInfoValues())
+				foreach (KeyValuePair<string, string> v in filterAttribute.CommonControlInfoValues.Data)
 				{
-					object valueParse = v.GetValue();
-					if (Helpers.Helpers.IsStringITypedObject(filterAttribute.TypedObject))
+					object valueParse = v.Value;
+					if (Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringITypedObject(filterAttribute.TypedObject))
 					{
 						// String-typed filters get quoted case values. Other types use the raw
 						// value text.
-						valueParse = "\"" + v.GetValue() + "\"";
+						valueParse = "\"" + v.Value + "\"";
 					}
 					result.AppendLine("Case &" + filterAttribute.Name + " = " + valueParse);
-					result.AppendLine("&Filter_" + filterAttribute.Name + " = \"" + v.GetName() + "\"");
+					result.AppendLine("&Filter_" + filterAttribute.Name + " = \"" + v.Key + "\"");
 				}
 				result.AppendLine("EndCase");
 			}
@@ -878,7 +880,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			}
 
 			result = "";
-			if (Helpers.Helpers.IsStringDataType(type.Type))
+			if (Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringDataType(type.Type))
 			{
 				result = name + ".TrimEnd()";
 			}
@@ -891,10 +893,10 @@ namespace Jalnora.SELDAZO.Common.Report
 				// Check boxes show the configured checked and unchecked texts. Other booleans show
 				// their domain's true and false values when the control type is the default, and
 				// ToString() otherwise.
-				K2BGeneralSettings properties = (K2BGeneralSettings)K2BGeneralSettings.GetK2BGeneralSettings(_model);
+				SELDAZOGeneralSettings properties = (SELDAZOGeneralSettings)SELDAZOGeneralSettings.Get(_model);
 				result = "iif(" + name + ", \"" + properties.GetPropertyValue<string>("CheckBoxCheckedDescription") + "\", \"" + properties.GetPropertyValue<string>("CheckBoxUnchedkedDescription") + "\")";
 			}
-			else if (type.Type == eDBType.BOOLEAN && controlType == default(LanviRaControlType_Enum) && Helpers.Helpers.Item.HasTrueAndFalseValue(type, out trueValue, out falseValue))
+			else if (type.Type == eDBType.BOOLEAN && controlType == default(LanviRaControlType_Enum) && Jalnora.SELDAZO.Common.Helpers.Helpers.Item.HasTrueAndFalseValue(type, out trueValue, out falseValue))
 			{
 				result = "iif(" + name + ", \"" + trueValue + "\", \"" + falseValue + "\")";
 			}
@@ -918,7 +920,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			IBaseReportHelper helper = _exportHelper;
 			if (helper != null)
 			{
-				var layoutReport = helper.ExportLayoutProcedure;
+				var layoutReport = helper.LayoutProcedure;
 				if (layoutReport != null)
 				{
 					ProcedurePart procedurePart = layoutReport.Parts.Get<ProcedurePart>();
@@ -947,7 +949,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			string description;
 			string parameters;
 
-			if (f.GetDataSourceFrom() == "DataProvider")
+			if (f.GetDataSourceFrom().ToString() == "DataProvider")
 			{
 				arrayVariable = FilterHelper.GetDataProviderItemVariableName(f.Name);
 				itemValue = f.GetDataProviderItemValue();
@@ -987,19 +989,19 @@ namespace Jalnora.SELDAZO.Common.Report
 		{
 			if (FilterHelper.HasEnumDefinedInControlInfoNode(filterAttribute))
 			{
-				CommonControlInfoValues commonControlInfoValues = (CommonControlInfoValues)filterAttribute.CommonControlInfoValues;
+				CT_GXTXVAL_type commonControlInfoValues = filterAttribute.CommonControlInfoValues;
 				sb.AppendLine("Do Case");
 
-				foreach (CommonControlInfoValue controlInfoValue in commonControlInfoValues.GetControlInfoValues())
+				foreach (KeyValuePair<string, string> controlInfoValue in commonControlInfoValues.Data)
 				{
-					object valueParse = controlInfoValue.GetValue();
-					if (Helpers.Helpers.IsStringITypedObject(filterAttribute.TypedObject))
+					object valueParse = controlInfoValue.Value;
+					if (Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringITypedObject(filterAttribute.TypedObject))
 					{
-						valueParse = "\"" + controlInfoValue.GetValue() + "\"";
+						valueParse = "\"" + controlInfoValue.Value + "\"";
 					}
 
 					sb.AppendLine("Case &" + filterAttribute.Name + " = " + valueParse);
-					GenerateConcatMultipleFilterVariableValueToShowCode(sb, "\"" + controlInfoValue.GetName() + "\"", filterAttribute);
+					GenerateConcatMultipleFilterVariableValueToShowCode(sb, "\"" + controlInfoValue.Key + "\"", filterAttribute);
 				}
 
 				sb.AppendLine("EndCase");
@@ -1019,13 +1021,13 @@ namespace Jalnora.SELDAZO.Common.Report
 			{
 				sb.AppendLine("For Each");
 				sb.AppendLine("Where " + valueAttribute.Name + " = &" + filterAttribute.Name);
-				value = Helpers.Helpers.IsStringDataType(descriptionAttribute.Type) ? "" : ".ToString()";
+				value = Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringDataType(descriptionAttribute.Type) ? "" : ".ToString()";
 				expression = descriptionAttribute.Name + value + ".Trim()";
 				GenerateConcatMultipleFilterVariableValueToShowCode(sb, expression, filterAttribute);
 				sb.AppendLine("EndFor");
 				return;
 			}
-			if (Helpers.Helpers.IsStringDataType(filterAttribute.TypedObject.Type))
+			if (Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringDataType(filterAttribute.TypedObject.Type))
 			{
 				value = "";
 			}
@@ -1108,13 +1110,13 @@ namespace Jalnora.SELDAZO.Common.Report
 			var variables = new List<VariableDefinition>();
 			_iGrid.DefineParameters(variables, _model);
 			_iGrid.DefineGridViewVariables(variables);
-			variables.AddRange(FilterHelper.DefineFiltersForReports(_iGrid, _model));
+			variables.AddRange(FilterHelper.DefineFiltersForReports(_iGrid.Filters, _model));
 			if (_iGrid.HasOrders)
 			{
 				_iGrid.DefineOrderVariables(variables);
 			}
 
-			variables.Add(new VariableDefinition("ExcelDocument", VariableDefinition.DataTypes.Object));
+			variables.Add(new VariableDefinition("ExcelDocument", VariableDefinition.DataTypes.ExcelDocument));
 			variables.Add(new VariableDefinition("CellRow", eDBType.NUMERIC, 8));
 			variables.Add(new VariableDefinition("FirstColumn", eDBType.NUMERIC, 8));
 			variables.Add(new VariableDefinition("Random", eDBType.NUMERIC, 8));
@@ -1123,7 +1125,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			variables.Add(new VariableDefinition("ErrorMessage", eDBType.VARCHAR, 512));
 			if (IncludeInHttpResponse)
 			{
-				variables.Add(new VariableDefinition("HttpResponse", VariableDefinition.DataTypes.WebHTTPResponse));
+				variables.Add(new VariableDefinition("HttpResponse", VariableDefinition.DataTypes.HttpResponse));
 				variables.Add(new VariableDefinition("File", VariableDefinition.DataTypes.BlobFile));
 			}
 			if (ShouldConsiderColumnSelection())
@@ -1137,8 +1139,8 @@ namespace Jalnora.SELDAZO.Common.Report
 			// the advanced filters. Union removes duplicate filter entries.
 			DefineReportRelatedFilterVariables(variables);
 
-			AddVariablesFromLayoutObject(variables, _exportHelper.ExportLayoutProcedure);
-			variables.AddRange(VariableDefinitionHelper.DefineContextVariables());
+			AddVariablesFromLayoutObject(variables, _exportHelper.LayoutProcedure);
+			variables.AddRange(VariableDefinitionHelper.DefineContextVariables(_model));
 
 			_exportHelper.DefineFixedDataVariables(variables, _model);
 			_exportHelper.DefineAdditionalVariables(variables);
@@ -1164,11 +1166,11 @@ namespace Jalnora.SELDAZO.Common.Report
 		private int GetControlInfoValuesDescriptionMaxLength(IControlInfo commonControlInfo)
 		{
 			IEnumerable<int> descriptions = null;
-			if (commonControlInfo?.Values?.GetControlInfoValues() == null)
+			if (commonControlInfo?.Values?.Data == null)
 				return 0;
 			// The length is that of each value's name, which is the text the Do Case writes into
 			// Filter_.
-			descriptions = commonControlInfo?.Values?.GetControlInfoValues().Select(v => v.GetName().Length);
+			descriptions = commonControlInfo?.Values?.Data.Select(v => v.Key.Length);
 			if (descriptions.Count() > 0)
 				return descriptions.Max();
 			else
@@ -1178,12 +1180,12 @@ namespace Jalnora.SELDAZO.Common.Report
 		public void DefineReportRelatedFilterVariables(IList<VariableDefinition> variables)
 		{
 			IEnumerable<IFilterAttribute> filterAttributes = null;
-			if (_iGrid?.FilterAttributes != null && _iGrid?.AdvancedFilterAttributes != null)
-				filterAttributes = _iGrid?.FilterAttributes.Union(_iGrid?.AdvancedFilterAttributes);
-			else if (_iGrid?.FilterAttributes != null)
-				filterAttributes = _iGrid?.FilterAttributes;
-			else if (_iGrid?.AdvancedFilterAttributes != null)
-				filterAttributes = _iGrid?.AdvancedFilterAttributes;
+			if (_iGrid?.Filters.FilterAttributes != null && _iGrid?.Filters.AdvancedFilterAttributes != null)
+				filterAttributes = _iGrid?.Filters.FilterAttributes.Union(_iGrid?.Filters.AdvancedFilterAttributes);
+			else if (_iGrid?.Filters.FilterAttributes != null)
+				filterAttributes = _iGrid?.Filters.FilterAttributes;
+			else if (_iGrid?.Filters.AdvancedFilterAttributes != null)
+				filterAttributes = _iGrid?.Filters.AdvancedFilterAttributes;
 
 			if (filterAttributes != null)
 			{
@@ -1210,7 +1212,7 @@ namespace Jalnora.SELDAZO.Common.Report
 						// description, so no description is truncated.
 						variables.Add(new VariableDefinition("Filter_" + item.Name, eDBType.CHARACTER, GetDomainDescriptionMaxLength(domainBasedOn)));
 					}
-					else if (item.GetItemValue() != null && item.GetItemDescription() != null && item.GetDataSourceFrom() != "DataProvider")
+					else if (item.GetItemValue() != null && item.GetItemDescription() != null && item.GetDataSourceFrom().ToString() != "DataProvider")
 					{
 						variables.Add(new VariableDefinition("Filter_" + item.Name, item.GetItemDescription()));
 					}
@@ -1222,7 +1224,7 @@ namespace Jalnora.SELDAZO.Common.Report
 						var sdtItem = ((dataProviderItem.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProviderItem.Model) as SDT).SDTStructure.Root.GetItem("description") as SDTItem);
 						variables.Add(new VariableDefinition("Filter_" + item.Name, sdtItem));
 					}
-					else if (item.GetDataSourceFrom() == "DataProvider")
+					else if (item.GetDataSourceFrom().ToString() == "DataProvider")
 					{
 						DataProvider dataProviderItem = item.GetValuesDataProvider();
 						var sdtItem = ((dataProviderItem.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProviderItem.Model) as SDT).SDTStructure.Root.GetItem(item.GetDataProviderItemDescription()) as SDTItem);

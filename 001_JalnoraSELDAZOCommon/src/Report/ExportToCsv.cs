@@ -74,13 +74,13 @@ namespace Jalnora.SELDAZO.Common.Report
 			}
 		}
 
-		public override IEnumerable<(ParameterUsage usage, string varName, string varRef)> ImplementationParameters
+		public override IEnumerable<(ParameterUsage ParameterUsage, string VariableName, string DomainOrDataTypeName)> ImplementationParameters
 		{
 			get
 			{
 				// The output file name is passed in and out, so the caller learns the generated
 				// name when it passed none.
-				yield return (ParameterUsage.InputOutput, CollectionProcessingObject.Variables.OutFileName.Name ?? "",CollectionProcessingObject.Variables.OutFileName.Name ?? "");
+				yield return (ParameterUsage.INOUT, CollectionProcessingObject.Variables.OutFileName.Name ?? "",CollectionProcessingObject.Variables.OutFileName.Name ?? "");
 			}
 		}
 
@@ -306,7 +306,7 @@ namespace Jalnora.SELDAZO.Common.Report
 					// Numbers keep the item's declared decimals.
 					return string.Format("DFWPNum({0}, {1})", fieldName, type.Decimals);
 				default:
-					if (Helpers.Helpers.IsStringDataType(type.Type))
+					if (Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringDataType(type.Type))
 					{
 						// Each string delimiter inside a value is doubled before writing, so a
 						// value such as a"b is written as a""b and does not end the quoted field

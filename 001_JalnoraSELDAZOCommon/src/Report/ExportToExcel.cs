@@ -78,7 +78,7 @@ public class ExportToExcel : ReportBase
 	{
 		// A failed security check leaves the output file name empty. The value is marked with ! so
 		// it is not picked up for translation.
-		sb.AppendLine(base.CollectionProcessingObject.Variables.OutFileName.Name + " = !\"\"");
+		sb.AppendLine(CollectionProcessingObject.Variables.OutFileName.Name + " = !\"\"");
 	}
 
 	public override bool ShowReportHeader
@@ -137,8 +137,8 @@ public class ExportToExcel : ReportBase
 		// leaves the program. The caller can treat an empty file name as failure.
 		sb.AppendLine("Sub 'CheckStatus'");
 		sb.AppendLine("If (&ExcelDocument.ErrCode <> 0)");
-		sb.AppendLine(base.CollectionProcessingObject.Variables.OutFileName.Name + " = \"\"");
-		sb.AppendLine(base.CollectionProcessingObject.Variables.ErrorMessage.Name + " = &ExcelDocument.ErrDescription");
+		sb.AppendLine(CollectionProcessingObject.Variables.OutFileName.Name + " = \"\"");
+		sb.AppendLine(CollectionProcessingObject.Variables.ErrorMessage.Name + " = &ExcelDocument.ErrDescription");
 		sb.AppendLine("&ExcelDocument.Close()");
 		sb.AppendLine("Return");
 		sb.AppendLine("EndIf");
@@ -296,8 +296,8 @@ public class ExportToExcel : ReportBase
 	public override void InitializationCode(StringBuilder sb)
 	{
 		base.InitializationCode(sb);
-		this.BuildOutputFileNameStatement(sb, base.CollectionProcessingObject.Variables.OutFileName.Name, this.ExportStandardAction.ExcelFileType);
-		sb.AppendLine("&ExcelDocument.Open(" + base.CollectionProcessingObject.Variables.OutFileName.Name + ")");
+		this.BuildOutputFileNameStatement(sb, CollectionProcessingObject.Variables.OutFileName.Name, this.ExportStandardAction.ExcelFileType);
+		sb.AppendLine("&ExcelDocument.Open(" + CollectionProcessingObject.Variables.OutFileName.Name + ")");
 		// The template is applied only when one is configured. The same empty check below skips
 		// Clear, so template content is kept.
 		if (this.ExportStandardAction.Template != string.Empty)
@@ -358,7 +358,7 @@ public class ExportToExcel : ReportBase
 
 	private void AppendGenericFiltersPrintCode(StringBuilder sb)
 	{
-		Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings k2BGeneralSettings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Model);
+		Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings k2BGeneralSettings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Model);
 		sb.AppendLine("If not &" + Grid?.Filters?.GenericFilterVariableName + ".IsEmpty()");
 		sb.AppendLine("&ExcelDocument.Cells(&CellRow, &FirstColumn + 0).Bold = True");
 		sb.AppendLine("&ExcelDocument.Cells(&CellRow, &FirstColumn + 0).Text = " + LanviRa.Utils.Helpers.Strings.DelimitText(k2BGeneralSettings.GetPropertyValue<string>("GenericFilterReportLabel")));
@@ -401,7 +401,7 @@ public class ExportToExcel : ReportBase
 			}
 			else if (filterAttribute.FilterType == FilterType.DateRange || filterAttribute.FilterType == FilterType.NumericRange)
 			{
-				string propertyValue = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Model).GetPropertyValue<string>("DateRangeSeparatorText");
+				string propertyValue = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Model).GetPropertyValue<string>("DateRangeSeparatorText");
 				// A range is printed when either end has a value. It appears as "from <separator>
 				// to". With separator "to", the values 1 and 5 give "1 to 5".
 				sb.AppendLine("If not &" + FilterHelper.GetRangeFromVariableName(filterAttribute.Name) + ".IsEmpty() or not &" + FilterHelper.GetRangeToVariableName(filterAttribute.Name) + ".IsEmpty()");
@@ -779,7 +779,7 @@ public class ExportToExcel : ReportBase
 		get
 		{
 			// The generated file name is the only out parameter. A null name becomes empty.
-			yield return (LanviRa.Utils.ObjectParts.Rules.ParameterUsage.Out, base.CollectionProcessingObject.Variables.OutFileName.Name ?? "", base.CollectionProcessingObject.Variables.OutFileName.Name ?? "");
+			yield return (LanviRa.Utils.ObjectParts.Rules.ParameterUsage.OUT, CollectionProcessingObject.Variables.OutFileName.Name ?? "", CollectionProcessingObject.Variables.OutFileName.Name ?? "");
 			yield break;
 		}
 	}

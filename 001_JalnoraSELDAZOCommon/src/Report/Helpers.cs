@@ -22,15 +22,15 @@ namespace Jalnora.SELDAZO.Common.Report
 			// Each grid parameter is passed under its own name, so the parameter name and the
 			// variable name are the same.
 			foreach (string param in m_IGrid.GetParameters())
-				yield return (ParameterUsage.FromObject, param, param);
+				yield return (ParameterUsage.IN, param, param);
 
 			foreach (var param in FilterHelper.FilterRelatedParameters(m_IGrid.Filters))					
-				yield return (ParameterUsage.FromObject, param.Name, param.Value);
+				yield return (ParameterUsage.IN, param.argumentName, param.argumentValue);
 
 			// An OrderBy variable exists only when the grid has orders and lets the user select
 			// one.
 			if (m_IGrid.HasOrders && m_IGrid.HasOrderSelection)
-				yield return (ParameterUsage.FromObject, m_IGrid.OrderByVariableName, m_IGrid.OrderByVariableName);
+				yield return (ParameterUsage.IN, m_IGrid.OrderByVariableName, m_IGrid.OrderByVariableName);
 		}
 
 		/// <summary>

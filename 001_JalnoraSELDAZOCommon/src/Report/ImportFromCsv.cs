@@ -194,7 +194,7 @@ namespace Jalnora.SELDAZO.Common.Report
 					// other text, including empty text, gives false.
 					sb.AppendLine(valueName + " = iif(" + Variables.TmpStringVar.Name + " = \"" + Entities.SELDAZOGeneralSettings.Get(Model).GetPropertyValue<string>("CheckBoxCheckedDescription") + "\", true, false)");
 				}
-				else if (controlType == LanviRaControlType_Enum.ComboBox && Helpers.Helpers.Item.HasTrueAndFalseValue(itemType, out string booleanTrueK, out string booleanFalseK))
+				else if (controlType == LanviRaControlType_Enum.ComboBox && Jalnora.SELDAZO.Common.Helpers.Helpers.Item.HasTrueAndFalseValue(itemType, out string booleanTrueK, out string booleanFalseK))
 				{
 					sb.AppendLine("&" + ResultVariable + " = DFRGTxt(" + Variables.TmpStringVar.Name + ")");
 					// Only text equal to the domain's true value gives true. The false value and
@@ -300,19 +300,19 @@ namespace Jalnora.SELDAZO.Common.Report
 			public static readonly VariableDefinition CorrectlyProcessedRows = new VariableDefinition(nameof(CorrectlyProcessedRows), FieldDefinition.DataTypes.Numeric, 10, 0);
 		}
 
-		private IImportHelper ImportHelper => BaseReportHelper;
+		private IImportHelper ImportHelper => (IImportHelper)BaseReportHelper;
 
 		public ImportFromCsv(IGrid iGrid, IImportHelper baseReport, KBModel model) : base(iGrid, baseReport, model)
 		{
 		}
 
-		public override IEnumerable<(ParameterUsage usage, string parameterName, string variableName)> ImplementationParameters
+		public override IEnumerable<(ParameterUsage ParameterUsage, string VariableName, string DomainOrDataTypeName)> ImplementationParameters
 		{
 			get
 			{
-				yield return (ParameterUsage.In, Variables.InputFile.Name, Variables.InputFile.Name);
-				yield return (ParameterUsage.In, Variables.CSV.ImportParameters.Name, Variables.CSV.ImportParameters.Name);
-				yield return (ParameterUsage.Out, StandardVariables.Messages.Name, StandardVariables.Messages.Name);
+				yield return (ParameterUsage.IN, Variables.InputFile.Name, Variables.InputFile.Name);
+				yield return (ParameterUsage.IN, Variables.CSV.ImportParameters.Name, Variables.CSV.ImportParameters.Name);
+				yield return (ParameterUsage.OUT, StandardVariables.Messages.Name, StandardVariables.Messages.Name);
 			}
 		}
 
@@ -399,7 +399,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			return sb.ToString();
 		}
 
-		public override IEnumerable<(VariableDefinition variable, bool isOut)> CallerObjectVariables
+		public override IEnumerable<(VariableDefinition VariableDefinition, bool Reverse)> CallerObjectVariables
 		{
 			get
 			{

@@ -11,25 +11,25 @@ namespace Jalnora.SELDAZO.Common.Report
     {
         public ImportFromCsvPreview(IGrid iGrid, IImportHelper baseReport, KBModel model) : base(iGrid, baseReport, model) { }
 
-        public override IEnumerable<(ParameterUsage, string name, string type)> ImplementationParameters
+        public override IEnumerable<(ParameterUsage ParameterUsage, string VariableName, string DomainOrDataTypeName)> ImplementationParameters
         {
             get
             {
                 // Parameter order defines the generated procedure's signature, so callers depend
                 // on this sequence: five inputs, then the collection, record count, messages and
                 // error count as outputs.
-                yield return (ParameterUsage.In, CollectionProcessingObject.Variables.InputFile.Name, CollectionProcessingObject.Variables.InputFile.Name);
-                yield return (ParameterUsage.In, ImportFromCsvPreviewVariables.ValidateData.Name, ImportFromCsvPreviewVariables.ValidateData.Name);
-                yield return (ParameterUsage.In, ImportFromCsvPreviewVariables.Skip.Name, ImportFromCsvPreviewVariables.Skip.Name);
-                yield return (ParameterUsage.In, ImportFromCsvPreviewVariables.Count.Name, ImportFromCsvPreviewVariables.Count.Name);
-                yield return (ParameterUsage.In, CollectionProcessingObject.Variables.CSV.ImportParameters.Name, CollectionProcessingObject.Variables.CSV.ImportParameters.Name);
+                yield return (ParameterUsage.IN, CollectionProcessingObject.Variables.InputFile.Name, CollectionProcessingObject.Variables.InputFile.Name);
+                yield return (ParameterUsage.IN, ImportFromCsvPreviewVariables.ValidateData.Name, ImportFromCsvPreviewVariables.ValidateData.Name);
+                yield return (ParameterUsage.IN, ImportFromCsvPreviewVariables.Skip.Name, ImportFromCsvPreviewVariables.Skip.Name);
+                yield return (ParameterUsage.IN, ImportFromCsvPreviewVariables.Count.Name, ImportFromCsvPreviewVariables.Count.Name);
+                yield return (ParameterUsage.IN, CollectionProcessingObject.Variables.CSV.ImportParameters.Name, CollectionProcessingObject.Variables.CSV.ImportParameters.Name);
 
                 VariableDefinition bcCollectionVariableDefinition = GetOutputCollectionVariableDefinition();
 
-                yield return (ParameterUsage.Out, bcCollectionVariableDefinition.Name, bcCollectionVariableDefinition.Name);
-                yield return (ParameterUsage.Out, CollectionProcessingObject.Variables.RecordCount.Name, CollectionProcessingObject.Variables.RecordCount.Name);
-                yield return (ParameterUsage.Out, StandardVariables.Messages.Name, StandardVariables.Messages.Name);
-                yield return (ParameterUsage.Out, CollectionProcessingObject.Variables.ErrorCount.Name, CollectionProcessingObject.Variables.ErrorCount.Name);
+                yield return (ParameterUsage.OUT, bcCollectionVariableDefinition.Name, bcCollectionVariableDefinition.Name);
+                yield return (ParameterUsage.OUT, CollectionProcessingObject.Variables.RecordCount.Name, CollectionProcessingObject.Variables.RecordCount.Name);
+                yield return (ParameterUsage.OUT, StandardVariables.Messages.Name, StandardVariables.Messages.Name);
+                yield return (ParameterUsage.OUT, CollectionProcessingObject.Variables.ErrorCount.Name, CollectionProcessingObject.Variables.ErrorCount.Name);
             }
         }
 

@@ -7,6 +7,7 @@ using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
+using Jalnora.SELDAZO.Common.BasicLayout;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Interop;
 using static LanviRa.Utils.ObjectParts.Rules;

@@ -34,7 +34,7 @@ namespace Jalnora.SELDAZO.Common.Report
 		/// These caller variables are returned only when the object is generated. All of them are
 		/// marked as automatic parameters.
 		/// </summary>
-		public override IEnumerable<(VariableDefinition variable, bool autoparm)> CallerObjectVariables
+		public override IEnumerable<(VariableDefinition VariableDefinition, bool Reverse)> CallerObjectVariables
 		{
 			get
 			{
@@ -121,7 +121,7 @@ namespace Jalnora.SELDAZO.Common.Report
 		/// </summary>
 		public static Parameter MatchingParameter(string baseName, List<Parameter> parameters)
 		{
-			var result = parameters.FirstOrDefault(p => p.Object.Name.EqualsIgnoreCase(baseName));
+			var result = parameters.FirstOrDefault(p => Strings.EqualsIgnoreCase(p.Object.Name, baseName));
 			if (result != null)
 			{
 				return result;
@@ -131,7 +131,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				// A name ending in "_Filter" falls back to the parameter named without that
 				// suffix, e.g. "CustomerName_Filter" matches "CustomerName". An exact match always
 				// wins over the suffix fallback.
-				result = parameters.FirstOrDefault(p => p.Object.Name.EqualsIgnoreCase(baseName.Substring(0, baseName.Length - "_Filter".Length)));
+				result = parameters.FirstOrDefault(p => Strings.EqualsIgnoreCase(p.Object.Name, baseName.Substring(0, baseName.Length - "_Filter".Length)));
 				if (result != null)
 				{
 					return result;
@@ -181,7 +181,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			}
 			else
 			{
-				parameters = ObjectParameters.Select(x => x.name);
+				parameters = ObjectParameters.Select(x => x.DomainOrDataTypeName);
 			}
 			var parms = string.Join(", ", parameters);
 
@@ -320,7 +320,7 @@ namespace Jalnora.SELDAZO.Common.Report
 					// Looks up the caller parameter whose value, without its leading ampersand,
 					// resolves to this data provider parameter, and passes that caller parameter's
 					// name.
-					var value = ObjectParameters.FirstOrDefault(x => MatchingParameter(LanviRa.Utils.Variables.RemoveAmpersand(x.value), parameters)?.Name == parameter.Name).name;
+					var value = ObjectParameters.FirstOrDefault(x => MatchingParameter(LanviRa.Utils.Variables.RemoveAmpersand(x.VariableName), parameters)?.Name == parameter.Name).DomainOrDataTypeName;
 					if (value != null)
 					{
 						parameterValues[parameterIndex] = value ?? "";
@@ -383,7 +383,7 @@ namespace Jalnora.SELDAZO.Common.Report
 					specialValue = "iif(" + fieldName + ", \"" + settings.GetPropertyValue<string>("CheckBoxCheckedDescription") + "\", \"" + settings.GetPropertyValue<string>("CheckBoxUnchedkedDescription") + "\")";
 					return true;
 				}
-				if (controlType == LanviRaControlType_Enum.ComboBox && Helpers.Helpers.Item.HasTrueAndFalseValue(type, out string resTrueValue, out string resFalseValue))
+				if (controlType == LanviRaControlType_Enum.ComboBox && Jalnora.SELDAZO.Common.Helpers.Helpers.Item.HasTrueAndFalseValue(type, out string resTrueValue, out string resFalseValue))
 				{
 					specialValue = "iif(" + fieldName + ", \"" + resTrueValue + "\", \"" + resFalseValue + "\")";
 					return true;

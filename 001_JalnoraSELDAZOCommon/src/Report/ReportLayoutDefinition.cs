@@ -8,6 +8,8 @@ using Artech.Common.Helpers;
 using Artech.Common.Properties;
 using Artech.Common.Diagnostics;
 using Artech.Genexus.Common.Objects;
+using static Artech.Genexus.Common.Properties.RPT_LAYOUT;
+using Artech.Genexus.Common.Parts.Layout;
 
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
@@ -54,17 +56,17 @@ namespace Jalnora.SELDAZO.Common.Report
 
 		public bool IsLayoutObject
 		{
-			get { return PropertiesDefinition.IsLayoutProcedureProperty.Instance.GetValue(m_layoutProcedure); }
+			get { return LanviRa.Utils.PropertiesDefinition.IsLayoutProcedureProperty.Instance.GetValue(m_layoutProcedure); }
 		}
 
 		public int SpaceBetweenColumns
 		{
-			get { return PropertiesDefinition.SpaceBetweenColumnsProperty.Instance.GetValue(m_layoutProcedure); }
+			get { return LanviRa.Utils.PropertiesDefinition.SpaceBetweenColumnsProperty.Instance.GetValue(m_layoutProcedure); }
 		}
 		
 		public int FilterColumsByRow
 		{
-			get { return PropertiesDefinition.FilterColumnsByRowProperty.Instance.GetValue(m_layoutProcedure); }
+			get { return LanviRa.Utils.PropertiesDefinition.FilterColumnsByRowProperty.Instance.GetValue(m_layoutProcedure); }
 		}
 
 		public int LeftMargin

@@ -15,7 +15,7 @@ namespace Jalnora.SELDAZO.Common.Resolvers
             value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel(ResolverHelper.GetModel(properties), new Dictionary<DesignSystemFamily, GridActionsVisibility>
             {
                 [DesignSystemFamily.Bootstrap] = GridActionsVisibility.OnRowHover,
-                [DesignSystemFamily.Classic] = GridActionsVisibility.Always,
+                [DesignSystemFamily.Legacy] = GridActionsVisibility.Always,
             });
 
             return value != null;
@@ -29,7 +29,7 @@ namespace Jalnora.SELDAZO.Common.Resolvers
         public bool IsVisible(IPropertyBag properties)
         {
             // These settings are hidden for Classic and when the family value is not set.
-            return DesignSystemFamilyProperty.Instance.GetValue(properties) is DesignSystemFamily family && family != DesignSystemFamily.Classic;
+            return DesignSystemFamilyProperty.Instance.GetValue(properties) is DesignSystemFamily family && family != DesignSystemFamily.Legacy;
         }
     }
 }

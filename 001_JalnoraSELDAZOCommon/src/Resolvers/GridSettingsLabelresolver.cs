@@ -15,7 +15,7 @@ namespace Jalnora.SELDAZO.Common.Resolvers
         {
 			if(DesignSystemFamilyProperty.Instance.GetValue(properties) is DesignSystemFamily type)
 			{
-				if (type == DesignSystemFamily.Modern){
+				if (type == DesignSystemFamily.SELDAZOModern){
                     // English is the base label. It is replaced only for Spanish or Portuguese,
                     // and also stays when there is no model.
                     value = "Grid Settings";

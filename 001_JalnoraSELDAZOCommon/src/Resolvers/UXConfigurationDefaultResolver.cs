@@ -42,11 +42,11 @@ namespace Jalnora.SELDAZO.Common.Resolvers
 				return true;
 			}
 
-			if (DefaultUxConfigurationProperty.Instance.GetValue(properties) == LanviRa.Utils.PropertiesDefinition.DefaultUXConfiguration.Orion)
+			if (DefaultUxConfigurationProperty.Instance.GetValue(properties) == LanviRa.Utils.PropertiesDefinition.DefaultUXConfiguration.SELDAZOOrion)
             {
                 value = _orionValue;
             }
-			else if(DefaultUxConfigurationProperty.Instance.GetValue(properties) == LanviRa.Utils.PropertiesDefinition.DefaultUXConfiguration.Flat)
+			else if(DefaultUxConfigurationProperty.Instance.GetValue(properties) == LanviRa.Utils.PropertiesDefinition.DefaultUXConfiguration.SELDAZOFlat)
 			{
 				value = _flatValue;
 			}

@@ -39,8 +39,8 @@ namespace Jalnora.SELDAZO.Common.Resolvers
         private static readonly Dictionary<DesignSystemFamily, DesignSystemFamily> DesignSystemFamilyTree = new Dictionary<DesignSystemFamily, DesignSystemFamily>
         {
             [DesignSystemFamily.Modern3_2_0] = DesignSystemFamily.Bootstrap,
-			[DesignSystemFamily.Bootstrap] = DesignSystemFamily.Modern,
-			[DesignSystemFamily.Modern] = DesignSystemFamily.Classic,
+			[DesignSystemFamily.Bootstrap] = DesignSystemFamily.SELDAZOModern,
+			[DesignSystemFamily.SELDAZOModern] = DesignSystemFamily.Legacy,
         };
 
         private static DesignSystemFamily GetDesignSystemFamilyFromModel(KBModel model)

@@ -1,5 +1,6 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
+using Jalnora.SELDAZO.Common.BasicLayout;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Packages.Patterns.Objects;
@@ -73,7 +74,7 @@ namespace Jalnora.SELDAZO.Common.StandardAction
             return ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, string>
             {
                 [DesignSystemFamily.Bootstrap] = "Button_Standard",
-                [DesignSystemFamily.Classic] = null,
+                [DesignSystemFamily.Legacy] = null,
             });
         }
 
@@ -82,8 +83,8 @@ namespace Jalnora.SELDAZO.Common.StandardAction
             return ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, string>
             {
                 [DesignSystemFamily.Bootstrap] = "Downloads Section",
-                [DesignSystemFamily.Modern] = "Grid-Associated (Right)",
-                [DesignSystemFamily.Classic] = "Top (Right)",
+                [DesignSystemFamily.SELDAZOModern] = "Grid-Associated (Right)",
+                [DesignSystemFamily.Legacy] = "Top (Right)",
             });
         }
 
@@ -94,7 +95,7 @@ namespace Jalnora.SELDAZO.Common.StandardAction
             return ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, System.Func<Image>>
             {
                 [DesignSystemFamily.Bootstrap] = () => null,
-                [DesignSystemFamily.Classic] = () => Artech.Genexus.Common.Objects.Image.Get(model, "SELDAZOActionExport"),
+                [DesignSystemFamily.Legacy] = () => Artech.Genexus.Common.Objects.Image.Get(model, "SELDAZOActionExport"),
             });
         }
 
@@ -116,7 +117,7 @@ namespace Jalnora.SELDAZO.Common.StandardAction
             return ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, string>
             {
                 [DesignSystemFamily.Bootstrap] = "Button_Standard",
-                [DesignSystemFamily.Classic] = null,
+                [DesignSystemFamily.Legacy] = null,
             });
         }
 
@@ -125,8 +126,8 @@ namespace Jalnora.SELDAZO.Common.StandardAction
             return ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, string>
             {
                 [DesignSystemFamily.Bootstrap] = "Downloads Section",
-                [DesignSystemFamily.Modern] = "Grid-Associated (Right)",
-                [DesignSystemFamily.Classic] = "Top (Right)",
+                [DesignSystemFamily.SELDAZOModern] = "Grid-Associated (Right)",
+                [DesignSystemFamily.Legacy] = "Top (Right)",
             });
         }
 
@@ -136,7 +137,7 @@ namespace Jalnora.SELDAZO.Common.StandardAction
             return ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, System.Func<Image>>
             {
                 [DesignSystemFamily.Bootstrap] = () => null,
-                [DesignSystemFamily.Classic] = () => Artech.Genexus.Common.Objects.Image.Get(model, "SELDAZOActionImport"),
+                [DesignSystemFamily.Legacy] = () => Artech.Genexus.Common.Objects.Image.Get(model, "SELDAZOActionImport"),
             });
         }
 

@@ -55,13 +55,13 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
 
         public static bool HasAvailableThemeInKB(KBModel model)
         {
-            DesignSystemFamily dsFamily = DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(model));
+            DesignSystemFamily dsFamily = DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model));
             // A theme counts as present if it has a recorded version above 0.0, or if its style
             // object exists and belongs to the model's current design system family.
             return Definitions.GetAllAvailableThemes().Any(ThemeToImport => ModelThemeProperties.GetThemeVersion(model, ThemeToImport.StyleName) > new Version("0.0") || (ThemeToImport.UX == dsFamily && StyleObject.GetKBObject(model, ThemeToImport.StyleName) != null));
         }
 
-        public static IEnumerable<ThemeToImport> GetThemesToUpdate(KBModel model)
+        public static IEnumerable<LanviRa.Utils.ThemesManagement.ThemeToImport> GetThemesToUpdate(KBModel model)
         {
             // 0.0 is treated as "never imported through this path". Such themes are excluded even
             // when their style object exists, as are themes already at or above the package
@@ -72,9 +72,9 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                     && ModelThemeProperties.GetThemeVersion(model, themeToImport.StyleName) < themeToImport.Version));
         }
 
-        public static ThemeToImport GetDefaultStyle(KBModel model)
+        public static LanviRa.Utils.ThemesManagement.ThemeToImport GetDefaultStyle(KBModel model)
         {
-            DesignSystemFamily dsFamily = DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(model));
+            DesignSystemFamily dsFamily = DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model));
             // Falls back to the first available theme when none matches the family. First throws
             // if no themes are defined at all.
             return Definitions.GetAllAvailableThemes().FirstOrDefault(x => x.UX == dsFamily) ?? Definitions.GetAllAvailableThemes().First();
@@ -117,9 +117,9 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
 
                         // The model's Theme property must point at the style object, which only
                         // exists after UpdateTheme has imported it.
-                        model.SetPropertyValue("Theme", new ThemeWebReference(StyleObject.GetKBObject(model, styleType, styleName)));
+                        model.SetPropertyValue("Theme", new ThemeWebReference(StyleObject.GetKBObject(model, styleName)));
 
-                        var themeDef = DesignSystemCfg.GetTheme(styleName);
+                        var themeDef = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.GetTheme(styleName);
 
                         string defaultMpName;
                         DesignSystemFamily uxBehavior;
@@ -133,7 +133,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                         else
                         {
                             defaultMpName = "K2BWWMasterPageModern";
-                            uxBehavior = DesignSystemFamily.Modern;
+                            uxBehavior = DesignSystemFamily.SELDAZOModern;
                         }
 
                         WebPanel defaultMasterPage = WebPanel.Get(model, new QualifiedName(defaultMpName));
@@ -178,7 +178,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                         // through and returns null.
                         if (service.SetDesignStyle(model, styleName))
                         {
-                            return DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(model)).ToString();
+                            return DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model)).ToString();
                         }
                     }
                     finally
@@ -193,7 +193,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                 {
                     // Only themes that already have a recorded version and are outdated are
                     // upgraded here. Each upgrade saves the model.
-                    foreach (ThemeToImport themeToImport in GetThemesToUpdate(model))
+                    foreach (LanviRa.Utils.ThemesManagement.ThemeToImport themeToImport in GetThemesToUpdate(model))
                     {
                         UpdateTheme(model, themeToImport, saveModel: true, resetStyle: false);
                     }
@@ -218,7 +218,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
             BLServices.KnowledgeManager.ImportFile(xpzFileName, model, importOptions);
         }
 
-        public static bool UpdateTheme(KBModel model, ThemeToImport themeToImport, bool saveModel, bool resetStyle)
+        public static bool UpdateTheme(KBModel model, LanviRa.Utils.ThemesManagement.ThemeToImport themeToImport, bool saveModel, bool resetStyle)
         {
             // The writer lock is held for the whole update, including the imports, saves and logo
             // change.
@@ -267,15 +267,15 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
             return false;
         }
 
-        private static void ConvertAndImport(ThemeToImport themeToImport, Version currentVersion, KBModel model, bool resetStyle)
+        private static void ConvertAndImport(LanviRa.Utils.ThemesManagement.ThemeToImport themeToImport, Version currentVersion, KBModel model, bool resetStyle)
         {
             // Clear theme resize definition
-            DscTheme dscTheme = DesignSystemCfg.GetTheme(DesignSystemCfgSettings.Instance.SelectedThemeName);
+            DscTheme dscTheme = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.GetTheme(DesignSystemCfgSettings.Instance.SelectedThemeName);
             // Loading the selected theme's sizable items with false clears any resize settings
             // before the new package is applied.
             if (dscTheme != null)
             {
-                DesignSystemCfgSettings.LoadThemeSettings(dscTheme.AllSizableItems(), false);
+                LanviRa.Utils.DesignSystemCfg.DesignSystemCfgSettings.LoadThemeSettings(dscTheme.AllSizableItems(), false);
             }
 
             // Update theme class object version if needed
@@ -288,7 +288,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                 bool updateVersion = false;
                 Version version = currentVersion;
                 bool missingTypesWereImported = false;
-                ThemeToImport.Convertions.Convertion convertion;
+                LanviRa.Utils.ThemesManagement.ThemeToImport.Convertions.Convertion convertion;
 
                 // Each pass applies the conversion whose FromVersion equals the version reached so
                 // far, so steps chain: with 1.0→1.1 and 1.1→(blank), a theme at 1.0 goes to 1.1
@@ -311,7 +311,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                     // Convert to the next version in the sequence.
                     version = string.IsNullOrWhiteSpace(convertion.ToVersionString) ? themeToImport.Version : convertion.ToVersion;
 
-                    SELDAZOOutput.StartSection(string.Format("Upgrading theme '{0}' from version {1} to version {2}. File:{3}.", theme.Name, convertion.FromVersionString, version.ToString(), Path.Combine(Constants.ToolsDirectory, convertion.FileName)));
+                    SELDAZOOutput.StartSection(string.Format("Upgrading theme '{0}' from version {1} to version {2}. File:{3}.", theme.Name, convertion.FromVersionString, version.ToString(), Path.Combine(LanviRa.Utils.Constants.ToolsDirectory, convertion.FileName)));
 
                     try
                     {
@@ -322,7 +322,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                             InformationMessages = true
                         };
 
-                        LanviRa.Utils.ThemeChanges.ThemeChanges tc = XmlUtils.Load<LanviRa.Utils.ThemeChanges.ThemeChanges>(Path.Combine(Constants.ToolsDirectory, convertion.FileName));
+                        LanviRa.Utils.ThemeChanges.ThemeChanges tc = XmlUtils.Load<LanviRa.Utils.ThemeChanges.ThemeChanges>(Path.Combine(LanviRa.Utils.Constants.ToolsDirectory, convertion.FileName));
                         if (Apply.Execute(theme, tc, out bool changed, scanOptions))
                         {
                             // The flag becomes true only if some step actually changed the theme.
@@ -404,7 +404,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
 
             options = ImportExport.DoNotUpdateToolsImportOptions;
             options.ImportType = importType;
-            CommonServices.Output.AddLine(Messages.ImportingThemes);
+            Artech.Architecture.Common.Services.CommonServices.Output.AddLine(Messages.ImportingThemes);
             BLServices.KnowledgeManager.ImportFile(themeToImport.XpzFullPath, model, options);
         }
 
@@ -432,11 +432,11 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
             // Objects already in the model are left untouched. Only absent ones are added.
             importOptions.ImportType = new ImportOnlyMissingObjects(MissingTypesToImport);
 
-            CommonServices.Output.AddLine(Messages.ImportingThemes);
+            Artech.Architecture.Common.Services.CommonServices.Output.AddLine(Messages.ImportingThemes);
             BLServices.KnowledgeManager.ImportFile(themeXPZPath, model, importOptions);
         }
 
-        public static void RemoveThemeDeprecatedStyles(KBModel model, ThemeToImport themeToImport)
+        public static void RemoveThemeDeprecatedStyles(KBModel model, LanviRa.Utils.ThemesManagement.ThemeToImport themeToImport)
         {
             //If the.Xpz file has a style that is not used anymore, we remove it
             if (themeToImport.StylesToRemove?.Count() > 0)
@@ -467,7 +467,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
             // Enum.Parse is case-sensitive here and throws on a name that is not a
             // DesignSystemFamily member.
             DesignSystemFamily newDsFamilyValue = (DesignSystemFamily)Enum.Parse(typeof(DesignSystemFamily), dsFamily);
-            K2BGeneralSettings generalSettings = K2BGeneralSettings.Get(model);
+            SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(model);
 
             // The settings are saved only when the family actually changes, which avoids needless
             // saves.
@@ -512,7 +512,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
         public static bool AddLayoutRulesToUIHtmlThemeRaltaVio(KBModel model, PatternInstanceElement layoutElement)
         {
             XmlDocument xmlDocument = new XmlDocument();
-            xmlDocument.LoadXml(DeprecatedLayoutRulesConstants.K2BModernLayoutRulesPrompt);
+            xmlDocument.LoadXml(DeprecatedLayoutRulesConstants.SELDAZOModernLayoutRulesPrompt);
             XmlNode rootNode = xmlDocument.SelectSingleNode("xml");
 
             bool anyRuleChanged = AddLayoutRules(model, layoutElement, rootNode, "PromptLayout");
@@ -523,7 +523,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
         public static bool AddLayoutRulesToUIHtmlTheme(KBModel model, PatternInstanceElement layoutElement)
         {
             XmlDocument xmlDocument = new XmlDocument();
-            xmlDocument.LoadXml(DeprecatedLayoutRulesConstants.K2BModernLayoutRules);
+            xmlDocument.LoadXml(DeprecatedLayoutRulesConstants.SELDAZOModernLayoutRules);
             XmlNode rootNode = xmlDocument.SelectSingleNode("xml");
 
             // Each rule is evaluated separately before the OR, so all six are added even if an
@@ -622,7 +622,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                 // Each theme is deleted before its message is written, so a failed delete reports
                 // nothing for that theme.
                 theme.Delete();
-                CommonServices.Output.AddLine(string.Format(Messages.ThemeDeleted, theme.Name));
+                Artech.Architecture.Common.Services.CommonServices.Output.AddLine(string.Format(Messages.ThemeDeleted, theme.Name));
             }
         }
 
@@ -643,7 +643,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                 }
                 else
                 {
-                    CommonServices.Output.Add(new OutputError(string.Format(Messages.LanviRaInteractionK2BApplicationIconNotFound, masterPageName), MessageLevel.Error,
+                    Artech.Architecture.Common.Services.CommonServices.Output.Add(new OutputError(string.Format(Messages.LanviRaInteractionSELDAZOApplicationIconNotFound, masterPageName), MessageLevel.Error,
                         new UrlPosition("http://wiki.example/docs/servlet/hwikibypageid?21388", Messages.MoreInformation)));
                 }
                 masterPage.WebForm.EditableContent = xmlDocument.OuterXml;
@@ -664,12 +664,12 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
                 if (defaultColorSchemeHtmlColor != null)
                 {
                     new HtmlColorMap(
-                        new SchemeColor
+                        new LanviRa.Utils.SchemeColor
                         {
                             Name = color.Key,
                             ColorVersions =
                             {
-                                new SchemeColor.ColorVersion
+                                new LanviRa.Utils.SchemeColor.ColorVersion
                                 {
                                     ColorVariant = ColorVariantDefinition.Light,
                                     HtmlColor = defaultColorSchemeHtmlColor

@@ -21,14 +21,14 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
 		{
 			get
 			{
-                if (DefaultUxConfigurationProperty.Instance.IsDefault(K2BGeneralSettings.Instance))
+                if (DefaultUxConfigurationProperty.Instance.IsDefault(SELDAZOGeneralSettings.Instance))
                     return Definitions.DefaultThemeName;
 
-				if(K2BGeneralSettings.DefaultUXConfiguration != DefaultUXConfiguration.Flat)
+				if(SELDAZOGeneralSettings.DefaultUXConfiguration != DefaultUXConfiguration.SELDAZOFlat)
 				{
 					return Definitions.DefaultThemeName;
                 }
-				return Constants.DefaultThemes.FlatTheme;
+				return LanviRa.Utils.Constants.DefaultThemes.FlatTheme;
             }
 		}
 
@@ -38,15 +38,15 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
 			{
                 // When the setting is left at default this returns the theme name, not the UX
                 // interaction default, unlike the non-Flat branch.
-                if (DefaultUxConfigurationProperty.Instance.IsDefault(K2BGeneralSettings.Instance))
+                if (DefaultUxConfigurationProperty.Instance.IsDefault(SELDAZOGeneralSettings.Instance))
                     return Definitions.DefaultThemeName;
 
-                if (K2BGeneralSettings.DefaultUXConfiguration != DefaultUXConfiguration.Flat)
+                if (SELDAZOGeneralSettings.DefaultUXConfiguration != DefaultUXConfiguration.SELDAZOFlat)
 				{
-					return Definitions.DefaultUXInteraction;
+					return Definitions.DefaultUXInteraction.ToString();
 				}
 				// Flat uses the same name for both theme and interaction.
-				return Constants.DefaultThemes.FlatTheme;
+				return LanviRa.Utils.Constants.DefaultThemes.FlatTheme;
 			}
 		}
 
@@ -61,7 +61,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
 
 		public static string GetDefaultUXInteraction(bool isResponsive)
 		{
-			return isResponsive ? _defaultResponsiveUXInteraction : Definitions.DefaultUIHtmlInteraction;
+			return isResponsive ? _defaultResponsiveUXInteraction : Definitions.DefaultUIHtmlInteraction.ToString();
 		}
 	}
 }

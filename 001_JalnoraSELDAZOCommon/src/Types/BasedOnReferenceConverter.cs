@@ -8,6 +8,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Types;
+using Artech.Udm.Architecture.Common;
 using LanviRa.Utils.Helpers;
 
 namespace Jalnora.SELDAZO.Common.Types

@@ -3,6 +3,7 @@ using System.ComponentModel;
 
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Converters;
 
 namespace Jalnora.SELDAZO.Common.Types
 {

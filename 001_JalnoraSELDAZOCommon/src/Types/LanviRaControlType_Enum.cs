@@ -9,6 +9,11 @@ namespace Jalnora.SELDAZO.Common.Types
     /// </summary>
     public enum LanviRaControlType_Enum
     {
+        /// <summary>
+        /// No control type given; kept out of the stored numbers.
+        /// </summary>
+        [Description("None")]
+        None = -1,
         [Description("Combo Box")]
         ComboBox = 0,
         [Description("Radio Button")]

@@ -5,6 +5,8 @@ using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns.WorkWithDevices;
+using Artech.Packages.Patterns.WorkWithDevices.Custom;
 using Artech.Architecture.UI.Framework.Services;
 
 namespace Jalnora.SELDAZO.Common.Types

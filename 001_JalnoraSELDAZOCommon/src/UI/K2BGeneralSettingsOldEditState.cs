@@ -8,9 +8,9 @@ namespace Jalnora.SELDAZO.Common.UI
 	/// </summary>
 	public class K2BGeneralSettingsOldEditState
 	{
-		private K2BGeneralSettings _KBObject;
+		private SELDAZOGeneralSettings _KBObject;
 
-		public K2BGeneralSettingsOldEditState(K2BGeneralSettings generalSettings)
+		public K2BGeneralSettingsOldEditState(SELDAZOGeneralSettings generalSettings)
 		{
 			this._KBObject = generalSettings;
 		}

@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
+using Artech.Udm.Architecture.Common;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Helpers;
 

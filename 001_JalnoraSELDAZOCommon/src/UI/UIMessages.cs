@@ -1,5 +1,6 @@
 namespace Jalnora.SELDAZO.Common.UI
 {
+    using LanviRa.UIResources;
 
 	/// <summary>
 	/// Each property looks up its text on every read, so callers get the string for whatever

@@ -11,6 +11,7 @@ namespace LanviRa.Utils.PropertiesDefinition
         SELDAZOOrion,
         SELDAZOAries,
         Legacy,
-        Comet,
+        Bootstrap,
+        Modern3_2_0,
     }
 }

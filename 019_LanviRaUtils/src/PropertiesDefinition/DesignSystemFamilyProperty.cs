@@ -49,7 +49,7 @@ namespace LanviRa.Utils.PropertiesDefinition
             var model = KBObjectUtils.GetModel(properties);
             if(model != null)
             {
-                value = WebFormDefaultsProperty.IsResponsive(model) ? DesignSystemFamily.Comet : DesignSystemFamily.Legacy;
+                value = WebFormDefaultsProperty.IsResponsive(model) ? DesignSystemFamily.SELDAZOFlat : DesignSystemFamily.Legacy;
             }
 
             return value != null;

@@ -57,7 +57,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
             // grid-associated region satisfies this check. Only this check makes the layout
             // invalid.
             if (!(xmlDocumentWebForm.SelectSingleNode(ControlToFindRWDTable("ActionsContainer").XPath()) != null ||
-                xmlDocumentWebForm.SelectSingleNode(K2B.Common.BasicLayout.ActionLayoutHelper.GetActionsPlaceHolderXpathExpressionForRegion("Grid-Associated (Left)").Expression) != null))
+                xmlDocumentWebForm.SelectSingleNode(Jalnora.SELDAZO.Common.BasicLayout.ActionLayoutHelper.GetActionsPlaceHolderXpathExpressionForRegion("Grid-Associated (Left)").Expression) != null))
             {
                 outputMessages.Add(new OutputError(String.Format(Messages.PELRETECGridActionsLeftNotFoundInLayout, webPanel.Name), MessageLevel.DeprecatedApi));
                 isValid = false;
@@ -65,7 +65,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
 
             // The right-side check only adds a compliance message and leaves isValid unchanged.
             if (!(xmlDocumentWebForm.SelectSingleNode(ControlToFindRWDTable("ActionsRightContainer").XPath()) != null ||
-                xmlDocumentWebForm.SelectSingleNode(K2B.Common.BasicLayout.ActionLayoutHelper.GetActionsPlaceHolderXpathExpressionForRegion("Grid-Associated (Right)").Expression) != null))
+                xmlDocumentWebForm.SelectSingleNode(Jalnora.SELDAZO.Common.BasicLayout.ActionLayoutHelper.GetActionsPlaceHolderXpathExpressionForRegion("Grid-Associated (Right)").Expression) != null))
             {
                 outputMessages.Add(new OutputError(String.Format(Messages.PELRETECGridActionsLeftNotFoundInLayout, webPanel.Name), MessageLevel.LayoutComplianceIssue));
             }
@@ -75,7 +75,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
             isValid = isValid && ValidateFilterSection(webPanel, xmlDocumentWebForm, outputMessages);
             // The non-short-circuit & ensures WarningMissingViews always runs and reports, even
             // after an earlier failure.
-            isValid = Jalnora.BusinessAnalysisView.Validate.WarningMissingViews(webPanel, xmlDocumentWebForm, outputMessages) & isValid;
+            isValid = Jalnora.SELDAZO.Common.BusinessAnalysisView.Validate.WarningMissingViews(webPanel, xmlDocumentWebForm, outputMessages) & isValid;
 
             return isValid;
         }

@@ -29,7 +29,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
         protected override bool ValidateLayoutRelated2(WebPanel webPanel, XmlDocument xmlDocumentWebForm, OutputMessages outputMessages)
         {
             // ValidateLayoutRelated3 runs only when WarningMissingViews returns true.
-            return Validate.WarningMissingViews(webPanel, xmlDocumentWebForm, outputMessages) &&
+            return BusinessAnalysisView.Validate.WarningMissingViews(webPanel, xmlDocumentWebForm, outputMessages) &&
                 ValidateLayoutRelated3(webPanel, xmlDocumentWebForm, outputMessages);
         }
     }

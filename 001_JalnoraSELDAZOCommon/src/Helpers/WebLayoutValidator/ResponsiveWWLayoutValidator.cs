@@ -40,7 +40,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
         /// </summary>
         protected override bool ValidateLayoutRelated2(WebPanel webPanel, XmlDocument xmlDocumentWebForm, OutputMessages outputMessages)
         {
-            return Validate.WarningMissingViews(webPanel, xmlDocumentWebForm, outputMessages) &&
+            return BusinessAnalysisView.Validate.WarningMissingViews(webPanel, xmlDocumentWebForm, outputMessages) &&
                 ValidateLayoutRelated3(webPanel, xmlDocumentWebForm, outputMessages);
         }
     }

@@ -19,7 +19,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
             // validator whatever the form.
             switch (layoutType)
             {
-                case LayoutType_Enum.WW:
+                case LayoutType_Enum.WorkWith:
                     return (isAbstract ? (BaseLayoutValidator)ResponsiveWWLayoutValidator.GetInstance() : WWLayoutValidator.GetInstance());
                 case LayoutType_Enum.SubWorkWith:
                     return (isAbstract ? (BaseLayoutValidator)ResponsiveSubWWValidator.GetInstance() : SubWwLayoutValidator.GetInstance());
@@ -29,17 +29,17 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
                     return (isAbstract ? (BaseLayoutValidator)ResponsiveEntityManagerLayoutValidator.GetInstance() : EntityManagerLayoutValidator.GetInstance());
                 case LayoutType_Enum.Prompt:
                     return (isAbstract ? (BaseLayoutValidator)ResponsivePromptValidator.GetInstance() : PromptLayoutValidator.GetInstance());
-                case LayoutType_Enum.MasterDetailWW:
+                case LayoutType_Enum.TwoPaneWorkWith:
                     return (isAbstract ? (BaseLayoutValidator)ResponsiveWWMasterDetailValidator.GetInstance() : MasterDetailWWLayoutValidator.GetInstance());
-                case LayoutType_Enum.MasterDetailSubWW:
+                case LayoutType_Enum.TwoPaneSubWorkWith:
                     return (isAbstract ? (BaseLayoutValidator)ResponsiveSubWWMasterDetailValidator.GetInstance() : MasterDetailSubWWLayoutValidator.GetInstance());
-                case LayoutType_Enum.WorkWithPlus:
+                case LayoutType_Enum.WebPanelDesigner:
                     return (isAbstract ? (BaseLayoutValidator)ResponsivePELRETECValidator.GetInstance() : PELRETECLayoutValidator.GetInstance());
-                case LayoutType_Enum.BasicWizard:
+                case LayoutType_Enum.WizardLayout:
                     return ResponsiveBasicWizardLayoutValidator.GetInstance();
                 case LayoutType_Enum.GridSettings:
                     return GridSettingsValidator.GetInstance();
-                case LayoutType_Enum.ImportFromCSVPreview:
+                case LayoutType_Enum.ImportPreview:
                     return ImportFromCSVPreviewLayoutValidator.GetInstance();
                 case LayoutType_Enum.CollectionView:
                     return CollectionViewLayoutValidator.Instance;

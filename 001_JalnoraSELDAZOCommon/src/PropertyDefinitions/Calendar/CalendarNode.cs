@@ -109,7 +109,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
 				}
 				else
 				{
-					eGxModel modelType = Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties);
+					KBModel modelType = Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties);
 					// The as cast yields null when the reference is not a data provider, and the
 					// following access would then throw.
 					DataProvider dataProviderObject = dataProvider.GetKBObject(modelType) as DataProvider;

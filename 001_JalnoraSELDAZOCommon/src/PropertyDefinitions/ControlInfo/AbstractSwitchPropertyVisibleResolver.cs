@@ -1,4 +1,5 @@
 using Artech.Common.Properties;
+using Jalnora.SELDAZO.Common.Types;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 {

@@ -18,7 +18,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
             // The component may be a web panel or a transaction; the parameters resolver hides
             // parameters for a transaction.
             ObjectTypes = new Guid[] {ObjClass.WebPanel, ObjClass.Transaction};
-            ReturnDefault = GetReturnDefault.Always;
+            ReturnDefault = ReturnDefaultOption.WhenInvisible;
             Category = "item\\Dynamic combo box LanviRa";
             VisibleResolver = new AddItemPropertiesResolver(proxy);
         }

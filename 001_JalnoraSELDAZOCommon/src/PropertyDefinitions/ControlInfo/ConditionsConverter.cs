@@ -4,6 +4,7 @@ using System.Drawing.Design;
 using System.Globalization;
 using Artech.Common.Diagnostics;
 using Artech.Common.Properties;
+using Artech.Genexus.Common.Converters;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Helpers;

@@ -30,12 +30,12 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
 		public string[] GetDependencies()
 		{
-			return new string[] { ControlTypeProperty.Instance.Name };
+			return new string[] { ControlTypeProperty.PropertyName };
 		}
 
 		public virtual bool IsVisible(IPropertyBag properties)
 		{
-			var controlType = properties.GetPropertyValue<LanviRaControlType_Enum>(ControlTypeProperty.Instance.Name);
+			var controlType = properties.GetPropertyValue<LanviRaControlType_Enum>(ControlTypeProperty.PropertyName);
 			return controlType == LanviRaControlType_Enum.SplitDatepickerLanviRa;
 		}
 
@@ -398,7 +398,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
 			public string[] GetDependencies()
 			{
-				return new string[] { SuggestProperty.PropertyName, ControlTypeProperty.Instance.Name };
+				return new string[] { SuggestProperty.PropertyName, ControlTypeProperty.PropertyName };
 			}
 
 			public bool IsVisible(IPropertyBag properties)
@@ -441,7 +441,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
 			public string[] GetDependencies()
 			{
-				return new string[] { ControlTypeProperty.Instance.Name };
+				return new string[] { ControlTypeProperty.PropertyName };
 			}
 
 			public bool IsVisible(IPropertyBag properties)
@@ -548,12 +548,12 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 	{
 		public string[] GetDependencies()
 		{
-			return new string[] { ControlTypeProperty.Instance.Name };
+			return new string[] { ControlTypeProperty.PropertyName };
 		}
 
 		public bool IsVisible(IPropertyBag properties)
 		{
-			LanviRaControlType_Enum controlType = properties.GetPropertyValue<LanviRaControlType_Enum>(ControlTypeProperty.Instance.Name);
+			LanviRaControlType_Enum controlType = properties.GetPropertyValue<LanviRaControlType_Enum>(ControlTypeProperty.PropertyName);
 			return controlType == LanviRaControlType_Enum.Switch;
 		}
 	}

@@ -13,6 +13,7 @@ using Artech.Architecture.Common.Events;
 using Artech.Architecture.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.SDT;
+using Jalnora.SELDAZO.Common.Types;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 {

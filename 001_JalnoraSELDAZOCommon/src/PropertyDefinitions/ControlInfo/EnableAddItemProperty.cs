@@ -13,7 +13,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
             Category = "item\\Dynamic combo box LanviRa";
             // Always returns the default false when unset, so dependent resolvers reading this
             // flag get a value.
-            ReturnDefault = GetReturnDefault.Always;
+            ReturnDefault = ReturnDefaultOption.WhenInvisible;
             VisibleResolver = new EnableAddItemVisibleResolver(proxy);
         }
     }

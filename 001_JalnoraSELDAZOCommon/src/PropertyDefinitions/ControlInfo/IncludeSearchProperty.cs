@@ -17,7 +17,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
         {
             DefaultValue = false;
             Category = "item\\Dynamic combo box LanviRa";
-            ReturnDefault = GetReturnDefault.Always;
+            ReturnDefault = ReturnDefaultOption.WhenInvisible;
             VisibleResolver = new IncludeSearchVisibleResolver();
         }
     }

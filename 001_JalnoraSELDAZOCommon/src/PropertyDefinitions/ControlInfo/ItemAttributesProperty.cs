@@ -6,6 +6,7 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.Layout;
 using Jalnora.SELDAZO.Common.Types;
 using static Artech.Genexus.Common.Properties.ATT;
 using Artech.Genexus.Common.Resolvers;
@@ -130,7 +131,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 			ValidResolver = valueResolver;
 			// The SDT item usage is cast to int because ReturnDefault holds a number, not the
 			// enum.
-			ReturnDefault = (int)SDTItemUsage.Description;
+			ReturnDefault = (ReturnDefaultOption)(int)SDTItemUsage.Description;
 		}
 	}
 

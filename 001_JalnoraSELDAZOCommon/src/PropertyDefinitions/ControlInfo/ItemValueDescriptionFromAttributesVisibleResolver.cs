@@ -5,12 +5,14 @@ using Artech.Udm.Framework.References;
 using LanviRa.Utils;
 using System;
 using System.Linq;
+using Jalnora.SELDAZO.Common.Types;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 {
 	public abstract partial class ItemValueDescriptionFromAttributesVisibleResolver : IVisibleResolver, IDefaultResolver
 	{
 		public string[] GetDependencies() => new string[] { DatasourceFromProperty.PropertyName, "controlType" };
+		protected abstract DatasourceFromProperty GetDatasourceFromProperty();
 		/// <summary>
 		/// Shown only when the data source is Attributes, then for control types listed in
 		/// ControlTypesWherePropertyApplies, or for an Edit control whose input type is

@@ -9,5 +9,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     /// </summary>
     public abstract class NewItemComponentParametersProperty : Property<ObjectParametersType>
     {
+        protected NewItemComponentParametersProperty() : base("NewItemParameters", "New item parameters")
+        {
+        }
     }
 }

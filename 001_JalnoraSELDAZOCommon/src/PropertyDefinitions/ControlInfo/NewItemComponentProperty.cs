@@ -15,5 +15,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     /// </summary>
     public abstract class NewItemComponentProperty : Property<KBObjectReference>
     {
+        protected NewItemComponentProperty() : base("NewItemComponent", "New item component")
+        {
+        }
     }
 }

@@ -2,12 +2,14 @@ using System.Linq;
 
 using Artech.Common.Properties;
 using LanviRa.Utils;
+using Jalnora.SELDAZO.Common.Types;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 {
     public abstract partial class PropertyVisibleIfDataProviderDatasourceUsed : IVisibleResolver
     {
         protected abstract LanviRaControlType_Enum GetControlType(IPropertyBag properties);
+        protected abstract DatasourceFromProperty GetDatasourceFromProperty();
 
         /// <summary>
         /// Both casings of the control type name are listed, so a change under either spelling

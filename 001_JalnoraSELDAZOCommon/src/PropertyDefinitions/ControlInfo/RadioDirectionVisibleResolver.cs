@@ -13,12 +13,12 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
 		public string[] GetDependencies()
 		{
-			return new string[] { ControlTypeProperty.Instance.Name };
+			return new string[] { ControlTypeProperty.PropertyName };
 		}
 
 		public bool IsVisible(IPropertyBag properties)
 		{
-			return properties.GetPropertyValue<LanviRaControlType_Enum>(ControlTypeProperty.Instance.Name) == LanviRaControlType_Enum.RadioButton;
+			return properties.GetPropertyValue<LanviRaControlType_Enum>(ControlTypeProperty.PropertyName) == LanviRaControlType_Enum.RadioButton;
 		}
 
 		#endregion

@@ -4,6 +4,7 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.Layout;
 using Jalnora.SELDAZO.Common.Types;
 using static Artech.Genexus.Common.Properties.ATT;
 using Artech.Genexus.Common.Resolvers;

@@ -9,6 +9,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute
     {
         [Description("When not empty")]
         WhenNotEmpty,
-        Never
+        Never,
+        Yes
     }
 }

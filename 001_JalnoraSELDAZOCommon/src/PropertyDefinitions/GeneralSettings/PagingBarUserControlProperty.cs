@@ -106,7 +106,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.GeneralSettings
 		{
 			if (isGeneratingResponsive)
 			{
-				var pagingBarUC = Entities.K2BGeneralSettings.Get(model).PagingBarUserControl?.GetKBObject(model) as UserControl;
+				var pagingBarUC = Entities.SELDAZOGeneralSettings.Get(model).PagingBarUserControl?.GetKBObject(model) as UserControl;
 
 				return pagingBarUC != null;
 			}
@@ -124,7 +124,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.GeneralSettings
 			{
 				// The control is resolved a second time. The previous check guarantees it is
 				// non-null here.
-				var pagingBarUC = Entities.K2BGeneralSettings.Get(model).PagingBarUserControl?.GetKBObject(model) as UserControl;
+				var pagingBarUC = Entities.SELDAZOGeneralSettings.Get(model).PagingBarUserControl?.GetKBObject(model) as UserControl;
 
 				return pagingBarUC.GetDefinition().Events.Contains("GoToPage");
 			}

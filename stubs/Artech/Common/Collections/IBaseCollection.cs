@@ -7,5 +7,6 @@ namespace Artech.Common.Collections
 {
     public interface IBaseCollection<T> : IList<T>
     {
+        IEnumerable<U> ConvertEnumerable<U>();
     }
 }

@@ -13,6 +13,8 @@ namespace Artech.Common.Diagnostics
             Positions = position ?? new IPosition[0];
         }
 
+        public OutputError(string text, params IPosition[] position) : this(text, MessageLevel.Error, position) { }
+
         public OutputError(string code, string text, MessageLevel level, params IPosition[] position) : this(text, level, position)
         {
             Code = code;

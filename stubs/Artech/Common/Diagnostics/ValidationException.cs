@@ -12,7 +12,13 @@ namespace Artech.Common.Diagnostics
             Details = details;
         }
 
+        public ValidationException(string message, OutputMessages messages) : this(message, messages == null ? null : string.Join(Environment.NewLine, messages.Select(m => m.Text)))
+        {
+            Messages = messages;
+        }
+
         public string Details { get; }
+        public OutputMessages Messages { get; }
 
         /// <summary>The message with its details.</summary>
         public string FullMessage => string.IsNullOrEmpty(Details) ? Message : Message + ": " + Details;

@@ -5,9 +5,11 @@ using System.Linq;
 
 namespace Artech.Common.Properties
 {
-    public interface IValuesResolver : IResolver
+    public interface IValuesResolver
     {
-        System.Collections.ICollection GetValues(IPropertyBag properties);
+        IEnumerable<ValuesItem> GetValues(IPropertyBag properties);
         object GetValueFromName(string name);
+        string GetNameFromValue(object value);
+        bool GetNonExclusiveValuesSupported();
     }
 }

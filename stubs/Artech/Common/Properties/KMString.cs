@@ -12,7 +12,8 @@ namespace Artech.Common.Properties
             Value = value;
         }
 
-        public string Value { get; }
+        public string Value { get; private set; }
+        public string Data { get => Value; set => Value = value; }
         public override string ToString() => Value;
     }
 }

@@ -21,10 +21,21 @@ namespace Artech.Common.Properties
             Category = category;
         }
 
-        public PropDefinition(string name, Type type, string category, string description, object defaultValue) : this(name, type, category)
+        public PropDefinition(string name, Type type, string category, string description, object defaultValue = null) : this(name, type, category)
         {
             Description = description;
             DefaultValue = defaultValue;
+        }
+
+        public PropDefinition(string name, Type type, string category, string displayName, string description, object defaultValue) : this(name, type, category, description, defaultValue)
+        {
+            DisplayName = displayName;
+        }
+
+        public PropDefinition(string name, Type type, string category, string description, object defaultValue, Type editorType, Type converterType) : this(name, type, category, description, defaultValue)
+        {
+            EditorTypeName = editorType?.AssemblyQualifiedName;
+            ConverterTypeName = converterType?.AssemblyQualifiedName;
         }
 
         public string Name { get; }
@@ -41,6 +52,8 @@ namespace Artech.Common.Properties
         public IDictionary<string, string> Flags => m_flags;
 
         public IValuesResolver ValuesResolver => Resolvers.Get<IValuesResolver>();
+
+        public void AddAttributes(params Attribute[] attributes) => Attributes = Attributes.Concat(attributes).ToArray();
 
         public void AddFlag(string name, string value) => m_flags[name] = value;
 

@@ -5,10 +5,9 @@ using System.Linq;
 
 namespace Artech.Common.Properties
 {
-    public class PropertiesDefinition : IEnumerable<PropDefinition>
+    public class PropertiesDefinition : PropDefinitionCollection
     {
         private static readonly Dictionary<string, PropertiesDefinition> s_registered = new Dictionary<string, PropertiesDefinition>();
-        private readonly List<PropDefinition> m_definitions = new List<PropDefinition>();
 
         /// <summary>Adds definitions (from a package) to the shared set of a key.</summary>
         public static void Register(string key, PropertiesDefinition definition)
@@ -29,26 +28,26 @@ namespace Artech.Common.Properties
 
         public string Key { get; }
 
-        public void Add(PropDefinition definition)
+        /// <summary>Adds a definition, replacing one of the same name.</summary>
+        public new void Add(PropDefinition definition)
         {
-            m_definitions.RemoveAll(d => d.Name == definition.Name);
-            m_definitions.Add(definition);
+            RemoveAll(d => d.Name == definition.Name);
+            base.Add(definition);
         }
 
-        public void AddRange(IEnumerable<PropDefinition> definitions)
+        public new void AddRange(IEnumerable<PropDefinition> definitions)
         {
             foreach (PropDefinition d in definitions)
                 Add(d);
         }
 
-        public PropDefinition Get(string name) => m_definitions.FirstOrDefault(d => d.Name == name);
+        public PropDefinition Get(string name) => this.FirstOrDefault(d => d.Name == name);
+
+        public PropDefinition Find(string name) => Get(name);
+
+        public PropDefinition GetPropDefinition(string name) => Get(name);
 
         public bool Contains(string name) => Get(name) != null;
 
-        public int Count => m_definitions.Count;
-
-        public IEnumerator<PropDefinition> GetEnumerator() => m_definitions.GetEnumerator();
-
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

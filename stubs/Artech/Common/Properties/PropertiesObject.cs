@@ -21,6 +21,18 @@ namespace Artech.Common.Properties
 
         public PropertiesObject Properties => this;
 
+        /// <summary>The property of that name (defined or set), or null.</summary>
+        public Property GetProperty(string name) => GetPropertyDefinition(name) != null || m_values.ContainsKey(name) ? new Property(name, GetPropertyValue(name), IsPropertyDefault(name)) : null;
+
+        /// <summary>The property bag of an object (the object itself when it is one).</summary>
+        public static PropertiesObject GetFrom(object obj) => obj as PropertiesObject;
+
+        public object this[string name]
+        {
+            get => GetPropertyValue(name);
+            set => SetPropertyValue(name, value);
+        }
+
         /// <summary>The value a text stands for, converted to the property's defined type.</summary>
         public object GetPropertyValueFromString(string name, string value)
         {

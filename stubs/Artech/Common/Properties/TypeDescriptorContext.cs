@@ -8,16 +8,17 @@ namespace Artech.Common.Properties
 {
     public class TypeDescriptorContext : System.ComponentModel.ITypeDescriptorContext
     {
-        public TypeDescriptorContext(object instance, KBModel model)
+        public TypeDescriptorContext(System.ComponentModel.PropertyDescriptor propertyDescriptor, object instance)
         {
+            PropertyDescriptor = propertyDescriptor;
             Instance = instance;
-            Model = model;
         }
 
-        public KBModel Model { get; }
+        /// <summary>The model of the instance (the instance itself when it is a model).</summary>
+        public KBModel Model => Instance as KBModel ?? (Instance as KBObject)?.Model ?? (Instance as Artech.Genexus.Common.ITypedObject)?.Model;
         public object Instance { get; }
         public System.ComponentModel.IContainer Container => null;
-        public System.ComponentModel.PropertyDescriptor PropertyDescriptor => null;
+        public System.ComponentModel.PropertyDescriptor PropertyDescriptor { get; }
         public void OnComponentChanged() { }
         public bool OnComponentChanging() => true;
         public object GetService(Type serviceType) => null;

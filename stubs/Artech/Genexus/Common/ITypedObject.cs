@@ -8,6 +8,7 @@ namespace Artech.Genexus.Common
     public interface ITypedObject
     {
         Artech.Architecture.Common.Objects.KBModel Model { get; }
+        string Name { get; }
         eDBType Type { get; set; }
         int Length { get; set; }
         int Decimals { get; set; }

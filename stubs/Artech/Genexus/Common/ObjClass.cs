@@ -11,6 +11,7 @@ namespace Artech.Genexus.Common
         public static readonly Guid Folder = new Guid("a7e1c0de-0000-4000-8000-000000000002");
         public static readonly Guid Transaction = new Guid("a7e1c0de-0000-4000-8000-000000000010");
         public static readonly Guid WebPanel = new Guid("a7e1c0de-0000-4000-8000-000000000011");
+        public static readonly Guid SDPanel = new Guid("a7e1c0de-0000-4000-8000-000000000028");
         public static readonly Guid Procedure = new Guid("a7e1c0de-0000-4000-8000-000000000012");
         public static readonly Guid Attribute = new Guid("a7e1c0de-0000-4000-8000-000000000013");
         public static readonly Guid Domain = new Guid("a7e1c0de-0000-4000-8000-000000000014");

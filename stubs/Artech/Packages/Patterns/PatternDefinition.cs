@@ -14,6 +14,7 @@ namespace Artech.Packages.Patterns
 
         public Guid Id { get; }
         public string Name { get; }
+        public string DefinitionFile { get; set; }
         public List<PatternObject> Objects { get; } = new List<PatternObject>();
     }
 }

@@ -5,7 +5,9 @@ namespace Artech.Packages.Patterns
 {
     public class PatternObject
     {
+        public string Id { get; set; }
         public string Name { get; set; }
+        public string QueryExpression { get; set; }
         public List<PatternObjectPart> Parts { get; } = new List<PatternObjectPart>();
     }
 }

@@ -16,5 +16,19 @@ namespace Artech.Udm.Framework
         /// <summary>Whether the text is a valid entity name: a letter or underscore, then letters, digits or underscores.</summary>
         public static bool MatchesNameRegEx(string name) => name != null && System.Text.RegularExpressions.Regex.IsMatch(name, @"^[A-Za-z_][A-Za-z0-9_]*$");
         public int Id => Key?.Id ?? 0;
+        public virtual string Name { get; set; }
+        public DateTime Timestamp { get; set; }
+        public bool Dirty { get; set; } = true;
+        public List<Artech.Architecture.Common.Objects.KBCategory> Categories { get; } = new List<Artech.Architecture.Common.Objects.KBCategory>();
+
+        /// <summary>The references this entity holds to others.</summary>
+        public virtual IEnumerable<References.EntityReference> GetReferences() => Model.References.Where(r => r.From == Key).ToList();
+
+        public abstract void Save();
+
+        /// <summary>Raised after the entity was saved.</summary>
+        public event EventHandler<EntityEventArgs> AfterSave;
+
+        protected internal void OnAfterSave() => AfterSave?.Invoke(this, new EntityEventArgs(this));
     }
 }

@@ -22,6 +22,8 @@ namespace Artech.Udm.Framework
         public int CompareTo(EntityKey other) => other == null ? 1 : (Type == other.Type ? Id.CompareTo(other.Id) : Type.CompareTo(other.Type));
         public override string ToString() => Type + ":" + Id;
 
+        public static bool IsNullOrEmpty(EntityKey key) => key == null || (key.Type == Guid.Empty && key.Id == 0);
+
         public static bool TryParse(string text, out EntityKey key)
         {
             key = null;

@@ -7,6 +7,15 @@ namespace Artech.Architecture.Common.Cache
 {
     public sealed class ScopedModelObjectCache : IDisposable
     {
+        public ScopedModelObjectCache() { }
+
+        public ScopedModelObjectCache(CacheOptions options)
+        {
+            Options = options;
+        }
+
+        public CacheOptions Options { get; }
+
         public void Dispose() { }
     }
 }

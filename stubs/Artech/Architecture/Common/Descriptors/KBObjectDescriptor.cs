@@ -44,6 +44,8 @@ namespace Artech.Architecture.Common.Descriptors
 
         public static KBObjectDescriptor Get(Guid id) => s_descriptors.FirstOrDefault(d => d.Id == id);
 
+        public static KBObjectDescriptor Get<T>() where T : KBObject => Get(typeof(T).GUID);
+
         public static KBObjectDescriptor Get(string name) => s_descriptors.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
 
         public static IEnumerable<KBObjectDescriptor> GetAll() => s_descriptors.ToList();

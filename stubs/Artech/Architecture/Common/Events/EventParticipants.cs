@@ -25,7 +25,15 @@ namespace Artech.Architecture.Common.Events
                 foreach (MethodInfo m in p.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                     if (m.GetCustomAttributes(typeof(EventSubscriptionAttribute), true).Cast<EventSubscriptionAttribute>().Any(a => a.Topic == topic)
                         && m.GetParameters().Length == 2 && m.GetParameters()[1].ParameterType.IsInstanceOfType(args))
-                        m.Invoke(p, new object[] { sender, args });
+                        try
+                        {
+                            m.Invoke(p, new object[] { sender, args });
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            // A handler's own exception (e.g. a ValidationException that stops a save) reaches the raiser as it was thrown.
+                            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                        }
         }
     }
 }

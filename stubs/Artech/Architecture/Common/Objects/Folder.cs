@@ -13,5 +13,7 @@ namespace Artech.Architecture.Common.Objects
     public class Folder : KBObject
     {
         public Folder(KBModel model) : base(model) { }
+
+        public static Folder Get(KBModel model, QualifiedName name) => model?.Objects.GetAll<Folder>().FirstOrDefault(f => f.QualifiedName.Equals(name));
     }
 }

@@ -8,5 +8,6 @@ namespace Artech.Architecture.Common.Objects
         string Name { get; }
         EntityKey Key { get; }
         KBModel Model { get; }
+        Module Module { get; }
     }
 }

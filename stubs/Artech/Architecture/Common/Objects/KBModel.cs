@@ -22,7 +22,6 @@ namespace Artech.Architecture.Common.Objects
             Objects = new KBObjectCollection(this);
         }
 
-        public string Name { get; set; }
         public KnowledgeBase KB { get; }
         public KBObjectCollection Objects { get; }
         public KBVersion KBVersion => Environment?.Version;
@@ -30,6 +29,9 @@ namespace Artech.Architecture.Common.Objects
         public bool IsReadOnly { get; set; }
         public string TargetPath { get; set; }
         public bool IsDesignModel => KB.DesignModel == this;
+
+        /// <summary>A version's own model is a design model; an environment's model is a target model.</summary>
+        public new Artech.Architecture.Common.Objects.ModelType Type => KB.Versions.Any(v => v.Model == this) ? Artech.Architecture.Common.Objects.ModelType.DesignModel : Artech.Architecture.Common.Objects.ModelType.TargetModel;
 
         /// <summary>The parts of a model (its data stores, generators …).</summary>
         public KBModelParts Parts { get; } = new KBModelParts();
@@ -45,11 +47,18 @@ namespace Artech.Architecture.Common.Objects
         public IEnumerable<EntityReference> GetReferencesTo(EntityKey key, int linkType) => GetReferencesTo(key);
         public IEnumerable<EntityReference> GetReferencesFrom(EntityKey key) => m_references.Where(r => r.From == key).ToList();
         public IEnumerable<EntityReference> GetReferencesFrom(EntityKey key, int linkType) => GetReferencesFrom(key);
+
+        /// <summary>The references from the entity (the stand-in holds only references to objects).</summary>
+        public IEnumerable<EntityReference> GetReferencesFrom(EntityKey key, Artech.Udm.Framework.References.Enums.ReferenceFilterFlags filter) => GetReferencesFrom(key);
         public IEnumerable<EntityReference> GetReferencesFrom(EntityKey key, int linkType, Guid[] toTypes) => GetReferencesFrom(key).Where(r => toTypes.Contains(r.To.Type)).ToList();
 
         public IEnumerable<EntityReference> GetReferencesTo(KBObject obj) => GetReferencesTo(obj.Key);
 
-        public void Save() { }
+        public override void Save() { }
+
+        public KBObject GetKBObjectFromGUID(Guid objectGuid) => KBObject.Get(this, objectGuid);
+
+        public IEnumerable<EntityReference> GetReferencesTo(EntityKey key, int linkType, Guid[] fromTypes) => GetReferencesTo(key).Where(r => fromTypes.Contains(r.From.Type)).ToList();
 
         public override PropertiesDefinition GetPropertiesDefinition() => PropertiesDefinition.GetRegistered(DefinitionsHelper.GetPropertiesDefinitionKey<KBModel>()) ?? base.GetPropertiesDefinition();
     }

@@ -9,9 +9,13 @@ using Artech.Udm.Framework.References;
 
 namespace Artech.Architecture.Common.Objects
 {
-    public abstract class KBObject : Entity
+    public abstract class KBObject : Entity, IKBObject
     {
         private readonly KBObjectParts m_parts = new KBObjectParts();
+
+        private readonly HashSet<string> m_dirtyProperties = new HashSet<string>();
+        private string m_name;
+        private bool m_definitionExtended;
 
         protected KBObject(KBModel model)
         {
@@ -21,20 +25,51 @@ namespace Artech.Architecture.Common.Objects
             CreateParts();
         }
 
+        /// <summary>The type is the class's [Guid]; the argument names it as the host's constructor does.</summary>
+        protected KBObject(KBModel model, Guid type) : this(model) { }
+
         /// <summary>Creates the parts every object of the type has.</summary>
         protected virtual void CreateParts() { }
 
         public KnowledgeBase KB => Model?.KB;
-        public virtual string Name { get; set; }
+        public override string Name
+        {
+            get => m_name;
+            set
+            {
+                if (m_name != value)
+                    m_dirtyProperties.Add("Name");
+                m_name = value;
+            }
+        }
+
+        /// <summary>The properties changed since the last save.</summary>
+        public IEnumerable<System.ComponentModel.PropertyDescriptor> DirtyProperties => m_dirtyProperties.Select(GetPropertyDescriptor).Where(d => d != null).ToList();
+
+        public System.ComponentModel.PropertyDescriptor GetPropertyDescriptor(string name) => System.ComponentModel.TypeDescriptor.GetProperties(this)[name];
+
+        /// <summary>Whether the object may not be changed (its version is frozen).</summary>
+        public bool IsReadOnly => Model?.KBVersion?.IsFrozen ?? false;
+
+        /// <summary>The stand-in always loads objects whole, never as a header only.</summary>
+        public bool IsHeaderOnly() => false;
+
+        /// <summary>This object as held in each version of the knowledge base.</summary>
+        public IEnumerable<KBObject> GetVersions() => KB?.Versions.Select(v => v.Model?.Objects.Get(Key)).Where(o => o != null).ToList() ?? new List<KBObject>();
         public virtual string Description { get; set; }
         public Guid Guid { get; set; }
         public Guid EntityGuid => Guid;
-        public DateTime Timestamp { get; set; }
         public DateTime LastUpdate => Timestamp;
-        public bool Dirty { get; set; } = true;
         public Artech.Common.Mode Mode => IsNew ? Artech.Common.Mode.New : Dirty ? Artech.Common.Mode.Update : Artech.Common.Mode.None;
         public bool IsNew => Key == null || Model?.Objects.Get(Key) != this;
         public KBObject Parent { get; set; }
+
+        /// <summary>Puts the object in the category (once).</summary>
+        public void AddCategory(KBCategory category)
+        {
+            if (category != null && !Categories.Contains(category))
+                Categories.Add(category);
+        }
 
         /// <summary>The .NET type's [Guid] is the object type.</summary>
         public Guid TypeGuid => GetType().GUID;
@@ -80,19 +115,44 @@ namespace Artech.Architecture.Common.Objects
         }
 
 
-        public override PropertiesDefinition GetPropertiesDefinition() => TypeDescriptor?.Properties ?? base.GetPropertiesDefinition();
+        public override PropertiesDefinition GetPropertiesDefinition()
+        {
+            PropertiesDefinition definition = TypeDescriptor?.Properties ?? base.GetPropertiesDefinition();
+            if (!m_definitionExtended)
+            {
+                m_definitionExtended = true;
+                ExtendObjectPropertyDefinition(definition);
+            }
+            return definition;
+        }
+
+        /// <summary>Lets an object type add its own property definitions.</summary>
+        protected virtual void ExtendObjectPropertyDefinition(PropertiesDefinition props) { }
+
+        /// <summary>Called before the object is saved.</summary>
+        protected virtual void OnBeforeSaveKBObject(Artech.Architecture.Common.Events.KBObjectEventArgs args) { }
 
         /// <summary>The objects this object references.</summary>
-        public virtual IEnumerable<EntityReference> GetReferences() => Model.References.Where(r => r.From == Key).ToList();
+        public void Save(KBObjectSavePreferences preferences) => Save();
 
-        public void Save()
+        public override void Save()
         {
+            var args = new Artech.Architecture.Common.Events.KBObjectEventArgs(this);
+            OnBeforeSaveKBObject(args);
+            KB?.Events.Raise("event://KnowledgeBase/BeforeSaveKBObject", this, args);
+            bool isNew = IsNew;
             if (Key == null)
                 Key = Model.Objects.NewKey(TypeGuid);
             Timestamp = DateTime.UtcNow;
             Model.Objects.Add(this);
+            KB?.AddHistory(Key, Model, isNew ? Artech.Udm.Architecture.Common.HistoryOperation.Create : Artech.Udm.Architecture.Common.HistoryOperation.Update, Timestamp);
             Dirty = false;
+            m_dirtyProperties.Clear();
             KBObjectEvents.RaiseAfterSave(this);
+            KB?.Events.Raise("event://KnowledgeBase/AfterSaveKBObject", this, args);
+            OnAfterSave();
+            foreach (KBObjectPart part in Parts.ToList())
+                part.OnAfterSave();
         }
 
         public void EnsureSave() => Save();
@@ -101,6 +161,7 @@ namespace Artech.Architecture.Common.Objects
         {
             Model.Objects.Remove(this);
             KBObjectEvents.RaiseAfterDelete(this);
+            KB?.Events.Raise("event://KnowledgeBase/AfterDeleteKBObject", this, new Artech.Architecture.Common.Events.KBObjectEventArgs(this));
         }
 
         public override string ToString() => QualifiedNameString;

@@ -9,25 +9,52 @@ using Artech.Udm.Framework.References;
 
 namespace Artech.Architecture.Common.Objects
 {
-    public abstract class KBObjectPart : PropertiesObject
+    public abstract class KBObjectPart : Entity
     {
+        private readonly Guid? m_type;
+
         protected KBObjectPart(KBObject obj)
         {
             KBObject = obj;
+            Model = obj?.Model;
+            Dirty = false;
             obj?.Parts.Add(this);
+            Default = new KBObjectPartDefault(this);
+        }
+
+        protected KBObjectPart(Guid type, KBObject obj) : this(obj)
+        {
+            m_type = type;
         }
 
         public KBObject KBObject { get; }
-        public KBModel Model => KBObject?.Model;
 
         /// <summary>The .NET type's [Guid] is the part type.</summary>
-        public virtual Guid Type => GetType().GUID;
-        public virtual string Name => GetType().Name;
-        public bool Dirty { get; set; }
+        public new virtual Guid Type => m_type ?? GetType().GUID;
+        /// <summary>The part's name (its type's name unless set).</summary>
+        public override string Name { get => base.Name ?? GetType().Name; set => base.Name = value; }
+        public virtual string Description => Name;
+        /// <summary>Whether the part holds its default (generated) content.</summary>
+        public bool IsDefault { get; set; }
+        public KBObjectPartDefault Default { get; }
+        public KBObjectPartDescriptor TypeDescriptor => new KBObjectPartDescriptor(Type, Name);
+
+        /// <summary>Checks the part before it is saved; the base part has nothing to check.</summary>
+        public virtual bool ValidateData(Artech.Common.Diagnostics.OutputMessages output) => true;
+
+        public virtual IEnumerable<EntityReference> GetPartReferences() => Enumerable.Empty<EntityReference>();
+
+        /// <summary>The part's stored content as bytes (null: the part keeps none).</summary>
+        protected virtual byte[] SerializeData() => null;
+
+        protected virtual void DeserializeData(byte[] data) { }
+
+        /// <summary>A part is saved with its object.</summary>
+        public override void Save() => KBObject?.Save();
 
         public string GetFullName() => KBObject?.QualifiedNameString + "." + Name;
 
         /// <summary>The part's content as text, for export files (null: the part has none to write).</summary>
-        public virtual string SerializedContent { get => null; set { } }
+        public virtual string SerializedContent { get { byte[] data = SerializeData(); return data == null ? null : System.Text.Encoding.UTF8.GetString(data); } set => DeserializeData(value == null ? null : System.Text.Encoding.UTF8.GetBytes(value)); }
     }
 }

@@ -21,6 +21,17 @@ namespace Artech.Architecture.Common.Objects
 
         public int Count => m_parts.Count;
 
+        public IEnumerable<KBObjectPart> Values => m_parts.ToList();
+
+        public bool TryGetValue(Guid partType, out KBObjectPart part)
+        {
+            part = Get(partType);
+            return part != null;
+        }
+
+        /// <summary>Whether the part of that type holds its default content (true when the object has no such part).</summary>
+        public bool IsDefault(Guid partType) => Get(partType)?.IsDefault ?? true;
+
         public IEnumerator<KBObjectPart> GetEnumerator() => m_parts.GetEnumerator();
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();

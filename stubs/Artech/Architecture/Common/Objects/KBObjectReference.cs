@@ -14,6 +14,8 @@ namespace Artech.Architecture.Common.Objects
     {
         public static readonly KBObjectReference None = new KBObjectReference(new EntityKey(Guid.Empty, 0));
 
+        public KBObjectReference() : this(new EntityKey(Guid.Empty, 0)) { }
+
         public KBObjectReference(EntityKey key)
         {
             EntityKey = key;

@@ -8,5 +8,7 @@ namespace Artech.Architecture.Common.Objects
         public KBObjectReferenceCollection() { }
 
         public KBObjectReferenceCollection(IEnumerable<KBObjectReference> items) : base(items) { }
+
+        public IList<KBObjectReference> KBObjectReferences => this;
     }
 }

@@ -23,5 +23,7 @@ namespace Artech.Architecture.Common.Objects
         public bool ShowOnlyRootModule { get; set; }
         public bool SelfExclude { get; set; }
         public ReferenceType ReferenceType { get; set; } = ReferenceType.Hard;
+        public bool AllowNew { get; set; }
+        public bool AllowEdit { get; set; }
     }
 }

@@ -5,5 +5,6 @@ namespace Artech.Architecture.Common.Objects
     {
         public bool ForceSave { get; set; }
         public bool CheckBeforeSave { get; set; } = true;
+        public bool ForceSaveDefaultParts { get; set; }
     }
 }

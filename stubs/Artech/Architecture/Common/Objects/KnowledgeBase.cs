@@ -30,6 +30,7 @@ namespace Artech.Architecture.Common.Objects
         public bool IsOpen { get; set; }
         public string IdeLanguage { get; set; } = "English";
         public PropertiesObject Properties { get; }
+        public Artech.Architecture.Common.Events.EventParticipants Events { get; } = new Artech.Architecture.Common.Events.EventParticipants();
         public KBModel DesignModel { get; }
         public KBVersion DesignVersion => m_versions[0];
         public IList<KBVersion> Versions => m_versions;
@@ -62,6 +63,16 @@ namespace Artech.Architecture.Common.Objects
             m_versions.Select(v => v.Model).Where(m => m.Objects.Get(new EntityKey(type, id)) is KBObject o && o.VersionId == versionId).ToList();
 
         public void ReloadModels() { }
+
+        private readonly List<Artech.Udm.Architecture.Common.EntityHistoryItem> m_history = new List<Artech.Udm.Architecture.Common.EntityHistoryItem>();
+
+        /// <summary>Records an operation on an entity (the objects record their saves).</summary>
+        public void AddHistory(EntityKey key, KBModel model, Artech.Udm.Architecture.Common.HistoryOperation operation, DateTime timestamp) =>
+            m_history.Add(new Artech.Udm.Architecture.Common.EntityHistoryItem(key, model, operation, timestamp));
+
+        /// <summary>The history of an entity in a model, oldest first.</summary>
+        public IEnumerable<Artech.Udm.Architecture.Common.EntityHistoryItem> GetEntityHistoryByKeyModel(EntityKey key, KBModel model) =>
+            m_history.Where(h => Equals(h.Key, key) && h.Model == model).ToList();
 
         public KBModel GetModel(int id) => m_models.FirstOrDefault(m => m.Id == id);
     }

@@ -23,6 +23,7 @@ namespace Artech.Architecture.Common.Services
         public Guid Guid { get; }
         public string ObjectName => QualifiedName.ObjectName;
         public string ObjectDescription { get; set; }
+        public Artech.Architecture.Common.Objects.KBObject Object { get; set; }
         public override string ToString() => QualifiedName.ToString();
     }
 }

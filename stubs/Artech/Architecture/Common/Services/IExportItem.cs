@@ -16,5 +16,7 @@ namespace Artech.Architecture.Common.Services
         Guid Guid { get; }
         string ObjectName { get; }
         string ObjectDescription { get; }
+        /// <summary>The object as the export file holds it.</summary>
+        Artech.Architecture.Common.Objects.KBObject Object { get; }
     }
 }

@@ -17,6 +17,8 @@ namespace Artech.Architecture.Common.Services
         void Add(BaseMessage value);
         void AddLine(string value);
         void AddErrorLine(string value);
+        void AddErrorLine(Exception exception);
+        void AddAll(IEnumerable<BaseMessage> messages, bool showOutput);
         void AddWarningLine(string value);
         void StartSection(string sectionName);
         void EndSection(string sectionName, bool success);

@@ -60,6 +60,16 @@ namespace Artech.Architecture.Common.Services
                 t.AddErrorLine(value);
         }
 
+        public void AddErrorLine(Exception exception) => AddErrorLine(exception?.Message);
+
+        public void AddAll(IEnumerable<BaseMessage> messages, bool showOutput)
+        {
+            foreach (BaseMessage m in messages)
+                Add(m);
+            if (showOutput)
+                Show();
+        }
+
         public void AddWarningLine(string value)
         {
             Write("warning: " + value);

@@ -10,6 +10,9 @@ namespace Artech.Architecture.Language.Parser
         Condition = 0,
         ConditionList = 1,
         ObjectAssignment = 2,
-        Expression = 3
+        Expression = 3,
+        Rules = 4,
+        Events = 5,
+        WwkPatternInstance = 6
     }
 }

@@ -15,6 +15,9 @@ namespace Artech.Common.Helpers.IO
         public static string DataProductFlavor { get; set; } = string.Empty;
 
         /// <summary>The directory with a single trailing separator.</summary>
+        /// <summary>The directory path with (or, when endWithSeparator is false, without) a trailing separator.</summary>
+        public static string NormalizeDirectory(string path, bool endWithSeparator) => endWithSeparator || string.IsNullOrEmpty(path) ? NormalizeDirectory(path) : path.TrimEnd('\\', '/');
+
         public static string NormalizeDirectory(string path) => string.IsNullOrEmpty(path) ? path : path.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
     }
 }

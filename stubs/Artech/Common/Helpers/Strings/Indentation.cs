@@ -3,6 +3,6 @@ namespace Artech.Common.Helpers.Strings
 {
     public static class Indentation
     {
-        public static string[] SplitLines(string text) => (text ?? string.Empty).Split(new[] { "\r\n", "\n", "\r" }, System.StringSplitOptions.None);
+        public static string[] SplitLines(this string text) => (text ?? string.Empty).Split(new[] { "\r\n", "\n", "\r" }, System.StringSplitOptions.None);
     }
 }

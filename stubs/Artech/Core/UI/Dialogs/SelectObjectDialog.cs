@@ -19,7 +19,7 @@ namespace Artech.Core.UI.Dialogs
             Text = "Select Object";
         }
 
-        public object SelectedObject => m_objects.SelectedItem;
+        public KBObject SelectedObject => m_objects.SelectedItem as KBObject;
 
         public void CreateDialog(SelectObjectOptions options)
         {

@@ -14,7 +14,15 @@ namespace Artech.Genexus.Common.CustomTypes
             Name = name;
         }
 
+        public AttributeVariableReference(Artech.Genexus.Common.Objects.Attribute attribute) : this(attribute?.Name)
+        {
+            TypedObject = attribute;
+        }
+
         public string Name { get; set; }
+        /// <summary>The attribute referenced (set when built from one).</summary>
+        public ITypedObject TypedObject { get; set; }
+        public bool IsAttribute => Name != null && !IsVariable;
         public bool IsVariable => Name != null && Name.StartsWith("&");
         public override string ToString() => Name;
     }

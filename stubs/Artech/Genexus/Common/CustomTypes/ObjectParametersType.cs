@@ -6,5 +6,7 @@ namespace Artech.Genexus.Common.CustomTypes
         public ObjectParametersType() { }
 
         public ObjectParametersType(string data) : base(data) { }
+
+        public ObjectParametersType(ParseableString parseable) : base(parseable?.Parent, parseable?.Data) { }
     }
 }

@@ -10,6 +10,14 @@ namespace Artech.Genexus.Common.CustomTypes
             Data = data;
         }
 
+        public ParseableString(Artech.Architecture.Common.Objects.KBObject parent, string data) : this(data)
+        {
+            Parent = parent;
+        }
+
+        /// <summary>The object the text belongs to (its variables and attributes are in scope).</summary>
+        public Artech.Architecture.Common.Objects.KBObject Parent { get; set; }
+
         public string Data { get; set; } = string.Empty;
 
         public override string ToString() => Data;

@@ -11,7 +11,8 @@ namespace Artech.Genexus.Common.CustomTypes
         {
             In = 0,
             Out = 1,
-            InOut = 2
+            InOut = 2,
+            ACCESS_IN = In
         }
     }
 }

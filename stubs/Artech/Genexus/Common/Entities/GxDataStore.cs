@@ -13,7 +13,12 @@ namespace Artech.Genexus.Common.Entities
         public GxDataStore(string name)
         {
             Name = name;
+            Category = new DataStoreCategory(name);
         }
+
+        public DataStoreCategory Category { get; set; }
+        /// <summary>The database management system the data store uses.</summary>
+        public string Dbms { get; set; }
 
         public string Name { get; set; }
         public PropertiesObject Properties => this;

@@ -13,6 +13,32 @@ namespace Artech.Genexus.Common.Helpers
 
         public static string Sdt(string name, string sdtType, IDictionary<string, object> properties = null) => Define(name, "Sdt", sdtType, properties);
 
+        public static string BasedOnAttribute(string name, Artech.Genexus.Common.Objects.Attribute attribute, IDictionary<string, object> properties = null) => BasedOnAttribute(name, attribute?.QualifiedNameString, properties);
+
+        public static string BasedOnDomain(string name, Artech.Genexus.Common.Objects.Domain domain, IDictionary<string, object> properties = null) => BasedOnDomain(name, domain?.QualifiedNameString, properties);
+
+        public static string BusinessComponent(string name, string transactionName, IDictionary<string, object> properties = null) => Define(name, "BusinessComponent", transactionName, properties);
+
+        public static string Extended(string name, string description, string dataType, IDictionary<string, object> properties = null) => Define(name, "ExtendedType", dataType, WithDescription(description, properties));
+
+        /// <summary>A variable of a plain data type (with its length and decimals).</summary>
+        public static string Basic(string name, string description, eDBType type, int? length, int? decimals = 0, IDictionary<string, object> dynamicParameters = null)
+        {
+            var properties = WithDescription(description, dynamicParameters);
+            if (length != null)
+                properties["Length"] = length;
+            if (decimals != null)
+                properties["Decimals"] = decimals;
+            return Define(name, "Type", type.ToString(), properties);
+        }
+
+        private static IDictionary<string, object> WithDescription(string description, IDictionary<string, object> properties)
+        {
+            var result = properties == null ? new Dictionary<string, object>() : new Dictionary<string, object>(properties);
+            result["Description"] = description;
+            return result;
+        }
+
         private static string Define(string name, string kind, string basedOn, IDictionary<string, object> properties)
         {
             var variable = new XElement("Variable", new XAttribute("Name", name), new XAttribute(kind, basedOn ?? ""));

@@ -15,6 +15,13 @@ namespace Artech.Genexus.Common.ModelParts
 
         public List<GxDataStore> DataStores { get; } = new List<GxDataStore>();
 
+        public GxDataStore AddDataStore(string name, string dbms)
+        {
+            var dataStore = new GxDataStore(name) { Dbms = dbms };
+            DataStores.Add(dataStore);
+            return dataStore;
+        }
+
         public GxDataStore GetDataStore(string name) => DataStores.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
     }
 }

@@ -37,6 +37,9 @@ namespace Artech.Genexus.Common.Objects
         public bool IsCollection { get => GetPropertyValue<bool>("IsCollection"); set => SetPropertyValue("IsCollection", value); }
 
         public Domain DomainBasedOn { get => Domain.Get(Model, GetPropertyValue<EntityKey>("idBasedOn")); set => SetPropertyValue("idBasedOn", value?.Key); }
+        public string Formula { get => GetPropertyValue<string>("Formula"); set => SetPropertyValue("Formula", value); }
+        /// <summary>The attribute this one is a subtype of (null when none).</summary>
+        public Attribute SuperType { get => Get(Model, GetPropertyValue<EntityKey>("idSuperType")); set => SetPropertyValue("idSuperType", value?.Key); }
         public string Title { get => GetPropertyValue<string>("Title") ?? Description; set => SetPropertyValue("Title", value); }
         public string ColumnTitle { get => GetPropertyValue<string>("ColumnTitle") ?? Title; set => SetPropertyValue("ColumnTitle", value); }
         /// <summary>Whether some table (a transaction structure) holds the attribute.</summary>

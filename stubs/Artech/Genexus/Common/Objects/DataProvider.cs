@@ -35,5 +35,9 @@ namespace Artech.Genexus.Common.Objects
             new RulesPart(this);
             new VariablesPart(this);
         }
+
+        public VariablesPart Variables => Parts.Get<VariablesPart>();
+        public RulesPart Rules => Parts.Get<RulesPart>();
+        public IEnumerable<Signature> GetSignatures() => Rules.Signatures;
     }
 }

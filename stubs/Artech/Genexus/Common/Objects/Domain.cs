@@ -35,5 +35,8 @@ namespace Artech.Genexus.Common.Objects
         public int Decimals { get => GetPropertyValue<int>("Decimals"); set => SetPropertyValue("Decimals", value); }
         public bool Signed { get => GetPropertyValue<bool>("Signed"); set => SetPropertyValue("Signed", value); }
         public bool IsCollection { get => GetPropertyValue<bool>("IsCollection"); set => SetPropertyValue("IsCollection", value); }
+        public Domain DomainBasedOn { get => Domain.Get(Model, GetPropertyValue<EntityKey>("idBasedOn")); set => SetPropertyValue("idBasedOn", value?.Key); }
+        /// <summary>Whether the domain lists enumerated values.</summary>
+        public bool IsEnumerated => Artech.Genexus.Common.Properties.ATT.GetEnumValues(this)?.Values.Count > 0;
     }
 }

@@ -28,5 +28,8 @@ namespace Artech.Genexus.Common.Objects
         public static ExternalObject Get(KBModel model, Guid objectGuid) => model?.Objects.GetAll<ExternalObject>().FirstOrDefault(o => o.Guid == objectGuid);
 
         public static IEnumerable<ExternalObject> GetAll(KBModel model) => model.Objects.GetAll<ExternalObject>();
+
+        /// <summary>The events the object declares.</summary>
+        public List<ExternalObjectEvent> Events { get; } = new List<ExternalObjectEvent>();
     }
 }

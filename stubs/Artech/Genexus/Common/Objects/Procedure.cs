@@ -34,10 +34,14 @@ namespace Artech.Genexus.Common.Objects
             new ProcedurePart(this);
             new RulesPart(this);
             new VariablesPart(this);
+            new LayoutPart(this);
         }
 
         public VariablesPart Variables => Parts.Get<VariablesPart>();
         public RulesPart Rules => Parts.Get<RulesPart>();
         public ProcedurePart ProcedurePart => Parts.Get<ProcedurePart>();
+
+        public IEnumerable<Signature> GetSignatures() => Rules.Signatures;
+        public LayoutPart Layout => Parts.Get<LayoutPart>();
     }
 }

@@ -28,5 +28,7 @@ namespace Artech.Genexus.Common.Objects
         public static Table Get(KBModel model, Guid objectGuid) => model?.Objects.GetAll<Table>().FirstOrDefault(o => o.Guid == objectGuid);
 
         public static IEnumerable<Table> GetAll(KBModel model) => model.Objects.GetAll<Table>();
+
+        public Artech.Genexus.Common.Parts.TableIndexes TableIndexes { get; } = new Artech.Genexus.Common.Parts.TableIndexes();
     }
 }

@@ -43,5 +43,8 @@ namespace Artech.Genexus.Common.Objects
         public EventsPart Events => Parts.Get<EventsPart>();
         public VariablesPart Variables => Parts.Get<VariablesPart>();
         public WebFormPart WebForm => Parts.Get<WebFormPart>();
+
+        public IEnumerable<Signature> GetSignatures() => Rules.Signatures;
+        public bool IsBusinessComponent { get => GetPropertyValue<bool>("IsBusinessComponent"); set => SetPropertyValue("IsBusinessComponent", value); }
     }
 }

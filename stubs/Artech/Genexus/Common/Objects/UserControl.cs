@@ -32,5 +32,9 @@ namespace Artech.Genexus.Common.Objects
         protected override void CreateParts() => new UserControlScreenTemplatePart(this);
 
         public UserControlScreenTemplatePart UserControlScreenTemplatePart => Parts.Get<UserControlScreenTemplatePart>();
+
+        private readonly UserControlDefinition m_definition = new UserControlDefinition();
+
+        public UserControlDefinition GetDefinition() => m_definition;
     }
 }

@@ -23,6 +23,9 @@ namespace Artech.Genexus.Common.Parts
         public TransactionLevel Root { get; }
 
         /// <summary>The attribute anywhere in the structure (null when the transaction does not have it).</summary>
+        /// <summary>Every attribute of the structure, in all levels.</summary>
+        public IEnumerable<TransactionAttribute> GetAttributes() => Root.GetAllItems<TransactionAttribute>().ToList();
+
         public TransactionAttribute GetAttribute(Artech.Genexus.Common.Objects.Attribute attribute) => Root.GetAllItems<TransactionAttribute>().FirstOrDefault(a => a.Attribute == attribute);
     }
 }

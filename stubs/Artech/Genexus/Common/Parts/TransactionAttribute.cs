@@ -18,10 +18,13 @@ namespace Artech.Genexus.Common.Parts
         {
             Structure = structure;
             Attribute = attribute;
+            Properties = new Artech.Genexus.Common.Parts.Structure.TransactionAttributeProperties(this);
         }
 
         public StructurePart Structure { get; }
         public Artech.Genexus.Common.Objects.Attribute Attribute { get; }
+
+        public static explicit operator Artech.Genexus.Common.Objects.Attribute(TransactionAttribute attribute) => attribute?.Attribute;
         public override string Name { get => Attribute?.Name; set { } }
         public override bool IsLeafItem => true;
         public bool IsKey { get; set; }
@@ -33,6 +36,13 @@ namespace Artech.Genexus.Common.Parts
         public bool IsLocal => !IsInferred && !IsForeignKey;
         public bool IsNullable { get; set; }
         public bool IsInferred { get; set; }
-        public PropertiesObject Properties { get; } = new PropertiesObject();
+        public bool IsDescriptionAttribute { get; set; }
+        /// <summary>For a foreign key: the relation to the table it points to.</summary>
+        public AttributeRelation ForeignKeyTo { get; set; }
+        /// <summary>For an inferred attribute: the relation to the table it is inferred from.</summary>
+        public AttributeRelation InferredIn { get; set; }
+        /// <summary>The attribute as stored in the level's table (null for an inferred one).</summary>
+        public TableAttribute TableAttribute => IsInferred || Attribute == null ? null : new TableAttribute(Attribute);
+        public Artech.Genexus.Common.Parts.Structure.TransactionAttributeProperties Properties { get; }
     }
 }

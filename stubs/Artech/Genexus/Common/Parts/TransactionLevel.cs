@@ -27,6 +27,12 @@ namespace Artech.Genexus.Common.Parts
 
         public IEnumerable<TransactionLevel> Levels => GetItems<TransactionLevel>();
 
+        /// <summary>The level's key attributes.</summary>
+        public IList<TransactionAttribute> PrimaryKey => Attributes.Where(a => a.IsKey).ToList();
+
+        /// <summary>The attribute that describes the level (null when none is marked).</summary>
+        public TransactionAttribute DescriptionAttribute => Attributes.FirstOrDefault(a => a.IsDescriptionAttribute);
+
         /// <summary>The attribute of that name directly in this level.</summary>
         public TransactionAttribute GetAttribute(string name) => Attributes.FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));
     }

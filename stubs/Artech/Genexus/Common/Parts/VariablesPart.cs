@@ -25,6 +25,28 @@ namespace Artech.Genexus.Common.Parts
 
         public void Clear() => Variables.Clear();
 
+        /// <summary>Writes the variables as XML: a Variables element with a Variable element (name, what it is based on, its type) each.</summary>
+        public void Serialize(System.IO.TextWriter writer)
+        {
+            var root = new System.Xml.Linq.XElement("Variables");
+            foreach (Variable v in Variables)
+            {
+                var e = new System.Xml.Linq.XElement("Variable", new System.Xml.Linq.XAttribute("Name", v.Name ?? string.Empty));
+                if (v.AttributeBasedOn != null)
+                    e.Add(new System.Xml.Linq.XAttribute("Attribute", v.AttributeBasedOn.QualifiedNameString));
+                else if (v.DomainBasedOn != null)
+                    e.Add(new System.Xml.Linq.XAttribute("Domain", v.DomainBasedOn.QualifiedNameString));
+                else
+                    e.Add(new System.Xml.Linq.XAttribute("Type", v.Type.ToString()),
+                        new System.Xml.Linq.XAttribute("Length", v.Length),
+                        new System.Xml.Linq.XAttribute("Decimals", v.Decimals));
+                if (v.IsCollection)
+                    e.Add(new System.Xml.Linq.XAttribute("IsCollection", true));
+                root.Add(e);
+            }
+            writer.Write(root.ToString(System.Xml.Linq.SaveOptions.DisableFormatting));
+        }
+
         public Variable GetVariable(string name) => Variables.FirstOrDefault(v => string.Equals(v.Name, name, StringComparison.OrdinalIgnoreCase));
     }
 }

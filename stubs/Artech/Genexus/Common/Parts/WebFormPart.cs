@@ -37,6 +37,13 @@ namespace Artech.Genexus.Common.Parts
 
         public override string SerializedContent { get => EditableContent; set => EditableContent = value; }
 
+        /// <summary>Commits the edited form (the document) as the stored text.</summary>
+        public void EditableToStored(Artech.Common.Diagnostics.OutputMessages output)
+        {
+            m_content = EditableContent;
+            m_document = null;
+        }
+
         /// <summary>The form as XML text; setting it replaces the document.</summary>
         public string EditableContent
         {

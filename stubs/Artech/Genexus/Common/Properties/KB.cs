@@ -13,6 +13,10 @@ namespace Artech.Genexus.Common.Properties
         public const string IdeLanguage_DisplayName = "IdeLanguage";
 
         public const string WebMaximumEditLength = "WEB_MAXIMUM_EDIT_LENGTH";
+        public const string KbLanguage = "KBLanguage";
+
+        /// <summary>The knowledge base's language (None when not set).</summary>
+        public static LanguageReference GetKbLanguage(IPropertyBag kbProperties) => kbProperties?.GetPropertyValue(KbLanguage) as LanguageReference ?? LanguageReference.None;
 
         /// <summary>The longest edit control of web forms; 80 unless the knowledge base says otherwise.</summary>
         public static int GetWebMaximumEditLength(IPropertyBag kbProperties)

@@ -36,5 +36,11 @@ namespace Artech.Genexus.Common.Properties
             PreviousVersionsCompatible = 2,
             ResponsiveWebDesign = 3,
         }
+
+        public enum WebUserExperience_Enum
+        {
+            Compatible = 0,
+            Mobile = 1,
+        }
     }
 }

@@ -30,5 +30,11 @@ namespace Artech.Genexus.Common.Properties
             public const string MasterPage = "MasterPage";
             public const string Master = "Master";
         }
+
+        public enum WebUserExperience_Enum
+        {
+            Compatible = 0,
+            Smooth = 1,
+        }
     }
 }

@@ -5,5 +5,6 @@ namespace Artech.Packages.Patterns.Engine
     {
         public bool ForceApply { get; set; }
         public bool UpdateOnly { get; set; }
+        public bool ForceSave { get; set; }
     }
 }

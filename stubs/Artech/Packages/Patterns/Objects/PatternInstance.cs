@@ -21,6 +21,9 @@ namespace Artech.Packages.Patterns.Objects
         {
             Open,
             NoOpen,
+            Complete,
+            IgnoreRedirections,
+            NotOpenChildren,
         }
 
         /// <summary>The instance's content: the pattern it belongs to and its element tree.</summary>

@@ -1,7 +1,8 @@
-// Stand-in for the host IDE SDK: an element of a pattern instance.
+// Stand-in for the host IDE SDK: an element of a pattern instance: its type, name, attributes and child elements.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml;
 using Artech.Architecture.Common.Objects;
 using Artech.Udm.Framework;
 using Artech.Common.Properties;
@@ -10,13 +11,57 @@ namespace Artech.Packages.Patterns.Objects
 {
     public class PatternInstanceElement
     {
+        private KBObject m_instance;
+
         public PatternInstanceElement(string name)
         {
             Name = name;
+            Type = name;
             Attributes = new PatternInstanceElementAttributes(this);
+            Children = new PatternInstanceElementCollection(this);
         }
 
         public string Name { get; }
+        /// <summary>The element's kind (as in the pattern definition); XPath selects elements by it.</summary>
+        public string Type { get; set; }
         public PatternInstanceElementAttributes Attributes { get; }
+        public PatternInstanceElementCollection Children { get; }
+        public PatternInstanceElement Parent { get; internal set; }
+
+        /// <summary>The instance (or settings) object the element tree belongs to.</summary>
+        public KBObject Instance { get => m_instance ?? Parent?.Instance; set => m_instance = value; }
+
+        public string InternalPath => Parent == null ? Type : Parent.InternalPath + "/" + Type;
+
+        public IEnumerable<PatternInstanceElement> SelectElements(string xpath)
+        {
+            var map = new Dictionary<XmlNode, PatternInstanceElement>();
+            XmlNode context = ToXml(map);
+            return context.SelectNodes(xpath).Cast<XmlNode>().Where(map.ContainsKey).Select(n => map[n]).ToList();
+        }
+
+        public PatternInstanceElement SelectSingleElement(string xpath) => SelectElements(xpath).FirstOrDefault();
+
+        /// <summary>Writes the whole tree this element is in as XML (element = node named by Type, attributes as text) and returns this element's node.</summary>
+        private XmlNode ToXml(Dictionary<XmlNode, PatternInstanceElement> map)
+        {
+            PatternInstanceElement root = this;
+            while (root.Parent != null)
+                root = root.Parent;
+            var doc = new XmlDocument();
+            doc.AppendChild(Write(doc, root, map));
+            return map.First(p => p.Value == this).Key;
+        }
+
+        private static XmlElement Write(XmlDocument doc, PatternInstanceElement element, Dictionary<XmlNode, PatternInstanceElement> map)
+        {
+            XmlElement node = doc.CreateElement(XmlConvert.EncodeLocalName(element.Type));
+            map[node] = element;
+            foreach (string name in element.Attributes.SetPropertyNames)
+                node.SetAttribute(XmlConvert.EncodeLocalName(name), Convert.ToString(element.Attributes.GetPropertyValue(name), System.Globalization.CultureInfo.InvariantCulture));
+            foreach (PatternInstanceElement child in element.Children)
+                node.AppendChild(Write(doc, child, map));
+            return node;
+        }
     }
 }

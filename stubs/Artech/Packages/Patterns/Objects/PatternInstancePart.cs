@@ -1,4 +1,7 @@
 // Stand-in for the host IDE SDK: the part of a pattern instance holding its element tree.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Artech.Packages.Patterns.Objects
 {
     public class PatternInstancePart
@@ -6,5 +9,9 @@ namespace Artech.Packages.Patterns.Objects
         public PatternDefinition Definition { get; set; }
         public PatternInstanceElement RootElement { get; set; }
         public bool Dirty { get; set; }
+
+        public IEnumerable<PatternInstanceElement> SelectElements(string xpath) => RootElement?.SelectElements(xpath) ?? Enumerable.Empty<PatternInstanceElement>();
+
+        public PatternInstanceElement SelectSingleElement(string xpath) => SelectElements(xpath).FirstOrDefault();
     }
 }

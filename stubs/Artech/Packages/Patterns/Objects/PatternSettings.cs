@@ -12,7 +12,9 @@ namespace Artech.Packages.Patterns.Objects
 
         public Guid PatternId { get; set; }
 
-        public PatternInstanceElement RootElement { get; set; }
+        public PatternInstancePart PatternPart { get; } = new PatternInstancePart();
+
+        public PatternInstanceElement RootElement { get => PatternPart.RootElement; set => PatternPart.RootElement = value; }
 
         public static PatternSettings Get(KBModel model, Guid patternId) => model?.Objects.OfType<PatternSettings>().FirstOrDefault(s => s.PatternId == patternId);
     }

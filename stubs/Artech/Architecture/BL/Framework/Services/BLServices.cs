@@ -14,5 +14,6 @@ namespace Artech.Architecture.BL.Framework.Services
     public static class BLServices
     {
         public static IKnowledgeManagerService KnowledgeManager { get; set; } = new KnowledgeManagerService();
+        public static IModuleManagerService ModuleManager { get; set; } = new ModuleManagerService();
     }
 }

@@ -23,6 +23,8 @@ namespace Artech.Architecture.BL.Framework.Services
         void ImportInObject(System.Xml.XmlReader reader, KBObject kbObject, ImportOptions options);
         IKnowledgeManagerImport PrepareImport(string fileName, KBModel model, ImportOptions options);
         KBObject Clone(KBObject kbObject);
+        bool GetIsImporting(KnowledgeBase kb);
+        IKnowledgeManagerImport GetCurrentImport(KnowledgeBase kb);
         void ExploreExport(string fileName, KBModel model, ExploreExportOptions options, out IList<IExportItem> objects, out IList<ExportAction> actions, out IList<IdentityMapItem> identityMap, out KMFileInfo fileInfo, out KMSourceInfo sourceInfo, out IList<KBObjectDependency> dependencies);
     }
 }

@@ -18,6 +18,30 @@ namespace Artech.Architecture.BL.Framework.Services
     /// </summary>
     public class KnowledgeManagerService : IKnowledgeManagerService
     {
+        private readonly Dictionary<KnowledgeBase, IKnowledgeManagerImport> m_currentImports = new Dictionary<KnowledgeBase, IKnowledgeManagerImport>();
+
+        public bool GetIsImporting(KnowledgeBase kb) => kb != null && m_currentImports.ContainsKey(kb);
+
+        /// <summary>The import running in the knowledge base (null when none).</summary>
+        public IKnowledgeManagerImport GetCurrentImport(KnowledgeBase kb) => kb != null && m_currentImports.TryGetValue(kb, out IKnowledgeManagerImport i) ? i : null;
+
+        /// <summary>Runs an import, recording it as the knowledge base's current import meanwhile.</summary>
+        private bool RunImport(IKnowledgeManagerImport current, KBModel model, Func<bool> import)
+        {
+            KnowledgeBase kb = model?.KB;
+            if (kb != null)
+                m_currentImports[kb] = current;
+            try
+            {
+                return import();
+            }
+            finally
+            {
+                if (kb != null)
+                    m_currentImports.Remove(kb);
+            }
+        }
+
         public bool Export(KBModel model, IEnumerable<KBObject> objects, string fileName, ExportOptions options)
         {
             var doc = new System.Xml.XmlDocument();
@@ -48,7 +72,7 @@ namespace Artech.Architecture.BL.Framework.Services
             }
             var doc = new System.Xml.XmlDocument();
             doc.Load(fileName);
-            return Import(doc, model, options, null);
+            return RunImport(PrepareImport(fileName, model, options), model, () => Import(doc, model, options, null));
         }
 
         public bool ImportObjects(KBModel model, System.Xml.XmlReader reader, ImportOptions options)
@@ -115,6 +139,8 @@ namespace Artech.Architecture.BL.Framework.Services
                 if (selected != null && !selected.Contains(item.Type + "|" + item.QualifiedName))
                     continue;
                 KBObject current = KBObject.Get(model, item.Type, item.QualifiedName);
+                item.Object = KBObject.Create(model, item.Type);
+                KBObjectXml.ReadInto(item.Xml, item.Object);
                 if (!importType.Include(item, current))
                     continue;
                 KBObject target = current ?? KBObject.Create(model, item.Type);
@@ -155,7 +181,7 @@ namespace Artech.Architecture.BL.Framework.Services
             {
                 var doc = new System.Xml.XmlDocument();
                 doc.Load(m_fileName);
-                return m_service.Import(doc, m_model, m_options, objectsToImport);
+                return m_service.RunImport(this, m_model, () => m_service.Import(doc, m_model, m_options, objectsToImport));
             }
         }
     }

@@ -8,5 +8,7 @@ namespace Artech.Architecture.UI.Framework.Objects
         KBObject Object { get; }
 
         bool Dirty { get; set; }
+
+        System.Collections.Generic.IEnumerable<IGxDocumentPart> GetDocumentParts();
     }
 }

@@ -8,5 +8,16 @@ namespace Artech.Architecture.UI.Framework.Services
         public static IKBService KB { get; set; } = new KBService();
 
         public static IDocumentManagerService DocumentManager { get; set; } = new DocumentManagerService();
+
+        public static IMenuService Menu { get; set; } = new MenuService();
+
+        public static IOutlinerService Outliner { get; set; } = new OutlinerService();
+
+        public static ObjectsService Objects { get; set; } = new ObjectsService();
+
+        public static IToolWindowsService ToolWindows { get; set; } = new ToolWindowsService();
+        /// <summary>The installed product's information (null when the host has none).</summary>
+        public static ProductInfo ProductInfo { get; set; }
+        public static bool IsProductInfoAvailable => ProductInfo != null;
     }
 }

@@ -17,6 +17,5 @@ namespace Artech.Genexus.Common.Objects.Themes
             BaseClass = baseClass;
         }
 
-        public string BaseClass { get; set; }
     }
 }

@@ -44,6 +44,9 @@ namespace Artech.Genexus.Common.Objects.Themes
         /// <summary>The kind of style, as theme classes record it.</summary>
         public string GetInternalType() => GetType().Name;
 
+        /// <summary>The class a class style derives from (null for a base style).</summary>
+        public string BaseClass { get; set; }
+
         public virtual string BaseClassName => (this as GxClassThemeStyle)?.BaseClass ?? Parent?.BaseClassName;
 
         public string GetFullName() => Parent == null ? Name : Parent.GetFullName() + "." + Name;

@@ -31,5 +31,7 @@ namespace Artech.Genexus.Common.Parts.SDT
         public bool Signed { get; set; }
         public Artech.Genexus.Common.Objects.Attribute AttributeBasedOn { get; set; }
         public Domain DomainBasedOn { get; set; }
+        /// <summary>The attribute or domain the item is based on (null when none).</summary>
+        public BasedOnReference BasedOn => ((KBObject)AttributeBasedOn ?? DomainBasedOn) is KBObject basedOn ? new BasedOnReference(basedOn) : null;
     }
 }

@@ -27,5 +27,8 @@ namespace Artech.Genexus.Common.Parts.SDT
         public string CollectionItemName { get; set; }
 
         public void AddLevel(SDTLevel level) => AddItem(level);
+
+        /// <summary>The item or level of that name directly in this level.</summary>
+        public IStructureItem GetItem(string name) => Items.FirstOrDefault(i => string.Equals((i as StructureItem)?.Name, name, StringComparison.OrdinalIgnoreCase));
     }
 }

@@ -3,12 +3,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Artech.Architecture.Common.Descriptors
+namespace Artech.Architecture.Common
 {
     public enum ModuleAssociation
     {
         None = 0,
         Module = 1,
-        Optional = 2
+        Optional = 2,
+        External = 3,
+        SpecifyAtRunTime = 4,
+        SpecificPackage = 5
     }
 }

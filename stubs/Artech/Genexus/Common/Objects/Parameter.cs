@@ -10,7 +10,7 @@ using Artech.Genexus.Common.Objects;
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common.CustomTypes;
 
-namespace Artech.Genexus.Common
+namespace Artech.Genexus.Common.Objects
 {
     public class Parameter
     {
@@ -20,5 +20,7 @@ namespace Artech.Genexus.Common
 
         /// <summary>The variable or attribute the parameter is (null when it names nothing known).</summary>
         public ITypedObject Object { get; set; }
+        /// <summary>The parameter's type as text (e.g. an external object's "Name, Assembly").</summary>
+        public string TypeString { get; set; }
     }
 }

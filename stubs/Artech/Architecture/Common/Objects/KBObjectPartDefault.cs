@@ -1,0 +1,18 @@
+// Stand-in for the host IDE SDK: the default (generated) content of a part: whether it can be calculated.
+using System;
+
+namespace Artech.Architecture.Common.Objects
+{
+    public class KBObjectPartDefault
+    {
+        public KBObjectPartDefault(KBObjectPart part)
+        {
+            Part = part;
+        }
+
+        public KBObjectPart Part { get; }
+        public bool CanCalculate { get; set; }
+
+        public bool CanCalculateDefault() => CanCalculate;
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the host IDE SDK: questions asked of sequences (is it empty, the first item that matches).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Artech.Common.Collections
+{
+    public static class EnumerableExtensions
+    {
+        public static bool IsEmpty<T>(this IEnumerable<T> items) => !items.Any();
+
+        public static T FirstThat<T>(this IEnumerable<T> items, Func<T, bool> match) => items.FirstOrDefault(match);
+    }
+}

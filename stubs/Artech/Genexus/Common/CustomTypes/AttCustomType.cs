@@ -1,0 +1,40 @@
+// Stand-in for the host IDE SDK: the custom data type of a variable, written "Type[.Level], Module" (an SDT, business component …).
+using System;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+
+namespace Artech.Genexus.Common.CustomTypes
+{
+    [System.ComponentModel.TypeConverter(typeof(AttCustomTypeConverter))]
+    public class AttCustomType
+    {
+        public AttCustomType(string typeString)
+        {
+            TypeString = typeString ?? string.Empty;
+            int comma = TypeString.IndexOf(',');
+            string name = (comma < 0 ? TypeString : TypeString.Substring(0, comma)).Trim();
+            ModuleName = comma < 0 ? string.Empty : TypeString.Substring(comma + 1).Trim();
+            int dot = name.IndexOf('.');
+            ObjectName = dot < 0 ? name : name.Substring(0, dot);
+            Level = dot < 0 ? null : name.Substring(dot + 1);
+        }
+
+        public string TypeString { get; }
+        public string ObjectName { get; }
+        public string Level { get; }
+        public string ModuleName { get; }
+
+        /// <summary>The key of the object the type names (null when none or not found).</summary>
+        public static EntityKey GetEntityKey(KBModel model, AttCustomType type)
+        {
+            if (model == null || type == null)
+                return null;
+            return model.Objects.GetAll().FirstOrDefault(o =>
+                string.Equals(o.Name, type.ObjectName, StringComparison.OrdinalIgnoreCase) &&
+                string.Equals(o.Module?.QualifiedName.ToString() ?? string.Empty, type.ModuleName, StringComparison.OrdinalIgnoreCase))?.Key;
+        }
+
+        public override string ToString() => TypeString;
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host IDE SDK: a member (attribute) of an index.
+namespace Artech.Genexus.Common.Parts
+{
+    public class IndexMember
+    {
+        public Artech.Genexus.Common.Objects.Attribute Attribute { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host IDE SDK: the kind of an index.
+namespace Artech.Genexus.Common.Parts
+{
+    public enum IndexType
+    {
+        Primary,
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the host IDE SDK: the property bag of an attribute in a transaction structure (it owns itself and knows its attribute).
+using Artech.Common.Properties;
+
+namespace Artech.Genexus.Common.Parts.Structure
+{
+    public class TransactionAttributeProperties : PropertyManager
+    {
+        public TransactionAttributeProperties(TransactionAttribute attribute)
+        {
+            Attribute = attribute;
+            Owner = this;
+        }
+
+        public TransactionAttribute Attribute { get; }
+    }
+}

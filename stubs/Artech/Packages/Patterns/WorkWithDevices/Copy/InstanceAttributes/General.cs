@@ -1,0 +1,23 @@
+// Stand-in for the host IDE SDK: writes the tags of a layout element, its properties as attributes.
+using System.Collections.Generic;
+using System.Globalization;
+using System.Security;
+using System.Text;
+
+namespace Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes
+{
+    public static class General
+    {
+        public static string BeginTag(string tag, Dictionary<string, object> properties)
+        {
+            var sb = new StringBuilder("<").Append(tag);
+            if (properties != null)
+                foreach (KeyValuePair<string, object> p in properties)
+                    if (p.Value != null)
+                        sb.Append(' ').Append(p.Key).Append("=\"").Append(SecurityElement.Escape(System.Convert.ToString(p.Value, CultureInfo.InvariantCulture))).Append('"');
+            return sb.Append('>').ToString();
+        }
+
+        public static string EndTag(string tag) => "</" + tag + ">";
+    }
+}
