@@ -76,8 +76,16 @@ namespace Host
             {
                 case "save":
                     KBObject obj = kb.DesignModel.Objects.GetByName(arguments[0]).First();
-                    obj.Save();
-                    Console.WriteLine($"Saved {obj.QualifiedNameString}");
+                    try
+                    {
+                        obj.Save();
+                        Console.WriteLine($"Saved {obj.QualifiedNameString}");
+                    }
+                    catch (Artech.Common.Diagnostics.ValidationException e)
+                    {
+                        // As the IDE does, a save a handler refuses is reported with its messages, and the object stays unsaved.
+                        Console.WriteLine($"Save refused: {e.FullMessage}");
+                    }
                     break;
                 default:
                     throw new ArgumentException($"Unknown command '{command}'");

@@ -68,8 +68,9 @@ namespace Artech.Architecture.Common.Objects
             }
             foreach (System.Xml.XmlElement pe in e.SelectNodes("Part"))
             {
-                Guid type = new Guid(pe.GetAttribute("type"));
-                KBObjectPart part = obj.Parts.Get(type);
+                // A part is named by its type Guid or by its name (e.g. "WebForm" for the WebFormPart).
+                string type = pe.GetAttribute("type");
+                KBObjectPart part = Guid.TryParse(type, out Guid id) ? obj.Parts.Get(id) : obj.Parts.Cast<KBObjectPart>().FirstOrDefault(p => p.GetType().Name == type + "Part");
                 if (part != null)
                     part.SerializedContent = pe.InnerText;
             }

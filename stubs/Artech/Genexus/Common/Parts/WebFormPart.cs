@@ -33,7 +33,7 @@ namespace Artech.Genexus.Common.Parts
             }
         }
 
-        private string m_content = string.Empty;
+        private string m_content;
 
         public override string SerializedContent { get => EditableContent; set => EditableContent = value; }
 
