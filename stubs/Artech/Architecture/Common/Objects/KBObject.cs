@@ -121,6 +121,10 @@ namespace Artech.Architecture.Common.Objects
             if (!m_definitionExtended)
             {
                 m_definitionExtended = true;
+                // The definitions packages added for this object type (AbstractPackage.AddPropertiesDefinition).
+                PropertiesDefinition registered = PropertiesDefinition.GetRegistered(GetType().FullName);
+                if (registered != null)
+                    definition.AddRange(registered);
                 ExtendObjectPropertyDefinition(definition);
             }
             return definition;
