@@ -52,6 +52,12 @@ namespace Host
                 KnowledgeBaseFile.Save(kb, args[0]);
                 Console.WriteLine($"Wrote {args[0]}");
             }
+
+            // As the IDE does on exit, the knowledge base is closed.
+            kb.Events.Raise("event://KnowledgeBase/BeforeCloseKB", kb, EventArgs.Empty);
+            kb.IsOpen = false;
+            kb.Events.Raise("event://KnowledgeBase/AfterCloseKB", kb, EventArgs.Empty);
+            Console.WriteLine($"Closed knowledge base '{kb.Name}'.");
             return 0;
         }
 
@@ -86,6 +92,16 @@ namespace Host
                         // As the IDE does, a save a handler refuses is reported with its messages, and the object stays unsaved.
                         Console.WriteLine($"Save refused: {e.FullMessage}");
                     }
+                    break;
+                case "delete":
+                    KBObject deleted = kb.DesignModel.Objects.GetByName(arguments[0]).First();
+                    deleted.Delete();
+                    Console.WriteLine($"Deleted {deleted.QualifiedNameString}");
+                    break;
+                case "set-active-version":
+                    KBVersion version = kb.Versions.First(v => v.Name == arguments[0]);
+                    kb.Events.Raise("event://KnowledgeBase/AfterSetActiveVersion", kb, new Artech.Architecture.Common.Events.KBVersionEventArgs(version, version.Model));
+                    Console.WriteLine($"Active version {version.Name}");
                     break;
                 default:
                     throw new ArgumentException($"Unknown command '{command}'");
