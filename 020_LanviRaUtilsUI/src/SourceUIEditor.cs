@@ -142,7 +142,7 @@ namespace LanviRa.Utils.UI
             return null;
         }
 
-        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        protected override bool ProcessCmdKey(ref System.Windows.Forms.Message msg, Keys keyData)
         {
             // nothing to save: swallow Ctrl+S
             if (keyData == (Keys.Control | Keys.S) && !Dirty)
