@@ -93,6 +93,10 @@ namespace Host
                         Console.WriteLine($"Save refused: {e.FullMessage}");
                     }
                     break;
+                case "import":
+                    bool imported = Artech.Architecture.BL.Framework.Services.BLServices.KnowledgeManager.ImportFile(Path.GetFullPath(arguments[0]), kb.DesignModel, new Artech.Architecture.Common.Services.ImportOptions());
+                    Console.WriteLine(imported ? $"Imported {arguments[0]}" : $"Import of {arguments[0]} failed");
+                    break;
                 case "delete":
                     KBObject deleted = kb.DesignModel.Objects.GetByName(arguments[0]).First();
                     deleted.Delete();

@@ -33,7 +33,11 @@ namespace Artech.Architecture.BL.Framework.Services
                 m_currentImports[kb] = current;
             try
             {
-                return import();
+                // The IDE's import events come around the import itself.
+                kb?.Events.Raise("event://KnowledgeBase/BeforeImport", this, new KMImportEventArgs(model, current));
+                bool imported = import();
+                kb?.Events.Raise("event://KnowledgeBase/AfterImport", this, new KMImportEventArgs(model, current));
+                return imported;
             }
             finally
             {
