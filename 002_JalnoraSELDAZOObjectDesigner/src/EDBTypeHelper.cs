@@ -5,6 +5,7 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.SDT;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
+using BasedOnReference = Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnReference;
 
 namespace Jalnora.SELDAZO.ObjectDesigner
 {

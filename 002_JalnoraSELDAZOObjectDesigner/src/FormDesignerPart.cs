@@ -9,7 +9,6 @@ using System.Security;
 
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Packages;
 using Artech.Common.Collections;
 using Artech.Common.Helpers;
@@ -35,29 +34,24 @@ using Jalnora.SELDAZO.ObjectDesigner.XPathNavegators;
 using System.IO;
 using Jalnora.SELDAZO.ObjectDesigner.UDM.Settings;
 using Artech.Genexus.Common.Objects;
-using Jalnora.SELDAZO.ObjectDesigner.Generators.EmbeddedControl;
-using Jalnora.SELDAZO.ObjectDesigner.Generators.WebControl;
-using Jalnora.SELDAZO.ObjectDesigner.Generators.WebViewHandler;
-using Jalnora.SELDAZO.ObjectDesigner.Generators.WebViewConnector;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Artech.Common.Extensions;
 using Artech.Packages.Patterns;
-using Artech.Architecture.Language.Services;
 using Strings = LanviRa.Utils.Helpers.Strings;
-using Artech.Packages.Patterns.Parts;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.WorkWithDevices.Objects;
-using GarmeLin.WorkWithDevices.Parts;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Parts;
 using LanviRa.Resources;
-using Jalnora.SELDAZO.ObjectDesigner.Generators.ThemeClassDefinition;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Utils;
-using Artech.Genexus.Common.Parts.Rules;
 using Artech.Architecture.Common.Cache;
 using static Jalnora.SELDAZO.Common.EventsHandlers;
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.Common.Settings;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using Messages = LanviRa.Resources.Messages;
+using MethodCode = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodCode;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using CodeFragment = Jalnora.SELDAZO.ObjectDesigner.Generator.CodeFragment;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
 
 namespace Jalnora.SELDAZO.ObjectDesigner
 {
@@ -892,7 +886,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			{
 				OnSaveWebPanel(part, preValidate, ref lastVariables, out newVariables, out deleteVariables, out sameVariables, out newMethods, out deleteMethods, out sameMethods, out lastEvents);
 			}
-			else if (part.KBObject is GarmeLin.WorkWithDevices.Objects.SDPanel)
+			else if (part.KBObject is Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)
 			{
 				OnSaveSDPanel(part, ref lastVariables, out newVariables, out deleteVariables, out sameVariables, out newMethods, out deleteMethods, out sameMethods, out lastEvents);
 			}
@@ -1022,7 +1016,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		{
 			SDPanel panel = part.KBObject as SDPanel;
 			Jalnora.SELDAZO.ObjectDesigner.Generator.Generator.GenerateVariablesForSDPanel(part, out newVariables, out sameVariables, out deleteVariables, ref lastVariables);
-			VariablesPart variablesPart = panel.GetPart();
+			VariablesPart variablesPart = panel.GetPart<VariablesPart>();
 			lastEvents = part.RootElement.LastGeneratedEvents();
 			part.StartCollectControls();
 			// The layout is produced between Start and EndCollectControls, so the events generated

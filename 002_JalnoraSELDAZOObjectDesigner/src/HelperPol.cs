@@ -10,6 +10,9 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using LanviRa.Resources;
 using LanviRa.Utils;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using Context = LanviRa.Utils.Context;
 
 
 namespace Jalnora.SELDAZO.ObjectDesigner

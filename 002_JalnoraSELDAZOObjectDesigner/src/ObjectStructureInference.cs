@@ -12,6 +12,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;     
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using LanviRa.Resources;
+using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
 
 namespace Jalnora.SELDAZO.ObjectDesigner
 {

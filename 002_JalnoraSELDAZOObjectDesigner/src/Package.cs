@@ -8,12 +8,10 @@ using Artech.Common.Collections;
 
 using Artech.Architecture.Common.Packages;
 using Artech.Architecture.BL.Framework.Packages;
-using Artech.Architecture.Common.Packages.UIService.AddInFramework;
+using Artech.Architecture.Common;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Services;
-using Artech.Common.Helpers.Metadata;
 using Artech.Architecture.Common.Objects;
-using Artech.Common.Helpers.Environment;
 using Artech.Architecture.Common.Events;
 using Artech.Architecture.BL.Framework.Services;
 using Artech.Common.Properties;
@@ -23,21 +21,19 @@ using LanviRa.Utils;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common;
 using System.IO;
-using Artech.Genexus.Common.Controls;
 using Jalnora.SELDAZO.ObjectDesigner.UDM.Settings;
 using System.Xml;
-using Artech.Genexus.Common.Layout;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ThemesManagment;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;
 using Artech.Common.Properties.Resolvers;
 using LanviRa.Resources;
 using static LanviRa.Utils.ImportExport;
-using Jalnora.SELDAZO.Common.DesignPatterns;
 using LanviRa.Resources.UI;
 using Artech.Udm.Framework.References;
 using Microsoft.Practices.CompositeUI.EventBroker;
-using Microsoft.Practices.CompositeUI.Services;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.ObjectDesigner
 {
@@ -117,7 +113,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					{
 						StyleTypes designStyle = default;
 						string designStyleName = null;
-						LanviRa.Utils.Services.CommonServices.DSCService.GetDefaultDesignStyle(args.Model, ref designStyle, ref designStyleName);
+						LanviRa.Utils.Services.CommonServices.DSCService.GetDefaultDesignStyle(args.Model, out designStyle, out designStyleName);
 						ThemeImportHelper.UpdateThemes(args.Model, designStyle, designStyleName);
 					}
 
@@ -283,7 +279,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			}
 			else if (guid == ObjClass.SDPanel)
 			{
-				key = "GarmeLin.WorkWithDevices.Objects.SDPanel";
+				key = "Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel";
 			}
 
 			PropertiesDefinition notGeneratedByDesignerPanelProps = new PropertiesDefinition(key);

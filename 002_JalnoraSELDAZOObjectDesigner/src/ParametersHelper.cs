@@ -1,4 +1,5 @@
 using System.Linq;
+using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils.Helpers;
 

@@ -1,5 +1,5 @@
 using Artech.Genexus.Common.Parts;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 
 namespace Jalnora.SELDAZO.ObjectDesigner
 {

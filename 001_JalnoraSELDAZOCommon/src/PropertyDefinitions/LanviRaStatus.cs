@@ -6,6 +6,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
     public enum LanviRaStatus
     {
         Inactive,
-        Active
+        Active,
+        UpdatingResources
     }
 }

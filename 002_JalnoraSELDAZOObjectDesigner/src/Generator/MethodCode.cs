@@ -11,7 +11,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
     public enum MethodType_Enum
     {
         Event,
-        Subroutine
+        Subroutine,
+        MethodInlined
     }
 
     public enum MethodVisibilityType_Enum
@@ -20,7 +21,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         User,
         Editor,
         Native,
-        Mixed
+        Mixed,
+        UserE,
+        CreateFromUserE,
+        Public,
+        Protected
     }
 
     [DebuggerDisplay("InternalId={_InternalId},Name={_Name},Visibility={_visibility}")]
@@ -35,6 +40,36 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         private string _parameters;
         readonly bool _keepUserParameters;
         readonly bool _hasParentheses;
+
+        public MethodCode(string name, string[] code, MethodType_Enum type, MethodDefAttribute methodDefAttribute, BaseDesignerNode node, string startComment, string endComment, string parameters, bool hasParentheses)
+            : this(name, code, type, methodDefAttribute, node, startComment, endComment, parameters, false, hasParentheses)
+        {
+        }
+
+        public MethodCode(string name, string source, MethodType_Enum type, MethodDefAttribute methodDefAttribute, BaseDesignerNode node, string startComment, string endComment, string parameters, bool keepUserParameters, bool hasParentheses)
+            : this(name, Indentation.SplitLines(source), type, methodDefAttribute, node, startComment, endComment, parameters, keepUserParameters, hasParentheses)
+        {
+        }
+
+        private MethodCode(string name, string[] code, MethodType_Enum type, MethodDefAttribute methodDefAttribute, BaseDesignerNode node, string startComment, string endComment, string parameters, bool keepUserParameters, bool hasParentheses)
+            : base(code)
+        {
+            _Name = name;
+            _type = type;
+            _methodDefAttribute = methodDefAttribute;
+            _node = node;
+            _startComment = startComment;
+            _endComment = endComment;
+            _parameters = parameters;
+            _keepUserParameters = keepUserParameters;
+            _hasParentheses = hasParentheses;
+        }
+
+        /// <summary>Copy of another method: same header data, its own copy of the lines.</summary>
+        public MethodCode(MethodCode other)
+            : this(other._Name, (string[])other._code?.Clone(), other._type, other._methodDefAttribute, other._node, other._startComment, other._endComment, other._parameters, other._keepUserParameters, other._hasParentheses)
+        {
+        }
 
         /// <summary>
         /// Reading joins the stored lines with the platform line break; writing splits the text

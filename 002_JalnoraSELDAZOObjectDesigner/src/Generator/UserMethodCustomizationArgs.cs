@@ -32,7 +32,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
 			}
 		}
 
-		public Common.CodeParseHelper.MethodDefAttribute MethodDefAttribute
+		public MethodDefAttribute MethodDefAttribute
 		{
 			get
 			{

@@ -2,8 +2,8 @@ using System;
 using Artech.Genexus.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Architecture.Common.Objects;
-using GarmeLin.WorkWithDevices.Objects;
-using GarmeLin.WorkWithDevices;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices;
 using System.Linq;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop

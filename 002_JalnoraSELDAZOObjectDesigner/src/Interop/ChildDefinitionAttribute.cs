@@ -1,5 +1,4 @@
 using System;
-using Artech.Architecture.Common.Collections;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;

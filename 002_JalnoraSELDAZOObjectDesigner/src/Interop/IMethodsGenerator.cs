@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Jalnora.SELDAZO.Common.CodeParseHelper;
+using Jalnora.SELDAZO.ObjectDesigner.Generator;
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 {
     /// <summary>

@@ -8,7 +8,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
         NoKey,
         Global,
         SameTypeElements,
-        SiblingElements
+        SiblingElements,
+        None
     };
 }
 
@@ -22,7 +23,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
     {
         Internal,
         User,
-        Editor
+        Editor,
+        NoVisible
     };
 
     /// <summary>

@@ -17,6 +17,7 @@ using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Resources;
 using Artech.Common.Helpers.IO;
+using Messages = LanviRa.Resources.Messages;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Managers
 {

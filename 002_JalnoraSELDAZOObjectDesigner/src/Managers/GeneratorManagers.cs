@@ -5,6 +5,7 @@ using Jalnora.SELDAZO.ObjectDesigner.Exception;
 using LanviRa.Utils;
 using LanviRa.Resources;
 using Artech.Common;
+using Messages = LanviRa.Resources.Messages;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Managers
 {

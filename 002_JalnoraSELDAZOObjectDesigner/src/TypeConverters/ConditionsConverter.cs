@@ -11,6 +11,7 @@ using Artech.Genexus.Common.Converters;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
+using ConditionType = Jalnora.SELDAZO.ObjectDesigner.Types.ConditionType;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.TypeConverters
 {

@@ -41,7 +41,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.TypeConverters
 				if (parser.Output != null)
 					output.AddRange(parser.Output);
 			}
-			catch (Exception ex)
+			catch (System.Exception ex)
 			{
 				System.Diagnostics.Trace.WriteLine("SourceValidation.Validate() exception : " + ex.Message);
 				result = false;

@@ -16,7 +16,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
         public IList<KBObjectReference> ReferencedAttributes
         {
             // Exposes the base collection's list directly, so changes here change the collection.
-            get { return this.KBObkectReferences; }
+            get { return this.KBObjectReferences; }
         }
 
         public AttributeReferenceList()
@@ -45,7 +45,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
             if (col != null)
             {
                 // The new list wraps the parsed collection's own reference list.
-                return new AttributeReferenceList(col.KBObkectReferences);
+                return new AttributeReferenceList(col.KBObjectReferences);
             }
 
             // Returned when the base result is not a reference collection.

@@ -9,7 +9,6 @@ using Artech.Udm.Framework;
 using Artech.Architecture.Common.Converters;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Types;
-using Artech.Common.Helpers.Types;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Types

@@ -23,12 +23,10 @@ using Jalnora.SELDAZO.Common.Interop;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;
-using Jalnora.SELDAZO.ObjectDesigner.Formats;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using Jalnora.SELDAZO.ObjectDesigner.Types.Enums;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
@@ -38,6 +36,12 @@ using Artech.Udm.Framework.References;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
+using Messages = LanviRa.Resources.Messages;
+using MethodCode = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodCode;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using CodeFragment = Jalnora.SELDAZO.ObjectDesigner.Generator.CodeFragment;
+using GlobalEventsHelper = Artech.Architecture.Common.Objects.GlobalEventsHelper;
+using AttributeReferenceList = Jalnora.SELDAZO.ObjectDesigner.Types.AttributeReferenceList;
 
 
 namespace Jalnora.SELDAZO.ObjectDesigner.UDM

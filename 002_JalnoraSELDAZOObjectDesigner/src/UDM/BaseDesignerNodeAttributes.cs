@@ -6,11 +6,10 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Diagnostics;
 using Artech.Common.Helpers;
 using Artech.Common.Properties;
-using Artech.Common.Properties.PropertyManager;
+using static Artech.Common.Properties.PropertyManager;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;
 
 using Resources = Artech.Common.Properties.Resources;
-using Jalnora.SELDAZO.ObjectDesigner.Properties;
 using Jalnora.SELDAZO.ObjectDesigner;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.UDM
@@ -74,7 +73,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 		{
 			// Store uses StringStorage, while ImportExport and Clipboard share KMString; any other
 			// format throws rather than writing a guess.
-			if (format == FormDesignerPart.SerializationFormat.Store)
+			if (format == FormDesignerPart.SerializationFormat.Internal)
 				ToXml<StringStorage>(element, null);
 			else if (format == FormDesignerPart.SerializationFormat.ImportExport 
 				|| format == FormDesignerPart.SerializationFormat.Clipboard)
@@ -113,7 +112,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 			ref List<String> disregardNames, 
 			ref List<String> namesUsedInGenerator, bool setDirty)
 		{
-			if (format == FormDesignerPart.SerializationFormat.Store)
+			if (format == FormDesignerPart.SerializationFormat.Internal)
 				FromXml<StringStorage>(element, ref disregardNames, ref namesUsedInGenerator);
 			else if (format == FormDesignerPart.SerializationFormat.ImportExport 
 				|| format == FormDesignerPart.SerializationFormat.Clipboard)
@@ -215,7 +214,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
                         if (!psd.IsValidValue(value))
                         {
                             output.Add(new OutputError(
-                                Resources.Messages.FormatPropertyInvalidValue(value, psd.DisplayName),
+                                Artech.Common.Properties.Resources.Messages.FormatPropertyInvalidValue(value, psd.DisplayName),
                                 new FormDesignerPosition(Node, psd.Name)));
                             result = false;
                         }

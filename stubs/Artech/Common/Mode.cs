@@ -10,6 +10,8 @@ namespace Artech.Common
         None = 0,
         New = 1,
         Update = 2,
-        Delete = 3
+        Delete = 3,
+        Create = 4,
+        Remove = 5
     }
 }

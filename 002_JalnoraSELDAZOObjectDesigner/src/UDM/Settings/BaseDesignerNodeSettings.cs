@@ -6,7 +6,6 @@ using Jalnora.SELDAZO.ObjectDesigner.Exception;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
-using Jalnora.SELDAZO.ObjectDesigner.UI.Editors;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Artech.Common.Properties;

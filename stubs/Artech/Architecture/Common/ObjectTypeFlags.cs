@@ -15,5 +15,9 @@ namespace Artech.Architecture.Common
         ModuleAssociation = 32,
         Referenceable = 64,
         Enabled = 128,
+        CanBeAdded = 256,
+        CanBeExported = 512,
+        HasDefinition = 1024,
+        IsUserCreatable = 2048,
     }
 }

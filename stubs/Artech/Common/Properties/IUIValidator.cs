@@ -7,6 +7,7 @@ namespace Artech.Common.Properties
 {
     public interface IUIValidator
     {
-        bool IsValid(IPropertyBag properties, object value);
+        /// <summary>Whether the value may be given to the property of the instance.</summary>
+        bool Validate(object instance, string propName, object value);
     }
 }

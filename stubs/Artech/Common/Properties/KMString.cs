@@ -5,8 +5,10 @@ using System.Linq;
 
 namespace Artech.Common.Properties
 {
-    public class KMString
+    public class KMString : IStringInitialize
     {
+        public KMString() { }
+
         public KMString(string value)
         {
             Value = value;

@@ -17,6 +17,35 @@ namespace Artech.Common.Properties
             m_definition = definition ?? new PropertiesDefinition();
         }
 
+        public PropertiesObject(PropDefinitionCollection definitions) : this(ToDefinition(definitions)) { }
+
+        private static PropertiesDefinition ToDefinition(PropDefinitionCollection definitions)
+        {
+            if (definitions == null || definitions is PropertiesDefinition)
+                return (PropertiesDefinition)definitions;
+            var definition = new PropertiesDefinition();
+            definition.AddRange(definitions);
+            return definition;
+        }
+
+        /// <summary>The definitions of the properties the object holds.</summary>
+        public PropertiesDefinition PropDefinitionCollection => GetPropertiesDefinition();
+
+        /// <summary>Adds definitions to the object's set (replacing those of the same name).</summary>
+        public void AddDefinitions(IEnumerable<PropDefinition> definitions) => GetPropertiesDefinition().AddRange(definitions);
+
+        public bool ContainsPropertyDefinition(string name) => GetPropertyDefinition(name) != null;
+
+        /// <summary>True while no property has been set since creation or the last reset.</summary>
+        public bool IsPristine { get; set; } = true;
+
+        /// <summary>Drops every value set, back to the defaults.</summary>
+        public virtual void Reset()
+        {
+            m_values.Clear();
+            IsPristine = true;
+        }
+
         public event PropertyValueChangedHandler PropertyValueChanged;
 
         public PropertiesObject Properties => this;
@@ -85,6 +114,7 @@ namespace Artech.Common.Properties
         {
             m_values.TryGetValue(name, out object old);
             m_values[name] = value;
+            IsPristine = false;
             OnPropertyValueChanged(new PropertyValueChangedArgs(name, old, value));
         }
 
@@ -105,6 +135,64 @@ namespace Artech.Common.Properties
         }
 
         public virtual void SilentResetProperty(string name) => m_values.Remove(name);
+
+        /// <summary>A value of a defined property written as text, in the form of T.</summary>
+        public string ConvertPropertyValueToString<T>(string name, object value) where T : IStringInitialize, new()
+        {
+            PropDefinition def = GetPropertyDefinition(name);
+            string text = value == null ? null : def != null && def.Type != null && def.Type != typeof(string)
+                ? System.ComponentModel.TypeDescriptor.GetConverter(def.Type).ConvertToInvariantString(value)
+                : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+            return new T { Data = text }.Data;
+        }
+
+        /// <summary>The defined properties set on the object, as text in the form of T (those the filter takes, when given).</summary>
+        public IEnumerable<StringProperty> SerializedProperties<T>(ISerializerFilter filter) where T : IStringInitialize, new()
+        {
+            foreach (PropDefinition def in GetPropertiesDefinition().ToList())
+            {
+                if (!m_values.TryGetValue(def.Name, out object value) || value == null || (filter != null && !filter.Include(def.Name)))
+                    continue;
+                yield return new StringProperty(def.Name, ConvertPropertyValueToString<T>(def.Name, value));
+            }
+        }
+
+        /// <summary>Sets a property from its text in the form of T, without raising a change; false when the text is not a value of the property.</summary>
+        public bool SetPropertyValueString<T>(string name, string value) where T : IStringInitialize, new()
+        {
+            object converted;
+            try
+            {
+                converted = GetPropertyValueFromString(name, new T { Data = value }.Data);
+            }
+            catch (Exception e) when (e is FormatException || e is NotSupportedException || e is ArgumentException || e.InnerException is FormatException)
+            {
+                return false;
+            }
+            SilentSetPropertyValue(name, converted);
+            return true;
+        }
+
+        /// <summary>Called once the values are read back: the object stands as loaded, unchanged.</summary>
+        public virtual void EndDeserialization() => IsPristine = true;
+
+        /// <summary>Descriptors of the defined properties.</summary>
+        public System.ComponentModel.PropertyDescriptorCollection GetProperties() =>
+            new System.ComponentModel.PropertyDescriptorCollection(GetPropertiesDefinition().Select(d => (System.ComponentModel.PropertyDescriptor)new PropertySpecDescriptor(d, this)).ToArray());
+
+        /// <summary>Whether every value set on a defined property is valid for it; each invalid one is reported.</summary>
+        public virtual bool ValidateState(Artech.Common.Diagnostics.OutputMessages output)
+        {
+            bool valid = true;
+            foreach (PropertySpecDescriptor desc in GetProperties())
+            {
+                if (!m_values.TryGetValue(desc.Name, out object value) || desc.IsValidValue(value))
+                    continue;
+                output?.Add(new Artech.Common.Diagnostics.OutputError(Resources.Messages.FormatPropertyInvalidValue(value, desc.DisplayName)));
+                valid = false;
+            }
+            return valid;
+        }
 
         protected virtual void OnPropertyValueChanged(PropertyValueChangedArgs e) => PropertyValueChanged?.Invoke(this, e);
 

@@ -8,5 +8,8 @@ namespace Artech.Common.Properties
     public class PropertyManager : PropertiesObject
     {
         public object Owner { get; set; }
+
+        /// <summary>The property bag whose properties are being resolved.</summary>
+        public PropertiesObject PropertiesObject { get; set; }
     }
 }

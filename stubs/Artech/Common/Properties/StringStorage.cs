@@ -5,14 +5,17 @@ using System.Linq;
 
 namespace Artech.Common.Properties
 {
-    public class StringStorage
+    public class StringStorage : IStringInitialize
     {
+        public StringStorage() { }
+
         public StringStorage(string value)
         {
             Value = value;
         }
 
-        public string Value { get; }
+        public string Value { get; private set; }
+        public string Data { get => Value; set => Value = value; }
         public override string ToString() => Value;
     }
 }

@@ -42,5 +42,20 @@ namespace Artech.Genexus.Common
         public bool Signed { get; set; }
         public Artech.Genexus.Common.Objects.Attribute AttributeBasedOn { get; set; }
         public Domain DomainBasedOn { get; set; }
+
+        /// <summary>Takes the definition (all but the name) of another variable.</summary>
+        public void CopyPropertiesFrom(Variable source)
+        {
+            Description = source.Description;
+            IsCollection = source.IsCollection;
+            Type = source.Type;
+            Length = source.Length;
+            Decimals = source.Decimals;
+            Signed = source.Signed;
+            AttributeBasedOn = source.AttributeBasedOn;
+            DomainBasedOn = source.DomainBasedOn;
+            foreach (string name in source.SetPropertyNames.ToList())
+                SetPropertyValue(name, source.GetPropertyValue(name));
+        }
     }
 }

@@ -9,6 +9,14 @@ namespace Artech.Genexus.Common
 {
     public static class VariableTransformation
     {
+        /// <summary>The part's variables written as XML (see VariablesPart.Serialize).</summary>
+        public static string ToXml<T>(VariablesPart part)
+        {
+            var writer = new System.IO.StringWriter();
+            part.Serialize(writer);
+            return writer.ToString();
+        }
+
         /// <summary>Adds (or replaces) each variable the XML defines: by name, based on an attribute or domain, or of a type with length and decimals.</summary>
         public static void Deserialize<T>(string content, VariablesPart part)
         {

@@ -43,5 +43,8 @@ namespace Artech.Genexus.Common
         UNDEFINED = 33,
         UNKNOWN = 34,
         VARBINARY = 35,
+        Boolean = 36,
+        BITMAP = 37,
+        VIDEO = 38,
     }
 }

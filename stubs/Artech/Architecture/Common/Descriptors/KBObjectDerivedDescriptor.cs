@@ -12,7 +12,13 @@ namespace Artech.Architecture.Common.Descriptors
             Description = description;
         }
 
+        public KBObjectDerivedDescriptor(KBObjectDescriptor baseDescriptor, string category, string name, string description) : this(baseDescriptor, name, description)
+        {
+            Category = category;
+        }
+
         public KBObjectDescriptor BaseDescriptor { get; }
+        public string Category { get; }
         public string Name { get; }
         public string Description { get; }
         public Dictionary<string, object> Properties { get; } = new Dictionary<string, object>();

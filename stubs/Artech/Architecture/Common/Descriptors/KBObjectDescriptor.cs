@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
+using Artech.Architecture.Common.Packages;
 
 namespace Artech.Architecture.Common.Descriptors
 {
@@ -27,10 +28,32 @@ namespace Artech.Architecture.Common.Descriptors
             ObjectType = objectType;
         }
 
-        public Guid Id { get; }
+        /// <summary>A type a package declares (its objects made by the package, see CreateInstance).</summary>
+        public KBObjectDescriptor(string objectTypeName, string name, string imageName, ObjectTypeFlags flags)
+        {
+            Name = name;
+            Description = name;
+            Flags = flags;
+            ObjectType = string.IsNullOrEmpty(objectTypeName) ? null : Type.GetType(objectTypeName);
+        }
+
+        public Guid Id { get; set; }
         public string Name { get; }
         public string Description { get; set; }
         public Type ObjectType { get; }
+        public ObjectTypeFlags Flags { get; set; }
+        /// <summary>The package that declared the type.</summary>
+        public AbstractPackage Package { get; set; }
+        public string Namespace { get; set; }
+        /// <summary>Names of the categories of the type.</summary>
+        public List<string> Categories { get; } = new List<string>();
+        /// <summary>The part types an object of this type has, in order.</summary>
+        public List<Guid> Parts { get; } = new List<Guid>();
+
+        public void AddPart(Guid partType) => Parts.Add(partType);
+
+        /// <summary>A new object of this type, made by its package when it has one.</summary>
+        public KBObject CreateInstance(KBModel model) => Package != null ? Package.Create(model, Id) : KBObject.Create(model, Id);
         public ModuleAssociation ModuleAssociation { get; set; } = ModuleAssociation.Module;
         public PropertiesDefinition Properties { get; } = new PropertiesDefinition();
 

@@ -3,8 +3,15 @@ using System;
 
 namespace Artech.Architecture.Common.Descriptors
 {
-    public class KBObjectPartDescriptor
+    [AttributeUsage(AttributeTargets.Class)]
+    public class KBObjectPartDescriptor : Attribute
     {
+        /// <summary>Declares a part class: its name (the type is the class's [Guid]).</summary>
+        public KBObjectPartDescriptor(string name)
+        {
+            Name = name;
+        }
+
         public KBObjectPartDescriptor(Guid id, string name)
         {
             Id = id;
@@ -13,5 +20,6 @@ namespace Artech.Architecture.Common.Descriptors
 
         public Guid Id { get; }
         public string Name { get; }
+        public string Description { get; set; }
     }
 }

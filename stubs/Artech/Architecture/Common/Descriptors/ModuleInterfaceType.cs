@@ -6,5 +6,6 @@ namespace Artech.Architecture.Common.Descriptors
         None,
         BusinessComponent,
         Public,
+        SpecifyAtDesignTime,
     }
 }

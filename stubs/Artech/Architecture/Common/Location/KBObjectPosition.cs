@@ -18,5 +18,7 @@ namespace Artech.Architecture.Common.Location
 
         public KBObjectPart Part { get; }
         public string Description => Part?.KBObject?.QualifiedNameString + " (" + Part?.Name + ")";
+        /// <summary>The position as text.</summary>
+        public virtual string PositionString => Description;
     }
 }

@@ -56,6 +56,14 @@ namespace Artech.Architecture.Common.Objects
 
         public override void Save() { }
 
+        public KBObjectQuery<T> GetObjects<T>() where T : KBObject => new KBObjectQuery<T>(this);
+
+        /// <summary>The objects having a part of the given type.</summary>
+        public IEnumerable<Entity> GetEntitiesByType(Guid partType) => Objects.Where(o => o.Parts.Any(p => p.Type == partType)).ToList();
+
+        /// <summary>The key of the object the entity of that key belongs to.</summary>
+        public EntityKey GetCompoundKey(EntityKey key) => Objects.Get(key)?.Key;
+
         public KBObject GetKBObjectFromGUID(Guid objectGuid) => KBObject.Get(this, objectGuid);
 
         public IEnumerable<EntityReference> GetReferencesTo(EntityKey key, int linkType, Guid[] fromTypes) => GetReferencesTo(key).Where(r => fromTypes.Contains(r.From.Type)).ToList();

@@ -73,6 +73,19 @@ namespace Artech.Architecture.Common.Objects
 
         /// <summary>The .NET type's [Guid] is the object type.</summary>
         public Guid TypeGuid => GetType().GUID;
+        /// <summary>The name of the object's type.</summary>
+        public string TypeName => TypeDescriptor?.Name ?? GetType().Name;
+
+        /// <summary>Checks every part of the object; the problems go to the output.</summary>
+        public bool Validate() => Validate(new Artech.Common.Diagnostics.OutputMessages());
+
+        public bool Validate(Artech.Common.Diagnostics.OutputMessages output)
+        {
+            bool valid = true;
+            foreach (KBObjectPart part in Parts.ToList())
+                valid &= part.Validate(output);
+            return valid;
+        }
         public KBObjectDescriptor TypeDescriptor => KBObjectDescriptor.Get(TypeGuid);
 
         public Module Module
@@ -105,6 +118,7 @@ namespace Artech.Architecture.Common.Objects
 
         /// <summary>The references from other objects to this one.</summary>
         public IEnumerable<EntityReference> GetReferencesTo() => Model.GetReferencesTo(Key);
+        public IEnumerable<EntityReference> GetReferencesTo(int linkType) => Model.GetReferencesTo(Key, linkType);
 
         /// <summary>The references this object holds through a property value (from the given part or style) to other objects.</summary>
         public static IEnumerable<EntityReference> GetPropertiesReferences(KBModel model, EntityKey key, PropertiesObject properties)
@@ -156,7 +170,10 @@ namespace Artech.Architecture.Common.Objects
             KB?.Events.Raise("event://KnowledgeBase/AfterSaveKBObject", this, args);
             OnAfterSave();
             foreach (KBObjectPart part in Parts.ToList())
+            {
+                part.DirtyProperties.Clear();
                 part.OnAfterSave();
+            }
         }
 
         public void EnsureSave() => Save();

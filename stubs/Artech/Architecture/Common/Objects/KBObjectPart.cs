@@ -42,6 +42,29 @@ namespace Artech.Architecture.Common.Objects
         /// <summary>Checks the part before it is saved; the base part has nothing to check.</summary>
         public virtual bool ValidateData(Artech.Common.Diagnostics.OutputMessages output) => true;
 
+        public bool Validate(Artech.Common.Diagnostics.OutputMessages output) => ValidateData(output);
+
+        /// <summary>The editing state of the part.</summary>
+        public Artech.Common.Mode Mode { get; set; }
+
+        /// <summary>Names of the properties changed since the object was last saved.</summary>
+        public HashSet<string> DirtyProperties { get; } = new HashSet<string>();
+
+        protected override void OnPropertyValueChanged(PropertyValueChangedArgs e)
+        {
+            DirtyProperties.Add(e.Name);
+            base.OnPropertyValueChanged(e);
+        }
+
+        /// <summary>Records a change to the part's content: the part is marked changed.</summary>
+        public void SetModeModified(Artech.Common.Modification modification, object value) => Dirty = true;
+
+        /// <summary>Reads the part's stored data if it is still pending; the stand-in reads it on load, so none is.</summary>
+        public void EnsureDeserialization() { }
+
+        /// <summary>The part's content changed behind it: it is marked changed.</summary>
+        public virtual void OnInvalidate() => Dirty = true;
+
         public virtual IEnumerable<EntityReference> GetPartReferences() => Enumerable.Empty<EntityReference>();
 
         /// <summary>The part's stored content as bytes (null: the part keeps none).</summary>

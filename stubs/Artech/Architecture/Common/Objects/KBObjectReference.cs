@@ -38,6 +38,7 @@ namespace Artech.Architecture.Common.Objects
         public KBObject GetObject(KBModel model) => KBObject.Get(model, EntityKey);
 
         public KBObject GetKBObject(KBModel model) => GetObject(model);
+        public T GetKBObject<T>(KBModel model) where T : KBObject => GetObject(model) as T;
 
         public static bool IsNone(KBObjectReference reference) => reference == null || (reference.EntityKey.Id == 0 && reference.NameKey == null);
 

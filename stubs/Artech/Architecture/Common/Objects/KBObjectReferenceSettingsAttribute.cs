@@ -11,6 +11,9 @@ namespace Artech.Architecture.Common.Objects
     {
         public KBObjectReferenceSettingsAttribute() : this(new Guid[0]) { }
 
+        /// <summary>References to objects of one type (the class's [Guid]).</summary>
+        public KBObjectReferenceSettingsAttribute(Type objectType) : this(objectType.GUID) { }
+
         public KBObjectReferenceSettingsAttribute(params Guid[] objectTypes)
         {
             ObjectTypes = objectTypes ?? new Guid[0];

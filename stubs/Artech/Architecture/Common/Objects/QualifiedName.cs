@@ -9,6 +9,9 @@ namespace Artech.Architecture.Common.Objects
     {
         public const char Separator = '.';
 
+        /// <summary>The qualified name of the object.</summary>
+        public QualifiedName(KBObject obj) : this(obj.QualifiedNameString) { }
+
         public QualifiedName(string qualifiedName)
         {
             qualifiedName = qualifiedName ?? string.Empty;

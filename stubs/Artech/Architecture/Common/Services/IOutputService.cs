@@ -16,6 +16,7 @@ namespace Artech.Architecture.Common.Services
         void Add(OutputError value);
         void Add(BaseMessage value);
         void AddLine(string value);
+        void AddText(string value);
         void AddErrorLine(string value);
         void AddErrorLine(Exception exception);
         void AddAll(IEnumerable<BaseMessage> messages, bool showOutput);

@@ -8,8 +8,8 @@ namespace Artech.Architecture.Common.Services
     public class ImportOptions
     {
         public enum ObjectIdentityType { KeepObjectIds, NewObjectIds }
-        public enum ThemeClassConflict { Overwrite, Keep }
-        public enum ThemeOptions { ImportResources, DoNotImportResources, DoNotUpdateTheme }
+        public enum ThemeClassConflict { Overwrite, Keep, IgnoreClass }
+        public enum ThemeOptions { ImportResources, DoNotImportResources, DoNotUpdateTheme, Nothing }
         public enum LanguageTranslationOptions { DoNotImport, Import }
 
         public static ImportOptions NoBackup => new ImportOptions { AutomaticBackup = false };
@@ -27,7 +27,7 @@ namespace Artech.Architecture.Common.Services
         public ImportType ImportType { get; set; } = ImportType.AllObjects;
         public LanguageTranslationOptions LanguageTranslations { get; set; }
         public ObjectIdentityType ModelsIdentityType { get; set; }
-        public int OutputLevel { get; set; }
+        public System.Diagnostics.TraceLevel OutputLevel { get; set; }
         public bool RedefineExternalPrograms { get; set; }
         public bool RollBackOnError { get; set; }
         public bool SaveInterfaces { get; set; }

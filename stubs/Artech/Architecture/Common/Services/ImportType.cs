@@ -20,12 +20,20 @@ namespace Artech.Architecture.Common.Services
         /// <summary>New objects, and objects whose exported copy is newer than the model's.</summary>
         public static readonly ImportType NewerObjects = new NewerImportType();
 
+        /// <summary>New objects, and objects whose exported copy differs in date from the model's.</summary>
+        public static readonly ImportType DifferentObjects = new DifferentImportType();
         /// <summary>Whether the exported item is imported over the model's current object (null when it has none).</summary>
         public virtual bool Include(IExportItem exportItem, KBObject current) => true;
 
         private class OnlyNewImportType : ImportType
         {
             public override bool Include(IExportItem exportItem, KBObject current) => current == null;
+        }
+
+        private class DifferentImportType : ImportType
+        {
+            public override bool Include(IExportItem exportItem, KBObject current) =>
+                current == null || !(exportItem is ExportFileItem e) || e.Timestamp != current.Timestamp;
         }
 
         private class NewerImportType : ImportType

@@ -53,6 +53,13 @@ namespace Artech.Architecture.Common.Services
                 t.AddLine(value);
         }
 
+        public void AddText(string value)
+        {
+            Write(value);
+            foreach (IOutputTarget t in Listeners)
+                t.AddText(value);
+        }
+
         public void AddErrorLine(string value)
         {
             Write("error: " + value);

@@ -12,7 +12,7 @@ using Artech.Genexus.Common.Parts.Providers;
 
 namespace Artech.Architecture.Language.Parser
 {
-    public class ParserManager
+    public class ParserManager : IParserEngine
     {
         public OutputMessages Output { get; } = new OutputMessages();
 

@@ -13,6 +13,7 @@ namespace Artech.Architecture.Language.Parser
         Expression = 3,
         Rules = 4,
         Events = 5,
-        WwkPatternInstance = 6
+        WwkPatternInstance = 6,
+        Default = 7
     }
 }

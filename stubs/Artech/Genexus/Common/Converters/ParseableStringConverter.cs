@@ -7,6 +7,9 @@ namespace Artech.Genexus.Common.Converters
 {
     public class ParseableStringConverter : TypeConverter
     {
+        /// <summary>The kind of expression the converted texts are.</summary>
+        public Artech.Architecture.Language.Parser.ParserType Type { get; set; }
+
         /// <summary>The object being edited: the context instance, or the object owning the edited part or bag.</summary>
         public static KBObject GetParentFromContext(ITypeDescriptorContext context)
         {

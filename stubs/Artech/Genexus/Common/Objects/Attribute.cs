@@ -45,6 +45,18 @@ namespace Artech.Genexus.Common.Objects
         /// <summary>Whether some table (a transaction structure) holds the attribute.</summary>
         public bool IsReferencedByTable() => Model.Objects.GetAll<Transaction>().Any(t => t.Structure.Root.GetAllItems<TransactionAttribute>().Any(a => a.Attribute == this));
 
+        public AttributeClass Class { get => GetPropertyValue<AttributeClass>("AttributeClass"); set => SetPropertyValue("AttributeClass", value); }
+
+        /// <summary>Whether the attribute is a subtype, directly or through other subtypes, of the given one.</summary>
+        public bool IsSubtypeOf(Attribute attribute)
+        {
+            var seen = new HashSet<Attribute>();
+            for (Attribute super = SuperType; super != null && seen.Add(super); super = super.SuperType)
+                if (super == attribute)
+                    return true;
+            return false;
+        }
+
         public string ContextualTitleProperty { get => GetPropertyValue<string>("ContextualTitleProperty") ?? Title; set => SetPropertyValue("ContextualTitleProperty", value); }
     }
 }

@@ -28,5 +28,11 @@ namespace Artech.Genexus.Common.Objects
         public static Group Get(KBModel model, Guid objectGuid) => model?.Objects.GetAll<Group>().FirstOrDefault(o => o.Guid == objectGuid);
 
         public static IEnumerable<Group> GetAll(KBModel model) => model.Objects.GetAll<Group>();
+
+        /// <summary>The attributes of the group, named (comma separated) in its "Attributes" property.</summary>
+        public IList<Attribute> GetAttributes() => (GetPropertyValue<string>("Attributes") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(n => Attribute.Get(Model, n.Trim())).Where(a => a != null).ToList();
+
+        /// <summary>The groups holding the attribute.</summary>
+        public static IEnumerable<Group> GetWithAttribute(Attribute attribute) => GetAll(attribute.Model).Where(g => g.GetAttributes().Contains(attribute)).ToList();
     }
 }

@@ -4,5 +4,9 @@ namespace Artech.Genexus.Common.Parts
     public class AttributeRelation
     {
         public TableRelation TableRelation { get; set; }
+        /// <summary>The transaction level on the other side of the relation.</summary>
+        public TransactionLevel RelatedLevel { get; set; }
+        /// <summary>The transaction on the other side of the relation.</summary>
+        public Artech.Genexus.Common.Objects.Transaction RelatedTransaction { get; set; }
     }
 }

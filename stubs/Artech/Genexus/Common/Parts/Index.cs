@@ -3,6 +3,7 @@ namespace Artech.Genexus.Common.Parts
 {
     public class Index
     {
+        public string Name { get; set; }
         public IndexType IndexType { get; set; }
         public IndexSource Source { get; set; }
         public IndexStructure IndexStructure { get; } = new IndexStructure();

@@ -37,6 +37,8 @@ namespace Artech.Genexus.Common.Parts
         public bool IsNullable { get; set; }
         public bool IsInferred { get; set; }
         public bool IsDescriptionAttribute { get; set; }
+        /// <summary>Whether the attribute is the one that shows the level as an image.</summary>
+        public bool IsImageAttribute { get; set; }
         /// <summary>For a foreign key: the relation to the table it points to.</summary>
         public AttributeRelation ForeignKeyTo { get; set; }
         /// <summary>For an inferred attribute: the relation to the table it is inferred from.</summary>
@@ -44,5 +46,11 @@ namespace Artech.Genexus.Common.Parts
         /// <summary>The attribute as stored in the level's table (null for an inferred one).</summary>
         public TableAttribute TableAttribute => IsInferred || Attribute == null ? null : new TableAttribute(Attribute);
         public Artech.Genexus.Common.Parts.Structure.TransactionAttributeProperties Properties { get; }
+        /// <summary>The key of the attribute.</summary>
+        public EntityKey Key => Attribute?.Key;
+        public static implicit operator EntityKey(TransactionAttribute attribute) => attribute?.Key;
+        /// <summary>The transaction whose structure holds the attribute.</summary>
+        public Transaction Transaction => Structure?.KBObject as Transaction;
+        public string GetTitle(AttributeTitle title) => title == AttributeTitle.Column ? Attribute?.ColumnTitle : Attribute?.Title;
     }
 }

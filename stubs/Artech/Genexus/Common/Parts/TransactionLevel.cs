@@ -34,6 +34,13 @@ namespace Artech.Genexus.Common.Parts
         public TransactionAttribute DescriptionAttribute => Attributes.FirstOrDefault(a => a.IsDescriptionAttribute);
 
         /// <summary>The attribute of that name directly in this level.</summary>
+        /// <summary>The level's foreign key attributes.</summary>
+        public IList<TransactionAttribute> ForeignKeyAttributes => Attributes.Where(a => a.IsForeignKey).ToList();
+        /// <summary>The level's inferred attributes.</summary>
+        public IList<TransactionAttribute> InferredAttributes => Attributes.Where(a => a.IsInferred).ToList();
+        public bool ContainsAttribute(Artech.Genexus.Common.Objects.Attribute attribute) => Attributes.Any(a => a.Attribute == attribute);
+        /// <summary>The table that stores the level (the table of the level's name).</summary>
+        public Table AssociatedTable => Table.Get(Structure?.Model, Name);
         public TransactionAttribute GetAttribute(string name) => Attributes.FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));
     }
 }

@@ -10,6 +10,9 @@ namespace Artech.Genexus.Common.Resolvers
 {
     public static class ResolverHelper
     {
+        /// <summary>A resolver that depends on no other property.</summary>
+        public static readonly string[] NoDependencies = new string[0];
+
         public static KBModel GetModel(IPropertyBag properties)
         {
             switch (properties)

@@ -12,5 +12,6 @@ namespace Artech.Genexus.Common.Services
     {
         public static UserControlsManager UserControlsManager { get; set; } = new UserControlsManager();
         public static TransactionRelations TransactionRelations { get; set; } = new TransactionRelations();
+        public static LanguageService Language { get; set; } = new LanguageService();
     }
 }

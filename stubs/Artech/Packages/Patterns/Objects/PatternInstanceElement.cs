@@ -53,6 +53,18 @@ namespace Artech.Packages.Patterns.Objects
             return map.First(p => p.Value == this).Key;
         }
 
+        /// <summary>Takes its kind, attributes and children from XML written as ToXml writes it.</summary>
+        public void FromXml(XmlElement element, SerializationFormat format)
+        {
+            Type = XmlConvert.DecodeName(element.LocalName);
+            Attributes.Reset();
+            foreach (XmlAttribute attribute in element.Attributes)
+                Attributes.SetPropertyValue(XmlConvert.DecodeName(attribute.LocalName), attribute.Value);
+            Children.Clear();
+            foreach (XmlElement child in element.ChildNodes.OfType<XmlElement>())
+                Children.AddNewElement(XmlConvert.DecodeName(child.LocalName)).FromXml(child, format);
+        }
+
         private static XmlElement Write(XmlDocument doc, PatternInstanceElement element, Dictionary<XmlNode, PatternInstanceElement> map)
         {
             XmlElement node = doc.CreateElement(XmlConvert.EncodeLocalName(element.Type));

@@ -8,6 +8,8 @@ namespace Artech.Packages.Patterns.Objects
     {
         public PatternDefinition Definition { get; set; }
         public PatternInstanceElement RootElement { get; set; }
+        /// <summary>The element of the panel: the root element (made when there is none yet).</summary>
+        public PatternInstanceElement PanelElement => RootElement ?? (RootElement = new PatternInstanceElement("Panel"));
         public bool Dirty { get; set; }
 
         public IEnumerable<PatternInstanceElement> SelectElements(string xpath) => RootElement?.SelectElements(xpath) ?? Enumerable.Empty<PatternInstanceElement>();

@@ -15,6 +15,7 @@ namespace Artech.Architecture.BL.Framework.Services
     {
         bool Import(IEnumerable<IExportItem> objectsToImport, IList<ExportAction> actions, IList<IdentityMapItem> identityMap);
         string Filename { get; }
+        Artech.Architecture.Common.Services.ImportOptions Options { get; }
         bool IsTeamDev { get; }
         IList<IExportItem> Items { get; }
     }

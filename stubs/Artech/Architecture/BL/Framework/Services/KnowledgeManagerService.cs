@@ -170,6 +170,7 @@ namespace Artech.Architecture.BL.Framework.Services
             }
 
             public string Filename => m_fileName;
+            public ImportOptions Options => m_options;
             public bool IsTeamDev => false;
             public IList<IExportItem> Items
             {

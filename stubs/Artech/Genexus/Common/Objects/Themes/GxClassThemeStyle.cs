@@ -17,5 +17,8 @@ namespace Artech.Genexus.Common.Objects.Themes
             BaseClass = baseClass;
         }
 
+        /// <summary>The styles under this one, at every depth.</summary>
+        public IEnumerable<ThemeStyle> GetAllStyles() => Styles.SelectMany(s => new[] { s }.Concat(s is GxClassThemeStyle g ? g.GetAllStyles() : Enumerable.Empty<ThemeStyle>())).ToList();
+
     }
 }

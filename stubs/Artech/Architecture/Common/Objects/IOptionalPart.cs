@@ -1,0 +1,8 @@
+// Stand-in for the host IDE SDK: a part that an object may go without (it is left out while it says so).
+namespace Artech.Architecture.Common.Objects
+{
+    public interface IOptionalPart
+    {
+        bool ShouldIgnorePart();
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the host IDE SDK: an engine that checks source text of the language.
+using Artech.Common.Diagnostics;
+
+namespace Artech.Architecture.Language.Parser
+{
+    public interface IParserEngine
+    {
+        OutputMessages Output { get; }
+        bool Validate(ParserInfo info, string expression);
+    }
+}

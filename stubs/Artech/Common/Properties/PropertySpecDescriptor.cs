@@ -1,0 +1,40 @@
+// Stand-in for the host IDE SDK: the descriptor of a defined property of a property bag.
+using System;
+using System.ComponentModel;
+
+namespace Artech.Common.Properties
+{
+    public class PropertySpecDescriptor : PropertyDescriptor
+    {
+        private readonly PropDefinition m_definition;
+        private readonly IPropertyBag m_bag;
+
+        public PropertySpecDescriptor(PropDefinition definition, IPropertyBag bag) : base(definition.Name, definition.Attributes)
+        {
+            m_definition = definition;
+            m_bag = bag;
+        }
+
+        public override string DisplayName => m_definition.DisplayName ?? m_definition.Name;
+        public override string Description => m_definition.Description;
+        public override string Category => m_definition.Category;
+        public override Type ComponentType => typeof(PropertiesObject);
+        public override Type PropertyType => m_definition.Type;
+        public override bool IsReadOnly => false;
+
+        /// <summary>A value is valid when it is of the property's type (null only for a reference type) and its valid-resolver accepts it.</summary>
+        public bool IsValidValue(object value)
+        {
+            if (value == null ? m_definition.Type != null && m_definition.Type.IsValueType : m_definition.Type != null && !m_definition.Type.IsInstanceOfType(value))
+                return false;
+            IValidResolver resolver = m_definition.Resolvers.Get<IValidResolver>();
+            return resolver == null || resolver.IsValid(m_bag, value);
+        }
+
+        public override object GetValue(object component) => ((PropertiesObject)component).GetPropertyValue(Name);
+        public override void SetValue(object component, object value) => ((PropertiesObject)component).SetPropertyValue(Name, value);
+        public override bool CanResetValue(object component) => !((PropertiesObject)component).IsPropertyDefault(Name);
+        public override void ResetValue(object component) => ((PropertiesObject)component).ResetProperty(Name);
+        public override bool ShouldSerializeValue(object component) => CanResetValue(component);
+    }
+}

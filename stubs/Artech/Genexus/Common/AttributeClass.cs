@@ -1,0 +1,10 @@
+// Stand-in for the host IDE SDK: whether an attribute is stored or calculated.
+namespace Artech.Genexus.Common
+{
+    public enum AttributeClass
+    {
+        Normal,
+        Calculated,
+        ParametrizedCalculated,
+    }
+}
