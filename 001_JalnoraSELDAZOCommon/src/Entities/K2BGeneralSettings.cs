@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using System.Reflection;
-using Artech.Udm.Framework;
 using Artech.Architecture.Common;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
@@ -10,15 +8,21 @@ using Artech.Architecture.Common.Descriptors;
 using System.ComponentModel;
 using Artech.Architecture.Common.Services;
 using Artech.Udm.Framework.References;
+using Artech.Architecture.Common.Collections;
 using Artech.Common.Framework.Commands;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Architecture.Language.Parser;
+using Artech.Architecture.Language.Parsing;
+using Artech.Architecture.Language.Properties;
+using Artech.Architecture.Language.Source;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
+using Jalnora.SELDAZO.Common.Interfaces;
 using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Utils;
+using Artech.Common.Properties.Editors;
 using LanviRa.Utils.PropertiesDefinition;
 
 namespace Jalnora.SELDAZO.Common.Entities
@@ -27,302 +31,13 @@ namespace Jalnora.SELDAZO.Common.Entities
 	[Guid("75a2b955-749a-3f29-99e0-aec666f802a2")]
 	public partial class K2BGeneralSettings : KBObject
 	{
-		// Joined from piece K2BGeneralSettings.9.cs (the constructor from K2BGeneralSettings.23.cs): this base file held only ExtendObjectPropertyDefinition.
-        /// <summary>
-        /// This fixed GUID identifies the single settings object in every model. The resolver below
-        /// looks objects up by it and stamps it onto a stored object whose Guid differs, so
-        /// changing it would stop existing KBs from finding their stored settings.
-        /// </summary>
-        private static readonly Guid _GeneralSettingsObjectGUID = new Guid("bc393282-edd3-4c6d-af0b-ab8f4d28be42");
-
-        /// <summary>
-        /// This is the shared per-model cache. The nested settings class decides how an instance is
-        /// found or created, and every static accessor below reads through it.
-        /// </summary>
-        private static LanviRa.Utils.SingleInstanceObject<K2BGeneralSettings> instance = new K2BGeneralSettings.settings();
-
-		/// <summary>
-		/// This exposes the cache itself, so callers can resolve settings for a model other than
-		/// the current one.
-		/// </summary>
-		public static LanviRa.Utils.SingleInstanceObject<K2BGeneralSettings> InstanceCache
-		{
-			get { return instance; }
-		}
-
-		/// <summary>
-		/// This is the settings of the current context model. Every static property in this class
-		/// reads and writes this instance, never the instance of another model.
-		/// </summary>
-		public static K2BGeneralSettings Instance
-		{
-			get { return instance.Instance; }
-		}
-
-        /// <summary>
-        /// When the model is the context model, the cached Instance is returned and no lookup runs.
-        /// For any other model, the nested settings class resolves the object, and that path may
-        /// return a new, unsaved instance.
-        /// </summary>
-        public static K2BGeneralSettings GetK2BGeneralSettings(KBModel model)
-        {
-            if (model == LanviRa.Utils.Context.Model)
-                return K2BGeneralSettings.Instance;
-            return K2BGeneralSettings.instance.Get(model);
-        }
-
-        /// <summary>
-        /// This goes through the shared property helper, so the value and its default come from the
-        /// definition added in ExtendObjectPropertyDefinition. It always applies to the context
-        /// model's instance.
-        /// </summary>
-        public static LanviRa.Utils.PropertiesDefinition.DefaultUXConfiguration DefaultUXConfiguration
-        {
-            get
-            {
-                return LanviRa.Utils.PropertiesDefinition.DefaultUxConfigurationProperty.Instance.GetValue(K2BGeneralSettings.Instance);
-            }
-            set
-            {
-                LanviRa.Utils.PropertiesDefinition.DefaultUxConfigurationProperty.Instance.SetValue(K2BGeneralSettings.Instance, value);
-            }
-        }
-
-        /// <summary>
-        /// The stored key is "TransactionDescriptionsLayout" (plural). It must match the definition
-        /// name added under General\Transaction. The value is kept as a string and converted back
-        /// to the enum when read.
-        /// </summary>
-        public static DescriptionLayoutValue TransactionDescriptionLayout
-        {
-            get
-            {
-                return LanviRa.Utils.Property<DescriptionLayoutValue>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("TransactionDescriptionsLayout"), "TransactionDescriptionsLayout");
-            }
-            set
-            {
-                // The value is saved as its ToString text, so it has to be one of the names the
-                // BasicValuesResolver offers, "Left" or "Top".
-                K2BGeneralSettings.Instance.SetPropertyValue("TransactionDescriptionsLayout", value.ToString());
-            }
-        }
-
-        /// <summary>
-        /// The stored key is "FiltersDescriptionsLayout", the same name used in the Filters
-        /// definition. It round-trips through strings the same way as the transaction layout.
-        /// </summary>
-        public static DescriptionLayoutValue FilterDescriptionLayout
-        {
-            get
-            {
-                return LanviRa.Utils.Property<DescriptionLayoutValue>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("FiltersDescriptionsLayout"), "FiltersDescriptionsLayout");
-            }
-            set
-            {
-                K2BGeneralSettings.Instance.SetPropertyValue("FiltersDescriptionsLayout", value.ToString());
-            }
-        }
-
-        /// <summary>
-        /// The key has to match the "IncludeGenericFilter" definition, whose default is true.
-        /// Filter nodes read this value as their own default.
-        /// </summary>
-        public static bool IncludeGenericFilter
-        {
-            get
-            {
-                return LanviRa.Utils.Property<bool>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("IncludeGenericFilter"), "IncludeGenericFilter");
-            }
-            set
-            {
-                K2BGeneralSettings.Instance.SetPropertyValue("IncludeGenericFilter", value);
-            }
-        }
-
-        /// <summary>
-        /// The definition for this key has a null default, so the value seen before any edit comes
-        /// from GridActionsVisibilityResolver.
-        /// </summary>
-        public static GridActionsVisibility GridActionsVisibility
-        {
-            get
-            {
-                return LanviRa.Utils.Property<GridActionsVisibility>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("GridActionsVisibility"), "GridActionsVisibility");
-            }
-            set
-            {
-                K2BGeneralSettings.Instance.SetPropertyValue("GridActionsVisibility", value);
-            }
-        }
-
-        /// <summary>
-        /// Unlike most accessors here, this one is an instance member and reads from "this", not
-        /// the context model's instance.
-        /// </summary>
-        public OverflowMenuPositionEnum OverflowMenuPosition
-        {
-            get
-            {
-                return OverflowMenuPositionProperty.Instance.GetValue(this);
-            }
-            set
-            {
-                OverflowMenuPositionProperty.Instance.SetValue(this, value);
-            }
-        }
-
-        /// <summary>
-        /// This reads the "GenerateRecordCountTextblock" definition, whose default is false.
-        /// </summary>
-        public static bool GenerateRecordCountTextblock
-        {
-            get
-            {
-                return LanviRa.Utils.Property<bool>.ConvertTo(K2BGeneralSettings.Instance.GetPropertyValue("GenerateRecordCountTextblock"), "GenerateRecordCountTextblock");
-            }
-            set
-            {
-                K2BGeneralSettings.Instance.SetPropertyValue("GenerateRecordCountTextblock", value);
-            }
-        }
-
-        /// <summary>
-        /// This goes through the shared property helper rather than a string key, so the name comes
-        /// from that helper's definition.
-        /// </summary>
-        public static bool GeneratePanelTitles
-        {
-            get
-            {
-                return LanviRa.Utils.PropertiesDefinition.GeneratePanelTitlesProperty.Instance.GetValue(K2BGeneralSettings.Instance);
-            }
-            set
-            {
-                LanviRa.Utils.PropertiesDefinition.GeneratePanelTitlesProperty.Instance.SetValue(K2BGeneralSettings.Instance, value);
-            }
-        }
-
-        /// <summary>
-        /// The value is a reference to an image object. When it has not been set, the default comes
-        /// from an ImageResolver for "LanviRaComponentOpen".
-        /// </summary>
-        public static KBObjectReference CollapsibleOpenImage
-        {
-            get
-            {
-                return K2BGeneralSettings.Instance.GetPropertyValue<KBObjectReference>("CollapsibleOpenImage");
-            }
-            set
-            {
-                K2BGeneralSettings.Instance.SetPropertyValue("CollapsibleOpenImage", value);
-            }
-        }
-
-        /// <summary>
-        /// This looks the name up from the reference's EntityKey in the context model. It needs
-        /// CollapsibleOpenImage to hold a reference that resolves to an existing object.
-        /// </summary>
-        public static string CollapsibleOpenImageName
-        {
-            get
-            {
-                return KBObject.Get(K2BGeneralSettings.Instance.Model, K2BGeneralSettings.CollapsibleOpenImage.EntityKey).Name;
-            }
-        }
-
-        /// <summary>
-        /// The CSS class names below are plain strings, and their defaults are set in the
-        /// Appearance section.
-        /// </summary>
-        public static string ComponentContainerCollapsedClass
-        {
-            get
-            {
-                return K2BGeneralSettings.Instance.GetPropertyValue<string>("ComponentContainerCollapsedClass");
-            }
-            set
-            {
-                K2BGeneralSettings.Instance.SetPropertyValue("ComponentContainerCollapsedClass", value);
-            }
-        }
-
-        public static string ComponentContainerClass
-        {
-            get
-            {
-                return K2BGeneralSettings.Instance.GetPropertyValue<string>("ComponentContainerClass");
-            }
-            set
-            {
-                K2BGeneralSettings.Instance.SetPropertyValue("ComponentContainerClass", value);
-            }
-        }
-
-        public static string ComponentIconClass
-        {
-            get
-            {
-                return K2BGeneralSettings.Instance.GetPropertyValue<string>("ComponentIconClass");
-            }
-            set
-            {
-                K2BGeneralSettings.Instance.SetPropertyValue("ComponentIconClass", value);
-            }
-        }
-
-        /// <summary>
-        /// This is the collapse counterpart of CollapsibleOpenImage. When unset, it is resolved
-        /// from "LanviRaComponentCollapse".
-        /// </summary>
-        public static KBObjectReference CollapsibleCollapseImage
-        {
-            get
-            {
-                return K2BGeneralSettings.Instance.GetPropertyValue<KBObjectReference>("CollapsibleCollapseImage");
-            }
-            set
-            {
-                K2BGeneralSettings.Instance.SetPropertyValue("CollapsibleCollapseImage", value);
-            }
-        }
-
-        /// <summary>
-        /// Like the open image name, this needs CollapsibleCollapseImage to resolve to an object in
-        /// the context model.
-        /// </summary>
-        public static string CollapsibleCollapseImageName
-        {
-            get
-            {
-                return KBObject.Get(K2BGeneralSettings.Instance.Model, K2BGeneralSettings.CollapsibleCollapseImage.EntityKey).Name;
-            }
-        }
-
-        /// <summary>
-        /// This reads the first AssemblyInformationalVersionAttribute of this assembly. It throws
-        /// if the assembly has no such attribute, and System.Version throws if the text is not in
-        /// the numeric dotted form, such as "4.2.1".
-        /// </summary>
-        private Version GetLanviRaVersion()
-        {
-            return new Version(
-            (typeof(K2BGeneralSettings).Assembly
-            .GetCustomAttributes(typeof(AssemblyInformationalVersionAttribute), false)[0] as
-            AssemblyInformationalVersionAttribute).InformationalVersion);
-        }
-
-		public K2BGeneralSettings(KBModel model)
-			: base(model)
-		{
-		}
-
 		/// <summary>
 		/// Registers every settings property shown in the IDE property grid for this singleton
 		/// object, after the properties added by the base class. Each block builds one
 		/// PropDefinition, configures it and adds it to props, so the grid lists the properties in
 		/// this order.
 		/// </summary>
-		protected override void ExtendObjectPropertyDefinition (Artech.Common.Properties.PropertiesDefinition props)
+		protected override void ExtendObjectPropertyDefinition (Jalnora.Common.Properties.PropertiesDefinition props)
 		{
 			PropDefinition prop;
 			KBObjectReferenceSettingsAttribute refProcSettings, refImageSettings, refTransSettings, refBCSettings;
@@ -379,7 +94,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 			// The default depends on the design system family: "Top" for Prima and "Left" for
 			// Deprecated. This map has no Default entry, so the value for that family depends on
 			// how the resolver handles a key it does not have.
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Bootstrap, "Top" }, { DesignSystemFamily.Legacy, "Left" } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Prima, "Top" }, { DesignSystemFamily.Deprecated, "Left" } });
 			props.Add(prop);
 
 			// The static default is null, so the image shown comes from the ImageResolver, which
@@ -485,7 +200,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 			prop.DisplayName = "Descriptions Layout";
 			prop.TypeConverterName = typeof(StandardValuesConverter).AssemblyQualifiedName;
 			prop.Resolvers.ValidValues = new BasicValuesResolver(new string[] { "Left", "Top" });
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Bootstrap, "Top" }, { DesignSystemFamily.Legacy, "Left" } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Prima, "Top" }, { DesignSystemFamily.Deprecated, "Left" } });
 			props.Add(prop);
 
 			// The default procedure is provided by DefaultSummaryGeneratorResolver. The reference
@@ -534,7 +249,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			// The default is computed by DefaultWebUserExperienceResolver, so no static value is
 			// passed.
-			prop = new PropDefinition("WebUserExperience", typeof(Artech.Genexus.Common.Properties.MODEL.WebUserExperience_Enum), "\\General\\UX", "");
+			prop = new PropDefinition("WebUserExperience", typeof(Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum), "\\General\\UX", "");
 			prop.DisplayName = "Web User Experience";
 			prop.Resolvers.DefaultValue = new DefaultWebUserExperienceResolver();
 			props.Add(prop);
@@ -584,7 +299,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 			// and false for Default.
 			prop = new PropDefinition("AddStartEndCaptionInComboActions", typeof(bool), "\\General\\Actions\\TooltipText", "", false);
 			prop.DisplayName = "Add Start/End Captions In Combo Actions";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, false }, { DesignSystemFamily.Legacy, true } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, false }, { DesignSystemFamily.Deprecated, true } });
 			props.Add(prop);
 
 			// The static default "AllSelectedRows" must stay one of the two valid values listed
@@ -619,7 +334,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			prop = new PropDefinition("ConfirmOKClass", typeof(string), "\\General\\Actions", "", null);
 			// The static default is null, so the button class comes entirely from the family map.
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.SELDAZOFlat, "LanviRaButton_MainAction_Confirm" }, { DesignSystemFamily.Legacy, "Button_Confirm" } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Default, "LanviRaButton_MainAction_Confirm" }, { DesignSystemFamily.Deprecated, "Button_Confirm" } });
 			prop.DisplayName = "ConfirmOKClass";
 			props.Add(prop);
 
@@ -630,7 +345,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 			prop = new PropDefinition("ConfirmCancelClass", typeof(string), "\\General\\Actions", "", null);
 			// This is one of the few maps with entries for all three families: Prima, Default and
 			// Deprecated.
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Bootstrap, "Button_Standard" }, { DesignSystemFamily.SELDAZOFlat, "LanviRaButton_GreyAction" }, { DesignSystemFamily.Legacy, "Button_Confirm" } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Prima, "Button_Standard" }, { DesignSystemFamily.Default, "LanviRaButton_GreyAction" }, { DesignSystemFamily.Deprecated, "Button_Confirm" } });
 			prop.DisplayName = "ConfirmCancelClass";
 			props.Add(prop);
 
@@ -651,12 +366,12 @@ namespace Jalnora.SELDAZO.Common.Entities
 			// false for Deprecated, overriding the static false.
 			prop = new PropDefinition("HideSearchButton", typeof(bool), "\\General\\Actions", "Hide Search Button", false);
 			prop.DisplayName = "Hide Search Button";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
 			props.Add(prop);
 
 			prop = new PropDefinition("ExecuteComboActionOnClick", typeof(bool), "\\General\\Actions", "Execute Combo Action On Click", true);
 			prop.DisplayName = "Execute Combo Action On Click";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
 			props.Add(prop);
 
 			prop = new PropDefinition("ImageActionColumnWidth", typeof(int), "\\General\\Actions", "", 20);
@@ -730,7 +445,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			prop = new PropDefinition("ShowActionsOnlyIfAvailable", typeof(bool), "\\General\\Grid", "Show grid actions only if available in patterns", true);
 			prop.DisplayName = "ShowActionsOnlyIfAvailable";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
 			props.Add(prop);
 
 			prop = new PropDefinition("UseGenexusPaging", typeof(bool), "\\General\\Grid", "Use GX Paging in grids with automatic refresh", false);
@@ -759,12 +474,12 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			prop = new PropDefinition("GenerateMessageQueueDisplayCode", typeof(bool), "\\General\\User Feedback", "", true);
 			prop.DisplayName = "GenerateMessageQueueDisplayCode";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
 			props.Add(prop);
 
 			prop = new PropDefinition("UseNewPagination", typeof(bool), "\\General\\Responsive Web Design", "", true);
 			prop.DisplayName = "UsePaginationBar";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
 			props.Add(prop);
 
 			// PageLastCaption is shown as "Page Previous Caption", and the default is the HTML
@@ -817,7 +532,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			prop = new PropDefinition("GenerateGridSettings", typeof(bool), "\\General\\Grid\\GridSettings", "Generate grid settings in K2B Entity Services and K2B Prompt", true);
 			prop.DisplayName = "GenerateGridSettings";
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.SELDAZOFlat, true }, { DesignSystemFamily.Legacy, false } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<bool>(new Dictionary<DesignSystemFamily, bool> { { DesignSystemFamily.Default, true }, { DesignSystemFamily.Deprecated, false } });
 			props.Add(prop);
 
 			prop = new PropDefinition("GridSettingsLabel", typeof(string), "\\General\\Grid\\GridSettings", "Title used in grid settings generation");
@@ -829,7 +544,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 			prop.DisplayName = "GridSettingsExpandSymbol";
 			// An empty string for Prima and Deprecated means no expand symbol. Default uses the
 			// HTML entity for the down-pointing triangle.
-			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Bootstrap, "" }, { DesignSystemFamily.SELDAZOFlat, "&#x25BC;" }, { DesignSystemFamily.Legacy, "" } });
+			prop.Resolvers.DefaultValue = new DesignSystemFamilyBasedDefaultResolver<string>(new Dictionary<DesignSystemFamily, string> { { DesignSystemFamily.Prima, "" }, { DesignSystemFamily.Default, "&#x25BC;" }, { DesignSystemFamily.Deprecated, "" } });
 			props.Add(prop);
 
 			// The default is set through the DefaultValue property instead of the constructor,
@@ -1230,8 +945,8 @@ namespace Jalnora.SELDAZO.Common.Entities
 
 			props.Add(OverflowMenuPositionProperty.Instance.Definition);
 			props.Add(ObjectVersionProperty.Instance.Definition);
-			props.Add(PropertyDefinitions.GeneralSettings.ComponentUserControlProperty.Instance.Definition);
-			props.Add(PropertyDefinitions.GeneralSettings.ComboSelectorCaptionProperty.Instance.Definition);
+			props.Add(GeneralSettingsComponentUserControlProperty.Instance.Definition);
+			props.Add(GeneralSettingsComboSelectorCaptionProperty.Instance.Definition);
 
 			// The two base properties are hidden by replacing their Visible resolvers. This only
 			// works because base.ExtendObjectPropertyDefinition has already added them.
@@ -1253,91 +968,5 @@ namespace Jalnora.SELDAZO.Common.Entities
 			prop.AddAttributes(refBCSettings);
 			props.Add(prop);
 		}
-
-		/// <summary>
-		/// This returns "SMOOTH" only when the stored value is Smooth. Any other value gives
-		/// "COMPATIBLE".
-		/// </summary>
-		public string GetSmoothUXValue()
-		{
-			return base.GetPropertyValue<Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum.Smooth ? "SMOOTH" : "COMPATIBLE";
-		}
-
-		/// <summary>
-		/// This is true only when GetSmoothUXValue returns "SMOOTH".
-		/// </summary>
-		public bool HasSmoothUX()
-		{
-			return GetSmoothUXValue() == "SMOOTH";
-		}
-
-		#region Image Restriction UDP's
-		/// <summary>
-		/// Defines the behaviour for image objects for <see cref="Property"/>
-		/// </summary>
-		/// <param name="definition">Property or UDP</param>
-		public void ImageRestriction(PropDefinition definition)
-		{
-			// Only Image objects are accepted, and the property cannot be set to none.
-			// BackwardDependentStrong declares a strong reference, and SelfExclude keeps this
-			// object out of the candidates.
-			KBObjectReferenceSettingsAttribute settings = new KBObjectReferenceSettingsAttribute(new Guid[] { Artech.Genexus.Common.ObjClass.Image });
-			settings.DeclareReferences = Artech.Udm.Framework.References.ReferenceType.BackwardDependentStrong;
-			settings.SelfExclude = true;
-			settings.AllowNone = false;
-			settings.AllowMissingObject = false;
-			// This replaces any attributes already on the definition rather than adding to them.
-			definition.Attributes = new System.Attribute[] { settings };
-		}
-		#endregion
-
-        /// <summary>
-        /// Resolves the one settings object of a model, found by the fixed object GUID. When none
-        /// exists yet it returns a new, unsaved instance, so callers always get a non-null object.
-        /// That object only persists if something later saves it.
-        /// </summary>
-        private class settings : LanviRa.Utils.SingleInstanceObject<K2BGeneralSettings>
-        {
-            public override K2BGeneralSettings Get(KBModel model)
-            {
-                K2BGeneralSettings generalSettings = null;
-                // The key is looked up from the fixed GUID, so every caller of one model reaches
-                // the same stored object. If no key exists, the lookup below is skipped and a
-                // fresh instance is built.
-                EntityKey key = KBObject.GetKey(model, K2BGeneralSettings._GeneralSettingsObjectGUID);
-                if (key != null)
-                    generalSettings = KBObject.Get(model, key) as K2BGeneralSettings;
-
-                // The instance returned here is built in memory only and is not saved. Each call
-                // made while nothing is stored gets a distinct new object.
-                if (generalSettings == null)
-                    return new K2BGeneralSettings(model);
-
-                // A stored object whose Guid differs from the fixed one is given that Guid. Later
-                // lookups by GUID then find this same object instead of creating another.
-                if (!generalSettings.Guid.Equals(K2BGeneralSettings._GeneralSettingsObjectGUID))
-                {
-                    generalSettings.Guid = K2BGeneralSettings._GeneralSettingsObjectGUID;
-
-                    // A frozen KB version is not written to. In that case the Guid is changed only
-                    // on the in-memory object and nothing is stored.
-                    KBVersion version = model.KB.DesignModel.KBVersion;
-                    // A null version counts as not frozen, so the save below still runs.
-                    bool isFrozen = version != null && version.IsFrozen;
-                    if (!isFrozen)
-                    {
-                        KBObjectSavePreferences preferences = new KBObjectSavePreferences();
-                        // ForceSave makes the save go through even though only the Guid changed
-                        // and no designer edit marked the object as dirty.
-                        preferences.ForceSave = true;
-                        generalSettings.Save(preferences);
-                    }
-                }
-
-                // Either the stored object is returned, or that object with its Guid brought in
-                // line with the fixed one.
-                return generalSettings;
-            }
-        }
 	}
 }
