@@ -23,6 +23,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
    /// </summary>
    public static class HelperPol
    {
+#if HELPERPOL_COPY // built once, as Jalnora.SELDAZO.Common.HelperPol (001), which every part reaches
       #region Externals
 
       [DllImport("ProtRun.dll", EntryPoint = "StartProtBatch")]
@@ -131,6 +132,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 
       #endregion
+#endif
 
       /// <summary>
       /// Prints a previous-version update message, or a generic licence error with links. Any extra
@@ -157,6 +159,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
          }
       }
       
+#if HELPERPOL_COPY
       /// <summary>
       /// Any nonzero result from the native start call counts as authorized. The handler stays open
       /// unless closeProtection is set; open handlers are kept by the caller. remainingDays stays
@@ -180,6 +183,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
          return result;
       }
+#endif
       
       /// <summary>
       /// Authorization defaults to true, so any generator guid other than the two handled here, or
@@ -205,7 +209,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                else
                {
                   byte newProtectionHandler;
-                  isAuthorized = CheckProtection(222, 24, 1, false, out remainingDays, out newProtectionHandler);
+                  isAuthorized = Jalnora.SELDAZO.Common.HelperPol.CheckProtection(222, 24, 1, false, out remainingDays, out newProtectionHandler);
                   if (isAuthorized)
                   {
                      instance.SecurityHandlerWeb = newProtectionHandler;
@@ -215,7 +219,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                      // Fallback licence check, closed right away. It authorizes only while the
                      // counted designer objects are at most 20.
                      byte oldProtectionHandler;
-                     isAuthorized = CheckProtection(228, 10, 1, true, out remainingDays, out oldProtectionHandler);
+                     isAuthorized = Jalnora.SELDAZO.Common.HelperPol.CheckProtection(228, 10, 1, true, out remainingDays, out oldProtectionHandler);
                      if (isAuthorized)
                      {
                         int count = 0;
@@ -260,7 +264,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                else
                {
                   byte newProtectionHandler;
-                  isAuthorized = CheckProtection(233, 24, 1, false, out remainingDays, out newProtectionHandler);
+                  isAuthorized = Jalnora.SELDAZO.Common.HelperPol.CheckProtection(233, 24, 1, false, out remainingDays, out newProtectionHandler);
                   if (isAuthorized)
                   {
                      instance.SecurityHandlerSD = newProtectionHandler;
