@@ -8,7 +8,7 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using System.Linq;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.UI

@@ -10,7 +10,7 @@ using Artech.Common.Framework.Commands;
 using System.Drawing;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using LanviRa.Utils.UI.Icons;
-using Artech.Architecture.UI.Framework.Helper;
+using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using LanviRa.Resources;
 using SELDAZO.Packages.Editors.UI;
 
@@ -155,7 +155,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI
 				// shown to the user instead of propagating.
 				TreeView._lastSelectedNode.OpenHelpPageIfAvailable();
 			}
-			catch (Exception e)
+			catch (System.Exception e)
 			{
 				MessageBox.Show(e.Message);
 			}
@@ -343,7 +343,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI
 		{ }
 
 
-		public FormDesignerUIException(string message, Exception innerException) : base(message, innerException)
+		public FormDesignerUIException(string message, System.Exception innerException) : base(message, innerException)
 		{
 		}
 

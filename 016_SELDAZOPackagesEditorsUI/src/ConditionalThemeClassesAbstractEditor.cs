@@ -2,7 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Types;
-using GarmeLin.WorkWithDevices.Custom;
+using Artech.Packages.Patterns.WorkWithDevices.Custom;
 using SELDAZO.Packages.Editors.UI.Editor;
 using LanviRa.Utils;
 using System;

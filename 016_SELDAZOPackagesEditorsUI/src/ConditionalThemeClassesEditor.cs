@@ -18,7 +18,7 @@ namespace SELDAZO.Packages.Editors.UI
 			// Precondition: context.Instance must be a PatternInstanceElementAttributes. Otherwise
 			// the cast yields null and the chain throws NullReferenceException.
 			KBModel model = (context.Instance as PatternInstanceElementAttributes).Element.Instance.Model;
-			K2BGeneralSettings ks = K2BGeneralSettings.Get(model);
+			SELDAZOGeneralSettings ks = SELDAZOGeneralSettings.Get(model);
 
 			// The setting is a comma-separated list. Split keeps spaces and empty entries, so "a,
 			// b," gives "a", " b" and "".
@@ -28,7 +28,7 @@ namespace SELDAZO.Packages.Editors.UI
 		public override StyleObject GetStyleObject(ITypeDescriptorContext context)
 		{
 			KBModel model = (context.Instance as PatternInstanceElementAttributes).Element.Instance.Model;
-			K2BGeneralSettings ks = K2BGeneralSettings.Get(model);
+			SELDAZOGeneralSettings ks = SELDAZOGeneralSettings.Get(model);
 
 			return new StyleObject(LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.GetValue(ks).GetKBObject(model));
 		}

@@ -50,7 +50,7 @@ namespace SELDAZO.Packages.Editors.UI
 		protected virtual DefaultSemanticDateRangeSetCollection GetDefaultRangeSets(ITypeDescriptorContext context)
 		{
 			KBModel model = (context.Instance as PatternInstanceElementAttributes).Element.Instance.Model;
-			K2BGeneralSettings ks = K2BGeneralSettings.Get(model);
+			SELDAZOGeneralSettings ks = SELDAZOGeneralSettings.Get(model);
 
 			return ks.GetPropertyValue<DefaultSemanticDateRangeSetCollection>("DefaultSemanticDateRanges");
 		}

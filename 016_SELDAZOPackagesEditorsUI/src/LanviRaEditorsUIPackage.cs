@@ -32,9 +32,9 @@ namespace SELDAZO.Packages.Editors.UI
 			AddUITypeEditor<EnumValuesPillsEditor, EnumValuesPills>();
 		}
 
-		private void ValidationExeptionOnSaveHandler(Jalnora.Architecture.Common.Objects.KBObject obj)
+		private void ValidationExeptionOnSaveHandler(Artech.Architecture.Common.Objects.KBObject obj)
 		{
-			if (PropertiesDefinition.OpenFailedSaveObjectProperty.Instance.GetValue(obj.Model))
+			if (LanviRa.Utils.PropertiesDefinition.OpenFailedSaveObjectProperty.Instance.GetValue(obj.Model))
 			{
 				LanviRa.Utils.UI.Helpers.OpenUnsavedObject(obj);
 			}

@@ -7,25 +7,17 @@ using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Architecture.UI.Framework.Objects;
 using Artech.Common.Helpers.IO;
-using Artech.Common.Framework.IO;
 using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
 using LanviRa.Utils.Preview;
 using LanviRa.Utils.UI.Controls;
 using Artech.FrameworkDE;
-using Artech.Architecture.UI.Framework.Observer;
-using Artech.Architecture.UI.Framework.Notification;
 using System.IO.Compression;
 using Artech.Architecture.UI.Framework.Controls;
-using Artech.Architecture.UI.Framework.Data;
 using Artech.Common.Properties;
 using LanviRa.Utils.UI;
-using Artech.Architecture.Common.Properties;
 using Artech.Architecture.UI.Framework.Packages;
-using Artech.FrameworkDE.Forms;
-using Artech.Common.Services;
 using Artech.Common.Helpers;
-using Artech.Architecture.UI.Framework.Explorer;
 
 namespace SELDAZO.Packages.Editors.UI
 {

@@ -1,10 +1,7 @@
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.Attributes;
-using Artech.Architecture.Common.UI;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Genexus.Common.Objects.Properties;
-using GarmeLin.WorkWithDevices.Custom;
+using Artech.Packages.Patterns.WorkWithDevices.Custom;
 using System;
 using System.ComponentModel;
 using System.Drawing.Design;

@@ -10,6 +10,10 @@ using System.Runtime.InteropServices;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Packages;
+using Artech.Architecture.UI.Framework.Editors;
+using Artech.Architecture.UI.Framework.Objects;
+using Artech.Architecture.UI.Framework.Packages;
+using Artech.Common.Framework.Commands;
 
 namespace Host
 {
@@ -107,8 +111,56 @@ namespace Host
                     kb.Events.Raise("event://KnowledgeBase/AfterSetActiveVersion", kb, new Artech.Architecture.Common.Events.KBVersionEventArgs(version, version.Model));
                     Console.WriteLine($"Active version {version.Name}");
                     break;
+                case "open":
+                    OpenObject(kb.DesignModel.Objects.GetByName(arguments[0]).First(), arguments.Skip(1).ToArray());
+                    break;
                 default:
                     throw new ArgumentException($"Unknown command '{command}'");
+            }
+        }
+
+        /// <summary>
+        /// Opens an object as the IDE does: each part in the editor a package added for the part's type, shown in a window;
+        /// an optional part that asks to be left out is not opened. The commands named run in each editor, then the
+        /// editors write their changes into the parts and a changed object is saved.
+        /// </summary>
+        public static void OpenObject(KBObject obj, string[] commands)
+        {
+            var document = new GxDocument(obj);
+            int opened = 0;
+            foreach (IGxDocumentPart documentPart in document.GetDocumentParts())
+            {
+                string partName = $"{documentPart.Part.GetType().Name} of {obj.Name}";
+                if (documentPart.Part is IOptionalPart optional && optional.ShouldIgnorePart())
+                {
+                    Console.WriteLine($"{partName} is left out: the part asks to be ignored");
+                    continue;
+                }
+                BaseEditor editor = AbstractPackageUI.CreateEditor(documentPart);
+                if (editor == null)
+                    continue;
+                opened++;
+                using (var window = new System.Windows.Forms.Form { Text = partName })
+                {
+                    editor.Dock = System.Windows.Forms.DockStyle.Fill;
+                    window.Controls.Add(editor);
+                    window.Show();
+                    System.Windows.Forms.Application.DoEvents();
+                    Console.WriteLine($"Opened {partName} in {editor.GetType().FullName}");
+                    foreach (string name in commands)
+                    {
+                        CommandKey key = AbstractPackageUI.FindCommand(name) ?? throw new ArgumentException($"Unknown command '{name}'");
+                        Console.WriteLine(AbstractPackageUI.Exec(key, new CommandData(), editor) ? $"Ran {name}" : $"{name} was not handled");
+                    }
+                    editor.UpdateData();
+                }
+            }
+            if (opened == 0)
+                Console.WriteLine($"No part of {obj.Name} opens in an editor");
+            if (document.Dirty)
+            {
+                obj.Save();
+                Console.WriteLine($"Saved {obj.QualifiedNameString}");
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms.Design;
-using Artech.Architecture.Common.WizardData;
 using System.Windows.Forms;
 using System.Drawing.Design;
 using Artech.Architecture.Common.Objects;

@@ -1,4 +1,3 @@
-using Artech.Core.UI.TypeDescriptors;
 using System.ComponentModel;
 using System.Drawing.Design;
 using Artech.Architecture.Common.Objects;

@@ -8,8 +8,6 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Types;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Common.Properties;
-using Artech.Genexus.Common.Collections;
-using Artech.Architecture.Language.Services;
 using Artech.Architecture.Common;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;

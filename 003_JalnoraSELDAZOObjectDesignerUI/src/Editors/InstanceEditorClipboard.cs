@@ -39,7 +39,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				}
 				return false;
 			}
-			catch (Exception)
+			catch (System.Exception)
 			{
 				return false;
 			}

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Artech.Architecture.UI.Framework.Services;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using GarmeLin.WorkWithDevices.Custom;
+using Artech.Packages.Patterns.WorkWithDevices.Custom;
 using LanviRa.Resources;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors

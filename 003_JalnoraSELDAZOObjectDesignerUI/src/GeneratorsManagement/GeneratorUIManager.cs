@@ -77,7 +77,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.GeneratorsManagement
 
 
 				}
-				catch (Exception ex)
+				catch (System.Exception ex)
 				{
 					ErrorHandler.ExceptionToAllLogs(ex, Context.Model);
 					Console.WriteLine("Could not load " + generator);

@@ -11,7 +11,6 @@ using System.Drawing;
 using LanviRa.Resources;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Framework;
-using Artech.Common.Data;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem
 {

@@ -8,7 +8,6 @@ using Jalnora.SELDAZO.Common.Types;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Services;
 using System.ComponentModel;
-using Artech.Architecture.UI.Framework.Selector.ConcreteSelectors;
 using Artech.Genexus.Common;
 using System;
 

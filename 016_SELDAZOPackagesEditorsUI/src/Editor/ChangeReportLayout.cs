@@ -3,9 +3,7 @@ using System.Windows.Forms;
 using LanviRa.Utils;
 using LanviRa.Utils.UI;
 using LanviRa.Utils.UI.Controls;
-using Artech.Architecture.UI.Framework.Explorer;
 using Artech.Architecture.UI.Framework.Services;
-using Artech.Architecture.LanguageService;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
@@ -16,7 +14,7 @@ using Artech.Udm.Framework;
 
 namespace SELDAZO.Packages.Editors.UI.Editor
 {
-    public partial class ChangeReportLayout : K2BForm
+    public partial class ChangeReportLayout : SELDAZOForm
     {
         public const string FormIdentifier = "ChangeRportLayout";
 
@@ -91,7 +89,7 @@ namespace SELDAZO.Packages.Editors.UI.Editor
         /// <summary>
         /// This is computed once, when the type is first used.
         /// </summary>
-        public static readonly string UserReportLayoutImage = ImageUtils.GetImageUrlEncodingForPNG(null, Resources.UserReportLayout);
+        public static readonly string UserReportLayoutImage = LanviRa.Utils.ImageHandling.ImageUtils.GetImageUrlEncodingForPNG(null, Resources.UserReportLayout);
 
         /// <summary>
         /// Lazily lists procedures flagged LanviRa_IsLayout. Image is null when no preview image
@@ -103,8 +101,8 @@ namespace SELDAZO.Packages.Editors.UI.Editor
             var model = Context.Model;
             foreach (Procedure reportProcedure in model.GetObjects<Procedure>().GetByPropertyValue("LanviRa_IsLayout", true))
             {
-                Image image = ((KBObjectReference)PropertiesDefinition.LayoutPreviewImageProperty.Instance.GetValue(reportProcedure))?.GetKBObject(model) as Image;
-                string imageUrl = image != null ? ImageUtils.GetImageItemUrlEncoding(image.GetImage()) : null;
+                Image image = ((KBObjectReference)LanviRa.Utils.PropertiesDefinition.LayoutPreviewImageProperty.Instance.GetValue(reportProcedure))?.GetKBObject(model) as Image;
+                string imageUrl = image != null ? LanviRa.Utils.ImageHandling.ImageUtils.GetImageItemUrlEncoding(image.GetImage()) : null;
                 yield return (reportProcedure.Description, imageUrl, reportProcedure.Module.QualifiedNameString, reportProcedure.LastUpdate.ToString("MMM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture), reportProcedure.Id.ToString());
             }
         }

@@ -1,6 +1,5 @@
 using Artech.Architecture.UI.Framework.Controls;
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.Common.Forms;
 using Jalnora.SELDAZO.Common.Types;
 using System;
 using System.Collections.Generic;
@@ -16,6 +15,10 @@ namespace SELDAZO.Packages.Editors.UI.Editor
         public ConditionalThemeClasses Value { get; set; }
 
         public string[] AvailableClasses { get; set; }
+
+        // Joined from piece ConditionalThemeClassesHTMLEditor.3.cs: the cache the Browser property fills.
+        private LanviRa.Utils.UI.Controls.WebBrowser m_browser;
+        private bool m_browserLoaded;
 
         #region WEB BROWSER
         private LanviRa.Utils.UI.Controls.WebBrowser Browser
@@ -136,5 +139,9 @@ namespace SELDAZO.Packages.Editors.UI.Editor
 
         }
         #endregion //DESIGNER
+
+        // Joined from ConditionalThemeClassesHTMLEditor.2.Designer.cs, whose Dispose and InitializeComponent stand above.
+        private System.ComponentModel.IContainer components = null;
+        private System.Windows.Forms.PictureBox DeveloperToolsCtl;
     }
 }

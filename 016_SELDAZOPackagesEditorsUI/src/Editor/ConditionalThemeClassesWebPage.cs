@@ -1,5 +1,3 @@
-using Artech.Common.Helpers.Errors;
-using Artech.FrameworkDE.Editors;
 using Artech.Genexus.Common.Parts.WebForm;
 using Artech.Udm.Framework;
 using LanviRa.Utils.UI.Controls;
@@ -7,7 +5,7 @@ using System;
 
 namespace SELDAZO.Packages.Editors.UI.Editor
 {
-    public class ConditionalThemeClassesWebPage : WebPage
+    public partial class ConditionalThemeClassesWebPage : WebPage
     {
         private void Control_Shown(object sender, EventArgs e)
         {

@@ -93,6 +93,15 @@ namespace LanviRa.Utils.UI.Controls
 			PageHead = new WebPageHeadHtml(this);
 		}
 
+		/// <summary>
+		/// A page shown in a browser it is given at once: the methods object is bound to it.
+		/// </summary>
+		[MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public WebPage(IJavascriptMethods javascriptMethodsClass, WebBrowser browser) : this(javascriptMethodsClass)
+		{
+			Browser = browser;
+		}
+
 		public string PageHeadHtml
 		{
 			[MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -17,5 +17,10 @@ namespace Artech.FrameworkDE
         public virtual void Reset()
         {
         }
+
+        /// <summary>Called by the IDE when the tool window is closed.</summary>
+        public virtual void OnClose()
+        {
+        }
     }
 }

@@ -201,7 +201,15 @@ namespace Artech.Architecture.Common.Objects
 
         public static T Create<T>(KBModel model) where T : KBObject => (T)Activator.CreateInstance(typeof(T), model);
 
-        public static KBObject Create(KBModel model, Guid type) => (KBObject)Activator.CreateInstance(KBObjectDescriptor.Get(type).ObjectType, model);
+        /// <summary>Creates an object of the type; a part a package registered and added to the type's descriptor comes with it (a part adds itself to its object).</summary>
+        public static KBObject Create(KBModel model, Guid type)
+        {
+            KBObjectDescriptor descriptor = KBObjectDescriptor.Get(type);
+            var obj = (KBObject)Activator.CreateInstance(descriptor.ObjectType, model);
+            foreach (Type partType in Packages.AbstractPackage.Packages.SelectMany(p => p.PartTypes).Distinct().Where(t => descriptor.Parts.Contains(t.GUID) && obj.Parts.Get(t.GUID) == null).ToList())
+                Activator.CreateInstance(partType, obj);
+            return obj;
+        }
 
         /// <summary>Resolves a name from a module: the object in that module, else in the root.</summary>
         public static KBObject ResolveName(Module module, Guid type, string name)

@@ -37,6 +37,8 @@ namespace Artech.Architecture.Common.Objects
             }
             foreach (KBObjectPart part in obj.Parts)
             {
+                if (part is IOptionalPart optional && optional.ShouldIgnorePart())
+                    continue;
                 string content = part.SerializedContent;
                 if (content == null)
                     continue;

@@ -21,6 +21,7 @@ namespace Artech.Architecture.Common.Packages
         protected AbstractPackage()
         {
             s_packages.Add(this);
+            PackageManager.Manager.Register(this);
         }
 
         public virtual Guid Id => GetType().GUID;
@@ -67,6 +68,9 @@ namespace Artech.Architecture.Common.Packages
 
         /// <summary>Registers a part type the package adds.</summary>
         protected void AddPart<T>() where T : KBObjectPart => m_partTypes.Add(typeof(T));
+
+        /// <summary>The part types the package registered.</summary>
+        internal IEnumerable<Type> PartTypes => m_partTypes;
 
         /// <summary>Registers a category (folder) of objects the package adds.</summary>
         protected void AddCategory(Guid id, string name, System.Drawing.Icon icon) => m_categories.Add(new KeyValuePair<Guid, string>(id, name));

@@ -15,7 +15,12 @@ namespace Artech.Architecture.Common.Packages
 
         public IEnumerable<IGxPackage> Packages => m_packages;
 
-        public void Register(IGxPackage package) => m_packages.Add(package);
+        /// <summary>Holds the package the host loaded; a package of the same Id loaded again takes the place of the earlier one.</summary>
+        public void Register(IGxPackage package)
+        {
+            m_packages.RemoveAll(p => p.Id == package.Id);
+            m_packages.Add(package);
+        }
 
         public IGxPackage GetPackage(Guid id) => m_packages.FirstOrDefault(p => p.Id == id);
 

@@ -32,5 +32,7 @@ namespace Artech.Architecture.UI.Framework.Services
         {
             m_documents.Remove(obj);
         }
+
+        public event System.EventHandler<DocumentEventArgs> AfterSaveDocument;
     }
 }

@@ -11,5 +11,7 @@ namespace Artech.Architecture.UI.Framework.Services
         bool IsOpenDocument(KBObject obj, out IGxDocument document);
 
         void CloseDocument(KBObject obj);
+
+        event System.EventHandler<DocumentEventArgs> AfterSaveDocument;
     }
 }

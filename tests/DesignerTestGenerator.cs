@@ -1,0 +1,74 @@
+// A test-only generator for 002's designer, declared with 002's own attributes as 006's nodes are.
+// 002's GeneratorManagers loads entry points by assembly-qualified name only; the web panel one names
+// the assembly Jalnora.SELDAZO.WebPanelBuilderGen (006, not built), which is resolved here to this assembly.
+using System;
+using System.Reflection;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.ObjectDesigner.Interop;
+using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using DesignerPackage = Jalnora.SELDAZO.ObjectDesigner.Package;
+
+namespace Jalnora.SELDAZO.WebPanelBuilderGen
+{
+    public class WebPanelDesignerEntryPoint : BaseGeneratorEntryPoint
+    {
+        public static readonly Guid TestId = new Guid("5e1da2a0-7e57-4000-8000-00000000d001");
+        public override Guid Id => TestId;
+        public override IMetadataTypesInfo GetMetadataTypes() => new TestMetadata();
+        public override ObjectDesignerGeneratorType GeneratorType => ObjectDesignerGeneratorType.ObjectGenerator;
+        public override string GeneratorLogo => "TestLogo";
+        public override string GeneratorRulesSlotName => "PELRETEC";
+        public override Guid GetGeneratedObjectGuid() => ObjClass.WebPanel;
+        public override Guid LayoutObjectsClass => ObjClass.WebPanel;
+        public override string GeneratorDescription => "Test Designer";
+        public override string GeneratorName => "TestDesigner";
+        public override void UpdatePanelRelatedToLayout(KBObject o) { }
+        public override Version GetInstanceVersion() => new Version(1, 0);
+
+        class TestMetadata : IMetadataTypesInfo
+        {
+            public Type GetRootNode() => typeof(TestFormNode);
+            public Type GetSettingsNode() => null;
+        }
+
+        /// <summary>Creates 002's package as the start does, with this assembly standing for the generator's.</summary>
+        public static DesignerPackage CreatePackage()
+        {
+            ResolveEventHandler resolve = (s, e) => new AssemblyName(e.Name).Name == "Jalnora.SELDAZO.WebPanelBuilderGen" ? typeof(TestFormNode).Assembly : null;
+            AppDomain.CurrentDomain.AssemblyResolve += resolve;
+            try
+            {
+                var package = (DesignerPackage)Activator.CreateInstance(typeof(DesignerPackage));
+                package.Initialize(null);
+                package.PostInitialize();
+                return package;
+            }
+            finally { AppDomain.CurrentDomain.AssemblyResolve -= resolve; }
+        }
+    }
+
+    [NodeDefinition("TestForm", false, "Actions")]
+    [ChildDefinition(typeof(TestHeaderNode), false, false)]
+    [ChildDefinition(typeof(TestItemNode), true, true)]
+    public class TestFormNode : BaseDesignerRootNode
+    {
+        public TestFormNode(FormDesignerPart part) : base(part) { }
+    }
+
+    [NodeDefinition("Header", true, "Attribute")]
+    public class TestHeaderNode : BaseDesignerNode
+    {
+        public TestHeaderNode(BaseDesignerNode parent, FormDesignerPart part) : base(parent, part) { }
+
+        [NodePropertyDefinition]
+        public string Title { get => GetPropertyValue<string>("Title"); set => SetPropertyValue("Title", value); }
+    }
+
+    [NodeDefinition("Item", true, "Action")]
+    public class TestItemNode : BaseDesignerNode
+    {
+        public TestItemNode(BaseDesignerNode parent, FormDesignerPart part) : base(parent, part) { }
+    }
+}

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Editors;
+using Artech.Architecture.UI.Framework.Objects;
+using Artech.Architecture.UI.Framework.Packages;
+using Artech.Common.Framework.Commands;
+using Artech.Genexus.Common;
+using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using Jalnora.SELDAZO.WebPanelBuilderGen;
+using Xunit;
+using CoreKeys = Artech.Architecture.UI.Framework.Commands.CommandKeys.Core;
+using DesignerKeys = Jalnora.SELDAZO.ObjectDesigner.UI.CommandKeys;
+using UIPackage = Jalnora.SELDAZO.ObjectDesigner.UI.Package;
+
+namespace Tests
+{
+    // 003's package created as the start creates it; a web panel's designer part (with the test generator) opens
+    // in the editor the package added for it, and the designer commands run through the host's dispatch.
+    [Collection("Designer")]
+    public class ObjectDesignerUITests
+    {
+        static readonly UIPackage s_package = CreateUIPackage();
+
+        static UIPackage CreateUIPackage()
+        {
+            var package = (UIPackage)Activator.CreateInstance(typeof(UIPackage));
+            package.Initialize(null);
+            package.PostInitialize();
+            return package;
+        }
+
+        readonly FormDesignerPart m_part;
+        readonly BaseEditor m_editor;
+
+        public ObjectDesignerUITests(DesignerFixture fixture)
+        {
+            KBObject panel = KBObject.Create(new KnowledgeBase("DesignerUIKB", Path.GetTempPath()).DesignModel, ObjClass.WebPanel);
+            m_part = panel.Parts.Get<FormDesignerPart>();
+            m_part.SetGeneratorManager(m_part.GeneratorManagers.GetGeneratorManager(WebPanelDesignerEntryPoint.TestId));
+            m_editor = AbstractPackageUI.CreateEditor(new GxDocument(panel).GetDocumentParts().Single(p => p.Part == m_part));
+        }
+
+        BaseDesignerRootNode Root => m_part.RootElement;
+        string[] Names => Root.Children.Select(n => n.InternalName).ToArray();
+        TreeView Tree => FindTree(m_editor);
+
+        static TreeView FindTree(Control control) => control as TreeView ?? control.Controls.Cast<Control>().Select(FindTree).FirstOrDefault(t => t != null);
+
+        bool Exec(CommandKey key, params object[] parameters) => AbstractPackageUI.Exec(key, new CommandData(parameters), m_editor);
+
+        CommandState Query(CommandKey key, params object[] parameters)
+        {
+            var status = new CommandStatus(CommandState.Unknown);
+            m_editor.QueryState(key, new CommandData(parameters), ref status);
+            return status.State;
+        }
+
+        [Fact]
+        public void AddTreeNode_ShowsTheNode_UndoAndRedoThroughTheEditor()
+        {
+            Assert.Equal("Jalnora.SELDAZO.ObjectDesigner.UI.Editors.FormDesignerEditor", m_editor.GetType().FullName);
+            Assert.Same(DesignerKeys.AddTreeNode, AbstractPackageUI.FindCommand("AddTreeNode"));
+
+            Assert.True(Exec(DesignerKeys.AddTreeNode, typeof(TestItemNode), Root));
+            Assert.Equal(new[] { "Header", "Item" }, Names);
+            Assert.Equal(2, Tree.Nodes[0].Nodes.Count);
+
+            Assert.True(Exec(CoreKeys.Undo));
+            Assert.Equal(new[] { "Header" }, Names);
+            Assert.Equal(1, Tree.Nodes[0].Nodes.Count);
+            Assert.True(Exec(CoreKeys.Redo));
+            Assert.Equal(new[] { "Header", "Item" }, Names);
+        }
+
+        [Fact]
+        public void ChangeNodeIndex_MovesTheNode_UndoRestoresTheOrder()
+        {
+            Exec(DesignerKeys.AddTreeNode, typeof(TestItemNode), Root);
+            BaseDesignerNode item = Root.Children.Last();
+
+            Assert.True(Exec(DesignerKeys.ChangeNodeIndex, 0, item));
+            Assert.Equal(new[] { "Item", "Header" }, Names);
+            Assert.Equal("Item", Tree.Nodes[0].Nodes[0].Text);
+            Exec(CoreKeys.Undo);
+            Assert.Equal(new[] { "Header", "Item" }, Names);
+        }
+
+        // The editor enables a designer operation only where the tree's rules allow it.
+        [Fact]
+        public void Operations_AreEnabledOnlyWhereTheParentAcceptsThem()
+        {
+            BaseDesignerNode header = Root.Children.Single();
+            Assert.Equal(CommandState.Disabled, Query(DesignerKeys.AddTreeNode, typeof(TestHeaderNode), Root));
+            Assert.Equal(CommandState.Enabled, Query(DesignerKeys.AddTreeNode, typeof(TestItemNode), Root));
+            Assert.Equal(CommandState.Disabled, Query(DesignerKeys.ChangeParent, Root, header));
+            Assert.Equal(CommandState.Disabled, Query(DesignerKeys.ChangeNodeIndex, 1, header));
+            Assert.Equal(CommandState.Disabled, Query(CoreKeys.Undo));
+        }
+
+        [Fact]
+        public void ExpandAndCollapseAll_RunOnTheTree()
+        {
+            Assert.True(Exec(DesignerKeys.CollapseAllNodes));
+            Assert.False(Tree.Nodes[0].IsExpanded);
+            Assert.True(Exec(DesignerKeys.ExpandAllNodes));
+            Assert.True(Tree.Nodes[0].IsExpanded);
+        }
+    }
+}
