@@ -5,6 +5,7 @@ using System;
 using System.Reflection;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
@@ -58,17 +59,25 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
     }
 
     [NodeDefinition("Header", true, "Attribute")]
-    public class TestHeaderNode : BaseDesignerNode
+    public class TestHeaderNode : BaseDesignerNode, IGetRowsCells
     {
         public TestHeaderNode(BaseDesignerNode parent, FormDesignerPart part) : base(parent, part) { }
 
         [NodePropertyDefinition]
         public string Title { get => GetPropertyValue<string>("Title"); set => SetPropertyValue("Title", value); }
+
+        [NodePropertyDefinition]
+        public ResponsiveSizes Sizes { get => GetPropertyValue<ResponsiveSizes>("Sizes"); set => SetPropertyValue("Sizes", value); }
+
+        public string[][] GetRowsCells() => new[] { new[] { Title } };
     }
 
     [NodeDefinition("Item", true, "Action")]
     public class TestItemNode : BaseDesignerNode
     {
         public TestItemNode(BaseDesignerNode parent, FormDesignerPart part) : base(parent, part) { }
+
+        [NodePropertyDefinition]
+        public ResponsiveSizes Sizes { get => GetPropertyValue<ResponsiveSizes>("Sizes"); set => SetPropertyValue("Sizes", value); }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the host IDE SDK: the descriptor of a defined property of a property bag.
 using System;
 using System.ComponentModel;
+using System.Linq;
 
 namespace Artech.Common.Properties
 {
@@ -29,6 +30,17 @@ namespace Artech.Common.Properties
                 return false;
             IValidResolver resolver = m_definition.Resolvers.Get<IValidResolver>();
             return resolver == null || resolver.IsValid(m_bag, value);
+        }
+
+        /// <summary>An instance of the editor the definition names (assembly-qualified, or a full name in a loaded assembly) when it is of the asked base type; else the base behaviour.</summary>
+        public override object GetEditor(Type editorBaseType)
+        {
+            string name = m_definition.EditorTypeName;
+            Type editorType = string.IsNullOrEmpty(name) ? null : (Type.GetType(name, false)
+                ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name, false)).FirstOrDefault(t => t != null));
+            if (editorType != null && editorBaseType != null && editorBaseType.IsAssignableFrom(editorType))
+                return Activator.CreateInstance(editorType);
+            return base.GetEditor(editorBaseType);
         }
 
         public override object GetValue(object component) => ((PropertiesObject)component).GetPropertyValue(Name);
