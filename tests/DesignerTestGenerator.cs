@@ -15,7 +15,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {
     public class WebPanelDesignerEntryPoint : BaseGeneratorEntryPoint
     {
-        public static readonly Guid TestId = new Guid("5e1da2a0-7e57-4000-8000-00000000d001");
+        // The id of the web panel designer it stands for, so the licence gate applies to it as to the real one.
+        public static readonly Guid TestId = LanviRa.Utils.Constants.WebPanelDesignerGeneratorGUID;
         public override Guid Id => TestId;
         public override IMetadataTypesInfo GetMetadataTypes() => new TestMetadata();
         public override ObjectDesignerGeneratorType GeneratorType => ObjectDesignerGeneratorType.ObjectGenerator;

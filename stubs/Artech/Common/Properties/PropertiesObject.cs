@@ -176,9 +176,14 @@ namespace Artech.Common.Properties
         /// <summary>Called once the values are read back: the object stands as loaded, unchanged.</summary>
         public virtual void EndDeserialization() => IsPristine = true;
 
-        /// <summary>Descriptors of the defined properties.</summary>
+        private PropertyManager m_manager;
+
+        /// <summary>The property manager over this bag (the bag itself when it is one).</summary>
+        private PropertyManager Manager() => this as PropertyManager ?? (m_manager ?? (m_manager = new PropertyManager { PropertiesObject = this, Owner = this }));
+
+        /// <summary>Descriptors of the defined properties; as the host does, their resolvers are handed the bag's property manager.</summary>
         public System.ComponentModel.PropertyDescriptorCollection GetProperties() =>
-            new System.ComponentModel.PropertyDescriptorCollection(GetPropertiesDefinition().Select(d => (System.ComponentModel.PropertyDescriptor)new PropertySpecDescriptor(d, this)).ToArray());
+            new System.ComponentModel.PropertyDescriptorCollection(GetPropertiesDefinition().Select(d => (System.ComponentModel.PropertyDescriptor)new PropertySpecDescriptor(d, Manager())).ToArray());
 
         /// <summary>Whether every value set on a defined property is valid for it; each invalid one is reported.</summary>
         public virtual bool ValidateState(Artech.Common.Diagnostics.OutputMessages output)

@@ -171,6 +171,8 @@ namespace Artech.Architecture.Common.Objects
             OnAfterSave();
             foreach (KBObjectPart part in Parts.ToList())
             {
+                // Once saved, no part stands changed.
+                part.Dirty = false;
                 part.DirtyProperties.Clear();
                 part.OnAfterSave();
             }

@@ -7,7 +7,8 @@ namespace Artech.Common.Helpers.IO
 {
     public static class PathHelper
     {
-        public static string StartupPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory;
+        /// <summary>The IDE's folder, ending with a separator (callers append names to it).</summary>
+        public static string StartupPath { get; set; } = NormalizeDirectory(AppDomain.CurrentDomain.BaseDirectory);
         public static string PackagesPath { get; set; } = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Packages");
         public static string DataPathCompanyName { get; set; } = "Artech";
         public static string DataPathProductName { get; set; } = "GeneXus";
