@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Controls;
 using Artech.Architecture.UI.Framework.Editors;
 using Artech.Architecture.UI.Framework.Objects;
 using Artech.Architecture.UI.Framework.Packages;
@@ -21,7 +22,7 @@ namespace Tests
     // 003's package created as the start creates it; a web panel's designer part (with the test generator) opens
     // in the editor the package added for it, and the designer commands run through the host's dispatch.
     [Collection("Designer")]
-    public class ObjectDesignerUITests
+    public class ObjectDesignerUITests : IDisposable
     {
         static readonly UIPackage s_package = CreateUIPackage();
 
@@ -35,6 +36,7 @@ namespace Tests
 
         readonly FormDesignerPart m_part;
         readonly BaseEditor m_editor;
+        readonly Form m_window = new Form();
 
         public ObjectDesignerUITests(DesignerFixture fixture)
         {
@@ -42,7 +44,13 @@ namespace Tests
             m_part = panel.Parts.Get<FormDesignerPart>();
             m_part.SetGeneratorManager(m_part.GeneratorManagers.GetGeneratorManager(WebPanelDesignerEntryPoint.TestId));
             m_editor = AbstractPackageUI.CreateEditor(new GxDocument(panel).GetDocumentParts().Single(p => p.Part == m_part));
+            // Shown in a window, as the start shows an editor.
+            m_window.Controls.Add(m_editor);
+            m_window.Show();
+            Application.DoEvents();
         }
+
+        public void Dispose() => m_window.Dispose();
 
         BaseDesignerRootNode Root => m_part.RootElement;
         string[] Names => Root.Children.Select(n => n.InternalName).ToArray();
@@ -99,6 +107,20 @@ namespace Tests
             Assert.Equal(CommandState.Disabled, Query(DesignerKeys.ChangeParent, Root, header));
             Assert.Equal(CommandState.Disabled, Query(DesignerKeys.ChangeNodeIndex, 1, header));
             Assert.Equal(CommandState.Disabled, Query(CoreKeys.Undo));
+        }
+
+        // The document outliner mirrors the designer's nodes; selecting an item there selects its node in the editor.
+        [Fact]
+        public void Outliner_FollowsTheNodes_AndSelectsInTheEditor()
+        {
+            IOutlinerSelectionResolver outliner = m_editor.OutlinerSelectionResolver;
+            Exec(DesignerKeys.AddTreeNode, typeof(TestItemNode), Root);
+            IOutlinerItem[] items = outliner.SelectionRoot.Children;
+            Assert.Equal(new[] { "Header", "Item" }, items.Select(i => i.Text).ToArray());
+
+            items[1].OnSelect();
+            Assert.True(outliner.IsSelected(items[1]));
+            Assert.False(outliner.IsSelected(items[0]));
         }
 
         [Fact]
