@@ -74,11 +74,20 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
     }
 
     [NodeDefinition("Item", true, "Action")]
+    [ChildDefinition(typeof(TestItemNode), true, true)]
+    [ChildDefinition(typeof(TestGroupNode), true, true)]
     public class TestItemNode : BaseDesignerNode
     {
         public TestItemNode(BaseDesignerNode parent, FormDesignerPart part) : base(parent, part) { }
 
         [NodePropertyDefinition]
         public ResponsiveSizes Sizes { get => GetPropertyValue<ResponsiveSizes>("Sizes"); set => SetPropertyValue("Sizes", value); }
+    }
+
+    [NodeDefinition("Group", true, "Actions")]
+    [ChildDefinition(typeof(TestHeaderNode), false, false)]
+    public class TestGroupNode : BaseDesignerNode
+    {
+        public TestGroupNode(BaseDesignerNode parent, FormDesignerPart part) : base(parent, part) { }
     }
 }

@@ -97,6 +97,34 @@ namespace Tests
             Assert.Equal(new[] { "Header", "Item" }, Names);
         }
 
+        [Fact]
+        public void ChangeParent_MovesTheNodeUnderTheNewParent_InTheTreeToo()
+        {
+            Exec(DesignerKeys.AddTreeNode, typeof(TestItemNode), Root);
+            Exec(DesignerKeys.AddTreeNode, typeof(TestItemNode), Root);
+            BaseDesignerNode first = Root.Children[1], second = Root.Children[2];
+
+            Assert.True(Exec(DesignerKeys.ChangeParent, second, first));
+            Assert.Equal(new[] { "Header", "Item" }, Names);
+            Assert.Same(first, second.Parent);
+            Assert.Equal(2, Tree.Nodes[0].Nodes.Count);
+            Assert.Equal(1, Tree.Nodes[0].Nodes[1].Nodes.Count);
+        }
+
+        // A node added with its required children is one change: one undo takes all of it away.
+        [Fact]
+        public void AddTreeNode_WithRequiredChildren_IsUndoneAsOne()
+        {
+            Exec(DesignerKeys.AddTreeNode, typeof(TestItemNode), Root);
+            BaseDesignerNode item = Root.Children.Last();
+            Exec(DesignerKeys.AddTreeNode, typeof(TestGroupNode), item);
+            Assert.IsType<TestHeaderNode>(item.Children.Single().Children.Single());
+
+            Exec(CoreKeys.Undo);
+            Assert.Empty(item.Children);
+            Assert.Equal(new[] { "Header", "Item" }, Names);
+        }
+
         // The editor enables a designer operation only where the tree's rules allow it.
         [Fact]
         public void Operations_AreEnabledOnlyWhereTheParentAcceptsThem()

@@ -106,7 +106,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 			{
 				// The new node and its required children reach the tree through the metadata
 				// change handler.
-				FormDesignerPart.GeneratorManager.CreateNode((BaseDesignerNode)commandData.Parameters[1], (Type)commandData.Parameters[0], true, out int _);
+				AsOneCommand(() => FormDesignerPart.GeneratorManager.CreateNode((BaseDesignerNode)commandData.Parameters[1], (Type)commandData.Parameters[0], true, out int _));
 				return true;
 			}
 			if (cmdKey == Artech.Architecture.UI.Framework.Commands.CommandKeys.Core.Undo)
@@ -157,6 +157,23 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				return true;
 			}
 			return m_TreeView.QueryState(cmdKey, commandData, ref status) || base.QueryState(cmdKey, commandData, ref status);
+		}
+
+		/// <summary>
+		/// A change made of several designer operations (a node with its required children) is
+		/// recorded as one macro command, so one undo reverses all of it.
+		/// </summary>
+		private void AsOneCommand(Action change)
+		{
+			m_CommandManager.BeginMacroCommand();
+			try
+			{
+				change();
+			}
+			finally
+			{
+				m_CommandManager.EndMacroCommand();
+			}
 		}
 
 		private static bool IsSelfOrDescendant(BaseDesignerNode candidate, BaseDesignerNode node)
