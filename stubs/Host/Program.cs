@@ -126,7 +126,8 @@ namespace Host
         /// </summary>
         public static void OpenObject(KBObject obj, string[] commands)
         {
-            var document = new GxDocument(obj);
+            var documents = (Artech.Architecture.UI.Framework.Services.DocumentManagerService)Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager;
+            IGxDocument document = documents.OpenDocument(obj, Artech.Architecture.UI.Framework.Services.OpenDocumentOptions.CurrentVersion);
             int opened = 0;
             foreach (IGxDocumentPart documentPart in document.GetDocumentParts())
             {
@@ -159,7 +160,7 @@ namespace Host
                 Console.WriteLine($"No part of {obj.Name} opens in an editor");
             if (document.Dirty)
             {
-                obj.Save();
+                documents.SaveDocument(document);
                 Console.WriteLine($"Saved {obj.QualifiedNameString}");
             }
         }

@@ -34,5 +34,13 @@ namespace Artech.Architecture.UI.Framework.Services
         }
 
         public event System.EventHandler<DocumentEventArgs> AfterSaveDocument;
+
+        /// <summary>The host's call: saves the document's object, then raises AfterSaveDocument.</summary>
+        public void SaveDocument(IGxDocument document)
+        {
+            document.Object.Save();
+            document.Dirty = false;
+            AfterSaveDocument?.Invoke(this, new DocumentEventArgs(document));
+        }
     }
 }
