@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using Artech.Architecture.Common.Objects;
-using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
@@ -34,17 +33,11 @@ namespace Tests
         public DesignerOperationsTests(DesignerFixture fixture)
         {
             m_model = new KnowledgeBase("DesignerKB", Path.GetTempPath()).DesignModel;
-            m_part = NewPanelPart(m_model);
-            m_part.SetGeneratorManager(m_part.GeneratorManagers.GetGeneratorManager(WebPanelDesignerEntryPoint.TestId));
+            m_part = WebPanelDesignerEntryPoint.Designed(NewPanelPart(m_model));
             m_part.OnMetadataChange += (s, e) => m_ops.Add(e.ChangeOperation);
         }
 
-        // A web panel of the stand-in KB with its designer part (created with the object where the type lists it).
-        static FormDesignerPart NewPanelPart(KBModel model)
-        {
-            KBObject panel = KBObject.Create(model, ObjClass.WebPanel);
-            return panel.Parts.Get<FormDesignerPart>() ?? new FormDesignerPart(panel);
-        }
+        static FormDesignerPart NewPanelPart(KBModel model) => WebPanelDesignerEntryPoint.NewPanelPart(model);
 
         BaseDesignerRootNode Root => m_part.RootElement;
         string[] Names => Root.Children.Select(n => n.InternalName).ToArray();

@@ -35,6 +35,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             public Type GetSettingsNode() => null;
         }
 
+        /// <summary>The designer part of a new web panel of the model: it comes with the object, as the package adds it to the type.</summary>
+        public static FormDesignerPart NewPanelPart(KBModel model) => KBObject.Create(model, ObjClass.WebPanel).Parts.Get<FormDesignerPart>();
+
+        /// <summary>The part with this generator set, its tree built with the required children.</summary>
+        public static FormDesignerPart Designed(FormDesignerPart part)
+        {
+            part.SetGeneratorManager(part.GeneratorManagers.GetGeneratorManager(TestId));
+            return part;
+        }
+
         /// <summary>Creates 002's package as the start does, with this assembly standing for the generator's.</summary>
         public static DesignerPackage CreatePackage()
         {

@@ -41,14 +41,14 @@ namespace Tests
         // A web panel with its designer part on the test generator, its required header filled in.
         FormDesignerPart NewDesignerPanel(string name)
         {
-            var panel = (WebPanel)KBObject.Create(m_kb.DesignModel, ObjClass.WebPanel);
-            panel.Name = name;
-            return Design(panel.Parts.Get<FormDesignerPart>());
+            FormDesignerPart part = WebPanelDesignerEntryPoint.NewPanelPart(m_kb.DesignModel);
+            part.KBObject.Name = name;
+            return Design(part);
         }
 
         static FormDesignerPart Design(FormDesignerPart part)
         {
-            part.SetGeneratorManager(part.GeneratorManagers.GetGeneratorManager(WebPanelDesignerEntryPoint.TestId));
+            WebPanelDesignerEntryPoint.Designed(part);
             var header = (TestHeaderNode)part.RootElement.Children[0];
             header.Title = "Title";
             header.Sizes = new ResponsiveSizes();

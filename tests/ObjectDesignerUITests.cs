@@ -8,7 +8,6 @@ using Artech.Architecture.UI.Framework.Editors;
 using Artech.Architecture.UI.Framework.Objects;
 using Artech.Architecture.UI.Framework.Packages;
 using Artech.Common.Framework.Commands;
-using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
@@ -40,10 +39,8 @@ namespace Tests
 
         public ObjectDesignerUITests(DesignerFixture fixture)
         {
-            KBObject panel = KBObject.Create(new KnowledgeBase("DesignerUIKB", Path.GetTempPath()).DesignModel, ObjClass.WebPanel);
-            m_part = panel.Parts.Get<FormDesignerPart>();
-            m_part.SetGeneratorManager(m_part.GeneratorManagers.GetGeneratorManager(WebPanelDesignerEntryPoint.TestId));
-            m_editor = AbstractPackageUI.CreateEditor(new GxDocument(panel).GetDocumentParts().Single(p => p.Part == m_part));
+            m_part = WebPanelDesignerEntryPoint.Designed(WebPanelDesignerEntryPoint.NewPanelPart(new KnowledgeBase("DesignerUIKB", Path.GetTempPath()).DesignModel));
+            m_editor = AbstractPackageUI.CreateEditor(new GxDocument(m_part.KBObject).GetDocumentParts().Single(p => p.Part == m_part));
             // Shown in a window, as the start shows an editor.
             m_window.Controls.Add(m_editor);
             m_window.Show();

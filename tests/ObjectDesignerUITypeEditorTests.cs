@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
-using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Packages.Patterns.WorkWithDevices.Custom;
 using Jalnora.SELDAZO.ObjectDesigner;
@@ -28,9 +27,7 @@ namespace Tests
 
         public ObjectDesignerUITypeEditorTests(DesignerFixture fixture)
         {
-            KBObject panel = KBObject.Create(new KnowledgeBase("EditorKB", Path.GetTempPath()).DesignModel, ObjClass.WebPanel);
-            m_part = panel.Parts.Get<FormDesignerPart>();
-            m_part.SetGeneratorManager(m_part.GeneratorManagers.GetGeneratorManager(WebPanelDesignerEntryPoint.TestId));
+            m_part = WebPanelDesignerEntryPoint.Designed(WebPanelDesignerEntryPoint.NewPanelPart(new KnowledgeBase("EditorKB", Path.GetTempPath()).DesignModel));
         }
 
         static UITypeEditor EditorOf(BaseDesignerNode node) =>
