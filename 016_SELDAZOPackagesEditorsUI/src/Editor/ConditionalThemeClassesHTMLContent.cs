@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Utils.UI.Controls;
@@ -24,12 +25,8 @@ namespace SELDAZO.Packages.Editors.UI.Editor
 
             // Class names already used by rows but missing from the offered list go first, as in
             // ConditionalThemeClassesEditorControl, so each row's value can be shown.
-            var classes = new List<string>();
-            foreach (ConditionalThemeClass row in rows)
-                if (row.ClassName != null && !classes.Contains(row.ClassName) && (AvailableClasses == null || System.Array.IndexOf(AvailableClasses, row.ClassName) < 0))
-                    classes.Add(row.ClassName);
-            if (AvailableClasses != null)
-                classes.AddRange(AvailableClasses);
+            string[] available = AvailableClasses ?? new string[0];
+            List<string> classes = rows.Select(r => r.ClassName).Where(c => c != null && !available.Contains(c)).Distinct().Concat(available).ToList();
 
             var sb = new StringBuilder();
             sb.Append("<!DOCTYPE html>\r\n<html>\r\n<head>\r\n");
