@@ -13,6 +13,7 @@ using Artech.Architecture.Common.Packages;
 using Artech.Architecture.UI.Framework.Editors;
 using Artech.Architecture.UI.Framework.Objects;
 using Artech.Architecture.UI.Framework.Packages;
+using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Framework.Commands;
 
 namespace Host
@@ -126,8 +127,8 @@ namespace Host
         /// </summary>
         public static void OpenObject(KBObject obj, string[] commands)
         {
-            var documents = (Artech.Architecture.UI.Framework.Services.DocumentManagerService)Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager;
-            IGxDocument document = documents.OpenDocument(obj, Artech.Architecture.UI.Framework.Services.OpenDocumentOptions.CurrentVersion);
+            var documents = (DocumentManagerService)UIServices.DocumentManager;
+            IGxDocument document = documents.OpenDocument(obj, OpenDocumentOptions.CurrentVersion);
             int opened = 0;
             foreach (IGxDocumentPart documentPart in document.GetDocumentParts())
             {
