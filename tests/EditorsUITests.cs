@@ -42,20 +42,6 @@ namespace Tests
 
         static string Html(Control window) => ((ChromiumFrame)Browser(window).GetBrowser().MainFrame).Html;
 
-        // Runs the edit; once its modal dialog F shows, acts on it (sets the result or clicks a button).
-        static object Edit<F>(Func<object> edit, Action<F> act) where F : Form
-        {
-            bool done = false;
-            EventHandler idle = (s, e) =>
-            {
-                F dialog = Application.OpenForms.OfType<F>().FirstOrDefault(f => f.Visible && f.Modal);
-                if (dialog != null && !done) { done = true; act(dialog); }
-            };
-            Application.Idle += idle;
-            try { return edit(); }
-            finally { Application.Idle -= idle; }
-        }
-
         [Fact]
         public void EnumValuesPillsEditor_OkGivesTheGridsRows_CancelKeepsTheOld()
         {
@@ -63,8 +49,8 @@ namespace Tests
             Assert.IsType<SELDAZO.Packages.Editors.UI.Editor.EnumValuesPillsEditor>(editor);
             var old = new EnumValuesPills(new List<EnumValuePill> { new EnumValuePill("Open", "Open", "Green") });
 
-            Assert.Same(old, Edit<Form>(() => editor.EditValue(null, null, old), f => f.DialogResult = DialogResult.Cancel));
-            var edited = (EnumValuesPills)Edit<Form>(() => editor.EditValue(null, null, old), f =>
+            Assert.Same(old, ModalDialog.Edit<Form>(() => editor.EditValue(null, null, old), f => f.DialogResult = DialogResult.Cancel));
+            var edited = (EnumValuesPills)ModalDialog.Edit<Form>(() => editor.EditValue(null, null, old), f =>
             {
                 ((BindingList<EnumValuePill>)f.Controls.OfType<DataGridView>().Single().DataSource)[0].Text = "Opened";
                 ((Button)f.AcceptButton).PerformClick();
@@ -145,9 +131,9 @@ namespace Tests
             var editor = new FilterSemanticDateSetEditor();
             var old = new FilterSemanticDateSet();
 
-            Assert.Same(old, Edit<FilterSemanticDateSetEditorControl>(() => editor.EditValue(context, null, old), f => ((Button)Find(f, "btn_Cancel")).PerformClick()));
+            Assert.Same(old, ModalDialog.Edit<FilterSemanticDateSetEditorControl>(() => editor.EditValue(context, null, old), f => ((Button)Find(f, "btn_Cancel")).PerformClick()));
             // Only an offered name can be selected.
-            var value = (FilterSemanticDateSet)Edit<FilterSemanticDateSetEditorControl>(() => editor.EditValue(context, null, old), f =>
+            var value = (FilterSemanticDateSet)ModalDialog.Edit<FilterSemanticDateSetEditorControl>(() => editor.EditValue(context, null, old), f =>
             {
                 ((ComboBox)Find(f, "cb_DefaultRangeSet")).SelectedItem = "Past";
                 ((Button)Find(f, "btn_OK")).PerformClick();

@@ -40,18 +40,13 @@ namespace Tests
         static string EditClosing(BaseDesignerNode node, ref object value, DialogResult result)
         {
             string caption = null;
-            EventHandler idle = (s, e) =>
+            object old = value;
+            value = ModalDialog.Edit<ResponsiveSizesEditorControl>(() => Edit(node, old), dialog =>
             {
-                Form dialog = Application.OpenForms.OfType<ResponsiveSizesEditorControl>().FirstOrDefault(f => f.Visible);
-                if (dialog == null || caption != null)
-                    return;
                 caption = dialog.Text;
                 dialog.Controls.OfType<TextBox>().Single().Text = Typed;
                 dialog.DialogResult = result;
-            };
-            Application.Idle += idle;
-            try { value = Edit(node, value); }
-            finally { Application.Idle -= idle; }
+            });
             return caption;
         }
 

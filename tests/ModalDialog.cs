@@ -1,0 +1,23 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Tests
+{
+    static class ModalDialog
+    {
+        // Runs the edit; once its modal dialog F shows, acts on it once (sets the result or clicks a button).
+        public static object Edit<F>(Func<object> edit, Action<F> act) where F : Form
+        {
+            bool done = false;
+            EventHandler idle = (s, e) =>
+            {
+                F dialog = Application.OpenForms.OfType<F>().FirstOrDefault(f => f.Visible && f.Modal);
+                if (dialog != null && !done) { done = true; act(dialog); }
+            };
+            Application.Idle += idle;
+            try { return edit(); }
+            finally { Application.Idle -= idle; }
+        }
+    }
+}
