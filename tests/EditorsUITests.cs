@@ -38,9 +38,7 @@ namespace Tests
 
         static Control Find(Control c, string name) => c.Name == name ? c : c.Controls.Cast<Control>().Select(x => Find(x, name)).FirstOrDefault(x => x != null);
 
-        static ChromiumWebBrowser Browser(Control c) => c as ChromiumWebBrowser ?? c.Controls.Cast<Control>().Select(Browser).FirstOrDefault(b => b != null);
-
-        static string Html(Control window) => ((ChromiumFrame)Browser(window).GetBrowser().MainFrame).Html;
+        static string Html(Control window) => ((ChromiumFrame)ControlTree.Find<ChromiumWebBrowser>(window).GetBrowser().MainFrame).Html;
 
         [Fact]
         public void EnumValuesPillsEditor_OkGivesTheGridsRows_CancelKeepsTheOld()

@@ -51,9 +51,7 @@ namespace Tests
 
         BaseDesignerRootNode Root => m_part.RootElement;
         string[] Names => Root.Children.Select(n => n.InternalName).ToArray();
-        TreeView Tree => FindTree(m_editor);
-
-        static TreeView FindTree(Control control) => control as TreeView ?? control.Controls.Cast<Control>().Select(FindTree).FirstOrDefault(t => t != null);
+        TreeView Tree => ControlTree.Find<TreeView>(m_editor);
 
         bool Exec(CommandKey key, params object[] parameters) => AbstractPackageUI.Exec(key, new CommandData(parameters), m_editor);
 

@@ -20,4 +20,11 @@ namespace Tests
             finally { Application.Idle -= idle; }
         }
     }
+
+    static class ControlTree
+    {
+        // The first control of type T in the control or among its descendants.
+        public static T Find<T>(Control control) where T : Control =>
+            control as T ?? control.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
+    }
 }
