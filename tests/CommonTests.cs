@@ -17,14 +17,7 @@ namespace Tests
     // The package is created once, as the start creates it (packages register themselves statically).
     public class CommonPackageFixture
     {
-        public CommonPackage Package { get; }
-
-        public CommonPackageFixture()
-        {
-            Package = (CommonPackage)Activator.CreateInstance(typeof(CommonPackage));
-            Package.Initialize(null);
-            Package.PostInitialize();
-        }
+        public CommonPackage Package { get; } = Start.CreatePackage<CommonPackage>();
     }
 
     public class CommonTests : IClassFixture<CommonPackageFixture>

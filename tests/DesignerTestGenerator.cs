@@ -50,13 +50,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
         {
             ResolveEventHandler resolve = (s, e) => new AssemblyName(e.Name).Name == "Jalnora.SELDAZO.WebPanelBuilderGen" ? typeof(TestFormNode).Assembly : null;
             AppDomain.CurrentDomain.AssemblyResolve += resolve;
-            try
-            {
-                var package = (DesignerPackage)Activator.CreateInstance(typeof(DesignerPackage));
-                package.Initialize(null);
-                package.PostInitialize();
-                return package;
-            }
+            try { return Tests.Start.CreatePackage<DesignerPackage>(); }
             finally { AppDomain.CurrentDomain.AssemblyResolve -= resolve; }
         }
     }

@@ -26,13 +26,10 @@ namespace Tests
     [Collection("Designer")]
     public class EditorsUITests
     {
-        static readonly LanviRaEditorsUIPackage s_package = (LanviRaEditorsUIPackage)Activator.CreateInstance(typeof(LanviRaEditorsUIPackage));
+        static readonly LanviRaEditorsUIPackage s_package;
 
-        static EditorsUITests()
-        {
-            s_package.Initialize(null);
-            s_package.PostInitialize();
-        }
+        // A static constructor, so the package exists before the first test runs.
+        static EditorsUITests() => s_package = Start.CreatePackage<LanviRaEditorsUIPackage>();
 
         static KBModel NewModel() => new KnowledgeBase("EditorsKB", Path.GetTempPath()).DesignModel;
 

@@ -11,9 +11,7 @@ namespace Tests
         [Fact]
         public void GeneratorManagersSkipTheEntryPointsWhoseAssemblyIsAbsent()
         {
-            var package = (DesignerPackage)Activator.CreateInstance(typeof(DesignerPackage));
-            package.Initialize(null);
-            package.PostInitialize();
+            DesignerPackage package = Start.CreatePackage<DesignerPackage>();
 
             Assert.Empty(package.GetIGeneratorsManagers().GetGenerators());
             Assert.ThrowsAny<ApplicationException>(() => package.GetIGeneratorsManagers().GetGeneratorManager(Guid.NewGuid()));

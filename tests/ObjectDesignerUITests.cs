@@ -23,15 +23,8 @@ namespace Tests
     [Collection("Designer")]
     public class ObjectDesignerUITests : IDisposable
     {
-        static readonly UIPackage s_package = CreateUIPackage();
-
-        static UIPackage CreateUIPackage()
-        {
-            var package = (UIPackage)Activator.CreateInstance(typeof(UIPackage));
-            package.Initialize(null);
-            package.PostInitialize();
-            return package;
-        }
+        // A static constructor, so the package exists before the first test runs.
+        static ObjectDesignerUITests() => Start.CreatePackage<UIPackage>();
 
         readonly FormDesignerPart m_part;
         readonly BaseEditor m_editor;

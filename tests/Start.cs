@@ -1,0 +1,17 @@
+using System;
+using Artech.Architecture.Common.Packages;
+
+namespace Tests
+{
+    static class Start
+    {
+        // Creates a package as the start does: by its type, then Initialize and PostInitialize.
+        public static T CreatePackage<T>() where T : AbstractPackage
+        {
+            var package = (T)Activator.CreateInstance(typeof(T));
+            package.Initialize(null);
+            package.PostInitialize();
+            return package;
+        }
+    }
+}
