@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Jalnora.SELDAZO.SDPanelBuilderGen;
 using Xunit;
 using DesignerPackage = Jalnora.SELDAZO.ObjectDesigner.Package;
 
@@ -6,14 +8,15 @@ namespace Tests
 {
     public class ObjectDesignerTests
     {
-        // Created as the start creates a package; the generator parts (006, 014) are not built, so each entry point
-        // the managers name is logged and skipped, and asking for one by its Id is refused.
+        // Created as the start creates a package; the web panel generator part (006) is not built, so its entry points
+        // are logged and skipped, the SD panel ones (014) load, and asking for an unknown Id is refused.
         [Fact]
         public void GeneratorManagersSkipTheEntryPointsWhoseAssemblyIsAbsent()
         {
             DesignerPackage package = Start.CreatePackage<DesignerPackage>();
 
-            Assert.Empty(package.GetIGeneratorsManagers().GetGenerators());
+            Assert.Equal(new[] { SDPanelDesignerEntryPoint._Id, SDPanelDesignerDynamicLayoutEntryPoint._Id }.OrderBy(id => id),
+                package.GetIGeneratorsManagers().GetGenerators().Select(g => g.Id).OrderBy(id => id));
             Assert.ThrowsAny<ApplicationException>(() => package.GetIGeneratorsManagers().GetGeneratorManager(Guid.NewGuid()));
         }
     }

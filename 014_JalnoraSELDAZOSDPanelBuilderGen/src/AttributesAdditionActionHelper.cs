@@ -1,7 +1,5 @@
-using Jalnora.Architecture.BL.Framework.Objects;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
@@ -42,7 +40,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                 // Only a structured data type source gets BasedOnSDT here; transactions and data
                 // providers reach inference with no reference set.
                 categoryNode = new AttributesNode((BaseDesignerNode)node, (FormDesignerPart)GetFormDesignerPart(node));
-                if (selectedSource == Datasource_Enum.StructureInGXModel)
+                if (selectedSource == Datasource_Enum.SDT)
                 {
                     SetAttributesBasedOnSDT(categoryNode, new KBObjectReference((KBObject)selectedKBObj));
                 }
@@ -70,7 +68,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                 case Datasource_Enum.DataProvider:
                     SetDataProvider(layoutNode, new KBObjectReference((KBObject)selectedKBObj));
                     break;
-                case Datasource_Enum.StructureInGXModel:
+                case Datasource_Enum.SDT:
                     SetLayoutBasedOnSDT(layoutNode, new KBObjectReference((KBObject)selectedKBObj));
                     break;
             }
@@ -80,7 +78,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
             SetDynamicLayout(layoutNode, GetDynamicLayoutObject(layoutDefinition));
             // Generating attributes maps to FromDataProvider; otherwise variables come from
             // Standard.
-            SetDefaultSource(layoutNode, generateAttributes ? DynamicLayoutVariableSourceEnum.FromDataProvider : DynamicLayoutVariableSourceEnum.Standard);
+            SetDefaultSource(layoutNode, generateAttributes ? DynamicLayoutVariableSourceEnum.Attribute : DynamicLayoutVariableSourceEnum.Variable);
             // Raised last so listeners see the source reference, layout and default source already
             // in place.
             NotifyDynamicLayoutChanged(layoutNode);

@@ -6,6 +6,7 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
 using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.SDPanelBuilderGen.Services;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen
 {
@@ -19,7 +20,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
 
             // Attributes can only be used against a transaction, so any other source falls back to
             // variables in both the free-style section and the dynamic layout default.
-            if (selectedSource != Datasource_Enum.TransactionBased)
+            if (selectedSource != Datasource_Enum.Transaction)
             {
                 generateAttributes = false;
             }
@@ -57,7 +58,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                     {
                         // Only transaction sources split date and date-time fields into a from/to
                         // pair; query and procedure sources keep a single filter even for dates.
-                        if (selectedSource == Datasource_Enum.TransactionBased && (filter.BasedOn.IsDate(model) || filter.BasedOn.IsDateTime(model)))
+                        if (selectedSource == Datasource_Enum.Transaction && (filter.BasedOn.IsDate(model) || filter.BasedOn.IsDateTime(model)))
                         {
                             FilterNode nodeFrom = new FilterNode(filtersNode, (FormDesignerPart)(((BaseDesignerNode)filtersNode).FormDesignerPart));
                             nodeFrom.Description = settings.LabelDateFrom + " " + filter.Description;
@@ -124,7 +125,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                 // three unset.
                 switch (selectedSource)
                 {
-                    case Datasource_Enum.Query:
+                    case Datasource_Enum.DataProvider:
                         {
                             gridNode.DataProvider = new KBObjectReference(selectedKBObj);
                             break;
@@ -134,7 +135,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                             gridNode.GridSDT = new KBObjectReference(selectedKBObj);
                             break;
                         }
-                    case Datasource_Enum.TransactionBased:
+                    case Datasource_Enum.Transaction:
                         {
                             gridNode.BaseTrn = new KBObjectReference(selectedKBObj);
                             break;
@@ -153,7 +154,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
 
                 switch (selectedSource)
                 {
-                    case Datasource_Enum.Query:
+                    case Datasource_Enum.DataProvider:
                         {
                             gridNode.DataProvider = new KBObjectReference(selectedKBObj);
                             break;
@@ -163,7 +164,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                             gridNode.GridSDT = new KBObjectReference(selectedKBObj);
                             break;
                         }
-                    case Datasource_Enum.TransactionBased:
+                    case Datasource_Enum.Transaction:
                         {
                             gridNode.BaseTrn = new KBObjectReference(selectedKBObj);
                             break;
@@ -173,7 +174,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                 LayoutContentNode layoutNode = new LayoutContentNode(gridNode, (FormDesignerPart)(((BaseDesignerNode)gridNode).FormDesignerPart));
                 // The layout default source follows the same attribute-versus-variable choice made
                 // for free-style grids.
-                layoutNode.DefaultSource = useAttributes ? DynamicLayoutVariableSourceEnum.Attributes : DynamicLayoutVariableSourceEnum.Variables;
+                layoutNode.DefaultSource = useAttributes ? DynamicLayoutVariableSourceEnum.Attribute : DynamicLayoutVariableSourceEnum.Variable;
                 layoutNode.DynamicLayout = layoutDefinition.DynamicLayoutObject;
                 gridNode.AddNewChild(layoutNode);
 

@@ -1,24 +1,15 @@
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
-using Jalnora.SELDAZO.Common.Settings;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.SDPanelBuilderGen;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Mapping;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Parts;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Parts.SDPanelDesigner;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Properties;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Resources;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Settings;
-using Jalnora.SELDAZO.SDPanelBuilderGen.UI.Forms.EditMappings;
-using Jalnora.SELDAZO.SDPanelBuilderGen.UI.Forms.Preferences;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Composition;
 using System.Linq;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen

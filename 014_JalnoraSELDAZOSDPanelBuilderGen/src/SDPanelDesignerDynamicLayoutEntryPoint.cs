@@ -1,13 +1,12 @@
 using System;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Styles;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
 using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen
 {
@@ -53,7 +52,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
 		{
 			// Dynamic, unlike the Native panel designer, which uses the same object class and
 			// icon.
-			get { return ObjectDesignerGeneratorType.Dynamic; }
+			get { return ObjectDesignerGeneratorType.DynamicLayoutGenerator; }
 		}
 
 		public override string GeneratorLogo
@@ -87,7 +86,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
 		/// <summary>
 		/// Left empty: only the panel designer refreshes panels when a layout changes.
 		/// </summary>
-		public override void UpdatePanelRelatedToLayout(Architecture.Common.Objects.KBObject o)
+		public override void UpdatePanelRelatedToLayout(Artech.Architecture.Common.Objects.KBObject o)
 		{
 
 		}

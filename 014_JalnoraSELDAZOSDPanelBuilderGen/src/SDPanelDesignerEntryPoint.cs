@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Styles;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
 using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;
 using Jalnora.SELDAZO.Common.LanguageHandling;
@@ -56,7 +55,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
 
 		public override ObjectDesignerGeneratorType GeneratorType
 		{
-			get { return ObjectDesignerGeneratorType.Native; }
+			get { return ObjectDesignerGeneratorType.ObjectGenerator; }
 		}
 
 		public override string GeneratorLogo
@@ -106,7 +105,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
 			return new SDPanelDesignerVersionAdapter();
 		}
 
-		public override void UpdatePanelRelatedToLayout(Architecture.Common.Objects.KBObject o)
+		public override void UpdatePanelRelatedToLayout(Artech.Architecture.Common.Objects.KBObject o)
 		{
 			var part = o.Parts.Get<FormDesignerPart>();
 			// Every LayoutContent element in the part is refreshed from its dynamic layout; if

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;

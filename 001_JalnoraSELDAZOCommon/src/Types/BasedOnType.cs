@@ -7,6 +7,7 @@ namespace Jalnora.SELDAZO.Common.Types
     {
         None,
         Domain,
-        Attribute
+        Attribute,
+        SD
     }
 }

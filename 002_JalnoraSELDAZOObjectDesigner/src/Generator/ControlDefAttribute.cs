@@ -18,6 +18,14 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
 		private readonly string[] _oldPatternNames;
 
 		/// <summary>
+		/// Control Def; a control declared without the optional flag is not optional.
+		/// </summary>
+        public ControlDefAttribute(string internalId, ControlType_Enum controlType, ControlVisibilityType_Enum controlVisibilityType,
+            string patternName) : this(internalId, controlType, controlVisibilityType, patternName, false)
+        {
+        }
+
+		/// <summary>
 		/// Control Def
 		/// </summary>
         public ControlDefAttribute(string internalId, ControlType_Enum controlType, ControlVisibilityType_Enum controlVisibilityType,

@@ -12,7 +12,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
     {
         Event,
         Subroutine,
-        MethodInlined
+        MethodInlined,
+        EventWithUserSection,
+        Standard,
+        Trigger,
+        FormEvent,
+        Code
     }
 
     public enum MethodVisibilityType_Enum
@@ -25,7 +30,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         UserE,
         CreateFromUserE,
         Public,
-        Protected
+        Protected,
+        ApplicationDefined,
+        None,
+        Private,
+        Standard,
+        System
     }
 
     [DebuggerDisplay("InternalId={_InternalId},Name={_Name},Visibility={_visibility}")]

@@ -19,6 +19,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
 		private readonly bool _hasParentheses;
 		private bool _mayBeDefinedByUser;
 
+		/// <summary>
+		/// A method declared without the optional flag is not optional.
+		/// </summary>
+		public MethodDefAttribute(string internalId, MethodType_Enum methodType, MethodVisibilityType_Enum methodVisibilityType, string patternName) : this(internalId, methodType, methodVisibilityType, patternName, false)
+		{
+		}
+
 		public MethodDefAttribute(string internalId, MethodType_Enum methodType, MethodVisibilityType_Enum methodVisibilityType, string patternName, bool optional)
 		{
 			_internalId = internalId;

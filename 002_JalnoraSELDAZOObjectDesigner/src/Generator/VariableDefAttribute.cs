@@ -23,6 +23,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         }
 
         /// <summary>
+        /// A variable declared without the optional flag is not optional.
+        /// </summary>
+        public VariableDefAttribute(string internalId, VariableVisibilityType_Enum variableVisibilityType, string patternName) : this(internalId, variableVisibilityType, patternName, false)
+        {
+        }
+
+        /// <summary>
         /// Stores the values as given, with no validation.
         /// </summary>
         public VariableDefAttribute(string internalId, VariableVisibilityType_Enum variableVisibilityType, string patternName, bool optional)

@@ -8,6 +8,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
         private readonly string[] _propertiesDependencies;
 
         /// <summary>
+        /// A default that depends on no other property: PropertiesDependencies is null.
+        /// </summary>
+        public BaseDesignerNodeDefaultValueResolverAttribute() : this(null)
+        {
+        }
+
+        /// <summary>
         /// Dependencies are given as one colon-separated list. A null argument leaves
         /// PropertiesDependencies null rather than empty.
         /// </summary>

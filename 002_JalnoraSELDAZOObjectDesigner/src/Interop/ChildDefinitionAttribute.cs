@@ -42,6 +42,17 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
         }
 
 		/// <summary>
+		/// Child definition given by its type alone or with named flags: neither multiple nor optional
+		/// unless told so.
+		/// </summary>
+		public ChildDefinitionAttribute(Type childType, bool multiple = false, bool optional = false, bool migratable = false, bool indirectChild = false)
+			: this(childType, multiple, optional)
+		{
+			Migratable = migratable;
+			IndirectChild = indirectChild;
+		}
+
+		/// <summary>
 		/// Child description
 		/// </summary>
 		public string Description { get; }
@@ -72,6 +83,21 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 		/// strawman:no_doc
 		/// </summary>
 		public bool IncludeInDefault { get; set;}
+
+		/// <summary>
+		/// Position of this child's collection among the node's children; 0 when not given.
+		/// </summary>
+		public int CollectionOrder { get; set; }
+
+		/// <summary>
+		/// Whether this child definition may be migrated; false unless given.
+		/// </summary>
+		public bool Migratable { get; }
+
+		/// <summary>
+		/// Whether the child may stand below the node indirectly; false unless given.
+		/// </summary>
+		public bool IndirectChild { get; }
 
 	}
 

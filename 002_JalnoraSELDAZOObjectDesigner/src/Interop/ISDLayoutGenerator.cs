@@ -19,5 +19,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
         Small,
         Medium,
         Large,
+        ExtraLarge
     }
 }

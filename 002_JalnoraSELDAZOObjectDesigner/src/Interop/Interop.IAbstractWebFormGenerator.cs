@@ -24,7 +24,18 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         Internal,
         User,
         Editor,
-        NoVisible
+        NoVisible,
+        Always,
+        BuiltIn,
+        DependsOnGenerationLevel,
+        DesignAndRenderAndRuntime,
+        GenerateAndClean,
+        Group,
+        Hidden,
+        Private,
+        SuffixFormName,
+        Visible,
+        VisibleNotInInsidePrompt
     };
 
     /// <summary>
@@ -35,7 +46,16 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         Internal,
         User,
         Editor,
-        Native
+        Native,
+        BuiltIn,
+        GenerateAndClean,
+        Hidden,
+        Invisible,
+        PrivateExtern,
+        Protected,
+        ProtectedInBackend,
+        Public,
+        SuffixFormName
     };
 
     /// <summary>
@@ -45,6 +65,15 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
     {
         Hard,
         Weak,
+        Any,
+        Container,
+        Control,
+        Designer,
+        Grid,
+        Layout,
+        PanelsGroup,
+        Table,
+        TableLayoutControl
     }
     #endregion
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.SELDAZO.ObjectDesigner.Commands;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.UI.Commands
 {

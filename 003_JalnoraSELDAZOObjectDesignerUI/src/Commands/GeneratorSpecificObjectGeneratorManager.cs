@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Jalnora.SELDAZO.ObjectDesigner.Interop;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.UI.Commands
 {

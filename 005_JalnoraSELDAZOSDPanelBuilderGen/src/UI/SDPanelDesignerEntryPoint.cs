@@ -5,12 +5,11 @@ using Jalnora.SELDAZO.SDPanelBuilderGen;
 using System.Windows.Forms;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.SDPanelBuilderGen.UI.Commands;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Services;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Common.Controls.Basic;
+using Artech.Architecture.Common.Descriptors;
 using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction;
 using Jalnora.SELDAZO.ObjectDesigner.LayoutExtraction;
 

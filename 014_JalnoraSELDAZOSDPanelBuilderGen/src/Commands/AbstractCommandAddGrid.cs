@@ -15,6 +15,7 @@ using LanviRa.Resources;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Jalnora.SELDAZO.SDPanelBuilderGen.Services;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 {
@@ -163,28 +164,28 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
         /// <summary>
         /// A new bitmap is built from the icon on every read of this property.
         /// </summary>
-        public override Image Image { get { return Icons.Transaction.ToBitmap(); } }
+        public override Image Image { get { return LanviRa.Resources.UI.Icons.Transaction.ToBitmap(); } }
         protected override Datasource_Enum SelectedDatasource { get { return Datasource_Enum.Transaction; } }
     }
 
     internal class CommandAddGridFromDataProvider : AbstractCommandAddGrid
     {
         public override string Text { get { return "Add Grid From Data Provider"; } }
-        public override Image Image { get { return Icons.DataProvider.ToBitmap(); } }
+        public override Image Image { get { return LanviRa.Resources.UI.Icons.DataProvider.ToBitmap(); } }
         protected override Datasource_Enum SelectedDatasource { get { return Datasource_Enum.DataProvider; } }
     }
 
     internal class CommandAddGridFromSDT : AbstractCommandAddGrid
     {
         public override string Text { get { return "Add Grid From SDT"; } }
-        public override Image Image { get { return Icons.SDT.ToBitmap(); } }
+        public override Image Image { get { return LanviRa.Resources.UI.Icons.SDT.ToBitmap(); } }
         protected override Datasource_Enum SelectedDatasource { get { return Datasource_Enum.SDT; } }
     }
 
     internal class CommandAddGridFromProcedure : AbstractCommandAddGrid
     {
         public override string Text { get { return "Add Grid From Procedure"; } }
-        public override Image Image { get { return Icons.Procedure.ToBitmap(); } }
+        public override Image Image { get { return LanviRa.Resources.UI.Icons.Procedure.ToBitmap(); } }
         protected override Datasource_Enum SelectedDatasource { get { return Datasource_Enum.Procedure; } }
     }
 }

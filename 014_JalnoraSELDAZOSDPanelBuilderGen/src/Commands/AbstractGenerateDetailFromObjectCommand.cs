@@ -3,7 +3,7 @@ using Artech.Architecture.UI.Framework.Services;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using System;
 using System.Windows.Forms;
 using Artech.Common.Controls.Basic;
@@ -50,7 +50,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 
             // Only the structure datasource asks the second question, so for the other kinds
             // generateAttributes stays true.
-            if (continueGeneration && this.SelectedDatasource == Datasource_Enum.Structure)
+            if (continueGeneration && this.SelectedDatasource == Datasource_Enum.Transaction)
             {
                 SelectGridFieldControl selectGridFieldControl = new SelectGridFieldControl();
 

@@ -3,22 +3,22 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Controls.Basic;
-using Jalnora.Genexus.Common;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Controls.Basic;
+using Artech.Genexus.Common;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Properties;
 using System.Diagnostics.Contracts;
 
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;
+using Jalnora.SELDAZO.SDPanelBuilderGen.Services;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 {
@@ -94,7 +94,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 		/// </summary>
 		private bool CheckResourcesVersion(KBModel model)
 		{
-			Package pkg = Jalnora.Architecture.Common.Packages.PackageManager.Manager.GetPackage(Package.Guid) as Package;
+			Package pkg = Artech.Architecture.Common.Packages.PackageManager.Manager.GetPackage(Package.Guid) as Package;
 			IGeneratorManager manager = pkg.GetIGeneratorsManagers().GetGeneratorManager(SDPanelDesignerEntryPoint._Id);
 			// Both checks must pass to skip the prompt: an outdated theme definition alone still
 			// asks the user.
@@ -123,7 +123,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 		{
 			string candidateName = string.Format("{0}List", obj.Name);
 
-			return Jalnora.SELDAZO.ObjectDesigner.Package.GetPackage.GetObjectTypeProvider().GetDefaultName(obj.Model, candidateName, KBObjectDescriptor.Get(Jalnora.Genexus.Common.ObjClass.SDPanel));
+			return Jalnora.SELDAZO.ObjectDesigner.Package.GetPackage.GetObjectTypeProvider().GetDefaultName(obj.Model, candidateName, KBObjectDescriptor.Get(Artech.Genexus.Common.ObjClass.SDPanel));
 		}
 
 		#region Constructors

@@ -32,7 +32,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
         {
             // Converts the icon to a new bitmap on every read of this property.
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return Icons.DataProvider.ToBitmap(); }
+            get { return LanviRa.Resources.UI.Icons.DataProvider.ToBitmap(); }
         }
 
         protected override Datasource_Enum SelectedDatasource

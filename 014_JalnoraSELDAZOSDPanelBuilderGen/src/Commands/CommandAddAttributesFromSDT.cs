@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
         {
             // Converts the icon to a new bitmap on every read of this property.
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return Icons.SDT.ToBitmap(); }
+            get { return LanviRa.Resources.UI.Icons.SDT.ToBitmap(); }
         }
 
         protected override Datasource_Enum SelectedDatasource

@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
         {
             // Converts the icon to a new bitmap on every read of this property.
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return Icons.Transaction.ToBitmap(); }
+            get { return LanviRa.Resources.UI.Icons.Transaction.ToBitmap(); }
         }
 
         protected override Datasource_Enum SelectedDatasource

@@ -5,6 +5,7 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Artech.Architecture.Common.Objects;
+using Jalnora.SELDAZO.SDPanelBuilderGen.Services;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 {

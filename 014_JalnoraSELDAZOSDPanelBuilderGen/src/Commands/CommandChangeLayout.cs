@@ -1,9 +1,9 @@
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Common.Framework.Commands;
+using Artech.Common.Framework.Commands;
 using LanviRa.Resources;
 using System.Drawing;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
@@ -46,7 +46,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 		{
 			get
 			{
-				return Icons.SDDynamicLayout.ToBitmap();
+				return LanviRa.Resources.UI.Icons.SDDynamicLayout.ToBitmap();
 			}
 		}
 

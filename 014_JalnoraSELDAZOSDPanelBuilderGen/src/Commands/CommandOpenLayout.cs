@@ -1,9 +1,9 @@
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Common.Framework.Commands;
+using Artech.Common.Framework.Commands;
 using LanviRa.Resources;
 using System.Drawing;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
@@ -18,7 +18,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 		{
 			// Resolves the node's layout reference against the designer's model and opens that
 			// object in the environment's document manager with default options.
-			Jalnora.Architecture.UI.Framework.Services.UIServices.DocumentManager.OpenDocument((node as Nodes.LayoutContentNode).DynamicLayout.GetKBObject(node.FormDesignerPart.Model), new Jalnora.Architecture.UI.Framework.Services.OpenDocumentOptions());
+			Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager.OpenDocument((node as Nodes.LayoutContentNode).DynamicLayout.GetKBObject(node.FormDesignerPart.Model), new Artech.Architecture.UI.Framework.Services.OpenDocumentOptions());
 		}
 
 		public void Query(BaseDesignerNode node, CommandData cmdData, 
@@ -32,7 +32,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 		{
 			get
 			{
-				return Icons.SDDynamicLayout.ToBitmap();
+				return LanviRa.Resources.UI.Icons.SDDynamicLayout.ToBitmap();
 			}
 		}
 

@@ -12,7 +12,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
     internal class GenerateDetailFromSDTCommand : AbstractGenerateDetailFromObjectCommand
     {
         public override string Name { get { return "Create Detail SD Panel"; } }
-        public override Image Image { get { return LanviRa.Resources.Icons.SDPanel.ToBitmap(); } }
+        public override Image Image { get { return LanviRa.Resources.UI.Icons.SDPanel.ToBitmap(); } }
         public override Guid ObjectFromType { get { return ObjClass.SDT; } }
         protected override Datasource_Enum SelectedDatasource { get { return Datasource_Enum.SDT; } }
     }

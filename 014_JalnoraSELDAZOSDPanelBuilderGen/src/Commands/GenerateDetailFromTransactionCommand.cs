@@ -12,8 +12,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
     internal class GenerateDetailFromTransactionCommand : AbstractGenerateDetailFromObjectCommand
     {
         public override string Name { get { return "Create Detail SD Panel"; } }
-        public override Image Image { get { return LanviRa.Resources.Icons.SDPanel.ToBitmap(); } }
+        public override Image Image { get { return LanviRa.Resources.UI.Icons.SDPanel.ToBitmap(); } }
         public override Guid ObjectFromType { get { return ObjClass.Transaction; } }
-        protected override Datasource_Enum SelectedDatasource { get { return Datasource_Enum.Structure; } }
+        protected override Datasource_Enum SelectedDatasource { get { return Datasource_Enum.Transaction; } }
     }
 }

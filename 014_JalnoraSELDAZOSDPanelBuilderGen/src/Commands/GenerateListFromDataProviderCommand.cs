@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using LanviRa.Resources;
 
 using Jalnora.SELDAZO.ObjectDesigner;
@@ -23,7 +23,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 		}
 		public override System.Drawing.Image Image
 		{
-			get { return Icons.SDPanel.ToBitmap(); }
+			get { return LanviRa.Resources.UI.Icons.SDPanel.ToBitmap(); }
 		}
 
 		public override Guid ObjectFromType

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using LanviRa.Resources;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 
 using Jalnora.SELDAZO.ObjectDesigner;
 
@@ -24,7 +24,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 		}
 		public override System.Drawing.Image Image
 		{
-			get { return Icons.SDPanel.ToBitmap(); }
+			get { return LanviRa.Resources.UI.Icons.SDPanel.ToBitmap(); }
 		}
 
 		public override Guid ObjectFromType

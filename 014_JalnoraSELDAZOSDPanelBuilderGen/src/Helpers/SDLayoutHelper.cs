@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using Artech.Architecture.BL.Helpers;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Collections;
@@ -11,11 +10,8 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Entities;
-using Artech.Genexus.Common.Layout;
-using Artech.Genexus.Common.Objects.SD;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using GarmeLin;
-using GarmeLin.WorkWithDevices;
+using Artech.Packages.Patterns.WorkWithDevices;
 using Artech.Udm.Framework;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Artech.Genexus.Common.Helpers;
@@ -23,7 +19,6 @@ using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using System.Xml.Serialization;
 using System.Text.RegularExpressions;
 using System.ComponentModel;
-using Artech.Common.Extensions;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
@@ -436,7 +431,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 		{
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, Constants.ControlName, controlName);
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Component, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Component, props);
 		}
 
 		internal static string TextBlock(string controlName, string caption)
@@ -444,7 +439,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, Constants.ControlName, controlName);
 			SetProperty(ref props, Constants.Caption, caption);
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Textblock, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Textblock, props);
 		}
 
 		internal static string TextBlock(
@@ -467,14 +462,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SetProperty(ref props, Constants.Enabled, enabled);
 			SetProperty(ref props, Constants.AutoGrow, autoGrow);
 			
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Textblock, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Textblock, props);
 		}
 		
 		internal static string Action(string controlName)
 		{
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, Constants.ControlName, controlName);
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Action, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Action, props);
 		}
 
 		internal static string Action(string controlName, string onClickEvent, int width, int height,
@@ -495,20 +490,20 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SetProperty(ref props, Constants.Image, image);
 			SetProperty(ref props, Constants.DisabledImage, disabledImage);
 			SetProperty(ref props, Constants.ImagePosition, imagePosition);
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Action, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Action, props);
 		}
 
 		internal static string Variable(string variableName)
 		{
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, Constants.Attribute, "&" + variableName);
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Data, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Data, props);
 		}
 
 		internal static string Variable(string variableName, Dictionary<string, object> props)
 		{
 			SetProperty(ref props, Constants.Attribute, "&" + variableName);
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Data, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Data, props);
 		}
 
 		internal static string Variable(string variableName, string caption)
@@ -516,7 +511,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, Constants.Attribute, "&" + variableName);
 			SetProperty(ref props, Constants.LabelCaption, caption);
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Data, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Data, props);
 		}
 
 		internal static string Variable(
@@ -569,7 +564,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 				properties.Add(Constants.Pattern_Custom_Properties, "<Properties>" + customProperties + "</Properties>");
 			}
 
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Data, properties);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Data, properties);
 		}
 
 		private static bool IsCustomProperty(string p)
@@ -603,7 +598,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SetProperty(ref props, Constants.InvisibleMode, invisibleMode);
 			SetProperty(ref props, Constants.Enabled, enabled);
 			SetProperty(ref props, Constants.InviteMessage, inviteMessage);
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Data, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Data, props);
 		}
 
 		internal static string BeginTabs(
@@ -625,12 +620,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SetProperty(ref props, Constants.MoreButtonUnselectedImage, moreButtonUnselectedImage);
 			SetProperty(ref props, Constants.ScrollLeftIndicator, scrollLeftIndicator);
 			SetProperty(ref props, Constants.ScrollRightIndicator, scrollRightIndicator);
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Tabs, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Tabs, props);
 		}
 
 		internal static string EndTabs()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Tabs);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Tabs);
 		}
 
 		internal static string BeginTab(
@@ -649,12 +644,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SetProperty(ref props, Constants.UnselectedImage, unselectedImage);
 			SetProperty(ref props, Constants.ImagePosition, imagePosition);
 
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Tab, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Tab, props);
 		}
 
 		internal static string EndTab()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Tab);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Tab);
 		}
 
 		internal static string BeginGroup(
@@ -670,12 +665,26 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SetProperty(ref props, Constants.Visible, visible);
 			SetProperty(ref props, Constants.InvisibleMode, invisibleMode);
 			SetProperty(ref props, Constants.Enabled, enabled);
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag("group", props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag("group", props);
 		}
 
 		internal static string EndGroup()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag("group");
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag("group");
+		}
+
+		// Written for the gap: the dynamic layout's grid (LayoutDefinitionRootNode) sets no rows, selector or selection type.
+		public static string BeginGrid(string controlName, bool autoGrow, ClassType c, bool visible, InvisibleModeEnum invisibleMode, bool enabled)
+		{
+			Dictionary<string, object> props = new Dictionary<string, object>();
+			SetProperty(ref props, Constants.Id, Guid.NewGuid());
+			SetProperty(ref props, Constants.ControlName, controlName);
+			SetProperty(ref props, Constants.AutoGrow, autoGrow);
+			SetProperty(ref props, Constants.Class, c);
+			SetProperty(ref props, Constants.Visible, visible);
+			SetProperty(ref props, Constants.InvisibleMode, invisibleMode);
+			SetProperty(ref props, Constants.Enabled, enabled);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Grid, props);
 		}
 
 		public static string BeginGrid(
@@ -706,7 +715,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			// props dictionary the caller passed in.
 			RemoveNullProperties(props);
 
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Grid, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Grid, props);
 		}
 
 		private static void RemoveNullProperties(Dictionary<string, object> props)
@@ -728,7 +737,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 
 		public static string EndGrid()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Grid);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Grid);
 		}
 
 		internal static string BeginTable(string controlName, ClassType themeClass, Dictionary<string, object> props)
@@ -737,7 +746,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SetProperty(ref dictionary, SDLayoutHelper.Constants.Id, Guid.NewGuid());
 			SetProperty(ref dictionary, SDLayoutHelper.Constants.ControlName, controlName);
 			SetProperty(ref dictionary, SDLayoutHelper.Constants.Class, themeClass);
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Table, dictionary);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Table, dictionary);
 		}
 
 		internal static string BeginTable(
@@ -751,19 +760,19 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SetProperty(ref dictionary, SDLayoutHelper.Constants.InvisibleMode, invisibleMode);
 			SetProperty(ref dictionary, SDLayoutHelper.Constants.Enabled, enabled);
 			SetProperty(ref dictionary, Constants.Class, themeClass);
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Table, dictionary);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Table, dictionary);
 		}
 
 		internal static string EndTable()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Table);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Table);
 		}
 
 		internal static string BeginTableRow()
 		{
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, Constants.Id, Guid.NewGuid());
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Row, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Row, props);
 		}
 
 		internal static string BeginTableRow(int rowHeight)
@@ -772,12 +781,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SetProperty(ref props, Constants.Id, Guid.NewGuid());
 			// The height is written as "<n>dip", the form FixRowHeightProperties reads back.
 			SetProperty(ref props, Constants.RowHeight, string.Format("{0}dip", rowHeight));
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Row, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Row, props);
 		}
 
 		internal static string EndTableRow()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Row);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Row);
 		}
 
 		internal static string BeginTableCell(HorizontalAlignEnum horizontalAlign)
@@ -785,14 +794,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, Constants.Id, Guid.NewGuid());
 			SetProperty(ref props, Constants.HorizontalAlign, horizontalAlign);
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Cell, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Cell, props);
 		}
 
 		internal static string BeginTableCell()
 		{
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, Constants.Id, Guid.NewGuid());
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Cell, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Cell, props);
 		}
 
 		private static string BeginTableCell(int colspan)
@@ -801,12 +810,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SetProperty(ref props, Constants.Id, Guid.NewGuid());
 			SetProperty(ref props, Constants.Colspan, colspan);
 
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Cell, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Cell, props);
 		}
 
 		internal static string EndTableCell()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Cell);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Cell);
 		}
 
 		/// <summary>
@@ -824,14 +833,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			Dictionary<string, object> propsRow = new Dictionary<string, object>();
 			SetProperty(ref propsRow, Constants.Id, Guid.NewGuid());
 
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Canvas, props) +
-				   Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Row, propsRow);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Canvas, props) +
+				   Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Row, propsRow);
 		}
 
 		internal static string EndCanvas()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Row) +
-				   Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Canvas);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Row) +
+				   Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Canvas);
 		}
 
 		internal static string BeginCanvasItem(
@@ -850,12 +859,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 
 			// The position values go on the cell, and that cell is the only one in its own row.
 			return BeginTableRow() +
-				   Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Cell, props);
+				   Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Cell, props);
 		}
 
 		internal static string EndCanvasItem()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Cell) +
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Cell) +
 				   EndTableRow();
 		}
 
@@ -864,11 +873,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			switch (s)
 			{
 				case LayoutSize.Small:
-					return ResponsiveScale.Small;
+					return ResponsiveScale.sm;
 				case LayoutSize.Medium:
-					return ResponsiveScale.Medium;
+					return ResponsiveScale.md;
 				case LayoutSize.Large:
-					return ResponsiveScale.Large;
+					return ResponsiveScale.lg;
 				case LayoutSize.ExtraLarge:
 					return ResponsiveScale.ExtraLarge;
 			}
@@ -1294,59 +1303,59 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			{
 				SetProperty(ref props, SDLayoutHelper.Constants.AutoRefreshTime, autoRefreshTime);
 			}
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.GridData, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.GridData, props);
 		}
 		public static string EndGridData ()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.GridData);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.GridData);
 		}
 
 		public static string BeginGridDataOrder(string name)
 		{
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, SDLayoutHelper.Constants.Name, name);
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Order, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Order, props);
 		}
 		public static string EndGridDataOrder()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Order);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Order);
 		}
 
 		public static string BeginGridDataOrders()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Orders);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Orders);
 		}
 
 		public static string EndGridDataOrders()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Orders);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Orders);
 		}
 
 		public static string BeginGridDataSearch()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Search);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Search);
 		}
 		public static string EndGridDataSearch()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Search);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Search);
 		}
 
 		public static string BeginGridDataAdvanced()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Advanced);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Advanced);
 		}
 
 		public static string EndGridDataAdvanced()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Advanced);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Advanced);
 		}
-		internal static string GridDataOrderAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute, bool ascending)
+		internal static string GridDataOrderAttribute(Artech.Genexus.Common.Objects.Attribute attribute, bool ascending)
 		{
             Dictionary<string, object> props = new Dictionary<string, object>();
 			// The order attribute is written as "<key type>-<name>".
 			SetProperty(ref props, SDLayoutHelper.Constants.OrderAttribute, $"{attribute.Key.Type}-{attribute.Name}");
 			SetProperty(ref props, SDLayoutHelper.Constants.Ascending, ascending);
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Attribute, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Attribute, props);
 		}
 
 		public static string GridDataAttribute(string attribute, string description)
@@ -1354,7 +1363,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, SDLayoutHelper.Constants.GridDataAttribute, attribute);
 			SetProperty(ref props, SDLayoutHelper.Constants.Description, description);
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.Attribute, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.Attribute, props);
 		}
 
 		public static string GridDataFilterAttribute(string attribute, string description)
@@ -1362,7 +1371,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, SDLayoutHelper.Constants.GridDataAttribute, attribute);
 			SetProperty(ref props, SDLayoutHelper.Constants.Description, description);
-			return Jalnora.Genexus.Common.Helpers.General.Tag(Constants.FilterAttribute, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.Tag(Constants.FilterAttribute, props);
 		}
 
 		public static string BeginActionBar(bool showApplicationBars, ClassType applicationBarsClass)
@@ -1370,26 +1379,26 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, SDLayoutHelper.Constants.ShowApplicationBars, showApplicationBars);
 			SetProperty(ref props, SDLayoutHelper.Constants.ApplicationBarsClass, applicationBarsClass);
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.ActionBar, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.ActionBar, props);
 		}
 		public static string EndActionBar()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.ActionBar);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.ActionBar);
 		}
 		public static string BeginActionBarItem(ToolbarActionPriority priority)
 		{
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			SetProperty(ref props, SDLayoutHelper.Constants.Priority, priority);
-			return Jalnora.Genexus.Common.Helpers.General.BeginTag(Constants.Item, props);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Item, props);
 		}
 		public static string EndActionBarItem()
 		{
-			return Jalnora.Genexus.Common.Helpers.General.EndTag(Constants.Item);
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag(Constants.Item);
 		}
         #endregion
 
         #region Layout utils
-        public static SettingsPlatformElement GetPlatformSettingsElement(XmlNode layoutNode, KBModel model)
+        public static Platform GetPlatformSettingsElement(XmlNode layoutNode, KBModel model)
 		{
 			// Find returns null when no platform has this name, and then GetSDOperatingSystem
 			// throws. The node must carry a Platform attribute.
@@ -1397,7 +1406,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 		}
 		public static SDOSEnum GetSDOperatingSystem(XmlNode layoutRoot, KBModel model)
 		{
-			SettingsPlatformElement platformElement = GetPlatformSettingsElement(layoutRoot, model);
+			Platform platformElement = GetPlatformSettingsElement(layoutRoot, model);
 			switch (platformElement.OS)
 			{
 				case "iOS":

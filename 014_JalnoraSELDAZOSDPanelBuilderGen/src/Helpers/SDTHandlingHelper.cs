@@ -224,7 +224,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 					{
 						stringBuilder.Append(".CurrentItem");
 					}
-					iSDTStructureItem = sDTLevel.GetItem(text);
+					iSDTStructureItem = (ISDTStructureItem)sDTLevel.GetItem(text);
 					stringBuilder.Append("." + text);
 					continue;
 				}

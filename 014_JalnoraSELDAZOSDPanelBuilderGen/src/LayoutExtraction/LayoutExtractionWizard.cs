@@ -9,7 +9,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 	using Artech.Architecture.UI.Framework.Services;
 	using Artech.Architecture.Common.Services;
 	using Jalnora.SELDAZO.ObjectDesigner.LayoutExtraction;
-	using GarmeLin.WorkWithDevices.Objects;
+	using Artech.Packages.Patterns.WorkWithDevices.Objects;
 	using Artech.Packages.Patterns.Objects;
 	using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes;
 	using Jalnora.SELDAZO.ObjectDesigner.UDM;
@@ -53,11 +53,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
                 // it a grid layout, and then every layout must contain exactly one grid.
                 if(UserRegionContainsGrid(userRegionControlName, detailXml))
                 {
-                    (layout.GetPart<FormDesignerPart>().RootElement as LayoutDefinitionRootNode).LayoutType = DynamicLayoutTypeEnum.GXObjectGrid;
+                    (layout.GetPart<FormDesignerPart>().RootElement as LayoutDefinitionRootNode).LayoutType = DynamicLayoutTypeEnum.Grid;
                     this.UpdateGridControlName(userRegionControlName, layout.GetPart<FormDesignerPart>().RootElement as LayoutDefinitionRootNode, detailXml);
                 }
                 else
-                    (layout.GetPart<FormDesignerPart>().RootElement as LayoutDefinitionRootNode).LayoutType = DynamicLayoutTypeEnum.GXObject;
+                    (layout.GetPart<FormDesignerPart>().RootElement as LayoutDefinitionRootNode).LayoutType = DynamicLayoutTypeEnum.Detail;
 
 				if (!this.ExtractTextBlockNodes(userRegionControlName, detailXml, uiElementsNode, usedXmlNodes))
 					return;
@@ -90,7 +90,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 
                 // Model is passed only when the object exists so the error log call does not
                 // dereference a null object.
-                LanviRa.Utils.ErrorHandler.ExceptionToEventViewer(exc, kbo != null ? kbo.Model : null);
+                LanviRa.Utils.ErrorHandler.ErrorToEventViewer(exc, kbo != null ? kbo.Model : null);
             }
 		}
 
@@ -109,7 +109,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 
 			XmlDocument doc = new XmlDocument();
 			XmlElement detail = (XmlElement)doc.CreateElement("detail");
-			sdPanel.PatternPart.PanelElement.ToXml(detail, SerializationFormat.Full);
+			sdPanel.PatternPart.PanelElement.ToXml(detail, SerializationFormat.Internal);
 			doc.AppendChild(detail);
 			return doc;
 		}
@@ -153,7 +153,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 
 			// Uses the form generator for panels if one is registered; otherwise the designer part
 			// keeps its default generator.
-			IGeneratorManager generator = layout.GetPart<FormDesignerPart>().GeneratorManagers.GetGenerators().FirstOrDefault(g => g.GetGeneratedObjectGuid() == ObjClass.SDPanel && g.GeneratorType == ObjectDesignerGeneratorType.Form);
+			IGeneratorManager generator = layout.GetPart<FormDesignerPart>().GeneratorManagers.GetGenerators().FirstOrDefault(g => g.GetGeneratedObjectGuid() == ObjClass.SDPanel && g.GeneratorType == ObjectDesignerGeneratorType.DynamicLayoutGenerator);
 			if (generator != null)
 				layout.GetPart<FormDesignerPart>().SetGeneratorManager(generator);
 
@@ -208,8 +208,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 			// content.
 			f.UpdateObject(true);
 
-			VariablesPart originalVariables = (VariablesPart)original.GetPart();
-			VariablesPart layoutVariables = (VariablesPart)layout.GetPart();
+			VariablesPart originalVariables = original.GetPart<VariablesPart>();
+			VariablesPart layoutVariables = layout.GetPart<VariablesPart>();
 
 			XmlDocument xmlDetail = new XmlDocument();
 			XmlElement detail = (XmlElement)xmlDetail.CreateElement("detail");
@@ -233,12 +233,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 			}
 
 			xmlDetail.AppendChild(detail);
-			(layout.PatternPart.PanelElement as PatternInstanceElement).ToXml(xmlDetail.DocumentElement, SerializationFormat.Full);
+			(layout.PatternPart.PanelElement as PatternInstanceElement).ToXml(xmlDetail.DocumentElement, SerializationFormat.Internal);
 			// Overwrites whatever the new panel serialized with the edited copy of the source
 			// panel's detail, so the layout takes the abstracted controls, renamed variables and
 			// pruned layouts.
 			xmlDetail.DocumentElement.InnerXml = doc.DocumentElement.InnerXml;
-			(layout.PatternPart.PanelElement as PatternInstanceElement).FromXml(xmlDetail.DocumentElement, SerializationFormat.Full);
+			(layout.PatternPart.PanelElement as PatternInstanceElement).FromXml(xmlDetail.DocumentElement, SerializationFormat.Internal);
 
 			f.UpdateObject(true);
 		}
@@ -247,7 +247,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 		{
             ICollection<DetectedUIComponent> detectedPossibleDynamicLayoutUserRegions = this.GetControlsCommonToAllLayouts(doc, null, "table");
 
-			ComponentAbstractionSelection ucRoots = new ComponentAbstractionSelection("Layout extraction wizard", "Step 2 - Select layout root", ((System.Drawing.Icon)LanviRa.Resources.Icons.SDDynamicLayout).ToBitmap(), Resources.LayoutExtraction_SelectUCRoot, true, detectedPossibleDynamicLayoutUserRegions);
+			ComponentAbstractionSelection ucRoots = new ComponentAbstractionSelection("Layout extraction wizard", "Step 2 - Select layout root", LanviRa.Resources.UI.Icons.SDDynamicLayout.ToBitmap(), Resources.LayoutExtraction_SelectUCRoot, true, detectedPossibleDynamicLayoutUserRegions);
             ucRoots.ShowDialog();
 			if(ucRoots.DialogResult == DialogResult.OK)
 			{
@@ -265,7 +265,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 		{
             ICollection<DetectedUIComponent> dynComponents = this.GetControlsInAnyLayout(doc, userRegionControlName, "textblock");
 
-			ComponentAbstractionSelection cds = new ComponentAbstractionSelection("Layout extraction wizard", "Step 3 - Select textblock dynamic components", LanviRa.Resources.Icons.Textblock.ToBitmap(), Resources.LayoutExtraction_SelectTextblocks, false, dynComponents);
+			ComponentAbstractionSelection cds = new ComponentAbstractionSelection("Layout extraction wizard", "Step 3 - Select textblock dynamic components", LanviRa.Resources.UI.Icons.Textblock.ToBitmap(), Resources.LayoutExtraction_SelectTextblocks, false, dynComponents);
             cds.ShowDialog();
 
             if (cds.DialogResult == DialogResult.OK)
@@ -299,7 +299,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
         {
 			ICollection<DetectedUIComponent> dynComponents = this.GetDataInAnyLayout(doc, userRegionControlName);
 
-			ComponentAbstractionSelection cds = new ComponentAbstractionSelection("Layout extraction wizard", "Step 4 - Select variable dynamic components", LanviRa.Resources.Icons.Variable.ToBitmap(), Resources.LayoutExtraction_SelectVariables, false, dynComponents);
+			ComponentAbstractionSelection cds = new ComponentAbstractionSelection("Layout extraction wizard", "Step 4 - Select variable dynamic components", LanviRa.Resources.UI.Icons.Variable.ToBitmap(), Resources.LayoutExtraction_SelectVariables, false, dynComponents);
 			cds.ShowDialog();
 
 			if (cds.DialogResult == DialogResult.OK)
@@ -331,7 +331,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 		{
             ICollection<DetectedUIComponent> dynComponents = this.GetControlsInAnyLayout(doc, userRegionControlName, "action");
 
-            ComponentAbstractionSelection cds = new ComponentAbstractionSelection("Layout extraction wizard", "Step 5 - Select action dynamic components", LanviRa.Resources.Icons.Action.ToBitmap(), Resources.LayoutExtraction_SelectActions, false, dynComponents);
+            ComponentAbstractionSelection cds = new ComponentAbstractionSelection("Layout extraction wizard", "Step 5 - Select action dynamic components", LanviRa.Resources.UI.Icons.Action.ToBitmap(), Resources.LayoutExtraction_SelectActions, false, dynComponents);
             cds.ShowDialog();
 
             if (cds.DialogResult == DialogResult.OK)
@@ -366,7 +366,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 			// are offered.
 			ICollection<DetectedUIComponent> dynComponents = this.GetActionsTablesInAnyLayout(doc, userRegionControlName, usedXmlNodes);
 
-            ComponentAbstractionSelection cds = new ComponentAbstractionSelection("Layout extraction wizard", "Step 6 - Select actions dynamic components", LanviRa.Resources.Icons.Actions.ToBitmap(), Resources.LayoutExtraction_SelectActionss, false, dynComponents);
+            ComponentAbstractionSelection cds = new ComponentAbstractionSelection("Layout extraction wizard", "Step 6 - Select actions dynamic components", LanviRa.Resources.UI.Icons.Actions.ToBitmap(), Resources.LayoutExtraction_SelectActionss, false, dynComponents);
             cds.ShowDialog();
 
             if (cds.DialogResult == DialogResult.OK)
@@ -404,7 +404,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
             // or containing abstracted controls, are excluded through usedXmlNodes.
             ICollection<DetectedUIComponent> dynComponents = this.GetAttributesTablesInAnyLayout(doc, userRegionControlName, usedXmlNodes);
 
-            ComponentAbstractionSelection cds = new ComponentAbstractionSelection("Layout extraction wizard", "Step 7 - Select attributes dynamic components", LanviRa.Resources.Icons.Attributes.ToBitmap(), Resources.LayoutExtraction_SelectAttributes, false, dynComponents);
+            ComponentAbstractionSelection cds = new ComponentAbstractionSelection("Layout extraction wizard", "Step 7 - Select attributes dynamic components", LanviRa.Resources.UI.Icons.Attributes.ToBitmap(), Resources.LayoutExtraction_SelectAttributes, false, dynComponents);
             cds.ShowDialog();
 
             if (cds.DialogResult == DialogResult.OK)

@@ -4,12 +4,12 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using GarmeLin.WorkWithDevices.Parts;
+using Artech.Packages.Patterns.WorkWithDevices.Parts;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using System.Text;
 using System.ComponentModel;
 using System.Xml;
@@ -96,7 +96,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
 				(contentContainer.SelectSingleNode(AttributesTableXpathSearchExpression) == null))
 			{
 				sb.Append(SDLayoutHelper.BeginTableCell());
-				sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(ControlsId.ActionsTable)));
+				sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(ControlsId.ActionsTable), null, null));
 				sb.Append(SDLayoutHelper.BeginTableRow());
 				sb.Append(SDLayoutHelper.EndTableRow());
 				sb.Append(SDLayoutHelper.EndTable());

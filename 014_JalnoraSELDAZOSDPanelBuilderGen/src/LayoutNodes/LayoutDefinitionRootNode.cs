@@ -17,18 +17,19 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Types;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.WorkWithDevices.Objects;
-using GarmeLin.WorkWithDevices.Model;
-using GarmeLin.WorkWithDevices.Parts;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Parts;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using CodeFragment = Jalnora.SELDAZO.ObjectDesigner.Generator.CodeFragment;
+using MethodCode = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodCode;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutParts;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Managers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 
@@ -139,7 +140,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
         private void UpdateLayoutContent(XmlNode layoutNode)
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(LayoutDefinitionRootNode.ControlsId.RootTable), null));
+            sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(LayoutDefinitionRootNode.ControlsId.RootTable), null, null));
             sb.Append(SDLayoutHelper.BeginTableRow());
             sb.Append(SDLayoutHelper.BeginTableCell());
             XmlNode unusedControlNode;
@@ -160,7 +161,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
         // IDynamicLayoutDefinitionNode take part, and it throws if there is no components child.
         private void AppendUnusedControlsContent(StringBuilder sb, XmlNode contentContainer)
         {
-            sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(LayoutDefinitionRootNode.ControlsId.UnusedItemsSection), null, true, InvisibleModeEnum.CollapseSpace, true));
+            sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(LayoutDefinitionRootNode.ControlsId.UnusedItemsSection), null, true, InvisibleModeEnum.CollapseSpace, true, null));
             sb.Append(SDLayoutHelper.BeginTableRow());
 
             foreach (BaseDesignerNode child in GetChildByType<LayoutDefinitionUIElementsNode>().Children.Where(node => node is IDynamicLayoutDefinitionNode))
@@ -209,7 +210,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
             }
             else
             {
-                sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(LayoutDefinitionRootNode.ControlsId.UserRegion), null));
+                sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(LayoutDefinitionRootNode.ControlsId.UserRegion), null, null));
                 sb.Append(SDLayoutHelper.BeginTableRow());
                 sb.Append(SDLayoutHelper.BeginTableCell());
                 
@@ -217,7 +218,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
                 {
                     sb.Append(SDLayoutHelper.BeginGrid(GetControlNameFromId(LayoutDefinitionRootNode.ControlsId.Grid), false, null, true, InvisibleModeEnum.CollapseSpace, true));
                     
-                    sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(LayoutDefinitionRootNode.ControlsId.GridInnerTable), null));
+                    sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(LayoutDefinitionRootNode.ControlsId.GridInnerTable), null, null));
                     sb.Append(SDLayoutHelper.BeginTableRow());
                     sb.Append(SDLayoutHelper.EndTableRow());
                     sb.Append(SDLayoutHelper.EndTable());
@@ -373,12 +374,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
 
         #region Methods Parameters
 
-        public string GetMethodParameters(Jalnora.SELDAZO.Common.CodeParseHelper.MethodDefAttribute method)
+        public string GetMethodParameters(Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute method)
         {
             return null;
         }
 
-        public bool KeepUserParameters(Jalnora.SELDAZO.Common.CodeParseHelper.MethodDefAttribute method)
+        public bool KeepUserParameters(Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute method)
         {
             return false;
         }

@@ -13,11 +13,9 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using GarmeLin.WorkWithDevices.Model;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutParts;
 using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes

@@ -6,10 +6,8 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using GarmeLin.WorkWithDevices.Model;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 
-using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutParts;
 using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 

@@ -10,7 +10,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Layout;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.Types;
@@ -20,12 +19,11 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Packages.Patterns;
-using GarmeLin.WorkWithDevices.Model;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutParts;
 using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes;
+using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
 
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
@@ -175,7 +173,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
         /// </summary>
         public IEnumerable<FormVariable> GetVariables(VariablesPart varPart)
         {
-            Jalnora.Genexus.Common.Variable variable = new Jalnora.Genexus.Common.Variable(varPart);
+            Artech.Genexus.Common.Variable variable = new Artech.Genexus.Common.Variable(varPart);
 
             if (this.PreferAttributesBasedOnDomain == null)
             {

@@ -4,15 +4,11 @@ using System.Linq;
 using System.Text;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Encoding;
 using Artech.Common.Helpers.Structure;
-using Artech.Common.Helpers.Structure.DocumentModel;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Parts.SDPanel;
 using Artech.Genexus.Common.Parts.WebForm;
 using Artech.Genexus.Common.Resources;
 using Artech.Udm.Framework;
@@ -21,11 +17,8 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.AbstractLayout;
 using Jalnora.SELDAZO.Common;
 using System.Xml;
-using Jalnora.SELDAZO.ObjectDesigner.Helper;
-using Artech.Common.Util.File;
 using Artech.Genexus.Common.Parts;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes

@@ -2,7 +2,7 @@ using Artech.Architecture.BL.Framework.Services;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.CustomTypes;
-using GarmeLin.WorkWithDevices;
+using Artech.Packages.Patterns.WorkWithDevices;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
 using System;
@@ -15,14 +15,14 @@ using Artech.Common.Properties;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Collections;
 using System.Xml.Xsl;
 using LanviRa.Resources;
 using Constants=LanviRa.Utils.Constants;
+using Messages = LanviRa.Resources.Messages;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration
 {
@@ -96,7 +96,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration
             return Metadata.Themes.FirstOrDefault(t => t.Name == themeName)?.ColorSchemes ?? new List<LanviRa.Utils.ColorScheme>();
         }
 
-        public static string GetPreview(MobileDSCOptions result, Jalnora.Architecture.Common.Objects.KBModel model)
+        public static string GetPreview(MobileDSCOptions result, Artech.Architecture.Common.Objects.KBModel model)
         {
             // Unlike the getters above, an unknown theme name here throws on the MenuVariants
             // access; only an unknown menu object yields an empty preview.
@@ -159,7 +159,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration
         {
             var doc = new XmlDocument();
             doc.LoadXml(htmlSource);
-            ColorScheme currentColorScheme = GetColorSchemes(result.ThemeName).First();
+            LanviRa.Utils.ColorScheme currentColorScheme = GetColorSchemes(result.ThemeName).First();
             Dictionary<string, string> colorDic = new Dictionary<string, string>();
             foreach (XmlNode nodo in doc.SelectNodes(@"//img[@data-lanvira-color]"))
             {
@@ -236,12 +236,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration
         /// reread them from settings instead of taking the parameter. The theme version is recorded
         /// only after every step has run.
         /// </summary>
-        public static void ApplyChanges(Jalnora.Architecture.Common.Objects.KBModel model, MobileDSCOptions options)
+        public static void ApplyChanges(Artech.Architecture.Common.Objects.KBModel model, MobileDSCOptions options)
         {
             SaveOptions(model, options);
             // Others
             if (!model.GetPropertyValue<bool>("EnableIntegratedSecurity") && options.ImportGAMObjects) {
-                K2BOutput.Warning(Messages.SDGAMObjectsNotimportedWarning);
+                SELDAZOOutput.Warning(Messages.SDGAMObjectsNotimportedWarning);
             }
             // Update theme
             UpdateThemeObjects(model, true);
@@ -259,7 +259,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration
             model.Save();
         }
 
-        private static void SaveOptions(Jalnora.Architecture.Common.Objects.KBModel model, MobileDSCOptions options)
+        private static void SaveOptions(Artech.Architecture.Common.Objects.KBModel model, MobileDSCOptions options)
         {
             var settings = SDPanelDesignerSettings.Get(model);
             settings.MobileDSCOptions = options;
@@ -271,7 +271,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration
         /// variants, then repoints the options at that image and saves them again. Nothing happens
         /// if SDLoginLogo does not exist.
         /// </summary>
-        private static void UpdateApplicationLogoImage(Jalnora.Architecture.Common.Objects.KBModel model, MobileDSCOptions options)
+        private static void UpdateApplicationLogoImage(Artech.Architecture.Common.Objects.KBModel model, MobileDSCOptions options)
         {
             if (!string.IsNullOrEmpty(options.AppIconMenuImagePath))
             {
@@ -353,13 +353,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration
         /// Creates or overwrites the main SD panel from the theme XPZ's menu object. An existing
         /// panel is left untouched, with a warning, unless OverwriteMainProgram is set.
         /// </summary>
-        private static void UpdateMainProgram(Jalnora.Architecture.Common.Objects.KBModel model, MobileDSCOptions options)
+        private static void UpdateMainProgram(Artech.Architecture.Common.Objects.KBModel model, MobileDSCOptions options)
         {
             if (!string.IsNullOrEmpty(options.MainObjectName))
             {
                 SDPanel sdPanel = SDPanel.Get(model, new QualifiedName(options.MainObjectName));
                 if (sdPanel != null && !options.OverwriteMainProgram) {
-                    K2BOutput.Warning(string.Format(Messages.MainSDPanelAlreadyExists, options.MainObjectName));
+                    SELDAZOOutput.Warning(string.Format(Messages.MainSDPanelAlreadyExists, options.MainObjectName));
                     return;
                 }
                 if (sdPanel == null)
@@ -426,7 +426,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration
                 ImportOptions importOptions = LanviRa.Utils.ImportExport.DoNotUpdateToolsImportOptions;
                 // This mutates the object returned by DoNotUpdateToolsImportOptions; whether that
                 // is a shared instance is not visible here.
-                importOptions.ThemeImportBehavior = ImportOptions.ThemeOptions.None;
+                importOptions.ThemeImportBehavior = ImportOptions.ThemeOptions.Nothing;
                 importOptions.ImportType =
                     new MobileDSCThemeImportType(
                         model.GetPropertyValue<bool>("EnableIntegratedSecurity") && options.ImportGAMObjects,
@@ -434,7 +434,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration
                         themeDefinition.OnlyImportOnceObjects ?? new List<string>());
                 BLServices.KnowledgeManager.ImportFile(themeXPZ.FullXmlFileName, model, importOptions);
 
-                ColorScheme defColorScheme = themeDefinition.ColorSchemes.FirstOrDefault();
+                LanviRa.Utils.ColorScheme defColorScheme = themeDefinition.ColorSchemes.FirstOrDefault();
                 // Keyed by colour name. This throws when a theme colour is missing from the first
                 // scheme's lookup or from the selected colours, and also when a colour name is
                 // duplicated.

@@ -79,7 +79,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration
         public List<ThemeColor> Colors = new List<ThemeColor>();
         [XmlArray("colorSchemes")]
         [XmlArrayItem("scheme")]
-        public List<ColorScheme> ColorSchemes = new List<ColorScheme>();
+        public List<LanviRa.Utils.ColorScheme> ColorSchemes = new List<LanviRa.Utils.ColorScheme>();
         [XmlArray("images")]
         [XmlArrayItem("image")]
         public List<ImageDefinition> Images = new List<ImageDefinition>();

@@ -4,12 +4,9 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
-using Jalnora.SELDAZO.Common.GenerationContext;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.SELDAZO.ObjectDesigner.Types.Controls;
-using Jalnora.Common.Controls.MobiPortable;
-using Jalnora.Udm.Framework;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 using Color = System.Drawing.Color;
 

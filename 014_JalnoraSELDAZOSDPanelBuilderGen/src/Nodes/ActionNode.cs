@@ -1,7 +1,7 @@
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
-	using Jalnora.Common.Helpers.Structure;
-	using Jalnora.Common.Properties;
+	using Artech.Common.Helpers.Structure;
+	using Artech.Common.Properties;
 	using Jalnora.SELDAZO.ObjectDesigner;
 	using Jalnora.SELDAZO.ObjectDesigner.Interop;
 	using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
@@ -10,8 +10,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 	using Jalnora.SELDAZO.ObjectDesigner.Types;
 	using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 	using Jalnora.SELDAZO.ObjectDesigner.UDM;
-	using Jalnora.Udm.Framework.References;
-	using Jalnora.Genexus.Common.Resolvers;
+	using Artech.Udm.Framework.References;
+	using Artech.Genexus.Common.Resolvers;
 	using System.Xml;
 	using System.Linq;
 	using LanviRa.Resources;
@@ -355,7 +355,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// Any parent other than an ActionsNode, or an ActionsNode with the Default render,
 			// uses the per-type templates; every other render mode falls through to toolbar
 			// markup.
-			if (parentActionsNode == null || parentActionsNode.Render == ActionsNode.ActionsRender_Enum.Default)
+			if (parentActionsNode == null || parentActionsNode.Render == ActionsNode.ActionsRender_Enum.InLayout)
 			{ 
 				switch (Type)
 				{
@@ -491,7 +491,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
             ActionsNode parentActionsNode = Parent as ActionsNode;
 
-            if (parentActionsNode == null || parentActionsNode.Render == ActionsNode.ActionsRender_Enum.Default)
+            if (parentActionsNode == null || parentActionsNode.Render == ActionsNode.ActionsRender_Enum.InLayout)
             {
                 XmlNode actCtrl = null;
                 switch (this.Type)

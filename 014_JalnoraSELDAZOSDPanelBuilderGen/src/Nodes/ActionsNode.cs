@@ -4,8 +4,8 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Helpers;
+using Artech.Common.Diagnostics;
+using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
@@ -220,7 +220,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			// When level 1 actions aren't placed in the layout by the setting, only actions whose
 			// ButtonType is not None are kept.
-			return generateActionInLayout ? GetChildrenByType<ActionNode>() : GetChildrenByType<ActionNode>().Where(a => a.ButtonType != ButtonOptionsType_Prop.None);
+			return generateActionInLayout ? GetChildrenByType<ActionNode>() : GetChildrenByType<ActionNode>().Where(a => a.ButtonType != ActionNode.ButtonTypeEnum.Level1);
 		}
 
 		#region ISDLayoutGenerator Members

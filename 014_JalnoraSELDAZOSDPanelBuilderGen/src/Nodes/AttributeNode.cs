@@ -14,7 +14,6 @@ using Artech.Genexus.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.SDPanelBuilderGen.NodeData;
 using System.Xml;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;

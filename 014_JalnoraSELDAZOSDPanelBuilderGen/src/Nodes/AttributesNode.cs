@@ -20,6 +20,7 @@ using LanviRa.Utils;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Artech.Architecture.Common.Services;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
     // Designer node for one section of a screen. It holds atomic items, structural groups and

@@ -239,7 +239,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// Only base-table and provider grids may contain an OrdersNode without raising an error;
         /// provider grids check their variables instead.
         /// </summary>
-        protected override bool InternalValidateData(Jalnora.Common.Diagnostics.OutputMessages output)
+        protected override bool InternalValidateData(Artech.Common.Diagnostics.OutputMessages output)
         {
             switch (GridType)
             {
@@ -251,7 +251,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 {
                     if (HasChildNodeType(typeof(OrdersNode)))
                     {
-                        output.Add(new Jalnora.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.OnlyGridsWithBaseTableCanContainOrdersInSD, Jalnora.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
+                        output.Add(new Artech.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.OnlyGridsWithBaseTableCanContainOrdersInSD, Artech.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
                         return false;
                     }
                 }
@@ -264,7 +264,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// Each variable loaded from the provider must match, by exact name, a leaf item at the
         /// root of the provider's output SDT.
         /// </summary>
-        private bool ValidateDataProviderGrid(Jalnora.Common.Diagnostics.OutputMessages output)
+        private bool ValidateDataProviderGrid(Artech.Common.Diagnostics.OutputMessages output)
         {
             bool isValid = true;
             List<string> validNames = GetValidNamesFromDataProvider();
@@ -274,7 +274,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 {
                     if (!validNames.Contains(varNode.InternalName))
                     {
-                        output.Add(new Jalnora.Common.Diagnostics.OutputError(String.Format(LanviRa.Resources.Messages.VariableDoesNotMatchSDTMember, varNode.InternalName, DataProvider.GetFullQualifiedName(FormDesignerPart.Model))));
+                        output.Add(new Artech.Common.Diagnostics.OutputError(String.Format(LanviRa.Resources.Messages.VariableDoesNotMatchSDTMember, varNode.InternalName, DataProvider.GetFullQualifiedName(FormDesignerPart.Model))));
                         isValid = false;
                     }
                 }
@@ -289,7 +289,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             var model = this.FormDesignerPart.Model;
             // Obtengo que varaibles que se han de inicializar
 
-            foreach (var item in (DataProvider.GetKBObject(model).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(model) as SDT).SDTStructure.Root.GetItems<Jalnora.Genexus.Common.Parts.SDT.SDTItem>().Where(i => i.IsLeafItem))
+            foreach (var item in (DataProvider.GetKBObject(model).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(model) as SDT).SDTStructure.Root.GetItems<Artech.Genexus.Common.Parts.SDT.SDTItem>().Where(i => i.IsLeafItem))
             {
                 validNames.Add(item.Name);
             }

@@ -25,7 +25,6 @@ using Artech.Genexus.Common.Parts.SDT;
 using Artech.Common;
 using Artech.Common.Collections;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Artech.Common.Diagnostics.ErrorList;
 using LanviRa.Resources;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes

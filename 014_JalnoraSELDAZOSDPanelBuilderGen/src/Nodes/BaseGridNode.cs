@@ -4,18 +4,17 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using Jalnora.Architecture.Common;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Location;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts.SDT;
-using Jalnora.Genexus.Common.Parts.UserControl;
+using Artech.Architecture.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Location;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts.SDT;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Helpers.Parameters;
+using static Jalnora.SELDAZO.Common.Helpers.Parameters;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
@@ -31,6 +30,13 @@ using LanviRa.Utils.Helpers;
 using ParametersHelper = Jalnora.SELDAZO.ObjectDesigner.ParametersHelper;
 using ConditionsHelper = Jalnora.SELDAZO.Common.Helpers.ConditionsHelper;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
+using Messages = LanviRa.Resources.Messages;
+using ConditionType = Jalnora.SELDAZO.Common.Types.ConditionType;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using Strings = LanviRa.Utils.Helpers.Strings;
+using BasedOnType = Jalnora.SELDAZO.Common.Types.BasedOnType;
+using Variable = Artech.Genexus.Common.Variable;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
@@ -300,7 +306,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (filtersNode != null && !filtersNode.Children.IsEmpty() && filtersNode.VisualizationMode == VisualizationModeEnum.FixedPosition)
 			{
 				StringBuilder sb = new StringBuilder();
-				sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(BaseGridNode.ControlsId.GridFilterSection), null));
+				sb.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(BaseGridNode.ControlsId.GridFilterSection), null, null));
 
 				sb.Append(SDLayoutHelper.BeginTableRow());
 				sb.Append(SDLayoutHelper.BeginTableCell());
@@ -507,10 +513,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		// OrderBy or OrderedBy map to the form's OrderBy variable, Count maps to count, Skip maps
 		// to start, and every other one maps to the grid's own variable for it. Name matching
 		// ignores case. Example: (Skip, Name, Count) gives "&start, &<Name var>, &count".
-		private string GenerateParameterOrdering(Jalnora.Genexus.Common.Objects.DataProvider dataprovider)
+		private string GenerateParameterOrdering(Artech.Genexus.Common.Objects.DataProvider dataprovider)
 		{
 			SDForm form = (SDForm)FormDesignerPart.RootElement;
-			return string.Join(", ", new List<Jalnora.Genexus.Common.Objects.Parameter>(DataProviders.Parameters(dataprovider))
+			return string.Join(", ", new List<Artech.Genexus.Common.Objects.Parameter>(DataProviders.Parameters(dataprovider))
 				.Select(parameter => !Strings.EqualsIgnoreCase(parameter.Name, "OrderBy")
 					   && !Strings.EqualsIgnoreCase(parameter.Name, "OrderedBy")
 					   && !Strings.EqualsIgnoreCase(parameter.Name, "Count")
@@ -798,7 +804,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 		}
 
-		public IEnumerable<FormVariable> GetVariables(Jalnora.Genexus.Common.Parts.VariablesPart varPart)
+		public IEnumerable<FormVariable> GetVariables(Artech.Genexus.Common.Parts.VariablesPart varPart)
 		{
 			GridType_Enum gridType = GridType;
 
@@ -840,10 +846,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// If rows are created with inferred for each, we need a numeric var
 			if (gridType == GridType_Enum.WithoutBaseTableForEachInfered || gridType == GridType_Enum.DataProviderGrid)
 			{
-				Variable loadCountVar = new Variable(varPart) { Type = Jalnora.Genexus.Common.eDBType.NUMERIC };
+				Variable loadCountVar = new Variable(varPart) { Type = Artech.Genexus.Common.eDBType.NUMERIC };
 				yield return new FormVariable(loadCountVar, VariablesId.LoadCount);
 
-				Variable loadRowVar = new Variable(varPart) { Type = Jalnora.Genexus.Common.eDBType.BOOLEAN };
+				Variable loadRowVar = new Variable(varPart) { Type = Artech.Genexus.Common.eDBType.BOOLEAN };
 				yield return new FormVariable(loadRowVar, VariablesId.LoadRow);
 			}
 
@@ -859,7 +865,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (ContainsSelectionVariableInLayout())
 			{
-				var itemSelectedVar = new Variable(varPart) { Type = Jalnora.Genexus.Common.eDBType.BOOLEAN };
+				var itemSelectedVar = new Variable(varPart) { Type = Artech.Genexus.Common.eDBType.BOOLEAN };
 				yield return new FormVariable(itemSelectedVar, VariablesId.ItemSelected);
 			}
 		}
@@ -978,7 +984,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		// Data provider grids are checked only against the members of their output SDT, and the
 		// orders rule does not apply to them.
-		protected override bool InternalValidateData(Jalnora.Common.Diagnostics.OutputMessages output)
+		protected override bool InternalValidateData(Artech.Common.Diagnostics.OutputMessages output)
 		{
 			if (GridType == GridType_Enum.DataProviderGrid)
 				return ValidateDataProviderGrid(output);
@@ -986,7 +992,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// Orders are allowed only on grids with a base table.
 			if (GridType != GridType_Enum.WithBaseTable && HasChildNodeType(typeof(OrdersNode)))
 			{
-				output.Add(new Jalnora.Common.Diagnostics.OutputError(Messages.OnlyGridsWithBaseTableCanContainOrdersInSD, Jalnora.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
+				output.Add(new Artech.Common.Diagnostics.OutputError(Messages.OnlyGridsWithBaseTableCanContainOrdersInSD, Artech.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
 				return false;
 			}
 			return true;
@@ -994,7 +1000,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		// Reports every variable loaded from the data provider whose name is not a leaf member of
 		// the output SDT, and keeps going after the first mismatch so that all errors are listed.
-		private bool ValidateDataProviderGrid(Jalnora.Common.Diagnostics.OutputMessages output)
+		private bool ValidateDataProviderGrid(Artech.Common.Diagnostics.OutputMessages output)
 		{
 			bool res = true;
 			var validNames = GetValidNamesFromDataProvider();
@@ -1005,7 +1011,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					if (!validNames.Contains(gridVariableNode.InternalName))
 					{
 						res = false;
-						output.Add(new Jalnora.Common.Diagnostics.OutputError(string.Format(Messages.VariableDoesNotMatchSDTMember, gridVariableNode.InternalName, DataProvider.GetFullQualifiedName(FormDesignerPart.Model))));
+						output.Add(new Artech.Common.Diagnostics.OutputError(string.Format(Messages.VariableDoesNotMatchSDTMember, gridVariableNode.InternalName, DataProvider.GetFullQualifiedName(FormDesignerPart.Model))));
 					}
 				}
 			}
@@ -1015,7 +1021,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		private List<string> GetValidNamesFromDataProvider()
 		{
 			List<string> validNames = new List<string>();
-			Jalnora.Architecture.Common.Objects.KBModel model = FormDesignerPart.Model;
+			Artech.Architecture.Common.Objects.KBModel model = FormDesignerPart.Model;
 			// Only leaf items count, so a variable named after a compound member is reported as a
 			// mismatch.
 			foreach (var item in (DataProvider.GetKBObject(model).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(model) as SDT).SDTStructure.Root.GetItems<SDTItem>().Where(i => i.IsLeafItem))

@@ -124,7 +124,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// </summary>
         [Category("Data Source")]
         [NodePropertyDefinition]
-        [KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.DataProvider))]
+        [KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.DataProvider))]
         public KBObjectReference DataProvider
         {
             get => GetPropertyValue<KBObjectReference>("DataProvider");
@@ -153,7 +153,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// </summary>
         [Category("SDT")]
         [NodePropertyDefinition]
-        [KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.SDT))]
+        [KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.SDT))]
         public KBObjectReference GridSDT
         {
             get => GetPropertyValue<KBObjectReference>("GridSDT");
@@ -344,7 +344,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         private string GenerateLoadMethodDataProviderGrid()
         {
             SDForm rootElement = this.FormDesignerPart.RootElement as SDForm;
-            Jalnora.Genexus.Common.Objects.DataProvider dataProvider = DataProvider.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
+            Artech.Genexus.Common.Objects.DataProvider dataProvider = DataProvider.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.DataProvider;
             if (dataProvider == null)
                 throw new SDPanelDesignerException(Messages.SDDataProviderMustBeSpecified );
             StringBuilder stb = new StringBuilder();
@@ -429,7 +429,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// </summary>
         /// <param name="dataprovider">The data provider.</param>
         /// <returns>The parameter ordering string.</returns>
-        private string GenerateParameterOrdering(Jalnora.Genexus.Common.Objects.DataProvider dataprovider)
+        private string GenerateParameterOrdering(Artech.Genexus.Common.Objects.DataProvider dataprovider)
         {
             SDForm rootElement = (SDForm)this.FormDesignerPart.RootElement;
             Signature signature = dataprovider.GetSignatures().FirstOrDefault();
@@ -851,9 +851,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 KBModel model = this.FormDesignerPart.Model;
                 // This assumes the data provider reference resolves and has an OutputSDT; a
                 // missing object throws here instead of producing a validation message.
-                Jalnora.Genexus.Common.Objects.SDT outputSDT = ((Jalnora.Genexus.Common.Objects.DataProvider)this.DataProvider.GetKBObject(model)).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(model) as Jalnora.Genexus.Common.Objects.SDT;
+                Artech.Genexus.Common.Objects.SDT outputSDT = ((Artech.Genexus.Common.Objects.DataProvider)this.DataProvider.GetKBObject(model)).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(model) as Artech.Genexus.Common.Objects.SDT;
                 bool outputCollection = this.DataProvider.GetKBObject(model).GetPropertyValue<bool>("OutputCollection");
-                var = new Jalnora.Genexus.Common.Variable(varsPart);
+                var = new Artech.Genexus.Common.Variable(varsPart);
                 // When the provider returns a collection, the For variable takes the whole SDT
                 // type; otherwise it takes the type of the root collection item.
                 if (outputCollection)
@@ -872,11 +872,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (gridType == GridType_Enum.WithoutBaseTableForEachInfered || gridType == GridType_Enum.DataProviderGrid)
             {
                 // These grids count the loaded records and decide whether each row is loaded
-                var = new Jalnora.Genexus.Common.Variable(varsPart);
+                var = new Artech.Genexus.Common.Variable(varsPart);
                 var.Type = eDBType.NUMERIC;
                 yield return new Jalnora.SELDAZO.ObjectDesigner.Generator.FormVariable(var, "LoadCount");
 
-                var = new Jalnora.Genexus.Common.Variable(varsPart);
+                var = new Artech.Genexus.Common.Variable(varsPart);
                 var.Type = eDBType.Boolean;
                 yield return new Jalnora.SELDAZO.ObjectDesigner.Generator.FormVariable(var, "LoadRow");
             }
@@ -885,14 +885,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // bound to a level reuse the variable of the grid or attributes node that defines it.
             if (this.GridDefinesSDT())
             {
-                var = new Jalnora.Genexus.Common.Variable(varsPart);
-                VariableDefinitionHelper.DefineVariableOnSDT(var, this.GridSDT.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT);
+                var = new Artech.Genexus.Common.Variable(varsPart);
+                VariableDefinitionHelper.DefineVariableOnSDT(var, this.GridSDT.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.SDT);
                 yield return new Jalnora.SELDAZO.ObjectDesigner.Generator.FormVariable(var, "SDTVariable");
             }
 
             if (this.ContainsSelectionVariableInLayout())
             {
-                var = new Jalnora.Genexus.Common.Variable(varsPart);
+                var = new Artech.Genexus.Common.Variable(varsPart);
                 var.Type = eDBType.Boolean;
                 yield return new Jalnora.SELDAZO.ObjectDesigner.Generator.FormVariable(var, "ItemSelected");
             }
@@ -1058,9 +1058,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         private List<string> GetValidNamesFromDataProvider()
         {
             List<string> toReturn = new List<string>();
-            Jalnora.Architecture.Common.Objects.KBModel model = FormDesignerPart.Model;
+            Artech.Architecture.Common.Objects.KBModel model = FormDesignerPart.Model;
             // Only leaf items of the output SDT's root are valid names.
-            foreach (Jalnora.Genexus.Common.Parts.SDT.SDTItem sdtItem in ((Jalnora.Genexus.Common.Objects.SDT)((Jalnora.Common.Properties.PropertiesObject)this.DataProvider.GetKBObject(model)).GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(model)).SDTStructure.Root.GetItems<Jalnora.Genexus.Common.Parts.SDT.SDTItem>().Where(i => i.IsLeafItem))
+            foreach (Artech.Genexus.Common.Parts.SDT.SDTItem sdtItem in ((Artech.Genexus.Common.Objects.SDT)((Artech.Common.Properties.PropertiesObject)this.DataProvider.GetKBObject(model)).GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(model)).SDTStructure.Root.GetItems<Artech.Genexus.Common.Parts.SDT.SDTItem>().Where(i => i.IsLeafItem))
             {
                 toReturn.Add(sdtItem.Name);
             }

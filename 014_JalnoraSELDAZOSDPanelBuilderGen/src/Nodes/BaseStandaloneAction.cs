@@ -5,36 +5,25 @@ using System.Text.RegularExpressions;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.Theme;
-using Jalnora.SELDAZO.ObjectDesigner.Modules.UIFramework;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 
-using Jalnora.Common.Helpers.Strings;
-using GarmeLin.WorkWithDevices.Attributes;
-using Jalnora.Genexus.Common.Parts.WebForm;
-using Jalnora.Genexus.Common;
+using Artech.Common.Helpers.Strings;
+using Artech.Genexus.Common.Parts.WebForm;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.Common.Theme;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.SELDAZO.ObjectDesigner.Modules.UIFramework.Layouts;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
-using Jalnora.Genexus.Common.Layout.Viewer;
-using Jalnora.SELDAZO.ObjectDesigner.NetManaged;
-using Jalnora.SELDAZO.Common.Theme.Color;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.Resolvers.ViewerUtility;
-using Jalnora.Common.Helpers.IO;
+using Artech.Common.Helpers.IO;
 using System;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.SELDAZO.ObjectDesigner.Editor.Visual.Implementation;
-using Jalnora.SELDAZO.Common.UserCodeMapper;
-using Jalnora.Genexus.Common.Parts.Generating;
-using Category = System.ComponentModel.CategoryAttribute;
+using Artech.Genexus.Common.Objects;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
 using BaseDesignerNodeDefaultValueResolverAttribute = Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeDefaultValueResolverAttribute;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
@@ -47,7 +36,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 	[
 	ControlDef(BaseStandaloneAction.ControlsId.Action, ControlType_Enum.Control, ControlVisibilityType_Enum.DesignAndRenderAndRuntime, "{InternalName}_Action", true),
 	MethodDef(BaseStandaloneAction.EventsInternalId.Event, MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "'E_{InternalName}'"),
-	MethodDef(BaseStandaloneAction.EventsInternalId.UserSub, MethodType_Enum.SubRoutine, MethodVisibilityType_Enum.Standard, "'U_{InternalName}'"),
+	MethodDef(BaseStandaloneAction.EventsInternalId.UserSub, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Standard, "'U_{InternalName}'"),
 	]
 	public abstract class BaseStandaloneAction : BaseDesignerNode, IMethodsGenerator
 	, INodeIsVisibleProperty
@@ -111,7 +100,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		[NodePropertyDefinition(), BaseDesignerNodeVisibleResolver("Type:OnParentChange")]
 		[KBObjectReferenceSettings(
-			typeof(Jalnora.Genexus.Common.Objects.Image)
+			typeof(Artech.Genexus.Common.Objects.Image)
 		)]
 		public KBObjectReference Image
 		{
@@ -121,7 +110,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		[NodePropertyDefinition(), BaseDesignerNodeVisibleResolver("Type:OnParentChange")]
 		[KBObjectReferenceSettings(
-			typeof(Jalnora.Genexus.Common.Objects.Image)
+			typeof(Artech.Genexus.Common.Objects.Image)
 		)]
 		public KBObjectReference DisabledImage
 		{
@@ -159,12 +148,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		#endregion Node properties
 		#region Node Properties Action Delegates
-		public virtual bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+		public virtual bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
 		{
 			return true;
 		}
 
-		public virtual  bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+		public virtual  bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
 		{
 			SDPanelDesignerSettings generatorSettings = FormDesignerPart.GetSettingsProperties<SDPanelDesignerSettings>();
 
@@ -193,7 +182,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		}
 
-		public virtual bool IsValid(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag, object value)
+		public virtual bool IsValid(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag, object value)
 		{
 
 			return true;

@@ -1,9 +1,7 @@
 using Artech.Common.Properties;
-using Artech.Core.UI.Controls.BrowserInformationEditor;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.SDPanelBuilderGen.SDPanelCustomizationRules;
 using LanviRa.Resources;
 using System;
 using System.Collections.Generic;

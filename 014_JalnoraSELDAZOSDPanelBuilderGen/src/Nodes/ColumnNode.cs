@@ -4,57 +4,34 @@ using System.ComponentModel;
 using System.Xml;
 using System.Drawing.Design;
 
-using Jalnora.Architecture.Common;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Delegates;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Helpers;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Helpers;
+using Artech.Architecture.Common.Objects;
 
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Errors;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Helpers.Strings;
-using Jalnora.Common.Helpers.Structure.TreeNodes;
-using Jalnora.Common.Services;
-using Jalnora.Common.Properties;
-using GarmeLin.WorkWithDevices.Attributes;
-using Jalnora.Genexus.Common.Parts.WebForm;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Helpers.Strings;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Parts.WebForm;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.NetManaged;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
-using Jalnora.SELDAZO.ObjectDesigner.Modules.UIFramework;
-using Jalnora.SELDAZO.ObjectDesigner.Modules.UIFramework.Boundary;
-using Jalnora.SELDAZO.ObjectDesigner.Modules.UIFramework.Icons;
-using Jalnora.SELDAZO.ObjectDesigner.Modules.UIFramework.Layouts;
-using Jalnora.SELDAZO.ObjectDesigner.Theme;
-using Jalnora.SELDAZO.Common.Theme;
-using Jalnora.SELDAZO.Common.Theme.Color;
-using Jalnora.SELDAZO.Common.Theme.Types;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.SELDAZO.Common.Controls;
-using Jalnora.SELDAZO.Common.UserCodeMapper;
 
 using Category = System.ComponentModel.CategoryAttribute;
 using BaseDesignerNodeDefaultValueResolverAttribute = Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeDefaultValueResolverAttribute;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.Gui;
-using Jalnora.SELDAZO.ObjectDesigner.GeneratorProvider;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.ObjectDesigner.Editor.Visual.Implementation;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using Jalnora.SELDAZO.SDPanelBuilderGen;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Layout.Viewer;
-using Jalnora.Genexus.Common.Parts.Generating;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.Resolvers.ViewerUtility;
-using Jalnora.Common.Helpers.IO;
+using Artech.Common.Helpers.IO;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
@@ -156,7 +133,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		#region Node methods
 
-		public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+		public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
 		{
 			if (propertyName == "ResponsiveSizes")
 			{

@@ -5,59 +5,37 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 
-using Jalnora.Architecture.Common;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Delegates;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Helpers;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Helpers;
+using Artech.Architecture.Common.Objects;
 
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Errors;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Helpers.Strings;
-using Jalnora.Common.Services;
-using Jalnora.Common.Properties;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Helpers.Strings;
+using Artech.Common.Properties;
 
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.SELDAZO.Common.Controls;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Resources;
-using Jalnora.SELDAZO.Common.Theme;
-using Jalnora.SELDAZO.Common.Theme.Color;
-using Jalnora.SELDAZO.Common.Theme.Types;
-using Jalnora.SELDAZO.ObjectDesigner.Editor.Visual.Implementation;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.NetManaged;
-using Jalnora.SELDAZO.ObjectDesigner.Theme;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 
-using Jalnora.SELDAZO.ObjectDesigner.Modules.UIFramework.Icons;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.Resolvers;
 using Category = System.ComponentModel.CategoryAttribute;
-using Jalnora.SELDAZO.ObjectDesigner.Modules.UIFramework;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.Modules.UIFramework.Layouts;
-using Jalnora.SELDAZO.ObjectDesigner.Modules.UIFramework.Boundary;
-using Jalnora.SELDAZO.ObjectDesigner.Gui;
-using Jalnora.SELDAZO.ObjectDesigner.GeneratorProvider;
 using BaseDesignerNodeDefaultValueResolverAttribute = Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeDefaultValueResolverAttribute;
 using System.Collections.Generic;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using Jalnora.SELDAZO.Common.UserCodeMapper;
 using Jalnora.SELDAZO.SDPanelBuilderGen;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using System;
-using Jalnora.Genexus.Common.Layout.Viewer;
-using Jalnora.Genexus.Common.Parts.Generating;
-using Jalnora.Genexus.Common.Resolvers.ViewerUtility;
-using Jalnora.Common.Helpers.IO;
+using Artech.Common.Helpers.IO;
 using System.Drawing.Design;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
@@ -105,10 +83,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 	#region Node properties
 
 		[NodePropertyDefinition(), 
-		Category("Appearance"),
-		BaseClassType(BaseClassTypesEnum.TableControl),
+		@Category("Appearance"),
+		BaseClassType(BaseClassTypesEnum.Table),
 		DefaultValue(""),
-		DefaultResolverAttribute(typeof(Jalnora.Genexus.Common.Resolvers.ControlClassDefaultResolver))]
+		DefaultResolverAttribute(typeof(Artech.Genexus.Common.Resolvers.ControlClassDefaultResolver))]
 		public ClassType Class
 		{
 			get { return GetPropertyValue<ClassType>("Class"); }
@@ -131,7 +109,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		#region INodeGetDefaultValue Members
 
-		public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+		public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
 		{
 			if (propertyName == "ResponsiveSizes")
 			{
@@ -147,7 +125,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		#endregion INodeGetDefaultValue Members		
 
 		#region Node Properties Action Delegates
-		public bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+		public bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
 		{
 			return true;
 		}
@@ -174,7 +152,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			StringBuilder sbLayout = new StringBuilder();
 
 			// Hidden columns collapse their space, so the remaining columns close the gap.
-			sbLayout.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(ControlsId.ColumnsControl), Class, true, InvisibleModeEnum.CollapseSpace, true));
+			sbLayout.Append(SDLayoutHelper.BeginTable(GetControlNameFromId(ControlsId.ColumnsControl), Class, true, InvisibleModeEnum.CollapseSpace, true, null));
 			sbLayout.Append(SDLayoutHelper.GetTableContentForLayoutSizeFromRows(ResponsiveSizes, layoutSize, layoutRoot, GetControlNameFromId(ControlsId.ColumnsControl), rows, null, ((SDForm)FormDesignerPart.RootElement).GetGridScrollHeightMap()));
 			sbLayout.Append(SDLayoutHelper.EndTable());
 

@@ -1,33 +1,23 @@
 using System.ComponentModel;
 using System.Xml;
 
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Errors;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Helpers.Strings;
-using Jalnora.Common.Services;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Helpers.Strings;
 
-using Jalnora.Architecture.Common;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Delegates;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
 
-using GarmeLin.WorkWithDevices.Attributes;
-using Jalnora.Genexus.Common.Parts.WebForm;
+using Artech.Genexus.Common.Parts.WebForm;
+using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.NetManaged;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.Common.Controls;
-using Jalnora.SELDAZO.Common.Theme;
-using Jalnora.SELDAZO.Common.Theme.Color;
-using Jalnora.SELDAZO.Common.Theme.Types;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using System;
-using Jalnora.Genexus.Common.Parts.Generating;
-using Jalnora.Genexus.Common.Layout.Viewer;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {

@@ -28,35 +28,35 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeVisibleResolver("ControlType")]
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodePropertyDefinition()]
-		[DefaultValue(Jalnora.Genexus.Common.Properties.ATT.Suggest_Enum.ValueOff)]
+		[DefaultValue(Artech.Genexus.Common.Properties.ATT.Suggest_Enum.ValueOff)]
 		[Category("Control Info")]
-		public Jalnora.Genexus.Common.Properties.ATT.Suggest_Enum Suggest { get { return GetPropertyValue<Jalnora.Genexus.Common.Properties.ATT.Suggest_Enum>("Suggest"); }
+		public Artech.Genexus.Common.Properties.ATT.Suggest_Enum Suggest { get { return GetPropertyValue<Artech.Genexus.Common.Properties.ATT.Suggest_Enum>("Suggest"); }
 			set { SetPropertyValue("Suggest", value); } }
 
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodePropertyDefinition()]
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeVisibleResolver("ControlType")]
 		[Category("Control Info")]
-		public Jalnora.Genexus.Common.Properties.ATT.InputType_Enum InputType { get { return GetPropertyValue<Jalnora.Genexus.Common.Properties.ATT.InputType_Enum>("InputType"); }
+		public Artech.Genexus.Common.Properties.ATT.InputType_Enum InputType { get { return GetPropertyValue<Artech.Genexus.Common.Properties.ATT.InputType_Enum>("InputType"); }
 			set { SetPropertyValue("InputType", value); } }
 
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodePropertyDefinition()]
-		[DefaultValue(Jalnora.Genexus.Common.Properties.ATT.DataSourceFrom_Enum.Attributes)]
+		[DefaultValue(Artech.Genexus.Common.Properties.ATT.DataSourceFrom_Enum.Attributes)]
 		[Category("Control Info")]
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeVisibleResolver("ControlType")]
-		public Jalnora.Genexus.Common.Properties.ATT.DataSourceFrom_Enum DataSourceFrom { get { return GetPropertyValue<Jalnora.Genexus.Common.Properties.ATT.DataSourceFrom_Enum>("DataSourceFrom"); }
+		public Artech.Genexus.Common.Properties.ATT.DataSourceFrom_Enum DataSourceFrom { get { return GetPropertyValue<Artech.Genexus.Common.Properties.ATT.DataSourceFrom_Enum>("DataSourceFrom"); }
 			set { SetPropertyValue("DataSourceFrom", value); } }
 
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodePropertyDefinition()]
-		[KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.DataProvider))]
+		[KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.DataProvider))]
 		[Category("Control Info")]
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeVisibleResolver("DataSourceFrom")]
-		public Jalnora.Architecture.Common.Objects.KBObjectReference DataProvider { get { return GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("DataProvider"); }
+		public Artech.Architecture.Common.Objects.KBObjectReference DataProvider { get { return GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("DataProvider"); }
 			set { SetPropertyValue("DataProvider", value); } }
 
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodePropertyDefinition()]
 		[Category("Control Info")]
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeVisibleResolver("ControlType:DataSourceFrom")]
-		public Jalnora.Genexus.Common.CustomTypes.ObjectParametersType Parameters { get { return GetPropertyValue<Jalnora.Genexus.Common.CustomTypes.ObjectParametersType>("Parameters"); }
+		public Artech.Genexus.Common.CustomTypes.ObjectParametersType Parameters { get { return GetPropertyValue<Artech.Genexus.Common.CustomTypes.ObjectParametersType>("Parameters"); }
 			set { SetPropertyValue("Parameters", value); } }
 
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodePropertyDefinition()]
@@ -108,7 +108,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		[DescriptionHelper("Filter operator used to select suggest options.")]
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeVisibleResolver("ControlType:Suggest")]
 		[Category("Control Info")]
-		public Jalnora.Genexus.Common.Properties.ATT.FilterOperator_Enum FilterOperator { get { return GetPropertyValue<Jalnora.Genexus.Common.Properties.ATT.FilterOperator_Enum>("FilterOperator"); }
+		public Artech.Genexus.Common.Properties.ATT.FilterOperator_Enum FilterOperator { get { return GetPropertyValue<Artech.Genexus.Common.Properties.ATT.FilterOperator_Enum>("FilterOperator"); }
 			set { SetPropertyValue("FilterOperator", value); } }
 
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodePropertyDefinition()]
@@ -163,34 +163,34 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			set { SetPropertyValue("UncheckValue", value); } }
 
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodePropertyDefinition()]
-		[DefaultValue(Jalnora.Genexus.Common.Properties.SDTITEM.RadioDirection_Enum.Vertical)]
+		[DefaultValue(Artech.Genexus.Common.Properties.SDTITEM.RadioDirection_Enum.Vertical)]
 		[Category("Control Info")]
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeVisibleResolver("ControlType")]
-		public Jalnora.Genexus.Common.Properties.ATT.RadioDirection_Enum RadioDirection { get { return GetPropertyValue<Jalnora.Genexus.Common.Properties.ATT.RadioDirection_Enum>("RadioDirection"); }
+		public Artech.Genexus.Common.Properties.ATT.RadioDirection_Enum RadioDirection { get { return GetPropertyValue<Artech.Genexus.Common.Properties.ATT.RadioDirection_Enum>("RadioDirection"); }
 			set { SetPropertyValue("RadioDirection", value); } }
 
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodePropertyDefinition()]
 		[Category("Control Info")]
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeVisibleResolver("ControlType:Suggest:InputType")]
-		public Jalnora.Genexus.Common.CustomTypes.ConditionType Conditions { get { return GetPropertyValue<Jalnora.Genexus.Common.CustomTypes.ConditionType>("Conditions"); }
+		public Artech.Genexus.Common.CustomTypes.ConditionType Conditions { get { return GetPropertyValue<Artech.Genexus.Common.CustomTypes.ConditionType>("Conditions"); }
 			set { SetPropertyValue("Conditions", value); } }
 
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodePropertyDefinition()]
 		[Category("Control Info")]
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeVisibleResolver("ControlType:Suggest:InputType")]
-		public Jalnora.Genexus.Common.CustomTypes.ParseAttributesList InstantiatedAttributes { get { return GetPropertyValue<Jalnora.Genexus.Common.CustomTypes.ParseAttributesList>("InstantiatedAttributes"); }
+		public Artech.Genexus.Common.CustomTypes.ParseAttributesList InstantiatedAttributes { get { return GetPropertyValue<Artech.Genexus.Common.CustomTypes.ParseAttributesList>("InstantiatedAttributes"); }
 			set { SetPropertyValue("InstantiatedAttributes", value); } }
 
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodePropertyDefinition()]
 		[Category("Control Info")]
 		[Jalnora.SELDAZO.ObjectDesigner.Interop.BaseDesignerNodeVisibleResolver("ControlType")]
-		public Jalnora.Genexus.Common.CustomTypes.CT_GXTXVAL_type Values { get { return GetPropertyValue<Jalnora.Genexus.Common.CustomTypes.CT_GXTXVAL_type>("Values"); }
+		public Artech.Genexus.Common.CustomTypes.CT_GXTXVAL_type Values { get { return GetPropertyValue<Artech.Genexus.Common.CustomTypes.CT_GXTXVAL_type>("Values"); }
 			set { SetPropertyValue("Values", value); } }
 
 		#endregion
 
 		#region Node Property Default Values Resolver
-		public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+		public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
 		{
 			switch (propertyName)
 			{
@@ -210,7 +210,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				}
 				case "DataProviderItemValues":
 				{
-					Jalnora.Genexus.Common.Objects.DataProvider dataProvider;
+					Artech.Genexus.Common.Objects.DataProvider dataProvider;
 					dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 					if (dataProvider != null)
 					{
@@ -224,7 +224,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				}
 				case "DataProviderItemDescriptions":
 				{
-					Jalnora.Genexus.Common.Objects.DataProvider dataProvider;
+					Artech.Genexus.Common.Objects.DataProvider dataProvider;
 					dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 					if (dataProvider != null)
 					{
@@ -253,7 +253,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		#endregion
 
 		#region Node Property Visible Resolver
-		public bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+		public bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
 		{
 			switch (propertyName)
 			{
@@ -399,7 +399,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		#endregion
 
 		#region Node Property Valid Resolver
-		public bool IsValid(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag, object value)
+		public bool IsValid(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag, object value)
 		{
 			switch (propertyName)
 			{
@@ -476,12 +476,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 		}
 
-		private bool SDTDataProviderContainsItem(Jalnora.Genexus.Common.Objects.DataProvider dataProvider, object value, bool searchOnlyChar)
+		private bool SDTDataProviderContainsItem(Artech.Genexus.Common.Objects.DataProvider dataProvider, object value, bool searchOnlyChar)
 		{
 			if (dataProvider == null)
 				return true;
 
-			return (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT)
+			return (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.SDT)
 					.SDTStructure
 					.Root
 					.GetItem(value.ToString()) != null;
@@ -490,16 +490,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		#region Auxiliar Methods
 
-		private Jalnora.Genexus.Common.Objects.DataProvider KBObjectReferenceToDataProvider(Jalnora.Architecture.Common.Objects.KBObjectReference objectReference)
+		private Artech.Genexus.Common.Objects.DataProvider KBObjectReferenceToDataProvider(Artech.Architecture.Common.Objects.KBObjectReference objectReference)
 		{	
 			if (objectReference == null)
 				return null;
-			return objectReference.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
+			return objectReference.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.DataProvider;
 		}
 
-		private object GetFirstSDTItemByType(Jalnora.Genexus.Common.Objects.DataProvider dataProvider, eDBType type)
+		private object GetFirstSDTItemByType(Artech.Genexus.Common.Objects.DataProvider dataProvider, eDBType type)
 		{
-			foreach (Jalnora.Genexus.Common.Parts.SDT.SDTItem item in (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT).SDTStructure.Root.GetItems<Jalnora.Genexus.Common.Parts.SDT.SDTItem>())
+			foreach (Artech.Genexus.Common.Parts.SDT.SDTItem item in (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.SDT).SDTStructure.Root.GetItems<Artech.Genexus.Common.Parts.SDT.SDTItem>())
 			{
 				if (item.IsLeafItem)
 				{
@@ -516,7 +516,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		private eDBType GetDataType(Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode node)
 		{
 			if(node is AttributeNode)
-				return ((node as AttributeNode).Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute).Type;
+				return ((node as AttributeNode).Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute).Type;
 			if(node is VariableNode)
 				return (node as VariableNode).BasedOn.GetTypedObject(this.FormDesignerPart.Model).Type;
 			throw new Exception.SDPanelDesignerException(Messages.PELRETECErrorInGetNodeDataType);
@@ -654,18 +654,18 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		#region Get Type Information
 
-		public Jalnora.Genexus.Common.ITypedObject GetTypedObject()
+		public Artech.Genexus.Common.ITypedObject GetTypedObject()
 		{
 			switch (this.Parent)
 			{
 				case VariableNode variableParent:
 					if (variableParent.BasedOn == null)
 						return null;
-					return KBObject.Get(this.FormDesignerPart.Model, variableParent.BasedOn.ObjKey) as Jalnora.Genexus.Common.ITypedObject;
+					return KBObject.Get(this.FormDesignerPart.Model, variableParent.BasedOn.ObjKey) as Artech.Genexus.Common.ITypedObject;
 				case AttributeNode attributeParent:
 					if (attributeParent.Attribute == null)
 						return null;
-					return attributeParent.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.ITypedObject;
+					return attributeParent.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.ITypedObject;
 				default:
 					throw new Exception.SDPanelDesignerException(Messages.PELRETECUnableToGetTypeInformationControlInfo);
 			}

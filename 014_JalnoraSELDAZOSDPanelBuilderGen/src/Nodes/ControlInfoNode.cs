@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using Artech.Architecture.BL.Framework.Model;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
@@ -16,6 +15,8 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
+using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
+using ConditionType = Artech.Genexus.Common.CustomTypes.ConditionType;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
@@ -66,7 +67,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
         [Category("Control Info")]
         [BaseDesignerNodeVisibleResolver("ControlType")]
-        [DefaultValue(ATT.Suggest_Enum.False)]
+        [DefaultValue(ATT.Suggest_Enum.No)]
         [NodePropertyDefinition]
         public ATT.Suggest_Enum Suggest
         {
@@ -337,7 +338,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                         {
                             // GetDataType throws when the parent is neither an attribute nor a
                             // variable node, so this default only works under those two parents.
-                            Genexus.Common.eDBType type = GetDataType(Parent);
+                            Artech.Genexus.Common.eDBType type = GetDataType(Parent);
                             value = GetFirstSDTItemByType(dataProvider, type);
                         }
                         return true;
@@ -376,7 +377,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// a name listed in a visible-resolver attribute, or the default branch throws. Several
         /// properties share a rule, so changing one case can hide or show a whole group.
         /// </summary>
-        public bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+        public bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
         {
             ATT.DataSourceFrom_Enum dataSourceFrom;
             ControlType_Enum controlType;
@@ -393,7 +394,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                        controlType = propertyBag.GetPropertyValue<ControlType_Enum>("ControlType");
                         if (controlType == ControlType_Enum.Edit)
                         {
-                            if (propertyBag.GetPropertyValue<ATT.Suggest_Enum>("Suggest") != ATT.Suggest_Enum.False
+                            if (propertyBag.GetPropertyValue<ATT.Suggest_Enum>("Suggest") != ATT.Suggest_Enum.No
                                 || propertyBag.GetPropertyValue<ATT.InputType_Enum>("InputType") == ATT.InputType_Enum.Descriptions)
                             {
                                 return true;
@@ -428,12 +429,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 case "SortDescriptions":
                     return propertyBag.GetPropertyValue<ControlType_Enum>("ControlType") == ControlType_Enum.DynamicComboBox ||
                            propertyBag.GetPropertyValue<ControlType_Enum>("ControlType") == ControlType_Enum.Edit &&
-                           propertyBag.GetPropertyValue<ATT.Suggest_Enum>("Suggest") != ATT.Suggest_Enum.False;
+                           propertyBag.GetPropertyValue<ATT.Suggest_Enum>("Suggest") != ATT.Suggest_Enum.No;
                 case "FilterOperator":
                 case "CaseSensitive":
                 case "SuggestMaxItems":
                     return propertyBag.GetPropertyValue<ControlType_Enum>("ControlType") == ControlType_Enum.Edit &&
-                           propertyBag.GetPropertyValue<ATT.Suggest_Enum>("Suggest") != ATT.Suggest_Enum.False;
+                           propertyBag.GetPropertyValue<ATT.Suggest_Enum>("Suggest") != ATT.Suggest_Enum.No;
                 // Only list-style controls can carry an empty item. Edits and check boxes never
                 // do.
                 case "EmptyItem":
@@ -469,7 +470,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     return
                         controlType == ControlType_Enum.DynamicComboBox ||
                         (controlType == ControlType_Enum.Edit && (
-                         propertyBag.GetPropertyValue<ATT.Suggest_Enum>("Suggest") != ATT.Suggest_Enum.False ||
+                         propertyBag.GetPropertyValue<ATT.Suggest_Enum>("Suggest") != ATT.Suggest_Enum.No ||
                          propertyBag.GetPropertyValue<ATT.InputType_Enum>("InputType") == ATT.InputType_Enum.Descriptions)
                         );
                 case "Values":
@@ -527,7 +528,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                        dataSourceFrom = propertyBag.GetPropertyValue<ATT.DataSourceFrom_Enum>("DataSourceFrom");
                         if (controlType == ControlType_Enum.Edit)
                         {
-                            if (propertyBag.GetPropertyValue<ATT.Suggest_Enum>("Suggest") != ATT.Suggest_Enum.False
+                            if (propertyBag.GetPropertyValue<ATT.Suggest_Enum>("Suggest") != ATT.Suggest_Enum.No
                                 || propertyBag.GetPropertyValue<ATT.InputType_Enum>("InputType") == ATT.InputType_Enum.Descriptions)
                             {
                                 return value != null;
@@ -613,7 +614,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// type, or null if none matches. Group items are skipped, so nested fields are never
         /// returned.
         /// </summary>
-        private object GetFirstSDTItemByType(DataProvider dataProvider, Jalnora.Genexus.Common.eDBType type)
+        private object GetFirstSDTItemByType(DataProvider dataProvider, Artech.Genexus.Common.eDBType type)
         {
             SDT sdtOut = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
             foreach (SDTItem item in sdtOut.SDTStructure.Root.GetItems<SDTItem>())
@@ -634,7 +635,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             if (node is AttributeNode)
             {
-                return ((node as AttributeNode).Attribute.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute).Type;
+                return ((node as AttributeNode).Attribute.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute).Type;
             }
             
             if (node is VariableNode)

@@ -59,7 +59,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         public IEnumerable<FormVariable> GetVariables(VariablesPart varPart)
         {
             Variable var = new Variable(varPart);
-            var.DomainBasedOn = Domain.Get(FormDesignerPart.Model, new Jalnora.Architecture.Common.Objects.QualifiedName("GeneXus.Component"));
+            var.DomainBasedOn = Domain.Get(FormDesignerPart.Model, new Artech.Architecture.Common.Objects.QualifiedName("GeneXus.Component"));
        
             yield return new FormVariable(var, VariablesId.EmbeddedPage);
         }

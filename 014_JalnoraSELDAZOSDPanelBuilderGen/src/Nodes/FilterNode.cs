@@ -24,6 +24,10 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using LanviRa.Resources;
 
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
+using BasedOnType = Jalnora.SELDAZO.Common.Types.BasedOnType;
+using ConditionType = Jalnora.SELDAZO.Common.Types.ConditionType;
+using AttributeReferenceList = Jalnora.SELDAZO.ObjectDesigner.Types.AttributeReferenceList;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
@@ -32,7 +36,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
     [VariableDef(VariablesId.TempFilterVariable, VariableVisibilityType_Enum.PrivateExtern, "Temp_{InternalName}", true)]
     [NodeDefinition("Filter", false, "Variable", CaptionProperties = "InternalName", InternalNameVisible = true, InternalNameDescription = "Name")]
     [ChildDefinition(typeof(ControlInfoNode), false, true)]
-    public class FilterNode : BaseDesignerNode, ISDLayoutGenerator, INodeGetDefaultValue, INodeIsVisibleProperty, IVariablesGenerator, INoSkip
+    public partial class FilterNode : BaseDesignerNode, ISDLayoutGenerator, INodeGetDefaultValue, INodeIsVisibleProperty, IVariablesGenerator, INoSkip
     {
         public FilterNode(BaseDesignerNode parent, FormDesignerPart formDesignerPart) : base(parent, formDesignerPart) { }
         public override string InternalCaption { get { return InternalName; } }
@@ -142,8 +146,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // -> from the grid attributes not already included (to try and match ANY grid)
             if (BasedOn.BasedOn == BasedOnType.Attribute)
             {
-                Attribute filterAtt = Jalnora.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Attribute;
-                attRefList.ReferencedAttributes.Add(new Jalnora.Architecture.Common.Objects.KBObjectReference(filterAtt));
+                Attribute filterAtt = Artech.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Attribute;
+                attRefList.ReferencedAttributes.Add(new Artech.Architecture.Common.Objects.KBObjectReference(filterAtt));
             }
 
 
@@ -152,12 +156,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 BaseGridNode grid = Parent.Parent as BaseGridNode;
 
-                if (grid.GridType == GridType_Enum.WithBaseTable || grid.GridType == GridType_Enum.Simple)
+                if (grid.GridType == GridType_Enum.WithBaseTable || grid.GridType == GridType_Enum.WithoutBaseTable)
                 {
                     //for regular grids take the attributes included in the grid and according to the filter type (for bc ones also variables based on the grid level attributes)
                     foreach (IGridAttributeNode gridAtt in grid.GridAttributes)
                     {
-                        Jalnora.Genexus.Common.Objects.Attribute att = gridAtt.Attribute.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+                        Artech.Genexus.Common.Objects.Attribute att = gridAtt.Attribute.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 
                         //only attributes of type string (other attributes will already be included in the default values
                         if (att.Type.IsStringDataType() && attRefList.ReferencedAttributes.All(refAtt => refAtt.EntityKey != gridAtt.Attribute.EntityKey))
@@ -175,7 +179,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                         // added above is not repeated.
                         if (att.Type.IsStringDataType() && attRefList.ReferencedAttributes.All(refAtt => refAtt.EntityKey != var.BasedOn.ObjKey))
                         {
-                            attRefList.ReferencedAttributes.Add(new Jalnora.Architecture.Common.Objects.KBObjectReference(att));
+                            attRefList.ReferencedAttributes.Add(new Artech.Architecture.Common.Objects.KBObjectReference(att));
                         }
 
                     }
@@ -189,13 +193,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             if (ConditionAttributes.ReferencedAttributes.Count > 0)
             {
-                Jalnora.Architecture.Common.Objects.KBModel m = FormDesignerPart.Model;
+                Artech.Architecture.Common.Objects.KBModel m = FormDesignerPart.Model;
 
                 // Native mode searches with the root's shared SearchText variable; other modes use
                 // this filter's own variable.
                 string filterVarName = ((Parent as FiltersNode).VisualizationMode == VisualizationModeEnum.Native) ? ((BaseDesignerNode)FormDesignerPart.RootElement).GetVariableNameFromId("SearchText") : GetVariableNameFromId(VariablesId.FilterVariable);
                 List<string> filterParts = new List<string>();
-                foreach (Jalnora.Architecture.Common.Objects.KBObjectReference aRef in ConditionAttributes.ReferencedAttributes)
+                foreach (Artech.Architecture.Common.Objects.KBObjectReference aRef in ConditionAttributes.ReferencedAttributes)
                 {
                     Attribute att = (Attribute)aRef.GetKBObject(m);
 
@@ -232,7 +236,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // variable or attribute name could be substituted.
             if ((basedOnValue != null) && (basedOnValue.BasedOn == BasedOnType.Attribute) && (!string.IsNullOrEmpty(properties.GetPropertyValue<string>(PropertiesNames.InternalName))))
             {
-                Jalnora.Genexus.Common.Objects.Attribute attribute = (Jalnora.Genexus.Common.Objects.Attribute)Jalnora.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, basedOnValue.ObjKey);
+                Artech.Genexus.Common.Objects.Attribute attribute = (Artech.Genexus.Common.Objects.Attribute)Artech.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, basedOnValue.ObjKey);
 
                 string conditions = null;
                 if ((Parent as FiltersNode).VisualizationMode != VisualizationModeEnum.Native)
@@ -254,7 +258,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             return condition;
         }
 
-        private string GetConditionForNativeFilter(Jalnora.Genexus.Common.Objects.Attribute att)
+        private string GetConditionForNativeFilter(Artech.Genexus.Common.Objects.Attribute att)
         {
             string conditions = null;
 
@@ -278,7 +282,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             return conditions;
         }
 
-        private string GetConditionForInScreenFilter(BasedOnReference basedOnRef, Jalnora.Genexus.Common.Objects.Attribute att)
+        private string GetConditionForInScreenFilter(BasedOnReference basedOnRef, Artech.Genexus.Common.Objects.Attribute att)
         {
             string conditions = null;
 
@@ -297,11 +301,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
                 // Only a preceding filter whose condition is still the default counts, so a
                 // user-edited neighbour falls back to equality.
-                if ((prevFilter != null) && (prevFilter.BasedOn != null) && (prevFilter.BasedOn.BasedOn == BasedOnType.Attribute) && (prevFilter.BasedOn.ObjKey == basedOnRef.ObjKey) && (prevFilter.Attributes.GetPropertyDescriptor(PropertiesNames.Condition).IsDefaultValue))
+                if ((prevFilter != null) && (prevFilter.BasedOn != null) && (prevFilter.BasedOn.BasedOn == BasedOnType.Attribute) && (prevFilter.BasedOn.ObjKey == basedOnRef.ObjKey) && (prevFilter.Attributes.IsPropertyDefault(PropertiesNames.Condition)))
                 {
                     conditions = @"<attName> <= &<varName> when not &<varName>.IsEmpty()";
                 }
-                else if ((nextFilter != null) && (nextFilter.BasedOn != null) && (nextFilter.BasedOn.BasedOn == BasedOnType.Attribute) && (nextFilter.BasedOn.ObjKey == basedOnRef.ObjKey) && (nextFilter.Attributes.GetPropertyDescriptor(PropertiesNames.Condition).IsDefaultValue))
+                else if ((nextFilter != null) && (nextFilter.BasedOn != null) && (nextFilter.BasedOn.BasedOn == BasedOnType.Attribute) && (nextFilter.BasedOn.ObjKey == basedOnRef.ObjKey) && (nextFilter.Attributes.IsPropertyDefault(PropertiesNames.Condition)))
                 {
                     conditions = @"<attName> >= &<varName> when not &<varName>.IsEmpty()";
                 }
@@ -468,9 +472,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             Variable var = new Variable(varPart);
             if (BasedOn.BasedOn == BasedOnType.Domain)
-                var.DomainBasedOn = Jalnora.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Domain;
+                var.DomainBasedOn = Artech.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Domain;
             else
-                var.AttributeBasedOn = Jalnora.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Attribute;
+                var.AttributeBasedOn = Artech.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Attribute;
             yield return new FormVariable(var, VariablesId.FilterVariable);
 
             // On-demand filters need a second variable of the same type to hold the value before
@@ -479,9 +483,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 var = new Variable(varPart);
                 if (BasedOn.BasedOn == BasedOnType.Domain)
-                    var.DomainBasedOn = Jalnora.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Domain;
+                    var.DomainBasedOn = Artech.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Domain;
                 else
-                    var.AttributeBasedOn = Jalnora.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Attribute;
+                    var.AttributeBasedOn = Artech.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Attribute;
 
                 yield return new FormVariable(var, VariablesId.TempFilterVariable);
             }

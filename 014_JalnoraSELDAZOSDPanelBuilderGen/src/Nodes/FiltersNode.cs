@@ -1,10 +1,10 @@
-using Jalnora.Architecture.BL.Framework;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Location;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Architecture.BL.Framework;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Diagnostics;
+using Artech.Common.Location;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
@@ -14,25 +14,24 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.SDPanelBuilderGen.SDAttributes;
-using GarmeLin.WorkWithDevices.Objects;
-using GarmeLin.WorkWithDevices.Parts;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Parts;
 using LanviRa.Resources;
 using System;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
 	// Section of an SD panel that renders its child filters as a native control, a table fixed on
 	// top, or an on-demand overlay shown over a modal background.
-	[NodeDefinition("Filters", InternalNameVisible = false, Caption = "Filters", Type = "Filters")]
+	[NodeDefinition("Filters", false, "Filters", InternalNameVisible = false, Description = "Filters")]
 
-	[ChildDefinition(typeof(FilterNode),
-		AllowDuplicated = true,
-		Required = true)]
+	[ChildDefinition(typeof(FilterNode), true, false)]
 
 	[MethodDef("CloseFilters", MethodType_Enum.Trigger, MethodVisibilityType_Enum.None, "'E_CloseFilters_{InternalName}'")]
 	[MethodDef("ShowFilters", MethodType_Enum.Trigger, MethodVisibilityType_Enum.None, "'E_ShowFilters_{InternalName}'")]

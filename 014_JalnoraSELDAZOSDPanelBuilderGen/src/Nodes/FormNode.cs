@@ -1,5 +1,4 @@
 using Artech.Common.Properties;
-using Artech.Core.UI.Controls.BrowserInformationEditor;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;

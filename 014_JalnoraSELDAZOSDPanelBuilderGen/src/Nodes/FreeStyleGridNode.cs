@@ -1,6 +1,6 @@
-using Jalnora.Architecture.BL.Framework;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
+using Artech.Architecture.BL.Framework;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner;
@@ -11,7 +11,6 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.SDPanelBuilderGen.SDAttributes;
 using LanviRa.Resources;
 using System;
 using System.ComponentModel;
@@ -26,20 +25,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 	/// Grid whose rows take their layout from a free-style section; filters, attributes, orders and
 	/// actions are allowed once each.
 	/// </summary>
-	[NodeDefinition("FreeStyleGrid", InternalNameVisible = true, InternalNameDescription = "ControlName", Caption = "FreeStyleGrid", Type = "FreeStyleGrid",CaptionProperties = "InternalName")]
+	[NodeDefinition("FreeStyleGrid", false, "FreeStyleGrid", InternalNameVisible = true, InternalNameDescription = "ControlName", Description = "FreeStyleGrid", CaptionProperties = "InternalName")]
 
-	[ChildDefinition(typeof(FiltersNode),
-	   AllowDuplicated = false)]
-	[ChildDefinition(typeof(FreeStyleSectionNode),
-	   AllowDuplicated = false)]
-	[ChildDefinition(typeof(AttributesNode),
-		AllowDuplicated = false,
-		CollectionOrder = 1)]
-	[ChildDefinition(typeof(OrdersNode),
-		AllowDuplicated = false, CollectionOrder = 2)]
-	[ChildDefinition(typeof(ActionsNode),
-		AllowDuplicated = false,
-		CollectionOrder = 3)]
+	[ChildDefinition(typeof(FiltersNode), false, true)]
+	[ChildDefinition(typeof(FreeStyleSectionNode), false, true)]
+	[ChildDefinition(typeof(AttributesNode), false, true, CollectionOrder = 1)]
+	[ChildDefinition(typeof(OrdersNode), false, true, CollectionOrder = 2)]
+	[ChildDefinition(typeof(ActionsNode), false, true, CollectionOrder = 3)]
 	public class FreeStyleGridNode : BaseGridNode
 	{
 		public FreeStyleGridNode(BaseDesignerNode parent, FormDesignerPart formDesignerPart) : base(parent, formDesignerPart) { }

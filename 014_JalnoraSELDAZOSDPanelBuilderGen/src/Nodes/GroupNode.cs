@@ -5,17 +5,17 @@ using System.Text;
 using System.Xml;
 using System.ComponentModel;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
+using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using Jalnora.SELDAZO.ObjectDesigner.VisualStudio.Properties;
-using Jalnora.Common.Diagnostics;
+using Artech.Common.Diagnostics;
 using System.Text.RegularExpressions;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.CustomTypes;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {

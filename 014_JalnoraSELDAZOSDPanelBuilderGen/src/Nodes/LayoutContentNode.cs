@@ -4,15 +4,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
 
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 
 using LanviRa.Utils;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
+using ControlMatchEvaluator = Jalnora.SELDAZO.ObjectDesigner.Generator.ControlMatchEvaluator;
 
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Types;
@@ -22,14 +24,14 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using GarmeLin.WorkWithDevices.Objects;
-using Jalnora.Udm.Framework;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
+using Artech.Udm.Framework;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
@@ -60,7 +62,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         }
 
         [BaseDesignerNodeUIValidator]
-        [KBObjectReferenceSettings(typeof(SDPanel), DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.ConditionalAPI)]
+        [KBObjectReferenceSettings(typeof(SDPanel), DeclareReferences = Artech.Udm.Framework.References.ReferenceType.ConditionalAPI)]
         [NodePropertyDefinition]
         public KBObjectReference DynamicLayout
         {
@@ -923,7 +925,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             var layoutGeneratedVariables = layoutRootNode.LastGeneratedVariables();
             return 
-                (layoutRootNode.FormDesignerPart.KBObject as SDPanel).GetPart().Variables
+                (layoutRootNode.FormDesignerPart.KBObject as SDPanel).GetPart<VariablesPart>().Variables
                 .Where(var => !layoutGeneratedVariables.Contains(var.Name) && !var.IsStandard);
         }
 

@@ -6,25 +6,18 @@ using System.Xml;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.BL.Framework.Services;
 using Artech.Common.Collections;
-using Artech.Common.Helpers.Text;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using LanviRa.SDCommand;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using LanviRa.SDPanel;
 using LanviRa.Utils;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Interop;
 using LanviRa.Resources;
-using Jalnora.SELDAZO.SDPanelBuilderGen.UI.Designer;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Customization;
-using LanviRa.SDPanel.SDTextBlock;
+using Messages = LanviRa.Resources.Messages;
 using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.Common.Interop;
 using Artech.Architecture.Common;
-using Artech.Architecture.Common.Collections;
-using GarmeLin.WorkWithDevices;
+using Artech.Packages.Patterns.WorkWithDevices;
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
 	[ChildDefinition(typeof(FiltersNode), false, true)]

@@ -1,17 +1,15 @@
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Helpers;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Errors;
-using Jalnora.Common.Location;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Services;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Entities;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Packages;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Diagnostics;
+using Artech.Common.Helpers;
+using Artech.Common.Location;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Entities;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Packages;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner;
@@ -21,10 +19,12 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes;
-using Jalnora.Udm.Framework;
-using Jalnora.Udm.Framework.References;
+using Artech.Udm.Framework;
+using Artech.Udm.Framework.References;
 using LanviRa.Utils;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -273,7 +273,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		[NodePropertyDefinition()]
 
-		[KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.Attribute), AllowNone = false, AllowMissingObject = false)]
+		[KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.Attribute), AllowNone = false, AllowMissingObject = false)]
 		[Category("Attribute Definition")]
 		[BaseDesignerNodeVisibleResolver("Source")]
 		public KBObjectReference Attribute
@@ -394,13 +394,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			if (properties.GetPropertyValue<KBObjectReference>("Attribute") != null)
 			{
-				return ((Jalnora.Genexus.Common.Objects.Attribute)properties.GetPropertyValue<KBObjectReference>("Attribute").GetKBObject(FormDesignerPart.Model)).ContextualTitleProperty;
+				return ((Artech.Genexus.Common.Objects.Attribute)properties.GetPropertyValue<KBObjectReference>("Attribute").GetKBObject(FormDesignerPart.Model)).ContextualTitleProperty;
 			}
 			else
 			{
 				// Without an attribute, the singular form of the node's internal name is used as
 				// the description.
-				return Jalnora.Common.Helpers.Language.Pluralizer.ToSingular(properties.GetPropertyValue<string>("InternalName"));
+				return Artech.Common.Helpers.Language.Pluralizer.ToSingular(properties.GetPropertyValue<string>("InternalName"));
 			}
 		}
 
@@ -408,14 +408,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			if (properties.GetPropertyValue<BasedOnReference>("BasedOn") != null && properties.GetPropertyValue<BasedOnReference>("BasedOn").BasedOn == BasedOnType.Attribute)
 			{
-				return ((Jalnora.Genexus.Common.Objects.Attribute)KBObject.Get(FormDesignerPart.Model, properties.GetPropertyValue<BasedOnReference>("BasedOn").ObjKey)).ContextualTitleProperty;
+				return ((Artech.Genexus.Common.Objects.Attribute)KBObject.Get(FormDesignerPart.Model, properties.GetPropertyValue<BasedOnReference>("BasedOn").ObjKey)).ContextualTitleProperty;
 			}
 			else
 			{
 				// The regex puts a space between a lowercase letter and a following capital, e.g.
 				// "CustomerName" becomes "Customer Name".
 				if (!string.IsNullOrEmpty(properties.GetPropertyValue<string>("InternalName")))
-					return Regex.Replace(Jalnora.Common.Helpers.Language.Pluralizer.ToSingular(properties.GetPropertyValue<string>("InternalName")), "([a-z])([A-Z])", "$1 $2");
+					return Regex.Replace(Artech.Common.Helpers.Language.Pluralizer.ToSingular(properties.GetPropertyValue<string>("InternalName")), "([a-z])([A-Z])", "$1 $2");
 				else
 					return string.Empty;
 			}
@@ -580,9 +580,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				Variable kbvar = new Variable(varPart);
 				// A BasedOn that is not a domain is treated as an attribute.
 				if (BasedOn.BasedOn==BasedOnType.Domain)
-					kbvar.DomainBasedOn = KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Genexus.Common.Objects.Domain;
+					kbvar.DomainBasedOn = KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Domain;
 				else
-					kbvar.AttributeBasedOn = KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Genexus.Common.Objects.Attribute;
+					kbvar.AttributeBasedOn = KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Attribute;
 				yield return new FormVariable(kbvar, "Variable");
 			}
 		}
@@ -671,7 +671,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				case GridType_Enum.WithBaseTable:
 					break;
-				case GridType_Enum.WithoutBaseTableForEach:
+				case GridType_Enum.WithoutBaseTable:
 					break;
 				case GridType_Enum.WithoutBaseTableForEachInfered:
 					// Generates an assignment from the attribute, e.g. "&Price = ProductPrice".

@@ -1,14 +1,10 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.Common.SDPanel;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using Jalnora.SELDAZO.SDPanelBuilderGen.InteropKB;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Layout;
 using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.SDPanelBuilderGen.SDPanelCustomizationRules;
 using LanviRa.Resources;
 using System.Runtime.CompilerServices;
 using System.Xml;

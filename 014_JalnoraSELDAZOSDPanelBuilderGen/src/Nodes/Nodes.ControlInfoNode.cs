@@ -11,13 +11,10 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Architecture.Common.Collections;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Artech.Genexus.Common.Parts;
-using Jalnora.SELDAZO.Core;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
-using Jalnora.SELDAZO.Common.Tools;
 using Artech.Genexus.Common.Parts.SDT;
 using Artech.Common.Helpers;
 using Artech.Common.Helpers.Structure;
@@ -541,7 +538,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             return (((PropertiesObject)dataProvider).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItem(value.ToString()) != null;            
         }
 
-        private Genexus.Common.Objects.DataProvider KBObjectReferenceToDataProvider(Jalnora.Architecture.Common.Objects.KBObjectReference objectReference)
+        private Genexus.Common.Objects.DataProvider KBObjectReferenceToDataProvider(Artech.Architecture.Common.Objects.KBObjectReference objectReference)
         {
             if (objectReference == null)
                 return null;

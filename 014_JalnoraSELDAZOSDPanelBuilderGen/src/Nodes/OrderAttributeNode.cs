@@ -5,7 +5,6 @@ using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Designer;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
@@ -24,7 +23,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		/// order expression.
 		/// </summary>
 		[NodePropertyDefinition(NotNull = true)]
-		[KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.Attribute), AllowNone=false, AllowMissingObject=false)]
+		[KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.Attribute), AllowNone=false, AllowMissingObject=false)]
 		public KBObjectReference Attribute
 		{
 			get

@@ -1,18 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Artech.Architecture.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using System.ComponentModel;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Designer;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Refactor.Actions;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
-using Artech.Architecture.Common.FormInitialization;
 using Artech.Common.Properties;
-using W = System.ValueTuple<Jalnora.Genexus.Common.Objects.Attribute, bool>;
+using W = System.ValueTuple<Artech.Genexus.Common.Objects.Attribute, bool>;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
@@ -74,7 +70,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // Yields exactly one option per compound node. The field sequence is lazy and is only
             // evaluated when a consumer enumerates it. A reference that does not resolve to an
             // Attribute passes null in that slot.
-            yield return new OrderOption(OrderName, this.GetChildrenByType<OrderAttributeNode>().Select(oa=> new W((oa.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute), oa.Ascending)));
+            yield return new OrderOption(OrderName, this.GetChildrenByType<OrderAttributeNode>().Select(oa=> new W((oa.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute), oa.Ascending)));
         }
 
         public string GenerateOrderExpression()

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Designer;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.Refactor;
 using LanviRa.Resources;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Refactor.Actions;
 using Artech.Common.Collections;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 
@@ -55,13 +52,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// The attributes sequence is stored as given, without being enumerated or copied. Each
         /// element pairs an attribute with true for ascending.
         /// </summary>
-        public OrderOption(String descriptionExpression, IEnumerable<(Jalnora.Genexus.Common.Objects.Attribute, bool)> attributes)
+        public OrderOption(String descriptionExpression, IEnumerable<(Artech.Genexus.Common.Objects.Attribute, bool)> attributes)
         {
             Description = descriptionExpression;
             Attributes = attributes;
         }
 
         public string Description { get; set; }
-        public IEnumerable<(Jalnora.Genexus.Common.Objects.Attribute, bool)> Attributes;
+        public IEnumerable<(Artech.Genexus.Common.Objects.Attribute, bool)> Attributes;
     }
 }

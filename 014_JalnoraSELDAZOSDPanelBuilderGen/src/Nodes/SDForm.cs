@@ -10,10 +10,8 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.XPath;
 using LanviRa.Resources;
-using Artech.Architecture.Common.Collections.ObjectModel;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Language.Parsing;
 using Artech.Common.Collections;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
@@ -22,16 +20,19 @@ using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
 using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UITypeEditors;
+using Jalnora.SELDAZO.SDPanelBuilderGen.Commands;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Properties;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
@@ -66,8 +67,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 	[ChildDefinition(typeof(LayoutGridNode), true, true, Category = SDForm.ChildCategoriesId.Composite, IncludeInDefault = false)]
 	[ChildDefinition(typeof(LayoutContentNode), true, true, Category = SDForm.ChildCategoriesId.Composite)]
 	[ChildDefinition(typeof(ComponentNode), true, true, Category = SDForm.ChildCategoriesId.UIStructure)]
-	[NodeDefinition(nameof(SDPanel), false, nameof(SDPanel), InternalNameVisible = false, CaptionProperties = new string[] { "Title" })]
-	public class SDForm : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, INodeGetDefaultValue, ISDRootLayoutGenerator
+	[NodeDefinition(nameof(SDPanel), false, nameof(SDPanel), InternalNameVisible = false, CaptionProperties = "Title")]
+	public class SDForm : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, INodeGetDefaultValue, ISDRootLayoutGenerator, IGetCommands
 	{
 		private XmlDocument currentLayouts;
 
@@ -156,7 +157,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		[NodePropertyDefinition]
 		[BaseDesignerNodeDefaultValueResolver("OnParentChange")]
-		[KBObjectReferenceSettings(typeof(GarmeLin.WorkWithDevices.Objects.SDPanel))]
+		[KBObjectReferenceSettings(typeof(Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel))]
 		public KBObjectReference LayoutObject
 		{
 			get
@@ -185,6 +186,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			throw new SDPanelDesignerException(string.Format(Messages.PELRETECNoDefaultResolverImplemented, propertyName, Path));
 		}
 
+		public IEnumerable<IBaseDesignerNodeCommand> GetCommands()
+		{
+			yield return new CommandAddGridFromTransaction();
+			yield return new CommandAddGridFromDataProvider();
+			yield return new CommandAddGridFromSDT();
+			yield return new CommandAddAttributesFromTransaction();
+			yield return new CommandAddAttributesFromSDT();
+			yield return new CommandAddAttributesFromDataProvider();
+		}
+
 		#region Generators
 
 		public string GetLayout()
@@ -196,7 +207,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// The template object is serialized fresh on each call. The layouts below are filled
 			// in on this copy, not on the template itself.
 			XmlDocument layoutFromLayoutObject = GetLayoutObjectXML(FormDesignerPart.Model);
-			(FormDesignerPart.KBObject as GarmeLin.WorkWithDevices.Objects.SDPanel).SetPropertyValue("description", Title);
+			(FormDesignerPart.KBObject as Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel).SetPropertyValue("description", Title);
 
 			foreach (XmlNode layoutNode in layoutFromLayoutObject.SelectNodes("//layout"))
 			{
@@ -540,7 +551,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				throw new SDPanelDesignerException(Messages.SDLayoutObjectNotFound);
 			}
 
-			GarmeLin.WorkWithDevices.Objects.SDPanel layoutObject = layoutObjectKBObject.GetKBObject(kBModel) as GarmeLin.WorkWithDevices.Objects.SDPanel;
+			Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel layoutObject = layoutObjectKBObject.GetKBObject(kBModel) as Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel;
 			if (layoutObject == null)
 			{
 				throw new SDPanelDesignerException(Messages.SDLayoutObjectNotFound);
@@ -569,7 +580,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				{
 					if (currentLayouts == null) // Double check
 					{
-						GarmeLin.WorkWithDevices.Objects.SDPanel layoutObject = FormDesignerPart.KBObject as GarmeLin.WorkWithDevices.Objects.SDPanel;
+						Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel layoutObject = FormDesignerPart.KBObject as Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel;
 						XmlDocument resultDocument = new XmlDocument();
 						XmlElement detailXml = resultDocument.CreateElement("detail");
 						layoutObject.PatternPart.PanelElement.ToXml(detailXml);

@@ -1,14 +1,10 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Collections;
-using Artech.Core.History;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Interfaces;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.SELDAZO.Common.Property;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
@@ -20,7 +16,7 @@ using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using LanviRa.Resources;
 using System;
 using System.Collections.Generic;
@@ -89,7 +85,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
         }
      
-        public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+        public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
         {
             if (propertyName == "LayoutObject")
             {

@@ -9,16 +9,16 @@ using System.Text.RegularExpressions;
 
 using LanviRa.Resources;
 
-using Jalnora.Common.Properties;
-using Jalnora.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Common.Collections;
 
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Types;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Types;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.ObjectDesigner;

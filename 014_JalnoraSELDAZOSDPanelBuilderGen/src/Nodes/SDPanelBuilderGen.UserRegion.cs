@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Text;
 using System.Xml;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.UI.Framework.Design;
 using Artech.Architecture.UI.Framework;
 using Artech.Common.Diagnostics;
 using Jalnora.SELDAZO.Common;

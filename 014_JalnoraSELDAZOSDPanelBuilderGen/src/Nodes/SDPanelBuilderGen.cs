@@ -34,7 +34,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		/// </summary>
 		public override string InternalCaption { get { return string.IsNullOrEmpty((string)this.InternalName) ? base.InternalCaption : (string)this.InternalName; } }
 
-		[DefaultResolver(typeof(Jalnora.Genexus.Common.Resolvers.ControlClassDefaultResolver))]
+		[DefaultResolver(typeof(Artech.Genexus.Common.Resolvers.ControlClassDefaultResolver))]
 		[Jalnora.SELDAZO.ObjectDesigner.Types.Options.BaseClassType(Jalnora.SELDAZO.ObjectDesigner.Types.Options.BaseClassTypesEnum.CSS)]
 		[NodePropertyDefinition()]
 		[Category("Appearance")]

@@ -5,18 +5,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 	using System.Xml;
 
 	using Artech.Architecture.Common.Objects;
-	using Artech.Architecture.Common.Collections;
 	using Artech.Architecture.Common.Services;
-	using Artech.Common.Helpers.UDM;
 	using Artech.Common.Properties;
-	using Artech.UdmFramework;
 	using Artech.Udm.Framework;
 	using Artech.Genexus.Common;
 	using Artech.Genexus.Common.CustomTypes;
 
 	using LanviRa.Resources;
-	using LanviRa.XPathUtils;
-	using LanviRa.UIUtils;
 
 	using Jalnora.SELDAZO.ObjectDesigner.Generator;
 	using Jalnora.SELDAZO.ObjectDesigner.Interop;

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Xml;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using Jalnora.SELDAZO.ObjectDesigner.Definitions;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;

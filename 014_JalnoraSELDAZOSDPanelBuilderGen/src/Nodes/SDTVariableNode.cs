@@ -3,16 +3,14 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml;
-using Jalnora.Architecture.BL.Framework.DataTypes;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Location;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Parts.SDT;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Common.Diagnostics;
+using Artech.Common.Location;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Parts.SDT;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
@@ -22,6 +20,8 @@ using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
@@ -144,7 +144,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         [Category("Appearance")]
         public ClassType Theme
         {
-            get { return GetClassType("Theme"); }
+            get { return GetClassType(this, "Theme"); }
             set { SetPropertyValue("Theme", value); }
         }
 

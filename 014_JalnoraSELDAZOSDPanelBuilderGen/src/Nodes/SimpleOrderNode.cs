@@ -2,17 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using LanviRa.Resources;
-using Jalnora.Architecture.Common;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
@@ -115,16 +115,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // settings with no missing object require.
             switch ((Attribute.GetKBObject(FormDesignerPart.Model) as Attribute).Type)
             {
-                case Jalnora.Genexus.Common.eDBType.NUMERIC:
+                case Artech.Genexus.Common.eDBType.NUMERIC:
                     descCaption = settings.NumericDescendingOrderCaption;
                     break;
-                case Jalnora.Genexus.Common.eDBType.CHARACTER:
-                case Jalnora.Genexus.Common.eDBType.LONGVARCHAR:
-                case Jalnora.Genexus.Common.eDBType.VARCHAR:
+                case Artech.Genexus.Common.eDBType.CHARACTER:
+                case Artech.Genexus.Common.eDBType.LONGVARCHAR:
+                case Artech.Genexus.Common.eDBType.VARCHAR:
                     descCaption = settings.CharacterDescendingOrderCaption;
                     break;
-                case Jalnora.Genexus.Common.eDBType.DATE:
-                case Jalnora.Genexus.Common.eDBType.DATETIME:
+                case Artech.Genexus.Common.eDBType.DATE:
+                case Artech.Genexus.Common.eDBType.DATETIME:
                     descCaption = settings.DateDescendingOrderCaption;
                     break;
                 default:
@@ -148,16 +148,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             String ascCaption = null;
             switch ((Attribute.GetKBObject(FormDesignerPart.Model) as Attribute).Type)
             {
-                case Jalnora.Genexus.Common.eDBType.NUMERIC:
+                case Artech.Genexus.Common.eDBType.NUMERIC:
                     ascCaption = settings.NumericAscendingOrderCaption;
                     break;
-                case Jalnora.Genexus.Common.eDBType.CHARACTER:
-                case Jalnora.Genexus.Common.eDBType.LONGVARCHAR:
-                case Jalnora.Genexus.Common.eDBType.VARCHAR:
+                case Artech.Genexus.Common.eDBType.CHARACTER:
+                case Artech.Genexus.Common.eDBType.LONGVARCHAR:
+                case Artech.Genexus.Common.eDBType.VARCHAR:
                     ascCaption = settings.CharacterAscendingOrderCaption;
                     break;
-                case Jalnora.Genexus.Common.eDBType.DATE:
-                case Jalnora.Genexus.Common.eDBType.DATETIME:
+                case Artech.Genexus.Common.eDBType.DATE:
+                case Artech.Genexus.Common.eDBType.DATETIME:
                     ascCaption = settings.DateAscendingOrderCaption;
                     break;
                 default:

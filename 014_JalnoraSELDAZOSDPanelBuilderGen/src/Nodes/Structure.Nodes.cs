@@ -24,7 +24,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
     using Artech.Genexus.Common.CustomTypes;
     using Jalnora.SELDAZO.SDPanelBuilderGen.PropertyDefinitions;
     using Artech.Genexus.Common.Objects;
-	using GarmeLin.WorkWithDevices;
+	using Artech.Packages.Patterns.WorkWithDevices;
 
     [NodeDefinition("Tab",
                     false,
@@ -176,8 +176,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// Gets or sets the 'ResponsiveSizes'. 
         /// </summary>
         /// <remarks>Property' default value: OnAddOrRemoveNode</remarks>
-        [BaseDesignerNodeVisibleResolver(OnParentChangeMethodName)]
-        [BaseDesignerNodeDefaultValueResolver(PropAssignmentOnAddOrRemoveNodeMethodName)]
+        [BaseDesignerNodeVisibleResolver(DependencyProperties.OnParentChange)]
+        [BaseDesignerNodeDefaultValueResolver(DependencyProperties.OnAddOrRemoveNode)]
         [NodePropertyDefinition()]
         public ResponsiveSizes ResponsiveSizes
         {
@@ -537,7 +537,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         [System.ComponentModel.Category(SDNames.CategoryAppearance)]
         [DefaultValue("")]
         [BaseClassType(BaseClassTypesEnum.ControlClass)]
-        [DefaultResolver(typeof(Jalnora.Genexus.Common.Resolvers.ControlClassDefaultResolver))]
+        [DefaultResolver(typeof(Artech.Genexus.Common.Resolvers.ControlClassDefaultResolver))]
         [NodePropertyDefinition()]
         public ClassType Class
         {
@@ -562,7 +562,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// </summary>
         /// <remarks>Property' default value: False</remarks>
         [System.ComponentModel.Category(SDNames.CategoryAppearance)]
-        [BaseDesignerNodeVisibleResolver(OnParentChangeMethodName)]
+        [BaseDesignerNodeVisibleResolver(DependencyProperties.OnParentChange)]
         [NodePropertyDefinition()]
         [DefaultValue(false)]
         public bool NoSkip

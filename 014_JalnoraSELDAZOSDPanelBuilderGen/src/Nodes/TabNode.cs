@@ -111,7 +111,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		}
 
 
-		public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+		public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
 		{
 			switch (propertyName)
 			{

@@ -10,7 +10,7 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
 using LanviRa.Resources;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using System.Text.RegularExpressions;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes

@@ -1,10 +1,10 @@
 using System;
 using System.ComponentModel;
 using System.Xml;
-using Jalnora.Common;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Parts.WebForm;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Common;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Parts.WebForm;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;

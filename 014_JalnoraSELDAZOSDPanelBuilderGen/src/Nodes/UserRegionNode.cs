@@ -4,7 +4,7 @@ using System.Xml;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {

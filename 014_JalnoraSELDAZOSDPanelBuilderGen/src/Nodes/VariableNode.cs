@@ -2,27 +2,27 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common;
-using Jalnora.SELDAZO.ObjectDesigner.Interop.Entities;
-using Jalnora.Architecture.Common.Entities;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using System;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using System.Text;
 using System.Text.RegularExpressions;
-using Jalnora.Common.Helpers.Language;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Common.Helpers;
+using Artech.Common.Helpers.Language;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Helpers;
+using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
+using BasedOnType = Jalnora.SELDAZO.Common.Types.BasedOnType;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
@@ -270,7 +270,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     {
                         if (basedOn.BasedOn == BasedOnType.Attribute)
                         {
-                            var attr = (Genexus.Common.Objects.Attribute) KBObject.Get(this.FormDesignerPart.Model, basedOn.ObjKey);
+                            var attr = (Artech.Genexus.Common.Objects.Attribute) KBObject.Get(this.FormDesignerPart.Model, basedOn.ObjKey);
                             value = attr.ContextualTitleProperty;
                             return true;
                         }
@@ -518,9 +518,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // than a domain is loaded as an attribute; the "as" cast yields null if the object is
             // of another type.
             if (this.BasedOn.BasedOn == BasedOnType.Domain)
-                var.DomainBasedOn = KBObject.Get(this.FormDesignerPart.Model, this.BasedOn.ObjKey) as Genexus.Common.Objects.Domain;
+                var.DomainBasedOn = KBObject.Get(this.FormDesignerPart.Model, this.BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Domain;
             else
-                var.AttributeBasedOn = KBObject.Get(this.FormDesignerPart.Model, this.BasedOn.ObjKey) as Genexus.Common.Objects.Attribute;            
+                var.AttributeBasedOn = KBObject.Get(this.FormDesignerPart.Model, this.BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Attribute;            
             #endregion
 
             // The internal id returned here is the same one GetLayout and InitializeGridVariable

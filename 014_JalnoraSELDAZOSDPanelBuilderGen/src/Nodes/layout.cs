@@ -9,23 +9,17 @@ using System.Xml;
 using System.ComponentModel;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Artech.Common.Framework.IO;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
 using Artech.Architecture.Common.Services;
-using GarmeLin.WorkWithDevices;
+using Artech.Packages.Patterns.WorkWithDevices;
 using Artech.Packages.Patterns;
-using Artech.Architecture.Common.Properties;
-using Artech.Common.Helpers.Guid;
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common.Parts.WebForm;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using Artech.Genexus.Common.Parts.SDPanel;
 using Artech.Architecture.Common.Helpers;
 using Artech.Udm.Framework;
-using Artech.Architecture.Common.Exceptions;
 using Artech.Genexus.Common.Resolvers;
 
 

@@ -1,5 +1,5 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.PropertyDefinitions

@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using LanviRa.Utils;
 

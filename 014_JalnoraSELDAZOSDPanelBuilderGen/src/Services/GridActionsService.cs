@@ -1,13 +1,10 @@
 using System;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Dialog;
-using LanviRa.Utils.Theme;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;
-using Jalnora.SELDAZO.Common.Dialogs.MobileDesignSystem;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Services
 {

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Services
 {
@@ -114,7 +114,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Services
 
                 foreach (AbstractFilter filter in filters)
                 {
-                    KBObject basedOn = filter.BasedOn;
+                    Jalnora.SELDAZO.Common.Types.BasedOnReference basedOn = filter.BasedOn;
                     // For Transaction sources, each Date or DateTime filter becomes a from/to pair
                     // of nodes; every other filter becomes one node.
                     if (selectedSource == Datasource_Enum.Transaction && (basedOn.IsDate(model) || basedOn.IsDateTime(model)))
@@ -190,7 +190,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Services
                             break;
                         case Datasource_Enum.BusinessComponent:
                         // Business Components and SDTs both bind through GridSDT.
-                        case Datasource_Enum.StructuredDataType:
+                        case Datasource_Enum.SDT:
                             baseGridNode.GridSDT = new KBObjectReference(selectedKBObj);
                             break;
                     }
@@ -216,7 +216,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Services
                             baseGridNode.DataProvider = new KBObjectReference(selectedKBObj);
                             break;
                         case Datasource_Enum.BusinessComponent:
-                        case Datasource_Enum.StructuredDataType:
+                        case Datasource_Enum.SDT:
                             baseGridNode.GridSDT = new KBObjectReference(selectedKBObj);
                             break;
                     }
@@ -224,7 +224,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Services
                     LayoutContentNode layoutContentNode = new LayoutContentNode(baseGridNode, baseGridNode.FormDesignerPart);
                     // Attribute content reads attributes; otherwise the layout is bound to
                     // variables.
-                    layoutContentNode.DefaultSource = useAttributes ? DynamicLayoutVariableSourceEnum.Attributes : DynamicLayoutVariableSourceEnum.Variables;
+                    layoutContentNode.DefaultSource = useAttributes ? DynamicLayoutVariableSourceEnum.Attribute : DynamicLayoutVariableSourceEnum.Variable;
                     // A dynamic layout render needs layoutDefinition, since its
                     // DynamicLayoutObject is read without a null check.
                     layoutContentNode.DynamicLayout = layoutDefinition.DynamicLayoutObject;
@@ -259,7 +259,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Services
                 AttributesNode attributeNode = new AttributesNode(node, node.FormDesignerPart);
                 // Only SDT sources bind the standard attributes node to an object; other sources
                 // just infer content.
-                if (selectedSource == Datasource_Enum.StructuredDataType)
+                if (selectedSource == Datasource_Enum.SDT)
                     attributeNode.BasedOnSDT = new KBObjectReference(selectedKBObj);
 
                 attributeNode.InferAttributesContentFromAttributes(structureInfererer.GetCandidateAttributes(), generateAttributes);
@@ -278,7 +278,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Services
                     case Datasource_Enum.DataProvider:
                         layoutContentNode.DataProvider = new KBObjectReference(selectedKBObj);
                         break;
-                    case Datasource_Enum.StructuredDataType:
+                    case Datasource_Enum.SDT:
                         layoutContentNode.BasedOnSDT = new KBObjectReference(selectedKBObj);
                         break;
                 }
@@ -286,7 +286,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Services
                 // Layout and source must both be set before OnDynamicLayoutChanged, which builds
                 // the variable children from them.
                 layoutContentNode.DynamicLayout = layoutDefinition.DynamicLayoutObject;
-                layoutContentNode.DefaultSource = generateAttributes ? DynamicLayoutVariableSourceEnum.Attributes : DynamicLayoutVariableSourceEnum.Variables;
+                layoutContentNode.DefaultSource = generateAttributes ? DynamicLayoutVariableSourceEnum.Attribute : DynamicLayoutVariableSourceEnum.Variable;
                 layoutContentNode.OnDynamicLayoutChanged();//create variable children nodes
             }
         }

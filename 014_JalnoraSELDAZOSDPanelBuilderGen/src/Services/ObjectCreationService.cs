@@ -1,10 +1,10 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using GarmeLin.WorkWithDevices.Objects;
-using Jalnora.Udm.Framework;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Packages;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
+using Artech.Udm.Framework;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Packages;
 using Jalnora.SELDAZO.ObjectDesigner;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Services

@@ -14,5 +14,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types.Options
         FreeStyleGrid,
         TextBlock,
         Tab,
+        Control,
+        ControlClass,
+        ThemeClass
     }
 }

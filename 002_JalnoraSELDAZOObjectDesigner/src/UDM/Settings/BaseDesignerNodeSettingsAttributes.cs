@@ -31,6 +31,21 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM.Settings
             TypeDescriptor.ModuleAssociation = ModuleAssociation.SpecificPackage;
         }
 
+        /// <summary>
+        /// Raised by RefreshDefaultDependentParts, for the parts whose default values come from
+        /// these settings.
+        /// </summary>
+        public event EventHandler DefaultDependentPartsRefresh;
+
+        /// <summary>
+        /// Called after the settings are saved: tells the parts whose defaults depend on them by
+        /// raising DefaultDependentPartsRefresh.
+        /// </summary>
+        public void RefreshDefaultDependentParts()
+        {
+            DefaultDependentPartsRefresh?.Invoke(this, EventArgs.Empty);
+        }
+
         internal GeneratorManager GetGeneratorManager()
         {
             return GeneratorManager as GeneratorManager;

@@ -1,16 +1,17 @@
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
 using System.Windows.Forms;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Services;
-using Jalnora.Core.UI.Dialogs;
-using Jalnora.Architecture.UI.Framework.Services;
+using Jalnora.SELDAZO.SDPanelBuilderGen.Commands;
+using Artech.Core.UI.Dialogs;
+using Artech.Architecture.UI.Framework.Services;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.Common.Framework.Commands;
+using Artech.Common.Framework.Commands;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.UI.Commands
 {

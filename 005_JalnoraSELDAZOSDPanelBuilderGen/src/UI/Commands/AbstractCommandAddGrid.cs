@@ -1,22 +1,23 @@
 using System;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Genexus.Common;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Services;
-using Jalnora.Core.UI.Dialogs;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Architecture.Common.Objects;
+using Jalnora.SELDAZO.SDPanelBuilderGen.Commands;
+using Artech.Core.UI.Dialogs;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
-using Jalnora.Architecture.Common.Packages;
+using Artech.Architecture.Common.Packages;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.Common.Controls.Basic;
-using Jalnora.Common.Framework.Commands;
+using Artech.Common.Controls.Basic;
+using Artech.Common.Framework.Commands;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.UI.Commands
 {

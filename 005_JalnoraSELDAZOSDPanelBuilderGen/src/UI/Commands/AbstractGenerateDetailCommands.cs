@@ -1,14 +1,15 @@
 using System;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Services;
+using Jalnora.SELDAZO.SDPanelBuilderGen.Commands;
 using System.Windows.Forms;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Genexus.Common;
-using Jalnora.Core.UI.Dialogs;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Genexus.Common;
+using Artech.Core.UI.Dialogs;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Exception;
 using LanviRa.Resources;
 

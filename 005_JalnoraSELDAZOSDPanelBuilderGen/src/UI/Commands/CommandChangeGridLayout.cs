@@ -1,11 +1,12 @@
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Core.UI.Dialogs;
+using Artech.Core.UI.Dialogs;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Services;
+using Jalnora.SELDAZO.SDPanelBuilderGen.Commands;
 using System.Windows.Forms;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Framework.Commands;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Framework.Commands;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.UI.Commands
 {

@@ -1,13 +1,14 @@
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using System.Windows.Forms;
-using Jalnora.Core.UI.Dialogs;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Core.UI.Dialogs;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Services;
-using Jalnora.Common.Framework.Commands;
+using Jalnora.SELDAZO.SDPanelBuilderGen.Commands;
+using Artech.Common.Framework.Commands;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.UI.Commands
 {

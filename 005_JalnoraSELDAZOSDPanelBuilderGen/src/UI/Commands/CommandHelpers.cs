@@ -1,6 +1,6 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Packages;
-using Jalnora.Common.Controls.Basic;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Packages;
+using Artech.Common.Controls.Basic;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;

@@ -2,8 +2,8 @@ using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using System.Windows.Forms;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.UI.Commands
 {

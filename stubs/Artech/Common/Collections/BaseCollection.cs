@@ -46,6 +46,13 @@ namespace Artech.Common.Collections
             return true;
         }
 
+        /// <summary>Removes each of the items, as Remove does.</summary>
+        public void RemoveAll(IEnumerable<T> items)
+        {
+            foreach (T item in items.ToList())
+                Remove(item);
+        }
+
         public new void RemoveAt(int index)
         {
             T item = this[index];

@@ -13,5 +13,6 @@ namespace Artech.Common.Diagnostics
         Error = 2,
         DeprecatedApi = 3,
         LayoutComplianceIssue = 4,
+        MustCorrect = 5,
     }
 }

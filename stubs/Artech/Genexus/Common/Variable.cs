@@ -43,6 +43,14 @@ namespace Artech.Genexus.Common
         public Artech.Genexus.Common.Objects.Attribute AttributeBasedOn { get; set; }
         public Domain DomainBasedOn { get; set; }
 
+        /// <summary>A new variable of the part given, with this one's name and definition.</summary>
+        public Variable Clone(VariablesPart part)
+        {
+            var clone = new Variable(Name, part) { IsStandard = IsStandard };
+            clone.CopyPropertiesFrom(this);
+            return clone;
+        }
+
         /// <summary>Takes the definition (all but the name) of another variable.</summary>
         public void CopyPropertiesFrom(Variable source)
         {

@@ -17,7 +17,12 @@ namespace Artech.Architecture.Common.Descriptors
             // Every object class of the host carries its type as [Guid].
             foreach (Type t in typeof(KBObject).Assembly.GetTypes())
                 if (typeof(KBObject).IsAssignableFrom(t) && !t.IsAbstract && t.IsDefined(typeof(System.Runtime.InteropServices.GuidAttribute), false))
-                    s_descriptors.Add(new KBObjectDescriptor(t.GUID, t.Name, t));
+                {
+                    // Its category is the one its namespace names (e.g. "Objects").
+                    var descriptor = new KBObjectDescriptor(t.GUID, t.Name, t);
+                    descriptor.Categories.Add(t.Namespace.Substring(t.Namespace.LastIndexOf('.') + 1));
+                    s_descriptors.Add(descriptor);
+                }
         }
 
         public KBObjectDescriptor(Guid id, string name, Type objectType)

@@ -83,6 +83,11 @@ namespace Artech.Architecture.Common.Packages
 
         public virtual IEnumerable<KBObjectDescriptor> GetKBObjectDescriptors() => m_objectTypes.ToList();
 
+        private readonly KBObjectTypeProvider m_objectTypeProvider = new KBObjectTypeProvider();
+
+        /// <summary>The provider of the package's object types (it names new objects).</summary>
+        public KBObjectTypeProvider GetObjectTypeProvider() => m_objectTypeProvider;
+
         public virtual IEnumerable<KBObjectDerivedDescriptor> GetKBObjectDerivedDescriptors() => Enumerable.Empty<KBObjectDerivedDescriptor>();
     }
 }

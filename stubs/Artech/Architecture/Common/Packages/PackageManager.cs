@@ -7,7 +7,7 @@ using Artech.Architecture.Common.Descriptors;
 
 namespace Artech.Architecture.Common.Packages
 {
-    public class PackageManager
+    public class PackageManager : IGxPackageManager
     {
         public static PackageManager Manager { get; } = new PackageManager();
 

@@ -20,5 +20,18 @@ namespace Artech.Common.Helpers.Language
                 return noun + "es";
             return noun + "s";
         }
+
+        /// <summary>The singular of a noun, undoing what ToPlural adds; a noun not plural is returned as is.</summary>
+        public static string ToSingular(this string noun)
+        {
+            if (!IsNounPlural(noun))
+                return noun;
+            string lower = noun.ToLowerInvariant();
+            if (lower.EndsWith("ies") && noun.Length > 3)
+                return noun.Substring(0, noun.Length - 3) + "y";
+            if (lower.EndsWith("ses") || lower.EndsWith("xes") || lower.EndsWith("zes") || lower.EndsWith("ches") || lower.EndsWith("shes"))
+                return noun.Substring(0, noun.Length - 2);
+            return noun.Substring(0, noun.Length - 1);
+        }
     }
 }

@@ -35,6 +35,18 @@ namespace Artech.Genexus.Common.CustomTypes
                 string.Equals(o.Module?.QualifiedName.ToString() ?? string.Empty, type.ModuleName, StringComparison.OrdinalIgnoreCase))?.Key;
         }
 
+        /// <summary>The type naming an object (written "Name, Module", as GetEntityKey reads it back), of the data type given.</summary>
+        public static AttCustomType CreateFromObject(KBObject obj, eDBType type)
+        {
+            if (obj == null)
+                return null;
+            string module = obj.Module?.QualifiedName.ToString() ?? string.Empty;
+            return new AttCustomType(module.Length == 0 ? obj.Name : obj.Name + ", " + module) { DBType = type };
+        }
+
+        /// <summary>The data type the type was made for by CreateFromObject (an SDT, a business component …).</summary>
+        public eDBType DBType { get; private set; }
+
         public override string ToString() => TypeString;
     }
 }

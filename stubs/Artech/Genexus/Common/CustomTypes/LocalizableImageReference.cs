@@ -19,5 +19,8 @@ namespace Artech.Genexus.Common.CustomTypes
 
         public EntityKey ObjKey => EntityKey;
         public string ObjName => NameKey?.Name?.ObjectName;
+
+        /// <summary>The image's key as text, as EntityKey.TryParse reads it back.</summary>
+        public string KeyString => EntityKey?.ToString();
     }
 }

@@ -7,6 +7,7 @@ namespace Artech.Genexus.Common.CustomTypes
         xs,
         sm,
         md,
-        lg
+        lg,
+        ExtraLarge
     }
 }

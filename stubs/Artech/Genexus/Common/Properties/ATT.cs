@@ -53,6 +53,7 @@ namespace Artech.Genexus.Common.Properties
         {
             Attributes = 0,
             Values = 1,
+            DataProvider = 2,
         }
 
         public enum FilterOperator_Enum

@@ -53,6 +53,16 @@ namespace Artech.Packages.Patterns.Objects
             return map.First(p => p.Value == this).Key;
         }
 
+        /// <summary>Writes the element's attributes and children into the XML element given, which stands for this element (as FromXml reads it back).</summary>
+        public void ToXml(XmlElement element, SerializationFormat format = SerializationFormat.Internal)
+        {
+            XmlElement written = Write(element.OwnerDocument, this, new Dictionary<XmlNode, PatternInstanceElement>());
+            foreach (XmlAttribute attribute in written.Attributes.Cast<XmlAttribute>().ToList())
+                element.SetAttribute(attribute.Name, attribute.Value);
+            foreach (XmlNode child in written.ChildNodes.Cast<XmlNode>().ToList())
+                element.AppendChild(child);
+        }
+
         /// <summary>Takes its kind, attributes and children from XML written as ToXml writes it.</summary>
         public void FromXml(XmlElement element, SerializationFormat format)
         {

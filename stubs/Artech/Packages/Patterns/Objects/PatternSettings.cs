@@ -17,5 +17,7 @@ namespace Artech.Packages.Patterns.Objects
         public PatternInstanceElement RootElement { get => PatternPart.RootElement; set => PatternPart.RootElement = value; }
 
         public static PatternSettings Get(KBModel model, Guid patternId) => model?.Objects.OfType<PatternSettings>().FirstOrDefault(s => s.PatternId == patternId);
+
+        public static PatternSettings Get(KBModel model, PatternDefinition pattern) => pattern == null ? null : Get(model, pattern.Id);
     }
 }

@@ -4,5 +4,7 @@ namespace Artech.Packages.Patterns.Objects
     public enum SerializationFormat
     {
         Internal,
+        Neutral,
+        Web,
     }
 }

@@ -7,5 +7,10 @@ namespace Artech.Packages.Patterns.WorkWithDevices
     {
         public string Name { get; set; }
         public KBObject Theme { get; set; }
+        /// <summary>The operating system of the platform (e.g. "Android", "Apple").</summary>
+        public string OS { get; set; }
+        /// <summary>The screen size of the platform (e.g. "Small", "Medium", "Large").</summary>
+        public string Size { get; set; }
+        public string NavigationStyle { get; set; }
     }
 }

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Artech.Architecture.Common.Objects;
+using Artech.Packages.Patterns.Objects;
 
 namespace Artech.Packages.Patterns.WorkWithDevices
 {
@@ -13,5 +14,27 @@ namespace Artech.Packages.Patterns.WorkWithDevices
 
         /// <summary>The target platforms, each with its theme.</summary>
         public List<Platform> Platforms { get; } = new List<Platform>();
+
+        /// <summary>Writes the platforms into the settings object of the pattern: a "Platforms" element with one "Platform" element each, in place of the ones written before.</summary>
+        public void SaveTo(PatternSettings settings)
+        {
+            if (settings == null)
+                return;
+            if (settings.RootElement == null)
+                settings.RootElement = new PatternInstanceElement("Settings") { Instance = settings };
+            PatternInstanceElementCollection children = settings.RootElement.Children;
+            children.RemoveAll(e => e.Type == "Platforms");
+            PatternInstanceElement platforms = children.AddNewElement("Platforms");
+            foreach (Platform platform in Platforms)
+            {
+                PatternInstanceElement element = platforms.Children.AddNewElement("Platform");
+                element.Attributes.SetPropertyValue("Name", platform.Name);
+                element.Attributes.SetPropertyValue("OS", platform.OS);
+                element.Attributes.SetPropertyValue("Size", platform.Size);
+                element.Attributes.SetPropertyValue("NavigationStyle", platform.NavigationStyle);
+                element.Attributes.SetPropertyValue("Theme", platform.Theme?.Name);
+            }
+            settings.PatternPart.Dirty = true;
+        }
     }
 }

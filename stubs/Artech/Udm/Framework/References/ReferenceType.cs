@@ -16,5 +16,6 @@ namespace Artech.Udm.Framework.References
         Inner = 5,
         Link = 6,
         Self = 7,
+        ConditionalAPI = 8,
     }
 }

@@ -15,6 +15,8 @@ namespace Artech.Packages.Patterns.WorkWithDevices.Objects
 
         public static SDPanel Get(KBModel model, int id) => model?.Objects.GetAll<SDPanel>().FirstOrDefault(o => o.Id == id);
 
+        public static SDPanel Get(KBModel model, QualifiedName name) => KBObject.Get(model, typeof(SDPanel).GUID, name) as SDPanel;
+
         public static IEnumerable<SDPanel> GetAll(KBModel model) => model.Objects.GetAll<SDPanel>();
 
         protected override void CreateParts()

@@ -18,6 +18,15 @@ namespace Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes
             return sb.Append('>').ToString();
         }
 
+        public static string BeginTag(string tag) => BeginTag(tag, null);
+
+        /// <summary>An element without content: as BeginTag, closed at once.</summary>
+        public static string Tag(string tag, Dictionary<string, object> properties)
+        {
+            string begin = BeginTag(tag, properties);
+            return begin.Substring(0, begin.Length - 1) + "/>";
+        }
+
         public static string EndTag(string tag) => "</" + tag + ">";
     }
 }

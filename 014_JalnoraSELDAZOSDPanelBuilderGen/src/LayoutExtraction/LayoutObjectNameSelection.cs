@@ -1,5 +1,5 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Services;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
