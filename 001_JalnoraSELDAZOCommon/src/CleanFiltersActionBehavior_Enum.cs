@@ -6,6 +6,9 @@ namespace Jalnora.SELDAZO.Common
 	public enum CleanFiltersActionBehavior_Enum
 	{
 		EmptyFilters,
-		ResetFilters
+		ResetFilters,
+		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+		LoadDefaultValue,
+		OnlyDetailedFilters
 	}
 }

@@ -6,6 +6,9 @@ namespace Jalnora.SELDAZO.Common
 	public enum DateRangeManualInputType_Enum
 	{
 		TwoFields,
-		OneField
+		OneField,
+		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+		Calendar,
+		Slider
 	}
 }

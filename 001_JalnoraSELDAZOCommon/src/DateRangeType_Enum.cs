@@ -7,6 +7,16 @@ namespace Jalnora.SELDAZO.Common
 	{	
 		Manual,
 		Semantic,
-		DynamicRangeSet
+		DynamicRangeSet,
+		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+		Dynamic,
+		NoAllowManual,
+		NonDynamic,
+		Range,
+		Set,
+		Single,
+		QUICKDATE,
+		RANGESET,
+		Slider
 	}
 }

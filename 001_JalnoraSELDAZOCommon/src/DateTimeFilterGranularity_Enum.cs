@@ -6,6 +6,9 @@ namespace Jalnora.SELDAZO.Common
 	public enum DateTimeFilterGranularity_Enum
 	{
 		Date,
-		DateTime
+		DateTime,
+		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+		Day,
+		MM_DD_YYYY
 	}
 }

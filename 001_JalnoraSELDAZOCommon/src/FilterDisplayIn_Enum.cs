@@ -6,6 +6,17 @@ namespace Jalnora.SELDAZO.Common
 	public enum FilterDisplayIn_Enum
 	{
 		DetailedFiltersSection,
-		Column
+		Column,
+		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+		AdvancedFilters,
+		Both,
+		DetailsFormAndToolbar,
+		DetailsGridColumns,
+		Grid,
+		Inside,
+		SearcherGrid,
+		Txbfromattribute,
+		FilterBar,
+		None
 	}
 }

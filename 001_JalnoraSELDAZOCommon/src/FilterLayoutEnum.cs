@@ -9,6 +9,8 @@ namespace Jalnora.SELDAZO.Common
 		OnlyGeneric,
 		OnlyDetailed,
 		Combined,
-		OnlyOffSection
+		OnlyOffSection,
+		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+		OnlyColumns
 	}
 }

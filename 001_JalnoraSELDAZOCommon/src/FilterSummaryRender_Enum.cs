@@ -6,6 +6,8 @@ namespace Jalnora.SELDAZO.Common
 	public enum FilterSummaryRender_Enum
 	{
 		Text,
-		Tags
+		Tags,
+		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+		Text_Pills
 	}
 }

@@ -9,7 +9,19 @@ namespace Jalnora.SELDAZO.Common
 		StringSearch,
 		Multiple,
 		DateRange,
-		NumericRange
+		NumericRange,
+		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+		Collection,
+		DateTimeRange,
+		ENUMERATED_DOMAIN,
+		HOUR_RANGE,
+		List,
+		MULTIPLE_VALUES,
+		MultipleCombo,
+		MultipleSelection,
+		None,
+		Range,
+		TextBox
 	}
 
 	/// <summary>

@@ -13,6 +13,8 @@ namespace Jalnora.SELDAZO.Common
 	{
 		Always,
 		Runtime,
-		Never
+		Never,
+		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+		Freezeatstart
 	}
 }

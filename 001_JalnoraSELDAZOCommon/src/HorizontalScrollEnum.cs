@@ -7,6 +7,10 @@ namespace Jalnora.SELDAZO.Common
     public enum HorizontalScrollEnum
     {
         Unset,
-		Scroll
+		Scroll,
+		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+		Enable,
+		FixedWidth,
+		FullScrool
 	}
 }

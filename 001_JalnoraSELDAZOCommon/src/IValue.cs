@@ -15,6 +15,9 @@ namespace Jalnora.SELDAZO.Common
     {
         No,
         Sum,
-        Average
+        Average,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        False,
+        None
     }
 }

@@ -7,6 +7,11 @@ namespace Jalnora.SELDAZO.Common
     {
         MultipleCombo,
         TagsCollection,
-        MultipleList
+        MultipleList,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        AdvancedGrid,
+        CheckboxList,
+        Tags,
+        SelectFewValues
     }
 }

@@ -6,6 +6,13 @@ namespace Jalnora.SELDAZO.Common
     public enum NumericRangeType_Enum
     {
         Manual,
-        DynamicRangeSet
+        DynamicRangeSet,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        Dynamic,
+        NoNumericRange,
+        Range,
+        Semantic,
+        Single,
+        Slider
     }
 }

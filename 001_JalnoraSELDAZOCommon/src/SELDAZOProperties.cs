@@ -263,7 +263,14 @@ namespace Jalnora.SELDAZO.Common
     public enum RangeSelectorControl_Enum
     {
         Combo,
-        List
+        List,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        Ascending,
+        NativeControl,
+        None,
+        RangeSlider,
+        UserControl,
+        SELDAZORangeSelectorUserControl
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using System.Xml;
 using Artech.Architecture.Common.Objects;
@@ -85,9 +86,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                     xNew.Attributes.Append((XmlAttribute)xAttribute.Clone());
                 }
 
-                // AppendChild moves the child out of xNode, which changes xNode.ChildNodes while
-                // the loop is running over it.
-                foreach (XmlNode xChildNode in xNode.ChildNodes)
+                // AppendChild moves the child out of xNode, so the loop runs over a copy of its children.
+                foreach (XmlNode xChildNode in xNode.ChildNodes.Cast<XmlNode>().ToList())
                 {
                     xNew.AppendChild(xChildNode);
                 }

@@ -18,6 +18,11 @@ namespace LanviRa.Utils
 {
     ObjectParameters,
     GridSelectionKey,
-    None
+    None,
+    // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+    Attributes,
+    Filters,
+    GTL,
+    NotSet
 }
 }

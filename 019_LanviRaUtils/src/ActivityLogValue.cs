@@ -7,6 +7,11 @@ namespace LanviRa.Utils
     public enum ActivityLogValue
     {
         Disabled = 0,
-        Enabled = 1
+        Enabled = 1,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        Element = 2,
+        Never = 3,
+        NotSet = 4,
+        Queue = 5
     }
 }

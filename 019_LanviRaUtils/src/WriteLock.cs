@@ -46,6 +46,14 @@ namespace LanviRa.Utils
 			}
 			return ret;
 		}
+		/// <summary>
+		/// Locks the whole KB, like GetWriterLock(model, false): no reload. Added for part 008
+		/// (GarmeLin.SELDAZO.Common), which holds the lock as a WriteLock.
+		/// </summary>
+		public static WriteLock GetWriterLock(KBModel model)
+		{
+			return new WriteLock(model, GetLockIdRoot(model));
+		}
 		private readonly string lockId;
 		internal readonly int processId;
 		internal readonly int threadId;

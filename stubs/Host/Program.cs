@@ -66,12 +66,14 @@ namespace Host
             return 0;
         }
 
-        /// <summary>Creates a package as the IDE does: by its type, then Initialize and PostInitialize.</summary>
+        /// <summary>Creates a package as the IDE does: by its type, then Initialize and PostInitialize; the object types it declares are registered.</summary>
         public static AbstractPackage CreatePackage(Type type)
         {
             var package = (AbstractPackage)Activator.CreateInstance(type);
             package.Initialize(null);
             package.PostInitialize();
+            foreach (KBObjectDescriptor descriptor in package.GetKBObjectDescriptors())
+                KBObjectDescriptor.Register(descriptor);
             foreach (KBObjectDerivedDescriptor descriptor in package.GetKBObjectDerivedDescriptors())
             {
                 KnowledgeBaseFile.DerivedDescriptors.Add(descriptor);

@@ -6,6 +6,9 @@ namespace Jalnora.SELDAZO.Common.Entities
     public enum OverflowMenuPositionEnum
     {
         Left=0,
-        Right=1
+        Right=1,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        Start = 2,
+        End = 3
     }
 }

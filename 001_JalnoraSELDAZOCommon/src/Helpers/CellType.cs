@@ -7,6 +7,10 @@ namespace Jalnora.SELDAZO.Common.Helpers
     {
         OneDescriptionInCell,
         SimpleItem,
-        MultipleItems
+        MultipleItems,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        MoreItems,
+        SingleItemJoinedDescription,
+        SingleItemSeparateDescription
     }
 }

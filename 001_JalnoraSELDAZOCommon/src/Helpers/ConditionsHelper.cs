@@ -84,7 +84,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
     /// <summary>
     /// Emits one "Where" line per condition, for use inside a generated For Each block.
     /// </summary>
-    public static void AppendConditionsInForEach(StringBuilder sb, IEnumerable<string> conditions)
+    public static void AppendConditionsInForEach(this StringBuilder sb, IEnumerable<string> conditions)
     {
       foreach (string condition in conditions)
         sb.AppendLine("Where " + condition);

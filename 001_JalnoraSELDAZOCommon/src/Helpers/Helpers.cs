@@ -123,7 +123,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 		/// <summary>
 		/// Any other value, including null or empty, is returned unchanged.
 		/// </summary>
-		public static string ValidValue(string localValue, string defaultValue)
+		public static string ValidValue(this string localValue, string defaultValue)
 		{
 			return LanviRa.Utils.Helpers.Strings.EqualsIgnoreCase(localValue, "<default>") ? defaultValue : localValue;
 		}

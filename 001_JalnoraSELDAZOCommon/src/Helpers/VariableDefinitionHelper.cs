@@ -273,7 +273,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			return string.Join(Environment.NewLine, variableDefinition.Values.ToArray());
 		}
 
-		public static Dictionary<string, string> ConvertVariableDefinitionsToKWMDictionary(IEnumerable<VariableDefinition> varDefinition)
+		public static Dictionary<string, string> ConvertVariableDefinitionsToKWMDictionary(this IEnumerable<VariableDefinition> varDefinition)
 		{
 			// The comparer ignores case, so both the lookup and the lower-cased key treat names
 			// that differ only in case as duplicates; the first one is kept.

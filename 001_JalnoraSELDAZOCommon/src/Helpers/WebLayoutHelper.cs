@@ -174,7 +174,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// Only double quotes are converted, so the text can sit inside a double-quoted attribute.
         /// Other markup characters pass through unchanged, and a null argument throws.
         /// </summary>
-        public static string ParseQuotesInText(string inviteMessage)
+        public static string ParseQuotesInText(this string inviteMessage)
         {
             return inviteMessage.Replace("\"", "&quot;");
         }
@@ -245,6 +245,14 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// <summary>
         /// Same name rule as BeginTable; the responsive sizes are passed through unchanged.
         /// </summary>
+        /// <summary>
+        /// Without a theme class. Added for part 008 (GarmeLin.SELDAZO.Common).
+        /// </summary>
+        public static string BeginResponsiveTable(ResponsiveSizes sizes, string name)
+        {
+            return BeginResponsiveTable(sizes, name, null);
+        }
+
         public static string BeginResponsiveTable(ResponsiveSizes sizes, string name, string themeClass)
         {
             themeClass = GetValidThemeClass(themeClass);
@@ -270,6 +278,14 @@ namespace Jalnora.SELDAZO.Common.Helpers
             properties[ALIGNITEMS_PROPERTYNAME] = alignItems.ToString();
 
             return Artech.Genexus.Common.Helpers.WebLayout.BeginTable(name, themeClass, properties);
+        }
+
+        /// <summary>
+        /// Without extra properties. Added for part 008 (GarmeLin.SELDAZO.Common).
+        /// </summary>
+        public static string BeginFlexTable(string name, string themeClass, Artech.Genexus.Common.Properties.FlexClassThemeStyle.AlignItems_Enum alignItems)
+        {
+            return BeginFlexTable(name, themeClass, alignItems, null);
         }
 
         public static string EndFlexTable()
@@ -387,6 +403,14 @@ namespace Jalnora.SELDAZO.Common.Helpers
         public static string Variable(string name, string themeClass)
         {
             return Artech.Genexus.Common.Helpers.WebLayout.Variable(name, themeClass);
+        }
+
+        /// <summary>
+        /// Without control info, like the overload taking one. Added for part 008 (GarmeLin.SELDAZO.Common).
+        /// </summary>
+        public static string Variable(string name, string themeClass, Dictionary<string, object> properties)
+        {
+            return Variable(name, themeClass, (ControlInfo)null, properties);
         }
 
         public static string Variable(string name, string themeClass, string labelCaption, ControlInfo controlInfo)
@@ -596,6 +620,14 @@ namespace Jalnora.SELDAZO.Common.Helpers
         public static string EmbeddedPage(string name, string source, Dictionary<string, object> properties)
         {
             return Artech.Genexus.Common.Helpers.WebLayout.EmbeddedPage(name, source, properties);
+        }
+
+        /// <summary>
+        /// Without a theme class. Added for part 008 (GarmeLin.SELDAZO.Common).
+        /// </summary>
+        public static string BeginTab(string name)
+        {
+            return BeginTab(name, null);
         }
 
         public static string BeginTab(string name, string themeClass)

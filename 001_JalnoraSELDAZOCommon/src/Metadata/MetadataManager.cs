@@ -192,6 +192,19 @@ namespace Jalnora.SELDAZO.Common.Metadata
       return Instances.Values.FirstOrDefault(i => i.Transactions.Any(t => t.DescriptionAttributeName == attribute.Name));
     }
 
+    /// <summary>
+    /// The transaction whose description attribute is named attributeName, or null when no
+    /// instance holds such a transaction. Added for part 008 (GarmeLin.SELDAZO.Common).
+    /// </summary>
+    public Transaction GetTransactionFromDA(string attributeName, KBModel model)
+    {
+      Artech.Genexus.Common.Objects.Attribute attribute = Artech.Genexus.Common.Objects.Attribute.Get(model, attributeName);
+      if (attribute == null)
+        return null;
+      TransactionMetadata trnMetadata = FindAttributeInMetadata(attribute)?.Transactions.FirstOrDefault(t => t.DescriptionAttributeName == attribute.Name);
+      return trnMetadata == null ? null : Artech.Architecture.Common.Objects.KBObject.Get(model, trnMetadata.Key) as Transaction;
+    }
+
     public InstanceMetadata GetInstanceMetadata(EntityKey i)
     {
       if (!Instances.ContainsKey(i))

@@ -9,6 +9,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
     {
         [Description("Columns (percentages)")]
         ColumnsPercentages,
-        Flow
+        Flow,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        Horizontal
     }
 }

@@ -35,7 +35,16 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 		/// </summary>
 		public static string GetReturnSDTName(IPropertyBag properties)
 		{
-			var rPropValue = properties.GetPropertyValue<KBObjectReference>(DataProviderPropertyBase.PropertyName);
+			return GetReturnSDTName(properties, DataProviderPropertyBase.PropertyName);
+		}
+
+		/// <summary>
+		/// Same, reading the Data Provider under dataProviderPropertyName. Added for part 008
+		/// (GarmeLin.SELDAZO.Common), whose properties use their own names.
+		/// </summary>
+		public static string GetReturnSDTName(IPropertyBag properties, string dataProviderPropertyName)
+		{
+			var rPropValue = properties.GetPropertyValue<KBObjectReference>(dataProviderPropertyName);
 			var kbModel = ResolverHelper.GetModel(properties);
 			var dataProviderObj = rPropValue?.GetKBObject(kbModel) as DataProvider;
 			return dataProviderObj?.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dataProviderObj.Model)?.Name;

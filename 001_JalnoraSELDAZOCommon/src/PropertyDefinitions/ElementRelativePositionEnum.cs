@@ -7,6 +7,17 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
     {
         NewRow=0,
         NewCell=1,
-        SameCell=2
+        SameCell=2,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        Above = 3,
+        DontHaveRelativePosition = 4,
+        FirstInLastElementCell = 5,
+        FirstItemInNewCell = 6,
+        FirstItemInNewRow = 7,
+        New = 8,
+        NextRow = 9,
+        NextToPrevious = 10,
+        None = 11,
+        Right = 12
     }
 }

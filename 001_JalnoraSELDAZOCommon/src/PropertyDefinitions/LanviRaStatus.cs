@@ -7,6 +7,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
     {
         Inactive,
         Active,
-        UpdatingResources
+        UpdatingResources,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        Ok
     }
 }

@@ -6,6 +6,9 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
     public enum RuntimeColumnReorderValue
     {
         Yes, 
-        No
+        No,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        FullReordering,
+        Never
     }
 }

@@ -6,5 +6,7 @@ namespace Jalnora.SELDAZO.Common.Resolvers
 	/// <summary>
 	/// Where a description sits relative to its control.
 	/// </summary>
-	public enum DescriptionLayoutValue { Left, Top }
+	public enum DescriptionLayoutValue { Left, Top,
+		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+		Simple, Tabular }
 }

@@ -8,6 +8,8 @@ namespace Jalnora.SELDAZO.Common.Types
         None,
         Domain,
         Attribute,
-        SD
+        SD,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        TableAttribute
     }
 }

@@ -8,6 +8,10 @@ namespace Jalnora.SELDAZO.Common.Types
         Attributes = 0,
         DataProvider = 1,
         Values = 2,
-        Domain = 400
+        Domain = 400,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        ControlInfoAttributes = 401,
+        DefinedInForm = 402,
+        DefinedInGeneratedCode = 403
     }
 }

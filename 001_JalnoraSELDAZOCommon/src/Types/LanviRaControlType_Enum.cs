@@ -63,6 +63,33 @@ namespace Jalnora.SELDAZO.Common.Types
         [Description("FCK Html Editor")]
         FCKHtmlEditor = 412,
         [Description("Split Datepicker LanviRa")]
-        SplitDatepickerLanviRa = 413
+        SplitDatepickerLanviRa = 413,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        [Description("AutoComplete")]
+        AutoComplete = 414,
+        [Description("AutocompleteText")]
+        AutocompleteText = 415,
+        [Description("Color")]
+        Color = 416,
+        [Description("ColorMultipleInput")]
+        ColorMultipleInput = 417,
+        [Description("Dropdown")]
+        Dropdown = 418,
+        [Description("DualListbox")]
+        DualListbox = 419,
+        [Description("MultipleEnum")]
+        MultipleEnum = 420,
+        [Description("SearchSelect")]
+        SearchSelect = 421,
+        [Description("SelectList")]
+        SelectList = 422,
+        [Description("SuggestMultipleInput")]
+        SuggestMultipleInput = 423,
+        [Description("Tags")]
+        Tags = 424,
+        [Description("Automatic")]
+        Automatic = 425,
+        [Description("HTMLSelect")]
+        HTMLSelect = 426
     }
 }

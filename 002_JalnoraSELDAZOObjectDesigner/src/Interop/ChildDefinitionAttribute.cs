@@ -42,10 +42,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
         }
 
 		/// <summary>
-		/// Child definition given by its type alone or with named flags: neither multiple nor optional
-		/// unless told so.
+		/// Child definition given by its type alone or with named flags: any number of the child, none
+		/// required, unless told otherwise.
 		/// </summary>
-		public ChildDefinitionAttribute(Type childType, bool multiple = false, bool optional = false, bool migratable = false, bool indirectChild = false)
+		public ChildDefinitionAttribute(Type childType, bool multiple = true, bool optional = true, bool migratable = false, bool indirectChild = false)
 			: this(childType, multiple, optional)
 		{
 			Migratable = migratable;

@@ -8,8 +8,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
         NoKey,
         Global,
         SameTypeElements,
-        SiblingElements,
-        None
+        SiblingElements
     };
 }
 

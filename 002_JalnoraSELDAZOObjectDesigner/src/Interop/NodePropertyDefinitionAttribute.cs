@@ -34,8 +34,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
         /// </summary>
         public bool NotNull
 		{
-            // Any unique key type other than None forces NotNull true, whatever value was set.
-            get { return UniqueKeyType != UniqueKeyTypeEnum.None || _NotNull; }
+            // Any unique key type other than NoKey forces NotNull true, whatever value was set.
+            get { return UniqueKeyType != UniqueKeyTypeEnum.NoKey || _NotNull; }
             set { _NotNull = value; }
 		}
 

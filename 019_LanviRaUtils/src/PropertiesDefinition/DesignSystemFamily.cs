@@ -13,5 +13,7 @@ namespace LanviRa.Utils.PropertiesDefinition
         Legacy,
         Bootstrap,
         Modern3_2_0,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        Gamified
     }
 }

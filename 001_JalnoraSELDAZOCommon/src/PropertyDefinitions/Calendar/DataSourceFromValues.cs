@@ -6,6 +6,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
     public enum DataSourceFromValues
     {
         Attributes,
-        Dataprovider
+        Dataprovider,
+        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
+        Transaction
     }
 }

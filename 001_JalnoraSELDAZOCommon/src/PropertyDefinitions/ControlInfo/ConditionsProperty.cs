@@ -38,23 +38,35 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 			return new string[] { DatasourceFromProperty.PropertyName, "ControlType", "InputType", "Suggest" };
 		}
 
-		protected LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+		protected virtual LanviRaControlType_Enum GetControlType(IPropertyBag properties)
 		{
 			return properties.GetPropertyValue<LanviRaControlType_Enum>("ControlType");
 		}
 
-		protected Properties.ATT.Suggest_Enum GetSuggestValue(IPropertyBag properties)
+		protected virtual Properties.ATT.Suggest_Enum GetSuggestValue(IPropertyBag properties)
 		{
 			return properties.GetPropertyValue<Artech.Genexus.Common.Properties.ATT.Suggest_Enum>("Suggest");
 		}
 
-		protected Artech.Genexus.Common.Properties.ATT.InputType_Enum GetInputType(IPropertyBag properties)
+		protected virtual Artech.Genexus.Common.Properties.ATT.InputType_Enum GetInputType(IPropertyBag properties)
 		{
 			return properties.GetPropertyValue<Artech.Genexus.Common.Properties.ATT.InputType_Enum>("InputType");
 		}
 
+        /// <summary>
+        /// The datasource property a subclass reads the data source from; null (the default) reads the
+        /// value stored under DatasourceFromProperty.PropertyName. Added for part 008 (GarmeLin.SELDAZO.Common).
+        /// </summary>
+        protected virtual DatasourceFromProperty GetDatasourceFromProperty()
+        {
+            return null;
+        }
+
         protected ControlDataSourceFrom_Enum GetDatasourceFrom(IPropertyBag properties)
         {
+            DatasourceFromProperty datasourceFromProperty = GetDatasourceFromProperty();
+            if (datasourceFromProperty != null)
+                return datasourceFromProperty.GetValue(properties);
             return properties.GetPropertyValue<ControlDataSourceFrom_Enum>(DatasourceFromProperty.PropertyName);
         }
 

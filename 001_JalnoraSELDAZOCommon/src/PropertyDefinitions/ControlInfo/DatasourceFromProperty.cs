@@ -57,7 +57,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
         }
     }
 
-	public sealed class DatasourceFromPropertyResolver : IDefaultResolver, IValuesResolver, IVisibleResolver
+	public class DatasourceFromPropertyResolver : IDefaultResolver, IValuesResolver, IVisibleResolver
 	{
         private readonly IControlInfoResolverProxy proxy;
 
@@ -66,12 +66,28 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
             this.proxy = proxy;
         }
 
-        private string GetControlTypePropertyName()
+        /// <summary>
+        /// Without a proxy, for a subclass that overrides GetBasedOn. Added for part 008
+        /// (GarmeLin.SELDAZO.Common), whose resolver reads the based-on type from the pattern element.
+        /// </summary>
+        protected DatasourceFromPropertyResolver()
+        {
+        }
+
+        protected virtual string GetControlTypePropertyName()
         {
             return "ControlType";
         }
 
-		private LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        /// <summary>
+        /// The type the control is based on, through the proxy.
+        /// </summary>
+        protected virtual Artech.Genexus.Common.ITypedObject GetBasedOn(IPropertyBag properties)
+        {
+            return proxy.GetBasedOn(properties);
+        }
+
+		protected virtual LanviRaControlType_Enum GetControlType(IPropertyBag properties)
 		{
 			return properties.GetPropertyValue<LanviRaControlType_Enum>(GetControlTypePropertyName());
 		}
@@ -94,7 +110,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
 		private bool IsBasedOnEnumeratedDomain(IPropertyBag properties)
         {
-            return EDBTypeHelper.IsBasedOnEnumeratedDomain(proxy.GetBasedOn(properties));
+            return EDBTypeHelper.IsBasedOnEnumeratedDomain(GetBasedOn(properties));
         }
 
 		/// <summary>

@@ -8,12 +8,12 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     /// </summary>
     public class DynamicExtendedControlLanviRaPropertiesVisibleResolver : IVisibleResolver
     {
-        protected string GetControlTypePropertyName()
+        protected virtual string GetControlTypePropertyName()
         {
             return "ControlType";
         }
 
-        protected LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        protected virtual LanviRaControlType_Enum GetControlType(IPropertyBag properties)
         {
             return properties.GetPropertyValue<LanviRaControlType_Enum>(GetControlTypePropertyName());
         }

@@ -95,7 +95,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
     public class ImageRegionSelectorPropertiesVisibleResolver : IVisibleResolver
     {
-        protected LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        protected virtual LanviRaControlType_Enum GetControlType(IPropertyBag properties)
         {
             return properties.GetPropertyValue<LanviRaControlType_Enum>("ControlType");
         }

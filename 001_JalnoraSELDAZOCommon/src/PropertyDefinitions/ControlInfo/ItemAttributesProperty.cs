@@ -84,15 +84,32 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 		{
 			LanviRaControlType_Enum controlType = GetControlType(properties);
 			return (controlType == LanviRaControlType_Enum.Edit && GetInputType(properties) == InputType_Enum.Descriptions) ||
-				(properties.GetPropertyValue<ControlDataSourceFrom_Enum>(DatasourceFromProperty.PropertyName) == ControlDataSourceFrom_Enum.Attributes
+				(GetDatasourceFrom(properties) == ControlDataSourceFrom_Enum.Attributes
 					&& DatasourceFromProperty.ControlTypesWherePropertyApplies.Contains(controlType));
 		}
 
-		protected LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+		/// <summary>
+		/// The datasource property a subclass reads the data source from; null (the default) reads the
+		/// value stored under DatasourceFromProperty.PropertyName. Added for part 008 (GarmeLin.SELDAZO.Common).
+		/// </summary>
+		protected virtual DatasourceFromProperty GetDatasourceFromProperty()
+		{
+			return null;
+		}
+
+		private ControlDataSourceFrom_Enum GetDatasourceFrom(IPropertyBag properties)
+		{
+			DatasourceFromProperty datasourceFromProperty = GetDatasourceFromProperty();
+			if (datasourceFromProperty != null)
+				return datasourceFromProperty.GetValue(properties);
+			return properties.GetPropertyValue<ControlDataSourceFrom_Enum>(DatasourceFromProperty.PropertyName);
+		}
+
+		protected virtual LanviRaControlType_Enum GetControlType(IPropertyBag properties)
 		{
 			return properties.GetPropertyValue<LanviRaControlType_Enum>("ControlType");
 		}
-		protected InputType_Enum GetInputType(IPropertyBag properties)
+		protected virtual InputType_Enum GetInputType(IPropertyBag properties)
 		{
 			return properties.GetPropertyValue<InputType_Enum>("InputType");
 		}

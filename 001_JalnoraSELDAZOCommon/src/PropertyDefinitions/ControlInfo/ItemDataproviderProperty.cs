@@ -96,7 +96,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     {
         public bool GetDefaultValue(IPropertyBag properties, out object value)
         {
-            var dataProvider = GetDataProvider(properties);
+            var dataProvider = GetSelectedDataProvider(properties);
             value = null;
             if (dataProvider != null)
             {
@@ -119,7 +119,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     {
         public bool GetDefaultValue(IPropertyBag properties, out object value)
         {
-            var dataProvider = GetDataProvider(properties);
+            var dataProvider = GetSelectedDataProvider(properties);
             value = null;
             if (dataProvider != null)
             {
@@ -153,14 +153,53 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
         /// </summary>
         protected static DataProvider GetDataProvider(IPropertyBag properties)
 		{
-			return properties.GetPropertyValue<KBObjectReference>("DataProvider")
+			return GetDataProvider(properties, "DataProvider");
+		}
+
+		/// <summary>
+		/// Same, reading the reference under dataProviderPropertyName. Added for part 008
+		/// (GarmeLin.SELDAZO.Common).
+		/// </summary>
+		protected static DataProvider GetDataProvider(IPropertyBag properties, string dataProviderPropertyName)
+		{
+			return properties.GetPropertyValue<KBObjectReference>(dataProviderPropertyName)
 				?.GetKBObject(ResolverHelper.GetModel(properties)) as DataProvider;
 		}
+
+		/// <summary>
+		/// The data provider property a subclass reads the provider from; null (the default) reads
+		/// it under "DataProvider". Added for part 008 (GarmeLin.SELDAZO.Common).
+		/// </summary>
+		protected virtual DatasourceDataProviderProperty GetDatasourceDataproviderProperty()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// The selected data provider, read through GetDatasourceDataproviderProperty().
+		/// </summary>
+		protected DataProvider GetSelectedDataProvider(IPropertyBag properties)
+		{
+			return GetDataProvider(properties, GetDatasourceDataproviderProperty()?.Name ?? "DataProvider");
+		}
+
+		/// <summary>
+		/// The datasource property a subclass reads the data source from; null (the default) reads the
+		/// value stored under DatasourceFromProperty.PropertyName. Added for part 008 (GarmeLin.SELDAZO.Common).
+		/// </summary>
+		protected virtual DatasourceFromProperty GetDatasourceFromProperty()
+		{
+			return null;
+		}
+
 		protected ControlDataSourceFrom_Enum GetDataSourceFrom(IPropertyBag properties)
 		{
+			DatasourceFromProperty datasourceFromProperty = GetDatasourceFromProperty();
+			if (datasourceFromProperty != null)
+				return datasourceFromProperty.GetValue(properties);
 			return properties.GetPropertyValue<ControlDataSourceFrom_Enum>(DatasourceFromProperty.PropertyName);
 		}
-		protected LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+		protected virtual LanviRaControlType_Enum GetControlType(IPropertyBag properties)
 		{
 			return properties.GetPropertyValue<LanviRaControlType_Enum>("ControlType");
 		}
@@ -195,7 +234,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
         {
             if (ControlInfoPropertiesHelper.ControlTypeSupportsDataproviderWithExtendedSDTOutput(GetControlType(properties)))
             {
-                var dataProvider = GetDataProvider(properties);
+                var dataProvider = GetSelectedDataProvider(properties);
                 return base.IsVisible(properties) &&
                        dataProvider?.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetName(dataProvider?.Model) !=
                        "K2BT_ExtendedControlValues";

@@ -31,13 +31,25 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 			LanviRaControlType_Enum.DynamicListBoxLanviRa
 		};
 
-		protected LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+		/// <summary>
+		/// Names the control type and data source are read under; a subclass may use its own.
+		/// Added for part 008 (GarmeLin.SELDAZO.Common).
+		/// </summary>
+		protected virtual string GetControlTypePropertyName()
 		{
-			return properties.GetPropertyValue<LanviRaControlType_Enum>("ControlType");
+			return "ControlType";
 		}
-		protected ControlDataSourceFrom_Enum LoadDataSourceFromString(IPropertyBag properties)
+		protected virtual string GetDataSourceFromPropertyName()
 		{
-			return properties.GetPropertyValue<ControlDataSourceFrom_Enum>(DatasourceFromProperty.PropertyName);
+			return DatasourceFromProperty.PropertyName;
+		}
+		protected virtual LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+		{
+			return properties.GetPropertyValue<LanviRaControlType_Enum>(GetControlTypePropertyName());
+		}
+		protected virtual ControlDataSourceFrom_Enum LoadDataSourceFromString(IPropertyBag properties)
+		{
+			return properties.GetPropertyValue<ControlDataSourceFrom_Enum>(GetDataSourceFromPropertyName());
 		}
 
 		/// <summary>
@@ -45,7 +57,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 		/// </summary>
 		public virtual string[] GetDependencies()
 		{
-			return new[] { "ControlType", DatasourceFromProperty.PropertyName };
+			return new[] { GetControlTypePropertyName(), GetDataSourceFromPropertyName() };
 		}
 		public virtual bool IsVisible(IPropertyBag properties)
 		{
@@ -78,17 +90,25 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 	/// </summary>
 	public class ItemFromDataproviderVisibleResolver : DynamicExtendedControlLanviRaPropertiesVisibleResolver
 	{
-		protected string GetDataSourceFromPropertyName()
+		protected virtual string GetDataSourceFromPropertyName()
 		{
 			return DatasourceFromProperty.PropertyName;
 		}
-		protected string GetDataProviderPropertyName()
+		protected virtual string GetDataProviderPropertyName()
 		{
 			return "DataProvider";
 		}
-		protected ControlDataSourceFrom_Enum LoadDataSourceFromString(IPropertyBag properties)
+		protected virtual ControlDataSourceFrom_Enum LoadDataSourceFromString(IPropertyBag properties)
 		{
 			return properties.GetPropertyValue<ControlDataSourceFrom_Enum>(GetDataSourceFromPropertyName());
+		}
+		/// <summary>
+		/// The data provider property a subclass reads the provider from; null (the default) reads
+		/// it under GetDataProviderPropertyName(). Added for part 008 (GarmeLin.SELDAZO.Common).
+		/// </summary>
+		protected virtual DatasourceDataProviderProperty GetDataProviderProperty()
+		{
+			return null;
 		}
 
 		/// <summary>
@@ -103,7 +123,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 		{
 			return base.IsVisible(properties) && (LoadDataSourceFromString(properties) == ControlDataSourceFrom_Enum.DataProvider) 
                 && 
-				(DataProviderPropertyBase.GetReturnSDTName(properties) != "K2BT_ExtendedControlValues");
+				(DataProviderPropertyBase.GetReturnSDTName(properties, GetDataProviderProperty()?.Name ?? GetDataProviderPropertyName()) != "K2BT_ExtendedControlValues");
 		}
 	}
 }

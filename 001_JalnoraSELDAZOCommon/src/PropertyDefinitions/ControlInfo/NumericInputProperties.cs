@@ -25,7 +25,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 	/// </summary>
 	public class NumericInputPropertiesVisibleResolver : IVisibleResolver
 	{
-		protected LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+		protected virtual LanviRaControlType_Enum GetControlType(IPropertyBag properties)
 		{
 			return properties.GetPropertyValue<LanviRaControlType_Enum>("ControlType");
 		}

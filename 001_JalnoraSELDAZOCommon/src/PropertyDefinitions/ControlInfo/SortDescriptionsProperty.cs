@@ -35,13 +35,22 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
         }
 	}
 
-	public sealed class SortDescriptionsVisibleResolver : IVisibleResolver
+	public class SortDescriptionsVisibleResolver : IVisibleResolver
 	{
 		private readonly IControlInfoResolverProxy m_proxy;
 
 		public SortDescriptionsVisibleResolver(IControlInfoResolverProxy proxy)
 		{
 			m_proxy = proxy;
+		}
+
+		/// <summary>
+		/// Without a proxy, for a subclass that overrides GetSuggestValue; the data source is then
+		/// read from the bag under DatasourceFromProperty.PropertyName. Added for part 008
+		/// (GarmeLin.SELDAZO.Common).
+		/// </summary>
+		protected SortDescriptionsVisibleResolver()
+		{
 		}
 
 		public string[] GetDependencies()
@@ -54,13 +63,15 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 			return properties.GetPropertyValue<LanviRaControlType_Enum>("ControlType");
 		}
 
-		private Properties.ATT.Suggest_Enum GetSuggestValue(IPropertyBag properties)
+		protected virtual Properties.ATT.Suggest_Enum GetSuggestValue(IPropertyBag properties)
 		{
 			return m_proxy.GetSuggestValue(properties);
 		}
 
         private ControlDataSourceFrom_Enum GetDatasourceFrom(IPropertyBag properties)
         {
+            if (m_proxy == null)
+                return properties.GetPropertyValue<ControlDataSourceFrom_Enum>(DatasourceFromProperty.PropertyName);
             return m_proxy.GetDataSourceFrom(properties);
         }
 

@@ -27,7 +27,7 @@ namespace GarmeLin.K2B.Common
 		{
 			// The general setting overrides isTitle: when it is on, the contextual title is
 			// returned for both form and column captions.
-			if (((PropertiesObject)K2BGeneralSettings.GetK2BGeneralSettings(model)).GetPropertyValue<bool>("UseContextualTitleForDescriptions"))
+			if (((PropertiesObject)SELDAZOGeneralSettings.Get(model)).GetPropertyValue<bool>("UseContextualTitleForDescriptions"))
 				return att.ContextualTitleProperty;
 
 			else if (isTitle)

@@ -54,7 +54,7 @@ namespace GarmeLin.SELDAZO.Common
             #endregion // IPropertyResolverDependent Members
 
             #region IPropertyVisibleResolver Members
-            public bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+            public bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
             {
                 // Shown only for queue logging, and only when there is a real choice, meaning more
                 // than one value.

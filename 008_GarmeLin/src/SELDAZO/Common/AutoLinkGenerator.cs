@@ -1,30 +1,31 @@
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.XML;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Metadata;
-using Jalnora.Common.Collections;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Udm.Framework.References;
+using Artech.Common.Collections;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Udm.Framework.References;
 using LanviRa.Utils;
 using LanviRa.Resources;
-using Jalnora.Common;
-using Jalnora.Architecture.Common.Objects.References;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Common.Diagnostics;
+using Artech.Common;
+using Artech.Common.Diagnostics;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
+using Artech.Common.Properties;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 
 namespace GarmeLin.SELDAZO.Common
 {
@@ -95,7 +96,7 @@ namespace GarmeLin.SELDAZO.Common
                             att.ILink = att.CreateLinkElement();
                             // The view object is looked up in the transaction's module, under the
                             // name built from the entity manager settings.
-                            att.ILink.SetWebpanel(Jalnora.Genexus.Common.Objects.WebPanel.Get(model, new QualifiedName(transaction.Module, GetEntityManagerObjectName(entityManager.Name, transaction.Name, entityManagerDefaultObjectNameString, use90CompatibilityInEntityManagerName))));
+                            att.ILink.SetWebpanel(Artech.Genexus.Common.Objects.WebPanel.Get(model, new QualifiedName(transaction.Module, GetEntityManagerObjectName(entityManager.Name, transaction.Name, entityManagerDefaultObjectNameString, use90CompatibilityInEntityManagerName))));
                             if (SELDAZOGeneralSettings.Get(model).HasSmoothUX())
                                 att.ILink.SetSecurityTransaction(transaction);
 
@@ -336,7 +337,7 @@ namespace GarmeLin.SELDAZO.Common
         /// </summary>
         public static void EntityManagerObjectName(KBModel model, out string entityManagerObjectName, out bool use90TransactionPrefixCompatibility)
         {
-            if (SELDAZOPattern.EntityServices.Instance.Definition == null)
+            if (K2BPattern.EntityServices.Instance.Definition == null)
             {
                 entityManagerObjectName = string.Empty;
                 use90TransactionPrefixCompatibility = true;
@@ -488,7 +489,7 @@ namespace GarmeLin.SELDAZO.Common
         /// Returns null when the first transaction of the instance has no summary panel. In that
         /// case no pop-over is created.
         /// </summary>
-        public static Jalnora.Genexus.Common.Objects.WebPanel GetSummaryPanelFromMetadata(KBModel model, InstanceMetadata instanceMetadata)
+        public static Artech.Genexus.Common.Objects.WebPanel GetSummaryPanelFromMetadata(KBModel model, InstanceMetadata instanceMetadata)
         {
             WebPanel result = null;
             EntityKey metadataSummaryPanel = instanceMetadata.Transactions.FirstOrDefault().EntitySummaryPanel;
@@ -571,7 +572,7 @@ namespace GarmeLin.SELDAZO.Common
                     {
                         Transaction transaction = AutomaticAttributeRelatedPanelHelper.GetTransactionFromMetadata(model, metadataInstance);
 
-                        Jalnora.Genexus.Common.Objects.WebPanel popOverObj = AutomaticAttributeRelatedPanelHelper.GetSummaryPanelFromMetadata(model, metadataInstance);
+                        Artech.Genexus.Common.Objects.WebPanel popOverObj = AutomaticAttributeRelatedPanelHelper.GetSummaryPanelFromMetadata(model, metadataInstance);
                         if (popOverObj != null)
                         {
                             popOver = commonAttribute.CreateAndSetPopOverElement();
@@ -683,7 +684,7 @@ namespace GarmeLin.SELDAZO.Common
 
         internal static bool GetPatternGenerateGridSettings(IPropertyBag properties)
         {
-            Packages.Patterns.Objects.PatternInstanceElement element = Resolvers.ResolversBasicFunctions.GetPatternInstanceElementFromProperties(properties);
+            Artech.Packages.Patterns.Objects.PatternInstanceElement element = GarmeLin.K2B.Common.Resolvers.ResolversBasicFunctions.GetPatternInstanceElementFromProperties(properties);
             // The setting is read from the parent of the grid element, which is the pattern-level
             // "generateGridSettings".
             return element.Parent.Attributes.GetPropertyValue<bool>("generateGridSettings");
@@ -693,7 +694,7 @@ namespace GarmeLin.SELDAZO.Common
         {
             public override bool HasInfiniteScrollInGrid(IPropertyBag properties)
             {
-                Packages.Patterns.Objects.PatternInstanceElement element = Resolvers.ResolversBasicFunctions.GetPatternInstanceElementFromProperties(properties);
+                Artech.Packages.Patterns.Objects.PatternInstanceElement element = GarmeLin.K2B.Common.Resolvers.ResolversBasicFunctions.GetPatternInstanceElementFromProperties(properties);
                 // Visible only with infinite scrolling and a grid scroll bar. Any other value of
                 // either property hides it.
                 return element.Attributes.GetPropertyValue<string>("pagingMode") == "InfiniteScrolling" && element.Attributes.GetPropertyValue<string>("scrollBar") == "Grid";

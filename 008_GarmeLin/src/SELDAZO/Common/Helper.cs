@@ -17,10 +17,11 @@ using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Packages.Patterns;
-using Artech.Packages.Patterns.Definition;
 using GarmeLin.SELDAZO.Common.Item;
 using LanviRa.Utils;
+using Artech.Packages.Patterns.Definition;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
 
 namespace GarmeLin.SELDAZO.Common
 {
@@ -103,7 +104,7 @@ namespace GarmeLin.SELDAZO.Common
         {
             // Shortcut for the Entity Services pattern; same return value and reentrancy rule as
             // the general method.
-            return CheckAndUpdatePatternResources(model, SELDAZOPattern.EntityServices.Guid);
+            return CheckAndUpdatePatternResources(model, K2BPattern.EntityServices.Guid);
         }
 
         /// <summary>
@@ -159,7 +160,7 @@ namespace GarmeLin.SELDAZO.Common
                                                                     currentResource.File);
 
                             // Import the resource
-                            SELDAZOOutput.Message(Jalnora.Packages.Patterns.Resources.Messages.FormatImportingResource(currentResource.File, currentResource.Version));
+                            SELDAZOOutput.Message(Artech.Packages.Patterns.Resources.Messages.FormatImportingResource(currentResource.File, currentResource.Version));
                             // The version is stored only after the import returns; if the import
                             // throws, the old version stays and the next call retries.
                             BLServices.KnowledgeManager.ImportFile(resourceFinalPath, model, importOptions);

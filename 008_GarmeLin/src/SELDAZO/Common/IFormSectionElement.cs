@@ -1,5 +1,6 @@
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.SELDAZO.Common
 {

@@ -1,6 +1,6 @@
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Packages.Patterns.Definition;
+using Artech.Packages.Patterns;
 namespace GarmeLin.SELDAZO.Common
 {
     /// <summary>

@@ -5,18 +5,16 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Architecture.UI.Framework;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.SELDAZO.ObjectDesigner.Library.Editors;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Common;
-using GarmeLin.WorkWithDevices.Custom;
+using Artech.Common.Helpers.Structure;
+using Artech.Architecture.UI.Framework;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Custom;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using Jalnora.Udm.Framework;
-using Jalnora.Common.Properties;
+using Artech.Udm.Framework;
+using Artech.Common.Properties;
 
 namespace GarmeLin.SELDAZO.Common
 {

@@ -20,6 +20,11 @@ namespace Artech.Common.Collections
 
         public new BaseCollection<TOut> ConvertAll<TOut>(Converter<T, TOut> converter) => new BaseCollection<TOut>(this.Select(i => converter(i)));
 
+        /// <summary>The items that match, in order, as a new collection (no events raised).</summary>
+        public new BaseCollection<T> FindAll(Predicate<T> match) => new BaseCollection<T>(base.FindAll(match));
+
+        IBaseCollection<T> IBaseCollection<T>.FindAll(Predicate<T> match) => FindAll(match);
+
         public new void Add(T item)
         {
             base.Add(item);

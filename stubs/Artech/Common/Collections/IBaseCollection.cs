@@ -8,5 +8,15 @@ namespace Artech.Common.Collections
     public interface IBaseCollection<T> : IList<T>
     {
         IEnumerable<U> ConvertEnumerable<U>();
+
+        void AddRange(IEnumerable<T> items);
+
+        void ForEach(Action<T> action);
+
+        /// <summary>The first item that matches (default when none).</summary>
+        T Find(Predicate<T> match);
+
+        /// <summary>The items that match, in order, as a new collection.</summary>
+        IBaseCollection<T> FindAll(Predicate<T> match);
     }
 }

@@ -7,6 +7,10 @@ namespace Artech.Common.Properties
 {
     public interface IAfterSetValueHandler : IResolver
     {
-        void AfterSetValue(IPropertyBag properties, object oldValue, object newValue);
+        /// <summary>Run after the property's value was set.</summary>
+        void OnAfterSetValueHandler(IPropertyBag properties, PropertyValueChangedArgs e);
+
+        /// <summary>Run after the property was reset to its default.</summary>
+        void OnAfterResetValueHandler(IPropertyBag properties, PropertyValueChangedArgs e);
     }
 }

@@ -86,7 +86,7 @@ namespace Artech.Common.Properties
             if (m_values.TryGetValue(name, out object value))
                 return value;
             PropDefinition def = GetPropertyDefinition(name);
-            return def?.GetDefaultValue(this);
+            return def?.GetDefaultValue(Manager());
         }
 
         public T GetPropertyValue<T>(string name)
@@ -100,7 +100,7 @@ namespace Artech.Common.Properties
             if (typeof(T).IsEnum && value is string s)
                 return (T)Enum.Parse(typeof(T), s, true);
             if (converter.CanConvertFrom(value.GetType()))
-                return (T)converter.ConvertFrom(value);
+                return (T)converter.ConvertFrom(new TypeDescriptorContext(null, this), System.Globalization.CultureInfo.InvariantCulture, value);
             return (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
         }
 

@@ -26,7 +26,9 @@ namespace Artech.Common.Properties
         /// <summary>A value is valid when it is of the property's type (null only for a reference type) and its valid-resolver accepts it.</summary>
         public bool IsValidValue(object value)
         {
-            if (value == null ? m_definition.Type != null && m_definition.Type.IsValueType : m_definition.Type != null && !m_definition.Type.IsInstanceOfType(value))
+            // A value of another type is valid when the property's type converter reads it (e.g. a class name for a class type).
+            if (value == null ? m_definition.Type != null && m_definition.Type.IsValueType : m_definition.Type != null && !m_definition.Type.IsInstanceOfType(value)
+                && !System.ComponentModel.TypeDescriptor.GetConverter(m_definition.Type).CanConvertFrom(value.GetType()))
                 return false;
             IValidResolver resolver = m_definition.Resolvers.Get<IValidResolver>();
             return resolver == null || resolver.IsValid(m_bag, value);

@@ -5,6 +5,8 @@ namespace Artech.Packages.Patterns
 {
     public class PatternApplicationException : Exception
     {
+        public PatternApplicationException() { }
+
         public PatternApplicationException(string message) : base(message) { }
 
         public PatternApplicationException(string message, Exception inner) : base(message, inner) { }

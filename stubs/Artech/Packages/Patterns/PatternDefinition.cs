@@ -16,5 +16,7 @@ namespace Artech.Packages.Patterns
         public string Name { get; }
         public string DefinitionFile { get; set; }
         public List<PatternObject> Objects { get; } = new List<PatternObject>();
+        /// <summary>The resources (export files) the pattern ships.</summary>
+        public List<Artech.Packages.Patterns.Definition.PatternResource> Resources { get; } = new List<Artech.Packages.Patterns.Definition.PatternResource>();
     }
 }

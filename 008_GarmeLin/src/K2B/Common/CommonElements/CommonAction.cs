@@ -1,18 +1,19 @@
 using System;
 using System.Collections.Generic;
 using Artech.Common.Properties;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.Item;
 using GarmeLin.K2B.Common.Helpers.Actions;
 using Artech.Udm.Framework;
 using Artech.Genexus.Common;
-using Jalnora.SELDAZO.Common.Properties;
 using Artech.Common.Collections;
 using System.Linq;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.Item;
+using ActivityLogDefaultItemsProperty = GarmeLin.SELDAZO.Common.ActivityLogDefaultItemsProperty;
 
 namespace GarmeLin.K2B.Common.CommonElements
 {
@@ -57,7 +58,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 
 		public bool GenAsImage { get; set; }
 
-		public Jalnora.Genexus.Common.Objects.Attribute LinkAttribute { get; set; }
+		public Artech.Genexus.Common.Objects.Attribute LinkAttribute { get; set; }
 
 		public string EventKey { get; set; }
 		public string EventName { get; set; }

@@ -7,11 +7,7 @@ using Artech.Udm.Framework;
 using Artech.Architecture.Common.Objects;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Properties;
-using GarmeLin.K2B.Common.Helpers.GxGenerationHelpers;
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.Properties;
-using Artech.Architecture.Common.Entities;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.K2B.Common.CommonElements
 {
@@ -29,7 +25,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 		public string GetGridActionColumnClass()
 		{
 			// The column class depends on where the group sits in the grid.
-			return CommonGenerationHelpers.Actions.GetColumnClassForGridActionsInActionGroup(GetActionGroupPositionInGrid());
+			return Jalnora.SELDAZO.Common.CommonGenerationHelpers.Actions.GetColumnClassForGridActionsInActionGroup(GetActionGroupPositionInGrid());
 		}
 		public IEnumerable<IStandardGridActionGroupMember> GetMemberActions()
 		{

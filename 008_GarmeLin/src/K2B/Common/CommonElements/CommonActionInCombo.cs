@@ -6,28 +6,24 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Helpers.DesignPatterns;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Base.Common.Helpers;
-using GarmeLin.K2B.Common.CommonElements.Actionkey;
 using GarmeLin.K2B.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.Resources;
 using GarmeLin.K2B.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.SettingInterfaces.Placeholders;
 using LanviRa.Utils;
-using LanviRa.Utils.KbUtils;
-using LanviRa.Utils.Translation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
+using Messages = GarmeLin.SELDAZO.Common.Resources.Messages;
+using ActivityLogDefaultItemsProperty = GarmeLin.SELDAZO.Common.ActivityLogDefaultItemsProperty;
 
 namespace GarmeLin.K2B.Common.CommonElements
 {
     public abstract class CommonActionInCombo : IAction, IGetArguments
     {
-        private Jalnora.Genexus.Common.Objects.Attribute _LinkAttribute;
+        private Artech.Genexus.Common.Objects.Attribute _LinkAttribute;
         private string _ModuleName;
         private string _EventKey;
         private string _EventName;
@@ -76,7 +72,7 @@ namespace GarmeLin.K2B.Common.CommonElements
         public abstract IK2BInstance GetK2BInstance();
         public abstract Transaction GetConditionContextTransaction();
 
-        public Jalnora.Genexus.Common.Objects.Attribute LinkAttribute { get { return _LinkAttribute; } set { _LinkAttribute = value; } }
+        public Artech.Genexus.Common.Objects.Attribute LinkAttribute { get { return _LinkAttribute; } set { _LinkAttribute = value; } }
         public string ModuleName { get { return _ModuleName; } set { _ModuleName = value; } }
         public string EventKey { get { return _EventKey; } set { _EventKey = value; } }
         public string EventName { get { return _EventName; } set { _EventName = value; } }

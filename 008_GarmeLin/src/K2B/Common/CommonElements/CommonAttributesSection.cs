@@ -1,14 +1,11 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Genexus.Common.Helpers.Grid;
 using Artech.Common.Collections;
-using Artech.Genexus.Common.Collections.Item;
 using GarmeLin.K2B.Common;
 using GarmeLin.K2B.Common.Factory;
-using GarmeLin.K2B.Common.ElementInterfaces.IItem;
-using GarmeLin.K2B.Common.Semantic;
-using GarmeLin.K2B.Common.Parts.UI.Form;
 using Artech.Genexus.Common.Objects;
 using GarmeLin.K2B.Common.Helpers.FormSections;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.FormSections;
 
 namespace GarmeLin.K2B.Common.CommonElements
 {

@@ -1,8 +1,6 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Helpers.BusinessComponent;
 using GarmeLin.K2B.Common.Factory;
-using GarmeLin.K2B.Common.ElementInterfaces.IBusinessComponentDefinition;
 
 namespace GarmeLin.K2B.Common.CommonElements
 {

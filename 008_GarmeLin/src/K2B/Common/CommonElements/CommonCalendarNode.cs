@@ -1,13 +1,16 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using GarmeLin.K2B.Common.Factory;
-using GarmeLin.K2B.Common.PropertyDefinitions.Calendar;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar;
 using Artech.Genexus.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers.Calendar;
-using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar;
+using ItemIdProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemIdProperty;
+using ItemDescriptionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDescriptionProperty;
+using ItemDateFromProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateFromProperty;
+using ItemDateToProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateToProperty;
 
 namespace GarmeLin.K2B.Common.CommonElements
 {

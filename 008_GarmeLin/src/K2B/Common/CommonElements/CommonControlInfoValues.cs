@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text;
 using Artech.Common.Collections;
+using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.K2B.Common.CommonElements
 {

@@ -13,7 +13,6 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns;
 using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Item;
 using GarmeLin.K2B.Common.SettingInterfaces;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
@@ -22,6 +21,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using Messages = LanviRa.Resources.Messages;
 
 namespace GarmeLin.K2B.Common.CommonElements {
 	/// <summary>
@@ -29,7 +32,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 	/// generated code for refresh, clear, validate, save and summary, and lays out the filter form.
 	/// Items come from IItems, flattened once by GetIItems and then cached.
 	/// </summary>
-	public abstract class CommonFilter : ElementInterfaces.IItem.IItemContainer, ILayoutGenerator, IK2BInstanceElementContainer, Jalnora.SELDAZO.Common.IFiltersComponent {
+	public abstract class CommonFilter : GarmeLin.SELDAZO.Common.ElementInterfaces.IItem.IItemContainer, ILayoutGenerator, IK2BInstanceElementContainer, Jalnora.SELDAZO.Common.IFiltersComponent {
 
 		public const string LanviRaFiltersContainer = "LanviRaFiltersContainer";
 		public const string UpdateFilterSummarySubroutineName = "UpdateFilterSummary";
@@ -88,7 +91,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		public void DefineGenericFilterIfNeeded(IDictionary<string, string> varDefinitions) {
 			if (ShouldIncludeGenericFilter()) {
 				string name = "LanviRaGenericSearchField";
-				Helper.AddVariable(varDefinitions, name, Jalnora.Genexus.Common.Helpers.Variables.Basic(name, LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, 200));
+				Helper.AddVariable(varDefinitions, name, Artech.Genexus.Common.Helpers.Variables.Basic(name, LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, 200));
 			}
 		}
 
@@ -99,7 +102,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		/// last.
 		/// </summary>
 		public void AddFilterRelatedParameters(string prefix, IBaseCollection<string> result, bool addJsonForMultipleSelectionVariables) {
-			foreach (K2B.Common.Item.IElementRelativePositionItem item in GetIItems()) {
+			foreach (GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem item in GetIItems()) {
 				if (item is CommonFilterAttribute) {
 					CommonFilterAttribute var = (item as CommonFilterAttribute);
 					if (var.GetFilterType() == FilterType.MULTIPLE_VALUES || var.IsCollection) {
@@ -108,7 +111,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 						} else {
 							result.Add(String.Format("{0} &{1}", prefix, var.MultipleFilterSelectedItemsCollectionVariable));
 						}
-					} else if (var.GetFilterType() == FilterType.DATE_RANGE || var.GetFilterType() == FilterType.HOUR_RANGE) {
+					} else if (var.GetFilterType() == FilterType.DateRange || var.GetFilterType() == FilterType.HOUR_RANGE) {
 						result.Add(String.Format("{0} &{1}", prefix, var.GetRangeFromVariableName()));
 						result.Add(String.Format("{0} &{1}", prefix, var.GetRangeToVariableName()));
 					} else {
@@ -127,7 +130,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		/// are passed either as the JSON auxiliary variable or serialized inline with ToJSon().
 		/// </summary>
 		public void AddFilterRelatedArguments(IBaseCollection<string> result, bool useJSonAuxVar) {
-			foreach (K2B.Common.Item.IElementRelativePositionItem item in GetIItems()) {
+			foreach (GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem item in GetIItems()) {
 				CommonFilterAttribute var = item as CommonFilterAttribute;
 				if (var.GetFilterType() == FilterType.MULTIPLE_VALUES || var.IsCollection) {
 					if (useJSonAuxVar) {
@@ -135,7 +138,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 					} else {
 						result.Add("&" + var.MultipleFilterSelectedItemsCollectionVariable + ".ToJSon()");
 					}
-				} else if (var.GetFilterType() == FilterType.DATE_RANGE || var.GetFilterType() == FilterType.HOUR_RANGE) {
+				} else if (var.GetFilterType() == FilterType.DateRange || var.GetFilterType() == FilterType.HOUR_RANGE) {
 					result.Add("&" + var.GetRangeFromVariableName());
 					result.Add("&" + var.GetRangeToVariableName());
 				} else {
@@ -151,7 +154,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		public void AppendDeserializeMultipleFiltersCode(StringBuilder sb) {
 			// Only MULTIPLE_VALUES filters are deserialized here. Collection filters, which the
 			// parameter methods also pass as JSON, are not restored by this method.
-			foreach (CommonFilterAttribute var in GetIItems().Where(i => i is CommonFilterAttribute).Convert<Common.Item.IElementRelativePositionItem, CommonFilterAttribute>().Where(f => f.GetFilterType() == FilterType.MULTIPLE_VALUES)) {
+			foreach (CommonFilterAttribute var in GetIItems().Where(i => i is CommonFilterAttribute).Convert<GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem, CommonFilterAttribute>().Where(f => f.GetFilterType() == FilterType.MULTIPLE_VALUES)) {
 				sb.AppendLine("&" + var.MultipleFilterSelectedItemsCollectionVariable + ".FromJSon(&" + var.MultipleFilterReportJSonCollectionVariable + ")");
 			}
 		}
@@ -189,18 +192,18 @@ namespace GarmeLin.K2B.Common.CommonElements {
 
 		private void DefineFilterSummaryVariables(IDictionary<string, string> varDefinitions) {
 			Dictionary<string, object> pars = LanviRa.Utils.Variables.SetDefaultDescription(new Dictionary<string, object>());
-			Helper.AddVariable(varDefinitions, "K2BFilterValuesSDT", Jalnora.Genexus.Common.Helpers.Variables.Sdt("K2BFilterValuesSDT", "K2BFilterValuesSDT", pars));
-			Helper.AddVariable(varDefinitions, "K2BFilterValuesSDTItem", Jalnora.Genexus.Common.Helpers.Variables.Sdt("K2BFilterValuesSDTItem", "K2BFilterValuesSDT.K2BFilterValuesSDTItem", pars));
+			Helper.AddVariable(varDefinitions, "K2BFilterValuesSDT", Artech.Genexus.Common.Helpers.Variables.Sdt("K2BFilterValuesSDT", "K2BFilterValuesSDT", pars));
+			Helper.AddVariable(varDefinitions, "K2BFilterValuesSDTItem", Artech.Genexus.Common.Helpers.Variables.Sdt("K2BFilterValuesSDTItem", "K2BFilterValuesSDT.K2BFilterValuesSDTItem", pars));
 
 			// MultipleFilterItem is needed only when some filter has several values to list in the
 			// summary.
 			if (GetIItems().OfType<CommonFilterAttribute>().Any(i => (i.IsCollection) || i.GetFilterType() == FilterType.MULTIPLE_VALUES)) {
-				Helper.AddVariable(varDefinitions, "MultipleFilterItem", Jalnora.Genexus.Common.Helpers.Variables.Sdt("MultipleFilterItem", "K2BFilterValuesSDT.K2BFilterValuesSDTItem.MultipleValuesItem"));
+				Helper.AddVariable(varDefinitions, "MultipleFilterItem", Artech.Genexus.Common.Helpers.Variables.Sdt("MultipleFilterItem", "K2BFilterValuesSDT.K2BFilterValuesSDTItem.MultipleValuesItem"));
 			}
 
 			if (ShouldGenerateFilterSummaryTags()) {
-				Helper.AddVariable(varDefinitions, "FilterTags", Jalnora.Genexus.Common.Helpers.Variables.Sdt("FilterTags", "K2BValueDescriptionCollection"));
-				Helper.AddVariable(varDefinitions, "DeletedTag", Jalnora.Genexus.Common.Helpers.Variables.Basic("DeletedTag", LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, 30));
+				Helper.AddVariable(varDefinitions, "FilterTags", Artech.Genexus.Common.Helpers.Variables.Sdt("FilterTags", "K2BValueDescriptionCollection"));
+				Helper.AddVariable(varDefinitions, "DeletedTag", Artech.Genexus.Common.Helpers.Variables.Basic("DeletedTag", LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, 30));
 			}
 		}
 
@@ -209,7 +212,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 				// The previous-value copy of the generic field is 100 characters long, while the
 				// field itself is 200. A compare after assigning could therefore see a difference
 				// on longer input.
-				Helper.AddVariable(varDefinitions, IGridExtensions.GenericSearchFieldPreviousVariableName(), Jalnora.Genexus.Common.Helpers.Variables.Basic(IGridExtensions.GenericSearchFieldPreviousVariableName(), LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, 100));
+				Helper.AddVariable(varDefinitions, IGridExtensions.GenericSearchFieldPreviousVariableName(), Artech.Genexus.Common.Helpers.Variables.Basic(IGridExtensions.GenericSearchFieldPreviousVariableName(), LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, 100));
 			}
 			foreach (CommonFilterAttribute filter in GetIItems().OfType<CommonFilterAttribute>()) {
 				filter.DefinePreviousValueVariable(varDefinitions);
@@ -217,8 +220,8 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		}
 
 		private void DefineSemanticDateRangeGlobalVariables(IDictionary<string, string> varDefinitions) {
-			Helper.AddVariable(varDefinitions, "ServerDateVariable", Jalnora.Genexus.Common.Helpers.Variables.Basic("ServerDateVariable", LanviRa.Utils.Variables.DefaultDescription, eDBType.DATE));
-			Helper.AddVariable(varDefinitions, "ServerNowVariable", Jalnora.Genexus.Common.Helpers.Variables.Basic("ServerNowVariable", LanviRa.Utils.Variables.DefaultDescription, eDBType.DATETIME));
+			Helper.AddVariable(varDefinitions, "ServerDateVariable", Artech.Genexus.Common.Helpers.Variables.Basic("ServerDateVariable", LanviRa.Utils.Variables.DefaultDescription, eDBType.DATE));
+			Helper.AddVariable(varDefinitions, "ServerNowVariable", Artech.Genexus.Common.Helpers.Variables.Basic("ServerNowVariable", LanviRa.Utils.Variables.DefaultDescription, eDBType.DATETIME));
 		}
 
 		/// <summary>
@@ -313,7 +316,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		/// condition, so the Do call never points to a missing Sub.
 		/// </summary>
 		private void AppendFixFilterValuesSubroutine(StringBuilder sb) {
-			if (K2BGeneralSettings.Get(GetIK2BInstance().Model).HasSmoothUX()) {
+			if (SELDAZOGeneralSettings.Get(GetIK2BInstance().Model).HasSmoothUX()) {
 				if (GetIItems().Cast<CommonFilterAttribute>().Any(v => FilterHelper.CanBeValidatedBasedOnControlInfo(v))) {
 					sb.AppendLine($"Sub {GetFixFilterValuesSubroutineName()}");
 					foreach (CommonFilterAttribute var in GetIItems().Cast<CommonFilterAttribute>()) {
@@ -325,7 +328,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		}
 
 		public void AppendFixFilterValuesInvokation(StringBuilder sb) {
-			if (K2BGeneralSettings.Get(GetIK2BInstance().Model).HasSmoothUX()) {
+			if (SELDAZOGeneralSettings.Get(GetIK2BInstance().Model).HasSmoothUX()) {
 				if (GetIItems().Cast<CommonFilterAttribute>().Any(v => FilterHelper.CanBeValidatedBasedOnControlInfo(v))) {
 					sb.AppendLine($"Do {GetFixFilterValuesSubroutineName()}");
 				}
@@ -346,7 +349,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		/// </summary>
 		private void AppendCleanFilterActionEvent(StringBuilder sb, KBModel model) {
 			if (ShouldGenerateCleanFilterAction()) {
-				CleanFiltersActionBehavior_Enum behavior = K2BGeneralSettings.Get(model).GetPropertyValue<CleanFiltersActionBehavior_Enum>("CleanFiltersActionBehavior");
+				CleanFiltersActionBehavior_Enum behavior = SELDAZOGeneralSettings.Get(model).GetPropertyValue<CleanFiltersActionBehavior_Enum>("CleanFiltersActionBehavior");
 				sb.AppendLine("Event 'DoCleanFilters'");
 				if (GetAdvancedFilters() != null) {
 					sb.AppendLine(GetAdvancedFilters().GenerateAdvancedFiltersInitialization());
@@ -379,15 +382,15 @@ namespace GarmeLin.K2B.Common.CommonElements {
 			// When the global flag is off, support depends on the current filter layout.
 			// ONLYCOLUMNS maps to the layout's "off section" flag.
 			switch (GetFiltersLayout()) {
-				case FilterLayoutEnum.NONE:
+				case FilterLayoutEnum.NoFilters:
 					return false;
-				case FilterLayoutEnum.COMBINED:
+				case FilterLayoutEnum.Combined:
 					return GetLayoutObject().SupportsCleanFiltersActionCombined;
-				case FilterLayoutEnum.ONLYDETAILED:
+				case FilterLayoutEnum.OnlyDetailed:
 					return GetLayoutObject().SupportsCleanFiltersActionOnlyDetailed;
-				case FilterLayoutEnum.ONLYGENERIC:
+				case FilterLayoutEnum.OnlyGeneric:
 					return GetLayoutObject().SupportsCleanFiltersActionOnlyGeneric;
-				case FilterLayoutEnum.ONLYCOLUMNS:
+				case FilterLayoutEnum.OnlyColumns:
 					return GetLayoutObject().SupportsCleanFiltersActionOnlyOffSection;
 				default:
 					return false;
@@ -489,7 +492,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 					// Each deletable tag is a filter that is visible and not excluded from the
 					// summary. The tag name is matched against the filter name, and that filter is
 					// cleared as if only detailed filters were being cleaned.
-					foreach (CommonFilterAttribute var in GetIItems().Cast<CommonFilterAttribute>().Where(v => v.GetVisible() && v.IncludeInFilterSummary != IncludeInFilterSummary.NEVER)) {
+					foreach (CommonFilterAttribute var in GetIItems().Cast<CommonFilterAttribute>().Where(v => v.GetVisible() && v.IncludeInFilterSummary != IncludeInFilterSummary.Never)) {
 						sb.AppendLine("Case &DeletedTag = !\"" + var.GetName() + "\"");
 						var.AppendCleanFilterCode(sb, CleanFiltersActionBehavior_Enum.OnlyDetailedFilters);
 					}
@@ -511,13 +514,13 @@ namespace GarmeLin.K2B.Common.CommonElements {
 				return "FilterSummary";
 			}
 			switch (GetFiltersLayout()) {
-				case FilterLayoutEnum.COMBINED:
+				case FilterLayoutEnum.Combined:
 					return "FilterSummary_Combined";
-				case FilterLayoutEnum.ONLYDETAILED:
+				case FilterLayoutEnum.OnlyDetailed:
 					return "FilterSummary_OnlyDetailed";
-				case FilterLayoutEnum.ONLYCOLUMNS:
+				case FilterLayoutEnum.OnlyColumns:
 					return "FilterSummary_OnlyOffSection";
-				case FilterLayoutEnum.ONLYGENERIC:
+				case FilterLayoutEnum.OnlyGeneric:
 					return "FilterSummary_OnlyGeneric";
 			}
 			throw new PatternApplicationException(Messages.CannotGetSummaryTBNameWithoutDetailedFiltersExceptionMessage);
@@ -569,12 +572,12 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		/// Legacy HTML layout. The search button goes in a cell to the right or in a new row below,
 		/// depending on the SearchButtonLayout setting. Any other value omits the button.
 		/// </summary>
-		public string ToHtml(Helpers.Form.ItemInForm itemInForm) {
+		public string ToHtml(GarmeLin.SELDAZO.Common.Helpers.Form.ItemInForm itemInForm) {
 			if (HasVisibleDetailedFilters) {
 				StringBuilder sb = new StringBuilder();
 				IGridObjectTheme objectTheme = GetIGridObjectTheme();
-				K2BGeneralSettings k2bGeneralSettings = K2BGeneralSettings.Get(GetIK2BInstance().Model);
-				sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTable("K2BTableFiltersContainer", objectTheme.TableFilterContainer, 0, 0));
+				SELDAZOGeneralSettings k2bGeneralSettings = SELDAZOGeneralSettings.Get(GetIK2BInstance().Model);
+				sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTable("K2BTableFiltersContainer", objectTheme.TableFilterContainer, 0, 0));
 				sb.Append("<TR><TD>");
 				sb.Append(AttributesToHtml(itemInForm));
 				if (k2bGeneralSettings.GetPropertyValue<string>("SearchButtonLayout") == "Right") {
@@ -586,7 +589,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 					sb.Append(SearchButtonToHtml());
 				}
 				sb.Append("</TD></TR>");
-				sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTable());
+				sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTable());
 				return sb.ToString();
 			}
 			return String.Empty;
@@ -597,13 +600,13 @@ namespace GarmeLin.K2B.Common.CommonElements {
 			if (GetGenerateSearchButton()) {
 				if (gridSettings.SearchButtonImage == null) {
 					ISearchButtonTheme objectTheme = GetISearchButtonTheme();
-					return Jalnora.Genexus.Common.Helpers.WebForm.Button("SearchButton", objectTheme.SearchButton, gridSettings.SearchButtonCaption, SearchButtonEvent);
+					return Artech.Genexus.Common.Helpers.WebForm.Button("SearchButton", objectTheme.SearchButton, gridSettings.SearchButtonCaption, SearchButtonEvent);
 				} else {
 					Dictionary<string, object> pars2 = new Dictionary<string, object>();
 					if (!string.IsNullOrEmpty(gridSettings.SearchButtonTooltip)) {
 						pars2.Add("alt", gridSettings.SearchButtonTooltip);
 					}
-					return Jalnora.Genexus.Common.Helpers.WebForm.Image("SearchButton", null, gridSettings.SearchButtonImageName, SearchButtonEvent, gridSettings.SearchButtonTooltip, pars2);
+					return Artech.Genexus.Common.Helpers.WebForm.Image("SearchButton", null, gridSettings.SearchButtonImageName, SearchButtonEvent, gridSettings.SearchButtonTooltip, pars2);
 				}
 			}
 			return String.Empty;
@@ -613,11 +616,11 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		/// In the abstract layout, SearchButtonLayout only adds a CSS class. The button cell is
 		/// added whenever a search button is generated.
 		/// </summary>
-		public string ToAbstractLayout(Helpers.Form.ItemInForm itemInForm) {
+		public string ToAbstractLayout(GarmeLin.SELDAZO.Common.Helpers.Form.ItemInForm itemInForm) {
 			if (HasVisibleDetailedFilters) {
 				StringBuilder sb = new StringBuilder();
 				IGridObjectTheme objectTheme = GetIGridObjectTheme();
-				K2BGeneralSettings k2bGeneralSettings = K2BGeneralSettings.Get(GetIK2BInstance().Model);
+				SELDAZOGeneralSettings k2bGeneralSettings = SELDAZOGeneralSettings.Get(GetIK2BInstance().Model);
 				string additionalClasses = string.Empty;
 				if (GetGenerateSearchButton()) {
 					if (k2bGeneralSettings.GetPropertyValue<string>("SearchButtonLayout") == "Right") {
@@ -686,11 +689,11 @@ namespace GarmeLin.K2B.Common.CommonElements {
 			return GetIItems().OfType<CommonFilterAttribute>().Any(a => a.GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.DetailsGridColumns);
 		}
 
-		internal IEnumerable<CommonFilterAttribute> GetColumnFiltersForColumn(K2B.Common.Item.IStandardGridItem item) {
+		internal IEnumerable<CommonFilterAttribute> GetColumnFiltersForColumn(GarmeLin.SELDAZO.Common.Item.IStandardGridItem item) {
 			return GetIItems().OfType<CommonFilterAttribute>().Where(v => v.IsFilterForColumn(item as CommonAttribute));
 		}
 
-		internal string GetContainsActiveFilterConditionForColumn(K2B.Common.Item.IStandardGridItem item) {
+		internal string GetContainsActiveFilterConditionForColumn(GarmeLin.SELDAZO.Common.Item.IStandardGridItem item) {
 			// Joins the active-filter conditions of every filter for this column with "or". If
 			// there are none, the result is an empty string.
 			return string.Join(" or ", GetColumnFiltersForColumn(item).Select(var => "(" + var.GetIsActiveFilterCondition() + ")"));
@@ -701,7 +704,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		/// the summary generator procedure is a tag generator.
 		/// </summary>
 		public bool ShouldGenerateFilterSummaryTags() {
-			K2BGeneralSettings settings = K2BGeneralSettings.Get(GetIK2BInstance().Model);
+			SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(GetIK2BInstance().Model);
 			return (ShouldGenerateFilterSummary() && settings.GetPropertyValue<FilterSummaryRender_Enum>("FilterSummaryRender") == FilterSummaryRender_Enum.Text_Pills && FilterHelper.IsTagSummaryGenerator(GetSummaryGenerator()));
 		}
 
@@ -717,7 +720,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		}
 
 		private bool IncludesSemanticDateRanges() {
-			return GetIItems().Where(i => i is CommonFilterAttribute).Convert<Common.Item.IElementRelativePositionItem, CommonFilterAttribute>().Any(f => f.GetFilterType() == FilterType.DATE_RANGE && f.GetDateRangeType() == DateRangeType_Enum.SemanticRange);
+			return GetIItems().Where(i => i is CommonFilterAttribute).Convert<GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem, CommonFilterAttribute>().Any(f => f.GetFilterType() == FilterType.DateRange && f.GetDateRangeType() == DateRangeType_Enum.Semantic);
 		}
 
 		/// <summary>
@@ -767,14 +770,14 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		/// Elements that are neither are dropped. Because of the cache, later changes to IItems are
 		/// never seen.
 		/// </summary>
-		public IList<K2B.Common.Item.IElementRelativePositionItem> GetIItems() {
+		public IList<GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem> GetIItems() {
 			if (_items == null) {
-				_items = new BaseCollection<K2B.Common.Item.IElementRelativePositionItem>();
+				_items = new BaseCollection<GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem>();
 				foreach (IK2BInstanceElement item in IItems) {
-					if (item is K2B.Common.Item.IElementRelativePositionItem) {
-						_items.Add(item as K2B.Common.Item.IElementRelativePositionItem);
-					} else if (item is ElementInterfaces.IItem.IItemContainer) {
-						_items.AddRange((item as ElementInterfaces.IItem.IItemContainer).GetIItems());
+					if (item is GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem) {
+						_items.Add(item as GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem);
+					} else if (item is GarmeLin.SELDAZO.Common.ElementInterfaces.IItem.IItemContainer) {
+						_items.AddRange((item as GarmeLin.SELDAZO.Common.ElementInterfaces.IItem.IItemContainer).GetIItems());
 					}
 				}
 			}
@@ -783,7 +786,7 @@ namespace GarmeLin.K2B.Common.CommonElements {
             return _items;
 		}
 
-		private IBaseCollection<K2B.Common.Item.IElementRelativePositionItem> _items;
+		private IBaseCollection<GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem> _items;
 
 		/// <summary>
 		/// Collects separators only from nested containers. Separators at the top level of IItems
@@ -793,8 +796,8 @@ namespace GarmeLin.K2B.Common.CommonElements {
 			List<CommonLineSeparator> separators = new List<CommonLineSeparator>();
 			if (IItems != null) {
 				foreach (IK2BInstanceElement item in this.IItems) {
-					if (item is ElementInterfaces.IItem.IItemContainer) {
-						separators.AddRange((item as ElementInterfaces.IItem.IItemContainer).GetLineSeparators());
+					if (item is GarmeLin.SELDAZO.Common.ElementInterfaces.IItem.IItemContainer) {
+						separators.AddRange((item as GarmeLin.SELDAZO.Common.ElementInterfaces.IItem.IItemContainer).GetLineSeparators());
 					}
 				}
 				return separators;
@@ -809,11 +812,11 @@ namespace GarmeLin.K2B.Common.CommonElements {
 			}
 		}
 
-		public string AttributesToHtml(Helpers.Form.ItemInForm itemInForm) {
+		public string AttributesToHtml(GarmeLin.SELDAZO.Common.Helpers.Form.ItemInForm itemInForm) {
 			return TabularWebFormHelper.PutSection(IItems, itemInForm);
 		}
 
-		public string AttributesToAbstractLayout(Helpers.Form.ItemInForm itemInForm) {
+		public string AttributesToAbstractLayout(GarmeLin.SELDAZO.Common.Helpers.Form.ItemInForm itemInForm) {
 			StringBuilder sb = new StringBuilder();
 			TabularWebFormHelper.GenerateResponsiveAttributesInFormSection("FilterAttributesTable", GetLanviRaResponsiveSizes(), IItems, sb, itemInForm);
 			return sb.ToString();
@@ -841,9 +844,9 @@ namespace GarmeLin.K2B.Common.CommonElements {
 
 		AttributeReferenceList Jalnora.SELDAZO.Common.IFiltersComponent.GenericFilterConditionAttributes => GetGenericFilterConditionAttributes();
 
-		IEnumerable<IFilterAttribute> Jalnora.SELDAZO.Common.IFiltersComponent.GetColumnFiltersForColumn(IStandardGridDataColumn iGridItem) => GetColumnFiltersForColumn(iGridItem as K2B.Common.Item.IStandardGridItem);
+		IEnumerable<IFilterAttribute> Jalnora.SELDAZO.Common.IFiltersComponent.GetColumnFiltersForColumn(IStandardGridDataColumn iGridItem) => GetColumnFiltersForColumn(iGridItem as GarmeLin.SELDAZO.Common.Item.IStandardGridItem);
 
-		string Jalnora.SELDAZO.Common.IFiltersComponent.GetContainsActiveFilterConditionForColumn(IStandardGridDataColumn iGridItem) => GetContainsActiveFilterConditionForColumn(iGridItem as K2B.Common.Item.IStandardGridItem);
+		string Jalnora.SELDAZO.Common.IFiltersComponent.GetContainsActiveFilterConditionForColumn(IStandardGridDataColumn iGridItem) => GetContainsActiveFilterConditionForColumn(iGridItem as GarmeLin.SELDAZO.Common.Item.IStandardGridItem);
 
 		#endregion IFilterable Interface
 
@@ -856,18 +859,18 @@ namespace GarmeLin.K2B.Common.CommonElements {
 		/// </summary>
 		public FilterLayoutEnum GetFiltersLayout() {
 			if (ShouldIncludeGenericFilter() && HasVisibleDetailedFilters) {
-				return FilterLayoutEnum.COMBINED;
+				return FilterLayoutEnum.Combined;
 			}
 			if (ShouldIncludeGenericFilter()) {
-				return FilterLayoutEnum.ONLYGENERIC;
+				return FilterLayoutEnum.OnlyGeneric;
 			}
 			if (HasVisibleDetailedFilters) {
-				return FilterLayoutEnum.ONLYDETAILED;
+				return FilterLayoutEnum.OnlyDetailed;
 			}
 			if (ContainsColumnFilters()) {
-				return FilterLayoutEnum.ONLYCOLUMNS;
+				return FilterLayoutEnum.OnlyColumns;
 			}
-			return FilterLayoutEnum.NONE;
+			return FilterLayoutEnum.NoFilters;
 		}
 
 		/// <summary>

@@ -1,7 +1,6 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Diagnostics;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Errors;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
@@ -18,17 +17,10 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Pills;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common.ContextualInfo;
-using GarmeLin.K2B.Common.Entities;
-using GarmeLin.K2B.Common.Helper;
 using GarmeLin.K2B.Common.Helpers;
 using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
 using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Helpers.WebPanel;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.Objects;
 using LanviRa.Resources;
 using LanviRa.Utils.Helpers;
 using System;
@@ -36,6 +28,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Item;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 namespace GarmeLin.K2B.Common.CommonElements
 {
@@ -61,7 +57,7 @@ namespace GarmeLin.K2B.Common.CommonElements
             return GetControlInfo();
         }
 
-        public bool IsDynamicControlInfo => ItemHelper.IsDynamicControlInfo(this);
+        public bool IsDynamicControlInfo => Helper.ItemHelper.IsDynamicControlInfo(this);
 
         public abstract CommonFilter GetRelatedFilterContainer();
 
@@ -140,12 +136,12 @@ namespace GarmeLin.K2B.Common.CommonElements
         {
             if (GetFilterType() == FilterType.DateRange)
             {
-                Helper.AddVariable(varDefinitions, GetDataRangeFromPreviousVariableName(), ItemHelper.DefineVariable(GetDataRangeFromPreviousVariableName(), Helper.TypeInfo(GetDataRangeFromPreviousVariableName(), this.TypeInfo, Model)));
-                Helper.AddVariable(varDefinitions, GetDataRangeToPreviousVariableName(), ItemHelper.DefineVariable(GetDataRangeToPreviousVariableName(), Helper.TypeInfo(GetDataRangeToPreviousVariableName(), this.TypeInfo, Model)));
+                Helper.AddVariable(varDefinitions, GetDataRangeFromPreviousVariableName(), Helper.ItemHelper.DefineVariable(GetDataRangeFromPreviousVariableName(), Helper.TypeInfo(GetDataRangeFromPreviousVariableName(), this.TypeInfo, Model)));
+                Helper.AddVariable(varDefinitions, GetDataRangeToPreviousVariableName(), Helper.ItemHelper.DefineVariable(GetDataRangeToPreviousVariableName(), Helper.TypeInfo(GetDataRangeToPreviousVariableName(), this.TypeInfo, Model)));
             }
             else if (GetFilterType() != FilterType.MultipleSelection && !IsCollection)
             {
-                Helper.AddVariable(varDefinitions, PreviousValueVariableName, ItemHelper.DefineVariable(PreviousValueVariableName, Helper.TypeInfo(PreviousValueVariableName, TypeInfo, Model)));
+                Helper.AddVariable(varDefinitions, PreviousValueVariableName, Helper.ItemHelper.DefineVariable(PreviousValueVariableName, Helper.TypeInfo(PreviousValueVariableName, TypeInfo, Model)));
             }
         }
 
@@ -393,7 +389,7 @@ namespace GarmeLin.K2B.Common.CommonElements
         /// </summary>
         private string GetWebFormForManualRangeFilter(string maintableControlName)
         {
-            K2BGeneralSettings settings = K2BGeneralSettings.Get(this.GetIK2BInstance().Model);
+            SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(this.GetIK2BInstance().Model);
             StringBuilder sb = new StringBuilder();
             // The date-range main table class from the general settings is used for numeric ranges
             // too, since this method serves both.
@@ -434,7 +430,7 @@ namespace GarmeLin.K2B.Common.CommonElements
         /// </summary>
         private string GetWebFormForCombinedRangeFilter(string mainTableControlName, string manualDefinitionTableName, string rangeVariableName)
         {
-            K2BGeneralSettings settings = K2BGeneralSettings.Get(this.GetIK2BInstance().Model);
+            SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(this.GetIK2BInstance().Model);
             StringBuilder sb = new StringBuilder();
             sb.Append(WebForm.BeginTable(mainTableControlName, settings.GetPropertyValue<string>("DateRangeFilterMainTableClass")));
             sb.Append(WebForm.BeginTableRow());
@@ -571,7 +567,7 @@ namespace GarmeLin.K2B.Common.CommonElements
         /// </summary>
         private MultipleFilterHelper.MultipleComboFilterData GetMultipleComboFilterData()
         {
-            K2BGeneralSettings settings = K2BGeneralSettings.Get(this.GetIK2BInstance().Model);
+            SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(this.GetIK2BInstance().Model);
 
             MultipleFilterHelper.MultipleComboFilterData aux = new MultipleFilterHelper.MultipleComboFilterData
             {

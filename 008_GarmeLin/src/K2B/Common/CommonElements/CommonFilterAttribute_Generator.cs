@@ -11,7 +11,7 @@ using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.Types;
-using GarmeLin.K2B.Common.Helper;
+using ConditionType = Jalnora.SELDAZO.Common.Types.ConditionType;
 
 namespace GarmeLin.K2B.Common.CommonElements
 {
@@ -422,8 +422,8 @@ namespace GarmeLin.K2B.Common.CommonElements
 
         internal bool IsEnumDataType()
         {
-			if (ItemHelper.IsControlInfo(this, 0) || ItemHelper.IsControlInfo(this, 1) ||
-				ItemHelper.IsControlInfo(this, 6))
+			if (Helper.ItemHelper.IsControlInfo(this, 0) || Helper.ItemHelper.IsControlInfo(this, 1) ||
+				Helper.ItemHelper.IsControlInfo(this, 6))
 			{
 				return true;
 			}
@@ -432,7 +432,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 
 		public Attribute GetItemDescription()
 		{
-			if (!ItemHelper.IsDynamicControlInfoWithDescription(this))
+			if (!Helper.ItemHelper.IsDynamicControlInfoWithDescription(this))
 				return null;
 
 			CommonControlInfo controlInfoObject = GetControlInfo();
@@ -457,7 +457,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 
 		public string GetInstantiatedAttributes()
 		{
-			if (ItemHelper.IsDynamicControlInfoWithDescription(this))
+			if (Helper.ItemHelper.IsDynamicControlInfoWithDescription(this))
 			{
 				CommonControlInfo controlInfoObject = this.GetControlInfo();
 				if (controlInfoObject != null)
@@ -476,7 +476,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 
 		public Attribute GetItemValue()
 		{
-			if (!ItemHelper.IsDynamicControlInfoWithDescription(this))
+			if (!Helper.ItemHelper.IsDynamicControlInfoWithDescription(this))
 				return GetBasedOn() as Attribute;
 
 			CommonControlInfo controlInfoObject = this.GetControlInfo();
@@ -495,7 +495,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 		{
 			CommonControlInfo controlInfoObject = this.GetControlInfo();
 
-			if (ItemHelper.IsDynamicControlInfoWithDescription(this))
+			if (Helper.ItemHelper.IsDynamicControlInfoWithDescription(this))
 			{
 				if (controlInfoObject != null)
 				{
@@ -516,7 +516,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 
 		public string GetDataProviderItemDescription()
 		{
-			if (ItemHelper.IsDynamicControlInfoWithDescription(this))
+			if (Helper.ItemHelper.IsDynamicControlInfoWithDescription(this))
 			{
 				CommonControlInfo controlInfoObject = this.GetControlInfo();
 				if (controlInfoObject != null)
@@ -532,7 +532,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 
 		public string GetDataProviderItemValue()
 		{
-			if (ItemHelper.IsDynamicControlInfoWithDescription(this))
+			if (Helper.ItemHelper.IsDynamicControlInfoWithDescription(this))
 			{
 				CommonControlInfo controlInfoObject = this.GetControlInfo();
 				if (controlInfoObject != null)
@@ -548,7 +548,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 
 		public DataProvider GetValuesDataProvider()
 		{
-			if (ItemHelper.IsDynamicControlInfoWithDescription(this))
+			if (Helper.ItemHelper.IsDynamicControlInfoWithDescription(this))
 			{
 				CommonControlInfo controlInfoObject = this.GetControlInfo();
 				if (controlInfoObject != null)
@@ -564,7 +564,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 
 		public string GetDataProviderParameters()
 		{
-			if (ItemHelper.IsDynamicControlInfoWithDescription(this))
+			if (Helper.ItemHelper.IsDynamicControlInfoWithDescription(this))
 			{
 				CommonControlInfo controlInfoObject = this.GetControlInfo();
 				if (controlInfoObject != null)
@@ -585,7 +585,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 
 		public bool DynamicControlHasSortedDescription()
 		{
-			if (!ItemHelper.IsDynamicControlInfo(this))
+			if (!Helper.ItemHelper.IsDynamicControlInfo(this))
 				return false;
 
 			CommonControlInfo controlInfoObject = this.GetControlInfo();
@@ -597,7 +597,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 
 		public string GetControlInfoConditionString()
 		{
-			if (!ItemHelper.IsDynamicControlInfo(this))
+			if (!Helper.ItemHelper.IsDynamicControlInfo(this))
 				return null;
 
 			CommonControlInfo controlInfoObject = this.GetControlInfo();

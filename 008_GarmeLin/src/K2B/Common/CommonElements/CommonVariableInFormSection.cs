@@ -12,8 +12,6 @@ using Artech.Packages.Patterns.Objects;
 using GarmeLin.K2B.Common.Helpers;
 using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
 using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.PropertyDefinitions.Pills;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -21,6 +19,12 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 
 namespace GarmeLin.K2B.Common.CommonElements
 {
@@ -86,7 +90,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 
 		public string GetId()
 		{
-			return Jalnora.Genexus.Common.Helpers.Variables.VariableId(GetName());
+			return Artech.Genexus.Common.Helpers.Variables.VariableId(GetName());
 		}
 
 		public string GetBaseItemName()
@@ -302,7 +306,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 		public virtual string HtmlDescription(Dictionary<string, object> properties)
 		{
 			string label = this.GetIGetItemHelper().GetItemHelper(this as IK2BInstanceElement).StandardDescriptionThemeClass(new Dictionary<string, object>(), this);
-			return Jalnora.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock" + GetName(), Helper.MergeProperty(GetDescriptionThemeClass(), label), GetDescription(), properties);
+			return Artech.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock" + GetName(), Helper.MergeProperty(GetDescriptionThemeClass(), label), GetDescription(), properties);
 		}
 
 		#endregion IVariableInWebForm
@@ -388,7 +392,7 @@ namespace GarmeLin.K2B.Common.CommonElements
             {
                 switch (controlInfo.ControlType)
                 {
-                    case LanviRaControlType_Enum.Combo:
+                    case LanviRaControlType_Enum.ComboBox:
                     case LanviRaControlType_Enum.SelectList:
                     case LanviRaControlType_Enum.SearchSelect:
                     case LanviRaControlType_Enum.AutoComplete:
@@ -405,19 +409,19 @@ namespace GarmeLin.K2B.Common.CommonElements
                                                                                emptyItemText, noResultsFoundText, addItemCaption, searchFieldInviteMessage);                            
                             break;
                         }
-                    case LanviRaControlType_Enum.ImageRegionSelector:
+                    case LanviRaControlType_Enum.ImageRegionSelectorLanviRa:
                         LanviRaExtendedControlsHelper.AppendImageRegionSelectorInitialization(sb, VariableName, ControlInfoPropertiesHelper.GetImageRegionsDefinitionDataprovider(controlInfo), 
                                                                                                ((ParseableString)controlInfo.ImageRegionsDefinitionDataproviderParameters)?.Data);
                         break;
-                    case LanviRaControlType_Enum.ColorOptionPicker:
+                    case LanviRaControlType_Enum.ColorOptionPickerLanviRa:
                         LanviRaExtendedControlsHelper.AppendColorOptionPickerInitialization(sb, VariableName, ControlInfoPropertiesHelper.GetColorOptionPickerDataprovider(controlInfo),
                                                                                              ((ParseableString)controlInfo.ColorOptionPickerDataproviderParameters)?.Data);
                         break;
-                    case LanviRaControlType_Enum.NumericSlider:
+                    case LanviRaControlType_Enum.NumericSliderLanviRa:
                         LanviRaExtendedControlsHelper.AppendNumericSliderInitialization(sb, VariableName, controlInfo.NumericControlTypeMinValue, controlInfo.NumericControlTypeMaxValue, 
                                                                                          controlInfo.NumericControlTypeStep, controlInfo.NumericSliderNumberVisible, controlInfo.NumericSliderNumberReadonly);
                         break;
-                    case LanviRaControlType_Enum.SplitDatepicker:
+                    case LanviRaControlType_Enum.SplitDatepickerLanviRa:
                         LanviRaExtendedControlsHelper.AppendSplitDatepickerInitialization(sb, VariableName, controlInfo);
                         break;
                 }
@@ -476,7 +480,7 @@ namespace GarmeLin.K2B.Common.CommonElements
                 CommonControlInfo controlInfo = this.GetControlInfo();
                 if (controlInfo != null)
                 {
-                    if (controlInfo.ControlType != LanviRaControlType_Enum.Edit || controlInfo.InputType == Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Read)
+                    if (controlInfo.ControlType != LanviRaControlType_Enum.Edit || controlInfo.InputType == Artech.Genexus.Common.Properties.ATT.InputType_Enum.Read)
                         return controlInfo.DataSourceFrom;
                 }
                 else if (this.GetBasedOn() != null)
@@ -494,7 +498,7 @@ namespace GarmeLin.K2B.Common.CommonElements
                 CommonControlInfo controlInfo = this.GetControlInfo();
                 if (controlInfo != null)
                 {
-                    if (controlInfo.ControlType != LanviRaControlType_Enum.Edit || controlInfo.InputType == Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Read)
+                    if (controlInfo.ControlType != LanviRaControlType_Enum.Edit || controlInfo.InputType == Artech.Genexus.Common.Properties.ATT.InputType_Enum.Read)
                         return ControlInfoPropertiesHelper.GetDataProvider(controlInfo);
                 }
                 else if (this.GetBasedOn() != null)
@@ -514,7 +518,7 @@ namespace GarmeLin.K2B.Common.CommonElements
         /// </summary>
         public void AppendControlInfoRelatedMethods(StringBuilder sb)
         {
-            if ((GetControlInfo()?.ControlType == LanviRaControlType_Enum.Combo) ||
+            if ((GetControlInfo()?.ControlType == LanviRaControlType_Enum.ComboBox) ||
                 (GetControlInfo()?.ControlType == LanviRaControlType_Enum.AutoComplete) ||
                 (GetControlInfo()?.ControlType == LanviRaControlType_Enum.SelectList) ||
                 (GetControlInfo()?.ControlType == LanviRaControlType_Enum.SearchSelect))
@@ -611,7 +615,7 @@ namespace GarmeLin.K2B.Common.CommonElements
                 sb.AppendLine("&ControlsListItem = new K2BControlsList.ControlsListItem()");
                 sb.AppendLine($"&ControlsListItem.AttachedControl = {VariableName}.InternalName");
                 sb.AppendLine($"&ControlsListItem.Html = {GetContextualHelpValue()}");
-                if (Helper.ItemHelper.IsDynamicControlInfo(this) || Helper.ItemHelper.IsControlInfo(this, default(LanviRaControlType_Enum)))
+                if (Helper.ItemHelper.IsDynamicControlInfo(this) || Helper.ItemHelper.IsControlInfo(this, (int)default(LanviRaControlType_Enum)))
                     sb.AppendLine($"&ControlsListItem.Position = \"up\"");
                 sb.AppendLine("&ControlsList.Add(&ControlsListItem)");
             }

@@ -11,7 +11,7 @@ namespace GarmeLin.K2B.Common.ExtendProperties
 		/// Reads the definition from the shared Instance; code that builds more instances gets a
 		/// separate definition.
 		/// </summary>
-		public static Jalnora.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
+		public static Artech.Common.Properties.PropDefinition PropertyDefinition => Instance.Definition;
 
 		public static UniqueProperty Instance { get; } = new UniqueProperty();
 

@@ -1,10 +1,11 @@
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Services;
 using Artech.Packages.Patterns;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Preview;
 using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.K2B.Common.Factory
 {
@@ -13,7 +14,7 @@ namespace GarmeLin.K2B.Common.Factory
 	/// </summary>
 	public static class FormSectionHelperFactory
 	{
-		public static Helpers.FormSections.IFormSectionImplementation getFormSectionHelper(IK2BInstanceElement formSectionElement)
+		public static GarmeLin.SELDAZO.Common.Helpers.FormSections.IFormSectionImplementation getFormSectionHelper(IK2BInstanceElement formSectionElement)
 		{
 			if (formSectionElement is CommonAttributesSection)
 			{
@@ -26,7 +27,7 @@ namespace GarmeLin.K2B.Common.Factory
 				return new Helpers.FormSections.FreeStyleGridSection(attributesSection);
 			}
 			else if (formSectionElement is CommonWebComponent)
-				return (formSectionElement as Helpers.FormSections.IFormSectionImplementation);
+				return (formSectionElement as GarmeLin.SELDAZO.Common.Helpers.FormSections.IFormSectionImplementation);
 			else
 				throw new PatternApplicationException("Argument Error");
 		}

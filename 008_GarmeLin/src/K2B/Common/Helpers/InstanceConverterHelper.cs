@@ -13,7 +13,6 @@ namespace GarmeLin.K2B.Common.Helpers
 	using Jalnora.SELDAZO.Common.Entities;
 	using Jalnora.SELDAZO.Common.PropertyDefinitions;
 	using Artech.Genexus.Common;
-	using Artech.Common.Services;
 	using Artech.Genexus.Common.Parts;
     using Jalnora.SELDAZO.Common.Helpers;
 	using Artech.Packages.Patterns.Objects;
@@ -23,7 +22,7 @@ namespace GarmeLin.K2B.Common.Helpers
 	using Jalnora.SELDAZO.Common;
 	using LanviRa.Utils;
 	using LanviRa.Resources;
-	using Artech.Architecture.Common.Properties;
+	using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
 	using TypeDescriptorContext = Artech.Common.Properties.TypeDescriptorContext;
 
     /// <summary>
@@ -74,7 +73,7 @@ namespace GarmeLin.K2B.Common.Helpers
 				// A missing basedOn passes null through, so the lookup result decides and null
 				// means empty.
 				KBObject relatedAttribute = Jalnora.SELDAZO.Common.Helpers.Helpers.GetKBObjectFromEntityKeyString(nodeWithNoSkip.Attributes["basedOn"]?.Value, model);
-				if (relatedAttribute != null && relatedAttribute is Jalnora.Genexus.Common.Objects.Attribute)
+				if (relatedAttribute != null && relatedAttribute is Artech.Genexus.Common.Objects.Attribute)
 				{
 					return false;
 				}
@@ -196,7 +195,7 @@ namespace GarmeLin.K2B.Common.Helpers
 			ExploreExportOptions options = new ExploreExportOptions();
 			IList<IExportItem> objects;				// resulting export objects
 			IList<ExportAction> actions;			// resulting actions per export object
-			IList<Jalnora.Architecture.Common.Services.KMW.IdentityMapItem> identityMap;			// resulting identities: from the original file to the current model
+			IList<Artech.Architecture.Common.Services.IdentityMapItem> identityMap;			// resulting identities: from the original file to the current model
 			// Explored only to obtain the item list; the actions and identity map are not used
 			// further.
 			BLServices.KnowledgeManager.ExploreExport(path, currentModel, options, out objects, out actions, out identityMap);
@@ -224,7 +223,7 @@ namespace GarmeLin.K2B.Common.Helpers
 		/// </summary>
 		public static bool FindSDT(string sdtName, KBModel currentmodel)
 		{
-			var sdtObject = KBObject.Get(currentmodel, Jalnora.Genexus.Common.ObjClass.SDT, new QualifiedName("", sdtName));
+			var sdtObject = KBObject.Get(currentmodel, Artech.Genexus.Common.ObjClass.SDT, new QualifiedName("", sdtName));
 			if (sdtObject == null)
 			{
 				return ImportObject(sdtName, currentmodel);
@@ -234,7 +233,7 @@ namespace GarmeLin.K2B.Common.Helpers
 
 		public static bool FindResponsiveWebObject(string responsiveName, KBModel currentModel)
 		{
-			var webPanelObject = KBObject.Get(currentModel, Jalnora.Genexus.Common.ObjClass.WebPanel, new QualifiedName("", responsiveName));
+			var webPanelObject = KBObject.Get(currentModel, Artech.Genexus.Common.ObjClass.WebPanel, new QualifiedName("", responsiveName));
 			if (webPanelObject == null)
 			{
 				return ImportObject(responsiveName, currentModel);
@@ -266,7 +265,7 @@ namespace GarmeLin.K2B.Common.Helpers
 		public static bool AddLayoutRulesNode(XmlNode layoutNode, KBModel model, string rulesLayoutNode, string layoutObjectName, string masterPageObjectName)
 		{
 			bool hasChange = false;
-			KBObject layoutObject = KBObject.Get(model, Jalnora.Genexus.Common.ObjClass.WebPanel, new QualifiedName("", layoutObjectName));
+			KBObject layoutObject = KBObject.Get(model, Artech.Genexus.Common.ObjClass.WebPanel, new QualifiedName("", layoutObjectName));
 			if (layoutObject != null)
 			{
 				bool hasLayoutObject = false;
@@ -288,7 +287,7 @@ namespace GarmeLin.K2B.Common.Helpers
 					XmlAttribute layoutAttribute = layoutNode.OwnerDocument.CreateAttribute("LayoutObject");
 					if (!string.IsNullOrEmpty(masterPageObjectName))
 					{
-						KBObject masterPageObject = KBObject.Get(model, Jalnora.Genexus.Common.ObjClass.WebPanel, new QualifiedName(masterPageObjectName));
+						KBObject masterPageObject = KBObject.Get(model, Artech.Genexus.Common.ObjClass.WebPanel, new QualifiedName(masterPageObjectName));
 						if (masterPageObject != null)
 						{
 							XmlAttribute masterPageAttribute = layoutNode.OwnerDocument.CreateAttribute("MasterPage");
@@ -320,7 +319,7 @@ namespace GarmeLin.K2B.Common.Helpers
 				switch (instanceValue)
 				{
 					case "<None>":
-						hasChange = SetPropertyIfDifferent(designTransaction, transaction, transactionProperty, global::SELDAZO.Packages.K2BCommonProperties.AfterNavigation_Enum.Nothing);
+						hasChange = SetPropertyIfDifferent(designTransaction, transaction, transactionProperty, global::SELDAZO.Packages.K2BCommonProperties.AfterNavigation_Enum.None);
 						break;
 
 					case "EntityManager":
@@ -329,7 +328,7 @@ namespace GarmeLin.K2B.Common.Helpers
 
 					case "ReturnCaller":
 					case "Return to Caller":
-						hasChange = SetPropertyIfDifferent(designTransaction, transaction, transactionProperty, global::SELDAZO.Packages.K2BCommonProperties.AfterNavigation_Enum.ReturnCaller);
+						hasChange = SetPropertyIfDifferent(designTransaction, transaction, transactionProperty, global::SELDAZO.Packages.K2BCommonProperties.AfterNavigation_Enum.ReturnToCaller);
 						break;
 
 				}
@@ -371,7 +370,7 @@ namespace GarmeLin.K2B.Common.Helpers
 					XmlAttribute tabbedViewAttribute = entityManagerLayoutRules.Attributes["TabbedViewWebCompoent"];
 					if (tabbedViewAttribute == null || ConvertReferenceToKBObject(tabbedViewAttribute.Value, model) == null)
 					{
-						KBObject tabbedViewObject = KBObject.Get(model, Jalnora.Genexus.Common.ObjClass.WebPanel, new QualifiedName(tabbedViewObjectName));
+						KBObject tabbedViewObject = KBObject.Get(model, Artech.Genexus.Common.ObjClass.WebPanel, new QualifiedName(tabbedViewObjectName));
 						if (tabbedViewObject != null)
 						{
 							entityManagerLayoutRules.Attributes.Remove(tabbedViewAttribute);
@@ -405,7 +404,7 @@ namespace GarmeLin.K2B.Common.Helpers
 		/// relatedTransaction give that reference, which can be null if it does not resolve. Those
 		/// two without the attribute keep climbing.
 		/// </summary>
-		public static Transaction FindRelatedTransaction(Jalnora.Genexus.Common.Objects.Transaction baseTransaction, XmlNode baseNode, KBModel model)
+		public static Transaction FindRelatedTransaction(Artech.Genexus.Common.Objects.Transaction baseTransaction, XmlNode baseNode, KBModel model)
 		{
 			if (baseNode == null)
 			{
@@ -423,12 +422,12 @@ namespace GarmeLin.K2B.Common.Helpers
 
 			if (baseNode.Name == "subWorkWith" && baseNode.Attributes["relatedTransaction"] != null)
 			{
-				return ConvertReferenceToKBObject(baseNode.Attributes["relatedTransaction"].Value, model) as Jalnora.Genexus.Common.Objects.Transaction;
+				return ConvertReferenceToKBObject(baseNode.Attributes["relatedTransaction"].Value, model) as Artech.Genexus.Common.Objects.Transaction;
 			}
 
 			if (baseNode.Name == "paralelTransaction" && baseNode.Attributes["relatedTransaction"] != null)
 			{
-				return ConvertReferenceToKBObject(baseNode.Attributes["relatedTransaction"].Value, model) as Jalnora.Genexus.Common.Objects.Transaction;
+				return ConvertReferenceToKBObject(baseNode.Attributes["relatedTransaction"].Value, model) as Artech.Genexus.Common.Objects.Transaction;
 			}
 
 			if (baseNode.Name == "prompt")
@@ -486,7 +485,7 @@ namespace GarmeLin.K2B.Common.Helpers
 		/// </summary>
 		private static bool GenerateOrderByUI(PatternInstanceElement gridNode, string orderByElementName, string compoundOrderElementName, string simpleOrderElementName, string attributesElementName)
 		{
-			K2BGeneralSettings generalSettings = K2BGeneralSettings.Get(gridNode.Instance.Model);
+			SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(gridNode.Instance.Model);
 			PatternInstanceElement orderByElement = gridNode.SelectSingleElement(orderByElementName);
 			if (gridNode.SelectSingleElement(attributesElementName) == null || generalSettings.GetPropertyValue<bool>("ShowOrderByWhenOnlySimpleOrders"))
 			{
@@ -502,7 +501,7 @@ namespace GarmeLin.K2B.Common.Helpers
 		/// </summary>
 		private static bool GenerateRowsPerPage(PatternInstanceElement gridNode, string pageOptionsProperty, string pagingModeProperty, string pageSizeProperty, string attributesElementName, string layoutContentElementName)
 		{
-			K2BGeneralSettings generalSettings = K2BGeneralSettings.Get(gridNode.Instance.Model);
+			SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(gridNode.Instance.Model);
 			PatternInstanceElement attributes = gridNode.SelectSingleElement(attributesElementName);
 			return attributes != null && ((!string.IsNullOrEmpty(attributes.Attributes.GetPropertyValue<string>(pageOptionsProperty)))
 								   && (!generalSettings.GetPropertyValue<bool>("UseGenexusPaging") && (GetPageSize(gridNode, attributesElementName, layoutContentElementName, pageSizeProperty) != 0 && (GetPagingMode(gridNode, attributesElementName, layoutContentElementName, pagingModeProperty) != "InfiniteScrolling"))));
@@ -554,7 +553,7 @@ namespace GarmeLin.K2B.Common.Helpers
 			if (EntityKey.TryParse(value, out entityKey))
 			{
 				BasedOnReference reference = new BasedOnReference(entityKey);
-				XmlHelpers.SetCustomXmlProperty(node, propertyName, string.Format("{0}:{1}", reference.BasedOn, KBObject.Get(model, reference.Key).QualifiedName));
+				XmlHelpers.SetCustomXmlProperty(node, propertyName, string.Format("{0}:{1}", reference.BasedOn, KBObject.Get(model, reference.ObjKey).QualifiedName));
 				return true;
 			}
 

@@ -10,6 +10,7 @@ using LanviRa.Utils;
 namespace GarmeLin.K2B.Common.Helpers
 {
 	using LanviRa.Resources;
+using Context = LanviRa.Utils.Context;
 
 	/// <summary>
 	/// Checks whether the audit add-on is installed and imports its basic objects.
@@ -30,7 +31,7 @@ namespace GarmeLin.K2B.Common.Helpers
         public static bool ImportK2BAuditBasicObjectsIfNeeded(KBModel model, out string errorMessage)
         {
 	        errorMessage = string.Empty;
-            foreach (var path in Context.K2BAuditEntityTabExports())
+            foreach (var path in Context.SELDAZOAuditEntityTabExports())
             {
                 if (!File.Exists(path))
                 {

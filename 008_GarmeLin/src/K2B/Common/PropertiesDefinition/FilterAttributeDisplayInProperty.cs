@@ -3,7 +3,6 @@ using System.Linq;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Properties;
-using Artech.Common.Handlers.DataTypes;
 using GarmeLin.K2B.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
 

@@ -1,6 +1,5 @@
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.KbObjectEditor.PropertySpecial;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute;
 using Artech.Packages.Patterns.Objects;
 

@@ -1,10 +1,6 @@
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.Common.Extensions.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.IntegratedSecurity;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.PanelSecurity;
-using Artech.Packages.Patterns.Custom;
 using LanviRa.Utils;
 using GarmeLin.K2B.Common.Helpers;
 

@@ -2,7 +2,7 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using GarmeLin.K2B.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
-using Jalnora.SELDAZO.Common.Helpers.ExtensionObjects;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.K2B.Common.PropertyDefinitions
 { 

@@ -1,9 +1,8 @@
-using Artech.Common.Handlers.DataTypes;
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.Common.OSEnvironment;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.K2B.Common.Helpers;
 using LanviRa.Utils;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.K2B.Common.PropertyDefinitions
 {

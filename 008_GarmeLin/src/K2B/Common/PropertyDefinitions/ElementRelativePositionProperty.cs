@@ -2,12 +2,13 @@ using Artech.Common.Collections;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using System;
 using System.Linq;
 using GarmeLin.K2B.Common.Helpers;
 using Jalnora.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers;
+using Artech.Packages.Patterns.Custom;
 
 namespace GarmeLin.K2B.Common.PropertyDefinitions
 {
@@ -27,7 +28,7 @@ namespace GarmeLin.K2B.Common.PropertyDefinitions
 
             public bool IsVisible(IPropertyBag properties)
             {
-                return IsVisible(properties.GetPatternElement());
+                return ElementRelativePositionProperty.IsVisible(ResolversHelper.GetPatternElement(properties));
             }
         }
 
@@ -39,7 +40,7 @@ namespace GarmeLin.K2B.Common.PropertyDefinitions
         {
             public bool GetDefaultValue(IPropertyBag properties, out object value)
             {
-                PatternInstanceElement patternInstanceElement = properties.GetPatternElement();
+                PatternInstanceElement patternInstanceElement = ResolversHelper.GetPatternElement(properties);
                 if (patternInstanceElement.Type == ElementKeys.TrnFormAction 
                     || (IsInsideFixedData(patternInstanceElement) && IsFirstChild(patternInstanceElement)))
                 {

@@ -1,9 +1,9 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.WebPanel;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.K2B.Common.PropertyDefinitions
 {
@@ -13,18 +13,18 @@ namespace GarmeLin.K2B.Common.PropertyDefinitions
     /// </summary>
     public abstract class SizeableHelper : IAttributeSizePropertyContextProxy
     {
-        public Jalnora.Architecture.Common.Objects.KBObject GetBasedOnKBObject(IPropertyBag properties)
+        public Artech.Architecture.Common.Objects.KBObject GetBasedOnKBObject(IPropertyBag properties)
         {
             PatternInstanceElement patternInstanceElement = ResolversHelper.GetPatternElement(properties);
             // Compares the element Type with names supplied by the subclass, so each pattern maps
             // its own element and property names.
             if (patternInstanceElement.Type == GetAttributeElementName())
             {
-                return patternInstanceElement.Attributes.GetPropertyValue<Jalnora.Genexus.Common.Objects.Attribute>(GetAttributePropertyName());
+                return patternInstanceElement.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>(GetAttributePropertyName());
             }
             if (patternInstanceElement.Type == GetVariableElementName())
             {
-                return patternInstanceElement.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObject>(GetBasedOnPropertyName());
+                return patternInstanceElement.Attributes.GetPropertyValue<Artech.Architecture.Common.Objects.KBObject>(GetBasedOnPropertyName());
             }
             return null;
         }

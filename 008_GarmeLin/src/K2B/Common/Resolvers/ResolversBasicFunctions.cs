@@ -1,4 +1,3 @@
-using Artech.Architecture.BL.Framework.Configurations.Patterns;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;
@@ -151,9 +150,9 @@ namespace GarmeLin.K2B.Common.Resolvers
         /// Unlike GetInstanceElement, these casts are not checked, so a bag from any other owner
         /// throws NullReferenceException.
         /// </summary>
-        static public K2BGeneralSettings GetK2BGeneralSettingsFromPropertyBag(IPropertyBag properties)
+        static public SELDAZOGeneralSettings GetK2BGeneralSettingsFromPropertyBag(IPropertyBag properties)
         {
-           return K2BGeneralSettings.Get((((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance as PatternInstance).Model);           
+           return SELDAZOGeneralSettings.Get((((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance as PatternInstance).Model);           
         }
 
 

@@ -5,9 +5,7 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Udm.Framework;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
-using Artech.Common.BL;
 using Artech.Genexus.Common;
-using Artech.Common.Handlers.DataTypes;
 using Artech.Packages.Patterns.Objects;
 
 namespace GarmeLin.K2B.Common.Resolvers

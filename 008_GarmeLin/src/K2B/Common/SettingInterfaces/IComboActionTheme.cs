@@ -1,4 +1,5 @@
 using Artech.Common.Collections;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.K2B.Common.SettingInterfaces
 {

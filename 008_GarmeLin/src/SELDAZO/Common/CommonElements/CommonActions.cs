@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects.Attributes;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.BasicLayout;
 using Jalnora.SELDAZO.Common.Entities;
@@ -16,8 +14,11 @@ using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using LanviRa.Utils;
 using CommonGenerationHelpers_Action = Jalnora.SELDAZO.Common.CommonGenerationHelpers.Actions;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Properties;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Properties;
+using GarmeLin.K2B.Common.CommonElements;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
 namespace GarmeLin.SELDAZO.Common.CommonElements {
 	#pragma warning disable CA1012, CS0108, CA1028, RCS1157, RCS1110
 	public abstract class CommonActions {

@@ -1,26 +1,26 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.Common.Types.Events;
-using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
+using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 using WebLayoutHelper = Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using VariableDefinition = LanviRa.Utils.VariableDefinition;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -57,7 +57,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
                 // Filters on enumerated domains may need extra string search variables, and these
                 // are added alongside the filter's own variables.
-                var extraVariableDefinitions = ConditionsHelper.GetEnumeratedDomainStringSearchVariables(kb, filter.SELDAZOItemName, filter.ConditionAttributes);
+                var extraVariableDefinitions = ConditionsHelper.GetEnumeratedDomainStringSearchVariables(kb, filter.K2BItemName, filter.ConditionAttributes);
 
                 foreach (VariableDefinition variableDefinition in extraVariableDefinitions)
                 {
@@ -71,11 +71,11 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 // ControlType 0 is set on each option variable as its default property.
                 defaultValue["ControlType"] = 0;
 
-                Helper.AddVariable(varDefinitions, GetVariableNameForFilterOption(i), Jalnora.Genexus.Common.Helpers.Variables.Basic(GetVariableNameForFilterOption(i), LanviRa.Utils.Variables.DefaultDescription, eDBType.NUMERIC, 4, 0, false, defaultValue));
+                Helper.AddVariable(varDefinitions, GetVariableNameForFilterOption(i), Artech.Genexus.Common.Helpers.Variables.Basic(GetVariableNameForFilterOption(i), LanviRa.Utils.Variables.DefaultDescription, eDBType.NUMERIC, 4, 0, false, defaultValue));
             }
 
-            Helper.AddVariable(varDefinitions, "AdvancedFilter_EnabledFilters", Jalnora.Genexus.Common.Helpers.Variables.Basic("AdvancedFilter_EnabledFilters", LanviRa.Utils.Variables.DefaultDescription, eDBType.NUMERIC, 4, 0, false, null));
-            Helper.AddVariable(varDefinitions, "AdvancedFilter_SelectedOption", Jalnora.Genexus.Common.Helpers.Variables.Basic("AdvancedFilter_SelectedOption", LanviRa.Utils.Variables.DefaultDescription, eDBType.NUMERIC, 4, 0, false, null));
+            Helper.AddVariable(varDefinitions, "AdvancedFilter_EnabledFilters", Artech.Genexus.Common.Helpers.Variables.Basic("AdvancedFilter_EnabledFilters", LanviRa.Utils.Variables.DefaultDescription, eDBType.NUMERIC, 4, 0, false, null));
+            Helper.AddVariable(varDefinitions, "AdvancedFilter_SelectedOption", Artech.Genexus.Common.Helpers.Variables.Basic("AdvancedFilter_SelectedOption", LanviRa.Utils.Variables.DefaultDescription, eDBType.NUMERIC, 4, 0, false, null));
         }
 
         #region HTML
@@ -501,7 +501,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                     // The filter's main variable holds the row value while Clear() empties the
                     // list, and line 500 copies it back. This overwrites the main variable, which
                     // the grid refresh code reassigns from the rows anyway.
-                    sb.AppendLine("&" + var.SELDAZOItemName + " = &" + var.GetVariableNameForOptionalFilterRow(row));
+                    sb.AppendLine("&" + var.K2BItemName + " = &" + var.GetVariableNameForOptionalFilterRow(row));
                     sb.AppendLine("&" + var.GetVariableNameForOptionalFilterRow(row) + ".Clear()");
 
                     // The empty item uses nullvalue of the row variable as its key, so choosing it
@@ -551,7 +551,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                             // The description field's type comes from the data provider's output
                             // SDT. The OutputSDT reference must resolve to an SDT that has this
                             // item, otherwise this expression fails during generation.
-                            Jalnora.Genexus.Common.Parts.SDT.SDTItem descriptionAttributeObj =
+                            Artech.Genexus.Common.Parts.SDT.SDTItem descriptionAttributeObj =
                                 (values.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(GetIK2BInstance().Model) as SDT)
                                 .SDTStructure.Root.GetItem(descriptionField);
 
@@ -574,7 +574,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                             break;
                     }
 
-                    sb.AppendLine("&" + var.GetVariableNameForOptionalFilterRow(row) + " = &" + var.SELDAZOItemName);
+                    sb.AppendLine("&" + var.GetVariableNameForOptionalFilterRow(row) + " = &" + var.K2BItemName);
                 }
             }
         }
@@ -675,7 +675,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 foreach (CommonFilterAttribute filter in this.GetCommonFilterAttributeChildren())
                 {
                     sb.AppendLine(string.Format("Case &{0} = {1}", "AdvancedFilter_SelectedOption", typeCount));
-                    sb.AppendLine("&" + filter.GetVariableNameForOptionalFilterRow(i + 1) + " = &" + filter.SELDAZOItemName);
+                    sb.AppendLine("&" + filter.GetVariableNameForOptionalFilterRow(i + 1) + " = &" + filter.K2BItemName);
 
                     typeCount++;
                 }
@@ -817,11 +817,11 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
                 if (filter.TypeInfo.Type == eDBType.BOOLEAN)
                 {
-                    sb.AppendLine(string.Format("&{0} = False", filter.SELDAZOItemName));
+                    sb.AppendLine(string.Format("&{0} = False", filter.K2BItemName));
                 }
                 else
                 {
-                    sb.AppendLine(string.Format("&{0}.SetEmpty()", filter.SELDAZOItemName));
+                    sb.AppendLine(string.Format("&{0}.SetEmpty()", filter.K2BItemName));
                 }
             }
 
@@ -835,7 +835,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
                     sb.AppendLine(string.Format("Case &{0} = {1}", GetVariableNameForFilterOption(row), i + 1));
 
-                    sb.AppendLine(string.Format("&{0} = &{1}", filter.SELDAZOItemName, filter.GetVariableNameForOptionalFilterRow(row)));
+                    sb.AppendLine(string.Format("&{0} = &{1}", filter.K2BItemName, filter.GetVariableNameForOptionalFilterRow(row)));
                 }
 
                 sb.AppendLine("EndCase");
@@ -864,7 +864,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             {
                 var filter = optionalFilters[i];
 
-                sb.AppendLine(string.Format("If not &{0}.IsEmpty()", filter.SELDAZOItemName));
+                sb.AppendLine(string.Format("If not &{0}.IsEmpty()", filter.K2BItemName));
 
                 sb.AppendLine(string.Format("&{0} = {1}", "AdvancedFilter_SelectedOption", i + 1));
 

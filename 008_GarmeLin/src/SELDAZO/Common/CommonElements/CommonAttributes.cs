@@ -2,21 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Language.Definitions;
-using Jalnora.Architecture.Language.Services;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Api;
-using Jalnora.Common.Helpers.IO;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Entities;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Helpers.Patterns;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Properties.HTMLSFL;
-using Jalnora.Genexus.Common.Types;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.IO;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Entities;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 using Jalnora.SELDAZO.Common.Entities;
@@ -27,10 +22,13 @@ using Jalnora.SELDAZO.Common.Types;
 using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
-using MessageType = Jalnora.Genexus.Common.Helpers.MessageType;
+using GarmeLin.K2B.Common.CommonElements;
+using Artech.Genexus.Common.Properties.HTMLSFL;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
+using ConditionsHelper = Jalnora.SELDAZO.Common.Helpers.ConditionsHelper;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -214,7 +212,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
         #region Public Methods
 
-        public abstract Jalnora.Common.Collections.IBaseCollection<IK2BInstanceElement> IItems { get; }
+        public abstract Artech.Common.Collections.IBaseCollection<IK2BInstanceElement> IItems { get; }
 
         public abstract CommonActions GetRelatedActionsNode();
         public abstract CommonOrders GetRelatedOrders();
@@ -238,7 +236,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
         public bool GridHasAggregation()
         {
-            return GetAttributes().Any(ca => ca.IncludeAggregation != AggregationEnum.None);
+            return GetAttributes().Any(ca => ca.IncludeAggregation != IncludeAggregation_Enum.None);
         }
 
         public void DefineVariablesInGridView(IDictionary<string, string> varDefinitions, bool shouldGenerateGridSettings, bool isGeneratingSecondaryGrid)
@@ -269,7 +267,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             //The SDT should be defined only if one of this function is acctive
             if (GetEffectiveAllowRunTimeColumnSelection() || GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.Runtime || GetAllowRuntimeColumnOrderCustomizationEffectiveValue() != Jalnora.SELDAZO.Common.PropertyDefinitions.RuntimeColumnReorderValue.Never)
             {
-                Helper.AddVariable(varDefinitions, GridConfigurationVariableName, Jalnora.Genexus.Common.Helpers.Variables.Sdt(GridConfigurationVariableName, "SELDAZOGridConfiguration"));
+                Helper.AddVariable(varDefinitions, GridConfigurationVariableName, Artech.Genexus.Common.Helpers.Variables.Sdt(GridConfigurationVariableName, "SELDAZOGridConfiguration"));
             }
 
             if (GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.Runtime)
@@ -279,8 +277,8 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
             if (GetEffectiveAllowRunTimeColumnSelection())
             {
-                Helper.AddVariable(varDefinitions, GridColumnsPartKey, Jalnora.Genexus.Common.Helpers.Variables.Sdt(GridColumnsPartKey, "SELDAZOGridColumns"));
-                Helper.AddVariable(varDefinitions, GridColumnPartKey, Jalnora.Genexus.Common.Helpers.Variables.Sdt(GridColumnPartKey, "SELDAZOGridColumns.SELDAZOGridColumnsItem"));
+                Helper.AddVariable(varDefinitions, GridColumnsPartKey, Artech.Genexus.Common.Helpers.Variables.Sdt(GridColumnsPartKey, "SELDAZOGridColumns"));
+                Helper.AddVariable(varDefinitions, GridColumnPartKey, Artech.Genexus.Common.Helpers.Variables.Sdt(GridColumnPartKey, "SELDAZOGridColumns.SELDAZOGridColumnsItem"));
 
                 // The per-column visibility booleans exist only for the web panel with grid
                 // settings, where the page passes column visibility to the settings web component.
@@ -304,7 +302,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 // The "&" prefix is part of the key passed to AddVariable here, while the other
                 // definitions in this class pass bare names.
                 string varName = "&" + CommonAttribute.GetIsVisibleVariableNameForAttribute(att.GetAttributeName());
-                Helper.AddVariable(varDefinitions, varName, Jalnora.Genexus.Common.Helpers.Variables.Basic(varName, String.Empty, eDBType.BOOLEAN));
+                Helper.AddVariable(varDefinitions, varName, Artech.Genexus.Common.Helpers.Variables.Basic(varName, String.Empty, eDBType.BOOLEAN));
             }
 
             //Definimos una variable por cada variable para que la página pueda comunicarse con el web component información sobre la visibilidad de las variables.
@@ -312,7 +310,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             foreach (var @var in hideableVars)
             {
                 string varName = "&" + CommonVariable.GetIsVisibleVariableNameForVariable(@var.GetName());
-                Helper.AddVariable(varDefinitions, varName, Jalnora.Genexus.Common.Helpers.Variables.Basic(varName, String.Empty, eDBType.BOOLEAN));
+                Helper.AddVariable(varDefinitions, varName, Artech.Genexus.Common.Helpers.Variables.Basic(varName, String.Empty, eDBType.BOOLEAN));
             }
         }
 
@@ -1101,7 +1099,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         {
             foreach (CommonVariable variable in this.GetVariables().Where(var => var.IsUsedInWebPanelGrid()))
             {
-                Jalnora.Genexus.Common.Parts.WebForm.Prompt prompt = variable.GetPrompt();
+                Artech.Genexus.Common.Parts.WebForm.Prompt prompt = variable.GetPrompt();
                 prompt?.RulesCode(variable.VariableName, sb);
             }
 
@@ -1140,7 +1138,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
         #region ContentGrid
 
-        public Jalnora.Genexus.Common.Objects.Image GetButtonImage()
+        public Artech.Genexus.Common.Objects.Image GetButtonImage()
         {
             return GlobalSettings.GetGridViewImage(GetIK2BInstance().Model);
         }

@@ -3,22 +3,22 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Diagnostics;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.SELDAZO.Common.Helpers.Actions;
 using Jalnora.SELDAZO.Common.Helpers.Calendar;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
+using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -30,7 +30,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		public abstract IFilterContext GetFilterContext();
 		public abstract IEnumerable<ICalendarNode> GetCalendars();
 		public abstract CommonActions GetRelatedActions();
-		public abstract Genexus.Common.Objects.Transaction GetRelatedTransaction();
+		public abstract Artech.Genexus.Common.Objects.Transaction GetRelatedTransaction();
 
 		#endregion
 
@@ -248,7 +248,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			if (displayAction == null)
 				displayAction = GetRelatedActions().GetAllActions().FirstOrDefault(a => a.GetName() == "LanviRa_Reserved_DisplayDA") as CommonAction;
 
-			Jalnora.Common.Collections.IBaseCollection<TransactionAttribute> primaryKey = GetRelatedTransaction().Structure.Root.PrimaryKey;
+			Artech.Common.Collections.IBaseCollection<TransactionAttribute> primaryKey = GetRelatedTransaction().Structure.Root.PrimaryKey;
 			// With a composite key, no calendar qualifies, so neither the subroutine nor the event
 			// is emitted.
 			IEnumerable<ICalendarNode> calendars = primaryKey.Skip(1).Any() ?
@@ -283,7 +283,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			CommonAction updateAction = GetRelatedActions().GetAllActions().FirstOrDefault(a => a.GetName() == "Update") as CommonAction;
 			CommonAction deleteAction = GetRelatedActions().GetAllActions().FirstOrDefault(a => a.GetName() == "Delete") as CommonAction;
 
-			Jalnora.Common.Collections.IBaseCollection<TransactionAttribute> primaryKey = GetRelatedTransaction().Structure.Root.PrimaryKey;
+			Artech.Common.Collections.IBaseCollection<TransactionAttribute> primaryKey = GetRelatedTransaction().Structure.Root.PrimaryKey;
 			IEnumerable<ICalendarNode> calendars = primaryKey.Skip(1).Any() ?
 				Enumerable.Empty<ICalendarNode>() :
 				GetCalendars().Where(c => CalendarMatchesPK(c, primaryKey));
@@ -321,12 +321,12 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			}
 		}
 
-		private static bool CalendarMatchesPK(ICalendarNode c, Jalnora.Common.Collections.IBaseCollection<TransactionAttribute> primaryKey)
+		private static bool CalendarMatchesPK(ICalendarNode c, Artech.Common.Collections.IBaseCollection<TransactionAttribute> primaryKey)
 		{
 			// Only a single-attribute primary key can be matched. The calendar must load its items
 			// from the transaction, and its item id must be that one key attribute. A missing
 			// ItemId compares as null and never matches.
-			return Jalnora.Common.Collections.Enumerable.IsEmpty(primaryKey.Skip(1)) && c.DataSourceFrom == DataSourceFromValues.Transaction && c.ItemId?.EntityKey == primaryKey.First().Attribute.Key;
+			return Artech.Common.Collections.EnumerableExtensions.IsEmpty(primaryKey.Skip(1)) && c.DataSourceFrom == DataSourceFromValues.Transaction && c.ItemId?.EntityKey == primaryKey.First().Attribute.Key;
 		}
 
 		private void AppendOnNewDraftEvent(StringBuilder sb)
@@ -336,11 +336,11 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			{
 				sb.AppendLine("Event " + this.GetCalendarUserControlName() + ".OnNewDraft");
 
-				Genexus.Common.Objects.Transaction relatedTrn = GetRelatedTransaction();
+				Artech.Genexus.Common.Objects.Transaction relatedTrn = GetRelatedTransaction();
 				// The draft's dates are prefilled only from the first transaction-backed calendar
 				// whose from-date and to-date attributes both have contextual defaults in the
 				// related transaction.
-				ICalendarNode draftCalendar = GetCalendars().FirstOrDefault(c => c.DataSourceFrom == DataSourceFromValues.Transaction && ContextualDefault.HasContextualDefault(c.ItemDateFrom.GetKBObject(Model) as Genexus.Common.Objects.Attribute, relatedTrn) && ContextualDefault.HasContextualDefault(c.ItemDateTo.GetKBObject(Model) as Genexus.Common.Objects.Attribute, relatedTrn));
+				ICalendarNode draftCalendar = GetCalendars().FirstOrDefault(c => c.DataSourceFrom == DataSourceFromValues.Transaction && ContextualDefault.HasContextualDefault(c.ItemDateFrom.GetKBObject(Model) as Artech.Genexus.Common.Objects.Attribute, relatedTrn) && ContextualDefault.HasContextualDefault(c.ItemDateTo.GetKBObject(Model) as Artech.Genexus.Common.Objects.Attribute, relatedTrn));
 				if (draftCalendar != null)
 				{
 					String trnName = relatedTrn.QualifiedNameString;

@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using System.Text;
 
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

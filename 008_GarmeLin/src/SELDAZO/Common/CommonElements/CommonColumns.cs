@@ -1,18 +1,19 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
-using Jalnora.Genexus.Common.Properties;
+using Artech.Genexus.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
+using ColumnsContentDistributionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ColumnsContentDistributionProperty;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

@@ -1,29 +1,26 @@
 using System;
 
-using Jalnora.Architecture.Common.Diagnostics;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.BL.Framework.Services;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Parts.WebForm;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects.Patterns;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Helpers.Structure;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.BL.Framework.Services;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Parts.WebForm;
+using Artech.Genexus.Common.Helpers;
 
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.Patterns.Objects;
-using GarmeLin.Patterns.Objects.Design;
+using Artech.Packages.Patterns.Objects;
 
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using ConditionType = Jalnora.SELDAZO.Common.Types.ConditionType;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -42,9 +39,9 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
         public LanviRaControlType_Enum ControlType { get; protected set; }
         public int MaxSelectionSize { get; protected set; }
-        public Jalnora.Genexus.Common.Properties.ATT.Suggest_Enum Suggest { get; protected set; }
+        public Artech.Genexus.Common.Properties.ATT.Suggest_Enum Suggest { get; protected set; }
         public bool NotifyContextChange { get; protected set; }
-        public Jalnora.Genexus.Common.Properties.ATT.InputType_Enum InputType { get; protected set; }
+        public Artech.Genexus.Common.Properties.ATT.InputType_Enum InputType { get; protected set; }
         public ControlDataSourceFrom_Enum DataSourceFrom { get; protected set; }
         public KBObjectReference DataProvider { get; protected set; }
         public ObjectParametersType Parameters { get; protected set; }
@@ -60,7 +57,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         public string DataProviderItemDetails { get; protected set; }
         public string DataProviderItemTrailingText { get; protected set; }
         public bool SortDescriptions { get; protected set; }
-        public Jalnora.Genexus.Common.Properties.ATT.FilterOperator_Enum FilterOperator { get; protected set; }
+        public Artech.Genexus.Common.Properties.ATT.FilterOperator_Enum FilterOperator { get; protected set; }
         public bool CaseSensitive { get; protected set; }
         public int SuggestMaxItems { get; protected set; }
         public bool EmptyItem { get; protected set; }
@@ -70,7 +67,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         public string SwitchUncheckedValue { get; protected set; }
         public string CheckedValue { get; protected set; }
         public string UncheckValue { get; protected set; }
-        public Jalnora.Genexus.Common.Properties.ATT.RadioDirection_Enum RadioDirection { get; protected set; }
+        public Artech.Genexus.Common.Properties.ATT.RadioDirection_Enum RadioDirection { get; protected set; }
         public ConditionType Conditions { get; protected set; }
         public ParseAttributesList InstantiatedAttributes { get; protected set; }
         public CT_GXTXVAL_type Values { get; protected set; }

@@ -1,39 +1,31 @@
-using Jalnora.Architecture.Common;
-using Jalnora.Architecture.Common.Diagnostics;
-using Jalnora.Architecture.Common.Extensions;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Framework.Resources;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Errors;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Entities;
-using Jalnora.Genexus.Common.Errors;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts.Attribute;
-using Jalnora.Genexus.Common.Parts.Pattern;
-using Jalnora.Genexus.Common.Parts.SDT;
+using Artech.Architecture.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Helpers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Entities;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts.SDT;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Properties;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.Packages.Patterns;
-using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using Artech.Packages.Patterns;
+using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
 using GarmeLin.SELDAZO.Common.Item;
-using Jalnora.Udm.Framework;
-using Jalnora.Udm.Framework.Descriptors;
+using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Variables = Jalnora.Genexus.Common.Helpers.Variables;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
+using BasedOnType = Artech.Genexus.Common.Parts.SDT.BasedOnType;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -50,45 +42,45 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		{
 			StringBuilder sb = new StringBuilder();
 			SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(GetIK2BInstance().Model);
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTable(TagsCollectionTableContainer, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsTableContainerClass")));
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTable(TagsCollectionTableGridContainer, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsGridContainerClass")));
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTable(TagsCollectionTableContainer, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsTableContainerClass")));
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTable(TagsCollectionTableGridContainer, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsGridContainerClass")));
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
 			// The number of tags per row of the free-style grid comes from the general setting
 			// MultipleFiltersTagsColumns.
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginFreeStyleGrid(TagsCollectionGrid, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsGridClass"), columns: generalSettings.GetPropertyValue<int>("MultipleFiltersTagsColumns")));
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTable(TagsCollectionTableAllItems, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsTableAllItemsClass")));
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTable(TagsCollectionTableSelectedItemsContainer, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsTableSelectedItemsContainerClass")));
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginFreeStyleGrid(TagsCollectionGrid, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsGridClass"), columns: generalSettings.GetPropertyValue<int>("MultipleFiltersTagsColumns")));
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTable(TagsCollectionTableAllItems, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsTableAllItemsClass")));
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTable(TagsCollectionTableSelectedItemsContainer, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsTableSelectedItemsContainerClass")));
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
 			AppendTagsCollectionRemoveItemActionWebForm(sb, generalSettings);
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
 			// The selected description is display only; SetEditControlInfo receives this
 			// dictionary before it is passed to the variable.
 			Dictionary<string, object> prop = new Dictionary<string, object> { { "readonly", true } };
 			SetEditControlInfo(prop);
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.Variable(MultipleTagsCollectionSelectedDescriptionVariable, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsSelectedDescriptionVariableClass"), properties: prop));
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.Variable(MultipleTagsCollectionSelectedDescriptionVariable, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsSelectedDescriptionVariableClass"), properties: prop));
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
 			// The selected value travels in a hidden, read-only input next to the visible
 			// description, so the value and its text stay paired.
-			Dictionary<string, object> invisibleValueProp = new Dictionary<string, object> { { "InputType", Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.HIDDEN }, { "readonly", true } };
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.Variable(MultipleTagsCollectionSelectedValueVariable, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsInvisibleSelectedValueClass"), properties: invisibleValueProp));
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTable());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTable(TagsCollectionTableItemsToSelect, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsItemsToSelectClass")));
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableCell());
+			Dictionary<string, object> invisibleValueProp = new Dictionary<string, object> { { "InputType", Artech.Genexus.Common.Properties.ATT.InputType_Enum.HIDDEN }, { "readonly", true } };
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.Variable(MultipleTagsCollectionSelectedValueVariable, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsInvisibleSelectedValueClass"), properties: invisibleValueProp));
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTable());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTable(TagsCollectionTableItemsToSelect, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsItemsToSelectClass")));
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
 			Dictionary<string, object> controlProperties = new Dictionary<string, object>();
 			// Properties derived from the theme class are loaded first, and the defaults below are
 			// added only for keys it did not set, so theme settings always win.
@@ -109,25 +101,25 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			{
 				controlProperties["inviteMessage"] = GetInviteMessage();
 			}
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.Variable(GetName(), generalSettings.GetPropertyValue<string>("MultipleFiltersTagsVariableClass"), properties: controlProperties));
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.Variable(GetName(), generalSettings.GetPropertyValue<string>("MultipleFiltersTagsVariableClass"), properties: controlProperties));
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
 			AppendTagsCollectionAddItemActionWebForm(sb, generalSettings);
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTable());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTable());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndFreeStyleGrid());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTable());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableCell());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTableRow());
-			sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTable());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTable());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTable());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndFreeStyleGrid());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTable());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableRow());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTable());
 			return sb.ToString();
 
 
@@ -227,7 +219,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			UpdateProperties(controlProperties, this.GetEffectiveThemeClass());
 			string themeClass = Helper.MergeProperty(GetThemeClass(), iIGetItemHelper.StandardThemeClass(new Dictionary<string, object>(), this));
 			controlProperties["labelPosition"] = "None";
-            return Jalnora.Genexus.Common.Helpers.WebForm.Variable(GetVariableNameForOptionalFilterRow(row), themeClass, properties: controlProperties);
+            return Artech.Genexus.Common.Helpers.WebForm.Variable(GetVariableNameForOptionalFilterRow(row), themeClass, properties: controlProperties);
 		}
 		internal string GetVariableNameForDataProviderCollection()
 		{
@@ -248,7 +240,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		{
 			// The variable takes the filter's own type info, so it stays assignable to and from
 			// the filter variable.
-			Helper.AddVariable(varDefinitions, varName, Helper.ItemHelper.DefineVariable(varName, Helper.TypeInfo(SELDAZOItemName, TypeInfo, GetIK2BInstance().Model)));
+			Helper.AddVariable(varDefinitions, varName, Helper.ItemHelper.DefineVariable(varName, Helper.TypeInfo(K2BItemName, TypeInfo, GetIK2BInstance().Model)));
 		}
 		///<summary>
 		///Adds a variable based on the SDT used in the dataprovider CI for valid values for the description att parameter, to the dictionary of the WebPanel's variables
@@ -295,7 +287,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		public void AddVariableWithSameTypeAsFilter(IDictionary<string, string> varDefinitions, string varName, Dictionary<string, object> properties)
 		{
 			// Passing null as properties is accepted by the callers here, as in DefineVariable.
-			Helper.AddVariable(varDefinitions, varName, KMWVariableDefinitionHelper.DefineVariable(varName, Helper.TypeInfo(SELDAZOItemName, TypeInfo, GetIK2BInstance().Model), properties));
+			Helper.AddVariable(varDefinitions, varName, KMWVariableDefinitionHelper.DefineVariable(varName, Helper.TypeInfo(K2BItemName, TypeInfo, GetIK2BInstance().Model), properties));
 		}
 		/// <summary>
 		/// Adds properties and variable to the dictionary of the WebPanel's variables
@@ -334,7 +326,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			if (type == eDBType.DATE && GetEffectiveDateTimeFilterGranularity() == DateTimeFilterGranularity_Enum.MM_DD_YYYY)
 			{
 				var prop = new Dictionary<string, object> { { "AttCollection", IsCollection } };
-				Helper.AddVariable(varDefinitions, SELDAZOItemName, Variables.Basic(SELDAZOItemName, SELDAZOItemName, eDBType.LONGVARCHAR, 0, 0, false, prop));
+				Helper.AddVariable(varDefinitions, K2BItemName, Variables.Basic(K2BItemName, K2BItemName, eDBType.LONGVARCHAR, 0, 0, false, prop));
 
 				if (IsCollection)
 				{
@@ -384,17 +376,17 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				// example, Countries.Country becomes "Countries.Country, Geo".
 				if (!result.SDTStructure.Root.IsCollection)
 				{
-					Helper.AddVariable(varDefinitions, GetDataProviderItemVariableName(), Jalnora.Genexus.Common.Helpers.Variables.Sdt(GetDataProviderItemVariableName(), result));
+					Helper.AddVariable(varDefinitions, GetDataProviderItemVariableName(), Artech.Genexus.Common.Helpers.Variables.Sdt(GetDataProviderItemVariableName(), result));
 				}
 				else
 				{
 					if (result.Module.IsRoot)
 					{
-						Helper.AddVariable(varDefinitions, GetDataProviderItemVariableName(), Jalnora.Genexus.Common.Helpers.Variables.Sdt(GetDataProviderItemVariableName(), result.Name + "." + result.SDTStructure.Root.CollectionItemName));
+						Helper.AddVariable(varDefinitions, GetDataProviderItemVariableName(), Artech.Genexus.Common.Helpers.Variables.Sdt(GetDataProviderItemVariableName(), result.Name + "." + result.SDTStructure.Root.CollectionItemName));
 					}
 					else
 					{
-						Helper.AddVariable(varDefinitions, GetDataProviderItemVariableName(), Jalnora.Genexus.Common.Helpers.Variables.Sdt(GetDataProviderItemVariableName(), result.Name + "." + result.SDTStructure.Root.CollectionItemName + ", " + result.Module.QualifiedName?.ToString()));
+						Helper.AddVariable(varDefinitions, GetDataProviderItemVariableName(), Artech.Genexus.Common.Helpers.Variables.Sdt(GetDataProviderItemVariableName(), result.Name + "." + result.SDTStructure.Root.CollectionItemName + ", " + result.Module.QualifiedName?.ToString()));
 					}
 				}
 			}
@@ -415,7 +407,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				}
 				else
 				{
-					Helper.AddVariable(varDefinitions, GetDataProviderItemVariableName(), Jalnora.Genexus.Common.Helpers.Variables.Sdt(GetDataProviderItemVariableName(), sdtItem));
+					Helper.AddVariable(varDefinitions, GetDataProviderItemVariableName(), Artech.Genexus.Common.Helpers.Variables.Sdt(GetDataProviderItemVariableName(), sdtItem));
 				}
 
 				// Selecting a few values from a data provider needs a collection holding all
@@ -429,7 +421,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					}
 					else
 					{
-						Helper.AddVariable(varDefinitions, GetVariableNameForDataProviderCollection(), Jalnora.Genexus.Common.Helpers.Variables.Sdt(GetVariableNameForDataProviderCollection(), sdtItem));
+						Helper.AddVariable(varDefinitions, GetVariableNameForDataProviderCollection(), Artech.Genexus.Common.Helpers.Variables.Sdt(GetVariableNameForDataProviderCollection(), sdtItem));
 					}
 				}
 			}
@@ -447,7 +439,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			{
 				Dictionary<string, object> prop = new Dictionary<string, object> { { "ControlType", (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.Combo } };
 				Helper.AddVariable(varDefinitions, GetNumericRangeVariableName(), Variables.Basic(GetNumericRangeVariableName(), LanviRa.Utils.Variables.DefaultDescription, eDBType.VARCHAR, 50, null, null, prop));
-				Helper.AddVariable(varDefinitions, GetRangeSetItemVariableName(), Jalnora.Genexus.Common.Helpers.Variables.Sdt(GetRangeSetItemVariableName(), "SELDAZONumericRangeSet.Item"));
+				Helper.AddVariable(varDefinitions, GetRangeSetItemVariableName(), Artech.Genexus.Common.Helpers.Variables.Sdt(GetRangeSetItemVariableName(), "SELDAZONumericRangeSet.Item"));
 				AddRangeListVariables(varDefinitions);
 			}
 			else if (GetNumericRangeManualInputType() == ManualInputType_Enum.Slider)
@@ -483,8 +475,8 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				Helper.AddVariable(varDefinitions, GetDateRangeVariableName(), Variables.Basic(GetDateRangeVariableName(), LanviRa.Utils.Variables.DefaultDescription, eDBType.VARCHAR, 50, null, null, prop));
 				if (GetDateRangeType() == DateRangeType_Enum.RANGESET)
 				{
-					Helper.AddVariable(varDefinitions, GetRangeSetDefinitionVariableName(), Jalnora.Genexus.Common.Helpers.Variables.Sdt(GetRangeSetDefinitionVariableName(), "SELDAZODatetimeRangeSet"));
-					Helper.AddVariable(varDefinitions, GetRangeSetItemVariableName(), Jalnora.Genexus.Common.Helpers.Variables.Sdt(GetRangeSetItemVariableName(), "SELDAZODatetimeRangeSet.Item"));
+					Helper.AddVariable(varDefinitions, GetRangeSetDefinitionVariableName(), Artech.Genexus.Common.Helpers.Variables.Sdt(GetRangeSetDefinitionVariableName(), "SELDAZODatetimeRangeSet"));
+					Helper.AddVariable(varDefinitions, GetRangeSetItemVariableName(), Artech.Genexus.Common.Helpers.Variables.Sdt(GetRangeSetItemVariableName(), "SELDAZODatetimeRangeSet.Item"));
 				}
 				AddRangeListVariables(varDefinitions);
 			}

@@ -1,31 +1,27 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Helpers.Types;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Properties;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.WebPanelBuilderGen;
-using GarmeLin.SELDAZO.Common.Form;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
 using LanviRa.Utils;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
-using Variables = Jalnora.Genexus.Common.Helpers.Variables;
+using GarmeLin.K2B.Common.Helpers.Form;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
-    public abstract partial class CommonFilterAttribute : Helpers.Attribute_Variable.BaseVariableElement, IComparable<CommonFilterAttribute>,
+    public abstract partial class CommonFilterAttribute : GarmeLin.K2B.Common.Helpers.Attribute_Variable.BaseVariableElement, IComparable<CommonFilterAttribute>,
                                                        IElementRelativePositionItem, IBaseItem, IDataItemWithControlInfo, IFilterAttribute, IVariableInWebForm, IDataItemWithPills
     {
         /// <summary>
@@ -140,7 +136,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         {
             for (int i = 1; i <= rowAmount; i++)
             {
-                Helper.AddVariable(varDefinitions, GetVariableNameForOptionalFilterRow(i), Helper.ItemHelper.DefineVariable(GetVariableNameForOptionalFilterRow(i), Helper.TypeInfo(SELDAZOItemName, TypeInfo, Model)));
+                Helper.AddVariable(varDefinitions, GetVariableNameForOptionalFilterRow(i), Helper.ItemHelper.DefineVariable(GetVariableNameForOptionalFilterRow(i), Helper.TypeInfo(K2BItemName, TypeInfo, Model)));
             }
         }
 
@@ -359,7 +355,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                     return MultipleFilterSelectedItemsCollectionVariable + PreviousValueSuffix;
                 }
 
-                return SELDAZOItemName + PreviousValueSuffix;
+                return K2BItemName + PreviousValueSuffix;
             }
         }
 
@@ -406,7 +402,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                        "&" + GetDataRangeToPreviousVariableName() + "  = &" + GetRangeToVariableName() + " ";
             }
 
-            return "&" + PreviousValueVariableName + " = &" + SELDAZOItemName;
+            return "&" + PreviousValueVariableName + " = &" + K2BItemName;
         }
 
         IGetItemHelper GetIGetItemHelper()
@@ -415,12 +411,12 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         }
         #region IK2BItem
 
-        public override string SELDAZOItemName
+        public override string K2BItemName
         {
             get { return GetName(); }
         }
 
-        public override KBObject SELDAZOBasedOn
+        public override KBObject K2BBasedOn
         {
             get { return GetBasedOn(); }
         }
@@ -620,12 +616,12 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         {
             // A collection filter binds its control to the item name, while other filters bind to
             // VariableName.
-            return IsCollection ? SELDAZOItemName : VariableName;
+            return IsCollection ? K2BItemName : VariableName;
         }
 
-        string IDataItemWithControlInfo.GetSELDAZODynamicComboValuesVariableName()
+        string IDataItemWithControlInfo.GetK2BDynamicComboValuesVariableName()
         {
-            return GetSELDAZODynamicComboValuesVariableName();
+            return GetK2BDynamicComboValuesVariableName();
         }
 
         ControlDataSourceFrom_Enum IDataItemWithControlInfo.GetDataSourceFrom()
@@ -633,14 +629,14 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             return GetDataSourceFrom();
         }
 
-        string IDataItemWithControlInfo.GetSELDAZODynamicComboCategoryValueVariableName()
+        string IDataItemWithControlInfo.GetK2BDynamicComboCategoryValueVariableName()
         {
-            return GetSELDAZODynamicComboCategoryValueVariableName();
+            return GetK2BDynamicComboCategoryValueVariableName();
         }
 
-        string IDataItemWithControlInfo.GetSELDAZODynamicComboValueVariableName()
+        string IDataItemWithControlInfo.GetK2BDynamicComboValueVariableName()
         {
-            return GetSELDAZODynamicComboValueVariableName();
+            return GetK2BDynamicComboValueVariableName();
         }
 
         DataProvider IDataItemWithControlInfo.GetValuesDataProvider()
@@ -648,7 +644,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             return GetValuesDataProvider();
         }
 
-        string IDataItemWithControlInfo.GetSELDAZODynamicComboSourceDataProviderItemVariableName()
+        string IDataItemWithControlInfo.GetK2BDynamicComboSourceDataProviderItemVariableName()
         {
             return "SELDAZODynCombo_DPValue_Var_" + GetName();
         }
@@ -739,7 +735,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             }
         }
 
-        public Jalnora.Genexus.Common.ITypedObject TypedObject
+        public Artech.Genexus.Common.ITypedObject TypedObject
         {
             get { return GetTypeInfo(); }
         }

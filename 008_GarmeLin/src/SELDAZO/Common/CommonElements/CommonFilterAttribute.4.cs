@@ -1,35 +1,26 @@
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Helpers;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts.WebForm;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Helpers;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts.WebForm;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-using Jalnora.SELDAZO.Common.Design;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.SELDAZO.Common.GenFramework.Generator;
 using GarmeLin.SELDAZO.Common.Helpers;
-using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
-using GarmeLin.SELDAZO.Common.Helpers.Descriptor;
-using GarmeLin.SELDAZO.Common.Helpers.Errors;
+using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
-using GarmeLin.SELDAZO.Common.Helpers.Level;
-using GarmeLin.SELDAZO.Common.Helpers.SDPanel;
-using GarmeLin.SELDAZO.Common.Helpers.WebPanel;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
-using GarmeLin.SELDAZO.Common.UCForm;
-using Jalnora.Udm.Framework;
-using Jalnora.Udm.Framework.References;
+using Artech.Udm.Framework;
+using Artech.Udm.Framework.References;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.Udm.Framework.Navigation;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using System;
+using GarmeLin.K2B.Common.Helpers.Form;
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
     public abstract partial class CommonFilterAttribute : BaseVariableElement,  IComparable<CommonFilterAttribute>, IElementRelativePositionItem, IBaseItem, IDataItemWithControlInfo, IFilterAttribute, IVariableInWebForm, IDataItemWithPills
@@ -96,7 +87,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         /// <summary>
         /// The collection user control is named after the item, not after the pill control.
         /// </summary>
-        string IVariableInWebForm.CollectionUserControlName => SELDAZOItemName;
+        string IVariableInWebForm.CollectionUserControlName => K2BItemName;
         string IVariableInWebForm.Class => GetEffectiveThemeClass();
         /// <summary>
         /// The pill names all derive from GetName(), so renaming the filter renames every pill

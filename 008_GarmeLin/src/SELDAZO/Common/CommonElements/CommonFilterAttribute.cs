@@ -2,39 +2,41 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Types;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Types;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Types;
 using GarmeLin.SELDAZO.Common.Helpers;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils.PropertiesDefinition;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.SELDAZO.Common.Connectivity;
-using Jalnora.Genexus.Common.Collections;
+using Artech.Common.Helpers.Structure;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.Architecture.Common;
+using Artech.Architecture.Common;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-using Jalnora.Packages.Design;
-using Jalnora.Genexus.Common.Exceptions;
-using Jalnora.Packages.Common;
-using Jalnora.Architecture.BL.Framework.NodeDecorators;
-using Jalnora.Common.Localization;
-using Jalnora.SELDAZO.Common.ProcessData;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute;
+using Jalnora.SELDAZO.Common.PropertyDefinitions.Pills;
+using Strings = LanviRa.Utils.Helpers.Strings;
+using ControlInfoPropertiesHelper = Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
-	public abstract partial class CommonFilterAttribute : Helpers.Attribute_Variable.BaseVariableElement, IComparable<CommonFilterAttribute>, Item.IElementRelativePositionItem, Item.IBaseItem, IDataItemWithControlInfo, IFilterAttribute, IVariableInWebForm, IDataItemWithPills
+	public abstract partial class CommonFilterAttribute : GarmeLin.K2B.Common.Helpers.Attribute_Variable.BaseVariableElement, IComparable<CommonFilterAttribute>, Item.IElementRelativePositionItem, Item.IBaseItem, IDataItemWithControlInfo, IFilterAttribute, IVariableInWebForm, IDataItemWithPills
 	{
+		/// <summary>
+		/// A filter is a variable: as for CommonVariable, its grid column control is the variable itself.
+		/// </summary>
+		public string GetGridColumnControlName(bool shouldGenerateGridWithoutBaseTable)
+		{
+			return GetBaseItemName();
+		}
+
 		public void LoadPropertiesFromElement(PatternInstanceElement element)
 		{
 			SemanticDateRangeSet = element.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.Types.FilterSemanticDateSet>("semanticDateRangeSet");
@@ -42,7 +44,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			AssociatedColumn = element.Attributes.GetPropertyValue<string>("associatedColumn");
 			RangeSelectorControl = element.Attributes.GetPropertyValue<RangeSelectorControl_Enum>("rangeSelectorControl");
 			ConditionAttributes = element.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.Types.AttributeReferenceList>("conditionAttributes");
-			ElementRelativePosition = PropertyDefinitions.ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
+			ElementRelativePosition = GarmeLin.K2B.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
 			IsCollection = PropertyDefinitions.VariableIsCollectionProperty.Instance.GetValue(element.Attributes);
 			DateRangeSetProvider = PropertyDefinitions.DateRangeSetProviderProperty.Instance.GetValue(element.Attributes);
 			SetAsContextualDefaultFor = PropertyDefinitions.SetAsContextualDefaultForProperty.Instance.GetValue(element.Attributes);
@@ -78,7 +80,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
 		public string HtmlDescription( Dictionary<string, object> properties)
 		{
-			return Jalnora.Genexus.Common.Helpers.WebForm.TextBlock("SELDAZOFilterText" + GetName(), GetDescriptionTheme(), GetDescription());
+			return Artech.Genexus.Common.Helpers.WebForm.TextBlock("SELDAZOFilterText" + GetName(), GetDescriptionTheme(), GetDescription());
 		}
 
 		public bool SerializeUsingToFormattedString()
@@ -91,9 +93,9 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					return false;
 				return true;
 			}
-			else if (basedOn is Jalnora.Genexus.Common.Objects.Attribute)
+			else if (basedOn is Artech.Genexus.Common.Objects.Attribute)
 			{
-				Jalnora.Genexus.Common.Objects.Attribute attribute = basedOn as Jalnora.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute attribute = basedOn as Artech.Genexus.Common.Objects.Attribute;
 				if (attribute.Type != eDBType.DATE && attribute.Type != eDBType.DATETIME)
 					return false;
 				return true;
@@ -313,7 +315,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// In responsive forms with visible detailed filters, either the filter's own control
 			// or its table container is hidden, depending on ShouldHideItem.
 			if (GetRelatedFilterContainer().HasVisibleDetailedFilters && GetIK2BInstance().IsGeneratingResponsive)
-				if (Helpers.Form.TabularWebFormHelper.ShouldHideItem(this, GetElementContainer()))
+				if (GarmeLin.K2B.Common.Helpers.Form.TabularWebFormHelper.ShouldHideItem(this, GetElementContainer()))
 					sb.AppendLine(GetControlInItemContainer() + ".Visible = False");
 				else	
 					sb.AppendLine(GetTableContainerControlName() + ".Visible = False");

@@ -1,6 +1,6 @@
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Common.Collections;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
@@ -8,6 +8,8 @@ using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.K2B.Common.Helpers.Form;
 using WebLayoutHelper = Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
@@ -251,7 +253,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 if (!item.GetIsVariable())
                 {
                     varDefinitions.Add($"{item.GetBaseItemName()}{sufix}",
-                        Genexus.Common.Helpers.Variables.BasedOnAttribute($"{item.GetBaseItemName()}{sufix}", (item as CommonAttribute).GetAttribute()));
+                        Artech.Genexus.Common.Helpers.Variables.BasedOnAttribute($"{item.GetBaseItemName()}{sufix}", (item as CommonAttribute).GetAttribute()));
                 }
                 else
                 {

@@ -1,8 +1,8 @@
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Helpers.FormSections;
@@ -12,6 +12,7 @@ using LanviRa.Resources;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using GarmeLin.K2B.Common.CommonElements;
 using WebFormHelper = Jalnora.SELDAZO.Common.Helpers.WebFormHelper;
 using WebLayoutHelper = Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper;
 
@@ -190,7 +191,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             }
             else
             {
-                throw new Packages.Patterns.PatternApplicationException("Argument Error");
+                throw new Artech.Packages.Patterns.PatternApplicationException("Argument Error");
             }
         }
 

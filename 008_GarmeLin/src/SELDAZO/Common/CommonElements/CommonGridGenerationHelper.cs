@@ -1,12 +1,11 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Helpers.External;
-using Jalnora.Common.Helpers.IO;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Helpers.IO;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.BasicLayout;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
@@ -16,21 +15,22 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.GeneralSettings;
-using Jalnora.Packages.Patterns;
+using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
-using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.SELDAZO.Common.Item;
-using GarmeLin.SELDAZO.Common.Rule;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Variables = LanviRa.Utils.Variables;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -176,7 +176,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                     {"ControlValues", GetRowsPerPageVariableValues()}
 
                                                         };
-            return Genexus.Common.Helpers.Variables.Basic(CommonGridGenerationHelper.Constants.GridSettingsRowsPerPageVariable,
+            return Artech.Genexus.Common.Helpers.Variables.Basic(CommonGridGenerationHelper.Constants.GridSettingsRowsPerPageVariable,
                                     Variables.DefaultDescription,
                                     eDBType.TINYINT,
                                     4,
@@ -214,7 +214,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             {
                 Helper.AddVariable(varDefinitions,
                                    Constants.HasNextPageVarName,
-                                   Genexus.Common.Helpers.Variables.Basic(Constants.HasNextPageVarName,
+                                   Artech.Genexus.Common.Helpers.Variables.Basic(Constants.HasNextPageVarName,
                                                                   Variables.DefaultDescription,
                                                                   eDBType.BOOLEAN));
             }
@@ -223,7 +223,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             {
                 Helper.AddVariable(varDefinitions,
                                    Constants.LoadCountVarName,
-                                   Genexus.Common.Helpers.Variables.Basic(Constants.LoadCountVarName,
+                                   Artech.Genexus.Common.Helpers.Variables.Basic(Constants.LoadCountVarName,
                                                                   "LoadCount",
                                                                   eDBType.TINYINT));
             }
@@ -248,14 +248,14 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             if (ShouldGeneratePaging(isGeneratingSecondaryGrid))
             {
                 Helper.AddVariable(varDefinitions, Constants.RowsPerPageVariable,
-                               Genexus.Common.Helpers.Variables.Basic(Constants.RowsPerPageVariable,
+                               Artech.Genexus.Common.Helpers.Variables.Basic(Constants.RowsPerPageVariable,
                                                                      Variables.DefaultDescription,
                                                                      eDBType.TINYINT,
                                                                      4,
                                                                      0));
 
                 Helper.AddVariable(varDefinitions, Constants.RowsPerPageLoadedVariable,
-                                                   Genexus.Common.Helpers.Variables.Basic(Constants.RowsPerPageLoadedVariable,
+                                                   Artech.Genexus.Common.Helpers.Variables.Basic(Constants.RowsPerPageLoadedVariable,
                                                                      "RowsPerPageLoaded",
                                                                      eDBType.BOOLEAN));
             }
@@ -265,15 +265,15 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             if (m_element.GetIGridSettings().SaveGridState && !isGeneratingSecondaryGrid)
             {
                 Helper.AddVariable(varDefinitions, Constants.GridStatePartKey,
-                                   Genexus.Common.Helpers.Variables.Basic(Constants.GridStatePartKey,
+                                   Artech.Genexus.Common.Helpers.Variables.Basic(Constants.GridStatePartKey,
                                                             null,
                                                             eDBType.CHARACTER));
 
                 Helper.AddVariable(varDefinitions, Constants.GridStateVariable,
-                                   Genexus.Common.Helpers.Variables.Sdt(Constants.GridStateVariable, "SELDAZOGridState"));
+                                   Artech.Genexus.Common.Helpers.Variables.Sdt(Constants.GridStateVariable, "SELDAZOGridState"));
 
                 Helper.AddVariable(varDefinitions, Constants.FilterValuesSDTLevelVariable,
-                                   Genexus.Common.Helpers.Variables.Sdt(Constants.FilterValuesSDTLevelVariable,
+                                   Artech.Genexus.Common.Helpers.Variables.Sdt(Constants.FilterValuesSDTLevelVariable,
                                                                         "SELDAZOGridState.FilterValue"));
             }
 
@@ -285,7 +285,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             if (ShouldGenerateRecordCount(isGeneratingSecondaryGrid))
             {
                 Helper.AddVariable(varDefinitions, Constants.RecordCountVariableName,
-                                                   Genexus.Common.Helpers.Variables.Basic(Constants.RecordCountVariableName, 
+                                                   Artech.Genexus.Common.Helpers.Variables.Basic(Constants.RecordCountVariableName, 
                                                                            Variables.DefaultDescription, 
                                                                            eDBType.TINYINT, 15));
             }
@@ -307,7 +307,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                                                             {"AttCollection", true}
                                                             };
                 Helper.AddVariable(varDefinitions, Constants.ClassCollectionVarName,
-                                   Genexus.Common.Helpers.Variables.Basic(Constants.ClassCollectionVarName, Constants.ClassCollectionVarName,
+                                   Artech.Genexus.Common.Helpers.Variables.Basic(Constants.ClassCollectionVarName, Constants.ClassCollectionVarName,
                                                            eDBType.VARCHAR, null, null, null, properties));
 
             }
@@ -322,13 +322,13 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             if (GridContainsAggregations(isGeneratingSecondaryGrid))
             {
                 Helper.AddVariable(varDefinitions, GetAggregationCollectionVariableName(),
-                                   Genexus.Common.Helpers.Variables.Sdt(GetAggregationCollectionVariableName(),
+                                   Artech.Genexus.Common.Helpers.Variables.Sdt(GetAggregationCollectionVariableName(),
                                                          "K2BT_ExtendedGridMetadata.Column.Aggregation"));
 
                 if (GridContainsAverages(isGeneratingSecondaryGrid))
                 {
                     Helper.AddVariable(varDefinitions, GetAggregationCountVariableName(),
-                                       Genexus.Common.Helpers.Variables.Basic(GetAggregationCountVariableName(),
+                                       Artech.Genexus.Common.Helpers.Variables.Basic(GetAggregationCountVariableName(),
                                                                Variables.DefaultDescription, eDBType.TINYINT, 15, 0));
                 }
 
@@ -349,7 +349,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                     // The total is sized to the model's maximum numeric length so that adding many
                     // rows does not overflow the column's own length.
                     Helper.AddVariable(varDefinitions, att.AggregationVariableName,
-                                   Genexus.Common.Helpers.Variables.Basic(att.AggregationVariableName, 
+                                   Artech.Genexus.Common.Helpers.Variables.Basic(att.AggregationVariableName, 
                                                            Variables.DefaultDescription, 
                                                            eDBType.TINYINT,
                                                            ((PropertiesObject)GetModel().KB.Properties).GetPropertyValue<int>("MAX_NUMERIC_LEN"),
@@ -362,7 +362,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                     properties = new Dictionary<string, object>() { {"AttCollection", true} };
 
                     Helper.AddVariable(varDefinitions, att.AggregationCollectionVariableName,
-                                   Genexus.Common.Helpers.Variables.Sdt(att.AggregationCollectionVariableName,
+                                   Artech.Genexus.Common.Helpers.Variables.Sdt(att.AggregationCollectionVariableName,
                                                          "K2BT_ExtendedGridMetadata.Column.Aggregation",
                                                          properties));
                 }
@@ -383,7 +383,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 foreach (CommonAttribute att in GetAttributes().GetAttributes())
                 {
                     Helper.AddVariable(varDefinitions, att.GetInGridVariableName(),
-                                            Genexus.Common.Helpers.Variables.BasedOnAttribute(att.GetInGridVariableName(),
+                                            Artech.Genexus.Common.Helpers.Variables.BasedOnAttribute(att.GetInGridVariableName(),
                                                                                att.GetAttribute()));
                 }
             }
@@ -410,10 +410,10 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         {
             if (ShouldGenerateGridViewPersistence())
             {
-                Helper.AddVariable(varDefinitions, SavedGridViewIdVariableName, Genexus.Common.Helpers.Variables.BasedOnDomain(SavedGridViewIdVariableName, Domain.Get(GetModel(), new QualifiedName("LanviRa.K2BT_LargeId"))));
-                Helper.AddVariable(varDefinitions, SavedGridViewNameVariableName, Genexus.Common.Helpers.Variables.BasedOnDomain(SavedGridViewNameVariableName, Domain.Get(GetModel(), new QualifiedName("LanviRa.K2BT_Name"))));
-                Helper.AddVariable(varDefinitions, SaveGridViewDraftNameVariableName, Genexus.Common.Helpers.Variables.BasedOnDomain(SaveGridViewDraftNameVariableName, Domain.Get(GetModel(), new QualifiedName("LanviRa.K2BT_Name"))));
-                Helper.AddVariable(varDefinitions, SavedGridViewVariableName, Genexus.Common.Helpers.Variables.Sdt(SavedGridViewVariableName, "LanviRa.IntegrationProcedures.SavedGridViewSDT"));
+                Helper.AddVariable(varDefinitions, SavedGridViewIdVariableName, Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(SavedGridViewIdVariableName, Domain.Get(GetModel(), new QualifiedName("LanviRa.K2BT_LargeId"))));
+                Helper.AddVariable(varDefinitions, SavedGridViewNameVariableName, Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(SavedGridViewNameVariableName, Domain.Get(GetModel(), new QualifiedName("LanviRa.K2BT_Name"))));
+                Helper.AddVariable(varDefinitions, SaveGridViewDraftNameVariableName, Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(SaveGridViewDraftNameVariableName, Domain.Get(GetModel(), new QualifiedName("LanviRa.K2BT_Name"))));
+                Helper.AddVariable(varDefinitions, SavedGridViewVariableName, Artech.Genexus.Common.Helpers.Variables.Sdt(SavedGridViewVariableName, "LanviRa.IntegrationProcedures.SavedGridViewSDT"));
             }
         }
 
@@ -428,13 +428,13 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             if (ShouldGeneratePaging(isGeneratingSecondaryGrid))
             {
                 Helper.AddVariable(varDefinitions, Constants.CurrentPageVariable,
-                                           Genexus.Common.Helpers.Variables.Basic(Constants.CurrentPageVariable,
+                                           Artech.Genexus.Common.Helpers.Variables.Basic(Constants.CurrentPageVariable,
                                                                                  Variables.DefaultDescription,
                                                                                  eDBType.TINYINT,
                                                                                  5));
 
                 Helper.AddVariable(varDefinitions, Constants.MaxPages,
-                                Genexus.Common.Helpers.Variables.Basic(Constants.MaxPages,
+                                Artech.Genexus.Common.Helpers.Variables.Basic(Constants.MaxPages,
                                                                       Variables.DefaultDescription,
                                                                       eDBType.TINYINT,
                                                                       18,
@@ -2293,7 +2293,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         {
             //For Modern GeneXus, should return just UserControl defined in the grid control.
             var pagingBar = SELDAZOGeneralSettings.Get(GetModel()).PagingBarUserControl;
-            Genexus.Common.Objects.UserControl uc = pagingBar?.GetKBObject(GetModel()) as Genexus.Common.Objects.UserControl;
+            Artech.Genexus.Common.Objects.UserControl uc = pagingBar?.GetKBObject(GetModel()) as Artech.Genexus.Common.Objects.UserControl;
             if (uc != null)
             {
                 return GetAbstractLayoutForPaginationBarInUC(uc);
@@ -2304,7 +2304,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             }
         }
 
-        private string GetAbstractLayoutForPaginationBarInUC(Genexus.Common.Objects.UserControl pagingBar)
+        private string GetAbstractLayoutForPaginationBarInUC(Artech.Genexus.Common.Objects.UserControl pagingBar)
         {
             return WebLayoutHelper.UserControl(GetModel(), Constants.PagingContainerTable, pagingBar.QualifiedNameString);
         }
@@ -2498,10 +2498,10 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         public void AppendSaveGridStateSubroutine(StringBuilder sb)
         {
             sb.AppendLine("Sub 'SaveGridState'");
-            sb.AppendLine(Genexus.Common.Helpers.Variables.VariableName(Constants.GridStatePartKey) + " = " + m_element.GetGridStateKey());
+            sb.AppendLine(Artech.Genexus.Common.Helpers.Variables.VariableName(Constants.GridStatePartKey) + " = " + m_element.GetGridStateKey());
             // The stored state is loaded first, so fields this subroutine does not set keep their
             // saved values when the state is saved again.
-            sb.AppendLine("SELDAZOLoadGridState.Call(&PgmName, " + Genexus.Common.Helpers.Variables.VariableName(Constants.GridStatePartKey) + " , &" + Constants.GridStateVariable + ")");
+            sb.AppendLine("SELDAZOLoadGridState.Call(&PgmName, " + Artech.Genexus.Common.Helpers.Variables.VariableName(Constants.GridStatePartKey) + " , &" + Constants.GridStateVariable + ")");
             if (ShouldGeneratePaging(false))
             {
                 sb.AppendLine($"&{Constants.GridStateVariable}.CurrentPage = &{Constants.CurrentPageVariable}");
@@ -2515,7 +2515,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             sb.AppendLine($"&{Constants.GridStateVariable}.FilterValues.Clear()");
             GetFilters()?.AppendSaveFiltersStateCode(sb);
             sb.AppendLine("SELDAZOSaveGridState.Call(&PgmName, " +
-                                        Genexus.Common.Helpers.Variables.VariableName(Constants.GridStatePartKey) + ", &" + Constants.GridStateVariable + ")");
+                                        Artech.Genexus.Common.Helpers.Variables.VariableName(Constants.GridStatePartKey) + ", &" + Constants.GridStateVariable + ")");
 
             sb.AppendLine("EndSub");
         }
@@ -2525,8 +2525,8 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
             ((IGridSettingsCaller)this).AppendAdvancedFiltersInitialization(sb);
             
-            sb.AppendLine($"{Genexus.Common.Helpers.Variables.VariableName(Constants.GridStatePartKey)} = {m_element.GetGridStateKey()}");
-            sb.AppendLine($"SELDAZOLoadGridState.Call(&PgmName, {Genexus.Common.Helpers.Variables.VariableName(Constants.GridStatePartKey)}, &{Constants.GridStateVariable})");
+            sb.AppendLine($"{Artech.Genexus.Common.Helpers.Variables.VariableName(Constants.GridStatePartKey)} = {m_element.GetGridStateKey()}");
+            sb.AppendLine($"SELDAZOLoadGridState.Call(&PgmName, {Artech.Genexus.Common.Helpers.Variables.VariableName(Constants.GridStatePartKey)}, &{Constants.GridStateVariable})");
             if (GetOrders() != null && GetOrders().NeedsChoice)
             {
                 // The saved order is copied to every order input the screen has: the variable, the

@@ -1,16 +1,15 @@
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.SELDAZO.Common.Attributes;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
-using GarmeLin.SELDAZO.Common.Progress;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

@@ -1,15 +1,14 @@
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using GarmeLin.SELDAZO.Common.Helpers.Global;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
+using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -164,12 +163,12 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
 
                 //3. Define auxiliar variables
-                IEnumerable<Jalnora.Genexus.Common.Variable> auxiliarVariables = baseLayout.GetAuxiliarVariables();
+                IEnumerable<Artech.Genexus.Common.Variable> auxiliarVariables = baseLayout.GetAuxiliarVariables();
                 // All auxiliary variables are assumed to belong to the part of the first one,
                 // whose serialized XML serves as the template for every definition.
                 if (auxiliarVariables.FirstOrDefault() != null)
                 {
-                    Jalnora.Genexus.Common.Parts.VariablesPart variablesPart = auxiliarVariables.FirstOrDefault().Part;
+                    Artech.Genexus.Common.Parts.VariablesPart variablesPart = auxiliarVariables.FirstOrDefault().Part;
                     StringBuilder sb = new StringBuilder();
                     
                     using (TextWriter tw = new StringWriter(sb))
@@ -182,7 +181,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                     // copy of the part.
                     doc.LoadXml(sb.ToString()); //doc is the variables part on the layout
 
-                    foreach (Jalnora.Genexus.Common.Variable auxiliarVariable in auxiliarVariables)
+                    foreach (Artech.Genexus.Common.Variable auxiliarVariable in auxiliarVariables)
                     {
                         // The name is inserted directly into the XPath, so a name containing an
                         // apostrophe would break the query.

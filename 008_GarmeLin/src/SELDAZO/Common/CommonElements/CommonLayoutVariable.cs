@@ -1,9 +1,7 @@
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Packages.Patterns.Helpers;
-using GarmeLin.SELDAZO.Common.Helpers.Global;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using System;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements

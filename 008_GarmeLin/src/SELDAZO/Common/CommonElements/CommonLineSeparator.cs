@@ -1,17 +1,15 @@
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Packages.Patterns.Helpers;
-using GarmeLin.SELDAZO.Common.Attributes;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
-using GarmeLin.SELDAZO.Common.Progress;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
+using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

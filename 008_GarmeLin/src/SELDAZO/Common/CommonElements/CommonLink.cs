@@ -1,10 +1,10 @@
 using System.Runtime.CompilerServices;
 using System;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Objects;
-using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Objects;
+using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

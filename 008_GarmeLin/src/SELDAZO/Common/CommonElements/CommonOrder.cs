@@ -1,13 +1,9 @@
-using Jalnora.Packages.Patterns.Logic.BC;
-using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
-using GarmeLin.SELDAZO.Common.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Collections;
-using Jalnora.SELDAZO.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Collections;
 using GarmeLin.SELDAZO.Common.ElementInterfaces;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements

@@ -1,8 +1,7 @@
 using System;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Objects;
-using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
+using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -11,7 +10,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
     /// </summary>
     public abstract class CommonOrderAttribute : BaseAttributeElement, IComparable<CommonOrderAttribute>
     {
-        public override string SELDAZOItemName => GetAttributeName();
+        public override string K2BItemName => GetAttributeName();
 
         public abstract string GetAttributeName();
 

@@ -3,27 +3,21 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using Jalnora.Genexus.Common.Objects;
-using GarmeLin.SELDAZO.Common.Properties;
-using Jalnora.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.SELDAZO.Common.ElementInterfaces;
 using LanviRa.Utils;
-using Jalnora.Genexus.Common;
-using Jalnora.Udm.Framework;
-using Jalnora.Genexus.Common.Types;
+using Artech.Genexus.Common;
+using Artech.Udm.Framework;
+using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Searchables;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Architecture.Language.Parser;
-using GarmeLin.SELDAZO.Common.Language.HTML;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Helpers;
+using Artech.Architecture.Language.Parser;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Common.Helpers;
-using Jalnora.SELDAZO.WebPanelBuilderGen;
-using Jalnora.Udm.Framework.References;
-using Jalnora.Udm.Framework.Rules;
-using Jalnora.Architecture.Common.Categories;
+using Artech.Common.Helpers;
+using Artech.Udm.Framework.References;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
@@ -135,11 +129,11 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			if (NeedsChoice)
 			{
 				// Numeric length 4 holds option indexes 0 through 9999.
-				yield return new VariableDefinition(OrderVariable, eDBType.NUMERIC, 4){ControlType = Genexus.Common.Properties.ATT.ControlType_Enum.Edit};
+				yield return new VariableDefinition(OrderVariable, eDBType.NUMERIC, 4){ControlType = Artech.Genexus.Common.Properties.ATT.ControlType_Enum.Edit};
 
 				if (generateGridSettings)
 				{
-					yield return new VariableDefinition(OrderGridSettingsVariable, eDBType.NUMERIC, 4){ControlType = Genexus.Common.Properties.ATT.ControlType_Enum.Edit};
+					yield return new VariableDefinition(OrderGridSettingsVariable, eDBType.NUMERIC, 4){ControlType = Artech.Genexus.Common.Properties.ATT.ControlType_Enum.Edit};
 				}
 
 				if (generateUserControl)
@@ -179,20 +173,20 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				StringBuilder sb = new StringBuilder();
 			
 				//Begin table
-				sb.Append(Genexus.Common.Helpers.WebForm.BeginTable("SELDAZOTableOrderByContainer", string.Empty, 0, 0));
+				sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTable("SELDAZOTableOrderByContainer", string.Empty, 0, 0));
 
 				sb.Append("<TR><TD>");				
 				// The caption comes from the theme class, and the text comes from the OrderedBy
 				// general-setting value.
-				sb.Append(Genexus.Common.Helpers.WebForm.TextBlock("SELDAZOGridOrder", GetIGetObjectTheme().GetObjectTheme<IGridObjectTheme>((IK2BInstanceElement)this).OrderCaption, SELDAZOGeneralSettings.Get(GetIK2BInstance().Model).GetPropertyValue<string>(CommonOrders.OrderVariable)));
+				sb.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock("SELDAZOGridOrder", GetIGetObjectTheme().GetObjectTheme<IGridObjectTheme>((IK2BInstanceElement)this).OrderCaption, SELDAZOGeneralSettings.Get(GetIK2BInstance().Model).GetPropertyValue<string>(CommonOrders.OrderVariable)));
 				sb.Append("</TD>");
 				
 				sb.Append("<TD>");
-				sb.Append(Genexus.Common.Helpers.WebForm.Variable(OrderVariable, GetIGetObjectTheme().GetObjectTheme<IGridObjectTheme>((IK2BInstanceElement)this).OrderByComboBox));
+				sb.Append(Artech.Genexus.Common.Helpers.WebForm.Variable(OrderVariable, GetIGetObjectTheme().GetObjectTheme<IGridObjectTheme>((IK2BInstanceElement)this).OrderByComboBox));
 				sb.Append("</TD></TR>");
 
 				//End table
-				sb.Append(Genexus.Common.Helpers.WebForm.EndTable());
+				sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTable());
 
 				return sb.ToString();
 			}
@@ -309,7 +303,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 	/// </summary>
 	public class OrderOption
 	{
-		public OrderOption(string descriptionExpression, Jalnora.Genexus.Common.Objects.Attribute attribute, bool ascending)
+		public OrderOption(string descriptionExpression, Artech.Genexus.Common.Objects.Attribute attribute, bool ascending)
 		{
 			DescriptionExpression = descriptionExpression;
 			Attribute = attribute;
@@ -334,7 +328,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		public string Expression{ get; set; }
 	
 		// Compound Order
-		public Jalnora.Genexus.Common.Objects.Attribute Attribute { get; set; }
+		public Artech.Genexus.Common.Objects.Attribute Attribute { get; set; }
 		public bool Ascending { get; set; }
 
 		/// <summary>

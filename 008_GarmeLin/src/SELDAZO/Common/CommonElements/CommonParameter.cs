@@ -1,9 +1,9 @@
 using System;
 using System.Globalization;
 using System.Runtime.CompilerServices;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Packages.Patterns;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Helpers;
+using Artech.Packages.Patterns;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

@@ -1,15 +1,16 @@
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using System.Linq;
-using Jalnora.Common.Helpers;
+using Artech.Common.Helpers;
 using LanviRa.Utils;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.Udm.Framework;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Udm.Framework;
+using Artech.Genexus.Common.Helpers;
 using System.Collections.Generic;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using System.Text;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -35,7 +36,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		/// </summary>
 		public void SetSecurityTransction(Transaction trn)
 		{
-			if (PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(trn))
+			if (Jalnora.SELDAZO.Common.PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(trn))
 			{
 				_securityTrn = trn;
 			}
@@ -65,8 +66,8 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			if(_securityTrn != null)
 			{
 				// Values are emitted as !'...' literals, so they are not translated.
-				return "SELDAZOIsAuthorizedActivityName(" + "!'" + PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.GetValue(_securityTrn) + "', " + "!'" + _securityTrn.Name + "',"
-					+ "SELDAZOStandardActivityType.Display, " + "!'" + PropertyDefinitions.DisplayUserActivityProperty.Instance.GetValue(_securityTrn) + "',"
+				return "SELDAZOIsAuthorizedActivityName(" + "!'" + Jalnora.SELDAZO.Common.PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.GetValue(_securityTrn) + "', " + "!'" + _securityTrn.Name + "',"
+					+ "SELDAZOStandardActivityType.Display, " + "!'" + Jalnora.SELDAZO.Common.PropertyDefinitions.DisplayUserActivityProperty.Instance.GetValue(_securityTrn) + "',"
 					+ "!'" + GetWebPanel().Name + "')";
 			}
 			

@@ -1,5 +1,5 @@
 using System.Text;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Properties.ATT;
-using Jalnora.Genexus.Common.Types;
+using Artech.Genexus.Common.Objects;
+using static Artech.Genexus.Common.Properties.ATT;
+using Artech.Genexus.Common.Types;
 using GarmeLin.SELDAZO.Common.ElementInterfaces;
-using Jalnora.Udm.Framework.Rules;
-using Jalnora.Common.Helpers.Errors;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
+using Strings = LanviRa.Utils.Helpers.Strings;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

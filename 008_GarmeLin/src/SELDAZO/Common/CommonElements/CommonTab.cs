@@ -1,11 +1,12 @@
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Helpers;
-using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
 using System.Collections.Generic;
 using System.Text;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
+using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -34,7 +35,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
 			// The section is named "Table" plus the unique name, so unique names must not collide
 			// within a form.
-			TabularWebFormHelper.GenerateResponsiveAttributesInFormSection("Table" + GetUniqueName(), (Jalnora.Genexus.Common.CustomTypes.ResponsiveSizes)GetLanviRaResponsiveSizes(), IItems, sb, itemInForm);
+			TabularWebFormHelper.GenerateResponsiveAttributesInFormSection("Table" + GetUniqueName(), (Artech.Genexus.Common.CustomTypes.ResponsiveSizes)GetLanviRaResponsiveSizes(), IItems, sb, itemInForm);
 
 			return sb.ToString();
 		}

@@ -2,27 +2,34 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common.Report;
 using GarmeLin.SELDAZO.Common.Item;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Pills;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Utils;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.CustomTypes;
 using LanviRa.Utils.PropertiesDefinition;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes;
+using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using Artech.Common.Collections;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
+using ConditionalPillsProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.ConditionalPillsProperty;
+using PillProviderProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.PillProviderProperty;
+using PillProviderParametersProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.PillProviderParametersProperty;
+using ShowPillsOnlyProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.ShowPillsOnlyProperty;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -31,7 +38,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 	/// grid-column property dictionaries, pill names and the generated code for cell classes and
 	/// initial values. Subclasses supply the property values through the abstract getters.
 	/// </summary>
-	public abstract class CommonVariable : BaseVariableElement, IStandardGridItem, IGenericGridItem, IDataItem, ICustomizableColumn, IStandardGridDataColumn, IDataItemWithPills
+	public abstract class CommonVariable : BaseVariableElement, IStandardGridItem, IBaseItem, IGenericGridItem, IDataItem, ICustomizableColumn, IStandardGridDataColumn, IDataItemWithPills
 	{
 		#region Abstract Methods
 
@@ -101,7 +108,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         {
             // The id is derived from GetName(), so every name built from it changes when the name
             // changes, including the multi-row member "var" + id.
-            return Jalnora.Genexus.Common.Helpers.Variables.VariableId(GetName());
+            return Artech.Genexus.Common.Helpers.Variables.VariableId(GetName());
         }
 
 		public string GetColumnName()
@@ -123,21 +130,21 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
 			if (executeBasedOn == null)
 			{
-				Attribute attr = Jalnora.Genexus.Common.Objects.Attribute.Get(GetIK2BInstance().Model, GetName())
+				Attribute attr = Artech.Genexus.Common.Objects.Attribute.Get(GetIK2BInstance().Model, GetName())
 					?? throw new ArgumentException(LanviRa.Resources.Messages.NoAttributeNamedAsVariableExistsExceptionMessage);
 				return string.Format("Attribute:{0}", attr.Name);
 			}
 			
 			// The result is "Domain:Name" for a domain or "Attribute:Name" for an attribute, for
 			// example "Attribute:CustomerId". Any other kind of based-on object throws.
-			if (executeBasedOn is Jalnora.Genexus.Common.Objects.Domain)
+			if (executeBasedOn is Artech.Genexus.Common.Objects.Domain)
 			{
-				return "Domain:" + (executeBasedOn as Jalnora.Genexus.Common.Objects.Domain).Name;
+				return "Domain:" + (executeBasedOn as Artech.Genexus.Common.Objects.Domain).Name;
 			}
 			
-			if (executeBasedOn is Jalnora.Genexus.Common.Objects.Attribute)
+			if (executeBasedOn is Artech.Genexus.Common.Objects.Attribute)
 			{
-				return string.Format("Attribute:{0}", (executeBasedOn as Jalnora.Genexus.Common.Objects.Attribute).Name);
+				return string.Format("Attribute:{0}", (executeBasedOn as Artech.Genexus.Common.Objects.Attribute).Name);
 			}
 
 			throw new Exception(LanviRa.Resources.Messages.BasedOnAttributeExceptionMessage);
@@ -203,7 +210,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
 		#region Methods inherited from BaseVariableElement
 
-		public override string SELDAZOItemName
+		public override string K2BItemName
 		{
 			get
 			{
@@ -215,7 +222,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		/// This will provide the functionality to the Structure to get the Attribute Name or
 		/// Domain Name across the Structure
 		/// </summary>
-		public override KBObject SELDAZOBasedOn
+		public override KBObject K2BBasedOn
 		{
 			get
 			{
@@ -451,7 +458,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             }
             catch (Exception ex)
             {
-                throw new Packages.Patterns.PatternApplicationException(Common.Resources.Messages.TypeError + " : " + ex.Message);
+                throw new Artech.Packages.Patterns.PatternApplicationException(Common.Resources.Messages.TypeError + " : " + ex.Message);
             }
 
             themeClass = Helper.MergeProperty(GetThemeClass(), GetIGetItemHelper().GetItemHelper(this as IK2BInstanceElement).StandardThemeClass(null, this));

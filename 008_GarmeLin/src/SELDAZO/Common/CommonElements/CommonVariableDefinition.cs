@@ -1,11 +1,11 @@
 using System;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -32,7 +32,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			return null;
 		}
 
-		public override string SELDAZOItemName
+		public override string K2BItemName
 		{
 			get
 			{
@@ -40,7 +40,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			}
 		}
 
-		public override KBObject SELDAZOBasedOn
+		public override KBObject K2BBasedOn
 		{
 			get
 			{

@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Helpers.Helpers;
+using static Jalnora.SELDAZO.Common.Helpers.Helpers;
+using GarmeLin.K2B.Common.CommonElements;
+using Jalnora.SELDAZO.Common.Helpers;
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
     /// <summary>

@@ -1,5 +1,5 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.CustomTypes;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

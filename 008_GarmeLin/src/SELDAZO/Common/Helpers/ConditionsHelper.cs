@@ -7,15 +7,15 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using SELDAZOHelpers = Jalnora.SELDAZO.Common.Helpers.Helpers;
 
 
@@ -23,10 +23,10 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 {
 	public static class ConditionsHelper
 	{
-		private const Jalnora.Genexus.Common.eDBType NumericDbType = (Jalnora.Genexus.Common.eDBType)4;
-		private const Jalnora.Genexus.Common.eDBType DateDbType = (Jalnora.Genexus.Common.eDBType)6;
-		private const Jalnora.Genexus.Common.eDBType DateTimeDbType = (Jalnora.Genexus.Common.eDBType)12;
-		private const Jalnora.Genexus.Common.eDBType BooleanDbType = (Jalnora.Genexus.Common.eDBType)15;
+		private const Artech.Genexus.Common.eDBType NumericDbType = (Artech.Genexus.Common.eDBType)4;
+		private const Artech.Genexus.Common.eDBType DateDbType = (Artech.Genexus.Common.eDBType)6;
+		private const Artech.Genexus.Common.eDBType DateTimeDbType = (Artech.Genexus.Common.eDBType)12;
+		private const Artech.Genexus.Common.eDBType BooleanDbType = (Artech.Genexus.Common.eDBType)15;
 
 		public static string GetFromVariable(string filterName)
 		{
@@ -90,11 +90,11 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 
 		public static object GetDefaultConditionForDateRangeFilterType(PatternInstanceElement element, string filterName, KBObject basedOn)
 		{
-			if (basedOn is Jalnora.Genexus.Common.Objects.Attribute)
+			if (basedOn is Artech.Genexus.Common.Objects.Attribute)
 			{
 				string fromVar = GetFromVariable(filterName);
 				string toVar = GetToVariable(filterName);
-				Jalnora.Genexus.Common.Objects.Attribute att = basedOn as Jalnora.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute att = basedOn as Artech.Genexus.Common.Objects.Attribute;
 				// Date attributes, and date-time attributes filtered at DateTime granularity,
 				// compare the upper bound inclusively. Otherwise a date-time is compared against
 				// the day after the To value, so every time on the last day is included.
@@ -110,9 +110,9 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 		{
 			string fromVar = GetFromVariable(filterName);
 			string toVar = GetToVariable(filterName);
-			if (basedOn is Jalnora.Genexus.Common.Objects.Attribute)
+			if (basedOn is Artech.Genexus.Common.Objects.Attribute)
 			{
-				Jalnora.Genexus.Common.Objects.Attribute att = basedOn as Jalnora.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute att = basedOn as Artech.Genexus.Common.Objects.Attribute;
 				return $"{att.Name} <= &{toVar} when not &{toVar}.IsEmpty();{att.Name} >= &{fromVar} when not &{fromVar}.IsEmpty();";
 			}
 			return null;
@@ -121,9 +121,9 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 		public static object GetDefaultConditionForMultipleFilterType(PatternInstanceElement element, string filterName, KBObject basedOn)
 		{
 			string varName = $"{filterName}_Collection";
-			if (basedOn is Jalnora.Genexus.Common.Objects.Attribute)
+			if (basedOn is Artech.Genexus.Common.Objects.Attribute)
 			{
-				Jalnora.Genexus.Common.Objects.Attribute att = basedOn as Jalnora.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute att = basedOn as Artech.Genexus.Common.Objects.Attribute;
 				return $"{att.Name} in &{varName} when &{varName}.Count > 0";
 			}
 			return null;
@@ -138,7 +138,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 
 			// The item description attribute is preferred over the item value when building the
 			// condition. The value is only used when no description applies.
-			Jalnora.Genexus.Common.Objects.Attribute att = GetItemDescription(element, basedOn);
+			Artech.Genexus.Common.Objects.Attribute att = GetItemDescription(element, basedOn);
 			if (att == null)
 			{
 				att = GetItemValues(element, basedOn);
@@ -160,7 +160,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 					// A string-typed attribute uses the StringSearch text from the general
 					// settings in place of the comparison template. That text is expected to
 					// contain the <attName> and <varName> placeholders that are replaced below.
-					result = ((PropertiesObject)SELDAZOGeneralSettings.GetSELDAZOGeneralSettings(element.Instance.Model)).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
+					result = ((PropertiesObject)SELDAZOGeneralSettings.Get(element.Instance.Model)).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
 				}
 
 				result = result.Replace("<comp>", comp);
@@ -178,7 +178,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 		/// <param name="element">The element.</param>
 		/// <param name="basedOn">The based on.</param>
 		/// <returns></returns>
-		static Jalnora.Genexus.Common.Objects.Attribute GetItemValues(object element, object basedOn)
+		static Artech.Genexus.Common.Objects.Attribute GetItemValues(object element, object basedOn)
 		{
 			PatternInstanceElement controlInfo = ((PatternInstanceElement)element).SelectSingleElement("controlInfo");
 			// The item value is read from the control info only when that control info defines an
@@ -188,25 +188,25 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			{
 				return GetItemValueFromControlInfoNode(controlInfo);
 			}
-			if (basedOn != null && basedOn is Jalnora.Genexus.Common.Objects.Attribute)
+			if (basedOn != null && basedOn is Artech.Genexus.Common.Objects.Attribute)
 			{
-				AttributeVariableReference itemValue = ((PropertiesObject)(basedOn as Jalnora.Genexus.Common.Objects.Attribute)).GetPropertyValue<Jalnora.Genexus.Common.CustomTypes.AttributeVariableReference>("ControlItemValues");
+				AttributeVariableReference itemValue = ((PropertiesObject)(basedOn as Artech.Genexus.Common.Objects.Attribute)).GetPropertyValue<Artech.Genexus.Common.CustomTypes.AttributeVariableReference>("ControlItemValues");
 				if (itemValue != null && itemValue.IsAttribute)
 				{
-					return Jalnora.Genexus.Common.Objects.Attribute.Get(((PatternInstanceElement)element).Instance.Model, itemValue.Name);
+					return Artech.Genexus.Common.Objects.Attribute.Get(((PatternInstanceElement)element).Instance.Model, itemValue.Name);
 				}
-				return basedOn as Jalnora.Genexus.Common.Objects.Attribute;
+				return basedOn as Artech.Genexus.Common.Objects.Attribute;
 			}
 			return null;
 		}
 
-		static Jalnora.Genexus.Common.Objects.Attribute GetItemValueFromControlInfoNode(object controlInfo)
+		static Artech.Genexus.Common.Objects.Attribute GetItemValueFromControlInfoNode(object controlInfo)
 		{
 			PropertiesObject attributes = (PropertiesObject)((PatternInstanceElement)controlInfo).Attributes;
 			if (attributes["itemValue"] != null)
 			{
 
-				return attributes["itemValue"] as Jalnora.Genexus.Common.Objects.Attribute;
+				return attributes["itemValue"] as Artech.Genexus.Common.Objects.Attribute;
 			}
 			else
 			{
@@ -214,7 +214,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			}
 		}
 
-		static Jalnora.Genexus.Common.Objects.Attribute GetItemDescriptionFromControlInfoNode(object controlInfo)
+		static Artech.Genexus.Common.Objects.Attribute GetItemDescriptionFromControlInfoNode(object controlInfo)
 		{
 			PropertiesObject attributes = (PropertiesObject)((PatternInstanceElement)controlInfo).Attributes;
 			string controlType = attributes["controlType"] != null ? attributes["controlType"].ToString() : null;
@@ -231,7 +231,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 					object inputType = attributes["inputType"];
 					if (inputType != null && inputType.ToString() == "Descriptions")
 					{
-						return attributes["itemDescription"] as Jalnora.Genexus.Common.Objects.Attribute;
+						return attributes["itemDescription"] as Artech.Genexus.Common.Objects.Attribute;
 					}
 				}
 			}
@@ -240,7 +240,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			{
 				if (attributes["itemDescription"] != null)
 				{
-					return attributes["itemDescription"] as Jalnora.Genexus.Common.Objects.Attribute;
+					return attributes["itemDescription"] as Artech.Genexus.Common.Objects.Attribute;
 				}
 				else
 				{
@@ -250,7 +250,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			return null;
 		}
 
-		static Jalnora.Genexus.Common.Objects.Attribute GetItemDescription(object element, object basedOn)
+		static Artech.Genexus.Common.Objects.Attribute GetItemDescription(object element, object basedOn)
 		{
 			PatternInstanceElement controlInfo = null;
 			AttributeVariableReference itemDescription = null;
@@ -264,7 +264,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			}
 			if (basedOn != null)
 			{
-				itemDescription = ((PropertiesObject)basedOn).GetPropertyValue<Jalnora.Genexus.Common.CustomTypes.AttributeVariableReference>("ControlItemDescription");
+				itemDescription = ((PropertiesObject)basedOn).GetPropertyValue<Artech.Genexus.Common.CustomTypes.AttributeVariableReference>("ControlItemDescription");
 				inputType = ((PropertiesObject)basedOn).GetPropertyValue<int>("InputType");
 				controlType = ((PropertiesObject)basedOn).GetPropertyValue<int>("ControlType");
 
@@ -272,7 +272,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 					(inputType == 1 || controlType == 4 || controlType == 7))
 				{
 
-					return Jalnora.Genexus.Common.Objects.Attribute.Get(((PatternInstanceElement)element).Instance.Model, itemDescription.Name);
+					return Artech.Genexus.Common.Objects.Attribute.Get(((PatternInstanceElement)element).Instance.Model, itemDescription.Name);
 				}
 			}
 			return null;
@@ -343,7 +343,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 		static string GetDefaultCondition(object filter, object model)
 		{
 			string basedOnReference = null;
-			Jalnora.Genexus.Common.Objects.Attribute att = null;
+			Artech.Genexus.Common.Objects.Attribute att = null;
 			XmlNode filterNode = (XmlNode)filter;
 			if (filterNode.Attributes["basedOn"] != null)
 			{
@@ -398,12 +398,12 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			return true;
 		}
 
-		public static Jalnora.Genexus.Common.Objects.Attribute ConvertReferenceToAttribute(KBModel currentModel, string objectReference)
+		public static Artech.Genexus.Common.Objects.Attribute ConvertReferenceToAttribute(KBModel currentModel, string objectReference)
 		{
 			KBObject attributeInstance = ConvertReferenceToKBObject(currentModel, objectReference);
-			if (attributeInstance is Jalnora.Genexus.Common.Objects.Attribute)
+			if (attributeInstance is Artech.Genexus.Common.Objects.Attribute)
 			{
-				return attributeInstance as Jalnora.Genexus.Common.Objects.Attribute;
+				return attributeInstance as Artech.Genexus.Common.Objects.Attribute;
 			}
 			return null;
 		}
@@ -429,10 +429,10 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			if (toRelatedInstance != null)
 			{
 				PropertiesObject attributes = (PropertiesObject)((PatternInstanceElement)toRelatedInstance).Attributes;
-				Jalnora.Genexus.Common.Objects.Attribute att = attributes["basedOn"] as Jalnora.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute att = attributes["basedOn"] as Artech.Genexus.Common.Objects.Attribute;
 				// A related filter must be based on the same attribute name and must not be a
 				// DateRange filter, because a DateRange filter already covers both bounds.
-				if (att != null && att.Name == ((Jalnora.Udm.Framework.Entity)sourceBasedOn).Name)
+				if (att != null && att.Name == ((Artech.Udm.Framework.Entity)sourceBasedOn).Name)
 				{
 					return (string)attributes["filterType"] != "DateRange";
 				}
@@ -447,8 +447,8 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 				XmlNode relatedNode = (XmlNode)toRelatedInstance;
 				if (relatedNode.Attributes["basedOn"] != null && relatedNode.Attributes["basedOn"].Value != null)
 				{
-					Jalnora.Genexus.Common.Objects.Attribute att = ConvertReferenceToAttribute((KBModel)model, relatedNode.Attributes["basedOn"].Value);
-					if (att != null && att.Name == ((Jalnora.Udm.Framework.Entity)sourceBasedOn).Name && relatedNode.Attributes["filterType"] != null)
+					Artech.Genexus.Common.Objects.Attribute att = ConvertReferenceToAttribute((KBModel)model, relatedNode.Attributes["basedOn"].Value);
+					if (att != null && att.Name == ((Artech.Udm.Framework.Entity)sourceBasedOn).Name && relatedNode.Attributes["filterType"] != null)
 					{
 						return relatedNode.Attributes["filterType"].Value != "DateRange";
 					}
@@ -476,7 +476,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			{
 				return string.Empty;
 			}
-			Jalnora.Genexus.Common.Objects.Attribute attribute = (Jalnora.Genexus.Common.Objects.Attribute)att;
+			Artech.Genexus.Common.Objects.Attribute attribute = (Artech.Genexus.Common.Objects.Attribute)att;
 			string comp = "like";
 			string condition = "<attName> <comp> &<varName> when not &<varName>.IsEmpty();";
 
@@ -503,7 +503,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			}
 			else if (SELDAZOHelpers.IsStringITypedObject(attribute))
 			{
-				condition = ((PropertiesObject)SELDAZOGeneralSettings.GetSELDAZOGeneralSettings((KBModel)model)).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
+				condition = ((PropertiesObject)SELDAZOGeneralSettings.Get((KBModel)model)).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
 			}
 
 			condition = condition.Replace("<comp>", comp);
@@ -515,9 +515,9 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 
 		public static string GetDefaultCondition(PatternInstanceElement instanceElement, string varName, KBObject basedOn)
 		{
-			if (basedOn is Jalnora.Genexus.Common.Objects.Attribute)
+			if (basedOn is Artech.Genexus.Common.Objects.Attribute)
 			{
-				Jalnora.Genexus.Common.Objects.Attribute att = basedOn as Jalnora.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute att = basedOn as Artech.Genexus.Common.Objects.Attribute;
 				string comp = "like";
 				string result = "<attName> <comp> &<varName> when not &<varName>.IsEmpty();";
 				if (att.Type == NumericDbType || att.Type == BooleanDbType)
@@ -557,7 +557,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 				}
 				else if (SELDAZOHelpers.IsStringITypedObject(att))
 				{
-					result = ((PropertiesObject)SELDAZOGeneralSettings.GetSELDAZOGeneralSettings(instanceElement.Instance.Model)).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
+					result = ((PropertiesObject)SELDAZOGeneralSettings.Get(instanceElement.Instance.Model)).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
 				}
 				result = result.Replace("<comp>", comp);
 				result = result.Replace("<varName>", varName);
@@ -573,11 +573,11 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			if (conditionAttributes.ReferencedAttributes.Count > 0)
 			{
 				List<string> allConditions = new List<string>();
-				using (System.Collections.Generic.IEnumerator<Jalnora.Architecture.Common.Objects.KBObjectReference> enumerator = conditionAttributes.ReferencedAttributes.GetEnumerator())
+				using (System.Collections.Generic.IEnumerator<Artech.Architecture.Common.Objects.KBObjectReference> enumerator = conditionAttributes.ReferencedAttributes.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
-						Jalnora.Genexus.Common.Objects.Attribute att = (Jalnora.Genexus.Common.Objects.Attribute)enumerator.Current.GetKBObject(model);
+						Artech.Genexus.Common.Objects.Attribute att = (Artech.Genexus.Common.Objects.Attribute)enumerator.Current.GetKBObject(model);
 						// For an enumerated domain, the search text is matched case-insensitively
 						// against each value's description and not against the stored value. Each
 						// enum value adds one alternative to the combined condition.

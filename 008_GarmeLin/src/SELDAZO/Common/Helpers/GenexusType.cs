@@ -1,7 +1,6 @@
 using System;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Architecture.Common.Collections;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
 
 namespace GarmeLin.SELDAZO.Common.Helpers
 {

@@ -1,12 +1,13 @@
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.LanguageHandling;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.ThemesManagment;
-using LanviRa.Utils.Services.CommonServices;
+using static LanviRa.Utils.Services.CommonServices;
 using Globals = LanviRa.Utils.Globals;
+using GlobalEventsHelper = Jalnora.SELDAZO.Common.Helpers.GlobalEventsHelper;
 
 namespace GarmeLin.SELDAZO.Common.Helpers
 {
@@ -24,7 +25,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
             // updated.
             LanviRa.Utils.StyleTypes styleType = default(LanviRa.Utils.StyleTypes);
             string styleName = null;
-            DSCService.GetDefaultDesignStyle(model, ref styleType, ref styleName);
+            DSCService.GetDefaultDesignStyle(model, out styleType, out styleName);
             CheckAndUpdate(model, styleType, styleName);
         }
 
@@ -39,7 +40,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
             {
                 // The status is set to Ok before any step runs, so it stays Ok even if a later
                 // step throws.
-                LanviRaInstallationStatusProperty.Instance.SetValue(model, LanviRaStatus.Ok);
+                LanviRaInstallationStatusProperty.Instance.SetValue(model, LanviRaStatus.Active);
                 LanguageImportHelper.Instance.CheckActiveLanguagesVersions(model);
                 var themeFamily = ThemeImportHelper.UpdateThemes(model, styleType, styleName);
                 if (themeFamily != null)

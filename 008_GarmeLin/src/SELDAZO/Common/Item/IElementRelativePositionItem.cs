@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Resolvers;
 namespace GarmeLin.SELDAZO.Common.Item
@@ -26,7 +26,7 @@ namespace GarmeLin.SELDAZO.Common.Item
         /// <summary>
         /// Decides where the description goes relative to the value.
         /// </summary>
-        PropertyDefinitions.ElementRelativePositionEnum GetElementRelativePosition();
+        Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionEnum GetElementRelativePosition();
 
         DescriptionLayoutValue DescriptionLayout();
         /// <summary>
@@ -40,6 +40,9 @@ namespace GarmeLin.SELDAZO.Common.Item
         string GetLeftTextTheme();
         string GetRightTextControlName();
         string GetRightTextTheme();
+        bool GetIsVariable();
+        bool GetVisible();
+        string GetDescription();
         /// <summary>
         /// When true, the description is emitted separately regardless of its position.
         /// </summary>

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Resolvers;
 using LanviRa.Utils;
@@ -19,6 +19,14 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 	public class FilterAttributeAssociatedColumnProperty : Property<string>
 	{ 
 		private static readonly FilterAttributeAssociatedColumnProperty instance = new FilterAttributeAssociatedColumnProperty();
+
+		// Joined from the src/K2B copy of this class (left out of the build): the name and the resolvers it wires.
+		private FilterAttributeAssociatedColumnProperty() : base("associatedColumn")
+		{
+			VisibleResolver = new LocalVisibleResolver();
+			DefaultResolver = new LocalDefaultAndValuesResolver();
+			ValuesResolver = new LocalDefaultAndValuesResolver();
+		}
 
 		public static FilterAttributeAssociatedColumnProperty Instance
 		{
@@ -51,7 +59,7 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			{
 				// Starts from the parent and climbs until a Filter element is found; this assumes
 				// every such property sits under a Filter, since the climb has no null check.
-				PatternInstanceElement currElem = properties.GetPatternElement().Parent;
+				PatternInstanceElement currElem = ResolversHelper.GetPatternElement(properties).Parent;
 				while (currElem.Type != "Filter")
 				{
 					currElem = currElem.Parent;
@@ -71,7 +79,7 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			public bool GetDefaultValue(IPropertyBag properties, out object value)
 			{
 				KBModel model = properties.GetModel();
-				PatternInstanceElement el = properties.GetPatternInstanceElementFromProperties();
+				PatternInstanceElement el = ResolversHelper.GetPatternElement(properties);
 				// The default is the first visible candidate column whose attribute reference
 				// equals the filter's base attribute, so it follows "basedOn".
 				PatternInstanceElement selectedAttribute = GetAssociatedColumnCandidates(el).FirstOrDefault((PatternInstanceElement att) => att.Attributes.GetPropertyValue<KBObjectReference>("attributeReference") == el.Attributes.GetPropertyValue<KBObjectReference>("basedOnReference"));
@@ -127,7 +135,7 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 
 			public static IEnumerable<string> GetColumnNames(IPropertyBag properties)
 			{
-				return GetColumnNames(properties.GetPatternInstanceElementFromProperties());
+				return GetColumnNames(ResolversHelper.GetPatternElement(properties));
 			}
 
 			public static IEnumerable<string> GetColumnNames(PatternInstanceElement el)

@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using GarmeLin.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
 using System;
@@ -19,6 +19,13 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			FilterAttributeDisplayInProperty.instance = new FilterAttributeDisplayInProperty();
 		}
 
+		// Joined from the src/K2B copy of this class (left out of the build): the name and the resolvers it wires.
+		private FilterAttributeDisplayInProperty() : base("displayIn")
+		{
+			DefaultResolver = new LocalDefaultResolver();
+			VisibleResolver = new LocalVisibleResolver();
+		}
+
 		public static FilterAttributeDisplayInProperty Instance
 		{
 			get
@@ -27,7 +34,7 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			}
 		}
 
-		public static Jalnora.Common.Properties.PropDefinition PropertyDefinition
+		public static Artech.Common.Properties.PropDefinition PropertyDefinition
 		{
 			get
 			{
@@ -62,14 +69,14 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			/// the loop reaches a null parent and throws. Visible only when the filter's parent has
 			/// an "Attributes" child.
 			/// </summary>
-			public bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+			public bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
 			{
-				Jalnora.Packages.Patterns.Objects.PatternInstanceElement patternInstanceElement = ResolversHelper.GetPatternElement(properties).Parent;
+				Artech.Packages.Patterns.Objects.PatternInstanceElement patternInstanceElement = ResolversHelper.GetPatternElement(properties).Parent;
 				while (patternInstanceElement.Type != "Filter")
 				{
 					patternInstanceElement = patternInstanceElement.Parent;
 				}
-				return patternInstanceElement.Parent.Children.Any((Jalnora.Packages.Patterns.Objects.PatternInstanceElement c) => c.Type == "Attributes");
+				return patternInstanceElement.Parent.Children.Any((Artech.Packages.Patterns.Objects.PatternInstanceElement c) => c.Type == "Attributes");
 			}
 		}
 	}

@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using GarmeLin.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
 using System;
@@ -18,6 +18,14 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			FilterAttributeRangeSelectorControlProperty.instance = new FilterAttributeRangeSelectorControlProperty();
 		}
 
+		// Joined from the src/K2B copy of this class (left out of the build): the name, category and resolvers it wires.
+		private FilterAttributeRangeSelectorControlProperty() : base("rangeSelectorControl")
+		{
+			Category = "item\\Date/Numeric Range Filter";
+			DefaultResolver = new LocalDefaultResolver();
+			VisibleResolver = new LocalVisibleResolver();
+		}
+
 		public static FilterAttributeRangeSelectorControlProperty Instance
 		{
 			get
@@ -26,7 +34,7 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			}
 		}
 
-		public static Jalnora.Common.Properties.PropDefinition PropertyDefinition
+		public static Artech.Common.Properties.PropDefinition PropertyDefinition
 		{
 			get
 			{
@@ -78,7 +86,7 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			/// Offered only for DateRange with a Single date range type, or NumericRange with a
 			/// Single numeric range type; the types are compared as strings against the enum names.
 			/// </summary>
-			public bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+			public bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
 			{
 				return (properties.GetPropertyValue<string>("filterType") == "DateRange" && properties.GetPropertyValue<string>("dateRangeType") == Jalnora.SELDAZO.Common.DateRangeType_Enum.Single.ToString()) || (properties.GetPropertyValue<string>("filterType") == "NumericRange" && properties.GetPropertyValue<string>("numericRangeType") == Jalnora.SELDAZO.Common.NumericRangeType_Enum.Single.ToString());
 			}

@@ -15,12 +15,28 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			IncludeInFilterSummaryProperty.instance = new IncludeInFilterSummaryProperty();
 		}
 
+		// Joined from the src/K2B copy of this class (left out of the build): the resolver it is built with.
+		private IncludeInFilterSummaryProperty() : base(new IncludeInFilterSummaryDefaultResolver())
+		{
+		}
+
 		public static IncludeInFilterSummaryProperty Instance
 		{
 			get
 			{
 				return IncludeInFilterSummaryProperty.instance;
 			}
+		}
+	}
+
+	/// <summary>
+	/// Joined from the src/K2B copy: reads visibility from this pattern's "visible" property.
+	/// </summary>
+	public class IncludeInFilterSummaryDefaultResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute.IncludeInFilterSummaryDefaultResolver
+	{
+		protected override string GetIsVisiblePropertyName()
+		{
+			return "visible";
 		}
 	}
 }

@@ -1,6 +1,5 @@
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {
-    using Artech.Architecture.BL.Framework.Helpers;
     using Artech.Common.Properties;
     using Artech.Genexus.Common;
     using Artech.Genexus.Common.Objects;
@@ -8,6 +7,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
     using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
     using LanviRa.Resources;
     using System.Linq;
+    using Jalnora.SELDAZO.Common.Types;
 
     /// <summary>
     /// The base class has the same simple name, so it is fully qualified. Inside this namespace the
@@ -15,6 +15,11 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
     /// </summary>
     public class AddItemPropertiesResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.AddItemPropertiesResolver   
     {
+        // The base reads the data source through a proxy; this pattern's is ControlInfoResolverProxy (as in ControlInfoProperties.cs).
+        public AddItemPropertiesResolver() : base(ControlInfoResolverProxy.Instance)
+        {
+        }
+
         /// <summary>
         /// Get the control type from the properties <paramref name="properties"/>.
         /// </summary>

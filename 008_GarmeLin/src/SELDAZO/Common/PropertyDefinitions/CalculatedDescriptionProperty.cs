@@ -17,6 +17,11 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 			CalculatedDescriptionProperty.instance = new CalculatedDescriptionProperty();
 		}
 
+		// Joined from the src/K2B copy of this class (left out of the build): binds the base to the description property.
+		private CalculatedDescriptionProperty() : base(LanviRa.Utils.PatternInstanceAttributes.Attribute.Description)
+		{
+		}
+
 		public static CalculatedDescriptionProperty Instance
 		{
 			get

@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Properties.ATT;
+using Artech.Common.Properties;
+using static Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
@@ -14,7 +14,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
         /// Reads the "suggest" value as a string. Converting it to the enum is left to
         /// CommonControlInfo.
         /// </summary>
-        protected override Jalnora.Genexus.Common.Properties.ATT.Suggest_Enum GetSuggestValue(IPropertyBag properties)
+        protected override Artech.Genexus.Common.Properties.ATT.Suggest_Enum GetSuggestValue(IPropertyBag properties)
         {
             return CommonControlInfo.LoadSuggestEnumFromString(properties.GetPropertyValue<string>("suggest"));
         }
@@ -22,7 +22,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
         /// <summary>
         /// The "inputType" key must match the property name the pattern defines for the control.
         /// </summary>
-        protected override Jalnora.Genexus.Common.Properties.ATT.InputType_Enum GetInputType(IPropertyBag properties)
+        protected override Artech.Genexus.Common.Properties.ATT.InputType_Enum GetInputType(IPropertyBag properties)
         {
             return CommonControlInfo.LoadInputTypeEnumFromString(properties.GetPropertyValue<string>("inputType"));
         }
@@ -31,7 +31,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
         /// Every resolver here reads the control type from "controlType", so renaming that property
         /// means changing each of them.
         /// </summary>
-        protected override Jalnora.SELDAZO.Common.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        protected override Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
         {
             return CommonControlInfo.LoadControlTypeEnumFromString(properties.GetPropertyValue<string>("controlType"));
         }

@@ -1,10 +1,10 @@
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.Packages.Patterns.Custom;
 using LanviRa.Utils.PropertiesDefinition;
+using Artech.Packages.Patterns.Custom;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {

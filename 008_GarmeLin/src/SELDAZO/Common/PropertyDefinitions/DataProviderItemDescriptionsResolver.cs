@@ -1,6 +1,6 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using GarmeLin.SELDAZO.Common.Helpers;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
@@ -14,7 +14,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
         /// <summary>
         /// Reads the control type from "controlType".
         /// </summary>
-        protected override Jalnora.SELDAZO.Common.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        protected override Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
         {
             return CommonControlInfo.LoadControlTypeEnumFromString(properties.GetPropertyValue<string>("controlType"));
         }

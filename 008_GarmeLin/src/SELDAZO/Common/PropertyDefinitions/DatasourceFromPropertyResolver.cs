@@ -1,7 +1,7 @@
-using Jalnora.Genexus.Common;
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 
@@ -16,7 +16,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
         /// <summary>
         /// Returns null when the element has no parent or neither key holds a value.
         /// </summary>
-        protected override Jalnora.Genexus.Common.ITypedObject GetBasedOn(IPropertyBag properties)
+        protected override Artech.Genexus.Common.ITypedObject GetBasedOn(IPropertyBag properties)
         {
             PatternInstanceElement element = ResolversHelper.GetPatternElement(properties);
 
@@ -46,7 +46,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
         /// <summary>
         /// Reads the control type through the overridable property name.
         /// </summary>
-        protected override Jalnora.SELDAZO.Common.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        protected override Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
         {
             return CommonControlInfo.LoadControlTypeEnumFromString(properties.GetPropertyValue<string>(this.GetControlTypePropertyName()));
         }

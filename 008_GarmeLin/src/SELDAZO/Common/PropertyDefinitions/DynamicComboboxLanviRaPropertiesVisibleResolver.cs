@@ -3,12 +3,13 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
     using Artech.Common.Properties;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+    using Jalnora.SELDAZO.Common.Types;
 
     /// <summary>
     /// Derives from the base resolver and only supplies where the control type is read; the
     /// visibility rule itself lives in the base class.
     /// </summary>
-    public class DynamicComboboxLanviRaPropertiesVisibleResolver : IncludeSearchVisibleResolver   
+    public class DynamicComboboxLanviRaPropertiesVisibleResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DynamicComboboxLanviRaPropertiesVisibleResolver   
     {
         /// <summary>
         /// Get the control type from the properties <paramref name="properties"/>.

@@ -1,7 +1,6 @@
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Properties.Values;
+using Artech.Common.Properties;
 using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions

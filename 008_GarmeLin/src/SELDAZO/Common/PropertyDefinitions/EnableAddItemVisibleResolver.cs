@@ -3,6 +3,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
     using Artech.Common.Properties;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+    using Jalnora.SELDAZO.Common.Types;
 
     /// <summary>
     /// Fully qualified because the base class has the same simple name. Only the control type
@@ -10,6 +11,11 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
     /// </summary>
     public class EnableAddItemVisibleResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.EnableAddItemVisibleResolver
     {
+        // The base reads the data source through a proxy; this pattern's is ControlInfoResolverProxy (as in ControlInfoProperties.cs).
+        public EnableAddItemVisibleResolver() : base(ControlInfoResolverProxy.Instance)
+        {
+        }
+
         /// <summary>
         /// Get the control type from the properties <paramref name="properties"/>.
         /// </summary>

@@ -1,7 +1,7 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Custom;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {

@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Properties.ATT;
+using Artech.Common.Properties;
+using static Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
@@ -13,7 +13,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
         /// <summary>
         /// Reads the control type from "controlType".
         /// </summary>
-        protected override Jalnora.SELDAZO.Common.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        protected override Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
         {
             return CommonControlInfo.LoadControlTypeEnumFromString(properties.GetPropertyValue<string>("controlType"));
         }

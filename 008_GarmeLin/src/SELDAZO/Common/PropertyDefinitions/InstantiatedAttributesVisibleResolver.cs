@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Properties.ATT;
+using Artech.Common.Properties;
+using static Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
@@ -12,7 +12,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
         /// <summary>
         /// Reads the input type from "inputType" and converts it through CommonControlInfo.
         /// </summary>
-        protected override Jalnora.Genexus.Common.Properties.ATT.InputType_Enum GetInputType(IPropertyBag properties)
+        protected override Artech.Genexus.Common.Properties.ATT.InputType_Enum GetInputType(IPropertyBag properties)
         {
             return CommonControlInfo.LoadInputTypeEnumFromString(properties.GetPropertyValue<string>("inputType"));
         }
@@ -20,7 +20,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
         /// <summary>
         /// Reads the control type from the same "controlType" key the other resolvers use.
         /// </summary>
-        protected override Jalnora.SELDAZO.Common.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        protected override Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
         {
             return CommonControlInfo.LoadControlTypeEnumFromString(properties.GetPropertyValue<string>("controlType"));
         }

@@ -1,9 +1,10 @@
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {
     using Artech.Common.Properties;
-    using Artech.Genexus.Common.Properties.ATT;
+    using static Artech.Genexus.Common.Properties.ATT;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+    using Jalnora.SELDAZO.Common.Types;
 
     /// <summary>
     /// Unlike the other resolvers, it also reads the input type and hands back a data source

@@ -3,6 +3,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
     using Artech.Common.Properties;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+    using Jalnora.SELDAZO.Common.Types;
 
     /// <summary>
     /// Fully qualified because the base class shares this class's simple name. It supplies the

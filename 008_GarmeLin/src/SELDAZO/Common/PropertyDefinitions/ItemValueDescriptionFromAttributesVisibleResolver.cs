@@ -1,6 +1,7 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+using Jalnora.SELDAZO.Common.Types;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {

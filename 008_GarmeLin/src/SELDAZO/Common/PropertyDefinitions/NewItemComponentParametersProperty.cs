@@ -1,6 +1,5 @@
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions

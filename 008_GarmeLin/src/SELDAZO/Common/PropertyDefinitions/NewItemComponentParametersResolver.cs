@@ -5,9 +5,9 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
     using Artech.Genexus.Common.Objects;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
-    using Jalnora.SELDAZO.WebPanelBuilderGen.ControlParms;
     using LanviRa.Resources;
     using System.Linq;
+    using Jalnora.SELDAZO.Common.Types;
 
     /// <summary>
     /// Fully qualified because the base class has the same simple name. Here only the control type
@@ -15,6 +15,11 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
     /// </summary>
     public class NewItemComponentParametersResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.NewItemComponentParametersResolver 
     {
+        // The base reads the data source through a proxy; this pattern's is ControlInfoResolverProxy (as in ControlInfoProperties.cs).
+        public NewItemComponentParametersResolver() : base(ControlInfoResolverProxy.Instance)
+        {
+        }
+
         /// <summary>
         /// Get the control type from the properties <paramref name="properties"/>.
         /// </summary>

@@ -3,6 +3,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
     using Artech.Common.Properties;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+    using Jalnora.SELDAZO.Common.Types;
 
     /// <summary>
     /// Fully qualified because the base class has the same simple name. Only the control type

@@ -1,9 +1,6 @@
 using Jalnora.SELDAZO.Common;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Language.Designer.Properties;
-using Jalnora.Architecture.Language.Service;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Descriptors;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {

@@ -1,11 +1,11 @@
 using System.Diagnostics.CodeAnalysis;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
 

@@ -1,12 +1,12 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
 
@@ -45,7 +45,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 		/// Registers the five numeric control properties in this order, and each call appends the
 		/// shared instance's definition, so calling it twice adds duplicates.
 		/// </summary>
-		public static void AddPropertyDefinitions(Jalnora.Packages.Patterns.Custom.PatternElementCustomProperties properties)
+		public static void AddPropertyDefinitions(Artech.Packages.Patterns.Custom.PatternElementCustomProperties properties)
 		{
 			properties.Properties.Add(NumericControlTypeMinProperty.Instance.Definition);
 			properties.Properties.Add(NumericControlTypeMaxProperty.Instance.Definition);

@@ -1,5 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions

@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions

@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Custom;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {

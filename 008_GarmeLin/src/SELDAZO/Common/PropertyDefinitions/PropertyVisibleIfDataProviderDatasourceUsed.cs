@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
@@ -12,7 +12,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
         /// <summary>
         /// Reads the control type from "controlType".
         /// </summary>
-        protected override Jalnora.SELDAZO.Common.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        protected override Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
         {
             return CommonControlInfo.LoadControlTypeEnumFromString(properties.GetPropertyValue<string>("controlType"));
         }

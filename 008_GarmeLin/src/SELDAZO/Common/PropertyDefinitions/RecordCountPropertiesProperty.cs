@@ -1,13 +1,12 @@
 using System.Diagnostics.CodeAnalysis;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.Packages.Patterns.Custom;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
+using Artech.Packages.Patterns.Custom;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {

@@ -1,14 +1,13 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.Packages.Patterns.Custom;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using LanviRa.Utils;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {

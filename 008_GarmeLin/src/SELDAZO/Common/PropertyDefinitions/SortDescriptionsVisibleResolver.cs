@@ -1,7 +1,6 @@
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 
-using Jalnora.Genexus.Common.Properties.ATT;
+using static Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 

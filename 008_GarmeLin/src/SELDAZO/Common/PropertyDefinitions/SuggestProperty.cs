@@ -1,6 +1,5 @@
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Properties.Values;
+using Artech.Common.Properties;
 using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions

@@ -3,6 +3,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
     using Artech.Common.Properties;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+    using Jalnora.SELDAZO.Common.Types;
 
     /// <summary>
     /// Derives from the abstract switch resolver. It only supplies how the control type is read

@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
@@ -9,7 +9,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
     /// </summary>
     public class ToggleStylePropertyVisibleResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ToggleStylePropertyVisibleResolver
     {
-        protected override Jalnora.SELDAZO.Common.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
+        protected override Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum GetControlType(IPropertyBag properties)
         {
             // Reads through GetControlTypePropertyName so the key is defined in one place.
             return CommonControlInfo.LoadControlTypeEnumFromString(properties.GetPropertyValue<string>(this.GetControlTypePropertyName()));

@@ -1,14 +1,14 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
 using System;
 using System.Linq;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
     
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {
@@ -66,7 +66,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
                     // with no counterpart fall back to the default.
                     switch (ControlTypeProperty.Instance.GetValue(controlInfoPatternElement.Attributes))
                     {
-                        case LanviRaControlType_Enum.Combo:
+                        case LanviRaControlType_Enum.ComboBox:
                             ControlTypeProperty.Instance.SetValue(controlInfoPatternElement.Attributes, LanviRaControlType_Enum.DualListbox);
                             break;
                         case LanviRaControlType_Enum.Color:
@@ -76,7 +76,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
                             {
                                 // An edit control without suggest has no collection form, so it is
                                 // reset. With suggest it becomes a multiple-input suggest.
-                                if (SuggestProperty.Instance.GetValue(controlInfoPatternElement.Attributes) == Genexus.Common.Properties.ATT.Suggest_Enum.NoSuggest)
+                                if (SuggestProperty.Instance.GetValue(controlInfoPatternElement.Attributes) == Artech.Genexus.Common.Properties.ATT.Suggest_Enum.No)
                                 {
                                     ControlTypeProperty.Instance.Reset(controlInfoPatternElement.Attributes);
                                 }
@@ -89,7 +89,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
                         default:
                             // Any other control is kept only if it accepts collection variables.
                             // Otherwise it is reset.
-                            if (!ControlInfo.ControlTypeProperty.SupportsCollectionVariables(ControlTypeProperty.Instance.GetValue(controlInfoPatternElement.Attributes)))
+                            if (!Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ControlTypeProperty.SupportsCollectionVariables(ControlTypeProperty.Instance.GetValue(controlInfoPatternElement.Attributes)))
                                 ControlTypeProperty.Instance.Reset(controlInfoPatternElement.Attributes);
                             break;
                     }

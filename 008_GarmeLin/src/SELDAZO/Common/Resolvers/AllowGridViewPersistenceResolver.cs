@@ -1,14 +1,13 @@
 using Artech.Common.Collections;
-using Artech.Common.Extensions;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Resolvers;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Artech.Genexus.Common.Entities.Responsive;
 using Artech.Packages.Patterns.Objects;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;
+using LanviRa.Utils;
 
 namespace GarmeLin.SELDAZO.Common.Resolvers
 {

@@ -3,7 +3,6 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Genexus.Common.Objects;
-using GX;
 using Artech.Common.Collections;
 
 namespace GarmeLin.SELDAZO.Common.Resolvers

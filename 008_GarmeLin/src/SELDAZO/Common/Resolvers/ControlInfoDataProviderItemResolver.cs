@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 
 namespace GarmeLin.SELDAZO.Common.Resolvers
 {

@@ -1,7 +1,7 @@
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
 
 namespace GarmeLin.SELDAZO.Common.Resolvers
 {

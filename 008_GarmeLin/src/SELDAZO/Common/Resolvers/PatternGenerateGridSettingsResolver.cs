@@ -1,5 +1,4 @@
 using Artech.Common.Collections;
-using Artech.Common.Extensions;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Resolvers;

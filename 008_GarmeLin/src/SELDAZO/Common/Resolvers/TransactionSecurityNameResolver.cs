@@ -1,6 +1,6 @@
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Diagnostics;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
 using System.Runtime.CompilerServices;
 
 namespace GarmeLin.SELDAZO.Common.Resolvers

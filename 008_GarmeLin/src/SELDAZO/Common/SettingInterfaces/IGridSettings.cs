@@ -1,4 +1,4 @@
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 
 namespace GarmeLin.SELDAZO.Common.SettingInterfaces
 {

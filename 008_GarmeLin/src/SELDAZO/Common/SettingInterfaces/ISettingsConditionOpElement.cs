@@ -1,4 +1,4 @@
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 
 namespace GarmeLin.SELDAZO.Common.SettingInterfaces

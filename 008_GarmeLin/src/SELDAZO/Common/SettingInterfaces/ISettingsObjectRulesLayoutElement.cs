@@ -1,5 +1,5 @@
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Objects;
 
 namespace GarmeLin.SELDAZO.Common.SettingInterfaces
 {

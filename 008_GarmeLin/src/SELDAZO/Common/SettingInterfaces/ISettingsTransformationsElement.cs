@@ -1,4 +1,4 @@
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 
 namespace GarmeLin.SELDAZO.Common.SettingInterfaces
 {

@@ -4,46 +4,31 @@ using System.Linq;
 using Artech.Architecture.Common;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Events;
-using Artech.Architecture.Common.JSonContract;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Common.Storage;
 using Artech.Common;
 using Artech.Common.Collections;
 using Artech.Common.Diagnostics;
-using Artech.Common.Threading;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Assets;
-using Artech.Genexus.Common.CoreServices.Indexing;
-using Artech.Genexus.Common.CoreServices.Reorganization;
-using Artech.Genexus.Common.CoreServices.Reorganization.Filters;
-using Artech.Genexus.Common.Exceptions;
-using Artech.Genexus.Common.Interfaces;
-using Artech.Genexus.Common.Interfaces.Indexing;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Objects.Reorganization;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.Parts.Reorganization;
 using Artech.Genexus.Common.Parts.SDT;
 using Artech.Genexus.Common.Services;
-using Artech.Genexus.Common.Services.Reorganization;
 using Artech.Genexus.Common.Types;
 using Artech.Udm.Framework;
-using Artech.Udm.Framework.Expressions;
 using Artech.Udm.Framework.References;
 
-using GX;
 using Microsoft.Build.Framework;
 using LanviRa.Utils;
 using System.Security.Cryptography;
 using System.Threading;
-using Artech.Genexus.Common.Packages.Reorganization;
 using Artech.Packages.Patterns.Objects;
 using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.Common.Entities;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
 
 
 namespace GarmeLin.SELDAZO.Common.Tasks
@@ -119,7 +104,7 @@ namespace GarmeLin.SELDAZO.Common.Tasks
 		/// </summary>
 		private static bool ApplyDesigner(KBModel currentModel)
 		{
-			Package a_package = Package.GetPackage;
+			Jalnora.SELDAZO.ObjectDesigner.Package a_package = Jalnora.SELDAZO.ObjectDesigner.Package.GetPackage;
 
 			BaseCollection<string> outFailedTransactionObjects = new BaseCollection<string>();
 			bool b = a_package.UpdatePanelsForAllGenerators(currentModel, outFailedTransactionObjects);

@@ -27,6 +27,10 @@ namespace Artech.Architecture.Common.Objects
         public KBVersion KBVersion => Environment?.Version;
         public KBEnvironment Environment { get; internal set; }
         public bool IsReadOnly { get; set; }
+        /// <summary>Whether the model's changes can be saved (a read-only model's cannot).</summary>
+        public bool AllowSave => !IsReadOnly;
+        /// <summary>Whether the model belongs to a knowledge base.</summary>
+        public bool IsValid => KB != null;
         public string TargetPath { get; set; }
         public bool IsDesignModel => KB.DesignModel == this;
 

@@ -25,8 +25,10 @@ namespace Artech.Architecture.Common.Objects
             CreateParts();
         }
 
-        /// <summary>The type is the class's [Guid]; the argument names it as the host's constructor does.</summary>
-        protected KBObject(KBModel model, Guid type) : this(model) { }
+        /// <summary>An object of a type a package declares: the argument names its type.</summary>
+        protected KBObject(KBModel model, Guid type) : this(model) { m_type = type; }
+
+        private readonly Guid? m_type;
 
         /// <summary>Creates the parts every object of the type has.</summary>
         protected virtual void CreateParts() { }
@@ -71,8 +73,8 @@ namespace Artech.Architecture.Common.Objects
                 Categories.Add(category);
         }
 
-        /// <summary>The .NET type's [Guid] is the object type.</summary>
-        public Guid TypeGuid => GetType().GUID;
+        /// <summary>The object type: the one its constructor named, else the .NET type's [Guid].</summary>
+        public Guid TypeGuid => m_type ?? GetType().GUID;
         /// <summary>The name of the object's type.</summary>
         public string TypeName => TypeDescriptor?.Name ?? GetType().Name;
 
@@ -135,6 +137,10 @@ namespace Artech.Architecture.Common.Objects
             if (!m_definitionExtended)
             {
                 m_definitionExtended = true;
+                // Every object has a name and a description.
+                foreach (string name in new[] { "Name", "Description" })
+                    if (definition.Get(name) == null)
+                        definition.Add(new PropDefinition(name, typeof(string)));
                 // The definitions packages added for this object type (AbstractPackage.AddPropertiesDefinition).
                 PropertiesDefinition registered = PropertiesDefinition.GetRegistered(GetType().FullName);
                 if (registered != null)

@@ -18,5 +18,11 @@ namespace Artech.Architecture.Common.Services
         string ObjectDescription { get; }
         /// <summary>The object as the export file holds it.</summary>
         Artech.Architecture.Common.Objects.KBObject Object { get; }
+
+        /// <summary>Readies the item to be imported into the target model by the import.</summary>
+        void PrepareImport(KBModel sourceModel, KBModel targetModel, Artech.Architecture.BL.Framework.Services.IKnowledgeManagerImport import);
+
+        /// <summary>Imports the prepared item (PrepareImport first).</summary>
+        void Save();
     }
 }

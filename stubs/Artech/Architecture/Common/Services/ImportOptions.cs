@@ -14,6 +14,9 @@ namespace Artech.Architecture.Common.Services
 
         public static ImportOptions NoBackup => new ImportOptions { AutomaticBackup = false };
 
+        /// <summary>New options with every default value.</summary>
+        public static ImportOptions Default => new ImportOptions();
+
         public bool AllowCreateModuleObject { get; set; } = true;
         public bool AllowCreateParentObjects { get; set; } = true;
         public bool AllowMissingCategories { get; set; }

@@ -7,5 +7,8 @@ namespace Artech.Architecture.Language.Parser
     {
         OutputMessages Output { get; }
         bool Validate(ParserInfo info, string expression);
+
+        /// <summary>Hands the tokens of the source to the tokenizer; false when the tokenizer stopped.</summary>
+        bool Tokenize(IParserTokenizer tokenizer, bool normalize, ParserInfo info, string source);
     }
 }

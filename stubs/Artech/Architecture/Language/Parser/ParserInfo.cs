@@ -20,6 +20,13 @@ namespace Artech.Architecture.Language.Parser
             KBObject = obj;
         }
 
+        public ParserInfo(ParserType type) : this((KBModel)null, type) { }
+
+        /// <summary>Named values that tell the parser the context of the text (e.g. which grammar variant).</summary>
+        public IDictionary<string, object> ContextInfo { get; } = new Dictionary<string, object>();
+
+        public void SetContextInfo(string name, object value) => ContextInfo[name] = value;
+
         public KBModel Model { get; }
         public KBObject KBObject { get; }
         public ParserType Type { get; }

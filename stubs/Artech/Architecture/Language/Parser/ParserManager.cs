@@ -46,6 +46,37 @@ namespace Artech.Architecture.Language.Parser
             return !Output.HasErrors;
         }
 
+        /// <summary>Token kinds handed to a tokenizer.</summary>
+        public const int WordToken = 1, NumberToken = 2, StringToken = 3, SpaceToken = 4, SymbolToken = 5;
+
+        /// <summary>Splits the source into words, numbers, strings, white space and symbols and hands each to the tokenizer, in order.</summary>
+        public bool Tokenize(IParserTokenizer tokenizer, bool normalize, ParserInfo info, string source)
+        {
+            if (info != null)
+                foreach (var context in info.ContextInfo)
+                    tokenizer.SetContextProperty(context.Key, context.Value);
+            source = source ?? string.Empty;
+            int row = 1, col = 1, id = 0, i = 0;
+            while (i < source.Length)
+            {
+                int start = i, kind;
+                char c = source[i];
+                if (char.IsWhiteSpace(c)) { kind = SpaceToken; while (i < source.Length && char.IsWhiteSpace(source[i])) i++; }
+                else if (char.IsLetter(c) || c == '_' || c == '&') { kind = WordToken; i++; while (i < source.Length && (char.IsLetterOrDigit(source[i]) || source[i] == '_' || source[i] == '.')) i++; }
+                else if (char.IsDigit(c)) { kind = NumberToken; while (i < source.Length && (char.IsDigit(source[i]) || source[i] == '.')) i++; }
+                else if (c == '"' || c == '\'') { kind = StringToken; i++; while (i < source.Length && source[i] != c) i++; if (i < source.Length) i++; }
+                else { kind = SymbolToken; i++; }
+                string text = source.Substring(start, i - start);
+                if (normalize && kind == SpaceToken)
+                    text = " ";
+                if (!tokenizer.SetToken(kind, row, col, text, id++))
+                    return false;
+                foreach (char t in source.Substring(start, i - start))
+                    if (t == '\n') { row++; col = 1; } else col++;
+            }
+            return true;
+        }
+
         private static bool IsKnownVariable(ParserInfo info, string name)
         {
             var provider = info.CodeDocument?.GetInfoProvider<IVariablesProvider>();

@@ -14,6 +14,7 @@ namespace Artech.Architecture.Language.Parser
         Rules = 4,
         Events = 5,
         WwkPatternInstance = 6,
-        Default = 7
+        Default = 7,
+        Source = 8
     }
 }

@@ -1,5 +1,8 @@
-// Stand-in for the host IDE SDK: the markup that opens and closes a section (div) of a web form.
+// Stand-in for the host IDE SDK: the markup of a (classic, HTML) web form: sections (div), tables, rows, cells, text blocks, variables, buttons, images, groups.
+// Each control is an element with id, class and the given properties as attributes.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace Artech.Genexus.Common.Helpers
@@ -18,6 +21,79 @@ namespace Artech.Genexus.Common.Helpers
             return sb.Append(">").ToString();
         }
 
+        public static string BeginSection(string controlName, string themeClass, IDictionary<string, object> properties) =>
+            Tag("div", Attrs(controlName, themeClass), properties, false);
+
         public static string EndSection() => "</div>";
+
+        public static string BeginTable() => "<table>";
+        public static string BeginTable(string name, string themeClass = null, IDictionary<string, object> properties = null) =>
+            Tag("table", Attrs(name, themeClass), properties, false);
+        /// <summary>A table with its cell spacing and padding (each written when given).</summary>
+        public static string BeginTable(string name, string themeClass, int? cellSpacing, int? cellPadding, IDictionary<string, object> properties = null) =>
+            Tag("table", With(With(Attrs(name, themeClass), "cellSpacing", cellSpacing), "cellPadding", cellPadding), properties, false);
+        public static string EndTable() => "</table>";
+
+        public static string BeginTableRow() => "<tr>";
+        public static string EndTableRow() => "</tr>";
+
+        public static string BeginTableCell() => "<td>";
+        public static string EndTableCell() => "</td>";
+
+        /// <summary>A grid with its conditions, order, rows, back color style, cell spacing and padding (each written when given).</summary>
+        public static string BeginGrid(string name, string themeClass, string conditions, string order, int? rows, Artech.Genexus.Common.Properties.HTMLSFL.BackColorStyle_Enum backColorStyle, int? cellSpacing, int? cellPadding, IDictionary<string, object> properties = null)
+        {
+            var attrs = With(With(With(Attrs(name, themeClass), "conditions", string.IsNullOrEmpty(conditions) ? null : conditions), "order", string.IsNullOrEmpty(order) ? null : order), "rows", rows);
+            attrs = With(With(With(attrs, "backColorStyle", backColorStyle), "cellSpacing", cellSpacing), "cellPadding", cellPadding);
+            return Tag("grid", attrs, properties, false);
+        }
+        public static string EndGrid() => "</grid>";
+
+        /// <summary>A free-style grid (each row a free layout), with its number of columns when given.</summary>
+        public static string BeginFreeStyleGrid(string name, string themeClass, int? columns = null, IDictionary<string, object> properties = null) =>
+            Tag("freestylegrid", With(Attrs(name, themeClass), "columns", columns), properties, false);
+        public static string EndFreeStyleGrid() => "</freestylegrid>";
+
+        public static string BeginGroup(string name, string themeClass, string caption, IDictionary<string, object> properties = null) =>
+            Tag("fieldset", With(Attrs(name, themeClass), "caption", caption), properties, false);
+        public static string EndGroup() => "</fieldset>";
+
+        public static string TextBlock(string name, string themeClass, string text, IDictionary<string, object> properties = null) =>
+            Tag("textblock", With(Attrs(name, themeClass), "caption", text), properties, true);
+
+        /// <summary>A variable's control (its name written with the leading '&amp;'); the control info is the host's and is not written.</summary>
+        public static string Variable(string name, string themeClass = null, object controlInfo = null, IDictionary<string, object> properties = null) =>
+            Tag("variable", With(Attrs(null, themeClass), "attribute", name.VariableName()), properties, true);
+
+        /// <summary>A variable shown as a column of a grid, with its title and visibility.</summary>
+        public static string GridVariable(string name, string themeClass, string title, bool? visible, object controlInfo, IDictionary<string, object> properties) =>
+            Tag("variable", With(With(With(Attrs(null, themeClass), "attribute", name.VariableName()), "title", title), "visible", visible), properties, true);
+
+        public static string Button(string name, string themeClass, string caption, string clickEvent, IDictionary<string, object> properties = null) =>
+            Tag("button", With(With(Attrs(name, themeClass), "caption", caption), "onClickEvent", clickEvent), properties, true);
+
+        public static string Image(string name, string themeClass, string image, string clickEvent, string tooltip, IDictionary<string, object> properties = null) =>
+            Tag("img", With(With(With(Attrs(name, themeClass), "image", image), "onClickEvent", clickEvent), "tooltip", tooltip), properties, true);
+
+        private static List<KeyValuePair<string, object>> Attrs(string name, string themeClass) =>
+            With(With(new List<KeyValuePair<string, object>>(), "id", string.IsNullOrEmpty(name) ? null : name), "class", string.IsNullOrEmpty(themeClass) ? null : themeClass);
+
+        /// <summary>Adds the attribute when it has a value.</summary>
+        private static List<KeyValuePair<string, object>> With(List<KeyValuePair<string, object>> attrs, string name, object value)
+        {
+            if (value != null)
+                attrs.Add(new KeyValuePair<string, object>(name, value));
+            return attrs;
+        }
+
+        private static string Tag(string element, List<KeyValuePair<string, object>> attrs, IDictionary<string, object> properties, bool close)
+        {
+            var sb = new StringBuilder("<").Append(element);
+            // A property given by the caller replaces the attribute of the same name.
+            var all = attrs.Where(a => properties == null || !properties.ContainsKey(a.Key)).Concat(properties ?? new Dictionary<string, object>());
+            foreach (var a in all.Where(a => a.Value != null))
+                sb.Append(' ').Append(a.Key).Append("=\"").Append(System.Security.SecurityElement.Escape(Convert.ToString(a.Value, System.Globalization.CultureInfo.InvariantCulture))).Append('"');
+            return sb.Append(close ? "/>" : ">").ToString();
+        }
     }
 }

@@ -32,6 +32,17 @@ namespace Artech.Genexus.Common.Objects
         /// <summary>The attributes of the group, named (comma separated) in its "Attributes" property.</summary>
         public IList<Attribute> GetAttributes() => (GetPropertyValue<string>("Attributes") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(n => Attribute.Get(Model, n.Trim())).Where(a => a != null).ToList();
 
+        /// <summary>The group's members: each attribute of the group with the attribute it is a subtype of.</summary>
+        public GroupStructurePart GroupStructure
+        {
+            get
+            {
+                var structure = new GroupStructurePart();
+                structure.Members.AddRange(GetAttributes().Select(a => new GroupMember { Subtype = a, Supertype = a.SuperType }));
+                return structure;
+            }
+        }
+
         /// <summary>The groups holding the attribute.</summary>
         public static IEnumerable<Group> GetWithAttribute(Attribute attribute) => GetAll(attribute.Model).Where(g => g.GetAttributes().Contains(attribute)).ToList();
     }

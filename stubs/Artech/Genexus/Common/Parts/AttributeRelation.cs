@@ -8,5 +8,7 @@ namespace Artech.Genexus.Common.Parts
         public TransactionLevel RelatedLevel { get; set; }
         /// <summary>The transaction on the other side of the relation.</summary>
         public Artech.Genexus.Common.Objects.Transaction RelatedTransaction { get; set; }
+        /// <summary>The attribute on the other side of the relation.</summary>
+        public Artech.Genexus.Common.Objects.Attribute Related { get; set; }
     }
 }

@@ -27,5 +27,8 @@ namespace Artech.Genexus.Common.Parts
         public IEnumerable<TransactionAttribute> GetAttributes() => Root.GetAllItems<TransactionAttribute>().ToList();
 
         public TransactionAttribute GetAttribute(Artech.Genexus.Common.Objects.Attribute attribute) => Root.GetAllItems<TransactionAttribute>().FirstOrDefault(a => a.Attribute == attribute);
+
+        /// <summary>The attribute of that name anywhere in the structure (null when the transaction does not have it).</summary>
+        public TransactionAttribute GetAttribute(string name) => Root.GetAllItems<TransactionAttribute>().FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));
     }
 }

@@ -28,7 +28,7 @@ namespace Artech.Genexus.Common.Parts
         public IEnumerable<TransactionLevel> Levels => GetItems<TransactionLevel>();
 
         /// <summary>The level's key attributes.</summary>
-        public IList<TransactionAttribute> PrimaryKey => Attributes.Where(a => a.IsKey).ToList();
+        public Artech.Common.Collections.BaseCollection<TransactionAttribute> PrimaryKey => new Artech.Common.Collections.BaseCollection<TransactionAttribute>(Attributes.Where(a => a.IsKey));
 
         /// <summary>The attribute that describes the level (null when none is marked).</summary>
         public TransactionAttribute DescriptionAttribute => Attributes.FirstOrDefault(a => a.IsDescriptionAttribute);

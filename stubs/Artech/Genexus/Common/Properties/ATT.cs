@@ -47,6 +47,8 @@ namespace Artech.Genexus.Common.Properties
             Values = 0,
             Descriptions = 1,
             LookupCombo = 2,
+            Read = 3,
+            HIDDEN = 4,
         }
 
         public enum DataSourceFrom_Enum
@@ -96,5 +98,14 @@ namespace Artech.Genexus.Common.Properties
         public static EnumValues GetEnumValues(IPropertyBag bag) => bag.GetPropertyValue(EnumValuesName) as EnumValues;
 
         public static void SetEnumValues(IPropertyBag bag, EnumValues values) => bag.SetPropertyValue(EnumValuesName, values);
+
+        /// <summary>Whether numbers show the thousand separator (property idTHOUSANDSEP of an attribute or domain).</summary>
+        public static bool GetThousandSeparator(IPropertyBag bag) => bag.GetPropertyValue<bool>("idTHOUSANDSEP");
+
+        /// <summary>Whether numbers are filled with zeros on the left (property idNUMNUMBERS).</summary>
+        public static bool GetLeftFill(IPropertyBag bag) => bag.GetPropertyValue<bool>("idNUMNUMBERS");
+
+        /// <summary>The text shown before numbers (property idNUMPREFIX; null when none).</summary>
+        public static string GetPrefix(IPropertyBag bag) => bag.GetPropertyValue<string>("idNUMPREFIX");
     }
 }

@@ -5,7 +5,9 @@ namespace Artech.Genexus.Common.Properties
     {
         public enum AlignItems_Enum
         {
-
+            Start,
+            Center,
+            Middle,
         }
     }
 }

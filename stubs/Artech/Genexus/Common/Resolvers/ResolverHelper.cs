@@ -21,6 +21,7 @@ namespace Artech.Genexus.Common.Resolvers
                 case KBObject obj: return obj.Model;
                 case KBObjectPart part: return part.Model;
                 case KBModelPart modelPart: return modelPart.Model;
+                case PropertyManager manager when manager.Owner is IPropertyBag owner && owner != manager: return GetModel(owner);
                 default: return null;
             }
         }
@@ -31,6 +32,7 @@ namespace Artech.Genexus.Common.Resolvers
             {
                 case KBObject obj: return obj;
                 case KBObjectPart part: return part.KBObject;
+                case PropertyManager manager when manager.Owner is IPropertyBag owner && owner != manager: return GetObject(owner);
                 default: return null;
             }
         }

@@ -13,5 +13,8 @@ namespace Artech.Genexus.Common.Services
         public static UserControlsManager UserControlsManager { get; set; } = new UserControlsManager();
         public static TransactionRelations TransactionRelations { get; set; } = new TransactionRelations();
         public static LanguageService Language { get; set; } = new LanguageService();
+
+        /// <summary>Whether the language service (parsers) can be used.</summary>
+        public static bool IsLanguageAvailable => Language != null;
     }
 }

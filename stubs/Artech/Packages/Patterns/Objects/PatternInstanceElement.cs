@@ -33,7 +33,7 @@ namespace Artech.Packages.Patterns.Objects
 
         public string InternalPath => Parent == null ? Type : Parent.InternalPath + "/" + Type;
 
-        public IEnumerable<PatternInstanceElement> SelectElements(string xpath)
+        public IList<PatternInstanceElement> SelectElements(string xpath)
         {
             var map = new Dictionary<XmlNode, PatternInstanceElement>();
             XmlNode context = ToXml(map);

@@ -11,6 +11,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
 
 namespace GarmeLin.K2B.Common.Helpers.Actions
 {
@@ -47,7 +49,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
             // 1, 2 and 3, and EventBody matches on the same numbers.
             _comboActionElement.GetActionsInCombo().ForEach(actionInCombo =>
             {
-                _insideComboActions.Add(new InsideComboAction(caseNumber, _comboActionElement.GetName(), actionInCombo));
+                _insideComboActions.Add(new ActionInActionGroup(caseNumber, _comboActionElement.GetName(), actionInCombo));
                 caseNumber = caseNumber + 1;
             }
             );
@@ -82,13 +84,13 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
         public string ToHtml()
         {
             IComboActionTheme comboActionThemeNode = GetComboActionThemeNode();
-            K2BGeneralSettings k2BGeneralSettings = K2BGeneralSettings.GetK2BGeneralSettings(GetModel());
+            SELDAZOGeneralSettings k2BGeneralSettings = SELDAZOGeneralSettings.Get(GetModel());
 
-            string code = Jalnora.Genexus.Common.Helpers.WebForm.BeginTable("TableActionCombo" + _comboActionElement.GetName(), comboActionThemeNode.TableActionCombo, 0, 0);
+            string code = Artech.Genexus.Common.Helpers.WebForm.BeginTable("TableActionCombo" + _comboActionElement.GetName(), comboActionThemeNode.TableActionCombo, 0, 0);
 
             code = code + "<TR>";
             code = code + "<TD align=\"left\" valign=\"middle\">";
-            code = code + Jalnora.Genexus.Common.Helpers.WebForm.Variable(Jalnora.Genexus.Common.Helpers.Variables.VariableName(_comboActionElement.GetName()), comboActionThemeNode.ActionAttribute);
+            code = code + Artech.Genexus.Common.Helpers.WebForm.Variable(Artech.Genexus.Common.Helpers.Variables.VariableName(_comboActionElement.GetName()), comboActionThemeNode.ActionAttribute);
             code = code + "</TD>";
 
             // The trigger image is only needed when choosing an item does not run the action by
@@ -112,12 +114,12 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
                 {
                     args.Add("alt", k2BGeneralSettings.GetPropertyValue<string>("SelectActionInComboTooltip"));
                 }
-                code = code + Jalnora.Genexus.Common.Helpers.WebForm.Image(ButtonTriggerActionName, "K2BActionImageCombo", imageSource, null, k2BGeneralSettings.GetPropertyValue<string>("SelectActionInComboTooltip"), args);
+                code = code + Artech.Genexus.Common.Helpers.WebForm.Image(ButtonTriggerActionName, "K2BActionImageCombo", imageSource, null, k2BGeneralSettings.GetPropertyValue<string>("SelectActionInComboTooltip"), args);
                 code = code + "</TD>";
             }
 
             code = code + "</TR>";
-            code = code + Jalnora.Genexus.Common.Helpers.WebForm.EndTable();
+            code = code + Artech.Genexus.Common.Helpers.WebForm.EndTable();
 
             return code;
         }
@@ -126,7 +128,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
         public string ToAbstractLayout()
         {
             IComboActionTheme comboActionThemeNode = GetComboActionThemeNode();
-            K2BGeneralSettings k2BGeneralSettings = K2BGeneralSettings.GetK2BGeneralSettings(GetModel());
+            SELDAZOGeneralSettings k2BGeneralSettings = SELDAZOGeneralSettings.Get(GetModel());
             KBObjectReference imageReferenceObject = k2BGeneralSettings.GetPropertyValue<KBObjectReference>("SelectActionInComboImage");
             Dictionary<string, object> properties = new Dictionary<string, object>();
             // The label is hidden because the combo's own item 0 already carries the caption.
@@ -138,7 +140,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
             code.Append(WebLayoutHelper.BeginTableRow());
             code.Append(WebLayoutHelper.BeginTableCell(null, "LanviRaTableCell_ActionContainer"));
             // LanviRaEnhancedCombo is appended to the theme class, and the theme class is kept.
-            code.Append(WebLayoutHelper.Variable(Genexus.Common.Helpers.Variables.VariableName(_comboActionElement.GetName()), comboActionThemeNode.ActionAttribute + " LanviRaEnhancedCombo", null, null, properties));
+            code.Append(WebLayoutHelper.Variable(Artech.Genexus.Common.Helpers.Variables.VariableName(_comboActionElement.GetName()), comboActionThemeNode.ActionAttribute + " LanviRaEnhancedCombo", null, null, properties));
             code.Append(WebLayoutHelper.EndTableCell());
             if (k2BGeneralSettings.GetPropertyValue<bool>("ExecuteComboActionOnClick") == false)
             {
@@ -167,7 +169,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
             // The combo value is a VARCHAR of length 4 holding the case number, so the numbers
             // written by AddItem and compared in EventBody must fit in four characters, for
             // example "12".
-            Helper.AddVariable(varDefinitions, _comboActionElement.GetName(), Jalnora.Genexus.Common.Helpers.Variables.Basic(_comboActionElement.GetName(), null, eDBType.VARCHAR, 4, 0, false, vardef));
+            Helper.AddVariable(varDefinitions, _comboActionElement.GetName(), Artech.Genexus.Common.Helpers.Variables.Basic(_comboActionElement.GetName(), null, eDBType.VARCHAR, 4, 0, false, vardef));
         }
 
 
@@ -190,7 +192,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
             // With AddStartEndCaptionInComboActions the caption is wrapped in the start and end
             // captions from K2BSymbols. Otherwise only the merged caption, or the element name, is
             // used.
-            if (K2BGeneralSettings.GetK2BGeneralSettings(GetModel()).GetPropertyValue<bool>("AddStartEndCaptionInComboActions"))
+            if (SELDAZOGeneralSettings.Get(GetModel()).GetPropertyValue<bool>("AddStartEndCaptionInComboActions"))
             {
                 sb.AppendLine(string.Format("{0}.AddItem(0, {1}.ComboActionStartCaption + \"{2}\" + {1}.ComboActionEndCaption)", ControlName(), "K2BSymbols", Helper.MergeProperty(_comboActionElement.GetCaption(), _comboActionElement.GetName())));
             }
@@ -221,9 +223,18 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        /// <summary>
+        /// Joined from ActionGroup (the later variant of this class, whose IActionImplementation
+        /// requires it): the combo counts as visible while it has items.
+        /// </summary>
+        public string GetVisibilityCheckCondition()
+        {
+            return _comboActionElement.GetName() + ".Count > 0";
+        }
+
         protected string ControlName()
         {
-            return Jalnora.Genexus.Common.Helpers.Variables.VariableName(_comboActionElement.GetName());
+            return Artech.Genexus.Common.Helpers.Variables.VariableName(_comboActionElement.GetName());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -254,7 +265,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string EventName()
         {
-            K2BGeneralSettings k2BGeneralSettings = K2BGeneralSettings.GetK2BGeneralSettings(GetModel());
+            SELDAZOGeneralSettings k2BGeneralSettings = SELDAZOGeneralSettings.Get(GetModel());
             // With ExecuteComboActionOnClick the event fires on the combo itself. Otherwise it
             // fires on the trigger image, which the layout methods emit only when that setting is
             // false, so both sides must read the same setting.
@@ -266,7 +277,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string EventBody()
         {
-            K2BGeneralSettings k2BGeneralSettings = K2BGeneralSettings.GetK2BGeneralSettings(GetModel());
+            SELDAZOGeneralSettings k2BGeneralSettings = SELDAZOGeneralSettings.Get(GetModel());
             StringBuilder sb = new StringBuilder();
 
             // Each inside action adds a "Case &Combo = n" branch that calls its own subroutine. A
@@ -274,7 +285,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
             sb.Append("Do Case");
             foreach (var item in _insideComboActions)
             {
-                var inside = item as InsideComboAction;
+                var inside = item as ActionInActionGroup;
                 sb.Append(Environment.NewLine);
                 sb.AppendFormat("Case {0} = {1}", ControlName(), inside.CaseNumber);
                 sb.Append(Environment.NewLine);

@@ -5,7 +5,9 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using System.Text;
 using System.Collections.Generic;
-using GarmeLin.K2B.Common.Helpers.Query.GeneratorComponents;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.Item;
 
 namespace GarmeLin.K2B.Common.Helpers.Actions
 {
@@ -31,7 +33,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
         protected override string EventBody()
         {
             StringBuilder sb = new StringBuilder();
-            K2BGeneralSettings settings = K2BGeneralSettings.GetK2BGeneralSettings(GetModel());
+            SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(GetModel());
 
             // A RowSelection value other than "None" or "Multiple" falls through to the single-row
             // branch below.
@@ -93,7 +95,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
             {
                 if (_action.GetTarget() == "PopUp")
                 {
-                    AppendPopUpInvokationCode(sb, K2BGeneralSettings.GetK2BGeneralSettings(GetModel()));
+                    AppendPopUpInvokationCode(sb, SELDAZOGeneralSettings.Get(GetModel()));
                 }
                 else
                 {

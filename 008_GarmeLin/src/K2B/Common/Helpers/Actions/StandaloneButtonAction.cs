@@ -7,8 +7,10 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using GarmeLin.K2B.Common.SettingInterfaces;
 using GarmeLin.K2B.Common.CommonElements;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.K2B.Common.Helpers.Actions
 {
@@ -24,7 +26,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
 		}
 
 		/// <summary>
-		/// Prefers the theme resolved through the owning instance; a K2BActionElement's own theme
+		/// Prefers the theme resolved through the owning instance; a SELDAZOActionElement's own theme
 		/// is used only when the instance cannot supply one. Returns null otherwise.
 		/// </summary>
 		private ISettingsThemeElement GetSettingsThemeElement()
@@ -34,9 +36,9 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
 			{
 				return getObjectTheme.GetObjectTheme<ISettingsThemeElement>(_action as IK2BInstanceElement);
 			}
-			else if (_action is K2BActionElement)
+			else if (_action is SELDAZOActionElement)
 			{
-				return (_action as K2BActionElement).ISettingsThemeElement;
+				return (_action as SELDAZOActionElement).ISettingsThemeElement;
 			}
 			return null;
 		}
@@ -44,7 +46,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
 		public void GetPropertiesForControl(out Dictionary<string, object> properties, out string validTheme, out string validCaption)
 		{
 			// Caption is merged with the action name, which is also the control name.
-			validCaption = Jalnora.SELDAZO.Common.Helpers.Helper.MergeProperty(this._action.GetCaption(), this._action.GetName());
+			validCaption = GarmeLin.SELDAZO.Common.Helper.MergeProperty(this._action.GetCaption(), this._action.GetName());
 
 			// An explicit button class on the action wins; the theme is consulted only when it is
 			// null or empty.

@@ -8,6 +8,9 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using GarmeLin.K2B.Common.SettingInterfaces;
 using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 
 namespace GarmeLin.K2B.Common.Helpers.Actions
@@ -43,7 +46,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
 			}
 			return WebForm.Image(
 					this.ControlName(),
-					Jalnora.SELDAZO.Common.Helpers.Helper.MergeProperty(Action.GetImageClass(), GetIImageTheme().Action),
+					GarmeLin.SELDAZO.Common.Helper.MergeProperty(Action.GetImageClass(), GetIImageTheme().Action),
 					Action.GetImageName(),
 					this.EventName(),
 					Action.GetTooltip(),
@@ -63,7 +66,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
 				properties["alt"] = Action.GetAlternateText();
 			}
 
-			string imageClass = Jalnora.SELDAZO.Common.Helpers.Helper.MergeProperty(Action.GetImageClass(), GetIImageTheme().Action);
+			string imageClass = GarmeLin.SELDAZO.Common.Helper.MergeProperty(Action.GetImageClass(), GetIImageTheme().Action);
 
 			string responsiveImageClass = WebLayoutHelper.GetResponsiveImageClass(Action.GetShowInExtraSmall(),
 				Action.GetShowInSmall(), Action.GetShowInMedium(), Action.GetShowInLarge());
@@ -89,7 +92,7 @@ namespace GarmeLin.K2B.Common.Helpers.Actions
 			{
 				sb.Append(WebLayoutHelper.Image(this.ControlName(),
 												imageClass,
-												((Jalnora.Udm.Framework.Entity)Action.GetImage()).Key.ToString(),
+												((Artech.Udm.Framework.Entity)Action.GetImage()).Key.ToString(),
 												properties
 											  ));
 			}

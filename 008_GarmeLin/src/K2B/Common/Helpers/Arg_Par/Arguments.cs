@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Artech.Common.Collections;
 using GarmeLin.K2B.Common.CommonElements;
+using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.K2B.Common.Helpers.Arg_Par
 {

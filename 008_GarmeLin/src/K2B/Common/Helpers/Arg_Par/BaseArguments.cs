@@ -2,6 +2,7 @@ using Artech.Common.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GarmeLin.K2B.Common.CommonElements;
+using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.K2B.Common.Helpers.Arg_Par
 {

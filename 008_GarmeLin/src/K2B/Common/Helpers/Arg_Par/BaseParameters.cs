@@ -29,7 +29,7 @@ namespace GarmeLin.K2B.Common.Helpers.Arg_Par
         /// </summary>
         public virtual string WhereCondition()
         {
-            IBaseCollection<string> baseCollection = (IBaseCollection<string>)new Jalnora.Common.Collections.BaseCollection<string>();
+            IBaseCollection<string> baseCollection = (IBaseCollection<string>)new Artech.Common.Collections.BaseCollection<string>();
             defineParametersConditionForWhere(baseCollection);
             if (baseCollection.Count > 0)
                 return string.Format("Where {0}", (object)string.Join("\r\nWhere ", baseCollection.ToArray()));

@@ -8,6 +8,7 @@ using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using LanviRa.Utils;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
 
 namespace GarmeLin.K2B.Common.Helpers.Arg_Par
 {
@@ -54,7 +55,7 @@ namespace GarmeLin.K2B.Common.Helpers.Arg_Par
         {
             get
             {
-                IBaseCollection<string> baseCollection = (IBaseCollection<string>)new Jalnora.Common.Collections.BaseCollection<string>();
+                IBaseCollection<string> baseCollection = (IBaseCollection<string>)new Artech.Common.Collections.BaseCollection<string>();
                 using (IEnumerator<CommonParameter> enumerator = (IEnumerator<CommonParameter>)this._parametersElement.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
@@ -62,7 +63,7 @@ namespace GarmeLin.K2B.Common.Helpers.Arg_Par
                         CommonParameter current = enumerator.Current;
                         // Only parameters based on an attribute, or based on nothing, count as
                         // attributes, and names written as variables are skipped.
-                        if (current.GetBasedOn() == (KBObject)null || current.GetBasedOn() is Jalnora.Genexus.Common.Objects.Attribute)
+                        if (current.GetBasedOn() == (KBObject)null || current.GetBasedOn() is Artech.Genexus.Common.Objects.Attribute)
                         {
                             if (!Variables.IsVariableName(current.GetName()))
                                 baseCollection.Add(current.GetName());
@@ -128,9 +129,9 @@ namespace GarmeLin.K2B.Common.Helpers.Arg_Par
                 bool flag = parameters.GetName().StartsWith("&");
                 string name = parameters.GetName().Replace("&", string.Empty);
                 if (parameters.GetBasedOn() != null)
-                    GarmeLin.K2B.Common.Helpers.Helper.AddVariable(varDefinitions, name, GarmeLin.K2B.Common.Helpers.Helper.ItemHelper.DefineVariable(name, GarmeLin.K2B.Common.Helpers.Helper.TypeInfo(name, parameters.GetBasedOn() as ITypedObject, model)));
+                    GarmeLin.SELDAZO.Common.Helper.AddVariable(varDefinitions, name, GarmeLin.SELDAZO.Common.Helper.ItemHelper.DefineVariable(name, GarmeLin.SELDAZO.Common.Helper.TypeInfo(name, parameters.GetBasedOn() as ITypedObject, model)));
                 else if (!flag)
-                    GarmeLin.K2B.Common.Helpers.Helper.AddVariable(varDefinitions, name, GarmeLin.K2B.Common.Helpers.Helper.ItemHelper.DefineVariable(name, GarmeLin.K2B.Common.Helpers.Helper.TypeInfo(name, (ITypedObject)null, model)));
+                    GarmeLin.SELDAZO.Common.Helper.AddVariable(varDefinitions, name, GarmeLin.SELDAZO.Common.Helper.ItemHelper.DefineVariable(name, GarmeLin.SELDAZO.Common.Helper.TypeInfo(name, (ITypedObject)null, model)));
             }
         }
 
@@ -144,9 +145,9 @@ namespace GarmeLin.K2B.Common.Helpers.Arg_Par
                 bool flag = parameters.GetName().StartsWith("&");
                 string name = parameters.GetName().Replace("&", string.Empty);
                 if (parameters.GetBasedOn() != null)
-                    varDefinition.Add(new VariableDefinition(name, GarmeLin.K2B.Common.Helpers.Helper.TypeInfo(name, parameters.GetBasedOn() as ITypedObject, model)));
+                    varDefinition.Add(new VariableDefinition(name, GarmeLin.SELDAZO.Common.Helper.TypeInfo(name, parameters.GetBasedOn() as ITypedObject, model)));
                 else if (!flag)
-                    varDefinition.Add(new VariableDefinition(name, GarmeLin.K2B.Common.Helpers.Helper.TypeInfo(name, (ITypedObject)null, model)));
+                    varDefinition.Add(new VariableDefinition(name, GarmeLin.SELDAZO.Common.Helper.TypeInfo(name, (ITypedObject)null, model)));
             }
         }
     }

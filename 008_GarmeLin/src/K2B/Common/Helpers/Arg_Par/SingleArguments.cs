@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Item;
 
 namespace GarmeLin.K2B.Common.Helpers.Arg_Par
 {

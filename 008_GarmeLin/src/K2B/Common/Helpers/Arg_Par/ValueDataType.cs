@@ -1,3 +1,4 @@
+using Jalnora.SELDAZO.Common;
 namespace GarmeLin.K2B.Common.Helpers.Arg_Par
 {
     /// <summary>

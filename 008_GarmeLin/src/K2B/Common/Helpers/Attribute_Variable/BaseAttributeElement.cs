@@ -3,6 +3,7 @@ using Artech.Genexus.Common.Objects;
 using GarmeLin.K2B.Common.CommonElements;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Genexus.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.K2B.Common.Helpers.Attribute_Variable
 {

@@ -9,10 +9,13 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Resources;
-using GarmeLin.K2B.Common.Trn;
 using Artech.Packages.Patterns;
 using LanviRa.Utils;
+using Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using Messages = GarmeLin.SELDAZO.Common.Resources.Messages;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
 
 namespace GarmeLin.K2B.Common.Helpers.Attribute_Variable
 {
@@ -103,7 +106,7 @@ namespace GarmeLin.K2B.Common.Helpers.Attribute_Variable
             CommonControlInfo controlInfo = this.GetControlInfo();
             // Pending suggestion values are kept only for radio controls, and only when the item
             // is a collection or the radio takes its values from an attribute.
-            if (controlInfo != null && controlInfo.ControlType == ControlType_Enum.Radio && (this.IsCollection || controlInfo.DataSourceFrom == ControlDataSourceFrom_Enum.Attribute))
+            if (controlInfo != null && controlInfo.ControlType == LanviRaControlType_Enum.RadioButton && (this.IsCollection || controlInfo.DataSourceFrom == ControlDataSourceFrom_Enum.Attributes))
             {
                 VariableDefinition collectionDefinition = new VariableDefinition(this.GetSuggestPendingValuesVariableName(), this.TypeInfo)
                 {
@@ -141,7 +144,7 @@ namespace GarmeLin.K2B.Common.Helpers.Attribute_Variable
                 }
                 // Without a based-on object, the item name must match an attribute in the model,
                 // or PatternApplicationException is thrown.
-                return Jalnora.Genexus.Common.Objects.Attribute.Get(Model, K2BItemName) ?? throw new PatternApplicationException(string.Format(Messages.KBModelNotHasKBObject, "Attribute", K2BItemName));
+                return Artech.Genexus.Common.Objects.Attribute.Get(Model, K2BItemName) ?? throw new PatternApplicationException(string.Format(Messages.KBModelNotHasKBObject, "Attribute", K2BItemName));
             }
         }
 
@@ -153,9 +156,9 @@ namespace GarmeLin.K2B.Common.Helpers.Attribute_Variable
                 {
                     return (Domain)BasedOnAttDom;
                 }
-                if (BasedOnAttDom is Jalnora.Genexus.Common.Objects.Attribute)
+                if (BasedOnAttDom is Artech.Genexus.Common.Objects.Attribute)
                 {
-                    return (Jalnora.Genexus.Common.Objects.Attribute)BasedOnAttDom;
+                    return (Artech.Genexus.Common.Objects.Attribute)BasedOnAttDom;
                 }
                 throw new PatternApplicationException(Messages.TypeError);
             }

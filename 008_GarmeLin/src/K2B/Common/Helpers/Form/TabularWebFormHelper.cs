@@ -5,20 +5,18 @@ using System.Text;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Genexus.Common.Objects.Widgets;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Common;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Resolvers;
 using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.ElementInterfaces;
-using GarmeLin.K2B.Common.ElementInterfaces.IItem;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.Properties;
-using GarmeLin.K2B.Common.Tools;
 using LanviRa.Utils.Helpers;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 
 namespace GarmeLin.K2B.Common.Helpers.Form
 {
@@ -129,7 +127,7 @@ namespace GarmeLin.K2B.Common.Helpers.Form
 			// layout strategy.
 			if (htmlComponents.Count() > 0)
 			{
-				NoSkipResponsiveSizesDefault_Enum defaultResponsiveSizesValue = K2BGeneralSettings.Get(model).GetPropertyValue<NoSkipResponsiveSizesDefault_Enum>("NoSkipResponsiveSizesDefault");
+				NoSkipResponsiveSizesDefault_Enum defaultResponsiveSizesValue = SELDAZOGeneralSettings.Get(model).GetPropertyValue<NoSkipResponsiveSizesDefault_Enum>("NoSkipResponsiveSizesDefault");
 				switch (defaultResponsiveSizesValue)
 				{
 					case NoSkipResponsiveSizesDefault_Enum.AlignFields:
@@ -875,15 +873,15 @@ namespace GarmeLin.K2B.Common.Helpers.Form
 					{
 						switch (scale)
 						{
-							case ResponsiveScale.Xs:
-							case ResponsiveScale.Sm:
+							case ResponsiveScale.xs:
+							case ResponsiveScale.sm:
 								defaultLabelSize = 25;
 								break;
-							case ResponsiveScale.Md:
-								defaultLabelSize = GetLabelSizeFromResponsiveSizesForScale(rs, ResponsiveScale.Sm, row, column, rowLengths);
+							case ResponsiveScale.md:
+								defaultLabelSize = GetLabelSizeFromResponsiveSizesForScale(rs, ResponsiveScale.sm, row, column, rowLengths);
 								break;
-							case ResponsiveScale.Lg:
-								defaultLabelSize = GetLabelSizeFromResponsiveSizesForScale(rs, ResponsiveScale.Md, row, column, rowLengths);
+							case ResponsiveScale.lg:
+								defaultLabelSize = GetLabelSizeFromResponsiveSizesForScale(rs, ResponsiveScale.md, row, column, rowLengths);
 								break;
 						}
 					}
@@ -912,9 +910,9 @@ namespace GarmeLin.K2B.Common.Helpers.Form
 				return null;
 			}
 
-			uint defaultLabelWidthSm = GetLabelSizeFromResponsiveSizesForScale(rs, ResponsiveScale.Sm, row, column, rowLengths);
-			uint defaultLabelWidthMd = GetLabelSizeFromResponsiveSizesForScale(rs, ResponsiveScale.Md, row, column, rowLengths);
-			uint defaultLabelWidthLg = GetLabelSizeFromResponsiveSizesForScale(rs, ResponsiveScale.Lg, row, column, rowLengths);
+			uint defaultLabelWidthSm = GetLabelSizeFromResponsiveSizesForScale(rs, ResponsiveScale.sm, row, column, rowLengths);
+			uint defaultLabelWidthMd = GetLabelSizeFromResponsiveSizesForScale(rs, ResponsiveScale.md, row, column, rowLengths);
+			uint defaultLabelWidthLg = GetLabelSizeFromResponsiveSizesForScale(rs, ResponsiveScale.lg, row, column, rowLengths);
 
 			string sizes = "[{{\"scale\":\"sm\",\"rows\":[[{{\"width\":{0}}}, {{\"width\":{1}}}]]}},{{\"scale\":\"md\",\"rows\":[[{{\"width\":{2}}}, {{\"width\":{3}}}]]}},{{\"scale\":\"lg\",\"rows\":[[{{\"width\":{4}}}, {{\"width\":{5}}}]]}}]";
 			// Each scale gets two widths, the label and the rest up to 100. For example, a label

@@ -7,13 +7,14 @@ using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Logging;
-using Jalnora.SELDAZO.Common.Structures;
 using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.K2B.Common.Helpers.Form;
 using GarmeLin.K2B.Common.SettingInterfaces;
-using Jalnora.SELDAZO.Common.Exceptions;
 using Artech.Udm.Framework;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers.FormSections;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.K2B.Common.Helpers.FormSections
 {

@@ -15,11 +15,12 @@ using Artech.Udm.Framework;
 using Artech.Genexus.Common.Parts;
 using System.Xml.XPath;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Helpers.Views;
 using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.BasicLayout;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 
 namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
 {
@@ -45,7 +46,7 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
         #endregion
 
 		#region GetObjectRulesLayout
-		public abstract Patterns.K2B.Common.SettingInterfaces.ISettingsObjectRulesLayoutElement GetObjectRulesLayout(LayoutObject layout, IK2BInstance instance);
+		public abstract GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsObjectRulesLayoutElement GetObjectRulesLayout(LayoutObject layout, IK2BInstance instance);
 		#endregion
 
 		#region ReplaceFirstChildContent
@@ -84,16 +85,16 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
 				ReplaceFirstChildContent(instance, iReplaceOLObject, xmlDocumentForm, layout);
 
 				// Carry out transformations defined in settings
-				SettingInterfaces.ISettingsObjectRulesLayoutElement iSettingsObjectRulesLayoutElement = GetObjectRulesLayout(layout, instance);
+				GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsObjectRulesLayoutElement iSettingsObjectRulesLayoutElement = GetObjectRulesLayout(layout, instance);
 				if (iSettingsObjectRulesLayoutElement != null)
 				{
-				    foreach (SettingInterfaces.ISettingsLayoutRuleElement settingsLayoutRuleElement in iSettingsObjectRulesLayoutElement.ILayoutRules)
+				    foreach (GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsLayoutRuleElement settingsLayoutRuleElement in iSettingsObjectRulesLayoutElement.ILayoutRules)
 				    {
 				        // A rule is evaluated only when it has web form transformations, which
 				        // avoids running its condition for rules that would change nothing here.
 				        if (settingsLayoutRuleElement.ITransformations.IWebFormTransformations.Count > 0 && settingsLayoutRuleElement.IsValid(this, iReplaceOLObject))
 				        {
-				            foreach (SettingInterfaces.ISettingsWebFormTransformationElement webFormTransformationElement in settingsLayoutRuleElement.ITransformations.IWebFormTransformations)
+				            foreach (GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsWebFormTransformationElement webFormTransformationElement in settingsLayoutRuleElement.ITransformations.IWebFormTransformations)
 				            {
 
 				                // Transformations run in configuration order; a later one can
@@ -109,7 +110,7 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
 			{
 				// A pattern error is reported and then swallowed, so the partly transformed form
 				// is still cleaned up and returned.
-				K2BOutput.Error(pae);
+				SELDAZOOutput.Error(pae);
 			}
 
             // Cleanup runs even after a reported pattern error, because it sits outside the try
@@ -132,7 +133,7 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
 			LayoutObject layout = GetLayoutObject(iReplaceOLObject);
 			// The rules are fetched before the layout null check, so GetObjectRulesLayout may be
 			// called with a null layout.
-			SettingInterfaces.ISettingsObjectRulesLayoutElement settingsObjectRulesLayoutElement = GetObjectRulesLayout(layout, instance);
+			GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsObjectRulesLayoutElement settingsObjectRulesLayoutElement = GetObjectRulesLayout(layout, instance);
 
 			if (layout != null && layout.HasVariables)
 			{
@@ -193,7 +194,7 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
             {
                 if (XpathParent.Contains("K2BSection_ConditionalConfirm"))
                 {
-                    K2BOutput.Warning(String.Format(LanviRa.Resources.Messages.LayoutErrorDoesNotContainElement, objectLayout.Name, XpathParent), new UrlPosition("http://wiki.example/servlet/hwikibypageid?20957", LanviRa.Resources.Messages.HowToSolveThisProblem));
+                    SELDAZOOutput.Warning(String.Format(LanviRa.Resources.Messages.LayoutErrorDoesNotContainElement, objectLayout.Name, XpathParent), new UrlPosition("http://wiki.example/servlet/hwikibypageid?20957", LanviRa.Resources.Messages.HowToSolveThisProblem));
                 }
                 return;
             }
@@ -213,7 +214,7 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
                     CommonServices.Output.AddWarningLine(string.Format(LanviRa.Resources.Messages.LayoutRuntimeColumnsManagerNotFoundInGridLayout, objectLayout.Name));
                 else if (XpathParent.Contains("K2BSection_ConditionalConfirm"))
                 {
-                    K2BOutput.Error(String.Format(LanviRa.Resources.Messages.LayoutErrorDoesNotContainElement, objectLayout.Name, XpathParent), new UrlPosition("http://wiki.example/servlet/hwikibypageid?20957", LanviRa.Resources.Messages.HowToSolveThisProblem));
+                    SELDAZOOutput.Error(String.Format(LanviRa.Resources.Messages.LayoutErrorDoesNotContainElement, objectLayout.Name, XpathParent), new UrlPosition("http://wiki.example/servlet/hwikibypageid?20957", LanviRa.Resources.Messages.HowToSolveThisProblem));
                     throw new PatternApplicationException(String.Format(LanviRa.Resources.Messages.LayoutErrorInLayout, objectLayout.Name));
                 }
                 else
@@ -244,7 +245,7 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
         #endregion
 
         #region ApplyWebFormTransformation
-        private void ApplyWebFormTransformation(XmlDocument xmlDocumentWebForm, SettingInterfaces.ISettingsWebFormTransformationElement webFormTransformationElement)
+        private void ApplyWebFormTransformation(XmlDocument xmlDocumentWebForm, GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsWebFormTransformationElement webFormTransformationElement)
         {
             string content = webFormTransformationElement.HTMLReplaceCode;
 
@@ -429,9 +430,9 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
                     // Confirm sections get their own warning; absent toolbar and analysis regions
                     // are expected and produce no warning.
                     if (xPathExprssion.Expression.Contains("ConditionalConfirm"))
-                        K2BOutput.Warning(String.Format(LanviRa.Resources.Messages.LayoutWarningActionConfirmation, layoutObject.Name), new UrlPosition("http://wiki.example/servlet/hwikibypageid?20957", LanviRa.Resources.Messages.HowToSolveThisProblem));
+                        SELDAZOOutput.Warning(String.Format(LanviRa.Resources.Messages.LayoutWarningActionConfirmation, layoutObject.Name), new UrlPosition("http://wiki.example/servlet/hwikibypageid?20957", LanviRa.Resources.Messages.HowToSolveThisProblem));
                     else if (!xPathExprssion.Expression.Contains("ContentViewToolbar") && !xPathExprssion.Expression.Contains("BusinessAnalysisViewRegion"))
-                        K2BOutput.Warning(String.Format(LanviRa.Resources.Messages.LayoutErrorElementNotFound, xPathExprssion.Expression, layoutObject.Name));
+                        SELDAZOOutput.Warning(String.Format(LanviRa.Resources.Messages.LayoutErrorElementNotFound, xPathExprssion.Expression, layoutObject.Name));
                 }
             }
         }
@@ -466,16 +467,16 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
 			return dicVariables;
 		}
 
-		private void RemoveVariablesBasedOnSettingsRules(IReplaceObjectLayoutObject iReplaceOLObject, SettingInterfaces.ISettingsObjectRulesLayoutElement settingsObjectRulesLayoutElement, Dictionary<string, string> dicVariables)
+		private void RemoveVariablesBasedOnSettingsRules(IReplaceObjectLayoutObject iReplaceOLObject, GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsObjectRulesLayoutElement settingsObjectRulesLayoutElement, Dictionary<string, string> dicVariables)
 		{
 			if (settingsObjectRulesLayoutElement != null)
 			{
 				// remove variables that need to be removed
-				foreach (SettingInterfaces.ISettingsLayoutRuleElement settingsLayoutRuleElement in settingsObjectRulesLayoutElement.ILayoutRules)
+				foreach (GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsLayoutRuleElement settingsLayoutRuleElement in settingsObjectRulesLayoutElement.ILayoutRules)
 				{
 					if (settingsLayoutRuleElement.ITransformations.IVariablesTransformations.Count > 0 && settingsLayoutRuleElement.IsValid(this, iReplaceOLObject))
 					{
-						foreach (SettingInterfaces.ISettingsVariablesTransformationElement variablesTransformationElement in settingsLayoutRuleElement.ITransformations.IVariablesTransformations)
+						foreach (GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsVariablesTransformationElement variablesTransformationElement in settingsLayoutRuleElement.ITransformations.IVariablesTransformations)
 						{
 							// Removing a name that is not present does nothing.
 							dicVariables.Remove(variablesTransformationElement.Name);
@@ -521,14 +522,14 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
         private void RemoveSlotsBasedOnLayoutRulesFromSettings(IK2BInstance instance, IReplaceObjectLayoutObject iReplaceOLObject, LayoutObject layout, BasicParser parser)
 		{
 			// Carry out transformations defined in settings
-			SettingInterfaces.ISettingsObjectRulesLayoutElement iSettingsObjectRulesLayoutElement = GetObjectRulesLayout(layout, instance);
+			GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsObjectRulesLayoutElement iSettingsObjectRulesLayoutElement = GetObjectRulesLayout(layout, instance);
 			if (iSettingsObjectRulesLayoutElement != null)
 			{
-				foreach (SettingInterfaces.ISettingsLayoutRuleElement settingsLayoutRuleElement in iSettingsObjectRulesLayoutElement.ILayoutRules)
+				foreach (GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsLayoutRuleElement settingsLayoutRuleElement in iSettingsObjectRulesLayoutElement.ILayoutRules)
 				{
 					if (settingsLayoutRuleElement.ITransformations.ICodeTransformations.Count > 0 && settingsLayoutRuleElement.IsValid(this, iReplaceOLObject))
 					{
-						foreach (SettingInterfaces.ISettingsCodeTransformationElement codeTransformationElement in settingsLayoutRuleElement.ITransformations.ICodeTransformations)
+						foreach (GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsCodeTransformationElement codeTransformationElement in settingsLayoutRuleElement.ITransformations.ICodeTransformations)
 						{
 							// Only these ApplyParts values affect event code; ApplyParts values
 							// are compared case-sensitively.

@@ -1,6 +1,7 @@
 using System;
 
 using Artech.Packages.Patterns;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 
 namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
 {
@@ -10,12 +11,12 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
 	/// </summary>
 	public abstract class BaseSettingsConditionOpElement
 	{
-		protected abstract SettingInterfaces.ISettingsConditionOpElement ISettingsConditionOpElement { get; }
+		protected abstract GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsConditionOpElement ISettingsConditionOpElement { get; }
 		
 
 		public bool IsValid(BaseObjectLayoutHelper webFormHelper, IReplaceObjectLayoutObject baseAllObject)
 		{
-			SettingInterfaces.ISettingsConditionOpElement conditionOp = ISettingsConditionOpElement;
+			GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsConditionOpElement conditionOp = ISettingsConditionOpElement;
 			switch (conditionOp.Operator)
 			{
 				case "not":

@@ -1,4 +1,5 @@
 using Artech.Common.Properties;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 
 namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
 {
@@ -9,11 +10,11 @@ namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
 	public abstract class BaseSettingsLayoutRuleElement
 	{
 
-		protected abstract SettingInterfaces.ISettingsLayoutRuleElement ISettingsLayoutRuleElement { get; }
+		protected abstract GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsLayoutRuleElement ISettingsLayoutRuleElement { get; }
 
 		public bool IsValid(BaseObjectLayoutHelper webFormHelper, IReplaceObjectLayoutObject baseAllObject)
 		{
-			SettingInterfaces.ISettingsLayoutRuleElement settingsLayoutRuleElement = ISettingsLayoutRuleElement;
+			GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsLayoutRuleElement settingsLayoutRuleElement = ISettingsLayoutRuleElement;
 			if (settingsLayoutRuleElement.IPatternCondition != null)
 			{
 				return settingsLayoutRuleElement.IPatternCondition.IsValid(webFormHelper, baseAllObject);

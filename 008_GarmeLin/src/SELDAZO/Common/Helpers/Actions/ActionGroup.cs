@@ -2,17 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Utils.Helpers;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
@@ -156,7 +157,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
             // Outside responsive generation the group owns a single integer combo variable whose
             // values are case numbers. In responsive mode each action defines its own variable
             // instead, which happens only for the InGrid layout.
-            if (!this.ActionGroupElement.GetSELDAZOInstance().IsGeneratingResponsive)
+            if (!this.ActionGroupElement.GetK2BInstance().IsGeneratingResponsive)
             {
                 //Define la variabe para comboActions
                 var controlInfo = new Dictionary<string, object>();
@@ -177,7 +178,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
         {
             // InGrid groups get no user control header, because their actions are rendered as grid
             // columns rather than inside the group control.
-            if (this.ActionGroupElement.GetSELDAZOInstance().IsGeneratingResponsive && this.ActionGroupElement.GetLayout() != "InGrid")
+            if (this.ActionGroupElement.GetK2BInstance().IsGeneratingResponsive && this.ActionGroupElement.GetLayout() != "InGrid")
             {
                 sb.AppendLine(GetActionGroupUCControlName() + ".HeaderCaption = \"" + this.ActionGroupElement.GetCaption() + "\"");
             }
@@ -199,7 +200,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
             // The combo is cleared and then gets item 0 as its caption, so the selected value
             // stays 0 until the user picks an action with case number 1 or higher. The action
             // items are added later by each action's EnableCode.
-            if (!this.ActionGroupElement.GetSELDAZOInstance().IsGeneratingResponsive)
+            if (!this.ActionGroupElement.GetK2BInstance().IsGeneratingResponsive)
             {
                 sb.AppendLine(ControlName() + ".Clear()");
                 if (SELDAZOGeneralSettings.Get(GetModel()).GetPropertyValue<bool>("AddStartEndCaptionInComboActions"))
@@ -235,7 +236,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
         public void Event(ref StringBuilder sb)
         {
-            if (!ActionGroupElement.GetSELDAZOInstance().IsGeneratingResponsive)
+            if (!ActionGroupElement.GetK2BInstance().IsGeneratingResponsive)
             {
                 string eventBody = EventBody();
                 // Nothing is emitted for an empty body, so that no empty Event block is declared.
@@ -339,7 +340,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
             // In responsive mode the check reads the control's visibility; otherwise the group
             // counts as visible while its combo has items, which includes the caption item 0 when
             // it was added.
-            if (this.ActionGroupElement.GetSELDAZOInstance().IsGeneratingResponsive)
+            if (this.ActionGroupElement.GetK2BInstance().IsGeneratingResponsive)
                 return this.GetActionGroupUCControlName() + ".Visible = True";
             else
                 return this.ActionGroupElement.GetName() + ".Count > 0";

@@ -2,21 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Udm.Framework;
-using Jalnora.Architecture.Common.Properties;
+using Artech.Udm.Framework;
 using LanviRa.Utils.Helpers;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+using GarmeLin.K2B.Common.Helpers.Arg_Par;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Item;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
@@ -188,7 +188,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
         protected override string EnableCode()
 		{
             StringBuilder sb = new StringBuilder();
-            if (Action.GetSELDAZOInstance().IsGeneratingResponsive)
+            if (Action.GetK2BInstance().IsGeneratingResponsive)
             {
                 if (Action.GetActionGroup().GetLayout() == "InGrid")
                 {
@@ -222,7 +222,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
         /// <returns></returns>
         protected override string DisableCode()
         {
-            if (Action.GetSELDAZOInstance().IsGeneratingResponsive)
+            if (Action.GetK2BInstance().IsGeneratingResponsive)
             {
                 if (Action.GetActionGroup().GetLayout() == "InGrid")
                 {
@@ -343,7 +343,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
         public string GenerateHideActionCode()
         {
             StringBuilder sb = new StringBuilder();
-            if (Action.GetSELDAZOInstance().IsGeneratingResponsive)
+            if (Action.GetK2BInstance().IsGeneratingResponsive)
             {
                 sb.AppendLine(GetActionControlName() + ".Visible = False");
             }
@@ -365,7 +365,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
         {
             // Only InGrid responsive actions need a character variable; other responsive actions
             // use button controls declared in the layout.
-            if (Action.GetSELDAZOInstance().IsGeneratingResponsive && Action.GetActionGroup().GetLayout() == "InGrid")
+            if (Action.GetK2BInstance().IsGeneratingResponsive && Action.GetActionGroup().GetLayout() == "InGrid")
             {
                 Helper.AddVariable(varDefinitions, GetInGridVariableName(), Variables.Basic(GetInGridVariableName(), null, eDBType.CHARACTER));
             }
@@ -380,7 +380,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
         public override void EventOrSubroutineNamingBegin(StringBuilder sb)
         {
-            if (Action.GetSELDAZOInstance().IsGeneratingResponsive)
+            if (Action.GetK2BInstance().IsGeneratingResponsive)
             {
                 sb.AppendLine("Event " + EventName());
             }
@@ -392,7 +392,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
         public override void EventOrSubroutineNamingEnd(StringBuilder sb)
         {
-            if (Action.GetSELDAZOInstance().IsGeneratingResponsive)
+            if (Action.GetK2BInstance().IsGeneratingResponsive)
             {
                 sb.AppendLine("EndEvent");
             }
@@ -416,15 +416,15 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
             // arguments.
             if (this._action.GetRowSelection() == "Multiple")
             {
-                return new MultipleArguments(this._action, "&SelectedRows");
+                return new MultipleArguments((IGetArguments)this._action, "&SelectedRows");
             }
             else if (this._action.GetRowSelection() == "Single")
             {
-                return new SingleArguments("&SelectedRows", this._action, this._action.GetAssociatedGridAttributes());
+                return new SingleArguments("&SelectedRows", (IGetArguments)this._action, this._action.GetAssociatedGridAttributes());
             }
             else
             {
-                return new Jalnora.SELDAZO.Common.Arguments(this._action);
+                return new Jalnora.SELDAZO.Common.Arguments((IGetArguments)this._action);
             }
         }
         public string GetVisibilityCheckCondition()
@@ -469,7 +469,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
             columnClasses.AddClass("K2BT_InvisibleColumn");
             columnClasses.AddClass("ActionColumn");
             columnClasses.AddClass(Action.GetActionGroup().GetGridActionColumnClass());
-            var gridActionsVisibility = SELDAZOGeneralSettings.Get(Action.GetSELDAZOInstance().Model).GridActionsVisibility;
+            var gridActionsVisibility = SELDAZOGeneralSettings.Get(Action.GetK2BInstance().Model).GridActionsVisibility;
             if (gridActionsVisibility == GridActionsVisibility.OnRowHover)
             {
                 columnClasses.AddClass("ActionVisibleOnRowHover");

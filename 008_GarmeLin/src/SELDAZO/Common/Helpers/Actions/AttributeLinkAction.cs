@@ -2,16 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Common.Helpers;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Helpers;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Item;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
@@ -21,9 +20,9 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
     /// </summary>
     public class AttributeLinkAction : GridAction, IActionImplementation
     {
-        private readonly Jalnora.Genexus.Common.Objects.Attribute _linkAttribute;
+        private readonly Artech.Genexus.Common.Objects.Attribute _linkAttribute;
 
-        public AttributeLinkAction(CommonAction action, Jalnora.Genexus.Common.Objects.Attribute linkAttribute)
+        public AttributeLinkAction(CommonAction action, Artech.Genexus.Common.Objects.Attribute linkAttribute)
             : base(action)
         {
             _linkAttribute = linkAttribute;
@@ -38,7 +37,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
         public void DefineVariable(System.Collections.Generic.IDictionary<string, string> varDefinitions)
         {
-            Helper.AddVariable(varDefinitions, IsAuthorizedVariable(), Variables.Basic(IsAuthorizedVariable(), IsAuthorizedVariable(), Genexus.Common.eDBType.BOOLEAN));
+            Helper.AddVariable(varDefinitions, IsAuthorizedVariable(), Variables.Basic(IsAuthorizedVariable(), IsAuthorizedVariable(), Artech.Genexus.Common.eDBType.BOOLEAN));
         }
 
         public void InitializationCode(ref System.Text.StringBuilder sb) { }

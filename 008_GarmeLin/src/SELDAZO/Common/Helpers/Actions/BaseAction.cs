@@ -1,8 +1,8 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -11,6 +11,7 @@ using LanviRa.Utils;
 using System.Globalization;
 using System;
 using System.Text;
+using GarmeLin.SELDAZO.Common.Item;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
@@ -137,7 +138,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 			sb.AppendLine("&ConfirmMessage = " + _action.GetConfirmMessage());
 			sb.AppendLine("&ConfirmationSubId = !\"" + ConfirmSubrountineName() + "\"");
 
-            if (_action.GetSELDAZOInstance().IsGeneratingResponsive)
+            if (_action.GetK2BInstance().IsGeneratingResponsive)
                 sb.AppendLine("TableConditionalConfirm.ConfirmMessage = &ConfirmMessage");
 
 			sb.AppendLine("TableConditionalConfirm.Visible = True");
@@ -246,7 +247,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 			{
 				// With smooth UX, a standard call to a procedure refreshes only the grid and skips
 				// the global Refresh.
-				if (_action.GetGxobject() != null && (_action.GetGxobject() is Jalnora.Genexus.Common.Objects.Procedure) && _action.GetRefreshGrid() && _action.GetTarget() == "Standard")
+				if (_action.GetGxobject() != null && (_action.GetGxobject() is Artech.Genexus.Common.Objects.Procedure) && _action.GetRefreshGrid() && _action.GetTarget() == "Standard")
 				{
 					sb.AppendLine("Grid.Refresh()");
 					return;

@@ -1,6 +1,7 @@
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using System.Text;
+using GarmeLin.SELDAZO.Common.Item;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {

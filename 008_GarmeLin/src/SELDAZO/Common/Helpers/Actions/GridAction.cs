@@ -1,16 +1,17 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Item;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using LanviRa.Utils;
 using System.Linq;
 using System.Text;
 using Jalnora.SELDAZO.Common.Helpers;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
@@ -85,7 +86,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 					_action.GetConfirm() ||
 					((_action.GetTarget() != "_blank") && ((_action.GetEventBeginCode() != string.Empty) || (_action.GetEventEndCode() != string.Empty))) ||
 					!((_action as CommonAction).IsInStandardGrid() && (!GeneratingSecondaryGrid)) ||
-					(!_action.GetEventAlreadyDefined() && _action.GetGxobject() != null && (_action.GetGxobject() is Jalnora.Genexus.Common.Objects.Procedure) && (_action.GetTarget() != "_blank"));
+					(!_action.GetEventAlreadyDefined() && _action.GetGxobject() != null && (_action.GetGxobject() is Artech.Genexus.Common.Objects.Procedure) && (_action.GetTarget() != "_blank"));
 			}
 		}
 
@@ -104,7 +105,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 			// Mirrors GenerateEvent: a link is set only when no event is generated for a
 			// non-procedure or _blank target in the standard grid.
 			if (_action.ObjectName != string.Empty && !_action.GetConfirm() && (_action.GetTarget() == "_blank"
-																				|| _action.GetTarget() == "Standard" && !(_action.GetGxobject() is Jalnora.Genexus.Common.Objects.Procedure))
+																				|| _action.GetTarget() == "Standard" && !(_action.GetGxobject() is Artech.Genexus.Common.Objects.Procedure))
 												&& ((_action as CommonAction).IsInStandardGrid() && (!GeneratingSecondaryGrid)))
 			{
 					sb.AppendLine(ControlName() + ".Link = " + _action.GetQualifiedName() + ".Link(" + getArgumentsHelper().GenerateArguments(false) + ")");
@@ -233,7 +234,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		internal void AppendColumnHeaderInitialization(StringBuilder sb)
 		{
-			var classes = WebLayoutHelper.GetResponsiveColumnClassesForAction(_action.GetSELDAZOInstance().Model,
+			var classes = WebLayoutHelper.GetResponsiveColumnClassesForAction(_action.GetK2BInstance().Model,
 														(_action as IActionNoInsideCombo).GetMoveToOverflowMenu(),
 														_action.GetShowInExtraSmall(),
 														_action.GetShowInSmall(),
@@ -244,7 +245,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public void AppendConditionalCellClassCode(StringBuilder sb, string rowClass)
 		{
-			var classes = WebLayoutHelper.GetResponsiveColumnClassesForAction(_action.GetSELDAZOInstance().Model, 
+			var classes = WebLayoutHelper.GetResponsiveColumnClassesForAction(_action.GetK2BInstance().Model, 
 														(_action as IActionNoInsideCombo).GetMoveToOverflowMenu(), 
 														_action.GetShowInExtraSmall(), 
 														_action.GetShowInSmall(), 

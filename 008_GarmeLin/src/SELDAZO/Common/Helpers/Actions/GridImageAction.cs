@@ -1,19 +1,17 @@
-using Jalnora.Genexus.Common;
-using Jalnora.Udm.Framework;
+using Artech.Genexus.Common;
+using Artech.Udm.Framework;
 using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Linq;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Packages.Patterns;
-using Jalnora.Common.Collections.Generic;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen;
+using Artech.Genexus.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Packages.Patterns;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Item;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
@@ -23,7 +21,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 	/// </summary>
 	public class GridImageAction : GridAction, IActionImplementation
 	{
-		public GridImageAction(CommonElements.CommonAction action) : base(action) { }
+		public GridImageAction(GarmeLin.K2B.Common.CommonElements.CommonAction action) : base(action) { }
 
 		/// <summary>
 		/// Inside the standard grid, and outside secondary-grid generation, the base class decides
@@ -31,7 +29,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 		/// </summary>
 		protected override string ControlName()
 		{
-			if ((_action as CommonElements.CommonAction).IsInStandardGrid() &&
+			if ((_action as GarmeLin.K2B.Common.CommonElements.CommonAction).IsInStandardGrid() &&
 				!GeneratingSecondaryGrid)
 			{
 				return base.ControlName();
@@ -47,7 +45,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public void InitializationCode(ref StringBuilder sb)
 		{
-			var control = _action as CommonElements.CommonAction;
+			var control = _action as GarmeLin.K2B.Common.CommonElements.CommonAction;
 
 			// Loads the enabled image before the tooltip; this assumes GetImage() is not null,
 			// because LoadBitmap reads image.Name.
@@ -58,7 +56,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public string ToHtml()
 		{
-			CommonElements.CommonAction control = _action as CommonElements.CommonAction;
+			GarmeLin.K2B.Common.CommonElements.CommonAction control = _action as GarmeLin.K2B.Common.CommonElements.CommonAction;
 			Dictionary<string, object> dictionaryProps = new Dictionary<string, object>();
 			dictionaryProps["ColAutoResize"] = false;
 			// A width of 0 means no explicit width, so ColWidth is left out and only auto-resize
@@ -70,24 +68,24 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 			return WebForm.GridVariable(ControlName(), null, string.Empty, true, null, dictionaryProps);
 		}
 
-		private Patterns.SELDAZO.Common.SettingInterfaces.IImageTheme GetIImageTheme()
+		private GarmeLin.SELDAZO.Common.SettingInterfaces.IImageTheme GetIImageTheme()
 		{
 			// Resolves the theme through the owning instance; the casts assume the action is an
 			// instance element whose instance implements IGetObjectTheme.
 			return ((_action as IK2BInstanceElement).Instance as IGetObjectTheme)
-				.GetObjectTheme<Patterns.SELDAZO.Common.SettingInterfaces.IImageTheme>(_action as IK2BInstanceElement);
+				.GetObjectTheme<GarmeLin.SELDAZO.Common.SettingInterfaces.IImageTheme>(_action as IK2BInstanceElement);
 		}
 
 		public string ToAbstractLayout()
 		{
-			CommonElements.CommonAction control = _action as CommonElements.CommonAction;
+			GarmeLin.K2B.Common.CommonElements.CommonAction control = _action as GarmeLin.K2B.Common.CommonElements.CommonAction;
 			Dictionary<string, object> dictionaryProps = new Dictionary<string, object>();
 			// An explicit image class on the action wins over the theme's GridAction class.
 			if (!String.IsNullOrEmpty(control.GetImageClass()))
 				dictionaryProps["Class"] = control.GetImageClass();
 			else
 				dictionaryProps["Class"] = GetIImageTheme().GridAction;
-			dictionaryProps["ColumnClass"] = WebLayoutHelper.GetResponsiveColumnClassesForAction(_action.GetSELDAZOInstance().Model,
+			dictionaryProps["ColumnClass"] = WebLayoutHelper.GetResponsiveColumnClassesForAction(_action.GetK2BInstance().Model,
 				(_action as IActionNoInsideCombo).GetMoveToOverflowMenu(), _action.GetShowInExtraSmall(), _action.GetShowInSmall(), _action.GetShowInMedium(), _action.GetShowInLarge()).GetValueForWebFormProperty();
 			return WebLayoutHelper.SimpleGridVariable(ControlName(), null, string.Empty, null, dictionaryProps);
 		}
@@ -96,7 +94,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		protected override string EnableCode()
 		{
-			var control = (_action as CommonElements.CommonAction);
+			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
 			StringBuilder sb = new StringBuilder();
 			sb.Append(EnableLink());
 			// The enabled image is reloaded only when a condition exists and a disabled image is
@@ -113,7 +111,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		protected override string DisableCode()
 		{
-			var control = (_action as CommonElements.CommonAction);
+			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
 			StringBuilder sb = new StringBuilder();
 			// With no disabled image the enabled bitmap stays, and only the tooltip and Enabled
 			// flag change.
@@ -125,25 +123,35 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 			return sb.ToString();
 		}
 
-		private string LoadBitmap(Genexus.Common.Objects.Image image)
+		private string LoadBitmap(Artech.Genexus.Common.Objects.Image image)
 		{
 			return string.Format("{0}.FromImage({1})", ControlName(), image.Name);
 		}
 
 		#endregion Content Methods
 
+		/// <summary>
+		/// Written for the gap: IActionImplementation asks for it, but only actions placed in an
+		/// actions region are checked (CommonActions); a grid action is never in one, so, as in
+		/// AttributeLinkAction, it is not supported.
+		/// </summary>
+		public string GetVisibilityCheckCondition()
+		{
+			throw new NotSupportedException();
+		}
+
 		#region WebForm methods
 
 		public override void AppendActionAbstractWebFormForLayoutGrid(StringBuilder sb, LayoutDefinitionActionsNode actDef)
 		{
-			var control = (_action as CommonElements.CommonAction);
+			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
 			string imgClass = actDef.DefaultImageClass.ToString();
 			// The responsive class is appended only when it is non-blank, so no trailing space is
 			// added to the default class.
 			string responseImageClass = WebLayoutHelper.GetResponsiveImageClass(control.GetShowInExtraSmall(), control.GetShowInSmall(), control.GetShowInMedium(), control.GetShowInLarge());
 			if (!string.IsNullOrWhiteSpace(responseImageClass))
 				imgClass = imgClass + " " + responseImageClass;
-			Genexus.Common.Objects.Image img = control.GetImage();
+			Artech.Genexus.Common.Objects.Image img = control.GetImage();
 			string imgNameKey = string.Empty;
 			// With no image the key stays empty rather than failing.
 			if (img != null)
@@ -160,9 +168,9 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public override void AppendActionHTMLWebFormForLayoutGrid(StringBuilder sb, LayoutDefinitionActionsNode actDef)
 		{
-			var control = (_action as CommonElements.CommonAction);
+			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
 			string imgClass = actDef.DefaultImageClass.ToString();
-			Genexus.Common.Objects.Image img = control.GetImage();
+			Artech.Genexus.Common.Objects.Image img = control.GetImage();
 			string imgNameKey = string.Empty;
 			if (img != null)
 				imgNameKey = img.Key.ToString();

@@ -1,20 +1,20 @@
-using Jalnora.Genexus.Common;
-using Jalnora.Udm.Framework;
+using Artech.Genexus.Common;
+using Artech.Udm.Framework;
 using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Packages.Patterns;
-using Jalnora.Common.Collections.Generic;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
+using Artech.Genexus.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using Jalnora.SELDAZO.WebPanelBuilderGen;
+using GarmeLin.K2B.Common.CommonElements;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Item;
+using Artech.Genexus.Common.Objects;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
@@ -36,10 +36,10 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 			return _action.GetName();
 		}
 
-		private Patterns.SELDAZO.Common.SettingInterfaces.IGridTheme GetIGridTheme()
+		private GarmeLin.SELDAZO.Common.SettingInterfaces.IGridTheme GetIGridTheme()
 		{
 			return ((_action as IK2BInstanceElement).Instance as IGetObjectTheme)
-				.GetObjectTheme<Patterns.SELDAZO.Common.SettingInterfaces.IGridTheme>(_action as IK2BInstanceElement);
+				.GetObjectTheme<GarmeLin.SELDAZO.Common.SettingInterfaces.IGridTheme>(_action as IK2BInstanceElement);
 		}
 
 		public void DefineVariable(IDictionary<string, string> varDefinitions)
@@ -71,7 +71,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 			dictionaryProps["ColReadOnly"] = true;
 			// The action's button class wins; otherwise the theme's AttributeInGrid class is used.
 			string buttonClass = (!string.IsNullOrEmpty(control?.GetButtonClass())) ? control.GetButtonClass() : GetIGridTheme().AttributeInGrid;
-			dictionaryProps["ColumnClass"] = WebLayoutHelper.GetResponsiveColumnClassesForAction(_action.GetSELDAZOInstance().Model,
+			dictionaryProps["ColumnClass"] = WebLayoutHelper.GetResponsiveColumnClassesForAction(_action.GetK2BInstance().Model,
 				(_action as IActionNoInsideCombo).GetMoveToOverflowMenu(), _action.GetShowInExtraSmall(), _action.GetShowInSmall(), _action.GetShowInMedium(), _action.GetShowInLarge()).GetValueForWebFormProperty();
 			return WebLayoutHelper.SimpleGridVariable(ControlName(), buttonClass, string.Empty, null, dictionaryProps);
 		}
@@ -144,11 +144,21 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		#endregion Content Methods
 
+		/// <summary>
+		/// Written for the gap: IActionImplementation asks for it, but only actions placed in an
+		/// actions region are checked (CommonActions); a grid action is never in one, so, as in
+		/// AttributeLinkAction, it is not supported.
+		/// </summary>
+		public string GetVisibilityCheckCondition()
+		{
+			throw new NotSupportedException();
+		}
+
 		#region WebForm methods
 
 		public override void AppendActionAbstractWebFormForLayoutGrid(StringBuilder sb, LayoutDefinitionActionsNode actDef)
 		{
-			var control = (_action as CommonElements.CommonAction);
+			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
 			string styleClass = actDef.DefaultButtonClass.ToString();
 			// The responsive class is always appended, so a space follows even when it is empty.
 			styleClass = styleClass + " " + WebLayoutHelper.GetResponsiveImageClass(control.GetShowInExtraSmall(), control.GetShowInSmall(), control.GetShowInMedium(), control.GetShowInLarge());
@@ -160,7 +170,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public override void AppendActionHTMLWebFormForLayoutGrid(StringBuilder sb, LayoutDefinitionActionsNode actDef)
 		{
-			var control = (_action as CommonElements.CommonAction);
+			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
 			string styleClass = actDef.DefaultButtonClass.ToString();
 			Dictionary<string, object> dic = new Dictionary<string, object>();
 			dic.Add("title", control.GetTooltip());

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {

@@ -1,11 +1,11 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Packages.Patterns;
+using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using LanviRa.Resources;
@@ -342,7 +342,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 			set { Gxobject = value; }
 		}
 
-		public override Jalnora.Common.Properties.IPropertyBag ItemProperties
+		public override Artech.Common.Properties.IPropertyBag ItemProperties
 		{
 			get { return null; }
 		}
@@ -351,7 +351,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 		{
 			// The trailing semicolon is removed so the condition can be embedded inside If (...)
 			// expressions.
-			return ConditionsHelper.RemoveSemicolon(Condition);
+			return Jalnora.SELDAZO.Common.Helpers.ConditionsHelper.RemoveSemicolon(Condition);
 		}
 
 		public override string GetCaption()
@@ -572,7 +572,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 			return null;
 		}
 
-		public override IK2BInstance GetSELDAZOInstance()
+		public override IK2BInstance GetK2BInstance()
 		{
 			return _instance;
 		}

@@ -1,13 +1,15 @@
-using Jalnora.Genexus.Common;
-using Jalnora.Udm.Framework;
+using Artech.Genexus.Common;
+using Artech.Udm.Framework;
 using System;
 using System.Text;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Jalnora.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.K2B.Common.CommonElements;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
+using GarmeLin.SELDAZO.Common.Item;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
@@ -17,7 +19,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 	/// </summary>
 	public abstract class StandaloneAction : BaseAction, ILayout
 	{
-		public StandaloneAction(CommonElements.CommonAction action) : base(action) { }
+		public StandaloneAction(GarmeLin.K2B.Common.CommonElements.CommonAction action) : base(action) { }
 
 		protected override bool GenerateEvent
 		{
@@ -216,19 +218,19 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		#region Arguments
 
-		public override BaseArguments getArgumentsHelper()
+		public override Jalnora.SELDAZO.Common.BaseArguments getArgumentsHelper()
 		{
 			if (_action.GetRowSelection() == "Multiple")
 			{
-				return new MultipleArguments(_action, "&SelectedRows");
+				return new MultipleArguments((IGetArguments)_action, "&SelectedRows");
 			}
 			else if (_action.GetRowSelection() == "Single")
 			{
-				return new SingleArguments("&SelectedRows", _action, _action.GetAssociatedGridAttributes());
+				return new SingleArguments("&SelectedRows", (IGetArguments)_action, _action.GetAssociatedGridAttributes());
 			}
 			else
 			{
-				return new Jalnora.SELDAZO.Common.Arguments(_action);
+				return new Jalnora.SELDAZO.Common.Arguments((IGetArguments)_action);
 			}
 		}
 		#endregion Arguments

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CommonElements;
-using Jalnora.SELDAZO.Common.Model.Format;
 using GarmeLin.SELDAZO.Common.Item;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Form

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Jalnora.SELDAZO.Common.CommonElements;
-using Jalnora.SELDAZO.Common.Model.Format;
-using Jalnora.SELDAZO.Common.UDP.Platform;
 using GarmeLin.SELDAZO.Common.Item;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Form

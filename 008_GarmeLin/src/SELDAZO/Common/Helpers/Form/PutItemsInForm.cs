@@ -1,7 +1,7 @@
 using System;
 using System.Text;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Collections;
+using Artech.Common.Diagnostics;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Resolvers;
@@ -27,7 +27,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Form
 
 			if (!itemInForm.isVisible(item))
 				return getColumnSize(index + 1, itemsCount, itemCollection, itemInForm);
-			if (item.GetElementRelativePosition() != ElementRelativePositionEnum.NextRow)
+			if (item.GetElementRelativePosition() != ElementRelativePositionEnum.NewRow)
 			{
 				index++;
 				if (item.GetDescription().Equals(String.Empty))
@@ -54,7 +54,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Form
 			{
 				IElementRelativePositionItem item = itemCollection[i];
 
-				while (item.GetElementRelativePosition() != ElementRelativePositionEnum.NextRow || !itemInForm.isVisible(item))
+				while (item.GetElementRelativePosition() != ElementRelativePositionEnum.NewRow || !itemInForm.isVisible(item))
 				{
 					// Non-bitwise & on bools: stops at the first visible item only while no row
 					// has started yet.
@@ -115,7 +115,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Form
 
 				if (itemInForm.isVisible(item))
 				{
-					if (item.GetElementRelativePosition() != ElementRelativePositionEnum.NextRow && !isFirst)
+					if (item.GetElementRelativePosition() != ElementRelativePositionEnum.NewRow && !isFirst)
 					{
 						// An item with no description that is not required is appended into the
 						// still-open cell of the item before it.
@@ -156,7 +156,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Form
 					else
 					{
 						// Row start: the first visible item, or a visible item marked NextRow.
-						if (isFirst && item.GetElementRelativePosition() == ElementRelativePositionEnum.NextRow)
+						if (isFirst && item.GetElementRelativePosition() == ElementRelativePositionEnum.NewRow)
 							sbItems.Append(itemInForm.NoSkipFirstNode());
 						isFirst = false;
 
@@ -203,7 +203,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Form
 						if (itemInForm.isVisible(item))
 						{
 							flgfl = true;
-							if (item.GetElementRelativePosition() == ElementRelativePositionEnum.NextRow)
+							if (item.GetElementRelativePosition() == ElementRelativePositionEnum.NewRow)
 							{
 								sbItems.Append(itemInForm.putEndCell());
 								sbItems.Append(itemInForm.putEndRow());
@@ -257,7 +257,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Form
 			bool isFirst = true;
 			foreach (IElementRelativePositionItem item in itemCollection)
 			{
-				if (item.GetElementRelativePosition() == ElementRelativePositionEnum.NextRow && !isFirst)
+				if (item.GetElementRelativePosition() == ElementRelativePositionEnum.NewRow && !isFirst)
 				{
 					sbItems.Append(WebLayoutHelper.EndTableRow());
 					sbItems.Append(WebLayoutHelper.BeginTableRow());

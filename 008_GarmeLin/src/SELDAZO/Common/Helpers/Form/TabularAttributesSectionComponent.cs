@@ -1,16 +1,12 @@
 using System;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Elderen.Common.CustomTypes;
-using Jalnora.Elderen.Common.Helpers;
-using Jalnora.Elderen.Common.WebForm;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Diagnostics;
+using Artech.Common.Framework.Commands;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Item;
-using Jalnora.SELDAZO.Common.Serialization.Objects;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Form
 {
@@ -54,9 +50,9 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Form
 			}
 
 			StringBuilder sbFormResult = new StringBuilder();
-			sbFormResult.Append(Jalnora.Elderen.Common.Helpers.WebForm.BeginTable(string.Empty, (_Items[0] as IK2BInstanceElement).GetInstance<IGetItemHelper>().GetItemHelper(_Items[0] as IK2BInstanceElement).StandardTableContainerThemeClass(_Items[0]), 0, 0, null));
+			sbFormResult.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTable(string.Empty, (_Items[0] as IK2BInstanceElement).GetInstance<IGetItemHelper>().GetItemHelper(_Items[0] as IK2BInstanceElement).StandardTableContainerThemeClass(_Items[0]), 0, 0, null));
 			sbFormResult.Append(PutItemsInForm.putItems(_Items, itemInForm));
-			sbFormResult.Append(Jalnora.Elderen.Common.Helpers.WebForm.EndTable());
+			sbFormResult.Append(Artech.Genexus.Common.Helpers.WebForm.EndTable());
 			return sbFormResult.ToString();
 		}
 

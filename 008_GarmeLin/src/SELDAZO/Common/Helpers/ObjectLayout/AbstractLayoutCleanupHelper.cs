@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Packages.Patterns;
+using Artech.Packages.Patterns;
 using LanviRa.Resources;
 using System.Xml;
 using System.Xml.XPath;

@@ -1,3 +1,5 @@
+using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+
 namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout
 {
     /// <summary>

@@ -1,19 +1,15 @@
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.XPath;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Language.Model.Expressions;
-using Jalnora.Elderen.Common.Objects;
-using Jalnora.Elderen.Common.WebForm;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.BasicLayout;
-using Jalnora.SELDAZO.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Resolvers;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects.Base;
-using Jalnora.Packages.Patterns.Objects.Pattern;
+using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.K2B.Common.Helpers.ObjectLayout;
 using LanviRa.Utils.Helpers;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout

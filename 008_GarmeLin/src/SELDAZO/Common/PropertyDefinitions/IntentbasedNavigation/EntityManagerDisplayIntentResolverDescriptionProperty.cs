@@ -1,11 +1,10 @@
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.Resolvers;
 using GarmeLin.SELDAZO.Common.Helpers;
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common;
-using Jalnora.Common.Helpers.Types;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.IntentbasedNavigation;
 using LanviRa.Utils;

@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions.IntentbasedNavigation
 {
     /// <summary>

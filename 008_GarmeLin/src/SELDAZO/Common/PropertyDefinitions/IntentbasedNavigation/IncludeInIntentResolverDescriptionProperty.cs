@@ -1,5 +1,4 @@
-using Jalnora.Common.Properties;
-using Jalnora.Common.Helpers.Types;
+using Artech.Common.Properties;
 using GarmeLin.SELDAZO.Common.Helpers;
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions.IntentbasedNavigation
 {
@@ -30,7 +29,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions.IntentbasedNavigation
             public bool GetDefaultValue(IPropertyBag properties, out object value)
             {
                 value = true;
-                var element = Patterns.SELDAZO.Common.Helpers.ResolversHelper.GetPatternElement(properties);
+                var element = ResolversHelper.GetPatternElement(properties);
                 if (element?.Parent?.Attributes.GetPropertyValue<bool>("AllowRuntimeColumnSelection") ??false)
                 {
                     if (element?.Attributes.GetPropertyValue<bool>("AllowRuntimeColumnSelection") ?? false)

@@ -1,15 +1,14 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Common.Helpers.Types;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Types;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Types;
 using LanviRa.Utils;
 using System.Linq;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.IntentbasedNavigation;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
 using LanviRa.Utils.Language;
 

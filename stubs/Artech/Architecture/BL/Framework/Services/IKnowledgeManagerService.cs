@@ -26,5 +26,6 @@ namespace Artech.Architecture.BL.Framework.Services
         bool GetIsImporting(KnowledgeBase kb);
         IKnowledgeManagerImport GetCurrentImport(KnowledgeBase kb);
         void ExploreExport(string fileName, KBModel model, ExploreExportOptions options, out IList<IExportItem> objects, out IList<ExportAction> actions, out IList<IdentityMapItem> identityMap, out KMFileInfo fileInfo, out KMSourceInfo sourceInfo, out IList<KBObjectDependency> dependencies);
+        void ExploreExport(string fileName, KBModel model, ExploreExportOptions options, out IList<IExportItem> objects, out IList<ExportAction> actions, out IList<IdentityMapItem> identityMap);
     }
 }

@@ -124,6 +124,10 @@ namespace Artech.Architecture.BL.Framework.Services
                 .ToList();
         }
 
+        /// <summary>The objects, actions and identities of the export file (its file and source information and dependencies left out).</summary>
+        public void ExploreExport(string fileName, KBModel model, ExploreExportOptions options, out IList<IExportItem> objects, out IList<ExportAction> actions, out IList<IdentityMapItem> identityMap) =>
+            ExploreExport(fileName, model, options, out objects, out actions, out identityMap, out _, out _, out _);
+
         private static IEnumerable<ExportFileItem> ReadItems(System.Xml.XmlDocument doc)
         {
             foreach (System.Xml.XmlElement e in doc.SelectNodes("//Objects/Object"))

@@ -13,5 +13,16 @@ namespace Artech.Genexus.Common.Parts.SDT
 
         public KBObject Object { get; }
         public EntityKey Key => Object.Key;
+
+        /// <summary>What kind of object the item is based on (nested: the project has a BasedOnType of its own).</summary>
+        public enum BasedOnType
+        {
+            None,
+            TableAttribute,
+            Domain,
+        }
+
+        /// <summary>An attribute gives TableAttribute, a domain Domain, anything else None.</summary>
+        public BasedOnType BasedOn => Object is Artech.Genexus.Common.Objects.Attribute ? BasedOnType.TableAttribute : Object is Artech.Genexus.Common.Objects.Domain ? BasedOnType.Domain : BasedOnType.None;
     }
 }

@@ -28,5 +28,16 @@ namespace Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes
         }
 
         public static string EndTag(string tag) => "</" + tag + ">";
+
+        /// <summary>The properties as Property elements (Name and Value attributes), in order; those without a value are left out.</summary>
+        public static string Properties(IDictionary<string, object> properties)
+        {
+            var sb = new StringBuilder();
+            if (properties != null)
+                foreach (KeyValuePair<string, object> p in properties)
+                    if (p.Value != null)
+                        sb.Append(Tag("Property", new Dictionary<string, object> { { "Name", p.Key }, { "Value", p.Value } }));
+            return sb.ToString();
+        }
     }
 }

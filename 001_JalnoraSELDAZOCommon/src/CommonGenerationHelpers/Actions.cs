@@ -1,0 +1,26 @@
+// Written for the gap: no file declared Jalnora.SELDAZO.Common.CommonGenerationHelpers.Actions; its callers
+// (part 008's CommonActions.FormConfirmAbstract, part 006's web form nodes) append the confirm dialog to an abstract form.
+using System.Text;
+using Artech.Architecture.Common.Objects;
+using Jalnora.SELDAZO.Common.Helpers;
+
+namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
+{
+    public static class Actions
+    {
+        /// <summary>
+        /// User control of the confirm dialog; its events are ConfirmDialogEvents.OnOKClicked and
+        /// OnCancelClicked.
+        /// </summary>
+        public const string ConfirmDialogUserControl = "K2BT_ConfirmDialog";
+
+        /// <summary>
+        /// Appends the confirm dialog user control, named controlName, to the abstract web form in
+        /// place. The generated code handles its events as "Event controlName.OnOKClicked".
+        /// </summary>
+        public static void AppendConfirmActionWebForm(StringBuilder sb, KBModel model, string controlName)
+        {
+            sb.Append(WebLayoutHelper.UserControl(model, controlName, ConfirmDialogUserControl));
+        }
+    }
+}

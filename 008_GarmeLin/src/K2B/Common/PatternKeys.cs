@@ -1,0 +1,16 @@
+// Written for the gap: no file declared PatternKeys; its callers are ResolversBasicFunctions and AggregateByProperty (element and attribute-property names of the pattern definition; each value is the name after the prefix, as the SELDAZO copies of these callers spell them).
+namespace GarmeLin.K2B.Common
+{
+    public static class PatternKeys
+    {
+        public const string Element_general = "general";
+        public const string Element_EntityManager = "EntityManager";
+        public const string Element_AttributesSection = "AttributesSection";
+        public const string Element_workWith = "workWith";
+        public const string Element_subWorkWith = "subWorkWith";
+        public const string Element_prompt = "prompt";
+        public const string Element_transaction = "transaction";
+        public const string Element_modes = "modes";
+        public const string AttributeProperty_includeAggregation = "includeAggregation";
+    }
+}

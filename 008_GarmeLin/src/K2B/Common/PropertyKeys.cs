@@ -1,0 +1,8 @@
+// Written for the gap: no file declared PropertyKeys; its caller is ElementRelativePositionProperty (property names of the pattern definition, spelled as the SELDAZO copies read them: "displayIn").
+namespace GarmeLin.K2B.Common
+{
+    public static class PropertyKeys
+    {
+        public const string DisplayIn = "displayIn";
+    }
+}

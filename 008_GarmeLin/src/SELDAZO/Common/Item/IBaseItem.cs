@@ -1,0 +1,20 @@
+// Written for the gap: no file declared GarmeLin.SELDAZO.Common.Item.IBaseItem; its callers are the form items (CommonFilterAttribute, CommonVariableInFormSection, the pattern elements), their containers and Helper.
+using System.Text;
+using Artech.Genexus.Common;
+
+namespace GarmeLin.SELDAZO.Common.Item
+{
+	/// <summary>
+	/// An item of a form or grid (attribute, variable, filter, text block…): its name, type, link and control info.
+	/// </summary>
+	public interface IBaseItem
+	{
+		string GetBaseItemName();
+		ITypedObject GetTypeInfo();
+		string GetContextualHelpValue();
+		GarmeLin.SELDAZO.Common.CommonElements.CommonLink GetLink();
+		GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo GetControlInfo();
+		string GetGridColumnControlName(bool shouldGenerateGridWithoutBaseTable);
+		void ItemStartCode(StringBuilder sb);
+	}
+}

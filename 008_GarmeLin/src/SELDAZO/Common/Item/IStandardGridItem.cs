@@ -1,0 +1,14 @@
+// Written for the gap: no file declared GarmeLin.SELDAZO.Common.Item.IStandardGridItem; its callers are CommonFilter, the grid generation helpers and the pattern grids (CommonVariable implements it).
+namespace GarmeLin.SELDAZO.Common.Item
+{
+	/// <summary>
+	/// A column of a standard grid.
+	/// </summary>
+	public interface IStandardGridItem
+	{
+		string GridColumn { get; }
+		bool IsUsedInWebPanelGrid();
+		string GetAbstractFormForGridColumn(bool shouldGenerateGridWithoutBaseTable);
+		string GetColumnFiltersSectionControlName();
+	}
+}
