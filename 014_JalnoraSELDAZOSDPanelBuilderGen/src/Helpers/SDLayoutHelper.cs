@@ -676,7 +676,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 		// Written for the gap: the dynamic layout's grid (LayoutDefinitionRootNode) sets no rows, selector or selection type.
 		public static string BeginGrid(string controlName, bool autoGrow, ClassType c, bool visible, InvisibleModeEnum invisibleMode, bool enabled)
 		{
-			Dictionary<string, object> props = new Dictionary<string, object>();
+			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Grid, GridProperties(null, controlName, autoGrow, c, visible, invisibleMode, enabled));
+		}
+
+		/// <summary>The properties every grid sets, added to props (a new dictionary when null).</summary>
+		private static Dictionary<string, object> GridProperties(Dictionary<string, object> props, string controlName, bool autoGrow, ClassType c, bool visible, InvisibleModeEnum invisibleMode, bool enabled)
+		{
+			props = props == null ? new Dictionary<string, object>() : props;
 			SetProperty(ref props, Constants.Id, Guid.NewGuid());
 			SetProperty(ref props, Constants.ControlName, controlName);
 			SetProperty(ref props, Constants.AutoGrow, autoGrow);
@@ -684,7 +690,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SetProperty(ref props, Constants.Visible, visible);
 			SetProperty(ref props, Constants.InvisibleMode, invisibleMode);
 			SetProperty(ref props, Constants.Enabled, enabled);
-			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Grid, props);
+			return props;
 		}
 
 		public static string BeginGrid(
@@ -699,14 +705,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			bool enabled, string rows, ShowSelectorEnum showSelector, SelectionTypeEnum selectionType,
 			Dictionary<string, object> props)
 		{
-			props = props == null ? new Dictionary<string, object>() : props;
-			SetProperty(ref props, Constants.Id, Guid.NewGuid());
-			SetProperty(ref props, Constants.ControlName, controlName);
-			SetProperty(ref props, Constants.AutoGrow, autoGrow);
-			SetProperty(ref props, Constants.Class, c);
-			SetProperty(ref props, Constants.Visible, visible);
-			SetProperty(ref props, Constants.InvisibleMode, invisibleMode);
-			SetProperty(ref props, Constants.Enabled, enabled);
+			props = GridProperties(props, controlName, autoGrow, c, visible, invisibleMode, enabled);
 			SetProperty(ref props, Constants.Rows, rows);
 			SetProperty(ref props, Constants.ShowSelector, showSelector);
 			SetProperty(ref props, Constants.SelectionType, selectionType);
