@@ -1,6 +1,7 @@
 // A test-only generator for 002's designer, declared with 002's own attributes as 006's nodes are.
 // 002's GeneratorManagers loads entry points by assembly-qualified name only; the web panel one names
-// the assembly Jalnora.SELDAZO.WebPanelBuilderGen (006, not built), which is resolved here to this assembly.
+// the assembly Jalnora.SELDAZO.WebPanelBuilderGen (006), which the tests do not reference, so it is resolved here to this
+// assembly; 006 itself is tested through the start (WebPanelDesignerTests).
 using System;
 using System.Reflection;
 using Artech.Architecture.Common.Objects;

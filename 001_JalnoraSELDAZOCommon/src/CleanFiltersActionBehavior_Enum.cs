@@ -9,6 +9,8 @@ namespace Jalnora.SELDAZO.Common
 		ResetFilters,
 		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		LoadDefaultValue,
-		OnlyDetailedFilters
+		OnlyDetailedFilters,
+		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+		UseInitialValue
 	}
 }

@@ -9,6 +9,8 @@ namespace Jalnora.SELDAZO.Common
     {
         Collapsed,
         OpenIfInUse,
-        Open
+        Open,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Closed
     }
 }

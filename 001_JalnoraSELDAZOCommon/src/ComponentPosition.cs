@@ -6,6 +6,8 @@ namespace Jalnora.SELDAZO.Common
 	public enum ComponentPosition
 	{
 		NewRow,
-		SameRowAsPrevious
+		SameRowAsPrevious,
+		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+		None
 	}
 }

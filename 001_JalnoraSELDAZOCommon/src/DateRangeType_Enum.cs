@@ -17,6 +17,8 @@ namespace Jalnora.SELDAZO.Common
 		Single,
 		QUICKDATE,
 		RANGESET,
-		Slider
+		Slider,
+		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+		CommomDate
 	}
 }

@@ -17,6 +17,13 @@ namespace Jalnora.SELDAZO.Common
 		SearcherGrid,
 		Txbfromattribute,
 		FilterBar,
-		None
+		None,
+		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+		ColumnHeader,
+		Columns,
+		DetailedSection,
+		Filters,
+		GridColumn,
+		Hidden
 	}
 }

@@ -8,6 +8,9 @@ namespace Jalnora.SELDAZO.Common
 		Text,
 		Tags,
 		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
-		Text_Pills
+		Text_Pills,
+		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+		Description,
+		Tag
 	}
 }

@@ -21,7 +21,17 @@ namespace Jalnora.SELDAZO.Common
 		MultipleSelection,
 		None,
 		Range,
-		TextBox
+		TextBox,
+		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+		Contains,
+		Date,
+		DateInterval,
+		From,
+		MaxFilter,
+		MinFilter,
+		Normal,
+		Variable,
+		VariableRange
 	}
 
 	/// <summary>

@@ -15,6 +15,8 @@ namespace Jalnora.SELDAZO.Common
 		Runtime,
 		Never,
 		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
-		Freezeatstart
+		Freezeatstart,
+		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+		Off
 	}
 }

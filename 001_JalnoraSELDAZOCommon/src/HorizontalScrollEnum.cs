@@ -11,6 +11,9 @@ namespace Jalnora.SELDAZO.Common
 		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		Enable,
 		FixedWidth,
-		FullScrool
+		FullScrool,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Auto,
+        No
 	}
 }

@@ -11,5 +11,6 @@ namespace Jalnora.SELDAZO.Common
 		bool AutomaticRefresh { get; }
 		KBModel Model { get; }
 		string GetWebPanelQualifiedName();
+		LayoutObject LayoutObject { get; }
 	}
 }

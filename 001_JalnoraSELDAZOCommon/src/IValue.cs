@@ -18,6 +18,9 @@ namespace Jalnora.SELDAZO.Common
         Average,
         // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         False,
-        None
+        None,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        NoneAggregation,
+        NotSet
     }
 }

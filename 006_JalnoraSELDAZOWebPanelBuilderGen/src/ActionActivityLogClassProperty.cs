@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Attributes;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Resolvers;
 

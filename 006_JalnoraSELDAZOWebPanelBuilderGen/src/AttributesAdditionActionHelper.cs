@@ -37,7 +37,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 				// definition.
 				switch (selectedSource)
 				{
-					case Datasource_Enum.BC:
+					case Datasource_Enum.BusinessComponent:
 						layoutCntNode.BaseTrn = new KBObjectReference(selectedKBObj);
 						break;
 					case Datasource_Enum.Query:
@@ -50,7 +50,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 				layoutCntNode.DynamicLayout = layoutDefinition.DynamicLayoutObject;
 				// true makes the layout's variables come from attributes; false makes them come
 				// from parameters.
-				layoutCntNode.DefaultSource = generateAttributes ? DynamicLayoutVariableSourceEnum.Attributes : DynamicLayoutVariableSourceEnum.Parameters;
+				layoutCntNode.DefaultSource = generateAttributes ? DynamicLayoutVariableSourceEnum.Attribute : DynamicLayoutVariableSourceEnum.Variable;
 				// Runs after DynamicLayout and DefaultSource are set, so it sees both new values.
 				layoutCntNode.OnDynamicLayoutChanged();
 			}

@@ -3,15 +3,12 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using Artech.Architecture.Common.Objects;
-using LanviRa.ResourcesWrapper;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Modeling.DesignerEvents;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Controls.Tree;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {

@@ -2,16 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Report;
+using Jalnora.SELDAZO.Common.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using System.Text;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common;
-using ObjClass = Jalnora.Genexus.Common.ObjClass;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common;
+using ObjClass = Artech.Genexus.Common.ObjClass;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen

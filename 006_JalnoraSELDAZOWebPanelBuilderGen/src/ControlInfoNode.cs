@@ -1,11 +1,10 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Genexus.Common.Properties.ATT;
+using static Artech.Genexus.Common.Properties.ATT;
 using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 using System.Linq;
 using Artech.Architecture.Common;
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Diagnostics;
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common;
@@ -19,20 +18,15 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using System;
 using System.Linq;
-using Jalnora.SELDAZO.ObjectDesigner.Exceptions;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using Artech.GXplorer.Common.Properties;
 using Artech.GXplorer.Common;
-using Artech.Genexus.Common.Objects.Base;
-using Artech.Genexus.Common.Types.Reference;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using LanviRa.Resources;
 using System;
@@ -41,6 +35,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {
     namespace Nodes
     {
+        using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
+        using Messages = LanviRa.Resources.Messages;
+        using OutputError = Artech.Common.Diagnostics.OutputError;
+        using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
+        using ToggleStyle = Jalnora.SELDAZO.Common.Types.ToggleStyle;
+        using OutputValue = Jalnora.SELDAZO.Common.Types.OutputValue;
+        using DecimalSeparatorInput = Jalnora.SELDAZO.Common.Types.DecimalSeparatorInput;
+        using CasingValue = Jalnora.SELDAZO.Common.Types.CasingValue;
+        using ConditionType = Jalnora.SELDAZO.Common.Types.ConditionType;
         /// <summary>
         /// Both the node's caption and its image come from ControlType, so changing the type
         /// changes how the node shows in the tree.
@@ -383,11 +386,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                 set { SetAsContextualDefaultForCtlProperty.Instance.SetValue(Attributes, value); }
             }
 
-            public Jalnora.Genexus.Common.Objects.Attribute SetAsContextualDefaultForAttribute
+            public Artech.Genexus.Common.Objects.Attribute SetAsContextualDefaultForAttribute
             {
                 // Null when no reference is set, or when the reference does not resolve to an
                 // Attribute in the form's model.
-                get { return (SetAsContextualDefaultFor != null) ? (SetAsContextualDefaultFor.GetKBObject(FormDesignerPart.Model)) as Jalnora.Genexus.Common.Objects.Attribute : null; }
+                get { return (SetAsContextualDefaultFor != null) ? (SetAsContextualDefaultFor.GetKBObject(FormDesignerPart.Model)) as Artech.Genexus.Common.Objects.Attribute : null; }
             }
 
             [NodePropertyDefinition(Definition = typeof(ShowSelectionAsTagsProperty))]
@@ -408,7 +411,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             public ToggleStyle ToggleStyle
             {
                 get { return (ToggleStyle)ToggleStyleProperty.Instance.GetValue(Attributes); }
-                set { ToggleStyleProperty.Instance.SetValue(Attributes, value); }
+                set { ToggleStyleProperty.Instance.SetValue(Attributes, (Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ToggleStyle)value); }
             }
 
             [NodePropertyDefinition(Definition = typeof(SwitchOnProperty))]
@@ -443,21 +446,21 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             public CasingValue Casing
             {
                 get { return (CasingValue)CasingProperty.Instance.GetValue(Attributes); }
-                set { CasingProperty.Instance.SetValue(Attributes, value); }
+                set { CasingProperty.Instance.SetValue(Attributes, (Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.CasingValue)value); }
             }
 
             [NodePropertyDefinition(Definition = typeof(OutputValueProperty))]
             public OutputValue OutputValue
             {
                 get { return (OutputValue)OutputValueProperty.Instance.GetValue(Attributes); }
-                set { OutputValueProperty.Instance.SetValue(Attributes, value); }
+                set { OutputValueProperty.Instance.SetValue(Attributes, (Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.OutputValue)value); }
             }
 
             [NodePropertyDefinition(Definition = typeof(DecimalSeparatorInputProperty))]
             public DecimalSeparatorInput DecimalSeparatorInput
             {
                 get { return (DecimalSeparatorInput)DecimalSeparatorInputProperty.Instance.GetValue(Attributes); }
-                set { DecimalSeparatorInputProperty.Instance.SetValue(Attributes, value); }
+                set { DecimalSeparatorInputProperty.Instance.SetValue(Attributes, (Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DecimalSeparatorInput)value); }
             }
 
             [NodePropertyDefinition(Definition = typeof(PropertyDefinitions.ImageRegionsDefinitionDataproviderProperty))]
@@ -705,7 +708,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                     ret = false;
                 }
 
-                if (this.ControlType == LanviRaControlType_Enum.Stepper)
+                if (this.ControlType == LanviRaControlType_Enum.StepperLanviRa)
                 {
                     // Relies on the form root being a WebFormNode. The same cast is repeated in
                     // each control-type block below.
@@ -784,7 +787,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                     }
                 }
                 // Suggest repeats the combo rules with its own messages.
-                if (this.ControlType == LanviRaControlType_Enum.Suggest)
+                if (this.ControlType == LanviRaControlType_Enum.SuggestLanviRa)
                 {
                     if ((FormDesignerPart.RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.RichWeb)
                     {
@@ -816,7 +819,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                 // control type and input type show item descriptions. Otherwise the data provider
                 // settings are ignored.
                 if (this.DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider &&
-                    Helpers.HasItemDescriptions(this.ControlType, this.InputType))
+                    Jalnora.SELDAZO.Common.Helpers.Helpers.HasItemDescriptions(this.ControlType, this.InputType))
                 {
                     if (this.DataProvider == null)
                     {
@@ -902,7 +905,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                     }
                 }
 
-                if (this.ControlType == LanviRaControlType_Enum.ImageRegionSelector)
+                if (this.ControlType == LanviRaControlType_Enum.ImageRegionSelectorLanviRa)
                 {
                     if ((FormDesignerPart.RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.RichWeb)
                     {
@@ -920,7 +923,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                     }
                 }
 
-                if (this.ControlType == LanviRaControlType_Enum.SplitDatepicker)
+                if (this.ControlType == LanviRaControlType_Enum.SplitDatepickerLanviRa)
                 {
                     if ((FormDesignerPart.RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.RichWeb)
                     {
@@ -990,7 +993,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             /// </summary>
             public bool HasAddItemEnabled()
             {
-                return Helpers.ControlsWithAddItem.Contains(ControlType) && ControlInfoPropertiesHelper.GetEnableAddItemEffectiveValue(this);
+                return Jalnora.SELDAZO.Common.Helpers.Helpers.ControlsWithAddItem.Contains(ControlType) && ControlInfoPropertiesHelper.GetEnableAddItemEffectiveValue(this);
             }
 
             public override int GetHelpPageId()

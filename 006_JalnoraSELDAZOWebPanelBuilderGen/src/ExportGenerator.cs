@@ -3,21 +3,15 @@ using System.Collections.Generic;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Artech.Genexus.Common.ObjTree;
-using Jalnora.SELDAZO.Common.Parts;
-using Jalnora.SELDAZO.Export;
-using Jalnora.SELDAZO.Export.Platform;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common;
 using Artech.Architecture.Common.Objects;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Nodes;
-using Artech.Architecture.UI.Framework.ObjTreeManagement;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.Common.Report;
+using Jalnora.SELDAZO.Common.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Artech.Architecture.Common.Collections;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen
@@ -37,6 +31,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             }
         }
 
+        private readonly GridNode _gridNode;
         private readonly ExportObject _exportObject;
         /// <summary>
         /// The grid node and export object are kept only as given; nothing is read from them until

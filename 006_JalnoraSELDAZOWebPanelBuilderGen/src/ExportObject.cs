@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers.Language;
-using LanviRa.ResourcesWrapper;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
@@ -70,10 +68,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
         #region IExport Interface Implementation
 
         public string ReportTitle => _gridNode.Title;
-        public string EntityName => _gridNode.GetBaseTrn() != null ? PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.GetValue(_gridNode.GetBaseTrn()) : null;
+        public string EntityName => _gridNode.GetBaseTrn() != null ? Jalnora.SELDAZO.Common.PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.GetValue(_gridNode.GetBaseTrn()) : null;
         public string TransactionName => _gridNode.GetBaseTrn() != null ? _gridNode.GetBaseTrn().Name : null;
         public string StandardActivityType => "List";
-        public string UserActivity => _gridNode.GetBaseTrn() == null ? null : PropertyDefinitions.ListUserActivityProperty.Instance.GetValue(_gridNode.GetBaseTrn());
+        public string UserActivity => _gridNode.GetBaseTrn() == null ? null : Jalnora.SELDAZO.Common.PropertyDefinitions.ListUserActivityProperty.Instance.GetValue(_gridNode.GetBaseTrn());
 
 
         public void AppendUserGridLoadBeginCode(StringBuilder sb){}
@@ -99,6 +97,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                 }
             }
         }
+        /// <summary>
+        /// Export is offered only for grids with a base table or an inferred For Each
+        /// (GridNode.IsExportSupported), so the rows are always read with a For Each, and no
+        /// condition filters them (as in the pattern's export object, part 009).
+        /// </summary>
+        public bool GenerateForEach() => true;
+        public string GetLoadRowCondition() => null;
         public void AppendStartLoadDataItemCode(StringBuilder sb){}
         public void AppendEndLoadDataItemCode(StringBuilder sb){}
         public void AppendUserAllSubroutines(StringBuilder sb){}

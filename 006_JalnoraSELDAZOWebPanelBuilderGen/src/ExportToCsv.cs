@@ -37,7 +37,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
 		//-----------------------------------------------------------------
 		public ExportToCsvGenerator(GridNode gridNode)
-			: base(gridNode, GlobalSettings.ExportCsvStandardAction)
+			: base(gridNode, GlobalSettings.GetExportCsvStandardAction(gridNode.Model))
 		{
 			// The report is built once per generator and shared by the generated procedure and the
 			// Position property, so both read the same export action.

@@ -5,7 +5,6 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using System;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;

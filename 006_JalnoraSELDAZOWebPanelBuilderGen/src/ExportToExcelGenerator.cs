@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Interop;
 using Jalnora.SELDAZO.Common.Report;
+using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen

@@ -9,12 +9,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
     using Jalnora.SELDAZO.Common.Entities;
     using Jalnora.SELDAZO.Common.Types;
     using Jalnora.SELDAZO.Common.Helpers;
-    using Jalnora.Genexus.Common.Objects;
-    using Jalnora.Architecture.Common.Objects;
+    using Artech.Genexus.Common.Objects;
+    using Artech.Architecture.Common.Objects;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.PropertyDefinitions;
     using System.Linq;
-    using Jalnora.Genexus.Common;
+    using Artech.Genexus.Common;
     using Jalnora.SELDAZO.ObjectDesigner.UDM;
 
     /// <summary>
@@ -68,7 +68,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                         result.AddNewChild(layoutContent);
                         // Attribute sources bind layout fields to attributes; otherwise the fields
                         // become variables in the unit with the form.
-                        layoutContent.DefaultSource = (useAttributes ? DynamicLayoutVariableSourceEnum.Attribute : DynamicLayoutVariableSourceEnum.VariableInUnitWithForm);
+                        layoutContent.DefaultSource = (useAttributes ? DynamicLayoutVariableSourceEnum.Attribute : DynamicLayoutVariableSourceEnum.Variable);
                         layoutContent.DynamicLayout = layoutDefinition.DynamicLayoutObject;
                         // Called after DynamicLayout is assigned so the content reflects the new
                         // layout.
@@ -83,7 +83,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                         result.AddNewChild(freeSection);
                         // The same inferred attributes drive the content for free-style and plain
                         // grids.
-                        freeSection.InferGridContentFromAttributes(structureInfererer.GetCandidateAttributes(), useAttributes);
+                        freeSection.InferGridContentFromAttributes(structureInfererer.GetCandidateAttributes(), useAttributes ? Services.GridFieldsType.Attribute : Services.GridFieldsType.Variable);
                     break;
                 case GridRenderEnum.Grid:
                     result = new GridNode(node, node.FormDesignerPart);
@@ -92,7 +92,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                     SetBaseObject(selectedSource, selectedKBObj, result);
                         GridColumnsNode columnsNode = new GridColumnsNode(result, result.FormDesignerPart);
                         result.AddNewChild(columnsNode);
-                        columnsNode.InferGridContentFromAttributes(structureInfererer.GetCandidateAttributes(), useAttributes);
+                        columnsNode.InferGridContentFromAttributes(structureInfererer.GetCandidateAttributes(), useAttributes ? Services.GridFieldsType.Attribute : Services.GridFieldsType.Variable);
                     break;
             }
 
@@ -115,7 +115,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
                     break;
                 case Datasource_Enum.SDT:
-                    result.GridSDT = new KBObjectReference(selectedKBObj);
+                    result.SdtOrBC = new KBObjectReference(selectedKBObj);
 
                     break;
              }
@@ -272,7 +272,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             if (genericFilters != null)
             {
                 // Any date-typed filter is enough to keep the detailed filters.
-                if (genericFilters.Any(filterAtt => Helpers.IsDateTypedObject((ITypedObject)filterAtt.TypeInfo)))
+                if (genericFilters.Any(filterAtt => Jalnora.SELDAZO.Common.Helpers.Helpers.IsDateTypedObject((ITypedObject)filterAtt.TypeInfo)))
                     return true;
 
                 // With exactly one attribute-based filter, detailed filters are kept only if the
@@ -343,7 +343,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
         internal static bool HasGenericFilter(object grid)
         {
             WebPanelDesignerSettings settings = ((FormDesignerPart)((BaseDesignerNode)grid).FormDesignerPart).GetSettingsProperties<WebPanelDesignerSettings>();
-            SELDAZOGeneralSettings preferences = (SELDAZOGeneralSettings)SELDAZOGeneralSettings.GetSELDAZOGeneralSettings((KBModel)((BaseDesignerNode)grid).FormDesignerPart.Model);
+            SELDAZOGeneralSettings preferences = (SELDAZOGeneralSettings)SELDAZOGeneralSettings.Get((KBModel)((BaseDesignerNode)grid).FormDesignerPart.Model);
 
             // A generic filter needs both the setting and the PCSmartDevices design system family.
             if (settings.IncludeGenericFilter && DesignSystemFamilyProperty.Instance.GetValue(preferences) == DesignSystemFamily.PCSmartDevices)

@@ -1,16 +1,14 @@
 using System.Linq;
 using System.Text;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Types;
-using Jalnora.SELDAZO.ObjectDesigner.UI;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {

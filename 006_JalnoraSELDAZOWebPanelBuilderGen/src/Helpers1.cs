@@ -1,5 +1,4 @@
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.DevTools;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner;
@@ -56,7 +55,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             // becomes "TextBlock_FilterDesc_Block". Any other layout keeps the base name.
             if (node.IsInsideParentType<FiltersNode>())
             {
-                return new ClassType(node.FormDesignerPart.Model, string.Format("TextBlock_FilterDesc{0}", CommonHelpers.DescriptionLayout(node) == "Top" ? "_Block" : ""));
+                return new ClassType(node.FormDesignerPart.Model, string.Format("TextBlock_FilterDesc{0}", Jalnora.SELDAZO.WebPanelBuilderGen.Helpers.FieldGenerationHelper.DescriptionLayout(node) == "Top" ? "_Block" : ""));
             }
 
             AttributesNode attributesNode = node.GetParent<AttributesNode>();
@@ -65,10 +64,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             // the box-title style. Deeper nesting gets the transaction-attribute style.
             if (attributesNode != null && (attributesNode.Parent is BaseGridNode || attributesNode.Parent is MultipleSelectionNode))
             {
-                return new ClassType(node.FormDesignerPart.Model, string.Format("TextBlock_BoxTitle{0}", CommonHelpers.DescriptionLayout(node) == "Top" ? "_Block" : ""));
+                return new ClassType(node.FormDesignerPart.Model, string.Format("TextBlock_BoxTitle{0}", Jalnora.SELDAZO.WebPanelBuilderGen.Helpers.FieldGenerationHelper.DescriptionLayout(node) == "Top" ? "_Block" : ""));
             }
 
-            return new ClassType(node.FormDesignerPart.Model, string.Format("TextBlock_TrnAttDesc{0}", CommonHelpers.DescriptionLayout(node) == "Top" ? "_Block" : ""));
+            return new ClassType(node.FormDesignerPart.Model, string.Format("TextBlock_TrnAttDesc{0}", Jalnora.SELDAZO.WebPanelBuilderGen.Helpers.FieldGenerationHelper.DescriptionLayout(node) == "Top" ? "_Block" : ""));
         }
 
         #region CardComponentGeneratorHelper
@@ -93,16 +92,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                 // null result is dereferenced.
                 sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.BeginUserControl((cardComponent as Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode).Model, cardComponent.ControlResponsiveTable_ContainerNode(), "K2BT_Component", dict));
                 sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.BeginResponsiveTableForUserControlSlot(cardComponent.ControlResponsiveTable_ContainerNode(), "Content"));
-                sb.Append(Jalnora.Genexus.Common.Helpers.WebLayout.BeginTableRow());
-                sb.Append(Jalnora.Genexus.Common.Helpers.WebLayout.BeginTableCell());
+                sb.Append(Artech.Genexus.Common.Helpers.WebLayout.BeginTableRow());
+                sb.Append(Artech.Genexus.Common.Helpers.WebLayout.BeginTableCell());
             }
 
             public static void AppendAbstractWebFormEnd(System.Text.StringBuilder sb)
             {
                 // Closing order mirrors AppendAbstractWebFormStart: cell, row, slot table, user
                 // control.
-                sb.Append(Jalnora.Genexus.Common.Helpers.WebLayout.EndTableCell());
-                sb.Append(Jalnora.Genexus.Common.Helpers.WebLayout.EndTableRow());
+                sb.Append(Artech.Genexus.Common.Helpers.WebLayout.EndTableCell());
+                sb.Append(Artech.Genexus.Common.Helpers.WebLayout.EndTableRow());
                 sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTable());
                 sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndUserControl());
             }

@@ -1,4 +1,4 @@
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {

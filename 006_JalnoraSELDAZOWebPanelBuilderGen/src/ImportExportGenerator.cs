@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Interop;
@@ -10,7 +10,6 @@ using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.UDM;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen
@@ -35,7 +34,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
 		public System.Guid GetObjectClass()
 		{
-			return Jalnora.Genexus.Common.ObjClass.Procedure;
+			return Artech.Genexus.Common.ObjClass.Procedure;
 		}
 
 		public string GetObjectName()
@@ -133,7 +132,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 		/// An image on the action switches it to an image control; an empty image class falls back
 		/// to "Image_Action" so the control still gets a class.
 		/// </summary>
-		public string GetAbstractWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+		public string GetAbstractWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
 			ActionTypeEnum actionType = ActionTypeEnum.Button;
 			string buttonClass = CollectionProcessingAction.ButtonClass;
@@ -169,7 +168,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 			return iGrid.GetControlActualName(ControlId) + ".Visible" + " = True";
 		}
 
-		public string GetWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+		public string GetWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
 			return string.Empty;
 		}

@@ -17,7 +17,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 			Category = "Table";
 			// Referenced by name, so renaming or moving the editor class breaks this property
 			// without a compile error.
-			EditorTypeName = "Artech.SELDAZO.WebPanelBuilderGen.UI.Editor.ResponsiveSizesEditor";
+			EditorTypeName = "Jalnora.SELDAZO.WebPanelBuilderGen.UI.Editor.ResponsiveSizesEditor";
 		}
 		public static ResponsiveSizesProperty Instance { get; } = new ResponsiveSizesProperty();
 	}

@@ -1,10 +1,10 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Parts.SDT;
-using Jalnora.Genexus.Common.Types;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using System;
 using Jalnora.SELDAZO.Common.Helpers;
 
@@ -117,11 +117,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
         /// Reads the custom type of an SDT item; returns null when the item has none or the
         /// referenced object is not an SDT.
         /// </summary>
-        internal static SDT GetReferencedSDTFromSDTItem(SDTItem item, Jalnora.Architecture.Common.Objects.KBModel model)
+        internal static SDT GetReferencedSDTFromSDTItem(SDTItem item, Artech.Architecture.Common.Objects.KBModel model)
         {
             AttCustomType cType = item.GetPropertyValue<AttCustomType>("ATTCUSTOMTYPE");
             if (cType != null)
-                return KBObject.Get(model, StructureTypeReference.DeserializeFromString(cType.Guid).Key) as SDT;
+                return KBObject.Get(model, AttCustomType.GetEntityKey(model, cType)) as SDT;
             return null;
         }
     }

@@ -1,7 +1,8 @@
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using LanviRa.Utils;
+using PropertiesDefinition = LanviRa.Utils.PropertiesDefinition;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {

@@ -1,26 +1,19 @@
 using Artech.Architecture.Common.Objects;
-using LanviRa.ResourcesWrapper;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.Settings;
-using Jalnora.SELDAZO.Common.Visitors;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Controls;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UI;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Artech.Common.Helpers.Language;
 using System.Text.RegularExpressions;
 using System;
 using Artech.Common.Diagnostics;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Controls.Basic;
 using Artech.Genexus.Common.Objects;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Design;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
@@ -959,14 +959,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                     //Assuring that it doesn't skip any item
                     if (!(node.Parent is FiltersNode) && node.Parent is GridNode)
                     {
-                        sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTable("", "Table_Summary", 0, 0));
+                        sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTable("", "Table_Summary", 0, 0));
                     }
                     else
                     {
-                        sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginTable("", tableNoSkipTheme));
+                        sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTable("", tableNoSkipTheme));
                     }
                     GenerateNoSkipItems(nodeCollection, ref sb, webFormPart);
-                    sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndTable());
+                    sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTable());
                 }
                 else
                 {

@@ -1,6 +1,5 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Resolvers;
-using Artech.Architecture.Common.Attributes;
 using Artech.Genexus.Common.Objects;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;

@@ -20,22 +20,18 @@ using Artech.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Artech.Common.Model;
 using Artech.Genexus.Common.CustomTypes;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils.Language;
 using Jalnora.SELDAZO.Common.LanguageHandling;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using ModulesManager = Jalnora.SELDAZO.Common.ModulesManager;
-using GlobalEventsHelper = LanviRa.Utils.Helpers.GlobalEventsHelper;
+using GlobalEventsHelper = Artech.Architecture.Common.Objects.GlobalEventsHelper;
 using Jalnora.SELDAZO.Common.ThemesManagment;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers.Calendar;
-using Jalnora.SELDAZO.Common.Objects.BusinessAnalysisView.Generator;
-using Jalnora.SELDAZO.Common.Helpers.Bfv;
-using Jalnora.SELDAZO.Common.Entities.AnalysisView;
 using System.Linq;
 
 
@@ -43,26 +39,24 @@ using Artech.Common.Diagnostics;
 
 
 
-using Jalnora.SELDAZO.Common.Wizard.KBObjects.WizardFontDefinition;
 
 
 using System.ComponentModel;
 using System.Globalization;
-using Jalnora.SELDAZO.Common.KBObjects.BusinessAnalysisView;
 
 
 
-using Artech.Architecture.Common.Collections;
 
 
-using Jalnora.SELDAZO.Common.ThemesManagment.Queries;
 
 using Artech.Genexus.Common.Parts.SDT;
 
-using Jalnora.SELDAZO.Common.PropertyDefinitions.AnalysisView;
 
-using LanviRa.Utils.Services.CommonServices;
+using static LanviRa.Utils.Services.CommonServices;
 using Artech.Common.Location;
+using PropertiesDefinition = LanviRa.Utils.PropertiesDefinition;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {
@@ -190,7 +184,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
 		public override void BeforeGenerateObject(FormDesignerPart formDesignerPart)
 		{
-			string dsFamily = SELDAZOGeneralSettings.Get(formDesignerPart.Model).DesignSystemFamily;
+			LanviRa.Utils.PropertiesDefinition.DesignSystemFamily dsFamily = SELDAZOGeneralSettings.Get(formDesignerPart.Model).DesignSystemFamily;
 			ModulesManager.CheckForModuleAutomaticUpdates(formDesignerPart.Model, dsFamily);
 
 			// Along with business Analysisviews there can be queries inserted that need to be updated.
@@ -231,7 +225,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 				// instead of keeping a previous value.
 				if (properties.MasterPage == null)
 				{
-					PropertiesDefinition.MasterPageObjectProperty.Instance.SetValue(formDesignerPart.KBObject, WebPanelReference.NoneRef);
+					PropertiesDefinition.MasterPageObjectProperty.Instance.SetValue(formDesignerPart.KBObject, WebPanelReference.None);
 				}
 				else
 				{
@@ -239,7 +233,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 					// Only a WebPanel whose WEB_COMP is "Master" is accepted. Anything else makes
 					// generation fail with an exception that names the object.
 					if ((masterPage is WebPanel) && (masterPage.GetPropertyValue<string>("WEB_COMP") == "Master"))
-						PropertiesDefinition.MasterPageObjectProperty.Instance.SetValue(formDesignerPart.KBObject, new WebPanelReference(masterPage as Genexus.Common.Objects.WebPanel));
+						PropertiesDefinition.MasterPageObjectProperty.Instance.SetValue(formDesignerPart.KBObject, new WebPanelReference(masterPage as Artech.Genexus.Common.Objects.WebPanel));
 					else
 						throw new WebPanelDesignerException(string.Format(Messages.PELRETECObjectIsNotMasterPage, masterPage.Name));
 				}
@@ -339,7 +333,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 		
 		private void ManualStepGlobalEventCalled(WebPanel panel, List<string> warningMessages)
 		{
-			if (!panel.Events.Source.HasEvent(string.Format("{0}.SELDAZO_WizardConfirm", GlobalEventsHelper.GetGlobalEventsQualifiedName(panel.Model))))
+			if (!CodeFragment.HasEvent(panel.Events.Source, string.Format("{0}.SELDAZO_WizardConfirm", GlobalEventsHelper.GetGlobalEventsQualifiedName(panel.Model))))
 			{
 				warningMessages.Add(Messages.WizardStep_NoWizardConfirmEvent);
 			}
@@ -350,7 +344,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 			// This check lowercases the event source with the invariant culture but not the
 			// qualified name it searches for. Commented lines are removed first so that a
 			// commented-out call is not counted.
-			if (!panel.Events.Source.RemoveCommentedLines().ToLower(CultureInfo.InvariantCulture).Contains(string.Format("{0}.{1}",GlobalEventsHelper.GetGlobalEventsQualifiedName(panel.Model),"SELDAZO_WizardNext")))
+			if (!CodeFragment.RemoveCommentedLines(panel.Events.Source).ToLower(CultureInfo.InvariantCulture).Contains(string.Format("{0}.{1}",GlobalEventsHelper.GetGlobalEventsQualifiedName(panel.Model),"SELDAZO_WizardNext")))
 			{
 				warningMessages.Add(Messages.WizardStep_NotCallingWizardNext);
 			}

@@ -1,11 +1,11 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Udm.Framework;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Udm.Framework;
+using Artech.Architecture.Common.Objects;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.Resolvers;
 using LanviRa.Utils.Helpers;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen

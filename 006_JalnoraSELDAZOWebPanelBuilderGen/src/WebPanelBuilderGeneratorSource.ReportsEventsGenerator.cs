@@ -3,7 +3,7 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Interop;
 using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 using System.Collections;
 using System.Collections.Generic;

@@ -11,7 +11,6 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Genexus.Common;
-using Jalnora.SELDAZO.Common.LayoutHelpers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Common.Helpers;
 using Artech.Common;

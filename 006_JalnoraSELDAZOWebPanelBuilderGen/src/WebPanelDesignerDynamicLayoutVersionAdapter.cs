@@ -2,14 +2,9 @@ using System;
 using Jalnora.SELDAZO.ObjectDesigner;
 using System.Xml;
 using Artech.Architecture.Common.Objects;
-using Jalnora.SELDAZO.Common.Helpers.Bfv;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.Common.LanguageHandling;
-using Jalnora.SELDAZO.Common.KBObjects.BusinessAnalysisView;
-using Jalnora.SELDAZO.Common.Objects.BusinessAnalysisView.Generator;
-using Jalnora.SELDAZO.Common.Objects.BusinessAnalysisView.Generator.Definitions;
-using Jalnora.SELDAZO.Common.Objects.BusinessAnalysisView.Generator.Properties;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {
@@ -32,7 +27,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 		{
 			if (documentVersion < LANVIRA_11_2_0_0)
 			{
-				XmlNodeList actionsListNodes = document.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionActionsNode");
+				XmlNodeList actionsListNodes = document.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionActionsNode");
 				if (actionsListNodes != null)
 				{
 					foreach (XmlNode actionsListNode in actionsListNodes)

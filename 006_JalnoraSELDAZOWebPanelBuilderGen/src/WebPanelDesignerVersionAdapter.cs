@@ -1,10 +1,10 @@
 using SELDAZO.Packages.SELDAZOCommonProperties;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Common;
 using Artech.Common.Diagnostics;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Properties;
+using Artech.Udm.Framework;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
@@ -25,6 +25,9 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml;
 using PropertyDefinitions = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodCode = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodCode;
+using CodeFragment = Jalnora.SELDAZO.ObjectDesigner.Generator.CodeFragment;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {
@@ -148,7 +151,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
         {
             bool modified = false;
 
-            foreach (XmlNode node in document.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.FiltersNode"))
+            foreach (XmlNode node in document.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.FiltersNode"))
             {
                 if (node.Attributes["IncludeGenericFilter"] == null)
                 {
@@ -165,25 +168,25 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
         private bool InitializeSecurityProperty(KBModel model, XmlDocument document)
         {
             bool modified = false;
-            foreach (XmlNode wfnode in document.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode"))
+            foreach (XmlNode wfnode in document.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode"))
             {
                 // AddSecurityAttribute is called before reading modified so it runs for every
                 // node. With "modified || ..." it would be skipped once modified is true.
                 modified = AddSecurityAttribute(wfnode, false) || modified;
             }
 
-            foreach (XmlNode actionNode in document.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.ActionNode"))
+            foreach (XmlNode actionNode in document.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ActionNode"))
             {
                 modified = AddSecurityAttribute(actionNode, false) || modified;
             }
 
-            foreach (XmlNode actionNode in document.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.BusinessAnalysisViewNode"))
+            foreach (XmlNode actionNode in document.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.BusinessAnalysisViewNode"))
             {
                 // A BusinessAnalysisViewNode takes the security value of its enclosing web form.
                 // The web forms were converted in the loop above, so the attribute read here may
                 // have just been written by this same call.
                 bool securityValue = false;
-                XmlNode wfNode = this.FindParent(actionNode, "Artech.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode");
+                XmlNode wfNode = this.FindParent(actionNode, "Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode");
                 if (wfNode?.Attributes[Jalnora.SELDAZO.Common.PropertyDefinitions.SecurityTrnProperty.Instance.Name] != null)
                 {
                     // A missing or unparsable value leaves securityValue false. Then the node goes
@@ -248,7 +251,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             bool modified = false;
             // Only grids that have a BaseTrn attribute are selected, so the null check below works
             // on an attribute already known to exist.
-            foreach (XmlNode gridNode in document.SelectNodes($"//Artech.SELDAZO.WebPanelBuilderGen.Nodes.GridNode[@{BaseTrnAttribute}]"))
+            foreach (XmlNode gridNode in document.SelectNodes($"//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GridNode[@{BaseTrnAttribute}]"))
             {
                 if (!EntityKey.TryParse(gridNode.Attributes[BaseTrnAttribute]?.Value, out var EKey))
                 {
@@ -262,7 +265,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                     return modified;
                 }
 
-                foreach (XmlNode variableNode in gridNode.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode"))
+                foreach (XmlNode variableNode in gridNode.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode"))
                 {
                     modified = Jalnora.SELDAZO.Common.Helpers.VersionAdapters.ConvertNodeItemDescriptionDefault(variableNode, model, trn, "BasedOn", "Description", true) || modified;
                 }
@@ -274,7 +277,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
         {
             bool modified = false;
 
-            foreach (XmlNode controlInfo in document.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode"))
+            foreach (XmlNode controlInfo in document.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode"))
             {
                 // Each Fix/Rename call is on the left of "||" so every one runs on every
                 // ControlInfoNode. Putting modified first would stop the rest after the first
@@ -370,7 +373,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             string exportPropName = "UseInExport";
             string visiblePropName = "Visible";
 
-            foreach (XmlNode variableNode in document.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.AttributeNode | //Artech.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode"))
+            foreach (XmlNode variableNode in document.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.AttributeNode | //Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode"))
             {
                 // A missing UseInExport or Visible counts as True, so only an explicit "False"
                 // turns CSV use off.
@@ -406,11 +409,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                 // rest keep the default position.
                 if (node.Attributes["NoSkip"].Value.ToLower() == bool.FalseString.ToLower())
                 {
-                    attribute.Value = Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.GetStoredValue(Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionEnum.StartsNewCell);
+                    attribute.Value = Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.GetStoredValue(Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionEnum.NewCell);
                 }
                 else if (IsSameCellDefault(node) || ((node.Attributes["Description"] == null && DefaultDescriptionIsEmpty(node, model)) || (node.Attributes["Description"] != null && node.Attributes["Description"].Value == "")))
                 {
-                    attribute.Value = Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.GetStoredValue(Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionEnum.StartsNewRow);
+                    attribute.Value = Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.GetStoredValue(Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionEnum.NewRow);
                 }
                 else
                 {
@@ -423,13 +426,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
         {
             // Attributes and variables are treated as always having a non-empty default
             // description.
-            if (nodeWithNoSkip.Name == "Artech.SELDAZO.WebPanelBuilderGen.Nodes.AttributeNode" || nodeWithNoSkip.Name == "Artech.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode")
+            if (nodeWithNoSkip.Name == "Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.AttributeNode" || nodeWithNoSkip.Name == "Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode")
             {
                 return false;
             }
-            else if (nodeWithNoSkip.Name == "Artech.SELDAZO.WebPanelBuilderGen.Nodes.SDTVariableNode")
+            else if (nodeWithNoSkip.Name == "Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.SDTVariableNode")
             {
-                var sdt = Helpers.GetKBObjectFromEntityKeyString(nodeWithNoSkip.Attributes["SDT"]?.Value, model);
+                var sdt = Jalnora.SELDAZO.Common.Helpers.Helpers.GetKBObjectFromEntityKeyString(nodeWithNoSkip.Attributes["SDT"]?.Value, model);
 
                 if (sdt != null && sdt is SDT)
                 {
@@ -454,7 +457,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
         private bool IsSameCellDefault(XmlNode nodeWithNoSkip)
         {
-            if (nodeWithNoSkip.Name == "Artech.SELDAZO.WebPanelBuilderGen.Nodes.TextBlockNode" || nodeWithNoSkip.Name == "Artech.SELDAZO.WebPanelBuilderGen.Nodes.ActionNode" || nodeWithNoSkip.Name == "Artech.SELDAZO.WebPanelBuilderGen.Nodes.ActionGroupNode")
+            if (nodeWithNoSkip.Name == "Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.TextBlockNode" || nodeWithNoSkip.Name == "Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ActionNode" || nodeWithNoSkip.Name == "Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ActionGroupNode")
             {
                 return true;
             }
@@ -463,7 +466,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
         private void ConvertAttributesControlName(XmlDocument document)
         {
-            foreach (XmlNode attributesNode in document.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.AttributesNode"))
+            foreach (XmlNode attributesNode in document.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.AttributesNode"))
             {
                 // The prefix is added unconditionally. Running this twice would add it twice, so
                 // it relies on the version check that calls it.
@@ -473,11 +476,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
         private void ConvertComboActionToActionGroup(XmlDocument document)
         {
-            foreach (XmlNode comboNode in document.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.ComboNode"))
+            foreach (XmlNode comboNode in document.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ComboNode"))
             {
                 // An XML element cannot be renamed, so a new ActionGroupNode is built. All
                 // attributes and a deep copy of the children are moved onto it.
-                XmlNode newActionGroupNode = document.CreateNode(XmlNodeType.Element, "Artech.SELDAZO.WebPanelBuilderGen.Nodes.ActionGroupNode", "");
+                XmlNode newActionGroupNode = document.CreateNode(XmlNodeType.Element, "Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ActionGroupNode", "");
 
                 //Attributes
                 foreach (XmlAttribute attribute in comboNode.Attributes)
@@ -507,11 +510,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
         private void ConvertBaseGridPropertiesToChildren(XmlDocument document, string gridNodeName, string childNondeName)
         {
-            foreach (XmlNode gridNode in document.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes." + gridNodeName))
+            foreach (XmlNode gridNode in document.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes." + gridNodeName))
             {
                 // Only a direct child is searched, so values are copied to the grid's own
                 // columns/section/content node.
-                var columnChild = gridNode.SelectSingleNode("Artech.SELDAZO.WebPanelBuilderGen.Nodes." + childNondeName);
+                var columnChild = gridNode.SelectSingleNode("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes." + childNondeName);
                 if (columnChild != null)
                 {
                     SetXmlPropertyToChild(gridNode, columnChild, "Page");
@@ -552,7 +555,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
         private void UpdateDateRangeInputTypeProperty(XmlDocument document)
         {
-            foreach (XmlNode dr in document.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode[@Type='DateRange']"))
+            foreach (XmlNode dr in document.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode[@Type='DateRange']"))
             {
                 XmlHelpers.SetXmlProperty(dr, "DateRangeManualInputType", "TwoFields");
             }
@@ -560,7 +563,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
         private void ConvertAttributeListProperties(XmlDocument tmpDocument)
         {
-            foreach (XmlNode variableNode in tmpDocument.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode"))
+            foreach (XmlNode variableNode in tmpDocument.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode"))
             {
                 XmlAttribute attr = variableNode.Attributes["ConditionAttributes"];
                 if (attr != null)
@@ -570,7 +573,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                 }
             }
 
-            foreach (XmlNode filtersNode in tmpDocument.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.FiltersNode"))
+            foreach (XmlNode filtersNode in tmpDocument.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.FiltersNode"))
             {
                 XmlAttribute attr = filtersNode.Attributes["GenericFilterConditionAttributes"];
                 if (attr != null)
@@ -811,11 +814,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
         {
             // Grids are searched across the whole document. The inner update is applied once per
             // matching grid, and repeating it gives the same result.
-            foreach (XmlNode gridNode in tmpDocument.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.GridNode | //Artech.SELDAZO.WebPanelBuilderGen.Nodes.FreeStyleGridNode | //Artech.SELDAZO.WebPanelBuilderGen.Nodes.LayoutGridNode"))
+            foreach (XmlNode gridNode in tmpDocument.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GridNode | //Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.FreeStyleGridNode | //Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.LayoutGridNode"))
             {
-                if (gridNode.SelectSingleNode("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.ActionsNode") != null)
+                if (gridNode.SelectSingleNode("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ActionsNode") != null)
                 {
-                    foreach (XmlNode actionNode in tmpDocument.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.ActionNode | //Artech.SELDAZO.WebPanelBuilderGen.Nodes.ComboNode"))
+                    foreach (XmlNode actionNode in tmpDocument.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ActionNode | //Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ComboNode"))
                     {
                         if (actionNode.Attributes["Region"] != null)
                         {
@@ -834,7 +837,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
         private void UpdateVariableEnableProperty(XmlDocument tmpDocument)
         {
-            foreach (XmlNode node in tmpDocument.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode"))
+            foreach (XmlNode node in tmpDocument.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode"))
             {
                 if (node.Attributes[nameof(Jalnora.SELDAZO.ObjectDesigner.Interop.INodeAttribute.Enable)] != null && node.Attributes[nameof(Jalnora.SELDAZO.ObjectDesigner.Interop.INodeAttribute.Enable)].Value != null)
                 {
@@ -844,7 +847,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                     node.Attributes[nameof(Jalnora.SELDAZO.ObjectDesigner.Interop.INodeAttribute.Readonly)].Value = (!bool.Parse(node.Attributes[nameof(Jalnora.SELDAZO.ObjectDesigner.Interop.INodeAttribute.Enable)].Value)).ToString();
                 }
             }
-            foreach (XmlNode node in tmpDocument.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.SDTVariableNode"))
+            foreach (XmlNode node in tmpDocument.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.SDTVariableNode"))
             {
                 if (node.Attributes[nameof(Jalnora.SELDAZO.ObjectDesigner.Interop.INodeAttribute.Enable)] != null && node.Attributes[nameof(Jalnora.SELDAZO.ObjectDesigner.Interop.INodeAttribute.Enable)].Value != null)
                 {
@@ -856,7 +859,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
         private void UpdateNumericManualInputTypeProperty(XmlDocument tmpDocument)
         {
-            foreach (XmlNode node in tmpDocument.SelectNodes("//Artech.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode[@NumericRangeManualInputType='Fields']"))
+            foreach (XmlNode node in tmpDocument.SelectNodes("//Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode[@NumericRangeManualInputType='Fields']"))
             {
                 // "Fields" is the only value renamed. Other input types are kept.
                 node.Attributes["NumericRangeManualInputType"].Value = "TwoFields";
@@ -890,7 +893,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                     WebFormHelper.GetItemPositionInParent(element, out int rowIndex, out int cellIndex);
                     // Only scale-specific entries receive the width. The entry with no scale is
                     // left unchanged.
-                    foreach (var scaleSpecific in parentSizes.Values.Where(sv => sv.Scale != ResolutionScale.None))
+                    foreach (var scaleSpecific in parentSizes.Values.Where(sv => sv.Scale != ResponsiveScale.None))
                     {
                         // Rows or cells missing at some scale are skipped instead of being indexed
                         // past the end.
@@ -969,7 +972,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
         {
             // Read-only and extractor models are skipped because the conversion saves the layout
             // objects.
-            if (formDesignerPart.Model.IsReadOnly || formDesignerPart.Model.Type == Udm.Framework.ModelType.Extractor)
+            if (formDesignerPart.Model.IsReadOnly || formDesignerPart.Model.Type == ModelType.Extractor)
             {
                 return;
             }
@@ -1040,7 +1043,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             }
         }
 
-        private bool InvokesIterationSubInUserId(BaseGridNode gridNode, ActionNode a, List<CodeFragment> eventBlocks)
+        private bool InvokesIterationSubInUserId(BaseGridNode gridNode, BaseStandaloneAction a, List<CodeFragment> eventBlocks)
         {
             // The method block looked for is the User event named after the action's UserSub id.
             // An action without such a block is treated as not iterating.

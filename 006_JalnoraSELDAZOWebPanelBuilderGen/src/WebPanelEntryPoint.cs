@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using Artech.Common.Resources;
-using Artech.Genexus.Common.Interfaces;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -8,7 +6,6 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.Common.Properties.ResourcesHelper;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {

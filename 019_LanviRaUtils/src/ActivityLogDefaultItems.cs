@@ -23,6 +23,10 @@ namespace LanviRa.Utils
     Attributes,
     Filters,
     GTL,
-    NotSet
+    NotSet,
+    // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+    Default,
+    DoNotInclude,
+    Include
 }
 }

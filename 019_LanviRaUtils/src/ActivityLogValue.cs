@@ -12,6 +12,11 @@ namespace LanviRa.Utils
         Element = 2,
         Never = 3,
         NotSet = 4,
-        Queue = 5
+        Queue = 5,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        ActivityLogOn = 6,
+        Include = 7,
+        None = 8,
+        Yes = 9
     }
 }

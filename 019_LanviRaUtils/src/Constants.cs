@@ -244,7 +244,9 @@ namespace LanviRa.Utils
 			WizardLayout = 8,
             GridSettings = 9,
             ImportPreview = 10,
-            CollectionView = 11
+            CollectionView = 11,
+			// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+			BasicPELRETEC_500 = 12
 		}
 		public class EventNamePrefix{
 			public const string ToggleGridViewPrefix = "ToggleContentView_";

@@ -7,6 +7,9 @@ namespace LanviRa.Utils
     {
         Object,
         WebForm,
-        Action
+        Action,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        BaseGrid,
+        BaseTransaction
     }
 }

@@ -141,7 +141,10 @@ namespace LanviRa.Utils
 		{
 			ActualValue = 0,
 			WhenInvisible = 1,
-			WhenReadOnly = 2
+			WhenReadOnly = 2,
+			// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+			Inmediate = 3,
+			OnResolverSet = 4
 		}
 
 		/// <summary>
@@ -159,6 +162,10 @@ namespace LanviRa.Utils
 						return ReturnDefaultOption.WhenInvisible;
 					case "IfReadonly":
 						return ReturnDefaultOption.WhenReadOnly;
+					case "Inmediate":
+						return ReturnDefaultOption.Inmediate;
+					case "OnResolverSet":
+						return ReturnDefaultOption.OnResolverSet;
 					default:
 						return ReturnDefaultOption.ActualValue;
 				}
@@ -174,6 +181,12 @@ namespace LanviRa.Utils
 						break;
 					case ReturnDefaultOption.WhenReadOnly:
 						AddFlag("OnlyDefault", "IfReadonly");
+						break;
+					case ReturnDefaultOption.Inmediate:
+						AddFlag("OnlyDefault", "Inmediate");
+						break;
+					case ReturnDefaultOption.OnResolverSet:
+						AddFlag("OnlyDefault", "OnResolverSet");
 						break;
 					case ReturnDefaultOption.ActualValue:
 						RemoveFlag("OnlyDefault");

@@ -151,10 +151,16 @@ namespace Host
                     window.Show();
                     System.Windows.Forms.Application.DoEvents();
                     Console.WriteLine($"Opened {partName} in {editor.GetType().FullName}");
-                    foreach (string name in commands)
+                    foreach (string command in commands)
                     {
+                        // "AddTreeNode:<node type>" adds a node of that type under the designer's root node.
+                        string[] nameAndNodeType = command.Split(new[] { ':' }, 2);
+                        string name = nameAndNodeType[0];
                         CommandKey key = AbstractPackageUI.FindCommand(name) ?? throw new ArgumentException($"Unknown command '{name}'");
-                        Console.WriteLine(AbstractPackageUI.Exec(key, new CommandData(), editor) ? $"Ran {name}" : $"{name} was not handled");
+                        CommandData data = nameAndNodeType.Length == 2 && documentPart.Part is Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart designerPart
+                            ? new CommandData(designerPart.RootElement.GetType().Assembly.GetType(nameAndNodeType[1], true), designerPart.RootElement)
+                            : new CommandData();
+                        Console.WriteLine(AbstractPackageUI.Exec(key, data, editor) ? $"Ran {command}" : $"{command} was not handled");
                     }
                     editor.UpdateData();
                 }

@@ -1,5 +1,5 @@
 // Written for the gap: no file declared Jalnora.SELDAZO.Common.CommonGenerationHelpers.Actions; its callers
-// (part 008's CommonActions.FormConfirmAbstract, part 006's web form nodes) append the confirm dialog to an abstract form.
+// (part 008's CommonActions.FormConfirmAbstract, part 006's web form nodes) append the confirm dialog to an abstract form; 006's and 008's action groups name their grid column's class.
 using System.Text;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -21,6 +21,15 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
         public static void AppendConfirmActionWebForm(StringBuilder sb, KBModel model, string controlName)
         {
             sb.Append(WebLayoutHelper.UserControl(model, controlName, ConfirmDialogUserControl));
+        }
+
+        /// <summary>
+        /// The column class of the in-grid actions of the action group at the given 1-based position among
+        /// the grid's groups (part 006's ActionGroupNode, part 008's CommonActionGroup), so each group's column can be styled.
+        /// </summary>
+        public static string GetColumnClassForGridActionsInActionGroup(int position)
+        {
+            return ThemesManagment.ThemeClasses.ActionColumn + "_Group" + position;
         }
     }
 }

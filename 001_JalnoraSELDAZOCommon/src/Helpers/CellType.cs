@@ -11,6 +11,10 @@ namespace Jalnora.SELDAZO.Common.Helpers
         // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         MoreItems,
         SingleItemJoinedDescription,
-        SingleItemSeparateDescription
+        SingleItemSeparateDescription,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        MultipleCell,
+        NoSkipDescriptionAbove,
+        SingleCell
     }
 }

@@ -11,6 +11,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         ColumnsPercentages,
         Flow,
         // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
-        Horizontal
+        Horizontal,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Percentages
     }
 }

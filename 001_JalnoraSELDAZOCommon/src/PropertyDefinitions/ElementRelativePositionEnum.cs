@@ -18,6 +18,16 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         NextRow = 9,
         NextToPrevious = 10,
         None = 11,
-        Right = 12
+        Right = 12,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Automatic = 13,
+        Default = 14,
+        InitiateColumn = 15,
+        Left = 16,
+        NewLine = 17,
+        NoSkipLines = 18,
+        Null = 19,
+        SameLine = 20,
+        Side = 21
     }
 }

@@ -9,6 +9,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         No,
         // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         FullReordering,
-        Never
+        Never,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Fixed
     }
 }

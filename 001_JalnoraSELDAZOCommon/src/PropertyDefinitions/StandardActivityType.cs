@@ -12,6 +12,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         Insert,
         Update,
         Delete,
-        None
+        None,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Custom
     }
 }

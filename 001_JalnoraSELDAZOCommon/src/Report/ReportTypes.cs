@@ -8,6 +8,10 @@ namespace Jalnora.SELDAZO.Common.Report
 		Report,
 		Export,
 		ExportToCsv,
-		ImportFromCsv
+		ImportFromCsv,
+		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+		Excel,
+		SpreadSheet,
+		XLS
 	}
 }

@@ -10,6 +10,8 @@ namespace Jalnora.SELDAZO.Common.Types
         Attribute,
         SD,
         // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
-        TableAttribute
+        TableAttribute,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        TransactionAttribute
     }
 }

@@ -12,6 +12,8 @@ namespace Jalnora.SELDAZO.Common.Types
         // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         ControlInfoAttributes = 401,
         DefinedInForm = 402,
-        DefinedInGeneratedCode = 403
+        DefinedInGeneratedCode = 403,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        StaticValues = 404
     }
 }

@@ -90,6 +90,43 @@ namespace Jalnora.SELDAZO.Common.Types
         [Description("Automatic")]
         Automatic = 425,
         [Description("HTMLSelect")]
-        HTMLSelect = 426
+        HTMLSelect = 426,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        [Description("AutoCompleteGeneXus")]
+        AutoCompleteGeneXus = 427,
+        [Description("CheckBoxesCombo")]
+        CheckBoxesCombo = 428,
+        [Description("CheckBoxGroup")]
+        CheckBoxGroup = 429,
+        [Description("CombobMobile")]
+        CombobMobile = 430,
+        [Description("DataSourceComboBox")]
+        DataSourceComboBox = 431,
+        [Description("DataSourceMultiSelectionList")]
+        DataSourceMultiSelectionList = 432,
+        [Description("DynamicCombo")]
+        DynamicCombo = 433,
+        [Description("File")]
+        File = 434,
+        [Description("Multichoice")]
+        Multichoice = 435,
+        [Description("MultiFile")]
+        MultiFile = 436,
+        [Description("MultipleCombobox")]
+        MultipleCombobox = 437,
+        [Description("MultipleFieldSelectionMobileToken")]
+        MultipleFieldSelectionMobileToken = 438,
+        [Description("MultiSelectionList")]
+        MultiSelectionList = 439,
+        [Description("SELDAZOColorOptionPickerWeb")]
+        SELDAZOColorOptionPickerWeb = 440,
+        [Description("SELDAZOComboBoxWeb")]
+        SELDAZOComboBoxWeb = 441,
+        [Description("SELDAZODynamicComboWeb")]
+        SELDAZODynamicComboWeb = 442,
+        [Description("SELDAZOSliderWeb")]
+        SELDAZOSliderWeb = 443,
+        [Description("SELDAZOSplitDateInput")]
+        SELDAZOSplitDateInput = 444
     }
 }

@@ -37,7 +37,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
 		/// Control Def
 		/// </summary>
         public ControlDefAttribute(string internalId, ControlType_Enum controlType, ControlVisibilityType_Enum controlVisibilityType,
-            string patternName, bool optional, string[] oldPatternNames)
+            string patternName, bool optional, params string[] oldPatternNames)
         {
             _internalId = internalId;
             _controlType = controlType;

@@ -17,7 +17,23 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         Standard,
         Trigger,
         FormEvent,
-        Code
+        Code,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Data,
+        DefaultsArePrefixesWithInternalName,
+        EventHandler,
+        EventImplementer,
+        ExternalInvocation,
+        Generated,
+        Helper,
+        Internal,
+        Other,
+        Reference,
+        SubroutineImplementer,
+        TypeEvent,
+        User,
+        UserInterfaceEvent,
+        WebFormLoadMethod
     }
 
     public enum MethodVisibilityType_Enum
@@ -35,7 +51,17 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         None,
         Private,
         Standard,
-        System
+        System,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Always,
+        Control,
+        ExternalInvocation,
+        InternalUse,
+        OnlyMethodDefinedInCode,
+        PrivateNotOverridable,
+        PublicNotStandardAction,
+        ReadOnly,
+        Visible
     }
 
     [DebuggerDisplay("InternalId={_InternalId},Name={_Name},Visibility={_visibility}")]

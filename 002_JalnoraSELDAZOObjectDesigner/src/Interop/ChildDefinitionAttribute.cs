@@ -17,7 +17,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
         /// <summary>
         /// Constructor overload
         /// </summary>
-        public ChildDefinitionAttribute(string description, Type childType, bool multiple, bool optional)
+        public ChildDefinitionAttribute(string description, Type childType, bool multiple = true, bool optional = true)
             : this(childType, multiple, optional)
         {
             Description = description;
@@ -45,11 +45,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 		/// Child definition given by its type alone or with named flags: any number of the child, none
 		/// required, unless told otherwise.
 		/// </summary>
-		public ChildDefinitionAttribute(Type childType, bool multiple = true, bool optional = true, bool migratable = false, bool indirectChild = false)
+		public ChildDefinitionAttribute(Type childType, bool multiple = true, bool optional = true, bool migratable = false, bool indirectChild = false, bool notDefaultInstance = false)
 			: this(childType, multiple, optional)
 		{
 			Migratable = migratable;
 			IndirectChild = indirectChild;
+			// A child that is not part of the default instance is left out of new nodes.
+			IncludeInDefault = !notDefaultInstance;
 		}
 
 		/// <summary>

@@ -34,7 +34,26 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         Private,
         SuffixFormName,
         Visible,
-        VisibleNotInInsidePrompt
+        VisibleNotInInsidePrompt,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        DefinedByPaint,
+        DependsOnKeyControls,
+        DesignTime,
+        Dynamic,
+        Editable,
+        External,
+        Generated,
+        InternalUse,
+        OnlyControlDefinedInForm,
+        ProgrammerPermissionsRequestor,
+        PROTECTED,
+        Public,
+        PublicStandardAction,
+        ReadOnly,
+        Standard,
+        Static,
+        VisibleByDefault,
+        WhileGenerating
     };
 
     /// <summary>
@@ -54,7 +73,19 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         Protected,
         ProtectedInBackend,
         Public,
-        SuffixFormName
+        SuffixFormName,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        DependsOnKeyControls,
+        Dynamic,
+        Genexus,
+        Guid,
+        InternalUse,
+        Local,
+        Private,
+        PrivateNotStandardAction,
+        ReadOnlyWebOnly,
+        VariablesReferersInLayout,
+        Visible
     };
 
     /// <summary>
@@ -72,7 +103,32 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         Layout,
         PanelsGroup,
         Table,
-        TableLayoutControl
+        TableLayoutControl,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Action,
+        ContainerTable,
+        Custom,
+        GridLayout,
+        Group,
+        Image,
+        Invisible,
+        Label,
+        Misc,
+        Normal,
+        NormalControl,
+        Other,
+        Panel,
+        ResponsiveSubstituteTableColumn,
+        ResponsiveTable,
+        Row,
+        Section,
+        TableWithConditionalOnColumnClass,
+        Text,
+        TextBlock,
+        UserAction,
+        UserControl,
+        UserDefined,
+        WebControl
     }
     #endregion
 }
@@ -90,6 +146,18 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         SDT,
         Procedure,
         BusinessComponent,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Base,
+        CollectionDataProvider,
+        CollectionTransaction,
+        Data_Structures,
+        DEFINED_IN_BASE_TABLE,
+        Extension,
+        Query,
+        Start,
+        Structure,
+        Table,
+        WebDataProvider,
     }
 
     /// <summary>

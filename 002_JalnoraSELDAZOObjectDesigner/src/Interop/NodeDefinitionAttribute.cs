@@ -139,5 +139,28 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
             IconName = iconName;
             Description = name;
 		}
+
+        /// <summary>
+        /// Node definition given by its name alone: not a leaf, its icon the one of that name.
+        /// </summary>
+        public NodeDefinitionAttribute(string name)
+            : this(name, false, name)
+        {
+        }
+
+        /// <summary>
+        /// Resource class that holds the icon named in iconName.
+        /// </summary>
+        public Type IconResourceType { get; }
+
+        /// <summary>
+        /// Node definition whose icon comes from the given resource class; iconName names the class and
+        /// the icon ("LanviRa.Resources.Icons, WebPanel"), the icon being the part after the comma.
+        /// </summary>
+        public NodeDefinitionAttribute(string name, bool isLeafNode, string iconName, Type iconResourceType)
+            : this(name, isLeafNode, iconName.Substring(iconName.LastIndexOf(',') + 1).Trim())
+        {
+            IconResourceType = iconResourceType;
+        }
 	}
 }

@@ -6,6 +6,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
     public enum ObjectDesignerGeneratorType
     {
         ObjectGenerator,
-        DynamicLayoutGenerator
+        DynamicLayoutGenerator,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        All,
+        Layout,
+        LayoutForm
     }
 }

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
@@ -1991,6 +1992,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
             }
         }
 
+        protected ClassType GetClassType(string themeProperty)
+        {
+            return GetClassType(this, themeProperty);
+        }
+
         protected static ClassType GetClassType(BaseDesignerNode node, string themeProperty)
         {
             var classType = node.GetPropertyValue<ClassType>(themeProperty);
@@ -2018,7 +2024,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
             return true;
         }
 
-        protected T GetPropertyValue<T>(string propertyName)
+        /// <summary>
+        /// Without a name, the property named after the calling member (a node property's getter) is read.
+        /// </summary>
+        protected T GetPropertyValue<T>([CallerMemberName] string propertyName = null)
         {
             // Attributes can be null while the constructor is still running, so defaults are
             // returned then.

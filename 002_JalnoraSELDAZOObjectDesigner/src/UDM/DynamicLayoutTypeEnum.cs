@@ -6,6 +6,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
     public enum DynamicLayoutTypeEnum
     {
         Grid,
-        Detail
+        Detail,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        SmartDevices,
+        StaticCode,
+        WhereClause
     }
 }

@@ -12,6 +12,7 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using LanviRa.Utils;
 using LanviRa.Utils.UI.HtmlWizard.PredefinedOptions;
+using LanviRa.Utils.PredefinedOptionsWizard;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,7 +79,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 			WebFormNode webFormNode = (WebFormNode)fdPart.RootElement;
 			// Only the four interaction types are handled; an unknown type or an option code that
 			// matches no entry leaves the form unchanged.
-			if (result.Interaction == LanviRa.Utils.UI.HtmlWizard.PredefinedOptions.InteractionType.Grid)
+			if (result.Interaction == LanviRa.Utils.PredefinedOptionsWizard.InteractionType.List)
 			{
 				ListPredefinedOptionMetadata predefinedOptionMetadata = ListPredefinedOptions().Find((ListPredefinedOptionMetadata po) => po.Name == optionCode);
 				if (predefinedOptionMetadata != null)
@@ -86,7 +87,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 					ApplyListOption(predefinedOptionMetadata, (KBObject)result.BaseObject, webFormNode);
 				}
 			}
-			else if (result.Interaction == LanviRa.Utils.UI.HtmlWizard.PredefinedOptions.InteractionType.Details)
+			else if (result.Interaction == LanviRa.Utils.PredefinedOptionsWizard.InteractionType.Detail)
 			{
 				DetailPredefinedOptionMetadata predefinedOptionMetadata2 = DetailPredefinedOptions().Find((DetailPredefinedOptionMetadata po) => po.Name == optionCode);
 				if (predefinedOptionMetadata2 != null)
@@ -94,7 +95,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 					ApplyDetailOption(predefinedOptionMetadata2, (KBObject)result.BaseObject, webFormNode);
 				}
 			}
-			else if (result.Interaction == LanviRa.Utils.UI.HtmlWizard.PredefinedOptions.InteractionType.Edit)
+			else if (result.Interaction == LanviRa.Utils.PredefinedOptionsWizard.InteractionType.Edit)
 			{
 				EditDataPredefinedOptionMetadata editPredefinedOptionMetadata = EditDataPredefinedOptions().Find((EditDataPredefinedOptionMetadata po) => po.Name == optionCode);
 				if (editPredefinedOptionMetadata != null)
@@ -102,7 +103,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 					ApplyEditDataOption(editPredefinedOptionMetadata, (KBObject)result.BaseObject, webFormNode);
 				}
 			}
-			else if (result.Interaction == LanviRa.Utils.UI.HtmlWizard.PredefinedOptions.InteractionType.Wizard)
+			else if (result.Interaction == LanviRa.Utils.PredefinedOptionsWizard.InteractionType.Wizard)
 			{
 				WizardPredefinedOptionMetadata wizardPredefinedOption = WizardPredefinedOptions().Find((WizardPredefinedOptionMetadata po) => po.Name == optionCode);
 				if (wizardPredefinedOption != null)

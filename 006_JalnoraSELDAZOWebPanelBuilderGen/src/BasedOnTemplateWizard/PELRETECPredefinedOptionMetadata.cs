@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
+using GridRenderEnum = Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GridRenderEnum;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 {
@@ -74,7 +75,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
         }
     }
 
-    public class ListPredefinedOptionMetadata : LanviRa.Utils.UI.HtmlWizard.PredefinedOptions.GenericPredefinedOptionMetadata
+    public class ListPredefinedOptionMetadata : LanviRa.Utils.PredefinedOptionsWizard.GenericPredefinedOptionMetadata
     {
         [XmlAttribute("GenerateInsideCard")]
         public bool GenerateInsideCard;
@@ -135,7 +136,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
     }
 
 
-    public class DetailPredefinedOptionMetadata : LanviRa.Utils.UI.HtmlWizard.PredefinedOptions.GenericPredefinedOptionMetadata
+    public class DetailPredefinedOptionMetadata : LanviRa.Utils.PredefinedOptionsWizard.GenericPredefinedOptionMetadata
     {
         [XmlAttribute("GenerateInsideCard")]
         public bool GenerateInsideCard;
@@ -154,7 +155,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
   /// Serialized under the EditPredefinedOptionMetadata item name even though the class name
   /// differs.
   /// </summary>
-  public class EditDataPredefinedOptionMetadata : LanviRa.Utils.UI.HtmlWizard.PredefinedOptions.GenericPredefinedOptionMetadata
+  public class EditDataPredefinedOptionMetadata : LanviRa.Utils.PredefinedOptionsWizard.GenericPredefinedOptionMetadata
   {
     [XmlAttribute("GenerateInsideCard")]
     public bool GenerateInsideCard;
@@ -163,7 +164,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
     public bool CollapsibleCard;
   }
 
-  public class WizardPredefinedOptionMetadata : LanviRa.Utils.UI.HtmlWizard.PredefinedOptions.GenericPredefinedOptionMetadata
+  public class WizardPredefinedOptionMetadata : LanviRa.Utils.PredefinedOptionsWizard.GenericPredefinedOptionMetadata
   {
     [XmlAttribute("GenerateInsideCard")]
     public bool GenerateInsideCard;
@@ -172,7 +173,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
     public bool CollapsibleCard;
   }
 
-    public class PELRETECResult : LanviRa.Utils.UI.HtmlWizard.PredefinedOptions.Result
+    public class PELRETECResult : LanviRa.Utils.PredefinedOptionsWizard.Result
     {
         private string _selectedOption = null;
 

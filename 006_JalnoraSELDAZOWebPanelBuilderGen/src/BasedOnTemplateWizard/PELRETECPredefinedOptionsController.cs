@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Entities;
@@ -21,6 +20,8 @@ using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils.PropertiesDefinition;
 using LanviRa.Utils.UI.HtmlWizard.PredefinedOptions;
+using LanviRa.Utils.PredefinedOptionsWizard;
+using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 {
@@ -97,7 +98,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
                 // The option is applied as a list interaction over the base object captured by the
                 // last call to GetAllPredefinedOptionsFromMetadata, so that call must come first.
                 result.BaseObject = m_BaseObject;
-                result.Interaction = InteractionType.LIST;
+                result.Interaction = InteractionType.List;
                 result.SelectedOption = listPredefinedOption.Name;
 
                 var webPanel = (WebFormNode)CreateDummyDesigner(result, listPredefinedOption.Name).RootElement;
@@ -126,7 +127,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
             // layout that cannot be found in the model rejects the option.
             if (qualifiedName != null)
             {
-                if (KBObject.Get(_webPanel.Model, Jalnora.Genexus.Common.ObjClass.WebPanel, new QualifiedName(qualifiedName)) == null)
+                if (KBObject.Get(_webPanel.Model, Artech.Genexus.Common.ObjClass.WebPanel, new QualifiedName(qualifiedName)) == null)
                 {
                     return false;
                 }
@@ -154,19 +155,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
                 m_BaseObject = baseObject;
             }
 
-            if (result.Interaction == InteractionType.LIST)
+            if (result.Interaction == InteractionType.List)
             {
                 return PELRETECPredefinedOptionGenerator.OptionGenerator.ListPredefinedOptions();
             }
-            else if (result.Interaction == InteractionType.DETAIL)
+            else if (result.Interaction == InteractionType.Detail)
             {
                 return PELRETECPredefinedOptionGenerator.OptionGenerator.DetailPredefinedOptions();
             }
-            else if (result.Interaction == InteractionType.EDIT_DATA)
+            else if (result.Interaction == InteractionType.Edit)
             {
                 return PELRETECPredefinedOptionGenerator.OptionGenerator.EditDataPredefinedOptions();
             }
-            else if (result.Interaction == InteractionType.WIZARD)
+            else if (result.Interaction == InteractionType.Wizard)
             {
                 return PELRETECPredefinedOptionGenerator.OptionGenerator.WizardPredefinedOptions();
             }
@@ -260,6 +261,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
             return pelretecResult.SelectedOption;
         }
 
-        public override string GetDesignSystemFamily() => DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.GetSELDAZOGeneralSettings(m_Model)).ToString();
+        public override string GetDesignSystemFamily() => DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(m_Model)).ToString();
     }
 }

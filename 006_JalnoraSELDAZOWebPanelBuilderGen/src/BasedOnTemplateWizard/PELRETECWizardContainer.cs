@@ -2,13 +2,14 @@ using System.IO;
 using Artech.Architecture.Common.Objects;
 using LanviRa.Resources;
 using LanviRa.Utils.UI.HtmlWizard.PredefinedOptions;
+using LanviRa.Utils.PredefinedOptionsWizard;
 using LanviRa.Utils.UI.HtmlWizard;
 using LanviRa.Utils.UI.HtmlWizard.InteractionSelection;
-using LanviRa.Utils.UI.HtmlWizard.Strategies;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner;
 using LanviRa.Utils;
+using Messages = LanviRa.Resources.Messages;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 {
@@ -35,7 +36,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 		{
             StringWriter stringWriter = new StringWriter();
                        
-            Jalnora.Genexus.Common.Objects.WebPanel webPanel = new Genexus.Common.Objects.WebPanel(_fromDesignerPart.Model)
+            Artech.Genexus.Common.Objects.WebPanel webPanel = new Artech.Genexus.Common.Objects.WebPanel(_fromDesignerPart.Model)
             {
                 Name = "DummyPanel"
             };

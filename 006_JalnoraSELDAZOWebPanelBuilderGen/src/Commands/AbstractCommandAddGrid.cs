@@ -5,7 +5,6 @@ using Artech.Common.Framework.Commands;
 using Artech.Core.UI.Dialogs;
 using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Jalnora.SELDAZO.ObjectDesigner.Commands.Consts;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
@@ -59,8 +58,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
             kbObjectSelected = null;
             gridDynamicLayoutSelected = null;
 
-            Jalnora.Core.UI.Dialogs.SelectObjectDialog selOb = new Jalnora.Core.UI.Dialogs.SelectObjectDialog();
-            SelectObjectOptions ops = new Jalnora.Architecture.UI.Framework.Services.SelectObjectOptions();
+            Artech.Core.UI.Dialogs.SelectObjectDialog selOb = new Artech.Core.UI.Dialogs.SelectObjectDialog();
+            SelectObjectOptions ops = new Artech.Core.UI.Dialogs.SelectObjectOptions();
 
             ops.MultipleSelection = false;
             // Only one object class is offered, so the returned object always matches the chosen
@@ -108,7 +107,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 
             // Only transactions ask whether to use their fields; cancelling here also cancels the
             // whole command.
-            if (showDialog && selectedSource == Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.TR)
+            if (showDialog && selectedSource == Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.Transaction)
             {
                 selGridFieldsControl = new SelectGridFieldControl();
                 selGridFieldsControl.ShowDialog();
@@ -128,13 +127,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
         {
             switch (selectedSource)
             {
-                case Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.TR:
+                case Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.Transaction:
                     return KBObjectDescriptor.Get(ObjClass.Transaction);
-                case Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.DP:
+                case Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.DataProvider:
                     return KBObjectDescriptor.Get(ObjClass.DataProvider);
                 case Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.SDT:
                     return KBObjectDescriptor.Get(ObjClass.SDT);
-                case Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.PROC:
+                case Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.Procedure:
                     return KBObjectDescriptor.Get(ObjClass.Procedure);
                 default:
                     // Raised for any source value without a descriptor, before any dialog is

@@ -1,36 +1,22 @@
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Core.UI.Dialogs;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
+using Artech.Core.UI.Dialogs;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.EnclusedProperties;
-using Jalnora.SELDAZO.ObjectDesigner.ParameterTypeHandler;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using lanvira = LanviRa.Resources;
-using Jalnora.SELDAZO.Common.ValueObjects;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Actions;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.ParameterTypeHandler.Providers;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.WizardSettings;
-using Jalnora.SELDAZO.ObjectDesigner.Utils;
-using Jalnora.SELDAZO.ObjectDesigner.Utils.Code;
-using Jalnora.SELDAZO.ObjectDesigner.Utils.Forms;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.ObjectDesigner.Utils.PredefinedProperties;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using System.Drawing;
-using Jalnora.SELDAZO.Common.UrlTyping;
 
 using System.Runtime.CompilerServices;
-using Jalnora.SELDAZO.ObjectDesigner.Resources.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Processors;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using System.Windows.Forms;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Properties;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 {
@@ -202,7 +188,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return lanvira.Icons.Transaction.ToBitmap();
+				return LanviRa.Resources.UI.Icons.Transaction.ToBitmap();
 			}
 		}
 
@@ -231,7 +217,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return lanvira.Icons.DataProvider.ToBitmap();
+				return LanviRa.Resources.UI.Icons.DataProvider.ToBitmap();
 			}
 		}
 
@@ -261,7 +247,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return lanvira.Icons.SDT.ToBitmap();
+				return LanviRa.Resources.UI.Icons.SDT.ToBitmap();
 			}
 		}
 

@@ -1,15 +1,11 @@
 using System;
 
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Objects.Patterns;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.Behaviors;
-using Jalnora.SELDAZO.ObjectDesigner.Binding.BindingsInteropExtensibility;
-using Jalnora.SELDAZO.ObjectDesigner.Datasources;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
@@ -102,7 +98,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			// adjust it so it stays a valid web panel name.
 			string defaultDetailName = string.Format("{0}Detail", obj.Name);
 			return Package.GetPackage.GetObjectTypeProvider().GetDefaultName(obj.Model, defaultDetailName,
-																			 KBObjectDescriptor.Get(Jalnora.Genexus.Common.ObjClass.WebPanel));
+																			 KBObjectDescriptor.Get(Artech.Genexus.Common.ObjClass.WebPanel));
 		}
 	}
 }

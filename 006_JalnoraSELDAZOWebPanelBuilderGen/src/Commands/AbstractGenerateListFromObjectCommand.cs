@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Packages;
@@ -12,6 +11,7 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using LanviRa.Utils.PropertiesDefinition;
 using GXtra = Artech.Architecture.UI.Framework.Services.UIServices;
+using GridRenderEnum = Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GridRenderEnum;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 {

@@ -82,7 +82,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     {
       get
       {
-        return (Icons.Filters as Icon).ToBitmap();
+        return LanviRa.Resources.UI.Icons.Filters.ToBitmap();
       }
     }
 

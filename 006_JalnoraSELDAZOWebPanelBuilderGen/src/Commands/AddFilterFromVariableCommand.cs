@@ -2,7 +2,7 @@ using System.Drawing;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Resources;
 
 #nullable disable
@@ -16,7 +16,7 @@ public class AddFilterFromVariableCommand : AddFilterFromNodeCommand
 {
   public override Image Image
   {
-    get => (Image) Icons.Filters.ToBitmap();
+    get => (Image) LanviRa.Resources.UI.Icons.Filters.ToBitmap();
   }
 
   public override string Text => Messages.CmdAddFilterForVariable;

@@ -19,7 +19,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     {
       get
       {
-        return (Icons.Orders as Icon).ToBitmap();
+        return LanviRa.Resources.UI.Icons.Orders.ToBitmap();
       }
     }
 

@@ -25,7 +25,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 
         public Image Image
         {
-            get { return global::LanviRa.Resources.Icons.Attributes.ToBitmap(); }
+            get { return LanviRa.Resources.UI.Icons.Attributes.ToBitmap(); }
         }
 
         public string Text
@@ -58,7 +58,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
                     attAsVar = false;
                     if (result == DialogResult.Yes)
                         attAsVar = true;
-                    CommonHelpers.Metadata.GenerateAttributes(node, selectedObject, attAsVar);
+                    Services.InstanceNodeCreationService.GenerateAttributes(node, selectedObject, attAsVar);
                 }
             }
             // Reached on every path, including when the dialog is dismissed or nothing was picked,

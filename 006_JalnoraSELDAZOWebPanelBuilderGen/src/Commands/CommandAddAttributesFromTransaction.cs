@@ -1,14 +1,10 @@
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Artech.Architecture.UI.Framework.Commands;
-using Artech.Architecture.Common.Exceptions;
 using Artech.Genexus.Common;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Common;
 using Artech.Architecture.UI.Framework.Services;
-using Artech.Architecture.UI.Framework.Form;
 using Artech.Architecture.UI.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;
-using Jalnora.SELDAZO.ObjectDesigner.Exceptions;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands

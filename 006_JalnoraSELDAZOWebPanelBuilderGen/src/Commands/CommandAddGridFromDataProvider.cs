@@ -1,5 +1,4 @@
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Jalnora.SELDAZO.ObjectDesigner.Commands.Consts;
 using LanviRa.Resources;
 using System.Drawing;
 
@@ -13,12 +12,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     {
         public override string Text { get { return "Add Grid From Data Provider"; } }
 
-        public override Image Image { get { return Icons.DataProvider.ToBitmap(); } }
+        public override Image Image { get { return LanviRa.Resources.UI.Icons.DataProvider.ToBitmap(); } }
         /// <summary>
         /// Maps to the data provider descriptor in GetSelectedKBObjectDescriptor; any unmapped
         /// value makes Exec throw.
         /// </summary>
-        protected override Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum SelectedDatasource { get { return Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.DP; } }
+        protected override Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum SelectedDatasource { get { return Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.DataProvider; } }
 
     }
 }

@@ -1,5 +1,4 @@
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Jalnora.SELDAZO.ObjectDesigner.Commands.Consts;
 using LanviRa.Resources;
 using System.Drawing;
 
@@ -13,12 +12,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     {
         public override string Text { get { return "Add Grid From Procedure"; } }
 
-        public override Image Image { get { return Icons.Procedure.ToBitmap(); } }
+        public override Image Image { get { return LanviRa.Resources.UI.Icons.Procedure.ToBitmap(); } }
         /// <summary>
         /// Maps to the procedure descriptor in GetSelectedKBObjectDescriptor; an unmapped value
         /// would throw there.
         /// </summary>
-        protected override Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum SelectedDatasource { get { return Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.PROC; } }
+        protected override Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum SelectedDatasource { get { return Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.Procedure; } }
 
     }
 }

@@ -1,5 +1,4 @@
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Jalnora.SELDAZO.ObjectDesigner.Commands.Consts;
 using LanviRa.Resources;
 using System.Drawing;
 
@@ -13,7 +12,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     {
         public override string Text { get { return "Add Grid From SDT"; } }
 
-        public override Image Image { get { return Icons.SDT.ToBitmap(); } }
+        public override Image Image { get { return LanviRa.Resources.UI.Icons.SDT.ToBitmap(); } }
         /// <summary>
         /// Maps to the SDT descriptor; the grid is generated with attribute generation left at its
         /// default of true.

@@ -1,5 +1,4 @@
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Jalnora.SELDAZO.ObjectDesigner.Commands.Consts;
 using LanviRa.Resources;
 using System.Drawing;
 
@@ -13,12 +12,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     {
 
         public override string Text { get { return "Add Grid From Transaction"; } }
-        public override Image Image { get { return Icons.Transaction.ToBitmap(); } }
+        public override Image Image { get { return LanviRa.Resources.UI.Icons.Transaction.ToBitmap(); } }
         /// <summary>
         /// Selects the transaction descriptor for the object picker and enables the
         /// attribute-choice dialog step in Exec.
         /// </summary>
-        protected override Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum SelectedDatasource { get { return Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.TR; } }
+        protected override Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum SelectedDatasource { get { return Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.Transaction; } }
 
     
     }

@@ -13,6 +13,7 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Common.Controls.Basic;
+using Image = System.Drawing.Image;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 {
@@ -26,7 +27,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 
 		public Image Image
 		{
-            get { return global::LanviRa.Resources.Icons.WebPanel.ToBitmap(); }
+            get { return LanviRa.Resources.UI.Icons.WebPanel.ToBitmap(); }
         }
 
         public string Text
@@ -58,7 +59,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
                     node.AddNewChild(multipleSelectionNode);
                     bool attAsVar = true;
                     // Grid members are always generated as variables here; the user is not asked.
-                    CommonHelpers.Metadata.GenerateGrid(multipleSelectionNode, selectedObject, attAsVar);
+                    Services.InstanceNodeCreationService.GenerateGrid(multipleSelectionNode, selectedObject, attAsVar);
                     // Must run after the grid is generated, since the structure is derived from
                     // the grid child found on the new node.
                     SDT intSDT = (SDT)CommandGenerateDataSDT.GenerateSDTFromGrid(multipleSelectionNode.GetChildByType<BaseGridNode>());

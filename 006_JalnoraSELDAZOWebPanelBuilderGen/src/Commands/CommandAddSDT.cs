@@ -24,7 +24,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 
         public Image Image
         {
-            get { return global::LanviRa.Resources.Icons.SDT.ToBitmap(); }
+            get { return LanviRa.Resources.UI.Icons.SDT.ToBitmap(); }
         }
 
         public string Text
@@ -53,7 +53,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
                 // The selection can still be empty after OK, so nothing is generated in that case.
                 if (selectedObject != null)
                 {
-                    CommonHelpers.Metadata.GenerateFromSDT(node, selectedObject);
+                    Services.InstanceNodeCreationService.GenerateFromSDT(node, selectedObject);
                 }
             }
             // Runs whether or not the dialog was accepted.

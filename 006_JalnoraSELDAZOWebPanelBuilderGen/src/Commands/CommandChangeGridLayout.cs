@@ -1,8 +1,8 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Framework.Commands;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Framework.Commands;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;

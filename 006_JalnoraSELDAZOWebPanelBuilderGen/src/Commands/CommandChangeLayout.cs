@@ -3,9 +3,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     using System.Drawing;
     using System.Windows.Forms;
 
-    using Jalnora.Architecture.Common.Objects;
+    using Artech.Architecture.Common.Objects;
 
-    using Jalnora.Common.Framework.Commands;
+    using Artech.Common.Framework.Commands;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.ObjectDesigner;
     using Jalnora.SELDAZO.ObjectDesigner.Commands;
@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     /// </summary>
     public class CommandChangeLayout : IBaseDesignerNodeCommand
     {
-        public Image Image => Icons.WebDynamicLayout.ToBitmap();
+        public Image Image => LanviRa.Resources.UI.Icons.WebDynamicLayout.ToBitmap();
         public string Text => "Change Layout";
         public string Category => string.Empty;
 

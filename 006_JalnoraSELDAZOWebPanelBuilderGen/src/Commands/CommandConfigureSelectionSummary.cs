@@ -3,9 +3,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     using System.Drawing;
     using System.Windows.Forms;
 
-    using Jalnora.Architecture.Common.Objects;
-    using Jalnora.Common.Framework.Commands;
-    using Jalnora.Common.Properties;
+    using Artech.Architecture.Common.Objects;
+    using Artech.Common.Framework.Commands;
+    using Artech.Common.Properties;
 
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.ObjectDesigner;
@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     /// </summary>
     internal class CommandConfigureSelectionSummary : IBaseDesignerNodeCommand
     {
-        public Image Image => Icons.SelectionSummary.ToBitmap();
+        public Image Image => LanviRa.Resources.UI.Icons.SelectionSummary.ToBitmap();
         public string Text => Messages.ConfigureSelectionSummary;
         public string Category => "SummaryConfiguration";
 

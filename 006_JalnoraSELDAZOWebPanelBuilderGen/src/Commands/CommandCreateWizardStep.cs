@@ -1,28 +1,29 @@
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Drawing;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Types;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Collections;
+using Artech.Common.Framework.Commands;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.Genexus.Common.Parts.SDT;
-using Jalnora.Common.Helpers;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Common.Helpers;
 using System.Linq;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using System;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Architecture.Common.Collections;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Artech.Genexus.Common.Parts;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
+using Image = System.Drawing.Image;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 {
@@ -32,7 +33,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
         {
             get
             {
-                return LanviRa.Resources.Icons.Step_Wizard.ToBitmap();
+                return LanviRa.Resources.UI.Icons.Step_Wizard.ToBitmap();
             }
         }
         public string Text
@@ -44,7 +45,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
         }
         public string Category { get { return String.Empty; } }
 
-        public void Exec(Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode node, Jalnora.Common.Framework.Commands.CommandData cmdData)
+        public void Exec(Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode node, Artech.Common.Framework.Commands.CommandData cmdData)
         {
             FormDesignerPart part = node.FormDesignerPart;
             WizardMainNode mainNode;
@@ -145,7 +146,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
             wizardStepNode.WebComponent = new KBObjectReference(stepPanel);
         }
 
-        public void Query(Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode node, Jalnora.Common.Framework.Commands.CommandData cmdData, ref Jalnora.Common.Framework.Commands.CommandStatus status)
+        public void Query(Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode node, Artech.Common.Framework.Commands.CommandData cmdData, ref Artech.Common.Framework.Commands.CommandStatus status)
         {
             status.Enable(true);
         }
@@ -368,14 +369,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
         {
             // All variables for the SDT are generated first. Those that were not selected are then
             // pruned.
-            CommonHelpers.Metadata.GenerateFromSDT(webFormNode, mainSDT);
+            Services.InstanceNodeCreationService.GenerateFromSDT(webFormNode, mainSDT);
             foreach (SDTVariableNode sdtVariableNode in webFormNode.SelectElements<SDTVariableNode>("//SDTVariable"))
             {
-                if (selectedItems.Find(item => item == CommonHelpers.GetSDTItem(mainSDT, sdtVariableNode.FieldSpecifier)) == null)
+                if (selectedItems.Find(item => item == LanviRa.Utils.KBObjectUtils.SdtStructure.GetSDTItem(mainSDT, sdtVariableNode.FieldSpecifier)) == null)
                 {
                     RemoveSDTVariableNode(sdtVariableNode);
                 }
-                else if (GetItemsBasedOnSDT(selectedItems).Find(item => item == CommonHelpers.GetSDTItem(mainSDT, sdtVariableNode.FieldSpecifier)) != null)
+                else if (GetItemsBasedOnSDT(selectedItems).Find(item => item == LanviRa.Utils.KBObjectUtils.SdtStructure.GetSDTItem(mainSDT, sdtVariableNode.FieldSpecifier)) != null)
                 {
                     RemoveSDTVariableNode(sdtVariableNode);
                 }
@@ -383,7 +384,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 
             foreach (SDT referencedSDT in GetReferencedSDT(selectedItems, webFormNode.FormDesignerPart.Model))
             {
-                CommonHelpers.Metadata.GenerateFromSDT(webFormNode, referencedSDT);
+                Services.InstanceNodeCreationService.GenerateFromSDT(webFormNode, referencedSDT);
             }
 
             if (isEditableStep)
@@ -417,7 +418,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
             {
                 if (!item.IsCollection)
                 {
-                    SDT sdt = CommonHelpers.GetReferencedSDTFromSDTItem(item, model);
+                    SDT sdt = SDTHandlingHelper.GetReferencedSDTFromSDTItem(item, model);
                     if (sdt != null)
                     {
                         sdts.Add(sdt);
@@ -509,7 +510,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
         {
             // These are references of kind 1 pointing to this attribute. Only those coming from
             // tables are kept.
-            return att.GetReferencesTo(1).FindAll(er => Jalnora.Architecture.Common.Objects.KBObject.Get(model, er.From) as Table != null).Select(er => Jalnora.Architecture.Common.Objects.KBObject.Get(model, er.From) as Table);
+            return att.GetReferencesTo(1).FindAll(er => Artech.Architecture.Common.Objects.KBObject.Get(model, er.From) as Table != null).Select(er => Artech.Architecture.Common.Objects.KBObject.Get(model, er.From) as Table);
         }
 
         private bool IsFirstTransactionLevel(TransactionLevel trnLevel)

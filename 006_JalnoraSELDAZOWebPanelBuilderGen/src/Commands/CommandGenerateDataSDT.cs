@@ -8,12 +8,13 @@ using Artech.Udm.Framework;
 using LanviRa.Resources;
 using System.Drawing;
 using System.Linq;
+using Image = System.Drawing.Image;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 {
     public class CommandGenerateDataSDT : IBaseDesignerNodeCommand
     {
-        public Image Image => Icons.SDT.ToBitmap();
+        public Image Image => LanviRa.Resources.UI.Icons.SDT.ToBitmap();
 
 		public string Text => "Generate MultiSelection SDT";
 
@@ -28,22 +29,22 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			multisel.SDT = new KBObjectReference(internalSdt);
 		}
 
-		internal static Jalnora.Genexus.Common.Objects.SDT GenerateSDTFromGrid(object gridNode)
+		internal static Artech.Genexus.Common.Objects.SDT GenerateSDTFromGrid(object gridNode)
 		{
 			BaseGridNode grid = (BaseGridNode)gridNode;
 			KBModel model = grid.FormDesignerPart.Model;
-			Jalnora.Genexus.Common.Objects.SDT sdt = new Jalnora.Genexus.Common.Objects.SDT(model);
+			Artech.Genexus.Common.Objects.SDT sdt = new Artech.Genexus.Common.Objects.SDT(model);
 			// The root level is a collection so one SDT instance holds every selected grid row.
-			sdt.SDTStructure.Root = new Jalnora.Genexus.Common.Parts.SDT.SDTLevel(sdt.SDTStructure);
-			((Jalnora.Genexus.Common.Parts.SDT.SDTLevel)sdt.SDTStructure.Root).IsCollection = true;
+			sdt.SDTStructure.Root = new Artech.Genexus.Common.Parts.SDT.SDTLevel(sdt.SDTStructure);
+			((Artech.Genexus.Common.Parts.SDT.SDTLevel)sdt.SDTStructure.Root).IsCollection = true;
 			// Only variable nodes become items, each named after the variable and based on the
 			// same type.
 			foreach (VariableNode sdtVariable in grid.GetMultirowSDTVariables().OfType<VariableNode>())
 			{
-				Jalnora.Genexus.Common.Parts.SDT.SDTItem completeItem = new Jalnora.Genexus.Common.Parts.SDT.SDTItem(sdt.SDTStructure);
+				Artech.Genexus.Common.Parts.SDT.SDTItem completeItem = new Artech.Genexus.Common.Parts.SDT.SDTItem(sdt.SDTStructure);
 				completeItem.Name = sdtVariable.InternalName;
-				completeItem.BasedOn = new Jalnora.Genexus.Common.CustomTypes.BasedOnReference(sdtVariable.BasedOn.ObjKey);
-				((Jalnora.Genexus.Common.Parts.SDT.SDTLevel)sdt.SDTStructure.Root).AddItem(completeItem);
+				completeItem.BasedOn = new Artech.Genexus.Common.Parts.SDT.BasedOnReference(sdtVariable.BasedOn.ObjKey);
+				((Artech.Genexus.Common.Parts.SDT.SDTLevel)sdt.SDTStructure.Root).AddItem(completeItem);
 			}
 			string tempName = string.Format("{0}SDT", grid.InternalName);
 			string currName = tempName;
@@ -52,7 +53,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			// Probes candidate names in the SDT namespace of the grid object's module, appending
 			// 1, 2, ... to "<grid>SDT" until free; e.g. with GridSDT and GridSDT1 taken, the
 			// result is GridSDT2.
-			while (model.Objects.Get(Jalnora.Architecture.Common.Descriptors.KBObjectDescriptor.Get<Jalnora.Genexus.Common.Objects.SDT>().Namespace, new QualifiedName(module, currName)) != null)
+			while (model.Objects.Get(Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get<Artech.Genexus.Common.Objects.SDT>().Namespace, new QualifiedName(module, currName)) != null)
 			{
 				currName = string.Format("{0}{1}", tempName, j++);
 			}

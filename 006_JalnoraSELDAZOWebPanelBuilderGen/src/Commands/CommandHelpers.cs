@@ -1,20 +1,16 @@
 using System;
-using Artech.Architecture.Common.Controls.Layout;
 using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Framework.Commands;
 using Artech.Genexus.Common.Objects;
 using Artech.Common.Controls.Basic;
-using Artech.Architecture.Common.Controls.Standard;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Genexus.Common;
-using Artech.Architecture.UI.Framework.Managers;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.UI.Framework.Services;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Artech.Architecture.Common.Packages;
-using Artech.Common.Services;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner;
 

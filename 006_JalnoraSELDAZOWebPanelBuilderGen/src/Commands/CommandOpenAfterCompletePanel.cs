@@ -11,7 +11,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 {
 	internal class CommandOpenAfterCompletePanel : IBaseDesignerNodeCommand
 	{
-		public Image Image { get { return Icons.WebPanel.ToBitmap(); } }
+		public Image Image { get { return LanviRa.Resources.UI.Icons.WebPanel.ToBitmap(); } }
 
 		public string Text { get { return Messages.OpenAfterCompletePanel; } }
 

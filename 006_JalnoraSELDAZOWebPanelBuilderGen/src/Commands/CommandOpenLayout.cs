@@ -12,7 +12,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 {
 	public class CommandOpenLayout : IBaseDesignerNodeCommand
 	{
-		public Image Image { get { return Icons.WebDynamicLayout.ToBitmap(); } }
+		public Image Image { get { return LanviRa.Resources.UI.Icons.WebDynamicLayout.ToBitmap(); } }
 
 		public string Text { get { return "Open Dynamic Layout"; } }
 

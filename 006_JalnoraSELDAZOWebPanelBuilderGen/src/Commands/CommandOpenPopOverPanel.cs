@@ -1,11 +1,11 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Framework.Commands;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Framework.Commands;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using System.Drawing;
-using Jalnora.Architecture.UI.Framework.Services;
+using Artech.Architecture.UI.Framework.Services;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 {
@@ -14,7 +14,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     /// </summary>
     public class CommandOpenPopOverPanel : IBaseDesignerNodeCommand
     {
-        public Image Image => Icons.WebComponentObject.ToBitmap();
+        public Image Image => LanviRa.Resources.UI.Icons.WebComponentObject.ToBitmap();
         public string Text => Messages.CommandOpenPopOverPanel;
         public string Category => string.Empty;
 

@@ -17,7 +17,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 	/// </summary>
 	public class CommandOpenQueryObject : IBaseDesignerNodeCommand
 	{
-		public Image Image { get { return Icons.QueryViewer.ToBitmap(); } }
+		public Image Image { get { return LanviRa.Resources.UI.Icons.QueryViewer.ToBitmap(); } }
 
 		public string Text { get { return Messages.CmdOpenQueryObject; } }
 

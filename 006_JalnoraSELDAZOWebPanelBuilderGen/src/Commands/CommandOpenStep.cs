@@ -1,7 +1,7 @@
 using System.Drawing;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
@@ -14,7 +14,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
     /// </summary>
     public class CommandOpenStep : IBaseDesignerNodeCommand
     {
-        public Image Image => Icons.Step_Wizard.ToBitmap();
+        public Image Image => LanviRa.Resources.UI.Icons.Step_Wizard.ToBitmap();
         public string Text => Messages.CommandOpenStepText;
         public string Category => string.Empty;
 

@@ -12,7 +12,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 {
 	internal class CommandOpenWizardSDT : IBaseDesignerNodeCommand
 	{
-		public Image Image { get { return Icons.SDT.ToBitmap(); } }
+		public Image Image { get { return LanviRa.Resources.UI.Icons.SDT.ToBitmap(); } }
 
 		public string Text { get { return Messages.OpenWizardSDT; } }
 

@@ -1,6 +1,5 @@
 using System;
 using Artech.Architecture.UI.Framework.Commands;
-using Artech.Architecture.UI.Framework.Environment;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Forms;

@@ -1,6 +1,6 @@
 using System;
 
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 
 		public override System.Drawing.Image Image
 		{
-			get { return LanviRa.Resources.Icons.WebPanel.ToBitmap(); }
+			get { return LanviRa.Resources.UI.Icons.WebPanel.ToBitmap(); }
 		}
 
 		public override Guid ObjectFromType

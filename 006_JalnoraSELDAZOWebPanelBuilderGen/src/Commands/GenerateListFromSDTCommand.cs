@@ -12,8 +12,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 	internal class GenerateListFromSDTCommand : AbstractGenerateListFromObjectCommand
 	{
 		public override string Name => "Create List WebPanel";
-		public override System.Drawing.Image Image => Icons.WebPanel.ToBitmap();
+		public override System.Drawing.Image Image => LanviRa.Resources.UI.Icons.WebPanel.ToBitmap();
 		public override Guid ObjectFromType => ObjClass.SDT;
-		protected override Datasource_Enum SelectedDatasource => Datasource_Enum.StructuredDataType;
+		protected override Datasource_Enum SelectedDatasource => Datasource_Enum.SDT;
 	}
 }

@@ -12,7 +12,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 	internal class GenerateListFromTransactionCommand : AbstractGenerateListFromObjectCommand
 	{
 		public override string Name => "Create List WebPanel";
-		public override System.Drawing.Image Image => Icons.WebPanel.ToBitmap();
+		public override System.Drawing.Image Image => LanviRa.Resources.UI.Icons.WebPanel.ToBitmap();
 		public override Guid ObjectFromType => ObjClass.Transaction;
 
 		protected override Datasource_Enum SelectedDatasource => Datasource_Enum.Transaction;

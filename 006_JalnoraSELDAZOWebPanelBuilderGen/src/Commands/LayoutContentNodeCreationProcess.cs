@@ -1,10 +1,10 @@
 using System.Windows.Forms;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Resources;
 
 #nullable disable

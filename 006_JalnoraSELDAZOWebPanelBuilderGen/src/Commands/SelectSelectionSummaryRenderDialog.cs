@@ -55,21 +55,21 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
             folderImageList.ImageSize = new Size(160, 160);
             folderListView.LargeImageList = folderImageList;
             folderListView.Items.Clear();
-            folderImageList.Images.Add("PELRETEC-Layout", Jalnora.SELDAZO.WebPanelBuilderGen.Properties.Resources.WebPanelDesignerLogo);
-            folderImageList.Images.Add("PELRETEC-NoSummary", Jalnora.SELDAZO.WebPanelBuilderGen.Properties.Resources.NoSummary_Preview);
+            folderImageList.Images.Add("PELRETEC-Layout", LanviRa.Resources.UI.Images.WebPanelDesignerLogo);
+            folderImageList.Images.Add("PELRETEC-NoSummary", LanviRa.Resources.UI.Images.NoSummary_Preview);
             // The "no summary" choice is always first, so the selection at the end of this method
             // lands on it by default.
             folderListView.Items.Add("PELRETEC-NoSummary", LanviRa.Resources.Messages.ConfigureSelectionSummary_NoSummary, "PELRETEC-NoSummary");
 
             foreach (LayoutObject layout in m_layouts)
             {
-                Jalnora.Genexus.Common.Objects.Image objImage = null;
+                Artech.Genexus.Common.Objects.Image objImage = null;
                 if (layout.SelectionSummaryPositionPreview != null)
                 {
                     KBObject previewObject = layout.SelectionSummaryPositionPreview.GetKBObject(m_Model);
-                    if (previewObject is Jalnora.Genexus.Common.Objects.Image)
+                    if (previewObject is Artech.Genexus.Common.Objects.Image)
                     {
-                        objImage = previewObject as Jalnora.Genexus.Common.Objects.Image;
+                        objImage = previewObject as Artech.Genexus.Common.Objects.Image;
                         // The preview is keyed by the image object's key so the item below can
                         // refer to it; the 755x755 bitmap is scaled by the ImageList to 160x160.
                         folderImageList.Images.Add(previewObject.Key.ToString(), ImageUtils.GetBitmapFromImage(objImage, 755, 755));

@@ -1,8 +1,8 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
@@ -26,7 +26,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			InstanceChanged();
 		}
 
-		public override Jalnora.Udm.Framework.EntityKey GetObjectKey()
+		public override Artech.Udm.Framework.EntityKey GetObjectKey()
 		{
 			return m_node.FormDesignerPart.KBObject.Key;
 		}
@@ -36,7 +36,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			return m_node.FormDesignerPart.KBObject.Name;
 		}
 
-		Jalnora.Architecture.Common.Objects.KBObject KBObject
+		Artech.Architecture.Common.Objects.KBObject KBObject
 		{
 			get
 			{
@@ -62,7 +62,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			return KBObject;
 		}
 
-		private void ApplyWebFormFixes(Jalnora.Architecture.Common.Objects.KBObject kBObject)
+		private void ApplyWebFormFixes(Artech.Architecture.Common.Objects.KBObject kBObject)
 		{
 			//Get Steps Node
 			var steps = kBObject.Parts.Get<FormDesignerPart>().RootElement.SelectElements<WizardMainNode>("//WizardMain");
@@ -70,7 +70,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			//Replace each wizard step component with a placeholder section
 			if (steps.Any())
 			{
-				var webFormPart = kBObject.Parts.Get<Jalnora.Genexus.Common.Parts.WebFormPart>();
+				var webFormPart = kBObject.Parts.Get<Artech.Genexus.Common.Parts.WebFormPart>();
 
 				//Read Web Form Layout
 				var layoutXml = new XmlDocument();
@@ -110,7 +110,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 		{
 			// Assumes the designed object is a WebPanel with a Theme reference; any other object
 			// type makes this cast fail.
-			return (m_node.FormDesignerPart.KBObject as Jalnora.Genexus.Common.Objects.WebPanel).GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("Theme").GetKBObject(Model);
+			return (m_node.FormDesignerPart.KBObject as Artech.Genexus.Common.Objects.WebPanel).GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("Theme").GetKBObject(Model);
 		}
 		protected override IEnumerable< ActionGroupPreviewMetadata> GetActionGroupsForGrid(string value)
 		{
@@ -129,7 +129,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 				{
 					VariableName = "&" + item.GetVariableNameFromId("Action"),
 					Caption = item.Caption,
-					Image = (item.Image as Jalnora.Architecture.Common.Objects.KBObjectReference)?.GetKBObject(Model) as Jalnora.Genexus.Common.Objects.Image
+					Image = (item.Image as Artech.Architecture.Common.Objects.KBObjectReference)?.GetKBObject(Model) as Artech.Genexus.Common.Objects.Image
 				}).ToList()
 			}) ?? Enumerable.Empty<ActionGroupPreviewMetadata>();
 		}
@@ -154,7 +154,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 				{
 					VariableName = "&" + item.GetVariableNameFromId("Action"),
 					Caption = item.Caption,
-					Image = (item.Image as Jalnora.Architecture.Common.Objects.KBObjectReference)?.GetKBObject(Model) as Jalnora.Genexus.Common.Objects.Image
+					Image = (item.Image as Artech.Architecture.Common.Objects.KBObjectReference)?.GetKBObject(Model) as Artech.Genexus.Common.Objects.Image
 				}).ToList()
 			};
 		}
@@ -165,7 +165,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			{
 				VariableName = "&" + item.GetVariableNameFromId("Action"),
 				Caption = item.Caption,
-				Image = (item.Image as Jalnora.Architecture.Common.Objects.KBObjectReference)?.GetKBObject(Model) as Jalnora.Genexus.Common.Objects.Image
+				Image = (item.Image as Artech.Architecture.Common.Objects.KBObjectReference)?.GetKBObject(Model) as Artech.Genexus.Common.Objects.Image
 			};
 		}
 	}

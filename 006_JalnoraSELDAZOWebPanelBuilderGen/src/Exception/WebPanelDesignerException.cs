@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using Jalnora.Common.Exceptions;
+using Artech.Common.Exceptions;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Exception
 {

@@ -1,14 +1,11 @@
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.Genexus.Common;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Attributes;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Common.Helpers;
-using Jalnora.Genexus.Common.Properties;
-using Jalnora.SELDAZO.Common.Forms;
+using Artech.Genexus.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers;
+using Artech.Genexus.Common.Properties;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.ExtendProperties
 {
@@ -41,7 +38,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.ExtendProperties
 			/// </summary>
 			public override bool HasInfiniteScrollInGrid(IPropertyBag properties)
 			{
-				return CommonHelpers.GetOwnerNode<GridColumnsNode>(properties).HasInfiniteScrollInGrid();
+				return Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<GridColumnsNode>(properties).HasInfiniteScrollInGrid();
 			}
 			
 			public override string[] GetDependencies()
@@ -73,7 +70,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.ExtendProperties
 		/// </summary>
 		public	static	bool	GenerateGridSettings(IPropertyBag properties)
 		{
-			GridColumnsNode ownerNode = CommonHelpers.GetOwnerNode<GridColumnsNode>(properties);
+			GridColumnsNode ownerNode = Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<GridColumnsNode>(properties);
 			// The setting comes from the parent grid, not the columns node that owns the property.
 			BaseGridNode gridNode = ownerNode.GetParentBaseGridNode();
 			return gridNode.ShouldGenerateGridSettings();

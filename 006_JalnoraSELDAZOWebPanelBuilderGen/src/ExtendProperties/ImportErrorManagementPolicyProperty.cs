@@ -1,12 +1,8 @@
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ExtendProperties;
-using Jalnora.Genexus.Common;
-using Jalnora.Architecture.Common.Entities;
-using Jalnora.Architecture.Common.Attributes;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Common.Properties;
-using Jalnora.SELDAZO.Common.Forms;
+using Artech.Genexus.Common;
+using Artech.Common.Properties;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.ExtendProperties
 {

@@ -1,15 +1,11 @@
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ExtendProperties;
-using Jalnora.Genexus.Common;
-using Jalnora.Architecture.Common.Entities;
-using Jalnora.Architecture.Common.Attributes;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using LanviRa.Utils;
-using Jalnora.SELDAZO.Common.Forms;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.ExtendProperties
 {
@@ -45,7 +41,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.ExtendProperties
 			public bool GetDefaultValue(IPropertyBag properties, out object value)
 			{
 				// Is null when the property bag is not owned by a GridNode.
-				GridNode gridNode = CommonHelpers.GetOwnerNode<GridNode>(properties);
+				GridNode gridNode = Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<GridNode>(properties);
 				// Default is built from the owning object's name and the grid's internal name, so
 				// two grids in one panel get distinct names.
 				if (gridNode != null)

@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Collections;
 using Artech.Common.Helpers;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
@@ -39,9 +38,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.ExtendProperties
         /// </summary>
         protected class localVisibleResolver : AbstractVisibleResolver
         {
-            protected override Genexus.Common.Objects.Transaction GetBaseTransaction(IPropertyBag properties)
+            protected override Artech.Genexus.Common.Objects.Transaction GetBaseTransaction(IPropertyBag properties)
             {
-                GridNode gridNode = CommonHelpers.GetOwnerNode<GridNode>(properties);
+                GridNode gridNode = Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<GridNode>(properties);
 
                 // Yields null when the property bag has no owning grid or the grid has no base
                 // transaction.

@@ -31,7 +31,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Forms
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.listStructureDataProvider = new Jalnora.Core.UI.Components.CustomStructureList.CustomStructureList(this.components);
+            this.listStructureDataProvider = new Artech.Core.UI.Components.CustomStructureList.CustomStructureList(this.components);
             this.labelAvailableBusinessComponents = new System.Windows.Forms.Label();
             this.textBoxSearch = new Jalnora.UIController.Helpers.WrapperTextbox();
             this.customTextBox = new Jalnora.UIController.Helpers.WrapperTextbox();
@@ -215,7 +215,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Forms
         private Jalnora.UIController.Helpers.WrapperRadioButton radioButtonUserDefined;
         private Jalnora.UIController.Helpers.WrapperRadioButton radioButtonPredefined;
         private Jalnora.UIController.Helpers.WrapperTextbox textBoxSearch;
-        private Jalnora.Core.UI.Components.CustomStructureList.CustomStructureList listStructureDataProvider;
+        private Artech.Core.UI.Components.CustomStructureList.CustomStructureList listStructureDataProvider;
         private System.Windows.Forms.Label labelAvailableBusinessComponents;
         private System.Windows.Forms.LinkLabel linkLabelUserDefined;
         private System.Windows.Forms.LinkLabel linkLabelPredefined;

@@ -2,15 +2,14 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using LanviRa.Resources;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Core.UI.Dialogs;
+using Artech.Architecture.Common.Objects;
+using Artech.Core.UI.Dialogs;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.ObjectDesigner.Resources.Nodes;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Helpers
 {
@@ -60,7 +59,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Helpers
 			{
 				// Filters give "TextBlock_FilterDesc", plus "_Block" when the layout is "Top",
 				// e.g. "TextBlock_FilterDesc_Block".
-				return new ClassType(node.FormDesignerPart.Model, String.Format("TextBlock_FilterDesc{0}", (string)CommonHelpers.DescriptionLayout(node) == "Top" ? "_Block": ""));
+				return new ClassType(node.FormDesignerPart.Model, String.Format("TextBlock_FilterDesc{0}", (string)Jalnora.SELDAZO.WebPanelBuilderGen.Helpers.FieldGenerationHelper.DescriptionLayout(node) == "Top" ? "_Block": ""));
 			}
 
 			otherAttributesNode = node.GetParent<AttributesNode>();
@@ -70,17 +69,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Helpers
 				// class. Deeper grid nesting gets the default.
 				if (otherAttributesNode.Parent is BaseGridNode)
 				{
-					return new ClassType(node.FormDesignerPart.Model, String.Format("TextBlock_BoxTitle{0}", (string)CommonHelpers.DescriptionLayout(node) == "Top" ? "_Block": ""));
+					return new ClassType(node.FormDesignerPart.Model, String.Format("TextBlock_BoxTitle{0}", (string)Jalnora.SELDAZO.WebPanelBuilderGen.Helpers.FieldGenerationHelper.DescriptionLayout(node) == "Top" ? "_Block": ""));
 				}
 
 				if (otherAttributesNode.Parent is MultipleSelectionNode)
 				{
-					return new ClassType(node.FormDesignerPart.Model, String.Format("TextBlock_BoxTitle{0}", (string)CommonHelpers.DescriptionLayout(node) == "Top" ? "_Block": ""));
+					return new ClassType(node.FormDesignerPart.Model, String.Format("TextBlock_BoxTitle{0}", (string)Jalnora.SELDAZO.WebPanelBuilderGen.Helpers.FieldGenerationHelper.DescriptionLayout(node) == "Top" ? "_Block": ""));
 				}
 			}
 
 			// Default caption, e.g. "TextBlock_TrnAttDesc_Block" for a "Top" layout.
-			return new ClassType(node.FormDesignerPart.Model, String.Format("TextBlock_TrnAttDesc{0}", (string)CommonHelpers.DescriptionLayout(node) == "Top" ? "_Block": ""));
+			return new ClassType(node.FormDesignerPart.Model, String.Format("TextBlock_TrnAttDesc{0}", (string)Jalnora.SELDAZO.WebPanelBuilderGen.Helpers.FieldGenerationHelper.DescriptionLayout(node) == "Top" ? "_Block": ""));
 		}
 	}
 }

@@ -3,24 +3,16 @@
 using System.Linq;
 using System.Text;
 
-using Jalnora.Common.Services;
-using Jalnora.SELDAZO.Common.Model;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.FeatureFoldering;
-using Jalnora.Architecture.Common.Services;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.Genexus.Common.Interfaces;
-using Jalnora.SELDAZO.Common.Interfaces;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.Nodes;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.Nodes;
 using Jalnora.SELDAZO.Common;
 
 

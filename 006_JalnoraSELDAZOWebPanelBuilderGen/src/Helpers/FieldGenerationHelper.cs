@@ -1,15 +1,13 @@
-using Jalnora.Common.Helpers;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Common.Helpers;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Actions;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Attributes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Helpers

@@ -2,22 +2,18 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Helpers;
+using Artech.Common.Diagnostics;
+using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Integration;
 using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.ObjectDesigner.Middleware;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Actions;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Parameters;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Helpers
@@ -92,9 +88,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Helpers
 			{
 				case ReportTypes.Excel:
 					return new ExportToExcelGenerator(grid);
-				case ReportTypes.Csv:
+				case ReportTypes.ExportToCsv:
 					return new ExportToCsvGenerator(grid);
-				case ReportTypes.CsvImport:
+				case ReportTypes.ImportFromCsv:
 					return new ImportFromCsvGenerator(grid);
 			}
 			return null;

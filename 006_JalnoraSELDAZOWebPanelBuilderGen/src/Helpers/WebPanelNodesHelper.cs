@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Entities;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Entities;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.Common.Helpers;
 using System.Xml.Linq;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 

@@ -6,24 +6,20 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using System.Xml;
 
-using Jalnora.Architecture.Common;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Elderen.Common;
-using Jalnora.Elderen.Common.Parts;
-using Jalnora.Elderen.Common.Objects;
+using Artech.Architecture.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Diagnostics;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.Forms;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.LayoutExtraction;
-using Jalnora.SELDAZO.ObjectDesigner.Services;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UI;
-using Jalnora.SELDAZO.RadWizards.UI;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 
@@ -31,6 +27,7 @@ using LanviRa.Utils;
 using LanviRa.Resources;
 
 using LayoutNodes = Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
+using Messages = LanviRa.Resources.Messages;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutExtraction
 {
@@ -92,7 +89,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutExtraction
 			catch (System.Exception e)
 			{
 				MessageBox.Show(string.Format(Messages.ErrorLayoutExtractorMessage, e.Message), Messages.ErrorLayoutExtractorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
-				ErrorHandler.ExceptionToEventViewer(e, kbo != null ? kbo.Model : null);
+				ErrorHandler.ErrorToEventViewer(e, kbo != null ? kbo.Model : null);
 			}
 		}
 
@@ -255,7 +252,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutExtraction
 			ICollection<DetectedUIComponent> candidates = GetControlsCommonToAllLayouts(doc, null, "table");
 
 			ComponentAbstractionSelection uiSelection = new ComponentAbstractionSelection("Layout extraction wizard", "Step 2 - Select layout root",
-				Icons.SDDynamicLayout.ToBitmap(), Resources.LayoutExtraction_SelectUCRoot, true, candidates);
+				LanviRa.Resources.UI.Icons.SDDynamicLayout.ToBitmap(), Messages.LayoutExtraction_SelectUCRoot, true, candidates);
 			uiSelection.ShowDialog();
 			if (uiSelection.DialogResult == DialogResult.OK)
 			{
@@ -277,7 +274,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutExtraction
 			ICollection<DetectedUIComponent> textblockCandidates = GetControlsInAnyLayout(doc, userRegionControlName, "textblock");
 
 			ComponentAbstractionSelection selectTextblocks = new ComponentAbstractionSelection("Layout extraction wizard", "Step 3 - Select textblock dynamic components",
-				Icons.Textblock.ToBitmap(), Resources.LayoutExtraction_SelectTextblocks, false, textblockCandidates);
+				LanviRa.Resources.UI.Icons.Textblock.ToBitmap(), Messages.LayoutExtraction_SelectTextblocks, false, textblockCandidates);
 			selectTextblocks.ShowDialog();
 			if (selectTextblocks.DialogResult == DialogResult.OK)
 			{
@@ -309,7 +306,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutExtraction
 			ICollection<DetectedUIComponent> variableCandidates = GetDataInAnyLayout(doc, userRegionControlName);
 
 			ComponentAbstractionSelection selectVariables = new ComponentAbstractionSelection("Layout extraction wizard", "Step 4 - Select variable dynamic components",
-				Icons.Variable.ToBitmap(), Resources.LayoutExtraction_SelectVariables, false, variableCandidates);
+				LanviRa.Resources.UI.Icons.Variable.ToBitmap(), Messages.LayoutExtraction_SelectVariables, false, variableCandidates);
 			selectVariables.ShowDialog();
 			if (selectVariables.DialogResult == DialogResult.OK)
 			{
@@ -339,7 +336,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutExtraction
 			ICollection<DetectedUIComponent> actionCandidates = GetControlsInAnyLayout(doc, userRegionControlName, "action");
 
 			ComponentAbstractionSelection selectActions = new ComponentAbstractionSelection("Layout extraction wizard", "Step 5 - Select action dynamic components",
-				Icons.Action.ToBitmap(), Resources.LayoutExtraction_SelectActions, false, actionCandidates);
+				LanviRa.Resources.UI.Icons.Action.ToBitmap(), Messages.LayoutExtraction_SelectActions, false, actionCandidates);
 			selectActions.ShowDialog();
 			if (selectActions.DialogResult == DialogResult.OK)
 			{
@@ -369,7 +366,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutExtraction
 			ICollection<DetectedUIComponent> actionsCandidates = GetActionsTablesInAnyLayout(doc, userRegionControlName, usedXmlNodes);
 
 			ComponentAbstractionSelection selectActions = new ComponentAbstractionSelection("Layout extraction wizard", "Step 6 - Select actions dynamic components",
-				Icons.Actions.ToBitmap(), Resources.LayoutExtraction_SelectActionss, false, actionsCandidates);
+				LanviRa.Resources.UI.Icons.Actions.ToBitmap(), Messages.LayoutExtraction_SelectActionss, false, actionsCandidates);
 			selectActions.ShowDialog();
 			if (selectActions.DialogResult == DialogResult.OK)
 			{
@@ -405,7 +402,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutExtraction
 			ICollection<DetectedUIComponent> attributesTables = GetAttributesTablesInAnyLayout(doc, userRegionControlName, usedXmlNodes);
 
 			ComponentAbstractionSelection selectAttributes = new ComponentAbstractionSelection("Layout extraction wizard", "Step 7 - Select attributes dynamic components",
-				Icons.Attributes.ToBitmap(), Resources.LayoutExtraction_SelectAttributes, false, attributesTables);
+				LanviRa.Resources.UI.Icons.Attributes.ToBitmap(), Messages.LayoutExtraction_SelectAttributes, false, attributesTables);
 			selectAttributes.ShowDialog();
 			if (selectAttributes.DialogResult == DialogResult.OK)
 			{

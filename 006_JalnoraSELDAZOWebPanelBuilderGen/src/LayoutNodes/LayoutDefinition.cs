@@ -1,24 +1,16 @@
 using Jalnora.SELDAZO.ObjectDesigner;
 using Artech.Architecture.Common.Objects;
-using Jalnora.SELDAZO.Customizations;
-using Jalnora.SELDAZO.ObjectDesigner.Features;
-using Jalnora.SELDAZO.ObjectDesigner.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Udm.Framework;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using LanviRa.Resources;
-using Artech.Architecture.Common.Properties;
-using Jalnora.SELDAZO.ObjectDesigner.Properties.Converters;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.Tag;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutBuilder;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.WebPanelBuilderGen.DynamicLayout;
 using LanviRa.Utils.UI;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes

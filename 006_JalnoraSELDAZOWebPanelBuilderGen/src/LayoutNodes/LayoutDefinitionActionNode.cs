@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.ComponentModel;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
@@ -11,7 +10,6 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.WebForm;
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.Genexus.Common.Parts.WebPanel;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
@@ -20,7 +18,6 @@ using Jalnora.SELDAZO.Common.Helpers;
 using System.Xml;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Artech.Genexus.Common.Helpers;
-using LanviRa.Utils.Extensibility.Attributes;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 {
@@ -29,11 +26,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 	/// "Action_{InternalName}" pattern. Renaming the node changes the names the search expressions
 	/// look for.
 	/// </summary>
-	[ControlDef("Action", ControlType_Enum.ACTION, ControlVisibilityType_Enum.VISIBLE, "Action_{InternalName}", true)]
-	[VariableDef("Action", VariableVisibilityType_Enum.INVISIBLE, "Action_{InternalName}", true)]
+	[ControlDef("Action", ControlType_Enum.Action, ControlVisibilityType_Enum.Visible, "Action_{InternalName}", true)]
+	[VariableDef("Action", VariableVisibilityType_Enum.Invisible, "Action_{InternalName}", true)]
 	[NodeDefinition("Action", false, "Action", InternalNameDescription = "Name", CaptionProperties = "InternalName", Description = "Action", InternalNameVisible=true)]
 	public class LayoutDefinitionActionNode : BaseDesignerNode, IAbstractWebFormGenerator, IWebFormGenerator, IVariablesGenerator, IDynamicLayoutDefinitionNode, INodeIsVisibleProperty
 	{
+		// The designer creates nodes through this constructor (parent and designer part), as for the SD panel's layout nodes.
+		public LayoutDefinitionActionNode(BaseDesignerNode parent, Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart formDesignerPart)
+			: base(parent, formDesignerPart)
+		{
+		}
+
 		public override string InternalCaption
 		{
 			get { return this.InternalName; }

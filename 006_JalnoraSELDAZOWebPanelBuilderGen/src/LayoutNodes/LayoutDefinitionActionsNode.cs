@@ -21,6 +21,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
     [ControlDef("AttributesTable", ControlType_Enum.Table, ControlVisibilityType_Enum.Visible, "ActionsTable_{InternalName}", true)]
     public class LayoutDefinitionActionsNode : BaseDesignerNode, IDynamicLayoutDefinitionNode, INodeIsVisibleProperty
     {
+        // The designer creates nodes through this constructor (parent and designer part), as for the SD panel's layout nodes.
+        public LayoutDefinitionActionsNode(BaseDesignerNode parent, Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart formDesignerPart)
+            : base(parent, formDesignerPart)
+        {
+        }
+
         public override string InternalCaption
         {
             get { return this.InternalName; }
@@ -73,7 +79,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
         /// <summary>
         /// Every property of this node is always shown, whatever the layout type.
         /// </summary>
-        public bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+        public bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
         {
             return true;
         }

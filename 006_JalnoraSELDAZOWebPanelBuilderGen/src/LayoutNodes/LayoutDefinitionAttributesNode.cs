@@ -21,6 +21,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
     [ControlDef("Action", ControlType_Enum.Table, ControlVisibilityType_Enum.Visible, "AttributesTable_{InternalName}", true)]
     public class LayoutDefinitionAttributesNode : BaseDesignerNode, IDynamicLayoutDefinitionNode, INodeIsVisibleProperty
     {
+        // The designer creates nodes through this constructor (parent and designer part), as for the SD panel's layout nodes.
+        public LayoutDefinitionAttributesNode(BaseDesignerNode parent, Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart formDesignerPart)
+            : base(parent, formDesignerPart)
+        {
+        }
+
         public override string InternalCaption
         {
             get { return this.InternalName; }
@@ -82,7 +88,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 
         #region INodeIsVisibleProperty Members
 
-        public bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+        public bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
         {
             // Only this property depends on the layout type. The root element is cast with "as",
             // so this relies on the designer's root being a LayoutDefinitionRootNode.

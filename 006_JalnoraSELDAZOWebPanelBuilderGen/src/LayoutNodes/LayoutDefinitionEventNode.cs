@@ -1,18 +1,21 @@
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.SELDAZO.Common.LoggingHelper;
-using Jalnora.SELDAZO.ObjectDesigner.Events;
-using Jalnora.SELDAZO.ObjectDesigner.Exceptions;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using CodeFragment = Jalnora.SELDAZO.ObjectDesigner.Generator.CodeFragment;
+using MethodCode = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodCode;
+using ControlMatchEvaluator = Jalnora.SELDAZO.ObjectDesigner.Generator.ControlMatchEvaluator;
+using MethodDefAttribute = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 {
@@ -21,6 +24,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 	[NodeDefinition("LayoutDefinitionEvent", true, "Event", InternalNameVisible = false, InternalNameDescription ="Name", CaptionProperties = "MethodName", Description = "Event")]
 	public class LayoutDefinitionEventNode : BaseDesignerNode, IMethodsGenerator
 	{
+		// The designer creates nodes through this constructor (parent and designer part), as for the SD panel's layout nodes.
+		public LayoutDefinitionEventNode(BaseDesignerNode parent, Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart formDesignerPart)
+			: base(parent, formDesignerPart)
+		{
+		}
+
 		/// <summary>
 		/// Falls back to the base caption while MethodName is null or empty.
 		/// </summary>
@@ -149,13 +158,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 			// first any word flanked by non-word characters via the control map, then an ampersand
 			// variable followed by one of the web control properties via the variable-as-control
 			// map, and last any remaining ampersand variable via the variable map.
-			return Regex.Replace(Regex.Replace(Regex.Replace(this.MethodName, "\\W(\\w+)\\W", new MatchEvaluator(new ControlMatchEvaluator(controlNameMap).Evaluator)), "(&[a-zA-Z][a-zA-Z_0-9]*).(" + string.Join("|", webControlProperties) + ")\\W?", new MatchEvaluator(new ControlMatchEvaluator(varAsControlNameMap).Evaluator)), "(&[a-zA-Z][a-zA-Z_0-9]*)\\W?", new MatchEvaluator(new ControlMatchEvaluator(variableNameMap).Evaluator));
+			return Regex.Replace(Regex.Replace(Regex.Replace(this.MethodName, "\\W(\\w+)\\W", new MatchEvaluator(new ControlMatchEvaluator(controlNameMap).Evaluator)), "(&[a-zA-Z][a-zA-Z_0-9]*).(" + string.Join("|", LayoutDefinitionRootNode.webControlProperties) + ")\\W?", new MatchEvaluator(new ControlMatchEvaluator(varAsControlNameMap).Evaluator)), "(&[a-zA-Z][a-zA-Z_0-9]*)\\W?", new MatchEvaluator(new ControlMatchEvaluator(variableNameMap).Evaluator));
 		}
 		public string GetUserDefinedEventSource()
 		{
 			// Reads the events part of the owning object and looks for generated code under the
 			// definition id that matches MethodType. The result is null when no such block exists.
-			BaseCollection<CodeFragment> parsedEventLines = CodeFragment.GetParsedEventLines(base.FormDesignerPart.KBObject.Parts.Get<Jalnora.Genexus.Common.Parts.EventsPart>().Source);
+			BaseCollection<CodeFragment> parsedEventLines = CodeFragment.GetParsedEventLines(base.FormDesignerPart.KBObject.Parts.Get<Artech.Genexus.Common.Parts.EventsPart>().Source);
 			Dictionary<MethodDefAttribute, MethodCode> eventsPartGeneratedEvents = base.GetEventsPartGeneratedEvents(parsedEventLines);
 			MethodDefAttribute methodDefAttribute;
 			// Any MethodType other than Event is handled as a subroutine, here and in

@@ -1,8 +1,7 @@
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.SELDAZO.ObjectDesigner.Events;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using System.ComponentModel;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
@@ -13,6 +12,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 	[NodeDefinition("LayoutDefinitionEvents", true, "Event", InternalNameVisible = false, InternalNameDescription ="Name", Description = "Events")]
 	public class LayoutDefinitionEventsNode : BaseDesignerNode
 	{
+		// The designer creates nodes through this constructor (parent and designer part), as for the SD panel's layout nodes.
+		public LayoutDefinitionEventsNode(BaseDesignerNode parent, Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart formDesignerPart)
+			: base(parent, formDesignerPart)
+		{
+		}
+
 		public override int GetHelpPageId()
 		{
 			return 20789;

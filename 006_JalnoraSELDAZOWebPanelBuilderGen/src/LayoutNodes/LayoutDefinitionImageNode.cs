@@ -1,6 +1,6 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;

@@ -5,25 +5,29 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Diagnostics;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Diagnostics;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using LanviRa.Utils.PropertiesDefinition;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using LanviRa.Resources;
+using CodeFragment = Jalnora.SELDAZO.ObjectDesigner.Generator.CodeFragment;
+using MethodCode = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodCode;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
 
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
@@ -56,7 +60,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
     [NodeDefinition("LayoutDefinitionRoot", false, "WebDynamicLayout", InternalNameVisible = false, CaptionProperties = "Title")]
     public class LayoutDefinitionRootNode : BaseDesignerDynamicLayoutRootNode, INodeGetDefaultValue, IAbstractWebFormGenerator, IWebFormGenerator, ISelectWebFormGenerator, IVariablesGenerator, IMethodsGenerator, INodeIsVisibleProperty
     {
-        private readonly string[] webControlProperties = new string[] { "BackColor", "BackStyle", "Class", "Enabled", "FontBold",
+        internal static readonly string[] webControlProperties = new string[] { "BackColor", "BackStyle", "Class", "Enabled", "FontBold",
             "FontItalic", "FontName", "FontSize", "FontStrikethru", "FontUnderline", "ForeColor", "Format", "Height", "HorizontalAlignment",
             "InputHistory", "IsPassword", "Link", "LinkTarget", "RightButton", "TooltipText", "Visible", "Width" };
 
@@ -169,7 +173,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
             sb.Append("<GxMultiForm rootId=\"1\" version=\"html:1.0;layout:10.3.7\"><Form id=\"1\" type=\"layout\"><detail>");
 
             sb.Append(WebLayoutHelper.BeginLayout());
-            sb.Append(WebLayoutHelper.BeginResponsiveTable(controlName: this.GetControlNameFromId("MainTable")));
+            sb.Append(WebLayoutHelper.BeginResponsiveTable(null, this.GetControlNameFromId("MainTable")));
             sb.Append(WebLayoutHelper.BeginTableRow());
             sb.Append(WebLayoutHelper.BeginTableCell());
             XmlNode contentContainer;
@@ -211,7 +215,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 
         private void AppendUnusedControlsContent(StringBuilder sb, WebFormPart webFormPart, XmlNode contentContainer)
         {
-            sb.Append(WebLayoutHelper.BeginTable(controlName: this.GetControlNameFromId(ControlsId.UnusedItemsSection)));
+            sb.Append(WebLayoutHelper.BeginTable(this.GetControlNameFromId(ControlsId.UnusedItemsSection), null));
 
 
             sb.Append(WebLayoutHelper.BeginTableRow());
@@ -290,13 +294,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
             {
                 // Default markup: a responsive UserRegion table. For a grid layout it holds a Grid
                 // wrapping an empty GridTable row.
-                sb.Append(WebLayoutHelper.BeginResponsiveTable(controlName: this.GetControlNameFromId(ControlsId.UserRegion)));
+                sb.Append(WebLayoutHelper.BeginResponsiveTable(null, this.GetControlNameFromId(ControlsId.UserRegion)));
                 sb.Append(WebLayoutHelper.BeginTableRow());
                 sb.Append(WebLayoutHelper.BeginTableCell());
                 if (this.LayoutType == DynamicLayoutTypeEnum.Grid)
                 {
-                    sb.Append(WebLayoutHelper.BeginGrid(controlName: this.GetControlNameFromId(ControlsId.Grid)));
-                    sb.Append(WebLayoutHelper.BeginResponsiveTable(controlName: this.GetControlNameFromId(ControlsId.GridTable)));
+                    sb.Append(WebLayoutHelper.BeginGrid(this.GetControlNameFromId(ControlsId.Grid), null));
+                    sb.Append(WebLayoutHelper.BeginResponsiveTable(null, this.GetControlNameFromId(ControlsId.GridTable)));
                     sb.Append(WebLayoutHelper.BeginTableRow());
                     sb.Append(WebLayoutHelper.EndTableRow());
                     sb.Append(WebLayoutHelper.EndTable());
@@ -327,7 +331,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
             if (this.LayoutType == DynamicLayoutTypeEnum.Grid)
             {
                 Variable var = new Variable(varPart);
-                var.Type = Jalnora.Genexus.Common.eDBType.Boolean;
+                var.Type = Artech.Genexus.Common.eDBType.Boolean;
                 yield return new FormVariable(var, VariablesId.Selected);
             }
         }

@@ -3,18 +3,18 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Jalnora.SELDAZO.Common.Types;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
@@ -141,7 +141,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 
 		public string GetAbstractWebForm(WebFormPart webFormPart)
 		{
-			return WebLayoutHelper.Variable(GetVariableNameFromId(VariablesId.Variable), null, InternalName);
+			return WebLayoutHelper.Variable(GetVariableNameFromId(VariablesId.Variable), null, InternalName, null);
 		}
 		public string GetWebForm(WebFormPart webFormPart)
 		{
@@ -159,9 +159,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 			if (PreferAttributesBasedOnDomain != null)
 			{
 				KBObject kbDomain = PreferAttributesBasedOnDomain.GetKBObject(FormDesignerPart.Model);
-				if (kbDomain != null && kbDomain is Jalnora.Genexus.Common.Objects.Domain)
+				if (kbDomain != null && kbDomain is Artech.Genexus.Common.Objects.Domain)
 				{
-					variable.DomainBasedOn = kbDomain as Jalnora.Genexus.Common.Objects.Domain;
+					variable.DomainBasedOn = kbDomain as Artech.Genexus.Common.Objects.Domain;
 				}
 				else
 				{
@@ -253,7 +253,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 				{
 					if (t.BasedOn == null)
 						return false;
-					Attribute basedOnAtt = Jalnora.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, t.BasedOn.ObjKey) as Attribute;
+					Attribute basedOnAtt = Artech.Architecture.Common.Objects.KBObject.Get(FormDesignerPart.Model, t.BasedOn.ObjKey) as Attribute;
 					return basedOnAtt != null && basedOnAtt.DomainBasedOn != null && basedOnAtt.DomainBasedOn.Key == PreferAttributesBasedOnDomain.ObjKey;
 				});
 			}

@@ -2,23 +2,23 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Diagnostics;
+using Artech.Common.Properties;
+using Artech.Common.Diagnostics;
 using LanviRa.Resources;
-using Jalnora.Common.Util;
 using System.ComponentModel;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 
 using LanviRa.Utils;
 
-using Jalnora.Genexus.Common.Types;
+using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
@@ -26,6 +26,12 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 using Jalnora.SELDAZO.Common;
+using ElementRelativePositionProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ElementRelativePositionProperty;
+using Messages = LanviRa.Resources.Messages;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
+using CommonGenerationHelpers = Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

@@ -11,7 +11,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
     using LanviRa.Resources;
     using Jalnora.SELDAZO.ObjectDesigner.UDM;
-    using Jalnora.Common.Properties;
+    using Artech.Common.Properties;
     using System.Collections.Generic;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;

@@ -23,12 +23,13 @@ using GeneratorCommon = Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.Parsers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Entities = Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using Jalnora.SELDAZO.Common.Helpers;
+using ElementRelativePositionProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ElementRelativePositionProperty;
+using CommonGenerationHelpers = Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -36,7 +37,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[NodeDefinition("Action", true,
 					"Action",
 					InternalNameDescription = "ActionName",
-					CaptionProperties = new String[] { "InternalName" })]
+					CaptionProperties = "InternalName")]
 	public class ActionNode : BaseStandaloneAction, IInitialize, IBaseDesignerNode, IWebFormAction, IWebFormGenerator, IAbstractWebFormGenerator, IMethodsGenerator, INodeGetDefaultValue, INodeIsVisibleProperty, INodeValidProperty, INodeGetValues, IStandardGridActionColumn, IStandardGridColumn, IStandardGridActionGroupMember
 	{
 		#region Constructors
@@ -75,7 +76,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[NodePropertyDefinition]
 		public ClassType Theme
 		{
-			get { return GetClassType("Theme"); }
+			get { return GetClassType(this, "Theme"); }
 			set { SetPropertyValue("Theme", value); }
 		}
 
@@ -445,12 +446,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						case ActionTypeEnum.Image:
 							string ctrlClass_Image = Theme.ToString();
-							Jalnora.Genexus.Common.Objects.Image image = null;
+							Artech.Genexus.Common.Objects.Image image = null;
 							KBObjectReference imageReference = Image;
 							string imageGuid = String.Empty;
 							if (imageReference != null)
 							{
-								image = imageReference.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
+								image = imageReference.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Image;
 								if (image != null) imageGuid = image.Key.ToString();
 							}
 							Dictionary<string, object> extraProperties = new Dictionary<string, object>();
@@ -461,12 +462,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 							// Non-event actions are bound to "Enter", the default event name used
 							// throughout this class.
-							sb.Append(WebForm.Image(GetControlNameFromId("ActionControl"), ctrlClass_Image, imageGuid, (EventType == EventType_Enum.Event ? GetEventNameFromId("Event") : "Enter"), this.Tooltip, extraProperties));
+							sb.Append(WebForm.Image(GetControlNameFromId("ActionControl"), ctrlClass_Image, imageGuid, (EventType == EventTypeEnum.Custom ? GetEventNameFromId("Event") : "Enter"), this.Tooltip, extraProperties));
 							break;
 						case ActionTypeEnum.Button:
 							string ctrlClass_Button = Theme.ToString();
 							Dictionary<string, object> extrapropertiesButton = new Dictionary<string, object>() { { "title", Tooltip } };
-							sb.Append(WebForm.Button(GetControlNameFromId("ActionControl"), ctrlClass_Button, Caption, (EventType == EventType_Enum.Event ? GetEventNameFromId("Event") : "Enter"), extrapropertiesButton));
+							sb.Append(WebForm.Button(GetControlNameFromId("ActionControl"), ctrlClass_Button, Caption, (EventType == EventTypeEnum.Custom ? GetEventNameFromId("Event") : "Enter"), extrapropertiesButton));
 							break;
 						case ActionTypeEnum.Text:
 							// Only the Text branch guards against a null Theme; the Image and
@@ -474,7 +475,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							string ctrlClass_Variable = Theme != null ? Theme.ToString() : string.Empty;
 							Dictionary<string, object> extraPropertiesVariable = new Dictionary<string, object>()
 							{
-								{ "eventGX", EventType == EventType_Enum.Event ? GetEventNameFromId("Event") : "Enter"},
+								{ "eventGX", EventType == EventTypeEnum.Custom ? GetEventNameFromId("Event") : "Enter"},
 								{"readonly",true},
 								{"title", Tooltip }
 							};
@@ -495,7 +496,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 								extraProperties["ColAutoResize"] = false;
 								extraProperties["ColWidth"] = ImageColumnWidth;
 							}
-							extraProperties["eventGX"] = (EventType == EventType_Enum.Event ? GetEventNameFromId("Event") : "Enter");
+							extraProperties["eventGX"] = (EventType == EventTypeEnum.Custom ? GetEventNameFromId("Event") : "Enter");
 							extraProperties["ReturnOnClick"] = ReturnOnClick;
 
 							if (this.AlternateText != null)
@@ -506,7 +507,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							sb.Append(WebForm.GridVariable(GetVariableNameFromId("Action"), Theme.ToString(), String.Empty, true, null, extraProperties));
 							break;
 						case ActionTypeEnum.Text:
-							extraProperties["eventGX"] = (EventType == EventType_Enum.Event ? GetEventNameFromId("Event") : "Enter");
+							extraProperties["eventGX"] = (EventType == EventTypeEnum.Custom ? GetEventNameFromId("Event") : "Enter");
 							extraProperties["ColReadOnly"] = true;
 							extraProperties["ReturnOnClick"] = ReturnOnClick;
 							sb.Append(WebForm.GridVariable(GetVariableNameFromId("Action"), Theme.ToString(), String.Empty, true, null, extraProperties));
@@ -536,7 +537,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						extraProperties["ColAutoResize"] = false;
 						extraProperties["ColWidth"] = ImageColumnWidth;
 					}
-					extraProperties["eventGX"] = (EventType == EventType_Enum.Event ? GetEventNameFromId("Event") : "Enter");
+					extraProperties["eventGX"] = (EventType == EventTypeEnum.Custom ? GetEventNameFromId("Event") : "Enter");
 					extraProperties["ReturnOnClick"] = ReturnOnClick;
 					extraProperties["ColumnClass"] = columnClassList.GetValueForWebFormProperty();
 
@@ -548,7 +549,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					break;
 
 				case ActionTypeEnum.Text:
-					extraProperties["eventGX"] = (EventType == EventType_Enum.Event ? GetEventNameFromId("Event") : "Enter");
+					extraProperties["eventGX"] = (EventType == EventTypeEnum.Custom ? GetEventNameFromId("Event") : "Enter");
 					extraProperties["ColReadOnly"] = true;
 					extraProperties["ReturnOnClick"] = ReturnOnClick;
 					extraProperties["ColVisible"] = Visible;
@@ -595,7 +596,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		// Builds the markup for an action outside a grid, adding a per-size responsive class to
 		// the base theme according to the control kind; it returns null for an action type it does
 		// not handle.
-		public static string GenerateActionOutsideGrid(ActionTypeEnum actionType, string baseTheme, Jalnora.Genexus.Common.Objects.Image image, string controlName, string variableName,
+		public static string GenerateActionOutsideGrid(ActionTypeEnum actionType, string baseTheme, Artech.Genexus.Common.Objects.Image image, string controlName, string variableName,
 												string caption, string eventName, string tooltip, string alternateText, bool ShowInExtraSmall, bool ShowInSmall, bool ShowInMedium, bool ShowInLarge)
 		{
 			CssClasses columnClassList = new CssClasses(baseTheme);
@@ -643,7 +644,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case ActionTypeEnum.Image:
 					if (Image != null)
 					{
-						customData = Image.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
+						customData = Image.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Image;
 					}
 					eventCtrl = GetEventNameFromId("Event");
 					image = Theme.ToString();
@@ -652,13 +653,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case ActionTypeEnum.Button:
 					image = Theme.ToString();
 					varCtrlName = GetControlNameFromId("ActionControl");
-					eventCtrl = (EventType == EventType_Enum.Event ? GetEventNameFromId("Event") : "Enter");
+					eventCtrl = (EventType == EventTypeEnum.Custom ? GetEventNameFromId("Event") : "Enter");
 					break;
 				case ActionTypeEnum.Text:
 					image = UniqueWordList.AddUniqueWord(this.Theme != null ? this.Theme.ToString() : string.Empty, "K2BT_TextAction");
 					customData = null;
 					varCtrlName = GetVariableNameFromId("Action");
-					eventCtrl = (EventType == EventType_Enum.Event ? GetEventNameFromId("Event") : "Enter");
+					eventCtrl = (EventType == EventTypeEnum.Custom ? GetEventNameFromId("Event") : "Enter");
 					break;
 				default:
 					break;
@@ -666,7 +667,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// The same name is passed as both control and variable name; the callee uses whichever
 			// one matches the action type.
-			return GenerateActionOutsideGrid(this.Type, image, customData as Jalnora.Genexus.Common.Objects.Image, varCtrlName, varCtrlName,
+			return GenerateActionOutsideGrid(this.Type, image, customData as Artech.Genexus.Common.Objects.Image, varCtrlName, varCtrlName,
 					this.Caption, eventCtrl, this.Tooltip, this.AlternateText, ShowInExtraSmall, ShowInSmall, ShowInMedium, ShowInLarge);
 		}
 
@@ -740,7 +741,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// Visibility is conditional when there is a condition text, when security applies, or
 			// when the action depends on a row selection and is set to show only when available.
-			return !String.IsNullOrEmpty(GetConditionText()) || this.Security || ((this.EffectiveRowSelection() != RowSelectionTypeEnum.None) && this.ShowActionOnlyIfAvailable);
+			return !String.IsNullOrEmpty(GetConditionText()) || this.Security || ((this.EffectiveRowSelection() != RowSelectionEnum.None) && this.ShowActionOnlyIfAvailable);
 		}
 
 		internal override String GetControlName()
@@ -781,6 +782,41 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public override bool IsComboAction
 		{
 			get { return Parent is ActionGroupNode; }
+		}
+
+		// Generated names of the action's subroutines, as the form's confirmation dispatch calls them.
+		public string UserSub
+		{
+			get { return GetEventNameFromId(BaseStandaloneAction.EventsInternalId.UserSub); }
+		}
+
+		public string ConfirmNo
+		{
+			get { return GetEventNameFromId(BaseStandaloneAction.EventsInternalId.ConfirmNo); }
+		}
+
+		// The row-positioning subroutine, or empty when the action needs none.
+		public string SetRowPosition
+		{
+			get { return NeedSetRowPositionSubrutine ? GetEventNameFromId(BaseStandaloneAction.EventsInternalId.SetRowPosition) : string.Empty; }
+		}
+
+		// The generated name of one of the action's methods, by internal id.
+		public string GetValue(string methodInternalId)
+		{
+			return GetEventNameFromId(methodInternalId);
+		}
+
+		// The action acts on a grid row (in the grid's columns or a freestyle section).
+		public bool IsInGrid
+		{
+			get { return GetGridIfIsInRowGridAction != null; }
+		}
+
+		// The action writes an activity log entry of its own.
+		public bool GenerateActivityLog
+		{
+			get { return ActivityLogValue == LanviRa.Utils.ActivityLogValue.Include; }
 		}
 		public BaseDesignerNode GetGridIfIsInRowGridAction
 		{

@@ -5,34 +5,22 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     using System.Linq;
     using System.Text;
     using System.Text.RegularExpressions;
-    using Artech.Architecture.Common.Objects.Properties;
     using Artech.Architecture.Common.Objects;
-    using Artech.Architecture.Language.Optimization;
     using Artech.Architecture.Language.Parser;
     using Artech.Architecture.UI.Framework.Services;
-    using Artech.Architecture.Common.Objects.Properties;
-    using Artech.Architecture.Common.Framework.Commands;
     using Artech.Architecture.Common.Objects;
     using Artech.Architecture.Common.Services;
     using Artech.Architecture.Common.Descriptors;
-    using Artech.Architecture.Common.Entities;
-    using Artech.Architecture.Common.Collections;
     using Artech.Genexus.Common;
     using Artech.Genexus.Common.Objects;
     using Artech.Genexus.Common.Parts;
     using Artech.Genexus.Common.Parts.WebForm;
-    using Artech.Genexus.Common.Layout;
     using Jalnora.SELDAZO.ObjectDesigner.Interop;
     using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
     using Jalnora.SELDAZO.ObjectDesigner.UDM;
     using Jalnora.SELDAZO.ObjectDesigner.Generator;
     using Jalnora.SELDAZO.ObjectDesigner.Types;
-    using Jalnora.SELDAZO.Common.Objects.Parts;
-    using Jalnora.SELDAZO.Common.Utils;
-    using Jalnora.SELDAZO.Common.ErrorHandling;
-    using Jalnora.SELDAZO.Common.Formatting;
     using Jalnora.SELDAZO.Common.Helpers;
-    using Jalnora.SELDAZO.Common.Objects;
     using Artech.Genexus.Common.Helpers;
     
     
@@ -51,9 +39,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Genexus.Common.Helpers;
-using Jalnora.SELDAZO.Common.Formatting;
-using Jalnora.SELDAZO.Common.Objects.Parts;
-using Jalnora.SELDAZO.Common.Utils;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using Artech.Common.Properties;
@@ -546,7 +531,7 @@ using LanviRa.Resources;
                             theControlProperties.Add("alt", this.AlternateText);
                         }
                         sb.Append(
-                            Jalnora.Genexus.Common.Helpers.WebForm.GridVariable(this.GetVariableNameFromId("Action"),
+                            Artech.Genexus.Common.Helpers.WebForm.GridVariable(this.GetVariableNameFromId("Action"),
                             this.Theme.ToString(),
                             string.Empty,
                             true,
@@ -559,7 +544,7 @@ using LanviRa.Resources;
                         theControlProperties["ColReadOnly"] = true;
                         theControlProperties["ReturnOnClick"] = this.ReturnOnClick;
                         sb.Append(
-                            Jalnora.Genexus.Common.Helpers.WebForm.GridVariable(this.GetVariableNameFromId("Action"),
+                            Artech.Genexus.Common.Helpers.WebForm.GridVariable(this.GetVariableNameFromId("Action"),
                             this.Theme.ToString(),
                             string.Empty,
                             true,
@@ -590,7 +575,7 @@ using LanviRa.Resources;
                         theControlProperties.Add("title", this.Tooltip);
 
                         sb.Append(
-                            Jalnora.Genexus.Common.Helpers.WebForm.Variable(
+                            Artech.Genexus.Common.Helpers.WebForm.Variable(
                                 this.GetVariableNameFromId("Action"),
                                 theThemeName,
                                 null,
@@ -624,7 +609,7 @@ using LanviRa.Resources;
                             theControlProperties.Add("alt", this.AlternateText);
                         }
                         sb.Append(
-                            Jalnora.Genexus.Common.Helpers.WebForm.Image(
+                            Artech.Genexus.Common.Helpers.WebForm.Image(
                                 this.GetControlNameFromId("ActionControl"),
                                 theThemeName,
                                 imageURL,
@@ -643,7 +628,7 @@ using LanviRa.Resources;
 
                         Dictionary<string, object> theControlProperties = new Dictionary<string, object>();
                         theControlProperties.Add("title", this.Tooltip);
-                        sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.Button(this.GetControlNameFromId("ActionControl"),
+                        sb.Append(Artech.Genexus.Common.Helpers.WebForm.Button(this.GetControlNameFromId("ActionControl"),
                             theThemeName,
                             this.Caption,
                             (this.EventType == EventTypeEnum.Event) ? this.GetEventNameFromId("Event") : "Enter",

@@ -11,15 +11,12 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using Artech.Common.Collections.Enumerators;
 using Artech.Genexus.Common.Parts;
-using Artech.Architecture.Common.Navigation;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Types;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Entities;
-using Artech.Genexus.Common.Parts.UserControl;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

@@ -6,13 +6,11 @@ using System.Text;
 using System.Xml;
 using System.Xml.XPath;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Common.Validation;
 using Artech.Common.Collections;
 using Artech.Common.Diagnostics;
 using Artech.Common.Helpers;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Collections;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.Helpers;
@@ -27,16 +25,19 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.Loader;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Views;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;
+using Messages = LanviRa.Resources.Messages;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -160,7 +161,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // Assumes the variables part belongs to a WebPanel. Otherwise webPanel is null and
                 // the next line throws.
-                WebPanel webPanel = ((Architecture.Common.Objects.KBObjectPart)varPart).KBObject as WebPanel;
+                WebPanel webPanel = ((Artech.Architecture.Common.Objects.KBObjectPart)varPart).KBObject as WebPanel;
                 Variable variable;
 
                 variable = new Variable(webPanel.Variables);
@@ -291,7 +292,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.Append(WebLayoutHelper.BeginTableRow());
                 foreach (var child in actionsInRegion.OfType<IWebFormAction>())
                 {
-                    sb.Append(WebLayoutHelper.BeginTableCell(theme: "LanviRaTableCell_ActionContainer"));
+                    sb.Append(WebLayoutHelper.BeginTableCell(null, "LanviRaTableCell_ActionContainer"));
                     sb.Append(((IAbstractWebFormGenerator)child).GetAbstractWebForm(webFormPart));
                     sb.Append(WebLayoutHelper.EndTableCell());
                 }
@@ -364,7 +365,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.Append(WebLayoutHelper.BeginTableRow());
                 foreach (IWebFormAction child in actions)
                 {
-                    sb.Append(WebLayoutHelper.BeginTableCell(theme: cellClass));
+                    sb.Append(WebLayoutHelper.BeginTableCell(null, cellClass));
                     sb.Append(((IAbstractWebFormGenerator)child).GetAbstractWebForm(webFormPart));
                     sb.Append(WebLayoutHelper.EndTableCell());
                 }
@@ -511,7 +512,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 foreach (ActionGroupNode actionGroup in actionGroupsToUpdate)
                 {
-                    sb.AppendLine("Do " + actionGroup.GetEventNameFromId(Nodes.ActionGroupNode.EventsInternalId.UpdateActionGroupVisibility));
+                    sb.AppendLine("Do " + actionGroup.GetEventNameFromId(Nodes.ActionGroupNode.EventsInternalId.UpdateVisibility));
                 }
             }
         }

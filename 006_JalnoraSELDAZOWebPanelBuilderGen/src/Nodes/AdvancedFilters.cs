@@ -413,8 +413,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			if (childByType.DataSourceFrom == ControlDataSourceFrom_Enum.Static)
 			{
-				Jalnora.Genexus.Common.Objects.Attribute attribute = childByType.ItemValues.GetTypedObject(base.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
-				Jalnora.Genexus.Common.Objects.Attribute attribute2 = childByType.ItemDescriptions.GetTypedObject(base.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute attribute = childByType.ItemValues.GetTypedObject(base.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute attribute2 = childByType.ItemDescriptions.GetTypedObject(base.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 				sb.AppendLine("For Each");
 				if (childByType.SortDescriptions)
 				{

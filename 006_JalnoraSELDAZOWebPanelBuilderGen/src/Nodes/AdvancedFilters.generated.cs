@@ -24,6 +24,8 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using LanviRa.Resources;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
     [VariableDef("EnabledFilters", VariableVisibilityType_Enum.InternalUse, "{InternalName}_EnabledFilters", true)]
@@ -42,6 +44,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [ControlDef("ContainerTable", ControlType_Enum.Group , ControlVisibilityType_Enum.InternalUse, "{InternalName}_ContainerTable", true) ]
     public class AdvancedFilters : BaseDesignerNode, INodeGetDefaultValue, IAbstractWebFormGenerator, IDynamicMethodsGenerator, IMethodsGenerator, IDynamicControlsGenerator, IDynamicVariablesGenerator, IVariablesGenerator, IWebFormGenerator
     {
+        public AdvancedFilters(BaseDesignerNode parent, FormDesignerPart formDesignerPart)
+            : base(parent, formDesignerPart)
+        {
+        }
+
         #region Properties
 
         [NodePropertyDefinition]
@@ -107,7 +114,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return true;
         }
 
-        public ICollection<VariableDefAttribute> GetDynamicVariables()
+        public IEnumerable<VariableDefAttribute> GetDynamicVariables()
         {
             Collection<VariableDefAttribute> variables = new Collection<VariableDefAttribute>();
 
@@ -440,8 +447,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if (dataSourceFrom == ControlDataSourceFrom_Enum.StaticValues)
             {
-                Jalnora.Genexus.Common.Objects.Attribute itemValueAtt = controlInfo.ItemValues.GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
-                Jalnora.Genexus.Common.Objects.Attribute itemDescAtt = controlInfo.ItemDescriptions.GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+                Artech.Genexus.Common.Objects.Attribute itemValueAtt = controlInfo.ItemValues.GetTypedObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
+                Artech.Genexus.Common.Objects.Attribute itemDescAtt = controlInfo.ItemDescriptions.GetTypedObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 
                 sb.AppendLine("For Each");
 
@@ -480,7 +487,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 string dpItemDesc = var.GetDataProviderItemDescription();
                 string dpItemValue = var.GetDataProviderItemValue();
 
-                Jalnora.Genexus.Common.Objects.SDT outputSdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
+                Artech.Genexus.Common.Objects.SDT outputSdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.SDT;
                 SDTItem itemDesc = (SDTItem)outputSdt.SDTStructure.Root.GetItem(dpItemDesc);
 
                 // The data provider's output is iterated through the item variable. Value and

@@ -15,14 +15,12 @@ using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.Types.Descriptors;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common;
 using System.IO;
-using Artech.Architecture.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
@@ -138,12 +136,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		#endregion
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public Jalnora.Genexus.Common.Objects.Attribute GetAttribute()
+		public Artech.Genexus.Common.Objects.Attribute GetAttribute()
 		{
-			return Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+			return Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 		}
 
-		[KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.Attribute), AllowNone = false, AllowMissingObject = false)]
+		[KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.Attribute), AllowNone = false, AllowMissingObject = false)]
 		[NodePropertyDefinition(NotNull = true)]
 		public KBObjectReference Attribute
 		{
@@ -546,7 +544,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		[BaseDesignerNodeDefaultValueResolver("BasedOn")]
 		[BaseDesignerNodeVisibleResolver("AutoResize")]
-		[NodePropertyDefinition(ValidResolverType = typeof(Jalnora.Genexus.Common.Resolvers.MeasureValidResolver))]
+		[NodePropertyDefinition(ValidResolverType = typeof(Artech.Genexus.Common.Resolvers.MeasureValidResolver))]
 		[Category("Appearance")]
 		public string Width
 		{
@@ -565,7 +563,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[Category("Appearance")]
 		[BaseDesignerNodeDefaultValueResolver("BasedOn")]
 		[BaseDesignerNodeVisibleResolver("AutoResize")]
-		[NodePropertyDefinition(ValidResolverType = typeof(Jalnora.Genexus.Common.Resolvers.MeasureValidResolver))]
+		[NodePropertyDefinition(ValidResolverType = typeof(Artech.Genexus.Common.Resolvers.MeasureValidResolver))]
 		public string Height
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -659,7 +657,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// error.
 			if (this.IsMultirowGridData)
 			{
-				output.Add(new OutputError(Messages.MultirowGridsCannotHaveAttributes, MessageLevel.Errors, new Jalnora.Common.Location.IPosition[] { new FormDesignerPosition(this) }));
+				output.Add(new OutputError(Messages.MultirowGridsCannotHaveAttributes, MessageLevel.Errors, new Artech.Common.Location.IPosition[] { new FormDesignerPosition(this) }));
 				return false;
 			}
 
@@ -679,7 +677,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							value = "";
 							return true;
 						}
-						Jalnora.Genexus.Common.Objects.Attribute att = this.GetAttribute();
+						Artech.Genexus.Common.Objects.Attribute att = this.GetAttribute();
 						if (att == null || this.Parent is GridColumnsNode)
 						{
 							value = "";
@@ -734,7 +732,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							value = Pluralizer.ToSingular(properties.GetPropertyValue<string>("InternalName"));
 							return true;
 						}
-						Jalnora.Genexus.Common.Objects.Attribute att = this.GetAttribute();
+						Artech.Genexus.Common.Objects.Attribute att = this.GetAttribute();
 						// The last argument to GetSingleAttributeDescription is false for grid
 						// columns and true elsewhere, which is the only difference between the two
 						// branches.
@@ -790,7 +788,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						BaseGridNode gridParent = GetParentBaseGridNode();
 						if (gridParent != null && gridParent.BaseTrn != null)
 						{
-							var trn = gridParent.BaseTrn.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Transaction;
+							var trn = gridParent.BaseTrn.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Transaction;
 							var tAtt = trn.Structure.GetAttributes().Where(t => t.Name == (string)this.Attribute.GetName(this.FormDesignerPart.Model));
 							// Inside a grid based on a transaction, the column shows on
 							// extra-small screens only when this attribute is that transaction's
@@ -812,11 +810,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// base transaction, keep the default of false.
 						if (grid != null && grid.GridAttributes.Contains(this) && grid.BaseTrn != null)
 						{
-							var trn = grid.BaseTrn.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Transaction;
+							var trn = grid.BaseTrn.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Transaction;
 							// The column defaults to being part of the selection key only when the
 							// attribute is in the primary key of the root level of the grid's base
 							// transaction.
-							var keyAttribute = ((TransactionLevel)trn.Structure.Root).PrimaryKey.Find(trnAtt => trnAtt.Name == (this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute).Name);
+							var keyAttribute = ((TransactionLevel)trn.Structure.Root).PrimaryKey.Find(trnAtt => trnAtt.Name == (this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute).Name);
 							if (keyAttribute != null)
 								value = true;
 						}
@@ -880,7 +878,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "Display":
 					{
 						// The Display property is offered only for BLOB attributes.
-						var att = this.Attribute?.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+						var att = this.Attribute?.GetKBObject(this.Model) as Artech.Genexus.Common.Objects.Attribute;
 						if (att != null)
 							return att.Type == eDBType.BLOB;
 						return false;
@@ -919,7 +917,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							return false;
 
 						// Aggregation is offered only for numeric attributes in grid columns.
-						var attribute = this.Attribute?.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+						var attribute = this.Attribute?.GetKBObject(this.Model) as Artech.Genexus.Common.Objects.Attribute;
 						if (attribute != null)
 							return attribute.Type == eDBType.NUMERIC;
 
@@ -942,7 +940,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (kbObjectReference != null)
 			{
-				var att = kbObjectReference.GetKBObject(model) as Jalnora.Genexus.Common.Objects.Attribute;
+				var att = kbObjectReference.GetKBObject(model) as Artech.Genexus.Common.Objects.Attribute;
 				if (att != null)
 				{
 					return att.Type == eDBType.IMAGE;
@@ -959,7 +957,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(
+				return Artech.Genexus.Common.Helpers.WebForm.TextBlock(
 					string.Format("TextBlock_att_{0}", this.InternalName),
 					(DescriptionTheme != null) ? DescriptionTheme.ToString() : string.Empty, Description);
 			}
@@ -995,7 +993,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					properties.Add("GxHeight", this.Height);
 			}
 
-			Jalnora.Genexus.Common.Objects.Attribute att = this.Attribute?.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+			Artech.Genexus.Common.Objects.Attribute att = this.Attribute?.GetKBObject(this.Model) as Artech.Genexus.Common.Objects.Attribute;
 			if (att?.Type == eDBType.BLOB)
 			{
 				properties.Add("PROP_BLOB_DISPLAY", Display);
@@ -1043,7 +1041,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// with the order of Format_Enum.
 			properties.Add("GxFormat", Array.IndexOf(Enum.GetValues(typeof(Format_Enum)), this.Format));
 
-			Jalnora.Genexus.Common.Objects.Attribute att = this.Attribute?.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+			Artech.Genexus.Common.Objects.Attribute att = this.Attribute?.GetKBObject(this.Model) as Artech.Genexus.Common.Objects.Attribute;
 			if (att?.Type == eDBType.BLOB)
 			{
 				properties.Add("PROP_BLOB_DISPLAY", Display);
@@ -1065,7 +1063,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				properties["ColumnClass"] = String.Join(" ", WebLayoutHelper.GetHTMLColumnClasses(ShouldGenerateOrderOnColumnTitle()
 					&& ((FormDesignerPart)this.FormDesignerPart).GetSettingsProperties<WebPanelDesignerSettings>().GenerateColumnHeaderSortingInServer));
 
-				sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.GridAttribute((string)Attribute.GetName(this.FormDesignerPart.Model),
+				sb.Append(Artech.Genexus.Common.Helpers.WebForm.GridAttribute((string)Attribute.GetName(this.FormDesignerPart.Model),
 					(Theme != null) ? Theme.ToString() : string.Empty, Description, this.Visible, null, properties));
 			}
 			else
@@ -1074,16 +1072,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				var properties = GetPropertiesForAttributesSectionAttribute();
 
 				if (!String.IsNullOrEmpty(LeftText))
-					sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(
+					sb.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(
 						string.Format("{0}_att_LeftText", this.InternalName),
 						(LeftTextTheme != null) ? LeftTextTheme.ToString() : string.Empty, LeftText));
 
 				// The left text, the attribute and the right text are emitted in this order, so
 				// the markup places the texts on either side of the field.
-				sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.Attribute(attName, (Theme != null) ? Theme.ToString() : string.Empty, null, properties));
+				sb.Append(Artech.Genexus.Common.Helpers.WebForm.Attribute(attName, (Theme != null) ? Theme.ToString() : string.Empty, null, properties));
 
 				if (!String.IsNullOrEmpty(RightText))
-					sb.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(
+					sb.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(
 						string.Format("{0}_att_RightText", this.InternalName),
 						(RightTextTheme != null) ? RightTextTheme.ToString() : string.Empty, RightText));
 			}
@@ -1200,8 +1198,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// A grid key variable is created only for key columns of grids that need one.
 			if (this.SelectedKey && this.NeedShowGridKey)
 			{
-				var varGridKey = new Jalnora.Genexus.Common.Variable(varParts);
-				varGridKey.AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+				var varGridKey = new Artech.Genexus.Common.Variable(varParts);
+				varGridKey.AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 
 				yield return new FormVariable(varGridKey, "GridKey");
 			}
@@ -1210,15 +1208,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// runtime column selection and generate grid settings.
 			if (this.Visible && this.NeedsIsVisibleVariable())
 			{
-				var boolVariable = new Jalnora.Genexus.Common.Variable(varParts);
+				var boolVariable = new Artech.Genexus.Common.Variable(varParts);
 				boolVariable.Type = eDBType.BOOLEAN;
 				yield return new FormVariable(boolVariable, "IsVisibleVariable");
 			}
 
 			if (this.GenerateRowSelectionVariable)
 			{
-				var varGridRowSelection = new Jalnora.Genexus.Common.Variable(varParts);
-				varGridRowSelection.AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+				var varGridRowSelection = new Artech.Genexus.Common.Variable(varParts);
+				varGridRowSelection.AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 				yield return new FormVariable(varGridRowSelection, "RowSelectionVariable");
 			}
 
@@ -1229,15 +1227,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (grid.ContainsGridItemInSummary(this))
 			{
-				var varSummaryRowSelection = new Jalnora.Genexus.Common.Variable(varParts);
-				varSummaryRowSelection.AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+				var varSummaryRowSelection = new Artech.Genexus.Common.Variable(varParts);
+				varSummaryRowSelection.AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 				yield return new FormVariable(varSummaryRowSelection, "SelectionSummaryVariable");
 			}
 
 			if (this.GetEffectiveIncludeAggregation() != IncludeAggregation_Enum.None)
 			{
-				Jalnora.Genexus.Common.Objects.Attribute att = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
-				var varAggregation = new Jalnora.Genexus.Common.Variable(varParts);
+				Artech.Genexus.Common.Objects.Attribute att = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
+				var varAggregation = new Artech.Genexus.Common.Variable(varParts);
 				varAggregation.Type = eDBType.NUMERIC;
 				// The aggregation variable keeps the attribute's decimals and sign, takes its
 				// thousand separator from the domain when there is one, and uses the model's
@@ -1330,7 +1328,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public IncludeAggregation_Enum GetEffectiveIncludeAggregation()
 		{
-			var att = this.Attribute?.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+			var att = this.Attribute?.GetKBObject(this.Model) as Artech.Genexus.Common.Objects.Attribute;
 			// Aggregation applies only to numeric attributes in grid columns; in every other case
 			// it is None, whatever the stored value.
 			if (att?.Type != eDBType.NUMERIC || !(this.Parent is GridColumnsNode))
@@ -1447,7 +1445,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// With no conditional classes, a plain assignment is emitted instead of a Do Case
 			// block, and the row class is still appended when given.
-			if (ConditionalCellClasses != null && !Jalnora.Common.Collections.Enumerable.IsEmpty(ConditionalCellClasses.ConditionalClasses))
+			if (ConditionalCellClasses != null && !Artech.Common.Collections.Enumerable.IsEmpty(ConditionalCellClasses.ConditionalClasses))
 			{
 				columnClasses = string.Join(" + !\" \" + ", classes.Select(s => "ThemeClass:" + s).ToArray());
 				sb.AppendLine("Do Case");
@@ -1527,7 +1525,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return (this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute).Type;
+				return (this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute).Type;
 			}
 		}
 
@@ -1545,7 +1543,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return (this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute).Name;
+				return (this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute).Name;
 			}
 		}
 

@@ -7,40 +7,30 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	using System.Xml.XPath;
 	using System.Windows.Forms; //para que los eventos se muestren como EventHandler
 
-	using Jalnora.Architecture.Common.Collections;
-	using Jalnora.Architecture.Common.Helpers;
-	using Jalnora.Architecture.Common.Objects;
-	using Jalnora.Architecture.Common.Services;
-	using Jalnora.Common.Properties;
-	using Jalnora.Common.Diagnostics;
-	using Jalnora.Common.Helpers.Reflection;
-	using Jalnora.Udm.Framework;
-	using Jalnora.Udm.Framework.Dependencies;
-	using Jalnora.Udm.Framework.Links;
-	using Jalnora.Udm.Framework.References;
-	using Jalnora.Udm.Framework.Engine;
-	using Jalnora.Architecture.Common.Events;
-	using Jalnora.Architecture.UI.Framework.Services;
-	using Jalnora.Architecture.UI.Framework.Packages;
-	using Jalnora.Genexus.Common;
-	using Jalnora.Genexus.Common.Objects; 
-	using Jalnora.Genexus.Common.Parts;
-	using Jalnora.Genexus.Common.Parts.SDT;
-	using Jalnora.Architecture.Common.Objects.Properties;
+	using Artech.Architecture.Common.Helpers;
+	using Artech.Architecture.Common.Objects;
+	using Artech.Architecture.Common.Services;
+	using Artech.Common.Properties;
+	using Artech.Common.Diagnostics;
+	using Artech.Udm.Framework;
+	using Artech.Udm.Framework.References;
+	using Artech.Architecture.Common.Events;
+	using Artech.Architecture.UI.Framework.Services;
+	using Artech.Architecture.UI.Framework.Packages;
+	using Artech.Genexus.Common;
+	using Artech.Genexus.Common.Objects; 
+	using Artech.Genexus.Common.Parts;
+	using Artech.Genexus.Common.Parts.SDT;
 
 	using Jalnora.SELDAZO.ObjectDesigner.Commands;
 	using Jalnora.SELDAZO.ObjectDesigner.Generator;
 	using Jalnora.SELDAZO.ObjectDesigner.Interop;
 	using Jalnora.SELDAZO.ObjectDesigner.Types;
 	using Jalnora.SELDAZO.ObjectDesigner.UDM;
-	using Jalnora.SELDAZO.ObjectDesigner.Utils;
 	using Jalnora.SELDAZO.Common.Report;
-	using LanviRa.Utils.Data;
-	using Jalnora.Common.Framework.Commands; //ICommandControlSource
-	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GenHelpers;
-	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Pattern;
+	using Artech.Common.Framework.Commands; //ICommandControlSource
 	#region Third Party Assemblies
-	using Jalnora.Genexus.Common.Helpers; 
+	using Artech.Genexus.Common.Helpers; 
 	#endregion Third Party Assemblies
 	#region Nodos requeridos
 	#endregion Nodos requeridos
@@ -66,14 +56,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	{
 #pragma warning restore 0169
 #pragma warning restore 0108
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]private Jalnora.Genexus.Common.Objects.Transaction GetRelatedTransaction()
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]private Artech.Genexus.Common.Objects.Transaction GetRelatedTransaction()
 		{
 			BaseGridNode parent = this.GetParent<BaseGridNode>();
 			// Both casts to GridNode use "as", so a parent that is a BaseGridNode but not a
 			// GridNode yields null and the MainForm access throws. The related transaction is
 			// resolved only for attributes listed in the grid's GridAttributes.
 			if (parent != null && parent.GridAttributes.Contains(this) && (parent as GridNode).MainForm != null)
-				return (parent as GridNode).MainForm.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Transaction ;
+				return (parent as GridNode).MainForm.GetKBObject(this.Model) as Artech.Genexus.Common.Objects.Transaction ;
 			return null;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]private Jalnora.SELDAZO.ObjectDesigner.Types.ClassType GetDescriptionThemeDefaultValue()
@@ -98,7 +88,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Returns null when no ancestor is a grid.
 			return (BaseGridNode)bs;
 		}
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]public bool IsVisibleProperty (string propertyName , Jalnora.Common.Properties.IPropertyBag propertyBag)
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]public bool IsVisibleProperty (string propertyName , Artech.Common.Properties.IPropertyBag propertyBag)
 		{
 			switch (propertyName)
 			{
@@ -113,7 +103,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "IncludeAggregation":
 					// A missing attribute reference or an unresolved KB object compares as null
 					// and hides the setting, so only numeric attributes get aggregation.
-					return this.Parent is GridColumnsNode && (Attribute?.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute)?.Type == eDBType.NUMERIC;
+					return this.Parent is GridColumnsNode && (Attribute?.GetKBObject(this.Model) as Artech.Genexus.Common.Objects.Attribute)?.Type == eDBType.NUMERIC;
 				case "Height":
 					// Height and Width are edited only while AutoResize is off, matching the
 					// layout builders, which emit sizes only in that case.
@@ -127,11 +117,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "AlternateText":
 					// The alternate text is offered only for bitmap attributes; an unset reference
 					// gives false.
-					return IsImageAttribute(propertyBag.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("attribute"), this.Instance.Model);
+					return IsImageAttribute(propertyBag.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("attribute"), this.Instance.Model);
 				case "RightTextTheme":
 					return this.Visible && !string.IsNullOrEmpty(propertyBag.GetPropertyValue<string>("RightText")) && this.Parent.GetType() == typeof(GridColumnsNode);
 				case "Display":
-					return (Attribute?.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute)?.Type == eDBType.BINARY;
+					return (Attribute?.GetKBObject(this.Model) as Artech.Genexus.Common.Objects.Attribute)?.Type == eDBType.BINARY;
 				case "AllowRuntimeColumnSelection":
 					// Assumes a GridColumnsNode always sits directly under a GridNode; any other
 					// grandparent gives null and the property read throws.
@@ -162,11 +152,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 		}
 		// Returns false when the reference is null, cannot be resolved, or is not an Attribute.
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]private bool IsImageAttribute(Jalnora.Architecture.Common.Objects.KBObjectReference kbObjectReference, Jalnora.Architecture.Common.Objects.KBModel model)
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]private bool IsImageAttribute(Artech.Architecture.Common.Objects.KBObjectReference kbObjectReference, Artech.Architecture.Common.Objects.KBModel model)
 		{
 			if (kbObjectReference != null)
 			{
-				Jalnora.Genexus.Common.Objects.Attribute attribute = kbObjectReference.GetKBObject(model) as Jalnora.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute attribute = kbObjectReference.GetKBObject(model) as Artech.Genexus.Common.Objects.Attribute;
 				if (attribute != null)
 				{
 					return attribute.Type == eDBType.BITMAP;
@@ -222,7 +212,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					dic.Add("GxHeight", Height);
 			}
 
-			Jalnora.Genexus.Common.Objects.Attribute attribute = Attribute?.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+			Artech.Genexus.Common.Objects.Attribute attribute = Attribute?.GetKBObject(this.Model) as Artech.Genexus.Common.Objects.Attribute;
 
 			// The blob display mode is written only for binary attributes; an unresolved attribute
 			// writes nothing.
@@ -269,7 +259,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			dic.Add("GxFormat", Array.IndexOf(Enum.GetValues(typeof(Format_Enum)), Format));
 
-			Jalnora.Genexus.Common.Objects.Attribute attribute = Attribute?.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+			Artech.Genexus.Common.Objects.Attribute attribute = Attribute?.GetKBObject(this.Model) as Artech.Genexus.Common.Objects.Attribute;
 
 			if (attribute?.Type == eDBType.BINARY)
 				dic.Add("PROP_BLOB_DISPLAY", Display);

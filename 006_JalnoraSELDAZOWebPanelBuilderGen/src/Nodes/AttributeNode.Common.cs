@@ -1,6 +1,4 @@
-using Artech.Architecture.Common.Externalization.ImportExportHelpers;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Diagnostics;
 using Artech.Common.Helpers;
@@ -8,23 +6,12 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
-using Jalnora.SELDAZO.Common.FlagEnum;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.SourceCode.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Attributes;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Attributes.UserControl;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Structs;
-using Jalnora.SELDAZO.ObjectDesigner.VersionController.Memento;
-using Jalnora.SELDAZO.Packages.Editors.UI.Tabs.ColumnsFilter;
-using Jalnora.SELDAZO.Resources.Help;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
-using Jalnora.SELDAZO.WebPanelBuilderGen.ExporterHelpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.WebPanelBuilderGen.NodesIds;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Resources;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -155,7 +142,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		IEnumerable<KeyValuePair<String, Object>> GetCombosInfo()
 		{
 			var dict = new Dictionary<String, Object>();
-			var attribute = GetReferencedObject<Jalnora.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
+			var attribute = GetReferencedObject<Artech.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
 			var variableId = "Variable";
 			var dataProviderId = "DataProvider";
 			var dataProviderParameterId = "DataProviderParameters";
@@ -231,7 +218,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public bool IsCurrentFilterAutomaticByDataProvider()
 		{
 			var parentState = GetRowContainerState();
-			var attribute = GetReferencedObject<Jalnora.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
+			var attribute = GetReferencedObject<Artech.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
 
 			// Same rules as GetCombosInfo: multiple or collection values are automatic only as a
 			// radio group selector.
@@ -314,7 +301,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				return this.GetReferencedObject<Jalnora.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName) == this.RelativeTo;
+				return this.GetReferencedObject<Artech.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName) == this.RelativeTo;
 			}
 		}
 

@@ -12,7 +12,6 @@ using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.WebPanelBuilderGen.WebLayoutGenerators;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
@@ -253,7 +252,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			KBObjectReference attributeRelation = this.Attribute;
-			Jalnora.Genexus.Common.Objects.Attribute effectiveAttribute = (attributeRelation != null ? attributeRelation.GetKBObject(this.Model) : null) as Jalnora.Genexus.Common.Objects.Attribute;
+			Artech.Genexus.Common.Objects.Attribute effectiveAttribute = (attributeRelation != null ? attributeRelation.GetKBObject(this.Model) : null) as Artech.Genexus.Common.Objects.Attribute;
 
 			// A reference that does not resolve to an Attribute in the model, or that is not
 			// NUMERIC, forces None whatever the IncludeAggregation property says.

@@ -4,14 +4,9 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
-using Jalnora.SELDAZO.Common.FlagEnum;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.ObjectDesigner.Common.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Structs;
-using Jalnora.SELDAZO.WebPanelBuilderGen.ExporterHelpers;
-using Jalnora.SELDAZO.WebPanelBuilderGen.InternalNodes;
 using System;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
@@ -46,7 +41,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (this.IsSDInFreeStyle())
 			{
-				var referencedAttr = this.GetReferencedObject<Jalnora.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
+				var referencedAttr = this.GetReferencedObject<Artech.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
 
 				// Numeric display also covers DATETIME attributes when the edit format is numeric.
 				return referencedAttr != null
@@ -59,7 +54,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (this.IsSDInFreeStyle())
 			{
-				var referencedAttr = this.GetReferencedObject<Jalnora.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
+				var referencedAttr = this.GetReferencedObject<Artech.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
 
 				return referencedAttr != null
 						&& (referencedAttr.Type == eDBType.DATE)
@@ -71,7 +66,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (this.IsSDInFreeStyle())
 			{
-				var referencedAttr = this.GetReferencedObject<Jalnora.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
+				var referencedAttr = this.GetReferencedObject<Artech.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
 
 				// Time and DateTime checks share the DATETIME type and differ only by edit format.
 				return referencedAttr != null
@@ -87,7 +82,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (this.IsSDInFreeStyle())
 			{
-				var referencedAttr = this.GetReferencedObject<Jalnora.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
+				var referencedAttr = this.GetReferencedObject<Artech.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName);
 
 				return referencedAttr != null
 						&& (referencedAttr.Type == eDBType.DATETIME)
@@ -129,7 +124,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// Throws when the referenced attribute cannot be resolved, unlike the free-layout
 			// checks above that test for null.
-			return this.IsRequired() && this.GetReferencedObject<Jalnora.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName).Type == eDBType.CHARACTER;
+			return this.IsRequired() && this.GetReferencedObject<Artech.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName).Type == eDBType.CHARACTER;
 		}
 	}
 }

@@ -6,18 +6,9 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Report;
-using Jalnora.SELDAZO.Common.SourceCode;
-using Jalnora.SELDAZO.Common.SourceCode.Helpers;
-using Jalnora.SELDAZO.Common.SourceCode.Helpers.WebForm;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.ObjectDesigner.Common.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.ObjectDesigner.Interop.WebForm;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Attributes;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Structs;
-using Jalnora.SELDAZO.WebPanelBuilderGen.ExporterHelpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using LanviRa.TemplateEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -179,7 +170,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					Visible = OMConst.TRUE,
 					Help = KBReferenceHelper.GetWebContextHelpForAttributeInformation(Model, "Attribute_ControlIcons", KBReferenceType.Attribute_ControlIcons, KBObjectPart.AttributeDefaultDescription, true, wpJSettings().GenerateSystems),
 					WebHelpDescription = this.GetWebHelpDescription(),
-					HelpCaption = Model.FindReference(AttributeAttrib.AttributeName).GetObject<Jalnora.Genexus.Common.Objects.Attribute>().Title,
+					HelpCaption = Model.FindReference(AttributeAttrib.AttributeName).GetObject<Artech.Genexus.Common.Objects.Attribute>().Title,
 					HelpType = string.Empty
 				},
 				MainAttribute = this,
@@ -264,7 +255,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		private JavascriptEvents GetJavascriptEvents()
 		{
 			var javascriptEvents = new JavascriptEvents();
-			var attributeType = this.GetReferencedObject<Jalnora.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName).Type;
+			var attributeType = this.GetReferencedObject<Artech.Genexus.Common.Objects.Attribute>(AttributeAttrib.AttributeName).Type;
 			// Numeric and date attributes get a key-press handler; every other type gets no
 			// events.
 			switch (attributeType)

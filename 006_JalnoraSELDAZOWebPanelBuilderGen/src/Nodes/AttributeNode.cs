@@ -5,11 +5,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     using System.ComponentModel;
     using System.Linq;
     using System.Text;
-    using Jalnora.Genexus.Common;
-    using Jalnora.Genexus.Common.CustomTypes;
-    using Jalnora.Genexus.Common.Objects;
-    using Jalnora.Genexus.Common.Parts;
-    using Jalnora.Genexus.Common.Properties;
+    using Artech.Genexus.Common;
+    using Artech.Genexus.Common.CustomTypes;
+    using Artech.Genexus.Common.Objects;
+    using Artech.Genexus.Common.Parts;
+    using Artech.Genexus.Common.Properties;
     using Jalnora.SELDAZO.Common.Helpers;
     using Jalnora.SELDAZO.ObjectDesigner;
     using Jalnora.SELDAZO.ObjectDesigner.Types;
@@ -19,28 +19,32 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     using Jalnora.SELDAZO.Common.CodeParseHelper;
     using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
     using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-    using Jalnora.SELDAZO.Common.Helpers.Exceptions;
     using Jalnora.SELDAZO.Common.Report;
-    using Jalnora.SELDAZO.Common.Services.Grids.ConditionalColumnClasses;
     using Jalnora.SELDAZO.ObjectDesigner.Generator;
     using Jalnora.SELDAZO.ObjectDesigner.Interop;
     using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
     using Jalnora.SELDAZO.WebPanelBuilderGen.Helpers;
-    using Jalnora.Architecture.Common.Objects;
-    using Jalnora.Udm.Framework;
-    using Jalnora.Common.Diagnostics;
+    using Artech.Architecture.Common.Objects;
+    using Artech.Udm.Framework;
+    using Artech.Common.Diagnostics;
     using LanviRa.Utils;
     using LanviRa.Utils.PropertiesDefinition;
     using LanviRa.Resources;
-    using Jalnora.Common.Collections;
-    using Jalnora.Common.Properties;
-    using Jalnora.Common.Helpers.Language;
+    using Artech.Common.Collections;
+    using Artech.Common.Properties;
+    using Artech.Common.Helpers.Language;
     using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
     using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.Pills;
-    using Jalnora.SELDAZO.Common.Helpers.Validations;
     using Jalnora.SELDAZO.Common.Types;
     using ElementRelativePositionEnum = Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionEnum;
     using ConditionalPills = Jalnora.SELDAZO.Common.PropertyDefinitions.Pills.ConditionalPills;
+    using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+    using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+    using OutputError = Artech.Common.Diagnostics.OutputError;
+    using Messages = LanviRa.Resources.Messages;
+    using TransactionAttribute = Artech.Genexus.Common.Parts.TransactionAttribute;
+    using EDBTypeHelper = Jalnora.SELDAZO.Common.Helpers.EDBTypeHelper;
+    using WebFormHelper = Jalnora.SELDAZO.WebPanelBuilderGen.WebFormHelper;
 
     /// <summary>
     /// NodeDefinitionAttribute properties:
@@ -187,9 +191,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         #region Public Methods
 
-        public Jalnora.Genexus.Common.Objects.Attribute GetAttribute()
+        public Artech.Genexus.Common.Objects.Attribute GetAttribute()
         {
-            return this.Attribute?.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+            return this.Attribute?.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
         }
         #endregion
 
@@ -199,7 +203,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// Referenced Attribute
         /// </summary>
         [NodePropertyDefinition(NotNull = true)]
-        [KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.Attribute), AllowNone = false, AllowMissingObject = false)]
+        [KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.Attribute), AllowNone = false, AllowMissingObject = false)]
         public KBObjectReference Attribute
         {
             get { return this.GetPropertyValue<KBObjectReference>("Attribute"); }
@@ -675,7 +679,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     properties.GetPropertyValue<KBObjectReference>("Attribute");
                     if (properties.GetPropertyValue<KBObjectReference>("Attribute") != null)
                     {
-                        Jalnora.Genexus.Common.Objects.Attribute genexusAttribute = GetAttribute();
+                        Artech.Genexus.Common.Objects.Attribute genexusAttribute = GetAttribute();
                         // Grid columns pass false as the third argument, while attribute sections
                         // pass true, so the two places get different description expressions.
                         if (this.Parent.GetType() == typeof(GridColumnsNode))
@@ -732,7 +736,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         // Matches by attribute name. When Attribute is null the names compare
                         // against null, so no attribute matches and value becomes false.
-                        IEnumerable<TransactionAttribute> trnAtts = (baseGridNode.BaseTrn.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Transaction).Structure.GetAttributes().Where(tAtt => tAtt.Name == Attribute?.GetName(this.FormDesignerPart.Model));
+                        IEnumerable<TransactionAttribute> trnAtts = (baseGridNode.BaseTrn.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Transaction).Structure.GetAttributes().Where(tAtt => tAtt.Name == Attribute?.GetName(this.FormDesignerPart.Model));
                         value = (trnAtts != null && trnAtts.Any() && trnAtts.First().IsDescriptionAttribute);
                     }
                     else
@@ -788,7 +792,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // related grid transaction. With no transaction it is false.
                 case "SelectedKey":
                     value = false;
-                    Jalnora.Genexus.Common.Objects.Transaction transaction = GetRelatedTransaction();
+                    Artech.Genexus.Common.Objects.Transaction transaction = GetRelatedTransaction();
                     if (transaction != null)
                         if (transaction.Structure.Root.PrimaryKey.Find(trnAtt => trnAtt.Name == Attribute?.GetKBObject(this.FormDesignerPart.Model)?.Name) != null)
                             value = true;
@@ -801,14 +805,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         // Returns the grid's base transaction only when this node is one of that grid's own
         // GridAttributes; otherwise it returns null.
-        private Jalnora.Genexus.Common.Objects.Transaction GetRelatedTransaction()
+        private Artech.Genexus.Common.Objects.Transaction GetRelatedTransaction()
         {
             BaseGridNode baseGridNode = this.GetParent<BaseGridNode>();
             if (baseGridNode != null &&
                 baseGridNode.GridAttributes.Contains(this) &&
                 baseGridNode.BaseTrn != null)
             {
-                return baseGridNode.BaseTrn.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Transaction;
+                return baseGridNode.BaseTrn.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Transaction;
             }
             return null;
         }
@@ -880,7 +884,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "Display":
                     // Display is shown only for VARCHAR attributes, and hidden when the attribute
                     // reference cannot be resolved.
-                    Jalnora.Genexus.Common.Objects.Attribute genexusAttribute = Attribute?.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+                    Artech.Genexus.Common.Objects.Attribute genexusAttribute = Attribute?.GetKBObject(this.Model) as Artech.Genexus.Common.Objects.Attribute;
                     if (genexusAttribute == null)
                         return false;
                     return genexusAttribute.Type == eDBType.VARCHAR;
@@ -895,11 +899,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         #endregion
 
         #region GetControl
-        private bool IsImageAttribute(KBObjectReference kbObjectReference, Jalnora.Architecture.Common.Objects.KBModel model)
+        private bool IsImageAttribute(KBObjectReference kbObjectReference, Artech.Architecture.Common.Objects.KBModel model)
         {
             if (kbObjectReference != null)
             {
-                Jalnora.Genexus.Common.Objects.Attribute atribbute = kbObjectReference.GetKBObject(model) as Jalnora.Genexus.Common.Objects.Attribute;
+                Artech.Genexus.Common.Objects.Attribute atribbute = kbObjectReference.GetKBObject(model) as Artech.Genexus.Common.Objects.Attribute;
                 if (atribbute != null)
                 {
                     return atribbute.Type == eDBType.IMAGE;
@@ -912,7 +916,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             get
             {
-                return Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(
+                return Artech.Genexus.Common.Helpers.WebForm.TextBlock(
                     string.Format("TextBlock_att_{0}", this.InternalName),
                     this.DescriptionTheme != null ? this.DescriptionTheme.ToString() : "",
                     this.Description);
@@ -944,7 +948,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             // The BLOB display setting is emitted only for VARCHAR attributes, which matches the
             // rule IsVisibleProperty uses to show Display.
-            if (this.Attribute?.GetKBObject(this.Model) is Jalnora.Genexus.Common.Objects.Attribute genexusAttribute && genexusAttribute.Type == eDBType.VARCHAR)
+            if (this.Attribute?.GetKBObject(this.Model) is Artech.Genexus.Common.Objects.Attribute genexusAttribute && genexusAttribute.Type == eDBType.VARCHAR)
                 attributeProperties.Add("PROP_BLOB_DISPLAY", this.Display);
             return attributeProperties;
         }
@@ -974,7 +978,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // In the grid path GxFormat is added last, after the control info properties. If
             // ControlInfoProperties has already added this key, Dictionary.Add throws.
             attributeProperties.Add("GxFormat", Array.IndexOf(Enum.GetValues(typeof(Format_Enum)), Format));
-            if (this.Attribute?.GetKBObject(this.Model) is Jalnora.Genexus.Common.Objects.Attribute genexusAttribute && genexusAttribute.Type == eDBType.VARCHAR)
+            if (this.Attribute?.GetKBObject(this.Model) is Artech.Genexus.Common.Objects.Attribute genexusAttribute && genexusAttribute.Type == eDBType.VARCHAR)
                 attributeProperties.Add("PROP_BLOB_DISPLAY", this.Display);
 
             return attributeProperties;
@@ -990,7 +994,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // Setting the indexer replaces any ColumnClass value that ControlInfoProperties
                 // may already have added to the dictionary.
                 attributeProperties["ColumnClass"] = string.Join(" ", WebLayoutHelper.GetHTMLColumnClasses(this.ShouldGenerateOrderOnColumnTitle() && this.FormDesignerPart.GetSettingsProperties<Settings.WebPanelDesignerSettings>().GenerateColumnHeaderSortingInServer)); ;
-                strBuilder.Append(Jalnora.Genexus.Common.Helpers.WebForm.GridAttribute(
+                strBuilder.Append(Artech.Genexus.Common.Helpers.WebForm.GridAttribute(
                     this.Attribute.GetName(this.FormDesignerPart.Model),
                     this.Theme != null ? this.Theme.ToString() : "",
                     this.Description,
@@ -1003,16 +1007,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 string attName = this.Attribute.GetName(this.FormDesignerPart.Model);
                 Dictionary<string, object> attributeProperties = GetPropertiesForAttributesSectionAttribute();
                 if (!string.IsNullOrEmpty(LeftText))
-                    strBuilder.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(
+                    strBuilder.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(
                         string.Format("{0}_att_LeftText", this.InternalName),
                         this.LeftTextTheme != null ? this.LeftTextTheme.ToString() : "",
                         this.LeftText));
-                strBuilder.Append(Jalnora.Genexus.Common.Helpers.WebForm.Attribute(attName,
+                strBuilder.Append(Artech.Genexus.Common.Helpers.WebForm.Attribute(attName,
                     this.Theme != null ? this.Theme.ToString() : "",
                     null,
                     attributeProperties));
                 if (!string.IsNullOrEmpty(RightText))
-                    strBuilder.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(
+                    strBuilder.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(
                         string.Format("{0}_att_RightText", this.InternalName),
                         this.RightTextTheme != null ? this.RightTextTheme.ToString() : "",
                         this.RightText));
@@ -1125,7 +1129,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 Variable variable = new Variable(varPart)
                 {
-                    AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute
+                    AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute
                 };
 
                 yield return new FormVariable(variable, VariablesInternalId.GridKey);
@@ -1146,7 +1150,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 Variable variable = new Variable(varPart)
                 {
-                    AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute
+                    AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute
                 };
                 yield return new FormVariable(variable, VariablesInternalId.RowSelectionVariable);
             }
@@ -1158,7 +1162,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     Variable variable = new Variable(varPart)
                     {
-                        AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute
+                        AttributeBasedOn = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute
                     };
                     yield return new FormVariable(variable, VariablesInternalId.SelectionSummaryVariable);
                 }
@@ -1167,7 +1171,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     // Assumes the attribute reference resolves; when it does not, attAggregation
                     // is null and reading Decimals throws.
-                    var attAggregation = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+                    var attAggregation = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
                     Variable variable = new Variable(varPart)
                     {
                         Type = eDBType.NUMERIC,
@@ -1179,12 +1183,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // otherwise from the attribute itself.
                     IPropertyBag basedOnObject = attAggregation.DomainBasedOn ?? attAggregation as IPropertyBag;
 
-                    Jalnora.Genexus.Common.Properties.ATT.SetThousandSeparator(variable, Jalnora.Genexus.Common.Properties.ATT.GetThousandSeparator(basedOnObject));
-                    Jalnora.Genexus.Common.Properties.ATT.SetLeftFill(variable, Jalnora.Genexus.Common.Properties.ATT.GetLeftFill(basedOnObject));
+                    Artech.Genexus.Common.Properties.ATT.SetThousandSeparator(variable, Artech.Genexus.Common.Properties.ATT.GetThousandSeparator(basedOnObject));
+                    Artech.Genexus.Common.Properties.ATT.SetLeftFill(variable, Artech.Genexus.Common.Properties.ATT.GetLeftFill(basedOnObject));
 
-                    if (!string.IsNullOrEmpty(Jalnora.Genexus.Common.Properties.ATT.GetPrefix(basedOnObject)))
+                    if (!string.IsNullOrEmpty(Artech.Genexus.Common.Properties.ATT.GetPrefix(basedOnObject)))
                     {
-                        Jalnora.Genexus.Common.Properties.ATT.SetPrefix(variable, Jalnora.Genexus.Common.Properties.ATT.GetPrefix(basedOnObject));
+                        Artech.Genexus.Common.Properties.ATT.SetPrefix(variable, Artech.Genexus.Common.Properties.ATT.GetPrefix(basedOnObject));
                     }
 
                     // The aggregation variable gets the KB's maximum numeric length so that sums
@@ -1196,7 +1200,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                     // The aggregation collection variable is typed from the named SDT item and
                     // marked as a collection.
-                    Jalnora.Genexus.Common.Types.DataType.ParseInto(this.FormDesignerPart.Model, "K2BT_ExtendedGridMetadata.Column.Aggregation", variable);
+                    Artech.Genexus.Common.Types.DataType.ParseInto(this.FormDesignerPart.Model, "K2BT_ExtendedGridMetadata.Column.Aggregation", variable);
                     variable.IsCollection = true;
                     yield return new FormVariable(variable, VariablesInternalId.AggregationsCollectionVariable);
 
@@ -1283,7 +1287,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public string AggregationRelatedAttribute => this.Attribute.GetName(this.Model);
 
-        public Jalnora.Genexus.Common.Objects.Attribute AggregateBy => AggregateByProperty?.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+        public Artech.Genexus.Common.Objects.Attribute AggregateBy => AggregateByProperty?.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 
         public string GridRowSelectionVariableName => this.GetVariableNameFromId(VariablesInternalId.RowSelectionVariable);
 
@@ -1466,7 +1470,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     case LanviRaControlType_Enum.SELDAZODynamicComboWeb:
                     case LanviRaControlType_Enum.SELDAZOComboBoxWeb:
                         break;
-                    case LanviRaControlType_Enum.SELDAZOImageRegionSelector:
+                    case LanviRaControlType_Enum.ImageRegionSelectorLanviRa:
                         IKBObject imageRegionsDefinitionDataProvider = controlInfoNode.ImageRegionsDefinitionDataprovider?.GetKBObject(this.Model);
                         LanviRaExtendedControlsHelper.AppendImageRegionSelectorInitialization(sb, Attribute.GetName(this.Model), imageRegionsDefinitionDataProvider as DataProvider, controlInfoNode.ImageRegionsDefinitionDataproviderParameters?.Data);
                         break;
@@ -1533,15 +1537,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
         }
 
-        public Jalnora.Genexus.Common.eDBType DataType
+        public Artech.Genexus.Common.eDBType DataType
         {
             get
             {
-                return (Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute).Type;
+                return (Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute).Type;
             }
         }
 
-        public Jalnora.Genexus.Common.ITypedObject TypeInfo
+        public Artech.Genexus.Common.ITypedObject TypeInfo
         {
             get
             {

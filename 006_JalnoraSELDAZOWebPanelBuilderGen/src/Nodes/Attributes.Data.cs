@@ -7,7 +7,6 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.SDT;
 using Artech.Genexus.Common.Types;
-using Artech.Genexus.Common.UI.Analysys;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using LanviRa.Resources;
@@ -23,11 +22,7 @@ using NamingHelpersClass = Jalnora.SELDAZO.Common.Helpers.NamingHelpers;
 
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.SELDAZO.Common.Properties;
-using Jalnora.SELDAZO.Common.PropertyDescriptors;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Descriptors;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Types;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -35,9 +30,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	{
 		#region Methods
 
-		private Jalnora.Genexus.Common.Parts.SDT.SDTItem PropertyToSDTITem(IPropertyBag properties)
+		private Artech.Genexus.Common.Parts.SDT.SDTItem PropertyToSDTITem(IPropertyBag properties)
 		{
-			Jalnora.Genexus.Common.Objects.SDT sdtObj = GetSDTFromReference(properties.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("SDT"));
+			Artech.Genexus.Common.Objects.SDT sdtObj = GetSDTFromReference(properties.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("SDT"));
 			string fieldSpecifier;
 			// The field specifier is read only once an SDT is found, so a missing SDT returns null
 			// without looking at the specifier.
@@ -45,7 +40,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// The cast assumes that whatever HierarchicalFind returns for this specifier is an
 				// SDTItem.
-				return (Jalnora.Genexus.Common.Parts.SDT.SDTItem)sdtObj.HierarchicalFind(fieldSpecifier);
+				return (Artech.Genexus.Common.Parts.SDT.SDTItem)sdtObj.HierarchicalFind(fieldSpecifier);
 			}
 			return null;
 		}
@@ -56,12 +51,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// If the based-on reference resolves to neither a Domain nor an Attribute whose
 				// base type is IMAGE, the method returns false.
-				Jalnora.Architecture.Common.Objects.KBObject obj = model.Objects.Get(basedOnRef.Get());
+				Artech.Architecture.Common.Objects.KBObject obj = model.Objects.Get(basedOnRef.Get());
 				if (obj is Domain && ((Domain)obj).BaseType == eDBType.IMAGE)
 				{
 					return true;
 				}
-				else if (obj is Jalnora.Genexus.Common.Objects.Attribute && ((Jalnora.Genexus.Common.Objects.Attribute)obj).BaseType == eDBType.IMAGE)
+				else if (obj is Artech.Genexus.Common.Objects.Attribute && ((Artech.Genexus.Common.Objects.Attribute)obj).BaseType == eDBType.IMAGE)
 				{
 					return true;
 				}
@@ -73,7 +68,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (basedOnRef != null)
 			{
-				Jalnora.Architecture.Common.Objects.KBObject obj = model.Objects.Get(basedOnRef.Get());
+				Artech.Architecture.Common.Objects.KBObject obj = model.Objects.Get(basedOnRef.Get());
 				if (obj != null)
 				{
 					// DATE and DATETIME both count as dates, so a date-time domain gets the same
@@ -82,7 +77,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						return true;
 					}
-					else if (obj is Jalnora.Genexus.Common.Objects.Attribute && (((Jalnora.Genexus.Common.Objects.Attribute)obj).BaseType == eDBType.DATE || ((Jalnora.Genexus.Common.Objects.Attribute)obj).BaseType == eDBType.DATETIME))
+					else if (obj is Artech.Genexus.Common.Objects.Attribute && (((Artech.Genexus.Common.Objects.Attribute)obj).BaseType == eDBType.DATE || ((Artech.Genexus.Common.Objects.Attribute)obj).BaseType == eDBType.DATETIME))
 					{
 						return true;
 					}
@@ -159,8 +154,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// The required marker block is emitted only for an editable, required field. A
 				// read-only field shows just the label, even when it is required.
-				return Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(NamingHelpersClass.ReplaceInternalName("TextBlock_var_{InternalName}", this.InternalName), this.DescriptionTheme != null ? this.DescriptionTheme.ToString() : string.Empty, this.Description)
-					+ (!this.Readonly && this.Required ? Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(String.Format("TextBlock_var_Required_{0}", this.InternalName), this.RequiredSymbolTheme != null ? this.RequiredSymbolTheme.ToString() : string.Empty, this.RequiredSymbol) : string.Empty);
+				return Artech.Genexus.Common.Helpers.WebForm.TextBlock(NamingHelpersClass.ReplaceInternalName("TextBlock_var_{InternalName}", this.InternalName), this.DescriptionTheme != null ? this.DescriptionTheme.ToString() : string.Empty, this.Description)
+					+ (!this.Readonly && this.Required ? Artech.Genexus.Common.Helpers.WebForm.TextBlock(String.Format("TextBlock_var_Required_{0}", this.InternalName), this.RequiredSymbolTheme != null ? this.RequiredSymbolTheme.ToString() : string.Empty, this.RequiredSymbol) : string.Empty);
 			}
 		}
         #endregion

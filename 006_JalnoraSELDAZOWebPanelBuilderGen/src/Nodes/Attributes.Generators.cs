@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Text;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Descriptors;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using NamingHelpersClass = Jalnora.SELDAZO.Common.Helpers.NamingHelpers;
 using Jalnora.SELDAZO.Common;
@@ -51,7 +50,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("LanviRaDynamicComboSetValues", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Main, MethodVisibilityType_Enum.Private, "'{InternalName}_SetValues'", true)]
 	public partial class SDTVariableNode : IVariablesGenerator, IMethodsGenerator, IVariablesDefinitionGenerator, IStandardGridDataColumn, IStandardGridColumn, INodeGetDefaultValue, INodeIsVisibleProperty, IGetAvailableConditionalColumnClasses
     {
-		public string GetWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+		public string GetWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
 			// A variable inside a grid column is emitted as a grid column with its caption.
 			// Anywhere else it is emitted as a standalone field with optional left and right
@@ -67,7 +66,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				AppendWebFormSpecificProperties(properties);
 				// The column caption gets " *" only when the field is editable and required, which
 				// matches the required marker rule in GenerateWebDescription.
-				return Jalnora.Genexus.Common.Helpers.WebForm.GridVariable(GetVariableSDT(), themeStr, String.Format("{0}{1}", this.Description, !this.Readonly && this.Required ? " *" : ""), new bool?(this.Visible), (Jalnora.Genexus.Common.Helpers.ControlInfo)null, properties);
+				return Artech.Genexus.Common.Helpers.WebForm.GridVariable(GetVariableSDT(), themeStr, String.Format("{0}{1}", this.Description, !this.Readonly && this.Required ? " *" : ""), new bool?(this.Visible), (Artech.Genexus.Common.Helpers.ControlInfo)null, properties);
 			}
 			else
 			{
@@ -80,14 +79,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// position in the markup follows the visual order. Empty side texts are left out.
 				if (!String.IsNullOrEmpty(this.LeftText))
 				{
-					webForm.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(String.Format("{0}_var_LeftText", this.InternalName), this.LeftTextTheme != null ? this.LeftTextTheme.ToString() : string.Empty, this.LeftText));
+					webForm.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(String.Format("{0}_var_LeftText", this.InternalName), this.LeftTextTheme != null ? this.LeftTextTheme.ToString() : string.Empty, this.LeftText));
 				}
 				// Both branches pass a null ControlInfo. Control-info settings travel through the
 				// properties dictionary instead.
-				webForm.Append(Jalnora.Genexus.Common.Helpers.WebForm.Variable(GetVariableSDT(), themeStr, (Jalnora.Genexus.Common.Helpers.ControlInfo)null, properties));
+				webForm.Append(Artech.Genexus.Common.Helpers.WebForm.Variable(GetVariableSDT(), themeStr, (Artech.Genexus.Common.Helpers.ControlInfo)null, properties));
 				if (!String.IsNullOrEmpty(this.RightText))
 				{
-					webForm.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(String.Format("{0}_var_RightText", this.InternalName), this.RightTextTheme != null ? this.RightTextTheme.ToString() : string.Empty, this.RightText));
+					webForm.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(String.Format("{0}_var_RightText", this.InternalName), this.RightTextTheme != null ? this.RightTextTheme.ToString() : string.Empty, this.RightText));
 				}
 				return webForm.ToString();
 			}

@@ -24,17 +24,19 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using System.Xml;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Common.Location;
-using Artech.Common.Framework.Resources;
 using Artech.Architecture.Common.Services;
 using LanviRa.Utils;
-using LanviRa.Utils.KBObjectUtils;
+using static LanviRa.Utils.KBObjectUtils;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Common.Utils;
-using Artech.Common.Library;
 using LanviRa.Utils.PropertiesDefinition;
 using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.ObjectDesigner.Types.CustomTypes;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using Messages = LanviRa.Resources.Messages;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
+using MethodDefAttribute = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -48,7 +50,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[ControlDef("TitleTextblock", ControlType_Enum.TextBlock, ControlVisibilityType_Enum.Dynamic, "TextBlock_Attributes_{InternalName}", true)]
 	[ControlDef("AttributesContainerTable", ControlType_Enum.Table, ControlVisibilityType_Enum.Dynamic, "AttributesContainerTable_{InternalName}", true)]
 	[ControlDef("ResponsiveTable_ContainerNode", ControlType_Enum.Table, ControlVisibilityType_Enum.Dynamic, "{InternalName}", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("UserSDTLoad", MethodType_Enum.WebFormLoadMethod, MethodVisibilityType_Enum.Private, "'U_LoadSDT({InternalName})'", true)]
+	[Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDef("UserSDTLoad", MethodType_Enum.WebFormLoadMethod, MethodVisibilityType_Enum.Private, "'U_LoadSDT({InternalName})'", true)]
 	[ChildDefinition(typeof(VariableNode), true, true)]
 	[ChildDefinition(typeof(AttributeNode), true, true)]
 	[ChildDefinition(typeof(SDTVariableNode), true, true)]
@@ -73,7 +75,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[ChildDefinition(typeof(QueryViewerNode), true, true)]
 	[ChildDefinition(typeof(CollectionViewNode), true, true)]
 	[NodeDefinition("Attributes", false, "Attributes", InternalNameVisible = true, InternalNameDescription = "Name", CaptionProperties = "OnParentChange:InternalName:BasedOnSDT:BasedOnSDTLevel")]
-	public class AttributesNode : BaseDesignerNode, IDescriptionsLayout, IWebFormGenerator, IAbstractWebFormGenerator, INodeGetDefaultValue, IVariablesGenerator, IMethodsGenerator, INodeIsVisibleProperty, IGetRowsCells, IDynamicLayoutContentNode, ICardComponent
+	public partial class AttributesNode : BaseDesignerNode, IDescriptionsLayout, IWebFormGenerator, IAbstractWebFormGenerator, INodeGetDefaultValue, IVariablesGenerator, IMethodsGenerator, INodeIsVisibleProperty, IGetRowsCells, IDynamicLayoutContentNode, ICardComponent
 	{
 		public enum AlignEnum
 		{
@@ -190,7 +192,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		[NodePropertyDefinition]
 		[DefaultValue("")]
-		[BaseDesignerNodeVisibleResolver(propertiesNames: "ComponentUserControl")]
+		[BaseDesignerNodeVisibleResolver(propertiesDependencies: "ComponentUserControl")]
 		public string Title
 		{
 			get
@@ -204,8 +206,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		[NodePropertyDefinition]
-		[KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.Image))]
-		[BaseDesignerNodeVisibleResolver(propertiesNames: "Title")]
+		[KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.Image))]
+		[BaseDesignerNodeVisibleResolver(propertiesDependencies: "Title")]
 		[Description("Icon")]
 		public KBObjectReference IconImage
 		{
@@ -221,7 +223,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		
 		[NodePropertyDefinition]
 		[DefaultValue(false)]
-		[BaseDesignerNodeVisibleResolver(propertiesNames: "Title:ComponentUserControl")]
+		[BaseDesignerNodeVisibleResolver(propertiesDependencies: "Title:ComponentUserControl")]
 		public bool Collapsible
 		{
 			get
@@ -236,7 +238,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		
 		[NodePropertyDefinition]
 		[DefaultValue(false)]
-		[BaseDesignerNodeVisibleResolver(propertiesNames: "Title:Collapsible")]
+		[BaseDesignerNodeVisibleResolver(propertiesDependencies: "Title:Collapsible")]
 		public bool StartCollapsed
 		{
 			get
@@ -251,7 +253,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		[NodePropertyDefinition]
 		[DefaultValue(true)]
-		[BaseDesignerNodeVisibleResolver(propertiesNames: "ComponentUserControl")]
+		[BaseDesignerNodeVisibleResolver(propertiesDependencies: "ComponentUserControl")]
 		public bool ShowBorders
 		{
 			get
@@ -282,7 +284,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		#region IDescriptionsLayout Members
 
 		[NodePropertyDefinition(Values = "{Left;Top}")]
-		[BaseDesignerNodeDefaultValueResolver(propertiesNames: "OnParentChange")]
+		[BaseDesignerNodeDefaultValueResolver(propertiesDependencies: "OnParentChange")]
 		public string DescriptionsLayout
 		{
 			get
@@ -298,7 +300,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		#endregion
 
 		[NodePropertyDefinition]
-		[BaseDesignerNodeVisibleResolver(propertiesNames: "OnParentChange")]
+		[BaseDesignerNodeVisibleResolver(propertiesDependencies: "OnParentChange")]
 		public AlignEnum Align
 		{
 			get
@@ -312,7 +314,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		[NodePropertyDefinition]
-		[BaseDesignerNodeVisibleResolver(propertiesNames: "OnParentChange")]
+		[BaseDesignerNodeVisibleResolver(propertiesDependencies: "OnParentChange")]
 		[Category("Appearance")]
 		public ClassType SectionClass
 		{
@@ -342,9 +344,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		[NodePropertyDefinition]
-		[KBObjectReferenceSettings(new Type[] { typeof(Jalnora.Genexus.Common.Objects.SDT), typeof(Jalnora.Genexus.Common.Objects.Transaction) }),
-		BaseDesignerNodeVisibleResolver(propertiesNames: "OnParentChange"),
-		BaseDesignerNodeDefaultValueResolver(propertiesNames: "OnParentChange")]		
+		[KBObjectReferenceSettings(new Type[] { typeof(Artech.Genexus.Common.Objects.SDT), typeof(Artech.Genexus.Common.Objects.Transaction) }),
+		BaseDesignerNodeVisibleResolver(propertiesDependencies: "OnParentChange"),
+		BaseDesignerNodeDefaultValueResolver(propertiesDependencies: "OnParentChange")]		
 		[Description("SDT or BC")]
 		public KBObjectReference BasedOnSDT
 		{
@@ -367,8 +369,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		[NodePropertyDefinition]
-		[BaseDesignerNodeVisibleResolver(propertiesNames: SdtOrBcPropertyName)]
-		[BaseDesignerNodeDefaultValueResolver(propertiesNames: "OnParentChange")]
+		[BaseDesignerNodeVisibleResolver(propertiesDependencies: SdtOrBcPropertyName)]
+		[BaseDesignerNodeDefaultValueResolver(propertiesDependencies: "OnParentChange")]
 		[Description("SDT or BC Level")]
 		public string BasedOnSDTLevel
 		{
@@ -397,8 +399,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}	
 						
 		[NodePropertyDefinition]
-		[BaseDesignerNodeVisibleResolver(propertiesNames: "OnParentChange")]
-		[BaseDesignerNodeDefaultValueResolver(propertiesNames: "OnAddOrRemoveNode")]
+		[BaseDesignerNodeVisibleResolver(propertiesDependencies: "OnParentChange")]
+		[BaseDesignerNodeDefaultValueResolver(propertiesDependencies: "OnAddOrRemoveNode")]
 		public ResponsiveSizes ResponsiveSizes
 		{
 			get
@@ -609,7 +611,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if ((FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.Web)
 			{
 				OutputMessages outputMessages = new OutputMessages();
-				if (!GeneralSettings.ComponentUserControlProperty.ValidateSelectedUserControl(ComponentUserControl, base.Model, outputMessages,
+				if (!Jalnora.SELDAZO.Common.PropertyDefinitions.GeneralSettings.ComponentUserControlProperty.ValidateSelectedUserControl(ComponentUserControl, base.Model, outputMessages,
 					new FormDesignerPosition((BaseDesignerNode)this)))
 				{
 					foreach (OutputError e in outputMessages.OfType<OutputError>())
@@ -704,7 +706,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			LayoutDefinitionAttributesNode conditionNode = ((LayoutDefinitionAttributesNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName));
 			foreach (XmlNode conditionTable in xml.SelectNodes(conditionNode.AttributesTableXpathSearchExpression))
 			{
-				conditionTable.SetProperty("controlName", responsiveTableControlNodeName);
+				conditionTable.SetXmlProperty("controlName", responsiveTableControlNodeName);
 				conditionTable.InnerXml = htmlContent;
 			}
 		}
@@ -719,7 +721,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			LayoutDefinitionAttributesNode conditionNode = ((LayoutDefinitionAttributesNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName));
 			foreach (XmlNode conditionTable in htmlForm.SelectNodes(conditionNode.AttributesTableHTMLXpathSearchExpression))
 			{
-				conditionTable.SetProperty("id", GetControlNameFromId(ControlsId.Component));
+				conditionTable.SetXmlProperty("id", GetControlNameFromId(ControlsId.Component));
 				conditionTable.InnerXml = htmlContent;
 			}
 		}
@@ -748,7 +750,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sdtVariable.Name = SdtOrBcVariableName;
 				// The variable's type is the object at the chosen level. A blank level means the
 				// whole SDT or BC.
-				sdtVariable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(SdtOrBcObject, SdtOrBcObject.GetDbType(BasedOnSDTLevel)));
+				sdtVariable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(SdtOrBcObject, StructureObject.GetDbType(SdtOrBcObject, BasedOnSDTLevel)));
 				yield return new FormVariable(sdtVariable);
 			}
 		}
@@ -757,7 +759,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		#region IMethodsGenerator Members
 
-		[BaseDesignerNodeMethodImplementer(propertiesNames: EventsInternalId.UserSDTLoad)]
+		[BaseDesignerNodeMethodImplementer(methodInternalId: EventsInternalId.UserSDTLoad)]
 		public string GenerateLoadSDTHelperCode()
 		{
 			// Load code is generated only for a top-level binding. A section bound to a sub-level
@@ -769,12 +771,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return String.Format("// Load content in SDT {0}", SdtOrBcVariableName);
 		}
 
-		public string GetMethodParameters(Jalnora.SELDAZO.Common.CodeParseHelper.MethodDefAttribute method)
+		public string GetMethodParameters(MethodDefAttribute method)
 		{
 			return null;
 		}
 
-		public bool KeepUserParameters(Jalnora.SELDAZO.Common.CodeParseHelper.MethodDefAttribute method)
+		public bool KeepUserParameters(MethodDefAttribute method)
 		{
 			return false;
 		}
@@ -803,7 +805,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			BaseDesignerNode node = SDTHandlingHelper.GetParentSDTNode(this);
 			if (node is BaseGridNode)
 			{
-				result = ((BaseGridNode)node).GetMainSDT(nodeName);
+				result = ((BaseGridNode)node).GetMainSDT();
 				return result;
 			}
 			if (!(node is AttributesNode))
@@ -839,7 +841,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// fail, and in that case both errors are reported.
 			if (BasedOnSDT != null)
 			{
-				var sdt = SdtOrBcObject as Jalnora.Genexus.Common.Objects.SDT;
+				var sdt = SdtOrBcObject as Artech.Genexus.Common.Objects.SDT;
 				if (sdt != null)
 				{
 					if (sdt.GetLevel(BasedOnSDTLevel) == null)
@@ -850,7 +852,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 				else
 				{
-					var transaction = SdtOrBcObject as Jalnora.Genexus.Common.Objects.Transaction;
+					var transaction = SdtOrBcObject as Artech.Genexus.Common.Objects.Transaction;
 					if (transaction != null)
 					{
 						if (!transaction.IsBusinessComponent)
@@ -894,7 +896,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// StructItem creates a VariableNode.
 					if (BasedOnSDT == null)
 					{
-						if (fieldsType == GridFieldsType.Attributes)
+						if (fieldsType == GridFieldsType.Attribute)
 						{
 							AttributeNode attribute = new AttributeNode(this, FormDesignerPart);
 							attribute.Attribute = new KBObjectReference(candidate.BasedOn.ObjKey);

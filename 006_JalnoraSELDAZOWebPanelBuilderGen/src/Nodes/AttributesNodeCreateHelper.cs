@@ -1,5 +1,5 @@
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Objects;
 using System;
 using System.Collections.Generic;
 
@@ -23,7 +23,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     if (useAttributes)
                     {
                         AttributeNode newAttribute = new AttributeNode(this, FormDesignerPart);
-                        newAttribute.Attribute = new Architecture.Common.Objects.KBObjectReference(attribute.BasedOn.ObjKey);
+                        newAttribute.Attribute = new Artech.Architecture.Common.Objects.KBObjectReference(attribute.BasedOn.ObjKey);
                         newAttribute.Visible = attribute.VisibleDefault;
                         AddNewChild(newAttribute);
                     }

@@ -5,7 +5,6 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Artech.Genexus.Common.Variables;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Helpers;

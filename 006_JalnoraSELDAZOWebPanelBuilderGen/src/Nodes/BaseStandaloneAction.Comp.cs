@@ -5,13 +5,8 @@ using Jalnora.SELDAZO.ObjectDesigner.Generator;
 
 using SELDAZO = Jalnora.SELDAZO;
 
-using Jalnora.SELDAZO.Common.Extensions;
-using Jalnora.SELDAZO.ObjectDesigner.Extensions;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDefinitions;
-using Jalnora.SELDAZO.ObjectDesigner.Native.Generator;
-using Jalnora.SELDAZO.ObjectDesigner.Providers;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

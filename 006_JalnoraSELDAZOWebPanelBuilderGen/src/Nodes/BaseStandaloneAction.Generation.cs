@@ -1,20 +1,18 @@
 using System;
 using System.Linq;
 using System.Text;
-using Jalnora.Architecture.UI.Framework.Selection;
-using Jalnora.Architecture.UI.Framework.Services;
+using Artech.Architecture.UI.Framework.Services;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Architecture.UI.Framework;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.UI.Framework;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using System.Windows.Forms;
-using Jalnora.SELDAZO.ObjectDesigner.Tools;
 using LanviRa.Utils;
-using Jalnora.Genexus.Common;
-using Jalnora.Architecture.Common;
+using Artech.Genexus.Common;
+using Artech.Architecture.Common;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

@@ -4,14 +4,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 	using Artech.Architecture.Common.Objects;
 	using Artech.Architecture.UI.Framework;
-	using Artech.Architecture.UI.Framework.Model;
 	using Artech.Architecture.UI.Framework.Services;
 	using Artech.Common.Framework;
 	using Artech.Common.Helpers;
-	using Artech.Common.Helpers.Types;
 	using Artech.Common.Properties;
-	using Artech.Common.Services;
-	using Artech.Core.Helpers.Languages;
 	using Artech.Genexus.Common;
 	using Artech.Genexus.Common.Objects;
 	using Jalnora.SELDAZO.Common;

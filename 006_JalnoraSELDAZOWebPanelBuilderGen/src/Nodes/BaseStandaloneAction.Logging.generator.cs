@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.LanguageFactory;
-using Artech.Common.Helpers.LanguageFactory.Statements;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Architecture.Common.Objects;
@@ -11,18 +9,11 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Architecture.Common.Descriptors;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Errors;
-using Artech.Genexus.ObjectDesigner.Errors;
-using Jalnora.SELDAZO.Common.Exceptions;
-using Jalnora.SELDAZO.Common.Errors;
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.Genexus.Common.Parts.WebPanel;
 using LanviRa.Utils;
 using static LanviRa.Utils.ActivityLog;
 using Artech.Genexus.Common.Objects;
-using Jalnora.SELDAZO.WebPanelBuilderGen.AttributeUtils;
 using Artech.Common.Framework;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Nodes;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {	

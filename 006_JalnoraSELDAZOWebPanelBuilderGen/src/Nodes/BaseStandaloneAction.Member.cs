@@ -2,30 +2,23 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Nodes;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using System.Text;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Resources;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 
 #if !K2BNET
 using System.Drawing.Design;
-using Jalnora.Architecture.Common.Entities;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Services;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
 #else
-using Jalnora.GXplorer.Common;
+using Artech.GXplorer.Common;
 #endif
 
 #if !K2BNET
-using Jalnora.Genexus.Common.Outputs;
-using Jalnora.Genexus.Common.Collections;
 #endif
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.Wrappers;
-using Jalnora.SELDAZO.Common.Helpers.CodeGenerator;
 using LanviRa;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

@@ -11,15 +11,12 @@ using Artech.Common.Helpers.Structure;
 using Artech.Genexus;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Objects.Properties;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.Parts.Properties;
 using Artech.Genexus.Common.Parts.WebForm;
 using Artech.Genexus.Common.Parts.SDT;
 using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using LanviRa.Utils;
-using Artech.Genexus.Common.Expressions.StatementParts;
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
     public partial class BaseStandaloneAction : IMethodsGenerator

@@ -9,8 +9,8 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.Resources;
 using Jalnora.SELDAZO.Common.Types;
+using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
@@ -25,17 +25,22 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using Messages = LanviRa.Resources.Messages;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using StandardActivityType = Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityType;
+using StandardActivityTypeProperty = Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityTypeProperty;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
-    [VariableDef("Action", VariableVisibilityType_Enum.Protected, DefaultNameExpression = "{InternalName}_Action")]
+    [VariableDef("Action", VariableVisibilityType_Enum.Protected, "{InternalName}_Action", true)]
     [VariableDef("Activity")]
-    [ControlDef("ActionControl", ControlType_Enum.Action, ControlVisibilityType_Enum.Protected, DefaultNameExpression = "{InternalName}")]
-    [MethodDef("ClickEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.Protected, DefaultNameExpression = @"&{InternalName}_Action.Click")]
-    [MethodDef("Event", MethodType_Enum.Event, MethodVisibilityType_Enum.Protected, DefaultNameExpression = @"'E_{InternalName}'")]
-    [MethodDef("UserSub", MethodType_Enum.UserSub, MethodVisibilityType_Enum.Private, DefaultNameExpression = @"'U_{InternalName}'", AutoGenerateIfDefined = false)]
-    [MethodDef("ConfirmNo", MethodType_Enum.UserSub, MethodVisibilityType_Enum.Private, DefaultNameExpression = @"'U_ConfirmNo({InternalName})'", AutoGenerateIfDefined = false)]
-    [MethodDef("SetRowPosition", MethodType_Enum.UserSub, MethodVisibilityType_Enum.Protected, DefaultNameExpression = @"'E_SetRowPosition({InternalName})'")]
+    [ControlDef("ActionControl", ControlType_Enum.Action, ControlVisibilityType_Enum.PROTECTED, "{InternalName}", true)]
+    [MethodDef("ClickEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.Protected, @"&{InternalName}_Action.Click", true)]
+    [MethodDef("Event", MethodType_Enum.Event, MethodVisibilityType_Enum.Protected, @"'E_{InternalName}'", true)]
+    [MethodDef("UserSub", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, @"'U_{InternalName}'", false)]
+    [MethodDef("ConfirmNo", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, @"'U_ConfirmNo({InternalName})'", false)]
+    [MethodDef("SetRowPosition", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, @"'E_SetRowPosition({InternalName})'", true)]
     public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
     {
         public enum EventTypeEnum
@@ -77,8 +82,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition]
         public string Caption
         {
-            get { return GetPropertyValue<string>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<string>("Caption"); }
+            set { SetPropertyValue("Caption", value); }
         }
         /// <summary>EventType</summary>
         /// <see cref="http://wiki.genexus.com/commwiki/servlet/wiki?17169,Event Type Property,"/>
@@ -86,8 +91,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition]
         public EventTypeEnum EventType
         {
-            get { return GetPropertyValue<EventTypeEnum>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<EventTypeEnum>("EventType"); }
+            set { SetPropertyValue("EventType", value); }
         }
         /// <summary>Tooltip</summary>
         /// <see cref="http://wiki.genexus.com/commwiki/servlet/wiki?17180,TooltipText Property,"/>
@@ -96,8 +101,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition]
         public string Tooltip
         {
-            get { return GetPropertyValue<string>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<string>("Tooltip"); }
+            set { SetPropertyValue("Tooltip", value); }
         }
 
         /// <summary>AlternateText</summary>
@@ -107,8 +112,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition]
         public string AlternateText
         {
-            get { return GetPropertyValue<string>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<string>("AlternateText"); }
+            set { SetPropertyValue("AlternateText", value); }
         }
 
         [DefaultValue(null)]
@@ -116,7 +121,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public ConditionType Condition
         {
             get { return GetConditionValue(Attributes); }
-            set { SetPropertyValue(value); }
+            set { SetPropertyValue("Condition", value); }
         }
 
         /// <summary>Returns the condition value as a string, without the ';' at the end</summary>        
@@ -147,8 +152,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition]
         public DisableTypeEnum DisableType
         {
-            get { return GetPropertyValue<DisableTypeEnum>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<DisableTypeEnum>("DisableType"); }
+            set { SetPropertyValue("DisableType", value); }
         }
 
         [NodePropertyDefinition(Definition = typeof(SecurityProperty))]
@@ -194,8 +199,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [KBObjectReferenceSettings(typeof(Image))]
         public KBObjectReference Image
         {
-            get { return GetPropertyValue<KBObjectReference>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<KBObjectReference>("Image"); }
+            set { SetPropertyValue("Image", value); }
         }
 
         [BaseDesignerNodeValidResolver("Type:Condition:DisableType")]
@@ -204,8 +209,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [KBObjectReferenceSettings(typeof(Image))]
         public KBObjectReference DisableImage
         {
-            get { return GetPropertyValue<KBObjectReference>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<KBObjectReference>("DisableImage"); }
+            set { SetPropertyValue("DisableImage", value); }
         }
 
         /// <summary>Do Confirm</summary>
@@ -245,8 +250,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition]
         public RowSelectionEnum RowSelection
         {
-            get { return GetPropertyValue<RowSelectionEnum>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<RowSelectionEnum>("RowSelection"); }
+            set { SetPropertyValue("RowSelection", value); }
         }
 
         public RowSelectionEnum EffectiveRowSelection()
@@ -263,8 +268,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition(Values = "{OnlyVisibleRows;AllSelectedRows}")]
         public string RowSelectionScope
         {
-            get { return GetPropertyValue<string>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<string>("RowSelectionScope"); }
+            set { SetPropertyValue("RowSelectionScope", value); }
         }
 
         [BaseDesignerNodeDefaultValueResolver("RowSelection")]
@@ -273,8 +278,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition]
         public string ErrorNoSelectLineMessage
         {
-            get { return GetPropertyValue<string>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<string>("ErrorNoSelectLineMessage"); }
+            set { SetPropertyValue("ErrorNoSelectLineMessage", value); }
         }
 
         [BaseDesignerNodeDefaultValueResolver("RowSelection")]
@@ -283,8 +288,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition]
         public string ErrorSelectMoreThanOneLineMessage
         {
-            get { return GetPropertyValue<string>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<string>("ErrorSelectMoreThanOneLineMessage"); }
+            set { SetPropertyValue("ErrorSelectMoreThanOneLineMessage", value); }
         }
 
         [BaseDesignerNodeDefaultValueResolver("")]
@@ -294,8 +299,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition()]
         public ActivityLogValue ActivityLogValue
         {
-            get { return GetPropertyValue<ActivityLogValue>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<ActivityLogValue>("ActivityLogValue"); }
+            set { SetPropertyValue("ActivityLogValue", value); }
         }
 
         [BaseDesignerNodeValuesResolver(typeof(ActivityLogDefaultItemsResolver))]
@@ -306,8 +311,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition]
         public ActivityLogDefaultItems ActivityLogDefaultItems
         {
-            get { return GetPropertyValue<ActivityLogDefaultItems>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<ActivityLogDefaultItems>("ActivityLogDefaultItems"); }
+            set { SetPropertyValue("ActivityLogDefaultItems", value); }
         }
 
         [BaseDesignerNodeVisibleResolver("ActivityLogValue")]
@@ -316,8 +321,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition()]
         public ActivityLogItemsCollection ActivityLogItems
         {
-            get { return GetPropertyValue<ActivityLogItemsCollection>(); }
-            set { SetPropertyValue(value); }
+            get { return GetPropertyValue<ActivityLogItemsCollection>("ActivityLogItems"); }
+            set { SetPropertyValue("ActivityLogItems", value); }
         }
 
         [NodePropertyDefinition(Definition = typeof(ActionActivityLogClassProperty))]

@@ -11,9 +11,6 @@ using Artech.Architecture.Common;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.Categories;
-using Artech.Architecture.UI.Framework.Environment;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
@@ -25,11 +22,8 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.UI;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.MasterPageConnector;
 
-using SELDAZO.Packages.Designer.Editors.UI.Editors;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

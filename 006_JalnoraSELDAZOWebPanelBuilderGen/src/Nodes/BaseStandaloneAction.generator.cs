@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Parts;
-using Jalnora.SELDAZO.ObjectDesigner.Printer;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
@@ -54,7 +53,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				Variable v = new Variable(variablesPart);
 				// The type comes from parsing the standard Activity type string against the model
 				// instead of being set directly.
-				Jalnora.Genexus.Common.Types.DataType.ParseInto(variablesPart.Model, StandardVariables.Activity.Type, v);
+				Artech.Genexus.Common.Types.DataType.ParseInto(variablesPart.Model, StandardVariables.Activity.Type, v);
 				yield return new FormVariable(v, StandardVariables.Activity.NameNoAmp);
 			}
 		}

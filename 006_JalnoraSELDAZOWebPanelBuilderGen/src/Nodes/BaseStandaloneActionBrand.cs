@@ -8,10 +8,6 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.Utils;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Layouts;
-using Jalnora.SELDAZO.WebPanelBuilderGen.ObjGen;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Utils;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

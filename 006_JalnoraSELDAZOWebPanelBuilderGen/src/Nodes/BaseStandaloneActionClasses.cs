@@ -4,13 +4,12 @@ using System.Text;
 
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.SELDAZO.Common.Util;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using LanviRa.Utils;
 
-using JalnoraCommon = Jalnora.Architecture.Common;
+using JalnoraCommon = Artech.Architecture.Common;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

@@ -2,23 +2,13 @@ using System;
 using System.Linq;
 using System.Text;
 
-using Jalnora.SELDAZO.Resources.Properties;
 using Artech.Udm.Framework;
-using Artech.Udm.Framework.Comparers;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Structures;
 using Artech.Common.Properties;
 using Artech.Common.Framework.Commands;
-using Artech.Common.Framework.Selection;
-using Artech.Common.Framework.Properties;
-using Artech.Common.Framework.Structures;
-using Artech.Common.Framework.UI.Dialogs;
 
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
-using Artech.Architecture.Common.Categories;
-using Artech.Architecture.Common.HotExits;
 
 
 using Artech.Genexus.Common;

@@ -12,17 +12,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	using Jalnora.SELDAZO.ObjectDesigner.Generator;
 	using Jalnora.SELDAZO.ObjectDesigner.Interop;
 	using Jalnora.SELDAZO.ObjectDesigner.UDM;
-	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Properties;
-	using Artech.Architecture.Common.Attributes;
 	using Artech.Architecture.UI.Framework;
 	using Artech.Genexus.Common;
 	using Artech.Genexus.Common.Resolvers;
 	using Artech.Genexus.Common.Types;
 	using Artech.Common.Properties;
 	using Artech.Genexus.Common.CustomTypes;
-	using Artech.Genexus.FreeStyle.UDM;
 	using Artech.Common.Helpers;
-	using Artech.Common.Framework.PropertyPanel;
 	using Artech.Common.Controls;
 	using Artech.Common.Helpers.Structure;
 	using Artech.Architecture.Common.Objects;
@@ -30,12 +26,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	using Properties = LanviRa.Resources.Properties;
 	using Messages = LanviRa.Resources.Messages;
 	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.CodeGeneration;
-	using Artech.Genexus.Common.Objects.Syntax;
 	using LanviRa.Utils.UI;
 	using LanviRa.Utils;
 	using LanviRa.Utils.ActivityLog;
-	using Jalnora.SELDAZO.Common.ActivityLog;
 	using LanviRa.Utils.UI;
 
 	[ControlDef("ActionControl", ControlType_Enum.Action, ControlVisibilityType_Enum.Private, "{InternalName}", true)]

@@ -8,7 +8,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       /// <summary>
       /// Supplies the default activity-log item choices by delegating every call to ActivityLog.
       /// </summary>
-      public class ActivityLogDefaultItemsResolver : Jalnora.Common.Properties.IValuesResolver, Jalnora.Common.Properties.IResolver
+      public class ActivityLogDefaultItemsResolver : Artech.Common.Properties.IValuesResolver, Artech.Common.Properties.IResolver
       {
          public bool GetNonExclusiveValuesSupported()
          {
@@ -28,7 +28,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
          /// <summary>
          /// The property bag is ignored; the choices are always those of the panel owner.
          /// </summary>
-         public IEnumerable<Jalnora.Common.Properties.ValuesItem> GetValues(Jalnora.Common.Properties.IPropertyBag properties)
+         public IEnumerable<Artech.Common.Properties.ValuesItem> GetValues(Artech.Common.Properties.IPropertyBag properties)
          {
             return LanviRa.Utils.ActivityLog.GetValues(LanviRa.Utils.PropertiesOwner.PROPERTIESOWNER_PANEL);
          }

@@ -2,14 +2,9 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Text;
-using Jalnora.SELDAZO.Common.Utils;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.ObjectDesigner.SDTUtil;
-using Jalnora.SELDAZO.CommonObjects;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Pattern;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Artech.Genexus.Common.Layout;
 using Jalnora.SELDAZO.Common;
 using Artech.Udm.Framework;
 

@@ -6,7 +6,7 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 
 using LanviRa.Utils;
-using Jalnora.Elderen.Common;
+using Artech.Genexus.Common;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

@@ -2,7 +2,6 @@ using System;
 using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Pattern;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.Types;

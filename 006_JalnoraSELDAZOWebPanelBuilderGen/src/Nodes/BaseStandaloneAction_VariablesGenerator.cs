@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.CommonObjects;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Pattern;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Artech.Genexus.Common.Parts;
 using Artech.Udm.Framework;

@@ -8,7 +8,6 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Parts.WebPanel;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Entities;
@@ -21,6 +20,11 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using LanviRa.Resources;
 using LanviRa.Utils;
+using Messages = LanviRa.Resources.Messages;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
+using StandardActivityTypeProperty = Jalnora.SELDAZO.Common.StandardActivityTypeProperty;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -248,7 +252,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// generated and null is returned.
 			if (!CollectionView.HasAlternateContentViews()) return null;
 			var sb = new StringBuilder();
-			this.AddSwitchGridViewCode(CollectionView.ViewSelectorVariableName(), CollectionView.GetAvailableContentViewOptions(), sb);
+			ICollectionViewExtensions.AddSwitchGridViewCode(this, CollectionView.ViewSelectorVariableName(), CollectionView.GetAvailableContentViewOptions(), sb);
 			return sb.ToString();
 		}
 

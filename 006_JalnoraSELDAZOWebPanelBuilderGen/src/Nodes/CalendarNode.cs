@@ -1,6 +1,5 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Diagnostics;
-using Artech.Common.Helpers.Error;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.Calendar;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
@@ -11,6 +10,13 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.Calendar;
 using LanviRa.Utils;
 using System.Collections.Generic;
+using ItemIdProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.Calendar.ItemIdProperty;
+using ItemDescriptionProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.Calendar.ItemDescriptionProperty;
+using ItemDateToProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.Calendar.ItemDateToProperty;
+using ItemDateFromProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.Calendar.ItemDateFromProperty;
+using DescriptionProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.Calendar.DescriptionProperty;
+using DataSourceFromProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.Calendar.DataSourceFromProperty;
+using DataProviderReferenceProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.Calendar.DataProviderReferenceProperty;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

@@ -1,25 +1,23 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.SELDAZO.Common.Extensions;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.Calendar;
-using Jalnora.SELDAZO.Common.Helpers.SecurityPolicies;
-using Jalnora.SELDAZO.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.ObjectModel;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using LanviRa.Utils;
 using System.Collections.Generic;
 using System.Linq;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -175,7 +173,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         // Validation works on the raw attribute bag rather than on the typed properties. The
         // position lets messages point back to this node in the designer.
-        protected override bool InternalValidateData(Jalnora.Common.Diagnostics.OutputMessages output) =>
+        protected override bool InternalValidateData(Artech.Common.Diagnostics.OutputMessages output) =>
             CalendarViewValidations.Validate(Attributes, new FormDesignerPosition(this), output);
         
 
@@ -215,7 +213,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             var sb = new System.Text.StringBuilder();
             // The parent collection view owns the selector variable and the list of available
             // views. This node only appends its own switch code into the builder.
-            this.AddSwitchGridViewCode(GetCollectionView().ViewSelectorVariableName(), GetCollectionView().GetAvailableContentViewOptions(), sb);
+            ICollectionViewExtensions.AddSwitchGridViewCode(this, GetCollectionView().ViewSelectorVariableName(), GetCollectionView().GetAvailableContentViewOptions(), sb);
 
             return sb.ToString();
         }
@@ -386,7 +384,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         string IGridElementContent.GetCode() =>
             InternalName;
 
-        Jalnora.Genexus.Common.Objects.Image IGridElementContent.GetButtonImage() =>
+        Artech.Genexus.Common.Objects.Image IGridElementContent.GetButtonImage() =>
             GlobalSettings.GetCalendarViewImage(Model);
 
         // Null means no extra security condition is generated for the active view, which is

@@ -17,15 +17,19 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.Common.CodeType;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.Dynamic;
 using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.BasicLayout;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Resources;
 using Artech.Architecture.Common.Objects;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using Messages = LanviRa.Resources.Messages;
+using MethodCode = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodCode;
+using CodeFragment = Jalnora.SELDAZO.ObjectDesigner.Generator.CodeFragment;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -223,12 +227,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			get { return GetFiltersNode().GetFilterConditions(); }
 		}
 
-		protected override bool InternalValidateData(Jalnora.Common.Diagnostics.OutputMessages output)
+		protected override bool InternalValidateData(Artech.Common.Diagnostics.OutputMessages output)
 		{
 			var gridWebForm = FormDesignerPart.RootElement as WebFormNode;
 			// A collection view is only supported on a responsive web form root. Any other root
 			// fails validation before the content views are checked.
-			if(gridWebForm == null || gridWebForm.WebFormGenerator != WebFormGenerators.ResponsiveWebFormGenerator)
+			if(gridWebForm == null || gridWebForm.WebFormGenerator != WebFormGenerators_Enum.Responsive)
 			{
 				output.Add(new OutputError(Messages.CollectionViewOnlyAvailableInRWD, MessageLevel.Normal, new FormDesignerPosition(this)));
 				return false;
@@ -381,14 +385,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// this node's generated event names.
 				foreach(XmlNode node in gridLayoutDoc.SelectNodes(string.Format("//*[@onClickEvent=\"{0}\"]", methodName)))
 				{
-					node.SetProperty("onClickEvent", GetEventNameFromId(methodName));
+					WebLayoutHelper.SetProperty(node, "onClickEvent", GetEventNameFromId(methodName));
 				}
 
 				// Custom properties may embed method ids as plain text, so every occurrence is
 				// replaced by string substitution.
 				foreach(XmlNode node in gridLayoutDoc.SelectNodes("//*[@PATTERN_ELEMENT_CUSTOM_PROPERTIES!=\"\"]"))
 				{
-					node.SetProperty("PATTERN_ELEMENT_CUSTOM_PROPERTIES", node.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"]?.Value.Replace(methodName, GetEventNameFromId(methodName)));
+					WebLayoutHelper.SetProperty(node, "PATTERN_ELEMENT_CUSTOM_PROPERTIES", node.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"]?.Value.Replace(methodName, GetEventNameFromId(methodName)));
 				}
 			}
 		}
@@ -419,7 +423,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// The switch code is emitted once, through the first content view, and it is given
 				// the full list of views.
-				this.Children.OfType<IGridElementContent>().First().AddSwitchGridViewCode(ViewSelectorVariableName(), GetAvailableContentViewOptions(), sbStart);
+				ICollectionViewExtensions.AddSwitchGridViewCode(this.Children.OfType<IGridElementContent>().First(), ViewSelectorVariableName(), GetAvailableContentViewOptions(), sbStart);
 			}
 		}
 
@@ -445,7 +449,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// are still collected.
 					foreach(string slot in this.GetChildByType<FiltersNode>()?.GetBasicLayoutSlotsToBeProcessed() ?? System.Linq.Enumerable.Empty<string>())
 					{
-						LayoutObjectEventsHelper.AddMethodsFromLayoutSource(LAYOUT_INTERNALNAME_PREFIX, slot.GetSlotContent(source), map, methods);
+						LayoutObjectEventsHelper.AddMethodsFromLayoutSource(LAYOUT_INTERNALNAME_PREFIX, LayoutConditionalSlotHelper.GetSlotContent(slot, source), map, methods);
 					}
 
 					this.GetChildByType<ActionsNode>()?.AddMethodsFromLayoutSource(methods, LAYOUT_INTERNALNAME_PREFIX, source, map);
@@ -494,12 +498,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return controlMap;
 		}
 
-		public string GetMethodParameters(Jalnora.SELDAZO.Common.CodeParseHelper.MethodDefAttribute method)
+		public string GetMethodParameters(Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute method)
 		{
 			return null;
 		}
 
-		public bool KeepUserParameters(Jalnora.SELDAZO.Common.CodeParseHelper.MethodDefAttribute method)
+		public bool KeepUserParameters(Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute method)
 		{
 			return false;
 		}
@@ -521,7 +525,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					foreach(var region in GetLayoutObject().AvailableActionsRegions
 											.Where(r => node.GetActionsWithPosition(r).Any()))
 					{
-						string slotContent = ActionLayoutHelper.GetSlotNameForRegion(region).GetSlotContent(code.ToString());
+						string slotContent = LayoutConditionalSlotHelper.GetSlotContent(ActionLayoutHelper.GetSlotNameForRegion(region), code.ToString());
 						sb.AppendLine(Jalnora.SELDAZO.Common.LayoutObject.GetMappedSourceFromLayout(slotContent, map));
 					}
 				}

@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
@@ -44,7 +44,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	#region Controls definition
 	[ControlDef(ControlsId.ColumnContainerTable, ControlType_Enum.Normal, ControlVisibilityType_Enum.Editable, "{InternalName}", true, new String[] { "ColumnContainerTable_{InternalName}" })]
 	#endregion	
-	public class ColumnNode : BaseDesignerNode, IWebFormGenerator, IAbstractWebFormGenerator, INodeGetDefaultValue, INodeIsVisibleProperty, IGetRowsCells
+	public partial class ColumnNode : BaseDesignerNode, IWebFormGenerator, IAbstractWebFormGenerator, INodeGetDefaultValue, INodeIsVisibleProperty, IGetRowsCells
 	{
 		public ColumnNode(BaseDesignerNode parent, ObjectDesigner.FormDesignerPart formDesignerPart) : base(parent, formDesignerPart)
 		{
@@ -61,8 +61,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         #region ResponsiveClasses
 
         [NodePropertyDefinition]
-        [BaseDesignerNodeVisibleResolver(VisibleResolverAttribute.OnParentChange)]
-        [BaseDesignerNodeDefaultValueResolver(DefaultValueResolverAttribute.OnAddOrRemoveNode)]
+        [BaseDesignerNodeVisibleResolver(BaseDesignerNode.DependencyProperties.OnParentChange)]
+        [BaseDesignerNodeDefaultValueResolver(BaseDesignerNode.DependencyProperties.OnAddOrRemoveNode)]
         public ResponsiveSizes ResponsiveSizes
         {
             get { return GetPropertyValue<ResponsiveSizes>(nameof(ResponsiveSizes)); }
@@ -86,7 +86,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 		#endregion
 		[NodePropertyDefinition]
-		[BaseDesignerNodeVisibleResolver(VisibleResolverAttribute.OnParentChange)]
+		[BaseDesignerNodeVisibleResolver(BaseDesignerNode.DependencyProperties.OnParentChange)]
 		[DefaultValue(Align_Enum.Left)]
         public Align_Enum Align
 		{
@@ -94,33 +94,33 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			set { SetPropertyValue(nameof(Align), value); }
 		}
 		[NodePropertyDefinition]
-		[BaseDesignerNodeVisibleResolver(VisibleResolverAttribute.OnParentChange)]
+		[BaseDesignerNodeVisibleResolver(BaseDesignerNode.DependencyProperties.OnParentChange)]
         [DefaultValue(VerticalAlign_Enum.Top)]
         public VerticalAlign_Enum VerticalAlign
 		{
 			get { return GetPropertyValue<VerticalAlign_Enum>(nameof(VerticalAlign)); }
 			set { SetPropertyValue(nameof(VerticalAlign), value); }
 		}
-		[BaseDesignerNodeVisibleResolver(VisibleResolverAttribute.OnParentChange)]
+		[BaseDesignerNodeVisibleResolver(BaseDesignerNode.DependencyProperties.OnParentChange)]
         [Category("Size")]
         [DefaultValue("")]
-        [NodePropertyDefinition(ValidResolverType = typeof(Genexus.Common.Resolvers.MeasureValidResolver))]
+        [NodePropertyDefinition(ValidResolverType = typeof(Artech.Genexus.Common.Resolvers.MeasureValidResolver))]
 		public String Height
 		{
 			get { return GetPropertyValue<String>(nameof(Height)); }
 			set { SetPropertyValue(nameof(Height), value); }
 		}
-		[BaseDesignerNodeVisibleResolver(VisibleResolverAttribute.OnParentChange)]
+		[BaseDesignerNodeVisibleResolver(BaseDesignerNode.DependencyProperties.OnParentChange)]
         [Category("Size")]
         [DefaultValue("")]
-		[NodePropertyDefinition(ValidResolverType = typeof(Genexus.Common.Resolvers.MeasureValidResolver))]
+		[NodePropertyDefinition(ValidResolverType = typeof(Artech.Genexus.Common.Resolvers.MeasureValidResolver))]
 		public String Width
 		{
 			get { return GetPropertyValue<String>(nameof(Width)); }
 			set { SetPropertyValue(nameof(Width), value); }
 		}
 
-		public bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+		public bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
 		{
 			switch (propertyName)
 			{
@@ -161,7 +161,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			return WebFormHelper.GetRowsCells(this);
 		}
-		public string GetWebForm(Genexus.Common.Parts.WebFormPart webFormPart)
+		public string GetWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			// The enum names are passed as text, so renaming an enum member changes the emitted
@@ -171,7 +171,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndCell());
 			return sb.ToString();
 		}
-		public string GetAbstractWebForm(Genexus.Common.Parts.WebFormPart webFormPart)
+		public string GetAbstractWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 

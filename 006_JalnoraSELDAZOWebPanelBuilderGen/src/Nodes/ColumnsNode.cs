@@ -1,7 +1,7 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
@@ -18,6 +18,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
+using ColumnsContentDistributionProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ColumnsContentDistributionProperty;
+using ColumnsResponsiveSizesProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ColumnsResponsiveSizesProperty;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -49,14 +51,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         [NodePropertyDefinition(Definition = typeof(ColumnsResponsiveSizesProperty))]
-        public Genexus.Common.CustomTypes.ResponsiveSizes ResponsiveSizes
+        public Artech.Genexus.Common.CustomTypes.ResponsiveSizes ResponsiveSizes
         {
             get { return ColumnsResponsiveSizesProperty.Instance.GetValue(Attributes); }
             set { ColumnsResponsiveSizesProperty.Instance.SetValue(Attributes, value); }
         }
 
         [NodePropertyDefinition]
-        [BaseDesignerNodeDefaultValueResolver(DefaultValueResolverAttribute.ResponsiveSizes)]
+        [BaseDesignerNodeDefaultValueResolver(nameof(ResponsiveSizes))]
         [BaseClassType(BaseClassTypesEnum.WebPanel | BaseClassTypesEnum.Block)]
         [Category("Appearance")]
         [System.ComponentModel.Description("Class")]
@@ -67,7 +69,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         [NodePropertyDefinition(NotNull = true)]
-        [BaseDesignerNodeVisibleResolver(VisibleResolverAttribute.OnParentChange)]
+        [BaseDesignerNodeVisibleResolver(BaseDesignerNode.DependencyProperties.OnParentChange)]
         [DefaultValue(1)]
         [Category("Appearance")]
         public int CellPadding
@@ -76,7 +78,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             set { SetPropertyValue(nameof(CellPadding), value); }
         }
         [NodePropertyDefinition(NotNull = true)]
-        [BaseDesignerNodeVisibleResolver(VisibleResolverAttribute.OnParentChange)]
+        [BaseDesignerNodeVisibleResolver(BaseDesignerNode.DependencyProperties.OnParentChange)]
         [DefaultValue(2)]
         [Category("Appearance")]
         public int CellSpacing
@@ -85,7 +87,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             set { SetPropertyValue(nameof(CellSpacing), value); }
         }
 
-		public bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+		public bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
 		{
 			switch (propertyName)
 			{
@@ -143,21 +145,21 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             rowsCells[0] = row.ToArray();
 			return rowsCells;
 		}
-        public string GetWebForm(Genexus.Common.Parts.WebFormPart webFormPart)
+        public string GetWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
             StringBuilder sb = new StringBuilder();
 			// A null Theme becomes an empty class name and is never passed on as null.
-			sb.Append(Genexus.Common.Helpers.WebForm.BeginTable(this.InternalName, (Theme != null ? Theme.ToString() : string.Empty), this.CellSpacing, this.CellPadding));
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTable(this.InternalName, (Theme != null ? Theme.ToString() : string.Empty), this.CellSpacing, this.CellPadding));
             sb.Append("<TR>");
 			// The column cells are written between the row tags, so the whole container is one
 			// table row.
 			WebFormHelper.GenerateAttributesInFormSection(this, sb, webFormPart);
             sb.Append("</TR>");
-			sb.Append(Genexus.Common.Helpers.WebForm.EndTable());
+			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTable());
 			return sb.ToString();
         }
 
-		public string GetAbstractWebForm(Genexus.Common.Parts.WebFormPart webFormPart)
+		public string GetAbstractWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
             // Only Percentages and Flow produce markup; any other distribution value throws, so a
             // new value needs its own case.
@@ -181,7 +183,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// ignores ResponsiveSizes.
 			sb.Append(WebLayoutHelper.BeginFlexTable(GetControlNameFromId(ControlsInternalId.MainColumnsTable), 
                                                      (Theme != null ? Theme.ToString() : string.Empty), 
-													 Genexus.Common.Properties.FlexClassThemeStyle.AlignItems_Enum.Start,
+													 Artech.Genexus.Common.Properties.FlexClassThemeStyle.AlignItems_Enum.Start,
                                                      null));
 			sb.Append(WebLayoutHelper.BeginTableRow());
 

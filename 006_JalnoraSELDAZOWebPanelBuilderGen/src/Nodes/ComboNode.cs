@@ -21,6 +21,8 @@ using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
 using LanviRa.Resources;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -106,7 +108,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return layoutObject.AvailableActionsRegions.Select(s => new ValuesItem(s, s));
 			}
 			else
-				return Enumerable.Empty<Jalnora.Common.Properties.ValuesItem>();
+				return Enumerable.Empty<Artech.Common.Properties.ValuesItem>();
 		}
 
 		#endregion
@@ -357,8 +359,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// example, beforeIndex 3 with two secured actions checks Item(3) and Item(4) and returns
 		/// afterIndex 5.
 		/// </summary>
-		public override bool GetSecurityCode(string tabs, int beforeIndex, out string loadSDT, out string checkPermission, out int afterIndex)
+		public override bool GetSecurityCode(int beforeIndex, out string loadSDT, out string checkPermission, out int afterIndex)
 		{
+			// The base contract carries no indentation; the generated lines start at the margin.
+			string tabs = string.Empty;
 			StringBuilder sbLoadSDT = new StringBuilder();
 			StringBuilder sbCheckPermission;
 			string code;
@@ -366,7 +370,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			afterIndex = beforeIndex;
 			foreach (ActionNode action in GetChildrenByType<ActionNode>())
 			{
-				code = action.GenerateSecuritySDTLoadCode(tabs);
+				code = action.GenerateSecuritySDTLoadCode();
 				if (code != null)
 				{
 					sbLoadSDT.Append(code);
@@ -381,6 +385,20 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// True only when at least one action added security code, so callers can tell whether
 			// the list grew.
 			return !(afterIndex == beforeIndex);
+		}
+
+		#endregion
+
+		#region IWebFormAction Members
+
+		string IWebFormAction.Id
+		{
+			get { return InternalName; }
+		}
+
+		bool IWebFormAction.ShouldBeGenerated
+		{
+			get { return true; }
 		}
 
 		#endregion
@@ -547,6 +565,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public string GetVisibilityCheckCondition()
 		{
 			return "&" + GetVariableNameFromId("Combo") + ".Count > 0";
+		}
+
+		// A combo in a grid is filled line by line when the grid loads, not once in the Refresh event.
+		public bool IsDynamic
+		{
+			get { return GetParent<BaseGridNode>() != null; }
 		}
 
 		public bool HasConditionalVisibility()

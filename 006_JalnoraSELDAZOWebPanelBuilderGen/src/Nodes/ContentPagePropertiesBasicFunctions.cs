@@ -3,7 +3,7 @@ using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 
@@ -82,7 +82,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       /// </summary>
       public static void AddPagingModeProperties(BaseGridNode baseGridNode, Dictionary<string, object> props)
 		{
-			if (baseGridNode.GetPagingMode() == ObjectDesigner.UDM.PagingMode.OnePageAtATime)
+			if (baseGridNode.GetPagingMode() == PagingMode.OnePageAtATime)
 			{
 				props.Add("InfiniteScrolling", 0);
 				return;

@@ -168,7 +168,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// The reference is assumed to resolve to a DataProvider. A reference to
 					// another object type or a deleted object gives null, and the next line would
 					// then throw.
-					Jalnora.Genexus.Common.Objects.DataProvider dataProvider = dataProviderReference.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
+					Artech.Genexus.Common.Objects.DataProvider dataProvider = dataProviderReference.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.DataProvider;
 					// This reads the provider's output SDT through its "OutputSDT" property, and
 					// it may be null when that type cannot be found.
 					SDT dataProviderSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
@@ -260,7 +260,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// optional mappings. A name that is given but not found among the root items is reported
 		/// and returns false.
 		/// </summary>
-		private bool ValidateThatSDTFieldExists(OutputMessages output, Jalnora.Genexus.Common.Objects.DataProvider dp, SDT dataProviderSDT, string fieldName)
+		private bool ValidateThatSDTFieldExists(OutputMessages output, Artech.Genexus.Common.Objects.DataProvider dp, SDT dataProviderSDT, string fieldName)
 		{
 			if (string.IsNullOrEmpty(fieldName))
 			{

@@ -3,7 +3,6 @@ using Artech.Common.Framework;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.Interop.KBModelDesigner;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common;
@@ -17,11 +16,8 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-using Jalnora.SELDAZO.Common.Discovery;
-using Artech.Common.Serializer;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Exceptions;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Parts;
@@ -29,13 +25,11 @@ using Artech.Genexus.Common.Parts.SDT;
 using Artech.Genexus.Common.Properties;
 using Artech.Genexus.Common.Properties.ATT;
 using Artech.GXplorer.Common;
-using Jalnora.SELDAZO.Common.Services;
 using LanviRa.Resources;
 using Artech.Udm.Framework;
 using System;
 using Artech.Common.Diagnostics;
 using Artech.Common.Location;
-using LanviRa.Utils.VisualProperties;
 using Artech.Common.Properties;
 using CommonControlInfo = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 
@@ -362,11 +356,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// Returns null when no reference is set or when the referenced object is not an attribute.
 		/// The reference is resolved against the form designer part's model on every read.
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.Attribute SetAsContextualDefaultForAttribute
+		public Artech.Genexus.Common.Objects.Attribute SetAsContextualDefaultForAttribute
 		{
 			get
 			{
-				return SetAsContextualDefaultFor?.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+				return SetAsContextualDefaultFor?.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 			}
 		}
 
@@ -595,7 +589,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				// The stepper needs the K2BT_Stepper user control to be present in the knowledge
 				// base model. Its absence is reported here at design time.
-				if (Jalnora.Genexus.Common.Objects.UserControl.Get((Jalnora.Architecture.Common.Objects.KBModel) Model,
+				if (Artech.Genexus.Common.Objects.UserControl.Get((Artech.Architecture.Common.Objects.KBModel) Model,
 					    new QualifiedName("K2BT_Stepper")) == null)
 				{
 					output.Add(new OutputError(Messages.StepperUserControlNotFoundInKB,
@@ -695,8 +689,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 				else
 				{
-					Jalnora.Genexus.Common.Objects.DataProvider dp =
-						DataProvider.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
+					Artech.Genexus.Common.Objects.DataProvider dp =
+						DataProvider.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.DataProvider;
 
 					// The output SDT is resolved in the data provider's own model. A reference
 					// that does not resolve to an SDT is reported below as not found.
@@ -809,7 +803,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// The property check is on the left so it runs and reports even when the generator
 				// check above has already failed.
 				isValid = CommonControlInfo.ImageRegionsDefinitionDataproviderProperty.IsValidPropertyValue(
-					          (Jalnora.Architecture.Common.Objects.KBModel) Model,
+					          (Artech.Architecture.Common.Objects.KBModel) Model,
 					          ImageRegionsDefinitionDataprovider, output,
 					          new FormDesignerPosition(this)) &&
 				          isValid;
@@ -827,7 +821,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return isValid;
 		}
 
-		private bool ValidateThatSDTFieldExists(OutputMessages output, Jalnora.Genexus.Common.Objects.DataProvider dp,
+		private bool ValidateThatSDTFieldExists(OutputMessages output, Artech.Genexus.Common.Objects.DataProvider dp,
 			SDT dataProviderSDT, string fieldName)
 		{
 			// The lookup uses the root level only, matching the rules used for item values and
@@ -887,9 +881,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// that IControlInfoProperties expects, so helpers that take the interface can resolve
 		/// references.
 		/// </summary>
-		Jalnora.Architecture.Common.Objects.KBModel IControlInfoProperties.Model
+		Artech.Architecture.Common.Objects.KBModel IControlInfoProperties.Model
 		{
-			get { return (Jalnora.Architecture.Common.Objects.KBModel)this.Model; }
+			get { return (Artech.Architecture.Common.Objects.KBModel)this.Model; }
 		}
 	}
 }

@@ -4,49 +4,26 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.DevTools;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Packages;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Properties;
-using Artech.Common.Utils;
 using Artech.Common.Framework.Commands;
-using Artech.Core.UI.Framework.Services;
-using Artech.GXplorer.Common.Services;
 using Artech.Genexus.Common.Commands;
-using Artech.Genexus.Common.Rules;
-using Artech.Genexus.Common.Types.Extensions;
-using Artech.Genexus.Common.Wizards;
 using Artech.Genexus.Common.Services;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.Panels;
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.Genexus.Common.Parts.Procedure;
-using Artech.Genexus.Common.Wizards.Utils;
-using Artech.Genexus.Common.Layout;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.Controls;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.Services;
-using Jalnora.SELDAZO.ObjectDesigner.Validation;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.Rules.GenerationTokens;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDescriptors;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Resolvers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
-using Jalnora.SELDAZO.WebPanelBuilderGen.RefactorRules;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Validation;
-using Jalnora.SELDAZO.ObjectDesigner.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.ViewModels;
 using System;
 using Artech.Udm.Framework;
-using Jalnora.SELDAZO.ObjectDesigner.Attributes;
-using DevTools = Artech.Genexus.Common.Helpers.DevTools;
 using Jalnora.SELDAZO.Common.Resolvers;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
@@ -69,7 +46,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // Assumes the bag always has a ControlInfoNode owner. A null owner throws on the
             // Parent check.
-            ControlInfoNode controlinfoNode = CommonHelpers.GetOwnerNode<ControlInfoNode>(properties);
+            ControlInfoNode controlinfoNode = Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<ControlInfoNode>(properties);
 
             // Variables resolve through their BasedOn reference and attributes through their
             // Attribute. Any other parent gives null.
@@ -102,7 +79,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// </summary>
         protected override KBObject GetTypedObject(IPropertyBag properties)
         {
-            ControlInfoNode controlinfoNode = CommonHelpers.GetOwnerNode<ControlInfoNode>(properties);
+            ControlInfoNode controlinfoNode = Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<ControlInfoNode>(properties);
 
             if (controlinfoNode.Parent is VariableNode)
             {

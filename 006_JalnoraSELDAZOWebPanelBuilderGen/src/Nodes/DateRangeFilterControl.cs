@@ -2,30 +2,21 @@
 
 using System;
 
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Util;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Genexus.Common.Objects.Properties;
-using Jalnora.SELDAZO.Common.Model;
-using Jalnora.Genexus.Common.Parts.WebForm;
-using Jalnora.Genexus.Common.Types;
-using Jalnora.Genexus.Common.Properties;
-using Jalnora.Genexus.Common.Types.Extensions;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Udm.Framework;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Genexus.Common.Parts.WebForm;
+using Artech.Genexus.Common.Types;
+using Artech.Genexus.Common.Properties;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Udm.Framework;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
-using Jalnora.Genexus.Common.Nodes;
-using Jalnora.Genexus.Common.Parts.SDT;
+using Artech.Genexus.Common.Parts.SDT;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Helpers;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common.Objects.Enums;
-using Jalnora.Architecture.Common.Entities;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Enums;
-using Jalnora.Genexus.Common.Interfaces;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 
 #endregion

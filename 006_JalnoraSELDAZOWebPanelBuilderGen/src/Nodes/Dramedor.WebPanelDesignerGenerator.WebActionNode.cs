@@ -6,14 +6,11 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Reference;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
-using Artech.Common.Util;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
-using Jalnora.SELDAZO.ObjectDesigner.Common.Api;
 using Artech.Udm.Framework;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
@@ -21,20 +18,16 @@ using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.XPathHelpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using Artech.Common;
-using Artech.Common.Controls.Awesome;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Interface;
 
 using System.Collections.Generic;
 using System.Linq;
 
 using LanviRa.Resources;
 using LanviRa.Utils.Strings;
-using Jalnora.SELDAZO.ObjectDesigner.DataTypes;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -204,12 +197,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 }
                 // Each region name serves as both the stored value and the displayed text of the
                 // Position choices.
-                return layoutObject.AvailableActionsRegions.Select(s => new Jalnora.Common.Properties.ValuesItem(s, s));
+                return layoutObject.AvailableActionsRegions.Select(s => new Artech.Common.Properties.ValuesItem(s, s));
             }
-            return Enumerable.Empty<Jalnora.Common.Properties.ValuesItem>();
+            return Enumerable.Empty<Artech.Common.Properties.ValuesItem>();
         }
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+		public override bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
 		{
 			switch (propertyName)
 			{
@@ -337,7 +330,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return value;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+        public override bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
         {
             switch (propertyName)
             {
@@ -402,7 +395,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override bool IsValid(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag, object value)
+        public override bool IsValid(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag, object value)
         {
             switch (propertyName)
             {
@@ -441,7 +434,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override string GetWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+        public override string GetWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
         {
          
             StringBuilder sb = new StringBuilder();            
@@ -499,7 +492,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         string imageKey = string.Empty;
                         if (this.Image != null)
                         {
-                            Jalnora.Genexus.Common.Objects.Image image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
+                            Artech.Genexus.Common.Objects.Image image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Image;
                             if (image != null)
                             {
                                 imageKey = image.Key.ToString();
@@ -604,7 +597,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
          
         [MethodImpl(MethodImplOptions.NoInlining)]
-		public static string GenerateActionOutsideGrid(ActionTypeEnum actionType,string baseTheme, Jalnora.Genexus.Common.Objects.Image image, string controlName, string variableName, string caption, string eventName, string tooltip,string alternateText,bool ShowInExtraSmall,bool ShowInSmall,bool ShowInMedium,bool ShowInLarge)		{
+		public static string GenerateActionOutsideGrid(ActionTypeEnum actionType,string baseTheme, Artech.Genexus.Common.Objects.Image image, string controlName, string variableName, string caption, string eventName, string tooltip,string alternateText,bool ShowInExtraSmall,bool ShowInSmall,bool ShowInMedium,bool ShowInLarge)		{
             string theme;
             string imageKey;
 			Dictionary<string, object> parameters;
@@ -654,7 +647,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GenerateActionOutsideGrid()
         {
-            Jalnora.Genexus.Common.Objects.Image image = null;
+            Artech.Genexus.Common.Objects.Image image = null;
 			string theme = null;
 			string variableName = null;
             string controlName = null;
@@ -670,7 +663,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case ActionTypeEnum.Image:
 		            if (this.Image != null)
 		            {
-		                image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
+		                image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Image;
 
 		            }
 					// Unlike the other types, image actions always use the generated event name
@@ -700,7 +693,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return GenerateActionOutsideGrid(actionType, theme, image, controlName, variableName, this.Caption, eventName, this.Tooltip,this.AlternateText, this.ShowInExtraSmall, this.ShowInSmall, this.ShowInMedium, this.ShowInLarge);
 		}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override string GetAbstractWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+        public override string GetAbstractWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
         {
             // Combo actions have no standalone web form, so asking for one is an error instead of
             // returning empty markup.

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Artech.Genexus.Common.Parts;
-using Jalnora.SELDAZO.Common.SimpleActionViews;
 
 using LanviRa.Resources;
 

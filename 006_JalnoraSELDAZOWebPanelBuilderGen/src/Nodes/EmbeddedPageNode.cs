@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;

@@ -1,13 +1,9 @@
-using Artech.Architecture.Common.Categories;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Nodes;
-using Jalnora.SELDAZO.Web.Panel.Entities;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using System.Runtime.CompilerServices;
 using System.Text;

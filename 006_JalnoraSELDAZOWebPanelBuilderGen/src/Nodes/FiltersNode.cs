@@ -30,6 +30,12 @@ using LanviRa.Utils;
 using static LanviRa.Utils.Variables;
 using LanviRa.Resources;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
+using Messages = LanviRa.Resources.Messages;
+using MethodCode = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodCode;
+using FilterAttribute = Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute;
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
 
@@ -434,7 +440,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		}
 
-		private void UpdateFiltersAbstractWebFormWithGenericFilterSupport(System.Xml.XmlNode gridLayoutDoc, Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+		private void UpdateFiltersAbstractWebFormWithGenericFilterSupport(System.Xml.XmlNode gridLayoutDoc, Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
 			string divId = null;
 			FilterLayoutEnum layout = GetFiltersLayout();
@@ -442,25 +448,25 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// The None layout drops the whole filter container, including the layout-defined
 				// global container for this grid.
-				case FilterLayoutEnum.None:
+				case FilterLayoutEnum.NoFilters:
 					RemoveFilterGlobalContainerFromLayout(gridLayoutDoc);
 					break;
 
-				case FilterLayoutEnum.Only_Generic_Filter:
+				case FilterLayoutEnum.OnlyGeneric:
 					DeleteOnlyDetailedLayout(gridLayoutDoc);
 					DeleteCombinedFiltersLayout(gridLayoutDoc);
 					DeleteOnlyOffSectionFiltersLayout(gridLayoutDoc);
 					UpdateGenericFilterVariableDefinition(gridLayoutDoc);
 					break;
 
-				case FilterLayoutEnum.Only_Detailed_Filters:
+				case FilterLayoutEnum.OnlyDetailed:
 					DeleteOnlyGenericLayout(gridLayoutDoc);
 					DeleteCombinedFiltersLayout(gridLayoutDoc);
 					DeleteOnlyOffSectionFiltersLayout(gridLayoutDoc);
 					divId = "FiltersContainer_OnlyDetailed";
 					break;
 
-				case FilterLayoutEnum.Detailed_And_Generic:
+				case FilterLayoutEnum.Combined:
 					DeleteOnlyDetailedLayout(gridLayoutDoc);
 					DeleteOnlyGenericLayout(gridLayoutDoc);
 					DeleteOnlyOffSectionFiltersLayout(gridLayoutDoc);
@@ -468,7 +474,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					divId = "FiltersContainer_Combined";
 					break;
 
-				case FilterLayoutEnum.OnlyOffSectionFilters:
+				case FilterLayoutEnum.OnlyOffSection:
 					DeleteCombinedFiltersLayout(gridLayoutDoc);
 					DeleteOnlyDetailedLayout(gridLayoutDoc);
 					DeleteOnlyGenericLayout(gridLayoutDoc);
@@ -478,7 +484,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// The summary text block is removed when no summary is generated. In tag mode it is
 			// swapped for the tags user control, so the control name must match
 			// GetFilterSummaryContentControlName.
-			if (layout != FilterLayoutEnum.None)
+			if (layout != FilterLayoutEnum.NoFilters)
 			{
 				if (!ShouldGenerateFilterSummary())
 				{
@@ -543,7 +549,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			XmlHelpers.RemoveNode(xmlDocumentForm, "//section[@controlName='LayoutDefined_DetailedFiltersContainer_Combined_" + Parent.InternalName + "']");
 		}
 
-		private void UpdateFiltersAbstractWebFormWithNoGenericFilterSupport(System.Xml.XmlNode gridLayoutDoc, Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+		private void UpdateFiltersAbstractWebFormWithNoGenericFilterSupport(System.Xml.XmlNode gridLayoutDoc, Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
 			XPathExpression xpath = XPathExpression.Compile("//table[@controlName=\"FiltersContainer\"]");
 			// Without generic-filter support the layout must provide a FiltersContainer table; it
@@ -663,16 +669,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				switch (GetFiltersLayout())
 				{
-					case FilterLayoutEnum.Detailed_And_Generic:
+					case FilterLayoutEnum.Combined:
 						return "LayoutDefined_FilterSummary_Combined_" + Parent.InternalName;
 
-					case FilterLayoutEnum.Only_Detailed_Filters:
+					case FilterLayoutEnum.OnlyDetailed:
 						return "LayoutDefined_FilterSummary_OnlyDetailed_" + Parent.InternalName;
 
-					case FilterLayoutEnum.Only_Generic_Filter:
+					case FilterLayoutEnum.OnlyGeneric:
 						return "LayoutDefined_FilterSummary_OnlyGeneric_" + Parent.InternalName;	
 
-					case FilterLayoutEnum.OnlyOffSectionFilters:
+					case FilterLayoutEnum.OnlyOffSection:
 						return "LayoutDefined_FilterSummary_OnlyOffSection_" + Parent.InternalName;
 					
 					// There is no summary control for the None layout, so asking for it there is
@@ -715,16 +721,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				switch (GetFiltersLayout())
 				{
-					case FilterLayoutEnum.Detailed_And_Generic:
+					case FilterLayoutEnum.Combined:
 						yield return SlotIds.CombinedFilters;
 						break;
-					case FilterLayoutEnum.Only_Generic_Filter:
+					case FilterLayoutEnum.OnlyGeneric:
 						yield return SlotIds.OnlyGenericFilter;
 						break;
-					case FilterLayoutEnum.Only_Detailed_Filters:
+					case FilterLayoutEnum.OnlyDetailed:
 						yield return SlotIds.OnlyDetailedFilter;
 						break;
-					case FilterLayoutEnum.OnlyOffSectionFilters:
+					case FilterLayoutEnum.OnlyOffSection:
 						yield return SlotIds.OnlyOffSectionFilter;
 						break;
 				}
@@ -1040,6 +1046,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			return FiltersType_Enum.HasCommonFilters;
 		}
+
+		// Written for the gap: WebFormNode's layout code calls it and no file declared it. True
+		// when the node holds any filter: the generic filter or a filter variable, visible or not.
+		internal bool IncludesFilters()
+		{
+			return ShouldIncludeGenericFilter() || SelectElements<VariableNode>(".//Variable").Any();
+		}
 		
 		internal bool ShouldGenerateFilterSummary()
 		{
@@ -1083,19 +1096,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			switch (GetFiltersLayout())
 			{
-				case FilterLayoutEnum.None:
+				case FilterLayoutEnum.NoFilters:
 					return false;
 
-				case FilterLayoutEnum.Detailed_And_Generic:
+				case FilterLayoutEnum.Combined:
 					return layoutConditionHelper.SupportsCleanFiltersActionCombined;
 
-				case FilterLayoutEnum.Only_Detailed_Filters:
+				case FilterLayoutEnum.OnlyDetailed:
 					return layoutConditionHelper.SupportsCleanFiltersActionOnlyDetailed;
 
-				case FilterLayoutEnum.Only_Generic_Filter:
+				case FilterLayoutEnum.OnlyGeneric:
 					return layoutConditionHelper.SupportsCleanFiltersActionOnlyGeneric;
 
-				case FilterLayoutEnum.OnlyOffSectionFilters:
+				case FilterLayoutEnum.OnlyOffSection:
 					return layoutConditionHelper.SupportsCleanFiltersActionOnlyOffSection;
 			}
 
@@ -1163,21 +1176,21 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// filters count only when nothing else applies.
 			if (ShouldIncludeGenericFilter() && HasVisibleDetailedFilters())
 			{
-				return FilterLayoutEnum.Detailed_And_Generic;
+				return FilterLayoutEnum.Combined;
 			}
 			if (ShouldIncludeGenericFilter())
 			{
-				return FilterLayoutEnum.Only_Generic_Filter;
+				return FilterLayoutEnum.OnlyGeneric;
 			}
 			if (HasVisibleDetailedFilters())
 			{
-				return FilterLayoutEnum.Only_Detailed_Filters;
+				return FilterLayoutEnum.OnlyDetailed;
 			}
 			if (ContainsColumnFilters())
 			{
-				return FilterLayoutEnum.OnlyOffSectionFilters;
+				return FilterLayoutEnum.OnlyOffSection;
 			}
-			return FilterLayoutEnum.None;
+			return FilterLayoutEnum.NoFilters;
 
 		}
 
@@ -1225,7 +1238,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public IEnumerable<Jalnora.SELDAZO.ObjectDesigner.Generator.FormVariable> GenerateGenericFilterVariable(VariablesPart varPart)
 		{
 			FilterLayoutEnum layoutType = GetFiltersLayout();
-			if ((layoutType == FilterLayoutEnum.Detailed_And_Generic) || (layoutType == FilterLayoutEnum.Only_Generic_Filter))
+			if ((layoutType == FilterLayoutEnum.Combined) || (layoutType == FilterLayoutEnum.OnlyGeneric))
 			{
 				yield return new Jalnora.SELDAZO.ObjectDesigner.Generator.FormVariable(GetGenericFilterVariableFromLayout(varPart), "LanviRaGenericSearchField");
 
@@ -1349,19 +1362,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				switch (GetFiltersLayout())
 				{
-					case FilterLayoutEnum.Detailed_And_Generic:
+					case FilterLayoutEnum.Combined:
 						string combinedFilters = LayoutConditionalSlotHelper.GetSlotContent(SlotIds.CombinedFilters, currentMethod.ToString());
 						sb.AppendLine(LayoutObject.GetMappedSourceFromLayout(combinedFilters, controlMap));
 						break;
-					case FilterLayoutEnum.Only_Generic_Filter:
+					case FilterLayoutEnum.OnlyGeneric:
 						string onlyGenericFilter = LayoutConditionalSlotHelper.GetSlotContent(SlotIds.OnlyGenericFilter, currentMethod.ToString());
 						sb.AppendLine(LayoutObject.GetMappedSourceFromLayout(onlyGenericFilter, controlMap));
 						break;
-					case FilterLayoutEnum.Only_Detailed_Filters:
+					case FilterLayoutEnum.OnlyDetailed:
 						string onlyDetailedFilter = LayoutConditionalSlotHelper.GetSlotContent(SlotIds.OnlyDetailedFilter, currentMethod.ToString());
 						sb.AppendLine(LayoutObject.GetMappedSourceFromLayout(onlyDetailedFilter, controlMap));
 						break;
-					case FilterLayoutEnum.OnlyOffSectionFilters:
+					case FilterLayoutEnum.OnlyOffSection:
 						string onlyOffSectionFilters = LayoutConditionalSlotHelper.GetSlotContent(SlotIds.OnlyOffSectionFilter, currentMethod.ToString());
 						sb.AppendLine(LayoutObject.GetMappedSourceFromLayout(onlyOffSectionFilters, controlMap));
 						break;

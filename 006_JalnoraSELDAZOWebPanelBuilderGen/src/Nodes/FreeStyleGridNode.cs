@@ -8,17 +8,17 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.CustomTypes;
 using ExtendProperties = Jalnora.SELDAZO.Common.ExtendProperties;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -348,7 +348,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (GridType == BaseGridNode.GridType_Enum.WithBaseTable)
 				{
 					// The Unique property applies only to grids with a base table.
-					ExtendProperties.UniqueHelper.AddUniquePropertyIfNeeded(Unique, props);
+					Jalnora.SELDAZO.Common.ExtendProperties.UniqueHelper.AddUniquePropertyIfNeeded(Unique, props);
 				}
 
 				grid.Append(WebLayoutHelper.BeginGrid(GetControlNameFromId("Grid"), Theme != null ? Theme.ToString() : string.Empty, maxRows, conditions, orders, props));
@@ -422,7 +422,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// initialized here.
 				foreach (IInitialize action in this.InGridActions.Where(n => n is ActionGroupNode))
 				{
-					sb.Append(action.Initialize(string.Empty, Event_Type.Load));
+					sb.Append(action.Initialize(string.Empty, Event_Type.Load, null, null));
 				}
 			}
 

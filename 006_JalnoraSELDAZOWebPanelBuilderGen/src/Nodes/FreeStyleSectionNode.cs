@@ -4,18 +4,22 @@ using System.Collections.Generic;
 using System.Text;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.Entities;
+using Messages = LanviRa.Resources.Messages;
+using MethodDefAttribute = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -38,7 +42,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [ChildDefinition(typeof(UserRegionNode), true, true)]
     [ChildDefinition(typeof(QueryViewerNode), true, true)]
     [ChildDefinition(typeof(CollectionViewNode), true, true)]
-    public class FreeStyleSectionNode : BaseDesignerNode, IContentPageProperties, INodeGetDefaultValue, INodeIsVisibleProperty, IGridElementContent, IMethodsGenerator
+    public partial class FreeStyleSectionNode : BaseDesignerNode, IContentPageProperties, INodeGetDefaultValue, INodeIsVisibleProperty, IGridElementContent, IMethodsGenerator
     {
         public FreeStyleSectionNode(BaseDesignerNode parent, FormDesignerPart formDesignerPart) : base(parent, formDesignerPart)
         {
@@ -224,12 +228,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             BaseGridNode bgn = GetParent<BaseGridNode>();
             if (bgn.ShouldGeneratePaging())
             {
-                yield return bgn.InternalName.PagingControlContainerName();
+                yield return IGridExtensions.PagingControlContainerName(bgn.InternalName);
             }
 
             if (bgn.ShouldGenerateGridSettings())
             {
-                yield return bgn.InternalName.SettingsControlContainerName();
+                yield return IGridExtensions.SettingsControlContainerName(bgn.InternalName);
             }
 
             // The left and right grid-associated action regions are checked separately, so either
@@ -371,7 +375,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             StringBuilder sb = new StringBuilder();
             // The selector variable name is derived from this section's InternalName, so each
             // section toggles its own variable.
-            this.AddSwitchGridViewCode(IGridExtensions.ViewSelectorVariableName(InternalName), view.GetAvailableContentViewOptions(), sb);
+            ICollectionViewExtensions.AddSwitchGridViewCode(this, IGridExtensions.ViewSelectorVariableName(InternalName), view.GetAvailableContentViewOptions(), sb);
             return sb.ToString();
         }
         #endregion

@@ -32,19 +32,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
    public partial class SDTVariableNode : Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode, Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.INoSkip, Jalnora.SELDAZO.ObjectDesigner.Interop.IWebFormGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.IAbstractWebFormGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.INodeIsVisibleProperty, Jalnora.SELDAZO.ObjectDesigner.Interop.INodeGetDefaultValue, Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesGenerator, Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.IGridSDTVariableNode, Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.IGridItem, Jalnora.SELDAZO.ObjectDesigner.Interop.IGetAvailableConditionalColumnClasses
    {
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-      public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+      public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
       {
          switch (propertyName)
          {
             case "AlternateText":
                value = null;
                
-               Jalnora.Genexus.Common.Parts.SDT.SDTItem  sDTItemUP0 = PropertyToSDTITem(properties);
+               Artech.Genexus.Common.Parts.SDT.SDTItem  sDTItemUP0 = PropertyToSDTITem(properties);
                
                // Alternate text only defaults for image items, those whose BasedOn is a domain or
                // attribute of type BITMAP, and then mirrors the Description property; every other
                // item reports no default.
-               if (sDTItemUP0 != null && IsImageVariable((Jalnora.Genexus.Common.CustomTypes.BasedOnReference)sDTItemUP0.BasedOn, Part.Model))
+               if (sDTItemUP0 != null && IsImageVariable((Artech.Genexus.Common.CustomTypes.BasedOnReference)sDTItemUP0.BasedOn, Part.Model))
                {
                   value = properties.GetPropertyValue<string>("Description");
                }
@@ -64,7 +64,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                {
                   Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnReference  bORef = properties.GetPropertyValue<Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnReference>("BasedOn");
                   
-                  Jalnora.Architecture.Common.Objects.KBObject  sDTObj = Part.Model.Objects.Get(bORef.ObjectKey);
+                  Artech.Architecture.Common.Objects.KBObject  sDTObj = Part.Model.Objects.Get(bORef.ObjectKey);
                   
                   value = sDTObj.GetPropertyValue<bool>("AutoResize");
                }
@@ -74,7 +74,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             case "Description":
                value = "";
                
-               Jalnora.Genexus.Common.Objects.SDT  sdtObject = GetSDTFromReference(properties.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("SDT"));
+               Artech.Genexus.Common.Objects.SDT  sdtObject = GetSDTFromReference(properties.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("SDT"));
                
                if (sdtObject != null && properties.GetPropertyValue<string>("FieldSpecifier") != null)
                {
@@ -83,7 +83,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                   // designer.
                   try
                   {
-                     Jalnora.Genexus.Common.Parts.SDT.SDTItem  sDTITemUP0 = (Jalnora.Genexus.Common.Parts.SDT.SDTItem)sdtObject.GetChild(properties.GetPropertyValue<string>("FieldSpecifier"));
+                     Artech.Genexus.Common.Parts.SDT.SDTItem  sDTITemUP0 = (Artech.Genexus.Common.Parts.SDT.SDTItem)sdtObject.GetChild(properties.GetPropertyValue<string>("FieldSpecifier"));
                      
                      if (sDTITemUP0 != null)
                      {
@@ -144,7 +144,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                {
                   Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnReference  basedOnRef = properties.GetPropertyValue<Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnReference>("BasedOn");
                   
-                  Jalnora.Architecture.Common.Objects.KBObject  sdtKBObject = Part.Model.Objects.Get(basedOnRef.ObjectKey);
+                  Artech.Architecture.Common.Objects.KBObject  sdtKBObject = Part.Model.Objects.Get(basedOnRef.ObjectKey);
                   
                   // Width maps to the GxWidth property and Height to GxHeight on the referenced
                   // object.
@@ -236,9 +236,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             case "Theme":
                if (Parent.GetType() == typeof(GridColumnsNode))
                {
-                  Jalnora.Genexus.Common.Parts.SDT.SDTItem  gridSDTItem = (Jalnora.Genexus.Common.Parts.SDT.SDTItem)GetSDTFromReference(SDT).GetChild(FieldSpecifier);
+                  Artech.Genexus.Common.Parts.SDT.SDTItem  gridSDTItem = (Artech.Genexus.Common.Parts.SDT.SDTItem)GetSDTFromReference(SDT).GetChild(FieldSpecifier);
                   
-                  if (gridSDTItem != null && gridSDTItem.Type == Jalnora.Genexus.Common.eDBType.BITMAP)
+                  if (gridSDTItem != null && gridSDTItem.Type == Artech.Genexus.Common.eDBType.BITMAP)
                   {
                      value = new Jalnora.SELDAZO.ObjectDesigner.Types.ClassType(Part.Model, "Attribute_Image_Grid");
                    }
@@ -276,39 +276,39 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       }
 
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-      private Jalnora.Genexus.Common.Parts.SDT.SDTItem PropertyToSDTITem(Jalnora.Common.Properties.IPropertyBag properties)
+      private Artech.Genexus.Common.Parts.SDT.SDTItem PropertyToSDTITem(Artech.Common.Properties.IPropertyBag properties)
       {
-         Jalnora.Genexus.Common.Objects.SDT  sdtObject = GetSDTFromReference(properties.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("SDT"));
+         Artech.Genexus.Common.Objects.SDT  sdtObject = GetSDTFromReference(properties.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("SDT"));
          
          if (sdtObject != null && properties.GetPropertyValue<string>("FieldSpecifier") != null)
          {
-            return (Jalnora.Genexus.Common.Parts.SDT.SDTItem)sdtObject.GetChild(properties.GetPropertyValue<string>("FieldSpecifier"));
+            return (Artech.Genexus.Common.Parts.SDT.SDTItem)sdtObject.GetChild(properties.GetPropertyValue<string>("FieldSpecifier"));
          }
          
          return null;
       }
 
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-      private bool IsImageVariable(Jalnora.Genexus.Common.CustomTypes.BasedOnReference basedOnRef, Jalnora.Architecture.Common.Objects.KBModel model)
+      private bool IsImageVariable(Artech.Genexus.Common.CustomTypes.BasedOnReference basedOnRef, Artech.Architecture.Common.Objects.KBModel model)
       {
          if (basedOnRef == null)
          {
             return false;
          }
          
-         Jalnora.Architecture.Common.Objects.KBObject  basedOnObject = model.Objects.Get(basedOnRef.ObjKey);
+         Artech.Architecture.Common.Objects.KBObject  basedOnObject = model.Objects.Get(basedOnRef.ObjKey);
          
          if (basedOnObject == null)
          {
             return false;
          }
          
-         if (basedOnObject is Jalnora.Genexus.Common.Objects.Domain && (basedOnObject as Jalnora.Genexus.Common.Objects.Domain).Type == Jalnora.Genexus.Common.eDBType.BITMAP)
+         if (basedOnObject is Artech.Genexus.Common.Objects.Domain && (basedOnObject as Artech.Genexus.Common.Objects.Domain).Type == Artech.Genexus.Common.eDBType.BITMAP)
          {
             return true;
          }
          
-         return basedOnObject is Jalnora.Genexus.Common.Objects.Attribute && (basedOnObject as Jalnora.Genexus.Common.Objects.Attribute).Type == Jalnora.Genexus.Common.eDBType.BITMAP;
+         return basedOnObject is Artech.Genexus.Common.Objects.Attribute && (basedOnObject as Artech.Genexus.Common.Objects.Attribute).Type == Artech.Genexus.Common.eDBType.BITMAP;
       }
 
    }

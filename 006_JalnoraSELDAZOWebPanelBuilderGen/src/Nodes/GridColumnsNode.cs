@@ -4,31 +4,25 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Types;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.Survey;
-using Jalnora.Genexus.Common.Parts.WebForm.Model;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Types;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.Diagnostics;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Generator;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Helpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Parts;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using LanviRa.Resources;
@@ -36,9 +30,12 @@ using LanviRa.Utils;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.GridRowDetailComponent;
-using Jalnora.SELDAZO.Common.Helpers.Security;
-using Jalnora.Genexus.Common.Parts.WebComponent.Model;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using Messages = LanviRa.Resources.Messages;
+using FreezeColumnTitlesProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.FreezeColumnTitlesProperty;
+using AllowRuntimeColumnReorderProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.AllowRuntimeColumnReorderProperty;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -375,7 +372,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			StringBuilder sb = new StringBuilder();
 
-			((IGridElementContent)this).AddSwitchGridViewCode(IGridExtensions.ViewSelectorVariableName(this.InternalName), GetParentOfType<ICollectionView>(this).GetAvailableContentViewOptions(), sb);
+			ICollectionViewExtensions.AddSwitchGridViewCode(this, IGridExtensions.ViewSelectorVariableName(this.InternalName), GetParentOfType<ICollectionView>(this).GetAvailableContentViewOptions(), sb);
 
 			return sb.ToString();
 		}
@@ -444,6 +441,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         void IGridElementContent.AppendOnActiveViewCode(StringBuilder sb)
 		{
 		}
+
+		// The columns are drawn by the grid's own web form (it needs the web form part), so this
+		// content kind has no abstract web form of its own, like the free-style and layout contents.
+		string IGridElementContent.GetAbstractWebForm() => throw new NotSupportedException();
 
 		#region IVariablesDefinitionGenerator implementation
 

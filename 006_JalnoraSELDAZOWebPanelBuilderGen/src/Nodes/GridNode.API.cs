@@ -307,7 +307,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// The dictionary built above goes into the grid's opening tag, so every attribute must
 			// be added before this point.
 			stringGrid.Append(WebForm.BeginGrid(GetControlName("Grid"), GetGridID().ToString(), conditions, orders, maxRows,
-				Jalnora.Genexus.Common.Properties.HTMLSFL.BackColorStyle_Enum.Report,
+				Artech.Genexus.Common.Properties.HTMLSFL.BackColorStyle_Enum.Report,
 				1, 0,
 				dict));
 

@@ -42,7 +42,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[ControlDef("SelectColumns", ControlType_Enum.Control, ControlVisibilityType_Enum.Private, "SELDAZOSelectColumns{InternalName}", false)]
 	public partial class GridNode : BaseGridNode, IVariablesGenerator, IGrid, IGenerateObject
 	{
-		protected override string GetRuntimeColumnSelectionAbstractWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+		protected override string GetRuntimeColumnSelectionAbstractWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
 			// The image-based column selector is only produced when grid settings are not
 			// generated. Otherwise column selection is left to the grid settings.
@@ -86,7 +86,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		// Builds the grid's abstract web-form markup. When custom-control paging, an order-by
 		// control, aggregations or column filters are present, the grid is wrapped in a one-row
 		// container table and each extra control gets its own cell after the grid.
-		protected override string GetGridAbstractWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart, string orders, string conditions, int maxRows)
+		protected override string GetGridAbstractWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart, string orders, string conditions, int maxRows)
 		{
 			WebPanelDesignerSettings settings = ((FormDesignerPart)this.Part).GetSettingsProperties<WebPanelDesignerSettings>();
 

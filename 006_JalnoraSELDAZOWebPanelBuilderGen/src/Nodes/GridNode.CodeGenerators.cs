@@ -7,11 +7,8 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.SELDAZO.Common.DataAccess;
-using Jalnora.SELDAZO.Common.DataProvider;
 using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings.WorkWithParameters;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -115,11 +112,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // An attribute column is matched to an order option by attribute name.
                         // Ascending options are the ones whose Order flag is false.
                         ascOrder = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex((OrderOption o) => o.Order == false &&
-                                (o.Argument is Jalnora.Genexus.Common.Objects.Attribute) &&
-                                attributeNode.Attribute.Name.Equals((o.Argument as Jalnora.Genexus.Common.Objects.Attribute).Name));
+                                (o.Argument is Artech.Genexus.Common.Objects.Attribute) &&
+                                attributeNode.Attribute.Name.Equals((o.Argument as Artech.Genexus.Common.Objects.Attribute).Name));
                         descOrder = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex((OrderOption o) => o.Order == true &&
-                                (o.Argument is Jalnora.Genexus.Common.Objects.Attribute) &&
-                                attributeNode.Attribute.Name.Equals((o.Argument as Jalnora.Genexus.Common.Objects.Attribute).Name));
+                                (o.Argument is Artech.Genexus.Common.Objects.Attribute) &&
+                                attributeNode.Attribute.Name.Equals((o.Argument as Artech.Genexus.Common.Objects.Attribute).Name));
                     }
                     else if (node is VariableNode)
                     {

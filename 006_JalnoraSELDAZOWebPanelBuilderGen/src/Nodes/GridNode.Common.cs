@@ -10,7 +10,6 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.Common.Interop;
 
 using Artech.Common.Helpers;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Helpers;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
@@ -21,19 +20,15 @@ using Artech.Genexus.Common.Parts;
 using System.Xml.XPath;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using LanviRa.Utils;
-using Jalnora.SELDAZO.Common.Infrastructure;
 
 using DataType = Artech.Genexus.Common.DataType;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using ArtechConvert = Jalnora.SELDAZO.Common.Tools.Convert;
-using LanviRa.Utils.XML.Xsd;
 using System.Drawing.Design;
 
-using Artech.Common.Framework.SE;
 using Artech.Architecture.UI.Framework.Services;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using System.Collections;
-using Artech.Genexus.Common.ExtensibilityPoint;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

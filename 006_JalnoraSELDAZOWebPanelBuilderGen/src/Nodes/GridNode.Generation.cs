@@ -7,12 +7,11 @@ using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Framework.Selection;
-using Jalnora.Udm.Framework;
+using Artech.Common.Collections;
+using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Resources;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Types;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

@@ -1,27 +1,19 @@
 using System;
 using System.Linq;
 using System.Text;
-using Artech.Architecture.UI.Framework.Constants;
 using Artech.Common;
 using Artech.Common.Collections;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.ExtensionMethods;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.SELDAZO.Common.WorkingWithForms;
-using Jalnora.SELDAZO.Common.WSDataProvider;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Pattern;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WorkWithPattern;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WorkWithPattern.UI;
 using LanviRa.Resources;
-using PanelBuilder.Cache;
 using Attribute = Artech.Udm.Framework.References.Attribute;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

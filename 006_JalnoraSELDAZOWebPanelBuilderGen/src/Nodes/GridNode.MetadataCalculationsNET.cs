@@ -7,21 +7,12 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Consts;
-using Jalnora.SELDAZO.Common.CreationModel;
-using Jalnora.SELDAZO.Common.CreationModel.Networks;
-using Jalnora.SELDAZO.Common.Exp;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Sdt;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Artech.Architecture.Common.Exceptions;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Artech.Genexus.Common.Interfaces;
-using Artech.Architecture.Common.Properties;
-using Jalnora.SELDAZO.Common.Data;
 using Jalnora.SELDAZO.Common.Helpers;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
@@ -48,7 +39,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // true; otherwise the method returns null.
             if (RuntimeColumnSelection && GetAllowRuntimeColumnSelectionValue())
             {
-                imageK2BSelectColumn = (Jalnora.Genexus.Common.Objects.Image)KBObject.Get(webFormPart.Model, ObjClass.Image, new QualifiedName("K2BSelectColumn"));
+                imageK2BSelectColumn = (Artech.Genexus.Common.Objects.Image)KBObject.Get(webFormPart.Model, ObjClass.Image, new QualifiedName("K2BSelectColumn"));
             }
             // If the model has no image named K2BSelectColumn, this also gives null, so no chooser
             // is emitted rather than an error being raised.

@@ -1,20 +1,13 @@
 using System.Collections.Generic;
-using Artech.Common.Services;
 using Artech.Common.Helpers;
-using Artech.Common.Collections.Generic;
 using Artech.Common.Helpers.Structure;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Enums;
-using Artech.Architecture.Common.Types.Html;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Architecture.Common.Categories;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Types;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Collections;
 using Artech.Genexus.Common.Services;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.SDT;
@@ -25,16 +18,9 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.ObjectDesigner.Generator.CodeTranslation;
-using Jalnora.SELDAZO.ObjectDesigner.Utilities;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Helpers;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Controls;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Widgets;
-using WebPanelBuilderGen.Common;
 using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.SELDAZO.ObjectDesigner.SiteMap.Navigation;
-using Jalnora.SELDAZO.WebPanelBuilderGen.ToBeExternal.LocalizableTexts;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

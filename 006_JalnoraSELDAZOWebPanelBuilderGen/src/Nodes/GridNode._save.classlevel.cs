@@ -171,11 +171,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
     // A new collection is built on every get, so adding to the returned collection does not change
     // the grid.
-    internal override Jalnora.Common.Collections.BaseCollection<IGridVariableNode> GridVariables
+    internal override Artech.Common.Collections.BaseCollection<IGridVariableNode> GridVariables
     {
       get
       {
-        Jalnora.Common.Collections.BaseCollection<IGridVariableNode> vars = new Jalnora.Common.Collections.BaseCollection<IGridVariableNode>();
+        Artech.Common.Collections.BaseCollection<IGridVariableNode> vars = new Artech.Common.Collections.BaseCollection<IGridVariableNode>();
         foreach (VariableNode var in this.SelectElements("Columns/Variable"))
         {
           vars.Add(var);
@@ -184,11 +184,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       }
     }
 
-    internal override Jalnora.Common.Collections.BaseCollection<IGridSDTVariableNode> GridSDTVariables
+    internal override Artech.Common.Collections.BaseCollection<IGridSDTVariableNode> GridSDTVariables
     {
       get
       {
-        Jalnora.Common.Collections.BaseCollection<IGridSDTVariableNode> vars = new Jalnora.Common.Collections.BaseCollection<IGridSDTVariableNode>();
+        Artech.Common.Collections.BaseCollection<IGridSDTVariableNode> vars = new Artech.Common.Collections.BaseCollection<IGridSDTVariableNode>();
         foreach (SDTVariableNode var in this.SelectElements("Columns/SDTVariable"))
         {
           vars.Add(var);
@@ -197,11 +197,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       }
     }
 
-    internal override Jalnora.Common.Collections.BaseCollection<IGridAttributeNode> GridAttributes
+    internal override Artech.Common.Collections.BaseCollection<IGridAttributeNode> GridAttributes
     {
       get
       {
-        Jalnora.Common.Collections.BaseCollection<IGridAttributeNode> atts = new Jalnora.Common.Collections.BaseCollection<IGridAttributeNode>();
+        Artech.Common.Collections.BaseCollection<IGridAttributeNode> atts = new Artech.Common.Collections.BaseCollection<IGridAttributeNode>();
         foreach (AttributeNode att in this.SelectElements("Columns/Attribute"))
         {
           atts.Add(att);
@@ -210,11 +210,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       }
     }
 
-    internal override Jalnora.Common.Collections.BaseCollection<IInitialize> InGridActions
+    internal override Artech.Common.Collections.BaseCollection<IInitialize> InGridActions
     {
       get
       {
-        Jalnora.Common.Collections.BaseCollection<IInitialize> actions = new Jalnora.Common.Collections.BaseCollection<IInitialize>();
+        Artech.Common.Collections.BaseCollection<IInitialize> actions = new Artech.Common.Collections.BaseCollection<IInitialize>();
 
         // The classic generator takes each action group as a single entry. Other generators take
         // the actions inside each group instead, so the group itself is left out. In both cases

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.ComponentModel;
-using Jalnora.SELDAZO.ObjectDesigner.Metadata;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.Common.Helpers.Controls;
-using Jalnora.SELDAZO.Common.DataProviders;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Common;
@@ -33,24 +30,39 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.GeneralSettings;
 using LanviRa.Resources;
-using Jalnora.SELDAZO.Common.BusinessAnalysisView;
+using static Jalnora.SELDAZO.Common.BusinessAnalysisView;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Helpers;
-using LanviRa.Utils.Extensions;
 using Artech.Common.Helpers.Structure;
-using Artech.Architecture.Common.Extensions;
 using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.ObjectDesigner.Interop.LayoutManager;
-using Artech.GXplorer.Common.Helpers;
-using LanviRa.Utils.Common;
 using Jalnora.SELDAZO.Common.Interop;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Genexus.Common.Resolvers;
 using Artech.Genexus.Common.Types;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using Strings = LanviRa.Utils.Helpers.Strings;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
+using ClassType = Jalnora.SELDAZO.ObjectDesigner.Types.ClassType;
+using Report = Jalnora.SELDAZO.Common.Report;
+using ImportErrorManagementPolicyOptions = Jalnora.SELDAZO.Common.PropertyDefinitions.ImportErrorManagementPolicyOptions;
+using ExportToSpreadsheetProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ExportToSpreadsheetProperty;
+using ExportToCsvProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ExportToCsvProperty;
+using ExportToCsvGeneratedObjectNameProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ExportToCsvGeneratedObjectNameProperty;
+using ExportToCsvConditionProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ExportToCsvConditionProperty;
+using ExportToCsvLayoutObjectProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ExportToCsvLayoutObjectProperty;
+using ImportFromCsvProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ImportFromCsvProperty;
+using ImportFromCsvGeneratedObjectNameProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ImportFromCsvGeneratedObjectNameProperty;
+using ImportFromCsvPreviewGeneratedObjectNameProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ImportFromCsvPreviewGeneratedObjectNameProperty;
+using ImportFromCsvPreviewPanelGeneratedObjectNameProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ImportFromCsvPreviewPanelGeneratedObjectNameProperty;
+using ImportErrorManagementPolicyProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ImportErrorManagementPolicyProperty;
+using ImportFromCsvLayoutObjectProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ImportFromCsvLayoutObjectProperty;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -257,11 +269,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public RuntimeColumnReorderValue GetAllowRuntimeColumnOrderCustomizationEffectiveValue()
         {
             if (RootNode.WebFormGenerator != WebFormGenerators_Enum.Responsive)
-                return RuntimeColumnReorderValue.Disabled;
+                return RuntimeColumnReorderValue.No;
 
             GridColumnsNode gridCols = GetChildByType<GridColumnsNode>();
 
-            return gridCols != null ? gridCols.AllowRuntimeColumnReorder : RuntimeColumnReorderValue.Disabled;
+            return gridCols != null ? gridCols.AllowRuntimeColumnReorder : RuntimeColumnReorderValue.No;
         }
 
         string IGrid.Conditions
@@ -503,7 +515,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if (valid)
             {
-                valid = PagingBarUserControlProperty.ValidateSelectedUserControl(K2BGeneralSettings.Get(Model).PagingBarUserControl, Model, output, new FormDesignerPosition(this));
+                valid = PagingBarUserControlProperty.ValidateSelectedUserControl(SELDAZOGeneralSettings.Get(Model).PagingBarUserControl, Model, output, new FormDesignerPosition(this));
             }
 
             if (valid)
@@ -515,7 +527,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 // Runtime-controlled frozen titles keep their state in the grid settings, so grid
                 // settings must be generated.
-                if (GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.RuntimeControlled)
+                if (GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.Runtime)
                 {
                     if (!GenerateGridSettings)
                     {
@@ -754,14 +766,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             return ShouldGenerateAllowRuntimeColumnSelection() ||
                 IncludeFreezeColumnTitlesUI ||
-                GetAllowRuntimeColumnOrderCustomizationEffectiveValue() != RuntimeColumnReorderValue.Disabled;
+                GetAllowRuntimeColumnOrderCustomizationEffectiveValue() != RuntimeColumnReorderValue.No;
         }
 
         public override bool IncludeFreezeColumnTitlesUI
         {
             get
             {
-                return GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.RuntimeControlled;
+                return GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.Runtime;
             }
         }
 
@@ -1118,7 +1130,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.Append(WebLayoutHelper.SimpleGridVariable(GetVariableNameFromId("ItemSelected"), "CheckBoxInGrid", string.Empty, null, controlPropertiesVariable));
             }
 
-            K2BGeneralSettings generalSettings = K2BGeneralSettings.Get(Model);
+            SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(Model);
 
             // The row-detail expand action is written before or after the columns, following the
             // general overflow-menu position setting.
@@ -1352,7 +1364,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseDesignerNodeMethodImplementer(Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GridNode.EventIds.ColumnOrderChanged)]
         public string GenerateColumnOrderChangedEvent()
         {
-            if (GetAllowRuntimeColumnOrderCustomizationEffectiveValue() == RuntimeColumnReorderValue.Enabled)
+            if (GetAllowRuntimeColumnOrderCustomizationEffectiveValue() == RuntimeColumnReorderValue.Yes)
             {
                 StringBuilder sb = new StringBuilder();
                 this.AppendColumnOrderChangedEventCode(sb);
@@ -1502,7 +1514,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.AppendLine($"Do {GetEventNameFromId("ApplyFreezeColumnTitles")}");
                 }
 
-                if (GetAllowRuntimeColumnOrderCustomizationEffectiveValue() == RuntimeColumnReorderValue.Enabled)
+                if (GetAllowRuntimeColumnOrderCustomizationEffectiveValue() == RuntimeColumnReorderValue.Yes)
                 {
                     sb.AppendLine($"&{GetVariableNameFromId("SelectedColumnOrder")} = &{webForm.GetVariableNameFromId("GridConfiguration")}.GridColumnsOrder");
                 }
@@ -1678,7 +1690,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.AppendLine("EndFor");
                 }
 
-                if (GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.RuntimeControlled)
+                if (GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.Runtime)
                 {
                     sb.AppendLine($"&{webForm.GetVariableNameFromId("GridConfiguration")}.FreezeColumnTitles = &{GetVariableNameFromId("FreezeColumnTitles")}");
                 }

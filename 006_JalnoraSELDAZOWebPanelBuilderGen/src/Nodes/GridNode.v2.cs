@@ -1,15 +1,14 @@
 using System;
 using System.Linq;
 using System.Text;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Variables;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 

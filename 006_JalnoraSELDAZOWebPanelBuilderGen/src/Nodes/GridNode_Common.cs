@@ -2,15 +2,11 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.SELDAZO.Common.Web;
-using Artech.Genexus.Common.Entities.Conventions;
 using Artech.Genexus.Common.Entities;
-using Jalnora.SELDAZO.Common.UDM;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Common.Collections;
-using Artech.Common.Extensions;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

@@ -5,10 +5,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     using System.Text;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.CodeParseHelper;
-    using Jalnora.SELDAZO.Common.Utils;
     using Jalnora.SELDAZO.ObjectDesigner.Generator;
     using Jalnora.SELDAZO.ObjectDesigner.Interop;
-    using Jalnora.SELDAZO.WebPanelBuilderGen.Common.Utils;
 
     [VariableDef("GridTotal", VariableVisibilityType_Enum.Runtime, "GridTotal_{InternalName}", true)]
     [NodeDefinition("Grid", false, "LanviRa.Resources.Icons, Grid", typeof(LanviRa.Resources.Icons), InternalNameVisible = true, InternalNameDescription = "Name", CaptionProperties = "InternalName", ManagesChildrenSet = true)]
@@ -104,9 +102,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 this.GetHideableColumns(out staticAttributes, out staticVariables, out dynSDTVars);
                 // With nothing hideable, no subroutine body is produced at all, so the load, save
                 // and loop calls are not emitted for this grid.
-                if (Jalnora.Common.Collections.Enumerable.IsEmpty(staticAttributes)
-                    && Jalnora.Common.Collections.Enumerable.IsEmpty(staticVariables)
-                    && Jalnora.Common.Collections.Enumerable.IsEmpty(dynSDTVars))
+                if (Artech.Common.Collections.Enumerable.IsEmpty(staticAttributes)
+                    && Artech.Common.Collections.Enumerable.IsEmpty(staticVariables)
+                    && Artech.Common.Collections.Enumerable.IsEmpty(dynSDTVars))
                 {
                     return null;
                 }

@@ -4,13 +4,10 @@ using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Interop;
-using Jalnora.SELDAZO.Definitions.Common;
-using Jalnora.SELDAZO.Domains;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Definitions.Nodes;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using Artech.Architecture.Common.Objects;
@@ -19,22 +16,12 @@ using Artech.Common.Diagnostics;
 using Artech.Common.Location;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
-using Jalnora.SELDAZO.Dataset.Common;
 using Artech.Udm.Framework;
-using Artech.Architecture.Common.Objects.Attributes;
 using Artech.Common.Helpers;
 using Artech.Architecture.UI.Framework.Services;
-using Artech.Genexus.Common.Objects.Attributes;
-using Jalnora.SELDAZO.Common.Properties;
 using Artech.Genexus.Common.CustomTypes;
-using Jalnora.SELDAZO.Talk.Common.Objects.Data;
 using LanviRa.Utils;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Controls;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Definitions;
-using Artech.Packages.WebPanelBuilderGen.NodeDefinitions.Object.Grid;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using Jalnora.SELDAZO.Talk.Common.Serialization;
-using Artech.Common.Extensibility;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -102,7 +89,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		// to a named controlling property.
 		[NodePropertyDefinition]
 		[BaseDesignerNodeVisibleResolver("")]
-		public Jalnora.Genexus.Common.CustomTypes.UserControlReference CustomRender
+		public Artech.Genexus.Common.CustomTypes.UserControlReference CustomRender
 		{
 			get { return GetPropertyValue<UserControlReference>("CustomRender"); }
 			set { SetPropertyValue("CustomRender", value); }

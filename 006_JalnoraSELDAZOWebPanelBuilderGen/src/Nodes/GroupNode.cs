@@ -4,23 +4,18 @@ using System.Text;
 using System.ComponentModel;
 using System.Linq;
 
-using Jalnora.Common.Framework.Style;
-using Jalnora.Common.Graphics;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Construction;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Structure;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.CustomTypes;
 using System.Text.RegularExpressions;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Helpers.PackageHandling;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Resolvers;
 using LanviRa.Resources;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
@@ -78,13 +73,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[NodePropertyDefinition()]
 		public ClassType Theme
 		{
-			get { return GetClassType ("Theme"); }
+			get { return GetClassType(this, "Theme"); }
 			set { SetPropertyValue("Theme", value);  }
 		}
 		// Shown only for the bootstrap generator (see IsVisibleProperty); its default comes from
 		// the attributes-section helper.
-		[BaseDesignerNodeVisibleResolver(nameof(OnParentChange))]
-		[BaseDesignerNodeDefaultValueResolver(nameof(OnAddOrRemoveNode))]
+		[BaseDesignerNodeVisibleResolver(DependencyProperties.OnParentChange)]
+		[BaseDesignerNodeDefaultValueResolver(DependencyProperties.OnAddOrRemoveNode)]
 		[NodePropertyDefinition()]
 		public ResponsiveSizes ResponsiveSizes
         {
@@ -147,15 +142,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 		// Classic markup: begin group, the contained attributes, then end group, in that order so
 		// children land inside the group.
-		public string GetWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+		public string GetWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
 			StringBuilder result = new StringBuilder();
 			// A null Theme is passed as an empty class name rather than omitted.
-			result.Append(Jalnora.Genexus.Common.Helpers.WebForm.BeginGroup(InternalName, (Theme != null ? Theme.ToString() : string.Empty), Caption));
+			result.Append(Artech.Genexus.Common.Helpers.WebForm.BeginGroup(InternalName, (Theme != null ? Theme.ToString() : string.Empty), Caption));
 
 			WebFormHelper.GenerateAttributesInFormSection(this, result, webFormPart);
 
-			result.Append(Jalnora.Genexus.Common.Helpers.WebForm.EndGroup());
+			result.Append(Artech.Genexus.Common.Helpers.WebForm.EndGroup());
 			return result.ToString();
 		}
 
@@ -206,7 +201,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				yield return typeof(WizardMainNode);
                
             // SDTVariableNode is only offered when the group lies within an SDT context.
-            if (this.IsInsideSDT())
+            if (SDTHandlingHelper.IsInsideSDT(this))
 					yield return typeof (SDTVariableNode);
 			}
 			yield return typeof(GroupNode);
@@ -224,7 +219,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
        // Responsive variant: the group control and its inner responsive table take their names
        // from the ControlDef templates keyed by ControlsInternalId.
-       public string GetAbstractWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+       public string GetAbstractWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
        {
            StringBuilder result = new StringBuilder();
 			  result.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.BeginGroup(GetControlNameFromId(ControlsInternalId.GroupControl), (Theme != null ? Theme.ToString() : string.Empty), Caption));

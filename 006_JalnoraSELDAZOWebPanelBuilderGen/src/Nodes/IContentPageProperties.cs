@@ -2,18 +2,6 @@ using Jalnora.SELDAZO.ObjectDesigner;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
-	public enum PagingMode
-	{
-		OnePageAtATime,
-		InfiniteScrolling
-	}
-
-	public enum ScrollBar
-	{
-		Grid,
-		Form
-	}
-
 	/// <summary>
 	/// Paging and scrolling settings of a content page, bound to its parent grid node.
 	/// </summary>

@@ -6,7 +6,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
     public enum ActionTypeEnum
     {
-        Button, Image, Text
+        Button, Image, Text,
+        // Added for the layout-definition and dynamic-layout action nodes of this part, which use these values.
+        Link,
+        Both,
+        Variable,
+        Direct
     }
 
     /// <summary>

@@ -6,7 +6,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	{
 		Start,
 		Refresh,
-		Load
+		Load,
+		// Written for the gap: callers also initialize for no event (None), a new row (New),
+		// the local variables and the configuration step.
+		None,
+		New,
+		LocalVariables,
+		Configuration
 	}
 
 	/// <summary>

@@ -1,33 +1,25 @@
 using System;
-using Jalnora.Common.Text;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Serialization;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Helpers.HTMLEncoder;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Common.Framework.Style;
-using Jalnora.Common.Framework.Navigation;
-using Jalnora.Common.Framework;
-using Jalnora.Common.Drawing;
-using Jalnora.Common.Graphics;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Common.Framework.Commands;
+using Artech.Common.Framework;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Construction;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using System.Xml;
 using System.Xml.XPath;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.Resolvers;
 using System.Linq;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
@@ -37,7 +29,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	/// LayoutSlotName identifies that slot.
 	/// </summary>
 	[NodeDefinition("Image", InternalNameVisible=true, InternalNameDescription="ControlName", CaptionProperties="InternalName")]
-	[ControlDef(ControlsId.Image)]
+	[ControlDef(ControlsId.Image, ControlType_Enum.Image, ControlVisibilityType_Enum.User, "{InternalName}", false)]
 	public class ImageNode : BaseDesignerNode, IWebFormGenerator, IAbstractWebFormGenerator, INodeGetDefaultValue, IDynamicLayoutContentNode
 	{
 		
@@ -56,16 +48,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 		}
 
-        public string GetWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+        public string GetWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
 			Dictionary<string, object> props = new Dictionary<string, object>();
 			props.Add("alt", AlternateText);
 			// Unlike the abstract form, alt is always added here, even when AlternateText is null.
 			// Image must be set (NotNull), or EntityKey throws.
-			return Jalnora.Genexus.Common.Helpers.WebForm.Image(GetControlNameFromId(ControlsId.Image), Class != null ? Class.ToString() : "" , Image.EntityKey.ToString(), "", "", props);
+			return Artech.Genexus.Common.Helpers.WebForm.Image(GetControlNameFromId(ControlsId.Image), Class != null ? Class.ToString() : "" , Image.EntityKey.ToString(), "", "", props);
 		}
 
-        public string GetAbstractWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+        public string GetAbstractWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
         {
             Dictionary<string, object> props = new Dictionary<string, object>();
             // alt is omitted rather than emitted empty when no alternate text exists.
@@ -82,7 +74,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		[NodePropertyDefinition(NotNull = true)] 
 		[BaseDesignerNodeDefaultValueResolver(nameof(LayoutSlotName))]
-		[KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.Image))]		
+		[KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.Image))]		
 		public KBObjectReference Image
 		{
 			get{	return GetPropertyValue<KBObjectReference>("Image");	}
@@ -94,7 +86,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// parent is a layout content.
 		/// </summary>
 		[NodePropertyDefinition]
-		[BaseDesignerNodeDefaultValueResolver(nameof(OnParentChange))]
+		[BaseDesignerNodeDefaultValueResolver(DependencyProperties.OnParentChange)]
 		public string AlternateText
 		{
 			get{	return GetPropertyValue<string>("AlternateText");	}

@@ -7,19 +7,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     using System.Linq;
     using System.Text;
 
-    using Jalnora.Architecture.UI.Framework.Controls;
-    using Jalnora.Architecture.UI.Framework.ModuleUI.Designer;
-    using Jalnora.Architecture.UI.Framework.Services;
-    using Jalnora.Architecture.UI.Framework.ToolBox.Items;
-    using Jalnora.Architecture.UI.Framework.UIElemenSelection;
-    using Jalnora.Common.Caching;
-    using Jalnora.Common.Properties;
-    using Jalnora.Genexus.Common;
-    using Jalnora.Genexus.Common.Collections;
-    using Jalnora.Genexus.Common.CustomTypes;
-    using Jalnora.Genexus.Common.Parts;
-    using Jalnora.Genexus.Common.Parts.WebForm;
-    using Jalnora.Genexus.Common.Resolvers;
+    using Artech.Architecture.UI.Framework.Controls;
+    using Artech.Architecture.UI.Framework.Services;
+    using Artech.Common.Properties;
+    using Artech.Genexus.Common;
+    using Artech.Genexus.Common.CustomTypes;
+    using Artech.Genexus.Common.Parts;
+    using Artech.Genexus.Common.Parts.WebForm;
+    using Artech.Genexus.Common.Resolvers;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.Entities;
     using Jalnora.SELDAZO.Common.Helpers;
@@ -32,7 +27,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 
     using LanviRa.Resources;
-    using LanviRa.Resources.Mime;
 
     [NodeDefinition("Column", false, "LanviRa.Resources.Icons, Column", typeof(Icons), InternalNameVisible = true, InternalNameDescription = "ControlName", CaptionProperties = "InternalName")]
     [ControlDef("ColumnContainerTable", ControlType_Enum.ContainerTable, ControlVisibilityType_Enum.ContainerComplete, "ColumnContainerTable_{InternalName}", true)]

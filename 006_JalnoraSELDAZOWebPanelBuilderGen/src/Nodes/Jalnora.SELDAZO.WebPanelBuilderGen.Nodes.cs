@@ -5,14 +5,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	using System.Runtime.CompilerServices;
 	using System.Text;
 	using Artech.Architecture.Common.Objects;
-	using Artech.Common.Framework.Diagnostics;
-	using Artech.Common.Framework.Resources;
 	using Artech.Common.Helpers;
 	using Artech.Common.Properties;
 	using Artech.Common;
 	using Artech.Genexus.Common.CustomTypes;
 	using Artech.Genexus.Common.Parts.SDT;
-	using Artech.Genexus.Common.Variables;
 	using Artech.Genexus.Common;
 	using Jalnora.SELDAZO.Common.CodeParseHelper;
 	using Jalnora.SELDAZO.Common.Helpers;
@@ -21,34 +18,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	using Jalnora.SELDAZO.ObjectDesigner.Generator;
 	using Jalnora.SELDAZO.ObjectDesigner.Interop;
 	using Jalnora.SELDAZO.ObjectDesigner.UDM;
-	using Jalnora.SELDAZO.ObjectDesigner.UserControls.CustomSelectionControls;
-	using Jalnora.SELDAZO.ObjectDesigner.UserControls;
 	using Jalnora.SELDAZO.ObjectDesigner;
 	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 	using Artech.Udm.Framework;
-	using LanviRa.ResolverCommon;
-	using LanviRa.ResolverInterfaces;
 	using System.Diagnostics.CodeAnalysis;
 	using System.Diagnostics;
 	using System.Drawing.Design;
 	using System.Linq;
 	using System.Windows.Forms.Design;
-	using Jalnora.SELDAZO.Common.Diagnostics;
-	using Jalnora.SELDAZO.ObjectDesigner.UserControls.Helpers;
 	using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
-	using Jalnora.SELDAZO.ObjectDesigner.Resolvers.Models;
-	using Jalnora.SELDAZO.ObjectDesigner.Generator.Models;
 	using Jalnora.SELDAZO.Common.Interop;
-	using Jalnora.SELDAZO.ObjectDesigner.UDM.SourceElements.Activity;
-	using Jalnora.SELDAZO.Common.Languages;
-	using Jalnora.SELDAZO.Common.Generators.CSharp.Activity;
-	using LanviRa.Utils.UserInterface.Helpers;
-	using Jalnora.SELDAZO.ObjectDesigner.Generator.Models.Parameters;
 	using LanviRa.Utils;
 	using LanviRa.Resources;
 	using Jalnora.SELDAZO.Common.Resolvers;
-	using Jalnora.SELDAZO.ObjectDesigner.Resolvers.Models.Parameters;
-	using Jalnora.SELDAZO.Common.GeneratorTemplates;
 
 	[ControlDef("ActionControl", ControlType_Enum.IS_OBJECT, ControlVisibilityType_Enum.PROTECTED, "{InternalName}", true)]
 	[VariableDef("Action", VariableVisibilityType_Enum.PROTECTED, "{InternalName}_Action", true)]

@@ -21,12 +21,14 @@ using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Properties;
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using PagingMode = Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.PagingMode;
+using Messages = LanviRa.Resources.Messages;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -152,6 +154,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get { return GetPropertyValue<DynamicLayoutVariableSourceEnum>("DefaultSource"); }
 			set { SetPropertyValue("DefaultSource", value); }
+		}
+
+		// Outside a grid the layout's variables are plain form variables; in a grid they belong to
+		// the grid's lines.
+		public bool GeneratesPlainVars
+		{
+			get { return GetParent<BaseGridNode>() == null; }
 		}
 
 		[BaseDesignerNodeVisibleResolver("OnParentChange")]
@@ -352,19 +361,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// Fails when the layout object cannot be loaded, or when the layout's web form generator
 		/// differs from this page's, because the layout markup is generated for its own generator.
 		/// </summary>
-		protected override bool InternalValidateData(Jalnora.Common.Diagnostics.OutputMessages output)
+		protected override bool InternalValidateData(Artech.Common.Diagnostics.OutputMessages output)
 		{
 		 	WebFormNode webFormRootElement = FormDesignerPart.RootElement as WebFormNode;
 			WebPanel layoutObject = (WebPanel) DynamicLayout?.GetKBObject(FormDesignerPart.Model);
 			if (layoutObject == null)
 			{
-				output.Add(new Jalnora.Common.Diagnostics.OutputError(Messages.DynamicLayoutDoesNotExist, Jalnora.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
+				output.Add(new Artech.Common.Diagnostics.OutputError(Messages.DynamicLayoutDoesNotExist, Artech.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
 				return false;
 			}
 			LayoutDefinitionRootNode layoutRootElement = layoutObject.Parts.Get<FormDesignerPart>().RootElement as LayoutDefinitionRootNode;
 			if(webFormRootElement.WebFormGenerator != layoutRootElement.WebFormGenerator)
             {
-				output.Add(new Jalnora.Common.Diagnostics.OutputError(
+				output.Add(new Artech.Common.Diagnostics.OutputError(
 					string.Format(Messages.DynamicLayoutWithWebFormGeneratorCannotBeUsed, layoutRootElement.WebFormGenerator,  webFormRootElement.WebFormGenerator)));
 				return false;
 			}
@@ -440,7 +449,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				candidateAttributes = inference.GetCandidateAttributes();
 
 				if (candidateAttributes != null && candidateAttributes.Count > 0)
-					inference.GetSignificantAttributes(ref pkAtts, ref datt, ref iatt);
+					inference.GetSignificantAttributes(out pkAtts, out datt, out iatt);
 			}
 
 			UpdateVariableContents(candidateAttributes, layoutElements, pkAtts, datt, iatt);
@@ -688,27 +697,27 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				BaseGridNode parentGrid = (Parent as BaseGridNode);
 				if (parentGrid.BaseTrn != null)
-					return Datasource_Enum.Trn;
+					return Datasource_Enum.Transaction;
 				else if (parentGrid.DataProvider != null)
 					return Datasource_Enum.DataProvider;
 				else if (parentGrid.SdtOrBC != null && parentGrid.SdtOrBC.Type == ObjClass.SDT)
-					return Datasource_Enum.Sdt;
+					return Datasource_Enum.SDT;
 				else if (parentGrid.SdtOrBC != null && parentGrid.SdtOrBC.Type == ObjClass.Transaction)
 					return Datasource_Enum.CollectionTransaction;
 			}
 			else
 			{
 				if (this.BaseTrn != null)
-					return Datasource_Enum.Trn;
+					return Datasource_Enum.Transaction;
 				else if (this.DataProvider != null)
 					return Datasource_Enum.DataProvider;
 				else if (BasedOnSDT != null && BasedOnSDT.Type == ObjClass.SDT)
-					return Datasource_Enum.Sdt;
+					return Datasource_Enum.SDT;
 				else if (BasedOnSDT != null && BasedOnSDT.Type == ObjClass.Transaction)
 					return Datasource_Enum.CollectionTransaction;
 			}
 
-			return Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.Trn;
+			return Jalnora.SELDAZO.ObjectDesigner.Datasource_Enum.Transaction;
 		}
 
         /// <summary>
@@ -788,14 +797,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			var result = DefaultSource;
 			switch (GetSelectedSourceFromParent())
 			{
-				case Datasource_Enum.Trn:
+				case Datasource_Enum.Transaction:
 					result = DefaultSource;
 					break;
 				case Datasource_Enum.DataProvider:
 				case Datasource_Enum.CollectionDataProvider:
 					result = DynamicLayoutVariableSourceEnum.Variable;
 					break;
-				case Datasource_Enum.Sdt:
+				case Datasource_Enum.SDT:
 				case Datasource_Enum.CollectionTransaction:
 					result = DynamicLayoutVariableSourceEnum.SDT;
 					break;
@@ -837,7 +846,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Produces no code unless an enclosing collection view offers alternate content views.
 			if (!(GetParentOfType<ICollectionView>(this)?.HasAlternateContentViews() ?? false)) return null;
 			StringBuilder sb = new StringBuilder();
-			this.AddSwitchGridViewCode(InternalName.ViewSelectorVariableName(), GetParentOfType<ICollectionView>(this).GetAvailableContentViewOptions(), sb);
+			ICollectionViewExtensions.AddSwitchGridViewCode(this, IGridExtensions.ViewSelectorVariableName(InternalName), GetParentOfType<ICollectionView>(this).GetAvailableContentViewOptions(), sb);
 			return sb.ToString();
 		}
 
@@ -895,7 +904,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// has row selection; a non-grid parent is not checked for them.
 					if (!md.IncludeOnlyIfGridElementsAreSelectable || (Parent as BaseGridNode).ShouldIncludeRowSelection())
 					{
-						MethodDefAttribute mdNode = new MethodDefAttribute(md.MethodName, md.MethodType, md.MethodVisibilityTypeEnum, md.GetFinalGenerationEventNamePattern(layoutControlGeneratedNames, layoutSlotNamesInLayout, layoutVariableNamesInLayout), false);
+						MethodDefAttribute mdNode = new MethodDefAttribute(md.MethodName, (MethodType_Enum)md.MethodType, (MethodVisibilityType_Enum)md.MethodVisibilityTypeEnum, md.GetFinalGenerationEventNamePattern(layoutControlGeneratedNames, layoutSlotNamesInLayout, layoutVariableNamesInLayout), false);
 						dynamicMethods.Add(mdNode);
 					}
 				}
@@ -930,7 +939,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public IEnumerable<VariableDefAttribute> GetDynamicVariables()
 		{
 			Collection<VariableDefAttribute> dynamicVariables = new Collection<VariableDefAttribute>();
-			foreach (Genexus.Common.Variable v in ((LayoutDefinitionRootNode)DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement).GetAuxiliarVariables())
+			foreach (Artech.Genexus.Common.Variable v in ((LayoutDefinitionRootNode)DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement).GetAuxiliarVariables())
 			{
 				// The doubled braces output a literal {InternalName} placeholder, so a layout
 				// variable named X becomes the pattern "{InternalName}_X".
@@ -952,7 +961,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				yield return new FormVariable(v, "SDTVariable");
 			}
 			var layoutDef = (LayoutDefinitionRootNode) DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement;
-			foreach (Genexus.Common.Variable v in layoutDef.GetAuxiliarVariables())
+			foreach (Artech.Genexus.Common.Variable v in layoutDef.GetAuxiliarVariables())
             {
 				yield return new FormVariable(v.Clone(varPart), v.Name);
             }
@@ -1027,7 +1036,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		public IEnumerable<string> GetInvisibleAttributes(IEnumerable<string> slotsInWebForm)
 		{
-			return GetChildrenByType<LayoutVariableNode>().Where(lv => String.IsNullOrEmpty(lv.LayoutSlotName) || !slotsInWebForm.Contains(lv.LayoutSlotName)).Where(lv => lv.Attribute?.EntityKey?.Type == Genexus.Common.ObjClass.Attribute).Select(lv => lv.Attribute?.GetName(FormDesignerPart.Model)).Where(n => !String.IsNullOrEmpty(n));
+			return GetChildrenByType<LayoutVariableNode>().Where(lv => String.IsNullOrEmpty(lv.LayoutSlotName) || !slotsInWebForm.Contains(lv.LayoutSlotName)).Where(lv => lv.Attribute?.EntityKey?.Type == Artech.Genexus.Common.ObjClass.Attribute).Select(lv => lv.Attribute?.GetName(FormDesignerPart.Model)).Where(n => !String.IsNullOrEmpty(n));
 		}
 
 		public IEnumerable<string> GetInvisibleVariables(IEnumerable<string> slotsInWebForm)
@@ -1065,7 +1074,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return this.ColumnsLarge;
 		}
 
-		public Genexus.Common.Objects.DataSelector GetDataSelector()
+		public Artech.Genexus.Common.Objects.DataSelector GetDataSelector()
 		{
 			return null;
 		}
@@ -1126,11 +1135,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			BaseGridNode bgn = this.GetParent<BaseGridNode>();
 			if (bgn.ShouldGeneratePaging())
             {
-				yield return bgn.InternalName.PagingControlContainerName();
+				yield return IGridExtensions.PagingControlContainerName(bgn.InternalName);
             }
 			if (bgn.ShouldGenerateGridSettings())
 			{
-				yield return bgn.InternalName.SettingsControlContainerName();
+				yield return IGridExtensions.SettingsControlContainerName(bgn.InternalName);
 			}
 			if (bgn.HasActionWithPosition("Grid-Associated (Left)"))
 				yield return bgn.GetControlNameFromId(Nodes.ActionsNode.GetInternalNameForActionRegion("Grid-Associated (Left)"));

@@ -1,20 +1,17 @@
 using System.ComponentModel;
 using System.Xml;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Objects.Properties;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.WebForm;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.WebForm;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using LanviRa.Resources;
-using Jalnora.Common.Framework.Commands;
+using Artech.Common.Framework.Commands;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -90,7 +87,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		[NodePropertyDefinition]
-		[KBObjectReferenceSettings(typeof(WebPanel), DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.Model)]
+		[KBObjectReferenceSettings(typeof(WebPanel), DeclareReferences = Artech.Udm.Framework.References.ReferenceType.Model)]
 		[ReadOnly(true)]
 		public KBObjectReference DynamicLayout
 		{
@@ -163,7 +160,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 
 		[NodePropertyDefinition]
-		[KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.DataProvider))]
+		[KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.DataProvider))]
 		[BaseDesignerNodeVisibleResolver("OnParentChange")]
 		public KBObjectReference DataProvider
 		{
@@ -173,7 +170,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		[NodePropertyDefinition]
 		[BaseDesignerNodeVisibleResolver("OnParentChange")]
-		[KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.SDT))]
+		[KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.SDT))]
 		public KBObjectReference BasedOnSDT
 		{
 			get { return GetPropertyValue<KBObjectReference>("BasedOnSDT"); }
@@ -231,7 +228,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (this.DynamicLayout != null)
 			{
-				string sourceCode = this.DynamicLayout.GetPart<Jalnora.Genexus.Common.Parts.WebFormPart>().Source;
+				string sourceCode = this.DynamicLayout.GetPart<Artech.Genexus.Common.Parts.WebFormPart>().Source;
 				var doc = new XmlDocument();
 				doc.LoadXml(sourceCode);
 				// Assumes the form contains a grid element. SelectSingleNode returns null when

@@ -4,22 +4,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Text;
-	using Jalnora.Common.Collections;
+	using Artech.Common.Collections;
 	using Jalnora.SELDAZO.ObjectDesigner;
 	using Jalnora.SELDAZO.ObjectDesigner.Interop;
-	using Jalnora.SELDAZO.ObjectDesigner.Properties;
-	using Jalnora.SELDAZO.ObjectDesigner.Resources;
 	using Jalnora.SELDAZO.ObjectDesigner.Types;
 	using Jalnora.SELDAZO.ObjectDesigner.UDM;
 	using Jalnora.SELDAZO.Common;
 	using Jalnora.SELDAZO.Common.Helpers;
 	using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 	using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-	using Jalnora.SELDAZO.WebPanelBuilderGen.Properties;
-	using Jalnora.SELDAZO.WebPanelBuilderGen.Resources;
-	using Jalnora.Genexus.Common.Parts;
+	using Artech.Genexus.Common.Parts;
 	using LanviRa.Resources;
-	using Jalnora.Common.Helpers.Structure;
+	using Artech.Common.Helpers.Structure;
 
 	[ChildDefinition(typeof(FiltersNode), false, true)]
 	[ChildDefinition(typeof(OrdersNode), false, true)]

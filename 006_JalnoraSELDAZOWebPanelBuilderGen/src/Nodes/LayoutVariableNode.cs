@@ -1,43 +1,28 @@
 using Artech.Architecture.Common;
-using Artech.Architecture.Common.Attributes;
-using Artech.Architecture.Common.Collections.Generic;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Events;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Diagnostics;
 using Artech.Common.Framework.Commands;
-using Artech.Common.Framework.Definitions;
 using Artech.Common.Helpers;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
-using Artech.Common.Services;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Extensions;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.Common;
-using Jalnora.SELDAZO.ObjectDesigner.Common.Messages;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Jalnora.SELDAZO.ObjectDesigner.Framework;
-using Jalnora.SELDAZO.ObjectDesigner.Framework.Commands;
-using Jalnora.SELDAZO.ObjectDesigner.Framework.Entities;
-using Jalnora.SELDAZO.ObjectDesigner.Framework.Factories;
-using Jalnora.SELDAZO.ObjectDesigner.Framework.Services.GenexusImplementation;
-using Jalnora.SELDAZO.ObjectDesigner.Framework.UIFramework.Edition;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.Utils;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;
-using LanviRa.Utils.Extensions;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -45,6 +30,11 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using Messages = LanviRa.Resources.Messages;
+using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
+using BasedOnType = Jalnora.SELDAZO.Common.Types.BasedOnType;
+using EDBTypeHelper = Jalnora.SELDAZO.Common.Helpers.EDBTypeHelper;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -175,7 +165,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         [BaseDesignerNodeVisibleResolver("Source")]
         [NodePropertyDefinition(NotNull = true)]
-        [KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.SDT))]
+        [KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.SDT))]
         [BaseDesignerNodeDefaultValueResolver("OnParentChange")]
         [ReadOnly(true)]
         public KBObjectReference SDT
@@ -220,7 +210,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             set { SetPropertyValue(LoadFromAttributePropertyName, value); }
         }
 
-        [KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.Attribute), AllowNone=false, AllowMissingObject=false)]
+        [KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.Attribute), AllowNone=false, AllowMissingObject=false)]
         [BaseDesignerNodeVisibleResolver("Source:Include")]
         [NodePropertyDefinition]
         public KBObjectReference Attribute
@@ -408,8 +398,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // the primary key of the grid's base transaction. Attributes are compared by name.
                 case SelectedKeyPropertyName:
                     {
-                        Jalnora.Genexus.Common.Objects.Attribute relatedAtt = GetRelatedAttribute();
-                        Jalnora.Genexus.Common.Objects.Transaction relatedTrn = GetRelatedTransaction();
+                        Artech.Genexus.Common.Objects.Attribute relatedAtt = GetRelatedAttribute();
+                        Artech.Genexus.Common.Objects.Transaction relatedTrn = GetRelatedTransaction();
                         if (relatedAtt != null && relatedTrn != null && relatedTrn.Structure.Root.PrimaryKey.Find(
                              trnAtt => trnAtt.Name == relatedAtt.Name) != null)
 						{
@@ -422,24 +412,24 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return value != null;
         }
 
-        public Jalnora.Genexus.Common.Objects.Transaction GetRelatedTransaction()
+        public Artech.Genexus.Common.Objects.Transaction GetRelatedTransaction()
         {
             LayoutGridNode gridnode = GetParent<LayoutGridNode>();
             if (gridnode != null && gridnode.BaseTrn != null)
-                return gridnode.BaseTrn.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Transaction;
+                return gridnode.BaseTrn.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Transaction;
 
             return null;
         }
 
-        private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
+        private Artech.Genexus.Common.Objects.Attribute GetRelatedAttribute()
         {
             switch (Source)
             {
                 case DynamicLayoutVariableSourceEnum.Attribute:
-                    return Attribute?.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+                    return Attribute?.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
                 case DynamicLayoutVariableSourceEnum.Variable:
                     if (BasedOn != null && BasedOn.BasedOn == BasedOnType.Attribute)
-                        return KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Attribute;
+                        return KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Attribute;
                     break;
             }
             return null;
@@ -455,12 +445,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             KBObjectReference attr = properties.GetPropertyValue<KBObjectReference>(AttributePropertyName);
             if (attr != null)
             {
-                Jalnora.Genexus.Common.Objects.Attribute att = attr.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+                Artech.Genexus.Common.Objects.Attribute att = attr.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
                 var relatedTransaction = GetRelatedTransaction();
                 return Common.Helpers.Helpers.GetAttributeDescriptionExpression(relatedTransaction, att, true, false);
             }
 
-            return Jalnora.Common.Helpers.Language.Pluralizer.ToSingular(properties.GetPropertyValue<string>("InternalName"));
+            return Artech.Common.Helpers.Language.Pluralizer.ToSingular(properties.GetPropertyValue<string>("InternalName"));
         }
 
         private object GetDefaultDescriptionForVariable(IPropertyBag properties)
@@ -470,7 +460,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             var basedOn = properties.GetPropertyValue<BasedOnReference>("BasedOn");
             if (basedOn?.BasedOn == BasedOnType.Attribute)
             {
-                Jalnora.Genexus.Common.Objects.Attribute bAtt = (Jalnora.Genexus.Common.Objects.Attribute)KBObject.Get(FormDesignerPart.Model, basedOn.ObjKey);
+                Artech.Genexus.Common.Objects.Attribute bAtt = (Artech.Genexus.Common.Objects.Attribute)KBObject.Get(FormDesignerPart.Model, basedOn.ObjKey);
                 var relatedTransaction = GetRelatedTransaction();
                 descriptionValue = Common.Helpers.Helpers.GetAttributeDescriptionExpression(relatedTransaction, bAtt, true, false);
             }
@@ -484,7 +474,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     // The singular form of the internal name is split at lower-to-upper case
                     // boundaries. Example: "OrderLines" becomes "Order Line".
-                    descriptionValue = Regex.Replace(Jalnora.Common.Helpers.Language.Pluralizer.ToSingular(properties.GetPropertyValue<string>("InternalName")), "([a-z])([A-Z])", "$1 $2");
+                    descriptionValue = Regex.Replace(Artech.Common.Helpers.Language.Pluralizer.ToSingular(properties.GetPropertyValue<string>("InternalName")), "([a-z])([A-Z])", "$1 $2");
                 }
             }
             return descriptionValue;
@@ -799,7 +789,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 var rowSelVar = new Variable(varPart);
                 if (Source == DynamicLayoutVariableSourceEnum.Attribute)
                 {
-                    rowSelVar.AttributeBasedOn = KBObject.Get(FormDesignerPart.Model, Attribute.EntityKey) as Jalnora.Genexus.Common.Objects.Attribute;
+                    rowSelVar.AttributeBasedOn = KBObject.Get(FormDesignerPart.Model, Attribute.EntityKey) as Artech.Genexus.Common.Objects.Attribute;
                 }
                 else if (Source == DynamicLayoutVariableSourceEnum.Variable)
                 {
@@ -822,7 +812,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     var summaryVar = new Variable(varPart);
                     if (Source == DynamicLayoutVariableSourceEnum.Attribute)
                     {
-                        summaryVar.AttributeBasedOn = KBObject.Get(FormDesignerPart.Model, Attribute.EntityKey) as Jalnora.Genexus.Common.Objects.Attribute;
+                        summaryVar.AttributeBasedOn = KBObject.Get(FormDesignerPart.Model, Attribute.EntityKey) as Artech.Genexus.Common.Objects.Attribute;
                     }
                     else if (Source == DynamicLayoutVariableSourceEnum.Variable)
                     {
@@ -841,17 +831,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// Types the variable from BasedOn. A Domain reference sets DomainBasedOn, and any other
         /// kind is treated as an attribute. BasedOn must be non-null here.
         /// </summary>
-        public void DefineVariableBasedOnBasedOnReference(Jalnora.Genexus.Common.Variable var)
+        public void DefineVariableBasedOnBasedOnReference(Artech.Genexus.Common.Variable var)
         {
             if (BasedOn.BasedOn == BasedOnType.Domain)
                 var.DomainBasedOn = KBObject.Get(this.FormDesignerPart.Model, BasedOn.ObjKey) as Domain;
             else
-                var.AttributeBasedOn = KBObject.Get(this.FormDesignerPart.Model, BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Attribute;
+                var.AttributeBasedOn = KBObject.Get(this.FormDesignerPart.Model, BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Attribute;
         }
         /// <summary>
         /// Types the variable from the type of the SDT field that FieldSpecifier names.
         /// </summary>
-        public void DefineVariableBasedOnBasedOnSDTITem(Jalnora.Genexus.Common.Variable var)
+        public void DefineVariableBasedOnBasedOnSDTITem(Artech.Genexus.Common.Variable var)
         {
             EDBTypeHelper.DefineVariable(var, KBObjectUtils.StructureObject.GetFieldType(GetStructuredObject(SDT), FieldSpecifier));
         }
@@ -962,7 +952,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
         }
 
-        public Jalnora.Architecture.Common.Objects.KBObject GetStructuredObject(Jalnora.Architecture.Common.Objects.KBObjectReference objref)
+        public Artech.Architecture.Common.Objects.KBObject GetStructuredObject(Artech.Architecture.Common.Objects.KBObjectReference objref)
         {
             return objref?.GetKBObject(FormDesignerPart.Model);
         }
@@ -1101,7 +1091,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         #endregion
 
-        public Jalnora.Udm.Framework.EntityKey AttributeBasedOn()
+        public Artech.Udm.Framework.EntityKey AttributeBasedOn()
         {
             if (BasedOn?.BasedOn != BasedOnType.Attribute)
                 return null;
@@ -1126,7 +1116,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 if (this.Source == DynamicLayoutVariableSourceEnum.Attribute)
                 {
-                            return this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+                            return this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
                 }
                 else if (this.Source == DynamicLayoutVariableSourceEnum.Variable)
                 {
@@ -1150,7 +1140,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 if (this.Source == DynamicLayoutVariableSourceEnum.Attribute)
                 {
-                    var att = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+                    var att = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
                     return att.Name;
                 }
                 else if (this.Source == DynamicLayoutVariableSourceEnum.Variable)
@@ -1177,7 +1167,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 if (this.Source == DynamicLayoutVariableSourceEnum.Attribute)
                 {
-                    var att = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+                    var att = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
                     return att.Name;
                 }
                 else if (this.Source == DynamicLayoutVariableSourceEnum.Variable)
@@ -1216,7 +1206,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             get { return IncludeAggregation_Enum.NoneAggregation; }
         }
 
-        public Jalnora.Genexus.Common.Objects.Attribute AggregateBy
+        public Artech.Genexus.Common.Objects.Attribute AggregateBy
         {
             get { return null; }
         }

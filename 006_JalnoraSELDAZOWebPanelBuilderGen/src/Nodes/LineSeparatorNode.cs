@@ -7,28 +7,22 @@ using System.Text.RegularExpressions;
 using System.ComponentModel;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.ObjectDesigner.FormDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using Jalnora.Common.Diagnostics;
-using Jalnora.SELDAZO.Common.Exception;
+using Artech.Common.Diagnostics;
 using Constants = Jalnora.SELDAZO.Common.Constants;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Messages = LanviRa.Resources.Messages;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.UDM;
-using Jalnora.Genexus.Common.Properties;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Common.Extensions;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Generator;
-using Jalnora.SELDAZO.CommonGenerators.Form.Attributes;
+using Artech.Genexus.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Properties;
-using Jalnora.SELDAZO.CommonGenerators.Form;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
 #endregion
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
@@ -63,7 +57,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[ControlDef("LineSeparatorTitleTextblock", ControlType_Enum.Panel, ControlVisibilityType_Enum.Internal, "LineSeparatorTitle_{InternalName}")]
 	[MethodDef("TitleClick", MethodType_Enum.TypeEvent, MethodVisibilityType_Enum.Public, "LineSeparatorTitle_{InternalName}.Click", true)]
 	[NodeDefinition("LineSeparator", false, "LineSeparator", InternalNameVisible = true, InternalNameDescription = "ControlName", CaptionProperties = "Label")]
-	public class LineSeparatorNode : BaseDesignerNode, IWebFormGenerator, INodeGetDefaultValue, INodeIsVisibleProperty, IMethodsGenerator, IAbstractWebFormGenerator, IGetRowsCells
+	public partial class LineSeparatorNode : BaseDesignerNode, IWebFormGenerator, INodeGetDefaultValue, INodeIsVisibleProperty, IMethodsGenerator, IAbstractWebFormGenerator, IGetRowsCells
 	{
 		public LineSeparatorNode(BaseDesignerNode parent, FormDesignerPart formDesignerPart)
 			: base(parent, formDesignerPart) { }
@@ -113,7 +107,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseClassType(BaseClassTypesEnum.TextBlockCustom)]
         public ClassType LabelTheme
         {
-            get { return GetClassType("LabelTheme"); }
+            get { return GetClassType(this, "LabelTheme"); }
             set { SetPropertyValue("LabelTheme", value); }
         }
 
@@ -125,7 +119,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseDesignerNodeDefaultValueResolver("LabelTheme")]
         public ClassType LabelCloseTheme
         {
-            get { return GetClassType("LabelCloseTheme"); }
+            get { return GetClassType(this, "LabelCloseTheme"); }
         }
 
         [NodePropertyDefinition()]
@@ -136,7 +130,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseDesignerNodeDefaultValueResolver("LabelTheme")]
         public ClassType LabelOpenTheme
         {
-            get { return GetClassType("LabelOpenTheme"); }
+            get { return GetClassType(this, "LabelOpenTheme"); }
             set { SetPropertyValue("LabelOpenTheme", value); }
         }
 
@@ -148,7 +142,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[BaseClassType(BaseClassTypesEnum.Section)]
 		public ClassType SectionTheme
 		{
-			get { return GetClassType("SectionTheme"); }
+			get { return GetClassType(this, "SectionTheme"); }
 			set { SetPropertyValue("SectionTheme", value); }
 		}
 
@@ -160,7 +154,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[BaseDesignerNodeDefaultValueResolver("SectionTheme")]
 		public ClassType SectionOpenTheme
 		{
-			get { return GetClassType("SectionOpenTheme"); }
+			get { return GetClassType(this, "SectionOpenTheme"); }
 			set { SetPropertyValue("SectionOpenTheme", value); }
 		}
 
@@ -172,7 +166,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[BaseDesignerNodeDefaultValueResolver("SectionTheme")]
 		public ClassType SectionCloseTheme
 		{
-			get { return GetClassType("SectionCloseTheme"); }
+			get { return GetClassType(this, "SectionCloseTheme"); }
 			set { SetPropertyValue("SectionCloseTheme", value); }
 		}
 
@@ -184,7 +178,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseDesignerNodeVisibleResolver("")]
 		public ClassType SectionContentTheme
 		{
-			get { return GetClassType("SectionContentTheme"); }
+			get { return GetClassType(this, "SectionContentTheme"); }
 			set { SetPropertyValue("SectionContentTheme", value); }
 		}
 
@@ -196,7 +190,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseDesignerNodeDefaultValueResolver("SectionContentTheme")]
         public ClassType SectionContentOpenTheme
         {
-            get { return GetClassType("SectionContentOpenTheme"); }
+            get { return GetClassType(this, "SectionContentOpenTheme"); }
             set { SetPropertyValue("SectionContentOpenTheme", value); }
         }
 
@@ -208,7 +202,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseDesignerNodeDefaultValueResolver("SectionContentTheme")]
         public ClassType SectionContentCloseTheme
         {
-            get { return GetClassType("SectionContentCloseTheme"); }
+            get { return GetClassType(this, "SectionContentCloseTheme"); }
             set { SetPropertyValue("SectionContentCloseTheme", value); }
         }
 		#endregion
@@ -237,7 +231,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         #endregion
 
 		#region IPropertiesVisibilityVisitor Members
-        public bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+        public bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
         {
             // Expects the root element to be a WebFormNode. The same check decides the rules in
             // validation and in the property grid.
@@ -271,7 +265,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		#endregion
 		
 		#region INodeGetDefaultValue Members
-		public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+		public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
 		{
 			value = null;
 			switch(propertyName) 
@@ -397,7 +391,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         #region IAbstractWebFormGenerator Members
 
-        public string GetAbstractWebForm(Genexus.Common.Parts.WebFormPart webFormPart)
+        public string GetAbstractWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
         {
             WebFormNode webFormNode = FormDesignerPart.RootElement as WebFormNode;
             string controlNameContent = GetControlNameFromId(ControlsId.LineSeparatorContent);
@@ -437,7 +431,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         
         #region IWebFormGenerator Members
 
-        public string GetWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
+        public string GetWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
 		{			
 			StringBuilder result = new StringBuilder();
 			// Without children only the title line is emitted. There is no click handler and no
@@ -462,7 +456,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						+ (SectionContentOpenTheme != null ? SectionContentOpenTheme.ToString() : string.Empty) + "', '" 
 						+ (SectionContentCloseTheme != null ? SectionContentCloseTheme.ToString() : string.Empty) + "')");
 					result.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection(parameters, FormDesignerPart.Model));
-                    result.Append(Genexus.Common.Helpers.WebForm.TextBlock(GetControlNameFromId(ControlsId.LineSeparatorTitleTextblock), LabelCloseTheme != null ? LabelCloseTheme.ToString() : string.Empty, Label));
+                    result.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(GetControlNameFromId(ControlsId.LineSeparatorTitleTextblock), LabelCloseTheme != null ? LabelCloseTheme.ToString() : string.Empty, Label));
 					result.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
 
 
@@ -483,7 +477,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     parameters.Add("class", SectionOpenTheme != null ? SectionOpenTheme.ToString() : string.Empty);
                     parameters.Add("title", this.Tooltip);
                     result.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection(parameters, FormDesignerPart.Model));
-                    result.Append(Genexus.Common.Helpers.WebForm.TextBlock(GetControlNameFromId(ControlsId.LineSeparatorTitleTextblock), LabelOpenTheme != null ? LabelOpenTheme.ToString() : string.Empty, Label));
+                    result.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(GetControlNameFromId(ControlsId.LineSeparatorTitleTextblock), LabelOpenTheme != null ? LabelOpenTheme.ToString() : string.Empty, Label));
                     result.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
 
 
@@ -495,7 +489,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			else
 			{
 				result.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection(SectionTheme != null ? SectionTheme.ToString() : string.Empty));
-                result.Append(Genexus.Common.Helpers.WebForm.TextBlock(GetControlNameFromId(ControlsId.LineSeparatorTitleTextblock), LabelTheme != null ? LabelTheme.ToString() : string.Empty, Label));
+                result.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(GetControlNameFromId(ControlsId.LineSeparatorTitleTextblock), LabelTheme != null ? LabelTheme.ToString() : string.Empty, Label));
 				result.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
 			}
 			return result.ToString();
@@ -568,5 +562,23 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		#endregion
+
+		// Joined from the piece LineSeparatorNode.59.cs (this file lacked it): the start code that
+		// registers this separator in the form's LineSeparatorControlsList for the user control.
+		internal void AppendUserControlLoadCode(StringBuilder sb)
+		{
+			WebFormNode webForm = this.FormDesignerPart.RootElement as WebFormNode;
+			string completeVariableName = (string)webForm.GetVariableNameFromId("LineSeparatorControlsListItem");
+			// Emits generated source for one list item. The item is created, then its fields are
+			// set, and only then is it added to the list.
+			sb.AppendLine(string.Format("&{0} = new()", completeVariableName));
+			sb.AppendLine(string.Format("&{0}.AttachedControl = {1}.InternalName", completeVariableName, GetControlNameFromId("LineSeparatorContent")));
+			// A bool is formatted through ToString, so the emitted text is "True" or "False".
+			sb.AppendLine(string.Format("&{0}.StartCollapsed = {1}", completeVariableName, this.StartCollapsed));
+			sb.AppendLine(string.Format("&{0}.Title = \"{1}\"", completeVariableName, this.Label));
+			// The placeholders are intentionally swapped: {1} is the list variable and {0} is the
+			// item, giving "&List.Add(&Item)".
+			sb.AppendLine(string.Format("&{1}.Add(&{0})", completeVariableName, webForm.GetVariableNameFromId("LineSeparatorControlsList")));
+		}
 	}
 }

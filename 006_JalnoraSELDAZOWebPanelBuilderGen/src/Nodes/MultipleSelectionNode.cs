@@ -2,29 +2,30 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using System.ComponentModel;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.SDT;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Architecture.Common.Diagnostics;
-using Jalnora.Common.Diagnostics;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Common.Diagnostics;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.Genexus.Common.Properties.HTMLSFL;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Properties.HTMLSFL;
+using Artech.Genexus.Common.Helpers;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -65,7 +66,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [NodeDefinition("MultipleSelection", false, "WebPanel",
 		InternalNameVisible=true,
 		ChildrenOrdered=false)]
-	public class MultipleSelectionNode : BaseDesignerNode, IWebFormGenerator, IMethodsGenerator, IVariablesGenerator, INodeIsVisibleProperty, INodeGetDefaultValue, IAbstractWebFormGenerator, IGetRowsCells
+	public partial class MultipleSelectionNode : BaseDesignerNode, IWebFormGenerator, IMethodsGenerator, IVariablesGenerator, INodeIsVisibleProperty, INodeGetDefaultValue, IAbstractWebFormGenerator, IGetRowsCells
 	{
 		public MultipleSelectionNode(BaseDesignerNode parentNode, FormDesignerPart formDesignerPart) : base(parentNode, formDesignerPart) { }
 
@@ -160,7 +161,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		#endregion
 
 		#region Properties resolvers
-		public bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+		public bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
 		{
 			switch (propertyName)
 			{
@@ -182,7 +183,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 		}
 
-        public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+        public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
         {
             // The image and drag-and-drop defaults come from the designer settings, so changing
             // those settings changes the defaults for new nodes.
@@ -355,12 +356,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             if (GetChildByType<AttributesNode>() != null)
             {
-                sb.Append(WebFormHelper.BeginSection());
+                sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
                 sb.Append(GetChildByType<AttributesNode>().GetWebForm(webFormPart));
-                sb.Append(WebFormHelper.EndSection());
+                sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
             }
 
-            sb.Append(WebFormHelper.EndSection());
+            sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
             return sb.ToString();
         }
 

@@ -1,7 +1,8 @@
-using Jalnora.SELDAZO.ObjectDesigner.AttributeTraits;
+using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Artech.Genexus.Common.Parts;
+using Jalnora.SELDAZO.Common.PropertyDefinitions;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -14,6 +15,33 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         IWebFormGenerator,
         IAbstractWebFormGenerator
     {
+        protected NoSkipAction(BaseDesignerNode parentNode, FormDesignerPart formDesignerPart)
+            : base(parentNode, formDesignerPart)
+        {
+        }
+
+        /// <summary>
+        /// Stored in the node's attributes, as the action nodes that override it do.
+        /// </summary>
+        public virtual ElementRelativePositionEnum ElementRelativePosition
+        {
+            get { return Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ElementRelativePositionProperty.Instance.GetValue(Attributes); }
+            set { Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ElementRelativePositionProperty.Instance.SetValue(Attributes, value); }
+        }
+
+        /// <summary>
+        /// Stored in the node's attributes; ComboNode overrides it to mark it as a designer property.
+        /// </summary>
+        public virtual bool NoSkip
+        {
+            get { return GetPropertyValue<bool>("NoSkip"); }
+            set { SetPropertyValue("NoSkip", value); }
+        }
+
+        public abstract string GetWebForm(WebFormPart webFormPart);
+
+        public abstract string GetAbstractWebForm(WebFormPart webFormPart);
+
         public bool Visible
         {
             get { return true; }

@@ -1,6 +1,5 @@
 #region
 
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Helpers;
 using Artech.Architecture.Common.Objects;
@@ -9,7 +8,6 @@ using Artech.Common.Exceptions;
 using Artech.Common.Helpers;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
-using Artech.Common.Services;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
@@ -180,7 +178,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 ControlInfoNode childByType = this.GetChildByType<ControlInfoNode>();
                 if (childByType != null)
-                    return childByType.InputType == global::Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions;
+                    return childByType.InputType == global::Artech.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions;
 
                 // With no control info child, this falls back to the field's attribute in the
                 // knowledge base. An input type of 1 there means the combo shows descriptions.
@@ -210,8 +208,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Only attributes and domains carry a ControlType property; any other object does not
             // match.
-            if (kbObject is Jalnora.Genexus.Common.Objects.Attribute)
-                return ((PropertiesObject)(kbObject as Jalnora.Genexus.Common.Objects.Attribute)).GetPropertyValue<int>("ControlType") == (int)controlType;
+            if (kbObject is Artech.Genexus.Common.Objects.Attribute)
+                return ((PropertiesObject)(kbObject as Artech.Genexus.Common.Objects.Attribute)).GetPropertyValue<int>("ControlType") == (int)controlType;
 
             if (kbObject is Domain)
                 return ((PropertiesObject)(kbObject as Domain)).GetPropertyValue<int>("ControlType") == (int)controlType;
@@ -222,7 +220,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetFieldSpecifier()
         {
-            Jalnora.Genexus.Common.Objects.SDT sdt = this.GetSDTFromReference(this.SDT);
+            Artech.Genexus.Common.Objects.SDT sdt = this.GetSDTFromReference(this.SDT);
             SDTStructurePart part = sdt.Parts.Get<SDTStructurePart>();
             string[] collection = this.FieldSpecifier.Split(new char[] { '.' });
             StringBuilder stringBuilder = new StringBuilder();

@@ -3,31 +3,22 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.ComponentModel;
 
-using Jalnora.ElderenGxClasses;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Navigation;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Elderen.Common.Objects;
-using Jalnora.Elderen.Common.Parts;
-using Jalnora.Elderen.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using SELDAZO.Packages.Editors.UI.Base;
-using SELDAZO.Packages.Editors.UI.WebWeb;
-using Jalnora.Core.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
-using Jalnora.Architecture.Common.Helpers;
-using Jalnora.Elderen.Common;
+using Artech.Architecture.Common.Helpers;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Architecture.UI.Framework.Explorer;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.Architecture.Common;
-using Jalnora.Common.Connections;
+using Artech.Architecture.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.Elderen.Common.Resolvers;
-using Jalnora.Architecture.Common.Interfaces.PropertyValueInterfaces;
+using Artech.Genexus.Common.Resolvers;
 using LanviRa.Resources;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
@@ -109,7 +100,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			get { return GetPropertyValue<ClassType>("Class"); }
 			set { SetPropertyValue("Class", value); }
 		}
-		public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out Object value)
+		public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out Object value)
 		{
 			value = null;
 			// Properties other than AlternateText get a null value but still report true, so this

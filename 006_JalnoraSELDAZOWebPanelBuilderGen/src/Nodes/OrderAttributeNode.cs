@@ -1,10 +1,10 @@
 using System;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Collections;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Descriptors;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
+using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -15,8 +15,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [NodeDefinition("OrderAttribute", true, "Attribute", InternalNameVisible = false, InternalNameDescription = "Id", CaptionProperties = "Attribute")]
     public class OrderAttributeNode : BaseDesignerNode, INodeGetDefaultValue
     {
+        public OrderAttributeNode(BaseDesignerNode parentNode, FormDesignerPart formDesignerPart) : base(parentNode, formDesignerPart)
+        {
+        }
+
         [NodePropertyDefinition(NotNull = true)]
-        [KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.Attribute), AllowNone = false, AllowMissingObject = false)]
+        [KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.Attribute), AllowNone = false, AllowMissingObject = false)]
         public KBObjectReference Attribute
         {
             get { return GetPropertyValue<KBObjectReference>("Attribute"); }
@@ -43,7 +47,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// Supplies a default only for Description; any other property name throws, so a new
         /// resolver attribute needs a branch here.
         /// </summary>
-        public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+        public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
         {
             if (propertyName == "Description")
             {
@@ -51,7 +55,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // Without a parent grid or base transaction the title is resolved with a null
                 // transaction rather than failing.
                 Transaction trn = grid != null && grid.BaseTrn != null ? grid.BaseTrn.GetKBObject(FormDesignerPart.Model) as Transaction : null;
-                Jalnora.Genexus.Common.Objects.Attribute att = Attribute != null ? Attribute.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute : null;
+                Artech.Genexus.Common.Objects.Attribute att = Attribute != null ? Attribute.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute : null;
 
                 // A missing attribute reaches the resolver as null, so the caption is left to
                 // whatever it returns for that case.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Architecture.Common.Collections;
+using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
@@ -14,6 +14,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [NodeDefinition("Order", false, "Order", InternalNameVisible = false, CaptionProperties = "OrderName")]
     public class OrderNode : BaseDesignerNode, INodeGetDefaultValue, IOrderOptionProvider
     {
+        public OrderNode(BaseDesignerNode parentNode, FormDesignerPart formDesignerPart) : base(parentNode, formDesignerPart)
+        {
+        }
+
         public override string InternalCaption
         {
             get
@@ -35,7 +39,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// The name defaults to the first child's description, so adding or removing attributes can
         /// change it.
         /// </summary>
-        public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IPropertyBag properties, out object value)
+        public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
         {
             if (propertyName == "OrderName")
             {

@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Attributes;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Diagnostics;
 using Artech.Common.Properties;
@@ -15,6 +14,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[NodeDefinition("PopOver", false, "Popover", InternalNameVisible = false)]
 	public class PopOverNode : BaseDesignerNode, IPopOverNode
 	{
+		public PopOverNode(BaseDesignerNode parent, FormDesignerPart formDesignerPart)
+			: base(parent, formDesignerPart)
+		{
+		}
+
 		[KBObjectReferenceSettings(typeof(WebPanel))]
 		[NodePropertyDefinition(NotNull = true)]
 		public KBObjectReference WebComponent
@@ -31,9 +35,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		[NodePropertyDefinition]
-		public Genexus.Common.CustomTypes.ObjectParametersType Arguments
+		public Artech.Genexus.Common.CustomTypes.ObjectParametersType Arguments
 		{
-			get { return GetPropertyValue<Genexus.Common.CustomTypes.ObjectParametersType>("Arguments"); }
+			get { return GetPropertyValue<Artech.Genexus.Common.CustomTypes.ObjectParametersType>("Arguments"); }
 			set { SetPropertyValue("Arguments", value); }
 		}
 

@@ -1,5 +1,5 @@
-using Jalnora.Common.Diagnostics;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Diagnostics;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
@@ -15,6 +15,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             InternalNameVisible = false)]
 	public class QueryObjectNode : BaseDesignerNode, IBusinessAnalysisQueryItem
 	{
+		public QueryObjectNode(BaseDesignerNode parent, FormDesignerPart formDesignerPart)
+			: base(parent, formDesignerPart)
+		{
+		}
+
 
         public override string InternalCaption
         {
@@ -22,11 +27,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // Caption is the query's description, so it follows the referenced query rather
                 // than an internal name.
-                return Helpers.GetQueryNodeDescription(this.QueryObject, this.Model);
+                return Jalnora.SELDAZO.Common.Helpers.Helpers.GetQueryNodeDescription(this.QueryObject, this.Model);
             }
         }
 
-        protected override bool InternalValidateData(Jalnora.Common.Diagnostics.OutputMessages output)
+        protected override bool InternalValidateData(Artech.Common.Diagnostics.OutputMessages output)
         {
             bool result = true;
 
@@ -40,11 +45,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return base.InternalValidateData(output) && result;
         }
 
-        Jalnora.GXplorer.Common.Objects.QueryObject IBusinessAnalysisQueryItem.QueryObject
+        Artech.GXplorer.Common.Objects.QueryObject IBusinessAnalysisQueryItem.QueryObject
         {
             // Resolves the stored reference against this node's model; yields null when no query
             // is set or the resolved object is not a query.
-            get { return this.QueryObject == null ? null : this.QueryObject.GetKBObject(this.Model) as Jalnora.GXplorer.Common.Objects.QueryObject; }
+            get { return this.QueryObject == null ? null : this.QueryObject.GetKBObject(this.Model) as Artech.GXplorer.Common.Objects.QueryObject; }
         }
         string IBusinessAnalysisQueryItem.AdditionalConditions
         {
@@ -55,7 +60,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// <summary>
         /// Exposes the resolved image object, not the raw reference kept in IconImage.
         /// </summary>
-        Jalnora.Genexus.Common.Objects.Image IBusinessAnalysisQueryItem.Icon { get { return this.IconKBObject; } }
+        Artech.Genexus.Common.Objects.Image IBusinessAnalysisQueryItem.Icon { get { return this.IconKBObject; } }
         bool IBusinessAnalysisQueryItem.Collapsible { get { return this.Collapsible; } }
         bool IBusinessAnalysisQueryItem.StartCollapsed { get { return this.StartCollapsed; } }
         ComponentPosition IBusinessAnalysisQueryItem.ComponentPosition { get { return this.ComponentPosition; } }
@@ -162,14 +167,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         #region Properties methods
 
-        public Jalnora.Genexus.Common.Objects.Image IconKBObject
+        public Artech.Genexus.Common.Objects.Image IconKBObject
         {
             get
             {
                 // Resolves the image through the form designer part's model, unlike the query
                 // reference, which uses this node's Model; null when no icon is set or the object
                 // is not an image.
-                return IconImage == null ? null : IconImage.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
+                return IconImage == null ? null : IconImage.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Image;
             }
         }
         #endregion Properties methods

@@ -4,14 +4,14 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Drawing;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Types;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.GXplorer.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Types;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Architecture.Common.Objects;
+using Artech.GXplorer.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
@@ -19,7 +19,7 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using LanviRa.Utils;
 
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

@@ -7,17 +7,17 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Properties;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Properties;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.Types;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.GXplorer.Common.Objects;
+using Artech.Genexus.Common.Types;
+using Artech.Architecture.Common.Objects;
+using Artech.GXplorer.Common.Objects;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -114,7 +114,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [Category("Data Bindings")]
         [DefaultValue("")]
         [NodePropertyDefinition]
-        [KBObjectReferenceSettings(typeof(QueryObject), typeof(Genexus.Common.Objects.DataProvider))]
+        [KBObjectReferenceSettings(typeof(QueryObject), typeof(Artech.Genexus.Common.Objects.DataProvider))]
         public KBObjectReference Object
         {
             get { return GetPropertyValue<KBObjectReference>(ObjectPropertyName); }
@@ -778,7 +778,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // The cast is made with as, so a parts owner that is not a web panel makes webPanelVar
             // null.
-            Genexus.Common.Objects.WebPanel webPanelVar = varPart.KBObject as Genexus.Common.Objects.WebPanel;
+            Artech.Genexus.Common.Objects.WebPanel webPanelVar = varPart.KBObject as Artech.Genexus.Common.Objects.WebPanel;
 
             Variable var = new Variable(webPanelVar.Variables) { Name = DragAndDropVariable };
             DataType.ParseInto(webPanelVar.Model, "QueryViewerDragAndDropData, GeneXusReporting", var);

@@ -5,7 +5,6 @@ using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
-using Jalnora.SELDAZO.ObjectDesigner.Generator.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

@@ -3,32 +3,22 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Artech.Architecture.Common.Attributes;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Framework;
 using Artech.Common.Framework.Commands;
-using Artech.Common.Framework.Selection;
 using Artech.Common.Framework.Services;
-using Artech.Common.Helpers.Types;
 using Artech.Common.Properties;
-using Artech.Common.Helpers.Structure.GraphNavigator;
 
 
 
 using Artech.Udm.Framework;
-using Artech.Udm.Framework.Attributes;
-using Artech.Udm.Framework.Collections;
-using Artech.Udm.Framework.Extensions;
 using Artech.Udm.Framework.References;
-using Artech.Udm.Framework.References.Extensions;
 
 
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Collections;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Properties;
@@ -37,127 +27,59 @@ using Artech.Genexus.Common.Parts;
 
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
-using Jalnora.SELDAZO.Common.Nodes;
-using Jalnora.SELDAZO.Common.UI.Helpers;
 
 
 
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.Categorization;
-using Jalnora.SELDAZO.ObjectDesigner.Categorization.Filter;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Jalnora.SELDAZO.ObjectDesigner.Controls;
-using Jalnora.SELDAZO.ObjectDesigner.DynamicTreeNodes.Services;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.ObjectDesigner.Generator.CustomAttributes;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.Interop.CustomizableGenerator;
-using Jalnora.SELDAZO.ObjectDesigner.Security;
-using Jalnora.SELDAZO.ObjectDesigner.Services;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Extensions;
-using Jalnora.SELDAZO.ObjectDesigner.UI;
-using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
-using Jalnora.SELDAZO.ObjectDesigner.Validators;
 
 using LanviRa.Resources;
 using LanviRa.Utils;
 
-using SELDAZO.Packages.Editors.UI.Descriptors;
-
-using LanviRa.ApplicationServices;
-using LanviRa.CleanupControls.Interop;
-using LanviRa.Common;
-using LanviRa.Common.Services;
 
 
-using LanviRa.AvailableVariablesServices.Services;
-using LanviRa.CollapsibleServices;
-using LanviRa.SDTVariableServices;
-using LanviRa.WebPanelGridServices.Interfaces;
-using LanviRa.WebPanelGridServices.Extensions.WorkWithPlusCalendarControl;
-using NotMatchingReferencesServices;
 
 
-using Jalnora.SELDAZO.WebPanelBuilderGen.DataProvider;
+
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Generator;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Binding;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Artech.Common.Exceptions;
-using Jalnora.SELDAZO.Common.Exceptions;
-using Jalnora.SELDAZO.ObjectDesigner.UI.Tree;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;
-using Jalnora.SELDAZO.Common.Validators;
-using Jalnora.SELDAZO.ObjectDesigner.Services.CustomizableServices;
-using Artech.Udm.Framework.Refactoring;
-using Jalnora.SELDAZO.ObjectDesigner.Model;
 using Artech.Common.Diagnostics;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Common.Services;
 
 
-using PanelBuilderCommonServices;
-using PanelBuilderCommonServices.Interfaces;
-using LanviRa.WebPanelGridServices.Interfaces;
 
 
 
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Generator;
-using LanviRa.WebPanelGridServices.Extensions.WorkWithPlusCalendarControl;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.Common.Helpers.Structure.GraphNavigator;
-using Artech.Common.Helpers.Object;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Generator;
-using Jalnora.SELDAZO.WebPanelBuilderGen.DataProvider;
 using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
-using Jalnora.SELDAZO.Common.Nodes;
-using Jalnora.SELDAZO.ObjectDesigner.Categorization;
 using Artech.Udm.Framework.References;
 using Artech.Common.Helpers;
-using Jalnora.SELDAZO.ObjectDesigner.Services;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Binding;
 using LanviRa.Resources;
 using Artech.Genexus.Common.Entities;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.Common.UI.Helpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Generator;
 using Artech.Udm.Framework;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Common;
 using Artech.Common.Properties;
-using Artech.Common.Options;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Controls;
-using Artech.Architecture.Common.Entities;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Artech.Genexus.Common.Properties;
 using Artech.Genexus.Common;
-using Artech.Architecture.Common.Collections;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Validators;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Validations;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Common.Services;
-using LanviRa.WebPanelGridServices.Extensions.HtmlGridSettings;
-using Jalnora.SELDAZO.CSharpDesigner.Common;
-using Jalnora.SELDAZO.CSharpDesigner.Common.Reference;
 using Artech.Common.Helpers.Structure;
-using Artech.Common.Helpers.Structure.GraphNavigator;
-using Artech.Common.Helpers.Types;
-using PanelBuilderCommonServices.Interfaces;
-using LanviRa.WebPanelGridServices.Helpers;
-using Artech.Common.Helpers.Logging;
-using Jalnora.SELDAZO.CSharpDesigner.CSharpServices.MasterService;
-using LanviRa.WebPanelGridScopedColumnsServices.Extensions;
-using LanviRa.WebPanelGridScopedColumnsServices.Utils;
-using Artech.Common.Helpers.ObjectCommons;
 
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
@@ -236,16 +158,16 @@ public partial class SDTVariableNode : Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDe
 
 	#pragma warning disable 1591
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-	public Jalnora.Genexus.Common.Objects.SDT GetSDTFromReference(Jalnora.Architecture.Common.Objects.KBObjectReference objref)
+	public Artech.Genexus.Common.Objects.SDT GetSDTFromReference(Artech.Architecture.Common.Objects.KBObjectReference objref)
 	{
 		// Null when the reference is null or points to an object that is not a structured type.
 		KBObject obj;
 		if ( objref != null )
 		{
 			obj = KBObject.FromKBReference(objref, Instance.Model);
-			if ( obj is Jalnora.Genexus.Common.Objects.SDT )
+			if ( obj is Artech.Genexus.Common.Objects.SDT )
 			{
-				return (Jalnora.Genexus.Common.Objects.SDT) obj;
+				return (Artech.Genexus.Common.Objects.SDT) obj;
 			}
 		}
 		return null;
@@ -313,9 +235,9 @@ public partial class SDTVariableNode : Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDe
 	// name inside it; levelSDT is String.Empty whenever only the type is found or nothing is
 	// found, and the result is null when the root is reached without a match.
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-	internal Jalnora.Architecture.Common.Objects.KBObjectReference GetParentSDTAndLevel(Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode node, out System.String levelSDT)
+	internal Artech.Architecture.Common.Objects.KBObjectReference GetParentSDTAndLevel(Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode node, out System.String levelSDT)
 	{
-		Jalnora.Architecture.Common.Objects.KBObjectReference result;
+		Artech.Architecture.Common.Objects.KBObjectReference result;
 		AttributesNode thisSDTAtts;
 		BaseGridNode baseGrid;
 		BaseGridNode parentGrid;
@@ -547,11 +469,11 @@ public partial class SDTVariableNode : Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDe
 			controlInfo = GetChildByType<ControlInfoNode>() ;
 			if ( controlInfo != null )
 			{
-				return controlInfo.InputType == Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions;
+				return controlInfo.InputType == Artech.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions;
 			}
-			Jalnora.Genexus.Common.Parts.SDT.SDTItem item;
-			item = (Jalnora.Genexus.Common.Parts.SDT.SDTItem) GetSDTFromReference(SDT).GetItem(FieldSpecifier);
-			return ((PropertiesObject) KBObject.Get(Instance.Model, item.BasedOn.Key)).GetPropertyValue<int>("InputType") == (int) Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions;
+			Artech.Genexus.Common.Parts.SDT.SDTItem item;
+			item = (Artech.Genexus.Common.Parts.SDT.SDTItem) GetSDTFromReference(SDT).GetItem(FieldSpecifier);
+			return ((PropertiesObject) KBObject.Get(Instance.Model, item.BasedOn.Key)).GetPropertyValue<int>("InputType") == (int) Artech.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions;
 		}
 	}
 	#pragma warning restore 1591

@@ -13,9 +13,7 @@ using System.IO;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-using Jalnora.SELDAZO.Common.ControlInfoHelpers.Data;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
-using Jalnora.SELDAZO.Common.Expressions;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Grid;
@@ -23,7 +21,6 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions.Pills;
 using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.CMS.Helpers.CMSGenerationHelpers;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
@@ -38,21 +35,23 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.Genexus.Common.Parts.Transactions;
 using Artech.Genexus.Common.Helpers;
-using Artech.Genexus.Common.Parts.Reports;
-using Artech.Genexus.Common.Parts.Reports.TABLE;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils.PropertiesDefinition;
-using LanviRa.Utils.KBObjectUtils;
+using static LanviRa.Utils.KBObjectUtils;
 using Jalnora.SELDAZO.Common.Helpers;
 using DataProvider = Artech.Genexus.Common.Objects.DataProvider;
 using LanviRa.Utils;
 
-using ControlInfoHelpers = Jalnora.SELDAZO.ObjectDesigner.CMS.Helpers.ControlInfoHelpers;
 using DataItemWithPillsHelper = Jalnora.SELDAZO.Common.Helpers.DataItemWithPillsHelper;
 using EDBTypeHelper = Jalnora.SELDAZO.Common.Helpers.EDBTypeHelper;
 using Jalnora.SELDAZO.ObjectDesigner.Exception;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using Messages = LanviRa.Resources.Messages;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
+using BasedOnReference = Artech.Genexus.Common.Parts.SDT.BasedOnReference;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -261,7 +260,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				valid = false;
 			}
 
-			var sdt = this.SDTObject as Jalnora.Genexus.Common.Objects.SDT;
+			var sdt = this.SDTObject as Artech.Genexus.Common.Objects.SDT;
 			if (sdt != null)
 			{
 				if (sdt.GetSDTItem(FieldSpecifier) == null)
@@ -272,7 +271,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			else
 			{
-				Jalnora.Genexus.Common.Objects.Transaction tranDef = this.SDTObject as Jalnora.Genexus.Common.Objects.Transaction;
+				Artech.Genexus.Common.Objects.Transaction tranDef = this.SDTObject as Artech.Genexus.Common.Objects.Transaction;
 				if (tranDef != null)
 				{
 					if (tranDef.GetAttribute(FieldSpecifier) == null)
@@ -787,12 +786,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					if (fieldSpecifier != null)
 					{
 						KBObject sdtObject = GetSDTObjectFromReference(properties.GetPropertyValue<KBObjectReference>(SDTPropertyName));
-						Jalnora.Genexus.Common.Objects.SDT sdt = sdtObject as Jalnora.Genexus.Common.Objects.SDT;
+						Artech.Genexus.Common.Objects.SDT sdt = sdtObject as Artech.Genexus.Common.Objects.SDT;
 						if (sdt != null)
 							value = sdt.GetSDTItem(fieldSpecifier) != null ? sdt.GetSDTItem(fieldSpecifier).Description : null;
 						else
 						{
-							Jalnora.Genexus.Common.Objects.Transaction tran = sdtObject as Jalnora.Genexus.Common.Objects.Transaction;
+							Artech.Genexus.Common.Objects.Transaction tran = sdtObject as Artech.Genexus.Common.Objects.Transaction;
 							if (tran != null)
 								value = tran.GetAttribute(fieldSpecifier) != null && tran.GetAttribute(fieldSpecifier).Attribute != null ? tran.GetAttribute(fieldSpecifier).Attribute.Description : null;
 						}
@@ -895,7 +894,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private SDTItem PropertyToSDTITem(IPropertyBag properties)
 		{
-			Jalnora.Genexus.Common.Objects.SDT sdt = GetSDTObjectFromReference(properties.GetPropertyValue<KBObjectReference>(SDTPropertyName)) as Jalnora.Genexus.Common.Objects.SDT;
+			Artech.Genexus.Common.Objects.SDT sdt = GetSDTObjectFromReference(properties.GetPropertyValue<KBObjectReference>(SDTPropertyName)) as Artech.Genexus.Common.Objects.SDT;
 			if (sdt != null && properties.GetPropertyValue<string>(FieldSpecifierPropertyName) != null)
 			{
 				return sdt.GetSDTItem(properties.GetPropertyValue<string>(FieldSpecifierPropertyName));
@@ -908,8 +907,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (basedOnRef != null) {
 				KBObject basedOn = KBObject.Get(model, basedOnRef.Key);
-				if ((basedOn is Jalnora.Genexus.Common.Objects.Domain && (basedOn as Jalnora.Genexus.Common.Objects.Domain).Type == eDBType.IMAGE) ||
-					(basedOn is Jalnora.Genexus.Common.Objects.Attribute && (basedOn as Jalnora.Genexus.Common.Objects.Attribute).Type == eDBType.IMAGE) )
+				if ((basedOn is Artech.Genexus.Common.Objects.Domain && (basedOn as Artech.Genexus.Common.Objects.Domain).Type == eDBType.IMAGE) ||
+					(basedOn is Artech.Genexus.Common.Objects.Attribute && (basedOn as Artech.Genexus.Common.Objects.Attribute).Type == eDBType.IMAGE) )
 					return true;
 			}
 
@@ -921,12 +920,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (basedOnRef != null)
 			{
 				KBObject basedOn = KBObject.Get(model, basedOnRef.Key);
-				var domain = basedOn as Jalnora.Genexus.Common.Objects.Domain;
+				var domain = basedOn as Artech.Genexus.Common.Objects.Domain;
 				if (domain != null && IsDateVariable(domain.Type))
 				{
 					return true;
 				}
-				var attribute = basedOn as Jalnora.Genexus.Common.Objects.Attribute;
+				var attribute = basedOn as Artech.Genexus.Common.Objects.Attribute;
 				return attribute != null && IsDateVariable(attribute.Type);
 			}
 
@@ -948,7 +947,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return new ClassType(model, dateTheme);
 			if (eDBType == eDBType.DATETIME)
 				return new ClassType(model, dateTimeTheme);
-			if (IsControlInfo(LanviRaControlType_Enum.Checkbox) || IsControlInfo(LanviRaControlType_Enum.Switch))
+			if (IsControlInfo(LanviRaControlType_Enum.CheckBox) || IsControlInfo(LanviRaControlType_Enum.Switch))
 			{
 				return new ClassType(model, checkBoxTheme);
 			}
@@ -980,7 +979,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public string GenerateWebDescription
 		{
-			get { return WebForm.TextBlock(ControlNames.GetActualControlName("TextBlock_var_{InternalName}", this.InternalName), DescriptionTheme != null ? DescriptionTheme.ToString() : string.Empty, Description) +( !Readonly && Required ? WebForm.TextBlock(string.Format("TextBlock_var_Required_{0}", this.InternalName), RequiredSymbolTheme != null ? RequiredSymbolTheme.ToString() : string.Empty, RequiredSymbol) : string.Empty); }
+			get { return WebForm.TextBlock(LanviRa.Utils.ControlNames.GetActualControlName("TextBlock_var_{InternalName}", this.InternalName), DescriptionTheme != null ? DescriptionTheme.ToString() : string.Empty, Description) +( !Readonly && Required ? WebForm.TextBlock(string.Format("TextBlock_var_Required_{0}", this.InternalName), RequiredSymbolTheme != null ? RequiredSymbolTheme.ToString() : string.Empty, RequiredSymbol) : string.Empty); }
 		}
 
 		#region Cancel and Accept methods
@@ -1203,7 +1202,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public IEnumerable<VariableDefinition> GetVariables()
 		{
 			IEnumerable<VariableDefinition> variables = Enumerable.Empty<VariableDefinition>();
-			Jalnora.Genexus.Common.Objects.Domain enumeratedDomain;
+			Artech.Genexus.Common.Objects.Domain enumeratedDomain;
 			Jalnora.SELDAZO.Common.Helpers.EDBTypeHelper.IsBasedOnEnumeratedDomain(TypeInfo, out enumeratedDomain);
 			if (HasDynamicComboboxLanviRaControlType() || HasToggleLanviRaControlType() || HasSuggestLanviRaControlType())
 			{
@@ -1527,7 +1526,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					ControlInfoNode controlInfoNode = GetChildByType<ControlInfoNode>();
 					if (controlInfoNode != null)
 					{
-						return controlInfoNode.InputType == Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions;
+						return controlInfoNode.InputType == Artech.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions;
 					}
 
 					PropertiesObject attBasedOn = StructureObject.GetBasedOn(FieldSpecifier);
@@ -1652,7 +1651,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				classes = WebLayoutHelper.GetHTMLColumnClasses(false);
 			}
 			string themesColumnClassConcat;
-			if (ConditionalCellClasses == null || Jalnora.Common.Collections.Enumerable.IsEmpty(ConditionalCellClasses.ConditionalClasses))
+			if (ConditionalCellClasses == null || !ConditionalCellClasses.ConditionalClasses.Any())
 			{
 				if (!string.IsNullOrEmpty(rowClass))
 				{
@@ -1747,18 +1746,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ControlInfoNode controlInfo = GetChildByType<ControlInfoNode>();
 			switch (controlInfo?.ControlType)
 			{				
-				case LanviRaControlType_Enum.ImageRegionSelector:
-					LanviRaExtendedControlsHelper.AppendImageRegionSelectorInitialization(sb, GetControlNameFromId(ControlsId.Variable), controlInfo.ImageRegionsDefinitionDataprovider?.GetKBObject(Model) as Jalnora.Genexus.Common.Objects.DataProvider, controlInfo.ImageRegionsDefinitionDataproviderParameters?.Data);
+				case LanviRaControlType_Enum.ImageRegionSelectorLanviRa:
+					LanviRaExtendedControlsHelper.AppendImageRegionSelectorInitialization(sb, GetControlNameFromId(ControlsId.Variable), controlInfo.ImageRegionsDefinitionDataprovider?.GetKBObject(Model) as Artech.Genexus.Common.Objects.DataProvider, controlInfo.ImageRegionsDefinitionDataproviderParameters?.Data);
 					break;
-				case LanviRaControlType_Enum.ColorOptionPicker:
-					LanviRaExtendedControlsHelper.AppendColorOptionPickerInitialization(sb, GetControlNameFromId(ControlsId.Variable), controlInfo.ColorOptionPickerDataprovider?.GetKBObject(Model) as Jalnora.Genexus.Common.Objects.DataProvider, controlInfo.ColorOptionPickerDataproviderParameters?.Data);
+				case LanviRaControlType_Enum.ColorOptionPickerLanviRa:
+					LanviRaExtendedControlsHelper.AppendColorOptionPickerInitialization(sb, GetControlNameFromId(ControlsId.Variable), controlInfo.ColorOptionPickerDataprovider?.GetKBObject(Model) as Artech.Genexus.Common.Objects.DataProvider, controlInfo.ColorOptionPickerDataproviderParameters?.Data);
 					break;
-				case LanviRaControlType_Enum.NumericSlider:
+				case LanviRaControlType_Enum.NumericSliderLanviRa:
 					LanviRaExtendedControlsHelper.AppendNumericSliderInitialization(sb, GetControlNameFromId(ControlsId.Variable),
 						controlInfo.NumericControlTypeMinValue, controlInfo.NumericControlTypeMaxValue, controlInfo.NumericControlTypeStep,
 						controlInfo.NumericSliderNumberVisible, controlInfo.NumericSliderNumberReadonly);
 					break;
-				case LanviRaControlType_Enum.SplitDatepicker:
+				case LanviRaControlType_Enum.SplitDatepickerLanviRa:
 					LanviRaExtendedControlsHelper.AppendSplitDatepickerInitialization(sb, GetControlNameFromId(ControlsId.Variable), controlInfo);
 					break;
 			}
@@ -1787,7 +1786,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ControlInfoNode controlInfoNode = GetChildByType<ControlInfoNode>();
 			if (controlInfoNode == null)
 				return false;
-			return controlInfoNode.ControlType == LanviRaControlType_Enum.Dynamiccombobox;
+			return controlInfoNode.ControlType == LanviRaControlType_Enum.DynamicComboBoxLanviRa;
 		}
 
 		private bool HasToggleLanviRaControlType()
@@ -1795,7 +1794,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ControlInfoNode controlInfoNode = GetChildByType<ControlInfoNode>();
 			if (controlInfoNode == null)
 				return false;
-			return controlInfoNode.ControlType == LanviRaControlType_Enum.Toggle;
+			return controlInfoNode.ControlType == LanviRaControlType_Enum.ToggleLanviRa;
 		}
 
 		private bool HasSuggestLanviRaControlType()
@@ -1803,7 +1802,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ControlInfoNode controlInfoNode = GetChildByType<ControlInfoNode>();
 			if (controlInfoNode == null)
 				return false;
-			return controlInfoNode.ControlType == LanviRaControlType_Enum.Suggest;
+			return controlInfoNode.ControlType == LanviRaControlType_Enum.SuggestLanviRa;
 		}
 
 		#region IDataItemDefinition
@@ -1918,7 +1917,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public IncludeAggregation_Enum IncludeAggregation => IncludeAggregation_Enum.NotSet;
 
-		public Jalnora.Genexus.Common.Objects.Attribute AggregateBy => null;
+		public Artech.Genexus.Common.Objects.Attribute AggregateBy => null;
 
 		public string IsVisibleColumnVariableName => GetVariableNameFromId(VariablesInternalId.IsVisibleSDTVariable);
 
@@ -1948,7 +1947,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return false;
 		}
 
-		public Jalnora.Udm.Framework.EntityKey AttributeBasedOn()
+		public Artech.Udm.Framework.EntityKey AttributeBasedOn()
 		{
 			return null;
 		}

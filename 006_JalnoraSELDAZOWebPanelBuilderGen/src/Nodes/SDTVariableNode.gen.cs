@@ -1,7 +1,6 @@
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using System;
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
     using System.Linq;
@@ -230,7 +229,7 @@ Jalnora.SELDAZO.Common.CommonGenerationHelpers.GridHelper.AppendSELDAZODynamicCo
                 {
                     // If the control property is not a DataProvider, the as cast passes null to
                     // the helper.
-                    SELDAZO.Common.CommonGenerationHelpers.GridHelper.AppendControlInfoInitialization(sb, this.GetPropertyValue("Variable"), controlInfoNode.GetControlPropertyValue(ControlPropertyId_Enum.DataProvider, this) as Jalnora.Genexus.Common.Objects.DataProvider, controlInfoNode.GetControlPropertyValue(Jalnora.SELDAZO.Common.ControlPropertyId_Enum.DataProviderText));
+                    SELDAZO.Common.CommonGenerationHelpers.GridHelper.AppendControlInfoInitialization(sb, this.GetPropertyValue("Variable"), controlInfoNode.GetControlPropertyValue(ControlPropertyId_Enum.DataProvider, this) as Artech.Genexus.Common.Objects.DataProvider, controlInfoNode.GetControlPropertyValue(Jalnora.SELDAZO.Common.ControlPropertyId_Enum.DataProviderText));
                 }
                 if ( controlInfoNode != null && controlInfoNode.ControlType == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.LanviRaDynamicSuggestControl )
                 {

@@ -1,4 +1,3 @@
-using Jalnora.SELDAZO.WebPanelBuilderGen.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,7 +77,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     ControlInfoNode controlInfoNode = base.GetChildByType<ControlInfoNode>();
                     if (controlInfoNode != null)
                     {
-                        return controlInfoNode.InputType == Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions;
+                        return controlInfoNode.InputType == Artech.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions;
                     }
 
                     else

@@ -2,14 +2,10 @@ using System;
 using System.Text;
 using System.Xml.Serialization;
 
-using Artech.Architecture.Common.Attributes;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
-using Artech.Architecture.UI.Framework.Attributes;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Objects.Properties;
 using Artech.Genexus.Common.Parts.SDT;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
@@ -25,20 +21,11 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using Artech.Udm;
 using Artech.Udm.Framework;
-using Artech.Udm.Framework.Attributes;
-using Artech.Udm.Framework.Locations;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
-using Jalnora.SELDAZO.CSharpGenerator;
-using Jalnora.SELDAZO.Genexus.Expressions;
-using Jalnora.SELDAZO.Genexus.Expressions.UDM;
-using Jalnora.SELDAZO.Genexus.Expressions.Generator;
 using System.Linq;
 using LanviRa.Utils;
 using LanviRa.Resources;
-using LanviRa.Utils.UDMUI;
 using LanviRa.Utils.UI;
-using Jalnora.SELDAZO.ObjectDesigner.AvailableCodeElements;
-using Jalnora.SELDAZO.ObjectDesigner.Source.UDM;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -321,7 +308,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 		return false;
 		}
-		public Jalnora.Udm.Framework.EntityKey AttributeBasedOn()
+		public Artech.Udm.Framework.EntityKey AttributeBasedOn()
 		{
 			return null;
 		}

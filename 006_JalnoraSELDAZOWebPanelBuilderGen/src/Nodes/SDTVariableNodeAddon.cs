@@ -2,24 +2,17 @@ using System.Design;
 using System.ComponentModel;
 
 using Artech.Genexus.Common.Parts.SDT;
-using Artech.Genexus.Common.Parts.WebComponents;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.Descriptors;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Interfaces;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Utils;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Node.Interface;
-using Jalnora.SELDAZO.Common.Utils;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -59,7 +52,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		// AutoResize.
 		[BaseDesignerNodeVisibleResolver("AutoResize")]
 		[BaseDesignerNodeDefaultValueResolver("BasedOn")]
-		[NodePropertyDefinition(ValidResolverType = typeof(Jalnora.Genexus.Common.Resolvers.MeasureValidResolver))]
+		[NodePropertyDefinition(ValidResolverType = typeof(Artech.Genexus.Common.Resolvers.MeasureValidResolver))]
 		[Category("Appearance")]
 		public string Width
 		{
@@ -67,7 +60,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			set { this.SetPropertyValue("Width", value); } 
 		}
 
-		[NodePropertyDefinition(ValidResolverType = typeof(Jalnora.Genexus.Common.Resolvers.MeasureValidResolver))]
+		[NodePropertyDefinition(ValidResolverType = typeof(Artech.Genexus.Common.Resolvers.MeasureValidResolver))]
 		[BaseDesignerNodeVisibleResolver("AutoResize")]
 		[BaseDesignerNodeDefaultValueResolver("BasedOn")]
 		[Category("Appearance")]
@@ -133,7 +126,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		// Decides whether the property editor shows a property. Any name without a case here
 		// throws, so a new property that uses a visible resolver needs a matching case.
-		public bool IsVisibleProperty(string propertyName, Jalnora.Common.Properties.IPropertyBag propertyBag)
+		public bool IsVisibleProperty(string propertyName, Artech.Common.Properties.IPropertyBag propertyBag)
 		{
 			switch (propertyName)
 			{

@@ -1,33 +1,25 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Artech.Architecture.Common;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Helpers;
 using Artech.Common.Properties;
-using Artech.Common.Structure.Tree;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.Parts.SDT;
 using Artech.Genexus.Common.Resolvers;
 using Artech.Genexus.Common.Types;
-using Jalnora.SELDAZO.ObjectDesigner.Generator.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.Tree;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.WebPanelBuilderGen.ControlsMapping;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
-using Jalnora.SELDAZO.WebPanelBuilderGen.SDT;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using SELDAZO.Packages.Editors.UI.Helpers;
-using Jalnora.SELDAZO.WebPanelBuilderGen.VariableGenerator;
 using SCat = Jalnora.SELDAZO.WebPanelBuilderGen.VariableGenerator.WebPanelVariableCategories_Enum;
 
 

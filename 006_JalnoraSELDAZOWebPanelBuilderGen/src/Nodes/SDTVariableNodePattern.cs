@@ -4,86 +4,29 @@ using System.Collections;
 using System.Drawing.Design;
 using System.Linq;
 
-using Jalnora.Common.Properties;
-using Jalnora.Common.Helpers.Types;
-using Jalnora.Udm.Framework;
-using Jalnora.Architecture.Common.Types;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Architecture.UI.Framework.Packages;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.TypeConvertors;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.CrossReferenceNavigation;
-using Jalnora.Genexus.Common.Entities.Design;
-using Jalnora.Genexus.Common.Parts.SDT;
-using Jalnora.Genexus.Common.DirtyProperties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.POProperties;
+using Artech.Common.Properties;
+using Artech.Udm.Framework;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Architecture.UI.Framework.Packages;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Genexus.Common;
 
-using Jalnora.SELDAZO.Common.Description;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Helpers.SDT;
-using Jalnora.SELDAZO.Common.Helpers.Transactions;
-using Jalnora.SELDAZO.Common.Helpers.Grid;
-using Jalnora.SELDAZO.Common.Helpers.Application;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UI.Forms.Base;
-using Jalnora.SELDAZO.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.GridPages;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.GridPages.PropertyProviders;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Intelligence;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.DynamicCombo;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Common;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.HelpersProvider;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Resources;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Attributes;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Choices;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.DynamicForm;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.DynamicForm.Wizard;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.DynamicForm.PropertyProviders;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Events;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Events.GridEvents;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Events.GridEvents.Compatibility;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Events.GridEvents.Generator;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Events.GridEvents.Generator.Events;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Events.GridEvents.Generator.Methods;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Events.GridEvents.Generator.Validations;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Events.GridEvents.Generator.Variables;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Events.GridEvents.Generator.Controls;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Events.GridEvents.Generator.Controls.Variables;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Intelligence;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Intelligence.Search;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Intelligence.Search.Cachers;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Execution;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Execution.CompatIssues;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Execution.CompatIssues.Grids;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Execution.CompatIssues.Grids.Available;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Execution.CompatIssues.Grids.Available.ConditionalStyles;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Execution.CompatIssues.Grids.Available.Generation;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Execution.CompatIssues.Grids.Generation;
-using Jalnora.SELDAZO.Common.CommonGenerationHelpers.Execution.BehavioralTraits;
-using Jalnora.SELDAZO.Common.BehavioralTrait;
-using Jalnora.SELDAZO.Common.Objects;
-using Jalnora.SELDAZO.Common.Json;
-using Jalnora.SELDAZO.Common.Json.Description;
-using Jalnora.SELDAZO.SELDAZOEnterprisePackage.Integration.Controls;
-using Jalnora.SELDAZO.ObjectDesigner.Generator.Events;
-using Jalnora.SELDAZO.ObjectDesigner.UI.Forms;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Implementations;
 using LanviRa.Utils;
 
 using PropertyDescriptor = Jalnora.SELDAZO.Common.Description.PropertyDescriptor;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.Core.UI.Properties;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -252,7 +195,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         // The specifier may point below the top of the structure, so the item is looked up through
         // the hierarchy instead of by a top-level name.
-        public void DefineVariableBasedOnSDTITem(Jalnora.Genexus.Common.Variable var)
+        public void DefineVariableBasedOnSDTITem(Artech.Genexus.Common.Variable var)
         {
             var sdt = GetSDTFromReference(SDT);
             var item = (SDTItem) sdt.GetHierarchyItemFromSpecifier(this.FieldSpecifier); 
@@ -271,7 +214,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // The out value is what counts here. It is the enumerated domain the type is based on,
             // if any, and it is passed on so domain-backed controls can list the domain's values.
-            Jalnora.Genexus.Common.Objects.Domain boundDomain;
+            Artech.Genexus.Common.Objects.Domain boundDomain;
             EDBTypeHelper.IsBasedOnEnumeratedDomain(this.TypeInfo, out boundDomain);
 
             if (HasDynamicComboboxLanviRaControlType() || HasToggleLanviRaControlType() ||
@@ -289,7 +232,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     "SELDAZODynamicComboSourceDPItem",
                     "DomainElement",
                     base.GetChildByType<ControlInfoNode>().DataSourceFrom,
-                    ((Jalnora.Udm.Framework.Entity)base.GetChildByType<ControlInfoNode>().ItemCategory.GetKBObject(base.Model)).Name,
+                    ((Artech.Udm.Framework.Entity)base.GetChildByType<ControlInfoNode>().ItemCategory.GetKBObject(base.Model)).Name,
                     boundDomain,
                     base.GetChildByType<ControlInfoNode>().DataProvider.GetKBObject(base.Model) as DataProvider,
                     "MatchCount",
@@ -307,7 +250,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (node == null)
                 return false;
 
-            return (node.DataSourceFrom == Jalnora.Genexus.Common.Objects.GenexusMetadataDataSources.DataProvider);
+            return (node.DataSourceFrom == Artech.Genexus.Common.Objects.GenexusMetadataDataSources.DataProvider);
         }
 
         // An iterator variable applies only when values come from an expression; with no
@@ -318,7 +261,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (node == null)
                 return false;
 
-            return (node.DataSourceFrom == Jalnora.Genexus.Common.Objects.GenexusMetadataDataSources.Expression);
+            return (node.DataSourceFrom == Artech.Genexus.Common.Objects.GenexusMetadataDataSources.Expression);
         }
 
         #endregion

@@ -13,7 +13,6 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Resources;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -161,17 +160,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return controlInfo.ControlType == controlType;
 
 			// The cast assumes FieldSpecifier resolves to a plain SDT item.
-			Jalnora.Genexus.Common.Parts.SDT.SDTItem item = (Jalnora.Genexus.Common.Parts.SDT.SDTItem)GetSDTFromReference(SDT).Get(FieldSpecifier);
+			Artech.Genexus.Common.Parts.SDT.SDTItem item = (Artech.Genexus.Common.Parts.SDT.SDTItem)GetSDTFromReference(SDT).Get(FieldSpecifier);
 			if (item.BasedOn == null)
 				return false;
 			KBObject objBase = this.Context.Model.Objects.Get(item.BasedOn.Key);
 			if (objBase != null)
 			{
-				if (objBase is Jalnora.Genexus.Common.Objects.Attribute)
-					return ((Jalnora.Genexus.Common.Objects.Attribute)objBase).GetPropertyValue<int>("ControlType") == (int)controlType;
+				if (objBase is Artech.Genexus.Common.Objects.Attribute)
+					return ((Artech.Genexus.Common.Objects.Attribute)objBase).GetPropertyValue<int>("ControlType") == (int)controlType;
 
-				if (objBase is Jalnora.Genexus.Common.Objects.Domain)
-					return ((Jalnora.Genexus.Common.Objects.Domain)objBase).GetPropertyValue<int>("ControlType") == (int)controlType;
+				if (objBase is Artech.Genexus.Common.Objects.Domain)
+					return ((Artech.Genexus.Common.Objects.Domain)objBase).GetPropertyValue<int>("ControlType") == (int)controlType;
 			}
 			return false;
 		}
@@ -190,21 +189,21 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// collection becomes "A.Item(0).B".
 			string[] fieldSpecifierParts = FieldSpecifier.Split(new char[] { '.' });
 			StringBuilder sb = new StringBuilder();
-			Jalnora.Genexus.Common.Objects.SDT sdt = GetSDTFromReference(SDT);
-			Jalnora.Genexus.Common.Parts.SDTStructurePart structureParts = sdt.Parts.Get<Jalnora.Genexus.Common.Parts.SDTStructurePart>();
-			IEnumerable<Jalnora.Common.Helpers.Structure.IStructureItem> structItems;
-			Jalnora.Genexus.Common.Parts.SDT.ISDTStructureItem currentItem = (Jalnora.Genexus.Common.Parts.SDT.ISDTStructureItem)structureParts.Root;
+			Artech.Genexus.Common.Objects.SDT sdt = GetSDTFromReference(SDT);
+			Artech.Genexus.Common.Parts.SDTStructurePart structureParts = sdt.Parts.Get<Artech.Genexus.Common.Parts.SDTStructurePart>();
+			IEnumerable<Artech.Common.Helpers.Structure.IStructureItem> structItems;
+			Artech.Genexus.Common.Parts.SDT.ISDTStructureItem currentItem = (Artech.Genexus.Common.Parts.SDT.ISDTStructureItem)structureParts.Root;
 			int lastMatchedIndex = 0;
 			for (int i = 0; i < fieldSpecifierParts.Length; i++)
 			{
-				if (!(currentItem is Jalnora.Genexus.Common.Parts.SDT.SDTLevel))
+				if (!(currentItem is Artech.Genexus.Common.Parts.SDT.SDTLevel))
 				{
 					// A non-level item has no children, so any remaining segments cannot be
 					// resolved. They are left unmatched, and the index check after the loop turns
 					// this into null.
 					break;
 				}
-				Jalnora.Genexus.Common.Parts.SDT.SDTLevel level = (Jalnora.Genexus.Common.Parts.SDT.SDTLevel)currentItem;
+				Artech.Genexus.Common.Parts.SDT.SDTLevel level = (Artech.Genexus.Common.Parts.SDT.SDTLevel)currentItem;
 				string fieldSpecifier = fieldSpecifierParts[i];
 				if (i > 0)
 				{
@@ -213,7 +212,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (level.IsCollection)
 					sb.Append("Item(0)."); //collection levels subfields are accessed with Level.Item attribute format
 				sb.Append(fieldSpecifier);
-				structItems = level.Items.Where(s => ((ISDTStructureItem)s).Properties.GetPropertyValue(Jalnora.Genexus.Common.Properties.SDTItem.PropertyControlName) == fieldSpecifier);
+				structItems = level.Items.Where(s => ((ISDTStructureItem)s).Properties.GetPropertyValue(Artech.Genexus.Common.Properties.SDTItem.PropertyControlName) == fieldSpecifier);
 				// A segment that matches nothing at a level is a design error and stops generation
 				// with an exception, rather than producing a partial path.
 				if (structItems.Count() <= 0)
@@ -224,7 +223,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			// A path that ends on a level (a whole sub-structure or collection) yields null, not a
 			// sub-field specifier.
-			if (currentItem is Jalnora.Genexus.Common.Parts.SDT.SDTLevel)
+			if (currentItem is Artech.Genexus.Common.Parts.SDT.SDTLevel)
 				return null;
 			// True when the loop stopped early on a non-level item before using every segment. The
 			// path then runs past a leaf, so no specifier is returned.
@@ -261,12 +260,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					ControlInfoNode controlInfo = GetChildByType<ControlInfoNode>();
 					if (controlInfo == null)
 					{
-						Jalnora.Genexus.Common.Parts.SDT.SDTItem item = (Jalnora.Genexus.Common.Parts.SDT.SDTItem)GetSDTFromReference(SDT).Get(FieldSpecifier);
+						Artech.Genexus.Common.Parts.SDT.SDTItem item = (Artech.Genexus.Common.Parts.SDT.SDTItem)GetSDTFromReference(SDT).Get(FieldSpecifier);
 						KBObject kbObject = this.Context.Model.Objects.Get(item.BasedOn.Key);
 						return kbObject.GetPropertyValue<int>("InputType") == 1;
 					}
 					else
-						return Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions == controlInfo.ControlInputType;
+						return Artech.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions == controlInfo.ControlInputType;
 				}
 				return false;
 			}

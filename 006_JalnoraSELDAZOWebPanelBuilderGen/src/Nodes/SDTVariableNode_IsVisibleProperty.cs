@@ -1,12 +1,11 @@
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
 	using System.Runtime.CompilerServices;
-	using Jalnora.Common.Properties;
-	using Jalnora.Genexus.Common.Parts.SDT;
+	using Artech.Common.Properties;
+	using Artech.Genexus.Common.Parts.SDT;
 	using Jalnora.SELDAZO.ObjectDesigner.UDM;
 	using Jalnora.SELDAZO.ObjectDesigner.Generator;
 	using Jalnora.SELDAZO.ObjectDesigner.Interop;
-	using Jalnora.SELDAZO.ObjectDesigner.Properties;
 	using Jalnora.SELDAZO.Common;
 	using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 	using Jalnora.SELDAZO.Common.CodeParseHelper;

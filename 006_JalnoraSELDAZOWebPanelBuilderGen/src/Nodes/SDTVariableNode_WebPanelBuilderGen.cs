@@ -7,16 +7,13 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Resources;
-using LanviRa.ToolsInfoData;
-using Jalnora.Genexus.Common;
-using Jalnora.Udm.Framework;
-using Jalnora.SELDAZO.ObjectDesigner.Nodes.Dialogs;
+using Artech.Genexus.Common;
+using Artech.Udm.Framework;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.Common.Properties;
-using Jalnora.SELDAZO.ObjectDesigner.Nodes.Blocks;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

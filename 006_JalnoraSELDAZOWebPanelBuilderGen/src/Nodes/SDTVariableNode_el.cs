@@ -91,11 +91,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				} 
 			}
-			else if((refType is Jalnora.Genexus.Common.Objects.Attribute))
+			else if((refType is Artech.Genexus.Common.Objects.Attribute))
 			{
 
-				Jalnora.Genexus.Common.Objects.Attribute attTypeAtt = refType as Jalnora.Genexus.Common.Objects.Attribute;
-				if ( (((Jalnora.Genexus.Common.Objects.Attribute)attTypeAtt).Type == eDBType.IMAGE)
+				Artech.Genexus.Common.Objects.Attribute attTypeAtt = refType as Artech.Genexus.Common.Objects.Attribute;
+				if ( (((Artech.Genexus.Common.Objects.Attribute)attTypeAtt).Type == eDBType.IMAGE)
 
 
 				){ 
@@ -135,12 +135,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				} 
 			}
-			else if((refType is Jalnora.Genexus.Common.Objects.Attribute))
+			else if((refType is Artech.Genexus.Common.Objects.Attribute))
 			{
 
-				Jalnora.Genexus.Common.Objects.Attribute attTypeAtt = refType as Jalnora.Genexus.Common.Objects.Attribute;
-				if ( (((Jalnora.Genexus.Common.Objects.Attribute)attTypeAtt).Type == eDBType.DATE)
-                                                || (((Jalnora.Genexus.Common.Objects.Attribute)attTypeAtt).Type == eDBType.DATETIME)
+				Artech.Genexus.Common.Objects.Attribute attTypeAtt = refType as Artech.Genexus.Common.Objects.Attribute;
+				if ( (((Artech.Genexus.Common.Objects.Attribute)attTypeAtt).Type == eDBType.DATE)
+                                                || (((Artech.Genexus.Common.Objects.Attribute)attTypeAtt).Type == eDBType.DATETIME)
 
 
 				){ 
@@ -215,8 +215,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	
 // The required symbol text block follows the description only when the field is editable and
 // required, so a read-only required field shows no symbol.
-return Jalnora.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock_var_{InternalName}".Replace("{InternalName}", InternalName), (DescriptionTheme == null ? string.Empty : DescriptionTheme.ToString()), Description) + 
-				((!Readonly && Required) ? Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(string.Format("TextBlock_var_Required_{0}", InternalName), (RequiredSymbolTheme == null ? string.Empty : RequiredSymbolTheme.ToString()), RequiredSymbol) : string.Empty);
+return Artech.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock_var_{InternalName}".Replace("{InternalName}", InternalName), (DescriptionTheme == null ? string.Empty : DescriptionTheme.ToString()), Description) + 
+				((!Readonly && Required) ? Artech.Genexus.Common.Helpers.WebForm.TextBlock(string.Format("TextBlock_var_Required_{0}", InternalName), (RequiredSymbolTheme == null ? string.Empty : RequiredSymbolTheme.ToString()), RequiredSymbol) : string.Empty);
 
 	}
 	}
@@ -234,7 +234,7 @@ return Jalnora.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock_var_{Internal
 	AppendWebFormSpecificProperties(properties);
 	// The required mark is appended to the column title as " *" only when the field is editable;
 	// for example, "Name" becomes "Name *".
-	return Jalnora.Genexus.Common.Helpers.WebForm.GridVariable(
+	return Artech.Genexus.Common.Helpers.WebForm.GridVariable(
 	GetVariableSDT(),
 	gridClassName,
 	string.Format("{0}{1}", Description, !Readonly && Required  ? " *" : ""), 
@@ -248,7 +248,7 @@ return Jalnora.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock_var_{Internal
 	// text. That order is the order the pieces appear on the form.
 	var result = new System.Text.StringBuilder();
 	if (!string.IsNullOrEmpty(LeftText))
-		result.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(string.Format("{0}_var_LeftText", InternalName), (LeftTextTheme == null ? string.Empty : LeftTextTheme.ToString()), LeftText));
+		result.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(string.Format("{0}_var_LeftText", InternalName), (LeftTextTheme == null ? string.Empty : LeftTextTheme.ToString()), LeftText));
 
 	
 
@@ -258,12 +258,12 @@ return Jalnora.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock_var_{Internal
 	
 	GetPropertiesForAttributesSectionVariable(out properties1, out theme);
 	AppendWebFormSpecificProperties(properties1);
-	result.Append(Jalnora.Genexus.Common.Helpers.WebForm.Variable(GetVariableSDT(), theme, (ControlInfo)null, properties1));
+	result.Append(Artech.Genexus.Common.Helpers.WebForm.Variable(GetVariableSDT(), theme, (ControlInfo)null, properties1));
 
 
 	if (!string.IsNullOrEmpty(RightText))
 	
-		result.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(string.Format("{0}_var_RightText", InternalName), (RightTextTheme == null ? string.Empty : RightTextTheme.ToString()), RightText));
+		result.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(string.Format("{0}_var_RightText", InternalName), (RightTextTheme == null ? string.Empty : RightTextTheme.ToString()), RightText));
 
 
 	return result.ToString();

@@ -7,22 +7,20 @@ using System.Xml;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
-using Artech.Common.Helpers.Version;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Types;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
-using Jalnora.SELDAZO.ObjectDesigner.Extensibility;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.ObjectDesigner.Generator.Helpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.ObjectDesigner.Generator.UDM.ContentVariableDefs;
+using Jalnora.SELDAZO.ObjectDesigner;
+using ControlInfo = Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.ControlInfo;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -133,7 +131,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				else if (layoutSlotNode.PreferImageAttribute)
 				{
 					var outputVariable = new Variable(varPart);
-					outputVariable.Type = Jalnora.Genexus.Common.eDBType.IMAGE;
+					outputVariable.Type = Artech.Genexus.Common.eDBType.IMAGE;
 					yield return new FormVariable(outputVariable, VariablesId.EmptyVariable);
 				}
 				else if (layoutSlotNode.PreferAttributesBasedOnDomain != null)

@@ -22,6 +22,7 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common;
 using Artech.Udm.Framework.References;
+using ControlInfo = Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.ControlInfo;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -72,7 +73,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public GridSummaryRender_Enum GridSummaryRender
 		{
 			get { return base.GetPropertyValue<GridSummaryRender_Enum>(); }
-			set { base.SetPropertyValue(value); }
+			set { base.SetPropertyValue(nameof(GridSummaryRender), value); }
 		}
 
 		public enum GridSummaryRender_Enum
@@ -86,7 +87,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public string NoItemsSelectedCaption
 		{
 			get { return base.GetPropertyValue<string>(); }
-			set { base.SetPropertyValue(value); }
+			set { base.SetPropertyValue(nameof(NoItemsSelectedCaption), value); }
 		}
 
 		[NodePropertyDefinition()]
@@ -95,7 +96,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public string AllItemsCaption
 		{
 			get { return base.GetPropertyValue<string>(); }
-			set { base.SetPropertyValue(value); }
+			set { base.SetPropertyValue(nameof(AllItemsCaption), value); }
 		}
 
 		[NodePropertyDefinition()]
@@ -104,7 +105,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public string SelectedItemsCaption
 		{
 			get { return base.GetPropertyValue<string>(); }
-			set { base.SetPropertyValue(value); }
+			set { base.SetPropertyValue(nameof(SelectedItemsCaption), value); }
 		}
 
 		[NodePropertyDefinition()]
@@ -114,7 +115,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public ClassType RemoveItemActionClass
 		{
 			get { return base.GetPropertyValue<ClassType>(); }
-			set { base.SetPropertyValue(value); }
+			set { base.SetPropertyValue(nameof(RemoveItemActionClass), value); }
 		}
 
 		[NodePropertyDefinition()]
@@ -125,7 +126,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get { return base.GetPropertyValue<KBObjectReference>(); }
 			set {
-				base.SetPropertyValue(value);
+				base.SetPropertyValue(nameof(DynamicLayout), value);
 				// Resetting the stored structure version to -1 marks the new layout as not yet
 				// synced, so the next comparison against the layout's real version always differs
 				// and the slots are paired again.
@@ -139,7 +140,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public int LastDynamicLayoutStructureVersionNumber
 		{
 			get { return base.GetPropertyValue<int>(); }
-			set { base.SetPropertyValue(value); }
+			set { base.SetPropertyValue(nameof(LastDynamicLayoutStructureVersionNumber), value); }
 		}
 
 		[NodePropertyDefinition()]
@@ -149,7 +150,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public int ColumnsExtraSmall
 		{
 			get { return base.GetPropertyValue<int>(); }
-			set { base.SetPropertyValue(value); }
+			set { base.SetPropertyValue(nameof(ColumnsExtraSmall), value); }
 		}
 
 		[NodePropertyDefinition()]
@@ -159,7 +160,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public int ColumnsSmall
 		{
 			get { return base.GetPropertyValue<int>(); }
-			set { base.SetPropertyValue(value); }
+			set { base.SetPropertyValue(nameof(ColumnsSmall), value); }
 		}
 
 		[NodePropertyDefinition()]
@@ -169,7 +170,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public int ColumnsMedium
 		{
 			get { return base.GetPropertyValue<int>(); }
-			set { base.SetPropertyValue(value); }
+			set { base.SetPropertyValue(nameof(ColumnsMedium), value); }
 		}
 
 		[NodePropertyDefinition()]
@@ -179,7 +180,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public int ColumnsLarge
 		{
 			get { return base.GetPropertyValue<int>(); }
-			set { base.SetPropertyValue(value); }
+			set { base.SetPropertyValue(nameof(ColumnsLarge), value); }
 		}
 
 		#endregion Properties

@@ -48,7 +48,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
         }
 
-        [KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.Attribute), AllowNone = false, AllowMissingObject = false)]
+        [KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.Attribute), AllowNone = false, AllowMissingObject = false)]
         [NodePropertyDefinition(NotNull=true)]
         public KBObjectReference Attribute
         {
@@ -124,7 +124,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // Numeric, character-like (CHARACTER, VARCHAR, LONGVARCHAR) and date-like (DATE,
                 // DATETIME) types each get their own caption. Every other type uses the other-type
                 // caption.
-                switch ((Attribute.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute).Type)
+                switch ((Attribute.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute).Type)
                 {
                     case eDBType.NUMERIC:
                         valueToAssign = settings.NumericDescendingOrderCaption;
@@ -155,7 +155,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             var valueToAssign = settings.OtherTypeAscendingOrderCaption;
             if (Attribute != null)
             {
-                switch ((Attribute.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute).Type)
+                switch ((Attribute.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute).Type)
                 {
                     case eDBType.NUMERIC:
                         valueToAssign = settings.NumericAscendingOrderCaption;
@@ -233,7 +233,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return result;
         }
 
-        private Jalnora.Genexus.Common.Objects.Attribute AttributeObject => Attribute?.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+        private Artech.Genexus.Common.Objects.Attribute AttributeObject => Attribute?.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 
         /// <summary>
         /// The base transaction comes from the nearest GridNode ancestor. Outside a grid it is

@@ -50,7 +50,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[ControlDef( "TabControl", ControlType_Enum.UserControl, ControlVisibilityType_Enum.Always, "{InternalName}", true, new string[] { "{InternalName}_TabControl" }) ]
 	[ControlDef( "MainTabResponsiveTable", ControlType_Enum.UserControl, ControlVisibilityType_Enum.Always, "MaintabResponsiveTable_{InternalName}", true)]
 	[NodeDefinition("Tab", false, "Tab", InternalNameVisible = true, CaptionProperties = "Description")]
-	public class TabNode : BaseDesignerNode, IWebFormGenerator, INodeGetDefaultValue, IAbstractWebFormGenerator, INodeIsVisibleProperty, IGetRowsCells
+	public partial class TabNode : BaseDesignerNode, IWebFormGenerator, INodeGetDefaultValue, IAbstractWebFormGenerator, INodeIsVisibleProperty, IGetRowsCells
 	{
 		// These ids must match the names in the ControlDef attributes on the class, because
 		// GetControlNameFromId looks them up by these names.

@@ -134,7 +134,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					propertiesForTextBlock.Add("GxFormat", 2);
 					// The text block markup is used as a format string, with InternalName as {0}
 					// and the object name as {1}.
-					builder.AppendFormat(WebForm.TextBlock(GetControlNameFromId("TabsTextBlock"), "", "<script type=\"text/javascript\">hideTabs();</script>", propertiesForTextBlock), InternalName, ((Architecture.Common.Objects.KBObjectPart)this.FormDesignerPart).KBObject.Name);
+					builder.AppendFormat(WebForm.TextBlock(GetControlNameFromId("TabsTextBlock"), "", "<script type=\"text/javascript\">hideTabs();</script>", propertiesForTextBlock), InternalName, ((Artech.Architecture.Common.Objects.KBObjectPart)this.FormDesignerPart).KBObject.Name);
 					break;
 
 				case RenderEnum.gxui:

@@ -3,30 +3,27 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.Attributes;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Genexus.Common.Types.Report;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.Nodes;
-using Jalnora.SELDAZO.ObjectDesigner.Properties;
-using Jalnora.SELDAZO.ObjectDesigner.Resolution;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Resources;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using System.Xml;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Helpers;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
+using ElementRelativePositionProperty = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ElementRelativePositionProperty;
+using CommonWebFormHelper = Jalnora.SELDAZO.Common.Helpers.WebFormHelper;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -42,6 +39,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     {
         public TextBlockNode(BaseDesignerNode parent)
             : this(parent, parent.FormDesignerPart)
+        {
+        }
+
+        public TextBlockNode(BaseDesignerNode parent, FormDesignerPart formDesignerPart)
+            : base(parent, formDesignerPart)
         {
         }
 
@@ -126,9 +128,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 StringBuilder sb = new StringBuilder();
                 
-                sb.Append(WebFormHelper.BeginSection("Section_Basic_Width100"));
+                sb.Append(CommonWebFormHelper.BeginSection("Section_Basic_Width100"));
                 sb.Append(WebForm.TextBlock((string)this.GetControlNameFromId("Textblock"), this.Class != null ? this.Class.ToString() : "", this.Caption, propertyBag));
-                sb.Append(WebFormHelper.EndSection());
+                sb.Append(CommonWebFormHelper.EndSection());
                 
                 return sb.ToString();
             }
@@ -159,8 +161,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // template that repeats the slot gets this label's values in each place.
             foreach (XmlNode textblockXml in xml.SelectNodes(layoutTextblock.TextblockXpathSearchExpression))
             {
-                textblockXml.SetProperty("controlName", this.GetControlNameFromId("Textblock"));
-                textblockXml.SetProperty("caption", this.Caption);
+                WebLayoutHelper.SetProperty(textblockXml, "controlName", this.GetControlNameFromId("Textblock"));
+                WebLayoutHelper.SetProperty(textblockXml, "caption", this.Caption);
             }
         }
 
@@ -175,8 +177,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // The HTML form takes the control name as "id" and the caption as
                 // "CaptionExpression", whereas the layout XML uses "controlName" and "caption".
-                textblockXml.SetProperty("id", this.GetControlNameFromId("Textblock"));
-                textblockXml.SetProperty("CaptionExpression", this.Caption);
+                WebLayoutHelper.SetProperty(textblockXml, "id", this.GetControlNameFromId("Textblock"));
+                WebLayoutHelper.SetProperty(textblockXml, "CaptionExpression", this.Caption);
             }
         }
 

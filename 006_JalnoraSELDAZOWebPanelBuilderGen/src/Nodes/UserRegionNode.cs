@@ -1,7 +1,6 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.ObjectDesigner.AttributeTraits;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
@@ -10,6 +9,8 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using System.ComponentModel;
 using System.Xml;
 using System.Text;
+using Jalnora.SELDAZO.ObjectDesigner;
+using CommonWebFormHelper = Jalnora.SELDAZO.Common.Helpers.WebFormHelper;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -18,6 +19,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [ControlDef("UserRegion", ControlType_Enum.TextBlock, ControlVisibilityType_Enum.ReadOnly, "I_UserRegion_{InternalName}", true)]
     public class UserRegionNode : BaseDesignerNode, IWebFormGenerator, IAbstractWebFormGenerator, INodeGetDefaultValue
     {
+        public UserRegionNode(BaseDesignerNode parent, FormDesignerPart formDesignerPart)
+            : base(parent, formDesignerPart)
+        {
+        }
+
         [Category("Appearance")]
         [Description("Class")]
         [BaseClassType(BaseClassTypesEnum.HyperlinkComponent)]
@@ -48,7 +54,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // The section is always opened and closed, even when no saved content matches, so an
             // empty region still renders.
-            sb.Append(WebFormHelper.BeginSection(InternalName, Theme != null ? Theme.ToString() : string.Empty));
+            sb.Append(CommonWebFormHelper.BeginSection(InternalName, Theme != null ? Theme.ToString() : string.Empty));
 
             if (webFormPart.EditableContent != null)
             {
@@ -65,7 +71,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 }
             }
 
-            sb.Append(WebFormHelper.EndSection());
+            sb.Append(CommonWebFormHelper.EndSection());
 
             return sb.ToString();
         }

@@ -3,17 +3,12 @@ using System.Text;
 using System.Xml;
 
 using Artech.Common.Helpers;
-using Artech.Core.ErrorHandling;
 using Artech.Genexus.Common;
 using Artech.Genexus;
-using Artech.Genexus.Common.Collections;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Services.Filters;
 using Artech.Genexus.Common.Types;
 using Artech.Udm.Framework;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Collections;
-using Artech.Genexus.Common.Abstractions;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.Layout;
 using Jalnora.SELDAZO.ObjectDesigner;
@@ -21,38 +16,24 @@ using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Generator;
 using System.Linq;
 using Artech.Common.Collections;
 using Artech.Common.Diagnostics;
 using Jalnora.SELDAZO.ObjectDesigner.TypeConverters;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.ObjectDesigner.Exceptions;
-using Artech.Common.Text;
 using Artech.Common;
-using Jalnora.SELDAZO.ObjectDesigner.Common.GAM;
 using Artech.Genexus.Common.Helpers;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Commands;
 using LanviRa.Resources;
 using LanviRa.Utils;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlsToNodes;
-using Jalnora.SELDAZO.ObjectDesigner.Common;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Helpers;
-using Jalnora.SELDAZO.Common.Helpers.UserControlAttributes;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using System.Xml.XPath;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
 using Jalnora.SELDAZO.ObjectDesigner.Helpers;
-using Artech.Common.Helpers.ErrorHandling;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Builders.WebPanel;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Builders.MasterPage;
-using Artech.Common.Classes;
 using System.Runtime.CompilerServices;
 #endregion
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Cloning;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

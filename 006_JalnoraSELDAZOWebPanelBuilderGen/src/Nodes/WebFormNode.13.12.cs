@@ -3,33 +3,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	#region Using Directives
 
 	using Artech.Architecture.Common.Descriptors;
-	using Artech.Architecture.Common.Diagnostics;
 	using Artech.Architecture.Common.Helpers;
 	using Artech.Architecture.Common.Objects;
 	using Artech.Architecture.Common.Services;
-	using Artech.Architecture.UI.Framework.Studio;
 	using Artech.Common.Properties;
 	using Artech.Common.Helpers;
-	using Artech.Common.Helpers.Design;
 	using Artech.Common.Helpers.Structure;
-	using Artech.Common.Helpers.Types;
 	using Artech.Genexus.Common;
 	using Artech.Genexus.Common.CustomTypes;
 	using Artech.Genexus.Common.Entities;
 	using Artech.Genexus.Common.Objects;
-	using Artech.Genexus.Common.Objects.Panels;
-	using Artech.Genexus.Common.Objects.Properties;
-	using Artech.Genexus.Common.Objects.Properties.Variables;
-	using Artech.Genexus.Common.Output;
 	using Artech.Udm.Framework;
-	using Artech.Udm.Framework.Commands;
 	using Artech.Udm.Framework.References;
-	using Artech.Common.Framework.Transaction;
-	using Jalnora.SELDAZO.WebPanelBuilderGen.Attributes;
-	using Jalnora.SELDAZO.WebPanelBuilderGen.Collections;
-	using Jalnora.SELDAZO.WebPanelBuilderGen.Collections.Cache.Extensions;
 	using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-	using Jalnora.SELDAZO.WebPanelBuilderGen.WebPanel;
 	using Microsoft.Win32;
 	using System;
 	using System.Collections;
@@ -39,14 +25,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     using System.Xml.XPath;
     using Jalnora.SELDAZO.Common.CodeParseHelper;
     using Jalnora.SELDAZO.ObjectDesigner.Interop;
-    using Jalnora.SELDAZO.WebPanelBuilderGen.WebPanel.Collections;
     using Jalnora.SELDAZO.Common.Interop;
-    using Jalnora.SELDAZO.ObjectDesigner.UDM.Graphics;
     using Jalnora.SELDAZO.ObjectDesigner.Commands;
-    using Jalnora.SELDAZO.Common.Tools.Utils;
     using Jalnora.SELDAZO.Common;
-    using Jalnora.SELDAZO.Common.External;
-    using Jalnora.SELDAZO.Common.Tools.Preview;
     using Jalnora.SELDAZO.Common.Helpers.PopOver;
     using Jalnora.SELDAZO.Common.Helpers;
 
@@ -55,91 +36,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     /// <summary>
     /// The root node from which all sources are generated.
     /// </summary>
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("ButtonConfirmYes", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), PropertyName = "I_ButtonConfirmYes")]
-		
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("ButtonConfirmNo", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), PropertyName = "I_ButtonConfirmNo")]
-		
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("LineSeparatorUserControl", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), 
-		PropertyName = "LineSeparatorUserControl")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("ContextHelpUserControl", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), 
-		PropertyName = "ContextHelpUserControl")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("Section_CondConf_Dialog", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), PropertyName = "Section_CondConf_Dialog")]
-		
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("Table_LineSeparator_ContextHelp_Container", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), PropertyName = "Table_LineSeparator_ContextHelp_Container")]
-		
-        [Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("PopOverSection", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), PropertyName = "PopOver_Section")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("Section_CondConf_DialogInner", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), PropertyName = "Section_CondConf_Dialog_Inner")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("Confirm_Hidden_ActionsTable", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), PropertyName = "Confirm_Hidden_ActionsTable")]
-		
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("TableConditionalConfirm", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), PropertyName = "TableConditionalConfirm")]
-		
-		[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("RefreshPage", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.User, PropertyName = "'U_RefreshPage'", isOverride = false)]
-		
-		[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("ConfirmNo", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Protected, PropertyName = "'ConfirmNo'")]
-		
-		[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("OpenPage", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.User, PropertyName = "'U_OpenPage'", isOverride = false)]
-		
-		[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("StartPage", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.User, PropertyName = "'U_StartPage'", isOverride = false)]
-		
-		[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("ConfirmYes", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Protected, PropertyName = "'ConfirmYes'")]
-		
-        [Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("PopOverActivateComponent", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Protected, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.ControlMethod, PropertyName = "PopOver_UC.ActivateComponent")]
-		[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("PopOverClearComponent", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Protected, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.ControlMethod, PropertyName = "PopOver_UC.ClearComponent")]
-		[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("GlobalWizardConfirm", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Protected,
-		PropertyName = "GlobalEvents.SELDAZO_WizardConfirm")]
-		[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("UserWizardConfirm", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.User,
-		PropertyName = "'U_WizardConfirm'", isOverride = true)]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("PopOverUserControlName", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), PropertyName = "PopOver_UC")]
-		[Jalnora.SELDAZO.ObjectDesigner.Interop.NodeDefinition("WebForm", false, "LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons), InternalNameVisible = false, CaptionProperties = "Title")]
-		
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.ControlDef("PopOverWebComponent", default(Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum), PropertyName = "PopOver_WC")]
-		
-        [Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("Message", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "Message", Common = false)]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("TrnContext", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "TrnContext", Common = false)]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("Window", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "Window", Common = false)]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("MultiRowCurrentIndex", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Private, PropertyName = "MultiRowCurrentIndex")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("InCollection", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Private, PropertyName = "InCollection")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("TrnContextAtt", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "TrnContextAtt", Common = false)]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ServerDateVariable", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "ServerDateVariable")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ServerNowVariable", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "ServerNowVariable")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("GridStateFilterValue", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "GridStateFilterValue")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("GridStateKey", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "GridStateKey")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("GridState", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Private, PropertyName = "GridState")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ActivityListItem", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Private, PropertyName = "ActivityListItem")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ActivityList", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Private, PropertyName = "ActivityList")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ConfirmationRequired", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "ConfirmationRequired")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ConfirmMessage", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "ConfirmMessage")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ConfirmationSubId", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Private, PropertyName = "ConfirmationSubId")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("LineSeparatorControlsListItem", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "LineSeparatorControlsListItem")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("HttpRequest", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "HttpRequest", Common = false)]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("LineSeparatorControlsList", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Private, PropertyName = "LineSeparatorControlsList")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ContextualHelpControlsList", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Private, PropertyName = "ControlsList")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ContextualHelpControlsListItem", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "ControlsListItem")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("WizardData", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "WizardData")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ColumnTitle", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "ColumnTitle")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("SelectedByDefault", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "GridColumnSelectedByDefault")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("AttributeName", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "AttributeName")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("GridColumns", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "GridColumns")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("CurrentColumn", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "CurrentColumn")]
-			[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("GridColumn", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "GridColumn")]
-		[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("Start", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Protected, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.ControlMethod, PropertyName = "Start", isOverride = false)]
-		[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("Refresh", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Protected, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.ControlMethod, PropertyName = "Refresh", isOverride = false)]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("MultipleFilterItem", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "MultipleFilterItem_{InternalName}")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("SELDAZOFilterValuesSDT", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "SELDAZOFilterValuesSDT_{InternalName}")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("SELDAZOFilterValuesSDTItem", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "SELDAZOFilterValuesSDTItem_{InternalName}")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("FoundColumn", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "FoundColumn")]
-
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("StepCompleted", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "WizardStepCompleted")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("SavedGridView", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "SavedGridView")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("WizardItemIndex", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "WizardItemIndex")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("WizardMainSDT", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "WizardMainSDT")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("WizardItemInCollection", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "WizardItemInCollection")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("PopOverControlsSDT", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "PopOverControls")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("PopOverControlsSDTItem", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "PopOverControlsItem")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("PopOverSelectedUrl", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Public, PropertyName = "PopOverSelectedUrl")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ActivityLogProperties")]
-		[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDef("ActivityLogProperty")]
-		public partial class WebFormNode : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, IWebFormGenerator, IRulesGenerator, IGetCommands, INodeGetDefaultValue, IAbstractWebFormGenerator, ISelectWebFormGenerator, INodeIsVisibleProperty, ILanviRaPreview, IHTMLFormProcessor, IDynamicVariablesGenerator, IPopOverGenerator, IForm
+		public partial class WebFormNode
 	{
 		#region Public Methods
 		// Removes rows that carry no real content. Nested rows matched by //row are checked on
@@ -289,60 +186,26 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		#region NonDeletableTables
 
 		private List<string> _ndt;
-
-		/// <summary>
-		///	Tables that can not be deleted.
-		/// </summary>
-		public List<string> NonDeletableTables
-		{
-			get
-			{
-				return _ndt;
-			}
-
-			set
-			{
-				_ndt = value;
-			}
-		}
-
-		/// <summary>
-		/// Return the tables that can not be deleted.
-		/// </summary>
-		/// <returns>Table names</returns>
-		private string[] GetNonDeletableTables()
-		{
-			// Throws when NonDeletableTables is null. Both cleanup methods call this, so the list
-			// must be set before the layout document is processed.
-			return NonDeletableTables.ToArray();
-		}
+#endregion
+#endregion
+#region Private Methods
 		#endregion
-		#endregion
-
-		#region Private Methods
-
-		private void UpdateTitleAbstractForm(XmlDocument xmlDocument)
+	
+		// Written for the gap: no file declared HasEmptyTableProperties. A table has empty
+		// properties when, by the rules CleanupRedundantTables keeps tables by, it carries no class
+		// attribute and no responsive sizes other than "[]".
+		private static bool HasEmptyTableProperties(XmlNode table)
 		{
-			// Without a title nothing is written, and a missing Title text block is not treated as
-			// an error.
-			if (!IsNullOrEmptyString(Title))
+			if (table.Attributes == null)
 			{
-				XPathExpression pathTitle = XPathExpression.Compile("//textblock[@controlName=\"Title\"]");
-				XmlNode titleNode = xmlDocument.SelectSingleNode(pathTitle.Expression);
-				if (titleNode != null)
-				{
-					// The text block must already carry a caption attribute. GetNamedItem returns
-					// null when it is missing, and setting Value would then throw.
-					titleNode.Attributes.GetNamedItem("caption").Value = this.Title;
-				}
-				else
-				{
-					// A title set on a form with no text block named Title stops generation with
-					// this exception instead of dropping the title without notice.
-					throw new Jalnora.SELDAZO.WebPanelBuilderGen.Exception.WebPanelDesignerException(Helper.GetResourceString("WebPanelMessage!_MissingAttributeType"));
-				}
+				return true;
 			}
+			if (table.Attributes.GetNamedItem("class") != null)
+			{
+				return false;
+			}
+			XmlNode responsiveSizes = table.Attributes.GetNamedItem("responsiveSizes");
+			return responsiveSizes == null || responsiveSizes.Value == "[]";
 		}
-		#endregion
-	}
+}
 }

@@ -2,7 +2,6 @@ using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Properties;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;

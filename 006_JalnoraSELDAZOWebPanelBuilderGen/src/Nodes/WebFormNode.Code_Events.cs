@@ -4,20 +4,18 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Forms;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
+using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.SELDAZO.FormsDesign.Nodes;
+using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Layout;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.Common.Helpers.OS;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.UserWizard;
 using LanviRa.Resources;
+using LanviRa.Utils.Helpers;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -42,6 +40,40 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("ConfirmNo", MethodType_Enum.Event, MethodVisibilityType_Enum.Internal, "'ConfirmNo'", true)]
     [MethodDef("ConfirmYes", MethodType_Enum.Event, MethodVisibilityType_Enum.Internal, "'ConfirmYes'", true)]
     [ControlDef("PopOverSection", ControlType_Enum.Control, ControlVisibilityType_Enum.Internal, "PopOver_Section", true)]
+    [ControlDef("ConditionalConfirmDialog", ControlType_Enum.Control, ControlVisibilityType_Enum.Internal, "K2BT_ConfirmDialog", true)]
+    [ControlDef("ModalWindow", ControlType_Enum.Control, ControlVisibilityType_Enum.Internal, "K2BT_ModalWindow", true)]
+    [ControlDef("ModalWebComponent", ControlType_Enum.Control, ControlVisibilityType_Enum.Internal, "K2BT_ModalWindowComponent", true)]
+    [MethodDef("ConfirmDialogOK", MethodType_Enum.Event, MethodVisibilityType_Enum.Internal, "K2BT_ConfirmDialog.OnOKClicked", true)]
+    [MethodDef("ConfirmDialogCancel", MethodType_Enum.Event, MethodVisibilityType_Enum.Internal, "K2BT_ConfirmDialog.OnCancelClicked", true)]
+    [MethodDef("ModalWindowCloseEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "K2BT_ModalWindow.OnClose", true)]
+    [MethodDef("ModalCancelledGlobalEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "GlobalEvents.K2BT_ModalCancelled", true)]
+    [MethodDef("TransactionConfirmedGlobalEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "GlobalEvents.K2BT_ModalConfirmed", true)]
+    // Written for the gap: no file declared the web form's children, so the designer knew no node under the root;
+    // the form holds the same content as a tab (TabNode), the wizard main node at most once.
+    [ChildDefinition(typeof(VariableNode), true, true)]
+    [ChildDefinition(typeof(AttributeNode), true, true)]
+    [ChildDefinition(typeof(GroupNode), true, true)]
+    [ChildDefinition(typeof(ColumnsNode), true, true)]
+    [ChildDefinition(typeof(TabsNode), true, true)]
+    [ChildDefinition(typeof(LineSeparatorNode), true, true)]
+    [ChildDefinition(typeof(ActionNode), true, true)]
+    [ChildDefinition(typeof(ActionGroupNode), true, true)]
+    [ChildDefinition(typeof(SDTVariableNode), true, true)]
+    [ChildDefinition(typeof(ActionsNode), true, true)]
+    [ChildDefinition(typeof(AttributesNode), true, true)]
+    [ChildDefinition(typeof(WebComponentNode), true, true)]
+    [ChildDefinition(typeof(EmbeddedPageNode), true, true)]
+    [ChildDefinition(typeof(ImageNode), true, true)]
+    [ChildDefinition(typeof(TextBlockNode), true, true)]
+    [ChildDefinition(typeof(GridNode), true, true)]
+    [ChildDefinition(typeof(FreeStyleGridNode), true, true)]
+    [ChildDefinition(typeof(LayoutGridNode), true, true)]
+    [ChildDefinition(typeof(LayoutContentNode), true, true)]
+    [ChildDefinition(typeof(MultipleSelectionNode), true, true)]
+    [ChildDefinition(typeof(UserRegionNode), true, true)]
+    [ChildDefinition(typeof(QueryViewerNode), true, true)]
+    [ChildDefinition(typeof(WizardMainNode), false, true)]
+    [ChildDefinition(typeof(CollectionViewNode), true, true)]
     [NodeDefinition("WebForm", false, "LanviRa.Resources.Icons, WebPanel", typeof(Icons), InternalNameVisible = false, CaptionProperties = "Title")]
     [ControlDef("PopOverUserControlName", ControlType_Enum.Control, ControlVisibilityType_Enum.Internal, "PopOver_UC", true)]
     [ControlDef("PopOverWebComponent", ControlType_Enum.Control, ControlVisibilityType_Enum.Internal, "PopOver_WC", true)]
@@ -86,8 +118,28 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [VariableDef("ActivityLogProperty")]
     [VariableDef("WizardItemIndex", VariableVisibilityType_Enum.Public, "WizardItemIndex", true)]
     [VariableDef("ActivityLogProperties")]
-    public partial class WebFormNode : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, IWebFormGenerator, IRulesGenerator, IGetCommands, INodeGetDefaultValue, IAbstractWebFormGenerator, ISelectWebFormGenerator, INodeIsVisibleProperty, ILanviRaPreview, IHTMLFormProcessor, IDynamicVariablesGenerator, IPopOverGenerator
+    [VariableDef("ModalWindowOrigin", VariableVisibilityType_Enum.Public, "ModalWindowOrigin", true)]
+    [VariableDef("ModalEventReturnValues", VariableVisibilityType_Enum.Public, "ModalEventReturnValues", true)]
+    [VariableDef("ModalEventProgramName", VariableVisibilityType_Enum.Public, "ModalEventProgramName", true)]
+    [VariableDef("GridConfiguration", VariableVisibilityType_Enum.Public, "GridConfiguration", true)]
+    [VariableDef("SavedGridView", VariableVisibilityType_Enum.Public, "SavedGridView", true)]
+    [VariableDef("Session")]
+    [VariableDef("Guid")]
+    [VariableDef("OutFile")]
+    public partial class WebFormNode : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, IWebFormGenerator, IRulesGenerator, IVariablesDefinitionGenerator, IGetCommands, INodeGetDefaultValue, IAbstractWebFormGenerator, ISelectWebFormGenerator, INodeIsVisibleProperty, ILanviRaPreview, IHTMLFormProcessor, IDynamicVariablesGenerator, IPopOverGenerator, Jalnora.SELDAZO.Common.IForm
     {
+        // Written for the gap: no WebFormNode part declared a constructor; the designer creates the
+        // root node through its (FormDesignerPart) constructor, as 014's SDForm does.
+        public WebFormNode(FormDesignerPart formDesignerPart) :
+            base(formDesignerPart)
+        {
+        }
+
+        public WebFormNode(BaseDesignerNode parent, FormDesignerPart formDesignerPart) :
+            base(parent, formDesignerPart)
+        {
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AppendGridRelatedEventCodeFromLayout(StringBuilder sb, MethodCode currentMethod)
         {
@@ -97,8 +149,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // The method text is parsed once for grid blocks and once for filter blocks,
                 // before the loop, so every grid reuses the same block lists.
-                string[] gridCommentBlocks = new BasicParser(currentMethod.ToString()).GetMultiLineCommentBlocks(new String[] { "//+ If.Grid" }, new String[] { "//-" });
-                string[] filtersCommentBlocks = new BasicParser(currentMethod.ToString()).GetMultiLineCommentBlocks(new String[] { "//+ If.Filters" }, new String[] { "//-" });
+                string[] gridCommentBlocks = new BasicParser(currentMethod.ToString()).GetBlocks(new String[] { "//+ If.Grid" }, new String[] { "//-" });
+                string[] filtersCommentBlocks = new BasicParser(currentMethod.ToString()).GetBlocks(new String[] { "//+ If.Filters" }, new String[] { "//-" });
 
                 foreach (BaseGridNode grid in grids)
                 {
@@ -128,7 +180,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // and filter blocks above are still appended.
                         if (GetLayoutObject() != null)
                         {
-                            FilterLayoutEnum layout = gridFilters.FilterLayout;
+                            FilterLayoutEnum layout = gridFilters.GetFiltersLayout();
                             // Only Combined, OnlyGeneric and OnlyDetailed add code; any other
                             // FilterLayout value appends nothing for this grid.
                             switch (layout)
@@ -165,7 +217,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             // Any() appends a region's block at most once per grid, however many
                             // actions share that LayoutId. Regions with no matching action add
                             // nothing.
-                            if (gridActions.Children.Any(child => child.LayoutId == region))
+                            if (gridActions.Children.Any(child => (child as IWebFormAction)?.Position == region))
                             {
                                 // Only the part after the first '@' names the region passed to the
                                 // preferences lookup; the region id must contain an '@' or this
@@ -187,11 +239,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             unconditionalMethodContent = new BasicParser(currentMethod.ToString());
             // The blocks these calls return are discarded; only the parser state read by Get()
             // below matters, so every call must run before line 182.
-            unconditionalMethodContent.GetMultiLineCommentBlocks(new String[] { "//+ If.Grid" }, new String[] { "//-" });
-            unconditionalMethodContent.GetMultiLineCommentBlocks(new String[] { "//+ If.Filters" }, new String[] { "//-" });
-            unconditionalMethodContent.GetMultiLineCommentBlocks(new String[] { "//+ If.CombinedFilters" }, new string[] { "//-" });
-            unconditionalMethodContent.GetMultiLineCommentBlocks(new string[] { "//+ If.OnlyDetailedFilter" }, new string[] { "//-" });
-            unconditionalMethodContent.GetMultiLineCommentBlocks(new String[] { "//+ If.OnlyGenericFilter" }, new string[] { "//-" });
+            unconditionalMethodContent.GetBlocks(new String[] { "//+ If.Grid" }, new String[] { "//-" });
+            unconditionalMethodContent.GetBlocks(new String[] { "//+ If.Filters" }, new String[] { "//-" });
+            unconditionalMethodContent.GetBlocks(new String[] { "//+ If.CombinedFilters" }, new string[] { "//-" });
+            unconditionalMethodContent.GetBlocks(new string[] { "//+ If.OnlyDetailedFilter" }, new string[] { "//-" });
+            unconditionalMethodContent.GetBlocks(new String[] { "//+ If.OnlyGenericFilter" }, new string[] { "//-" });
 
             // The same region list is used at line 152, so the markers skipped here line up with
             // the actions regions appended per grid.
@@ -199,12 +251,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // Each actions region id must contain an '@', since index 1 of the split is taken;
                 // with no '@' this throws. For "a@b" the marker used is "b".
-                unconditionalMethodContent.GetMultiLineCommentBlocks(new String[] { region.Split(new char[] { '@' })[1] }, new String[] { "//-" });
+                unconditionalMethodContent.GetBlocks(new String[] { region.Split(new char[] { '@' })[1] }, new String[] { "//-" });
             }
 
             // Get() is read only after all the block calls on the same parser; moving it earlier
             // changes what ends up in currentMethodCode.
-            currentMethodCode = unconditionalMethodContent.Get();
+            currentMethodCode = unconditionalMethodContent.Text;
 
             // A null or empty remainder appends nothing, not even a blank line.
             if (!string.IsNullOrEmpty(currentMethodCode))
@@ -220,10 +272,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// appears in that order.
 			foreach (LayoutContentNode layout in base.SelectElements(".//LayoutContent"))
 			{
-				string str = layout.GetCodeDocumentedInLayout(eventId);
+				string str = layout.GetStandardMethodSource(eventId);
 				// Layouts with no documented code for this event add nothing, not even the marker
 				// lines.
-				if (str.IsNullOrEmpty())
+				if (string.IsNullOrEmpty(str))
 				{
 					continue;
 				}
@@ -231,9 +283,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine();
 				// The start and end markers carry the same layout and node names so the inherited
 				// span can be found as a pair; change both lines together.
-				sb.AppendLine($"//+ Code inherited form layout {layout.HomeLevel.FullQualifiedName}/{this.FullQualifiedName} start");
+				sb.AppendLine($"//+ Code inherited form layout {layout.DynamicLayout.GetFullQualifiedName(layout.Model)}/{((Jalnora.SELDAZO.Common.IForm)this).GetWebPanelQualifiedName()} start");
 				sb.AppendLine(str);
-				sb.AppendLine($"//- Code inherited form layout {layout.HomeLevel.FullQualifiedName}/{this.FullQualifiedName} end");
+				sb.AppendLine($"//- Code inherited form layout {layout.DynamicLayout.GetFullQualifiedName(layout.Model)}/{((Jalnora.SELDAZO.Common.IForm)this).GetWebPanelQualifiedName()} end");
 			}
 		}
 
@@ -246,13 +298,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // The variable names go through GetVariableName, so the names from the VariableDef
                 // attributes appear in the generated code with the "&" prefix.
-                sb.AppendLine("&" + base.GetVariableName("ServerDateVariable") + " = SELDAZOGetCurrentDate.Udp()");
-                sb.AppendLine("&" + base.GetVariableName("ServerNowVariable") + " = SELDAZOGetCurrentDateTime.Udp()");
+                sb.AppendLine("&" + base.GetVariableNameFromId("ServerDateVariable") + " = SELDAZOGetCurrentDate.Udp()");
+                sb.AppendLine("&" + base.GetVariableNameFromId("ServerNowVariable") + " = SELDAZOGetCurrentDateTime.Udp()");
             }
             // Each grid adds its own start code in SelectGrids order, after the date variables.
             foreach (BaseGridNode grid in this.SelectGrids())
             {
-                grid.AppendStartEventCode(sb); 
+                grid.AppendGridStartEventCode(sb); 
             }
         }
     }

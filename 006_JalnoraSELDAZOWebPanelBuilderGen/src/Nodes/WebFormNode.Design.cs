@@ -6,27 +6,18 @@ using System;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Genexus.Common;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Controls;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using System.Xml.XPath;
 using System.Xml;
 using System.IO;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common;
-using Artech.Common.Helpers.Serialization;
-using Jalnora.SELDAZO.Common.Helpers.WebLayout;
 using Jalnora.SELDAZO.Common.Entities;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.SELDAZO.Common.Controls.ContextHelp;
-using Jalnora.SELDAZO.Common.Controls.LineSeparator;
 using Artech.Common.Controls;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.Grid;
 using System.Linq;
 using System.Collections.Generic;
-using Jalnora.SELDAZO.Common.Helpers.Wizard;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.SDTGridParts;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.SDTGrid.Parts.Actions;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -55,7 +46,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		private void SerializeControlsDeclaration(StringBuilder sb, BaseDesignerNode node)
 		{
 			FillControlMap(node);
-			Jalnora.Common.Helpers.Structure.INode n = node;
+			Artech.Common.Helpers.Structure.INode n = node;
 			while (n.Children.Count != 0)
 			{
 				n = n.Children[0];
@@ -108,7 +99,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{				
 				// The default content layout is optional, but if it is found by name its layout
 				// object must load, or generation stops.
-				Jalnora.Architecture.Common.Objects.KBObject contentLayoutRef = this.Model.Get(this.Model.FindByName(@"Content_Default", typeof(LanviRa.Resources.Icons), true));
+				Artech.Architecture.Common.Objects.KBObject contentLayoutRef = this.Model.Get(this.Model.FindByName(@"Content_Default", typeof(LanviRa.Resources.Icons), true));
 				if (contentLayoutRef != null)
 				{
 					LayoutObject layoutObject = LayoutObjectCache.GetLayoutObject(contentLayoutRef.Key, contentLayoutRef.Model);

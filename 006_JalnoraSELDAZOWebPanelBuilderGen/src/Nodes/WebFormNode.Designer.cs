@@ -7,59 +7,24 @@ using Microsoft.Win32;
 
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
-using Artech.Architecture.Common.Collections;
 using Artech.Common.Framework.Commands;
-using Artech.Architecture.Common.Connector;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Architecture.Common.Services;
-using Artech.Common.Framework.Application;
-using Artech.Common.Helpers.Forms;
-using Artech.Common.Framework.Selection;
 using Artech.Common.Helpers;
-using Artech.Architecture.Language.Connector;
-using Artech.Architecture.Language.Services;
-using Artech.Architecture.Language.Connector.NodeParsers.Structure;
-using Artech.Packages.GenExplorer.Helpers;
-using Artech.Common.Framework.Options;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Common.Interop;
 
-using LanviRa.UI.Commands;
-using LanviRa.Controls.GridView;
 using LanviRa.Resources;
-using LanviRa.Xml;
 
-using Jalnora.SELDAZO.Common.Helpers.ToolsEditor;
-using Jalnora.SELDAZO.CommonSDT.ObjectDesigner.Generator.SDT;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.SELDAZO.ObjectDesigner.Controls.PropertyEditors;
-using Jalnora.SELDAZO.Common.ActivityLog;
-using Jalnora.SELDAZO.CommonWebPanel.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
-using Jalnora.SELDAZO.Common.Framework;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.ObjectDesigner.Interop.UI;
-using Jalnora.SELDAZO.WebPanelBuilderGen.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.WebPanelBuilderGen.ControlNodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.GridNodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Layout;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Jalnora.SELDAZO.ObjectDesigner.Interop.Renderer;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.CommonWebPanel.ObjectDesigner.Generator.Helpers;
-using Jalnora.SELDAZO.Common.CodeParseHelper.CSharp;
-using Jalnora.SELDAZO.ObjectDesigner.CodeParseHelper;
-using Jalnora.SELDAZO.ObjectImporter.MetadataMapperDL;
-using Jalnora.SELDAZO.Common.Controls;
-using Jalnora.SELDAZO.Common.Descriptors;
-using Jalnora.SELDAZO.Common.Version;
-using Jalnora.SELDAZO.Common.Version.Interop;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

@@ -9,14 +9,10 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.SDTGridParts;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.SDTGridParts.Controls.Filter;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.SDTGridParts.Controls.ColumnsSelector;
 using Artech.Common.Helpers;
 using Artech.Common.Helpers.Structure;
 using System;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.Common.Helpers.Wizard;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -105,19 +101,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetSDTStructure(object sdt)
 		{
-				return ((Jalnora.Genexus.Common.Objects.SDT)sdt).SDTStructure;
+				return ((Artech.Genexus.Common.Objects.SDT)sdt).SDTStructure;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetRoot(object structurePart)
 		{
-				return ((Jalnora.Genexus.Common.Parts.SDTStructurePart)structurePart).Root;
+				return ((Artech.Genexus.Common.Parts.SDTStructurePart)structurePart).Root;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetName(object leaf)
 		{
-				return ((LeafItem<Jalnora.Genexus.Common.Parts.SDT.SDTLevelEntity>)leaf).Name;
+				return ((LeafItem<Artech.Genexus.Common.Parts.SDT.SDTLevelEntity>)leaf).Name;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -135,7 +131,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool AreSameReference(object left, object right)
 		{
-				return (Jalnora.Architecture.Common.Objects.KBObjectReference)left == (Jalnora.Architecture.Common.Objects.KBObjectReference)right;
+				return (Artech.Architecture.Common.Objects.KBObjectReference)left == (Artech.Architecture.Common.Objects.KBObjectReference)right;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -147,13 +143,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetEntityKey(object reference)
 		{
-				return ((Jalnora.Architecture.Common.Objects.KBObjectReference)reference).EntityKey;
+				return ((Artech.Architecture.Common.Objects.KBObjectReference)reference).EntityKey;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetLayoutObject(object key, object model)
 		{
-				return LayoutObjectCache.GetLayoutObject((Jalnora.Udm.Framework.EntityKey)key, (Jalnora.Architecture.Common.Objects.KBModel)model);
+				return LayoutObjectCache.GetLayoutObject((Artech.Udm.Framework.EntityKey)key, (Artech.Architecture.Common.Objects.KBModel)model);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -4,16 +4,10 @@ using System.Text;
 using System.Xml.Serialization;
 
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.Common.Models.Descriptor;
-using Jalnora.Common.Models;
-using Jalnora.Common.Models.Custom;
-using Jalnora.Common.Models.UI;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.ObjectDesigner.LayoutDesignerSelectionAdapter;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.GridHtmlControlNodes;
 using System.Web;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -16,82 +16,15 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using LanviRa.Resources;
 using LanviRa.Utils;
-using Variable = Jalnora.Genexus.Common.Variable;
+using Variable = Artech.Genexus.Common.Variable;
+using static Jalnora.SELDAZO.Common.Helpers.Helpers;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
     // Root designer node for a web form. Each VariableDef here maps a logical key to a variable
     // name, and GetVariables yields FormVariables under those same keys, so renaming a key on one
     // side only leaves the variable unmatched.
-    [NodeDefinition("WebForm", false, "LanviRa.Resources.Icons, WebPanel", typeof(Icons), InternalNameVisible = false, 
-                    CaptionProperties="Title"), 
-     ControlDef("Section_CondConf_DialogInner", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "Section_CondConf_Dialog_Inner", true), 
-     ControlDef("TableConditionalConfirm", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "TableConditionalConfirm", true), 
-     ControlDef("LineSeparatorUserControl", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "LineSeparatorUserControl", true), 
-     ControlDef("ContextHelpUserControl", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "ContextHelpUserControl", true), 
-     MethodDef("PopOverClearComponent", MethodType_Enum.ControlEventEnd, MethodVisibilityType_Enum.Public, "PopOver_UC.ClearComponent", true), 
-     MethodDef("GlobalWizardConfirm", MethodType_Enum.ControlEventEnd, MethodVisibilityType_Enum.ControlExternalCall, "GlobalEvents.SELDAZO_WizardConfirm", true), 
-     MethodDef("UserWizardConfirm", MethodType_Enum.ControlEventStart, MethodVisibilityType_Enum.Private, "'U_WizardConfirm'", true), 
-     MethodDef("PopOverActivateComponent", MethodType_Enum.ControlEventEnd, MethodVisibilityType_Enum.Public, "PopOver_UC.ActivateComponent", true), 
-     ControlDef("Confirm_Hidden_ActionsTable", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "Confirm_Hidden_ActionsTable", true), 
-     ControlDef("Table_LineSeparator_ContextHelp_Container", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "Table_LineSeparator_ContextHelp_Container", true), 
-     ControlDef("PopOverSection", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "PopOver_Section", true), 
-     ControlDef("PopOverWebComponent", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "PopOver_WC", true), 
-     ControlDef("ButtonConfirmYes", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "I_ButtonConfirmYes", true), 
-     ControlDef("ButtonConfirmNo", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "I_ButtonConfirmNo", true), 
-     ControlDef("Section_CondConf_Dialog", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "Section_CondConf_Dialog", true), 
-     ControlDef("PopOverUserControlName", ControlType_Enum.ControlAlwaysCreate, ControlVisibilityType_Enum.ControlAlwaysVisible, "PopOver_UC", true), 
-     MethodDef("ConfirmYes", MethodType_Enum.ControlEventEnd, MethodVisibilityType_Enum.ControlExternalCall, "'ConfirmYes'", true), 
-     MethodDef("StartPage", MethodType_Enum.ControlEventStart, MethodVisibilityType_Enum.Private, "'U_StartPage'", false), 
-     MethodDef("RefreshPage", MethodType_Enum.ControlEventStart, MethodVisibilityType_Enum.Private, "'U_RefreshPage'", false), 
-     MethodDef("ConfirmNo", MethodType_Enum.ControlEventEnd, MethodVisibilityType_Enum.ControlExternalCall, "'ConfirmNo'", true), 
-     VariableDef("TrnContextAtt", VariableVisibilityType_Enum.RuleParameter, "TrnContextAtt", false), 
-     VariableDef("GridStateKey", VariableVisibilityType_Enum.RuleParameter, "GridStateKey", true), 
-     VariableDef("TrnContext", VariableVisibilityType_Enum.RuleParameter, "TrnContext", false), 
-     VariableDef("Window", VariableVisibilityType_Enum.RuleParameter, "Window", false), 
-     VariableDef("Message", VariableVisibilityType_Enum.RuleParameter, "Message", false), 
-     VariableDef("GridState", VariableVisibilityType_Enum.RuleDefault, "GridState", true), 
-     VariableDef("WizardData", VariableVisibilityType_Enum.RuleParameter, "WizardData", true), 
-     VariableDef("StepCompleted", VariableVisibilityType_Enum.RuleParameter, "WizardStepCompleted", true), 
-     VariableDef("ServerNowVariable", VariableVisibilityType_Enum.RuleParameter, "ServerNowVariable", true), 
-     VariableDef("GridStateFilterValue", VariableVisibilityType_Enum.RuleParameter, "GridStateFilterValue", true), 
-     VariableDef("ServerDateVariable", VariableVisibilityType_Enum.RuleParameter, "ServerDateVariable", true), 
-     VariableDef("ConfirmMessage", VariableVisibilityType_Enum.RuleParameter, "ConfirmMessage", true), 
-     VariableDef("ContextualHelpControlsList", VariableVisibilityType_Enum.RuleDefault, "ControlsList", true), 
-     VariableDef("ConfirmationSubId", VariableVisibilityType_Enum.RuleDefault, "ConfirmationSubId", true), 
-     VariableDef("ActivityList", VariableVisibilityType_Enum.RuleDefault, "ActivityList", true),
-     VariableDef("ActivityListItem", VariableVisibilityType_Enum.RuleDefault, "ActivityListItem", true),
-     VariableDef("ContextualHelpControlsListItem", VariableVisibilityType_Enum.RuleParameter, "ControlsListItem", true), 
-     VariableDef("MultiRowCurrentIndex", VariableVisibilityType_Enum.RuleDefault, "MultiRowCurrentIndex", true),
-     VariableDef("InCollection", VariableVisibilityType_Enum.RuleDefault, "InCollection", true),
-     VariableDef("HttpRequest", VariableVisibilityType_Enum.RuleParameter, "HttpRequest", false),
-     VariableDef("LineSeparatorControlsList", VariableVisibilityType_Enum.RuleDefault, "LineSeparatorControlsList", true),
-     VariableDef("LineSeparatorControlsListItem", VariableVisibilityType_Enum.RuleParameter, "LineSeparatorControlsListItem", true),
-     VariableDef("GridColumn", VariableVisibilityType_Enum.RuleParameter, "GridColumn", true),
-     VariableDef("SELDAZOFilterValuesSDT", VariableVisibilityType_Enum.RuleParameter, "SELDAZOFilterValuesSDT_{InternalName}", true),
-     VariableDef("SelectedByDefault", VariableVisibilityType_Enum.RuleParameter, "GridColumnSelectedByDefault", true),
-     VariableDef("AttributeName", VariableVisibilityType_Enum.RuleParameter, "AttributeName", true),
-     VariableDef("ColumnTitle", VariableVisibilityType_Enum.RuleParameter, "ColumnTitle", true),
-     VariableDef("SELDAZOFilterValuesSDTItem", VariableVisibilityType_Enum.RuleParameter, "SELDAZOFilterValuesSDTItem_{InternalName}", true),
-    MethodDef("Refresh", MethodType_Enum.ControlEventEnd, MethodVisibilityType_Enum.Public, "Refresh", false),
-    MethodDef("OpenPage", MethodType_Enum.ControlEventStart, MethodVisibilityType_Enum.Private, "'U_OpenPage'", false),
-    MethodDef("Start", MethodType_Enum.ControlEventEnd, MethodVisibilityType_Enum.Public, "Start", false),
-     VariableDef("MultipleFilterItem", VariableVisibilityType_Enum.RuleParameter, "MultipleFilterItem_{InternalName}", true),
-     VariableDef("ConfirmationRequired", VariableVisibilityType_Enum.RuleParameter, "ConfirmationRequired", true),
-     VariableDef("ActivityLogProperties"),
-     VariableDef("ActivityLogProperty"),
-     VariableDef("WizardItemIndex", VariableVisibilityType_Enum.RuleParameter, "WizardItemIndex", true),
-     VariableDef("WizardMainSDT", VariableVisibilityType_Enum.RuleParameter, "WizardMainSDT", true),
-     VariableDef("WizardItemInCollection", VariableVisibilityType_Enum.RuleParameter, "WizardItemInCollection", true),
-     VariableDef("PopOverControlsSDT", VariableVisibilityType_Enum.RuleParameter, "PopOverControls", true),
-     VariableDef("GridColumns", VariableVisibilityType_Enum.RuleParameter, "GridColumns", true),
-     VariableDef("CurrentColumn", VariableVisibilityType_Enum.RuleParameter, "CurrentColumn", true),
-     VariableDef("FoundColumn", VariableVisibilityType_Enum.RuleParameter, "FoundColumn", true),
-     VariableDef("PopOverControlsSDTItem", VariableVisibilityType_Enum.RuleParameter, "PopOverControlsItem", true),
-     VariableDef("PopOverSelectedUrl", VariableVisibilityType_Enum.RuleParameter, "PopOverSelectedUrl", true)]
-    public partial class WebFormNode : BaseDesignerRootNode,
-        IVariablesGenerator, IMethodsGenerator, IWebFormGenerator, IRulesGenerator,IGetCommands, INodeGetDefaultValue, IAbstractWebFormGenerator, ISelectWebFormGenerator,
-        INodeIsVisibleProperty, ILanviRaPreview, IHTMLFormProcessor, IDynamicVariablesGenerator, IPopOverGenerator ,IForm
+    public partial class WebFormNode
     {
 		// Yields helper variables lazily, one per feature the form uses. Window, Message,
 		// TrnContext, TrnContextAtt, HttpRequest, ActivityList and ActivityListItem are always
@@ -131,8 +64,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// non-empty. An element lacking the attribute does not match the != "" predicate,
 				// so only explicitly filled values count. For example, 2 variables plus 1 SDT
 				// variable with help gives 3, and the lists are added.
-				int contextualHelpCount = base.SelectElements(string.Format("//{0}[@{1}!=\"\"]", "Variable", "ContextualHelpValue")).Count
-					+ base.SelectElements(string.Format("//{0}[@{1}!=\"\"]", "SDTVariable", "ContextualHelpValue")).Count;
+				int contextualHelpCount = base.SelectElements(string.Format("//{0}[@{1}!=\"\"]", "Variable", "ContextualHelpValue")).Count()
+					+ base.SelectElements(string.Format("//{0}[@{1}!=\"\"]", "SDTVariable", "ContextualHelpValue")).Count();
 				if (contextualHelpCount > 0)
 				{
 					variable = new Variable(varsPart);
@@ -225,7 +158,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// Any MultipleSelection element anywhere in the form's tree triggers the flag,
 			// whatever grid it belongs to.
-			if (this.SelectElement("//MultipleSelection") != null)
+			if (this.SelectSingleElement("//MultipleSelection") != null)
 			{
 				variable = new Variable(varsPart);
 				variable.Type = eDBType.Boolean;
@@ -315,7 +248,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 			}
 
-			if (this.HasPopOvers())
+			if (PopOverHelper.ShouldGeneratePopOverControls(this))
 			{
 				variable = new Variable(varsPart);
 				VariablesHelper.SetSDTType(webPanel.Model, "SELDAZOPopOver", variable);
@@ -342,7 +275,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				foreach (VariableDefinition variableDefinition in ActivityLog.Variables())
 				{
 					variable = new Variable(varsPart);
-					VariablesHelper.SetSDTType(webPanel.Model, variableDefinition.SDTName, variable);
+					VariablesHelper.SetSDTType(webPanel.Model, variableDefinition.SdtType, variable);
 					yield return new FormVariable(variable, variableDefinition.Name);
 				}
 			}

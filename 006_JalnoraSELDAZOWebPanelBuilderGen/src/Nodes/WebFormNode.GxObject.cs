@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Linq;
 
 using Artech.Architecture.Common;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Helpers;
 using Artech.Architecture.Common.Objects;
@@ -15,44 +14,24 @@ using Artech.Common.Diagnostics;
 using Artech.Common.Location;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Attributes;
 using Artech.Core.UI;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.ObjectDesigner.Editors.WebForm;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Jalnora.SELDAZO.IDE.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.UI;
-using Jalnora.SELDAZO.ObjectDesigner.Editors.WebForm.Commands;
-using Jalnora.SELDAZO.WebPanelBuilder.ObjectDesigner.UI;
-using Jalnora.SELDAZO.ObjectDesigner.UI.OpenFromSelection;
-using Jalnora.SELDAZO.WebPanelBuilder.CommonNodes;
-using Jalnora.SELDAZO.WebPanelBuilder.BaseNodes.Basic;
-using Jalnora.SELDAZO.WebPanelBuilder.ObjectDesigner.Processors;
 
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.WebPanelBuilder.CommonNodes.Store;
 
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
-using Artech.Genexus.Common.Nodes;
-using Artech.Architecture.Common.Attributes;
 
-using Jalnora.SELDAZO.WebPanelBuilder.BaseNodes;
-using SELDAZO.Packages.Editors.UI;
-using Jalnora.SELDAZO.WebPanelBuilder.ObjectDesigner.Commands;
-using Jalnora.SELDAZO.WebPanelBuilder.BaseNodes.Attributes;
-using Jalnora.SELDAZO.WebPanelBuilder.BaseNodes.Basic.Nodes.Basic;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 
 using SELDAZO.Packages.SELDAZOCommonProperties;
-using SELDAZO.Packages.SELDAZOCommonProperties.ObjectDesigner;
-using SELDAZO.Packages.SELDAZOCommonProperties.UDM;
 
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

@@ -3,7 +3,6 @@ using Artech.Common.Helpers;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Outputs.Deployment;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.SDT;
 using Artech.Genexus.Common.Parts.WebForm;
@@ -11,16 +10,10 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.SELDAZO.Common.Entities.PELRETEC;
-using Jalnora.SELDAZO.Common.Entities.PELRETEC.Parameters;
-using Jalnora.SELDAZO.Common.Entities.PELRETEC.Parameters.GridParameter;
-using Jalnora.SELDAZO.Common.Entities.PELRETEC.Parameters.SearchSelect;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.SELDAZO.Common.Helpers.WebPanelHelpers;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.Packages.Editors.UI;
 using System;
 using System.Linq;
 
@@ -70,15 +63,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Removes the method and event suffixes from the model name to get the class name. The
 			// grid method name is this class name, then the grid suffix, then the grid's
 			// identifier.
-			string classNameMethod = Jalnora.Common.Helpers.StringUtil.RemoveSuffix(this.Model.Name, Constants.MethodInClassChar);
-			string className = Jalnora.Common.Helpers.StringUtil.RemoveSuffix(classNameMethod, Constants.EventSingleChar);
+			string classNameMethod = Artech.Common.Helpers.StringUtil.RemoveSuffix(this.Model.Name, Constants.MethodInClassChar);
+			string className = Artech.Common.Helpers.StringUtil.RemoveSuffix(classNameMethod, Constants.EventSingleChar);
 
 			var erList = gridsWithOriginalVars.Select(eref => eref);
 			if (erList != null && erList.Count() > 0)
 			{
 				foreach (var er in erList)
 				{
-					Jalnora.Architecture.Common.Objects.KBObject gridNameKboject = Jalnora.Architecture.Common.Objects.KBObject.Get(this.Model.KB,er.DBName);
+					Artech.Architecture.Common.Objects.KBObject gridNameKboject = Artech.Architecture.Common.Objects.KBObject.Get(this.Model.KB,er.DBName);
 					WebPanelWebGridParser webpanelGridParser = new Jalnora.SELDAZO.Common.CommonGenerationHelpers.WebPanelWebGridParser(gridNameKboject);
 					string gridNameIdentifier = webpanelGridParser.GenerateGridIdentifier();
 
@@ -131,8 +124,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					this.OutWriteLine("K2BT_OnClientEvent({Page:['" + this.Name + "'],Control:{ClassId:'Grid',EventName:'LoadComplete',Widget:''}})");
 					this.OutWriteLine("function K2BT_OnClientEvent(parms) {");
 
-					string classMethodName = Jalnora.Common.Helpers.StringUtil.RemoveSuffix(this.Model.Name, Constants.MethodInClassChar);
-					string classEventName = Jalnora.Common.Helpers.StringUtil.RemoveSuffix(classMethodName, Constants.EventSingleChar);
+					string classMethodName = Artech.Common.Helpers.StringUtil.RemoveSuffix(this.Model.Name, Constants.MethodInClassChar);
+					string classEventName = Artech.Common.Helpers.StringUtil.RemoveSuffix(classMethodName, Constants.EventSingleChar);
 
 					foreach (var att in eventModel)
 					{

@@ -4,29 +4,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     using System.ComponentModel.Design.Serialization;
     using System.Text;
 
-    using Artech.Architecture.Common.Collections;
     using Artech.Architecture.Common.Descriptors;
-    using Artech.Architecture.Common.Diagnostics;
-    using Artech.Architecture.Common.Entities;
     using Artech.Architecture.Common.Objects;
     using Artech.Architecture.Common.Services;
-    using Artech.Architecture.Language.Services;
     using Artech.Architecture.UI.Framework.Services;
     using Artech.Common.Helpers.Structure;
-    using Artech.Core.WebForm;
     using Artech.Genexus.Common;
     using Artech.Genexus.Common.Objects;
     using Jalnora.SELDAZO.Common;
-    using Jalnora.SELDAZO.Common.Rules.Insert;
-    using Jalnora.SELDAZO.Common.Services;
     using Jalnora.SELDAZO.ObjectDesigner.Generator;
     using Jalnora.SELDAZO.ObjectDesigner.Interop;
     using Jalnora.SELDAZO.ObjectDesigner.UDM;
     using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-    using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.Builder.Base;
-    using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.Properties;
-    using Jalnora.SELDAZO.WebPanelBuilderGen.Tools;
-    using Jalnora.SELDAZO.WebPanelBuilderGen.Utils;
 
     partial class WebFormNode
     {
@@ -41,13 +30,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             bool hasConditionalConfirm = false;
 
             // The dialog is hidden first so it closes whatever branch of the case runs afterwards.
-            sb.AppendFormat("{0}.Visible = False", this.GetControl("TableConditionalConfirm"));
+            sb.AppendFormat("{0}.Visible = False", this.GetControlNameFromId("TableConditionalConfirm"));
             sb.Append("\r\nDo Case");
             // Only actions whose Confirm property is exactly "Conditional" get a case branch;
             // other actions never reach this event.
             foreach (ActionNode action in this.SelectElements(".//Action[@Confirm = \"Conditional\"]"))
             {
-                sb.AppendFormat("\r\n\tCase &{0} = !\"{1}\"", this.GetValue("ConfirmationSubId"), action.GetValue("UserSub"));
+                sb.AppendFormat("\r\n\tCase &{0} = !\"{1}\"", this.GetVariableNameFromId("ConfirmationSubId"), action.GetValue("UserSub"));
                 // Grid actions go through the row positioning subroutine so the action runs
                 // against the row that raised the confirmation, not the grid's current row.
                 if (action.IsInGrid)
@@ -62,20 +51,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (!hasConditionalConfirm)
                 return null;
             return sb.ToString();
-        }
-
-        /// <summary>
-        /// Builds the ConfirmNo event, which clears the pending sub id so a later ConfirmYes cannot
-        /// run a cancelled action, then hides the dialog.
-        /// </summary>
-        [BaseDesignerNodeMethodImplementer("ConfirmNo")]
-        public string GenerateConfirmNoEvent()
-        {
-            // Returns null when no conditional confirmation exists, matching ConfirmYes so both
-            // events appear or neither does.
-            if (this.HasConditionalConfirm())
-                return string.Format("&{0} = \"\"\r\n{1}.Visible = False", this.GetValue("ConfirmationSubId"), this.GetControl("TableConditionalConfirm")); ;
-            return null;
         }
     }
 }

@@ -9,14 +9,9 @@ using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.Common.Helpers;
 using System;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.SELDAZO.Common.Helpers.DataProvider;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.Grid.Search;
-using Jalnora.SELDAZO.Common.Helpers.Wizard;
 using System.Security.Policy;
 using System.Security.Cryptography;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.Grid;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.SDTGridParts;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

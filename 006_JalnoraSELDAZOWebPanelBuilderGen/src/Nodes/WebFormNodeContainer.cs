@@ -4,9 +4,7 @@ using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.WebPanelBuilderGen.GeneratorHelper;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.LayoutBaseNodes;
 using LanviRa.Resources;
 using System;
 using System.Collections.Generic;
@@ -18,12 +16,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     // a key to a generated name, and the last argument flags the entry. Keys are referenced
     // elsewhere by their string, so renaming a key here breaks those lookups even though the
     // generated name stays the same.
-    [NodeDefinition("WebForm", false, "LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons), InternalNameVisible=false, CaptionProperties="Title"), ControlDef("ConditionalConfirmDialog", ControlType_Enum.Control, ControlVisibilityType_Enum.Public, "K2BT_ConfirmDialog", true), VariableDef("ConfirmMessage", VariableVisibilityType_Enum._Local, "ConfirmMessage", true), VariableDef("ConfirmationRequired", VariableVisibilityType_Enum._Local, "ConfirmationRequired", true), MethodDef("ConfirmYes", MethodType_Enum._Event, MethodVisibilityType_Enum.Public, "'ConfirmYes'", true), MethodDef("ConfirmNo", MethodType_Enum._Event, MethodVisibilityType_Enum.Public, "'ConfirmNo'", true), MethodDef("ModalWindowCloseEvent", MethodType_Enum._Event, MethodVisibilityType_Enum.Protected, "K2BT_ModalWindow.OnClose", true), MethodDef("PopOverActivateComponent", MethodType_Enum._Event, MethodVisibilityType_Enum.Protected, "PopOver_UC.ActivateComponent", true), MethodDef("PopOverClearComponent", MethodType_Enum._Event, MethodVisibilityType_Enum.Protected, "PopOver_UC.ClearComponent", true), MethodDef("ConfirmDialogOK", MethodType_Enum._Event, MethodVisibilityType_Enum.Public, "K2BT_ConfirmDialog.OnOKClicked", true), MethodDef("ConfirmDialogCancel", MethodType_Enum._Event, MethodVisibilityType_Enum.Public, "K2BT_ConfirmDialog.OnCancelClicked", true), MethodDef("ModalCancelledGlobalEvent", MethodType_Enum._Event, MethodVisibilityType_Enum.Protected, "GlobalEvents.K2BT_ModalCancelled", true), MethodDef("TransactionConfirmedGlobalEvent", MethodType_Enum._Event, MethodVisibilityType_Enum.Protected, "GlobalEvents.K2BT_ModalConfirmed", true), VariableDef("ConfirmationSubId", VariableVisibilityType_Enum._Cached, "ConfirmationSubId", true), VariableDef("TrnContextAtt", VariableVisibilityType_Enum._Local, "TrnContextAtt", false), VariableDef("TrnContext", VariableVisibilityType_Enum._Local, "TrnContext", false), VariableDef("Message", VariableVisibilityType_Enum._Local, "Message", false), VariableDef("HttpRequest", VariableVisibilityType_Enum._Local, "HttpRequest", false), VariableDef("Window", VariableVisibilityType_Enum._Local, "Window", false), ControlDef("ModalWebComponent", ControlType_Enum.Control, ControlVisibilityType_Enum.Public, "K2BT_ModalWindowComponent", true), ControlDef("ModalWindow", ControlType_Enum.Control, ControlVisibilityType_Enum.Public, "K2BT_ModalWindow", true), ControlDef("PopOverWebComponent", ControlType_Enum.Control, ControlVisibilityType_Enum.Public, "PopOver_WC", true), ControlDef("LineSeparatorUserControl", ControlType_Enum.Control, ControlVisibilityType_Enum.Public, "LineSeparatorUserControl", true), ControlDef("PopOverSection", ControlType_Enum.Control, ControlVisibilityType_Enum.Public, "PopOver_Section", true), ControlDef("ContextHelpUserControl", ControlType_Enum.Control, ControlVisibilityType_Enum.Public, "ContextHelpUserControl", true), VariableDef("LineSeparatorControlsList", VariableVisibilityType_Enum._Cached, "LineSeparatorControlsList", true), VariableDef("LineSeparatorControlsListItem", VariableVisibilityType_Enum._Local, "LineSeparatorControlsListItem", true), ControlDef("PopOverUserControlName", ControlType_Enum.Control, ControlVisibilityType_Enum.Public, "PopOver_UC", true), VariableDef("ContextualHelpControlsList", VariableVisibilityType_Enum._Cached, "ControlsList", true), VariableDef("ContextualHelpControlsListItem", VariableVisibilityType_Enum._Local, "ControlsListItem", true), VariableDef("InCollection", VariableVisibilityType_Enum._Cached, "InCollection", true), ControlDef("Table_LineSeparator_ContextHelp_Container", ControlType_Enum.Control, ControlVisibilityType_Enum.Public, "Table_LineSeparator_ContextHelp_Container", true)]
-        [VariableDef("MultiRowCurrentIndex", VariableVisibilityType_Enum._Cached, "MultiRowCurrentIndex", true)]
-        [VariableDef("WizardItemIndex", VariableVisibilityType_Enum._Local, "WizardItemIndex", true)]
-        [VariableDef("WizardItemInCollection", VariableVisibilityType_Enum._Local, "WizardItemInCollection", true)]
-        [VariableDef("ActivityList", VariableVisibilityType_Enum._Cached, "ActivityList", true), VariableDef("ActivityListItem", VariableVisibilityType_Enum._Cached, "ActivityListItem", true), VariableDef("StepCompleted", VariableVisibilityType_Enum._Local, "WizardStepCompleted", true), VariableDef("GridStateKey", VariableVisibilityType_Enum._Local, "GridStateKey", true), VariableDef("GridStateFilterValue", VariableVisibilityType_Enum._Local, "GridStateFilterValue", true), VariableDef("GridState", VariableVisibilityType_Enum._Cached, "GridState", true), VariableDef("ModalWindowOrigin", VariableVisibilityType_Enum._Local, "ModalWindowOrigin", true), VariableDef("ModalEventReturnValues", VariableVisibilityType_Enum._Local, "ModalEventReturnValues", true), VariableDef("ModalEventProgramName", VariableVisibilityType_Enum._Local, "ModalEventProgramName", true), VariableDef("OutFile"), VariableDef("Session"), VariableDef("PopOverControlsSDT", VariableVisibilityType_Enum._Local, "PopOverControls", true), VariableDef("PopOverControlsSDTItem", VariableVisibilityType_Enum._Local, "PopOverControlsItem", true), VariableDef("ActivityLogProperties"), VariableDef("ActivityLogProperty"), VariableDef("Guid"), VariableDef("GridConfiguration", VariableVisibilityType_Enum._Local, "GridConfiguration", true), VariableDef("CurrentColumn", VariableVisibilityType_Enum._Local, "CurrentColumn", true), VariableDef("AttributeName", VariableVisibilityType_Enum._Local, "AttributeName", true), VariableDef("PopOverSelectedUrl", VariableVisibilityType_Enum._Local, "PopOverSelectedUrl", true), VariableDef("FoundColumn", VariableVisibilityType_Enum._Local, "FoundColumn", true), VariableDef("GridColumns", VariableVisibilityType_Enum._Local, "GridColumns", true), VariableDef("SavedGridView", VariableVisibilityType_Enum._Local, "SavedGridView", true), VariableDef("K2BFilterValuesSDT", VariableVisibilityType_Enum._Local, "K2BFilterValuesSDT_{InternalName}", true), VariableDef("K2BFilterValuesSDTItem", VariableVisibilityType_Enum._Local, "K2BFilterValuesSDTItem_{InternalName}", true), VariableDef("ColumnTitle", VariableVisibilityType_Enum._Local, "ColumnTitle", true), VariableDef("MultipleFilterItem", VariableVisibilityType_Enum._Local, "MultipleFilterItem_{InternalName}", true), VariableDef("SelectedByDefault", VariableVisibilityType_Enum._Local, "GridColumnSelectedByDefault", true), VariableDef("GridColumn", VariableVisibilityType_Enum._Local, "GridColumn", true), VariableDef("WizardData", VariableVisibilityType_Enum._Local, "WizardData", true), VariableDef("WizardMainSDT", VariableVisibilityType_Enum._Local, "WizardMainSDT", true), MethodDef("Start", MethodType_Enum._Event, MethodVisibilityType_Enum.Protected, "Start", false), MethodDef("Refresh", MethodType_Enum._Event, MethodVisibilityType_Enum.Protected, "Refresh", false), MethodDef("OpenPage", MethodType_Enum._Subroutine, MethodVisibilityType_Enum.Private, "'U_OpenPage'", false), MethodDef("StartPage", MethodType_Enum._Subroutine, MethodVisibilityType_Enum.Private, "'U_StartPage'", false), MethodDef("RefreshPage", MethodType_Enum._Subroutine, MethodVisibilityType_Enum.Private, "'U_RefreshPage'", false), MethodDef("GlobalWizardConfirm", MethodType_Enum._Event, MethodVisibilityType_Enum.Public, "GlobalEvents.K2B_WizardConfirm", true), MethodDef("UserWizardConfirm", MethodType_Enum._Subroutine, MethodVisibilityType_Enum.Private, "'U_WizardConfirm'", true), VariableDef("ServerNowVariable", VariableVisibilityType_Enum._Local, "ServerNowVariable", true), VariableDef("ServerDateVariable", VariableVisibilityType_Enum._Local, "ServerDateVariable", true)]
-        public partial class WebFormNode : Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerRootNode, Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.IMethodsGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.IWebFormGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.IRulesGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesDefinitionGenerator, Jalnora.SELDAZO.ObjectDesigner.Commands.IGetCommands, Jalnora.SELDAZO.ObjectDesigner.Interop.INodeGetDefaultValue, Jalnora.SELDAZO.ObjectDesigner.Interop.IAbstractWebFormGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.ISelectWebFormGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.INodeIsVisibleProperty, Jalnora.SELDAZO.ObjectDesigner.Interop.ILanviRaPreview, Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.IHTMLFormProcessor, Jalnora.SELDAZO.ObjectDesigner.Interop.IDynamicVariablesGenerator, Jalnora.SELDAZO.Common.Helpers.PopOver.IPopOverGenerator, Jalnora.SELDAZO.Common.IForm
+        public partial class WebFormNode
         {
             public bool AutomaticRefresh
             {
@@ -109,7 +102,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // The default and visibility are resolved when the parent changes, and visibility also
             // reacts to WebFormGenerator. Whether this reference is shown and filled in therefore
             // depends on which generator is chosen.
-            [NodePropertyDefinition, BaseDesignerNodeDefaultValueResolver("OnParentChange"), BaseDesignerNodeVisibleResolver("OnParentChange:WebFormGenerator"), KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.WebPanel))]
+            [NodePropertyDefinition, BaseDesignerNodeDefaultValueResolver("OnParentChange"), BaseDesignerNodeVisibleResolver("OnParentChange:WebFormGenerator"), KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.WebPanel))]
             public KBObjectReference ResponsiveLayoutObject
             {
                 get
@@ -139,7 +132,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Visibility is re-evaluated when the parent changes. The null default means no wizard
             // main panel is referenced until one is chosen.
-            [DefaultValue((string)null), NodePropertyDefinition, KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.WebPanel)), BaseDesignerNodeVisibleResolver("OnParentChange")]
+            [DefaultValue((string)null), NodePropertyDefinition, KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.WebPanel)), BaseDesignerNodeVisibleResolver("OnParentChange")]
             public KBObjectReference WizardMainPanel
             {
                 get
@@ -155,7 +148,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // This has the same resolvers as ResponsiveLayoutObject, so both layout references
             // follow the WebFormGenerator choice together. Keep their attributes in step when
             // changing either one.
-            [NodePropertyDefinition, BaseDesignerNodeDefaultValueResolver("OnParentChange"), KBObjectReferenceSettings(typeof(Jalnora.Genexus.Common.Objects.WebPanel)), BaseDesignerNodeVisibleResolver("OnParentChange:WebFormGenerator")]
+            [NodePropertyDefinition, BaseDesignerNodeDefaultValueResolver("OnParentChange"), KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.WebPanel)), BaseDesignerNodeVisibleResolver("OnParentChange:WebFormGenerator")]
             public KBObjectReference LayoutObject
             {
                 get
@@ -198,14 +191,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 }
             }
 
-            // The Values list limits input to List, Display, Insert, Update, Delete or None. The
-            // default is "None", and the list and the default must stay consistent.
-            [NodePropertyDefinition(Values="{List;Display;Insert;Update;Delete;None}"), Category("Security"), DefaultValue("None")]
-            public string StandardActivityType
+            // The values are List, Display, Insert, Update, Delete or None (the enum's members, as
+            // the activity item code needs). The default is None.
+            [NodePropertyDefinition, Category("Security"), DefaultValue(Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityType.None)]
+            public Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityType StandardActivityType
             {
                 get
                 {
-                    return GetPropertyValue<string>("StandardActivityType");
+                    return GetPropertyValue<Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityType>("StandardActivityType");
                 }
                 set
                 {

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using LanviRa.Resources;
 
@@ -83,25 +83,25 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Assumes the variables part belongs to a WebPanel; webPanel.Model and
 			// webPanel.Variables are used throughout.
 			webPanel = varsPart.KBObject as WebPanel;
-			Jalnora.Genexus.Common.Variable variable;
+			Artech.Genexus.Common.Variable variable;
 
 			// Window, Message, TrnContext, TrnContextAtt, HttpRequest and the activity list are
 			// declared on every web form, whatever its grids or options.
-			variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+			variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 			SetVariableBasedOn(webPanel.Model, "Window", variable);
 			yield return new FormVariable(variable, "Window");
 
-			variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+			variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 			// Message uses the external GeneXus.Common.Messages type from the design model instead
 			// of a based-on type.
 			SetVariableExternalType(variable, KB.DesignModel, "GeneXus.Common.Messages", "Message");
 			yield return new FormVariable(variable, "Message");
 
-			variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+			variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 			SetVariableBasedOn(webPanel.Model, "SELDAZOTrnContext", variable);
 			yield return new FormVariable(variable, "TrnContext");
 
-			variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+			variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 			// The item type comes from the Attribute level of SELDAZOTrnContext, so it follows
 			// that SDT's definition.
 			SetVariableBasedOn(webPanel.Model, "SELDAZOTrnContext.Attribute", variable);
@@ -120,11 +120,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				helpSDTVariables = ((BaseDesignerNode)this).SelectElements(string.Format("//{0}[@{1}!=\"\"]", "SDTVariable", "ContextualHelpValue"));
 				if (helpVariables.Count + helpSDTVariables.Count > 0)
 				{
-					variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+					variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 					SetVariableBasedOn(webPanel.Model, "SELDAZOControlsList", variable);
 					yield return new FormVariable(variable, "ContextualHelpControlsList");
 
-					variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+					variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 					SetVariableBasedOn(webPanel.Model, "SELDAZOControlsList.ControlsListItem", variable);
 					yield return new FormVariable(variable, "ContextualHelpControlsListItem");
 				}
@@ -133,16 +133,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// The line separator list and its item are declared together or not at all.
 			if (ShouldGenerateLineSeparatorUserControl())
 			{
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				SetVariableBasedOn(webPanel.Model, "SELDAZOLineSeparatorControlList", variable);
 				yield return new FormVariable(variable, "LineSeparatorControlsList");
 
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				SetVariableBasedOn(webPanel.Model, "SELDAZOLineSeparatorControlList.SELDAZOLineSeparatorControlListItem", variable);
 				yield return new FormVariable(variable, "LineSeparatorControlsListItem");
 			}
 
-			variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+			variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 			SetVariableBasedOn(webPanel.Model, "HttpRequest", variable);
 			yield return new FormVariable(variable, "HttpRequest");
 
@@ -150,16 +150,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// value once for the whole page, however many grids use it.
 			if (SelectGrids().Any(UsesGridState))
 			{
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				// Declared as LONGVARCHAR, so the grid state key has no short length limit.
 				variable.Type = eDBType.LONGVARCHAR;
 				yield return new FormVariable(variable, "GridStateKey");
 
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				SetVariableBasedOn(webPanel.Model, "SELDAZOGridState", variable);
 				yield return new FormVariable(variable, "GridState");
 
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				SetVariableBasedOn(webPanel.Model, "SELDAZOGridState.FilterValue", variable);
 				yield return new FormVariable(variable, "GridStateFilterValue");
 			}
@@ -168,18 +168,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// use it.
 			if (SelectGrids().Any(UsesMultiRowCurrentIndex))
 			{
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				variable.Type = eDBType.NUMERIC;
 				yield return new FormVariable(variable, "MultiRowCurrentIndex");
 			}
 
 			if (SelectGrids().Any(UsesFilterValues))
 			{
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				SetVariableBasedOn(webPanel.Model, "SELDAZOFilterValuesSDT", variable);
 				yield return new FormVariable(variable, "SELDAZOFilterValuesSDT");
 
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				SetVariableBasedOn(webPanel.Model, "SELDAZOFilterValuesSDT.SELDAZOFilterValuesSDTItem", variable);
 				yield return new FormVariable(variable, "SELDAZOFilterValuesSDTItem");
 
@@ -187,17 +187,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// declared without its parent filter values collection.
 				if (SelectGrids().Any(UsesMultipleValueFilters))
 				{
-					variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+					variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 					SetVariableBasedOn(webPanel.Model, "SELDAZOFilterValuesSDT.SELDAZOFilterValuesSDTItem.MultipleValuesItem", variable);
 					yield return new FormVariable(variable, "MultipleFilterItem");
 				}
 			}
 
-			variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+			variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 			SetVariableBasedOn(webPanel.Model, "SELDAZOActivityList", variable);
 			yield return new FormVariable(variable, "ActivityList");
 
-			variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+			variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 			SetVariableBasedOn(webPanel.Model, "SELDAZOActivityList.SELDAZOActivityListItem", variable);
 			yield return new FormVariable(variable, "ActivityListItem");
 
@@ -205,15 +205,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// confirmation exists.
 			if (HasConditionalConfirm())
 			{
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				variable.Type = eDBType.VARCHAR;
 				yield return new FormVariable(variable, "ConfirmMessage");
 
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				variable.Type = eDBType.Boolean;
 				yield return new FormVariable(variable, "ConfirmationRequired");
 
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				variable.Type = eDBType.VARCHAR;
 				yield return new FormVariable(variable, "ConfirmationSubId");
 			}
@@ -222,7 +222,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// InCollection flag.
 			if (SelectSingleNode("//MultipleSelection") != null)
 			{
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				variable.Type = eDBType.Boolean;
 				yield return new FormVariable(variable, "InCollection");
 			}
@@ -231,11 +231,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// pick columns at run time.
 			if (FoundGridWithRuntimeSelection())
 			{
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				SetVariableBasedOn(webPanel.Model, "SELDAZOGridColumns", variable);
 				yield return new FormVariable(variable, "GridColumns");
 
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				SetVariableBasedOn(webPanel.Model, "SELDAZOGridColumns.SELDAZOGridColumnsItem", variable);
 				yield return new FormVariable(variable, "GridColumn");
 			}
@@ -244,11 +244,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// filter.
 			if (IncludesSemanticDateRangeFilter())
 			{
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				variable.Type = eDBType.DATE;
 				yield return new FormVariable(variable, "ServerDateVariable");
 
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				variable.Type = eDBType.DATETIME;
 				yield return new FormVariable(variable, "ServerNowVariable");
 			}
@@ -256,21 +256,21 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// All wizard step variables are declared only when this form sits inside a wizard.
 			if (IsInsideWizard())
 			{
-				variable = new Jalnora.Genexus.Common.Variable(varsPart);
+				variable = new Artech.Genexus.Common.Variable(varsPart);
 				variable.Type = eDBType.VARCHAR;
 				yield return new FormVariable(variable, "WizardData");
 
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				variable.Type = eDBType.Boolean;
 				yield return new FormVariable(variable, "StepCompleted");
 
-				variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+				variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 				String strGaWizardSDTName;
 				strGaWizardSDTName = GetMainWizardSDT();
 				// When no main wizard SDT is found, WizardMainSDT is not declared.
 				if (strGaWizardSDTName != null)
 				{
-					variable = new Jalnora.Genexus.Common.Variable(varsPart);
+					variable = new Artech.Genexus.Common.Variable(varsPart);
 					SetVariableSDTType(variable, strGaWizardSDTName);
 					yield return new FormVariable(variable, "WizardMainSDT");
 				}
@@ -294,7 +294,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						foundSelection = true;
 						string itemInternalName;
 						itemInternalName = GetWizardSDTItemInternalName(grid.InternalName);
-						variable = new Jalnora.Genexus.Common.Variable(varsPart);
+						variable = new Artech.Genexus.Common.Variable(varsPart);
 						// The item takes its type from the level of the main wizard SDT that
 						// matches the grid's internal name.
 						SetVariableSDTLevelType(variable, strGaWizardSDTName, GetSDTLevelDefinition(strGaWizardSDTName, grid.InternalName));
@@ -306,11 +306,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// selection item, since they serve only that selection initialization.
 				if (foundSelection)
 				{
-					variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+					variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 					variable.Type = eDBType.Boolean;
 					yield return new FormVariable(variable, "WizardItemInCollection");
 
-					variable = new Jalnora.Genexus.Common.Variable(webPanel.Variables);
+					variable = new Artech.Genexus.Common.Variable(webPanel.Variables);
 					variable.Type = eDBType.NUMERIC;
 					yield return new FormVariable(variable, "WizardItemIndex");
 				}

@@ -16,84 +16,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	/// <summary>
 	/// Nodo Form
 	/// </summary>
-	[NodeDefinition("WebForm", false, "LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons), InternalNameVisible = false, CaptionProperties = "Title")]
-	[VariableDef("ConfirmMessage", VariableVisibilityType_Enum.HiddenNew, "ConfirmMessage", true)]
-	[ControlDef("PopOverSection", ControlType_Enum.Public, ControlVisibilityType_Enum.Invisible, "PopOver_Section", true)]
-	[ControlDef("PopOverUserControlName", ControlType_Enum.Public, ControlVisibilityType_Enum.Invisible, "PopOver_UC", true)]
-	[ControlDef("PopOverWebComponent", ControlType_Enum.Public, ControlVisibilityType_Enum.Invisible, "PopOver_WC", true)]
-	[ControlDef("Table_LineSeparator_ContextHelp_Container", ControlType_Enum.Public, ControlVisibilityType_Enum.Invisible, "Table_LineSeparator_ContextHelp_Container", true)]
-	[ControlDef("ConditionalConfirmDialog", ControlType_Enum.Public, ControlVisibilityType_Enum.Invisible, "K2BT_ConfirmDialog", true)]
-	[ControlDef("LineSeparatorUserControl", ControlType_Enum.Public, ControlVisibilityType_Enum.Invisible, "LineSeparatorUserControl", true)]
-	[ControlDef("ContextHelpUserControl", ControlType_Enum.Public, ControlVisibilityType_Enum.Invisible, "ContextHelpUserControl", true)]
-	[ControlDef("ModalWindow", ControlType_Enum.Public, ControlVisibilityType_Enum.Invisible, "K2BT_ModalWindow", true)]
-	[MethodDef("ConfirmDialogOK", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Public, "K2BT_ConfirmDialog.OnOKClicked", true)]
-	[MethodDef("ConfirmDialogCancel", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Public, "K2BT_ConfirmDialog.OnCancelClicked", true)]
-	[MethodDef("GlobalWizardConfirm", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Public, "GlobalEvents.SELDAZO_WizardConfirm", true)]
-	[MethodDef("ModalCancelledGlobalEvent", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Private, "GlobalEvents.K2BT_ModalCancelled", true)]
-	[MethodDef("TransactionConfirmedGlobalEvent", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Private, "GlobalEvents.K2BT_ModalConfirmed", true)]
-	[MethodDef("ModalWindowCloseEvent", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Private, "K2BT_ModalWindow.OnClose", true)]
-	[MethodDef("PopOverActivateComponent", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Private, "PopOver_UC.ActivateComponent", true)]
-	[MethodDef("PopOverClearComponent", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Private, "PopOver_UC.ClearComponent", true)]
-	[MethodDef("Start", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Private, "Start", false)]
-	[MethodDef("Refresh", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Private, "Refresh", false)]
-	[MethodDef("ConfirmNo", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Public, "'ConfirmNo'", true)]
-	[MethodDef("ConfirmYes", MethodType_Enum.Implicit, MethodVisibilityType_Enum.Public, "'ConfirmYes'", true)]
-	[MethodDef("UserWizardConfirm", MethodType_Enum.Explicit, MethodVisibilityType_Enum.Overridable, "'U_WizardConfirm'", true)]
-	[MethodDef("OpenPage", MethodType_Enum.Explicit, MethodVisibilityType_Enum.Overridable, "'U_OpenPage'", false)]
-	[MethodDef("StartPage", MethodType_Enum.Explicit, MethodVisibilityType_Enum.Overridable, "'U_StartPage'", false)]
-	[MethodDef("RefreshPage", MethodType_Enum.Explicit, MethodVisibilityType_Enum.Overridable, "'U_RefreshPage'", false)]
-	[ControlDef("ModalWebComponent", ControlType_Enum.Public, ControlVisibilityType_Enum.Invisible, "K2BT_ModalWindowComponent", true)]
-	[VariableDef("ServerNowVariable", VariableVisibilityType_Enum.HiddenNew, "ServerNowVariable", true)]
-	[VariableDef("ServerDateVariable", VariableVisibilityType_Enum.HiddenNew, "ServerDateVariable", true)]
-	[VariableDef("WizardData", VariableVisibilityType_Enum.HiddenNew, "WizardData", true)]
-	[VariableDef("StepCompleted", VariableVisibilityType_Enum.HiddenNew, "WizardStepCompleted", true)]
-	[VariableDef("GridState", VariableVisibilityType_Enum.Private, "GridState", true)]
-	[VariableDef("GridStateFilterValue", VariableVisibilityType_Enum.HiddenNew, "GridStateFilterValue", true)]
-	[VariableDef("SavedGridView", VariableVisibilityType_Enum.HiddenNew, "SavedGridView", true)]
-	[VariableDef("ActivityLogProperties")]
-	[VariableDef("WizardItemIndex", VariableVisibilityType_Enum.HiddenNew, "WizardItemIndex", true)]
-	[VariableDef("WizardMainSDT", VariableVisibilityType_Enum.HiddenNew, "WizardMainSDT", true)]
-	[VariableDef("WizardItemInCollection", VariableVisibilityType_Enum.HiddenNew, "WizardItemInCollection", true)]
-	[VariableDef("GridStateKey", VariableVisibilityType_Enum.HiddenNew, "GridStateKey", true)]
-	[VariableDef("LineSeparatorControlsListItem", VariableVisibilityType_Enum.HiddenNew, "LineSeparatorControlsListItem", true)]
-	[VariableDef("HttpRequest", VariableVisibilityType_Enum.HiddenNew, "HttpRequest", false)]
-	[VariableDef("LineSeparatorControlsList", VariableVisibilityType_Enum.Private, "LineSeparatorControlsList", true)]
-	[VariableDef("ContextualHelpControlsList", VariableVisibilityType_Enum.Private, "ControlsList", true)]
-	[VariableDef("ContextualHelpControlsListItem", VariableVisibilityType_Enum.HiddenNew, "ControlsListItem", true)]
-	[VariableDef("MultiRowCurrentIndex", VariableVisibilityType_Enum.Private, "MultiRowCurrentIndex", true)]
-
-	[VariableDef("TrnContext", VariableVisibilityType_Enum.HiddenNew, "TrnContext", false)]
-	[VariableDef("TrnContextAtt", VariableVisibilityType_Enum.HiddenNew, "TrnContextAtt", false)]
-	[VariableDef("Message", VariableVisibilityType_Enum.HiddenNew, "Message", false)]
-	[VariableDef("InCollection", VariableVisibilityType_Enum.Private, "InCollection", true)]
-	[VariableDef("Window", VariableVisibilityType_Enum.HiddenNew, "Window", false)]
-	[VariableDef("ActivityLogProperty")]
-	[VariableDef("ConfirmationRequired", VariableVisibilityType_Enum.HiddenNew, "ConfirmationRequired", true)]
-	[VariableDef("ActivityListItem", VariableVisibilityType_Enum.Private, "ActivityListItem", true)]
-	[VariableDef("ConfirmationSubId", VariableVisibilityType_Enum.Private, "ConfirmationSubId", true)]
-	[VariableDef("SelectedByDefault", VariableVisibilityType_Enum.HiddenNew, "GridColumnSelectedByDefault", true)]
-	[VariableDef("GridColumn", VariableVisibilityType_Enum.HiddenNew, "GridColumn", true)]
-	[VariableDef("ActivityList", VariableVisibilityType_Enum.Private, "ActivityList", true)]
-	[VariableDef("ModalWindowOrigin", VariableVisibilityType_Enum.HiddenNew, "ModalWindowOrigin", true)]
-	[VariableDef("ModalEventReturnValues", VariableVisibilityType_Enum.HiddenNew, "ModalEventReturnValues", true)]
-	[VariableDef("ModalEventProgramName", VariableVisibilityType_Enum.HiddenNew, "ModalEventProgramName", true)]
-	[VariableDef("MultipleFilterItem", VariableVisibilityType_Enum.HiddenNew, "MultipleFilterItem_{InternalName}", true)]
-	[VariableDef("SELDAZOFilterValuesSDT", VariableVisibilityType_Enum.HiddenNew, "SELDAZOFilterValuesSDT_{InternalName}", true)]
-	[VariableDef("SELDAZOFilterValuesSDTItem", VariableVisibilityType_Enum.HiddenNew, "SELDAZOFilterValuesSDTItem_{InternalName}", true)]
-	[VariableDef("ColumnTitle", VariableVisibilityType_Enum.HiddenNew, "ColumnTitle", true)]
-	[VariableDef("PopOverControlsSDT", VariableVisibilityType_Enum.HiddenNew, "PopOverControls", true)]
-	[VariableDef("PopOverControlsSDTItem", VariableVisibilityType_Enum.HiddenNew, "PopOverControlsItem", true)]
-	[VariableDef("Session")]
-	[VariableDef("Guid")]
-	[VariableDef("OutFile")]
-	[VariableDef("PopOverSelectedUrl", VariableVisibilityType_Enum.HiddenNew, "PopOverSelectedUrl", true)]
-	[VariableDef("CurrentColumn", VariableVisibilityType_Enum.HiddenNew, "CurrentColumn", true)]
-	[VariableDef("AttributeName", VariableVisibilityType_Enum.HiddenNew, "AttributeName", true)]
-	[VariableDef("GridConfiguration", VariableVisibilityType_Enum.HiddenNew, "GridConfiguration", true)]
-	[VariableDef("FoundColumn", VariableVisibilityType_Enum.HiddenNew, "FoundColumn", true)]
-	[VariableDef("GridColumns", VariableVisibilityType_Enum.HiddenNew, "GridColumns", true)]
-
-	public partial class WebFormNode : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, IWebFormGenerator, IRulesGenerator, IVariablesDefinitionGenerator, IGetCommands, INodeGetDefaultValue, IAbstractWebFormGenerator, ISelectWebFormGenerator, INodeIsVisibleProperty, ILanviRaPreview, IHTMLFormProcessor, IDynamicVariablesGenerator, IPopOverGenerator, IForm
+	public partial class WebFormNode
 	{
 		#region Refresh event
 
@@ -110,7 +33,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			IEnumerator<BaseGridNode> grids;
 
-			bool isMainForm = IsMainForm(RootNode.Parent as WebFormNode);
+			bool isMainForm = IsMainForm(RootElement.Parent as WebFormNode);
 
 			sbRefresh = new StringBuilder();
 			// Event code taken from the layout comes first, before any generated statements, in
@@ -132,7 +55,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				// StartPage runs before any grid, attribute or variable initialisation. Values set
 				// by the user hook can be overwritten by the code emitted after it.
-				sbRefresh.AppendLine("Do " + GetMethodCallName("StartPage"));
+				sbRefresh.AppendLine("Do " + GetEventNameFromId("StartPage"));
 
 				InitializeConditionalConfirm(sbRefresh);
 
@@ -208,7 +131,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// The user RefreshPage hook runs last in the main branch, after the security check
 				// and the visibility updates. User code can therefore override what the generated
 				// code set.
-				sbRefresh.AppendLine("Do " + GetMethodCallName("RefreshPage"));
+				sbRefresh.AppendLine("Do " + GetEventNameFromId("RefreshPage"));
 				sbRefresh.AppendLine();
 				// Closes the security block that was opened at the start of this branch.
 				// Everything emitted in between falls inside it, so the open and close must stay
@@ -248,7 +171,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				CodeCheckAllSecurity(sbRefresh);
 
-				sbRefresh.AppendLine("Do " + GetMethodCallName("RefreshPage"));
+				sbRefresh.AppendLine("Do " + GetEventNameFromId("RefreshPage"));
 			}
 
 			// Dynamic layout code is appended after both branches, so it always closes the event.
@@ -276,7 +199,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					while (groups.MoveNext())
 					{
 						ActionGroupNode group = groups.Current;
-						sbRefresh.AppendLine("Do " + group.GetMethodCallName("UpdateVisibility"));
+						sbRefresh.AppendLine("Do " + group.GetEventNameFromId("UpdateVisibility"));
 					}
 				}
 				finally
@@ -286,5 +209,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 		}
 		#endregion
-	}
+	
+		// Written for the gap: no file declared IsMainForm; GenerateRefreshEvent passes the web
+		// form that encloses this form's root. A form no other web form encloses (null) is the
+		// main form and gets the full refresh sequence.
+		private static bool IsMainForm(WebFormNode enclosingForm)
+		{
+			return enclosingForm == null;
+		}
+}
 }

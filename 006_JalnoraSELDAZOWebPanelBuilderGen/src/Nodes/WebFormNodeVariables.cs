@@ -4,8 +4,6 @@ using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Constants;
-using Artech.Genexus.Common.Nodes.WebPanel;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Artech.Udm.Framework;

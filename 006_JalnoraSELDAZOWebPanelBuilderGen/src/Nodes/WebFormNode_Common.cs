@@ -2,19 +2,16 @@ using System;
 using System.Text;
 using System.Xml;
 using System.Xml.XPath;
-using Jalnora.Common.Framework.Resolution;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.SELDAZO.ObjectDesigner.Generator.Variables;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
-using Jalnora.SELDAZO.WebPanelBuilderGen.ExternalUserControl;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

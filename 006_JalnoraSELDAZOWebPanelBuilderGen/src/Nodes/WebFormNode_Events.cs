@@ -14,82 +14,7 @@ using Jalnora.SELDAZO.Common;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
-    [VariableDef("StepCompleted", VariableVisibilityType_Enum.Private, "WizardStepCompleted", true)]
-    [VariableDef("PopOverSelectedUrl", VariableVisibilityType_Enum.Private, "PopOverSelectedUrl", true)]
-    [VariableDef("FoundColumn", VariableVisibilityType_Enum.Private, "FoundColumn", true)]
-    [VariableDef("PopOverControlsSDTItem", VariableVisibilityType_Enum.Private, "PopOverControlsItem", true)]
-    [VariableDef("ModalWindowOrigin", VariableVisibilityType_Enum.Private, "ModalWindowOrigin", true)]
-    [VariableDef("MultipleFilterItem", VariableVisibilityType_Enum.Private, "MultipleFilterItem_{InternalName}", true)]
-    [VariableDef("GridColumns", VariableVisibilityType_Enum.Private, "GridColumns", true)]
-    [NodeDefinition("WebForm", false, "LanviRa.Resources.Icons, WebPanel", typeof(Icons), InternalNameVisible = false, CaptionProperties = "Title")]
-    [VariableDef("ActivityLogProperties")]
-    [VariableDef("CurrentColumn", VariableVisibilityType_Enum.Private, "CurrentColumn", true)]
-    [VariableDef("AttributeName", VariableVisibilityType_Enum.Private, "AttributeName", true)]
-    [VariableDef("WizardItemInCollection", VariableVisibilityType_Enum.Private, "WizardItemInCollection", true)]
-    [VariableDef("WizardItemIndex", VariableVisibilityType_Enum.Private, "WizardItemIndex", true)]
-    [VariableDef("SavedGridView", VariableVisibilityType_Enum.Private, "SavedGridView", true)]
-    [VariableDef("Session")]
-    [VariableDef("ColumnTitle", VariableVisibilityType_Enum.Private, "ColumnTitle", true)]
-    [VariableDef("ActivityLogProperty")]
-    [VariableDef("Guid")]
-    [VariableDef("OutFile")]
-    [VariableDef("K2BFilterValuesSDTItem", VariableVisibilityType_Enum.Private, "K2BFilterValuesSDTItem_{InternalName}", true)]
-    [VariableDef("WizardMainSDT", VariableVisibilityType_Enum.Private, "WizardMainSDT", true)]
-    [ControlDef("ModalWebComponent", ControlType_Enum.Standard, ControlVisibilityType_Enum.Public, "K2BT_ModalWindowComponent", true)]
-    [VariableDef("SelectedByDefault", VariableVisibilityType_Enum.Private, "GridColumnSelectedByDefault", true)]
-    [VariableDef("GridConfiguration", VariableVisibilityType_Enum.Private, "GridConfiguration", true)]
-    [VariableDef("K2BFilterValuesSDT", VariableVisibilityType_Enum.Private, "K2BFilterValuesSDT_{InternalName}", true)]
-    [VariableDef("GridColumn", VariableVisibilityType_Enum.Private, "GridColumn", true)]
-    [ControlDef("ModalWindow", ControlType_Enum.Standard, ControlVisibilityType_Enum.Public, "K2BT_ModalWindow", true)]
-    [MethodDef("TransactionConfirmedGlobalEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "GlobalEvents.K2BT_ModalConfirmed", true)]
-    [MethodDef("ModalCancelledGlobalEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "GlobalEvents.K2BT_ModalCancelled", true)]
-    [MethodDef("PopOverClearComponent", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "PopOver_UC.ClearComponent", true)]
-    [MethodDef("UserWizardConfirm", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_WizardConfirm'", true)]
-    [MethodDef("PopOverActivateComponent", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "PopOver_UC.ActivateComponent", true)]
-    [MethodDef("ModalWindowCloseEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "K2BT_ModalWindow.OnClose", true)]
-    [VariableDef("ContextualHelpControlsList", VariableVisibilityType_Enum.Public, "ControlsList", true)]
-    [VariableDef("ContextualHelpControlsListItem", VariableVisibilityType_Enum.Private, "ControlsListItem", true)]
-    [VariableDef("ConfirmMessage", VariableVisibilityType_Enum.Private, "ConfirmMessage", true)]
-    [ControlDef("ConditionalConfirmDialog", ControlType_Enum.Standard, ControlVisibilityType_Enum.Public, "K2BT_ConfirmDialog", true)]
-    [VariableDef("ConfirmationSubId", VariableVisibilityType_Enum.Public, "ConfirmationSubId", true)]
-    [MethodDef("GlobalWizardConfirm", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "GlobalEvents.K2B_WizardConfirm", true)]
-    [VariableDef("ConfirmationRequired", VariableVisibilityType_Enum.Private, "ConfirmationRequired", true)]
-    [MethodDef("OpenPage", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_OpenPage'", false)]
-    [VariableDef("ActivityListItem", VariableVisibilityType_Enum.Public, "ActivityListItem", true)]
-    [MethodDef("Refresh", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "Refresh", false)]
-    [VariableDef("ActivityList", VariableVisibilityType_Enum.Public, "ActivityList", true)]
-    [MethodDef("StartPage", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_StartPage'", false)]
-    [MethodDef("ConfirmNo", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "'ConfirmNo'", true)]
-    [MethodDef("ConfirmYes", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "'ConfirmYes'", true)]
-    [MethodDef("ConfirmDialogCancel", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "K2BT_ConfirmDialog.OnCancelClicked", true)]
-    [MethodDef("RefreshPage", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_RefreshPage'", false)]
-    [MethodDef("ConfirmDialogOK", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "K2BT_ConfirmDialog.OnOKClicked", true)]
-    [VariableDef("LineSeparatorControlsList", VariableVisibilityType_Enum.Public, "LineSeparatorControlsList", true)]
-    [ControlDef("PopOverWebComponent", ControlType_Enum.Standard, ControlVisibilityType_Enum.Public, "PopOver_WC", true)]
-    [MethodDef("Start", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "Start", false)]
-    [ControlDef("PopOverUserControlName", ControlType_Enum.Standard, ControlVisibilityType_Enum.Public, "PopOver_UC", true)]
-    [VariableDef("GridState", VariableVisibilityType_Enum.Public, "GridState", true)]
-    [ControlDef("PopOverSection", ControlType_Enum.Standard, ControlVisibilityType_Enum.Public, "PopOver_Section", true)]
-    [VariableDef("ModalEventProgramName", VariableVisibilityType_Enum.Private, "ModalEventProgramName", true)]
-    [VariableDef("WizardData", VariableVisibilityType_Enum.Private, "WizardData", true)]
-    [VariableDef("ModalEventReturnValues", VariableVisibilityType_Enum.Private, "ModalEventReturnValues", true)]
-    [VariableDef("ServerNowVariable", VariableVisibilityType_Enum.Private, "ServerNowVariable", true)]
-    [VariableDef("GridStateFilterValue", VariableVisibilityType_Enum.Private, "GridStateFilterValue", true)]
-    [VariableDef("ServerDateVariable", VariableVisibilityType_Enum.Private, "ServerDateVariable", true)]
-    [VariableDef("GridStateKey", VariableVisibilityType_Enum.Private, "GridStateKey", true)]
-    [ControlDef("ContextHelpUserControl", ControlType_Enum.Standard, ControlVisibilityType_Enum.Public, "ContextHelpUserControl", true)]
-    [ControlDef("Table_LineSeparator_ContextHelp_Container", ControlType_Enum.Standard, ControlVisibilityType_Enum.Public, "Table_LineSeparator_ContextHelp_Container", true)]
-    [VariableDef("HttpRequest", VariableVisibilityType_Enum.Private, "HttpRequest", false)]
-    [ControlDef("LineSeparatorUserControl", ControlType_Enum.Standard, ControlVisibilityType_Enum.Public, "LineSeparatorUserControl", true)]
-    [VariableDef("LineSeparatorControlsListItem", VariableVisibilityType_Enum.Private, "LineSeparatorControlsListItem", true)]
-    [VariableDef("MultiRowCurrentIndex", VariableVisibilityType_Enum.Public, "MultiRowCurrentIndex", true)]
-    [VariableDef("TrnContext", VariableVisibilityType_Enum.Private, "TrnContext", false)]
-    [VariableDef("TrnContextAtt", VariableVisibilityType_Enum.Private, "TrnContextAtt", false)]
-    [VariableDef("Message", VariableVisibilityType_Enum.Private, "Message", false)]
-    [VariableDef("InCollection", VariableVisibilityType_Enum.Public, "InCollection", true)]
-    [VariableDef("Window", VariableVisibilityType_Enum.Private, "Window", false)]
-    [VariableDef("PopOverControlsSDT", VariableVisibilityType_Enum.Private, "PopOverControls", true)]
-    public partial class WebFormNode : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, IWebFormGenerator, IRulesGenerator, IVariablesDefinitionGenerator, IGetCommands, INodeGetDefaultValue, IAbstractWebFormGenerator, ISelectWebFormGenerator, INodeIsVisibleProperty, ILanviRaPreview, IHTMLFormProcessor, IDynamicVariablesGenerator, IPopOverGenerator, IForm
+    public partial class WebFormNode
     {
         // Builds the GeneXus source text of the form's Start event by appending generated commands
         // to one buffer in a fixed order; the order of the appended blocks is the order in which
@@ -142,17 +67,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 // The conditional confirm dialog starts hidden once its initialization has been
                 // emitted.
-                sb.AppendCmdLine(ControlName("ConditionalConfirmDialog") + ".Visible=False");
+                sb.AppendCmdLine(GetControlNameFromId("ConditionalConfirmDialog") + ".Visible=False");
             }
 
             AppendPopOverControlsCode(sb);
 
             AppendAttributesSectionsInitializationCode(sb);
 
-            // Multi-row grid settings are bound to the modal window and its web component only
-            // when some K2B control on the form has an add-item action.
-            if (ContainsK2BControlWithAddItem())
-                CodeMultiRowGridSettings(sb, ControlName("ModalWindow"), ControlName("ModalWebComponent"));
+            // The modal window and its web component (where an add-item action opens its
+            // component) start closed, holding the placeholder component, only when some K2B
+            // control on the form has an add-item action.
+            if (ContainsSELDAZOControlWithAddItem())
+                Jalnora.SELDAZO.Common.Helpers.ModalWindowHelper.AppendCloseModalCode(sb, GetControlNameFromId("ModalWindow"), GetControlNameFromId("ModalWebComponent"));
 
             AppendGridSettingsInitializationCode(sb);
 
@@ -161,20 +87,26 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Everything up to the matching EndIf runs only for GET requests, so the security
             // check, active filter checks and activity log are not repeated on other request
             // methods.
-            sb.AppendCmdLine($"If &{VariableName("HttpRequest")}.Method = K2BHttpMethod.Get");
+            sb.AppendCmdLine($"If &{GetVariableNameFromId("HttpRequest")}.Method = K2BHttpMethod.Get");
 
             // The security block opens before the per-grid filter checks and the activity log and
             // closes after them, so both sit inside it.
             AppendStartObjectSecurityCode(sb);
 
-            // One active filter check is emitted for each grid returned by SelectGrids; with no
-            // grids nothing is emitted here.
+            // Each grid's filters get their start code here, on the first load only: their
+            // initial values, then their visibility and previous values. With no grids, or a grid
+            // without filters, nothing is emitted here.
             foreach (var grid in SelectGrids())
             {
-                GridHelper.AppendCheckGridCompletelyActiveFilterCode(grid, sb);
+                FiltersNode gridFilters = grid.GetChildByType<FiltersNode>();
+                if (gridFilters != null)
+                {
+                    gridFilters.AppendStartEventBeforeLoadStateFilterInitializationCode(sb);
+                    gridFilters.AppendStartEventAfterLoadStateInitializationCode(sb);
+                }
             }
 
-			InitializeNewActivityLog(ActivityLogClass, ActivityLogValue, ActivityLogDefaultItems, ActivityLogItems, GetParentKB(),
+			LanviRa.Utils.ActivityLog.LogObjectAccess(ActivityLogClass, ActivityLogValue, ActivityLogDefaultItems, ActivityLogItems, KBObject,
 									 sb);
 
             AppendEndObjectSecurityCode(sb);
@@ -189,22 +121,22 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 if (IsInsideWizard())
                 {
-                    sb.AppendCmdLine("Do " + GetSubIdForMethod("OpenPage"));
+                    sb.AppendCmdLine("Do " + GetEventNameFromId("OpenPage"));
                 }
                 else if (AreWebPanelsOpenedInSameTab())
                 {
                     if (IsStartWebPanel())
                     {
-                        sb.AppendCmdLine("Do " + GetSubIdForMethod("StartPage"));
+                        sb.AppendCmdLine("Do " + GetEventNameFromId("StartPage"));
                     }
                     else
                     {
-                        sb.AppendCmdLine("Do " + GetSubIdForMethod("OpenPage"));
+                        sb.AppendCmdLine("Do " + GetEventNameFromId("OpenPage"));
                     }
                 }
                 else
                 {
-                    sb.AppendCmdLine("Do " + GetSubIdForMethod("OpenPage"));
+                    sb.AppendCmdLine("Do " + GetEventNameFromId("OpenPage"));
                 }
             }
 
@@ -228,7 +160,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // The designer settings are read once from the form part and shared by every grid in
             // the loop.
-            mainWpDesignerSettings = ((FormDesignerPart)Part).GetSettingsProperties<WebPanelDesignerSettings>();
+            mainWpDesignerSettings = FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>();
 
             foreach (BaseGridNode grid in SelectGrids())
             {
@@ -237,7 +169,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 // Every grid handled here gets BackColorStyle 3, before any of the checks below
                 // can skip the rest of the grid.
-                sb.AppendCmdLine(string.Format("{0}.BackColorStyle = {1}", ControlName(grid, "Grid"), 3));
+                sb.AppendCmdLine(string.Format("{0}.BackColorStyle = {1}", grid.GetControlNameFromId("Grid"), 3));
 
                 // When grid preferences are enabled and the grid title is visible, the settings
                 // table stays as generated and no label caption is written.
@@ -245,10 +177,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     continue;
 
                 // In every other case the grid settings content table is hidden.
-                sb.AppendCmdLine(ControlName(grid, "GridSettingsContentOuterTable") + ".Visible = False");
+                sb.AppendCmdLine(grid.GetControlNameFromId("GridSettingsContentOuterTable") + ".Visible = False");
 
                 // With an empty or null rows-per-page setting no caption is written.
-                if (string.IsNullOrEmpty(mainWpDesignerSettings.GridSettingsRowsPerPage.Value))
+                if (string.IsNullOrEmpty(mainWpDesignerSettings.RowsPerPage))
                     continue;
 
                 if (IsGridTitleVisible(grid))
@@ -257,7 +189,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // literals, the second preceded by "!" so it is not marked for translation;
                     // with label "Rows" and value "10" the line reads GridSettingsLabel.Caption =
                     // "Rows" + !" 10".
-                    sb.AppendCmdLine(ControlName(grid, "GridSettingsLabel") + ".Caption = \"" + mainWpDesignerSettings.GridSettingsLabel.Value + "\" + " + "!\" " + mainWpDesignerSettings.GridSettingsRowsPerPage.Value + "\"");
+                    sb.AppendCmdLine(grid.GetControlNameFromId("GridSettingsLabel") + ".Caption = \"" + mainWpDesignerSettings.GridSettingsLabel + "\" + " + "!\" " + mainWpDesignerSettings.RowsPerPage + "\"");
                 }
             }
         }
@@ -265,7 +197,45 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AppendPopOverControlsCode(StringBuilder sb)
         {
-            PopOverHelper.AppendPopOverControlsCode(sb, this, false);
+            PopOverHelper.AppendPopOverPlainCode(sb, this, false);
         }
-    }
+    
+        // Written for the gap: no file declared IsGridPreferencesEnabled. Grid preferences (the
+        // user's page size and order kept per grid) are on when the designer settings save the
+        // grid state.
+        private bool IsGridPreferencesEnabled()
+        {
+            return FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().SaveGridState;
+        }
+
+        // Written for the gap: no file declared IsGridTitleVisible. A grid shows a title when it
+        // has one.
+        private static bool IsGridTitleVisible(BaseGridNode grid)
+        {
+            return !string.IsNullOrEmpty(grid.Title);
+        }
+
+        // Written for the gap: no file declared IsStartWebPanelFirstRun. The page-level start code
+        // (selection and stand-alone action set-up, the page subroutine call, line separators) is
+        // written once, by the main form: the form no other web form encloses (as the Refresh event
+        // decides with IsMainForm).
+        private bool IsStartWebPanelFirstRun()
+        {
+            return IsMainForm(RootElement.Parent as WebFormNode);
+        }
+
+        // Written for the gap: no file declared AreWebPanelsOpenedInSameTab; it reads the designer
+        // setting OpenWebPanelsInSameTab.
+        private bool AreWebPanelsOpenedInSameTab()
+        {
+            return FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().OpenWebPanelsInSameTab;
+        }
+
+        // Written for the gap: no file declared IsStartWebPanel. The start web panel is the one
+        // marked as a main program (the object's "IsMain" property).
+        private bool IsStartWebPanel()
+        {
+            return KBObject != null && LanviRa.Utils.PropertiesDefinition.MainObjectProperty.Instance.GetValue(KBObject);
+        }
+}
 }

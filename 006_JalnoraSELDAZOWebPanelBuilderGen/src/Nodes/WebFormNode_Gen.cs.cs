@@ -5,9 +5,9 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml;
 using System.Xml.XPath;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
@@ -16,72 +16,7 @@ using LanviRa.Resources;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
-	[ControlDefAttribute("Section_CondConf_DialogInner", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "Section_CondConf_Dialog_Inner", true)]
-	[NodeDefinitionAttribute("WebForm", false, "LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons), InternalNameVisible = false, CaptionProperties = "Title")]
-	[ControlDefAttribute("TableConditionalConfirm", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "TableConditionalConfirm", true)]
-	[ControlDefAttribute("LineSeparatorUserControl", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "LineSeparatorUserControl", true)]
-	[ControlDefAttribute("ContextHelpUserControl", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "ContextHelpUserControl", true)]
-	[MethodDefAttribute("PopOverClearComponent", MethodType_Enum.Event, MethodVisibilityType_Enum.Internal, "PopOver_UC.ClearComponent", true)]
-	[MethodDefAttribute("GlobalWizardConfirm", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "GlobalEvents.SELDAZO_WizardConfirm", true)]
-	[MethodDefAttribute("UserWizardConfirm", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_WizardConfirm'", true)]
-	[MethodDefAttribute("PopOverActivateComponent", MethodType_Enum.Event, MethodVisibilityType_Enum.Internal, "PopOver_UC.ActivateComponent", true)]
-	[ControlDefAttribute("Confirm_Hidden_ActionsTable", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "Confirm_Hidden_ActionsTable", true)]
-	[ControlDefAttribute("Table_LineSeparator_ContextHelp_Container", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "Table_LineSeparator_ContextHelp_Container", true)]
-	[ControlDefAttribute("PopOverSection", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "PopOver_Section", true)]
-	[ControlDefAttribute("PopOverWebComponent", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "PopOver_WC", true)]
-	[ControlDefAttribute("ButtonConfirmYes", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "I_ButtonConfirmYes", true)]
-	[ControlDefAttribute("ButtonConfirmNo", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "I_ButtonConfirmNo", true)]
-	[ControlDefAttribute("Section_CondConf_Dialog", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "Section_CondConf_Dialog", true)]
-	[ControlDefAttribute("PopOverUserControlName", ControlType_Enum.Standard, ControlVisibilityType_Enum.Reference, "PopOver_UC", true)]
-	[MethodDefAttribute("ConfirmYes", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "'ConfirmYes'", true)]
-	[MethodDefAttribute("StartPage", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_StartPage'", false)]
-	[MethodDefAttribute("RefreshPage", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_RefreshPage'", false)]
-	[MethodDefAttribute("ConfirmNo", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "'ConfirmNo'", true)]
-	[VariableDefAttribute("TrnContextAtt", VariableVisibilityType_Enum.Internal, "TrnContextAtt", false)]
-	[VariableDefAttribute("GridStateKey", VariableVisibilityType_Enum.Internal, "GridStateKey", true)]
-	[VariableDefAttribute("TrnContext", VariableVisibilityType_Enum.Internal, "TrnContext", false)]
-	[VariableDefAttribute("Window", VariableVisibilityType_Enum.Internal, "Window", false)]
-	[VariableDefAttribute("Message", VariableVisibilityType_Enum.Internal, "Message", false)]
-	[VariableDefAttribute("GridState", VariableVisibilityType_Enum.Reference, "GridState", true)]
-	[VariableDefAttribute("WizardData", VariableVisibilityType_Enum.Internal, "WizardData", true)]
-	[VariableDefAttribute("StepCompleted", VariableVisibilityType_Enum.Internal, "WizardStepCompleted", true)]
-	[VariableDefAttribute("ServerNowVariable", VariableVisibilityType_Enum.Internal, "ServerNowVariable", true)]
-	[VariableDefAttribute("GridStateFilterValue", VariableVisibilityType_Enum.Internal, "GridStateFilterValue", true)]
-	[VariableDefAttribute("ServerDateVariable", VariableVisibilityType_Enum.Internal, "ServerDateVariable", true)]
-	[VariableDefAttribute("ConfirmMessage", VariableVisibilityType_Enum.Internal, "ConfirmMessage", true)]
-	[VariableDefAttribute("ContextualHelpControlsList", VariableVisibilityType_Enum.Reference, "ControlsList", true)]
-	[VariableDefAttribute("ConfirmationSubId", VariableVisibilityType_Enum.Reference, "ConfirmationSubId", true)]
-	[VariableDefAttribute("ActivityList", VariableVisibilityType_Enum.Reference, "ActivityList", true)]
-	[VariableDefAttribute("ActivityListItem", VariableVisibilityType_Enum.Reference, "ActivityListItem", true)]
-	[VariableDefAttribute("ContextualHelpControlsListItem", VariableVisibilityType_Enum.Internal, "ControlsListItem", true)]
-	[VariableDefAttribute("MultiRowCurrentIndex", VariableVisibilityType_Enum.Reference, "MultiRowCurrentIndex", true)]
-	[VariableDefAttribute("InCollection", VariableVisibilityType_Enum.Reference, "InCollection", true)]
-	[VariableDefAttribute("HttpRequest", VariableVisibilityType_Enum.Internal, "HttpRequest", false)]
-	[VariableDefAttribute("LineSeparatorControlsList", VariableVisibilityType_Enum.Reference, "LineSeparatorControlsList", true)]
-	[VariableDefAttribute("LineSeparatorControlsListItem", VariableVisibilityType_Enum.Internal, "LineSeparatorControlsListItem", true)]
-	[VariableDefAttribute("GridColumn", VariableVisibilityType_Enum.Internal, "GridColumn", true)]
-	[VariableDefAttribute("SELDAZOFilterValuesSDT", VariableVisibilityType_Enum.Internal, "SELDAZOFilterValuesSDT_{InternalName}", true)]
-	[VariableDefAttribute("SelectedByDefault", VariableVisibilityType_Enum.Internal, "GridColumnSelectedByDefault", true)]
-	[VariableDefAttribute("AttributeName", VariableVisibilityType_Enum.Internal, "AttributeName", true)]
-	[VariableDefAttribute("ColumnTitle", VariableVisibilityType_Enum.Internal, "ColumnTitle", true)]
-	[VariableDefAttribute("SELDAZOFilterValuesSDTItem", VariableVisibilityType_Enum.Internal, "SELDAZOFilterValuesSDTItem_{InternalName}", true)]
-	[MethodDefAttribute("Refresh", MethodType_Enum.Event, MethodVisibilityType_Enum.Internal, "Refresh", false)]
-	[MethodDefAttribute("OpenPage", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_OpenPage'", false)]
-	[MethodDefAttribute("Start", MethodType_Enum.Event, MethodVisibilityType_Enum.Internal, "Start", false)]
-	[VariableDefAttribute("MultipleFilterItem", VariableVisibilityType_Enum.Internal, "MultipleFilterItem_{InternalName}", true)]
-	[VariableDefAttribute("ConfirmationRequired", VariableVisibilityType_Enum.Internal, "ConfirmationRequired", true)]
-	[VariableDefAttribute("ActivityLogProperties")]
-	[VariableDefAttribute("ActivityLogProperty")]
-	[VariableDefAttribute("WizardItemIndex", VariableVisibilityType_Enum.Internal, "WizardItemIndex", true)]
-	[VariableDefAttribute("WizardMainSDT", VariableVisibilityType_Enum.Internal, "WizardMainSDT", true)]
-	[VariableDefAttribute("WizardItemInCollection", VariableVisibilityType_Enum.Internal, "WizardItemInCollection", true)]
-	[VariableDefAttribute("PopOverControlsSDT", VariableVisibilityType_Enum.Internal, "PopOverControls", true)]
-	[VariableDefAttribute("GridColumns", VariableVisibilityType_Enum.Internal, "GridColumns", true)]
-	[VariableDefAttribute("CurrentColumn", VariableVisibilityType_Enum.Internal, "CurrentColumn", true)]
-	[VariableDefAttribute("FoundColumn", VariableVisibilityType_Enum.Internal, "FoundColumn", true)]
-	[VariableDefAttribute("PopOverControlsSDTItem", VariableVisibilityType_Enum.Internal, "PopOverControlsItem", true)]
-	[VariableDefAttribute("PopOverSelectedUrl", VariableVisibilityType_Enum.Internal, "PopOverSelectedUrl", true)]
-	public partial class WebFormNode : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, IWebFormGenerator, IRulesGenerator, Jalnora.SELDAZO.ObjectDesigner.Commands.IGetCommands, INodeGetDefaultValue, IAbstractWebFormGenerator, ISelectWebFormGenerator, INodeIsVisibleProperty, ILanviRaPreview, SELDAZO.WebPanelBuilderGen.LayoutNodes.IHTMLFormProcessor, IDynamicVariablesGenerator, Jalnora.SELDAZO.Common.Helpers.PopOver.IPopOverGenerator, Jalnora.SELDAZO.Common.IForm
+	public partial class WebFormNode
 	{
 		#region public xpath support methods
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -197,39 +132,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				parent.RemoveChild(oldParentSection);
 			}
 		}
-		#endregion public xpath support methods
-
-		#region WebFormGenerator
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public IEnumerable<FormVariable> GetVariables(VariablesPart varsPart)
-		{
-			// Every Action element anywhere in the form is visited, at any depth.
-			foreach (ActionNode actionNode in GetActionNodes())
-			{
-				FormVariable variable = actionNode.GetVariable();
-
-				// Actions whose variable has no type contribute nothing. They are skipped so that
-				// no untyped variable is declared.
-				if (string.IsNullOrEmpty(variable.Type))
-				{
-					continue;
-				}
-
-				yield return variable;
-			}
-		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		IEnumerable<ActionNode> GetActionNodes()
-		{
-			// Every element matched by this query is cast to ActionNode. An Action element whose
-			// node is not an ActionNode fails with an invalid cast.
-			foreach (ActionNode actionNode in SelectElements("//Action"))
-			{
-				yield return actionNode;
-			}
-		}
+#endregion public xpath support methods
+#region WebFormGenerator
 		#endregion
 
 		#region LanviRaPreview
@@ -238,14 +142,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		string GetAbstractPopOverControls()
 		{
-			PopOverGeneratorWrapper popOverGenWrap = new PopOverGeneratorWrapper(this, Jalnora.SELDAZO.ObjectDesigner.Commands.PackageCommands.getGenerator());
-			string res = popOverGenWrap.GetAbstractPopOverControls();
-			return res;
+			return Jalnora.SELDAZO.Common.Helpers.PopOver.PopOverHelper.GetAbstractPopOverControls(this, Model);
 		}
 		#endregion	
 		#region IDynamicVariablesGenerator
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public ICollection<VariableDefAttribute> GetDynamicVariables()
+		public IEnumerable<VariableDefAttribute> GetDynamicVariables()
 		{
 			// The collection is empty outside a wizard, and also when no grid needs selection
 			// initialization. Callers get an empty collection, never null.
@@ -328,7 +230,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// The as cast yields null for a Grid element that is not a GridNode. Calling
 			// ShowRuntimeColumnSelection on it then throws instead of returning false.
 			return SelectElements(".//Grid").Any(
-				grid => (grid as GridNode).ShowRuntimeColumnSelection());
+				grid => (grid as GridNode).ShouldGenerateAllowRuntimeColumnSelection());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -336,7 +238,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// The comparison is exact and case sensitive. A missing WebUX value, or a value in
 			// another case, counts as not smooth.
-			string webUXValue = GetProperties().GetPropertyValue<string>("WebUX");
+			string webUXValue = Attributes.GetPropertyValue<string>("WebUX");
 			return (webUXValue == "SMOOTH");
 		}
 		#endregion auxiliary methods

@@ -7,16 +7,13 @@ using Artech.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.UI.Framework.Services;
-using Artech.Common.Framework.Text;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.SDT;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.ObjectDesigner.Extensions;
 using Artech.Udm.Framework.References;
-using Artech.Udm.Framework.UI;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
@@ -45,7 +42,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Screen values are copied into the wizard data before the user routine runs, so that
 			// routine sees and can adjust the data that will be passed on.
 			AppendWizardConfirmMainSDTVariablesSave(buffer);
-			buffer.AppendLine("Do " + GetMethod("UserWizardConfirm"));
+			buffer.AppendLine("Do " + GetEventNameFromId("UserWizardConfirm"));
 			buffer.AppendLine("If &" + GetVariableNameFromId("StepCompleted"));
 			// The wizard data is handed to the next step as JSON, and only when the step is still
 			// completed after the user routine.
@@ -126,133 +123,20 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private ReferencedSDT GetReferenceSDTFromGridNode(BaseGridNode baseGridNode, BaseCollection<ReferencedSDT> referenceCollectionSDT)
 		{
-			if (baseGridNode.GridSDT != null)
+			if (baseGridNode.SdtOrBC != null)
 			{
-				SDT relatedSDT = baseGridNode.GridSDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
+				SDT relatedSDT = baseGridNode.SdtOrBC.GetKBObject(this.FormDesignerPart.Model) as SDT;
 				if(relatedSDT != null)
 					return referenceCollectionSDT.Find(r => r.SDT.Equals(relatedSDT));
 			}
 			return null;
 		}
-
-		/// <summary>
-		/// Every layout block based on a referenced SDT is saved as a whole by assigning its SDT
-		/// variable into the item path inside the wizard data.
-		/// </summary>
-		private void AppendPlainLayoutVariablesWizardSDTSave(StringBuilder sb, BaseCollection<ReferencedSDT> plainReferencesSDT)
-		{
-			foreach (LayoutContentNode layoutNode in this.GetPlainLayoutContent())
-			{
-				ReferencedSDT sdtReference = LayoutContentSDTMatchesWizardSDT(layoutNode, plainReferencesSDT);
-				if (sdtReference != null)
-					sb.AppendLine("&" + GetVariableNameFromId("WizardMainSDT") + sdtReference.ItemPath() + " = &" + layoutNode.GetVariableNameFromId("SDTVariable"));
-			}
-		}
-		#endregion
-
-		#region Process layout variable structure
-
-		/// <summary>
-		/// Walks the layout tree from the frame and returns the content nodes as a flat sequence.
-		/// </summary>
-		IEnumerable<LayoutContentNode> GetPlainLayoutContent()
-		{
-			return FlattenLayout(this.LayoutFrame);
-		}
-
-		/// <summary>
-		/// Only layout blocks whose source is an SDT and that name a base SDT can match. The first
-		/// reference with the same SDT is returned, or null when there is none.
-		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		private ReferencedSDT LayoutContentSDTMatchesWizardSDT(LayoutContentNode layoutContent, BaseCollection<ReferencedSDT> referencedSDTs)
-		{
-			if (layoutContent.DefaultSource == DynamicLayoutVariableSourceEnum.SDT && layoutContent.BasedOnSDT != null)
-			{
-				SDT sdtToFind = layoutContent.BasedOnSDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
-				return referencedSDTs.Find(r => r.SDT.Equals(sdtToFind));
-			}
-			return null;
-		}
-		#endregion Process layout variable structure
-
-		#endregion
-
-		#endregion
-
-		#region Wizard SDT variables -> Grids, SDTControls, Fields variables
-
-		/// <summary>
-		/// Emits the load-side counterpart of the grid selection save, using the same selection
-		/// check and the same level items.
-		/// </summary>
-		private void AppendGridsAttVarsWizardSDTLoad(StringBuilder sb, BaseGridNode baseGridNode, BaseCollection<string> collectionFields)
-		{
-			if (ShouldGenerateSelectionInitialization(baseGridNode, collectionFields))
-			{
-				baseGridNode.LoadSelectionFromSDT(sb, GetWizardSDTVariableName(),
-															GetVariableNameFromId(GetWizardSDTItemInternalName(baseGridNode.InternalName)),
-															baseGridNode.InternalName,
-															GetSDTLevelItems(baseGridNode.InternalName));
-			}
-		}
-
-		private void AppendGridsBasedOnSDTWizardSDTLoad(StringBuilder sb, BaseGridNode baseGridNode, BaseCollection<ReferencedSDT> referenceCollectionSDT)
-		{
-			ReferencedSDT sdtReference = GetReferenceSDTFromGridNode(baseGridNode, referenceCollectionSDT);
-			if (sdtReference != null)
-				sb.AppendLine("&" + baseGridNode.GetVariableNameFromId("SDTVariable") + " = &" + GetWizardSDTVariableName() + sdtReference.ItemPath());
-		}
-
-		/// <summary>
-		/// Layout blocks fed by variables load each variable whose name matches a plain wizard
-		/// field. For example, a variable Name loads from the wizard data field Name. Blocks fed by
-		/// an SDT load their whole SDT variable from the item path.
-		/// </summary>
-		private void AppendPlainLayoutVariablesWizardSDTLoad(StringBuilder sb, BaseCollection<string> sdtFields, BaseCollection<ReferencedSDT> plainSDTReferences)
-		{
-			foreach (LayoutContentNode layoutContent in GetPlainLayoutContent())
-			{
-				if (layoutContent.DefaultSource == DynamicLayoutVariableSourceEnum.Variable)
-				{
-					foreach (LayoutVariableNode layoutVariable in layoutContent.GetChildrenByType<LayoutVariableNode>())
-					{
-						if (sdtFields.Contains(layoutVariable.GetEffectiveVariableName()))
-							sb.AppendLine("&" + layoutVariable.GetEffectiveVariableName() + " = &" + GetWizardSDTVariableName() + "." + layoutVariable.GetEffectiveVariableName());
-					}
-					// A block fed by variables is not also matched as an SDT block.
-					continue;
-				}
-
-				ReferencedSDT sdtReference = LayoutContentSDTMatchesWizardSDT(layoutContent, plainSDTReferences);
-				if (sdtReference != null)
-					sb.AppendLine("&" + layoutContent.GetVariableNameFromId("SDTVariable") + " = &" + GetWizardSDTVariableName() + sdtReference.ItemPath());
-			}
-		}
-
-		/// <summary>
-		/// Passing false keeps read-only variables, so they are still filled when the step loads.
-		/// </summary>
-		private void AppendPlainVariablesWizardSDTLoad(StringBuilder sb, BaseCollection<string> plainFields)
-		{
-			foreach (string varName in WizardMainSDTMatchVariables(false, plainFields))
-			{
-				sb.AppendLine("&" + varName + " = &" + GetWizardSDTVariableName() + "." + varName);
-			}
-		}
-
-		/// <summary>
-		/// One assignment is written for each attributes node linked to a referenced plain SDT. The
-		/// order of the lines follows the dictionary's key order.
-		/// </summary>
-		private void AppendPlainAttributesSDTWizardSDTLoad(StringBuilder sb, BaseCollection<ReferencedSDT> plainSDTReferences)
-		{
-			Dictionary<AttributesNode, ReferencedSDT> dic = GetAttributesSDTWizardRelated(plainSDTReferences);
-			foreach (AttributesNode attrubutesNode in dic.Keys)
-			{
-				sb.AppendLine("&" + attrubutesNode.GetVariableNameFromId("SDTVariable") + " = &" + GetWizardSDTVariableName() + dic[attrubutesNode].ItemPath());
-			}
-		}
+#endregion
+#region Process layout variable structure
+#endregion Process layout variable structure
+#endregion
+#endregion
+#region Wizard SDT variables -> Grids, SDTControls, Fields variables
 		#endregion
 
 		#region Main description method

@@ -2,97 +2,30 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Controls;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Patterns;
-using Jalnora.Common.Helpers.Types;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Objects.SD;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.SDT;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Controls;
+using Artech.Common.Collections;
+using Artech.Common.Framework.Commands;
+using Artech.Common.Helpers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.SDT;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Attributes;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Nodes.Dialogs;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Commands;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.Architecture.Common.Collections;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.DesignerPartEvent;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Helpers;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Nodes;
-using Jalnora.Common.Helpers.Structure;
+using Artech.Common.Helpers.Structure;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
-    [ControlDef("Section_CondConf_Dialog", ControlType_Enum.Generic, ControlVisibilityType_Enum.User, "Section_CondConf_Dialog", true)]
-    [ControlDef("Section_CondConf_DialogInner", ControlType_Enum.Generic, ControlVisibilityType_Enum.User, "Section_CondConf_Dialog_Inner", true)]
-    [ControlDef("ButtonConfirmYes", ControlType_Enum.Generic, ControlVisibilityType_Enum.User, "I_ButtonConfirmYes", true)]
-    [ControlDef("ButtonConfirmNo", ControlType_Enum.Generic, ControlVisibilityType_Enum.User, "I_ButtonConfirmNo", true)]
-    [ControlDef("Confirm_Hidden_ActionsTable", ControlType_Enum.Generic, ControlVisibilityType_Enum.User, "Confirm_Hidden_ActionsTable", true)]
-    [ControlDef("Table_LineSeparator_ContextHelp_Container", ControlType_Enum.Generic, ControlVisibilityType_Enum.User, "Table_LineSeparator_ContextHelp_Container", true)]
-    [ControlDef("ContextHelpUserControl", ControlType_Enum.Generic, ControlVisibilityType_Enum.User, "ContextHelpUserControl", true)]
-    [MethodDef("ConfirmNo", MethodType_Enum.SubroutineWithParameters, MethodVisibilityType_Enum.Private, "'ConfirmNo'", true)]
-    [MethodDef("ConfirmYes", MethodType_Enum.SubroutineWithParameters, MethodVisibilityType_Enum.Private, "'ConfirmYes'", true)]
-    [MethodDef("StartPage", MethodType_Enum.Routine, MethodVisibilityType_Enum.Public, "'U_StartPage'", false)]
-    [MethodDef("RefreshPage", MethodType_Enum.Routine, MethodVisibilityType_Enum.Public, "'U_RefreshPage'", false)]
-    [ControlDef("TableConditionalConfirm", ControlType_Enum.Generic, ControlVisibilityType_Enum.User, "TableConditionalConfirm", true)]
-    [ControlDef("LineSeparatorUserControl", ControlType_Enum.Generic, ControlVisibilityType_Enum.User, "LineSeparatorUserControl", true)]
-    [MethodDef("GlobalWizardConfirm", MethodType_Enum.SubroutineWithParameters, MethodVisibilityType_Enum.Private, "GlobalEvents.SELDAZO_WizardConfirm", true)]
-    [MethodDef("UserWizardConfirm", MethodType_Enum.Routine, MethodVisibilityType_Enum.Public, "'U_WizardConfirm'", true)]
-    [NodeDefinition("WebForm", false, "LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons), InternalNameVisible = false, CaptionProperties = "Title")]
-    [VariableDef(Constants.Window, VariableVisibilityType_Enum.Generated, Constants.Window, false)]
-    [VariableDef(Constants.Message, VariableVisibilityType_Enum.Generated, Constants.Message, false)]
-
-    [VariableDef(Constants.MultiRowCurrentIndex, VariableVisibilityType_Enum.User, Constants.MultiRowCurrentIndex, true)]
-    [VariableDef(Constants.InCollection, VariableVisibilityType_Enum.User, Constants.InCollection)]
-    [VariableDef(Constants.TrnContext, VariableVisibilityType_Enum.Generated, Constants.TrnContext, false)]
-    [VariableDef(Constants.GridState, VariableVisibilityType_Enum.User, Constants.GridState)]
-    [VariableDef(Constants.GridStateFilterValue, VariableVisibilityType_Enum.Generated, Constants.GridStateFilterValue, true)]
-    [VariableDef(Constants.TrnContextAtt, VariableVisibilityType_Enum.Generated, Constants.TrnContextAtt, false )]
-    [VariableDef(Constants.GridStateKey, VariableVisibilityType_Enum.Generated, Constants.GridStateKey, true)]
-    [VariableDef(Constants.HttpRequest, VariableVisibilityType_Enum.Generated, Constants.HttpRequest, false)]
-    [VariableDef(Constants.ConfirmationRequired, VariableVisibilityType_Enum.Generated, Constants.ConfirmationRequired)]
-    [VariableDef(Constants.ActivityListItem, VariableVisibilityType_Enum.User, Constants.ActivityListItem)]
-    [VariableDef(Constants.ConfirmMessage, VariableVisibilityType_Enum.Generated, Constants.ConfirmMessage)]
-    [VariableDef(Constants.ConfirmationSubId, VariableVisibilityType_Enum.User, Constants.ConfirmationSubId)]
-    [VariableDef(Constants.ActivityList, VariableVisibilityType_Enum.User, Constants.ActivityList)]
-    [VariableDef(Constants.LineSeparatorControlsList, VariableVisibilityType_Enum.User, "LineSeparatorControlsList")]
-    [VariableDef(Constants.LineSeparatorControlsListItem, VariableVisibilityType_Enum.Generated, "LineSeparatorControlsListItem")]
-    [VariableDef(Constants.ContextualHelpControlsList, VariableVisibilityType_Enum.User, "ControlsList")]
-    [VariableDef(Constants.ContextualHelpControlsListItem, VariableVisibilityType_Enum.Generated, "ControlsListItem")]
-    [VariableDef(Constants.ServerDateVariable, VariableVisibilityType_Enum.Generated, Constants.ServerDateVariable)]
-    [VariableDef(Constants.GridColumn, VariableVisibilityType_Enum.Generated, "GridColumn")]
-    [VariableDef(Constants.SELDAZOFilterValuesSDT, VariableVisibilityType_Enum.Generated, "SELDAZOFilterValuesSDT_{InternalName}")]
-    [VariableDef(Constants.ColumnTitle, VariableVisibilityType_Enum.Generated, "ColumnTitle")]
-    [VariableDef(Constants.SelectedByDefault, VariableVisibilityType_Enum.Generated, "GridColumnSelectedByDefault")]
-    [VariableDef(Constants.SELDAZOFilterValuesSDTItem, VariableVisibilityType_Enum.Generated, "SELDAZOFilterValuesSDTItem_{InternalName}")]
-    [MethodDef(Constants.Refresh, MethodType_Enum.SubroutineWithParameters, MethodVisibilityType_Enum.Default, "Refresh", false)]
-    [MethodDef(Constants.OpenPage, MethodType_Enum.Routine, MethodVisibilityType_Enum.Public, "'U_OpenPage'")]
-    
-    [VariableDef(Constants.MultipleFilterItem, VariableVisibilityType_Enum.Generated, "MultipleFilterItem_{InternalName}")]
-    [MethodDef("Start", MethodType_Enum.SubroutineWithParameters, MethodVisibilityType_Enum.Default, "Start", false)]
-    [VariableDef("AttributeName", VariableVisibilityType_Enum.Generated, "AttributeName")]
-    [VariableDef("StepCompleted", VariableVisibilityType_Enum.Generated, "WizardStepCompleted", true)]
-    [VariableDef("WizardMainSDT", VariableVisibilityType_Enum.Generated, "WizardMainSDT", true)]
-    [VariableDef("ServerNowVariable", VariableVisibilityType_Enum.Generated, "ServerNowVariable", true)]
-    [VariableDef("WizardData", VariableVisibilityType_Enum.Generated, "WizardData", true)]
-    [VariableDef("WizardItemInCollection", VariableVisibilityType_Enum.Generated, "WizardItemInCollection", true)]
-    [VariableDef("GridColumns", VariableVisibilityType_Enum.Generated, "GridColumns", true)]
-    [VariableDef("CurrentColumn", VariableVisibilityType_Enum.Generated, "CurrentColumn", true)]
-    [VariableDef("WizardItemIndex", VariableVisibilityType_Enum.Generated, "WizardItemIndex", true)]
-    [VariableDef("FoundColumn", VariableVisibilityType_Enum.Generated, "FoundColumn", true)]
-
-    public partial class WebFormNode : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, IWebFormGenerator, IRulesGenerator, IGetCommands, INodeGetDefaultValue, IAbstractWebFormGenerator, ISelectWebFormGenerator, INodeIsVisibleProperty, ILanviRaPreview, IHTMLFormProcessor, IDynamicVariablesGenerator
+    public partial class WebFormNode
     {
         #region Generation code
         
@@ -171,7 +104,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             var wizardMainNode = GetWizardMainNode();
             if (wizardMainNode != null)
             {
-                wizardMainNode.AppendCodeMain(sb);
+                wizardMainNode.AppendStartCode(sb);
             }
         }
 
@@ -186,7 +119,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // Only the first match is returned, and a match that is not a WizardMainNode comes
             // back as null.
-            return SelectElement("//WizardMain") as WizardMainNode;
+            return SelectSingleElement("//WizardMain") as WizardMainNode;
         }
 
 
@@ -199,11 +132,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // otherwise does it fall back to the WizardMain node's WizardSDT attribute.
             if (IsInsideWizard())
             {
-                return (string) GetAttributeValue("WizardMainSDT");
+                return (string) GetVariableNameFromId("WizardMainSDT");
             }
             if (GetWizardMainNode() != null)
             {
-                return (string) GetWizardMainNode().GetAttributeValue("WizardSDT");
+                return (string) GetWizardMainNode().GetVariableNameFromId("WizardSDT");
             }
             return null;
         }
@@ -215,8 +148,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // The generated line fills the wizard SDT variable from the JSON held in the
                 // WizardData variable. With WizardMainSDT "WizSDT" and WizardData "Data" it emits
                 // "&WizSDT.FromJSon(&Data)".
-                sb.AppendLine("&" + GetAttributeValue("WizardMainSDT") +
-                              ".FromJSon(&" + GetAttributeValue("WizardData") + ")");
+                sb.AppendLine("&" + GetVariableNameFromId("WizardMainSDT") +
+                              ".FromJSon(&" + GetVariableNameFromId("WizardData") + ")");
             }
         }
 
@@ -260,7 +193,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     continue;
                 }
-                sb.AppendLine(grid.GetPropertyValueStr(GridProperties.GRIDNAME) + ".Refresh()");
+                sb.AppendLine(grid.GetControlNameFromId("Grid") + ".Refresh()");
             }
             // The references gathered here are not used afterward in this method; the call still
             // requires a main wizard SDT, as GetAllReferencedSDTs dereferences it.
@@ -289,7 +222,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // root is a collection.
                 if (!sdtItem.IsCollection && sdtItem.Type == eDBType.SDT)
                 {
-                    SDT referencedSdt = CommonHelpers.GetReferencedSDTFromSDTItem(sdtItem, FormDesignerPart.Model);
+                    SDT referencedSdt = SDTHandlingHelper.GetReferencedSDTFromSDTItem(sdtItem, FormDesignerPart.Model);
                     // A reference that cannot be resolved in the model is silently skipped.
                     if (referencedSdt != null)
                     {
@@ -330,6 +263,49 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
         #endregion
         #endregion
-    }
+    
+        // Written for the gap: no file declared the grid checks CodeUpdateSDTRoutines uses.
+        // Paging controls exist only where the grid generates paging (a page size, not a nested
+        // SDT grid).
+        private static bool HasValidPagingControls(BaseGridNode baseGridNode)
+        {
+            return baseGridNode.ShouldGeneratePaging();
+        }
+
+        // Calls the grid's paging-controls update subroutine, named per grid as the layout
+        // definition names it ('UpdatePagingControls(<grid>)').
+        private static void UpdatePagingControls(BaseGridNode baseGridNode, StringBuilder sbRefresh)
+        {
+            sbRefresh.AppendLine("Do 'UpdatePagingControls(" + baseGridNode.InternalName + ")'");
+        }
+
+        // A grid has filters when it holds a FiltersNode that includes at least one filter.
+        private static bool HasFilters(BaseGridNode baseGridNode)
+        {
+            FiltersNode filters = baseGridNode.GetChildByType<FiltersNode>();
+            return filters != null && filters.IncludesFilters();
+        }
+
+        // A calculated grid table is a grid with no base table whose rows the generated code
+        // computes (GridType WithoutBaseTable); its empty state is not shown by the SDT routine.
+        private static bool IsCalculatedGridTable(BaseGridNode baseGridNode)
+        {
+            return baseGridNode.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable;
+        }
+
+        // The no-results table is generated when the designer settings give a no-results label
+        // for it to show.
+        private bool HasNoResultsFoundTable(BaseGridNode baseGridNode)
+        {
+            return !string.IsNullOrEmpty(FormDesignerPart.GetSettingsProperties<Settings.WebPanelDesignerSettings>().NoResultsLabel);
+        }
+
+        // True when the grid has no user SDT load routine to call: its SDT's attributes node, which
+        // defines the routine, is missing or its events were deleted.
+        private static bool CheckWhenAllEventsWereDeleted(BaseGridNode baseGridNode)
+        {
+            return string.IsNullOrEmpty(baseGridNode.UserSDTLoad);
+        }
+}
 
 }

@@ -1,15 +1,12 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Extensibility;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Resources;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Objects.Wizard;
-using Jalnora.Genexus.Common.Parts.SDT;
-using Jalnora.Genexus.Common.Types;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Collections;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
@@ -18,7 +15,6 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Properties;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,97 +23,7 @@ using System.Text;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("ModalCancelledGlobalEvent", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Standard, "GlobalEvents.K2BT_ModalCancelled", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("PopOverClearComponent", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Standard, "PopOver_UC.ClearComponent", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("TransactionConfirmedGlobalEvent", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Standard, "GlobalEvents.K2BT_ModalConfirmed", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("ModalWindowCloseEvent", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Standard, "K2BT_ModalWindow.OnClose", true)]
-	[ControlDef("ContextHelpUserControl", ControlType_Enum.Default, ControlVisibilityType_Enum.Private, "ContextHelpUserControl", true)]
-	[ControlDef("LineSeparatorUserControl", ControlType_Enum.Default, ControlVisibilityType_Enum.Private, "LineSeparatorUserControl", true)]
-	[ControlDef("ConditionalConfirmDialog", ControlType_Enum.Default, ControlVisibilityType_Enum.Private, "K2BT_ConfirmDialog", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("PopOverActivateComponent", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Standard, "PopOver_UC.ActivateComponent", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("ConfirmDialogCancel", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Private, "K2BT_ConfirmDialog.OnCancelClicked", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("RefreshPage", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Subroutine, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Public, "'U_RefreshPage'", false)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("ConfirmDialogOK", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Private, "K2BT_ConfirmDialog.OnOKClicked", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("ConfirmNo", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Private, "'ConfirmNo'", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("UserWizardConfirm", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Subroutine, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Public, "'U_WizardConfirm'", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("GlobalWizardConfirm", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Private, "GlobalEvents.SELDAZO_WizardConfirm", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("ConfirmYes", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Private, "'ConfirmYes'", true)]
-	[NodeDefinition("WebForm", false, "LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons), InternalNameVisible = false, CaptionProperties = "Title")]
-	[ControlDef("PopOverWebComponent", ControlType_Enum.Default, ControlVisibilityType_Enum.Private, "PopOver_WC", true)]
-	[ControlDef("ModalWindow", ControlType_Enum.Default, ControlVisibilityType_Enum.Private, "K2BT_ModalWindow", true)]
-	[ControlDef("ModalWebComponent", ControlType_Enum.Default, ControlVisibilityType_Enum.Private, "K2BT_ModalWindowComponent", true)]
-	[ControlDef("Table_LineSeparator_ContextHelp_Container", ControlType_Enum.Default, ControlVisibilityType_Enum.Private, "Table_LineSeparator_ContextHelp_Container", true)]
-	[ControlDef("PopOverSection", ControlType_Enum.Default, ControlVisibilityType_Enum.Private, "PopOver_Section", true)]
-	[ControlDef("PopOverUserControlName", ControlType_Enum.Default, ControlVisibilityType_Enum.Private, "PopOver_UC", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("StartPage", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Subroutine, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Public, "'U_StartPage'", false)]
-	[VariableDef("ServerDateVariable", VariableVisibilityType_Enum.Private, "ServerDateVariable", true)]
-	[VariableDef("ServerNowVariable", VariableVisibilityType_Enum.Private, "ServerNowVariable", true)]
-	[VariableDef("WizardData", VariableVisibilityType_Enum.Private, "WizardData", true)]
-	[VariableDef("GridStateFilterValue", VariableVisibilityType_Enum.Private, "GridStateFilterValue", true)]
-	[VariableDef("TrnContextAtt", VariableVisibilityType_Enum.Private, "TrnContextAtt", false)]
-	[VariableDef("GridStateKey", VariableVisibilityType_Enum.Private, "GridStateKey", true)]
-	[VariableDef("GridState", VariableVisibilityType_Enum.Public, "GridState", true)]
-	[VariableDef("SavedGridView", VariableVisibilityType_Enum.Private, "SavedGridView", true)]
-	[VariableDef("ActivityLogProperties")]
-	[VariableDef("ActivityLogProperty")]
-	[VariableDef("WizardItemIndex", VariableVisibilityType_Enum.Private, "WizardItemIndex", true)]
-	[VariableDef("StepCompleted", VariableVisibilityType_Enum.Private, "WizardStepCompleted", true)]
-	[VariableDef("WizardMainSDT", VariableVisibilityType_Enum.Private, "WizardMainSDT", true)]
-	[VariableDef("WizardItemInCollection", VariableVisibilityType_Enum.Private, "WizardItemInCollection", true)]
-	[VariableDef("TrnContext", VariableVisibilityType_Enum.Private, "TrnContext", false)]
-	[VariableDef("ConfirmMessage", VariableVisibilityType_Enum.Private, "ConfirmMessage", true)]
-	[VariableDef("ContextualHelpControlsList", VariableVisibilityType_Enum.Public, "ControlsList", true)]
-	[VariableDef("ContextualHelpControlsListItem", VariableVisibilityType_Enum.Private, "ControlsListItem", true)]
-	[VariableDef("ConfirmationSubId", VariableVisibilityType_Enum.Public, "ConfirmationSubId", true)]
-	[VariableDef("ActivityList", VariableVisibilityType_Enum.Public, "ActivityList", true)]
-	[VariableDef("ActivityListItem", VariableVisibilityType_Enum.Public, "ActivityListItem", true)]
-	[VariableDef("ConfirmationRequired", VariableVisibilityType_Enum.Private, "ConfirmationRequired", true)]
-	[VariableDef("InCollection", VariableVisibilityType_Enum.Public, "InCollection", true)]
-	[VariableDef("Window", VariableVisibilityType_Enum.Private, "Window", false)]
-	[VariableDef("Message", VariableVisibilityType_Enum.Private, "Message", false)]
-	[VariableDef("MultiRowCurrentIndex", VariableVisibilityType_Enum.Public, "MultiRowCurrentIndex", true)]
-	[VariableDef("LineSeparatorControlsList", VariableVisibilityType_Enum.Public, "LineSeparatorControlsList", true)]
-	[VariableDef("LineSeparatorControlsListItem", VariableVisibilityType_Enum.Private, "LineSeparatorControlsListItem", true)]
-	[VariableDef("HttpRequest", VariableVisibilityType_Enum.Private, "HttpRequest", false)]
-	[VariableDef("Guid")]
-	[VariableDef("SELDAZOFilterValuesSDTItem", VariableVisibilityType_Enum.Private, "SELDAZOFilterValuesSDTItem_{InternalName}", true)]
-	[VariableDef("MultipleFilterItem", VariableVisibilityType_Enum.Private, "MultipleFilterItem_{InternalName}", true)]
-	[VariableDef("SELDAZOFilterValuesSDT", VariableVisibilityType_Enum.Private, "SELDAZOFilterValuesSDT_{InternalName}", true)]
-	[VariableDef("SelectedByDefault", VariableVisibilityType_Enum.Private, "GridColumnSelectedByDefault", true)]
-	[VariableDef("GridColumn", VariableVisibilityType_Enum.Private, "GridColumn", true)]
-	[VariableDef("ModalWindowOrigin", VariableVisibilityType_Enum.Private, "ModalWindowOrigin", true)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("Refresh", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Standard, "Refresh", false)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("OpenPage", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Subroutine, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Public, "'U_OpenPage'", false)]
-	[Jalnora.SELDAZO.Common.CodeParseHelper.MethodDef("Start", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, Jalnora.SELDAZO.Common.CodeParseHelper.MethodVisibilityType_Enum.Standard, "Start", false)]
-	[VariableDef("ModalEventReturnValues", VariableVisibilityType_Enum.Private, "ModalEventReturnValues", true)]
-	[VariableDef("ModalEventProgramName", VariableVisibilityType_Enum.Private, "ModalEventProgramName", true)]
-	[VariableDef("GridConfiguration", VariableVisibilityType_Enum.Private, "GridConfiguration", true)]
-	[VariableDef("CurrentColumn", VariableVisibilityType_Enum.Private, "CurrentColumn", true)]
-	[VariableDef("GridColumns", VariableVisibilityType_Enum.Private, "GridColumns", true)]
-	[VariableDef("PopOverSelectedUrl", VariableVisibilityType_Enum.Private, "PopOverSelectedUrl", true)]
-	[VariableDef("FoundColumn", VariableVisibilityType_Enum.Private, "FoundColumn", true)]
-	[VariableDef("AttributeName", VariableVisibilityType_Enum.Private, "AttributeName", true)]
-	[VariableDef("Session")]
-	[VariableDef("OutFile")]
-	[VariableDef("ColumnTitle", VariableVisibilityType_Enum.Private, "ColumnTitle", true)]
-	[VariableDef("PopOverControlsSDT", VariableVisibilityType_Enum.Private, "PopOverControls", true)]
-	[VariableDef("PopOverControlsSDTItem", VariableVisibilityType_Enum.Private, "PopOverControlsItem", true)]
-	public partial class WebFormNode : BaseDesignerRootNode,
-									   IVariablesGenerator,
-									   IMethodsGenerator,
-									   IWebFormGenerator,
-									   IRulesGenerator,
-									   IVariablesDefinitionGenerator,
-									   IGetCommands,
-									   INodeGetDefaultValue,
-									   IAbstractWebFormGenerator,
-									   ISelectWebFormGenerator,
-									   INodeIsVisibleProperty,
-									   ILanviRaPreview,
-									   IHTMLFormProcessor,
-									   IDynamicVariablesGenerator,
-									   IPopOverGenerator,
-									   IForm
+	public partial class WebFormNode
 	{
 		// Returns the names of the direct SDTItem children of every root-level level named
 		// itemName. Nested sub-levels are not included. If no level matches, the result is empty.
@@ -153,7 +59,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// same name is ignored here, unlike in GetSDTLevelItems.
 				if (sdtLevel.Name == itemName)
 				{
-					return sdtLevel.GetPropertyValue<string>("idCollectionItemName");
+					return sdtLevel.CollectionItemName;
 				}
 			}
 			// An empty string signals that no level was found, and callers must treat it as "no
@@ -170,7 +76,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return ((baseGridNode.GridType != BaseGridNode.GridType_Enum.SDTGrid)
 					&& (collectionFields.Contains(baseGridNode.InternalName))
 					&& (baseGridNode.ShouldGenerateNewRowSelection())
-					&& (baseGridNode.GetSelectedKeyItems().All(item => collectionFields.Contains(item.Name)))); //In order to load the selection all the key items need to be in the collection
+					&& (baseGridNode.GetSelectedKeyItems().All(item => collectionFields.Contains(item.InternalName)))); //In order to load the selection all the key items need to be in the collection
 		}
 
 		// Writes the code that restores a grid's row selection from the wizard SDT collection
@@ -227,7 +133,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// The match is by object name only, so a layout is bound to the first referenced
 				// SDT with the same name, whatever its position in the wizard structure. Null
 				// means the layout is not loaded from or saved to the wizard data.
-				return referencedSDTs.Find(referencedSDT => referencedSDT.ReferencedObject.Name == sdtToFind.Name);
+				return referencedSDTs.Find(referencedSDT => referencedSDT.SDT.Name == sdtToFind.Name);
 			}
 			return null;
 		}
@@ -318,5 +224,32 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine($"&{key.GetVariableNameFromId("SDTVariable")} = &{GetWizardSDTVariableName()}{attributesSDTWizardRelated[key].ItemPath()}");
 			}
 		}
-	}
+	
+		// Written for the gap: no file declared GetAllLayoutContentNodes. Returns the layout
+		// contents under this form that pass the filter, in tree order. maxDepth limits how many
+		// node levels below the form are searched; a negative value searches the whole tree.
+		private IEnumerable<LayoutContentNode> GetAllLayoutContentNodes(Func<LayoutContentNode, bool> filter, int maxDepth)
+		{
+			List<LayoutContentNode> result = new List<LayoutContentNode>();
+			CollectLayoutContentNodes(this, filter, maxDepth, 1, result);
+			return result;
+		}
+
+		private static void CollectLayoutContentNodes(BaseDesignerNode node, Func<LayoutContentNode, bool> filter, int maxDepth, int depth, List<LayoutContentNode> result)
+		{
+			if (maxDepth >= 0 && depth > maxDepth)
+			{
+				return;
+			}
+			foreach (BaseDesignerNode child in node.Children)
+			{
+				LayoutContentNode layoutContent = child as LayoutContentNode;
+				if (layoutContent != null && filter(layoutContent))
+				{
+					result.Add(layoutContent);
+				}
+				CollectLayoutContentNodes(child, filter, maxDepth, depth + 1, result);
+			}
+		}
+}
 }

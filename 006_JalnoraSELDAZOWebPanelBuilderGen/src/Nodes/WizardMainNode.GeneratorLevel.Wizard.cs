@@ -4,16 +4,12 @@ using LanviRa;
 
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Enums;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Exceptions;
-using Jalnora.Architecture.UI.Framework.Helpers;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common;
+using Artech.Common.Collections;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Jalnora.Architecture.UI.Framework.CommandManager;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
 using LanviRa.Resources;
 
 #if MOBILE

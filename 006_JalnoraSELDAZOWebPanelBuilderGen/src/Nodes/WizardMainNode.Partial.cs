@@ -3,7 +3,7 @@ using System.Text;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common;

@@ -6,7 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.XPath;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
 using Artech.Common.Diagnostics;
@@ -27,14 +26,22 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Names;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;
-using LanviRa.Utils.Constants;
 using LanviRa.Utils.Helpers;
+using CodeFragment = Jalnora.SELDAZO.ObjectDesigner.Generator.CodeFragment;
+using ControlMatchEvaluator = Jalnora.SELDAZO.ObjectDesigner.Generator.ControlMatchEvaluator;
+using GlobalEventsHelper = Artech.Architecture.Common.Objects.GlobalEventsHelper;
+using Messages = LanviRa.Resources.Messages;
+using MethodCode = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodCode;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using Strings = LanviRa.Utils.Helpers.Strings;
+using LayoutType_Enum = SELDAZO.Packages.SELDAZOCommonProperties.LayoutType_Enum;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
@@ -546,7 +553,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         #endregion
         #region Implement ValidationNode
 
-        protected override bool InternalValidateData(Jalnora.Common.Diagnostics.OutputMessages output)
+        protected override bool InternalValidateData(Artech.Common.Diagnostics.OutputMessages output)
         {
 
             //Validate that the configuration property has a valid value
@@ -555,7 +562,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 var LayoutObject = ResponsiveLayoutObject.GetKBObject(FormDesignerPart.Model);
                 if (LayoutObject != null)
                 {
-                    var isBasicLayout = LayoutObject.GetPropertyValue<bool>(global::SELDAZO.Packages.K2BCommonProperties.PropertiesConstants.IsLayout);
+                    var isBasicLayout = LayoutObject.GetPropertyValue<bool>(global::SELDAZO.Packages.SELDAZOCommonProperties.PropertiesConstants.IsLayout);
                     if (!isBasicLayout)
                     {
                         output.Add(new OutputError(String.Format(Messages.ObjectIsNotBasicLayout, LayoutObject.Name), MessageLevel.Error, new FormDesignerPosition(this), new UrlPosition("http://wiki.toolvendor.example/docs/servlet/hwikibypageid?20802", Messages.MoreInformation)));
@@ -605,19 +612,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public IEnumerable<FormVariable> GetVariables(VariablesPart varPart)
         {
             Variable variable = new Variable(varPart);
-            variable.Type = Jalnora.Genexus.Common.eDBType.BOOLEAN;
+            variable.Type = Artech.Genexus.Common.eDBType.BOOLEAN;
             yield return new FormVariable(variable, VariablesInternalId.IsFinish);
             variable = new Variable(varPart);
-            variable.Type = Jalnora.Genexus.Common.eDBType.NUMERIC;
+            variable.Type = Artech.Genexus.Common.eDBType.NUMERIC;
             yield return new FormVariable(variable, VariablesInternalId.WizardStep);
             variable = new Variable(varPart);
-            variable.Type = Jalnora.Genexus.Common.eDBType.NUMERIC;
+            variable.Type = Artech.Genexus.Common.eDBType.NUMERIC;
             yield return new FormVariable(variable, VariablesInternalId.StepNumber);
             variable = new Variable(varPart);
-            variable.Type = Jalnora.Genexus.Common.eDBType.CHARACTER;
+            variable.Type = Artech.Genexus.Common.eDBType.CHARACTER;
             yield return new FormVariable(variable, VariablesInternalId.WizardData);
             variable = new Variable(varPart);
-            variable.Type = Jalnora.Genexus.Common.eDBType.BOOLEAN;
+            variable.Type = Artech.Genexus.Common.eDBType.BOOLEAN;
             yield return new FormVariable(variable, VariablesInternalId.IsValidWizard);
             variable = new Variable(varPart);
             // This assumes SDT is set. InternalValidateData rejects a null SDT.
@@ -626,7 +633,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             yield return new FormVariable(variable, VariablesInternalId.WizardSDT);
             variable = new Variable(varPart);
             // The K2BWizardSteps SDT is looked up by name in the model, so it must exist there.
-            var Steps = Jalnora.Genexus.Common.Objects.SDT.Get(FormDesignerPart.Model, new QualifiedName("K2BWizardSteps"));
+            var Steps = Artech.Genexus.Common.Objects.SDT.Get(FormDesignerPart.Model, new QualifiedName("K2BWizardSteps"));
             VariableDefinitionHelper.DefineVariableOnSDTOrBC(variable, Steps);
             yield return new FormVariable(variable, VariablesInternalId.Steps);
             variable = new Variable(varPart);
@@ -638,13 +645,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (ShouldContainConditionalStep())
             {
                 variable = new Variable(varPart);
-                variable.Type = Jalnora.Genexus.Common.eDBType.BOOLEAN;
+                variable.Type = Artech.Genexus.Common.eDBType.BOOLEAN;
                 yield return new FormVariable(variable, VariablesInternalId.IncreaseStep);
                 variable = new Variable(varPart);
-                variable.Type = Jalnora.Genexus.Common.eDBType.BOOLEAN;
+                variable.Type = Artech.Genexus.Common.eDBType.BOOLEAN;
                 yield return new FormVariable(variable, VariablesInternalId.IsWizardStepAvailable);
                 variable = new Variable(varPart);
-                variable.Type = Jalnora.Genexus.Common.eDBType.NUMERIC;
+                variable.Type = Artech.Genexus.Common.eDBType.NUMERIC;
                 yield return new FormVariable(variable, VariablesInternalId.AuxIndex);
             }
         }

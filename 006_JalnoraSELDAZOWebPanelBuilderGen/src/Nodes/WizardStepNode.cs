@@ -18,20 +18,23 @@ using Artech.Genexus.Common.Resolvers;
 
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
-using Artech.Udm.Framework.References.Calls;
-using Artech.Udm.Framework.References.Properties;
 
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 
 using LanviRa.Resources;
+using LanviRa.Utils;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using System;
 using System.Text;
 
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
+using MethodType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum;
+using MethodVisibilityType_Enum = Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {

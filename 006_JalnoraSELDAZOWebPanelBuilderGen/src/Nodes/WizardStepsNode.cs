@@ -1,5 +1,4 @@
 using Artech.Common.Properties;
-using Artech.Common.Structure;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.WebPanelBuilderGen;

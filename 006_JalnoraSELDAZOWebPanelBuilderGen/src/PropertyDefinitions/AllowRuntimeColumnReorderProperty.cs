@@ -2,7 +2,6 @@ using LanviRa.Utils.PropertiesDefinition;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Entities;
 using Artech.Architecture.Common.Descriptors;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 

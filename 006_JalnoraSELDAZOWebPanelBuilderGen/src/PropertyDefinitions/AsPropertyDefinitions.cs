@@ -1,6 +1,5 @@
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.ObjectDesigner.PropertyDefinitions;
 
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions

@@ -79,7 +79,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 			this.DefaultResolver = new LocalDefaultResolver(dependsOnProperty);
 			// Inmediate mode returns the resolved default right away instead of leaving the value
 			// unset.
-			this.ReturnDefault = ReturnDefaultMode.Inmediate;
+			this.ReturnDefault = ReturnDefaultOption.Inmediate;
 			// Subclasses that need a different visibility rule overwrite this after base
 			// construction.
 			VisibleResolver = GridSdtOrBcProperty.VisibleRelatedProperty;

@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;

@@ -1,5 +1,4 @@
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.Types;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {

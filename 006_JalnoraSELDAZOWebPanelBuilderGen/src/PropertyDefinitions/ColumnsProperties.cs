@@ -7,9 +7,6 @@ using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.Selectors;
-using Jalnora.SELDAZO.ObjectDesigner.UI.Editors.TypeConverters;
-using Jalnora.SELDAZO.ObjectDesigner.ContextBuilder;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
@@ -57,7 +54,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
         {
             // Editor is named by full type name so it is loaded by name at design time rather than
             // referenced directly.
-            EditorTypeName = "Artech.SELDAZO.ObjectDesigner.UI.Editors.ResponsiveSizesUITypeEditor";
+            EditorTypeName = "Jalnora.SELDAZO.ObjectDesigner.UI.Editors.ResponsiveSizesUITypeEditor";
         }
 
         public readonly static ColumnsResponsiveSizesProperty Instance = new ColumnsResponsiveSizesProperty();

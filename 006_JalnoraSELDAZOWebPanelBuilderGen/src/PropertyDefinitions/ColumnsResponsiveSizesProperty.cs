@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Entities;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions

@@ -1,7 +1,6 @@
 using Artech.Common.Diagnostics;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.TypeConverters;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;

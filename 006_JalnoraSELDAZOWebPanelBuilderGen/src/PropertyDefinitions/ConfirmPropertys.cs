@@ -38,13 +38,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 			}
 			static public new ConfirmMessageProperty Instance { get; }
 
-			public class LocalDefaultResolver : Jalnora.Common.Properties.IDefaultResolver
+			public class LocalDefaultResolver : Artech.Common.Properties.IDefaultResolver
 			{
 				/// <summary>
 				/// Always reports a default, taken from the web panel designer settings of the
 				/// owning node's form designer part.
 				/// </summary>
-				public bool GetDefaultValue(Jalnora.Common.Properties.IPropertyBag properties, out object value)
+				public bool GetDefaultValue(Artech.Common.Properties.IPropertyBag properties, out object value)
 				{
 					var _node = CommonHelpers.GetOwnerNode<ObjectDesigner.UDM.BaseDesignerNode>(properties);
 					Nodes.Settings.WebPanelDesignerSettings _properties = ((ObjectDesigner.FormDesignerPart)_node.FormDesignerPart).GetSettingsProperties<Nodes.Settings.WebPanelDesignerSettings>();

@@ -46,7 +46,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
                 // also guarantees that variableNode and trn are set.
                 if (!IsReadonly(properties, out variableNode, out trn))
                 {
-                    Jalnora.Genexus.Common.Objects.Attribute baseAtt = variableNode.BasedOn?.GetKBObject(PropertyBag.Model(properties)) as Jalnora.Genexus.Common.Objects.Attribute;
+                    Artech.Genexus.Common.Objects.Attribute baseAtt = variableNode.BasedOn?.GetKBObject(PropertyBag.Model(properties)) as Artech.Genexus.Common.Objects.Attribute;
                     if (baseAtt != null)
                     {
                         TransactionAttribute trnAtt = trn.Structure.GetAttribute(baseAtt);

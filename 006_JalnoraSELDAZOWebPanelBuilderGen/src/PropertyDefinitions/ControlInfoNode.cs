@@ -1,13 +1,11 @@
 using Artech.Common.Properties;
-using Artech.Common.Attributes.Properties;
 
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.PropertyDefinitions;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Artech.Genexus.Common.Properties.ATT;
+using static Artech.Genexus.Common.Properties.ATT;
 using Artech.Genexus.Common.Properties;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
@@ -52,7 +50,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
         {
             // Expects the bag to belong to a ControlInfoNode; the result depends on how
             // GetOwnerNode handles any other owner.
-            return CommonHelpers.GetOwnerNode<ControlInfoNode>(properties).Suggest;
+            return Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<ControlInfoNode>(properties).Suggest;
         }
     }
 }

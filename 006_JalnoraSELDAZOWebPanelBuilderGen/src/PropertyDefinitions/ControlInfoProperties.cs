@@ -1,14 +1,10 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.PropertiesContainer;
-using Jalnora.Udm.Framework;
-using LanviRa.PropertiesSupport;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Udm.Framework;
 using LanviRa;
 using LanviRa.Utils;
-using LanviRa.FormDesignerStructure.PropertiesContainer;
-using LanviRa.FormDesignerStructure;
-using Jalnora.Udm.Framework.References;
-using Jalnora.Genexus.Common;
+using Artech.Udm.Framework.References;
+using Artech.Genexus.Common;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {
@@ -23,7 +19,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 		}
 		static public new QueryViewerAutoResizeTypeProperty Instance { get; }
 
-		public class LocalResolver : Jalnora.Common.Properties.IVisibleResolver
+		public class LocalResolver : Artech.Common.Properties.IVisibleResolver
 		{
 			static LocalResolver()
 			{

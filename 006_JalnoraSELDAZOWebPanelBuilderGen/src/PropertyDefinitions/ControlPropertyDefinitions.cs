@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
@@ -9,7 +9,7 @@ using LanviRa.Utils;
 using System.Text.RegularExpressions;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
@@ -444,6 +444,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 
         private class LocalAfterSetValueHandler : IAfterSetValueHandler
         {
+            // The handler reacts to this property's own value only.
+            public string[] GetDependencies()
+            {
+                return new string[0];
+            }
+
             public void OnAfterResetValueHandler(IPropertyBag properties, PropertyValueChangedArgs e)
             {
                 ValueChanged(properties, e);
@@ -531,13 +537,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
         public string FilterTypePropertyName { get { return "Type"; } }
 
 
-        public Common.DateRangeType_Enum GetDateRangeType(Jalnora.Common.Properties.IPropertyBag properties)
+        public Common.DateRangeType_Enum GetDateRangeType(Artech.Common.Properties.IPropertyBag properties)
 		{
 			return ObjectDesignerResolverHelper.GetOwnerNode<VariableNode>(properties).DateRangeType;
 		}
 
 
-		public Common.FilterType GetFilterType(Jalnora.Common.Properties.IPropertyBag properties)
+		public Common.FilterType GetFilterType(Artech.Common.Properties.IPropertyBag properties)
 		{
 			return ObjectDesignerResolverHelper.GetOwnerNode<VariableNode>(properties).Type;
 		}

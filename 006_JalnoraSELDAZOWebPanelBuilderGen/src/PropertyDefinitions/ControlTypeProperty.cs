@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {
     /// <summary>

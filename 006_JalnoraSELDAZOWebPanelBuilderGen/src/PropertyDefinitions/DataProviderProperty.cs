@@ -3,7 +3,6 @@ using Artech.Common.Diagnostics;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
-using Jalnora.SELDAZO.ObjectDesigner.UI.Editors.TypeConverters;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions

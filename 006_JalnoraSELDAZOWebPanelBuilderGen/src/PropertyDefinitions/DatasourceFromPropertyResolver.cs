@@ -1,9 +1,9 @@
+using Jalnora.SELDAZO.Common.Types;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using CommonHelpers = Jalnora.SELDAZO.Common.CommonHelpers;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {
@@ -13,7 +13,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
         {
             // The ControlInfoNode's parent is the element the control belongs to, so the type
             // comes from there.
-            BaseDesignerNode controlInfoOwner = CommonHelpers.GetOwnerNode<ControlInfoNode>(properties).Parent;
+            BaseDesignerNode controlInfoOwner = Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<ControlInfoNode>(properties).Parent;
             // Only attribute, variable and SDT variable owners carry type information; any other
             // parent yields null.
             return controlInfoOwner is AttributeNode ? ((AttributeNode)controlInfoOwner).TypeInfo :
@@ -27,7 +27,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
         /// </summary>
         protected override LanviRaControlType_Enum GetControlType(IPropertyBag properties)
         {
-            return CommonHelpers.GetOwnerNode<ControlInfoNode>(properties).ControlType;
+            return Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<ControlInfoNode>(properties).ControlType;
         }
         /// <summary>
         /// This name must match the ControlType property so that dependent values are recomputed

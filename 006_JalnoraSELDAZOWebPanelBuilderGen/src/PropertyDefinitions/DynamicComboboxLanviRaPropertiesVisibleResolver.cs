@@ -1,9 +1,10 @@
+using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
-using Jalnora.Architecture.Common.Descriptors;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Architecture.Common.Descriptors;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
@@ -21,7 +22,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 		{
 			// Reads the type from the owning ControlInfoNode; the cast target must match the node
 			// that owns these properties here.
-			Nodes.ControlInfoNode controlNode = CommonHelpers.GetOwnerNode<Nodes.ControlInfoNode>(properties);
+			Nodes.ControlInfoNode controlNode = Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<Nodes.ControlInfoNode>(properties);
 			LanviRaControlType_Enum controlType = controlNode.ControlType;
 
 			return controlType;

@@ -1,11 +1,8 @@
-using Artech.Common.Entities.Properties;
 using Artech.Common.Location;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.Selectors;
-using Jalnora.SELDAZO.Common.TypeConverters;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
@@ -14,6 +11,8 @@ using LanviRa.Utils;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Common.Diagnostics;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {

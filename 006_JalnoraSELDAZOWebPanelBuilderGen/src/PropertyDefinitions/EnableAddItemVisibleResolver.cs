@@ -1,6 +1,7 @@
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {
-	using Jalnora.Common.Properties;
+	using Jalnora.SELDAZO.Common.Types;
+	using Artech.Common.Properties;
 	using Jalnora.SELDAZO.Common;
 	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 	
@@ -10,9 +11,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 	/// </summary>
 	public class EnableAddItemVisibleResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.EnableAddItemVisibleResolver
 	{
+		// 001's resolver reads the control info through a proxy; this builder's proxy is ControlInfoResolverProxy.
+		public EnableAddItemVisibleResolver() : base(ControlInfoResolverProxy.Instance)
+		{
+		}
+
 		protected override LanviRaControlType_Enum GetControlType (IPropertyBag properties)
 		{
-			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.WebPanelBuilderGen.CommonHelpers.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
+			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
 		}
 
 		protected override System.String GetControlTypePropertyName ()

@@ -1,4 +1,3 @@
-using Artech.Common.Entities.Properties;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Resolvers;

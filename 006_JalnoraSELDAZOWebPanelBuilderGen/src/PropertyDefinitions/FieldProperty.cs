@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using LanviRa.Utils;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

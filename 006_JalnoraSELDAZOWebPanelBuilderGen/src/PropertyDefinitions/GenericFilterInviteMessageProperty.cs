@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 				return null;
 			}
 
-			public bool GetDefaultValue(Jalnora.Common.Properties.IPropertyBag properties, out object value)
+			public bool GetDefaultValue(Artech.Common.Properties.IPropertyBag properties, out object value)
 			{
 				// The null-conditional only covers a missing owner node; a null FormDesignerPart
 				// would still throw.

@@ -16,7 +16,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 			: base("GetSDTOnGridPaging", "Get SDT or BC on grid paging")
 		{
 			DefaultValue = false;
-			ReturnDefault = eReturnDefault.OnResolverSet;
+			ReturnDefault = ReturnDefaultOption.OnResolverSet;
 
 			VisibleResolver = GridSdtOrBcProperty.VisibleRelatedProperty;
 		}

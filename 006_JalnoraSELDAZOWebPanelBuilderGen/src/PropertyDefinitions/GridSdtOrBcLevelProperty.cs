@@ -15,7 +15,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 		protected GridSdtOrBcLevelProperty() :
 			base(Name, DisplayName)
 		{
-			ReturnDefault = eReturnDefault.OnResolverSet;
+			ReturnDefault = ReturnDefaultOption.OnResolverSet;
 
 			VisibleResolver = GridSdtOrBcProperty.VisibleRelatedProperty;
 		}

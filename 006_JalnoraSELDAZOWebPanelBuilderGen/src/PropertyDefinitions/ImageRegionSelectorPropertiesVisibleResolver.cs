@@ -1,3 +1,4 @@
+using Jalnora.SELDAZO.Common.Types;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
@@ -11,6 +12,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
     /// </summary>
     public class ImageRegionSelectorPropertiesVisibleResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ImageRegionSelectorPropertiesVisibleResolver
     {
-        protected override LanviRaControlType_Enum GetControlType(IPropertyBag properties)	   { return CommonHelpers.GetOwnerNode<ControlInfoNode>(properties).ControlType; }
+        protected override LanviRaControlType_Enum GetControlType(IPropertyBag properties)	   { return Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<ControlInfoNode>(properties).ControlType; }
     }
 }

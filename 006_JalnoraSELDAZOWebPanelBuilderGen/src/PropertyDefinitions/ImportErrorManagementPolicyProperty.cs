@@ -1,6 +1,5 @@
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.ImportFromCsv;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using LanviRa.Utils;

@@ -1,5 +1,4 @@
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.ImportFromCsv;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {

@@ -25,7 +25,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 			/// Returns null when the owner is not a grid, which the base resolver receives as no
 			/// transaction.
 			/// </summary>
-			protected override Genexus.Common.Objects.Transaction GetBaseTransaction(IPropertyBag properties) => ObjectDesignerResolverHelper.GetOwnerNode<GridNode>(properties)?.GetBaseTrn();
+			protected override Artech.Genexus.Common.Objects.Transaction GetBaseTransaction(IPropertyBag properties) => ObjectDesignerResolverHelper.GetOwnerNode<GridNode>(properties)?.GetBaseTrn();
 		}
 	}
 }

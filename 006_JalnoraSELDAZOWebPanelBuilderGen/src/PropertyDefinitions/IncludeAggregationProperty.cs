@@ -20,7 +20,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 
 		private class LocalVisibleResolver : IVisibleResolver
 		{
-			private static readonly string[] dependencies = { NodeProperty.OnParentChange.Name };
+			private static readonly string[] dependencies = { Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode.DependencyProperties.OnParentChange };
 			public string[] GetDependencies() => dependencies;
 
 			public bool IsVisible(IPropertyBag properties)
@@ -34,7 +34,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 					// An unresolved attribute reference hides the option rather than failing.
 					if (attribute == null)
 						return false;
-					return attribute.Type == Genexus.Common.eDBType.NUMERIC;
+					return attribute.Type == Artech.Genexus.Common.eDBType.NUMERIC;
 				}
 				return false;
 			}

@@ -1,7 +1,6 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Constants;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using LanviRa.Utils;
@@ -17,7 +16,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 	{
 		public static readonly IncludeGenericFilterProperty Instance = new IncludeGenericFilterProperty();
 		public static readonly GenericFilterPropertyVisibleResolver GenericFilterPropertyVisibility = new GenericFilterPropertyVisibleResolver();
-		private static readonly string[] dependencies = { NodeProperty.OnParentChange.Name };
+		private static readonly string[] dependencies = { Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode.DependencyProperties.OnParentChange };
 		/// <summary>
 		/// Grids of these types never get the generic filter on by default.
 		/// </summary>
@@ -28,7 +27,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 		{
 			// The value is taken from the resolver, so it follows the layout, settings and grid
 			// type until set explicitly.
-			ReturnDefault = eReturnDefault.OnResolverSet;
+			ReturnDefault = ReturnDefaultOption.OnResolverSet;
 			DefaultResolver = new MyDefaultResolver();
 			VisibleResolver = new MyVisibleResolver();
 		}
@@ -79,12 +78,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 			/// </summary>
 			static readonly string[] genericFilterPropertyDependencies = new[]
 			{
-				NodeProperty.OnParentChange.Name,
-				RefreshTypes.LayoutTypeChange.Name,
-				"GenericFilterInviteMessage", GenericFilterVariableNameProperty.Name,
+				Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode.DependencyProperties.OnParentChange,
+				"LayoutTypeChange",
+				"GenericFilterInviteMessage", "GenericFilterVariableName",
 				"GenericFilterCondition",
-				GenericFilterAutoSearchDataOnOpenProperty.Name,
-				GenericFilterTooltipProperty.Name,
+				"GenericFilterAutoSearchDataOnOpen",
+				"GenericFilterTooltip",
 				"GenericFilterSaveState",
 				"GenericFilterConditionAttributes"
 			};

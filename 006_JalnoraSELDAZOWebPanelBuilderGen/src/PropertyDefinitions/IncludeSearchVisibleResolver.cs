@@ -1,11 +1,9 @@
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.RefactorRules;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {
@@ -17,7 +15,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
         /// </summary>
         protected override LanviRaControlType_Enum GetControlType(IPropertyBag properties)
         {
-            ControlInfoNode ownerNode = CommonHelpers.GetOwnerNode<ControlInfoNode>(properties);
+            ControlInfoNode ownerNode = Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<ControlInfoNode>(properties);
             return ownerNode.ControlType;
         }
         /// <summary>

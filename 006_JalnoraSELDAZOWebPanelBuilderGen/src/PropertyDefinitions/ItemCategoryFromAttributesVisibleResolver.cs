@@ -1,6 +1,7 @@
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {
-	using Jalnora.Common.Properties;
+	using Jalnora.SELDAZO.Common.Types;
+	using Artech.Common.Properties;
 	using Jalnora.SELDAZO.Common;
 	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 	
@@ -12,7 +13,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 	{
 		protected override LanviRaControlType_Enum GetControlType (IPropertyBag properties)
 		{
-			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.WebPanelBuilderGen.CommonHelpers.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
+			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
 		}
 
 		protected override System.String GetControlTypePropertyName ()
@@ -27,11 +28,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 			return "DataSourceFrom";
 		}
 
-		protected override Jalnora.SELDAZO.Common.ControlDataSourceFrom_Enum LoadDataSourceFromString (IPropertyBag properties)
+		protected override Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum LoadDataSourceFromString (IPropertyBag properties)
 		{
 			// The typed enum is taken straight from the owning ControlInfoNode, and no string is
 			// parsed here.
-			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.WebPanelBuilderGen.CommonHelpers.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).DataSourceFrom;
+			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).DataSourceFrom;
 		}
 	}
 }

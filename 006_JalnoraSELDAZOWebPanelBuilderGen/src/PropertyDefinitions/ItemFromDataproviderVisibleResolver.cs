@@ -1,6 +1,7 @@
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {
-	using Jalnora.Common.Properties;
+	using Jalnora.SELDAZO.Common.Types;
+	using Artech.Common.Properties;
 	using Jalnora.SELDAZO.Common;
 	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 	
@@ -12,7 +13,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 	{
 		protected override LanviRaControlType_Enum GetControlType (IPropertyBag properties)
 		{
-			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.WebPanelBuilderGen.CommonHelpers.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
+			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
 		}
 
 		protected override System.String GetControlTypePropertyName ()
@@ -31,7 +32,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 		{
 			// A new property definition is built on every call, unlike the resolvers that use
 			// DatasourceDataProviderProperty.Instance.
-			return new Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceDataProviderProperty ();
+			return new Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.DatasourceDataProviderProperty ();
 		}
 
 		protected override System.String GetDataSourceFromPropertyName ()
@@ -39,10 +40,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 			return "DataSourceFrom";
 		}
 
-		protected override Jalnora.SELDAZO.Common.ControlDataSourceFrom_Enum LoadDataSourceFromString (IPropertyBag properties)
+		protected override Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum LoadDataSourceFromString (IPropertyBag properties)
 		{
 			// The data source origin is read from the typed node rather than from the bag.
-			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.WebPanelBuilderGen.CommonHelpers.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).DataSourceFrom;
+			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).DataSourceFrom;
 		}
 	}
 }

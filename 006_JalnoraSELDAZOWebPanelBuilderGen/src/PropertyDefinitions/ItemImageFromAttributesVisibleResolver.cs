@@ -1,6 +1,7 @@
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {
-	using Jalnora.Common.Properties;
+	using Jalnora.SELDAZO.Common.Types;
+	using Artech.Common.Properties;
 	using Jalnora.SELDAZO.Common;
 	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 	
@@ -12,7 +13,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 	{
 		protected override LanviRaControlType_Enum GetControlType (IPropertyBag properties)
 		{
-			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.WebPanelBuilderGen.CommonHelpers.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
+			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
 		}
 
 		protected override System.String GetControlTypePropertyName ()
@@ -26,11 +27,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 			return "DataSourceFrom";
 		}
 
-		protected override Jalnora.SELDAZO.Common.ControlDataSourceFrom_Enum LoadDataSourceFromString (IPropertyBag properties)
+		protected override Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum LoadDataSourceFromString (IPropertyBag properties)
 		{
 			// Returns the typed enum from the node, and no string is parsed despite the method
 			// name.
-			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.WebPanelBuilderGen.CommonHelpers.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).DataSourceFrom;
+			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).DataSourceFrom;
 		}
 	}
 }

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using LanviRa.Utils;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using System.Drawing;
-using Jalnora.Common.Helpers.Reflection;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Properties;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner;

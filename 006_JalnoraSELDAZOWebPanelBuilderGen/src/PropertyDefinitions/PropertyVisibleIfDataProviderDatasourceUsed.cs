@@ -1,6 +1,7 @@
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {
-	using Jalnora.Common.Properties;
+	using Jalnora.SELDAZO.Common.Types;
+	using Artech.Common.Properties;
 	using Jalnora.SELDAZO.Common;
 	using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 	
@@ -12,13 +13,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 	{
 		protected override LanviRaControlType_Enum GetControlType (IPropertyBag properties)
 		{
-			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.WebPanelBuilderGen.CommonHelpers.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
+			return ((Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode)Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ControlInfoNode> (properties)).ControlType;
 		}
 
 		protected override Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty GetDatasourceFromProperty ()
 		{
 			// Uses the shared singleton definition for the data source origin.
-			return (Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty)Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty.Instance;
+			return (Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty)Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.DatasourceFromProperty.Instance;
 		}
 	}
 }

@@ -8,7 +8,6 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Resolvers;
-using Artech.Architecture.Common.Collections;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 {
@@ -26,7 +25,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
             "Set transaction contextual defaults")
         {
 			// Inmediate mode returns the type default (false) at once when nothing has been set.
-			ReturnDefault = ReturnDefaultMode.Inmediate;
+			ReturnDefault = ReturnDefaultOption.Inmediate;
             Resolvers = new MyResolvers();
         }
         #region IResolver Members

@@ -1,3 +1,4 @@
+using Jalnora.SELDAZO.Common.Types;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
@@ -11,7 +12,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
     /// </summary>
     public class SwitchPropertyVisibleResolver : AbstractSwitchPropertyVisibleResolver
     {
-        protected override LanviRaControlType_Enum GetControlType(IPropertyBag properties) { return CommonHelpers.GetOwnerNode<ControlInfoNode>(properties).ControlType; }
+        protected override LanviRaControlType_Enum GetControlType(IPropertyBag properties) { return Jalnora.SELDAZO.ObjectDesigner.Resolvers.ObjectDesignerResolverHelper.GetOwnerNode<ControlInfoNode>(properties).ControlType; }
         protected override string GetControlTypePropertyName() { return "ControlType"; }
     }
 }

@@ -18,6 +18,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
     {
         private class LocalAfterSetValueHandler : IAfterSetValueHandler
         {
+            // The handler reacts to this property's own value only.
+            public string[] GetDependencies()
+            {
+                return new string[0];
+            }
+
             #region IAfterSetValueHandler Members
 
             public void OnAfterResetValueHandler(IPropertyBag properties, PropertyValueChangedArgs e)
@@ -38,7 +44,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
                 if (varNode.IsCollection)
                 {
                     //Avoid variable to have the same name of an attribute.
-                    if (Jalnora.Genexus.Common.Objects.Attribute.Get(varNode.Model, varNode.InternalName) != null)
+                    if (Artech.Genexus.Common.Objects.Attribute.Get(varNode.Model, varNode.InternalName) != null)
                     {
                         // Example: an attribute named CustomerId already exists, so the variable
                         // becomes CustomerId_Collection before SetNewInternalName applies it.
@@ -64,10 +70,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
                         case LanviRaControlType_Enum.File:
                             ControlTypeProperty.Instance.SetValue(cachedCtl.Attributes, LanviRaControlType_Enum.MultiFile); 
                             break;
-                        case LanviRaControlType_Enum.Combobox:
+                        case LanviRaControlType_Enum.ComboBox:
                         // A combo box becomes a multiple combo box only when Suggest is enabled;
                         // otherwise the type is reset.
-                        if (cachedCtl.Suggest != Genexus.Common.Properties.ATT.Suggest_Enum.None)
+                        if (cachedCtl.Suggest != Artech.Genexus.Common.Properties.ATT.Suggest_Enum.None)
                         {
                             ControlTypeProperty.Instance.SetValue(cachedCtl.Attributes, LanviRaControlType_Enum.MultipleCombobox);
                         }

@@ -1,5 +1,5 @@
 using System.Text.RegularExpressions;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;

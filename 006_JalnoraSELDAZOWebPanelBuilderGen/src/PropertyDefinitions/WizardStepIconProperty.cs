@@ -1,6 +1,6 @@
 using System;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
 using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
@@ -20,7 +20,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
         static WizardStepIconProperty()
         {
             PropertyName = "StepIcon";
-            m_objectTypes = new Guid[] { Jalnora.Genexus.Common.ObjClass.Picture };
+            m_objectTypes = new Guid[] { Artech.Genexus.Common.ObjClass.Picture };
             Instance = new WizardStepIconProperty();
         }
 

@@ -1,5 +1,4 @@
-using Jalnora.Common.Properties;
-using Jalnora.SELDAZO.ObjectDesigner.Properties;
+using Artech.Common.Properties;
 using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions

@@ -119,7 +119,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
 			var variableNode = node as VariableNode;
 			if (variableNode != null)
 				return new BasedOnReference(variableNode.BasedOn.ObjKey);
-			throw new Exception("Cannot get based on for " + node.Name + " - " + node.InternalName);
+			throw new System.Exception("Cannot get based on for " + node.Name + " - " + node.InternalName);
 		}
 
 		/// <summary>

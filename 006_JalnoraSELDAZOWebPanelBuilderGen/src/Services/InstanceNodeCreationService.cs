@@ -20,6 +20,9 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Resources;
 using LanviRa.Utils;
+using Messages = LanviRa.Resources.Messages;
+using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
+using PropertiesDefinition = LanviRa.Utils.PropertiesDefinition;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
 {
@@ -90,7 +93,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
         internal static bool HasGenericFilter(BaseGridNode grid)
         {
             var webformSettings = grid.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>();
-            K2BGeneralSettings generalSettings = K2BGeneralSettings.Get(grid.FormDesignerPart.Model);
+            SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(grid.FormDesignerPart.Model);
 
             // The generic filter is used only when the setting is on and the design system family
             // is SmoothUX.
@@ -125,9 +128,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
                         VariableNode firstFilterAtt = variablesChild.First();
                         if (firstFilterAtt.IsBasedOnAttribute() && firstFilterAtt.BasedOn.GetKBObject(firstFilterAtt.FormDesignerPart.Model) != null)
                         {
-                            if (firstFilterAtt.BasedOn.GetKBObject(firstFilterAtt.FormDesignerPart.Model) is Jalnora.Genexus.Common.Objects.Attribute)
+                            if (firstFilterAtt.BasedOn.GetKBObject(firstFilterAtt.FormDesignerPart.Model) is Artech.Genexus.Common.Objects.Attribute)
                             {
-                                var att = firstFilterAtt.BasedOn.GetKBObject(firstFilterAtt.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+                                var att = firstFilterAtt.BasedOn.GetKBObject(firstFilterAtt.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 
                                 return !IsAttributeContainedInGenericFilterConditionAttributes(grid, att);
                             }
@@ -141,7 +144,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
             return true;
         }
         
-        internal static bool IsAttributeContainedInGenericFilterConditionAttributes(BaseGridNode gridNode, Jalnora.Genexus.Common.Objects.Attribute att)
+        internal static bool IsAttributeContainedInGenericFilterConditionAttributes(BaseGridNode gridNode, Artech.Genexus.Common.Objects.Attribute att)
         {
             // An attribute counts only if the generic filter accepts it and a grid column has the
             // same name.
@@ -309,7 +312,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
                     result.AddNewChild(content);
                     // With all attributes the layout reads from the base object; any other field
                     // choice reads from the data provider.
-                    content.DefaultSource = fieldsType == GridFieldsType.AllAttributes ? DynamicLayoutVariableSourceEnum.FromBase : DynamicLayoutVariableSourceEnum.FromDataProvider;
+                    content.DefaultSource = fieldsType == GridFieldsType.Attribute ? DynamicLayoutVariableSourceEnum.Attribute : DynamicLayoutVariableSourceEnum.Variable;
                     content.DynamicLayout = layoutDefinition.DynamicLayoutObject;
                     // This runs after both the source and the layout are set, so the content is
                     // rebuilt from the final values.
@@ -330,7 +333,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
                     result.DataProvider = new KBObjectReference(selectedKBObj);
                     break;
                 case Datasource_Enum.SDT:
-                case Datasource_Enum.BC:
+                case Datasource_Enum.BusinessComponent:
                     result.SdtOrBC = new KBObjectReference(selectedKBObj);
                     break;
             }
@@ -347,7 +350,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
                 result = atts;
                 node.AddNewChild(atts);
                 // Only SDT and BC sources tie the attribute group to a structure.
-                if (selectedSource == Datasource_Enum.SDT || selectedSource == Datasource_Enum.BC)
+                if (selectedSource == Datasource_Enum.SDT || selectedSource == Datasource_Enum.BusinessComponent)
                 {
                     atts.BasedOnSDT = new KBObjectReference(selectedKBObj);
                 }
@@ -368,13 +371,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
                         layout.DataProvider = new KBObjectReference(selectedKBObj);
                         break;
                     case Datasource_Enum.SDT:
-                    case Datasource_Enum.BC:
+                    case Datasource_Enum.BusinessComponent:
                         layout.BasedOnSDT = new KBObjectReference(selectedKBObj);
                         break;
                 }
 
                 layout.DynamicLayout = layoutDefinition.DynamicLayoutObject;
-                layout.DefaultSource = fieldsType == GridFieldsType.AllAttributes ? DynamicLayoutVariableSourceEnum.FromBase : DynamicLayoutVariableSourceEnum.FromDataProvider;
+                layout.DefaultSource = fieldsType == GridFieldsType.Attribute ? DynamicLayoutVariableSourceEnum.Attribute : DynamicLayoutVariableSourceEnum.Variable;
                 layout.OnDynamicLayoutChanged();
 
             }
@@ -443,7 +446,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
             }
         }
 
-        private static bool ContainsAttribute(IList<TransactionAttribute> iList, Jalnora.Genexus.Common.Objects.Attribute att)
+        private static bool ContainsAttribute(IList<TransactionAttribute> iList, Artech.Genexus.Common.Objects.Attribute att)
         {
             foreach (TransactionAttribute trnAtt in iList)
             {
@@ -614,7 +617,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
             orderNode.AddNewChild(attNode);
         }
 
-        private static TransactionAttribute GetTransactionAttribute(Jalnora.Genexus.Common.Objects.Attribute att, TransactionLevel level)
+        private static TransactionAttribute GetTransactionAttribute(Artech.Genexus.Common.Objects.Attribute att, TransactionLevel level)
         {
             foreach (TransactionAttribute trnAtt in level.Attributes)
             {
@@ -686,7 +689,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
             }
         }
 
-        private static void AddFilterAttribute(FiltersNode filtersNode, Jalnora.Genexus.Common.Objects.Attribute attribute, string description, ElementRelativePositionEnum elementRelativePosition)
+        private static void AddFilterAttribute(FiltersNode filtersNode, Artech.Genexus.Common.Objects.Attribute attribute, string description, ElementRelativePositionEnum elementRelativePosition)
         {
             var filterNode = new VariableNode(filtersNode, filtersNode.FormDesignerPart)
                                  {
@@ -838,7 +841,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
 
         public static void GenerateFromSDT(BaseDesignerNode node, KBObject selectedKBObj)
         {
-            var sdt = selectedKBObj as Jalnora.Genexus.Common.Objects.SDT;
+            var sdt = selectedKBObj as Artech.Genexus.Common.Objects.SDT;
             if (sdt != null)
             {
                 // A transaction is read through its own structure; any other object type produces
@@ -963,13 +966,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
 
         public static void GenerateSDTForMultipleSelection(MultipleSelectionNode msNode)
         {
-            Jalnora.Genexus.Common.Objects.SDT sdt = GenerateSDTFromGrid(msNode.GetChildByType<BaseGridNode>());
+            Artech.Genexus.Common.Objects.SDT sdt = GenerateSDTFromGrid(msNode.GetChildByType<BaseGridNode>());
             msNode.SDT = new KBObjectReference(sdt);
         }
 
-        private static Jalnora.Genexus.Common.Objects.SDT GenerateSDTFromGrid(BaseGridNode gridNode)
+        private static Artech.Genexus.Common.Objects.SDT GenerateSDTFromGrid(BaseGridNode gridNode)
         {
-            var sdt = new Jalnora.Genexus.Common.Objects.SDT(gridNode.FormDesignerPart.Model);
+            var sdt = new Artech.Genexus.Common.Objects.SDT(gridNode.FormDesignerPart.Model);
             // The root level is a collection, so the type holds one row per selected grid line.
             sdt.SDTStructure.Root = new SDTLevel(sdt.SDTStructure)
             {
@@ -982,7 +985,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
                 var item = new SDTItem(sdt.SDTStructure)
                                {
                                    Name = var.InternalName,
-                                   BasedOn = new Jalnora.Genexus.Common.CustomTypes.BasedOnReference(var.BasedOn.ObjKey)
+                                   BasedOn = new Artech.Genexus.Common.Parts.SDT.BasedOnReference(var.BasedOn.ObjKey)
                                };
 
                 sdt.SDTStructure.Root.AddItem(item);
@@ -991,13 +994,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
             string name = string.Format("{0}SDT", gridNode.InternalName);
             string sugestedName = name;
 
-            Jalnora.Architecture.Common.Objects.Module module = gridNode.FormDesignerPart.KBObject.Module;
+            Artech.Architecture.Common.Objects.Module module = gridNode.FormDesignerPart.KBObject.Module;
 
             int counter = 1;
             // The name is probed in the new type's module until it is free; with "GridCustomerSDT"
             // taken, the tries go "GridCustomerSDT1", "GridCustomerSDT2" and so on, and the first
             // free name wins.
-            while (gridNode.FormDesignerPart.Model.Objects.Get(KBObjectDescriptor.Get<Jalnora.Genexus.Common.Objects.SDT>().Namespace, new QualifiedName(module, sugestedName)) != null)
+            while (gridNode.FormDesignerPart.Model.Objects.Get(KBObjectDescriptor.Get<Artech.Genexus.Common.Objects.SDT>().Namespace, new QualifiedName(module, sugestedName)) != null)
             {
                 sugestedName = string.Format("{0}{1}", name, counter++);
             }

@@ -8,7 +8,6 @@ using System.Text;
 using Artech.Common.Helpers;
 using Artech.Common.Collections;
 using Artech.Common.Properties;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;

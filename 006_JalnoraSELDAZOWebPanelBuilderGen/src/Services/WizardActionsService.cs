@@ -2,33 +2,30 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Helpers;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Common;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.SDT;
-using Jalnora.Genexus.Common.Properties;
-using Jalnora.Genexus.Common.Services;
+using Artech.Architecture.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Common;
+using Artech.Common.Collections;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Genexus.Common.Properties;
+using Artech.Genexus.Common.Services;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.Udm.Framework;
-using LanviRa.Utils.KBObjectUtils;
-using LanviRa.Utils.Log;
-using LanviRa.Utils.StringUtils;
+using Artech.Udm.Framework;
+using static LanviRa.Utils.KBObjectUtils;
 
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using SELDAZOConstants = LanviRa.Utils.Constants;
+using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
 {
@@ -210,7 +207,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
 
 				// useMyAttributes is set only when every attribute of this level is among the
 				// selected ones. An empty level attribute list also makes All return true.
-				if(trnLevel.Attributes.All(att => attList.Contains(att)))
+				if(trnLevel.Attributes.All(att => attList.Contains(att.Attribute)))
 				{
 					useMyAttributes = true;
 				}

@@ -14,6 +14,13 @@ namespace LanviRa.Utils.PropertiesDefinition
         Bootstrap,
         Modern3_2_0,
         // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
-        Gamified
+        Gamified,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Classic,
+        None,
+        PCSmartDevices,
+        Reef,
+        Windows,
+        SmoothUX
     }
 }

@@ -16,6 +16,21 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types.Options
         Tab,
         Control,
         ControlClass,
-        ThemeClass
+        ThemeClass,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Block,
+        ClassPicture,
+        DynamicControlDescriptionClassFilter,
+        GroupsClasses,
+        HyperlinkComponent,
+        LabelWebClasses,
+        Literal,
+        Panel,
+        TabControl,
+        TextBlockCustom,
+        TextblockExternal,
+        Variable,
+        WebPanel,
+        WPGroup
     }
 }

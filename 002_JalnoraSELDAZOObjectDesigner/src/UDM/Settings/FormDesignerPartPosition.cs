@@ -7,6 +7,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM.Settings
     {
         First,
         FirstIfActive,
-        Last
+        Last,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        Left
     }
 }

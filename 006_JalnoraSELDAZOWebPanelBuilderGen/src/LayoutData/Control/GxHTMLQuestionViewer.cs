@@ -1,26 +1,16 @@
 using System.ComponentModel;
 using System.Xml.XPath;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Objects.Webform;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Common.Helpers.Attributes;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CodeSnippets;
-using Jalnora.Genexus.Common.Entities;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Types;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Entities;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.CommonResources;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.ObjectDesigner.Common;
-using Jalnora.SELDAZO.ObjectDesigner.Design.FileUpload;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Layout;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.Attributes;
-using Jalnora.Udm.Framework;
-using Jalnora.Udm.Framework.Attributes;
+using Artech.Udm.Framework;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutData.Control
 {

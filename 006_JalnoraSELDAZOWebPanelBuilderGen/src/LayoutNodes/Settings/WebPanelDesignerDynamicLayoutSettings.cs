@@ -8,5 +8,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.Settings
 		public WebPanelDesignerDynamicLayoutSettings()
 		{
 		}
+
+		// The settings belong to the dynamic layout generator (as the web panel designer's settings name theirs).
+		public override System.Guid Id
+		{
+			get { return WebPanelDesignerDynamicLayoutEntryPoint._Id; }
+		}
 	}
 }

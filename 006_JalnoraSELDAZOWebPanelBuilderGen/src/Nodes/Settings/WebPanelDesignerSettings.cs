@@ -9,7 +9,6 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM.Settings;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
-using Jalnora.SELDAZO.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Genexus.Common.CustomTypes;
 using LanviRa.Utils.PropertiesDefinition;
@@ -21,6 +20,7 @@ using Artech.Common.Properties;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.CollectionView;
+using Messages = LanviRa.Resources.Messages;
 
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
@@ -1737,6 +1737,46 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
             set { SetPropertyValue("ConfirmCancelClass", value); }
         }
 
+        // Image (by name) of the button that accepts a conditional confirmation (classic web form's confirmation section).
+        [Category("Actions")]
+        [DefaultValue("")]
+        [NodePropertyDefinition]
+        public string ConfirmYesImage
+        {
+            get { return GetPropertyValue<string>("ConfirmYesImage"); }
+            set { SetPropertyValue("ConfirmYesImage", value); }
+        }
+
+        // Tooltip of the button that accepts a conditional confirmation (classic web form's confirmation section).
+        [Category("Actions")]
+        [DefaultValue("")]
+        [NodePropertyDefinition]
+        public string ConfirmYesTooltip
+        {
+            get { return GetPropertyValue<string>("ConfirmYesTooltip"); }
+            set { SetPropertyValue("ConfirmYesTooltip", value); }
+        }
+
+        // Image (by name) of the button that refuses a conditional confirmation (classic web form's confirmation section).
+        [Category("Actions")]
+        [DefaultValue("")]
+        [NodePropertyDefinition]
+        public string ConfirmNoImage
+        {
+            get { return GetPropertyValue<string>("ConfirmNoImage"); }
+            set { SetPropertyValue("ConfirmNoImage", value); }
+        }
+
+        // Tooltip of the button that refuses a conditional confirmation (classic web form's confirmation section).
+        [Category("Actions")]
+        [DefaultValue("")]
+        [NodePropertyDefinition]
+        public string ConfirmNoTooltip
+        {
+            get { return GetPropertyValue<string>("ConfirmNoTooltip"); }
+            set { SetPropertyValue("ConfirmNoTooltip", value); }
+        }
+
         [Category("Actions\\Combo")]
         [DefaultValue("K2BT_SelectAnAction")]
         [NodePropertyDefinition]
@@ -2092,6 +2132,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
         }
         #endregion
 
+        // Written for the gap: the form's Start event calls the start web panel's StartPage
+        // subroutine only when web panels are opened in the same browser tab (OpenPage otherwise).
+        [Category("User Interface")]
+        [DefaultValue(true)]
+        [NodePropertyDefinition]
+        public bool OpenWebPanelsInSameTab
+        {
+            get { return GetPropertyValue<bool>("OpenWebPanelsInSameTab"); }
+            set { SetPropertyValue("OpenWebPanelsInSameTab", value); }
+        }
+
         [Category("User Interface")]
         [NodePropertyDefinition] 
         [DefaultValue(FormDesignerPartPosition.Left)]
@@ -2150,7 +2201,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                         Model,
                         new Dictionary<DesignSystemFamily, Func<ClassType>>
                         {
-                            { DesignSystemFamily.Flat, () => new ClassType(ResolverHelper.GetModel(properties), "LanviRaButton_MainAction") },
+                            { DesignSystemFamily.SELDAZOFlat, () => new ClassType(ResolverHelper.GetModel(properties), "LanviRaButton_MainAction") },
                             { DesignSystemFamily.Classic, () => new ClassType(ResolverHelper.GetModel(properties), "Button_Standard") }
                         });
                     return true;
@@ -2159,7 +2210,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                         Model,
                         new Dictionary<DesignSystemFamily, bool>
                         {
-                            { DesignSystemFamily.Flat, true },
+                            { DesignSystemFamily.SELDAZOFlat, true },
                             { DesignSystemFamily.Classic, false }
                         });
 
@@ -2169,7 +2220,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                         Model,
                         new Dictionary<DesignSystemFamily, bool>
                         {
-                            { DesignSystemFamily.Flat, true },
+                            { DesignSystemFamily.SELDAZOFlat, true },
                             { DesignSystemFamily.Classic, false }
                         });
                     return true;
@@ -2192,9 +2243,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                                                 Model,
                                                 new Dictionary<DesignSystemFamily, Func<KBObjectReference>>
                                                 {
-                                                    { DesignSystemFamily.Aries, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "LanviRa.DesignSystems.Aries.WebPanelDesignerLayout") },
-                                                    { DesignSystemFamily.Orion, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "WebPanelDesignerLayoutOrion") },
-                                                    { DesignSystemFamily.Flat, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "WebPanelDesignerLayoutFlat") },
+                                                    { DesignSystemFamily.SELDAZOAries, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "LanviRa.DesignSystems.Aries.WebPanelDesignerLayout") },
+                                                    { DesignSystemFamily.SELDAZOOrion, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "WebPanelDesignerLayoutOrion") },
+                                                    { DesignSystemFamily.SELDAZOFlat, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "WebPanelDesignerLayoutFlat") },
                                                     { DesignSystemFamily.Classic, () => null }
                                                 });
                     return true;
@@ -2203,9 +2254,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                                     Model,
                                     new Dictionary<DesignSystemFamily, Func<KBObjectReference>>
                                     {
-                                        { DesignSystemFamily.Aries, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "LanviRa.DesignSystems.Aries.WizardBasicLayout") },
-                                        { DesignSystemFamily.Orion, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "WizardBasicLayoutOrion") },
-                                        { DesignSystemFamily.Flat, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "WizardBasicLayoutFlat") },
+                                        { DesignSystemFamily.SELDAZOAries, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "LanviRa.DesignSystems.Aries.WizardBasicLayout") },
+                                        { DesignSystemFamily.SELDAZOOrion, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "WizardBasicLayoutOrion") },
+                                        { DesignSystemFamily.SELDAZOFlat, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(ResolverHelper.GetModel(properties), "WizardBasicLayoutFlat") },
                                         { DesignSystemFamily.Classic, () => null }
                                     });
                     return true;
@@ -2235,7 +2286,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                                                 Model,
                                                 new Dictionary<DesignSystemFamily, bool>
                                                 {
-                                                    { DesignSystemFamily.Flat, true },
+                                                    { DesignSystemFamily.SELDAZOFlat, true },
                                                     { DesignSystemFamily.Classic, false }
                                                 });
                     return true;
@@ -2270,7 +2321,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                                         Model,
                                         new Dictionary<DesignSystemFamily, string>
                                         {
-                                            { DesignSystemFamily.Flat, "LanviRaButton_MainAction_Confirm"},
+                                            { DesignSystemFamily.SELDAZOFlat, "LanviRaButton_MainAction_Confirm"},
                                             { DesignSystemFamily.Classic, "Button_Confirm"}
                                         });
                     return true;
@@ -2281,8 +2332,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                                         Model,
                                         new Dictionary<DesignSystemFamily, string>
                                         {
-                                            { DesignSystemFamily.Orion, "Button_Standard"},
-                                            { DesignSystemFamily.Flat,  "LanviRaButton_GreyAction" },
+                                            { DesignSystemFamily.SELDAZOOrion, "Button_Standard"},
+                                            { DesignSystemFamily.SELDAZOFlat,  "LanviRaButton_GreyAction" },
                                             { DesignSystemFamily.Classic, "Button_Confirm" }
                                         });
                     return true;
@@ -2305,7 +2356,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                         Model,
                         new Dictionary<DesignSystemFamily, string>()
                         {
-                            { DesignSystemFamily.Orion, "Top"},
+                            { DesignSystemFamily.SELDAZOOrion, "Top"},
                             { DesignSystemFamily.Classic, "Left"}
                         });
                     return true;
@@ -2314,8 +2365,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                         Model,
                         new Dictionary<DesignSystemFamily, string>()
                         {
-                            { DesignSystemFamily.Orion, ""},
-                            { DesignSystemFamily.Flat, "&#x25BC"},
+                            { DesignSystemFamily.SELDAZOOrion, ""},
+                            { DesignSystemFamily.SELDAZOFlat, "&#x25BC"},
                             { DesignSystemFamily.Classic, ""}
                         });
                     return true;
@@ -2324,8 +2375,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                         Model,
                         new Dictionary<DesignSystemFamily, string>()
                         {
-                            { DesignSystemFamily.Orion, ""},
-                            { DesignSystemFamily.Flat, "K2BT_GridSettingsLabel"},
+                            { DesignSystemFamily.SELDAZOOrion, ""},
+                            { DesignSystemFamily.SELDAZOFlat, "K2BT_GridSettingsLabel"},
                             { DesignSystemFamily.Classic, ""}
                         });
                     return true;
@@ -2334,7 +2385,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                         Model,
                         new Dictionary<DesignSystemFamily, string>()
                         {
-                            { DesignSystemFamily.Flat, "LanviRaTable_ComponentContainer"},
+                            { DesignSystemFamily.SELDAZOFlat, "LanviRaTable_ComponentContainer"},
                             { DesignSystemFamily.Classic, string.Empty}
                         });
                     return true;
@@ -2344,8 +2395,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                         Model,
                         new Dictionary<DesignSystemFamily, string>()
                         {
-                            { DesignSystemFamily.Orion, "LanviRaTable_ComponentWithoutTitleContainer"},
-                            { DesignSystemFamily.Flat, "Table"},
+                            { DesignSystemFamily.SELDAZOOrion, "LanviRaTable_ComponentWithoutTitleContainer"},
+                            { DesignSystemFamily.SELDAZOFlat, "Table"},
                             { DesignSystemFamily.Classic, string.Empty}
                         });
                     return true;
@@ -2354,9 +2405,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                                         Model,
                                         new Dictionary<DesignSystemFamily, Func<KBObjectReference>>
                                         {
-                                            { DesignSystemFamily.Aries, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(Model, "LanviRa.DesignSystems.Aries.PELRETECLayout_SelectionTab") },
-                                            { DesignSystemFamily.Orion, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(Model, "PELRETECLayoutOrion_SelectionTab") },
-                                            { DesignSystemFamily.Flat, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(Model, "PELRETECLayoutFlat_SelectionTab") },
+                                            { DesignSystemFamily.SELDAZOAries, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(Model, "LanviRa.DesignSystems.Aries.PELRETECLayout_SelectionTab") },
+                                            { DesignSystemFamily.SELDAZOOrion, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(Model, "PELRETECLayoutOrion_SelectionTab") },
+                                            { DesignSystemFamily.SELDAZOFlat, () => KBObjectReferenceHelpers.GetWebPanelReferenceIfItExists(Model, "PELRETECLayoutFlat_SelectionTab") },
                                             { DesignSystemFamily.Classic, () => null }
                                         });
                     // Falls to the final null check, so Classic, which maps to null, or a missing
@@ -2386,9 +2437,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                             model,
                             new Dictionary<DesignSystemFamily, Func<ThemeWebReference>>
                             {
-                                { DesignSystemFamily.Aries, () => StyleObject.GetDefaultAriesStyleReference(model) },
-                                { DesignSystemFamily.Orion, () => StyleObject.GetDefaultOrionStyleReference(model) },
-                                { DesignSystemFamily.Flat, () => GetThemeFromCandidates(properties, LanviRa.Utils.Constants.DefaultThemes.FlatThemes) },
+                                { DesignSystemFamily.SELDAZOAries, () => StyleObject.GetDefaultAriesStyleReference(model) },
+                                { DesignSystemFamily.SELDAZOOrion, () => StyleObject.GetDefaultOrionStyleReference(model) },
+                                { DesignSystemFamily.SELDAZOFlat, () => GetThemeFromCandidates(properties, LanviRa.Utils.Constants.DefaultThemes.FlatThemes) },
                                 { DesignSystemFamily.Classic, () => null }
                             });
         }
@@ -2426,7 +2477,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
                             ResolverHelper.GetModel(properties),
                             new Dictionary<DesignSystemFamily, string>
                             {
-                                { DesignSystemFamily.Flat, "K2BT_NoResultsFound" },
+                                { DesignSystemFamily.SELDAZOFlat, "K2BT_NoResultsFound" },
                                 { DesignSystemFamily.Classic, string.Empty },
                             }
             );
@@ -2443,11 +2494,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
             string languageId = ResolverHelper.GetModel(properties).KB.Properties.GetPropertyValue<LanguageReference>("TranslateToLanguageId").ObjName;
 
             if (languageId == "Spanish")
-                return RangeFilterHelper.DefaultDateRangeSetSpanish;
+                return Jalnora.SELDAZO.Common.Resources.DefaultDateRangeSetSpanish;
             else if (languageId == "Portuguese")
-                return RangeFilterHelper.DefaultDateRangeSetPortuguese;
+                return Jalnora.SELDAZO.Common.Resources.DefaultDateRangeSetPortuguese;
             else
-                return RangeFilterHelper.DefaultDateRangeSetEnglish;
+                return Jalnora.SELDAZO.Common.Resources.DefaultDateRangeSetEnglish;
         }
 
         #endregion

@@ -33,7 +33,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.Pills
         /// An attribute node uses its Attribute and a variable node its BasedOn; other nodes, or
         /// unresolved references, give null.
         /// </summary>
-        public Jalnora.Genexus.Common.ITypedObject GetBasedOnObject(IPropertyBag properties)
+        public Artech.Genexus.Common.ITypedObject GetBasedOnObject(IPropertyBag properties)
 		{
 			  BaseDesignerNode ownerNode = ObjectDesignerResolverHelper.GetOwnerNode<BaseDesignerNode>(properties);
 			AttributeNode attNode = ownerNode as AttributeNode;

@@ -14,5 +14,8 @@ namespace Artech.Common.Diagnostics
         DeprecatedApi = 3,
         LayoutComplianceIssue = 4,
         MustCorrect = 5,
+        Hand = 6,
+        Fatal = 7,
+        Normal = 8,
     }
 }

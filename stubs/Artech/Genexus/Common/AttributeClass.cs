@@ -6,5 +6,7 @@ namespace Artech.Genexus.Common
         Normal,
         Calculated,
         ParametrizedCalculated,
+        Counter,
+        Autonumber,
     }
 }

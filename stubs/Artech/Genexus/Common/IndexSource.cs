@@ -5,5 +5,6 @@ namespace Artech.Genexus.Common
     {
         Regular,
         DataBase,
+        Defined,
     }
 }

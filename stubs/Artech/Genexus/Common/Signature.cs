@@ -15,5 +15,7 @@ namespace Artech.Genexus.Common
     public class Signature
     {
         public List<Parameter> Parameters { get; } = new List<Parameter>();
+
+        public int ParametersCount => Parameters.Count;
     }
 }

@@ -11,5 +11,24 @@ namespace Artech.Genexus.Common
             domain = typedObject as Domain ?? (typedObject as IDomainTypedObject)?.DomainBasedOn;
             return domain != null && domain.IsEnumerated;
         }
+
+        /// <summary>Whether the object holds a date or a time (date, date-time or time types).</summary>
+        public static bool IsTimeBasedTypedObject(this ITypedObject typedObject)
+        {
+            switch (typedObject?.Type)
+            {
+                case eDBType.DATE:
+                case eDBType.DATETIME:
+                case eDBType.DATE_TIME:
+                case eDBType.GX_DATE_TIME:
+                case eDBType.GX_TIME:
+                case eDBType.DBTIME:
+                case eDBType.STYPE_INTDATETIMEWITHMS:
+                case eDBType.STYPE_INTDATETIMEWITHNOMS:
+                    return true;
+                default:
+                    return false;
+            }
+        }
     }
 }

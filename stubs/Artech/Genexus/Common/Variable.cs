@@ -33,7 +33,19 @@ namespace Artech.Genexus.Common
         public VariablesPart Part { get; }
         public KBModel Model => Part?.Model;
         public string Name { get; set; }
-        public string Description { get; set; }
+        private string m_description;
+        private bool m_defaultDescription;
+
+        /// <summary>The description given; after SetDefaultDescription, while none is given, the variable's name.</summary>
+        public string Description { get => m_description ?? (m_defaultDescription ? Name : null); set => m_description = value; }
+
+        /// <summary>Makes the variable's description its default one (its name, whatever name it is given); returns the variable.</summary>
+        public Variable SetDefaultDescription()
+        {
+            m_description = null;
+            m_defaultDescription = true;
+            return this;
+        }
         public bool IsStandard { get; set; }
         public bool IsCollection { get; set; }
         public eDBType Type { get; set; } = eDBType.NUMERIC;

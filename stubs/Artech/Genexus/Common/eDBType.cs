@@ -70,5 +70,9 @@ namespace Artech.Genexus.Common
         POINT = 60,
         POLYGON = 61,
         TINYINT = 62,
+        DATA_PROVIDER = 63,
+        STYPE_INTDATETIMEWITHMS = 64,
+        STYPE_INTDATETIMEWITHNOMS = 65,
+        UDT = 66,
     }
 }

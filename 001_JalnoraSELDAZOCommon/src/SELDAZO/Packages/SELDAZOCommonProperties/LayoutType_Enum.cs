@@ -13,6 +13,9 @@ namespace SELDAZO.Packages.SELDAZOCommonProperties
         TwoPaneSubWorkWith,
         Prompt,
         WebPanelDesigner,
-        WizardLayout
+        WizardLayout,
+        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
+        ResponsiveLayout,
+        Wizard
     }
 }

@@ -120,7 +120,7 @@ namespace Artech.Architecture.Common.Objects
 
         /// <summary>The references from other objects to this one.</summary>
         public IEnumerable<EntityReference> GetReferencesTo() => Model.GetReferencesTo(Key);
-        public IEnumerable<EntityReference> GetReferencesTo(int linkType) => Model.GetReferencesTo(Key, linkType);
+        public List<EntityReference> GetReferencesTo(int linkType) => Model.GetReferencesTo(Key, linkType).ToList();
 
         /// <summary>The references this object holds through a property value (from the given part or style) to other objects.</summary>
         public static IEnumerable<EntityReference> GetPropertiesReferences(KBModel model, EntityKey key, PropertiesObject properties)

@@ -35,7 +35,14 @@ namespace Artech.Architecture.Common.Objects
 
         public KBObject Get(EntityKey key) => key != null && m_objects.TryGetValue(key, out KBObject o) ? o : null;
 
+        /// <summary>The object a reference points to (null when none or not in the model).</summary>
+        public KBObject Get(KBObjectReference reference) => reference == null ? null : Get(reference.EntityKey);
+
         public KBObject Get(Guid type, QualifiedName name) => GetAll(type).FirstOrDefault(o => o.QualifiedName.Equals(name));
+
+        /// <summary>The object of that name among the objects of the types that share the name space given (a type's descriptor Namespace): names are unique within one.</summary>
+        public KBObject Get(string objectNamespace, QualifiedName name) =>
+            m_objects.Values.FirstOrDefault(o => o.QualifiedName.Equals(name) && Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get(o.Type)?.Namespace == objectNamespace);
 
         public IEnumerable<KBObject> GetAll() => m_objects.Values.ToList();
 

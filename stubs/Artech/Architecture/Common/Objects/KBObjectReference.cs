@@ -35,6 +35,9 @@ namespace Artech.Architecture.Common.Objects
         public Guid Type => EntityKey.Type;
         public int Id => EntityKey.Id;
 
+        /// <summary>The key written as text (type:id), as EntityKey.Parse reads it.</summary>
+        public string KeyString => EntityKey.ToString();
+
         public KBObject GetObject(KBModel model) => KBObject.Get(model, EntityKey);
 
         public KBObject GetKBObject(KBModel model) => GetObject(model);

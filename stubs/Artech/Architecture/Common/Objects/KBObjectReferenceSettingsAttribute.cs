@@ -14,6 +14,9 @@ namespace Artech.Architecture.Common.Objects
         /// <summary>References to objects of one type (the class's [Guid]).</summary>
         public KBObjectReferenceSettingsAttribute(Type objectType) : this(objectType.GUID) { }
 
+        /// <summary>References to objects of any of the types given (each class's [Guid]).</summary>
+        public KBObjectReferenceSettingsAttribute(params Type[] objectTypes) : this((objectTypes ?? new Type[0]).Select(t => t.GUID).ToArray()) { }
+
         public KBObjectReferenceSettingsAttribute(params Guid[] objectTypes)
         {
             ObjectTypes = objectTypes ?? new Guid[0];

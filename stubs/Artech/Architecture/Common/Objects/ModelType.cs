@@ -6,5 +6,6 @@ namespace Artech.Architecture.Common.Objects
         DesignModel,
         TargetModel,
         ExtensionModel,
+        Extractor,
     }
 }

@@ -8,5 +8,9 @@ namespace Artech.Common.Controls.Basic
         /// <summary>A warning the user accepts (OK: true) or declines (Cancel: false).</summary>
         public static bool WarningOkCancel(string text) =>
             MessageBox.Show(text, Application.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK;
+
+        /// <summary>A question the user answers Yes, No or Cancel.</summary>
+        public static DialogResult YesNoCancel(string text) =>
+            MessageBox.Show(text, Application.ProductName, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
     }
 }

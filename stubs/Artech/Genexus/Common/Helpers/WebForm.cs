@@ -52,6 +52,13 @@ namespace Artech.Genexus.Common.Helpers
         /// <summary>A free-style grid (each row a free layout), with its number of columns when given.</summary>
         public static string BeginFreeStyleGrid(string name, string themeClass, int? columns = null, IDictionary<string, object> properties = null) =>
             Tag("freestylegrid", With(Attrs(name, themeClass), "columns", columns), properties, false);
+        /// <summary>A free-style grid with its rows, columns, conditions, order, cell spacing and padding (each written when given).</summary>
+        public static string BeginFreeStyleGrid(string name, string themeClass, int? rows, int? columns, string conditions, string order, int? cellSpacing, int? cellPadding, IDictionary<string, object> properties = null)
+        {
+            var attrs = With(With(With(Attrs(name, themeClass), "rows", rows), "columns", columns), "conditions", string.IsNullOrEmpty(conditions) ? null : conditions);
+            attrs = With(With(With(attrs, "order", string.IsNullOrEmpty(order) ? null : order), "cellSpacing", cellSpacing), "cellPadding", cellPadding);
+            return Tag("freestylegrid", attrs, properties, false);
+        }
         public static string EndFreeStyleGrid() => "</freestylegrid>";
 
         public static string BeginGroup(string name, string themeClass, string caption, IDictionary<string, object> properties = null) =>
@@ -66,13 +73,29 @@ namespace Artech.Genexus.Common.Helpers
             Tag("variable", With(Attrs(null, themeClass), "attribute", name.VariableName()), properties, true);
 
         /// <summary>A variable shown as a column of a grid, with its title and visibility.</summary>
-        public static string GridVariable(string name, string themeClass, string title, bool? visible, object controlInfo, IDictionary<string, object> properties) =>
+        public static string GridVariable(string name, string themeClass, string title, bool? visible = null, object controlInfo = null, IDictionary<string, object> properties = null) =>
             Tag("variable", With(With(With(Attrs(null, themeClass), "attribute", name.VariableName()), "title", title), "visible", visible), properties, true);
+
+        /// <summary>An attribute's control; the control info is the host's and is not written.</summary>
+        public static string Attribute(string name, string themeClass = null, object controlInfo = null, IDictionary<string, object> properties = null) =>
+            Tag("attribute", With(Attrs(null, themeClass), "attribute", name), properties, true);
+
+        /// <summary>An attribute shown as a column of a grid, with its title and visibility.</summary>
+        public static string GridAttribute(string name, string themeClass, string title, bool? visible = null, object controlInfo = null, IDictionary<string, object> properties = null) =>
+            Tag("attribute", With(With(With(Attrs(null, themeClass), "attribute", name), "title", title), "visible", visible), properties, true);
+
+        /// <summary>The error viewer: where the object's messages are shown.</summary>
+        public static string ErrorViewer(string name, string themeClass, IDictionary<string, object> properties = null) =>
+            Tag("errorviewer", Attrs(name, themeClass), properties, true);
+
+        /// <summary>A user control bound to a variable (written with the leading '&amp;').</summary>
+        public static string UserControl(string name, string variable, IDictionary<string, object> properties = null) =>
+            Tag("usercontrol", With(Attrs(name, null), "variable", variable?.VariableName()), properties, true);
 
         public static string Button(string name, string themeClass, string caption, string clickEvent, IDictionary<string, object> properties = null) =>
             Tag("button", With(With(Attrs(name, themeClass), "caption", caption), "onClickEvent", clickEvent), properties, true);
 
-        public static string Image(string name, string themeClass, string image, string clickEvent, string tooltip, IDictionary<string, object> properties = null) =>
+        public static string Image(string name, string themeClass, string image, string clickEvent, string tooltip = null, IDictionary<string, object> properties = null) =>
             Tag("img", With(With(With(Attrs(name, themeClass), "image", image), "onClickEvent", clickEvent), "tooltip", tooltip), properties, true);
 
         private static List<KeyValuePair<string, object>> Attrs(string name, string themeClass) =>

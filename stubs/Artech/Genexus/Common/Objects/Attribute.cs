@@ -37,6 +37,9 @@ namespace Artech.Genexus.Common.Objects
         public bool IsCollection { get => GetPropertyValue<bool>("IsCollection"); set => SetPropertyValue("IsCollection", value); }
 
         public Domain DomainBasedOn { get => Domain.Get(Model, GetPropertyValue<EntityKey>("idBasedOn")); set => SetPropertyValue("idBasedOn", value?.Key); }
+
+        /// <summary>The type the attribute finally stands for: its domain's, when it has one, else its own.</summary>
+        public eDBType BaseType => DomainBasedOn != null ? DomainBasedOn.BaseType : Type;
         public string Formula { get => GetPropertyValue<string>("Formula"); set => SetPropertyValue("Formula", value); }
         /// <summary>The attribute this one is a subtype of (null when none).</summary>
         public Attribute SuperType { get => Get(Model, GetPropertyValue<EntityKey>("idSuperType")); set => SetPropertyValue("idSuperType", value?.Key); }

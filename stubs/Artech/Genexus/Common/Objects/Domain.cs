@@ -36,6 +36,9 @@ namespace Artech.Genexus.Common.Objects
         public bool Signed { get => GetPropertyValue<bool>("Signed"); set => SetPropertyValue("Signed", value); }
         public bool IsCollection { get => GetPropertyValue<bool>("IsCollection"); set => SetPropertyValue("IsCollection", value); }
         public Domain DomainBasedOn { get => Domain.Get(Model, GetPropertyValue<EntityKey>("idBasedOn")); set => SetPropertyValue("idBasedOn", value?.Key); }
+
+        /// <summary>The type the domain finally stands for: its base domain's, when it has one, else its own.</summary>
+        public eDBType BaseType => DomainBasedOn != null && DomainBasedOn != this ? DomainBasedOn.BaseType : Type;
         /// <summary>Whether the domain lists enumerated values.</summary>
         public bool IsEnumerated => Artech.Genexus.Common.Properties.ATT.GetEnumValues(this)?.Values.Count > 0;
     }

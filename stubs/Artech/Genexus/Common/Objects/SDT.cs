@@ -32,5 +32,23 @@ namespace Artech.Genexus.Common.Objects
         protected override void CreateParts() => new SDTStructurePart(this);
 
         public SDTStructurePart SDTStructure => Parts.Get<SDTStructurePart>();
+
+        /// <summary>The item a field specifier names ("Level1.Item(0).Level2.Field": names of levels and the item, case ignored; parts that name nothing, such as "Item(0)", are passed over); null when it names a level or nothing.</summary>
+        public SDTItem GetSDTItem(string fieldSpecifier)
+        {
+            if (fieldSpecifier == null || SDTStructure == null)
+                return null;
+            ISDTStructureItem current = SDTStructure.Root;
+            foreach (string element in fieldSpecifier.Split('.'))
+            {
+                if (current is SDTLevel level && level.Items.OfType<ISDTStructureItem>().FirstOrDefault(i => string.Equals(i.Name, element, StringComparison.OrdinalIgnoreCase)) is ISDTStructureItem next)
+                    current = next;
+            }
+            return current as SDTItem;
+        }
+
+        /// <summary>The level of that name (the root level when it is the structure's name); null when none.</summary>
+        public SDTLevel GetLevel(string levelName) =>
+            SDTStructure?.Root.GetAllItems<SDTLevel>().FirstOrDefault(l => string.Equals(l.Name, levelName, StringComparison.OrdinalIgnoreCase));
     }
 }

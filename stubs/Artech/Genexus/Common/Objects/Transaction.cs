@@ -39,6 +39,13 @@ namespace Artech.Genexus.Common.Objects
         }
 
         public StructurePart Structure => Parts.Get<StructurePart>();
+
+        /// <summary>The level of that name in the structure; null when none.</summary>
+        public TransactionLevel GetLevel(string levelName) =>
+            Structure?.Root.GetAllItems<TransactionLevel>().FirstOrDefault(l => string.Equals(l.Name, levelName, StringComparison.OrdinalIgnoreCase));
+
+        /// <summary>The attribute of that name in the structure; null when none.</summary>
+        public TransactionAttribute GetAttribute(string name) => Structure?.GetAttribute(name);
         public RulesPart Rules => Parts.Get<RulesPart>();
         public EventsPart Events => Parts.Get<EventsPart>();
         public VariablesPart Variables => Parts.Get<VariablesPart>();

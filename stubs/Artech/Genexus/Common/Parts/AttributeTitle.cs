@@ -5,5 +5,6 @@ namespace Artech.Genexus.Common.Parts
     {
         Form,
         Column,
+        TitleAttribute,
     }
 }

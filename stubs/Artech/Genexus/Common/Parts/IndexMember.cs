@@ -4,5 +4,9 @@ namespace Artech.Genexus.Common.Parts
     public class IndexMember
     {
         public Artech.Genexus.Common.Objects.Attribute Attribute { get; set; }
+
+        public Artech.Udm.Framework.EntityKey AttributeKey => Attribute?.Key;
+
+        public IndexOrder Order { get; set; }
     }
 }

@@ -21,6 +21,6 @@ namespace Artech.Genexus.Common.Parts
             Root = new SDTLevel(this) { Name = obj?.Name };
         }
 
-        public SDTLevel Root { get; }
+        public SDTLevel Root { get; set; }
     }
 }

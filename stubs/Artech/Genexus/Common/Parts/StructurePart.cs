@@ -22,6 +22,10 @@ namespace Artech.Genexus.Common.Parts
 
         public TransactionLevel Root { get; }
 
+        /// <summary>The level of the structure stored in that table (the level of the table's name); null when none.</summary>
+        public TransactionLevel GetLevelOfTable(Artech.Genexus.Common.Objects.Table table) =>
+            table == null ? null : Root.GetAllItems<TransactionLevel>().FirstOrDefault(l => string.Equals(l.Name, table.Name, StringComparison.OrdinalIgnoreCase));
+
         /// <summary>The attribute anywhere in the structure (null when the transaction does not have it).</summary>
         /// <summary>Every attribute of the structure, in all levels.</summary>
         public IEnumerable<TransactionAttribute> GetAttributes() => Root.GetAllItems<TransactionAttribute>().ToList();

@@ -20,6 +20,9 @@ namespace Artech.Genexus.Common.Parts
         }
 
         public StructurePart Structure { get; }
+
+        /// <summary>The level this one is nested in (null for the root level).</summary>
+        public new TransactionLevel Parent => base.Parent as TransactionLevel;
         public override bool IsLeafItem => false;
         public string Description { get; set; }
 
@@ -33,12 +36,20 @@ namespace Artech.Genexus.Common.Parts
         /// <summary>The attribute that describes the level (null when none is marked).</summary>
         public TransactionAttribute DescriptionAttribute => Attributes.FirstOrDefault(a => a.IsDescriptionAttribute);
 
+        /// <summary>The attribute that shows the level as an image (null when none is marked).</summary>
+        public TransactionAttribute ImageAttribute => Attributes.FirstOrDefault(a => a.IsImageAttribute);
+
+        /// <summary>The transaction whose structure holds the level.</summary>
+        public Transaction Transaction => Structure?.KBObject as Transaction;
+
         /// <summary>The attribute of that name directly in this level.</summary>
         /// <summary>The level's foreign key attributes.</summary>
         public IList<TransactionAttribute> ForeignKeyAttributes => Attributes.Where(a => a.IsForeignKey).ToList();
         /// <summary>The level's inferred attributes.</summary>
         public IList<TransactionAttribute> InferredAttributes => Attributes.Where(a => a.IsInferred).ToList();
         public bool ContainsAttribute(Artech.Genexus.Common.Objects.Attribute attribute) => Attributes.Any(a => a.Attribute == attribute);
+        /// <summary>Whether the attribute is in this level or, when asked, in one of its sublevels.</summary>
+        public bool ContainsAttribute(Artech.Genexus.Common.Objects.Attribute attribute, bool includeSubLevels) => ContainsAttribute(attribute) || (includeSubLevels && Levels.Any(l => l.ContainsAttribute(attribute, true)));
         /// <summary>The table that stores the level (the table of the level's name).</summary>
         public Table AssociatedTable => Table.Get(Structure?.Model, Name);
         public TransactionAttribute GetAttribute(string name) => Attributes.FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));

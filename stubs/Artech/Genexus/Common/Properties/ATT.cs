@@ -49,6 +49,7 @@ namespace Artech.Genexus.Common.Properties
             LookupCombo = 2,
             Read = 3,
             HIDDEN = 4,
+            Counter = 5,
         }
 
         public enum DataSourceFrom_Enum
@@ -82,6 +83,12 @@ namespace Artech.Genexus.Common.Properties
             Vertical = 1,
         }
 
+        public enum Display_Enum
+        {
+            Metafile = 0,
+            ImageInsteadOfURL = 1,
+        }
+
         public enum Suggest_Enum
         {
             No = 0,
@@ -107,5 +114,11 @@ namespace Artech.Genexus.Common.Properties
 
         /// <summary>The text shown before numbers (property idNUMPREFIX; null when none).</summary>
         public static string GetPrefix(IPropertyBag bag) => bag.GetPropertyValue<string>("idNUMPREFIX");
+
+        public static void SetThousandSeparator(IPropertyBag bag, bool value) => bag.SetPropertyValue("idTHOUSANDSEP", value);
+
+        public static void SetLeftFill(IPropertyBag bag, bool value) => bag.SetPropertyValue("idNUMNUMBERS", value);
+
+        public static void SetPrefix(IPropertyBag bag, string value) => bag.SetPropertyValue("idNUMPREFIX", value);
     }
 }

@@ -17,5 +17,9 @@ namespace Artech.Udm.Framework.References
         Link = 6,
         Self = 7,
         ConditionalAPI = 8,
+        CALL = 9,
+        Model = 10,
+        SoftReference = 11,
+        Undefined = 12,
     }
 }

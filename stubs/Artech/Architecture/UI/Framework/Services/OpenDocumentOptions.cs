@@ -6,5 +6,8 @@ namespace Artech.Architecture.UI.Framework.Services
         public static OpenDocumentOptions CurrentVersion => new OpenDocumentOptions { UseModelVersion = false };
 
         public bool UseModelVersion { get; set; } = true;
+
+        /// <summary>Whether the document's window is brought to the front.</summary>
+        public bool ActivateWindow { get; set; }
     }
 }

@@ -19,5 +19,8 @@ namespace Artech.Architecture.UI.Framework.Services
         /// <summary>The installed product's information (null when the host has none).</summary>
         public static ProductInfo ProductInfo { get; set; }
         public static bool IsProductInfoAvailable => ProductInfo != null;
+
+        /// <summary>The IDE's main window, owner of the dialogs (null when the host shows none).</summary>
+        public static System.Windows.Forms.IWin32Window MainWindow { get; set; }
     }
 }

@@ -6,13 +6,21 @@ namespace Artech.Genexus.Common.Parts.SDT
 {
     public class BasedOnReference
     {
+        private readonly EntityKey m_key;
+
         public BasedOnReference(KBObject basedOn)
         {
             Object = basedOn;
         }
 
+        /// <summary>A reference by key alone (its object is found when an item takes it, in the item's model).</summary>
+        public BasedOnReference(EntityKey key)
+        {
+            m_key = key;
+        }
+
         public KBObject Object { get; }
-        public EntityKey Key => Object.Key;
+        public EntityKey Key => Object?.Key ?? m_key;
 
         /// <summary>What kind of object the item is based on (nested: the project has a BasedOnType of its own).</summary>
         public enum BasedOnType

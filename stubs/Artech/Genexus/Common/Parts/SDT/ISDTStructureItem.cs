@@ -16,5 +16,8 @@ namespace Artech.Genexus.Common.Parts.SDT
     public interface ISDTStructureItem : IStructureItem
     {
         SDTStructurePart SDTStructure { get; }
+
+        /// <summary>The structured data type that holds the level or item.</summary>
+        Artech.Genexus.Common.Objects.SDT SDT { get; }
     }
 }

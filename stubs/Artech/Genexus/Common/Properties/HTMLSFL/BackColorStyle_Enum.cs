@@ -4,5 +4,8 @@ namespace Artech.Genexus.Common.Properties.HTMLSFL
     public enum BackColorStyle_Enum
     {
         White,
+        Report,
+        RedHeaderSilverLines,
+        BackColorOddLines,
     }
 }

@@ -1,0 +1,48 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+    // The web panel designer (006) as the start runs it: the sample's web panel opens in the designer editor and a node added
+    // from the command line is saved in its designer part.
+    public class WebPanelDesignerTests
+    {
+        static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Host/bin/Debug/net48"));
+
+        static string RunStart(string kbFile, params string[] arguments)
+        {
+            var info = new ProcessStartInfo("mono", $"genexus.exe {kbFile} {string.Join(" ", arguments)}")
+            {
+                WorkingDirectory = HostDir,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, output);
+                return output;
+            }
+        }
+
+        [Fact]
+        public void AddingANode_ToTheSampleWebPanel_IsSavedInItsDesignerPart()
+        {
+            string kbFile = Path.Combine(Path.GetTempPath(), $"WebPanelDesignerTests_{Guid.NewGuid():N}.kb.xml");
+            File.Copy(Path.Combine(HostDir, "sample.kb.xml"), kbFile);
+
+            string output = RunStart(kbFile, "open", "CustomerList", "AddTreeNode:Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GroupNode");
+
+            Assert.Contains("Opened FormDesignerPart of CustomerList in Jalnora.SELDAZO.ObjectDesigner.UI.Editors.FormDesignerEditor", output);
+            Assert.Contains("Saved CustomerList", output);
+            string saved = File.ReadAllText(kbFile);
+            Assert.Contains("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode", saved);
+            Assert.Contains("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GroupNode", saved);
+        }
+    }
+}
