@@ -272,7 +272,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
             if (genericFilters != null)
             {
                 // Any date-typed filter is enough to keep the detailed filters.
-                if (genericFilters.Any(filterAtt => Jalnora.SELDAZO.Common.Helpers.Helpers.IsDateTypedObject((ITypedObject)filterAtt.TypeInfo)))
+                if (genericFilters.Any(filterAtt => filterAtt.TypeInfo != null && Jalnora.SELDAZO.Common.Helpers.Helpers.IsTimeBasedTypedObject(filterAtt.TypeInfo)))
                     return true;
 
                 // With exactly one attribute-based filter, detailed filters are kept only if the

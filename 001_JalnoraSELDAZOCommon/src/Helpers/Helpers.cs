@@ -196,14 +196,6 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			return dataType == eDBType.DATE || dataType == eDBType.DATETIME;
 		}
 
-		/// <summary>
-		/// True for an attribute, variable or domain typed as a date or a date-time.
-		/// </summary>
-		public static bool IsDateTypedObject(ITypedObject typedObject)
-		{
-			return typedObject != null && IsTimeBasedDataType(typedObject.Type);
-		}
-
 		public static bool MatchExactDataType(ITypedObject typedObject, ITypedObject typeToMatch)
 		{
 			if (typedObject.Type != typeToMatch.Type)

@@ -654,7 +654,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendLine(String.Format("Do {0}", this.GetEventNameFromId("ShowEnabledFilters")));
             // After a row is deleted, the grid is refreshed, because the removed filter no longer
             // applies.
-            this.GetParent<BaseGridNode>().AppendGridRefreshCallAfterFilterChange(sb);
+            this.GetParent<BaseGridNode>().AppendForceRefreshAfterFilterValueChange(sb);
             return sb.ToString();
         }
 

@@ -1080,12 +1080,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine("&" + filters.GetVariableNameFromId("LanviRaGenericSearchField_PreviousValue") + " = &" + filters.GetVariableNameFromId("LanviRaGenericSearchField"));
         }
 
-        // A filter row added or removed changes the conditions: the grid is refreshed.
-        public void AppendGridRefreshCallAfterFilterChange(StringBuilder sb)
-        {
-            AppendForceRefreshAfterFilterValueChange(sb);
-        }
-
         #endregion
 
         #endregion
