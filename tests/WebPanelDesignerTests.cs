@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     // The web panel designer (006) as the start runs it: the sample's web panel opens in the designer editor and a node added
-    // from the command line is saved in its designer part.
+    // from the command line is saved in its designer part; releasing the designer drops that part.
     public class WebPanelDesignerTests
     {
         static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Host/bin/Debug/net48"));
@@ -43,6 +43,18 @@ namespace Tests
             string saved = File.ReadAllText(kbFile);
             Assert.Contains("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode", saved);
             Assert.Contains("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GroupNode", saved);
+        }
+
+        [Fact]
+        public void ReleasingTheDesigner_OfTheSampleWebPanel_LeavesItsDesignerPartOut()
+        {
+            string kbFile = Path.Combine(Path.GetTempPath(), $"WebPanelDesignerTests_{Guid.NewGuid():N}.kb.xml");
+            File.Copy(Path.Combine(HostDir, "sample.kb.xml"), kbFile);
+
+            Assert.Contains("Ran ReleaseFormDesignerObject", RunStart(kbFile, "open", "CustomerList", "ReleaseFormDesignerObject"));
+
+            Assert.DoesNotContain("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode", File.ReadAllText(kbFile));
+            Assert.Contains("FormDesignerPart of CustomerList is left out", RunStart(kbFile, "open", "CustomerList"));
         }
     }
 }

@@ -88,7 +88,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 		/// <summary>
 		/// ChangeNodeIndex carries (new index, node), ChangeParent (node, new parent) and
 		/// AddTreeNode (node type, parent). The tree node methods move the designer node first and
-		/// then the tree node.
+		/// then the tree node. ReleaseFormDesignerObject detaches the part from the designer, so
+		/// its nodes leave the tree.
 		/// </summary>
 		public override bool Exec(CommandKey cmdKey, CommandData commandData)
 		{
@@ -107,6 +108,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				// The new node and its required children reach the tree through the metadata
 				// change handler.
 				AsOneCommand(() => FormDesignerPart.GeneratorManager.CreateNode((BaseDesignerNode)commandData.Parameters[1], (Type)commandData.Parameters[0], true, out int _));
+				return true;
+			}
+			if (cmdKey == CommandKeys.ReleaseFormDesignerObject)
+			{
+				FormDesignerPart.ReleaseObject();
+				m_TreeView.TreeView.Nodes.Clear();
 				return true;
 			}
 			if (cmdKey == Artech.Architecture.UI.Framework.Commands.CommandKeys.Core.Undo)
@@ -144,6 +151,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 			if (cmdKey == CommandKeys.AddTreeNode)
 			{
 				status.Enable(((BaseDesignerNode)commandData.Parameters[1]).SupportChildType((Type)commandData.Parameters[0]));
+				return true;
+			}
+			if (cmdKey == CommandKeys.ReleaseFormDesignerObject)
+			{
+				status.Enable(!FormDesignerPart.ShouldIgnorePart());
 				return true;
 			}
 			if (cmdKey == Artech.Architecture.UI.Framework.Commands.CommandKeys.Core.Undo)
