@@ -30,11 +30,17 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void AddingANode_ToTheSampleWebPanel_IsSavedInItsDesignerPart()
+        static string CopyOfSample()
         {
             string kbFile = Path.Combine(Path.GetTempPath(), $"WebPanelDesignerTests_{Guid.NewGuid():N}.kb.xml");
             File.Copy(Path.Combine(HostDir, "sample.kb.xml"), kbFile);
+            return kbFile;
+        }
+
+        [Fact]
+        public void AddingANode_ToTheSampleWebPanel_IsSavedInItsDesignerPart()
+        {
+            string kbFile = CopyOfSample();
 
             string output = RunStart(kbFile, "open", "CustomerList", "AddTreeNode:Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GroupNode");
 
@@ -48,8 +54,7 @@ namespace Tests
         [Fact]
         public void ReleasingTheDesigner_OfTheSampleWebPanel_LeavesItsDesignerPartOut()
         {
-            string kbFile = Path.Combine(Path.GetTempPath(), $"WebPanelDesignerTests_{Guid.NewGuid():N}.kb.xml");
-            File.Copy(Path.Combine(HostDir, "sample.kb.xml"), kbFile);
+            string kbFile = CopyOfSample();
 
             Assert.Contains("Ran ReleaseFormDesignerObject", RunStart(kbFile, "open", "CustomerList", "ReleaseFormDesignerObject"));
 
