@@ -3,10 +3,12 @@
 // the assembly Jalnora.SELDAZO.WebPanelBuilderGen (006), which the tests do not reference, so it is resolved here to this
 // assembly; 006 itself is tested through the start (WebPanelDesignerTests).
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
+using Jalnora.SELDAZO.Common.Interop;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
@@ -81,9 +83,26 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
     [NodeDefinition("Item", true, "Action")]
     [ChildDefinition(typeof(TestItemNode), true, true)]
     [ChildDefinition(typeof(TestGroupNode), true, true)]
-    public class TestItemNode : BaseDesignerNode
+    public class TestItemNode : BaseDesignerNode, IGenerateObject
     {
         public TestItemNode(BaseDesignerNode parent, FormDesignerPart part) : base(parent, part) { }
+
+        // An item generates one object, known by its generator's Id; only the Id is read before generation.
+        public const string ReportGeneratorId = "Report";
+        public IEnumerable<IObjectGenerator> GetObjectGenerators() { yield return new ReportGenerator(); }
+
+        class ReportGenerator : IObjectGenerator
+        {
+            public string Id => ReportGeneratorId;
+            public bool ShouldGenerateObject() => throw new NotSupportedException();
+            public string GetObjectName() => throw new NotSupportedException();
+            public Guid GetObjectClass() => throw new NotSupportedException();
+            public IEnumerable<LanviRa.Utils.VariableDefinition> GetVariables() => throw new NotSupportedException();
+            public string GetRules() => throw new NotSupportedException();
+            public string GetSource() => throw new NotSupportedException();
+            public string GetWebForm() => throw new NotSupportedException();
+            public void SetProperties(KBObject generatedObject) => throw new NotSupportedException();
+        }
 
         [NodePropertyDefinition]
         public ResponsiveSizes Sizes { get => GetPropertyValue<ResponsiveSizes>("Sizes"); set => SetPropertyValue("Sizes", value); }

@@ -7,7 +7,9 @@ using Artech.Architecture.UI.Framework.Controls;
 using Artech.Architecture.UI.Framework.Editors;
 using Artech.Architecture.UI.Framework.Objects;
 using Artech.Architecture.UI.Framework.Packages;
+using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Framework.Commands;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
@@ -137,6 +139,23 @@ namespace Tests
             items[1].OnSelect();
             Assert.True(outliner.IsSelected(items[1]));
             Assert.False(outliner.IsSelected(items[0]));
+        }
+
+        // The object a node generated opens from the node selected in the tree; before the node holds it, the command is off.
+        [Fact]
+        public void OpenGeneratedObject_OpensWhatTheSelectedNodeGenerated()
+        {
+            Exec(DesignerKeys.AddTreeNode, typeof(TestItemNode), Root);
+            BaseDesignerNode item = Root.Children.Last();
+            m_editor.OutlinerSelectionResolver.SelectionRoot.Children[1].OnSelect();
+            Assert.Equal(CommandState.Disabled, Query(DesignerKeys.OpenGeneratedObject));
+
+            var report = new Procedure(m_part.Model) { Name = "GeneratedReport" };
+            report.Save();
+            item.SetGeneratedObjectGUIDFromId(TestItemNode.ReportGeneratorId, report.Guid.ToString());
+            Assert.Equal(CommandState.Enabled, Query(DesignerKeys.OpenGeneratedObject));
+            Assert.True(Exec(DesignerKeys.OpenGeneratedObject));
+            Assert.True(UIServices.DocumentManager.IsOpenDocument(report, out _));
         }
 
         [Fact]

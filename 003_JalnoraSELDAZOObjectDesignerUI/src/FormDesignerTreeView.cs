@@ -2,6 +2,10 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
 using System.Collections.Generic;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
+using Jalnora.SELDAZO.Common.Interop;
 using System.Runtime.CompilerServices;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Editors;
@@ -17,8 +21,8 @@ using SELDAZO.Packages.Editors.UI;
 namespace Jalnora.SELDAZO.ObjectDesigner.UI
 {
 	/// <summary>
-	/// User control hosting the designer tree; it routes the expand, collapse, help and preview
-	/// commands to handlers registered in RegisterCommands.
+	/// User control hosting the designer tree; it routes the expand, collapse, help, preview and
+	/// open generated object commands to handlers registered in RegisterCommands.
 	/// </summary>
 	public class FormDesignerTreeView : UserControl,ICommandTarget
 	{
@@ -113,7 +117,38 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI
 			_CommandDelegator.AddCommand(CommandKeys.CollapseAllNodes, ExecuteCollapseAll);
 			_CommandDelegator.AddCommand(CommandKeys.GetNodeHelp, GetNodeHelp_Execute, GetNodeHelp_Query);
 			_CommandDelegator.AddCommand(CommandKeys.LanviRaShowPreview, ShowPreview_Execute, ShowPreview_Query);
+			_CommandDelegator.AddCommand(CommandKeys.OpenGeneratedObject, OpenGeneratedObject_Execute, OpenGeneratedObject_Query);
         }
+
+		bool OpenGeneratedObject_Query(CommandData cmdData, ref CommandStatus status)
+		{
+			status.Enable(GeneratedObjects(TreeView._lastSelectedNode?.Data).Any());
+			return true;
+		}
+
+		bool OpenGeneratedObject_Execute(CommandData cmdData)
+		{
+			foreach (KBObject generatedObject in GeneratedObjects(TreeView._lastSelectedNode?.Data))
+				UIServices.DocumentManager.OpenDocument(generatedObject, OpenDocumentOptions.CurrentVersion);
+			return true;
+		}
+
+		/// <summary>
+		/// The objects a node has generated that are still in the model: the node keeps the GUID of
+		/// each under the Id of the object generator that made it.
+		/// </summary>
+		private static IEnumerable<KBObject> GeneratedObjects(BaseDesignerNode node)
+		{
+			if (!(node is IGenerateObject generatingNode))
+				yield break;
+			foreach (IObjectGenerator objectGenerator in generatingNode.GetObjectGenerators())
+			{
+				string generatedGuid = node.GetGeneratedObjectGUIDFromId(objectGenerator.Id);
+				KBObject generatedObject = generatedGuid == null ? null : LanviRa.Utils.KBObjectUtils.GetKBObjectFromGUID(node.FormDesignerPart.Model, new Guid(generatedGuid));
+				if (generatedObject != null)
+					yield return generatedObject;
+			}
+		}
 
 		bool ShowPreview_Query(CommandData cmdData, ref CommandStatus status)
 		{
