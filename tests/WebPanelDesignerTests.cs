@@ -44,6 +44,8 @@ namespace Tests
 
             string output = RunStart(kbFile, "open", "CustomerList", "AddTreeNode:Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GroupNode");
 
+            // 006's web dynamic layout designer is a dynamic layout generator, so 002 declares the web layout object kind.
+            Assert.Contains("object kind DynamicLayoutWeb (WebPanel)", output);
             Assert.Contains("Opened FormDesignerPart of CustomerList in Jalnora.SELDAZO.ObjectDesigner.UI.Editors.FormDesignerEditor", output);
             Assert.Contains("Saved CustomerList", output);
             string saved = File.ReadAllText(kbFile);

@@ -104,7 +104,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
 		public override ObjectDesignerGeneratorType GeneratorType
 		{
-			get { return ObjectDesignerGeneratorType.All; }
+			get { return ObjectDesignerGeneratorType.ObjectGenerator; }
 		}
 
 		public override string GeneratorLogo

@@ -59,7 +59,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
 		public override ObjectDesignerGeneratorType GeneratorType
 		{
-			get { return ObjectDesignerGeneratorType.Layout; }
+			get { return ObjectDesignerGeneratorType.DynamicLayoutGenerator; }
 		}
 
 		public override string GeneratorLogo

@@ -6,10 +6,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
     public enum ObjectDesignerGeneratorType
     {
         ObjectGenerator,
-        DynamicLayoutGenerator,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
-        All,
-        Layout,
-        LayoutForm
+        DynamicLayoutGenerator
     }
 }

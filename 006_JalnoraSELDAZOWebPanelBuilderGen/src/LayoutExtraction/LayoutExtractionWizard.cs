@@ -163,7 +163,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutExtraction
 			layout.SetPropertyValue("SELDAZOObjectDesigner_IsDesignerDynamicLayout", true);
 			layout.SetPropertyValue("GenerateObject", false);
 			FormDesignerPart layoutFormPart = layout.Parts.Get<FormDesignerPart>();
-			var formManager = layoutFormPart.GeneratorManagers.GetGenerators().FirstOrDefault(g => g.GetGeneratedObjectGuid() == ObjClass.WebPanel && g.GeneratorType == ObjectDesignerGeneratorType.LayoutForm);
+			var formManager = layoutFormPart.GeneratorManagers.GetGenerators().FirstOrDefault(g => g.GetGeneratedObjectGuid() == ObjClass.WebPanel && g.GeneratorType == ObjectDesignerGeneratorType.DynamicLayoutGenerator);
 			if (formManager != null)
 			{
 				layoutFormPart.SetGeneratorManager(formManager);
