@@ -2,10 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Windows.Forms;
 using System.Xml;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Packages;
+using Artech.Architecture.UI.Framework.Editors;
 using Artech.Architecture.UI.Framework.Objects;
+using Artech.Architecture.UI.Framework.Packages;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Framework.Commands;
 using Artech.Genexus.Common;
@@ -19,6 +22,7 @@ using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.UI.Commands;
 using Xunit;
+using DesignerKeys = Jalnora.SELDAZO.ObjectDesigner.UI.CommandKeys;
 using Messages = LanviRa.Resources.Messages;
 using SDPanel = Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel;
 
@@ -113,18 +117,32 @@ namespace Tests
         }
 
         // Job 3: a dynamic layout object ("DynamicLayoutSD", declared by 002's package for the SD layout designer) is
-        // designed from a LayoutDefinitionRootNode; applying the layout to a panel gives its LayoutContent a text block per text slot.
+        // designed from a LayoutDefinitionRootNode; "Update Related Panels" in the layout's designer editor gives the
+        // LayoutContent of each panel that uses the layout a text block per text slot, and leaves the other panels as they are.
         [Fact]
-        public void LayoutContent_TakesTheSlotsOfItsDynamicLayout()
+        public void UpdateRelatedPanels_GivesTheLayoutContentTheSlotsOfItsDynamicLayout()
         {
             Assert.Contains(m_fixture.Package.GetKBObjectDerivedDescriptors(), d => d.Name == "DynamicLayoutSD" && d.BaseDescriptor.Name == nameof(SDPanel));
             SDPanel layout = Layout("CardLayout", "Title");
             Assert.IsType<LayoutDefinitionRootNode>(Part(layout).RootElement);
             LayoutContentNode content = ContentOf(layout, out SDPanel panel);
+            panel.Save();
+            LayoutContentNode otherContent = ContentOf(Layout("OtherLayout", "Caption"), out SDPanel otherPanel);
+            otherPanel.Save();
+            Add(Part(layout).RootElement.GetChildByType<LayoutDefinitionUIElementsNode>(), typeof(LayoutDefinitionTextblockNode)).InternalName = "Subtitle";
+            Assert.Empty(content.Children);
 
-            Part(panel).GeneratorManager.UpdatePanelRelatedToLayout(panel);
+            RuntimeHelpers.RunClassConstructor(typeof(ObjectDesignerUITests).TypeHandle); // 003's package, created once
+            using (var window = new Form())
+            {
+                BaseEditor editor = AbstractPackageUI.CreateEditor(new GxDocument(layout).GetDocumentParts().Single(p => p.Part == Part(layout)));
+                window.Controls.Add(editor);
+                window.Show();
+                Assert.True(AbstractPackageUI.Exec(DesignerKeys.UpdateRelatedPanels, new CommandData(), editor));
+            }
 
-            Assert.Equal("Title", Assert.IsType<TextBlockNode>(content.Children.Single()).LayoutSlotName);
+            Assert.Equal(new[] { "Title", "Subtitle" }, content.Children.OfType<TextBlockNode>().Select(t => t.LayoutSlotName));
+            Assert.Empty(otherContent.Children); // its panel uses another layout
         }
 
         // Job 4 (005): 003's package loads 005's UI entry points by name, one per SD designer; the "Open Dynamic Layout"

@@ -1,9 +1,14 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
 using Artech.Architecture.UI.Framework.Controls;
 using Artech.Architecture.UI.Framework.Editors;
 using Artech.Common.Framework.Commands;
+using Jalnora.SELDAZO.ObjectDesigner.Interop;
+using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem;
 using Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem.SelectionResolver;
@@ -89,7 +94,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 		/// ChangeNodeIndex carries (new index, node), ChangeParent (node, new parent) and
 		/// AddTreeNode (node type, parent). The tree node methods move the designer node first and
 		/// then the tree node. ReleaseFormDesignerObject detaches the part from the designer, so
-		/// its nodes leave the tree.
+		/// its nodes leave the tree. UpdateRelatedPanels, on a dynamic layout, refreshes the panels that use it.
 		/// </summary>
 		public override bool Exec(CommandKey cmdKey, CommandData commandData)
 		{
@@ -114,6 +119,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 			{
 				FormDesignerPart.ReleaseObject();
 				m_TreeView.TreeView.Nodes.Clear();
+				return true;
+			}
+			if (cmdKey == CommandKeys.UpdateRelatedPanels)
+			{
+				UpdateRelatedPanels();
 				return true;
 			}
 			if (cmdKey == Artech.Architecture.UI.Framework.Commands.CommandKeys.Core.Undo)
@@ -158,6 +168,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				status.Enable(!FormDesignerPart.ShouldIgnorePart());
 				return true;
 			}
+			if (cmdKey == CommandKeys.UpdateRelatedPanels)
+			{
+				status.Enable(FormDesignerPart.GeneratorManager?.GeneratorType == ObjectDesignerGeneratorType.DynamicLayoutGenerator);
+				return true;
+			}
 			if (cmdKey == Artech.Architecture.UI.Framework.Commands.CommandKeys.Core.Undo)
 			{
 				status.Enable(m_CommandManager.CanUndo);
@@ -186,6 +201,25 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 			{
 				m_CommandManager.EndMacroCommand();
 			}
+		}
+
+		/// <summary>
+		/// The panels related to this dynamic layout are those of the designers of the layout's object
+		/// type with a node that refers to the layout; each has its layout content refreshed from it.
+		/// </summary>
+		private void UpdateRelatedPanels()
+		{
+			KBObject layout = FormDesignerPart.KBObject;
+			CommonServices.Output.StartSection(LanviRa.Resources.Messages.UpdatePanelsRelatedToLayoutSection);
+			foreach (IGeneratorManager manager in FormDesignerPart.GeneratorManagers.GetGenerators().Where(g => g.GeneratorType == ObjectDesignerGeneratorType.ObjectGenerator && g.GetGeneratedObjectGuid() == FormDesignerPart.GeneratorManager.GetGeneratedObjectGuid()))
+			{
+				foreach (KBObject panel in FormDesignerPart.GetObjects(manager.Id, layout.Model).ToList())
+				{
+					if (panel.Parts.Get<FormDesignerPart>().GetNodesCollection(true).Any(node => node.GetKBObjectReferences().Any(reference => reference.To == layout.Key)))
+						manager.UpdatePanelRelatedToLayout(panel);
+				}
+			}
+			CommonServices.Output.EndSection(LanviRa.Resources.Messages.UpdatePanelsRelatedToLayoutSection, true);
 		}
 
 		private static bool IsSelfOrDescendant(BaseDesignerNode candidate, BaseDesignerNode node)
