@@ -18,6 +18,7 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.UI.GeneratorsManagement;
 using Jalnora.SELDAZO.SDPanelBuilderGen;
+using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction;
 using Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.SDPanelBuilderGen.UI.Commands;
@@ -81,6 +82,19 @@ namespace Tests
             return content;
         }
 
+        // Runs the command in the designer editor 003's package opens for the object's designer part, shown in a window.
+        static bool ExecInEditor(KBObject o, CommandKey key)
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(ObjectDesignerUITests).TypeHandle); // 003's package, created once
+            using (var window = new Form())
+            {
+                BaseEditor editor = AbstractPackageUI.CreateEditor(new GxDocument(o).GetDocumentParts().Single(p => p.Part == Part(o)));
+                window.Controls.Add(editor);
+                window.Show();
+                return AbstractPackageUI.Exec(key, new CommandData(), editor);
+            }
+        }
+
         // A layout template (an SD panel holding only its pattern element).
         SDPanel Template(string name, string layouts)
         {
@@ -132,14 +146,7 @@ namespace Tests
             Add(Part(layout).RootElement.GetChildByType<LayoutDefinitionUIElementsNode>(), typeof(LayoutDefinitionTextblockNode)).InternalName = "Subtitle";
             Assert.Empty(content.Children);
 
-            RuntimeHelpers.RunClassConstructor(typeof(ObjectDesignerUITests).TypeHandle); // 003's package, created once
-            using (var window = new Form())
-            {
-                BaseEditor editor = AbstractPackageUI.CreateEditor(new GxDocument(layout).GetDocumentParts().Single(p => p.Part == Part(layout)));
-                window.Controls.Add(editor);
-                window.Show();
-                Assert.True(AbstractPackageUI.Exec(DesignerKeys.UpdateRelatedPanels, new CommandData(), editor));
-            }
+            Assert.True(ExecInEditor(layout, DesignerKeys.UpdateRelatedPanels));
 
             Assert.Equal(new[] { "Title", "Subtitle" }, content.Children.OfType<TextBlockNode>().Select(t => t.LayoutSlotName));
             Assert.Empty(otherContent.Children); // its panel uses another layout
@@ -158,6 +165,40 @@ namespace Tests
             new CommandOpenLayout().Exec(ContentOf(layout, out _), new CommandData());
 
             Assert.True(UIServices.DocumentManager.IsOpenDocument(layout, out IGxDocument _));
+        }
+
+        // Job 5 (005): "Extract Layout" in an SD panel's designer editor runs the layout extraction wizard of the SD
+        // designer's UI on the panel; named in its first step, with every control offered taken, the layout object is
+        // created with the panel's text block as a text slot.
+        [Fact]
+        public void ExtractLayout_CreatesALayoutFromThePanel_ThroughTheWizard()
+        {
+            SDPanel panel = NewPanel("Greeting", SDPanelDesignerEntryPoint._Id);
+            var doc = new XmlDocument();
+            doc.LoadXml("<detail><layout><table controlName='MainTable'><textblock controlName='Hello' caption='Hello' /></table></layout></detail>");
+            panel.PatternPart.PanelElement.FromXml(doc.DocumentElement, SerializationFormat.Internal);
+            panel.Save();
+            var answered = new System.Collections.Generic.HashSet<Form>();
+            EventHandler answer = (s, e) =>
+            {
+                foreach (Form step in Application.OpenForms.OfType<Form>().Where(f => f.Visible && f.Modal && answered.Add(f)).ToList())
+                {
+                    if (step is LayoutObjectNameSelection)
+                        step.Controls.Find("txt_Name", true).Single().Text = "GreetingLayout";
+                    foreach (DataGridViewRow row in step.Controls.Find("grid_components", true).OfType<DataGridView>().SelectMany(g => g.Rows.Cast<DataGridViewRow>()))
+                        row.Cells["col_useInLayout"].Value = true;
+                    if (step.Controls.Find("btn_Next", true).SingleOrDefault() is Button next)
+                        next.PerformClick();
+                    else
+                        step.Close(); // an error message
+                }
+            };
+            Application.Idle += answer;
+            try { Assert.True(ExecInEditor(panel, DesignerKeys.ExtractLayout)); }
+            finally { Application.Idle -= answer; }
+
+            var layout = (SDPanel)Model.Objects.GetByName("GreetingLayout").Single();
+            Assert.Single(Part(layout).GetNodesCollection(true).OfType<LayoutDefinitionTextblockNode>());
         }
 
         // ---- the rules the jobs rest on ----

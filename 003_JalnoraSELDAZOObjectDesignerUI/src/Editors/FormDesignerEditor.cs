@@ -94,7 +94,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 		/// ChangeNodeIndex carries (new index, node), ChangeParent (node, new parent) and
 		/// AddTreeNode (node type, parent). The tree node methods move the designer node first and
 		/// then the tree node. ReleaseFormDesignerObject detaches the part from the designer, so
-		/// its nodes leave the tree. UpdateRelatedPanels, on a dynamic layout, refreshes the panels that use it.
+		/// its nodes leave the tree. UpdateRelatedPanels, on a dynamic layout, refreshes the panels that use it;
+		/// ExtractLayout runs the layout extraction wizard of the designer's UI on the part's object.
 		/// </summary>
 		public override bool Exec(CommandKey cmdKey, CommandData commandData)
 		{
@@ -124,6 +125,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 			if (cmdKey == CommandKeys.UpdateRelatedPanels)
 			{
 				UpdateRelatedPanels();
+				return true;
+			}
+			if (cmdKey == CommandKeys.ExtractLayout)
+			{
+				LayoutExtractor.Execute(FormDesignerPart.KBObject);
 				return true;
 			}
 			if (cmdKey == Artech.Architecture.UI.Framework.Commands.CommandKeys.Core.Undo)
@@ -168,6 +174,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				status.Enable(!FormDesignerPart.ShouldIgnorePart());
 				return true;
 			}
+			if (cmdKey == CommandKeys.ExtractLayout)
+			{
+				status.Enable(LayoutExtractor != null);
+				return true;
+			}
 			if (cmdKey == CommandKeys.UpdateRelatedPanels)
 			{
 				status.Enable(FormDesignerPart.GeneratorManager?.GeneratorType == ObjectDesignerGeneratorType.DynamicLayoutGenerator);
@@ -202,6 +213,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				m_CommandManager.EndMacroCommand();
 			}
 		}
+
+		/// <summary>
+		/// Null while the part has no generator or its generator's UI is not loaded.
+		/// </summary>
+		private LayoutExtraction.DynamicLayoutExtractionWizardImplementation LayoutExtractor =>
+			FormDesignerPart.GeneratorManager == null ? null : GeneratorsManagement.GeneratorUIManager.GetGeneratorUIEntryPoint(FormDesignerPart.GeneratorManager.Id)?.GetDynamicLayoutExtractor();
 
 		/// <summary>
 		/// The panels related to this dynamic layout are those of the designers of the layout's object

@@ -15,5 +15,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.GeneratorsManagement
 		/// commands, object generators and creation processes.
 		/// </summary>
 		void InitializeUIGenerator();
+
+		/// <summary>
+		/// The wizard that extracts a dynamic layout from an object of the generator.
+		/// </summary>
+		LayoutExtraction.DynamicLayoutExtractionWizardImplementation GetDynamicLayoutExtractor();
 	}
 }

@@ -44,7 +44,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
             if (m_isSingleSelection) {
                 // The column is hidden in single mode, but its values are still read back into the
                 // result.
-                grid_components.Columns["col_internalName"].Visible = false;
+                grid_components.Columns["col_InternalName"].Visible = false;
             }
         }
 
@@ -62,7 +62,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
                 if ((bool)row.Cells["col_useInLayout"].Value) {
                     // The constructor takes type before control name, the reverse of the grid
                     // column order.
-                    m_result.Add(new DetectedUIComponent((string)row.Cells["col_type"].Value, (string)row.Cells["col_controlName"].Value, (bool)row.Cells["col_useInLayout"].Value, (string)row.Cells["col_internalName"].Value));
+                    m_result.Add(new DetectedUIComponent((string)row.Cells["col_Type"].Value, (string)row.Cells["col_ControlName"].Value, (bool)row.Cells["col_useInLayout"].Value, (string)row.Cells["col_InternalName"].Value));
                 }
             }
 

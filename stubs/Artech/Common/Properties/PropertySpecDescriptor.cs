@@ -23,6 +23,9 @@ namespace Artech.Common.Properties
         public override Type PropertyType => m_definition.Type;
         public override bool IsReadOnly => false;
 
+        /// <summary>A property its visible-resolver hides is not browsable.</summary>
+        public override bool IsBrowsable => base.IsBrowsable && (m_definition.Resolvers.Get<IVisibleResolver>()?.IsVisible(m_bag) ?? true);
+
         /// <summary>A value is valid when it is of the property's type (null only for a reference type) and its valid-resolver accepts it.</summary>
         public bool IsValidValue(object value)
         {

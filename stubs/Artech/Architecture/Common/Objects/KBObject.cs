@@ -23,10 +23,11 @@ namespace Artech.Architecture.Common.Objects
             Guid = Guid.NewGuid();
             Timestamp = DateTime.UtcNow;
             CreateParts();
+            AddPackageParts(this, TypeDescriptor);
         }
 
         /// <summary>An object of a type a package declares: the argument names its type.</summary>
-        protected KBObject(KBModel model, Guid type) : this(model) { m_type = type; }
+        protected KBObject(KBModel model, Guid type) : this(model) { m_type = type; AddPackageParts(this, TypeDescriptor); }
 
         private readonly Guid? m_type;
 
@@ -209,14 +210,22 @@ namespace Artech.Architecture.Common.Objects
 
         public static T Create<T>(KBModel model) where T : KBObject => (T)Activator.CreateInstance(typeof(T), model);
 
-        /// <summary>Creates an object of the type; a part a package registered and added to the type's descriptor comes with it (a part adds itself to its object).</summary>
+        /// <summary>Creates an object of the type, with the parts packages added to the type's descriptor (a part adds itself to its object).</summary>
         public static KBObject Create(KBModel model, Guid type)
         {
             KBObjectDescriptor descriptor = KBObjectDescriptor.Get(type);
             var obj = (KBObject)Activator.CreateInstance(descriptor.ObjectType, model);
+            AddPackageParts(obj, descriptor);
+            return obj;
+        }
+
+        /// <summary>A part a package registered and added to the type's descriptor comes with the object, however it is created.</summary>
+        private static void AddPackageParts(KBObject obj, KBObjectDescriptor descriptor)
+        {
+            if (descriptor == null)
+                return;
             foreach (Type partType in Packages.AbstractPackage.Packages.SelectMany(p => p.PartTypes).Distinct().Where(t => descriptor.Parts.Contains(t.GUID) && obj.Parts.Get(t.GUID) == null).ToList())
                 Activator.CreateInstance(partType, obj);
-            return obj;
         }
 
         /// <summary>Resolves a name from a module: the object in that module, else in the root.</summary>
