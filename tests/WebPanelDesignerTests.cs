@@ -42,11 +42,13 @@ namespace Tests
         {
             string kbFile = CopyOfSample();
 
-            string output = RunStart(kbFile, "open", "CustomerList", "AddTreeNode:Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GroupNode");
+            // UpdateRelatedPanels reads every node's properties: the web form's activity log class defaults to its panel's.
+            string output = RunStart(kbFile, "open", "CustomerList", "AddTreeNode:Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GroupNode", "UpdateRelatedPanels");
 
             // 006's web dynamic layout designer is a dynamic layout generator, so 002 declares the web layout object kind.
             Assert.Contains("object kind DynamicLayoutWeb (WebPanel)", output);
             Assert.Contains("Opened FormDesignerPart of CustomerList in Jalnora.SELDAZO.ObjectDesigner.UI.Editors.FormDesignerEditor", output);
+            Assert.Contains("Ran UpdateRelatedPanels", output);
             Assert.Contains("Saved CustomerList", output);
             string saved = File.ReadAllText(kbFile);
             Assert.Contains("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode", saved);

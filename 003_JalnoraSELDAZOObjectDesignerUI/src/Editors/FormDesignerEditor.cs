@@ -127,9 +127,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				UpdateRelatedPanels();
 				return true;
 			}
-			if (cmdKey == CommandKeys.ExtractLayout)
+			if (cmdKey == CommandKeys.ExtractLayout && LayoutExtractor is LayoutExtraction.DynamicLayoutExtractionWizardImplementation layoutExtractor)
 			{
-				LayoutExtractor.Execute(FormDesignerPart.KBObject);
+				layoutExtractor.Execute(FormDesignerPart.KBObject);
 				return true;
 			}
 			if (cmdKey == Artech.Architecture.UI.Framework.Commands.CommandKeys.Core.Undo)

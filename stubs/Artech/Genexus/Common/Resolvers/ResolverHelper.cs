@@ -22,7 +22,7 @@ namespace Artech.Genexus.Common.Resolvers
                 case KBObjectPart part: return part.Model;
                 case KBModelPart modelPart: return modelPart.Model;
                 case PropertyManager manager when manager.Owner is IPropertyBag owner && owner != manager: return GetModel(owner);
-                default: return null;
+                default: return properties?.GetPropertyValue("Model") as KBModel; // a bag that carries its object's model, as a designer node's does
             }
         }
 
@@ -33,7 +33,7 @@ namespace Artech.Genexus.Common.Resolvers
                 case KBObject obj: return obj;
                 case KBObjectPart part: return part.KBObject;
                 case PropertyManager manager when manager.Owner is IPropertyBag owner && owner != manager: return GetObject(owner);
-                default: return null;
+                default: return properties?.GetPropertyValue("GeneXusObject") as KBObject; // a bag that carries its object, as a designer node's does
             }
         }
     }
