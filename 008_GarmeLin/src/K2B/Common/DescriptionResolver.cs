@@ -9,7 +9,7 @@ using System;
 using System.Runtime.CompilerServices;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
-namespace GarmeLin.K2B.Common
+namespace GarmeLin.SELDAZO.Common
 {
 	public static class DescriptionResolver
 	{

@@ -1,5 +1,5 @@
 // Written for the gap: no file declared ElementKeys; its caller is ElementRelativePositionProperty (element type names of the pattern definition, spelled as the SELDAZO copies compare them: "Filter", "Attributes", ...).
-namespace GarmeLin.K2B.Common
+namespace GarmeLin.SELDAZO.Common
 {
     public static class ElementKeys
     {

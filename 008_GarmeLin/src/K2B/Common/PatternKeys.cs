@@ -1,5 +1,5 @@
 // Written for the gap: no file declared PatternKeys; its callers are ResolversBasicFunctions and AggregateByProperty (element and attribute-property names of the pattern definition; each value is the name after the prefix, as the SELDAZO copies of these callers spell them).
-namespace GarmeLin.K2B.Common
+namespace GarmeLin.SELDAZO.Common
 {
     public static class PatternKeys
     {

@@ -7,7 +7,7 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Common.Properties;
 using System.Runtime.CompilerServices;
 
-namespace GarmeLin.K2B.Common
+namespace GarmeLin.SELDAZO.Common
 {
     public static class PluralizerResolver
     {

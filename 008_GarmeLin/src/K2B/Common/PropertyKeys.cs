@@ -1,5 +1,5 @@
 // Written for the gap: no file declared PropertyKeys; its caller is ElementRelativePositionProperty (property names of the pattern definition, spelled as the SELDAZO copies read them: "displayIn").
-namespace GarmeLin.K2B.Common
+namespace GarmeLin.SELDAZO.Common
 {
     public static class PropertyKeys
     {

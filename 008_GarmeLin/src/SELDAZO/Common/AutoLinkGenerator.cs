@@ -684,7 +684,7 @@ namespace GarmeLin.SELDAZO.Common
 
         internal static bool GetPatternGenerateGridSettings(IPropertyBag properties)
         {
-            Artech.Packages.Patterns.Objects.PatternInstanceElement element = GarmeLin.K2B.Common.Resolvers.ResolversBasicFunctions.GetPatternInstanceElementFromProperties(properties);
+            Artech.Packages.Patterns.Objects.PatternInstanceElement element = GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.GetPatternInstanceElementFromProperties(properties);
             // The setting is read from the parent of the grid element, which is the pattern-level
             // "generateGridSettings".
             return element.Parent.Attributes.GetPropertyValue<bool>("generateGridSettings");
@@ -694,7 +694,7 @@ namespace GarmeLin.SELDAZO.Common
         {
             public override bool HasInfiniteScrollInGrid(IPropertyBag properties)
             {
-                Artech.Packages.Patterns.Objects.PatternInstanceElement element = GarmeLin.K2B.Common.Resolvers.ResolversBasicFunctions.GetPatternInstanceElementFromProperties(properties);
+                Artech.Packages.Patterns.Objects.PatternInstanceElement element = GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.GetPatternInstanceElementFromProperties(properties);
                 // Visible only with infinite scrolling and a grid scroll bar. Any other value of
                 // either property hides it.
                 return element.Attributes.GetPropertyValue<string>("pagingMode") == "InfiniteScrolling" && element.Attributes.GetPropertyValue<string>("scrollBar") == "Grid";

@@ -1,6 +1,5 @@
 using Artech.Common.Collections;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.SELDAZO.Common
 {

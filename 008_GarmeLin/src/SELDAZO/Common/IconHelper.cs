@@ -4,7 +4,7 @@ using Artech.Packages.Patterns.Objects;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
-using ElementRelativePositionProperty = GarmeLin.K2B.Common.PropertyDefinitions.ElementRelativePositionProperty;
+using ElementRelativePositionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty;
 
 namespace GarmeLin.SELDAZO.Common
 {

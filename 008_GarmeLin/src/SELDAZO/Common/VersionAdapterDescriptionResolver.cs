@@ -14,7 +14,6 @@ using Artech.Udm.Framework.References;
 using GarmeLin.SELDAZO.Common.Resolvers;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.Resolvers;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.SELDAZO.Common

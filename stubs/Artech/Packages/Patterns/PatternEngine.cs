@@ -1,7 +1,15 @@
-// Stand-in for the host IDE SDK: the registry of patterns and the entry that applies a pattern instance.
+// Stand-in for the host IDE SDK: the registry of patterns and the engine that applies a pattern to an object (a new
+// instance made by the pattern's instance generator and checked by its validator), builds an instance (the pattern's
+// build process around the generation of the objects its definition names) and deletes one (its delete process).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Diagnostics;
+using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Engine;
 using Artech.Packages.Patterns.Objects;
 
@@ -11,17 +19,107 @@ namespace Artech.Packages.Patterns
     {
         private static readonly List<PatternDefinition> s_definitions = new List<PatternDefinition>();
 
-        /// <summary>Called for each application; a pattern package sets it to generate the instance's objects.</summary>
-        public static event Action<PatternInstance, ApplySettings> Applying;
-
         public static void Register(PatternDefinition definition)
         {
             s_definitions.RemoveAll(d => d.Id == definition.Id);
             s_definitions.Add(definition);
         }
 
+        public static IEnumerable<PatternDefinition> GetPatternDefinitions() => s_definitions.ToList();
+
         public static PatternDefinition GetPatternDefinition(Guid id) => s_definitions.FirstOrDefault(d => d.Id == id);
 
-        public static void ApplyPattern(PatternInstance instance, ApplySettings settings) => Applying?.Invoke(instance, settings);
+        public static PatternDefinition GetPatternDefinition(string name) => s_definitions.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
+
+        /// <summary>Applies the pattern to the object: the new instance is generated, validated, saved and built; null when the validator refuses it (its reasons in the output).</summary>
+        public static PatternInstance Apply(KBObject parent, PatternDefinition definition, OutputMessages output)
+        {
+            var instance = new PatternInstance(parent.Model) { Name = parent.Name + "_" + definition.Name, Parent = parent };
+            instance.PatternPart.Definition = definition;
+            (definition.Implementation?.GetInstanceGenerator() ?? new DefaultInstanceGenerator()).Generate(parent, instance);
+            IPatternValidator validator = definition.Implementation?.GetInstanceValidator();
+            if (validator != null && !validator.Validate(instance, output))
+                return null;
+            instance.Save();
+            Build(instance);
+            return instance;
+        }
+
+        public static void ApplyPattern(PatternInstance instance, ApplySettings settings) => Build(instance);
+
+        /// <summary>Builds the instance: the build process's steps around the generation and saving of the objects its definition names.</summary>
+        public static InstanceObjects Build(PatternInstance instance)
+        {
+            IPatternBuildProcess build = instance.Definition.Implementation?.GetBuildProcess() ?? new PatternBuildProcess();
+            var objects = new InstanceObjects();
+            if (build.ShouldBuild(instance) == false)
+                return objects;
+            build.BeforeStartBuild(instance);
+            build.AfterImportResources(instance);
+            foreach (InstanceObject instanceObject in GetInstanceObjects(instance))
+            {
+                build.BeforeGenerateObject(instance, instanceObject);
+                if (instanceObject.Generate)
+                    instanceObject.GeneratedObject = GenerateObject(instanceObject);
+                objects.Objects.Add(instanceObject);
+            }
+            build.BeforeSaveObjects(instance, objects);
+            foreach (KBObject generated in objects.GeneratedObjects)
+                generated.Save();
+            build.AfterSaveObjects(instance, objects);
+            build.UpdateParentObject(instance.Parent, instance);
+            instance.Save();
+            build.AfterEndBuild(instance);
+            return objects;
+        }
+
+        /// <summary>Deletes the instance and the objects it generated, after its delete process has updated the object it was applied to.</summary>
+        public static void Delete(PatternInstance instance)
+        {
+            (instance.Definition.Implementation?.GetDeleteProcess() ?? new PatternDeleteProcess()).UpdateParentObject(instance.Parent, instance);
+            foreach (InstanceObject instanceObject in GetInstanceObjects(instance))
+                FindObject(instanceObject)?.Delete();
+            instance.Delete();
+        }
+
+        /// <summary>The objects of the definition, one for each element its query selects (the root element when it has none).</summary>
+        public static IEnumerable<InstanceObject> GetInstanceObjects(PatternInstance instance)
+        {
+            foreach (PatternObject obj in instance.Definition.Objects)
+            {
+                IEnumerable<PatternInstanceElement> elements = string.IsNullOrEmpty(obj.QueryExpression) ? new[] { instance.PatternPart.RootElement } : instance.PatternPart.SelectElements(obj.QueryExpression);
+                foreach (PatternInstanceElement element in elements.Where(e => e != null))
+                    yield return new InstanceObject(Fill(obj.Name, element), element) { Object = obj, Instance = instance };
+            }
+        }
+
+        private static KBObject FindObject(InstanceObject instanceObject)
+        {
+            KBObjectDescriptor descriptor = KBObjectDescriptor.Get(instanceObject.Object.Type);
+            return instanceObject.Instance.Model.Objects.GetByName(instanceObject.Name).FirstOrDefault(o => o.TypeGuid == descriptor?.Id);
+        }
+
+        private static KBObject GenerateObject(InstanceObject instanceObject)
+        {
+            KBObject obj = FindObject(instanceObject);
+            if (obj == null)
+            {
+                KBObjectDescriptor descriptor = KBObjectDescriptor.Get(instanceObject.Object.Type) ?? throw new PatternApplicationException($"Unknown object type '{instanceObject.Object.Type}'");
+                obj = descriptor.CreateInstance(instanceObject.Instance.Model);
+                obj.Name = instanceObject.Name;
+                obj.Module = instanceObject.Instance.Module;
+            }
+            foreach (PatternObjectPart partDefinition in instanceObject.Object.Parts.Where(p => File.Exists(p.Template)))
+            {
+                KBObjectPart part = obj.Parts.Cast<KBObjectPart>().FirstOrDefault(p => p.GetType().Name == partDefinition.Name + "Part");
+                if (part != null)
+                    part.SerializedContent = Fill(File.ReadAllText(partDefinition.Template), instanceObject.Element);
+            }
+            return obj;
+        }
+
+        /// <summary>The text with each {attribute} replaced by the element's value and {parent} by the instance's object's name.</summary>
+        public static string Fill(string text, PatternInstanceElement element) =>
+            Regex.Replace(text ?? string.Empty, @"\{(\w+)\}", m => m.Groups[1].Value == "parent" ? element.Instance?.Parent?.Name : Convert.ToString(element.Attributes.GetPropertyValue(m.Groups[1].Value), System.Globalization.CultureInfo.InvariantCulture));
     }
 }

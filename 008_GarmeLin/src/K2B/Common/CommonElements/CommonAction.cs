@@ -5,17 +5,16 @@ using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using Artech.Udm.Framework;
 using Artech.Genexus.Common;
 using Artech.Common.Collections;
 using System.Linq;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using GarmeLin.SELDAZO.Common.Item;
 using ActivityLogDefaultItemsProperty = GarmeLin.SELDAZO.Common.ActivityLogDefaultItemsProperty;
 
-namespace GarmeLin.K2B.Common.CommonElements
+namespace GarmeLin.SELDAZO.Common.CommonElements
 {
 	/// <summary>
 	/// Base for configured actions: holds identity, event and security data, and picks the code

@@ -9,7 +9,7 @@ using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common;
 
-namespace GarmeLin.K2B.Common.CommonElements
+namespace GarmeLin.SELDAZO.Common.CommonElements
 {
 	/// <summary>
 	/// Base for an action group shown as a grid column; its members are the group's actions.

@@ -8,8 +8,8 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using LanviRa.Utils;
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ using GarmeLin.SELDAZO.Common.Item;
 using Messages = GarmeLin.SELDAZO.Common.Resources.Messages;
 using ActivityLogDefaultItemsProperty = GarmeLin.SELDAZO.Common.ActivityLogDefaultItemsProperty;
 
-namespace GarmeLin.K2B.Common.CommonElements
+namespace GarmeLin.SELDAZO.Common.CommonElements
 {
     public abstract class CommonActionInCombo : IAction, IGetArguments
     {
@@ -52,6 +52,9 @@ namespace GarmeLin.K2B.Common.CommonElements
         public abstract string GetEntitySecurityName();
         public abstract string GetRelatedTransactionName();
         public abstract string GetSecurityActivityType();
+        public string SecurityActivityType => GetSecurityActivityType();
+        // An action in a combo belongs to the combo, not to an action group.
+        public CommonActionGroup GetActionGroup() => null;
         public abstract string GetTarget();
         public abstract bool GetPopUpAutoresize();
         public abstract string GetPopUpWidth();

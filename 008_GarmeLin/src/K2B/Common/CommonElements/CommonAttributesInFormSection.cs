@@ -6,21 +6,18 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers;
 using Artech.Common.Collections;
 using Artech.Genexus.Common.Helpers;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Factory;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Factory;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Utils.Helpers;
-using GarmeLin.SELDAZO.Common;
-using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 
-namespace GarmeLin.K2B.Common.CommonElements
+namespace GarmeLin.SELDAZO.Common.CommonElements
 {
 	/// <summary>
 	/// Base for a form section whose items may be nested in containers; GetIItems flattens them

@@ -1,13 +1,11 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Factory;
-using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Helpers.FormSections;
 using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Factory;
+using Artech.Genexus.Common.Objects;
 using GarmeLin.SELDAZO.Common.Helpers.FormSections;
 
-namespace GarmeLin.K2B.Common.CommonElements
+namespace GarmeLin.SELDAZO.Common.CommonElements
 {
 	/// <summary>
 	/// Abstract description of an attributes section; the helper that implements its behaviour is

@@ -1,8 +1,8 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Factory;
+using GarmeLin.SELDAZO.Common.Factory;
 
-namespace GarmeLin.K2B.Common.CommonElements
+namespace GarmeLin.SELDAZO.Common.CommonElements
 {
 	/// <summary>
 	/// Abstract description of a business component; subclasses supply the name, transaction and

@@ -3,7 +3,7 @@ using System.Text;
 using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
 
-namespace GarmeLin.K2B.Common.CommonElements
+namespace GarmeLin.SELDAZO.Common.CommonElements
 {
     public abstract class CommonControlInfoValues
     {

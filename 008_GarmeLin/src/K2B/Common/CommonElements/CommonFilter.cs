@@ -12,8 +12,8 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;
@@ -23,10 +23,9 @@ using System.Linq;
 using System.Text;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Messages = LanviRa.Resources.Messages;
 
-namespace GarmeLin.K2B.Common.CommonElements {
+namespace GarmeLin.SELDAZO.Common.CommonElements {
 	/// <summary>
 	/// Base for a list screen's filter section. It declares the filter variables, emits the
 	/// generated code for refresh, clear, validate, save and summary, and lays out the filter form.

@@ -9,9 +9,9 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -26,7 +26,7 @@ using GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills;
 using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 
-namespace GarmeLin.K2B.Common.CommonElements
+namespace GarmeLin.SELDAZO.Common.CommonElements
 {
 	/// <summary>
 	/// Base for a variable placed in a generated form section. Subclasses supply the configured

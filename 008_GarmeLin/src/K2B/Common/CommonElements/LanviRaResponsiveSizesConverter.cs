@@ -4,7 +4,7 @@ using System.Globalization;
 using Artech.Genexus.Common.CustomTypes;
 using GarmeLin.SELDAZO.Common.CommonElements;
 
-namespace GarmeLin.K2B.Common.CommonElements
+namespace GarmeLin.SELDAZO.Common.CommonElements
 {
     /// <summary>
     /// Converter for LanviRaResponsiveSizes: the base converter parses the text, and ConvertFrom

@@ -1,6 +1,6 @@
 using Artech.Architecture.Common.Objects;
 
-namespace GarmeLin.K2B.Common.ExtendProperties
+namespace GarmeLin.SELDAZO.Common.ExtendProperties
 {
 	/// <summary>
 	/// Same unique property, filed under the grid category of items.

@@ -3,11 +3,10 @@ using Artech.Packages.Patterns;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Preview;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
 
-namespace GarmeLin.K2B.Common.Factory
+namespace GarmeLin.SELDAZO.Common.Factory
 {
 	/// <summary>
 	/// Maps a form section element to the helper that generates it.

@@ -1,4 +1,4 @@
-namespace GarmeLin.K2B.Common.Helpers
+namespace GarmeLin.SELDAZO.Common.Helpers
 {
 	using System;
     using System.Collections.Generic;
@@ -17,7 +17,7 @@ namespace GarmeLin.K2B.Common.Helpers
     using Jalnora.SELDAZO.Common.Helpers;
 	using Artech.Packages.Patterns.Objects;
 	using Artech.Udm.Framework;
-    using GarmeLin.K2B.Common.PropertyDefinitions;
+    using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 	using Artech.Common.Properties;
 	using Jalnora.SELDAZO.Common;
 	using LanviRa.Utils;
@@ -39,19 +39,19 @@ namespace GarmeLin.K2B.Common.Helpers
 		/// </summary>
 		public static void SetNoSkipToNewRow(XmlNode nodeWithNoSkip)
 		{
-			XmlHelpers.SetCustomXmlProperty(nodeWithNoSkip, GarmeLin.K2B.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.Name,
+			XmlHelpers.SetCustomXmlProperty(nodeWithNoSkip, GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.Name,
 				Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.GetStoredValue(ElementRelativePositionEnum.FirstItemInNewRow));
 		}
 
 		public static void SetNoSkipToSameCell(XmlNode nodeWithNoSkip)
 		{
-			XmlHelpers.SetCustomXmlProperty(nodeWithNoSkip, GarmeLin.K2B.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.Name,
+			XmlHelpers.SetCustomXmlProperty(nodeWithNoSkip, GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.Name,
 				Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.GetStoredValue(ElementRelativePositionEnum.FirstInLastElementCell));
 		}
 
 		public static void SetNoSkipToNewCell(XmlNode nodeWithNoSkip)
 		{
-			XmlHelpers.SetCustomXmlProperty(nodeWithNoSkip, GarmeLin.K2B.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.Name,
+			XmlHelpers.SetCustomXmlProperty(nodeWithNoSkip, GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.Name,
 				Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.GetStoredValue(ElementRelativePositionEnum.FirstItemInNewCell));
 		}
 

@@ -7,7 +7,7 @@ using Artech.Common.Helpers.IO;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
 
-namespace GarmeLin.K2B.Common.Helpers
+namespace GarmeLin.SELDAZO.Common.Helpers
 {
 	using LanviRa.Resources;
 using Context = LanviRa.Utils.Context;

@@ -2,9 +2,9 @@ using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 
-namespace GarmeLin.K2B.Common.PropertyDefinitions
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {
     /// <summary>
     /// Only the name of the include-aggregation property comes from this pattern; all other

@@ -1,10 +1,9 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
-using GarmeLin.K2B.Common.Helpers;
-using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
+using Artech.Packages.Patterns.Objects;
 
-namespace GarmeLin.K2B.Common.PropertyDefinitions
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 { 
     public abstract class AutoResizeProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.AutoResizeProperty
     {

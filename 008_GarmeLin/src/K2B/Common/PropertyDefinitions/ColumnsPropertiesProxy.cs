@@ -1,10 +1,9 @@
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.Helpers;
-using LanviRa.Utils;
 using GarmeLin.SELDAZO.Common.Helpers;
+using LanviRa.Utils;
 
-namespace GarmeLin.K2B.Common.PropertyDefinitions
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {
     /// <summary>
     /// Lets the shared column properties ask this pattern whether generation is responsive and

@@ -5,12 +5,11 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Packages.Patterns.Objects;
 using System;
 using System.Linq;
-using GarmeLin.K2B.Common.Helpers;
-using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers;
+using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns.Custom;
 
-namespace GarmeLin.K2B.Common.PropertyDefinitions
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {
     public class ElementRelativePositionProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty
     {

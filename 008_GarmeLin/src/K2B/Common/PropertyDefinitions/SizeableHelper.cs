@@ -2,10 +2,9 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers;
 
-namespace GarmeLin.K2B.Common.PropertyDefinitions
+namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 {
     /// <summary>
     /// Resolves the object an element's size is based on: the attribute for attribute elements, the

@@ -3,7 +3,7 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Packages.Patterns.Objects;
 
-namespace GarmeLin.K2B.Common.Resolvers
+namespace GarmeLin.SELDAZO.Common.Resolvers
 {
     public static class ResolversBasicFunctions
     {

@@ -8,7 +8,7 @@ using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Artech.Genexus.Common;
 using Artech.Packages.Patterns.Objects;
 
-namespace GarmeLin.K2B.Common.Resolvers
+namespace GarmeLin.SELDAZO.Common.Resolvers
 {
     /// <summary>
     /// Defaults to true when the attribute is in the primary key of the root level or of any direct

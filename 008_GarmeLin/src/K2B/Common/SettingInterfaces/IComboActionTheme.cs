@@ -1,7 +1,7 @@
 using Artech.Common.Collections;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
-namespace GarmeLin.K2B.Common.SettingInterfaces
+namespace GarmeLin.SELDAZO.Common.SettingInterfaces
 {
     /// <summary>
     /// Theme class names that are used when rendering action drop-down lists.

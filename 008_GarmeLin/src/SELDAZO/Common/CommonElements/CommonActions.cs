@@ -16,7 +16,7 @@ using LanviRa.Utils;
 using CommonGenerationHelpers_Action = Jalnora.SELDAZO.Common.CommonGenerationHelpers.Actions;
 using Artech.Common.Collections;
 using Artech.Genexus.Common.Properties;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using WebForm = Artech.Genexus.Common.Helpers.WebForm;
 using Variables = Artech.Genexus.Common.Helpers.Variables;
 namespace GarmeLin.SELDAZO.Common.CommonElements {

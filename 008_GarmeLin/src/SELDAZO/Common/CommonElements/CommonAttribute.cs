@@ -9,7 +9,7 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.SELDAZO.Common.Item;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 

@@ -25,7 +25,7 @@ using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Genexus.Common.Properties.HTMLSFL;
 using WebForm = Artech.Genexus.Common.Helpers.WebForm;
 using ConditionsHelper = Jalnora.SELDAZO.Common.Helpers.ConditionsHelper;

@@ -18,7 +18,7 @@ using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

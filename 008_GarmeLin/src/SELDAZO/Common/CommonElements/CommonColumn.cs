@@ -5,7 +5,6 @@ using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
-using GarmeLin.K2B.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements

@@ -5,7 +5,6 @@ using Jalnora.SELDAZO.Common.CommonElements;
 using Jalnora.SELDAZO.Common.BasicLayout;
 
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

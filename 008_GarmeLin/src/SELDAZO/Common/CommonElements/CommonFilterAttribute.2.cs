@@ -15,7 +15,7 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.SELDAZO.Common.Item;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
@@ -25,7 +25,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Variables = Artech.Genexus.Common.Helpers.Variables;
-using BasedOnType = Artech.Genexus.Common.Parts.SDT.BasedOnType;
+using BasedOnType = Artech.Genexus.Common.Parts.SDT.BasedOnReference.BasedOnType;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

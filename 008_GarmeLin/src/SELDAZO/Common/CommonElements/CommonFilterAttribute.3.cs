@@ -15,13 +15,12 @@ using Jalnora.SELDAZO.Common.Types;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.Helpers.Form;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Variables = Artech.Genexus.Common.Helpers.Variables;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
-    public abstract partial class CommonFilterAttribute : GarmeLin.K2B.Common.Helpers.Attribute_Variable.BaseVariableElement, IComparable<CommonFilterAttribute>,
+    public abstract partial class CommonFilterAttribute : GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable.BaseVariableElement, IComparable<CommonFilterAttribute>,
                                                        IElementRelativePositionItem, IBaseItem, IDataItemWithControlInfo, IFilterAttribute, IVariableInWebForm, IDataItemWithPills
     {
         /// <summary>

@@ -10,7 +10,7 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
@@ -20,7 +20,6 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using System;
-using GarmeLin.K2B.Common.Helpers.Form;
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
     public abstract partial class CommonFilterAttribute : BaseVariableElement,  IComparable<CommonFilterAttribute>, IElementRelativePositionItem, IBaseItem, IDataItemWithControlInfo, IFilterAttribute, IVariableInWebForm, IDataItemWithPills

@@ -27,7 +27,7 @@ using ControlInfoPropertiesHelper = Jalnora.SELDAZO.Common.ControlInfoHelpers.Co
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
-	public abstract partial class CommonFilterAttribute : GarmeLin.K2B.Common.Helpers.Attribute_Variable.BaseVariableElement, IComparable<CommonFilterAttribute>, Item.IElementRelativePositionItem, Item.IBaseItem, IDataItemWithControlInfo, IFilterAttribute, IVariableInWebForm, IDataItemWithPills
+	public abstract partial class CommonFilterAttribute : GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable.BaseVariableElement, IComparable<CommonFilterAttribute>, Item.IElementRelativePositionItem, Item.IBaseItem, IDataItemWithControlInfo, IFilterAttribute, IVariableInWebForm, IDataItemWithPills
 	{
 		/// <summary>
 		/// A filter is a variable: as for CommonVariable, its grid column control is the variable itself.
@@ -44,7 +44,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			AssociatedColumn = element.Attributes.GetPropertyValue<string>("associatedColumn");
 			RangeSelectorControl = element.Attributes.GetPropertyValue<RangeSelectorControl_Enum>("rangeSelectorControl");
 			ConditionAttributes = element.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.Types.AttributeReferenceList>("conditionAttributes");
-			ElementRelativePosition = GarmeLin.K2B.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
+			ElementRelativePosition = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
 			IsCollection = PropertyDefinitions.VariableIsCollectionProperty.Instance.GetValue(element.Attributes);
 			DateRangeSetProvider = PropertyDefinitions.DateRangeSetProviderProperty.Instance.GetValue(element.Attributes);
 			SetAsContextualDefaultFor = PropertyDefinitions.SetAsContextualDefaultForProperty.Instance.GetValue(element.Attributes);
@@ -315,7 +315,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// In responsive forms with visible detailed filters, either the filter's own control
 			// or its table container is hidden, depending on ShouldHideItem.
 			if (GetRelatedFilterContainer().HasVisibleDetailedFilters && GetIK2BInstance().IsGeneratingResponsive)
-				if (GarmeLin.K2B.Common.Helpers.Form.TabularWebFormHelper.ShouldHideItem(this, GetElementContainer()))
+				if (GarmeLin.SELDAZO.Common.Helpers.Form.TabularWebFormHelper.ShouldHideItem(this, GetElementContainer()))
 					sb.AppendLine(GetControlInItemContainer() + ".Visible = False");
 				else	
 					sb.AppendLine(GetTableContainerControlName() + ".Visible = False");

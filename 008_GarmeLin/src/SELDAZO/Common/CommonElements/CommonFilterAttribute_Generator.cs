@@ -13,7 +13,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.Types;
 using ConditionType = Jalnora.SELDAZO.Common.Types.ConditionType;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

@@ -19,9 +19,9 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions.Pills;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using LanviRa.Resources;
 using LanviRa.Utils.Helpers;
 using System;
@@ -33,7 +33,6 @@ using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Item;
 using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
-using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

@@ -8,8 +8,7 @@ using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using WebLayoutHelper = Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements

@@ -12,7 +12,7 @@ using LanviRa.Resources;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using WebFormHelper = Jalnora.SELDAZO.Common.Helpers.WebFormHelper;
 using WebLayoutHelper = Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper;
 

@@ -8,7 +8,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

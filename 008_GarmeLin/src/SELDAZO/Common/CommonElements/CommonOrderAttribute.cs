@@ -1,7 +1,7 @@
 using System;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

@@ -5,7 +5,6 @@ using GarmeLin.SELDAZO.Common.Item;
 using System.Collections.Generic;
 using System.Text;
 using Artech.Genexus.Common;
-using GarmeLin.K2B.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements

@@ -22,7 +22,7 @@ using LanviRa.Utils;
 using Artech.Genexus.Common.CustomTypes;
 using LanviRa.Utils.PropertiesDefinition;
 using Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using Artech.Common.Collections;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using WebForm = Artech.Genexus.Common.Helpers.WebForm;

@@ -5,7 +5,7 @@ using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

@@ -6,7 +6,7 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using static Jalnora.SELDAZO.Common.Helpers.Helpers;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Jalnora.SELDAZO.Common.Helpers;
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {

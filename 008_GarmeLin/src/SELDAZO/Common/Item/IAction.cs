@@ -1,7 +1,7 @@
 // Written for the gap: no file declared GarmeLin.SELDAZO.Common.Item.IAction; its callers are CommonElements/CommonActions.cs, Helpers/Actions and the actions CommonAction and CommonActionInCombo that implement it.
 using System.Collections.Generic;
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.SELDAZO.Common.Item
 {

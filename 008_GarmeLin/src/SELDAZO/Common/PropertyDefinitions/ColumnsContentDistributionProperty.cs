@@ -8,16 +8,9 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 	/// </summary>
 	public class ColumnsContentDistributionProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.ColumnsContentDistributionProperty
 	{
-		public static readonly ColumnsContentDistributionProperty Instance;
-
 		static ColumnsContentDistributionProperty()
 		{
 			ColumnsContentDistributionProperty.Instance = new ColumnsContentDistributionProperty();
-		}
-
-		// Joined from the copy in src/K2B/Common/PropertyDefinitions/ColumnsPropertiesProxy.cs: the base needs the pattern's columns proxy.
-		private ColumnsContentDistributionProperty() : base(GarmeLin.K2B.Common.PropertyDefinitions.ColumnsPropertiesProxy.Instance)
-		{
 		}
 	}
 }

@@ -27,6 +27,12 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
         
         private class LocalAfterSetValueHandler : IAfterSetValueHandler
         {
+            // The handler reacts to this property's own value only.
+            public string[] GetDependencies()
+            {
+                return new string[0];
+            }
+
             public void OnAfterResetValueHandler(IPropertyBag properties, PropertyValueChangedArgs e)
             {
                 OnValueChange(properties);

@@ -1,10 +1,6 @@
-// Stand-in for the host IDE SDK: an object of a pattern instance (possibly tied to an element).
-using System;
-using System.Collections.Generic;
-using System.Linq;
+// Stand-in for the host IDE SDK: an object a build of a pattern instance generates: the definition's object, the
+// element it is generated for, its name, whether it is generated, and the KB object made for it.
 using Artech.Architecture.Common.Objects;
-using Artech.Udm.Framework;
-using Artech.Common.Properties;
 
 namespace Artech.Packages.Patterns.Objects
 {
@@ -18,5 +14,10 @@ namespace Artech.Packages.Patterns.Objects
 
         public string Name { get; }
         public PatternInstanceElement Element { get; }
+        public PatternObject Object { get; set; }
+        public PatternInstance Instance { get; set; }
+        /// <summary>False when the pattern's build process chose not to generate it.</summary>
+        public bool Generate { get; set; } = true;
+        public KBObject GeneratedObject { get; set; }
     }
 }

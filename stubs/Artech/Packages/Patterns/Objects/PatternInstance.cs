@@ -10,9 +10,15 @@ using Artech.Packages.Patterns;
 namespace Artech.Packages.Patterns.Objects
 {
     [System.Runtime.InteropServices.Guid("a7e1c0de-0000-4000-8000-000000000100")]
-    public class PatternInstance : KBObject
+    public class PatternInstance : PatternBaseData
     {
         public PatternInstance(KBModel model) : base(model) { }
+
+        /// <summary>A new instance of the pattern with that id.</summary>
+        public PatternInstance(KBModel model, Guid patternId) : this(model)
+        {
+            PatternPart.Definition = PatternEngine.GetPatternDefinition(patternId);
+        }
 
         /// <summary>The object the instance applies to.</summary>
         public KBObject KBObject => Parent;
@@ -25,11 +31,6 @@ namespace Artech.Packages.Patterns.Objects
             IgnoreRedirections,
             NotOpenChildren,
         }
-
-        /// <summary>The instance's content: the pattern it belongs to and its element tree.</summary>
-        public PatternInstancePart PatternPart { get; } = new PatternInstancePart();
-
-        public PatternDefinition Definition => PatternPart.Definition;
 
         public static IEnumerable<PatternInstance> GetInstances(KBModel model, PatternDefinition definition) => GetInstances(model, definition, OpenOptions.Open);
 

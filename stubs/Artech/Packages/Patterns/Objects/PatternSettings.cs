@@ -6,13 +6,22 @@ using Artech.Architecture.Common.Objects;
 namespace Artech.Packages.Patterns.Objects
 {
     [System.Runtime.InteropServices.Guid("a7e1c0de-0000-4000-8000-000000000101")]
-    public class PatternSettings : KBObject
+    public class PatternSettings : PatternBaseData
     {
         public PatternSettings(KBModel model) : base(model) { }
 
-        public Guid PatternId { get; set; }
+        private Guid m_patternId;
 
-        public PatternInstancePart PatternPart { get; } = new PatternInstancePart();
+        /// <summary>The pattern the settings belong to (its definition, once registered).</summary>
+        public Guid PatternId
+        {
+            get => Definition?.Id ?? m_patternId;
+            set
+            {
+                m_patternId = value;
+                PatternPart.Definition = PatternEngine.GetPatternDefinition(value);
+            }
+        }
 
         public PatternInstanceElement RootElement { get => PatternPart.RootElement; set => PatternPart.RootElement = value; }
 

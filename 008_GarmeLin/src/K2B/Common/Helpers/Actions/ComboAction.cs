@@ -5,8 +5,8 @@ using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -14,7 +14,7 @@ using System.Text;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
 
-namespace GarmeLin.K2B.Common.Helpers.Actions
+namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
     public class ComboAction : IActionImplementation, ILayout
     {

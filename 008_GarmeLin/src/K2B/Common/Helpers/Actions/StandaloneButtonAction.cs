@@ -5,14 +5,13 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Architecture.Common.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
-using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
-namespace GarmeLin.K2B.Common.Helpers.Actions
+namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
 	/// <summary>
 	/// Renders an action that is neither in a grid nor shown as an image as a web button, choosing

@@ -6,14 +6,13 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
-using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 
-namespace GarmeLin.K2B.Common.Helpers.Actions
+namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
 	/// <summary>
 	/// Renders a standalone action as a clickable image; chosen when the action has an image or is

@@ -6,7 +6,7 @@ using Jalnora.SELDAZO.Common;
 using LanviRa.Utils;
 using System.Linq;
 
-namespace GarmeLin.K2B.Common.Helpers.Arg_Par
+namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
 {
     public abstract class BaseParameters
     {

@@ -1,7 +1,7 @@
 // Written for the gap: no file declared IGetParameters; its callers are Parameters (reads IParameters.GetParameters()) and the 009 elements that implement it with a CommonParameters IParameters property.
 using Jalnora.SELDAZO.Common;
 
-namespace GarmeLin.K2B.Common.Helpers.Arg_Par
+namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
 {
     public interface IGetParameters
     {

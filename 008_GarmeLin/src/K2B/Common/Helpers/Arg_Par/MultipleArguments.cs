@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
 
-namespace GarmeLin.K2B.Common.Helpers.Arg_Par
+namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
 {
     public class MultipleArguments : Arguments
     {

@@ -10,7 +10,7 @@ using Jalnora.SELDAZO.Common;
 using LanviRa.Utils;
 using Variables = Artech.Genexus.Common.Helpers.Variables;
 
-namespace GarmeLin.K2B.Common.Helpers.Arg_Par
+namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
 {
     public class Parameters : BaseParameters
     {

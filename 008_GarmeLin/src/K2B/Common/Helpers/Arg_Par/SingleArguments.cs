@@ -4,7 +4,7 @@ using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Item;
 
-namespace GarmeLin.K2B.Common.Helpers.Arg_Par
+namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
 {
     public class SingleArguments : MultipleArguments
     {

@@ -1,5 +1,5 @@
 using Jalnora.SELDAZO.Common;
-namespace GarmeLin.K2B.Common.Helpers.Arg_Par
+namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
 {
     /// <summary>
     /// Plain string value holder for one argument.

@@ -1,11 +1,11 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Genexus.Common;
 using GarmeLin.SELDAZO.Common;
 
-namespace GarmeLin.K2B.Common.Helpers.Attribute_Variable
+namespace GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable
 {
 	public abstract class BaseItemElement
 	{

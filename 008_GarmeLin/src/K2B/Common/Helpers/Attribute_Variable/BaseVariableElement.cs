@@ -8,16 +8,15 @@ using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Packages.Patterns;
 using LanviRa.Utils;
 using Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.SELDAZO.Common.CommonElements;
 using Messages = GarmeLin.SELDAZO.Common.Resources.Messages;
 using Variables = Artech.Genexus.Common.Helpers.Variables;
 
-namespace GarmeLin.K2B.Common.Helpers.Attribute_Variable
+namespace GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable
 {
     public abstract class BaseVariableElement : BaseItemElement
     {

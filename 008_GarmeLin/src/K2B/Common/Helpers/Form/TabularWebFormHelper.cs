@@ -10,15 +10,14 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Resolvers;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils.Helpers;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 
-namespace GarmeLin.K2B.Common.Helpers.Form
+namespace GarmeLin.SELDAZO.Common.Helpers.Form
 {
 	public static class TabularWebFormHelper
 	{

@@ -7,16 +7,14 @@ using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Udm.Framework;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Helpers.FormSections;
-using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
-namespace GarmeLin.K2B.Common.Helpers.FormSections
+namespace GarmeLin.SELDAZO.Common.Helpers.FormSections
 {
 	#region Section
 	public abstract class AttributesSection : ILayout

@@ -22,7 +22,7 @@ using Jalnora.SELDAZO.Common.BasicLayout;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 
-namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
+namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout
 {
 	/// <summary>
 	/// Base for per-object layout helpers: subclasses supply the layout template, its rules and the

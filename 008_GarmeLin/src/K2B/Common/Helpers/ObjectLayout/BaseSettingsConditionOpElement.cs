@@ -3,7 +3,7 @@ using System;
 using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 
-namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
+namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout
 {
 	/// <summary>
 	/// Combines layout rule conditions with the operators "not", "and" and "or"; the operator names

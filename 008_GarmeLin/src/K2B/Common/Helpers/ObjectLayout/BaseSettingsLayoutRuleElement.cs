@@ -1,7 +1,7 @@
 using Artech.Common.Properties;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 
-namespace GarmeLin.K2B.Common.Helpers.ObjectLayout
+namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout
 {
 	/// <summary>
 	/// Decides whether a layout rule applies: a pattern condition takes precedence over a condition

@@ -13,7 +13,6 @@ using Artech.Udm.Framework;
 using LanviRa.Utils.Helpers;
 using Artech.Architecture.Common.Objects;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions

@@ -14,7 +14,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Udm.Framework;
 using LanviRa.Utils.Helpers;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.SELDAZO.Common.Item;
 

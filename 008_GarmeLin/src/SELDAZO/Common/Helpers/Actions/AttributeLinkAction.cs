@@ -9,8 +9,8 @@ using Artech.Genexus.Common.Objects;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Item;
+using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {

@@ -5,13 +5,13 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Item;
 using LanviRa.Utils;
 using System.Linq;
 using System.Text;
 using Jalnora.SELDAZO.Common.Helpers;
 using Variables = Artech.Genexus.Common.Helpers.Variables;
+using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {

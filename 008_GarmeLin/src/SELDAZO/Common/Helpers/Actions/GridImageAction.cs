@@ -12,6 +12,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.SELDAZO.Common.Item;
+using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
@@ -21,7 +22,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 	/// </summary>
 	public class GridImageAction : GridAction, IActionImplementation
 	{
-		public GridImageAction(GarmeLin.K2B.Common.CommonElements.CommonAction action) : base(action) { }
+		public GridImageAction(GarmeLin.SELDAZO.Common.CommonElements.CommonAction action) : base(action) { }
 
 		/// <summary>
 		/// Inside the standard grid, and outside secondary-grid generation, the base class decides
@@ -29,7 +30,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 		/// </summary>
 		protected override string ControlName()
 		{
-			if ((_action as GarmeLin.K2B.Common.CommonElements.CommonAction).IsInStandardGrid() &&
+			if ((_action as GarmeLin.SELDAZO.Common.CommonElements.CommonAction).IsInStandardGrid() &&
 				!GeneratingSecondaryGrid)
 			{
 				return base.ControlName();
@@ -45,7 +46,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public void InitializationCode(ref StringBuilder sb)
 		{
-			var control = _action as GarmeLin.K2B.Common.CommonElements.CommonAction;
+			var control = _action as GarmeLin.SELDAZO.Common.CommonElements.CommonAction;
 
 			// Loads the enabled image before the tooltip; this assumes GetImage() is not null,
 			// because LoadBitmap reads image.Name.
@@ -56,7 +57,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public string ToHtml()
 		{
-			GarmeLin.K2B.Common.CommonElements.CommonAction control = _action as GarmeLin.K2B.Common.CommonElements.CommonAction;
+			GarmeLin.SELDAZO.Common.CommonElements.CommonAction control = _action as GarmeLin.SELDAZO.Common.CommonElements.CommonAction;
 			Dictionary<string, object> dictionaryProps = new Dictionary<string, object>();
 			dictionaryProps["ColAutoResize"] = false;
 			// A width of 0 means no explicit width, so ColWidth is left out and only auto-resize
@@ -78,7 +79,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public string ToAbstractLayout()
 		{
-			GarmeLin.K2B.Common.CommonElements.CommonAction control = _action as GarmeLin.K2B.Common.CommonElements.CommonAction;
+			GarmeLin.SELDAZO.Common.CommonElements.CommonAction control = _action as GarmeLin.SELDAZO.Common.CommonElements.CommonAction;
 			Dictionary<string, object> dictionaryProps = new Dictionary<string, object>();
 			// An explicit image class on the action wins over the theme's GridAction class.
 			if (!String.IsNullOrEmpty(control.GetImageClass()))
@@ -94,7 +95,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		protected override string EnableCode()
 		{
-			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
+			var control = (_action as GarmeLin.SELDAZO.Common.CommonElements.CommonAction);
 			StringBuilder sb = new StringBuilder();
 			sb.Append(EnableLink());
 			// The enabled image is reloaded only when a condition exists and a disabled image is
@@ -111,7 +112,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		protected override string DisableCode()
 		{
-			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
+			var control = (_action as GarmeLin.SELDAZO.Common.CommonElements.CommonAction);
 			StringBuilder sb = new StringBuilder();
 			// With no disabled image the enabled bitmap stays, and only the tooltip and Enabled
 			// flag change.
@@ -144,7 +145,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public override void AppendActionAbstractWebFormForLayoutGrid(StringBuilder sb, LayoutDefinitionActionsNode actDef)
 		{
-			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
+			var control = (_action as GarmeLin.SELDAZO.Common.CommonElements.CommonAction);
 			string imgClass = actDef.DefaultImageClass.ToString();
 			// The responsive class is appended only when it is non-blank, so no trailing space is
 			// added to the default class.
@@ -168,7 +169,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public override void AppendActionHTMLWebFormForLayoutGrid(StringBuilder sb, LayoutDefinitionActionsNode actDef)
 		{
-			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
+			var control = (_action as GarmeLin.SELDAZO.Common.CommonElements.CommonAction);
 			string imgClass = actDef.DefaultImageClass.ToString();
 			Artech.Genexus.Common.Objects.Image img = control.GetImage();
 			string imgNameKey = string.Empty;

@@ -8,13 +8,13 @@ using Artech.Genexus.Common.Helpers;
 using Artech.Architecture.Common.Objects;
 using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.CommonElements;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.SELDAZO.Common.Item;
 using Artech.Genexus.Common.Objects;
+using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 {
@@ -158,7 +158,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public override void AppendActionAbstractWebFormForLayoutGrid(StringBuilder sb, LayoutDefinitionActionsNode actDef)
 		{
-			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
+			var control = (_action as GarmeLin.SELDAZO.Common.CommonElements.CommonAction);
 			string styleClass = actDef.DefaultButtonClass.ToString();
 			// The responsive class is always appended, so a space follows even when it is empty.
 			styleClass = styleClass + " " + WebLayoutHelper.GetResponsiveImageClass(control.GetShowInExtraSmall(), control.GetShowInSmall(), control.GetShowInMedium(), control.GetShowInLarge());
@@ -170,7 +170,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
 		public override void AppendActionHTMLWebFormForLayoutGrid(StringBuilder sb, LayoutDefinitionActionsNode actDef)
 		{
-			var control = (_action as GarmeLin.K2B.Common.CommonElements.CommonAction);
+			var control = (_action as GarmeLin.SELDAZO.Common.CommonElements.CommonAction);
 			string styleClass = actDef.DefaultButtonClass.ToString();
 			Dictionary<string, object> dic = new Dictionary<string, object>();
 			dic.Add("title", control.GetTooltip());

@@ -5,7 +5,6 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using LanviRa.Resources;

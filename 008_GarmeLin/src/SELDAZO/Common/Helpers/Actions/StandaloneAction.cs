@@ -5,8 +5,7 @@ using System.Text;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Jalnora.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.SELDAZO.Common.Item;
@@ -19,7 +18,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 	/// </summary>
 	public abstract class StandaloneAction : BaseAction, ILayout
 	{
-		public StandaloneAction(GarmeLin.K2B.Common.CommonElements.CommonAction action) : base(action) { }
+		public StandaloneAction(GarmeLin.SELDAZO.Common.CommonElements.CommonAction action) : base(action) { }
 
 		protected override bool GenerateEvent
 		{

@@ -1,4 +1,4 @@
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout
 {

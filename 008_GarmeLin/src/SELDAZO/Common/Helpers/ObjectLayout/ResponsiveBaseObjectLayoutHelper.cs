@@ -9,7 +9,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using LanviRa.Utils.Helpers;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout

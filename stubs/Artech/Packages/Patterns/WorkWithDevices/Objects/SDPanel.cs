@@ -25,12 +25,13 @@ namespace Artech.Packages.Patterns.WorkWithDevices.Objects
             new VirtualRulesPart(this);
             new VirtualEventsPart(this);
             new VariablesPart(this);
+            PatternPart = new Artech.Packages.Patterns.Objects.PatternInstancePart(this);
         }
 
         public T GetPart<T>() where T : KBObjectPart => Parts.Get<T>();
 
         /// <summary>The pattern part of the panel, holding its element tree.</summary>
-        public Artech.Packages.Patterns.Objects.PatternInstancePart PatternPart { get; } = new Artech.Packages.Patterns.Objects.PatternInstancePart();
+        public Artech.Packages.Patterns.Objects.PatternInstancePart PatternPart { get; private set; }
 
         /// <summary>A part got and changed by the caller is marked changed, to be saved with the panel.</summary>
         public void AfterPartUsed(KBObjectPart part)

@@ -1,0 +1,20 @@
+// Stand-in for the host IDE SDK: the instance generator with nothing of the pattern's own: the instance gets the
+// root element its definition's instance structure names (a pattern's generator fills it).
+using System.Collections.Generic;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Packages.Patterns.Objects;
+
+namespace Artech.Packages.Patterns.Custom
+{
+    public class DefaultInstanceGenerator : IDefaultInstanceGenerator
+    {
+        public virtual bool GetDependencies(IList<KBObjectDescriptor> dependencies) => false;
+
+        public virtual void Generate(KBObject baseObject, PatternInstance instance)
+        {
+            if (instance.PatternPart.RootElement == null && instance.Definition?.InstanceStructure != null)
+                instance.PatternPart.RootElement = new PatternInstanceElement(instance.Definition.InstanceStructure.Name) { Instance = instance };
+        }
+    }
+}

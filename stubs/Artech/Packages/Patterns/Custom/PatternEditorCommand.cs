@@ -1,0 +1,18 @@
+// Stand-in for the host IDE SDK: a command offered on an element of a pattern instance.
+using Artech.Common.Framework.Commands;
+using Artech.Packages.Patterns.Objects;
+
+namespace Artech.Packages.Patterns.Custom
+{
+    public abstract class PatternEditorCommand : IPatternEditorCommand
+    {
+        protected PatternEditorCommand(PatternInstanceElement onElement)
+        {
+            BaseElement = onElement;
+        }
+
+        public PatternInstanceElement BaseElement { get; }
+        public abstract string Text { get; }
+        public abstract void Exec(CommandData cmdData);
+    }
+}
