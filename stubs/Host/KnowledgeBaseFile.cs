@@ -35,6 +35,9 @@ namespace Host
                 KBObjectXml.ReadInto(e, obj);
                 obj.Save();
             }
+            // A pattern instance's part names the object it was applied to, found once every object is read.
+            foreach (Artech.Packages.Patterns.Objects.PatternInstance instance in kb.DesignModel.Objects.GetAll().OfType<Artech.Packages.Patterns.Objects.PatternInstance>())
+                instance.Parent = kb.DesignModel.Objects.GetByName(instance.PatternPart.ParentName).FirstOrDefault(o => o != instance) ?? instance.Parent;
             return kb;
         }
 

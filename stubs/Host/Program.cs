@@ -46,6 +46,8 @@ namespace Host
 
             foreach (Type type in packages)
                 Console.WriteLine($"Created and initialized package {CreatePackage(type).Name}");
+            foreach (Artech.Packages.Patterns.PatternDefinition pattern in Artech.Packages.Patterns.PatternEngine.LoadPatterns(loaded, AppDomain.CurrentDomain.BaseDirectory))
+                Console.WriteLine($"Registered pattern {pattern.Name} ({pattern.Id}): {pattern.Implementation.GetType().FullName}");
 
             KnowledgeBase kb = KnowledgeBaseFile.Open(args[0]);
             AbstractPackage.RaiseAfterOpenKB(kb);
@@ -113,6 +115,20 @@ namespace Host
                     KBVersion version = kb.Versions.First(v => v.Name == arguments[0]);
                     kb.Events.Raise("event://KnowledgeBase/AfterSetActiveVersion", kb, new Artech.Architecture.Common.Events.KBVersionEventArgs(version, version.Model));
                     Console.WriteLine($"Active version {version.Name}");
+                    break;
+                case "apply-pattern":
+                    // apply-pattern <pattern name> <object name>: a new instance of the pattern, validated, built and saved with the objects it generates.
+                    var output = new Artech.Common.Diagnostics.OutputMessages();
+                    Artech.Packages.Patterns.Objects.PatternInstance applied = Artech.Packages.Patterns.PatternEngine.Apply(kb.DesignModel.Objects.GetByName(arguments[1]).First(), Artech.Packages.Patterns.PatternEngine.GetPatternDefinition(arguments[0]), output);
+                    foreach (Artech.Common.Diagnostics.BaseMessage message in output)
+                        Console.WriteLine($"{message.Level}: {message.Text}");
+                    Console.WriteLine(applied == null ? $"{arguments[0]} not applied to {arguments[1]}" : $"Applied {arguments[0]} to {arguments[1]}: instance {applied.Name}");
+                    break;
+                case "delete-instance":
+                    // delete-instance <pattern name> <object name>: the instance and the objects it generated are deleted.
+                    Artech.Packages.Patterns.Objects.PatternInstance instance = Artech.Packages.Patterns.Objects.PatternInstance.Get(kb.DesignModel.Objects.GetByName(arguments[1]).First(), Artech.Packages.Patterns.PatternEngine.GetPatternDefinition(arguments[0]).Id);
+                    Artech.Packages.Patterns.PatternEngine.Delete(instance);
+                    Console.WriteLine($"Deleted instance {instance.Name}");
                     break;
                 case "open":
                     OpenObject(kb.DesignModel.Objects.GetByName(arguments[0]).First(), arguments.Skip(1).ToArray());

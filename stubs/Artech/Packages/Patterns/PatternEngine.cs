@@ -27,6 +27,25 @@ namespace Artech.Packages.Patterns
 
         public static IEnumerable<PatternDefinition> GetPatternDefinitions() => s_definitions.ToList();
 
+        /// <summary>
+        /// As the IDE loads its patterns: each PatternImplementation class of the assemblies is created for the definition
+        /// files (*.pattern.xml under the folder) that name it, registered under the definition's id and initialized.
+        /// </summary>
+        public static List<PatternDefinition> LoadPatterns(IEnumerable<System.Reflection.Assembly> assemblies, string directory)
+        {
+            List<PatternDefinition> definitions = Directory.GetFiles(directory, "*.pattern.xml", SearchOption.AllDirectories).Select(PatternDefinition.Load).ToList();
+            var loaded = new List<PatternDefinition>();
+            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.IsAbstract && typeof(PatternImplementation).IsAssignableFrom(t)))
+                foreach (PatternDefinition definition in definitions.Where(d => d.ImplementationTypeName == type.FullName))
+                {
+                    definition.Implementation = (PatternImplementation)Activator.CreateInstance(type);
+                    Register(definition);
+                    definition.Implementation.Initialize();
+                    loaded.Add(definition);
+                }
+            return loaded;
+        }
+
         public static PatternDefinition GetPatternDefinition(Guid id) => s_definitions.FirstOrDefault(d => d.Id == id);
 
         public static PatternDefinition GetPatternDefinition(string name) => s_definitions.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));

@@ -495,8 +495,8 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
             if (pi != null)
             {
-                if (pi.ControlType == LanviRaControlType_Enum.Combo ||
-                    pi.ControlType == LanviRaControlType_Enum.Radio)
+                if (pi.ControlType == LanviRaControlType_Enum.ComboBox ||
+                    pi.ControlType == LanviRaControlType_Enum.RadioButton)
                 {
                     // The filter's main variable holds the row value while Clear() empties the
                     // list, and line 500 copies it back. This overwrites the main variable, which

@@ -297,7 +297,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		{
 			// Report variables are needed for both multi-value filters and collection filters: a
 			// collection of selected items plus a VARCHAR holding them as JSON.
-			if (GetFilterType() == Jalnora.SELDAZO.Common.FilterType.MultipleValues || IsCollection)
+			if (GetFilterType() == Jalnora.SELDAZO.Common.FilterType.MULTIPLE_VALUES || IsCollection)
 			{
 				Dictionary<string, object> prop = new Dictionary<string, object> { { "AttCollection", true } };
 				AddVariableWithSameTypeAsFilter(varDefinitions, MultipleFilterSelectedItemsCollectionVariable, prop);
@@ -354,7 +354,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
 			// The order of these checks matters: a collection or multi-value filter never gets
 			// range variables, even if its filter type also names a range.
-			if (GetFilterType() == Jalnora.SELDAZO.Common.FilterType.MultipleValues || IsCollection)
+			if (GetFilterType() == Jalnora.SELDAZO.Common.FilterType.MULTIPLE_VALUES || IsCollection)
 			{
 				DefineVariablesForMultipleFilter(varDefinitions);
 			}
@@ -413,7 +413,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				// Selecting a few values from a data provider needs a collection holding all
 				// provided items. It is built as a collection of the SDT unless the SDT root is
 				// already a collection.
-				if (GetFilterType() == FilterType.MultipleValues && GetMultipleFilterType() == MultipleFilterType.SelectFewValues)
+				if (GetFilterType() == FilterType.MULTIPLE_VALUES && GetMultipleFilterType() == MultipleFilterType.SelectFewValues)
 				{
 					if (!sdtItem.SDTStructure.Root.IsCollection)
 					{
@@ -435,7 +435,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// Predefined numeric ranges are chosen from a combo with a VARCHAR(50) key. In that
 			// case the slider variables are never defined, even if the manual input type is
 			// Slider.
-			if (GetNumericRangeType() != NumericRangeType_Enum.NONE)
+			if (GetNumericRangeType() != NumericRangeType_Enum.NoNumericRange)
 			{
 				Dictionary<string, object> prop = new Dictionary<string, object> { { "ControlType", (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.Combo } };
 				Helper.AddVariable(varDefinitions, GetNumericRangeVariableName(), Variables.Basic(GetNumericRangeVariableName(), LanviRa.Utils.Variables.DefaultDescription, eDBType.VARCHAR, 50, null, null, prop));

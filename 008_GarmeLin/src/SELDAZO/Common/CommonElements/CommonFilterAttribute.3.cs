@@ -24,7 +24,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                                                        IElementRelativePositionItem, IBaseItem, IDataItemWithControlInfo, IFilterAttribute, IVariableInWebForm, IDataItemWithPills
     {
         /// <summary>
-        /// Defines local variables used for the generation of the <see cref="MultipleFilterType"/> <see cref="MultipleFilterType.ComboBox"/> 
+        /// Defines local variables used for the generation of the <see cref="MultipleFilterType"/> <see cref="MultipleFilterType.MultipleCombo"/> 
         /// or <see cref="MultipleFilterType.MultipleList"/>
         /// </summary>
         private void DefineVariablesForMultipleFilter(IDictionary<string, string> varDefinitions)
@@ -62,7 +62,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
             // The combo and the multiple combo share the selected-item text variable; the multiple
             // list defines its own tag value and description variables in the branch below.
-            if (GetMultipleFilterType() == MultipleFilterType.ComboBox ||
+            if (GetMultipleFilterType() == MultipleFilterType.MultipleCombo ||
                 GetMultipleFilterType() == MultipleFilterType.MultipleCombo)
             {
                 Helper.AddVariable(varDefinitions, MultipleComboSelectedItemVariable, Variables.Basic(MultipleComboSelectedItemVariable, LanviRa.Utils.Variables.DefaultDescription, eDBType.VARCHAR));
@@ -144,7 +144,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         /// </summary>
         internal bool IsFilterForColumn(CommonAttribute item)
         {
-            return item != null && GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.InColumn &&
+            return item != null && GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.Column &&
                 item.GetAttributeName() == AssociatedColumn;
         }
 
@@ -349,7 +349,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 // Multiple filters and collection filters remember the selected-items collection
                 // rather than the single item, so both share one previous-value name built on
                 // MultipleFilterSelectedItemsCollectionVariable.
-                if (GetFilterType() == FilterType.MultipleFilter || IsCollection)
+                if (GetFilterType() == FilterType.Multiple || IsCollection)
                 {
                     return MultipleFilterSelectedItemsCollectionVariable + PreviousValueSuffix;
                 }
@@ -365,7 +365,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         /// </summary>
         public string GeneratePreviousValueComparission()
         {
-            if (GetFilterType() == FilterType.MultipleFilter)
+            if (GetFilterType() == FilterType.Multiple)
             {
                 return string.Empty;
             }
@@ -389,7 +389,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         /// </summary>
         public string GeneratePreviousValueAssignment()
         {
-            if (GetFilterType() == FilterType.MultipleFilter || IsCollection)
+            if (GetFilterType() == FilterType.Multiple || IsCollection)
             {
                 return string.Empty;
             }
@@ -583,7 +583,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             // Collections, multiple filters, slider or manual date and numeric ranges, and the
             // SELDAZO range selector all get a description rendered apart from the control.
             if (IsCollection ||
-                GetFilterType() == FilterType.MultipleFilter ||
+                GetFilterType() == FilterType.Multiple ||
                 (GetFilterType() == FilterType.DateRange && (GetDateRangeType() == DateRangeType_Enum.Slider || this.GetIncludeManualOption())) ||
                 RangeSelectorControl == RangeSelectorControl_Enum.SELDAZORangeSelectorUserControl ||
                 (GetFilterType() == FilterType.NumericRange && (GetNumericRangeType() == NumericRangeType_Enum.Slider || this.GetNumericRangeIncludeManualOption() || RangeSelectorControl == RangeSelectorControl_Enum.SELDAZORangeSelectorUserControl)))

@@ -401,7 +401,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				case FilterType.None:
 				case FilterType.TextBox:
 
-					if (behavior == CleanFiltersActionBehavior_Enum.Empty)
+					if (behavior == CleanFiltersActionBehavior_Enum.EmptyFilters)
 					{
 						// Booleans are cleared to False rather than set empty. This cast assumes
 						// the based-on object is an ITypedObject.
@@ -415,7 +415,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					break;
 
 				case FilterType.MultipleCombo:
-					if (behavior == CleanFiltersActionBehavior_Enum.Empty)
+					if (behavior == CleanFiltersActionBehavior_Enum.EmptyFilters)
 						sb.AppendLine("&" + MultipleFilterSelectedItemsCollectionVariable + ".Clear()");
 					else if (behavior == CleanFiltersActionBehavior_Enum.LoadDefaultValue)
 						AppendMultipleFilterInitializationCode(sb);

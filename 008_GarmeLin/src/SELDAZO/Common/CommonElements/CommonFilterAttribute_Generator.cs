@@ -214,7 +214,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// The null-conditional makes a missing control info fall through with no output.
 			switch (controlInfo?.ControlType)
 			{
-				case LanviRaControlType_Enum.RadioButtons:
+				case LanviRaControlType_Enum.RadioButton:
 				case LanviRaControlType_Enum.Tags:
 				case LanviRaControlType_Enum.Dropdown:
 				case LanviRaControlType_Enum.AutocompleteText:
@@ -231,22 +231,22 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					LanviRaExtendedControlsHelper.AppendLanviRaExtendedControlInitialization(sb, controlInfo.ControlType, suggestDataProviderName, ControlName, emptyItemsText, noResultsFoundText, addItemCaption, searchFieldInviteMessage);
 				}
 					break;
-				case LanviRaControlType_Enum.ImageRegionSelector:
+				case LanviRaControlType_Enum.ImageRegionSelectorLanviRa:
 				{
 					LanviRaExtendedControlsHelper.AppendImageRegionSelectorInitialization(sb, ControlName, ControlInfoPropertiesHelper.GetImageRegionsDefinitionDataprovider(controlInfo), controlInfo.ImageRegionsDefinitionDataproviderParameters?.Data);
 				}
 					break;
-				case LanviRaControlType_Enum.ColorOptionPicker:
+				case LanviRaControlType_Enum.ColorOptionPickerLanviRa:
 				{
 					LanviRaExtendedControlsHelper.AppendColorOptionPickerInitialization(sb, ControlName, ControlInfoPropertiesHelper.GetColorOptionPickerDataprovider(controlInfo), controlInfo.ColorOptionPickerDataproviderParameters?.Data);
 				}
 					break;
-				case LanviRaControlType_Enum.NumericSlider:
+				case LanviRaControlType_Enum.NumericSliderLanviRa:
 				{
 					LanviRaExtendedControlsHelper.AppendNumericSliderInitialization(sb, ControlName, controlInfo.NumericControlTypeMinValue, controlInfo.NumericControlTypeMaxValue, controlInfo.NumericControlTypeStep, controlInfo.NumericSliderNumberVisible, controlInfo.NumericSliderNumberReadonly);
 				}
 					break;
-				case LanviRaControlType_Enum.SplitDatepicker:
+				case LanviRaControlType_Enum.SplitDatepickerLanviRa:
 					LanviRaExtendedControlsHelper.AppendSplitDatepickerInitialization(sb, ControlName, controlInfo);
 					break;
 			}
@@ -257,7 +257,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// Only these four control types get a set-values subroutine. This list must stay the
 			// same as the first group of cases in AppendLanviRaExtendedControlInitialization, or
 			// initialization would call a subroutine that is never emitted.
-			if (GetControlInfo()?.ControlType != LanviRaControlType_Enum.RadioButtons
+			if (GetControlInfo()?.ControlType != LanviRaControlType_Enum.RadioButton
 			    && GetControlInfo()?.ControlType != LanviRaControlType_Enum.Tags
 			    && GetControlInfo()?.ControlType != LanviRaControlType_Enum.Dropdown
 			    && GetControlInfo()?.ControlType != LanviRaControlType_Enum.AutocompleteText)

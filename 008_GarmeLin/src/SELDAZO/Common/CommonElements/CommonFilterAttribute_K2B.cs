@@ -227,13 +227,13 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 // then falls through to the plain variable at the end of the method.
                 switch (GetMultipleFilterType())
                 {
-                    case MultipleFilterType.Combo:
+                    case MultipleFilterType.MultipleCombo:
                         return GetWebFormMultipleComboFilter();
-                    case MultipleFilterType.List:
+                    case MultipleFilterType.MultipleList:
                         // Multiple lists are only produced by AbstractLayoutValue; this
                         // classic-form path throws for them.
                         throw new NotImplementedException("Multiple List only supported in abstract forms");
-                    case MultipleFilterType.TagCollection:
+                    case MultipleFilterType.TagsCollection:
                         return GetWebFormTagsCollectionFilter();
                 }
             }
@@ -499,11 +499,11 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             {
                 switch( GetMultipleFilterType() )
                 {
-                    case MultipleFilterType.List:
+                    case MultipleFilterType.MultipleList:
                         return MultipleFilterHelper.GetAbstractWebFormMultipleListFilter(this.GetMultipleComboFilterData()); 
-                    case MultipleFilterType.Combo:
+                    case MultipleFilterType.MultipleCombo:
                         return MultipleFilterHelper.GetAbstractWebFormMultipleComboFilter(this.GetMultipleComboFilterData());
-                    case MultipleFilterType.TagCollection:
+                    case MultipleFilterType.TagsCollection:
                         return GetAbstractWebFormTagsCollectionFilter( properties  );
                     // An unknown multiple filter type yields null here, not a fallback variable.
                     default:
@@ -525,7 +525,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             sb = new StringBuilder();
             // In the detailed display the variable sits inside its own section and section item.
             // The same condition opens and closes them, so the markup stays balanced.
-            if ( GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.Detailed )
+            if ( GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.DetailedFiltersSection )
             {
                 sb.AppendLine( WebLayoutHelper.BeginSection(
                     GetTableContainerControlName(),
@@ -540,7 +540,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
             sb.Append( WebLayoutHelper.Variable( GetName(), effectiveThemeClass, GetDescription(), null, properties ) );
 
-            if ( GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.Detailed )
+            if ( GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.DetailedFiltersSection )
             {
                 sb.AppendLine( WebLayoutHelper.EndSectionItem() );
                 sb.AppendLine( WebLayoutHelper.EndSection() );

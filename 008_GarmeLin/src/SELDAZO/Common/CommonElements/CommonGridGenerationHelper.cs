@@ -829,7 +829,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         {
             if (ShouldSetGridContainerClassesInRuntime(isGeneratingSecondaryGrid))
             {
-                GridContainerClassesHelper.GetGridContainerStaticClassesForRunTime(sb, GetGridTheme(), GetHorizontalScroll() == HorizontalScrollEnum.FullScrool, GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.Alwaysfreeze, Constants.ClassCollectionVarName);
+                GridContainerClassesHelper.GetGridContainerStaticClassesForRunTime(sb, GetGridTheme(), GetHorizontalScroll() == HorizontalScrollEnum.FullScrool, GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.Always, Constants.ClassCollectionVarName);
             }
         }
 
