@@ -61,7 +61,7 @@ namespace GarmeLin.SELDAZO.Common
                 }
                 else
                 {
-                    value = ActivityLogValue.Disable;
+                    value = ActivityLogValue.Disabled;
                 }
                 return true;
             }

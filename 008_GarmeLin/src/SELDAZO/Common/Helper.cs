@@ -556,7 +556,7 @@ namespace GarmeLin.SELDAZO.Common
             {
                 if (item.GetControlInfo() == null)
                 {
-                    return ControlInfoDynamicControlsHelper.IsDynamicControlInfoWithDescription(item.GetTypeInfo());
+                    return Jalnora.SELDAZO.Common.CommonControlInfo.IsDynamicControlInfoWithDescription(item.GetTypeInfo());
                 }
                 return item.GetControlInfo().IsDynamicControlInfoWithDescription();
             }

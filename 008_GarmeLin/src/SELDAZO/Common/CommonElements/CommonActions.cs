@@ -14,6 +14,7 @@ using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using LanviRa.Utils;
 using CommonGenerationHelpers_Action = Jalnora.SELDAZO.Common.CommonGenerationHelpers.Actions;
+using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 using Artech.Common.Collections;
 using Artech.Genexus.Common.Properties;
 using GarmeLin.SELDAZO.Common.CommonElements;
@@ -940,7 +941,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements {
 			GeneratePageRelatedActionsVisibilityCode(sb, singleActions, multiplePageRelatedActions);
 			AppendRegionVisiblityUpdatesInvokationAfterActionsVisibilityUpdate(sb, multipleGlobalActions.Union(singleActions).Union(multiplePageRelatedActions));
 			gridHelper.AppendGridSelectionUIUpdate(sb);
-			if (gridHelper.ShouldSetGridContainerClassesInRuntime(isGeneratingSecondaryGrid: false)) {
+			if (gridHelper.ShouldSetGridContainerClassesInRuntime(isGeneratingSecondaryView: false)) {
 				GridContainerClassesHelper.SetClassesToGridContainer(sb, gridHelper.GetContainerTableName(), "ClassCollection");
 			}
 			gridHelper.AppendUpdateSelectionCount(sb, false);
@@ -1017,7 +1018,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements {
 				AppendRegionVisiblityUpdatesInvokationAfterActionsVisibilityUpdate(sb, pageRelatedActions.Union(globalRelatedActions));
 				gridHelper.AppendGridSelectionUIUpdate(sb);
 				gridHelper.AppendUpdateSelectionCount(sb, false);
-				if (gridHelper.ShouldSetGridContainerClassesInRuntime(isGeneratingSecondaryGrid: false)) {
+				if (gridHelper.ShouldSetGridContainerClassesInRuntime(isGeneratingSecondaryView: false)) {
 					GridContainerClassesHelper.SetClassesToGridContainer(sb, gridHelper.GetContainerTableName(), "ClassCollection");
 				}
 				sb.AppendLine("EndSub");

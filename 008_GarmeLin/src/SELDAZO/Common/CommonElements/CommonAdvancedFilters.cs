@@ -50,7 +50,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         /// </summary>
         internal void DefineVariables(IDictionary<string, string> varDefinitions)
         {
-            IK2BModel kb = GetIK2BInstance().Model;
+            KBModel kb = GetIK2BInstance().Model;
             foreach (CommonFilterAttribute filter in this.GetCommonFilterAttributeChildren())
             {
                 filter.DefineVariables(varDefinitions, GetOptionalFilterCount());
@@ -386,7 +386,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                         sb.AppendLine("If " + string.Join(" and ", conditions));
                     }
 
-                    sb.AppendLine($"&{GetVariableNameForFilterOption(row)}.AddItem({i + 1}, {(optionalFilters[i].GetDescription().GetDescriptionValue(GetIK2BInstance().Model)).DelimitText()})");
+                    sb.AppendLine($"&{GetVariableNameForFilterOption(row)}.AddItem({i + 1}, {(DynamicDescriptionResolver.GetDescriptionValue(optionalFilters[i].GetDescription(), GetIK2BInstance().Model)).DelimitText()})");
 
                     if (row != 1)
                     {
@@ -553,7 +553,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                             // item, otherwise this expression fails during generation.
                             Artech.Genexus.Common.Parts.SDT.SDTItem descriptionAttributeObj =
                                 (values.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(GetIK2BInstance().Model) as SDT)
-                                .SDTStructure.Root.GetItem(descriptionField);
+                                .SDTStructure.Root.GetItem(descriptionField) as Artech.Genexus.Common.Parts.SDT.SDTItem;
 
                             sb.AppendLine($"For &{valuesItemVarName} in {values.QualifiedName}({var.GetDataProviderParameters()})");
 
@@ -638,7 +638,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             // A contracted collapsible section is opened first so the restored filter is visible.
             // The classes set here match the open state that the toggle event uses.
             if (settings.GetPropertyValue<bool>("GenerateCollapsibleAdvancedFilters") &&
-                settings.GetPropertyValue<CollapsibleAdvancedFiltersStartState_Enum>("CollapsibleAdvancedFiltersStartState") == CollapsibleAdvancedFiltersStartState_Enum.Contracted)
+                settings.GetPropertyValue<CollapsibleAdvancedFiltersStartState_Enum>("CollapsibleAdvancedFiltersStartState") == CollapsibleAdvancedFiltersStartState_Enum.Collapsed)
             {
                 sb.AppendLine(GetGroupInnerTableControlName() + ".Visible = True");
                 sb.AppendLine(GetHeaderSectionControlName() + ".Class = StyleClass:" + GetOpenHeaderSectionClass());
@@ -784,7 +784,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(GetIK2BInstance().Model);
 
             if (settings.GetPropertyValue<bool>("GenerateCollapsibleAdvancedFilters") &&
-                settings.GetPropertyValue<CollapsibleAdvancedFiltersStartState_Enum>("CollapsibleAdvancedFiltersStartState") != CollapsibleAdvancedFiltersStartState_Enum.Expanded)
+                settings.GetPropertyValue<CollapsibleAdvancedFiltersStartState_Enum>("CollapsibleAdvancedFiltersStartState") != CollapsibleAdvancedFiltersStartState_Enum.Open)
             {
                 sb.AppendLine(GetGroupInnerTableControlName() + ".Visible = False");
                 sb.AppendLine(GetHeaderSectionControlName() + ".Class = StyleClass:" + GetClosedHeaderSectionClass());

@@ -1,3 +1,4 @@
+using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 // Written for the gap: no file declared GarmeLin.SELDAZO.Common.CommonElements.CommonAttribute; its callers are CommonAttributes, CommonGridGenerationHelper, CommonActions, CommonOrders, CommonFixedData, CommonFilter(Attribute), AutoLinkGenerator and the patterns' AttributeElement, which derives from it.
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +21,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 	/// CommonVariable. The element subclasses supply the settings; this class derives the names
 	/// the generators use from them.
 	/// </summary>
-	public abstract class CommonAttribute : BaseAttributeElement, IGenericGridItem, IStandardGridItem, IBaseItem
+	public abstract class CommonAttribute : BaseAttributeElement, IGenericGridItem, IStandardGridItem, IBaseItem, ICustomizableColumn
 	{
 		/// <summary>Member of the grid configuration SDT that holds the user's column order.</summary>
 		public const string GridColumnsOrderPartKey = "GridColumnsOrder";
@@ -159,6 +160,11 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		{
 			return "Att_" + attributeName + "_Visible";
 		}
+
+		// The attribute as a column the user shows or hides at run time, as CommonVariable is one.
+		string ICustomizableColumn.Description => GetDescription();
+		string ICustomizableColumn.IsVisibleColumnVariableName => GetIsVisibleVariableNameForAttribute(GetAttributeName());
+		string ICustomizableColumn.GridSettingsAttributeContainerControlName => GetAttributeName() + "_GridSettingsContainer";
 
 		public static string GetLeftTextClasses(ITabularSectionThemeHelper itemHelper, IBaseItem item)
 		{

@@ -552,7 +552,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 Compatibility.SetSortableProperty(gridProperties, false);
 
             StringBuilder generatedCode = new StringBuilder();
-            generatedCode.Append(WebLayoutHelper.BeginResponsiveTable(containerName: GetContainerControlName(), containerClass: GetGridContainerClassesForProperty()));
+            generatedCode.Append(WebLayoutHelper.BeginResponsiveTable(sizes: null, name: GetContainerControlName(), themeClass: GetGridContainerClassesForProperty()));
             generatedCode.Append(WebLayoutHelper.BeginTableRow());
             generatedCode.Append(WebLayoutHelper.BeginTableCell());
             // The container section opens when there is a check-all or when column filters exist,
@@ -597,9 +597,9 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
             // Generate the grid
             generatedCode.Append(WebLayoutHelper.BeginSimpleGrid(name: this.GridName,
-                skin: cssProperties.Grid,
+                themeClass: cssProperties.Grid,
                 conditions: shouldGenerateGridWithoutBaseTable || this.GenerateConditionsInConditionsPart() ? null : this.DefineConditions(),
-                orders: shouldGenerateGridWithoutBaseTable ? null : this.FormOrdersCondition,
+                order: shouldGenerateGridWithoutBaseTable ? null : this.FormOrdersCondition,
                 properties: gridProperties));
 
             if (shouldGenerateMultiRowCheckBox)
@@ -665,7 +665,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 generatedCode.Append(WebLayoutHelper.BeginTableRow());
                 generatedCode.Append(WebLayoutHelper.BeginTableCell());
                 generatedCode.Append(WebLayoutHelper.BeginTable(name: "NoResultsFoundTable",
-                    skin: "LanviRaTable_NoResultsFound"));
+                    themeClass: "LanviRaTable_NoResultsFound"));
                 generatedCode.Append(WebLayoutHelper.BeginTableRow());
                 generatedCode.Append(WebLayoutHelper.BeginTableCell());
                 generatedCode.Append(WebLayoutHelper.TextBlock("NoResultsFoundTextBlock",
@@ -690,14 +690,14 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         private void AppendColumnFilterSections(StringBuilder sb)
         {
             CommonFilter commonFilter = this.GetRelatedFilter();
-            sb.Append(WebLayoutHelper.BeginSection(name: GetColumnFilterSectionsControlName()));
+            sb.Append(WebLayoutHelper.BeginSection(controlName: GetColumnFilterSectionsControlName()));
             foreach (IStandardGridItem iItem in this.IItems.OfType<IStandardGridItem>())
             {
                 IEnumerable<CommonFilterAttribute> filters = commonFilter.GetColumnFiltersForColumn(iItem);
                 if (!filters.IsEmpty())
                 {
                     sb.Append(WebLayoutHelper.BeginSectionItem());
-                    sb.Append(WebLayoutHelper.BeginSection(name: GetColumnFiltersSectionControlName(iItem), skin: "K2BT_GridColumnFilterSection K2BT_EditableForm"));
+                    sb.Append(WebLayoutHelper.BeginSection(controlName: GetColumnFiltersSectionControlName(iItem), className: "K2BT_GridColumnFilterSection K2BT_EditableForm"));
                     foreach (CommonFilterAttribute filter in filters)
                     {
                         sb.Append(WebLayoutHelper.BeginSectionItem());
@@ -1099,7 +1099,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         {
             foreach (CommonVariable variable in this.GetVariables().Where(var => var.IsUsedInWebPanelGrid()))
             {
-                Artech.Genexus.Common.Parts.WebForm.Prompt prompt = variable.GetPrompt();
+                CommonPromptInItem prompt = variable.GetPrompt();
                 prompt?.RulesCode(variable.VariableName, sb);
             }
 

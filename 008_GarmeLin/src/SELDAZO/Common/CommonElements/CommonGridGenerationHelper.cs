@@ -172,7 +172,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                                                         {
                                                         //We use radiobuttons instead of the default combobox because the combobox triggers events
                     //when opening and using the arrow keys to navigate options
-                    {"ControlType", Variables.ControlType.VariableListRadioButton},
+                    {"ControlType", Artech.Genexus.Common.Helpers.Variables.ControlType.VariableListRadioButton},
                     {"ControlValues", GetRowsPerPageVariableValues()}
 
                                                         };

@@ -447,7 +447,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         /// <param name="themeClass">Theme style</param>
 		private void GetPropertiesForColumn(out Dictionary<string, object> properties, out string themeClass)
         {
-			Structure containerStructure;
+			IK2BInstanceElement containerStructure;
             properties = new Dictionary<string, object>();
             try
             {
@@ -557,7 +557,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			List<string> classes;
 
 			if (GetIK2BInstance().IsGeneratingResponsive)
-				classes = WebLayoutHelper.GetResponsiveColumnClasses(visible: false, displayKeeper: false, extraSmall: GetShowInExtraSmall(), small: GetShowInSmall(), medium: GetShowInMedium(), large: GetShowInLarge());
+				classes = WebLayoutHelper.GetResponsiveColumnClasses(hasFilter: false, hasOrder: false, showInExtraSmall: GetShowInExtraSmall(), showInSmall: GetShowInSmall(), showInMedium: GetShowInMedium(), showInLarge: GetShowInLarge());
 			else
 				classes = WebLayoutHelper.GetHTMLColumnClasses(false);
 
@@ -578,9 +578,9 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			List<string> classes;
 
 			if (GetIK2BInstance().IsGeneratingResponsive)
-				classes = WebLayoutHelper.GetResponsiveColumnClasses(visible: false, displayKeeper: false, extraSmall: GetShowInExtraSmall(), small: GetShowInSmall(), medium: GetShowInMedium(), large: GetShowInLarge());
+				classes = WebLayoutHelper.GetResponsiveColumnClasses(hasFilter: false, hasOrder: false, showInExtraSmall: GetShowInExtraSmall(), showInSmall: GetShowInSmall(), showInMedium: GetShowInMedium(), showInLarge: GetShowInLarge());
 			else
-				classes = WebLayoutHelper.GetHTMLColumnClasses(visible: false);
+				classes = WebLayoutHelper.GetHTMLColumnClasses(false);
 
 			string cellClass;
 			// With no conditions, a single unconditional assignment is emitted and the method

@@ -96,7 +96,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 		{
 			// The default caption comes from the model's web panel designer settings, so changing
 			// those settings changes every unset caption.
-			return WebPanelDesignerSettings.Get(ResolverHelper.GetModel(properties)).RecordCountCaption;
+			return Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings.WebPanelDesignerSettings.Get(ResolverHelper.GetModel(properties)).RecordCountCaption;
 		}
 
 		public bool IsGeneratingResponsive(IPropertyBag properties)

@@ -20,6 +20,7 @@ namespace Artech.Architecture.Common.Objects
         public KBModel Model { get; }
         public Guid Type { get; }
         public QualifiedName Name { get; }
+        public QualifiedName QualifiedName => Name;
 
         public override string ToString() => KBObjectDescriptor.Get(Type)?.Name + ":" + Name;
 

@@ -11,7 +11,7 @@ namespace Artech.Packages.Patterns.Objects
 {
     public class PatternInstanceElement
     {
-        private KBObject m_instance;
+        private PatternBaseData m_instance;
 
         public PatternInstanceElement(string name)
         {
@@ -29,7 +29,7 @@ namespace Artech.Packages.Patterns.Objects
         public PatternInstanceElement Parent { get; internal set; }
 
         /// <summary>The instance (or settings) object the element tree belongs to.</summary>
-        public KBObject Instance { get => m_instance ?? Parent?.Instance; set => m_instance = value; }
+        public PatternBaseData Instance { get => m_instance ?? Parent?.Instance; set => m_instance = value; }
 
         public string InternalPath => Parent == null ? Type : Parent.InternalPath + "/" + Type;
 

@@ -22,8 +22,8 @@ namespace Artech.Packages.Patterns.Objects
             set
             {
                 m_root = value;
-                if (value != null)
-                    value.Instance = KBObject;
+                if (value != null && KBObject is PatternBaseData data)
+                    value.Instance = data;
             }
         }
         /// <summary>The element of the panel: the root element (made when there is none yet).</summary>

@@ -1,4 +1,5 @@
 using GarmeLin.SELDAZO.Common.CommonElements;
+using Jalnora.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout
 {
