@@ -251,9 +251,9 @@ namespace Jalnora.SELDAZO.Common
 
 		/// <summary>
 		/// Uses Add, so it throws if the dictionary already has ControlType, EditAutocomplete or
-		/// InputType; call it only on a fresh dictionary.
+		/// InputType; call it only on a fresh dictionary. Public: part 008's filters set their edit controls through it.
 		/// </summary>
-		private static void SetEditControlInfo(Dictionary<string, object> properties)
+		public static void SetEditControlInfo(Dictionary<string, object> properties)
 		{
 			properties.Add("ControlType", (int)eControlType.Edit);
 			properties.Add("EditAutocomplete", (int)eAutocomplete.No);

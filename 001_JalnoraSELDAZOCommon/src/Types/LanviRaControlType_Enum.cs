@@ -127,6 +127,9 @@ namespace Jalnora.SELDAZO.Common.Types
         [Description("SELDAZOSliderWeb")]
         SELDAZOSliderWeb = 443,
         [Description("SELDAZOSplitDateInput")]
-        SELDAZOSplitDateInput = 444
+        SELDAZOSplitDateInput = 444,
+        // Added for part 008 (GarmeLin.SELDAZO.Common): the radio buttons a filter's dynamic values fill, turned into static ones.
+        [Description("Dynamic Radio Button")]
+        DynamicRadioButton = 445
     }
 }

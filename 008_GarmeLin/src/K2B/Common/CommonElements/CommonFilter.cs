@@ -409,7 +409,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements {
 		public void GenerateMultipleFiltersInicialization(StringBuilder sb) {
 			foreach (CommonFilterAttribute var in GetIItems().OfType<CommonFilterAttribute>()) {
 				if (var.GetFilterType() == FilterType.MULTIPLE_VALUES) {
-					var.GenerateMultipleFiltersInitialization(sb);
+					var.AppendMultipleFilterInitializationCode(sb);
 				}
 			}
 		}

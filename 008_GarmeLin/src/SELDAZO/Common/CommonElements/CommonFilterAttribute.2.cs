@@ -65,7 +65,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// The selected description is display only; SetEditControlInfo receives this
 			// dictionary before it is passed to the variable.
 			Dictionary<string, object> prop = new Dictionary<string, object> { { "readonly", true } };
-			SetEditControlInfo(prop);
+			MultipleFilterHelper.SetEditControlInfo(prop);
 			sb.Append(Artech.Genexus.Common.Helpers.WebForm.Variable(MultipleTagsCollectionSelectedDescriptionVariable, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsSelectedDescriptionVariableClass"), properties: prop));
 			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
 			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
@@ -171,16 +171,16 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				// value of any other type throws InvalidCastException. After the first branch
 				// rewrites the value to Combo, the second check cannot match, so at most one
 				// conversion happens.
-				if  ((int)varProps["ControlType"] ==  (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.DynamicCombo)
+				if  ((int)varProps["ControlType"] ==  (int)LanviRaControlType_Enum.DynamicComboBox)
 				{
 					transform =true;
-					varProps["ControlType"] = (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.Combo;
+					varProps["ControlType"] = (int)LanviRaControlType_Enum.ComboBox;
 				}
 
-				if ((int)varProps["ControlType"] == (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.DynamicRadioButtons)
+				if ((int)varProps["ControlType"] == (int)LanviRaControlType_Enum.DynamicRadioButton)
 				{
 					transform =true;
-					varProps["ControlType"] = (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.RadioButtons;
+					varProps["ControlType"] = (int)LanviRaControlType_Enum.RadioButton;
 				}
 
 				if (transform)
@@ -333,7 +333,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					Helper.AddVariable(varDefinitions, CollectionItemVariableName, Variables.Basic(CollectionItemVariableName, CollectionItemVariableName, eDBType.LONGVARCHAR));
 					// Suggest multi-selection additionally keeps pending, not yet confirmed,
 					// values in a separate string collection.
-					if ((int)this.GetControlInfo().ControlType == (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.SUGGESTMULTISELECTION)
+					if ((int)this.GetControlInfo().ControlType == (int)LanviRaControlType_Enum.SuggestMultipleInput)
 					{
 						prop = new Dictionary<string, object> { { "AttCollection", true } };
 						Helper.AddVariable(varDefinitions, GetSuggestPendingValuesVariableName(), Variables.Basic(GetSuggestPendingValuesVariableName(), GetSuggestPendingValuesVariableName(), eDBType.LONGVARCHAR, 0, 0, false, prop));
@@ -437,7 +437,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// Slider.
 			if (GetNumericRangeType() != NumericRangeType_Enum.NoNumericRange)
 			{
-				Dictionary<string, object> prop = new Dictionary<string, object> { { "ControlType", (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.Combo } };
+				Dictionary<string, object> prop = new Dictionary<string, object> { { "ControlType", (int)LanviRaControlType_Enum.ComboBox } };
 				Helper.AddVariable(varDefinitions, GetNumericRangeVariableName(), Variables.Basic(GetNumericRangeVariableName(), LanviRa.Utils.Variables.DefaultDescription, eDBType.VARCHAR, 50, null, null, prop));
 				Helper.AddVariable(varDefinitions, GetRangeSetItemVariableName(), Artech.Genexus.Common.Helpers.Variables.Sdt(GetRangeSetItemVariableName(), "SELDAZONumericRangeSet.Item"));
 				AddRangeListVariables(varDefinitions);
@@ -471,7 +471,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			if (GetDateRangeType() == DateRangeType_Enum.QUICKDATE || GetDateRangeType() == DateRangeType_Enum.RANGESET)
 			{
 
-				Dictionary<string, object> prop = new Dictionary<string, object> { { "ControlType", (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.Combo } };
+				Dictionary<string, object> prop = new Dictionary<string, object> { { "ControlType", (int)LanviRaControlType_Enum.ComboBox } };
 				Helper.AddVariable(varDefinitions, GetDateRangeVariableName(), Variables.Basic(GetDateRangeVariableName(), LanviRa.Utils.Variables.DefaultDescription, eDBType.VARCHAR, 50, null, null, prop));
 				if (GetDateRangeType() == DateRangeType_Enum.RANGESET)
 				{

@@ -369,7 +369,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			}
 		}
 
-		private void AppendMultipleFilterInitializationCode(StringBuilder sb)
+		internal void AppendMultipleFilterInitializationCode(StringBuilder sb)
 		{
 			// The selection collection is recreated before the defaults are added, so values from
 			// an earlier selection never carry over. Fixed defaults are added first, then the
@@ -498,7 +498,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					sb.AppendLine("&ControlsListItem = new SELDAZOControlsList.ControlsListItem()");
 					sb.AppendLine(string.Format("&ControlsListItem.AttachedControl = {0}.InternalName", VariableName));
 					sb.AppendLine(string.Format("&ControlsListItem.Html = {0}", GetContextualHelpValue()));
-					if (Helper.ItemHelper.IsDynamicControlInfo(this) || Helper.ItemHelper.IsControlInfo(this, ControlInfoType.Static))
+					if (Helper.ItemHelper.IsDynamicControlInfo(this) || Helper.ItemHelper.IsControlInfo(this, (int)Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.ComboBox))
 						sb.AppendLine("&ControlsListItem.Position = \"up\"");
 					sb.AppendLine("&ControlsList.Add(&ControlsListItem)");
 				}

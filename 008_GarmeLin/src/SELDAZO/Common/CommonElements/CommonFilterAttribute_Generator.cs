@@ -58,7 +58,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					}
 					// The grid refresh call must come after the range update so the grid reads the
 					// new from/to values.
-					AppendGridRefreshCallAfterFilterChange(sb);
+					GetRelatedGrid().AppendForceRefresh(sb);
 					sb.AppendLine("EndEvent");
 				}
 			}
@@ -84,7 +84,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				{
 					sb.AppendLine(GeneratePreviousValueAssignment());
 				}
-				AppendGridRefreshCallAfterFilterChange(sb);
+				GetRelatedGrid().AppendForceRefresh(sb);
 				sb.AppendLine("EndEvent");
 			}
 		}
@@ -108,7 +108,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				{
 					sb.AppendLine(GeneratePreviousValueAssignment());
 				}
-				AppendGridRefreshCallAfterFilterChange(sb);
+				GetRelatedGrid().AppendForceRefresh(sb);
 				sb.AppendLine("EndEvent");
 			}
 		}
@@ -383,7 +383,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			{				
 				sb.AppendLine("Event " + GetName() + ".ControlValueChanged");
 
-				AppendGridRefreshCallAfterFilterChange(sb);
+				GetRelatedGrid().AppendForceRefresh(sb);
 
 				sb.AppendLine("EndEvent");
 			}
