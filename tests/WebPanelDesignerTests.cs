@@ -47,6 +47,8 @@ namespace Tests
 
             // 006's web dynamic layout designer is a dynamic layout generator, so 002 declares the web layout object kind.
             Assert.Contains("object kind DynamicLayoutWeb (WebPanel)", output);
+            // 003 loads both UI entry points of the web panel designers (007).
+            Assert.DoesNotContain("Could not load Jalnora.SELDAZO.WebPanelBuilderGen.UI", output);
             Assert.Contains("Opened FormDesignerPart of CustomerList in Jalnora.SELDAZO.ObjectDesigner.UI.Editors.FormDesignerEditor", output);
             Assert.Contains("Ran UpdateRelatedPanels", output);
             Assert.Contains("Saved CustomerList", output);

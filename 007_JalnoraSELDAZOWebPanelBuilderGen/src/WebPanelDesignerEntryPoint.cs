@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Jalnora.Architecture.UI.Framework.Services;
+using Artech.Architecture.UI.Framework.Services;
 
 using LanviRa.Utils.UI;
 

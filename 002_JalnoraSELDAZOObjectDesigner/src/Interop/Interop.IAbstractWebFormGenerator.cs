@@ -158,6 +158,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         Structure,
         Table,
         WebDataProvider,
+        // Added for part 007 (Jalnora.SELDAZO.WebPanelBuilderGen.UI), whose code uses these values.
+        ModeMember,
+        NoDatasource,
     }
 
     /// <summary>

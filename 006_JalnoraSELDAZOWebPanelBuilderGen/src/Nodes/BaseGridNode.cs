@@ -644,6 +644,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return useSDT || useKeys;
         }
 
+        /// <summary>A selection summary shows the selected rows, so a grid can have one when its rows are selected.</summary>
+        public bool SupportsSelectionSummary()
+        {
+            return ShouldIncludeRowSelection();
+        }
+
         /// <summary>Row selection with the current (not deprecated) multirow logic.</summary>
         public bool ShouldGenerateNewRowSelection()
         {

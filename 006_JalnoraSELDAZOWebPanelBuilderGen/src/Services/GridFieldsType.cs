@@ -11,6 +11,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
     {
         Attribute,
         Variable,
-        StructItem
+        StructItem,
+        // Added for part 007 (Jalnora.SELDAZO.WebPanelBuilderGen.UI), whose code uses this value.
+        GenericAttributes
     }
 }

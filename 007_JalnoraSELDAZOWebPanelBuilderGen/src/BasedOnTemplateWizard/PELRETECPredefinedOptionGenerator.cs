@@ -122,7 +122,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
         {
             WebFormNode webFormNode = (WebFormNode)fdPart.RootElement;
 
-            if (result.Interaction == InteractionType.GridSetup)
+            if (result.Interaction == InteractionType.List)
             {
                 var listPredefinedOption = ListPredefinedOptions().Find(po => po.Name == optionCode);
                 if (listPredefinedOption != null)
@@ -130,7 +130,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
                     ApplyListOption(listPredefinedOption, result.BaseObject, webFormNode);
                 }
             }
-            else if (result.Interaction == InteractionType.DetailInstance)
+            else if (result.Interaction == InteractionType.Detail)
             {
                 var detailPredefinedOption = DetailPredefinedOptions().Find(po => po.Name == optionCode);
                 if (detailPredefinedOption != null)
@@ -138,7 +138,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
                     ApplyDetailOption(detailPredefinedOption, result.BaseObject, webFormNode);
                 }
             }
-            else if (result.Interaction == InteractionType.CreateUpdateForm)
+            else if (result.Interaction == InteractionType.Edit)
             {
                 var editPredefinedOption = EditDataPredefinedOptions().Find(po => po.Name == optionCode);
                 if (editPredefinedOption != null)
@@ -164,7 +164,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
         {
             DynamicLayoutDefinition dynamicLayoutDefinition = GetDynamicLayoutDefinition(predefinedOption.DynamicLayoutQualifiedName, webFormNode.Model);
 
-            InstanceNodeCreationService.GenerateGridStructure(webFormNode, GetDataSource(baseObject), baseObject, GridFieldsType.Attributes, predefinedOption.GridControlRender, dynamicLayoutDefinition);
+            InstanceNodeCreationService.GenerateGridStructure(webFormNode, GetDataSource(baseObject), baseObject, GridFieldsType.Attribute, predefinedOption.GridControlRender, dynamicLayoutDefinition);
 
             // Takes the first BaseGridNode child, which is the grid generated just above.
             BaseGridNode gridNode = GetBaseGridNode(webFormNode);
@@ -201,7 +201,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
             // grid kinds ignore this setting.
             if (predefinedOption.SetHorizontalScroll == true && gridNode is GridNode)
             {
-                (gridNode as GridNode).GetChildByType<GridColumnsNode>().HorizontalScroll = HorizontalScrollEnum.Yes;
+                (gridNode as GridNode).GetChildByType<GridColumnsNode>().HorizontalScroll = HorizontalScrollEnum.Scroll;
             }
 
             // A selection summary is generated only when row selection is also on, and it forces
@@ -231,7 +231,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
 
             // Sorting is applied after the filters, and it replaces any orders the generated grid
             // already had.
-            if (predefinedOption.SortOnlyBy != ListPredefinedOptionMetadata.SortOnlyByValue.NotSet)
+            if (predefinedOption.SortOnlyBy != ListPredefinedOptionMetadata.SortOnlyByValue.Default)
             {
                 SetSortOnlyBy(gridNode, baseObject, predefinedOption.SortOnlyBy);
             }
@@ -262,7 +262,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
         {
             // Local helper that adds one order entry for a transaction attribute in the given
             // direction.
-            void AddOrderBy(OrdersNode ordersNode, Genexus.Common.Parts.TransactionAttribute trnAtt, OrderDirection_Enum direction)
+            void AddOrderBy(OrdersNode ordersNode, Artech.Genexus.Common.Parts.TransactionAttribute trnAtt, OrderDirection_Enum direction)
             {
                 SimpleOrderNode orderNode = new SimpleOrderNode(ordersNode, gridNode.FormDesignerPart)
                 {
@@ -273,9 +273,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
                 ordersNode.AddNewChild(orderNode);
             }
 
-            if (baseObject is Genexus.Common.Objects.Transaction)
+            if (baseObject is Artech.Genexus.Common.Objects.Transaction)
             {
-                Genexus.Common.Objects.Transaction trn = baseObject as Genexus.Common.Objects.Transaction;
+                Artech.Genexus.Common.Objects.Transaction trn = baseObject as Artech.Genexus.Common.Objects.Transaction;
 
                 OrdersNode ordersNode = gridNode.GetChildByType<OrdersNode>();
                 if (ordersNode == null)
@@ -290,7 +290,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
 
                 if (sortOnlyBy == ListPredefinedOptionMetadata.SortOnlyByValue.DAAscending)
                 {
-                    Genexus.Common.Parts.TransactionAttribute descriptionAttribute = trn.Structure.Root.DescriptionAttribute;
+                    Artech.Genexus.Common.Parts.TransactionAttribute descriptionAttribute = trn.Structure.Root.DescriptionAttribute;
 
                     // With no description attribute, the orders node stays empty instead of
                     // keeping the old orders.
@@ -304,7 +304,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
                     // First throws InvalidOperationException when no root-level attribute has a
                     // time-based type. When there are several, the earliest one in structure order
                     // is used.
-                    Genexus.Common.Parts.TransactionAttribute timeBasedAttribute = trn.Structure.Root.Attributes.First(att => Helpers.IsTimeBasedTypedObject(att.Attribute));
+                    Artech.Genexus.Common.Parts.TransactionAttribute timeBasedAttribute = trn.Structure.Root.Attributes.First(att => Jalnora.SELDAZO.Common.Helpers.Helpers.IsTimeBasedTypedObject(att.Attribute));
                     AddOrderBy(ordersNode, timeBasedAttribute, OrderDirection_Enum.Descending);
                 }
             }
@@ -398,7 +398,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
             }
 
             // The fifth argument is true exactly when no dynamic layout was found.
-            InstanceNodeCreationService.GenerateAttributesStructure(attributesDesignerNode, GetDataSource(baseObject), baseObject, GridFieldsType.Attributes, dynamicLayoutDefinition == null, dynamicLayoutDefinition);
+            InstanceNodeCreationService.GenerateAttributesStructure(attributesDesignerNode, GetDataSource(baseObject), baseObject, GridFieldsType.Attribute, dynamicLayoutDefinition == null, dynamicLayoutDefinition);
 
             AttributesNode attsNode = GetAttributesNode(webFormNode);
 
@@ -414,9 +414,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
 
             // Transactions need the primary key passed in, and they are also the fallback for
             // unrecognized base objects. In that fallback the cast gives null.
-            if (datasource == Datasource_Enum.TransactionMember)
+            if (datasource == Datasource_Enum.Transaction)
             {
-                SetParmRule(webFormNode.KBObject as Genexus.Common.Objects.WebPanel, baseObject as Genexus.Common.Objects.Transaction);
+                SetParmRule(webFormNode.KBObject as Artech.Genexus.Common.Objects.WebPanel, baseObject as Artech.Genexus.Common.Objects.Transaction);
             }
         }
 
@@ -425,7 +425,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
         /// replaced. For primary key CustomerId, OrderId, it prepends
         /// "parm(In:CustomerId,In:OrderId);" on its own line before the existing rules.
         /// </summary>
-        private void SetParmRule(Genexus.Common.Objects.WebPanel webPanel, Genexus.Common.Objects.Transaction transaction)
+        private void SetParmRule(Artech.Genexus.Common.Objects.WebPanel webPanel, Artech.Genexus.Common.Objects.Transaction transaction)
         {
             string source = webPanel.Rules.Source;
 
@@ -456,7 +456,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
         /// </summary>
         public void ApplyEditDataOption(EditDataPredefinedOptionMetadata predefinedOption, KBObject baseObject, WebFormNode webFormNode)
         {
-            InstanceNodeCreationService.GenerateAttributesStructure(webFormNode, GetDataSource(baseObject), baseObject, GridFieldsType.EditableAttributes, true, null);
+            InstanceNodeCreationService.GenerateAttributesStructure(webFormNode, GetDataSource(baseObject), baseObject, GridFieldsType.Attribute, true, null);
             AttributesNode attsNode = GetAttributesNode(webFormNode);
 
             // Generated variables may come out read-only, but an edit form needs every one of them
@@ -481,7 +481,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
 
             // The confirm action is added before cancel, so it is placed first. Captions are
             // message-key names, not literal text.
-            ActionNode eventAction = new ActionNode(attsNode, attsNode.FormDesignerPart) { Caption = "GX_BtnEnter", Tooltip = "GX_BtnEnter", ElementRelativePosition = ElementRelativePositionEnum.Inside };
+            ActionNode eventAction = new ActionNode(attsNode, attsNode.FormDesignerPart) { Caption = "GX_BtnEnter", Tooltip = "GX_BtnEnter", ElementRelativePosition = ElementRelativePositionEnum.NewRow };
             ActionNode cancelAction = new ActionNode(attsNode, attsNode.FormDesignerPart) { Caption = "GX_BtnCancel", Tooltip = "GX_BtnCancel", Theme = new ObjectDesigner.Types.ClassType(attsNode.Model, "Button_Standard") };
 
             attsNode.AddNewChild(eventAction);
@@ -532,7 +532,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
                 KBObject KBObject_DynMap = KBObject.Get(model, ObjClass.WebPanel, new QualifiedName(dinamiclayoutQualifiedName));
                 if (KBObject_DynMap != null)
                 {
-                    return DynamicLayoutFinderHelper.GetDynamicLayoutDefinitionFromDynamicLayoutObject(KBObject_DynMap, WebPanelDesignerDynamicLayoutEntryPoint._Id);
+                    return DynamicLayoutFinderHelper.GetDynamicLayoutDefinitionFromDynamicLayoutObject(KBObject_DynMap, Jalnora.SELDAZO.WebPanelBuilderGen.WebPanelDesignerDynamicLayoutEntryPoint._Id);
                 }
             }
             return null;
@@ -540,7 +540,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
 
         /// <summary>
         /// GenericAttributes on a transaction maps to ModeMember, and every other field type maps
-        /// to TransactionMember. Unknown object kinds give NoDatasource.
+        /// to Transaction. Unknown object kinds give NoDatasource.
         /// </summary>
         public static Datasource_Enum GetDataSourceEnum(KBObject kbObject, GridFieldsType fieldsType)
         {
@@ -552,7 +552,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
                         return Datasource_Enum.ModeMember;
                     }
 
-                    return Datasource_Enum.TransactionMember;
+                    return Datasource_Enum.Transaction;
 
                 case DataProvider _:
                     return Datasource_Enum.DataProvider;
@@ -569,16 +569,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
         }
 
         /// <summary>
-        /// NoDatasource is mapped to TransactionMember, so the generation services always receive a
+        /// NoDatasource is mapped to Transaction, so the generation services always receive a
         /// concrete datasource.
         /// </summary>
         private Datasource_Enum GetDataSource(KBObject baseObject)
         {
-            Datasource_Enum dataSourceEnum = GetDataSourceEnum(baseObject, GridFieldsType.Attributes);
+            Datasource_Enum dataSourceEnum = GetDataSourceEnum(baseObject, GridFieldsType.Attribute);
 
             if (dataSourceEnum == Datasource_Enum.NoDatasource)
             {
-                return Datasource_Enum.TransactionMember;
+                return Datasource_Enum.Transaction;
             }
 
             return dataSourceEnum;

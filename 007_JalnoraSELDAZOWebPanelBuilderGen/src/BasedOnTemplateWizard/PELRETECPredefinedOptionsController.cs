@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Jalnora.Architecture.Common.Entities;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
@@ -18,13 +17,15 @@ using LanviRa.Utils.UI.Controls;
 using LanviRa.Utils.UI.HtmlWizard;
 using LanviRa.Utils.UI.HtmlWizard.PredefinedOptions;
 using LanviRa.Resources;
-using PELRETEC = Jalnora.Genexus.Common.Objects;
-using Jalnora.Common.Properties;
+using PELRETEC = Artech.Genexus.Common.Objects;
+using Artech.Common.Properties;
 using LanviRa.Utils.UI.HtmlWizard.InteractionSelection;
 using LanviRa.Utils.PredefinedOptionsWizard;
 using Result = LanviRa.Utils.PredefinedOptionsWizard.Result;
 using WizardPredefinedOption = LanviRa.Utils.UI.HtmlWizard.PredefinedOptions.WizardPredefinedOption;
 using System.Xml.Serialization;
+
+using Messages = LanviRa.Resources.Messages;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
 {
@@ -36,11 +37,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
 
 		protected override bool ShowPredefinedOptionBasedOnDefinition(GenericPredefinedOptionMetadata predefinedOption)
 		{
-			// A list template is shown only if every layout it names exists in the model, a Grill
+			// A list template is shown only if every layout it names exists in the model, a DynamicLayout
 			// render also names a dynamic layout, and the detailed-filter rule passes; other kinds
 			// are always shown.
 			return predefinedOption is ListPredefinedOptionMetadata listPredefinedOption
-				? ValidateWebPanelQualifiedName(listPredefinedOption.GridBasicLayoutQualifiedName) && ValidateWebPanelQualifiedName(listPredefinedOption.WebPanelBasicLayoutQualifiedName) && ValidateWebPanelQualifiedName(listPredefinedOption.DynamicLayoutQualifiedName) && (listPredefinedOption.GridControlRender != GridRenderEnum.Grill || listPredefinedOption.DynamicLayoutQualifiedName != null) && ValidateHasDetailedFilters(listPredefinedOption)
+				? ValidateWebPanelQualifiedName(listPredefinedOption.GridBasicLayoutQualifiedName) && ValidateWebPanelQualifiedName(listPredefinedOption.WebPanelBasicLayoutQualifiedName) && ValidateWebPanelQualifiedName(listPredefinedOption.DynamicLayoutQualifiedName) && (listPredefinedOption.GridControlRender != GridRenderEnum.DynamicLayout || listPredefinedOption.DynamicLayoutQualifiedName != null) && ValidateHasDetailedFilters(listPredefinedOption)
 				: true;
 		}
 
@@ -109,7 +110,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
 			if (result.Interaction == InteractionType.Detail)
 				return PELRETECPredefinedOptionGenerator.OptionGenerator.DetailPredefinedOptions();
 
-			if (result.Interaction == InteractionType.EditData)
+			if (result.Interaction == InteractionType.Edit)
 				return PELRETECPredefinedOptionGenerator.OptionGenerator.EditDataPredefinedOptions();
 
 			if (result.Interaction == InteractionType.Wizard)
@@ -251,7 +252,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
 		[XmlAttribute("CollapsibleCard")] public bool CollapsibleCard = false;
 		[XmlAttribute("GridControlRender")] public GridRenderEnum GridControlRender;
 		/// <summary>
-		/// Required for templates whose GridControlRender is Grill; without it the template is
+		/// Required for templates whose GridControlRender is DynamicLayout; without it the template is
 		/// hidden.
 		/// </summary>
 		[XmlAttribute("DynamicLayoutQualifiedName")] public string DynamicLayoutQualifiedName = null;

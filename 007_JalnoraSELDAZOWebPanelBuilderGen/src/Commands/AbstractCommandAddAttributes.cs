@@ -1,7 +1,7 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Core.UI.Dialogs;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
+using Artech.Core.UI.Dialogs;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
@@ -9,6 +9,8 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard;
 using System.Windows.Forms;
+
+using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 {
@@ -38,7 +40,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 		{
 			get
 			{
-				return GridFieldsType.Attributes;
+				return GridFieldsType.Attribute;
 			}
 		}
 
@@ -111,7 +113,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 				selectGridFieldControl.ShowDialog();
 				if (selectGridFieldControl.DialogResult == DialogResult.OK)
 				{
-					gridFieldsType = ((!selectGridFieldControl.UseAttributes) ? GridFieldsType.VariableStructure : GridFieldsType.Attributes);
+					gridFieldsType = ((!selectGridFieldControl.UseAttributes) ? GridFieldsType.Variable : GridFieldsType.Attribute);
 				}
 				else
 				{

@@ -1,9 +1,9 @@
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Core.UI.Dialogs;
-using Jalnora.Genexus.Common;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
+using Artech.Core.UI.Dialogs;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
@@ -14,6 +14,8 @@ using System.Windows.Forms;
 using Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
+
+using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 {
@@ -38,7 +40,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 		{
 			get
 			{
-				return GridFieldsType.VariableStructure;
+				return GridFieldsType.Variable;
 			}
 		}
 
@@ -74,7 +76,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 			else
 			{
 				// Default render, replaced only when the render dialog returns OK.
-				GridRenderEnum renderEnum = GridRenderEnum.Show;
+				GridRenderEnum renderEnum = GridRenderEnum.Grid;
 				SelectObjectOptions selectObjectOptions = new SelectObjectOptions
 				{
 					MultipleSelection = false
@@ -118,7 +120,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 					selectGridFieldControl.ShowDialog();
 					if (selectGridFieldControl.DialogResult == DialogResult.OK)
 					{
-						gridFieldsType = ((!selectGridFieldControl.UseAttributes) ? GridFieldsType.VariableStructure : GridFieldsType.Attributes);
+						gridFieldsType = ((!selectGridFieldControl.UseAttributes) ? GridFieldsType.Variable : GridFieldsType.Attribute);
 					}
 					else
 					{

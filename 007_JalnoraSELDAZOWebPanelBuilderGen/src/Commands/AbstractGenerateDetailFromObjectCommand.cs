@@ -4,9 +4,12 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
+using IGenerateFromKBObjectImplementation = Jalnora.SELDAZO.ObjectDesigner.UI.Commands.IGenerateFromKBObjectImplementation;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using System;
 using System.Windows.Forms;
+
+using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 {
@@ -23,7 +26,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
             bool flag = true;
             // Non data type sources never see the field dialog, so they always use domain based
             // attributes.
-            GridFieldsType attType = GridFieldsType.DomainBasedAttributes;
+            GridFieldsType attType = GridFieldsType.Attribute;
             bool showUseStandardAttributes = true;
             DynamicLayoutDefinition layoutDefinition = null;
 
@@ -31,8 +34,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
             CommandHelpers.CheckResourcesVersion(obj.Model);
 
             #region Select Generator
-            // Responsive models get the modern generator and all others the legacy one.
-            WebFormGenerators_Enum generator = LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.IsResponsive(obj.Model) ? WebFormGenerators_Enum.Modern : WebFormGenerators_Enum.Legacy;
+            // Responsive models get the responsive generator and all others the legacy one.
+            WebFormGenerators_Enum generator = LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.IsResponsive(obj.Model) ? WebFormGenerators_Enum.Responsive : WebFormGenerators_Enum.Legacy;
             if (flag)
             {
                 SelectAttributesRenderDialog d = new SelectAttributesRenderDialog(obj.Model, generator);
@@ -61,8 +64,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
                 if (selectGridFieldControl.DialogResult == DialogResult.OK)
                 {
                     attType = selectGridFieldControl.UseAttributes ?
-                        GridFieldsType.DomainBasedAttributes :
-                        GridFieldsType.GridBasedFields;
+                        GridFieldsType.Attribute :
+                        GridFieldsType.Variable;
 
                 }
                 else

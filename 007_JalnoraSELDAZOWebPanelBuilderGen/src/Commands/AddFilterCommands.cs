@@ -7,7 +7,6 @@ using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.GenerationProcess;
 using LanviRa.Resources;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
@@ -27,12 +26,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
         public override string Category => null;
 
         /// <summary>
-        /// A plain attribute filter goes to the Search area; the ColumnTitle subclass overrides
+        /// A plain attribute filter goes to the detailed section; the column header subclass overrides
         /// only this and the text.
         /// </summary>
         protected override FilterDisplayIn_Enum GetDesiredDisplayInValue()
 		{
-			return FilterDisplayIn_Enum.Search;
+			return FilterDisplayIn_Enum.DetailedSection;
 		}
 
 		#endregion
@@ -54,7 +53,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 
         protected override FilterDisplayIn_Enum GetDesiredDisplayInValue()
 		{
-			return FilterDisplayIn_Enum.ColumnTitle;
+			return FilterDisplayIn_Enum.ColumnHeader;
 		}
 
 		#endregion
@@ -76,7 +75,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 
 		protected override FilterDisplayIn_Enum GetDesiredDisplayInValue()
 		{
-			return FilterDisplayIn_Enum.Search;
+			return FilterDisplayIn_Enum.DetailedSection;
 		}
 
 		#endregion
@@ -99,7 +98,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 
         protected override FilterDisplayIn_Enum GetDesiredDisplayInValue()
 		{
-			return FilterDisplayIn_Enum.ColumnTitle;
+			return FilterDisplayIn_Enum.ColumnHeader;
 		}
 
 		#endregion
@@ -129,7 +128,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 
 		public bool IsAvailableForNode (BaseDesignerNode node)
 		{
-			// The check is per placement, so a Search filter and a ColumnTitle filter on the same
+			// The check is per placement, so a detailed-section filter and a column-header filter on the same
 			// column can both exist, but a duplicate in one placement cannot.
 			return !GridActionsService.FilterExists(node, GetDesiredDisplayInValue());
 		}

@@ -1,7 +1,7 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Common.Properties;
-using Jalnora.Core.UI.Dialogs;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Framework.Commands;
+using Artech.Common.Properties;
+using Artech.Core.UI.Dialogs;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using LanviRa.Utils;

@@ -1,5 +1,5 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using System;
@@ -45,7 +45,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 		{
 			get
 			{
-				return GridFieldsType.SDT;
+				return GridFieldsType.StructItem;
 			}
 		}
 	}

@@ -1,6 +1,6 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Core.UI.Dialogs;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Framework.Commands;
+using Artech.Core.UI.Dialogs;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using LanviRa.Utils;
@@ -41,7 +41,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 		{
 			get
 			{
-				return GridFieldsType.SDT;
+				return GridFieldsType.StructItem;
 			}
 		}
 	}

@@ -1,12 +1,12 @@
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Core.UI.Dialogs;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
+using Artech.Core.UI.Dialogs;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using System.Windows.Forms;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands

@@ -88,7 +88,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 
         protected override Datasource_Enum SelectedDatasource
         {
-            get { return Datasource_Enum.ObjectSDT; }
+            get { return Datasource_Enum.SDT; }
         }
     }
 
@@ -109,14 +109,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 
         protected override Datasource_Enum SelectedDatasource
         {
-            get { return Datasource_Enum.ObjectBC; }
+            get { return Datasource_Enum.BusinessComponent; }
         }
 
         protected override bool ObjectFilter(IKBObject kbObject)
         {
             // Transactions without the business component property are hidden from the dialog, and
             // any base filter still applies.
-            return Jalnora.Genexus.Common.Properties.TRN.GetBusinessComponent(kbObject.Object) && base.ObjectFilter(kbObject) ;
+            return Artech.Genexus.Common.Properties.TRN.GetBusinessComponent(kbObject.Object) && base.ObjectFilter(kbObject) ;
         }
     }
 }

@@ -7,6 +7,8 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using System.Windows.Forms;
 
+using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
+
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 {
     /// <summary>
@@ -40,12 +42,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 
             // Default grid content is offered only for detail grids, or for main and standard
             // grids that have a base transaction.
-            bool showUseStandardAttributes = gridNode.GridType == BaseGridNode.GridType_Enum.Detail ||
-                                    gridNode.GridType == BaseGridNode.GridType_Enum.DetailEditable || 
-                                    ((gridNode.GridType == BaseGridNode.GridType_Enum.Main || gridNode.GridType == BaseGridNode.GridType_Enum.Standard) && gridNode.BaseTrn != null);
+            bool showUseStandardAttributes = gridNode.GridType == BaseGridNode.GridType_Enum.DataProviderGrid ||
+                                    gridNode.GridType == BaseGridNode.GridType_Enum.SDTGrid || 
+                                    ((gridNode.GridType == BaseGridNode.GridType_Enum.WithBaseTable || gridNode.GridType == BaseGridNode.GridType_Enum.Undefined) && gridNode.BaseTrn != null);
 
-            SelectGridRenderDialog dialog = new SelectGridRenderDialog(node.FormDesignerPart.Model, generator, showWebComponentObject: true,
-                                                                         showUseStandardAttributes: true, showUseDefaultGridContent: showUseStandardAttributes);
+            SelectGridRenderDialog dialog = new SelectGridRenderDialog(node.FormDesignerPart.Model, generator, showFreeStyleGrid: true,
+                                                                         showDynamicLayouts: true, showGrid: showUseStandardAttributes);
             dialog.ShowDialog();
             if (dialog.DialogResult == DialogResult.OK)
             {

@@ -3,8 +3,6 @@ using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Framework.Commands;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Objects.Procedure;
-using Jalnora.SELDAZO.ObjectDesigner.Attributes;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
@@ -12,6 +10,8 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using LanviRa.Resources;
 using System.Windows.Forms;
+
+using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 {

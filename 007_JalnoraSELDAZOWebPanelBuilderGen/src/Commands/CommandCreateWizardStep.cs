@@ -8,6 +8,8 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using LanviRa.Resources;
 using System.Windows.Forms;
 
+using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
+
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 {
     /// <summary>
@@ -61,10 +63,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 // The data type is read again because it may have just been set above.
-                SelectSDTItemsForWizardStep f = new SelectSDTItemsForWizardStep(WizardActionsService.GetWizardSDT(wizardNode));
+                SelectSDTItemsForWizardStep f = new SelectSDTItemsForWizardStep(node.FormDesignerPart.Model, WizardActionsService.GetWizardSDT(wizardNode));
                 if (f.ShowDialog() == DialogResult.OK)
                 {
-                    Jalnora.Genexus.Common.Objects.WebPanel createdNode = WizardActionsService.CreateWizardStep(wizardNode, dialog.SelectedName, f.SelectedItems, f.IsEditableStep);
+                    Artech.Genexus.Common.Objects.WebPanel createdNode = WizardActionsService.CreateWizardStep(wizardNode, dialog.WebPanelToCreate.Name, f.SelectedItems, f.IsEditableStep);
                     
                     OpenDocumentOptions ops = new OpenDocumentOptions() { ActivateWindow = true };
                     // The new step opens in its own editor window with focus.

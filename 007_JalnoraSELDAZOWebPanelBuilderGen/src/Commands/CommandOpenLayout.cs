@@ -33,7 +33,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 
         public void Exec(BaseDesignerNode node, CommandData cmdData)
         {
-            Jalnora.Architecture.Common.Objects.KBObjectReference layoutObject = null;
+            Artech.Architecture.Common.Objects.KBObjectReference layoutObject = null;
             // Only these two node types carry a layout; on other nodes the command does nothing.
             if (node is LayoutContentNode)
             {

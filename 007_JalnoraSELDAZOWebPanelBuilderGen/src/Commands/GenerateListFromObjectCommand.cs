@@ -1,15 +1,18 @@
 using System;
+using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
+using IGenerateFromKBObjectImplementation = Jalnora.SELDAZO.ObjectDesigner.UI.Commands.IGenerateFromKBObjectImplementation;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using LanviRa.Utils.PropertiesDefinition;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Artech.Common.Properties;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Architecture.Common.Descriptors;
+
+using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 {
@@ -27,7 +30,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
         /// Default grid content when no dialog overrides it: Transaction keeps Attributes,
         /// DataProvider uses Structure and SDT uses OnlyAttribute.
         /// </summary>
-        protected virtual GridFieldsType GridFieldsType => GridFieldsType.Attributes;
+        protected virtual GridFieldsType GridFieldsType => GridFieldsType.Attribute;
         public Guid ObjectFromType => AbstractCommandAddGrid.GetSelectedKBObjectDescriptor(SelectedDatasource).Id;
 
 		public void Execute (KBObject obj)
@@ -36,12 +39,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
             // continues whatever it returns.
             CommandHelpers.CheckResourcesVersion(obj.Model);
 
-            GridRenderEnum gridRender = GridRenderEnum.Plain;
+            GridRenderEnum gridRender = GridRenderEnum.Grid;
             DynamicLayoutDefinition selectedLayout = null;
 
             // The layout type follows the model's responsive setting, so the render dialog only
             // offers layouts for the generator the model uses.
-            WebFormGenerators_Enum layoutType = WebFormDefaultsProperty.IsResponsive(obj.Model) ? WebFormGenerators_Enum.ThemesWebPanels : WebFormGenerators_Enum.FlowLayout;
+            WebFormGenerators_Enum layoutType = WebFormDefaultsProperty.IsResponsive(obj.Model) ? WebFormGenerators_Enum.WebPanelGenerator : WebFormGenerators_Enum.LayoutGenerator;
 
             bool continueWizard = true;
 			// Always true at this point, so the grid render dialog is always shown first.
@@ -79,7 +82,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 				{
                     // Cancelling this second dialog also aborts, even after a render was picked,
                     // so nothing is created.
-                    gridFieldsType = selectGridFieldControl.UseAttributes ? GridFieldsType.Attributes : GridFieldsType.Structure;
+                    gridFieldsType = selectGridFieldControl.UseAttributes ? GridFieldsType.Attribute : GridFieldsType.StructItem;
                 }
 				else
 					continueWizard = false;
@@ -90,7 +93,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 				// Reached only when every dialog shown returned OK; the new panel is then opened
 				// in the editor straight away.
 				WebPanel pWebPanel = ObjectCreationService.CreateWebPanelWithGrid(obj, gridFieldsType, gridRender, selectedLayout, SelectedDatasource);
-				UIServices.DocumentManager.OpenDocument(pWebPanel, new Architecture.UI.Framework.Services.OpenDocumentOptions());
+				UIServices.DocumentManager.OpenDocument(pWebPanel, new Artech.Architecture.UI.Framework.Services.OpenDocumentOptions());
 			}
 		}
 	}
@@ -130,7 +133,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 
         protected override Datasource_Enum SelectedDatasource => Datasource_Enum.DataProvider;
 
-        protected override GridFieldsType GridFieldsType => GridFieldsType.Structure;
+        protected override GridFieldsType GridFieldsType => GridFieldsType.StructItem;
     }
 
 	/// <summary>
@@ -150,7 +153,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 
         protected override Datasource_Enum SelectedDatasource => Datasource_Enum.SDT;
 
-        protected override GridFieldsType GridFieldsType => GridFieldsType.OnlyAttribute;
+        protected override GridFieldsType GridFieldsType => GridFieldsType.Attribute;
     }
 
 }

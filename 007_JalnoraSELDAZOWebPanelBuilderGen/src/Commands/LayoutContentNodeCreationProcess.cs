@@ -8,6 +8,8 @@ using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 
+using Jalnora.SELDAZO.WebPanelBuilderGen.Commands;
+
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
 {
    	/// <summary>
@@ -45,7 +47,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
                 if (continueWizard)
                 {
                     //Attributes wrapped in a <div>
-                    return InstanceNodeCreationService.GenerateAttributesStructure(node, Datasource_Enum.None, null, GridFieldsType.Structure, false, selectedLayout);
+                    return InstanceNodeCreationService.GenerateAttributesStructure(node, Datasource_Enum.Data_Structures, null, GridFieldsType.StructItem, false, selectedLayout);
                 }
             }
             // Reached on a failed version check or a cancelled dialog; in both cases nothing is

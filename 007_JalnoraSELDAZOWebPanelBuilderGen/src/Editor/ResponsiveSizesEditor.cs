@@ -1,6 +1,6 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
@@ -34,9 +34,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Editor
 							if (current is QueryObjectNode)
 							{
 								ComponentPosition position = ComponentPositionProperty.Instance.GetValue(current.Attributes);
-								// An After position starts a new row unless the current row is
-								// empty, so children A, B(After), C give rows [A] and [B, C].
-								if (position == ComponentPosition.After && list2.Count > 0)
+								// A NewRow position starts a new row unless the current row is
+								// empty, so children A, B(NewRow), C give rows [A] and [B, C].
+								if (position == ComponentPosition.NewRow && list2.Count > 0)
 								{
 									list.Add(list2);
 									list2 = new List<string>();

@@ -22,6 +22,8 @@ using Artech.Genexus.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 
+using Messages = LanviRa.Resources.Messages;
+
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
 {
     public class LayoutExtractionWizard : DynamicLayoutExtractionWizardImplementation
@@ -48,16 +50,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
                 formDesignerPart.RootElement.Children.Add(uiElementsNode);
                 List<XmlNode> usedXmlNodes = new List<XmlNode>();
 
-                //Set the default layout as FlexBox if there are Grids and as without underlying
+                //Set the default layout as Grid if there are Grids and as without underlying
                 // provider if there are no Grids
                 if (UserRegionContainsGrid(userRegionControlName, xmlDoc))
                 {
-                    ((formDesignerPart.RootElement as LayoutDefinitionRootNode)).LayoutType = DynamicLayoutTypeEnum.FlexBox;
+                    ((formDesignerPart.RootElement as LayoutDefinitionRootNode)).LayoutType = DynamicLayoutTypeEnum.Grid;
                     UpdateGridControlName(userRegionControlName, (formDesignerPart.RootElement as LayoutDefinitionRootNode), xmlDoc);
                 }
                 else
                 {
-                    ((formDesignerPart.RootElement as LayoutDefinitionRootNode)).LayoutType = DynamicLayoutTypeEnum.WithoutUnderlyingProvider;
+                    ((formDesignerPart.RootElement as LayoutDefinitionRootNode)).LayoutType = DynamicLayoutTypeEnum.StaticCode;
                 }
 
                 //Extract any other layout element from the UserRegion
@@ -120,7 +122,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
 
         private void UpdateGridControlName(string userRegionControlName, LayoutDefinitionRootNode root, XmlDocument doc)
         {
-            // With FlexBox, the user region must hold exactly one grid, otherwise this throws.
+            // With a Grid layout, the user region must hold exactly one grid, otherwise this throws.
             // That single grid is renamed to the layout's "Grid" control.
             var userRegionNode = doc.SelectSingleNode(String.Format(".//table[@controlName='{0}']", userRegionControlName));
             var userRegionGrids = userRegionNode.SelectNodes(".//grid");
@@ -166,9 +168,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
                 Parent = Folder.Get(kbo.Model, new QualifiedName("DesignerLayouts")),
             };
 
-            Helpers.SetDynamicLayoutProperties(layout);
+            ObjectDesigner.Helpers.SetDynamicLayoutProperties(layout);
             var formDesignerPart = layout.Parts.Get<FormDesignerPart>();
-            var generator = formDesignerPart.GeneratorManagers.GetGenerators().FirstOrDefault(g => g.GetGeneratedObjectGuid() == ObjClass.WebPanel && g.GeneratorType == Jalnora.SELDAZO.ObjectDesigner.Interop.ObjectDesignerGeneratorType.ReactApplication);
+            var generator = formDesignerPart.GeneratorManagers.GetGenerators().FirstOrDefault(g => g.GetGeneratedObjectGuid() == ObjClass.WebPanel && g.GeneratorType == Jalnora.SELDAZO.ObjectDesigner.Interop.ObjectDesignerGeneratorType.DynamicLayoutGenerator);
             
             if (generator != null)
             {
@@ -251,7 +253,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
 
             ComponentAbstractionSelection genericWindow = new ComponentAbstractionSelection("Layout extraction wizard",
                 "Step 2 - Select layout root",
-                "SDDynamicLayout", Resources.LayoutExtraction_SelectUCRoot, true, candidates);
+                "SDDynamicLayout", Messages.LayoutExtraction_SelectUCRoot, true, candidates);
 
             genericWindow.ShowDialog();
 
@@ -276,7 +278,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
 
             ComponentAbstractionSelection genericWindow = new ComponentAbstractionSelection("Layout extraction wizard",
                 "Step 3 - Select textblock dynamic components",
-                "Textblock", Resources.LayoutExtraction_SelectTextblocks, false, candidates);
+                "Textblock", Messages.LayoutExtraction_SelectTextblocks, false, candidates);
 
             genericWindow.ShowDialog();
 
@@ -315,7 +317,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
 
             ComponentAbstractionSelection genericWindow = new ComponentAbstractionSelection("Layout extraction wizard",
                 "Step 4 - Select variable dynamic components",
-                "Variable", Resources.LayoutExtraction_SelectVariables, false, candidates);
+                "Variable", Messages.LayoutExtraction_SelectVariables, false, candidates);
 
             genericWindow.ShowDialog();
 
@@ -354,7 +356,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
 
             ComponentAbstractionSelection genericWindow = new ComponentAbstractionSelection("Layout extraction wizard",
                 "Step 5 - Select action dynamic components",
-                "Action", Resources.LayoutExtraction_SelectActions, false, candidates);
+                "Action", Messages.LayoutExtraction_SelectActions, false, candidates);
 
             genericWindow.ShowDialog();
 
@@ -398,7 +400,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
 
             ComponentAbstractionSelection genericWindow = new ComponentAbstractionSelection("Layout extraction wizard",
                 "Step 6 - Select actions dynamic components",
-                "Actions", Resources.LayoutExtraction_SelectActionss, false, candidates);
+                "Actions", Messages.LayoutExtraction_SelectActionss, false, candidates);
 
             genericWindow.ShowDialog();
 
@@ -446,7 +448,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
 
             ComponentAbstractionSelection genericWindow = new ComponentAbstractionSelection("Layout extraction wizard",
                 "Step 7 - Select attributes dynamic components",
-                "Attributes", Resources.LayoutExtraction_SelectAttributes, false, candidates);
+                "Attributes", Messages.LayoutExtraction_SelectAttributes, false, candidates);
 
             genericWindow.ShowDialog();
 

@@ -9,5 +9,6 @@ namespace Artech.Architecture.Common.Objects
         EntityKey Key { get; }
         KBModel Model { get; }
         Module Module { get; }
+        KBObject Object { get; }
     }
 }

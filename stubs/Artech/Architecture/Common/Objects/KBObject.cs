@@ -35,6 +35,8 @@ namespace Artech.Architecture.Common.Objects
         protected virtual void CreateParts() { }
 
         public KnowledgeBase KB => Model?.KB;
+        /// <summary>The object itself (a reference to an object yields the object).</summary>
+        public KBObject Object => this;
         public override string Name
         {
             get => m_name;

@@ -77,6 +77,13 @@ namespace Artech.Architecture.Common.Objects
 
         public string GetFullName() => KBObject?.QualifiedNameString + "." + Name;
 
+        /// <summary>The part's content as XML text, and read back from it (the stand-in's part XML is its content text).</summary>
+        public string SerializeToXml() => SerializedContent;
+
+        public void DeserializeFromXml(string xml) => SerializedContent = xml;
+
+        public void Serialize(System.IO.TextWriter writer) => writer.Write(SerializedContent);
+
         /// <summary>The part's content as text, for export files (null: the part has none to write).</summary>
         public virtual string SerializedContent { get { byte[] data = SerializeData(); return data == null ? null : System.Text.Encoding.UTF8.GetString(data); } set => DeserializeData(value == null ? null : System.Text.Encoding.UTF8.GetBytes(value)); }
     }

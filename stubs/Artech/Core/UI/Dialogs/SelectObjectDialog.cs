@@ -1,4 +1,4 @@
-// Stand-in for the host IDE SDK: the object selection dialog, a plain form listing the current model's objects of the chosen types.
+// Stand-in for the host IDE SDK: the object selection dialog, a plain form listing the current model's objects of the chosen types that the filters accept.
 using System.Linq;
 using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
@@ -27,7 +27,7 @@ namespace Artech.Core.UI.Dialogs
             m_objects.SelectionMode = options.MultipleSelection ? SelectionMode.MultiExtended : SelectionMode.One;
             m_objects.Items.Clear();
             if (model != null)
-                m_objects.Items.AddRange(options.ObjectTypes.SelectMany(t => t.GetObjects(model)).Cast<object>().ToArray());
+                m_objects.Items.AddRange(options.ObjectTypes.SelectMany(t => t.GetObjects(model)).Where(o => options.Filters.All(accepts => accepts(o))).Cast<object>().ToArray());
         }
     }
 }

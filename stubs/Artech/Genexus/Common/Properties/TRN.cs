@@ -13,6 +13,9 @@ namespace Artech.Genexus.Common.Properties
         public const string IsDynamicTransaction_DisplayName = "IsDynamicTransaction";
         public const string UsedTo_DisplayName = "UsedTo";
 
+        /// <summary>Whether the object is a transaction marked as a business component.</summary>
+        public static bool GetBusinessComponent(KBObject obj) => obj is Objects.Transaction transaction && transaction.IsBusinessComponent;
+
         public enum UsedTo_Enum
         {
             ExecutionTime = 0,

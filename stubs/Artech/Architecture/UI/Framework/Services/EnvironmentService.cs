@@ -13,6 +13,9 @@ namespace Artech.Architecture.UI.Framework.Services
             return form.ShowDialog();
         }
 
+        /// <summary>The IDE's main window, owner of the dialogs; the stand-in shell has none.</summary>
+        public IWin32Window MainWindow => null;
+
         public void BeginInvoke(Delegate method)
         {
             if (m_uiThread == null)

@@ -9,5 +9,7 @@ namespace Artech.Architecture.UI.Framework.Services
         DialogResult ShowModalDialog(Form form);
 
         void BeginInvoke(Delegate method);
+
+        IWin32Window MainWindow { get; }
     }
 }
