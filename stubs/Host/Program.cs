@@ -117,6 +117,9 @@ namespace Host
                 case "open":
                     OpenObject(kb.DesignModel.Objects.GetByName(arguments[0]).First(), arguments.Skip(1).ToArray());
                     break;
+                case "task":
+                    RunTask(kb, arguments[0], arguments.Skip(1).ToArray());
+                    break;
                 default:
                     throw new ArgumentException($"Unknown command '{command}'");
             }
@@ -172,6 +175,24 @@ namespace Host
                 documents.SaveDocument(document);
                 Console.WriteLine($"Saved {obj.QualifiedNameString}");
             }
+        }
+
+        /// <summary>
+        /// Runs a build task as the IDE's build does: the task class named (from the loaded parts) is created, gets the open
+        /// knowledge base and its properties from "Name=Value" arguments, then Execute runs.
+        /// </summary>
+        public static void RunTask(KnowledgeBase kb, string typeName, string[] assignments)
+        {
+            Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null)
+                ?? throw new ArgumentException($"Unknown task '{typeName}'");
+            var task = (Artech.MsBuild.Common.ArtechTask)Activator.CreateInstance(type);
+            task.KB = kb;
+            foreach (string assignment in assignments)
+            {
+                string[] nameAndValue = assignment.Split(new[] { '=' }, 2);
+                type.GetProperty(nameAndValue[0]).SetValue(task, nameAndValue[1]);
+            }
+            Console.WriteLine(task.Execute() ? $"Task {type.Name} succeeded" : $"Task {type.Name} failed");
         }
 
         public static List<Assembly> LoadParts(string directory)

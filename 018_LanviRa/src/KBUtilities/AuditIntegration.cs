@@ -2,7 +2,7 @@ namespace LanviRa.KBUtilities
 {
     using Artech.Architecture.Common.Objects;
     using Jalnora.SELDAZO.ObjectDesigner;
-    using GarmeLin.K2B.Common.Helpers;
+    using GarmeLin.SELDAZO.Common.Helpers;
 
     public static class AuditIntegration
     {
@@ -18,7 +18,7 @@ namespace LanviRa.KBUtilities
         /// <summary>
         /// The result and the cancellation flag are both passed through unchanged.
         /// </summary>
-        public static bool UpdatePanels(Jalnora.Architecture.Common.Objects.KBModel model, bool Cancelled)
+        public static bool UpdatePanels(Artech.Architecture.Common.Objects.KBModel model, bool Cancelled)
         {
             return Jalnora.SELDAZO.ObjectDesigner.UpdatePanels.Do(Jalnora.SELDAZO.ObjectDesigner.Helpers.WebPanelGeneratorManager, model, Cancelled);
         } 

@@ -11,11 +11,11 @@ namespace LanviRa.KBUtilities
         {
             // Both checks read the same family setting, so at most one of them can be true for a
             // model.
-            return DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(model)) == DesignSystemFamily.Orion;
+            return DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model)) == DesignSystemFamily.SELDAZOOrion;
         }
         public static bool IsUsingAriesInteraction(KBModel model)
         {
-            return DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(model)) == DesignSystemFamily.Aries;
+            return DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model)) == DesignSystemFamily.SELDAZOAries;
         }
     }
 }

@@ -1,13 +1,10 @@
 using System;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Common.Collections;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common;
-using LanviRa.WebFormToFormDesigner.Common;
 using Artech.Udm.Framework;
 using Artech.Architecture.Common.Descriptors;
-using GeneXus.Utils;
 using LanviRa.Resources;
 using LanviRa.Utils;
 

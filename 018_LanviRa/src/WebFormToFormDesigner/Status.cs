@@ -1,7 +1,6 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.WebForm;
-using Artech.Genexus.Common.Parts.SDPanel;
 
 namespace LanviRa.WebFormToFormDesigner
 {

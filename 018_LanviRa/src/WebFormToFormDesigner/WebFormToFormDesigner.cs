@@ -1,5 +1,3 @@
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.Diagnostics;
 using Artech.Architecture.Common.Location;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
@@ -13,19 +11,16 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Properties;
-using Artech.Genexus.Common.Properties.ATT;
+using static Artech.Genexus.Common.Properties.ATT;
 using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
-using Jalnora.SELDAZO.ObjectDesigner.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.Common.Services;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using GarmeLin.K2BWebGenerated.Common;
 using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
 
@@ -43,7 +38,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
-using Page = Artech.Genexus.Common.Objects.Page;
 using Transaction = Artech.Genexus.Common.Objects.Transaction;
 
 namespace LanviRa.WebFormToFormDesigner
@@ -74,7 +68,7 @@ namespace LanviRa.WebFormToFormDesigner
         /// </summary>
         public static bool CanConvert(Object kbObject)
         {
-            Jalnora.Genexus.Common.Objects.WebPanel WebPanel = kbObject as Jalnora.Genexus.Common.Objects.WebPanel;
+            Artech.Genexus.Common.Objects.WebPanel WebPanel = kbObject as Artech.Genexus.Common.Objects.WebPanel;
             if (WebPanel == null)
                 return false;
 
@@ -93,7 +87,7 @@ namespace LanviRa.WebFormToFormDesigner
         private Dictionary<string, List<VariableNode>> m_VariablesToRemoveFromForm;
         private Image m_DefaultImage;
         private KBObjectReference m_DefaultImageReference;
-        private Jalnora.Genexus.Common.Objects.WebPanel m_K2BWebPanel;
+        private Artech.Genexus.Common.Objects.WebPanel m_K2BWebPanel;
 
         /// <summary>
         /// Returns the list for the name and creates an empty one when needed. Registering only the
@@ -131,10 +125,10 @@ namespace LanviRa.WebFormToFormDesigner
             return m_VariablesToRemoveFromForm.TryGetValue(variableName, out nodeList);
         }
 
-        public void ConvertWebPanel(Jalnora.Genexus.Common.Objects.WebPanel WebPanel)
+        public void ConvertWebPanel(Artech.Genexus.Common.Objects.WebPanel WebPanel)
         {
-            K2BOutput.Clear();
-            K2BOutput.StartSection(string.Format("Converting {0} form to K2B Web Designer Form.", WebPanel.Name));
+            SELDAZOOutput.Clear();
+            SELDAZOOutput.StartSection(string.Format("Converting {0} form to K2B Web Designer Form.", WebPanel.Name));
 
             m_K2BWebPanel = WebPanel;
 
@@ -150,10 +144,10 @@ namespace LanviRa.WebFormToFormDesigner
             var qName = WebPanel.QualifiedName;
             // The panel is looked up again by its qualified name, and a new one is created only
             // when none is found. All later edits go to this instance.
-            Jalnora.Genexus.Common.Objects.WebPanel panel = Jalnora.Genexus.Common.Objects.WebPanel.Get(WebPanel.Model, qName);
+            Artech.Genexus.Common.Objects.WebPanel panel = Artech.Genexus.Common.Objects.WebPanel.Get(WebPanel.Model, qName);
 
             if (panel == null)
-                panel = new Jalnora.Genexus.Common.Objects.WebPanel(WebPanel.Model);
+                panel = new Artech.Genexus.Common.Objects.WebPanel(WebPanel.Model);
 
             panel.Name = qName.ObjectName;
             m_ControlEvent = new Dictionary<string, string>();
@@ -199,9 +193,9 @@ namespace LanviRa.WebFormToFormDesigner
             ConvertK2BWebFormInstance(panel, K2BWebForm);
 
             // Nothing is saved when the conversion has reported an error.
-            if (K2BOutput.Success)
+            if (SELDAZOOutput.Success)
             {
-                K2BOutput.Message("Convertion complete. Saving ...");
+                SELDAZOOutput.Message("Convertion complete. Saving ...");
                 try
                 {
                     StringBuilder EventsPart = new StringBuilder();
@@ -266,16 +260,16 @@ namespace LanviRa.WebFormToFormDesigner
                         panel.Parts.Get<FormDesignerPart>().Dirty = true;
                         if (KBObjectUtils.Save(panel))
                         {
-                            K2BOutput.Message("Save complete.");
+                            SELDAZOOutput.Message("Save complete.");
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    K2BOutput.InternalError(ex);
+                    SELDAZOOutput.InternalError(ex);
                 }
             }
-            K2BOutput.EndSection();
+            SELDAZOOutput.EndSection();
         }
 
         /// <summary>
@@ -384,13 +378,13 @@ namespace LanviRa.WebFormToFormDesigner
             return ret;
         }
 
-        private void ConvertK2BWebFormInstance(Jalnora.Genexus.Common.Objects.WebPanel WebPanel, WebForm K2BWebForm)
+        private void ConvertK2BWebFormInstance(Artech.Genexus.Common.Objects.WebPanel WebPanel, WebForm K2BWebForm)
         {
             // Only the first form is converted; any further forms are dropped from the in-memory
             // copy.
             if (K2BWebForm.ChildCount > 1)
             {
-                K2BOutput.Message("Converting first form of multi-form object.", new KBObjectPosition(WebPanel.WebForm));
+                SELDAZOOutput.Message("Converting first form of multi-form object.", new KBObjectPosition(WebPanel.WebForm));
                 while (K2BWebForm.ChildCount > 1)
                 {
                     K2BWebForm.RemoveChild(1);
@@ -794,7 +788,7 @@ namespace LanviRa.WebFormToFormDesigner
             var match = Regex.Match(normalized, @"&?(?<name>[a-z][a-z0-9_]*)(?<fieldSpecifier>\.[a-z][a-z0-9_]*)*", RegexOptions.IgnoreCase);
             if (!match.Success)
             {
-                K2BOutput.Error("Unrecongnized collection property value '" + collecionIdentifier + "' in grid " + gridNode.CandidateInternalName + ".");
+                SELDAZOOutput.Error("Unrecongnized collection property value '" + collecionIdentifier + "' in grid " + gridNode.CandidateInternalName + ".");
                 return;
             }
 
@@ -802,14 +796,14 @@ namespace LanviRa.WebFormToFormDesigner
             Variable variable = Variables.GetByName(varName, m_K2BWebPanel.Variables);
             if (variable == null)
             {
-                K2BOutput.Error("Grid " + gridNode.CandidateInternalName + " is based on variable " + collecionIdentifier + " that is not defined.");
+                SELDAZOOutput.Error("Grid " + gridNode.CandidateInternalName + " is based on variable " + collecionIdentifier + " that is not defined.");
                 return;
             }
 
             AttCustomType attCustomType = variable.GetPropertyValue<AttCustomType>("ATTCUSTOMTYPE");
             if (attCustomType == null)
             {
-                K2BOutput.Error("Can not determine data type of variable " + collecionIdentifier + " used in grid " + gridNode.CandidateInternalName + ".");
+                SELDAZOOutput.Error("Can not determine data type of variable " + collecionIdentifier + " used in grid " + gridNode.CandidateInternalName + ".");
                 return;
             }
 
@@ -817,7 +811,7 @@ namespace LanviRa.WebFormToFormDesigner
             KBObject sdtOrBc = KBObject.Get(Model, structureTypeReference.Key);
             if (sdtOrBc == null)
             {
-                K2BOutput.Error("Grid " + gridNode.CandidateInternalName + " is based on variable " + collecionIdentifier + " that has a wrong data type.");
+                SELDAZOOutput.Error("Grid " + gridNode.CandidateInternalName + " is based on variable " + collecionIdentifier + " that has a wrong data type.");
                 return;
             }
             gridNode.SdtOrBC = new KBObjectReference(sdtOrBc);
@@ -1011,7 +1005,7 @@ namespace LanviRa.WebFormToFormDesigner
             {
                 foreach (BaseMessage message in messages)
                 {
-                    K2BOutput.Message(message);
+                    SELDAZOOutput.Message(message);
                 }
             }
 
@@ -1154,7 +1148,7 @@ namespace LanviRa.WebFormToFormDesigner
         {
             if (!(ParentNode is Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GridColumnsNode))
             {
-                K2BOutput.InternalError("Grid column '" + Column.ControlName + "' is not nested to a grid.");
+                SELDAZOOutput.InternalError("Grid column '" + Column.ControlName + "' is not nested to a grid.");
                 return ParentNode;
             }
 
@@ -1244,7 +1238,7 @@ namespace LanviRa.WebFormToFormDesigner
         /// </summary>
         private BaseDesignerNode ProcessWebAttribute(WebForm.Attribute Attribute, BaseDesignerNode ParentNode, ElementPosition NoSkip)
         {
-            string description = Attribute.Label ?? Jalnora.Genexus.Common.Objects.Attribute.Get(Model, Attribute.ControlName)?.Title;
+            string description = Attribute.Label ?? Artech.Genexus.Common.Objects.Attribute.Get(Model, Attribute.ControlName)?.Title;
 
             // The description and NoSkip are passed by reference because a preceding text block is
             // used as the label and its position decides the column placement.
@@ -1323,14 +1317,14 @@ namespace LanviRa.WebFormToFormDesigner
                 Variable Var = Variables.GetByName(varNameNoAmpersand, m_K2BWebPanel.Variables);
                 if (Var == null)
                 {
-                    K2BOutput.Error("Variable " + variable.FieldName + ", used in form, is not defined.");
+                    SELDAZOOutput.Error("Variable " + variable.FieldName + ", used in form, is not defined.");
                 }
                 else
                 {
                     AttCustomType AttCustomType = Var.GetPropertyValue<AttCustomType>("ATTCUSTOMTYPE");
                     if (AttCustomType == null)
                     {
-                        K2BOutput.Error("Can not determine data type of variable " + variable.FieldName + " used in form.");
+                        SELDAZOOutput.Error("Can not determine data type of variable " + variable.FieldName + " used in form.");
                     }
                     else
                     {
@@ -1340,7 +1334,7 @@ namespace LanviRa.WebFormToFormDesigner
                             KBObject StructureOrBCObject = KBObject.Get(Model, StructureTypeReference.Key);
                             if (StructureOrBCObject == null)
                             {
-                                K2BOutput.Error("Variable " + variable.FieldName + " definition seems to be invalid.");
+                                SELDAZOOutput.Error("Variable " + variable.FieldName + " definition seems to be invalid.");
                             }
                             else
                             {
@@ -1391,7 +1385,7 @@ namespace LanviRa.WebFormToFormDesigner
         {
             AttributeNode AttributeNode = new AttributeNode(ParentNode, ParentNode.FormDesignerPart)
             {
-                Attribute = new KBObjectReference(Jalnora.Genexus.Common.Objects.Attribute.Get(Model, Attribute.ControlName)),
+                Attribute = new KBObjectReference(Artech.Genexus.Common.Objects.Attribute.Get(Model, Attribute.ControlName)),
                 CandidateInternalName = Attribute.ControlName
             };
 
@@ -1501,7 +1495,7 @@ namespace LanviRa.WebFormToFormDesigner
             // based on.
             if (!string.IsNullOrEmpty(Attribute.ItemValue))
             {
-                ControlInfoNode.ItemValues = new BasedOnReference(Jalnora.Genexus.Common.Objects.Attribute.Get(Model, Attribute.ItemValue).Key);
+                ControlInfoNode.ItemValues = new BasedOnReference(Artech.Genexus.Common.Objects.Attribute.Get(Model, Attribute.ItemValue).Key);
                 ControlTypeBagHasValue = true;
             }
             else if (Attribute.SuggestType == Suggest_Enum.To || Attribute.SuggestType == Suggest_Enum.Contains)
@@ -1516,7 +1510,7 @@ namespace LanviRa.WebFormToFormDesigner
 
             if (!string.IsNullOrEmpty(Attribute.ItemDescription))
             {
-                ControlInfoNode.ItemDescriptions = new BasedOnReference(Jalnora.Genexus.Common.Objects.Attribute.Get(Model, Attribute.ItemDescription).Key);
+                ControlInfoNode.ItemDescriptions = new BasedOnReference(Artech.Genexus.Common.Objects.Attribute.Get(Model, Attribute.ItemDescription).Key);
                 ControlTypeBagHasValue = true;
             }
             else if (ControlInfoNode.DataSourceFrom == ControlDataSourceFrom_Enum.Data)
@@ -1527,13 +1521,13 @@ namespace LanviRa.WebFormToFormDesigner
                     EntityKey AttKey = GetBasedOnAttribute(ParentNode);
                     if (AttKey != null)
                     {
-                        Jalnora.Genexus.Common.Objects.Attribute Attribute2 = KBObject.Get(Model, AttKey) as Jalnora.Genexus.Common.Objects.Attribute;
+                        Artech.Genexus.Common.Objects.Attribute Attribute2 = KBObject.Get(Model, AttKey) as Artech.Genexus.Common.Objects.Attribute;
                         if (Attribute2 != null)
                         {
                             AttributeVariableReference itemDescription = Attribute2.GetPropertyValue<AttributeVariableReference>("ControlItemDescription");
                             if (itemDescription != null)
                             {
-                                ControlInfoNode.ItemDescriptions = new BasedOnReference(new EntityKey(Jalnora.Genexus.Common.ObjClass.Attribute, itemDescription.Identifier));
+                                ControlInfoNode.ItemDescriptions = new BasedOnReference(new EntityKey(Artech.Genexus.Common.ObjClass.Attribute, itemDescription.Identifier));
                                 ControlTypeBagHasValue = true;
                             }
                         }
@@ -1609,8 +1603,8 @@ namespace LanviRa.WebFormToFormDesigner
             VariableNode VariableNode = ParentNode as VariableNode;
             if (VariableNode != null)
             {
-                if (VariableNode.BasedOn?.ObjKey?.Type == typeof(Jalnora.Genexus.Common.Objects.Attribute).GUID ||
-                    VariableNode.BasedOn?.ObjKey?.Type == typeof(Jalnora.Genexus.Common.Objects.Domain).GUID)
+                if (VariableNode.BasedOn?.ObjKey?.Type == typeof(Artech.Genexus.Common.Objects.Attribute).GUID ||
+                    VariableNode.BasedOn?.ObjKey?.Type == typeof(Artech.Genexus.Common.Objects.Domain).GUID)
                 {
                     AttKey = VariableNode.BasedOn.ObjKey;
                 }
@@ -1692,7 +1686,7 @@ namespace LanviRa.WebFormToFormDesigner
             }
             else
             {
-                K2BOutput.InternalError("Field specifier '" + variable.FieldSpecifier + "' of variable " + variable.FieldName + " does not match regular expression");
+                SELDAZOOutput.InternalError("Field specifier '" + variable.FieldSpecifier + "' of variable " + variable.FieldName + " does not match regular expression");
             }
 
             return SDTVariableNode;
@@ -1751,7 +1745,7 @@ namespace LanviRa.WebFormToFormDesigner
                     }
                     else
                     {
-                        K2BOutput.Error("Variable " + VarNameNoAmpersign + ", used in filters, is not defined. Please define it and retry the conversion.");
+                        SELDAZOOutput.Error("Variable " + VarNameNoAmpersign + ", used in filters, is not defined. Please define it and retry the conversion.");
                     }
 
                     return;
@@ -1765,7 +1759,7 @@ namespace LanviRa.WebFormToFormDesigner
                 // An undefined variable gets the default domain for IMAGE, and a warning is
                 // reported.
                 eDBType varType = eDBType.IMAGE;
-                K2BOutput.Warning(String.Format("Variable {0} is not defined. Using default domain {1}.", VarNameNoAmpersign, Domains.DefaultValueForDataType(this.Model, varType)));
+                SELDAZOOutput.Warning(String.Format("Variable {0} is not defined. Using default domain {1}.", VarNameNoAmpersign, Domains.DefaultValueForDataType(this.Model, varType)));
                 VariableNode.BasedOn = new BasedOnReference(Domains.DefaultValueForDataType(this.Model, varType).Key);
             }
         }
@@ -1836,7 +1830,7 @@ namespace LanviRa.WebFormToFormDesigner
                         // but the node is still used.
                         if (FreeStyleGridNode.SdtOrBC != basedOnData.ObjectReference
                             || FreeStyleGridNode.SdtOrBcLevel != basedOnData.Level)
-                            K2BOutput.InternalError("Items in structure '" + basedOnData.ToString(ret.Model) +
+                            SELDAZOOutput.InternalError("Items in structure '" + basedOnData.ToString(ret.Model) +
                                                     "' cannot be used in Free Style grid based on structure '" + BasedOnData.ToString(FreeStyleGridNode.SdtOrBC, FreeStyleGridNode.SdtOrBcLevel, ret.Model) +
                                                     "'. Items of different structures are not supported in Free Style Grids.");
                     }
@@ -2164,6 +2158,53 @@ namespace LanviRa.WebFormToFormDesigner
 
             myParentNode.AddNewChild(QueryViewerNode);
             return myParentNode;
+        }
+        #endregion
+
+        #region ProcessWebNode
+        // Written for a gap: the walk that every ProcessWeb* method hands a container's children to was
+        // missing. Each child is sent to the method of its control type with the position NextState
+        // gives it; the node a method returns is the parent of the siblings that follow, and the last
+        // one is returned. A container of no other kind is walked through, other controls are skipped.
+        private BaseDesignerNode ProcessWebNode(HTMLContainerTag Container, BaseDesignerNode ParentNode, ElementPosition NoSkip)
+        {
+            BaseDesignerNode current = ParentNode;
+            foreach (HTMLTag tag in Container.ChildTags.ToList())
+            {
+                NoSkip = NextState(NoSkip, tag);
+                if (tag is WebForm.Table.Row.Column) current = ProcessWebTableCell((WebForm.Table.Row.Column)tag, current, NoSkip);
+                else if (tag is WebForm.Table.Row) current = ProcessWebTableRow((WebForm.Table.Row)tag, current, NoSkip);
+                else if (tag is WebForm.Table.Body) current = ProcessWebTableBody((WebForm.Table.Body)tag, current, NoSkip);
+                else if (tag is WebForm.Table) current = ProcessWebTable((WebForm.Table)tag, current, NoSkip);
+                else if (tag is WebForm.Grid.Column) current = ProcessWebGridColumn((WebForm.Grid.Column)tag, current);
+                else if (tag is WebForm.Grid) current = ProcessWebGrid((WebForm.Grid)tag, current, NoSkip);
+                else if (tag is WebForm.FreeStyleGrid) current = ProcessWebFreeStyleGrid((WebForm.FreeStyleGrid)tag, current, NoSkip);
+                else if (tag is WebForm.Variable) current = ProcessWebVariable((WebForm.Variable)tag, current, NoSkip);
+                else if (tag is WebForm.Attribute) current = ProcessWebAttribute((WebForm.Attribute)tag, current, NoSkip);
+                else if (tag is WebForm.Text) current = ProcessWebText((WebForm.Text)tag, current, NoSkip);
+                else if (tag is WebForm.Button) current = ProcessWebButton((WebForm.Button)tag, current, NoSkip);
+                else if (tag is WebForm.Image) current = ProcessWebImage((WebForm.Image)tag, current);
+                else if (tag is WebForm.UserControl) current = ProcessWebUserControl((WebForm.UserControl)tag, current);
+                else if (tag is WebForm.WebComponent) current = ProcessWebComponent((WebForm.WebComponent)tag, current);
+                else if (tag is WebForm.EmbeddedPage) current = ProcessEmbeddedPage((WebForm.EmbeddedPage)tag, current);
+                else if (tag is WebForm.Group) current = ProcessGroup((WebForm.Group)tag, current, NoSkip);
+                else if (tag is WebForm.Tabs) current = ProcessWebTabs((WebForm.Tabs)tag, current, NoSkip);
+                else if (tag is WebForm.Tab) current = ProcessWebTab((WebForm.Tab)tag, current, NoSkip);
+                else if (tag is WebForm.QueryViewer) current = ProcessWebQueryViewer((WebForm.QueryViewer)tag, current, NoSkip);
+                else if (tag is HTMLContainerTag) current = ProcessWebNode((HTMLContainerTag)tag, current, NoSkip);
+            }
+            return current;
+        }
+
+        // Written for a gap: the nearest node of type T from Node up through its parents, or null.
+        private static T GetParentNode<T>(BaseDesignerNode Node) where T : BaseDesignerNode
+        {
+            for (; Node != null; Node = Node.Parent)
+            {
+                if (Node is T found)
+                    return found;
+            }
+            return null;
         }
         #endregion
 

@@ -6,19 +6,12 @@ using LanviRa.Utils;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.GarroTix;
 using GarmeLin.GarroTix.Helpers.ObjectLayoutHelper;
-using Artech.Architecture.Language.Parser.Sentence;
-using Artech.Architecture.BL.Framework.Expressions.Objects;
-using Artech.Architecture.Common.Objects.Helpers.Extenders;
 using Artech.Architecture.Common.Helpers;
-using Artech.Common.Helpers.Object;
 using System.Linq;
 using GarmeLin.K2B.Common;
-using LanviRa.Utils.WebFormAttributes;
-using Artech.Common.Helpers.LanguageService;
-using LanviRa.Utils.Settings;
-using Artech.Genexus.Common.Controls;
+using static LanviRa.Utils.WebFormAttributes;
+using static LanviRa.Utils.Settings;
 using Artech.Genexus.Common.Parts.WebForm;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Wizard;
 using GarmeLin.K2B.Common.Helpers.ObjectLayout;
 using GarmeLin.K2B.Common.SettingInterfaces;
 using Artech.Common.Properties;
@@ -542,7 +535,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 				// Layout types with no case here log a warning and return null.
 				default:
-					K2BOutput.Warning("Do not know what to do with Web Layout \'" + layoutWebPanel.QualifiedNameString + "\' referenced by \'" + LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.DesignSystemCfgXmlName + "\'.");
+					SELDAZOOutput.Warning("Do not know what to do with Web Layout \'" + layoutWebPanel.QualifiedNameString + "\' referenced by \'" + LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.DesignSystemCfgXmlName + "\'.");
 					break;
 			}
 

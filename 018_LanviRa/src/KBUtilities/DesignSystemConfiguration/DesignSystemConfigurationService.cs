@@ -12,7 +12,7 @@ using LanviRa.Utils;
 using LanviRa.Utils.DesignSystemCfg;
 using LanviRa.Utils.Preview;
 using LanviRa.Utils.Services;
-using LanviRa.Utils.Settings;
+using static LanviRa.Utils.Settings;
 using LanviRa.Utils.ThemesManagement;
 using static LanviRa.Utils.DesignSystemCfg.DesignSystemCfg;
 
@@ -70,7 +70,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 			};
 			// The layout items are built from the four settings objects of the model, so they
 			// follow the current settings of the knowledge base.
-			LayoutItems layoutItemsDefinition = new LayoutItems(K2BGeneralSettings.Get(model), WebPanelDesignerSettings.Get(model), GarroTixSettings.Get(model), RaltaVioSettings.Get(model));
+			LayoutItems layoutItemsDefinition = new LayoutItems(SELDAZOGeneralSettings.Get(model), WebPanelDesignerSettings.Get(model), GarroTixSettings.Get(model), RaltaVioSettings.Get(model));
 			finalResult.LayoutItemsDefinition = layoutItemsDefinition.Members;
 
 			return ApplyChanges.Do(finalResult, model);

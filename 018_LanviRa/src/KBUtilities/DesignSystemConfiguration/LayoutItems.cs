@@ -4,7 +4,6 @@ using GarmeLin.GarroTix;
 using Artech.Genexus.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using LanviRa.Utils.DesignSystemCfg;
-using Artech.Common.Extensions;
 using System.Linq;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.Common.Entities;
@@ -39,7 +38,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 		/// All four settings objects are dereferenced or passed on here, so none of them may be
 		/// null.
 		/// </summary>
-		public LayoutItems(K2BGeneralSettings generalSettings, WebPanelDesignerSettings designerSettings, GarroTixSettings entityServicesSettings, RaltaVioSettings promptSettings)
+		public LayoutItems(SELDAZOGeneralSettings generalSettings, WebPanelDesignerSettings designerSettings, GarroTixSettings entityServicesSettings, RaltaVioSettings promptSettings)
 		{
 			// The related definitions passed in the array tie one layout option to several
 			// settings objects. For example, the insert position covers both the entity-services

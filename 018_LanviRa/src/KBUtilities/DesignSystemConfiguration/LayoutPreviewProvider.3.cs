@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Xml;
 using LanviRa.Utils;
 using LanviRa.Utils.Preview;
-using LanviRa.Utils.Constants;
+using static LanviRa.Utils.Constants;
 using LanviRa.Utils.DesignSystemCfg;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
@@ -13,7 +13,6 @@ using Artech.Genexus.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.GarroTix;
 using GarmeLin.GarroTix.Code;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -28,7 +27,6 @@ using GarmeLin.K2B.Common.CommonElements;
 using System.ComponentModel;
 using Artech.Common.Framework;
 using Artech.Architecture.Common.Helpers;
-using Jalnora.SELDAZO.Common.Framework;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using System.Collections;
 
@@ -214,7 +212,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                         // Page count and grid settings come from the instance settings so that the
                         // preview follows the current configuration.
                         workWithElement.PageCount = workWithElement.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
-                        workWithElement.GenerateGridSettings = K2BGeneralSettings.Instance.GenerateGridSettings;
+                        workWithElement.GenerateGridSettings = SELDAZOGeneralSettings.Instance.GenerateGridSettings;
 
                         // Gets necessary data from the current WebPanel to create the dummy web panel that the code will reference
                         WebPanel tableConfigurationPanel = new WebPanel(model);
@@ -365,7 +363,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
         private static string ObjectNotFoundInXpz(KBObject webPanel)
         {
             string msg = "Object " + webPanel.QualifiedNameString + " not found in '" + DesignSystemCfg.Xpz.FullXpzFileName + "'.";
-            K2BOutput.InternalError(msg, @"C:\ProgramData\Jenkins\.jenkins\workspace\LanviRa 15.0.1 - Nightbuild\LanviRa\LanviRa.KBUtilities\DesignSystemConfiguration\LayoutPreviewProvider.cs", 258);
+            SELDAZOOutput.InternalError(msg, @"C:\ProgramData\Jenkins\.jenkins\workspace\LanviRa 15.0.1 - Nightbuild\LanviRa\LanviRa.KBUtilities\DesignSystemConfiguration\LayoutPreviewProvider.cs", 258);
 
             return "<body><div style=\"color:red; border: red 1px solid\">" + msg + "</div></body>";
         }
@@ -511,7 +509,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
             //FILTERS
             gridElement.Filter = new FilterElement();
-            gridElement.Filter.IncludeGenericFilter = K2BGeneralSettings.IncludeGenericFilter;
+            gridElement.Filter.IncludeGenericFilter = SELDAZOGeneralSettings.IncludeGenericFilter;
 
             filter = gridElement.Filter.AddFilterAttribute("Name");
             filter.BasedOn = GetTmpDomain(DomainTypes.Character);

@@ -1,10 +1,9 @@
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.Properties.ATT;
+using static Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -20,7 +19,7 @@ using GarmeLin.GarroTix.Code;
 using Artech.Udm.Framework;
 using LanviRa.KBUtilities;
 using LanviRa.Utils;
-using LanviRa.Utils.Constants;
+using static LanviRa.Utils.Constants;
 using LanviRa.Utils.DesignSystemCfg;
 using LanviRa.Utils.Preview;
 using System;
@@ -207,7 +206,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 				// The page count and grid-settings flag come from the current settings, so the
 				// preview follows the configured design system.
 				wwView.PageCount = wwView.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
-				wwView.GenerateGridSettings = K2BGeneralSettings.Instance.GenerateGridSettings;
+				wwView.GenerateGridSettings = SELDAZOGeneralSettings.Instance.GenerateGridSettings;
 
 				WebPanel tableAsPanel = new WebPanel((KBModel)model);
 
@@ -354,7 +353,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 		{
 			string message = String.Concat("Object ", ((KBObject)webPanel).QualifiedNameString, " not found in '", DesignSystemCfg.Xpz.FullXpzFileName, "'.");
 
-			LanviRa.Utils.K2BOutput.InternalError(message);
+			LanviRa.Utils.SELDAZOOutput.InternalError(message);
 			return "<body><div style=\"color:red; border: red 1px solid\">" + message + "</div></body>";
 		}
 
@@ -476,7 +475,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 			}
 
 			gridElement.Filter = new FilterElement();
-			((FilterElement)gridElement.Filter).IncludeGenericFilter = K2BGeneralSettings.IncludeGenericFilter;
+			((FilterElement)gridElement.Filter).IncludeGenericFilter = SELDAZOGeneralSettings.IncludeGenericFilter;
 
 			FilterAttributeElement filterAttribute = gridElement.Filter.AddFilterAttribute("Name");
 			filterAttribute.BasedOn = GetTmpDomain(DomainTypes.Character);

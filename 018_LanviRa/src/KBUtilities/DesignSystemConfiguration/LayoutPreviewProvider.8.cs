@@ -1,14 +1,9 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Common.Objects.PreviewModel;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.SELDAZO.Common.Environment;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Helpers.Layout;
 using Jalnora.SELDAZO.Common.Preview;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Generation;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Replace;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.K2B.Common;
@@ -210,7 +205,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                     workWithElement.Description = "Object description";
                     workWithElement.NoResultsLabel = "There are no objects to show.";
                     workWithElement.PageCount = workWithElement.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
-                    workWithElement.GenerateGridSettings = K2BGeneralSettings.Instance.GenerateGridSettings;
+                    workWithElement.GenerateGridSettings = SELDAZOGeneralSettings.Instance.GenerateGridSettings;
 
                     WebPanel exportedWebPanel = new WebPanel((KBModel)model);
                     // WorkWith and SubWorkWith previews need the panel's exported definition from
@@ -346,7 +341,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
         private static string ObjectNotFoundInXpz(object webPanel)
         {
             string msg = "Object " + ((KBObject)webPanel).QualifiedNameString + " not found in '" + DesignSystemCfg.Xpz.FullXpzFileName + "'.";
-            K2BOutput.InternalError(msg);
+            SELDAZOOutput.InternalError(msg);
             return "<body><div style=\"color:red; border: red 1px solid\">" + msg + "</div></body>";
         }
 
@@ -490,7 +485,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
             // Add filters
             gridElement.Filter = new FilterElement();
-            gridElement.Filter.IncludeGenericFilter = K2BGeneralSettings.IncludeGenericFilter;
+            gridElement.Filter.IncludeGenericFilter = SELDAZOGeneralSettings.IncludeGenericFilter;
 
             filterAttribute = (FilterAttributeElement)gridElement.Filter.AddFilterAttribute("Name");
             filterAttribute.BasedOn = GetTmpDomain(DomainTypes.Character);

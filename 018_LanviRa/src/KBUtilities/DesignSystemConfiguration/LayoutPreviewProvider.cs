@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security;
 using System.Xml;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Language.Parser.ControllerML;
 using Artech.Common.Diagnostics;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Helpers;
@@ -13,23 +11,14 @@ using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.Parts.WebForm.ES;
-using Artech.Genexus.Common.Parts.WebForm.GamUI;
-using Artech.Genexus.Common.Parts.WebForm.WEBDSN;
-using Artech.Genexus.Common.Properties.ATT;
+using static Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Attachable;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Manager;
-using Jalnora.SELDAZO.Common.Menu;
 using Jalnora.SELDAZO.Common.Preview;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.SELDAZO.WebPanelBuilder.ObjectModel;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Helpers;
-using Artech.LanviRa.ThemesSnapins.Entities;
-using Artech.LanviRa.ThemesSnapins.Helpers;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.K2B.Common;
 using GarmeLin.K2B.Common.Attachments.Form;
@@ -53,19 +42,12 @@ using GarmeLin.GarroTix;
 using GarmeLin.GarroTix.Code;
 using GarmeLin.GarroTix.HostObjectTypeSupport;
 using GarmeLin.RaltaVio;
-using Artech.UDM.Framework;
-using LanviRa.KBUtilities.Properties;
 using LanviRa.Resources;
-using LanviRa.GeneXus.Grammar.DataObjects.Connection;
-using LanviRa.GeneXus.Grammar.HTML;
 using LanviRa.Utils;
-using LanviRa.Utils.Constants;
+using static LanviRa.Utils.Constants;
 using LanviRa.Utils.DesignSystemCfg;
-using LanviRa.Utils.DocumentationGeneration;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils.Preview;
-using LanviRa.Utils.WebPanels;
-using Artech.LanviRa.ThemesSnapins.ObjectModel.Objects;
 using KBVariable = Artech.Genexus.Common.Variable;
 using WebPanel = Artech.Genexus.Common.Objects.WebPanel;
 
@@ -246,7 +228,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                         // Page count and grid settings are copied from the current pattern
                         // settings so the preview matches what generation would produce.
                         ww.PageCount = ww.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
-                        ww.GenerateGridSettings = K2BGeneralSettings.Get(model).GenerateGridSettings;
+                        ww.GenerateGridSettings = SELDAZOGeneralSettings.Get(model).GenerateGridSettings;
 
                         var layoutObject = new WebPanel(model);
                         // Grid and SubWorkWith layouts need the layout object from the design
@@ -374,7 +356,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
         private static string ObjectNotFoundInXpz(WebPanel webPanel)
         {
             var errorMessage = $"Object {webPanel.QualifiedNameString} not found in '{DesignSystemCfg.Xpz.FullXpzFileName}'.";
-            K2BOutput.InternalError(errorMessage);
+            SELDAZOOutput.InternalError(errorMessage);
             return $"<body><div style=\"color:red; border: red 1px solid\">{errorMessage}</div></body>";
         }
 
@@ -512,7 +494,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                 rowsPerPageVar.SetPropertyValue(nameof(ATTProperties.ControlValues), CommonGridGenerationHelper.GetRowsPerPageVariableValues(gridElement.Instance.Settings.Grid.PageDefaultOptions));
             }
 
-            gridElement.Filter = new FilterElement { IncludeGenericFilter = K2BGeneralSettings.Get(webPanel.Model).IncludeGenericFilter };
+            gridElement.Filter = new FilterElement { IncludeGenericFilter = SELDAZOGeneralSettings.Get(webPanel.Model).IncludeGenericFilter };
 
             // FilterAttribute
             FilterAttributeElement filterAttributeElement = gridElement.Filter.AddFilterAttribute("Name");

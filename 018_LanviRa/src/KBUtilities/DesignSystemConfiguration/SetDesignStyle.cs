@@ -14,9 +14,9 @@ using GarmeLin.RaltaVio;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Utils.DesignSystemCfg;
-using LanviRa.Utils.DesignSystemOptions.Definitions;
+using static LanviRa.Utils.DesignSystemOptions.Definitions;
 using LanviRa.Utils.Preview;
-using LanviRa.Utils.Settings.DesignSystemConfigurationWizard;
+using static LanviRa.Utils.Settings.DesignSystemConfigurationWizard;
 using Microsoft.Build.Framework;
 namespace LanviRa.KBUtilities.DesignSystemConfiguration
 {
@@ -40,11 +40,11 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
         /// </summary>
         public override bool Execute(KBModel model)
         {
-            K2BOutput.StartSection("SetDesignStyle");
+            SELDAZOOutput.StartSection("SetDesignStyle");
             DscTheme theme = DesignSystemCfg.GetTheme(StyleName);
             if (theme == null)
             {
-                K2BOutput.Error("Style (Theme or Design System) '" + StyleName + "' not found in " + DesignSystemCfg.DesignSystemCfgXmlName);
+                SELDAZOOutput.Error("Style (Theme or Design System) '" + StyleName + "' not found in " + DesignSystemCfg.DesignSystemCfgXmlName);
                 return false;
             }
             // Marks the tools as in use before any validation of the color scheme or master page,
@@ -59,7 +59,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             {
                 if (theme.GetColorScheme(ColorScheme) == null)
                 {
-                    K2BOutput.Error("ColorScheme '" + ColorScheme + "' does not exist for style '" + StyleName + "'");
+                    SELDAZOOutput.Error("ColorScheme '" + ColorScheme + "' does not exist for style '" + StyleName + "'");
                     return false;
                 }
                 colorScheme = ColorScheme;
@@ -81,7 +81,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             ObjectHeader masterPage = theme.GetMasterPage(MasterPageName);
             if (masterPage == null)
             {
-                K2BOutput.Error("Master page '" + MasterPageName + "' does not exist for style '" + StyleName + "'");
+                SELDAZOOutput.Error("Master page '" + MasterPageName + "' does not exist for style '" + StyleName + "'");
                 return false;
             }
             if (SetDefaultToDark)
@@ -90,12 +90,12 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                 // and is not reset to light.
                 currentState.DefaultColorVariant = ColorVariantDefinition.Dark;
             }
-            K2BOutput.Message("Style object        : " + StyleName);
-            K2BOutput.Message("ColorScheme         : " + colorScheme);
-            K2BOutput.Message("Master page         : " + MasterPageName);
-            K2BOutput.Message("Master page options : " + MasterPageOptions);
-            K2BOutput.Message("Color variant       : " + currentState.DefaultColorVariant);
-            K2BOutput.Message("Base color          : " + currentState.DefaultBaseColor);
+            SELDAZOOutput.Message("Style object        : " + StyleName);
+            SELDAZOOutput.Message("ColorScheme         : " + colorScheme);
+            SELDAZOOutput.Message("Master page         : " + MasterPageName);
+            SELDAZOOutput.Message("Master page options : " + MasterPageOptions);
+            SELDAZOOutput.Message("Color variant       : " + currentState.DefaultColorVariant);
+            SELDAZOOutput.Message("Base color          : " + currentState.DefaultBaseColor);
             if (this.SaveStylePriorToApplication)
             {
                 // Saves the style object before ApplyChanges runs, so the changes are applied
@@ -120,13 +120,13 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                         {
                             // A bad entry stops the task, but options parsed earlier in the loop
                             // have already been changed in the state.
-                            K2BOutput.Error("MasterPageOption '" + masterPageOptionValue + "' does not have an apropriate format.");
+                            SELDAZOOutput.Error("MasterPageOption '" + masterPageOptionValue + "' does not have an apropriate format.");
                             return false;
                         }
                         MasterPageItemValue item = Helpers.GetMasterPageItemValue(currentState.MasterPageItemsValues, parts[0]);
                         if (item == null)
                         {
-                            K2BOutput.Error("MasterPageOption '" + parts[0] + "' is not defined in " + DesignSystemCfg.DesignSystemCfgXmlName + ".");
+                            SELDAZOOutput.Error("MasterPageOption '" + parts[0] + "' is not defined in " + DesignSystemCfg.DesignSystemCfgXmlName + ".");
                             return false;
                         }
                         // Any value other than "enabled" (case-insensitive) disables the option.
@@ -135,17 +135,17 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                     }
                 }
             }
-            K2BOutput.Message("Active master page options");
-            K2BOutput.Message("==========================");
+            SELDAZOOutput.Message("Active master page options");
+            SELDAZOOutput.Message("==========================");
             foreach (var item in currentState.MasterPageItemsValues)
             {
-                K2BOutput.Message(string.Format("\t{0} : {1}", item.Name, item.Enabled));
+                SELDAZOOutput.Message(string.Format("\t{0} : {1}", item.Name, item.Enabled));
                 foreach (var prop in item.Properties)
                 {
-                    K2BOutput.Message("\t\t" + prop.ControlName + ":" + prop.PropertyName + ":" + prop.Value);
+                    SELDAZOOutput.Message("\t\t" + prop.ControlName + ":" + prop.PropertyName + ":" + prop.Value);
                 }
             }
-            K2BOutput.Message("==========================");
+            SELDAZOOutput.Message("==========================");
             DscWizardResult result = new DscWizardResult()
             {
                 SelectedThemeName = theme.Name,
@@ -173,7 +173,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                 EnableLanguageSelection = currentState.EnableLanguageSelection
             };
             LayoutItems layoutItems = new LayoutItems(
-                K2BGeneralSettings.Get(model),
+                SELDAZOGeneralSettings.Get(model),
                 WebPanelDesignerSettings.Get(model),
                 GarroTixSettings.Get(model),
                 RaltaVioSettings.Get(model)
@@ -189,12 +189,12 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             }
             // EndSection is skipped when ret is false because of short-circuit evaluation.
             return ret
-               && K2BOutput.EndSection();
+               && SELDAZOOutput.EndSection();
         }
         /// Sets the given style as the theme of every master page in the model
         private void SetStyleToMasterPages(KBObject styleObject, KBModel currentModel)
         {
-            K2BOutput.Message("Setting style to master pages");
+            SELDAZOOutput.Message("Setting style to master pages");
             // A master page is a web panel whose WEB_COMP property equals "Master". The comparison
             // is exact and case-sensitive.
             IEnumerable<WebPanel> objects = WebPanel.GetAll(currentModel).Where(w => w.GetPropertyValue<string>("WEB_COMP") == "Master");
@@ -205,7 +205,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                 // result. The loop moves on to the next master page.
                 if (KBObjectUtils.Save(webpanel))
                 {
-                    K2BOutput.Message("Style set: Master Page: " + webpanel.QualifiedNameString + " - Style: " + styleObject.QualifiedNameString);
+                    SELDAZOOutput.Message("Style set: Master Page: " + webpanel.QualifiedNameString + " - Style: " + styleObject.QualifiedNameString);
                 }
             }
         }
@@ -214,7 +214,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             Procedure designSystemOptions = CommonObjects.GetDesignSystemOptions.Get(model) as Procedure;
             if (designSystemOptions == null)
             {
-                K2BOutput.Error("Could not find object " + CommonObjects.GetDesignSystemOptions.QualifiedNameStr + ".");
+                SELDAZOOutput.Error("Could not find object " + CommonObjects.GetDesignSystemOptions.QualifiedNameStr + ".");
                 return;
             }
             string source = designSystemOptions.ProcedurePart.Source;
@@ -223,7 +223,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             designSystemOptions.ProcedurePart.Source = source;
             designSystemOptions.ProcedurePart.Dirty = true;
             designSystemOptions.Save();
-            K2BOutput.Message("Default color variant set to dark.");
+            SELDAZOOutput.Message("Default color variant set to dark.");
         }
     }
 }

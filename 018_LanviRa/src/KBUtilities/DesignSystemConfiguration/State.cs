@@ -9,7 +9,7 @@ using LanviRa.Utils;
 using LanviRa.Utils.DesignSystemCfg;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils.Preview;
-using LanviRa.Utils.Settings;
+using static LanviRa.Utils.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -158,7 +158,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 					{
 						masterPage = m_dscTheme.GetMasterPage(m_dscTheme.DscSettings.SelectedMasterPageName);
 						if (masterPage == null)
-							K2BOutput.InternalError($"Master page '{m_dscTheme.DscSettings.SelectedMasterPageName}' is not a master page of the '{m_dscTheme.ActualName}' style.");
+							SELDAZOOutput.InternalError($"Master page '{m_dscTheme.DscSettings.SelectedMasterPageName}' is not a master page of the '{m_dscTheme.ActualName}' style.");
 					}
 					else
 						masterPage = m_dscTheme.GetMasterPageAt(0);
@@ -271,13 +271,13 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 					// The caches are reset before any settings are read, so the LayoutItems built
 					// below see a fresh settings state for the new theme's family.
-					K2BGeneralSettings.ResetCache(Model);
+					SELDAZOGeneralSettings.ResetCache(Model);
 					WebPanelDesignerSettings.ResetCache(Model);
 					GarroTixSettings.ResetCache(Model);
 
-					K2BGeneralSettings.Get(Model).DesignSystemFamily = m_dscTheme.DefaultUX;
+					SELDAZOGeneralSettings.Get(Model).DesignSystemFamily = m_dscTheme.DefaultUX;
 
-					this.LayoutItems = new LayoutItems(K2BGeneralSettings.Get(Model), WebPanelDesignerSettings.Get(Model), GarroTixSettings.Get(Model), RaltaVioSettings.Get(Model));
+					this.LayoutItems = new LayoutItems(SELDAZOGeneralSettings.Get(Model), WebPanelDesignerSettings.Get(Model), GarroTixSettings.Get(Model), RaltaVioSettings.Get(Model));
 
 					List<DesignSystemConfigurationWizard.LayoutItem> layoutElements;
 					// When this is the selected theme, an empty list is used, so no saved layout

@@ -1,4 +1,3 @@
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.WebForm;
@@ -7,9 +6,8 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
-using LanviRa.Utils.ADC;
 using LanviRa.Utils.PropertiesDefinition;
-using LanviRa.Utils.Services.CommonServices;
+using static LanviRa.Utils.Services.CommonServices;
 using System.Collections.Generic;
 
 namespace LanviRa.KBUtilities.GAMIntegration
@@ -20,7 +18,7 @@ namespace LanviRa.KBUtilities.GAMIntegration
         {
 
             return model != null
-                   && ModulesManager.DesignSystemFamilyIsSupportedByModule(DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(model)), "GAMIntegration");
+                   && ModulesManager.DesignSystemFamilyIsSupportedByModule(DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model)), "GAMIntegration");
         }
         public static bool SetSecurityLevelToAuthorization(KBModel model)
         {
@@ -35,7 +33,7 @@ namespace LanviRa.KBUtilities.GAMIntegration
         }
         public static bool IsVersionUpdated(KBModel model)
         {
-            return ModulesManager.IsModuleUpToDate(model, "GAMIntegration", K2BGeneralSettings.Get(model).DesignSystemFamily);
+            return ModulesManager.IsModuleUpToDate(model, "GAMIntegration", SELDAZOGeneralSettings.Get(model).DesignSystemFamily);
         }
 
         /// <summary>
@@ -63,13 +61,13 @@ namespace LanviRa.KBUtilities.GAMIntegration
             List<string> errors;
             // On failure the errors are written to output and the security properties are left
             // untouched; nothing is thrown.
-            if (ImportLanviRaGAMIntegrationModule(model, K2BGeneralSettings.Get(model).DesignSystemFamily, out errors))
+            if (ImportLanviRaGAMIntegrationModule(model, SELDAZOGeneralSettings.Get(model).DesignSystemFamily, out errors))
             {
-                SetSecurityModelProperties(model, K2BGeneralSettings.Get(model).DesignSystemFamily);
+                SetSecurityModelProperties(model, SELDAZOGeneralSettings.Get(model).DesignSystemFamily);
             }
             else
             {
-                K2BOutput.Error(string.Join(System.Environment.NewLine, errors.ToArray()));
+                SELDAZOOutput.Error(string.Join(System.Environment.NewLine, errors.ToArray()));
             }
         }
 
@@ -79,10 +77,10 @@ namespace LanviRa.KBUtilities.GAMIntegration
         /// </summary>
         private static void ApplyPreviousVersionFixes(KBModel model)
         {
-            var prev_proc = Jalnora.Genexus.Common.Objects.Procedure.Get(model, new Jalnora.Architecture.Common.Objects.QualifiedName("K2BFSG.UpdateContextAfterLogin"));
+            var prev_proc = Artech.Genexus.Common.Objects.Procedure.Get(model, new Artech.Architecture.Common.Objects.QualifiedName("K2BFSG.UpdateContextAfterLogin"));
             if (prev_proc != null)
             {
-                var newModule = Jalnora.Architecture.Common.Objects.Module.Get(model, new Jalnora.Architecture.Common.Objects.QualifiedName("LanviRa.IntegrationProcedures"));
+                var newModule = Artech.Architecture.Common.Objects.Module.Get(model, new Artech.Architecture.Common.Objects.QualifiedName("LanviRa.IntegrationProcedures"));
                 if(newModule != null)
                 {
                     prev_proc.Module = newModule;
@@ -97,18 +95,18 @@ namespace LanviRa.KBUtilities.GAMIntegration
             // family only has the single K2BFSGLogin panel and no access-denied page.
             if (dsFamily != default(DesignSystemFamily))
             {
-                var loginwebpanel = WebPanel.Get(model, new Jalnora.Architecture.Common.Objects.QualifiedName("K2BFSG", "Login"));
+                var loginwebpanel = WebPanel.Get(model, new Artech.Architecture.Common.Objects.QualifiedName("K2BFSG", "Login"));
                 // A property is set only when its panel exists, so a partial import leaves the
                 // current value in place.
                 if (loginwebpanel != null)
                     model.SetPropertyValue("IntegratedSecurityLoginWeb", new KBObjectReference(loginwebpanel));
-                var accessepnied = WebPanel.Get(model, new Jalnora.Architecture.Common.Objects.QualifiedName("K2BFSG", "LanviRaAccessDenied"));
+                var accessepnied = WebPanel.Get(model, new Artech.Architecture.Common.Objects.QualifiedName("K2BFSG", "LanviRaAccessDenied"));
                 if (accessepnied != null)
                     model.SetPropertyValue("IntegratedSecurityNotAuthorizedWeb", new KBObjectReference(accessepnied));
             }
             else
             {
-                var loginwebpanel = WebPanel.Get(model, new Jalnora.Architecture.Common.Objects.QualifiedName("K2BFSGLogin"));
+                var loginwebpanel = WebPanel.Get(model, new Artech.Architecture.Common.Objects.QualifiedName("K2BFSGLogin"));
                 if (loginwebpanel != null)
                     model.SetPropertyValue("IntegratedSecurityLoginWeb", new KBObjectReference(loginwebpanel));
             }

@@ -18,7 +18,7 @@ namespace LanviRa.KBUtilities.GAMIntegration
         //We can't know if a panel is actively used on webpanel or menus, so we set to Auth to none webpanels that are not being generated
         public static void Run(KBModel model)
         {
-            K2BOutput.StartSection("Set integrated security level to None to objects not generated");
+            SELDAZOOutput.StartSection("Set integrated security level to None to objects not generated");
 
             int total = 0, changed = 0;
 
@@ -34,14 +34,14 @@ namespace LanviRa.KBUtilities.GAMIntegration
                     // default to explicit.
                     webpanel.Dirty = true;
                     webpanel.Save();
-                    K2BOutput.Message("Web panel " + webpanel.QualifiedNameString + " changed.");
+                    SELDAZOOutput.Message("Web panel " + webpanel.QualifiedNameString + " changed.");
                     changed++;
                 }
             }
 
-            K2BOutput.Message(String.Format("{0} web panels are not generated. {1} of them had integrated security to anything but none.", total, changed));
+            SELDAZOOutput.Message(String.Format("{0} web panels are not generated. {1} of them had integrated security to anything but none.", total, changed));
 
-            K2BOutput.EndSection();
+            SELDAZOOutput.EndSection();
         }
     }
 }

@@ -16,7 +16,7 @@ namespace LanviRa.KBUtilities.GAMIntegration
 
         public static void Run(KBModel model)
         {
-            K2BOutput.StartSection("Set security level to authentication to all dataproviders");
+            SELDAZOOutput.StartSection("Set security level to authentication to all dataproviders");
 
             int total = 0, changed = 0;
             // Only providers not already at "SecurityLow" are saved, so a second run changes
@@ -28,14 +28,14 @@ namespace LanviRa.KBUtilities.GAMIntegration
                 {
                     dataProvider.SetPropertyValue("IntegratedSecurityLevel", "SecurityLow");
                     dataProvider.Save();
-                    K2BOutput.Message("Data provider " + dataProvider.QualifiedNameString + " changed.");
+                    SELDAZOOutput.Message("Data provider " + dataProvider.QualifiedNameString + " changed.");
                     changed++;
                 }
             }
 
-            K2BOutput.Message(String.Format("There are {0} dataproviders. {1} of them had integrated security to anything but auhtentication.", total, changed));
+            SELDAZOOutput.Message(String.Format("There are {0} dataproviders. {1} of them had integrated security to anything but auhtentication.", total, changed));
 
-            K2BOutput.EndSection();
+            SELDAZOOutput.EndSection();
         }
     }
 }

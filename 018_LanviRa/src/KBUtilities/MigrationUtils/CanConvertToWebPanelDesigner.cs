@@ -13,7 +13,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
     {
         public override bool Execute(KBModel model)
         {
-            K2BOutput.StartSection("Can convert to Web panel designer");
+            SELDAZOOutput.StartSection("Can convert to Web panel designer");
 
             List<string> panels = new List<string>();
 
@@ -31,13 +31,13 @@ namespace LanviRa.KBUtilities.MigrationUtils
 
             foreach (string panel in panels)
             {
-                K2BOutput.Message(panel);
+                SELDAZOOutput.Message(panel);
             }
 
 
             // The count covers only convertible panels, and it is printed even when it is zero.
-            K2BOutput.Message(string.Format("{0} convertible web panels found.", panels.Count));
-            K2BOutput.EndSection();
+            SELDAZOOutput.Message(string.Format("{0} convertible web panels found.", panels.Count));
+            SELDAZOOutput.EndSection();
             return true;
         }
     }

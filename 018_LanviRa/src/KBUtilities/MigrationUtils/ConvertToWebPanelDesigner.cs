@@ -23,22 +23,22 @@ namespace LanviRa.KBUtilities.MigrationUtils
 
         public override bool Execute(KBModel model)
         {
-            K2BOutput.StartSection("Web form to Web Panel Designer");
+            SELDAZOOutput.StartSection("Web form to Web Panel Designer");
 
             // One of the two sources is required, and both may be given together.
             if (string.IsNullOrEmpty(ObjectsList) && string.IsNullOrEmpty(ObjectsListFile))
             {
-                K2BOutput.Error("At least ObjectsList or ObjectsListFile must be specified");
+                SELDAZOOutput.Error("At least ObjectsList or ObjectsListFile must be specified");
                 return false;
             }
 
             bool retval = true;
 
             if (!string.IsNullOrEmpty(ObjectsList))
-                K2BOutput.Message("Objects list:" + ObjectsList);
+                SELDAZOOutput.Message("Objects list:" + ObjectsList);
 
             if (!string.IsNullOrEmpty(ObjectsListFile))
-                K2BOutput.Message("Objects list file:" + ObjectsListFile);
+                SELDAZOOutput.Message("Objects list file:" + ObjectsListFile);
 
             List<WebPanel> objectsList = new List<WebPanel>();
 
@@ -60,7 +60,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
                     // result.
                     if (!WebFormToFormDesigner.CanConvert(panel))
                     {
-                        K2BOutput.Warning("Web panel "+panel.QualifiedNameString + " cannot be converted."); 
+                        SELDAZOOutput.Warning("Web panel "+panel.QualifiedNameString + " cannot be converted."); 
                     }
                     else
                     {
@@ -69,7 +69,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
                 }
             }
 
-            K2BOutput.EndSection();
+            SELDAZOOutput.EndSection();
 
             return retval; 
         }
@@ -88,7 +88,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
                 WebPanel webPanel = WebPanel.Get(model, new QualifiedName(fqn));
                 if (webPanel == null)
                 {
-                    K2BOutput.Error("Could not find object with fully qualified name: '" + fqn + "'");
+                    SELDAZOOutput.Error("Could not find object with fully qualified name: '" + fqn + "'");
                     return false;
                 }
 
@@ -97,7 +97,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
                     objects.Add(webPanel);
                 else
                 {
-                    K2BOutput.Warning(fqn + " está repetido.");
+                    SELDAZOOutput.Warning(fqn + " está repetido.");
                 }
             }
 
@@ -109,7 +109,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
             if (string.IsNullOrEmpty(inputFile))
                 return true;
 
-            K2BOutput.Message("Reading file '" + inputFile + "'.");
+            SELDAZOOutput.Message("Reading file '" + inputFile + "'.");
             // Any read error from opening the file propagates as an exception rather than
             // returning false.
             using (StreamReader readfile = new StreamReader(inputFile))

@@ -18,7 +18,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
 {
 	/// <summary>
 	/// Converts the non-responsive web panels of a model and reports per panel what changed or
-	/// failed in the shared K2BOutput section.
+	/// failed in the shared SELDAZOOutput section.
 	/// </summary>
 	static public class MigrationFromHTMLUtils
 	{
@@ -39,14 +39,14 @@ namespace LanviRa.KBUtilities.MigrationUtils
 		public static bool ExecuteMigrationFromNonResponsiveKB(KBModel model, List<KBObject> panelsWithErrors)
 		{
 			List<EntityKey> migratedPanels = new List<EntityKey>();
-			K2BOutput.Clear();
-			K2BOutput.StartSection("Migration from non responsive KB");
+			SELDAZOOutput.Clear();
+			SELDAZOOutput.StartSection("Migration from non responsive KB");
 			var backupName = $"Migrate from non RWD KB Backup - {DateTime.Now}";
-			K2BOutput.Message("Creating current version backup. Backup name: " + backupName);
+			SELDAZOOutput.Message("Creating current version backup. Backup name: " + backupName);
 			// The freeze runs before any panel is touched, so every later change can be compared
 			// against this version.
 			KBVersionHelper.FreezeModel(backupName, "Freeze automatico", Context.ActiveKbVersion);
-			K2BOutput.Message("Backup completed");
+			SELDAZOOutput.Message("Backup completed");
 
 			foreach (KBObject webPanel in FormDesignerPart.GetObjects(Constants.WebPanelDesignerGeneratorGUID, model))
 			{
@@ -58,12 +58,12 @@ namespace LanviRa.KBUtilities.MigrationUtils
 					// A root of GxMultiForm marks a responsive form, which is left as is.
 					if (doc.DocumentElement.Name == "GxMultiForm")
 					{
-						K2BOutput.Message($"{webPanel.QualifiedName} contains a responsive web form, skipping");
+						SELDAZOOutput.Message($"{webPanel.QualifiedName} contains a responsive web form, skipping");
 					}
 					else
 					{
 						bool actionsPerformed = false;
-						K2BOutput.Message($"{webPanel.QualifiedName} contains a non-responsive web form, processing...");
+						SELDAZOOutput.Message($"{webPanel.QualifiedName} contains a non-responsive web form, processing...");
 						// Each check runs first and is then ORed, so all six run even after an
 						// earlier one reports a change.
 						actionsPerformed = CheckLabelTextblocksUsageInEventsAndRules(wp) || actionsPerformed;
@@ -87,22 +87,22 @@ namespace LanviRa.KBUtilities.MigrationUtils
 							}
 							catch (Exception e)
 							{
-								K2BOutput.Error($"Could not save {webPanel.QualifiedName}");
-								K2BOutput.Error(e);
+								SELDAZOOutput.Error($"Could not save {webPanel.QualifiedName}");
+								SELDAZOOutput.Error(e);
 								panelsWithErrors.Add(wp);
 								SaveWebPanelConversionDebugInfo(wp, e);
 							}
 						}
 						else
 						{
-							K2BOutput.Message($"{webPanel.QualifiedName} was not modified, no further actions are necessary.");
+							SELDAZOOutput.Message($"{webPanel.QualifiedName} was not modified, no further actions are necessary.");
 						}
 					}
 				}
 				catch (Exception e)
 				{
-					K2BOutput.Error($"Could not process {webPanel.QualifiedName}");
-					K2BOutput.Error(e);
+					SELDAZOOutput.Error($"Could not process {webPanel.QualifiedName}");
+					SELDAZOOutput.Error(e);
 					panelsWithErrors.Add(webPanel);
 				}
 			}
@@ -111,13 +111,13 @@ namespace LanviRa.KBUtilities.MigrationUtils
 			{
 				// Only keys are kept, so each saved panel is looked up again by key to print its
 				// name.
-				K2BOutput.Message($"Modified panels: {string.Join(", ", migratedPanels.Select(k => KBObject.Get(model, k).QualifiedName))}");
+				SELDAZOOutput.Message($"Modified panels: {string.Join(", ", migratedPanels.Select(k => KBObject.Get(model, k).QualifiedName))}");
 			}
 			if (panelsWithErrors.Any())
 			{
-                K2BOutput.Error($"Panels with error: {string.Join(", ", panelsWithErrors.Select(k => k.QualifiedName))}");
+                SELDAZOOutput.Error($"Panels with error: {string.Join(", ", panelsWithErrors.Select(k => k.QualifiedName))}");
 			}
-			K2BOutput.EndSection();
+			SELDAZOOutput.EndSection();
 			return panelsWithErrors.Any();
 		}
 
@@ -153,7 +153,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
 					source = Regex.Replace(source, Regex.Escape(t + ".Caption"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Caption", RegexOptions.IgnoreCase);
 				}
 				actionsPerformed = true;
-				K2BOutput.Warning($"{w.QualifiedName} contained references default named controls in event code, they were commented. A developer should test/check this web panel after migration.");
+				SELDAZOOutput.Warning($"{w.QualifiedName} contained references default named controls in event code, they were commented. A developer should test/check this web panel after migration.");
 			}
 			return source;
 		}
@@ -181,7 +181,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
 			}
 			// The file name is built from the qualified name, so a second failure of the same
 			// panel overwrites the earlier file.
-			K2BOutput.Warning("Could not save object " + w.QualifiedNameString + ". Debug info saved in " + Path.Combine(w.Model.KB.Location, "K2BConversion_" + w.QualifiedNameString + ".txt"));
+			SELDAZOOutput.Warning("Could not save object " + w.QualifiedNameString + ". Debug info saved in " + Path.Combine(w.Model.KB.Location, "K2BConversion_" + w.QualifiedNameString + ".txt"));
 			File.WriteAllText(Path.Combine(w.Model.KB.Location, "K2BConversion_" + w.QualifiedNameString + ".txt"), sb.ToString());
 		}
 
@@ -202,11 +202,11 @@ namespace LanviRa.KBUtilities.MigrationUtils
 						source = Regex.Replace(source, Regex.Escape(t + ".Visible"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Visible", RegexOptions.IgnoreCase);
 					}
 					w.Events.Source = source;
-					K2BOutput.Warning($"{w.QualifiedName} contains references to user regions in event code. They were commented and should be checked manually.");
+					SELDAZOOutput.Warning($"{w.QualifiedName} contains references to user regions in event code. They were commented and should be checked manually.");
 				}
 				//force part save, since we may not change it
 				(w.Parts.Get<FormDesignerPart>() as Entity).Dirty = true;
-				K2BOutput.Warning($"{w.QualifiedName} contains user region nodes. Their contents were migrated, but they should be checked manually.");
+				SELDAZOOutput.Warning($"{w.QualifiedName} contains user region nodes. Their contents were migrated, but they should be checked manually.");
 				return true;
 			}
 			return false;
@@ -236,7 +236,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
 					int index = node.Index;
 					parent.RemoveChild(node);
 					parent.AddNewChild(repl, index, true);
-					K2BOutput.Warning($"{w.QualifiedName} contained an empty Line Separator node ({node.InternalName}), it was replaced by a Group node. A developer should test/check this web panel after migration.");
+					SELDAZOOutput.Warning($"{w.QualifiedName} contained an empty Line Separator node ({node.InternalName}), it was replaced by a Group node. A developer should test/check this web panel after migration.");
 					actionsPerformed = true;
 				}
 			}
@@ -274,7 +274,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
 					source = Regex.Replace(source, Regex.Escape(t + ".Align"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + "_MainColumnsTable.Align", RegexOptions.IgnoreCase);
 				}
 				actionsPerformed = true;
-				K2BOutput.Warning($"{w.QualifiedName} contained references to columns in event code, they were commented. A developer should test/check this web panel after migration.");
+				SELDAZOOutput.Warning($"{w.QualifiedName} contained references to columns in event code, they were commented. A developer should test/check this web panel after migration.");
 			}
 			return source;
 		}
@@ -304,7 +304,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
 					source = Regex.Replace(source, Regex.Escape(t + ".Caption"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Caption", RegexOptions.IgnoreCase);
 				}
 				actionsPerformed = true;
-				K2BOutput.Warning($"{w.QualifiedName} contained references to textblocks in event code, they were commented. A developer should test/check this web panel after migration.");
+				SELDAZOOutput.Warning($"{w.QualifiedName} contained references to textblocks in event code, they were commented. A developer should test/check this web panel after migration.");
 			}
 			return source;
 		}
@@ -340,7 +340,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
 					source = Regex.Replace(source, Regex.Escape(t + ".Caption"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Caption", RegexOptions.IgnoreCase);
 				}
 				actionsPerformed = true;
-				K2BOutput.Warning($"{w.QualifiedName} contained references to paging textblocks in event code, they were commented. A developer should test/check this web panel after migration.");
+				SELDAZOOutput.Warning($"{w.QualifiedName} contained references to paging textblocks in event code, they were commented. A developer should test/check this web panel after migration.");
 			}
 			return source;
 		}

@@ -41,5 +41,14 @@ namespace Artech.Genexus.Common.Objects
         public VariablesPart Variables => Parts.Get<VariablesPart>();
         public RulesPart Rules => Parts.Get<RulesPart>();
         public EventsPart Events => Parts.Get<EventsPart>();
+
+        /// <summary>Properties every web panel has: whether it is generated (by default it is) and its integrated security level.</summary>
+        protected override void ExtendObjectPropertyDefinition(PropertiesDefinition props)
+        {
+            if (props.Get("GenerateObject") == null)
+                props.Add(new PropDefinition("GenerateObject", typeof(bool), "General", "Generate object", true));
+            if (props.Get("IntegratedSecurityLevel") == null)
+                props.Add(new PropDefinition("IntegratedSecurityLevel", typeof(string), "Security", "Integrated security level"));
+        }
     }
 }

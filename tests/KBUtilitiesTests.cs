@@ -1,0 +1,97 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers.IO;
+using Jalnora.SELDAZO.Common.Entities;
+using Context = LanviRa.Utils.Context;
+using LanviRa.Utils.PropertiesDefinition;
+using Xunit;
+
+namespace Tests
+{
+    // The KB utilities (018): their build tasks run from the start on the sample, and 019's Context finds UXHelper in
+    // the packages folder. 018 builds against 006, which the tests stand in (DesignerTestGenerator), so it is run
+    // through the start like 006.
+    public class KBUtilitiesTests : IClassFixture<CommonPackageFixture>
+    {
+        static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Host/bin/Debug/net48"));
+
+        static string RunTask(string kbFile, string task)
+        {
+            var info = new ProcessStartInfo("mono", $"genexus.exe {kbFile} task LanviRa.KBUtilities.GAMIntegration.{task}")
+            {
+                WorkingDirectory = HostDir,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, output);
+                Assert.Contains($"Task {task} succeeded", output);
+                return output;
+            }
+        }
+
+        static string CopyOfSample()
+        {
+            string kbFile = Path.Combine(Path.GetTempPath(), $"KBUtilitiesTests_{Guid.NewGuid():N}.kb.xml");
+            File.Copy(Path.Combine(HostDir, "sample.kb.xml"), kbFile);
+            return kbFile;
+        }
+
+        static string SecurityLevelOf(string kbFile, string objectName)
+        {
+            Match m = Regex.Match(File.ReadAllText(kbFile), $"name=\"{objectName}\"(?:(?!</Object>).)*?<Name>IntegratedSecurityLevel</Name>\\s*<Value>([^<]*)</Value>", RegexOptions.Singleline);
+            return m.Success ? m.Groups[1].Value : null;
+        }
+
+        [Fact]
+        public void SetAuthenticationToDataproviders_SetsTheSampleDataProviderToLow_AndASecondRunChangesNothing()
+        {
+            string kbFile = CopyOfSample();
+
+            Assert.Contains("Data provider CustomerData changed.", RunTask(kbFile, "SetAuthenticationToDataproviders"));
+            Assert.Equal("SecurityLow", SecurityLevelOf(kbFile, "CustomerData"));
+
+            Assert.Contains("There are 1 dataproviders. 0 of them", RunTask(kbFile, "SetAuthenticationToDataproviders"));
+        }
+
+        [Fact]
+        public void SetAuthToNoneForNotGeneratedObjects_ChangesOnlyTheWebPanelThatIsNotGenerated()
+        {
+            string kbFile = CopyOfSample();
+
+            string output = RunTask(kbFile, "SetAuthToNoneForNotGeneratedObjects");
+
+            Assert.Contains("Web panel CustomerSelection changed.", output);
+            Assert.Contains("1 web panels are not generated.", output);
+            Assert.Equal("SecurityNone", SecurityLevelOf(kbFile, "CustomerSelection"));
+            Assert.Null(SecurityLevelOf(kbFile, "CustomerList"));
+        }
+
+        [Fact]
+        public void ContextFindsUXHelperInThePackagesFolder_WhereTheOrionFamilyIsAnOrionInteraction()
+        {
+            // The start's build puts LanviRa.KBUtilities.dll in its packages folder; this process's packages folder gets it the same way.
+            Directory.CreateDirectory(PathHelper.PackagesPath);
+            File.Copy(Path.Combine(HostDir, "Packages", "LanviRa.KBUtilities.dll"), Path.Combine(PathHelper.PackagesPath, "LanviRa.KBUtilities.dll"), true);
+            string dir = Path.Combine(Path.GetTempPath(), "KBUtilitiesTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var kb = new KnowledgeBase("KBUtilitiesKB", dir);
+            new Module(kb.DesignModel) { Name = Module.RootName }.Save();
+            SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(kb.DesignModel);
+
+            DesignSystemFamilyProperty.Instance.SetValue(settings, DesignSystemFamily.SELDAZOFlat);
+            Assert.False(Context.IsUsingOrionInteraction(kb.DesignModel));
+
+            DesignSystemFamilyProperty.Instance.SetValue(settings, DesignSystemFamily.SELDAZOOrion);
+            Assert.True(Context.IsUsingOrionInteraction(kb.DesignModel));
+        }
+    }
+}
