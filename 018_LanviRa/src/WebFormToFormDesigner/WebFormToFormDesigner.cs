@@ -39,6 +39,10 @@ using System.Text.RegularExpressions;
 
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Transaction = Artech.Genexus.Common.Objects.Transaction;
+using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
+using ConditionType = Jalnora.SELDAZO.Common.Types.ConditionType;
+using CT_GXTXVAL_type = Artech.Genexus.Common.CustomTypes.CT_GXTXVAL_type;
+using Strings = LanviRa.Utils.Strings;
 
 namespace LanviRa.WebFormToFormDesigner
 {
@@ -73,8 +77,8 @@ namespace LanviRa.WebFormToFormDesigner
                 return false;
 
             FormDesignerPart designer = WebPanel.Parts.Get<FormDesignerPart>();
-            bool generated = PropertiesDefinition.IsLayoutProperty.Instance.GetValue(WebPanel)
-                || PropertiesDefinition.WebObjectTypeProperty.IsMasterPage(WebPanel)
+            bool generated = LanviRa.Utils.PropertiesDefinition.IsLayoutProperty.Instance.GetValue(WebPanel)
+                || LanviRa.Utils.PropertiesDefinition.WebObjectTypeProperty.IsMasterPage(WebPanel)
                 || designer?.GeneratorManager != null
                 || LanviRaPatternsConstants.PatternsGuids.IsGeneratedByPattern(designer?.KBObject?.Parent.Type);
             return !generated;
@@ -575,9 +579,9 @@ namespace LanviRa.WebFormToFormDesigner
             // NewCell means the source control sat in a later cell of the same row, so it becomes
             // a new column in the designer; otherwise it stays in the current cell.
             if (Noskip == ElementPosition.NewCell)
-                action.ElementRelativePosition = ElementRelativePositionEnum.NewColumn;
+                action.ElementRelativePosition = ElementRelativePositionEnum.NewCell;
             else
-                action.ElementRelativePosition = ElementRelativePositionEnum.CurrentCell;
+                action.ElementRelativePosition = ElementRelativePositionEnum.SameCell;
 
             // Registers the control → event pair that EventsMap uses to rename the event. A
             // repeated control name makes Dictionary.Add throw.
@@ -1247,9 +1251,9 @@ namespace LanviRa.WebFormToFormDesigner
             AttributeNode AttributeNode = BuildAttributeNode(Attribute, description, attributesNode);
 
             if (NoSkip == ElementPosition.NewCell)
-                AttributeNode.ElementRelativePosition = ElementRelativePositionEnum.NewColumn;
+                AttributeNode.ElementRelativePosition = ElementRelativePositionEnum.NewCell;
             else
-                AttributeNode.ElementRelativePosition = ElementRelativePositionEnum.CurrentCell;
+                AttributeNode.ElementRelativePosition = ElementRelativePositionEnum.SameCell;
 
             attributesNode.AddNewChild(AttributeNode);
 
@@ -1282,9 +1286,9 @@ namespace LanviRa.WebFormToFormDesigner
             }
 
             if (NoSkip == ElementPosition.NewCell)
-                ExternalNode.ElementRelativePosition = ElementRelativePositionEnum.NewColumn;
+                ExternalNode.ElementRelativePosition = ElementRelativePositionEnum.NewCell;
             else
-                ExternalNode.ElementRelativePosition = ElementRelativePositionEnum.CurrentCell;
+                ExternalNode.ElementRelativePosition = ElementRelativePositionEnum.SameCell;
 
             return ParentNode;
         }
@@ -1515,8 +1519,8 @@ namespace LanviRa.WebFormToFormDesigner
             }
             else if (ControlInfoNode.DataSourceFrom == ControlDataSourceFrom_Enum.Data)
             {
-                if (ControlInfoNode.ControlType == LanviRaControlType_Enum.DropDownList ||
-                            ControlInfoNode.ControlType == LanviRaControlType_Enum.RadioButtonsList)
+                if (ControlInfoNode.ControlType == LanviRaControlType_Enum.ComboBox ||
+                            ControlInfoNode.ControlType == LanviRaControlType_Enum.RadioButton)
                 {
                     EntityKey AttKey = GetBasedOnAttribute(ParentNode);
                     if (AttKey != null)
@@ -1566,7 +1570,7 @@ namespace LanviRa.WebFormToFormDesigner
             {
                 // When the control type is still the default, it is taken from the variable's own
                 // ControlType property.
-                if (PropertiesDefinition.ControlTypeProperty.Instance.IsDefault(ControlInfoNode.Attributes))
+                if (LanviRa.Utils.PropertiesDefinition.ControlTypeProperty.Instance.IsDefault(ControlInfoNode.Attributes))
                 {
                     VariableNode VariableNodeVariable = ParentNode as VariableNode;
 
@@ -1576,7 +1580,7 @@ namespace LanviRa.WebFormToFormDesigner
 
                         if (Variable != null)
                         {
-                            ControlInfoNode.ControlType = LanviRaControlType.FromGxControlType(PropertiesDefinition.ControlTypeProperty.Instance.GetValue(Variable));
+                            ControlInfoNode.ControlType = LanviRaControlType.FromGxControlType(LanviRa.Utils.PropertiesDefinition.ControlTypeProperty.Instance.GetValue(Variable));
                         }
                     }
                 }
@@ -1778,7 +1782,7 @@ namespace LanviRa.WebFormToFormDesigner
                 if (TextBlockNode != null)
                 {
                     VariableDescription = TextBlockNode.Caption;
-                    NoSkip = (TextBlockNode.ElementRelativePosition == ElementRelativePositionEnum.NewColumn) ? ElementPosition.NewCell : ElementPosition.NewRow;
+                    NoSkip = (TextBlockNode.ElementRelativePosition == ElementRelativePositionEnum.NewCell) ? ElementPosition.NewCell : ElementPosition.NewRow;
                     ParentNode.Children.Remove(ParentNode.Children.Last());
                 }
             }
@@ -1908,9 +1912,9 @@ namespace LanviRa.WebFormToFormDesigner
                 };
 
                 if (NoSkip == ElementPosition.NewCell)
-                    TextNode.ElementRelativePosition = ElementRelativePositionEnum.NewColumn;
+                    TextNode.ElementRelativePosition = ElementRelativePositionEnum.NewCell;
                 else
-                    TextNode.ElementRelativePosition = ElementRelativePositionEnum.CurrentCell;
+                    TextNode.ElementRelativePosition = ElementRelativePositionEnum.SameCell;
 
                 ParentNode.AddNewChild(TextNode);
                 return ParentNode;
@@ -1934,9 +1938,9 @@ namespace LanviRa.WebFormToFormDesigner
                 m_ControlEvent.Add(Text.ControlName, eventName.ToLowerInvariant());
 
                 if (NoSkip == ElementPosition.NewCell)
-                    action.ElementRelativePosition = ElementRelativePositionEnum.NewColumn;
+                    action.ElementRelativePosition = ElementRelativePositionEnum.NewCell;
                 else
-                    action.ElementRelativePosition = ElementRelativePositionEnum.CurrentCell;
+                    action.ElementRelativePosition = ElementRelativePositionEnum.SameCell;
 
                 actionsNode.AddNewChild(action);
                 return ParentNode;
