@@ -11,7 +11,7 @@ namespace Tests
     {
         static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Host/bin/Debug/net48"));
 
-        static string RunStart(string kbFile, params string[] arguments)
+        internal static string RunStart(string kbFile, params string[] arguments)
         {
             var info = new ProcessStartInfo("mono", $"genexus.exe {kbFile} {string.Join(" ", arguments)}")
             {
@@ -30,7 +30,7 @@ namespace Tests
             }
         }
 
-        static string CopyOfSample()
+        internal static string CopyOfSample()
         {
             string kbFile = Path.Combine(Path.GetTempPath(), $"WebPanelDesignerTests_{Guid.NewGuid():N}.kb.xml");
             File.Copy(Path.Combine(HostDir, "sample.kb.xml"), kbFile);
