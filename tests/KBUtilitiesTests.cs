@@ -14,7 +14,7 @@ namespace Tests
     // The KB utilities (018): their build tasks run from the start on the sample, and 019's Context finds UXHelper in
     // the packages folder. 018 builds against 006, which the tests stand in (DesignerTestGenerator), so it is run
     // through the start like 006.
-    public class KBUtilitiesTests : IClassFixture<CommonPackageFixture>
+    public class KBUtilitiesTests
     {
         static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Host/bin/Debug/net48"));
 

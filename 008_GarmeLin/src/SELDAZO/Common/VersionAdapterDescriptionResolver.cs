@@ -14,7 +14,6 @@ using Artech.Udm.Framework.References;
 using GarmeLin.SELDAZO.Common.Resolvers;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.Resolvers;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.SELDAZO.Common
@@ -186,7 +185,7 @@ namespace GarmeLin.SELDAZO.Common
 			IEnumerable<EntityReference> referencesTo = att.GetReferencesTo();
 			IEnumerable<EntityReference> refsToTransactions = referencesTo.Where(r => r.From.Type == ObjClass.Transaction);
 			IEnumerable<Transaction> transactions = refsToTransactions.Select(r => (Transaction)Transaction.Get(att.Model, r.From.Id));
-			IEnumerable<Transaction> withDescriptionAttribute = transactions.Where(t => t.Structure.Root.DescriptionAttribute == att);
+			IEnumerable<Transaction> withDescriptionAttribute = transactions.Where(t => t.Structure.Root.DescriptionAttribute?.Attribute == att);
 			Transaction descriptionTrn = withDescriptionAttribute.FirstOrDefault();
 			return descriptionTrn;
 		}

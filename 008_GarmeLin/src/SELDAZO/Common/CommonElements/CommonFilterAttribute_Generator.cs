@@ -13,7 +13,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.Types;
 using ConditionType = Jalnora.SELDAZO.Common.Types.ConditionType;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -58,7 +58,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					}
 					// The grid refresh call must come after the range update so the grid reads the
 					// new from/to values.
-					AppendGridRefreshCallAfterFilterChange(sb);
+					GetRelatedGrid().AppendForceRefresh(sb);
 					sb.AppendLine("EndEvent");
 				}
 			}
@@ -84,7 +84,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				{
 					sb.AppendLine(GeneratePreviousValueAssignment());
 				}
-				AppendGridRefreshCallAfterFilterChange(sb);
+				GetRelatedGrid().AppendForceRefresh(sb);
 				sb.AppendLine("EndEvent");
 			}
 		}
@@ -108,7 +108,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				{
 					sb.AppendLine(GeneratePreviousValueAssignment());
 				}
-				AppendGridRefreshCallAfterFilterChange(sb);
+				GetRelatedGrid().AppendForceRefresh(sb);
 				sb.AppendLine("EndEvent");
 			}
 		}
@@ -214,7 +214,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// The null-conditional makes a missing control info fall through with no output.
 			switch (controlInfo?.ControlType)
 			{
-				case LanviRaControlType_Enum.RadioButtons:
+				case LanviRaControlType_Enum.RadioButton:
 				case LanviRaControlType_Enum.Tags:
 				case LanviRaControlType_Enum.Dropdown:
 				case LanviRaControlType_Enum.AutocompleteText:
@@ -231,22 +231,22 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					LanviRaExtendedControlsHelper.AppendLanviRaExtendedControlInitialization(sb, controlInfo.ControlType, suggestDataProviderName, ControlName, emptyItemsText, noResultsFoundText, addItemCaption, searchFieldInviteMessage);
 				}
 					break;
-				case LanviRaControlType_Enum.ImageRegionSelector:
+				case LanviRaControlType_Enum.ImageRegionSelectorLanviRa:
 				{
 					LanviRaExtendedControlsHelper.AppendImageRegionSelectorInitialization(sb, ControlName, ControlInfoPropertiesHelper.GetImageRegionsDefinitionDataprovider(controlInfo), controlInfo.ImageRegionsDefinitionDataproviderParameters?.Data);
 				}
 					break;
-				case LanviRaControlType_Enum.ColorOptionPicker:
+				case LanviRaControlType_Enum.ColorOptionPickerLanviRa:
 				{
 					LanviRaExtendedControlsHelper.AppendColorOptionPickerInitialization(sb, ControlName, ControlInfoPropertiesHelper.GetColorOptionPickerDataprovider(controlInfo), controlInfo.ColorOptionPickerDataproviderParameters?.Data);
 				}
 					break;
-				case LanviRaControlType_Enum.NumericSlider:
+				case LanviRaControlType_Enum.NumericSliderLanviRa:
 				{
 					LanviRaExtendedControlsHelper.AppendNumericSliderInitialization(sb, ControlName, controlInfo.NumericControlTypeMinValue, controlInfo.NumericControlTypeMaxValue, controlInfo.NumericControlTypeStep, controlInfo.NumericSliderNumberVisible, controlInfo.NumericSliderNumberReadonly);
 				}
 					break;
-				case LanviRaControlType_Enum.SplitDatepicker:
+				case LanviRaControlType_Enum.SplitDatepickerLanviRa:
 					LanviRaExtendedControlsHelper.AppendSplitDatepickerInitialization(sb, ControlName, controlInfo);
 					break;
 			}
@@ -257,7 +257,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// Only these four control types get a set-values subroutine. This list must stay the
 			// same as the first group of cases in AppendLanviRaExtendedControlInitialization, or
 			// initialization would call a subroutine that is never emitted.
-			if (GetControlInfo()?.ControlType != LanviRaControlType_Enum.RadioButtons
+			if (GetControlInfo()?.ControlType != LanviRaControlType_Enum.RadioButton
 			    && GetControlInfo()?.ControlType != LanviRaControlType_Enum.Tags
 			    && GetControlInfo()?.ControlType != LanviRaControlType_Enum.Dropdown
 			    && GetControlInfo()?.ControlType != LanviRaControlType_Enum.AutocompleteText)
@@ -383,7 +383,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			{				
 				sb.AppendLine("Event " + GetName() + ".ControlValueChanged");
 
-				AppendGridRefreshCallAfterFilterChange(sb);
+				GetRelatedGrid().AppendForceRefresh(sb);
 
 				sb.AppendLine("EndEvent");
 			}
