@@ -1,4 +1,10 @@
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Packages.Patterns.WorkWithDevices.Custom;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
@@ -7,6 +13,7 @@ using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.Common;
 using Xunit;
+using PropertyManager = Artech.Common.Properties.PropertyManager;
 
 namespace Tests
 {
@@ -77,6 +84,33 @@ namespace Tests
             Assert.Same(attribute, ResolversBasicFunctions.GetInstanceElement(attribute.Attributes));
             Assert.Same(attribute, ResolversHelper.GetPatternElement(attribute.Attributes));
             Assert.Null(ResolversBasicFunctions.GetInstanceElement(new PropertyManager()));
+        }
+
+        [Fact]
+        public void ResponsiveSizesEditorOpensOnTheElementsChildren()
+        {
+            PatternInstanceElement table = NewInstanceTree(NewModel(), out PatternInstanceElement workWith, out _).Parent;
+            table.Children.AddNewElement("attribute").Attributes.SetPropertyValue("name", "CustomerName");
+            var context = new TypeDescriptorContext(null, table.Attributes);
+            var old = new ResponsiveSizes();
+            string caption = null;
+
+            // The dialog shows one cell per child element (an unnamed one empty); cancel keeps the sizes, in 008's own type.
+            object kept = ModalDialog.Edit<ResponsiveSizesEditorControl>(() => new ResponsiveSizesUITypeEditor().EditValue(context, null, old), dialog =>
+            {
+                caption = dialog.Text;
+                dialog.DialogResult = DialogResult.Cancel;
+            });
+            Assert.EndsWith(": , CustomerName", caption);
+            Assert.IsType<LanviRaResponsiveSizes>(kept);
+
+            const string typed = "[{\"scale\":\"sm\",\"rows\":[[{\"width\":50}]]}]";
+            object edited = ModalDialog.Edit<ResponsiveSizesEditorControl>(() => new ResponsiveSizesUITypeEditor().EditValue(context, null, old), dialog =>
+            {
+                dialog.Controls.OfType<TextBox>().Single().Text = typed;
+                dialog.DialogResult = DialogResult.OK;
+            });
+            Assert.Equal(typed, new ResponsiveSizesConverter().ConvertToInvariantString(edited));
         }
 
         [Fact]
