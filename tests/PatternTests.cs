@@ -24,6 +24,22 @@ namespace Tests
 
         public override IPatternValidator GetInstanceValidator() => new Validator();
 
+        public override IPatternVersionAdapter GetInstanceVersionAdapter() => new Adapter();
+
+        // Version 2.0 calls the Action element's "caption" "text".
+        class Adapter : PatternInstanceVersionAdapter
+        {
+            public override bool ConvertBeforeRead(PatternBaseData data, XmlDocument document, Version fromVersion, Version toVersion)
+            {
+                foreach (XmlElement action in document.SelectNodes("//Action[@caption]"))
+                {
+                    action.SetAttribute("text", action.GetAttribute("caption"));
+                    action.RemoveAttribute("caption");
+                }
+                return true;
+            }
+        }
+
         class Generator : DefaultInstanceGenerator
         {
             public override void Generate(KBObject baseObject, PatternInstance instance)
@@ -53,7 +69,7 @@ namespace Tests
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "List.txt"), "// the list of {name}, for {parent}");
             File.WriteAllText(Path.Combine(dir, "Test.pattern.xml"),
-                "<Pattern id='6e2a3c1d-0000-4000-8000-000000000001' name='TestPattern' implementation='Tests.TestPattern'>" +
+                "<Pattern id='6e2a3c1d-0000-4000-8000-000000000001' name='TestPattern' version='2.0' implementation='Tests.TestPattern'>" +
                 "<Instance><Element type='Entity' kind='list'/></Instance>" +
                 "<Objects><Object id='List' type='Procedure' name='{name}List'><Part name='Procedure' template='List.txt'/></Object></Objects></Pattern>");
             return PatternEngine.LoadPatterns(new[] { typeof(TestPattern).Assembly }, dir).Single();
@@ -114,6 +130,14 @@ namespace Tests
             Assert.Same(definition, read.Definition);
             Assert.Equal("Go", read.PatternPart.SelectSingleElement("//Action").Attributes.GetPropertyValue("caption"));
             Assert.Same(read, read.PatternPart.SelectSingleElement("//Action").Instance);
+
+            // Stored by version 1.0: the pattern's version adapter converts it as it is read.
+            XmlElement part = (XmlElement)written.SelectSingleNode("Part");
+            part.InnerText = part.InnerText.Replace("version=\"2.0\"", "version=\"1.0\"");
+            var old = new PatternInstance(new KnowledgeBase("PatternKB", Path.GetTempPath()).DesignModel);
+            KBObjectXml.ReadInto(written, old);
+            Assert.Equal("Go", old.PatternPart.SelectSingleElement("//Action").Attributes.GetPropertyValue("text"));
+            Assert.Null(old.PatternPart.SelectSingleElement("//Action").Attributes.GetPropertyValue("caption"));
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the host IDE SDK: the part of a pattern instance (or settings object) holding its element tree. Stored
-// as XML: <Instance pattern="pattern Guid" parent="name of the object it was applied to"> with the root element inside.
+// as XML: <Instance pattern="pattern Guid" version="the pattern's version" parent="name of the object it was applied to">
+// with the root element inside; stored by an older version of its pattern, it goes through the pattern's version adapter.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,7 +46,10 @@ namespace Artech.Packages.Patterns.Objects
                 XmlElement instance = doc.CreateElement("Instance");
                 doc.AppendChild(instance);
                 if (Definition != null)
+                {
                     instance.SetAttribute("pattern", Definition.Id.ToString());
+                    instance.SetAttribute("version", Definition.Version.ToString());
+                }
                 if (KBObject?.Parent != null && !(KBObject.Parent is Module))
                     instance.SetAttribute("parent", KBObject.Parent.Name);
                 if (RootElement != null)
@@ -63,9 +67,17 @@ namespace Artech.Packages.Patterns.Objects
                 if (Guid.TryParse(doc.DocumentElement.GetAttribute("pattern"), out Guid id))
                     Definition = PatternEngine.GetPatternDefinition(id);
                 ParentName = doc.DocumentElement.GetAttribute("parent");
+                Version stored = Version.TryParse(doc.DocumentElement.GetAttribute("version"), out Version v) ? v : null;
+                PatternImplementation implementation = Definition?.Implementation;
+                Custom.IPatternVersionAdapter adapter = KBObject is PatternSettings ? implementation?.GetSettingsVersionAdapter() : implementation?.GetInstanceVersionAdapter();
+                bool convert = adapter != null && stored != null && stored < Definition.Version && KBObject is PatternBaseData;
+                if (convert)
+                    adapter.ConvertBeforeRead((PatternBaseData)KBObject, doc, stored, Definition.Version);
                 XmlElement root = doc.DocumentElement.ChildNodes.OfType<XmlElement>().FirstOrDefault();
                 RootElement = root == null ? null : new PatternInstanceElement(XmlConvert.DecodeName(root.LocalName));
                 RootElement?.FromXml(root, SerializationFormat.Internal);
+                if (convert)
+                    adapter.ConvertAfterRead((PatternBaseData)KBObject, doc, stored, Definition.Version);
             }
         }
     }
