@@ -89,6 +89,7 @@ namespace Tests
             PatternInstance instance = PatternEngine.Apply(customer, definition, new OutputMessages());
 
             Assert.Same(instance, PatternInstance.Get(customer, definition.Id));
+            Assert.Equal("list", instance.PatternPart.RootElement.Attributes.GetPropertyValue("kind"));
             Procedure list = model.Objects.GetByName("CustomerList").OfType<Procedure>().Single();
             Assert.Equal("// the list of Customer, for Customer", list.Parts.Get<ProcedurePart>().Source);
 
