@@ -70,7 +70,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(dir, "List.txt"), "// the list of {name}, for {parent}");
             File.WriteAllText(Path.Combine(dir, "Test.pattern.xml"),
                 "<Pattern id='6e2a3c1d-0000-4000-8000-000000000001' name='TestPattern' version='2.0' implementation='Tests.TestPattern'>" +
-                "<Instance><Element type='Entity' kind='list'/></Instance>" +
+                "<Instance><Element type='Entity' kind='list'/></Instance><Settings><Element type='Settings' theme='Blue'/></Settings>" +
                 "<Objects><Object id='List' type='Procedure' name='{name}List'><Part name='Procedure' template='List.txt'/></Object></Objects></Pattern>");
             return PatternEngine.LoadPatterns(new[] { typeof(TestPattern).Assembly }, dir).Single();
         }
@@ -90,6 +90,8 @@ namespace Tests
 
             Assert.Same(instance, PatternInstance.Get(customer, definition.Id));
             Assert.Equal("list", instance.PatternPart.RootElement.Attributes.GetPropertyValue("kind"));
+            Assert.Equal("Blue", PatternSettings.Get(model, definition.Id).RootElement.Attributes.GetPropertyValue("theme"));
+            Assert.Same(PatternSettings.Get(model, definition.Id), PatternSettings.Get(model, definition.Id));
             Procedure list = model.Objects.GetByName("CustomerList").OfType<Procedure>().Single();
             Assert.Equal("// the list of Customer, for Customer", list.Parts.Get<ProcedurePart>().Source);
 

@@ -25,7 +25,20 @@ namespace Artech.Packages.Patterns.Objects
 
         public PatternInstanceElement RootElement { get => PatternPart.RootElement; set => PatternPart.RootElement = value; }
 
-        public static PatternSettings Get(KBModel model, Guid patternId) => model?.Objects.OfType<PatternSettings>().FirstOrDefault(s => s.PatternId == patternId);
+        /// <summary>The pattern's settings in the model; as the IDE has them for each registered pattern, they are made (with the definition's settings structure and its default attributes) when the model has none.</summary>
+        public static PatternSettings Get(KBModel model, Guid patternId)
+        {
+            PatternSettings settings = model?.Objects.OfType<PatternSettings>().FirstOrDefault(s => s.PatternId == patternId);
+            PatternDefinition definition = PatternEngine.GetPatternDefinition(patternId);
+            if (settings != null || model == null || definition?.SettingsStructure == null)
+                return settings;
+            settings = new PatternSettings(model) { Name = definition.Name + "Settings", PatternId = patternId };
+            settings.RootElement = new PatternInstanceElement(definition.SettingsStructure.Name);
+            foreach (System.Collections.Generic.KeyValuePair<string, string> attribute in definition.SettingsStructure.Defaults)
+                settings.RootElement.Attributes.SetPropertyValue(attribute.Key, attribute.Value);
+            settings.Save();
+            return settings;
+        }
 
         public static PatternSettings Get(KBModel model, PatternDefinition pattern) => pattern == null ? null : Get(model, pattern.Id);
     }
