@@ -48,6 +48,7 @@ namespace Host
                 Console.WriteLine($"Created and initialized package {CreatePackage(type).Name}");
 
             KnowledgeBase kb = KnowledgeBaseFile.Open(args[0]);
+            UIServices.KB.CurrentKB = kb;
             AbstractPackage.RaiseAfterOpenKB(kb);
             Console.WriteLine($"Opened knowledge base '{kb.Name}' with {kb.DesignModel.Objects.GetAll().Count()} objects.");
 
@@ -153,12 +154,14 @@ namespace Host
                     Console.WriteLine($"Opened {partName} in {editor.GetType().FullName}");
                     foreach (string command in commands)
                     {
-                        // "AddTreeNode:<node type>" adds a node of that type under the designer's root node.
-                        string[] nameAndNodeType = command.Split(new[] { ':' }, 2);
-                        string name = nameAndNodeType[0];
+                        // "AddTreeNode:<node type>[:<node>]" adds a node of that type under the designer's root node (or the node of
+                        // that internal name); "BaseDesignerNodeUserCommand:<command class>[:<node>]" runs a node command on it.
+                        string[] nameAndArguments = command.Split(new[] { ':' }, 3);
+                        string name = nameAndArguments[0];
                         CommandKey key = AbstractPackageUI.FindCommand(name) ?? throw new ArgumentException($"Unknown command '{name}'");
-                        CommandData data = nameAndNodeType.Length == 2 && documentPart.Part is Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart designerPart
-                            ? new CommandData(designerPart.RootElement.GetType().Assembly.GetType(nameAndNodeType[1], true), designerPart.RootElement)
+                        CommandData data = nameAndArguments.Length >= 2 && documentPart.Part is Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart designerPart
+                            ? new CommandData((object)designerPart.RootElement.GetType().Assembly.GetType(nameAndArguments[1]) ?? nameAndArguments[1],
+                                nameAndArguments.Length == 3 ? designerPart.GetNodesCollection(true).First(n => n.InternalName == nameAndArguments[2]) : designerPart.RootElement)
                             : new CommandData();
                         Console.WriteLine(AbstractPackageUI.Exec(key, data, editor) ? $"Ran {command}" : $"{command} was not handled");
                     }

@@ -20,5 +20,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Commands
 			}
 			commands.Add(command);
 		}
+
+		/// <summary>
+		/// The commands registered for the node name under the generator id, in the order they were added.
+		/// </summary>
+		public static IEnumerable<IBaseDesignerNodeCommand> GetCommands(Guid generatorId, string nodeName)
+		{
+			return m_Commands.TryGetValue((generatorId, nodeName), out List<IBaseDesignerNodeCommand> commands) ? commands : new List<IBaseDesignerNodeCommand>();
+		}
 	}
 }

@@ -10,6 +10,7 @@ using Artech.Common.Framework.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem;
 using Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem.SelectionResolver;
 
@@ -116,6 +117,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				AsOneCommand(() => FormDesignerPart.GeneratorManager.CreateNode((BaseDesignerNode)commandData.Parameters[1], (Type)commandData.Parameters[0], true, out int _));
 				return true;
 			}
+			if (cmdKey == CommandKeys.BaseDesignerNodeUserCommand && NodeCommand(commandData) is IBaseDesignerNodeCommand command)
+			{
+				// A node command changes the design through designer operations; one undo reverses it.
+				AsOneCommand(() => command.Exec((BaseDesignerNode)commandData.Parameters[1], commandData));
+				return true;
+			}
 			if (cmdKey == CommandKeys.ReleaseFormDesignerObject)
 			{
 				FormDesignerPart.ReleaseObject();
@@ -169,6 +176,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				status.Enable(((BaseDesignerNode)commandData.Parameters[1]).SupportChildType((Type)commandData.Parameters[0]));
 				return true;
 			}
+			if (cmdKey == CommandKeys.BaseDesignerNodeUserCommand)
+			{
+				IBaseDesignerNodeCommand command = NodeCommand(commandData);
+				status.Enable(command != null && command.IsAvailableForNode((BaseDesignerNode)commandData.Parameters[1]));
+				return true;
+			}
 			if (cmdKey == CommandKeys.ReleaseFormDesignerObject)
 			{
 				status.Enable(!FormDesignerPart.ShouldIgnorePart());
@@ -212,6 +225,16 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 			{
 				m_CommandManager.EndMacroCommand();
 			}
+		}
+
+		/// <summary>
+		/// The node command named (by its class name) among those the part's generator UI registered for the node's
+		/// name; null when there is none.
+		/// </summary>
+		private IBaseDesignerNodeCommand NodeCommand(CommandData commandData)
+		{
+			var node = (BaseDesignerNode)commandData.Parameters[1];
+			return GeneratorSpecificCommandManager.GetCommands(FormDesignerPart.GeneratorManager.Id, node.Name).FirstOrDefault(command => command.GetType().Name == (string)commandData.Parameters[0]);
 		}
 
 		/// <summary>

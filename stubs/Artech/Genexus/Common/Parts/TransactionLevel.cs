@@ -50,8 +50,8 @@ namespace Artech.Genexus.Common.Parts
         public bool ContainsAttribute(Artech.Genexus.Common.Objects.Attribute attribute) => Attributes.Any(a => a.Attribute == attribute);
         /// <summary>Whether the attribute is in this level or, when asked, in one of its sublevels.</summary>
         public bool ContainsAttribute(Artech.Genexus.Common.Objects.Attribute attribute, bool includeSubLevels) => ContainsAttribute(attribute) || (includeSubLevels && Levels.Any(l => l.ContainsAttribute(attribute, true)));
-        /// <summary>The table that stores the level (the table of the level's name).</summary>
-        public Table AssociatedTable => Table.Get(Structure?.Model, Name);
+        /// <summary>The table that stores the level (the table of the level's name; the root level is named after its transaction).</summary>
+        public Table AssociatedTable => Table.Get(Structure?.Model, Parent == null ? Name ?? Structure?.KBObject?.Name : Name);
         public TransactionAttribute GetAttribute(string name) => Attributes.FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));
     }
 }

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Tests
+{
+    // Runs the start (genexus.exe) in this process, in an application domain of its own based in the start's folder, so
+    // the parts are those the start loads (the web panel designer 006 and its UI 007 among them, which this test assembly
+    // does not reference). The domain is named as the start's process (genexus.exe), so the code sees itself inside the IDE
+    // and its licence checks run and refuse as in the start. The modal dialogs the start shows are answered once each by
+    // the answers type named.
+    public class StartDomain : MarshalByRefObject
+    {
+        public static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Host/bin/Debug/net48"));
+
+        /// <summary>
+        /// Runs the start with the arguments on a copy of the sample, with the objects given added at its end; returns its
+        /// output and the written file.
+        /// </summary>
+        public static string Run(Type answers, string addedObjects, out string kb, params string[] arguments)
+        {
+            kb = Path.Combine(Path.GetTempPath(), $"StartDomain_{Guid.NewGuid():N}.kb.xml");
+            File.WriteAllText(kb, File.ReadAllText(Path.Combine(HostDir, "sample.kb.xml")).Replace("</KnowledgeBase>", addedObjects + "</KnowledgeBase>"));
+            AppDomain domain = AppDomain.CreateDomain("genexus.exe", null, new AppDomainSetup { ApplicationBase = HostDir });
+            var start = (StartDomain)domain.CreateInstanceFromAndUnwrap(typeof(StartDomain).Assembly.Location, typeof(StartDomain).FullName);
+            string output = start.RunHere(answers.AssemblyQualifiedName, new[] { kb }.Concat(arguments).ToArray());
+            kb = File.ReadAllText(kb);
+            return output;
+        }
+
+        public string RunHere(string answersType, string[] arguments)
+        {
+            var answers = (Action<Form>)Delegate.CreateDelegate(typeof(Action<Form>), Type.GetType(answersType, true).GetMethod("Answer"));
+            var answered = new HashSet<Form>();
+            EventHandler idle = (s, e) =>
+            {
+                foreach (Form dialog in Application.OpenForms.OfType<Form>().Where(f => f.Visible && f.Modal && answered.Add(f)).ToList())
+                    answers(dialog);
+            };
+            var output = new StringWriter();
+            Console.SetOut(output);
+            Application.Idle += idle;
+            try
+            {
+                int exitCode = AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "genexus.exe"), arguments);
+                return $"{output}exit code {exitCode}";
+            }
+            catch (Exception e) { return $"{output}{e}"; }
+            finally { Application.Idle -= idle; }
+        }
+    }
+}

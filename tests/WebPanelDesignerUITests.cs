@@ -1,0 +1,72 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Tests
+{
+    // The web panel designer's UI (007) as the start loads it, run in this process (StartDomain): its node commands run in
+    // the designer editor opened on the sample's web panel, through BaseDesignerNodeUserCommand, and the dialogs they
+    // show are answered here.
+    public class WebPanelDesignerUITests
+    {
+        const string Nodes = "Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.";
+
+        // Picks the sample's Customer where an object is asked for, a free style grid where a grid layout is, and accepts
+        // every dialog.
+        public static class PickCustomer
+        {
+            public static void Answer(Form dialog)
+            {
+                Console.WriteLine("Answered " + dialog.GetType().Name);
+                foreach (ListBox list in dialog.Controls.OfType<ListBox>())
+                    list.SelectedItem = list.Items.Cast<object>().FirstOrDefault(o => o.ToString() == "Customer" || o.ToString() == "Free style grid");
+                dialog.Controls.OfType<Button>().First(b => b.Text == "OK" || b.DialogResult == DialogResult.OK).PerformClick();
+            }
+        }
+
+        const string AddGrid = "BaseDesignerNodeUserCommand:CommandAddGridFromTransaction";
+
+        // A web panel designed with a grid of the sample's transaction Customer (its 3rd object) showing its attribute CustomerName (the 9th).
+        const string CustomerGrid = "<Object type='WebPanel' name='CustomerGrid'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='562b39a3-dde2-4349-9252-e9e69090c53e' GeneratorVersion='14.5'>"
+            + "<" + Nodes + "WebFormNode InternalName='WebForm' ResponsiveLayoutObject='a7e1c0de-0000-4000-8000-000000000011:6'><" + Nodes + "GridNode InternalName='Grid' BaseTrn='a7e1c0de-0000-4000-8000-000000000010:3'><" + Nodes + "GridColumnsNode InternalName='Columns'>"
+            + "<" + Nodes + "AttributeNode InternalName='CustomerName' Attribute='a7e1c0de-0000-4000-8000-000000000013:9' />"
+            + "</" + Nodes + "GridColumnsNode></" + Nodes + "GridNode></" + Nodes + "WebFormNode></FormDesignerData>]]></Part></Object>";
+
+        // Opens the web panel in the start and runs the commands in its designer editor; each must run, and the panel be saved.
+        static string Run(Type answers, out string kb, string panel, params string[] commands)
+        {
+            string output = StartDomain.Run(answers, CustomerGrid, out kb, new[] { "open", panel }.Concat(commands).ToArray());
+            foreach (string command in commands)
+                Assert.True(output.Contains("Ran " + command), output);
+            Assert.Contains("Saved " + panel, output);
+            return output;
+        }
+
+        [Fact]
+        public void AddGridAndAttributesFromTransaction_AddThemToTheWebForm()
+        {
+            Run(typeof(PickCustomer), out string kb, "CustomerList", AddGrid, "BaseDesignerNodeUserCommand:CommandAddAttributesFromTransaction");
+
+            Assert.Contains("GridNode InternalName=\"GridCustomer\"", kb);
+            Assert.Contains(Nodes + "AttributesNode", kb);
+        }
+
+        [Fact]
+        public void AddFilterAndOrderFromAColumn_AddThemToTheGridForThatColumn()
+        {
+            Run(typeof(PickCustomer), out string kb, "CustomerGrid", "BaseDesignerNodeUserCommand:AddFilterFromAttributeCommand:CustomerName", "BaseDesignerNodeUserCommand:AddOrderFromAttributeCommand:CustomerName");
+
+            Assert.Contains("AssociatedColumn=\"CustomerName\"", kb);
+            Assert.Contains(Nodes + "OrdersNode", kb);
+        }
+
+        [Fact]
+        public void ChangeGridLayout_ToFreeStyle_ReplacesTheGrid()
+        {
+            Run(typeof(PickCustomer), out string kb, "CustomerGrid", "BaseDesignerNodeUserCommand:CommandChangeGridLayout:Grid");
+
+            Assert.Contains(Nodes + "FreeStyleGridNode", kb);
+        }
+    }
+}
