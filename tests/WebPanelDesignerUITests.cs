@@ -34,9 +34,11 @@ namespace Tests
             + "</" + Nodes + "GridColumnsNode></" + Nodes + "GridNode></" + Nodes + "WebFormNode></FormDesignerData>]]></Part></Object>";
 
         // Opens the web panel in the start and runs the commands in its designer editor; each must run, and the panel be saved.
-        static string Run(Type answers, out string kb, string panel, params string[] commands)
+        static string Run(Type answers, out string kb, string panel, params string[] commands) => Run(answers, CustomerGrid, out kb, panel, commands);
+
+        static string Run(Type answers, string addedObjects, out string kb, string panel, params string[] commands)
         {
-            string output = StartDomain.Run(answers, CustomerGrid, out kb, new[] { "open", panel }.Concat(commands).ToArray());
+            string output = StartDomain.Run(answers, addedObjects, out kb, new[] { "open", panel }.Concat(commands).ToArray());
             foreach (string command in commands)
                 Assert.True(output.Contains("Ran " + command), output);
             Assert.Contains("Saved " + panel, output);
@@ -67,6 +69,37 @@ namespace Tests
             Run(typeof(PickCustomer), out string kb, "CustomerGrid", "BaseDesignerNodeUserCommand:CommandChangeGridLayout:Grid");
 
             Assert.Contains(Nodes + "FreeStyleGridNode", kb);
+        }
+
+        // Names the layout in the wizard's first step and takes every control each later step offers.
+        public static class ExtractEverything
+        {
+            public static void Answer(Form step)
+            {
+                Console.WriteLine("Answered " + step.GetType().Name);
+                if (step.Controls.Find("txt_Name", true).SingleOrDefault() is TextBox name)
+                    name.Text = "GreetingLayout";
+                foreach (DataGridViewRow row in step.Controls.Find("grid_components", true).OfType<DataGridView>().SelectMany(g => g.Rows.Cast<DataGridViewRow>()))
+                    row.Cells["col_useInLayout"].Value = true;
+                if (step.Controls.Find("btn_Next", true).SingleOrDefault() is Button next)
+                    next.PerformClick();
+                else
+                    step.Close(); // an error message
+            }
+        }
+
+        [Fact]
+        public void ExtractLayout_CreatesAWebLayoutFromThePanel_ThroughTheWizard()
+        {
+            const string greeting = "<Object type='WebPanel' name='Greeting'><Part type='WebForm'>&lt;GxMultiForm rootId='1'&gt;&lt;Form id='1' type='layout'&gt;&lt;detail&gt;&lt;layout&gt;"
+                + "&lt;table controlName='MainTable'&gt;&lt;textblock controlName='Hello' caption='Hello' /&gt;&lt;/table&gt;&lt;/layout&gt;&lt;/detail&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part>"
+                + "<Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='562b39a3-dde2-4349-9252-e9e69090c53e' GeneratorVersion='14.5'>"
+                + "<" + Nodes + "WebFormNode InternalName='WebForm' /></FormDesignerData>]]></Part></Object>";
+
+            string output = Run(typeof(ExtractEverything), greeting, out string kb, "Greeting", "ExtractLayout");
+
+            Assert.True(kb.Contains("name=\"GreetingLayout\""), output);
+            Assert.Contains("LayoutDefinitionTextblockNode", kb);
         }
     }
 }

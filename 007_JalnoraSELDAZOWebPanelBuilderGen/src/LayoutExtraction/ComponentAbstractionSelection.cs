@@ -46,7 +46,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
             {
                 // In single selection the column holding the name in layout is hidden, so that
                 // name is not edited there.
-                grid_components.Columns["col_internalName"].Visible = false;
+                grid_components.Columns["col_InternalName"].Visible = false;
             }
         }
 
@@ -67,10 +67,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
                 // The use flag is read by direct cast; rows must hold a bool in this column.
                 if ((bool)row.Cells["col_useInLayout"].Value)
                 {
-                    m_result.Add(new DetectedUIComponent((string)row.Cells["col_type"].Value,
-                                                         (string)row.Cells["col_controlName"].Value,
+                    m_result.Add(new DetectedUIComponent((string)row.Cells["col_Type"].Value,
+                                                         (string)row.Cells["col_ControlName"].Value,
                                                          (bool)row.Cells["col_useInLayout"].Value,
-                                                         (string)row.Cells["col_internalName"].Value
+                                                         (string)row.Cells["col_InternalName"].Value
                         ));
                 }
             }

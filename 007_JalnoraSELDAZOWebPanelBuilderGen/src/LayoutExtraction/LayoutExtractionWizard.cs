@@ -46,8 +46,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
                 // them succeed.
                 WebPanel layout = InitializeLayout(layoutObjectName, kbo);
                 var formDesignerPart = layout.Parts.Get<FormDesignerPart>();
-                LayoutDefinitionUIElementsNode uiElementsNode = new LayoutDefinitionUIElementsNode(formDesignerPart.RootElement, formDesignerPart);
-                formDesignerPart.RootElement.Children.Add(uiElementsNode);
+                // The layout's root comes with its UI elements node (a required child); the components go there.
+                LayoutDefinitionUIElementsNode uiElementsNode = formDesignerPart.RootElement.GetChildByType<LayoutDefinitionUIElementsNode>();
                 List<XmlNode> usedXmlNodes = new List<XmlNode>();
 
                 //Set the default layout as Grid if there are Grids and as without underlying

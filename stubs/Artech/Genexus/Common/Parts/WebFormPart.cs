@@ -33,7 +33,8 @@ namespace Artech.Genexus.Common.Parts
             }
         }
 
-        private string m_content;
+        /// <summary>A new object's form is an empty multi-form, as the IDE creates it.</summary>
+        private string m_content = "<GxMultiForm />";
 
         public override string SerializedContent { get => EditableContent; set => EditableContent = value; }
 
