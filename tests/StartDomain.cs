@@ -24,7 +24,12 @@ namespace Tests
             kb = Path.Combine(Path.GetTempPath(), $"StartDomain_{Guid.NewGuid():N}.kb.xml");
             File.WriteAllText(kb, File.ReadAllText(Path.Combine(HostDir, "sample.kb.xml")).Replace("</KnowledgeBase>", addedObjects + "</KnowledgeBase>"));
             AppDomain domain = AppDomain.CreateDomain("genexus.exe", null, new AppDomainSetup { ApplicationBase = HostDir });
-            var start = (StartDomain)domain.CreateInstanceFromAndUnwrap(typeof(StartDomain).Assembly.Location, typeof(StartDomain).FullName);
+            // Mono shares an assembly file's image, and the references resolved in it, between the domains that load it:
+            // the start's domain loads this assembly from a copy of its own, so its references there (to the parts in the
+            // start's folder) do not stand in for this domain's.
+            string copy = Path.Combine(Path.GetTempPath(), $"StartDomain_{Guid.NewGuid():N}.dll");
+            File.Copy(typeof(StartDomain).Assembly.Location, copy);
+            var start = (StartDomain)domain.CreateInstanceFromAndUnwrap(copy, typeof(StartDomain).FullName);
             string output = start.RunHere(answers.AssemblyQualifiedName, new[] { kb }.Concat(arguments).ToArray());
             kb = File.ReadAllText(kb);
             return output;

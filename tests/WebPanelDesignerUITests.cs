@@ -1,6 +1,11 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using Artech.Architecture.UI.Framework.Services;
+using LanviRa.Utils.PredefinedOptionsWizard;
+using LanviRa.Utils.UI.Controls;
+using LanviRa.Utils.UI.HtmlWizard;
+using LanviRa.Utils.UI.HtmlWizard.InteractionSelection;
 using Xunit;
 
 namespace Tests
@@ -100,6 +105,32 @@ namespace Tests
 
             Assert.True(kb.Contains("name=\"GreetingLayout\""), output);
             Assert.Contains("LayoutDefinitionTextblockNode", kb);
+        }
+
+        // In the template wizard: a list of the sample's Customer, with the first template offered; then finish.
+        public static class ListOfCustomers
+        {
+            static void Js(WebPage page, string method, object argument) => page.JavascriptMethodsClass.GetType().GetMethod(method).Invoke(page.JavascriptMethodsClass, new[] { argument });
+
+            public static void Answer(Form dialog)
+            {
+                Console.WriteLine("Answered " + dialog.GetType().Name);
+                var wizard = (Container)dialog.GetType().GetProperty("WizardContainer").GetValue(dialog);
+                var interactions = (InteractionSelectionPage)wizard.Pages[0];
+                interactions.SetInteraction(InteractionType.List);
+                interactions.SetSelectedObject(UIServices.KB.CurrentModel.Objects.GetByName("Customer").OfType<Artech.Genexus.Common.Objects.Transaction>().Single());
+                wizard.CurrentPage = 2;
+                Js(wizard.Pages[1], "ClickPredefinedOption", 1);
+                Js(wizard, "NavigationButtonClick", "finish");
+            }
+        }
+
+        [Fact]
+        public void BasedOnTemplate_ReplacesTheDesignWithTheChosenTemplate()
+        {
+            string output = Run(typeof(ListOfCustomers), out string kb, "CustomerList", "ApplyK2BObjectDesigner");
+
+            Assert.True(kb.Contains("GridNode InternalName=\"GridCustomer\""), output);
         }
     }
 }

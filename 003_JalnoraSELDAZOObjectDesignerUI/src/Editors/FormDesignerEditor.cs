@@ -134,6 +134,18 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				UpdateRelatedPanels();
 				return true;
 			}
+			if (cmdKey == CommandKeys.ApplyK2BObjectDesigner && GeneratorUI != null)
+			{
+				// The design the generator's template wizard builds replaces the part's; a cancelled wizard leaves it.
+				string design = GeneratorUI.CreateBasedOnTemplate(FormDesignerPart);
+				if (design != null)
+				{
+					FormDesignerPart.DeserializeFromXml(design);
+					m_TreeView.TreeView.Nodes.Clear();
+					m_TreeView.TreeView.Nodes.Add(K2BTreeNode.LoadNode(FormDesignerPart.RootElement, m_TreeView));
+				}
+				return true;
+			}
 			if (cmdKey == CommandKeys.ExtractLayout && LayoutExtractor is LayoutExtraction.DynamicLayoutExtractionWizardImplementation layoutExtractor)
 			{
 				layoutExtractor.Execute(FormDesignerPart.KBObject);
@@ -185,6 +197,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 			if (cmdKey == CommandKeys.ReleaseFormDesignerObject)
 			{
 				status.Enable(!FormDesignerPart.ShouldIgnorePart());
+				return true;
+			}
+			if (cmdKey == CommandKeys.ApplyK2BObjectDesigner)
+			{
+				status.Enable(GeneratorUI != null);
 				return true;
 			}
 			if (cmdKey == CommandKeys.ExtractLayout)
@@ -240,8 +257,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 		/// <summary>
 		/// Null while the part has no generator or its generator's UI is not loaded.
 		/// </summary>
-		private LayoutExtraction.DynamicLayoutExtractionWizardImplementation LayoutExtractor =>
-			FormDesignerPart.GeneratorManager == null ? null : GeneratorsManagement.GeneratorUIManager.GetGeneratorUIEntryPoint(FormDesignerPart.GeneratorManager.Id)?.GetDynamicLayoutExtractor();
+		private LayoutExtraction.DynamicLayoutExtractionWizardImplementation LayoutExtractor => GeneratorUI?.GetDynamicLayoutExtractor();
+
+		/// <summary>
+		/// The UI entry point of the part's generator; null while the part has none or its UI is not loaded.
+		/// </summary>
+		private GeneratorsManagement.IGeneratorUIEntryPoint GeneratorUI =>
+			FormDesignerPart.GeneratorManager == null ? null : GeneratorsManagement.GeneratorUIManager.GetGeneratorUIEntryPoint(FormDesignerPart.GeneratorManager.Id);
 
 		/// <summary>
 		/// The panels related to this dynamic layout are those of the designers of the layout's object

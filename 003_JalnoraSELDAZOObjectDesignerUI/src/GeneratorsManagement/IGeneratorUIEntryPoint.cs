@@ -20,5 +20,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.GeneratorsManagement
 		/// The wizard that extracts a dynamic layout from an object of the generator.
 		/// </summary>
 		LayoutExtraction.DynamicLayoutExtractionWizardImplementation GetDynamicLayoutExtractor();
+
+		/// <summary>
+		/// Runs the generator's wizard that builds a design from a template for the part; returns the design's data, or
+		/// null when the wizard is cancelled.
+		/// </summary>
+		string CreateBasedOnTemplate(FormDesignerPart formDesignerPart);
 	}
 }
