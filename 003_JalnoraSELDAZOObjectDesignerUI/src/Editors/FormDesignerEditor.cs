@@ -10,6 +10,7 @@ using Artech.Common.Framework.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using Jalnora.SELDAZO.ObjectDesigner.UI.Commands;
 using Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem;
 using Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem.SelectionResolver;
 
@@ -116,6 +117,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				AsOneCommand(() => FormDesignerPart.GeneratorManager.CreateNode((BaseDesignerNode)commandData.Parameters[1], (Type)commandData.Parameters[0], true, out int _));
 				return true;
 			}
+			if (cmdKey == CommandKeys.BaseDesignerNodeUserCommand && NodeCommand(commandData) is IBaseDesignerNodeCommand command)
+			{
+				// A node command changes the design through designer operations; one undo reverses it.
+				AsOneCommand(() => command.Exec((BaseDesignerNode)commandData.Parameters[1], commandData));
+				return true;
+			}
 			if (cmdKey == CommandKeys.ReleaseFormDesignerObject)
 			{
 				FormDesignerPart.ReleaseObject();
@@ -125,6 +132,18 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 			if (cmdKey == CommandKeys.UpdateRelatedPanels)
 			{
 				UpdateRelatedPanels();
+				return true;
+			}
+			if (cmdKey == CommandKeys.ApplyK2BObjectDesigner && GeneratorUI != null)
+			{
+				// The design the generator's template wizard builds replaces the part's; a cancelled wizard leaves it.
+				string design = GeneratorUI.CreateBasedOnTemplate(FormDesignerPart);
+				if (design != null)
+				{
+					FormDesignerPart.DeserializeFromXml(design);
+					m_TreeView.TreeView.Nodes.Clear();
+					m_TreeView.TreeView.Nodes.Add(K2BTreeNode.LoadNode(FormDesignerPart.RootElement, m_TreeView));
+				}
 				return true;
 			}
 			if (cmdKey == CommandKeys.ExtractLayout && LayoutExtractor is LayoutExtraction.DynamicLayoutExtractionWizardImplementation layoutExtractor)
@@ -169,9 +188,20 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 				status.Enable(((BaseDesignerNode)commandData.Parameters[1]).SupportChildType((Type)commandData.Parameters[0]));
 				return true;
 			}
+			if (cmdKey == CommandKeys.BaseDesignerNodeUserCommand)
+			{
+				IBaseDesignerNodeCommand command = NodeCommand(commandData);
+				status.Enable(command != null && command.IsAvailableForNode((BaseDesignerNode)commandData.Parameters[1]));
+				return true;
+			}
 			if (cmdKey == CommandKeys.ReleaseFormDesignerObject)
 			{
 				status.Enable(!FormDesignerPart.ShouldIgnorePart());
+				return true;
+			}
+			if (cmdKey == CommandKeys.ApplyK2BObjectDesigner)
+			{
+				status.Enable(GeneratorUI != null);
 				return true;
 			}
 			if (cmdKey == CommandKeys.ExtractLayout)
@@ -215,10 +245,25 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
 		}
 
 		/// <summary>
+		/// The node command named (by its class name) among those the part's generator UI registered for the node's
+		/// name; null when there is none.
+		/// </summary>
+		private IBaseDesignerNodeCommand NodeCommand(CommandData commandData)
+		{
+			var node = (BaseDesignerNode)commandData.Parameters[1];
+			return GeneratorSpecificCommandManager.GetCommands(FormDesignerPart.GeneratorManager.Id, node.Name).FirstOrDefault(command => command.GetType().Name == (string)commandData.Parameters[0]);
+		}
+
+		/// <summary>
 		/// Null while the part has no generator or its generator's UI is not loaded.
 		/// </summary>
-		private LayoutExtraction.DynamicLayoutExtractionWizardImplementation LayoutExtractor =>
-			FormDesignerPart.GeneratorManager == null ? null : GeneratorsManagement.GeneratorUIManager.GetGeneratorUIEntryPoint(FormDesignerPart.GeneratorManager.Id)?.GetDynamicLayoutExtractor();
+		private LayoutExtraction.DynamicLayoutExtractionWizardImplementation LayoutExtractor => GeneratorUI?.GetDynamicLayoutExtractor();
+
+		/// <summary>
+		/// The UI entry point of the part's generator; null while the part has none or its UI is not loaded.
+		/// </summary>
+		private GeneratorsManagement.IGeneratorUIEntryPoint GeneratorUI =>
+			FormDesignerPart.GeneratorManager == null ? null : GeneratorsManagement.GeneratorUIManager.GetGeneratorUIEntryPoint(FormDesignerPart.GeneratorManager.Id);
 
 		/// <summary>
 		/// The panels related to this dynamic layout are those of the designers of the layout's object

@@ -1,0 +1,136 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Artech.Architecture.UI.Framework.Services;
+using LanviRa.Utils.PredefinedOptionsWizard;
+using LanviRa.Utils.UI.Controls;
+using LanviRa.Utils.UI.HtmlWizard;
+using LanviRa.Utils.UI.HtmlWizard.InteractionSelection;
+using Xunit;
+
+namespace Tests
+{
+    // The web panel designer's UI (007) as the start loads it, run in this process (StartDomain): its node commands run in
+    // the designer editor opened on the sample's web panel, through BaseDesignerNodeUserCommand, and the dialogs they
+    // show are answered here.
+    public class WebPanelDesignerUITests
+    {
+        const string Nodes = "Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.";
+
+        // Picks the sample's Customer where an object is asked for, a free style grid where a grid layout is, and accepts
+        // every dialog.
+        public static class PickCustomer
+        {
+            public static void Answer(Form dialog)
+            {
+                Console.WriteLine("Answered " + dialog.GetType().Name);
+                foreach (ListBox list in dialog.Controls.OfType<ListBox>())
+                    list.SelectedItem = list.Items.Cast<object>().FirstOrDefault(o => o.ToString() == "Customer" || o.ToString() == "Free style grid");
+                dialog.Controls.OfType<Button>().First(b => b.Text == "OK" || b.DialogResult == DialogResult.OK).PerformClick();
+            }
+        }
+
+        const string AddGrid = "BaseDesignerNodeUserCommand:CommandAddGridFromTransaction";
+
+        // A web panel designed with a grid of the sample's transaction Customer (its 3rd object) showing its attribute CustomerName (the 11th).
+        const string CustomerGrid = "<Object type='WebPanel' name='CustomerGrid'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='562b39a3-dde2-4349-9252-e9e69090c53e' GeneratorVersion='14.5'>"
+            + "<" + Nodes + "WebFormNode InternalName='WebForm' ResponsiveLayoutObject='a7e1c0de-0000-4000-8000-000000000011:8'><" + Nodes + "GridNode InternalName='Grid' BaseTrn='a7e1c0de-0000-4000-8000-000000000010:3'><" + Nodes + "GridColumnsNode InternalName='Columns'>"
+            + "<" + Nodes + "AttributeNode InternalName='CustomerName' Attribute='a7e1c0de-0000-4000-8000-000000000013:11' />"
+            + "</" + Nodes + "GridColumnsNode></" + Nodes + "GridNode></" + Nodes + "WebFormNode></FormDesignerData>]]></Part></Object>";
+
+        // Opens the web panel in the start and runs the commands in its designer editor; each must run, and the panel be saved.
+        static string Run(Type answers, out string kb, string panel, params string[] commands) => Run(answers, CustomerGrid, out kb, panel, commands);
+
+        static string Run(Type answers, string addedObjects, out string kb, string panel, params string[] commands)
+        {
+            string output = StartDomain.Run(answers, addedObjects, out kb, new[] { "open", panel }.Concat(commands).ToArray());
+            foreach (string command in commands)
+                Assert.True(output.Contains("Ran " + command), output);
+            Assert.Contains("Saved " + panel, output);
+            return output;
+        }
+
+        [Fact]
+        public void AddGridAndAttributesFromTransaction_AddThemToTheWebForm()
+        {
+            Run(typeof(PickCustomer), out string kb, "CustomerList", AddGrid, "BaseDesignerNodeUserCommand:CommandAddAttributesFromTransaction");
+
+            Assert.Contains("GridNode InternalName=\"GridCustomer\"", kb);
+            Assert.Contains(Nodes + "AttributesNode", kb);
+        }
+
+        [Fact]
+        public void AddFilterAndOrderFromAColumn_AddThemToTheGridForThatColumn()
+        {
+            Run(typeof(PickCustomer), out string kb, "CustomerGrid", "BaseDesignerNodeUserCommand:AddFilterFromAttributeCommand:CustomerName", "BaseDesignerNodeUserCommand:AddOrderFromAttributeCommand:CustomerName");
+
+            Assert.Contains("AssociatedColumn=\"CustomerName\"", kb);
+            Assert.Contains(Nodes + "OrdersNode", kb);
+        }
+
+        [Fact]
+        public void ChangeGridLayout_ToFreeStyle_ReplacesTheGrid()
+        {
+            Run(typeof(PickCustomer), out string kb, "CustomerGrid", "BaseDesignerNodeUserCommand:CommandChangeGridLayout:Grid");
+
+            Assert.Contains(Nodes + "FreeStyleGridNode", kb);
+        }
+
+        // Names the layout in the wizard's first step and takes every control each later step offers.
+        public static class ExtractEverything
+        {
+            public static void Answer(Form step)
+            {
+                Console.WriteLine("Answered " + step.GetType().Name);
+                if (step.Controls.Find("txt_Name", true).SingleOrDefault() is TextBox name)
+                    name.Text = "GreetingLayout";
+                foreach (DataGridViewRow row in step.Controls.Find("grid_components", true).OfType<DataGridView>().SelectMany(g => g.Rows.Cast<DataGridViewRow>()))
+                    row.Cells["col_useInLayout"].Value = true;
+                if (step.Controls.Find("btn_Next", true).SingleOrDefault() is Button next)
+                    next.PerformClick();
+                else
+                    step.Close(); // an error message
+            }
+        }
+
+        [Fact]
+        public void ExtractLayout_CreatesAWebLayoutFromThePanel_ThroughTheWizard()
+        {
+            const string greeting = "<Object type='WebPanel' name='Greeting'><Part type='WebForm'>&lt;GxMultiForm rootId='1'&gt;&lt;Form id='1' type='layout'&gt;&lt;detail&gt;&lt;layout&gt;"
+                + "&lt;table controlName='MainTable'&gt;&lt;textblock controlName='Hello' caption='Hello' /&gt;&lt;/table&gt;&lt;/layout&gt;&lt;/detail&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part>"
+                + "<Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='562b39a3-dde2-4349-9252-e9e69090c53e' GeneratorVersion='14.5'>"
+                + "<" + Nodes + "WebFormNode InternalName='WebForm' /></FormDesignerData>]]></Part></Object>";
+
+            string output = Run(typeof(ExtractEverything), greeting, out string kb, "Greeting", "ExtractLayout");
+
+            Assert.True(kb.Contains("name=\"GreetingLayout\""), output);
+            Assert.Contains("LayoutDefinitionTextblockNode", kb);
+        }
+
+        // In the template wizard: a list of the sample's Customer, with the first template offered; then finish.
+        public static class ListOfCustomers
+        {
+            static void Js(WebPage page, string method, object argument) => page.JavascriptMethodsClass.GetType().GetMethod(method).Invoke(page.JavascriptMethodsClass, new[] { argument });
+
+            public static void Answer(Form dialog)
+            {
+                Console.WriteLine("Answered " + dialog.GetType().Name);
+                var wizard = (Container)dialog.GetType().GetProperty("WizardContainer").GetValue(dialog);
+                var interactions = (InteractionSelectionPage)wizard.Pages[0];
+                interactions.SetInteraction(InteractionType.List);
+                interactions.SetSelectedObject(UIServices.KB.CurrentModel.Objects.GetByName("Customer").OfType<Artech.Genexus.Common.Objects.Transaction>().Single());
+                wizard.CurrentPage = 2;
+                Js(wizard.Pages[1], "ClickPredefinedOption", 1);
+                Js(wizard, "NavigationButtonClick", "finish");
+            }
+        }
+
+        [Fact]
+        public void BasedOnTemplate_ReplacesTheDesignWithTheChosenTemplate()
+        {
+            string output = Run(typeof(ListOfCustomers), out string kb, "CustomerList", "ApplyK2BObjectDesigner");
+
+            Assert.True(kb.Contains("GridNode InternalName=\"GridCustomer\""), output);
+        }
+    }
+}
