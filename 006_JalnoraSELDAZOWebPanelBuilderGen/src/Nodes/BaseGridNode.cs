@@ -61,6 +61,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     // Paging: LoadCount counts the lines loaded on the current page, HasNextPage says whether one more page exists.
     [VariableDef(BaseGridNode.VariablesId.HasNextPage, VariableVisibilityType_Enum.Protected, "HasNextPage_{InternalName}", true)]
     [VariableDef(BaseGridNode.VariablesId.LoadCount, VariableVisibilityType_Enum.Protected, "LoadCount_{InternalName}", true)]
+    // The rows per page the user chose, loaded at start (RowsPerPageLoaded says whether one was stored) and kept in the grid settings.
+    [VariableDef(BaseGridNode.VariablesId.RowsPerPage, VariableVisibilityType_Enum.Protected, "RowsPerPage_{InternalName}", true)]
+    [VariableDef(BaseGridNode.VariablesId.RowsPerPageLoaded, VariableVisibilityType_Enum.Protected, "RowsPerPageLoaded_{InternalName}", true)]
+    [VariableDef(BaseGridNode.VariablesId.GridSettingsRowsPerPage, VariableVisibilityType_Enum.Protected, "GridSettingsRowsPerPage_{InternalName}", true)]
+    [MethodDef(BaseGridNode.EventsId.Load, MethodType_Enum.Event, MethodVisibilityType_Enum.Protected, "{InternalName}.Load", true)]
     [MethodDef(BaseGridNode.EventsId.StandardActionsInitializationSubroutine, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, "'E_StandardActionsInitialization({InternalName})'", true)]
     [MethodDef(BaseGridNode.EventsId.ResetMultirowIterator, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, "'E_ResetMultirowIterator({InternalName})'", true)]
     [MethodDef(BaseGridNode.EventsId.GetNextMultirowItem, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, "'E_GetNextMultirowItem({InternalName})'", true)]
@@ -142,6 +147,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             public const string Reload = "Reload";
             public const string HasNextPage = "HasNextPage";
             public const string LoadCount = "LoadCount";
+            public const string RowsPerPage = "RowsPerPage";
+            public const string RowsPerPageLoaded = "RowsPerPageLoaded";
+            public const string GridSettingsRowsPerPage = "GridSettingsRowsPerPage";
         }
 
         internal static class EventsId
@@ -149,6 +157,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             public const string ResetMultirowIterator = "ResetMultirowIterator";
             public const string GetNextMultirowItem = "GetNextMultirowItem";
             public const string StandardActionsInitializationSubroutine = "StandardActionsInitializationSubroutine";
+            public const string Load = "Load";
         }
 
         protected BaseGridNode(BaseDesignerNode parent, FormDesignerPart formDesignerPart) : base(parent, formDesignerPart)
@@ -997,6 +1006,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (GetMethodDefinitionDictionary().ContainsKey(internalId))
                 return GetEventNameFromId(internalId);
             return GetVariableNameFromId(internalId);
+        }
+
+        // The grid's load event, run for each line loaded: the actions initialized per line, then what the kind of grid
+        // adds (its conditional row and cell classes, the pills of its columns).
+        [BaseDesignerNodeMethodImplementer(EventsId.Load)]
+        public string GenerateLoadEvent()
+        {
+            StringBuilder sb = new StringBuilder();
+            LoadComboActions(sb);
+            AppendSpecificLoadCode(sb);
+            return sb.ToString();
         }
 
         // The standard actions' visibility set-up, run when the form starts.

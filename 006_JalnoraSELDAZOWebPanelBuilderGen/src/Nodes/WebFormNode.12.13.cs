@@ -87,6 +87,36 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 			}
 		}
+
+		[BaseDesignerNodeMethodImplementer("UserWizardConfirm")]
+		public string GenerateUserWizardConfirm()
+		{
+			// Outside a wizard no stub is produced, and null is returned instead of an empty
+			// string.
+			if (IsInsideWizard())
+			{
+				StringBuilder sb = new StringBuilder();
+				sb.AppendLine("// This method will be invoked on SELDAZO_WizardConfirm.");
+				sb.AppendLine("// Use this method to validate the step's contents, set the &" + GetVariableNameFromId("StepCompleted") + " value to False if the user should stay in this step.");
+				sb.AppendLine("// This method can also be used to load data onto the &" + GetVariableNameFromId("WizardMainSDT") + " variable.");
+				return sb.ToString();
+			}
+			return null;
+		}
+
+		[BaseDesignerNodeMethodImplementer("PopOverActivateComponent")]
+		public string GeneratePopOverActivateComponent()
+		{
+			// Explicit interface casts call the IPopOverGenerator implementation rather than these
+			// same-named public methods, which would otherwise call themselves without end.
+			return ((IPopOverGenerator)this).GeneratePopOverActivateComponent();
+		}
+
+		[BaseDesignerNodeMethodImplementer("PopOverClearComponent")]
+		public string GeneratePopOverClearComponent()
+		{
+			return ((IPopOverGenerator)this).GeneratePopOverClearComponent();
+		}
 		
 		// Written for the gap: no file declared the model property the populated layout XML was read
 		// from (Properties.KBModel.XmlPopulated). The populated layout is the abstract web form of the

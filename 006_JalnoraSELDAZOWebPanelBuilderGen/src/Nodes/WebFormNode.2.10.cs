@@ -56,7 +56,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         }
 
 
-                        if (node is GridNode)
+                        if (node is GridNode && node.ShouldIncludeRowSelection())
                         {
                             string itemSelected = (string)node.GetParameterValueAsString("ItemSelected");
                             // Emits a header checkbox as the selection column's title, so one

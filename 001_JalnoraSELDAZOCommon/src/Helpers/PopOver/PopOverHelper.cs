@@ -291,7 +291,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.PopOver
         /// Returns null when there are no elements; StringBuilder.Append(null) adds nothing, so the
         /// event body is empty.
         /// </summary>
-        public static string GeneratePopOverActivateComponent(IPopOverGenerator popOverGenerator)
+        public static string GeneratePopOverActivateComponent(this IPopOverGenerator popOverGenerator)
         {
             if (ShouldGeneratePlainPopOversControls(popOverGenerator))
             {
@@ -306,7 +306,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.PopOver
         /// <summary>
         /// Clearing swaps in a placeholder component rather than leaving the previous page loaded.
         /// </summary>
-        public static string GeneratePopOverClearComponent(IPopOverGenerator popOverGenerator)
+        public static string GeneratePopOverClearComponent(this IPopOverGenerator popOverGenerator)
         {
             if (ShouldGeneratePlainPopOversControls(popOverGenerator))
             {

@@ -59,13 +59,13 @@ namespace Artech.Common.Properties
 
         public string GetFlag(string name) => m_flags.TryGetValue(name, out string v) ? v : null;
 
-        /// <summary>The default value: the first default resolver that answers, else DefaultValue.</summary>
+        /// <summary>The default value: the first default resolver that answers, else DefaultValue (a value type's zero value when none is given).</summary>
         public object GetDefaultValue(IPropertyBag bag)
         {
             foreach (IDefaultResolver r in Resolvers.OfType<IDefaultResolver>())
                 if (r.GetDefaultValue(bag, out object value))
                     return value;
-            return DefaultValue;
+            return DefaultValue ?? (Type != null && Type.IsValueType ? Activator.CreateInstance(Type) : null);
         }
     }
 }

@@ -99,6 +99,9 @@ namespace Artech.Common.Properties
             var converter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(T));
             if (typeof(T).IsEnum && value is string s)
                 return (T)Enum.Parse(typeof(T), s, true);
+            // An enum value reads as another enum type by its number, as unboxing it would.
+            if (typeof(T).IsEnum && value is Enum)
+                return (T)Enum.ToObject(typeof(T), value);
             if (converter.CanConvertFrom(value.GetType()))
                 return (T)converter.ConvertFrom(new TypeDescriptorContext(null, this), System.Globalization.CultureInfo.InvariantCulture, value);
             return (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);

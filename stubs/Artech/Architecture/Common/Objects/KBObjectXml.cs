@@ -47,6 +47,14 @@ namespace Artech.Architecture.Common.Objects
                 pe.InnerText = content;
                 e.AppendChild(pe);
             }
+            // The pattern element tree of an SD panel (its layouts) or of a pattern's settings is written as its element under Pattern.
+            Artech.Packages.Patterns.Objects.PatternInstancePart pattern = PatternPartOf(obj);
+            if (pattern?.RootElement != null)
+            {
+                System.Xml.XmlElement element = doc.CreateElement(System.Xml.XmlConvert.EncodeLocalName(pattern.RootElement.Type));
+                pattern.RootElement.ToXml(element);
+                e.AppendChild(doc.CreateElement("Pattern")).AppendChild(element);
+            }
             return e;
         }
 
@@ -76,7 +84,12 @@ namespace Artech.Architecture.Common.Objects
                 if (part != null)
                     part.SerializedContent = pe.InnerText;
             }
+            if (PatternPartOf(obj) is Artech.Packages.Patterns.Objects.PatternInstancePart pattern && e.SelectSingleNode("Pattern/*") is System.Xml.XmlElement element)
+                (pattern.RootElement = new Artech.Packages.Patterns.Objects.PatternInstanceElement(element.LocalName)).FromXml(element, Artech.Packages.Patterns.Objects.SerializationFormat.Internal);
         }
+
+        private static Artech.Packages.Patterns.Objects.PatternInstancePart PatternPartOf(KBObject obj) =>
+            (obj as Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)?.PatternPart ?? (obj as Artech.Packages.Patterns.Objects.PatternSettings)?.PatternPart;
 
         private static string ToText(object value)
         {

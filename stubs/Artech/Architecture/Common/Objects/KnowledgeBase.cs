@@ -18,6 +18,8 @@ namespace Artech.Architecture.Common.Objects
             Name = name;
             Location = location;
             Properties = new PropertiesObject();
+            // A new knowledge base translates to no language until one is chosen.
+            Properties.SetPropertyValue("TranslateToLanguageId", Artech.Genexus.Common.CustomTypes.LanguageReference.None);
             DesignModel = NewModel(name);
             var version = new KBVersion(this, 1, name, DesignModel);
             m_versions.Add(version);

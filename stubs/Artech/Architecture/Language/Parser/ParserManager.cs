@@ -20,7 +20,8 @@ namespace Artech.Architecture.Language.Parser
         {
             Output.Clear();
             expression = expression ?? string.Empty;
-            if (string.IsNullOrWhiteSpace(expression))
+            // A condition list may hold no condition; any other expression must be there.
+            if (string.IsNullOrWhiteSpace(expression) && info.Type != ParserType.ConditionList)
                 Error("EMPTY", "The expression is empty.", 1, 1);
             int depth = 0;
             char quote = '\0';

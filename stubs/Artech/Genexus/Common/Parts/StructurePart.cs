@@ -17,10 +17,38 @@ namespace Artech.Genexus.Common.Parts
     {
         public StructurePart(KBObject obj) : base(obj)
         {
-            Root = new TransactionLevel(this) { Name = obj?.Name };
+            m_root = new TransactionLevel(this) { Name = obj?.Name };
         }
 
-        public TransactionLevel Root { get; }
+        private readonly TransactionLevel m_root;
+        private string m_content;
+
+        /// <summary>The root level; a structure read from text gets its attributes when first asked for (the attribute objects may come later in the KB file).</summary>
+        public TransactionLevel Root
+        {
+            get
+            {
+                string content = m_content;
+                m_content = null;
+                if (!string.IsNullOrEmpty(content))
+                    foreach (System.Xml.Linq.XElement e in System.Xml.Linq.XElement.Parse(content).Elements("Attribute"))
+                        m_root.AddItem(new TransactionAttribute(this, Artech.Genexus.Common.Objects.Attribute.Get(Model, (string)e.Attribute("name")))
+                        {
+                            IsKey = (string)e.Attribute("key") == "true",
+                            IsDescriptionAttribute = (string)e.Attribute("description") == "true",
+                        });
+                return m_root;
+            }
+        }
+
+        /// <summary>The root level's attributes as text: &lt;Structure&gt;&lt;Attribute name="..." key="true" description="true" /&gt;...&lt;/Structure&gt;.</summary>
+        public override string SerializedContent
+        {
+            get => m_content ?? (m_root.Items.Count == 0 ? null : new System.Xml.Linq.XElement("Structure", m_root.Attributes.Select(a => new System.Xml.Linq.XElement("Attribute",
+                new System.Xml.Linq.XAttribute("name", a.Name), a.IsKey ? new System.Xml.Linq.XAttribute("key", "true") : null,
+                a.IsDescriptionAttribute ? new System.Xml.Linq.XAttribute("description", "true") : null))).ToString(System.Xml.Linq.SaveOptions.DisableFormatting));
+            set => m_content = value;
+        }
 
         /// <summary>The level of the structure stored in that table (the level of the table's name); null when none.</summary>
         public TransactionLevel GetLevelOfTable(Artech.Genexus.Common.Objects.Table table) =>

@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Packages;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using Xunit;
+using SD = Jalnora.SELDAZO.SDPanelBuilderGen.Nodes;
+using Web = Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
+
+namespace Tests
+{
+    // The designers' main job, just behind the licence check that refuses it at the start: a panel of the sample, loaded as
+    // the start loads it, is designed through its generator manager as the editor designs it, and FormDesignerPart.UpdateObject(true)
+    // writes its parts. Each test runs in a domain of the start's own folder (stubs/Host's output), whose packages are created
+    // by the start's code, so the web panel designer is 006 itself (in the test domain DesignerTestGenerator stands in its name).
+    [Collection("Designer")] // run while no other test runs: run beside the UI tests, this domain made their browser calls fail under Mono
+    public class GenerationTests
+    {
+        static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Host/bin/Debug/net48"));
+
+        // One domain for the tests of this class, kept until the test process ends (a second domain of the start's folder crashes Mono).
+        static readonly Lazy<StartDomain> s_start = new Lazy<StartDomain>(() => (StartDomain)AppDomain.CreateDomain("Start", null, new AppDomainSetup { ApplicationBase = HostDir })
+            .CreateInstanceFromAndUnwrap(typeof(StartDomain).Assembly.Location, typeof(StartDomain).FullName));
+
+        static string[] InStart(Func<StartDomain, string[]> run) => run(s_start.Value);
+
+        [Fact]
+        public void DesignedWebPanel_IsGeneratedIntoItsFormEventsRulesAndVariables()
+        {
+            string[] parts = InStart(d => d.GenerateWebPanel());
+            string form = parts[0], events = parts[1], variables = parts[3];
+
+            // The layout's table holds a control per node: the group with its attribute, the grid of the transaction with its column, the action.
+            Assert.Contains("<table controlName=\"GlobalGridTable\">", form);
+            Assert.Contains("<group controlName=\"Group\"", form);
+            Assert.Contains("<data class=\"Attribute_Trn\" attribute=\"CustomerName\"", form);
+            Assert.Contains("<simplegrid controlName=\"Grid\"", form);
+            Assert.Contains("ControlBaseTable=\"Customer\"", form);
+            Assert.Contains("<item class=\"Attribute_Grid\" attribute=\"CustomerName\"", form);
+            Assert.Contains("<action controlName=\"Action\"", form);
+            // The grid's load event, the action's event and the web form's events (its modal window ones only with a control that adds items).
+            Assert.Contains("Event Grid.Load", events);
+            Assert.Contains("Event 'E_Action'", events);
+            Assert.Contains("Event Start", events);
+            Assert.DoesNotContain("K2BT_ModalWindow.OnClose", events);
+            // A grid without row selection gets no select-all header over a variable it does not define.
+            Assert.DoesNotContain("ItemSelected_Grid", events);
+            Assert.Contains("Reload_Grid", variables.Split(','));
+        }
+
+        [Fact]
+        public void DesignedSDPanel_IsGeneratedIntoItsLayoutEventsAndVariables()
+        {
+            string[] parts = InStart(d => d.GenerateSDPanel());
+            string layout = parts[0], events = parts[1], variables = parts[2];
+
+            // The template's content table holds a control per node; its control definitions are taken out.
+            Assert.Contains("<table controlName=\"ContentTable\">", layout);
+            Assert.Contains("<table controlName=\"FieldContainer_Attribute\"><row rowHeight=\"pd\"><cell><data attribute=\"CustomerName\"", layout);
+            Assert.Contains("<grid ", layout);
+            Assert.Contains("controlName=\"FieldContainer_Attribute1\"", layout);
+            Assert.Contains("<action controlName=\"Action_Action\"", layout);
+            Assert.DoesNotContain("ControlsDefinitionsTable", layout);
+            Assert.Contains("Event FreeStyleGrid.Load", events);
+            Assert.Contains("Event 'E_Action'", events);
+            Assert.Contains("<Variable Name=\"ActivityList\"", variables);
+        }
+    }
+
+    /// <summary>The start's packages and the sample, in a domain of the start's folder; each method returns what was written.</summary>
+    public class StartDomain : MarshalByRefObject
+    {
+        KnowledgeBase m_kb;
+
+        public StartDomain()
+        {
+            foreach (Type type in Host.Program.FindPackages(Host.Program.LoadParts(AppDomain.CurrentDomain.BaseDirectory)))
+                Host.Program.CreatePackage(type);
+        }
+
+        // The sample, opened afresh as the start opens it.
+        void OpenSample()
+        {
+            m_kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
+            AbstractPackage.RaiseAfterOpenKB(m_kb);
+        }
+
+        KBObject Get(string name) => m_kb.DesignModel.Objects.GetByName(name).First();
+
+        // A node added as the editor adds one: with its required children.
+        static BaseDesignerNode Add(BaseDesignerNode parent, Type type) => parent.FormDesignerPart.GeneratorManager.CreateNode(parent, type, true, out int _);
+
+        // An exception of a part's own type does not cross domains: its text does.
+        static string[] Reported(Func<string[]> run)
+        {
+            try { return run(); }
+            catch (Exception e) { throw new InvalidOperationException((e as Artech.Common.Diagnostics.ValidationException)?.FullMessage + e); }
+        }
+
+        public string[] GenerateWebPanel() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var customer = new KBObjectReference(Get("Customer"));
+            var name = new KBObjectReference(Get("CustomerName"));
+            var group = (Web.GroupNode)Add(part.RootElement, typeof(Web.GroupNode));
+            ((Web.AttributeNode)Add(group, typeof(Web.AttributeNode))).Attribute = name;
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = customer;
+            var columns = grid.GetChildByType<Web.GridColumnsNode>();
+            columns.Page = 0; // a grid that pages needs the paging subroutines no built file gives a grid yet
+            ((Web.AttributeNode)Add(columns, typeof(Web.AttributeNode))).Attribute = name;
+            Add(part.RootElement, typeof(Web.ActionNode));
+
+            part.UpdateObject(true);
+
+            return new[] { panel.WebForm.EditableContent, panel.Events.Source, panel.Rules.Source, string.Join(",", panel.Variables.Variables.Select(v => v.Name)) };
+        });
+
+        static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);
+
+        public string[] GenerateSDPanel() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var name = new KBObjectReference(Get("CustomerName"));
+            ((SD.AttributeNode)Add(Add(part.RootElement, typeof(SD.AttributesNode)), typeof(SD.AttributeNode))).Attribute = name;
+            var grid = (SD.FreeStyleGridNode)Add(part.RootElement, typeof(SD.FreeStyleGridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            BaseDesignerNode section = Add(grid, SDNode("FreeStyleSectionNode"));
+            ((SD.AttributeNode)Add(section.GetChildByType<SD.AttributesNode>(), typeof(SD.AttributeNode))).Attribute = name;
+            Add(Add(part.RootElement, SDNode("ActionsNode")), typeof(SD.ActionNode));
+
+            part.UpdateObject(true);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            panel.PatternPart.PanelElement.ToXml(written);
+            return new[] { written.InnerXml, written.GetAttribute("events"), written.GetAttribute("variables") };
+        });
+    }
+}
