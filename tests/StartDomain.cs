@@ -27,12 +27,18 @@ namespace Tests
             // Mono shares an assembly file's image, and the references resolved in it, between the domains that load it:
             // the start's domain loads this assembly from a copy of its own, so its references there (to the parts in the
             // start's folder) do not stand in for this domain's.
-            string copy = Path.Combine(Path.GetTempPath(), $"StartDomain_{Guid.NewGuid():N}.dll");
-            File.Copy(typeof(StartDomain).Assembly.Location, copy);
-            var start = (StartDomain)domain.CreateInstanceFromAndUnwrap(copy, typeof(StartDomain).FullName);
+            var start = (StartDomain)domain.CreateInstanceFromAndUnwrap(CopyOfTests(), typeof(StartDomain).FullName);
             string output = start.RunHere(answers.AssemblyQualifiedName, new[] { kb }.Concat(arguments).ToArray());
             kb = File.ReadAllText(kb);
             return output;
+        }
+
+        /// <summary>A copy of this test assembly, for a domain of the start's folder to load.</summary>
+        public static string CopyOfTests()
+        {
+            string copy = Path.Combine(Path.GetTempPath(), $"StartDomain_{Guid.NewGuid():N}.dll");
+            File.Copy(typeof(StartDomain).Assembly.Location, copy);
+            return copy;
         }
 
         public string RunHere(string answersType, string[] arguments)

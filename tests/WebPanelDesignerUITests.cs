@@ -32,10 +32,10 @@ namespace Tests
 
         const string AddGrid = "BaseDesignerNodeUserCommand:CommandAddGridFromTransaction";
 
-        // A web panel designed with a grid of the sample's transaction Customer (its 3rd object) showing its attribute CustomerName (the 11th).
+        // A web panel designed with a grid of the sample's transaction Customer (its 3rd object) showing its attribute CustomerName (the 5th).
         const string CustomerGrid = "<Object type='WebPanel' name='CustomerGrid'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='562b39a3-dde2-4349-9252-e9e69090c53e' GeneratorVersion='14.5'>"
-            + "<" + Nodes + "WebFormNode InternalName='WebForm' ResponsiveLayoutObject='a7e1c0de-0000-4000-8000-000000000011:8'><" + Nodes + "GridNode InternalName='Grid' BaseTrn='a7e1c0de-0000-4000-8000-000000000010:3'><" + Nodes + "GridColumnsNode InternalName='Columns'>"
-            + "<" + Nodes + "AttributeNode InternalName='CustomerName' Attribute='a7e1c0de-0000-4000-8000-000000000013:11' />"
+            + "<" + Nodes + "WebFormNode InternalName='WebForm' ResponsiveLayoutObject='a7e1c0de-0000-4000-8000-000000000011:11'><" + Nodes + "GridNode InternalName='Grid' BaseTrn='a7e1c0de-0000-4000-8000-000000000010:3'><" + Nodes + "GridColumnsNode InternalName='Columns'>"
+            + "<" + Nodes + "AttributeNode InternalName='CustomerName' Attribute='a7e1c0de-0000-4000-8000-000000000013:5' />"
             + "</" + Nodes + "GridColumnsNode></" + Nodes + "GridNode></" + Nodes + "WebFormNode></FormDesignerData>]]></Part></Object>";
 
         // Opens the web panel in the start and runs the commands in its designer editor; each must run, and the panel be saved.
