@@ -24,5 +24,6 @@ namespace Artech.Packages.Patterns.Custom
     {
         string Text { get; }
         void Exec(Artech.Common.Framework.Commands.CommandData cmdData);
+        void Query(Artech.Common.Framework.Commands.CommandData cmdData, Artech.Common.Framework.Commands.CommandStatus status);
     }
 }

@@ -13,6 +13,10 @@ namespace Artech.Packages.Patterns.Custom
 
         public PatternInstanceElement BaseElement { get; }
         public abstract string Text { get; }
+        /// <summary>The command's image in the menu (none unless the command gives one).</summary>
+        public virtual System.Drawing.Image Image => null;
         public abstract void Exec(CommandData cmdData);
+        /// <summary>Sets the command's state on the element; the status stays as given unless the command changes it.</summary>
+        public virtual void Query(CommandData cmdData, CommandStatus status) { }
     }
 }
