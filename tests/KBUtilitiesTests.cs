@@ -18,9 +18,9 @@ namespace Tests
     {
         static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Host/bin/Debug/net48"));
 
-        static string RunTask(string kbFile, string task)
+        static string RunTask(string kbFile, string task, string folder = "GAMIntegration", string assignments = "")
         {
-            var info = new ProcessStartInfo("mono", $"genexus.exe {kbFile} task LanviRa.KBUtilities.GAMIntegration.{task}")
+            var info = new ProcessStartInfo("mono", $"genexus.exe {kbFile} task LanviRa.KBUtilities.{folder}.{task} {assignments}")
             {
                 WorkingDirectory = HostDir,
                 UseShellExecute = false,
@@ -73,6 +73,24 @@ namespace Tests
             Assert.Contains("1 web panels are not generated.", output);
             Assert.Equal("SecurityNone", SecurityLevelOf(kbFile, "CustomerSelection"));
             Assert.Null(SecurityLevelOf(kbFile, "CustomerList"));
+        }
+
+        [Fact]
+        public void ConvertToWebPanelDesigner_TurnsTheSampleGridAndItsOrdersIntoADesignerTree_AndLeavesAPanelThatHasADesigner()
+        {
+            string kbFile = CopyOfSample();
+
+            Assert.Contains("Billing.InvoiceSelection\n", RunTask(kbFile, "CanConvertToWebPanelDesigner", "MigrationUtils").Replace("\r", ""));
+            string output = RunTask(kbFile, "ConvertToWebPanelDesigner", "MigrationUtils", "ObjectsList=CustomerList,Billing.InvoiceSelection");
+
+            Assert.Contains("Web panel CustomerList cannot be converted.", output);
+            Match panel = Regex.Match(File.ReadAllText(kbFile), "name=\"InvoiceSelection\"(?:(?!</Object>).)*", RegexOptions.Singleline);
+            string designer = System.Net.WebUtility.HtmlDecode(panel.Value);
+            // The web form's grid with its two attribute columns, and its orders "InvoiceDate; (InvoiceId)" read by 017's parser.
+            Assert.Matches("<[^>]*GridNode InternalName=\"Grid1\"[^>]*><[^>]*GridColumnsNode[^>]*><[^>]*AttributeNode InternalName=\"InvoiceId\"", designer);
+            string date = Regex.Match(designer, "AttributeNode InternalName=\"InvoiceDate\" Attribute=\"([^\"]*)\"").Groups[1].Value;
+            string id = Regex.Match(designer, "AttributeNode InternalName=\"InvoiceId\" Attribute=\"([^\"]*)\"").Groups[1].Value;
+            Assert.Contains($"<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.OrdersNode InternalName=\"Orders\" InternalNameUsedInGenerator=\"\"><Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.SimpleOrderNode InternalName=\"SimpleOrder\" InternalNameUsedInGenerator=\"\" Attribute=\"{date}\" Direction=\"Ascending\" /><Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.SimpleOrderNode InternalName=\"SimpleOrder\" InternalNameUsedInGenerator=\"\" Attribute=\"{id}\" Direction=\"Descending\" /></Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.OrdersNode>", designer);
         }
 
         [Fact]

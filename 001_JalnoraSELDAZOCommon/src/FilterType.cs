@@ -31,7 +31,9 @@ namespace Jalnora.SELDAZO.Common
 		MinFilter,
 		Normal,
 		Variable,
-		VariableRange
+		VariableRange,
+		// Added for part 018 (LanviRa.KBUtilities): a web form condition "C when P" becomes a filter with that condition.
+		FreeStyle
 	}
 
 	/// <summary>

@@ -38,6 +38,10 @@ namespace Host
             // A pattern instance's part names the object it was applied to, found once every object is read.
             foreach (Artech.Packages.Patterns.Objects.PatternInstance instance in kb.DesignModel.Objects.GetAll().OfType<Artech.Packages.Patterns.Objects.PatternInstance>())
                 instance.Parent = kb.DesignModel.Objects.GetByName(instance.PatternPart.ParentName).FirstOrDefault(o => o != instance) ?? instance.Parent;
+            // As in the IDE, an object of no module sits in the root module (when the file holds one).
+            Module rootModule = Module.GetRoot(kb.DesignModel);
+            foreach (KBObject obj in kb.DesignModel.Objects.GetAll().Where(o => o.Parent == null && o != rootModule))
+                obj.Parent = rootModule;
             return kb;
         }
 

@@ -322,6 +322,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             set { SetPropertyValue("AdvancedConditions", value); }
         }
 
+        /// <summary>The grid's conditions as the web form conversion writes them.</summary>
+        [NodePropertyDefinition]
+        public Jalnora.SELDAZO.Common.Types.ConditionType Conditions
+        {
+            get { return GetPropertyValue<Jalnora.SELDAZO.Common.Types.ConditionType>("Conditions"); }
+            set { SetPropertyValue("Conditions", value); }
+        }
+
         [NodePropertyDefinition(Definition = typeof(UniqueProperty))]
         public UniqueType Unique
         {
@@ -567,6 +575,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             IContentPageProperties content = GetContentPageProperties();
             return content != null ? content.Page : 0;
+        }
+
+        /// <summary>Rows per page, on the paging child; the web form conversion sets them before the child is added, and
+        /// then they stay on the grid's own "Page" value.</summary>
+        public void SetPageValue(int rows)
+        {
+            IContentPageProperties content = GetContentPageProperties();
+            if (content != null)
+                content.Page = rows;
+            else
+                SetPropertyValue("Page", rows);
         }
 
         /// <summary>The page sizes the user can choose from, as one string; empty when none.</summary>

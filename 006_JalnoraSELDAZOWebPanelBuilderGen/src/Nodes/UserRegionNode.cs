@@ -35,6 +35,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             set { SetPropertyValue("Theme", value); }
         }
 
+        /// <summary>The region's own HTML (the web form conversion keeps a user control here).</summary>
+        [NodePropertyDefinition]
+        public string Html
+        {
+            get { return GetPropertyValue<string>("Html"); }
+            set { SetPropertyValue("Html", value); }
+        }
+
         public bool GetDefaultValue(string propertyName, IPropertyBag properties, out object value)
         {
             value = null;

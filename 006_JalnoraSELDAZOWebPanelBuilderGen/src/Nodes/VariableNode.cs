@@ -80,6 +80,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
         }
 
+        public VariableNode(BaseDesignerNode parent)
+            : this(parent, parent.FormDesignerPart)
+        {
+        }
+
         /// <summary>
         /// As for attributes: the icon follows visibility and relative position, and grid columns
         /// always show the no-skip-lines icon.
@@ -379,11 +384,62 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             set { SetPropertyValue("ShowInLarge", value); }
         }
 
+        // Tooltip, Format, AutoResize, Width and Height as the SD variable and attribute nodes hold them; UseExistingVariable
+        // marks a variable already defined in the object (the web form conversion sets them).
+        [NodePropertyDefinition]
+        [Category("Form")]
+        public string Tooltip
+        {
+            get { return GetPropertyValue<string>("Tooltip"); }
+            set { SetPropertyValue("Tooltip", value); }
+        }
+
+        [NodePropertyDefinition]
+        [Category("Form")]
+        public AttributeNode.Format_Enum Format
+        {
+            get { return GetPropertyValue<AttributeNode.Format_Enum>("Format"); }
+            set { SetPropertyValue("Format", value); }
+        }
+
+        [NodePropertyDefinition(Definition = typeof(PropertyDefinitions.AutoResizeProperty))]
+        public bool AutoResize
+        {
+            get { return PropertyDefinitions.AutoResizeProperty.Instance.GetValue(Attributes); }
+            set { PropertyDefinitions.AutoResizeProperty.Instance.SetValue(Attributes, value); }
+        }
+
+        [NodePropertyDefinition(Definition = typeof(PropertyDefinitions.WidthProperty))]
+        public string Width
+        {
+            get { return PropertyDefinitions.WidthProperty.Instance.GetValue(Attributes); }
+            set { PropertyDefinitions.WidthProperty.Instance.SetValue(Attributes, value); }
+        }
+
+        [NodePropertyDefinition(Definition = typeof(PropertyDefinitions.HeightProperty))]
+        public string Height
+        {
+            get { return PropertyDefinitions.HeightProperty.Instance.GetValue(Attributes); }
+            set { PropertyDefinitions.HeightProperty.Instance.SetValue(Attributes, value); }
+        }
+
+        [NodePropertyDefinition]
+        [DefaultValue(false)]
+        public bool UseExistingVariable
+        {
+            get { return GetPropertyValue<bool>("UseExistingVariable"); }
+            set { SetPropertyValue("UseExistingVariable", value); }
+        }
+
         #endregion
 
         #region Names and types
 
-        public string VariableName => GetVariableNameFromId(VariablesInternalId.Variable);
+        public string VariableName
+        {
+            get { return GetVariableNameFromId(VariablesInternalId.Variable); }
+            set { InternalName = value; }
+        }
 
         public string IsVisibleVariable => GetVariableNameFromId(VariablesInternalId.IsVisibleVariable);
 

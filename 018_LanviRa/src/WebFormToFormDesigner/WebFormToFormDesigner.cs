@@ -43,6 +43,7 @@ using BasedOnReference = Jalnora.SELDAZO.Common.Types.BasedOnReference;
 using ConditionType = Jalnora.SELDAZO.Common.Types.ConditionType;
 using CT_GXTXVAL_type = Artech.Genexus.Common.CustomTypes.CT_GXTXVAL_type;
 using Strings = LanviRa.Utils.Strings;
+using FilterType = Jalnora.SELDAZO.Common.FilterType;
 
 namespace LanviRa.WebFormToFormDesigner
 {
@@ -547,7 +548,7 @@ namespace LanviRa.WebFormToFormDesigner
 
             ActionNode action = new ActionNode(actionsNode, actionsNode.FormDesignerPart)
             {
-                EventType = BaseStandaloneAction.EventTypeEnum.OnClick,
+                EventType = BaseStandaloneAction.EventTypeEnum.Custom,
                 CandidateInternalName = Button.ControlName,
                 InternalName = Button.ControlName
             };
@@ -656,7 +657,7 @@ namespace LanviRa.WebFormToFormDesigner
                     Type = ActionTypeEnum.Image,
                     CandidateInternalName = Image.ControlName,
                     InternalName = Image.ControlName,
-                    EventType = BaseStandaloneAction.EventTypeEnum.OnClick,
+                    EventType = BaseStandaloneAction.EventTypeEnum.Custom,
                     Image = ImageReference(Image),
                     Theme = Helpers.StringClass2Class(Image.themeClass, Model)
                 };
@@ -1282,7 +1283,9 @@ namespace LanviRa.WebFormToFormDesigner
             {
                 VariableNode VariableNode = BuildVariableNode(Variable, variableDescription, attributesNode);
                 attributesNode.AddNewChild(VariableNode);
-                ExternalNode = VariableNode;
+                // 006's VariableNode is no IElementRelativePosition: its position is set here, as below.
+                VariableNode.ElementRelativePosition = NoSkip == ElementPosition.NewCell ? ElementRelativePositionEnum.NewCell : ElementRelativePositionEnum.SameCell;
+                return ParentNode;
             }
 
             if (NoSkip == ElementPosition.NewCell)
@@ -1398,7 +1401,7 @@ namespace LanviRa.WebFormToFormDesigner
             if (Attribute.Tooltip != null)
                 AttributeNode.Tooltip = Attribute.Tooltip;
             if (Attribute.TextFormat != null)
-                AttributeNode.Format = Attribute.TextFormat.Value;
+                AttributeNode.Format = (AttributeNode.Format_Enum)Attribute.TextFormat.Value;
             if (Attribute.AutoResize != null)
                 AttributeNode.AutoResize = Attribute.AutoResize.Value;
 
@@ -1424,7 +1427,7 @@ namespace LanviRa.WebFormToFormDesigner
 
             if (Attribute.ControlType != null)
             {
-                ControlInfoNode.ControlType = Attribute.ControlType.Value;
+                ControlInfoNode.ControlType = LanviRaControlType.FromGxControlType(Attribute.ControlType.Value);
                 ControlTypeBagHasValue = true;
             }
 
@@ -1480,7 +1483,7 @@ namespace LanviRa.WebFormToFormDesigner
             }
             if (Attribute.DataSourceFrom != null)
             {
-                ControlInfoNode.DataSourceFrom = Attribute.DataSourceFrom.Value;
+                ControlInfoNode.DataSourceFrom = (ControlDataSourceFrom_Enum)Enum.Parse(typeof(ControlDataSourceFrom_Enum), Attribute.DataSourceFrom.Value.ToString());
                 ControlTypeBagHasValue = true;
             }
             if (Attribute.DataProvider != null)
@@ -1517,7 +1520,7 @@ namespace LanviRa.WebFormToFormDesigner
                 ControlInfoNode.ItemDescriptions = new BasedOnReference(Artech.Genexus.Common.Objects.Attribute.Get(Model, Attribute.ItemDescription).Key);
                 ControlTypeBagHasValue = true;
             }
-            else if (ControlInfoNode.DataSourceFrom == ControlDataSourceFrom_Enum.Data)
+            else if (ControlInfoNode.DataSourceFrom == ControlDataSourceFrom_Enum.Attributes)
             {
                 if (ControlInfoNode.ControlType == LanviRaControlType_Enum.ComboBox ||
                             ControlInfoNode.ControlType == LanviRaControlType_Enum.RadioButton)
@@ -1640,7 +1643,7 @@ namespace LanviRa.WebFormToFormDesigner
             if (Variable.ReadOnly != null)
                 VariableNode.Readonly = Variable.ReadOnly.Value;
             if (Variable.TextFormat != null)
-                VariableNode.Format = Variable.TextFormat.Value;
+                VariableNode.Format = (AttributeNode.Format_Enum)Variable.TextFormat.Value;
             if (Variable.AutoResize != null)
                 VariableNode.AutoResize = Variable.AutoResize.Value;
             if (Variable.Width != null)
@@ -1677,7 +1680,7 @@ namespace LanviRa.WebFormToFormDesigner
                 if (variable.ReadOnly != null)
                     SDTVariableNode.Readonly = variable.ReadOnly.Value;
                 if (variable.TextFormat != null)
-                    SDTVariableNode.Format = variable.TextFormat.Value;
+                    SDTVariableNode.Format = (SDTVariableNode.Format_Enum)variable.TextFormat.Value;
                 if (variable.AutoResize != null)
                     SDTVariableNode.AutoResize = variable.AutoResize.Value;
                 if (variable.Width != null)
@@ -1929,7 +1932,7 @@ namespace LanviRa.WebFormToFormDesigner
                     InternalName = Text.ControlName,
                     Type = ActionTypeEnum.Text,
                     Caption = Text.Caption,
-                    EventType = BaseStandaloneAction.EventTypeEnum.OnClick,
+                    EventType = BaseStandaloneAction.EventTypeEnum.Custom,
                 };
                 if (Text.Tooltip != null)
                     action.Tooltip = Text.Tooltip;

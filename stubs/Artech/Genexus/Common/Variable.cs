@@ -47,6 +47,8 @@ namespace Artech.Genexus.Common
             return this;
         }
         public bool IsStandard { get; set; }
+        /// <summary>Whether the IDE defined the variable by itself (from its use in the form or code).</summary>
+        public bool IsAutoDefined { get; set; }
         public bool IsCollection { get; set; }
         public eDBType Type { get; set; } = eDBType.NUMERIC;
         public int Length { get; set; } = 4;

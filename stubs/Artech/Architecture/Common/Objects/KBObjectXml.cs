@@ -20,7 +20,7 @@ namespace Artech.Architecture.Common.Objects
             e.SetAttribute("fullyQualifiedName", obj.QualifiedNameString);
             e.SetAttribute("description", obj.Description ?? string.Empty);
             e.SetAttribute("timestamp", obj.Timestamp.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
-            if (obj.Module != null)
+            if (obj.Module != null && !obj.Module.IsRoot)
                 e.SetAttribute("module", obj.Module.QualifiedNameString);
             System.Xml.XmlElement props = doc.CreateElement("Properties");
             e.AppendChild(props);

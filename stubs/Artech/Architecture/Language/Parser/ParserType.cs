@@ -15,6 +15,7 @@ namespace Artech.Architecture.Language.Parser
         Events = 5,
         WwkPatternInstance = 6,
         Default = 7,
-        Source = 8
+        Source = 8,
+        GeneXus = 9
     }
 }

@@ -41,11 +41,14 @@ namespace Artech.Genexus.Common.CustomTypes
             if (obj == null)
                 return null;
             string module = obj.Module?.QualifiedName.ToString() ?? string.Empty;
-            return new AttCustomType(module.Length == 0 ? obj.Name : obj.Name + ", " + module) { DBType = type };
+            return new AttCustomType(module.Length == 0 ? obj.Name : obj.Name + ", " + module) { DBType = type, Guid = obj.Key?.ToString() };
         }
 
         /// <summary>The data type the type was made for by CreateFromObject (an SDT, a business component …).</summary>
         public eDBType DBType { get; private set; }
+
+        /// <summary>The structure the type names, as StructureTypeReference.DeserializeFromString reads it (set by CreateFromObject).</summary>
+        public string Guid { get; private set; }
 
         public override string ToString() => TypeString;
     }

@@ -22,6 +22,8 @@ namespace Artech.Genexus.Common.CustomTypes
         public string Name { get; set; }
         /// <summary>The attribute referenced (set when built from one).</summary>
         public ITypedObject TypedObject { get; set; }
+        /// <summary>The id of the attribute referenced (0 when not built from one).</summary>
+        public int Identifier => (TypedObject as Artech.Architecture.Common.Objects.KBObject)?.Id ?? 0;
         public bool IsAttribute => Name != null && !IsVariable;
         public bool IsVariable => Name != null && Name.StartsWith("&");
         public override string ToString() => Name;

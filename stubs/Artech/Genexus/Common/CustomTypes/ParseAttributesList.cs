@@ -6,5 +6,7 @@ namespace Artech.Genexus.Common.CustomTypes
         public ParseAttributesList() { }
 
         public ParseAttributesList(string data) : base(data) { }
+
+        public ParseAttributesList(ParseableString parseable) : base(parseable?.ToString()) { }
     }
 }

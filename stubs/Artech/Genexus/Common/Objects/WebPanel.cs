@@ -17,7 +17,20 @@ namespace Artech.Genexus.Common.Objects
     {
         public WebPanel(KBModel model) : base(model) { }
 
-        public static WebPanel Get(KBModel model, QualifiedName name) => model?.Objects.GetAll<WebPanel>().FirstOrDefault(o => o.QualifiedName.Equals(name));
+        /// <summary>The panel as the IDE loads it by name: an instance of its own, read from the stored one (its changes reach
+        /// the model when it is saved). An object of a kind declared by a package is the stored one.</summary>
+        public static WebPanel Get(KBModel model, QualifiedName name)
+        {
+            WebPanel stored = model?.Objects.GetAll<WebPanel>().FirstOrDefault(o => o.QualifiedName.Equals(name));
+            if (stored == null || stored.TypeGuid != stored.GetType().GUID)
+                return stored;
+            var loaded = (WebPanel)Activator.CreateInstance(stored.GetType(), model);
+            KBObjectXml.ReadInto(KBObjectXml.Write(new System.Xml.XmlDocument(), stored), loaded);
+            loaded.Key = stored.Key;
+            loaded.Guid = stored.Guid;
+            loaded.Parent = stored.Parent;
+            return loaded;
+        }
 
         public static WebPanel Get(KBModel model, string name) => Get(model, new QualifiedName(name));
 
@@ -35,12 +48,14 @@ namespace Artech.Genexus.Common.Objects
             new RulesPart(this);
             new EventsPart(this);
             new VariablesPart(this);
+            new ConditionsPart(this);
         }
 
         public WebFormPart WebForm => Parts.Get<WebFormPart>();
         public VariablesPart Variables => Parts.Get<VariablesPart>();
         public RulesPart Rules => Parts.Get<RulesPart>();
         public EventsPart Events => Parts.Get<EventsPart>();
+        public ConditionsPart Conditions => Parts.Get<ConditionsPart>();
 
         /// <summary>Properties every web panel has: whether it is generated (by default it is) and its integrated security level.</summary>
         protected override void ExtendObjectPropertyDefinition(PropertiesDefinition props)

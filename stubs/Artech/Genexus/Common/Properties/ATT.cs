@@ -97,6 +97,8 @@ namespace Artech.Genexus.Common.Properties
             None = 3,
             RuntimeAndDesigntime = 4,
             RuntimeOnly = 5,
+            To = 6,
+            Contains = 7,
         }
 
         public const string EnumValuesName = "idEnumValues";
