@@ -76,7 +76,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ConvertToWebPanelDesigner_TurnsTheSampleGridAndItsOrdersIntoADesignerTree_AndLeavesAPanelThatHasADesigner()
+        public void ConvertToWebPanelDesigner_TurnsTheSampleGridWithItsOrdersAndConditionsIntoADesignerTree_AndLeavesAPanelThatHasADesigner()
         {
             string kbFile = CopyOfSample();
 
@@ -88,6 +88,9 @@ namespace Tests
             string designer = System.Net.WebUtility.HtmlDecode(panel.Value);
             // The web form's grid with its two attribute columns, and its orders "InvoiceDate; (InvoiceId)" read by 017's parser.
             Assert.Matches("<[^>]*GridNode InternalName=\"Grid1\"[^>]*><[^>]*GridColumnsNode[^>]*><[^>]*AttributeNode InternalName=\"InvoiceId\"", designer);
+            // Its conditions: one with no "when" stays the grid's, one whose "when" names a variable becomes a free-style filter.
+            Assert.Matches("GridNode InternalName=\"Grid1\" [^>]*Conditions=\"InvoiceId = 1;", designer);
+            Assert.Matches("<[^>]*FiltersNode[^>]*><[^>]*VariableNode InternalName=\"Day\" [^>]*Type=\"FreeStyle\" Condition=\"InvoiceDate = &amp;Day when not &amp;Day.IsEmpty\\(\\);\" />", designer);
             string date = Regex.Match(designer, "AttributeNode InternalName=\"InvoiceDate\" Attribute=\"([^\"]*)\"").Groups[1].Value;
             string id = Regex.Match(designer, "AttributeNode InternalName=\"InvoiceId\" Attribute=\"([^\"]*)\"").Groups[1].Value;
             Assert.Contains($"<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.OrdersNode InternalName=\"Orders\" InternalNameUsedInGenerator=\"\"><Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.SimpleOrderNode InternalName=\"SimpleOrder\" InternalNameUsedInGenerator=\"\" Attribute=\"{date}\" Direction=\"Ascending\" /><Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.SimpleOrderNode InternalName=\"SimpleOrder\" InternalNameUsedInGenerator=\"\" Attribute=\"{id}\" Direction=\"Descending\" /></Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.OrdersNode>", designer);
