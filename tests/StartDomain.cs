@@ -19,7 +19,10 @@ namespace Tests
         /// Runs the start with the arguments on a copy of the sample, with the objects given added at its end; returns its
         /// output and the written file.
         /// </summary>
-        public static string Run(Type answers, string addedObjects, out string kb, params string[] arguments)
+        public static string Run(Type answers, string addedObjects, out string kb, params string[] arguments) => Run(answers, addedObjects, null, out kb, arguments);
+
+        /// <summary>As Run; then, in the start's domain, the afterStart type's static Run() runs and its text is added to the output.</summary>
+        public static string Run(Type answers, string addedObjects, Type afterStart, out string kb, params string[] arguments)
         {
             kb = Path.Combine(Path.GetTempPath(), $"StartDomain_{Guid.NewGuid():N}.kb.xml");
             File.WriteAllText(kb, File.ReadAllText(Path.Combine(HostDir, "sample.kb.xml")).Replace("</KnowledgeBase>", addedObjects + "</KnowledgeBase>"));
@@ -30,14 +33,14 @@ namespace Tests
             string copy = Path.Combine(Path.GetTempPath(), $"StartDomain_{Guid.NewGuid():N}.dll");
             File.Copy(typeof(StartDomain).Assembly.Location, copy);
             var start = (StartDomain)domain.CreateInstanceFromAndUnwrap(copy, typeof(StartDomain).FullName);
-            string output = start.RunHere(answers.AssemblyQualifiedName, new[] { kb }.Concat(arguments).ToArray());
+            string output = start.RunHere(answers?.AssemblyQualifiedName, afterStart?.AssemblyQualifiedName, new[] { kb }.Concat(arguments).ToArray());
             kb = File.ReadAllText(kb);
             return output;
         }
 
-        public string RunHere(string answersType, string[] arguments)
+        public string RunHere(string answersType, string afterStartType, string[] arguments)
         {
-            var answers = (Action<Form>)Delegate.CreateDelegate(typeof(Action<Form>), Type.GetType(answersType, true).GetMethod("Answer"));
+            Action<Form> answers = answersType == null ? (Action<Form>)(f => { }) : (Action<Form>)Delegate.CreateDelegate(typeof(Action<Form>), Type.GetType(answersType, true).GetMethod("Answer"));
             var answered = new HashSet<Form>();
             EventHandler idle = (s, e) =>
             {
@@ -50,7 +53,8 @@ namespace Tests
             try
             {
                 int exitCode = AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "genexus.exe"), arguments);
-                return $"{output}exit code {exitCode}";
+                string after = afterStartType == null ? null : (string)Type.GetType(afterStartType, true).GetMethod("Run").Invoke(null, null);
+                return $"{output}exit code {exitCode}\n{after}";
             }
             catch (Exception e) { return $"{output}{e}"; }
             finally { Application.Idle -= idle; }

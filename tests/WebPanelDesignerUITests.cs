@@ -6,6 +6,13 @@ using LanviRa.Utils.PredefinedOptionsWizard;
 using LanviRa.Utils.UI.Controls;
 using LanviRa.Utils.UI.HtmlWizard;
 using LanviRa.Utils.UI.HtmlWizard.InteractionSelection;
+using System.ComponentModel;
+using System.Drawing.Design;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.WorkWithDevices.Custom;
+using Jalnora.SELDAZO.Common;
+using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Xunit;
 
 namespace Tests
@@ -115,7 +122,7 @@ namespace Tests
             public static void Answer(Form dialog)
             {
                 Console.WriteLine("Answered " + dialog.GetType().Name);
-                var wizard = (Container)dialog.GetType().GetProperty("WizardContainer").GetValue(dialog);
+                var wizard = (LanviRa.Utils.UI.HtmlWizard.Container)dialog.GetType().GetProperty("WizardContainer").GetValue(dialog);
                 var interactions = (InteractionSelectionPage)wizard.Pages[0];
                 interactions.SetInteraction(InteractionType.List);
                 interactions.SetSelectedObject(UIServices.KB.CurrentModel.Objects.GetByName("Customer").OfType<Artech.Genexus.Common.Objects.Transaction>().Single());
@@ -131,6 +138,38 @@ namespace Tests
             string output = Run(typeof(ListOfCustomers), out string kb, "CustomerList", "ApplyK2BObjectDesigner");
 
             Assert.True(kb.Contains("GridNode InternalName=\"GridCustomer\""), output);
+        }
+
+        // After the start: on the sample's web panel, a business analysis view with three query components, the second in
+        // the first one's row; the responsive sizes editor 007 gives its property opens, and its caption is returned.
+        public static class EditSizesOfAView
+        {
+            public static string Run()
+            {
+                FormDesignerPart part = UIServices.KB.CurrentModel.Objects.GetByName("CustomerList").Single().Parts.Get<FormDesignerPart>();
+                Func<string, Type> node = name => part.RootElement.GetType().Assembly.GetType(Nodes + name, true);
+                BaseDesignerNode view = part.GeneratorManager.CreateNode(part.RootElement, node("BusinessAnalysisViewNode"), true, out int _);
+                foreach (string query in new[] { "Sales", "Costs", "Stock" })
+                    part.GeneratorManager.CreateNode(view, node("QueryObjectNode"), true, out int _).InternalName = query;
+                ComponentPositionProperty.Instance.SetValue(view.Children[1].Attributes, ComponentPosition.SameRowAsPrevious);
+                PropertyDescriptor sizes = view.Attributes.GetProperties()["responsiveSizes"];
+                var editor = (UITypeEditor)sizes.GetEditor(typeof(UITypeEditor));
+                string caption = null;
+                ModalDialog.Edit<ResponsiveSizesEditorControl>(() => editor.EditValue(new TypeDescriptorContext(sizes, view.Attributes), null, null), dialog =>
+                {
+                    caption = dialog.Text;
+                    dialog.DialogResult = DialogResult.Cancel;
+                });
+                return editor.GetType().FullName + " " + caption;
+            }
+        }
+
+        [Fact]
+        public void ResponsiveSizesEditor_OfABusinessAnalysisView_OffersItsQueryComponentsInRows()
+        {
+            string output = StartDomain.Run(null, "", typeof(EditSizesOfAView), out string _);
+
+            Assert.True(output.TrimEnd().EndsWith("Jalnora.SELDAZO.WebPanelBuilderGen.UI.Editor.ResponsiveSizesEditor Responsive Sizes: Sales, Costs | Stock"), output);
         }
     }
 }
