@@ -67,6 +67,14 @@ namespace Tests
         }
 
         [Fact]
+        public void AddMultipleSelection_AddsItWithAGridOfTheTransactionAndItsDataSDT()
+        {
+            Run(typeof(PickCustomer), out string kb, "CustomerList", "BaseDesignerNodeUserCommand:CommandAddMultipleSelection", "BaseDesignerNodeUserCommand:CommandGenerateDataSDT:MultipleSelection");
+
+            Assert.Matches("MultipleSelectionNode InternalName=\"MultipleSelection\"[^>]* SDT=\"[^\"]+\"&gt;&lt;" + Nodes + "GridNode InternalName=\"GridCustomer\"", kb);
+        }
+
+        [Fact]
         public void AddFilterAndOrderFromAColumn_AddThemToTheGridForThatColumn()
         {
             Run(typeof(PickCustomer), out string kb, "CustomerGrid", "BaseDesignerNodeUserCommand:AddFilterFromAttributeCommand:CustomerName", "BaseDesignerNodeUserCommand:AddOrderFromAttributeCommand:CustomerName");
