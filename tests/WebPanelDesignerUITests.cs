@@ -24,15 +24,15 @@ namespace Tests
     {
         const string Nodes = "Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.";
 
-        // Picks the sample's Customer where an object is asked for, a free style grid where a grid layout is, and accepts
-        // every dialog.
+        // Picks the sample's Customer where an object is asked for (else the first offered), a free style grid where a grid
+        // layout is, and accepts every dialog.
         public static class PickCustomer
         {
             public static void Answer(Form dialog)
             {
                 Console.WriteLine("Answered " + dialog.GetType().Name);
                 foreach (ListBox list in dialog.Controls.OfType<ListBox>())
-                    list.SelectedItem = list.Items.Cast<object>().FirstOrDefault(o => o.ToString() == "Customer" || o.ToString() == "Free style grid");
+                    list.SelectedItem = list.Items.Cast<object>().FirstOrDefault(o => o.ToString() == "Customer" || o.ToString() == "Free style grid") ?? list.Items.Cast<object>().FirstOrDefault();
                 dialog.Controls.OfType<Button>().First(b => b.Text == "OK" || b.DialogResult == DialogResult.OK).PerformClick();
             }
         }
@@ -67,11 +67,14 @@ namespace Tests
         }
 
         [Fact]
-        public void AddMultipleSelection_AddsItWithAGridOfTheTransactionAndItsDataSDT()
+        public void AddMultipleSelection_AddsItWithAGridOfTheTransactionAndItsDataSDT_WhichAddSDTShows()
         {
-            Run(typeof(PickCustomer), out string kb, "CustomerList", "BaseDesignerNodeUserCommand:CommandAddMultipleSelection", "BaseDesignerNodeUserCommand:CommandGenerateDataSDT:MultipleSelection");
+            Run(typeof(PickCustomer), out string kb, "CustomerList", "BaseDesignerNodeUserCommand:CommandAddMultipleSelection", "BaseDesignerNodeUserCommand:CommandGenerateDataSDT:MultipleSelection",
+                "BaseDesignerNodeUserCommand:CommandAddSDT");
 
             Assert.Matches("MultipleSelectionNode InternalName=\"MultipleSelection\"[^>]* SDT=\"[^\"]+\"&gt;&lt;" + Nodes + "GridNode InternalName=\"GridCustomer\"", kb);
+            // The data SDT is a collection: Add SDT shows it in a grid.
+            Assert.Matches("GridNode InternalName=\"Grid\"[^>]* GridSDT=\"", kb);
         }
 
         [Fact]
