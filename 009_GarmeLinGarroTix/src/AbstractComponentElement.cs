@@ -3,7 +3,7 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using LanviRa.Utils;
 using System;
 using System.Collections.Generic;
@@ -218,7 +218,7 @@ namespace GarmeLin.GarroTix
 
         internal void DefineVariableForDynamicTitle(IDictionary<string, string> varDefinitions)
         {
-            Helper.AddVariable(varDefinitions, GetDynamicTitleVariableName(), Jalnora.Genexus.Common.Helpers.Variables.Basic(GetDynamicTitleVariableName(), LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, 20));
+            Helper.AddVariable(varDefinitions, GetDynamicTitleVariableName(), Artech.Genexus.Common.Helpers.Variables.Basic(GetDynamicTitleVariableName(), LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, 20));
         }
 
         internal bool IsCollapsibleCard()

@@ -8,11 +8,12 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Item;
 
 namespace GarmeLin.GarroTix
 {
@@ -492,7 +493,7 @@ namespace GarmeLin.GarroTix
 			return null;
 		}
 
-		public override GarmeLin.K2B.Common.IK2BInstance GetK2BInstance()
+		public override GarmeLin.SELDAZO.Common.IK2BInstance GetK2BInstance()
 		{
 			return this.Instance;
 		}
@@ -606,11 +607,11 @@ namespace GarmeLin.GarroTix
 			get { return this.Parent.Instance; }
 		}
 
-		GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+		GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
 		{
 			// The null-conditional guards only against a missing parent. A parent that is not an
 			// IK2BInstanceElement throws on the cast.
-			get { return ((GarmeLin.K2B.Common.IK2BInstanceElement)Parent)?.Instance; }
+			get { return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)Parent)?.Instance; }
 		}
 
 		public TData GetInstance<TData>()
@@ -633,12 +634,12 @@ namespace GarmeLin.GarroTix
 			get{ return this.Parent; }
 		}
 
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
 		{
 			get { return this.Parent; }
 		}
 
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
 		{
 			return this.Clone();
 		}
@@ -1054,7 +1055,7 @@ namespace GarmeLin.GarroTix
 			// exception instead of loading partly.
 			if (element.Type != "Action")
 			{
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(
+				throw new Artech.Packages.Patterns.PatternInstanceException(
 					string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'",
 					this.GetType().FullName, "Action"));
 			}
@@ -1206,7 +1207,7 @@ namespace GarmeLin.GarroTix
 			// Only elements of type "Action" are accepted, which mirrors the load check.
 			if (element.Type != "Action")
 			{
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(
+				throw new Artech.Packages.Patterns.PatternInstanceException(
 					string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'",
 					this.GetType().FullName, "Action"));
 			}
@@ -1365,7 +1366,7 @@ namespace GarmeLin.GarroTix
 			}
 
 			// Any child name other than "arguments" is rejected.
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(
+			throw new Artech.Packages.Patterns.PatternInstanceException(
 				string.Format("Child '{0}' not found in '{1}'.", childName, this.GetType()));
 		}
 

@@ -1,7 +1,6 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Helpers.UniqueNames;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
@@ -50,7 +49,7 @@ namespace GarmeLin.GarroTix
 			return this.Layout;
 		}
 
-		public override Jalnora.Common.Collections.IBaseCollection<CommonAction> GetActionsInGroup()
+		public override Artech.Common.Collections.IBaseCollection<CommonAction> GetActionsInGroup()
 		{
 			return new BaseCollection<CommonAction>(Actions.ConvertEnumerable<CommonAction>());
 		}
@@ -201,7 +200,7 @@ namespace GarmeLin.GarroTix
 			internal set { m_InternalPath = value; }
 		}
 		
-		internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			// This line reads element before the null check below, so a null element throws a
 			// NullReferenceException here.
@@ -209,7 +208,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			else if (element.Type != "ActionGroup")
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "ActionGroup"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "ActionGroup"));
 			// Initialize must run before the attribute reads that follow, because it would
 			// otherwise reset them to defaults.
 			Initialize();
@@ -221,7 +220,7 @@ namespace GarmeLin.GarroTix
 			m_Caption = element.Attributes.GetPropertyValue<String>("caption");
 			m_IsCaptionDefault = element.Attributes.IsPropertyDefault("caption");
 
-			foreach (Jalnora.Packages.Patterns.Objects.PatternInstanceElement childElement in element.Children)
+			foreach (Artech.Packages.Patterns.Objects.PatternInstanceElement childElement in element.Children)
 			{
 				// Only "action" children are loaded. Any other child element is skipped.
 				if (childElement.Name == "action")
@@ -234,18 +233,18 @@ namespace GarmeLin.GarroTix
 			OnLoadedFrom(element);
 		}
 		
-		private void OnLoadedFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		private void OnLoadedFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			// Layout is loaded here but not written by SaveTo, and Clone does not copy it.
 			Layout = element.Attributes.GetPropertyValue<String>("layout");
 		}
 		
-		internal void SaveTo(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			if (element == null)
 				throw new ArgumentNullException("element");
 			else if (element.Type != "ActionGroup")
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "ActionGroup"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "ActionGroup"));
 			element.Initialize();
 			// This flag is set for the duration of the save and cleared at the end. An exception
 			// thrown in between would leave it set.
@@ -257,7 +256,7 @@ namespace GarmeLin.GarroTix
 			if (m_Actions != null)
 			foreach (ActionElement childPatternElement in this.Actions)
 			{
-				Jalnora.Packages.Patterns.Objects.PatternInstanceElement childElement = element.Children.AddNewElement("action");
+				Artech.Packages.Patterns.Objects.PatternInstanceElement childElement = element.Children.AddNewElement("action");
 				childPatternElement.SaveTo(childElement);
 			}
 			
@@ -265,7 +264,7 @@ namespace GarmeLin.GarroTix
 			element.Attributes.SilentResetProperty("PatternInstanceElementIsSerializing");
 		}
 
-		private void SaveAttribute(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
+		private void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
 		{
 			// Null or default values are omitted, so on load they come back as defaults.
 			if (!isAttDefault && attValue != null)
@@ -304,7 +303,7 @@ namespace GarmeLin.GarroTix
 			{
 				case "action": return (this.Actions != null && childIndex >= 0 && childIndex < this.Actions.Count) ? this.Actions[childIndex].GetElement(path) : null;
 			}
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Child '{0}' not found in '{1}'.", childType, this.GetType()));
+			throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Child '{0}' not found in '{1}'.", childType, this.GetType()));
 		}
 
 		public override string ToString()

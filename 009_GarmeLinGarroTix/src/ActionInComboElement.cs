@@ -9,17 +9,15 @@ using Artech.Architecture.Common.Objects;
 using Artech.Packages.Patterns.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.WebForm;
-using Artech.Genexus.Common.Objects.Actions;
 using Artech.Udm.Framework;
 using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Packages.Patterns;
-using Artech.Common.Helpers.Errors;
-using GarmeLin.WorkWithDevices.SDTCreator;
+using Artech.Packages.Patterns.WorkWithDevices.SDTCreator;
 using Artech.Common.Collections;
 using Artech.Common;
 using Artech.Common.Properties;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Item;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 
@@ -1038,7 +1036,7 @@ namespace GarmeLin.GarroTix
 			m_IsNameDefault = element.Attributes.IsPropertyDefault("name");
 			// Only the reference is loaded; the KBObject is resolved lazily by the Gxobject getter
 			// against the instance model.
-			m_GxobjectReference = element.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("gxobjectReference");
+			m_GxobjectReference = element.Attributes.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("gxobjectReference");
 			// The default flag is read from "gxobject" while the value comes from
 			// "gxobjectReference".
 			m_IsGxobjectDefault = element.Attributes.IsPropertyDefault("gxobject");

@@ -1,9 +1,8 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Helpers.UniqueNames;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
@@ -31,14 +30,14 @@ namespace GarmeLin.GarroTix
 		#endregion
 
 		#region Methods (CommonActions implementation)
-		public override Jalnora.Common.Collections.IBaseCollection<CommonAction> GetActions()
+		public override Artech.Common.Collections.IBaseCollection<CommonAction> GetActions()
 		{
 			// The result is a new collection built from a filtered snapshot, so adding to it does
 			// not change this element.
 			return new BaseCollection<CommonAction>(Actions.ConvertEnumerable<CommonAction>());
 		}
 
-		public override Jalnora.Common.Collections.IBaseCollection<CommonActionGroup> GetActionGroups()
+		public override Artech.Common.Collections.IBaseCollection<CommonActionGroup> GetActionGroups()
 		{
 			return new BaseCollection<CommonActionGroup>(ActionGroups.ConvertEnumerable<CommonActionGroup>());
 		}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -13,8 +12,8 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
@@ -1024,7 +1023,7 @@ namespace GarmeLin.GarroTix
 		/// Walks up the parents and stops at the first work-with, sub work-with, general or
 		/// parallel transaction element; returns null if none is found.
 		/// </summary>
-		internal Jalnora.Genexus.Common.Objects.Transaction GetParentTransaction()
+		internal Artech.Genexus.Common.Objects.Transaction GetParentTransaction()
 		{
 			for (IK2BInstanceElement element = Parent; element != null; element = element.Parent)
 			{

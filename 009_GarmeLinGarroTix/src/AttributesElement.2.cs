@@ -1,20 +1,16 @@
 using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.PatternUtilities;
-using GarmeLin.K2B.Common.Utilities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Common;
 using Artech.Common.Collections;
-using Artech.Common.Xml;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
@@ -339,14 +335,14 @@ namespace GarmeLin.GarroTix
 			return item;
 		}
 		
-		public AttributeElement AddAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public AttributeElement AddAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			AttributeElement item = new AttributeElement(attribute);
 			m_Items.Add(item);
 			return item;
 		}
 		
-		public AttributeElement FindAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public AttributeElement FindAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
         {
             // Matches by reference equality with the given attribute, returning null when none
             // matches.

@@ -1,20 +1,17 @@
 using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.PatternUtilities;
-using GarmeLin.K2B.Common.Utilities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Common;
 using Artech.Common.Collections;
-using Artech.Common.Xml;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
@@ -48,12 +45,12 @@ namespace GarmeLin.GarroTix
 		/// Builds a new collection on each call, so adding to the result does not add a column to
 		/// this element.
 		/// </summary>
-		public override Jalnora.Common.Collections.IBaseCollection<CommonElements.CommonVariable> GetVariables()
+		public override Artech.Common.Collections.IBaseCollection<CommonElements.CommonVariable> GetVariables()
         {
             return new BaseCollection<CommonElements.CommonVariable>(Variables.ConvertEnumerable<CommonElements.CommonVariable>());
         }
 
-        public override Jalnora.Common.Collections.IBaseCollection<CommonElements.CommonAttribute> GetAttributes()
+        public override Artech.Common.Collections.IBaseCollection<CommonElements.CommonAttribute> GetAttributes()
         {
             return new BaseCollection<CommonElements.CommonAttribute>(Attributes.ConvertEnumerable<CommonElements.CommonAttribute>());
         }
@@ -149,7 +146,7 @@ namespace GarmeLin.GarroTix
             }
         }
 
-        public override GarmeLin.K2B.Common.CommonElements.CommonActions GetRelatedActionsNode()
+        public override GarmeLin.SELDAZO.Common.CommonElements.CommonActions GetRelatedActionsNode()
         {
             return (Parent as IGridElement).Actions;   
         }
@@ -202,7 +199,7 @@ namespace GarmeLin.GarroTix
         /// The grid's own data selector wins; the default comes from the general settings only when
         /// none is set.
         /// </summary>
-        public override Jalnora.Genexus.Common.Objects.DataSelector FormDataSelector
+        public override Artech.Genexus.Common.Objects.DataSelector FormDataSelector
         {
             get {
                 var grid = Parent as IGridElement;
@@ -226,12 +223,12 @@ namespace GarmeLin.GarroTix
 
                 // A reference to an object that is not a data selector is ignored the same way as
                 // a missing one.
-                if (ds != null && ds is Jalnora.Genexus.Common.Objects.DataSelector)
+                if (ds != null && ds is Artech.Genexus.Common.Objects.DataSelector)
                 {
                     // The default applies only when the grid allows it; otherwise the result is
                     // null and no data selector is used.
                     if (grid.UseDefaultDataselectorIfAvailable)
-                        return ds as Jalnora.Genexus.Common.Objects.DataSelector;
+                        return ds as Artech.Genexus.Common.Objects.DataSelector;
                 }
 
                 return null;
@@ -269,7 +266,7 @@ namespace GarmeLin.GarroTix
             return ((IFilterContext)this.Parent).AllContextConditions;
         }
 
-        public override Jalnora.Genexus.Common.CustomTypes.UniqueType GetUnique()
+        public override Artech.Genexus.Common.CustomTypes.UniqueType GetUnique()
         {
             return ((IGrid)this.Parent).Unique;
         }

@@ -1,12 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Artech.Common.Attributes;
 using Artech.Common.Properties;
 using Artech.Common.Collections;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns;
 using Artech.Architecture.Common.Objects;
@@ -15,7 +15,7 @@ using Artech.Architecture.UI.Framework.Services;
 namespace GarmeLin.GarroTix
 {
 	public class AttributesInFormSectionElement : CommonAttributesInFormSection,
-		IEnumerable<IGarroTixInstanceElement>, IGarroTixInstanceElement, GarmeLin.K2B.Common.IK2BInstanceElement
+		IEnumerable<IGarroTixInstanceElement>, IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement
 	{
 		protected string m_ElementName;
 		private string m_DescriptionsLayout;
@@ -54,11 +54,11 @@ namespace GarmeLin.GarroTix
 			get { return Parent.Instance; }
 		}
 
-		GarmeLin.K2B.Common.IK2BInstance IK2BInstanceElement.Instance
+		GarmeLin.SELDAZO.Common.IK2BInstance IK2BInstanceElement.Instance
 		{
 			// The explicit interface version returns null instead when there is no Parent or the
 			// Parent does not implement the common interface.
-			get { return (Parent as GarmeLin.K2B.Common.IK2BInstanceElement)?.Instance; }
+			get { return (Parent as GarmeLin.SELDAZO.Common.IK2BInstanceElement)?.Instance; }
 		}
 
 		public TData GetInstance<TData>() where TData : class
@@ -78,12 +78,12 @@ namespace GarmeLin.GarroTix
 			get { return this.Parent; }
 		}
 
-		GarmeLin.K2B.Common.IK2BInstanceElement IK2BInstanceElement.Parent
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement IK2BInstanceElement.Parent
 		{	
 			get { return this.Parent; }
 		}
 
-		GarmeLin.K2B.Common.IK2BInstanceElement IK2BInstanceElement.Clone()
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement IK2BInstanceElement.Clone()
 		{
 			return this.Clone();
 		}
@@ -238,14 +238,14 @@ namespace GarmeLin.GarroTix
 			return element;
 		}
 
-		public AttributeElement AddAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public AttributeElement AddAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			AttributeElement element = new AttributeElement(attribute);
 			m_Items.Add(element);
 			return element;
 		}
 
-		public AttributeElement FindAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public AttributeElement FindAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			// Both sides are cast to KBObject so the comparison uses the KBObject equality
 			// operator rather than the Attribute type's own.

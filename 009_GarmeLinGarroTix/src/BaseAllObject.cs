@@ -4,7 +4,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Helpers.Arg_Par;
 using LanviRa.Utils;
 
 namespace GarmeLin.GarroTix

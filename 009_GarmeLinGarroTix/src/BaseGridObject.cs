@@ -9,22 +9,17 @@ using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.Calendar;
-using Jalnora.SELDAZO.Common.Helpers.CollectionView;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.SELDAZO.Common.Theming;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.CommonElements.ImageHelpers;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.Helpers.EditMode;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using GarmeLin.K2B.Common.Helpers.ObjectLayout;
-using GarmeLin.K2B.Common.Helpers.WebForms;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using GarmeLin.GarroTix.Helpers.DataItem;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
@@ -147,9 +142,9 @@ namespace GarmeLin.GarroTix
 								sb.AppendLine(fixedDataItem.HtmlVariableValue(new Dictionary<string, object>(), "_FixedDataWW"));
 						}
 					}
-					else if (attribute is GarmeLin.K2B.Common.ElementInterfaces.IItem.IItemContainer)
+					else if (attribute is GarmeLin.SELDAZO.Common.ElementInterfaces.IItem.IItemContainer)
 					{
-						foreach (var item in (attribute as GarmeLin.K2B.Common.ElementInterfaces.IItem.IItemContainer).GetIItems())
+						foreach (var item in (attribute as GarmeLin.SELDAZO.Common.ElementInterfaces.IItem.IItemContainer).GetIItems())
 						{
 							if (!item.GetVisible())
 							{
@@ -763,16 +758,16 @@ namespace GarmeLin.GarroTix
 			// subroutines reference all of them.
 			if (IGridElement.EditMode == LanviRa.Utils.ModeType.MasterDetailMode)
 			{
-				varDefinitions.AddVariable("AttributeValue", Jalnora.Genexus.Common.Helpers.Variables.Sdt(StandardVariables.AttributeValue.Name, StandardVariables.AttributeValue.Datatype));
-				varDefinitions.AddVariable("AttributeValueItem", Jalnora.Genexus.Common.Helpers.Variables.Sdt(StandardVariables.AttributeValueItem.Name, StandardVariables.GetAttributeValueItemDefinition(IGridElement.Instance.Model)));
-				varDefinitions.AddVariable("TransactionEventArgs", Jalnora.Genexus.Common.Helpers.Variables.Sdt("TransactionEventArgs", "TransactionEventArgs, LanviRa.TransactionUtils"));
-				varDefinitions.AddVariable("RecordFound", Jalnora.Genexus.Common.Helpers.Variables.Basic("RecordFound", "RecordFound", eDBType.BOOLEAN));
+				varDefinitions.AddVariable("AttributeValue", Artech.Genexus.Common.Helpers.Variables.Sdt(StandardVariables.AttributeValue.Name, StandardVariables.AttributeValue.Datatype));
+				varDefinitions.AddVariable("AttributeValueItem", Artech.Genexus.Common.Helpers.Variables.Sdt(StandardVariables.AttributeValueItem.Name, StandardVariables.GetAttributeValueItemDefinition(IGridElement.Instance.Model)));
+				varDefinitions.AddVariable("TransactionEventArgs", Artech.Genexus.Common.Helpers.Variables.Sdt("TransactionEventArgs", "TransactionEventArgs, LanviRa.TransactionUtils"));
+				varDefinitions.AddVariable("RecordFound", Artech.Genexus.Common.Helpers.Variables.Basic("RecordFound", "RecordFound", eDBType.BOOLEAN));
 				foreach (TransactionAttribute pk in ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.Structure.Root.PrimaryKey)
 				{
 					// Example: a primary key attribute CustomerId gives the variable &pCustomerId,
 					// which has the attribute's type.
 					string varPKName = $"p{pk.Name}";
-					varDefinitions.AddVariable(varPKName, Jalnora.Genexus.Common.Helpers.Variables.BasedOnAttribute(varPKName, pk.Attribute));
+					varDefinitions.AddVariable(varPKName, Artech.Genexus.Common.Helpers.Variables.BasedOnAttribute(varPKName, pk.Attribute));
 				}
 			}
 
@@ -780,23 +775,23 @@ namespace GarmeLin.GarroTix
 			{
 				if ((IGridElement as IK2BESComponent).Actions.HasRowSelection(LanviRa.Utils.Variables.RowSelectionModeSingle) || (IGridElement as IK2BESComponent).Actions.HasRowSelection(LanviRa.Utils.Variables.RowSelectionModeMultiple))
 				{
-					varDefinitions.AddVariable("Selected", Jalnora.Genexus.Common.Helpers.Variables.Basic("Selected", null, eDBType.BOOLEAN));
+					varDefinitions.AddVariable("Selected", Artech.Genexus.Common.Helpers.Variables.Basic("Selected", null, eDBType.BOOLEAN));
 					var gridSDTName = IGridElement.GeneratedGridSdtName;
 					var gridSdtQualifiedName = Jalnora.SELDAZO.Common.Helpers.ModuleHelper.GetSDTQualifiedName(IGridElement.Instance.ParentObject, gridSDTName);
 					var gridItemSdtQualifiedName = Jalnora.SELDAZO.Common.Helpers.ModuleHelper.GetSDTQualifiedName(IGridElement.Instance.ParentObject, $"{gridSDTName}.{gridSDTName}Item");
 
-					varDefinitions.AddVariable("SelectedRows", Jalnora.Genexus.Common.Helpers.Variables.Sdt("SelectedRows", gridSdtQualifiedName));
-					varDefinitions.AddVariable("SelectedRow", Jalnora.Genexus.Common.Helpers.Variables.Sdt("SelectedRow", gridItemSdtQualifiedName));
+					varDefinitions.AddVariable("SelectedRows", Artech.Genexus.Common.Helpers.Variables.Sdt("SelectedRows", gridSdtQualifiedName));
+					varDefinitions.AddVariable("SelectedRow", Artech.Genexus.Common.Helpers.Variables.Sdt("SelectedRow", gridItemSdtQualifiedName));
 					if (IGridElement.GetGridGenerationHelper().GenerateCheckAll())
 					{
-						varDefinitions.AddVariable("CheckAll", Jalnora.Genexus.Common.Helpers.Variables.Basic("CheckAll", null, eDBType.BOOLEAN));
+						varDefinitions.AddVariable("CheckAll", Artech.Genexus.Common.Helpers.Variables.Basic("CheckAll", null, eDBType.BOOLEAN));
 					}
 					// Index and AllSelectedRows are defined only for the non-deprecated row
 					// selection.
 					if (!(IGridElement as IK2BESComponent).Actions.ShouldGenerateDeprecatedRowSelection(IGridElement.Instance.Model))
 					{
-						varDefinitions.AddVariable("Index", Jalnora.Genexus.Common.Helpers.Variables.Basic("Index", null, eDBType.SHORTINTEGER));
-						varDefinitions.AddVariable("AllSelectedRows", Jalnora.Genexus.Common.Helpers.Variables.Sdt("AllSelectedRows", gridSdtQualifiedName));
+						varDefinitions.AddVariable("Index", Artech.Genexus.Common.Helpers.Variables.Basic("Index", null, eDBType.SHORTINTEGER));
+						varDefinitions.AddVariable("AllSelectedRows", Artech.Genexus.Common.Helpers.Variables.Sdt("AllSelectedRows", gridSdtQualifiedName));
 					}
 				}
 			}
@@ -822,19 +817,19 @@ namespace GarmeLin.GarroTix
 			// display, so it is defined once if any of them applies.
 			if (HasMultipleDelete() || generateMessageQueue || IGridElement.EditMode == LanviRa.Utils.ModeType.InlineMode)
 			{
-				varDefinitions.AddVariable("Messages", Jalnora.Genexus.Common.Helpers.Variables.Sdt("Messages", "Messages, GeneXus.Common"));
-				varDefinitions.AddVariable("Message", Jalnora.Genexus.Common.Helpers.Variables.Sdt("Message", "Messages.Message, GeneXus.Common"));
+				varDefinitions.AddVariable("Messages", Artech.Genexus.Common.Helpers.Variables.Sdt("Messages", "Messages, GeneXus.Common"));
+				varDefinitions.AddVariable("Message", Artech.Genexus.Common.Helpers.Variables.Sdt("Message", "Messages.Message, GeneXus.Common"));
 			}
 			if (HasMultipleDelete())
 			{
-				varDefinitions.AddVariable(GetDeletedCountVariable(), Jalnora.Genexus.Common.Helpers.Variables.Basic(GetDeletedCountVariable(), GetDeletedCountVariable(), eDBType.SHORTINTEGER));
-				varDefinitions.AddVariable(GetErrorCountVariable(), Jalnora.Genexus.Common.Helpers.Variables.Basic(GetErrorCountVariable(), GetErrorCountVariable(), eDBType.SHORTINTEGER));
+				varDefinitions.AddVariable(GetDeletedCountVariable(), Artech.Genexus.Common.Helpers.Variables.Basic(GetDeletedCountVariable(), GetDeletedCountVariable(), eDBType.SHORTINTEGER));
+				varDefinitions.AddVariable(GetErrorCountVariable(), Artech.Genexus.Common.Helpers.Variables.Basic(GetErrorCountVariable(), GetErrorCountVariable(), eDBType.SHORTINTEGER));
 				varDefinitions.AddVariable(GetMultipleDeleteBCVariable(), Jalnora.SELDAZO.Common.Helpers.Helpers.VariablesHelper.BusinessComponent(GetMultipleDeleteBCVariable(), ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction));
-				varDefinitions.AddVariable(GetErrorMessageVariable(), Jalnora.Genexus.Common.Helpers.Variables.Basic(GetErrorMessageVariable(), GetErrorMessageVariable(), eDBType.VARCHAR, 1000));
+				varDefinitions.AddVariable(GetErrorMessageVariable(), Artech.Genexus.Common.Helpers.Variables.Basic(GetErrorMessageVariable(), GetErrorMessageVariable(), eDBType.VARCHAR, 1000));
 			}
 			if (IGridElement.HasAlternateContentViews())
 			{
-				varDefinitions.AddVariable("SelectedContentView", Jalnora.Genexus.Common.Helpers.Variables.Basic("SelectedContentView", LanviRa.Utils.Variables.DefaultDescription, eDBType.VARCHAR, 100));
+				varDefinitions.AddVariable("SelectedContentView", Artech.Genexus.Common.Helpers.Variables.Basic("SelectedContentView", LanviRa.Utils.Variables.DefaultDescription, eDBType.VARCHAR, 100));
 			}
 
 			if ((IGridElement as IK2BESComponent).Actions != null)
@@ -843,8 +838,8 @@ namespace GarmeLin.GarroTix
 				(IGridElement as IK2BESComponent).Actions.DefineConfirmVariables(varDefinitions);
 			}
 
-			varDefinitions.AddVariable("TrnContext", Jalnora.Genexus.Common.Helpers.Variables.Sdt("TrnContext", "K2BTrnContext"));
-			varDefinitions.AddVariable("TrnContextAtt", Jalnora.Genexus.Common.Helpers.Variables.Sdt("TrnContextAtt", "K2BTrnContext.Attribute"));
+			varDefinitions.AddVariable("TrnContext", Artech.Genexus.Common.Helpers.Variables.Sdt("TrnContext", "K2BTrnContext"));
+			varDefinitions.AddVariable("TrnContextAtt", Artech.Genexus.Common.Helpers.Variables.Sdt("TrnContextAtt", "K2BTrnContext.Attribute"));
 
 			// ActivityListItem is defined whenever any kind of security applies. Each of the two
 			// activity lists is defined only for its own kind of security.
@@ -855,13 +850,13 @@ namespace GarmeLin.GarroTix
 				if (((IGetRelatedTransactionElement)IGridElement).GenerateAnyNoStandardActionsSecurity ||
 					((IStandardActionsSecurity)IGridElement).GenerateStandardActionsSecurity)
 				{
-					varDefinitions.AddVariable("ActivityList", Jalnora.Genexus.Common.Helpers.Variables.Sdt("ActivityList", "K2BActivityList"));
+					varDefinitions.AddVariable("ActivityList", Artech.Genexus.Common.Helpers.Variables.Sdt("ActivityList", "K2BActivityList"));
 				}
 				if (IGridElement.Attributes != null && IGridElement.Attributes.HasAutolinkSecurity())
 				{
-					varDefinitions.AddVariable("AutoLinksActivityList", Jalnora.Genexus.Common.Helpers.Variables.Sdt("AutoLinksActivityList", "K2BActivityList"));
+					varDefinitions.AddVariable("AutoLinksActivityList", Artech.Genexus.Common.Helpers.Variables.Sdt("AutoLinksActivityList", "K2BActivityList"));
 				}
-				varDefinitions.AddVariable("ActivityListItem", Jalnora.Genexus.Common.Helpers.Variables.Sdt("ActivityListItem", "K2BActivityList.K2BActivityListItem"));
+				varDefinitions.AddVariable("ActivityListItem", Artech.Genexus.Common.Helpers.Variables.Sdt("ActivityListItem", "K2BActivityList.K2BActivityListItem"));
 			}
 
 			foreach (var variableDefinition in CalendarViewHelper.GetVariables(IGridElement.CalendarViewElement).ConvertVariableDefinitionsToKWMDictionary())

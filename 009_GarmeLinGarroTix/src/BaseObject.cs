@@ -3,8 +3,8 @@ using System.Linq;
 using System.Text;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils;
 
 namespace GarmeLin.GarroTix
@@ -58,7 +58,7 @@ namespace GarmeLin.GarroTix
             {
                 foreach (var activityLogVariable in ActivityLog.Variables())
                 {
-                    Helper.AddVariable(varDefinitions, activityLogVariable.NameNoAmp, Jalnora.Genexus.Common.Helpers.Variables.Sdt(activityLogVariable.NameNoAmp, activityLogVariable.Datatype));
+                    Helper.AddVariable(varDefinitions, activityLogVariable.NameNoAmp, Artech.Genexus.Common.Helpers.Variables.Sdt(activityLogVariable.NameNoAmp, activityLogVariable.Datatype));
                 }
             }
         }
@@ -142,7 +142,7 @@ namespace GarmeLin.GarroTix
             }
             return string.Empty;
         }
-        protected override void DefineParametersConditions(Jalnora.Common.Collections.IBaseCollection<string> conditions)
+        protected override void DefineParametersConditions(Artech.Common.Collections.IBaseCollection<string> conditions)
         {
             ParametersHelper.defineParametersCondition(conditions);
         }

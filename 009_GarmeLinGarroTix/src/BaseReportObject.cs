@@ -4,17 +4,14 @@ using System.Linq;
 using System.Text;
 using Artech.Udm.Framework;
 using Artech.Architecture.Common.Objects;
-using Artech.Genexus.Common.Objects.Procedural;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
-using Artech.Architecture.Common.Collections;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters;
-using GarmeLin.GarroTix.Helpers.Enumerator;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Genexus.Common.Parts.SDT;
@@ -124,7 +121,7 @@ namespace GarmeLin.GarroTix
             }
         }
 
-        public virtual Jalnora.Genexus.Common.Objects.Procedure LayoutProcedure
+        public virtual Artech.Genexus.Common.Objects.Procedure LayoutProcedure
         {
             get
             {

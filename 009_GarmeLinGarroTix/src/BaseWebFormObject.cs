@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.Text;
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using Jalnora.SELDAZO.Common.SettingsTheme;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Collections;
 using Artech.Common.Helpers;
@@ -18,10 +17,9 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns.Services;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.GarroTix.Editor;
-using LanviRa.Utils;
 using LanviRa.Utils;
 
 #endregion
@@ -72,7 +70,7 @@ namespace GarmeLin.GarroTix
 		internal String ElementName { get { return m_ElementName; } }
 
 		protected String m_ElementName;
-		private Jalnora.Common.Collections.BaseCollection<QueryObjectElement> m_QueryObjects;
+		private Artech.Common.Collections.BaseCollection<QueryObjectElement> m_QueryObjects;
 		private IGarroTixInstanceElement m_Parent;
 
 		/// <summary>
@@ -148,7 +146,7 @@ namespace GarmeLin.GarroTix
 			m_ResponsiveSizes = null;
 			m_IsResponsiveSizesDefault = true;
 
-			m_QueryObjects = new Jalnora.Common.Collections.BaseCollection<QueryObjectElement>();
+			m_QueryObjects = new Artech.Common.Collections.BaseCollection<QueryObjectElement>();
 			// Every query object added, through AddQueryObject, loading or cloning, gets this
 			// element as parent through this handler.
 			m_QueryObjects.ItemAdded += QueryObjects_ItemAdded;
@@ -165,7 +163,7 @@ namespace GarmeLin.GarroTix
 			return child;
 		}
 
-		private void QueryObjects_ItemAdded(Object sender, Jalnora.Common.Collections.CollectionItemEventArgs<QueryObjectElement> e)
+		private void QueryObjects_ItemAdded(Object sender, Artech.Common.Collections.CollectionItemEventArgs<QueryObjectElement> e)
 		{
 			e.Data.Parent = this;
 		}

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using System.Globalization;
 
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Objects;
 
-using Jalnora.Genexus.Common.Objects;
-using GarmeLin.K2B.Common;
+using Artech.Genexus.Common.Objects;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
@@ -252,7 +252,7 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Loads the object's information from a PatternInstanceElement xml element and all its children.
 		/// </summary>
-	internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+	internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 	{
 		InternalPath = element.InternalPath;
 		if (element == null)
@@ -262,7 +262,7 @@ namespace GarmeLin.GarroTix
 
 		if (element.Type != "BusinessComponentDefinition")
 		{
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "BusinessComponentDefinition"));
+			throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "BusinessComponentDefinition"));
 		}
 
 		// Resets every field before reading, so attributes missing from the XML come back as
@@ -295,7 +295,7 @@ namespace GarmeLin.GarroTix
 			
 			if (element.Type != "BusinessComponentDefinition")
 			{
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "BusinessComponentDefinition"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "BusinessComponentDefinition"));
 			}
 
 			// The target element is cleared first, so only the attributes written below end up in
@@ -366,7 +366,7 @@ namespace GarmeLin.GarroTix
 			return this;
 		}
 		string nextSection = path[0];
-		throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", nextSection, this.GetType()));
+		throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", nextSection, this.GetType()));
 	}
 
 	/// <summary>

@@ -2,7 +2,7 @@
 
 using System;
 using System.Collections.Generic;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.CommonElements;
 using Artech.Common.Collections;
 using Artech.Architecture.Common.Objects;

@@ -2,8 +2,8 @@
 
 using System;
 using System.Collections.Generic;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
@@ -50,7 +50,7 @@ namespace GarmeLin.GarroTix
 		protected String m_ElementName;
 		private String m_Dummy;
 		private bool m_IsDummyDefault;
-		private Jalnora.Common.Collections.BaseCollection<CalendarElement> m_Calendars;
+		private Artech.Common.Collections.BaseCollection<CalendarElement> m_Calendars;
 		private IGarroTixInstanceElement m_Parent;
 
 		/// <summary>
@@ -87,7 +87,7 @@ namespace GarmeLin.GarroTix
 			m_Dummy = "";
 			m_IsDummyDefault = true;
 
-			m_Calendars = new Jalnora.Common.Collections.BaseCollection<CalendarElement>();
+			m_Calendars = new Artech.Common.Collections.BaseCollection<CalendarElement>();
 			// Every calendar added, through AddCalendar, loading or cloning, gets this view as
 			// parent through this handler.
 			m_Calendars.ItemAdded += Calendars_ItemAdded;
@@ -104,7 +104,7 @@ namespace GarmeLin.GarroTix
 			return child;
 		}
 
-		private void Calendars_ItemAdded(Object sender, Jalnora.Common.Collections.CollectionItemEventArgs<CalendarElement> e)
+		private void Calendars_ItemAdded(Object sender, Artech.Common.Collections.CollectionItemEventArgs<CalendarElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -122,10 +122,10 @@ namespace GarmeLin.GarroTix
 		/// The parent is cast to IGridElement first and then to the component and transaction
 		/// interfaces, so both must be implemented.
 		/// </summary>
-		public override GarmeLin.K2B.Common.CommonElements.CommonActions GetRelatedActions() =>
+		public override GarmeLin.SELDAZO.Common.CommonElements.CommonActions GetRelatedActions() =>
 			((IK2BESComponent)(IGridElement) Parent).Actions;
 
-		public override Jalnora.Genexus.Common.Objects.Transaction GetRelatedTransaction() => ((IGetRelatedTransactionElement)(IGridElement) Parent).RelatedTransaction;
+		public override Artech.Genexus.Common.Objects.Transaction GetRelatedTransaction() => ((IGetRelatedTransactionElement)(IGridElement) Parent).RelatedTransaction;
 
 		// Serialization ==========================================
 

@@ -4,13 +4,14 @@ using Artech.Common.Collections;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns.UI;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {
-    public class ComboActionElement : CommonComboAction, IGetHelper<IActionImplementation>, IGarroTixInstanceElement, GarmeLin.K2B.Common.IK2BInstanceElement
+    public class ComboActionElement : CommonComboAction, IGetHelper<IActionImplementation>, IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement
     {
         #region Fields
 
@@ -20,7 +21,7 @@ namespace GarmeLin.GarroTix
         private bool m_IsNameDefault;
         private string m_Caption;
         private bool m_IsCaptionDefault;
-        private Jalnora.Common.Collections.BaseCollection<ActionInComboElement> m_ActionInComboes;
+        private Artech.Common.Collections.BaseCollection<ActionInComboElement> m_ActionInComboes;
         private ActionsElement m_Parent;
         private string m_InternalPath;
 
@@ -100,8 +101,8 @@ namespace GarmeLin.GarroTix
             m_IsNameDefault = true;
             m_Caption = "";
             m_IsCaptionDefault = true;
-            m_ActionInComboes = new Jalnora.Common.Collections.BaseCollection<ActionInComboElement>();
-            m_ActionInComboes.ItemAdded += new EventHandler<Jalnora.Common.Collections.CollectionItemEventArgs<ActionInComboElement>>(ActionInComboes_ItemAdded);
+            m_ActionInComboes = new Artech.Common.Collections.BaseCollection<ActionInComboElement>();
+            m_ActionInComboes.ItemAdded += new EventHandler<Artech.Common.Collections.CollectionItemEventArgs<ActionInComboElement>>(ActionInComboes_ItemAdded);
         }
 
         public GarroTixInstance Instance
@@ -119,13 +120,13 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Unlike the public Instance property, this one returns null when there is no parent.
         /// </summary>
-        GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+        GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
         {
             get
             {
            
                 ActionsElement parent = this.Parent;
-                return (parent == null) ? null : ((GarmeLin.K2B.Common.IK2BInstanceElement)parent).Instance;
+                return (parent == null) ? null : ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)parent).Instance;
             }
         }
 
@@ -161,7 +162,7 @@ namespace GarmeLin.GarroTix
                 return this.Parent;
             }
         }
-        GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+        GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
         {
             get
             {
@@ -176,7 +177,7 @@ namespace GarmeLin.GarroTix
             return this.Clone();
         }
 
-        GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+        GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
         {
          
             return this.Clone();
@@ -265,7 +266,7 @@ namespace GarmeLin.GarroTix
         /// Every element added to the collection, whether by AddActionInCombo, LoadFrom or Clone,
         /// gets this combo as its parent, which its own Instance and path lookups depend on.
         /// </summary>
-        private void ActionInComboes_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<ActionInComboElement> e)
+        private void ActionInComboes_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<ActionInComboElement> e)
         {
           
             e.Data.Parent = this;
@@ -356,7 +357,7 @@ namespace GarmeLin.GarroTix
             {
                 foreach (ActionInComboElement inCombo in (IEnumerable<ActionInComboElement>)this.ActionInComboes)
                 {
-                    Jalnora.Packages.Patterns.Objects.PatternInstanceElement element1 = element.Children.AddNewElement("actionInCombo");
+                    Artech.Packages.Patterns.Objects.PatternInstanceElement element1 = element.Children.AddNewElement("actionInCombo");
                     inCombo.SaveTo(element1);
                 }
             }
@@ -445,7 +446,7 @@ namespace GarmeLin.GarroTix
             }
             else
             {
-                throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", nodeName, this.GetType()));
+                throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", nodeName, this.GetType()));
             }
 
         }

@@ -2,20 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Artech.Architecture.Common.Collections.Generic;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Language.Services;
 using Artech.Common.Collections;
 using Artech.Common.Framework.Commands;
-using Artech.Common.Framework.Selection;
 using Artech.Common.Helpers;
 using Artech.Common.Helpers.IO;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Collections;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Genexus.Common.HelperEntities;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
@@ -24,10 +19,9 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Udm.Framework;
-using GarmeLin.K2B.EntityManager;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {
@@ -1141,11 +1135,11 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+		GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
 		{
 			get
 			{
-				return ((GarmeLin.K2B.Common.IK2BInstanceElement)Parent)?.Instance;
+				return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)Parent)?.Instance;
 			}
 		}
 
@@ -1175,7 +1169,7 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
 		{
 			get
 			{
@@ -1183,7 +1177,7 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
 		{
 			return Clone();
 		}

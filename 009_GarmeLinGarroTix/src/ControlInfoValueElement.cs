@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Language.Properties;
-using Jalnora.Architecture.Language.Expressions;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Packages.Patterns.Objects;
+using Artech.Common.Properties;
 
 using GarmeLin.SELDAZO.Common;
 
@@ -159,7 +157,7 @@ namespace GarmeLin.GarroTix
 		{
 			this.InternalPath = element.InternalPath;
 			if (element == null) throw new System.ArgumentNullException("element");
-			if (element.Type != "ControlInfoValue") { throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", GetType().FullName, "ControlInfoValue")); }
+			if (element.Type != "ControlInfoValue") { throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", GetType().FullName, "ControlInfoValue")); }
 			
 			Initialize();
 			this.m_ElementName = element.Name;
@@ -174,7 +172,7 @@ namespace GarmeLin.GarroTix
 		internal void SaveTo(PatternInstanceElement element)
 		{
 			if (element == null) throw new System.ArgumentNullException("element");
-			if (element.Type != "ControlInfoValue") { throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", GetType().FullName, "ControlInfoValue")); }
+			if (element.Type != "ControlInfoValue") { throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", GetType().FullName, "ControlInfoValue")); }
 			
 			// The element is cleared first; attributes at their default are then left out instead
 			// of being kept from before.
@@ -224,7 +222,7 @@ namespace GarmeLin.GarroTix
 			// remaining name throws.
 			if (path.Count == 0) { return this; }
 			string name = path[0];
-					throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Child '{0}' not found in '{1}'.", name, this.GetType()));
+					throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Child '{0}' not found in '{1}'.", name, this.GetType()));
 		}
 		
 		public override string ToString()

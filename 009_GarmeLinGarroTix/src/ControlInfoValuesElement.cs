@@ -1,8 +1,6 @@
 using Artech.Architecture.UI.Framework.Objects;
 using Artech.Common.Collections;
-using Artech.Common.Framework.Helpers;
 using Artech.Common.Properties;
-using Artech.Genexus.Common.Exceptions;
 using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
@@ -15,7 +13,7 @@ namespace GarmeLin.GarroTix
 	/// <summary>
 	/// Represents a list of ControlInfoValues for a specific control
 	/// </summary>
-	public class ControlInfoValuesElement : CommonControlInfoValues, IGarroTixInstanceElement, GarmeLin.K2B.Common.IK2BInstanceElement
+	public class ControlInfoValuesElement : CommonControlInfoValues, IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement
 	{
 		#region Constructor
 
@@ -58,9 +56,9 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// The instance that this element belongs to
 		/// </summary>
-		GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+		GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
 		{
-			get { return ((GarmeLin.K2B.Common.IK2BInstanceElement)Parent)?.Instance; }
+			get { return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)Parent)?.Instance; }
 		}
 
 		/// <summary>
@@ -89,7 +87,7 @@ namespace GarmeLin.GarroTix
 			get { return Parent; }
 		}
 
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
 		{
 			get { return Parent; }
 		}
@@ -97,7 +95,7 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Make a deep copy of this element.
 		/// </summary>
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
 		{
 			return Clone();
 		}
@@ -209,7 +207,7 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Load this object from XML.
 		/// </summary>
-		internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			if (element == null)
 				throw new ArgumentNullException("element");
@@ -220,7 +218,7 @@ namespace GarmeLin.GarroTix
 			if (element.Type != "ControlInfoValues")
 			{
 				Initialize();
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "ControlInfoValues"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "ControlInfoValues"));
 			}
 
 			InternalPath = element.InternalPath;
@@ -234,7 +232,7 @@ namespace GarmeLin.GarroTix
 
 			// Children are matched by element name and any name other than "controlInfoValue" is
 			// skipped. Loaded entries are appended to the existing list.
-			foreach (Jalnora.Packages.Patterns.Objects.PatternInstanceElement childElement in element.Children)
+			foreach (Artech.Packages.Patterns.Objects.PatternInstanceElement childElement in element.Children)
 			{
 				string childElementType = childElement.Name;
 
@@ -252,13 +250,13 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Save this element to an XML element.
 		/// </summary>
-		internal void SaveTo(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			if (element == null)
 				throw new ArgumentNullException("element");
 
 			if (element.Type != "ControlInfoValues")
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "ControlInfoValues"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "ControlInfoValues"));
 
 			// The target element is reset first so that repeated saves don't accumulate duplicate
 			// "controlInfoValue" children.
@@ -273,7 +271,7 @@ namespace GarmeLin.GarroTix
 			{
 				foreach (ControlInfoValueElement controlInfoValue in ControlInfoValues)
 				{
-					Jalnora.Packages.Patterns.Objects.PatternInstanceElement childElement = element.Children.AddNewElement("controlInfoValue");
+					Artech.Packages.Patterns.Objects.PatternInstanceElement childElement = element.Children.AddNewElement("controlInfoValue");
 					controlInfoValue.SaveTo(childElement);
 				}
 			}
@@ -288,7 +286,7 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Save an attribute.
 		/// </summary>
-		private void SaveAttribute(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
+		private void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
 		{
 			// An attribute is written when it has a value or was explicitly set. A null value that
 			// is still the default is left out, so the element keeps its default.
@@ -361,7 +359,7 @@ namespace GarmeLin.GarroTix
 					return null;
 			}
 			else
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", type, this.GetType()));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", type, this.GetType()));
 		}
 
 		#endregion

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Objects;
 
-using Jalnora.Genexus.Common.Objects;
-using GarmeLin.K2B.Common;
+using Artech.Genexus.Common.Objects;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix
 {
@@ -220,7 +220,7 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Loads the object's information from a PatternInstanceElement xml element and all its children.
 		/// </summary>
-    internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+    internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
     {
 		InternalPath = element.InternalPath;
         if (element == null)
@@ -230,7 +230,7 @@ namespace GarmeLin.GarroTix
 
         if (element.Type != "DataSelector")
         {
-            throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "DataSelector"));
+            throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "DataSelector"));
         }
 
         // Clears Arguments as well, so a reload without an "arguments" child leaves none.
@@ -268,7 +268,7 @@ namespace GarmeLin.GarroTix
         
         if (element.Type != "DataSelector")
         {
-            throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "DataSelector"));
+            throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "DataSelector"));
         }
 
 		// The target is cleared first, so any old "arguments" child is removed before a new one is
@@ -364,7 +364,7 @@ namespace GarmeLin.GarroTix
 		}
 		else
 		{
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", nextSection, this.GetType()));
+			throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", nextSection, this.GetType()));
 		}
     }
 

@@ -18,7 +18,7 @@ namespace GarmeLin.GarroTix
       {
          // This assumes the property bag is a PropertyManager owned by pattern element attributes;
          // any other bag fails the cast.
-         Jalnora.Packages.Patterns.Objects.PatternInstance instance = ((PatternInstanceElementAttributes)((PropertyManager)properties).Owner).Element.Instance as Jalnora.Packages.Patterns.Objects.PatternInstance;
+         Artech.Packages.Patterns.Objects.PatternInstance instance = ((PatternInstanceElementAttributes)((PropertyManager)properties).Owner).Element.Instance as Artech.Packages.Patterns.Objects.PatternInstance;
          KBModel model = instance.Model;
          GarroTixSettings settings = GarroTixSettings.Get(model);
 

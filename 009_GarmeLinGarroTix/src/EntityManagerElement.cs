@@ -3,51 +3,37 @@ using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns.Definition;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Options;
-using Jalnora.Common.Properties;
-using Jalnora.Udm.Framework;
-using Jalnora.Genexus.Common.CustomTypes;
-using GarmeLin.K2B.Common;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Definition;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Udm.Framework;
+using Artech.Genexus.Common.CustomTypes;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.Helpers.Arg_Par;
-using GarmeLin.K2B.Common.ElementInterfaces.IItem;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
+using GarmeLin.SELDAZO.Common.Item;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.ExpressionParsers.Expressions;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Genexus.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Utils.Helpers;
-using Jalnora.Genexus.Common;
-using Jalnora.SELDAZO.Common.ObjectNames;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.SELDAZO.Common.PropertyValuesOptions;
 using System.ComponentModel.Design;
-using Jalnora.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Descriptors;
 using System.Text;
-using Jalnora.Architecture.UI.Framework.Services;
+using Artech.Architecture.UI.Framework.Services;
 using LanviRa.Utils;
-using Jalnora.SELDAZO.Common.EntityLanguage.Instructions;
-using Jalnora.SELDAZO.Common.EntityLanguage;
-using Jalnora.SELDAZO.Common.EntityLanguage.References;
-using Jalnora.SELDAZO.Common.EntityLanguage.Expressions;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using GarmeLin.GarroTix.Helpers;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using LanviRa.Resources;
-using Jalnora.SELDAZO.Common.Proxy;
-using Jalnora.SELDAZO.Reorg.Common.Repointing.Categories;
-using Jalnora.SELDAZO.Rules;
-using Jalnora.SELDAZO.Common.Descriptors;
-using LanviRa.Utils.Descriptors;
 
 namespace GarmeLin.GarroTix
 {
@@ -86,18 +72,18 @@ namespace GarmeLin.GarroTix
         private bool m_IsDescriptionDefault;
         private string m_Caption;
         private bool m_IsCaptionDefault;
-        private Jalnora.Genexus.Common.Objects.Attribute m_CaptionAtt;
+        private Artech.Genexus.Common.Objects.Attribute m_CaptionAtt;
         private KBObjectReference m_CaptionAttReference;
         private bool m_IsCaptionAttDefault;
         private string m_CaptionValue;
         private bool m_IsCaptionValueDefault;
-        private Jalnora.Genexus.Common.Objects.WebPanel m_LayoutObject;
+        private Artech.Genexus.Common.Objects.WebPanel m_LayoutObject;
         private KBObjectReference m_LayoutObjectReference;
         private bool m_IsLayoutObjectDefault;
-        private Jalnora.Genexus.Common.Objects.WebPanel m_ResponsiveLayoutObject;
+        private Artech.Genexus.Common.Objects.WebPanel m_ResponsiveLayoutObject;
         private KBObjectReference m_ResponsiveLayoutObjectReference;
         private bool m_IsResponsiveLayoutObjectDefault;
-        private Jalnora.Genexus.Common.Objects.WebPanel m_ComponentDefinedResponsiveLayoutObject;
+        private Artech.Genexus.Common.Objects.WebPanel m_ComponentDefinedResponsiveLayoutObject;
         private KBObjectReference m_ComponentDefinedResponsiveLayoutObjectReference;
         private bool m_IsComponentDefinedResponsiveLayoutObjectDefault;
         private bool m_BackToWorkWith;
@@ -127,18 +113,18 @@ namespace GarmeLin.GarroTix
         /// theme. For responsive generation the general-settings theme comes from the responsive
         /// web theme property, otherwise from "Theme". Returns null when neither is set.
         /// </summary>
-        public Jalnora.Genexus.Common.CustomTypes.ThemeWebReference ActualThemeReference
+        public Artech.Genexus.Common.CustomTypes.ThemeWebReference ActualThemeReference
         {
             get
             {
                 if (this.Instance.Theme != null)
-                    return new Jalnora.Genexus.Common.CustomTypes.ThemeWebReference(this.Instance.Theme);
+                    return new Artech.Genexus.Common.CustomTypes.ThemeWebReference(this.Instance.Theme);
 
                 Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings generalSettings = K2BGeneralSettings.Get(this.Instance.Model);
                 string themePropertyName = (this.Instance.ShouldGenerateResponsive()) ? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
                 KBObjectReference generalSettingsTheme = generalSettings.GetPropertyValue<KBObjectReference>(themePropertyName);
                 if (generalSettingsTheme != null)
-                    return new Jalnora.Genexus.Common.CustomTypes.ThemeWebReference(generalSettingsTheme.EntityKey);
+                    return new Artech.Genexus.Common.CustomTypes.ThemeWebReference(generalSettingsTheme.EntityKey);
                 return null;
             }
         }
@@ -157,11 +143,11 @@ namespace GarmeLin.GarroTix
         public void SetProperties(KBObject kbObject, PatternObject patternObject, K2BGeneralSettings generalSettings)
         {
             if (kbObject == null)
-                throw new Jalnora.Packages.Patterns.PatternApplicationException(string.Format("{0} Is Null", "KBObject"));
-            if (!(kbObject is Jalnora.Genexus.Common.Objects.WebPanel))
-                throw new Jalnora.Packages.Patterns.PatternApplicationException(string.Format("{0} is not a {1}", kbObject.Name, "WebPanel"));
+                throw new Artech.Packages.Patterns.PatternApplicationException(string.Format("{0} Is Null", "KBObject"));
+            if (!(kbObject is Artech.Genexus.Common.Objects.WebPanel))
+                throw new Artech.Packages.Patterns.PatternApplicationException(string.Format("{0} is not a {1}", kbObject.Name, "WebPanel"));
 
-            Jalnora.Genexus.Common.Objects.WebPanel webPanel = kbObject as Jalnora.Genexus.Common.Objects.WebPanel;
+            Artech.Genexus.Common.Objects.WebPanel webPanel = kbObject as Artech.Genexus.Common.Objects.WebPanel;
             GarroTixSettings settings = this.Instance.Settings;
             if (patternObject == GarroTixObject.HistoryComponent)
             {
@@ -216,7 +202,7 @@ namespace GarmeLin.GarroTix
         /// Resets MasterPage to its default first, then overrides it. The precedence is the
         /// element's MasterPage, then the layout object's master page.
         /// </summary>
-        private void SetMasterPageInEntityManager(Jalnora.Genexus.Common.Objects.WebPanel entityManager)
+        private void SetMasterPageInEntityManager(Artech.Genexus.Common.Objects.WebPanel entityManager)
         {
             entityManager.ResetProperty("MasterPage");
             WebPanelReference currentMasterPage = entityManager.GetPropertyValue<WebPanelReference>("MasterPage");
@@ -418,14 +404,14 @@ namespace GarmeLin.GarroTix
         //Description:
         //        Attribute used to the Caption
         public
-        Jalnora.Genexus.Common.Objects.Attribute CaptionAtt
+        Artech.Genexus.Common.Objects.Attribute CaptionAtt
         {
             // Resolves the attribute lazily from the stored reference and caches it. This needs
             // Instance, and therefore Parent, to be available.
             get
             {
                 if ((m_CaptionAtt == null) && (m_CaptionAttReference != null))
-                    m_CaptionAtt = (Jalnora.Genexus.Common.Objects.Attribute)m_CaptionAttReference.GetKBObject(this.Instance.Model);
+                    m_CaptionAtt = (Artech.Genexus.Common.Objects.Attribute)m_CaptionAttReference.GetKBObject(this.Instance.Model);
                 return m_CaptionAtt;
             }
             set
@@ -466,14 +452,14 @@ namespace GarmeLin.GarroTix
         //Description:
         //        Layout WebPanel that will be constructed
         public
-        Jalnora.Genexus.Common.Objects.WebPanel LayoutObject
+        Artech.Genexus.Common.Objects.WebPanel LayoutObject
         {
             get
             {
                 // This is the same lazy resolve-and-cache pattern as CaptionAtt. A reference whose
                 // target cannot be resolved makes the cast result null on every access.
                 if ((m_LayoutObject == null) && (m_LayoutObjectReference != null))
-                    m_LayoutObject = (Jalnora.Genexus.Common.Objects.WebPanel)m_LayoutObjectReference.GetKBObject(this.Instance.Model);
+                    m_LayoutObject = (Artech.Genexus.Common.Objects.WebPanel)m_LayoutObjectReference.GetKBObject(this.Instance.Model);
                 return m_LayoutObject;
             }
             set
@@ -498,12 +484,12 @@ namespace GarmeLin.GarroTix
         //Description:
         //        Layout WebPanel that will be constructed
         public
-        Jalnora.Genexus.Common.Objects.WebPanel ResponsiveLayoutObject
+        Artech.Genexus.Common.Objects.WebPanel ResponsiveLayoutObject
         {
             get
             {
                 if ((m_ResponsiveLayoutObject == null) && (m_ResponsiveLayoutObjectReference != null))
-                    m_ResponsiveLayoutObject = (Jalnora.Genexus.Common.Objects.WebPanel)m_ResponsiveLayoutObjectReference.GetKBObject(this.Instance.Model);
+                    m_ResponsiveLayoutObject = (Artech.Genexus.Common.Objects.WebPanel)m_ResponsiveLayoutObjectReference.GetKBObject(this.Instance.Model);
                 return m_ResponsiveLayoutObject;
             }
             set
@@ -528,12 +514,12 @@ namespace GarmeLin.GarroTix
         //Description:
         //        Layout WebPanel that will be constructed
         public
-        Jalnora.Genexus.Common.Objects.WebPanel ComponentDefinedResponsiveLayoutObject
+        Artech.Genexus.Common.Objects.WebPanel ComponentDefinedResponsiveLayoutObject
         {
             get
             {
                 if ((m_ComponentDefinedResponsiveLayoutObject == null) && (m_ComponentDefinedResponsiveLayoutObjectReference != null))
-                    m_ComponentDefinedResponsiveLayoutObject = (Jalnora.Genexus.Common.Objects.WebPanel)m_ComponentDefinedResponsiveLayoutObjectReference.GetKBObject(this.Instance.Model);
+                    m_ComponentDefinedResponsiveLayoutObject = (Artech.Genexus.Common.Objects.WebPanel)m_ComponentDefinedResponsiveLayoutObjectReference.GetKBObject(this.Instance.Model);
                 return m_ComponentDefinedResponsiveLayoutObject;
             }
             set
@@ -1119,7 +1105,7 @@ namespace GarmeLin.GarroTix
                     {
                         foreach (var argument in userDefined.Arguments.Arguments)
                         {
-                            KBObject attribute = Jalnora.Genexus.Common.Objects.Attribute.Get(this.Instance.Settings.Model, argument.Value);
+                            KBObject attribute = Artech.Genexus.Common.Objects.Attribute.Get(this.Instance.Settings.Model, argument.Value);
                             if (attribute != null)
                                 return true;
                         }
@@ -1233,7 +1219,7 @@ namespace GarmeLin.GarroTix
             get
             {
                 if (this.Parent.WorkWiths.Count == 0)
-                    throw new Jalnora.Packages.Patterns.PatternApplicationException(Messages.EntityManagerHasNoAssociatedWorkWithExceptionMessage);
+                    throw new Artech.Packages.Patterns.PatternApplicationException(Messages.EntityManagerHasNoAssociatedWorkWithExceptionMessage);
                 if (this.Parent.WorkWiths.Count == 1)
                     return this.Parent.WorkWiths[0];
 
@@ -1249,7 +1235,7 @@ namespace GarmeLin.GarroTix
             }
         }
 
-        private Jalnora.Genexus.Common.CustomTypes.WebPanelReference MasterPage { get; set; }
+        private Artech.Genexus.Common.CustomTypes.WebPanelReference MasterPage { get; set; }
 
         public IPropertyBag ItemProperties
         {
@@ -1450,7 +1436,7 @@ namespace GarmeLin.GarroTix
                 {
                     foreach (var argument in userDefined.Arguments.Arguments)
                     {
-                        KBObject attribute = Jalnora.Genexus.Common.Objects.Attribute.Get(this.Instance.Settings.Model, argument.Value);
+                        KBObject attribute = Artech.Genexus.Common.Objects.Attribute.Get(this.Instance.Settings.Model, argument.Value);
                         if (attribute != null && !variablesAssigned.Contains(argument.Value))
                         {
                             sb.AppendLine(string.Format("&{0}{1} = {1}", "UD", argument.Value));
@@ -1731,7 +1717,7 @@ namespace GarmeLin.GarroTix
         public string GenerateSubscriptionAndCommentsEvents()
         {
             StringBuilder code = new StringBuilder();
-            Jalnora.Architecture.Common.Objects.KBModel model = this.Instance.Model;
+            Artech.Architecture.Common.Objects.KBModel model = this.Instance.Model;
 
             if (this.GetEffectiveAllowEventSubscriptionValue())
             {
@@ -1867,7 +1853,7 @@ namespace GarmeLin.GarroTix
         public string GenerateRefreshEntityManagerGlobalEvent()
         {
             StringBuilder code = new StringBuilder();
-            Jalnora.Architecture.Common.Objects.KBModel model = this.Instance.Model;
+            Artech.Architecture.Common.Objects.KBModel model = this.Instance.Model;
             // The global refresh event is only for DefinedInComponents. Link-list components are
             // skipped because they are shown in a modal rather than loaded in place.
             if (this.ComponentsUIGeneration == ComponentsUIGenerationValue.DefinedInComponents)
@@ -2096,7 +2082,7 @@ namespace GarmeLin.GarroTix
         private void AppendEntityManagerInTrnContext(StringBuilder sb)
         {
             sb.AppendLine($"&TrnContext.EntityManagerName = LanviRa.GetObjectNameFromScriptName({StandardVariables.HttpRequest.Name}.ScriptName)");
-            Jalnora.Genexus.Common.Objects.WebPanel wpObj = Jalnora.Genexus.Common.Objects.WebPanel.Get(this.Instance.Model, new Jalnora.Architecture.Common.Objects.QualifiedName(Instance.Module, ObjectName));
+            Artech.Genexus.Common.Objects.WebPanel wpObj = Artech.Genexus.Common.Objects.WebPanel.Get(this.Instance.Model, new Artech.Architecture.Common.Objects.QualifiedName(Instance.Module, ObjectName));
             // Encryption parameters are recorded only when the web panel sets a non-default
             // USE_ENCRYPTION other than "UMPV". Otherwise an empty value is written.
             if (wpObj != null && !wpObj.IsPropertyDefault("USE_ENCRYPTION") && wpObj.GetPropertyValue<string>("USE_ENCRYPTION") != "UMPV")
@@ -2218,7 +2204,7 @@ namespace GarmeLin.GarroTix
 
         private void AppendShowComponentInModalWindowCode(StringBuilder sb)
         {
-            Jalnora.Genexus.Common.Objects.Transaction trn = this.Components.General.Transaction;
+            Artech.Genexus.Common.Objects.Transaction trn = this.Components.General.Transaction;
             // Only General and parallel-transaction components have edit modes.
             // GetTabularModesElementFromTabularElement casts anything that is not General to
             // ParalelTransactionElement, so this filter must stay in step with it.
@@ -2301,7 +2287,7 @@ namespace GarmeLin.GarroTix
                 sb.AppendLine("Do Case");
                 foreach (AbstractComponentElement component in tabularComponentsUpdatedInPopup)
                 {
-                    Jalnora.Genexus.Common.Objects.Transaction trn = component.GetRelatedTransaction();
+                    Artech.Genexus.Common.Objects.Transaction trn = component.GetRelatedTransaction();
                     if (component is GeneralElement)
                     {
                         sb.AppendLine("Case &TabCode = !\"" + component.GetCode() + "\" or &TabCode.IsEmpty()");
@@ -2349,7 +2335,7 @@ namespace GarmeLin.GarroTix
                 (mode == "Delete" && modes.GetEffectiveEditModeDelete() == "PopUp");
         }
 
-        private void AppendOpenTransactionInModalWindowCode(StringBuilder sb, Jalnora.Genexus.Common.Objects.Transaction trn, string mode)
+        private void AppendOpenTransactionInModalWindowCode(StringBuilder sb, Artech.Genexus.Common.Objects.Transaction trn, string mode)
         {
             // When the transaction is not a web component, an explanatory comment line is emitted
             // and the Create line is commented out with "//". The generated code then compiles
@@ -2375,7 +2361,7 @@ namespace GarmeLin.GarroTix
             sb.AppendLine("{0}.Object = {1}.Create({2})".Format(this.GetPopupComponentControlName(), trn.QualifiedName, arguments));
         }
 
-        public Jalnora.Genexus.Common.Objects.Transaction RelatedTransaction => Parent.Transaction;
+        public Artech.Genexus.Common.Objects.Transaction RelatedTransaction => Parent.Transaction;
 
         public string GetBaseTrnForStartEventForEachCommand()
         {
@@ -2469,17 +2455,17 @@ namespace GarmeLin.GarroTix
             if (this.Instance.IsGeneratingResponsive)
             {
                 PropertiesDefinition.DesignSystemFamily dsFamily = PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(this.Instance.Model));
-                throw new Jalnora.Packages.Patterns.PatternApplicationException(string.Format(Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, this.InternalPath, dsFamily));
+                throw new Artech.Packages.Patterns.PatternApplicationException(string.Format(Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, this.InternalPath, dsFamily));
             }
             else
-                throw new Jalnora.Packages.Patterns.PatternApplicationException(string.Format(Messages.NonResponsiveLayoutNotFoundForElementExceptionMessage, this.InternalPath));
+                throw new Artech.Packages.Patterns.PatternApplicationException(string.Format(Messages.NonResponsiveLayoutNotFoundForElementExceptionMessage, this.InternalPath));
         }
 
-        public Jalnora.Genexus.Common.Objects.WebPanel GetTabbedViewObject()
+        public Artech.Genexus.Common.Objects.WebPanel GetTabbedViewObject()
         {
             Jalnora.SELDAZO.Common.LayoutObject layout = this.GetLayoutObject();
             if (layout.TabbedViewReference != null)
-                return layout.TabbedViewReference.GetKBObject(this.Instance.Model) as Jalnora.Genexus.Common.Objects.WebPanel;
+                return layout.TabbedViewReference.GetKBObject(this.Instance.Model) as Artech.Genexus.Common.Objects.WebPanel;
             else
                 return null;
         }

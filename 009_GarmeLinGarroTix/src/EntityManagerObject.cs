@@ -10,21 +10,22 @@ using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.K2B.Common.Helpers;
 using GarmeLin.K2B.Common.Helpers.Arg_Par;
 using GarmeLin.K2B.Common.Helpers.ObjectLayout;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.GarroTix.Helpers.ObjectLayoutHelper;
 using Jalnora.SELDAZO.Common.Entities;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.ElementInterfaces.IItem;
+using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 using Artech.Common.Properties;
-using Artech.Common.Helpers.DataTypes;
 using Variables = Artech.Genexus.Common.Helpers.Variables;
 
 namespace GarmeLin.GarroTix
@@ -109,7 +110,7 @@ namespace GarmeLin.GarroTix
 			    	// attribute in the model get no variable.
 			    	foreach (var argument in userDefinedElement.Arguments.Arguments)
 					{
-						var att = Jalnora.Genexus.Common.Objects.Attribute.Get(EntityManagerElement.Instance.Model, argument.Value);
+						var att = Artech.Genexus.Common.Objects.Attribute.Get(EntityManagerElement.Instance.Model, argument.Value);
 						if(att!=null)
 						{
 							Helper.AddVariable(varDefinitions, "UD"+argument.Value, Variables.BasedOnAttribute("UD"+argument.Value, att));

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common;
+using Artech.Common.Properties;
 
 namespace GarmeLin.GarroTix
 {

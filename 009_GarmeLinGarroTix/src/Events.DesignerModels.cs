@@ -7,26 +7,22 @@ namespace GarmeLin.GarroTix
 	using System.ComponentModel;
 	using System.Xml.Serialization;
 
-	using Jalnora.Common.Diagnostics;
-	using Jalnora.Common.Collections;
-	using Jalnora.Common.Framework.Commands;
-	using Jalnora.Architecture.Common.Services;
-	using Jalnora.Common.Properties;
-	using Jalnora.Architecture.Common.Objects;
-	using Jalnora.Architecture.Common.Descriptors;
-	using Jalnora.Architecture.Common.StandardTypeConverters;
-	using Jalnora.Architecture.UI.Framework.Design;
-	using Jalnora.Architecture.UI.Framework.Objects;
-	using Jalnora.Architecture.UI.Framework.Packages;
-	using Jalnora.Architecture.UI.Framework.Providers;
-	using Jalnora.Architecture.UI.Framework.Services;
-	using Jalnora.Architecture.UI.Framework.StandardTypeEditors;
-	using Jalnora.Genexus.Common.Parts;
-	using Jalnora.Packages.Patterns;
-	using Jalnora.Packages.Patterns.Objects;
+	using Artech.Common.Diagnostics;
+	using Artech.Common.Collections;
+	using Artech.Common.Framework.Commands;
+	using Artech.Architecture.Common.Services;
+	using Artech.Common.Properties;
+	using Artech.Architecture.Common.Objects;
+	using Artech.Architecture.Common.Descriptors;
+	using Artech.Architecture.UI.Framework.Objects;
+	using Artech.Architecture.UI.Framework.Packages;
+	using Artech.Architecture.UI.Framework.Services;
+	using Artech.Genexus.Common.Parts;
+	using Artech.Packages.Patterns;
+	using Artech.Packages.Patterns.Objects;
 	
 	using CommonElements = GarmeLin.K2B.Common.CommonElements;
-	using Element = Jalnora.Packages.Patterns.Objects.PatternInstanceElement;
+	using Element = Artech.Packages.Patterns.Objects.PatternInstanceElement;
 	
 	[System.Xml.Serialization.XmlInclude(typeof(EventElement))]
 	public partial class EventsElement : CommonElements.CommonEvents, IGarroTixInstanceElement
@@ -71,12 +67,12 @@ namespace GarmeLin.GarroTix
 		}
 		
 		[UIIgnore]
-		GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+		GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
 		{
 			// Unlike the public Instance, this explicit version returns null when there is no
 			// parent.
 			[DebuggerStepThrough]
-			get { return ((GarmeLin.K2B.Common.IK2BInstanceElement)Parent)?.Instance; }
+			get { return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)Parent)?.Instance; }
 		}
 
 		[UIIgnore]
@@ -114,7 +110,7 @@ namespace GarmeLin.GarroTix
 		}
 		
 		[UIIgnore]
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
 		{
 			[DebuggerStepThrough]
 			get
@@ -124,7 +120,7 @@ namespace GarmeLin.GarroTix
 		}
 		
 		[UIIgnore]
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
 		{
 			return Clone();
 		}

@@ -1,8 +1,8 @@
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Report;
-using Jalnora.Packages.Patterns.Definition;
+using Artech.Packages.Patterns.Definition;
 using System;
 using System.Collections;
 using System.Collections.Generic;

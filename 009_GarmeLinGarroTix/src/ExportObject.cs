@@ -3,50 +3,30 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Assemblies;
 using Artech.Genexus.Common.Objects;
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.BusinessComponent;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.ViewComponent;
-using GarmeLin.K2B.Common.WebComponent;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters;
-using GarmeLin.K2B.Common.Instances;
-using GarmeLin.K2B.Common.Entities;
 using GarmeLin.K2B.Common.Helpers.Arg_Par;
-using GarmeLin.K2B.Common.Properties;
-using GarmeLin.K2B.Common.CommonElements;
-using Artech.Architecture.Language.Full.ViewModel.Editors;
-using Artech.Architecture.UI.Framework.Helper;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Architecture.Common;
-using Artech.Architecture.Common.Objects.Properties;
-using Artech.Genexus.Common.Collections;
-using Artech.Genexus.Common.CodeGenerator;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Properties;
-using Artech.Genexus.Common.QualityProvidersLib;
-using Artech.Genexus.Common.QualityProvidersLib.Collections;
 using Artech.Genexus.Common.Services;
 using Artech.Genexus.Common.Types;
-using Artech.Genexus.Common.VisualModelingLib;
-using Jalnora.SELDAZO.Common.Extensions;
-using Artech.GarroTix.Misc.TableElements;
-using LanviRa.Language.CommonLibrary;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils.UI;
-using Jalnora.SELDAZO.Common.BusinessComponent;
 using Jalnora.SELDAZO.Common.Report;
-using IBaseItem = GarmeLin.K2B.Common.Item.IBaseItem;
+using IBaseItem = GarmeLin.SELDAZO.Common.Item.IBaseItem;
 using IGridItem = GarmeLin.K2B.Common.Item.IGridItem;
-using IStandardGridItem = GarmeLin.K2B.Common.Item.IStandardGridItem;
+using IStandardGridItem = GarmeLin.SELDAZO.Common.Item.IStandardGridItem;
 using IStructureItem = GarmeLin.K2B.Common.Item.IStructureItem;
 using INoSkipItem = GarmeLin.K2B.Common.Item.INoSkipItem;
 using ILineItem = GarmeLin.K2B.Common.Item.ILineItem;
@@ -55,9 +35,8 @@ using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Entities;
 using System.Xml.Linq;
 
-using Attribute = GarmeLin.K2B.Common.CommonElements.CommonAttribute;
+using Attribute = GarmeLin.SELDAZO.Common.CommonElements.CommonAttribute;
 using Artech.Common.Collections;
-using GarmeLin.K2B.Common.Helpers.Entity;
 
 namespace GarmeLin.GarroTix
 {
@@ -151,7 +130,7 @@ namespace GarmeLin.GarroTix
 		/// </summary>
 		public IEnumerable<IDataItem> FixedDataAttributesToPrint()
 		{
-			Jalnora.Common.Collections.IBaseCollection<IK2BInstanceElement> gridVariables = null;
+			Artech.Common.Collections.IBaseCollection<IK2BInstanceElement> gridVariables = null;
 			if (_gridElement != null && _gridElement.RelatedFixedData != null)
 			{
 				AttributesInFormSectionElement gridAttributes = ((FixedDataElement)_gridElement.RelatedFixedData).Attributes;
@@ -176,7 +155,7 @@ namespace GarmeLin.GarroTix
 
         public IEnumerable<IDataItem> FixedDataVariablesToPrint()
         {
-            Jalnora.Common.Collections.IBaseCollection<IK2BInstanceElement> gridVariables = null;
+            Artech.Common.Collections.IBaseCollection<IK2BInstanceElement> gridVariables = null;
             if (_gridElement != null && _gridElement.RelatedFixedData != null)
             {
                 AttributesInFormSectionElement gridAttributes = _gridElement.RelatedFixedData.Attributes;

@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
 using System.Linq;
-using Jalnora.Common.Helpers;
-using Jalnora.Packages.Patterns;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Helpers;
+using Artech.Packages.Patterns;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.Common.Entities;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {
@@ -27,12 +27,12 @@ namespace GarmeLin.GarroTix
 		protected string m_ElementName;
 		private string m_DescriptionsLayout;
 		private bool m_IsDescriptionsLayoutDefault;
-		private Jalnora.Genexus.Common.Objects.Procedure m_SummaryGenerator;
-		private Jalnora.Architecture.Common.Objects.KBObjectReference m_SummaryGeneratorReference;
+		private Artech.Genexus.Common.Objects.Procedure m_SummaryGenerator;
+		private Artech.Architecture.Common.Objects.KBObjectReference m_SummaryGeneratorReference;
 		private bool m_IsSummaryGeneratorDefault;
 		private string m_SummaryEmptyStateMessage;
 		private bool m_IsSummaryEmptyStateMessageDefault;
-		private GarmeLin.K2B.Common.CommonElements.K2BESResponsiveSizes m_ResponsiveSizes;
+		private GarmeLin.SELDAZO.Common.CommonElements.K2BESResponsiveSizes m_ResponsiveSizes;
 		private bool m_IsResponsiveSizesDefault;
 		private bool m_IncludeCleanFiltersAction;
 		private bool m_IsIncludeCleanFiltersActionDefault;
@@ -155,7 +155,7 @@ namespace GarmeLin.GarroTix
 			set { m_DescriptionsLayout = value; m_IsDescriptionsLayoutDefault = false; }
 		}
 
-		public Jalnora.Genexus.Common.Objects.Procedure SummaryGenerator
+		public Artech.Genexus.Common.Objects.Procedure SummaryGenerator
 		{
 			get
 			{
@@ -163,7 +163,7 @@ namespace GarmeLin.GarroTix
 				// getter needs a Parent chain leading to an Instance with a Model.
 				if (m_SummaryGenerator == null && m_SummaryGeneratorReference != null)
 				{
-					m_SummaryGenerator = (Jalnora.Genexus.Common.Objects.Procedure)m_SummaryGeneratorReference.GetKBObject(Instance.Model);
+					m_SummaryGenerator = (Artech.Genexus.Common.Objects.Procedure)m_SummaryGeneratorReference.GetKBObject(Instance.Model);
 				}
 
 				return m_SummaryGenerator;
@@ -173,7 +173,7 @@ namespace GarmeLin.GarroTix
 				m_SummaryGenerator = value;
 				// The reference is kept in step with the procedure so that SaveTo, which writes
 				// only the reference, persists the current value.
-				m_SummaryGeneratorReference = (value != null) ? new Jalnora.Architecture.Common.Objects.KBObjectReference(value) : null;
+				m_SummaryGeneratorReference = (value != null) ? new Artech.Architecture.Common.Objects.KBObjectReference(value) : null;
 				m_IsSummaryGeneratorDefault = false;
 			}
 		}
@@ -189,7 +189,7 @@ namespace GarmeLin.GarroTix
 			set { m_SummaryEmptyStateMessage = value; m_IsSummaryEmptyStateMessageDefault = false; }
 		}
 
-		public GarmeLin.K2B.Common.CommonElements.K2BESResponsiveSizes ResponsiveSizes
+		public GarmeLin.SELDAZO.Common.CommonElements.K2BESResponsiveSizes ResponsiveSizes
 		{
 			get { return m_ResponsiveSizes; }
 			set { m_ResponsiveSizes = value; m_IsResponsiveSizesDefault = false; }

@@ -1,42 +1,27 @@
 using System;
 using System.Collections.Generic;
 
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Parts.SDPanel;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
 using System.Linq;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common;
+using Artech.Common.Collections;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
-using Jalnora.Genexus.Common.Parts.WebForm;
-using Jalnora.Common.Helpers.IO;
-using Jalnora.Genexus.Common.Interfaces;
-using Jalnora.Genexus.Common.Objects.ObjectDesigner;
-using Jalnora.Packages.Annotations;
-using Jalnora.SELDAZO.WebPanelBuilderGen.UI;
+using Artech.Genexus.Common.Parts.WebForm;
+using Artech.Common.Helpers.IO;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.Udm.Framework;
-using Jalnora.Udm.Framework.Handles;
-using Jalnora.Common.Helpers.Types;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Collections.Extensions;
-using Jalnora.Common.Diagnostics;
-using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
-using Jalnora.Common.Instrumentation;
+using Artech.Udm.Framework;
+using Artech.Common.Helpers;
+using Artech.Common.Diagnostics;
 using GarmeLin.SELDAZO.Common.Helpers;
-using GarmeLin.SELDAZO.Common.Helpers.SDPanel;
-using Jalnora.Common.Framework.Command;
-using Jalnora.GXplorer.Common.Services;
-using Jalnora.Common.Language;
-using GarmeLin.WorkWithDevices;
-using LanviRa_EnterpriseProductivity.Utils;
+using Artech.Common.Language;
+using Artech.Packages.Patterns.WorkWithDevices;
 using GarmeLin.GarroTix;
-using GarmeLin.SELDAZOWebCommon;
 
 namespace GarmeLin.GarroTix
 {

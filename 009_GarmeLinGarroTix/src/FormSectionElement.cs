@@ -4,8 +4,9 @@ using Artech.Common.Exceptions;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using System;
 using System.Collections.Generic;
 

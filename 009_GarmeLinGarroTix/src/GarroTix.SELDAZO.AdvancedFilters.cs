@@ -3,23 +3,18 @@ namespace GarmeLin.GarroTix
 	using System;
 	using System.Collections.Generic;
 	using Artech.Architecture.Common.Objects;
-	using Artech.Architecture.Language.Generator;
 	using Artech.Common.Collections;
 	using Artech.Packages.Patterns;
 	using Artech.Packages.Patterns.Objects;
 	using Artech.Common.Diagnostics;
-	using Artech.Common.Framework.IO;
 	using System.Linq;
-	using GarmeLin.K2B.Common;
-	using GarmeLin.K2B.Common.Domain;
+	using GarmeLin.SELDAZO.Common;
 	using Artech.Common.Helpers;
-	using Artech.Common.Helpers.Structures;
-	using GarmeLin.K2B.Common.Extensions;
-	using GarmeLin.K2B.Common.CommonElements;
+	using GarmeLin.SELDAZO.Common.CommonElements;
 	using Artech.Genexus.Common.Objects;
 	using Artech.Common.Helpers.Strings;
 	using Artech.Genexus.Common;
-	using GarmeLin.K2B.Common.Item;
+	using GarmeLin.SELDAZO.Common.Item;
 
 	public class AdvancedFiltersElement : CommonAdvancedFilters, IGarroTixInstanceElement
 	{

@@ -1,14 +1,14 @@
 using System;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Entities;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Entities;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using System.Collections.Generic;
-using SrcEntities = Jalnora.Udm.Framework;
+using SrcEntities = Artech.Udm.Framework;
 
 namespace GarmeLin.GarroTix
 {

@@ -10,26 +10,20 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Report;
-using Jalnora.SELDAZO.Common.WorkingPatterns;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.K2B.Common.Helpers.Arg_Par;
-using GarmeLin.K2B.Common.Helpers.EditMode;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.Common.Interfaces;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Udm.Framework;
-using GarmeLin.GarroTix.ExportGenerators;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using GarmeLin.GarroTix.Helpers.Item;
 using Artech.Common.Location;
-using Artech.Architecture.Common.Collections;
-using Jalnora.SELDAZO.Common.SDT;
 using Artech.Common.Properties;
 using Artech.Common.Helpers.Structure;
 using LanviRa.Utils;
@@ -37,7 +31,6 @@ using LanviRa.Utils.Helpers;
 using LanviRa.Resources;
 using StandardAction = LanviRa.Utils.StandardAction;
 using GarmeLin.GarroTix.Helpers;
-using Jalnora.SELDAZO.Common.Prompt;
 
 namespace GarmeLin.GarroTix
 {

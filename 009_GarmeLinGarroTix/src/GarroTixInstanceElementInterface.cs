@@ -1,36 +1,25 @@
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Errors;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Procedures;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Helpers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Packages.Patterns.Engines.Model;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns.Resources;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.NavigateTo;
-using GarmeLin.K2B.Common.Item;
-using Jalnora.Packages;
+using Artech.Packages.Patterns.Engines.Model;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Resources;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Item;
+using Artech.Packages;
 using LanviRa.Utils;
-using LanviRa.Utils.CommonTypes;
-using LanviRa.Utils.Constants;
 using LanviRa.Utils.Helpers;
-using LanviRa.Utils.UI.Helpers;
-using LanviRa.Utils.UI.Management;
-using LanviRa.Utils.UI.Management.Designer.Controls;
-using LanviRa.Utils.Validations;
-using Jalnora.SELDAZO.Common.Helpers.SelectKeyPrimaryKeyGridWebForm;
 using Jalnora.SELDAZO.Common.Report;
-using GarmeLin.WorkWithDevices.Objects;
-using Jalnora.Udm.Framework;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
+using Artech.Udm.Framework;
 
 namespace GarmeLin.GarroTix
 {
@@ -86,7 +75,7 @@ public interface IGetRelatedTransactionElement : GarmeLin.GarroTix.IGetSettingsT
 		/// <value>
 		/// The transaction.
 		/// </value>
-		Jalnora.Genexus.Common.Objects.Transaction RelatedTransaction { get; }
+		Artech.Genexus.Common.Objects.Transaction RelatedTransaction { get; }
 
 		GarmeLin.GarroTix.Helpers.IReferencedTransaction RelatedTransactionElement { get; }
 

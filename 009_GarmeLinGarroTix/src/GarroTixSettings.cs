@@ -3,12 +3,12 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 
-using Jalnora.Common.Helpers;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Helpers;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using PropertiesObject = Jalnora.Common.Properties.PropertiesObject;
+using PropertiesObject = Artech.Common.Properties.PropertiesObject;
 using System.Collections.Generic;
 using GarmeLin.SELDAZO.Common;
 using System.Text.RegularExpressions;
@@ -357,7 +357,7 @@ namespace GarmeLin.GarroTix
             // The element is reinitialized first so the save rebuilds its children from this
             // object alone.
             element.Initialize();
-            Jalnora.Common.Properties.PropertiesObject attributes = element.Attributes;
+            Artech.Common.Properties.PropertiesObject attributes = element.Attributes;
             // The serializing flag stays set for the whole save, including every child SaveTo, and
             // is reset at the end. An exception thrown in between skips the reset.
             attributes.SilentSetPropertyValue("PatternInstanceElementIsSerializing", true);

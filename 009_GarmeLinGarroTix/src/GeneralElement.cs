@@ -13,8 +13,8 @@ using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Properties;
 
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 using Artech.Packages.Patterns;
 using GarmeLin.K2B.Common.Helpers.Actions;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -31,7 +31,7 @@ using System.Globalization;
 using LanviRa.Resources;
 namespace GarmeLin.GarroTix
 {
-    public class GeneralElement : AbstractComponentElement, IGetSettingsThemeElement, IGarroTixInstanceElement, GarmeLin.K2B.Common.IK2BInstanceElement, ITabularElement, IK2BESComponent, IGetParmArgHelper, IGetRelatedTransactionElement, GarmeLin.K2B.Common.IGetParameters, IStandardActionsSecurity, ISetProperties, IGetHelper<GeneralObject>, IRulesCode
+    public class GeneralElement : AbstractComponentElement, IGetSettingsThemeElement, IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement, ITabularElement, IK2BESComponent, IGetParmArgHelper, IGetRelatedTransactionElement, GarmeLin.K2B.Common.IGetParameters, IStandardActionsSecurity, ISetProperties, IGetHelper<GeneralObject>, IRulesCode
     {
         protected GeneralObject _tabularHelper;
         protected BaseParameters _parametersHelper;
@@ -45,25 +45,25 @@ namespace GarmeLin.GarroTix
         private bool m_IsCodeDefault;
         private string m_Description;
         private bool m_IsDescriptionDefault;
-        private Jalnora.Genexus.Common.Objects.Attribute m_TitleAtt;
+        private Artech.Genexus.Common.Objects.Attribute m_TitleAtt;
         private KBObjectReference m_TitleAttReference;
         private bool m_IsTitleAttDefault;
         private string m_TitleValue;
         private bool m_IsTitleValueDefault;
-        private Jalnora.Genexus.Common.Objects.Image m_Icon;
+        private Artech.Genexus.Common.Objects.Image m_Icon;
         private KBObjectReference m_IconReference;
         private bool m_IsIconDefault;
-        private Jalnora.Genexus.Common.Objects.WebPanel m_LayoutObject;
+        private Artech.Genexus.Common.Objects.WebPanel m_LayoutObject;
         private KBObjectReference m_LayoutObjectReference;
         private bool m_IsLayoutObjectDefault;
-        private Jalnora.Genexus.Common.Objects.WebPanel m_ResponsiveLayoutObject;
+        private Artech.Genexus.Common.Objects.WebPanel m_ResponsiveLayoutObject;
         private KBObjectReference m_ResponsiveLayoutObjectReference;
         private bool m_IsResponsiveLayoutObjectDefault;
         private string m_Condition;
         private bool m_IsConditionDefault;
         private bool m_CheckConditionInForEach;
         private bool m_IsCheckConditionInForEachDefault;
-        private Jalnora.Genexus.Common.Objects.WebPanel m_ContentWebComponent;
+        private Artech.Genexus.Common.Objects.WebPanel m_ContentWebComponent;
         private KBObjectReference m_ContentWebComponentReference;
         private bool m_IsContentWebComponentDefault;
         private string m_ContentInDisplayMode;
@@ -112,12 +112,12 @@ namespace GarmeLin.GarroTix
             return TitleValue;
         }
 
-        public override Jalnora.Genexus.Common.Objects.Image GetComponentIconImage()
+        public override Artech.Genexus.Common.Objects.Image GetComponentIconImage()
         {
             return Icon;
         }
 
-        public override Jalnora.Genexus.Common.Objects.Attribute GetTitleAttribute()
+        public override Artech.Genexus.Common.Objects.Attribute GetTitleAttribute()
         {
             return TitleAtt;
         }
@@ -137,7 +137,7 @@ namespace GarmeLin.GarroTix
             return Parent;
         }
 
-        public override Jalnora.Genexus.Common.Objects.Transaction GetRelatedTransaction()
+        public override Artech.Genexus.Common.Objects.Transaction GetRelatedTransaction()
         {
             return RelatedTransaction;
         }
@@ -269,7 +269,7 @@ namespace GarmeLin.GarroTix
             }
         }
 
-        public Jalnora.Genexus.Common.Objects.Transaction Transaction
+        public Artech.Genexus.Common.Objects.Transaction Transaction
         {
             get
             {
@@ -485,7 +485,7 @@ namespace GarmeLin.GarroTix
 
         #region IItems
 
-        public Common.Collections.IBaseCollection<GarmeLin.K2B.Common.Item.IBaseItem> IItems
+        public Common.Collections.IBaseCollection<GarmeLin.SELDAZO.Common.Item.IBaseItem> IItems
         {
             get
             {
@@ -764,9 +764,9 @@ namespace GarmeLin.GarroTix
         /// The explicit interface version tolerates a null Parent and returns null. The public
         /// Instance below casts the Parent directly and requires one.
         /// </summary>
-        GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+        GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
         {
-            get { return ((GarmeLin.K2B.Common.IK2BInstanceElement)Parent)?.Instance; }
+            get { return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)Parent)?.Instance; }
         }
 
         public GarroTixInstance Instance
@@ -798,7 +798,7 @@ namespace GarmeLin.GarroTix
         {
             get { return Parent; }
         }
-        GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+        GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
         {
             get { return Parent; }
         }
@@ -806,7 +806,7 @@ namespace GarmeLin.GarroTix
         {
             return Clone();
         }
-        GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+        GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
         {
             return Clone();
         }
@@ -858,7 +858,7 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Gets or sets the value of the TitleAtt property.
         /// </summary>
-        public Jalnora.Genexus.Common.Objects.Attribute TitleAtt
+        public Artech.Genexus.Common.Objects.Attribute TitleAtt
         {
             get
             {
@@ -867,7 +867,7 @@ namespace GarmeLin.GarroTix
                 // content component getters follow the same rule.
                 if (m_TitleAtt == null && m_TitleAttReference != null)
                 {
-                    m_TitleAtt = (Jalnora.Genexus.Common.Objects.Attribute)m_TitleAttReference.GetKBObject(Instance.Model);
+                    m_TitleAtt = (Artech.Genexus.Common.Objects.Attribute)m_TitleAttReference.GetKBObject(Instance.Model);
                 }
                 return m_TitleAtt;
             }
@@ -908,13 +908,13 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Gets or sets the value of the Icon property.
         /// </summary>
-        public Jalnora.Genexus.Common.Objects.Image Icon
+        public Artech.Genexus.Common.Objects.Image Icon
         {
             get
             {
                 if (m_Icon == null && m_IconReference != null)
                 {
-                    m_Icon = (Jalnora.Genexus.Common.Objects.Image)m_IconReference.GetKBObject(Instance.Model);
+                    m_Icon = (Artech.Genexus.Common.Objects.Image)m_IconReference.GetKBObject(Instance.Model);
                 }
                 return m_Icon;
             }
@@ -940,13 +940,13 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Gets or sets the value of the LayoutObject property.
         /// </summary>
-        public Jalnora.Genexus.Common.Objects.WebPanel LayoutObject
+        public Artech.Genexus.Common.Objects.WebPanel LayoutObject
         {
             get
             {
                 if (m_LayoutObject == null && m_LayoutObjectReference != null)
                 {
-                    m_LayoutObject = (Jalnora.Genexus.Common.Objects.WebPanel)m_LayoutObjectReference.GetKBObject(Instance.Model);
+                    m_LayoutObject = (Artech.Genexus.Common.Objects.WebPanel)m_LayoutObjectReference.GetKBObject(Instance.Model);
                 }
                 return m_LayoutObject;
             }
@@ -972,13 +972,13 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Gets or sets the value of the ResponsiveLayoutObject property.
         /// </summary>
-        public Jalnora.Genexus.Common.Objects.WebPanel ResponsiveLayoutObject
+        public Artech.Genexus.Common.Objects.WebPanel ResponsiveLayoutObject
         {
             get
             {
                 if (m_ResponsiveLayoutObject == null && m_ResponsiveLayoutObjectReference != null)
                 {
-                    m_ResponsiveLayoutObject = (Jalnora.Genexus.Common.Objects.WebPanel)m_ResponsiveLayoutObjectReference.GetKBObject(Instance.Model);
+                    m_ResponsiveLayoutObject = (Artech.Genexus.Common.Objects.WebPanel)m_ResponsiveLayoutObjectReference.GetKBObject(Instance.Model);
                 }
                 return m_ResponsiveLayoutObject;
             }
@@ -1030,13 +1030,13 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Gets or sets the value of the ContentWebComponent property.
         /// </summary>
-        public Jalnora.Genexus.Common.Objects.WebPanel ContentWebComponent
+        public Artech.Genexus.Common.Objects.WebPanel ContentWebComponent
         {
             get
             {
                 if (m_ContentWebComponent == null && m_ContentWebComponentReference != null)
                 {
-                    m_ContentWebComponent = (Jalnora.Genexus.Common.Objects.WebPanel)m_ContentWebComponentReference.GetKBObject(Instance.Model);
+                    m_ContentWebComponent = (Artech.Genexus.Common.Objects.WebPanel)m_ContentWebComponentReference.GetKBObject(Instance.Model);
                 }
                 return m_ContentWebComponent;
             }

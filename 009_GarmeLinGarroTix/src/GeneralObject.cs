@@ -1,48 +1,33 @@
-using Jalnora.Architecture.Common.Engines;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Objects;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CommonUI;
-using Jalnora.Genexus.Common.Entities;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.SDT;
-using Jalnora.Genexus.Common.Parts.SDT.Helper;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Framework.Commands;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Entities;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.SDT;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-using Jalnora.SELDAZO.Common.Events;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Helpers.Actions;
-using Jalnora.SELDAZO.Common.Helpers.ImportFromCsv;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
 using Jalnora.SELDAZO.Common.Report;
-using Jalnora.LanviRa.Utils;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Events;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.K2B.Common.Helpers;
 using GarmeLin.K2B.Common.Helpers.Arg_Par;
-using GarmeLin.K2B.Common.Helpers.MasterPageInjectionHelpers;
 using GarmeLin.K2B.Common.Helpers.ObjectLayout;
-using GarmeLin.K2B.Common.Helpers.ReferenceInjectionHelpers;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.Popover;
-using GarmeLin.K2B.Common.Report;
-using GarmeLin.K2B.Common.SDT;
-using GarmeLin.K2B.Common.SDT.Mappings;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns.SDTDynamicMessage;
-using Jalnora.Packages.Patterns.StandardObjects.WWParts;
-using Jalnora.Packages.Patterns.Types;
-using GarmeLin.GarroTix.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.SDTDynamicMessage;
+using Artech.Packages.Patterns.StandardObjects.WWParts;
+using Artech.Packages.Patterns.Types;
 using GarmeLin.GarroTix.Helpers;
 using GarmeLin.GarroTix.Helpers.ObjectLayoutHelper;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
@@ -50,15 +35,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Text;
-using Jalnora.SELDAZO.Common.Helpers.Context;
-using GarmeLin.K2B.Common.Helpers.IconModifier;
-using Jalnora.SELDAZO.Common.Helpers.Themes.Base;
-using Jalnora.SELDAZO.Common.Helpers.Themes;
-using GarmeLin.K2B.Common.Events.ModeActions;
-using Jalnora.SELDAZO.Common.SDTs;
-using Jalnora.SELDAZO.Common.Helpers.SubfileCommand;
-using Jalnora.SELDAZO.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.GetDependentData;
 
 namespace GarmeLin.GarroTix
 {
@@ -568,7 +544,7 @@ namespace GarmeLin.GarroTix
 			foreach (IValue item in conditions)
 			{
 				String param = item.GetValue();
-				if (!Variables.IsVariableName(param) && Jalnora.Genexus.Common.Objects.Attribute.Get(TabularElement.Instance.Model, param) != null)
+				if (!Variables.IsVariableName(param) && Artech.Genexus.Common.Objects.Attribute.Get(TabularElement.Instance.Model, param) != null)
 				{
 					aux.AppendLine(string.Format("{0} = &{0};", param));
 				}

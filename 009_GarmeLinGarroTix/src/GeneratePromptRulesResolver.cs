@@ -15,7 +15,7 @@ namespace GarmeLin.GarroTix
 
       public bool GetDefaultValue(IPropertyBag properties, out object value)
       {
-         Jalnora.Packages.Patterns.Objects.PatternInstance instance = ((PatternInstanceElementAttributes)((PropertyManager)properties).Owner).Element.Instance as Jalnora.Packages.Patterns.Objects.PatternInstance;
+         Artech.Packages.Patterns.Objects.PatternInstance instance = ((PatternInstanceElementAttributes)((PropertyManager)properties).Owner).Element.Instance as Artech.Packages.Patterns.Objects.PatternInstance;
          KBModel model = (instance).Model;
          GarroTixSettings settings = GarroTixSettings.Get(model);
          value = settings.Transaction.GeneratePromptRules;

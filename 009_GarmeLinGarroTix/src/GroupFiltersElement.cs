@@ -20,7 +20,7 @@ namespace GarmeLin.GarroTix
 		private bool m_IsResponsiveSizesDefault;
 		private string m_ThemeClass;
 		private bool m_IsThemeClassDefault;
-		private Jalnora.Common.Collections.BaseCollection<IGarroTixInstanceElement> m_Items;
+		private Artech.Common.Collections.BaseCollection<IGarroTixInstanceElement> m_Items;
 		private IGarroTixInstanceElement m_Parent;
 		private string m_InternalPath;
 		public GroupFiltersElement()
@@ -42,9 +42,9 @@ namespace GarmeLin.GarroTix
 			m_IsResponsiveSizesDefault = true;
 			m_ThemeClass = "";
 			m_IsThemeClassDefault = true;
-			m_Items = new Jalnora.Common.Collections.BaseCollection<IGarroTixInstanceElement>();
+			m_Items = new Artech.Common.Collections.BaseCollection<IGarroTixInstanceElement>();
 			m_Items.ItemAdded +=
-			new EventHandler<Jalnora.Common.Collections.CollectionItemEventArgs<IGarroTixInstanceElement>>(Items_ItemAdded);
+			new EventHandler<Artech.Common.Collections.CollectionItemEventArgs<IGarroTixInstanceElement>>(Items_ItemAdded);
 		}
 		public GarroTixInstance Instance
 		{
@@ -174,11 +174,11 @@ namespace GarmeLin.GarroTix
 		/// Later changes to Items are not reflected in it. GetElement indexes count within this
 		/// typed list, not within Items.
 		/// </summary>
-		public Jalnora.Common.Collections.IBaseCollection<FilterAttributeElement> FilterAttributes
+		public Artech.Common.Collections.IBaseCollection<FilterAttributeElement> FilterAttributes
 		{
 			get
 			{
-				Jalnora.Common.Collections.IBaseCollection<FilterAttributeElement> returnValue = new Jalnora.Common.Collections.BaseCollection<FilterAttributeElement>();
+				Artech.Common.Collections.IBaseCollection<FilterAttributeElement> returnValue = new Artech.Common.Collections.BaseCollection<FilterAttributeElement>();
 				foreach (IGarroTixInstanceElement child in
 				m_Items)
 				{
@@ -189,11 +189,11 @@ namespace GarmeLin.GarroTix
 				returnValue.AsReadOnly();
 			}
 		}
-		public Jalnora.Common.Collections.IBaseCollection<LineSeparatorFiltersElement> LineSeparators
+		public Artech.Common.Collections.IBaseCollection<LineSeparatorFiltersElement> LineSeparators
 		{
 			get
 			{
-				Jalnora.Common.Collections.IBaseCollection<LineSeparatorFiltersElement> returnValue = new Jalnora.Common.Collections.BaseCollection<LineSeparatorFiltersElement>();
+				Artech.Common.Collections.IBaseCollection<LineSeparatorFiltersElement> returnValue = new Artech.Common.Collections.BaseCollection<LineSeparatorFiltersElement>();
 				foreach (IGarroTixInstanceElement child in
 				m_Items)
 				{
@@ -204,11 +204,11 @@ namespace GarmeLin.GarroTix
 				returnValue.AsReadOnly();
 			}
 		}
-		public Jalnora.Common.Collections.IBaseCollection<GroupFiltersElement> Groups
+		public Artech.Common.Collections.IBaseCollection<GroupFiltersElement> Groups
 		{
 			get
 			{
-				Jalnora.Common.Collections.IBaseCollection<GroupFiltersElement> returnValue = new Jalnora.Common.Collections.BaseCollection<GroupFiltersElement>();
+				Artech.Common.Collections.IBaseCollection<GroupFiltersElement> returnValue = new Artech.Common.Collections.BaseCollection<GroupFiltersElement>();
 				foreach (IGarroTixInstanceElement child in
 				m_Items)
 				{
@@ -219,11 +219,11 @@ namespace GarmeLin.GarroTix
 				returnValue.AsReadOnly();
 			}
 		}
-		public Jalnora.Common.Collections.IBaseCollection<ColumnsFiltersElement> Columns
+		public Artech.Common.Collections.IBaseCollection<ColumnsFiltersElement> Columns
 		{
 			get
 			{
-				Jalnora.Common.Collections.IBaseCollection<ColumnsFiltersElement> returnValue = new Jalnora.Common.Collections.BaseCollection<ColumnsFiltersElement>();
+				Artech.Common.Collections.IBaseCollection<ColumnsFiltersElement> returnValue = new Artech.Common.Collections.BaseCollection<ColumnsFiltersElement>();
 				foreach (IGarroTixInstanceElement child in
 				m_Items)
 				{
@@ -234,11 +234,11 @@ namespace GarmeLin.GarroTix
 				returnValue.AsReadOnly();
 			}
 		}
-		public Jalnora.Common.Collections.IBaseCollection<TabsFiltersElement> Tabs
+		public Artech.Common.Collections.IBaseCollection<TabsFiltersElement> Tabs
 		{
 			get
 			{
-				Jalnora.Common.Collections.IBaseCollection<TabsFiltersElement> returnValue = new Jalnora.Common.Collections.BaseCollection<TabsFiltersElement>();
+				Artech.Common.Collections.IBaseCollection<TabsFiltersElement> returnValue = new Artech.Common.Collections.BaseCollection<TabsFiltersElement>();
 				foreach (IGarroTixInstanceElement child in
 				m_Items)
 				{
@@ -253,7 +253,7 @@ namespace GarmeLin.GarroTix
 		/// The live collection. Anything added here passes through Items_ItemAdded and is
 		/// re-parented or rejected.
 		/// </summary>
-		public Jalnora.Common.Collections.IBaseCollection<IGarroTixInstanceElement> Items
+		public Artech.Common.Collections.IBaseCollection<IGarroTixInstanceElement> Items
 		{
 			get
 			{
@@ -306,7 +306,7 @@ namespace GarmeLin.GarroTix
 				filterAttributeElement.Name == name;
 			});
 		}
-		private void FilterAttributes_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<FilterAttributeElement> e)
+		private void FilterAttributes_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<FilterAttributeElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -317,7 +317,7 @@ namespace GarmeLin.GarroTix
 			return
 			returnValue;
 		}
-		private void LineSeparators_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<LineSeparatorFiltersElement> e)
+		private void LineSeparators_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<LineSeparatorFiltersElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -328,7 +328,7 @@ namespace GarmeLin.GarroTix
 			return
 			returnValue;
 		}
-		private void Groups_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<GroupFiltersElement> e)
+		private void Groups_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<GroupFiltersElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -339,7 +339,7 @@ namespace GarmeLin.GarroTix
 			return
 			returnValue;
 		}
-		private void Columns_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<ColumnsFiltersElement> e)
+		private void Columns_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<ColumnsFiltersElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -350,7 +350,7 @@ namespace GarmeLin.GarroTix
 			return
 			returnValue;
 		}
-		private void Tabs_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<TabsFiltersElement> e)
+		private void Tabs_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<TabsFiltersElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -358,7 +358,7 @@ namespace GarmeLin.GarroTix
 		/// Sets this group as Parent of every added child, so Instance and paths resolve through
 		/// it. Any type outside the five handled here throws.
 		/// </summary>
-		private void Items_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<IGarroTixInstanceElement> e)
+		private void Items_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<IGarroTixInstanceElement> e)
 		{
 			if (e.Data is FilterAttributeElement)
 				((FilterAttributeElement)e.Data).Parent = this;
@@ -375,7 +375,7 @@ namespace GarmeLin.GarroTix
 				if (e.Data is TabsFiltersElement)
 					((TabsFiltersElement)e.Data).Parent = this;
 			else
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
 		}
 		public string InternalPath
 		{
@@ -394,13 +394,13 @@ namespace GarmeLin.GarroTix
 		/// Each attribute is read together with its default flag, so values that were default stay
 		/// unwritten when saved again.
 		/// </summary>
-		internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			InternalPath = element.InternalPath;
 			if (element == null)
 				throw new System.ArgumentNullException("element");
 			if (element.Type != "GroupFilters")
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "GroupFilters"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "GroupFilters"));
 			Initialize();
 			m_ElementName = element.Name;
 			m_ControlName =
@@ -422,7 +422,7 @@ namespace GarmeLin.GarroTix
 			// Child names are case-sensitive: "Group", "Columns" and "Tabs" are capitalised,
 			// "filterAttribute" and "lineSeparator" are not. Unknown names are skipped silently.
 			// Children are added in stored order, so the mixed ordering is kept.
-			foreach (Jalnora.Packages.Patterns.Objects.PatternInstanceElement child in
+			foreach (Artech.Packages.Patterns.Objects.PatternInstanceElement child in
 			element.Children)
 			{
 				switch (child.Name)
@@ -455,12 +455,12 @@ namespace GarmeLin.GarroTix
 				}
 			}
 		}
-		internal void SaveTo(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			if (element == null)
 				throw new System.ArgumentNullException("element");
 			if (element.Type != "GroupFilters")
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "GroupFilters"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "GroupFilters"));
 			// Clears the target first, so no stale attributes or children from an earlier save
 			// remain.
 			element.Initialize();
@@ -485,34 +485,34 @@ namespace GarmeLin.GarroTix
 			{
                 if (child is FilterAttributeElement)
                 {
-                    Jalnora.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("filterAttribute");
+                    Artech.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("filterAttribute");
                     ((FilterAttributeElement)child).SaveTo(newChild);
                 }
                 else if (child is LineSeparatorFiltersElement)
                 {
-                    Jalnora.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("lineSeparator");
+                    Artech.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("lineSeparator");
                     ((LineSeparatorFiltersElement)child).SaveTo(newChild);
                 }
                 else if (child is GroupFiltersElement)
                 {
-                    Jalnora.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("Group");
+                    Artech.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("Group");
                     ((GroupFiltersElement)child).SaveTo(newChild);
                 }
                 else if (child is ColumnsFiltersElement)
                 {
-                    Jalnora.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("Columns");
+                    Artech.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("Columns");
                     ((ColumnsFiltersElement)child).SaveTo(newChild);
                 }
                 else if (child is TabsFiltersElement)
                 {
-                    Jalnora.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("Tabs");
+                    Artech.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("Tabs");
                     ((TabsFiltersElement)child).SaveTo(newChild);
                 }
             }
 			InternalPath = element.InternalPath;
 			element.Attributes.SilentResetProperty("PatternInstanceElementIsSerializing");
 		}
-		private void SaveAttribute(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
+		private void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
 		{
 			if (!isAttDefault &&
 			attValue != null)
@@ -593,7 +593,7 @@ namespace GarmeLin.GarroTix
 					child >= 0 && child <
 					this.Tabs.Count?this.Tabs[child].GetElement(path):null);
 				default:
-					throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", complexNodeName, this.GetType()));
+					throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", complexNodeName, this.GetType()));
 			}
 		}
 
@@ -626,11 +626,11 @@ namespace GarmeLin.GarroTix
 		/// Builds a new collection on every read, so adding to the result does not change Items or
 		/// set any parent.
 		/// </summary>
-		public override Jalnora.Common.Collections.IBaseCollection<GarmeLin.SELDAZO.Common.IK2BInstanceElement> IItems
+		public override Artech.Common.Collections.IBaseCollection<GarmeLin.SELDAZO.Common.IK2BInstanceElement> IItems
 		{
 			get
 			{
-				return new Jalnora.Common.Collections.BaseCollection<GarmeLin.SELDAZO.Common.IK2BInstanceElement>(this.Items.ConvertEnumerable<GarmeLin.SELDAZO.Common.IK2BInstanceElement>());
+				return new Artech.Common.Collections.BaseCollection<GarmeLin.SELDAZO.Common.IK2BInstanceElement>(this.Items.ConvertEnumerable<GarmeLin.SELDAZO.Common.IK2BInstanceElement>());
 			}
 		}
 	}

@@ -5,24 +5,14 @@ using System.Linq;
 using System.Text;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.DataTypes;
-using Artech.Architecture.Common.Entities;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Properties;
-using Artech.Architecture.Common.Framework.Commands;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Diagnostics;
-using Artech.Common.UI.Wizards;
-using Artech.Common.Framework.Wizard;
 using Artech.Common.Helpers;
 using Artech.Common.Helpers.IO;
-using Artech.Architecture.Common.Diagnostics;
-using Artech.Architecture.Common.Exceptions;
-using Artech.Udm.Framework.Attributes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.Objects.IFFileProperties;
 
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Definition;
@@ -34,28 +24,19 @@ using Artech.Packages.Patterns.Wizards.Widgets;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Properties;
-using Jalnora.SELDAZO.Properties;
-using Jalnora.SELDAZO.Services;
 using Jalnora.SELDAZO.ObjectDesigner;
 
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Parts.WebForm;
-using Artech.Genexus.Common.Parts.SDPanel;
-using Artech.Genexus.Common.Layout;
-using Artech.Common.Forms;
-using Artech.Common.Extensibility.Indexing;
-using Jalnora.SELDAZO.WebPanelBuilderGen.UI.Layout;
 using System.Xml.Linq;
 using System.Windows.Forms;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
-using LanviRa.Utils.UI.Helpers;
 using Artech.Genexus.Common.Helpers;
 
 using Attribute = Artech.Genexus.Common.Objects.Attribute;

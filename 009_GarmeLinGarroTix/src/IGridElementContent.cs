@@ -1,27 +1,15 @@
 using System.Collections.Generic;
 using System.Text;
-using Artech.Common.Collections.Layers;
 using Artech.Common.Diagnostics;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Framework.Commands;
 using Artech.Architecture.Common.Services;
-using Artech.Packages.Genexus.Objects;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
-using Artech.Architecture.Common.Properties;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Architecture.Language.Services;
 using Artech.Packages.Patterns.Objects;
-using Jalnora.SELDAZO.Common.Editors;
 using Jalnora.SELDAZO.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Udm.Framework;
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.Common.Descriptors;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Common;
-using Artech.Architecture.UI.Framework.Editors.Regions;
-using Artech.Architecture.UI.Framework.Components;
-using Artech.Architecture.Common.Utils;
 
 namespace GarmeLin.GarroTix
 {
@@ -37,7 +25,7 @@ namespace GarmeLin.GarroTix
 
 		string GetCode();
 
-		Jalnora.Genexus.Common.Objects.Image GetButtonImage();
+		Artech.Genexus.Common.Objects.Image GetButtonImage();
 
 		string GetContainerTableName();
 

@@ -1,53 +1,31 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Helpers.ImportFromCsv;
 using Jalnora.SELDAZO.Common.Report;
 using GarmeLin.K2B.Common;
 using GarmeLin.K2B.Common.Helpers;
 using GarmeLin.K2B.Common.Helpers.Arg_Par;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.Popover;
-using GarmeLin.K2B.Common.Report;
-using Jalnora.Packages.Patterns;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.LanviRa.Utils;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.SDT;
-using Jalnora.Genexus.Common.Entities;
-using Jalnora.SELDAZO.Common.Helpers.Filter;
-using GarmeLin.K2B.Common.Events;
-using Jalnora.Common.Objects;
+using GarmeLin.SELDAZO.Common.Item;
+using Artech.Packages.Patterns;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Genexus.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Common.Helper;
-using Jalnora.Packages.Patterns.StandardObjects.WWParts;
-using Jalnora.Common.Helpers.Objects;
-using Jalnora.Common.Helpers;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Architecture.Common.Engines;
-using Jalnora.Packages.Patterns.Types;
-using Jalnora.Genexus.Common.CommonUI;
-using Jalnora.Genexus.Common;
-using Jalnora.SELDAZO.Common.Summary.Element;
-using Jalnora.Common.Collections;
-using Jalnora.LanviRa.Utils.Elements;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Packages.Patterns.SDTDynamicMessage;
+using Artech.Genexus.Common.Helpers;
+using Artech.Packages.Patterns.StandardObjects.WWParts;
+using Artech.Common.Helpers;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Types;
+using Artech.Genexus.Common;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Common.Framework.Commands;
+using Artech.Packages.Patterns.SDTDynamicMessage;
 using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.SDT;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using GarmeLin.GarroTix.CommonElements;
-using GarmeLin.K2B.Common.SDT.Mappings;
-using GarmeLin.K2B.Common.Helpers.ActionGroup;
-using Jalnora.SELDAZO.Common.ImportCodeFormatter;
-using Jalnora.SELDAZO.Common.ImportCodeFormatter.Import;
-using Jalnora.SELDAZO.Common.ImportCodeFormatter.ObjectCode;
-using Jalnora.SELDAZO.Common.ImportCodeFormatter.ObjectCodeVisitor;
-using Jalnora.Packages.Patterns.WW;
+using Artech.Packages.Patterns.WW;
 using GarmeLin.K2B.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.Events.ModeActions;
 
 namespace GarmeLin.GarroTix
 {
@@ -92,7 +70,7 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		public override Jalnora.Genexus.Common.Objects.Procedure LayoutProcedure
+		public override Artech.Genexus.Common.Objects.Procedure LayoutProcedure
 		{
 			get
 			{

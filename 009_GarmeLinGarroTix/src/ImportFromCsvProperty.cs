@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.K2B.Common.Resolvers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 
@@ -23,7 +23,7 @@ namespace GarmeLin.GarroTix
             return ResolversBasicFunctions.FindRelatedTransaction(properties);
          }
 
-         [SuppressMessage("Microsoft.Usage", "CA1806:DoNotIgnoreMethodResults", MessageId = "GarmeLin.K2B.Common.Helpers.ResolversHelper.GetPatternElement(System.String)")]
+         [SuppressMessage("Microsoft.Usage", "CA1806:DoNotIgnoreMethodResults", MessageId = "GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.GetPatternElement(System.String)")]
          public override bool IsVisible(IPropertyBag properties)
          {
             if (base.IsVisible(properties))

@@ -1,5 +1,4 @@
 using System;
-using Artech.Genexus.Common.Objects.Attributes;
 
 namespace GarmeLin.GarroTix
 {

@@ -8,7 +8,7 @@ using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns.RuleBasedPatterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix
 {

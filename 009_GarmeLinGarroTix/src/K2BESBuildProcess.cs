@@ -5,7 +5,7 @@ using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Engine;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Architecture.Common.Objects;
@@ -56,7 +56,7 @@ namespace GarmeLin.GarroTix
             try
             {
                 if (LanviRa.Utils.Context.IsRunningWithUI)
-                    feedbackDialogId = Jalnora.Architecture.UI.Framework.Services.UIServices.Environment.StartFeedbackDialog(LanviRa.Resources.Messages.ImportingLanviRaThemes);
+                    feedbackDialogId = Artech.Architecture.UI.Framework.Services.UIServices.Environment.StartFeedbackDialog(LanviRa.Resources.Messages.ImportingLanviRaThemes);
 
                 UpdateEntityServicesResources(instance.Model, false);
                 // The user control resources are imported only when the instance declares at least
@@ -75,7 +75,7 @@ namespace GarmeLin.GarroTix
             finally
             {
                 if (feedbackDialogId != Guid.Empty)
-                    Jalnora.Architecture.UI.Framework.Services.UIServices.Environment.EndFeedbackDialog(feedbackDialogId);
+                    Artech.Architecture.UI.Framework.Services.UIServices.Environment.EndFeedbackDialog(feedbackDialogId);
             }
 		}
 
@@ -88,7 +88,7 @@ namespace GarmeLin.GarroTix
 		/// </summary>
 		public static bool ShouldUpdateEntityServicesResourcesOrRelatedResources(KBModel model)
 		{
-            return Jalnora.SELDAZO.Common.ThemesManagment.ThemeImportHelper.ShouldUpdateThemes(model) || Jalnora.SELDAZO.Common.ModulesManager.ShouldUpdateAnyModule(model, K2BGeneralSettings.Get(model).DesignSystemFamily) || Jalnora.SELDAZO.Common.Helpers.GlobalEventsHelper.Instance.CheckGlobalEvents(model) || GarmeLin.K2B.Common.Helper.ShouldUpdatePatternResources(model, K2BPattern.EntityServices.Guid);
+            return Jalnora.SELDAZO.Common.ThemesManagment.ThemeImportHelper.ShouldUpdateThemes(model) || Jalnora.SELDAZO.Common.ModulesManager.ShouldUpdateAnyModule(model, K2BGeneralSettings.Get(model).DesignSystemFamily) || Jalnora.SELDAZO.Common.Helpers.GlobalEventsHelper.Instance.CheckGlobalEvents(model) || GarmeLin.SELDAZO.Common.Helper.ShouldUpdatePatternResources(model, K2BPattern.EntityServices.Guid);
 		}
 
 		/// <summary>
@@ -97,12 +97,12 @@ namespace GarmeLin.GarroTix
 		/// <returns>True if changes were made and a transaction or extension point need to be regenerated</returns>
 		public static bool UpdateEntityServicesResources(KBModel model, bool updatePatternResources)
 		{
-            GarmeLin.K2B.Common.Helpers.ToolsResources.CheckAndUpdate(model); // Import tools resources
+            GarmeLin.SELDAZO.Common.Helpers.ToolsResources.CheckAndUpdate(model); // Import tools resources
 			bool updated = false;
             if (updatePatternResources)
             {
                 // Import pattern resources
-                var result = GarmeLin.K2B.Common.Helper.CheckAndUpdateK2BESResources(model);
+                var result = GarmeLin.SELDAZO.Common.Helper.CheckAndUpdateK2BESResources(model);
                 // If there were changes in the attribute editor templates, then clear the cache in EntityNode to reload the new templates
                 if (result)
                 {
@@ -240,10 +240,10 @@ namespace GarmeLin.GarroTix
             var performanceHelper = new LanviRa.Utils.Helpers.PerformanceHelper(instanceObject, "Before Generate");
             // These shared indexes are reset before each object is generated, so numbering
             // restarts for every generated object.
-            GarmeLin.K2B.Common.Helpers.Form.TabularAttributesSectionComponent.ResetTableContainerIndex();
+            GarmeLin.SELDAZO.Common.Helpers.Form.TabularAttributesSectionComponent.ResetTableContainerIndex();
             HtmlElementIndex.GetInstance().ResetIndex();  
-            GarmeLin.K2B.Common.CommonElements.CommonGroup.ResetIndex();
-            GarmeLin.K2B.Common.CommonElements.CommonColumns.ResetTableIndex();
+            GarmeLin.SELDAZO.Common.CommonElements.CommonGroup.ResetIndex();
+            GarmeLin.SELDAZO.Common.CommonElements.CommonColumns.ResetTableIndex();
             // INIT
             base.BeforeGenerateObject(instance, instanceObject);
 
@@ -497,11 +497,11 @@ namespace GarmeLin.GarroTix
                     string convertedNameFrom = kbObject.Flags.Get<string>("ConvertedNameFrom");
                     if (string.IsNullOrEmpty(convertedNameFrom))
                     {
-                        CommonServices.Output.AddText(Jalnora.Packages.Patterns.Resources.Messages.FormatSavingObject(kbObject.GetFullName()));
+                        CommonServices.Output.AddText(Artech.Packages.Patterns.Resources.Messages.FormatSavingObject(kbObject.GetFullName()));
                     }
                     else
                     {
-                        CommonServices.Output.AddText(Jalnora.Packages.Patterns.Resources.Messages.FormatSavingObjectRenamed(kbObject.GetFullName(), convertedNameFrom));
+                        CommonServices.Output.AddText(Artech.Packages.Patterns.Resources.Messages.FormatSavingObjectRenamed(kbObject.GetFullName(), convertedNameFrom));
                     }
                 }
 
@@ -509,7 +509,7 @@ namespace GarmeLin.GarroTix
                 {
                     if (settings.OutputLevel >= LogLevel.Minor && !kbObject.Dirty)
                     {
-                        CommonServices.Output.AddText(Jalnora.Packages.Patterns.Resources.Messages.SaveForced);
+                        CommonServices.Output.AddText(Artech.Packages.Patterns.Resources.Messages.SaveForced);
                     }
 
                     // A clean object is saved only because ForceSave is set. It goes through the
@@ -525,14 +525,14 @@ namespace GarmeLin.GarroTix
 
                     if (settings.OutputLevel >= LogLevel.Minor)
                     {
-                        CommonServices.Output.AddLine(Jalnora.Packages.Patterns.Resources.Messages.SaveSucceeded);
+                        CommonServices.Output.AddLine(Artech.Packages.Patterns.Resources.Messages.SaveSucceeded);
                     }
                 }
                 else
                 {
                     if (settings.OutputLevel >= LogLevel.Minor)
                     {
-                        CommonServices.Output.AddLine(Jalnora.Packages.Patterns.Resources.Messages.SaveSkipped);
+                        CommonServices.Output.AddLine(Artech.Packages.Patterns.Resources.Messages.SaveSkipped);
                     }
                 }
 
@@ -547,9 +547,9 @@ namespace GarmeLin.GarroTix
                     if (settings.OutputLevel < LogLevel.Minor)
                     {
 
-                        CommonServices.Output.AddText(Jalnora.Packages.Patterns.Resources.Messages.FormatSavingObject(kbObject.GetFullName()));
+                        CommonServices.Output.AddText(Artech.Packages.Patterns.Resources.Messages.FormatSavingObject(kbObject.GetFullName()));
                     }
-                    CommonServices.Output.AddLine(Jalnora.Packages.Patterns.Resources.Messages.SaveFailed);
+                    CommonServices.Output.AddLine(Artech.Packages.Patterns.Resources.Messages.SaveFailed);
                     CommonServices.Output.AddAll(ex.Output);
                 }
             }
@@ -563,9 +563,9 @@ namespace GarmeLin.GarroTix
                     if (settings.OutputLevel < LogLevel.Minor)
                     {
 
-                        CommonServices.Output.AddText(Jalnora.Packages.Patterns.Resources.Messages.FormatSavingObject(kbObject.GetFullName()));
+                        CommonServices.Output.AddText(Artech.Packages.Patterns.Resources.Messages.FormatSavingObject(kbObject.GetFullName()));
                     }
-                    CommonServices.Output.AddErrorLine(Jalnora.Packages.Patterns.Resources.Messages.FormatSaveFailedDetails(ex.Message, (ex.InnerException != null) ? ex.InnerException.Message : string.Empty));
+                    CommonServices.Output.AddErrorLine(Artech.Packages.Patterns.Resources.Messages.FormatSaveFailedDetails(ex.Message, (ex.InnerException != null) ? ex.InnerException.Message : string.Empty));
                 }
             }
 			return false;

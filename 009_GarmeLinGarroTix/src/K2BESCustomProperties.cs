@@ -1,6 +1,4 @@
 using System;
-using GeneXus.Utils;
-using LanviRa.PropertyResolvers;
 using Artech.Packages.Patterns.Editors;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns.Specification;
@@ -11,29 +9,26 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Parts.WebPanel;
 using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Pills;
-using Jalnora.SELDAZO.Common.Resources;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Editors;
 using SELDAZO.Packages.Editors.UI;
-using SELDAZO.Packages.Editors.UI.PropertyResolvers;
-using LanviRa.PropertyResolvers.DateRange;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.ExtendProperties;
 using GarmeLin.K2B.Common.PropertiesDefinition;
+using GarmeLin.SELDAZO.Common.PropertiesDefinition;
 using GarmeLin.K2B.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.PropertyDefinitions.Calendar;
-using GarmeLin.K2B.Common.PropertyDefinitions.IntentbasedNavigation;
-using GarmeLin.K2B.Common.PropertyDefinitions.Pills;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions.IntentbasedNavigation;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills;
 using GarmeLin.GarroTix.Editor;
 using GarmeLin.GarroTix.PropertiesDefinition;
 using Artech.Packages.Patterns.Custom;
 using Artech.Common.Properties;
-using GarmeLin.K2B.Common.PropertiesDefinition.FilterAttribute;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute;
 
 namespace GarmeLin.GarroTix
@@ -346,7 +341,7 @@ namespace GarmeLin.GarroTix
             {
                 // No references are declared in the KB for these attributes, so picking them
                 // creates no dependency between objects.
-                DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.None,
+                DeclareReferences = Artech.Udm.Framework.References.ReferenceType.None,
                 AllowNone = true,
                 AllowMissingObject = false
             };
@@ -413,7 +408,7 @@ namespace GarmeLin.GarroTix
             // list allowed, no missing objects, and no declared references.
             KBObjectReferenceSettingsAttribute conditionAttributesFilter = new KBObjectReferenceSettingsAttribute(new Guid[] { ObjClass.Attribute })
             {
-                DeclareReferences = Jalnora.Udm.Framework.References.ReferenceType.None,
+                DeclareReferences = Artech.Udm.Framework.References.ReferenceType.None,
                 AllowNone = true,
                 AllowMissingObject = false
             };
@@ -481,7 +476,7 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// This returns null, so this pattern provides no instance-level property loader.
         /// </summary>
-        public Jalnora.Common.Properties.IDefinitionLoader GetInstanceProperties()
+        public Artech.Common.Properties.IDefinitionLoader GetInstanceProperties()
         {
             return null;
         }
@@ -489,7 +484,7 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Intentionally empty. This pattern registers no custom resolvers through this overload.
         /// </summary>
-        public void AddCustomResolvers(Jalnora.Common.Properties.PropDefinitionCollection props)
+        public void AddCustomResolvers(Artech.Common.Properties.PropDefinitionCollection props)
         {
         }
 
@@ -497,7 +492,7 @@ namespace GarmeLin.GarroTix
         /// This returns null, so callers get no extra property definition collection from this
         /// pattern.
         /// </summary>
-        public Jalnora.Common.Properties.PropDefinitionCollection GetPropertyDefinition(Jalnora.Architecture.Common.Objects.KBModel model, Jalnora.Packages.Patterns.Specification.SpecificationType type, string attFrom)
+        public Artech.Common.Properties.PropDefinitionCollection GetPropertyDefinition(Artech.Architecture.Common.Objects.KBModel model, Artech.Packages.Patterns.Specification.SpecificationType type, string attFrom)
         {
             return null;
         }

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Artech.Architecture.Common.Categories;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Language.Services;
 using Artech.Common.Collections;
 using Artech.Common.Helpers;
 using Artech.Common.Helpers.Structure;
@@ -23,9 +21,8 @@ using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Logging;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.CommonElements.Events;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
@@ -44,7 +41,7 @@ namespace GarmeLin.GarroTix
         {
             // Registered once per type load so the generic filter services are available before
             // any instance is generated.
-            Jalnora.Architecture.UI.Framework.PluginServiceCoordinator.RegisterServices(new List<IEntityService>(),
+            Artech.Architecture.UI.Framework.PluginServiceCoordinator.RegisterServices(new List<IEntityService>(),
 new List<IAttributeService> { new GenericFilterAttService() },
 new List<IPhysicalAttributeService> { new GenericFilterAttService() });
         }
@@ -60,7 +57,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
         /// </summary>
         /// <param name="instance">The object instance that is being processed.</param>
         /// <param name="baseObject">The base object that was used in the instance context menu.</param>
-        public override void Generate(KBObject baseObject, Jalnora.Packages.Patterns.Objects.PatternInstance instance)
+        public override void Generate(KBObject baseObject, Artech.Packages.Patterns.Objects.PatternInstance instance)
         {
             PerformanceHelper perfH = new PerformanceHelper(instance, "Default Instance Generator");
             if (!(baseObject is Transaction))
@@ -330,7 +327,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
                         return true;
                     }
 
-                    if (filterAttribute.BasedOn != null && filterAttribute.BasedOn is Jalnora.Genexus.Common.Objects.Attribute)
+                    if (filterAttribute.BasedOn != null && filterAttribute.BasedOn is Artech.Genexus.Common.Objects.Attribute)
                     {
                         // Returns false, meaning no detailed filter, only when the attribute is a
                         // grid column that the generic filter accepts.
@@ -418,7 +415,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
                 filterAtt.ElementRelativePosition = elementRelativePositionValue;
 
                 //Check if its an attribute
-                var att = defaultValue != null ? (PropertiesObject)typedObject : (PropertiesObject)Jalnora.Genexus.Common.Objects.Attribute.Get(model, name);
+                var att = defaultValue != null ? (PropertiesObject)typedObject : (PropertiesObject)Artech.Genexus.Common.Objects.Attribute.Get(model, name);
                 // A control type of zero gets an All value.
                 if (att != null && att.GetPropertyValue<int>("ControlType") == 0)
                 {
@@ -435,7 +432,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             entityManager.Components.Code = "Components";
 
             //Caption and DA are the same attribute, which will be visible on FixedData and Header element.
-            IList<Jalnora.Genexus.Common.Parts.TransactionAttribute> fixedAtts = new List<Jalnora.Genexus.Common.Parts.TransactionAttribute>();
+            IList<Artech.Genexus.Common.Parts.TransactionAttribute> fixedAtts = new List<Artech.Genexus.Common.Parts.TransactionAttribute>();
 
             // Description Attribute
             if (rootLevel.DescriptionAttribute != null && !unSupportedDATypesInEM.Contains(rootLevel.DescriptionAttribute.Attribute.Type))
@@ -564,7 +561,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
 
         public void AddSubWorkWithParameters(SubWorkWithElement subWorkWith, TransactionLevelRelation relation)
         {
-            IList<Jalnora.Genexus.Common.Objects.Attribute> parAtts = new List<Jalnora.Genexus.Common.Objects.Attribute>();
+            IList<Artech.Genexus.Common.Objects.Attribute> parAtts = new List<Artech.Genexus.Common.Objects.Attribute>();
             bool hasParameters = false;
             foreach (AttributeRelation attRelation in relation.KeyAttributes)
             {
@@ -580,7 +577,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
                 {
                     subWorkWith.Parameters = new ParametersElement();
                 }
-                foreach (Jalnora.Genexus.Common.Objects.Attribute att in parAtts)
+                foreach (Artech.Genexus.Common.Objects.Attribute att in parAtts)
                 {
                     AddParameter(subWorkWith.Parameters.Parameters, att.Name, true);
                 }
@@ -664,7 +661,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             try
             {
 
-                IDictionary<TransactionAttribute, Jalnora.Genexus.Common.Objects.Attribute> mapAttributes = null;
+                IDictionary<TransactionAttribute, Artech.Genexus.Common.Objects.Attribute> mapAttributes = null;
                 bool isFirstAttribute = true;
                 bool isRemainingAttributes = true;
 

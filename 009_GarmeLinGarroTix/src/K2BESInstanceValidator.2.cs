@@ -6,7 +6,7 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.PropertiesDefinition;
+using GarmeLin.SELDAZO.Common.PropertiesDefinition;
 using LanviRa.Utils.PropertiesDefinition;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
@@ -14,7 +14,6 @@ using System;
 using System.Linq;
 using LanviRa.Utils;
 using LanviRa.Resources;
-using GarmeLin.K2B.Common.UI.Validations;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.GarroTix

@@ -10,8 +10,8 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Resources;
 using GarmeLin.K2B.Common.Resolvers;
 

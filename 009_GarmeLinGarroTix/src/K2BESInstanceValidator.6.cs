@@ -7,8 +7,6 @@ namespace GarmeLin.GarroTix
         using Artech.Architecture.Common.Objects;
         using Artech.Common.Collections;
         using Artech.Common.Diagnostics;
-        using Artech.Common.Framework.Commons;
-        using Artech.Common.IO;
         using Artech.Common.Location;
         using Artech.Genexus.Common;
         using Artech.Genexus.Common.CustomTypes;
@@ -19,12 +17,8 @@ namespace GarmeLin.GarroTix
         using Artech.Packages.Patterns.Custom;
         using Artech.Packages.Patterns.Objects;
         using Artech.Udm.Framework;
-        using Artech.Udm.Framework.Extensibility;
         using global::SELDAZO.Packages;
         using global::SELDAZO.Packages.K2BCommonProperties;
-        using LanviRa.Utils.Constants;
-        using k2bdesign;
-        using k2bdesign.Components;
         using LanviRa.Resources;
         using global::SELDAZO.Packages.K2BGeneralServices;
         using global::LanviRa.Utils.Helpers;

@@ -12,8 +12,6 @@ using Artech.Packages.Patterns.Objects;
 using LanviRa.Resources;
 using Artech.Genexus.Common;
 using Artech.Common.Location;
-using Artech.Architecture.Common.Objects.Properties;
-using Artech.Architecture.Common.Objects.Properties.Exceptions;
 using Jalnora.SELDAZO.Common.Helpers;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 

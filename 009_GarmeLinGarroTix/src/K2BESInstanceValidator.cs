@@ -4,14 +4,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.Entities;
-using Artech.Architecture.Common.HighLevel;
 using Artech.Architecture.Common.Location;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.UI.Framework.HighLevelTreeAndList;
 using Artech.Common.Collections;
 using Artech.Common.Diagnostics;
 using Artech.Common.Exceptions;
@@ -29,27 +24,20 @@ using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Helpers.SharedProperties;
-using Jalnora.SELDAZO.Common.Loggers;
-using Jalnora.SELDAZO.Common.Parts;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.GeneralSettings;
-using Jalnora.SELDAZO.Common.Rules.Actions;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.PropertyDefinitions.Calendar;
-using GarmeLin.K2B.Common.Types;
-using GarmeLin.WorkWithDevices.Objects;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using Artech.Udm.Framework;
-using Artech.Udm.Framework.Expressions;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Messages = LanviRa.Resources.Messages;
-using LanviRa.Utils.Extensions;
 using LanviRa.Utils.PropertiesDefinition;
 using AttributeType = Jalnora.SELDAZO.Common.Types.AttributeType;
 
@@ -284,14 +272,14 @@ namespace GarmeLin.GarroTix
       IEnumerable<PatternInstanceElement> patternInstanceElements = ((PatternBasePart) instance.PatternPart).SelectElements("//calendarView");
       foreach (PatternInstanceElement element in patternInstanceElements)
       {
-        Jalnora.Genexus.Common.Objects.Transaction trn = instance.Parent as Jalnora.Genexus.Common.Objects.Transaction;
+        Artech.Genexus.Common.Objects.Transaction trn = instance.Parent as Artech.Genexus.Common.Objects.Transaction;
         if (!Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarViewValidations.Validate((IPropertyBag) element.Attributes, (IPosition) new PatternElementPosition(element), output))
           flag = false;
         // If any calendar in this view has both its date attributes covered by contextual defaults
         // from the base transaction, the "could be inferred" hints for the whole view are
         // suppressed.
         bool needsContextualDefaultsFromBaseTrn = false;
-        List<Jalnora.Genexus.Common.Objects.Attribute> source1 = new List<Jalnora.Genexus.Common.Objects.Attribute>();
+        List<Artech.Genexus.Common.Objects.Attribute> source1 = new List<Artech.Genexus.Common.Objects.Attribute>();
         foreach (PatternInstanceElement element1 in element.SelectElements(".//calendar"))
         {
           if (!Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarValidations.Validate((IPropertyBag) element1.Attributes, isGeneratingResponsive, (IPosition) new PatternElementPosition(element1), output))
@@ -300,8 +288,8 @@ namespace GarmeLin.GarroTix
           // The read-only flag is read from the view, not from the calendar.
           if (!Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.ReadonlyProperty.Instance.GetValue((IPropertyBag) element.Attributes) && GarmeLin.K2B.Common.PropertyDefinitions.Calendar.DataSourceFromProperty.Instance.GetValue((IPropertyBag) element1.Attributes) == Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.AttributeList)
           {
-            Jalnora.Genexus.Common.Objects.Attribute att1 = GarmeLin.K2B.Common.PropertyDefinitions.Calendar.ItemDateFromProperty.Instance.GetValue((IPropertyBag) element1.Attributes)?.GetKBObject(instance.Model) as Jalnora.Genexus.Common.Objects.Attribute;
-            Jalnora.Genexus.Common.Objects.Attribute att2 = GarmeLin.K2B.Common.PropertyDefinitions.Calendar.ItemDateToProperty.Instance.GetValue((IPropertyBag) element1.Attributes)?.GetKBObject(instance.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+            Artech.Genexus.Common.Objects.Attribute att1 = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateFromProperty.Instance.GetValue((IPropertyBag) element1.Attributes)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute;
+            Artech.Genexus.Common.Objects.Attribute att2 = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateToProperty.Instance.GetValue((IPropertyBag) element1.Attributes)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute;
             if (att1 != null && att2 != null)
             {
               if (ContextualDefault.HasContextualDefault(att1, trn) && ContextualDefault.HasContextualDefault(att2, trn))
@@ -324,7 +312,7 @@ namespace GarmeLin.GarroTix
         if (!needsContextualDefaultsFromBaseTrn)
         {
           // These are informational messages. They never change the result of this method.
-          foreach (Jalnora.Genexus.Common.Objects.Attribute attribute in source1)
+          foreach (Artech.Genexus.Common.Objects.Attribute attribute in source1)
             output.Add((BaseMessage) new OutputError(string.Format(Messages.CalendarAttributeCouldBeInferredFromContext, (object) attribute.Name), MessageLevel.Message, (IPosition) new PatternElementPosition(element), (IPosition) new UrlPosition("http://wiki.docs.example/help/servlet/hwikibypageid?22564", Messages.MoreInformation)));
         }
       }
@@ -343,7 +331,7 @@ namespace GarmeLin.GarroTix
       {
         if (!Jalnora.SELDAZO.Common.FilterHelper.ValidateFilterType(element.Attributes.GetPropertyValue<string>("name"), element.Attributes.GetPropertyValue<ITypedObject>("basedOn")?.Type, instance.Model, (IPosition) new PatternElementPosition(element), output))
           flag = false;
-        KBObjectReference valueOrDefault = GarmeLin.K2B.Common.PropertyDefinitions.SetAsContextualDefaultForProperty.Instance.GetValue((IPropertyBag) element.Attributes);
+        KBObjectReference valueOrDefault = GarmeLin.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForProperty.Instance.GetValue((IPropertyBag) element.Attributes);
         if (valueOrDefault != (KBObjectReference) null)
         {
           string key = "relatedTransactionReference";
@@ -356,8 +344,8 @@ namespace GarmeLin.GarroTix
             key = "transactionReference";
             ancestor1 = Jalnora.SELDAZO.Common.PatternHelpers.GetAncestor(element, "Transaction");
           }
-          Jalnora.Genexus.Common.Objects.Transaction related = ancestor1?.Attributes.GetPropertyValue<KBObjectReference>(key)?.GetKBObject(instance.Model) as Jalnora.Genexus.Common.Objects.Transaction;
-          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForPropertyBase.Validate(valueOrDefault.GetKBObject(instance.Model) as Jalnora.Genexus.Common.Objects.Attribute, related, (IPosition) new PatternElementPropertyPosition(element, GarmeLin.K2B.Common.PropertyDefinitions.SetAsContextualDefaultForProperty.Instance.PropertyName), output))
+          Artech.Genexus.Common.Objects.Transaction related = ancestor1?.Attributes.GetPropertyValue<KBObjectReference>(key)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Transaction;
+          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForPropertyBase.Validate(valueOrDefault.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute, related, (IPosition) new PatternElementPropertyPosition(element, GarmeLin.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForProperty.Instance.PropertyName), output))
             return false;
         }
       }
@@ -411,7 +399,7 @@ namespace GarmeLin.GarroTix
     {
       bool flag = true;
       IEnumerable<PatternInstanceElement> patternInstanceElements1 = ((PatternBasePart) instance.PatternPart).SelectElements("//controlInfo");
-      Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.K2B.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.SplitDatepicker);
+      Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.SplitDatepicker);
       foreach (PatternInstanceElement element in patternInstanceElements1.Where<PatternInstanceElement>(predicate))
       {
         // Split datepickers are rejected outside responsive generation, but their own settings are
@@ -434,7 +422,7 @@ namespace GarmeLin.GarroTix
     {
       bool flag = true;
       IEnumerable<PatternInstanceElement> patternInstanceElements1 = ((PatternBasePart) instance.PatternPart).SelectElements("//controlInfo");
-      Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.K2B.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.ImageRegionSelector);
+      Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.ImageRegionSelector);
       foreach (PatternInstanceElement element in patternInstanceElements1.Where<PatternInstanceElement>(predicate))
       {
         // Image region selectors follow the same rule: a critical error outside responsive
@@ -444,7 +432,7 @@ namespace GarmeLin.GarroTix
           flag = false;
           output.Add((BaseMessage) new OutputError(Messages.ImageRegionSelectorCanInlyBeUsedInRWD, MessageLevel.Critical, (IPosition) new PatternElementPosition(element)));
         }
-        if (!Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ImageRegionsDefinitionDataproviderProperty.IsValidPropertyValue(instance.Model, GarmeLin.K2B.Common.PropertyDefinitions.ImageRegionsDefinitionDataproviderProperty.Instance.GetValue((IPropertyBag) element.Attributes), output, (IPosition) new PatternElementPosition(element)))
+        if (!Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ImageRegionsDefinitionDataproviderProperty.IsValidPropertyValue(instance.Model, GarmeLin.SELDAZO.Common.PropertyDefinitions.ImageRegionsDefinitionDataproviderProperty.Instance.GetValue((IPropertyBag) element.Attributes), output, (IPosition) new PatternElementPosition(element)))
           flag = false;
       }
       return flag;

@@ -5,24 +5,20 @@ using System.Linq;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Events;
 using Artech.Architecture.Common.Objects;
-using Artech.Common.IO;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Properties;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Common;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Definition;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.GarroTix.Code;
 using GarmeLin.GarroTix.Custom;
 using GarmeLin.GarroTix.Editor;
-using GarmeLin.GarroTix.Generation;
 using Artech.Udm.Framework;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
@@ -52,7 +48,7 @@ namespace GarmeLin.GarroTix
 			EventsHandlers.SetCurrentModel(model);
 		}
 
-		[Microsoft.Practices.CompositeUI.EventBroker.EventSubscription(Jalnora.Architecture.Common.Events.EventsTopics.BeforeSaveKBObject)]
+		[Microsoft.Practices.CompositeUI.EventBroker.EventSubscription(Artech.Architecture.Common.Events.EventsTopics.BeforeSaveKBObject)]
 		private void OnBeforeSaveDocument(object sender, KBObjectCancelEventArgs e)
 		{
 			// Does nothing until the pattern definition is loaded.
@@ -76,7 +72,7 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		public static Jalnora.Packages.Patterns.Definition.PatternDefinition Definition { get { return PatternEngine.GetPatternDefinition(K2BPattern.EntityServices.Guid); } }
+		public static Artech.Packages.Patterns.Definition.PatternDefinition Definition { get { return PatternEngine.GetPatternDefinition(K2BPattern.EntityServices.Guid); } }
 
 		#region Methods
 

@@ -1,17 +1,12 @@
-using Artech.Common.Drawing;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.UI;
-using Artech.Common.Placement;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Definition;
 using Artech.Packages.Patterns.ObjectProperties;
 using Artech.Packages.Patterns.Objects;
-using Artech.Architecture.Common.Forms;
 using Artech.Architecture.Common.Objects;
-using Artech.Common.Framework.Layout.Pagination;
 using Artech.Packages.Patterns.Editor.Framework;
 using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.GarroTix.Code;

@@ -40,7 +40,7 @@ namespace GarmeLin.GarroTix
 			{
 				#region Name
 				string ruleTemplateName = current.Attributes.GetPropertyValue<string>("name");
-				if (!GarmeLin.K2B.Common.Helper.RuleNameIsValid(ruleTemplateName))
+				if (!GarmeLin.SELDAZO.Common.Helper.RuleNameIsValid(ruleTemplateName))
 				{
 					output.Add(new OutputError(new Message(Messages.AutomaticRuleTemplateNameIsNotValid, ruleTemplateName), new PatternElementPosition(current)));
 					isValid = false;

@@ -7,10 +7,8 @@ using Artech.Architecture.UI.Framework.Editors;
 using Artech.Architecture.UI.Framework.Objects;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns.Custom;
-using Artech.Architecture.UI.Framework.Helper;
 using Artech.Packages.Patterns.UI;
 using Artech.Packages.Patterns.UI.Editor;
-using LanviRa.Patterns.Editor;
 using GarmeLin.GarroTix.Editor;
 using Artech.Packages.Patterns.Definition;
 using Jalnora.SELDAZO.Common.ThemesManagment;
@@ -58,7 +56,7 @@ namespace GarmeLin.GarroTix
 
 		#region IPattenEditor Interface
 
-		public Jalnora.Common.Framework.Commands.ICommandTarget CommandTarget
+		public Artech.Common.Framework.Commands.ICommandTarget CommandTarget
 		{
 			get 
 			{ 
@@ -111,7 +109,7 @@ namespace GarmeLin.GarroTix
 			base.Dispose(disposing);
 		}
 
-		public bool IsDefaultWebFormsResponsive(Jalnora.Architecture.Common.Objects.KBModel model){
+		public bool IsDefaultWebFormsResponsive(Artech.Architecture.Common.Objects.KBModel model){
 			return WebFormDefaultsResolver.IsResponsive(model);
 		}
 
@@ -123,8 +121,8 @@ namespace GarmeLin.GarroTix
 			// The placeholder panel shows only when the parent is a Transaction, it has no Entity
 			// Services instance yet, and the model's default web forms are responsive. In every
 			// other case the full instance editor is loaded straight away.
-			if (m_Instance.Parent is Jalnora.Genexus.Common.Objects.Transaction
-				&& Jalnora.Packages.Patterns.Objects.PatternInstance.Get(m_Instance.Parent, LanviRa.Utils.Constants.GarroTixGUID) == null
+			if (m_Instance.Parent is Artech.Genexus.Common.Objects.Transaction
+				&& Artech.Packages.Patterns.Objects.PatternInstance.Get(m_Instance.Parent, LanviRa.Utils.Constants.GarroTixGUID) == null
 				&& IsDefaultWebFormsResponsive(m_Instance.Model))
 			{
 				PanelEmptyDesigner.Visible = true;
@@ -189,7 +187,7 @@ namespace GarmeLin.GarroTix
 		/// performs.
 		/// </summary>
 		private void CreateDefaultInstance_Action(){
-			SetApplyThisPatternOnSave(m_Instance as Jalnora.Packages.Patterns.Objects.PatternInstance);
+			SetApplyThisPatternOnSave(m_Instance as Artech.Packages.Patterns.Objects.PatternInstance);
 
             LoadPatternEditorView();
         }
@@ -200,7 +198,7 @@ namespace GarmeLin.GarroTix
         /// editor, its controls or the box cannot be found, or the match is not a CheckBox, the
         /// event is logged and the fallback runs instead.
         /// </summary>
-        private void SetApplyThisPatternOnSave(Jalnora.Packages.Patterns.Objects.PatternInstance patternInstance)
+        private void SetApplyThisPatternOnSave(Artech.Packages.Patterns.Objects.PatternInstance patternInstance)
         {
             var editor = m_Site.ActiveControl as PatternVirtualPartItemEditor;
             string name = "cbApplyPattern";
@@ -239,7 +237,7 @@ namespace GarmeLin.GarroTix
         /// Fallback path that only marks the document part dirty. It does this only when the parent
         /// has a virtual part item for the Entity Services pattern; otherwise nothing changes.
         /// </summary>
-        private void SetApplyThisPatternOnSaveOldCode(Jalnora.Packages.Patterns.Objects.PatternInstance patternInstance)
+        private void SetApplyThisPatternOnSaveOldCode(Artech.Packages.Patterns.Objects.PatternInstance patternInstance)
         {
             PatternVirtualPartItem patternVirtualPartItem = patternInstance
                 .Parent.Parts.Get<PatternVirtualPart>()
@@ -255,7 +253,7 @@ namespace GarmeLin.GarroTix
 
         private void CreateInstanceBasedOn()
 		{
-			Jalnora.Packages.Patterns.Objects.PatternInstance patternInstance = m_Instance as Jalnora.Packages.Patterns.Objects.PatternInstance;
+			Artech.Packages.Patterns.Objects.PatternInstance patternInstance = m_Instance as Artech.Packages.Patterns.Objects.PatternInstance;
 			
 			// Without a design system, no instance is created. Answering Yes only starts the
 			// configuration wizard, so the user must pick an option again afterwards.
@@ -270,7 +268,7 @@ namespace GarmeLin.GarroTix
             InstanceGeneratorWizardForm instanceGeneratorWizardForm = new InstanceGeneratorWizardForm(patternInstance);
             positionSettings.Restore(instanceGeneratorWizardForm);
 
-            DialogResult dr = instanceGeneratorWizardForm.ShowDialog(Jalnora.Architecture.UI.Framework.Services.UIServices.Environment.MainWindow);
+            DialogResult dr = instanceGeneratorWizardForm.ShowDialog(Artech.Architecture.UI.Framework.Services.UIServices.Environment.MainWindow);
             // The dialog's size and position are saved whatever the result, including Cancel.
             positionSettings.Save(instanceGeneratorWizardForm);
 
@@ -324,7 +322,7 @@ namespace GarmeLin.GarroTix
 		private void RunDesingSystemConfugrationWizard()
 		{
 			// Dispatches the ChangeInteraction command that opens the design system configuration.
-			Jalnora.Architecture.UI.Framework.Services.UIServices.CommandDispatcher.Dispatch(new Jalnora.Common.Framework.Commands.CommandKey(new Guid("EAC2F8AA-8590-11E2-9EA1-176D6188709B"), "ChangeInteraction"));
+			Artech.Architecture.UI.Framework.Services.UIServices.CommandDispatcher.Dispatch(new Artech.Common.Framework.Commands.CommandKey(new Guid("EAC2F8AA-8590-11E2-9EA1-176D6188709B"), "ChangeInteraction"));
 		}
 
         private void textBox1_TextChanged(object sender, EventArgs e)

@@ -1,30 +1,25 @@
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Util;
-using Jalnora.Genexus.Common.Entities;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Entities;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.Common.Tools.Internal;
-using GarmeLin.K2B.Common;
-using Jalnora.UI.Base.Datatypes;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common;
 using LanviRa.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using GarmeLin.K2B.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using GarmeLin.K2B.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using System.Text;
-using Jalnora.Packages.K2B.Editors.ObjectDesigner.UDM;
-using Jalnora.Packages.K2B.Editors.ObjectDesigner.UDM.LayoutElements;
 using LanviRa.Utils.UI;
-using Jalnora.Genexus.Common.Properties;
-using static Jalnora.Genexus.Common.Parts.UserControl;
+using Artech.Genexus.Common.Properties;
+using static Artech.Genexus.Common.Parts.UserControl;
 
 namespace GarmeLin.GarroTix
 {

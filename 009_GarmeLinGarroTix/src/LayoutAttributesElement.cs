@@ -3,17 +3,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Util;
+using Artech.Common.Collections;
+using Artech.Common.Helpers.Structure;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.CommonElements;
-using Jalnora.Genexus.Common.CustomTypes;
-using GarmeLin.K2B.Common;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using Artech.Genexus.Common.CustomTypes;
+using GarmeLin.SELDAZO.Common;
+using Artech.Genexus.Common.Objects;
 using GarmeLin.K2B.Common.Helpers.Form;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using WebLayoutHelper = Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 
@@ -141,7 +141,7 @@ namespace GarmeLin.GarroTix
 			get { return Parent.Instance; }
 		}
 
-		GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+		GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
 		{
 			get { return this.Parent?.Instance; }
 		}
@@ -173,12 +173,12 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
 		{
 			get { return this.Parent; }
 		}
 
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
 		{
 			return this.Clone();
 		}
@@ -373,7 +373,7 @@ namespace GarmeLin.GarroTix
 			else if (e.Data is VariableInFormSectionElement)
 				((VariableInFormSectionElement)e.Data).Parent = this;
 			else
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.",
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.",
 					e.Data.GetType(), GetType()));
 		}
 
@@ -390,7 +390,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "LayoutAttributes")
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'",
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'",
 					GetType().FullName, "LayoutAttributes"));
 
 			Initialize();
@@ -433,7 +433,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "LayoutAttributes")
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'",
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'",
 					GetType().FullName, "LayoutAttributes"));
 
 			element.Initialize();
@@ -525,7 +525,7 @@ namespace GarmeLin.GarroTix
 						return Variables[count].GetElement(path);
 					break;
 				default:
-					throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", identifier, GetType()));
+					throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", identifier, GetType()));
 			}
 
 			return null;

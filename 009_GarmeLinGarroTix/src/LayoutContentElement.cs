@@ -5,34 +5,19 @@ using System.Collections;
 using System.Globalization;
 using System.Linq;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Structures;
 using Artech.Common.Collections;
 using Artech.Common.Diagnostics;
-using Artech.Common.Drawing;
-using Artech.Common.Drawing.Design;
 using Artech.Common.Framework.Commands;
-using Artech.Common.Framework.Selection;
 using Artech.Common.Properties;
-using Artech.Common.Text;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using Artech.Architecture.Common.Categories;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Architecture.Common.Entities;
 using Artech.Architecture.Common.Location;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.Framework.Storage;
-using Artech.Architecture.Common.Attributes;
-using Artech.Architecture.Common.Wrappers;
-using Artech.Architecture.UI.Framework.Import;
 using Artech.Architecture.UI.Framework.Services;
-using Artech.Architecture.UI.Framework.Refactoring;
 using Artech.Architecture.Language.Parser;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Collections;
-using Artech.Genexus.Common.Layout;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Types;
 using Artech.Genexus.Common.Helpers;
@@ -41,32 +26,20 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.SDTLayouts;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.Attributes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.Variables;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.Actions;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.StaticTexts;
-using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.Images;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Web;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Formulas;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Common;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Artifacts;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.SELDAZO.Common.Helpers.Generation;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Nodes.PropagatorNodes;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.K2B.Common.Helpers.Actions;
 using GarmeLin.K2B.Common.CommonElements;
-using LanviRa.UI.Controls.Mapping;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {
-   public class LayoutContentElement : CommonLayoutContent, IPopOverGenerator, ILayoutContent, IGridElementContent, ISetProperties, IEnumerable<IGarroTixInstanceElement>, IEnumerable, IGarroTixInstanceElement, GarmeLin.K2B.Common.IK2BInstanceElement
+   public class LayoutContentElement : CommonLayoutContent, IPopOverGenerator, ILayoutContent, IGridElementContent, ISetProperties, IEnumerable<IGarroTixInstanceElement>, IEnumerable, IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement
    {
       protected string m_ElementName;
 
@@ -281,7 +254,7 @@ namespace GarmeLin.GarroTix
          return string.Empty;
       }
 
-      public Jalnora.Genexus.Common.Objects.Image GetButtonImage()
+      public Artech.Genexus.Common.Objects.Image GetButtonImage()
       {
          return this.Instance.Settings.Grid.ShowLayoutContentViewImage;
       }
@@ -652,11 +625,11 @@ namespace GarmeLin.GarroTix
       /// Explicit interface access goes through the parent's interface and returns null when there
       /// is no parent.
       /// </summary>
-      GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+      GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
       {
          get
          {
-            return ((GarmeLin.K2B.Common.IK2BInstanceElement)this.Parent)?.Instance;
+            return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)this.Parent)?.Instance;
          }
       }
 
@@ -680,12 +653,12 @@ namespace GarmeLin.GarroTix
          get { return Parent; }
       }
 
-      GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+      GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
       {
          get { return Parent; }
       }
 
-      GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+      GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
       {
          return Clone();
       }

@@ -3,20 +3,16 @@ namespace GarmeLin.GarroTix
 	using System;
 	using System.Collections.Generic;
 	using Artech.Architecture.Common;
-	using Artech.Architecture.Common.Collections;
 	using Artech.Architecture.Common.Objects;
 	using Artech.Common.Properties;
-	using Artech.Common.Util;
 	using Artech.Packages.Patterns;
 	using Artech.Packages.Patterns.Objects;
     using Artech.Genexus.Common.Objects;
 	using Jalnora.SELDAZO.Common;
-	using GarmeLin.K2B.Common;
+	using GarmeLin.SELDAZO.Common;
     
 	using GarmeLin.K2B.Common.CommonElements;
-	using GarmeLin.K2B.Common.Properties;
-	using GarmeLin.K2B.Common.Item;
-    using Artech.Packages.K2B.Objects.Generators;
+	using GarmeLin.SELDAZO.Common.Item;
     using Jalnora.SELDAZO.Common.Helpers;
     using System.Linq;
     using Artech.Genexus.Common;

@@ -7,14 +7,10 @@ namespace GarmeLin.GarroTix
 	using System.Xml;
 
 	using Artech.Architecture.Common;
-	using Artech.Architecture.Common.Collections;
 	using Artech.Architecture.Common.Descriptors;
 	using Artech.Architecture.Common.Objects;
 	using Artech.Architecture.Common.Services;
-	using Artech.Common.Framework.Source;
 	using Artech.Common.Properties;
-	using Artech.Common.Services;
-	using Artech.Common.Util;
     using Artech.Packages.Patterns.Objects;
     using Artech.Genexus.Common.Objects;
     using Artech.Genexus.Common;
@@ -23,8 +19,8 @@ namespace GarmeLin.GarroTix
 	using Jalnora.SELDAZO.Common;
 
 	using GarmeLin.K2B.Common;
-	using GarmeLin.K2B.Common.Item;
-	using GarmeLin.K2B.Common.CommonElements;
+	using GarmeLin.SELDAZO.Common.Item;
+	using GarmeLin.SELDAZO.Common.CommonElements;
 
     using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
     using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;

@@ -2,18 +2,13 @@ namespace GarmeLin.GarroTix
 {
 	using System;
 	using System.Collections.Generic;
-	using Jalnora.Common.Collections;
-	using Jalnora.Genexus.Common.Objects;
-	using Jalnora.Packages.Patterns;
-	using Jalnora.Packages.Patterns.Objects;
-	using GarmeLin.K2B.Common;
-	using GarmeLin.K2B.Common.CommonElements;
-	using Jalnora.Common.Helpers.Types;
-	using GarmeLin.K2B.Common.Properties;
-	using GarmeLin.K2B.Common.CommonElements.Components;
-	using Jalnora.Genexus.Common.Entities;
-	using GarmeLin.K2B.Common.CommonElements.Tabs;
-	using GarmeLin.K2B.Common.CommonElements.Columns;
+	using Artech.Common.Collections;
+	using Artech.Genexus.Common.Objects;
+	using Artech.Packages.Patterns;
+	using Artech.Packages.Patterns.Objects;
+	using GarmeLin.SELDAZO.Common;
+	using GarmeLin.SELDAZO.Common.CommonElements;
+	using Artech.Genexus.Common.Entities;
 
 	/// <summary>
 	/// A form section that holds attributes, variables, nested separators, groups, columns and tabs
@@ -323,14 +318,14 @@ namespace GarmeLin.GarroTix
 			return newItem;
 		}
 
-		public AttributeElement AddAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public AttributeElement AddAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			AttributeElement newItem = new AttributeElement(attribute);
 			m_Items.Add(newItem);
 			return newItem;
 		}
 
-		public AttributeElement FindAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public AttributeElement FindAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			return Attributes.Find(delegate(AttributeElement attributeElement)
 			{

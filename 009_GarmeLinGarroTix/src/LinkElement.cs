@@ -5,7 +5,7 @@ using Artech.Common.Helpers;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns;
 using LanviRa.Utils.UI;
@@ -31,9 +31,9 @@ namespace GarmeLin.GarroTix
 
       protected string m_ElementName;
 
-      private Jalnora.Architecture.Common.Objects.KBObject m_Webpanel;
+      private Artech.Architecture.Common.Objects.KBObject m_Webpanel;
 
-      private Jalnora.Architecture.Common.Objects.KBObjectReference m_WebpanelReference;
+      private Artech.Architecture.Common.Objects.KBObjectReference m_WebpanelReference;
 
       private bool m_IsWebpanelDefault;
 
@@ -158,7 +158,7 @@ namespace GarmeLin.GarroTix
       /// parent chain leading to an instance must already be set.
       /// </summary>
       [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Naming", "CA1720:IdentifiersShouldNotContainTypeNames", MessageId = "bool")]
-      public Jalnora.Architecture.Common.Objects.KBObject Webpanel
+      public Artech.Architecture.Common.Objects.KBObject Webpanel
       {
          get
          {
@@ -175,7 +175,7 @@ namespace GarmeLin.GarroTix
             m_Webpanel = value;
             // The reference is what gets saved; a null value clears it so nothing is persisted for
             // the webpanel.
-            m_WebpanelReference = ((value != null) ? new Jalnora.Architecture.Common.Objects.KBObjectReference(value) : null);
+            m_WebpanelReference = ((value != null) ? new Artech.Architecture.Common.Objects.KBObjectReference(value) : null);
             m_IsWebpanelDefault = false;
          }
       }
@@ -232,7 +232,7 @@ namespace GarmeLin.GarroTix
          }
       }
 
-      internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+      internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
       {
          InternalPath = element.InternalPath;
          if (element == null)
@@ -241,7 +241,7 @@ namespace GarmeLin.GarroTix
          // LoadFrom only accepts an element of type "Link"; any other type throws before this
          // object's state is touched.
          if (element.Type != "Link")
-            throw new Jalnora.Packages.Patterns.PatternInstanceException(
+            throw new Artech.Packages.Patterns.PatternInstanceException(
                   System.String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'",
                                        this.GetType().FullName,
                                        "Link"));
@@ -253,7 +253,7 @@ namespace GarmeLin.GarroTix
          m_ElementName = element.Name;
          // Only the reference is read here; the KBObject itself is resolved lazily by the Webpanel
          // getter against the instance model.
-         m_WebpanelReference = element.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("webpanelReference");
+         m_WebpanelReference = element.Attributes.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("webpanelReference");
          m_IsWebpanelDefault = element.Attributes.IsPropertyDefault("webpanel");
          m_Condition = element.Attributes.GetPropertyValue<System.String>("condition");
          m_IsConditionDefault = element.Attributes.IsPropertyDefault("condition");
@@ -261,7 +261,7 @@ namespace GarmeLin.GarroTix
 
          // A child named "arguments" replaces the empty ArgumentsElement made by Initialize, and
          // the setter makes this link its parent.
-         foreach (Jalnora.Packages.Patterns.Objects.PatternInstanceElement child in element.Children)
+         foreach (Artech.Packages.Patterns.Objects.PatternInstanceElement child in element.Children)
          {
             if (child.Name == "arguments")
             {
@@ -273,13 +273,13 @@ namespace GarmeLin.GarroTix
          }
       }
 
-      internal void SaveTo(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+      internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
       {
          if (element == null)
             throw new System.ArgumentNullException("element");
 
          if (element.Type != "Link")
-            throw new Jalnora.Packages.Patterns.PatternInstanceException(
+            throw new Artech.Packages.Patterns.PatternInstanceException(
                   System.String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'",
                                        this.GetType().FullName,
                                        "Link"));
@@ -296,7 +296,7 @@ namespace GarmeLin.GarroTix
 
          if (m_Arguments != null)
          {
-            Jalnora.Packages.Patterns.Objects.PatternInstanceElement child_arguments = element.Children["arguments"];
+            Artech.Packages.Patterns.Objects.PatternInstanceElement child_arguments = element.Children["arguments"];
             m_Arguments.SaveTo(child_arguments);
          }
 
@@ -310,7 +310,7 @@ namespace GarmeLin.GarroTix
       /// Attributes still at their default, or null, are not written, so the pattern keeps
       /// resolving their defaults instead of freezing today's value.
       /// </summary>
-      private void SaveAttribute(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element, System.String attName,
+      private void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, System.String attName,
                                  System.Object attValue, System.Boolean isAttDefault)
       {
          //Characterization cannot be attempted if the element does not yet exist                                 
@@ -365,7 +365,7 @@ namespace GarmeLin.GarroTix
                return Arguments.GetElement(path); ;
             return null;
          }
-         throw new Jalnora.Packages.Patterns.PatternInstanceException(System.String.Format("Child '{0}' not found in '{1}'.", path0, this.GetType()));         
+         throw new Artech.Packages.Patterns.PatternInstanceException(System.String.Format("Child '{0}' not found in '{1}'.", path0, this.GetType()));         
       }
 
       public override string ToString()

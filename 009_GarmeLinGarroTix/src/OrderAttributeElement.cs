@@ -4,39 +4,36 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Globalization;
 using System.Linq;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Language.Services;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Common.Helpers.SD;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.ElementInterfaces;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Collections;
+using Artech.Common.Framework.Commands;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.ElementInterfaces;
+using Artech.Packages.Patterns.Objects;
 
 using System.ComponentModel.Design;
 
-using Jalnora.Common.Helpers.Reorganization;
-using Jalnora.Common.Helpers;
+using Artech.Common.Helpers;
 
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Packages.Patterns;
+using Artech.Genexus.Common.Helpers;
+using Artech.Packages.Patterns;
 using System.Xml.Serialization;
-using Jalnora.Genexus.Common;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Artech.Genexus.Common;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.GarroTix {
 	/// <summary>
 	/// A single attribute within a sort order, with its direction and description. Each property
 	/// keeps an "is default" flag so that unchanged values are not written on save.
 	/// </summary>
-	[Jalnora.Packages.Patterns.Objects.PatternElementClass(typeof(OrderAttributeDescriptor))]
-	public class OrderAttributeElement : GarmeLin.K2B.Common.CommonElements.CommonOrderAttribute, IGarroTixInstanceElement { 
+	[Artech.Packages.Patterns.Objects.PatternElementClass(typeof(OrderAttributeDescriptor))]
+	public class OrderAttributeElement : GarmeLin.SELDAZO.Common.CommonElements.CommonOrderAttribute, IGarroTixInstanceElement { 
 		protected string m_ElementName;
 		private Attribute m_Attribute;
 		private KBObjectReference m_AttributeReference;
@@ -93,9 +90,9 @@ namespace GarmeLin.GarroTix {
 				return ((IGarroTixInstanceElement)(Parent)).Instance;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance {
+		GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance {
 			get {
-				return (((GarmeLin.K2B.Common.IK2BInstanceElement)(Parent))?.Instance);
+				return (((GarmeLin.SELDAZO.Common.IK2BInstanceElement)(Parent))?.Instance);
 			}
 		}
 		public TData GetInstance<TData>() where TData: class {
@@ -116,12 +113,12 @@ namespace GarmeLin.GarroTix {
 				return Parent;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent {
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent {
 			get {
-				return (Parent as GarmeLin.K2B.Common.IK2BInstanceElement);
+				return (Parent as GarmeLin.SELDAZO.Common.IK2BInstanceElement);
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone() {
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone() {
 			return this.Clone();
 		}
 
@@ -152,7 +149,7 @@ namespace GarmeLin.GarroTix {
 				return (Attribute != null) ? Attribute.Name : null;
 			}
 		}
-		[Jalnora.Common.Properties.DisplayName("Description")]
+		[Artech.Common.Properties.DisplayName("Description")]
 		public string Description {
 			get {
 				return m_Description;
@@ -194,7 +191,7 @@ namespace GarmeLin.GarroTix {
 				throw new ArgumentNullException("element");
 			}
 			if (element.Type != "OrderAttribute") {
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(
+				throw new Artech.Packages.Patterns.PatternInstanceException(
 					string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'",
 								  this.GetType().FullName, "OrderAttribute"));
 			}
@@ -222,7 +219,7 @@ namespace GarmeLin.GarroTix {
 				throw new ArgumentNullException("element");
 			}
 			if (element.Type != "OrderAttribute") {
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(
+				throw new Artech.Packages.Patterns.PatternInstanceException(
 					string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'",
 								  this.GetType().FullName, "OrderAttribute"));
 			}
@@ -273,7 +270,7 @@ namespace GarmeLin.GarroTix {
 			string elemName = path[0];
 
 			// A leaf has no children, so any remaining path segment is an error.
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(
+			throw new Artech.Packages.Patterns.PatternInstanceException(
 				string.Format("Child '{0}' not found in '{1}'.", elemName, this.GetType()));
 		}
 

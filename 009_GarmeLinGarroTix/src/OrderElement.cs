@@ -3,18 +3,17 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
-using GarmeLin.SELDAZOWebCommon;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.GarroTix
 {
@@ -160,14 +159,14 @@ namespace GarmeLin.GarroTix
 			return newElement;
 		}
 		/// <summary>Adds a new item to Attributes collection</summary>
-		public OrderAttributeElement AddOrderAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public OrderAttributeElement AddOrderAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			OrderAttributeElement newElement = new OrderAttributeElement(attribute);
 			m_Attributes.Add(newElement);
 			return newElement;
 		}
 		/// <summary>Searches an item in Attributes collection, which is of the same type as the one passed as argument</summary>
-		public OrderAttributeElement FindOrderAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public OrderAttributeElement FindOrderAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			return this.Attributes.Find(
 				delegate(OrderAttributeElement orderAttributeElement)

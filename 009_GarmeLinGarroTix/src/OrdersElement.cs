@@ -4,38 +4,35 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Globalization;
 using System.Linq;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Language.Services;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Common.Helpers.SD;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.ElementInterfaces;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Collections;
+using Artech.Common.Framework.Commands;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.ElementInterfaces;
+using Artech.Packages.Patterns.Objects;
 
 using System.ComponentModel.Design;
 
-using Jalnora.Common.Helpers.Reorganization;
-using Jalnora.Common.Helpers;
+using Artech.Common.Helpers;
 
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Packages.Patterns;
+using Artech.Genexus.Common.Helpers;
+using Artech.Packages.Patterns;
 using System.Xml.Serialization;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 
 namespace GarmeLin.GarroTix {
 	/// <summary>
 	/// Element for an "Orders" node: holds simple orders and named orders as children, keeps their
 	/// Parent pointing here, and supplies them to the shared order logic as option providers.
 	/// </summary>
-	[Jalnora.Packages.Patterns.Objects.PatternElementClass(typeof(OrdersDescriptor))]
-	public class OrdersElement : GarmeLin.K2B.Common.CommonElements.CommonOrders, IEnumerable<IGarroTixInstanceElement>, IGarroTixInstanceElement { 
+	[Artech.Packages.Patterns.Objects.PatternElementClass(typeof(OrdersDescriptor))]
+	public class OrdersElement : GarmeLin.SELDAZO.Common.CommonElements.CommonOrders, IEnumerable<IGarroTixInstanceElement>, IGarroTixInstanceElement { 
 		protected string m_ElementName;
 		/// <summary>
 		/// Single backing list for both child kinds; the typed SimpleOrders and Orders views are
@@ -78,9 +75,9 @@ namespace GarmeLin.GarroTix {
 				return Parent.Instance;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance {
+		GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance {
 			get {
-				return (((GarmeLin.K2B.Common.IK2BInstanceElement)(Parent))?.Instance);
+				return (((GarmeLin.SELDAZO.Common.IK2BInstanceElement)(Parent))?.Instance);
 			}
 		}
 		/// <summary>
@@ -104,12 +101,12 @@ namespace GarmeLin.GarroTix {
 				return Parent;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent {
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent {
 			get {
-				return (Parent as GarmeLin.K2B.Common.IK2BInstanceElement);
+				return (Parent as GarmeLin.SELDAZO.Common.IK2BInstanceElement);
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone() {
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone() {
 			return this.Clone();
 		}
 
@@ -125,7 +122,7 @@ namespace GarmeLin.GarroTix {
 		//
 		//-------------------------------------------------------------------------
 
-		public Jalnora.Common.Collections.IBaseCollection<SimpleOrderElement> SimpleOrders {
+		public Artech.Common.Collections.IBaseCollection<SimpleOrderElement> SimpleOrders {
 			// Builds a new read-only snapshot on every access; adding to it does not reach
 			// m_Items, and repeated reads in a loop allocate each time.
 			get {
@@ -147,7 +144,7 @@ namespace GarmeLin.GarroTix {
 		/// Snapshot of the "order" children in their order within m_Items; read-only and rebuilt on
 		/// each access.
 		/// </summary>
-		public Jalnora.Common.Collections.IBaseCollection<OrderElement> Orders {
+		public Artech.Common.Collections.IBaseCollection<OrderElement> Orders {
 			get {
 				// Create a subcollection of the "Children" PatternInstanceElementCollection, with the "order" elements
 				IBaseCollection<OrderElement> SubCollection = new BaseCollection<OrderElement>();
@@ -168,7 +165,7 @@ namespace GarmeLin.GarroTix {
 		//
 		// Collection methods
 		//
-		public Jalnora.Common.Collections.IBaseCollection<IGarroTixInstanceElement> Items {
+		public Artech.Common.Collections.IBaseCollection<IGarroTixInstanceElement> Items {
 			get {
 				return m_Items;
 			}
@@ -209,7 +206,7 @@ namespace GarmeLin.GarroTix {
 			return elem;
 		}
 
-		public SimpleOrderElement AddSimpleOrder(Jalnora.Genexus.Common.Objects.Attribute attribute) {
+		public SimpleOrderElement AddSimpleOrder(Artech.Genexus.Common.Objects.Attribute attribute) {
 			SimpleOrderElement elem = new SimpleOrderElement(attribute);
 			m_Items.Add((IGarroTixInstanceElement)elem);
 			return elem;
@@ -218,7 +215,7 @@ namespace GarmeLin.GarroTix {
 		/// Reference comparison; returns the first match, or whatever Find gives when there is no
 		/// match.
 		/// </summary>
-		public SimpleOrderElement FindSimpleOrder(Jalnora.Genexus.Common.Objects.Attribute attribute) {
+		public SimpleOrderElement FindSimpleOrder(Artech.Genexus.Common.Objects.Attribute attribute) {
 			return this.SimpleOrders.Find(delegate(SimpleOrderElement simpleOrderElement) { return simpleOrderElement.Attribute == attribute; });
 		}
 		/// <summary>
@@ -269,7 +266,7 @@ namespace GarmeLin.GarroTix {
 				return;
 			}
 		//  - Throw an exception if the object is not of the expected type.
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(
+			throw new Artech.Packages.Patterns.PatternInstanceException(
 				string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
 		}
 
@@ -302,7 +299,7 @@ namespace GarmeLin.GarroTix {
 			// Type is checked before Initialize, so a wrong element leaves the current children
 			// untouched.
 			if (element.Type != "Orders") {
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(
+				throw new Artech.Packages.Patterns.PatternInstanceException(
 					string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'",
 								  this.GetType().FullName, "Orders"));
 			}
@@ -345,7 +342,7 @@ namespace GarmeLin.GarroTix {
 			}
 			// Validation happens before element.Initialize, so a wrong target is not cleared.
 			if (element.Type != "Orders") {
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(
+				throw new Artech.Packages.Patterns.PatternInstanceException(
 					string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'",
 								  this.GetType().FullName, "Orders"));
 			}
@@ -434,7 +431,7 @@ namespace GarmeLin.GarroTix {
 					break;
 
 				default:
-					throw new Jalnora.Packages.Patterns.PatternInstanceException(
+					throw new Artech.Packages.Patterns.PatternInstanceException(
 						string.Format("Child '{0}' not found in '{1}'.", elemName, this.GetType()));
 			}
 			return null;

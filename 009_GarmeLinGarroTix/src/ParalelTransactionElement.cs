@@ -15,25 +15,19 @@ using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.Properties;
-using GarmeLin.K2B.Common.Helpers.Properties;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using ActivityLogValue = LanviRa.Utils.ActivityLogValue;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Genexus.Common;
 using GarmeLin.K2B.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Item;
 using Artech.Udm.Framework;
-using GarmeLin.K2B.Common.IntegratedUserInterface;
-using GarmeLin.K2B.Common.Item.Online;
 using System.Linq;
-using Artech.Common.Collections.Generic;
 using GarmeLin.K2B.Common.Helpers;
 
 using GarmeLin.GarroTix.Helpers;
-using GarmeLin.GarroTix.Helpers.Modes;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments;
 
 namespace GarmeLin.GarroTix
@@ -60,7 +54,7 @@ namespace GarmeLin.GarroTix
 		/// m_element holds the element last loaded. ComponentPosition is read from that element's
 		/// attributes on load.
 		/// </summary>
-		private Jalnora.Packages.Patterns.Objects.PatternInstanceElement m_element; public ComponentPosition ComponentPosition;
+		private Artech.Packages.Patterns.Objects.PatternInstanceElement m_element; public ComponentPosition ComponentPosition;
         public static class ContentInDisplayModeValue
         {
             public const string Transaction = "Transaction";
@@ -99,26 +93,26 @@ namespace GarmeLin.GarroTix
         private string m_Description;
         private bool m_IsDescriptionDefault;
         
-		private Jalnora.Genexus.Common.Objects.Attribute m_TitleAtt;
+		private Artech.Genexus.Common.Objects.Attribute m_TitleAtt;
         private KBObjectReference m_TitleAttReference;
         private bool m_IsTitleAttDefault;
         
         private string m_TitleValue;
         private bool m_IsTitleValueDefault;
         
-		private Jalnora.Genexus.Common.Objects.Image m_Icon;
+		private Artech.Genexus.Common.Objects.Image m_Icon;
         private KBObjectReference m_IconReference;
         private bool m_IsIconDefault;
         
-		private Jalnora.Genexus.Common.Objects.Transaction m_RelatedTransaction;
+		private Artech.Genexus.Common.Objects.Transaction m_RelatedTransaction;
         private KBObjectReference m_RelatedTransactionReference;
         private bool m_IsRelatedTransactionDefault;
         
-		private Jalnora.Genexus.Common.Objects.WebPanel m_LayoutObject;
+		private Artech.Genexus.Common.Objects.WebPanel m_LayoutObject;
         private KBObjectReference m_LayoutObjectReference;
         private bool m_IsLayoutObjectDefault;
         
-		private Jalnora.Genexus.Common.Objects.WebPanel m_ResponsiveLayoutObject;
+		private Artech.Genexus.Common.Objects.WebPanel m_ResponsiveLayoutObject;
         private KBObjectReference m_ResponsiveLayoutObjectReference;
         private bool m_IsResponsiveLayoutObjectDefault;
         
@@ -131,7 +125,7 @@ namespace GarmeLin.GarroTix
         private string m_PatternInstance;
         private bool m_IsPatternInstanceDefault;
         
-		private Jalnora.Genexus.Common.Objects.WebPanel m_ContentWebComponent;
+		private Artech.Genexus.Common.Objects.WebPanel m_ContentWebComponent;
         private KBObjectReference m_ContentWebComponentReference;
         private bool m_IsContentWebComponentDefault;
         
@@ -190,12 +184,12 @@ namespace GarmeLin.GarroTix
             return this.TitleValue;
         }
 
-        public override Jalnora.Genexus.Common.Objects.Image GetComponentIconImage()
+        public override Artech.Genexus.Common.Objects.Image GetComponentIconImage()
         {
             return this.Icon;
         }
 
-        public override Jalnora.Genexus.Common.Objects.Attribute GetTitleAttribute()
+        public override Artech.Genexus.Common.Objects.Attribute GetTitleAttribute()
         {
             return this.TitleAtt;
         }
@@ -394,10 +388,10 @@ namespace GarmeLin.GarroTix
                 // The responsive error names the design system family so the missing layout can be
                 // located.
                 LanviRa.Utils.PropertiesDefinition.DesignSystemFamily designSystemFamily = LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Instance.Model));
-                throw new Jalnora.Packages.Patterns.PatternApplicationException(string.Format(LanviRa.Resources.Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, designSystemFamily));
+                throw new Artech.Packages.Patterns.PatternApplicationException(string.Format(LanviRa.Resources.Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, designSystemFamily));
             }
 
-            throw new Jalnora.Packages.Patterns.PatternApplicationException(string.Format(LanviRa.Resources.Messages.NonResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath));
+            throw new Artech.Packages.Patterns.PatternApplicationException(string.Format(LanviRa.Resources.Messages.NonResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath));
         }
         /// <summary>
         /// Copies description, theme, WebUX and security settings onto the generated object.

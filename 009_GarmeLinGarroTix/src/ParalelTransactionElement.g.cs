@@ -16,25 +16,19 @@ using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.Properties;
-using GarmeLin.K2B.Common.Helpers.Properties;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using ActivityLogValue = LanviRa.Utils.ActivityLogValue;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Genexus.Common;
 using GarmeLin.K2B.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Item;
 using Artech.Udm.Framework;
-using GarmeLin.K2B.Common.IntegratedUserInterface;
-using GarmeLin.K2B.Common.Item.Online;
 using System.Linq;
-using Artech.Common.Collections.Generic;
 using GarmeLin.K2B.Common.Helpers;
 
 using GarmeLin.GarroTix.Helpers;
-using GarmeLin.GarroTix.Helpers.Modes;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments;
 
 namespace GarmeLin.GarroTix
@@ -293,11 +287,11 @@ namespace GarmeLin.GarroTix
             }
         }
 
-		public Jalnora.Genexus.Common.Objects.Attribute TitleAtt
+		public Artech.Genexus.Common.Objects.Attribute TitleAtt
         {
             get {
 				if (this.m_TitleAtt == null && m_TitleAttReference != null)
-					this.m_TitleAtt = (Jalnora.Genexus.Common.Objects.Attribute)this.m_TitleAttReference.GetKBObject(this.Instance.Model);
+					this.m_TitleAtt = (Artech.Genexus.Common.Objects.Attribute)this.m_TitleAttReference.GetKBObject(this.Instance.Model);
 
 				return this.m_TitleAtt;
 			}
@@ -324,11 +318,11 @@ namespace GarmeLin.GarroTix
             }
         }
 
-		public Jalnora.Genexus.Common.Objects.Image Icon
+		public Artech.Genexus.Common.Objects.Image Icon
         {
             get {
 				if (this.m_Icon == null && m_IconReference != null)
-					this.m_Icon = (Jalnora.Genexus.Common.Objects.Image)this.m_IconReference.GetKBObject(this.Instance.Model);
+					this.m_Icon = (Artech.Genexus.Common.Objects.Image)this.m_IconReference.GetKBObject(this.Instance.Model);
 
 				return this.m_Icon;
 			}
@@ -345,11 +339,11 @@ namespace GarmeLin.GarroTix
 			get { return this.Icon != null ? this.Icon.Name : null; }
 		}
 
-		public Jalnora.Genexus.Common.Objects.Transaction RelatedTransaction
+		public Artech.Genexus.Common.Objects.Transaction RelatedTransaction
         {
             get {
 				if (this.m_RelatedTransaction == null && m_RelatedTransactionReference != null)
-					this.m_RelatedTransaction = (Jalnora.Genexus.Common.Objects.Transaction)this.m_RelatedTransactionReference.GetKBObject(this.Instance.Model);
+					this.m_RelatedTransaction = (Artech.Genexus.Common.Objects.Transaction)this.m_RelatedTransactionReference.GetKBObject(this.Instance.Model);
 
 				return this.m_RelatedTransaction;
 			}
@@ -366,11 +360,11 @@ namespace GarmeLin.GarroTix
 			get { return this.RelatedTransaction != null ? this.RelatedTransaction.Name : null; }
 		}
 
-		public Jalnora.Genexus.Common.Objects.WebPanel LayoutObject
+		public Artech.Genexus.Common.Objects.WebPanel LayoutObject
         {
             get {
 				if (this.m_LayoutObject == null && m_LayoutObjectReference != null)
-					this.m_LayoutObject = (Jalnora.Genexus.Common.Objects.WebPanel)this.m_LayoutObjectReference.GetKBObject(this.Instance.Model);
+					this.m_LayoutObject = (Artech.Genexus.Common.Objects.WebPanel)this.m_LayoutObjectReference.GetKBObject(this.Instance.Model);
 
 				return this.m_LayoutObject;
 			}
@@ -387,11 +381,11 @@ namespace GarmeLin.GarroTix
 			get { return this.LayoutObject != null ? this.LayoutObject.Name : null; }
 		}
 
-		public Jalnora.Genexus.Common.Objects.WebPanel ResponsiveLayoutObject
+		public Artech.Genexus.Common.Objects.WebPanel ResponsiveLayoutObject
         {
             get {
 				if (this.m_ResponsiveLayoutObject == null && m_ResponsiveLayoutObjectReference != null)
-					this.m_ResponsiveLayoutObject = (Jalnora.Genexus.Common.Objects.WebPanel)this.m_ResponsiveLayoutObjectReference.GetKBObject(this.Instance.Model);
+					this.m_ResponsiveLayoutObject = (Artech.Genexus.Common.Objects.WebPanel)this.m_ResponsiveLayoutObjectReference.GetKBObject(this.Instance.Model);
 
 				return this.m_ResponsiveLayoutObject;
 			}
@@ -438,11 +432,11 @@ namespace GarmeLin.GarroTix
             }
         }
 
-		public Jalnora.Genexus.Common.Objects.WebPanel ContentWebComponent
+		public Artech.Genexus.Common.Objects.WebPanel ContentWebComponent
         {
             get {
 				if (this.m_ContentWebComponent == null && m_ContentWebComponentReference != null)
-					this.m_ContentWebComponent = (Jalnora.Genexus.Common.Objects.WebPanel)this.m_ContentWebComponentReference.GetKBObject(this.Instance.Model);
+					this.m_ContentWebComponent = (Artech.Genexus.Common.Objects.WebPanel)this.m_ContentWebComponentReference.GetKBObject(this.Instance.Model);
 
 				return this.m_ContentWebComponent;
 			}

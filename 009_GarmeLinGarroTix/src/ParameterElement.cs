@@ -3,36 +3,31 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Globalization;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Language.Services;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Common.Helpers.SD;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Properties;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Framework.Commands;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Properties;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 
 using System.ComponentModel.Design;
 
-using Jalnora.Common.Helpers.Reorganization;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Common.Language;
+using Artech.Common.Language;
 
 using System.Xml.Serialization;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 
 namespace GarmeLin.GarroTix {
 	/// <summary>
 	/// A named parameter that may be based on a knowledge-base object, held as a lazily resolved
 	/// reference. It uses the same default-flag save rules as the other elements.
 	/// </summary>
-	[Jalnora.Packages.Patterns.Objects.PatternElementClass(typeof(ParameterDescriptor))]
+	[Artech.Packages.Patterns.Objects.PatternElementClass(typeof(ParameterDescriptor))]
 	public class ParameterElement : Jalnora.SELDAZO.Common.CommonParameter, IGarroTixInstanceElement { 
 		protected string m_ElementName;
 		private string m_Name;
@@ -83,9 +78,9 @@ namespace GarmeLin.GarroTix {
 				return ((IGarroTixInstanceElement)(Parent)).Instance;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance {
+		GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance {
 			get {
-				return (((GarmeLin.K2B.Common.IK2BInstanceElement)(Parent))?.Instance);
+				return (((GarmeLin.SELDAZO.Common.IK2BInstanceElement)(Parent))?.Instance);
 			}
 		}
 		public TData GetInstance<TData>() where TData: class {
@@ -106,12 +101,12 @@ namespace GarmeLin.GarroTix {
 				return Parent;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent {
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent {
 			get {
-				return (Parent as GarmeLin.K2B.Common.IK2BInstanceElement);
+				return (Parent as GarmeLin.SELDAZO.Common.IK2BInstanceElement);
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone() {
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone() {
 			return this.Clone();
 		}
 
@@ -120,7 +115,7 @@ namespace GarmeLin.GarroTix {
 				return m_ElementName;
 			}
 		}
-		[Jalnora.Common.Properties.DisplayName("Name")]
+		[Artech.Common.Properties.DisplayName("Name")]
 		public string Name {
 			get {
 				return m_Name;
@@ -175,7 +170,7 @@ namespace GarmeLin.GarroTix {
 				throw new ArgumentNullException("element");
 			}
 			if (element.Type != "Parameter") {
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(
+				throw new Artech.Packages.Patterns.PatternInstanceException(
 					string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'",
 								  this.GetType().FullName, "Parameter"));
 			}
@@ -199,7 +194,7 @@ namespace GarmeLin.GarroTix {
 				throw new ArgumentNullException("element");
 			}
 			if (element.Type != "Parameter") {
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(
+				throw new Artech.Packages.Patterns.PatternInstanceException(
 					string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'",
 								  this.GetType().FullName, "Parameter"));
 			}
@@ -247,7 +242,7 @@ namespace GarmeLin.GarroTix {
 
 			string elemName = path[0];
 
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(
+			throw new Artech.Packages.Patterns.PatternInstanceException(
 				string.Format("Child '{0}' not found in '{1}'.", elemName, this.GetType()));
 		}
 
@@ -260,7 +255,7 @@ namespace GarmeLin.GarroTix {
 			return Name;
 		}
 
-		public override Jalnora.Architecture.Common.Objects.KBObject GetBasedOn()
+		public override Artech.Architecture.Common.Objects.KBObject GetBasedOn()
 		{
 			return BasedOn;
 		}

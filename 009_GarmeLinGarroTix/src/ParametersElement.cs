@@ -5,7 +5,7 @@ using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix
 {

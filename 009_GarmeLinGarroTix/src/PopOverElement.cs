@@ -7,8 +7,8 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {

@@ -8,8 +8,8 @@ namespace GarmeLin.GarroTix
 	{
 		protected string m_ElementName;
 		private Genexus.Common.Objects.WebPanel m_Prompt;
-		[Jalnora.Architecture.Language.BusinessObjects.CheckObjectReferenceAttribute(typeof(Genexus.Common.Objects.WebPanel), UseExplicitOn=false)]
-		private Jalnora.Architecture.Common.Objects.KBObjectReference m_PromptReference;
+		[Artech.Architecture.Language.BusinessObjects.CheckObjectReferenceAttribute(typeof(Genexus.Common.Objects.WebPanel), UseExplicitOn=false)]
+		private Artech.Architecture.Common.Objects.KBObjectReference m_PromptReference;
 		private bool m_IsPromptDefault;
 		private ArgumentsElement m_Arguments;
 		private IGarroTixInstanceElement m_Parent;
@@ -127,7 +127,7 @@ namespace GarmeLin.GarroTix
 				m_Prompt =
 				value;
 				m_PromptReference =
-				value!=null?new Jalnora.Architecture.Common.Objects.KBObjectReference(value):null;
+				value!=null?new Artech.Architecture.Common.Objects.KBObjectReference(value):null;
 				m_IsPromptDefault =
 				false;
 			}
@@ -170,22 +170,22 @@ namespace GarmeLin.GarroTix
 				value;
 			}
 		}
-		internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			InternalPath = element.InternalPath;
 			if (element == null)
 				throw new System.ArgumentNullException("element");
 			if (element.Type != "PromptInItem")
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "PromptInItem"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "PromptInItem"));
 			Initialize();
 			m_ElementName = element.Name;
 			m_PromptReference =
-			element.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("promptReference");
+			element.Attributes.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("promptReference");
 			m_IsPromptDefault =
 			element.Attributes.IsPropertyDefault("prompt");
 			// Only children named "arguments" are read and others are ignored. If several match,
 			// the last one loaded wins.
-			foreach (Jalnora.Packages.Patterns.Objects.PatternInstanceElement child in
+			foreach (Artech.Packages.Patterns.Objects.PatternInstanceElement child in
 			element.Children)
 			{
 				if (child.Name ==
@@ -198,12 +198,12 @@ namespace GarmeLin.GarroTix
 				}
 			}
 		}
-		internal void SaveTo(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			if (element == null)
 				throw new System.ArgumentNullException("element");
 			if (element.Type != "PromptInItem")
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "PromptInItem"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "PromptInItem"));
 			element.Initialize();
 			// The flag is raised only while writing and reset at the end, bracketing all attribute
 			// and child writes.
@@ -216,7 +216,7 @@ namespace GarmeLin.GarroTix
 			m_IsPromptDefault);
 			if (m_Arguments!=null)
 			{
-				Jalnora.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("arguments");
+				Artech.Packages.Patterns.Objects.PatternInstanceElement newChild = element.Children.AddNewElement("arguments");
 				m_Arguments.SaveTo(newChild);
 			}
 			InternalPath = element.InternalPath;
@@ -225,7 +225,7 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Skips defaults and nulls, so an untouched value never reaches the stored tree.
 		/// </summary>
-		private void SaveAttribute(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
+		private void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
 		{
 			if (!isAttDefault &&
 			attValue != null)
@@ -277,7 +277,7 @@ namespace GarmeLin.GarroTix
 				return
 				this.Arguments!=null?this.Arguments.GetElement(path):null;
 			}
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", complexNodeName, this.GetType()));
+			throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", complexNodeName, this.GetType()));
 		}
 		public override string ToString() 
         {

@@ -11,7 +11,7 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix
 {

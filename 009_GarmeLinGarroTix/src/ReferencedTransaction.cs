@@ -11,7 +11,6 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns;
 using System.Text;
 using Jalnora.SELDAZO.Common.Metadata;
-using Artech.Architecture.Common.Entities;
 using LanviRa.Utils;
 using LanviRa.Resources;
 

@@ -6,14 +6,10 @@ using System.Linq;
 using System.Text;
 
 using Artech.Architecture.Common;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Helpers;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Common.Validation;
-using Artech.Architecture.Language.Properties;
 using Artech.Common.Collections;
-using Artech.Common.ExtensionMethods;
 using Artech.Common.Helpers;
 using Artech.Common.Helpers.Kmw;
 using Artech.Common.Helpers.Structure;
@@ -26,25 +22,20 @@ using Artech.Genexus.Common.Parts.Layout;
 using Artech.Genexus.Common.Parts.SDT;
 using Artech.Genexus.Common.Services;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Components;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.ExtendProperties;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Report;
-using Jalnora.SELDAZO.Common.Services;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Data;
-using GarmeLin.K2B.Common.Helper;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.K2B.Common.Helpers.Arg_Par;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using Artech.Udm.Framework;
 
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
-using WorkWithDevices;
 
 namespace GarmeLin.GarroTix
 {
@@ -759,7 +750,7 @@ namespace GarmeLin.GarroTix
                 if (gridColumn.IsUseInReport && gridColumn.IsVisible)
                 {
                     ReportAttribute attribute = new ReportAttribute(ReportLayoutDefinition.RowValuesCtl);
-                    Jalnora.Architecture.Common.Objects.KBObject basedOn;
+                    Artech.Architecture.Common.Objects.KBObject basedOn;
                     string sourceFieldName;
                     bool isBooleanCheckBox;
                     bool isBooleanComboBox;
@@ -777,25 +768,25 @@ namespace GarmeLin.GarroTix
                         // variable filled in each row. Multiline columns print through a variable
                         // that holds one wrapped line. Other columns print the source directly.
                         if (IsEnumerated(variable.BasedOn) || isBooleanCheckBox || isBooleanComboBox)
-                            attribute.AttributeReference = new Jalnora.Genexus.Common.CustomTypes.AttributeVariableReference(GridEnumeratedVariableVariablePrefix + variable.Name);
+                            attribute.AttributeReference = new Artech.Genexus.Common.CustomTypes.AttributeVariableReference(GridEnumeratedVariableVariablePrefix + variable.Name);
                         else if (gridColumn.IsMultilineReportColumn)
-                            attribute.AttributeReference = new Jalnora.Genexus.Common.CustomTypes.AttributeVariableReference(MultilineFieldPrefix + variable.Name);
+                            attribute.AttributeReference = new Artech.Genexus.Common.CustomTypes.AttributeVariableReference(MultilineFieldPrefix + variable.Name);
                         else
-                            attribute.AttributeReference = new Jalnora.Genexus.Common.CustomTypes.AttributeVariableReference("&" + variable.Name);
+                            attribute.AttributeReference = new Artech.Genexus.Common.CustomTypes.AttributeVariableReference("&" + variable.Name);
                     }
                     else
                     {
-                        Jalnora.Genexus.Common.Objects.Attribute genexusAttribute = (gridColumn as AttributeElement).Attribute;
+                        Artech.Genexus.Common.Objects.Attribute genexusAttribute = (gridColumn as AttributeElement).Attribute;
                         isBooleanCheckBox = IsBooleanCheckBox(gridColumn as AttributeElement);
                         isBooleanComboBox = IsBooleanComboBox(gridColumn as AttributeElement, out trueDescription, out falseDescription);
                         basedOn = genexusAttribute.DomainBasedOn;
                         sourceFieldName = "att:" + genexusAttribute.Name;
                         if (IsEnumerated(genexusAttribute) || isBooleanCheckBox || isBooleanComboBox)
-                            attribute.AttributeReference = new Jalnora.Genexus.Common.CustomTypes.AttributeVariableReference(GridEnumeratedAttributeVariablePrefix + genexusAttribute.Name);
+                            attribute.AttributeReference = new Artech.Genexus.Common.CustomTypes.AttributeVariableReference(GridEnumeratedAttributeVariablePrefix + genexusAttribute.Name);
                         else if (gridColumn.IsMultilineReportColumn)
-                            attribute.AttributeReference = new Jalnora.Genexus.Common.CustomTypes.AttributeVariableReference(MultilineFieldPrefix + genexusAttribute.Name);
+                            attribute.AttributeReference = new Artech.Genexus.Common.CustomTypes.AttributeVariableReference(MultilineFieldPrefix + genexusAttribute.Name);
                         else
-                            attribute.AttributeReference = new Jalnora.Genexus.Common.CustomTypes.AttributeVariableReference(genexusAttribute);
+                            attribute.AttributeReference = new Artech.Genexus.Common.CustomTypes.AttributeVariableReference(genexusAttribute);
                     }
 
                     // Clears the width property carried over from the template control so the
@@ -1292,7 +1283,7 @@ namespace GarmeLin.GarroTix
 
             foreach (ReportItem reportItem in GetRowElements().Where(x => x.IsAggregated))
             {
-                ReportAttribute aggregationTitleAttribute = new ReportAttribute(aggregationTitleControl){ AttributeReference = new Jalnora.Genexus.Common.CustomTypes.AttributeVariableReference(reportItem.AggregationTitleVariable) };
+                ReportAttribute aggregationTitleAttribute = new ReportAttribute(aggregationTitleControl){ AttributeReference = new Artech.Genexus.Common.CustomTypes.AttributeVariableReference(reportItem.AggregationTitleVariable) };
                 aggregationTitleAttribute.Id = GetNextId();
                 aggregationTitleAttribute.Width = reportItem.Label.Width;
                 aggregationTitleAttribute.X = reportItem.Label.X;
@@ -1300,7 +1291,7 @@ namespace GarmeLin.GarroTix
 
                 printBlock.AddChild(aggregationTitleAttribute);
 
-                ReportAttribute aggregationValueAttribute = new ReportAttribute(aggregationValueControl){ AttributeReference = new Jalnora.Genexus.Common.CustomTypes.AttributeVariableReference(reportItem.AggregationValueVariable) };
+                ReportAttribute aggregationValueAttribute = new ReportAttribute(aggregationValueControl){ AttributeReference = new Artech.Genexus.Common.CustomTypes.AttributeVariableReference(reportItem.AggregationValueVariable) };
                 aggregationValueAttribute.Id = GetNextId();
                 aggregationValueAttribute.Width = reportItem.Attribute.Width;
                 aggregationValueAttribute.X = reportItem.Attribute.X;
@@ -1381,17 +1372,17 @@ namespace GarmeLin.GarroTix
                     K2BGeneralSettings k2BSettings = K2BGeneralSettings.Get(GridElement.Instance.Model);
                     // The description variable is sized to the longer of the checked and unchecked
                     // texts.
-                    string varDescription = Jalnora.Genexus.Common.Helpers.Variables.Basic(reportElement.Attribute.AttributeReference.Name, LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, Math.Max(k2BSettings.GetPropertyValue<string>("CheckBoxCheckedDescription").Length, k2BSettings.GetPropertyValue<string>("CheckBoxUnchedkedDescription").Length));
+                    string varDescription = Artech.Genexus.Common.Helpers.Variables.Basic(reportElement.Attribute.AttributeReference.Name, LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, Math.Max(k2BSettings.GetPropertyValue<string>("CheckBoxCheckedDescription").Length, k2BSettings.GetPropertyValue<string>("CheckBoxUnchedkedDescription").Length));
                     varDefinitions.AddVariable(reportElement.Attribute.AttributeReference.Name, varDescription);
                 }
                 else if (reportElement.IsBooleanComboBox)
                 {
-                    string varDescription = Jalnora.Genexus.Common.Helpers.Variables.Basic(reportElement.Attribute.AttributeReference.Name, LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, Math.Max(reportElement.TrueDescription.Length, reportElement.FalseDescription.Length));
+                    string varDescription = Artech.Genexus.Common.Helpers.Variables.Basic(reportElement.Attribute.AttributeReference.Name, LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, Math.Max(reportElement.TrueDescription.Length, reportElement.FalseDescription.Length));
                     varDefinitions.AddVariable(reportElement.Attribute.AttributeReference.Name, varDescription);
                 }
                 else if (IsEnumerated(reportElement.BasedOn))
                 {
-                    string varDescription = Jalnora.Genexus.Common.Helpers.Variables.Basic(reportElement.Attribute.AttributeReference.Name, LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, GetDomainDescriptionMaxLength(EDBTypeHelper.GetDomain(reportElement.BasedOn)));
+                    string varDescription = Artech.Genexus.Common.Helpers.Variables.Basic(reportElement.Attribute.AttributeReference.Name, LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, GetDomainDescriptionMaxLength(EDBTypeHelper.GetDomain(reportElement.BasedOn)));
                     varDefinitions.AddVariable(reportElement.Attribute.AttributeReference.Name, varDescription);
                 }
 
@@ -1422,8 +1413,8 @@ namespace GarmeLin.GarroTix
         }
 
         #region Layournd helper variables
-        Jalnora.Genexus.Common.Objects.Procedure m_ReportLayoutObject;
-        Jalnora.Genexus.Common.Objects.Procedure ReportLayoutObject
+        Artech.Genexus.Common.Objects.Procedure m_ReportLayoutObject;
+        Artech.Genexus.Common.Objects.Procedure ReportLayoutObject
         {
             get
             {
@@ -1437,7 +1428,7 @@ namespace GarmeLin.GarroTix
                     
                     // The layout object comes from the grid's own setting first, then from the
                     // instance's report standard action.
-                    m_ReportLayoutObject = KBObject.Get(GridElement.Instance.Model, key) as Jalnora.Genexus.Common.Objects.Procedure;
+                    m_ReportLayoutObject = KBObject.Get(GridElement.Instance.Model, key) as Artech.Genexus.Common.Objects.Procedure;
                 }
                 return m_ReportLayoutObject;
             }
@@ -1452,13 +1443,13 @@ namespace GarmeLin.GarroTix
                 return m_reportLayoutDefinition;
             }
         }
-        private Jalnora.Genexus.Common.Objects.Procedure m_HelperProcedure;
-        private Jalnora.Genexus.Common.Objects.Procedure HelperProcedure
+        private Artech.Genexus.Common.Objects.Procedure m_HelperProcedure;
+        private Artech.Genexus.Common.Objects.Procedure HelperProcedure
         {
             get
             {
                 if (m_HelperProcedure == null)
-                    m_HelperProcedure = new Jalnora.Genexus.Common.Objects.Procedure(Model);
+                    m_HelperProcedure = new Artech.Genexus.Common.Objects.Procedure(Model);
 
                 return m_HelperProcedure;
             }
@@ -1467,7 +1458,7 @@ namespace GarmeLin.GarroTix
         /// A block whose name already exists, compared without case, is skipped. This keeps the
         /// first one added, so standard blocks win over same-named referenced blocks added later.
         /// </summary>
-        private void AddPrintBlock(Jalnora.Genexus.Common.Parts.Layout.ReportBand printBlock)
+        private void AddPrintBlock(Artech.Genexus.Common.Parts.Layout.ReportBand printBlock)
         {
             if (HelperProcedure.Layout.Layout.ReportBands.FirstOrDefault(x => Strings.EqualsIgnoreCase(x.Name, printBlock.Name)) == null)
                 HelperProcedure.Layout.Layout.AddBand(printBlock);

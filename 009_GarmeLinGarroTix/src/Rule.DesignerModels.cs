@@ -8,27 +8,23 @@ namespace GarmeLin.GarroTix
 	using System.Collections.Generic;
 	using System.Linq;
 
-	using Jalnora.Common.Diagnostics;
-	using Jalnora.Common.Collections;
-	using Jalnora.Common.Framework.Commands;
-	using Jalnora.Architecture.Common.Services;
-	using Jalnora.Common.Properties;
-	using Jalnora.Architecture.Common.Objects;
-	using Jalnora.Architecture.Common.Descriptors;
-	using Jalnora.Architecture.Common.StandardTypeConverters;
-	using Jalnora.Architecture.UI.Framework.Design;
-	using Jalnora.Architecture.UI.Framework.Objects;
-	using Jalnora.Architecture.UI.Framework.Packages;
-	using Jalnora.Architecture.UI.Framework.Providers;
-	using Jalnora.Architecture.UI.Framework.Services;
-	using Jalnora.Architecture.UI.Framework.StandardTypeEditors;
-	using Jalnora.Genexus.Common.Parts;
+	using Artech.Common.Diagnostics;
+	using Artech.Common.Collections;
+	using Artech.Common.Framework.Commands;
+	using Artech.Architecture.Common.Services;
+	using Artech.Common.Properties;
+	using Artech.Architecture.Common.Objects;
+	using Artech.Architecture.Common.Descriptors;
+	using Artech.Architecture.UI.Framework.Objects;
+	using Artech.Architecture.UI.Framework.Packages;
+	using Artech.Architecture.UI.Framework.Services;
+	using Artech.Genexus.Common.Parts;
 
-    using Jalnora.Packages.Patterns;
-	using Jalnora.Packages.Patterns.Objects;
+    using Artech.Packages.Patterns;
+	using Artech.Packages.Patterns.Objects;
 
 	using CommonElements = GarmeLin.K2B.Common.CommonElements;
-	using Element = Jalnora.Packages.Patterns.Objects.PatternInstanceElement;
+	using Element = Artech.Packages.Patterns.Objects.PatternInstanceElement;
 
     public partial class RuleElement : CommonElements.CommonRule, IGarroTixInstanceElement
 
@@ -65,11 +61,11 @@ namespace GarmeLin.GarroTix
 		}
 		
 		[UIIgnore]
-		GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+		GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
 		{
 			// Returns null instead of throwing when the rule has no parent.
 			[DebuggerStepThrough]
-			get { return ((GarmeLin.K2B.Common.IK2BInstanceElement)Parent)?.Instance; }
+			get { return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)Parent)?.Instance; }
 		}
 
 		[UIIgnore]
@@ -106,7 +102,7 @@ namespace GarmeLin.GarroTix
 		}
 		
 		[UIIgnore]
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
 		{
 			[DebuggerStepThrough]
 			get
@@ -116,7 +112,7 @@ namespace GarmeLin.GarroTix
 		}
 		
 		[UIIgnore]
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
 		{
 			return Clone();
 		}

@@ -1,27 +1,22 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.Architecture.Common.Framework;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Types;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Genexus.Common.Types;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Genexus.Common.Types;
 using System.Drawing;
-using Jalnora.Udm.Framework;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.WorkWithDevices;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using Jalnora.Packages.BusinessComponents;
-using Jalnora.Architecture.UI.Framework.Controls;
+using Artech.Udm.Framework;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using Artech.Architecture.UI.Framework.Controls;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Genexus.Common.Properties;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Common.Helpers;
+using Artech.Genexus.Common.Properties;
+using Artech.Genexus.Common.Helpers;
+using Artech.Common.Helpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
-using GarmeLin.GarroTix.SDClasses;
 using GarmeLin.K2B.Common;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns;
 
 namespace GarmeLin.GarroTix
 {
@@ -1409,12 +1404,12 @@ namespace GarmeLin.GarroTix
 
 		#region CollapsedImage
 
-		private Jalnora.Genexus.Common.Objects.Image m_CollapsedImage;
+		private Artech.Genexus.Common.Objects.Image m_CollapsedImage;
 		private KBObjectReference m_CollapsedImageReference;
 		private string m_CollapsedImageName;
 		private bool m_IsCollapsedImageDefault;
 
-		public Jalnora.Genexus.Common.Objects.Image CollapsedImage
+		public Artech.Genexus.Common.Objects.Image CollapsedImage
         {
 			// Resolves the Image from its reference on first read and keeps it. A null result from
 			// GetKBObject leaves the field null, so later reads try again.
@@ -1424,7 +1419,7 @@ namespace GarmeLin.GarroTix
 				{
 					// Needs Parent to be set, because Settings goes through Parent and
 					// Settings.Model supplies the model for the lookup.
-					m_CollapsedImage = (Jalnora.Genexus.Common.Objects.Image)m_CollapsedImageReference.GetKBObject(Settings.Model);
+					m_CollapsedImage = (Artech.Genexus.Common.Objects.Image)m_CollapsedImageReference.GetKBObject(Settings.Model);
 				}
 				return m_CollapsedImage; 
 			}
@@ -1459,12 +1454,12 @@ namespace GarmeLin.GarroTix
 
 		#region OpenImage
 
-		private Jalnora.Genexus.Common.Objects.Image m_OpenImage;
+		private Artech.Genexus.Common.Objects.Image m_OpenImage;
 		private KBObjectReference m_OpenImageReference;
 		private string m_OpenImageName;
 		private bool m_IsOpenImageDefault;
 
-		public Jalnora.Genexus.Common.Objects.Image OpenImage
+		public Artech.Genexus.Common.Objects.Image OpenImage
         {
 			get 
 			{
@@ -1472,7 +1467,7 @@ namespace GarmeLin.GarroTix
 				// remembered, so later reads look it up again.
 				if ( m_OpenImage == null && m_OpenImageReference != null )
 				{
-					m_OpenImage = (Jalnora.Genexus.Common.Objects.Image)m_OpenImageReference.GetKBObject(Settings.Model);
+					m_OpenImage = (Artech.Genexus.Common.Objects.Image)m_OpenImageReference.GetKBObject(Settings.Model);
 				}
 				return m_OpenImage; 
 			}

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Packages.Patterns.Objects;
 
 namespace GarmeLin.GarroTix
 {

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Collections.Generic;
 using Artech.Common.Collections;
-using Artech.Common.Serialization;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
@@ -15,7 +14,7 @@ namespace GarmeLin.GarroTix
 	/// Settings node for one code-transformation entry. It holds a slot name and which parts
 	/// (events, conditions, rules) to apply to, and has no children.
 	/// </summary>
-	public class SettingsCodeTransformationElement : IGarroTixSettingsElement, GarmeLin.K2B.Common.SettingInterfaces.ISettingsCodeTransformationElement
+	public class SettingsCodeTransformationElement : IGarroTixSettingsElement, GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsCodeTransformationElement
 	{
 		#region -- Init members --
 		
@@ -267,7 +266,7 @@ namespace GarmeLin.GarroTix
 	/// Node of a condition tree. Its children are nested operator nodes and pattern conditions,
 	/// combined by Operator ("and", "or" or "not"). Evaluation is inherited from the base class.
 	/// </summary>
-	public class SettingsConditionOpElement : GarmeLin.K2B.Common.Helpers.ObjectLayout.BaseSettingsConditionOpElement, IEnumerable<IGarroTixSettingsElement>, IGarroTixSettingsElement, GarmeLin.K2B.Common.SettingInterfaces.ISettingsConditionOpElement, GarmeLin.K2B.Common.Helpers.ObjectLayout.IValidateRule
+	public class SettingsConditionOpElement : GarmeLin.K2B.Common.Helpers.ObjectLayout.BaseSettingsConditionOpElement, IEnumerable<IGarroTixSettingsElement>, IGarroTixSettingsElement, GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsConditionOpElement, GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IValidateRule
 	{
 		#region -- Init members --
 		
@@ -630,27 +629,27 @@ namespace GarmeLin.GarroTix
 		
 		#region -- Overrides --
 
-		protected override GarmeLin.K2B.Common.SettingInterfaces.ISettingsConditionOpElement ISettingsConditionOpElement
+		protected override GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsConditionOpElement ISettingsConditionOpElement
 		{
 			get 
 			{
-				return (GarmeLin.K2B.Common.SettingInterfaces.ISettingsConditionOpElement)this;
+				return (GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsConditionOpElement)this;
 			}
 		}
 		
-		public IBaseCollection<GarmeLin.K2B.Common.SettingInterfaces.ISettingsConditionOpElement> IConditionOps
+		public IBaseCollection<GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsConditionOpElement> IConditionOps
 		{
 			get
 			{
-				return new BaseCollection<GarmeLin.K2B.Common.SettingInterfaces.ISettingsConditionOpElement>(ConditionOps.ConvertEnumerable<GarmeLin.K2B.Common.SettingInterfaces.ISettingsConditionOpElement>());
+				return new BaseCollection<GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsConditionOpElement>(ConditionOps.ConvertEnumerable<GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsConditionOpElement>());
 			}
 		}
 		
-		public IBaseCollection<GarmeLin.K2B.Common.SettingInterfaces.ISettingsPatternConditionElement> IPatternConditions
+		public IBaseCollection<GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsPatternConditionElement> IPatternConditions
 		{
 			get
 			{
-				return new BaseCollection<GarmeLin.K2B.Common.SettingInterfaces.ISettingsPatternConditionElement>(PatternConditions.ConvertEnumerable<GarmeLin.K2B.Common.SettingInterfaces.ISettingsPatternConditionElement>());
+				return new BaseCollection<GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsPatternConditionElement>(PatternConditions.ConvertEnumerable<GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsPatternConditionElement>());
 			}
 		}
 		
@@ -666,7 +665,7 @@ namespace GarmeLin.GarroTix
 		/// Evaluation is delegated to the base class, which combines the children according to
 		/// Operator.
 		/// </summary>
-		bool GarmeLin.K2B.Common.Helpers.ObjectLayout.IValidateRule.IsValid(GarmeLin.K2B.Common.Helpers.ObjectLayout.BaseObjectLayoutHelper webFormHelper, GarmeLin.K2B.Common.Helpers.ObjectLayout.IReplaceObjectLayoutObject baseAllObject)
+		bool GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IValidateRule.IsValid(GarmeLin.K2B.Common.Helpers.ObjectLayout.BaseObjectLayoutHelper webFormHelper, GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IReplaceObjectLayoutObject baseAllObject)
 		{
 			return base.IsValid(webFormHelper, baseAllObject);
 		}
@@ -681,7 +680,7 @@ namespace GarmeLin.GarroTix
 	/// <summary>
 	/// Leaf condition that checks whether a generated layout has a given feature.
 	/// </summary>
-	public class SettingsPatternConditionElement : IGarroTixSettingsElement, GarmeLin.K2B.Common.SettingInterfaces.ISettingsPatternConditionElement, GarmeLin.K2B.Common.Helpers.ObjectLayout.IValidateRule
+	public class SettingsPatternConditionElement : IGarroTixSettingsElement, GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsPatternConditionElement, GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IValidateRule
 	{
 		#region -- Init members --
 		
@@ -868,7 +867,7 @@ namespace GarmeLin.GarroTix
 		/// share the same check. An unknown value throws PatternApplicationException and does not
 		/// evaluate to false.
 		/// </summary>
-		public bool IsValid(GarmeLin.K2B.Common.Helpers.ObjectLayout.BaseObjectLayoutHelper webFormHelper, GarmeLin.K2B.Common.Helpers.ObjectLayout.IReplaceObjectLayoutObject baseAllObject)
+		public bool IsValid(GarmeLin.K2B.Common.Helpers.ObjectLayout.BaseObjectLayoutHelper webFormHelper, GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IReplaceObjectLayoutObject baseAllObject)
 		{
 			switch (this.Condition)
 			{
@@ -905,7 +904,7 @@ namespace GarmeLin.GarroTix
 				case ConditionValue.BackToWorkWith:
 					return webFormHelper.HasBackToWorkWith(baseAllObject);
 			}
-			throw new Jalnora.Packages.Patterns.PatternApplicationException(String.Format(LanviRa.Resources.Messages.PatternConditionNotFoundExceptionMessage, this.Condition));
+			throw new Artech.Packages.Patterns.PatternApplicationException(String.Format(LanviRa.Resources.Messages.PatternConditionNotFoundExceptionMessage, this.Condition));
 		}
 
 		#endregion

@@ -6,7 +6,7 @@ using Artech.Common.Collections;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.GarroTix
 {
@@ -52,7 +52,7 @@ namespace GarmeLin.GarroTix
         /// <param name="e">
         /// Event args.
         /// </param>
-        private void Collection_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<SettingsContextVariableElement> e)
+        private void Collection_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<SettingsContextVariableElement> e)
         {
             // Adding a variable before Parent is set throws, which leaves the variable without a
             // settings parent.

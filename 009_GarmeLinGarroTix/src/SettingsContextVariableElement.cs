@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Artech.Common.Properties;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Ext = Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Resources;
@@ -253,17 +253,17 @@ namespace GarmeLin.GarroTix
         {
             // Only attributes, domains and SDTs are accepted; a null Type also falls through to
             // the exception.
-            if (this.Type is Jalnora.Genexus.Common.Objects.Attribute)
+            if (this.Type is Artech.Genexus.Common.Objects.Attribute)
             {
-                Helper.AddVariable(varDefinitionList, this.Name, Variables.BasedOnAttribute(this.Name, (Jalnora.Genexus.Common.Objects.Attribute)this.Type));
+                Helper.AddVariable(varDefinitionList, this.Name, Variables.BasedOnAttribute(this.Name, (Artech.Genexus.Common.Objects.Attribute)this.Type));
             }
-            else if (this.Type is Jalnora.Genexus.Common.Objects.Domain)
+            else if (this.Type is Artech.Genexus.Common.Objects.Domain)
             {
-                Helper.AddVariable(varDefinitionList, this.Name, Variables.BasedOnDomain(this.Name, (Jalnora.Genexus.Common.Objects.Domain)this.Type));
+                Helper.AddVariable(varDefinitionList, this.Name, Variables.BasedOnDomain(this.Name, (Artech.Genexus.Common.Objects.Domain)this.Type));
             }
-            else if (this.Type is Jalnora.Genexus.Common.Objects.SDT)
+            else if (this.Type is Artech.Genexus.Common.Objects.SDT)
             {
-                Helper.AddVariable(varDefinitionList, this.Name, Variables.Sdt(this.Name, (Jalnora.Genexus.Common.Objects.SDT)this.Type));
+                Helper.AddVariable(varDefinitionList, this.Name, Variables.Sdt(this.Name, (Artech.Genexus.Common.Objects.SDT)this.Type));
             }
             else
                 throw new PatternApplicationException(String.Format("Context variable '{0}' must be based on an attribute, domain, or SDT.", this.Name));

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using Jalnora.Architecture.Common.Properties;
 
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.GarroTix
 {

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Diagnostics;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns;
+using Artech.Common.Properties;
+using Artech.Common.Diagnostics;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.GarroTix

@@ -8,10 +8,9 @@ using Artech.Common.Diagnostics;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common.Objects;
-using Artech.Architecture.Common.Mapping;
 using Artech.Packages.Patterns;
 using Artech.Common.Helpers;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.GarroTix;
 
 namespace GarmeLin.GarroTix

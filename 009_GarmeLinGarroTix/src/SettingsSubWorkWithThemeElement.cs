@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using Artech.Architecture.Common.Objects;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using Jalnora.SELDAZO.WebPanelBuilderGen.UI;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.GarroTix
 {

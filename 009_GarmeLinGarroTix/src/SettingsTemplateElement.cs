@@ -2,8 +2,8 @@ namespace GarmeLin.GarroTix
 {
     using System;
     using System.Collections.Generic;
-    using Jalnora.Packages.Patterns;
-    using Jalnora.Packages.Patterns.Objects;
+    using Artech.Packages.Patterns;
+    using Artech.Packages.Patterns.Objects;
 
     /// <summary>
     /// Options of the "Template" element of a pattern instance. Each option has a value field and

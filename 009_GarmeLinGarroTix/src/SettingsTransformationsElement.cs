@@ -1,5 +1,4 @@
 using Artech.Packages.Patterns.Objects;
-using Artech.Common.Classes;
 using Artech.Common.Diagnostics;
 using System;
 using System.Collections.Generic;
@@ -7,25 +6,17 @@ using System.Collections.Generic;
 using Artech.Common.Properties;
 using Artech.Common.Collections;
 using System.Collections;
-using Artech.Genexus.Common.Collections;
 using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.Wrappers;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Exceptions;
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.WebPanelBuilderGen.Model;
 using GarmeLin.K2B.Common.Helpers.ObjectLayout;
 using Artech.Packages.Patterns.Text;
 using Artech.Packages.Patterns.Tasks;
 using Artech.Udm.Framework;
-using Artech.Architecture.Common.Properties;
 using Artech.Architecture.Common.Helpers;
-using Jalnora.SELDAZO.Common.Model.Conditions;
-using Jalnora.SELDAZO.Common.Model;
 using Artech.Genexus.Common;
-using Artech.Architecture.Common.Collections;
-using GarmeLin.K2B.Common.Helpers.CodeGenerator;
 using Artech.Packages.Patterns.Engine.Tasks.Execute;
 
 namespace GarmeLin.GarroTix

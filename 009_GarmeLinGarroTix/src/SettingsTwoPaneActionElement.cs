@@ -5,20 +5,12 @@ using System.Globalization;
 
 using Artech.Common.Properties;
 using Artech.Common.Diagnostics;
-using Artech.Common.Utils;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Types;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.Parts.SDPanel;
-using Artech.Genexus.Common.Outputs;
-using Artech.Genexus.Common.Layout;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.Types;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 namespace GarmeLin.GarroTix

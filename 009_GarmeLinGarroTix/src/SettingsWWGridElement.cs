@@ -1,23 +1,18 @@
 using System;
 using System.Collections.Generic;
 
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Categories;
-using Jalnora.Common.Util;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Helpers;
-using Jalnora.SELDAZO.Common.SettingsDependencies;
+using Artech.Architecture.Common.Objects;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns;
+using Artech.Common.Properties;
+using Artech.Common.Helpers;
 using GarmeLin.K2B.Common;
-using Jalnora.Udm.Framework;
-using Jalnora.Udm.Framework.Dependencies;
+using Artech.Udm.Framework;
 
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Parts.WebForm;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts.WebForm;
 
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.GarroTix
 {

@@ -1,19 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Validations;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Framework.Reorganization;
-using Jalnora.Common.Framework.Selection;
-using Jalnora.Genexus.Common;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Entities;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Categories;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Helpers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.GarroTix
@@ -1677,7 +1671,7 @@ namespace GarmeLin.GarroTix
 		/// Fills this object from a pattern instance element of type "WorkWithTheme", replacing
 		/// every style value and default flag. The element must not be null.
 		/// </summary>
-		internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			// The null check runs first, so a null element throws before InternalPath or any field
 			// changes.
@@ -1690,7 +1684,7 @@ namespace GarmeLin.GarroTix
 			// and must stay in sync with it.
 			if (element.Type != "WorkWithTheme")
 			{
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", GetType().FullName, "WorkWithTheme"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", GetType().FullName, "WorkWithTheme"));
 			}
 			
 			// Resets every field to its built-in default and the element name to "<Unknown>"
@@ -2260,7 +2254,7 @@ namespace GarmeLin.GarroTix
 		/// element must be non-null and of that type, or an exception is thrown before anything on
 		/// it is touched.
 		/// </summary>
-		internal void SaveTo(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			
 			// The null check comes first. A null element throws before the type is read.
@@ -2269,7 +2263,7 @@ namespace GarmeLin.GarroTix
 			// unchanged.
 			if (element.Type != "WorkWithTheme")
 			{
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", GetType().FullName, "WorkWithTheme"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", GetType().FullName, "WorkWithTheme"));
 			}
 				
 			// The element is initialized before any attribute is written, so only the calls below
@@ -2520,7 +2514,7 @@ namespace GarmeLin.GarroTix
 		/// back. For the int values the boxed argument is never null, so only the default flag
 		/// decides whether they are written.
 		/// </summary>
-		private void SaveAttribute(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
+		private void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
 		{
 			// A null value is skipped even when its flag says it was set. A property set to null
 			// is therefore saved as if it were still the default.
@@ -2676,7 +2670,7 @@ namespace GarmeLin.GarroTix
 			if (path.Count == 0) { return this; }
 			// Only the first key is used in the error. Deeper keys are never looked at.
 			string key = path[0];
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", key, this.GetType()));			
+			throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", key, this.GetType()));			
 		}
 		
 		/// <summary>

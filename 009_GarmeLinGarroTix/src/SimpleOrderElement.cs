@@ -3,23 +3,21 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-using Jalnora.Architecture.Common;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Properties;
-using Jalnora.Common.UI.Design;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Annotations;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Udm.Framework;
+using Artech.Architecture.Common;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Diagnostics;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Udm.Framework;
 
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers;
 
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.GarroTix
 {
@@ -379,7 +377,7 @@ namespace GarmeLin.GarroTix
 			return string.Format(CultureInfo.CurrentCulture, "Simple Order (Att:{0}, Direction:{1})", this.AttributeName, this.Direction);
 		}
 		#region Parameter Methods
-		public override Jalnora.Genexus.Common.Objects.Transaction BaseTrnObject
+		public override Artech.Genexus.Common.Objects.Transaction BaseTrnObject
 		{
 			// Null when no TransactionElement ancestor is found.
 			get { return this.GetParent<TransactionElement>()?.Transaction; }

@@ -4,63 +4,48 @@ using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-using Artech.Architecture.BE.Common;
-using Artech.Architecture.BE.Visualization;
-using Artech.Architecture.Common.Design.Scaffolding;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
 using Artech.Common.Framework;
 using Artech.Common.Framework.Commands;
-using Artech.Common.Util;
 using Artech.Common.Properties;
-using Artech.Common.Services;
 using Artech.Common.Helpers;
 using Artech.Common.Diagnostics;
 
 using Artech.Udm.Framework;
-using Artech.Udm.Framework.Expressions;
 using Artech.Udm.Framework.References;
 
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Parts.WebForm;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Objects.Events;
 using Artech.Genexus.Common.CustomTypes;
 
-using Jalnora.SELDAZO.Common.Services;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.GXEditors;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.SELDAZO.Common.Theme;
-using Jalnora.SELDAZO.Common.Theme.Entities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Definition;
 using Artech.Packages.Patterns.Objects;
 
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.PatternAPILogica;
-using GarmeLin.K2B.Common.Types;
+using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.K2B.Common.Helpers.Arg_Par;
-using GarmeLin.K2B.Common.Help;
 using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Item;
 
 using LanviRa.Utils;
 
 using GarmeLin.GarroTix.Helpers;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters;
-using GarmeLin.WorkWithDevices;
+using Artech.Packages.Patterns.WorkWithDevices;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.Common.Report;
-using Artech.Architecture.BE.Visualization.Helpers;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
 
@@ -237,7 +222,7 @@ namespace GarmeLin.GarroTix
 
 		#region TitleAtt
 
-		private Jalnora.Genexus.Common.Objects.Attribute m_TitleAtt = null;
+		private Artech.Genexus.Common.Objects.Attribute m_TitleAtt = null;
 		private KBObjectReference m_TitleAttReference = null;
 		private bool m_IsTitleAttDefault = true;
 		#endregion TitleAtt
@@ -275,7 +260,7 @@ namespace GarmeLin.GarroTix
 
 		#region RelatedTransaction
 
-		private Jalnora.Genexus.Common.Objects.Transaction m_RelatedTransaction = null;
+		private Artech.Genexus.Common.Objects.Transaction m_RelatedTransaction = null;
 		private KBObjectReference m_RelatedTransactionReference = null;
 		private bool m_IsRelatedTransactionDefault = true;
 		#endregion RelatedTransaction
@@ -291,28 +276,28 @@ namespace GarmeLin.GarroTix
 
 		#region LayoutObject
 
-		private Jalnora.Genexus.Common.Objects.WebPanel m_LayoutObject = null;
+		private Artech.Genexus.Common.Objects.WebPanel m_LayoutObject = null;
 		private KBObjectReference m_LayoutObjectReference = null;
 		private bool m_IsLayoutObjectDefault = true;
 		#endregion LayoutObject
 
 		#region MasterDetailLayoutObject
 
-		private Jalnora.Genexus.Common.Objects.WebPanel m_MasterDetailLayoutObject = null;
+		private Artech.Genexus.Common.Objects.WebPanel m_MasterDetailLayoutObject = null;
 		private KBObjectReference m_MasterDetailLayoutObjectReference = null;
 		private bool m_IsMasterDetailLayoutObjectDefault = true;
 		#endregion MasterDetailLayoutObject
 
 		#region ResponsiveLayoutObject
 
-		private Jalnora.Genexus.Common.Objects.WebPanel m_ResponsiveLayoutObject = null;
+		private Artech.Genexus.Common.Objects.WebPanel m_ResponsiveLayoutObject = null;
 		private KBObjectReference m_ResponsiveLayoutObjectReference = null;
 		private bool m_IsResponsiveLayoutObjectDefault = true;
 		#endregion ResponsiveLayoutObject
 
 		#region MasterDetailResponsiveLayoutObject
 
-		private Jalnora.Genexus.Common.Objects.WebPanel m_MasterDetailResponsiveLayoutObject = null;
+		private Artech.Genexus.Common.Objects.WebPanel m_MasterDetailResponsiveLayoutObject = null;
 		private KBObjectReference m_MasterDetailResponsiveLayoutObjectReference = null;
 		private bool m_IsMasterDetailResponsiveLayoutObjectDefault = true;
 		#endregion MasterDetailResponsiveLayoutObject
@@ -506,7 +491,7 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Read from extended properties on load.
 		/// </summary>
-		public Jalnora.Genexus.Common.CustomTypes.UniqueType Unique { get; set; }
+		public Artech.Genexus.Common.CustomTypes.UniqueType Unique { get; set; }
 		/// <summary>
 		/// Set only on load.
 		/// </summary>
@@ -1256,7 +1241,7 @@ namespace GarmeLin.GarroTix
 						// used, and the property name depends on whether responsive generation is
 						// active. With no theme anywhere, the property is reset to its default.
 						if (this.Instance.Theme != null)
-							wpKBObj.SetPropertyValue("Theme", new Jalnora.Genexus.Common.CustomTypes.ThemeWebReference(this.Instance.Theme.Key));
+							wpKBObj.SetPropertyValue("Theme", new Artech.Genexus.Common.CustomTypes.ThemeWebReference(this.Instance.Theme.Key));
 						else
 						{
 							// The settings property that holds the theme differs between
@@ -1265,7 +1250,7 @@ namespace GarmeLin.GarroTix
 																		? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name
 																		: "Theme";
 							if (generalSettings.GetPropertyValue<KBObjectReference>(generalSettingsThemeProperty) != null)
-								wpKBObj.SetPropertyValue("Theme", new Jalnora.Genexus.Common.CustomTypes.ThemeWebReference(generalSettings.GetPropertyValue<KBObjectReference>(generalSettingsThemeProperty).EntityKey));
+								wpKBObj.SetPropertyValue("Theme", new Artech.Genexus.Common.CustomTypes.ThemeWebReference(generalSettings.GetPropertyValue<KBObjectReference>(generalSettingsThemeProperty).EntityKey));
 							else
 								wpKBObj.GetPropertyDefinition("Theme").ResetValue(kbObject);
 						}
@@ -1663,7 +1648,7 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Gets the component Title Att.
 		/// </summary>
-		public override Jalnora.Genexus.Common.Objects.Attribute GetTitleAttribute()
+		public override Artech.Genexus.Common.Objects.Attribute GetTitleAttribute()
 		{
 			return this.TitleAtt;
 		}
@@ -1701,7 +1686,7 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Gets the current Genexus Transaction
 		/// </summary>
-		public override Jalnora.Genexus.Common.Objects.Transaction GetRelatedTransaction()
+		public override Artech.Genexus.Common.Objects.Transaction GetRelatedTransaction()
 		{
 			return this.RelatedTransaction;
 		}
@@ -2352,14 +2337,14 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Gets or sets the value of the "Title Att" element.
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.Attribute TitleAtt
+		public Artech.Genexus.Common.Objects.Attribute TitleAtt
 		{
 			get
 			{
 				// Lazy resolution caches the object after the first lookup. A reference that no
 				// longer resolves keeps returning null and is looked up again on each access.
 				if (m_TitleAtt == null && m_TitleAttReference != null)
-					m_TitleAtt = (Jalnora.Genexus.Common.Objects.Attribute)m_TitleAttReference.GetKBObject(Instance.Model);
+					m_TitleAtt = (Artech.Genexus.Common.Objects.Attribute)m_TitleAttReference.GetKBObject(Instance.Model);
 				return this.m_TitleAtt;
 			}
 			set
@@ -2409,13 +2394,13 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Gets or sets the value of the "Icon" element.
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.Image Icon
+		public Artech.Genexus.Common.Objects.Image Icon
 		{
 			get
 			{
 				// Cached after the first lookup.
 				if (m_Icon == null && m_IconReference != null)
-					m_Icon = (Jalnora.Genexus.Common.Objects.Image)m_IconReference.GetKBObject(Instance.Model);
+					m_Icon = (Artech.Genexus.Common.Objects.Image)m_IconReference.GetKBObject(Instance.Model);
 				return this.m_Icon;
 			}
 			set
@@ -2447,13 +2432,13 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Gets or sets the value of the "Related Transaction" element.
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.Transaction RelatedTransaction
+		public Artech.Genexus.Common.Objects.Transaction RelatedTransaction
 		{
 			get
 			{
 				// Cached after the first lookup.
 				if (m_RelatedTransaction == null && m_RelatedTransactionReference != null)
-					m_RelatedTransaction = (Jalnora.Genexus.Common.Objects.Transaction)m_RelatedTransactionReference.GetKBObject(Instance.Model);
+					m_RelatedTransaction = (Artech.Genexus.Common.Objects.Transaction)m_RelatedTransactionReference.GetKBObject(Instance.Model);
 				return this.m_RelatedTransaction;
 			}
 			set
@@ -2525,13 +2510,13 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Gets or sets the value of the "LayoutObject" element.
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.WebPanel LayoutObject
+		public Artech.Genexus.Common.Objects.WebPanel LayoutObject
 		{
 			get
 			{
 				// Cached after the first lookup.
 				if (m_LayoutObject == null && m_LayoutObjectReference != null)
-					m_LayoutObject = (Jalnora.Genexus.Common.Objects.WebPanel)m_LayoutObjectReference.GetKBObject(Instance.Model);
+					m_LayoutObject = (Artech.Genexus.Common.Objects.WebPanel)m_LayoutObjectReference.GetKBObject(Instance.Model);
 				return this.m_LayoutObject;
 			}
 			set
@@ -2563,13 +2548,13 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Gets or sets the value of the "Master Detail LayoutObject" element.
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.WebPanel MasterDetailLayoutObject
+		public Artech.Genexus.Common.Objects.WebPanel MasterDetailLayoutObject
 		{
 			get
 			{
 				// Cached after the first lookup.
 				if (m_MasterDetailLayoutObject == null && m_MasterDetailLayoutObjectReference != null)
-					m_MasterDetailLayoutObject = (Jalnora.Genexus.Common.Objects.WebPanel)m_MasterDetailLayoutObjectReference.GetKBObject(Instance.Model);
+					m_MasterDetailLayoutObject = (Artech.Genexus.Common.Objects.WebPanel)m_MasterDetailLayoutObjectReference.GetKBObject(Instance.Model);
 				return this.m_MasterDetailLayoutObject;
 			}
 			set
@@ -2601,13 +2586,13 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Gets or sets the value of the "Responsive LayoutObject" element.
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.WebPanel ResponsiveLayoutObject
+		public Artech.Genexus.Common.Objects.WebPanel ResponsiveLayoutObject
 		{
 			get
 			{
 				// Cached after the first lookup.
 				if (m_ResponsiveLayoutObject == null && m_ResponsiveLayoutObjectReference != null)
-					m_ResponsiveLayoutObject = (Jalnora.Genexus.Common.Objects.WebPanel)m_ResponsiveLayoutObjectReference.GetKBObject(Instance.Model);
+					m_ResponsiveLayoutObject = (Artech.Genexus.Common.Objects.WebPanel)m_ResponsiveLayoutObjectReference.GetKBObject(Instance.Model);
 				return this.m_ResponsiveLayoutObject;
 			}
 			set
@@ -2639,13 +2624,13 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Gets or sets the value of the "Master Detail Responsive LayoutObject" element.
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.WebPanel MasterDetailResponsiveLayoutObject
+		public Artech.Genexus.Common.Objects.WebPanel MasterDetailResponsiveLayoutObject
 		{
 			get
 			{
 				// Cached after the first lookup.
 				if (m_MasterDetailResponsiveLayoutObject == null && m_MasterDetailResponsiveLayoutObjectReference != null)
-					m_MasterDetailResponsiveLayoutObject = (Jalnora.Genexus.Common.Objects.WebPanel)m_MasterDetailResponsiveLayoutObjectReference.GetKBObject(Instance.Model);
+					m_MasterDetailResponsiveLayoutObject = (Artech.Genexus.Common.Objects.WebPanel)m_MasterDetailResponsiveLayoutObjectReference.GetKBObject(Instance.Model);
 				return this.m_MasterDetailResponsiveLayoutObject;
 			}
 			set
@@ -3525,8 +3510,8 @@ namespace GarmeLin.GarroTix
 			// until LoadFrom has run at least once.
 			m_element = element;
 			ComponentPosition = ComponentPositionProperty.Instance.GetValue(element.Attributes);
-			GenerateRecordCountTextblock = GarmeLin.K2B.Common.PropertyDefinitions.GenerateRecordCountTextblockProperty.Instance.GetValue(element.Attributes);
-			RecordCountCaption = GarmeLin.K2B.Common.PropertyDefinitions.RecordCountCaptionProperty.Instance.GetValue(element.Attributes);
+			GenerateRecordCountTextblock = GarmeLin.SELDAZO.Common.PropertyDefinitions.GenerateRecordCountTextblockProperty.Instance.GetValue(element.Attributes);
+			RecordCountCaption = GarmeLin.SELDAZO.Common.PropertyDefinitions.RecordCountCaptionProperty.Instance.GetValue(element.Attributes);
 		}
 		#endregion LoadFrom
 

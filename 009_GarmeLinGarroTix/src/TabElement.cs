@@ -6,12 +6,11 @@ using System.Globalization;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
 using Artech.Common.Properties;
-using Artech.Common.Util;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
@@ -428,7 +427,7 @@ namespace GarmeLin.GarroTix
 
             // Children whose name matches no case are silently skipped. They are therefore dropped
             // on the next save.
-            foreach (Jalnora.Packages.Patterns.Objects.PatternInstanceElement child in element.Children)
+            foreach (Artech.Packages.Patterns.Objects.PatternInstanceElement child in element.Children)
             {
                 switch (child.Name)
                 {

@@ -1,9 +1,9 @@
 using System;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 
@@ -220,7 +220,7 @@ namespace GarmeLin.GarroTix
 						return this.Tabs[ind].GetElement(path);
 					break;
 				default:
-					throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", childElementName, this.GetType()));
+					throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", childElementName, this.GetType()));
 			}
 			return null;
 		}

@@ -1,13 +1,13 @@
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using Artech.Packages.Patterns.Objects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Packages.Patterns;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Packages.Patterns;
+using Artech.Architecture.Common.Objects;
 using System.Globalization;
 
 namespace GarmeLin.GarroTix
@@ -63,7 +63,7 @@ namespace GarmeLin.GarroTix
         }
 
 
-        IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+        IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
         {
             get
             {
@@ -410,7 +410,7 @@ namespace GarmeLin.GarroTix
         }
 
 
-        IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+        IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
         {
             get
             {

@@ -5,7 +5,7 @@ using Artech.Common.Helpers;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using System.Diagnostics.CodeAnalysis;
 
 
@@ -352,7 +352,7 @@ namespace GarmeLin.GarroTix
       /// Loading resets everything through Initialize, then takes each value and its default flag
       /// from the element's attributes.
       /// </summary>
-      internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+      internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
       {
          InternalPath = element.InternalPath;
          if (element == null)
@@ -361,7 +361,7 @@ namespace GarmeLin.GarroTix
 
 
          if (element.Type != "TabularModes")
-            throw new Jalnora.Packages.Patterns.PatternInstanceException(
+            throw new Artech.Packages.Patterns.PatternInstanceException(
                   System.String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'",
                                        this.GetType().FullName,
                                        "TabularModes"));
@@ -388,13 +388,13 @@ namespace GarmeLin.GarroTix
 
       }
 
-      internal void SaveTo(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+      internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
       {
          if (element == null)
             throw new System.ArgumentNullException("element");
 
          if (element.Type != "TabularModes")
-            throw new Jalnora.Packages.Patterns.PatternInstanceException(
+            throw new Artech.Packages.Patterns.PatternInstanceException(
                   System.String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'",
                                        this.GetType().FullName,
                                        "TabularModes"));
@@ -423,7 +423,7 @@ namespace GarmeLin.GarroTix
 
       }
 
-      private void SaveAttribute(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element, System.String attName,
+      private void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, System.String attName,
                                  System.Object attValue, System.Boolean isAttDefault)
       {
          //Characterization cannot be attempted if the element does not yet exist                                 
@@ -467,7 +467,7 @@ namespace GarmeLin.GarroTix
          {
             System.String path0 = path[0];
 
-            throw new Jalnora.Packages.Patterns.PatternInstanceException(System.String.Format("Child '{0}' not found in '{1}'.", path0, this.GetType()));
+            throw new Artech.Packages.Patterns.PatternInstanceException(System.String.Format("Child '{0}' not found in '{1}'.", path0, this.GetType()));
          }
       }
 

@@ -22,10 +22,8 @@ using Jalnora.SELDAZO.Common;
 using Artech.Common;
 using LanviRa.Utils;
 using Artech.Genexus.Common.Entities;
-using Jalnora.SELDAZO.Common.Handlers;
-using Jalnora.SELDAZO.Common.Properties;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Architecture.UI.Framework.Services;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
@@ -1372,7 +1370,7 @@ namespace GarmeLin.GarroTix
                 {
                     image.Save();
                 }
-                catch (Jalnora.Udm.Framework.Exceptions.EntityInvalidNameException)
+                catch (Artech.Udm.Framework.Exceptions.EntityInvalidNameException)
                 {
                     KBObjectDescriptor descriptor = KBObjectDescriptor.Get(image.Type);
                     image.Name = descriptor.Provider.GetDefaultName(image.Model, descriptor);

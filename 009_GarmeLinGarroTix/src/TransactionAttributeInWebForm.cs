@@ -1,5 +1,4 @@
 using System;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
@@ -10,7 +9,7 @@ using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {
@@ -118,7 +117,7 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute Attribute
+		public Artech.Genexus.Common.Objects.Attribute Attribute
 		{
 			get
 			{
@@ -126,7 +125,7 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute GetAttribute()
+		public Artech.Genexus.Common.Objects.Attribute GetAttribute()
 		{
 			return _trnAttribute.Attribute;
 		}

@@ -29,7 +29,7 @@ namespace GarmeLin.GarroTix
 	/// <seealso cref="IGarroTixInstanceElement"/>
 	/// <seealso cref="GarroTixInstance"/>
 	/// <seealso cref="WorkWithElement"/>
-	public partial class TransactionElement : IGarroTixInstanceElement, GarmeLin.K2B.Common.IK2BInstanceElement, GarmeLin.K2B.Common.ISetProperties, IEnumerable<IGarroTixInstanceElement>
+	public partial class TransactionElement : IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement, GarmeLin.SELDAZO.Common.ISetProperties, IEnumerable<IGarroTixInstanceElement>
 	{
     #region Provisional contents.
 
@@ -197,7 +197,7 @@ namespace GarmeLin.GarroTix
     /// This explicit implementation tolerates a null parent and returns null. The public Instance
     /// property casts the parent without a check and fails when it is null.
     /// </summary>
-    GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance { get { return ((GarmeLin.K2B.Common.IK2BInstanceElement)Parent)?.Instance; } }
+    GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance { get { return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)Parent)?.Instance; } }
 
 
     /// <summary>
@@ -233,7 +233,7 @@ namespace GarmeLin.GarroTix
       get { return Parent; }
     }
 
-    GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+    GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
     {
       get { return Parent; }
     }
@@ -242,7 +242,7 @@ namespace GarmeLin.GarroTix
     /// Returns the typed Clone so that a copy made through the interface is still a
     /// TransactionElement.
     /// </summary>
-    GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+    GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
     {
       return Clone();
     }

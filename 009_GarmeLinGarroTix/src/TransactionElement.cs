@@ -110,12 +110,12 @@ namespace GarmeLin.GarroTix
 			List<string> variables = new List<string>();
 			foreach (VariableDefinition variable in ActivityLog.Variables(ActivityLogValue))
 			{
-				variables.Add(Jalnora.Genexus.Common.Helpers.Variables.Sdt(variable.NameNoAmp, variable.Datatype));
+				variables.Add(Artech.Genexus.Common.Helpers.Variables.Sdt(variable.NameNoAmp, variable.Datatype));
 			}
 
 			// The key variables take the key attributes' names so that the Parm rule built by
 			// GenerateSearchViewerRulesCode can refer to them as &Name.
-			variables.AddRange(this.Transaction.Structure.Root.PrimaryKey.ConvertAll(trnAtt => Jalnora.Genexus.Common.Helpers.Variables.BasedOnAttribute(trnAtt.Name, (Jalnora.Genexus.Common.Objects.Attribute)trnAtt)));
+			variables.AddRange(this.Transaction.Structure.Root.PrimaryKey.ConvertAll(trnAtt => Artech.Genexus.Common.Helpers.Variables.BasedOnAttribute(trnAtt.Name, (Artech.Genexus.Common.Objects.Attribute)trnAtt)));
 			
             return String.Join(Environment.NewLine, variables);
 		}
@@ -203,7 +203,7 @@ namespace GarmeLin.GarroTix
 			else
 			{
 				sb.AppendLine($"&{SearchResultTitleVarName} = \"{this.Transaction.Name}\"");
-				Jalnora.Architecture.Common.Services.CommonServices.Output.AddWarningLine(string.Format(Messages.EntityServicesTransactionSearchableWithNoDA, this.Transaction.Name));
+				Artech.Architecture.Common.Services.CommonServices.Output.AddWarningLine(string.Format(Messages.EntityServicesTransactionSearchableWithNoDA, this.Transaction.Name));
 			}
 
 			// The rules below decide the image. ObjectOnly uses the attribute whenever one is set.
@@ -271,14 +271,14 @@ namespace GarmeLin.GarroTix
 		public string GenerateGetSearchDataVariables()
 		{
 			StringBuilder sb = new StringBuilder();
-			sb.Append(Jalnora.Genexus.Common.Helpers.Variables.BasedOnDomain(SearchResultTitleVarName, "K2BDescription"));
-			sb.Append(Jalnora.Genexus.Common.Helpers.Variables.BasedOnDomain(SearchResultDescriptionVarName, "K2BSesData"));
-			sb.Append(Jalnora.Genexus.Common.Helpers.Variables.Extended(SearchResultImageVarName, SearchResultImageVarName, "Image"));
-			sb.Append(Jalnora.Genexus.Common.Helpers.Variables.Extended(SearchResultVarName, "SearchResultItem", "SearchResultItem"));
+			sb.Append(Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(SearchResultTitleVarName, "K2BDescription"));
+			sb.Append(Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(SearchResultDescriptionVarName, "K2BSesData"));
+			sb.Append(Artech.Genexus.Common.Helpers.Variables.Extended(SearchResultImageVarName, SearchResultImageVarName, "Image"));
+			sb.Append(Artech.Genexus.Common.Helpers.Variables.Extended(SearchResultVarName, "SearchResultItem", "SearchResultItem"));
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.Helpers.VariablesHelper.BusinessComponent(GetBusinessComponentVariableName(), this.Transaction));
 			// The search criteria variable is a VARCHAR of length 150, so longer criteria passed
 			// to the HTML preview are cut to that size.
-			sb.Append(Jalnora.Genexus.Common.Helpers.Variables.Basic(SearchCriteriaVarName, SearchCriteriaVarName, eDBType.VARCHAR, 150));
+			sb.Append(Artech.Genexus.Common.Helpers.Variables.Basic(SearchCriteriaVarName, SearchCriteriaVarName, eDBType.VARCHAR, 150));
 			
             return sb.ToString();	
 		}

@@ -7,8 +7,6 @@ using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Artech.Genexus.Common;
-using Jalnora.SELDAZO.Common.Logging;
-using Jalnora.SELDAZO.Common.Collections;
 using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Common.Diagnostics;
@@ -16,7 +14,7 @@ using Artech.Common;
 using System.Linq;
 using Artech.Common.Exceptions;
 using Artech.Common.Properties;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix
 {
@@ -31,19 +29,19 @@ namespace GarmeLin.GarroTix
 		public Jalnora.SELDAZO.Common.ComponentPosition ComponentPosition;
 
 		protected string m_ElementName;
-		private Jalnora.Genexus.Common.Objects.WebPanel m_Gxobject;
+		private Artech.Genexus.Common.Objects.WebPanel m_Gxobject;
 		private KBObjectReference m_GxobjectReference;
 		private bool m_IsGxobjectDefault;
 		private string m_Code;
 		private bool m_IsCodeDefault;
 		private string m_Description;
 		private bool m_IsDescriptionDefault;
-		private Jalnora.Genexus.Common.Objects.Attribute m_TitleAtt;
+		private Artech.Genexus.Common.Objects.Attribute m_TitleAtt;
 		private KBObjectReference m_TitleAttReference;
 		private bool m_IsTitleAttDefault;
 		private string m_TitleValue;
 		private bool m_IsTitleValueDefault;
-		private Jalnora.Genexus.Common.Objects.Image m_Icon;
+		private Artech.Genexus.Common.Objects.Image m_Icon;
 		private KBObjectReference m_IconReference;
 		private bool m_IsIconDefault;
 		private string m_Condition;
@@ -88,11 +86,11 @@ namespace GarmeLin.GarroTix
 			return this.TitleValue;
 		}
 
-		public override Jalnora.Genexus.Common.Objects.Image GetComponentIconImage()
+		public override Artech.Genexus.Common.Objects.Image GetComponentIconImage()
 		{
 			return this.Icon;
 		}
-		public override Jalnora.Genexus.Common.Objects.Attribute GetTitleAttribute()
+		public override Artech.Genexus.Common.Objects.Attribute GetTitleAttribute()
 		{
 			return this.TitleAtt;
 		}
@@ -185,7 +183,7 @@ namespace GarmeLin.GarroTix
 			var argsProcessed = new BaseCollection<IValue>();
 			foreach (ArgumentElement argument in this.Arguments.Arguments)
 			{
-				var att = Jalnora.Genexus.Common.Objects.Attribute.Get(Instance.Model, argument.Value);
+				var att = Artech.Genexus.Common.Objects.Attribute.Get(Instance.Model, argument.Value);
 				ArgumentElement newArg = new ArgumentElement();
 				if (att != null)
 				{
@@ -303,14 +301,14 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// ENGLISH: gxobject [] EN
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.WebPanel Gxobject
+		public Artech.Genexus.Common.Objects.WebPanel Gxobject
 		{
 			get
 			{
 				// The object is resolved from its reference on first read and then cached; this
 				// needs Instance, and so Parent, to be set.
 				if (m_Gxobject == null && m_GxobjectReference != null)
-					m_Gxobject = (Jalnora.Genexus.Common.Objects.WebPanel)m_GxobjectReference.GetKBObject(Instance.Model);
+					m_Gxobject = (Artech.Genexus.Common.Objects.WebPanel)m_GxobjectReference.GetKBObject(Instance.Model);
 				return m_Gxobject;
 			}
 			set
@@ -352,14 +350,14 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// ENGLISH: Title att EN
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.Attribute TitleAtt
+		public Artech.Genexus.Common.Objects.Attribute TitleAtt
 		{
 			get
 			{
 				// Resolved lazily from the stored reference and cached, like Gxobject; this needs
 				// Parent to be set.
 				if (m_TitleAtt == null && m_TitleAttReference != null)
-					m_TitleAtt = (Jalnora.Genexus.Common.Objects.Attribute)m_TitleAttReference.GetKBObject(Instance.Model);
+					m_TitleAtt = (Artech.Genexus.Common.Objects.Attribute)m_TitleAttReference.GetKBObject(Instance.Model);
 				return m_TitleAtt;
 			}
 			set
@@ -387,14 +385,14 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// ENGLISH: Icon EN
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.Image Icon
+		public Artech.Genexus.Common.Objects.Image Icon
 		{
 			get
 			{
 				// Resolved lazily from the stored reference and cached, like Gxobject; this needs
 				// Parent to be set.
 				if (m_Icon == null && m_IconReference != null)
-					m_Icon = (Jalnora.Genexus.Common.Objects.Image)m_IconReference.GetKBObject(Instance.Model);
+					m_Icon = (Artech.Genexus.Common.Objects.Image)m_IconReference.GetKBObject(Instance.Model);
 				return m_Icon;
 			}
 			set
@@ -720,7 +718,7 @@ namespace GarmeLin.GarroTix
 					}
 					break;
 				default:
-					throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", name, this.GetType()));
+					throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", name, this.GetType()));
 			}
 			return null;
 		}

@@ -7,26 +7,20 @@ using Artech.Packages.Patterns.Conditions;
 using Artech.Packages.Patterns.Actions;
 using Artech.Packages.Patterns.DataProvider;
 using Artech.Architecture.BL;
-using Artech.Architecture.UI.Framework.EditingObjects;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common;
-using Artech.Architecture.BL.PropertyViewers;
 using Artech.Architecture.UI.Framework;
-using Artech.Architecture.Common.Properties;
-using Artech.Architecture.Common.Categories;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Collections;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Udm.Framework;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.Helpers;
 using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.GarroTix;
-using GarmeLin.GarroTix.DataProvider;
 using LanviRa;
 
 namespace GarmeLin.GarroTix
@@ -1019,7 +1013,7 @@ namespace GarmeLin.GarroTix
 		#endregion
 
 		#region CommonVariable methods implementation
-		public override Jalnora.Genexus.Common.ITypedObject GetTypeInfo()
+		public override Artech.Genexus.Common.ITypedObject GetTypeInfo()
 		{
 			return TypeInfo;
 		}
@@ -1054,7 +1048,7 @@ namespace GarmeLin.GarroTix
 			return ILink;
 		}
 
-		public override GarmeLin.K2B.Common.CommonElements.CommonControlInfo GetControlInfo()
+		public override GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo GetControlInfo()
 		{
 			return this.ControlInfo;
 		}

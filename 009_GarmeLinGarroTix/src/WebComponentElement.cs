@@ -5,8 +5,8 @@ using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using System;
 using System.Globalization;
 

@@ -1,13 +1,11 @@
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
-using Artech.Common.Framework.Resources;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.ObjectDesigner;
 using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using System.Collections.Generic;

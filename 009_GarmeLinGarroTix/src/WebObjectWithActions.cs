@@ -53,7 +53,7 @@ namespace GarmeLin.GarroTix
             if (activityLogValue == ActivityLogValue.Yes || (actions != null && actions.Any(x=>x.ActivityLogValue == ActivityLogValue.Yes)))
             {
                 foreach (VariableDefinition var in ActivityLog.Variables())
-                    varDefinitions.AddVariable(var.NameNoAmp, Jalnora.Genexus.Common.Helpers.Variables.Sdt(var.NameNoAmp, var.Datatype));
+                    varDefinitions.AddVariable(var.NameNoAmp, Artech.Genexus.Common.Helpers.Variables.Sdt(var.NameNoAmp, var.Datatype));
             }
         }
 

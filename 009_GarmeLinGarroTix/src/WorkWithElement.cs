@@ -17,7 +17,6 @@ using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers;
-using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.GarroTix.Helpers;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
@@ -57,7 +56,7 @@ namespace GarmeLin.GarroTix
 
 		protected ReportObject _reportHelper;
 
-		private Jalnora.Packages.Patterns.Objects.PatternInstanceElement m_element;
+		private Artech.Packages.Patterns.Objects.PatternInstanceElement m_element;
 
 		public const string DescriptionTextblockControlName = "PgmDescriptorTextBlock";
 
@@ -157,7 +156,7 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// The form's object is the related transaction rather than the generated panel.
 		/// </summary>
-		Jalnora.Architecture.Common.Objects.KBObject IForm.KBObject
+		Artech.Architecture.Common.Objects.KBObject IForm.KBObject
 		{
 			get
 			{
@@ -173,7 +172,7 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		Jalnora.Architecture.Common.Objects.KBModel IForm.Model
+		Artech.Architecture.Common.Objects.KBModel IForm.Model
 		{
 			get
 			{
@@ -1027,7 +1026,7 @@ namespace GarmeLin.GarroTix
 		/// SDT or web panel branches. The permission prefix step at the end runs for every object
 		/// kind, including export ones.
 		/// </summary>
-		public void SetProperties(Jalnora.Architecture.Common.Objects.KBObject kbObject, PatternObject patternObject, SELDAZOGeneralSettings generalSettings)
+		public void SetProperties(Artech.Architecture.Common.Objects.KBObject kbObject, PatternObject patternObject, SELDAZOGeneralSettings generalSettings)
 		{
 			// A null object is rejected before any property is touched.
 			if (kbObject == null)
@@ -1132,7 +1131,7 @@ namespace GarmeLin.GarroTix
 		/// a previous explicit one. The element's own master page is written only when it differs
 		/// from that default. Without its own master page, the layout's master page is used.
 		/// </summary>
-		private void SetMasterPageInWorkWith(Jalnora.Genexus.Common.Objects.WebPanel ww)
+		private void SetMasterPageInWorkWith(Artech.Genexus.Common.Objects.WebPanel ww)
 		{
 			ww.ResetProperty("MasterPage");
 			WebPanelReference a = ww.GetPropertyValue<WebPanelReference>("MasterPage");
@@ -2320,7 +2319,7 @@ namespace GarmeLin.GarroTix
 		/// first, so any child section missing from the data stays null. The exception is modes,
 		/// which Initialize always recreates. Child names not listed in the switch are ignored.
 		/// </summary>
-		internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			// InternalPath is assigned here, before the null check on element.
 			InternalPath = element.InternalPath;
@@ -2382,7 +2381,7 @@ namespace GarmeLin.GarroTix
 			m_IsAllowGridViewPersistenceDefault = element.Attributes.IsPropertyDefault("allowGridViewPersistence");
 			// Each child is loaded before it is assigned, and assignment through the property sets
 			// its Parent to this element.
-			foreach (Jalnora.Packages.Patterns.Objects.PatternInstanceElement child in element.Children)
+			foreach (Artech.Packages.Patterns.Objects.PatternInstanceElement child in element.Children)
 			{
 				switch (child.Name)
 				{
@@ -2482,7 +2481,7 @@ namespace GarmeLin.GarroTix
 		/// Reads the extended properties that have no backing field or default flag. These are not
 		/// written by SaveTo, and Clone does not copy them.
 		/// </summary>
-		private void OnLoadedFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		private void OnLoadedFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			Unique = GarmeLin.SELDAZO.Common.ExtendProperties.UniqueProperty.Instance.GetValue(element.Attributes);
 			MasterPage = element.Attributes.GetPropertyValue<WebPanelReference>("MasterPageObject");
@@ -2496,7 +2495,7 @@ namespace GarmeLin.GarroTix
 		/// every child section is created anew and a null section simply leaves no child. The
 		/// serializing marker is set silently at the start and reset at the end, around all writes.
 		/// </summary>
-		internal void SaveTo(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			if (element == null)
 			{
@@ -2609,7 +2608,7 @@ namespace GarmeLin.GarroTix
 		/// Skips values still at their default, and null values. On the next load such a property
 		/// reads back its default rather than a stored copy.
 		/// </summary>
-		private void SaveAttribute(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
+		private void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
 		{
 			if (!isAttDefault && attValue != null)
 			{

@@ -6,11 +6,12 @@ using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.K2B.Common.Helpers.ObjectLayout;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.GarroTix.Helpers.ObjectLayoutHelper;
 
 namespace GarmeLin.GarroTix

@@ -13,7 +13,7 @@ using LanviRa.Utils;
 using Artech.Common.Exceptions;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
-using Helper = GarmeLin.K2B.Common.Helper;
+using Helper = GarmeLin.SELDAZO.Common.Helper;
 
 namespace GarmeLin.GarroTix
 {

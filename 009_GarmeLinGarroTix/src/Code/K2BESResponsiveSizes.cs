@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Packages.Patterns.Custom;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns.Specification;
-using GarmeLin.K2B.Common.CommonElements;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Specification;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix.Code
 {

@@ -13,25 +13,22 @@ using Artech.Genexus.Common;
 using Artech.Packages.Patterns.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.Common.Collections;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Genexus.Common.Objects;
 using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.ControlInfo;
 using Artech.Genexus.Common.CustomTypes;
 using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Common.Helpers;
 using LanviRa.Utils.PropertiesDefinition;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.ContentProperties;
-using GarmeLin.K2B.Common.Consts;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
-using GarmeLin.WorkWithDevices.Helpers;
-using Artech.Template.Base.Entities;
+using Artech.Packages.Patterns.WorkWithDevices.Helpers;
 using Artech.Packages.Patterns;
 
 namespace GarmeLin.GarroTix.Custom
@@ -1753,7 +1750,7 @@ namespace GarmeLin.GarroTix.Custom
 			}
 			if (fromVersion < new Version(13, 0) && toVersion >= new Version(13, 0))
 			{
-				GarmeLin.K2B.Common.VersionAdapterDescriptionResolver.ConvertDefaultDescriptions(instance);
+				GarmeLin.SELDAZO.Common.VersionAdapterDescriptionResolver.ConvertDefaultDescriptions(instance);
 				reSave = true;
 			}
 			if (fromVersion < new Version(13, 1) && toVersion >= new Version(13, 1))

@@ -2,16 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-using Jalnora.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Entities;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Architecture.Common.Objects;
+using Artech.Common;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Entities;
+using Artech.Genexus.Common.Objects;
 using GarmeLin.K2B.Common.Helpers;
-using Jalnora.Udm.Framework;
-using Jalnora.Packages.Patterns.Custom;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Udm.Framework;
+using Artech.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Objects;
 
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.Helpers;

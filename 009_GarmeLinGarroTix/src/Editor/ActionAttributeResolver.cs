@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Artech.Architecture.Common.Definitions;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 
-using Artech.Genexus.Common.Exceptions;
 using LanviRa.Utils;
 
 namespace GarmeLin.GarroTix.Editor
@@ -32,7 +30,7 @@ namespace GarmeLin.GarroTix.Editor
 
         protected string GetActionName(PatternInstanceElement element)
         {
-            return ((Jalnora.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("name");
+            return ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("name");
         }
 
         /// <summary>
@@ -57,7 +55,7 @@ namespace GarmeLin.GarroTix.Editor
                 if (parent.Type == "General" ||
                     parent.Type == "ParalelTransaction")
                 {
-                    settingsElement = GarroTixSettings.Get(model).StandardActions.FindTabularAction(((Jalnora.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("name"));
+                    settingsElement = GarroTixSettings.Get(model).StandardActions.FindTabularAction(((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("name"));
                     isInGridInterface = false;
                     break;
                 }
@@ -65,7 +63,7 @@ namespace GarmeLin.GarroTix.Editor
                 if (parent.Type == "WorkWith" ||
                      parent.Type == "SubWorkWith")
                 {
-                    settingsElement = GarroTixSettings.Get(model).StandardActions.FindAction(((Jalnora.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("name"));
+                    settingsElement = GarroTixSettings.Get(model).StandardActions.FindAction(((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("name"));
                     isInGridInterface = true;
                     break;
                 }
@@ -113,7 +111,7 @@ namespace GarmeLin.GarroTix.Editor
         }
     }
 
-    internal class ActionCaptionResolver  : SimpleActionAttributeResolver, Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver
+    internal class ActionCaptionResolver  : SimpleActionAttributeResolver, Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver
     {
         protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
         {
@@ -126,7 +124,7 @@ namespace GarmeLin.GarroTix.Editor
 
     }
 
-    internal class ActionImageResolver  : SimpleActionAttributeResolver, Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver
+    internal class ActionImageResolver  : SimpleActionAttributeResolver, Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver
     {
         protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
         {
@@ -137,7 +135,7 @@ namespace GarmeLin.GarroTix.Editor
             return null; 
         }
     }
-    internal class ActionDisabledImageResolver : SimpleActionAttributeResolver, Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver
+    internal class ActionDisabledImageResolver : SimpleActionAttributeResolver, Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver
     {
         protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
         {
@@ -149,7 +147,7 @@ namespace GarmeLin.GarroTix.Editor
         }
     }
 
-	internal class ActionTooltipResolver : SimpleActionAttributeResolver, Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver
+	internal class ActionTooltipResolver : SimpleActionAttributeResolver, Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver
     {
 		protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
         {
@@ -171,7 +169,7 @@ namespace GarmeLin.GarroTix.Editor
         }
     }
 
-    internal class AlternateTextActionResolver : SimpleActionAttributeResolver, Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver
+    internal class AlternateTextActionResolver : SimpleActionAttributeResolver, Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver
     {
         protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
         {
@@ -187,7 +185,7 @@ namespace GarmeLin.GarroTix.Editor
 
     }
     
-    internal class ActionImageClassResolver  : SimpleActionAttributeResolver, Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver
+    internal class ActionImageClassResolver  : SimpleActionAttributeResolver, Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver
     {
         protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
         {
@@ -200,7 +198,7 @@ namespace GarmeLin.GarroTix.Editor
         }
     }
 
-    internal class ActionButtonClassResolver : SimpleActionAttributeResolver, Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver
+    internal class ActionButtonClassResolver : SimpleActionAttributeResolver, Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver
     {
         protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
         {
@@ -213,7 +211,7 @@ namespace GarmeLin.GarroTix.Editor
         }
     }
     
-    internal class ActionColumnWidthResolver  : SimpleActionAttributeResolver, Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver, Jalnora.Common.Properties.IVisibleResolver
+    internal class ActionColumnWidthResolver  : SimpleActionAttributeResolver, Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver, Artech.Common.Properties.IVisibleResolver
     {
         protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
         {
@@ -233,7 +231,7 @@ namespace GarmeLin.GarroTix.Editor
         {
             // Non-standard actions and actions without a configured width fall back to the
             // model-wide image column width.
-            Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
+            Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
             return ((PropertiesObject)settings).GetPropertyValue<int>("ImageActionColumnWidth");
         }
 
@@ -242,14 +240,14 @@ namespace GarmeLin.GarroTix.Editor
             return new string[] { "layout", "name" };
         }
 
-        public bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+        public bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
         {
 			// Column width only matters for actions drawn inside grid rows.
 			return properties.GetPropertyValue<string>("layout") == "InGrid";
         }
     }
 
-    internal class ActionTargetResolver  : ActionAttributeResolver, Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver
+    internal class ActionTargetResolver  : ActionAttributeResolver, Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver
     {
         public bool GetDefaultValue(IPropertyBag properties, out object value)
         {
@@ -276,13 +274,13 @@ namespace GarmeLin.GarroTix.Editor
         }
     }
 
-    internal class RowSelectionResolver : SimpleActionAttributeResolver, Jalnora.Common.Properties.IVisibleResolver, Jalnora.Common.Properties.IResolver
+    internal class RowSelectionResolver : SimpleActionAttributeResolver, Artech.Common.Properties.IVisibleResolver, Artech.Common.Properties.IResolver
     {
         public override string[] GetDependencies()
         {
             return new string[] { "layout", "name" };
         }
-        public virtual bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+        public virtual bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
         {
 			// Row selection is hidden for in-grid actions, which already act on their own row.
 			return properties.GetPropertyValue<string>("layout") != "InGrid";
@@ -322,21 +320,21 @@ namespace GarmeLin.GarroTix.Editor
             return "None";
         }
     }
-    internal class VisibleWhenRowSelectionActiveResolver : Jalnora.Common.Properties.IVisibleResolver, Jalnora.Common.Properties.IResolver
+    internal class VisibleWhenRowSelectionActiveResolver : Artech.Common.Properties.IVisibleResolver, Artech.Common.Properties.IResolver
     {
         public string[] GetDependencies()
         {
             return new string[] { "layout", "rowSelection" };
         }
 
-        public bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+        public bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
         {
 			// Shown only when the action is outside the grid and actually selects rows.
 			return (properties.GetPropertyValue<string>("layout") != "InGrid") && (properties.GetPropertyValue<string>("rowSelection") != "None");            
         }
     }
 
-    internal class RowSelectionScopeResolver : Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver, Jalnora.Common.Properties.IVisibleResolver
+    internal class RowSelectionScopeResolver : Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver, Artech.Common.Properties.IVisibleResolver
     {
     
         public bool GetDefaultValue(IPropertyBag properties, out object value)
@@ -350,7 +348,7 @@ namespace GarmeLin.GarroTix.Editor
             return new string[] { "rowSelection" };
         }
 
-        public virtual bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+        public virtual bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
         {
             PatternInstanceElementAttributes paramAttri = ((PropertyManager)(properties)).Owner as PatternInstanceElementAttributes;
             // Scope matters only for multiple selection, and only when the grandparent element
@@ -372,7 +370,7 @@ namespace GarmeLin.GarroTix.Editor
         /// Combo actions sit one level deeper, so the persisted-rows flag is read from the
         /// great-grandparent; here a missing attribute throws instead of hiding the property.
         /// </summary>
-        public override bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+        public override bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
         {
             PatternInstanceElementAttributes paramAttri = ((PropertyManager)(properties)).Owner as PatternInstanceElementAttributes;
             return paramAttri.Element.Attributes["rowSelection"].ToString() == "Multiple" &&
@@ -385,7 +383,7 @@ namespace GarmeLin.GarroTix.Editor
         public static EntitySecurityNamePatternProperty Instance { get; } = new EntitySecurityNamePatternProperty();
         protected EntitySecurityNamePatternProperty() { DefaultResolver = new LocalDefaultResolver(); }
 
-        private class LocalDefaultResolver : ActionSecurityAttributeResolver, Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver
+        private class LocalDefaultResolver : ActionSecurityAttributeResolver, Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver
         {
             protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
             {
@@ -411,11 +409,11 @@ namespace GarmeLin.GarroTix.Editor
         /// Finds the transaction an action belongs to by climbing to the nearest interface element,
         /// or null if none is found.
         /// </summary>
-        protected Jalnora.Genexus.Common.Objects.Transaction GetRelatedTransactionForStandardAction(IPropertyBag properties)
+        protected Artech.Genexus.Common.Objects.Transaction GetRelatedTransactionForStandardAction(IPropertyBag properties)
         {
             PatternInstanceElement actionElement = GetPatternInstanceElement(properties);
             PatternInstanceElement parent = actionElement.Parent;
-            Jalnora.Genexus.Common.Objects.Transaction relatedTrn = null;
+            Artech.Genexus.Common.Objects.Transaction relatedTrn = null;
             while (parent != null && relatedTrn == null)
             {
                 switch (parent.Type)
@@ -424,14 +422,14 @@ namespace GarmeLin.GarroTix.Editor
                     case "WorkWith":
                         // Main interfaces belong to the transaction that owns the pattern
                         // instance.
-                        relatedTrn = ((KBObject)(actionElement.Instance)).Parent as Jalnora.Genexus.Common.Objects.Transaction;
+                        relatedTrn = ((KBObject)(actionElement.Instance)).Parent as Artech.Genexus.Common.Objects.Transaction;
                         break;
                     case "ParalelTransaction":
                     case "SubWorkWith":
                         // Parallel transactions and sub work-withs name their own transaction by
                         // reference; a missing reference throws here, and a non-transaction result
                         // leaves the loop climbing nothing, since parent is not advanced.
-                        relatedTrn = parent.Attributes.GetPropertyValue<KBObjectReference>("relatedTransactionReference").GetKBObject(((KBObject)(actionElement.Instance)).Model) as Jalnora.Genexus.Common.Objects.Transaction;
+                        relatedTrn = parent.Attributes.GetPropertyValue<KBObjectReference>("relatedTransactionReference").GetKBObject(((KBObject)(actionElement.Instance)).Model) as Artech.Genexus.Common.Objects.Transaction;
                         break;
                     default:
                         parent = parent.Parent;
@@ -456,7 +454,7 @@ namespace GarmeLin.GarroTix.Editor
         /// </summary>
         public bool IsVisible(IPropertyBag properties)
         {
-            PatternInstanceElement element = ((properties as Jalnora.Common.Properties.PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance.PatternPart.RootElement;
+            PatternInstanceElement element = ((properties as Artech.Common.Properties.PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance.PatternPart.RootElement;
             return properties.GetPropertyValue<string>("MoveToOverflowMenu") == "Never" &&
                     element.Attributes.GetPropertyValue<string>("webFormDefaults") == "Responsive Web Design";
         }
@@ -466,7 +464,7 @@ namespace GarmeLin.GarroTix.Editor
     /// Defaults cascade downward: large is true, medium follows large, small follows medium, extra
     /// small follows small, so one change propagates to smaller sizes.
     /// </summary>
-    internal class ActionShowInExtraSmallResolver : ShownInXResolver, Jalnora.Common.Properties.IVisibleResolver, Jalnora.Common.Properties.IResolver, Jalnora.Common.Properties.IDefaultResolver
+    internal class ActionShowInExtraSmallResolver : ShownInXResolver, Artech.Common.Properties.IVisibleResolver, Artech.Common.Properties.IResolver, Artech.Common.Properties.IDefaultResolver
     {
         public override string[] GetDependencies()
         {
@@ -486,7 +484,7 @@ namespace GarmeLin.GarroTix.Editor
         }
     }
 
-    internal class ActionShowInLargeResolver : ShownInXResolver, Jalnora.Common.Properties.IVisibleResolver, Jalnora.Common.Properties.IResolver, Jalnora.Common.Properties.IDefaultResolver
+    internal class ActionShowInLargeResolver : ShownInXResolver, Artech.Common.Properties.IVisibleResolver, Artech.Common.Properties.IResolver, Artech.Common.Properties.IDefaultResolver
     {
         protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
         {
@@ -499,7 +497,7 @@ namespace GarmeLin.GarroTix.Editor
         }
     }
 
-    internal class ActionShowInMediumResolver : ShownInXResolver, Jalnora.Common.Properties.IVisibleResolver, Jalnora.Common.Properties.IResolver, Jalnora.Common.Properties.IDefaultResolver
+    internal class ActionShowInMediumResolver : ShownInXResolver, Artech.Common.Properties.IVisibleResolver, Artech.Common.Properties.IResolver, Artech.Common.Properties.IDefaultResolver
     {
         public override string[] GetDependencies()
         {
@@ -517,7 +515,7 @@ namespace GarmeLin.GarroTix.Editor
         }
     }
 
-    internal class ActionShowInSmallResolver : ShownInXResolver, Jalnora.Common.Properties.IVisibleResolver, Jalnora.Common.Properties.IResolver, Jalnora.Common.Properties.IDefaultResolver
+    internal class ActionShowInSmallResolver : ShownInXResolver, Artech.Common.Properties.IVisibleResolver, Artech.Common.Properties.IResolver, Artech.Common.Properties.IDefaultResolver
     {
         protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
         {
@@ -535,9 +533,9 @@ namespace GarmeLin.GarroTix.Editor
         }
     }
 
-	internal class MoveToOverflowMenuValuesResolver : IValuesResolver, Jalnora.Common.Properties.IResolver, Jalnora.Common.Properties.IVisibleResolver, Jalnora.Common.Properties.IDefaultResolver
+	internal class MoveToOverflowMenuValuesResolver : IValuesResolver, Artech.Common.Properties.IResolver, Artech.Common.Properties.IVisibleResolver, Artech.Common.Properties.IDefaultResolver
 	{
-		public bool GetDefaultValue(global::Jalnora.Common.Properties.IPropertyBag properties, out object value)
+		public bool GetDefaultValue(global::Artech.Common.Properties.IPropertyBag properties, out object value)
 		{
 			value = "Never";
 			return true;
@@ -563,20 +561,20 @@ namespace GarmeLin.GarroTix.Editor
 			return name;
 		}
 
-		public IEnumerable<ValuesItem> GetValues(global::Jalnora.Common.Properties.IPropertyBag properties)
+		public IEnumerable<ValuesItem> GetValues(global::Artech.Common.Properties.IPropertyBag properties)
 		{
 			// Every overflow menu option is offered, using the same string as name and value.
 			return Jalnora.SELDAZO.Common.CommonGenerationHelpers.MoveToOverflowMenuValues.AllValues.Select((v) => new ValuesItem(v, v));
 		}
 
-		public bool IsVisible(global::Jalnora.Common.Properties.IPropertyBag properties)
+		public bool IsVisible(global::Artech.Common.Properties.IPropertyBag properties)
 		{
 			// Overflow menus exist only for in-grid actions.
 			return properties.GetPropertyValue<string>("layout") == "InGrid";
 		}
 	}
 
-	internal class ActionLayoutValuesResolver : SimpleActionAttributeResolver, IValuesResolver, Jalnora.Common.Properties.IResolver, Jalnora.Common.Properties.IDefaultResolver
+	internal class ActionLayoutValuesResolver : SimpleActionAttributeResolver, IValuesResolver, Artech.Common.Properties.IResolver, Artech.Common.Properties.IDefaultResolver
 	{
 		public string GetNameFromValue(object value)
 		{
@@ -593,11 +591,11 @@ namespace GarmeLin.GarroTix.Editor
 			return name;
 		}
 
-		public IEnumerable<ValuesItem> GetValues(global::Jalnora.Common.Properties.IPropertyBag properties)
+		public IEnumerable<ValuesItem> GetValues(global::Artech.Common.Properties.IPropertyBag properties)
 		{
 			// Offers only the regions the governing layout object declares; with no layout found
 			// the list is empty.
-			PatternInstanceElement element = ((properties as Jalnora.Common.Properties.PropertyManager).Owner as PatternInstanceElementAttributes).Element;
+			PatternInstanceElement element = ((properties as Artech.Common.Properties.PropertyManager).Owner as PatternInstanceElementAttributes).Element;
 			foreach (string v in GetAvailableRegionsFromLayout(element))
 			{
 				yield return new ValuesItem(v, v);
@@ -621,18 +619,18 @@ namespace GarmeLin.GarroTix.Editor
 						// layout object, so four combinations exist for WorkWith screens.
 						if (isRWD)
 						{
-							if (((Jalnora.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("EditMode") == "Master Detail")
-								layoutReference = ((Jalnora.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("MasterDetailResponsiveLayoutObjectReference");
+							if (((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("EditMode") == "Master Detail")
+								layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("MasterDetailResponsiveLayoutObjectReference");
 							else
-								layoutReference = ((Jalnora.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("ResponsiveLayoutObjectReference");
+								layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("ResponsiveLayoutObjectReference");
 
 						}
 						else
 						{
-							if (((Jalnora.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("EditMode") == "Master Detail")
-								layoutReference = ((Jalnora.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("MasterDetailLayoutObjectReference");
+							if (((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("EditMode") == "Master Detail")
+								layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("MasterDetailLayoutObjectReference");
 							else
-								layoutReference = ((Jalnora.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("LayoutObjectReference");
+								layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("LayoutObjectReference");
 						}
 						// A null reference property on an interface element keeps the loop running
 						// without advancing element, so it repeats on the same element.
@@ -641,9 +639,9 @@ namespace GarmeLin.GarroTix.Editor
 					case "EntityManager":
 					case "ParalelTransaction":
 						if (isRWD)
-							layoutReference = ((Jalnora.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("ResponsiveLayoutObjectReference");
+							layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("ResponsiveLayoutObjectReference");
 						else
-							layoutReference = ((Jalnora.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("LayoutObjectReference");
+							layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("LayoutObjectReference");
 						break;
 					default:
 						element = element.Parent;
@@ -664,7 +662,7 @@ namespace GarmeLin.GarroTix.Editor
 
 		internal override object GetNonStandardDefaultValue(IPropertyBag properties)
 		{
-			var actionElement = ((properties as Jalnora.Common.Properties.PropertyManager).Owner as PatternInstanceElementAttributes).Element;
+			var actionElement = ((properties as Artech.Common.Properties.PropertyManager).Owner as PatternInstanceElementAttributes).Element;
 			// Action groups default to the top right region; single non-standard actions default
 			// to the bottom.
 			if (actionElement.Type == "ActionGroup")
@@ -677,7 +675,7 @@ namespace GarmeLin.GarroTix.Editor
 	{
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			var settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
+			var settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
 
 			value = ((PropertiesObject)settings).GetPropertyValue<string>("AdvancedFiltersTitle");
 			// Returning false when the setting is absent tells the caller no default is available.
@@ -693,7 +691,7 @@ namespace GarmeLin.GarroTix.Editor
 	{
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			var settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
+			var settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
 
 			value = ((PropertiesObject)settings).GetPropertyValue<string>("AdvancedFiltersEmptyStateText");
 			return value != null;

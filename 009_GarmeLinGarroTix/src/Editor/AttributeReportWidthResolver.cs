@@ -1,12 +1,12 @@
 using System;
 
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Parts.Layout;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Parts.Layout;
+using Artech.Genexus.Common.CustomTypes;
 
 namespace GarmeLin.GarroTix.Editor
 {

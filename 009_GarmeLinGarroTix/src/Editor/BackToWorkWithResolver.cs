@@ -1,4 +1,3 @@
-using Artech.Common.Framework.Selection;
 using Artech.Common.Properties;
 using GarmeLin.K2B.Common;
 using Artech.Packages.Patterns.Objects;
@@ -7,12 +6,9 @@ using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Common.Diagnostics;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Common.UI;
 using Artech.Packages.Patterns.Wizards;
-using Artech.Common.Drawing;
 using Artech.Packages.Patterns.DefinitionManager;
 using Artech.Common.Framework.Commands;
-using SELDAZO.Packages.Editors.UI.Utility;
 
 namespace GarmeLin.GarroTix.Editor
 {

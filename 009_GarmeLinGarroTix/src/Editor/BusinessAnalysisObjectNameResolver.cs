@@ -4,21 +4,17 @@ using Artech.Common.Properties;
 
 using Artech.Common.Framework;
 using Artech.Architecture.Common;
-using Artech.Common.Framework.Selection;
 using Artech.Packages.Patterns.DefinitionManager;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns.Wizards;
 using Artech.Genexus.Common;
-using Artech.Common.IO;
 using System.Xml.XPath;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Diagnostics;
-using Artech.Genexus.Common.Entities.Patterns;
 using Artech.Udm.Framework;
 using Artech.Genexus.Common.Objects;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Collections;
-using Artech.Architecture.UI.Framework.ToolWindow;
 using Artech.Packages.Patterns;
 using Artech.Architecture.UI.Framework.Services
 	;

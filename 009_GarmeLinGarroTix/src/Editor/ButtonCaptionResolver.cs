@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.Common.Actions;
 using Jalnora.SELDAZO.Common.StandardAction;
 using Artech.Packages.Patterns.Objects;
 
@@ -14,7 +13,7 @@ namespace GarmeLin.GarroTix.Editor
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			string actionName = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Name;
-			var model = Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties);
+			var model = Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties);
 
 			value = null;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Artech.Architecture.Common.Objects.Types;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.StandardAction;

@@ -1,6 +1,5 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
-using Artech.Genexus.Common.Objects.Properties;
 using Artech.Genexus.Common.Parts.Layout;
 using Artech.Udm.Framework;
 using System.Collections.Generic;

@@ -1,11 +1,11 @@
 using System.Linq;
-using Artech.Common.Framework.Selection;
 using Artech.Common.Properties;
 using Artech.Architecture.Common.Objects;
 using Artech.Packages.Patterns.Objects;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.K2B.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -48,7 +48,7 @@ namespace GarmeLin.GarroTix.Editor
 
 			if (fltrElement != null)
 			{
-				Jalnora.Genexus.Common.Objects.Attribute att = base.BaseElement.Attributes["attribute"] as Jalnora.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute att = base.BaseElement.Attributes["attribute"] as Artech.Genexus.Common.Objects.Attribute;
 				if (att != null)
 				{
 					PatternInstanceElement newFltAttElem = fltrElement.Children.AddNewElement("filterAttribute");

@@ -3,7 +3,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Properties;
-using Artech.Common.UI;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Services;
@@ -37,7 +36,7 @@ namespace GarmeLin.GarroTix.Editor
 			info.Filter = TypedObjectKind.Attribute;
 			info.MultiSelection = true;
 			// A null result means the dialog was cancelled and nothing is added.
-			IList<object> attVarCollection = Jalnora.Genexus.Common.Services.GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(info);
+			IList<object> attVarCollection = Artech.Genexus.Common.Services.GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(info);
 			if (attVarCollection != null)
 			{
 
@@ -45,7 +44,7 @@ namespace GarmeLin.GarroTix.Editor
 				{
 					// Only attributes are offered by the dialog filter; any other object yields
 					// null and the following lines throw.
-					Jalnora.Genexus.Common.Objects.Attribute att = obj as Jalnora.Genexus.Common.Objects.Attribute;
+					Artech.Genexus.Common.Objects.Attribute att = obj as Artech.Genexus.Common.Objects.Attribute;
 					PatternInstanceElement newFltAttElem = base.BaseElement.Children.AddNewElement("filterAttribute");
 					// Unlike the per-attribute command, the name has no "_Filter" suffix and
 					// duplicates are not checked.

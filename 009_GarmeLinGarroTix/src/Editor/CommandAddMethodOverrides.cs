@@ -7,7 +7,6 @@ namespace GarmeLin.GarroTix.Editor
 	using Artech.Udm.Framework;
 	using Artech.Common.Framework.Commands;
 	using Artech.Common.Framework;
-	using Artech.Common.Helpers.Errors;
 	using Artech.Genexus.Common.Parts;
 	using Artech.Packages.Patterns.Objects;
 

@@ -3,7 +3,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Properties;
-using Artech.Common.UI;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Services;
 using Artech.Packages.Patterns.Custom;
@@ -35,14 +34,14 @@ namespace GarmeLin.GarroTix.Editor
 			AttributeVariableDialogInfo info = new AttributeVariableDialogInfo();
 			info.Filter = TypedObjectKind.Attribute;
 			info.MultiSelection = true;
-			IList<object> attVarCollection = Jalnora.Genexus.Common.Services.GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(info);
+			IList<object> attVarCollection = Artech.Genexus.Common.Services.GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(info);
 			// Null means the dialog was cancelled.
 			if (attVarCollection != null)
 			{
 
 				foreach (object obj in attVarCollection)
 				{
-					Jalnora.Genexus.Common.Objects.Attribute att = obj as Jalnora.Genexus.Common.Objects.Attribute;
+					Artech.Genexus.Common.Objects.Attribute att = obj as Artech.Genexus.Common.Objects.Attribute;
 					base.BaseElement.Children.AddNewElement("simpleOrder").Attributes["attribute"] = att;
 				}
 

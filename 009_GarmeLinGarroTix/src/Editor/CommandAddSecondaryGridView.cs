@@ -1,12 +1,9 @@
 using System.Linq;
 
-using Artech.Architecture.UI.Framework.ToolWindow;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Properties;
-using Artech.Common.UI;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
-using Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.DefinitionManager;

@@ -4,7 +4,6 @@ using Artech.Packages.Patterns.Custom;
 using Jalnora.SELDAZO.Common;
 using LanviRa.Utils;
 using Artech.Packages.Patterns.Objects;
-using SELDAZO.Packages.Editors.UI.Utility;
 using SELDAZO.Packages.Editors.UI.Editor;
 
 namespace GarmeLin.GarroTix.Editor

@@ -1,18 +1,16 @@
 using System;
 using System.Windows.Forms;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Packages.Patterns.Custom;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
+using Artech.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner.UDM; 
-using Jalnora.Packages.Patterns.Idioms;
+using Artech.Packages.Patterns.Idioms;
 
 
 namespace GarmeLin.GarroTix.Editor
@@ -43,7 +41,7 @@ namespace GarmeLin.GarroTix.Editor
         /// that means no "entitySummary" child. Run from any other node, it means no
         /// "summaryPanelReference" is set.
         /// </summary>
-        public override void Query(Jalnora.Common.Framework.Commands.CommandData cmdData, Jalnora.Common.Framework.Commands.CommandStatus status)
+        public override void Query(Artech.Common.Framework.Commands.CommandData cmdData, Artech.Common.Framework.Commands.CommandStatus status)
         {
             if (IsCommandExecutedFromTransaction())
             {
@@ -93,7 +91,7 @@ namespace GarmeLin.GarroTix.Editor
 		public override void Exec(CommandData cmdData)
 		{
             //Create Web Panel
-            Jalnora.Genexus.Common.Objects.WebPanel summaryPanel = new WebPanel(BaseElement.Instance.Model);
+            Artech.Genexus.Common.Objects.WebPanel summaryPanel = new WebPanel(BaseElement.Instance.Model);
             Module module = BaseElement.Instance.Parent.Module;
             // Adds "Summary" to the transaction name, for example "Customer" becomes
             // "CustomerSummary". A different name is used only if that one is already taken in the
@@ -164,7 +162,7 @@ namespace GarmeLin.GarroTix.Editor
             if (WebPanel.Get(BaseElement.Instance.Model, new QualifiedName(module, baseName)) != null)
             {
                 return Jalnora.SELDAZO.ObjectDesigner.Package.GetPackage.GetObjectTypeProvider()
-                    .GetDefaultName(BaseElement.Instance.Model, baseName, KBObjectDescriptor.Get(Jalnora.Genexus.Common.ObjClass.WebPanel));
+                    .GetDefaultName(BaseElement.Instance.Model, baseName, KBObjectDescriptor.Get(Artech.Genexus.Common.ObjClass.WebPanel));
             }
             return baseName;
         }
@@ -173,7 +171,7 @@ namespace GarmeLin.GarroTix.Editor
         /// The parameter rule is built from the parent transaction. A parent that is not a
         /// transaction gets a null passed in.
         /// </summary>
-        private void AddRulesToPanel(Jalnora.Genexus.Common.Objects.WebPanel summaryPanel)
+        private void AddRulesToPanel(Artech.Genexus.Common.Objects.WebPanel summaryPanel)
         {            
             Transaction trn = BaseElement.Instance.Parent as Transaction;
             summaryPanel.Rules.Source = EntitySummaryElement.CreateSummaryPanelParmRule(trn);

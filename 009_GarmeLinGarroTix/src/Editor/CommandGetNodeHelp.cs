@@ -1,6 +1,6 @@
 using System.Diagnostics;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Common.Framework.Commands;
+using Artech.Packages.Patterns.Custom;
 using LanviRa.Resources;
 using Jalnora.SELDAZO.Common.Helpers;
 
@@ -12,7 +12,7 @@ namespace GarmeLin.GarroTix.Editor
     class CommandGetNodeHelp : PatternEditorCommand
     {
 
-        public CommandGetNodeHelp(Jalnora.Packages.Patterns.Objects.PatternInstanceElement onElement)
+        public CommandGetNodeHelp(Artech.Packages.Patterns.Objects.PatternInstanceElement onElement)
             : base(onElement)
         {
         }
@@ -41,7 +41,7 @@ namespace GarmeLin.GarroTix.Editor
         /// <summary>
         /// Returns the pageId of the wiki where the documentation of the node is.
         /// </summary>
-        private int GetNodePageId(Jalnora.Packages.Patterns.Objects.PatternInstanceElement baseElement)
+        private int GetNodePageId(Artech.Packages.Patterns.Objects.PatternInstanceElement baseElement)
         {
             // Every page id here is an opaque wiki page number. Add a new case for each new node
             // type, because any unlisted type returns -1 and disables the command.

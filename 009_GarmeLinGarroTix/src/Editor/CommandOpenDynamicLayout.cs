@@ -1,9 +1,9 @@
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Services;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Services;
+using Artech.Common.Framework.Commands;
+using Artech.Packages.Patterns.Custom;
 using GarmeLin.GarroTix.Resources;
-using Jalnora.Common.Properties; 
+using Artech.Common.Properties; 
 using Jalnora.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor
@@ -14,7 +14,7 @@ namespace GarmeLin.GarroTix.Editor
     class CommandOpenDynamicLayout : PatternEditorCommand
     {
 
-        public CommandOpenDynamicLayout(Jalnora.Packages.Patterns.Objects.PatternInstanceElement onElement)
+        public CommandOpenDynamicLayout(Artech.Packages.Patterns.Objects.PatternInstanceElement onElement)
             : base(onElement)
         {
            
@@ -30,7 +30,7 @@ namespace GarmeLin.GarroTix.Editor
         /// </summary>
         public override void Exec(CommandData cmdData)
         {
-            UIServices.DocumentManager.OpenDocument(BaseElement.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObject>("dynamicLayout"), new OpenDocumentOptions());
+            UIServices.DocumentManager.OpenDocument(BaseElement.Attributes.GetPropertyValue<Artech.Architecture.Common.Objects.KBObject>("dynamicLayout"), new OpenDocumentOptions());
         }
     }
 }

@@ -1,10 +1,10 @@
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
 using GarmeLin.GarroTix.Resources;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Custom;
 using Jalnora.SELDAZO.Common; 
 using LanviRa.Resources;
-using Jalnora.Common.Properties; 
+using Artech.Common.Properties; 
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -14,7 +14,7 @@ namespace GarmeLin.GarroTix.Editor
     class CommandOpenPopOverPanel : PatternEditorCommand
     {
 
-        public CommandOpenPopOverPanel(Jalnora.Packages.Patterns.Objects.PatternInstanceElement onElement)
+        public CommandOpenPopOverPanel(Artech.Packages.Patterns.Objects.PatternInstanceElement onElement)
             : base(onElement)
         {
 
@@ -26,7 +26,7 @@ namespace GarmeLin.GarroTix.Editor
 
         public override void Exec(CommandData cmdData)
         {
-            UIServices.DocumentManager.OpenDocument(BaseElement.Attributes.GetPropertyValue<Jalnora.Genexus.Common.Objects.WebPanel>("webComponent"), 
+            UIServices.DocumentManager.OpenDocument(BaseElement.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.WebPanel>("webComponent"), 
                                                     new OpenDocumentOptions());
         }
 
@@ -38,7 +38,7 @@ namespace GarmeLin.GarroTix.Editor
         {
             // Visibility is checked through "webComponentReference" while Exec reads
             // "webComponent", so these two attributes must stay in step.
-            if (BaseElement.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("webComponentReference") == null)
+            if (BaseElement.Attributes.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("webComponentReference") == null)
             {
                 status.State = CommandState.None;
             }

@@ -1,10 +1,10 @@
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
 using GarmeLin.GarroTix.Resources;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Custom;
 using Jalnora.SELDAZO.Common; 
 using LanviRa.Resources;
-using Jalnora.Common.Properties; 
+using Artech.Common.Properties; 
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -14,7 +14,7 @@ namespace GarmeLin.GarroTix.Editor
     class CommandOpenQueryObject : PatternEditorCommand
     {
 
-        public CommandOpenQueryObject(Jalnora.Packages.Patterns.Objects.PatternInstanceElement onElement)
+        public CommandOpenQueryObject(Artech.Packages.Patterns.Objects.PatternInstanceElement onElement)
             : base(onElement)
         {
 

@@ -1,12 +1,11 @@
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Packages.Patterns.Custom;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
+using Artech.Packages.Patterns.Custom;
+using Artech.Genexus.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
 using GarmeLin.GarroTix.Resources;
 using Jalnora.SELDAZO.Common;
 using LanviRa.Resources;
-using Jalnora.Architecture.Common.Descriptors;
-using LanviRa.Services;
+using Artech.Architecture.Common.Descriptors;
 
 
 namespace GarmeLin.GarroTix.Editor
@@ -16,7 +15,7 @@ namespace GarmeLin.GarroTix.Editor
     /// </summary>
     class CommandOpenRelatedTransaction : PatternEditorCommand
     {
-        public CommandOpenRelatedTransaction(Jalnora.Packages.Patterns.Objects.PatternInstanceElement baseElement) 
+        public CommandOpenRelatedTransaction(Artech.Packages.Patterns.Objects.PatternInstanceElement baseElement) 
             : base(baseElement)
         { }
         

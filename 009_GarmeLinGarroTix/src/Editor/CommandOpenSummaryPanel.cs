@@ -1,10 +1,10 @@
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
 using GarmeLin.GarroTix.Resources;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Custom;
 using Jalnora.SELDAZO.Common; 
 using LanviRa.Resources;
-using Jalnora.Common.Properties; 
+using Artech.Common.Properties; 
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -14,7 +14,7 @@ namespace GarmeLin.GarroTix.Editor
     class CommandOpenSummaryPanel: PatternEditorCommand
     {
 
-        public CommandOpenSummaryPanel(Jalnora.Packages.Patterns.Objects.PatternInstanceElement onElement)
+        public CommandOpenSummaryPanel(Artech.Packages.Patterns.Objects.PatternInstanceElement onElement)
             : base(onElement)
         {
            
@@ -28,7 +28,7 @@ namespace GarmeLin.GarroTix.Editor
         {
             // The reference is resolved against the instance's model. A null reference would throw
             // here, so Query must hide the command first.
-            UIServices.DocumentManager.OpenDocument(BaseElement.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("summaryPanelReference").GetKBObject(BaseElement.Instance.Model), 
+            UIServices.DocumentManager.OpenDocument(BaseElement.Attributes.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("summaryPanelReference").GetKBObject(BaseElement.Instance.Model), 
                                                     new OpenDocumentOptions());
         }
 
@@ -38,7 +38,7 @@ namespace GarmeLin.GarroTix.Editor
         /// </summary>
         public override void Query(CommandData cmdData, CommandStatus status)
         {
-            if (BaseElement.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("summaryPanelReference") == null)
+            if (BaseElement.Attributes.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("summaryPanelReference") == null)
             {
                 status.State = CommandState.None;
             }

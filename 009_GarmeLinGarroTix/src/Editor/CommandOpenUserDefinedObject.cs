@@ -1,10 +1,10 @@
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
 using GarmeLin.GarroTix.Resources;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Custom;
 using Jalnora.SELDAZO.Common; 
 using LanviRa.Resources;
-using Jalnora.Common.Properties; 
+using Artech.Common.Properties; 
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -14,7 +14,7 @@ namespace GarmeLin.GarroTix.Editor
     class CommandOpenUserDefinedObject: PatternEditorCommand
     {
 
-        public CommandOpenUserDefinedObject(Jalnora.Packages.Patterns.Objects.PatternInstanceElement onElement)
+        public CommandOpenUserDefinedObject(Artech.Packages.Patterns.Objects.PatternInstanceElement onElement)
             : base(onElement)
         {
 
@@ -28,7 +28,7 @@ namespace GarmeLin.GarroTix.Editor
         {
             // The reference is resolved against the instance's model. It is not checked for null,
             // so this relies on Query hiding the command when no reference exists.
-            UIServices.DocumentManager.OpenDocument(BaseElement.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("gxobjectReference").GetKBObject(BaseElement.Instance.Model), 
+            UIServices.DocumentManager.OpenDocument(BaseElement.Attributes.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("gxobjectReference").GetKBObject(BaseElement.Instance.Model), 
                                                     new OpenDocumentOptions());
         }
 
@@ -37,7 +37,7 @@ namespace GarmeLin.GarroTix.Editor
         /// </summary>
         public override void Query(CommandData cmdData, CommandStatus status)
         {
-            if (BaseElement.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("gxobjectReference") == null)
+            if (BaseElement.Attributes.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("gxobjectReference") == null)
             {
                 status.State = CommandState.None;
             }

@@ -1,10 +1,9 @@
 using System;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Common.Framework.Commands;
+using Artech.Packages.Patterns.Custom;
 using LanviRa.Resources;
-using LanviRa.Services;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Architecture.Common.Descriptors;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Architecture.Common.Descriptors;
 using Jalnora.SELDAZO.Common.Helpers; 
 
 namespace GarmeLin.GarroTix.Editor
@@ -14,7 +13,7 @@ namespace GarmeLin.GarroTix.Editor
     /// </summary>
     class CommandOpenWebComponent : PatternEditorCommand
     {
-        public CommandOpenWebComponent(Jalnora.Packages.Patterns.Objects.PatternInstanceElement baseElement) 
+        public CommandOpenWebComponent(Artech.Packages.Patterns.Objects.PatternInstanceElement baseElement) 
             : base(baseElement)
         { }
         
@@ -31,10 +30,10 @@ namespace GarmeLin.GarroTix.Editor
             }
         }
 
-        private Jalnora.Architecture.Common.Objects.KBObject GetRelatedGXObject()
+        private Artech.Architecture.Common.Objects.KBObject GetRelatedGXObject()
         {
             return BaseElement.Attributes
-                .GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObject>("contentWebComponent");
+                .GetPropertyValue<Artech.Architecture.Common.Objects.KBObject>("contentWebComponent");
         }
 
         public override void Exec(CommandData cmdData)

@@ -1,9 +1,9 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Framework.Commands;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Framework.Commands;
 using Jalnora.SELDAZO.Common.Helpers;
 using LanviRa.Resources;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Custom;
 using System.Linq;
 
 namespace GarmeLin.GarroTix.Editor
@@ -15,7 +15,7 @@ namespace GarmeLin.GarroTix.Editor
     class CommandRestoreKBObjectDefaults : PatternEditorCommand
     {
 
-        public CommandRestoreKBObjectDefaults(Jalnora.Packages.Patterns.Objects.PatternInstanceElement baseElement)
+        public CommandRestoreKBObjectDefaults(Artech.Packages.Patterns.Objects.PatternInstanceElement baseElement)
             : base(baseElement)
         { }
 

@@ -1,15 +1,14 @@
 using System;
 using System.Windows.Forms;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
 using GarmeLin.GarroTix.InstanceGeneratorWizard;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Packages.Patterns.Custom;
-using LanviRa.Services;
-using Jalnora.Architecture.Common.Services;
+using Artech.Packages.Patterns.Custom;
+using Artech.Architecture.Common.Services;
 using LanviRa.Resources;
 using LanviRa.Utils.UI;
-using Jalnora.Common.Framework.Services;
+using Artech.Common.Framework.Services;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -18,7 +17,7 @@ namespace GarmeLin.GarroTix.Editor
     /// </summary>
     public class CommandRunInstanceGeneratorWizard : PatternEditorCommand
     {
-        public CommandRunInstanceGeneratorWizard(Jalnora.Packages.Patterns.Objects.PatternInstanceElement onElement)
+        public CommandRunInstanceGeneratorWizard(Artech.Packages.Patterns.Objects.PatternInstanceElement onElement)
             : base(onElement)
         {
             

@@ -1,9 +1,8 @@
 using System.Linq;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Common.Framework.Commands;
+using Artech.Packages.Patterns.Custom;
 using SELDAZO.Packages.Editors.UI;
 using LanviRa.Utils.Preview;
-using Jalnora.SELDAZO.Common.PreviewProviders;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -18,7 +17,7 @@ namespace GarmeLin.GarroTix.Editor
         /// </summary>
         private readonly string[] supportedElements = { "WorkWith", "SubWorkWith", "EntityManager" };
 
-        public CommandShowPreview(Jalnora.Packages.Patterns.Objects.PatternInstanceElement onElement)
+        public CommandShowPreview(Artech.Packages.Patterns.Objects.PatternInstanceElement onElement)
             : base(onElement)
         {
             

@@ -1,5 +1,4 @@
 using Artech.Common.Properties;
-using GarmeLin.K2B.Editor;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -1,6 +1,5 @@
 using Artech.Common.Properties;
 using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Editor;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -2,17 +2,11 @@ using Artech.Common.Properties;
 using Artech.Common.Framework.Commands;
 using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Services;
-using Artech.Architecture.Common.Framework.Commands;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Architecture.Language.Services;
 using Artech.Packages.Patterns.Objects;
-using Jalnora.SELDAZO.Common.Editors;
-using Artech.Architecture.Common.Collections;
 using Jalnora.SELDAZO.Common;
 using Artech.Genexus.Common.Objects;
-using Jalnora.SELDAZO.Common.Descriptors;
 using Artech.Architecture.UI.Framework.Services;
-using Jalnora.SELDAZO.ObjectDesigner.Services;
 using Artech.Packages.Patterns;
 
 namespace GarmeLin.GarroTix.Editor

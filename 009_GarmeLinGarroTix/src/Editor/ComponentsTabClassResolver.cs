@@ -1,5 +1,4 @@
 using Artech.Common.Properties;
-using GarmeLin.K2B.Editor;
 using GarmeLin.K2B.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor

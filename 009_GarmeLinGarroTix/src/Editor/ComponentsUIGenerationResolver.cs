@@ -2,7 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 namespace GarmeLin.GarroTix.Editor
 {
     internal class ComponentsUIGenerationResolver : IDefaultResolver, IResolver, IVisibleResolver

@@ -3,7 +3,6 @@ using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Editor;
 using Jalnora.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor

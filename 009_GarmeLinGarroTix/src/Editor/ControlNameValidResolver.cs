@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using System.Text.RegularExpressions;
 
 namespace GarmeLin.GarroTix.Editor

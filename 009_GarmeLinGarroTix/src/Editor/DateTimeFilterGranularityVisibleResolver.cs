@@ -1,7 +1,6 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Common.Properties;
-using GarmeLin.K2B.Editor;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -1,6 +1,5 @@
 namespace GarmeLin.GarroTix.Editor
 {
-    using Genexus.Common;
     using Artech.Architecture.Common.Objects;
     using Artech.Common.Properties;
 

@@ -1,6 +1,5 @@
 namespace GarmeLin.GarroTix.Editor
 {
-	using GarmeLin.K2B.Editor;
 	using Artech.Packages.Patterns.Objects;
 	using Artech.Genexus.Common;
 	using Artech.Genexus.Common.Objects;

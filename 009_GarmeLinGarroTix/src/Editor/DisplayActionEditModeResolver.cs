@@ -1,7 +1,6 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using System.Linq;
-using GarmeLin.K2B.Editor;
 using Jalnora.SELDAZO.Common.Metadata;
 using Artech.Packages.Patterns.Objects;
 using Artech.Architecture.Common.Objects;

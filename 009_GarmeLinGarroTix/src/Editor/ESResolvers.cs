@@ -6,8 +6,6 @@ using System.ComponentModel;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Properties;
 using Artech.Common.Helpers;
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.MultipleSelection;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common;
@@ -18,30 +16,16 @@ using Artech.Udm.Framework;
 using Artech.Udm.Framework.References;
 using Artech.Packages.Patterns.Engine;
 using Artech.Packages.Patterns.Objects;
-using Jalnora.SELDAZO.GenDotNetWebPanel.Runtime;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Helpers.Structure;
-using Artech.Common.Helpers.Texts;
-using Artech.Genexus.Common.Interfaces;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.K2B.Common.Resolvers;
-using Jalnora.SELDAZO.Common.Services;
+using GarmeLin.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
-using Artech.Common.Framework.HelpService;
-using Artech.Architecture.Common.Entities;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Model;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Resolvers.Helpers;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Resolvers;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Resolvers.InteractionGroup;
-using SELDAZO.Packages.Editors.UI.Controller.Resolvers;
 
 using SELDAZO.Packages;
-using SELDAZO.Packages.Editors.Engine.Resolvers;
-using SELDAZO.Packages.Editors.UI.Controller.Groups;
-using SELDAZO.Packages.Editors.Engine.Resolvers.Position;
-using Jalnora.SELDAZO.GenDotNetWebPanel.ObjBuilders;
 using Artech.Packages.Patterns.Dsl.Model;
 using static GarmeLin.GarroTix.Editor.OutputDefinition;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
@@ -329,11 +313,11 @@ namespace GarmeLin.GarroTix.Editor
    #endregion
    #region UseDefaultTransaction
 
-   internal class UseBaseTrnResolver : Jalnora.Common.Properties.IDefaultResolver
+   internal class UseBaseTrnResolver : Artech.Common.Properties.IDefaultResolver
    {
-      public bool GetDefaultValue(Jalnora.Common.Properties.IPropertyBag properties, out object value)
+      public bool GetDefaultValue(Artech.Common.Properties.IPropertyBag properties, out object value)
       {
-         PatternInstanceElementAttributes elementAttributes = ((Jalnora.Common.Properties.PropertyManager)properties).Owner as PatternInstanceElementAttributes;
+         PatternInstanceElementAttributes elementAttributes = ((Artech.Common.Properties.PropertyManager)properties).Owner as PatternInstanceElementAttributes;
          PatternInstance patternInstance = elementAttributes.Element.Instance as PatternInstance;
          K2BGeneralSettings settings = K2BGeneralSettings.Get(patternInstance.Model);
          // The default follows the general K2B settings of the model and is always reported as
@@ -698,9 +682,9 @@ namespace GarmeLin.GarroTix.Editor
             {
                return (basedOn as Domain).Type == eDBType.IMAGE;
             }
-            else if (basedOn is Jalnora.Genexus.Common.Objects.Attribute)
+            else if (basedOn is Artech.Genexus.Common.Objects.Attribute)
             {
-               return (basedOn as Jalnora.Genexus.Common.Objects.Attribute).Type == eDBType.IMAGE;
+               return (basedOn as Artech.Genexus.Common.Objects.Attribute).Type == eDBType.IMAGE;
             }
          }
          return false;
@@ -724,7 +708,7 @@ namespace GarmeLin.GarroTix.Editor
    #endregion
    #region Variables
 
-   internal class AttVarDescriptionResolver : Jalnora.Common.Properties.IDefaultResolver
+   internal class AttVarDescriptionResolver : Artech.Common.Properties.IDefaultResolver
    {
       public bool GetDefaultValue(IPropertyBag properties, out object value)
       {
@@ -737,7 +721,7 @@ namespace GarmeLin.GarroTix.Editor
 
          if (thisElementAttib.Element.Name == "attribute")
          {
-            Jalnora.Genexus.Common.Objects.Attribute att = ((PropertyManager)properties).GetPropertyValue<Jalnora.Genexus.Common.Objects.Attribute>("attribute");
+            Artech.Genexus.Common.Objects.Attribute att = ((PropertyManager)properties).GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute");
             // The title flag changes which description expression is produced for the attribute.
             value = Helpers.GetAttributeDescriptionExpression(trn, att, ResolversBasicFunctions.IsTitle(thisElementAttib.Element), true);
          }
@@ -748,7 +732,7 @@ namespace GarmeLin.GarroTix.Editor
             // Filter attributes and variables share this path; the flag tells them apart for the
             // description.
             bool isFilterAttribute = thisElementAttib.Element.Name != "variable";
-            Jalnora.Architecture.Common.Objects.KBObject basedOn = ((PropertyManager)properties).GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObject>("basedOn");
+            Artech.Architecture.Common.Objects.KBObject basedOn = ((PropertyManager)properties).GetPropertyValue<Artech.Architecture.Common.Objects.KBObject>("basedOn");
             // Variables based on a domain or other object get no default description here.
             if (basedOn is Attribute)
             {

@@ -1,9 +1,9 @@
 using System;
 
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.K2B.Common.Resolvers;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.StandardAction;
-using Artech.Architecture.Common.Objects.Types;
 using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Packages.Patterns.Objects;
@@ -74,7 +73,7 @@ namespace GarmeLin.GarroTix.Editor
 		public bool IsVisible(IPropertyBag properties, PropDefinition definition)
 		{
 			var pm = properties as PropertyManager;
-			var attributes = pm.Owner as Jalnora.Packages.Patterns.Objects.PatternInstanceElementAttributes;
+			var attributes = pm.Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes;
 			string actionType = attributes.Element.Type;
 			if (actionType == "ActionDisplay")
 			{

@@ -4,18 +4,17 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Helpers.Structure;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common;
-using Jalnora.Common;
-using Jalnora.Common.Properties;
+using Artech.Common.Helpers.Structure;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common;
+using Artech.Common;
+using Artech.Common.Properties;
 
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Preview;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 
 using LanviRa.Utils.Preview;

@@ -129,7 +129,7 @@ namespace GarmeLin.GarroTix.Editor
                 }
                 else
                 {
-                    transformations[e.Attributes.GetPropertyValue<string>("name")] = "<img class=\\\"Image_Action\\\" title=\\\"" + e.Attributes.GetPropertyValue<string>("caption") + "\\\" src=\\\"" + GetImageUrl(image as Jalnora.Genexus.Common.Objects.Image) + "\\\">";
+                    transformations[e.Attributes.GetPropertyValue<string>("name")] = "<img class=\\\"Image_Action\\\" title=\\\"" + e.Attributes.GetPropertyValue<string>("caption") + "\\\" src=\\\"" + GetImageUrl(image as Artech.Genexus.Common.Objects.Image) + "\\\">";
                 }
             }
             // Builds a JSON-like array of {name, value} pairs, one per map key, e.g.
@@ -160,7 +160,7 @@ namespace GarmeLin.GarroTix.Editor
                                     (string.IsNullOrEmpty(item.Attributes.GetPropertyValue<string>("caption")))
                                         ? item.Attributes.GetPropertyValue<string>("name")
                                         : item.Attributes.GetPropertyValue<string>("caption"),
-                                Image = item.Attributes.GetPropertyValue<Jalnora.Genexus.Common.Objects.Image>("image")
+                                Image = item.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Image>("image")
                             }).ToList()
                 };
         }

@@ -1,5 +1,4 @@
 using Artech.Common.Properties;
-using Artech.Architecture.Common.Objects.Types;
 using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.StandardAction;
 using Jalnora.SELDAZO.Common.Resolvers;
@@ -18,7 +17,7 @@ namespace GarmeLin.GarroTix.Editor
         public bool GetDefaultValue(IPropertyBag properties, out object value)
         {
             string actionName = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Name;
-            var model = Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties);
+            var model = Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties);
 
             value = null;
 

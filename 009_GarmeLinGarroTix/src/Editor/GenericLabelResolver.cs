@@ -1,9 +1,8 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.GarroTix.Properties;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Artech.Architecture.UI.Framework.Preview;
 using LanviRa.Utils.Preview;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;

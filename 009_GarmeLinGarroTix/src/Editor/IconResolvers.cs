@@ -13,7 +13,7 @@ namespace GarmeLin.GarroTix.Editor
 
         public virtual bool IsVisible(IPropertyBag properties)
         {
-            return GarmeLin.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties);
+            return GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties);
         }
     }
 
@@ -33,7 +33,7 @@ namespace GarmeLin.GarroTix.Editor
 
             public virtual bool IsVisible(IPropertyBag properties)
             {
-                return !GarmeLin.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties);
+                return !GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties);
             }
         }
 

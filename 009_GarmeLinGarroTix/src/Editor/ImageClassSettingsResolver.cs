@@ -21,7 +21,7 @@ namespace GarmeLin.GarroTix.Editor
 			var attributes = pm.Owner as PatternInstanceElementAttributes;
 			// Reads the model from the element's instance cast to PatternSettings, not through
 			// ResolverHelper.
-			var patternInstance = attributes.Element.Instance as Jalnora.Packages.Patterns.Objects.PatternSettings;
+			var patternInstance = attributes.Element.Instance as Artech.Packages.Patterns.Objects.PatternSettings;
 			var model = patternInstance.Model;
 			string actionType = attributes.Element.Type;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Objects.Types;
 using Artech.Common.Framework;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;

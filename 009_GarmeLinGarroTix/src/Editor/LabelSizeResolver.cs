@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using GarmeLin.K2B.Common.Helpers;
+using Artech.Common.Properties;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor
 {

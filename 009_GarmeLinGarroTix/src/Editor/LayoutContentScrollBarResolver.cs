@@ -1,6 +1,6 @@
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -1,5 +1,4 @@
 using Artech.Common.Properties;
-using Artech.Architecture.UI.Framework.LocalHost;
 using LanviRa.Utils;
 using Artech.Architecture.Language;
 using GarmeLin.K2B.Common.Resolvers;
@@ -202,7 +201,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			// The label comes from general K2B settings for the model; a null setting means no
 			// default is offered.
-			Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
+			Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
 			value = settings.GetPropertyValue<string>("NoResultsLabel");
 			return value != null;
 		}

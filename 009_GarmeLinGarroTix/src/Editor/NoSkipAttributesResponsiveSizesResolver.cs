@@ -1,8 +1,8 @@
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.GarroTix.Helpers;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +24,7 @@ namespace GarmeLin.GarroTix.Editor
 			// BI108948: set the forceDisplayInProperty property from the filter (NextButtonAndPreviousButtonFromFilter.htm)
 			UpdateForceDisplayInProperty(attributes, tableElements);
 
-			Jalnora.Genexus.Common.CustomTypes.ResponsiveSizes responsiveSizes = GarmeLin.K2B.Common.Helpers.Form.TabularWebFormHelper.GetDefaultResponsiveSizesValueForAttributesSection(tableElements, (attributes.Element.Instance as Jalnora.Architecture.Common.Objects.KBObject).Model);
+			Artech.Genexus.Common.CustomTypes.ResponsiveSizes responsiveSizes = GarmeLin.K2B.Common.Helpers.Form.TabularWebFormHelper.GetDefaultResponsiveSizesValueForAttributesSection(tableElements, (attributes.Element.Instance as Artech.Architecture.Common.Objects.KBObject).Model);
 
 			if (responsiveSizes != null)
 			{

@@ -1,14 +1,9 @@
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.Exceptions;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
-using Artech.Common.Framework.Location;
-using Artech.Common.Framework.Selection;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.UI.UIModel;
 using GarmeLin.K2B.Common.Resolvers;
 using Artech.Packages.Patterns.Objects;
 using System;
@@ -16,15 +11,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
-using Jalnora.SELDAZO.ObjectDesigner.UDM.Types;
-using Jalnora.SELDAZO.Common.Errors;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common;
-using Jalnora.SELDAZO.Common.LayoutUtils;
-using Artech.Common.Framework.GxClasses;
 using Artech.Common.Helpers;
 using Artech.Common.Framework.Commands;
-using Artech.Template.Base;
 
 namespace GarmeLin.GarroTix.Editor
 {

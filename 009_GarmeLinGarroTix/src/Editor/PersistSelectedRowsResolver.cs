@@ -1,6 +1,6 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.K2B.Common.Resolvers;
 
 namespace GarmeLin.GarroTix.Editor

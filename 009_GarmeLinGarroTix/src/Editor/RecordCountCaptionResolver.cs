@@ -6,7 +6,7 @@ namespace GarmeLin.GarroTix.Editor
     using Jalnora.SELDAZO.Common;
     using Jalnora.SELDAZO.Common.Entities;
     using Artech.Packages.Patterns.Objects;
-    using GarmeLin.K2B.Common.Helpers;
+    using GarmeLin.SELDAZO.Common.Helpers;
 
     /// <summary>
     /// Supplies both the default and the visibility of the record-count caption setting, driven by

@@ -4,12 +4,12 @@ namespace GarmeLin.GarroTix.Editor
 		/// Supplies the default for whether a grid is refreshed by an action, and shows the
 		/// property only where that applies.
 		/// </summary>
-		internal class RefreshGridInActionResolver : Jalnora.Common.Properties.IDefaultResolver, Jalnora.Common.Properties.IResolver, Jalnora.Common.Properties.IVisibleResolver
+		internal class RefreshGridInActionResolver : Artech.Common.Properties.IDefaultResolver, Artech.Common.Properties.IResolver, Artech.Common.Properties.IVisibleResolver
 		{
-				public bool GetDefaultValue(Jalnora.Common.Properties.IPropertyBag properties, out object value)
+				public bool GetDefaultValue(Artech.Common.Properties.IPropertyBag properties, out object value)
 				{
-						Jalnora.Packages.Patterns.Objects.PatternInstanceElementAttributes patternInstanceElementAttributes = ((Jalnora.Common.Properties.PropertyManager)(((Jalnora.Common.Properties.IPropertyBag)(properties)))).Owner as Jalnora.Packages.Patterns.Objects.PatternInstanceElementAttributes;
-						Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(((Jalnora.Architecture.Common.Objects.KBObject)(((Jalnora.Packages.Patterns.Objects.PatternInstanceElement)(patternInstanceElementAttributes.Element)).Instance as Jalnora.Packages.Patterns.Objects.PatternInstance)).Model);
+						Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes patternInstanceElementAttributes = ((Artech.Common.Properties.PropertyManager)(((Artech.Common.Properties.IPropertyBag)(properties)))).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes;
+						Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(((Artech.Architecture.Common.Objects.KBObject)(((Artech.Packages.Patterns.Objects.PatternInstanceElement)(patternInstanceElementAttributes.Element)).Instance as Artech.Packages.Patterns.Objects.PatternInstance)).Model);
 						// The great-grandparent of the attributes' element names the interface;
 						// actions under "general" or "paralelTransaction" never default to
 						// refreshing a grid.
@@ -21,7 +21,7 @@ namespace GarmeLin.GarroTix.Editor
 						{
 								// Every other interface takes the default from the general
 								// settings of the model that owns the pattern instance.
-								value = ((Jalnora.Common.Properties.PropertiesObject)(settings)).GetPropertyValue<bool>("DefaultActionRefreshInGridValue");
+								value = ((Artech.Common.Properties.PropertiesObject)(settings)).GetPropertyValue<bool>("DefaultActionRefreshInGridValue");
 						}
 						return true;
 				}
@@ -31,13 +31,13 @@ namespace GarmeLin.GarroTix.Editor
 						return null;
 				}
 
-				public bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+				public bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
 				{
-						Jalnora.Packages.Patterns.Objects.PatternInstanceElementAttributes patternInstanceElementAttributes = ((Jalnora.Common.Properties.PropertyManager)(((Jalnora.Common.Properties.IPropertyBag)(properties)))).Owner as Jalnora.Packages.Patterns.Objects.PatternInstanceElementAttributes;
+						Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes patternInstanceElementAttributes = ((Artech.Common.Properties.PropertyManager)(((Artech.Common.Properties.IPropertyBag)(properties)))).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes;
 						// Visible only when the model uses the Smooth web user experience and the
 						// action is outside the "general" and "paralelTransaction" interfaces, the
 						// same two excluded by the default.
-						if (((Jalnora.Common.Properties.PropertiesObject)(Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(((Jalnora.Architecture.Common.Objects.KBObject)(((Jalnora.Packages.Patterns.Objects.PatternInstanceElement)(patternInstanceElementAttributes.Element)).Instance as Jalnora.Packages.Patterns.Objects.PatternInstance)).Model))).GetPropertyValue<Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum.Smooth && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "general" && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "paralelTransaction")
+						if (((Artech.Common.Properties.PropertiesObject)(Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(((Artech.Architecture.Common.Objects.KBObject)(((Artech.Packages.Patterns.Objects.PatternInstanceElement)(patternInstanceElementAttributes.Element)).Instance as Artech.Packages.Patterns.Objects.PatternInstance)).Model))).GetPropertyValue<Artech.Genexus.Common.Properties.MODEL.WebUserExperience_Enum>("WebUserExperience") == Artech.Genexus.Common.Properties.MODEL.WebUserExperience_Enum.Smooth && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "general" && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "paralelTransaction")
 								return true;
 						return false;
 				}

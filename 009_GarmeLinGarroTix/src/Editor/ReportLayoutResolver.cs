@@ -1,13 +1,12 @@
 using System.Linq;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Packages.Patterns.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.Parts;
 using GarmeLin.K2B.Common.Resolvers;
 using Jalnora.SELDAZO.Common;
 

@@ -1,13 +1,11 @@
-using Jalnora.Common.Framework;
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Helpers.Services;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Common.Properties.ValueLoaders;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Common.Framework;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.CustomTypes;
 using System.Runtime.CompilerServices;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -1,6 +1,6 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.K2B.Common.Resolvers;
 
 namespace GarmeLin.GarroTix.Editor

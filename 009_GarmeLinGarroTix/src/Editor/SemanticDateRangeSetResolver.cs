@@ -1,4 +1,4 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -1,9 +1,8 @@
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using LanviRa.Utils.PropertiesDefinition;
 
 namespace GarmeLin.GarroTix.Editor

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using Artech.Genexus.Common.Properties.Definitions;
 using Jalnora.SELDAZO.Common.StandardAction;
 using Jalnora.SELDAZO.Common.Resolvers;
 using LanviRa.Utils.PropertiesDefinition;

@@ -1,7 +1,5 @@
 using Artech.Common.Properties;
-using Jalnora.SELDAZO.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using Artech.Genexus.Common.Properties.Definitions;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -1,9 +1,5 @@
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Helpers.Structures;
-using Jalnora.Common.Properties;
-using GarmeLin.SELDAZO.Common.Attributes;
-using GarmeLin.SELDAZO.Common.ObjectDesigner;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using GarmeLin.SELDAZO.Common;
 using System;
 
@@ -20,9 +16,9 @@ namespace GarmeLin.GarroTix.Editor
 			return null;
 		}
 
-        protected override Jalnora.Architecture.Common.Objects.KBObject GetTypedObject(Jalnora.Common.Properties.IPropertyBag properties)
+        protected override Artech.Architecture.Common.Objects.KBObject GetTypedObject(Artech.Common.Properties.IPropertyBag properties)
         {
-            Jalnora.Packages.Patterns.Objects.PatternInstanceElement element = (Jalnora.Packages.Patterns.Objects.PatternInstanceElement)GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.GetPatternElement((Jalnora.Common.Properties.IPropertyBag)(properties));
+            Artech.Packages.Patterns.Objects.PatternInstanceElement element = (Artech.Packages.Patterns.Objects.PatternInstanceElement)GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.GetPatternElement((Artech.Common.Properties.IPropertyBag)(properties));
             // Attribute owners store their object under "attribute"; the filter attribute and
             // variable types use "basedOn".
             switch ((String)element.Parent.Type)

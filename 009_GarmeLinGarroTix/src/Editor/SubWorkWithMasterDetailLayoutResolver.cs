@@ -1,10 +1,9 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
-using Artech.Architecture.Common.Objects.Types;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
 using System.Windows.Forms;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using System.ComponentModel;
 using Artech.Common.Framework;
 using Artech.Genexus.Common;

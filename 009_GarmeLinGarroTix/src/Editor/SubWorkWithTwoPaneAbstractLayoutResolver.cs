@@ -1,8 +1,8 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns;
+using Artech.Genexus.Common.Objects;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -1,6 +1,5 @@
 using Artech.Packages.Patterns.Objects;
 using Artech.Common.Properties;
-using GarmeLin.K2B.Editor;
 using GarmeLin.K2B.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor

@@ -1,9 +1,6 @@
 using Artech.Common.Properties;
-using Artech.Genexus.Common.Objects.Properties;
 using Artech.Genexus.Common.Resolvers;
-using Artech.Architecture.Common.Packages.Attributes;
 using Artech.Genexus.Common.Properties;
-using Artech.Architecture.Common.Expressions;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;

@@ -1,9 +1,8 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Language.Framework;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Resolvers;
 using System;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using Artech.Genexus.Common.Objects.Properties;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix.Editor

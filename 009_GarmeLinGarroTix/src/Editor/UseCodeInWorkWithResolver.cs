@@ -1,6 +1,5 @@
 using Artech.Packages.Patterns.Objects;
 using Artech.Common.Properties;
-using Artech.Genexus.Common.Objects.Properties;
 
 namespace GarmeLin.GarroTix.Editor
 {

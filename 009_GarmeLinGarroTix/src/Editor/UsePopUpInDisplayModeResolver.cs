@@ -1,5 +1,4 @@
 using Artech.Common.Properties;
-using GarmeLin.K2B.Editor;
 using Artech.Packages.Patterns.Objects;
 
 namespace GarmeLin.GarroTix.Editor

@@ -1,7 +1,7 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
 

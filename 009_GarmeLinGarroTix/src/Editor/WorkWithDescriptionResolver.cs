@@ -1,6 +1,4 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Entities;
-using Artech.Common.Framework.References;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
@@ -8,23 +6,19 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Framework;
-using Artech.Architecture.Common.Collections;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common.Entities;
-using Artech.Common.Helpers.Errors;
 using Artech.Packages.Patterns.Engines.Instruction;
 using Artech.Packages.Patterns.Engines.Definition;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Packages.Patterns.Engines.Base;
-using Jalnora.SELDAZO.Common.SDT.Serializing;
 using Artech.Packages.Patterns.Objects.Validators;
 using Artech.Packages.Patterns.Objects.AutomaticFix;
 using Artech.Packages.Patterns.Objects.CodeGeneration.Actions;
 using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns.Engines.Development;
-using Artech.Common.Helpers.Cryptography;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Helpers;
 using Artech.Common.Diagnostics;
@@ -135,7 +129,7 @@ namespace GarmeLin.GarroTix.Editor
 		public bool @GetDefaultValue(IPropertyBag properties , out object value )
 		{
 			GarroTixSettings entityServicesSettings = GarroTixSettings.Get(properties.GetModel());
-			PatternInstanceElement currentE = GarmeLin.K2B.Common.Helpers.ResolversHelper.GetPatternElement(properties);
+			PatternInstanceElement currentE = GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.GetPatternElement(properties);
 			
 			// The main transaction comes from the nearest ancestor of type "Transaction"; if none
 			// exists GetTransactionElement returns null and this dereference throws.
@@ -180,7 +174,7 @@ namespace GarmeLin.GarroTix.Editor
 		public bool @GetDefaultValue(IPropertyBag properties , out object value )
 		{
 			GarroTixSettings entityServicesSettings = GarroTixSettings.Get(properties.GetModel());
-			PatternInstanceElement currentE = GarmeLin.K2B.Common.Helpers.ResolversHelper.GetPatternElement(properties);
+			PatternInstanceElement currentE = GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.GetPatternElement(properties);
 			// Only a missing transaction is caught here; a missing "Transaction" ancestor still
 			// throws in the dereference.
 			string transactionName = GetTransactionElement(currentE).Attributes.GetPropertyValue<Transaction>("transaction")?.Name;
@@ -225,7 +219,7 @@ namespace GarmeLin.GarroTix.Editor
 		public bool @GetDefaultValue(IPropertyBag properties , out object value )
 		{
 			GarroTixSettings entityServicesSettings = GarroTixSettings.Get(properties.GetModel());
-			PatternInstanceElement currentE = GarmeLin.K2B.Common.Helpers.ResolversHelper.GetPatternElement(properties);
+			PatternInstanceElement currentE = GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.GetPatternElement(properties);
 			string transactionName = GetTransactionElement(currentE).Attributes.GetPropertyValue<Transaction>("transaction")?.Name??string.Empty;
 			string relatedTransactionName = currentE.Attributes.GetPropertyValue<Transaction>("relatedTransaction")?.Name??string.Empty;
 			

@@ -2,7 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Udm.Framework;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix.Helpers

@@ -1,7 +1,6 @@
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;
-using GarmeLin.K2B.Common.Objects;
-using GarmeLin.WorkWithDevices;
+using Artech.Packages.Patterns.WorkWithDevices;
 using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 using System;

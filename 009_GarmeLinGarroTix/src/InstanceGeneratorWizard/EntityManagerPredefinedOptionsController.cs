@@ -1,4 +1,3 @@
-using Artech.Common.Extensions;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Parts;
 using GarmeLin.GarroTix.Editor;

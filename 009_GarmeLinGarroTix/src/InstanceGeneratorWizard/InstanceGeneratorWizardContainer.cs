@@ -1,5 +1,4 @@
 using System.IO;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using LanviRa.Utils.UI.HtmlWizard;
 using LanviRa.Utils.UI.HtmlWizard.PredefinedOptions;

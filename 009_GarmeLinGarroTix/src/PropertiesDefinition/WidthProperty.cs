@@ -1,11 +1,9 @@
 using LanviRa.Utils;
-using Artech.Architecture.UI.Framework.Awm;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.UI.Editor;
 using Artech.Packages.Patterns.Objects;
-using Artech.Common.Properties.UI.Editors;
 using Artech.Packages.Patterns.UI.Wizards;
 using Artech.Architecture.Common.Descriptors;
 using GarmeLin.K2B.Common;

@@ -26,6 +26,7 @@ namespace GarmeLin.K2BESVal
         [DllImport("ProtRun.dll", EntryPoint = "EndProt")]
         private static extern int EndProt(int intProd, int intVer);
 
+#if HELPERPOL_COPY // built once, as Jalnora.SELDAZO.Common.HelperPol (001), which the validator calls
         [DllImport("ProtRun.dll", EntryPoint = "StartProtBatch6")]
         private static extern int StartProt(byte nProd, byte nVer, byte nRunLevel, out byte nRunHandler);
         [DllImport("ProtRun.dll", EntryPoint = "EndProt4")]
@@ -49,8 +50,10 @@ namespace GarmeLin.K2BESVal
         {
             // Loading the library by full path up front lets the later DllImport calls, which name
             // only the file, resolve to this copy; the returned handle is not kept.
-            IntPtr hModule = LoadLibrary(Jalnora.Common.Helpers.IO.PathHelper.PackagesPath + "\\LanviRa\\ProtRun.dll");
+            IntPtr hModule = LoadLibrary(Artech.Common.Helpers.IO.PathHelper.PackagesPath + "\\LanviRa\\ProtRun.dll");
         }
+
+#endif
 
         public static int StartProtection(int ProductId, int VersionId)
         {
@@ -78,6 +81,7 @@ namespace GarmeLin.K2BESVal
             return EndProt(ProductId, VersionId);
         }
 
+#if HELPERPOL_COPY
         public static int GetErrorCode()
         {
             return GetLastErrorCode();
@@ -120,6 +124,8 @@ namespace GarmeLin.K2BESVal
             // result goes negative once the end date has passed.
             return endDate.Subtract(currentDate).Days;
         }
+
+#endif
 
     }
 }

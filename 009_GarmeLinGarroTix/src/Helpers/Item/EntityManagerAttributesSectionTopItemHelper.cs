@@ -1,6 +1,6 @@
 using Jalnora.SELDAZO.Common.Resolvers;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 using System.Collections.Generic;
 
 namespace GarmeLin.GarroTix.Helpers.Item

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Item;
 using Artech.Genexus.Common;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Architecture.Common.Objects;
 using Artech.Packages.Patterns;
 using LanviRa.Resources;
@@ -9,27 +9,17 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.SDT;
 using Artech.Architecture.Language;
 using Artech.Packages.Patterns.Objects;
-using Artech.Genexus.Common.Collections;
-using Artech.Architecture.Common.Collections;
 using System.Runtime.CompilerServices;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Types;
 using System.Windows.Forms;
-using Artech.Genexus.Common.Parts.UserControl;
-using GarmeLin.Common;
-using Artech.Architecture.Common.Properties;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Udm.Framework;
-using Artech.Common.Properties.Utility;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Parts.WebForm;
 using System.Windows.Forms.Design;
-using Artech.Architecture.UI.Framework.Helper;
 using Artech.Architecture.UI.Framework.Services;
-using Artech.Genexus.Common.Expressions;
 using GarmeLin.GarroTix.Helpers.Item;
-using Artech.Architecture.Common.Exceptions;
-using Artech.Architecture.Common.SchemaDefinition;
 
 namespace GarmeLin.GarroTix.Helpers.Item
 {
@@ -104,7 +94,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
             return ((item as IK2BInstanceElement).GetInstance<GarroTixInstance>()).Settings.Theme.SubWorkWith.AttributesSectionRightRightText;
         }
 
-        public string GroupThemeClass(GarmeLin.K2B.Common.IK2BInstanceElement intanceElement)
+        public string GroupThemeClass(GarmeLin.SELDAZO.Common.IK2BInstanceElement intanceElement)
         {
             return intanceElement.GetInstance<GarroTixInstance>().Settings.Theme.SubWorkWith.AttributesSectionRightGroup;
         }

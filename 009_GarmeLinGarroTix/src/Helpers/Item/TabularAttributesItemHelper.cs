@@ -1,7 +1,6 @@
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.ApplicationModel;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 using LanviRa.Resources;
 using System.Collections.Generic;
 

@@ -2,7 +2,7 @@ using System;
 
 
 using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Item;
 using LanviRa.Resources;
 using Artech.Packages.Patterns;
 

@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.StructuralTypes;
-using Artech.Common.Helpers.XModel;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Asserters;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.Asserters.AssertTypes;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 using Artech.Packages.Patterns;
 using LanviRa.Resources;
 

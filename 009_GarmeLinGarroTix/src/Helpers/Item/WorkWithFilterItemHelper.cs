@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using GarmeLin.K2B.Common.Item;
-using Jalnora.SELDAZO.Common.ApplicationModel;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common;
 using LanviRa.Resources;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 
 namespace GarmeLin.GarroTix.Helpers.Item
 {

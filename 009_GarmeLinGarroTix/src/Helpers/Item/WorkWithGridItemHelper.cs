@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.StructuralTypes;
-using Artech.Common.Helpers.XModel;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Asserters;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.Asserters.AssertTypes;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 using LanviRa.Resources;
 
 namespace GarmeLin.GarroTix.Helpers.Item

@@ -4,10 +4,11 @@ using Artech.Common.Diagnostics;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.K2B.Common.Helpers.ObjectLayout;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Packages.Patterns;
 using System.Text;
 using System.Xml;
@@ -74,7 +75,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
             {
                 if (emLayout.LayoutObject == null)
                 {
-                    throw new Jalnora.Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.EMLayoutObjectNotFoundExceptionMessage);
+                    throw new Artech.Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.EMLayoutObjectNotFoundExceptionMessage);
                 }
 
                 if (layout.Layout.Key == emLayout.LayoutObject.Key)
@@ -173,7 +174,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
         {
             if (entityManagerHelper.EntityManager.BackToWorkWith && entityManagerHelper.EntityManager.Parent.WorkWiths.Count > 0)
             {
-                return Jalnora.Genexus.Common.Helpers.WebForm.TextBlock("BackToWorkWith", esInstance.Settings.Theme.EntityManager.BackToWorkWith, string.Empty);
+                return Artech.Genexus.Common.Helpers.WebForm.TextBlock("BackToWorkWith", esInstance.Settings.Theme.EntityManager.BackToWorkWith, string.Empty);
             }
             return string.Empty;
         }

@@ -1,9 +1,10 @@
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Genexus.Common.Objects;
 using GarmeLin.GarroTix;
 using GarmeLin.K2B.Common.Helpers.ObjectLayout;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using System.Text;
 using System.Xml;
 using Jalnora.SELDAZO.Common;
@@ -13,7 +14,7 @@ using Artech.Genexus.Common.Helpers;
 using LanviRa.Resources;
 using Artech.Common.Location;
 using Artech.Architecture.Common.Services;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.K2B.Common.Helpers;
 using Artech.Packages.Patterns;
 

@@ -1,22 +1,23 @@
 using System;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Objects;
 using Artech.Common;
 using GarmeLin.GarroTix;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using Artech.Genexus.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using Artech.Common.Diagnostics;
 using LanviRa.Resources;
 using System.Text;
 using System.Xml;
 using Artech.Common.Location;
 using Artech.Architecture.Common.Services;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils.Helpers;
 
 namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper

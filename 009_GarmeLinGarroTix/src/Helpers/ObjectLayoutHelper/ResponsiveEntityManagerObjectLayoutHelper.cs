@@ -3,20 +3,19 @@ using System.Text;
 using System.Xml;
 using System.Collections.Generic;
 using System.Xml.XPath;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using Jalnora.Architecture.Common.Services;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Common.Helpers.Form;
-using Jalnora.Packages.Patterns;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns;
 using LanviRa.Resources;
-using GarmeLin.K2B.Common.Helpers.Form;
-using Jalnora.Architecture.Common.Objects;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 
 namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 {

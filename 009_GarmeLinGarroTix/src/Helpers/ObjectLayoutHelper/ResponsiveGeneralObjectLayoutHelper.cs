@@ -1,19 +1,18 @@
 using System.Linq;
 using System.Text;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Diagnostics;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.SELDAZO.Common.Objects;
-using Jalnora.Packages.Patterns;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using Artech.Packages.Patterns;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using LanviRa.Resources;
 using System.Xml;
 using System.Xml.XPath;
@@ -115,7 +114,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
                 {
                     OutputMessages outputMessages = new OutputMessages();
                     outputMessages.Add(new OutputError(string.Format(Messages.UpdateLayoutToUseConfirmAction, layoutObject.Name), MessageLevel.Error,
-                        new Jalnora.Common.Location.UrlPosition("http://wiki.example/servlet/hwikibypageid?20957", Messages.HowToSolveThisProblem)));
+                        new Artech.Common.Location.UrlPosition("http://wiki.example/servlet/hwikibypageid?20957", Messages.HowToSolveThisProblem)));
                     CommonServices.Output.AddAll(outputMessages);
 
                     StringBuilder conditionalConfirmContent = new StringBuilder();

@@ -1,19 +1,19 @@
-using Jalnora.Common.Collections;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Location;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Diagnostics;
+using Artech.Common.Location;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.BasicLayout;
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.Packages.Patterns;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using Artech.Packages.Patterns;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
@@ -82,12 +82,12 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
             return true;
         }
 
-        private void UpdateHiddenItemsContent(XmlDocument xmlDocumentForm, BaseGridObject baseGridObject, Jalnora.Genexus.Common.Objects.WebPanel layoutObject)
+        private void UpdateHiddenItemsContent(XmlDocument xmlDocumentForm, BaseGridObject baseGridObject, Artech.Genexus.Common.Objects.WebPanel layoutObject)
         {
             ReplaceNode(XPathExpression.Compile("//textblock[@controlName=\"HiddenItems\"]"), AbstractHiddenItemsContent(baseGridObject, xmlDocumentForm), xmlDocumentForm, layoutObject);
         }
 
-        private void UpdateConditionalConfirmContent(GarroTixInstance esInstance, XmlDocument xmlDocumentForm, BaseGridObject baseGridObject, Jalnora.Genexus.Common.Objects.WebPanel layoutObject)
+        private void UpdateConditionalConfirmContent(GarroTixInstance esInstance, XmlDocument xmlDocumentForm, BaseGridObject baseGridObject, Artech.Genexus.Common.Objects.WebPanel layoutObject)
         {
             XmlNode newConditionalConfirmNode = AbstractConditionalConfirmContent(esInstance, baseGridObject, xmlDocumentForm);
             XPathExpression xpath = XPathExpression.Compile("//textblock[@controlName=\"ConditionalConfirm\"]");
@@ -137,7 +137,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
             }
         }
 
-        private void UpdateFormSectionContent(XmlDocument xmlDocumentForm, BaseGridObject baseGridObject, Jalnora.Genexus.Common.Objects.WebPanel layoutObject)
+        private void UpdateFormSectionContent(XmlDocument xmlDocumentForm, BaseGridObject baseGridObject, Artech.Genexus.Common.Objects.WebPanel layoutObject)
         {
             // Each of the four positions gets its own content; a side without content receives
             // null.

@@ -1,9 +1,9 @@
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using Jalnora.SELDAZO.Common;
 using System.Xml;
 using System.Xml.XPath;

@@ -3,10 +3,10 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using System.Xml;
 using System.Xml.XPath;
 

@@ -3,8 +3,8 @@ using System.Xml;
 using System.Xml.XPath;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper 
 {
@@ -34,7 +34,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 
          [MethodImpl(MethodImplOptions.NoInlining)]
         public override ISettingsObjectRulesLayoutElement GetObjectRulesLayout(LayoutObject layout,
-            GarmeLin.K2B.Common.IK2BInstance instance)
+            GarmeLin.SELDAZO.Common.IK2BInstance instance)
         {
             // Returning null means this layout contributes no object-rules element.
             return null;
@@ -42,8 +42,8 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void ReplaceFirstChildContent(GarmeLin.K2B.Common.IK2BInstance instance, 
-            GarmeLin.K2B.Common.Helpers.ObjectLayout.IReplaceObjectLayoutObject replaceWebFormObject, 
+        protected override void ReplaceFirstChildContent(GarmeLin.SELDAZO.Common.IK2BInstance instance, 
+            GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IReplaceObjectLayoutObject replaceWebFormObject, 
             XmlDocument xmlDocumentForm, LayoutObject layout)
         {
 

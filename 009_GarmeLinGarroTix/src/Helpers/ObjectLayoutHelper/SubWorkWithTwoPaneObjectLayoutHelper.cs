@@ -4,9 +4,9 @@ using Artech.Genexus.Common.Helpers;
 using Artech.Packages.Patterns;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using System.Xml;
 using System.Xml.XPath;
 

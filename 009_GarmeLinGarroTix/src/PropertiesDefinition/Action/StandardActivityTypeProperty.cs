@@ -1,18 +1,12 @@
 using System;
-using Artech.Architecture.UI.Framework.Properties;
 using Artech.Common.Properties;
 using LanviRa.Utils;
-using Jalnora.SELDAZO.Common.Enumeration;
-using Artech.Common.Framework.Properties;
-using Artech.Common.Properties.Editors;
-using GarmeLin.K2B.PropertiesDefinition;
 using Artech.Udm.Framework;
 using Artech.Packages.Patterns.Objects;
 using Artech.Architecture.Common.Objects;
 using GarmeLin.GarroTix.Editor;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.PropertiesDefinition.Action;
 
 
 namespace GarmeLin.GarroTix.PropertiesDefinition.Action

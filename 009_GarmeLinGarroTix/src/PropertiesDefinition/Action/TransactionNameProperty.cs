@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GarmeLin.K2B.PropertiesDefinition;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Common.Properties;

@@ -64,7 +64,7 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 						ArgumentElement argumentElement2 = new ArgumentElement();
 						if (current2.IsAttribute)
 						{
-							argumentElement2.Value = (current2.Object as Jalnora.Genexus.Common.Objects.Attribute).Name;
+							argumentElement2.Value = (current2.Object as Artech.Genexus.Common.Objects.Attribute).Name;
 							result.Add(argumentElement2);
 						}
 						else

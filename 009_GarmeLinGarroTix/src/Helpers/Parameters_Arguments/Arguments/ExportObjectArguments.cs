@@ -4,15 +4,11 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.TransactioneDocumentFormats;
 using Artech.Common.Diagnostics;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
-using Artech.Common.Helpers.Types;
-using Artech.Common.Helpers.Collections;
-using GarmeLin.WorkWithDevices.Objects;
-using GarmeLin.K2B.Common;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 {

@@ -11,7 +11,7 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 			// gives no arguments.
 			if (!subWorkWith.EntityManagerElement.UseParametersToCreateComponents)
 			{
-				foreach (Jalnora.Genexus.Common.Parts.TransactionAttribute current in subWorkWith.ParentParentTransactionElement.Transaction.Structure.Root.PrimaryKey)
+				foreach (Artech.Genexus.Common.Parts.TransactionAttribute current in subWorkWith.ParentParentTransactionElement.Transaction.Structure.Root.PrimaryKey)
 				{
 					ArgumentElement argumentElement = new ArgumentElement();
 					argumentElement.Value = current.Name;

@@ -71,7 +71,7 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 						ArgumentElement argumentElement2 = new ArgumentElement();
 						if (current3.IsAttribute)
 						{
-							argumentElement2.Value = (current3.Object as Jalnora.Genexus.Common.Objects.Attribute).Name;
+							argumentElement2.Value = (current3.Object as Artech.Genexus.Common.Objects.Attribute).Name;
 							baseCollection.Add(argumentElement2);
 						}
 						else

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Artech.Common.Collections;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Item;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Objects;

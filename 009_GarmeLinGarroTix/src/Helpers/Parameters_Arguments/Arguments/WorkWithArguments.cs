@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Jalnora.SELDAZO.Common;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Helpers;
-using GarmeLin.K2B.Common.Helper;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 {
@@ -33,7 +32,7 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 						AddVariable(varDefinitions, name,
 						            ItemHelper.DefineVariable(name,
 						                                      ItemHelper.TypeInfo(name, parameter.GetBasedOn() as ITypedObject,
-						                                                          (parameter as GarmeLin.K2B.Common.IK2BInstanceElement).Instance.Model)));
+						                                                          (parameter as GarmeLin.SELDAZO.Common.IK2BInstanceElement).Instance.Model)));
 					}
 				}
 			}

@@ -1,10 +1,10 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Packages.Patterns;
+using Artech.Packages.Patterns;
 using GarmeLin.K2B.Common;
 using GarmeLin.K2B.Common.Helpers.Arg_Par;
 using LanviRa.Resources;
@@ -19,11 +19,11 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
     /// </summary>
     public class EntityManagerParameters : K2B.Common.Helpers.Arg_Par.Parameters
     {
-        protected Jalnora.Genexus.Common.Objects.Transaction _relatedTransaction;
+        protected Artech.Genexus.Common.Objects.Transaction _relatedTransaction;
 
         public EntityManagerParameters(EntityManagerElement entityManager) : base(entityManager)
         {
-            Jalnora.Genexus.Common.Objects.Transaction relatedTransaction = entityManager.RelatedTransaction;
+            Artech.Genexus.Common.Objects.Transaction relatedTransaction = entityManager.RelatedTransaction;
             _relatedTransaction = relatedTransaction;
 
             // Parameters are derived only when none are set explicitly. More than one parm rule is
@@ -52,7 +52,7 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
                         if (param.IsAttribute)
                         {
                             ParameterElement parmElement = new ParameterElement();
-                            parmElement.Name = (param.Object as Jalnora.Genexus.Common.Objects.Attribute).Name;
+                            parmElement.Name = (param.Object as Artech.Genexus.Common.Objects.Attribute).Name;
                             parmElement.Parent = entityManager.Parameters;
                             _parametersElement.Add(parmElement);
                         }
@@ -112,8 +112,8 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
         public override void DefineVariables(IDictionary<string, string> varDefinitions, Architecture.Common.Objects.KBModel model)
         {
             base.DefineVariables(varDefinitions, model);
-            varDefinitions.AddVariable("Mode", Jalnora.Genexus.Common.Helpers.Variables.BasedOnDomain("Mode", "K2BTrnMode"));
-            varDefinitions.AddVariable("TabCode", Jalnora.Genexus.Common.Helpers.Variables.Basic("TabCode", "Tab Code", Genexus.Common.eDBType.NUMERIC));
+            varDefinitions.AddVariable("Mode", Artech.Genexus.Common.Helpers.Variables.BasedOnDomain("Mode", "K2BTrnMode"));
+            varDefinitions.AddVariable("TabCode", Artech.Genexus.Common.Helpers.Variables.Basic("TabCode", "Tab Code", Genexus.Common.eDBType.NUMERIC));
         }
 
         /// <summary>

@@ -1,16 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Properties;
-using GarmeLin.K2B.Logic;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Properties;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 
 namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
 {

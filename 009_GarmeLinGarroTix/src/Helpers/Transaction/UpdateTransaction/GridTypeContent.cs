@@ -1,7 +1,7 @@
 using System;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 
 
 namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction

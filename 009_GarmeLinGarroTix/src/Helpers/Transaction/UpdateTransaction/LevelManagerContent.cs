@@ -1,23 +1,22 @@
 #region Usings
 
 using System;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using System.Collections.Generic;
 using System.Text;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns.SDTAuxGX.ToElements;
-using Jalnora.Genexus.Common.CustomTypes;
-using GarmeLin.K2B.Logic;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Helpers;
+using Artech.Common.Collections;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.Parts;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.SDTAuxGX.ToElements;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers;
+using Artech.Genexus.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 #endregion
 

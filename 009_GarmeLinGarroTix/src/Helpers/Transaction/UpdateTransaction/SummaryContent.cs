@@ -1,20 +1,20 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Resolvers;
 using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
+using Artech.Common.Helpers;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common;
 
 
