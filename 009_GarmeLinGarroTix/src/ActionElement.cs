@@ -233,7 +233,7 @@ namespace GarmeLin.GarroTix
 		{
 			// The stored flag is honoured only when the model's general settings report the
 			// "SMOOTH" UX value. Under any other value the action is always shown.
-			return ShowActionOnlyIfAvailable && Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Instance.Model).GetSmoothUXValue() == "SMOOTH";
+			return ShowActionOnlyIfAvailable && Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Instance.Model).GetSmoothUXValue() == "SMOOTH";
 		}
 
 		public override bool GetEventAlreadyDefined()

@@ -8,6 +8,7 @@ using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {

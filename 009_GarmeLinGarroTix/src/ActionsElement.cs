@@ -10,6 +10,7 @@ using LanviRa.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {
@@ -42,13 +43,13 @@ namespace GarmeLin.GarroTix
 			return new BaseCollection<CommonActionGroup>(ActionGroups.ConvertEnumerable<CommonActionGroup>());
 		}
 
-		public override IEnumerable<Patterns.SELDAZO.Common.Item.IGenericGridItem> GetAssociatedGridAttributes()
+		public override IEnumerable<GarmeLin.SELDAZO.Common.Item.IGenericGridItem> GetAssociatedGridAttributes()
 		{
 			// Only a grid parent supplies grid items. For any other parent the result is empty
 			// rather than an error.
 			if (this.Parent is IGridElement)
 				return ((IGridElement)Parent).GetGridGenerationHelper().GetGridItems();
-			return Enumerable.Empty<Patterns.SELDAZO.Common.Item.IGenericGridItem>();
+			return Enumerable.Empty<GarmeLin.SELDAZO.Common.Item.IGenericGridItem>();
 		}
 
 		public override bool GetGenerateAnyActionSecurity()

@@ -16,6 +16,8 @@ using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 
@@ -1439,7 +1441,7 @@ namespace GarmeLin.GarroTix
 			AttributesInFormSectionElement parent = this.GetParent<AttributesInFormSectionElement>();
 			if (parent != null)
 			{
-				return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(parent.DescriptionsLayout, K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
+				return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(parent.DescriptionsLayout, SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
 			}
 			LayoutAttributesElement lAtts = this.GetParent<LayoutAttributesElement>();
 			if (lAtts != null)
@@ -1450,7 +1452,7 @@ namespace GarmeLin.GarroTix
 				string defDescriptionsLayout = ((lAtts.Parent.DynamicLayout.Parts.Get<FormDesignerPart>().RootElement as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode).GetChildByType<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>().Children.FirstOrDefault((BaseDesignerNode c) => c is Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode && ((BaseDesignerNode)(c as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode)).InternalName == lAtts.LayoutSlotName) as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode).DefaultDescriptionsLayout;
 				return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(lAtts.DescriptionsLayout, defDescriptionsLayout));
 			}
-			return Helper.ToDescriptionLayoutValue(K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
+			return Helper.ToDescriptionLayoutValue(SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
 		}
 	}
 }

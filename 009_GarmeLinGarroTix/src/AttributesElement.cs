@@ -45,14 +45,14 @@ namespace GarmeLin.GarroTix
 		/// Builds a new collection on each call, so adding to the result does not add a column to
 		/// this element.
 		/// </summary>
-		public override Artech.Common.Collections.IBaseCollection<CommonElements.CommonVariable> GetVariables()
+		public override Artech.Common.Collections.IBaseCollection<GarmeLin.SELDAZO.Common.CommonElements.CommonVariable> GetVariables()
         {
-            return new BaseCollection<CommonElements.CommonVariable>(Variables.ConvertEnumerable<CommonElements.CommonVariable>());
+            return new BaseCollection<GarmeLin.SELDAZO.Common.CommonElements.CommonVariable>(Variables.ConvertEnumerable<GarmeLin.SELDAZO.Common.CommonElements.CommonVariable>());
         }
 
-        public override Artech.Common.Collections.IBaseCollection<CommonElements.CommonAttribute> GetAttributes()
+        public override Artech.Common.Collections.IBaseCollection<GarmeLin.SELDAZO.Common.CommonElements.CommonAttribute> GetAttributes()
         {
-            return new BaseCollection<CommonElements.CommonAttribute>(Attributes.ConvertEnumerable<CommonElements.CommonAttribute>());
+            return new BaseCollection<GarmeLin.SELDAZO.Common.CommonElements.CommonAttribute>(Attributes.ConvertEnumerable<GarmeLin.SELDAZO.Common.CommonElements.CommonAttribute>());
         }
         
         public override string GetScroll()
@@ -213,7 +213,7 @@ namespace GarmeLin.GarroTix
 				
                 // These settings are read on every get, so a later change to them takes effect
                 // without reloading this element.
-                var patternSettings = K2BGeneralSettings.Get(model);
+                var patternSettings = SELDAZOGeneralSettings.Get(model);
                 var defaultDataselector = patternSettings.GetPropertyValue<KBObjectReference>("UniversalDefaultDataSelector");
 
                 KBObject ds = null;

@@ -176,7 +176,7 @@ namespace GarmeLin.GarroTix
 			// With smooth UX no selected-key variables are emitted. Without it, each selected-key
 			// attribute of a grid with an in-grid confirm action gets a hidden variable. Grid
 			// attributes take precedence over layout variables.
-			if (!K2BGeneralSettings.Get(IGarroTixInstanceElement.Instance.Model).HasSmoothUX())
+			if (!SELDAZOGeneralSettings.Get(IGarroTixInstanceElement.Instance.Model).HasSmoothUX())
 			{
 				if ((IGridElement as IK2BESComponent).Actions != null && (IGridElement as IK2BESComponent).Actions.HasInGridConfirmAction())
 				{
@@ -379,7 +379,7 @@ namespace GarmeLin.GarroTix
 			// the same value on every call. The emitted Item(n) lookups then match the list that
 			// was just built.
 			IGridElement.Instance.ResetAutoNumber();
-			var hasSmooth = K2BGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX();
+			var hasSmooth = SELDAZOGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX();
 			var sb = new StringBuilder();
 			bool generateSecurityProgram = ((IStandardActionsSecurity)IGridElement).GenerateStandardActionsSecurity;
 			// Security code is emitted in exactly one of the two events. Without smooth UX it goes
@@ -430,7 +430,7 @@ namespace GarmeLin.GarroTix
 			StringBuilder strRowRelatedActions = new StringBuilder();
 			StringBuilder sbRowRelatedActions = new StringBuilder();
 			IGridElement.GetGridGenerationHelper().InitializeRowRelatedActions(sbRowRelatedActions, true);
-			var hasSmooth = K2BGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX();
+			var hasSmooth = SELDAZOGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX();
 			if (!string.IsNullOrEmpty(sbRowRelatedActions.ToString()))
 			{
 				if (hasSmooth)
@@ -626,7 +626,7 @@ namespace GarmeLin.GarroTix
 			if (HasRowSelectionPersistanceButNoSelectedKey(IGridElement))
 				throw new PatternApplicationException(string.Format(Messages.WorkWithHasNoSelectedKey, IGridElement.Name));
 
-			var hasSmooth = K2BGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX();
+			var hasSmooth = SELDAZOGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX();
 
 			// The load events and event handling are emitted first, then the other event groups.
 			// Each group depends only on its own settings.
@@ -703,7 +703,7 @@ namespace GarmeLin.GarroTix
 			AppendInitializationCode(sb);
 
 			// Saved filter state is fixed up at Start only when smooth UX is on.
-			if(IGridElement.HasSaveFilterState() && K2BGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX())
+			if(IGridElement.HasSaveFilterState() && SELDAZOGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX())
 			{
 				IGridElement.Filter?.AppendFixFilterValuesInvokation(sb);
 			}
@@ -812,7 +812,7 @@ namespace GarmeLin.GarroTix
 			if (editMode == LanviRa.Utils.ModeType.InlineMode)
 				InlineEditModeHelper.DefineVariables(varDefinitions, ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction);
 
-			var generateMessageQueue = (IGridElement.Instance.Model.GetProperty(K2BPackage.PropertyKey) as PropertiesObject).GetPropertyValue<bool>(K2BGeneralSettings.GenerateMessageQueueDisplayCode);
+			var generateMessageQueue = (IGridElement.Instance.Model.GetProperty(K2BPackage.PropertyKey) as PropertiesObject).GetPropertyValue<bool>(SELDAZOGeneralSettings.GenerateMessageQueueDisplayCode);
 			// The Messages SDT is shared by multiple delete, inline edit mode and message queue
 			// display, so it is defined once if any of them applies.
 			if (HasMultipleDelete() || generateMessageQueue || IGridElement.EditMode == LanviRa.Utils.ModeType.InlineMode)
@@ -902,7 +902,7 @@ namespace GarmeLin.GarroTix
 
 		protected override void InitializeDeprecatedGridActionsConfirmCode(StringBuilder sb)
 		{
-			if (!K2BGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX())
+			if (!SELDAZOGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX())
 			{
 				if ((IGridElement as IK2BESComponent).Actions != null && (IGridElement as IK2BESComponent).Actions.HasInGridConfirmAction())
 				{
@@ -943,7 +943,7 @@ namespace GarmeLin.GarroTix
 		public void GenerateAdvancedFiltersEvents(StringBuilder sb)
 		{
 			CommonAdvancedFilters advancedFilters = IGridElement.Filter?.GetAdvancedFilters();
-			if (advancedFilters != null && K2BGeneralSettings.Get(IGarroTixInstanceElement.Instance.Model).HasSmoothUX())
+			if (advancedFilters != null && SELDAZOGeneralSettings.Get(IGarroTixInstanceElement.Instance.Model).HasSmoothUX())
 			{
 				bool valueAutomaticRefresh = IGridElement.ValueAutomaticRefresh;			
 				advancedFilters.GenerateShowEnabledFiltersSubroutine(sb);

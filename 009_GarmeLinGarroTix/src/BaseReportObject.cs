@@ -32,20 +32,20 @@ namespace GarmeLin.GarroTix
     public abstract class BaseReportObject : BaseAllObject, IBaseReportHelper
     {
         protected const String FilterEnumeratedVariablePrefix = "&Filter_";
-        K2BGeneralSettings m_generalSettings = null;
+        SELDAZOGeneralSettings m_generalSettings = null;
         public const String GridColumnVisiblePrefix = "GridColumnVisible_";
         public const String GridColumnVisibleVariablePrefix = "GridColumnVisibleVar_";
         #region Properties
 
         protected IGridElement GridElement { get { return (IGridElement)this._IGarroTixInstanceElement; } }
         protected KBModel Model { get { return GridElement.Instance.Model; } }
-        protected K2BGeneralSettings GeneralSettings
+        protected SELDAZOGeneralSettings GeneralSettings
         {
             get
             {
                 if (this.m_generalSettings == null)
                 {
-                    this.m_generalSettings = K2BGeneralSettings.Get(this.Model);
+                    this.m_generalSettings = SELDAZOGeneralSettings.Get(this.Model);
                 }
                 return this.m_generalSettings;
             }
@@ -76,7 +76,7 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Helper for some common code used in the generation of tables and WebPanels/Transactions/WorkWiths/SubWorkWiths
         /// </summary>
-        public Patterns.K2B.Common.CommonElements.CommonGridGenerationHelper GridGenerationHelper { get { return this.IGridElement.GetGridGenerationHelper(); } }
+        public GarmeLin.SELDAZO.Common.CommonElements.CommonGridGenerationHelper GridGenerationHelper { get { return this.IGridElement.GetGridGenerationHelper(); } }
         public String EntitySecurityName { get { return this.IGridElement.EntitySecurityName; } }
         /// <summary>
         /// For attributes elements we need to obtain the Transaction entity security that uses this attribute
@@ -199,7 +199,7 @@ namespace GarmeLin.GarroTix
                     {
                         // The checkbox variable is sized to the length of the checked description
                         // only. If the unchecked text is longer, it would not fit.
-                        String trueDescription = K2BGeneralSettings.Get(faItem.Instance.Model).GetPropertyValue<String>("CheckBoxCheckedDescription");
+                        String trueDescription = SELDAZOGeneralSettings.Get(faItem.Instance.Model).GetPropertyValue<String>("CheckBoxCheckedDescription");
                         String variableString = Variables.Basic(FilterEnumeratedVariablePrefix + faItem.Name, itemDescription, eDBType.VARCHAR, trueDescription.Length);
                         Helper.AddVariable(varDefinitions, FilterEnumeratedVariablePrefix + faItem.Name, variableString);
                     }
@@ -354,7 +354,7 @@ namespace GarmeLin.GarroTix
         /// Max throws on an empty Values.Data, so at least one control info value is assumed. The
         /// length is measured on the keys, the displayed texts.
         /// </summary>
-        private int? GetControlInfoValuesDescriptionMaxLength(Patterns.K2B.Common.CommonElements.CommonControlInfo commonControlInfo)
+        private int? GetControlInfoValuesDescriptionMaxLength(GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo commonControlInfo)
         {
             return commonControlInfo.Values.Data.Select(v => v.Key.Length).Max();
         }

@@ -12,6 +12,7 @@ using Artech.Packages.Patterns.Definition;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.CommonElements;
 using LanviRa.Utils;
+using Artech.Packages.Patterns;
 
 namespace GarmeLin.GarroTix
 {
@@ -149,7 +150,7 @@ namespace GarmeLin.GarroTix
 			return header.ToString();
 		}
 
-		public void SetProperties(KBObject kbObject, PatternObject patternObject, K2BGeneralSettings generalSettings)
+		public void SetProperties(KBObject kbObject, PatternObject patternObject, SELDAZOGeneralSettings generalSettings)
 		{
 			//Does nothing for now
 		}

@@ -674,7 +674,7 @@ namespace GarmeLin.GarroTix
 				{
 					parameters.Add("ShowBorders", false);
 				}
-				sb.Append(WebLayoutHelper.BeginUserControl(Instance.Model, GetContainerTableControlName(), K2BGeneralSettings.Get(Instance.Model).ComponentUserControlName, parameters));
+				sb.Append(WebLayoutHelper.BeginUserControl(Instance.Model, GetContainerTableControlName(), SELDAZOGeneralSettings.Get(Instance.Model).ComponentUserControlName, parameters));
 				sb.Append(WebLayoutHelper.BeginResponsiveTableForUserControlSlot(GetContainerTableControlName(), "Content"));
 			}
 			sb.Append(WebLayoutHelper.BeginTableRow());
@@ -844,7 +844,7 @@ namespace GarmeLin.GarroTix
 						parameters.Add("Title", comp.GetDescription());
 						parameters.Add("Collapsible", comp.IsCollapsibleCard());
 						parameters.Add("Open", !comp.GetStartCollapsed());
-						sb.Append(WebLayoutHelper.BeginUserControl(Instance.Model, comp.GetComponentContainerControlName(), K2BGeneralSettings.Get(Instance.Model).ComponentUserControlName, parameters));
+						sb.Append(WebLayoutHelper.BeginUserControl(Instance.Model, comp.GetComponentContainerControlName(), SELDAZOGeneralSettings.Get(Instance.Model).ComponentUserControlName, parameters));
 						sb.Append(WebLayoutHelper.BeginResponsiveTableForUserControlSlot(comp.GetComponentContainerControlName(), "Content"));
 						sb.Append(WebLayoutHelper.BeginTableRow());
 						sb.Append(WebLayoutHelper.BeginTableCell());

@@ -120,7 +120,7 @@ namespace GarmeLin.GarroTix
                 if (this.Instance.Theme != null)
                     return new Artech.Genexus.Common.CustomTypes.ThemeWebReference(this.Instance.Theme);
 
-                Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings generalSettings = K2BGeneralSettings.Get(this.Instance.Model);
+                Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(this.Instance.Model);
                 string themePropertyName = (this.Instance.ShouldGenerateResponsive()) ? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
                 KBObjectReference generalSettingsTheme = generalSettings.GetPropertyValue<KBObjectReference>(themePropertyName);
                 if (generalSettingsTheme != null)
@@ -140,7 +140,7 @@ namespace GarmeLin.GarroTix
         /// not a WebPanel. The HistoryComponent object only gets WEB_COMP = Yes and returns before
         /// any other property is touched.
         /// </summary>
-        public void SetProperties(KBObject kbObject, PatternObject patternObject, K2BGeneralSettings generalSettings)
+        public void SetProperties(KBObject kbObject, PatternObject patternObject, SELDAZOGeneralSettings generalSettings)
         {
             if (kbObject == null)
                 throw new Artech.Packages.Patterns.PatternApplicationException(string.Format("{0} Is Null", "KBObject"));
@@ -1367,7 +1367,7 @@ namespace GarmeLin.GarroTix
         {
             // Builds the panel title from the first fixed-data row only when that row is not shown
             // in the layout and panel titles are enabled.
-            if (!this.GetLayoutObject().HasFirstRowFixedData && FixedData != null && K2BGeneralSettings.Get(this.Instance.Model).GeneratePanelTitles)
+            if (!this.GetLayoutObject().HasFirstRowFixedData && FixedData != null && SELDAZOGeneralSettings.Get(this.Instance.Model).GeneratePanelTitles)
             {
                 IBaseCollection<IK2BInstanceElement> firstRow = FixedData.GetFirstRow();
                 if (!firstRow.IsEmpty())
@@ -2454,7 +2454,7 @@ namespace GarmeLin.GarroTix
             }
             if (this.Instance.IsGeneratingResponsive)
             {
-                PropertiesDefinition.DesignSystemFamily dsFamily = PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(this.Instance.Model));
+                PropertiesDefinition.DesignSystemFamily dsFamily = PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(this.Instance.Model));
                 throw new Artech.Packages.Patterns.PatternApplicationException(string.Format(Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, this.InternalPath, dsFamily));
             }
             else

@@ -134,7 +134,7 @@ namespace GarmeLin.GarroTix
 				Helper.AddVariable(varDefinitions, "SelectedTabCode", Variables.Basic("SelectedTabCode", LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, 20));
 			}
 
-			if (K2BGeneralSettings.Get(_IGarroTixInstanceElement.Instance.Model).GetPropertyValue<bool>("GenerateMessageQueueDisplayCode"))
+			if (SELDAZOGeneralSettings.Get(_IGarroTixInstanceElement.Instance.Model).GetPropertyValue<bool>("GenerateMessageQueueDisplayCode"))
 			{
 				Helper.AddVariable(varDefinitions, "Messages", Variables.Sdt("Messages", "Messages, GeneXus.Common"));
 				Helper.AddVariable(varDefinitions, "Message", Variables.Sdt("Message", "Messages.Message, GeneXus.Common"));

@@ -25,7 +25,7 @@ namespace GarmeLin.GarroTix
 	using Element = Artech.Packages.Patterns.Objects.PatternInstanceElement;
 	
 	[System.Xml.Serialization.XmlInclude(typeof(EventElement))]
-	public partial class EventsElement : CommonElements.CommonEvents, IGarroTixInstanceElement
+	public partial class EventsElement : GarmeLin.SELDAZO.Common.CommonElements.CommonEvents, IGarroTixInstanceElement
 
 	{
 		protected string m_ElementName;

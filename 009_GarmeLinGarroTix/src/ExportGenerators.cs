@@ -7,6 +7,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Artech.Packages.Patterns;
 
 namespace GarmeLin.GarroTix
 {

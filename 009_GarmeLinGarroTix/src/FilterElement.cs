@@ -773,7 +773,7 @@ namespace GarmeLin.GarroTix
         {
             // The search button is generated unless automatic refresh is on and the general
             // setting HideSearchButton is true.
-            return !(Parent as IGridElement).ValueAutomaticRefresh || !K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<bool>("HideSearchButton");
+            return !(Parent as IGridElement).ValueAutomaticRefresh || !SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<bool>("HideSearchButton");
         }
 
         public override bool HasAutomaticRefresh()

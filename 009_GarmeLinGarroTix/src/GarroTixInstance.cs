@@ -303,19 +303,19 @@ namespace GarmeLin.GarroTix
             }
         }
 
-        private static IEnumerable<Genexus.Common.Objects.Attribute> GetParameters(IGridElement ww)
+        private static IEnumerable<Artech.Genexus.Common.Objects.Attribute> GetParameters(IGridElement ww)
         {
             if (ww is SubWorkWithElement)
             {
                 // For a SubWorkWith, the parameters are the related transaction's attributes that
                 // are subtypes of a primary key attribute of the instance's first transaction. Any
                 // other grid gets an empty list.
-                return ww.RelatedTransaction.GetAttributes().Cast<Genexus.Common.Objects.Attribute>().Where(
+                return ww.RelatedTransaction.GetAttributes().Cast<Artech.Genexus.Common.Objects.Attribute>().Where(
                     att => ww.Instance.Transactions.First().Transaction.Structure.Root.PrimaryKey.Any(
                         pk => att.IsSubtypeOf(pk)));
             }
 
-            return Enumerable.Empty<Genexus.Common.Objects.Attribute>();
+            return Enumerable.Empty<Artech.Genexus.Common.Objects.Attribute>();
         }
 
         private void LocateStandardGridActions(IGridElement igridElement, IDictionary<String, ActionElement> standardActions)
@@ -1174,7 +1174,7 @@ namespace GarmeLin.GarroTix
             {
                 foreach (IValue value in TransactionArguments.GetArgumentsList(relatedTransaction))
                 {
-                    if (Genexus.Common.Objects.Attribute.Get(Model, value.GetValue()) != null) //Filtramos los Parameter que fueron definidos como textos
+                    if (Artech.Genexus.Common.Objects.Attribute.Get(Model, value.GetValue()) != null) //Filtramos los Parameter que fueron definidos como textos
                     {
                         if (!igridElement.ParametersHelper.containParamenter(value.GetValue()))
                         {
@@ -1261,7 +1261,7 @@ namespace GarmeLin.GarroTix
                 // provide as parameters become null-valued arguments for Insert.
                 foreach (IValue value in EntityManagerArguments.GetArgumentsList(EntityManagerArguments.GetArgumentsList(entityManagerParameters, relatedTransaction)))
                 {
-                    if (Genexus.Common.Objects.Attribute.Get(Model, value.GetValue()) != null) //Filtramos los Parameter que fueron definidos como textos
+                    if (Artech.Genexus.Common.Objects.Attribute.Get(Model, value.GetValue()) != null) //Filtramos los Parameter que fueron definidos como textos
                     {
                         if (!igridElement.ParametersHelper.containParamenter(value.GetValue()))
                         {
@@ -1419,7 +1419,7 @@ namespace GarmeLin.GarroTix
 
             eventEndCodeBuilder.AppendLine("TwoPaneTitle.Visible = True");
 
-            Genexus.Common.Objects.Transaction relatedTransaction = igridElement.RelatedTransaction;
+            Artech.Genexus.Common.Objects.Transaction relatedTransaction = igridElement.RelatedTransaction;
 
             if (action.Name == "LanviRa_TwoPaneUpdate")
             {
@@ -1466,7 +1466,7 @@ namespace GarmeLin.GarroTix
         {
             StringBuilder eventEndCodeBuilder = new StringBuilder();
             eventEndCodeBuilder.AppendLine("TwoPaneTitle.Visible = True");
-            Genexus.Common.Objects.Transaction relatedTransaction = igridElement.RelatedTransaction;
+            Artech.Genexus.Common.Objects.Transaction relatedTransaction = igridElement.RelatedTransaction;
             eventEndCodeBuilder.AppendLine("TwoPaneTitle.Caption = format(\"" + relatedTransaction.GetPropertyValue<string>("LanviRa_InsertTitle") +
                                       "\", " + Strings.DelimitText(relatedTransaction.Description) + ")");
             eventEndCodeBuilder.AppendLine(string.Format("{0}.Visible = False", "TwoPaneNoItemSelectedContainer"));

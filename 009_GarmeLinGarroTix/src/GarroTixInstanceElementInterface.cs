@@ -20,6 +20,7 @@ using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.Report;
 using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using Artech.Udm.Framework;
+using GarmeLin.K2B.Common.Helpers.Arg_Par;
 
 namespace GarmeLin.GarroTix
 {

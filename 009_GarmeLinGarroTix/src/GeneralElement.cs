@@ -29,9 +29,10 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Utils.PropertiesDefinition;
 using System.Globalization;
 using LanviRa.Resources;
+using GarmeLin.SELDAZO.Common.CommonElements;
 namespace GarmeLin.GarroTix
 {
-    public class GeneralElement : AbstractComponentElement, IGetSettingsThemeElement, IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement, ITabularElement, IK2BESComponent, IGetParmArgHelper, IGetRelatedTransactionElement, GarmeLin.K2B.Common.IGetParameters, IStandardActionsSecurity, ISetProperties, IGetHelper<GeneralObject>, IRulesCode
+    public class GeneralElement : AbstractComponentElement, IGetSettingsThemeElement, IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement, ITabularElement, IK2BESComponent, IGetParmArgHelper, IGetRelatedTransactionElement, GarmeLin.K2B.Common.Helpers.Arg_Par.IGetParameters, IStandardActionsSecurity, ISetProperties, IGetHelper<GeneralObject>, IRulesCode
     {
         protected GeneralObject _tabularHelper;
         protected BaseParameters _parametersHelper;
@@ -346,7 +347,7 @@ namespace GarmeLin.GarroTix
                     // The responsive message also reports the design system family from the
                     // general settings. That value tells where the missing responsive layout was
                     // expected.
-                    throw new PatternApplicationException(String.Format(Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(this.Instance.Model))));
+                    throw new PatternApplicationException(String.Format(Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(this.Instance.Model))));
                 }
                 throw new PatternApplicationException(String.Format(Messages.NonResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath));
             }
@@ -356,7 +357,7 @@ namespace GarmeLin.GarroTix
         /// Copies the description, theme, WebUX and permission prefix onto a generated web panel.
         /// The kbObject is expected to be a WebPanel.
         /// </summary>
-        public void SetProperties(KBObject kbObject, PatternObject patternObject, K2BGeneralSettings generalSettings)
+        public void SetProperties(KBObject kbObject, PatternObject patternObject, SELDAZOGeneralSettings generalSettings)
         {
 
             WebPanel webPanel = kbObject as WebPanel;
@@ -371,7 +372,7 @@ namespace GarmeLin.GarroTix
             {
                 if (entityServicesInstance.Theme != null)
                 {
-                    webPanel.SetPropertyValue("Theme", new Genexus.Common.CustomTypes.ThemeWebReference(entityServicesInstance.Theme.Key));
+                    webPanel.SetPropertyValue("Theme", new Artech.Genexus.Common.CustomTypes.ThemeWebReference(entityServicesInstance.Theme.Key));
                 }
                 else
                 {
@@ -379,7 +380,7 @@ namespace GarmeLin.GarroTix
                     // instead of the plain "Theme" setting.
                     string settingPropertyName = Instance.ShouldGenerateResponsive() ? ResponsiveWebThemeProperty.Instance.Name : "Theme";
                     if (generalSettings.GetPropertyValue<KBObjectReference>(settingPropertyName) != null)
-                        webPanel.SetPropertyValue("Theme", new Genexus.Common.CustomTypes.ThemeWebReference(generalSettings.GetPropertyValue<KBObjectReference>(settingPropertyName).EntityKey));
+                        webPanel.SetPropertyValue("Theme", new Artech.Genexus.Common.CustomTypes.ThemeWebReference(generalSettings.GetPropertyValue<KBObjectReference>(settingPropertyName).EntityKey));
                     else
                         webPanel.GetPropertyDefinition("Theme").ResetValue(kbObject);
                 }

@@ -328,7 +328,7 @@ namespace GarmeLin.GarroTix
 		/// Applies the instance and general settings to the generated web panel. It throws if the
 		/// object is null or is not a WebPanel.
 		/// </summary>
-		public void SetProperties(KBObject kbObject, PatternObject patternObject, K2BGeneralSettings generalSettings)
+		public void SetProperties(KBObject kbObject, PatternObject patternObject, SELDAZOGeneralSettings generalSettings)
 		{
 			if (kbObject == null)
 				throw new PatternApplicationException(string.Format("{0} Is Null", "kbObject"));

@@ -88,7 +88,7 @@ namespace GarmeLin.GarroTix
 		/// </summary>
 		public static bool ShouldUpdateEntityServicesResourcesOrRelatedResources(KBModel model)
 		{
-            return Jalnora.SELDAZO.Common.ThemesManagment.ThemeImportHelper.ShouldUpdateThemes(model) || Jalnora.SELDAZO.Common.ModulesManager.ShouldUpdateAnyModule(model, K2BGeneralSettings.Get(model).DesignSystemFamily) || Jalnora.SELDAZO.Common.Helpers.GlobalEventsHelper.Instance.CheckGlobalEvents(model) || GarmeLin.SELDAZO.Common.Helper.ShouldUpdatePatternResources(model, K2BPattern.EntityServices.Guid);
+            return Jalnora.SELDAZO.Common.ThemesManagment.ThemeImportHelper.ShouldUpdateThemes(model) || Jalnora.SELDAZO.Common.ModulesManager.ShouldUpdateAnyModule(model, SELDAZOGeneralSettings.Get(model).DesignSystemFamily) || Jalnora.SELDAZO.Common.Helpers.GlobalEventsHelper.Instance.CheckGlobalEvents(model) || GarmeLin.SELDAZO.Common.Helper.ShouldUpdatePatternResources(model, K2BPattern.EntityServices.Guid);
 		}
 
 		/// <summary>
@@ -150,7 +150,7 @@ namespace GarmeLin.GarroTix
 		public override void AfterEndBuild(PatternInstance instance)
 		{ 
 			base.AfterEndBuild(instance);
-            ModulesManager.WarnInfModueIsNotUpToDate(instance.Model, K2BGeneralSettings.Get(instance.Model).DesignSystemFamily, CommonServices.Output);
+            ModulesManager.WarnInfModueIsNotUpToDate(instance.Model, SELDAZOGeneralSettings.Get(instance.Model).DesignSystemFamily, CommonServices.Output);
         }
 
 		#endregion
@@ -411,7 +411,7 @@ namespace GarmeLin.GarroTix
 
 			var obj = GarroTixInstance.Load(instance);
 			var psettings = obj.Settings;
-			var defaultValues = K2BGeneralSettings.Get(instance.Model);
+			var defaultValues = SELDAZOGeneralSettings.Get(instance.Model);
 
 			foreach (var instanceObject in instanceObjects.Objects)
 			{

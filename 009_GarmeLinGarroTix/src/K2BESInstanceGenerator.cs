@@ -77,7 +77,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             }
 
             GarroTixInstance newInstance = new GarroTixInstance(instance);
-            K2BGeneralSettings generalSettings = K2BGeneralSettings.Get(instance.Model);
+            SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(instance.Model);
             Generate(baseObject, newInstance, generalSettings);
             newInstance.SaveTo(instance);
             perfH.End();
@@ -96,12 +96,12 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
         /// </summary>
         /// <param name="parentObject">Parent object.</param>
         /// <param name="instance">Instance.</param>
-        private void Generate(KBObject parentObject, GarroTixInstance instance, K2BGeneralSettings generalSettings)
+        private void Generate(KBObject parentObject, GarroTixInstance instance, SELDAZOGeneralSettings generalSettings)
         {
             AddMainTransactionNodes(parentObject, instance, generalSettings);
         }
 
-        private void AddMainTransactionNodes(KBObject parentObject, GarroTixInstance esInstance, K2BGeneralSettings generalSettings)
+        private void AddMainTransactionNodes(KBObject parentObject, GarroTixInstance esInstance, SELDAZOGeneralSettings generalSettings)
         {
             TransactionElement trnElem = esInstance.AddTransaction();
             trnElem.Transaction = ParentResolver.MainTransaction(parentObject);
@@ -133,7 +133,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             return false;
         }
 
-        private void AddWorkWith(Transaction trn, TransactionElement transactionElement, K2BGeneralSettings generalSettings)
+        private void AddWorkWith(Transaction trn, TransactionElement transactionElement, SELDAZOGeneralSettings generalSettings)
         {
             WorkWithElement workWithElement = transactionElement.AddWorkWith();
             workWithElement.Attributes = new AttributesElement();
@@ -307,12 +307,12 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             orderAttributeElement.Ascending = ascending;
         }
 
-        private void AddGridFilter(IGridElement gridObject, Transaction trn, TransactionLevelRelation relation, K2BGeneralSettings generalSettings)
+        private void AddGridFilter(IGridElement gridObject, Transaction trn, TransactionLevelRelation relation, SELDAZOGeneralSettings generalSettings)
         {
             AddGridFilterAttributes(gridObject, trn, relation, generalSettings);
         }
 
-        private bool ShouldGenerateDetailedFilters(IGridElement gridObject, FilterElement filterElement, K2BGeneralSettings generalSettings)
+        private bool ShouldGenerateDetailedFilters(IGridElement gridObject, FilterElement filterElement, SELDAZOGeneralSettings generalSettings)
         {
             if (InstanceGeneratorHelpers.HasGenericFilter(generalSettings))
             {
@@ -339,7 +339,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             return true;
         }
         
-        private void AddGridFilterAttributes(IGridElement gridObject, Transaction trn, TransactionLevelRelation relation, K2BGeneralSettings generalSettings)
+        private void AddGridFilterAttributes(IGridElement gridObject, Transaction trn, TransactionLevelRelation relation, SELDAZOGeneralSettings generalSettings)
         {
             FilterElement filterElement = new FilterElement();
             TransactionLevel rootLevel = trn.Structure.Root;
@@ -424,7 +424,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             }
         }
 
-        private void SetEntityManager(Transaction trn, EntityManagerElement entityManager, GarroTixInstance esInstance, K2BGeneralSettings generalSettings)
+        private void SetEntityManager(Transaction trn, EntityManagerElement entityManager, GarroTixInstance esInstance, SELDAZOGeneralSettings generalSettings)
         {
             TransactionLevel rootLevel = trn.Structure.Root;
 
@@ -465,7 +465,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
 		/// </summary>
 		/// <param name="trn"></param>
 		/// <param name="components"></param>
-        public void AddComponents(Transaction trn, ComponentsElement components, GarroTixInstance esInstance, K2BGeneralSettings generalSettings)
+        public void AddComponents(Transaction trn, ComponentsElement components, GarroTixInstance esInstance, SELDAZOGeneralSettings generalSettings)
         {
             TransactionLevel root = (trn.Structure.Root);
             int maxComponents = esInstance.Settings.Template.MaxRelatedComponents;
@@ -515,7 +515,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             }
             
         }
-        private void AddSubWorkWithTransaction(string tabId, TransactionLevel level, TransactionLevelRelation relation, ComponentsElement componentsElement, K2BGeneralSettings generalSettings)
+        private void AddSubWorkWithTransaction(string tabId, TransactionLevel level, TransactionLevelRelation relation, ComponentsElement componentsElement, SELDAZOGeneralSettings generalSettings)
         {
             GarroTixInstance esInstance = componentsElement.Instance;
             SubWorkWithElement subWorkWithElement = componentsElement.AddSubWorkWith();

@@ -20,6 +20,7 @@ namespace GarmeLin.GarroTix
         using global::SELDAZO.Packages;
         using global::SELDAZO.Packages.K2BCommonProperties;
         using LanviRa.Resources;
+using SELDAZO.Packages.SELDAZOCommonProperties;
         using global::SELDAZO.Packages.K2BGeneralServices;
         using global::LanviRa.Utils.Helpers;
 
@@ -55,7 +56,7 @@ namespace GarmeLin.GarroTix
                                                 }
                                                 if (!string.IsNullOrEmpty(semanticDateRangeSet.DefaultSetName))
                                                 {
-                                                        K2BGeneralSettings currentSettings = K2BGeneralSettings.Get(instance.Model);
+                                                        SELDAZOGeneralSettings currentSettings = SELDAZOGeneralSettings.Get(instance.Model);
                                                         DefaultSemanticDateRangeSetCollection defaultSets = currentSettings.GetPropertyValue<DefaultSemanticDateRangeSetCollection>("DefaultSemanticDateRanges");
                                                         // A named default set replaces any manually defined
                                                         // ranges picked up above, but only when a set with

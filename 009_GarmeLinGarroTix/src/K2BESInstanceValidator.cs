@@ -176,11 +176,11 @@ namespace GarmeLin.GarroTix
       // Responsive generation is detected by comparing webFormDefaults with the exact display
       // text. Any other value, including a differently spelled one, is treated as non-responsive.
       bool isGeneratingResponsive = ((PropertiesObject) instance.PatternPart.RootElement.Attributes)["webFormDefaults"].ToString() == "Responsive Web Design";
-      bool flag2 = K2BGeneralSettings.Get(instance.Model).HasSmoothUX();
+      bool flag2 = SELDAZOGeneralSettings.Get(instance.Model).HasSmoothUX();
       // The paging bar check runs first among the chained checks and reports against the general
       // settings, so it has no instance position.
       if (flag1)
-        flag1 = PagingBarUserControlProperty.ValidateSelectedUserControl(K2BGeneralSettings.Get(instance.Model).PagingBarUserControl, instance.Model, output, (IPosition) null);
+        flag1 = PagingBarUserControlProperty.ValidateSelectedUserControl(SELDAZOGeneralSettings.Get(instance.Model).PagingBarUserControl, instance.Model, output, (IPosition) null);
       // Each check runs only while every earlier one has passed. Reordering this chain changes
       // which errors a developer sees first and which are hidden, because a failed check stops the
       // rest.

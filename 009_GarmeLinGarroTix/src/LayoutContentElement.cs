@@ -467,7 +467,7 @@ namespace GarmeLin.GarroTix
       
       public void SetProperties(KBObject kbObject,
                                 PatternObject patternObject,
-                                K2BGeneralSettings generalSettings)
+                                SELDAZOGeneralSettings generalSettings)
       {
          // Marks the generated object as a web component, which the secondary grid path needs so
          // it can be created with Create().

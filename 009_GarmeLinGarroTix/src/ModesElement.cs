@@ -23,6 +23,8 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Architecture.Common;
 using LanviRa.Utils.PropertiesDefinition;
 using Artech.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Properties;
 
 namespace GarmeLin.GarroTix
 {
@@ -36,7 +38,7 @@ namespace GarmeLin.GarroTix
 		private string m_AfterInsert;
 		private bool m_IsAfterInsertDefault;
 		public bool ExportToCsv;
-		public Code ExportToCsvCondition;
+		public Jalnora.SELDAZO.Common.Code ExportToCsvCondition;
 		public Procedure ExportToCsvLayoutObject;
 		public bool ImportFromCsv;
 		public ImportErrorManagementPolicyOptions ImportErrorManagementPolicy;

@@ -29,6 +29,7 @@ using GarmeLin.K2B.Common.Helpers;
 
 using GarmeLin.GarroTix.Helpers;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments;
+using GarmeLin.K2B.Common.Helpers.Arg_Par;
 
 namespace GarmeLin.GarroTix
 {
@@ -387,7 +388,7 @@ namespace GarmeLin.GarroTix
             {
                 // The responsive error names the design system family so the missing layout can be
                 // located.
-                LanviRa.Utils.PropertiesDefinition.DesignSystemFamily designSystemFamily = LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Instance.Model));
+                LanviRa.Utils.PropertiesDefinition.DesignSystemFamily designSystemFamily = LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Instance.Model));
                 throw new Artech.Packages.Patterns.PatternApplicationException(string.Format(LanviRa.Resources.Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, designSystemFamily));
             }
 
@@ -397,7 +398,7 @@ namespace GarmeLin.GarroTix
         /// Copies description, theme, WebUX and security settings onto the generated object.
         /// kbObject is used as a WebPanel.
         /// </summary>
-        public void SetProperties(KBObject kbObject, PatternObject patternObject, K2BGeneralSettings generalSettings)
+        public void SetProperties(KBObject kbObject, PatternObject patternObject, SELDAZOGeneralSettings generalSettings)
         {
             WebPanel mainPanel = kbObject as WebPanel;
 

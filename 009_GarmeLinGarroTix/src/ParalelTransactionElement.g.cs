@@ -30,6 +30,7 @@ using GarmeLin.K2B.Common.Helpers;
 
 using GarmeLin.GarroTix.Helpers;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments;
+using GarmeLin.K2B.Common.Helpers.Arg_Par;
 
 namespace GarmeLin.GarroTix
 {

@@ -7,8 +7,8 @@ namespace GarmeLin.GarroTix
     public class PromptInItemElement : GarmeLin.SELDAZO.Common.CommonElements.CommonPromptInItem, IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement
 	{
 		protected string m_ElementName;
-		private Genexus.Common.Objects.WebPanel m_Prompt;
-		[Artech.Architecture.Language.BusinessObjects.CheckObjectReferenceAttribute(typeof(Genexus.Common.Objects.WebPanel), UseExplicitOn=false)]
+		private Artech.Genexus.Common.Objects.WebPanel m_Prompt;
+		[Artech.Architecture.Language.BusinessObjects.CheckObjectReferenceAttribute(typeof(Artech.Genexus.Common.Objects.WebPanel), UseExplicitOn=false)]
 		private Artech.Architecture.Common.Objects.KBObjectReference m_PromptReference;
 		private bool m_IsPromptDefault;
 		private ArgumentsElement m_Arguments;
@@ -107,7 +107,7 @@ namespace GarmeLin.GarroTix
 		/// The panel is fetched from the stored reference using the instance's model, then cached.
 		/// After the first fetch the reference is not consulted again.
 		/// </summary>
-		public Genexus.Common.Objects.WebPanel Prompt
+		public Artech.Genexus.Common.Objects.WebPanel Prompt
 		{
 			get
 			{
@@ -115,7 +115,7 @@ namespace GarmeLin.GarroTix
 				m_PromptReference != null)
 				{
 					m_Prompt =
-					(Genexus.Common.Objects.WebPanel)(m_PromptReference.GetKBObject(this.Instance.Model));
+					(Artech.Genexus.Common.Objects.WebPanel)(m_PromptReference.GetKBObject(this.Instance.Model));
 				}
 				return
 				m_Prompt;
@@ -284,7 +284,7 @@ namespace GarmeLin.GarroTix
             return "Prompt";
         }
 
-        public override Genexus.Common.Objects.WebPanel GetPrompt() 
+        public override Artech.Genexus.Common.Objects.WebPanel GetPrompt() 
         {
             return Prompt;
         }

@@ -103,26 +103,26 @@ namespace GarmeLin.GarroTix
 
 		private string GetIconThemeClass()
 		{
-			return K2BGeneralSettings.Get(Instance.Model)
+			return SELDAZOGeneralSettings.Get(Instance.Model)
 				.GetPropertyValue<string>("ComponentIconClass");
 		}
 
 		private string GetCollapsedContainerThemeClass()
 		{
-			return K2BGeneralSettings.Get(Instance.Model)
+			return SELDAZOGeneralSettings.Get(Instance.Model)
 				.GetPropertyValue<string>("ComponentContainerCollapsedClass");
 		}
 
 		private string GetTableComponentContainerClass()
 		{
-			return K2BGeneralSettings.Get(Instance.Model)
+			return SELDAZOGeneralSettings.Get(Instance.Model)
 				.GetPropertyValue<string>("ComponentContainerClass");
 		}
 
 		private string CollapsedImageName()
 		{
 			return KBObject.Get(Instance.Model,
-				K2BGeneralSettings.Get(Instance.Model).CollapsibleOpenImage.EntityKey).Name;
+				SELDAZOGeneralSettings.Get(Instance.Model).CollapsibleOpenImage.EntityKey).Name;
 		}
 
 		private string OpenImageName()
@@ -133,7 +133,7 @@ namespace GarmeLin.GarroTix
 
 		private EntityKey OpenImageKey()
 		{
-			return K2BGeneralSettings.Get(Instance.Model).CollapsibleCollapseImage.EntityKey;
+			return SELDAZOGeneralSettings.Get(Instance.Model).CollapsibleCollapseImage.EntityKey;
 		}
 
 		/// <summary>
@@ -295,7 +295,7 @@ namespace GarmeLin.GarroTix
 			// The loaded flag is declared only in start-collapsed mode, matching the only places
 			// that use it.
 			if (ShouldGenerateCollapsibleSection() && StartCollapsed)
-				Helper.AddVariable(varDefinitionList, IsQueryLoaded(), Genexus.Common.Helpers.Variables.Basic(IsQueryLoaded(), "Set to true if query has been loaded", eDBType.BOOLEAN));
+				Helper.AddVariable(varDefinitionList, IsQueryLoaded(), Artech.Genexus.Common.Helpers.Variables.Basic(IsQueryLoaded(), "Set to true if query has been loaded", eDBType.BOOLEAN));
 		}
 
 		public QueryObjectElement()

@@ -190,7 +190,7 @@ namespace GarmeLin.GarroTix
         /// </summary>
         private void AppendPrintDetailedFiltersCode(StringBuilder result)
         {
-            K2BGeneralSettings k2BSettings = K2BGeneralSettings.Get(Model);
+            SELDAZOGeneralSettings k2BSettings = SELDAZOGeneralSettings.Get(Model);
             int columnsFiltersByRow = GridElement.Modes.FilterColumnsByRow;
             int i = 1;
             int j = 0;
@@ -327,7 +327,7 @@ namespace GarmeLin.GarroTix
             {
                 if (reportElement.IsBooleanCheckBox)
                 {
-                    K2BGeneralSettings k2BSettings = K2BGeneralSettings.Get(gridElement.Instance.Model);
+                    SELDAZOGeneralSettings k2BSettings = SELDAZOGeneralSettings.Get(gridElement.Instance.Model);
                     result.AppendLine(reportElement.Attribute.AttributeReference.Name + " = iif(" + reportElement.SourceFieldName + ", \"" + k2BSettings.GetPropertyValue<string>("CheckBoxCheckedDescription") + "\", \"" + k2BSettings.GetPropertyValue<string>("CheckBoxUnchedkedDescription") + "\")");
                 }
                 else if (reportElement.IsBooleanComboBox)
@@ -1369,7 +1369,7 @@ namespace GarmeLin.GarroTix
             {
                 if (reportElement.IsBooleanCheckBox)
                 {
-                    K2BGeneralSettings k2BSettings = K2BGeneralSettings.Get(GridElement.Instance.Model);
+                    SELDAZOGeneralSettings k2BSettings = SELDAZOGeneralSettings.Get(GridElement.Instance.Model);
                     // The description variable is sized to the longer of the checked and unchecked
                     // texts.
                     string varDescription = Artech.Genexus.Common.Helpers.Variables.Basic(reportElement.Attribute.AttributeReference.Name, LanviRa.Utils.Variables.DefaultDescription, eDBType.CHARACTER, Math.Max(k2BSettings.GetPropertyValue<string>("CheckBoxCheckedDescription").Length, k2BSettings.GetPropertyValue<string>("CheckBoxUnchedkedDescription").Length));

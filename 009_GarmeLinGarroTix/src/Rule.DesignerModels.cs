@@ -26,7 +26,7 @@ namespace GarmeLin.GarroTix
 	using CommonElements = GarmeLin.K2B.Common.CommonElements;
 	using Element = Artech.Packages.Patterns.Objects.PatternInstanceElement;
 
-    public partial class RuleElement : CommonElements.CommonRule, IGarroTixInstanceElement
+    public partial class RuleElement : GarmeLin.SELDAZO.Common.CommonElements.CommonRule, IGarroTixInstanceElement
 
     {
 		protected string m_ElementName;

@@ -25,7 +25,7 @@ namespace GarmeLin.GarroTix
 	using Element = Artech.Packages.Patterns.Objects.PatternInstanceElement;
 	
 	[System.Xml.Serialization.XmlInclude(typeof(RuleElement))]
-	public partial class RulesElement : CommonElements.CommonRules, IGarroTixInstanceElement
+	public partial class RulesElement : GarmeLin.SELDAZO.Common.CommonElements.CommonRules, IGarroTixInstanceElement
 
 	{
 		protected string m_ElementName;
@@ -343,11 +343,11 @@ namespace GarmeLin.GarroTix
 			return "Rules";
 		}
 
-		public override IBaseCollection<CommonElements.CommonRule> GetRules()
+		public override IBaseCollection<GarmeLin.SELDAZO.Common.CommonElements.CommonRule> GetRules()
 		{
 			// Returns a new collection over the same rule objects, so adding to or removing from
 			// it does not change Rules.
-			return new BaseCollection<CommonElements.CommonRule> (this.Rules.ConvertEnumerable<CommonElements.CommonRule>());
+			return new BaseCollection<GarmeLin.SELDAZO.Common.CommonElements.CommonRule> (this.Rules.ConvertEnumerable<GarmeLin.SELDAZO.Common.CommonElements.CommonRule>());
 		}
 
 	}

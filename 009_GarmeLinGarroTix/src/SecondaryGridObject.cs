@@ -105,7 +105,7 @@ namespace GarmeLin.GarroTix
 				simplegrid.ParentNode.ReplaceChild(gridNode, simplegrid);
 			}
 
-			var generalSettings = K2BGeneralSettings.Get(Instance.Model);
+			var generalSettings = SELDAZOGeneralSettings.Get(Instance.Model);
 			string pagingBar = null;
 			// The setting only picks between two paging renderings; no paging at all leaves
 			// pagingBar null and removes the container.

@@ -286,7 +286,7 @@ namespace GarmeLin.GarroTix
         /// Resolving the reference costs a lookup against Settings.Model, so the result is cached
         /// in the field. The lookup needs Parent to be set, because Settings is reached through it.
         /// </summary>
-        public Genexus.Common.Objects.Image SearchButtonImage
+        public Artech.Genexus.Common.Objects.Image SearchButtonImage
         {
             get
             {
@@ -294,7 +294,7 @@ namespace GarmeLin.GarroTix
                 // getter returns null and never touches Settings.
                 if (m_SearchButtonImage == null && m_SearchButtonImageReference != null)
                 {
-                    m_SearchButtonImage = (Genexus.Common.Objects.Image)m_SearchButtonImageReference.GetKBObject(Settings.Model);
+                    m_SearchButtonImage = (Artech.Genexus.Common.Objects.Image)m_SearchButtonImageReference.GetKBObject(Settings.Model);
                 }
                 return m_SearchButtonImage;
             }
@@ -308,7 +308,7 @@ namespace GarmeLin.GarroTix
                 m_IsSearchButtonImageDefault = false;
             }
         }
-        private Genexus.Common.Objects.Image m_SearchButtonImage;
+        private Artech.Genexus.Common.Objects.Image m_SearchButtonImage;
         private KBObjectReference m_SearchButtonImageReference;
 
         /// <summary>
@@ -348,13 +348,13 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Follows the same lazy-resolve and cache rule as SearchButtonImage.
         /// </summary>
-        public Genexus.Common.Objects.Image FirstButtonImage
+        public Artech.Genexus.Common.Objects.Image FirstButtonImage
         {
             get
             {
                 if (m_FirstButtonImage == null && m_FirstButtonImageReference != null)
                 {
-                    m_FirstButtonImage = (Genexus.Common.Objects.Image)m_FirstButtonImageReference.GetKBObject(Settings.Model);
+                    m_FirstButtonImage = (Artech.Genexus.Common.Objects.Image)m_FirstButtonImageReference.GetKBObject(Settings.Model);
                 }
                 return m_FirstButtonImage;
             }
@@ -366,7 +366,7 @@ namespace GarmeLin.GarroTix
                 m_IsFirstButtonImageDefault = false;
             }
         }
-        private Genexus.Common.Objects.Image m_FirstButtonImage;
+        private Artech.Genexus.Common.Objects.Image m_FirstButtonImage;
         private KBObjectReference m_FirstButtonImageReference;
 
         public string FirstButtonImageName
@@ -387,13 +387,13 @@ namespace GarmeLin.GarroTix
         /// Follows the same lazy-resolve and cache rule as SearchButtonImage. It holds the image
         /// shown while the button is disabled.
         /// </summary>
-        public Genexus.Common.Objects.Image FirstButtonDisableImage
+        public Artech.Genexus.Common.Objects.Image FirstButtonDisableImage
         {
             get
             {
                 if (m_FirstButtonDisableImage == null && m_FirstButtonDisableImageReference != null)
                 {
-                    m_FirstButtonDisableImage = (Genexus.Common.Objects.Image)m_FirstButtonDisableImageReference.GetKBObject(Settings.Model);
+                    m_FirstButtonDisableImage = (Artech.Genexus.Common.Objects.Image)m_FirstButtonDisableImageReference.GetKBObject(Settings.Model);
                 }
                 return m_FirstButtonDisableImage;
             }
@@ -405,7 +405,7 @@ namespace GarmeLin.GarroTix
                 m_IsFirstButtonDisableImageDefault = false;
             }
         }
-        private Genexus.Common.Objects.Image m_FirstButtonDisableImage;
+        private Artech.Genexus.Common.Objects.Image m_FirstButtonDisableImage;
         private KBObjectReference m_FirstButtonDisableImageReference;
 
         public string FirstButtonDisableImageName
@@ -438,13 +438,13 @@ namespace GarmeLin.GarroTix
         private string m_LastButtonTooltip;
         private bool m_IsLastButtonTooltipDefault;
 
-        public Genexus.Common.Objects.Image LastButtonImage
+        public Artech.Genexus.Common.Objects.Image LastButtonImage
         {
             get
             {
                 if (m_LastButtonImage == null && m_LastButtonImageReference != null)
                 {
-                    m_LastButtonImage = (Genexus.Common.Objects.Image)m_LastButtonImageReference.GetKBObject(Settings.Model);
+                    m_LastButtonImage = (Artech.Genexus.Common.Objects.Image)m_LastButtonImageReference.GetKBObject(Settings.Model);
                 }
                 return m_LastButtonImage;
             }
@@ -456,7 +456,7 @@ namespace GarmeLin.GarroTix
                 m_IsLastButtonImageDefault = false;
             }
         }
-        private Genexus.Common.Objects.Image m_LastButtonImage;
+        private Artech.Genexus.Common.Objects.Image m_LastButtonImage;
         private KBObjectReference m_LastButtonImageReference;
 
         public string LastButtonImageName
@@ -473,13 +473,13 @@ namespace GarmeLin.GarroTix
         private string m_LastButtonImageName;
         private bool m_IsLastButtonImageDefault;
 
-        public Genexus.Common.Objects.Image LastButtonDisableImage
+        public Artech.Genexus.Common.Objects.Image LastButtonDisableImage
         {
             get
             {
                 if (m_LastButtonDisableImage == null && m_LastButtonDisableImageReference != null)
                 {
-                    m_LastButtonDisableImage = (Genexus.Common.Objects.Image)m_LastButtonDisableImageReference.GetKBObject(Settings.Model);
+                    m_LastButtonDisableImage = (Artech.Genexus.Common.Objects.Image)m_LastButtonDisableImageReference.GetKBObject(Settings.Model);
                 }
                 return m_LastButtonDisableImage;
             }
@@ -491,7 +491,7 @@ namespace GarmeLin.GarroTix
                 m_IsLastButtonDisableImageDefault = false;
             }
         }
-        private Genexus.Common.Objects.Image m_LastButtonDisableImage;
+        private Artech.Genexus.Common.Objects.Image m_LastButtonDisableImage;
         private KBObjectReference m_LastButtonDisableImageReference;
 
         public string LastButtonDisableImageName
@@ -524,13 +524,13 @@ namespace GarmeLin.GarroTix
         private string m_NextButtonTooltip;
         private bool m_IsNextButtonTooltipDefault;
 
-        public Genexus.Common.Objects.Image NextButtonImage
+        public Artech.Genexus.Common.Objects.Image NextButtonImage
         {
             get
             {
                 if (m_NextButtonImage == null && m_NextButtonImageReference != null)
                 {
-                    m_NextButtonImage = (Genexus.Common.Objects.Image)m_NextButtonImageReference.GetKBObject(Settings.Model);
+                    m_NextButtonImage = (Artech.Genexus.Common.Objects.Image)m_NextButtonImageReference.GetKBObject(Settings.Model);
                 }
                 return m_NextButtonImage;
             }
@@ -542,7 +542,7 @@ namespace GarmeLin.GarroTix
                 m_IsNextButtonImageDefault = false;
             }
         }
-        private Genexus.Common.Objects.Image m_NextButtonImage;
+        private Artech.Genexus.Common.Objects.Image m_NextButtonImage;
         private KBObjectReference m_NextButtonImageReference;
 
         public string NextButtonImageName
@@ -559,13 +559,13 @@ namespace GarmeLin.GarroTix
         private string m_NextButtonImageName;
         private bool m_IsNextButtonImageDefault;
 
-        public Genexus.Common.Objects.Image NextButtonDisableImage
+        public Artech.Genexus.Common.Objects.Image NextButtonDisableImage
         {
             get
             {
                 if (m_NextButtonDisableImage == null && m_NextButtonDisableImageReference != null)
                 {
-                    m_NextButtonDisableImage = (Genexus.Common.Objects.Image)m_NextButtonDisableImageReference.GetKBObject(Settings.Model);
+                    m_NextButtonDisableImage = (Artech.Genexus.Common.Objects.Image)m_NextButtonDisableImageReference.GetKBObject(Settings.Model);
                 }
                 return m_NextButtonDisableImage;
             }
@@ -577,7 +577,7 @@ namespace GarmeLin.GarroTix
                 m_IsNextButtonDisableImageDefault = false;
             }
         }
-        private Genexus.Common.Objects.Image m_NextButtonDisableImage;
+        private Artech.Genexus.Common.Objects.Image m_NextButtonDisableImage;
         private KBObjectReference m_NextButtonDisableImageReference;
 
         public string NextButtonDisableImageName
@@ -610,13 +610,13 @@ namespace GarmeLin.GarroTix
         private string m_PreviousButtonTooltip;
         private bool m_IsPreviousButtonTooltipDefault;
 
-        public Genexus.Common.Objects.Image PreviousButtonImage
+        public Artech.Genexus.Common.Objects.Image PreviousButtonImage
         {
             get
             {
                 if (m_PreviousButtonImage == null && m_PreviousButtonImageReference != null)
                 {
-                    m_PreviousButtonImage = (Genexus.Common.Objects.Image)m_PreviousButtonImageReference.GetKBObject(Settings.Model);
+                    m_PreviousButtonImage = (Artech.Genexus.Common.Objects.Image)m_PreviousButtonImageReference.GetKBObject(Settings.Model);
                 }
                 return m_PreviousButtonImage;
             }
@@ -628,7 +628,7 @@ namespace GarmeLin.GarroTix
                 m_IsPreviousButtonImageDefault = false;
             }
         }
-        private Genexus.Common.Objects.Image m_PreviousButtonImage;
+        private Artech.Genexus.Common.Objects.Image m_PreviousButtonImage;
         private KBObjectReference m_PreviousButtonImageReference;
 
         public string PreviousButtonImageName
@@ -645,13 +645,13 @@ namespace GarmeLin.GarroTix
         private string m_PreviousButtonImageName;
         private bool m_IsPreviousButtonImageDefault;
 
-        public Genexus.Common.Objects.Image PreviousButtonDisableImage
+        public Artech.Genexus.Common.Objects.Image PreviousButtonDisableImage
         {
             get
             {
                 if (m_PreviousButtonDisableImage == null && m_PreviousButtonDisableImageReference != null)
                 {
-                    m_PreviousButtonDisableImage = (Genexus.Common.Objects.Image)m_PreviousButtonDisableImageReference.GetKBObject(Settings.Model);
+                    m_PreviousButtonDisableImage = (Artech.Genexus.Common.Objects.Image)m_PreviousButtonDisableImageReference.GetKBObject(Settings.Model);
                 }
                 return m_PreviousButtonDisableImage;
             }
@@ -663,7 +663,7 @@ namespace GarmeLin.GarroTix
                 m_IsPreviousButtonDisableImageDefault = false;
             }
         }
-        private Genexus.Common.Objects.Image m_PreviousButtonDisableImage;
+        private Artech.Genexus.Common.Objects.Image m_PreviousButtonDisableImage;
         private KBObjectReference m_PreviousButtonDisableImageReference;
 
         public string PreviousButtonDisableImageName

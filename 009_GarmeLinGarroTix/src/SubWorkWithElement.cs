@@ -946,7 +946,7 @@ namespace GarmeLin.GarroTix
 			{
 				var model = Instance.Model;
 				//search inmediate upper level
-				DataSelector genexusDataSelector = K2BGeneralSettings.Get(model).GetPropertyValue<KBObjectReference>("UniversalDefaultDataSelector")?.GetKBObject(model) as DataSelector;
+				DataSelector genexusDataSelector = SELDAZOGeneralSettings.Get(model).GetPropertyValue<KBObjectReference>("UniversalDefaultDataSelector")?.GetKBObject(model) as DataSelector;
 				// Both a configured default and the flag are required. The flag alone does
 				// nothing.
 				if (genexusDataSelector != null && UseDefaultDataselectorIfAvailable)
@@ -966,7 +966,7 @@ namespace GarmeLin.GarroTix
 			if (DataSelector == null)
 			{
 				var model = Instance.Model;
-				KBObject genexusDataSelector = K2BGeneralSettings.Get(model).GetPropertyValue<KBObjectReference>("UniversalDefaultDataSelector")?.GetKBObject(model);
+				KBObject genexusDataSelector = SELDAZOGeneralSettings.Get(model).GetPropertyValue<KBObjectReference>("UniversalDefaultDataSelector")?.GetKBObject(model);
 				if (genexusDataSelector != null && genexusDataSelector is DataSelector && UseDefaultDataselectorIfAvailable)
 				{
 					SettingsContextVariableElement variableElement = this.Instance.Settings.Context.GetFirstContextVariable();
@@ -1170,7 +1170,7 @@ namespace GarmeLin.GarroTix
 			return GetIGridSettings().SaveGridState;
 		}
 		
-		public void SetProperties(KBObject kbObject, PatternObject patternObject, K2BGeneralSettings generalSettings)
+		public void SetProperties(KBObject kbObject, PatternObject patternObject, SELDAZOGeneralSettings generalSettings)
 		{
 			// kbObject is dereferenced in every branch, so null is rejected up front with a
 			// pattern exception.
@@ -1962,7 +1962,7 @@ namespace GarmeLin.GarroTix
 		/// <returns></returns>
 		public bool ShouldGenerateOrderByUserControl()
 		{
-			var h = K2BGeneralSettings.Get(this.Instance.Model);
+			var h = SELDAZOGeneralSettings.Get(this.Instance.Model);
 			// Without server-side header sorting, the control is never generated.
 			bool generateColumnHeaderSortingInServer = h.GetPropertyValue<bool>("GenerateColumnHeaderSortingInServer");
 			if (!generateColumnHeaderSortingInServer)
@@ -2034,7 +2034,7 @@ namespace GarmeLin.GarroTix
 			if (Instance.IsGeneratingResponsive)
 			{
 				// The design system name only serves the error message.
-				var designSystem = PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(Instance.Model));
+				var designSystem = PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(Instance.Model));
 				// The message for responsive generation also names the design system family,
 				// because the responsive layout is chosen per design system.
 				throw new PatternApplicationException(string.Format(LanviRa.Resources.Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, designSystem));

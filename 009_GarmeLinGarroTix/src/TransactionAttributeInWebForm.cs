@@ -10,6 +10,8 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using GarmeLin.K2B.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 namespace GarmeLin.GarroTix
 {
@@ -52,7 +54,7 @@ namespace GarmeLin.GarroTix
 
 			foreach (var argument in argumentsList)
 			{
-				var attribute = Genexus.Common.Objects.Attribute.Get(_trnAttribute.Model, argument);
+				var attribute = Artech.Genexus.Common.Objects.Attribute.Get(_trnAttribute.Model, argument);
 				// Arguments that resolve to no model attribute (such as variables or constants)
 				// are skipped; only real attributes must belong to the transaction structure.
 				if (attribute != null)

@@ -92,7 +92,7 @@ namespace GarmeLin.GarroTix
     /// apply it to all objects is on. If the entity security name is used as the prefix, it is
     /// applied only when it passes validation; otherwise the object keeps its current prefix.
     /// </summary>
-    public void SetProperties(KBObject kbObject, PatternObject patternObject, Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings generalSettings)
+    public void SetProperties(KBObject kbObject, PatternObject patternObject, Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings generalSettings)
 		{
 			if (generalSettings.GetPropertyValue<bool>("SetPermissionPrefixInAllObjects"))
 			{

@@ -141,7 +141,7 @@ namespace GarmeLin.GarroTix
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			KBModel model = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance.Model;
-			K2BGeneralSettings settings = K2BGeneralSettings.Get(model);
+			SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(model);
 
 			value = (settings.GetPropertyValue<bool>("ShowActionsOnlyIfAvailable"));
 			// The value is a boxed bool and never null, so this always returns true.
@@ -183,7 +183,7 @@ namespace GarmeLin.GarroTix
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			KBModel model = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance.Model;
-			K2BGeneralSettings settings = K2BGeneralSettings.Get(model);
+			SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(model);
 			KBObjectReference reference = properties.GetPropertyValue<KBObjectReference>("attributeReference");
 			// The null-conditional keeps a missing reference from throwing, but an object that is
 			// not an Attribute fails the cast.
@@ -241,7 +241,7 @@ namespace GarmeLin.GarroTix
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			KBModel model = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance.Model;
-			K2BGeneralSettings settings = K2BGeneralSettings.Get(model);
+			SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(model);
 			KBObjectReference reference = properties.GetPropertyValue<KBObjectReference>("attributeReference");
 			Attribute attribute = (Attribute)reference?.GetKBObject(model);
 			string caption = null;

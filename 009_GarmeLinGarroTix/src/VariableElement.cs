@@ -22,6 +22,7 @@ using LanviRa.Utils;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.GarroTix;
 using LanviRa;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 namespace GarmeLin.GarroTix
 {

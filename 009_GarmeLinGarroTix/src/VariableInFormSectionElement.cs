@@ -26,6 +26,8 @@ using GarmeLin.K2B.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 namespace GarmeLin.GarroTix
 {
@@ -1015,7 +1017,7 @@ namespace GarmeLin.GarroTix
       var attributesLayoutNode = this.GetParent<AttributesInFormSectionElement>();
       if (attributesLayoutNode != null)
       {
-        var currentValue = Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(attributesLayoutNode.DescriptionsLayout, K2BGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
+        var currentValue = Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(attributesLayoutNode.DescriptionsLayout, SELDAZOGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
         return currentValue.ToDescriptionLayoutValue();
       }
 
@@ -1036,7 +1038,7 @@ namespace GarmeLin.GarroTix
       }
 
       // Used when no enclosing section supplies a layout.
-      return (K2BGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")).ToDescriptionLayoutValue();
+      return (SELDAZOGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")).ToDescriptionLayoutValue();
     }
 
     // Backward compatibility

@@ -142,7 +142,7 @@ namespace GarmeLin.GarroTix
             // Resets the instance counter so the index taken in ProgramSecurity is counted from
             // the start on every call; without it the emitted Item(n) could point past the list.
             this.IGridElement.Instance.ResetAutoNumber();
-            hasSmoothUX = K2BGeneralSettings.GetK2BGeneralSettings(this.IGridElement.Instance.Model).HasSmoothUX();
+            hasSmoothUX = SELDAZOGeneralSettings.GetK2BGeneralSettings(this.IGridElement.Instance.Model).HasSmoothUX();
             sb = new StringBuilder();
             generateSecurity = ((IGetRelatedTransactionElement)this.IGridElement).GenerateStandardActionsSecurity;
 

@@ -1134,7 +1134,7 @@ namespace GarmeLin.GarroTix.Custom
 
 			if (document.SelectSingleNode("instance").Attributes["webFormDefaults"] == null)
 			{
-				isWebResposive = DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(model)) == DesignSystemFamily.ResponsiveDesign;
+				isWebResposive = DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model)) == DesignSystemFamily.ResponsiveDesign;
 			}
 			else
 			{

@@ -231,7 +231,7 @@ namespace GarmeLin.GarroTix.Editor
         {
             // Non-standard actions and actions without a configured width fall back to the
             // model-wide image column width.
-            Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
+            Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
             return ((PropertiesObject)settings).GetPropertyValue<int>("ImageActionColumnWidth");
         }
 
@@ -675,7 +675,7 @@ namespace GarmeLin.GarroTix.Editor
 	{
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			var settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
+			var settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
 
 			value = ((PropertiesObject)settings).GetPropertyValue<string>("AdvancedFiltersTitle");
 			// Returning false when the setting is absent tells the caller no default is available.
@@ -691,7 +691,7 @@ namespace GarmeLin.GarroTix.Editor
 	{
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			var settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
+			var settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
 
 			value = ((PropertiesObject)settings).GetPropertyValue<string>("AdvancedFiltersEmptyStateText");
 			return value != null;

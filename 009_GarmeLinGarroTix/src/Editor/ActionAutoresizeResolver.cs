@@ -14,7 +14,7 @@ namespace GarmeLin.GarroTix.Editor
 				public bool GetDefaultValue(Artech.Common.Properties.IPropertyBag properties, out object value)
 				{
 						Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes paramAttri = ((Artech.Common.Properties.PropertyManager)(((Artech.Common.Properties.IPropertyBag)(properties)))).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes;
-						Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings generalSettings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(((Artech.Architecture.Common.Objects.KBObject)(((Artech.Packages.Patterns.Objects.PatternInstanceElement)(paramAttri.Element)).Instance as Artech.Packages.Patterns.Objects.PatternInstance)).Model);
+						Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings generalSettings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(((Artech.Architecture.Common.Objects.KBObject)(((Artech.Packages.Patterns.Objects.PatternInstanceElement)(paramAttri.Element)).Instance as Artech.Packages.Patterns.Objects.PatternInstance)).Model);
 						// No per-action logic applies: every action in the model gets the same
 						// setting value.
 						value = ((Artech.Common.Properties.PropertiesObject)(generalSettings)).GetPropertyValue<bool>("PopUpAutoresize");

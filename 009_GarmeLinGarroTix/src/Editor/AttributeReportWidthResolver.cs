@@ -22,7 +22,7 @@ namespace GarmeLin.GarroTix.Editor
 			value = null;
 			if (properties.GetPropertyValue<bool>("UseInReport"))
 			{
-				Genexus.Common.Objects.Attribute attribute = properties.GetPropertyValue<Genexus.Common.Objects.Attribute>("attribute");
+				Artech.Genexus.Common.Objects.Attribute attribute = properties.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute");
 				PatternInstanceElementAttributes owner = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 
 				// Fallback width of 100 when no layout definition or row-values control is
@@ -130,7 +130,7 @@ namespace GarmeLin.GarroTix.Editor
 						}
 						else
 						{
-							re.AttributeReference = new AttributeVariableReference(basedOn as Genexus.Common.Objects.Attribute);
+							re.AttributeReference = new AttributeVariableReference(basedOn as Artech.Genexus.Common.Objects.Attribute);
 						}
 						re.ResetProperty("RPT_WIDTH");
 						// Unlike attributes, variables always use the width, even for long text.

@@ -26,7 +26,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			get
 			{
-				return Patterns.GarroTix.Resources.Messages.CmdAddFilterForAttribute;
+				return LanviRa.Resources.Messages.CmdAddFilterForAttribute;
 			}
 		}
 

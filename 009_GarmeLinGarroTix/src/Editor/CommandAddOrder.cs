@@ -25,7 +25,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			get
 			{
-				return Patterns.GarroTix.Resources.Messages.CmdAddOrder;
+				return GarmeLin.GarroTix.Resources.Messages.CmdAddOrder;
 			}
 		}
 

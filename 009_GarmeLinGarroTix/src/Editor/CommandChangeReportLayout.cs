@@ -19,7 +19,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			get
 			{
-				return Patterns.GarroTix.Resources.Messages.CmdChangeReportLayout;
+				return GarmeLin.GarroTix.Resources.Messages.CmdChangeReportLayout;
 			}
 		}
 		public override void Exec(CommandData cmdData)

@@ -28,7 +28,7 @@ namespace GarmeLin.GarroTix.Editor
 
         public override string Text
         {
-			get {return Patterns.GarroTix.Resources.Messages.CmdCreateSummaryPanel;}
+			get {return GarmeLin.GarroTix.Resources.Messages.CmdCreateSummaryPanel;}
 		}
 
         private bool IsCommandExecutedFromTransaction()

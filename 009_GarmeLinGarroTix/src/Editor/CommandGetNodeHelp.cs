@@ -16,7 +16,7 @@ namespace GarmeLin.GarroTix.Editor
             : base(onElement)
         {
         }
-        public override string Text => Patterns.GarroTix.Resources.Messages.CmdGetNodeHelp;
+        public override string Text => GarmeLin.GarroTix.Resources.Messages.CmdGetNodeHelp;
 
         /// <summary>
         /// The command is disabled, not hidden, for node types that have no help page.

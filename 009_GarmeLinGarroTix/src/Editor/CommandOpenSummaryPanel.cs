@@ -21,7 +21,7 @@ namespace GarmeLin.GarroTix.Editor
         }
         public override string Text 
         { 
-            get { return Patterns.GarroTix.Resources.Messages.CmdOpenSummaryPanel; } 
+            get { return GarmeLin.GarroTix.Resources.Messages.CmdOpenSummaryPanel; } 
         }
 
         public override void Exec(CommandData cmdData)

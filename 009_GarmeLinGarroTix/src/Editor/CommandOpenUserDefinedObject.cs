@@ -21,7 +21,7 @@ namespace GarmeLin.GarroTix.Editor
         }
         public override string Text
         {
-            get { return Patterns.GarroTix.Resources.Messages.CmdOpenUserDefinedObject; }
+            get { return GarmeLin.GarroTix.Resources.Messages.CmdOpenUserDefinedObject; }
         }
 
         public override void Exec(CommandData cmdData)

@@ -27,7 +27,7 @@ namespace GarmeLin.GarroTix.Editor
             get {
                 // The check compares the element Name with "workWith". Every other name gets the
                 // entity-manager caption.
-                return BaseElement.Name == "workWith" ? Patterns.GarroTix.Resources.Messages.CmdChangeWorkWith : Patterns.GarroTix.Resources.Messages.CmdChangeEntityManager;
+                return BaseElement.Name == "workWith" ? GarmeLin.GarroTix.Resources.Messages.CmdChangeWorkWith : GarmeLin.GarroTix.Resources.Messages.CmdChangeEntityManager;
             }
         }
         

@@ -20,7 +20,7 @@ namespace GarmeLin.GarroTix.Editor
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			KBModel model = ((((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance as PatternSettings) as KBObject).Model;
-			value = K2BGeneralSettings.Get(model).GetPropertyValue<string>(GetClassProperty());
+			value = SELDAZOGeneralSettings.Get(model).GetPropertyValue<string>(GetClassProperty());
 			return value != null;
 		}
 

@@ -26,8 +26,8 @@ using GarmeLin.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 
 using SELDAZO.Packages;
+using K2BCommonProperties = SELDAZO.Packages.K2BCommonProperties;
 using Artech.Packages.Patterns.Dsl.Model;
-using static GarmeLin.GarroTix.Editor.OutputDefinition;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using LanviRa.Utils;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
@@ -270,7 +270,7 @@ namespace GarmeLin.GarroTix.Editor
    }
    #endregion
    #region AllowGridViewPersistence
-   internal class AllowGridViewPersistenceResolver : Patterns.K2B.Common.Resolvers.AllowGridViewPersistenceResolver
+   internal class AllowGridViewPersistenceResolver : GarmeLin.SELDAZO.Common.Resolvers.AllowGridViewPersistenceResolver
    {
       protected override LayoutObject GetLayoutObject(IPropertyBag properties)
       {
@@ -319,7 +319,7 @@ namespace GarmeLin.GarroTix.Editor
       {
          PatternInstanceElementAttributes elementAttributes = ((Artech.Common.Properties.PropertyManager)properties).Owner as PatternInstanceElementAttributes;
          PatternInstance patternInstance = elementAttributes.Element.Instance as PatternInstance;
-         K2BGeneralSettings settings = K2BGeneralSettings.Get(patternInstance.Model);
+         SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(patternInstance.Model);
          // The default follows the general K2B settings of the model and is always reported as
          // present.
          value = settings.GetPropertyValue<bool>("UseBaseTrn");

@@ -83,7 +83,7 @@ namespace GarmeLin.GarroTix.Editor
 			return value != null;		}
 		public bool @IsVisible(IPropertyBag properties )
 		{
-			return Patterns.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
+			return GarmeLin.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
 		}
 		public string[] @GetDependencies()
 		{
@@ -114,7 +114,7 @@ namespace GarmeLin.GarroTix.Editor
 			return value != null;		}
 		public bool @IsVisible(IPropertyBag properties )
 		{
-			return !Patterns.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
+			return !GarmeLin.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
 		}
 		public string[] @GetDependencies()
 		{

@@ -85,7 +85,7 @@ namespace GarmeLin.GarroTix.Editor
 
             if (result != null) return result;
 
-            K2BGeneralSettings settings = K2BGeneralSettings.GetK2BGeneralSettings(entityServicesInstance.Model);
+            SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.GetK2BGeneralSettings(entityServicesInstance.Model);
 
             string propertyName;
 

@@ -37,7 +37,7 @@ namespace GarmeLin.GarroTix.Editor
 			var elementAttributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 			var settings = elementAttributes.Element.Instance as PatternInstance;
 			var model = settings.Model;
-			var userPreferences = K2BGeneralSettings.Get(model);
+			var userPreferences = SELDAZOGeneralSettings.Get(model);
 			value = userPreferences.GetPropertyValue<bool>("HidePagingBarIfOnePage");
 			// Always reports a default; an unset setting yields the bool default of
 			// GetPropertyValue.
@@ -48,7 +48,7 @@ namespace GarmeLin.GarroTix.Editor
 		}
 		public bool @IsVisible(IPropertyBag properties )
 		{
-			return Patterns.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties);
+			return GarmeLin.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties);
         }
 	} 
 } 

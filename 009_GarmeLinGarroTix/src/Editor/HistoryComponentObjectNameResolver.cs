@@ -80,7 +80,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			var elementAttributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 			var settings = elementAttributes.Element.Instance as PatternInstance;
-			return Patterns.K2B.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction);
+			return GarmeLin.K2B.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction);
 		}
 		public bool @GetDefaultValue(IPropertyBag properties , out object value )
 		{
@@ -89,7 +89,7 @@ namespace GarmeLin.GarroTix.Editor
 			
 			var elementAttributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 			var settings = elementAttributes.Element.Instance as PatternInstance;
-			if (Patterns.K2B.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction))
+			if (GarmeLin.K2B.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction))
 			{
 				value = GarroTixSettings.Get(settings.Model).Template.GenerateHistoryComponent;
 			}

@@ -29,7 +29,7 @@ namespace GarmeLin.GarroTix.Editor
 			WebPanel layout = properties.GetPropertyValue<WebPanel>("dynamicLayout");
 			if (layout != null)
 			{
-				string layoutCode = layout.Parts.Get<Genexus.Common.Parts.WebFormPart>().EditableContent;
+				string layoutCode = layout.Parts.Get<Artech.Genexus.Common.Parts.WebFormPart>().EditableContent;
 
 				XmlDocument doc = new XmlDocument();
 				// LoadXml throws on malformed layout XML, and SelectSingleNode returning null for

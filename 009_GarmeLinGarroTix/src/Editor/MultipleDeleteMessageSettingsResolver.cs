@@ -48,7 +48,7 @@ namespace GarmeLin.GarroTix.Editor
 			TransactionAttribute descriptionAttribute = transaction.Structure.Root.DescriptionAttribute;
 			if (descriptionAttribute == null)
 			{
-				descriptionAttribute = transaction.Structure.Root.Attributes.FirstOrDefault(tAtt => tAtt.Attribute.Type == Genexus.Common.eDBType.CHARACTER || tAtt.Attribute.Type == Genexus.Common.eDBType.VARCHAR);
+				descriptionAttribute = transaction.Structure.Root.Attributes.FirstOrDefault(tAtt => tAtt.Attribute.Type == Artech.Genexus.Common.eDBType.CHARACTER || tAtt.Attribute.Type == Artech.Genexus.Common.eDBType.VARCHAR);
 				if (descriptionAttribute == null)
 				{
 					// if no character, we settle with the first available attribute
@@ -201,7 +201,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			// The label comes from general K2B settings for the model; a null setting means no
 			// default is offered.
-			Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
+			Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
 			value = settings.GetPropertyValue<string>("NoResultsLabel");
 			return value != null;
 		}

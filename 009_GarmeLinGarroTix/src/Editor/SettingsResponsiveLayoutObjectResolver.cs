@@ -21,7 +21,7 @@ namespace GarmeLin.GarroTix.Editor
 
         private DesignSystemFamily GetDesignSystemFamily(KBModel model)
         {
-            K2BGeneralSettings k2bGeneralSettings = K2BGeneralSettings.Get(model);
+            SELDAZOGeneralSettings k2bGeneralSettings = SELDAZOGeneralSettings.Get(model);
             return DesignSystemFamilyProperty.Instance.GetValue(k2bGeneralSettings);
         }
 

@@ -17,7 +17,7 @@ namespace GarmeLin.GarroTix.Editor
         {
             value = null;
             KBModel model = ResolverHelper.GetModel(properties);
-            K2BGeneralSettings settings = K2BGeneralSettings.Get(model);
+            SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(model);
             // With the DefinedCustom render mode the model-wide DefaultSummaryGenerator setting is
             // used as is, even when it is null.
             if (settings.GetPropertyValue<FilterSummaryRender_Enum>("FilterSummaryRender") == FilterSummaryRender_Enum.DefinedCustom)

@@ -37,7 +37,7 @@ namespace GarmeLin.GarroTix.Editor
         public static bool IsResponsive(KBModel model)
         {
             // Reads the family from the general K2B settings, not from the pattern settings.
-            DesignSystemFamily coreDefaults = DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(model));
+            DesignSystemFamily coreDefaults = DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model));
             return DesignSystemFamilyProperty.IsResponsive(coreDefaults);
         }
 

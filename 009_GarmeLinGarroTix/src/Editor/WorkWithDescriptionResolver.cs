@@ -252,7 +252,7 @@ namespace GarmeLin.GarroTix.Editor
 	/// <summary>
 	/// Responsive here means the instance web form defaults equal exactly "Responsive Web Design".
 	/// </summary>
-	public class GenerateGridSettingsResolver : Patterns.K2B.Common.Resolvers.PatternGenerateGridSettingsResolver
+	public class GenerateGridSettingsResolver : GarmeLin.SELDAZO.Common.Resolvers.PatternGenerateGridSettingsResolver
 	{
 		public override bool @IsGeneratingResponsive(IPropertyBag properties )
 		{

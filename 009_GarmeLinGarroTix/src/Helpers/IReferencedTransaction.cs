@@ -34,7 +34,7 @@ namespace GarmeLin.GarroTix.Helpers
 		/// <summary>
 		/// Transaction that is linked (or should be) to the structure being handled (of entity type).
 		/// </summary>
-		Transaction Transaction { get; }
+		Artech.Genexus.Common.Objects.Transaction Transaction { get; }
 
 		/// <summary>
 		/// Generates the code of the transaction.

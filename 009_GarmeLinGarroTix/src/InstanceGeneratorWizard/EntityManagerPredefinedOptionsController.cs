@@ -7,6 +7,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System;
 using LanviRa.Utils.UI.HtmlWizard.PredefinedOptions;
+using LanviRa.Utils.PredefinedOptionsWizard;
 
 namespace GarmeLin.GarroTix.InstanceGeneratorWizard
 {

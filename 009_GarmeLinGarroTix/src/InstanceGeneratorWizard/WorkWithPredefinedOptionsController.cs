@@ -18,6 +18,7 @@ using GarmeLin.GarroTix.Editor;
 using LanviRa.Utils;
 using LanviRa.Utils.UI.HtmlWizard.PredefinedOptions;
 using System.Runtime.CompilerServices;
+using LanviRa.Utils.PredefinedOptionsWizard;
 
 namespace GarmeLin.GarroTix.InstanceGeneratorWizard
 {

@@ -141,7 +141,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
             // With panel titles turned off, the Description and FirstRowFixedData placeholders are
             // removed instead of filled. The first row fixed data is touched only when the layout
             // declares it.
-            if (K2BGeneralSettings.Get(esInstance.Model).GeneratePanelTitles)
+            if (SELDAZOGeneralSettings.Get(esInstance.Model).GeneratePanelTitles)
             {
                 ReplaceNode(XPathExpression.Compile("//textblock[@controlName=\"Description\"]"), AbstractPgmDescriptionContent(entityManagerObject, xmlDocumentForm), xmlDocumentForm, layoutObject);
                 if (layout.HasFirstRowFixedData)

@@ -455,7 +455,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
         private XmlNode AbstractPagingContent(GarroTixInstance instance, BaseGridObject baseGridObject, XmlDocument xmlDocumentForm)
         {
             string newContents = null;
-            K2BGeneralSettings settings = K2BGeneralSettings.Get(instance.Model);
+            SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(instance.Model);
 
             // Paging is written only when the grid should page; the general setting
             // UseNewPagination chooses the bar form over the form without a bar.

@@ -76,7 +76,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
             GarroTixInstance esInstance = instance as GarroTixInstance;
             WorkWithObject workWithObject = replaceWebFormObject as WorkWithObject; ;
             // The general model settings decide whether panel titles are generated at all.
-            K2BGeneralSettings instanceSettings = K2BGeneralSettings.Get(instance.Model);
+            SELDAZOGeneralSettings instanceSettings = SELDAZOGeneralSettings.Get(instance.Model);
 
 
             // With titles on, the placeholders are replaced with real content; with titles off,

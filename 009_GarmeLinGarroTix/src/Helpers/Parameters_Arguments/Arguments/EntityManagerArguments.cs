@@ -12,6 +12,7 @@ using System.Collections.Generic;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 {
+	using Transaction = Artech.Genexus.Common.Objects.Transaction;
 	public class EntityManagerArguments : Jalnora.SELDAZO.Common.Arguments
 	{
 		private readonly AbstractComponentElement component;

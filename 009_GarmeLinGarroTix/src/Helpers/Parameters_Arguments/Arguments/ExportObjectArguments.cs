@@ -24,10 +24,10 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
             if (!_includeInHttpResponse)
             {
                 #region Export
-                Helper.AddVariable(varDefinitions, "ExcelFilename", Genexus.Common.Helpers.Variables.BasedOnDomain("ExcelFilename", "URL"));
+                Helper.AddVariable(varDefinitions, "ExcelFilename", Artech.Genexus.Common.Helpers.Variables.BasedOnDomain("ExcelFilename", "URL"));
 
                 // ErrorMessage is a 512-character string, so longer messages do not fit in it.
-                Helper.AddVariable(varDefinitions, "ErrorMessage", Genexus.Common.Helpers.Variables.Basic("ErrorMessage", null, eDBType.CHARACTER, 512));
+                Helper.AddVariable(varDefinitions, "ErrorMessage", Artech.Genexus.Common.Helpers.Variables.Basic("ErrorMessage", null, eDBType.CHARACTER, 512));
                 #endregion
             }
         }

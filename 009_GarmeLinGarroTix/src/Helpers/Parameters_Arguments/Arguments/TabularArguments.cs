@@ -11,6 +11,7 @@ using System.Collections.Generic;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 {
+	using Transaction = Artech.Genexus.Common.Objects.Transaction;
 	public class TabularArguments : Jalnora.SELDAZO.Common.BaseArguments
 	{
 		private readonly Transaction _transaction;

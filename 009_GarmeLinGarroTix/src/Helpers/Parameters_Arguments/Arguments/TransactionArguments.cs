@@ -12,6 +12,7 @@ using Artech.Architecture.Common.Objects;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 {
+	using Transaction = Artech.Genexus.Common.Objects.Transaction;
 	/// <summary>
 	/// Builds the argument list for calling a transaction, deriving it from its single parm rule
 	/// or, when it has none, from its mode and primary key.

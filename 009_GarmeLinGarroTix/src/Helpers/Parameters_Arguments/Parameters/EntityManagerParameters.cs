@@ -113,7 +113,7 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
         {
             base.DefineVariables(varDefinitions, model);
             varDefinitions.AddVariable("Mode", Artech.Genexus.Common.Helpers.Variables.BasedOnDomain("Mode", "K2BTrnMode"));
-            varDefinitions.AddVariable("TabCode", Artech.Genexus.Common.Helpers.Variables.Basic("TabCode", "Tab Code", Genexus.Common.eDBType.NUMERIC));
+            varDefinitions.AddVariable("TabCode", Artech.Genexus.Common.Helpers.Variables.Basic("TabCode", "Tab Code", Artech.Genexus.Common.eDBType.NUMERIC));
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ using Jalnora.SELDAZO.Common.Entities;
 using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Common.Properties;
+using TransactionAttribute = Artech.Genexus.Common.Parts.TransactionAttribute;
 
 namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
 {
@@ -25,7 +26,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
         /// (quoted as an event name) and the control is AddLineLine.
         /// </summary>
         public GridContent(IEnumerable<TransactionAttribute> attributes,
-            Genexus.Common.Parts.TransactionLevel level): base(string.Format("Grid{0}", level.Name),
+            Artech.Genexus.Common.Parts.TransactionLevel level): base(string.Format("Grid{0}", level.Name),
             string.Format("'GridAddLine{0}'", level.Name),
             string.Format("AddLine{0}", level.Name),
             level)
@@ -49,7 +50,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
             dictOptions.Add("id", levelHeaderSectionName);
             dictOptions.Add("class", transactionTheme.GridLevelHeaderSection);
 
-            dictOptions.Add("title", K2BGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("GridLevelHeaderTitle"));
+            dictOptions.Add("title", SELDAZOGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("GridLevelHeaderTitle"));
 
             // Header and content ids share the level name suffix, which keeps them unique per
             // level and lets the script pair them.

@@ -121,7 +121,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
                 dictOptions.Add("onclick", string.Format("ChangeDivClassAndColapseDiv(event, '{0}', '{1}', '{2}', '{3}')", "Section_FreeStyleLevelHeaderOpen", "Section_FreeStyleLevelHeaderColapse", "Section_FreeStyleLevelContent", "Section_FreeStyleLevelContentColapse"));
                 dictOptions.Add("id", levelHeaderSectionName);
                 dictOptions.Add("class", settings.Theme.Transaction.FreeStyleLevelHeaderSection);
-                dictOptions.Add("title", K2BGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("FreeStyleLevelHeaderTitle"));
+                dictOptions.Add("title", SELDAZOGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("FreeStyleLevelHeaderTitle"));
 
                 string levelContentSectionName = string.Format("div_level_content_{0}", _level.Name);
                 webForm.Append(WebFormHelper.BeginSection(dictOptions, this._esIntance.Model));

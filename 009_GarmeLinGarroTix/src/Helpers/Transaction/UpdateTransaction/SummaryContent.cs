@@ -40,7 +40,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
         {
             StringBuilder summaryBuilder = new StringBuilder();
             SettingsThemeElement theme = GarroTixSettings.Get(Level.Transaction.Model).Theme;
-            DescriptionLayoutValue descriptionLayout = K2BGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue();
+            DescriptionLayoutValue descriptionLayout = SELDAZOGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue();
             string attributeClassString = theme.Transaction.SummaryAttribute;
             string attributeDescriptionClassString = theme.Transaction.SummaryAttributeDescription;
 
@@ -99,7 +99,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
         {
             StringBuilder strBuilder = new StringBuilder();
             SettingsThemeElement theme = GarroTixSettings.Get(Level.Transaction.Model).Theme;
-            DescriptionLayoutValue descriptionLayout = K2BGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue();
+            DescriptionLayoutValue descriptionLayout = SELDAZOGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue();
             string attributeClassString = theme.Transaction.SummaryAttribute;
             string attributeDescriptionClassString = theme.Transaction.SummaryAttributeDescription;
 

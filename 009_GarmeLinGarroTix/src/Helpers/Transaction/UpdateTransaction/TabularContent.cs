@@ -41,7 +41,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
         public override String toHtml(GarroTixInstance esInstance)
         {
             SettingsThemeElement theme = esInstance.Settings.Theme;
-            DescriptionLayoutValue descriptionLayout = K2BGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue();
+            DescriptionLayoutValue descriptionLayout = SELDAZOGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue();
 
             StringBuilder tabularDataBuilder = new StringBuilder();
             tabularDataBuilder.Append(WebForm.BeginTable(string.Format("K2BTableTabularData{0}", Level.Name), theme.Transaction.TableAttributeContainer, 0, 0));
@@ -112,7 +112,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
         public override string ToAbstractLayout(GarroTixInstance esInstance)
         {
             SettingsThemeElement theme = esInstance.Settings.Theme;
-            K2BGeneralSettings gSettings = K2BGeneralSettings.Get(esInstance.Model);
+            SELDAZOGeneralSettings gSettings = SELDAZOGeneralSettings.Get(esInstance.Model);
             StringBuilder strBuilder = new StringBuilder();
 
                 //Instance tabular attributes
