@@ -9,7 +9,6 @@ using Artech.Packages.Patterns.Objects;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;

@@ -8,7 +8,6 @@ using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {

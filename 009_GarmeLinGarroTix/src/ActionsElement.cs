@@ -10,7 +10,6 @@ using LanviRa.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {

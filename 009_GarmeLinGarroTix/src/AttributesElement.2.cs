@@ -1,4 +1,4 @@
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;

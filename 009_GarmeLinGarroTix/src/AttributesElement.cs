@@ -1,4 +1,3 @@
-using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common;
 using LanviRa.Utils;

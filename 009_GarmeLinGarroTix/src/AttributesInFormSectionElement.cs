@@ -5,7 +5,6 @@ using Artech.Common.Properties;
 using Artech.Common.Collections;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns;

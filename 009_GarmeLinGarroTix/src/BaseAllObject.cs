@@ -21,7 +21,7 @@ namespace GarmeLin.GarroTix
 		public abstract ActivityLogDefaultItems ActivityLogDefaultItems { get; }
 		public abstract ActivityLogItemsCollection ActivityLogItemsCollection { get; }
 		public abstract string GeneratedObjectName { get; }
-		public abstract GarmeLin.K2B.Common.Helpers.Arg_Par.BaseParameters ParametersHelper { get; }
+		public abstract GarmeLin.SELDAZO.Common.Helpers.Arg_Par.BaseParameters ParametersHelper { get; }
 		public abstract Jalnora.SELDAZO.Common.BaseArguments ArgumentsHelper { get; }
 
 		protected BaseAllObject(KBModel model, IGarroTixInstanceElement iGarroTixInstanceElement,

@@ -14,9 +14,8 @@ using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
@@ -314,7 +313,7 @@ namespace GarmeLin.GarroTix
 		{
 			get
 			{
-				return (ParametersHelper as GarmeLin.K2B.Common.Helpers.Arg_Par.Parameters).GridStateKey();
+				return (ParametersHelper as GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters).GridStateKey();
 			}
 		}
 
@@ -1237,7 +1236,7 @@ namespace GarmeLin.GarroTix
 			return IGridElement.ShouldGenerateGridWithoutBaseTable();
 		}
 
-		public override GarmeLin.K2B.Common.Helpers.Arg_Par.BaseParameters ParametersHelper => ((IGetParmArgHelper)IGridElement).ParametersHelper;
+		public override GarmeLin.SELDAZO.Common.Helpers.Arg_Par.BaseParameters ParametersHelper => ((IGetParmArgHelper)IGridElement).ParametersHelper;
 
 		public override BaseArguments ArgumentsHelper => ((IGetParmArgHelper)IGridElement).ArgumentsHelper;
 	}

@@ -10,7 +10,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Packages.Patterns.Definition;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils;
 using Artech.Packages.Patterns;
 

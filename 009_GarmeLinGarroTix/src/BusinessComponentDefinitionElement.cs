@@ -8,7 +8,7 @@ using Artech.Architecture.Common.Objects;
 
 using Artech.Genexus.Common.Objects;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {

@@ -3,12 +3,11 @@
 using System;
 using System.Collections.Generic;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Packages.Patterns;
-using Artech.Packages.Patterns.Services;
 using Artech.Packages.Patterns.Objects;
 
 #endregion

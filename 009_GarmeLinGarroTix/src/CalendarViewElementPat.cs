@@ -8,7 +8,6 @@ using Artech.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Packages.Patterns;
-using Artech.Packages.Patterns.Services;
 using Artech.Packages.Patterns.Objects;
 
 #endregion

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using Artech.Common.Collections;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.UI;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.K2B.Common.Helpers.Actions;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {

@@ -1,5 +1,5 @@
 using Artech.Common.Properties;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 
 namespace GarmeLin.GarroTix
 {

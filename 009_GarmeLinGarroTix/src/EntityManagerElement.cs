@@ -11,7 +11,7 @@ using Artech.Common.Properties;
 using Artech.Udm.Framework;
 using Artech.Genexus.Common.CustomTypes;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 using GarmeLin.SELDAZO.Common.Item;
 using Jalnora.SELDAZO.Common;

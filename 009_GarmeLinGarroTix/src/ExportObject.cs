@@ -13,7 +13,7 @@ using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Architecture.Common;
 using Artech.Genexus.Common.Helpers;
@@ -25,11 +25,11 @@ using LanviRa.Utils.Helpers;
 using LanviRa.Utils.UI;
 using Jalnora.SELDAZO.Common.Report;
 using IBaseItem = GarmeLin.SELDAZO.Common.Item.IBaseItem;
-using IGridItem = GarmeLin.K2B.Common.Item.IGridItem;
+using IGridItem = Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.IGridItem;
 using IStandardGridItem = GarmeLin.SELDAZO.Common.Item.IStandardGridItem;
-using IStructureItem = GarmeLin.K2B.Common.Item.IStructureItem;
-using INoSkipItem = GarmeLin.K2B.Common.Item.INoSkipItem;
-using ILineItem = GarmeLin.K2B.Common.Item.ILineItem;
+using IStructureItem = Artech.Common.Helpers.Structure.IStructureItem;
+using INoSkipItem = GarmeLin.SELDAZO.Common.Item.INoSkipItem;
+using ILineItem = GarmeLin.SELDAZO.Common.Item.ILineItem;
 
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Entities;
@@ -108,7 +108,7 @@ namespace GarmeLin.GarroTix
 				if (this.CanPutAnyITypedItem(((FixedDataElement)_gridElement.RelatedFixedData).Attributes) && ((FixedDataElement)_gridElement.RelatedFixedData).Attributes.Attributes.Count > 0)
 				{
 	                sb.AppendLine("For Each");
-	                sb.AppendLine(new FixedDataParametersInGridObject((GarmeLin.K2B.Common.Helpers.Arg_Par.Parameters)_gridElement.RelatedFixedData.FixedDataParameters(), ((BaseReportObjectParameters)this.ParametersHelper).GridObjectParameters).WhereCondition());
+	                sb.AppendLine(new FixedDataParametersInGridObject((GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters)_gridElement.RelatedFixedData.FixedDataParameters(), ((BaseReportObjectParameters)this.ParametersHelper).GridObjectParameters).WhereCondition());
 	            }
 			}
 		}
@@ -194,7 +194,7 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-        public override GarmeLin.K2B.Common.Helpers.Arg_Par.BaseParameters ParametersHelper
+        public override GarmeLin.SELDAZO.Common.Helpers.Arg_Par.BaseParameters ParametersHelper
         {
             get
             {

@@ -12,7 +12,6 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix

@@ -22,7 +22,6 @@ using GarmeLin.SELDAZO.Common.Helpers;
 using Artech.Common.Language;
 using Artech.Packages.Patterns.WorkWithDevices;
 using GarmeLin.GarroTix;
-using GarmeLin.K2B.Common.CommonElements;
 
 namespace GarmeLin.GarroTix
 {

@@ -5,7 +5,6 @@ using Artech.Common.Properties;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ using Artech.Architecture.UI.Framework.Services;
 using Artech.Architecture.Common.Helpers;
 using Artech.Common;
 using System.Windows.Forms;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common;
 using Artech.Common.Diagnostics;

@@ -12,7 +12,7 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Report;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Packages.Patterns.Objects;

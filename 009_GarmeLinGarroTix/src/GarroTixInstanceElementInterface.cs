@@ -8,7 +8,6 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
-using Artech.Packages.Patterns.Engines.Model;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns.Resources;
 using GarmeLin.SELDAZO.Common;
@@ -20,7 +19,7 @@ using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.Report;
 using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using Artech.Udm.Framework;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 
 namespace GarmeLin.GarroTix
 {
@@ -98,7 +97,7 @@ public interface IGetRelatedTransactionElement : GarmeLin.GarroTix.IGetSettingsT
 	/// </summary>
 	public interface IGetParmArgHelper : IGetRelatedTransactionElement
 	{
-		GarmeLin.K2B.Common.Helpers.Arg_Par.BaseParameters ParametersHelper { get; }
+		GarmeLin.SELDAZO.Common.Helpers.Arg_Par.BaseParameters ParametersHelper { get; }
 		Jalnora.SELDAZO.Common.BaseArguments ArgumentsHelper { get; }
 	}
 

@@ -16,14 +16,14 @@ using Artech.Common.Properties;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Item;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using Artech.Genexus.Common;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Utils.PropertiesDefinition;
@@ -32,7 +32,7 @@ using LanviRa.Resources;
 using GarmeLin.SELDAZO.Common.CommonElements;
 namespace GarmeLin.GarroTix
 {
-    public class GeneralElement : AbstractComponentElement, IGetSettingsThemeElement, IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement, ITabularElement, IK2BESComponent, IGetParmArgHelper, IGetRelatedTransactionElement, GarmeLin.K2B.Common.Helpers.Arg_Par.IGetParameters, IStandardActionsSecurity, ISetProperties, IGetHelper<GeneralObject>, IRulesCode
+    public class GeneralElement : AbstractComponentElement, IGetSettingsThemeElement, IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement, ITabularElement, IK2BESComponent, IGetParmArgHelper, IGetRelatedTransactionElement, GarmeLin.SELDAZO.Common.Helpers.Arg_Par.IGetParameters, IStandardActionsSecurity, ISetProperties, IGetHelper<GeneralObject>, IRulesCode
     {
         protected GeneralObject _tabularHelper;
         protected BaseParameters _parametersHelper;

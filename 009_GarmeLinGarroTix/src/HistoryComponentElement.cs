@@ -17,9 +17,6 @@ using Artech.Genexus.Common.Parts;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Definition;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Wizards;
-using Artech.Packages.Patterns.Wizards.Panels;
-using Artech.Packages.Patterns.Wizards.Widgets;
 
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;

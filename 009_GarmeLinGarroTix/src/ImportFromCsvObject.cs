@@ -2,9 +2,9 @@ using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Report;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using GarmeLin.SELDAZO.Common.Item;
 using Artech.Packages.Patterns;
 using Artech.Common.Helpers.Structure;
@@ -13,19 +13,15 @@ using Artech.Genexus.Common.Parts.SDT;
 using Artech.Genexus.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Genexus.Common.Helpers;
-using Artech.Packages.Patterns.StandardObjects.WWParts;
 using Artech.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Types;
 using Artech.Genexus.Common;
 using Artech.Common.Collections;
 using Artech.Common.Properties;
 using Artech.Common.Framework.Commands;
-using Artech.Packages.Patterns.SDTDynamicMessage;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Artech.Packages.Patterns.WW;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.GarroTix
 {

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 
 namespace GarmeLin.GarroTix

@@ -5,7 +5,6 @@ using Artech.Common.Properties;
 using Artech.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Artech.Packages.Patterns.RuleBasedPatterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common;

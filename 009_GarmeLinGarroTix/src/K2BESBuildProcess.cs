@@ -15,7 +15,7 @@ using Artech.Architecture.Common.Descriptors;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Entities;
 using Artech.Architecture.Common.Services;
-using GarmeLin.K2B.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using Artech.Genexus.Common.Objects;
 using Artech.Udm.Framework.References;
 using Jalnora.SELDAZO.Common.Helpers.Calendar;
@@ -127,20 +127,20 @@ namespace GarmeLin.GarroTix
 		public void CheckK2BAuditIntegration(KBModel model, Transaction trn)
 		{
 			// Check the K2BAudit pattern is installed
-			if (!GarmeLin.K2B.Common.Helpers.K2BAuditHelper.CheckK2BAuditInstalled())
+			if (!GarmeLin.SELDAZO.Common.Helpers.K2BAuditHelper.CheckK2BAuditInstalled())
 			{
 				throw new PatternApplicationException(LanviRa.Resources.Messages.HistoryComponentK2BAuditNotInstalled);
 			}
 
 			// Report an error if transaction doesn't have audit enabled
-			if (!GarmeLin.K2B.Common.Helpers.K2BAuditHelper.HasAudit(trn))
+			if (!GarmeLin.SELDAZO.Common.Helpers.K2BAuditHelper.HasAudit(trn))
 			{
 				CommonServices.Output.Add(new OutputError(string.Format(LanviRa.Resources.Messages.HistoryComponentTrnHasNotAudit, trn.Name), MessageLevel.Error));
 			}
 
 			// Import the K2BAudit basic objects if needed
 			string message;
-			bool okToContinue = GarmeLin.K2B.Common.Helpers.K2BAuditHelper.ImportK2BAuditBasicObjectsIfNeeded(model, out message);
+			bool okToContinue = GarmeLin.SELDAZO.Common.Helpers.K2BAuditHelper.ImportK2BAuditBasicObjectsIfNeeded(model, out message);
 			if (!okToContinue)
 			{
 				throw new PatternApplicationException(message);

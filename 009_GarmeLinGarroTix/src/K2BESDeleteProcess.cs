@@ -7,7 +7,7 @@ using Artech.Architecture.Common.Services;
 using Artech.Common.Diagnostics;
 using Artech.Common.Properties;
 using Artech.Udm.Framework;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns;
 using LanviRa.Resources;

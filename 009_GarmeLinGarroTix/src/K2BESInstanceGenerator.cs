@@ -19,7 +19,6 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.GarroTix.Editor;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
-using Artech.Packages.Patterns.Logging;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;

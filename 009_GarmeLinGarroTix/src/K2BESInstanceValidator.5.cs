@@ -13,7 +13,7 @@ using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Resources;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 
 namespace GarmeLin.GarroTix
 {

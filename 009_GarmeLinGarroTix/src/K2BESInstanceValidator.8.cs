@@ -12,8 +12,8 @@ using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Packages.Patterns.Objects;
 
 namespace GarmeLin.GarroTix

@@ -31,7 +31,7 @@ using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar;
 using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using Artech.Udm.Framework;
@@ -286,7 +286,7 @@ namespace GarmeLin.GarroTix
             flag = false;
           // Only editable calendars fed from an attribute list are checked for inferable dates.
           // The read-only flag is read from the view, not from the calendar.
-          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.ReadonlyProperty.Instance.GetValue((IPropertyBag) element.Attributes) && GarmeLin.K2B.Common.PropertyDefinitions.Calendar.DataSourceFromProperty.Instance.GetValue((IPropertyBag) element1.Attributes) == Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.AttributeList)
+          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.ReadonlyProperty.Instance.GetValue((IPropertyBag) element.Attributes) && GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromProperty.Instance.GetValue((IPropertyBag) element1.Attributes) == Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.AttributeList)
           {
             Artech.Genexus.Common.Objects.Attribute att1 = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateFromProperty.Instance.GetValue((IPropertyBag) element1.Attributes)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute;
             Artech.Genexus.Common.Objects.Attribute att2 = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateToProperty.Instance.GetValue((IPropertyBag) element1.Attributes)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute;
@@ -369,7 +369,7 @@ namespace GarmeLin.GarroTix
       foreach (PatternInstanceElement element in patternInstanceElements)
       {
         // AnotherCell is warned about only when the element is not the first child of its parent.
-        if (element.Attributes.GetPropertyValue<ElementRelativePositionEnum>(GarmeLin.K2B.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.Name) == ElementRelativePositionEnum.AnotherCell && (object) element.Parent.Children[0] != (object) element)
+        if (element.Attributes.GetPropertyValue<ElementRelativePositionEnum>(GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.Name) == ElementRelativePositionEnum.AnotherCell && (object) element.Parent.Children[0] != (object) element)
           output.Add((BaseMessage) new OutputError(Messages.ElementRelativePositionUIHTmlWarning, MessageLevel.Message, (IPosition) new PatternElementPosition(element), (IPosition) new UrlPosition(Jalnora.SELDAZO.Common.Helpers.LanviRaPatternsConstants.WikiLinks.GetLinkForPageId(22347), Messages.MoreInformation)));
       }
     }

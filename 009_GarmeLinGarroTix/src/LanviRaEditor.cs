@@ -7,8 +7,6 @@ using Artech.Architecture.UI.Framework.Editors;
 using Artech.Architecture.UI.Framework.Objects;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns.Custom;
-using Artech.Packages.Patterns.UI;
-using Artech.Packages.Patterns.UI.Editor;
 using GarmeLin.GarroTix.Editor;
 using Artech.Packages.Patterns.Definition;
 using Jalnora.SELDAZO.Common.ThemesManagment;

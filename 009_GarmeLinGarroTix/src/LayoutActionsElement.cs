@@ -14,7 +14,7 @@ using System.Linq;
 using System.Xml;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using System.Text;
 using LanviRa.Utils.UI;

@@ -11,7 +11,6 @@ using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Genexus.Common.CustomTypes;
 using GarmeLin.SELDAZO.Common;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using WebLayoutHelper = Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper;

@@ -33,8 +33,7 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix

@@ -11,7 +11,7 @@ namespace GarmeLin.GarroTix
 	using Jalnora.SELDAZO.Common;
 	using GarmeLin.SELDAZO.Common;
     
-	using GarmeLin.K2B.Common.CommonElements;
+	using GarmeLin.SELDAZO.Common.CommonElements;
 	using GarmeLin.SELDAZO.Common.Item;
     using Jalnora.SELDAZO.Common.Helpers;
     using System.Linq;

@@ -18,7 +18,7 @@ namespace GarmeLin.GarroTix
     using Artech.Genexus.Common.Parts.SDT;
 	using Jalnora.SELDAZO.Common;
 
-	using GarmeLin.K2B.Common;
+	using GarmeLin.SELDAZO.Common;
 	using GarmeLin.SELDAZO.Common.Item;
 	using GarmeLin.SELDAZO.Common.CommonElements;
 

@@ -21,15 +21,15 @@ using GarmeLin.SELDAZO.Common;
 using ActivityLogValue = LanviRa.Utils.ActivityLogValue;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Genexus.Common;
-using GarmeLin.K2B.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using GarmeLin.SELDAZO.Common.Item;
 using Artech.Udm.Framework;
 using System.Linq;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 using GarmeLin.GarroTix.Helpers;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 
 namespace GarmeLin.GarroTix
 {
@@ -477,7 +477,7 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Computed once and cached, so later changes to Parameters do not switch the helper type.
         /// </summary>
-        public GarmeLin.K2B.Common.Helpers.Arg_Par.BaseParameters ParametersHelper 
+        public GarmeLin.SELDAZO.Common.Helpers.Arg_Par.BaseParameters ParametersHelper 
         {
             get
             {
@@ -515,7 +515,7 @@ namespace GarmeLin.GarroTix
             }
         }
 
-        protected GarmeLin.K2B.Common.Helpers.Arg_Par.BaseParameters _parametersHelper;
+        protected GarmeLin.SELDAZO.Common.Helpers.Arg_Par.BaseParameters _parametersHelper;
         protected BaseArguments _argumentsHelper;
 
         #endregion

@@ -22,15 +22,15 @@ using GarmeLin.SELDAZO.Common;
 using ActivityLogValue = LanviRa.Utils.ActivityLogValue;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Genexus.Common;
-using GarmeLin.K2B.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using GarmeLin.SELDAZO.Common.Item;
 using Artech.Udm.Framework;
 using System.Linq;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 using GarmeLin.GarroTix.Helpers;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 
 namespace GarmeLin.GarroTix
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using Artech.Genexus.Common.Objects;
 using Artech.Architecture.Common.Objects;
 using GarmeLin.GarroTix.Helpers;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Collections;
 using Artech.Genexus.Common.Helpers;

@@ -27,7 +27,7 @@ using Jalnora.SELDAZO.Common.ExtendProperties;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Report;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters;

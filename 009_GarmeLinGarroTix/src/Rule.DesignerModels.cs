@@ -23,7 +23,7 @@ namespace GarmeLin.GarroTix
     using Artech.Packages.Patterns;
 	using Artech.Packages.Patterns.Objects;
 
-	using CommonElements = GarmeLin.K2B.Common.CommonElements;
+	using CommonElements = GarmeLin.SELDAZO.Common.CommonElements;
 	using Element = Artech.Packages.Patterns.Objects.PatternInstanceElement;
 
     public partial class RuleElement : GarmeLin.SELDAZO.Common.CommonElements.CommonRule, IGarroTixInstanceElement

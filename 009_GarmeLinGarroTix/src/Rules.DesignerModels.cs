@@ -21,7 +21,7 @@ namespace GarmeLin.GarroTix
 	using Artech.Packages.Patterns;
 	using Artech.Packages.Patterns.Objects;
 	
-	using CommonElements = GarmeLin.K2B.Common.CommonElements;
+	using CommonElements = GarmeLin.SELDAZO.Common.CommonElements;
 	using Element = Artech.Packages.Patterns.Objects.PatternInstanceElement;
 	
 	[System.Xml.Serialization.XmlInclude(typeof(RuleElement))]

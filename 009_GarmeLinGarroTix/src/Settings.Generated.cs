@@ -14,7 +14,7 @@ using Artech.Genexus.Common.Properties;
 using Artech.Genexus.Common.Helpers;
 using Artech.Common.Helpers;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
 

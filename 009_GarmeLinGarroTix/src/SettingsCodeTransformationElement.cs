@@ -266,7 +266,7 @@ namespace GarmeLin.GarroTix
 	/// Node of a condition tree. Its children are nested operator nodes and pattern conditions,
 	/// combined by Operator ("and", "or" or "not"). Evaluation is inherited from the base class.
 	/// </summary>
-	public class SettingsConditionOpElement : GarmeLin.K2B.Common.Helpers.ObjectLayout.BaseSettingsConditionOpElement, IEnumerable<IGarroTixSettingsElement>, IGarroTixSettingsElement, GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsConditionOpElement, GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IValidateRule
+	public class SettingsConditionOpElement : GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.BaseSettingsConditionOpElement, IEnumerable<IGarroTixSettingsElement>, IGarroTixSettingsElement, GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsConditionOpElement, GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IValidateRule
 	{
 		#region -- Init members --
 		
@@ -665,7 +665,7 @@ namespace GarmeLin.GarroTix
 		/// Evaluation is delegated to the base class, which combines the children according to
 		/// Operator.
 		/// </summary>
-		bool GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IValidateRule.IsValid(GarmeLin.K2B.Common.Helpers.ObjectLayout.BaseObjectLayoutHelper webFormHelper, GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IReplaceObjectLayoutObject baseAllObject)
+		bool GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IValidateRule.IsValid(GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.BaseObjectLayoutHelper webFormHelper, GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IReplaceObjectLayoutObject baseAllObject)
 		{
 			return base.IsValid(webFormHelper, baseAllObject);
 		}
@@ -867,7 +867,7 @@ namespace GarmeLin.GarroTix
 		/// share the same check. An unknown value throws PatternApplicationException and does not
 		/// evaluate to false.
 		/// </summary>
-		public bool IsValid(GarmeLin.K2B.Common.Helpers.ObjectLayout.BaseObjectLayoutHelper webFormHelper, GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IReplaceObjectLayoutObject baseAllObject)
+		public bool IsValid(GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.BaseObjectLayoutHelper webFormHelper, GarmeLin.SELDAZO.Common.Helpers.ObjectLayout.IReplaceObjectLayoutObject baseAllObject)
 		{
 			switch (this.Condition)
 			{

@@ -11,7 +11,6 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.UI.ObjectManagement.PropertyGridControls;
 using Microsoft.Win32;
 
 namespace GarmeLin.GarroTix

@@ -7,7 +7,7 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;

@@ -5,18 +5,14 @@ using System.Collections.Generic;
 
 using Artech.Common.Properties;
 using Artech.Common.Collections;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Packages.Patterns;
-using Artech.Packages.Patterns.Exceptions;
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
-using Artech.Packages.Patterns.Text;
-using Artech.Packages.Patterns.Tasks;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using Artech.Udm.Framework;
 using Artech.Architecture.Common.Helpers;
 using Artech.Genexus.Common;
-using Artech.Packages.Patterns.Engine.Tasks.Execute;
 
 namespace GarmeLin.GarroTix
 {

@@ -6,7 +6,7 @@ using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
 using Artech.Common.Properties;
 using Artech.Common.Helpers;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Udm.Framework;
 
 using Artech.Genexus.Common;

@@ -32,8 +32,7 @@ using Artech.Packages.Patterns.Definition;
 using Artech.Packages.Patterns.Objects;
 
 using GarmeLin.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.SELDAZO.Common.Item;

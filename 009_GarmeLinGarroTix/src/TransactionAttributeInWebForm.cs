@@ -8,7 +8,7 @@ using Artech.Genexus.Common.Parts.WebForm;
 using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;

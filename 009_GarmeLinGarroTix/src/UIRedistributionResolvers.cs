@@ -10,7 +10,7 @@ using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 using GarmeLin.GarroTix.Editor;
 
 using LanviRa.Utils.PropertiesDefinition;

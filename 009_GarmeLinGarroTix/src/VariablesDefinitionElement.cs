@@ -7,7 +7,6 @@ using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix

@@ -6,7 +6,7 @@ using Artech.Common.Properties;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.Helpers;
 using System.Text;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix
 {

@@ -28,8 +28,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 
 namespace GarmeLin.GarroTix
 {

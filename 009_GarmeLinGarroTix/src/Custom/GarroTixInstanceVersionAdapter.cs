@@ -19,16 +19,13 @@ using Artech.Genexus.Common.Objects;
 using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Genexus.Common.CustomTypes;
-using GarmeLin.K2B.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Common.Helpers;
 using LanviRa.Utils.PropertiesDefinition;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
-using GarmeLin.K2B.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
-using Artech.Packages.Patterns.WorkWithDevices.Helpers;
 using Artech.Packages.Patterns;
 
 namespace GarmeLin.GarroTix.Custom

@@ -8,7 +8,7 @@ using Artech.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using Artech.Udm.Framework;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;

@@ -339,7 +339,7 @@ namespace GarmeLin.GarroTix.Editor
     
         public bool GetDefaultValue(IPropertyBag properties, out object value)
         {
-            value = ((PropertiesObject)GarmeLin.K2B.Common.Resolvers.ResolversBasicFunctions.GetK2BGeneralSettingsFromPropertyBag(properties)).GetPropertyValue<string>("RowSelectionScope");
+            value = ((PropertiesObject)GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.GetK2BGeneralSettingsFromPropertyBag(properties)).GetPropertyValue<string>("RowSelectionScope");
             return true;
         }
 

@@ -3,7 +3,7 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.GarroTix.Editor 
 {

@@ -1,13 +1,11 @@
 using Artech.Common.Properties;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Common.Diagnostics;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Packages.Patterns.Wizards;
-using Artech.Packages.Patterns.DefinitionManager;
 using Artech.Common.Framework.Commands;
 
 namespace GarmeLin.GarroTix.Editor

@@ -2,7 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 using System.Runtime.CompilerServices;
 
 namespace GarmeLin.GarroTix.Editor

@@ -4,9 +4,7 @@ using Artech.Common.Properties;
 
 using Artech.Common.Framework;
 using Artech.Architecture.Common;
-using Artech.Packages.Patterns.DefinitionManager;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Wizards;
 using Artech.Genexus.Common;
 using System.Xml.XPath;
 using Artech.Architecture.Common.Objects;
@@ -20,8 +18,8 @@ using Artech.Architecture.UI.Framework.Services
 	;
 using Artech.Genexus.Common.Services;
 using LanviRa.Utils.Helpers;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Resolvers;
 
 namespace GarmeLin.GarroTix.Editor
 {

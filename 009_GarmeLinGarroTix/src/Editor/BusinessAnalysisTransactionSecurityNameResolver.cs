@@ -1,7 +1,7 @@
 using Artech.Genexus.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 using Artech.Udm.Framework;
 using System.Runtime.CompilerServices;
 

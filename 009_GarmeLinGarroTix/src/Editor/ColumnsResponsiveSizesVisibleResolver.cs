@@ -4,7 +4,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Packages.Patterns.Objects;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 
 namespace GarmeLin.GarroTix.Editor

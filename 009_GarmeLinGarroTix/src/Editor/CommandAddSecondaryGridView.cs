@@ -6,9 +6,7 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
-using Artech.Packages.Patterns.DefinitionManager;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Wizards;
 using LanviRa.Resources;
 
 namespace GarmeLin.GarroTix.Editor

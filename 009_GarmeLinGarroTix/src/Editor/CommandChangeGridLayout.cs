@@ -7,9 +7,7 @@ using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
-using Artech.Packages.Patterns.DefinitionManager;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Wizards;
 
 namespace GarmeLin.GarroTix.Editor
 {

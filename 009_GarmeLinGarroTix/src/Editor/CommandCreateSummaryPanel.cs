@@ -10,7 +10,6 @@ using Artech.Packages.Patterns.Objects;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner.UDM; 
-using Artech.Packages.Patterns.Idioms;
 
 
 namespace GarmeLin.GarroTix.Editor

@@ -2,7 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor

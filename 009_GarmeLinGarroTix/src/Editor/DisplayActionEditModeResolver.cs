@@ -4,7 +4,7 @@ using System.Linq;
 using Jalnora.SELDAZO.Common.Metadata;
 using Artech.Packages.Patterns.Objects;
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -41,7 +41,7 @@ namespace GarmeLin.GarroTix.Editor
 			}
 
 			// With no related transaction, it returns false and leaves the default unset.
-			Transaction transactionParent = GarmeLin.K2B.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(parent);
+			Transaction transactionParent = GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(parent);
 			if (transactionParent == null)
 			{
 				return false;

@@ -1,5 +1,5 @@
 using Artech.Common.Properties;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -21,13 +21,11 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Helpers.Structure;
 using GarmeLin.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.Resolvers;
 using GarmeLin.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 
 using SELDAZO.Packages;
 using K2BCommonProperties = SELDAZO.Packages.K2BCommonProperties;
-using Artech.Packages.Patterns.Dsl.Model;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using LanviRa.Utils;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;

@@ -6,7 +6,7 @@ using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -14,7 +14,7 @@ namespace GarmeLin.GarroTix.Editor
 
             // The edit mode comes from the related transaction's general setting, and unknown
             // values fall back to Standard, so a default is always produced.
-            switch (Jalnora.SELDAZO.Common.GeneralSettingsEditModeProperty.Instance.GetParsedValue(GarmeLin.K2B.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(currentPatternElement)))
+            switch (Jalnora.SELDAZO.Common.GeneralSettingsEditModeProperty.Instance.GetParsedValue(GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(currentPatternElement)))
             {
                 case Jalnora.SELDAZO.Common.EditMode_Enum.Standard:
                     value = EditMode.Standard;

@@ -10,16 +10,9 @@ using Artech.Common.Framework;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common.Entities;
-using Artech.Packages.Patterns.Engines.Instruction;
-using Artech.Packages.Patterns.Engines.Definition;
 using Jalnora.SELDAZO.Common.Entities;
-using Artech.Packages.Patterns.Engines.Base;
-using Artech.Packages.Patterns.Objects.Validators;
-using Artech.Packages.Patterns.Objects.AutomaticFix;
-using Artech.Packages.Patterns.Objects.CodeGeneration.Actions;
 using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using Artech.Packages.Patterns.Engines.Development;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Helpers;
 using Artech.Common.Diagnostics;
@@ -83,7 +76,7 @@ namespace GarmeLin.GarroTix.Editor
 			return value != null;		}
 		public bool @IsVisible(IPropertyBag properties )
 		{
-			return GarmeLin.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
+			return GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
 		}
 		public string[] @GetDependencies()
 		{
@@ -114,7 +107,7 @@ namespace GarmeLin.GarroTix.Editor
 			return value != null;		}
 		public bool @IsVisible(IPropertyBag properties )
 		{
-			return !GarmeLin.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
+			return !GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
 		}
 		public string[] @GetDependencies()
 		{

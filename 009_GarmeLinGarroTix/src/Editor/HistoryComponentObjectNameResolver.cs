@@ -9,16 +9,9 @@ using Artech.Common.Framework;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common.Entities;
-using Artech.Packages.Patterns.Engines.Instruction;
-using Artech.Packages.Patterns.Engines.Definition;
 using Jalnora.SELDAZO.Common.Entities;
-using Artech.Packages.Patterns.Engines.Base;
-using Artech.Packages.Patterns.Objects.Validators;
-using Artech.Packages.Patterns.Objects.AutomaticFix;
-using Artech.Packages.Patterns.Objects.CodeGeneration.Actions;
 using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using Artech.Packages.Patterns.Engines.Development;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Helpers;
 using Artech.Common.Diagnostics;
@@ -80,7 +73,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			var elementAttributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 			var settings = elementAttributes.Element.Instance as PatternInstance;
-			return GarmeLin.K2B.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction);
+			return GarmeLin.SELDAZO.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction);
 		}
 		public bool @GetDefaultValue(IPropertyBag properties , out object value )
 		{
@@ -89,7 +82,7 @@ namespace GarmeLin.GarroTix.Editor
 			
 			var elementAttributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 			var settings = elementAttributes.Element.Instance as PatternInstance;
-			if (GarmeLin.K2B.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction))
+			if (GarmeLin.SELDAZO.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction))
 			{
 				value = GarroTixSettings.Get(settings.Model).Template.GenerateHistoryComponent;
 			}

@@ -17,9 +17,8 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Artech.Packages.Patterns.Custom;
-using Artech.Packages.Patterns.Logic;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.GarroTix.Helpers;
 using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -28,8 +27,8 @@ using Artech.Architecture.UI.Framework.Services;
 using System.Drawing.Design;
 using System.ComponentModel;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -293,10 +292,10 @@ namespace GarmeLin.GarroTix.Editor
 					caption = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ControlTypeProperty.GetControlTypeDescription((LanviRaControlType_Enum)GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue(element.Attributes));
 					break;
 				case "CalendarView":
-					caption = (string)GarmeLin.K2B.Common.PropertyDefinitions.Calendar.CalendarViewControlNameProperty.Instance.GetValue(element.Attributes);
+					caption = (string)GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarViewControlNameProperty.Instance.GetValue(element.Attributes);
 					break;
 				case "Calendar":
-					caption = (string)GarmeLin.K2B.Common.PropertyDefinitions.Calendar.CalendarIdProperty.Instance.GetValue(element.Attributes) + " - " + (string)GarmeLin.K2B.Common.PropertyDefinitions.Calendar.DescriptionProperty.Instance.GetValue(element.Attributes);
+					caption = (string)GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarIdProperty.Instance.GetValue(element.Attributes) + " - " + (string)GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DescriptionProperty.Instance.GetValue(element.Attributes);
 					break;
 			}
 			return result;

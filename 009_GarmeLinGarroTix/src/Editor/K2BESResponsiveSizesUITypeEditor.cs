@@ -4,7 +4,6 @@ using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
 using System;

@@ -1,7 +1,7 @@
 using Artech.Common.Properties;
 using LanviRa.Utils;
 using Artech.Architecture.Language;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 using Artech.Packages.Patterns.Objects;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Resolvers;
@@ -28,7 +28,7 @@ namespace GarmeLin.GarroTix.Editor
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			PatternInstanceElement element = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element;
-			Transaction transaction = GarmeLin.K2B.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(element.Parent);
+			Transaction transaction = GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(element.Parent);
 			// With no related transaction the default is an empty message, still reported as
 			// resolved.
 			if (transaction == null)

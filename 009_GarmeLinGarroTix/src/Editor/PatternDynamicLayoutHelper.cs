@@ -4,7 +4,7 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 using Artech.Packages.Patterns.Objects;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -1,6 +1,6 @@
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 
 namespace GarmeLin.GarroTix.Editor
 {

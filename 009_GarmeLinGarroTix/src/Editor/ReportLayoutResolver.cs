@@ -7,7 +7,7 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Resolvers;
 using Artech.Genexus.Common.Parts;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix.Editor

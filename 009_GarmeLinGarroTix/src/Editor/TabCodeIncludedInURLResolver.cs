@@ -1,6 +1,6 @@
 using Artech.Packages.Patterns.Objects;
 using Artech.Common.Properties;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor
 {

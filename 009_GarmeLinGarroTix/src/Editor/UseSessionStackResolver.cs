@@ -5,7 +5,7 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Resolvers;
 using LanviRa.Utils.PropertiesDefinition;
 

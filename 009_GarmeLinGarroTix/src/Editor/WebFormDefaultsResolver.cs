@@ -3,8 +3,7 @@ using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Objects.Data;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using LanviRa.Utils.PropertiesDefinition;
 using Jalnora.SELDAZO.Common.Resolvers;
 

@@ -12,8 +12,6 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.UI.Editor;
-using Artech.Packages.Patterns.UI.Wizards;
 using GarmeLin.GarroTix.Editor;
 using LanviRa.Utils;
 using LanviRa.Utils.UI.HtmlWizard.PredefinedOptions;

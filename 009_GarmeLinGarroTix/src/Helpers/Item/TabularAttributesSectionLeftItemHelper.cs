@@ -5,7 +5,6 @@ using GarmeLin.SELDAZO.Common.Item;
 using Jalnora.SELDAZO.Common.Resolvers;
 using System.Windows.Forms;
 using Artech.Genexus.Common.Objects;
-using Artech.Packages.Patterns.WorkWithDevices.WWP.Properties;
 using LanviRa.Resources;
 using Artech.Packages.Patterns;
 namespace GarmeLin.GarroTix.Helpers.Item

@@ -1,7 +1,7 @@
 using System;
 
 
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Item;
 using LanviRa.Resources;
 using Artech.Packages.Patterns;

@@ -6,7 +6,6 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Packages.Patterns;

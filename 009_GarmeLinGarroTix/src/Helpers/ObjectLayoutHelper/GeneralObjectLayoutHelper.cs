@@ -1,7 +1,6 @@
 using GarmeLin.SELDAZO.Common;
 using Artech.Genexus.Common.Objects;
 using GarmeLin.GarroTix;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.CommonElements;
@@ -15,7 +14,7 @@ using LanviRa.Resources;
 using Artech.Common.Location;
 using Artech.Architecture.Common.Services;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns;
 
 

@@ -5,7 +5,6 @@ using Artech.Genexus.Common.Objects;
 using Artech.Common;
 using GarmeLin.GarroTix;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using Artech.Genexus.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Form;

@@ -1,4 +1,3 @@
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 
 namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper

@@ -5,7 +5,7 @@ using Jalnora.SELDAZO.Common.Entities;
 using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using System.Xml;
 using System.Xml.XPath;

@@ -4,7 +4,7 @@ using Artech.Packages.Patterns;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using Jalnora.SELDAZO.Common;
 using System.Xml.XPath;
 

@@ -1,6 +1,6 @@
 using Artech.Common.Collections;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 {

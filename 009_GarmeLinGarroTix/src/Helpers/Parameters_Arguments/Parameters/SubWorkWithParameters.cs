@@ -1,14 +1,14 @@
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
 {
     /// <summary>
     /// Adds nothing to the base class; it exists to give sub work with parameters their own type.
     /// </summary>
-    public class SubWorkWithParameters : GarmeLin.K2B.Common.Helpers.Arg_Par.Parameters
+    public class SubWorkWithParameters : GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters
     {
     }
 }

@@ -9,7 +9,6 @@ using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common.Parts;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.SDTAuxGX.ToElements;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Helpers;

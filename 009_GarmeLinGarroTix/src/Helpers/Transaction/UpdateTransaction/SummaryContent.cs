@@ -6,7 +6,7 @@ using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Resolvers;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers;
 using System;
 using System.Collections.Generic;
