@@ -13,6 +13,7 @@ using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.Item;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
 {

@@ -61,7 +61,7 @@ namespace GarmeLin.GarroTix
 			return Parent.ActionGroups.IndexOf(this) + 1;
 		}
 
-		public override IK2BInstance GetSELDAZOInstance()
+		public override IK2BInstance GetK2BInstance()
 		{
 			return Instance;
 		}

@@ -36,9 +36,9 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Null when the parent is not a grid object element, since the cast uses "as".
 		/// </summary>
-		protected override CommonElements.IGridObjectElement GetGridObjectElement()
+		protected override GarmeLin.SELDAZO.Common.CommonElements.IGridObjectElement GetGridObjectElement()
 		{
-			return Parent as CommonElements.IGridObjectElement;
+			return Parent as GarmeLin.SELDAZO.Common.CommonElements.IGridObjectElement;
 		}
 		/// <summary>
 		/// Builds a new collection on each call, so adding to the result does not add a column to

@@ -13,6 +13,7 @@ using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils;
 using Artech.Packages.Patterns;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
 {

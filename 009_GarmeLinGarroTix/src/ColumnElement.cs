@@ -382,7 +382,7 @@ namespace GarmeLin.GarroTix
 			else if (e.Data is TabsElement)
 				((TabsElement)e.Data).Parent = this;
 			else
-				throw new Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
 		}
 
 		#region InternalPath
@@ -405,7 +405,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "Column")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Column"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Column"));
 
 			// Initialize runs after the type check, so a rejected element leaves the current state
 			// unchanged.
@@ -467,7 +467,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "Column")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Column"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Column"));
 
 			// The target element is cleared first, so saving twice to the same element does not
 			// duplicate children.

@@ -25,7 +25,7 @@ namespace GarmeLin.GarroTix
     using Artech.Packages.Patterns;
 	using Artech.Packages.Patterns.Objects;
 
-	using CommonElements = Jalnora.SELDAZO.Common.CommonElements;
+	using CommonElements = GarmeLin.SELDAZO.Common.CommonElements;
 	using Element = Artech.Packages.Patterns.Objects.PatternInstanceElement;
 
     public partial class EventElement : GarmeLin.SELDAZO.Common.CommonElements.CommonEvent, IGarroTixInstanceElement

@@ -489,7 +489,7 @@ namespace GarmeLin.GarroTix
             }
         }
 
-        private ActionElement CreateReportAction(ReportGeneratorDefinition exportGenerator, IGridElement igridElement)
+        private ActionElement CreateReportAction(ExportGenerators.ReportGeneratorDefinition exportGenerator, IGridElement igridElement)
         {
             string reportActionName = CollectionProcessingObject.ReportTypeToString(exportGenerator.ObjectGenerator.Id);
             ActionElement reportAction = new ActionElement(reportActionName);

@@ -486,7 +486,7 @@ namespace GarmeLin.GarroTix
 
         #region IItems
 
-        public Common.Collections.IBaseCollection<GarmeLin.SELDAZO.Common.Item.IBaseItem> IItems
+        public Artech.Common.Collections.IBaseCollection<GarmeLin.SELDAZO.Common.Item.IBaseItem> IItems
         {
             get
             {

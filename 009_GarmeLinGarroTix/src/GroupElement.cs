@@ -129,7 +129,7 @@ namespace GarmeLin.GarroTix
 			else if (e.Data is TabsElement)
 				((TabsElement)e.Data).Parent = this;
 			else
-				throw new Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
 		}
 
 		#region InternalPath
@@ -146,7 +146,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "Group")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Group"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Group"));
 			this.InternalPath = element.InternalPath;
 			this.Initialize();
 			m_ElementName = element.Name;
@@ -201,7 +201,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "Group")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Group"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Group"));
 			element.Initialize();
 			element.Attributes.SilentSetPropertyValue("PatternInstanceElementIsSerializing", true);
 			SaveAttribute(element, "caption", m_Caption, m_IsCaptionDefault);

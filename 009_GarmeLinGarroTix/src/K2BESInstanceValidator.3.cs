@@ -160,7 +160,7 @@ namespace GarmeLin.GarroTix {
 				// or a trailing comma are skipped after trimming. Each invalid name is reported,
 				// not only the first.
 				foreach (string rule in ele.Attributes.GetPropertyValue<string>("ignoredRuleTemplates").Split(',').Select(n => n.Trim()).Where(n => !string.IsNullOrEmpty(n))) {
-					if (!K2B.Common.Helper.RuleNameIsValid(rule)) {
+					if (!GarmeLin.SELDAZO.Common.Helper.RuleNameIsValid(rule)) {
 						output.Add(new OutputError(string.Format(Messages.IgnoredRuleNameIsNotValid, rule), 
 							MessageLevel.Error, 
 							new PatternElementPosition(ele)));

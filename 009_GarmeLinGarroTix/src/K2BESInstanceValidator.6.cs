@@ -20,8 +20,7 @@ namespace GarmeLin.GarroTix
         using global::SELDAZO.Packages;
         using global::SELDAZO.Packages.K2BCommonProperties;
         using LanviRa.Resources;
-using SELDAZO.Packages.SELDAZOCommonProperties;
-        using global::SELDAZO.Packages.K2BGeneralServices;
+using global::SELDAZO.Packages.SELDAZOCommonProperties;
         using global::LanviRa.Utils.Helpers;
 
         internal partial class K2BESInstanceValidator : PatternInstanceValidator

@@ -39,7 +39,6 @@ using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Messages = LanviRa.Resources.Messages;
 using LanviRa.Utils.PropertiesDefinition;
-using AttributeType = Jalnora.SELDAZO.Common.Types.AttributeType;
 
 namespace GarmeLin.GarroTix
 {

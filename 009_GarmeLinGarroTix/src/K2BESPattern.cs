@@ -72,7 +72,7 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		public static Artech.Packages.Patterns.Definition.PatternDefinition Definition { get { return PatternEngine.GetPatternDefinition(K2BPattern.EntityServices.Guid); } }
+		public static Artech.Packages.Patterns.PatternDefinition Definition { get { return PatternEngine.GetPatternDefinition(K2BPattern.EntityServices.Guid); } }
 
 		#region Methods
 

@@ -771,7 +771,7 @@ namespace GarmeLin.GarroTix
 				m_IsExportConditionDefault = false;
 			}
 		}
-		private Jalnora.Elderen.Common.Objects.Procedure m_ExportLayout;
+		private Artech.Genexus.Common.Objects.Procedure m_ExportLayout;
 		private KBObjectReference m_ExportLayoutReference;
 		private bool m_IsExportLayoutDefault;
 
@@ -779,13 +779,13 @@ namespace GarmeLin.GarroTix
 		/// The Procedure is resolved from the stored reference on first read and then cached, so a
 		/// later change to the reference is not picked up until the field is cleared.
 		/// </summary>
-		public Jalnora.Elderen.Common.Objects.Procedure ExportLayout
+		public Artech.Genexus.Common.Objects.Procedure ExportLayout
 		{
 			get
 			{
 				if (m_ExportLayout == null && m_ExportLayoutReference != null)
 				{
-					m_ExportLayout = (Jalnora.Elderen.Common.Objects.Procedure)m_ExportLayoutReference.GetKBObject(this.Instance.Model);
+					m_ExportLayout = (Artech.Genexus.Common.Objects.Procedure)m_ExportLayoutReference.GetKBObject(this.Instance.Model);
 				}
 				return m_ExportLayout;
 			}

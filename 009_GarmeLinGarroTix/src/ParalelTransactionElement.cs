@@ -30,6 +30,7 @@ using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.GarroTix.Helpers;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments;
 using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
 {

@@ -270,7 +270,7 @@ namespace GarmeLin.GarroTix
 			}
 			if (element.Type != "PopOver")
 			{
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "PopOver"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "PopOver"));
 			}
 
 			//Reset all members
@@ -307,7 +307,7 @@ namespace GarmeLin.GarroTix
 			}
 			if (element.Type != "PopOver")
 			{
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "PopOver"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "PopOver"));
 			}
 
 			// The element is cleared first, so any value left at its default is absent after
@@ -378,7 +378,7 @@ namespace GarmeLin.GarroTix
 				}
 				else
 				{
-					throw new Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", name, this.GetType()));
+					throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", name, this.GetType()));
 				}
 			}
 		}

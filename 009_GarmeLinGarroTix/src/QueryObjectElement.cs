@@ -393,7 +393,7 @@ namespace GarmeLin.GarroTix
 				throw new ArgumentNullException("element");
 
 			if (element.Type != "QueryObject")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", GetType().FullName, "QueryObject"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", GetType().FullName, "QueryObject"));
 
 			Initialize();
 
@@ -424,7 +424,7 @@ namespace GarmeLin.GarroTix
 				throw new ArgumentNullException("element");
 
 			if (element.Type != "QueryObject")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "QueryObject"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "QueryObject"));
 
 			element.Initialize();
 
@@ -460,7 +460,7 @@ namespace GarmeLin.GarroTix
 			{
 				string childName = path[0];
 				// This element has no addressable children, so any non-empty path throws.
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", childName, this.GetType()));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", childName, this.GetType()));
 			}
 		}
 

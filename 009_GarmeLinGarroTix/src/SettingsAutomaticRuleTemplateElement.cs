@@ -182,7 +182,7 @@ namespace GarmeLin.GarroTix
 			// before any field is touched.
 			if (element.Type != "AutomaticRuleTemplate")
 			{
-				throw new Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "AutomaticRuleTemplate"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "AutomaticRuleTemplate"));
 			}
 			#endregion
 			InternalPath = element.InternalPath;
@@ -216,7 +216,7 @@ namespace GarmeLin.GarroTix
 			}
 			if (element.Type != "AutomaticRuleTemplate")
 			{
-				throw new Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "AutomaticRuleTemplate"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "AutomaticRuleTemplate"));
 			}
 			#endregion
 
@@ -279,7 +279,7 @@ namespace GarmeLin.GarroTix
 			else
 			{
 				string childName = path[0];
-				throw new Packages.Patterns.PatternInstanceException(String.Format("Child '{0}' not found in '{1}'.", childName, this.GetType()));
+				throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Child '{0}' not found in '{1}'.", childName, this.GetType()));
 			}
 		}
 

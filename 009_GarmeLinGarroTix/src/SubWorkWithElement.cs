@@ -47,6 +47,7 @@ using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.Common.Report;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
 {

@@ -128,7 +128,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "Tabs")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Tabs"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Tabs"));
 
 			this.Initialize();
 			m_ElementName = element.Name;
@@ -155,7 +155,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "Tabs")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Tabs"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Tabs"));
 
 			// Clears the target element before writing, and the serializing flag stays set if a
 			// child save throws.

@@ -1682,7 +1682,7 @@ namespace GarmeLin.GarroTix
       }
       if (element.Type != "Transaction")
       {
-        throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", GetType().FullName, "Transaction"));
+        throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", GetType().FullName, "Transaction"));
       }
 
       // The target is cleared first so that options or children left from an earlier save do not

@@ -15,6 +15,7 @@ using System.Linq;
 using Artech.Common.Exceptions;
 using Artech.Common.Properties;
 using GarmeLin.SELDAZO.Common;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
 {

@@ -26,7 +26,7 @@ namespace GarmeLin.GarroTix
 	/// A variable item of an entity-services pattern instance. Each setting has a companion default
 	/// flag that is cleared by its setter and decides whether SaveTo writes it.
 	/// </summary>
-	public class VariableElement : K2B.Common.CommonElements.CommonVariable, IGarroTixInstanceElement
+	public class VariableElement : GarmeLin.SELDAZO.Common.CommonElements.CommonVariable, IGarroTixInstanceElement
     {
 		#region Fields
 		protected string m_ElementName;

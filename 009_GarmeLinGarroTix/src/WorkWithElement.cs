@@ -29,6 +29,7 @@ using System.Linq;
 using System.Text;
 using LanviRa.Utils;
 using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
 {

@@ -107,7 +107,7 @@ namespace GarmeLin.GarroTix.Editor
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			var element = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element;
-			var model = (element.Instance as Packages.Patterns.Objects.PatternSettings).Model;
+			var model = (element.Instance as Artech.Packages.Patterns.Objects.PatternSettings).Model;
 			// Enabled by default only for the LanviRa design system family; the GeneXus standard
 			// and OutSystems families default to off.
 			value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel<bool>(model, new System.Collections.Generic.Dictionary<PropertiesDefinition.DesignSystemFamily, bool>()

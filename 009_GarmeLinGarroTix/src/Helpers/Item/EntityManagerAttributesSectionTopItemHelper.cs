@@ -137,17 +137,17 @@ namespace GarmeLin.GarroTix.Helpers.Item
 		/// </summary>
 		public string RequiredDescriptionThemeClass(Dictionary<string, object> parameters, IBaseItem item)
 		{
-			throw new Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
+			throw new Artech.Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
 		}
 
 		public string RequiredThemeClass(Dictionary<string, object> parameters, IBaseItem item)
 		{
-			throw new Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
+			throw new Artech.Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
 		}
 
 		public string RequiredSymbolThemeClass(Dictionary<string, object> parameters, IBaseItem item)
 		{
-			throw new Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
+			throw new Artech.Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
 		}
 	}
 }

@@ -130,17 +130,17 @@ namespace GarmeLin.GarroTix.Helpers.Item
         /// </summary>
         public string RequiredDescriptionThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            throw new Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage); // No capaz de invocarse 
+            throw new Artech.Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage); // No capaz de invocarse 
         }
 
         public string RequiredThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            throw new Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
+            throw new Artech.Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
         }
 
         public string RequiredSymbolThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            throw new Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
+            throw new Artech.Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
         }
 
         #endregion

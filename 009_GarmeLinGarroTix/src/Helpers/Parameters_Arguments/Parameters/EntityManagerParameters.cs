@@ -17,7 +17,7 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
     /// Parameter list for an entity page. Names come from the transaction's single parm rule, or
     /// from its primary key when there is none. Mode and TabCode are always added at the ends.
     /// </summary>
-    public class EntityManagerParameters : K2B.Common.Helpers.Arg_Par.Parameters
+    public class EntityManagerParameters : GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters
     {
         protected Artech.Genexus.Common.Objects.Transaction _relatedTransaction;
 
@@ -109,7 +109,7 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
         }
 
 
-        public override void DefineVariables(IDictionary<string, string> varDefinitions, Architecture.Common.Objects.KBModel model)
+        public override void DefineVariables(IDictionary<string, string> varDefinitions, Artech.Architecture.Common.Objects.KBModel model)
         {
             base.DefineVariables(varDefinitions, model);
             varDefinitions.AddVariable("Mode", Artech.Genexus.Common.Helpers.Variables.BasedOnDomain("Mode", "K2BTrnMode"));

@@ -162,7 +162,7 @@ namespace Artech.Architecture.Common.Objects
 
         public override void Save()
         {
-            var args = new Artech.Architecture.Common.Events.KBObjectEventArgs(this);
+            var args = new Artech.Architecture.Common.Events.KBObjectCancelEventArgs(this);
             OnBeforeSaveKBObject(args);
             KB?.Events.Raise("event://KnowledgeBase/BeforeSaveKBObject", this, args);
             bool isNew = IsNew;

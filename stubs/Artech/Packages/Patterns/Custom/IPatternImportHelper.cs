@@ -32,5 +32,7 @@ namespace Artech.Packages.Patterns.Custom
         public virtual void ConvertDocument(OldInstanceFile oldInstanceFile) { }
         public virtual void PostConvertInstance(PatternInstance instance, OldInstanceFile oldInstanceFile) { }
         public virtual IEnumerable<KBObjectNameKey> GetObsoleteObjects(PatternInstance instance, OldInstanceFile instanceFile) => new KBObjectNameKey[0];
+        /// <summary>The instance format the helper converts to.</summary>
+        public virtual System.Version InstanceVersion => new System.Version(1, 0);
     }
 }

@@ -14,5 +14,13 @@ namespace Artech.Packages.Patterns.Custom
         public PatternInstanceElement BaseElement { get; }
         public abstract string Text { get; }
         public abstract void Exec(CommandData cmdData);
+
+        /// <summary>The instance the command edits: the one its element belongs to.</summary>
+        protected virtual PatternInstance InstanceForEditor => BaseElement.Instance as PatternInstance;
+
+        public virtual bool IsVisible(CommandData cmdData) => true;
+
+        /// <summary>Sets the command's state before it is offered; enabled and visible unless a command says otherwise.</summary>
+        public virtual void Query(CommandData cmdData, CommandStatus status) { }
     }
 }

@@ -24,8 +24,12 @@ namespace Artech.Packages.Patterns.Objects
                 m_root = value;
                 if (value != null)
                     value.Instance = KBObject;
+                if (KBObject is PatternInstance instance)
+                    InstanceChanged?.Invoke(this, new InstanceChangedEventArgs(instance));
             }
         }
+        /// <summary>Raised when the instance's element tree is replaced.</summary>
+        public event EventHandler<InstanceChangedEventArgs> InstanceChanged;
         /// <summary>The element of the panel: the root element (made when there is none yet).</summary>
         public PatternInstanceElement PanelElement => RootElement ?? (RootElement = new PatternInstanceElement("Panel"));
         /// <summary>The name of the object the instance was applied to, as read from the file (the host finds the object after loading).</summary>
