@@ -22,8 +22,8 @@ namespace Artech.Packages.Patterns.Objects
             set
             {
                 m_root = value;
-                if (value != null)
-                    value.Instance = KBObject;
+                if (value != null && KBObject is PatternBaseData data)
+                    value.Instance = data;
                 if (KBObject is PatternInstance instance)
                     InstanceChanged?.Invoke(this, new InstanceChangedEventArgs(instance));
             }
