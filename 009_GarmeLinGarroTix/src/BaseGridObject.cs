@@ -29,6 +29,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml;
+using Messages = LanviRa.Resources.Messages;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
 
 namespace GarmeLin.GarroTix
 {
@@ -737,7 +739,7 @@ namespace GarmeLin.GarroTix
 		protected override void DefineVariables(IDictionary<string, string> varDefinitions)
 		{
 			base.DefineVariables(varDefinitions);
-			LanviRa.Utils.Helpers.VariableDefinitionHelper.AddVariable(varDefinitions, StandardVariables.HttpRequest);
+			Jalnora.SELDAZO.Common.Helpers.VariableDefinitionHelper.AddVariable(varDefinitions, StandardVariables.HttpRequest);
 			IGridElement.GetGridGenerationHelper().DefineVariablesRelatedToGrid(varDefinitions);
 
 			PopOverHelper.DefineAllVariablesForPopOver(varDefinitions, this);

@@ -21,6 +21,7 @@ using Jalnora.SELDAZO.Common.Report;
 using LanviRa.Utils;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Types;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 namespace GarmeLin.GarroTix
 {
@@ -141,6 +142,18 @@ namespace GarmeLin.GarroTix
         /// Method added to be able to define specific variables in the childs. Method called from DefineVariables override.
         /// </summary>
         protected virtual void DefineSpecificVariableSecondsChilds(IDictionary<String, String> varDefinitions) { }
+
+        // Joined from ExportObject.cs (an older export object left out of the build): every report and export loops over
+        // its rows, with no extra row condition.
+        public virtual bool GenerateForEach()
+        {
+            return true;
+        }
+
+        public virtual string GetLoadRowCondition()
+        {
+            return null;
+        }
 
         protected override void DefineVariables(IDictionary<String, String> varDefinitions)
         {

@@ -34,6 +34,7 @@ using GarmeLin.GarroTix.Helpers.Parameters_Arguments;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
 
 namespace GarmeLin.GarroTix
 {

@@ -24,6 +24,8 @@ using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 using Artech.Common.Properties;
+using Strings = LanviRa.Utils.Helpers.Strings;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
 using Variables = Artech.Genexus.Common.Helpers.Variables;
 
 namespace GarmeLin.GarroTix

@@ -28,7 +28,7 @@ namespace GarmeLin.GarroTix
 	using CommonElements = GarmeLin.SELDAZO.Common.CommonElements;
 	using Element = Artech.Packages.Patterns.Objects.PatternInstanceElement;
 
-    public partial class EventElement : GarmeLin.SELDAZO.Common.CommonElements.CommonEvent, IGarroTixInstanceElement
+    public partial class EventElement : Jalnora.SELDAZO.Common.CommonElements.CommonEvent, IGarroTixInstanceElement
 
     {
 		protected string m_ElementName;

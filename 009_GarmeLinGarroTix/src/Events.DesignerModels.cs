@@ -337,7 +337,7 @@ namespace GarmeLin.GarroTix
 			return "Events & Subroutines";
 		}
 
-		public override IEnumerable<GarmeLin.SELDAZO.Common.CommonElements.CommonEvent> GetEventOrSubs()
+		public override IEnumerable<Jalnora.SELDAZO.Common.CommonElements.CommonEvent> GetEventOrSubs()
 		{
 			// Returns the live list itself, not a copy.
 			return this.EventOrSubs;

@@ -22,6 +22,7 @@ using GarmeLin.SELDAZO.Common.Helpers;
 using Artech.Common.Language;
 using Artech.Packages.Patterns.WorkWithDevices;
 using GarmeLin.GarroTix;
+using Parameters = GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters;
 
 namespace GarmeLin.GarroTix
 {

@@ -31,6 +31,10 @@ using LanviRa.Utils.Helpers;
 using LanviRa.Resources;
 using StandardAction = LanviRa.Utils.StandardAction;
 using GarmeLin.GarroTix.Helpers;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
+using Strings = LanviRa.Utils.Helpers.Strings;
 
 namespace GarmeLin.GarroTix
 {

@@ -99,9 +99,9 @@ namespace GarmeLin.GarroTix
 
         public static PatternInstanceElement GetObjectNamingNodeInNewSettings(PatternSettings newSettingsFile)
         {
-            // Throws if the part is not a PatternBasePart; returns whatever the children lookup
+            // Throws if the part is not a PatternInstancePart; returns whatever the children lookup
             // gives when there is no "Objects" node.
-            return ((PatternBasePart) newSettingsFile.PatternPart).RootElement.Children["Objects"];
+            return ((PatternInstancePart) newSettingsFile.PatternPart).RootElement.Children["Objects"];
         }
 
 

@@ -30,6 +30,7 @@ using LanviRa.Utils.PropertiesDefinition;
 using System.Globalization;
 using LanviRa.Resources;
 using GarmeLin.SELDAZO.Common.CommonElements;
+using Messages = LanviRa.Resources.Messages;
 namespace GarmeLin.GarroTix
 {
     public class GeneralElement : AbstractComponentElement, IGetSettingsThemeElement, IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement, ITabularElement, IK2BESComponent, IGetParmArgHelper, IGetRelatedTransactionElement, GarmeLin.SELDAZO.Common.Helpers.Arg_Par.IGetParameters, IStandardActionsSecurity, ISetProperties, IGetHelper<GeneralObject>, IRulesCode

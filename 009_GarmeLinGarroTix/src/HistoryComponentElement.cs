@@ -35,6 +35,9 @@ using Jalnora.SELDAZO.WebPanelBuilderGen;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Artech.Genexus.Common.Helpers;
+using Strings = LanviRa.Utils.Helpers.Strings;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
 
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Image = Artech.Genexus.Common.Objects.Image;

@@ -7,6 +7,7 @@ using Artech.Packages.Patterns.Objects;
 using Artech.GXplorer.Common;
 using System.Collections.Generic;
 using Artech.Common;
+using GarmeLin.GarroTix.InstanceGeneratorWizard;
 
 namespace GarmeLin.GarroTix
 {

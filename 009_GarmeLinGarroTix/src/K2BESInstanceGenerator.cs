@@ -25,6 +25,7 @@ using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
+using PerformanceHelper = LanviRa.Utils.Helpers.PerformanceHelper;
 using PropertiesDefinition = LanviRa.Utils.PropertiesDefinition;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 #pragma warning disable 612

@@ -14,6 +14,8 @@ using System;
 using System.Linq;
 using LanviRa.Utils;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.GarroTix

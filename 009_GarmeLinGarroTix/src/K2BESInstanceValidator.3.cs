@@ -15,6 +15,8 @@ using LanviRa;
 using LanviRa.Resources;
 using System.Collections.Generic;
 using System.Linq;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace GarmeLin.GarroTix {
 	internal partial class K2BESInstanceValidator : PatternInstanceValidator {

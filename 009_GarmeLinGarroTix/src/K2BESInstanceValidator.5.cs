@@ -69,7 +69,7 @@ namespace GarmeLin.GarroTix
 
 		private bool ValidateVariableNames(PatternInstance instance, OutputMessages output)
 		{
-			foreach (PatternInstanceElement ks2DSVar in	((PatternBasePart) instance.PatternPart).SelectElements("//filterAttribute|//sdtItem|//businessComponent|//sdt|//variable"))
+			foreach (PatternInstanceElement ks2DSVar in	((PatternInstancePart) instance.PatternPart).SelectElements("//filterAttribute|//sdtItem|//businessComponent|//sdt|//variable"))
 			{
 				string varName = (string) ks2DSVar.Attributes["name"];
 
@@ -97,7 +97,7 @@ namespace GarmeLin.GarroTix
 
 		private bool ValidateParameterNames(PatternInstance instance, OutputMessages output)
 		{
-			foreach (PatternInstanceElement ks2DSParameter in ((PatternBasePart)instance.PatternPart).SelectElements("//parameter"))
+			foreach (PatternInstanceElement ks2DSParameter in ((PatternInstancePart)instance.PatternPart).SelectElements("//parameter"))
 			{
 				string varName = (string)ks2DSParameter.Attributes["name"];
 				if (varName.StartsWith("&"))
@@ -121,7 +121,7 @@ namespace GarmeLin.GarroTix
 
 		private bool ValidateComponentCodes(PatternInstance instance, OutputMessages output)
 		{
-			foreach (PatternInstanceElement ks2DSComponentCode in ((PatternBasePart)instance.PatternPart).SelectElements("//general|//paralelTransaction|//subWorkWith|//userDefined|//historyComponent|//components"))
+			foreach (PatternInstanceElement ks2DSComponentCode in ((PatternInstancePart)instance.PatternPart).SelectElements("//general|//paralelTransaction|//subWorkWith|//userDefined|//historyComponent|//components"))
 			{
 				string varName = (string)ks2DSComponentCode.Attributes["code"];
 

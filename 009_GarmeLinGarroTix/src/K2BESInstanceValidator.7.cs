@@ -13,6 +13,7 @@ using LanviRa.Resources;
 using Artech.Genexus.Common;
 using Artech.Common.Location;
 using Jalnora.SELDAZO.Common.Helpers;
+using Artech.Common.Properties;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.GarroTix
@@ -135,7 +136,7 @@ namespace GarmeLin.GarroTix
             if (!hasSmoothUX)
             {
                 //make sure Popup and Master-Detail aren't being used
-                foreach (PatternInstanceElement ww in ((PatternBasePart)instance.PatternPart).RootElement.SelectElements("//workWith | //subWorkWith"))
+                foreach (PatternInstanceElement ww in ((PatternInstancePart)instance.PatternPart).RootElement.SelectElements("//workWith | //subWorkWith"))
                 {
                     string editMode = ((PropertiesObject)ww.Attributes)["EditMode"].ToString();
                     if (editMode == "PopUp" ||
@@ -148,7 +149,7 @@ namespace GarmeLin.GarroTix
                 }
             }
 
-            foreach (PatternInstanceElement ww in ((PatternBasePart)instance.PatternPart).RootElement.SelectElements("//workWith | //subWorkWith"))
+            foreach (PatternInstanceElement ww in ((PatternInstancePart)instance.PatternPart).RootElement.SelectElements("//workWith | //subWorkWith"))
             {
                 // The remaining checks apply only to inline editing; other edit modes pass
                 // unchecked.
@@ -241,7 +242,7 @@ namespace GarmeLin.GarroTix
         {
             // Advanced filters are rejected anywhere in the instance when the smooth interface
             // style is off.
-            if (!hasSmoothUX && !((PatternBasePart)instance.PatternPart).RootElement.SelectElements("//AdvancedFilters").IsEmpty())
+            if (!hasSmoothUX && !((PatternInstancePart)instance.PatternPart).RootElement.SelectElements("//AdvancedFilters").IsEmpty())
             {
                 output.Add(new OutputError(Messages.AdvancedFiltersOnlyInSmooth));
                 return false;
@@ -262,7 +263,7 @@ namespace GarmeLin.GarroTix
             // One scratch procedure in the instance's model is shared by all condition checks.
             var procedure = new Procedure(instance.Model);
             bool valid = true;
-            foreach (PatternInstanceElement ww in ((PatternBasePart)instance.PatternPart).RootElement
+            foreach (PatternInstanceElement ww in ((PatternInstancePart)instance.PatternPart).RootElement
                 .SelectElements("//workWith | //subWorkWith"))
             {
                 // The &= accumulation keeps running every check after a failure, so all invalid
@@ -271,7 +272,7 @@ namespace GarmeLin.GarroTix
                 valid &= ConditionsHelper.ValidateActionsConditions(ww, procedure, output);
             }
 
-            foreach (PatternInstanceElement ww in ((PatternBasePart)instance.PatternPart).RootElement
+            foreach (PatternInstanceElement ww in ((PatternInstancePart)instance.PatternPart).RootElement
                 .SelectElements("//general | //paralelTransaction"))
             {
                 // General and parallel transaction elements have only action conditions, no grid
@@ -288,7 +289,7 @@ namespace GarmeLin.GarroTix
             // Line separator ids are only checked when generating responsive output.
             if (isGeneratingResponsive)
             {
-                foreach (PatternInstanceElement ww in ((PatternBasePart)instance.PatternPart).RootElement
+                foreach (PatternInstanceElement ww in ((PatternInstancePart)instance.PatternPart).RootElement
                     .SelectElements("//lineSeparator | //lineSeparatorFilters"))
                 {
                     string controlName = ((PropertiesObject)ww.Attributes).GetPropertyValue<string>("id");
@@ -306,7 +307,7 @@ namespace GarmeLin.GarroTix
             bool valid = true;
             // Every businessComponent variable must point to a transaction marked as a business
             // component; a missing transaction fails the same way.
-            var selectElements = ((PatternBasePart)instance.PatternPart).SelectElements(string.Format("//{0}", "businessComponent"));
+            var selectElements = ((PatternInstancePart)instance.PatternPart).SelectElements(string.Format("//{0}", "businessComponent"));
 
             foreach (var ww in selectElements)
             {
@@ -324,7 +325,7 @@ namespace GarmeLin.GarroTix
         private bool ValidateActionNames(PatternInstance instance, OutputMessages output)
         {
             bool valid = true;
-            foreach (PatternInstanceElement action in ((PatternBasePart)instance.PatternPart).RootElement
+            foreach (PatternInstanceElement action in ((PatternInstancePart)instance.PatternPart).RootElement
                 .SelectElements("//action"))
             {
                 string actionName = ((PropertiesObject)action.Attributes).GetPropertyValue<string>("name");
@@ -370,8 +371,8 @@ namespace GarmeLin.GarroTix
         private bool ValidateVariables(PatternInstance instance, OutputMessages output)
         {
             bool valid = true;
-            IBaseCollection<PatternInstanceElement> filterAttributeElements = ((PatternBasePart)instance.PatternPart).RootElement.SelectElements("//filterAttribute");
-            IBaseCollection<PatternInstanceElement> variableElements = ((PatternBasePart)instance.PatternPart).RootElement.SelectElements("//variable");
+            IBaseCollection<PatternInstanceElement> filterAttributeElements = ((PatternInstancePart)instance.PatternPart).RootElement.SelectElements("//filterAttribute");
+            IBaseCollection<PatternInstanceElement> variableElements = ((PatternInstancePart)instance.PatternPart).RootElement.SelectElements("//variable");
 
             // Variables and filter attributes are validated together, with variables first.
             IBaseCollection<PatternInstanceElement> allVariables = new BaseCollection<PatternInstanceElement>();
@@ -397,7 +398,7 @@ namespace GarmeLin.GarroTix
             // Short-circuit && means descriptions are checked only when all earlier checks passed,
             // and attribute descriptions only when variable descriptions passed.
             valid = valid && ValidateDescriptions(allVariables, "Variable", output);
-            IBaseCollection<PatternInstanceElement> attributes = ((PatternBasePart)instance.PatternPart).RootElement.SelectElements("//attribute");
+            IBaseCollection<PatternInstanceElement> attributes = ((PatternInstancePart)instance.PatternPart).RootElement.SelectElements("//attribute");
             valid = valid && ValidateDescriptions(attributes, "Attribute", output);
             return valid;
         }
@@ -408,7 +409,7 @@ namespace GarmeLin.GarroTix
         private static bool ValidateSDT(PatternInstance instance, OutputMessages output, bool result)
         {
             //Validate SDT existance in kb 
-            var sdt = ((PatternBasePart)instance.PatternPart).RootElement.SelectElements("//sdt");
+            var sdt = ((PatternInstancePart)instance.PatternPart).RootElement.SelectElements("//sdt");
             foreach (PatternInstanceElement sdtElement in sdt)
             {
                 // A null SDT property means the referenced structured type was not found in the
@@ -425,7 +426,7 @@ namespace GarmeLin.GarroTix
         private static bool ValidateContextHelpValues(PatternInstance instance, OutputMessages output)
         {
             bool valid = true;
-            var selectElements = ((PatternBasePart)instance.PatternPart).RootElement.SelectElements("//@contextualHelpValue");
+            var selectElements = ((PatternInstancePart)instance.PatternPart).RootElement.SelectElements("//@contextualHelpValue");
 
             foreach (var ww in selectElements)
             {

@@ -15,6 +15,8 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Packages.Patterns.Objects;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace GarmeLin.GarroTix
 {

@@ -39,6 +39,9 @@ using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Messages = LanviRa.Resources.Messages;
 using LanviRa.Utils.PropertiesDefinition;
+using Context = LanviRa.Utils.Context;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using PerformanceHelper = LanviRa.Utils.Helpers.PerformanceHelper;
 
 namespace GarmeLin.GarroTix
 {
@@ -268,7 +271,7 @@ namespace GarmeLin.GarroTix
       OutputMessages output)
     {
       bool flag = true;
-      IEnumerable<PatternInstanceElement> patternInstanceElements = ((PatternBasePart) instance.PatternPart).SelectElements("//calendarView");
+      IEnumerable<PatternInstanceElement> patternInstanceElements = ((PatternInstancePart) instance.PatternPart).SelectElements("//calendarView");
       foreach (PatternInstanceElement element in patternInstanceElements)
       {
         Artech.Genexus.Common.Objects.Transaction trn = instance.Parent as Artech.Genexus.Common.Objects.Transaction;
@@ -325,7 +328,7 @@ namespace GarmeLin.GarroTix
     private bool ValidateFilterTypes(PatternInstance instance, OutputMessages output)
     {
       bool flag = true;
-      IEnumerable<PatternInstanceElement> patternInstanceElements = ((PatternBasePart) instance.PatternPart).SelectElements("//filterAttribute");
+      IEnumerable<PatternInstanceElement> patternInstanceElements = ((PatternInstancePart) instance.PatternPart).SelectElements("//filterAttribute");
       foreach (PatternInstanceElement element in patternInstanceElements)
       {
         if (!Jalnora.SELDAZO.Common.FilterHelper.ValidateFilterType(element.Attributes.GetPropertyValue<string>("name"), element.Attributes.GetPropertyValue<ITypedObject>("basedOn")?.Type, instance.Model, (IPosition) new PatternElementPosition(element), output))
@@ -364,7 +367,7 @@ namespace GarmeLin.GarroTix
         "variable"
       }).Select<string, string>((Func<string, string>) (s => "//" + s));
       string path = string.Join(" | ", source);
-      IEnumerable<PatternInstanceElement> patternInstanceElements = ((PatternBasePart) instance.PatternPart).RootElement.SelectElements(path);
+      IEnumerable<PatternInstanceElement> patternInstanceElements = ((PatternInstancePart) instance.PatternPart).RootElement.SelectElements(path);
       foreach (PatternInstanceElement element in patternInstanceElements)
       {
         // AnotherCell is warned about only when the element is not the first child of its parent.
@@ -379,7 +382,7 @@ namespace GarmeLin.GarroTix
       OutputMessages output)
     {
       bool flag = true;
-      IEnumerable<PatternInstanceElement> patternInstanceElements = ((PatternBasePart) instance.PatternPart).SelectElements("//workWith | //subWorkWith");
+      IEnumerable<PatternInstanceElement> patternInstanceElements = ((PatternInstancePart) instance.PatternPart).SelectElements("//workWith | //subWorkWith");
       foreach (PatternInstanceElement element in patternInstanceElements)
       {
         PatternInstanceElement instanceElement = element.SelectSingleElement(".//modes");
@@ -397,7 +400,7 @@ namespace GarmeLin.GarroTix
       OutputMessages output)
     {
       bool flag = true;
-      IEnumerable<PatternInstanceElement> patternInstanceElements1 = ((PatternBasePart) instance.PatternPart).SelectElements("//controlInfo");
+      IEnumerable<PatternInstanceElement> patternInstanceElements1 = ((PatternInstancePart) instance.PatternPart).SelectElements("//controlInfo");
       Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.SplitDatepicker);
       foreach (PatternInstanceElement element in patternInstanceElements1.Where<PatternInstanceElement>(predicate))
       {
@@ -420,7 +423,7 @@ namespace GarmeLin.GarroTix
       OutputMessages output)
     {
       bool flag = true;
-      IEnumerable<PatternInstanceElement> patternInstanceElements1 = ((PatternBasePart) instance.PatternPart).SelectElements("//controlInfo");
+      IEnumerable<PatternInstanceElement> patternInstanceElements1 = ((PatternInstancePart) instance.PatternPart).SelectElements("//controlInfo");
       Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.ImageRegionSelector);
       foreach (PatternInstanceElement element in patternInstanceElements1.Where<PatternInstanceElement>(predicate))
       {

@@ -22,6 +22,7 @@ using GarmeLin.GarroTix.Editor;
 using Artech.Udm.Framework;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
+using PerformanceHelper = LanviRa.Utils.Helpers.PerformanceHelper;
 
 namespace GarmeLin.GarroTix
 {

@@ -8,6 +8,8 @@ using Artech.Common.Properties;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Artech.Packages.Patterns;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 //regex
 
 namespace GarmeLin.GarroTix
@@ -35,7 +37,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool isValid = true;
 
-			PatternBasePart rootPart = instance.PatternPart;
+			PatternInstancePart rootPart = instance.PatternPart;
 			foreach (PatternInstanceElement current in rootPart.SelectElements("//AutomaticRuleTemplate"))
 			{
 				#region Name

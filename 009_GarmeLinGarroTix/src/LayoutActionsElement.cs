@@ -19,7 +19,6 @@ using Jalnora.SELDAZO.Common.Helpers;
 using System.Text;
 using LanviRa.Utils.UI;
 using Artech.Genexus.Common.Properties;
-using static Artech.Genexus.Common.Parts.UserControl;
 
 namespace GarmeLin.GarroTix
 {

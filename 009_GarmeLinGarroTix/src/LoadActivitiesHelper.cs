@@ -12,6 +12,7 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Packages.Patterns.Objects;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
+using Strings = LanviRa.Utils.Helpers.Strings;
 
 #endregion
 namespace GarmeLin.GarroTix
@@ -166,7 +167,7 @@ namespace GarmeLin.GarroTix
 
             if (!onlyIncludeCustomActivities && !ignoreStandardActivityType)
             {
-                foreach (PatternInstanceElement element in ((PatternBasePart)ins.PatternPart).SelectElements("//workWith | //subWorkWith"))
+                foreach (PatternInstanceElement element in ((PatternInstancePart)ins.PatternPart).SelectElements("//workWith | //subWorkWith"))
                 {
                     Transaction trn = null;
                     if (element.Type == "SubWorkWith")
@@ -255,7 +256,7 @@ namespace GarmeLin.GarroTix
                         }
                     }
                 }
-                foreach (PatternInstanceElement element in ((PatternBasePart)ins.PatternPart).SelectElements("//entityManager"))
+                foreach (PatternInstanceElement element in ((PatternInstancePart)ins.PatternPart).SelectElements("//entityManager"))
                 {
                     Transaction trn = element.Parent.Attributes.GetPropertyValue<Transaction>("transaction");
 

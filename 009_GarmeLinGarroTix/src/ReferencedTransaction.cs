@@ -13,6 +13,7 @@ using System.Text;
 using Jalnora.SELDAZO.Common.Metadata;
 using LanviRa.Utils;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
 
 namespace GarmeLin.GarroTix
 {

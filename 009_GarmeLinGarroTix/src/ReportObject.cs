@@ -36,6 +36,8 @@ using Artech.Udm.Framework;
 
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
+using Artech.Architecture.BL.Framework.Services;
+using Strings = LanviRa.Utils.Helpers.Strings;
 
 namespace GarmeLin.GarroTix
 {

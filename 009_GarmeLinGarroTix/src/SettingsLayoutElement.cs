@@ -11,6 +11,7 @@ using GarmeLin.SELDAZO.Common;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;
+using Messages = LanviRa.Resources.Messages;
 
 namespace GarmeLin.GarroTix
 {

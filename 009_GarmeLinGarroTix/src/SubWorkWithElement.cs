@@ -47,6 +47,7 @@ using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.Common.Report;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
+using Parameters = GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters;
 using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
@@ -1293,6 +1294,9 @@ namespace GarmeLin.GarroTix
 		}
 
 		#region IForm
+		// IForm hands out the layout web panel as 001's LayoutObject.
+		Jalnora.SELDAZO.Common.LayoutObject IForm.LayoutObject => LayoutObject == null ? null : new Jalnora.SELDAZO.Common.LayoutObject(LayoutObject);
+
 		KBObject IForm.KBObject
 		{
 			get { return Instance.ParentObject; }
@@ -1740,9 +1744,9 @@ namespace GarmeLin.GarroTix
 			get { return this.RelatedTransaction.Name; }
 		}
 
-		Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityType ISecurity.StandardActivityType
+		Jalnora.SELDAZO.Common.StandardActivityType ISecurity.StandardActivityType
 		{
-			get { return Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityType.NotDefined; }
+			get { return Jalnora.SELDAZO.Common.StandardActivityType.None; }
 		}	
 
 		string ISecurity.UserActivity

@@ -12,6 +12,7 @@ using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.GarroTix.Helpers.ObjectLayoutHelper;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
 
 namespace GarmeLin.GarroTix
 {

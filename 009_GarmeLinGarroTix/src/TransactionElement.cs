@@ -20,6 +20,7 @@ using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common;
 using LanviRa.Resources;
 using LanviRa.Utils;
+using Messages = LanviRa.Resources.Messages;
 
 namespace GarmeLin.GarroTix
 {

@@ -29,6 +29,8 @@ using System.Linq;
 using System.Text;
 using LanviRa.Utils;
 using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+using Messages = LanviRa.Resources.Messages;
+using Parameters = GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters;
 using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
@@ -158,6 +160,9 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// The form's object is the related transaction rather than the generated panel.
 		/// </summary>
+		// IForm hands out the layout web panel as 001's LayoutObject.
+		Jalnora.SELDAZO.Common.LayoutObject IForm.LayoutObject => LayoutObject == null ? null : new Jalnora.SELDAZO.Common.LayoutObject(LayoutObject);
+
 		Artech.Architecture.Common.Objects.KBObject IForm.KBObject
 		{
 			get

@@ -27,6 +27,8 @@ using GarmeLin.SELDAZO.Common.Helpers;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Artech.Packages.Patterns;
+using Context = LanviRa.Utils.Context;
+using Strings = LanviRa.Utils.Helpers.Strings;
 
 namespace GarmeLin.GarroTix.Custom
 {

@@ -523,7 +523,7 @@ namespace GarmeLin.GarroTix.Custom
 
 		bool IsAlreadyLayoutObject(WebPanel panel)
 		{
-			return panel.GetPropertyValue<bool>(global::SELDAZO.Packages.K2BCommonProperties.PropertiesConstants.IsLayout);
+			return panel.GetPropertyValue<bool>(global::SELDAZO.Packages.SELDAZOCommonProperties.PropertiesConstants.IsLayout);
 		}
 		/// <summary>
 		/// Copies the attribute text as it is; an attribute with an empty value is still copied.

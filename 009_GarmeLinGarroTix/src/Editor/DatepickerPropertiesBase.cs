@@ -2,6 +2,7 @@ namespace GarmeLin.GarroTix.Editor
 {
     using Artech.Architecture.Common.Objects;
     using Artech.Common.Properties;
+using Artech.Genexus.Common;
 
     public abstract class DatepickerPropertiesBase
     {

@@ -4,6 +4,7 @@ using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
+using Artech.Genexus.Common.Objects;
 
 namespace GarmeLin.GarroTix.Editor
 {

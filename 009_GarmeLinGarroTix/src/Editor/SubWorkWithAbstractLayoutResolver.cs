@@ -9,6 +9,8 @@ using Artech.Common.Framework;
 using Artech.Genexus.Common;
 using Artech.Architecture.Common.Descriptors;
 using System.Drawing.Design;
+using Artech.Architecture.Common.Objects;
+using PropertyManager = Artech.Common.Properties.PropertyManager;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -23,6 +23,8 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.XPath;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 {

@@ -7,6 +7,7 @@ using Artech.Architecture.Common.Objects;
 using GarmeLin.GarroTix.Editor;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 
 namespace GarmeLin.GarroTix.PropertiesDefinition.Action

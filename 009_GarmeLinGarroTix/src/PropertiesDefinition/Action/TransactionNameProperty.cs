@@ -9,6 +9,7 @@ using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
+using Artech.Genexus.Common.Objects;
 
 
 namespace GarmeLin.GarroTix.PropertiesDefinition.Action

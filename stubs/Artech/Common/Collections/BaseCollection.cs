@@ -11,6 +11,8 @@ namespace Artech.Common.Collections
 
         public BaseCollection(IEnumerable<T> items) : base(items) { }
 
+        IBaseCollection<T> IBaseCollection<T>.AsReadOnly() => new BaseCollection<T>(this);
+
         public event EventHandler<CollectionItemEventArgs<T>> ItemAdded;
 
         public event EventHandler<CollectionItemEventArgs<T>> ItemRemoved;

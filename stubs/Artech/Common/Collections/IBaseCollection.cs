@@ -18,5 +18,8 @@ namespace Artech.Common.Collections
 
         /// <summary>The items that match, in order, as a new collection.</summary>
         IBaseCollection<T> FindAll(Predicate<T> match);
+
+        /// <summary>The items as a collection of their own (changes to it do not reach this one).</summary>
+        IBaseCollection<T> AsReadOnly();
     }
 }

@@ -17,5 +17,9 @@ namespace Artech.Common.Diagnostics
         Hand = 6,
         Fatal = 7,
         Normal = 8,
+        High = 9,
+        Critical = 10,
+        ShouldBeResolved = 11,
+        MustBeResolved = 12,
     }
 }

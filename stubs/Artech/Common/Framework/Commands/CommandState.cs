@@ -6,6 +6,7 @@ namespace Artech.Common.Framework.Commands
         Unknown,
         Enabled,
         Disabled,
-        Invisible
+        Invisible,
+        None
     }
 }

@@ -33,6 +33,27 @@ namespace Artech.Packages.Patterns.Objects
 
         public string InternalPath => Parent == null ? Type : Parent.InternalPath + "/" + Type;
 
+        /// <summary>The element's path in its tree (as InternalPath), which SelectSingleElement finds it by.</summary>
+        public string Path => "/" + InternalPath;
+
+        /// <summary>Empties the element (its attributes and children) before it is written again.</summary>
+        public void Initialize()
+        {
+            Attributes.Reset();
+            Children.Clear();
+        }
+
+        /// <summary>A deep copy of the element (its kind, attributes and children) under the parent given.</summary>
+        public PatternInstanceElement CreateClone(PatternInstanceElement parent)
+        {
+            var doc = new XmlDocument();
+            XmlElement node = doc.CreateElement(XmlConvert.EncodeLocalName(Type));
+            ToXml(node);
+            var clone = new PatternInstanceElement(Name) { Parent = parent };
+            clone.FromXml(node, SerializationFormat.Internal);
+            return clone;
+        }
+
         public IList<PatternInstanceElement> SelectElements(string xpath)
         {
             var map = new Dictionary<XmlNode, PatternInstanceElement>();

@@ -21,5 +21,8 @@ namespace Artech.Packages.Patterns.Objects
             Add(element);
             return element;
         }
+
+        /// <summary>A new child element of the given type for the owner, not yet added.</summary>
+        public PatternInstanceElement CreateChildElement(string type) => new PatternInstanceElement(type) { Parent = Owner };
     }
 }
