@@ -105,7 +105,7 @@ public interface IGetRelatedTransactionElement : GarmeLin.GarroTix.IGetSettingsT
 	/// Shared members of the pattern's generated components: naming, parameters, actions,
 	/// variables, form section, events and rules.
 	/// </summary>
-	public interface IK2BESComponent : IGetParmArgHelper
+	public interface IK2BESComponent : IGetParmArgHelper, IGarroTixInstanceElement
 	{
 		string Name { get; }
 		string Description { get; }

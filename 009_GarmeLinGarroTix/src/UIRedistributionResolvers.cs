@@ -33,7 +33,7 @@ namespace GarmeLin.GarroTix
 			PatternSettings currentModel = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance as PatternSettings;
 			Dictionary<DesignSystemFamily, string> familyToValueMap = new Dictionary<DesignSystemFamily, string>
 			{
-				 { DesignSystemFamily.Modern, "DefinedInComponents" },
+				 { DesignSystemFamily.SELDAZOModern, "DefinedInComponents" },
 				 { DesignSystemFamily.LegacyCore,  "TabbedView"}
 			};
 
@@ -89,7 +89,7 @@ namespace GarmeLin.GarroTix
 			KBModel currentModel = (((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance as PatternSettings).Model;
 			Dictionary<DesignSystemFamily, bool> familyToValueMap = new Dictionary<DesignSystemFamily, bool>
 			{
-				 { DesignSystemFamily.Modern, true },
+				 { DesignSystemFamily.SELDAZOModern, true },
 				 { DesignSystemFamily.LegacyCore,  false}
 			};
 
@@ -117,7 +117,7 @@ namespace GarmeLin.GarroTix
 			PatternSettings currentModel = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance as PatternSettings;
 			Dictionary<DesignSystemFamily, string> familyToValueMap = new Dictionary<DesignSystemFamily, string>
 			{
-				 { DesignSystemFamily.Modern, "Right" },
+				 { DesignSystemFamily.SELDAZOModern, "Right" },
 				 { DesignSystemFamily.LegacyCore,  "Left"}
 			};
 
@@ -500,7 +500,7 @@ namespace GarmeLin.GarroTix
 						// left.
 						value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, string>
 						{
-							 { DesignSystemFamily.Modern, "Top (Right)" },
+							 { DesignSystemFamily.SELDAZOModern, "Top (Right)" },
 							 { DesignSystemFamily.OAF, "Grid-Associated (Left)" },
 							 { DesignSystemFamily.LegacyCore, "Top (Right)" }
 						});
@@ -510,7 +510,7 @@ namespace GarmeLin.GarroTix
 					case "Display":
 						value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, string>
 						{
-							 { DesignSystemFamily.Modern, "InGrid" },
+							 { DesignSystemFamily.SELDAZOModern, "InGrid" },
 							 { DesignSystemFamily.OAF, "Grid-Associated (Left)" },
 							 { DesignSystemFamily.LegacyCore, "InGrid" }
 						});
@@ -524,7 +524,7 @@ namespace GarmeLin.GarroTix
 						// Export and Report go to a downloads section in Modern.
 						value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, string>
 						{
-							 { DesignSystemFamily.Modern, "Downloads Section" },
+							 { DesignSystemFamily.SELDAZOModern, "Downloads Section" },
 							 { DesignSystemFamily.OAF, "Grid-Associated (Right)" },
 							 { DesignSystemFamily.LegacyCore, "Top (Right)" }
 						});

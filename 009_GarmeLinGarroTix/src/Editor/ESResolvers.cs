@@ -445,7 +445,7 @@ namespace GarmeLin.GarroTix.Editor
          PatternInstanceElementAttributes attribute = ((PropertyManager)properties).Owner as PatternInstanceElementAttributes;
          // Page options make sense only in responsive output with grid settings on, a page size
          // above zero and one-page-at-a-time paging. A page of 0 hides them.
-         return ResolversHelper.IsGeneratingResponsive(properties)
+         return GarmeLin.SELDAZO.Common.Resolvers.ResolversHelper.IsGeneratingResponsive(properties)
             && attribute.Element.Parent.Attributes.GetPropertyValue<bool>("generateGridSettings")
             && attribute.GetPropertyValue<int>("page") > 0
             && attribute.GetPropertyValue<string>("pagingMode") == "OnePageAtATime";

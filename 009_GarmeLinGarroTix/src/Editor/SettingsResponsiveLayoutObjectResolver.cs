@@ -44,13 +44,13 @@ namespace GarmeLin.GarroTix.Editor
                 // the lookup runs.
                 switch (designSystemFamily)
                 {
-                    case DesignSystemFamily.Flat:
+                    case DesignSystemFamily.SELDAZOFlat:
                         layoutObjectName = GetK2BFlatLayoutObjectName();
                         break;
-                    case DesignSystemFamily.Orion:
+                    case DesignSystemFamily.SELDAZOOrion:
                         layoutObjectName = GetK2BOrionLayoutObjectName();
                         break;
-                    case DesignSystemFamily.Aries:
+                    case DesignSystemFamily.SELDAZOAries:
                         layoutObjectName = GetK2BAriesLayoutObjectName();
                         break;
                 }
