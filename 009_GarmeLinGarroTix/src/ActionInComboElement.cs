@@ -233,7 +233,7 @@ namespace GarmeLin.GarroTix
 		// Both the action flag and the general setting must hold. For example, with
 		// ShowActionOnlyIfAvailable true but a smooth UX value other than "SMOOTH", the result is
 		// false.
-		return ShowActionOnlyIfAvailable && SELDAZOGeneralSettings.GetK2BGeneralSettings(Instance.Model).GetSmoothUXValue() == "SMOOTH";
+		return ShowActionOnlyIfAvailable && SELDAZOGeneralSettings.Get(Instance.Model).GetSmoothUXValue() == "SMOOTH";
 		#endregion
         }
 		

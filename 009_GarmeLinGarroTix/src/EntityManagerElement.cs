@@ -2399,7 +2399,7 @@ namespace GarmeLin.GarroTix
         {
             get
             {
-                return PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(this.Parent.Transaction);
+                return Jalnora.SELDAZO.Common.PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(this.Parent.Transaction);
             }
         }
 

@@ -110,8 +110,8 @@ namespace GarmeLin.GarroTix {
 			}
 
 			foreach (PatternInstanceElement controlInfo in instance.PatternPart.SelectElements("//controlInfo")) {
-				var itemValues = PropertyDefinitions.ItemValuesProperty.Instance.GetValue(controlInfo.Attributes);
-				var itemDescriptions = PropertyDefinitions.ItemDescriptionsProperty.Instance.GetValue(controlInfo.Attributes);
+				var itemValues = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ItemValuesProperty.Instance.GetValue(controlInfo.Attributes);
+				var itemDescriptions = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ItemDescriptionsProperty.Instance.GetValue(controlInfo.Attributes);
 
 				// Item values and item descriptions are checked separately; either may be absent,
 				// and a null reference counts as valid.

@@ -72,13 +72,13 @@ namespace GarmeLin.GarroTix
 			bool result = true;
 			foreach (PatternInstanceElement item in instance.PatternPart.SelectElements("//controlInfo"))
 			{
-				LanviRaControlType_Enum controlType = PropertyDefinitions.ControlTypeProperty.Instance.GetValue(item.Attributes);
+				LanviRaControlType_Enum controlType = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ControlTypeProperty.Instance.GetValue(item.Attributes);
 				InputType_Enum inputType = item.Attributes.GetPropertyValue<InputType_Enum>("InputType");
 				// Only controls that show item descriptions and take them from a data provider are
 				// checked.
-				if (Helpers.HasItemDescriptions(controlType, inputType) && PropertyDefinitions.DatasourceFromProperty.Instance.GetValue(item.Attributes) == ControlDataSourceFrom_Enum.DataProvider)
+				if (Helpers.HasItemDescriptions(controlType, inputType) && Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty.Instance.GetValue(item.Attributes) == ControlDataSourceFrom_Enum.DataProvider)
 				{
-					DataProvider dataProvider = PropertyDefinitions.DatasourceDataProviderProperty.Instance.GetValue(item.Attributes)?.GetKBObject(instance.Model) as DataProvider;
+					DataProvider dataProvider = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceDataProviderProperty.Instance.GetValue(item.Attributes)?.GetKBObject(instance.Model) as DataProvider;
 					if (dataProvider == null)
 					{
 						output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new IPosition[1]
@@ -116,7 +116,7 @@ namespace GarmeLin.GarroTix
 					// on the control type and the SDT.
 					if (ControlInfoPropertiesHelper.ItemFieldSpecifierPropertiesShouldBeValidated(controlType, dataProviderSDT))
 					{
-						string dpItemValue = PropertyDefinitions.DataProviderItemValuesProperty.Instance.GetValue(item.Attributes);
+						string dpItemValue = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataProviderItemValuesProperty.Instance.GetValue(item.Attributes);
 						if (string.IsNullOrEmpty(dpItemValue))
 						{
 							output.Add(new OutputError(Messages.ItemValueCannotBeEmptyIfDataSourceIsDataProvider, MessageLevel.Error, new IPosition[1]
@@ -133,7 +133,7 @@ namespace GarmeLin.GarroTix
 							}));
 							result = false;
 						}
-						string dpItemDescription = PropertyDefinitions.DataProviderItemDescriptionsProperty.Instance.GetValue(item.Attributes);
+						string dpItemDescription = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataProviderItemDescriptionsProperty.Instance.GetValue(item.Attributes);
 						if (string.IsNullOrEmpty(dpItemDescription))
 						{
 							output.Add(new OutputError(Messages.ItemDescriptionCannotBeEmptyIfDataSourceIsDataProvider, MessageLevel.Error, new IPosition[1]
@@ -165,9 +165,9 @@ namespace GarmeLin.GarroTix
 						// The field checks run first and result is ANDed second, so every optional
 						// field is checked and reported even after an earlier failure; an empty
 						// field name passes.
-						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, PropertyDefinitions.DataproviderItemImagesProperty.Instance.GetValue(item.Attributes)) && result);
-						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, PropertyDefinitions.DataproviderItemDetailsProperty.Instance.GetValue(item.Attributes)) && result);
-						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, PropertyDefinitions.DataproviderItemTrailingTextProperty.Instance.GetValue(item.Attributes)) && result);
+						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataproviderItemImagesProperty.Instance.GetValue(item.Attributes)) && result);
+						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataproviderItemDetailsProperty.Instance.GetValue(item.Attributes)) && result);
+						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataproviderItemTrailingTextProperty.Instance.GetValue(item.Attributes)) && result);
 					}
 				}
 			}

@@ -73,6 +73,9 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
+		// The element attribute holding an element's description (the restore-defaults command refreshes it).
+		internal const string NameDescriptionProperty = "description";
+
 		public static Artech.Packages.Patterns.PatternDefinition Definition { get { return PatternEngine.GetPatternDefinition(K2BPattern.EntityServices.Guid); } }
 
 		#region Methods

@@ -2818,7 +2818,7 @@ namespace GarmeLin.GarroTix
                 XmlNode businessEntityNode = oldInstanceRoot.SelectSingleNode("BusinessEntity");
                 if (!string.IsNullOrEmpty(businessEntityNode.Attributes["name"].Value))
                 {
-                    PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.SetValue(mainTransaction, businessEntityNode.Attributes["name"].Value);
+                    Jalnora.SELDAZO.Common.PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.SetValue(mainTransaction, businessEntityNode.Attributes["name"].Value);
                     mainTransaction.Dirty = true;
                 }
             }
@@ -2828,11 +2828,11 @@ namespace GarmeLin.GarroTix
             {
                 XmlNode activityNamingNode = oldInstanceRoot.SelectSingleNode("ActivityNaming");
 
-                SetPropertyValue(mainTransaction, PropertyDefinitions.InsertUserActivityProperty.Instance.Name, activityNamingNode.Attributes["insert"]);
-                SetPropertyValue(mainTransaction, PropertyDefinitions.UpdateUserActivityProperty.Instance.Name, activityNamingNode.Attributes["update"]);
-                SetPropertyValue(mainTransaction, PropertyDefinitions.DeleteUserActivityProperty.Instance.Name, activityNamingNode.Attributes["delete"]);
-                SetPropertyValue(mainTransaction, PropertyDefinitions.DisplayUserActivityProperty.Instance.Name, activityNamingNode.Attributes["display"]);
-                SetPropertyValue(mainTransaction, PropertyDefinitions.ListUserActivityProperty.Instance.Name, activityNamingNode.Attributes["list"]);
+                SetPropertyValue(mainTransaction, Jalnora.SELDAZO.Common.PropertyDefinitions.InsertUserActivityProperty.Instance.Name, activityNamingNode.Attributes["insert"]);
+                SetPropertyValue(mainTransaction, Jalnora.SELDAZO.Common.PropertyDefinitions.UpdateUserActivityProperty.Instance.Name, activityNamingNode.Attributes["update"]);
+                SetPropertyValue(mainTransaction, Jalnora.SELDAZO.Common.PropertyDefinitions.DeleteUserActivityProperty.Instance.Name, activityNamingNode.Attributes["delete"]);
+                SetPropertyValue(mainTransaction, Jalnora.SELDAZO.Common.PropertyDefinitions.DisplayUserActivityProperty.Instance.Name, activityNamingNode.Attributes["display"]);
+                SetPropertyValue(mainTransaction, Jalnora.SELDAZO.Common.PropertyDefinitions.ListUserActivityProperty.Instance.Name, activityNamingNode.Attributes["list"]);
 
                 mainTransaction.Dirty = true;
             }

@@ -38,14 +38,14 @@ namespace GarmeLin.GarroTix
 
 		#region Traits/Properties
 
-		public bool GeneratedSecurity => PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(this.Transaction);
-		public bool HasSecurity => PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(this.Transaction);
-		public string EntitySecurityName => PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.GetValue(this.Transaction);
-		public string UserActivityInsert => PropertyDefinitions.InsertUserActivityProperty.Instance.GetValue(this.Transaction);
-		public string UserActivityUpdate => PropertyDefinitions.UpdateUserActivityProperty.Instance.GetValue(this.Transaction);
-		public string UserActivityDelete => PropertyDefinitions.DeleteUserActivityProperty.Instance.GetValue(this.Transaction);
-		public string UserActivityDisplay => PropertyDefinitions.DisplayUserActivityProperty.Instance.GetValue(this.Transaction);
-		public string UserActivityList => PropertyDefinitions.ListUserActivityProperty.Instance.GetValue(this.Transaction);
+		public bool GeneratedSecurity => Jalnora.SELDAZO.Common.PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(this.Transaction);
+		public bool HasSecurity => Jalnora.SELDAZO.Common.PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(this.Transaction);
+		public string EntitySecurityName => Jalnora.SELDAZO.Common.PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.GetValue(this.Transaction);
+		public string UserActivityInsert => Jalnora.SELDAZO.Common.PropertyDefinitions.InsertUserActivityProperty.Instance.GetValue(this.Transaction);
+		public string UserActivityUpdate => Jalnora.SELDAZO.Common.PropertyDefinitions.UpdateUserActivityProperty.Instance.GetValue(this.Transaction);
+		public string UserActivityDelete => Jalnora.SELDAZO.Common.PropertyDefinitions.DeleteUserActivityProperty.Instance.GetValue(this.Transaction);
+		public string UserActivityDisplay => Jalnora.SELDAZO.Common.PropertyDefinitions.DisplayUserActivityProperty.Instance.GetValue(this.Transaction);
+		public string UserActivityList => Jalnora.SELDAZO.Common.PropertyDefinitions.ListUserActivityProperty.Instance.GetValue(this.Transaction);
 
 		public BaseContent BaseContentHelper { get; set; }
 

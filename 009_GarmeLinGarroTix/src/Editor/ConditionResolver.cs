@@ -23,7 +23,7 @@ namespace GarmeLin.GarroTix.Editor
             KBObject basedOn = properties.GetPropertyValue<KBObject>(PropertiesNames.BASED_ON);
             PatternInstanceElementAttributes currentPatternInstanceElementAttributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 
-            if (PropertyDefinitions.VariableIsCollectionProperty.Instance.GetValue(properties))
+            if (Jalnora.SELDAZO.Common.PropertyDefinitions.VariableIsCollectionProperty.Instance.GetValue(properties))
             {
                 value = ConditionsHelper.GetDefaultConditionForCollectionFilter(currentPatternInstanceElementAttributes.Element, name, basedOn);
             }

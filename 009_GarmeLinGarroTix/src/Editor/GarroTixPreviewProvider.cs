@@ -85,7 +85,7 @@ namespace GarmeLin.GarroTix.Editor
 
             if (result != null) return result;
 
-            SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.GetK2BGeneralSettings(entityServicesInstance.Model);
+            SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(entityServicesInstance.Model);
 
             string propertyName;
 

@@ -19,7 +19,7 @@ namespace GarmeLin.GarroTix.Editor
             KBModel model = ResolverHelper.GetModel(properties);
             // The default always comes from the general settings, and true is returned even when
             // that setting value is null.
-            value = SELDAZOGeneralSettings.GetK2BGeneralSettings(model).GetPropertyValue<string>("RecordCountCaption");
+            value = SELDAZOGeneralSettings.Get(model).GetPropertyValue<string>("RecordCountCaption");
             return true;
         }        
 
@@ -44,7 +44,7 @@ namespace GarmeLin.GarroTix.Editor
                 // record-count textblock.
                 if (layout != null && ((LayoutObject)layout).HasRecordCountTextblock)
                 {
-                    return SELDAZOGeneralSettings.GetK2BGeneralSettings(model).GetPropertyValue<bool>("GenerateRecordCountTextblock");
+                    return SELDAZOGeneralSettings.Get(model).GetPropertyValue<bool>("GenerateRecordCountTextblock");
                 }
             }
 

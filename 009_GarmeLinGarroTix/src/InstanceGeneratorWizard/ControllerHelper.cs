@@ -16,12 +16,12 @@ namespace GarmeLin.GarroTix.InstanceGeneratorWizard
     {
         //Meteu o calc aqui para ele usar o tema selecionado na geral
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static StyleObject GetStyleObject(KBModel model) => new StyleObject(SELDAZOGeneralSettings.GetK2BGeneralSettings(model).GetPropertyValue<KBObjectReference>(ResponsiveWebThemeProperty.Instance.Name).GetKBObject(model));
+        public static StyleObject GetStyleObject(KBModel model) => new StyleObject(SELDAZOGeneralSettings.Get(model).GetPropertyValue<KBObjectReference>(ResponsiveWebThemeProperty.Instance.Name).GetKBObject(model));
         /// <summary>
         /// Returns the design-system family setting of the general settings as text.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string GetDesingSystemFamily(KBModel model) => DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.GetK2BGeneralSettings(model)).ToString();
+        public static string GetDesingSystemFamily(KBModel model) => DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model)).ToString();
         /// <summary>
         /// Used when a preview fails: logs the exception against the current context model and
         /// returns fixed HTML instead of rethrowing.

@@ -6,5 +6,7 @@ namespace Artech.Packages.Patterns.Engine
         public bool ForceApply { get; set; }
         public bool UpdateOnly { get; set; }
         public bool ForceSave { get; set; }
+        /// <summary>How much the build writes to the output (errors only unless set).</summary>
+        public LogLevel OutputLevel { get; set; }
     }
 }
