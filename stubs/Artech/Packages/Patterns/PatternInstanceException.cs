@@ -1,5 +1,4 @@
-// Stand-in for the host IDE SDK: the error raised when a pattern instance's element tree is not as its classes expect
-// (an element loaded into or saved from a class of another element type, an unknown child).
+// Stand-in for the host IDE SDK: the error raised when a pattern instance's element tree does not fit what reads or writes it.
 using System;
 
 namespace Artech.Packages.Patterns
