@@ -865,9 +865,9 @@ namespace GarmeLin.GarroTix
 		private void OnLoadedFrom(PatternInstanceElement element)
 		{
 			LoadPropertiesFromElement(element);
-			m_UseInCSVImportExport = PropertiesDefinition.UseInCSVImportExportProperty.Instance.GetValue(element.Attributes);
+			m_UseInCSVImportExport = Jalnora.SELDAZO.Common.PropertyDefinitions.UseInCSVImportExportProperty.Instance.GetValue(element.Attributes);
 			m_IsMultilineReportColumn = IsMultiLineReportColumnProperty.Instance.GetValue(element.Attributes);
-			base.AutoResize = PropertiesDefinition.AutoResizeProperty.Instance.GetValue(element.Attributes);
+			base.AutoResize = Jalnora.SELDAZO.Common.PropertyDefinitions.AutoResizeProperty.Instance.GetValue(element.Attributes);
 			base.Width = PropertiesDefinition.WidthProperty.Instance.GetValue(element.Attributes);
 			base.Height = PropertiesDefinition.HeightProperty.Instance.GetValue(element.Attributes);
 		}
@@ -1441,7 +1441,7 @@ namespace GarmeLin.GarroTix
 			AttributesInFormSectionElement parent = this.GetParent<AttributesInFormSectionElement>();
 			if (parent != null)
 			{
-				return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(parent.DescriptionsLayout, SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
+				return Helper.ToDescriptionLayoutValue(Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(parent.DescriptionsLayout, SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
 			}
 			LayoutAttributesElement lAtts = this.GetParent<LayoutAttributesElement>();
 			if (lAtts != null)
@@ -1450,7 +1450,7 @@ namespace GarmeLin.GarroTix
 				// the layout's UI elements whose internal name equals this slot name supplies
 				// DefaultDescriptionsLayout, which is used when the slot has no layout of its own.
 				string defDescriptionsLayout = ((lAtts.Parent.DynamicLayout.Parts.Get<FormDesignerPart>().RootElement as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode).GetChildByType<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>().Children.FirstOrDefault((BaseDesignerNode c) => c is Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode && ((BaseDesignerNode)(c as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode)).InternalName == lAtts.LayoutSlotName) as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode).DefaultDescriptionsLayout;
-				return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(lAtts.DescriptionsLayout, defDescriptionsLayout));
+				return Helper.ToDescriptionLayoutValue(Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(lAtts.DescriptionsLayout, defDescriptionsLayout));
 			}
 			return Helper.ToDescriptionLayoutValue(SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
 		}

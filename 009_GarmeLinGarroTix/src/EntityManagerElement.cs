@@ -122,7 +122,7 @@ namespace GarmeLin.GarroTix
                     return new Artech.Genexus.Common.CustomTypes.ThemeWebReference(this.Instance.Theme);
 
                 Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(this.Instance.Model);
-                string themePropertyName = (this.Instance.ShouldGenerateResponsive()) ? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
+                string themePropertyName = (this.Instance.ShouldGenerateResponsive()) ? LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
                 KBObjectReference generalSettingsTheme = generalSettings.GetPropertyValue<KBObjectReference>(themePropertyName);
                 if (generalSettingsTheme != null)
                     return new Artech.Genexus.Common.CustomTypes.ThemeWebReference(generalSettingsTheme.EntityKey);
@@ -2455,7 +2455,7 @@ namespace GarmeLin.GarroTix
             }
             if (this.Instance.IsGeneratingResponsive)
             {
-                PropertiesDefinition.DesignSystemFamily dsFamily = PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(this.Instance.Model));
+                LanviRa.Utils.PropertiesDefinition.DesignSystemFamily dsFamily = LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(this.Instance.Model));
                 throw new Artech.Packages.Patterns.PatternApplicationException(string.Format(Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, this.InternalPath, dsFamily));
             }
             else

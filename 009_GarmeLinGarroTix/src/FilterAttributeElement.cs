@@ -1423,7 +1423,7 @@ namespace GarmeLin.GarroTix
 		/// The layout is taken from the nearest FilterElement ancestor. When that value is not
 		/// valid, the "FiltersDescriptionsLayout" general setting of the model is used instead.
 		/// </summary>
-		public override DescriptionLayoutValue DescriptionLayout() { return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(FindParent(this).DescriptionsLayout, SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("FiltersDescriptionsLayout")));}
+		public override DescriptionLayoutValue DescriptionLayout() { return Helper.ToDescriptionLayoutValue(Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(FindParent(this).DescriptionsLayout, SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("FiltersDescriptionsLayout")));}
 		public override IK2BInstanceElementContainer GetElementContainer()
 		{
 			return Parent as IK2BInstanceElementContainer;

@@ -357,7 +357,7 @@ namespace GarmeLin.GarroTix
 					webPanel.SetPropertyValue("Theme", new ThemeWebReference(k2bInstance.Theme.Key));
 				else
 				{
-					var property = k2bInstance.ShouldGenerateResponsive() ? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
+					var property = k2bInstance.ShouldGenerateResponsive() ? LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
 					if (generalSettings.GetPropertyValue<KBObjectReference>(property) != null)
 						webPanel.SetPropertyValue("Theme", new ThemeWebReference(generalSettings.GetPropertyValue<KBObjectReference>(property).EntityKey));
 					else

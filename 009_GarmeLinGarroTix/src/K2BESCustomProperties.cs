@@ -251,14 +251,14 @@ namespace GarmeLin.GarroTix
 					break;
 
                 // The entity, transaction and activity names here come from
-                // PropertiesDefinition.BusinessAnalysisView. SecurityProperty and
+                // Jalnora.SELDAZO.Common.BusinessAnalysisView. SecurityProperty and
                 // StandardActivityTypeProperty are the same ones that "UserDefined" uses.
                 case "BusinessAnalysisView":
                     properties.Properties.Add(SecurityProperty.Instance.Definition);
-                    properties.Properties.Add(PropertiesDefinition.BusinessAnalysisView.EntitySecurityNameProperty.Instance.Definition);
-                    properties.Properties.Add(PropertiesDefinition.BusinessAnalysisView.TransactionNameProperty.Instance.Definition);
+                    properties.Properties.Add(Jalnora.SELDAZO.Common.BusinessAnalysisView.EntitySecurityNameProperty.Instance.Definition);
+                    properties.Properties.Add(Jalnora.SELDAZO.Common.BusinessAnalysisView.TransactionNameProperty.Instance.Definition);
                     properties.Properties.Add(StandardActivityTypeProperty.Instance.Definition);
-                    properties.Properties.Add(PropertiesDefinition.BusinessAnalysisView.ActivityNameProperty.Instance.Definition);
+                    properties.Properties.Add(Jalnora.SELDAZO.Common.BusinessAnalysisView.ActivityNameProperty.Instance.Definition);
                     break;
 
                 case "VariableDefinition":

@@ -790,10 +790,10 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
         {
             // Keys are always added so the grid can identify rows, but they are visible only when
             // they are also shown in the default form.
-            if (PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att) || att.IsKey)
+            if (LanviRa.Utils.PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att) || att.IsKey)
             {
                 AttributeElement attributeElem = attributesElement.AddAttribute(att.Attribute);
-                if (visible && PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att))
+                if (visible && LanviRa.Utils.PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att))
                 {
                     attributeElem.Visible = true;
                 }
@@ -809,7 +809,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
 
         private void AddTransactionAttribute(AttributesInFormSectionElement attributesElement, TransactionAttribute att, bool visible, bool forbidAutolink, ElementRelativePositionEnum elementRelativePosition, bool showInExtraSmall, bool allowRuntimeColumnSelection)
         {
-            if (PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att))
+            if (LanviRa.Utils.PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att))
             {
                 AttributeElement attributeElem = attributesElement.AddAttribute(att.Attribute);
                 attributeElem.Visible = visible;

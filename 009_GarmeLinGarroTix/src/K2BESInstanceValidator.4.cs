@@ -76,7 +76,7 @@ namespace GarmeLin.GarroTix
 				InputType_Enum inputType = item.Attributes.GetPropertyValue<InputType_Enum>("InputType");
 				// Only controls that show item descriptions and take them from a data provider are
 				// checked.
-				if (Helpers.HasItemDescriptions(controlType, inputType) && Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty.Instance.GetValue(item.Attributes) == ControlDataSourceFrom_Enum.DataProvider)
+				if (Jalnora.SELDAZO.Common.Helpers.Helpers.HasItemDescriptions(controlType, inputType) && Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty.Instance.GetValue(item.Attributes) == ControlDataSourceFrom_Enum.DataProvider)
 				{
 					DataProvider dataProvider = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceDataProviderProperty.Instance.GetValue(item.Attributes)?.GetKBObject(instance.Model) as DataProvider;
 					if (dataProvider == null)

@@ -432,7 +432,7 @@ namespace GarmeLin.GarroTix
             {
                 // Empty help values are allowed; non-empty ones must pass the model's string-value
                 // validation, which the warning message describes as being in quotes.
-                if (!string.IsNullOrEmpty(((PropertiesObject)ww.Attributes)["contextualHelpValue"].ToString()) && !Helpers.ValidateStringValue(((PropertiesObject)ww.Attributes)["contextualHelpValue"].ToString(), instance.Model))
+                if (!string.IsNullOrEmpty(((PropertiesObject)ww.Attributes)["contextualHelpValue"].ToString()) && !Jalnora.SELDAZO.Common.Helpers.Helpers.ValidateStringValue(((PropertiesObject)ww.Attributes)["contextualHelpValue"].ToString(), instance.Model))
                 {
                     output.Add(new OutputError(Messages.ContextHelpMustBeInQuotes, MessageLevel.Warning, new PatternElementPosition(ww)));
                     valid = false;

@@ -94,7 +94,7 @@ namespace GarmeLin.GarroTix
       bool flag = false;
       // The count is taken over the whole model, not per object, so adding an instance anywhere
       // can push every instance past the free limit.
-      int patternInstanceQuantity = Helpers.GetPatternInstanceQuantity(K2BPattern.EntityServices.Guid, instance.Model, instance);
+      int patternInstanceQuantity = Jalnora.SELDAZO.Common.Helpers.Helpers.GetPatternInstanceQuantity(K2BPattern.EntityServices.Guid, instance.Model, instance);
       if (patternInstanceQuantity <= 20 && this.CheckFreeVersionLicence())
         flag = true;
       if (!flag)

@@ -1370,7 +1370,7 @@ namespace GarmeLin.GarroTix
 				}
 				return layoutElement;
 			}
-			else if (PropertiesDefinition.WebFormDefaultsProperty.IsResponsive(Settings.Model))
+			else if (LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.IsResponsive(Settings.Model))
 			{
 				// Assumes the chosen default layout resolves to an object; its Key is read on
 				// every comparison.
@@ -1400,7 +1400,7 @@ namespace GarmeLin.GarroTix
 				}
 				return layoutElement;
 			}
-			else if (PropertiesDefinition.WebFormDefaultsProperty.IsResponsive(Settings.Model))
+			else if (LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.IsResponsive(Settings.Model))
 			{
 				return EntityManagerRulesLayouts.Find(layout => layout.LayoutObject.Key == ResponsiveEntityManagerLayout.Key);
 			}

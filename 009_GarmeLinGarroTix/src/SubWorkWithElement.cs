@@ -1248,7 +1248,7 @@ namespace GarmeLin.GarroTix
 							// The settings property that holds the theme differs between
 							// responsive and non-responsive generation.
 							string generalSettingsThemeProperty = Instance.ShouldGenerateResponsive()
-																		? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name
+																		? LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name
 																		: "Theme";
 							if (generalSettings.GetPropertyValue<KBObjectReference>(generalSettingsThemeProperty) != null)
 								wpKBObj.SetPropertyValue("Theme", new Artech.Genexus.Common.CustomTypes.ThemeWebReference(generalSettings.GetPropertyValue<KBObjectReference>(generalSettingsThemeProperty).EntityKey));
@@ -2038,7 +2038,7 @@ namespace GarmeLin.GarroTix
 			if (Instance.IsGeneratingResponsive)
 			{
 				// The design system name only serves the error message.
-				var designSystem = PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(Instance.Model));
+				var designSystem = LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(Instance.Model));
 				// The message for responsive generation also names the design system family,
 				// because the responsive layout is chosen per design system.
 				throw new PatternApplicationException(string.Format(LanviRa.Resources.Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, designSystem));

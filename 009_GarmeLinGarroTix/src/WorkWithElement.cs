@@ -1172,7 +1172,7 @@ namespace GarmeLin.GarroTix
 				{
 					return new ThemeWebReference(Instance.Theme);
 				}
-				string name = (Instance.ShouldGenerateResponsive() ? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : PropertiesDefinition.DevicesThemeProperty.Instance.Name);
+				string name = (Instance.ShouldGenerateResponsive() ? LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : PropertiesDefinition.DevicesThemeProperty.Instance.Name);
 				KBObjectReference propertyValue = ((PropertiesObject)SELDAZOGeneralSettings.Get(Instance.Model)).GetPropertyValue<KBObjectReference>(name);
 				if (propertyValue != null)
 				{
@@ -1542,7 +1542,7 @@ namespace GarmeLin.GarroTix
 			// family.
 			if (Instance.IsGeneratingResponsive)
 			{
-				PropertiesDefinition.DesignSystemFamily value = PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(Instance.Model));
+				LanviRa.Utils.PropertiesDefinition.DesignSystemFamily value = LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(Instance.Model));
 				throw new PatternApplicationException(string.Format(Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, value));
 			}
 			throw new PatternApplicationException(string.Format(Messages.NonResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath));

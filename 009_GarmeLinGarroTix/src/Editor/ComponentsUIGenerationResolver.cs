@@ -27,7 +27,7 @@ namespace GarmeLin.GarroTix.Editor
         public bool IsVisible(IPropertyBag properties)
         {
             // Visible only when generating responsive output.
-            return GarmeLin.SELDAZO.Common.Resolvers.ResolversHelper.IsGeneratingResponsive(properties);
+            return GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties);
         }
     }
 }

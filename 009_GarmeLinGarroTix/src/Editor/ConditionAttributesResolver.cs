@@ -34,7 +34,7 @@ namespace GarmeLin.GarroTix.Editor
 				if (basedOn is Attribute)
 				{
 					Attribute attribute = basedOn as Attribute;
-					if (Helpers.IsStringITypedObject(attribute))
+					if (Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringITypedObject(attribute))
 					{
 						attributeReferenceList.ReferencedAttributes.Add(new KBObjectReference(attribute.Key));
 					}

@@ -78,7 +78,7 @@ namespace GarmeLin.GarroTix.Editor
             // string or convertible attribute before the loop ends.
             foreach (TransactionAttribute att in trn.Structure.GetAttributes())
             {
-               if (Helpers.IsStringITypedObject(att.Attribute))
+               if (Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringITypedObject(att.Attribute))
                {
                   attName = att.Name;
                }
@@ -445,7 +445,7 @@ namespace GarmeLin.GarroTix.Editor
          PatternInstanceElementAttributes attribute = ((PropertyManager)properties).Owner as PatternInstanceElementAttributes;
          // Page options make sense only in responsive output with grid settings on, a page size
          // above zero and one-page-at-a-time paging. A page of 0 hides them.
-         return GarmeLin.SELDAZO.Common.Resolvers.ResolversHelper.IsGeneratingResponsive(properties)
+         return GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties)
             && attribute.Element.Parent.Attributes.GetPropertyValue<bool>("generateGridSettings")
             && attribute.GetPropertyValue<int>("page") > 0
             && attribute.GetPropertyValue<string>("pagingMode") == "OnePageAtATime";
@@ -734,7 +734,7 @@ namespace GarmeLin.GarroTix.Editor
             // Variables based on a domain or other object get no default description here.
             if (basedOn is Attribute)
             {
-               value = Helpers.GetVariableDescription(trn, basedOn, isFilterAttribute);
+               value = Jalnora.SELDAZO.Common.Helpers.Helpers.GetVariableDescription(trn, basedOn, isFilterAttribute);
             }
          }
 

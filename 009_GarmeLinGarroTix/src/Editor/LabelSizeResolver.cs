@@ -10,7 +10,7 @@ namespace GarmeLin.GarroTix.Editor
     {
         public bool IsVisible(IPropertyBag properties)
         {
-            return GarmeLin.SELDAZO.Common.Resolvers.ResolversHelper.IsGeneratingResponsive(properties);
+            return GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties);
         }
 
         public string[] GetDependencies()

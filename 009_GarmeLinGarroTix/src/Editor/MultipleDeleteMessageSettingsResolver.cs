@@ -110,11 +110,11 @@ namespace GarmeLin.GarroTix.Editor
 			var model = (element.Instance as Artech.Packages.Patterns.Objects.PatternSettings).Model;
 			// Enabled by default only for the LanviRa design system family; the GeneXus standard
 			// and OutSystems families default to off.
-			value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel<bool>(model, new System.Collections.Generic.Dictionary<PropertiesDefinition.DesignSystemFamily, bool>()
+			value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel<bool>(model, new System.Collections.Generic.Dictionary<LanviRa.Utils.PropertiesDefinition.DesignSystemFamily, bool>()
 			{
-				{PropertiesDefinition.DesignSystemFamily.GenexusStandard,false },
-				{PropertiesDefinition.DesignSystemFamily.LanviRa, true },
-				{PropertiesDefinition.DesignSystemFamily.OutSystems,false }
+				{LanviRa.Utils.PropertiesDefinition.DesignSystemFamily.GenexusStandard,false },
+				{LanviRa.Utils.PropertiesDefinition.DesignSystemFamily.LanviRa, true },
+				{LanviRa.Utils.PropertiesDefinition.DesignSystemFamily.OutSystems,false }
 
 			});
 			return true;

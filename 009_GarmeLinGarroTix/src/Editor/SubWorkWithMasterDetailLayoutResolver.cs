@@ -41,7 +41,7 @@ namespace GarmeLin.GarroTix.Editor
 			var attributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 
 			//Check the EditMode to use the same condition as Target resolver
-			if (!GarmeLin.SELDAZO.Common.Resolvers.ResolversHelper.IsGeneratingResponsive(properties) && 
+			if (!GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties) && 
 				(attributes.Element.Attributes["EditMode"].ToString() == "Master Detail"))
 				return true;
 			return false;

@@ -38,7 +38,7 @@ namespace GarmeLin.GarroTix.Editor
             PatternInstanceElement element = attributes.Element;
             // This is mutually exclusive with the Master Detail and non-responsive layout
             // resolvers, so exactly one of the four layouts is visible.
-            return GarmeLin.SELDAZO.Common.Resolvers.ResolversHelper.IsGeneratingResponsive(properties) &&
+            return GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties) &&
                    element.Attributes["EditMode"].ToString() != "Master Detail";
         }
 

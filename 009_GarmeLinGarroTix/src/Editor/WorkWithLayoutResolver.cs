@@ -39,7 +39,7 @@ namespace GarmeLin.GarroTix.Editor
             PatternInstanceElement element = attributes.Element;
             // This is the inverse of the responsive check, so exactly one of the responsive or
             // non-responsive layouts is shown.
-            return !GarmeLin.SELDAZO.Common.Resolvers.ResolversHelper.IsGeneratingResponsive(properties) &&
+            return !GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties) &&
                    element.Attributes["EditMode"].ToString() != "Master Detail";
         }
 

@@ -39,7 +39,7 @@ namespace GarmeLin.GarroTix.Editor
             PatternInstanceElement element = attributes.Element;
             // The counterpart of WorkWithAbstractLayoutResolver. A missing EditMode attribute
             // throws.
-            return GarmeLin.SELDAZO.Common.Resolvers.ResolversHelper.IsGeneratingResponsive(properties) &&
+            return GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties) &&
                     element.Attributes["EditMode"].ToString() == "Master Detail";
         }
 

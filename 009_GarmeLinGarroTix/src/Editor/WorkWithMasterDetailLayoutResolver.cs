@@ -41,7 +41,7 @@ namespace GarmeLin.GarroTix.Editor
             PatternInstanceElement element = attributes.Element;
             // Shown only when not generating responsive and in Master Detail mode. A missing
             // EditMode attribute throws.
-            return !GarmeLin.SELDAZO.Common.Resolvers.ResolversHelper.IsGeneratingResponsive(properties) &&
+            return !GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties) &&
                     element.Attributes["EditMode"].ToString() == "Master Detail";
         }
 
