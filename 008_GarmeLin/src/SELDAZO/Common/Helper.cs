@@ -424,7 +424,7 @@ namespace GarmeLin.SELDAZO.Common
         /// <summary>
         /// Any value other than the exact string "Top", including null, maps to Left.
         /// </summary>
-        public static DescriptionLayoutValue ToDescriptionLayoutValue(string LayoutValue)
+        public static DescriptionLayoutValue ToDescriptionLayoutValue(this string LayoutValue)
         {
             if (LayoutValue == "Top")
                 return DescriptionLayoutValue.Top;

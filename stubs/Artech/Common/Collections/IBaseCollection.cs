@@ -21,5 +21,8 @@ namespace Artech.Common.Collections
 
         /// <summary>The items as a collection of their own (changes to it do not reach this one).</summary>
         IBaseCollection<T> AsReadOnly();
+
+        /// <summary>Removes the items that match; returns how many.</summary>
+        int RemoveAll(Predicate<T> match);
     }
 }

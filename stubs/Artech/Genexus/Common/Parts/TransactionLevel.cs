@@ -28,7 +28,7 @@ namespace Artech.Genexus.Common.Parts
 
         public IEnumerable<TransactionAttribute> Attributes => GetItems<TransactionAttribute>();
 
-        public IEnumerable<TransactionLevel> Levels => GetItems<TransactionLevel>();
+        public IList<TransactionLevel> Levels => GetItems<TransactionLevel>().ToList();
 
         /// <summary>The level's key attributes.</summary>
         public Artech.Common.Collections.BaseCollection<TransactionAttribute> PrimaryKey => new Artech.Common.Collections.BaseCollection<TransactionAttribute>(Attributes.Where(a => a.IsKey));
