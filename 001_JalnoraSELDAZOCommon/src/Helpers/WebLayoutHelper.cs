@@ -248,6 +248,15 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// <summary>
         /// Without a theme class. Added for part 008 (GarmeLin.SELDAZO.Common).
         /// </summary>
+        /// <summary>
+        /// Named only, without sizes or theme class (called with the argument name tableNaming). Added for part 009
+        /// (GarmeLin.GarroTix).
+        /// </summary>
+        public static string BeginResponsiveTable(string tableNaming)
+        {
+            return BeginResponsiveTable(null, tableNaming, null);
+        }
+
         public static string BeginResponsiveTable(ResponsiveSizes sizes, string name)
         {
             return BeginResponsiveTable(sizes, name, null);
@@ -340,6 +349,14 @@ namespace Jalnora.SELDAZO.Common.Helpers
                     {"flexShrink", flexShrink}
                 }
             );
+        }
+
+        /// <summary>
+        /// Named only, without a theme class. Added for part 009 (GarmeLin.GarroTix).
+        /// </summary>
+        public static string BeginTableCell(string name)
+        {
+            return BeginTableCell(name, null);
         }
 
         public static string BeginTableCell(string name, string themeClass)

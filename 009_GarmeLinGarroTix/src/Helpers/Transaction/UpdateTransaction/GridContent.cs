@@ -60,7 +60,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
             webForm.Append(WebFormHelper.EndSection());
 
             webForm.Append(WebForm.BeginSection(levelContentSectionName, transactionTheme.GridLevelContentSection));
-            webForm.Append(WebForm.BeginGrid(_gridName, transactionTheme.Grid, string.Empty, string.Empty, 1, HTMLSFL.BackColorStyle_Enum.Report, 1, 1));
+            webForm.Append(WebForm.BeginGrid(_gridName, transactionTheme.Grid, string.Empty, string.Empty, 1, Artech.Genexus.Common.Properties.HTMLSFL.BackColorStyle_Enum.Report, 1, 1));
 
             // The GxRemove checkbox column comes first, ahead of the attribute columns, when the
             // setting is on.
