@@ -129,7 +129,7 @@ namespace GarmeLin.GarroTix
 			// Check the K2BAudit pattern is installed
 			if (!GarmeLin.SELDAZO.Common.Helpers.K2BAuditHelper.CheckK2BAuditInstalled())
 			{
-				throw new PatternApplicationException(LanviRa.Resources.Messages.HistoryComponentK2BAuditNotInstalled);
+				throw new PatternApplicationException(LanviRa.Resources.Messages.HistoryComponentSELDAZOAuditNotInstalled);
 			}
 
 			// Report an error if transaction doesn't have audit enabled

@@ -19,6 +19,11 @@ namespace Artech.Architecture.Common.Objects
 
         public KBObjectPart Get(Guid partType) => m_parts.FirstOrDefault(p => p.Type == partType);
 
+        /// <summary>The part of the type given (null when the object has none).</summary>
+        public KBObjectPart this[Guid partType] => Get(partType);
+
+        public bool ContainsKey(Guid partType) => Get(partType) != null;
+
         public int Count => m_parts.Count;
 
         public IEnumerable<KBObjectPart> Values => m_parts.ToList();

@@ -12,7 +12,8 @@ namespace Artech.Packages.Patterns.Objects
             Element = element;
         }
 
-        public string Name { get; }
+        /// <summary>The name of the object generated (a build process may rename it before it is made).</summary>
+        public string Name { get; set; }
         public PatternInstanceElement Element { get; }
         public PatternObject Object { get; set; }
         public PatternInstance Instance { get; set; }
