@@ -52,6 +52,31 @@ namespace Artech.Genexus.Common.Parts
         public bool ContainsAttribute(Artech.Genexus.Common.Objects.Attribute attribute, bool includeSubLevels) => ContainsAttribute(attribute) || (includeSubLevels && Levels.Any(l => l.ContainsAttribute(attribute, true)));
         /// <summary>The table that stores the level (the table of the level's name).</summary>
         public Table AssociatedTable => Table.Get(Structure?.Model, Name);
+        /// <summary>
+        /// The levels subordinated to this one: every level (of any transaction of the model, this one's own sublevels
+        /// included) other than this level whose attributes hold all of this level's key.
+        /// </summary>
+        public IEnumerable<TransactionLevelRelation> GetSubordinations()
+        {
+            var key = PrimaryKey.Select(a => a.Attribute).ToList();
+            if (key.Count == 0 || Structure?.Model == null)
+                yield break;
+            foreach (Transaction transaction in Transaction.GetAll(Structure.Model))
+                foreach (TransactionLevel level in AllLevels(transaction.Structure.Root))
+                    if (level != this && key.All(k => level.ContainsAttribute(k)))
+                        yield return new TransactionLevelRelation(Transaction, this, transaction, level, key);
+        }
+
+        private static IEnumerable<TransactionLevel> AllLevels(TransactionLevel level)
+        {
+            if (level == null)
+                yield break;
+            yield return level;
+            foreach (TransactionLevel sub in level.Levels)
+                foreach (TransactionLevel l in AllLevels(sub))
+                    yield return l;
+        }
+
         public TransactionAttribute GetAttribute(string name) => Attributes.FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));
     }
 }

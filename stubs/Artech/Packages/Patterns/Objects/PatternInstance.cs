@@ -14,6 +14,9 @@ namespace Artech.Packages.Patterns.Objects
     {
         public PatternInstance(KBModel model) : base(model) { }
 
+        /// <summary>The element attribute set while an element is written (the elements' SaveTo sets and resets it).</summary>
+        public const string PatternInstanceElementIsSerializing = "PatternInstanceElementIsSerializing";
+
         /// <summary>A new instance of the pattern with that id.</summary>
         public PatternInstance(KBModel model, Guid patternId) : this(model)
         {
