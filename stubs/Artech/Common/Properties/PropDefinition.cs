@@ -39,6 +39,9 @@ namespace Artech.Common.Properties
         }
 
         public string Name { get; }
+
+        /// <summary>Takes the property of the bag given back to its default.</summary>
+        public void ResetValue(IPropertyBag bag) => bag.ResetProperty(Name);
         public Type Type { get; }
         public string DisplayName { get; set; }
         public string Description { get; set; }
