@@ -1,6 +1,8 @@
 // Written for a gap: the resolvers of the instance's properties (Editor/*Resolver.cs) and the instance validator read
-// element attributes through PropertiesNames constants, which no file declares. Each constant is the attribute name
-// the element classes load and save (LoadFrom/SaveTo) for that property.
+// element attributes through PropertiesNames constants, and compare element types and attribute values with the
+// ElementTypes, FilterTypes, UIGeneration and ComponentsDistribution constants; no file declares them. Each constant
+// is the attribute name, element type or value the element classes load and save (LoadFrom/SaveTo, their *Value
+// classes).
 namespace GarmeLin.GarroTix
 {
 	internal static class PropertiesNames
@@ -20,5 +22,32 @@ namespace GarmeLin.GarroTix
 		public const string EDIT_MODE = "EditMode";
 		public const string TAB_CODE_INCLUDED_IN_URL = "tabCodeIncludedInURL";
 		public const string USE_DATEPICKER = "datePicker";
+	}
+
+	internal static class ElementTypes
+	{
+		public const string WorkWith = "WorkWith";
+		public const string EntityManager = "EntityManager";
+		public const string Components = "Components";
+	}
+
+	internal static class FilterTypes
+	{
+		public const string Standard = FilterAttributeElement.FilterTypeValue.Standard;
+		public const string StringSearch = FilterAttributeElement.FilterTypeValue.StringSearch;
+		public const string Multiple = FilterAttributeElement.FilterTypeValue.Multiple;
+		public const string DateRange = FilterAttributeElement.FilterTypeValue.DateRange;
+		public const string NumericRange = FilterAttributeElement.FilterTypeValue.NumericRange;
+	}
+
+	internal static class UIGeneration
+	{
+		public const string DefinedInComponents = EntityManagerElement.ComponentsUIGenerationValue.DefinedInComponents;
+	}
+
+	internal static class ComponentsDistribution
+	{
+		public const string Tabs = SettingsTemplateElement.ComponentsDistributionDefaultValue.Tabs;
+		public const string Cards = SettingsTemplateElement.ComponentsDistributionDefaultValue.Cards;
 	}
 }
