@@ -17,6 +17,19 @@ namespace GarmeLin.GarroTix.Editor
 {
     public abstract class GarroTixPreviewProvider : PatternPreviewProvider
     {
+        // Joined from GarroTixPreviewProviders.cs (left out): the element previewed, its instance's key, and the
+        // constructor the entity manager and grid previews call.
+        protected readonly PatternInstanceElement m_element;
+        protected readonly EntityKey m_instanceKey;
+
+        public GarroTixPreviewProvider(PatternInstanceElement element)
+            : base(element.Instance.Model)
+        {
+            m_element = element;
+            m_instanceKey = element.Instance.Key;
+            GetPatternInstance().PatternPart.InstanceChanged += PatternPart_InstanceChanged;
+        }
+
         static public PatternInstanceElement CreateAndGetDummyInstanceElement(PatternInstance instance, PatternInstanceElement instanceElement)
         {
             return GetPreviewInstanceElement(CreateDummyPatternInstanceFoPreview(instance), instanceElement);
