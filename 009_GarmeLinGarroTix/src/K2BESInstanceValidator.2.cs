@@ -30,7 +30,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool valid = true;
 
-			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.DynamicCombo || ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.K2BDynamicCombo_old))
+			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.DynamicCombo || ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.K2BDynamicCombo_old))
 			{
 				if (!isGeneratingResponsive)
 				{
@@ -84,7 +84,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool valid = true;
 
-			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.Suggest))
+			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.Suggest))
 			{
 				if (!isGeneratingResponsive)
 				{
@@ -183,7 +183,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool valid = true;
 
-			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.Stepper))
+			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.Stepper))
 			{
 				if (!isGeneratingResponsive)
 				{
