@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -13,10 +12,12 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 
@@ -864,9 +865,9 @@ namespace GarmeLin.GarroTix
 		private void OnLoadedFrom(PatternInstanceElement element)
 		{
 			LoadPropertiesFromElement(element);
-			m_UseInCSVImportExport = PropertiesDefinition.UseInCSVImportExportProperty.Instance.GetValue(element.Attributes);
+			m_UseInCSVImportExport = Jalnora.SELDAZO.Common.PropertyDefinitions.UseInCSVImportExportProperty.Instance.GetValue(element.Attributes);
 			m_IsMultilineReportColumn = IsMultiLineReportColumnProperty.Instance.GetValue(element.Attributes);
-			base.AutoResize = PropertiesDefinition.AutoResizeProperty.Instance.GetValue(element.Attributes);
+			base.AutoResize = Jalnora.SELDAZO.Common.PropertyDefinitions.AutoResizeProperty.Instance.GetValue(element.Attributes);
 			base.Width = PropertiesDefinition.WidthProperty.Instance.GetValue(element.Attributes);
 			base.Height = PropertiesDefinition.HeightProperty.Instance.GetValue(element.Attributes);
 		}
@@ -1024,7 +1025,7 @@ namespace GarmeLin.GarroTix
 		/// Walks up the parents and stops at the first work-with, sub work-with, general or
 		/// parallel transaction element; returns null if none is found.
 		/// </summary>
-		internal Jalnora.Genexus.Common.Objects.Transaction GetParentTransaction()
+		internal Artech.Genexus.Common.Objects.Transaction GetParentTransaction()
 		{
 			for (IK2BInstanceElement element = Parent; element != null; element = element.Parent)
 			{
@@ -1440,7 +1441,7 @@ namespace GarmeLin.GarroTix
 			AttributesInFormSectionElement parent = this.GetParent<AttributesInFormSectionElement>();
 			if (parent != null)
 			{
-				return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(parent.DescriptionsLayout, K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
+				return Helper.ToDescriptionLayoutValue(Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(parent.DescriptionsLayout, SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
 			}
 			LayoutAttributesElement lAtts = this.GetParent<LayoutAttributesElement>();
 			if (lAtts != null)
@@ -1449,9 +1450,9 @@ namespace GarmeLin.GarroTix
 				// the layout's UI elements whose internal name equals this slot name supplies
 				// DefaultDescriptionsLayout, which is used when the slot has no layout of its own.
 				string defDescriptionsLayout = ((lAtts.Parent.DynamicLayout.Parts.Get<FormDesignerPart>().RootElement as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode).GetChildByType<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>().Children.FirstOrDefault((BaseDesignerNode c) => c is Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode && ((BaseDesignerNode)(c as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode)).InternalName == lAtts.LayoutSlotName) as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode).DefaultDescriptionsLayout;
-				return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(lAtts.DescriptionsLayout, defDescriptionsLayout));
+				return Helper.ToDescriptionLayoutValue(Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(lAtts.DescriptionsLayout, defDescriptionsLayout));
 			}
-			return Helper.ToDescriptionLayoutValue(K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
+			return Helper.ToDescriptionLayoutValue(SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
 		}
 	}
 }

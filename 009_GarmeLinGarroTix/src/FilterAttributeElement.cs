@@ -3,26 +3,21 @@ using System.Collections.Generic;
 using System.Globalization;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
-using Artech.Common.Error;
 using Artech.Common.Helpers.Structure;
-using Artech.Common.Localization;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.ContextualHelp;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.Messages;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Resolvers;
-using Jalnora.SELDAZO.Common.Windows;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using Artech.Architecture.Common.Properties;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 
 namespace GarmeLin.GarroTix
 {
@@ -1428,7 +1423,7 @@ namespace GarmeLin.GarroTix
 		/// The layout is taken from the nearest FilterElement ancestor. When that value is not
 		/// valid, the "FiltersDescriptionsLayout" general setting of the model is used instead.
 		/// </summary>
-		public override DescriptionLayoutValue DescriptionLayout() { return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(FindParent(this).DescriptionsLayout, K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("FiltersDescriptionsLayout")));}
+		public override DescriptionLayoutValue DescriptionLayout() { return Helper.ToDescriptionLayoutValue(Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(FindParent(this).DescriptionsLayout, SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("FiltersDescriptionsLayout")));}
 		public override IK2BInstanceElementContainer GetElementContainer()
 		{
 			return Parent as IK2BInstanceElementContainer;

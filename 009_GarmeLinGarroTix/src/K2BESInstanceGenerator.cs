@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Artech.Architecture.Common.Categories;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.Language.Services;
 using Artech.Common.Collections;
 using Artech.Common.Helpers;
 using Artech.Common.Helpers.Structure;
@@ -21,14 +19,13 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.GarroTix.Editor;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
-using Artech.Packages.Patterns.Logging;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.CommonElements.Events;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
+using PerformanceHelper = LanviRa.Utils.Helpers.PerformanceHelper;
 using PropertiesDefinition = LanviRa.Utils.PropertiesDefinition;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 #pragma warning disable 612
@@ -44,7 +41,7 @@ namespace GarmeLin.GarroTix
         {
             // Registered once per type load so the generic filter services are available before
             // any instance is generated.
-            Jalnora.Architecture.UI.Framework.PluginServiceCoordinator.RegisterServices(new List<IEntityService>(),
+            Artech.Architecture.UI.Framework.PluginServiceCoordinator.RegisterServices(new List<IEntityService>(),
 new List<IAttributeService> { new GenericFilterAttService() },
 new List<IPhysicalAttributeService> { new GenericFilterAttService() });
         }
@@ -60,7 +57,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
         /// </summary>
         /// <param name="instance">The object instance that is being processed.</param>
         /// <param name="baseObject">The base object that was used in the instance context menu.</param>
-        public override void Generate(KBObject baseObject, Jalnora.Packages.Patterns.Objects.PatternInstance instance)
+        public override void Generate(KBObject baseObject, Artech.Packages.Patterns.Objects.PatternInstance instance)
         {
             PerformanceHelper perfH = new PerformanceHelper(instance, "Default Instance Generator");
             if (!(baseObject is Transaction))
@@ -80,7 +77,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             }
 
             GarroTixInstance newInstance = new GarroTixInstance(instance);
-            K2BGeneralSettings generalSettings = K2BGeneralSettings.Get(instance.Model);
+            SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(instance.Model);
             Generate(baseObject, newInstance, generalSettings);
             newInstance.SaveTo(instance);
             perfH.End();
@@ -99,12 +96,12 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
         /// </summary>
         /// <param name="parentObject">Parent object.</param>
         /// <param name="instance">Instance.</param>
-        private void Generate(KBObject parentObject, GarroTixInstance instance, K2BGeneralSettings generalSettings)
+        private void Generate(KBObject parentObject, GarroTixInstance instance, SELDAZOGeneralSettings generalSettings)
         {
             AddMainTransactionNodes(parentObject, instance, generalSettings);
         }
 
-        private void AddMainTransactionNodes(KBObject parentObject, GarroTixInstance esInstance, K2BGeneralSettings generalSettings)
+        private void AddMainTransactionNodes(KBObject parentObject, GarroTixInstance esInstance, SELDAZOGeneralSettings generalSettings)
         {
             TransactionElement trnElem = esInstance.AddTransaction();
             trnElem.Transaction = ParentResolver.MainTransaction(parentObject);
@@ -136,7 +133,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             return false;
         }
 
-        private void AddWorkWith(Transaction trn, TransactionElement transactionElement, K2BGeneralSettings generalSettings)
+        private void AddWorkWith(Transaction trn, TransactionElement transactionElement, SELDAZOGeneralSettings generalSettings)
         {
             WorkWithElement workWithElement = transactionElement.AddWorkWith();
             workWithElement.Attributes = new AttributesElement();
@@ -310,12 +307,12 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             orderAttributeElement.Ascending = ascending;
         }
 
-        private void AddGridFilter(IGridElement gridObject, Transaction trn, TransactionLevelRelation relation, K2BGeneralSettings generalSettings)
+        private void AddGridFilter(IGridElement gridObject, Transaction trn, TransactionLevelRelation relation, SELDAZOGeneralSettings generalSettings)
         {
             AddGridFilterAttributes(gridObject, trn, relation, generalSettings);
         }
 
-        private bool ShouldGenerateDetailedFilters(IGridElement gridObject, FilterElement filterElement, K2BGeneralSettings generalSettings)
+        private bool ShouldGenerateDetailedFilters(IGridElement gridObject, FilterElement filterElement, SELDAZOGeneralSettings generalSettings)
         {
             if (InstanceGeneratorHelpers.HasGenericFilter(generalSettings))
             {
@@ -330,7 +327,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
                         return true;
                     }
 
-                    if (filterAttribute.BasedOn != null && filterAttribute.BasedOn is Jalnora.Genexus.Common.Objects.Attribute)
+                    if (filterAttribute.BasedOn != null && filterAttribute.BasedOn is Artech.Genexus.Common.Objects.Attribute)
                     {
                         // Returns false, meaning no detailed filter, only when the attribute is a
                         // grid column that the generic filter accepts.
@@ -342,7 +339,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             return true;
         }
         
-        private void AddGridFilterAttributes(IGridElement gridObject, Transaction trn, TransactionLevelRelation relation, K2BGeneralSettings generalSettings)
+        private void AddGridFilterAttributes(IGridElement gridObject, Transaction trn, TransactionLevelRelation relation, SELDAZOGeneralSettings generalSettings)
         {
             FilterElement filterElement = new FilterElement();
             TransactionLevel rootLevel = trn.Structure.Root;
@@ -418,7 +415,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
                 filterAtt.ElementRelativePosition = elementRelativePositionValue;
 
                 //Check if its an attribute
-                var att = defaultValue != null ? (PropertiesObject)typedObject : (PropertiesObject)Jalnora.Genexus.Common.Objects.Attribute.Get(model, name);
+                var att = defaultValue != null ? (PropertiesObject)typedObject : (PropertiesObject)Artech.Genexus.Common.Objects.Attribute.Get(model, name);
                 // A control type of zero gets an All value.
                 if (att != null && att.GetPropertyValue<int>("ControlType") == 0)
                 {
@@ -427,7 +424,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             }
         }
 
-        private void SetEntityManager(Transaction trn, EntityManagerElement entityManager, GarroTixInstance esInstance, K2BGeneralSettings generalSettings)
+        private void SetEntityManager(Transaction trn, EntityManagerElement entityManager, GarroTixInstance esInstance, SELDAZOGeneralSettings generalSettings)
         {
             TransactionLevel rootLevel = trn.Structure.Root;
 
@@ -435,7 +432,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             entityManager.Components.Code = "Components";
 
             //Caption and DA are the same attribute, which will be visible on FixedData and Header element.
-            IList<Jalnora.Genexus.Common.Parts.TransactionAttribute> fixedAtts = new List<Jalnora.Genexus.Common.Parts.TransactionAttribute>();
+            IList<Artech.Genexus.Common.Parts.TransactionAttribute> fixedAtts = new List<Artech.Genexus.Common.Parts.TransactionAttribute>();
 
             // Description Attribute
             if (rootLevel.DescriptionAttribute != null && !unSupportedDATypesInEM.Contains(rootLevel.DescriptionAttribute.Attribute.Type))
@@ -468,7 +465,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
 		/// </summary>
 		/// <param name="trn"></param>
 		/// <param name="components"></param>
-        public void AddComponents(Transaction trn, ComponentsElement components, GarroTixInstance esInstance, K2BGeneralSettings generalSettings)
+        public void AddComponents(Transaction trn, ComponentsElement components, GarroTixInstance esInstance, SELDAZOGeneralSettings generalSettings)
         {
             TransactionLevel root = (trn.Structure.Root);
             int maxComponents = esInstance.Settings.Template.MaxRelatedComponents;
@@ -518,7 +515,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             }
             
         }
-        private void AddSubWorkWithTransaction(string tabId, TransactionLevel level, TransactionLevelRelation relation, ComponentsElement componentsElement, K2BGeneralSettings generalSettings)
+        private void AddSubWorkWithTransaction(string tabId, TransactionLevel level, TransactionLevelRelation relation, ComponentsElement componentsElement, SELDAZOGeneralSettings generalSettings)
         {
             GarroTixInstance esInstance = componentsElement.Instance;
             SubWorkWithElement subWorkWithElement = componentsElement.AddSubWorkWith();
@@ -564,7 +561,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
 
         public void AddSubWorkWithParameters(SubWorkWithElement subWorkWith, TransactionLevelRelation relation)
         {
-            IList<Jalnora.Genexus.Common.Objects.Attribute> parAtts = new List<Jalnora.Genexus.Common.Objects.Attribute>();
+            IList<Artech.Genexus.Common.Objects.Attribute> parAtts = new List<Artech.Genexus.Common.Objects.Attribute>();
             bool hasParameters = false;
             foreach (AttributeRelation attRelation in relation.KeyAttributes)
             {
@@ -580,7 +577,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
                 {
                     subWorkWith.Parameters = new ParametersElement();
                 }
-                foreach (Jalnora.Genexus.Common.Objects.Attribute att in parAtts)
+                foreach (Artech.Genexus.Common.Objects.Attribute att in parAtts)
                 {
                     AddParameter(subWorkWith.Parameters.Parameters, att.Name, true);
                 }
@@ -664,7 +661,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             try
             {
 
-                IDictionary<TransactionAttribute, Jalnora.Genexus.Common.Objects.Attribute> mapAttributes = null;
+                IDictionary<TransactionAttribute, Artech.Genexus.Common.Objects.Attribute> mapAttributes = null;
                 bool isFirstAttribute = true;
                 bool isRemainingAttributes = true;
 
@@ -793,10 +790,10 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
         {
             // Keys are always added so the grid can identify rows, but they are visible only when
             // they are also shown in the default form.
-            if (PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att) || att.IsKey)
+            if (LanviRa.Utils.PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att) || att.IsKey)
             {
                 AttributeElement attributeElem = attributesElement.AddAttribute(att.Attribute);
-                if (visible && PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att))
+                if (visible && LanviRa.Utils.PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att))
                 {
                     attributeElem.Visible = true;
                 }
@@ -812,7 +809,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
 
         private void AddTransactionAttribute(AttributesInFormSectionElement attributesElement, TransactionAttribute att, bool visible, bool forbidAutolink, ElementRelativePositionEnum elementRelativePosition, bool showInExtraSmall, bool allowRuntimeColumnSelection)
         {
-            if (PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att))
+            if (LanviRa.Utils.PropertiesDefinition.ShowInDefaultFormProperty.Instance.GetValue(att))
             {
                 AttributeElement attributeElem = attributesElement.AddAttribute(att.Attribute);
                 attributeElem.Visible = visible;

@@ -6,7 +6,7 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.PropertiesDefinition;
+using GarmeLin.SELDAZO.Common.PropertiesDefinition;
 using LanviRa.Utils.PropertiesDefinition;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
@@ -14,7 +14,8 @@ using System;
 using System.Linq;
 using LanviRa.Utils;
 using LanviRa.Resources;
-using GarmeLin.K2B.Common.UI.Validations;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.GarroTix
@@ -29,7 +30,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool valid = true;
 
-			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.DynamicCombo || ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.K2BDynamicCombo_old))
+			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.DynamicCombo || ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.K2BDynamicCombo_old))
 			{
 				if (!isGeneratingResponsive)
 				{
@@ -83,7 +84,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool valid = true;
 
-			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.Suggest))
+			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.Suggest))
 			{
 				if (!isGeneratingResponsive)
 				{
@@ -182,7 +183,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool valid = true;
 
-			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.Stepper))
+			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.Stepper))
 			{
 				if (!isGeneratingResponsive)
 				{

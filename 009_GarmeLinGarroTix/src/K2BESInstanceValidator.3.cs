@@ -5,9 +5,8 @@ using Artech.Common.Location;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.BusinessAnalysisView;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
@@ -16,6 +15,8 @@ using LanviRa;
 using LanviRa.Resources;
 using System.Collections.Generic;
 using System.Linq;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace GarmeLin.GarroTix {
 	internal partial class K2BESInstanceValidator : PatternInstanceValidator {
@@ -109,8 +110,8 @@ namespace GarmeLin.GarroTix {
 			}
 
 			foreach (PatternInstanceElement controlInfo in instance.PatternPart.SelectElements("//controlInfo")) {
-				var itemValues = PropertyDefinitions.ItemValuesProperty.Instance.GetValue(controlInfo.Attributes);
-				var itemDescriptions = PropertyDefinitions.ItemDescriptionsProperty.Instance.GetValue(controlInfo.Attributes);
+				var itemValues = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ItemValuesProperty.Instance.GetValue(controlInfo.Attributes);
+				var itemDescriptions = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ItemDescriptionsProperty.Instance.GetValue(controlInfo.Attributes);
 
 				// Item values and item descriptions are checked separately; either may be absent,
 				// and a null reference counts as valid.
@@ -161,7 +162,7 @@ namespace GarmeLin.GarroTix {
 				// or a trailing comma are skipped after trimming. Each invalid name is reported,
 				// not only the first.
 				foreach (string rule in ele.Attributes.GetPropertyValue<string>("ignoredRuleTemplates").Split(',').Select(n => n.Trim()).Where(n => !string.IsNullOrEmpty(n))) {
-					if (!K2B.Common.Helper.RuleNameIsValid(rule)) {
+					if (!GarmeLin.SELDAZO.Common.Helper.RuleNameIsValid(rule)) {
 						output.Add(new OutputError(string.Format(Messages.IgnoredRuleNameIsNotValid, rule), 
 							MessageLevel.Error, 
 							new PatternElementPosition(ele)));

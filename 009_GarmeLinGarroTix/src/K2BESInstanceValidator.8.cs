@@ -12,9 +12,11 @@ using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Packages.Patterns.Objects;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 
 namespace GarmeLin.GarroTix
 {

@@ -11,7 +11,7 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix
 {
@@ -103,26 +103,26 @@ namespace GarmeLin.GarroTix
 
 		private string GetIconThemeClass()
 		{
-			return K2BGeneralSettings.Get(Instance.Model)
+			return SELDAZOGeneralSettings.Get(Instance.Model)
 				.GetPropertyValue<string>("ComponentIconClass");
 		}
 
 		private string GetCollapsedContainerThemeClass()
 		{
-			return K2BGeneralSettings.Get(Instance.Model)
+			return SELDAZOGeneralSettings.Get(Instance.Model)
 				.GetPropertyValue<string>("ComponentContainerCollapsedClass");
 		}
 
 		private string GetTableComponentContainerClass()
 		{
-			return K2BGeneralSettings.Get(Instance.Model)
+			return SELDAZOGeneralSettings.Get(Instance.Model)
 				.GetPropertyValue<string>("ComponentContainerClass");
 		}
 
 		private string CollapsedImageName()
 		{
 			return KBObject.Get(Instance.Model,
-				K2BGeneralSettings.Get(Instance.Model).CollapsibleOpenImage.EntityKey).Name;
+				SELDAZOGeneralSettings.Get(Instance.Model).CollapsibleOpenImage.EntityKey).Name;
 		}
 
 		private string OpenImageName()
@@ -133,7 +133,7 @@ namespace GarmeLin.GarroTix
 
 		private EntityKey OpenImageKey()
 		{
-			return K2BGeneralSettings.Get(Instance.Model).CollapsibleCollapseImage.EntityKey;
+			return SELDAZOGeneralSettings.Get(Instance.Model).CollapsibleCollapseImage.EntityKey;
 		}
 
 		/// <summary>
@@ -295,7 +295,7 @@ namespace GarmeLin.GarroTix
 			// The loaded flag is declared only in start-collapsed mode, matching the only places
 			// that use it.
 			if (ShouldGenerateCollapsibleSection() && StartCollapsed)
-				Helper.AddVariable(varDefinitionList, IsQueryLoaded(), Genexus.Common.Helpers.Variables.Basic(IsQueryLoaded(), "Set to true if query has been loaded", eDBType.BOOLEAN));
+				Helper.AddVariable(varDefinitionList, IsQueryLoaded(), Artech.Genexus.Common.Helpers.Variables.Basic(IsQueryLoaded(), "Set to true if query has been loaded", eDBType.BOOLEAN));
 		}
 
 		public QueryObjectElement()
@@ -393,7 +393,7 @@ namespace GarmeLin.GarroTix
 				throw new ArgumentNullException("element");
 
 			if (element.Type != "QueryObject")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", GetType().FullName, "QueryObject"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", GetType().FullName, "QueryObject"));
 
 			Initialize();
 
@@ -424,7 +424,7 @@ namespace GarmeLin.GarroTix
 				throw new ArgumentNullException("element");
 
 			if (element.Type != "QueryObject")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "QueryObject"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "QueryObject"));
 
 			element.Initialize();
 
@@ -460,7 +460,7 @@ namespace GarmeLin.GarroTix
 			{
 				string childName = path[0];
 				// This element has no addressable children, so any non-empty path throws.
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", childName, this.GetType()));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", childName, this.GetType()));
 			}
 		}
 

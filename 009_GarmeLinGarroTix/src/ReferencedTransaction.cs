@@ -3,7 +3,7 @@ using System.Linq;
 using Artech.Genexus.Common.Objects;
 using Artech.Architecture.Common.Objects;
 using GarmeLin.GarroTix.Helpers;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Collections;
 using Artech.Genexus.Common.Helpers;
@@ -11,9 +11,9 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns;
 using System.Text;
 using Jalnora.SELDAZO.Common.Metadata;
-using Artech.Architecture.Common.Entities;
 using LanviRa.Utils;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
 
 namespace GarmeLin.GarroTix
 {

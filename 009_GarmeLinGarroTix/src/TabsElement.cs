@@ -1,9 +1,9 @@
 using System;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 
@@ -128,7 +128,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "Tabs")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Tabs"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Tabs"));
 
 			this.Initialize();
 			m_ElementName = element.Name;
@@ -155,7 +155,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "Tabs")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Tabs"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Tabs"));
 
 			// Clears the target element before writing, and the serializing flag stays set if a
 			// child save throws.
@@ -220,7 +220,7 @@ namespace GarmeLin.GarroTix
 						return this.Tabs[ind].GetElement(path);
 					break;
 				default:
-					throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", childElementName, this.GetType()));
+					throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", childElementName, this.GetType()));
 			}
 			return null;
 		}

@@ -1,5 +1,4 @@
 using System;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
@@ -9,8 +8,10 @@ using Artech.Genexus.Common.Parts.WebForm;
 using Artech.Genexus.Common.Types;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 namespace GarmeLin.GarroTix
 {
@@ -53,7 +54,7 @@ namespace GarmeLin.GarroTix
 
 			foreach (var argument in argumentsList)
 			{
-				var attribute = Genexus.Common.Objects.Attribute.Get(_trnAttribute.Model, argument);
+				var attribute = Artech.Genexus.Common.Objects.Attribute.Get(_trnAttribute.Model, argument);
 				// Arguments that resolve to no model attribute (such as variables or constants)
 				// are skipped; only real attributes must belong to the transaction structure.
 				if (attribute != null)
@@ -118,7 +119,7 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute Attribute
+		public Artech.Genexus.Common.Objects.Attribute Attribute
 		{
 			get
 			{
@@ -126,7 +127,7 @@ namespace GarmeLin.GarroTix
 			}
 		}
 
-		public Jalnora.Genexus.Common.Objects.Attribute GetAttribute()
+		public Artech.Genexus.Common.Objects.Attribute GetAttribute()
 		{
 			return _trnAttribute.Attribute;
 		}

@@ -20,6 +20,7 @@ using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common;
 using LanviRa.Resources;
 using LanviRa.Utils;
+using Messages = LanviRa.Resources.Messages;
 
 namespace GarmeLin.GarroTix
 {
@@ -37,14 +38,14 @@ namespace GarmeLin.GarroTix
 
 		#region Traits/Properties
 
-		public bool GeneratedSecurity => PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(this.Transaction);
-		public bool HasSecurity => PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(this.Transaction);
-		public string EntitySecurityName => PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.GetValue(this.Transaction);
-		public string UserActivityInsert => PropertyDefinitions.InsertUserActivityProperty.Instance.GetValue(this.Transaction);
-		public string UserActivityUpdate => PropertyDefinitions.UpdateUserActivityProperty.Instance.GetValue(this.Transaction);
-		public string UserActivityDelete => PropertyDefinitions.DeleteUserActivityProperty.Instance.GetValue(this.Transaction);
-		public string UserActivityDisplay => PropertyDefinitions.DisplayUserActivityProperty.Instance.GetValue(this.Transaction);
-		public string UserActivityList => PropertyDefinitions.ListUserActivityProperty.Instance.GetValue(this.Transaction);
+		public bool GeneratedSecurity => Jalnora.SELDAZO.Common.PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(this.Transaction);
+		public bool HasSecurity => Jalnora.SELDAZO.Common.PropertyDefinitions.SecurityTrnProperty.Instance.GetValue(this.Transaction);
+		public string EntitySecurityName => Jalnora.SELDAZO.Common.PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.GetValue(this.Transaction);
+		public string UserActivityInsert => Jalnora.SELDAZO.Common.PropertyDefinitions.InsertUserActivityProperty.Instance.GetValue(this.Transaction);
+		public string UserActivityUpdate => Jalnora.SELDAZO.Common.PropertyDefinitions.UpdateUserActivityProperty.Instance.GetValue(this.Transaction);
+		public string UserActivityDelete => Jalnora.SELDAZO.Common.PropertyDefinitions.DeleteUserActivityProperty.Instance.GetValue(this.Transaction);
+		public string UserActivityDisplay => Jalnora.SELDAZO.Common.PropertyDefinitions.DisplayUserActivityProperty.Instance.GetValue(this.Transaction);
+		public string UserActivityList => Jalnora.SELDAZO.Common.PropertyDefinitions.ListUserActivityProperty.Instance.GetValue(this.Transaction);
 
 		public BaseContent BaseContentHelper { get; set; }
 
@@ -110,12 +111,12 @@ namespace GarmeLin.GarroTix
 			List<string> variables = new List<string>();
 			foreach (VariableDefinition variable in ActivityLog.Variables(ActivityLogValue))
 			{
-				variables.Add(Jalnora.Genexus.Common.Helpers.Variables.Sdt(variable.NameNoAmp, variable.Datatype));
+				variables.Add(Artech.Genexus.Common.Helpers.Variables.Sdt(variable.NameNoAmp, variable.Datatype));
 			}
 
 			// The key variables take the key attributes' names so that the Parm rule built by
 			// GenerateSearchViewerRulesCode can refer to them as &Name.
-			variables.AddRange(this.Transaction.Structure.Root.PrimaryKey.ConvertAll(trnAtt => Jalnora.Genexus.Common.Helpers.Variables.BasedOnAttribute(trnAtt.Name, (Jalnora.Genexus.Common.Objects.Attribute)trnAtt)));
+			variables.AddRange(this.Transaction.Structure.Root.PrimaryKey.ConvertAll(trnAtt => Artech.Genexus.Common.Helpers.Variables.BasedOnAttribute(trnAtt.Name, (Artech.Genexus.Common.Objects.Attribute)trnAtt)));
 			
             return String.Join(Environment.NewLine, variables);
 		}
@@ -203,7 +204,7 @@ namespace GarmeLin.GarroTix
 			else
 			{
 				sb.AppendLine($"&{SearchResultTitleVarName} = \"{this.Transaction.Name}\"");
-				Jalnora.Architecture.Common.Services.CommonServices.Output.AddWarningLine(string.Format(Messages.EntityServicesTransactionSearchableWithNoDA, this.Transaction.Name));
+				Artech.Architecture.Common.Services.CommonServices.Output.AddWarningLine(string.Format(Messages.EntityServicesTransactionSearchableWithNoDA, this.Transaction.Name));
 			}
 
 			// The rules below decide the image. ObjectOnly uses the attribute whenever one is set.
@@ -271,14 +272,14 @@ namespace GarmeLin.GarroTix
 		public string GenerateGetSearchDataVariables()
 		{
 			StringBuilder sb = new StringBuilder();
-			sb.Append(Jalnora.Genexus.Common.Helpers.Variables.BasedOnDomain(SearchResultTitleVarName, "K2BDescription"));
-			sb.Append(Jalnora.Genexus.Common.Helpers.Variables.BasedOnDomain(SearchResultDescriptionVarName, "K2BSesData"));
-			sb.Append(Jalnora.Genexus.Common.Helpers.Variables.Extended(SearchResultImageVarName, SearchResultImageVarName, "Image"));
-			sb.Append(Jalnora.Genexus.Common.Helpers.Variables.Extended(SearchResultVarName, "SearchResultItem", "SearchResultItem"));
+			sb.Append(Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(SearchResultTitleVarName, "K2BDescription"));
+			sb.Append(Artech.Genexus.Common.Helpers.Variables.BasedOnDomain(SearchResultDescriptionVarName, "K2BSesData"));
+			sb.Append(Artech.Genexus.Common.Helpers.Variables.Extended(SearchResultImageVarName, SearchResultImageVarName, "Image"));
+			sb.Append(Artech.Genexus.Common.Helpers.Variables.Extended(SearchResultVarName, "SearchResultItem", "SearchResultItem"));
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.Helpers.VariablesHelper.BusinessComponent(GetBusinessComponentVariableName(), this.Transaction));
 			// The search criteria variable is a VARCHAR of length 150, so longer criteria passed
 			// to the HTML preview are cut to that size.
-			sb.Append(Jalnora.Genexus.Common.Helpers.Variables.Basic(SearchCriteriaVarName, SearchCriteriaVarName, eDBType.VARCHAR, 150));
+			sb.Append(Artech.Genexus.Common.Helpers.Variables.Basic(SearchCriteriaVarName, SearchCriteriaVarName, eDBType.VARCHAR, 150));
 			
             return sb.ToString();	
 		}

@@ -17,14 +17,16 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Resolvers;
 
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
-using GarmeLin.K2B.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 namespace GarmeLin.GarroTix
 {
@@ -1014,7 +1016,7 @@ namespace GarmeLin.GarroTix
       var attributesLayoutNode = this.GetParent<AttributesInFormSectionElement>();
       if (attributesLayoutNode != null)
       {
-        var currentValue = Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(attributesLayoutNode.DescriptionsLayout, K2BGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
+        var currentValue = Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(attributesLayoutNode.DescriptionsLayout, SELDAZOGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
         return currentValue.ToDescriptionLayoutValue();
       }
 
@@ -1035,7 +1037,7 @@ namespace GarmeLin.GarroTix
       }
 
       // Used when no enclosing section supplies a layout.
-      return (K2BGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")).ToDescriptionLayoutValue();
+      return (SELDAZOGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")).ToDescriptionLayoutValue();
     }
 
     // Backward compatibility

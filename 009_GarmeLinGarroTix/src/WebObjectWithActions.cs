@@ -6,7 +6,7 @@ using Artech.Common.Properties;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.Helpers;
 using System.Text;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix
 {
@@ -53,7 +53,7 @@ namespace GarmeLin.GarroTix
             if (activityLogValue == ActivityLogValue.Yes || (actions != null && actions.Any(x=>x.ActivityLogValue == ActivityLogValue.Yes)))
             {
                 foreach (VariableDefinition var in ActivityLog.Variables())
-                    varDefinitions.AddVariable(var.NameNoAmp, Jalnora.Genexus.Common.Helpers.Variables.Sdt(var.NameNoAmp, var.Datatype));
+                    varDefinitions.AddVariable(var.NameNoAmp, Artech.Genexus.Common.Helpers.Variables.Sdt(var.NameNoAmp, var.Datatype));
             }
         }
 

@@ -4,7 +4,6 @@ using Artech.Packages.Patterns.Custom;
 using Jalnora.SELDAZO.Common;
 using LanviRa.Utils;
 using Artech.Packages.Patterns.Objects;
-using SELDAZO.Packages.Editors.UI.Utility;
 using SELDAZO.Packages.Editors.UI.Editor;
 
 namespace GarmeLin.GarroTix.Editor
@@ -20,7 +19,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			get
 			{
-				return Patterns.GarroTix.Resources.Messages.CmdChangeReportLayout;
+				return GarmeLin.GarroTix.Resources.Messages.CmdChangeReportLayout;
 			}
 		}
 		public override void Exec(CommandData cmdData)

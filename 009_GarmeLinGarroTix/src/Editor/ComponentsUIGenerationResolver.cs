@@ -2,7 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 namespace GarmeLin.GarroTix.Editor
 {
     internal class ComponentsUIGenerationResolver : IDefaultResolver, IResolver, IVisibleResolver
@@ -27,7 +27,7 @@ namespace GarmeLin.GarroTix.Editor
         public bool IsVisible(IPropertyBag properties)
         {
             // Visible only when generating responsive output.
-            return ResolversHelper.IsGeneratingResponsive(properties);
+            return GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties);
         }
     }
 }

@@ -2,8 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Editor;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor
@@ -24,7 +23,7 @@ namespace GarmeLin.GarroTix.Editor
             KBObject basedOn = properties.GetPropertyValue<KBObject>(PropertiesNames.BASED_ON);
             PatternInstanceElementAttributes currentPatternInstanceElementAttributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 
-            if (PropertyDefinitions.VariableIsCollectionProperty.Instance.GetValue(properties))
+            if (Jalnora.SELDAZO.Common.PropertyDefinitions.VariableIsCollectionProperty.Instance.GetValue(properties))
             {
                 value = ConditionsHelper.GetDefaultConditionForCollectionFilter(currentPatternInstanceElementAttributes.Element, name, basedOn);
             }

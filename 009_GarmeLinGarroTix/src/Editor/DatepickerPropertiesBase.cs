@@ -1,8 +1,8 @@
 namespace GarmeLin.GarroTix.Editor
 {
-    using Genexus.Common;
     using Artech.Architecture.Common.Objects;
     using Artech.Common.Properties;
+using Artech.Genexus.Common;
 
     public abstract class DatepickerPropertiesBase
     {

@@ -1,11 +1,10 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using System.Linq;
-using GarmeLin.K2B.Editor;
 using Jalnora.SELDAZO.Common.Metadata;
 using Artech.Packages.Patterns.Objects;
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -42,7 +41,7 @@ namespace GarmeLin.GarroTix.Editor
 			}
 
 			// With no related transaction, it returns false and leaves the default unset.
-			Transaction transactionParent = GarmeLin.K2B.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(parent);
+			Transaction transactionParent = GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(parent);
 			if (transactionParent == null)
 			{
 				return false;

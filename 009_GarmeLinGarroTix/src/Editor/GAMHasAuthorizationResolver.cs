@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Entities;
-using Artech.Common.Framework.References;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
@@ -9,23 +7,12 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Framework;
-using Artech.Architecture.Common.Collections;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common.Entities;
-using Artech.Common.Helpers.Errors;
-using Artech.Packages.Patterns.Engines.Instruction;
-using Artech.Packages.Patterns.Engines.Definition;
 using Jalnora.SELDAZO.Common.Entities;
-using Artech.Packages.Patterns.Engines.Base;
-using Jalnora.SELDAZO.Common.SDT.Serializing;
-using Artech.Packages.Patterns.Objects.Validators;
-using Artech.Packages.Patterns.Objects.AutomaticFix;
-using Artech.Packages.Patterns.Objects.CodeGeneration.Actions;
 using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using Artech.Packages.Patterns.Engines.Development;
-using Artech.Common.Helpers.Cryptography;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Helpers;
 using Artech.Common.Diagnostics;
@@ -89,7 +76,7 @@ namespace GarmeLin.GarroTix.Editor
 			return value != null;		}
 		public bool @IsVisible(IPropertyBag properties )
 		{
-			return Patterns.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
+			return GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
 		}
 		public string[] @GetDependencies()
 		{
@@ -120,7 +107,7 @@ namespace GarmeLin.GarroTix.Editor
 			return value != null;		}
 		public bool @IsVisible(IPropertyBag properties )
 		{
-			return !Patterns.K2B.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
+			return !GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties); 
 		}
 		public string[] @GetDependencies()
 		{

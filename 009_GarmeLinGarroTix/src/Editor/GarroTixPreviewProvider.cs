@@ -17,6 +17,19 @@ namespace GarmeLin.GarroTix.Editor
 {
     public abstract class GarroTixPreviewProvider : PatternPreviewProvider
     {
+        // Joined from GarroTixPreviewProviders.cs (left out): the element previewed, its instance's key, and the
+        // constructor the entity manager and grid previews call.
+        protected readonly PatternInstanceElement m_element;
+        protected readonly EntityKey m_instanceKey;
+
+        public GarroTixPreviewProvider(PatternInstanceElement element)
+            : base(element.Instance.Model)
+        {
+            m_element = element;
+            m_instanceKey = element.Instance.Key;
+            GetPatternInstance().PatternPart.InstanceChanged += PatternPart_InstanceChanged;
+        }
+
         static public PatternInstanceElement CreateAndGetDummyInstanceElement(PatternInstance instance, PatternInstanceElement instanceElement)
         {
             return GetPreviewInstanceElement(CreateDummyPatternInstanceFoPreview(instance), instanceElement);
@@ -85,7 +98,7 @@ namespace GarmeLin.GarroTix.Editor
 
             if (result != null) return result;
 
-            K2BGeneralSettings settings = K2BGeneralSettings.GetK2BGeneralSettings(entityServicesInstance.Model);
+            SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(entityServicesInstance.Model);
 
             string propertyName;
 
@@ -129,7 +142,7 @@ namespace GarmeLin.GarroTix.Editor
                 }
                 else
                 {
-                    transformations[e.Attributes.GetPropertyValue<string>("name")] = "<img class=\\\"Image_Action\\\" title=\\\"" + e.Attributes.GetPropertyValue<string>("caption") + "\\\" src=\\\"" + GetImageUrl(image as Jalnora.Genexus.Common.Objects.Image) + "\\\">";
+                    transformations[e.Attributes.GetPropertyValue<string>("name")] = "<img class=\\\"Image_Action\\\" title=\\\"" + e.Attributes.GetPropertyValue<string>("caption") + "\\\" src=\\\"" + GetImageUrl(image as Artech.Genexus.Common.Objects.Image) + "\\\">";
                 }
             }
             // Builds a JSON-like array of {name, value} pairs, one per map key, e.g.
@@ -160,7 +173,7 @@ namespace GarmeLin.GarroTix.Editor
                                     (string.IsNullOrEmpty(item.Attributes.GetPropertyValue<string>("caption")))
                                         ? item.Attributes.GetPropertyValue<string>("name")
                                         : item.Attributes.GetPropertyValue<string>("caption"),
-                                Image = item.Attributes.GetPropertyValue<Jalnora.Genexus.Common.Objects.Image>("image")
+                                Image = item.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Image>("image")
                             }).ToList()
                 };
         }

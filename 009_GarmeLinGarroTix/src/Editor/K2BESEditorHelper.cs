@@ -4,50 +4,31 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Jalnora.Architecture.Common;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Events;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Common.SearchableContent;
-using Jalnora.Common.XML;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Objects.Translations;
+using Artech.Architecture.Common;
+using Artech.Architecture.Common.Events;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects.Translations;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Item;
-using Jalnora.SELDAZO.Common.PropertyDefinitions.Controls;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
 using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Deployers;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Summary;
-using Jalnora.Packages.Patterns.Custom;
-using Jalnora.Packages.Patterns.Logic;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Item.ResponsiveScaleDefinition;
-using GarmeLin.GarroTix.CommandHandlers;
+using Artech.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.GarroTix.Helpers;
-using GarmeLin.GarroTix.Logic;
-using GarmeLin.GarroTix.Pattern;
-using Jalnora.Udm.Framework;
-using GarmeLin.K2B.Common.PropertyDefinition;
+using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Assemblies.ObjectDesigner.WorkWithNTG;
-using GarmeLin.WorkWithDevices.Custom;
-using Jalnora.Architecture.UI.Framework.Services;
+using Artech.Packages.Patterns.WorkWithDevices.Custom;
+using Artech.Architecture.UI.Framework.Services;
 using System.Drawing.Design;
 using System.ComponentModel;
-using GarmeLin.K2B.Common.Vbp.Widget;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Properties;
-using GarmeLin.K2B.Common.CommonElements;
-using Jalnora.Genexus.Common.CommonElements;
-using GarmeLin.K2B.Common.Design.Screen;
-using GarmeLin.K2B.Common.Design.Properties;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -308,13 +289,13 @@ namespace GarmeLin.GarroTix.Editor
 					caption = Jalnora.SELDAZO.Common.Helpers.Helpers.GetQueryNodeDescription((KBObjectReference)QueryObjectProperty.Instance.GetValue(element.Attributes), element.Instance.Model);
 					break;
 				case "ControlInfo":
-					caption = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ControlTypeProperty.GetControlTypeDescription((LanviRaControlType_Enum)GarmeLin.K2B.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue(element.Attributes));
+					caption = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ControlTypeProperty.GetControlTypeDescription((LanviRaControlType_Enum)GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue(element.Attributes));
 					break;
 				case "CalendarView":
-					caption = (string)GarmeLin.K2B.Common.PropertyDefinitions.Calendar.CalendarViewControlNameProperty.Instance.GetValue(element.Attributes);
+					caption = (string)GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarViewControlNameProperty.Instance.GetValue(element.Attributes);
 					break;
 				case "Calendar":
-					caption = (string)GarmeLin.K2B.Common.PropertyDefinitions.Calendar.CalendarIdProperty.Instance.GetValue(element.Attributes) + " - " + (string)GarmeLin.K2B.Common.PropertyDefinitions.Calendar.DescriptionProperty.Instance.GetValue(element.Attributes);
+					caption = (string)GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarIdProperty.Instance.GetValue(element.Attributes) + " - " + (string)GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DescriptionProperty.Instance.GetValue(element.Attributes);
 					break;
 			}
 			return result;

@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using GarmeLin.K2B.Common.Helpers;
+using Artech.Common.Properties;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -10,7 +10,7 @@ namespace GarmeLin.GarroTix.Editor
     {
         public bool IsVisible(IPropertyBag properties)
         {
-            return ResolversHelper.IsGeneratingResponsive(properties);
+            return GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties);
         }
 
         public string[] GetDependencies()

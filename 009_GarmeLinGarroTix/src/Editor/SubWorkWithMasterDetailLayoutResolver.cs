@@ -1,15 +1,16 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
-using Artech.Architecture.Common.Objects.Types;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
 using System.Windows.Forms;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using System.ComponentModel;
 using Artech.Common.Framework;
 using Artech.Genexus.Common;
 using Artech.Architecture.Common.Descriptors;
 using System.Drawing.Design;
+using Artech.Architecture.Common.Objects;
+using PropertyManager = Artech.Common.Properties.PropertyManager;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -40,7 +41,7 @@ namespace GarmeLin.GarroTix.Editor
 			var attributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 
 			//Check the EditMode to use the same condition as Target resolver
-			if (!ResolversHelper.IsGeneratingResponsive(properties) && 
+			if (!GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties) && 
 				(attributes.Element.Attributes["EditMode"].ToString() == "Master Detail"))
 				return true;
 			return false;

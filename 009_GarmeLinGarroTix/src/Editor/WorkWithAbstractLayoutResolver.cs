@@ -1,7 +1,7 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
 
@@ -38,7 +38,7 @@ namespace GarmeLin.GarroTix.Editor
             PatternInstanceElement element = attributes.Element;
             // This is mutually exclusive with the Master Detail and non-responsive layout
             // resolvers, so exactly one of the four layouts is visible.
-            return ResolversHelper.IsGeneratingResponsive(properties) &&
+            return GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties) &&
                    element.Attributes["EditMode"].ToString() != "Master Detail";
         }
 

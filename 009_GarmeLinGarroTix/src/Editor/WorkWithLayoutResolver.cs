@@ -1,7 +1,7 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Udm.Framework;
@@ -39,7 +39,7 @@ namespace GarmeLin.GarroTix.Editor
             PatternInstanceElement element = attributes.Element;
             // This is the inverse of the responsive check, so exactly one of the responsive or
             // non-responsive layouts is shown.
-            return !ResolversHelper.IsGeneratingResponsive(properties) &&
+            return !GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties) &&
                    element.Attributes["EditMode"].ToString() != "Master Detail";
         }
 

@@ -2,7 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Udm.Framework;
@@ -41,7 +41,7 @@ namespace GarmeLin.GarroTix.Editor
             PatternInstanceElement element = attributes.Element;
             // Shown only when not generating responsive and in Master Detail mode. A missing
             // EditMode attribute throws.
-            return !ResolversHelper.IsGeneratingResponsive(properties) &&
+            return !GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.IsGeneratingResponsive(properties) &&
                     element.Attributes["EditMode"].ToString() == "Master Detail";
         }
 

@@ -3,34 +3,20 @@ using System.Collections.Generic;
 using Artech.Architecture.Common;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
-using Artech.Architecture.UI.Framework.Awm;
-using Artech.Architecture.UI.Framework.Designer;
-using Artech.Architecture.UI.Framework.FormEditor;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Framework;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Classes;
-using Artech.Common.Helpers.Collections;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
-using Artech.Common.Properties.UI.Editors;
-using Artech.Common.Properties.UI.Editors.Framework;
-using Artech.Common.Properties.UI.Editors.Framework.Editors;
-using Artech.Common.Properties.UI.Editors.Framework.Editors.Collections;
-using Artech.Common.Properties.UI.TypeConverters;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Clients;
-using Artech.Genexus.Common.Collections;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.UI.Editor;
-using Artech.Packages.Patterns.UI.Wizards;
 using GarmeLin.GarroTix.Editor;
 using LanviRa.Utils;
-using LanviRa.Utils.UI.HtmlGrid.PredefinedOptions;
 using LanviRa.Utils.UI.HtmlWizard.PredefinedOptions;
 using System.Runtime.CompilerServices;
+using LanviRa.Utils.PredefinedOptionsWizard;
 
 namespace GarmeLin.GarroTix.InstanceGeneratorWizard
 {

@@ -1,8 +1,8 @@
 using System;
 
 
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 using LanviRa.Resources;
 using Artech.Packages.Patterns;
 

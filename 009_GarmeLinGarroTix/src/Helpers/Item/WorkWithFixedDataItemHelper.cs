@@ -1,7 +1,6 @@
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.ApplicationModel;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 using LanviRa.Resources;
 using System.Collections.Generic;
 
@@ -45,7 +44,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
 
             // Appends "_Block" to the bottom description class only for relative-position items
             // laid out as Block and when the flag is set, so stacked labels can be styled apart.
-            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Resolvers.DescriptionLayoutValue.Block && newWebPanel)
+            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Block && newWebPanel)
             {
                 return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.WorkWith.FixedDataBottomDescription + "_Block";
             }
@@ -131,17 +130,17 @@ namespace GarmeLin.GarroTix.Helpers.Item
         /// </summary>
         public string RequiredDescriptionThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            throw new Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage); // No capaz de invocarse 
+            throw new Artech.Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage); // No capaz de invocarse 
         }
 
         public string RequiredThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            throw new Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
+            throw new Artech.Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
         }
 
         public string RequiredSymbolThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            throw new Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
+            throw new Artech.Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
         }
 
         #endregion

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GarmeLin.K2B.PropertiesDefinition;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Common.Properties;
@@ -10,6 +9,7 @@ using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
+using Artech.Genexus.Common.Objects;
 
 
 namespace GarmeLin.GarroTix.PropertiesDefinition.Action

@@ -4,15 +4,11 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.TransactioneDocumentFormats;
 using Artech.Common.Diagnostics;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Common.Properties;
-using Artech.Common.Helpers.Types;
-using Artech.Common.Helpers.Collections;
-using GarmeLin.WorkWithDevices.Objects;
-using GarmeLin.K2B.Common;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 {
@@ -28,10 +24,10 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
             if (!_includeInHttpResponse)
             {
                 #region Export
-                Helper.AddVariable(varDefinitions, "ExcelFilename", Genexus.Common.Helpers.Variables.BasedOnDomain("ExcelFilename", "URL"));
+                Helper.AddVariable(varDefinitions, "ExcelFilename", Artech.Genexus.Common.Helpers.Variables.BasedOnDomain("ExcelFilename", "URL"));
 
                 // ErrorMessage is a 512-character string, so longer messages do not fit in it.
-                Helper.AddVariable(varDefinitions, "ErrorMessage", Genexus.Common.Helpers.Variables.Basic("ErrorMessage", null, eDBType.CHARACTER, 512));
+                Helper.AddVariable(varDefinitions, "ErrorMessage", Artech.Genexus.Common.Helpers.Variables.Basic("ErrorMessage", null, eDBType.CHARACTER, 512));
                 #endregion
             }
         }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Artech.Common.Collections;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Item;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Objects;
@@ -12,6 +12,7 @@ using Artech.Architecture.Common.Objects;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 {
+	using Transaction = Artech.Genexus.Common.Objects.Transaction;
 	/// <summary>
 	/// Builds the argument list for calling a transaction, deriving it from its single parm rule
 	/// or, when it has none, from its mode and primary key.

@@ -1,16 +1,16 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Properties;
-using GarmeLin.K2B.Logic;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Properties;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
+using TransactionAttribute = Artech.Genexus.Common.Parts.TransactionAttribute;
 
 namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
 {
@@ -26,7 +26,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
         /// (quoted as an event name) and the control is AddLineLine.
         /// </summary>
         public GridContent(IEnumerable<TransactionAttribute> attributes,
-            Genexus.Common.Parts.TransactionLevel level): base(string.Format("Grid{0}", level.Name),
+            Artech.Genexus.Common.Parts.TransactionLevel level): base(string.Format("Grid{0}", level.Name),
             string.Format("'GridAddLine{0}'", level.Name),
             string.Format("AddLine{0}", level.Name),
             level)
@@ -50,7 +50,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
             dictOptions.Add("id", levelHeaderSectionName);
             dictOptions.Add("class", transactionTheme.GridLevelHeaderSection);
 
-            dictOptions.Add("title", K2BGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("GridLevelHeaderTitle"));
+            dictOptions.Add("title", SELDAZOGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("GridLevelHeaderTitle"));
 
             // Header and content ids share the level name suffix, which keeps them unique per
             // level and lets the script pair them.
@@ -60,7 +60,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
             webForm.Append(WebFormHelper.EndSection());
 
             webForm.Append(WebForm.BeginSection(levelContentSectionName, transactionTheme.GridLevelContentSection));
-            webForm.Append(WebForm.BeginGrid(_gridName, transactionTheme.Grid, string.Empty, string.Empty, 1, HTMLSFL.BackColorStyle_Enum.Report, 1, 1));
+            webForm.Append(WebForm.BeginGrid(_gridName, transactionTheme.Grid, string.Empty, string.Empty, 1, Artech.Genexus.Common.Properties.HTMLSFL.BackColorStyle_Enum.Report, 1, 1));
 
             // The GxRemove checkbox column comes first, ahead of the attribute columns, when the
             // setting is on.

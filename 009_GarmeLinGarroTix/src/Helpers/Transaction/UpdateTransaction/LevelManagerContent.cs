@@ -1,23 +1,21 @@
 #region Usings
 
 using System;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using System.Collections.Generic;
 using System.Text;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns.SDTAuxGX.ToElements;
-using Jalnora.Genexus.Common.CustomTypes;
-using GarmeLin.K2B.Logic;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Helpers;
+using Artech.Common.Collections;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common.Parts;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers;
+using Artech.Genexus.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 #endregion
 
@@ -122,7 +120,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
                 dictOptions.Add("onclick", string.Format("ChangeDivClassAndColapseDiv(event, '{0}', '{1}', '{2}', '{3}')", "Section_FreeStyleLevelHeaderOpen", "Section_FreeStyleLevelHeaderColapse", "Section_FreeStyleLevelContent", "Section_FreeStyleLevelContentColapse"));
                 dictOptions.Add("id", levelHeaderSectionName);
                 dictOptions.Add("class", settings.Theme.Transaction.FreeStyleLevelHeaderSection);
-                dictOptions.Add("title", K2BGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("FreeStyleLevelHeaderTitle"));
+                dictOptions.Add("title", SELDAZOGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("FreeStyleLevelHeaderTitle"));
 
                 string levelContentSectionName = string.Format("div_level_content_{0}", _level.Name);
                 webForm.Append(WebFormHelper.BeginSection(dictOptions, this._esIntance.Model));

@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Helpers;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Common.Diagnostics;
+using Artech.Common.Diagnostics;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.Common;
 using LanviRa.Utils.Helpers;
@@ -41,7 +41,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
         public override String toHtml(GarroTixInstance esInstance)
         {
             SettingsThemeElement theme = esInstance.Settings.Theme;
-            DescriptionLayoutValue descriptionLayout = K2BGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue();
+            DescriptionLayoutValue descriptionLayout = SELDAZOGeneralSettings.Get(esInstance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue();
 
             StringBuilder tabularDataBuilder = new StringBuilder();
             tabularDataBuilder.Append(WebForm.BeginTable(string.Format("K2BTableTabularData{0}", Level.Name), theme.Transaction.TableAttributeContainer, 0, 0));
@@ -112,7 +112,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
         public override string ToAbstractLayout(GarroTixInstance esInstance)
         {
             SettingsThemeElement theme = esInstance.Settings.Theme;
-            K2BGeneralSettings gSettings = K2BGeneralSettings.Get(esInstance.Model);
+            SELDAZOGeneralSettings gSettings = SELDAZOGeneralSettings.Get(esInstance.Model);
             StringBuilder strBuilder = new StringBuilder();
 
                 //Instance tabular attributes

@@ -16,6 +16,12 @@ namespace Artech.Packages.Patterns.Custom
         /// <summary>The command's image in the menu (none unless the command gives one).</summary>
         public virtual System.Drawing.Image Image => null;
         public abstract void Exec(CommandData cmdData);
+
+        /// <summary>The instance the command edits: the one its element belongs to.</summary>
+        protected virtual PatternInstance InstanceForEditor => BaseElement.Instance as PatternInstance;
+
+        public virtual bool IsVisible(CommandData cmdData) => true;
+
         /// <summary>Sets the command's state on the element; the status stays as given unless the command changes it.</summary>
         public virtual void Query(CommandData cmdData, CommandStatus status) { }
     }
