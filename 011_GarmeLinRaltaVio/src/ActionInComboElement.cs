@@ -1,10 +1,10 @@
 namespace GarmeLin.RaltaVio
 {
-    using Jalnora.Architecture.Common.Objects;
-    using Jalnora.Common.Properties;
-    using Jalnora.Genexus.Common.Objects;
-    using Jalnora.Packages.Patterns;
-    using Jalnora.Packages.Patterns.Objects;
+    using Artech.Architecture.Common.Objects;
+    using Artech.Common.Properties;
+    using Artech.Genexus.Common.Objects;
+    using Artech.Packages.Patterns;
+    using Artech.Packages.Patterns.Objects;
     using GarmeLin.SELDAZO.Common;
     using GarmeLin.SELDAZO.Common.CommonElements;
     using GarmeLin.SELDAZO.Common.Item;
@@ -169,7 +169,7 @@ namespace GarmeLin.RaltaVio
         {
             // The stored flag only takes effect when the model's general setting reports "SMOOTH";
             // otherwise false is returned whatever was configured.
-            return ShowActionOnlyIfAvailable && SELDAZOGeneralSettings.GetSELDAZOGeneralSettings(Instance.Model).GetSmoothUXValue() == "SMOOTH";
+            return ShowActionOnlyIfAvailable && SELDAZOGeneralSettings.Get(Instance.Model).GetSmoothUXValue() == "SMOOTH";
         }
 
         public override bool GetEventAlreadyDefined()

@@ -11,15 +11,13 @@ using Artech.Genexus.Common;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Entities;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using System.Globalization;
-using Artech.Udm.Framework.UnitsOfWork;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.Resolvers;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.K2B.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -35,8 +33,8 @@ namespace GarmeLin.RaltaVio
         protected string m_ElementName;
 
         // Main properties
-        Jalnora.Genexus.Common.Objects.Attribute m_Attribute;
-        Jalnora.Architecture.Common.Objects.KBObjectReference m_AttributeReference;
+        Artech.Genexus.Common.Objects.Attribute m_Attribute;
+        Artech.Architecture.Common.Objects.KBObjectReference m_AttributeReference;
             bool m_IsAttributeDefault;
 
         string m_Description;
@@ -136,7 +134,7 @@ namespace GarmeLin.RaltaVio
         /// Setting Attribute through the property also stores its reference and marks the attribute
         /// as explicitly chosen.
         /// </summary>
-        public AttributeElement(Jalnora.Genexus.Common.Objects.Attribute attribute)
+        public AttributeElement(Artech.Genexus.Common.Objects.Attribute attribute)
         {
             this.Initialize();
             this.Attribute = attribute;
@@ -249,7 +247,7 @@ namespace GarmeLin.RaltaVio
             get { return Parent.Instance; }
         }
 
-        GarmeLin.K2B.Common.IK2BInstance Patterns.K2B.Common.IK2BInstanceElement.Instance
+        GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
         {
             // Unlike the public Instance, this one yields null when there is no parent.
             get { return ((IK2BInstanceElement)this.Parent)?.Instance; }
@@ -277,12 +275,12 @@ namespace GarmeLin.RaltaVio
             get { return Parent; }
         }
 
-        GarmeLin.K2B.Common.IK2BInstanceElement Patterns.K2B.Common.IK2BInstanceElement.Parent
+        GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
         {
             get { return Parent; }
         }
 
-        GarmeLin.K2B.Common.IK2BInstanceElement Patterns.K2B.Common.IK2BInstanceElement.Clone()
+        GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
         {
             return Clone();
         }
@@ -293,7 +291,7 @@ namespace GarmeLin.RaltaVio
         }
 
         // Main
-        public Jalnora.Genexus.Common.Objects.Attribute Attribute
+        public Artech.Genexus.Common.Objects.Attribute Attribute
         {
             // Lazily resolves the attribute from its stored reference against the instance's model
             // and caches it; this needs the element to be attached to a parent that reaches an
@@ -301,7 +299,7 @@ namespace GarmeLin.RaltaVio
             get
             {
                 if (m_Attribute == null && m_AttributeReference != null)
-                    m_Attribute = (Jalnora.Genexus.Common.Objects.Attribute)m_AttributeReference.GetKBObject(Instance.Model);
+                    m_Attribute = (Artech.Genexus.Common.Objects.Attribute)m_AttributeReference.GetKBObject(Instance.Model);
                 return m_Attribute;
             }
             // Keeps the object and its reference in step; null clears both. Any assignment, even
@@ -976,7 +974,7 @@ namespace GarmeLin.RaltaVio
             return String.Format(CultureInfo.CurrentCulture, "{0}", AttributeName);
         }
 
-        public override Jalnora.Genexus.Common.Objects.Attribute GetAttribute()
+        public override Artech.Genexus.Common.Objects.Attribute GetAttribute()
         {
             return Attribute;
         }
@@ -1185,12 +1183,12 @@ namespace GarmeLin.RaltaVio
             return SelectedByDefault;
         }
 
-        public override Jalnora.Genexus.Common.Properties.ATT.Display_Enum GetDisplay()
+        public override Artech.Genexus.Common.Properties.ATT.Display_Enum GetDisplay()
         {
             // Enum.Parse is case-sensitive and throws ArgumentException when Display does not name
             // a Display_Enum member, so a stored display value must match a member name exactly,
             // as "Inline" or "Link" in DisplayValue do.
-            return (Jalnora.Genexus.Common.Properties.ATT.Display_Enum)Enum.Parse(typeof(Jalnora.Genexus.Common.Properties.ATT.Display_Enum), Display);
+            return (Artech.Genexus.Common.Properties.ATT.Display_Enum)Enum.Parse(typeof(Artech.Genexus.Common.Properties.ATT.Display_Enum), Display);
         }
 
         /// <summary>
@@ -1217,9 +1215,9 @@ namespace GarmeLin.RaltaVio
         public override DescriptionLayoutValue DescriptionLayout()
         {
             if (this.GetParent<AttributesInFormSectionElement>() != null)
-                return GarmeLin.K2B.Common.Helper.ToDescriptionLayoutValue(this.GetParent<AttributesInFormSectionElement>().DescriptionsLayout.ValidValue(Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
+                return GarmeLin.SELDAZO.Common.Helper.ToDescriptionLayoutValue(this.GetParent<AttributesInFormSectionElement>().DescriptionsLayout.ValidValue(Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
             else
-                return GarmeLin.K2B.Common.Helper.ToDescriptionLayoutValue(Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
+                return GarmeLin.SELDAZO.Common.Helper.ToDescriptionLayoutValue(Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
         }
 
         /// <summary>
@@ -1270,7 +1268,7 @@ namespace GarmeLin.RaltaVio
         {
             get { return this.Link; }
         }
-        public GarmeLin.K2B.Common.CommonElements.CommonControlInfo IControlInfo
+        public GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo IControlInfo
         {
             get { return this.ControlInfo; }
         }

@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Common.Collections;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Collections;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using GarmeLin.K2B.Common.Helpers.Actions;
 
 namespace GarmeLin.RaltaVio

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 
 namespace GarmeLin.RaltaVio
 {
@@ -58,19 +58,19 @@ namespace GarmeLin.RaltaVio
         }
 
         /// <summary>
-        /// See <see cref="P:GarmeLin.K2B.Common.IK2BInstanceElement.Instance"/>.
+        /// See <see cref="P:GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance"/>.
         /// </summary>
-        GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+        GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
         {
             get {
                 // Unlike the public Instance, a missing parent yields null here rather than an
                 // exception.
-                return ((GarmeLin.K2B.Common.IK2BInstanceElement)this.Parent)?.Instance;
+                return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)this.Parent)?.Instance;
             }
         }
 
         /// <summary>
-        /// See <see cref="M:GarmeLin.K2B.Common.IK2BInstanceElement.GetInstance``1"/>.
+        /// See <see cref="M:GarmeLin.SELDAZO.Common.IK2BInstanceElement.GetInstance``1"/>.
         /// </summary>
         public TData GetInstance<TData>()
             where TData : class
@@ -90,7 +90,7 @@ namespace GarmeLin.RaltaVio
         }
 
         /// <summary>
-        /// See <see cref="P:GarmeLin.K2B.Common.IK2BInstanceElement.Parent"/>.
+        /// See <see cref="P:GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent"/>.
         /// </summary>
         IRaltaVioInstanceElement IRaltaVioInstanceElement.Parent
         {
@@ -98,17 +98,17 @@ namespace GarmeLin.RaltaVio
         }
 
         /// <summary>
-        /// See <see cref="P:GarmeLin.K2B.Common.IK2BInstanceElement.Parent"/>
+        /// See <see cref="P:GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent"/>
         /// </summary>
-        GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+        GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
         {
             get { return Parent; }
         }
 
         /// <summary>
-        /// See <see cref="M:GarmeLin.K2B.Common.IK2BInstanceElement.Clone"/>.
+        /// See <see cref="M:GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone"/>.
         /// </summary>
-        GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+        GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
         {
             return Clone();
         }

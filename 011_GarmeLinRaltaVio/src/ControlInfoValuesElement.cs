@@ -1,16 +1,11 @@
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Objects;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Udm.Framework;
-using Artech.Udm.Framework.Expressions;
-using Artech.Udm.Framework.Measures;
-using Artech.Architecture.Common.Attributes;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Icons;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Properties;
 using Artech.Common.Collections;
@@ -18,7 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using Artech.Common.Diagnostics;
-using Artech.Common.Framework.Selection;
 using LanviRa.Resources;
 using System.Windows.Forms;
 

@@ -2,14 +2,14 @@ namespace GarmeLin.RaltaVio
 {
 	using System;
 	using System.Diagnostics.CodeAnalysis;
-	using GarmeLin.K2B.Common;
-	using Jalnora.Packages.Patterns;
-	using Jalnora.Packages.Patterns.Objects;
+	using GarmeLin.SELDAZO.Common;
+	using Artech.Packages.Patterns;
+	using Artech.Packages.Patterns.Objects;
 	using System.Collections.Generic;
 	using Jalnora.SELDAZO.Common.CommonElements;
-	using Jalnora.Common.Collections;
+	using Artech.Common.Collections;
 	using GarmeLin.RaltaVio;
-	using Jalnora.Common.Properties;
+	using Artech.Common.Properties;
 	using System.Globalization;
 	using System.Text;
 

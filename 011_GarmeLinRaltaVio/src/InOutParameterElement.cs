@@ -1,10 +1,10 @@
 namespace GarmeLin.RaltaVio
 {
-    using Jalnora.Architecture.Common.Objects;
-    using Jalnora.Genexus.Common;
-    using Jalnora.Genexus.Common.Helpers;
-    using Jalnora.Packages.Patterns;
-    using Jalnora.Packages.Patterns.Objects;
+    using Artech.Architecture.Common.Objects;
+    using Artech.Genexus.Common;
+    using Artech.Genexus.Common.Helpers;
+    using Artech.Packages.Patterns;
+    using Artech.Packages.Patterns.Objects;
     using GarmeLin.SELDAZO.Common;
     using GarmeLin.RaltaVio;
     using System;

@@ -1,13 +1,12 @@
 namespace GarmeLin.RaltaVio
 {
-    using Jalnora.Architecture.Common.Collections;
-    using Jalnora.Architecture.Common.Objects;
-    using Jalnora.Common.Collections;
-    using Jalnora.Common.Helpers;
-    using Jalnora.Genexus.Common;
-    using Jalnora.Genexus.Common.Helpers;
-    using Jalnora.Packages.Patterns;
-    using Jalnora.Packages.Patterns.Objects;
+    using Artech.Architecture.Common.Objects;
+    using Artech.Common.Collections;
+    using Artech.Common.Helpers;
+    using Artech.Genexus.Common;
+    using Artech.Genexus.Common.Helpers;
+    using Artech.Packages.Patterns;
+    using Artech.Packages.Patterns.Objects;
     using GarmeLin.SELDAZO.Common;
     using GarmeLin.RaltaVio;
     using System;

@@ -49,22 +49,22 @@ namespace GarmeLin.RaltaVio
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public bool IsVisible(Jalnora.Common.Properties.IPropertyBag properties)
+			public bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
 			{
 				ITypedObject dataType = GetDataType(properties);
 				// Hidden when neither property yields a typed object; visible only for that single
 				// eDBType value.
-				return (dataType != null && dataType.Type == (Jalnora.Genexus.Common.eDBType)4);
+				return (dataType != null && dataType.Type == (Artech.Genexus.Common.eDBType)4);
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			private Jalnora.Genexus.Common.ITypedObject GetDataType(IPropertyBag properties)
+			private Artech.Genexus.Common.ITypedObject GetDataType(IPropertyBag properties)
 			{
 				// The attribute takes precedence, and basedOn is read only when attribute is null.
-				ITypedObject result = properties.GetPropertyValue<Jalnora.Genexus.Common.ITypedObject>("attribute");
+				ITypedObject result = properties.GetPropertyValue<Artech.Genexus.Common.ITypedObject>("attribute");
 				if (result == null)
 				{
-					result = properties.GetPropertyValue<Jalnora.Genexus.Common.ITypedObject>("basedOn");
+					result = properties.GetPropertyValue<Artech.Genexus.Common.ITypedObject>("basedOn");
 				}
 				return result;
 			}

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Globalization;
 
 using Artech.Architecture.Common.Objects;
-using Artech.Common.Helpers.Attributes;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Engine;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Attributes;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 
 namespace GarmeLin.RaltaVio
@@ -140,7 +138,7 @@ namespace GarmeLin.RaltaVio
 		internal set => m_Parent = value;
 	}
 	IRaltaVioInstanceElement IRaltaVioInstanceElement.Parent => Parent;
-	GarmeLin.K2B.Common.IK2BInstance IK2BInstanceElement.Instance {
+	GarmeLin.SELDAZO.Common.IK2BInstance IK2BInstanceElement.Instance {
 		get {
 			// Yields null when there is no parent, instead of throwing.
 			return ((IK2BInstanceElement)Parent)?.Instance;

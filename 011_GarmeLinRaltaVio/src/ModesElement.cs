@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.RaltaVio
 {

@@ -4,27 +4,22 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using Jalnora.Common;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.IO;
-using Jalnora.Common.Helpers.Reflection;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Helpers.UI;
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Helpers;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Properties;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Objects.Properties;
-using Jalnora.Udm.Framework;
+using Artech.Common;
+using Artech.Common.Collections;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.IO;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
+using Artech.Udm.Framework;
 
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
@@ -34,27 +29,17 @@ using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Report;
 using Jalnora.SELDAZO.ObjectDesigner;
 
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Definition;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Definition;
+using Artech.Packages.Patterns.Objects;
 
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.Helpers.DataSelector;
-using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
-using GarmeLin.SELDAZO.Common.Helpers.Actions.Events;
-using GarmeLin.SELDAZO.Common.Helpers.Actions.Rules;
-using GarmeLin.SELDAZO.Common.Helpers.Format;
-using GarmeLin.SELDAZO.Common.Helpers.Structure;
-using GarmeLin.SELDAZO.Common.Helpers.MultiLttext;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
-using GarmeLin.SELDAZO.Common.MultiLttext;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.SELDAZO.Common.Item;
-using GarmeLin.SELDAZO.Common.Structure.Action;
 
-using GarmeLin.SELDAZOResources.Common;
 using GarmeLin.RaltaVio.Helpers.ObjectLayout;
 
 namespace GarmeLin.RaltaVio
@@ -224,9 +209,9 @@ namespace GarmeLin.RaltaVio
 					// for example "PromptCustomerSDT.PromptCustomerSDTItem".
 					var qualifiedName = ModuleHelper.GetSDTQualifiedName(this.Instance.ParentObject, GeneratedGridSdtName);
 					var qualifiedNameItem = ModuleHelper.GetSDTQualifiedName(this.Instance.ParentObject, GeneratedGridSdtName + "." + GeneratedGridSdtName + "Item");
-					Helper.AddVariable(definitions, "SelectedRows", Jalnora.Genexus.Common.Helpers.Variables.Sdt("SelectedRows", qualifiedName));
-					Helper.AddVariable(definitions, "SelectedRow", Jalnora.Genexus.Common.Helpers.Variables.Sdt("SelectedRow", qualifiedNameItem));
-					Helper.AddVariable(definitions, "Selected", Jalnora.Genexus.Common.Helpers.Variables.Basic("Selected", null, eDBType.BOOLEAN));
+					Helper.AddVariable(definitions, "SelectedRows", Artech.Genexus.Common.Helpers.Variables.Sdt("SelectedRows", qualifiedName));
+					Helper.AddVariable(definitions, "SelectedRow", Artech.Genexus.Common.Helpers.Variables.Sdt("SelectedRow", qualifiedNameItem));
+					Helper.AddVariable(definitions, "Selected", Artech.Genexus.Common.Helpers.Variables.Basic("Selected", null, eDBType.BOOLEAN));
 				}
 				Actions.DefineWindowsVariable(definitions);
 				Actions.DefineConfirmVariables(definitions);
@@ -239,17 +224,17 @@ namespace GarmeLin.RaltaVio
 
 			if (this.Instance.Settings.Grid.PromptGrid.SaveGridState)
 			{
-				Helper.AddVariable(definitions, "GridStateKey", Jalnora.Genexus.Common.Helpers.Variables.Basic("GridStateKey", null, eDBType.CHARACTER));
-				Helper.AddVariable(definitions, "GridState", Jalnora.Genexus.Common.Helpers.Variables.Sdt("GridState", "SELDAZOGridState"));
-				Helper.AddVariable(definitions, "GridStateFilterValue", Jalnora.Genexus.Common.Helpers.Variables.Sdt("GridStateFilterValue", "SELDAZOGridState.FilterValue"));
+				Helper.AddVariable(definitions, "GridStateKey", Artech.Genexus.Common.Helpers.Variables.Basic("GridStateKey", null, eDBType.CHARACTER));
+				Helper.AddVariable(definitions, "GridState", Artech.Genexus.Common.Helpers.Variables.Sdt("GridState", "SELDAZOGridState"));
+				Helper.AddVariable(definitions, "GridStateFilterValue", Artech.Genexus.Common.Helpers.Variables.Sdt("GridStateFilterValue", "SELDAZOGridState.FilterValue"));
 				Helper.AddVariable(definitions, LanviRa.Utils.StandardVariables.HttpRequest);
 			}
 
 			if ((Filter != null && Filter.HasContextualHelp) || (FixedData != null && FixedData.Attributes.HasContextualHelp)
 				|| (FormSection != null && FormSection.HasContextualHelp))
 			{
-				Helper.AddVariable(definitions, ContextHelpControlsListPartKey, Jalnora.Genexus.Common.Helpers.Variables.Sdt(ContextHelpControlsListPartKey, "SELDAZOControlsList"));
-				Helper.AddVariable(definitions, "ControlsListItem", Jalnora.Genexus.Common.Helpers.Variables.Sdt("ControlsListItem", "SELDAZOControlsList.ControlsListItem"));
+				Helper.AddVariable(definitions, ContextHelpControlsListPartKey, Artech.Genexus.Common.Helpers.Variables.Sdt(ContextHelpControlsListPartKey, "SELDAZOControlsList"));
+				Helper.AddVariable(definitions, "ControlsListItem", Artech.Genexus.Common.Helpers.Variables.Sdt("ControlsListItem", "SELDAZOControlsList.ControlsListItem"));
 			}
 
 			//Generated when we Generate grid using Standard Actions (Using ACTION_SECURITY property for transaction[so this is SELDAZOTransactionActionSecurity])
@@ -257,26 +242,26 @@ namespace GarmeLin.RaltaVio
 			{
 				if (this.GenerateAnyNoStandardActionsSecurity || this.GenerateStandardActionsSecurity)
 				{
-					Helper.AddVariable(definitions, "ActivityList", Jalnora.Genexus.Common.Helpers.Variables.Sdt("ActivityList", "SELDAZOActivityList"));
+					Helper.AddVariable(definitions, "ActivityList", Artech.Genexus.Common.Helpers.Variables.Sdt("ActivityList", "SELDAZOActivityList"));
 				}
 				if (this.Attributes.HasAutolinkSecurity())
 				{
-					Helper.AddVariable(definitions, "AutoLinksActivityList", Jalnora.Genexus.Common.Helpers.Variables.Sdt("AutoLinksActivityList", "SELDAZOActivityList"));
+					Helper.AddVariable(definitions, "AutoLinksActivityList", Artech.Genexus.Common.Helpers.Variables.Sdt("AutoLinksActivityList", "SELDAZOActivityList"));
 				}
-				Helper.AddVariable(definitions, "ActivityListItem", Jalnora.Genexus.Common.Helpers.Variables.Sdt("ActivityListItem", "SELDAZOActivityList.SELDAZOActivityListItem"));
+				Helper.AddVariable(definitions, "ActivityListItem", Artech.Genexus.Common.Helpers.Variables.Sdt("ActivityListItem", "SELDAZOActivityList.SELDAZOActivityListItem"));
 			}
 
 			var generalSetttings = SELDAZOGeneralSettings.Get(Instance.Model);
 			if (generalSetttings.GetPropertyValue<bool>("GenerateMessageQueueDisplayCode")
 				&& Modes.Insert)
 			{
-				Helper.AddVariable(definitions, "Messages", Jalnora.Genexus.Common.Helpers.Variables.Sdt("Messages", "Messages, GeneXus.Common"));
-				Helper.AddVariable(definitions, "Message", Jalnora.Genexus.Common.Helpers.Variables.Sdt("Message", "Messages.Message, GeneXus.Common"));
+				Helper.AddVariable(definitions, "Messages", Artech.Genexus.Common.Helpers.Variables.Sdt("Messages", "Messages, GeneXus.Common"));
+				Helper.AddVariable(definitions, "Message", Artech.Genexus.Common.Helpers.Variables.Sdt("Message", "Messages.Message, GeneXus.Common"));
 			}
 
 			if (this.Modes.Insert)
 			{
-				Helper.AddVariable(definitions, "TrnContext", Jalnora.Genexus.Common.Helpers.Variables.Sdt("TrnContext", "SELDAZOTrnContext"));
+				Helper.AddVariable(definitions, "TrnContext", Artech.Genexus.Common.Helpers.Variables.Sdt("TrnContext", "SELDAZOTrnContext"));
 				// PromptFilter is declared only when returning to the prompt with a filter on the
 				// description attribute, matching the code GenerateDACode emits.
 				if (this.Modes.AfterInsert == "ReturnToPrompt" && this.HasDAFilterAttribute())
@@ -285,13 +270,13 @@ namespace GarmeLin.RaltaVio
 					if (attribute != null)
 					{
 						var variableName = "PromptFilter";
-						Helper.AddVariable(definitions, variableName, Jalnora.Genexus.Common.Helpers.Variables.Basic(variableName, "PromptFilter", eDBType.VARCHAR));
+						Helper.AddVariable(definitions, variableName, Artech.Genexus.Common.Helpers.Variables.Basic(variableName, "PromptFilter", eDBType.VARCHAR));
 					}
 				}
 				else if (this.Modes.AfterInsert == "ReturnToTransaction")
 				{
-					Helper.AddVariable(definitions, "AttributeValue", Jalnora.Genexus.Common.Helpers.Variables.Sdt("AttributeValue", LanviRa.Utils.StandardVariables.AttributeValue.Datatype));
-					Helper.AddVariable(definitions, "AttributeValueItem", Jalnora.Genexus.Common.Helpers.Variables.Sdt("AttributeValueItem", LanviRa.Utils.StandardVariables.GetAttributeValueItemDefinition(Instance.Model)));
+					Helper.AddVariable(definitions, "AttributeValue", Artech.Genexus.Common.Helpers.Variables.Sdt("AttributeValue", LanviRa.Utils.StandardVariables.AttributeValue.Datatype));
+					Helper.AddVariable(definitions, "AttributeValueItem", Artech.Genexus.Common.Helpers.Variables.Sdt("AttributeValueItem", LanviRa.Utils.StandardVariables.GetAttributeValueItemDefinition(Instance.Model)));
 				}
 			}
 
@@ -406,7 +391,7 @@ namespace GarmeLin.RaltaVio
 			return LayoutObjectCache.GetLayoutObject(KBObjReference.EntityKey, Instance.Model);
 		}
 
-		protected string GetSelectedKeyName(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		protected string GetSelectedKeyName(Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			return "GridKey_" + attribute.Name;
 		}
@@ -1629,7 +1614,7 @@ namespace GarmeLin.RaltaVio
 			return ValueAutomaticRefresh;
 		}
 
-		public Jalnora.Architecture.Common.Objects.KBModel GetModel()
+		public Artech.Architecture.Common.Objects.KBModel GetModel()
 		{
 			return Instance.Model;
 		}
@@ -1762,7 +1747,7 @@ namespace GarmeLin.RaltaVio
 			return GetGridGenerationHelper().ShouldGenerateMultirow();
 		}
 
-		public Jalnora.Genexus.Common.Objects.DataProvider DataProviderObject => null;
+		public Artech.Genexus.Common.Objects.DataProvider DataProviderObject => null;
 
 		public string DataProviderItemVariableName => string.Empty;
 
@@ -1822,13 +1807,13 @@ namespace GarmeLin.RaltaVio
 				return collection;
 			}
 		}
-		public Jalnora.Genexus.Common.Objects.DataSelector FormDataSelector => this.Attributes.FormDataSelector;
+		public Artech.Genexus.Common.Objects.DataSelector FormDataSelector => this.Attributes.FormDataSelector;
 
 		public string[] DataSelectorParameterValues => this.Attributes.DataSelectorParameterValues;
 
 		IGridElementContent IGrid.CalendarView => null;
 
-		Jalnora.Genexus.Common.CustomTypes.UniqueType IGrid.Unique => this.GetUnique();
+		Artech.Genexus.Common.CustomTypes.UniqueType IGrid.Unique => this.GetUnique();
 
 		string IGrid.OrderByVariableName => "&OrderedBy";
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Artech.Architecture.Common.Entities;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.UI.Framework.Services;
-using Artech.Common.Helpers.Attributes;
 using Artech.Common.Diagnostics;
 using Artech.Common.Location;
 using Artech.Genexus.Common;
@@ -17,8 +15,8 @@ using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Engine;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 using LanviRa.Resources;
 
@@ -54,7 +52,7 @@ namespace GarmeLin.RaltaVio
 		{
 			return Jalnora.SELDAZO.Common.ThemesManagment.ThemeImportHelper.ShouldUpdateThemes(model) ||
 			Jalnora.SELDAZO.Common.ModulesManager.ShouldUpdateAnyModule(model,
-				Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(model).DesignSystemFamily) ||
+				Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(model).DesignSystemFamily) ||
 			Jalnora.SELDAZO.Common.Helpers.GlobalEventsHelper.Instance.CheckGlobalEvents(model) ||
 			Helper.ShouldUpdatePatternResources(model, K2BPattern.Prompt.Guid);
 		}
@@ -66,7 +64,7 @@ namespace GarmeLin.RaltaVio
 		public override void AfterImportResources(PatternInstance instance)
 		{
 			base.AfterImportResources(instance);
-			var general = K2BGeneralSettings.Get(instance.Model);
+			var general = SELDAZOGeneralSettings.Get(instance.Model);
 			if (general.GetPropertyValue<KBObjectReference>("Theme") != null) {
 				var model = instance.Model;
 				model.SetPropertyValue("Theme", general.GetPropertyValue<KBObjectReference>("Theme"));
@@ -98,7 +96,7 @@ namespace GarmeLin.RaltaVio
 
 			// Set properties from the instance:
 			var promptInstance = RaltaVioInstance.Load(instance);
-			var general = K2BGeneralSettings.Get(instance.Model);
+			var general = SELDAZOGeneralSettings.Get(instance.Model);
 			foreach (var instanceObject in instanceObjects.Objects) {
 				promptInstance.GetElement<ISetProperties>(instanceObject.Element).SetProperties(instanceObject.GeneratedObject, instanceObject.Object, general);
 			}
@@ -146,7 +144,7 @@ namespace GarmeLin.RaltaVio
 			}
 
 			var promptInstance = RaltaVioInstance.Load(instance);
-			var general = K2BGeneralSettings.Get(instance.Model);
+			var general = SELDAZOGeneralSettings.Get(instance.Model);
 			RaltaVioTransactionUpdater.Apply(promptInstance, parent as Transaction, general);
 		}
 

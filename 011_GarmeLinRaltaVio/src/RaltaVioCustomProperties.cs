@@ -8,11 +8,13 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions.Pills;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns.Specification;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.K2B.Common.ExtendProperties;
+using GarmeLin.SELDAZO.Common.PropertiesDefinition;
 using GarmeLin.K2B.Common.PropertiesDefinition;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.K2B.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.PropertyDefinitions.Pills;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills;
 using GarmeLin.RaltaVio.Editor;
 using GarmeLin.RaltaVio.PropertiesDefinition;
 using System;
@@ -263,7 +265,7 @@ namespace GarmeLin.RaltaVio
 		/// </summary>
 		private static void AddMasterPageProperty(PatternElementCustomProperties properties)
 		{
-			PropDefinition componentObjectProp = new PropDefinition("MasterPageObject", typeof(Jalnora.Genexus.Common.CustomTypes.WebPanelReference), String.Empty, "MasterPageObject");
+			PropDefinition componentObjectProp = new PropDefinition("MasterPageObject", typeof(Artech.Genexus.Common.CustomTypes.WebPanelReference), String.Empty, "MasterPageObject");
 			componentObjectProp.DisplayName = "MasterPage";
 			MasterPageResolver gridComponentResolver = new MasterPageResolver();
 			componentObjectProp.Resolvers.Add((IDefaultResolver)gridComponentResolver);

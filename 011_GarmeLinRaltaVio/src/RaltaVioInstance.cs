@@ -9,8 +9,8 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.RaltaVio
 {
@@ -157,12 +157,12 @@ namespace GarmeLin.RaltaVio
                         action.EventAlreadyDefined = false;
                         action.Condition = string.Empty;
                         action.Gxobject = null;
-                        action.Caption = GarmeLin.K2B.Common.Helper.MergeProperty(action.Caption, st.Caption);
-                        action.Tooltip = GarmeLin.K2B.Common.Helper.MergeProperty(action.Tooltip, st.Tooltip);
-                        action.Image = GarmeLin.K2B.Common.Helper.MergeProperty(action.Image, st.Image);
-                        action.DisabledImage = GarmeLin.K2B.Common.Helper.MergeProperty(action.DisabledImage, st.DisabledImage);
-                        action.ButtonClass = GarmeLin.K2B.Common.Helper.MergeProperty(action.ButtonClass, st.ButtonClass);
-                        action.AlternateText = GarmeLin.K2B.Common.Helper.MergeProperty(action.AlternateText, st.AlternateText);
+                        action.Caption = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.Caption, st.Caption);
+                        action.Tooltip = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.Tooltip, st.Tooltip);
+                        action.Image = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.Image, st.Image);
+                        action.DisabledImage = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.DisabledImage, st.DisabledImage);
+                        action.ButtonClass = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.ButtonClass, st.ButtonClass);
+                        action.AlternateText = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.AlternateText, st.AlternateText);
                         action.Layout = "Bottom";
                     }
                     if (prompt.Actions == null)
@@ -185,18 +185,18 @@ namespace GarmeLin.RaltaVio
                         action.EventAlreadyDefined = false;
                         action.EventBeginCode = "Do 'PrepareTransaction'";
                         action.Condition = prompt.Modes.InsertCondition;
-                        action.Caption = GarmeLin.K2B.Common.Helper.MergeProperty(action.Caption, st.Caption);
+                        action.Caption = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.Caption, st.Caption);
                         // If the settings give no caption, the instance name is used as a further
                         // fallback.
-                        action.Caption = GarmeLin.K2B.Common.Helper.MergeProperty(action.Caption, Name);
+                        action.Caption = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.Caption, Name);
                         action.Target = "Standard";
-                        action.Tooltip = GarmeLin.K2B.Common.Helper.MergeProperty(action.Tooltip, st.Tooltip);
-                        action.Image = GarmeLin.K2B.Common.Helper.MergeProperty(action.Image, st.Image);
-                        action.DisabledImage = GarmeLin.K2B.Common.Helper.MergeProperty(action.DisabledImage, st.DisabledImage);
+                        action.Tooltip = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.Tooltip, st.Tooltip);
+                        action.Image = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.Image, st.Image);
+                        action.DisabledImage = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.DisabledImage, st.DisabledImage);
                         action.ButtonClass = st.ButtonClass;
                         action.ObjectName = Transaction.Transaction.Name;
                         action.ModuleName = Transaction.Transaction.QualifiedName.ModuleName;
-                        action.AlternateText = GarmeLin.K2B.Common.Helper.MergeProperty(action.AlternateText, st.AlternateText);
+                        action.AlternateText = GarmeLin.SELDAZO.Common.Helper.MergeProperty(action.AlternateText, st.AlternateText);
                         // When security is off, the activity type is set to None and the activity,
                         // transaction and entity names are left unset.
                         if (prompt.GenerateStandardActionsSecurity)
@@ -275,7 +275,7 @@ namespace GarmeLin.RaltaVio
         /// the cases is resolved through its parents, and an exception is thrown only once the
         /// chain runs out.
         /// </summary>
-        public GarmeLin.K2B.Common.Item.ITabularSectionThemeHelper GetItemHelper(IK2BInstanceElement elem)
+        public GarmeLin.SELDAZO.Common.Item.ITabularSectionThemeHelper GetItemHelper(IK2BInstanceElement elem)
         {
             if (elem.Parent is AttributesElement)
             {

@@ -1,24 +1,25 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.Structure;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Genexus.Common.Parts.Structure;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Custom;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.K2B.Common.CommonElements;
 using LanviRa.Resources;
 using LanviRa.Utils.PropertiesDefinition;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.RaltaVio
 {
@@ -42,7 +43,7 @@ namespace GarmeLin.RaltaVio
 
 			var raltaVioInstance = new RaltaVioInstance(instance);
 
-			var generalSettings = K2BGeneralSettings.Get(instance.Model);
+			var generalSettings = SELDAZOGeneralSettings.Get(instance.Model);
 
 			// The instance is filled completely in memory and written back to the pattern instance
 			// only once, after generation succeeds.
@@ -63,7 +64,7 @@ namespace GarmeLin.RaltaVio
 		/// <param name="parentObject">GX transaction object</param>
 		/// <param name="instance">RaltaVio instance</param>
 		/// <param name="generalSettings">RaltaVio general settings</param>
-        private void Generate(Transaction parentObject, RaltaVioInstance instance, K2BGeneralSettings generalSettings)
+        private void Generate(Transaction parentObject, RaltaVioInstance instance, SELDAZOGeneralSettings generalSettings)
         {
             AddMainTransactionNodes(parentObject, instance, generalSettings);
         }
@@ -71,7 +72,7 @@ namespace GarmeLin.RaltaVio
 		/// <param name="parentObject">GX transaction object</param>
 		/// <param name="instance">RaltaVio instance</param>
 		/// <param name="generalSettings">RaltaVio general settings</param>
-        private void AddMainTransactionNodes(Transaction parentObject, RaltaVioInstance instance, K2BGeneralSettings generalSettings)
+        private void AddMainTransactionNodes(Transaction parentObject, RaltaVioInstance instance, SELDAZOGeneralSettings generalSettings)
         {
             instance.Transaction = new TransactionElement();
             instance.Transaction.Transaction = parentObject;
@@ -82,7 +83,7 @@ namespace GarmeLin.RaltaVio
 		/// <param name="transactionElement">Transaction node</param>
 		/// <param name="instance">RaltaVio instance</param>
 		/// <param name="generalSettings">RaltaVio general settings</param>
-        private void AddPrompt(Transaction trn, TransactionElement transactionElement, RaltaVioInstance instance, K2BGeneralSettings generalSettings)
+        private void AddPrompt(Transaction trn, TransactionElement transactionElement, RaltaVioInstance instance, SELDAZOGeneralSettings generalSettings)
         {
             PromptElement promptElement = transactionElement.AddPrompt();
             AddParameters(promptElement, trn);
@@ -387,7 +388,7 @@ namespace GarmeLin.RaltaVio
 		/// <param name="generalSettings">RaltaVio general settings</param>
 		#region Grid Filter
 
-        private void AddGridFilter(PromptElement prompt, Transaction trn, TransactionLevelRelation relation, K2BGeneralSettings generalSettings)
+        private void AddGridFilter(PromptElement prompt, Transaction trn, TransactionLevelRelation relation, SELDAZOGeneralSettings generalSettings)
         {
             FilterElement filterElement = new FilterElement();
             TransactionLevel rootLevel = trn.Structure.Root;
@@ -441,7 +442,7 @@ namespace GarmeLin.RaltaVio
                 prompt.Filter = new FilterElement();
         }
 
-        private bool ShouldGenerateDetailedFilters(PromptElement promptElement, FilterElement filterElement, K2BGeneralSettings generalSettings)
+        private bool ShouldGenerateDetailedFilters(PromptElement promptElement, FilterElement filterElement, SELDAZOGeneralSettings generalSettings)
         {
             // Only a lone filter attribute can be redundant; with zero or several filters the
             // detailed filters are kept.

@@ -1,7 +1,7 @@
 using System;
 
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Definition;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Definition;
 
 namespace GarmeLin.RaltaVio
 {

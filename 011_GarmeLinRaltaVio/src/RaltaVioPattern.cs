@@ -1,7 +1,7 @@
 using System;
 
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Custom;
 using Jalnora.SELDAZO.Common;
 
 
@@ -19,7 +19,7 @@ namespace GarmeLin.RaltaVio
         /// looked up by that Guid.
         /// </summary>
         public static Guid Id { get { return SELDAZOPattern.Prompt.Guid; } }
-        public static Jalnora.Packages.Patterns.Definition.PatternDefinition Definition
+        public static Artech.Packages.Patterns.Definition.PatternDefinition Definition
         {
             get
             {
@@ -27,27 +27,27 @@ namespace GarmeLin.RaltaVio
             }
         }
 
-        public override Jalnora.Packages.Patterns.Custom.IPatternBuildProcess GetBuildProcess()
+        public override Artech.Packages.Patterns.Custom.IPatternBuildProcess GetBuildProcess()
         {
             return new RaltaVioBuildProcess();
         }
 
-        public override Jalnora.Packages.Patterns.Custom.IDefaultInstanceGenerator GetInstanceGenerator()
+        public override Artech.Packages.Patterns.Custom.IDefaultInstanceGenerator GetInstanceGenerator()
         {
             return new RaltaVioInstanceGenerator();
         }
 
-        public override Jalnora.Packages.Patterns.Custom.IPatternValidator GetInstanceValidator()
+        public override Artech.Packages.Patterns.Custom.IPatternValidator GetInstanceValidator()
         {
             return new RaltaVioInstancerValidator();
         }
 
-        public override Jalnora.Packages.Patterns.Custom.IPatternValidator GetSettingsValidator()
+        public override Artech.Packages.Patterns.Custom.IPatternValidator GetSettingsValidator()
         {
             return new RaltaVioSettingsValidator();
         }
 
-        public override Jalnora.Packages.Patterns.Custom.IPatternCustomTypeSupport GetCustomTypeSupport()
+        public override Artech.Packages.Patterns.Custom.IPatternCustomTypeSupport GetCustomTypeSupport()
         {
             return new RaltaVioPatternCustomTypeSupport();
         }
@@ -56,25 +56,25 @@ namespace GarmeLin.RaltaVio
             base.Initialize();
             // Registers the UI editor for the responsive sizes type once the base initialisation
             // has run.
-            Jalnora.Common.Properties.DescriptionProvider.AddUITypeEditor<GarmeLin.SELDAZO.Common.CommonElements.RaltaVioResponsiveSizes, GarmeLin.RaltaVio.Editor.RaltaVioResponsiveSizesUITypeEditor>();
+            Artech.Common.Properties.DescriptionProvider.AddUITypeEditor<GarmeLin.SELDAZO.Common.CommonElements.RaltaVioResponsiveSizes, GarmeLin.RaltaVio.Editor.RaltaVioResponsiveSizesUITypeEditor>();
         }
 
-        public override Jalnora.Packages.Patterns.Custom.IPatternVersionAdapter GetInstanceVersionAdapter()
+        public override Artech.Packages.Patterns.Custom.IPatternVersionAdapter GetInstanceVersionAdapter()
         {
             return new RaltaVioVersionAdapter();
         }
 
-        public override Jalnora.Packages.Patterns.Custom.IPatternVersionAdapter GetSettingsVersionAdapter()
+        public override Artech.Packages.Patterns.Custom.IPatternVersionAdapter GetSettingsVersionAdapter()
         {
             return new RaltaVioSettingsVersionAdapter();
         }
 
-        public override Jalnora.Packages.Patterns.Custom.IPatternCustomProperties GetCustomProperties()
+        public override Artech.Packages.Patterns.Custom.IPatternCustomProperties GetCustomProperties()
         {
             return new RaltaVioCustomProperties();
         }
 
-        public override Jalnora.Packages.Patterns.Custom.IPatternEditorHelper GetInstanceEditorHelper()
+        public override Artech.Packages.Patterns.Custom.IPatternEditorHelper GetInstanceEditorHelper()
         {
             return new GarmeLin.RaltaVio.Editor.RaltaVioEditorHelper();
         }

@@ -1,6 +1,6 @@
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Custom;
 using System;
-using Jalnora.Packages.Patterns;
+using Artech.Packages.Patterns;
 
 namespace GarmeLin.RaltaVio
 {

@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Udm.Framework;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Udm.Framework;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Events;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Events;
 using Jalnora.SELDAZO.Common;
 using System.Linq;
 

@@ -1,16 +1,16 @@
 using System;
 using System.Xml;
 
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Custom;
-using Jalnora.Packages.Patterns.Definition;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Definition;
+using Artech.Packages.Patterns.Objects;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Diagnostics;
+using Artech.Architecture.Common.Objects;
 
-using Jalnora.Udm.Framework;
-using Jalnora.Common.Collections;
+using Artech.Udm.Framework;
+using Artech.Common.Collections;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.RaltaVio.Helpers.ObjectLayout;

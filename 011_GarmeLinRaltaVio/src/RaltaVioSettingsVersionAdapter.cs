@@ -1,19 +1,18 @@
 using System;
 using System.Xml;
 
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.ObjectDesigner;
-using Jalnora.Packages.Patterns.Custom;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
 
-using LanviRa.Utils.Constants;
 
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 
 namespace GarmeLin.RaltaVio
 {

@@ -1,16 +1,16 @@
 using System;
 using System.Linq;
 using System.Text;
-using Jalnora.Common.Helpers.Strings;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Helpers.Strings;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.SELDAZO.Common.Helpers.Slots;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils.PropertiesDefinition;
-using Jalnora.Genexus.Common.Parts;
-using Jalnora.Common.Properties;
+using Artech.Genexus.Common.Parts;
+using Artech.Common.Properties;
 
 
 namespace GarmeLin.RaltaVio
@@ -184,7 +184,7 @@ namespace GarmeLin.RaltaVio
             // only empty web braces.
             if (transaction.Structure.Root.DescriptionAttribute != null)
             {
-                taOneInfoBld.AppendLine($"SELDAZOSetPromptDA.Call(!\"{transaction.QualifiedName.ToString()}\", {((LeafItem<Jalnora.Genexus.Common.Objects.Attribute>)transaction.Structure.Root.DescriptionAttribute).Name}.ToString())");
+                taOneInfoBld.AppendLine($"SELDAZOSetPromptDA.Call(!\"{transaction.QualifiedName.ToString()}\", {((LeafItem<Artech.Genexus.Common.Objects.Attribute>)transaction.Structure.Root.DescriptionAttribute).Name}.ToString())");
             }
 
             return taOneInfoBld.ToString();

@@ -1,40 +1,23 @@
 using System;
 using System.Windows.Forms;
 
-using Artech.Common.Framework.Resources;
 using Artech.Common.Framework.Commands;
-using Artech.Common.Framework.Selection;
-using Artech.Common.Framework.History;
-using Artech.Common.Framework.Pattern;
-using Artech.Common.Framework.Audit;
 using Artech.Common.Collections;
-using Artech.Common.Expressions;
-using Artech.Common.Output;
 using Artech.Common.Diagnostics;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Patterns;
-using Artech.Common.Helpers.Reflection;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Framework;
 using Artech.Common.Properties;
-using Artech.Common.Log;
 
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Entities;
 using Artech.Architecture.Common;
-using Artech.Architecture.Common.Helpers.Structure;
 
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Entities;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Genexus.Common.Services;
-using Artech.Genexus.Language;
-using Artech.Genexus.MetaData;
-using Artech.Genexus.Common.Objects.Patterns;
 using Artech.Genexus.Common.Properties;
-using Artech.Genexus.Common.Framework;
-using Artech.Genexus.Common.InternalAPI;
 using Artech.Genexus.Common.CustomTypes;
 
 using Artech.Packages.Patterns.Specification;
@@ -44,18 +27,14 @@ using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns.Methodology;
 using Artech.Packages.Patterns.Recognizer.Editor;
 using Artech.Packages.Patterns.Methodology.Context;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Elements;
-using GarmeLin.WorkWithDevices.Objects;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using Artech.Packages.Patterns.Editors;
 using Artech.Packages.Patterns.GenExecution.Properties.Objects;
 using LanviRa.Utils.PropertiesDefinition;
 using System.Drawing;
-using Artech.Genexus.Common.CustomTypes;
 using GarmeLin.RaltaVio;
-using Artech.Packages.Patterns.Specification;
-using Artech.Packages.Patterns.Objects;
 using System.ComponentModel;
 
 namespace GarmeLin.RaltaVio
@@ -67,7 +46,7 @@ namespace GarmeLin.RaltaVio
     /// <summary>
     ///A base interface that extends the common K2B instance element interface with RaltaVio specific features
     /// </summary>
-    public interface IRaltaVioInstanceElement : K2B.Common.IK2BInstanceElement
+    public interface IRaltaVioInstanceElement : GarmeLin.SELDAZO.Common.IK2BInstanceElement
     {
         /// <summary>
         /// Access to the RaltaVio instance

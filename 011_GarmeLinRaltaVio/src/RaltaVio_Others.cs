@@ -6,10 +6,6 @@ using Artech.Common.Collections;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts.WebForm;
 using Artech.Genexus.Common.Entities;
-using Artech.Genexus.Common.Parts.SDPanel;
-using Artech.Genexus.Common.Objects.Services;
-using Artech.Genexus.Common.Parts.Attributes;
-using Artech.Genexus.Common.Objects.Patterns;
 
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns.ObjectCategory;
@@ -21,11 +17,9 @@ using Artech.Packages.Patterns.Conditions;
 using Artech.Common.Exceptions;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Helpers;
-using GarmeLin.WorkWithDevices.MasterPage;
 using Artech.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common;
-using Artech.Genexus.Common.Parts.Events;
 
 namespace GarmeLin.RaltaVio
 {
@@ -39,7 +33,7 @@ namespace GarmeLin.RaltaVio
 	/// The argument list of a prompt instance; each child ArgumentElement gets this object as its
 	/// parent when it is added.
 	/// </summary>
-	public class ArgumentsElement : Jalnora.SELDAZO.Common.CommonArguments, GarmeLin.RaltaVio.IRaltaVioInstanceElement, GarmeLin.K2B.Common.IK2BInstanceElement
+	public class ArgumentsElement : Jalnora.SELDAZO.Common.CommonArguments, GarmeLin.RaltaVio.IRaltaVioInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement
 	{
 		#region Attributes
 		protected string m_ElementName;
@@ -102,11 +96,11 @@ namespace GarmeLin.RaltaVio
 				return this.Parent.Instance;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+		GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
 		{
 			get
 			{
-				return ((GarmeLin.K2B.Common.IK2BInstanceElement)this.Parent)?.Instance;
+				return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)this.Parent)?.Instance;
 			}
 		}
 
@@ -140,14 +134,14 @@ namespace GarmeLin.RaltaVio
 				return this.Parent;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
 		{
 			get
 			{
 				return this.Parent;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
 		{
 			return this.Clone();
 		}
@@ -215,14 +209,14 @@ namespace GarmeLin.RaltaVio
 		}
 		#endregion
 
-		internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			// InternalPath is read before the null check, so a null element throws
 			// NullReferenceException rather than ArgumentNullException.
 			this.InternalPath = element.InternalPath;
 
 			if (element == null) throw new ArgumentNullException("element");
-			if (element.Type != "Arguments") throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Arguments"));
+			if (element.Type != "Arguments") throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Arguments"));
 
 			// Initialize builds a new, empty Arguments collection, so loading replaces any
 			// arguments held before.
@@ -246,10 +240,10 @@ namespace GarmeLin.RaltaVio
 			}
 		}
 
-		internal void SaveTo(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			if (element == null) throw new ArgumentNullException("element");
-			if (element.Type != "Arguments") throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Arguments"));
+			if (element.Type != "Arguments") throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Arguments"));
 
 			// The target element is reset first, so saving replaces its children instead of
 			// appending to them.
@@ -270,7 +264,7 @@ namespace GarmeLin.RaltaVio
 			((Properties.PropertiesObject)element.Attributes).SilentResetProperty("PatternInstanceElementIsSerializing");
 		}
 
-		void SaveAttribute(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element, String attName, object attValue, Boolean isAttDefault)
+		void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, String attName, object attValue, Boolean isAttDefault)
 		{
 			// Default or null values are skipped, so the stored element keeps the framework's
 			// default for them.
@@ -314,7 +308,7 @@ namespace GarmeLin.RaltaVio
 				if (this.Arguments != null && index >= 0 && index < this.Arguments.Count) return this.Arguments[index].GetElement(path);
 				return null;
 			}
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Child '{0}' not found in '{1}'.", type, this.GetType()));
+			throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Child '{0}' not found in '{1}'.", type, this.GetType()));
 		}
 
 		public override String ToString()
@@ -339,7 +333,7 @@ namespace GarmeLin.RaltaVio
 	/// <summary>
 	/// A single prompt argument holding one stored "value" string.
 	/// </summary>
-	public class ArgumentElement : Jalnora.SELDAZO.Common.CommonArgument, GarmeLin.RaltaVio.IRaltaVioInstanceElement, GarmeLin.K2B.Common.IK2BInstanceElement
+	public class ArgumentElement : Jalnora.SELDAZO.Common.CommonArgument, GarmeLin.RaltaVio.IRaltaVioInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement
 	{
 		#region Attributes
 		protected string m_ElementName;
@@ -385,11 +379,11 @@ namespace GarmeLin.RaltaVio
 				return ((IRaltaVioInstanceElement)this.Parent).Instance;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+		GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
 		{
 			get
 			{
-				return ((GarmeLin.K2B.Common.IK2BInstanceElement)this.Parent)?.Instance;
+				return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)this.Parent)?.Instance;
 			}
 		}
 
@@ -421,14 +415,14 @@ namespace GarmeLin.RaltaVio
 				return this.Parent;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
 		{
 			get
 			{
 				return this.Parent;
 			}
 		}
-		GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
 		{
 			return this.Clone();
 		}
@@ -470,14 +464,14 @@ namespace GarmeLin.RaltaVio
 		}
 		#endregion
 
-		internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			// As in ArgumentsElement, a null element fails on this line before the explicit null
 			// check below is reached.
 			this.InternalPath = element.InternalPath;
 
 			if (element == null) throw new ArgumentNullException("element");
-			if (element.Type != "Argument") throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Argument"));
+			if (element.Type != "Argument") throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Argument"));
 
 			this.Initialize();
 			this.m_ElementName = element.Name;
@@ -487,10 +481,10 @@ namespace GarmeLin.RaltaVio
 			this.m_IsValueDefault = ((Properties.PropertiesObject)element.Attributes).IsPropertyDefault("value");
 		}
 
-		internal void SaveTo(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			if (element == null) throw new ArgumentNullException("element");
-			if (element.Type != "Argument") throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Argument"));
+			if (element.Type != "Argument") throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Argument"));
 
 			element.Initialize();
 			((Properties.PropertiesObject)element.Attributes).SilentSetPropertyValue("PatternInstanceElementIsSerializing", true);
@@ -500,7 +494,7 @@ namespace GarmeLin.RaltaVio
 			((Properties.PropertiesObject)element.Attributes).SilentResetProperty("PatternInstanceElementIsSerializing");
 		}
 
-		void SaveAttribute(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element, String attName, object attValue, Boolean isAttDefault)
+		void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, String attName, object attValue, Boolean isAttDefault)
 		{
 			if (!isAttDefault && attValue != null)
 				((Properties.PropertiesObject)element.Attributes).SilentSetPropertyValue(attName, attValue);
@@ -526,7 +520,7 @@ namespace GarmeLin.RaltaVio
 		{
 			if (path.Count == 0) return this;
 			string type = path[0];
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(String.Format("Child '{0}' not found in '{1}'.", type, this.GetType()));
+			throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Child '{0}' not found in '{1}'.", type, this.GetType()));
 		}
 
 		public override String ToString()

@@ -2,14 +2,14 @@ namespace GarmeLin.RaltaVio
 {
 	using System;
 	using System.Diagnostics.CodeAnalysis;
-	using GarmeLin.K2B.Common;
-	using Jalnora.Packages.Patterns;
-	using Jalnora.Packages.Patterns.Objects;
+	using GarmeLin.SELDAZO.Common;
+	using Artech.Packages.Patterns;
+	using Artech.Packages.Patterns.Objects;
 	using System.Collections.Generic;
-	using GarmeLin.K2B.Common.CommonElements;
-	using Jalnora.Common.Collections;
+	using GarmeLin.SELDAZO.Common.CommonElements;
+	using Artech.Common.Collections;
 	using GarmeLin.RaltaVio;
-	using Jalnora.Common.Properties;
+	using Artech.Common.Properties;
 
 	/// <summary>
 	/// One custom rule of a prompt instance; its code is read, written and cloned here, and it sits

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using Jalnora.Common.Collections;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Common.Properties;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using Artech.Common.Collections;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Common.Properties;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 namespace GarmeLin.RaltaVio
 {

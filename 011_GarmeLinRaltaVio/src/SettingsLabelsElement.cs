@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 
 
 namespace GarmeLin.RaltaVio

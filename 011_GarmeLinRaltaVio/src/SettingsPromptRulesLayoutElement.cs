@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
-using Jalnora.Common.Helpers;
+using Artech.Common.Helpers;
 
 namespace GarmeLin.RaltaVio
 {

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 
 namespace GarmeLin.RaltaVio
 {

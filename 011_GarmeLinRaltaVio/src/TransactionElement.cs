@@ -1,17 +1,13 @@
 using System;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Packages.Patterns;
-using Jalnora.Common;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Framework;
-using Jalnora.Common.Framework.References;
-using Jalnora.Genexus.Common.Collections;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using Jalnora.Packages.Patterns.WebUIs;
+using Artech.Architecture.Common.Objects;
+using Artech.Common;
+using Artech.Common.Collections;
+using Artech.Common.Framework;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common;
+using Artech.Packages.Patterns.WebUIs;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -102,7 +98,7 @@ namespace GarmeLin.RaltaVio
 		{
 			get { return m_ElementName; }
 		}
-		public Jalnora.Genexus.Common.Objects.Transaction Transaction
+		public Artech.Genexus.Common.Objects.Transaction Transaction
 		{
 			get
 			{
@@ -111,7 +107,7 @@ namespace GarmeLin.RaltaVio
 				if (m_Transaction == null)
 				{
 					if (m_TransactionReference != null)
-						m_Transaction = (Jalnora.Genexus.Common.Objects.Transaction)m_TransactionReference.GetKBObject(Instance.Model);
+						m_Transaction = (Artech.Genexus.Common.Objects.Transaction)m_TransactionReference.GetKBObject(Instance.Model);
 				}
 				return m_Transaction;
 			}
@@ -346,7 +342,7 @@ namespace GarmeLin.RaltaVio
 
 		#region Private Fields
 		protected string m_ElementName;
-		private Jalnora.Genexus.Common.Objects.Transaction m_Transaction;
+		private Artech.Genexus.Common.Objects.Transaction m_Transaction;
 		private KBObjectReference m_TransactionReference;
 		private bool m_IsTransactionDefault;
 		private string m_AfterInsert;

@@ -1,24 +1,23 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Helpers;
-using Jalnora.Architecture.Common.Objects; // KBObject
-using Jalnora.Architecture.Common.Services; // IModelService
-using Jalnora.Udm.Framework;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Common.Helpers;
+using Artech.Architecture.Common.Objects; // KBObject
+using Artech.Architecture.Common.Services; // IModelService
+using Artech.Udm.Framework;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Udm.Framework.References;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Udm.Framework.References;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.K2B.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
-using GarmeLin.K2B.Common.Helpers.ElementsPositioning;
 
 namespace GarmeLin.RaltaVio
 {

@@ -6,7 +6,7 @@ using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns.Specification;
 using Artech.Packages.Patterns.Custom;
 using Artech.Genexus.Common.CustomTypes;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.RaltaVio.Code
 {

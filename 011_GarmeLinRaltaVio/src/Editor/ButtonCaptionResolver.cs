@@ -1,5 +1,5 @@
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common.Resolvers;
 using System.Collections.Generic;
 using LanviRa.Utils.PropertiesDefinition;

@@ -1,7 +1,7 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Resolvers;
 using GarmeLin.SELDAZO.Common.Helpers;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using LanviRa.Utils.PropertiesDefinition;
 using System.Collections.Generic;
 

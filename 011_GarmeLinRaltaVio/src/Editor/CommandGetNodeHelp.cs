@@ -5,7 +5,6 @@ using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.RaltaVio.Resources;
-using GarmeLin.WorkWithDevices.Objects.WizardNodes;
 
 namespace GarmeLin.RaltaVio.Editor
 {

@@ -127,7 +127,7 @@ namespace GarmeLin.RaltaVio.Editor
     {
         private DesignSystemFamily GetDesignSystemFamily(KBModel model)
         {
-            Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings bag = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(model);
+            Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings bag = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(model);
             return DesignSystemFamilyProperty.Instance.GetValue(bag);
         }
 

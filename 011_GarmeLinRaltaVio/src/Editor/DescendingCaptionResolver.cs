@@ -1,11 +1,11 @@
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 
 namespace GarmeLin.RaltaVio.Editor
 {
@@ -30,7 +30,7 @@ namespace GarmeLin.RaltaVio.Editor
 			SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(currentModel);
 			// Requires attributeReference to resolve to an Attribute. A missing reference throws
 			// here.
-			Attribute attribute = (Jalnora.Genexus.Common.Objects.Attribute)properties.GetPropertyValue<KBObjectReference>("attributeReference").GetKBObject(currentModel);
+			Attribute attribute = (Artech.Genexus.Common.Objects.Attribute)properties.GetPropertyValue<KBObjectReference>("attributeReference").GetKBObject(currentModel);
 			string result = null;
 
 			switch (attribute.Type)

@@ -4,9 +4,9 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.RaltaVio.Resources;
-using GarmeLin.WorkWithDevices.Objects;
+using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using LanviRa.Utils;
 using System;
 using System.Collections.Generic;
@@ -31,18 +31,18 @@ namespace GarmeLin.RaltaVio.Editor
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			PatternInstanceElementAttributes attElementAtts = ((PropertyManager)properties).Owner as PatternInstanceElementAttributes;
-			Jalnora.Packages.Patterns.Objects.PatternInstance patInstance = attElementAtts.Element.Instance as Jalnora.Packages.Patterns.Objects.PatternInstance;
+			Artech.Packages.Patterns.Objects.PatternInstance patInstance = attElementAtts.Element.Instance as Artech.Packages.Patterns.Objects.PatternInstance;
 
-			Jalnora.Genexus.Common.Objects.Attribute att = properties.GetPropertyValue<Jalnora.Genexus.Common.Objects.Attribute>("attribute");
+			Artech.Genexus.Common.Objects.Attribute att = properties.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute");
 			if (att != null)
 			{
-				Jalnora.Genexus.Common.Objects.Transaction tran;
+				Artech.Genexus.Common.Objects.Transaction tran;
 				// Inside a SubWorkWith the attributes belong to the related transaction, not the
 				// pattern's owner object.
 				if (attElementAtts.Element.Parent.Parent.Type == "SubWorkWith")
-					tran = attElementAtts.Element.Parent.Parent.Attributes.GetPropertyValue<Jalnora.Genexus.Common.Objects.Transaction>("relatedTransaction");
+					tran = attElementAtts.Element.Parent.Parent.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Transaction>("relatedTransaction");
 				else
-					tran = patInstance.OwnerObject.Parent as Jalnora.Genexus.Common.Objects.Transaction;
+					tran = patInstance.OwnerObject.Parent as Artech.Genexus.Common.Objects.Transaction;
 
 				// Matches by attribute name in the owning transaction, or in the related
 				// transaction when under a SubWorkWith. The column shows by default on extra-small
@@ -126,9 +126,9 @@ namespace GarmeLin.RaltaVio.Editor
 		public string[] GetDependencies() { return null; }
 		public bool IsVisible(IPropertyBag properties)
 		{
-			Jalnora.Genexus.Common.Objects.Attribute att = properties.GetPropertyValue<Jalnora.Genexus.Common.Objects.Attribute>("attribute");
+			Artech.Genexus.Common.Objects.Attribute att = properties.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute");
 			// Alternate text is offered only for VARCHAR attributes.
-			return att != null && att.Type == Jalnora.Genexus.Common.eDBType.VARCHAR;
+			return att != null && att.Type == Artech.Genexus.Common.eDBType.VARCHAR;
 		}
 
 
@@ -138,7 +138,7 @@ namespace GarmeLin.RaltaVio.Editor
 			if (IsVisible(properties))
 			{
 				var instanceElementAtts = ((PropertyManager)properties).Owner as PatternInstanceElementAttributes;
-				var instance = instanceElementAtts.Element.Instance as Jalnora.Packages.Patterns.Objects.PatternInstance;
+				var instance = instanceElementAtts.Element.Instance as Artech.Packages.Patterns.Objects.PatternInstance;
 
 				value = DynamicDescriptionResolver.GetDescriptionValue(properties.GetPropertyValue<string>("description"), instance.Model);
 			}
@@ -160,10 +160,10 @@ namespace GarmeLin.RaltaVio.Editor
 			{
 				// A variable may be based on a domain or on an attribute; anything else, or no
 				// basedOn, hides alternate text.
-				if (basedOnObject is Jalnora.Genexus.Common.Objects.Domain)
-					return (basedOnObject as Jalnora.Genexus.Common.Objects.Domain).Type == Jalnora.Genexus.Common.eDBType.VARCHAR;
-				else if (basedOnObject is Jalnora.Genexus.Common.Objects.Attribute)
-					return (basedOnObject as Jalnora.Genexus.Common.Objects.Attribute).Type == Jalnora.Genexus.Common.eDBType.VARCHAR;
+				if (basedOnObject is Artech.Genexus.Common.Objects.Domain)
+					return (basedOnObject as Artech.Genexus.Common.Objects.Domain).Type == Artech.Genexus.Common.eDBType.VARCHAR;
+				else if (basedOnObject is Artech.Genexus.Common.Objects.Attribute)
+					return (basedOnObject as Artech.Genexus.Common.Objects.Attribute).Type == Artech.Genexus.Common.eDBType.VARCHAR;
 			}
 
 			return false;
@@ -175,7 +175,7 @@ namespace GarmeLin.RaltaVio.Editor
 			if (IsVisible(properties))
 			{
 				var instanceElementAtts = ((PropertyManager)properties).Owner as PatternInstanceElementAttributes;
-				var instance = instanceElementAtts.Element.Instance as Jalnora.Packages.Patterns.Objects.PatternInstance;
+				var instance = instanceElementAtts.Element.Instance as Artech.Packages.Patterns.Objects.PatternInstance;
 
 				value = DynamicDescriptionResolver.GetDescriptionValue(properties.GetPropertyValue<string>("description"), instance.Model);
 			}
@@ -193,13 +193,13 @@ namespace GarmeLin.RaltaVio.Editor
 			var att_var = pm.Owner as PatternInstanceElementAttributes;
 			// tr stays null when the instance's parent is not a Transaction; the helper receives
 			// it as is.
-			Jalnora.Genexus.Common.Objects.Transaction tr = att_var.Element.Instance.Parent as Jalnora.Genexus.Common.Objects.Transaction;
+			Artech.Genexus.Common.Objects.Transaction tr = att_var.Element.Instance.Parent as Artech.Genexus.Common.Objects.Transaction;
 
 			value = null;
 
 			if (att_var.Element.Name == "attribute")
 			{
-				Jalnora.Genexus.Common.Objects.Attribute att = pm.GetPropertyValue<Jalnora.Genexus.Common.Objects.Attribute>("attribute");
+				Artech.Genexus.Common.Objects.Attribute att = pm.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute");
 
 				value = Jalnora.SELDAZO.Common.Helpers.Helpers.GetAttributeDescriptionExpression(tr, att, false, true);
 			}
@@ -210,9 +210,9 @@ namespace GarmeLin.RaltaVio.Editor
 				bool isFilter = att_var.Element.Name != "variable";
 
 				object basedOnObject = pm.GetPropertyValue<object>("basedOn");
-				if (basedOnObject is Jalnora.Genexus.Common.Objects.Attribute)
+				if (basedOnObject is Artech.Genexus.Common.Objects.Attribute)
 				{
-					value = Jalnora.SELDAZO.Common.Helpers.Helpers.GetAttributeDescriptionExpression(tr, basedOnObject as Jalnora.Genexus.Common.Objects.Attribute, isFilter, false);
+					value = Jalnora.SELDAZO.Common.Helpers.Helpers.GetAttributeDescriptionExpression(tr, basedOnObject as Artech.Genexus.Common.Objects.Attribute, isFilter, false);
 				}
 			}
 
@@ -237,7 +237,7 @@ namespace GarmeLin.RaltaVio.Editor
         {
 			// Per-size column widths apply only when the columns do not fit the viewport.
 			return base.IsVisible(properties) && 
-				GarmeLin.K2B.Common.PropertyDefinitions.ColumnsContentDistributionProperty.Instance.GetValue(properties)
+				GarmeLin.SELDAZO.Common.PropertyDefinitions.ColumnsContentDistributionProperty.Instance.GetValue(properties)
 				== Jalnora.SELDAZO.Common.PropertyDefinitions.ColumnsContentDistribution.Not_Fit_Viewport;
 		}
     }
@@ -254,7 +254,7 @@ namespace GarmeLin.RaltaVio.Editor
 
 		public CommandAddFilterForAttribute(PatternInstanceElement onElement) : base(onElement) { }
 
-		public override void Exec(Jalnora.Common.Framework.Commands.CommandData cmdData)
+		public override void Exec(Artech.Common.Framework.Commands.CommandData cmdData)
 		{
 			// Looks for a Filter sibling of the Attributes element. It is created only when the
 			// selected element sits under Attributes inside a Prompt; in any other place the
@@ -268,7 +268,7 @@ namespace GarmeLin.RaltaVio.Editor
 			//if filter exists, then create element
 			if (filterElement != null)
 			{
-				Jalnora.Genexus.Common.Objects.Attribute att = BaseElement.Attributes["attribute"] as Jalnora.Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute att = BaseElement.Attributes["attribute"] as Artech.Genexus.Common.Objects.Attribute;
 				if (att != null)
 				{
 					var el = filterElement.Children.AddNewElement("filterAttribute");
@@ -284,7 +284,7 @@ namespace GarmeLin.RaltaVio.Editor
 						el.Attributes["allValue"] = true;
 					}
 					// Search from date to date
-					if (att.Type == Jalnora.Genexus.Common.eDBType.DATE || att.Type == Jalnora.Genexus.Common.eDBType.DATETIME)
+					if (att.Type == Artech.Genexus.Common.eDBType.DATE || att.Type == Artech.Genexus.Common.eDBType.DATETIME)
 					{
 						el.Attributes["filterType"] = "DateRange";
 					}
@@ -299,7 +299,7 @@ namespace GarmeLin.RaltaVio.Editor
 		{
 		}
 
-		public override void Query(Jalnora.Common.Framework.Commands.CommandData cmdData, Jalnora.Common.Framework.Commands.CommandStatus status)
+		public override void Query(Artech.Common.Framework.Commands.CommandData cmdData, Artech.Common.Framework.Commands.CommandStatus status)
 		{
 			base.Query(cmdData, status);
 
@@ -331,7 +331,7 @@ namespace GarmeLin.RaltaVio.Editor
 				return filterElement.SelectElements("//filterAttribute")
 									.Where(f => f.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.FilterDisplayIn_Enum>("displayIn")
 											 == Jalnora.SELDAZO.Common.FilterDisplayIn_Enum.Filter)
-									.Select(f => ((Jalnora.Common.Properties.PropertiesObject)f.Attributes)["basedOnReference"] as KBObjectReference)
+									.Select(f => ((Artech.Common.Properties.PropertiesObject)f.Attributes)["basedOnReference"] as KBObjectReference)
 									.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
 
@@ -372,7 +372,7 @@ namespace GarmeLin.RaltaVio.Editor
 				return filterElement.SelectElements("//filterAttribute")
 									.Where(f => f.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.FilterDisplayIn_Enum>("displayIn")
 											 == Jalnora.SELDAZO.Common.FilterDisplayIn_Enum.Column)
-									.Select(f => ((Jalnora.Common.Properties.PropertiesObject)f.Attributes)["basedOnReference"] as KBObjectReference)
+									.Select(f => ((Artech.Common.Properties.PropertiesObject)f.Attributes)["basedOnReference"] as KBObjectReference)
 									.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
 
@@ -388,18 +388,18 @@ namespace GarmeLin.RaltaVio.Editor
 
 		public CommandAddFilterVariable(PatternInstanceElement onElement) : base(onElement) { }
 
-		public override void Exec(Jalnora.Common.Framework.Commands.CommandData cmdData)
+		public override void Exec(Artech.Common.Framework.Commands.CommandData cmdData)
 		{
-			Jalnora.Architecture.UI.Framework.Services.AttributeVariableDialogInfo selInfo = new Jalnora.Architecture.UI.Framework.Services.AttributeVariableDialogInfo();
-			selInfo.Filter = Jalnora.Architecture.UI.Framework.Services.TypedObjectKind.Attribute;
+			Artech.Architecture.UI.Framework.Services.AttributeVariableDialogInfo selInfo = new Artech.Architecture.UI.Framework.Services.AttributeVariableDialogInfo();
+			selInfo.Filter = Artech.Architecture.UI.Framework.Services.TypedObjectKind.Attribute;
 			selInfo.MultiSelection = true;
 
-			System.Collections.Generic.IList<object> chlist = Jalnora.Genexus.Common.Services.GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(selInfo);
+			System.Collections.Generic.IList<object> chlist = Artech.Genexus.Common.Services.GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(selInfo);
 			if (chlist != null)
 			{
 				// The dialog filter allows only attributes, so every selected item is cast to
 				// Attribute. The filter name is the bare attribute name, with no suffix.
-				foreach (Jalnora.Genexus.Common.Objects.Attribute att in chlist)
+				foreach (Artech.Genexus.Common.Objects.Attribute att in chlist)
 				{
 					var el = BaseElement.Children.AddNewElement("filterAttribute");
 					el.Attributes["name"] = att.Name;
@@ -410,7 +410,7 @@ namespace GarmeLin.RaltaVio.Editor
 						el.Attributes["allValue"] = true;
 					}
 					// Search from date to date
-					if (att.Type == Jalnora.Genexus.Common.eDBType.DATE || att.Type == Jalnora.Genexus.Common.eDBType.DATETIME)
+					if (att.Type == Artech.Genexus.Common.eDBType.DATE || att.Type == Artech.Genexus.Common.eDBType.DATETIME)
 					{
 						el.Attributes["filterType"] = "DateRange";
 					}
@@ -426,16 +426,16 @@ namespace GarmeLin.RaltaVio.Editor
 
 		public CommandAddOrder(PatternInstanceElement onElement) : base(onElement) { }
 
-		public override void Exec(Jalnora.Common.Framework.Commands.CommandData cmdData)
+		public override void Exec(Artech.Common.Framework.Commands.CommandData cmdData)
 		{
-			Jalnora.Architecture.UI.Framework.Services.AttributeVariableDialogInfo selInfo = new Jalnora.Architecture.UI.Framework.Services.AttributeVariableDialogInfo();
-			selInfo.Filter = Jalnora.Architecture.UI.Framework.Services.TypedObjectKind.Attribute;
+			Artech.Architecture.UI.Framework.Services.AttributeVariableDialogInfo selInfo = new Artech.Architecture.UI.Framework.Services.AttributeVariableDialogInfo();
+			selInfo.Filter = Artech.Architecture.UI.Framework.Services.TypedObjectKind.Attribute;
 			selInfo.MultiSelection = true;
 
-			IList<object> chlist = Jalnora.Genexus.Common.Services.GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(selInfo);
+			IList<object> chlist = Artech.Genexus.Common.Services.GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(selInfo);
 			if (chlist != null)
 			{
-				foreach (Jalnora.Genexus.Common.Objects.Attribute att in chlist)
+				foreach (Artech.Genexus.Common.Objects.Attribute att in chlist)
 				{
 					// No duplicate check is done, so selecting an attribute that already has an
 					// order adds a second order for it.
@@ -453,7 +453,7 @@ namespace GarmeLin.RaltaVio.Editor
 
 		public CommandAddOrderForAttribute(PatternInstanceElement onElement) : base(onElement) { }
 
-		public override void Exec(Jalnora.Common.Framework.Commands.CommandData cmdData)
+		public override void Exec(Artech.Common.Framework.Commands.CommandData cmdData)
 		{
 			// Unlike the filter command, this uses no null-conditional access, so the element must
 			// have a grandparent.
@@ -472,7 +472,7 @@ namespace GarmeLin.RaltaVio.Editor
 			}
 
 		}
-		public override void Query(Jalnora.Common.Framework.Commands.CommandData cmdData, Jalnora.Common.Framework.Commands.CommandStatus status)
+		public override void Query(Artech.Common.Framework.Commands.CommandData cmdData, Artech.Common.Framework.Commands.CommandStatus status)
 		{
 			base.Query(cmdData, status);
 

@@ -1,6 +1,6 @@
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.RaltaVio.Editor

@@ -1,10 +1,10 @@
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.CustomTypes;
 
 namespace GarmeLin.RaltaVio.Editor
 {

@@ -1,7 +1,7 @@
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Genexus.Common;
-using Jalnora.Udm.Framework;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Genexus.Common;
+using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common;
 

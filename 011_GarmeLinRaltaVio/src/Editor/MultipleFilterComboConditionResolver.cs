@@ -1,14 +1,11 @@
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Udm.Framework;
-using Jalnora.Genexus.Common.Parts.SQL;
-using Jalnora.Genexus.Common.Clauses;
+using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.Outputs;
 
 namespace GarmeLin.RaltaVio.Editor
 {

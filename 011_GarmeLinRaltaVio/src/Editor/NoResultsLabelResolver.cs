@@ -1,6 +1,6 @@
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.Resolvers;
 
 namespace GarmeLin.RaltaVio.Editor
 {

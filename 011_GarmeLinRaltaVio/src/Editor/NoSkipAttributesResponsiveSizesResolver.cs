@@ -1,17 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Genexus.Common.Entities;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Genexus.Common.Entities;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.CustomTypes;
 using GarmeLin.RaltaVio.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.RaltaVio;
-using Jalnora.Common.Collections;
+using Artech.Common.Collections;
 using GarmeLin.SELDAZO.Common;
 namespace GarmeLin.RaltaVio.Editor
 {

@@ -1,8 +1,8 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Resolvers;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common;
+using Artech.Architecture.Common.Objects;
 
 namespace GarmeLin.RaltaVio.Editor
 {

@@ -1,12 +1,9 @@
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts.GAM;
-using Jalnora.Genexus.Common.Parts.SDC;
-using Jalnora.Genexus.Common.Parts.SDT;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts.SDT;
+using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common;
-using Jalnora.Genexus.Common.Parts.SQL;
 
 namespace GarmeLin.RaltaVio.Editor
 {

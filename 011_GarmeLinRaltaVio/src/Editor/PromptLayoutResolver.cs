@@ -1,8 +1,8 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns.Win;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Win;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers;
 

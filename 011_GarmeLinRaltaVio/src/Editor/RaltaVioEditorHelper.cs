@@ -9,10 +9,11 @@ namespace GarmeLin.RaltaVio.Editor {
   using System.Drawing;
   using Artech.Genexus.Common.Objects;
   using Artech.Genexus.Common.Objects.Translations;
-  using GarmeLin.K2B.Common;
+  using GarmeLin.SELDAZO.Common;
   using Artech.Architecture.Common.Objects;
+  using GarmeLin.SELDAZO.Common.PropertyDefinitions;
   using GarmeLin.K2B.Common.PropertyDefinitions;
-  using GarmeLin.K2B.Common.Helpers;
+  using GarmeLin.SELDAZO.Common.Helpers;
   using LanviRa.Utils.UI.Icons;
 
   /// <summary>

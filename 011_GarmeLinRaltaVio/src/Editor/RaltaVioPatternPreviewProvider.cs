@@ -29,7 +29,7 @@ namespace GarmeLin.RaltaVio.Editor
 				return promptInstance.Theme;
 
 			KBModel model = promptInstance.Model;
-			K2BGeneralSettings settings = K2BGeneralSettings.GetK2BGeneralSettings(model);
+			SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(model);
 			// Responsive generation reads the responsive theme property; otherwise the plain
 			// "Theme" setting is used.
 			string propertyName = (promptInstance.IsGeneratingResponsive) ? ResponsiveWebThemeProperty.Instance.Name : "Theme";

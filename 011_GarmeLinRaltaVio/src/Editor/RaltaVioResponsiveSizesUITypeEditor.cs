@@ -8,12 +8,13 @@ namespace GarmeLin.RaltaVio.Editor {
   using Artech.Architecture.UI.Framework.Services;
   using Artech.Genexus.Common.CustomTypes;
   using Artech.Packages.Patterns.Objects;
-  using GarmeLin.WorkWithDevices.Custom;
+  using Artech.Packages.Patterns.WorkWithDevices.Custom;
   using Artech.Architecture.Common.Objects;
 
   using Artech.Common.Collections;
-  using GarmeLin.K2B.Common;
-  using GarmeLin.K2B.Common.Item;
+  using GarmeLin.SELDAZO.Common;
+  using GarmeLin.SELDAZO.Common.Item;
+  using GarmeLin.SELDAZO.Common.Helpers.Form;
   using GarmeLin.K2B.Common.Helpers.Form;
   using GarmeLin.RaltaVio.Helpers;
 
@@ -60,7 +61,7 @@ namespace GarmeLin.RaltaVio.Editor {
 
       // The result is always a new RaltaVioResponsiveSizes holding a copy of the values, never
       // the edited object itself.
-      GarmeLin.K2B.Common.CommonElements.RaltaVioResponsiveSizes type = new GarmeLin.K2B.Common.CommonElements.RaltaVioResponsiveSizes();
+      GarmeLin.SELDAZO.Common.CommonElements.RaltaVioResponsiveSizes type = new GarmeLin.SELDAZO.Common.CommonElements.RaltaVioResponsiveSizes();
       type.Values.Clear();
       // If value is not a ResponsiveSizes, the cast yields null and this throws.
       type.Values.AddRange((value as ResponsiveSizes).Values);

@@ -1,9 +1,9 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.RaltaVio.Editor
 {
@@ -16,7 +16,7 @@ namespace GarmeLin.RaltaVio.Editor
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			var model = ResolverHelper.GetModel(properties);
-			var settings = K2BGeneralSettings.GetK2BGeneralSettings(model);
+			var settings = SELDAZOGeneralSettings.Get(model);
 			value = settings.GetPropertyValue<string>("RecordCountCaption");
 			return true;
 		}
@@ -44,7 +44,7 @@ namespace GarmeLin.RaltaVio.Editor
 
 				if (responsiveLayout != null && responsiveLayout.HasRecordCountTextblock)
 				{
-					var settings = K2BGeneralSettings.GetK2BGeneralSettings(model);
+					var settings = SELDAZOGeneralSettings.Get(model);
 
 					return settings.GetPropertyValue<bool>("GenerateRecordCountTextblock");
 				}

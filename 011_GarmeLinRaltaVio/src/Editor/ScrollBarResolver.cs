@@ -1,13 +1,9 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts.MultiFile;
-using Jalnora.Genexus.Common.Parts.WWP;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.Helpers.Properties;
-using Jalnora.SELDAZO.Common.TransactionElements.Properties;
 using Jalnora.SELDAZO.ObjectDesigner.Resolvers;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers;
 using System.ComponentModel;

@@ -1,11 +1,11 @@
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Genexus.Common;
-using Jalnora.Udm.Framework;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Genexus.Common;
+using Artech.Udm.Framework;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Genexus.Common.Entities;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Genexus.Common.Entities;
+using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Resolvers;
 using GarmeLin.SELDAZO.Common.Helpers;
 

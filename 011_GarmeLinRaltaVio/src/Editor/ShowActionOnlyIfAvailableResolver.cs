@@ -1,6 +1,6 @@
 using Jalnora.SELDAZO.Common;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Common.Properties;
 using GarmeLin.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
 

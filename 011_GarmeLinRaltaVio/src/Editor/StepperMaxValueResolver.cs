@@ -1,8 +1,8 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Properties;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Resolvers;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using Artech.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.RaltaVio.Editor
 {

@@ -1,18 +1,15 @@
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Resolvers;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Resolvers;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.Common.EvoThemes;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Properties;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Properties;
 using GarmeLin.SELDAZO.Common.Helpers;
-using Jalnora.SELDAZO.Common.LayoutTemplates;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
-using Jalnora.Genexus.Common.Parts.WWP;
 using GarmeLin.RaltaVio.Helpers;
 using GarmeLin.SELDAZO.Common;
 

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using Artech.Common.Framework.Commands;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common;
 using Artech.Packages.Patterns;
 using LanviRa.Resources;
-using K2BPackagesEditorsUI.Helpers;
 using Artech.Genexus.Common;
-using LanviRa.Utils.UISecurity;
 
 
 namespace GarmeLin.RaltaVio.Helpers.Item

@@ -2,23 +2,17 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Location;
-using Jalnora.Common.Properties.WorkWithDevices.Theme;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Common.Diagnostics;
+using Artech.Common.Location;
+using Artech.Genexus.Common.Helpers;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.Enums;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
-using GarmeLin.RaltaVio.CommonElements;
-using GarmeLin.RaltaVio.Sections.FormSection;
-using GarmeLin.WorkWithDevices.Common.Generation;
-using GarmeLin.WorkWithDevices.Objects.Theme.Helpers;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils.Helpers;
 
@@ -104,7 +98,7 @@ namespace GarmeLin.RaltaVio.Helpers.ObjectLayout
 			{
 				if (promptLayout.LayoutObject == null)
 				{
-					throw new Jalnora.Packages.Patterns.PatternApplicationException(Messages.PromptLayoutObjectNotFoundExceptionMessage);
+					throw new Artech.Packages.Patterns.PatternApplicationException(Messages.PromptLayoutObjectNotFoundExceptionMessage);
 				}
 
 				if (layout.Layout.Key == promptLayout.LayoutObject.Key)
@@ -118,7 +112,7 @@ namespace GarmeLin.RaltaVio.Helpers.ObjectLayout
 
 		protected override void ReplaceFirstChildContent(IK2BInstance instance, IReplaceObjectLayoutObject replaceWebFormObject, XmlDocument xmlDocumentForm, LayoutObject layout)
 		{
-			Jalnora.Genexus.Common.Objects.WebPanel workingObject = layout.Layout;
+			Artech.Genexus.Common.Objects.WebPanel workingObject = layout.Layout;
 			PromptElement promptElement = replaceWebFormObject as PromptElement;
 
 			// Adds PgmDescriptor table content
@@ -187,7 +181,7 @@ namespace GarmeLin.RaltaVio.Helpers.ObjectLayout
 			UpdateConditionalConfirm(instance, xmlDocumentForm, workingObject, promptElement);
 		}
 
-		private void UpdateConditionalConfirm(IK2BInstance instance, XmlDocument xmlDocumentForm, Jalnora.Genexus.Common.Objects.WebPanel layoutObject, PromptElement promptElement)
+		private void UpdateConditionalConfirm(IK2BInstance instance, XmlDocument xmlDocumentForm, Artech.Genexus.Common.Objects.WebPanel layoutObject, PromptElement promptElement)
 		{
 			String conditionalConfirm = ConditionalConfirmContent(instance, promptElement);
 

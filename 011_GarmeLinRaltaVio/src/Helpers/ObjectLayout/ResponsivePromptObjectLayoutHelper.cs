@@ -1,29 +1,24 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Errors;
-using Jalnora.Common.Helpers.Languages;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Common.Location;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Diagnostics;
+using Artech.Common.Framework.Commands;
+using Artech.Common.Helpers;
+using Artech.Common.Helpers.Structure;
+using Artech.Common.Location;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
-using Jalnora.SELDAZO.Common.Properties;
-using Jalnora.SELDAZO.Common.SettingInterfaces;
-using Jalnora.Packages.Patterns;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.CommonElements.RecordCounter;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using Artech.Packages.Patterns;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.RaltaVio;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils.Helpers;
 using System;
@@ -136,7 +131,7 @@ namespace GarmeLin.RaltaVio.Helpers.ObjectLayout
                     UrlPosition urlPos = new UrlPosition("http://docs.example/wiki/servlet/hwikibypageid?20957", Messages.HowToSolveThisProblem);
                     OutputError outputMessage = new OutputError(String.Format(Messages.UpdateLayoutToUseConfirmAction, layoutObject.Name), MessageLevel.Error, new IPosition[] { urlPos });
                     messages.Add(outputMessage);
-                    Jalnora.Architecture.Common.Services.CommonServices.Output.AddAll(messages, false);
+                    Artech.Architecture.Common.Services.CommonServices.Output.AddAll(messages, false);
                     StringBuilder sb = new StringBuilder();
                     sb.Append(WebLayoutHelper.BeginTableRow());
                     sb.Append(WebLayoutHelper.BeginTableCell());
@@ -386,7 +381,7 @@ namespace GarmeLin.RaltaVio.Helpers.ObjectLayout
         private XmlNode AbstractPagingContent(PromptElement promptElement, XmlDocument xmlDocumentForm)
         {
             string content = null;
-            K2BGeneralSettings k2BGeneralSettings = K2BGeneralSettings.Get(promptElement.Instance.Model);
+            SELDAZOGeneralSettings k2BGeneralSettings = SELDAZOGeneralSettings.Get(promptElement.Instance.Model);
             // With paging on, the UseNewPagination general setting picks the pagination bar over
             // the plain pagination markup. With paging off, content stays null and the paging
             // container is removed.
