@@ -304,7 +304,7 @@ namespace GarmeLin.RaltaVio
             return null;
         }
 
-        public override IK2BInstance GetSELDAZOInstance()
+        public override IK2BInstance GetK2BInstance()
         {
             return this.Instance;
         }

@@ -18,7 +18,7 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.Resolvers;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 
@@ -1021,7 +1021,7 @@ namespace GarmeLin.RaltaVio
             return ContextualHelpValue;
         }
 
-        public override Jalnora.SELDAZO.Common.CommonLink GetLink()
+        public override GarmeLin.SELDAZO.Common.CommonElements.CommonLink GetLink()
         {
             return ILink;
         }
@@ -1264,7 +1264,7 @@ namespace GarmeLin.RaltaVio
         /// <summary>
         /// Exposes the children under the base-class types used by the shared generators.
         /// </summary>
-        public Jalnora.SELDAZO.Common.CommonLink ILink
+        public GarmeLin.SELDAZO.Common.CommonElements.CommonLink ILink
         {
             get { return this.Link; }
         }

@@ -4,10 +4,9 @@ using System.Linq;
 using Artech.Common.Collections;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.Helpers.Actions;
 
 namespace GarmeLin.RaltaVio
 {

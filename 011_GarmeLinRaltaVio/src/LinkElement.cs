@@ -6,8 +6,8 @@ using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
-using Artech.Packages.Patterns.Attributes;
 using GarmeLin.SELDAZO.Common;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 
 namespace GarmeLin.RaltaVio

@@ -16,7 +16,6 @@ using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.CommonElements;
 using LanviRa.Resources;
 using LanviRa.Utils.PropertiesDefinition;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;

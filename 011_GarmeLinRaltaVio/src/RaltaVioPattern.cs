@@ -19,7 +19,7 @@ namespace GarmeLin.RaltaVio
         /// looked up by that Guid.
         /// </summary>
         public static Guid Id { get { return SELDAZOPattern.Prompt.Guid; } }
-        public static Artech.Packages.Patterns.Definition.PatternDefinition Definition
+        public static Artech.Packages.Patterns.PatternDefinition Definition
         {
             get
             {

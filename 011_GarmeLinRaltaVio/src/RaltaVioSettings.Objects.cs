@@ -7,7 +7,6 @@ using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Wizards;
 using Artech.Genexus.Common;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Helpers.Structure;

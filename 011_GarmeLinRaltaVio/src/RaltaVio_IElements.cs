@@ -21,17 +21,10 @@ using Artech.Genexus.Common.Properties;
 using Artech.Genexus.Common.CustomTypes;
 
 using Artech.Packages.Patterns.Specification;
-using Artech.Packages.Patterns.Executable;
-using Artech.Packages.Patterns.Recognizer;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Methodology;
-using Artech.Packages.Patterns.Recognizer.Editor;
-using Artech.Packages.Patterns.Methodology.Context;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Packages.Patterns.WorkWithDevices.Objects;
-using Artech.Packages.Patterns.Editors;
-using Artech.Packages.Patterns.GenExecution.Properties.Objects;
 using LanviRa.Utils.PropertiesDefinition;
 using System.Drawing;
 using GarmeLin.RaltaVio;

@@ -8,12 +8,10 @@ using Artech.Genexus.Common.Parts.WebForm;
 using Artech.Genexus.Common.Entities;
 
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.ObjectCategory;
 using Artech.Packages.Patterns.Custom;
 using Artech.Genexus.Common.Types;
 using Artech.Architecture.UI.Framework;
 using Artech.Architecture.Common.Objects;
-using Artech.Packages.Patterns.Conditions;
 using Artech.Common.Exceptions;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Helpers;

@@ -7,7 +7,6 @@ using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
-using Artech.Packages.Patterns.WebUIs;
 using System.Collections.Generic;
 using System.Globalization;
 

@@ -15,9 +15,11 @@ using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework.References;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.K2B.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 
 namespace GarmeLin.RaltaVio
 {

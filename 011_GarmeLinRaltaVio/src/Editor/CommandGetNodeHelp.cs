@@ -14,6 +14,9 @@ namespace GarmeLin.RaltaVio.Editor
     /// </summary>
     class CommandGetNodeHelp : PatternEditorCommand
     {
+        // The constructor RaltaVioEditorHelper calls was in no file.
+        public CommandGetNodeHelp(PatternInstanceElement onElement) : base(onElement) { }
+
         public override string Text
         {
             get { return Messages.CmdGetNodeHelp; }

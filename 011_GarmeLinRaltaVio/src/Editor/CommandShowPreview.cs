@@ -12,6 +12,12 @@ namespace GarmeLin.RaltaVio.Editor
 {
 	internal class CommandShowPreview : PatternEditorCommand
 	{
+		// The element types and constructor were in no file (written as in 012's CommandShowPreview): the preview
+		// shows the prompt's web form.
+		private readonly string[] supportedElements = new string[] { "Prompt" };
+
+		public CommandShowPreview(PatternInstanceElement onElement) : base(onElement) { }
+
 		public override string Text { get => "Show Preview"; }
 
 		public override void Exec(CommandData cmdData)

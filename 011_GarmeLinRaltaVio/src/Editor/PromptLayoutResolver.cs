@@ -2,7 +2,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Win;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers;
 

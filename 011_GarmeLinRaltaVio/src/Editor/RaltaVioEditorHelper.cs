@@ -12,7 +12,6 @@ namespace GarmeLin.RaltaVio.Editor {
   using GarmeLin.SELDAZO.Common;
   using Artech.Architecture.Common.Objects;
   using GarmeLin.SELDAZO.Common.PropertyDefinitions;
-  using GarmeLin.K2B.Common.PropertyDefinitions;
   using GarmeLin.SELDAZO.Common.Helpers;
   using LanviRa.Utils.UI.Icons;
 

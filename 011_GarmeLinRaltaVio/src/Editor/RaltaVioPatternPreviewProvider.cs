@@ -15,6 +15,18 @@ namespace GarmeLin.RaltaVio.Editor
 {
     public partial class RaltaVioPatternPreviewProvider : PatternPreviewProvider
     {
+		// The fields and constructor were in no file (written as in 012's ValriRexPatternPreviewProvider).
+		private readonly PatternInstanceElement m_element;
+		private readonly EntityKey m_instanceKey;
+
+		public RaltaVioPatternPreviewProvider(PatternInstanceElement element)
+			: base(element.Instance.Model)
+		{
+			m_element = element;
+			m_instanceKey = element.Instance.Key;
+			GetPatternInstance().PatternPart.InstanceChanged += PatternPart_InstanceChanged;
+		}
+
 		private void PatternPart_InstanceChanged(object sender, InstanceChangedEventArgs e)
         {
 			this.InstanceChanged();

@@ -15,7 +15,6 @@ namespace GarmeLin.RaltaVio.Editor {
   using GarmeLin.SELDAZO.Common;
   using GarmeLin.SELDAZO.Common.Item;
   using GarmeLin.SELDAZO.Common.Helpers.Form;
-  using GarmeLin.K2B.Common.Helpers.Form;
   using GarmeLin.RaltaVio.Helpers;
 
   /// <summary>

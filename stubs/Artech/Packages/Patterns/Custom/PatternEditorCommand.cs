@@ -14,5 +14,8 @@ namespace Artech.Packages.Patterns.Custom
         public PatternInstanceElement BaseElement { get; }
         public abstract string Text { get; }
         public abstract void Exec(CommandData cmdData);
+
+        /// <summary>Offers the command enabled; a command narrows this for its element.</summary>
+        public virtual void Query(CommandData cmdData, CommandStatus status) => status.Enable(true);
     }
 }

@@ -7,9 +7,10 @@ namespace Artech.Packages.Patterns.Custom
 {
     public class PatternInstanceVersionAdapter : IPatternVersionAdapter
     {
-        public virtual bool ConvertBeforeRead(PatternBaseData settings, XmlDocument document, Version fromVersion, Version toVersion) => false;
-        public virtual bool ConvertAfterRead(PatternInstance instance, XmlDocument rawData, Version fromVersion, Version toVersion) => false;
+        protected virtual bool ConvertBeforeRead(PatternBaseData settings, XmlDocument document, Version fromVersion, Version toVersion) => false;
+        protected virtual bool ConvertAfterRead(PatternInstance instance, XmlDocument rawData, Version fromVersion, Version toVersion) => false;
 
+        bool IPatternVersionAdapter.ConvertBeforeRead(PatternBaseData data, XmlDocument document, Version fromVersion, Version toVersion) => ConvertBeforeRead(data, document, fromVersion, toVersion);
         bool IPatternVersionAdapter.ConvertAfterRead(PatternBaseData data, XmlDocument rawData, Version fromVersion, Version toVersion) => ConvertAfterRead((PatternInstance)data, rawData, fromVersion, toVersion);
     }
 }
