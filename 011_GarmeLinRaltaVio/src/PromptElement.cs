@@ -373,6 +373,9 @@ namespace GarmeLin.RaltaVio
 
 		}
 
+		// IForm asks for the layout object under this name (PromptElement.LayoutObject is the stored web panel).
+		LayoutObject IForm.LayoutObject => GetLayoutObject();
+
 		public LayoutObject GetLayoutObject()
 		{
 			KBObjectReference KBObjReference = null;
