@@ -5,7 +5,6 @@ using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.RaltaVio.Resources;
-using GarmeLin.WorkWithDevices.Objects.WizardNodes;
 
 namespace GarmeLin.RaltaVio.Editor
 {
@@ -15,6 +14,9 @@ namespace GarmeLin.RaltaVio.Editor
     /// </summary>
     class CommandGetNodeHelp : PatternEditorCommand
     {
+        // The constructor RaltaVioEditorHelper calls was in no file.
+        public CommandGetNodeHelp(PatternInstanceElement onElement) : base(onElement) { }
+
         public override string Text
         {
             get { return Messages.CmdGetNodeHelp; }
