@@ -7,7 +7,7 @@ using Jalnora.SELDAZO.Common;
 using System.Globalization;
 
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Common.Diagnostics;
 
 namespace GarmeLin.ValriRex

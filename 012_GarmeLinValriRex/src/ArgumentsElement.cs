@@ -7,7 +7,7 @@ using Jalnora.SELDAZO.Common;
 using Artech.Common.Collections;
 
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Common.Diagnostics;
 
 namespace GarmeLin.ValriRex
@@ -23,7 +23,7 @@ namespace GarmeLin.ValriRex
         protected string m_ElementName;
 		private string m_Hidden;
 		private bool m_IsHiddenDefault;
-		private Jalnora.Common.Collections.BaseCollection<ArgumentElement> m_Arguments;
+		private Artech.Common.Collections.BaseCollection<ArgumentElement> m_Arguments;
 		private IValriRexInstanceElement m_Parent;
 		private string m_InternalPath;
 
@@ -37,7 +37,7 @@ namespace GarmeLin.ValriRex
             m_ElementName = "<Unknown>";
 			m_Hidden = "";
 			m_IsHiddenDefault = true;
-			m_Arguments = new Jalnora.Common.Collections.BaseCollection<ArgumentElement>();
+			m_Arguments = new Artech.Common.Collections.BaseCollection<ArgumentElement>();
 			// Subscribing here, on the collection itself, sets the parent for any add path:
 			// AddArgument, LoadFrom and Clone.
 			m_Arguments.ItemAdded += new EventHandler<CollectionItemEventArgs<ArgumentElement>>(Arguments_ItemAdded);
@@ -140,7 +140,7 @@ namespace GarmeLin.ValriRex
 			return item;
 		}
 
-		void Arguments_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<ArgumentElement> e)
+		void Arguments_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<ArgumentElement> e)
 		{
 			e.Data.Parent = this;
 		}

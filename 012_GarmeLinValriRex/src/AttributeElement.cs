@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
-using Artech.Common.Framework.Actions;
 using Artech.Common.Helpers;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
@@ -10,28 +9,23 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
-using Artech.Genexus.Common.Properties.ATT;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.ValriRex.Actions;
-using GarmeLin.ValriRex.DAs;
-using GarmeLin.ValriRex.Descriptors;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.ValriRex.Editor;
 using GarmeLin.ValriRex.Helpers;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Artech.Genexus.Common.Tables;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Microsoft.CSharp;
 using Jalnora.SELDAZO.Common.Resolvers;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Item;
 using System;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using System.Text;
 
 namespace GarmeLin.ValriRex
@@ -188,7 +182,7 @@ namespace GarmeLin.ValriRex
 		/// </summary>
 		private object GetClassPropertyName()
 		{
-			return (this.GetControlInfo()?.ControlType == Jalnora.Genexus.Common.eFormControlType.DataViewer) ? "AttributeClass" : "Class";
+			return (this.GetControlInfo()?.ControlType == Artech.Genexus.Common.eFormControlType.DataViewer) ? "AttributeClass" : "Class";
 		}
 
 		/// <summary>
@@ -276,8 +270,8 @@ namespace GarmeLin.ValriRex
 			{
 				// This assumes the model's PROMPT_IMAGE property resolves to an Image; if it does
 				// not, image is null and image.Key throws.
-				Jalnora.Genexus.Common.Objects.Image image = ((KBObjectReference)((PropertiesObject)this.Instance.Model).GetPropertyValue<LocalizableImageReference>("PROMPT_IMAGE")).GetKBObject(this.Instance.Model) as Jalnora.Genexus.Common.Objects.Image;
-		        string imageDescriptionToRender = Jalnora.Genexus.Common.Helpers.WebForm.Image("ImagePrompt" + this.AttributeName, 
+				Artech.Genexus.Common.Objects.Image image = ((KBObjectReference)((PropertiesObject)this.Instance.Model).GetPropertyValue<LocalizableImageReference>("PROMPT_IMAGE")).GetKBObject(this.Instance.Model) as Artech.Genexus.Common.Objects.Image;
+		        string imageDescriptionToRender = Artech.Genexus.Common.Helpers.WebForm.Image("ImagePrompt" + this.AttributeName, 
 		                                                                                       "gx-prompt Image", 
 		                                                                                       image.Key.ToString());
 		        string htmlAttribute = null;
@@ -291,17 +285,17 @@ namespace GarmeLin.ValriRex
 					var htmlBuilder = new StringBuilder();
 		            if(!string.IsNullOrEmpty(this.GetLeftText()))
 		            {
-			            htmlBuilder.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(CommonAttribute.GetLeftTextControlId(controlName),
+			            htmlBuilder.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(CommonAttribute.GetLeftTextControlId(controlName),
 		                                                                          CommonAttribute.GetLeftTextClasses(itemHelper, this), 
 		                                                                          this.GetLeftText()));
 		            }
 		            
-		            htmlBuilder.Append(Jalnora.Genexus.Common.Helpers.WebForm.Attribute(this.GetAttributeName(), htmlAttribute, null, toPropagate));
+		            htmlBuilder.Append(Artech.Genexus.Common.Helpers.WebForm.Attribute(this.GetAttributeName(), htmlAttribute, null, toPropagate));
 					htmlBuilder.Append(imageDescriptionToRender );
 
 		            if(!string.IsNullOrEmpty(this.GetRightText()))
 		            {
-			            htmlBuilder.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(CommonAttribute.GetRightTextControlId(controlName),
+			            htmlBuilder.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(CommonAttribute.GetRightTextControlId(controlName),
 		                                                                          CommonAttribute.GetRightTextClasses(itemHelper, this), 
 		                                                                          this.GetRightText()));
 		            }
@@ -311,7 +305,7 @@ namespace GarmeLin.ValriRex
 		        
 				// With no left or right text, the result is just the attribute followed by the
 				// image.
-				return Jalnora.Genexus.Common.Helpers.WebForm.Attribute(this.GetAttributeName(), htmlAttribute, null, toPropagate)+imageDescriptionToRender;
+				return Artech.Genexus.Common.Helpers.WebForm.Attribute(this.GetAttributeName(), htmlAttribute, null, toPropagate)+imageDescriptionToRender;
 			}
 			return base.HtmlValue(properties);
 		}

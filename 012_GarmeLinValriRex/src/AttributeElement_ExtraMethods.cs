@@ -1,24 +1,18 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Artech.Genexus.Common.Helpers.Theme_Next;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Descriptors;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.ValriRex.DAs;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.ValriRex.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common;
 using Artech.Genexus.Common.Properties;
 using GarmeLin.ValriRex.Editor;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Helpers.Table;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using Artech.Packages.Patterns.Objects;
 using Artech.Genexus.Common.Helpers;
-using Artech.Genexus.Common.Properties.ATT;
-using Artech.Genexus.Common.Layout;
 
 namespace GarmeLin.ValriRex
 {
@@ -34,19 +28,19 @@ namespace GarmeLin.ValriRex
 			if(!this.IsRequired())
 			{
 				string standardDescriptionThemeClass = this.GetIGetItemHelper().GetItemHelper(this).StandardDescriptionThemeClass(new Dictionary<string, object>(), this);
-				return Jalnora.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock" + this.GetAttributeName(),
-				                                                        GarmeLin.K2B.Common.Helper.MergeProperty(this.GetDescriptionThemeClass(), standardDescriptionThemeClass),
+				return Artech.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock" + this.GetAttributeName(),
+				                                                        GarmeLin.SELDAZO.Common.Helper.MergeProperty(this.GetDescriptionThemeClass(), standardDescriptionThemeClass),
 				                                                        this.GetDescription(),
 				                                                        properties);
 			}
 
 			var htmlBuilder = new StringBuilder();
-			htmlBuilder.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock(this.GetRequiredTextBlockControlId(), this.GetRequiredSymbolThemeClass(), this.GetRequiredSymbol(), properties));
+			htmlBuilder.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock(this.GetRequiredTextBlockControlId(), this.GetRequiredSymbolThemeClass(), this.GetRequiredSymbol(), properties));
 			if(!string.IsNullOrEmpty(this.Description))
 			{
 				string requiredDescriptionThemeClass = this.GetIGetItemHelper().GetItemHelper(this).RequiredDescriptionThemeClass(new Dictionary<string, object>(), this);
-				htmlBuilder.Append(Jalnora.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock" + this.GetAttributeName(),
-				                                                                    GarmeLin.K2B.Common.Helper.MergeProperty(this.GetDescriptionThemeClass(), requiredDescriptionThemeClass),
+				htmlBuilder.Append(Artech.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock" + this.GetAttributeName(),
+				                                                                    GarmeLin.SELDAZO.Common.Helper.MergeProperty(this.GetDescriptionThemeClass(), requiredDescriptionThemeClass),
 				                                                                    this.GetDescription(),
 				                                                                    properties));
 			}
@@ -56,7 +50,7 @@ namespace GarmeLin.ValriRex
 		protected override string GetRequiredSymbolThemeClass()
 		{
 			string requiredSymbolThemeClass = this.GetIGetItemHelper().GetItemHelper(this).RequiredSymbolThemeClass(new Dictionary<string, object>(), this);
-			return GarmeLin.K2B.Common.Helper.MergeProperty(this.GetDescriptionThemeClass(), requiredSymbolThemeClass);
+			return GarmeLin.SELDAZO.Common.Helper.MergeProperty(this.GetDescriptionThemeClass(), requiredSymbolThemeClass);
 		}
 
 		protected override string GetRequiredSymbol()

@@ -4,26 +4,18 @@ using Artech.Common.Helpers;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.ValriRex.DAs;
-using GarmeLin.ValriRex.Descriptors;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
-using Artech.Genexus.Common.Properties.ATT;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common.ControlInfo;
-using GarmeLin.K2B.Common.Item;
-using Artech.Genexus.Common.Layout;
-using Artech.Packages.Editors.Theme;
+using GarmeLin.SELDAZO.Common.Item;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Artech.Genexus.Common.Helpers.Theme_Next;
 using GarmeLin.ValriRex.Editor;
-using GarmeLin.ValriRex.Helpers.CommonTransaction;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.ValriRex.Helpers;
 using GxProperties = Artech.Genexus.Common.Properties;
 
@@ -36,7 +28,7 @@ namespace GarmeLin.ValriRex
 			return string.Format(CultureInfo.CurrentCulture, "{0}", this.AttributeName);
 		}
 
-		public override Jalnora.Genexus.Common.Objects.Attribute GetAttribute()
+		public override Artech.Genexus.Common.Objects.Attribute GetAttribute()
 		{
 			return this.Attribute;
 		}
@@ -46,7 +38,7 @@ namespace GarmeLin.ValriRex
 			return this.AttributeName;
 		}
 
-		protected override string GetAttributeName(Jalnora.Architecture.Common.Objects.KBModel model)
+		protected override string GetAttributeName(Artech.Architecture.Common.Objects.KBModel model)
 		{
 			// Reads the name straight from the reference for the given model, bypassing the cached
 			// Attribute. It throws when no reference is set.

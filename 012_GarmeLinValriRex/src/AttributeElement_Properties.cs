@@ -8,10 +8,8 @@ using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.ValriRex.DAs;
-using GarmeLin.ValriRex.Descriptors;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common;
@@ -20,7 +18,7 @@ using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.ValriRex.Editor;
 using Artech.Genexus.Common.Helpers;
 
@@ -35,7 +33,7 @@ namespace GarmeLin.ValriRex
 		/// flag, and SaveTo writes only settings whose flag is false.
 		/// </summary>
 		protected string m_ElementName;
-		private Jalnora.Genexus.Common.Objects.Attribute m_Attribute;
+		private Artech.Genexus.Common.Objects.Attribute m_Attribute;
 		private KBObjectReference m_AttributeReference;
 		private bool m_IsAttributeDefault;
 		private string m_Description;
@@ -111,7 +109,7 @@ namespace GarmeLin.ValriRex
 			Initialize();
 		}
 
-		public AttributeElement(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public AttributeElement(Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			Initialize();
 			this.Attribute = attribute;
@@ -253,13 +251,13 @@ namespace GarmeLin.ValriRex
 		/// only the reference is set until the first read, which needs Instance and therefore
 		/// Parent.
 		/// </summary>
-		public Jalnora.Genexus.Common.Objects.Attribute Attribute
+		public Artech.Genexus.Common.Objects.Attribute Attribute
 		{
 			get
 			{
 				if(m_Attribute == null && this.m_AttributeReference != null)
 				{
-					this.m_Attribute = (Jalnora.Genexus.Common.Objects.Attribute)this.m_AttributeReference.GetKBObject(this.Instance.Model);
+					this.m_Attribute = (Artech.Genexus.Common.Objects.Attribute)this.m_AttributeReference.GetKBObject(this.Instance.Model);
 				}
 				return this.m_Attribute;
 			}
@@ -776,7 +774,7 @@ namespace GarmeLin.ValriRex
 
 			// The value is read under "attributeReference" but its default flag is read under
 			// "attribute". The same name pair appears in SaveTo.
-			this.m_AttributeReference = element.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("attributeReference");
+			this.m_AttributeReference = element.Attributes.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("attributeReference");
 			this.m_IsAttributeDefault = element.Attributes.IsPropertyDefault("attribute");
 			
 			this.m_Description = element.Attributes.GetPropertyValue<string>("description");

@@ -1,11 +1,12 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using System;
 using System.Collections.Generic;
 namespace GarmeLin.ValriRex {
@@ -65,7 +66,7 @@ namespace GarmeLin.ValriRex {
 		public override Jalnora.SELDAZO.Common.HorizontalScrollEnum GetHorizontalScroll() {
 			return Jalnora.SELDAZO.Common.HorizontalScrollEnum.NoHorizontalScroll;
 		}
-		public override Jalnora.Genexus.Common.CustomTypes.UniqueType GetUnique() {
+		public override Artech.Genexus.Common.CustomTypes.UniqueType GetUnique() {
 			return null;
 		}
 		public override bool GetAllowRuntimeColumnSelection() {
@@ -314,7 +315,7 @@ namespace GarmeLin.ValriRex {
 			m_Items.Add(attribute);
 			return attribute;
 		}
-		public AttributeElement AddAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute) {
+		public AttributeElement AddAttribute(Artech.Genexus.Common.Objects.Attribute attribute) {
 			AttributeElement attributeElement = new AttributeElement(attribute);
 			m_Items.Add(attributeElement);
 			return attributeElement;
@@ -322,7 +323,7 @@ namespace GarmeLin.ValriRex {
 		/// <summary>
 		/// Compares the objects by reference through the KBObject cast, not by name.
 		/// </summary>
-		public AttributeElement FindAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute) {
+		public AttributeElement FindAttribute(Artech.Genexus.Common.Objects.Attribute attribute) {
 			return Attributes.Find(delegate(AttributeElement attributeElement) {
 				return (KBObject)attributeElement.Attribute == (KBObject)attribute;
 			});

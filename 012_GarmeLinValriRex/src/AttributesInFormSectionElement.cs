@@ -8,8 +8,9 @@ using Artech.Common.Collections;
 
 using Artech.Packages.Patterns.Objects;
 
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
@@ -550,7 +551,7 @@ namespace GarmeLin.ValriRex
             return item;
         }
 
-        public AttributeElement AddAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+        public AttributeElement AddAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
         {
             AttributeElement item = new AttributeElement(attribute);
             m_Items.Add(item);
@@ -560,7 +561,7 @@ namespace GarmeLin.ValriRex
         /// <summary>
         /// Compares the attribute by reference and returns the first match, or null.
         /// </summary>
-        public AttributeElement FindAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+        public AttributeElement FindAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
         {
             return Attributes.Find(delegate(AttributeElement attributeElement)
             { return attributeElement.Attribute == attribute; });
@@ -742,7 +743,7 @@ namespace GarmeLin.ValriRex
             else if (e.Data is TextblockElement)
                 ((TextblockElement)e.Data).Parent = this;
             else
-                throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
+                throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
         }
 
         #endregion
@@ -1124,6 +1125,6 @@ namespace GarmeLin.ValriRex
 
 
 
-        private Jalnora.Common.Collections.BaseCollection<IValriRexInstanceElement> m_Items;
+        private Artech.Common.Collections.BaseCollection<IValriRexInstanceElement> m_Items;
     }
 }

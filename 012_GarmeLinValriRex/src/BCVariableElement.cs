@@ -1,27 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.Item;
 using Artech.Architecture.Common.Objects;
 using Artech.Udm.Framework;
-using Artech.Common.Framework.Actions;
 using Artech.Common;
 using System.Xml.XPath;
 using System.Xml.Serialization;
 using Artech.Common.Framework;
-using Artech.Common.Util;
 using Artech.Common.Framework.Commands;
-using Artech.Packages.Patterns.WorkWithDevices.PatternManipulation;
 using Artech.Genexus.Common;
 using Artech.Common.Diagnostics;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.WorkWithDevices.Utilities;
-using Artech.Packages.Patterns.WorkWithDevices.Integration;
-using Artech.Common.Errors;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Properties;
 using Artech.Common.Collections;
@@ -37,10 +32,9 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Pills;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
-using Artech.Packages.Patterns.WorkWithDevices.WebForm;
 using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using System.Linq;
 using SuggestDisplayMode = Artech.Packages.Patterns.WorkWithDevices.WebForm.SuggestDisplayMode;
 
@@ -230,12 +224,12 @@ namespace GarmeLin.ValriRex
 
 		public string GetRightTextTheme()
 		{
-			return GarmeLin.K2B.Common.CommonElements.CommonAttribute.GetRightTextClasses(GetIGetItemHelper().GetItemHelper(this), this);
+			return GarmeLin.SELDAZO.Common.CommonElements.CommonAttribute.GetRightTextClasses(GetIGetItemHelper().GetItemHelper(this), this);
 		}
 
 		public string GetLeftTextTheme()
 		{
-			return GarmeLin.K2B.Common.CommonElements.CommonAttribute.GetLeftTextClasses(GetIGetItemHelper().GetItemHelper(this), this);
+			return GarmeLin.SELDAZO.Common.CommonElements.CommonAttribute.GetLeftTextClasses(GetIGetItemHelper().GetItemHelper(this), this);
 		}
 
 		public Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue DescriptionLayout()
@@ -344,7 +338,7 @@ namespace GarmeLin.ValriRex
 			return WebLayoutHelper.Variable(bcVariableName, themeClass, ((IBaseItem)this).GetDescription(), null, intProp);
 		}
 
-		private void GetPropertiesAndThemeForControl(Patterns.K2B.Common.Item.ITabularSectionThemeHelper itemHelper, Dictionary<string, object> properties, out string themeClass, out Dictionary<string, object> intProp)
+		private void GetPropertiesAndThemeForControl(GarmeLin.SELDAZO.Common.Item.ITabularSectionThemeHelper itemHelper, Dictionary<string, object> properties, out string themeClass, out Dictionary<string, object> intProp)
 		{
 			// Works on a copy, so the caller's dictionary is never modified by anything this
 			// method adds or removes.
@@ -379,7 +373,7 @@ namespace GarmeLin.ValriRex
                 // The entries added with Add, which are GxFormat, alt, inviteMessage and
                 // MaxTextNumberLines, must not already be present in the caller's properties.
                 // Dictionary.Add throws ArgumentException on a duplicate key.
-                intProp.Add("GxFormat", System.Array.IndexOf(GarmeLin.K2B.Common.Helper.ItemHelper.FormatValues, GetFormat()));
+                intProp.Add("GxFormat", System.Array.IndexOf(GarmeLin.SELDAZO.Common.Helper.ItemHelper.FormatValues, GetFormat()));
             }
 
 			if (((IBaseItem)this).GetControlInfo() != null)
@@ -969,7 +963,7 @@ namespace GarmeLin.ValriRex
 		/// Loads the current object with the parameters stored in the supplied <see cref="PatternInstanceElement"/>.
 		/// </summary>
 		/// <param name="element">A reference to the <see cref="PatternInstanceElement"/> to load from.</param>
-		internal void LoadFrom(Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			InternalPath = element.InternalPath;
 			if (element == null)
@@ -1024,7 +1018,7 @@ namespace GarmeLin.ValriRex
 			m_IsDescriptionThemeClassDefault = element.Attributes.IsPropertyDefault("descriptionThemeClass");
 			// Only a child named "controlInfo" is read, and every other child is ignored. If there
 			// are several, the last one wins.
-			foreach (Packages.Patterns.Objects.PatternInstanceElement childElement in element.Children)
+			foreach (Artech.Packages.Patterns.Objects.PatternInstanceElement childElement in element.Children)
 			{
 				switch (childElement.Name)
 				{
@@ -1045,11 +1039,11 @@ namespace GarmeLin.ValriRex
 		{
 			// Relative position and pill settings are read straight from the element's attributes.
 			// ConditionalPills is always reset to null.
-			ElementRelativePosition = GarmeLin.K2B.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
+			ElementRelativePosition = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
 			ConditionalPills = null;
-			PillProvider = GarmeLin.K2B.Common.PropertyDefinitions.Pills.PillProviderProperty.Instance.GetValue(element.Attributes);
-			PillProviderParameters = GarmeLin.K2B.Common.PropertyDefinitions.Pills.PillProviderParametersProperty.Instance.GetValue(element.Attributes);
-			ShowPillsOnly = GarmeLin.K2B.Common.PropertyDefinitions.Pills.ShowPillsOnlyProperty.Instance.GetValue(element.Attributes);
+			PillProvider = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.PillProviderProperty.Instance.GetValue(element.Attributes);
+			PillProviderParameters = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.PillProviderParametersProperty.Instance.GetValue(element.Attributes);
+			ShowPillsOnly = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.ShowPillsOnlyProperty.Instance.GetValue(element.Attributes);
 		}
 
 		#endregion
@@ -1062,7 +1056,7 @@ namespace GarmeLin.ValriRex
 		/// <param name="element">The <see cref="PatternInstanceElement"/> to save to.</param>
 		/// <exception cref="ArgumentNullException"><i>element</i> is null (<i>Nothing</i> in Visual Basic).</exception>
 		/// <exception cref="PatternInstanceException"><i>element.Type</i> is not "BCVariable".</exception>
-		internal void SaveTo(Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			if (element == null)
 			{
@@ -1103,7 +1097,7 @@ namespace GarmeLin.ValriRex
 			{
 				// A controlInfo child is written only when one exists. Loading an element without
 				// it leaves ControlInfo null.
-				Packages.Patterns.Objects.PatternInstanceElement controlInfoElement = element.Children.AddNewElement("controlInfo");
+				Artech.Packages.Patterns.Objects.PatternInstanceElement controlInfoElement = element.Children.AddNewElement("controlInfo");
 				m_ControlInfo.SaveTo(controlInfoElement);
 			}
 
@@ -1120,7 +1114,7 @@ namespace GarmeLin.ValriRex
 		/// <param name="attValue">The value of the attribute to save.</param>
 		/// <param name="isAttDefault">true if the attribute's value is the default one (the equivalent property has never been 
 		/// explicitly assigned a value); false otherwise.</param>
-		private void SaveAttribute(Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
+		private void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
 		{
 			// Nothing is written for a property still at its default or holding null. On load the
 			// attribute then reports its own default.

@@ -1,17 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Objects;
 using GarmeLin.SELDAZO.Common;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO;
 
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
-using GarmeLin.WorkWithDevices;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using Artech.Packages.Patterns.WorkWithDevices;
 
 namespace GarmeLin.ValriRex
 {

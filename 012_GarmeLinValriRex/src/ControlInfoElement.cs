@@ -9,9 +9,9 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
 
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Common.Diagnostics;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.ValriRex
 {
@@ -191,16 +191,16 @@ namespace GarmeLin.ValriRex
 		/// Only attribute, variable and form-section variable parents give a type; any other parent
 		/// yields null.
 		/// </summary>
-		public override Jalnora.Genexus.Common.ITypedObject GetTypedObject()
+		public override Artech.Genexus.Common.ITypedObject GetTypedObject()
 		{
 			if (this.Parent is AttributeElement)
-				return ((AttributeElement)this.Parent).Attribute as Jalnora.Genexus.Common.ITypedObject;
+				return ((AttributeElement)this.Parent).Attribute as Artech.Genexus.Common.ITypedObject;
 			
 			if (this.Parent is VariableElement)
-				return ((VariableElement)this.Parent).BasedOn as Jalnora.Genexus.Common.ITypedObject;
+				return ((VariableElement)this.Parent).BasedOn as Artech.Genexus.Common.ITypedObject;
 			
 			if (this.Parent is VariableInFormSectionElement)
-				return ((VariableInFormSectionElement)this.Parent).BasedOn as Jalnora.Genexus.Common.ITypedObject;
+				return ((VariableInFormSectionElement)this.Parent).BasedOn as Artech.Genexus.Common.ITypedObject;
 
             return null;
 		}

@@ -1,5 +1,4 @@
-using Jalnora.Architecture.Common.Storages;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using System;
 using System.Collections.Generic;
 using System.Linq;

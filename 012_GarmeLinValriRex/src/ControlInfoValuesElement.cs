@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Collections;
-using Artech.Architecture.Common.Entities;
 using Artech.Common.Collections;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
-using Artech.Common.Helpers.Tree;
 using Artech.Common.Helpers;
 using Artech.Common.Properties;
 namespace GarmeLin.ValriRex

@@ -6,8 +6,8 @@ using Artech.Common.Properties;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.ValriRex

@@ -11,7 +11,7 @@ namespace GarmeLin.ValriRex
 	/// <summary>
 	/// Represents a free style level pattern instance element.
 	/// </summary>
-	public partial class LevelFreeStyleElement : IEnumerable<IValriRexInstanceElement>, IValriRexInstanceElement, GarmeLin.K2B.Common.IK2BInstanceElement
+	public partial class LevelFreeStyleElement : IEnumerable<IValriRexInstanceElement>, IValriRexInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement
 	{
         // Member variables
 		protected string m_ElementName;
@@ -60,11 +60,11 @@ namespace GarmeLin.ValriRex
             get { return Parent.Instance; }
         }
 
-        GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance
+        GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance
         {
             // Unlike the public Instance, this interface version yields null when there is no
             // parent.
-            get { return ((GarmeLin.K2B.Common.IK2BInstanceElement)Parent)?.Instance; }
+            get { return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)Parent)?.Instance; }
         }
 
         public TData GetInstance<TData>() where TData : class
@@ -85,12 +85,12 @@ namespace GarmeLin.ValriRex
             get { return Parent; }
         }
 
-        GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+        GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
         {
             get { return Parent; }
         }
 
-        GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+        GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
         {
             return Clone();
         }
@@ -454,7 +454,7 @@ namespace GarmeLin.ValriRex
             }
             else
             {
-                throw new Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
+                throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
             }
         }
 
@@ -489,7 +489,7 @@ namespace GarmeLin.ValriRex
             // Type comparison is ordinal and case-sensitive.
             if (!string.Equals(element.Type, "LevelFreeStyle"))
             {
-                throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "LevelFreeStyle"));
+                throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "LevelFreeStyle"));
             }
 
             // Runs only after the type checks pass, so a rejected element leaves existing children
@@ -570,7 +570,7 @@ namespace GarmeLin.ValriRex
 
             if (!string.Equals(element.Type, "LevelFreeStyle"))
             {
-                throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "LevelFreeStyle"));
+                throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "LevelFreeStyle"));
             }
 
             // Clears the target first, so the saved element reflects only the current state.
@@ -746,7 +746,7 @@ namespace GarmeLin.ValriRex
                     }
                     break;
                 default:
-                    throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", name, this.GetType()));
+                    throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", name, this.GetType()));
             }
 
             return null;

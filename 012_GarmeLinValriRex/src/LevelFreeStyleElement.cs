@@ -12,11 +12,11 @@ using Jalnora.SELDAZO.Common.Helpers;
 using GarmeLin.GarroTix;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common.Entities;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.ElementInterfaces.IItem;
+using GarmeLin.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 using Artech.Genexus.Common.CustomTypes;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Common.Collections;
 
 namespace GarmeLin.ValriRex
@@ -165,14 +165,14 @@ namespace GarmeLin.ValriRex
         /// <summary>
         /// Returns a new empty list on every call.
         /// </summary>
-        public IList<GarmeLin.K2B.Common.Item.IElementRelativePositionItem> GetIItems()
+        public IList<GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem> GetIItems()
 		{
-            return new List<GarmeLin.K2B.Common.Item.IElementRelativePositionItem>
+            return new List<GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem>
             {
             };
         }
 
-        public IEnumerable<GarmeLin.K2B.Common.CommonElements.CommonLineSeparator> GetLineSeparators()
+        public IEnumerable<GarmeLin.SELDAZO.Common.CommonElements.CommonLineSeparator> GetLineSeparators()
         {
             // Union also removes separators that appear both under attribute groups and directly
             // in this level.

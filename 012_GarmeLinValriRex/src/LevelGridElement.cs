@@ -9,36 +9,28 @@ using Artech.Common.Properties;
 using Artech.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Resolvers;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using Jalnora.SELDAZO.Common.Entities;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.ElementInterfaces.IItem;
-using Artech.Architecture.UI.Framework.Views;
-using Jalnora.SELDAZO.Common.Items;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.ElementInterfaces.IItem;
 using Artech.Common.Helpers.Structure;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Genexus.Common.Helpers;
 
-using Artech.Genexus.Common.Objects.Stencil;
-using Jalnora.SELDAZO.Common.Helpers.GenexusEntities.CustomProperties;
-using Artech.Genexus.Common.WinApplications;
 
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Collections;
 using Artech.Udm.Framework;
 using Artech.Architecture.Common.Objects;
-using Artech.Common.Services;
 using System.Globalization;
 using System.Linq;
-using GarmeLin.K2B.Common.Item;
-using UsedObjectProperty = GarmeLin.K2B.Common.PropertyDefinitions.UsedObjectsProperty;
-using Artech.LanviRa.ModelFilter;
+using GarmeLin.SELDAZO.Common.Item;
 namespace GarmeLin.ValriRex
 {
-	public class LevelGridElement : GarmeLin.K2B.Common.ElementInterfaces.IItem.IItemContainer, ILayoutGenerator, ITabularSectionComponent, IValriRexInstanceElement, IK2BInstanceElement
+	public class LevelGridElement : GarmeLin.SELDAZO.Common.ElementInterfaces.IItem.IItemContainer, ILayoutGenerator, ITabularSectionComponent, IValriRexInstanceElement, IK2BInstanceElement
 	{
 		protected string m_ElementName;
 		private string m_Name;
@@ -398,11 +390,11 @@ namespace GarmeLin.ValriRex
 			return "Grid Level";
 		}
 	}
-	public class PopOverElement : GarmeLin.K2B.Common.CommonElements.CommonPopOver, IValriRexInstanceElement, IK2BInstanceElement
+	public class PopOverElement : GarmeLin.SELDAZO.Common.CommonElements.CommonPopOver, IValriRexInstanceElement, IK2BInstanceElement
 	{
         protected string m_ElementName;
-		private Jalnora.Genexus.Common.Objects.WebPanel m_WebComponent;
-		private Jalnora.Architecture.Common.Objects.KBObjectReference m_WebComponentReference;
+		private Artech.Genexus.Common.Objects.WebPanel m_WebComponent;
+		private Artech.Architecture.Common.Objects.KBObjectReference m_WebComponentReference;
 		private bool m_IsWebComponentDefault;
 		private string m_Condition;
 		private bool m_IsConditionDefault;
@@ -443,7 +435,7 @@ namespace GarmeLin.ValriRex
 			return Condition; 
 		}
 		
-		public override void  SetWebPanel(Jalnora.Genexus.Common.Objects.WebPanel webPanel) 
+		public override void  SetWebPanel(Artech.Genexus.Common.Objects.WebPanel webPanel) 
 		{
 			this.WebComponent = webPanel; 
 		}
@@ -460,7 +452,7 @@ namespace GarmeLin.ValriRex
 			this.Arguments.AddArgument().Value = argument;
 		}
 		
-		public override Jalnora.Genexus.Common.Objects.WebPanel GetWebPanel() 
+		public override Artech.Genexus.Common.Objects.WebPanel GetWebPanel() 
 		{ 
 			return this.WebComponent; 
 		}
@@ -532,14 +524,14 @@ namespace GarmeLin.ValriRex
 			get { return m_ElementName; }
 		}
 
-		public Jalnora.Genexus.Common.Objects.WebPanel WebComponent
+		public Artech.Genexus.Common.Objects.WebPanel WebComponent
 		{
 			get
 			{
 				// The web panel is resolved lazily from the stored reference through the instance
 				// model and then cached. This needs Parent to be set.
 				if (m_WebComponent == null && m_WebComponentReference != null)
-					m_WebComponent = (Jalnora.Genexus.Common.Objects.WebPanel)m_WebComponentReference.GetKBObject(Instance.Model);
+					m_WebComponent = (Artech.Genexus.Common.Objects.WebPanel)m_WebComponentReference.GetKBObject(Instance.Model);
 
 				return m_WebComponent;
 			}
@@ -696,7 +688,7 @@ namespace GarmeLin.ValriRex
 			return string.Format(CultureInfo.CurrentCulture, "PopOver ({0})", WebComponentName);
 		}
 	}
-	public class TextblockElement : GarmeLin.K2B.Common.Item.IElementRelativePositionItem, GarmeLin.K2B.Common.Item.IBaseItem, GarmeLin.K2B.Common.ILayoutGenerator, IValriRexInstanceElement, IK2BInstanceElement
+	public class TextblockElement : GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem, GarmeLin.SELDAZO.Common.Item.IBaseItem, GarmeLin.SELDAZO.Common.ILayoutGenerator, IValriRexInstanceElement, IK2BInstanceElement
 	{
 		protected string m_ElementName;
 		private string m_Name;
@@ -860,7 +852,7 @@ namespace GarmeLin.ValriRex
 			return Class;
 		}
 
-		public Jalnora.Genexus.Common.ITypedObject GetTypeInfo()
+		public Artech.Genexus.Common.ITypedObject GetTypeInfo()
 		{
 			return null;
 		}
@@ -1038,7 +1030,7 @@ namespace GarmeLin.ValriRex
 		/// </summary>
 		private void OnLoadedFrom(PatternInstanceElement element)
 		{
-			ElementRelativePosition = GarmeLin.K2B.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
+			ElementRelativePosition = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
 		}
 
 		internal void SaveTo(PatternInstanceElement element)

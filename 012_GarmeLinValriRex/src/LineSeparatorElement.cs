@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.SELDAZO.Common.Utils;
-using Jalnora.Common.Properties;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Common.Properties;
 using System.Linq;
 using System.Globalization;
-using Jalnora.Common.Collections;
-using GarmeLin.GarroTix.Elements;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common;
-using LanviRa.WCObjectListElement;
+using Artech.Common.Collections;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.ValriRex
 {
@@ -304,13 +301,13 @@ namespace GarmeLin.ValriRex
 			m_Items.Add(element);
 			return element;
 		}
-		public AttributeElement AddAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public AttributeElement AddAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			AttributeElement element = new AttributeElement(attribute);
 			m_Items.Add(element);
 			return element;
 		}
-		public AttributeElement FindAttribute(Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public AttributeElement FindAttribute(Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			// Compares by reference, so it matches only the same Attribute object and not an equal
 			// copy. Returns the first match in Items order.

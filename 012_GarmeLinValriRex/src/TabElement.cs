@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 
-using Artech.Common.Helpers.Patterns;
-using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Common.Collections;
 
 namespace GarmeLin.ValriRex
@@ -401,14 +398,14 @@ namespace GarmeLin.ValriRex
 			return item;
 		}
 
-		public AttributeElement AddAttribute (Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public AttributeElement AddAttribute (Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			AttributeElement item = new AttributeElement (attribute);
 			m_Items.Add (item);
 			return item;
 		}
 
-		public AttributeElement FindAttribute (Jalnora.Genexus.Common.Objects.Attribute attribute)
+		public AttributeElement FindAttribute (Artech.Genexus.Common.Objects.Attribute attribute)
 		{
 			return Attributes.Find (delegate (AttributeElement attributeElement)
 			{

@@ -9,16 +9,14 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Genexus.Common.Helpers;
-using GarmeLin.K2B.Common.EntityElements;
-using Artech.Architecture.Common.Properties;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 
 namespace GarmeLin.ValriRex
 {
@@ -27,19 +25,19 @@ namespace GarmeLin.ValriRex
 	/// Image is set, and keeps a "default" flag per setting so that only explicitly set values are
 	/// saved.
 	/// </summary>
-	public class TrnFormActionElement : GarmeLin.K2B.Common.Item.IElementRelativePositionItem, GarmeLin.K2B.Common.Item.IBaseItem, GarmeLin.K2B.Common.ILayoutGenerator, IValriRexInstanceElement, GarmeLin.K2B.Common.IK2BInstanceElement
+	public class TrnFormActionElement : GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem, GarmeLin.SELDAZO.Common.Item.IBaseItem, GarmeLin.SELDAZO.Common.ILayoutGenerator, IValriRexInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement
 	{
-		public string ToHtml(GarmeLin.K2B.Common.Helpers.Form.ItemInForm itemInForm)
+		public string ToHtml(GarmeLin.SELDAZO.Common.Helpers.Form.ItemInForm itemInForm)
 		{
 			return HtmlValue(new Dictionary<string, object>());
 		}
 		
-		public string ToAbstractLayout(GarmeLin.K2B.Common.Helpers.Form.ItemInForm itemInForm)
+		public string ToAbstractLayout(GarmeLin.SELDAZO.Common.Helpers.Form.ItemInForm itemInForm)
 		{
 			return AbstractLayoutValue(new Dictionary<string, object>());
 		}
 		
-		public string GetResponsiveSizesDescription(Jalnora.Architecture.Common.Objects.KBModel model)
+		public string GetResponsiveSizesDescription(Artech.Architecture.Common.Objects.KBModel model)
 		{
 			return "Action: " + Name;
 		}
@@ -489,7 +487,7 @@ namespace GarmeLin.ValriRex
       internal set { m_InternalPath = value; }
 		}
 
-    internal void LoadFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+    internal void LoadFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
       this.InternalPath = element.InternalPath;
 			if (element == null)
@@ -532,7 +530,7 @@ namespace GarmeLin.ValriRex
 			OnLoadedFrom(element);
 		}
 
-		private void OnLoadedFrom(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		private void OnLoadedFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{ 
 			// The relative position is read through its shared property definition, not a literal
 			// attribute name. It has a private setter, so it is set only here.
@@ -540,7 +538,7 @@ namespace GarmeLin.ValriRex
 		}
 		public ElementRelativePositionEnum ElementRelativePosition { get; private set; }
 		
-		internal void SaveTo(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element)
+		internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
 			
 			if (element == null)
@@ -569,7 +567,7 @@ namespace GarmeLin.ValriRex
 
 			element.Attributes.SilentResetProperty("PatternInstanceElementIsSerializing");
 		}
-		private void SaveAttribute(Jalnora.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
+		private void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
 		{
 			// Attributes still at their default are never written, and neither are null values.
 			// LoadFrom then reads them back through IsPropertyDefault, so an omitted attribute

@@ -11,9 +11,9 @@ using Artech.Common.Properties;
 using LanviRa.Utils;
 using System.Linq;
 using System.Text;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Artech.Genexus.Common.CustomTypes;
@@ -21,12 +21,11 @@ using Jalnora.SELDAZO.Common.Helpers.PopOver;
 using GarmeLin.GarroTix;
 using Artech.Common;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils.Helpers;
-using Artech.Packages.Patterns.Objects.Rules;
 using Artech.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 
 namespace GarmeLin.ValriRex
 {
@@ -672,7 +671,7 @@ namespace GarmeLin.ValriRex
 		}
 		#endregion
 
-		private List<GarmeLin.K2B.Common.CommonElements.CommonLineSeparator> GetLineSeparators()
+		private List<GarmeLin.SELDAZO.Common.CommonElements.CommonLineSeparator> GetLineSeparators()
 		{
 			List<CommonLineSeparator> ls = new List<CommonLineSeparator>();
 			// Separators come from attribute sections first, then free-style levels; grids and
@@ -955,7 +954,7 @@ namespace GarmeLin.ValriRex
 		/// Handlers for the typed collections; Initialize subscribes only Items_ItemAdded, which
 		/// sets the parent for every type.
 		/// </summary>
-		private void Attributes_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<AttributesInFormSectionElement> e)
+		private void Attributes_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<AttributesInFormSectionElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -969,7 +968,7 @@ namespace GarmeLin.ValriRex
 			return item;
 		}
 
-		private void LevelGrids_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<LevelGridElement> e)
+		private void LevelGrids_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<LevelGridElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -983,7 +982,7 @@ namespace GarmeLin.ValriRex
 			return item;
 		}
 
-		private void LevelFreeStyles_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<LevelFreeStyleElement> e)
+		private void LevelFreeStyles_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<LevelFreeStyleElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -997,7 +996,7 @@ namespace GarmeLin.ValriRex
 			return item;
 		}
 
-		private void WebComponents_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<TrnWebComponentElement> e)
+		private void WebComponents_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<TrnWebComponentElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -1029,7 +1028,7 @@ namespace GarmeLin.ValriRex
 			return this.Actions.Find(delegate(TrnFormActionElement trnFormActionElement) { return (trnFormActionElement.Name == name); });
 		}
 
-		private void Actions_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<TrnFormActionElement> e)
+		private void Actions_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<TrnFormActionElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -1061,7 +1060,7 @@ namespace GarmeLin.ValriRex
 			return this.Textblocks.Find(delegate(TextblockElement textblockElement) { return (textblockElement.Name == name); });
 		}
 
-		private void Textblocks_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<TextblockElement> e)
+		private void Textblocks_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<TextblockElement> e)
 		{
 			e.Data.Parent = this;
 		}
@@ -1075,11 +1074,11 @@ namespace GarmeLin.ValriRex
 			return item;
 		}
 
-		private void UserRegions_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<UserRegionElement> e)
+		private void UserRegions_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<UserRegionElement> e)
 		{
 			e.Data.Parent = this;
 		}
-		private void Items_ItemAdded(object sender, Jalnora.Common.Collections.CollectionItemEventArgs<IValriRexInstanceElement> e)
+		private void Items_ItemAdded(object sender, Artech.Common.Collections.CollectionItemEventArgs<IValriRexInstanceElement> e)
 		{
 			if (e.Data is AttributesInFormSectionElement)
 			{

@@ -1,20 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Common;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Common;
+using Artech.Common.Properties;
+using Artech.Common.Helpers.Structure;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
 using System.Windows.Forms;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Framework.Events;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.ValriRex
 {
@@ -231,7 +230,7 @@ namespace GarmeLin.ValriRex
 			if (path.Count == 0)
 				return this;
 			string nextChild = path[0];
-			throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", nextChild, this.GetType()));
+			throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", nextChild, this.GetType()));
 		}
 
 		/// <summary>

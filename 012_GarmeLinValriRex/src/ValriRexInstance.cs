@@ -9,15 +9,14 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.SELDAZO.Common.Personalization;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.GarroTix;
 using GarmeLin.ValriRex.Helpers.Form.Items;
 using Artech.Udm.Framework;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Packages.Patterns;
 
 namespace GarmeLin.ValriRex
@@ -29,7 +28,7 @@ namespace GarmeLin.ValriRex
 
         const string k_CacheProperty = "ValriRexInstance-Object";
 
-        protected Jalnora.Packages.Patterns.Objects.PatternInstance _currentInstance;
+        protected Artech.Packages.Patterns.Objects.PatternInstance _currentInstance;
         private bool m_Prepared;        
 
         public ValriRexSettings Settings { get { return ValriRexSettings.Get(Model); } }

@@ -10,7 +10,6 @@ using Artech.Genexus.Common.Parts;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helper;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;

@@ -18,8 +18,9 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions.GeneralSettings;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.GarroTix;
 using LanviRa.Resources;
 using LanviRa.Utils.Helpers;
@@ -397,7 +398,7 @@ namespace GarmeLin.ValriRex
 					output.Add(new OutputError(Messages.ImageRegionSelectorCanInlyBeUsedInRWD, MessageLevel.Error, new PatternElementPosition(controlInfo)));
 				}
 
-				if (!Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ImageRegionsDefinitionDataproviderProperty.IsValidPropertyValue(instance.Model, GarmeLin.K2B.Common.PropertyDefinitions.ImageRegionsDefinitionDataproviderProperty.Instance.GetValue(controlInfo.Attributes), output, new PatternElementPosition(controlInfo)))
+				if (!Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ImageRegionsDefinitionDataproviderProperty.IsValidPropertyValue(instance.Model, GarmeLin.SELDAZO.Common.PropertyDefinitions.ImageRegionsDefinitionDataproviderProperty.Instance.GetValue(controlInfo.Attributes), output, new PatternElementPosition(controlInfo)))
 					isValid = false;
 			}
 
@@ -443,7 +444,7 @@ namespace GarmeLin.ValriRex
 		{
 			if (SetAsContextualDefaultForCtlProperty.Instance.GetValue(element.Attributes) != null)
 			{
-				Genexus.Common.Objects.Attribute attribute = SetAsContextualDefaultForCtlProperty.Instance.GetValue(element.Attributes).GetKBObject(instance.Model) as Genexus.Common.Objects.Attribute;
+				Artech.Genexus.Common.Objects.Attribute attribute = SetAsContextualDefaultForCtlProperty.Instance.GetValue(element.Attributes).GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute;
 				Transaction transaction = AddItemComponentProperty.Instance.GetValue(element.Attributes)?.GetKBObject(instance.Model) as Transaction;
 
 				return !SetAsContextualDefaultForPropertyBase.Validate(attribute, transaction , new PatternElementPropertyPosition(element, "SetAsContextualDefaultFor"), output);
@@ -588,7 +589,7 @@ namespace GarmeLin.ValriRex
 					// such error is reported.
 					if (!transaction.Structure.GetAttributes().Any(a => element.Attributes.GetPropertyValue<KBObjectReference>("attributeReference").EntityKey == a.Key))
 					{
-						output.Add(new OutputError(String.Format(Messages.AttributeNotPresentInTransactionStructure, element.Attributes.GetPropertyValue<Genexus.Common.Objects.Attribute>("attribute").Name), MessageLevel.Error, new PatternElementPosition(element)));
+						output.Add(new OutputError(String.Format(Messages.AttributeNotPresentInTransactionStructure, element.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute").Name), MessageLevel.Error, new PatternElementPosition(element)));
 						return false;
 					}
 				}

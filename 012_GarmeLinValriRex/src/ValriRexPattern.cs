@@ -5,23 +5,22 @@ using Artech.Common.Helpers;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.ValriRex.Code;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.ValriRex.Custom;
 using GarmeLin.ValriRex.Editor;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Definition;
-using Artech.Packages.Patterns.Editor;
 using Artech.Packages.Patterns.Objects;
 using Microsoft.Practices.CompositeUI.EventBroker;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Artech.Common.Helpers.IO;
 
 namespace GarmeLin.ValriRex
 {
+#if HELPERPOL_COPY // built once, as Jalnora.SELDAZO.Common.HelperPol (001), which the validator calls
    /// <summary>
    /// Thin wrapper over the native ProtRun.dll entry points; every member is static and no state is
    /// kept here.
@@ -110,6 +109,7 @@ namespace GarmeLin.ValriRex
          return dateExpiration.Subtract(hoy).Days;
       }
    }
+#endif
    /// <summary>
    /// Registers the form pattern with the environment and hands out its build, validation,
    /// versioning, editor and custom-type services.

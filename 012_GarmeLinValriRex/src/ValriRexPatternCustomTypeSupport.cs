@@ -1,6 +1,5 @@
 using System;
 using GarmeLin.ValriRex.Editor;
-using GarmeLin.ValriRex.Code;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using LanviRa.Resources;

@@ -6,14 +6,12 @@ using Artech.Common.Framework;
 using Artech.Common.Properties;
 using System.IO;
 using System.Xml.Serialization;
-using Artech.Common.Helpers.Components;
 using Artech.Common.Helpers;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
 using System.Text.RegularExpressions;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using Artech.Common.Helpers.Icons;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
 

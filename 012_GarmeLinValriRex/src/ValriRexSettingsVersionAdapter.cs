@@ -3,13 +3,10 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using Artech.Common.Helpers;
-using Artech.Common.Framework.Options;
 using Artech.Common.Diagnostics;
 using Artech.Packages.Patterns;
-using Artech.Packages.Patterns.Common;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Exceptions;
 
 
 namespace GarmeLin.ValriRex

@@ -22,14 +22,15 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Helpers.Slots;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers.Slots;
+using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.GarroTix;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
@@ -360,7 +361,7 @@ namespace GarmeLin.ValriRex
 
 			foreach (ArgumentElement item in attElement.Link.Arguments.Arguments)
 			{
-				if (Jalnora.Genexus.Common.Objects.Attribute.Get(trn.Model, item.Value) != null &&
+				if (Artech.Genexus.Common.Objects.Attribute.Get(trn.Model, item.Value) != null &&
 					trn.Structure.GetAttribute(item.Value) == null)
 				{
 					notFoundAttribute = item.Value;
@@ -384,15 +385,15 @@ namespace GarmeLin.ValriRex
 				xmlTrnWebForm.SelectSingleNode(@"//TR[@id=""K2BDataAreaBegin""]");
 
 			if (nodeBegin == null)
-				throw new Jalnora.Packages.Patterns.PatternApplicationException();
+				throw new Artech.Packages.Patterns.PatternApplicationException();
 
 			XmlNode parentNodeSrc = nodeBegin.ParentNode;
 			if (parentNodeSrc == null)
-				throw new Jalnora.Packages.Patterns.PatternApplicationException();
+				throw new Artech.Packages.Patterns.PatternApplicationException();
 
 			XmlNode endNode = xmlTrnWebForm.SelectSingleNode(@"//TR[@id=""K2BDataAreaEnd""]");
 			if (endNode == null)
-				throw new Jalnora.Packages.Patterns.PatternApplicationException();
+				throw new Artech.Packages.Patterns.PatternApplicationException();
 
 			// The first row after the begin marker is kept until every later row up to the end
 			// marker is gone. It is then replaced, so the new content lands exactly where the old
@@ -400,7 +401,7 @@ namespace GarmeLin.ValriRex
 			// replaced.
 			XmlNode nodeToBeReplaced = nodeBegin.NextSibling;
 			if (nodeToBeReplaced == null)
-				throw new Jalnora.Packages.Patterns.PatternApplicationException();
+				throw new Artech.Packages.Patterns.PatternApplicationException();
 
 			XmlElement newElement = xmlDocument.DocumentElement;
 
@@ -1326,25 +1327,25 @@ namespace GarmeLin.ValriRex
 			if (variable == null)
 			{
 				variable = AddVariable(trn, var.GetId());
-				if (var.GetTypeInfo() is Genexus.Common.Objects.Domain)
+				if (var.GetTypeInfo() is Artech.Genexus.Common.Objects.Domain)
 				{
-					variable.DomainBasedOn = (Genexus.Common.Objects.Domain)var.GetTypeInfo();
+					variable.DomainBasedOn = (Artech.Genexus.Common.Objects.Domain)var.GetTypeInfo();
 				}
 				else
 				{
-					variable.AttributeBasedOn = (Genexus.Common.Objects.Attribute)var.GetTypeInfo();
+					variable.AttributeBasedOn = (Artech.Genexus.Common.Objects.Attribute)var.GetTypeInfo();
 				}
 			}
 			else
 			{
 				variable = AddVariable(trn, var.GetId());
-				if (var.GetTypeInfo() is Genexus.Common.Objects.Domain)
+				if (var.GetTypeInfo() is Artech.Genexus.Common.Objects.Domain)
 				{
-					variable.DomainBasedOn = (Genexus.Common.Objects.Domain)var.GetTypeInfo();
+					variable.DomainBasedOn = (Artech.Genexus.Common.Objects.Domain)var.GetTypeInfo();
 				}
 				else
 				{
-					variable.AttributeBasedOn = (Genexus.Common.Objects.Attribute)var.GetTypeInfo();
+					variable.AttributeBasedOn = (Artech.Genexus.Common.Objects.Attribute)var.GetTypeInfo();
 				}
 			}
 

@@ -5,11 +5,11 @@ using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers;
 
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using System.Text;
 
 
@@ -561,7 +561,7 @@ namespace GarmeLin.ValriRex
 			if (element == null)
 				throw new System.ArgumentNullException("element");
 			if (element.Type != "Variable")
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(
+				throw new Artech.Packages.Patterns.PatternInstanceException(
 					string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Variable"));
 
 			// Initialize runs before the attributes are read. Any attribute that is absent from
@@ -685,7 +685,7 @@ namespace GarmeLin.ValriRex
 			if (element == null)
 				throw new System.ArgumentNullException("element");
 			if (element.Type != "Variable")
-				throw new Jalnora.Packages.Patterns.PatternInstanceException(
+				throw new Artech.Packages.Patterns.PatternInstanceException(
 					string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Variable"));
 
 			// The target element is cleared first, so attributes or children it held before are
@@ -851,7 +851,7 @@ namespace GarmeLin.ValriRex
 						return ControlInfo.GetElement(path);
 					break;
 				default:
-					throw new Jalnora.Packages.Patterns.PatternInstanceException(
+					throw new Artech.Packages.Patterns.PatternInstanceException(
 						string.Format("Child '{0}' not found in '{1}'.", childrenName, this.GetType()));
 			}
 

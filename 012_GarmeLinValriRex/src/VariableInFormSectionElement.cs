@@ -12,13 +12,14 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.Services.GetItemHelpers;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.ValriRex.Helpers;
 using System;
 using System.Linq;
@@ -1223,7 +1224,7 @@ namespace GarmeLin.ValriRex
                 }
                 // With left or right text, ThemeClass is merged into the control class. The plain
                 // path below uses only the theme-derived class.
-                html.Append(WebForm.Variable(GetName(), Helper.MergeProperty(GetThemeClass(), controlThemeClass), (Jalnora.Genexus.Common.Helpers.ControlInfo)null, controlProperties));
+                html.Append(WebForm.Variable(GetName(), Helper.MergeProperty(GetThemeClass(), controlThemeClass), (Artech.Genexus.Common.Helpers.ControlInfo)null, controlProperties));
                 html.Append(promptImageHtml);
                 if (!string.IsNullOrEmpty(GetRightText()))
                 {
@@ -1231,7 +1232,7 @@ namespace GarmeLin.ValriRex
                 }
                 return html.ToString();
             }
-            return WebForm.Variable(GetName(), controlThemeClass, (Jalnora.Genexus.Common.Helpers.ControlInfo)null, controlProperties) + promptImageHtml;
+            return WebForm.Variable(GetName(), controlThemeClass, (Artech.Genexus.Common.Helpers.ControlInfo)null, controlProperties) + promptImageHtml;
         }
         /// <summary>
         /// Devuelve el html de la descripción del control.

@@ -9,16 +9,16 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Utils;
-using Artech.Common.ComponentModel;
 using Artech.Common.Collections;
 using Artech.Genexus.Common.CustomTypes;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.ValriRex.Custom

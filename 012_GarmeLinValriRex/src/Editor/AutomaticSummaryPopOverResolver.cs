@@ -15,7 +15,7 @@ namespace GarmeLin.ValriRex.Editor
 		{
 			PatternInstanceElementAttributes attributes = ((PropertyManager)properties).Owner as PatternInstanceElementAttributes;
 
-			Genexus.Common.Objects.Transaction trn = ((KBObject)attributes.Element.Instance).Parent as Genexus.Common.Objects.Transaction;
+			Artech.Genexus.Common.Objects.Transaction trn = ((KBObject)attributes.Element.Instance).Parent as Artech.Genexus.Common.Objects.Transaction;
 
 			value = true;
 

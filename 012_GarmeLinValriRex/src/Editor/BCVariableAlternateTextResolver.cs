@@ -15,14 +15,14 @@ namespace GarmeLin.ValriRex.Editor
 
 		public bool IsVisible(IPropertyBag properties)
 		{
-			Genexus.Common.Objects.Transaction bc = GetTransaction(properties);
+			Artech.Genexus.Common.Objects.Transaction bc = GetTransaction(properties);
 			if (bc != null)
 			{
-				Genexus.Common.Parts.TransactionAttribute att = bc.Structure.GetAttribute(((PropertyManager)properties).GetPropertyValue<string>("field"));
+				Artech.Genexus.Common.Parts.TransactionAttribute att = bc.Structure.GetAttribute(((PropertyManager)properties).GetPropertyValue<string>("field"));
 				if (att != null)
 				{
 					// Binary attributes are the only case in which the property is shown.
-					return att.Attribute.Type == Genexus.Common.eDBType.BINARY;
+					return att.Attribute.Type == Artech.Genexus.Common.eDBType.BINARY;
 				}
 			}
 			return false;

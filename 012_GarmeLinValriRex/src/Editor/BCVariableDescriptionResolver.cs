@@ -15,12 +15,12 @@ namespace GarmeLin.ValriRex.Editor
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			value = null;
-			Genexus.Common.Objects.Transaction bc = GetTransaction(properties);
+			Artech.Genexus.Common.Objects.Transaction bc = GetTransaction(properties);
 			if (bc != null)
 			{
 				// A field name with no matching attribute gives null, and then no default is
 				// offered.
-				Genexus.Common.Parts.TransactionAttribute att = bc.Structure.GetAttribute(((PropertyManager)properties).GetPropertyValue<string>("field"));
+				Artech.Genexus.Common.Parts.TransactionAttribute att = bc.Structure.GetAttribute(((PropertyManager)properties).GetPropertyValue<string>("field"));
 				if (att != null)
 				{
 					value = Helpers.GetAttributeDescriptionExpression(bc, att.Attribute, true, false);

@@ -25,12 +25,12 @@ namespace GarmeLin.ValriRex.Editor
 			return null;
 		}
 
-		protected Genexus.Common.Objects.Transaction GetTransaction(IPropertyBag properties)
+		protected Artech.Genexus.Common.Objects.Transaction GetTransaction(IPropertyBag properties)
 		{
 			PatternInstanceElement element = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element;
 			// Returns null when there is no enclosing section or it has no BusinessComponent set.
 			return GetContainingAttributesNode(element)
-				?.Attributes.GetPropertyValue<Genexus.Common.Objects.Transaction>("BusinessComponent");
+				?.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Transaction>("BusinessComponent");
 		}
 	}
 }

@@ -13,8 +13,7 @@ using System;
 using Artech.Common.Helpers;
 using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helper;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.ValriRex.Editor
@@ -92,7 +91,7 @@ namespace GarmeLin.ValriRex.Editor
 
         public bool IsVisible(IPropertyBag properties)
         {
-            Jalnora.Genexus.Common.Objects.Attribute basedOnAttribute = properties.GetPropertyValue<Jalnora.Genexus.Common.Objects.Attribute>("attribute");
+            Artech.Genexus.Common.Objects.Attribute basedOnAttribute = properties.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute");
 
             // A missing attribute hides the property.
             return (basedOnAttribute != null && basedOnAttribute.Type == eDBType.BLOB);
@@ -134,13 +133,13 @@ namespace GarmeLin.ValriRex.Editor
             // A null basedOn or any other object type hides the property.
             if (basedOn != null)
             {
-                if (basedOn is Jalnora.Genexus.Common.Objects.Domain)
+                if (basedOn is Artech.Genexus.Common.Objects.Domain)
                 {
-                    return ((Jalnora.Genexus.Common.Objects.Domain)basedOn).Type == eDBType.BLOB;
+                    return ((Artech.Genexus.Common.Objects.Domain)basedOn).Type == eDBType.BLOB;
                 }
-                else if (basedOn is Jalnora.Genexus.Common.Objects.Attribute)
+                else if (basedOn is Artech.Genexus.Common.Objects.Attribute)
                 {
-                    return ((Jalnora.Genexus.Common.Objects.Attribute)basedOn).Type == eDBType.BLOB;
+                    return ((Artech.Genexus.Common.Objects.Attribute)basedOn).Type == eDBType.BLOB;
                 }
                 else
                     return false;

@@ -1,7 +1,8 @@
 using System.Linq;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 
 namespace GarmeLin.ValriRex.Editor
 {

@@ -1,10 +1,9 @@
-using Artech.Common.Framework.SuperForms;
 using System.Text.RegularExpressions;
 using System.Runtime.CompilerServices;
 
 namespace GarmeLin.ValriRex.Editor
 {
-	internal class ControlNameValidResolver : Jalnora.Common.Properties.IValidResolver, Jalnora.Common.Properties.IResolver
+	internal class ControlNameValidResolver : Artech.Common.Properties.IValidResolver, Artech.Common.Properties.IResolver
 	{
 		/// <summary>
 		/// Anchored at both ends so the whole name must match; ASCII letters only, so accented
@@ -20,7 +19,7 @@ namespace GarmeLin.ValriRex.Editor
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool IsValid(Jalnora.Common.Properties.IPropertyBag propertyBag, object value)
+		public bool IsValid(Artech.Common.Properties.IPropertyBag propertyBag, object value)
 		{
 			string controlName = value as string;
 			return validControlNameRegexp.IsMatch(controlName);

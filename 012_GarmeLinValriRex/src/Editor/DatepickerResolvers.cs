@@ -2,7 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using System;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
@@ -17,7 +17,7 @@ namespace GarmeLin.ValriRex.Editor
 		{
 			Attribute att = properties.GetPropertyValue<Attribute>("attribute");
 			// Throws if the "attribute" property is null.
-			return (att.Type == Jalnora.Genexus.Common.eDBType.DATE || att.Type == Jalnora.Genexus.Common.eDBType.DATETIME);
+			return (att.Type == Artech.Genexus.Common.eDBType.DATE || att.Type == Artech.Genexus.Common.eDBType.DATETIME);
 		}
 
         public string[] GetDependencies()
@@ -56,7 +56,7 @@ namespace GarmeLin.ValriRex.Editor
 		public bool IsVisible(IPropertyBag properties)
 		{
 			Attribute att = properties.GetPropertyValue<Attribute>("attribute");
-			bool show = (att.Type == Jalnora.Genexus.Common.eDBType.DATE || att.Type == Jalnora.Genexus.Common.eDBType.DATETIME);
+			bool show = (att.Type == Artech.Genexus.Common.eDBType.DATE || att.Type == Artech.Genexus.Common.eDBType.DATETIME);
 			show = show && properties.GetPropertyValue<bool>("datePicker");
 			return show;
 		}

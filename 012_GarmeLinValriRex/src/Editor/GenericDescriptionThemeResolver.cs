@@ -24,7 +24,7 @@ namespace GarmeLin.ValriRex.Editor
 		}
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			KBModel model = ((properties as PropertyManager).Owner as Packages.Patterns.Objects.PatternInstanceElementAttributes).Element.Instance.Model;
+			KBModel model = ((properties as PropertyManager).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes).Element.Instance.Model;
 			// A null result means the model's family has no entry, and the property then gets no
 			// default.
 			value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, Func<string>>() {

@@ -1,7 +1,7 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 namespace GarmeLin.ValriRex.Editor
 {

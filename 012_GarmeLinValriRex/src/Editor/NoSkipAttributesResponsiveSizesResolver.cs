@@ -1,9 +1,9 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.ValriRex.Helpers;
 using System.Collections.Generic;
 

@@ -1,7 +1,7 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using Artech.Architecture.Common.Objects;
 using System;
 using System.Collections.Generic;
@@ -31,19 +31,19 @@ namespace GarmeLin.ValriRex.Editor
 		public static bool RequiredPropertyIsVisible(IPropertyBag properties)
 		{
 			// The transaction is the instance's parent object.
-			var trn = ResolversHelper.GetPatternElement(properties).Instance.Parent as Jalnora.Genexus.Common.Objects.Transaction;
-			Jalnora.Genexus.Common.Objects.Attribute att = properties.GetPropertyValue<Jalnora.Genexus.Common.Objects.Attribute>("attribute");
+			var trn = ResolversHelper.GetPatternElement(properties).Instance.Parent as Artech.Genexus.Common.Objects.Transaction;
+			Artech.Genexus.Common.Objects.Attribute att = properties.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute");
 
 			return RequiredPropertyAppliesToAttributeInTransaction(att, trn);
 		}
 
-		public static bool RequiredPropertyAppliesToAttributeInTransaction(Jalnora.Genexus.Common.Objects.Attribute att, Jalnora.Genexus.Common.Objects.Transaction t)
+		public static bool RequiredPropertyAppliesToAttributeInTransaction(Artech.Genexus.Common.Objects.Attribute att, Artech.Genexus.Common.Objects.Transaction t)
 		{
 			// With no attribute set, Required is treated as applicable.
 			if (att == null)
 				return true;
 
-			if (att.Type == Jalnora.Genexus.Common.eDBType.GUID)
+			if (att.Type == Artech.Genexus.Common.eDBType.GUID)
 			{
 				// Only primary key attributes are checked. A GUID outside the key, or one without
 				// autogeneration, still takes Required.
@@ -51,7 +51,7 @@ namespace GarmeLin.ValriRex.Editor
 				return !autogenerate.GetValueOrDefault();
 			}
 
-			if (att.Type == Jalnora.Genexus.Common.eDBType.NUMERIC)
+			if (att.Type == Artech.Genexus.Common.eDBType.NUMERIC)
 			{
 				// Autonumbered numeric keys are filled in by the system, so asking the user for
 				// them makes no sense.

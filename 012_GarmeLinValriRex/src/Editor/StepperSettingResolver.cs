@@ -1,9 +1,9 @@
 using System;
 using Jalnora.SELDAZO.Common.Resolvers;
-using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Objects;
+using Artech.Common.Properties;
+using Artech.Architecture.Common.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.ValriRex;
 
 namespace GarmeLin.ValriRex.Editor

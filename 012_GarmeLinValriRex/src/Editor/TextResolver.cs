@@ -15,7 +15,7 @@ namespace GarmeLin.ValriRex.Editor
 	{
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			KBModel model = ((properties as PropertyManager).Owner as Packages.Patterns.Objects.PatternInstanceElementAttributes).Element.Instance.Model;
+			KBModel model = ((properties as PropertyManager).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes).Element.Instance.Model;
 			// If the model's family is neither Flat nor Modern, value stays null and no default is
 			// reported.
 			value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, String>() {
@@ -38,7 +38,7 @@ namespace GarmeLin.ValriRex.Editor
 	{
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			KBModel model = ((properties as PropertyManager).Owner as Packages.Patterns.Objects.PatternInstanceElementAttributes).Element.Instance.Model;
+			KBModel model = ((properties as PropertyManager).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes).Element.Instance.Model;
 			value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, String>() {
 				{ DesignSystemFamily.Flat, "SideLabel" },
 				{ DesignSystemFamily.Modern, "TextBlock_RightText" }

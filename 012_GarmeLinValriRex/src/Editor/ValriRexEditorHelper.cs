@@ -3,13 +3,13 @@ using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using GarmeLin.K2B.Common;
-using PD = GarmeLin.K2B.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common;
+using PD = GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using LanviRa.Utils.UI.Icons;
 
@@ -45,7 +45,7 @@ namespace GarmeLin.ValriRex.Editor
 						// Passing null as the required property name leaves it out of the icon
 						// choice. This covers GUID keys with autogenerate and numeric keys with
 						// autonumber, where Required does not apply.
-						string reqAppliesInGrid = RequiredResolver.RequiredPropertyAppliesToAttributeInTransaction(element.Attributes.GetPropertyValue<Jalnora.Genexus.Common.Objects.Attribute>("attribute"), element.Instance.Parent as Jalnora.Genexus.Common.Objects.Transaction) ? "required" : null;
+						string reqAppliesInGrid = RequiredResolver.RequiredPropertyAppliesToAttributeInTransaction(element.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute"), element.Instance.Parent as Artech.Genexus.Common.Objects.Transaction) ? "required" : null;
 						string iconName;
 						// Inside a grid the fourth flag is false, so grid and form attributes can
 						// get different icons.

@@ -52,9 +52,9 @@ namespace GarmeLin.ValriRex.Editor
 				Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(instance.Model);
 				string themeProperty = instance.IsGeneratingResponsive ? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
 				// Null when neither the instance nor the settings define a theme.
-				if (settings.GetPropertyValue<Genexus.Common.CustomTypes.ThemeWebReference>(themeProperty) != null)
+				if (settings.GetPropertyValue<Artech.Genexus.Common.CustomTypes.ThemeWebReference>(themeProperty) != null)
 				{
-					styleObject = settings.GetPropertyValue<Genexus.Common.CustomTypes.ThemeWebReference>(themeProperty).GetKBObject(instance.Model);
+					styleObject = settings.GetPropertyValue<Artech.Genexus.Common.CustomTypes.ThemeWebReference>(themeProperty).GetKBObject(instance.Model);
 				}
 			}
 
@@ -73,9 +73,9 @@ namespace GarmeLin.ValriRex.Editor
 			ValriRexInstance instance = ValriRexInstance.Load(m_element.Instance as PatternInstance);
 
 			// Variables are updated before the form, which may refer to them.
-			ValriRexTransactionUpdater.UpdateVariables(instance, m_element.Instance.Parent as Genexus.Common.Objects.Transaction, instance.IsGeneratingResponsive);
+			ValriRexTransactionUpdater.UpdateVariables(instance, m_element.Instance.Parent as Artech.Genexus.Common.Objects.Transaction, instance.IsGeneratingResponsive);
 
-			ValriRexTransactionUpdater.UpdateWebForm(instance, instance.Settings, m_element.Instance.Parent as Genexus.Common.Objects.Transaction,
+			ValriRexTransactionUpdater.UpdateWebForm(instance, instance.Settings, m_element.Instance.Parent as Artech.Genexus.Common.Objects.Transaction,
 				instance.IsGeneratingResponsive);
 
 			return m_element.Instance.Parent;
@@ -126,7 +126,7 @@ namespace GarmeLin.ValriRex.Editor
 			// "//" searches the whole instance document, not just this element's subtree; Union
 			// also removes duplicate names.
 			return m_element.SelectElements("//attribute").Where(v => !(bool)v.Attributes.GetPropertyValue<bool>("visible"))
-				.SelectMany(v => new string[] { v.Attributes.GetPropertyValue<Genexus.Common.Objects.Attribute>("attribute").Name, "LanviRaTable_AttributeContainer" + v.Attributes.GetPropertyValue<Genexus.Common.Objects.Attribute>("attribute").Name })
+				.SelectMany(v => new string[] { v.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute").Name, "LanviRaTable_AttributeContainer" + v.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute").Name })
 				.Union(
 				m_element.SelectElements("//variable").Where(v => !(bool)v.Attributes.GetPropertyValue<bool>("visible"))
 				.SelectMany(v => new string[] { "&" + v.Attributes.GetPropertyValue<string>("name"), "LanviRaTable_VariableContainer" + v.Attributes.GetPropertyValue<string>("name") })

@@ -4,12 +4,13 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.ValriRex;
 using GarmeLin.ValriRex.Helpers;
-using GarmeLin.WorkWithDevices.Custom;
+using Artech.Packages.Patterns.WorkWithDevices.Custom;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -107,9 +108,9 @@ namespace GarmeLin.ValriRex.Editor
 
 		private static string GetBareDescription(IK2BInstanceElement child, KBModel model)
 		{
-			if (child is GarmeLin.K2B.Common.Item.IElementRelativePositionItem)
+			if (child is GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem)
 			{
-				return (child as GarmeLin.K2B.Common.Item.IElementRelativePositionItem).GetResponsiveSizesDescription(model);
+				return (child as GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem).GetResponsiveSizesDescription(model);
 			}
 			if (child is ITabularSectionComponent)
 			{
@@ -123,9 +124,9 @@ namespace GarmeLin.ValriRex.Editor
 		{
 			if (cell.Count >=1){
 				var firstObj = cell.First();
-				if (firstObj is GarmeLin.K2B.Common.Item.IElementRelativePositionItem)
+				if (firstObj is GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem)
 				{
-					var elementWithPos = firstObj as GarmeLin.K2B.Common.Item.IElementRelativePositionItem;
+					var elementWithPos = firstObj as GarmeLin.SELDAZO.Common.Item.IElementRelativePositionItem;
 					// Labels count only when the layout is set and is not "Top", because top
 					// labels take no horizontal space in the cell.
 					return descriptionLayout != null && descriptionLayout != "Top" && !string.IsNullOrEmpty(elementWithPos.GetDescription());

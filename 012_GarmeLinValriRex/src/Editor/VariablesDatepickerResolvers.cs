@@ -2,7 +2,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using System;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
@@ -23,13 +23,13 @@ namespace GarmeLin.ValriRex.Editor
 			if (basedOn is Attribute)
 			{
 				Attribute att = basedOn as Attribute;
-				return (att.Type == Jalnora.Genexus.Common.eDBType.DATE || att.Type == Jalnora.Genexus.Common.eDBType.DATETIME);
+				return (att.Type == Artech.Genexus.Common.eDBType.DATE || att.Type == Artech.Genexus.Common.eDBType.DATETIME);
 			}
 
 			if (basedOn is Domain)
 			{
 				Domain att = basedOn as Domain;
-				return (att.Type == Jalnora.Genexus.Common.eDBType.DATE || att.Type == Jalnora.Genexus.Common.eDBType.DATETIME);
+				return (att.Type == Artech.Genexus.Common.eDBType.DATE || att.Type == Artech.Genexus.Common.eDBType.DATETIME);
 			}
 
 			return false;

@@ -3,7 +3,7 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common.Helpers;
 

@@ -2,7 +2,7 @@ using System;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.K2B.Common.PropertyDefinitions;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 
 namespace GarmeLin.ValriRex.PropertiesDefinition
 {
@@ -10,7 +10,7 @@ namespace GarmeLin.ValriRex.PropertiesDefinition
 	/// Trn-form flavour of the shared auto-resize property; it sizes fields through this pattern's
 	/// SizeableHelper.
 	/// </summary>
-	public class AutoResizeProperty : Patterns.K2B.Common.PropertyDefinitions.AutoResizeProperty
+	public class AutoResizeProperty : GarmeLin.SELDAZO.Common.PropertyDefinitions.AutoResizeProperty
 	{
 		public static AutoResizeProperty Instance { get; } = new AutoResizeProperty();
 
@@ -53,7 +53,7 @@ namespace GarmeLin.ValriRex.PropertiesDefinition
 	/// Supplies the element and property names this pattern's XML uses for attribute and variable
 	/// nodes, so the shared sizing code can find them.
 	/// </summary>
-	public class SizeableHelper : K2B.Common.PropertyDefinitions.SizeableHelper
+	public class SizeableHelper : GarmeLin.SELDAZO.Common.PropertyDefinitions.SizeableHelper
 	{
 		public static readonly SizeableHelper Instance = new SizeableHelper();
 

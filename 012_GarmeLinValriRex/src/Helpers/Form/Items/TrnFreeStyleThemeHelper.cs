@@ -4,9 +4,8 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Packages.Patterns;
 
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helper;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 
 using GarmeLin.ValriRex;
 

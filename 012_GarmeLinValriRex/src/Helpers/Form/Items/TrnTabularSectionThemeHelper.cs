@@ -2,9 +2,8 @@ using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Resolvers;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helper;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.ValriRex;
 
 using System;
