@@ -15,7 +15,7 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.SELDAZO.Common.Item;
 using Artech.Udm.Framework;
 using LanviRa.Resources;
@@ -25,7 +25,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Variables = Artech.Genexus.Common.Helpers.Variables;
-using BasedOnType = Artech.Genexus.Common.Parts.SDT.BasedOnType;
+using BasedOnType = Artech.Genexus.Common.Parts.SDT.BasedOnReference.BasedOnType;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -65,7 +65,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// The selected description is display only; SetEditControlInfo receives this
 			// dictionary before it is passed to the variable.
 			Dictionary<string, object> prop = new Dictionary<string, object> { { "readonly", true } };
-			SetEditControlInfo(prop);
+			MultipleFilterHelper.SetEditControlInfo(prop);
 			sb.Append(Artech.Genexus.Common.Helpers.WebForm.Variable(MultipleTagsCollectionSelectedDescriptionVariable, generalSettings.GetPropertyValue<string>("MultipleFiltersTagsSelectedDescriptionVariableClass"), properties: prop));
 			sb.Append(Artech.Genexus.Common.Helpers.WebForm.EndTableCell());
 			sb.Append(Artech.Genexus.Common.Helpers.WebForm.BeginTableCell());
@@ -171,16 +171,16 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				// value of any other type throws InvalidCastException. After the first branch
 				// rewrites the value to Combo, the second check cannot match, so at most one
 				// conversion happens.
-				if  ((int)varProps["ControlType"] ==  (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.DynamicCombo)
+				if  ((int)varProps["ControlType"] ==  (int)LanviRaControlType_Enum.DynamicComboBox)
 				{
 					transform =true;
-					varProps["ControlType"] = (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.Combo;
+					varProps["ControlType"] = (int)LanviRaControlType_Enum.ComboBox;
 				}
 
-				if ((int)varProps["ControlType"] == (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.DynamicRadioButtons)
+				if ((int)varProps["ControlType"] == (int)LanviRaControlType_Enum.DynamicRadioButton)
 				{
 					transform =true;
-					varProps["ControlType"] = (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.RadioButtons;
+					varProps["ControlType"] = (int)LanviRaControlType_Enum.RadioButton;
 				}
 
 				if (transform)
@@ -297,7 +297,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		{
 			// Report variables are needed for both multi-value filters and collection filters: a
 			// collection of selected items plus a VARCHAR holding them as JSON.
-			if (GetFilterType() == Jalnora.SELDAZO.Common.FilterType.MultipleValues || IsCollection)
+			if (GetFilterType() == Jalnora.SELDAZO.Common.FilterType.MULTIPLE_VALUES || IsCollection)
 			{
 				Dictionary<string, object> prop = new Dictionary<string, object> { { "AttCollection", true } };
 				AddVariableWithSameTypeAsFilter(varDefinitions, MultipleFilterSelectedItemsCollectionVariable, prop);
@@ -333,7 +333,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					Helper.AddVariable(varDefinitions, CollectionItemVariableName, Variables.Basic(CollectionItemVariableName, CollectionItemVariableName, eDBType.LONGVARCHAR));
 					// Suggest multi-selection additionally keeps pending, not yet confirmed,
 					// values in a separate string collection.
-					if ((int)this.GetControlInfo().ControlType == (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.SUGGESTMULTISELECTION)
+					if ((int)this.GetControlInfo().ControlType == (int)LanviRaControlType_Enum.SuggestMultipleInput)
 					{
 						prop = new Dictionary<string, object> { { "AttCollection", true } };
 						Helper.AddVariable(varDefinitions, GetSuggestPendingValuesVariableName(), Variables.Basic(GetSuggestPendingValuesVariableName(), GetSuggestPendingValuesVariableName(), eDBType.LONGVARCHAR, 0, 0, false, prop));
@@ -354,7 +354,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
 			// The order of these checks matters: a collection or multi-value filter never gets
 			// range variables, even if its filter type also names a range.
-			if (GetFilterType() == Jalnora.SELDAZO.Common.FilterType.MultipleValues || IsCollection)
+			if (GetFilterType() == Jalnora.SELDAZO.Common.FilterType.MULTIPLE_VALUES || IsCollection)
 			{
 				DefineVariablesForMultipleFilter(varDefinitions);
 			}
@@ -413,7 +413,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				// Selecting a few values from a data provider needs a collection holding all
 				// provided items. It is built as a collection of the SDT unless the SDT root is
 				// already a collection.
-				if (GetFilterType() == FilterType.MultipleValues && GetMultipleFilterType() == MultipleFilterType.SelectFewValues)
+				if (GetFilterType() == FilterType.MULTIPLE_VALUES && GetMultipleFilterType() == MultipleFilterType.SelectFewValues)
 				{
 					if (!sdtItem.SDTStructure.Root.IsCollection)
 					{
@@ -435,9 +435,9 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// Predefined numeric ranges are chosen from a combo with a VARCHAR(50) key. In that
 			// case the slider variables are never defined, even if the manual input type is
 			// Slider.
-			if (GetNumericRangeType() != NumericRangeType_Enum.NONE)
+			if (GetNumericRangeType() != NumericRangeType_Enum.NoNumericRange)
 			{
-				Dictionary<string, object> prop = new Dictionary<string, object> { { "ControlType", (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.Combo } };
+				Dictionary<string, object> prop = new Dictionary<string, object> { { "ControlType", (int)LanviRaControlType_Enum.ComboBox } };
 				Helper.AddVariable(varDefinitions, GetNumericRangeVariableName(), Variables.Basic(GetNumericRangeVariableName(), LanviRa.Utils.Variables.DefaultDescription, eDBType.VARCHAR, 50, null, null, prop));
 				Helper.AddVariable(varDefinitions, GetRangeSetItemVariableName(), Artech.Genexus.Common.Helpers.Variables.Sdt(GetRangeSetItemVariableName(), "SELDAZONumericRangeSet.Item"));
 				AddRangeListVariables(varDefinitions);
@@ -471,7 +471,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			if (GetDateRangeType() == DateRangeType_Enum.QUICKDATE || GetDateRangeType() == DateRangeType_Enum.RANGESET)
 			{
 
-				Dictionary<string, object> prop = new Dictionary<string, object> { { "ControlType", (int)Jalnora.SELDAZO.Common.Types.ControlType_Enum.Combo } };
+				Dictionary<string, object> prop = new Dictionary<string, object> { { "ControlType", (int)LanviRaControlType_Enum.ComboBox } };
 				Helper.AddVariable(varDefinitions, GetDateRangeVariableName(), Variables.Basic(GetDateRangeVariableName(), LanviRa.Utils.Variables.DefaultDescription, eDBType.VARCHAR, 50, null, null, prop));
 				if (GetDateRangeType() == DateRangeType_Enum.RANGESET)
 				{

@@ -27,7 +27,7 @@ using ControlInfoPropertiesHelper = Jalnora.SELDAZO.Common.ControlInfoHelpers.Co
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
-	public abstract partial class CommonFilterAttribute : GarmeLin.K2B.Common.Helpers.Attribute_Variable.BaseVariableElement, IComparable<CommonFilterAttribute>, Item.IElementRelativePositionItem, Item.IBaseItem, IDataItemWithControlInfo, IFilterAttribute, IVariableInWebForm, IDataItemWithPills
+	public abstract partial class CommonFilterAttribute : GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable.BaseVariableElement, IComparable<CommonFilterAttribute>, Item.IElementRelativePositionItem, Item.IBaseItem, IDataItemWithControlInfo, IFilterAttribute, IVariableInWebForm, IDataItemWithPills
 	{
 		/// <summary>
 		/// A filter is a variable: as for CommonVariable, its grid column control is the variable itself.
@@ -44,7 +44,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			AssociatedColumn = element.Attributes.GetPropertyValue<string>("associatedColumn");
 			RangeSelectorControl = element.Attributes.GetPropertyValue<RangeSelectorControl_Enum>("rangeSelectorControl");
 			ConditionAttributes = element.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.Types.AttributeReferenceList>("conditionAttributes");
-			ElementRelativePosition = GarmeLin.K2B.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
+			ElementRelativePosition = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
 			IsCollection = PropertyDefinitions.VariableIsCollectionProperty.Instance.GetValue(element.Attributes);
 			DateRangeSetProvider = PropertyDefinitions.DateRangeSetProviderProperty.Instance.GetValue(element.Attributes);
 			SetAsContextualDefaultFor = PropertyDefinitions.SetAsContextualDefaultForProperty.Instance.GetValue(element.Attributes);
@@ -315,7 +315,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			// In responsive forms with visible detailed filters, either the filter's own control
 			// or its table container is hidden, depending on ShouldHideItem.
 			if (GetRelatedFilterContainer().HasVisibleDetailedFilters && GetIK2BInstance().IsGeneratingResponsive)
-				if (GarmeLin.K2B.Common.Helpers.Form.TabularWebFormHelper.ShouldHideItem(this, GetElementContainer()))
+				if (GarmeLin.SELDAZO.Common.Helpers.Form.TabularWebFormHelper.ShouldHideItem(this, GetElementContainer()))
 					sb.AppendLine(GetControlInItemContainer() + ".Visible = False");
 				else	
 					sb.AppendLine(GetTableContainerControlName() + ".Visible = False");
@@ -369,7 +369,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			}
 		}
 
-		private void AppendMultipleFilterInitializationCode(StringBuilder sb)
+		internal void AppendMultipleFilterInitializationCode(StringBuilder sb)
 		{
 			// The selection collection is recreated before the defaults are added, so values from
 			// an earlier selection never carry over. Fixed defaults are added first, then the
@@ -401,7 +401,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				case FilterType.None:
 				case FilterType.TextBox:
 
-					if (behavior == CleanFiltersActionBehavior_Enum.Empty)
+					if (behavior == CleanFiltersActionBehavior_Enum.EmptyFilters)
 					{
 						// Booleans are cleared to False rather than set empty. This cast assumes
 						// the based-on object is an ITypedObject.
@@ -415,7 +415,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					break;
 
 				case FilterType.MultipleCombo:
-					if (behavior == CleanFiltersActionBehavior_Enum.Empty)
+					if (behavior == CleanFiltersActionBehavior_Enum.EmptyFilters)
 						sb.AppendLine("&" + MultipleFilterSelectedItemsCollectionVariable + ".Clear()");
 					else if (behavior == CleanFiltersActionBehavior_Enum.LoadDefaultValue)
 						AppendMultipleFilterInitializationCode(sb);
@@ -498,7 +498,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					sb.AppendLine("&ControlsListItem = new SELDAZOControlsList.ControlsListItem()");
 					sb.AppendLine(string.Format("&ControlsListItem.AttachedControl = {0}.InternalName", VariableName));
 					sb.AppendLine(string.Format("&ControlsListItem.Html = {0}", GetContextualHelpValue()));
-					if (Helper.ItemHelper.IsDynamicControlInfo(this) || Helper.ItemHelper.IsControlInfo(this, ControlInfoType.Static))
+					if (Helper.ItemHelper.IsDynamicControlInfo(this) || Helper.ItemHelper.IsControlInfo(this, (int)Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.ComboBox))
 						sb.AppendLine("&ControlsListItem.Position = \"up\"");
 					sb.AppendLine("&ControlsList.Add(&ControlsListItem)");
 				}

@@ -26,8 +26,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Variables = LanviRa.Utils.Variables;
 using WebForm = Artech.Genexus.Common.Helpers.WebForm;
@@ -172,7 +172,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                                                         {
                                                         //We use radiobuttons instead of the default combobox because the combobox triggers events
                     //when opening and using the arrow keys to navigate options
-                    {"ControlType", Variables.ControlType.VariableListRadioButton},
+                    {"ControlType", Artech.Genexus.Common.Helpers.Variables.ControlType.VariableListRadioButton},
                     {"ControlValues", GetRowsPerPageVariableValues()}
 
                                                         };
@@ -829,7 +829,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         {
             if (ShouldSetGridContainerClassesInRuntime(isGeneratingSecondaryGrid))
             {
-                GridContainerClassesHelper.GetGridContainerStaticClassesForRunTime(sb, GetGridTheme(), GetHorizontalScroll() == HorizontalScrollEnum.FullScrool, GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.Alwaysfreeze, Constants.ClassCollectionVarName);
+                GridContainerClassesHelper.GetGridContainerStaticClassesForRunTime(sb, GetGridTheme(), GetHorizontalScroll() == HorizontalScrollEnum.FullScrool, GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.Always, Constants.ClassCollectionVarName);
             }
         }
 

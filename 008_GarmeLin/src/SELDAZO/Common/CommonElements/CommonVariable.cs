@@ -22,7 +22,7 @@ using LanviRa.Utils;
 using Artech.Genexus.Common.CustomTypes;
 using LanviRa.Utils.PropertiesDefinition;
 using Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using Artech.Common.Collections;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using WebForm = Artech.Genexus.Common.Helpers.WebForm;
@@ -447,7 +447,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         /// <param name="themeClass">Theme style</param>
 		private void GetPropertiesForColumn(out Dictionary<string, object> properties, out string themeClass)
         {
-			Structure containerStructure;
+			IK2BInstanceElement containerStructure;
             properties = new Dictionary<string, object>();
             try
             {
@@ -557,7 +557,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			List<string> classes;
 
 			if (GetIK2BInstance().IsGeneratingResponsive)
-				classes = WebLayoutHelper.GetResponsiveColumnClasses(visible: false, displayKeeper: false, extraSmall: GetShowInExtraSmall(), small: GetShowInSmall(), medium: GetShowInMedium(), large: GetShowInLarge());
+				classes = WebLayoutHelper.GetResponsiveColumnClasses(hasFilter: false, hasOrder: false, showInExtraSmall: GetShowInExtraSmall(), showInSmall: GetShowInSmall(), showInMedium: GetShowInMedium(), showInLarge: GetShowInLarge());
 			else
 				classes = WebLayoutHelper.GetHTMLColumnClasses(false);
 
@@ -578,9 +578,9 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			List<string> classes;
 
 			if (GetIK2BInstance().IsGeneratingResponsive)
-				classes = WebLayoutHelper.GetResponsiveColumnClasses(visible: false, displayKeeper: false, extraSmall: GetShowInExtraSmall(), small: GetShowInSmall(), medium: GetShowInMedium(), large: GetShowInLarge());
+				classes = WebLayoutHelper.GetResponsiveColumnClasses(hasFilter: false, hasOrder: false, showInExtraSmall: GetShowInExtraSmall(), showInSmall: GetShowInSmall(), showInMedium: GetShowInMedium(), showInLarge: GetShowInLarge());
 			else
-				classes = WebLayoutHelper.GetHTMLColumnClasses(visible: false);
+				classes = WebLayoutHelper.GetHTMLColumnClasses(false);
 
 			string cellClass;
 			// With no conditions, a single unconditional assignment is emitted and the method
