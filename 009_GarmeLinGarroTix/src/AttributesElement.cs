@@ -1,20 +1,16 @@
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
 using LanviRa.Utils;
-using GarmeLin.K2B.Common.PatternUtilities;
-using GarmeLin.K2B.Common.Utilities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Types;
 using Artech.Common;
 using Artech.Common.Collections;
-using Artech.Common.Xml;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Properties;
 using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
@@ -40,22 +36,22 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// Null when the parent is not a grid object element, since the cast uses "as".
 		/// </summary>
-		protected override CommonElements.IGridObjectElement GetGridObjectElement()
+		protected override GarmeLin.SELDAZO.Common.CommonElements.IGridObjectElement GetGridObjectElement()
 		{
-			return Parent as CommonElements.IGridObjectElement;
+			return Parent as GarmeLin.SELDAZO.Common.CommonElements.IGridObjectElement;
 		}
 		/// <summary>
 		/// Builds a new collection on each call, so adding to the result does not add a column to
 		/// this element.
 		/// </summary>
-		public override Jalnora.Common.Collections.IBaseCollection<CommonElements.CommonVariable> GetVariables()
+		public override Artech.Common.Collections.IBaseCollection<GarmeLin.SELDAZO.Common.CommonElements.CommonVariable> GetVariables()
         {
-            return new BaseCollection<CommonElements.CommonVariable>(Variables.ConvertEnumerable<CommonElements.CommonVariable>());
+            return new BaseCollection<GarmeLin.SELDAZO.Common.CommonElements.CommonVariable>(Variables.ConvertEnumerable<GarmeLin.SELDAZO.Common.CommonElements.CommonVariable>());
         }
 
-        public override Jalnora.Common.Collections.IBaseCollection<CommonElements.CommonAttribute> GetAttributes()
+        public override Artech.Common.Collections.IBaseCollection<GarmeLin.SELDAZO.Common.CommonElements.CommonAttribute> GetAttributes()
         {
-            return new BaseCollection<CommonElements.CommonAttribute>(Attributes.ConvertEnumerable<CommonElements.CommonAttribute>());
+            return new BaseCollection<GarmeLin.SELDAZO.Common.CommonElements.CommonAttribute>(Attributes.ConvertEnumerable<GarmeLin.SELDAZO.Common.CommonElements.CommonAttribute>());
         }
         
         public override string GetScroll()
@@ -149,7 +145,7 @@ namespace GarmeLin.GarroTix
             }
         }
 
-        public override GarmeLin.K2B.Common.CommonElements.CommonActions GetRelatedActionsNode()
+        public override GarmeLin.SELDAZO.Common.CommonElements.CommonActions GetRelatedActionsNode()
         {
             return (Parent as IGridElement).Actions;   
         }
@@ -202,7 +198,7 @@ namespace GarmeLin.GarroTix
         /// The grid's own data selector wins; the default comes from the general settings only when
         /// none is set.
         /// </summary>
-        public override Jalnora.Genexus.Common.Objects.DataSelector FormDataSelector
+        public override Artech.Genexus.Common.Objects.DataSelector FormDataSelector
         {
             get {
                 var grid = Parent as IGridElement;
@@ -216,7 +212,7 @@ namespace GarmeLin.GarroTix
 				
                 // These settings are read on every get, so a later change to them takes effect
                 // without reloading this element.
-                var patternSettings = K2BGeneralSettings.Get(model);
+                var patternSettings = SELDAZOGeneralSettings.Get(model);
                 var defaultDataselector = patternSettings.GetPropertyValue<KBObjectReference>("UniversalDefaultDataSelector");
 
                 KBObject ds = null;
@@ -226,12 +222,12 @@ namespace GarmeLin.GarroTix
 
                 // A reference to an object that is not a data selector is ignored the same way as
                 // a missing one.
-                if (ds != null && ds is Jalnora.Genexus.Common.Objects.DataSelector)
+                if (ds != null && ds is Artech.Genexus.Common.Objects.DataSelector)
                 {
                     // The default applies only when the grid allows it; otherwise the result is
                     // null and no data selector is used.
                     if (grid.UseDefaultDataselectorIfAvailable)
-                        return ds as Jalnora.Genexus.Common.Objects.DataSelector;
+                        return ds as Artech.Genexus.Common.Objects.DataSelector;
                 }
 
                 return null;
@@ -269,7 +265,7 @@ namespace GarmeLin.GarroTix
             return ((IFilterContext)this.Parent).AllContextConditions;
         }
 
-        public override Jalnora.Genexus.Common.CustomTypes.UniqueType GetUnique()
+        public override Artech.Genexus.Common.CustomTypes.UniqueType GetUnique()
         {
             return ((IGrid)this.Parent).Unique;
         }

@@ -10,26 +10,20 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Report;
-using Jalnora.SELDAZO.Common.WorkingPatterns;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
-using GarmeLin.K2B.Common.Helpers.EditMode;
-using GarmeLin.K2B.Common.Item;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
 using Artech.Architecture.Common.Objects;
-using GarmeLin.K2B.Common.Interfaces;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Udm.Framework;
-using GarmeLin.GarroTix.ExportGenerators;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using GarmeLin.GarroTix.Helpers.Item;
 using Artech.Common.Location;
-using Artech.Architecture.Common.Collections;
-using Jalnora.SELDAZO.Common.SDT;
 using Artech.Common.Properties;
 using Artech.Common.Helpers.Structure;
 using LanviRa.Utils;
@@ -37,7 +31,6 @@ using LanviRa.Utils.Helpers;
 using LanviRa.Resources;
 using StandardAction = LanviRa.Utils.StandardAction;
 using GarmeLin.GarroTix.Helpers;
-using Jalnora.SELDAZO.Common.Prompt;
 
 namespace GarmeLin.GarroTix
 {
@@ -310,19 +303,19 @@ namespace GarmeLin.GarroTix
             }
         }
 
-        private static IEnumerable<Genexus.Common.Objects.Attribute> GetParameters(IGridElement ww)
+        private static IEnumerable<Artech.Genexus.Common.Objects.Attribute> GetParameters(IGridElement ww)
         {
             if (ww is SubWorkWithElement)
             {
                 // For a SubWorkWith, the parameters are the related transaction's attributes that
                 // are subtypes of a primary key attribute of the instance's first transaction. Any
                 // other grid gets an empty list.
-                return ww.RelatedTransaction.GetAttributes().Cast<Genexus.Common.Objects.Attribute>().Where(
+                return ww.RelatedTransaction.GetAttributes().Cast<Artech.Genexus.Common.Objects.Attribute>().Where(
                     att => ww.Instance.Transactions.First().Transaction.Structure.Root.PrimaryKey.Any(
                         pk => att.IsSubtypeOf(pk)));
             }
 
-            return Enumerable.Empty<Genexus.Common.Objects.Attribute>();
+            return Enumerable.Empty<Artech.Genexus.Common.Objects.Attribute>();
         }
 
         private void LocateStandardGridActions(IGridElement igridElement, IDictionary<String, ActionElement> standardActions)
@@ -496,7 +489,7 @@ namespace GarmeLin.GarroTix
             }
         }
 
-        private ActionElement CreateReportAction(ReportGeneratorDefinition exportGenerator, IGridElement igridElement)
+        private ActionElement CreateReportAction(ExportGenerators.ReportGeneratorDefinition exportGenerator, IGridElement igridElement)
         {
             string reportActionName = CollectionProcessingObject.ReportTypeToString(exportGenerator.ObjectGenerator.Id);
             ActionElement reportAction = new ActionElement(reportActionName);
@@ -1181,7 +1174,7 @@ namespace GarmeLin.GarroTix
             {
                 foreach (IValue value in TransactionArguments.GetArgumentsList(relatedTransaction))
                 {
-                    if (Genexus.Common.Objects.Attribute.Get(Model, value.GetValue()) != null) //Filtramos los Parameter que fueron definidos como textos
+                    if (Artech.Genexus.Common.Objects.Attribute.Get(Model, value.GetValue()) != null) //Filtramos los Parameter que fueron definidos como textos
                     {
                         if (!igridElement.ParametersHelper.containParamenter(value.GetValue()))
                         {
@@ -1268,7 +1261,7 @@ namespace GarmeLin.GarroTix
                 // provide as parameters become null-valued arguments for Insert.
                 foreach (IValue value in EntityManagerArguments.GetArgumentsList(EntityManagerArguments.GetArgumentsList(entityManagerParameters, relatedTransaction)))
                 {
-                    if (Genexus.Common.Objects.Attribute.Get(Model, value.GetValue()) != null) //Filtramos los Parameter que fueron definidos como textos
+                    if (Artech.Genexus.Common.Objects.Attribute.Get(Model, value.GetValue()) != null) //Filtramos los Parameter que fueron definidos como textos
                     {
                         if (!igridElement.ParametersHelper.containParamenter(value.GetValue()))
                         {
@@ -1426,7 +1419,7 @@ namespace GarmeLin.GarroTix
 
             eventEndCodeBuilder.AppendLine("TwoPaneTitle.Visible = True");
 
-            Genexus.Common.Objects.Transaction relatedTransaction = igridElement.RelatedTransaction;
+            Artech.Genexus.Common.Objects.Transaction relatedTransaction = igridElement.RelatedTransaction;
 
             if (action.Name == "LanviRa_TwoPaneUpdate")
             {
@@ -1473,7 +1466,7 @@ namespace GarmeLin.GarroTix
         {
             StringBuilder eventEndCodeBuilder = new StringBuilder();
             eventEndCodeBuilder.AppendLine("TwoPaneTitle.Visible = True");
-            Genexus.Common.Objects.Transaction relatedTransaction = igridElement.RelatedTransaction;
+            Artech.Genexus.Common.Objects.Transaction relatedTransaction = igridElement.RelatedTransaction;
             eventEndCodeBuilder.AppendLine("TwoPaneTitle.Caption = format(\"" + relatedTransaction.GetPropertyValue<string>("LanviRa_InsertTitle") +
                                       "\", " + Strings.DelimitText(relatedTransaction.Description) + ")");
             eventEndCodeBuilder.AppendLine(string.Format("{0}.Visible = False", "TwoPaneNoItemSelectedContainer"));

@@ -5,10 +5,9 @@ using Artech.Common.Properties;
 using Artech.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Artech.Packages.Patterns.RuleBasedPatterns;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix
 {

@@ -1,47 +1,27 @@
 using System;
 using System.Linq;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.Packages.Patterns.Model;
-using Jalnora.Common.Exceptions;
-using Jalnora.Common.Helpers;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Common.Exceptions;
+using Artech.Common.Helpers;
 using System.Collections.Generic;
-using Jalnora.Common.Helpers.Structure;
-using Jalnora.Architecture.Language.Parser;
-using Jalnora.Elderen.Common;
+using Artech.Common.Helpers.Structure;
+using Artech.Architecture.Language.Parser;
 using GarmeLin.SELDAZO.Common;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Udm.Framework;
-using Jalnora.Elderen.Common.Objects;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Objects;
+using Artech.Udm.Framework;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Elderen.Common.Parts;
-using Jalnora.Elderen.Common.Entities;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.SELDAZO.Common.Dependencies;
-using Jalnora.SELDAZO.Common.Collections;
-using Jalnora.Packages.Patterns.BuildTime;
+using Artech.Architecture.Common.Services;
 using System.Globalization;
-using Jalnora.Elderen.Common.Collections;
-using Jalnora.Common.Framework.General;
-using Jalnora.Common.Framework.Organization;
-using GarmeLin.SELDAZO.Common.ClassSourceCode;
-using Jalnora.Elderen.Common.Objects.BusinessComponent;
-using Jalnora.Architecture.Common.Model;
-using Jalnora.Elderen.Common.Types;
-using Jalnora.Common.Helpers.Conflicts;
-using Jalnora.Common.Framework.Master;
-using Jalnora.Elderen.Common.Actions;
-using Jalnora.Packages.Patterns.RunTime;
 using LanviRa.Utils;
-using Jalnora.Common.Properties;
+using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
-using Jalnora.Elderen.Common.Helpers;
-using Jalnora.Architecture.Common;
+using Artech.Architecture.Common;
 using LanviRa.Utils.PropertiesDefinition;
-using Jalnora.Elderen.Common.Properties;
-using Jalnora.Common;
+using Artech.Common;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Properties;
 
 namespace GarmeLin.GarroTix
 {
@@ -55,7 +35,7 @@ namespace GarmeLin.GarroTix
 		private string m_AfterInsert;
 		private bool m_IsAfterInsertDefault;
 		public bool ExportToCsv;
-		public Code ExportToCsvCondition;
+		public Jalnora.SELDAZO.Common.Code ExportToCsvCondition;
 		public Procedure ExportToCsvLayoutObject;
 		public bool ImportFromCsv;
 		public ImportErrorManagementPolicyOptions ImportErrorManagementPolicy;
@@ -791,7 +771,7 @@ namespace GarmeLin.GarroTix
 				m_IsExportConditionDefault = false;
 			}
 		}
-		private Jalnora.Elderen.Common.Objects.Procedure m_ExportLayout;
+		private Artech.Genexus.Common.Objects.Procedure m_ExportLayout;
 		private KBObjectReference m_ExportLayoutReference;
 		private bool m_IsExportLayoutDefault;
 
@@ -799,13 +779,13 @@ namespace GarmeLin.GarroTix
 		/// The Procedure is resolved from the stored reference on first read and then cached, so a
 		/// later change to the reference is not picked up until the field is cleared.
 		/// </summary>
-		public Jalnora.Elderen.Common.Objects.Procedure ExportLayout
+		public Artech.Genexus.Common.Objects.Procedure ExportLayout
 		{
 			get
 			{
 				if (m_ExportLayout == null && m_ExportLayoutReference != null)
 				{
-					m_ExportLayout = (Jalnora.Elderen.Common.Objects.Procedure)m_ExportLayoutReference.GetKBObject(this.Instance.Model);
+					m_ExportLayout = (Artech.Genexus.Common.Objects.Procedure)m_ExportLayoutReference.GetKBObject(this.Instance.Model);
 				}
 				return m_ExportLayout;
 			}

@@ -15,26 +15,22 @@ using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.Properties;
-using GarmeLin.K2B.Common.Helpers.Properties;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using ActivityLogValue = LanviRa.Utils.ActivityLogValue;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Genexus.Common;
-using GarmeLin.K2B.Common.Helpers.Actions;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common.Helpers.Actions;
+using GarmeLin.SELDAZO.Common.Item;
 using Artech.Udm.Framework;
-using GarmeLin.K2B.Common.IntegratedUserInterface;
-using GarmeLin.K2B.Common.Item.Online;
 using System.Linq;
-using Artech.Common.Collections.Generic;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 
 using GarmeLin.GarroTix.Helpers;
-using GarmeLin.GarroTix.Helpers.Modes;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
 {
@@ -60,7 +56,7 @@ namespace GarmeLin.GarroTix
 		/// m_element holds the element last loaded. ComponentPosition is read from that element's
 		/// attributes on load.
 		/// </summary>
-		private Jalnora.Packages.Patterns.Objects.PatternInstanceElement m_element; public ComponentPosition ComponentPosition;
+		private Artech.Packages.Patterns.Objects.PatternInstanceElement m_element; public ComponentPosition ComponentPosition;
         public static class ContentInDisplayModeValue
         {
             public const string Transaction = "Transaction";
@@ -99,26 +95,26 @@ namespace GarmeLin.GarroTix
         private string m_Description;
         private bool m_IsDescriptionDefault;
         
-		private Jalnora.Genexus.Common.Objects.Attribute m_TitleAtt;
+		private Artech.Genexus.Common.Objects.Attribute m_TitleAtt;
         private KBObjectReference m_TitleAttReference;
         private bool m_IsTitleAttDefault;
         
         private string m_TitleValue;
         private bool m_IsTitleValueDefault;
         
-		private Jalnora.Genexus.Common.Objects.Image m_Icon;
+		private Artech.Genexus.Common.Objects.Image m_Icon;
         private KBObjectReference m_IconReference;
         private bool m_IsIconDefault;
         
-		private Jalnora.Genexus.Common.Objects.Transaction m_RelatedTransaction;
+		private Artech.Genexus.Common.Objects.Transaction m_RelatedTransaction;
         private KBObjectReference m_RelatedTransactionReference;
         private bool m_IsRelatedTransactionDefault;
         
-		private Jalnora.Genexus.Common.Objects.WebPanel m_LayoutObject;
+		private Artech.Genexus.Common.Objects.WebPanel m_LayoutObject;
         private KBObjectReference m_LayoutObjectReference;
         private bool m_IsLayoutObjectDefault;
         
-		private Jalnora.Genexus.Common.Objects.WebPanel m_ResponsiveLayoutObject;
+		private Artech.Genexus.Common.Objects.WebPanel m_ResponsiveLayoutObject;
         private KBObjectReference m_ResponsiveLayoutObjectReference;
         private bool m_IsResponsiveLayoutObjectDefault;
         
@@ -131,7 +127,7 @@ namespace GarmeLin.GarroTix
         private string m_PatternInstance;
         private bool m_IsPatternInstanceDefault;
         
-		private Jalnora.Genexus.Common.Objects.WebPanel m_ContentWebComponent;
+		private Artech.Genexus.Common.Objects.WebPanel m_ContentWebComponent;
         private KBObjectReference m_ContentWebComponentReference;
         private bool m_IsContentWebComponentDefault;
         
@@ -190,12 +186,12 @@ namespace GarmeLin.GarroTix
             return this.TitleValue;
         }
 
-        public override Jalnora.Genexus.Common.Objects.Image GetComponentIconImage()
+        public override Artech.Genexus.Common.Objects.Image GetComponentIconImage()
         {
             return this.Icon;
         }
 
-        public override Jalnora.Genexus.Common.Objects.Attribute GetTitleAttribute()
+        public override Artech.Genexus.Common.Objects.Attribute GetTitleAttribute()
         {
             return this.TitleAtt;
         }
@@ -393,17 +389,17 @@ namespace GarmeLin.GarroTix
             {
                 // The responsive error names the design system family so the missing layout can be
                 // located.
-                LanviRa.Utils.PropertiesDefinition.DesignSystemFamily designSystemFamily = LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Instance.Model));
-                throw new Jalnora.Packages.Patterns.PatternApplicationException(string.Format(LanviRa.Resources.Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, designSystemFamily));
+                LanviRa.Utils.PropertiesDefinition.DesignSystemFamily designSystemFamily = LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Instance.Model));
+                throw new Artech.Packages.Patterns.PatternApplicationException(string.Format(LanviRa.Resources.Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, designSystemFamily));
             }
 
-            throw new Jalnora.Packages.Patterns.PatternApplicationException(string.Format(LanviRa.Resources.Messages.NonResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath));
+            throw new Artech.Packages.Patterns.PatternApplicationException(string.Format(LanviRa.Resources.Messages.NonResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath));
         }
         /// <summary>
         /// Copies description, theme, WebUX and security settings onto the generated object.
         /// kbObject is used as a WebPanel.
         /// </summary>
-        public void SetProperties(KBObject kbObject, PatternObject patternObject, K2BGeneralSettings generalSettings)
+        public void SetProperties(KBObject kbObject, PatternObject patternObject, SELDAZOGeneralSettings generalSettings)
         {
             WebPanel mainPanel = kbObject as WebPanel;
 
@@ -482,7 +478,7 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Computed once and cached, so later changes to Parameters do not switch the helper type.
         /// </summary>
-        public GarmeLin.K2B.Common.Helpers.Arg_Par.BaseParameters ParametersHelper 
+        public GarmeLin.SELDAZO.Common.Helpers.Arg_Par.BaseParameters ParametersHelper 
         {
             get
             {
@@ -520,7 +516,7 @@ namespace GarmeLin.GarroTix
             }
         }
 
-        protected GarmeLin.K2B.Common.Helpers.Arg_Par.BaseParameters _parametersHelper;
+        protected GarmeLin.SELDAZO.Common.Helpers.Arg_Par.BaseParameters _parametersHelper;
         protected BaseArguments _argumentsHelper;
 
         #endregion

@@ -1,18 +1,12 @@
-using Artech.Common.Framework.Selection;
 using Artech.Common.Properties;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Common.Diagnostics;
 using Artech.Architecture.Common.Descriptors;
-using Artech.Common.UI;
-using Artech.Packages.Patterns.Wizards;
-using Artech.Common.Drawing;
-using Artech.Packages.Patterns.DefinitionManager;
 using Artech.Common.Framework.Commands;
-using SELDAZO.Packages.Editors.UI.Utility;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -1,18 +1,13 @@
 using System.Linq;
 
-using Artech.Architecture.UI.Framework.ToolWindow;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Properties;
-using Artech.Common.UI;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
-using Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
-using Artech.Packages.Patterns.DefinitionManager;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Wizards;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -29,7 +24,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			get
 			{
-				return Patterns.GarroTix.Resources.Messages.CmdChangeGridLayout;
+				return GarmeLin.GarroTix.Resources.Messages.CmdChangeGridLayout;
 			}
 		}
 

@@ -1,8 +1,7 @@
 using Artech.Common.Properties;
-using Artech.Architecture.UI.Framework.LocalHost;
 using LanviRa.Utils;
 using Artech.Architecture.Language;
-using GarmeLin.K2B.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.Resolvers;
 using Artech.Packages.Patterns.Objects;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Resolvers;
@@ -29,7 +28,7 @@ namespace GarmeLin.GarroTix.Editor
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			PatternInstanceElement element = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element;
-			Transaction transaction = GarmeLin.K2B.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(element.Parent);
+			Transaction transaction = GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(element.Parent);
 			// With no related transaction the default is an empty message, still reported as
 			// resolved.
 			if (transaction == null)
@@ -49,7 +48,7 @@ namespace GarmeLin.GarroTix.Editor
 			TransactionAttribute descriptionAttribute = transaction.Structure.Root.DescriptionAttribute;
 			if (descriptionAttribute == null)
 			{
-				descriptionAttribute = transaction.Structure.Root.Attributes.FirstOrDefault(tAtt => tAtt.Attribute.Type == Genexus.Common.eDBType.CHARACTER || tAtt.Attribute.Type == Genexus.Common.eDBType.VARCHAR);
+				descriptionAttribute = transaction.Structure.Root.Attributes.FirstOrDefault(tAtt => tAtt.Attribute.Type == Artech.Genexus.Common.eDBType.CHARACTER || tAtt.Attribute.Type == Artech.Genexus.Common.eDBType.VARCHAR);
 				if (descriptionAttribute == null)
 				{
 					// if no character, we settle with the first available attribute
@@ -108,7 +107,7 @@ namespace GarmeLin.GarroTix.Editor
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			var element = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element;
-			var model = (element.Instance as Packages.Patterns.Objects.PatternSettings).Model;
+			var model = (element.Instance as Artech.Packages.Patterns.Objects.PatternSettings).Model;
 			// Enabled by default only for the LanviRa design system family; the GeneXus standard
 			// and OutSystems families default to off.
 			value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel<bool>(model, new System.Collections.Generic.Dictionary<PropertiesDefinition.DesignSystemFamily, bool>()
@@ -202,7 +201,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			// The label comes from general K2B settings for the model; a null setting means no
 			// default is offered.
-			Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
+			Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
 			value = settings.GetPropertyValue<string>("NoResultsLabel");
 			return value != null;
 		}

@@ -1,6 +1,6 @@
-using Jalnora.Common.Properties;
-using Jalnora.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Resolvers;
+using Artech.Common.Properties;
+using Artech.Packages.Patterns.Objects;
+using GarmeLin.SELDAZO.Common.Resolvers;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -3,8 +3,7 @@ using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Objects.Data;
-using GarmeLin.K2B.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers;
 using LanviRa.Utils.PropertiesDefinition;
 using Jalnora.SELDAZO.Common.Resolvers;
 
@@ -37,7 +36,7 @@ namespace GarmeLin.GarroTix.Editor
         public static bool IsResponsive(KBModel model)
         {
             // Reads the family from the general K2B settings, not from the pattern settings.
-            DesignSystemFamily coreDefaults = DesignSystemFamilyProperty.Instance.GetValue(K2BGeneralSettings.Get(model));
+            DesignSystemFamily coreDefaults = DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model));
             return DesignSystemFamilyProperty.IsResponsive(coreDefaults);
         }
 

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using GarmeLin.K2B.Common.Item;
-using Jalnora.SELDAZO.Common.ApplicationModel;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common.Item;
+using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common;
 using LanviRa.Resources;
-using Jalnora.Genexus.Common;
+using Artech.Genexus.Common;
 
 namespace GarmeLin.GarroTix.Helpers.Item
 {
@@ -152,17 +151,17 @@ namespace GarmeLin.GarroTix.Helpers.Item
         /// </summary>
         public string RequiredDescriptionThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            throw new Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage); // No capaz de invocarse 
+            throw new Artech.Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage); // No capaz de invocarse 
         }
 
         public string RequiredThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            throw new Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
+            throw new Artech.Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
         }
 
         public string RequiredSymbolThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            throw new Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
+            throw new Artech.Packages.Patterns.PatternApplicationException(Messages.InvalidInvocationExceptionMessage);
         }
 
         #endregion

@@ -4,10 +4,10 @@ using Artech.Genexus.Common.Helpers;
 using Artech.Packages.Patterns;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using GarmeLin.K2B.Common.Helpers.Form;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using Jalnora.SELDAZO.Common;
 using System.Xml;
 using System.Xml.XPath;
@@ -76,7 +76,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
             GarroTixInstance esInstance = instance as GarroTixInstance;
             WorkWithObject workWithObject = replaceWebFormObject as WorkWithObject; ;
             // The general model settings decide whether panel titles are generated at all.
-            K2BGeneralSettings instanceSettings = K2BGeneralSettings.Get(instance.Model);
+            SELDAZOGeneralSettings instanceSettings = SELDAZOGeneralSettings.Get(instance.Model);
 
 
             // With titles on, the placeholders are replaced with real content; with titles off,

@@ -1,12 +1,12 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Helpers;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
-using Jalnora.Packages.Patterns;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using Artech.Packages.Patterns;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using LanviRa.Resources;
 using System;
 using System.Collections.Generic;
@@ -17,13 +17,13 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
     /// Parameter list for an entity page. Names come from the transaction's single parm rule, or
     /// from its primary key when there is none. Mode and TabCode are always added at the ends.
     /// </summary>
-    public class EntityManagerParameters : K2B.Common.Helpers.Arg_Par.Parameters
+    public class EntityManagerParameters : GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters
     {
-        protected Jalnora.Genexus.Common.Objects.Transaction _relatedTransaction;
+        protected Artech.Genexus.Common.Objects.Transaction _relatedTransaction;
 
         public EntityManagerParameters(EntityManagerElement entityManager) : base(entityManager)
         {
-            Jalnora.Genexus.Common.Objects.Transaction relatedTransaction = entityManager.RelatedTransaction;
+            Artech.Genexus.Common.Objects.Transaction relatedTransaction = entityManager.RelatedTransaction;
             _relatedTransaction = relatedTransaction;
 
             // Parameters are derived only when none are set explicitly. More than one parm rule is
@@ -52,7 +52,7 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
                         if (param.IsAttribute)
                         {
                             ParameterElement parmElement = new ParameterElement();
-                            parmElement.Name = (param.Object as Jalnora.Genexus.Common.Objects.Attribute).Name;
+                            parmElement.Name = (param.Object as Artech.Genexus.Common.Objects.Attribute).Name;
                             parmElement.Parent = entityManager.Parameters;
                             _parametersElement.Add(parmElement);
                         }
@@ -109,11 +109,11 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
         }
 
 
-        public override void DefineVariables(IDictionary<string, string> varDefinitions, Architecture.Common.Objects.KBModel model)
+        public override void DefineVariables(IDictionary<string, string> varDefinitions, Artech.Architecture.Common.Objects.KBModel model)
         {
             base.DefineVariables(varDefinitions, model);
-            varDefinitions.AddVariable("Mode", Jalnora.Genexus.Common.Helpers.Variables.BasedOnDomain("Mode", "K2BTrnMode"));
-            varDefinitions.AddVariable("TabCode", Jalnora.Genexus.Common.Helpers.Variables.Basic("TabCode", "Tab Code", Genexus.Common.eDBType.NUMERIC));
+            varDefinitions.AddVariable("Mode", Artech.Genexus.Common.Helpers.Variables.BasedOnDomain("Mode", "K2BTrnMode"));
+            varDefinitions.AddVariable("TabCode", Artech.Genexus.Common.Helpers.Variables.Basic("TabCode", "Tab Code", Artech.Genexus.Common.eDBType.NUMERIC));
         }
 
         /// <summary>
