@@ -22,7 +22,6 @@ using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Microsoft.CSharp;
 using Jalnora.SELDAZO.Common.Resolvers;
-using LanviRa.Utils;
 using GarmeLin.SELDAZO.Common.Item;
 using System;
 using GarmeLin.SELDAZO.Common.Helpers;
@@ -69,11 +68,11 @@ namespace GarmeLin.ValriRex
 			DescriptionLayoutValue result;
 			if(this.GetParent<AttributesInFormSectionElement>() != null)
 			{
-				result = this.GetParent<AttributesInFormSectionElement>().DescriptionsLayout.ValidValue(((PropertiesObject)K2BGeneralSettings.Get(this.Instance.Model)).GetPropertyValue<string>("TransactionDescriptionsLayout")).ToDescriptionLayoutValue();
+				result = this.GetParent<AttributesInFormSectionElement>().DescriptionsLayout.ValidValue(((PropertiesObject)SELDAZOGeneralSettings.Get(this.Instance.Model)).GetPropertyValue<string>("TransactionDescriptionsLayout")).ToDescriptionLayoutValue();
 			}
 			else
 			{
-				result = ((PropertiesObject)K2BGeneralSettings.Get(this.Instance.Model)).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue(); 
+				result = ((PropertiesObject)SELDAZOGeneralSettings.Get(this.Instance.Model)).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue(); 
 			}
 			return result;
 		}

@@ -17,6 +17,8 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.ValriRex.Editor;
 using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.ValriRex.Helpers;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 using GxProperties = Artech.Genexus.Common.Properties;
 
 namespace GarmeLin.ValriRex
@@ -253,9 +255,9 @@ namespace GarmeLin.ValriRex
 		/// Display must exactly match a Display_Enum member name; any other text makes Enum.Parse
 		/// throw.
 		/// </summary>
-		public override Display_Enum GetDisplay()
+		public override Artech.Genexus.Common.Properties.ATT.Display_Enum GetDisplay()
 		{
-			return (Display_Enum)Enum.Parse(typeof(Display_Enum), this.Display);
+			return (Artech.Genexus.Common.Properties.ATT.Display_Enum)Enum.Parse(typeof(Artech.Genexus.Common.Properties.ATT.Display_Enum), this.Display);
 		}
 
 		public CommonLink ILink

@@ -17,7 +17,6 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
-using LanviRa.Utils;
 using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.ValriRex.Editor;
 using Artech.Genexus.Common.Helpers;

@@ -6,7 +6,6 @@ using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.CommonElements;
 using System;
 using System.Collections.Generic;
 namespace GarmeLin.ValriRex {

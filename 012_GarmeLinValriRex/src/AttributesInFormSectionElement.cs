@@ -10,7 +10,6 @@ using Artech.Packages.Patterns.Objects;
 
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.CommonElements;
 
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;

@@ -4,7 +4,6 @@ using System.Text;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.Item;
 using Artech.Architecture.Common.Objects;
 using Artech.Udm.Framework;
@@ -36,7 +35,8 @@ using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using System.Linq;
-using SuggestDisplayMode = Artech.Packages.Patterns.WorkWithDevices.WebForm.SuggestDisplayMode;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 namespace GarmeLin.ValriRex
 {
@@ -239,11 +239,11 @@ namespace GarmeLin.ValriRex
 				// Inside a section, the section's own descriptions layout is checked against the
 				// model-wide "TransactionDescriptionsLayout" setting. Without a section, the
 				// model-wide setting is used directly.
-				return FindParent(this).DescriptionsLayout.ValidValue(Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")).ToDescriptionLayoutValue();
+				return FindParent(this).DescriptionsLayout.ValidValue(Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")).ToDescriptionLayoutValue();
 			}
 			else
 			{
-				return Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue();
+				return Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue();
 			}
 		}
 
@@ -300,6 +300,15 @@ namespace GarmeLin.ValriRex
         {
             return "FormBCVar_" + Name + "_RightText";
         }
+
+		/// <summary>
+		/// Written for the gap IBaseItem leaves: a business component variable stands in a form section, never as a grid column (as
+		/// LevelGridElement's text block answers).
+		/// </summary>
+		public string GetGridColumnControlName(bool shouldGenerateGridWithoutBaseTable)
+		{
+			throw new NotSupportedException();
+		}
 
         public string GetTableContainerControlName()
 		{

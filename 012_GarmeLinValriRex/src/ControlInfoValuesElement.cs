@@ -21,7 +21,6 @@ namespace GarmeLin.ValriRex
 		private ControlInfoElement m_Parent;
 		private string m_InternalPath;
 
-		[Obfuscation(Exclude = true)]
 		public ControlInfoValuesElement()
 		{
 			Initialize();

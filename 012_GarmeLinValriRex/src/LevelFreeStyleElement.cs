@@ -43,7 +43,7 @@ namespace GarmeLin.ValriRex
             attributes.Add("onclick", $"ChangeDivClassAndColapseDiv(event, '{"Section_FreeStyleLevelHeaderOpen"}', '{"Section_FreeStyleLevelHeaderColapse"}', '{"Section_FreeStyleLevelContent"}', '{"Section_FreeStyleLevelContentColapse"}')");
             attributes.Add("id", divLevelHeadeId);
             attributes.Add("class", settings.Theme.Transaction.FreeStyleLevelHeaderSection);
-            attributes.Add("title", K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("FreeStyleLevelHeaderTitle"));
+            attributes.Add("title", SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("FreeStyleLevelHeaderTitle"));
 
             string divLevelContentId = $"div_level_content_{Name}";
             sb.Append(WebFormHelper.BeginSection(attributes, Instance.Model));

@@ -58,7 +58,7 @@ namespace GarmeLin.ValriRex
 			sectionProperties.Add("onclick", string.Format("ChangeDivClassAndColapseDiv(event, '{0}', '{1}', '{2}', '{3}')", "Section_GridLevelHeaderOpen", "Section_GridLevelHeaderColapse", "Section_GridLevelContent", "Section_GridLevelContentColapse"));
 			sectionProperties.Add("id", divHeaderName);
 			sectionProperties.Add("class", settings.Theme.Transaction.GridLevelHeaderSection);
-			sectionProperties.Add("title", K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("GridLevelHeaderTitle"));
+			sectionProperties.Add("title", SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("GridLevelHeaderTitle"));
 			string divContentName = string.Format("div_level_content_{0}", this.Name);
 			// Header section: it holds only the description text block and is closed before the
 			// content section opens.
@@ -809,7 +809,7 @@ namespace GarmeLin.ValriRex
 			return null;
 		}
 
-		public Jalnora.SELDAZO.Common.CommonLink GetLink()
+		public CommonLink GetLink()
 		{
 			return null;
 		}

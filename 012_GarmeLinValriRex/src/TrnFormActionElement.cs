@@ -17,6 +17,8 @@ using Jalnora.SELDAZO.Common.Resolvers;
 using Artech.Genexus.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 namespace GarmeLin.ValriRex
 {
@@ -262,6 +264,15 @@ namespace GarmeLin.ValriRex
 			return string.Empty;
 		}
 		
+		/// <summary>
+		/// Written for the gap IBaseItem leaves: a form action stands in a form section, never as a grid column (as
+		/// LevelGridElement's text block answers).
+		/// </summary>
+		public string GetGridColumnControlName(bool shouldGenerateGridWithoutBaseTable)
+		{
+			throw new NotSupportedException();
+		}
+
 		public string GetTableContainerControlName()
 		{			
 			// For example, Name "Save" gives "TableActionSaveContainer".

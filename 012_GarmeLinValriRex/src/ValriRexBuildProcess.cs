@@ -20,7 +20,7 @@ namespace GarmeLin.ValriRex
 			if (trn == null)
 				return;
 
-			ValriRexTransactionUpdater.Apply(ValriRexInstance.Load(instance), trn, K2BGeneralSettings.Get(instance.Model));
+			ValriRexTransactionUpdater.Apply(ValriRexInstance.Load(instance), trn, SELDAZOGeneralSettings.Get(instance.Model));
 		}
 	}
 }

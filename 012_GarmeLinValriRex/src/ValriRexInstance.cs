@@ -102,7 +102,7 @@ namespace GarmeLin.ValriRex
             AutoLinkGenerator genLinks = new AutoLinkGenerator();
 
             // The setting is read from general settings and cast straight to bool.
-            if ((bool)K2BGeneralSettings.Get(instance.Model).GetPropertyValue("GenerateAutoLinksInTransaction") && TrnForm.Attributes != null)
+            if ((bool)SELDAZOGeneralSettings.Get(instance.Model).GetPropertyValue("GenerateAutoLinksInTransaction") && TrnForm.Attributes != null)
             {
                 foreach (AttributeElement att in AllAttributes(instance))
                 {

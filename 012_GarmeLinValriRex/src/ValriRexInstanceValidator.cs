@@ -20,7 +20,6 @@ using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.GarroTix;
 using LanviRa.Resources;
 using LanviRa.Utils.Helpers;
@@ -163,7 +162,7 @@ namespace GarmeLin.ValriRex
 			{
 				// isValid is always true at this point, because the early return above covers the
 				// false case.
-				isValid = PagingBarUserControlProperty.ValidateSelectedUserControl(K2BGeneralSettings.Get(instance.Model).PagingBarUserControl, instance.Model, output);
+				isValid = PagingBarUserControlProperty.ValidateSelectedUserControl(SELDAZOGeneralSettings.Get(instance.Model).PagingBarUserControl, instance.Model, output);
 			}
 
 			bool isGeneratingRWD = false;

@@ -42,7 +42,7 @@ namespace GarmeLin.ValriRex
 			/// </summary>
 			/// <param name="model"></param>
 			/// <returns></returns>
-			public override PatternSettings GetPatternSettings(Architecture.Common.Objects.KBModel model)
+			public override PatternSettings GetPatternSettings(Artech.Architecture.Common.Objects.KBModel model)
 			{
 				GenexusPattern pattern = (GenexusPattern)K2BPattern.TrnForm.Instance;
 				return pattern.Get(model.KB.DesignModel);

@@ -24,7 +24,6 @@ using Jalnora.SELDAZO.Common.Helpers.PopOver;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
@@ -51,7 +50,7 @@ namespace GarmeLin.ValriRex
 			if (trn != null)
 			{
 
-				K2BGeneralSettings generalSettings = K2BGeneralSettings.Get(instance.Model);
+				SELDAZOGeneralSettings generalSettings = SELDAZOGeneralSettings.Get(instance.Model);
 				ValriRexInstance trnFormInstance = ValriRexInstance.Load(instance);
 
 				ValriRexInstanceValidator trnFormInstanceValidator = new ValriRexInstanceValidator();
@@ -80,7 +79,7 @@ namespace GarmeLin.ValriRex
 		/// them are written. All model lookups share one bounded cache for the duration of the
 		/// update.
 		/// </summary>
-		public static void Apply(ValriRexInstance trnFormInstance, Transaction trn, K2BGeneralSettings generalSettings)
+		public static void Apply(ValriRexInstance trnFormInstance, Transaction trn, SELDAZOGeneralSettings generalSettings)
 		{
 			using (new ScopedModelObjectCache(CacheOptions.LimitSize(1009)))
 			{
@@ -1416,7 +1415,7 @@ namespace GarmeLin.ValriRex
 		/// comes first, then the configured responsive or standard theme. With neither, the
 		/// property is reset to its default.
 		/// </summary>
-		private static void UpdateProperties(ValriRexInstance instance, ValriRexSettings settings, Transaction trn, K2BGeneralSettings generalSettings)
+		private static void UpdateProperties(ValriRexInstance instance, ValriRexSettings settings, Transaction trn, SELDAZOGeneralSettings generalSettings)
 		{
 			if (generalSettings.GetPropertyValue<bool>("SetObjectTheme"))
 			{

@@ -11,6 +11,8 @@ using GarmeLin.SELDAZO.Common.Helpers;
 
 using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using System.Text;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 
 namespace GarmeLin.ValriRex

@@ -14,15 +14,15 @@ using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.ValriRex.Helpers;
 using System;
 using System.Linq;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 namespace GarmeLin.ValriRex
 {
@@ -1004,9 +1004,9 @@ namespace GarmeLin.ValriRex
         {
             if (this.FindParent(this) != null)
             {
-                return Helper.ToDescriptionLayoutValue(Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(this.FindParent(this).DescriptionsLayout, K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
+                return Helper.ToDescriptionLayoutValue(Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(this.FindParent(this).DescriptionsLayout, SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
             }
-            return Helper.ToDescriptionLayoutValue(K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
+            return Helper.ToDescriptionLayoutValue(SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
         }
         /// <summary>
         /// Obtiene la TA Form asociada.

@@ -10,7 +10,6 @@ using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Helpers;

@@ -2,7 +2,6 @@ using System.Linq;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
-using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 
 namespace GarmeLin.ValriRex.Editor
 {

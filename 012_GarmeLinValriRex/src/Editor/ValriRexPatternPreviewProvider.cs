@@ -49,7 +49,7 @@ namespace GarmeLin.ValriRex.Editor
 			KBObject styleObject = instance.Theme;
 			if (styleObject == null)
 			{
-				Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings.Get(instance.Model);
+				Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(instance.Model);
 				string themeProperty = instance.IsGeneratingResponsive ? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
 				// Null when neither the instance nor the settings define a theme.
 				if (settings.GetPropertyValue<Artech.Genexus.Common.CustomTypes.ThemeWebReference>(themeProperty) != null)

@@ -6,7 +6,6 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
-using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.ValriRex;
 using GarmeLin.ValriRex.Helpers;
