@@ -37,6 +37,7 @@ using GarmeLin.SELDAZO.Common.Helpers.Form;
 using System.Linq;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using ControlInfoPropertiesHelper = Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper;
 
 namespace GarmeLin.ValriRex
 {

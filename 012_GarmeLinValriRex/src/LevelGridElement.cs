@@ -28,6 +28,7 @@ using Artech.Architecture.Common.Objects;
 using System.Globalization;
 using System.Linq;
 using GarmeLin.SELDAZO.Common.Item;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
 namespace GarmeLin.ValriRex
 {
 	public class LevelGridElement : GarmeLin.SELDAZO.Common.ElementInterfaces.IItem.IItemContainer, ILayoutGenerator, ITabularSectionComponent, IValriRexInstanceElement, IK2BInstanceElement
@@ -70,12 +71,12 @@ namespace GarmeLin.ValriRex
 			Dictionary<string, object> extraProperties = new Dictionary<string,object>();
 			// The scroll flag comes from the element's own Scroll setting together with the
 			// transaction grid default in the settings.
-			bool addScroll = Helpers.Helpers.ValidValue(this.Attributes.Scroll, this.Instance.Settings.Grid.TrnGrid.Scroll);
+			bool addScroll = Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(this.Attributes.Scroll, this.Instance.Settings.Grid.TrnGrid.Scroll);
 			// Las propiedades de ancho y alto solo tienen efecto si se define la propiedad de Scroll.
 			if (addScroll)
 			{
-				String height = Helpers.Helpers.ValidValue(this.Attributes.Height, settings.Grid.TrnGrid.Height);
-				String width  = Helpers.Helpers.ValidValue(this.Attributes.Width,  settings.Grid.TrnGrid.Width);
+				String height = Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(this.Attributes.Height, settings.Grid.TrnGrid.Height);
+				String width  = Jalnora.SELDAZO.Common.Helpers.Helpers.ValidValue(this.Attributes.Width,  settings.Grid.TrnGrid.Width);
 				// An empty height or width is left out, so no empty style value is emitted.
 				if (!String.IsNullOrEmpty(height)) extraProperties.Add("height", height);
 				if (!String.IsNullOrEmpty(width))  extraProperties.Add("width",  width);

@@ -19,6 +19,7 @@ using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using ElementRelativePositionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty;
 
 namespace GarmeLin.ValriRex
 {

@@ -26,6 +26,8 @@ using LanviRa.Utils.Helpers;
 using Artech.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using GlobalEventsHelper = Artech.Architecture.Common.Objects.GlobalEventsHelper;
 
 namespace GarmeLin.ValriRex
 {

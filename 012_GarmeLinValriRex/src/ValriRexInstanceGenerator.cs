@@ -18,6 +18,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Common.Diagnostics;
 using Artech.Common.Helpers.Structure;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using Messages = LanviRa.Resources.Messages;
 
 namespace GarmeLin.ValriRex
 {
@@ -234,7 +235,7 @@ namespace GarmeLin.ValriRex
 		/// </summary>
 		private static void SetControlTypeToEdit(TransactionAttribute trnAttribute, AttributeElement attElement)
 		{
-			if (trnAttribute.IsKey && !trnAttribute.IsForeignKey && ItemHelper.IsDynamicControlInfo(attElement))
+			if (trnAttribute.IsKey && !trnAttribute.IsForeignKey && GarmeLin.SELDAZO.Common.Helper.ItemHelper.IsDynamicControlInfo(attElement))
 				attElement.ControlInfo = new ControlInfoElement();
 		}
 		public void  SetDefaultAutolinkProperty(TransactionAttribute trnAttribute, AttributeElement attElement)

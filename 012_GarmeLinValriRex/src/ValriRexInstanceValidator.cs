@@ -26,6 +26,8 @@ using LanviRa.Utils.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ControlInfoPropertiesHelper = Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper;
+using ElementRelativePositionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty;
 
 namespace GarmeLin.ValriRex
 {

@@ -23,6 +23,20 @@ namespace GarmeLin.ValriRex
 	/// </summary>
 	public class ValriRexSettings : ISavePatternSettings , IValriRexSettingsElement
 	{
+		// Written for a gap: the settings elements (ValriRexSettings.2.cs) and the settings version adapter name their
+		// elements and attributes through these, which no file declared; the element names are the ones LoadFrom and
+		// SaveTo below use, the attribute names those of the properties they hold.
+		public const string ELEMENT_Template = "Template";
+		public const string ELEMENT_Theme = "Theme";
+		public const string ELEMENT_Grid = "Grid";
+		public const string ELEMENT_Labels = "Labels";
+		public const string ELEMENT_Transaction = "Transaction";
+		public const string ATT_RequiredRulesOnlyForWeb = "RequiredRulesOnlyForWeb";
+		public const string ATT_GenerateAcceptRules = "GenerateAcceptRules";
+		public const string ATT_DescriptionAttributeRequiredByDefault = "DescriptionAttributeRequiredByDefault";
+		public const string ATT_RequiredMessage = "RequiredMessage";
+		public const string ATT_RequiredSymbol = "RequiredSymbol";
+
 		/// <summary>
 		/// Per-model cache of these settings. It uses a model property whose name is built from the
 		/// pattern definition name, "Model::&lt;name&gt;::Settings", so each pattern keeps a
@@ -44,7 +58,7 @@ namespace GarmeLin.ValriRex
 			/// <returns></returns>
 			public override PatternSettings GetPatternSettings(Artech.Architecture.Common.Objects.KBModel model)
 			{
-				GenexusPattern pattern = (GenexusPattern)K2BPattern.TrnForm.Instance;
+				K2BPattern.Pattern pattern = K2BPattern.TrnForm.Instance;
 				return pattern.Get(model.KB.DesignModel);
 			}
 

@@ -35,6 +35,10 @@ using Artech.Udm.Framework;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
+using OutputError = Artech.Common.Diagnostics.OutputError;
+using Messages = LanviRa.Resources.Messages;
+using PerformanceHelper = LanviRa.Utils.Helpers.PerformanceHelper;
 
 namespace GarmeLin.ValriRex
 {
@@ -1421,20 +1425,20 @@ namespace GarmeLin.ValriRex
 			{
 				if (instance.Theme != null)
 				{
-					PropertiesDefinition.ThemeProperty.Instance.SetValue(trn, new ThemeWebReference(instance.Theme.Key));
+					LanviRa.Utils.PropertiesDefinition.ThemeProperty.Instance.SetValue(trn, new ThemeWebReference(instance.Theme.Key));
 				}
 				else
 				{
-					string configurationProperty = instance.IsGeneratingResponsive ? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
+					string configurationProperty = instance.IsGeneratingResponsive ? LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
 
 					var value = generalSettings.GetPropertyValue<KBObjectReference>(configurationProperty);
 					if (value != null)
 					{
-						PropertiesDefinition.ThemeProperty.Instance.SetValue(trn, new ThemeWebReference(value.EntityKey));
+						LanviRa.Utils.PropertiesDefinition.ThemeProperty.Instance.SetValue(trn, new ThemeWebReference(value.EntityKey));
 					}
 					else
 					{
-						PropertiesDefinition.ThemeProperty.Instance.Reset(trn);
+						LanviRa.Utils.PropertiesDefinition.ThemeProperty.Instance.Reset(trn);
 					}
 				}
 			}

@@ -23,6 +23,8 @@ using System;
 using System.Linq;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using ElementRelativePositionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty;
+using VariableIsCollectionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.VariableIsCollectionProperty;
 
 namespace GarmeLin.ValriRex
 {

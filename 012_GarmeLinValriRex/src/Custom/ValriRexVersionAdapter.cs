@@ -180,7 +180,7 @@ namespace GarmeLin.ValriRex.Custom
 
 				if (parameters != null)
 				{
-					XmlHelpers.SetCustomXmlProperty(controlInfo, ControlInfo.DatasourceDataproviderParametersProperty.PropertyName, parameters);
+					XmlHelpers.SetCustomXmlProperty(controlInfo, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceDataproviderParametersProperty.PropertyName, parameters);
 					converted = true;
 				}
 
@@ -188,7 +188,7 @@ namespace GarmeLin.ValriRex.Custom
 
 				if (instantiatedAttributes != null)
 				{
-					XmlHelpers.SetCustomXmlProperty(controlInfo, ControlInfo.InstantiatedAttributesProperty.PropertyName, instantiatedAttributes);
+					XmlHelpers.SetCustomXmlProperty(controlInfo, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.InstantiatedAttributesProperty.PropertyName, instantiatedAttributes);
 					converted = true;
 				}
 
@@ -196,7 +196,7 @@ namespace GarmeLin.ValriRex.Custom
 
 				if (conditions != null)
 				{
-					XmlHelpers.SetCustomXmlProperty(controlInfo, ControlInfo.ConditionsProperty.PropertyName, conditions);
+					XmlHelpers.SetCustomXmlProperty(controlInfo, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ConditionsProperty.PropertyName, conditions);
 					converted = true;
 				}
 
@@ -204,7 +204,7 @@ namespace GarmeLin.ValriRex.Custom
 
 				if (sortDescriptions != null)
 				{
-					XmlHelpers.SetCustomXmlProperty(controlInfo, ControlInfo.SortDescriptionsProperty.PropertyName, sortDescriptions);
+					XmlHelpers.SetCustomXmlProperty(controlInfo, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.SortDescriptionsProperty.PropertyName, sortDescriptions);
 					converted = true;
 				}
 
@@ -212,7 +212,7 @@ namespace GarmeLin.ValriRex.Custom
 
 				if (dataProviderItemValue != null)
 				{
-					XmlHelpers.SetCustomXmlProperty(controlInfo, ControlInfo.DataProviderItemValuesProperty.PropertyName, dataProviderItemValue);
+					XmlHelpers.SetCustomXmlProperty(controlInfo, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataProviderItemValuesProperty.PropertyName, dataProviderItemValue);
 					converted = true;
 				}
 
@@ -220,7 +220,7 @@ namespace GarmeLin.ValriRex.Custom
 
 				if (dataProviderItemDescription != null)
 				{
-					XmlHelpers.SetCustomXmlProperty(controlInfo, ControlInfo.DataProviderItemDescriptionsProperty.PropertyName, dataProviderItemDescription);
+					XmlHelpers.SetCustomXmlProperty(controlInfo, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataProviderItemDescriptionsProperty.PropertyName, dataProviderItemDescription);
 					converted = true;
 				}
 
@@ -238,7 +238,7 @@ namespace GarmeLin.ValriRex.Custom
 				{
 					// Item values and descriptions hold attribute references, so they go through
 					// the reference converter rather than being copied as text.
-					converted = InstanceConverterHelper.ConvertAttributeReferenceToCustomProperty(model, controlInfo, itemValue, ControlInfo.ItemValuesProperty.PropertyName) || converted;
+					converted = InstanceConverterHelper.ConvertAttributeReferenceToCustomProperty(model, controlInfo, itemValue, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ItemValuesProperty.PropertyName) || converted;
 				}
 
 				string itemDescription = controlInfo.Attributes["itemDescription"]?.Value;
@@ -262,7 +262,7 @@ namespace GarmeLin.ValriRex.Custom
 
 				if (dataSourceFrom != null)
 				{
-					XmlHelpers.SetCustomXmlProperty(controlInfo, ControlInfo.DatasourceFromProperty.PropertyName, dataSourceFrom);
+					XmlHelpers.SetCustomXmlProperty(controlInfo, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty.PropertyName, dataSourceFrom);
 					converted = true;
 				}
 			}

@@ -31,11 +31,11 @@ namespace GarmeLin.ValriRex.Editor
 				{
 					// Inside a grid the third argument is false, outside it is true; the same
 					// split applies to variables below.
-					value = Helpers.GetAttributeDescriptionExpression(trn, att, false, false);
+					value = Jalnora.SELDAZO.Common.Helpers.Helpers.GetAttributeDescriptionExpression(trn, att, false, false);
 				}
 				else
 				{
-					value = Helpers.GetAttributeDescriptionExpression(trn, att, true, false);
+					value = Jalnora.SELDAZO.Common.Helpers.Helpers.GetAttributeDescriptionExpression(trn, att, true, false);
 				}
 			}
 			else if (attributes.Element.Type == "Variable")
@@ -46,11 +46,11 @@ namespace GarmeLin.ValriRex.Editor
 				{
 					if (TrnFormResolverHelper.IsInsideGrid(attributes))
 					{
-						value = Helpers.GetAttributeDescriptionExpression(trn, basedOn as Attribute, false, false);
+						value = Jalnora.SELDAZO.Common.Helpers.Helpers.GetAttributeDescriptionExpression(trn, basedOn as Attribute, false, false);
 					}
 					else
 					{
-						value = Helpers.GetAttributeDescriptionExpression(trn, basedOn as Attribute, true, false);
+						value = Jalnora.SELDAZO.Common.Helpers.Helpers.GetAttributeDescriptionExpression(trn, basedOn as Attribute, true, false);
 					}
 				}
 			}

@@ -23,7 +23,7 @@ namespace GarmeLin.ValriRex.Editor
 				Artech.Genexus.Common.Parts.TransactionAttribute att = bc.Structure.GetAttribute(((PropertyManager)properties).GetPropertyValue<string>("field"));
 				if (att != null)
 				{
-					value = Helpers.GetAttributeDescriptionExpression(bc, att.Attribute, true, false);
+					value = Jalnora.SELDAZO.Common.Helpers.Helpers.GetAttributeDescriptionExpression(bc, att.Attribute, true, false);
 				}
 			}
 			return value != null;

@@ -2,6 +2,7 @@ using System.Linq;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using ColumnsContentDistributionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ColumnsContentDistributionProperty;
 
 namespace GarmeLin.ValriRex.Editor
 {

@@ -28,8 +28,8 @@ namespace GarmeLin.ValriRex.Editor
 			// A null result means the model's family has no entry, and the property then gets no
 			// default.
 			value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, Func<string>>() {
-				{ DesignSystemFamily.Flat, () => GetFlatValue() },
-				{ DesignSystemFamily.Modern, () => GetModernValue() }
+				{ DesignSystemFamily.SELDAZOFlat, () => GetFlatValue() },
+				{ DesignSystemFamily.SELDAZOModern, () => GetModernValue() }
 			});
 			return value != null;
 		}

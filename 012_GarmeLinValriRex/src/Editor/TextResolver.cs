@@ -19,8 +19,8 @@ namespace GarmeLin.ValriRex.Editor
 			// If the model's family is neither Flat nor Modern, value stays null and no default is
 			// reported.
 			value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, String>() {
-				{ DesignSystemFamily.Flat, "SideLabel" },
-				{ DesignSystemFamily.Modern, "TextBlock_LeftText" }
+				{ DesignSystemFamily.SELDAZOFlat, "SideLabel" },
+				{ DesignSystemFamily.SELDAZOModern, "TextBlock_LeftText" }
 			});
 			return value != null;
 		}
@@ -40,8 +40,8 @@ namespace GarmeLin.ValriRex.Editor
 		{
 			KBModel model = ((properties as PropertyManager).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes).Element.Instance.Model;
 			value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel(model, new Dictionary<DesignSystemFamily, String>() {
-				{ DesignSystemFamily.Flat, "SideLabel" },
-				{ DesignSystemFamily.Modern, "TextBlock_RightText" }
+				{ DesignSystemFamily.SELDAZOFlat, "SideLabel" },
+				{ DesignSystemFamily.SELDAZOModern, "TextBlock_RightText" }
 			});
 			return value != null;
 		}

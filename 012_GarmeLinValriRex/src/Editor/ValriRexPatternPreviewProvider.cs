@@ -50,7 +50,7 @@ namespace GarmeLin.ValriRex.Editor
 			if (styleObject == null)
 			{
 				Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(instance.Model);
-				string themeProperty = instance.IsGeneratingResponsive ? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
+				string themeProperty = instance.IsGeneratingResponsive ? LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
 				// Null when neither the instance nor the settings define a theme.
 				if (settings.GetPropertyValue<Artech.Genexus.Common.CustomTypes.ThemeWebReference>(themeProperty) != null)
 				{

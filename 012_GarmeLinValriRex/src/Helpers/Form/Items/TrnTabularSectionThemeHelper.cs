@@ -78,11 +78,11 @@ namespace GarmeLin.ValriRex.Helpers.Form.Items
             {
                 theme = (item as IK2BInstanceElement).GetInstance<ValriRexInstance>().Settings.Theme.Transaction.DateTimeAttribute;
             }
-            else if (ItemHelper.IsControlInfo(item, 3))
+            else if (Helper.ItemHelper.IsControlInfo(item, 3))
             {
                 theme = (item as IK2BInstanceElement).GetInstance<ValriRexInstance>().Settings.Theme.Transaction.CheckBox;
             }
-            else if (ItemHelper.IsControlInfo(item, 1))
+            else if (Helper.ItemHelper.IsControlInfo(item, 1))
             {
                 theme = (item as IK2BInstanceElement).GetInstance<ValriRexInstance>().Settings.Theme.Transaction.RadioButton;
             }
