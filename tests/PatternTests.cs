@@ -29,7 +29,7 @@ namespace Tests
         // Version 2.0 calls the Action element's "caption" "text".
         class Adapter : PatternInstanceVersionAdapter
         {
-            public override bool ConvertBeforeRead(PatternBaseData data, XmlDocument document, Version fromVersion, Version toVersion)
+            protected override bool ConvertBeforeRead(PatternBaseData data, XmlDocument document, Version fromVersion, Version toVersion)
             {
                 foreach (XmlElement action in document.SelectNodes("//Action[@caption]"))
                 {

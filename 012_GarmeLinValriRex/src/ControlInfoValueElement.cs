@@ -1,3 +1,4 @@
+using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using System;
 using System.Collections.Generic;
