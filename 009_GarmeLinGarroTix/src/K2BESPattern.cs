@@ -22,6 +22,7 @@ using GarmeLin.GarroTix.Editor;
 using Artech.Udm.Framework;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
+using PerformanceHelper = LanviRa.Utils.Helpers.PerformanceHelper;
 
 namespace GarmeLin.GarroTix
 {
@@ -71,6 +72,9 @@ namespace GarmeLin.GarroTix
 				}
 			}
 		}
+
+		// The element attribute holding an element's description (the restore-defaults command refreshes it).
+		internal const string NameDescriptionProperty = "description";
 
 		public static Artech.Packages.Patterns.PatternDefinition Definition { get { return PatternEngine.GetPatternDefinition(K2BPattern.EntityServices.Guid); } }
 

@@ -9,6 +9,8 @@ using Artech.Common.Framework;
 using Artech.Genexus.Common;
 using Artech.Architecture.Common.Descriptors;
 using System.Drawing.Design;
+using Artech.Architecture.Common.Objects;
+using PropertyManager = Artech.Common.Properties.PropertyManager;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -40,7 +42,7 @@ namespace GarmeLin.GarroTix.Editor
 			var attributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 
 			//Check the EditMode to use the same condition as Target resolver
-			if ((ResolversHelper.IsGeneratingResponsive(properties)) &&
+			if ((GarmeLin.SELDAZO.Common.Resolvers.ResolversHelper.IsGeneratingResponsive(properties)) &&
 				(attributes.Element.Attributes["EditMode"].ToString() != "Master Detail"))
 				return true;
 
