@@ -2,9 +2,8 @@ using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Resolvers;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helper;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.ValriRex;
 
 using System;
@@ -79,11 +78,11 @@ namespace GarmeLin.ValriRex.Helpers.Form.Items
             {
                 theme = (item as IK2BInstanceElement).GetInstance<ValriRexInstance>().Settings.Theme.Transaction.DateTimeAttribute;
             }
-            else if (ItemHelper.IsControlInfo(item, 3))
+            else if (Helper.ItemHelper.IsControlInfo(item, 3))
             {
                 theme = (item as IK2BInstanceElement).GetInstance<ValriRexInstance>().Settings.Theme.Transaction.CheckBox;
             }
-            else if (ItemHelper.IsControlInfo(item, 1))
+            else if (Helper.ItemHelper.IsControlInfo(item, 1))
             {
                 theme = (item as IK2BInstanceElement).GetInstance<ValriRexInstance>().Settings.Theme.Transaction.RadioButton;
             }
