@@ -61,6 +61,7 @@ namespace Tests
         }
     }
 
+    [Collection("KB registries")]
     public class PatternTests
     {
         static PatternDefinition LoadTestPattern()
