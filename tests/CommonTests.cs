@@ -20,9 +20,6 @@ namespace Tests
         public CommonPackage Package { get; } = Start.CreatePackage<CommonPackage>();
     }
 
-    // The SDK stand-in's registries (packages, object types and their property definitions, patterns) are static and not
-    // thread-safe: the classes that fill them or create objects in this domain run one at a time, in this collection.
-    [Collection("KB registries")]
     public class CommonTests : IClassFixture<CommonPackageFixture>
     {
         readonly CommonPackage m_package;

@@ -6,7 +6,6 @@ using DesignerPackage = Jalnora.SELDAZO.ObjectDesigner.Package;
 
 namespace Tests
 {
-    [Collection("KB registries")]
     public class ObjectDesignerTests
     {
         // Created as the start creates a package; the web panel generator part (006) is not built, so its entry points

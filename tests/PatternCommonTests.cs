@@ -19,7 +19,6 @@ namespace Tests
 {
     // Part 008 (the patterns' common part): its package joins the start, and the rules the patterns' elements rest on:
     // resolvers find an element's transaction, object and context by walking up the instance's element tree.
-    [Collection("KB registries")]
     public class PatternCommonTests
     {
         [Fact]

@@ -61,7 +61,6 @@ namespace Tests
         }
     }
 
-    [Collection("KB registries")]
     public class PatternTests
     {
         static PatternDefinition LoadTestPattern()

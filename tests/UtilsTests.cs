@@ -15,7 +15,6 @@ using UStrings = LanviRa.Utils.Strings;
 
 namespace Tests
 {
-    [Collection("KB registries")]
     public class UtilsTests
     {
         static readonly string NL = Environment.NewLine;

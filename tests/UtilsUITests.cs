@@ -15,7 +15,6 @@ using WebBrowser = LanviRa.Utils.UI.Controls.WebBrowser;
 
 namespace Tests
 {
-    [Collection("KB registries")]
     public class UtilsUITests
     {
         // Each test stores its form under a name of its own in the user settings file.
