@@ -46,6 +46,9 @@ namespace Tests
             Assert.Contains("Event Grid.Load", events);
             Assert.Contains("Event 'E_Action'", events);
             Assert.Contains("Event Start", events);
+            // The grid pages by default: the form's start calls its paging controls subroutine, which the events hold.
+            Assert.Contains("Do 'UpdatePagingControls(Grid)'", events);
+            Assert.Contains("Sub 'UpdatePagingControls(Grid)'", events);
             Assert.DoesNotContain("K2BT_ModalWindow.OnClose", events);
             // A grid without row selection gets no select-all header over a variable it does not define.
             Assert.DoesNotContain("ItemSelected_Grid", events);
@@ -113,7 +116,6 @@ namespace Tests
             var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
             grid.BaseTrn = customer;
             var columns = grid.GetChildByType<Web.GridColumnsNode>();
-            columns.Page = 0; // a grid that pages needs the paging subroutines no built file gives a grid yet
             ((Web.AttributeNode)Add(columns, typeof(Web.AttributeNode))).Attribute = name;
             Add(part.RootElement, typeof(Web.ActionNode));
 

@@ -69,6 +69,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef(BaseGridNode.EventsId.StandardActionsInitializationSubroutine, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, "'E_StandardActionsInitialization({InternalName})'", true)]
     [MethodDef(BaseGridNode.EventsId.ResetMultirowIterator, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, "'E_ResetMultirowIterator({InternalName})'", true)]
     [MethodDef(BaseGridNode.EventsId.GetNextMultirowItem, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, "'E_GetNextMultirowItem({InternalName})'", true)]
+    // The paging controls' update, under the id and name the grid layout definition gives it; the form's start and refresh call it.
+    [MethodDef(LayoutNodes.LayoutDefinitionRootNode.EventsId.UpdatePagingControls, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, "'UpdatePagingControls({InternalName})'", true)]
     [ControlDef(BaseGridNode.ControlsId.ContentsContainer, ControlType_Enum.Table, ControlVisibilityType_Enum.Hidden, "ContentsContainer_{InternalName}")]
     [ControlDef(BaseGridNode.ControlsId.ViewSwitchToolbar, ControlType_Enum.Table, ControlVisibilityType_Enum.Hidden, "{InternalName}_ViewSwitchToolbar")]
     [ControlDef(BaseGridNode.ControlsId.PopOverUserControlName, ControlType_Enum.Control, ControlVisibilityType_Enum.Hidden, "PopOver_UC_{InternalName}")]
@@ -1049,6 +1051,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public string GenerateStandardActionsInitializationSubroutine()
         {
             return GenerateStandardActionsSubroutine() ? StandardActionSubroutineCode() : null;
+        }
+
+        // A paged grid's paging controls subroutine, completed by the user (as a grid layout's events complete it); none without paging.
+        [BaseDesignerNodeMethodImplementer(LayoutNodes.LayoutDefinitionRootNode.EventsId.UpdatePagingControls)]
+        public string GenerateUpdatePagingControlsSubroutine()
+        {
+            return IsPagingEnabled() ? string.Empty : null;
         }
 
         // After the actions' visibility changed, the regions holding them update their own visibility.
