@@ -56,6 +56,15 @@ namespace Tests
         }
 
         [Fact]
+        public void GridWithExport_IsGeneratedWithItsExportEventAndVariables()
+        {
+            // The grid's export generator is found under the report type its export helper (001's ExportToExcel) asks for.
+            string[] parts = InStart(d => d.GenerateWebPanel(export: true));
+            Assert.Contains("Event 'Export_Grid'", parts[1]);
+            Assert.Contains("OutFile", parts[3].Split(','));
+        }
+
+        [Fact]
         public void DesignedSDPanel_IsGeneratedIntoItsLayoutEventsAndVariables()
         {
             string[] parts = InStart(d => d.GenerateSDPanel());
@@ -104,7 +113,7 @@ namespace Tests
             catch (Exception e) { throw new InvalidOperationException((e as Artech.Common.Diagnostics.ValidationException)?.FullMessage + e); }
         }
 
-        public string[] GenerateWebPanel() => Reported(() =>
+        public string[] GenerateWebPanel(bool export = false) => Reported(() =>
         {
             OpenSample();
             var panel = (WebPanel)Get("CustomerList");
@@ -115,6 +124,7 @@ namespace Tests
             ((Web.AttributeNode)Add(group, typeof(Web.AttributeNode))).Attribute = name;
             var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
             grid.BaseTrn = customer;
+            grid.Export = export;
             var columns = grid.GetChildByType<Web.GridColumnsNode>();
             ((Web.AttributeNode)Add(columns, typeof(Web.AttributeNode))).Attribute = name;
             Add(part.RootElement, typeof(Web.ActionNode));

@@ -42,7 +42,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
         
         public override ReportTypes Id
         {
-            get { return ReportTypes.Excel; }
+            get { return ReportTypes.Export; }
         }
 
         /// <summary>

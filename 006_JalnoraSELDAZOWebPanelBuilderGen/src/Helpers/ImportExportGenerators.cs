@@ -86,7 +86,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Helpers
 			
 			switch (exportAction)
 			{
-				case ReportTypes.Excel:
+				case ReportTypes.Export:
 					return new ExportToExcelGenerator(grid);
 				case ReportTypes.ExportToCsv:
 					return new ExportToCsvGenerator(grid);

@@ -879,7 +879,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return (this.Parent is GridColumnsNode && (this.Parent.Parent as GridNode).GetAllowRuntimeColumnSelectionValue() && this.AllowRuntimeColumnSelection);
 
                 case "UseInExport":
-                    return (this.Parent is GridColumnsNode && (this.Parent.Parent as GridNode).ExportGenerators.Get(ReportTypes.Excel).ShouldBeGenerated);
+                    return (this.Parent is GridColumnsNode && (this.Parent.Parent as GridNode).ExportGenerators.Get(ReportTypes.Export).ShouldBeGenerated);
 
                 case "Display":
                     // Display is shown only for VARCHAR attributes, and hidden when the attribute

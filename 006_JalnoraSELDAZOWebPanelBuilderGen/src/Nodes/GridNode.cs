@@ -1335,7 +1335,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseDesignerNodeMethodImplementer(Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GridNode.EventIds.ExportEvent)]
         public string GenerateExportEvent()
         {
-            return GenerateReportEvent(Report.ReportTypes.Excel);
+            return GenerateReportEvent(Report.ReportTypes.Export);
         }
 
         [BaseDesignerNodeMethodImplementer(Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GridNode.EventIds.ExportToCsv)]

@@ -38,7 +38,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
                 // The grandparent is cast with as; if a GridColumnsNode sits under something other
                 // than a GridNode, the access throws. With no dependencies, toggling export
                 // generators does not refresh this.
-                return node.Parent is GridColumnsNode && ((node.Parent.Parent as GridNode).ExportGenerators.Get(Common.Report.ReportTypes.Excel).ShouldBeGenerated || (node.Parent.Parent as GridNode).ExportGenerators.Get(Common.Report.ReportTypes.ExportToCsv).ShouldBeGenerated);
+                return node.Parent is GridColumnsNode && ((node.Parent.Parent as GridNode).ExportGenerators.Get(Common.Report.ReportTypes.Export).ShouldBeGenerated || (node.Parent.Parent as GridNode).ExportGenerators.Get(Common.Report.ReportTypes.ExportToCsv).ShouldBeGenerated);
             }
 
             #endregion
