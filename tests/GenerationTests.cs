@@ -46,10 +46,22 @@ namespace Tests
             Assert.Contains("Event Grid.Load", events);
             Assert.Contains("Event 'E_Action'", events);
             Assert.Contains("Event Start", events);
+            // The grid pages by default: the form's start calls its paging controls subroutine, which the events hold.
+            Assert.Contains("Do 'UpdatePagingControls(Grid)'", events);
+            Assert.Contains("Sub 'UpdatePagingControls(Grid)'", events);
             Assert.DoesNotContain("K2BT_ModalWindow.OnClose", events);
             // A grid without row selection gets no select-all header over a variable it does not define.
             Assert.DoesNotContain("ItemSelected_Grid", events);
             Assert.Contains("Reload_Grid", variables.Split(','));
+        }
+
+        [Fact]
+        public void GridWithExport_IsGeneratedWithItsExportEventAndVariables()
+        {
+            // The grid's export generator is found under the report type its export helper (001's ExportToExcel) asks for.
+            string[] parts = InStart(d => d.GenerateWebPanel(export: true));
+            Assert.Contains("Event 'Export_Grid'", parts[1]);
+            Assert.Contains("OutFile", parts[3].Split(','));
         }
 
         [Fact]
@@ -101,7 +113,7 @@ namespace Tests
             catch (Exception e) { throw new InvalidOperationException((e as Artech.Common.Diagnostics.ValidationException)?.FullMessage + e); }
         }
 
-        public string[] GenerateWebPanel() => Reported(() =>
+        public string[] GenerateWebPanel(bool export = false) => Reported(() =>
         {
             OpenSample();
             var panel = (WebPanel)Get("CustomerList");
@@ -112,8 +124,8 @@ namespace Tests
             ((Web.AttributeNode)Add(group, typeof(Web.AttributeNode))).Attribute = name;
             var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
             grid.BaseTrn = customer;
+            grid.Export = export;
             var columns = grid.GetChildByType<Web.GridColumnsNode>();
-            columns.Page = 0; // a grid that pages needs the paging subroutines no built file gives a grid yet
             ((Web.AttributeNode)Add(columns, typeof(Web.AttributeNode))).Attribute = name;
             Add(part.RootElement, typeof(Web.ActionNode));
 
