@@ -17,7 +17,7 @@ using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
-using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 

@@ -11,7 +11,7 @@ using Jalnora.SELDAZO.WebPanelBuilderGen;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
-using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 
 namespace GarmeLin.GarroTix
 {

@@ -18,7 +18,7 @@ using LanviRa.Utils;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.GarroTix;
 using LanviRa;
-using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 
 namespace GarmeLin.GarroTix
 {

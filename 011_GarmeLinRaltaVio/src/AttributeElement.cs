@@ -1021,7 +1021,7 @@ namespace GarmeLin.RaltaVio
             return ContextualHelpValue;
         }
 
-        public override GarmeLin.SELDAZO.Common.CommonElements.CommonLink GetLink()
+        public override Jalnora.SELDAZO.Common.CommonLink GetLink()
         {
             return ILink;
         }
@@ -1264,7 +1264,7 @@ namespace GarmeLin.RaltaVio
         /// <summary>
         /// Exposes the children under the base-class types used by the shared generators.
         /// </summary>
-        public GarmeLin.SELDAZO.Common.CommonElements.CommonLink ILink
+        public Jalnora.SELDAZO.Common.CommonLink ILink
         {
             get { return this.Link; }
         }

@@ -7,7 +7,7 @@ using Jalnora.SELDAZO.Common;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
 using GarmeLin.SELDAZO.Common;
-using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 
 
 namespace GarmeLin.RaltaVio

@@ -18,7 +18,7 @@ using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
-using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 
 namespace GarmeLin.RaltaVio

@@ -18,7 +18,7 @@ using GarmeLin.ValriRex.Editor;
 using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.ValriRex.Helpers;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
-using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 using GxProperties = Artech.Genexus.Common.Properties;
 
 namespace GarmeLin.ValriRex

@@ -36,7 +36,7 @@ using Jalnora.SELDAZO.Common.ControlInfoHelpers;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using System.Linq;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
-using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 using ControlInfoPropertiesHelper = Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper;
 
 namespace GarmeLin.ValriRex

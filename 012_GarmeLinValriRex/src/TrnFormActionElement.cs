@@ -18,7 +18,7 @@ using Artech.Genexus.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
-using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 using ElementRelativePositionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty;
 
 namespace GarmeLin.ValriRex

@@ -12,7 +12,7 @@ using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using System.Text;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
-using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 
 
 namespace GarmeLin.ValriRex

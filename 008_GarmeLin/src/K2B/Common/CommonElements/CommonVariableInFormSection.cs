@@ -23,7 +23,7 @@ using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Item;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills;
-using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements

@@ -12,7 +12,17 @@ using Jalnora.SELDAZO.Common.Types;
 using LanviRa.Utils;
 using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
 using GarmeLin.SELDAZO.Common.Item;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Helpers;
+using Display_Enum = Artech.Genexus.Common.Properties.ATT.Display_Enum;
+using Artech.Packages.Patterns.Objects;
+using Jalnora.SELDAZO.Common.PropertyDefinitions;
+using Jalnora.SELDAZO.Common.Resolvers;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
+using Jalnora.SELDAZO.Common.ControlInfoHelpers;
+using ElementRelativePositionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -63,19 +73,133 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		public abstract bool ShouldGenerateRuntimeColumnSelection();
 		public abstract bool ShouldBeSelectedByDefault();
 		public abstract bool HasAssociatedOrder();
-		public abstract bool CanBeReadonly();
-		public abstract bool IsReadonly();
+		protected abstract string GetAttributeName(KBModel model);
+		public abstract bool GetAutolink();
+		public abstract ElementRelativePositionEnum GetElementRelativePosition();
+		public abstract Display_Enum GetDisplay();
+		public abstract DescriptionLayoutValue DescriptionLayout();
+		protected abstract bool IsGridAttribute { get; }
 
-		/// <summary>The column's aggregation settings (None when the column is not aggregated).</summary>
-		public abstract IncludeAggregation_Enum IncludeAggregation { get; }
-		public abstract Attribute AggregateBy { get; }
-		public abstract string AggregationVariableName { get; }
-		public abstract string AggregationCollectionVariableName { get; }
+		/// <summary>Only elements with a read-only setting override these two.</summary>
+		public virtual bool CanBeReadonly()
+		{
+			return false;
+		}
+
+		public virtual bool IsReadonly()
+		{
+			return false;
+		}
+
+		/// <summary>The column's aggregation settings (None when the column is not aggregated), set by the element's loading.</summary>
+		protected IncludeAggregation_Enum m_IncludeAggregation;
+		protected Attribute m_AggregateBy;
+
+		public virtual IncludeAggregation_Enum IncludeAggregation
+		{
+			get { return m_IncludeAggregation; }
+		}
+
+		public virtual Attribute AggregateBy
+		{
+			get { return m_AggregateBy; }
+		}
+
+		/// <summary>The names 006's attribute node gives its aggregation variables (Aggregation_{name}, Aggregations_{name}).</summary>
+		public string AggregationVariableName
+		{
+			get { return "Aggregation_" + GetAttributeName(); }
+		}
+
+		public string AggregationCollectionVariableName
+		{
+			get { return "Aggregations_" + GetAttributeName(); }
+		}
 
 		#endregion Abstract Methods
 
 		/// <summary>Conditional classes of the column's cells; null means no conditions.</summary>
 		public ConditionalThemeClasses ConditionalCellClasses { get; protected set; }
+
+		public ElementRelativePositionEnum ElementRelativePosition { get; private set; }
+
+		public bool AutoResize { get; set; }
+		public string Width { get; protected set; }
+		public string Height { get; protected set; }
+
+		/// <summary>Zero together with IsDefaultReportWidth being true means no explicit width, as for CommonVariable.</summary>
+		public virtual int GetReportWidth()
+		{
+			return 0;
+		}
+
+		public virtual bool IsDefaultReportWidth
+		{
+			get { return true; }
+		}
+
+		public virtual bool IsMultilineReportColumn
+		{
+			get { return false; }
+		}
+
+		public string GetId()
+		{
+			return GetAttributeName();
+		}
+
+		/// <summary>Reads the settings every attribute element has: cell classes and position.</summary>
+		protected void LoadPropertiesFromElement(PatternInstanceElement element)
+		{
+			ConditionalCellClasses = element.Attributes.GetPropertyValue<ConditionalThemeClasses>("conditionalCellClasses");
+			ElementRelativePosition = ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
+		}
+
+		/// <summary>
+		/// A plain or dynamic-with-description control shows a value that can be linked
+		/// (AutoLinkGenerator links the description attribute of the latter).
+		/// </summary>
+		public bool IsControlInfoLinkeable()
+		{
+			CommonControlInfo controlInfo = GetControlInfo();
+			return controlInfo == null || controlInfo.ControlType == LanviRaControlType_Enum.Edit || controlInfo.IsDynamicControlInfoWithDescription();
+		}
+
+		/// <summary>Properties a pattern adds to the attribute's grid column.</summary>
+		protected virtual void AddGridColumnPatternSpecificProperties(Dictionary<string, object> properties)
+		{
+		}
+
+		/// <summary>Generates the attribute's control in the HTML layout, as CommonVariable's HtmlValue does for a variable.</summary>
+		public virtual string HtmlValue(Dictionary<string, object> properties)
+		{
+			string themeClass = GetPropertiesAndThemeForControl(properties);
+			properties["inviteMessage"] = GetInviteMessage().ParseQuotesInText();
+			return WebForm.Attribute(GetAttributeName(), themeClass, null, properties);
+		}
+
+		public virtual string AbstractLayoutValue(Dictionary<string, object> properties)
+		{
+			string themeClass = GetPropertiesAndThemeForControl(properties);
+			if (!string.IsNullOrWhiteSpace(GetInviteMessage()))
+				properties["inviteMessage"] = GetInviteMessage().ParseQuotesInText();
+			return WebLayoutHelper.Attribute(GetAttributeName(), themeClass, null, (Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.ControlInfo)null, properties);
+		}
+
+		/// <summary>A caller-supplied "ThemeClass" wins over the attribute's own; grid columns get the pattern's column properties.</summary>
+		private string GetPropertiesAndThemeForControl(Dictionary<string, object> properties)
+		{
+			string themeClass = GetThemeClass();
+			if (properties.ContainsKey("ThemeClass"))
+			{
+				themeClass = Helper.MergeProperty(themeClass, properties["ThemeClass"].ToString());
+				properties.Remove("ThemeClass");
+			}
+			properties["readonly"] = IsReadonly();
+			if (IsGridAttribute)
+				AddGridColumnPatternSpecificProperties(properties);
+			return themeClass;
+		}
 
 		public override string K2BItemName
 		{

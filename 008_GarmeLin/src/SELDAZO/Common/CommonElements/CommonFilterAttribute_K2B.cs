@@ -32,7 +32,7 @@ using System.Text;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Item;
-using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
+using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 
 namespace GarmeLin.SELDAZO.Common.CommonElements
 {
@@ -91,6 +91,12 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         public abstract int GetMaxNumberOfLines();
 
         public abstract string GetTooltip();
+
+        /// <summary>A filter field shows no image, so it has no alternate text (IBaseItem asks it of every item).</summary>
+        public string GetAlternateText()
+        {
+            return null;
+        }
 
         public abstract string GetCondition();
 

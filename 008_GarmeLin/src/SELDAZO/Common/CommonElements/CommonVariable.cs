@@ -66,6 +66,22 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
 		public abstract string GetAlternateText();
 
+		/// <summary>A grid variable has no side texts and is never required (IBaseItem asks these of every item).</summary>
+		public string GetLeftText()
+		{
+			return null;
+		}
+
+		public string GetRightText()
+		{
+			return null;
+		}
+
+		public bool IsRequired()
+		{
+			return false;
+		}
+
 		public abstract bool GetShowInExtraSmall();
 
 		public abstract bool GetShowInSmall();

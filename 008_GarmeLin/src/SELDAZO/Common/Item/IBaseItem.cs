@@ -10,9 +10,17 @@ namespace GarmeLin.SELDAZO.Common.Item
 	public interface IBaseItem
 	{
 		string GetBaseItemName();
+		string GetId();
+		string GetDescription();
+		string GetThemeClass();
+		bool IsRequired();
+		string GetTooltip();
+		string GetAlternateText();
+		string GetLeftText();
+		string GetRightText();
 		ITypedObject GetTypeInfo();
 		string GetContextualHelpValue();
-		GarmeLin.SELDAZO.Common.CommonElements.CommonLink GetLink();
+		Jalnora.SELDAZO.Common.CommonLink GetLink();
 		GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo GetControlInfo();
 		string GetGridColumnControlName(bool shouldGenerateGridWithoutBaseTable);
 		void ItemStartCode(StringBuilder sb);
