@@ -73,8 +73,8 @@ namespace Tests
                 "BaseDesignerNodeUserCommand:CommandAddSDT");
 
             Assert.Matches("MultipleSelectionNode InternalName=\"MultipleSelection\"[^>]* SDT=\"[^\"]+\"&gt;&lt;" + Nodes + "GridNode InternalName=\"GridCustomer\"", kb);
-            // The data SDT is a collection: Add SDT shows it in a grid.
-            Assert.Matches("GridNode InternalName=\"Grid\"[^>]* GridSDT=\"", kb);
+            // The data SDT is a collection: Add SDT shows it in a grid named after it.
+            Assert.Matches("GridNode InternalName=\"GridCustomerSDT\"[^>]* GridSDT=\"", kb);
         }
 
         [Fact]
@@ -181,6 +181,80 @@ namespace Tests
             string output = StartDomain.Run(null, "", typeof(EditSizesOfAView), out string _);
 
             Assert.True(output.TrimEnd().EndsWith("Jalnora.SELDAZO.WebPanelBuilderGen.UI.Editor.ResponsiveSizesEditor Responsive Sizes: Sales, Costs | Stock"), output);
+        }
+
+        // Picks the first object or layout offered (after "no summary"), names a new object "Step1", checks every item offered,
+        // and accepts every dialog.
+        public static class FirstOfEach
+        {
+            public static void Answer(Form dialog)
+            {
+                Console.WriteLine("Answered " + dialog.GetType().Name);
+                foreach (ListBox list in dialog.Controls.OfType<ListBox>())
+                    if (list is CheckedListBox items)
+                        for (int i = 0; i < items.Items.Count; i++)
+                            items.SetItemChecked(i, true);
+                    else
+                        list.SelectedIndex = 0;
+                foreach (ListView layouts in dialog.Controls.OfType<ListView>())
+                    layouts.Items[1].Selected = true;
+                foreach (TextBox name in dialog.Controls.OfType<TextBox>())
+                    name.Text = "Step1";
+                dialog.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            }
+        }
+
+        [Fact]
+        public void CreateWizardStep_OnTheGeneratedSDT_AddsTheStep_AndAddWizardAttributesItsAttributes()
+        {
+            Run(typeof(FirstOfEach), out string kb, "CustomerList", "BaseDesignerNodeUserCommand:CommandAddMultipleSelection", "BaseDesignerNodeUserCommand:CommandGenerateDataSDT:MultipleSelection",
+                "AddTreeNode:" + Nodes + "WizardMainNode", "BaseDesignerNodeUserCommand:CommandCreateWizardStep:WizardMain", "BaseDesignerNodeUserCommand:CommandAddWizardAttributesFromTransaction:WizardMain");
+
+            Assert.Matches("WizardMainNode InternalName=\"WizardMain\"[^>]* SDT=\"[^\"]+\"&gt;&lt;" + Nodes + "WizardStepsNode[^>]*&gt;&lt;" + Nodes + "WizardStepNode InternalName=\"Step1\"[^>]* WebComponent=\"[^\"]+\"", kb);
+            Assert.Matches("WizardStepsNode&gt;&lt;" + Nodes + "AttributesNode[^>]*&gt;&lt;" + Nodes + "AttributeNode InternalName=\"CustomerId1\"", kb);
+        }
+
+        // The objects open after the start.
+        public static class OpenObjects
+        {
+            public static string Run() => string.Join(",", UIServices.KB.CurrentModel.Objects.GetAll().Where(o => UIServices.DocumentManager.IsOpenDocument(o, out _)).Select(o => o.Name));
+        }
+
+        [Fact]
+        public void ConfigureSelectionSummary_OfAGridWithRowSelection_AddsTheSummary_WhoseLayoutOpenLayoutOpens()
+        {
+            // A dynamic layout (22nd object), a layout with the selection summary's regions whose summary content is it, and
+            // a panel with a grid of Customer whose rows are selected.
+            string objects = "<Object type='DynamicLayoutWeb' name='SummaryContent'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
+                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout'><Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout' />"
+                + "</Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>]]></Part></Object>"
+                + "<Object type='BasicLayoutWeb' name='SummaryLayout' description='Summary layout'><Properties><Property><Name>LayoutSelectionDynamicLayoutObject</Name><Value>a7e1c0de-0000-4000-8000-000000000011:22</Value></Property></Properties>"
+                + "<Part type='WebForm'>&lt;GxMultiForm&gt;&lt;Form&gt;&lt;textblock controlName='SelectionSummary' /&gt;&lt;table controlName='SelectionSummaryNoItemsTable'&gt;&lt;textblock controlName='SelectionSummaryNoItemsTextblock' /&gt;&lt;/table&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part></Object>"
+                + CustomerGrid.Replace("BaseTrn=", "ForceMultirow='True' BaseTrn=");
+            string output = StartDomain.Run(typeof(FirstOfEach), objects, typeof(OpenObjects), out string kb, "open", "CustomerGrid", "BaseDesignerNodeUserCommand:CommandConfigureSelectionSummary:Grid",
+                "BaseDesignerNodeUserCommand:CommandOpenLayout:SelectionSummary");
+
+            Assert.Matches("GridNode InternalName=\"Grid\"[^>]* GenerateSelectionSummary=\"True\"", kb);
+            Assert.True(output.TrimEnd().EndsWith("SummaryContent,CustomerGrid"), output);
+        }
+
+        // After the start: every property of the CustomerGrid panel's grid, read as the property grid reads them.
+        public static class ReadGridProperties
+        {
+            public static string Run()
+            {
+                FormDesignerPart part = UIServices.KB.CurrentModel.Objects.GetByName("CustomerGrid").Single().Parts.Get<FormDesignerPart>();
+                BaseDesignerNode grid = part.GetNodesCollection(true).First(n => n.InternalName == "Grid");
+                return string.Join(",", grid.Attributes.GetProperties().Cast<PropertyDescriptor>().Select(p => p.Name + "=" + p.GetValue(grid.Attributes)));
+            }
+        }
+
+        [Fact]
+        public void GridProperties_WithoutThePatternPackage_ReadWithoutAnExportToCsvName()
+        {
+            string output = StartDomain.Run(null, CustomerGrid, typeof(ReadGridProperties), out string _);
+
+            Assert.Contains("ExportToCsvGeneratedObjectName=,", output);
         }
     }
 }

@@ -261,7 +261,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 				foreach (WebPanel relatedPanel in wizardMain.GetWizardRelatedPanels())
 				{
 					bool shouldUpdatePanel = false;
-					FormDesignerPart panelPart = relatedPanel.Parts.Get<FormDesignerPart>();
+					FormDesignerPart panelPart = relatedPanel?.Parts.Get<FormDesignerPart>();
 
 					// A step with no designer part or generator is treated as hand-made. It is
 					// checked and warned about, but it is not relinked.

@@ -80,6 +80,7 @@ namespace Host
             foreach (KBObjectDerivedDescriptor descriptor in package.GetKBObjectDerivedDescriptors())
             {
                 KnowledgeBaseFile.DerivedDescriptors.Add(descriptor);
+                KBObjectDescriptor.Register(descriptor);
                 Console.WriteLine($"  object kind {descriptor.Name} ({descriptor.BaseDescriptor.Name})");
             }
             return package;

@@ -50,10 +50,10 @@ namespace Jalnora.SELDAZO.Common.ExtendProperties
         /// </summary>
         public static string GetDefaultValue(IPropertyBag properties, string objectName, string gridName)
         {
-            // This returns null when the companion package or its method is absent, and then the
-            // next line throws.
+            // This returns null when the companion package or its method is absent; the name is
+            // then null, as ReplaceKeyword gives for a null format.
             IExportToCsv exportToCsv = GlobalSettings.GetExportCsvStandardAction(ResolverHelper.GetModel(properties));
-            return Strings.ReplaceKeyword(exportToCsv.GeneratedObjectNameFormat, "<ObjectName>", objectName + gridName);
+            return Strings.ReplaceKeyword(exportToCsv?.GeneratedObjectNameFormat, "<ObjectName>", objectName + gridName);
         }
 
         /// <summary>

@@ -214,10 +214,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             if (propertyName == "Title")
             {
-                WebPanel webPanelObject = this.WebComponent.GetKBObject(properties.GetModel()) as WebPanel;
+                WebPanel webPanelObject = this.WebComponent?.GetKBObject(properties.GetModel()) as WebPanel;
 
-                // If the reference does not resolve to a WebPanel, the default is null but true is
-                // still returned, marking the default as resolved.
+                // If the reference is not set yet (a new step is added before it gets its panel) or
+                // does not resolve to a WebPanel, the default is null but true is still returned,
+                // marking the default as resolved.
                 if (webPanelObject != null)
                     value = webPanelObject.Description;
                 else

@@ -62,7 +62,7 @@ namespace Artech.Architecture.Common.Descriptors
         public ModuleAssociation ModuleAssociation { get; set; } = ModuleAssociation.Module;
         public PropertiesDefinition Properties { get; } = new PropertiesDefinition();
 
-        public IEnumerable<KBObject> GetObjects(KBModel model) => model.Objects.GetAll(Id);
+        public virtual IEnumerable<KBObject> GetObjects(KBModel model) => model.Objects.GetAll(Id);
 
         public static void Register(KBObjectDescriptor descriptor)
         {

@@ -28,7 +28,8 @@ namespace Artech.Architecture.Common.Objects
             EntityKey = obj?.Key ?? new EntityKey(nameKey.Type, 0);
         }
 
-        public KBObjectReference(KBObject obj) : this(obj.Key) { }
+        /// <summary>A reference to the object; one not saved yet gets here the key it is saved under.</summary>
+        public KBObjectReference(KBObject obj) : this(obj.Key ?? (obj.Key = obj.Model.Objects.NewKey(obj.TypeGuid))) { }
 
         public EntityKey EntityKey { get; }
         public KBObjectNameKey NameKey { get; }

@@ -22,6 +22,8 @@ namespace Artech.Genexus.Common.Parts.SDT
 
         public SDTStructurePart SDTStructure { get; }
         public Artech.Genexus.Common.Objects.SDT SDT => SDTStructure?.KBObject as Artech.Genexus.Common.Objects.SDT;
+        /// <summary>The level's name; the root level's, when none is given, is its SDT's.</summary>
+        public override string Name { get => base.Name ?? (Parent == null ? SDT?.Name : null); set => base.Name = value; }
         public override bool IsLeafItem => false;
         public bool IsCollection { get; set; }
         public string CollectionItemName { get; set; }
