@@ -6,8 +6,6 @@ using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common;
-using Artech.Common.Helpers.JavaScript;
-using Artech.Architecture.Common.Entities;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common;
@@ -15,11 +13,8 @@ using Artech.Common.Helpers.IO;
 using System.IO;
 using Artech.Common.Helpers;
 using Artech.Architecture.Common.Helpers;
-using Artech.Architecture.Common.Properties;
-using Artech.Udm.Framework.Tags;
 using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Udm.Framework;
-using Artech.Architecture.Common.DirectoryTree;
 using LanviRa.Utils;
 namespace SELDAZO.Patterns.FendaVio
 {
@@ -38,7 +33,7 @@ namespace SELDAZO.Patterns.FendaVio
         /// instance output. Which reason depends on instance count, free-licence availability and
         /// errorCode.
         /// </summary>
-        public void ShowNotAuthorizedToUseLanviRa(int instanceQuantity, int errorCode, string errorMessage, Jalnora.Common.Diagnostics.OutputMessages output)
+        public void ShowNotAuthorizedToUseLanviRa(int instanceQuantity, int errorCode, string errorMessage, Artech.Common.Diagnostics.OutputMessages output)
         {
             string gxLmgrPath = System.IO.Path.GetFullPath(PathHelper.PackagesPath + "\\LanviRa\\GxLMgr.exe");
             if (VersionUpdateHelper.HasLicenseOfPreviosVersion(WEB_LICENSE_CODE))
@@ -47,32 +42,32 @@ namespace SELDAZO.Patterns.FendaVio
             }
             else
             {
-                Jalnora.Common.Diagnostics.OutputError logError = new Jalnora.Common.Diagnostics.OutputError(
+                Artech.Common.Diagnostics.OutputError logError = new Artech.Common.Diagnostics.OutputError(
                         LanviRa.Resources.Messages.ProblemFoundInLicenseValidation,
-                        new Jalnora.Common.Location.UrlPosition(gxLmgrPath, LanviRa.Resources.Messages.OpenLicenseManager),
-                        new Jalnora.Common.Location.UrlPosition("http://docs.example/license", LanviRa.Resources.Messages.LanviRaLicenseDocumentationLink));
+                        new Artech.Common.Location.UrlPosition(gxLmgrPath, LanviRa.Resources.Messages.OpenLicenseManager),
+                        new Artech.Common.Location.UrlPosition("http://docs.example/license", LanviRa.Resources.Messages.LanviRaLicenseDocumentationLink));
                 CommonServices.Output.Add(logError);
             }
             // The free-licence branches come before the errorCode branches, so errorCode and
             // errorMessage are only reported when no free licence is available and there is more
             // than one instance.
             if (instanceQuantity > MAX_FREE_INSTANCES && CheckFreeVersionLicence())
-                output.Add(new Jalnora.Common.Diagnostics.OutputError(string.Format(LanviRa.Resources.Messages.LicenseErrorTooManyMenuInstances, MAX_FREE_INSTANCES, instanceQuantity)));
+                output.Add(new Artech.Common.Diagnostics.OutputError(string.Format(LanviRa.Resources.Messages.LicenseErrorTooManyMenuInstances, MAX_FREE_INSTANCES, instanceQuantity)));
             else if (CheckFreeVersionLicence())
-                output.Add(new Jalnora.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.LicenseErrorTooManyPanelsInMenu));
+                output.Add(new Artech.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.LicenseErrorTooManyPanelsInMenu));
             else if (instanceQuantity <= MAX_FREE_INSTANCES)
-                output.Add(new Jalnora.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.LicenseErrorNotAuthorizedToUseLanviRa));
+                output.Add(new Artech.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.LicenseErrorNotAuthorizedToUseLanviRa));
             else
             {
                 // An errorCode of 31 gets its own message. An errorCode of 0 means no code is
                 // known, and any other code is shown together with errorMessage.
                 if (errorCode == 31)
-                    output.Add(new Jalnora.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.LicenseErrorNotEnoughCopiesLanviRa));
+                    output.Add(new Artech.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.LicenseErrorNotEnoughCopiesLanviRa));
                 else
                     if (errorCode == 0)
-                    output.Add(new Jalnora.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.LicenseErrorDoNotHaveLicenses));
+                    output.Add(new Artech.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.LicenseErrorDoNotHaveLicenses));
                 else
-                    output.Add(new Jalnora.Common.Diagnostics.OutputError(string.Format(LanviRa.Resources.Messages.LicenseErrorDoNotHaveLicensesWithCode, errorCode, errorMessage)));
+                    output.Add(new Artech.Common.Diagnostics.OutputError(string.Format(LanviRa.Resources.Messages.LicenseErrorDoNotHaveLicensesWithCode, errorCode, errorMessage)));
             }
 
 
@@ -91,7 +86,7 @@ namespace SELDAZO.Patterns.FendaVio
         /// and an available free licence. Otherwise it reports with errorCode 0 and an empty
         /// message.
         /// </summary>
-        public bool CheckAuth(PatternInstance instance, Jalnora.Common.Diagnostics.OutputMessages output)
+        public bool CheckAuth(PatternInstance instance, Artech.Common.Diagnostics.OutputMessages output)
         {
             bool ok = false;
             int patternInstanceQuantity = Helpers.GetPatternInstanceQuantity(FendaVioMakerPattern.Id, instance.Model, instance);
@@ -112,7 +107,7 @@ namespace SELDAZO.Patterns.FendaVio
         public bool CheckFreeVersionLicence()
         {
             byte handle;
-            int result = GarmeLin.K2BESVal.HelperPol.StartProtBatch(FREE_VERSION_CODE, 10, 1, out handle);
+            int result = Jalnora.SELDAZO.Common.HelperPol.StartProtBatch(FREE_VERSION_CODE, 10, 1, out handle);
             bool returnCode = false;
             if (result != 0)
                 returnCode = true;
@@ -132,7 +127,7 @@ namespace SELDAZO.Patterns.FendaVio
             return true;
         }
 
-        public override bool Validate(PatternInstance instance, Jalnora.Common.Diagnostics.OutputMessages output)
+        public override bool Validate(PatternInstance instance, Artech.Common.Diagnostics.OutputMessages output)
         {
             bool result;
             result = base.Validate(instance, output);
@@ -157,7 +152,7 @@ namespace SELDAZO.Patterns.FendaVio
                 {
                     Jalnora.SELDAZO.Common.HelperPol.InicializeHelperPol();
                     byte lanviraWebLicense = 0;
-                    int ret = Jalnora.SELDAZO.Common.HelperPol.StartProtBatch(WEB_LICENSE_CODE, 24, 1, ref lanviraWebLicense);
+                    int ret = Jalnora.SELDAZO.Common.HelperPol.StartProtBatch(WEB_LICENSE_CODE, 24, 1, out lanviraWebLicense);
                     if (ret != 0)
                     {
                         // Stores the licence handle so that later validations take the
@@ -187,7 +182,7 @@ namespace SELDAZO.Patterns.FendaVio
             }
             catch (PatternApplicationException exception)
             {
-                output.Add(new Jalnora.Common.Diagnostics.OutputError(exception.Message));
+                output.Add(new Artech.Common.Diagnostics.OutputError(exception.Message));
                 return false;
             }
 
@@ -197,9 +192,9 @@ namespace SELDAZO.Patterns.FendaVio
             if (!CheckResources(instance.Model))
             {
                 CommonServices.Output.Add
-                (new Jalnora.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.FendaVioResourcesNotFoundInKB,
-                Jalnora.Common.Diagnostics.MessageLevel.Error,
-                new Jalnora.Common.Location.UrlPosition("http://docs.example/permissions", LanviRa.Resources.Messages.MoreInformation)));
+                (new Artech.Common.Diagnostics.OutputError(LanviRa.Resources.Messages.FendaVioResourcesNotFoundInKB,
+                Artech.Common.Diagnostics.MessageLevel.Error,
+                new Artech.Common.Location.UrlPosition("http://docs.example/permissions", LanviRa.Resources.Messages.MoreInformation)));
                 return false;
 
             }
@@ -211,7 +206,7 @@ namespace SELDAZO.Patterns.FendaVio
                 string message = string.Format(LanviRa.Resources.Messages.SubmenuCodeMustBeUnique, subMenu);
                 // Show output error message in the items.
                 if (items != null && items.Count > 0)
-                    output.Add(new Jalnora.Common.Diagnostics.OutputError(message, new PatternElementPosition(items[0])));
+                    output.Add(new Artech.Common.Diagnostics.OutputError(message, new PatternElementPosition(items[0])));
                 return false;
             }
 
@@ -219,7 +214,7 @@ namespace SELDAZO.Patterns.FendaVio
             // element.
             if (!degInstance.ValidateIncludedSubMenus(out IncludedMenuElement include, out var errorMessage))
             {
-                output.Add(new Jalnora.Common.Diagnostics.OutputError(string.Format(LanviRa.Resources.Messages.ErrorInIncludedMenu, errorMessage),
+                output.Add(new Artech.Common.Diagnostics.OutputError(string.Format(LanviRa.Resources.Messages.ErrorInIncludedMenu, errorMessage),
                     new PatternElementPosition(instance.PatternPart.SelectSingleElement(include.InternalPath))));
                 return false;
             }

@@ -1,6 +1,5 @@
 using System;
 using Artech.Packages.Patterns;
-using Artech.Common.Framework.K2BPackageFamily;
 using Artech.Packages.Patterns.Definition;
 namespace SELDAZO.Patterns.FendaVio
 {

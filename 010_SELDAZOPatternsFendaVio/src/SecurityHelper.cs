@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using System.Text;
 using LanviRa;
-using LanviRa.K2BUtils;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using Artech.Architecture.Common.Entities;
 using Artech.Common.Helpers;
-using LanviRa.Tasks;
-using LanviRa.K2BLicenses;
 
 namespace SELDAZO.Patterns.FendaVio
 {

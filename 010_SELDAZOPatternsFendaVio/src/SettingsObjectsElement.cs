@@ -1,18 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Artech.Common.Framework.K2BPackageFamily;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using Artech.Common.Properties;
-using Artech.Common.Class.PropertyGrid;
-using Artech.Common.Class.Types;
-using Artech.Common.Properties.UI.Editors;
-using Artech.Common.Class.Properties;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Helpers;
 using Artech.Packages.Patterns;
-using Artech.Common.Helpers.Arrays;
 using Artech.Packages.Patterns.Definition;
 namespace SELDAZO.Patterns.FendaVio
 {

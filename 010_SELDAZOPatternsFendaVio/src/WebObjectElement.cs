@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Data;
 
 using Artech.Common.Diagnostics;
 using Artech.Common.Collections;
 
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.XPath;
 
 using Artech.Packages.Patterns.Objects;
 using Artech.Common.Properties;
@@ -614,7 +612,7 @@ namespace SELDAZO.Patterns.FendaVio
 		private KBObjectReference m_GxobjectReference;
 		// WebPanel
 		private bool m_IsGxobjectDefault;
-		public Jalnora.Genexus.Common.Objects.WebPanel Gxobject
+		public Artech.Genexus.Common.Objects.WebPanel Gxobject
 		{
 			// The object is resolved from its reference only when it is first read, through the
 			// instance's model, so Parent must be set by then.
@@ -689,7 +687,7 @@ namespace SELDAZO.Patterns.FendaVio
 		private KBObjectReference m_ImageReference;
 		// Image
 		private bool m_IsImageDefault;
-		public Jalnora.Genexus.Common.Objects.Image Image
+		public Artech.Genexus.Common.Objects.Image Image
 		{
 			get
 			{

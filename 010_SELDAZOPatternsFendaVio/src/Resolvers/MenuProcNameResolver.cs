@@ -1,4 +1,3 @@
-using Artech.Common.Class.Types;
 using Jalnora.SELDAZO.Common;
 using Artech.Architecture.Common.Services;
 using Artech.Packages.Patterns.Objects;

@@ -1,5 +1,4 @@
 using Artech.Architecture.Common.Helpers;
-using Artech.Common.Helpers.Dependencies;
 using Artech.Common.Properties;
 using Artech.Udm.Framework;
 using System;

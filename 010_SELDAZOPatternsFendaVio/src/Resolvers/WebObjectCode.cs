@@ -1,9 +1,7 @@
-using LanviRa.K2BUtils;
 using Artech.Common.Properties;
 using Artech.Udm.Framework;
 using Artech.Genexus.Common.Objects;
 using Artech.Architecture.Common.Objects;
-using Artech.Common.Helpers.Dependencies;
 namespace SELDAZO.Patterns.FendaVio.Resolvers
 {
     /// <summary>
