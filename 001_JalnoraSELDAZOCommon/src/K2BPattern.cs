@@ -6,8 +6,8 @@ using Artech.Packages.Patterns.Objects;
 namespace Jalnora.SELDAZO.Common
 {
 	/// <summary>
-	/// The patterns of the suite that other parts look up: Entity Services (GarroTix) and Prompt
-	/// (RaltaVio).
+	/// The patterns of the suite that other parts look up: Entity Services (GarroTix), Prompt
+	/// (RaltaVio) and Menu (FendaVio).
 	/// </summary>
 	public static class K2BPattern
 	{
@@ -48,6 +48,12 @@ namespace Jalnora.SELDAZO.Common
 		public static class Prompt
 		{
 			public static readonly Guid Guid = LanviRa.Utils.Constants.RaltaVioGUID;
+			public static readonly Pattern Instance = new Pattern(Guid);
+		}
+
+		public static class Menu
+		{
+			public static readonly Guid Guid = LanviRa.Utils.Constants.FendaVioGUID;
 			public static readonly Pattern Instance = new Pattern(Guid);
 		}
 	}

@@ -1,5 +1,6 @@
 // Written: the menu's call argument, which ArgumentsElement holds and no file of this part declared; its
 // members are those ArgumentsElement calls, in the manner of the other element classes here.
+using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using System;
 using System.Collections.Generic;

@@ -89,7 +89,7 @@ namespace SELDAZO.Patterns.FendaVio
         public bool CheckAuth(PatternInstance instance, Artech.Common.Diagnostics.OutputMessages output)
         {
             bool ok = false;
-            int patternInstanceQuantity = Helpers.GetPatternInstanceQuantity(FendaVioMakerPattern.Id, instance.Model, instance);
+            int patternInstanceQuantity = Jalnora.SELDAZO.Common.Helpers.Helpers.GetPatternInstanceQuantity(FendaVioMakerPattern.Id, instance.Model, instance);
             if (patternInstanceQuantity <= 1 && GetWebPanels(instance) <= 20 && CheckFreeVersionLicence())
                 ok = true;
             if (!ok)

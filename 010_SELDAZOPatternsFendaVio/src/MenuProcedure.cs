@@ -2,16 +2,32 @@
 // as a parameter and no file declared. Its members are those the elements call; the two kinds are the
 // procedures the menu's resolvers name: the static load procedure (procedureName), which builds the
 // menu and leaves out the programs the user may not run, and the initialization procedure
-// (initializationProcedureName), which builds the whole menu with no security call.
+// (initializationProcedureName), which builds the whole menu with no security call. Each kind is the template of
+// its procedure's parts, as the definition names it: the menu's code, its variables and the rule returning the menu.
 using System.Collections.Generic;
 using System.Text;
-using Artech.Genexus.Common.Helpers;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 using LanviRa.Utils;
 
 namespace SELDAZO.Patterns.FendaVio
 {
-	public abstract class MenuProcedure
+	public abstract class MenuProcedure : IPatternTemplate
 	{
+		public string Generate(InstanceObject instanceObject, string partName)
+		{
+			FendaVioInstance instance = FendaVioInstance.Load(instanceObject.Instance);
+			switch (partName)
+			{
+				case "Procedure":
+					return instance.GetMenuCode(this);
+				case "Variables":
+					return "<Variables>" + instance.GetMenuVariables(this) + "</Variables>";
+				default:
+					return "parm(out:&MenuLevel0);";
+			}
+		}
+
 		/// <summary>Whether the procedure checks the menu's activities (K2BIsAuthorizedActivityList) and adds only the authorized programs.</summary>
 		public abstract bool CallSecurityProcedure();
 
@@ -60,7 +76,7 @@ namespace SELDAZO.Patterns.FendaVio
 
 		public void AddVariables(Dictionary<string, string> variables)
 		{
-			variables.Add("MenuItem", Variables.Sdt("MenuItem", SDTITemName()));
+			variables.Add("MenuItem", Artech.Genexus.Common.Helpers.Variables.Sdt("MenuItem", SDTITemName()));
 		}
 
 		/// <summary>The menu procedure returns the menu in its parameter, so nothing follows the menu's code.</summary>

@@ -25,7 +25,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 		static readonly Guid[] procedureDefaults = new Guid[]
 		{ PartType.Procedure, PartType.Rules, PartType.Variables};
 
-		public static void PrintWarningLinesForNonDefaultParts(KBObject obj)
+		public static void PrintWarningLinesForNonDefaultParts(this KBObject obj)
 		{
 			foreach (KBObjectPart part in obj.Parts)
 			{

@@ -25,6 +25,8 @@ namespace Artech.Common.Collections
 
         IBaseCollection<T> IBaseCollection<T>.FindAll(Predicate<T> match) => FindAll(match);
 
+        IBaseCollection<T> IBaseCollection<T>.AsReadOnly() => new BaseCollection<T>(this);
+
         public new void Add(T item)
         {
             base.Add(item);

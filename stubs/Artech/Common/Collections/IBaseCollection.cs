@@ -18,5 +18,8 @@ namespace Artech.Common.Collections
 
         /// <summary>The items that match, in order, as a new collection.</summary>
         IBaseCollection<T> FindAll(Predicate<T> match);
+
+        /// <summary>A copy of the items that changes nothing when it is changed.</summary>
+        IBaseCollection<T> AsReadOnly();
     }
 }

@@ -1,9 +1,9 @@
 // Stand-in for the host IDE SDK: a pattern known to the IDE: its id, name, version, the class that implements it, the
 // structure of its instances and settings and the objects it generates. Read from the pattern's definition file:
 // <Pattern id="Guid" name="…" version="1.0" implementation="type name">
-//   <Instance><Element type="…" attr="default" …><Element …/></Element></Instance>
+//   <Instance><Element type="…" name="name under its parent" attr="default" attr.resolver="default resolver type" …><Element …/></Element></Instance>
 //   <Settings>(the same)</Settings>
-//   <Objects><Object id="…" type="WebPanel" name="WW{name}" query="//…"><Part name="WebForm" template="file"/></Object></Objects>
+//   <Objects><Object id="…" type="WebPanel" name="WW{name}" query="//…" when="boolean attribute"><Part name="WebForm" template="file"/><Part name="Events" generator="IPatternTemplate class"/></Object></Objects>
 // </Pattern>
 using System;
 using System.Collections.Generic;
@@ -35,6 +35,8 @@ namespace Artech.Packages.Patterns
         /// <summary>The resources (export files) the pattern ships.</summary>
         public List<Artech.Packages.Patterns.Definition.PatternResource> Resources { get; } = new List<Artech.Packages.Patterns.Definition.PatternResource>();
 
+        public PatternObject GetPatternObject(string id) => Objects.Find(o => o.Id == id);
+
         public static PatternDefinition Load(string file)
         {
             var doc = new XmlDocument();
@@ -51,8 +53,8 @@ namespace Artech.Packages.Patterns
                 definition.Version = new Version(root.GetAttribute("version"));
             foreach (XmlElement o in root.SelectNodes("Objects/Object"))
             {
-                var obj = new PatternObject { Id = o.GetAttribute("id"), Type = o.GetAttribute("type"), Name = o.GetAttribute("name"), QueryExpression = o.GetAttribute("query") };
-                obj.Parts.AddRange(o.SelectNodes("Part").Cast<XmlElement>().Select(p => new PatternObjectPart { Name = p.GetAttribute("name"), Template = Path.Combine(Path.GetDirectoryName(file), p.GetAttribute("template")) }));
+                var obj = new PatternObject { Id = o.GetAttribute("id"), Type = o.GetAttribute("type"), Name = o.GetAttribute("name"), QueryExpression = o.GetAttribute("query"), Condition = o.HasAttribute("when") ? o.GetAttribute("when") : null };
+                obj.Parts.AddRange(o.SelectNodes("Part").Cast<XmlElement>().Select(p => new PatternObjectPart { Name = p.GetAttribute("name"), Template = Path.Combine(Path.GetDirectoryName(file), p.GetAttribute("template")), Generator = p.HasAttribute("generator") ? p.GetAttribute("generator") : null }));
                 definition.Objects.Add(obj);
             }
             return definition;
@@ -63,8 +65,11 @@ namespace Artech.Packages.Patterns
             if (e == null)
                 return null;
             var type = new SpecificationType(e.GetAttribute("type"));
+            type.ElementName = e.HasAttribute("name") ? e.GetAttribute("name") : type.Name;
             foreach (XmlAttribute a in e.Attributes)
-                if (a.Name != "type")
+                if (a.Name.EndsWith(".resolver"))
+                    type.Resolvers[a.Name.Substring(0, a.Name.Length - ".resolver".Length)] = a.Value;
+                else if (a.Name != "type" && a.Name != "name")
                     type.Defaults[a.Name] = a.Value;
             type.Children.AddRange(e.SelectNodes("Element").Cast<XmlElement>().Select(ReadType));
             return type;

@@ -108,7 +108,7 @@ namespace Artech.Packages.Patterns
             {
                 IEnumerable<PatternInstanceElement> elements = string.IsNullOrEmpty(obj.QueryExpression) ? new[] { instance.PatternPart.RootElement } : instance.PatternPart.SelectElements(obj.QueryExpression);
                 foreach (PatternInstanceElement element in elements.Where(e => e != null))
-                    yield return new InstanceObject(Fill(obj.Name, element), element) { Object = obj, Instance = instance };
+                    yield return new InstanceObject(Fill(obj.Name, element), element) { Object = obj, Instance = instance, Generate = obj.Condition == null || element.Attributes.GetPropertyValue<bool>(obj.Condition) };
             }
         }
 
@@ -128,11 +128,19 @@ namespace Artech.Packages.Patterns
                 obj.Name = instanceObject.Name;
                 obj.Module = instanceObject.Instance.Module;
             }
-            foreach (PatternObjectPart partDefinition in instanceObject.Object.Parts.Where(p => File.Exists(p.Template)))
+            foreach (PatternObjectPart partDefinition in instanceObject.Object.Parts.Where(p => p.Generator != null || File.Exists(p.Template)))
             {
                 KBObjectPart part = obj.Parts.Cast<KBObjectPart>().FirstOrDefault(p => p.GetType().Name == partDefinition.Name + "Part");
-                if (part != null)
-                    part.SerializedContent = Fill(File.ReadAllText(partDefinition.Template), instanceObject.Element);
+                if (part == null)
+                    continue;
+                string content = partDefinition.Generator != null
+                    ? ((IPatternTemplate)Activator.CreateInstance(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(partDefinition.Generator)).First(t => t != null))).Generate(instanceObject, partDefinition.Name)
+                    : Fill(File.ReadAllText(partDefinition.Template), instanceObject.Element);
+                // The variables part takes the variables the content defines (a Variables element of Variable elements).
+                if (part is Artech.Genexus.Common.Parts.VariablesPart variables)
+                    Artech.Genexus.Common.VariableTransformation.Deserialize<object>(content, variables);
+                else
+                    part.SerializedContent = content;
             }
             return obj;
         }

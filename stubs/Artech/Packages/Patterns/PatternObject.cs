@@ -11,6 +11,8 @@ namespace Artech.Packages.Patterns
         /// <summary>The object type's name (e.g. WebPanel).</summary>
         public string Type { get; set; }
         public string QueryExpression { get; set; }
+        /// <summary>The element's boolean attribute that says whether the object is generated (always, when none).</summary>
+        public string Condition { get; set; }
         public List<PatternObjectPart> Parts { get; } = new List<PatternObjectPart>();
     }
 }

@@ -6,5 +6,7 @@ namespace Artech.Packages.Patterns
     {
         public string Name { get; set; }
         public string Template { get; set; }
+        /// <summary>The full name of the IPatternTemplate class that writes the part, when a class writes it.</summary>
+        public string Generator { get; set; }
     }
 }

@@ -33,6 +33,7 @@ namespace Artech.Architecture.Common.Objects
         public bool IsValid => KB != null;
         public string TargetPath { get; set; }
         public bool IsDesignModel => KB.DesignModel == this;
+        public Module RootModule => Module.GetRoot(this);
 
         /// <summary>A version's own model is a design model; an environment's model is a target model.</summary>
         public new Artech.Architecture.Common.Objects.ModelType Type => KB.Versions.Any(v => v.Model == this) ? Artech.Architecture.Common.Objects.ModelType.DesignModel : Artech.Architecture.Common.Objects.ModelType.TargetModel;

@@ -31,6 +31,7 @@ namespace Artech.Architecture.Common.Objects
 
         /// <summary>The .NET type's [Guid] is the part type.</summary>
         public new virtual Guid Type => m_type ?? GetType().GUID;
+        public Guid Guid => Type;
         /// <summary>The part's name (its type's name unless set).</summary>
         public override string Name { get => base.Name ?? GetType().Name; set => base.Name = value; }
         public virtual string Description => Name;

@@ -16,6 +16,8 @@ namespace Artech.Architecture.Common.Services
         void Add(OutputError value);
         void Add(BaseMessage value);
         void AddLine(string value);
+        /// <summary>Empties the selected window.</summary>
+        void Clear();
         void AddText(string value);
         void AddErrorLine(string value);
         void AddErrorLine(Exception exception);

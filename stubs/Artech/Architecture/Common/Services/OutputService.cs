@@ -53,6 +53,12 @@ namespace Artech.Architecture.Common.Services
                 t.AddLine(value);
         }
 
+        public void Clear()
+        {
+            if (m_windows.TryGetValue(SelectedOutput, out List<string> lines))
+                lines.Clear();
+        }
+
         public void AddText(string value)
         {
             Write(value);

@@ -8,7 +8,7 @@ namespace Artech.Common.Framework.Commands
             State = state;
         }
 
-        public CommandState State { get; private set; }
+        public CommandState State { get; set; }
 
         public void Enable(bool enabled) => State = enabled ? CommandState.Enabled : CommandState.Disabled;
 

@@ -14,7 +14,7 @@ namespace Artech.Packages.Patterns.Custom
         public virtual void Generate(KBObject baseObject, PatternInstance instance)
         {
             if (instance.PatternPart.RootElement == null && instance.Definition?.InstanceStructure != null)
-                instance.PatternPart.RootElement = new PatternInstanceElement(instance.Definition.InstanceStructure.Name) { Instance = instance };
+                instance.PatternPart.RootElement = new PatternInstanceElement(instance.Definition.InstanceStructure.ElementName ?? instance.Definition.InstanceStructure.Name) { Type = instance.Definition.InstanceStructure.Name, Instance = instance };
         }
     }
 }

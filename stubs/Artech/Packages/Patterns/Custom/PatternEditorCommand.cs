@@ -14,5 +14,7 @@ namespace Artech.Packages.Patterns.Custom
         public PatternInstanceElement BaseElement { get; }
         public abstract string Text { get; }
         public abstract void Exec(CommandData cmdData);
+        /// <summary>Sets the command's state before it is offered (left as it is: enabled).</summary>
+        public virtual void Query(CommandData cmdData, CommandStatus status) { }
     }
 }

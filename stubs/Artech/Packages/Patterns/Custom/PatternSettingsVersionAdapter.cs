@@ -7,7 +7,8 @@ namespace Artech.Packages.Patterns.Custom
 {
     public class PatternSettingsVersionAdapter : IPatternVersionAdapter
     {
-        public virtual bool ConvertBeforeRead(PatternBaseData settings, XmlDocument document, Version fromVersion, Version toVersion) => false;
+        protected virtual bool ConvertBeforeRead(PatternBaseData settings, XmlDocument document, Version fromVersion, Version toVersion) => false;
+        bool IPatternVersionAdapter.ConvertBeforeRead(PatternBaseData settings, XmlDocument document, Version fromVersion, Version toVersion) => ConvertBeforeRead(settings, document, fromVersion, toVersion);
         public virtual bool ConvertAfterRead(PatternBaseData settings, XmlDocument rawData, Version fromVersion, Version toVersion) => false;
     }
 }

@@ -22,7 +22,7 @@ namespace Artech.Packages.Patterns.Objects
         }
 
         public string Name { get; }
-        /// <summary>The element's kind (as in the pattern definition); XPath selects elements by it.</summary>
+        /// <summary>The element's kind (as in the pattern definition).</summary>
         public string Type { get; set; }
         public PatternInstanceElementAttributes Attributes { get; }
         public PatternInstanceElementCollection Children { get; }
@@ -31,7 +31,51 @@ namespace Artech.Packages.Patterns.Objects
         /// <summary>The instance (or settings) object the element tree belongs to.</summary>
         public KBObject Instance { get => m_instance ?? Parent?.Instance; set => m_instance = value; }
 
-        public string InternalPath => Parent == null ? Type : Parent.InternalPath + "/" + Type;
+        /// <summary>The element's place: the names from the root, each with its position among the siblings of its name when there are several (instance/menu/subMenu[2]).</summary>
+        public string InternalPath
+        {
+            get
+            {
+                if (Parent == null)
+                    return Name;
+                List<PatternInstanceElement> named = Parent.Children.Where(c => c.Name == Name).ToList();
+                return Parent.InternalPath + "/" + Name + (named.Count > 1 ? "[" + (named.IndexOf(this) + 1) + "]" : "");
+            }
+        }
+
+        public string Path => InternalPath;
+
+        /// <summary>The element's type in its pattern's definition: the instance's (or settings') structure for the root, else the parent type's child of the element's name (a child given by type alone is that type as defined elsewhere in the structure).</summary>
+        public Specification.SpecificationType Specification
+        {
+            get
+            {
+                PatternDefinition definition = (Instance as PatternBaseData)?.Definition;
+                Specification.SpecificationType root = Instance is PatternSettings ? definition?.SettingsStructure : definition?.InstanceStructure;
+                if (Parent == null)
+                    return root;
+                Specification.SpecificationType type = Parent.Specification?.Children.FirstOrDefault(c => c.ElementName == Name);
+                if (type == null || type.Defaults.Count > 0 || type.Children.Count > 0)
+                    return type;
+                return Find(root, type.Name) ?? type;
+            }
+        }
+
+        private static Specification.SpecificationType Find(Specification.SpecificationType type, string name, int depth = 0)
+        {
+            if (type == null || depth > 20)
+                return null;
+            if (type.Name == name && (type.Defaults.Count > 0 || type.Children.Count > 0))
+                return type;
+            return type.Children.Select(c => Find(c, name, depth + 1)).FirstOrDefault(t => t != null);
+        }
+
+        /// <summary>Empties the element: no attribute set, no children.</summary>
+        public void Initialize()
+        {
+            Attributes.Reset();
+            Children.Clear();
+        }
 
         public IList<PatternInstanceElement> SelectElements(string xpath)
         {
@@ -42,7 +86,7 @@ namespace Artech.Packages.Patterns.Objects
 
         public PatternInstanceElement SelectSingleElement(string xpath) => SelectElements(xpath).FirstOrDefault();
 
-        /// <summary>Writes the whole tree this element is in as XML (element = node named by Type, attributes as text) and returns this element's node.</summary>
+        /// <summary>Writes the whole tree this element is in as XML (element = node named by its name, attributes as text) and returns this element's node.</summary>
         private XmlNode ToXml(Dictionary<XmlNode, PatternInstanceElement> map)
         {
             PatternInstanceElement root = this;
@@ -66,7 +110,7 @@ namespace Artech.Packages.Patterns.Objects
         /// <summary>Takes its kind, attributes and children from XML written as ToXml writes it.</summary>
         public void FromXml(XmlElement element, SerializationFormat format)
         {
-            Type = XmlConvert.DecodeName(element.LocalName);
+            Type = Specification?.Name ?? XmlConvert.DecodeName(element.LocalName);
             Attributes.Reset();
             foreach (XmlAttribute attribute in element.Attributes)
                 Attributes.SetPropertyValue(XmlConvert.DecodeName(attribute.LocalName), attribute.Value);
@@ -77,7 +121,7 @@ namespace Artech.Packages.Patterns.Objects
 
         private static XmlElement Write(XmlDocument doc, PatternInstanceElement element, Dictionary<XmlNode, PatternInstanceElement> map)
         {
-            XmlElement node = doc.CreateElement(XmlConvert.EncodeLocalName(element.Type));
+            XmlElement node = doc.CreateElement(XmlConvert.EncodeLocalName(element.Name));
             map[node] = element;
             foreach (string name in element.Attributes.SetPropertyNames)
                 node.SetAttribute(XmlConvert.EncodeLocalName(name), Convert.ToString(element.Attributes.GetPropertyValue(name), System.Globalization.CultureInfo.InvariantCulture));

@@ -14,12 +14,16 @@ namespace Artech.Packages.Patterns.Objects
 
         public PatternInstanceElement Owner { get; }
 
-        /// <summary>Adds a new child element of the given type.</summary>
+        /// <summary>Adds a new child element of the given name (its type is the one the definition gives that name, else the name).</summary>
         public PatternInstanceElement AddNewElement(string type)
         {
             var element = new PatternInstanceElement(type) { Parent = Owner };
+            element.Type = element.Specification?.Name ?? type;
             Add(element);
             return element;
         }
+
+        /// <summary>The first child of that name (added when there is none).</summary>
+        public PatternInstanceElement this[string name] => this.FirstOrDefault(e => e.Name == name) ?? AddNewElement(name);
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the host IDE SDK: the part of a pattern instance (or settings object) holding its element tree. Stored
-// as XML: <Instance pattern="pattern Guid" parent="name of the object it was applied to"> with the root element inside.
+// as XML: <Instance pattern="pattern Guid" version="pattern version" parent="name of the object it was applied to"> with the
+// root element inside.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +17,9 @@ namespace Artech.Packages.Patterns.Objects
         public PatternInstancePart(KBObject obj) : base(obj) { }
 
         public PatternDefinition Definition { get; set; }
+
+        /// <summary>Raised when the instance's element tree is replaced (its content read again).</summary>
+        public event EventHandler<InstanceChangedEventArgs> InstanceChanged;
         public PatternInstanceElement RootElement
         {
             get => m_root;
@@ -24,6 +28,8 @@ namespace Artech.Packages.Patterns.Objects
                 m_root = value;
                 if (value != null)
                     value.Instance = KBObject;
+                if (KBObject is PatternInstance instance)
+                    InstanceChanged?.Invoke(this, new InstanceChangedEventArgs(instance));
             }
         }
         /// <summary>The element of the panel: the root element (made when there is none yet).</summary>
@@ -31,7 +37,8 @@ namespace Artech.Packages.Patterns.Objects
         /// <summary>The name of the object the instance was applied to, as read from the file (the host finds the object after loading).</summary>
         public string ParentName { get; private set; }
 
-        public IEnumerable<PatternInstanceElement> SelectElements(string xpath) => RootElement?.SelectElements(xpath) ?? Enumerable.Empty<PatternInstanceElement>();
+        /// <summary>The elements the XPath selects in the part's tree (a relative path starts at the top, above the root element).</summary>
+        public IList<PatternInstanceElement> SelectElements(string xpath) => RootElement?.SelectElements(xpath.StartsWith("/") ? xpath : "/" + xpath) ?? new List<PatternInstanceElement>();
 
         public PatternInstanceElement SelectSingleElement(string xpath) => SelectElements(xpath).FirstOrDefault();
 
@@ -45,7 +52,10 @@ namespace Artech.Packages.Patterns.Objects
                 XmlElement instance = doc.CreateElement("Instance");
                 doc.AppendChild(instance);
                 if (Definition != null)
+                {
                     instance.SetAttribute("pattern", Definition.Id.ToString());
+                    instance.SetAttribute("version", Definition.Version.ToString());
+                }
                 if (KBObject?.Parent != null && !(KBObject.Parent is Module))
                     instance.SetAttribute("parent", KBObject.Parent.Name);
                 if (RootElement != null)
@@ -63,6 +73,9 @@ namespace Artech.Packages.Patterns.Objects
                 if (Guid.TryParse(doc.DocumentElement.GetAttribute("pattern"), out Guid id))
                     Definition = PatternEngine.GetPatternDefinition(id);
                 ParentName = doc.DocumentElement.GetAttribute("parent");
+                // Content written by an older version of the pattern is converted by its version adapter before it is read.
+                if (Definition != null && Version.TryParse(doc.DocumentElement.GetAttribute("version"), out Version stored) && stored < Definition.Version && KBObject is PatternBaseData data)
+                    (data is PatternSettings ? Definition.Implementation?.GetSettingsVersionAdapter() : Definition.Implementation?.GetInstanceVersionAdapter())?.ConvertBeforeRead(data, doc, stored, Definition.Version);
                 XmlElement root = doc.DocumentElement.ChildNodes.OfType<XmlElement>().FirstOrDefault();
                 RootElement = root == null ? null : new PatternInstanceElement(XmlConvert.DecodeName(root.LocalName));
                 RootElement?.FromXml(root, SerializationFormat.Internal);

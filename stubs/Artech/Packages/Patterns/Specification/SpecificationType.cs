@@ -15,5 +15,9 @@ namespace Artech.Packages.Patterns.Specification
         /// <summary>Attribute name to default value (as text).</summary>
         public Dictionary<string, string> Defaults { get; } = new Dictionary<string, string>();
         public List<SpecificationType> Children { get; } = new List<SpecificationType>();
+        /// <summary>The name an element of the type takes under its parent (its definition's name=; the type's name when none).</summary>
+        public string ElementName { get; set; }
+        /// <summary>Attribute name to the type name of the resolver that gives its default (its definition's attribute.resolver=).</summary>
+        public Dictionary<string, string> Resolvers { get; } = new Dictionary<string, string>();
     }
 }
