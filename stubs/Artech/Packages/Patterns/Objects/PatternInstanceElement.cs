@@ -11,7 +11,7 @@ namespace Artech.Packages.Patterns.Objects
 {
     public class PatternInstanceElement
     {
-        private KBObject m_instance;
+        private PatternBaseData m_instance;
 
         public PatternInstanceElement(string name)
         {
@@ -29,7 +29,7 @@ namespace Artech.Packages.Patterns.Objects
         public PatternInstanceElement Parent { get; internal set; }
 
         /// <summary>The instance (or settings) object the element tree belongs to.</summary>
-        public KBObject Instance { get => m_instance ?? Parent?.Instance; set => m_instance = value; }
+        public PatternBaseData Instance { get => m_instance ?? Parent?.Instance; set => m_instance = value; }
 
         /// <summary>The element's place: the names from the root, each with its position among the siblings of its name when there are several (instance/menu/subMenu[2]).</summary>
         public string InternalPath

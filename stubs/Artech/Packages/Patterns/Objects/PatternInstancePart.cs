@@ -20,14 +20,15 @@ namespace Artech.Packages.Patterns.Objects
 
         /// <summary>Raised when the instance's element tree is replaced (its content read again).</summary>
         public event EventHandler<InstanceChangedEventArgs> InstanceChanged;
+
         public PatternInstanceElement RootElement
         {
             get => m_root;
             set
             {
                 m_root = value;
-                if (value != null)
-                    value.Instance = KBObject;
+                if (value != null && KBObject is PatternBaseData data)
+                    value.Instance = data;
                 if (KBObject is PatternInstance instance)
                     InstanceChanged?.Invoke(this, new InstanceChangedEventArgs(instance));
             }
