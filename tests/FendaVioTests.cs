@@ -1,0 +1,171 @@
+// Part 010 (the menu pattern): left out of the test build until 010 builds (see tests/Tests.csproj).
+using System;
+using System.IO;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Diagnostics;
+using Artech.Common.Framework.Commands;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Objects;
+using SELDAZO.Patterns.FendaVio;
+using Xunit;
+
+namespace Tests
+{
+    public class FendaVioTests
+    {
+        // The menu pattern as the start registers it: its definition file beside the built part names its class.
+        static PatternDefinition Pattern() => PatternEngine.GetPatternDefinition(FendaVioMakerPattern.Id) ??
+            PatternEngine.LoadPatterns(new[] { typeof(FendaVioMakerPattern).Assembly }, AppDomain.CurrentDomain.BaseDirectory).Single();
+
+        // A model with three web panels, the security procedure the menu calls and the pattern's settings.
+        static KBModel Model(string config = "<Config />", string version = "1.0", bool securityProcedure = true)
+        {
+            PatternDefinition pattern = Pattern();
+            KBModel model = new KnowledgeBase("MenuKB", Path.GetTempPath()).DesignModel;
+            foreach (string name in new[] { "CustomerList", "OrderList", "ProductList" })
+                Create(model, Artech.Genexus.Common.ObjClass.WebPanel, name);
+            if (securityProcedure)
+                Create(model, Artech.Genexus.Common.ObjClass.Procedure, "K2BIsAuthorizedActivityList");
+            var patternSettings = new PatternSettings(model) { Name = "FendaVioSettings" };
+            patternSettings.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='{version}'>{config}</Instance>";
+            patternSettings.Save();
+            return model;
+        }
+
+        static void Create(KBModel model, Guid type, string name)
+        {
+            KBObject obj = KBObject.Create(model, type);
+            obj.Name = name;
+            obj.Save();
+        }
+
+        static string Web(KBModel model, string name, string more = "") => $"<webObject gxobjectReference='{new KBObjectReference(model.Objects.GetByName(name).Single())}' {more}/>";
+
+        // A menu with a web panel and a submenu of two: one shown on a condition, one whose activity is checked.
+        static PatternInstance Menu(KBModel model, string subMenus = null)
+        {
+            var instance = new PatternInstance(model, FendaVioMakerPattern.Id) { Name = "MainMenu" };
+            instance.PatternPart.SerializedContent = $"<Instance pattern='{FendaVioMakerPattern.Id}'><instance><menu>{Web(model, "CustomerList")}" +
+                (subMenus ?? $"<subMenu code='SalesOrders'>{Web(model, "OrderList", "condition='&amp;IsManager'")}{Web(model, "ProductList", "entityName='Product'")}</subMenu>") +
+                "</menu></instance></Instance>";
+            instance.Save();
+            return instance;
+        }
+
+        static string Source(KBModel model, string name) => model.Objects.GetByName(name).OfType<Procedure>().Single().Parts.Get<ProcedurePart>().Source;
+
+        [Fact]
+        public void Build_WritesTheMenuProcedures()
+        {
+            KBModel model = Model();
+            PatternEngine.Build(Menu(model));
+
+            string load = Source(model, "MainMenuStaticMenuLoad");
+            Assert.Contains("K2BIsAuthorizedActivityList.Call(&activityList)", load);
+            Assert.Contains("&MenuLevel0.Add(&MenuItem)", load);
+            Assert.Contains("Sub 'AddSalesOrders'", load);
+            Assert.Contains("If &IsManager", load);
+            Assert.Contains("If &ActivityList.Item(1).IsAuthorized", load);
+            Assert.Contains("&MenuItem.Link = ProductList.Link()", load);
+            Assert.Contains("&MenuLevel0.Add(&MenuLevel1)", load);
+            Procedure loader = model.Objects.GetByName("MainMenuStaticMenuLoad").OfType<Procedure>().Single();
+            Assert.Equal("parm(out:&MenuLevel0);", loader.Rules.Source);
+            Assert.NotNull(loader.Variables.GetVariable("MenuLevel1"));
+            Assert.NotNull(loader.Variables.GetVariable("ActivityList"));
+
+            // The initialization procedure builds the whole menu: no authorization call, no program left out.
+            string initialization = Source(model, "MainMenuGetMenuInitialization");
+            Assert.DoesNotContain("K2BIsAuthorizedActivityList", initialization);
+            Assert.DoesNotContain("IsAuthorized", initialization);
+            Assert.Contains("&MenuItem.Link = ProductList.Link()", initialization);
+        }
+
+        [Fact]
+        public void SettingsVersionAdapter_ReadsTheOldSpellingOfOlderSettings()
+        {
+            // Settings of version 0.9 spelt the attribute GenerateInitializationProcedrue: it is read as GenerateInitializationProcedure.
+            KBModel old = Model("<Config GenerateInitializationProcedrue='False' />", "0.9");
+            PatternEngine.Build(Menu(old));
+            Assert.Empty(old.Objects.GetByName("MainMenuGetMenuInitialization"));
+            Assert.Single(old.Objects.GetByName("MainMenuStaticMenuLoad"));
+
+            // Settings of the current version are read as written.
+            KBModel current = Model("<Config GenerateInitializationProcedrue='False' />");
+            PatternEngine.Build(Menu(current));
+            Assert.Single(current.Objects.GetByName("MainMenuGetMenuInitialization"));
+        }
+
+        static bool Validate(PatternInstance instance, OutputMessages output) => Pattern().Implementation.GetInstanceValidator().Validate(instance, output);
+
+        [Fact]
+        public void Validator_RefusesWhatTheMenuCannotBuild()
+        {
+            Assert.True(Validate(Menu(Model()), new OutputMessages()));
+
+            // Without the security procedure the menu calls.
+            Assert.False(Validate(Menu(Model(securityProcedure: false)), new OutputMessages()));
+
+            // A submenu code used twice: the error points at the second.
+            KBModel model = Model();
+            var output = new OutputMessages();
+            Assert.False(Validate(Menu(model, "<subMenu code='Sales' /><subMenu code='Sales' />"), output));
+            BaseMessage repeated = output.Single();
+            Assert.Equal("instance/menu/subMenu[2]", ((PatternElementPosition)((OutputError)repeated).Positions.Single()).Element.InternalPath);
+
+            // A menu that includes itself: the error points at the included menu.
+            PatternInstance self = Menu(Model(), "<subMenu code='Sales' /><includedMenu />");
+            self.PatternPart.SelectSingleElement("//includedMenu").Attributes.SetPropertyValue("objectReference", new KBObjectReference(self));
+            output = new OutputMessages();
+            Assert.False(Validate(self, output));
+            Assert.Equal("includedMenu", ((PatternElementPosition)((OutputError)output.Single()).Positions.Single()).Element.Name);
+        }
+
+        // The licence check stays in force: where the process presents itself as the IDE (as the start does), the
+        // licence stand-in refuses and the menu is not validated.
+        [Fact]
+        public void Validator_InTheIDE_IsRefusedByTheLicence()
+        {
+            AppDomain ide = AppDomain.CreateDomain("genexus.exe", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                ide.DoCallBack(ValidateInIDE);
+                Assert.Equal(false, ide.GetData("valid"));
+                Assert.Equal(true, ide.GetData("reasons"));
+            }
+            finally { AppDomain.Unload(ide); }
+        }
+
+        static void ValidateInIDE()
+        {
+            var output = new OutputMessages();
+            AppDomain.CurrentDomain.SetData("valid", Validate(Menu(Model()), output));
+            AppDomain.CurrentDomain.SetData("reasons", output.HasErrors);
+        }
+
+        [Fact]
+        public void EditorHelper_OffersTheCommandsOfEachElement()
+        {
+            PatternInstance menu = Menu(Model());
+            IPatternEditorHelper helper = Pattern().Implementation.GetInstanceEditorHelper();
+            PatternInstanceElement webObject = menu.PatternPart.SelectSingleElement("instance/menu/webObject");
+
+            IPatternEditorCommand[] onWebObject = helper.GetCommands(webObject).ToArray();
+            Assert.Equal(new[] { "Open Object", "Help" }, onWebObject.Select(c => c.Text));
+            onWebObject[0].Exec(new CommandData());
+            Assert.True(UIServices.DocumentManager.IsOpenDocument(menu.Model.Objects.GetByName("CustomerList").Single(), out _));
+
+            Assert.Equal(2, helper.GetCommands(menu.PatternPart.SelectSingleElement("instance/menu/subMenu")).Count());
+            var status = new CommandStatus(CommandState.Disabled);
+            ((PatternEditorCommand)helper.GetCommands(webObject).Last()).Query(new CommandData(), status);
+            Assert.Equal(CommandState.Enabled, status.State);
+            ((PatternEditorCommand)helper.GetCommands(menu.PatternPart.RootElement).Single()).Query(new CommandData(), status);
+            Assert.Equal(CommandState.Disabled, status.State);
+        }
+    }
+}
