@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Properties.ATT;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
@@ -13,10 +12,12 @@ using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Udm.Framework;
 using LanviRa.Utils;
+using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 
@@ -1024,7 +1025,7 @@ namespace GarmeLin.GarroTix
 		/// Walks up the parents and stops at the first work-with, sub work-with, general or
 		/// parallel transaction element; returns null if none is found.
 		/// </summary>
-		internal Jalnora.Genexus.Common.Objects.Transaction GetParentTransaction()
+		internal Artech.Genexus.Common.Objects.Transaction GetParentTransaction()
 		{
 			for (IK2BInstanceElement element = Parent; element != null; element = element.Parent)
 			{
@@ -1440,7 +1441,7 @@ namespace GarmeLin.GarroTix
 			AttributesInFormSectionElement parent = this.GetParent<AttributesInFormSectionElement>();
 			if (parent != null)
 			{
-				return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(parent.DescriptionsLayout, K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
+				return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(parent.DescriptionsLayout, SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")));
 			}
 			LayoutAttributesElement lAtts = this.GetParent<LayoutAttributesElement>();
 			if (lAtts != null)
@@ -1451,7 +1452,7 @@ namespace GarmeLin.GarroTix
 				string defDescriptionsLayout = ((lAtts.Parent.DynamicLayout.Parts.Get<FormDesignerPart>().RootElement as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode).GetChildByType<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>().Children.FirstOrDefault((BaseDesignerNode c) => c is Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode && ((BaseDesignerNode)(c as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode)).InternalName == lAtts.LayoutSlotName) as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode).DefaultDescriptionsLayout;
 				return Helper.ToDescriptionLayoutValue(Helpers.ValidValue(lAtts.DescriptionsLayout, defDescriptionsLayout));
 			}
-			return Helper.ToDescriptionLayoutValue(K2BGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
+			return Helper.ToDescriptionLayoutValue(SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout"));
 		}
 	}
 }

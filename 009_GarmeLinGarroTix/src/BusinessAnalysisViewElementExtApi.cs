@@ -9,9 +9,11 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Packages.Patterns.Definition;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils;
+using Artech.Packages.Patterns;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
 {
@@ -149,7 +151,7 @@ namespace GarmeLin.GarroTix
 			return header.ToString();
 		}
 
-		public void SetProperties(KBObject kbObject, PatternObject patternObject, K2BGeneralSettings generalSettings)
+		public void SetProperties(KBObject kbObject, PatternObject patternObject, SELDAZOGeneralSettings generalSettings)
 		{
 			//Does nothing for now
 		}

@@ -1,12 +1,12 @@
 using System;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Packages.Patterns.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Common.Properties;
+using Artech.Genexus.Common.Objects;
+using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
-using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.GarroTix
 {
@@ -382,7 +382,7 @@ namespace GarmeLin.GarroTix
 			else if (e.Data is TabsElement)
 				((TabsElement)e.Data).Parent = this;
 			else
-				throw new Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("An object of an unexpected type {0} was added as child of {1}.", e.Data.GetType(), this.GetType()));
 		}
 
 		#region InternalPath
@@ -405,7 +405,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "Column")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Column"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", this.GetType().FullName, "Column"));
 
 			// Initialize runs after the type check, so a rejected element leaves the current state
 			// unchanged.
@@ -467,7 +467,7 @@ namespace GarmeLin.GarroTix
 			if (element == null)
 				throw new ArgumentNullException("element");
 			if (element.Type != "Column")
-				throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Column"));
+				throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Column"));
 
 			// The target element is cleared first, so saving twice to the same element does not
 			// duplicate children.
@@ -595,7 +595,7 @@ namespace GarmeLin.GarroTix
 						return this.Tabs[ind].GetElement(path);
 					break;
 				default:
-					throw new Jalnora.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", childElementName, this.GetType()));
+					throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Child '{0}' not found in '{1}'.", childElementName, this.GetType()));
 			}
 			return null;
 		}

@@ -29,7 +29,7 @@ namespace GarmeLin.GarroTix
 	/// <seealso cref="IGarroTixInstanceElement"/>
 	/// <seealso cref="GarroTixInstance"/>
 	/// <seealso cref="WorkWithElement"/>
-	public partial class TransactionElement : IGarroTixInstanceElement, GarmeLin.K2B.Common.IK2BInstanceElement, GarmeLin.K2B.Common.ISetProperties, IEnumerable<IGarroTixInstanceElement>
+	public partial class TransactionElement : IGarroTixInstanceElement, GarmeLin.SELDAZO.Common.IK2BInstanceElement, GarmeLin.SELDAZO.Common.ISetProperties, IEnumerable<IGarroTixInstanceElement>
 	{
     #region Provisional contents.
 
@@ -92,7 +92,7 @@ namespace GarmeLin.GarroTix
     /// apply it to all objects is on. If the entity security name is used as the prefix, it is
     /// applied only when it passes validation; otherwise the object keeps its current prefix.
     /// </summary>
-    public void SetProperties(KBObject kbObject, PatternObject patternObject, Jalnora.SELDAZO.Common.Entities.K2BGeneralSettings generalSettings)
+    public void SetProperties(KBObject kbObject, PatternObject patternObject, Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings generalSettings)
 		{
 			if (generalSettings.GetPropertyValue<bool>("SetPermissionPrefixInAllObjects"))
 			{
@@ -197,7 +197,7 @@ namespace GarmeLin.GarroTix
     /// This explicit implementation tolerates a null parent and returns null. The public Instance
     /// property casts the parent without a check and fails when it is null.
     /// </summary>
-    GarmeLin.K2B.Common.IK2BInstance GarmeLin.K2B.Common.IK2BInstanceElement.Instance { get { return ((GarmeLin.K2B.Common.IK2BInstanceElement)Parent)?.Instance; } }
+    GarmeLin.SELDAZO.Common.IK2BInstance GarmeLin.SELDAZO.Common.IK2BInstanceElement.Instance { get { return ((GarmeLin.SELDAZO.Common.IK2BInstanceElement)Parent)?.Instance; } }
 
 
     /// <summary>
@@ -233,7 +233,7 @@ namespace GarmeLin.GarroTix
       get { return Parent; }
     }
 
-    GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Parent
+    GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent
     {
       get { return Parent; }
     }
@@ -242,7 +242,7 @@ namespace GarmeLin.GarroTix
     /// Returns the typed Clone so that a copy made through the interface is still a
     /// TransactionElement.
     /// </summary>
-    GarmeLin.K2B.Common.IK2BInstanceElement GarmeLin.K2B.Common.IK2BInstanceElement.Clone()
+    GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
     {
       return Clone();
     }
@@ -1682,7 +1682,7 @@ namespace GarmeLin.GarroTix
       }
       if (element.Type != "Transaction")
       {
-        throw new Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", GetType().FullName, "Transaction"));
+        throw new Artech.Packages.Patterns.PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", GetType().FullName, "Transaction"));
       }
 
       // The target is cleared first so that options or children left from an earlier save do not

@@ -2,32 +2,23 @@ using System;
 using System.Collections.Generic;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
-using Artech.Packages.Patterns.Attributes;
-using Artech.Packages.Patterns.Conditions;
-using Artech.Packages.Patterns.Actions;
-using Artech.Packages.Patterns.DataProvider;
 using Artech.Architecture.BL;
-using Artech.Architecture.UI.Framework.EditingObjects;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common;
-using Artech.Architecture.BL.PropertyViewers;
 using Artech.Architecture.UI.Framework;
-using Artech.Architecture.Common.Properties;
-using Artech.Architecture.Common.Categories;
 using Artech.Common.Helpers;
-using Artech.Common.Helpers.Collections;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Artech.Udm.Framework;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Helpers;
-using GarmeLin.K2B.Common.Helpers.Attribute_Variable;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.Helpers.Attribute_Variable;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.GarroTix;
-using GarmeLin.GarroTix.DataProvider;
 using LanviRa;
+using CommonLink = GarmeLin.SELDAZO.Common.CommonElements.CommonLink;
 
 namespace GarmeLin.GarroTix
 {
@@ -35,7 +26,7 @@ namespace GarmeLin.GarroTix
 	/// A variable item of an entity-services pattern instance. Each setting has a companion default
 	/// flag that is cleared by its setter and decides whether SaveTo writes it.
 	/// </summary>
-	public class VariableElement : K2B.Common.CommonElements.CommonVariable, IGarroTixInstanceElement
+	public class VariableElement : GarmeLin.SELDAZO.Common.CommonElements.CommonVariable, IGarroTixInstanceElement
     {
 		#region Fields
 		protected string m_ElementName;
@@ -1019,7 +1010,7 @@ namespace GarmeLin.GarroTix
 		#endregion
 
 		#region CommonVariable methods implementation
-		public override Jalnora.Genexus.Common.ITypedObject GetTypeInfo()
+		public override Artech.Genexus.Common.ITypedObject GetTypeInfo()
 		{
 			return TypeInfo;
 		}
@@ -1054,7 +1045,7 @@ namespace GarmeLin.GarroTix
 			return ILink;
 		}
 
-		public override GarmeLin.K2B.Common.CommonElements.CommonControlInfo GetControlInfo()
+		public override GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo GetControlInfo()
 		{
 			return this.ControlInfo;
 		}

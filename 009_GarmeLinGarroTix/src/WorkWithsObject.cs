@@ -5,15 +5,15 @@ using System.Linq;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
 using Artech.Genexus.Common.Helpers;
-using GarmeLin.K2B.Common.CommonElements;
+using GarmeLin.SELDAZO.Common.CommonElements;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.Helpers.Arg_Par;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using Artech.Packages.Patterns;
 using LanviRa.Utils;
 using Artech.Common.Exceptions;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Entities;
-using Helper = GarmeLin.K2B.Common.Helper;
+using Helper = GarmeLin.SELDAZO.Common.Helper;
 
 namespace GarmeLin.GarroTix
 {
@@ -142,7 +142,7 @@ namespace GarmeLin.GarroTix
             // Resets the instance counter so the index taken in ProgramSecurity is counted from
             // the start on every call; without it the emitted Item(n) could point past the list.
             this.IGridElement.Instance.ResetAutoNumber();
-            hasSmoothUX = K2BGeneralSettings.GetK2BGeneralSettings(this.IGridElement.Instance.Model).HasSmoothUX();
+            hasSmoothUX = SELDAZOGeneralSettings.GetK2BGeneralSettings(this.IGridElement.Instance.Model).HasSmoothUX();
             sb = new StringBuilder();
             generateSecurity = ((IGetRelatedTransactionElement)this.IGridElement).GenerateStandardActionsSecurity;
 

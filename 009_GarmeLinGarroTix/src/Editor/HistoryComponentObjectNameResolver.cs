@@ -1,6 +1,4 @@
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Entities;
-using Artech.Common.Framework.References;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 using Artech.Udm.Framework;
@@ -8,23 +6,12 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Common.Framework.Commands;
 using Artech.Common.Framework;
-using Artech.Architecture.Common.Collections;
 using Jalnora.SELDAZO.Common;
 using Artech.Common.Helpers.Structure;
 using Artech.Genexus.Common.Entities;
-using Artech.Common.Helpers.Errors;
-using Artech.Packages.Patterns.Engines.Instruction;
-using Artech.Packages.Patterns.Engines.Definition;
 using Jalnora.SELDAZO.Common.Entities;
-using Artech.Packages.Patterns.Engines.Base;
-using Jalnora.SELDAZO.Common.SDT.Serializing;
-using Artech.Packages.Patterns.Objects.Validators;
-using Artech.Packages.Patterns.Objects.AutomaticFix;
-using Artech.Packages.Patterns.Objects.CodeGeneration.Actions;
 using Artech.Common.Helpers;
 using Jalnora.SELDAZO.Common.Helpers;
-using Artech.Packages.Patterns.Engines.Development;
-using Artech.Common.Helpers.Cryptography;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Helpers;
 using Artech.Common.Diagnostics;
@@ -86,7 +73,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			var elementAttributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 			var settings = elementAttributes.Element.Instance as PatternInstance;
-			return Patterns.K2B.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction);
+			return GarmeLin.SELDAZO.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction);
 		}
 		public bool @GetDefaultValue(IPropertyBag properties , out object value )
 		{
@@ -95,7 +82,7 @@ namespace GarmeLin.GarroTix.Editor
 			
 			var elementAttributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 			var settings = elementAttributes.Element.Instance as PatternInstance;
-			if (Patterns.K2B.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction))
+			if (GarmeLin.SELDAZO.Common.Helpers.K2BAuditHelper.HasAudit(settings.Parent as Transaction))
 			{
 				value = GarroTixSettings.Get(settings.Model).Template.GenerateHistoryComponent;
 			}

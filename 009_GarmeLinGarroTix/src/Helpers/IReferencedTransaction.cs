@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Collections;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Objects;
+using Artech.Common.Collections;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix.Helpers
@@ -34,7 +34,7 @@ namespace GarmeLin.GarroTix.Helpers
 		/// <summary>
 		/// Transaction that is linked (or should be) to the structure being handled (of entity type).
 		/// </summary>
-		Transaction Transaction { get; }
+		Artech.Genexus.Common.Objects.Transaction Transaction { get; }
 
 		/// <summary>
 		/// Generates the code of the transaction.

@@ -1,4 +1,3 @@
-using Artech.Common.Extensions;
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Parts;
 using GarmeLin.GarroTix.Editor;
@@ -8,6 +7,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System;
 using LanviRa.Utils.UI.HtmlWizard.PredefinedOptions;
+using LanviRa.Utils.PredefinedOptionsWizard;
 
 namespace GarmeLin.GarroTix.InstanceGeneratorWizard
 {

@@ -1,6 +1,6 @@
 using Jalnora.SELDAZO.Common.Resolvers;
-using GarmeLin.K2B.Common;
-using GarmeLin.K2B.Common.Item;
+using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Item;
 using System.Collections.Generic;
 
 namespace GarmeLin.GarroTix.Helpers.Item
@@ -119,17 +119,17 @@ namespace GarmeLin.GarroTix.Helpers.Item
 		/// </summary>
 		public string RequiredDescriptionThemeClass(Dictionary<string, object> parameters, IBaseItem item)
 		{
-			throw new Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
+			throw new Artech.Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
 		}
 
 		public string RequiredThemeClass(Dictionary<string, object> parameters, IBaseItem item)
 		{
-			throw new Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
+			throw new Artech.Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
 		}
 
 		public string RequiredSymbolThemeClass(Dictionary<string, object> parameters, IBaseItem item)
 		{
-			throw new Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
+			throw new Artech.Packages.Patterns.PatternApplicationException(LanviRa.Resources.Messages.InvalidInvocationExceptionMessage);
 		}
 	}
 }

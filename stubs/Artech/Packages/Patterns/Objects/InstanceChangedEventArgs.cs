@@ -1,5 +1,4 @@
-// Stand-in for the host IDE SDK: the arguments of a pattern part's InstanceChanged event: the instance whose element
-// tree changed.
+// Stand-in for the host IDE SDK: arguments of a change of a pattern instance's element tree.
 using System;
 
 namespace Artech.Packages.Patterns.Objects

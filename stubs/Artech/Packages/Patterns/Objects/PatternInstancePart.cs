@@ -17,10 +17,6 @@ namespace Artech.Packages.Patterns.Objects
         public PatternInstancePart(KBObject obj) : base(obj) { }
 
         public PatternDefinition Definition { get; set; }
-
-        /// <summary>Raised when the instance's element tree is replaced (its content read again).</summary>
-        public event EventHandler<InstanceChangedEventArgs> InstanceChanged;
-
         public PatternInstanceElement RootElement
         {
             get => m_root;
@@ -33,6 +29,8 @@ namespace Artech.Packages.Patterns.Objects
                     InstanceChanged?.Invoke(this, new InstanceChangedEventArgs(instance));
             }
         }
+        /// <summary>Raised when the instance's element tree is replaced.</summary>
+        public event EventHandler<InstanceChangedEventArgs> InstanceChanged;
         /// <summary>The element of the panel: the root element (made when there is none yet).</summary>
         public PatternInstanceElement PanelElement => RootElement ?? (RootElement = new PatternInstanceElement("Panel"));
         /// <summary>The name of the object the instance was applied to, as read from the file (the host finds the object after loading).</summary>
