@@ -1,4 +1,4 @@
-// Stand-in for the host IDE SDK: an error in a pattern's definition (it or one of its objects missing).
+// Stand-in for the host IDE SDK: the error raised when a pattern's definition lacks what is asked of it.
 using System;
 
 namespace Artech.Packages.Patterns

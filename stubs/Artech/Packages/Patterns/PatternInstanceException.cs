@@ -1,4 +1,4 @@
-// Stand-in for the host IDE SDK: an error in a pattern instance's elements (one missing or of another type).
+// Stand-in for the host IDE SDK: the error raised when a pattern instance's element tree does not fit what reads or writes it.
 using System;
 
 namespace Artech.Packages.Patterns
@@ -6,5 +6,7 @@ namespace Artech.Packages.Patterns
     public class PatternInstanceException : Exception
     {
         public PatternInstanceException(string message) : base(message) { }
+
+        public PatternInstanceException(string message, Exception inner) : base(message, inner) { }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host IDE SDK: a position in a pattern instance: an element.
+// Stand-in for the host IDE SDK: a position in a pattern instance: an element (what a validator's message points at).
 using Artech.Common.Location;
 
 namespace Artech.Packages.Patterns.Objects

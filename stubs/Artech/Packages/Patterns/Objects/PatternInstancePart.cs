@@ -1,6 +1,6 @@
 // Stand-in for the host IDE SDK: the part of a pattern instance (or settings object) holding its element tree. Stored
-// as XML: <Instance pattern="pattern Guid" version="pattern version" parent="name of the object it was applied to"> with the
-// root element inside.
+// as XML: <Instance pattern="pattern Guid" version="the pattern's version" parent="name of the object it was applied to">
+// with the root element inside; stored by an older version of its pattern, it goes through the pattern's version adapter.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,12 +72,17 @@ namespace Artech.Packages.Patterns.Objects
                 if (Guid.TryParse(doc.DocumentElement.GetAttribute("pattern"), out Guid id))
                     Definition = PatternEngine.GetPatternDefinition(id);
                 ParentName = doc.DocumentElement.GetAttribute("parent");
-                // Content written by an older version of the pattern is converted by its version adapter before it is read.
-                if (Definition != null && Version.TryParse(doc.DocumentElement.GetAttribute("version"), out Version stored) && stored < Definition.Version && KBObject is PatternBaseData data)
-                    (data is PatternSettings ? Definition.Implementation?.GetSettingsVersionAdapter() : Definition.Implementation?.GetInstanceVersionAdapter())?.ConvertBeforeRead(data, doc, stored, Definition.Version);
+                Version stored = Version.TryParse(doc.DocumentElement.GetAttribute("version"), out Version v) ? v : null;
+                PatternImplementation implementation = Definition?.Implementation;
+                Custom.IPatternVersionAdapter adapter = KBObject is PatternSettings ? implementation?.GetSettingsVersionAdapter() : implementation?.GetInstanceVersionAdapter();
+                bool convert = adapter != null && stored != null && stored < Definition.Version && KBObject is PatternBaseData;
+                if (convert)
+                    adapter.ConvertBeforeRead((PatternBaseData)KBObject, doc, stored, Definition.Version);
                 XmlElement root = doc.DocumentElement.ChildNodes.OfType<XmlElement>().FirstOrDefault();
                 RootElement = root == null ? null : new PatternInstanceElement(XmlConvert.DecodeName(root.LocalName));
                 RootElement?.FromXml(root, SerializationFormat.Internal);
+                if (convert)
+                    adapter.ConvertAfterRead((PatternBaseData)KBObject, doc, stored, Definition.Version);
             }
         }
     }
