@@ -13,6 +13,8 @@ namespace Artech.Packages.Patterns.Custom
 
         public PatternInstanceElement BaseElement { get; }
         public abstract string Text { get; }
+        /// <summary>The command's image in the menu (none unless the command gives one).</summary>
+        public virtual System.Drawing.Image Image => null;
         public abstract void Exec(CommandData cmdData);
 
         /// <summary>The instance the command edits: the one its element belongs to.</summary>
