@@ -35,6 +35,9 @@ using Jalnora.SELDAZO.WebPanelBuilderGen;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Artech.Genexus.Common.Helpers;
+using Strings = LanviRa.Utils.Helpers.Strings;
+using Variables = Artech.Genexus.Common.Helpers.Variables;
+using WebForm = Artech.Genexus.Common.Helpers.WebForm;
 
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Image = Artech.Genexus.Common.Objects.Image;
@@ -354,7 +357,7 @@ namespace GarmeLin.GarroTix
 					webPanel.SetPropertyValue("Theme", new ThemeWebReference(k2bInstance.Theme.Key));
 				else
 				{
-					var property = k2bInstance.ShouldGenerateResponsive() ? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
+					var property = k2bInstance.ShouldGenerateResponsive() ? LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : "Theme";
 					if (generalSettings.GetPropertyValue<KBObjectReference>(property) != null)
 						webPanel.SetPropertyValue("Theme", new ThemeWebReference(generalSettings.GetPropertyValue<KBObjectReference>(property).EntityKey));
 					else

@@ -14,6 +14,8 @@ using System;
 using System.Linq;
 using LanviRa.Utils;
 using LanviRa.Resources;
+using Messages = LanviRa.Resources.Messages;
+using OutputError = Artech.Common.Diagnostics.OutputError;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace GarmeLin.GarroTix
@@ -28,7 +30,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool valid = true;
 
-			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.DynamicCombo || ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.K2BDynamicCombo_old))
+			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.DynamicCombo || ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.K2BDynamicCombo_old))
 			{
 				if (!isGeneratingResponsive)
 				{
@@ -82,7 +84,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool valid = true;
 
-			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.Suggest))
+			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.Suggest))
 			{
 				if (!isGeneratingResponsive)
 				{
@@ -181,7 +183,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool valid = true;
 
-			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Types.LanviRaControlType_Enum.Stepper))
+			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.Stepper))
 			{
 				if (!isGeneratingResponsive)
 				{

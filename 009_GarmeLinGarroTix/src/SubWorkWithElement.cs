@@ -47,6 +47,7 @@ using Jalnora.SELDAZO.Common.Types;
 using Jalnora.SELDAZO.Common.Report;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
+using Parameters = GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters;
 using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
@@ -1247,7 +1248,7 @@ namespace GarmeLin.GarroTix
 							// The settings property that holds the theme differs between
 							// responsive and non-responsive generation.
 							string generalSettingsThemeProperty = Instance.ShouldGenerateResponsive()
-																		? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name
+																		? LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name
 																		: "Theme";
 							if (generalSettings.GetPropertyValue<KBObjectReference>(generalSettingsThemeProperty) != null)
 								wpKBObj.SetPropertyValue("Theme", new Artech.Genexus.Common.CustomTypes.ThemeWebReference(generalSettings.GetPropertyValue<KBObjectReference>(generalSettingsThemeProperty).EntityKey));
@@ -1293,6 +1294,9 @@ namespace GarmeLin.GarroTix
 		}
 
 		#region IForm
+		// IForm hands out the layout web panel as 001's LayoutObject.
+		Jalnora.SELDAZO.Common.LayoutObject IForm.LayoutObject => LayoutObject == null ? null : new Jalnora.SELDAZO.Common.LayoutObject(LayoutObject);
+
 		KBObject IForm.KBObject
 		{
 			get { return Instance.ParentObject; }
@@ -1740,9 +1744,9 @@ namespace GarmeLin.GarroTix
 			get { return this.RelatedTransaction.Name; }
 		}
 
-		Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityType ISecurity.StandardActivityType
+		Jalnora.SELDAZO.Common.StandardActivityType ISecurity.StandardActivityType
 		{
-			get { return Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityType.NotDefined; }
+			get { return Jalnora.SELDAZO.Common.StandardActivityType.None; }
 		}	
 
 		string ISecurity.UserActivity
@@ -2034,7 +2038,7 @@ namespace GarmeLin.GarroTix
 			if (Instance.IsGeneratingResponsive)
 			{
 				// The design system name only serves the error message.
-				var designSystem = PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(Instance.Model));
+				var designSystem = LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(Instance.Model));
 				// The message for responsive generation also names the design system family,
 				// because the responsive layout is chosen per design system.
 				throw new PatternApplicationException(string.Format(LanviRa.Resources.Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, designSystem));

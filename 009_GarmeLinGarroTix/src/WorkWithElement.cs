@@ -29,6 +29,8 @@ using System.Linq;
 using System.Text;
 using LanviRa.Utils;
 using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+using Messages = LanviRa.Resources.Messages;
+using Parameters = GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters;
 using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 
 namespace GarmeLin.GarroTix
@@ -158,6 +160,9 @@ namespace GarmeLin.GarroTix
 		/// <summary>
 		/// The form's object is the related transaction rather than the generated panel.
 		/// </summary>
+		// IForm hands out the layout web panel as 001's LayoutObject.
+		Jalnora.SELDAZO.Common.LayoutObject IForm.LayoutObject => LayoutObject == null ? null : new Jalnora.SELDAZO.Common.LayoutObject(LayoutObject);
+
 		Artech.Architecture.Common.Objects.KBObject IForm.KBObject
 		{
 			get
@@ -1167,7 +1172,7 @@ namespace GarmeLin.GarroTix
 				{
 					return new ThemeWebReference(Instance.Theme);
 				}
-				string name = (Instance.ShouldGenerateResponsive() ? PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : PropertiesDefinition.DevicesThemeProperty.Instance.Name);
+				string name = (Instance.ShouldGenerateResponsive() ? LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : PropertiesDefinition.DevicesThemeProperty.Instance.Name);
 				KBObjectReference propertyValue = ((PropertiesObject)SELDAZOGeneralSettings.Get(Instance.Model)).GetPropertyValue<KBObjectReference>(name);
 				if (propertyValue != null)
 				{
@@ -1537,7 +1542,7 @@ namespace GarmeLin.GarroTix
 			// family.
 			if (Instance.IsGeneratingResponsive)
 			{
-				PropertiesDefinition.DesignSystemFamily value = PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(Instance.Model));
+				LanviRa.Utils.PropertiesDefinition.DesignSystemFamily value = LanviRa.Utils.PropertiesDefinition.DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(Instance.Model));
 				throw new PatternApplicationException(string.Format(Messages.ResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath, value));
 			}
 			throw new PatternApplicationException(string.Format(Messages.NonResponsiveLayoutNotFoundForElementExceptionMessage, InternalPath));

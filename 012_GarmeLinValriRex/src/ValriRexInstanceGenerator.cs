@@ -10,7 +10,6 @@ using Artech.Genexus.Common.Parts;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.K2B.Common.Helper;
 using LanviRa.Resources;
 using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
@@ -19,6 +18,7 @@ using Jalnora.SELDAZO.Common.Helpers;
 using Artech.Common.Diagnostics;
 using Artech.Common.Helpers.Structure;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using Messages = LanviRa.Resources.Messages;
 
 namespace GarmeLin.ValriRex
 {
@@ -235,7 +235,7 @@ namespace GarmeLin.ValriRex
 		/// </summary>
 		private static void SetControlTypeToEdit(TransactionAttribute trnAttribute, AttributeElement attElement)
 		{
-			if (trnAttribute.IsKey && !trnAttribute.IsForeignKey && ItemHelper.IsDynamicControlInfo(attElement))
+			if (trnAttribute.IsKey && !trnAttribute.IsForeignKey && GarmeLin.SELDAZO.Common.Helper.ItemHelper.IsDynamicControlInfo(attElement))
 				attElement.ControlInfo = new ControlInfoElement();
 		}
 		public void  SetDefaultAutolinkProperty(TransactionAttribute trnAttribute, AttributeElement attElement)

@@ -6,14 +6,12 @@ using Artech.Common.Framework;
 using Artech.Common.Properties;
 using System.IO;
 using System.Xml.Serialization;
-using Artech.Common.Helpers.Components;
 using Artech.Common.Helpers;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Collections;
 using System.Text.RegularExpressions;
 using Jalnora.SELDAZO.Common;
-using GarmeLin.K2B.Common.SettingInterfaces;
-using Artech.Common.Helpers.Icons;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Packages.Patterns.Objects;
 using Artech.Packages.Patterns;
 
@@ -25,6 +23,20 @@ namespace GarmeLin.ValriRex
 	/// </summary>
 	public class ValriRexSettings : ISavePatternSettings , IValriRexSettingsElement
 	{
+		// Written for a gap: the settings elements (ValriRexSettings.2.cs) and the settings version adapter name their
+		// elements and attributes through these, which no file declared; the element names are the ones LoadFrom and
+		// SaveTo below use, the attribute names those of the properties they hold.
+		public const string ELEMENT_Template = "Template";
+		public const string ELEMENT_Theme = "Theme";
+		public const string ELEMENT_Grid = "Grid";
+		public const string ELEMENT_Labels = "Labels";
+		public const string ELEMENT_Transaction = "Transaction";
+		public const string ATT_RequiredRulesOnlyForWeb = "RequiredRulesOnlyForWeb";
+		public const string ATT_GenerateAcceptRules = "GenerateAcceptRules";
+		public const string ATT_DescriptionAttributeRequiredByDefault = "DescriptionAttributeRequiredByDefault";
+		public const string ATT_RequiredMessage = "RequiredMessage";
+		public const string ATT_RequiredSymbol = "RequiredSymbol";
+
 		/// <summary>
 		/// Per-model cache of these settings. It uses a model property whose name is built from the
 		/// pattern definition name, "Model::&lt;name&gt;::Settings", so each pattern keeps a
@@ -44,9 +56,9 @@ namespace GarmeLin.ValriRex
 			/// </summary>
 			/// <param name="model"></param>
 			/// <returns></returns>
-			public override PatternSettings GetPatternSettings(Architecture.Common.Objects.KBModel model)
+			public override PatternSettings GetPatternSettings(Artech.Architecture.Common.Objects.KBModel model)
 			{
-				GenexusPattern pattern = (GenexusPattern)K2BPattern.TrnForm.Instance;
+				K2BPattern.Pattern pattern = K2BPattern.TrnForm.Instance;
 				return pattern.Get(model.KB.DesignModel);
 			}
 

@@ -50,6 +50,7 @@ namespace Host
                 Console.WriteLine($"Registered pattern {pattern.Name} ({pattern.Id}): {pattern.Implementation.GetType().FullName}");
 
             KnowledgeBase kb = KnowledgeBaseFile.Open(args[0]);
+            UIServices.KB.CurrentKB = kb;
             AbstractPackage.RaiseAfterOpenKB(kb);
             Console.WriteLine($"Opened knowledge base '{kb.Name}' with {kb.DesignModel.Objects.GetAll().Count()} objects.");
 
@@ -133,6 +134,9 @@ namespace Host
                 case "open":
                     OpenObject(kb.DesignModel.Objects.GetByName(arguments[0]).First(), arguments.Skip(1).ToArray());
                     break;
+                case "task":
+                    RunTask(kb, arguments[0], arguments.Skip(1).ToArray());
+                    break;
                 default:
                     throw new ArgumentException($"Unknown command '{command}'");
             }
@@ -169,12 +173,14 @@ namespace Host
                     Console.WriteLine($"Opened {partName} in {editor.GetType().FullName}");
                     foreach (string command in commands)
                     {
-                        // "AddTreeNode:<node type>" adds a node of that type under the designer's root node.
-                        string[] nameAndNodeType = command.Split(new[] { ':' }, 2);
-                        string name = nameAndNodeType[0];
+                        // "AddTreeNode:<node type>[:<node>]" adds a node of that type under the designer's root node (or the node of
+                        // that internal name); "BaseDesignerNodeUserCommand:<command class>[:<node>]" runs a node command on it.
+                        string[] nameAndArguments = command.Split(new[] { ':' }, 3);
+                        string name = nameAndArguments[0];
                         CommandKey key = AbstractPackageUI.FindCommand(name) ?? throw new ArgumentException($"Unknown command '{name}'");
-                        CommandData data = nameAndNodeType.Length == 2 && documentPart.Part is Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart designerPart
-                            ? new CommandData(designerPart.RootElement.GetType().Assembly.GetType(nameAndNodeType[1], true), designerPart.RootElement)
+                        CommandData data = nameAndArguments.Length >= 2 && documentPart.Part is Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart designerPart
+                            ? new CommandData((object)designerPart.RootElement.GetType().Assembly.GetType(nameAndArguments[1]) ?? nameAndArguments[1],
+                                nameAndArguments.Length == 3 ? designerPart.GetNodesCollection(true).First(n => n.InternalName == nameAndArguments[2]) : designerPart.RootElement)
                             : new CommandData();
                         Console.WriteLine(AbstractPackageUI.Exec(key, data, editor) ? $"Ran {command}" : $"{command} was not handled");
                     }
@@ -188,6 +194,24 @@ namespace Host
                 documents.SaveDocument(document);
                 Console.WriteLine($"Saved {obj.QualifiedNameString}");
             }
+        }
+
+        /// <summary>
+        /// Runs a build task as the IDE's build does: the task class named (from the loaded parts) is created, gets the open
+        /// knowledge base and its properties from "Name=Value" arguments, then Execute runs.
+        /// </summary>
+        public static void RunTask(KnowledgeBase kb, string typeName, string[] assignments)
+        {
+            Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null)
+                ?? throw new ArgumentException($"Unknown task '{typeName}'");
+            var task = (Artech.MsBuild.Common.ArtechTask)Activator.CreateInstance(type);
+            task.KB = kb;
+            foreach (string assignment in assignments)
+            {
+                string[] nameAndValue = assignment.Split(new[] { '=' }, 2);
+                type.GetProperty(nameAndValue[0]).SetValue(task, nameAndValue[1]);
+            }
+            Console.WriteLine(task.Execute() ? $"Task {type.Name} succeeded" : $"Task {type.Name} failed");
         }
 
         public static List<Assembly> LoadParts(string directory)

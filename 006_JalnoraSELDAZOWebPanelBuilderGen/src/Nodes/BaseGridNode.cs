@@ -61,6 +61,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     // Paging: LoadCount counts the lines loaded on the current page, HasNextPage says whether one more page exists.
     [VariableDef(BaseGridNode.VariablesId.HasNextPage, VariableVisibilityType_Enum.Protected, "HasNextPage_{InternalName}", true)]
     [VariableDef(BaseGridNode.VariablesId.LoadCount, VariableVisibilityType_Enum.Protected, "LoadCount_{InternalName}", true)]
+    // The rows per page the user chose, loaded at start (RowsPerPageLoaded says whether one was stored) and kept in the grid settings.
+    [VariableDef(BaseGridNode.VariablesId.RowsPerPage, VariableVisibilityType_Enum.Protected, "RowsPerPage_{InternalName}", true)]
+    [VariableDef(BaseGridNode.VariablesId.RowsPerPageLoaded, VariableVisibilityType_Enum.Protected, "RowsPerPageLoaded_{InternalName}", true)]
+    [VariableDef(BaseGridNode.VariablesId.GridSettingsRowsPerPage, VariableVisibilityType_Enum.Protected, "GridSettingsRowsPerPage_{InternalName}", true)]
+    [MethodDef(BaseGridNode.EventsId.Load, MethodType_Enum.Event, MethodVisibilityType_Enum.Protected, "{InternalName}.Load", true)]
     [MethodDef(BaseGridNode.EventsId.StandardActionsInitializationSubroutine, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, "'E_StandardActionsInitialization({InternalName})'", true)]
     [MethodDef(BaseGridNode.EventsId.ResetMultirowIterator, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, "'E_ResetMultirowIterator({InternalName})'", true)]
     [MethodDef(BaseGridNode.EventsId.GetNextMultirowItem, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, "'E_GetNextMultirowItem({InternalName})'", true)]
@@ -142,6 +147,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             public const string Reload = "Reload";
             public const string HasNextPage = "HasNextPage";
             public const string LoadCount = "LoadCount";
+            public const string RowsPerPage = "RowsPerPage";
+            public const string RowsPerPageLoaded = "RowsPerPageLoaded";
+            public const string GridSettingsRowsPerPage = "GridSettingsRowsPerPage";
         }
 
         internal static class EventsId
@@ -149,6 +157,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             public const string ResetMultirowIterator = "ResetMultirowIterator";
             public const string GetNextMultirowItem = "GetNextMultirowItem";
             public const string StandardActionsInitializationSubroutine = "StandardActionsInitializationSubroutine";
+            public const string Load = "Load";
         }
 
         protected BaseGridNode(BaseDesignerNode parent, FormDesignerPart formDesignerPart) : base(parent, formDesignerPart)
@@ -320,6 +329,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             get { return GetPropertyValue<Code>("AdvancedConditions"); }
             set { SetPropertyValue("AdvancedConditions", value); }
+        }
+
+        /// <summary>The grid's conditions as the web form conversion writes them.</summary>
+        [NodePropertyDefinition]
+        public Jalnora.SELDAZO.Common.Types.ConditionType Conditions
+        {
+            get { return GetPropertyValue<Jalnora.SELDAZO.Common.Types.ConditionType>("Conditions"); }
+            set { SetPropertyValue("Conditions", value); }
         }
 
         [NodePropertyDefinition(Definition = typeof(UniqueProperty))]
@@ -569,6 +586,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return content != null ? content.Page : 0;
         }
 
+        /// <summary>Rows per page, on the paging child; the web form conversion sets them before the child is added, and
+        /// then they stay on the grid's own "Page" value.</summary>
+        public void SetPageValue(int rows)
+        {
+            IContentPageProperties content = GetContentPageProperties();
+            if (content != null)
+                content.Page = rows;
+            else
+                SetPropertyValue("Page", rows);
+        }
+
         /// <summary>The page sizes the user can choose from, as one string; empty when none.</summary>
         public string GetPageOptionsValue()
         {
@@ -642,6 +670,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             bool variables, useSDT, useKeys;
             HasMultirrow(out variables, out useSDT, out useKeys);
             return useSDT || useKeys;
+        }
+
+        /// <summary>A selection summary shows the selected rows, so a grid can have one when its rows are selected.</summary>
+        public bool SupportsSelectionSummary()
+        {
+            return ShouldIncludeRowSelection();
         }
 
         /// <summary>Row selection with the current (not deprecated) multirow logic.</summary>
@@ -997,6 +1031,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (GetMethodDefinitionDictionary().ContainsKey(internalId))
                 return GetEventNameFromId(internalId);
             return GetVariableNameFromId(internalId);
+        }
+
+        // The grid's load event, run for each line loaded: the actions initialized per line, then what the kind of grid
+        // adds (its conditional row and cell classes, the pills of its columns).
+        [BaseDesignerNodeMethodImplementer(EventsId.Load)]
+        public string GenerateLoadEvent()
+        {
+            StringBuilder sb = new StringBuilder();
+            LoadComboActions(sb);
+            AppendSpecificLoadCode(sb);
+            return sb.ToString();
         }
 
         // The standard actions' visibility set-up, run when the form starts.

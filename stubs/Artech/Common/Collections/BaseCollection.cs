@@ -11,6 +11,8 @@ namespace Artech.Common.Collections
 
         public BaseCollection(IEnumerable<T> items) : base(items) { }
 
+        IBaseCollection<T> IBaseCollection<T>.AsReadOnly() => new BaseCollection<T>(this);
+
         public event EventHandler<CollectionItemEventArgs<T>> ItemAdded;
 
         public event EventHandler<CollectionItemEventArgs<T>> ItemRemoved;
@@ -24,8 +26,6 @@ namespace Artech.Common.Collections
         public new BaseCollection<T> FindAll(Predicate<T> match) => new BaseCollection<T>(base.FindAll(match));
 
         IBaseCollection<T> IBaseCollection<T>.FindAll(Predicate<T> match) => FindAll(match);
-
-        IBaseCollection<T> IBaseCollection<T>.AsReadOnly() => new BaseCollection<T>(this);
 
         public new void Add(T item)
         {

@@ -19,7 +19,10 @@ namespace Artech.Common.Collections
         /// <summary>The items that match, in order, as a new collection.</summary>
         IBaseCollection<T> FindAll(Predicate<T> match);
 
-        /// <summary>A copy of the items that changes nothing when it is changed.</summary>
+        /// <summary>The items as a collection of their own (changes to it do not reach this one).</summary>
         IBaseCollection<T> AsReadOnly();
+
+        /// <summary>Removes the items that match; returns how many.</summary>
+        int RemoveAll(Predicate<T> match);
     }
 }

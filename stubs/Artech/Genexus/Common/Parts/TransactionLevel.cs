@@ -28,7 +28,7 @@ namespace Artech.Genexus.Common.Parts
 
         public IEnumerable<TransactionAttribute> Attributes => GetItems<TransactionAttribute>();
 
-        public IEnumerable<TransactionLevel> Levels => GetItems<TransactionLevel>();
+        public IList<TransactionLevel> Levels => GetItems<TransactionLevel>().ToList();
 
         /// <summary>The level's key attributes.</summary>
         public Artech.Common.Collections.BaseCollection<TransactionAttribute> PrimaryKey => new Artech.Common.Collections.BaseCollection<TransactionAttribute>(Attributes.Where(a => a.IsKey));
@@ -50,8 +50,33 @@ namespace Artech.Genexus.Common.Parts
         public bool ContainsAttribute(Artech.Genexus.Common.Objects.Attribute attribute) => Attributes.Any(a => a.Attribute == attribute);
         /// <summary>Whether the attribute is in this level or, when asked, in one of its sublevels.</summary>
         public bool ContainsAttribute(Artech.Genexus.Common.Objects.Attribute attribute, bool includeSubLevels) => ContainsAttribute(attribute) || (includeSubLevels && Levels.Any(l => l.ContainsAttribute(attribute, true)));
-        /// <summary>The table that stores the level (the table of the level's name).</summary>
-        public Table AssociatedTable => Table.Get(Structure?.Model, Name);
+        /// <summary>The table that stores the level (the table of the level's name; the root level is named after its transaction).</summary>
+        public Table AssociatedTable => Table.Get(Structure?.Model, Parent == null ? Name ?? Structure?.KBObject?.Name : Name);
+        /// <summary>
+        /// The levels subordinated to this one: every level (of any transaction of the model, this one's own sublevels
+        /// included) other than this level whose attributes hold all of this level's key.
+        /// </summary>
+        public IEnumerable<TransactionLevelRelation> GetSubordinations()
+        {
+            var key = PrimaryKey.Select(a => a.Attribute).ToList();
+            if (key.Count == 0 || Structure?.Model == null)
+                yield break;
+            foreach (Transaction transaction in Transaction.GetAll(Structure.Model))
+                foreach (TransactionLevel level in AllLevels(transaction.Structure.Root))
+                    if (level != this && key.All(k => level.ContainsAttribute(k)))
+                        yield return new TransactionLevelRelation(Transaction, this, transaction, level, key);
+        }
+
+        private static IEnumerable<TransactionLevel> AllLevels(TransactionLevel level)
+        {
+            if (level == null)
+                yield break;
+            yield return level;
+            foreach (TransactionLevel sub in level.Levels)
+                foreach (TransactionLevel l in AllLevels(sub))
+                    yield return l;
+        }
+
         public TransactionAttribute GetAttribute(string name) => Attributes.FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));
     }
 }

@@ -22,7 +22,7 @@ namespace Artech.Packages.Patterns.Custom
 
         public virtual bool IsVisible(CommandData cmdData) => true;
 
-        /// <summary>Sets the command's state before it is offered; enabled and visible unless a command says otherwise.</summary>
+        /// <summary>Sets the command's state on the element; the status stays as given unless the command changes it.</summary>
         public virtual void Query(CommandData cmdData, CommandStatus status) { }
     }
 }

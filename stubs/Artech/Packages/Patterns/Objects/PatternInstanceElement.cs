@@ -43,8 +43,6 @@ namespace Artech.Packages.Patterns.Objects
             }
         }
 
-        public string Path => InternalPath;
-
         /// <summary>The element's type in its pattern's definition: the instance's (or settings') structure for the root, else the parent type's child of the element's name (a child given by type alone is that type as defined elsewhere in the structure).</summary>
         public Specification.SpecificationType Specification
         {
@@ -70,11 +68,25 @@ namespace Artech.Packages.Patterns.Objects
             return type.Children.Select(c => Find(c, name, depth + 1)).FirstOrDefault(t => t != null);
         }
 
-        /// <summary>Empties the element: no attribute set, no children.</summary>
+        /// <summary>The element's path in its tree (as InternalPath), which SelectSingleElement finds it by.</summary>
+        public string Path => "/" + InternalPath;
+
+        /// <summary>Empties the element (its attributes and children) before it is written again.</summary>
         public void Initialize()
         {
             Attributes.Reset();
             Children.Clear();
+        }
+
+        /// <summary>A deep copy of the element (its kind, attributes and children) under the parent given.</summary>
+        public PatternInstanceElement CreateClone(PatternInstanceElement parent)
+        {
+            var doc = new XmlDocument();
+            XmlElement node = doc.CreateElement(XmlConvert.EncodeLocalName(Type));
+            ToXml(node);
+            var clone = new PatternInstanceElement(Name) { Parent = parent };
+            clone.FromXml(node, SerializationFormat.Internal);
+            return clone;
         }
 
         public IList<PatternInstanceElement> SelectElements(string xpath)

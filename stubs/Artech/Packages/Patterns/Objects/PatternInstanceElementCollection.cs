@@ -25,5 +25,8 @@ namespace Artech.Packages.Patterns.Objects
 
         /// <summary>The first child of that name (added when there is none).</summary>
         public PatternInstanceElement this[string name] => this.FirstOrDefault(e => e.Name == name) ?? AddNewElement(name);
+
+        /// <summary>A new child element of the given type for the owner, not yet added.</summary>
+        public PatternInstanceElement CreateChildElement(string type) => new PatternInstanceElement(type) { Parent = Owner };
     }
 }
