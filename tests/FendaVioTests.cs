@@ -19,7 +19,8 @@ namespace Tests
 {
     public class FendaVioTests
     {
-        // The menu pattern as the start registers it: its definition file beside the built part names its class.
+        // The menu pattern as the start registers it: its definition file beside the built part names its class (in the start's
+        // domain the start has registered it).
         static PatternDefinition Pattern() => PatternEngine.GetPatternDefinition(FendaVioMakerPattern.Id) ??
             PatternEngine.LoadPatterns(new[] { typeof(FendaVioMakerPattern).Assembly }, AppDomain.CurrentDomain.BaseDirectory).Single();
 
@@ -60,13 +61,15 @@ namespace Tests
 
         static string Source(KBModel model, string name) => model.Objects.GetByName(name).OfType<Procedure>().Single().Parts.Get<ProcedurePart>().Source;
 
+        // The build writes the menu's procedures: at the start the validator's licence check refuses the pattern; behind it,
+        // in the start's domain (the part's web panels are 006's, which this domain does not load), a menu instance is built.
         [Fact]
         public void Build_WritesTheMenuProcedures()
         {
-            KBModel model = Model();
-            PatternEngine.Build(Menu(model));
+            string output = StartDomain.Run(null, "", typeof(MenuBuild), out _, "apply-pattern", "FendaVio", "CustomerList");
+            Assert.Contains("FendaVio not applied to CustomerList", output);
 
-            string load = Source(model, "MainMenuStaticMenuLoad");
+            string load = Between(output, "== MainMenuStaticMenuLoad", "== ");
             Assert.Contains("K2BIsAuthorizedActivityList.Call(&activityList)", load);
             Assert.Contains("&MenuLevel0.Add(&MenuItem)", load);
             Assert.Contains("Sub 'AddSalesOrders'", load);
@@ -74,31 +77,49 @@ namespace Tests
             Assert.Contains("If &ActivityList.Item(1).IsAuthorized", load);
             Assert.Contains("&MenuItem.Link = ProductList.Link()", load);
             Assert.Contains("&MenuLevel0.Add(&MenuLevel1)", load);
-            Procedure loader = model.Objects.GetByName("MainMenuStaticMenuLoad").OfType<Procedure>().Single();
-            Assert.Equal("parm(out:&MenuLevel0);", loader.Rules.Source);
-            Assert.NotNull(loader.Variables.GetVariable("MenuLevel1"));
-            Assert.NotNull(loader.Variables.GetVariable("ActivityList"));
+            Assert.Contains("rules: parm(out:&MenuLevel0);", load);
+            Assert.Contains("variables: ActivityItem ActivityList MenuItem MenuLevel0 MenuLevel1", load);
 
             // The initialization procedure builds the whole menu: no authorization call, no program left out.
-            string initialization = Source(model, "MainMenuGetMenuInitialization");
+            string initialization = Between(output, "== MainMenuGetMenuInitialization", "== ");
             Assert.DoesNotContain("K2BIsAuthorizedActivityList", initialization);
             Assert.DoesNotContain("IsAuthorized", initialization);
             Assert.Contains("&MenuItem.Link = ProductList.Link()", initialization);
+
+            // Settings of version 0.9 spelt the attribute GenerateInitializationProcedrue: it is read as GenerateInitializationProcedure.
+            Assert.Contains("0.9 settings: MainMenuStaticMenuLoad", output);
+            Assert.Contains("1.0 settings: MainMenuGetMenuInitialization MainMenuStaticMenuLoad", output);
         }
 
-        [Fact]
-        public void SettingsVersionAdapter_ReadsTheOldSpellingOfOlderSettings()
+        static string Between(string text, string from, string to)
         {
-            // Settings of version 0.9 spelt the attribute GenerateInitializationProcedrue: it is read as GenerateInitializationProcedure.
-            KBModel old = Model("<Config GenerateInitializationProcedrue='False' />", "0.9");
-            PatternEngine.Build(Menu(old));
-            Assert.Empty(old.Objects.GetByName("MainMenuGetMenuInitialization"));
-            Assert.Single(old.Objects.GetByName("MainMenuStaticMenuLoad"));
+            int start = text.IndexOf(from) + from.Length;
+            int end = text.IndexOf(to, start);
+            return text.Substring(start, (end < 0 ? text.Length : end) - start);
+        }
 
-            // Settings of the current version are read as written.
-            KBModel current = Model("<Config GenerateInitializationProcedrue='False' />");
-            PatternEngine.Build(Menu(current));
-            Assert.Single(current.Objects.GetByName("MainMenuGetMenuInitialization"));
+        /// <summary>Run in the start's domain after the start: menus built there, each procedure written out.</summary>
+        public static class MenuBuild
+        {
+            public static string Run()
+            {
+                var text = new System.Text.StringBuilder();
+                KBModel model = Model();
+                foreach (KBObject generated in PatternEngine.Build(Menu(model)).GeneratedObjects)
+                {
+                    var procedure = (Procedure)generated;
+                    text.AppendLine("== " + procedure.Name).AppendLine(procedure.Parts.Get<ProcedurePart>().Source);
+                    text.AppendLine("rules: " + procedure.Rules.Source);
+                    text.AppendLine("variables: " + string.Join(" ", procedure.Variables.Variables.Select(v => v.Name).OrderBy(n => n)));
+                }
+                text.AppendLine("== ");
+                foreach (string version in new[] { "0.9", "1.0" })
+                {
+                    KBModel settings = Model("<Config GenerateInitializationProcedrue='False' />", version);
+                    text.AppendLine(version + " settings: " + string.Join(" ", PatternEngine.Build(Menu(settings)).GeneratedObjects.Select(o => o.Name).OrderBy(n => n)));
+                }
+                return text.ToString();
+            }
         }
 
         static bool Validate(PatternInstance instance, OutputMessages output) => Pattern().Implementation.GetInstanceValidator().Validate(instance, output);
