@@ -15,7 +15,7 @@ namespace Artech.Packages.Patterns.Custom
         {
             if (instance.PatternPart.RootElement != null || instance.Definition?.InstanceStructure == null)
                 return;
-            instance.PatternPart.RootElement = new PatternInstanceElement(instance.Definition.InstanceStructure.Name) { Instance = instance };
+            instance.PatternPart.RootElement = new PatternInstanceElement(instance.Definition.InstanceStructure.ElementName ?? instance.Definition.InstanceStructure.Name) { Type = instance.Definition.InstanceStructure.Name, Instance = instance };
             foreach (KeyValuePair<string, string> attribute in instance.Definition.InstanceStructure.Defaults)
                 instance.PatternPart.RootElement.Attributes.SetPropertyValue(attribute.Key, attribute.Value);
         }

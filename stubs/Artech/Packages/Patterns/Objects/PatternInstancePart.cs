@@ -36,7 +36,8 @@ namespace Artech.Packages.Patterns.Objects
         /// <summary>The name of the object the instance was applied to, as read from the file (the host finds the object after loading).</summary>
         public string ParentName { get; private set; }
 
-        public IEnumerable<PatternInstanceElement> SelectElements(string xpath) => RootElement?.SelectElements(xpath) ?? Enumerable.Empty<PatternInstanceElement>();
+        /// <summary>The elements the XPath selects in the part's tree (a relative path starts at the top, above the root element).</summary>
+        public IList<PatternInstanceElement> SelectElements(string xpath) => RootElement?.SelectElements(xpath.StartsWith("/") ? xpath : "/" + xpath) ?? new List<PatternInstanceElement>();
 
         public PatternInstanceElement SelectSingleElement(string xpath) => SelectElements(xpath).FirstOrDefault();
 
