@@ -19,6 +19,7 @@ using LanviRa.Utils;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
 using Attribute = Artech.Genexus.Common.Objects.Attribute;
+using Display_Enum = Artech.Genexus.Common.Properties.ATT.Display_Enum;
 
 
 namespace GarmeLin.GarroTix

@@ -1460,7 +1460,7 @@ namespace GarmeLin.GarroTix
         /// A block whose name already exists, compared without case, is skipped. This keeps the
         /// first one added, so standard blocks win over same-named referenced blocks added later.
         /// </summary>
-        private void AddPrintBlock(Artech.Genexus.Common.Parts.Layout.ReportBand printBlock)
+        private void AddPrintBlock(Artech.Genexus.Common.Parts.Layout.IReportBand printBlock)
         {
             if (HelperProcedure.Layout.Layout.ReportBands.FirstOrDefault(x => Strings.EqualsIgnoreCase(x.Name, printBlock.Name)) == null)
                 HelperProcedure.Layout.Layout.AddBand(printBlock);

@@ -1,0 +1,40 @@
+// Stand-in for the host IDE SDK: an attribute or variable printed in a report layout, made from a control of a layout definition.
+using System.Drawing;
+using Artech.Genexus.Common.CustomTypes;
+
+namespace Artech.Genexus.Common.Parts.Layout
+{
+    public class ReportAttribute : ReportElement
+    {
+        private readonly int m_templateWidth;
+
+        /// <summary>Takes the template's name and position.</summary>
+        public ReportAttribute(IReportComponent template)
+        {
+            Name = template.Name;
+            X = template.X;
+            Y = template.Y;
+            Width = m_templateWidth = template.Width;
+            Height = template.Height;
+            if (template is ReportAttribute same)
+            {
+                AttributeReference = same.AttributeReference;
+                WordWrap = same.WordWrap;
+                Alignment = same.Alignment;
+                Font = same.Font;
+            }
+        }
+
+        public AttributeVariableReference AttributeReference { get; set; }
+        public bool WordWrap { get; set; }
+        public Alignment Alignment { get; set; } = Alignment.VERTICAL_CENTER | Alignment.LEFT;
+        public Font Font { get; set; } = SystemFonts.DefaultFont;
+
+        /// <summary>Sets a property back to the value it was made with (RPT_WIDTH: the template's width).</summary>
+        public void ResetProperty(string name)
+        {
+            if (name == "RPT_WIDTH")
+                Width = m_templateWidth;
+        }
+    }
+}
