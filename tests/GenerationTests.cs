@@ -20,10 +20,8 @@ namespace Tests
     [Collection("Designer")] // run while no other test runs: run beside the UI tests, this domain made their browser calls fail under Mono
     public class GenerationTests
     {
-        static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Host/bin/Debug/net48"));
-
         // One domain for the tests of this class, kept until the test process ends (a second domain of the start's folder crashes Mono).
-        static readonly Lazy<GenerationDomain> s_start = new Lazy<GenerationDomain>(() => (GenerationDomain)AppDomain.CreateDomain("Start", null, new AppDomainSetup { ApplicationBase = HostDir })
+        static readonly Lazy<GenerationDomain> s_start = new Lazy<GenerationDomain>(() => (GenerationDomain)AppDomain.CreateDomain("Start", null, new AppDomainSetup { ApplicationBase = StartDomain.HostDir })
             .CreateInstanceFromAndUnwrap(StartDomain.CopyOfTests(), typeof(GenerationDomain).FullName));
 
         static string[] InStart(Func<GenerationDomain, string[]> run) => run(s_start.Value);

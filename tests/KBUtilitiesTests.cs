@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using Artech.Architecture.Common.Objects;
@@ -16,33 +15,11 @@ namespace Tests
     // through the start like 006.
     public class KBUtilitiesTests
     {
-        static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Host/bin/Debug/net48"));
-
         static string RunTask(string kbFile, string task, string folder = "GAMIntegration", string assignments = "")
         {
-            var info = new ProcessStartInfo("mono", $"genexus.exe {kbFile} task LanviRa.KBUtilities.{folder}.{task} {assignments}")
-            {
-                WorkingDirectory = HostDir,
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            info.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (Process process = Process.Start(info))
-            {
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, output);
-                Assert.Contains($"Task {task} succeeded", output);
-                return output;
-            }
-        }
-
-        static string CopyOfSample()
-        {
-            string kbFile = Path.Combine(Path.GetTempPath(), $"KBUtilitiesTests_{Guid.NewGuid():N}.kb.xml");
-            File.Copy(Path.Combine(HostDir, "sample.kb.xml"), kbFile);
-            return kbFile;
+            string output = WebPanelDesignerTests.RunStart(kbFile, "task", $"LanviRa.KBUtilities.{folder}.{task}", assignments);
+            Assert.Contains($"Task {task} succeeded", output);
+            return output;
         }
 
         static string SecurityLevelOf(string kbFile, string objectName)
@@ -54,7 +31,7 @@ namespace Tests
         [Fact]
         public void SetAuthenticationToDataproviders_SetsTheSampleDataProviderToLow_AndASecondRunChangesNothing()
         {
-            string kbFile = CopyOfSample();
+            string kbFile = WebPanelDesignerTests.CopyOfSample();
 
             Assert.Contains("Data provider CustomerData changed.", RunTask(kbFile, "SetAuthenticationToDataproviders"));
             Assert.Equal("SecurityLow", SecurityLevelOf(kbFile, "CustomerData"));
@@ -65,7 +42,7 @@ namespace Tests
         [Fact]
         public void SetAuthToNoneForNotGeneratedObjects_ChangesOnlyTheWebPanelThatIsNotGenerated()
         {
-            string kbFile = CopyOfSample();
+            string kbFile = WebPanelDesignerTests.CopyOfSample();
 
             string output = RunTask(kbFile, "SetAuthToNoneForNotGeneratedObjects");
 
@@ -78,7 +55,7 @@ namespace Tests
         [Fact]
         public void ConvertToWebPanelDesigner_TurnsTheSampleGridWithItsOrdersAndConditionsIntoADesignerTree_AndLeavesAPanelThatHasADesigner()
         {
-            string kbFile = CopyOfSample();
+            string kbFile = WebPanelDesignerTests.CopyOfSample();
 
             Assert.Contains("Billing.InvoiceSelection\n", RunTask(kbFile, "CanConvertToWebPanelDesigner", "MigrationUtils").Replace("\r", ""));
             string output = RunTask(kbFile, "ConvertToWebPanelDesigner", "MigrationUtils", "ObjectsList=CustomerList,Billing.InvoiceSelection");
@@ -101,7 +78,7 @@ namespace Tests
         {
             // The start's build puts LanviRa.KBUtilities.dll in its packages folder; this process's packages folder gets it the same way.
             Directory.CreateDirectory(PathHelper.PackagesPath);
-            File.Copy(Path.Combine(HostDir, "Packages", "LanviRa.KBUtilities.dll"), Path.Combine(PathHelper.PackagesPath, "LanviRa.KBUtilities.dll"), true);
+            File.Copy(Path.Combine(StartDomain.HostDir, "Packages", "LanviRa.KBUtilities.dll"), Path.Combine(PathHelper.PackagesPath, "LanviRa.KBUtilities.dll"), true);
             string dir = Path.Combine(Path.GetTempPath(), "KBUtilitiesTests_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var kb = new KnowledgeBase("KBUtilitiesKB", dir);

@@ -9,13 +9,11 @@ namespace Tests
     // from the command line is saved in its designer part; releasing the designer drops that part.
     public class WebPanelDesignerTests
     {
-        static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Host/bin/Debug/net48"));
-
         internal static string RunStart(string kbFile, params string[] arguments)
         {
             var info = new ProcessStartInfo("mono", $"genexus.exe {kbFile} {string.Join(" ", arguments)}")
             {
-                WorkingDirectory = HostDir,
+                WorkingDirectory = StartDomain.HostDir,
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
@@ -33,7 +31,7 @@ namespace Tests
         internal static string CopyOfSample()
         {
             string kbFile = Path.Combine(Path.GetTempPath(), $"WebPanelDesignerTests_{Guid.NewGuid():N}.kb.xml");
-            File.Copy(Path.Combine(HostDir, "sample.kb.xml"), kbFile);
+            File.Copy(Path.Combine(StartDomain.HostDir, "sample.kb.xml"), kbFile);
             return kbFile;
         }
 
