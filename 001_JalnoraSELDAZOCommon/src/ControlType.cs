@@ -23,7 +23,7 @@ namespace Jalnora.SELDAZO.Common
         string AttributeName { get; }
         Artech.Genexus.Common.Objects.Attribute Attribute { get; }
         bool IsControlInfoLinkeable();
-        CommonControlInfo GetControlInfo();
+        GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo GetControlInfo();
     }
 
 #if CONTROLTYPE_ENUM_COPY

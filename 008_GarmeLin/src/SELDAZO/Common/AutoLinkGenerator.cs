@@ -462,12 +462,12 @@ namespace GarmeLin.SELDAZO.Common
         public static Attribute GetRelatedAttributeFromControlInfo(ILinkAttribute att)
         {
             Attribute attribute = att.Attribute;
-            Jalnora.SELDAZO.Common.CommonControlInfo cc = att.GetControlInfo();
+            CommonControlInfo cc = att.GetControlInfo();
 
             if (cc != null)
             {
-                if (cc.IsDynamicControlInfoWithDescription() && cc.GetItemDescription() != null)
-                    attribute = cc.GetItemDescription();
+                if (cc.IsDynamicControlInfoWithDescription() && cc.GetItemDescriptionsAttribute() != null)
+                    attribute = cc.GetItemDescriptionsAttribute();
             }
             return attribute;
         }
