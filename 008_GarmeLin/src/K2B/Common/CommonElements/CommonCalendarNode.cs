@@ -1,18 +1,21 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
-using GarmeLin.K2B.Common.Factory;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar;
 using Artech.Genexus.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers.Calendar;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar;
+using CalendarIdProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarIdProperty;
+using DescriptionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DescriptionProperty;
+using DataSourceFromProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromProperty;
+using DataProviderReferenceProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DataProviderReferenceProperty;
 using ItemIdProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemIdProperty;
 using ItemDescriptionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDescriptionProperty;
 using ItemDateFromProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateFromProperty;
 using ItemDateToProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateToProperty;
 
-namespace GarmeLin.K2B.Common.CommonElements
+namespace GarmeLin.SELDAZO.Common.CommonElements
 {
   /// <summary>
   /// Calendar data source definition whose values are set only by
@@ -40,7 +43,7 @@ namespace GarmeLin.K2B.Common.CommonElements
 			// DataSourceFrom tells which of the source references apply; the data provider and
 			// item references are all loaded regardless of its value.
 			this.DataSourceFrom = DataSourceFromProperty.Instance.GetValue(element.Attributes);
-			this.DataProvider = DataProviderProperty.Instance.GetValue(element.Attributes);
+			this.DataProvider = DataProviderReferenceProperty.Instance.GetValue(element.Attributes);
 			this.ItemId = ItemIdProperty.Instance.GetValue(element.Attributes);
 			this.ItemDescription = ItemDescriptionProperty.Instance.GetValue(element.Attributes);
 			this.ItemDateFrom = ItemDateFromProperty.Instance.GetValue(element.Attributes);

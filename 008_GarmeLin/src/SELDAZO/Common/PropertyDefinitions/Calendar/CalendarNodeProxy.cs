@@ -46,4 +46,22 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar
 		static public ItemIdProperty Instance { get; } = new ItemIdProperty();
 	}
 
+	// Written for gaps: the calendar's id, description and data source as CommonCalendarNode and 009's editor helper
+	// read them from a calendar element, with one shared instance each like the item properties above.
+	public class CalendarIdProperty : LanviRa.Utils.Property<string>
+	{
+		public const string PropertyName = "Id";
+		public CalendarIdProperty() : base(PropertyName) { }
+		static public CalendarIdProperty Instance { get; } = new CalendarIdProperty();
+	}
+
+	public class DescriptionProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DescriptionProperty
+	{
+		static public DescriptionProperty Instance { get; } = new DescriptionProperty();
+	}
+
+	public class DataSourceFromProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromProperty
+	{
+		static public DataSourceFromProperty Instance { get; } = new DataSourceFromProperty();
+	}
 }
