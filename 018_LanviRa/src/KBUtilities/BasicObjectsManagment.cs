@@ -3,7 +3,7 @@ namespace LanviRa.KBUtilities
     using Artech.Architecture.Common.Objects;
     using Jalnora.SELDAZO.ObjectDesigner;
     using Jalnora.SELDAZO.WebPanelBuilderGen;
-    using GarmeLin.K2B.Common;
+    using GarmeLin.SELDAZO.Common;
     using GarmeLin.GarroTix;
     
 

@@ -5,6 +5,7 @@ namespace LanviRa.KBUtilities
     using Artech.Architecture.Common.Services;
     using LanviRa.Utils.Services;
     using LanviRa.KBUtilities.DesignSystemConfiguration;
+    using CommonServices = LanviRa.Utils.Services.CommonServices;
     using System.Runtime.InteropServices;
 
     /// <summary>

@@ -8,12 +8,12 @@ using GarmeLin.GarroTix;
 using GarmeLin.GarroTix.Helpers.ObjectLayoutHelper;
 using Artech.Architecture.Common.Helpers;
 using System.Linq;
-using GarmeLin.K2B.Common;
+using GarmeLin.SELDAZO.Common;
 using static LanviRa.Utils.WebFormAttributes;
 using static LanviRa.Utils.Settings;
 using Artech.Genexus.Common.Parts.WebForm;
-using GarmeLin.K2B.Common.Helpers.ObjectLayout;
-using GarmeLin.K2B.Common.SettingInterfaces;
+using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
+using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using GarmeLin.RaltaVio;
@@ -486,7 +486,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 	public static class PropertyHelpers
 	{
-		public static WebPanel GetLayoutPropertyValue(WebPanel layoutWebPanel)
+		public static WebPanel GetLayoutPropertyValue(this WebPanel layoutWebPanel)
 		{
 			switch (layoutWebPanel.GetPropertyValue<Constants.LayoutType_Enum>("LanviRa_LayoutType"))
 			{
@@ -542,7 +542,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 			return null;
 		}
 
-		public static bool SetLayoutPropertyValue(WebPanel layoutWebPanel)
+		public static bool SetLayoutPropertyValue(this WebPanel layoutWebPanel)
 		{
 			// Fetches all three settings objects even though only one is used per layout type.
 			return SetLayoutPropertyValue(layoutWebPanel, GarroTixSettings.Get(layoutWebPanel.Model), WebPanelDesignerSettings.Get(layoutWebPanel.Model), RaltaVioSettings.Get(layoutWebPanel.Model));

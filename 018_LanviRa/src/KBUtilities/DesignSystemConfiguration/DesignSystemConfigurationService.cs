@@ -15,6 +15,7 @@ using LanviRa.Utils.Services;
 using static LanviRa.Utils.Settings;
 using LanviRa.Utils.ThemesManagement;
 using static LanviRa.Utils.DesignSystemCfg.DesignSystemCfg;
+using ThemeToImport = LanviRa.Utils.ThemesManagement.ThemeToImport;
 
 namespace LanviRa.KBUtilities.DesignSystemConfiguration
 {

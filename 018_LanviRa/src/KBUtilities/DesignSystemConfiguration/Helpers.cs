@@ -20,6 +20,8 @@ using System.Xml;
 using LanviRa.Utils.Helpers;
 using static LanviRa.Utils.DesignSystemCfg.DesignSystemCfg;
 using Artech.Common.Collections;
+using Artech.Genexus.Common.Parts.WebForm;
+using ImageUtils = LanviRa.Utils.ImageHandling.ImageUtils;
 
 namespace LanviRa.KBUtilities.DesignSystemConfiguration
 {
@@ -382,7 +384,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 			// We can't modify the WebPanel XML, as we would lose any modification done by the user before writing the style.
 			// At download it would be too late.
-			var modifiedImage = new Jalnora.Genexus.Common.Objects.Image(model);
+			var modifiedImage = new Artech.Genexus.Common.Objects.Image(model);
 			var modifiedImageXml = DesignSystemCfg.Xpz.GetObjectXml(imageObjectName);
 
 			if (modifiedImageXml != null) {

@@ -20,9 +20,11 @@ using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Udm.Framework.Exceptions;
-using LanviRa.Utils.Settings;
+using static LanviRa.Utils.Settings;
+using Context = LanviRa.Utils.Context;
+using Image = Artech.Genexus.Common.Objects.Image;
 
-namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
+namespace LanviRa.KBUtilities.DesignSystemConfiguration
 {
     /// <summary>
     /// Applies a finished design-system wizard result to the open knowledge base, then saves the
@@ -31,7 +33,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
     public static class ApplyChanges
     {
         /// <summary>
-        /// Returns the combined K2BOutput success flag. Output messages, not exceptions, report
+        /// Returns the combined SELDAZOOutput success flag. Output messages, not exceptions, report
         /// most failures. An exception thrown outside the two guarded calls still escapes to the
         /// caller.
         /// </summary>
@@ -40,17 +42,17 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
         {
             bool success = true;
 
-			K2BOutput.Clear(K2BOutput.DefaultWindow);
+			SELDAZOOutput.Clear(SELDAZOOutput.DefaultWindow);
 			
-			K2BOutput.StartSection("Applying changes to the design system");
+			SELDAZOOutput.StartSection("Applying changes to the design system");
 
 			// Nothing is written to a read-only version, so the method returns before touching the
 			// theme, styles or settings.
 			if (Context.IsReadOnly)
 			{
-				K2BOutput.Message("Current version is read only. Please select an updatable version in the Versions toolwindow.", null);
-				K2BOutput.Success = K2BOutput.Success & success;
-				return K2BOutput.Success;
+				SELDAZOOutput.Message("Current version is read only. Please select an updatable version in the Versions toolwindow.");
+				SELDAZOOutput.Success = SELDAZOOutput.Success & success;
+				return SELDAZOOutput.Success;
 			}
 
 			KBObject activeColorScheme = null;
@@ -71,21 +73,21 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			{
 				if (staticImage.ImageForStyle(activeColorScheme).Dirty)
 				{
-					K2BOutput.Message("Updating image " + staticImage.Name, null);
+					SELDAZOOutput.Message("Updating image " + staticImage.Name);
 					staticImage.Save();
 				}
 			}
 
 			if (WizardResult.SetDefaultTheme)
 			{
-				K2BOutput.Message("Style " + WizardResult.ActualStyleName + " set as \"" + LanviRa.Utils.PropertiesDefinition.ThemeProperty.Instance.DisplayName + "\".", null);
+				SELDAZOOutput.Message("Style " + WizardResult.ActualStyleName + " set as \"" + LanviRa.Utils.PropertiesDefinition.ThemeProperty.Instance.DisplayName + "\".");
 				LanviRa.Utils.PropertiesDefinition.ThemeProperty.Instance.SetValue(Context.ActiveVersion, colorSchemeRef);
 
-				if (LanviRa.Utils.PropertiesDefinition.DefaultWebFormEditorProperty.Instance.GetValue(Context.ActiveVersion) != default(Jalnora.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum))
-					LanviRa.Utils.PropertiesDefinition.DefaultWebFormEditorProperty.Instance.SetValue(Context.ActiveVersion, default(Jalnora.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum));
+				if (LanviRa.Utils.PropertiesDefinition.DefaultWebFormEditorProperty.Instance.GetValue(Context.ActiveVersion) != default(Artech.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum))
+					LanviRa.Utils.PropertiesDefinition.DefaultWebFormEditorProperty.Instance.SetValue(Context.ActiveVersion, default(Artech.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum));
 
-				if (LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.Instance.GetValue(Context.ActiveVersion) != default(Jalnora.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum))
-					LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.Instance.SetValue(Context.ActiveVersion, default(Jalnora.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum));
+				if (LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.Instance.GetValue(Context.ActiveVersion) != default(Artech.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum))
+					LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.Instance.SetValue(Context.ActiveVersion, default(Artech.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum));
 
 				Context.ActiveVersion.Save();
 			}
@@ -123,16 +125,16 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// import and later steps succeed.
 			if (webMasterPage == null)
 			{
-				K2BOutput.Message("Creating master page " + WizardResult.OutMasterPageName + ".", null);
+				SELDAZOOutput.Message("Creating master page " + WizardResult.OutMasterPageName + ".");
 				webMasterPage = new WebPanel(model);
 			}
 			else if (WizardResult.OverwriteMasterPage)
 			{
-				K2BOutput.Message("Overwriting master page " + WizardResult.OutMasterPageName + ".", null);
+				SELDAZOOutput.Message("Overwriting master page " + WizardResult.OutMasterPageName + ".");
 			}
 			else
 			{
-				K2BOutput.Warning(string.Format(Messages.WebMasterPageNotOverwrittenByDSC, WizardResult.OutMasterPageName), null);
+				SELDAZOOutput.Warning(string.Format(Messages.WebMasterPageNotOverwrittenByDSC, WizardResult.OutMasterPageName));
 				importMasterPage = false;
 			}
 
@@ -152,13 +154,13 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					importOptions.AllowCreateParentObjects = false;
 					ImportExport.ImportInObject(DesignSystemCfg.Xpz.GetObjectXml(WizardResult.SelectedMasterPageItem.Name).OuterXml, importOptions, webMasterPage);
 				}
-				// The import reports through K2BOutput, so its Success flag decides whether the
+				// The import reports through SELDAZOOutput, so its Success flag decides whether the
 				// page is finished and saved.
-				success = K2BOutput.Success & success;
+				success = SELDAZOOutput.Success & success;
 
 				if (success)
 				{
-					LanviRa.Utils.PropertiesDefinition.WebPanelTypeProperty.Instance.SetValue(webMasterPage, default(Jalnora.Genexus.Common.Properties.WBP.Type_Enum));
+					LanviRa.Utils.PropertiesDefinition.WebPanelTypeProperty.Instance.SetValue(webMasterPage, default(Artech.Genexus.Common.Properties.WBP.Type_Enum));
 					LanviRa.Utils.PropertiesDefinition.ThemeProperty.Instance.SetValue(webMasterPage, colorSchemeRef);
 					// Name and description are set after the import, so they replace whatever the
 					// template carried.
@@ -183,9 +185,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					}
 					catch (ValidationException vex)
 					{
-						K2BOutput.Messages(vex.Output, null);
+						SELDAZOOutput.Messages(vex.Output);
 					}
-					success = K2BOutput.Success & success;
+					success = SELDAZOOutput.Success & success;
 				}
 			}
 
@@ -193,7 +195,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// success stays true and the existing page becomes the default.
 			if (success && WizardResult.SetDefaultMasterPage)
 			{
-				K2BOutput.Message(string.Format(Messages.MasterPageSetAsDefaultForEnvironment, WizardResult.OutMasterPageName, LanviRa.Utils.PropertiesDefinition.MasterPageEnvironmentProperty.Instance.DisplayName, Context.ActiveEnvironment.Model.Name), null);
+				SELDAZOOutput.Message(string.Format(Messages.MasterPageSetAsDefaultForEnvironment, WizardResult.OutMasterPageName, LanviRa.Utils.PropertiesDefinition.MasterPageEnvironmentProperty.Instance.DisplayName, Context.ActiveEnvironment.Model.Name));
 
 				WebPanelReference masterPageReference = new WebPanelReference(webMasterPage);
 				// The master page reference is written to both the environment model and the
@@ -207,8 +209,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				LanviRa.Utils.DesignSystemCfg.Utils.UpdateBasicLayoutsMasterPage(Definitions.GetTheme(LanviRa.Utils.StyleTypes.Style, WizardResult.ActualStyleName).Xpz, model, masterPageReference);
 			}
 
-			K2BGeneralSettings.DefaultUXConfiguration = WizardResult.DefaultUX;
-			LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.SetValue(K2BGeneralSettings.Instance, colorSchemeRef);
+			SELDAZOGeneralSettings.DefaultUXConfiguration = WizardResult.DefaultUX;
+			LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.SetValue(SELDAZOGeneralSettings.Instance, colorSchemeRef);
 			WebPanelDesignerSettings.Instance.ResponsiveTheme = colorSchemeRef;
 
 			bool layoutsChanged = false;
@@ -218,7 +220,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				if (layoutObject != null)
 					layoutsChanged = PropertyHelpers.SetLayoutPropertyValue(layoutObject) | layoutsChanged;
 			}
-			K2BGeneralSettings.Instance.Save();
+			SELDAZOGeneralSettings.Instance.Save();
 
 		   // Entity-services and prompt settings are saved only when something of theirs changed.
 		   if (layoutsChanged || WizardResult.LayoutItemsDefinition.Any(x => x.Changed && x.Obj is IGarroTixSettingsElement))
@@ -283,9 +285,26 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 			// Merges the local result into the global flag, so a failure reported anywhere in the
 			// run makes the return value false.
-			K2BOutput.Success = K2BOutput.Success & success;
+			SELDAZOOutput.Success = SELDAZOOutput.Success & success;
 
-            return K2BOutput.Success;
+            return SELDAZOOutput.Success;
+        }
+
+        /// <summary>
+        /// Written for the gap (the design-system wizard calls it when it closes): runs Do on a
+        /// background thread, as the wizard's earlier ApplyChangesBackground did.
+        /// </summary>
+        public static bool Background(DscWizardResult WizardResult, KBModel model)
+        {
+            return new BackgroundTask { FeedbackDialogText = "Applying changes to the design system" }.Enqueue(WizardResult, model);
+        }
+
+        private class BackgroundTask : Threading
+        {
+            public override bool Task(params object[] parameters)
+            {
+                return Do((DscWizardResult)parameters[0], (KBModel)parameters[1]);
+            }
         }
 
         /// <summary>
@@ -316,7 +335,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				// keeps no image attribute.
 				if (image == null)
 				{
-					K2BOutput.Error("Image " + imageName + ", referenced by control '" + controlName + "', does not exist.", null);
+					SELDAZOOutput.Error("Image " + imageName + ", referenced by control '" + controlName + "', does not exist.");
 					continue;
 				}
 
