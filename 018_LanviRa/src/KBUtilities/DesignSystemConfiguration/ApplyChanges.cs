@@ -205,13 +205,13 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 				LanviRa.Utils.PropertiesDefinition.MasterPageEnvironmentProperty.Instance.SetValue(Context.ActiveVersion, masterPageReference);
 				Context.ActiveVersion.Save();
 
-				WebPanelDesignerSettings.Instance.MasterPage = new KBObjectReference(webMasterPage);
+				WebPanelDesignerSettings.Get(model).MasterPage = new KBObjectReference(webMasterPage);
 				LanviRa.Utils.DesignSystemCfg.Utils.UpdateBasicLayoutsMasterPage(Definitions.GetTheme(LanviRa.Utils.StyleTypes.Style, WizardResult.ActualStyleName).Xpz, model, masterPageReference);
 			}
 
 			SELDAZOGeneralSettings.DefaultUXConfiguration = WizardResult.DefaultUX;
 			LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.SetValue(SELDAZOGeneralSettings.Instance, colorSchemeRef);
-			WebPanelDesignerSettings.Instance.ResponsiveTheme = colorSchemeRef;
+			WebPanelDesignerSettings.Get(model).ResponsiveTheme = colorSchemeRef;
 
 			bool layoutsChanged = false;
 			foreach (WebLayout webLayout in WizardResult.SelectedWebLayoutSet.WebLayouts)
@@ -233,8 +233,8 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 		       RaltaVioSettings.Save();
 		   }
 
-			if (WebPanelDesignerSettings.Instance.Dirty)
-				WebPanelDesignerSettings.Save();
+			if (WebPanelDesignerSettings.Get(model).Dirty)
+				WebPanelDesignerSettings.Get(model).Save();
 
             DesignSystemCfgSettings.Instance.SelectedThemeName = WizardResult.SelectedThemeName;
             DesignSystemCfgSettings.Instance.ActualThemeName = WizardResult.ActualStyleName;

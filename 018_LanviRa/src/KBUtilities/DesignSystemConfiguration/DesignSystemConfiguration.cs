@@ -180,7 +180,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 		public bool EnabledByDefault { get; set; } = true;
 
 		[XmlAttribute("allowedStyle")]
-		public DesignSystemConfigurationWizard.AllowedStyles AllowedStyle { get; set; } = DesignSystemConfigurationWizard.AllowedStyles.AllowedInStyles_None;
+		public DesignSystemConfigurationWizard.AllowedStyles AllowedStyle { get; set; } = DesignSystemConfigurationWizard.AllowedStyles.Any;
 
 		[XmlIgnore]
 		public Control RootControl
@@ -195,7 +195,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 		{
 			// AllowedInStyles_None means no style restriction, so the element is allowed in every
 			// style. Any other value must match the style's own allowed style exactly.
-			return AllowedStyle == DesignSystemConfigurationWizard.AllowedStyles.AllowedInStyles_None || AllowedStyle == DesignSystemConfigurationWizard.GetAllowedStyle(style);
+			return AllowedStyle == DesignSystemConfigurationWizard.AllowedStyles.Any || AllowedStyle == DesignSystemConfigurationWizard.GetAllowedStyle(style);
 		}
 
 		private List<Control> _controls;
@@ -513,19 +513,19 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 					GarroTixSettings garroTixSettingsSubworkWith = GarroTixSettings.Get(layoutWebPanel.Model);
 					return garroTixSettingsSubworkWith.Layout.ResponsiveSubWorkWithLayout;
 
-				case Constants.LayoutType_Enum.WorkWithTwoPane:
+				case Constants.LayoutType_Enum.TwoPaneWorkWith:
 					GarroTixSettings garroTixSettingsWorkWithTwoPane = GarroTixSettings.Get(layoutWebPanel.Model);
 					return garroTixSettingsWorkWithTwoPane.Layout.ResponsiveWorkWithTwoPaneLayout;
 
-				case Constants.LayoutType_Enum.SubWorkWithTwoPane:
+				case Constants.LayoutType_Enum.TwoPaneSubWorkWith:
 					GarroTixSettings garroTixSettingsSubWorkWithTwoPane = GarroTixSettings.Get(layoutWebPanel.Model);
 					return garroTixSettingsSubWorkWithTwoPane.Layout.ResponsiveSubWorkWithTwoPaneLayout;
 
-				case Constants.LayoutType_Enum.RootLayout:
+				case Constants.LayoutType_Enum.WebPanelDesigner:
 					WebPanelDesignerSettings webPanelDesignerSettings = WebPanelDesignerSettings.Get(layoutWebPanel.Model);
 					return webPanelDesignerSettings.LayoutWebPanel;
 
-				case Constants.LayoutType_Enum.WizardMainLayout:
+				case Constants.LayoutType_Enum.WizardLayout:
 					WebPanelDesignerSettings webPanelDesignerSettings2 = WebPanelDesignerSettings.Get(layoutWebPanel.Model);
 					return webPanelDesignerSettings2.WizardMainLayoutWebPanel;
 
@@ -607,7 +607,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 					break;
 
-				case Constants.LayoutType_Enum.WorkWithTwoPane:
+				case Constants.LayoutType_Enum.TwoPaneWorkWith:
 					changed = entityServicesSettings.Layout.ResponsiveWorkWithTwoPaneLayout != layoutWebPanel;
 					if (changed)
 					{
@@ -616,7 +616,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 					break;
 
-				case Constants.LayoutType_Enum.SubWorkWithTwoPane:
+				case Constants.LayoutType_Enum.TwoPaneSubWorkWith:
 					changed = entityServicesSettings.Layout.ResponsiveSubWorkWithTwoPaneLayout != layoutWebPanel;
 					if (changed)
 					{
@@ -625,7 +625,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 					break;
 
-				case Constants.LayoutType_Enum.RootLayout:
+				case Constants.LayoutType_Enum.WebPanelDesigner:
 					// Root layout is compared and stored as a KBObjectReference, unlike the other
 					// cases, which compare WebPanel instances. Whether != matches by value depends
 					// on that type's equality.
@@ -637,7 +637,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 					break;
 
-				case Constants.LayoutType_Enum.WizardMainLayout:
+				case Constants.LayoutType_Enum.WizardLayout:
 					changed = designerSettings.WizardMainLayoutWebPanel != layoutWebPanel;
 					if (changed)
 					{

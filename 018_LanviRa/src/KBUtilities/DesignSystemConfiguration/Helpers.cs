@@ -17,7 +17,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
-using LanviRa.Utils.Helpers;
 using static LanviRa.Utils.DesignSystemCfg.DesignSystemCfg;
 using Artech.Common.Collections;
 using Artech.Genexus.Common.Parts.WebForm;
@@ -161,7 +160,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 		/// <returns></returns>
 		public static string RemoveUnusedEventsCode(List<DesignSystemConfigurationWizard.MasterPageItemValue> masterPageItemValues, StyleObject styleObject, string rules) {
 			var allowedStyle = DesignSystemConfigurationWizard.GetAllowedStyle(styleObject);
-			if (allowedStyle != DesignSystemConfigurationWizard.AllowedStyles.None) {
+			if (allowedStyle != DesignSystemConfigurationWizard.AllowedStyles.Any) {
 				// Example: with style X, "//- start style=X\n a\n//- end style=X\n" becomes "
 				// a\n".
 				rules = Regex.Replace(rules, $"//-\\s+start\\s+style={allowedStyle}\\s*?\\r?\\n(.*?)//-\\s+end\\s+style={allowedStyle}\\s*?\\r?\\n", "$1", RegexOptions.IgnoreCase | RegexOptions.Singleline);

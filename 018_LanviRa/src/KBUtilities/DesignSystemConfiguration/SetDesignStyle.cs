@@ -49,7 +49,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             }
             // Marks the tools as in use before any validation of the color scheme or master page,
             // so this status is set even when the task later returns false.
-            LanviRaInstallationStatusProperty.Instance.SetValue(model, LanviRaStatus.InUse);
+            LanviRaInstallationStatusProperty.Instance.SetValue(model, LanviRaStatus.Active);
             State currentState = new State(model)
             {
                 DscTheme = theme,

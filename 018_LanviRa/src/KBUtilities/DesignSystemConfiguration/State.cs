@@ -7,7 +7,6 @@ using GarmeLin.GarroTix;
 using GarmeLin.RaltaVio;
 using LanviRa.Utils;
 using LanviRa.Utils.DesignSystemCfg;
-using LanviRa.Utils.Helpers;
 using LanviRa.Utils.Preview;
 using static LanviRa.Utils.Settings;
 using System;
