@@ -11,6 +11,8 @@ namespace Jalnora.SELDAZO.Common
 		Text_Pills,
 		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 		Description,
-		Tag
+		Tag,
+		// Added for part 009 (GarmeLin.GarroTix), whose summary generator resolver uses this value.
+		DefinedCustom
 	}
 }

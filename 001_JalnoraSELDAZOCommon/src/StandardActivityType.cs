@@ -2,7 +2,7 @@ namespace Jalnora.SELDAZO.Common
 {
 	/// <summary>
 	/// None is the default from StandardActivityTypeProperty, and the members keep their implicit
-	/// order, 0 to 5.
+	/// order, 0 to 6.
 	/// </summary>
 	public enum StandardActivityType
 	{
@@ -11,6 +11,8 @@ namespace Jalnora.SELDAZO.Common
 		Insert,
 		Update,
 		Delete,
-		None
+		None,
+		// Added for part 009 (GarmeLin.GarroTix): an action's default activity type when it is not a standard one.
+		Write
 	}
 }

@@ -61,6 +61,15 @@ namespace GarmeLin.GarroTix
 
         public static IncludeAggregationProperty Instance { get; private set; }
 
+        // Written for a gap: no copy of the class has the constructor that Instance calls; the stored name is the
+        // one 008's AggregateByProperty reads (PatternKeys.AttributeProperty_includeAggregation).
+        private IncludeAggregationProperty() : base("includeAggregation", "Include aggregation")
+        {
+            var resolvers = new IncludeAggregationPropertyResolvers();
+            VisibleResolver = resolvers;
+            DefaultResolver = resolvers;
+        }
+
         public static PropDefinition PropertyDefinition
         {
             get { return Instance.Definition; }

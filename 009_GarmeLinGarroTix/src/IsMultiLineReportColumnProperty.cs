@@ -22,6 +22,14 @@ namespace GarmeLin.GarroTix
 			private set;
 		}
 
+		// Written for a gap: no copy of the class has the constructor that Instance calls.
+		private IsMultiLineReportColumnProperty() : base("IsMultiLineReportColumn", "Is multi-line report column")
+		{
+			var propertyResolvers = new resolvers();
+			VisibleResolver = propertyResolvers;
+			DefaultResolver = propertyResolvers;
+		}
+
 		public static PropDefinition PropertyDefinition
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]

@@ -26,6 +26,23 @@ using GarmeLin.GarroTix.PropertiesDefinition;
 using Artech.Packages.Patterns.Custom;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute;
+using CalculatedDescriptionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.CalculatedDescriptionProperty;
+using VariableIsCollectionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.VariableIsCollectionProperty;
+using ElementRelativePositionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty;
+using ConditionalPillsProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.ConditionalPillsProperty;
+using PillProviderProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.PillProviderProperty;
+using PillProviderParametersProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.PillProviderParametersProperty;
+using ShowPillsOnlyProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.ShowPillsOnlyProperty;
+using AllowRuntimeColumnReorderProperty = GarmeLin.SELDAZO.Common.AllowRuntimeColumnReorderProperty;
+using AggregateByProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.AggregateByProperty;
+using ColumnsContentDistributionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ColumnsContentDistributionProperty;
+using DateRangeSetProviderProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.DateRangeSetProviderProperty;
+using IncludeInFilterSummaryProperty = GarmeLin.SELDAZO.Common.PropertiesDefinition.IncludeInFilterSummaryProperty;
+using AutoResizeProperty = GarmeLin.GarroTix.PropertiesDefinition.AutoResizeProperty;
+using UseInCSVImportExportProperty = GarmeLin.GarroTix.PropertiesDefinition.UseInCSVImportExportProperty;
+using WidthProperty = GarmeLin.GarroTix.PropertiesDefinition.WidthProperty;
+using HeightProperty = GarmeLin.GarroTix.PropertiesDefinition.HeightProperty;
+using StandardActivityTypeProperty = Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityTypeProperty;
 
 namespace GarmeLin.GarroTix
 {
@@ -170,8 +187,9 @@ namespace GarmeLin.GarroTix
                     break;
 
                 // An action gets its position, activity log, overflow menu and security
-                // properties. The security names are taken from PropertiesDefinition.Action, not
-                // from the unqualified types that "UserDefined" uses.
+                // properties. The security names are taken from PropertiesDefinition.Action and the
+                // pattern's entity security name (the ones ActionElement reads), not from the
+                // unqualified types that "UserDefined" uses.
                 case "Action":
                     AddActionPositionProperties(properties);
                     ActivityLogProperties.AddActivityLogDefaultProperties(properties.Properties);
@@ -180,7 +198,7 @@ namespace GarmeLin.GarroTix
                     properties.Properties.Add(SecurityProperty.Instance.Definition);
                     // This is qualified with PropertiesDefinition.Action so that an action's
                     // security and activity names come from the action-specific definitions.
-                    properties.Properties.Add(PropertiesDefinition.Action.EntitySecurityNameProperty.Instance.Definition);
+                    properties.Properties.Add(EntitySecurityNamePatternProperty.Instance.Definition);
                     properties.Properties.Add(PropertiesDefinition.Action.TransactionNameProperty.Instance.Definition);
                     properties.Properties.Add(PropertiesDefinition.Action.StandardActivityTypeProperty.Instance.Definition);
                     properties.Properties.Add(PropertiesDefinition.Action.ActivityNameProperty.Instance.Definition);
@@ -250,15 +268,15 @@ namespace GarmeLin.GarroTix
 					properties.Properties.Add(ShowPillsOnlyProperty.Instance.Definition);
 					break;
 
-                // The entity, transaction and activity names here come from
-                // Jalnora.SELDAZO.Common.BusinessAnalysisView. SecurityProperty and
+                // The entity, transaction and activity names here are the ones
+                // BusinessAnalysisViewElement reads. SecurityProperty and
                 // StandardActivityTypeProperty are the same ones that "UserDefined" uses.
                 case "BusinessAnalysisView":
                     properties.Properties.Add(SecurityProperty.Instance.Definition);
-                    properties.Properties.Add(Jalnora.SELDAZO.Common.BusinessAnalysisView.EntitySecurityNameProperty.Instance.Definition);
-                    properties.Properties.Add(Jalnora.SELDAZO.Common.BusinessAnalysisView.TransactionNameProperty.Instance.Definition);
+                    properties.Properties.Add(EntitySecurityNamePatternProperty.Instance.Definition);
+                    properties.Properties.Add(TransactionNameProperty.Instance.Definition);
                     properties.Properties.Add(StandardActivityTypeProperty.Instance.Definition);
-                    properties.Properties.Add(Jalnora.SELDAZO.Common.BusinessAnalysisView.ActivityNameProperty.Instance.Definition);
+                    properties.Properties.Add(ActivityNameProperty.Instance.Definition);
                     break;
 
                 case "VariableDefinition":

@@ -1,6 +1,7 @@
 // Written for a gap: the resolvers of the instance's properties (Editor/*Resolver.cs) and the instance validator read
 // element attributes through PropertiesNames constants, and compare element types and attribute values with the
-// ElementTypes, FilterTypes, UIGeneration and ComponentsDistribution constants; no file declares them. Each constant
+// ElementTypes, FilterTypes, UIGeneration, ResponsiveWebDesignKind (the instance's web form defaults) and
+// ComponentsDistribution constants; no file declares them. Each constant
 // is the attribute name, element type or value the element classes load and save (LoadFrom/SaveTo, their *Value
 // classes).
 namespace GarmeLin.GarroTix
@@ -43,6 +44,12 @@ namespace GarmeLin.GarroTix
 	internal static class UIGeneration
 	{
 		public const string DefinedInComponents = EntityManagerElement.ComponentsUIGenerationValue.DefinedInComponents;
+	}
+
+	internal static class ResponsiveWebDesignKind
+	{
+		public const string Compatible = GarroTixInstance.WebFormDefaultsValue.PreviousVersionsCompatible;
+		public const string Responsive = GarroTixInstance.WebFormDefaultsValue.ResponsiveWebDesign;
 	}
 
 	internal static class ComponentsDistribution

@@ -161,6 +161,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         // Added for part 007 (Jalnora.SELDAZO.WebPanelBuilderGen.UI), whose code uses these values.
         ModeMember,
         NoDatasource,
+        // Added for part 009 (GarmeLin.GarroTix), whose create summary panel command uses this value.
+        Csharp,
     }
 
     /// <summary>

@@ -53,6 +53,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
         WebPanel,
         WebPanelGenerator,
         WorkWith,
-        WWPBA
+        WWPBA,
+        // Added for part 009 (GarmeLin.GarroTix), whose editor commands use these values.
+        Cells,
+        Table,
+        BootstrapStructure
     }
 }

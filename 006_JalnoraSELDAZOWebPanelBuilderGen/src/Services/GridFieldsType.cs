@@ -13,6 +13,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
         Variable,
         StructItem,
         // Added for part 007 (Jalnora.SELDAZO.WebPanelBuilderGen.UI), whose code uses this value.
-        GenericAttributes
+        GenericAttributes,
+        // Added for part 009 (GarmeLin.GarroTix), whose create summary panel command uses this value.
+        SortedByPKandAttrName
     }
 }

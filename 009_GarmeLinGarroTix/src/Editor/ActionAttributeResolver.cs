@@ -75,7 +75,7 @@ namespace GarmeLin.GarroTix.Editor
     /// Template for defaults that come from settings for standard actions and from a fixed rule
     /// otherwise.
     /// </summary>
-    internal abstract class SimpleActionAttributeResolver : ActionAttributeResolver
+    internal abstract class SimpleActionAttributeResolver : ActionAttributeResolver, IDefaultResolver
     {
         protected abstract object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface);
         internal abstract object GetNonStandardDefaultValue(IPropertyBag properties);

@@ -5,6 +5,7 @@ using Artech.Packages.Patterns.Objects;
 using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.PropertyDefinitions;
+using ColumnsContentDistributionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ColumnsContentDistributionProperty;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -35,7 +35,7 @@ namespace GarmeLin.GarroTix.Editor
 			base.ConfigureFilter(filterAttElement);
 			// Runs after the base name is set, e.g. "Price" becomes "Price_Filter_Column".
 			filterAttElement.Attributes["name"] = filterAttElement.Attributes["name"]?.ToString() + "_Column";
-			filterAttElement.Attributes.SetPropertyValue("displayIn", Jalnora.SELDAZO.Common.FilterDisplayIn_Enum.FilterColumn);
+			filterAttElement.Attributes.SetPropertyValue("displayIn", Jalnora.SELDAZO.Common.FilterDisplayIn_Enum.Column);
 		}
 
 		/// <summary>
@@ -50,7 +50,7 @@ namespace GarmeLin.GarroTix.Editor
 				KBObjectReference attKey = base.BaseElement.Attributes["attributeReference"] as KBObjectReference;
 				return fltrElement
 						.SelectElements("//filterAttribute")
-						.Where(f => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.FilterColumn)
+						.Where(f => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.Column)
 						.Select(f => f.Attributes["basedOnReference"] as KBObjectReference)
 						.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}

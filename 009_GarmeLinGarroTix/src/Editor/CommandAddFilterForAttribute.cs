@@ -111,7 +111,7 @@ namespace GarmeLin.GarroTix.Editor
 				return fltrElement
 						.SelectElements("//filterAttribute")
 						.Where(f =>
-							f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.FilterArea)
+							f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.DetailedFiltersSection)
 						.Select(f => f.Attributes["basedOnReference"] as KBObjectReference)
 						.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}

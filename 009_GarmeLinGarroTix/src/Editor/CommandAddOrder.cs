@@ -32,7 +32,7 @@ namespace GarmeLin.GarroTix.Editor
 		public override void Exec(CommandData cmdData)
 		{
 			AttributeVariableDialogInfo info = new AttributeVariableDialogInfo();
-			info.Filter = TypedObjectKind.Attribute;
+			info.Filter = Artech.Genexus.Common.TypedObjectKind.Attribute;
 			info.MultiSelection = true;
 			IList<object> attVarCollection = Artech.Genexus.Common.Services.GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(info);
 			// Null means the dialog was cancelled.

@@ -8,6 +8,7 @@ using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using LanviRa.Resources;
+using SelectGridRenderDialog = Jalnora.SELDAZO.WebPanelBuilderGen.Commands.SelectGridRenderDialog;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -5,6 +5,7 @@ using Artech.Common.Properties;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
+using SelectGridRenderDialog = Jalnora.SELDAZO.WebPanelBuilderGen.Commands.SelectGridRenderDialog;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
@@ -31,7 +32,7 @@ namespace GarmeLin.GarroTix.Editor
 		public override void Exec(CommandData cmdData)
 		{
 			bool applyChanges = true;
-			GridRenderEnum gridRenderType = GridRenderEnum.TableGrid;
+			GridRenderEnum gridRenderType = GridRenderEnum.Grid;
 			DynamicLayoutDefinition newLayout = null;
 			WebFormGenerators_Enum generator = BaseElement.Instance.PatternPart.RootElement.Attributes.GetPropertyValue<string>("webFormDefaults") == "Responsive Web Design" ? WebFormGenerators_Enum.Cells : WebFormGenerators_Enum.Table;
 			// Choosing a table grid is offered from the Attributes node, or when the parent has no
@@ -66,7 +67,7 @@ namespace GarmeLin.GarroTix.Editor
 						PatternDynamicLayoutHelper.UpdateFromGridToDynamicLayout(BaseElement, newLayout.DynamicLayoutObject);
 					}
 				}
-				else if (gridRenderType == GridRenderEnum.TableGrid && BaseElement.Type == "LayoutContent")
+				else if (gridRenderType == GridRenderEnum.Grid && BaseElement.Type == "LayoutContent")
 				{
 					PatternDynamicLayoutHelper.UpdateFromDynamicLayoutToGrid(BaseElement);
 				}

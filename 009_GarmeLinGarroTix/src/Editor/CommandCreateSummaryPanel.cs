@@ -10,6 +10,7 @@ using Artech.Packages.Patterns.Objects;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner.UDM; 
+using SelectAttributesRenderDialog = Jalnora.SELDAZO.WebPanelBuilderGen.Commands.SelectAttributesRenderDialog;
 
 
 namespace GarmeLin.GarroTix.Editor

@@ -32,8 +32,8 @@ namespace GarmeLin.GarroTix.Editor
             string errMsg = null;
             // Objects already at their defaults are skipped. A failure with no error message is
             // skipped silently, with nothing written to output.
-            foreach (var o in K2BESPattern.GetGeneratedObjectsForElement(BaseElement).Where(o => o.HasNonDefaultPart()))
-                if (o.ApplyDefaultAllParts(ref errMsg))
+            foreach (var o in K2BESPattern.GetGeneratedObjectsForElement(BaseElement).Where(o => KBObjectPartDefaultsHelper.HasNonDefaultPart(o)))
+                if (KBObjectPartDefaultsHelper.ApplyDefaultAllParts(o, out errMsg))
                     CommonServices.Output.AddLine(
                         string.Format(Messages.DefaultValueRestoredForObject, o.QualifiedNameString));
                 else if (!string.IsNullOrEmpty(errMsg))
@@ -58,7 +58,7 @@ namespace GarmeLin.GarroTix.Editor
         /// </summary>
         public override void Query(CommandData cmdData, CommandStatus status)
         {
-            status.State = K2BESPattern.GetGeneratedObjectsForElement(BaseElement).Any(o => o.HasNonDefaultPart()) ?
+            status.State = K2BESPattern.GetGeneratedObjectsForElement(BaseElement).Any(o => KBObjectPartDefaultsHelper.HasNonDefaultPart(o)) ?
                 CommandState.Enabled : CommandState.None;
         }
     }

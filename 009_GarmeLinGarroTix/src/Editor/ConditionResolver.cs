@@ -4,6 +4,7 @@ using Jalnora.SELDAZO.Common.Types;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
+using VariableIsCollectionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.VariableIsCollectionProperty;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -23,7 +24,7 @@ namespace GarmeLin.GarroTix.Editor
             KBObject basedOn = properties.GetPropertyValue<KBObject>(PropertiesNames.BASED_ON);
             PatternInstanceElementAttributes currentPatternInstanceElementAttributes = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 
-            if (Jalnora.SELDAZO.Common.PropertyDefinitions.VariableIsCollectionProperty.Instance.GetValue(properties))
+            if (VariableIsCollectionProperty.Instance.GetValue(properties))
             {
                 value = ConditionsHelper.GetDefaultConditionForCollectionFilter(currentPatternInstanceElementAttributes.Element, name, basedOn);
             }

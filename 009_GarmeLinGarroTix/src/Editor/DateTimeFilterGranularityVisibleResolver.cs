@@ -1,6 +1,8 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Common.Properties;
+using DateRangeType = GarmeLin.GarroTix.FilterAttributeElement.DateRangeTypeValue;
+using DateRangeManualInputTypes = GarmeLin.GarroTix.FilterAttributeElement.DateRangeManualInputTypeValue;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -3,6 +3,8 @@ namespace GarmeLin.GarroTix.Editor
     using Artech.Architecture.Common.Objects;
     using Artech.Common.Properties;
 using Artech.Genexus.Common;
+    using DateRangeType = GarmeLin.GarroTix.FilterAttributeElement.DateRangeTypeValue;
+    using DateRangeManualInputTypes = GarmeLin.GarroTix.FilterAttributeElement.DateRangeManualInputTypeValue;
 
     public abstract class DatepickerPropertiesBase
     {

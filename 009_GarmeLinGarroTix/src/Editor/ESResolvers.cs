@@ -721,7 +721,7 @@ namespace GarmeLin.GarroTix.Editor
          {
             Artech.Genexus.Common.Objects.Attribute att = ((PropertyManager)properties).GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute");
             // The title flag changes which description expression is produced for the attribute.
-            value = Helpers.GetAttributeDescriptionExpression(trn, att, ResolversBasicFunctions.IsTitle(thisElementAttib.Element), true);
+            value = Jalnora.SELDAZO.Common.Helpers.Helpers.GetAttributeDescriptionExpression(trn, att, ResolversBasicFunctions.IsTitle(thisElementAttib.Element), true);
          }
          //variable or filter attribute
          else if (thisElementAttib.Element.Name == "filterAttribute" || thisElementAttib.Element.Name == "variable")

@@ -17,7 +17,7 @@ namespace GarmeLin.GarroTix.Editor
 	{
 		public static string GetInstanceWebFormDefaults(IPropertyBag properties)
 		{
-			return properties.GetInstanceWebFormDefaults("webFormDefaults");
+			return ResolversBasicFunctions.GetInstanceWebFormDefaults(properties, "webFormDefaults");
 		}
 		
 		/// <summary>

@@ -1,6 +1,7 @@
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common.Resolvers;
+using EditMode = Jalnora.SELDAZO.Common.EditMode_Enum;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -19,7 +20,7 @@ namespace GarmeLin.GarroTix.Editor
                 case Jalnora.SELDAZO.Common.EditMode_Enum.Standard:
                     value = EditMode.Standard;
                     return true;
-                case Jalnora.SELDAZO.Common.EditMode_Enum.Popup:
+                case Jalnora.SELDAZO.Common.EditMode_Enum.PopUp:
                     value = EditMode.PopUp;
                     return true;
                 case Jalnora.SELDAZO.Common.EditMode_Enum.MasterDetail:

@@ -29,6 +29,7 @@ using System.ComponentModel;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers;
+using IconHelper = GarmeLin.SELDAZO.Common.IconHelper;
 
 namespace GarmeLin.GarroTix.Editor
 {
@@ -161,7 +162,7 @@ namespace GarmeLin.GarroTix.Editor
                 case "Attribute":
 					// A null icon name means no property-driven icon. The case then breaks out,
 					// keeping the base icon and the base result.
-					iconFromProperties = IconHelper.GetIconFromProperties(Path.GetDirectoryName(K2BESPattern.Definition.DefinitionFile), element, usesInnerElement: true, usesDedicatedProperty: true, "visible", "");
+					iconFromProperties = IconHelper.GetIconFromProperties(Path.GetDirectoryName(K2BESPattern.Definition.DefinitionFile), element, true, true, "visible", "");
 					if (iconFromProperties == null)
 					{
 						break;
@@ -173,11 +174,11 @@ namespace GarmeLin.GarroTix.Editor
 					// property check that other filter attributes use.
 					if (element.Parent.Type == "AdvancedFilters")
 					{
-						iconFromProperties = IconHelper.GetIconFromProperties(Path.GetDirectoryName(K2BESPattern.Definition.DefinitionFile), element, usesInnerElement: false, usesDedicatedProperty: false, "", "");
+						iconFromProperties = IconHelper.GetIconFromProperties(Path.GetDirectoryName(K2BESPattern.Definition.DefinitionFile), element, false, false, "", "");
 					}
 					else
 					{
-						iconFromProperties = IconHelper.GetIconFromProperties(Path.GetDirectoryName(K2BESPattern.Definition.DefinitionFile), element, usesInnerElement: false, usesDedicatedProperty: true, "visible", "");
+						iconFromProperties = IconHelper.GetIconFromProperties(Path.GetDirectoryName(K2BESPattern.Definition.DefinitionFile), element, false, true, "visible", "");
 					}
 					if (iconFromProperties == null)
 					{
@@ -186,7 +187,7 @@ namespace GarmeLin.GarroTix.Editor
 					icon = LanviRa.Utils.UI.Icons.IconResolver.GetIcon(iconFromProperties);
 					return true;
 				case "Variable":
-					iconFromProperties = IconHelper.GetIconFromProperties(Path.GetDirectoryName(K2BESPattern.Definition.DefinitionFile), element, usesInnerElement: false, usesDedicatedProperty: true, "visible", "");
+					iconFromProperties = IconHelper.GetIconFromProperties(Path.GetDirectoryName(K2BESPattern.Definition.DefinitionFile), element, false, true, "visible", "");
 					if (iconFromProperties == null)
 					{
 						break;
@@ -194,7 +195,7 @@ namespace GarmeLin.GarroTix.Editor
 					icon = LanviRa.Utils.UI.Icons.IconResolver.GetIcon(iconFromProperties);
 					return true;
 				case "VariableInFormSection":
-					iconFromProperties = IconHelper.GetIconFromProperties(Path.GetDirectoryName(K2BESPattern.Definition.DefinitionFile), element, usesInnerElement: false, usesDedicatedProperty: true, "visible", "");
+					iconFromProperties = IconHelper.GetIconFromProperties(Path.GetDirectoryName(K2BESPattern.Definition.DefinitionFile), element, false, true, "visible", "");
 					if (iconFromProperties == null)
 					{
 						break;

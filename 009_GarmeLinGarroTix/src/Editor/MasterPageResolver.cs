@@ -29,7 +29,7 @@ namespace GarmeLin.GarroTix.Editor
 			{
 				// The layout object is looked up through a cache by entity key within the
 				// instance's model; a missing object yields a null default.
-				WebPanel layoutObject = LayoutObjectCache.GetLayoutObject(masterEntity, (element.Instance as KBObject).Model);
+				LayoutObject layoutObject = LayoutObjectCache.GetLayoutObject(masterEntity, (element.Instance as KBObject).Model);
 				WebPanelReference masterObject = layoutObject != null ? layoutObject.MasterPageReference : null;
 				value = masterObject;				
 			}
@@ -109,7 +109,7 @@ namespace GarmeLin.GarroTix.Editor
 					return reference.EntityKey;
 				case ResponsiveWebDesignKind.Responsive:
 					//Responsive Layout
-					if (element.Attributes.GetPropertyValue<string>("componentsUIGeneration") == GarroTixSettings.ComponentsUIGeneration.DefinedInComponents)
+					if (element.Attributes.GetPropertyValue<string>("componentsUIGeneration") == UIGeneration.DefinedInComponents)
 					{
 						KBObjectReference componentDefinedResponsiveLayoutObjectReference = element.Attributes.GetPropertyValue<KBObjectReference>("ComponentDefinedResponsiveLayoutObjectReference");
 						if (componentDefinedResponsiveLayoutObjectReference == null)

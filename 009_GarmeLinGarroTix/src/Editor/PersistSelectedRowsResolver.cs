@@ -21,7 +21,7 @@ namespace GarmeLin.GarroTix.Editor
 			}
 			else
 			{
-				SELDAZOGeneralSettings k2BGeneralSettings = properties.GetK2BGeneralSettingsFromPropertyBag();
+				SELDAZOGeneralSettings k2BGeneralSettings = ResolversBasicFunctions.GetK2BGeneralSettingsFromPropertyBag(properties);
 				PropertiesObject propertiesObject = k2BGeneralSettings;
 				value = propertiesObject.GetPropertyValue<bool>("PersistSelectedRows");
 			}
@@ -37,7 +37,7 @@ namespace GarmeLin.GarroTix.Editor
 		public bool IsVisible(IPropertyBag properties)
 		{
 			// Without Smooth UX the option is never shown, whatever the modes or actions say.
-			SELDAZOGeneralSettings k2BGeneralSettingsFromPropertyBag = properties.GetK2BGeneralSettingsFromPropertyBag();
+			SELDAZOGeneralSettings k2BGeneralSettingsFromPropertyBag = ResolversBasicFunctions.GetK2BGeneralSettingsFromPropertyBag(properties);
 			if (!k2BGeneralSettingsFromPropertyBag.HasSmoothUX())
 			{
 				return false;

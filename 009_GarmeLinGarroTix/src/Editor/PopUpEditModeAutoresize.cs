@@ -15,7 +15,7 @@ namespace GarmeLin.GarroTix.Editor
 			PatternInstanceElementAttributes patternInstanceElementAttributes = (PatternInstanceElementAttributes)((PropertyManager)properties).Owner;
 			PatternInstanceElement element = patternInstanceElementAttributes.Element;
 			// With no related transaction the value stays null, so no default is reported.
-			value = element.Parent.FindRelatedTransaction()?.GetPropertyValue<bool>("LanviRa_PopUpAutoresize");
+			value = ResolversBasicFunctions.FindRelatedTransaction(element.Parent)?.GetPropertyValue<bool>("LanviRa_PopUpAutoresize");
 			return value != null;
 		}
 

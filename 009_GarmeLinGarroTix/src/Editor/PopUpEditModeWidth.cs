@@ -14,7 +14,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			PatternInstanceElementAttributes patternInstanceElementAttributes = (PatternInstanceElementAttributes)((PropertyManager)properties).Owner;
 			PatternInstanceElement element = patternInstanceElementAttributes.Element;
-			value = element.Parent.FindRelatedTransaction()?.GetPropertyValue<int>("LanviRa_PopUpWidth");
+			value = ResolversBasicFunctions.FindRelatedTransaction(element.Parent)?.GetPropertyValue<int>("LanviRa_PopUpWidth");
 			return value != null;
 		}
 

@@ -38,7 +38,7 @@ namespace GarmeLin.GarroTix.Editor
             {
                 KBModel model = ResolverHelper.GetModel(properties);
 
-                KBObject layout = LayoutObjectCache.GetLayoutObject(properties.GetPropertyValue<KBObjectReference>("ResponsiveLayoutObjectReference")?.EntityKey, model);
+                LayoutObject layout = LayoutObjectCache.GetLayoutObject(properties.GetPropertyValue<KBObjectReference>("ResponsiveLayoutObjectReference")?.EntityKey, model);
 
                 // Hidden when the layout reference is missing or unresolved, or the layout has no
                 // record-count textblock.

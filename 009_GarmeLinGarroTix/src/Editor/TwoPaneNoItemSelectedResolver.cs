@@ -6,6 +6,7 @@ using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Resolvers;
 using System;
 using System.Linq;
+using TransactionBase = Artech.Genexus.Common.Objects.Transaction;
 
 namespace GarmeLin.GarroTix.Editor
 {

@@ -19,6 +19,7 @@ using Artech.Common.Helpers.IO;
 using Artech.Architecture.Common.Packages;
 using Artech.Genexus.Common.Resolvers;
 using LanviRa.Utils.Language;
+using LanviRa.Utils;
 namespace GarmeLin.GarroTix.Editor 
 { 
 	/// <summary>

@@ -23,6 +23,10 @@ namespace GarmeLin.GarroTix.PropertiesDefinition
 			Instance = new HeightProperty();
 		}
 
+		private HeightProperty() : base(SizeableHelper.Instance)
+		{
+		}
+
         /// <summary>
         /// Hides the base Instance; callers going through the base type still see the base
         /// singleton.

@@ -27,7 +27,7 @@ namespace LanviRa.Utils.Language
 			return GetPluralDescription(Context.Model, nameToPluralize);
 		}
 
-		public static string GetPluralDescription(KBModel model, string nameToPluralize)
+		public static string GetPluralDescription(this KBModel model, string nameToPluralize)
 		{
 			// A missing language property gives null, which falls to the default case and returns
 			// the name unchanged.

@@ -21,6 +21,21 @@ namespace LanviRa.Utils.PropertiesDefinition
         PCSmartDevices,
         Reef,
         Windows,
-        SmoothUX
+        SmoothUX,
+        // Added for part 009 (GarmeLin.GarroTix), whose resolvers use these values.
+        Bootstrap3,
+        NextGeneration,
+        Deprecated,
+        GeneXusClassic,
+        GeneXusPlusClassicAndGridMigration,
+        GeneXusWorks,
+        Dotnet,
+        Old,
+        GenexusStandard,
+        LanviRa,
+        OutSystems,
+        LegacyCore,
+        OAF,
+        ResponsiveDesign
     }
 }

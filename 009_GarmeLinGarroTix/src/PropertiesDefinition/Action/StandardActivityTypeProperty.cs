@@ -25,7 +25,7 @@ namespace GarmeLin.GarroTix.PropertiesDefinition.Action
 		/// </summary>
 		private StandardActivityTypeProperty() : base("item\\Security")
 		{
-			ValuesType = typeof(StandardSecurityType);
+			ValuesType = typeof(Enumeration.StandardSecurityType);
 			DefaultResolver = new MyDefaultResolver();
 		}
 

@@ -74,5 +74,16 @@ namespace Artech.Genexus.Common
         STYPE_INTDATETIMEWITHMS = 64,
         STYPE_INTDATETIMEWITHNOMS = 65,
         UDT = 66,
+        // Named by part 009 (GarmeLin.GarroTix).
+        LONGVARCHAR_GX7 = 67,
+        GX_BLOB_LONGVARCHAR = 68,
+        INT64 = 69,
+        MEMO = 70,
+        MLOB = 71,
+        MULTIMEDIA = 72,
+        THUMBNAIL = 73,
+        DATETIME_MS = 74,
+        INT = 75,
+        SHORTINTEGER = 76,
     }
 }

@@ -30,5 +30,8 @@ namespace Artech.Udm.Framework
         public event EventHandler<EntityEventArgs> AfterSave;
 
         protected internal void OnAfterSave() => AfterSave?.Invoke(this, new EntityEventArgs(this));
+
+        /// <summary>The entity's description (an object's or a part's own).</summary>
+        public virtual string Description { get; set; }
     }
 }

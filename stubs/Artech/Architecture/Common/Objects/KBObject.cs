@@ -61,7 +61,7 @@ namespace Artech.Architecture.Common.Objects
 
         /// <summary>This object as held in each version of the knowledge base.</summary>
         public IEnumerable<KBObject> GetVersions() => KB?.Versions.Select(v => v.Model?.Objects.Get(Key)).Where(o => o != null).ToList() ?? new List<KBObject>();
-        public virtual string Description { get; set; }
+        public override string Description { get; set; }
         public Guid Guid { get; set; }
         public Guid EntityGuid => Guid;
         public DateTime LastUpdate => Timestamp;

@@ -34,7 +34,7 @@ namespace Artech.Architecture.Common.Objects
         public Guid Guid => Type;
         /// <summary>The part's name (its type's name unless set).</summary>
         public override string Name { get => base.Name ?? GetType().Name; set => base.Name = value; }
-        public virtual string Description => Name;
+        public override string Description => Name;
         /// <summary>Whether the part holds its default (generated) content.</summary>
         public bool IsDefault { get; set; }
         public KBObjectPartDefault Default { get; }

@@ -27,5 +27,11 @@ namespace Artech.Genexus.Common.CustomTypes
         public bool IsAttribute => Name != null && !IsVariable;
         public bool IsVariable => Name != null && Name.StartsWith("&");
         public override string ToString() => Name;
+
+        /// <summary>A reference to a variable (its name with the ampersand).</summary>
+        public AttributeVariableReference(Artech.Genexus.Common.Variable variable) : this("&" + variable?.Name)
+        {
+            TypedObject = variable;
+        }
     }
 }

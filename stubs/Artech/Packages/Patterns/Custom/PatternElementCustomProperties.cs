@@ -6,6 +6,6 @@ namespace Artech.Packages.Patterns.Custom
 {
     public class PatternElementCustomProperties
     {
-        public List<PropDefinition> Properties { get; } = new List<PropDefinition>();
+        public PropDefinitionCollection Properties { get; } = new PropDefinitionCollection();
     }
 }

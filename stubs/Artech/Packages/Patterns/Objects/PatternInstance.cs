@@ -43,5 +43,19 @@ namespace Artech.Packages.Patterns.Objects
         /// <summary>The instance of the given pattern applied to an object, if any.</summary>
         public static PatternInstance Get(KBObject parent, Guid patternId) =>
             parent?.Model?.Objects.OfType<PatternInstance>().FirstOrDefault(i => i.Parent == parent && i.Definition?.Id == patternId);
+
+        /// <summary>The key of the object the instance applies to.</summary>
+        public EntityKey ParentKey => Parent?.Key;
+
+        /// <summary>The key of the object the instance applies to, as set (the parent's key unless set otherwise).</summary>
+        public EntityKey KBObjectKey
+        {
+            get { return m_KBObjectKey ?? ParentKey; }
+            set { m_KBObjectKey = value; }
+        }
+        private EntityKey m_KBObjectKey;
+
+        /// <summary>The object that holds the instance's data: the instance itself.</summary>
+        public KBObject OwnerObject => this;
     }
 }

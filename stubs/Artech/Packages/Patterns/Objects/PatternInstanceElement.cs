@@ -141,5 +141,8 @@ namespace Artech.Packages.Patterns.Objects
                 node.AppendChild(Write(doc, child, map));
             return node;
         }
+
+        /// <summary>The part of the instance the element is in.</summary>
+        public PatternInstancePart InstancePart => Instance?.PatternPart;
     }
 }

@@ -28,5 +28,12 @@ namespace Artech.Packages.Patterns.Objects
 
         /// <summary>A new child element of the given type for the owner, not yet added.</summary>
         public PatternInstanceElement CreateChildElement(string type) => new PatternInstanceElement(type) { Parent = Owner };
+
+        /// <summary>Removes the children given.</summary>
+        public void RemoveAll(IEnumerable<PatternInstanceElement> elements)
+        {
+            foreach (PatternInstanceElement element in elements.ToList())
+                Remove(element);
+        }
     }
 }

@@ -15,5 +15,13 @@ namespace Artech.Genexus.Common.Objects.Translations
             var language = Artech.Genexus.Common.Objects.Language.Get(model, languageId);
             return language?.LNGStructure.Translations.FirstOrDefault(t => t.Message == message)?.TranslatedMsg;
         }
+
+        /// <summary>The translation of the message in the language the knowledge base translates to (its design model's), or null.</summary>
+        public static string GetTranslationFor(KnowledgeBase kb, string message)
+        {
+            var languageReference = kb.Properties.GetPropertyValue("TranslateToLanguageId") as Artech.Genexus.Common.CustomTypes.LanguageReference;
+            var language = languageReference == null ? null : Artech.Genexus.Common.Objects.Language.Get(kb.DesignModel, languageReference.EntityKey);
+            return language?.LNGStructure.Translations.FirstOrDefault(t => t.Message == message)?.TranslatedMsg;
+        }
     }
 }
