@@ -4,24 +4,20 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using Jalnora.Architecture.BL.Framework.Packages;
-using Jalnora.Architecture.Common;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Architecture.Common.Events;
-using Jalnora.Architecture.Common.Packages;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.UI.Framework.Controls;
-using Jalnora.Architecture.UI.Framework.Icons;
-using Jalnora.Architecture.UI.Framework.Objects;
-using Jalnora.Architecture.UI.Framework.Packages;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Common.Framework.Commands;
-using Jalnora.Common.Framework.Menu;
-using Jalnora.Common.Framework.Resources;
-using Jalnora.Common.Framework.State;
-using Jalnora.FrameworkDE;
-using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.BL.Framework.Packages;
+using Artech.Architecture.Common;
+using Artech.Architecture.Common.Descriptors;
+using Artech.Architecture.Common.Events;
+using Artech.Architecture.Common.Packages;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.UI.Framework.Controls;
+using Artech.Architecture.UI.Framework.Objects;
+using Artech.Architecture.UI.Framework.Packages;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
+using Artech.FrameworkDE;
+using Artech.Genexus.Common;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Types;
@@ -30,20 +26,13 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.ThemesManagment;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
-using Jalnora.SELDAZO.ObjectDesigner.PropertyDefinitions;
-using Jalnora.SELDAZO.ObjectDesigner.Utils;
 using Jalnora.SELDAZO.SDPanelBuilderGen;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions;
 using Jalnora.SELDAZO.WebPanelBuilderGen.UI;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Utils;
-using Jalnora.SELDAZO.WebPanelBuilderGen.Mobile.Catalog;
-using Jalnora.Packages.Patterns;
-using Jalnora.Packages.Patterns.Objects;
-using Jalnora.SELDAZO.ObjectDesigner.Entities;
-using Jalnora.SELDAZO.Common.SELDAZONotificationCenter;
-using Jalnora.Udm.Framework;
-using Jalnora.SELDAZO.Common.Helpers.ElementWrappers;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Artech.Udm.Framework;
 using LanviRa.Resources.UI;
 using LanviRa.Utils.PropertiesDefinition;
 using LanviRa.Resources;
@@ -51,14 +40,11 @@ using LanviRa.Utils.Services;
 using LanviRa.Utils.UI.Icons;
 using Microsoft.Practices.CompositeUI.EventBroker;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Settings;
-using Jalnora.Architecture.UI.Framework;
-using Jalnora.Common.Properties;
-using Jalnora.Common.Localization;
-using Jalnora.Common.Helpers.Packages;
+using Artech.Architecture.UI.Framework;
+using Artech.Common.Properties;
 using GarmeLin.GarroTix.Editor;
-using Jalnora.Packages.Patterns.Custom;
+using Artech.Packages.Patterns.Custom;
 using Jalnora.SELDAZO.Common.Helpers;
-using Jalnora.Packages.Patterns.UI;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI
 {
@@ -184,12 +170,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
                 if (MessageBox.Show(message, title, MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     // The removal is written as its own section in the "General" output pane.
-                    Jalnora.Architecture.Common.Services.CommonServices.Output.Show("General");
-                    Jalnora.Architecture.Common.Services.CommonServices.Output.StartSection(Messages.LanviRaRemoveUnusedThemesSection);
+                    Artech.Architecture.Common.Services.CommonServices.Output.Show("General");
+                    Artech.Architecture.Common.Services.CommonServices.Output.StartSection(Messages.LanviRaRemoveUnusedThemesSection);
 
                     ThemeImportHelper.RemoveNotUsedThemes(notUsedThemes);
 
-                    Jalnora.Architecture.Common.Services.CommonServices.Output.EndSection(Messages.LanviRaRemoveUnusedThemesSection, true);
+                    Artech.Architecture.Common.Services.CommonServices.Output.EndSection(Messages.LanviRaRemoveUnusedThemesSection, true);
                 }
             }
         }

@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Architecture.UI.Framework.ModelExplorer.Nodes;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Common.Events;
+using Artech.Architecture.UI.Framework.ModelExplorer.Nodes;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.Common.Events;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner.Managers;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Settings;
 using LanviRa.Utils.UI.Icons;
 using LanviRa.Utils;
-using Jalnora.Architecture.UI.Framework.Controls;
+using Artech.Architecture.UI.Framework.Controls;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI
 {

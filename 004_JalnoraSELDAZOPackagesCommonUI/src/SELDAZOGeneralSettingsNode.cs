@@ -1,10 +1,9 @@
 using System;
 using System.Windows.Forms;
-using Jalnora.Architecture.UI.Framework.Controls;
-using Jalnora.Architecture.UI.Framework.Icons;
-using Jalnora.Architecture.UI.Framework.ModelExplorer.Nodes;
+using Artech.Architecture.UI.Framework.Controls;
+using Artech.Architecture.UI.Framework.ModelExplorer.Nodes;
 using Jalnora.SELDAZO.Common.Entities;
-using Jalnora.Udm.Framework;
+using Artech.Udm.Framework;
 using LanviRa.Utils.UI.Icons;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI

@@ -1,13 +1,13 @@
 using System;
 
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Udm.Framework;
-using Jalnora.Genexus.Common.Services;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Udm.Framework;
+using Artech.Genexus.Common.Services;
 
 using LanviRa.Resources;
 using LanviRa.Utils.Services;
 
-using Jalnora.FrameworkDE.Commands;
+using Artech.FrameworkDE.Commands;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI
 {
@@ -71,7 +71,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
         {
             get
             {
-                return Jalnora.FrameworkDE.Commands.CommandManager.MeasureTime;
+                return Artech.FrameworkDE.Commands.CommandManager.MeasureTime;
             }
         }
     }

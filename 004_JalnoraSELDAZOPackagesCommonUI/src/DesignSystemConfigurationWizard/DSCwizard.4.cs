@@ -4,13 +4,12 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Genexus.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.DesignSystemCfg;
-using Jalnora.SELDAZO.Packages.Common.UI.DesignSystemWizard;
 using LanviRa.Utils.Preview;
-using Jalnora.Common.Helpers.Structure;
+using Artech.Common.Helpers.Structure;
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 {
 	public partial class DSCwizard : WizardForm

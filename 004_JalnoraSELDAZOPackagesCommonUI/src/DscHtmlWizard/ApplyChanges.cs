@@ -1,3 +1,4 @@
+using static LanviRa.Utils.Settings;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Xml;
@@ -20,7 +21,6 @@ using Artech.Architecture.Common.Services;
 using Jalnora.SELDAZO.Common.Entities;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Udm.Framework.Exceptions;
-using LanviRa.Utils.Settings;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
@@ -56,7 +56,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			KBObject activeColorScheme = null;
 			StyleObject styleObj = null;
 			ThemeWebReference colorSchemeRef = null;
-			List<DesignSystemConfigurationWizard.SizableElement> sizableElementsToApply;
+			List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.SizableElement> sizableElementsToApply;
 
 			// The theme import comes before the style object is looked up, so that lookup finds
 			// the style this import creates or resets.
@@ -81,11 +81,11 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				K2BOutput.Message("Style " + WizardResult.ActualStyleName + " set as \"" + LanviRa.Utils.PropertiesDefinition.ThemeProperty.Instance.DisplayName + "\".", null);
 				LanviRa.Utils.PropertiesDefinition.ThemeProperty.Instance.SetValue(Context.ActiveVersion, colorSchemeRef);
 
-				if (LanviRa.Utils.PropertiesDefinition.DefaultWebFormEditorProperty.Instance.GetValue(Context.ActiveVersion) != default(Jalnora.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum))
-					LanviRa.Utils.PropertiesDefinition.DefaultWebFormEditorProperty.Instance.SetValue(Context.ActiveVersion, default(Jalnora.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum));
+				if (LanviRa.Utils.PropertiesDefinition.DefaultWebFormEditorProperty.Instance.GetValue(Context.ActiveVersion) != default(Artech.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum))
+					LanviRa.Utils.PropertiesDefinition.DefaultWebFormEditorProperty.Instance.SetValue(Context.ActiveVersion, default(Artech.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum));
 
-				if (LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.Instance.GetValue(Context.ActiveVersion) != default(Jalnora.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum))
-					LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.Instance.SetValue(Context.ActiveVersion, default(Jalnora.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum));
+				if (LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.Instance.GetValue(Context.ActiveVersion) != default(Artech.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum))
+					LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.Instance.SetValue(Context.ActiveVersion, default(Artech.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum));
 
 				Context.ActiveVersion.Save();
 			}
@@ -93,7 +93,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// Sizes not flagged for saving are dropped before the theme settings are reloaded, so
 			// only kept sizes survive. This runs before sizableElementsToApply is built from
 			// SelectedSizes.
-			foreach (DesignSystemConfigurationWizard.SizableElement sizableElement in DesignSystemCfgSettings.Instance.SelectedSizes.Where(x => !x.NeedsToBeSaved))
+			foreach (LanviRa.Utils.Settings.DesignSystemConfigurationWizard.SizableElement sizableElement in DesignSystemCfgSettings.Instance.SelectedSizes.Where(x => !x.NeedsToBeSaved))
 			{
 				DesignSystemCfgSettings.Instance.RemoveSelectedSize(sizableElement);
 			}
@@ -105,7 +105,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			styleObj.UpdateColors(WizardResult.SelectedColorSchemeColors, WizardResult.ResetStyle);
 			styleObj.UpdateImagesColor(WizardResult.ColoredImages, WizardResult.SelectedColorSchemeColors, DesignSystemCfg.Xpz);
 
-			sizableElementsToApply = new List<DesignSystemConfigurationWizard.SizableElement>();
+			sizableElementsToApply = new List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.SizableElement>();
 			// On a reset, the sizes stored with the wizard's settings replace the current
 			// selection, if there are any. Otherwise the current selected sizes apply.
 			if (WizardResult.ResetStyle && WizardResult.DscSettings?.SelectedSizes != null)
@@ -158,7 +158,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 				if (success)
 				{
-					LanviRa.Utils.PropertiesDefinition.WebPanelTypeProperty.Instance.SetValue(webMasterPage, default(Jalnora.Genexus.Common.Properties.WBP.Type_Enum));
+					LanviRa.Utils.PropertiesDefinition.WebPanelTypeProperty.Instance.SetValue(webMasterPage, default(Artech.Genexus.Common.Properties.WBP.Type_Enum));
 					LanviRa.Utils.PropertiesDefinition.ThemeProperty.Instance.SetValue(webMasterPage, colorSchemeRef);
 					// Name and description are set after the import, so they replace whatever the
 					// template carried.
@@ -237,11 +237,11 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
             DesignSystemCfgSettings.Instance.SelectedThemeName = WizardResult.SelectedThemeName;
             DesignSystemCfgSettings.Instance.ActualThemeName = WizardResult.ActualStyleName;
 			DesignSystemCfgSettings.Instance.SelectedMasterPageName = WizardResult.SelectedMasterPageItem.Name;
-            DesignSystemCfgSettings.Instance.MasterPageDefaults = new List<DesignSystemConfigurationWizard.MasterPageItemValue>(WizardResult.MasterPageItemValues);
+            DesignSystemCfgSettings.Instance.MasterPageDefaults = new List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.MasterPageItemValue>(WizardResult.MasterPageItemValues);
 
             if (DesignSystemCfgSettings.Instance.LayoutElements == null)
             {
-                DesignSystemCfgSettings.Instance.LayoutElements = new List<DesignSystemConfigurationWizard.LayoutItem>();
+                DesignSystemCfgSettings.Instance.LayoutElements = new List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.LayoutItem>();
             }
 
             // FindAll returns a copy, so items can be removed from LayoutElements while looping
@@ -253,10 +253,10 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
             foreach (var item in WizardResult.LayoutItemsDefinition.Where(x => x.Changed))
             {
-                DesignSystemConfigurationWizard.LayoutItem patternElem = DesignSystemCfgSettings.Instance.LayoutElements.Find(x => x.Name == item.Name);
+                LanviRa.Utils.Settings.DesignSystemConfigurationWizard.LayoutItem patternElem = DesignSystemCfgSettings.Instance.LayoutElements.Find(x => x.Name == item.Name);
                 if (patternElem == null)
                 {
-                    patternElem = new DesignSystemConfigurationWizard.LayoutItem{Name = item.Name};
+                    patternElem = new LanviRa.Utils.Settings.DesignSystemConfigurationWizard.LayoutItem{Name = item.Name};
                     DesignSystemCfgSettings.Instance.LayoutElements.Add(patternElem);
                 }
                 // Only changed wizard items are stored, each under its name, and an existing
@@ -278,7 +278,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 			// A size is persisted only if at least one of its option values differs from the
 			// default.
-			DesignSystemCfgSettings.Instance.SavedSizes = new List<DesignSystemConfigurationWizard.SizableElement>(DesignSystemCfgSettings.Instance.SelectedSizes.Where(x => x.CfgProperty.OptionValues.Any(y=>!y.IsDefault)));
+			DesignSystemCfgSettings.Instance.SavedSizes = new List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.SizableElement>(DesignSystemCfgSettings.Instance.SelectedSizes.Where(x => x.CfgProperty.OptionValues.Any(y=>!y.IsDefault)));
             DesignSystemCfgSettings.Save();
 
 			// Merges the local result into the global flag, so a failure reported anywhere in the

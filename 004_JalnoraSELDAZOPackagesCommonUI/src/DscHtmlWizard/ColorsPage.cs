@@ -1,10 +1,10 @@
+using static LanviRa.Utils.Threading;
+using static LanviRa.Utils.DesignSystemOptions;
 using LanviRa.KBUtilities.DesignSystemConfiguration;
 using LanviRa.Utils;
 using LanviRa.Utils.DesignSystemCfg;
-using LanviRa.Utils.DesignSystemOptions;
 using LanviRa.Utils.ColorHandling;
 using LanviRa.Utils.Preview;
-using LanviRa.Utils.Threading;
 using LanviRa.Utils.UI.Controls;
 using Newtonsoft.Json;
 using System.Collections.Generic;

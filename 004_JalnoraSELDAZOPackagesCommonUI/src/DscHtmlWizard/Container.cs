@@ -5,25 +5,19 @@ using Jalnora.SELDAZO.ObjectDesigner.UI;
 using Jalnora.SELDAZO.ObjectDesigner;
 using System;
 using Artech.Architecture.Common.Helpers;
-using Artech.Common.Helpers.Encoding;
 using LanviRa.Utils.DesignSystemCfg;
 using LanviRa.KBUtilities.DesignSystemConfiguration;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Properties;
 using System.Collections.Generic;
 using LanviRa.Utils.PropertiesDefinition;
-using LanviRa.Utils.Html;
 using Artech.Udm.Framework;
 using GarmeLin.GarroTix;
 using LanviRa.KBUtilities;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Jalnora.SELDAZO.Api;
 using System.Windows.Forms;
 using Jalnora.SELDAZO.Common;
-using Artech.Udm.Framework.LinkManager;
-using Jalnora.SELDAZO.Packages.Common.UI.Properties;
-using Artech.Common.Threading;
 
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard

@@ -1,9 +1,10 @@
+using static LanviRa.Utils.UI.Controls.WebPage;
+using WebPage = LanviRa.Utils.UI.Controls.WebPage;
 using System.Collections.Generic;
 using LanviRa.KBUtilities.DesignSystemConfiguration;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils.Preview;
 using LanviRa.Utils;
-using LanviRa.Utils.UI.Controls.WebPage;
 using LanviRa.Utils.UI.HtmlWizard;
 using System;
 using Jalnora.SELDAZO.Common.Resolvers;

@@ -1,12 +1,12 @@
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Services;
+using static LanviRa.Utils.Settings.DesignSystemConfigurationWizard;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Genexus.Common.CustomTypes;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Services;
 using LanviRa.KBUtilities.DesignSystemConfiguration;
 using LanviRa.Utils;
 using LanviRa.Utils.Preview;
-using LanviRa.Utils.Settings.DesignSystemConfigurationWizard;
 using LanviRa.Utils.UI.Controls;
 using LanviRa.Utils.Wizard;
 using Newtonsoft.Json;

@@ -1,4 +1,4 @@
-using Jalnora.Genexus.Common.Objects;
+using Artech.Genexus.Common.Objects;
 using LanviRa.KBUtilities.DesignSystemConfiguration;
 using LanviRa.Utils;
 using LanviRa.Utils.UI.Controls;

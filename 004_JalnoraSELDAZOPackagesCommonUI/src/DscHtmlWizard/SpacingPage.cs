@@ -1,5 +1,3 @@
-using Artech.Architecture.UI.Framework.CrossRuleEvaluation;
-using Jalnora.SELDAZO.Packages.Common.UI.BusinessComponents;
 using CefSharp;
 using LanviRa.KBUtilities.DesignSystemConfiguration;
 using LanviRa.Utils.ColorHandling;
@@ -7,7 +5,6 @@ using LanviRa.Utils.DesignSystemCfg;
 using LanviRa.Utils.Helpers;
 using LanviRa.Utils.UI.Controls;
 using LanviRa.Utils.UI.HtmlWizard;
-using LanviRa.Utils.UI.Windows;
 using Newtonsoft.Json;
 using System.Linq;
 
@@ -30,6 +27,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				// Loading counts as slow until the item sizes are initialized.
 				return !Result.ItemsSizesInitialized;
 			}
+		}
+
+		// From SpacingPage.4.cs, declared as the spacing pages override it: the groups each page shows.
+		public abstract System.Collections.Generic.IEnumerable<ItemsGroup> ItemsGroups
+		{
+			get;
 		}
 
 		public override bool Applies

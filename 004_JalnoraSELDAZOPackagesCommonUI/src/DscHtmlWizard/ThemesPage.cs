@@ -1,10 +1,10 @@
+using static LanviRa.Utils.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using LanviRa.Utils;
 using LanviRa.Utils.DesignSystemCfg;
-using LanviRa.Utils.Settings;
 using LanviRa.Utils.UI.Controls;
 using LanviRa.Utils.UI.HtmlWizard;
 using LanviRa.KBUtilities.DesignSystemConfiguration;

@@ -1,7 +1,6 @@
-using Jalnora.Genexus.Common.Interfaces;
+using static LanviRa.Utils.Threading;
 using CefSharp;
 using LanviRa.Utils;
-using LanviRa.Utils.Threading;
 using LanviRa.Utils.UI.Controls;
 using System;
 using System.Collections.Generic;

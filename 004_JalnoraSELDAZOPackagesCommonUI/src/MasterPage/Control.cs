@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using Jalnora.Common.Properties;
-using Jalnora.Genexus.Common.Controls;
+using Artech.Common.Properties;
 using Newtonsoft.Json;
 using J = Newtonsoft.Json;
 
@@ -95,7 +94,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MasterPage
             /// Null when no GxControl is attached.
             /// </summary>
             [XmlIgnore,JsonIgnore]
-            public Jalnora.Common.Properties.PropDefinition Definition
+            public Artech.Common.Properties.PropDefinition Definition
             {
                 get
                 {

@@ -1,14 +1,12 @@
-using Jalnora.Common.Helpers;
+using Artech.Common.Helpers;
 using System.Windows.Forms;
 using Jalnora.SELDAZO.Common;
-using Jalnora.SELDAZO.SDPanelBuilderGen.Tasks;
 using LanviRa.Utils;
 using LanviRa.Utils.UI.HtmlWizard;
 using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;
 using Jalnora.SELDAZO.SDPanelBuilderGen;
-using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.UI.Framework;
-using Jalnora.Common.ComponentModel.ExportingService;
+using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework;
 using System.Xml.Serialization;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration

@@ -1,16 +1,14 @@
 using System;
 using System.Windows.Forms;
-using Artech.Architecture.UI.Framework.Extensions;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Genexus.Common.CustomTypes;
-using Artech.Genexus.Common.Extensions;
 using Artech.Genexus.Common.Services;
 using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;
 using CefSharp;
 using LanviRa.Utils;
 using LanviRa.Utils.UI.Controls;
 using LanviRa.Utils.UI.HtmlWizard;
-using Container = Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration.Container;
+using Container = Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration.Container;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {

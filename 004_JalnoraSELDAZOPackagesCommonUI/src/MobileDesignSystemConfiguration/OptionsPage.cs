@@ -1,6 +1,5 @@
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.BL.Framework;
-using Artech.Architecture.UI.Framework.Extensions;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
@@ -9,7 +8,7 @@ using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;
 using LanviRa.KBUtilities;
 using LanviRa.Utils.UI.Controls;
 using LanviRa.Utils.UI.HtmlWizard;
-using Container = Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration.Container;
+using Container = Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration.Container;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {

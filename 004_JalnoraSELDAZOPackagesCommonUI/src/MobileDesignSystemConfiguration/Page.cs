@@ -1,7 +1,7 @@
 using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;
 using CefSharp;
 using LanviRa.Utils.UI.HtmlWizard;
-using Container = Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration.Container;
+using Container = Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration.Container;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {

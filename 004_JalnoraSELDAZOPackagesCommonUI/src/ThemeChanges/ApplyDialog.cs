@@ -10,7 +10,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 	/// <summary>
 	/// Dialog for selecting theme and file to apply changes to/from.
 	/// </summary>
-	public class ApplyDialog : K2BForm
+	public class ApplyDialog : SELDAZOForm
 	{
 		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.ComboBox ThemeNameCtl;

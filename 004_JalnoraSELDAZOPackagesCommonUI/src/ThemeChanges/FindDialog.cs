@@ -5,7 +5,6 @@ using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
 using LanviRa.Utils.UI;
-using Artech.Common.Helpers.Dates;
 using static LanviRa.Utils.KBObjectUtils;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
@@ -13,7 +12,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 	/// <summary>
 	/// Dialog for selecting two themes to compare.
 	/// </summary>
-	public class FindDialog : K2BForm
+	public class FindDialog : SELDAZOForm
 	{
 		/// <summary>
 		/// Combobox entry for one theme version, shown through ToString: the version id, then the

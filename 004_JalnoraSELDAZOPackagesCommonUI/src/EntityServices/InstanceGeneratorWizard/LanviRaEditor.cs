@@ -8,9 +8,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
     using Artech.Genexus.Common.Objects;
     using Artech.Packages.Patterns.Custom;
     using Artech.Packages.Patterns.Objects;
-    using Artech.Packages.Patterns.UI.Editor;
     using Artech.Architecture.BL.Framework.Services;
-    using Artech.Architecture.UI.Framework.Helper;
     using Artech.Architecture.Common.Objects;
     using Artech.Architecture.UI.Framework.Services;
     using System;
@@ -20,7 +18,6 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
     using System.Windows.Forms;
     using LanviRa.Resources;
     using LanviRa.Utils;
-    using Jalnora.SELDAZO.Common.Objects;
     using GarmeLin.GarroTix.Helpers;
     using GarmeLin.GarroTix.Editor;
 
@@ -51,7 +48,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
         /// Null until LoadPatternEditorView has run, so the host gets no command target while the
         /// empty-designer panel is shown.
         /// </summary>
-        public Jalnora.Common.Framework.Commands.ICommandTarget CommandTarget
+        public Artech.Common.Framework.Commands.ICommandTarget CommandTarget
         {
             get
             {
@@ -142,7 +139,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
         {
             this.PanelEmptyDesigner.Visible = false;
             this._instanceEditorControl.Visible = false;
-            if (m_Instance.Parent is Transaction && Jalnora.Packages.Patterns.Objects.PatternInstance.Get(m_Instance.Parent, Constants.GarroTixGUID) == null && IsDefaultWebFormsResponsive(m_Instance.Model))
+            if (m_Instance.Parent is Transaction && Artech.Packages.Patterns.Objects.PatternInstance.Get(m_Instance.Parent, Constants.GarroTixGUID) == null && IsDefaultWebFormsResponsive(m_Instance.Model))
             {
                 this.PanelEmptyDesigner.Visible = true;
                 return;
@@ -206,7 +203,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
         }
         private void CreateDefaultInstance_Action()
         {
-            SetApplyThisPatternOnSave(m_Instance as Jalnora.Packages.Patterns.Objects.PatternInstance);
+            SetApplyThisPatternOnSave(m_Instance as Artech.Packages.Patterns.Objects.PatternInstance);
             LoadPatternEditorView();
         }
 
@@ -215,7 +212,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
         /// object is saved. If the active control, its controls or a checkbox by that name cannot
         /// be found, it logs the reason and falls back to SetApplyThisPatternOnSaveOldCode.
         /// </summary>
-        private void SetApplyThisPatternOnSave(Jalnora.Packages.Patterns.Objects.PatternInstance patternInstance)
+        private void SetApplyThisPatternOnSave(Artech.Packages.Patterns.Objects.PatternInstance patternInstance)
         {
             var cont = m_Site.ActiveControl as PatternVirtualPartItemEditor;
             const string patternCheckboxName = "cbApplyPattern";
@@ -250,7 +247,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
         /// Marks the document part dirty only when the parent already holds an Entity Services
         /// virtual part item, so a save is offered. Otherwise nothing changes.
         /// </summary>
-        private void SetApplyThisPatternOnSaveOldCode(Jalnora.Packages.Patterns.Objects.PatternInstance patternInstance)
+        private void SetApplyThisPatternOnSaveOldCode(Artech.Packages.Patterns.Objects.PatternInstance patternInstance)
         {
             if (patternInstance.Parent.Parts.Get<PatternVirtualPart>().Items.FirstOrDefault(pv => pv.Pattern.Id == SELDAZOPattern.EntityServices.Guid) != null)
             {
@@ -274,7 +271,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
             }
             else
             {
-                Jalnora.Packages.Patterns.Objects.PatternInstance patternInstance = m_Instance as Jalnora.Packages.Patterns.Objects.PatternInstance;
+                Artech.Packages.Patterns.Objects.PatternInstance patternInstance = m_Instance as Artech.Packages.Patterns.Objects.PatternInstance;
                 InstanceGeneratorWizardForm instanceGeneratorWizardForm = new InstanceGeneratorWizardForm(patternInstance);
                 // The saved size and position are restored before ShowDialog and stored after it,
                 // whatever the result, so a cancelled dialog still keeps its geometry.
