@@ -518,6 +518,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
             variable.DomainBasedOn = filterAttribute.BasedOn as Domain;
         }
 
+        // Joined from the pieces (LayoutPreviewProvider.3.cs and others): the types of the temporary domains.
+        private enum DomainTypes { Numeric, Character, Varchar, DateTime, LongVarchar, Date, Boolean }
+
         /// <summary>
         /// Names the temporary domain based on the provided type.
         /// </summary>
