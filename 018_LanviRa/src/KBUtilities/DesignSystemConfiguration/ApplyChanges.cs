@@ -1,3 +1,4 @@
+using static LanviRa.Utils.Settings;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Xml;
@@ -58,7 +59,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 			KBObject activeColorScheme = null;
 			StyleObject styleObj = null;
 			ThemeWebReference colorSchemeRef = null;
-			List<DesignSystemConfigurationWizard.SizableElement> sizableElementsToApply;
+			List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.SizableElement> sizableElementsToApply;
 
 			// The theme import comes before the style object is looked up, so that lookup finds
 			// the style this import creates or resets.
@@ -95,7 +96,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 			// Sizes not flagged for saving are dropped before the theme settings are reloaded, so
 			// only kept sizes survive. This runs before sizableElementsToApply is built from
 			// SelectedSizes.
-			foreach (DesignSystemConfigurationWizard.SizableElement sizableElement in DesignSystemCfgSettings.Instance.SelectedSizes.Where(x => !x.NeedsToBeSaved))
+			foreach (LanviRa.Utils.Settings.DesignSystemConfigurationWizard.SizableElement sizableElement in DesignSystemCfgSettings.Instance.SelectedSizes.Where(x => !x.NeedsToBeSaved))
 			{
 				DesignSystemCfgSettings.Instance.RemoveSelectedSize(sizableElement);
 			}
@@ -107,7 +108,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 			styleObj.UpdateColors(WizardResult.SelectedColorSchemeColors, WizardResult.ResetStyle);
 			styleObj.UpdateImagesColor(WizardResult.ColoredImages, WizardResult.SelectedColorSchemeColors, DesignSystemCfg.Xpz);
 
-			sizableElementsToApply = new List<DesignSystemConfigurationWizard.SizableElement>();
+			sizableElementsToApply = new List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.SizableElement>();
 			// On a reset, the sizes stored with the wizard's settings replace the current
 			// selection, if there are any. Otherwise the current selected sizes apply.
 			if (WizardResult.ResetStyle && WizardResult.DscSettings?.SelectedSizes != null)
@@ -239,11 +240,11 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             DesignSystemCfgSettings.Instance.SelectedThemeName = WizardResult.SelectedThemeName;
             DesignSystemCfgSettings.Instance.ActualThemeName = WizardResult.ActualStyleName;
 			DesignSystemCfgSettings.Instance.SelectedMasterPageName = WizardResult.SelectedMasterPageItem.Name;
-            DesignSystemCfgSettings.Instance.MasterPageDefaults = new List<DesignSystemConfigurationWizard.MasterPageItemValue>(WizardResult.MasterPageItemValues);
+            DesignSystemCfgSettings.Instance.MasterPageDefaults = new List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.MasterPageItemValue>(WizardResult.MasterPageItemValues);
 
             if (DesignSystemCfgSettings.Instance.LayoutElements == null)
             {
-                DesignSystemCfgSettings.Instance.LayoutElements = new List<DesignSystemConfigurationWizard.LayoutItem>();
+                DesignSystemCfgSettings.Instance.LayoutElements = new List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.LayoutItem>();
             }
 
             // FindAll returns a copy, so items can be removed from LayoutElements while looping
@@ -255,10 +256,10 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
             foreach (var item in WizardResult.LayoutItemsDefinition.Where(x => x.Changed))
             {
-                DesignSystemConfigurationWizard.LayoutItem patternElem = DesignSystemCfgSettings.Instance.LayoutElements.Find(x => x.Name == item.Name);
+                LanviRa.Utils.Settings.DesignSystemConfigurationWizard.LayoutItem patternElem = DesignSystemCfgSettings.Instance.LayoutElements.Find(x => x.Name == item.Name);
                 if (patternElem == null)
                 {
-                    patternElem = new DesignSystemConfigurationWizard.LayoutItem{Name = item.Name};
+                    patternElem = new LanviRa.Utils.Settings.DesignSystemConfigurationWizard.LayoutItem{Name = item.Name};
                     DesignSystemCfgSettings.Instance.LayoutElements.Add(patternElem);
                 }
                 // Only changed wizard items are stored, each under its name, and an existing
@@ -280,7 +281,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 			// A size is persisted only if at least one of its option values differs from the
 			// default.
-			DesignSystemCfgSettings.Instance.SavedSizes = new List<DesignSystemConfigurationWizard.SizableElement>(DesignSystemCfgSettings.Instance.SelectedSizes.Where(x => x.CfgProperty.OptionValues.Any(y=>!y.IsDefault)));
+			DesignSystemCfgSettings.Instance.SavedSizes = new List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.SizableElement>(DesignSystemCfgSettings.Instance.SelectedSizes.Where(x => x.CfgProperty.OptionValues.Any(y=>!y.IsDefault)));
             DesignSystemCfgSettings.Save();
 
 			// Merges the local result into the global flag, so a failure reported anywhere in the
