@@ -84,7 +84,7 @@ namespace GarmeLin.GarroTix
         public PatternInstance GetPatternInstanceToAppend(string trnName)
         {
             Transaction mainTransaction = _mainTransactionObject;
-            return ((GenexusPattern)K2BPattern.EntityServices.Instance).GetInstance(mainTransaction);
+            return K2BPattern.EntityServices.Instance.GetInstance(mainTransaction);
         }
 
         private string mainTransactionName;
@@ -412,7 +412,7 @@ namespace GarmeLin.GarroTix
             Log("Converting instance: " + oldInstanceFile.Filename);
 
             FindOldSettingsFile();
-            BaseCollection<ObjectTransformation> objectTransformationList = GetObjectsTransformationFromOldInstance(oldSettingsFile, ((GenexusPattern)K2BPattern.EntityServices.Instance).Get(currentModel), oldInstanceFile);
+            BaseCollection<ObjectTransformation> objectTransformationList = GetObjectsTransformationFromOldInstance(oldSettingsFile, K2BPattern.EntityServices.Instance.Get(currentModel), oldInstanceFile);
 
             #region obects renaming
             // An object is renamed only when it exists under its old name and no object of the

@@ -8,7 +8,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// Copies the value to the new attribute but keeps the old one; returns false and changes
         /// nothing when the source is absent.
         /// </summary>
-        public static bool RenameXmlProperty(XmlNode node, string from, string to)
+        public static bool RenameXmlProperty(this XmlNode node, string from, string to)
         {
             if (node.Attributes[from] != null)
             {

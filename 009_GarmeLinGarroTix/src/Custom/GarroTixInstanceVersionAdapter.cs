@@ -29,6 +29,7 @@ using LanviRa.Utils.Helpers;
 using Artech.Packages.Patterns;
 using Context = LanviRa.Utils.Context;
 using Strings = LanviRa.Utils.Helpers.Strings;
+using ConditionsHelper = Jalnora.SELDAZO.Common.Helpers.ConditionsHelper;
 
 namespace GarmeLin.GarroTix.Custom
 {
@@ -157,7 +158,7 @@ namespace GarmeLin.GarroTix.Custom
 
 			if (fromVersion < new Version(10, 89) && toVersion >= new Version(10, 89))
 			{
-				ConvertAfterTrnValue(document, settings.Model, settings.ParentObject);
+				ConvertAfterTrnValue(document, settings.Model, settings.Parent);
 				reSave = true;
 			}
 
@@ -194,7 +195,7 @@ namespace GarmeLin.GarroTix.Custom
 
 			if (fromVersion < new Version(10, 96) && toVersion >= new Version(10, 96))
 			{
-				ConvertSecurityNameActions(document, settings.ParentObject as Transaction, settings.Model);
+				ConvertSecurityNameActions(document, settings.Parent as Transaction, settings.Model);
 				reSave = true;
 			}
 
@@ -280,7 +281,7 @@ namespace GarmeLin.GarroTix.Custom
 
 			if (fromVersion < V14_6 && toVersion >= V14_6)
 			{
-				reSave = this.ConvertItemDescriptionDefault(settings.Model, document, settings.ParentObject as Transaction) || reSave;
+				reSave = this.ConvertItemDescriptionDefault(settings.Model, document, settings.Parent as Transaction) || reSave;
 			}
 			if (fromVersion < V14_7 && toVersion >= V14_7)
 			{
@@ -1628,7 +1629,7 @@ namespace GarmeLin.GarroTix.Custom
 				this.GetItemPositionInParent(node, parentRows, out row, out column);
 
 				// Every scale except Tablet gets the converted label width.
-				foreach (var value in sizes.Values.Where(sv => sv.Scale != ResponsiveScaleEnum.Tablet))
+				foreach (var value in sizes.Values.Where(sv => sv.Scale != ResponsiveScale.Tablet))
 				{
 					// Cells outside the propagated grid are skipped without raising an error.
 					if (row < value.Rows.Count && column < value.Rows[row].Cells.Count)

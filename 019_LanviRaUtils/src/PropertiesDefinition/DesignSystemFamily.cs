@@ -21,6 +21,8 @@ namespace LanviRa.Utils.PropertiesDefinition
         PCSmartDevices,
         Reef,
         Windows,
-        SmoothUX
+        SmoothUX,
+        // Added for part 009 (GarmeLin.GarroTix), whose code uses this value.
+        ResponsiveDesign
     }
 }

@@ -213,5 +213,24 @@ namespace Artech.Common.Properties
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+
+        /// <summary>The values set, as text: &lt;Properties&gt;&lt;Property&gt;&lt;Name/&gt;&lt;Value/&gt;&lt;/Property&gt;...&lt;/Properties&gt;.</summary>
+        public string SerializeToXml()
+        {
+            var doc = new System.Xml.XmlDocument();
+            System.Xml.XmlElement properties = doc.CreateElement("Properties");
+            doc.AppendChild(properties);
+            foreach (KeyValuePair<string, object> value in m_values)
+            {
+                System.Xml.XmlElement property = doc.CreateElement("Property");
+                property.AppendChild(doc.CreateElement("Name")).InnerText = value.Key;
+                PropDefinition def = GetPropertyDefinition(value.Key);
+                property.AppendChild(doc.CreateElement("Value")).InnerText = value.Value == null ? string.Empty : def?.Type != null && def.Type != typeof(string)
+                    ? System.ComponentModel.TypeDescriptor.GetConverter(def.Type).ConvertToInvariantString(value.Value)
+                    : Convert.ToString(value.Value, System.Globalization.CultureInfo.InvariantCulture);
+                properties.AppendChild(property);
+            }
+            return doc.OuterXml;
+        }
     }
 }

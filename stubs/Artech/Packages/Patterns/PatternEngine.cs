@@ -67,7 +67,7 @@ namespace Artech.Packages.Patterns
         public static void ApplyPattern(PatternInstance instance, ApplySettings settings) => Build(instance);
 
         /// <summary>Builds the instance: the build process's steps around the generation and saving of the objects its definition names.</summary>
-        public static InstanceObjects Build(PatternInstance instance)
+        private static InstanceObjects BuildInContext(PatternInstance instance)
         {
             IPatternBuildProcess build = instance.Definition.Implementation?.GetBuildProcess() ?? new PatternBuildProcess();
             var objects = new InstanceObjects();
@@ -148,5 +148,20 @@ namespace Artech.Packages.Patterns
         /// <summary>The text with each {attribute} replaced by the element's value and {parent} by the instance's object's name.</summary>
         public static string Fill(string text, PatternInstanceElement element) =>
             Regex.Replace(text ?? string.Empty, @"\{(\w+)\}", m => m.Groups[1].Value == "parent" ? element.Instance?.Parent?.Name : Convert.ToString(element.Attributes.GetPropertyValue(m.Groups[1].Value), System.Globalization.CultureInfo.InvariantCulture));
+
+        /// <summary>Builds the instance (see BuildInContext) in a context of its own, the current one while it lasts.</summary>
+        public static InstanceObjects Build(PatternInstance instance)
+        {
+            ApplyPatternContext outer = ApplyPatternContext.Current;
+            ApplyPatternContext.Current = new ApplyPatternContext();
+            try
+            {
+                return BuildInContext(instance);
+            }
+            finally
+            {
+                ApplyPatternContext.Current = outer;
+            }
+        }
     }
 }

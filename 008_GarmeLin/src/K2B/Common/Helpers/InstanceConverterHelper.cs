@@ -437,7 +437,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			return FindRelatedTransaction(baseTransaction, baseNode.ParentNode, model);
 		}
 
-		public static void SetPropertyAndAddAttribute(XmlNode baseElement, string attributeName, 	string attributeValue)
+		public static void SetPropertyAndAddAttribute(this XmlNode baseElement, string attributeName, 	string attributeValue)
 		{
 			XmlAttribute configToUse = baseElement.Attributes[attributeName];
 			if (configToUse == null)
@@ -465,7 +465,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 		/// A grid needs settings when any of persistence, rows-per-page, order-by UI or runtime
 		/// column selection applies; the checks short-circuit in that order.
 		/// </summary>
-		public static bool IsGeneratingGridSettings(PatternInstanceElement gridNode, string generateGridViewPersistenceProperty, string pageOptionsProperty, string pagingModeProperty, string pageSizeProperty, string attributesElementName, string layoutContentElementName, string orderByElementName, string compoundOrderByElementName, string simpleOrderByElementName, string allowRunTimeColumnSelectionProperty)
+		public static bool IsGeneratingGridSettings(this PatternInstanceElement gridNode, string generateGridViewPersistenceProperty, string pageOptionsProperty, string pagingModeProperty, string pageSizeProperty, string attributesElementName, string layoutContentElementName, string orderByElementName, string compoundOrderByElementName, string simpleOrderByElementName, string allowRunTimeColumnSelectionProperty)
 		{
 			return gridNode.Attributes.GetPropertyValue<bool>(generateGridViewPersistenceProperty)
 				   || GenerateRowsPerPage(gridNode, pageOptionsProperty, pagingModeProperty, pageSizeProperty, attributesElementName, layoutContentElementName)

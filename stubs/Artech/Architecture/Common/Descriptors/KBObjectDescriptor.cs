@@ -77,5 +77,8 @@ namespace Artech.Architecture.Common.Descriptors
         public static KBObjectDescriptor Get(string name) => s_descriptors.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
 
         public static IEnumerable<KBObjectDescriptor> GetAll() => s_descriptors.ToList();
+
+        /// <summary>The provider of the type: its package's (a plain one for the host's own types).</summary>
+        public KBObjectTypeProvider Provider => Package?.GetObjectTypeProvider() ?? new KBObjectTypeProvider();
     }
 }

@@ -21,5 +21,8 @@ namespace Artech.Architecture.Common.Descriptors
                 n++;
             return baseName + n;
         }
+
+        /// <summary>A name for a new object of the type (the type's name, numbered when taken).</summary>
+        public string GetDefaultName(KBModel model, KBObjectDescriptor descriptor) => GetDefaultName(model, null, descriptor);
     }
 }

@@ -34,7 +34,7 @@ namespace Artech.Architecture.Common.Services
         public bool RedefineExternalPrograms { get; set; }
         public bool RollBackOnError { get; set; }
         public bool SaveInterfaces { get; set; }
-        public object Settings { get; set; }
+        public Artech.Common.Properties.PropertiesObject Settings { get; set; }
         public bool ShowPropertiesErrors { get; set; }
         public bool TableIndexes { get; set; }
         public bool TableStructure { get; set; }

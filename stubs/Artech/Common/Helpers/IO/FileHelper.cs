@@ -10,5 +10,8 @@ namespace Artech.Common.Helpers.IO
 
         /// <summary>The name without the characters a file name cannot hold.</summary>
         public static string RemoveInvalidChars(string name) => new string((name ?? string.Empty).Where(c => !Path.GetInvalidFileNameChars().Contains(c)).ToArray());
+
+        /// <summary>The folder the file is in.</summary>
+        public static string GetFolderName(string path) => Path.GetDirectoryName(path);
     }
 }

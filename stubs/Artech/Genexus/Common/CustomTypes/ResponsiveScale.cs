@@ -8,6 +8,7 @@ namespace Artech.Genexus.Common.CustomTypes
         sm,
         md,
         lg,
-        ExtraLarge
+        ExtraLarge,
+        Tablet
     }
 }

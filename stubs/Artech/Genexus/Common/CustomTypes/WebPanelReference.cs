@@ -19,5 +19,8 @@ namespace Artech.Genexus.Common.CustomTypes
 
         public EntityKey ObjKey => EntityKey;
         public string ObjName => NameKey?.Name?.ObjectName;
+
+        /// <summary>A reference to no web panel.</summary>
+        public WebPanelReference() : base() { }
     }
 }

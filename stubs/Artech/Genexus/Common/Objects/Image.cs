@@ -37,5 +37,21 @@ namespace Artech.Genexus.Common.Objects
         public ImageItem DefaultImageReference => LocalizableImagePart.Images.FirstOrDefault(i => i.ThemeReference == null && i.LanguageReference == null);
 
         public ImageItem GetImage() => DefaultImageReference ?? LocalizableImagePart.Images.FirstOrDefault();
+
+        /// <summary>A new image whose picture is read from the file.</summary>
+        public static Image CreateFromFile(KBModel model, string path)
+        {
+            var image = new Image(model);
+            image.LocalizableImagePart.Images.Add(new ImageItem(model) { Image = SingleImage.FromFile(model, path) });
+            return image;
+        }
+
+        /// <summary>A new image whose picture stays outside the knowledge base, at that location.</summary>
+        public static Image CreateExternal(KBModel model, string location)
+        {
+            var image = new Image(model);
+            image.LocalizableImagePart.Images.Add(new ImageItem(model) { Image = new SingleImage(model, new byte[0]) { FileName = location } });
+            return image;
+        }
     }
 }

@@ -62,5 +62,8 @@ namespace Artech.Genexus.Common.Parts
 
         /// <summary>The attribute of that name anywhere in the structure (null when the transaction does not have it).</summary>
         public TransactionAttribute GetAttribute(string name) => Root.GetAllItems<TransactionAttribute>().FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));
+
+        /// <summary>Every level of the structure, the root first.</summary>
+        public IEnumerable<TransactionLevel> GetLevels() => Root.GetAllItems<TransactionLevel>().ToList();
     }
 }

@@ -141,5 +141,8 @@ namespace Artech.Packages.Patterns.Objects
                 node.AppendChild(Write(doc, child, map));
             return node;
         }
+
+        /// <summary>The part holding the element's tree (null while the element belongs to no instance).</summary>
+        public PatternInstancePart InstancePart => Instance?.PatternPart;
     }
 }

@@ -28,5 +28,12 @@ namespace Artech.Packages.Patterns.Objects
 
         /// <summary>A new child element of the given type for the owner, not yet added.</summary>
         public PatternInstanceElement CreateChildElement(string type) => new PatternInstanceElement(type) { Parent = Owner };
+
+        /// <summary>Removes the given elements; the number removed.</summary>
+        public int RemoveAll(IEnumerable<PatternInstanceElement> elements)
+        {
+            var removed = new HashSet<PatternInstanceElement>(elements);
+            return RemoveAll(removed.Contains);
+        }
     }
 }

@@ -85,5 +85,13 @@ namespace Artech.Packages.Patterns.Objects
                     adapter.ConvertAfterRead((PatternBaseData)KBObject, doc, stored, Definition.Version);
             }
         }
+
+        /// <summary>The part as stored (its SerializedContent) in a document.</summary>
+        public XmlDocument ToXmlDocument()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(SerializedContent);
+            return doc;
+        }
     }
 }
