@@ -22,7 +22,20 @@ namespace LanviRa.Utils.PropertiesDefinition
         Reef,
         Windows,
         SmoothUX,
-        // Added for part 009 (GarmeLin.GarroTix), whose code uses this value.
-        ResponsiveDesign
+        // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
+        ResponsiveDesign,
+        Bootstrap3,
+        NextGeneration,
+        LegacyCore,
+        OAF,
+        GeneXusClassic,
+        GeneXusPlusClassicAndGridMigration,
+        Deprecated,
+        Dotnet,
+        Old,
+        GeneXusWorks,
+        GenexusStandard,
+        LanviRa,
+        OutSystems
     }
 }

@@ -6,5 +6,6 @@ namespace Artech.Genexus.Common
         Regular,
         DataBase,
         Defined,
+        UserDefined,
     }
 }

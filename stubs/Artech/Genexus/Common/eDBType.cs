@@ -74,5 +74,15 @@ namespace Artech.Genexus.Common
         STYPE_INTDATETIMEWITHMS = 64,
         STYPE_INTDATETIMEWITHNOMS = 65,
         UDT = 66,
+        SHORTINTEGER = 67,
+        INT = 68,
+        INT64 = 69,
+        DATETIME_MS = 70,
+        MEMO = 71,
+        MLOB = 72,
+        MULTIMEDIA = 73,
+        THUMBNAIL = 74,
+        LONGVARCHAR_GX7 = 75,
+        GX_BLOB_LONGVARCHAR = 76,
     }
 }

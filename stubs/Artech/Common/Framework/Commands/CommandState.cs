@@ -7,6 +7,7 @@ namespace Artech.Common.Framework.Commands
         Enabled,
         Disabled,
         Invisible,
-        None
+        None,
+        Checked
     }
 }

@@ -12,7 +12,10 @@ namespace Artech.Genexus.Common.CustomTypes
             In = 0,
             Out = 1,
             InOut = 2,
-            ACCESS_IN = In
+            ACCESS_IN = In,
+            IN = In,
+            PARM_IN = In,
+            PARM_INOUT = InOut
         }
     }
 }

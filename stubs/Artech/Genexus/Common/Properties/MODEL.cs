@@ -41,6 +41,7 @@ namespace Artech.Genexus.Common.Properties
         {
             Compatible = 0,
             Mobile = 1,
+            Smooth = 2,
         }
     }
 }
