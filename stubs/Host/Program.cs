@@ -132,6 +132,11 @@ namespace Host
                     Artech.Packages.Patterns.PatternEngine.Delete(instance);
                     Console.WriteLine($"Deleted instance {instance.Name}");
                     break;
+                case "import-instance":
+                    // import-instance <pattern name> <instance file>: an instance file of the pattern's older edition becomes the instance of the object it names.
+                    Artech.Packages.Patterns.Objects.PatternInstance importedInstance = Artech.Packages.Patterns.PatternEngine.Import(Artech.Packages.Patterns.PatternEngine.GetPatternDefinition(arguments[0]), kb.DesignModel, new Artech.Packages.Patterns.Custom.OldInstanceFile(Path.GetFullPath(arguments[1])));
+                    Console.WriteLine($"Imported {arguments[1]}: instance {importedInstance.Name}");
+                    break;
                 case "open":
                     OpenObject(kb.DesignModel.Objects.GetByName(arguments[0]).First(), arguments.Skip(1).ToArray());
                     break;

@@ -163,5 +163,30 @@ namespace Artech.Packages.Patterns
                 ApplyPatternContext.Current = outer;
             }
         }
+
+        /// <summary>
+        /// As the IDE imports an instance file of an older edition of a pattern: the pattern's import helper names the
+        /// object the instance applies to and converts the document, whose root element becomes that object's instance
+        /// (a new one when it has none); the helper then completes the instance, the objects it names obsolete are
+        /// deleted and the instance is saved.
+        /// </summary>
+        public static PatternInstance Import(PatternDefinition definition, KBModel model, OldInstanceFile file)
+        {
+            IPatternImportHelper helper = definition.Implementation?.GetImportHelper() ?? throw new PatternApplicationException($"The pattern '{definition.Name}' imports no instance files");
+            KBObjectNameKey parentKey = helper.GetParentObject(model, Module.GetRoot(model), file) ?? throw new PatternApplicationException($"The instance file '{file.Filename}' names no object");
+            KBObject parent = KBObject.Get(model, parentKey.Type, parentKey.Name) ?? throw new PatternApplicationException($"The object '{parentKey.Name}' of the instance file is not in the knowledge base");
+            helper.ConvertDocument(file);
+            PatternInstance instance = PatternInstance.Get(parent, definition.Id) ?? new PatternInstance(model) { Name = parent.Name + "_" + definition.Name, Parent = parent };
+            instance.PatternPart.Definition = definition;
+            System.Xml.XmlElement root = file.Document.DocumentElement;
+            var element = new PatternInstanceElement(System.Xml.XmlConvert.DecodeName(root.LocalName));
+            instance.PatternPart.RootElement = element;
+            element.FromXml(root, SerializationFormat.Internal);
+            helper.PostConvertInstance(instance, file);
+            foreach (KBObjectNameKey obsolete in helper.GetObsoleteObjects(instance, file))
+                KBObject.Get(model, obsolete.Type, obsolete.Name)?.Delete();
+            instance.Save();
+            return instance;
+        }
     }
 }
