@@ -24,6 +24,8 @@ namespace Jalnora.SELDAZO.Common
 		DetailedSection,
 		Filters,
 		GridColumn,
-		Hidden
+		Hidden,
+		// Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
+		GridHeader
 	}
 }

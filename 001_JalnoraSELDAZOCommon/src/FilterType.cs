@@ -33,7 +33,10 @@ namespace Jalnora.SELDAZO.Common
 		Variable,
 		VariableRange,
 		// Added for part 018 (LanviRa.KBUtilities): a web form condition "C when P" becomes a filter with that condition.
-		FreeStyle
+		FreeStyle,
+		// Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
+		SimpleList,
+		SpecificFilter
 	}
 
 	/// <summary>

@@ -79,7 +79,7 @@ namespace GarmeLin.GarroTix
 			if (IGridElement.Attributes != null && IGridElement.Attributes.AllowRuntimeColumnSelection)
 			{
 				var theme = IGridElement.Attributes.GetInstance<IGetObjectTheme>().GetObjectTheme<IGridObjectTheme>(IGridElement.Attributes);				
-				return WebForm.Image("K2BSelectAttributes", theme.RuntimeColumnSelectionButtonTheme, "K2BSelectColumn");
+				return WebForm.Image("K2BSelectAttributes", theme.RuntimeColumnSelectionButtonTheme, "K2BSelectColumn", null);
 			}
 			else
 				return string.Empty;
@@ -495,9 +495,9 @@ namespace GarmeLin.GarroTix
 		{
 			var actionsCodeBuilder = new StringBuilder();
 
-			IGridElement.GetGridGenerationHelper().AppendContainerGridClasses(actionsCodeBuilder);
+			IGridElement.GetGridGenerationHelper().AppendContainerGridClasses(actionsCodeBuilder, false);
 
-			IGridElement.GetGridGenerationHelper().SetClassesToGridContainerCode(actionsCodeBuilder);
+			IGridElement.GetGridGenerationHelper().SetClassesToGridContainerCode(actionsCodeBuilder, false);
 
 			// The view-switch toolbar is first shown and then hidden again when the business
 			// analysis view security check fails. Both lines are needed because Refresh runs
@@ -594,7 +594,7 @@ namespace GarmeLin.GarroTix
 				if (IGridElement.Instance.IsGeneratingResponsive)
 					sb.AppendLine("Event ExtendedGridUC.OrderByChanged()");
 				else
-					sb.AppendLine("Event " + CommonOrders.GetK2BOrderByUserControlControlName() + ".OrderByChanged()");
+					sb.AppendLine("Event " + CommonOrders.GetSELDAZOOrderByUserControlControlName() + ".OrderByChanged()");
 				// The user control's value is copied into &OrderedBy, and into the grid settings
 				// when those are shown, before the grid is refreshed. The refresh then orders by
 				// the new value.
@@ -612,7 +612,7 @@ namespace GarmeLin.GarroTix
 		public string GenerateRowsAndPaggingInitialization()
 		{
 			StringBuilder sb = new StringBuilder();
-			IGridElement.GetGridGenerationHelper().AppendPagingInitializationCode(sb);
+			IGridElement.GetGridGenerationHelper().AppendPagingInitializationCode(sb, false);
 
 			if (!IGridElement.Instance.IsGeneratingResponsive)
 				IGridElement.GetGridGenerationHelper().HiddenPagingVariables(sb);
@@ -632,7 +632,7 @@ namespace GarmeLin.GarroTix
 			// The load events and event handling are emitted first, then the other event groups.
 			// Each group depends only on its own settings.
 			IGridElement.GetGridGenerationHelper().AppendGridLoadEvents(sb, false, IGridElement.ShouldGenerateGridWithoutBaseTable());
-			IGridElement.GetGridGenerationHelper().AppendGridEventHandling(sb);
+			IGridElement.GetGridGenerationHelper().AppendGridEventHandling(sb, false);
 			if (hasSmooth)
 			{
 				sb.AppendLine(GetFilterEventCode());
@@ -656,7 +656,7 @@ namespace GarmeLin.GarroTix
 
 			if (IGridElement != null && IGridElement.HasAlternateContentViews())
 			{
-				IGridElement.AlternateGridViewsEvents("SelectedContentView", sb);
+				ICollectionViewExtensions.AlternateGridViewsEvents(IGridElement, "SelectedContentView", sb);
 			}
 
 			if (PopOverHelper.ShouldGeneratePopOverControls(this))
@@ -691,7 +691,7 @@ namespace GarmeLin.GarroTix
 
 		void AppendPagingEvents(StringBuilder sb)
 		{
-			IGridElement.GetGridGenerationHelper().ToEventsPagingSubAndEvents(sb);
+			IGridElement.GetGridGenerationHelper().ToEventsPagingSubAndEvents(sb, false);
 		}
 
 		public string StartEventInitializationCode()
@@ -716,18 +716,18 @@ namespace GarmeLin.GarroTix
 			{
 				TwoPaneStartCode(sb);
 			}
-			IGridElement.GetGridGenerationHelper().AppendStartEventInitializationCode(sb);
+			IGridElement.GetGridGenerationHelper().AppendStartEventInitializationCode(sb, false);
 
 			if (IGridElement.HasAlternateContentViews())
 			{
 				// The standard grid content is used when present, otherwise the layout content.
 				var gridContent = IGridElement.StandardGridContent ?? IGridElement.LayoutContent;
-				gridContent.AddSwitchGridViewCode("SelectedContentView", IGridElement.GetAvailableContentViewOptions(), sb);
+				ICollectionViewExtensions.AddSwitchGridViewCode(gridContent, "SelectedContentView", IGridElement.GetAvailableContentViewOptions(), sb);
 			}
 			
 			if (PopOverHelper.ShouldGeneratePopOverControls(this))
 			{
-				PopOverHelper.AppendPopOverPlainCode(sb, this);
+				PopOverHelper.AppendPopOverPlainCode(sb, this, false);
 			}
 
 			(IGridElement as IK2BESComponent).Actions?.AppendStartEventInitializationCode(sb);
@@ -739,15 +739,15 @@ namespace GarmeLin.GarroTix
 		protected override void DefineVariables(IDictionary<string, string> varDefinitions)
 		{
 			base.DefineVariables(varDefinitions);
-			Jalnora.SELDAZO.Common.Helpers.VariableDefinitionHelper.AddVariable(varDefinitions, StandardVariables.HttpRequest);
-			IGridElement.GetGridGenerationHelper().DefineVariablesRelatedToGrid(varDefinitions);
+			GarmeLin.SELDAZO.Common.Helper.AddVariable(varDefinitions, StandardVariables.HttpRequest);
+			IGridElement.GetGridGenerationHelper().DefineVariablesRelatedToGrid(varDefinitions, false);
 
 			PopOverHelper.DefineAllVariablesForPopOver(varDefinitions, this);
 			CommonPopOver.DefinePopOverSecurityVariables(varDefinitions, this);
 
 			if (IGridElement.Filter != null)
 			{
-				IGridElement.Filter.DefineVariables(varDefinitions);
+				IGridElement.Filter.DefineVariables(varDefinitions, false);
 				if (ShouldGeneratePreviousValueFilters())
 					IGridElement.Filter.DefinePreviousValuesFilters(varDefinitions);
 			}
@@ -757,7 +757,7 @@ namespace GarmeLin.GarroTix
 			// Master-detail screens need the key-value SDTs, the transaction event arguments,
 			// &RecordFound and one p<PK> variable per primary key attribute. The two-pane
 			// subroutines reference all of them.
-			if (IGridElement.EditMode == LanviRa.Utils.ModeType.MasterDetailMode)
+			if (IGridElement.EditMode == LanviRa.Utils.PatternPropertyConstants.EditModeValue.MasterDetail)
 			{
 				varDefinitions.AddVariable("AttributeValue", Artech.Genexus.Common.Helpers.Variables.Sdt(StandardVariables.AttributeValue.Name, StandardVariables.AttributeValue.Datatype));
 				varDefinitions.AddVariable("AttributeValueItem", Artech.Genexus.Common.Helpers.Variables.Sdt(StandardVariables.AttributeValueItem.Name, StandardVariables.GetAttributeValueItemDefinition(IGridElement.Instance.Model)));
@@ -774,7 +774,7 @@ namespace GarmeLin.GarroTix
 
 			if ((IGridElement as IK2BESComponent).Actions != null)
 			{
-				if ((IGridElement as IK2BESComponent).Actions.HasRowSelection(LanviRa.Utils.Variables.RowSelectionModeSingle) || (IGridElement as IK2BESComponent).Actions.HasRowSelection(LanviRa.Utils.Variables.RowSelectionModeMultiple))
+				if ((IGridElement as IK2BESComponent).Actions.HasRowSelection(SELDAZOActionElement.RowSelectionValue.Single) || (IGridElement as IK2BESComponent).Actions.HasRowSelection(SELDAZOActionElement.RowSelectionValue.Multiple))
 				{
 					varDefinitions.AddVariable("Selected", Artech.Genexus.Common.Helpers.Variables.Basic("Selected", null, eDBType.BOOLEAN));
 					var gridSDTName = IGridElement.GeneratedGridSdtName;
@@ -810,13 +810,13 @@ namespace GarmeLin.GarroTix
 			(IGridElement as IK2BESComponent).Actions?.DefineVariablesForActionsRefresh(varDefinitions, IGridElement.Instance.Model);
 
 			var editMode = IGridElement.EditMode;
-			if (editMode == LanviRa.Utils.ModeType.InlineMode)
+			if (editMode == LanviRa.Utils.PatternPropertyConstants.EditModeValue.Inline)
 				InlineEditModeHelper.DefineVariables(varDefinitions, ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction);
 
-			var generateMessageQueue = (IGridElement.Instance.Model.GetProperty(K2BPackage.PropertyKey) as PropertiesObject).GetPropertyValue<bool>(SELDAZOGeneralSettings.GenerateMessageQueueDisplayCode);
+			var generateMessageQueue = SELDAZOGeneralSettings.Get(IGridElement.Instance.Model).GetPropertyValue<bool>("GenerateMessageQueueDisplayCode");
 			// The Messages SDT is shared by multiple delete, inline edit mode and message queue
 			// display, so it is defined once if any of them applies.
-			if (HasMultipleDelete() || generateMessageQueue || IGridElement.EditMode == LanviRa.Utils.ModeType.InlineMode)
+			if (HasMultipleDelete() || generateMessageQueue || IGridElement.EditMode == LanviRa.Utils.PatternPropertyConstants.EditModeValue.Inline)
 			{
 				varDefinitions.AddVariable("Messages", Artech.Genexus.Common.Helpers.Variables.Sdt("Messages", "Messages, GeneXus.Common"));
 				varDefinitions.AddVariable("Message", Artech.Genexus.Common.Helpers.Variables.Sdt("Message", "Messages.Message, GeneXus.Common"));
@@ -835,8 +835,8 @@ namespace GarmeLin.GarroTix
 
 			if ((IGridElement as IK2BESComponent).Actions != null)
 			{
-				(IGridElement as IK2BESComponent).Actions.DefineVariablesGridActions(varDefinitions);
-				(IGridElement as IK2BESComponent).Actions.DefineConfirmVariables(varDefinitions);
+				(IGridElement as IK2BESComponent).Actions.DefineVariablesGridActions(varDefinitions, false);
+				(IGridElement as IK2BESComponent).Actions.DefineConfirmVariables(varDefinitions, false);
 			}
 
 			varDefinitions.AddVariable("TrnContext", Artech.Genexus.Common.Helpers.Variables.Sdt("TrnContext", "K2BTrnContext"));
@@ -961,7 +961,7 @@ namespace GarmeLin.GarroTix
 			StringBuilder sb = new StringBuilder();
 
 			GarroTixSettings languagePropertiesSettings = IGridElement.Instance.Settings;
-			IGridElement.GetGridGenerationHelper().AppendPagingRefreshCode(sb, languagePropertiesSettings.Labels.UseDeprecatedTranslationScheme, languagePropertiesSettings.Labels.Page, languagePropertiesSettings.Labels.Of);
+			IGridElement.GetGridGenerationHelper().AppendPagingRefreshCode(sb, languagePropertiesSettings.Labels.UseDeprecatedTranslationScheme, languagePropertiesSettings.Labels.Page, languagePropertiesSettings.Labels.Of, false);
 			return sb.ToString();
 		}
 
@@ -983,7 +983,7 @@ namespace GarmeLin.GarroTix
 
 		void TwoPaneGlobalEventsTransactionCancelled(StringBuilder sb)
 		{
-			sb.AppendLine($"Event {LanviRa.Utils.Helpers.GlobalEventsHelper.GetGlobalEventsQualifiedName(_model)}.K2BT_TransactionCancelled(&TransactionEventArgs)");
+			sb.AppendLine($"Event {Artech.Architecture.Common.Objects.GlobalEventsHelper.GetGlobalEventsQualifiedName(_model)}.K2BT_TransactionCancelled(&TransactionEventArgs)");
 			// Only events from the related transaction are handled. Cancelling reloads the saved
 			// key and shows the empty state when the record no longer exists.
 			sb.AppendLine($"If &TransactionEventArgs.ProgramName = !\"{((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.QualifiedName}\"");
@@ -998,7 +998,7 @@ namespace GarmeLin.GarroTix
 
 		void TwoPaneGlobalEventTransactionConfirmed(StringBuilder sb)
 		{
-			sb.AppendLine($"Event {LanviRa.Utils.Helpers.GlobalEventsHelper.GetGlobalEventsQualifiedName(_model)}.K2BT_TransactionConfirmed(&TransactionEventArgs)");
+			sb.AppendLine($"Event {Artech.Architecture.Common.Objects.GlobalEventsHelper.GetGlobalEventsQualifiedName(_model)}.K2BT_TransactionConfirmed(&TransactionEventArgs)");
 			sb.AppendLine($"If &TransactionEventArgs.ProgramName = !\"{((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.QualifiedName}\"");
 			if (Jalnora.SELDAZO.Common.Helpers.MessageQueueHelper.GenerateMessageQueueCode(_model))
 				Jalnora.SELDAZO.Common.Helpers.MessageQueueHelper.AppendShowAllMessagesCode(sb);
@@ -1117,7 +1117,7 @@ namespace GarmeLin.GarroTix
 			// &Tab.Code is passed as an empty argument in the more-information link.
 			argumentsInfo.Add("EmptyArgument", new string[] { "&Tab.Code" });
 
-			var arguments = EntityManagerArguments.GetArgumentsList(EntityManagerArguments.GetArgumentsList(((IGetRelatedTransactionElement)IGridElement).RelatedTransactionElement.ParametersCollection, ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction), argumentsInfo);
+			var arguments = EntityManagerArguments.GetArgumentsList(EntityManagerArguments.GetArgumentsList(((IGetRelatedTransactionElement)IGridElement).RelatedTransactionElement.ParametersCollection, ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction), argumentsInfo, null);
 			var argumentsPrefixed = TransactionArguments.AddPrefixToPKArguments("p", ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction, arguments);
 
 			return $"TwoPaneMoreInformation.Link = {new QualifiedName (((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.Module, ((IGetRelatedTransactionElement)IGridElement).RelatedTransactionElement.EntityManagerName).ToString()}.Link(" + BaseArguments.GenerateArguments(false, argumentsPrefixed) + ")";

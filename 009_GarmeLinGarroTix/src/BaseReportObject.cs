@@ -161,7 +161,7 @@ namespace GarmeLin.GarroTix
 
             if (this.GridElement.Attributes != null)
             {
-                this.GridElement.Attributes.DefineVariablesInGridView(varDefinitions);
+                this.GridElement.Attributes.DefineVariablesInGridView(varDefinitions, false, false);
             }
             if (this.GridElement.Filter != null)
             {
@@ -169,7 +169,7 @@ namespace GarmeLin.GarroTix
             }
             if (this.GridElement.Orders != null)
             {
-                this.GridElement.Orders.DefineVariables(varDefinitions);
+                this.GridElement.Orders.DefineVariables(varDefinitions, false, false);
             }
             if (this.GridElement.RelatedFixedData != null)
             {
@@ -271,7 +271,7 @@ namespace GarmeLin.GarroTix
             DefineSpecificVariableSecondsChilds(varDefinitions);//Childs can contain more related variables to be defined
 
             // Aggregate variables are defined last.
-            this.GridGenerationHelper.DefineAggregateVariables(varDefinitions);
+            this.GridGenerationHelper.DefineAggregateVariables(varDefinitions, false);
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace GarmeLin.GarroTix
         public static int GetDomainDescriptionMaxLength(Domain d)
         {
             int maxLengthEnumDescVal = 0;
-            EnumValue[] enumValues = ((EnumValues)d.GetPropertyValue("IDEnumDefinedValues")).Values;
+            EnumValue[] enumValues = ((EnumValues)d.GetPropertyValue("IDEnumDefinedValues")).Values.ToArray();
             foreach (EnumValue enumVal in enumValues)
             {
                 if ((enumVal.Description != null) && (maxLengthEnumDescVal < enumVal.Description.Length))
@@ -341,7 +341,7 @@ namespace GarmeLin.GarroTix
                    filterAttributeElement.TypedObject.Type == eDBType.BOOLEAN &&
                    filterAttributeElement.GetControlType() == LanviRaControlType_Enum.ComboBox &&
                   !filterAttributeElement.FilterHasControlInfoValues() &&
-                   filterAttributeElement.TypedObject.HasTrueAndFalseValue(out trueDescription, out falseDescription);
+                   Jalnora.SELDAZO.Common.Helpers.Helpers.Item.HasTrueAndFalseValue(filterAttributeElement.TypedObject, out trueDescription, out falseDescription);
         }
 
         protected Boolean IsBooleanCheckBox(Jalnora.SELDAZO.Common.Report.IDataItem dataItem)
@@ -360,7 +360,7 @@ namespace GarmeLin.GarroTix
             falseDescription = String.Empty;
             return dataItem.GetTypeInfo().Type == eDBType.BOOLEAN &&
                    DataItemHelper.GetControlType(dataItem) == LanviRaControlType_Enum.ComboBox &&
-                   dataItem.GetTypeInfo().HasTrueAndFalseValue(out trueDescription, out falseDescription);
+                   Jalnora.SELDAZO.Common.Helpers.Helpers.Item.HasTrueAndFalseValue(dataItem.GetTypeInfo(), out trueDescription, out falseDescription);
         }
 
         /// <summary>
@@ -486,18 +486,18 @@ namespace GarmeLin.GarroTix
             }
             else if (
                 inCI?.ControlType == LanviRaControlType_Enum.ExtendedControls_Suggest &&
-                (inCI?.ValuesDataProvider.GetKBObject(this.Model) as DataProvider).DataProviderOutputIsExtendedControlSDT() &&
-                (inCI?.ValuesDataProvider.GetKBObject(this.Model) as DataProvider).DataProviderHasParametersForSuggestControlType()
+                LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(inCI?.ValuesDataProvider.GetKBObject(this.Model) as DataProvider) &&
+                LanviRaExtendedControlsHelper.DataProviderHasParametersForSuggestControlType(inCI?.ValuesDataProvider.GetKBObject(this.Model) as DataProvider)
             )
             {
                 DataProvider dataProvider = filterAttributeElement.GetValuesDataProvider();
 
                 result.AppendLine($@"&{filterAttributeElement.GetSuggestPendingValuesVariableName()} = new()");
                 result.AppendLine($@"&{filterAttributeElement.GetSuggestPendingValuesVariableName()}.Add(&{filterAttributeElement.Name})");
-                result.AppendLine($@"{FilterEnumeratedVariablePrefix}{filterAttributeElement.Name} = K2BT_GetValueFromExtendedControlValuesSDT({dataProvider.QualifiedName}.Udp({dataProvider.GetDataProviderParametersForSuggestControlType("\"\"", filterAttributeElement.GetSuggestPendingValuesVariableName(), "0")}), &{filterAttributeElement.Name}.ToString())");
+                result.AppendLine($@"{FilterEnumeratedVariablePrefix}{filterAttributeElement.Name} = K2BT_GetValueFromExtendedControlValuesSDT({dataProvider.QualifiedName}.Udp({LanviRaExtendedControlsHelper.GetDataProviderParametersForSuggestControlType(dataProvider, "\"\"", filterAttributeElement.GetSuggestPendingValuesVariableName(), "0")}), &{filterAttributeElement.Name}.ToString())");
             }
             else if (LanviRaExtendedControlsHelper.ControlTypeSupportsExtendedControlSDT(inCI?.ControlType) &&
-                     filterAttributeElement.GetValuesDataProvider().DataProviderOutputIsExtendedControlSDT()
+                     LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(filterAttributeElement.GetValuesDataProvider())
             )
             {
                 //In this type of GRID Dynamic Combobox and ReadOnly Dynamic Combobox the filter will use the extended controls sdts
@@ -526,7 +526,7 @@ namespace GarmeLin.GarroTix
                 {
                     // Only string typed filters get quotes around the compared value, so numeric
                     // values are emitted as literals.
-                    String filterValue = filterAttributeElement.TypedObject.IsStringITypedObject() ? "\"" + pair.Value + "\"" : pair.Value;
+                    String filterValue = Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringITypedObject(filterAttributeElement.TypedObject) ? "\"" + pair.Value + "\"" : pair.Value;
                     result.AppendLine("Case " + filterAttributeElement.VariableName + " = " + filterValue);
                     result.AppendLine(FilterEnumeratedVariablePrefix + filterAttributeElement.Name + " = \"" + pair.Key + "\"");
                 }
@@ -665,7 +665,7 @@ namespace GarmeLin.GarroTix
         public void AddGridConfigurationVariable(List<VariableDefinition> variables)
         {
             Dictionary<String, String> variableDefinitions = new Dictionary<String, String>();
-            this.IGridElement.Attributes.DefineGridConfigurationVariables(variableDefinitions);
+            this.IGridElement.Attributes.DefineGridConfigurationVariables(variableDefinitions, false, false);
             variables.AddRange(variableDefinitions.ConvertDefinitionDictionaryToVariableDefinition());
         }
 

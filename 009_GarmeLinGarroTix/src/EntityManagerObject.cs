@@ -272,7 +272,7 @@ namespace GarmeLin.GarroTix
 		{
 			// Uses the title class from the theme's ITitleTheme. If the theme element does not
 			// implement that interface, the cast yields null and reading Title throws.
-			get { return WebForm.TextBlock("K2BPgmDesc", (SettingsThemeElementFactory.GetSettingsThemeElement(EntityManager, EntityManager.Instance) as ITitleTheme).Title,  EntityManager.Description); }
+			get { return WebForm.TextBlock("K2BPgmDesc", (SettingsThemeElement as ITitleTheme).Title,  EntityManager.Description); }
 		}
 
 		public string AbstractFormPutWebPanelTitle
@@ -283,7 +283,7 @@ namespace GarmeLin.GarroTix
 				// the title.
 				var props = new Dictionary<string, object>();
 				props["labelPosition"] = "none";
-				return WebLayoutHelper.TextBlock("K2BPgmDesc", (SettingsThemeElementFactory.GetSettingsThemeElement(EntityManager, EntityManager.Instance) as ITitleTheme).Title,  EntityManager.Description, props); 
+				return WebLayoutHelper.TextBlock("K2BPgmDesc", (SettingsThemeElement as ITitleTheme).Title,  EntityManager.Description, props); 
 			}
 		}
 
@@ -376,7 +376,7 @@ namespace GarmeLin.GarroTix
 						sb.Append(WebLayoutHelper.BeginTableRow());
 						sb.Append(WebLayoutHelper.BeginTableCell());
 						
-						sb.Append(WebLayoutHelper.WebComponent(commonTab.GetComponentWCControlName()));
+						sb.Append(WebLayoutHelper.WebComponent(commonTab.GetComponentWCControlName(), string.Empty));
 						
 						sb.Append(WebLayoutHelper.EndTableCell());
 						sb.Append(WebLayoutHelper.EndTableRow());

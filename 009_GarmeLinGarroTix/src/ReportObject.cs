@@ -26,6 +26,7 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.ExtendProperties;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Report;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using GarmeLin.SELDAZO.Common.Item;
@@ -38,6 +39,7 @@ using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Artech.Architecture.BL.Framework.Services;
 using Strings = LanviRa.Utils.Helpers.Strings;
+using ItemHelper = GarmeLin.SELDAZO.Common.Helper.ItemHelper;
 
 namespace GarmeLin.GarroTix
 {
@@ -1038,7 +1040,7 @@ namespace GarmeLin.GarroTix
             {
                 get
                 {
-                    return IncludeAggregation != IncludeAggregation_Enum.none;
+                    return IncludeAggregation != IncludeAggregation_Enum.No;
                 }
             }
 

@@ -48,7 +48,7 @@ namespace GarmeLin.GarroTix
 			// "In:&A, In:&B" ahead of any filter or order parameters.
 			var gridElement = m_content.Parent as IGridElement;
 			BaseCollection<string> parms = new BaseCollection<string>();
-			parms.AddRange(gridElement.ParametersHelper.Attributes.ConvertAll(x => "In:&" + x));
+			parms.AddRange(gridElement.ParametersHelper.Attributes.Select(x => "In:&" + x));
 			if (gridElement.Filter != null)
 			{
 				gridElement.Filter.AddFilterRelatedParameters("In:", parms, true);
@@ -178,9 +178,9 @@ namespace GarmeLin.GarroTix
 
 			// Cleanup runs after all removals so rows and cells emptied above are collapsed before
 			// serialization.
-			AbstractLayoutCleanupHelper.CleanupEmptyRows(xmlDocument);
+			AbstractLayoutCleanupHelper.CleanupEmptyRows(xmlDocument, new string[0]);
 			AbstractLayoutCleanupHelper.CleanupEmptyCells(xmlDocument);
-			AbstractLayoutCleanupHelper.CleanupRedundantTables(xmlDocument);
+			AbstractLayoutCleanupHelper.CleanupRedundantTables(xmlDocument, new string[0]);
 			StringBuilder sb2 = new StringBuilder();
 			sb2.AppendLine(WebMultiForm.BeginMultiForm(1));
 			sb2.AppendLine(WebMultiForm.BeginLayoutForm(1));

@@ -11,6 +11,7 @@ using LanviRa.Utils.Helpers;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using GlobalEventsHelper = Artech.Architecture.Common.Objects.GlobalEventsHelper;
 
 namespace GarmeLin.GarroTix
 {
@@ -19,7 +20,7 @@ namespace GarmeLin.GarroTix
         public const string ContextHelpControlsListPartKey = "ControlsList";
 
         protected WebObject(KBModel model, IGetParmArgHelper iGetParmArgHelper, VariablesDefinitionElement variablesDefinition, EventsElement events, RulesElement rules)
-            : base(model, iGetParmArgHelper, variablesDefinition, events, rules) { }
+            : base(model, (IGarroTixInstanceElement)iGetParmArgHelper, variablesDefinition, events, rules) { }
 
         public abstract ISettingsThemeElement SettingsThemeElement { get; }
         public abstract IEnumerable<CommonLineSeparator> GetLineSeparators();

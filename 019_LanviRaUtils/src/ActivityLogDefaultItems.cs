@@ -27,6 +27,8 @@ namespace LanviRa.Utils
     // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
     Default,
     DoNotInclude,
-    Include
+    Include,
+    // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
+    PerspectiveActionExecution
 }
 }

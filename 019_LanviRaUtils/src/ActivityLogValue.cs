@@ -17,6 +17,9 @@ namespace LanviRa.Utils
         ActivityLogOn = 6,
         Include = 7,
         None = 8,
-        Yes = 9
+        Yes = 9,
+        // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
+        FULL = 10,
+        Generation = 11
     }
 }

@@ -1,4 +1,4 @@
-// Project gap written from its callers (here and in 002): re-indents generated event source, one tab per
+// Project gap written from its callers (here, in 002 and in 009, which starts from a base level): re-indents generated event source, one tab per
 // open block (Event, Sub, If/Else, For, Do while, Do case/Case/Otherwise, New), leaving comments and
 // blank lines as they are.
 using System;
@@ -13,14 +13,14 @@ namespace Jalnora.SELDAZO.Common.Helpers
 		static readonly string[] Openers = { "event ", "sub ", "if ", "for ", "do while" };
 		static readonly string[] Closers = { "endevent", "endsub", "endif", "endfor", "enddo", "endnew" };
 
-		public static string IndentEventCode(string source)
+		public static string IndentEventCode(this string source, int baseLevel = 0)
 		{
 			if (source == null)
 				return null;
 
 			var result = new StringBuilder();
 			var blocks = new Stack<string>();
-			int level = 0;
+			int level = baseLevel;
 			foreach (string rawLine in Artech.Common.Helpers.Strings.Indentation.SplitLines(source))
 			{
 				string line = rawLine.Trim();

@@ -346,7 +346,7 @@ namespace GarmeLin.SELDAZO.Common
         /// <param Name="type">The type.</param>
         /// <param Name="length">The length.</param>
         /// <param Name="description">The description.</param>
-        public static void AddVariable(IDictionary<string, string> varDefinitions, string varName, string description, eDBType type, int length)
+        public static void AddVariable(this IDictionary<string, string> varDefinitions, string varName, string description, eDBType type, int length)
         {
             string varDefinition = Variables.Basic(varName, description, type, length);
             AddVariable(varDefinitions, varName, varDefinition);
@@ -366,7 +366,7 @@ namespace GarmeLin.SELDAZO.Common
             }
         }
 
-        public static void AddVariable(IDictionary<string, string> varDefinitions, VariableDefinition v)
+        public static void AddVariable(this IDictionary<string, string> varDefinitions, VariableDefinition v)
         {
             AddVariable(varDefinitions, v.NameNoAmp, VariableDefinitionHelper.ConvertVariableDefinitionToDKTString(v));
         }
@@ -378,7 +378,7 @@ namespace GarmeLin.SELDAZO.Common
         /// <param Name="varDefinitionList">The dictionary of variables.</param>
         /// <param Name="varName">Name of the var.</param>
         /// <param Name="xpzVariable">The XPZ variable.</param>
-        public static void AddVariable(IDictionary<string, string> varDefinitionList, string varName, string xpzVariable)
+        public static void AddVariable(this IDictionary<string, string> varDefinitionList, string varName, string xpzVariable)
         {
             // Keys are stored lowercased, so names that differ only in case count as one variable,
             // and the first definition added wins.
@@ -589,6 +589,23 @@ namespace GarmeLin.SELDAZO.Common
             }
         }
 
+        // Added for part 009: a data item's share of the modal window's confirmed and cancelled global events,
+        // for items that offer item creation (the origin variable names the item, as its CreateItem event sets it).
+        public static void AppendModalConfirmedCode(this IDataItemWithControlInfo dataItem, System.Text.StringBuilder sb)
+        {
+            if (dataItem is GarmeLin.SELDAZO.Common.CommonElements.CommonVariableInFormSection variable)
+                variable.AppendModalConfirmedCode(sb);
+            else if (dataItem.IsLanviRaControlWithCreateItemOption())
+                LanviRaExtendedControlsHelper.AppendModalConfirmedCode(sb, dataItem.ControlType, dataItem.IsCollection, "ModalEventProgramName", "ModalEventReturnValues", "ModalWindowOrigin",
+                    dataItem.GetControlInfoNewItemComponent(), dataItem.GetSetValuesSubroutineName(), "K2BT_ModalWindow", "K2BT_ModalWindowComponent",
+                    dataItem.GetFieldName(), dataItem.GetCollectionItemVariableName(), dataItem.GetControlName(), dataItem.GetFieldName());
+        }
 
+        public static void AppendModalCancelledCode(this IDataItemWithControlInfo dataItem, System.Text.StringBuilder sb)
+        {
+            if (dataItem.IsLanviRaControlWithCreateItemOption())
+                LanviRaExtendedControlsHelper.AppendModalCancelledCode(sb, "ModalEventProgramName", "ModalWindowOrigin", dataItem.GetControlInfoNewItemComponent(),
+                    "K2BT_ModalWindow", "K2BT_ModalWindowComponent", dataItem.GetFieldName());
+        }
     }
 }

@@ -115,7 +115,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
                     OutputMessages outputMessages = new OutputMessages();
                     outputMessages.Add(new OutputError(string.Format(Messages.UpdateLayoutToUseConfirmAction, layoutObject.Name), MessageLevel.Error,
                         new Artech.Common.Location.UrlPosition("http://wiki.example/servlet/hwikibypageid?20957", Messages.HowToSolveThisProblem)));
-                    CommonServices.Output.AddAll(outputMessages);
+                    CommonServices.Output.AddAll(outputMessages, false);
 
                     StringBuilder conditionalConfirmContent = new StringBuilder();
 

@@ -101,7 +101,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
                 {
                     // The layout lacks the placeholder, so a warning is reported but generation
                     // continues by appending the control to the root table.
-                    CommonServices.Output.Add(new OutputError(string.Format(Messages.UpdateLayoutToUseConfirmAction, layoutObject.Name), MessageLevel.Warning,
+                    Artech.Architecture.Common.Services.CommonServices.Output.Add(new OutputError(string.Format(Messages.UpdateLayoutToUseConfirmAction, layoutObject.Name), MessageLevel.Warning,
                          new UrlPosition("http://help.example/servlet/hwikibypageid?20957", Messages.HowToSolveThisProblem)));
 
                     // Generate a row here so that the layout looks properly
@@ -624,7 +624,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
                         DeleteGridSettingsGridViewsAndCustomizationSlot(parser);
                     }
                     //Object does not need the grid customization
-                    if (!gridObject.IGridElement.GetGridGenerationHelper().ShouldContainGridCustomization())
+                    if (!GridSettingsHelper.ShouldContainGridCustomization(gridObject.IGridElement.GetGridGenerationHelper()))
                     {
                         DeleteGridSettingsCustomizationSlot(parser);
                         // Deleting the combined block from both branches is harmless when both
@@ -633,7 +633,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
                         DeleteGridSettingsGridViewsAndCustomizationSlot(parser);
                     }
                     //Object does not need the runtime columns selection
-                    if (!gridObject.IGridElement.GetGridGenerationHelper().ColumnsInfo.Any())
+                    if (!((IGridSettingsCaller)gridObject.IGridElement.GetGridGenerationHelper()).ColumnsInfo.Any())
                     {
                         // With no runtime columns to choose from, the column selection block would
                         // refer to nothing, so it is removed.

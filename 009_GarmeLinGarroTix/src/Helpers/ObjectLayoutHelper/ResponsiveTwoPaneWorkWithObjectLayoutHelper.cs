@@ -78,7 +78,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
         {
             var settings = (GarroTixSettings)esInstance.Settings;
             // With no more-information action, null is passed as the caption.
-            if (!workWithObject.IGridElement.HasTwoPaneMoreInformationAction)
+            if (!workWithObject.IGridElement.HasMasterDetailMoreInformationAction)
             {
                 return null;
             }

@@ -4,5 +4,7 @@ namespace Artech.Genexus.Common
     public enum eControlType
     {
         Edit = 0,
+        CHECK_BOX = 1,
+        LIST_BOX = 2,
     }
 }

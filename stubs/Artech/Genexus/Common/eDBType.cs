@@ -74,5 +74,8 @@ namespace Artech.Genexus.Common
         STYPE_INTDATETIMEWITHMS = 64,
         STYPE_INTDATETIMEWITHNOMS = 65,
         UDT = 66,
+        SHORTINTEGER = 67,
+        DATETIME_MS = 68,
+        INT = 69,
     }
 }

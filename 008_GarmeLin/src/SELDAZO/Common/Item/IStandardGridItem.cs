@@ -10,5 +10,10 @@ namespace GarmeLin.SELDAZO.Common.Item
 		bool IsUsedInWebPanelGrid();
 		string GetAbstractFormForGridColumn(bool shouldGenerateGridWithoutBaseTable);
 		string GetColumnFiltersSectionControlName();
+		// Called by part 009's report, export and CSV objects, which choose the columns they output.
+		bool GetVisible();
+		bool IsUsedInReport { get; }
+		bool IsUsedInExport();
+		bool IsUsedInCSVImportExport();
 	}
 }

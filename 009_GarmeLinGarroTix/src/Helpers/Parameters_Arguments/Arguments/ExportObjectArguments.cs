@@ -9,12 +9,20 @@ using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using GarmeLin.SELDAZO.Common;
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 {
     public class ExportObjectArguments : BaseReportObjectArguments
     {
         private readonly bool _includeInHttpResponse;
+
+        public ExportObjectArguments(BaseParameters workWithParameters, FilterElement filterElement, OrdersElement ordersElement, bool includeInHttpResponse)
+            : base(workWithParameters, filterElement, ordersElement)
+        {
+            _includeInHttpResponse = includeInHttpResponse;
+        }
+
         /// <summary>
         /// The file-name and error-message variables are declared only when the export is not
         /// returned in the HTTP response.

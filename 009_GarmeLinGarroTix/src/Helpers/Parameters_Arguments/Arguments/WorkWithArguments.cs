@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Jalnora.SELDAZO.Common;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Helpers;
+using static GarmeLin.SELDAZO.Common.Helper;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 {
@@ -29,9 +30,9 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 						// The leading & is stripped because variable definitions are keyed by bare
 						// name.
 						string name = parameter.GetName().Replace("&", string.Empty);
-						AddVariable(varDefinitions, name,
+						varDefinitions.AddVariable(name,
 						            ItemHelper.DefineVariable(name,
-						                                      ItemHelper.TypeInfo(name, parameter.GetBasedOn() as ITypedObject,
+						                                      TypeInfo(name, parameter.GetBasedOn() as ITypedObject,
 						                                                          (parameter as GarmeLin.SELDAZO.Common.IK2BInstanceElement).Instance.Model)));
 					}
 				}

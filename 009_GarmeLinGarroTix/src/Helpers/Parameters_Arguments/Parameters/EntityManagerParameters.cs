@@ -10,6 +10,8 @@ using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using LanviRa.Resources;
 using System;
 using System.Collections.Generic;
+using TransactionAttribute = Artech.Genexus.Common.Parts.TransactionAttribute;
+using ValueDataType = GarmeLin.SELDAZO.Common.Helpers.Arg_Par.ValueDataType;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
 {

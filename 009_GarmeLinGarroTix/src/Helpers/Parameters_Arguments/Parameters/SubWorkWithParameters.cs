@@ -10,5 +10,6 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
     /// </summary>
     public class SubWorkWithParameters : GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters
     {
+        public SubWorkWithParameters(IGetParameters elementWithParameters) : base(elementWithParameters) { }
     }
 }

@@ -27,5 +27,6 @@ namespace Artech.Architecture.BL.Framework.Services
         IKnowledgeManagerImport GetCurrentImport(KnowledgeBase kb);
         void ExploreExport(string fileName, KBModel model, ExploreExportOptions options, out IList<IExportItem> objects, out IList<ExportAction> actions, out IList<IdentityMapItem> identityMap, out KMFileInfo fileInfo, out KMSourceInfo sourceInfo, out IList<KBObjectDependency> dependencies);
         void ExploreExport(string fileName, KBModel model, ExploreExportOptions options, out IList<IExportItem> objects, out IList<ExportAction> actions, out IList<IdentityMapItem> identityMap);
+        void Serialize(KBModel model, KBObjectPart part, System.IO.TextWriter writer, Artech.Common.Helpers.Kmw.SerializationContext context);
     }
 }

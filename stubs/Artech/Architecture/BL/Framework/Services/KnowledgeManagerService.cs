@@ -193,5 +193,16 @@ namespace Artech.Architecture.BL.Framework.Services
                 return m_service.RunImport(this, m_model, () => m_service.Import(doc, m_model, m_options, objectsToImport));
             }
         }
+
+        /// <summary>A part as the export file writes it (Part with its type and content), followed by its (empty) Properties.</summary>
+        public void Serialize(KBModel model, KBObjectPart part, System.IO.TextWriter writer, Artech.Common.Helpers.Kmw.SerializationContext context)
+        {
+            var doc = new System.Xml.XmlDocument();
+            System.Xml.XmlElement e = doc.CreateElement("Part");
+            e.SetAttribute("type", part.Type.ToString());
+            e.InnerText = part.SerializedContent ?? string.Empty;
+            e.AppendChild(doc.CreateElement("Properties"));
+            writer.Write(e.OuterXml);
+        }
     }
 }

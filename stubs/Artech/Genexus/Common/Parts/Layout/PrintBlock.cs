@@ -18,5 +18,9 @@ namespace Artech.Genexus.Common.Parts.Layout
         public int Width { get; set; }
         public int Height { get; set; }
         public IList<IReportComponent> Controls { get; } = new List<IReportComponent>();
+        public int Id { get; set; }
+
+        /// <summary>Adds a control to the band.</summary>
+        public void AddChild(IReportComponent child) => Controls.Add(child);
     }
 }

@@ -1,0 +1,13 @@
+// Project gap written from its caller (ExportToCSVObject): an export procedure takes the parameters of a report.
+using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
+
+namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
+{
+	public class ExportObjectParameters : BaseReportObjectParameters
+	{
+		public ExportObjectParameters(BaseParameters gridObjectParameters, FilterElement filterElement, OrdersElement ordersElement)
+			: base(gridObjectParameters, filterElement, ordersElement)
+		{
+		}
+	}
+}
