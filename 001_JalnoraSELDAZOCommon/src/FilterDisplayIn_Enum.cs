@@ -24,8 +24,6 @@ namespace Jalnora.SELDAZO.Common
 		DetailedSection,
 		Filters,
 		GridColumn,
-		Hidden,
-		// Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
-		GridHeader
+		Hidden
 	}
 }

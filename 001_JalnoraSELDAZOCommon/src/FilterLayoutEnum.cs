@@ -11,12 +11,6 @@ namespace Jalnora.SELDAZO.Common
 		Combined,
 		OnlyOffSection,
 		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
-		OnlyColumns,
-		// Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
-		None,
-		GenericSearchFieldIfNoOffSectionFilters,
-		DetailedFilter,
-		GenericSearchIfNoOffSectionAndDetailedFilter,
-		DetailedFilterInOffSection
+		OnlyColumns
 	}
 }

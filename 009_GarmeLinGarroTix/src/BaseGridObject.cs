@@ -99,7 +99,7 @@ namespace GarmeLin.GarroTix
 				sb.Append(WebLayoutHelper.BeginTable(HiddenFiltersContainerTable, ""));
 				sb.Append(WebLayoutHelper.BeginTableRow());
 				foreach (CommonFilterAttribute filterItem in from v in FilterElement.GetIItems() where
-						!v.GetVisible() && (v as CommonFilterAttribute).GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.GridHeader
+						!v.GetVisible() && (v as CommonFilterAttribute).GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.Column
 						select v as CommonFilterAttribute) {					
 					sb.Append(WebLayoutHelper.BeginTableCell());
 					sb.Append(filterItem.AbstractLayoutValue(new Dictionary<string, object>()));
@@ -167,7 +167,7 @@ namespace GarmeLin.GarroTix
 			{
 				/* Add Hidden Filters. These filters are invisible, e.g attributes from bc's */
 				foreach (CommonFilterAttribute filterItem in from v in IGridElement.Filter.GetIItems()
-						where !v.GetVisible() && (v as CommonFilterAttribute).GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.GridHeader
+						where !v.GetVisible() && (v as CommonFilterAttribute).GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.Column
 						select v as CommonFilterAttribute)
 				{					
 					sb.Append(filterItem.HtmlValue(new Dictionary<string, object>()));

@@ -221,12 +221,12 @@ namespace GarmeLin.GarroTix
                         String variableString = Variables.Basic(FilterEnumeratedVariablePrefix + faItem.Name, itemDescription, eDBType.VARCHAR, GetDomainDescriptionMaxLength(itemDomain));
                         Helper.AddVariable(varDefinitions, FilterEnumeratedVariablePrefix + faItem.Name, variableString);
                     }
-                    else if (faItem.GetItemValue() != null && faItem.GetItemDescription() != null && (faItem.GetDataSourceFrom() != ControlDataSourceFrom_Enum.LinkedTable))
+                    else if (faItem.GetItemValue() != null && faItem.GetItemDescription() != null && (faItem.GetDataSourceFrom() != ControlDataSourceFrom_Enum.DataProvider))
                     {
                         String variableString = Variables.BasedOnAttribute(FilterEnumeratedVariablePrefix + faItem.Name, faItem.GetItemDescription());
                         Helper.AddVariable(varDefinitions, FilterEnumeratedVariablePrefix + faItem.Name, variableString);
                     }
-                    else if (faItem.GetDataSourceFrom() == ControlDataSourceFrom_Enum.LinkedTable &&
+                    else if (faItem.GetDataSourceFrom() == ControlDataSourceFrom_Enum.DataProvider &&
                              LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(faItem.GetValuesDataProvider()) &&
                              LanviRaExtendedControlsHelper.ControlTypeSupportsExtendedControlSDT(faItem.GetControlInfo()?.ControlType))
                     {
@@ -246,7 +246,7 @@ namespace GarmeLin.GarroTix
                             Helper.AddVariable(varDefinitions, FilterHelper.GetDataProviderCollectionVariableName(faItem.Name), Variables.Sdt(FilterHelper.GetDataProviderCollectionVariableName(faItem.Name), "K2BT_ExtendedControlValues"));
                         }
                     }
-                    else if (faItem.GetDataSourceFrom() == ControlDataSourceFrom_Enum.LinkedTable)
+                    else if (faItem.GetDataSourceFrom() == ControlDataSourceFrom_Enum.DataProvider)
                     {
                         DataProvider dataProvider = faItem.GetValuesDataProvider();
                         SDTItem selectedDescriptionSdt = (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").
@@ -472,7 +472,7 @@ namespace GarmeLin.GarroTix
             // Looks up the description attribute with a For Each on the value attribute. The
             // control info conditions and the defined by clause narrow the navigation to the
             // intended table.
-            if ((value != null) && (description != null) && (dataSourceFrom != ControlDataSourceFrom_Enum.LinkedTable))
+            if ((value != null) && (description != null) && (dataSourceFrom != ControlDataSourceFrom_Enum.DataProvider))
             {
                 result.AppendLine();
                 result.AppendLine("For Each");
@@ -485,7 +485,7 @@ namespace GarmeLin.GarroTix
                 result.AppendLine();
             }
             else if (
-                inCI?.ControlType == LanviRaControlType_Enum.ExtendedControls_Suggest &&
+                inCI?.ControlType == LanviRaControlType_Enum.SuggestLanviRa &&
                 LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(inCI?.ValuesDataProvider.GetKBObject(this.Model) as DataProvider) &&
                 LanviRaExtendedControlsHelper.DataProviderHasParametersForSuggestControlType(inCI?.ValuesDataProvider.GetKBObject(this.Model) as DataProvider)
             )
@@ -508,7 +508,7 @@ namespace GarmeLin.GarroTix
                 result.AppendLine();
                 result.AppendLine($@"{FilterEnumeratedVariablePrefix}{filterAttributeElement.Name} = K2BT_GetValueFromExtendedControlValuesSDT({dataProvider.QualifiedName}.Udp({dataProviderParameters}), &{filterAttributeElement.Name}.ToString())");
             }
-            else if (filterAttributeElement.GetDataSourceFrom() == ControlDataSourceFrom_Enum.LinkedTable)
+            else if (filterAttributeElement.GetDataSourceFrom() == ControlDataSourceFrom_Enum.DataProvider)
             {
                 result.AppendLine();
                 result.AppendLine(String.Format("For &{0} in {1}.Udp({2})", filterAttributeElement.GetDataProviderItemVariableName(), filterAttributeElement.GetValuesDataProvider().QualifiedName, filterAttributeElement.GetDataProviderParameters()));

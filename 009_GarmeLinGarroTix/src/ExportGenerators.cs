@@ -96,7 +96,7 @@ namespace GarmeLin.GarroTix
             var kbModel = iGridElement.Form.Model;
             switch (exportAction)
             {
-                case ReportTypes.ExportWorkWith:
+                case ReportTypes.Export:
                     return new ReportGeneratorDefinition(GarroTixObject.ExportWorkWith, "Export", iGridElement.GeneratedExportObjectName,
                                                          new ExportToExcel(iGridElement, new ExportToExcelObject(iGridElement), kbModel),
                                                          GlobalSettings.GetExportStandardAction(kbModel), iGridElement.Modes.ExportCondition);

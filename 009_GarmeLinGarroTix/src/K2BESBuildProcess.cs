@@ -550,7 +550,7 @@ namespace GarmeLin.GarroTix
                         CommonServices.Output.AddText(Artech.Packages.Patterns.Resources.Messages.FormatSavingObject(kbObject.GetFullName()));
                     }
                     CommonServices.Output.AddLine(Artech.Packages.Patterns.Resources.Messages.SaveFailed);
-                    CommonServices.Output.AddAll(ex.Output);
+                    CommonServices.Output.AddAll(ex.Messages, false);
                 }
             }
             catch (Exception ex)

@@ -212,9 +212,9 @@ namespace GarmeLin.GarroTix
                 }
                 else if (filter.IsCollection || filter.GetFilterType() == FilterType.MultipleSelection)
                 {
-                    filter.GenerateReportMultipleFilterVariableInicializationCode(result);
-                    conditions.Add("&" + filter.GetMultipleFilterSelectedItemsCollectionVariableName() + ".Count > 0");
-                    filter.GenerateReportMultipleFilterVariableValueToShowCode(result);
+                    ExportSpreadSheet.GenerateReportMultipleFilterVariableInicializationCode(result, filter);
+                    conditions.Add("&" + filter.MultipleFilterSelectedItemsCollectionVariable + ".Count > 0");
+                    ExportSpreadSheet.GenerateReportMultipleFilterVariableValueToShowCode(result, filter);
                 }
                 else if (filter.GetFilterType() == FilterType.DateRange || filter.GetFilterType() == FilterType.NumericRange)
                 {
@@ -274,7 +274,7 @@ namespace GarmeLin.GarroTix
         {
             result.AppendLine();
 
-            IFilterElement filterContext = GridElement?.Filter;
+            FilterElement filterContext = GridElement?.Filter;
 
             if (filterContext != null)
             {
@@ -781,8 +781,8 @@ namespace GarmeLin.GarroTix
                     else
                     {
                         Artech.Genexus.Common.Objects.Attribute genexusAttribute = (gridColumn as AttributeElement).Attribute;
-                        isBooleanCheckBox = IsBooleanCheckBox(gridColumn as AttributeElement);
-                        isBooleanComboBox = IsBooleanComboBox(gridColumn as AttributeElement, out trueDescription, out falseDescription);
+                        isBooleanCheckBox = IsBooleanCheckBox(gridColumn);
+                        isBooleanComboBox = IsBooleanComboBox(gridColumn, out trueDescription, out falseDescription);
                         basedOn = genexusAttribute.DomainBasedOn;
                         sourceFieldName = "att:" + genexusAttribute.Name;
                         if (IsEnumerated(genexusAttribute) || isBooleanCheckBox || isBooleanComboBox)

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using GlobalEventsHelper = Artech.Architecture.Common.Objects.GlobalEventsHelper;
+using LanviRaControlType_Enum = Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum;
 
 namespace GarmeLin.GarroTix
 {
@@ -45,8 +46,8 @@ namespace GarmeLin.GarroTix
             // another item from being declared twice.
             m_variableDefinitions.AddIfNotExists(
                 GetDataItemWithControlInfo()
-                        .Where(di => di.ControlType == CtrlType.ToolsVersion.ComboColored || di.ControlType == CtrlType.ToolsVersion.ComboWithSearch ||
-                                    di.ControlType == CtrlType.ToolsVersion.Error || di.ControlType == CtrlType.ToolsVersion.Mapview)
+                        .Where(di => di.ControlType == LanviRaControlType_Enum.ComboColored || di.ControlType == LanviRaControlType_Enum.ComboWithSearch ||
+                                    di.ControlType == LanviRaControlType_Enum.Error || di.ControlType == LanviRaControlType_Enum.Mapview)
                         .SelectMany(i => LanviRaExtendedControlsHelper.GetExtendedControlValuesVariableDefinitions(_model, i.GetControlInfo(),
                                                                                                                      i.GetK2BDynamicComboValueVariableName(), i.GetK2BDynamicComboValuesVariableName(), i.GetK2BDynamicComboCategoryValueVariableName(), i.GetK2BDynamicComboSourceDataProviderItemVariableName(),
                                                                                                                      i.GetDomainElementVariableName(), i.GetDataSourceFrom(), i.GetControlInfoItemCategory(), i.GetEnumeratedBasedOnDomain(), i.GetValuesDataProvider(),

@@ -941,7 +941,7 @@ namespace Jalnora.SELDAZO.Common.Report
 		{
 			sb.AppendLine("If &" + FilterHelper.MultipleFilterSelectedItemsCollectionVariable(filterAttribute.Name) + ".Count > 0");
 		}
-		public void GenerateReportMultipleFilterVariableValueToShowCode(StringBuilder sb, IFilterAttribute f)
+		public static void GenerateReportMultipleFilterVariableValueToShowCode(StringBuilder sb, IFilterAttribute f)
 		{
 			string arrayVariable;
 			DataProvider dataProvider;
@@ -985,7 +985,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			sb.AppendLine("EndFor");
 		}
 
-		private void GenerateReportMultipleFilterVariableValueToShowStaticCode(StringBuilder sb, IFilterAttribute filterAttribute)
+		private static void GenerateReportMultipleFilterVariableValueToShowStaticCode(StringBuilder sb, IFilterAttribute filterAttribute)
 		{
 			if (FilterHelper.HasEnumDefinedInControlInfoNode(filterAttribute))
 			{
@@ -1011,7 +1011,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			GenerateConcatMultipleFilterVariableValueToShowCode(sb, "&" + filterAttribute.Name + ".EnumerationDescription()", filterAttribute);
 		}
 
-		private void GenerateReportMultipleFilterVariableValueToShowDynamicCode(StringBuilder sb, IFilterAttribute filterAttribute)
+		private static void GenerateReportMultipleFilterVariableValueToShowDynamicCode(StringBuilder sb, IFilterAttribute filterAttribute)
 		{
 			string value;
 			string expression;

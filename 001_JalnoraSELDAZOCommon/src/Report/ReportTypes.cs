@@ -12,8 +12,6 @@ namespace Jalnora.SELDAZO.Common.Report
 		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 		Excel,
 		SpreadSheet,
-		XLS,
-		// Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
-		ExportWorkWith
+		XLS
 	}
 }

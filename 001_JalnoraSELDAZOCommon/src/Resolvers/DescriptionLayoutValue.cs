@@ -8,7 +8,5 @@ namespace Jalnora.SELDAZO.Common.Resolvers
 	/// </summary>
 	public enum DescriptionLayoutValue { Left, Top,
 		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
-		Simple, Tabular,
-		// Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
-		BOTTOM, Block, Column, AboveControl, Vertical }
+		Simple, Tabular }
 }

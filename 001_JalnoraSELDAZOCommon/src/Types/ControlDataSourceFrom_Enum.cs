@@ -14,8 +14,6 @@ namespace Jalnora.SELDAZO.Common.Types
         DefinedInForm = 402,
         DefinedInGeneratedCode = 403,
         // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
-        StaticValues = 404,
-        // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
-        LinkedTable = 405
+        StaticValues = 404
     }
 }

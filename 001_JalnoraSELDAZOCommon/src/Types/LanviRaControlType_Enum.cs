@@ -132,7 +132,13 @@ namespace Jalnora.SELDAZO.Common.Types
         [Description("Dynamic Radio Button")]
         DynamicRadioButton = 445,
         // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
-        [Description("ExtendedControls_Suggest")]
-        ExtendedControls_Suggest = 446
+        [Description("ComboColored")]
+        ComboColored = 446,
+        [Description("ComboWithSearch")]
+        ComboWithSearch = 447,
+        [Description("Error")]
+        Error = 448,
+        [Description("Mapview")]
+        Mapview = 449
     }
 }

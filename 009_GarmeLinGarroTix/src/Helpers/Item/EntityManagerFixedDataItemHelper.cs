@@ -37,7 +37,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
 			// Only under the "Previous versions compatible" web form default does a bottom-placed
 			// description get the _Block variant class.
 			bool applyColumnFix = ((item as IK2BInstanceElement).Instance as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
-			if ((item is IElementRelativePositionItem) && (item as IElementRelativePositionItem).DescriptionLayout() == DescriptionLayoutValue.BOTTOM && applyColumnFix)
+			if ((item is IElementRelativePositionItem) && (item as IElementRelativePositionItem).DescriptionLayout() == DescriptionLayoutValue.Top && applyColumnFix)
 			{
 				// The suffix is appended to the configured class, e.g. FixedDescription becomes
 				// FixedDescription_Block.

@@ -57,7 +57,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
             // its description layout is Column. In this bottom helper that is the whole test, so
             // WebFormDefaults is not consulted. For example, a configured class "Desc" becomes
             // "Desc_Block".
-            if ( (item is IElementRelativePositionItem )&&( (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Column ) )
+            if ( (item is IElementRelativePositionItem )&&( (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top ) )
             {
                // The suffix is appended to whatever the theme setting holds, so the setting should
                // be the base class name without the suffix.

@@ -62,7 +62,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
             // The "_Block" suffix requires all of a relative-position item, the Column layout and
             // the legacy-compatible defaults. For example, with the setting "LeftDesc" and all
             // three true, the result is "LeftDesc_Block".
-            if ((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Column) &&
+            if ((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top) &&
                 webFormDefaults1)
             {
                 return ((item as IK2BInstanceElement).GetInstance<GarroTixInstance>()).Settings.Theme.SubWorkWith.AttributesSectionLeftDescription + "_Block";

@@ -62,7 +62,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
             // The suffix is added only when the item is positional, laid out in Column, and the
             // defaults are "Previous versions compatible". For example, the setting "RightDesc"
             // becomes "RightDesc_Block" in that case and stays "RightDesc" otherwise.
-            if ((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Column) &&
+            if ((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top) &&
                 webFormDefaults1)
             {
                 return ((item as IK2BInstanceElement).GetInstance<GarroTixInstance>()).Settings.Theme.SubWorkWith.AttributesSectionRightDescription + "_Block";

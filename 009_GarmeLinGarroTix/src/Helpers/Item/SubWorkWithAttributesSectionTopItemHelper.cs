@@ -63,7 +63,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
             // the Column layout, and the "Previous versions compatible" defaults. Unlike the
             // bottom helper, forms with any other defaults keep the plain class even in column
             // layout. For example, "Desc" becomes "Desc_Block" only in that combined case.
-            if ((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Column) &&
+            if ((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top) &&
                 webFormDefaults1)
             {
                 return ((item as IK2BInstanceElement).GetInstance<GarroTixInstance>()).Settings.Theme.SubWorkWith.AttributesSectionTopDescription + "_Block";

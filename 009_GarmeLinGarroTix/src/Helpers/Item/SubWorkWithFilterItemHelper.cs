@@ -61,7 +61,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
 			// Items that do not implement IElementRelativePositionItem always get the plain class.
 			// The type test runs first, so DescriptionLayout is called only on items that support
 			// it.
-			if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == DescriptionLayoutValue.Block && compatibilityMode)
+			if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == DescriptionLayoutValue.Top && compatibilityMode)
 			{
 				return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.SubWorkWith.FilterAttributeDescription + "_Block";
 			}

@@ -56,7 +56,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
 			// The item must implement IK2BInstanceElement, and its Instance must be a
 			// GarroTixInstance, or this line throws.
 			bool compatibilityMode = ((item as IK2BInstanceElement).Instance as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
-			if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == DescriptionLayoutValue.Block && compatibilityMode)
+			if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == DescriptionLayoutValue.Top && compatibilityMode)
 			{
 				return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.SubWorkWith.AttributeInGrid + "_Block";
 			}

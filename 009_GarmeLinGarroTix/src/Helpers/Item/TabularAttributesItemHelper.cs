@@ -48,7 +48,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
             // The "_Block" suffix applies only when all three hold: the item supports relative
             // positioning, its description layout is Block and the flag above is true. Example: a
             // base class "Desc" becomes "Desc_Block".
-            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Block && newWebPanel)
+            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top && newWebPanel)
             {
                 return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.General.TabularAttributeDescription + "_Block";
             }

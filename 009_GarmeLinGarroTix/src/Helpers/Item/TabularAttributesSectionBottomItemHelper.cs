@@ -44,7 +44,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
 			// case-sensitive match). The item must carry a relative position. Its description must
 			// sit above the control. Items of any other kind fall through to the plain class. The
 			// direct cast throws if the item's instance is not a GarroTixInstance.
-			if (((GarroTixInstance)((IK2BInstanceElement)item).Instance).WebFormDefaults == "Previous versions compatible" && item is IElementRelativePositionItem && ((IElementRelativePositionItem)item).DescriptionLayout() == DescriptionLayoutValue.AboveControl)
+			if (((GarroTixInstance)((IK2BInstanceElement)item).Instance).WebFormDefaults == "Previous versions compatible" && item is IElementRelativePositionItem && ((IElementRelativePositionItem)item).DescriptionLayout() == DescriptionLayoutValue.Top)
 			{
 				// The block variant appends "_Block" to the configured name. For example,
 				// "AttributesBottomDesc" becomes "AttributesBottomDesc_Block", so the theme must

@@ -38,7 +38,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
 			// The block form is returned only when the forms are "Previous versions compatible"
 			// (an exact, case-sensitive match), the item has a relative position, and its label
 			// sits above the control. In every other case the plain class is returned.
-			if (((GarroTixInstance)((IK2BInstanceElement)item).Instance).WebFormDefaults == "Previous versions compatible" && item is IElementRelativePositionItem && ((IElementRelativePositionItem)item).DescriptionLayout() == DescriptionLayoutValue.AboveControl)
+			if (((GarroTixInstance)((IK2BInstanceElement)item).Instance).WebFormDefaults == "Previous versions compatible" && item is IElementRelativePositionItem && ((IElementRelativePositionItem)item).DescriptionLayout() == DescriptionLayoutValue.Top)
 			{
 				// For example, "AttrLeftDesc" becomes "AttrLeftDesc_Block". The theme must define
 				// that suffixed name as well.

@@ -39,7 +39,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
 			// "Previous versions compatible", the item implements IElementRelativePositionItem,
 			// and its description layout is AboveControl. If the instance is not a
 			// GarroTixInstance, the cast throws.
-			if (((GarroTixInstance)((IK2BInstanceElement)item).Instance).WebFormDefaults == "Previous versions compatible" && item is IElementRelativePositionItem && ((IElementRelativePositionItem)item).DescriptionLayout() == DescriptionLayoutValue.AboveControl)
+			if (((GarroTixInstance)((IK2BInstanceElement)item).Instance).WebFormDefaults == "Previous versions compatible" && item is IElementRelativePositionItem && ((IElementRelativePositionItem)item).DescriptionLayout() == DescriptionLayoutValue.Top)
 			{
 				// For example, a setting of "AttrRightDesc" produces "AttrRightDesc_Block".
 				return ((IK2BInstanceElement)item).GetInstance<GarroTixInstance>().Settings.Theme.General.AttributesSectionRightDescription + "_" + "Block";

@@ -38,7 +38,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
 			// defaults must equal "Previous versions compatible" exactly, ordinal and
 			// case-sensitive. The item must implement IElementRelativePositionItem. Its
 			// description layout must be AboveControl.
-			if (((GarroTixInstance)((IK2BInstanceElement)item).Instance).WebFormDefaults == "Previous versions compatible" && item is IElementRelativePositionItem && ((IElementRelativePositionItem)item).DescriptionLayout() == DescriptionLayoutValue.AboveControl)
+			if (((GarroTixInstance)((IK2BInstanceElement)item).Instance).WebFormDefaults == "Previous versions compatible" && item is IElementRelativePositionItem && ((IElementRelativePositionItem)item).DescriptionLayout() == DescriptionLayoutValue.Top)
 			{
 				// For example, a configured "AttrTopDesc" yields "AttrTopDesc_Block". The theme
 				// has to define both class names.

@@ -43,7 +43,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
 
             // "_Block" is added only for relative-position items with Block description layout
             // while the flag holds; otherwise the base class is returned unchanged.
-            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Block && newWebPanel)
+            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top && newWebPanel)
             {
                 return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.WorkWith.AttributesSectionBottomDescription + "_Block";
             }

@@ -42,7 +42,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
          bool isLegacyGeneration = (((item as IK2BInstanceElement).Instance) as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
          // Only a vertical description layout in legacy mode gets the block variant; horizontal
          // layout or modern generation returns the plain class.
-         if (((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Vertical)) && isLegacyGeneration)
+         if (((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top)) && isLegacyGeneration)
          {
             // For example, a Left description class "X" becomes "X_Block".
             return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.WorkWith.AttributesSectionLeftDescription + "_Block";

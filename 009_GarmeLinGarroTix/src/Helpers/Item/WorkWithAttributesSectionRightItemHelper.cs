@@ -40,7 +40,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
          bool isLegacyGeneration = (((item as IK2BInstanceElement).Instance) as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
          // Appends "_Block" only for a vertical description layout under legacy generation, e.g.
          // "X" becomes "X_Block".
-         if (((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Vertical)) && isLegacyGeneration)
+         if (((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top)) && isLegacyGeneration)
          {
             return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.WorkWith.AttributesSectionRightDescription + "_Block";
          }

@@ -44,7 +44,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
          // The "_Block" suffix applies only when both hold: the item has a relative position with
          // a vertical description layout, and the instance is in legacy mode. Either alone keeps
          // the plain class.
-         if (((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Vertical)) && isLegacyGeneration)
+         if (((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top)) && isLegacyGeneration)
          {
             // For example, a description class "X" becomes "X_Block".
             return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.WorkWith.AttributesSectionTopDescription + "_Block";

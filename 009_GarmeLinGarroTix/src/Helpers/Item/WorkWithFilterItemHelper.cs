@@ -46,7 +46,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
 
             // Stacked filter labels get the "_Block" variant; every other case falls through to
             // the plain filter description class.
-            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Block && newWebPanel)
+            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top && newWebPanel)
             {
                 // This file reads the instance through Instance with a cast, whereas the other
                 // members use GetInstance; both must resolve to the same GarroTixInstance

@@ -44,7 +44,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
 
             // Appends "_Block" to the bottom description class only for relative-position items
             // laid out as Block and when the flag is set, so stacked labels can be styled apart.
-            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Block && newWebPanel)
+            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top && newWebPanel)
             {
                 return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.WorkWith.FixedDataBottomDescription + "_Block";
             }

@@ -40,7 +40,7 @@ namespace GarmeLin.GarroTix.Helpers.Item
          // The item must be an IK2BInstanceElement on a GarroTixInstance.
          bool isLegacyGeneration = (((item as IK2BInstanceElement).Instance) as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
          // Legacy mode with a vertical layout yields AttributeInGrid plus "_Block".
-         if (((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Vertical)) && isLegacyGeneration)
+         if (((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top)) && isLegacyGeneration)
          {
             return (item as IK2BInstanceElement).GetInstance<GarroTixInstance>().Settings.Theme.WorkWith.AttributeInGrid + "_Block";
          }

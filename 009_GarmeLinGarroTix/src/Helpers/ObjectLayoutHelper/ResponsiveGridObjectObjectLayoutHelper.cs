@@ -237,18 +237,18 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
         {
             string detailedFilterRegionName = null;
             FilterElement filter = baseGridObject.IGridElement.Filter;
-            FilterLayoutEnum filterLayoutEnum = filter != null ? filter.GetFiltersLayout() : FilterLayoutEnum.None;
+            FilterLayoutEnum filterLayoutEnum = filter != null ? filter.GetFiltersLayout() : FilterLayoutEnum.NoFilters;
 
             switch (filterLayoutEnum)
             {
-                case FilterLayoutEnum.None:
+                case FilterLayoutEnum.NoFilters:
                     // With no filter the global container and both detailed sections are removed
                     // outright, rather than deleting each layout variant one by one.
                     XmlHelpers.RemoveNode(xmlDocumentForm, "//table[@controlName=\"FilterGlobalContainer\"]");
                     XmlHelpers.RemoveNode(xmlDocumentForm, "//section[@controlName='DetailedFiltersContainer_OnlyDetailed']");
                     XmlHelpers.RemoveNode(xmlDocumentForm, "//section[@controlName='DetailedFiltersContainer_Combined']");
                     break;
-                case FilterLayoutEnum.GenericSearchFieldIfNoOffSectionFilters:
+                case FilterLayoutEnum.OnlyGeneric:
                     // Each case keeps exactly one filter layout variant from the template and
                     // deletes the others, so that a single filter area remains in the form.
                     DeleteOnlyDetailedLayout(xmlDocumentForm);
@@ -256,13 +256,13 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
                     DeleteOnlyOffSectionFiltersLayout(xmlDocumentForm);
                     UpdateGenericFilterInviteMessage(baseGridObject, xmlDocumentForm);
                     break;
-                case FilterLayoutEnum.DetailedFilter:
+                case FilterLayoutEnum.OnlyDetailed:
                     DeleteOnlyGenericLayout(xmlDocumentForm);
                     DeleteCombinedFiltersLayout(xmlDocumentForm);
                     DeleteOnlyOffSectionFiltersLayout(xmlDocumentForm);
                     detailedFilterRegionName = "FiltersContainer_OnlyDetailed";
                     break;
-                case FilterLayoutEnum.GenericSearchIfNoOffSectionAndDetailedFilter:
+                case FilterLayoutEnum.Combined:
                     DeleteOnlyDetailedLayout(xmlDocumentForm);
                     DeleteOnlyGenericLayout(xmlDocumentForm);
                     DeleteOnlyOffSectionFiltersLayout(xmlDocumentForm);
@@ -271,7 +271,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
                     break;
                 // Filters shown in an off-section keep only the off-section layout; no region name
                 // is set, so no detailed content is written here.
-                case FilterLayoutEnum.DetailedFilterInOffSection:
+                case FilterLayoutEnum.OnlyColumns:
                     DeleteCombinedFiltersLayout(xmlDocumentForm);
                     DeleteOnlyDetailedLayout(xmlDocumentForm);
                     DeleteOnlyGenericLayout(xmlDocumentForm);
@@ -280,7 +280,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 
             // For None the filter may be null, so every filter call below is guarded by this
             // check.
-            if (filterLayoutEnum != FilterLayoutEnum.None)
+            if (filterLayoutEnum != FilterLayoutEnum.NoFilters)
             {
                 // A layout with a summary keeps its textblock unless tags are requested; tags
                 // replace the textblock with a user control, and the plain summary leaves it
@@ -704,27 +704,27 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 
             // Each case deletes the event slots of the filter variants whose form regions were
             // removed for the same layout value.
-            switch (filter != null ? filter.GetFiltersLayout() : FilterLayoutEnum.None)
+            switch (filter != null ? filter.GetFiltersLayout() : FilterLayoutEnum.NoFilters)
             {
-                case FilterLayoutEnum.None:
+                case FilterLayoutEnum.NoFilters:
                     DeleteGlobalFilterSlot(parser);
                     DeleteGenericFilterSlot(parser);
                     DeleteDetailedFilterSlot(parser);
                     DeleteCombinedFilterSlot(parser);
                     break;
-                case FilterLayoutEnum.GenericSearchFieldIfNoOffSectionFilters:
+                case FilterLayoutEnum.OnlyGeneric:
                     DeleteDetailedFilterSlot(parser);
                     DeleteCombinedFilterSlot(parser);
                     break;
-                case FilterLayoutEnum.DetailedFilter:
+                case FilterLayoutEnum.OnlyDetailed:
                     DeleteGenericFilterSlot(parser);
                     DeleteCombinedFilterSlot(parser);
                     break;
-                case FilterLayoutEnum.GenericSearchIfNoOffSectionAndDetailedFilter:
+                case FilterLayoutEnum.Combined:
                     DeleteGenericFilterSlot(parser);
                     DeleteDetailedFilterSlot(parser);
                     break;
-                case FilterLayoutEnum.DetailedFilterInOffSection:
+                case FilterLayoutEnum.OnlyColumns:
                     DeleteCombinedFilterSlot(parser);
                     DeleteDetailedFilterSlot(parser);
                     DeleteGenericFilterSlot(parser);
@@ -773,11 +773,11 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
             {
                 BaseGridObject gridObject = iReplaceOLObject as BaseGridObject;
 
-                FilterLayoutEnum filterLayoutEnum = gridObject.IGridElement.Filter != null ? gridObject.IGridElement.Filter.GetFiltersLayout() : FilterLayoutEnum.None;
+                FilterLayoutEnum filterLayoutEnum = gridObject.IGridElement.Filter != null ? gridObject.IGridElement.Filter.GetFiltersLayout() : FilterLayoutEnum.NoFilters;
 
                 // The generic search variable is used only by layouts that show the generic search
                 // field, so it is dropped for None and for detailed-only filters.
-                if (filterLayoutEnum == FilterLayoutEnum.None || filterLayoutEnum == FilterLayoutEnum.DetailedFilter)
+                if (filterLayoutEnum == FilterLayoutEnum.NoFilters || filterLayoutEnum == FilterLayoutEnum.OnlyDetailed)
                     dicVariables.Remove("LanviRaGenericSearchField");
             }
         }

@@ -237,5 +237,8 @@ namespace Artech.Architecture.Common.Objects
             KBObject found = model.Objects.GetAll(type).FirstOrDefault(o => o.Module == module && string.Equals(o.Name, name, StringComparison.OrdinalIgnoreCase));
             return found ?? Get(model, type, new QualifiedName(name));
         }
+
+        /// <summary>Marks set on the object while tools work on it (not saved).</summary>
+        public KBObjectFlags Flags { get; } = new KBObjectFlags();
     }
 }

@@ -18,5 +18,8 @@ namespace Artech.Genexus.Common.Entities
         public string Name { get; set; }
         public PropertiesObject Properties => this;
         public override string ToString() => Name;
+
+        /// <summary>The generator's kind, by number.</summary>
+        public int Generator { get; set; }
     }
 }

@@ -21,5 +21,8 @@ namespace Artech.Genexus.Common.Entities
 
         /// <summary>Where the web objects are generated: the property of that name, else the model target path's "web" folder.</summary>
         public string WebTargetFullPath => Model.GetPropertyValue(WebTargetPathProperty) as string ?? (Model.TargetPath == null ? null : System.IO.Path.Combine(Model.TargetPath, "web"));
+
+        /// <summary>The model's generator: the first of its generators part (null when it has none).</summary>
+        public GxGenerator Generator => Model.Parts.Get<Artech.Genexus.Common.ModelParts.GeneratorsPart>()?.Generators.FirstOrDefault();
     }
 }

@@ -25,5 +25,19 @@ namespace Artech.Architecture.UI.Framework.Services
             }
             m_uiThread.BeginInvoke(method);
         }
+
+        private readonly System.Collections.Generic.Dictionary<Guid, string> m_feedbackDialogs = new System.Collections.Generic.Dictionary<Guid, string>();
+
+        /// <summary>The feedback dialogs open, by id, with their messages.</summary>
+        public System.Collections.Generic.IReadOnlyDictionary<Guid, string> FeedbackDialogs => m_feedbackDialogs;
+
+        public Guid StartFeedbackDialog(string message)
+        {
+            Guid id = Guid.NewGuid();
+            m_feedbackDialogs[id] = message;
+            return id;
+        }
+
+        public void EndFeedbackDialog(Guid dialogId) => m_feedbackDialogs.Remove(dialogId);
     }
 }

@@ -11,5 +11,10 @@ namespace Artech.Architecture.UI.Framework.Services
         void BeginInvoke(Delegate method);
 
         IWin32Window MainWindow { get; }
+
+        /// <summary>Opens a feedback dialog showing the message while work runs; its id closes it.</summary>
+        Guid StartFeedbackDialog(string message);
+
+        void EndFeedbackDialog(Guid dialogId);
     }
 }
