@@ -161,7 +161,7 @@ namespace GarmeLin.GarroTix
 
             if (this.GridElement.Attributes != null)
             {
-                this.GridElement.Attributes.DefineVariablesInGridView(varDefinitions);
+                this.GridElement.Attributes.DefineVariablesInGridView(varDefinitions, false, false);
             }
             if (this.GridElement.Filter != null)
             {
@@ -169,7 +169,7 @@ namespace GarmeLin.GarroTix
             }
             if (this.GridElement.Orders != null)
             {
-                this.GridElement.Orders.DefineVariables(varDefinitions);
+                this.GridElement.Orders.DefineVariables(varDefinitions, false, false);
             }
             if (this.GridElement.RelatedFixedData != null)
             {
@@ -221,12 +221,12 @@ namespace GarmeLin.GarroTix
                         String variableString = Variables.Basic(FilterEnumeratedVariablePrefix + faItem.Name, itemDescription, eDBType.VARCHAR, GetDomainDescriptionMaxLength(itemDomain));
                         Helper.AddVariable(varDefinitions, FilterEnumeratedVariablePrefix + faItem.Name, variableString);
                     }
-                    else if (faItem.GetItemValue() != null && faItem.GetItemDescription() != null && (faItem.GetDataSourceFrom() != ControlDataSourceFrom_Enum.LinkedTable))
+                    else if (faItem.GetItemValue() != null && faItem.GetItemDescription() != null && (faItem.GetDataSourceFrom() != ControlDataSourceFrom_Enum.DataProvider))
                     {
                         String variableString = Variables.BasedOnAttribute(FilterEnumeratedVariablePrefix + faItem.Name, faItem.GetItemDescription());
                         Helper.AddVariable(varDefinitions, FilterEnumeratedVariablePrefix + faItem.Name, variableString);
                     }
-                    else if (faItem.GetDataSourceFrom() == ControlDataSourceFrom_Enum.LinkedTable &&
+                    else if (faItem.GetDataSourceFrom() == ControlDataSourceFrom_Enum.DataProvider &&
                              LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(faItem.GetValuesDataProvider()) &&
                              LanviRaExtendedControlsHelper.ControlTypeSupportsExtendedControlSDT(faItem.GetControlInfo()?.ControlType))
                     {
@@ -246,7 +246,7 @@ namespace GarmeLin.GarroTix
                             Helper.AddVariable(varDefinitions, FilterHelper.GetDataProviderCollectionVariableName(faItem.Name), Variables.Sdt(FilterHelper.GetDataProviderCollectionVariableName(faItem.Name), "K2BT_ExtendedControlValues"));
                         }
                     }
-                    else if (faItem.GetDataSourceFrom() == ControlDataSourceFrom_Enum.LinkedTable)
+                    else if (faItem.GetDataSourceFrom() == ControlDataSourceFrom_Enum.DataProvider)
                     {
                         DataProvider dataProvider = faItem.GetValuesDataProvider();
                         SDTItem selectedDescriptionSdt = (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").
@@ -271,7 +271,7 @@ namespace GarmeLin.GarroTix
             DefineSpecificVariableSecondsChilds(varDefinitions);//Childs can contain more related variables to be defined
 
             // Aggregate variables are defined last.
-            this.GridGenerationHelper.DefineAggregateVariables(varDefinitions);
+            this.GridGenerationHelper.DefineAggregateVariables(varDefinitions, false);
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace GarmeLin.GarroTix
         public static int GetDomainDescriptionMaxLength(Domain d)
         {
             int maxLengthEnumDescVal = 0;
-            EnumValue[] enumValues = ((EnumValues)d.GetPropertyValue("IDEnumDefinedValues")).Values;
+            EnumValue[] enumValues = ((EnumValues)d.GetPropertyValue("IDEnumDefinedValues")).Values.ToArray();
             foreach (EnumValue enumVal in enumValues)
             {
                 if ((enumVal.Description != null) && (maxLengthEnumDescVal < enumVal.Description.Length))
@@ -341,7 +341,7 @@ namespace GarmeLin.GarroTix
                    filterAttributeElement.TypedObject.Type == eDBType.BOOLEAN &&
                    filterAttributeElement.GetControlType() == LanviRaControlType_Enum.ComboBox &&
                   !filterAttributeElement.FilterHasControlInfoValues() &&
-                   filterAttributeElement.TypedObject.HasTrueAndFalseValue(out trueDescription, out falseDescription);
+                   Jalnora.SELDAZO.Common.Helpers.Helpers.Item.HasTrueAndFalseValue(filterAttributeElement.TypedObject, out trueDescription, out falseDescription);
         }
 
         protected Boolean IsBooleanCheckBox(Jalnora.SELDAZO.Common.Report.IDataItem dataItem)
@@ -360,7 +360,7 @@ namespace GarmeLin.GarroTix
             falseDescription = String.Empty;
             return dataItem.GetTypeInfo().Type == eDBType.BOOLEAN &&
                    DataItemHelper.GetControlType(dataItem) == LanviRaControlType_Enum.ComboBox &&
-                   dataItem.GetTypeInfo().HasTrueAndFalseValue(out trueDescription, out falseDescription);
+                   Jalnora.SELDAZO.Common.Helpers.Helpers.Item.HasTrueAndFalseValue(dataItem.GetTypeInfo(), out trueDescription, out falseDescription);
         }
 
         /// <summary>
@@ -472,7 +472,7 @@ namespace GarmeLin.GarroTix
             // Looks up the description attribute with a For Each on the value attribute. The
             // control info conditions and the defined by clause narrow the navigation to the
             // intended table.
-            if ((value != null) && (description != null) && (dataSourceFrom != ControlDataSourceFrom_Enum.LinkedTable))
+            if ((value != null) && (description != null) && (dataSourceFrom != ControlDataSourceFrom_Enum.DataProvider))
             {
                 result.AppendLine();
                 result.AppendLine("For Each");
@@ -485,19 +485,19 @@ namespace GarmeLin.GarroTix
                 result.AppendLine();
             }
             else if (
-                inCI?.ControlType == LanviRaControlType_Enum.ExtendedControls_Suggest &&
-                (inCI?.ValuesDataProvider.GetKBObject(this.Model) as DataProvider).DataProviderOutputIsExtendedControlSDT() &&
-                (inCI?.ValuesDataProvider.GetKBObject(this.Model) as DataProvider).DataProviderHasParametersForSuggestControlType()
+                inCI?.ControlType == LanviRaControlType_Enum.SuggestLanviRa &&
+                LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(inCI?.ValuesDataProvider.GetKBObject(this.Model) as DataProvider) &&
+                LanviRaExtendedControlsHelper.DataProviderHasParametersForSuggestControlType(inCI?.ValuesDataProvider.GetKBObject(this.Model) as DataProvider)
             )
             {
                 DataProvider dataProvider = filterAttributeElement.GetValuesDataProvider();
 
                 result.AppendLine($@"&{filterAttributeElement.GetSuggestPendingValuesVariableName()} = new()");
                 result.AppendLine($@"&{filterAttributeElement.GetSuggestPendingValuesVariableName()}.Add(&{filterAttributeElement.Name})");
-                result.AppendLine($@"{FilterEnumeratedVariablePrefix}{filterAttributeElement.Name} = K2BT_GetValueFromExtendedControlValuesSDT({dataProvider.QualifiedName}.Udp({dataProvider.GetDataProviderParametersForSuggestControlType("\"\"", filterAttributeElement.GetSuggestPendingValuesVariableName(), "0")}), &{filterAttributeElement.Name}.ToString())");
+                result.AppendLine($@"{FilterEnumeratedVariablePrefix}{filterAttributeElement.Name} = K2BT_GetValueFromExtendedControlValuesSDT({dataProvider.QualifiedName}.Udp({LanviRaExtendedControlsHelper.GetDataProviderParametersForSuggestControlType(dataProvider, "\"\"", filterAttributeElement.GetSuggestPendingValuesVariableName(), "0")}), &{filterAttributeElement.Name}.ToString())");
             }
             else if (LanviRaExtendedControlsHelper.ControlTypeSupportsExtendedControlSDT(inCI?.ControlType) &&
-                     filterAttributeElement.GetValuesDataProvider().DataProviderOutputIsExtendedControlSDT()
+                     LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(filterAttributeElement.GetValuesDataProvider())
             )
             {
                 //In this type of GRID Dynamic Combobox and ReadOnly Dynamic Combobox the filter will use the extended controls sdts
@@ -508,7 +508,7 @@ namespace GarmeLin.GarroTix
                 result.AppendLine();
                 result.AppendLine($@"{FilterEnumeratedVariablePrefix}{filterAttributeElement.Name} = K2BT_GetValueFromExtendedControlValuesSDT({dataProvider.QualifiedName}.Udp({dataProviderParameters}), &{filterAttributeElement.Name}.ToString())");
             }
-            else if (filterAttributeElement.GetDataSourceFrom() == ControlDataSourceFrom_Enum.LinkedTable)
+            else if (filterAttributeElement.GetDataSourceFrom() == ControlDataSourceFrom_Enum.DataProvider)
             {
                 result.AppendLine();
                 result.AppendLine(String.Format("For &{0} in {1}.Udp({2})", filterAttributeElement.GetDataProviderItemVariableName(), filterAttributeElement.GetValuesDataProvider().QualifiedName, filterAttributeElement.GetDataProviderParameters()));
@@ -526,7 +526,7 @@ namespace GarmeLin.GarroTix
                 {
                     // Only string typed filters get quotes around the compared value, so numeric
                     // values are emitted as literals.
-                    String filterValue = filterAttributeElement.TypedObject.IsStringITypedObject() ? "\"" + pair.Value + "\"" : pair.Value;
+                    String filterValue = Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringITypedObject(filterAttributeElement.TypedObject) ? "\"" + pair.Value + "\"" : pair.Value;
                     result.AppendLine("Case " + filterAttributeElement.VariableName + " = " + filterValue);
                     result.AppendLine(FilterEnumeratedVariablePrefix + filterAttributeElement.Name + " = \"" + pair.Key + "\"");
                 }
@@ -665,7 +665,7 @@ namespace GarmeLin.GarroTix
         public void AddGridConfigurationVariable(List<VariableDefinition> variables)
         {
             Dictionary<String, String> variableDefinitions = new Dictionary<String, String>();
-            this.IGridElement.Attributes.DefineGridConfigurationVariables(variableDefinitions);
+            this.IGridElement.Attributes.DefineGridConfigurationVariables(variableDefinitions, false, false);
             variables.AddRange(variableDefinitions.ConvertDefinitionDictionaryToVariableDefinition());
         }
 

@@ -26,6 +26,7 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.ExtendProperties;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.Report;
+using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using GarmeLin.SELDAZO.Common.Item;
@@ -38,6 +39,7 @@ using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Artech.Architecture.BL.Framework.Services;
 using Strings = LanviRa.Utils.Helpers.Strings;
+using ItemHelper = GarmeLin.SELDAZO.Common.Helper.ItemHelper;
 
 namespace GarmeLin.GarroTix
 {
@@ -210,9 +212,9 @@ namespace GarmeLin.GarroTix
                 }
                 else if (filter.IsCollection || filter.GetFilterType() == FilterType.MultipleSelection)
                 {
-                    filter.GenerateReportMultipleFilterVariableInicializationCode(result);
-                    conditions.Add("&" + filter.GetMultipleFilterSelectedItemsCollectionVariableName() + ".Count > 0");
-                    filter.GenerateReportMultipleFilterVariableValueToShowCode(result);
+                    ExportSpreadSheet.GenerateReportMultipleFilterVariableInicializationCode(result, filter);
+                    conditions.Add("&" + filter.MultipleFilterSelectedItemsCollectionVariable + ".Count > 0");
+                    ExportSpreadSheet.GenerateReportMultipleFilterVariableValueToShowCode(result, filter);
                 }
                 else if (filter.GetFilterType() == FilterType.DateRange || filter.GetFilterType() == FilterType.NumericRange)
                 {
@@ -272,7 +274,7 @@ namespace GarmeLin.GarroTix
         {
             result.AppendLine();
 
-            IFilterElement filterContext = GridElement?.Filter;
+            FilterElement filterContext = GridElement?.Filter;
 
             if (filterContext != null)
             {
@@ -779,8 +781,8 @@ namespace GarmeLin.GarroTix
                     else
                     {
                         Artech.Genexus.Common.Objects.Attribute genexusAttribute = (gridColumn as AttributeElement).Attribute;
-                        isBooleanCheckBox = IsBooleanCheckBox(gridColumn as AttributeElement);
-                        isBooleanComboBox = IsBooleanComboBox(gridColumn as AttributeElement, out trueDescription, out falseDescription);
+                        isBooleanCheckBox = IsBooleanCheckBox(gridColumn);
+                        isBooleanComboBox = IsBooleanComboBox(gridColumn, out trueDescription, out falseDescription);
                         basedOn = genexusAttribute.DomainBasedOn;
                         sourceFieldName = "att:" + genexusAttribute.Name;
                         if (IsEnumerated(genexusAttribute) || isBooleanCheckBox || isBooleanComboBox)
@@ -1038,7 +1040,7 @@ namespace GarmeLin.GarroTix
             {
                 get
                 {
-                    return IncludeAggregation != IncludeAggregation_Enum.none;
+                    return IncludeAggregation != IncludeAggregation_Enum.No;
                 }
             }
 

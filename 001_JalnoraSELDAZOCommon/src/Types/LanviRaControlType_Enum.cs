@@ -130,6 +130,15 @@ namespace Jalnora.SELDAZO.Common.Types
         SELDAZOSplitDateInput = 444,
         // Added for part 008 (GarmeLin.SELDAZO.Common): the radio buttons a filter's dynamic values fill, turned into static ones.
         [Description("Dynamic Radio Button")]
-        DynamicRadioButton = 445
+        DynamicRadioButton = 445,
+        // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
+        [Description("ComboColored")]
+        ComboColored = 446,
+        [Description("ComboWithSearch")]
+        ComboWithSearch = 447,
+        [Description("Error")]
+        Error = 448,
+        [Description("Mapview")]
+        Mapview = 449
     }
 }
