@@ -8,6 +8,10 @@ namespace Jalnora.SELDAZO.Common
 		NewRow,
 		SameRowAsPrevious,
 		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
-		None
+		None,
+		// Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
+		NewColumn,
+		Bottom,
+		Right
 	}
 }

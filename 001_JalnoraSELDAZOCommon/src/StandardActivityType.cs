@@ -11,6 +11,12 @@ namespace Jalnora.SELDAZO.Common
 		Insert,
 		Update,
 		Delete,
-		None
+		None,
+		// Added for part 009 (GarmeLin.GarroTix), whose actions and elements use these values.
+		Export,
+		EntityInlineAction,
+		Undefined,
+		Unknown,
+		Write
 	}
 }

@@ -14,6 +14,7 @@ using LanviRa.Utils;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.Item;
 using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
+using StandardActivityTypeProperty = GarmeLin.GarroTix.PropertiesDefinition.Action.StandardActivityTypeProperty;
 
 namespace GarmeLin.GarroTix
 {
@@ -1187,7 +1188,7 @@ namespace GarmeLin.GarroTix
 			EntityName = GarroTix.Editor.EntitySecurityNamePatternProperty.Instance.GetValue(element.Attributes);
 			TransactionName = TransactionNameProperty.Instance.GetValue(element.Attributes);
 			ActivityName = ActivityNameProperty.Instance.GetValue(element.Attributes);
-			StandardActivityType = StandardActivityTypeProperty.Instance.GetValue(element.Attributes);
+			StandardActivityType = (StandardActivityType)StandardActivityTypeProperty.Instance.GetValue(element.Attributes);
 			Layout = element.Attributes.GetPropertyValue<string>("layout");
 			MoveToOverflowMenu = element.Attributes.GetPropertyValue<string>("MoveToOverflowMenu");
 

@@ -18,6 +18,8 @@ using System;
 using System.Xml.Linq;
 using System.Collections;
 using System.Collections.Generic;
+using AllowRuntimeColumnReorderProperty = GarmeLin.SELDAZO.Common.AllowRuntimeColumnReorderProperty;
+using GridRowDetailComponent = Jalnora.SELDAZO.Common.PropertyDefinitions.GridRowDetailComponent;
 
 namespace GarmeLin.GarroTix
 {

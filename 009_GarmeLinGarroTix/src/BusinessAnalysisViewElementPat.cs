@@ -14,6 +14,8 @@ using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
+using StandardActivityTypeProperty = GarmeLin.GarroTix.PropertiesDefinition.Action.StandardActivityTypeProperty;
+using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
@@ -235,7 +237,7 @@ namespace GarmeLin.GarroTix
 			_transactionName = TransactionNameProperty.Instance.GetValue(element.Attributes);
 			_userActivity = ActivityNameProperty.Instance.GetValue(element.Attributes);
 
-			_standardActivityType = StandardActivityTypeProperty.Instance.GetValue(element.Attributes);
+			_standardActivityType = (StandardActivityType)StandardActivityTypeProperty.Instance.GetValue(element.Attributes);
 		}
 
 		#endregion

@@ -35,6 +35,7 @@ using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters;
 using GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments;
 using LanviRa.Resources;
 using Messages = LanviRa.Resources.Messages;
+using GlobalEventsHelper = Artech.Architecture.Common.Objects.GlobalEventsHelper;
 
 namespace GarmeLin.GarroTix
 {
@@ -1207,7 +1208,7 @@ namespace GarmeLin.GarroTix
 
         public IReferencedTransaction RelatedTransactionElement
         {
-            get { return new ReferencedTransaction(this.Parent, this); }
+            get { return new ReferencedTransaction(this.Parent, this, null, null, null); }
         }
 
         /// <summary>
@@ -1813,8 +1814,7 @@ namespace GarmeLin.GarroTix
                 code.AppendLine("Do '" + GetUpdateCommentsStatusSubroutineName() + "'");
                 code.AppendLine("If " + EntityManagerElement.EntityCommentsSection + ".Visible = True");
                 code.AppendLine("&" + GetCommentThreadIdVariableName() + ".FromString(&" + GetMessageCollectionVariableName() + ".Item(2))");
-                code.AppendLine(@"{0}.{1}(&{2})".Format(
-                    GlobalEventsHelper.GetGlobalEventsQualifiedName(model),
+                code.AppendLine(string.Format(@"{0}.{1}(&{2})", GlobalEventsHelper.GetGlobalEventsQualifiedName(model),
                     "K2BT_NewCommentsAvailable",
                     GetCommentThreadIdVariableName()
                 ));
@@ -1825,8 +1825,7 @@ namespace GarmeLin.GarroTix
                 code.AppendLine("Do '" + GetUpdateCommentsStatusSubroutineName() + "'");
                 code.AppendLine("If " + EntityManagerElement.EntityCommentsSection + ".Class = StyleClass:K2BT_CommentsFloatingSection + !\" \" + StyleClass:K2BT_CommentsFloatingSectionOpen");
                 code.AppendLine("&" + GetCommentThreadIdVariableName() + ".FromString(&" + GetMessageCollectionVariableName() + ".Item(2))");
-                code.AppendLine(@"{0}.{1}(&{2})".Format(
-                    GlobalEventsHelper.GetGlobalEventsQualifiedName(model),
+                code.AppendLine(string.Format(@"{0}.{1}(&{2})", GlobalEventsHelper.GetGlobalEventsQualifiedName(model),
                     "K2BT_ThreadDeleted",
                     GetCommentThreadIdVariableName()
                 ));
@@ -1837,8 +1836,7 @@ namespace GarmeLin.GarroTix
                 code.AppendLine("Do '" + GetUpdateCommentsStatusSubroutineName() + "'");
                 code.AppendLine("If " + EntityManagerElement.EntityCommentsSection + ".Visible = True");
                 code.AppendLine("&" + GetCommentThreadIdVariableName() + ".FromString(&" + GetMessageCollectionVariableName() + ".Item(2))");
-                code.AppendLine(@"{0}.{1}(&{2})".Format(
-                    GlobalEventsHelper.GetGlobalEventsQualifiedName(model),
+                code.AppendLine(string.Format(@"{0}.{1}(&{2})", GlobalEventsHelper.GetGlobalEventsQualifiedName(model),
                     "K2BT_ThreadResolved",
                     GetCommentThreadIdVariableName()
                 ));
@@ -1859,8 +1857,7 @@ namespace GarmeLin.GarroTix
             // skipped because they are shown in a modal rather than loaded in place.
             if (this.ComponentsUIGeneration == ComponentsUIGenerationValue.DefinedInComponents)
             {
-                code.AppendLine(@"Event {0}.{1}(&{2}, &{3})".Format(
-                    GlobalEventsHelper.GetGlobalEventsQualifiedName(model),
+                code.AppendLine(string.Format(@"Event {0}.{1}(&{2}, &{3})", GlobalEventsHelper.GetGlobalEventsQualifiedName(model),
                     "K2BT_RefreshEntityManager",
                     EntityManagerElement.GlobalEventEntityManagerNameVariableName,
                     EntityManagerElement.GlobalEventComponentNameVariableName
@@ -2120,7 +2117,7 @@ namespace GarmeLin.GarroTix
                 {
                     sb.AppendLine("Case &" + this.GetTabCodeVariableName() + " = !\"" + component.GetCode() + "\"");
                 }
-                sb.AppendLine(@"&{0} = !""{1}""".Format(this.GetRelatedTransactionNameVariableName(), component.GetRelatedTransaction().QualifiedName));
+                sb.AppendLine(string.Format(@"&{0} = !""{1}""", this.GetRelatedTransactionNameVariableName(), component.GetRelatedTransaction().QualifiedName));
             }
 
             sb.AppendLine("EndCase");
@@ -2161,11 +2158,11 @@ namespace GarmeLin.GarroTix
                 foreach (ParalelTransactionElement component in paralelTransactions)
                 {
                     sb.AppendLine("Case &" + this.GetNextComponentCodeVariableName() + " = !\"" + component.GetCode() + "\"");
-                    sb.AppendLine(@"{0}.Call(!""{1}"", &TrnContext)".Format("K2BGetTrnContextByName", component.RelatedTransaction.QualifiedName));
+                    sb.AppendLine(string.Format(@"{0}.Call(!""{1}"", &TrnContext)", "K2BGetTrnContextByName", component.RelatedTransaction.QualifiedName));
                     sb.AppendLine("&TrnContext.AfterUpdate.AfterTrn = K2BAfterTrnNavigation.EntityManager");
                     sb.AppendLine("&TrnContext.ReturnMode = K2BTrnReturnMode.CallerObject");
                     sb.AppendLine("&TrnContext.CallerUrl = &CurrentUrl");
-                    sb.AppendLine(@"{0}.Call(!""{1}"", &TrnContext)".Format("K2BSetTrnContextByName", component.RelatedTransaction.QualifiedName));
+                    sb.AppendLine(string.Format(@"{0}.Call(!""{1}"", &TrnContext)", "K2BSetTrnContextByName", component.RelatedTransaction.QualifiedName));
                 }
                 sb.AppendLine("EndCase");
             }
@@ -2230,7 +2227,7 @@ namespace GarmeLin.GarroTix
                     if (this.Components.General.ContentInEditModes == "WebComponent")
                     {
                         string arguments = "K2BTrnMode.Insert, " + string.Join(", ", trn.Structure.Root.PrimaryKey.Select(att => "&" + att.Name));
-                        sb.AppendLine("{0}.Object = {1}.Create({2})".Format(this.GetPopupComponentControlName(), this.Components.General.ContentWebComponent.QualifiedName, arguments));
+                        sb.AppendLine(string.Format("{0}.Object = {1}.Create({2})", this.GetPopupComponentControlName(), this.Components.General.ContentWebComponent.QualifiedName, arguments));
                     }
                     else
                     {
@@ -2302,7 +2299,7 @@ namespace GarmeLin.GarroTix
                     if ((component as ITabularElement).ContentInEditModes == "WebComponent")
                     {
                         string arguments = "K2BTrnMode." + mode + ", " + string.Join(", ", trn.Structure.Root.PrimaryKey.Select(att => "&" + att.Name));
-                        sb.AppendLine("{0}.Object = {1}.Create({2})".Format(this.GetPopupComponentControlName(), (component as ITabularElement).ContentWebComponent.QualifiedName, arguments));
+                        sb.AppendLine(string.Format("{0}.Object = {1}.Create({2})", this.GetPopupComponentControlName(), (component as ITabularElement).ContentWebComponent.QualifiedName, arguments));
                     }
                     else
                     {
@@ -2359,7 +2356,7 @@ namespace GarmeLin.GarroTix
                 arguments = "K2BTrnMode." + mode + ", " + string.Join(", ", trn.Structure.Root.PrimaryKey.Select(att => "&" + att.Name));
             }
 
-            sb.AppendLine("{0}.Object = {1}.Create({2})".Format(this.GetPopupComponentControlName(), trn.QualifiedName, arguments));
+            sb.AppendLine(string.Format("{0}.Object = {1}.Create({2})", this.GetPopupComponentControlName(), trn.QualifiedName, arguments));
         }
 
         public Artech.Genexus.Common.Objects.Transaction RelatedTransaction => Parent.Transaction;

@@ -384,7 +384,7 @@ namespace GarmeLin.GarroTix
                 tabularElement.Actions = new ActionsElement();
             }
 
-            SettingsTabularElement settings = Settings.StandardActions.FindTabularAction(actionName);
+            SettingsActionElement settings = Settings.StandardActions.FindTabularAction(actionName);
             ActionElement action = new ActionElement(actionName);
             action.EventNameSet = true;
             action.EventName = "Do" + actionName;
@@ -412,7 +412,7 @@ namespace GarmeLin.GarroTix
             action.HasSecurity = tabularElement.GenerateStandardActionsSecurity;
             if (action.HasSecurity)
             {
-                action.StandardActivityType = StandardActivityTypePropertyBase.ConvertFrom(StandardAction.SecurityActivityType(action.Name));
+                action.StandardActivityType = (StandardActivityType)StandardActivityTypePropertyBase.ConvertFrom(StandardAction.SecurityActivityType(action.Name));
                 action.TransactionName = tabularElement.RelatedTransactionName;
                 action.EntityName = tabularElement.EntitySecurityName;
                 if (actionName == "Update")
@@ -484,7 +484,7 @@ namespace GarmeLin.GarroTix
 
         private IEnumerable<ActionElement> CreateReportActions(IGridElement igridElement)
         {
-            foreach (ReportGeneratorDefinition exportGenerator in igridElement.ExportGenerators)
+            foreach (ExportGenerators.ReportGeneratorDefinition exportGenerator in igridElement.ExportGenerators)
             {
                 if (exportGenerator.ObjectGenerator.ShouldBeGenerated)
                 {
@@ -909,7 +909,7 @@ namespace GarmeLin.GarroTix
             action.HasSecurity = igridElement.GenerateStandardActionsSecurity;
             if (action.HasSecurity)
             {
-                action.StandardActivityType = StandardActivityTypePropertyBase.ConvertFrom(StandardAction.SecurityActivityType(action.Name));
+                action.StandardActivityType = (StandardActivityType)StandardActivityTypePropertyBase.ConvertFrom(StandardAction.SecurityActivityType(action.Name));
                 action.TransactionName = igridElement.RelatedTransactionName;
                 action.EntityName = igridElement.EntitySecurityName;
             }
@@ -1024,7 +1024,7 @@ namespace GarmeLin.GarroTix
                 action.ActivityName = igridElement.UserActivityDisplay;
             }
 
-            action.LinkAttribute = relatedTransaction.Structure.Root.DescriptionAttribute;
+            action.LinkAttribute = (Artech.Genexus.Common.Objects.Attribute)relatedTransaction.Structure.Root.DescriptionAttribute;
         }
 
         private ActionElement CreateStandardAction(string actionName, IGridElement igridElement, string entityManagerObjectName, IBaseCollection<String> entityManagerParameters, Transaction relatedTransaction)
@@ -1263,7 +1263,7 @@ namespace GarmeLin.GarroTix
             {
                 // Same filter as for transactions: only model attributes the grid does not already
                 // provide as parameters become null-valued arguments for Insert.
-                foreach (IValue value in EntityManagerArguments.GetArgumentsList(EntityManagerArguments.GetArgumentsList(entityManagerParameters, relatedTransaction)))
+                foreach (IValue value in EntityManagerArguments.GetArgumentsList(EntityManagerArguments.GetArgumentsList(entityManagerParameters, relatedTransaction), null, null))
                 {
                     if (Artech.Genexus.Common.Objects.Attribute.Get(Model, value.GetValue()) != null) //Filtramos los Parameter que fueron definidos como textos
                     {
@@ -1291,7 +1291,7 @@ namespace GarmeLin.GarroTix
                 action.Arguments = new ArgumentsElement();
             }
 
-            foreach (IValue value in EntityManagerArguments.GetArgumentsList(EntityManagerArguments.GetArgumentsList(entityManagerParameters, relatedTransaction), argParams))
+            foreach (IValue value in EntityManagerArguments.GetArgumentsList(EntityManagerArguments.GetArgumentsList(entityManagerParameters, relatedTransaction), argParams, null))
             {
                 ArgumentElement argumentElement = new ArgumentElement();
                 argumentElement.Value = value.GetValue();

@@ -622,7 +622,7 @@ namespace GarmeLin.GarroTix
 			{
 				// Settings are always read from the knowledge base's design model, whatever model
 				// is passed in.
-				return SELDAZOPattern.EntityServices.Instance.Get(model.KB.DesignModel);
+				return K2BPattern.EntityServices.Instance.Get(model.KB.DesignModel);
 			}
 
 			public override GarroTixSettings CreatePatternSettingsInstance(PatternSettings patternSettings)

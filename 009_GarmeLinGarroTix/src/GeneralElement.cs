@@ -363,7 +363,7 @@ namespace GarmeLin.GarroTix
 
             WebPanel webPanel = kbObject as WebPanel;
 
-            ((Entity)webPanel).Description = this.Description;
+            webPanel.Description = this.Description;
 
             GarroTixInstance entityServicesInstance = (GarroTixInstance)this.Instance;
             // Theme priority is the instance's theme first, then the settings theme, and otherwise

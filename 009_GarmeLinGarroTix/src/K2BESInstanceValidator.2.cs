@@ -84,7 +84,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool valid = true;
 
-			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.Suggest))
+			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.SuggestLanviRa))
 			{
 				if (!isGeneratingResponsive)
 				{
@@ -183,7 +183,7 @@ namespace GarmeLin.GarroTix
 		{
 			bool valid = true;
 
-			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.Stepper))
+			foreach (var controlElement in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ci.Attributes.GetControlType() == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.StepperLanviRa))
 			{
 				if (!isGeneratingResponsive)
 				{
@@ -342,7 +342,7 @@ namespace GarmeLin.GarroTix
 						Parameter param = signature.Parameters.ElementAt(i);
 						// Every parameter must be IN only, so any other access mode rejects the
 						// panel.
-						if (param.Accessor != RuleDefinition.ParameterAccess.IN)
+						if (param.Accessor != RuleDefinition.ParameterAccess.In)
 						{
 							return false;
 						}

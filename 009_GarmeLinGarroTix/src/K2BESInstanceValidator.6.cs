@@ -156,7 +156,7 @@ using global::SELDAZO.Packages.SELDAZOCommonProperties;
                                                         // straight to the output type check.
                                                         if (rangeSetProvider.Rules.Signatures.Count == 1)
                                                         {
-                                                                if (rangeSetProvider.Rules.Signatures[0].Parameters.Any(p => p.Accessor == RuleDefinition.ParameterAccess.PARM_IN || p.Accessor == RuleDefinition.ParameterAccess.PARM_INOUT))
+                                                                if (rangeSetProvider.Rules.Signatures[0].Parameters.Any(p => p.Accessor == RuleDefinition.ParameterAccess.In || p.Accessor == RuleDefinition.ParameterAccess.InOut))
                                                                 {
                                                                         output.Add(new OutputError(string.Format(Messages.NumericRangeFiltersProviderCannotHaveInParameters, name, rangeSetProvider.Name), MessageLevel.High, new[] { new PatternElementPosition(filter) }));
                                                                         return false;

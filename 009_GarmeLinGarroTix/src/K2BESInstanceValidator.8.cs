@@ -17,6 +17,7 @@ using GarmeLin.SELDAZO.Common.CommonElements;
 using Artech.Packages.Patterns.Objects;
 using Messages = LanviRa.Resources.Messages;
 using OutputError = Artech.Common.Diagnostics.OutputError;
+using ElementRelativePositionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty;
 
 namespace GarmeLin.GarroTix
 {

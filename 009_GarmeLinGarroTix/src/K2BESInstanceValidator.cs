@@ -127,7 +127,7 @@ namespace GarmeLin.GarroTix
     /// </summary>
     public override bool Validate(PatternInstance instance, OutputMessages output)
     {
-      PerformanceHelper performanceHelper = new PerformanceHelper((object) instance, "Validator");
+      PerformanceHelper performanceHelper = new PerformanceHelper(instance, "Validator");
       bool flag1 = base.Validate(instance, output);
       if (!flag1)
         return false;
@@ -186,13 +186,13 @@ namespace GarmeLin.GarroTix
       // Each check runs only while every earlier one has passed. Reordering this chain changes
       // which errors a developer sees first and which are hidden, because a failed check stops the
       // rest.
-      flag1 = flag1 && this.ValidateActions(instance, output, isGeneratingResponsive);
-      flag1 = flag1 && this.ValidateLinks(instance, output);
-      flag1 = flag1 && this.ValidateContextHelpValues(instance, output);
-      flag1 = flag1 && this.ValidateSDT(instance, output, flag1);
+      flag1 = flag1 && ValidateActions(instance, output, isGeneratingResponsive);
+      flag1 = flag1 && ValidateLinks(instance, output);
+      flag1 = flag1 && ValidateContextHelpValues(instance, output);
+      flag1 = flag1 && ValidateSDT(instance, output, flag1);
       flag1 = flag1 && this.ValidateVariables(instance, output);
       flag1 = flag1 && this.ValidateActionNames(instance, output);
-      flag1 = flag1 && this.ValidateBusinessComponents(instance, output);
+      flag1 = flag1 && ValidateBusinessComponents(instance, output);
       flag1 = flag1 && this.ValidateControlNames(instance, output, isGeneratingResponsive);
       flag1 = flag1 && this.ValidateAtLeastOneGrid(instance, output);
       flag1 = flag1 && this.ValidateConditions(instance, output);
@@ -288,7 +288,7 @@ namespace GarmeLin.GarroTix
             flag = false;
           // Only editable calendars fed from an attribute list are checked for inferable dates.
           // The read-only flag is read from the view, not from the calendar.
-          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.ReadonlyProperty.Instance.GetValue((IPropertyBag) element.Attributes) && GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromProperty.Instance.GetValue((IPropertyBag) element1.Attributes) == Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.AttributeList)
+          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.ReadonlyProperty.Instance.GetValue((IPropertyBag) element.Attributes) && GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromProperty.Instance.GetValue((IPropertyBag) element1.Attributes) == Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.Attributes)
           {
             Artech.Genexus.Common.Objects.Attribute att1 = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateFromProperty.Instance.GetValue((IPropertyBag) element1.Attributes)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute;
             Artech.Genexus.Common.Objects.Attribute att2 = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateToProperty.Instance.GetValue((IPropertyBag) element1.Attributes)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute;
@@ -347,7 +347,7 @@ namespace GarmeLin.GarroTix
             ancestor1 = Jalnora.SELDAZO.Common.PatternHelpers.GetAncestor(element, "Transaction");
           }
           Artech.Genexus.Common.Objects.Transaction related = ancestor1?.Attributes.GetPropertyValue<KBObjectReference>(key)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Transaction;
-          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForPropertyBase.Validate(valueOrDefault.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute, related, (IPosition) new PatternElementPropertyPosition(element, GarmeLin.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForProperty.Instance.PropertyName), output))
+          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForPropertyBase.Validate(valueOrDefault.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute, related, (IPosition) new PatternElementPropertyPosition(element, GarmeLin.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForProperty.Instance.Name), output))
             return false;
         }
       }
@@ -401,7 +401,7 @@ namespace GarmeLin.GarroTix
     {
       bool flag = true;
       IEnumerable<PatternInstanceElement> patternInstanceElements1 = ((PatternInstancePart) instance.PatternPart).SelectElements("//controlInfo");
-      Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.SplitDatepicker);
+      Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.SplitDatepickerLanviRa);
       foreach (PatternInstanceElement element in patternInstanceElements1.Where<PatternInstanceElement>(predicate))
       {
         // Split datepickers are rejected outside responsive generation, but their own settings are
@@ -424,7 +424,7 @@ namespace GarmeLin.GarroTix
     {
       bool flag = true;
       IEnumerable<PatternInstanceElement> patternInstanceElements1 = ((PatternInstancePart) instance.PatternPart).SelectElements("//controlInfo");
-      Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.ImageRegionSelector);
+      Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.ImageRegionSelectorLanviRa);
       foreach (PatternInstanceElement element in patternInstanceElements1.Where<PatternInstanceElement>(predicate))
       {
         // Image region selectors follow the same rule: a critical error outside responsive

@@ -4,6 +4,7 @@ using System.Linq;
 
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Events;
+using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;

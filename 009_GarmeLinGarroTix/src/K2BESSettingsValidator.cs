@@ -9,7 +9,7 @@ using LanviRa.Utils;
 using LanviRa.Utils.Helpers;
 using Artech.Packages.Patterns;
 using Messages = LanviRa.Resources.Messages;
-using OutputError = Artech.Common.Diagnostics.OutputError;
+using OutputError = LanviRa.Utils.OutputError;
 //regex
 
 namespace GarmeLin.GarroTix

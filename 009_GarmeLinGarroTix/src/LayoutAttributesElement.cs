@@ -59,7 +59,7 @@ namespace GarmeLin.GarroTix
 				StringBuilder sb = new StringBuilder();
 				// The helper writes the whole table under one root element. Only its inner markup
 				// and its responsiveSizes attribute are copied onto each matching node below.
-				TabularWebFormHelper.GenerateResponsiveAttributesInFormSection(GetAttributesTableControlName(), ResponsiveSizes, Items, sb, ItemInForm.GetItemInForm);
+				TabularWebFormHelper.GenerateResponsiveAttributesInFormSection(GetAttributesTableControlName(), ResponsiveSizes, Items, sb, ItemInForm.GetItemInForm, null);
 				XmlDocument tempXml = new XmlDocument();
 				tempXml.LoadXml(sb.ToString());
 				string responsiveLayoutsXml = tempXml.DocumentElement.InnerXml;

@@ -35,6 +35,7 @@ using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Actions;
 using GarmeLin.SELDAZO.Common.CommonElements;
+using ConditionsHelper = Jalnora.SELDAZO.Common.Helpers.ConditionsHelper;
 
 namespace GarmeLin.GarroTix
 {
@@ -432,7 +433,7 @@ namespace GarmeLin.GarroTix
             {
                // Only nodes of the Event method type become Event blocks; every other type is
                // emitted as a Sub.
-               string methodType = (eventNode.MethodType == Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event) ? "Event" : "Sub";
+               string methodType = (eventNode.MethodType == Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.Event) ? "Event" : "Sub";
                sb.AppendLine(methodType + " " + eventNode.GetFinalGenerationEventNamePattern(variableHtmlControlNameTransformationMap,
                                                                                              attributeSlotNameTransformationMap,
                                                                                              variableSlotNameTransformationMap).Replace("{InternalName}", "Grid"));

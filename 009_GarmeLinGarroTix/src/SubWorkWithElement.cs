@@ -49,6 +49,7 @@ using LanviRa.Utils.Helpers;
 using Jalnora.SELDAZO.Common.Helpers.PopOver;
 using Parameters = GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters;
 using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
+using ConditionsHelper = Jalnora.SELDAZO.Common.Helpers.ConditionsHelper;
 
 namespace GarmeLin.GarroTix
 {
@@ -128,7 +129,7 @@ namespace GarmeLin.GarroTix
 		{
 			// The cast yields null if the generator registered under this type is of another
 			// class.
-			return this.ExportGenerators.Get(ReportTypes.ExportToExcel) as Jalnora.SELDAZO.Common.Report.ExportToExcel;
+			return this.ExportGenerators.Get(ReportTypes.Export) as Jalnora.SELDAZO.Common.Report.ExportToExcel;
 		}
 
 		/// <summary>

@@ -579,7 +579,7 @@ namespace GarmeLin.GarroTix
 			HasSecurity = Jalnora.SELDAZO.Common.PropertyDefinitions.SecurityProperty.Instance.GetValue((IPropertyBag)element.Attributes);
 			EntityName = Jalnora.SELDAZO.Common.PropertyDefinitions.EntitySecurityNameProperty.Instance.GetValue((IPropertyBag)element.Attributes);
 			TransactionName = Jalnora.SELDAZO.Common.PropertyDefinitions.TransactionNameProperty.Instance.GetValue((IPropertyBag)element.Attributes);
-			StandardActivityType = Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityTypeProperty.Instance.GetValue((IPropertyBag)element.Attributes);
+			StandardActivityType = (StandardActivityType)Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityTypeProperty.Instance.GetValue((IPropertyBag)element.Attributes);
 			UserActivity = Jalnora.SELDAZO.Common.PropertyDefinitions.ActivityNameProperty.Instance.GetValue((IPropertyBag)element.Attributes);
 			ComponentPosition = ComponentPositionProperty.Instance.GetValue((IPropertyBag)element.Attributes);
 		}

@@ -27,6 +27,7 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using CommonControlInfo = GarmeLin.SELDAZO.Common.CommonElements.CommonControlInfo;
 using CommonLink = Jalnora.SELDAZO.Common.CommonLink;
+using ElementRelativePositionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty;
 
 namespace GarmeLin.GarroTix
 {

@@ -32,6 +32,7 @@ using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 using Messages = LanviRa.Resources.Messages;
 using Parameters = GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters;
 using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
+using ConditionsHelper = Jalnora.SELDAZO.Common.Helpers.ConditionsHelper;
 
 namespace GarmeLin.GarroTix
 {
@@ -1216,7 +1217,7 @@ namespace GarmeLin.GarroTix
 
 		public ExportToExcel GetExportToExcel()
 		{
-			return ExportGenerators.Get(ReportTypes.ExcelFile) as ExportToExcel;
+			return ExportGenerators.Get(ReportTypes.Export) as ExportToExcel;
 		}
 
 		public ReportObject GetReportHelper()

@@ -168,7 +168,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			return GetPropertyObjectString(propertyName, propertyValue.ToString());
 		}
 
-		public static bool IsStringITypedObject(ITypedObject iTyped)
+		public static bool IsStringITypedObject(this ITypedObject iTyped)
 		{
 			return IsStringDataType(iTyped.Type);
 		}

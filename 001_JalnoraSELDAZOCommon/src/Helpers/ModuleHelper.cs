@@ -7,7 +7,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 	/// </summary>
 	public static class ModuleHelper
 	{
-		public static string GetQualifiedName(KBObject parentObject, string objectName)
+		public static string GetQualifiedName(this KBObject parentObject, string objectName)
 		{
 			// For example, module Sales with Customer gives "Sales.Customer".
 			return string.IsNullOrEmpty(parentObject.QualifiedName.ModuleName) ? objectName : parentObject.QualifiedName.ModuleName + "." + objectName;

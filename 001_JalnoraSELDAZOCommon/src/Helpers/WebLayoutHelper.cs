@@ -932,5 +932,13 @@ namespace Jalnora.SELDAZO.Common.Helpers
         }
 
 		#endregion
+
+		/// <summary>
+		/// A web component whose object is set at run time. Added for part 009 (GarmeLin.GarroTix).
+		/// </summary>
+		public static string WebComponent(string name)
+		{
+			return Artech.Genexus.Common.Helpers.WebLayout.WebComponent(name, null);
+		}
 	}
 }

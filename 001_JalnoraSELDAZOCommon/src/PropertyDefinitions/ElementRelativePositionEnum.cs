@@ -28,6 +28,10 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         NoSkipLines = 18,
         Null = 19,
         SameLine = 20,
-        Side = 21
+        Side = 21,
+        // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
+        AnotherCell = 22,
+        FromSDT = 23,
+        FromBAViewSDT = 24
     }
 }

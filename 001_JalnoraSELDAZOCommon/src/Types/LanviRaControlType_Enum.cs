@@ -130,6 +130,9 @@ namespace Jalnora.SELDAZO.Common.Types
         SELDAZOSplitDateInput = 444,
         // Added for part 008 (GarmeLin.SELDAZO.Common): the radio buttons a filter's dynamic values fill, turned into static ones.
         [Description("Dynamic Radio Button")]
-        DynamicRadioButton = 445
+        DynamicRadioButton = 445,
+        // Added for part 009 (GarmeLin.GarroTix): the older dynamic combo its validator still recognises.
+        [Description("K2BDynamicCombo_old")]
+        K2BDynamicCombo_old = 446
     }
 }

@@ -11,7 +11,7 @@ namespace Artech.Common.Collections
 
         public BaseCollection(IEnumerable<T> items) : base(items) { }
 
-        IBaseCollection<T> IBaseCollection<T>.AsReadOnly() => new BaseCollection<T>(this);
+        public new IBaseCollection<T> AsReadOnly() => new BaseCollection<T>(this);
 
         public event EventHandler<CollectionItemEventArgs<T>> ItemAdded;
 
@@ -78,5 +78,7 @@ namespace Artech.Common.Collections
         private void OnItemAdded(T item) => ItemAdded?.Invoke(this, new CollectionItemEventArgs<T>(item));
 
         private void OnItemRemoved(T item) => ItemRemoved?.Invoke(this, new CollectionItemEventArgs<T>(item));
+
+        IBaseCollection<TOut> IBaseCollection<T>.ConvertAll<TOut>(Converter<T, TOut> converter) => ConvertAll(converter);
     }
 }

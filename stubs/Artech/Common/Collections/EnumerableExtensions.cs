@@ -13,5 +13,8 @@ namespace Artech.Common.Collections
 
         /// <summary>The items, each cast to U.</summary>
         public static IEnumerable<U> Convert<T, U>(this IEnumerable<T> items) => items.Cast<U>();
+
+        /// <summary>The first item (default when none).</summary>
+        public static T FirstOf<T>(this IEnumerable<T> items) => items.FirstOrDefault();
     }
 }

@@ -118,5 +118,9 @@ namespace Artech.Genexus.Common.Helpers
                 sb.Append(' ').Append(a.Key).Append("=\"").Append(System.Security.SecurityElement.Escape(Convert.ToString(a.Value, System.Globalization.CultureInfo.InvariantCulture))).Append('"');
             return sb.Append(close ? "/>" : ">").ToString();
         }
+
+        /// <summary>A web component control showing the object named (none: set at run time).</summary>
+        public static string WebComponent(string name, string wcName, IDictionary<string, object> properties = null) =>
+            Tag("webcomponent", With(Attrs(name, null), "webComponent", string.IsNullOrEmpty(wcName) ? null : wcName), properties, true);
     }
 }

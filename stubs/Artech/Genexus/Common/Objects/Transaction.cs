@@ -53,5 +53,8 @@ namespace Artech.Genexus.Common.Objects
 
         public IEnumerable<Signature> GetSignatures() => Rules.Signatures;
         public bool IsBusinessComponent { get => GetPropertyValue<bool>("IsBusinessComponent"); set => SetPropertyValue("IsBusinessComponent", value); }
+
+        /// <summary>The attributes of every level of the structure.</summary>
+        public IEnumerable<Attribute> GetAttributes() => Structure.GetAttributes().Select(a => a.Attribute).ToList();
     }
 }

@@ -65,5 +65,7 @@ namespace Artech.Genexus.Common.Objects
             if (props.Get("IntegratedSecurityLevel") == null)
                 props.Add(new PropDefinition("IntegratedSecurityLevel", typeof(string), "Security", "Integrated security level"));
         }
+
+        public IEnumerable<Signature> GetSignatures() => Rules.Signatures;
     }
 }

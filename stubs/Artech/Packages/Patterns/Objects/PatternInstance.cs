@@ -33,6 +33,7 @@ namespace Artech.Packages.Patterns.Objects
             Complete,
             IgnoreRedirections,
             NotOpenChildren,
+            AutomaticFix,
         }
 
         public static IEnumerable<PatternInstance> GetInstances(KBModel model, PatternDefinition definition) => GetInstances(model, definition, OpenOptions.Open);
