@@ -14,6 +14,8 @@ namespace Jalnora.SELDAZO.Common
 		FullScrool,
         // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Auto,
-        No
+        No,
+        // Added for part 009 (GarmeLin.GarroTix), whose instance generator uses this value.
+        Yes
 	}
 }

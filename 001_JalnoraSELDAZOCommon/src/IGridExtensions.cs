@@ -48,12 +48,12 @@ namespace Jalnora.SELDAZO.Common
 		/// <summary>
 		/// Each grid gets its own selector variable, e.g. "SelectedContentView_Grid1" for Grid1.
 		/// </summary>
-		public static string ViewSelectorVariableName(string name)
+		public static string ViewSelectorVariableName(this string name)
 		{
 			return ViewSelectorVariableId + "_" + name;
 		}
 
-		public static string GetViewSwitchToolbarControlName (string name)
+		public static string GetViewSwitchToolbarControlName (this string name)
 		{
 			return name + "_ViewSwitchToolbar";
 		}

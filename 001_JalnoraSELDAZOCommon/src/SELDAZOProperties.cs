@@ -270,7 +270,9 @@ namespace Jalnora.SELDAZO.Common
         None,
         RangeSlider,
         UserControl,
-        SELDAZORangeSelectorUserControl
+        SELDAZORangeSelectorUserControl,
+        // Added for part 009 (GarmeLin.GarroTix), whose validator uses this value.
+        Ranges
     }
 
     /// <summary>

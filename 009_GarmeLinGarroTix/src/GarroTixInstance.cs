@@ -316,7 +316,7 @@ namespace GarmeLin.GarroTix
                 // other grid gets an empty list.
                 return ww.RelatedTransaction.GetAttributes().Cast<Artech.Genexus.Common.Objects.Attribute>().Where(
                     att => ww.Instance.Transactions.First().Transaction.Structure.Root.PrimaryKey.Any(
-                        pk => att.IsSubtypeOf(pk)));
+                        pk => att.IsSubtypeOf(pk.Attribute)));
             }
 
             return Enumerable.Empty<Artech.Genexus.Common.Objects.Attribute>();

@@ -21,6 +21,8 @@ namespace GarmeLin.GarroTix
 		private bool m_browserLoaded;
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.PictureBox DeveloperToolsCtl;
+		// The wizard the form shows (declared as in 004's copy of this form).
+		private InstanceGeneratorWizardContainer wizardContainer;
 
 		/// <summary>
 		/// Constructor

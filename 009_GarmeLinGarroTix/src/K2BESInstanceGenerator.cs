@@ -62,7 +62,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             PerformanceHelper perfH = new PerformanceHelper(instance, "Default Instance Generator");
             if (!(baseObject is Transaction))
             {
-                throw new PatternException(Resources.Messages.ParentMustBeTransactionOrEntity);
+                throw new PatternApplicationException(Resources.Messages.ParentMustBeTransactionOrEntity);
             }
 
             // Nothing is generated for a transaction that has no main transaction to work on.
@@ -184,7 +184,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             {
                 foreach (TableIndex index in rootLevel.AssociatedTable.TableIndexes.Indexes)
                 {
-                    if (index.Index.Source == IndexSource.UserDefined)
+                    if (index.Index.Source == IndexSource.Defined)
                     {
                         // Indexes with any geopoint member are skipped entirely.
                         if (index.Index.IndexStructure.Members.All(iatt => iatt.Attribute.Type != eDBType.GEOPOINT))

@@ -110,8 +110,8 @@ namespace GarmeLin.GarroTix {
 			}
 
 			foreach (PatternInstanceElement controlInfo in instance.PatternPart.SelectElements("//controlInfo")) {
-				var itemValues = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ItemValuesProperty.Instance.GetValue(controlInfo.Attributes);
-				var itemDescriptions = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ItemDescriptionsProperty.Instance.GetValue(controlInfo.Attributes);
+				var itemValues = GarmeLin.SELDAZO.Common.PropertyDefinitions.ItemValuesProperty.Instance.GetValue(controlInfo.Attributes);
+				var itemDescriptions = GarmeLin.SELDAZO.Common.PropertyDefinitions.ItemDescriptionsProperty.Instance.GetValue(controlInfo.Attributes);
 
 				// Item values and item descriptions are checked separately; either may be absent,
 				// and a null reference counts as valid.
@@ -316,7 +316,7 @@ namespace GarmeLin.GarroTix {
 			foreach (PatternInstanceElement element in instance.PatternPart.SelectElements("//queryObject")) {
 				// A query object with no additional conditions passes null to the shared
 				// validator.
-				isValid &= Validate.AdditionalConditions(QueryAdditionalConditionsProperty.Instance.GetValue(element.Attributes)?.StrCode, output,
+				isValid &= Jalnora.SELDAZO.Common.BusinessAnalysisView.Validate.AdditionalConditions(QueryAdditionalConditionsProperty.Instance.GetValue(element.Attributes)?.StrCode, output,
 					new PatternElementPosition(element));
 			}
 
@@ -326,7 +326,7 @@ namespace GarmeLin.GarroTix {
 		private bool ValidateQueryObjectNotNull(PatternInstance instance, OutputMessages output) {
 			var isValid = true;
 			foreach (PatternInstanceElement element in instance.PatternPart.SelectElements("//queryObject")) {
-				isValid &= Validate.QueryObject((KBObjectReference)QueryObjectProperty.Instance.GetValue(element.Attributes), output,
+				isValid &= Jalnora.SELDAZO.Common.BusinessAnalysisView.Validate.QueryObject((KBObjectReference)QueryObjectProperty.Instance.GetValue(element.Attributes), output,
 					new PatternElementPosition(element));
 			}
 

@@ -20,6 +20,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BusinessAnalysisViewValidate = Jalnora.SELDAZO.Common.BusinessAnalysisView.Validate;
+using InputType_Enum = Artech.Genexus.Common.Properties.ATT.InputType_Enum;
 namespace GarmeLin.GarroTix
 {
 	internal partial class K2BESInstanceValidator : PatternInstanceValidator
@@ -72,13 +73,13 @@ namespace GarmeLin.GarroTix
 			bool result = true;
 			foreach (PatternInstanceElement item in instance.PatternPart.SelectElements("//controlInfo"))
 			{
-				LanviRaControlType_Enum controlType = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ControlTypeProperty.Instance.GetValue(item.Attributes);
+				LanviRaControlType_Enum controlType = GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue(item.Attributes);
 				InputType_Enum inputType = item.Attributes.GetPropertyValue<InputType_Enum>("InputType");
 				// Only controls that show item descriptions and take them from a data provider are
 				// checked.
-				if (Jalnora.SELDAZO.Common.Helpers.Helpers.HasItemDescriptions(controlType, inputType) && Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty.Instance.GetValue(item.Attributes) == ControlDataSourceFrom_Enum.DataProvider)
+				if (Jalnora.SELDAZO.Common.Helpers.Helpers.HasItemDescriptions(controlType, inputType) && GarmeLin.SELDAZO.Common.PropertyDefinitions.DatasourceFromProperty.Instance.GetValue(item.Attributes) == ControlDataSourceFrom_Enum.DataProvider)
 				{
-					DataProvider dataProvider = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceDataProviderProperty.Instance.GetValue(item.Attributes)?.GetKBObject(instance.Model) as DataProvider;
+					DataProvider dataProvider = GarmeLin.SELDAZO.Common.PropertyDefinitions.DatasourceDataProviderProperty.Instance.GetValue(item.Attributes)?.GetKBObject(instance.Model) as DataProvider;
 					if (dataProvider == null)
 					{
 						output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new IPosition[1]
@@ -116,7 +117,7 @@ namespace GarmeLin.GarroTix
 					// on the control type and the SDT.
 					if (ControlInfoPropertiesHelper.ItemFieldSpecifierPropertiesShouldBeValidated(controlType, dataProviderSDT))
 					{
-						string dpItemValue = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataProviderItemValuesProperty.Instance.GetValue(item.Attributes);
+						string dpItemValue = GarmeLin.SELDAZO.Common.PropertyDefinitions.DataProviderItemValuesProperty.Instance.GetValue(item.Attributes);
 						if (string.IsNullOrEmpty(dpItemValue))
 						{
 							output.Add(new OutputError(Messages.ItemValueCannotBeEmptyIfDataSourceIsDataProvider, MessageLevel.Error, new IPosition[1]
@@ -133,7 +134,7 @@ namespace GarmeLin.GarroTix
 							}));
 							result = false;
 						}
-						string dpItemDescription = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataProviderItemDescriptionsProperty.Instance.GetValue(item.Attributes);
+						string dpItemDescription = GarmeLin.SELDAZO.Common.PropertyDefinitions.DataProviderItemDescriptionsProperty.Instance.GetValue(item.Attributes);
 						if (string.IsNullOrEmpty(dpItemDescription))
 						{
 							output.Add(new OutputError(Messages.ItemDescriptionCannotBeEmptyIfDataSourceIsDataProvider, MessageLevel.Error, new IPosition[1]
@@ -165,9 +166,9 @@ namespace GarmeLin.GarroTix
 						// The field checks run first and result is ANDed second, so every optional
 						// field is checked and reported even after an earlier failure; an empty
 						// field name passes.
-						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataproviderItemImagesProperty.Instance.GetValue(item.Attributes)) && result);
-						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataproviderItemDetailsProperty.Instance.GetValue(item.Attributes)) && result);
-						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DataproviderItemTrailingTextProperty.Instance.GetValue(item.Attributes)) && result);
+						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, GarmeLin.SELDAZO.Common.PropertyDefinitions.DataproviderItemImagesProperty.Instance.GetValue(item.Attributes)) && result);
+						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, GarmeLin.SELDAZO.Common.PropertyDefinitions.DataproviderItemDetailsProperty.Instance.GetValue(item.Attributes)) && result);
+						result = (ValidateThatSDTFieldExists(output, item, dataProvider, dataProviderSDT, GarmeLin.SELDAZO.Common.PropertyDefinitions.DataproviderItemTrailingTextProperty.Instance.GetValue(item.Attributes)) && result);
 					}
 				}
 			}

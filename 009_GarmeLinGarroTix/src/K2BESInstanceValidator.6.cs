@@ -357,11 +357,11 @@ using global::SELDAZO.Packages.SELDAZOCommonProperties;
                                 {
                                         if (workWithElem.Attributes["EditMode"].ToString() == "Master Detail")
                                         {
-                                                WarnLayout(workWithElem, isGeneratingResponsive ? "MasterDetailResponsiveLayoutObject" : "MasterDetailLayoutObject", LayoutType_Enum.MasterDetail, output);
+                                                WarnLayout(workWithElem, isGeneratingResponsive ? "MasterDetailResponsiveLayoutObject" : "MasterDetailLayoutObject", LayoutType_Enum.TwoPaneWorkWith, output);
                                         }
                                         else
                                         {
-                                                WarnLayout(workWithElem, layoutAttribute, LayoutType_Enum.List, output);
+                                                WarnLayout(workWithElem, layoutAttribute, LayoutType_Enum.WorkWith, output);
                                         }
                                 }
                         }
@@ -373,11 +373,11 @@ using global::SELDAZO.Packages.SELDAZOCommonProperties;
                                 {
                                         if (subWorkWithElem.Attributes["EditMode"].ToString() == "Master Detail")
                                         {
-                                                WarnLayout(subWorkWithElem, isGeneratingResponsive ? "MasterDetailResponsiveLayoutObject" : "MasterDetailLayoutObject", LayoutType_Enum.SubMasterDetail, output);
+                                                WarnLayout(subWorkWithElem, isGeneratingResponsive ? "MasterDetailResponsiveLayoutObject" : "MasterDetailLayoutObject", LayoutType_Enum.TwoPaneSubWorkWith, output);
                                         }
                                         else
                                         {
-                                                WarnLayout(subWorkWithElem, layoutAttribute, LayoutType_Enum.SubList, output);
+                                                WarnLayout(subWorkWithElem, layoutAttribute, LayoutType_Enum.SubWorkWith, output);
                                         }
                                 }
                         }
@@ -386,11 +386,11 @@ using global::SELDAZO.Packages.SELDAZOCommonProperties;
                         // property, whatever their edit mode.
                         foreach (PatternInstanceElement entMngElem in instance.PatternPart.SelectElements("//entityManager"))
                         {
-                                WarnLayout(entMngElem, layoutAttribute, LayoutType_Enum.View, output);
+                                WarnLayout(entMngElem, layoutAttribute, LayoutType_Enum.EntityManager, output);
                         }
                         foreach (PatternInstanceElement generalElem in instance.PatternPart.SelectElements("//general"))
                         {
-                                WarnLayout(generalElem, layoutAttribute, LayoutType_Enum.Transaction, output);
+                                WarnLayout(generalElem, layoutAttribute, LayoutType_Enum.General, output);
                         }
                 }
 

@@ -347,7 +347,7 @@ namespace GarmeLin.GarroTix
             ancestor1 = Jalnora.SELDAZO.Common.PatternHelpers.GetAncestor(element, "Transaction");
           }
           Artech.Genexus.Common.Objects.Transaction related = ancestor1?.Attributes.GetPropertyValue<KBObjectReference>(key)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Transaction;
-          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForPropertyBase.Validate(valueOrDefault.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute, related, (IPosition) new PatternElementPropertyPosition(element, GarmeLin.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForProperty.Instance.Name), output))
+          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForPropertyBase.Validate(valueOrDefault.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute, related, (IPosition) new PatternElementPropertyPosition(element, GarmeLin.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForProperty.Name), output))
             return false;
         }
       }

@@ -466,7 +466,7 @@ namespace GarmeLin.GarroTix
         public GeneralObject GetHelper()
         {
             if (_tabularHelper == null)
-                this._tabularHelper = new Helpers.GeneralObject(Instance.Model, this);
+                this._tabularHelper = new GeneralObject(Instance.Model, this);
 
             return this._tabularHelper;
         }

@@ -50,6 +50,7 @@ using Jalnora.SELDAZO.Common.Helpers.PopOver;
 using Parameters = GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters;
 using StandardActivityType = Jalnora.SELDAZO.Common.StandardActivityType;
 using ConditionsHelper = Jalnora.SELDAZO.Common.Helpers.ConditionsHelper;
+using ExtendProperties = GarmeLin.SELDAZO.Common.ExtendProperties;
 
 namespace GarmeLin.GarroTix
 {
@@ -1098,7 +1099,7 @@ namespace GarmeLin.GarroTix
 		bool IGrid.GridContainsAggregations()
 		{
 			// The generation helper decides this.
-			return GetGridGenerationHelper().GridContainsAggregations();
+			return GetGridGenerationHelper().GridContainsAggregations(false);
 		}
 
 		bool IGrid.ContainsOverflowActionMenu()
@@ -1920,15 +1921,15 @@ namespace GarmeLin.GarroTix
 
 			// The rule order is: parm, custom rules, filter, form section, attributes. Later rules
 			// may rely on the parameters declared first.
-			if (!Rules.IsNull())
+			if (Rules != null)
 				Rules.RulesCode(sb);
 
 			Filter?.RulesCode(sb);
 
-			if (!FormSection.IsNull())
+			if (FormSection != null)
 				FormSection.RulesCode(sb);
 
-			if (!Attributes.IsNull())
+			if (Attributes != null)
 				Attributes.RulesCode(sb);
 
 			return sb.ToString();

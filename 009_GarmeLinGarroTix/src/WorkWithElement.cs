@@ -621,7 +621,7 @@ namespace GarmeLin.GarroTix
 
 		public void PopOverGridLoadCode(StringBuilder sb)
 		{
-			Jalnora.SELDAZO.Common.Helpers.PopOver.PopOverHelper.AppendPopOverPlainCode(sb, this, append_RTE: true);
+			Jalnora.SELDAZO.Common.Helpers.PopOver.PopOverHelper.AppendPopOverPlainCode(sb, this, true);
 		}
 
 		/// <summary>

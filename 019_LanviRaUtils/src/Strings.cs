@@ -62,7 +62,7 @@ namespace LanviRa.Utils
 
 
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
-		public static string ReplaceKeyword(string input, string keyword, string replacement)
+		public static string ReplaceKeyword(this string input, string keyword, string replacement)
 		{
 			if (input == null) { return null; }
 			// The keyword is used as a regex pattern, so metacharacters in it are interpreted, not

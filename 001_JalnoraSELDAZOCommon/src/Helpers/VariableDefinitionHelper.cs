@@ -287,7 +287,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			return variableDefinition;
 		}
 
-		public static IEnumerable<VariableDefinition> ConvertDefinitionDictionaryToVariableDefinition(Dictionary<string, string> variableDefinition)
+		public static IEnumerable<VariableDefinition> ConvertDefinitionDictionaryToVariableDefinition(this Dictionary<string, string> variableDefinition)
 		{
 			// This is iterated lazily, so the dictionary must not change while the result is being
 			// enumerated.

@@ -1,6 +1,7 @@
 using Artech.Common.Properties;
 using Artech.Genexus.Common.Parts;
 using GarmeLin.GarroTix.Editor;
+using Artech.Architecture.Common.Objects;
 using Artech.Packages.Patterns.Objects;
 using LanviRa.Utils;
 using System.Linq;
@@ -13,6 +14,15 @@ namespace GarmeLin.GarroTix.InstanceGeneratorWizard
 {
     public partial class EntityManagerPredefinedOptionsController : PredefinedOptionsController
     {
+        // The element and the constructor the wizard container calls (as in 004's copy of this class,
+        // GarmeLin/GarroTix/InstanceGeneratorWizard/PredefinedOptionsController.cs), which this file lacked.
+        private readonly PatternInstanceElement _entityManagerElement;
+
+        public EntityManagerPredefinedOptionsController(KBModel model, PatternInstanceElement entityManagerElement) : base(entityManagerElement.Instance.Parent, model)
+        {
+            _entityManagerElement = entityManagerElement;
+        }
+
         public override string Namespace() => "EntityManager";
         public override IEnumerable<GenericPredefinedOptionMetadata> GetAllPredefinedOptionsFromMetadata(Result result) =>
             K2BESPredefinedOptionGenerator.OptionGenerator.GetEntityManagerPredefinedOptionsFromMetadata(m_Model);
@@ -49,6 +59,8 @@ namespace GarmeLin.GarroTix.InstanceGeneratorWizard
         /// Unlike the preview, this changes the real screen element.
         /// </summary>
         public void ApplyOption(string optionCode) => K2BESPredefinedOptionGenerator.OptionGenerator.ApplyEntityManagerPredefinedOption(optionCode, _entityManagerElement);
+        // The form the wizard container calls: the option applied to the entity manager element given.
+        public void ApplyOption(string optionCode, PatternInstanceElement entityManagerElement) => K2BESPredefinedOptionGenerator.OptionGenerator.ApplyEntityManagerPredefinedOption(optionCode, entityManagerElement);
 
         protected override bool ShowPredefinedOptionBasedOnDefinition(GenericPredefinedOptionMetadata predefinedOption)
         {

@@ -8,6 +8,47 @@ namespace GarmeLin.GarroTix.InstanceGeneratorWizard
 {
     public partial class InstanceGeneratorWizardContainer : Container
     {
+        // The fields (from InstanceGeneratorWizardContainer.3.cs) and the constructors (as in 004's copy of this class,
+        // EntityServices/InstanceGeneratorWizard/InstanceGeneratorWizardContainer.cs), which this file lacked.
+        private PatternResult m_Result;
+        private readonly PatternInstance m_EsInstance;
+        private readonly PatternInstanceElement _entityManagerElement;
+        private readonly PatternInstanceElement _workWithElement;
+        private WorkWithPredefinedOptionsController m_WorWithPredefinedOptionsController;
+        private EntityManagerPredefinedOptionsController m_entityManagerPredefinedOptionsController;
+
+        /// <summary>
+        /// Uses the first workWith and entityManager elements found anywhere under the root; a
+        /// missing one gets no page.
+        /// </summary>
+        public InstanceGeneratorWizardContainer(LanviRa.Utils.UI.Controls.WebBrowser browser, PatternInstance esInstance) : base("Instance Template Selection", browser, true, false)
+        {
+            m_EsInstance = esInstance;
+            _workWithElement = GetDefaultWorkWithInstanceElement(esInstance);
+            _entityManagerElement = GetDefaultEntityManagerInstanceElement(esInstance);
+            Initialize();
+        }
+
+        /// <summary>
+        /// Only an element of type WorkWith or EntityManager is used; any other type leaves the
+        /// wizard with no pages and no result object.
+        /// </summary>
+        public InstanceGeneratorWizardContainer(LanviRa.Utils.UI.Controls.WebBrowser browser, PatternInstanceElement instanceElement) : base("Instance Generator Wizard", browser, true, false)
+        {
+            m_EsInstance = instanceElement.Instance as PatternInstance;
+            if (instanceElement.Type == "WorkWith")
+            {
+                _workWithElement = instanceElement;
+                Initialize();
+                return;
+            }
+            if (instanceElement.Type == "EntityManager")
+            {
+                _entityManagerElement = instanceElement;
+                Initialize();
+            }
+        }
+
         /// <summary>
         /// Builds a page only for the elements that exist, so an instance without a
         /// list/maintenance or entity manager node shows no page for it; every page writes into the

@@ -26,6 +26,15 @@ namespace GarmeLin.GarroTix.InstanceGeneratorWizard
     /// </summary>
     public class WorkWithPredefinedOptionsController : PredefinedOptionsController
     {
+        // The element and the constructor the wizard container calls (as in 004's copy of this class,
+        // GarmeLin/GarroTix/InstanceGeneratorWizard/PredefinedOptionsController.cs), which this file lacked.
+        private readonly PatternInstanceElement _workWithElement;
+
+        public WorkWithPredefinedOptionsController(KBModel model, PatternInstanceElement workWithInstanceElement) : base(workWithInstanceElement.Instance.Parent, model)
+        {
+            _workWithElement = workWithInstanceElement;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override StyleObject GetStyleObject()
         {
@@ -86,6 +95,12 @@ namespace GarmeLin.GarroTix.InstanceGeneratorWizard
         public void ApplyOption(string optionCode)
         {
             K2BESPredefinedOptionGenerator.OptionGenerator.ApplyWorkWithPredefinedOption(optionCode, _workWithElement);
+        }
+
+        // The form the wizard container calls: the option applied to the work with element given.
+        public void ApplyOption(string optionCode, PatternInstanceElement workWithElement)
+        {
+            K2BESPredefinedOptionGenerator.OptionGenerator.ApplyWorkWithPredefinedOption(optionCode, workWithElement);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -52,6 +52,24 @@ namespace GarmeLin.GarroTix.Resources {
 				return ResourceManager.GetString("CmdGetNodeHelp", resourceCulture);
 			}
 		}
+
+		/// <summary>
+		///   Looks up a localized string similar to Object name '{0}' is used by more than one element of the instance.
+		/// </summary>
+		internal static string ObjectNameDuplicatedInInstance {
+			get {
+				return ResourceManager.GetString("ObjectNameDuplicatedInInstance", resourceCulture);
+			}
+		}
+
+		/// <summary>
+		///   Looks up a localized string similar to The pattern can only be applied to a transaction.
+		/// </summary>
+		internal static string ParentMustBeTransactionOrEntity {
+			get {
+				return ResourceManager.GetString("ParentMustBeTransactionOrEntity", resourceCulture);
+			}
+		}
 	}
 }
 #pragma warning restore 1591

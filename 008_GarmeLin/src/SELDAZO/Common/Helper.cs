@@ -327,7 +327,7 @@ namespace GarmeLin.SELDAZO.Common
         /// Linear search that matches when CompareTo returns 0, so matching follows the items'
         /// comparison rather than Equals.
         /// </summary>
-        public static bool PlainContains<TData>(IEnumerable<IComparable<TData>> coll, TData elem2)
+        public static bool PlainContains<TData>(this IEnumerable<IComparable<TData>> coll, TData elem2)
         {
             foreach (IComparable<TData> item in coll)
             {
@@ -346,7 +346,7 @@ namespace GarmeLin.SELDAZO.Common
         /// <param Name="type">The type.</param>
         /// <param Name="length">The length.</param>
         /// <param Name="description">The description.</param>
-        public static void AddVariable(IDictionary<string, string> varDefinitions, string varName, string description, eDBType type, int length)
+        public static void AddVariable(this IDictionary<string, string> varDefinitions, string varName, string description, eDBType type, int length)
         {
             string varDefinition = Variables.Basic(varName, description, type, length);
             AddVariable(varDefinitions, varName, varDefinition);
@@ -366,7 +366,7 @@ namespace GarmeLin.SELDAZO.Common
             }
         }
 
-        public static void AddVariable(IDictionary<string, string> varDefinitions, VariableDefinition v)
+        public static void AddVariable(this IDictionary<string, string> varDefinitions, VariableDefinition v)
         {
             AddVariable(varDefinitions, v.NameNoAmp, VariableDefinitionHelper.ConvertVariableDefinitionToDKTString(v));
         }
@@ -378,7 +378,7 @@ namespace GarmeLin.SELDAZO.Common
         /// <param Name="varDefinitionList">The dictionary of variables.</param>
         /// <param Name="varName">Name of the var.</param>
         /// <param Name="xpzVariable">The XPZ variable.</param>
-        public static void AddVariable(IDictionary<string, string> varDefinitionList, string varName, string xpzVariable)
+        public static void AddVariable(this IDictionary<string, string> varDefinitionList, string varName, string xpzVariable)
         {
             // Keys are stored lowercased, so names that differ only in case count as one variable,
             // and the first definition added wins.

@@ -21,5 +21,6 @@ namespace Artech.Common.Diagnostics
         Critical = 10,
         ShouldBeResolved = 11,
         MustBeResolved = 12,
+        Low = 13,
     }
 }

@@ -8,5 +8,7 @@ namespace Artech.Genexus.Common
         ParametrizedCalculated,
         Counter,
         Autonumber,
+        SDTKeyField,
+        SDTSimpleField,
     }
 }

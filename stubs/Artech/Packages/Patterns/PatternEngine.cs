@@ -85,6 +85,8 @@ namespace Artech.Packages.Patterns
             build.BeforeSaveObjects(instance, objects);
             foreach (KBObject generated in objects.GeneratedObjects)
                 generated.Save();
+            instance.GeneratedObjects.Clear();
+            instance.GeneratedObjects.AddRange(objects.GeneratedObjects);
             build.AfterSaveObjects(instance, objects);
             build.UpdateParentObject(instance.Parent, instance);
             instance.Save();

@@ -10,5 +10,10 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
     /// </summary>
     public class SubWorkWithParameters : GarmeLin.SELDAZO.Common.Helpers.Arg_Par.Parameters
     {
+        // Written for a gap: the sub work with element creates its parameters helper from itself, as the work with
+        // element creates the base class.
+        public SubWorkWithParameters(IGetParameters elementWithParameters) : base(elementWithParameters)
+        {
+        }
     }
 }

@@ -63,5 +63,8 @@ namespace Artech.Genexus.Common.Objects
 
         /// <summary>The transaction that best stands for the table: one where it is the root level's table, else any that stores it (null when none).</summary>
         public Transaction BestAssociatedTransaction => Levels.Select(l => l.Transaction).FirstOrDefault();
+
+        /// <summary>The transactions with a level that stores the table.</summary>
+        public IList<Transaction> AssociatedTransactions => Levels.Select(l => l.Transaction).Where(t => t != null).Distinct().ToList();
     }
 }

@@ -10,5 +10,7 @@ namespace Artech.Genexus.Common.Parts
         public Artech.Genexus.Common.Objects.Transaction RelatedTransaction { get; set; }
         /// <summary>The attribute on the other side of the relation.</summary>
         public Artech.Genexus.Common.Objects.Attribute Related { get; set; }
+        /// <summary>The attribute on this side of the relation.</summary>
+        public Artech.Genexus.Common.Objects.Attribute Base { get; set; }
     }
 }

@@ -6,5 +6,7 @@ namespace Artech.Genexus.Common.Parts
         Form,
         Column,
         TitleAttribute,
+        AttributeNameOrDescription,
+        AttributeDescription,
     }
 }

@@ -8,5 +8,7 @@ namespace Artech.Genexus.Common.Parts
         public Artech.Udm.Framework.EntityKey AttributeKey => Attribute?.Key;
 
         public IndexOrder Order { get; set; }
+
+        public string Name => Attribute?.Name;
     }
 }

@@ -15,6 +15,8 @@ namespace Artech.Genexus.Common.Parts
             RelatedTransaction = relatedTransaction;
             RelatedLevel = relatedLevel;
             m_relatedAttributes = relatedAttributes;
+            foreach (Artech.Genexus.Common.Objects.Attribute attribute in relatedAttributes)
+                KeyAttributes.Add(new AttributeRelation { Base = attribute, Related = attribute, RelatedLevel = relatedLevel, RelatedTransaction = relatedTransaction });
         }
 
         private readonly IList<Artech.Genexus.Common.Objects.Attribute> m_relatedAttributes = new List<Artech.Genexus.Common.Objects.Attribute>();

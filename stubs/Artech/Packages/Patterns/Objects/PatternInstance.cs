@@ -44,5 +44,8 @@ namespace Artech.Packages.Patterns.Objects
         /// <summary>The instance of the given pattern applied to an object, if any.</summary>
         public static PatternInstance Get(KBObject parent, Guid patternId) =>
             parent?.Model?.Objects.OfType<PatternInstance>().FirstOrDefault(i => i.Parent == parent && i.Definition?.Id == patternId);
+
+        /// <summary>The objects the instance's last build generated (none before it is built).</summary>
+        public List<KBObject> GeneratedObjects { get; } = new List<KBObject>();
     }
 }

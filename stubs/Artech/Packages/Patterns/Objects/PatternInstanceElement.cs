@@ -89,11 +89,11 @@ namespace Artech.Packages.Patterns.Objects
             return clone;
         }
 
-        public IList<PatternInstanceElement> SelectElements(string xpath)
+        public Artech.Common.Collections.IBaseCollection<PatternInstanceElement> SelectElements(string xpath)
         {
             var map = new Dictionary<XmlNode, PatternInstanceElement>();
             XmlNode context = ToXml(map);
-            return context.SelectNodes(xpath).Cast<XmlNode>().Where(map.ContainsKey).Select(n => map[n]).ToList();
+            return new Artech.Common.Collections.BaseCollection<PatternInstanceElement>(context.SelectNodes(xpath).Cast<XmlNode>().Where(map.ContainsKey).Select(n => map[n]));
         }
 
         public PatternInstanceElement SelectSingleElement(string xpath) => SelectElements(xpath).FirstOrDefault();

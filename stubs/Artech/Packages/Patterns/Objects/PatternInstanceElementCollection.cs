@@ -28,5 +28,19 @@ namespace Artech.Packages.Patterns.Objects
 
         /// <summary>A new child element of the given type for the owner, not yet added.</summary>
         public PatternInstanceElement CreateChildElement(string type) => new PatternInstanceElement(type) { Parent = Owner };
+
+        /// <summary>Adds a child element made by CreateChildElement.</summary>
+        public void AddElement(PatternInstanceElement element)
+        {
+            element.Parent = Owner;
+            Add(element);
+        }
+
+        /// <summary>Moves a child element to the given position among its siblings.</summary>
+        public void MoveElement(PatternInstanceElement element, int index)
+        {
+            Remove(element);
+            Insert(index, element);
+        }
     }
 }

@@ -37,7 +37,7 @@ namespace Artech.Packages.Patterns.Objects
         public string ParentName { get; private set; }
 
         /// <summary>The elements the XPath selects in the part's tree (a relative path starts at the top, above the root element).</summary>
-        public IList<PatternInstanceElement> SelectElements(string xpath) => RootElement?.SelectElements(xpath.StartsWith("/") ? xpath : "/" + xpath) ?? new List<PatternInstanceElement>();
+        public IList<PatternInstanceElement> SelectElements(string xpath) => (IList<PatternInstanceElement>)RootElement?.SelectElements(xpath.StartsWith("/") ? xpath : "/" + xpath) ?? new List<PatternInstanceElement>();
 
         public PatternInstanceElement SelectSingleElement(string xpath) => SelectElements(xpath).FirstOrDefault();
 
