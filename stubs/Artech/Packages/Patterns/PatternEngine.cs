@@ -55,6 +55,8 @@ namespace Artech.Packages.Patterns
         {
             var instance = new PatternInstance(parent.Model) { Name = parent.Name + "_" + definition.Name, Parent = parent };
             instance.PatternPart.Definition = definition;
+            // The new instance has its root element (of the definition's instance structure) before the pattern's generator fills it.
+            new DefaultInstanceGenerator().Generate(parent, instance);
             (definition.Implementation?.GetInstanceGenerator() ?? new DefaultInstanceGenerator()).Generate(parent, instance);
             IPatternValidator validator = definition.Implementation?.GetInstanceValidator();
             if (validator != null && !validator.Validate(instance, output))
