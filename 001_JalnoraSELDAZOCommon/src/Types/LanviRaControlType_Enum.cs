@@ -139,6 +139,9 @@ namespace Jalnora.SELDAZO.Common.Types
         [Description("Error")]
         Error = 448,
         [Description("Mapview")]
-        Mapview = 449
+        Mapview = 449,
+        // Added for part 009 (GarmeLin.GarroTix): the older dynamic combo its validator still recognises.
+        [Description("K2BDynamicCombo_old")]
+        K2BDynamicCombo_old = 450
     }
 }

@@ -55,6 +55,8 @@ namespace Artech.Packages.Patterns
         {
             var instance = new PatternInstance(parent.Model) { Name = parent.Name + "_" + definition.Name, Parent = parent };
             instance.PatternPart.Definition = definition;
+            // The new instance has its root element (of the definition's instance structure) before the pattern's generator fills it.
+            new DefaultInstanceGenerator().Generate(parent, instance);
             (definition.Implementation?.GetInstanceGenerator() ?? new DefaultInstanceGenerator()).Generate(parent, instance);
             IPatternValidator validator = definition.Implementation?.GetInstanceValidator();
             if (validator != null && !validator.Validate(instance, output))
@@ -85,6 +87,8 @@ namespace Artech.Packages.Patterns
             build.BeforeSaveObjects(instance, objects);
             foreach (KBObject generated in objects.GeneratedObjects)
                 generated.Save();
+            instance.GeneratedObjects.Clear();
+            instance.GeneratedObjects.AddRange(objects.GeneratedObjects);
             build.AfterSaveObjects(instance, objects);
             build.UpdateParentObject(instance.Parent, instance);
             instance.Save();

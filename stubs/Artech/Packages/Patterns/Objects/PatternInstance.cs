@@ -58,5 +58,7 @@ namespace Artech.Packages.Patterns.Objects
 
         /// <summary>The object that holds the instance's data: the instance itself.</summary>
         public KBObject OwnerObject => this;
+        /// <summary>The objects the instance's last build generated (none before it is built).</summary>
+        public List<KBObject> GeneratedObjects { get; } = new List<KBObject>();
     }
 }
