@@ -866,9 +866,9 @@ namespace GarmeLin.GarroTix
 		private void OnLoadedFrom(PatternInstanceElement element)
 		{
 			LoadPropertiesFromElement(element);
-			m_UseInCSVImportExport = Jalnora.SELDAZO.Common.PropertyDefinitions.UseInCSVImportExportProperty.Instance.GetValue(element.Attributes);
+			m_UseInCSVImportExport = PropertiesDefinition.UseInCSVImportExportProperty.Instance.GetValue(element.Attributes);
 			m_IsMultilineReportColumn = IsMultiLineReportColumnProperty.Instance.GetValue(element.Attributes);
-			base.AutoResize = Jalnora.SELDAZO.Common.PropertyDefinitions.AutoResizeProperty.Instance.GetValue(element.Attributes);
+			base.AutoResize = PropertiesDefinition.AutoResizeProperty.Instance.GetValue(element.Attributes);
 			base.Width = PropertiesDefinition.WidthProperty.Instance.GetValue(element.Attributes);
 			base.Height = PropertiesDefinition.HeightProperty.Instance.GetValue(element.Attributes);
 		}

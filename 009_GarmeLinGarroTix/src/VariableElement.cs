@@ -798,8 +798,8 @@ namespace GarmeLin.GarroTix
 		{
 			base.LoadPropertiesFromElement(element);
 			this.m_IsMultilineReportColumn = IsMultiLineReportColumnProperty.Instance.GetValue(element.Attributes);
-			this.m_UseInCSVImportExport = Jalnora.SELDAZO.Common.PropertyDefinitions.UseInCSVImportExportProperty.Instance.GetValue(element.Attributes);
-			base.AutoResize = Jalnora.SELDAZO.Common.PropertyDefinitions.AutoResizeProperty.Instance.GetValue(element.Attributes);
+			this.m_UseInCSVImportExport = PropertiesDefinition.UseInCSVImportExportProperty.Instance.GetValue(element.Attributes);
+			base.AutoResize = PropertiesDefinition.AutoResizeProperty.Instance.GetValue(element.Attributes);
 			base.Width = PropertiesDefinition.WidthProperty.Instance.GetValue(element.Attributes);
 			base.Height = PropertiesDefinition.HeightProperty.Instance.GetValue(element.Attributes);
 		}
