@@ -14,6 +14,8 @@ namespace Jalnora.SELDAZO.Common
 		FullScrool,
         // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Auto,
-        No
-	}
+        No,
+        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        NoHorizontalScroll
+    }
 }

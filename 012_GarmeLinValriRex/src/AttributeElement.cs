@@ -35,7 +35,7 @@ namespace GarmeLin.ValriRex
 		/// Attributes of a transaction form are never forced into edit mode inside a grid, whatever
 		/// the base class would decide.
 		/// </summary>
-		public override bool ForceToEditInGrid
+		public bool ForceToEditInGrid
 		{
 			get
 			{
@@ -181,7 +181,7 @@ namespace GarmeLin.ValriRex
 		/// </summary>
 		private object GetClassPropertyName()
 		{
-			return (this.GetControlInfo()?.ControlType == Artech.Genexus.Common.eFormControlType.DataViewer) ? "AttributeClass" : "Class";
+			return (this.GetControlInfo()?.ControlType == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.DataViewer) ? "AttributeClass" : "Class";
 		}
 
 		/// <summary>

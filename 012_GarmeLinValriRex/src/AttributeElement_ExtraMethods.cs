@@ -47,13 +47,13 @@ namespace GarmeLin.ValriRex
 			return htmlBuilder.ToString();
 		}
 
-		protected override string GetRequiredSymbolThemeClass()
+		protected string GetRequiredSymbolThemeClass()
 		{
 			string requiredSymbolThemeClass = this.GetIGetItemHelper().GetItemHelper(this).RequiredSymbolThemeClass(new Dictionary<string, object>(), this);
 			return GarmeLin.SELDAZO.Common.Helper.MergeProperty(this.GetDescriptionThemeClass(), requiredSymbolThemeClass);
 		}
 
-		protected override string GetRequiredSymbol()
+		protected string GetRequiredSymbol()
 		{
 			return this.Instance.Settings.Labels.RequiredSymbol;
 		}
@@ -61,7 +61,7 @@ namespace GarmeLin.ValriRex
 		/// <summary>
 		/// This id must match the one the read-only initializer hides for non-responsive layouts.
 		/// </summary>
-		protected override string GetRequiredTextBlockControlId()
+		protected string GetRequiredTextBlockControlId()
 		{
 			return "TextBlock_Required" + this.GetAttributeName();
 		}

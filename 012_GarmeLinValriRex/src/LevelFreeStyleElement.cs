@@ -58,7 +58,7 @@ namespace GarmeLin.ValriRex
             Dictionary<string, object> freeStyleGridOptions = new Dictionary<string, object>{ { "BackColorStyle", 3 } };
             // The grid id comes from LevelHtmlId, so the rows rules emitted by
             // GenrarateGridRowsSettingsContent target this same control.
-            sb.Append(WebForm.BeginFreeStyleGrid(LevelHtmlId, settings.Theme.Transaction.FreeStyleGrid, customOptions: freeStyleGridOptions));
+            sb.Append(WebForm.BeginFreeStyleGrid(LevelHtmlId, settings.Theme.Transaction.FreeStyleGrid, properties: freeStyleGridOptions));
 
             // All children share a single row and cell, so each grid row repeats the whole stacked
             // block rather than spreading children across columns.
@@ -99,7 +99,7 @@ namespace GarmeLin.ValriRex
             sb.Append(WebLayoutHelper.BeginSectionItem());
 
             Dictionary<string, object> freeStyleGridOptions = new Dictionary<string, object> { { "RenderingMode", "Tabular" } };
-            sb.Append(WebLayoutHelper.BeginGrid(LevelHtmlId, settings.Theme.Transaction.FreeStyleGrid, 1, customOptions: freeStyleGridOptions));
+            sb.Append(WebLayoutHelper.BeginGrid(LevelHtmlId, settings.Theme.Transaction.FreeStyleGrid, 1, null, null, freeStyleGridOptions));
 
             sb.Append(WebLayoutHelper.BeginResponsiveTable(null, $"FreeStyleContainer_{Name}"));    
             // Each GetControlName call gives the next name from this prefix, so every child's cell

@@ -810,7 +810,7 @@ namespace GarmeLin.ValriRex
 			return null;
 		}
 
-		public CommonLink GetLink()
+		public Jalnora.SELDAZO.Common.CommonLink GetLink()
 		{
 			return null;
 		}
@@ -884,6 +884,16 @@ namespace GarmeLin.ValriRex
 		public string GetGridColumnControlName(bool shouldGenerateGridWithoutBaseTable)
 		{
 			throw new NotSupportedException();
+		}
+
+		public string GetTooltip()
+		{
+			return null;
+		}
+
+		public string GetAlternateText()
+		{
+			return null;
 		}
 		
 		

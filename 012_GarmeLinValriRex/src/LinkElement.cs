@@ -13,7 +13,7 @@ using GarmeLin.SELDAZO.Common.CommonElements;
 
 namespace GarmeLin.ValriRex
 {
-	public class LinkElement : CommonLink, IValriRexInstanceElement
+	public class LinkElement : Jalnora.SELDAZO.Common.CommonLink, IValriRexInstanceElement
 	{
 		protected string m_ElementName;
 		private KBObject m_Webpanel;

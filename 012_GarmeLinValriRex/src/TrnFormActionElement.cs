@@ -173,6 +173,16 @@ namespace GarmeLin.ValriRex
 			return string.Empty;
 		}
 
+		public string GetTooltip()
+		{
+			return Tooltip;
+		}
+
+		public string GetAlternateText()
+		{
+			return AlternateText;
+		}
+
 		public string GetRightText()
 		{
 			return string.Empty;

@@ -32,7 +32,7 @@ namespace GarmeLin.ValriRex
 			// form element is built.
 			if (!(baseObject is Transaction parent))
 			{
-				throw new PatternException(Messages.ParentMustBeATransaction);
+				throw new PatternApplicationException(Messages.ParentMustBeATransaction);
 			}
 
 			ValriRexInstance trnFormInstance = new ValriRexInstance(instance);
@@ -181,7 +181,7 @@ namespace GarmeLin.ValriRex
 		/// Hides the attributes that another attribute in the same list uses as its item
 		/// description, along with the attributes excluded by the show-in-default-form property.
 		/// </summary>
-		private IEnumerable<TransactionAttribute> VisibleAttributes(IList<TransactionAttribute> transactionAttributes)
+		private IEnumerable<TransactionAttribute> VisibleAttributes(IEnumerable<TransactionAttribute> transactionAttributes)
 		{
 			List<Attribute> itemDescriptions = new List<Attribute>();
 			Attribute descriptionAttribute;

@@ -164,7 +164,7 @@ namespace GarmeLin.ValriRex
 			{
 				// isValid is always true at this point, because the early return above covers the
 				// false case.
-				isValid = PagingBarUserControlProperty.ValidateSelectedUserControl(SELDAZOGeneralSettings.Get(instance.Model).PagingBarUserControl, instance.Model, output);
+				isValid = PagingBarUserControlProperty.ValidateSelectedUserControl(SELDAZOGeneralSettings.Get(instance.Model).PagingBarUserControl, instance.Model, output, (IPosition) null);
 			}
 
 			bool isGeneratingRWD = false;
@@ -372,7 +372,7 @@ namespace GarmeLin.ValriRex
 		{
 			bool isValid = true;
 
-			foreach (PatternInstanceElement controlInfo in instance.PatternPart.SelectElements("//controlInfo").Where(ci => ControlTypeProperty.Instance.GetValue(ci.Attributes) == LanviRaControlType_Enum.SplitDatepicker))
+			foreach (PatternInstanceElement controlInfo in instance.PatternPart.SelectElements("//controlInfo").Where(ci => ControlTypeProperty.Instance.GetValue(ci.Attributes) == LanviRaControlType_Enum.SplitDatepickerLanviRa))
 			{
 				if (!isGeneratingResponsive)
 				{
@@ -391,7 +391,7 @@ namespace GarmeLin.ValriRex
 		{
 			bool isValid = true;
 
-			foreach (PatternInstanceElement controlInfo in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ControlTypeProperty.Instance.GetValue(ci.Attributes) == LanviRaControlType_Enum.ImageRegionSelector))
+			foreach (PatternInstanceElement controlInfo in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ControlTypeProperty.Instance.GetValue(ci.Attributes) == LanviRaControlType_Enum.ImageRegionSelectorLanviRa))
 			{
 				if (!isGeneratingResponsive)
 				{
@@ -516,7 +516,7 @@ namespace GarmeLin.ValriRex
 		private bool ValidateSteppers(PatternInstance instance, bool isGeneratingResponsive, OutputMessages output)
 		{
 			bool isValid = true;
-			foreach (PatternInstanceElement stepper in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ControlTypeProperty.Instance.GetValue(ci.Attributes) == LanviRaControlType_Enum.Stepper))
+			foreach (PatternInstanceElement stepper in instance.PatternPart.RootElement.SelectElements("//controlInfo").Where(ci => ControlTypeProperty.Instance.GetValue(ci.Attributes) == LanviRaControlType_Enum.StepperLanviRa))
 			{
 				if (!isGeneratingResponsive)
 				{

@@ -1,5 +1,6 @@
 using System;
 using Artech.Architecture.Common.Events;
+using Artech.Architecture.Common.Services;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Helpers;
 using Artech.Common.Properties;

@@ -189,7 +189,7 @@ namespace GarmeLin.ValriRex
          element.Initialize();
          // The serializing flag is set while attributes are written and reset at the end; the
          // writes are silent either way.
-         element.Attributes.SilentSetPropertyValue(Artech.Common.Properties.PropertiesObject.ATT_PATTERN_INSTANCE_ELEMENT_IS_SERIALIZING, true);
+         element.Attributes.SilentSetPropertyValue(Artech.Packages.Patterns.Objects.PatternInstance.PatternInstanceElementIsSerializing, true);
 
          SaveAttribute(element, ValriRexSettings.ATT_RequiredRulesOnlyForWeb, m_RequiredRulesOnlyForWeb, m_IsRequiredRulesOnlyForWebDefault);
          SaveAttribute(element, ValriRexSettings.ATT_GenerateAcceptRules, m_GenerateAcceptRules, m_IsGenerateAcceptRulesDefault);
@@ -197,7 +197,7 @@ namespace GarmeLin.ValriRex
                        m_IsDescriptionAttributeRequiredByDefaultDefault);
 
          InternalPath = element.InternalPath;
-         element.Attributes.SilentResetProperty(Artech.Common.Properties.PropertiesObject.ATT_PATTERN_INSTANCE_ELEMENT_IS_SERIALIZING);
+         element.Attributes.SilentResetProperty(Artech.Packages.Patterns.Objects.PatternInstance.PatternInstanceElementIsSerializing);
       }
 
       /// <summary>
@@ -404,7 +404,7 @@ namespace GarmeLin.ValriRex
          }
 
          InternalPath = element.InternalPath;
-         element.Attributes.SilentResetProperty(Artech.Common.Properties.PropertiesObject.ATT_PATTERN_INSTANCE_ELEMENT_IS_SERIALIZING);
+         element.Attributes.SilentResetProperty(Artech.Packages.Patterns.Objects.PatternInstance.PatternInstanceElementIsSerializing);
       }
 
       private void SaveAttribute(PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
@@ -613,7 +613,7 @@ namespace GarmeLin.ValriRex
          }
 
          InternalPath = element.InternalPath;
-         element.Attributes.SilentResetProperty(Artech.Common.Properties.PropertiesObject.ATT_PATTERN_INSTANCE_ELEMENT_IS_SERIALIZING);
+         element.Attributes.SilentResetProperty(Artech.Packages.Patterns.Objects.PatternInstance.PatternInstanceElementIsSerializing);
       }
 
       private void SaveAttribute(PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
@@ -821,13 +821,13 @@ namespace GarmeLin.ValriRex
                                                              GetType().FullName, ValriRexSettings.ELEMENT_Labels));
 
          element.Initialize();
-         element.Attributes.SilentSetPropertyValue(Artech.Common.Properties.PropertiesObject.ATT_PATTERN_INSTANCE_ELEMENT_IS_SERIALIZING, true);
+         element.Attributes.SilentSetPropertyValue(Artech.Packages.Patterns.Objects.PatternInstance.PatternInstanceElementIsSerializing, true);
 
          SaveAttribute(element, ValriRexSettings.ATT_RequiredMessage, m_RequiredMessage, m_IsRequiredMessageDefault);
          SaveAttribute(element, ValriRexSettings.ATT_RequiredSymbol, m_RequiredSymbol, m_IsRequiredSymbolDefault);
 
          InternalPath = element.InternalPath;
-         element.Attributes.SilentResetProperty(Artech.Common.Properties.PropertiesObject.ATT_PATTERN_INSTANCE_ELEMENT_IS_SERIALIZING);
+         element.Attributes.SilentResetProperty(Artech.Packages.Patterns.Objects.PatternInstance.PatternInstanceElementIsSerializing);
       }
 
       private void SaveAttribute(PatternInstanceElement element, string attName, object attValue, bool isAttDefault)

@@ -72,7 +72,7 @@ namespace GarmeLin.ValriRex
       /// <summary>
       /// Does nothing and always reports a change.
       /// </summary>
-      public bool ConvertAfterRead(PatternBase patternObj, XmlDocument rawData, Version fromVersion, Version toVersion)
+      public bool ConvertAfterRead(PatternBaseData patternObj, XmlDocument rawData, Version fromVersion, Version toVersion)
       {
          return true;
       }

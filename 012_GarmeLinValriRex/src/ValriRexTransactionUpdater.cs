@@ -12,6 +12,7 @@ using Artech.Common.Helpers.Strings;
 using Artech.Common.Properties;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.CustomTypes;
+using ControlType = Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum;
 using Artech.Genexus.Common.Helpers;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;

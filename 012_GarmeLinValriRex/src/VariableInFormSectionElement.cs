@@ -1136,7 +1136,7 @@ namespace GarmeLin.ValriRex
         /// </summary>
         private object GetClassPropertyName()
         {
-            return GetControlInfo()?.ControlType == GxWebControlType.CheckBox ? "AttributeClass" : "Class";
+            return GetControlInfo()?.ControlType == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.CheckBox ? "AttributeClass" : "Class";
         }
 
         /// <summary>
@@ -1226,7 +1226,7 @@ namespace GarmeLin.ValriRex
                 }
                 // With left or right text, ThemeClass is merged into the control class. The plain
                 // path below uses only the theme-derived class.
-                html.Append(WebForm.Variable(GetName(), Helper.MergeProperty(GetThemeClass(), controlThemeClass), (Artech.Genexus.Common.Helpers.ControlInfo)null, controlProperties));
+                html.Append(WebForm.Variable(GetName(), Helper.MergeProperty(GetThemeClass(), controlThemeClass), null, controlProperties));
                 html.Append(promptImageHtml);
                 if (!string.IsNullOrEmpty(GetRightText()))
                 {
@@ -1234,7 +1234,7 @@ namespace GarmeLin.ValriRex
                 }
                 return html.ToString();
             }
-            return WebForm.Variable(GetName(), controlThemeClass, (Artech.Genexus.Common.Helpers.ControlInfo)null, controlProperties) + promptImageHtml;
+            return WebForm.Variable(GetName(), controlThemeClass, null, controlProperties) + promptImageHtml;
         }
         /// <summary>
         /// Devuelve el html de la descripción del control.

@@ -17,6 +17,8 @@ namespace LanviRa.Utils
         ActivityLogOn = 6,
         Include = 7,
         None = 8,
-        Yes = 9
+        Yes = 9,
+        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        UserAndClientInformation = 10
     }
 }

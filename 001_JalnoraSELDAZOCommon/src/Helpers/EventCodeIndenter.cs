@@ -71,5 +71,17 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			}
 			return result.ToString();
 		}
+
+		/// <summary>The code indented as above, every line further in by the given number of tabs (code placed inside a block).</summary>
+		public static string IndentEventCode(string source, int level)
+		{
+			string indented = IndentEventCode(source);
+			if (indented == null || level <= 0)
+				return indented;
+			var result = new StringBuilder();
+			foreach (string line in Artech.Common.Helpers.Strings.Indentation.SplitLines(indented.TrimEnd('\r', '\n')))
+				result.AppendLine(line.Length == 0 ? line : new string('\t', level) + line);
+			return result.ToString();
+		}
 	}
 }

@@ -13,6 +13,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         Horizontal,
         // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
-        Percentages
+        Percentages,
+        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        ByResponsiveSizes
     }
 }

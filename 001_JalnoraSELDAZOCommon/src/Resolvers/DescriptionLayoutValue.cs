@@ -8,5 +8,7 @@ namespace Jalnora.SELDAZO.Common.Resolvers
 	/// </summary>
 	public enum DescriptionLayoutValue { Left, Top,
 		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
-		Simple, Tabular }
+		Simple, Tabular,
+		// Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+		Block, Auto, NoDescriptionLayout }
 }

@@ -14,6 +14,8 @@ namespace Jalnora.SELDAZO.Common.Types
         DefinedInForm = 402,
         DefinedInGeneratedCode = 403,
         // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
-        StaticValues = 404
+        StaticValues = 404,
+        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        None = 405
     }
 }

@@ -130,6 +130,29 @@ namespace Jalnora.SELDAZO.Common.Types
         SELDAZOSplitDateInput = 444,
         // Added for part 008 (GarmeLin.SELDAZO.Common): the radio buttons a filter's dynamic values fill, turned into static ones.
         [Description("Dynamic Radio Button")]
-        DynamicRadioButton = 445
+        DynamicRadioButton = 445,
+        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        [Description("Toggle Checkbox")]
+        K2BToggleCheckbox = 446,
+        [Description("Suggest Edit")]
+        K2BSuggestEdit = 447,
+        [Description("Toggle Control Radio")]
+        K2BToogleControlRadio = 448,
+        [Description("Link Box")]
+        LinkBox = 449,
+        [Description("Multiline Edit")]
+        MultilineEdit = 450,
+        [Description("Image Editor")]
+        ImageEditor = 451,
+        [Description("From Work Variable")]
+        LanviRaFromWorkVariableElement = 452,
+        [Description("Enumerated Dynamic Combo")]
+        LanviRaEnumeratedDynamicComboElement = 453,
+        [Description("Simple Dynamic Combo")]
+        LanviRaSimpleDynamicComboElement = 454,
+        [Description("Work With Dynamic Combo")]
+        LanviRaWWDynamicComboElement = 455,
+        [Description("Data Viewer")]
+        DataViewer = 456
     }
 }

@@ -104,7 +104,7 @@ namespace GarmeLin.ValriRex.Custom
 
 			if ((fromVersion < V14_5) && (toVersion >= V14_5))
 			{
-				converted = ConvertItemDescriptionDefault(settings.Model, document, settings.ParentObject as Transaction) || converted;
+				converted = ConvertItemDescriptionDefault(settings.Model, document, settings.Parent as Transaction) || converted;
 			}
 
 			return converted;
@@ -498,7 +498,7 @@ namespace GarmeLin.ValriRex.Custom
 		/// </summary>
 		private void ConvertDefaultDescriptions(PatternInstance instance)
 		{
-			foreach (PatternInstanceElement nodeWithDescription in ((PatternBasePart)instance.PatternPart).SelectElements(@"//attribute | //variable"))
+			foreach (PatternInstanceElement nodeWithDescription in ((PatternInstancePart)instance.PatternPart).SelectElements(@"//attribute | //variable"))
 			{
 				if (((PropertiesObject)nodeWithDescription.Attributes).GetProperty("description") != null && ((PropertiesObject)nodeWithDescription.Attributes).GetProperty("description").IsDefault)
 				{
@@ -561,7 +561,7 @@ namespace GarmeLin.ValriRex.Custom
 			string entityName = instance.Parent.Name;
 
 			converted = true;
-			foreach (PatternInstanceElement levelNode in ((PatternBasePart)instance.PatternPart).SelectElements(@"//TrnForm | //levelFreeStyle"))
+			foreach (PatternInstanceElement levelNode in ((PatternInstancePart)instance.PatternPart).SelectElements(@"//TrnForm | //levelFreeStyle"))
 			{
 				if (levelNode.Name == "levelFreeStyle")
 				{

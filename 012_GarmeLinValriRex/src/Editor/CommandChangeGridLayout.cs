@@ -70,14 +70,14 @@ namespace GarmeLin.ValriRex.Editor
 			
 			// ".//" collects attributes at every depth, so nested groups are flattened into one
 			// attributes node.
-			BaseElement.SelectElements(".//attribute").ForEach((PatternInstanceElement att) =>
+			BaseElement.SelectElements(".//attribute").ToList().ForEach((PatternInstanceElement att) =>
 			{
 				attributes.Children.AddElement(att.CreateClone(attributes));
 			});
 
 			// Variables are rebuilt property by property, not cloned; any property not listed is
 			// dropped, though child nodes are cloned.
-			PatternInstanceElementCollection attVars = BaseElement.SelectElements(".//variable");
+			var attVars = BaseElement.SelectElements(".//variable");
 			foreach (PatternInstanceElement attVar in attVars)
 			{
 				PatternInstanceElement newVar = attributes.Children.AddNewElement("variable");
@@ -125,14 +125,14 @@ namespace GarmeLin.ValriRex.Editor
 			// container; if it holds none this is null.
 			PatternInstanceElement columns = newLevel.Children.FirstOrDefault();
 
-			BaseElement.SelectElements(".//attribute").ForEach((PatternInstanceElement att) =>
+			BaseElement.SelectElements(".//attribute").ToList().ForEach((PatternInstanceElement att) =>
 			{
 				columns.Children.AddElement(att.CreateClone(columns));
 			});
 
 			// Variables are all added after every attribute, so their order relative to attributes
 			// is not kept.
-			PatternInstanceElementCollection attVars = BaseElement.SelectElements(".//variable");
+			var attVars = BaseElement.SelectElements(".//variable");
 			foreach (PatternInstanceElement attVar in attVars)
 			{
 				PatternInstanceElement newVar = columns.Children.AddNewElement("variable");

@@ -10,7 +10,7 @@ namespace GarmeLin.ValriRex.Editor
 		public static object GetLanguageResolver(Artech.Architecture.Common.Objects.KBModel model, object englishValue, object spanishValue, object portugueseValue)
 		{
 			// Reads the language of the TranslateToLanguageId property by object name.
-			string language = model.KB.Properties.GetPropertyValue<Artech.Genexus.CustomTypes.LanguageReference>("TranslateToLanguageId").ObjName;
+			string language = model.KB.Properties.GetPropertyValue<Artech.Genexus.Common.CustomTypes.LanguageReference>("TranslateToLanguageId").ObjName;
 			// Any language other than Spanish or Portuguese falls back to the English value.
 			if (language == "Spanish")
 				return spanishValue;

@@ -78,5 +78,8 @@ namespace Artech.Common.Collections
         private void OnItemAdded(T item) => ItemAdded?.Invoke(this, new CollectionItemEventArgs<T>(item));
 
         private void OnItemRemoved(T item) => ItemRemoved?.Invoke(this, new CollectionItemEventArgs<T>(item));
+
+        /// <summary>The items as a collection of their own (changes to it do not reach this one).</summary>
+        public new IBaseCollection<T> AsReadOnly() => new BaseCollection<T>(this);
     }
 }

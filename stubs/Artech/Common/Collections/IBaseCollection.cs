@@ -24,5 +24,8 @@ namespace Artech.Common.Collections
 
         /// <summary>Removes the items that match; returns how many.</summary>
         int RemoveAll(Predicate<T> match);
+
+        /// <summary>Each item converted, in order, as a new collection.</summary>
+        BaseCollection<TOut> ConvertAll<TOut>(Converter<T, TOut> converter);
     }
 }

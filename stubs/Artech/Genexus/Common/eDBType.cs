@@ -74,5 +74,7 @@ namespace Artech.Genexus.Common
         STYPE_INTDATETIMEWITHMS = 64,
         STYPE_INTDATETIMEWITHNOMS = 65,
         UDT = 66,
+        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        GX_NONE_NOGEN = 67
     }
 }

@@ -55,7 +55,8 @@ namespace Artech.Packages.Patterns
         {
             var instance = new PatternInstance(parent.Model) { Name = parent.Name + "_" + definition.Name, Parent = parent };
             instance.PatternPart.Definition = definition;
-            (definition.Implementation?.GetInstanceGenerator() ?? new DefaultInstanceGenerator()).Generate(parent, instance);
+            new DefaultInstanceGenerator().Generate(parent, instance); // a new instance holds the root element its definition names, which the pattern's generator fills
+            definition.Implementation?.GetInstanceGenerator()?.Generate(parent, instance);
             IPatternValidator validator = definition.Implementation?.GetInstanceValidator();
             if (validator != null && !validator.Validate(instance, output))
                 return null;

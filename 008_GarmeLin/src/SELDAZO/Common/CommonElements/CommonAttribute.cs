@@ -31,7 +31,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 	/// CommonVariable. The element subclasses supply the settings; this class derives the names
 	/// the generators use from them.
 	/// </summary>
-	public abstract class CommonAttribute : BaseAttributeElement, IGenericGridItem, IStandardGridItem, IBaseItem, ICustomizableColumn
+	public abstract class CommonAttribute : BaseAttributeElement, IGenericGridItem, IStandardGridItem, IBaseItem, ICustomizableColumn, IElementRelativePositionItem, IDataItemWithControlInfo
 	{
 		/// <summary>Member of the grid configuration SDT that holds the user's column order.</summary>
 		public const string GridColumnsOrderPartKey = "GridColumnsOrder";
@@ -361,6 +361,233 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		private static string JoinClasses(IEnumerable<string> classes)
 		{
 			return string.Join(" + !\" \" + ", classes.Select(s => "StyleClass:" + s).ToArray());
+		}
+
+		// The attribute as an item of a form section (IElementRelativePositionItem), after CommonVariableInFormSection's
+		// members for a variable.
+		protected IGetItemHelper GetIGetItemHelper()
+		{
+			return GetIK2BInstance() as IGetItemHelper;
+		}
+
+		private ITabularSectionThemeHelper FormItemHelper()
+		{
+			return GetIGetItemHelper().GetItemHelper(this as IK2BInstanceElement);
+		}
+
+		/// <summary>
+		/// The control's theme class and properties for a form: a copy of the caller's properties, the section's
+		/// standard class when the caller gives none, as HtmlValue writes them.
+		/// </summary>
+		protected void GetThemeAndPropertiesForControl(ITabularSectionThemeHelper itemHelper, Dictionary<string, object> properties, out Dictionary<string, object> toPropagate, out string themeClass)
+		{
+			toPropagate = new Dictionary<string, object>(properties);
+			if (!toPropagate.ContainsKey("ThemeClass"))
+				toPropagate["ThemeClass"] = itemHelper.StandardThemeClass(new Dictionary<string, object>(), this);
+			themeClass = GetPropertiesAndThemeForControl(toPropagate);
+		}
+
+		/// <summary>
+		/// Hides a hidden attribute of a form section, as CommonVariableInFormSection.VisibilityCode hides a variable
+		/// (its container in a responsive form); useInRule ends the line with a semicolon.
+		/// </summary>
+		public void VisibilityCode(StringBuilder sb, bool useInRule)
+		{
+			IElementRelativePositionItem item = this as IElementRelativePositionItem;
+			if (item == null || item.GetVisible())
+				return;
+			string semicolon = useInRule ? ";" : string.Empty;
+			IK2BInstanceElementContainer parentCont = (this as IK2BInstanceElement).Parent as IK2BInstanceElementContainer;
+			if (GetIK2BInstance().IsGeneratingResponsive && parentCont != null && !GarmeLin.SELDAZO.Common.Helpers.Form.TabularWebFormHelper.ShouldHideItem(item, parentCont))
+				sb.AppendLine(GetTableContainerControlName() + ".Visible = False" + semicolon);
+			else
+				sb.AppendLine(GetBaseItemName() + ".Visible = False" + semicolon);
+		}
+
+		/// <summary>The attribute shown as the variable of its name and the suffix (fixed data, attributes as variables).</summary>
+		public string HtmlVariableValue(Dictionary<string, object> properties, string suffixAttAsVarName)
+		{
+			string themeClass = GetPropertiesAndThemeForControl(properties);
+			return WebForm.Variable(GetAttributeName() + suffixAttAsVarName, themeClass, null, properties);
+		}
+
+		public string AbstractLayoutVariableValue(Dictionary<string, object> properties, string suffixAttAsVarName)
+		{
+			string themeClass = GetPropertiesAndThemeForControl(properties);
+			return WebLayoutHelper.Variable(GetAttributeName() + suffixAttAsVarName, themeClass, GetDescription(), null, properties);
+		}
+
+		public virtual string HtmlDescription(Dictionary<string, object> properties)
+		{
+			return WebForm.TextBlock(GarmeLin.SELDAZO.Common.Helpers.Form.TabularWebFormHelper.GetDescriptionTextBlockControlId(GetAttributeName()), GetDescriptionTheme(), GetDescription(), properties);
+		}
+
+		public virtual bool ForceGenerateSeparateDescription()
+		{
+			return false;
+		}
+
+		public string GetResponsiveSizesDescription(KBModel model)
+		{
+			return string.Format("Attribute: {0}", GetAttributeName());
+		}
+
+		public bool GetIsVariable()
+		{
+			return false;
+		}
+
+		public bool ShouldBeIncludedInForm()
+		{
+			return true;
+		}
+
+		public string GetDescriptionTheme()
+		{
+			string itemHelperClasses = FormItemHelper().StandardDescriptionThemeClass(new Dictionary<string, object>(), this);
+			return Helper.MergeProperty(GetDescriptionThemeClass(), itemHelperClasses);
+		}
+
+		/// <summary>The container VisibilityCode hides in a responsive form, as the variable's.</summary>
+		public string GetTableContainerControlName()
+		{
+			return LanviRa.Utils.Constants.ControlPrefix.AttributeContainerTable + GetAttributeName();
+		}
+
+		public string GetLabelControlName()
+		{
+			return GarmeLin.SELDAZO.Common.Helpers.Form.TabularWebFormHelper.GetDescriptionTextBlockControlId(GetAttributeName());
+		}
+
+		public string GetLeftTextControlName()
+		{
+			return GetLeftTextControlId(GetAttributeName());
+		}
+
+		public string GetLeftTextTheme()
+		{
+			return GetLeftTextClasses(FormItemHelper(), this);
+		}
+
+		public string GetRightTextControlName()
+		{
+			return GetRightTextControlId(GetAttributeName());
+		}
+
+		public string GetRightTextTheme()
+		{
+			return GetRightTextClasses(FormItemHelper(), this);
+		}
+
+		public string GetContextualHelpImageControlName()
+		{
+			return "Att_" + GetAttributeName() + "_ContextualHelpImage";
+		}
+
+		// The attribute's control (IDataItemWithControlInfo): the values of its dynamic combo, list or suggest and the
+		// item its add-item option creates, as CommonVariableInFormSection writes them for a variable.
+		IControlInfoProperties IDataItemWithControlInfo.GetControlInfo() => GetControlInfo();
+		LanviRaControlType_Enum IDataItemWithControlInfo.ControlType => GetControlInfo()?.ControlType ?? LanviRaControlType_Enum.Edit;
+		bool IDataItemWithControlInfo.IsCollection => false;
+		public string GetControlName() => GetAttributeName();
+		public string GetFieldName() => GetAttributeName();
+		public string GetCollectionItemVariableName() => K2BItemName + "_Item";
+		public string GetIteratorVariableName() => K2BItemName + "_Iterator";
+		public string GetMatchCountVariableName() => K2BItemName + "_MatchCount";
+		public string GetSetValuesSubroutineName() => "'" + GetAttributeName() + "_SetValues'";
+		public string GetDomainElementVariableName() => GetAttributeName() + "_DomainElement";
+		public string GetK2BDynamicComboValueVariableName() => GetAttributeName() + "_DynamicComboValue";
+		public string GetK2BDynamicComboCategoryValueVariableName() => GetAttributeName() + "_DynamicComboCategoryValue";
+		public string GetK2BDynamicComboValuesVariableName() => GetAttributeName() + "_DynamicComboValues";
+		public string GetK2BDynamicComboSourceDataProviderItemVariableName() => "K2BDynCombo_DPValue_Att_" + GetAttributeName();
+		public string GetControlInfoItemCategory() => GetControlInfo() == null ? null : Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.GetItemCategoryAttribute(GetControlInfo())?.Name;
+		public bool GetControlInfoEnableAddItem() => GetControlInfo() != null && Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.GetEnableAddItemEffectiveValue(GetControlInfo());
+		public KBObject GetControlInfoNewItemComponent() => GetControlInfo()?.AddItemComponent?.GetKBObject(Model);
+
+		public Domain GetEnumeratedBasedOnDomain()
+		{
+			EDBTypeHelper.IsBasedOnEnumeratedDomain((KBObject)GetAttribute(), out Domain domain);
+			return domain;
+		}
+
+		/// <summary>The control info's source, honoured for a control other than a plain editable Edit; else Values.</summary>
+		public ControlDataSourceFrom_Enum GetDataSourceFrom()
+		{
+			CommonControlInfo controlInfo = GetControlInfo();
+			if (controlInfo != null && (controlInfo.ControlType != LanviRaControlType_Enum.Edit || controlInfo.InputType == Artech.Genexus.Common.Properties.ATT.InputType_Enum.Read))
+				return controlInfo.DataSourceFrom;
+			return ControlDataSourceFrom_Enum.Values;
+		}
+
+		public DataProvider GetValuesDataProvider()
+		{
+			CommonControlInfo controlInfo = GetControlInfo();
+			if (controlInfo != null && (controlInfo.ControlType != LanviRaControlType_Enum.Edit || controlInfo.InputType == Artech.Genexus.Common.Properties.ATT.InputType_Enum.Read))
+				return Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.GetDataProvider(controlInfo);
+			return null;
+		}
+
+		/// <summary>
+		/// The list-like controls get their SetValues subroutine, SearchSelect its SeekSuggestValues event and, with
+		/// add-item on, the CreateItem event that opens the modal window, as for a variable.
+		/// </summary>
+		public void AppendControlInfoRelatedMethods(StringBuilder sb)
+		{
+			CommonControlInfo controlInfo = GetControlInfo();
+			if (controlInfo == null || (controlInfo.ControlType != LanviRaControlType_Enum.ComboBox && controlInfo.ControlType != LanviRaControlType_Enum.AutoComplete &&
+				controlInfo.ControlType != LanviRaControlType_Enum.SelectList && controlInfo.ControlType != LanviRaControlType_Enum.SearchSelect))
+				return;
+			string name = GetAttributeName();
+			sb.AppendLine($"Sub {GetSetValuesSubroutineName()}");
+			LanviRaExtendedControlsHelper.AppendSetValuesSubroutine(sb, Model, GetDataSourceFrom(), controlInfo, GetK2BDynamicComboValuesVariableName(),
+				GetK2BDynamicComboCategoryValueVariableName(), GetK2BDynamicComboValueVariableName(), K2BItemName + "_PendingValues",
+				GetK2BDynamicComboSourceDataProviderItemVariableName(), name, false, GetAttribute(), GetDomainElementVariableName(),
+				GetCollectionItemVariableName(), GetMatchCountVariableName(), GetIteratorVariableName());
+			sb.AppendLine("EndSub");
+			sb.AppendLine();
+			if (controlInfo.ControlType == LanviRaControlType_Enum.SearchSelect)
+			{
+				sb.AppendLine($"Event {name}.SeekSuggestValues");
+				sb.AppendLine($"Do {GetSetValuesSubroutineName()}");
+				sb.AppendLine("EndEvent");
+			}
+			if (Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.GetEnableAddItemEffectiveValue(controlInfo))
+			{
+				sb.AppendLine($"Event {name}.CreateItem");
+				LanviRaExtendedControlsHelper.CreateItemCodeParameters createItemParameters = new LanviRaExtendedControlsHelper.CreateItemCodeParameters();
+				createItemParameters.createItemOriginValue = name;
+				createItemParameters.createItemOriginVariableName = "ModalWindowOrigin";
+				createItemParameters.modalWindowControlName = "K2BT_ModalWindow";
+				createItemParameters.modalWebComponentControlName = "K2BT_ModalWindowComponent";
+				createItemParameters.ModalWindowTitle = controlInfo.AddItemComponentTitle;
+				createItemParameters.WebComponent = controlInfo.AddItemComponent?.GetKBObject(Model);
+				createItemParameters.WebComponentParameters = ((Artech.Genexus.Common.CustomTypes.ParseableString)controlInfo.AddItemParameters)?.Data;
+				createItemParameters.SetAsContextualDefaultForAttribute = controlInfo.SetAsContextualDefaultForAttribute;
+				createItemParameters.ContextualValueExpression = $"{name}.Prefix";
+				LanviRaExtendedControlsHelper.AppendCreateItemCode(createItemParameters, sb);
+				sb.AppendLine("EndEvent");
+				sb.AppendLine();
+			}
+		}
+
+		/// <summary>The modal window's confirmation for a control that creates items (the origin is the attribute's name).</summary>
+		public void AppendModalConfirmedCode(StringBuilder sb)
+		{
+			if (!this.IsLanviRaControlWithCreateItemOption())
+				return;
+			CommonControlInfo controlInfo = GetControlInfo();
+			LanviRaExtendedControlsHelper.AppendModalConfirmedCode(sb, controlInfo.ControlType, false, "ModalEventProgramName", "ModalEventReturnValues", "ModalWindowOrigin",
+				controlInfo.AddItemComponent?.GetKBObject(Model), GetSetValuesSubroutineName(), "K2BT_ModalWindow", "K2BT_ModalWindowComponent",
+				GetAttributeName(), GetCollectionItemVariableName(), GetAttributeName(), GetAttributeName());
+		}
+
+		/// <summary>The modal window closed without an item, for a control that creates items.</summary>
+		public void AppendModalCancelledCode(StringBuilder sb)
+		{
+			if (!this.IsLanviRaControlWithCreateItemOption())
+				return;
+			LanviRaExtendedControlsHelper.AppendModalCancelledCode(sb, "ModalEventProgramName", "ModalWindowOrigin", GetControlInfo().AddItemComponent?.GetKBObject(Model),
+				"K2BT_ModalWindow", "K2BT_ModalWindowComponent", GetAttributeName());
 		}
 	}
 }

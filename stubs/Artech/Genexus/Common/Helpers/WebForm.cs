@@ -118,5 +118,11 @@ namespace Artech.Genexus.Common.Helpers
                 sb.Append(' ').Append(a.Key).Append("=\"").Append(System.Security.SecurityElement.Escape(Convert.ToString(a.Value, System.Globalization.CultureInfo.InvariantCulture))).Append('"');
             return sb.Append(close ? "/>" : ">").ToString();
         }
+
+        /// <summary>An image that runs no event when clicked.</summary>
+        public static string Image(string name, string themeClass, string image) => Image(name, themeClass, image, null);
+
+        public static string WebComponent(string name, string wcName, string parameters = null, IDictionary<string, object> properties = null) =>
+            Tag("webcomponent", With(With(Attrs(name, null), "webComponent", wcName), "parameters", parameters), properties, true);
     }
 }

@@ -52,5 +52,8 @@ namespace Artech.Genexus.Common.Parts
         /// <summary>The transaction whose structure holds the attribute.</summary>
         public Transaction Transaction => Structure?.KBObject as Transaction;
         public string GetTitle(AttributeTitle title) => title == AttributeTitle.Column ? Attribute?.ColumnTitle : Attribute?.Title;
+
+        /// <summary>The model of the transaction whose structure holds the attribute.</summary>
+        public KBModel Model => Structure?.KBObject?.Model;
     }
 }

@@ -50,6 +50,8 @@ namespace Artech.Genexus.Common.Properties
             Read = 3,
             HIDDEN = 4,
             Counter = 5,
+            // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+            SingleLineEdit = 6
         }
 
         public enum DataSourceFrom_Enum

@@ -141,5 +141,11 @@ namespace Artech.Packages.Patterns.Objects
                 node.AppendChild(Write(doc, child, map));
             return node;
         }
+
+        /// <summary>The element's position among its parent's children.</summary>
+        public int Index => Parent == null ? 0 : Parent.Children.IndexOf(this);
+
+        /// <summary>The text the instance editor shows for the element: its name.</summary>
+        public string Caption => Name;
     }
 }

@@ -2,10 +2,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Artech.Common.Collections;
 
 namespace Artech.Packages.Patterns.Objects
 {
-    public class PatternInstanceElementCollection : List<PatternInstanceElement>
+    public class PatternInstanceElementCollection : BaseCollection<PatternInstanceElement>
     {
         public PatternInstanceElementCollection(PatternInstanceElement owner)
         {
@@ -28,5 +29,19 @@ namespace Artech.Packages.Patterns.Objects
 
         /// <summary>A new child element of the given type for the owner, not yet added.</summary>
         public PatternInstanceElement CreateChildElement(string type) => new PatternInstanceElement(type) { Parent = Owner };
+
+        /// <summary>Adds an element made for the owner (e.g. a clone), as its last child.</summary>
+        public void AddElement(PatternInstanceElement element)
+        {
+            element.Parent = Owner;
+            Add(element);
+        }
+
+        /// <summary>Moves a child to the given position among the owner's children.</summary>
+        public void MoveElement(PatternInstanceElement element, int index)
+        {
+            base.Remove(element);
+            base.Insert(Math.Min(index, Count), element);
+        }
     }
 }

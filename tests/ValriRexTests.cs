@@ -1,0 +1,55 @@
+// Part 012 (the transaction form pattern): left out of the test build until 012 builds (see tests/Tests.csproj).
+using System;
+using System.IO;
+using System.Linq;
+using Artech.Architecture.Common.Objects;
+using Artech.Genexus.Common.Objects;
+using Artech.Genexus.Common.Parts;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
+using Xunit;
+
+namespace Tests
+{
+    public class ValriRexTests
+    {
+        // The build writes the transaction's form: at the start the validator's licence check refuses the pattern; behind it,
+        // in the start's domain (where the start has registered the pattern from its definition), the sample's transaction
+        // gets the default instance and the pattern's build process writes its form from it.
+        [Fact]
+        public void Build_WritesTheTransactionForm()
+        {
+            string output = StartDomain.Run(null, "", typeof(FormBuild), out _, "apply-pattern", "ValriRex", "Customer");
+            Assert.Contains("ValriRex not applied to Customer", output);
+
+            string form = Between(output, "== form", "== rules");
+            Assert.Contains("CustomerName", form);
+            Assert.Contains("CustomerId", form);
+        }
+
+        static string Between(string text, string from, string to)
+        {
+            int start = text.IndexOf(from) + from.Length;
+            int end = text.IndexOf(to, start);
+            return text.Substring(start, (end < 0 ? text.Length : end) - start);
+        }
+
+        /// <summary>Run in the start's domain after the start: the instance generated for the sample's transaction and built.</summary>
+        public static class FormBuild
+        {
+            public static string Run()
+            {
+                KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
+                var trn = kb.DesignModel.Objects.GetByName("Customer").OfType<Transaction>().Single();
+                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.ValriRexGUID);
+                var instance = new PatternInstance(trn.Model, pattern.Id) { Name = "Customer_ValriRex", Parent = trn };
+                new Artech.Packages.Patterns.Custom.DefaultInstanceGenerator().Generate(trn, instance);
+                pattern.Implementation.GetInstanceGenerator().Generate(trn, instance);
+                instance.Save();
+                pattern.Implementation.GetBuildProcess().UpdateParentObject(trn, instance);
+                return "== form\n" + trn.Parts.Get<WebFormPart>().EditableContent + "\n== rules\n" + trn.Parts.Get<RulesPart>().Source +
+                    "\n== events\n" + trn.Parts.Get<EventsPart>().Source + "\n== ";
+            }
+        }
+    }
+}
