@@ -23,8 +23,9 @@ namespace Tests
             Assert.Contains("ValriRex not applied to Customer", output);
 
             string form = Between(output, "== form", "== rules");
-            Assert.Contains("CustomerName", form);
-            Assert.Contains("CustomerId", form);
+            // The structure's attributes, from the default instance.
+            Assert.Contains("attribute=\"CustomerId\"", form);
+            Assert.Contains("attribute=\"CustomerName\"", form);
         }
 
         static string Between(string text, string from, string to)

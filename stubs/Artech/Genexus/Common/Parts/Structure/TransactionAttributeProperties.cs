@@ -9,6 +9,8 @@ namespace Artech.Genexus.Common.Parts.Structure
         {
             Attribute = attribute;
             Owner = this;
+            // Shown in the default forms, with its autolink, unless set otherwise.
+            AddDefinitions(new[] { new PropDefinition("IncludeInForms", typeof(bool), "General", "Show in default forms", true), new PropDefinition("AutoLink", typeof(bool), "General", "Autolink", true) });
         }
 
         public TransactionAttribute Attribute { get; }
