@@ -7,6 +7,7 @@ using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
+using GarmeLin.ValriRex;
 using Xunit;
 
 namespace Tests
@@ -26,6 +27,22 @@ namespace Tests
             // The structure's attributes, from the default instance.
             Assert.Contains("attribute=\"CustomerId\"", form);
             Assert.Contains("attribute=\"CustomerName\"", form);
+        }
+
+        // Settings stored by version 10.0: the adapter keeps the accept rules off (the newer default is on) and turns the
+        // required message's <Description> into the %1 the newer message is formatted with.
+        [Fact]
+        public void SettingsVersionAdapter_UpgradesOlderSettings()
+        {
+            PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.ValriRexGUID) ??
+                PatternEngine.LoadPatterns(new[] { typeof(ValriRexPattern).Assembly }, AppDomain.CurrentDomain.BaseDirectory).Single();
+            KBModel model = new KnowledgeBase("FormKB", Path.GetTempPath()).DesignModel;
+            var stored = new PatternSettings(model) { Name = "ValriRexSettings" };
+            stored.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='10.0'><Config><Template /><Labels RequiredMessage='&lt;Description&gt; is required' /></Config></Instance>";
+
+            var settings = new ValriRexSettings(stored);
+            Assert.False(settings.Template.GenerateAcceptRules);
+            Assert.Equal("%1 is required", settings.Labels.RequiredMessage);
         }
 
         static string Between(string text, string from, string to)
