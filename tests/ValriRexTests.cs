@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
@@ -24,9 +25,10 @@ namespace Tests
             Assert.Contains("ValriRex not applied to Customer", output);
 
             string form = Between(output, "== form", "== rules");
-            // The structure's attributes, from the default instance.
-            Assert.Contains("attribute=\"CustomerId\"", form);
-            Assert.Contains("attribute=\"CustomerName\"", form);
+            // The structure's attributes, from the default instance, each once, the key labelled by its title.
+            Assert.Contains("caption=\"=CustomerId.ContextualTitle\"", form);
+            Assert.Single(Regex.Matches(form, "attribute=\"CustomerId\"").Cast<Match>());
+            Assert.Single(Regex.Matches(form, "attribute=\"CustomerName\"").Cast<Match>());
         }
 
         // Settings stored by version 10.0: the adapter keeps the accept rules off (the newer default is on) and turns the

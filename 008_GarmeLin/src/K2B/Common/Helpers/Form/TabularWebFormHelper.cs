@@ -731,7 +731,6 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Form
 				sb.Append(WebLayoutHelper.BeginSectionItem());
 				mch.BeginContainer(sb, (item as IElementRelativePositionItem).GetTableContainerControlName(), containerClasses.GetValueForWebFormProperty(), sizes);
 				mch.BeginItemContainer(sb);
-				AppendAttribute(itemInForm, item as IElementRelativePositionItem, sb, false, cellType, descriptionLayoutValue);
 				AppendAllAttributeControl(sb, itemInForm, item, false, cellType, descriptionLayoutValue);
 				mch.EndItemContainer(sb);
 				mch.EndContainer(sb);
