@@ -31,6 +31,15 @@ namespace Tests
             Assert.Single(Regex.Matches(form, "attribute=\"CustomerName\"").Cast<Match>());
         }
 
+        // Applied to an object that is not a transaction, the pattern's generator refuses it and the start reports why.
+        [Fact]
+        public void Apply_RefusesAnObjectThatIsNotATransaction()
+        {
+            string output = StartDomain.Run(null, "", out _, "apply-pattern", "ValriRex", "CustomerList");
+            Assert.Contains("Error: Parent must be a Transaction", output);
+            Assert.Contains("ValriRex not applied to CustomerList", output);
+        }
+
         // Settings stored by version 10.0: the adapter keeps the accept rules off (the newer default is on) and turns the
         // required message's <Description> into the %1 the newer message is formatted with.
         [Fact]

@@ -17,5 +17,5 @@ namespace Jalnora.SELDAZO.Common
         No,
         // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
         NoHorizontalScroll
-    }
+	}
 }

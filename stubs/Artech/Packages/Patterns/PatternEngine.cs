@@ -56,7 +56,16 @@ namespace Artech.Packages.Patterns
             var instance = new PatternInstance(parent.Model) { Name = parent.Name + "_" + definition.Name, Parent = parent };
             instance.PatternPart.Definition = definition;
             new DefaultInstanceGenerator().Generate(parent, instance); // a new instance holds the root element its definition names, which the pattern's generator fills
-            definition.Implementation?.GetInstanceGenerator()?.Generate(parent, instance);
+            try
+            {
+                definition.Implementation?.GetInstanceGenerator()?.Generate(parent, instance);
+            }
+            catch (PatternApplicationException e)
+            {
+                // The pattern cannot be applied to that object (as the IDE, the reason is reported).
+                output.Add(new Artech.Common.Diagnostics.OutputError(e.Message));
+                return null;
+            }
             IPatternValidator validator = definition.Implementation?.GetInstanceValidator();
             if (validator != null && !validator.Validate(instance, output))
                 return null;
