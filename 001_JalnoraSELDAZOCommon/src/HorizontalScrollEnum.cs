@@ -16,6 +16,8 @@ namespace Jalnora.SELDAZO.Common
         Auto,
         No,
         // Added for part 009 (GarmeLin.GarroTix), whose instance generator uses this value.
-        Yes
+        Yes,
+        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        NoHorizontalScroll
 	}
 }

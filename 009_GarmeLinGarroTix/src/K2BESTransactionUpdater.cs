@@ -26,7 +26,7 @@ using LanviRa.Utils.Helpers;
 
 namespace GarmeLin.GarroTix
 {
-	internal static class K2BESTransactionUpdater
+	public static class K2BESTransactionUpdater
 	{
 		public const string K2BAbstractTableDataAreaContainer = "K2BTableTrnDataAreaContainer";
 

@@ -20,6 +20,8 @@ namespace LanviRa.Utils
         Yes = 9,
         // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
         FULL = 10,
-        Generation = 11
+        Generation = 11,
+        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        UserAndClientInformation = 12
     }
 }

@@ -32,6 +32,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
         AnotherCell = 22,
         FromSDT = 23,
-        FromBAViewSDT = 24
+        FromBAViewSDT = 24,
+        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        FloatLeft = 25
     }
 }

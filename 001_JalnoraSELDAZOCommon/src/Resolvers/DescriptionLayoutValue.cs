@@ -10,5 +10,7 @@ namespace Jalnora.SELDAZO.Common.Resolvers
 		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		Simple, Tabular,
 		// Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
-		Block, Vertical, Column, AboveControl, BOTTOM }
+		Block, Vertical, Column, AboveControl, BOTTOM,
+		// Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+		Auto, NoDescriptionLayout }
 }

@@ -142,6 +142,29 @@ namespace Jalnora.SELDAZO.Common.Types
         Mapview = 449,
         // Added for part 009 (GarmeLin.GarroTix): the older dynamic combo its validator still recognises.
         [Description("K2BDynamicCombo_old")]
-        K2BDynamicCombo_old = 450
+        K2BDynamicCombo_old = 450,
+        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        [Description("Toggle Checkbox")]
+        K2BToggleCheckbox = 451,
+        [Description("Suggest Edit")]
+        K2BSuggestEdit = 452,
+        [Description("Toggle Control Radio")]
+        K2BToogleControlRadio = 453,
+        [Description("Link Box")]
+        LinkBox = 454,
+        [Description("Multiline Edit")]
+        MultilineEdit = 455,
+        [Description("Image Editor")]
+        ImageEditor = 456,
+        [Description("From Work Variable")]
+        LanviRaFromWorkVariableElement = 457,
+        [Description("Enumerated Dynamic Combo")]
+        LanviRaEnumeratedDynamicComboElement = 458,
+        [Description("Simple Dynamic Combo")]
+        LanviRaSimpleDynamicComboElement = 459,
+        [Description("Work With Dynamic Combo")]
+        LanviRaWWDynamicComboElement = 460,
+        [Description("Data Viewer")]
+        DataViewer = 461
     }
 }

@@ -85,5 +85,7 @@ namespace Artech.Genexus.Common
         DATETIME_MS = 74,
         INT = 75,
         SHORTINTEGER = 76,
+        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        GX_NONE_NOGEN = 77
     }
 }

@@ -119,8 +119,10 @@ namespace Artech.Genexus.Common.Helpers
             return sb.Append(close ? "/>" : ">").ToString();
         }
 
-        /// <summary>A web component: the place where the object named (none yet when empty) runs inside the form.</summary>
-        public static string WebComponent(string name, string wcName, IDictionary<string, object> properties = null) =>
-            Tag("webcomponent", With(Attrs(name, null), "webComponent", string.IsNullOrEmpty(wcName) ? null : wcName), properties, true);
+        /// <summary>An image that runs no event when clicked.</summary>
+        public static string Image(string name, string themeClass, string image) => Image(name, themeClass, image, null);
+
+        public static string WebComponent(string name, string wcName, string parameters = null, IDictionary<string, object> properties = null) =>
+            Tag("webcomponent", With(With(Attrs(name, null), "webComponent", wcName), "parameters", parameters), properties, true);
     }
 }

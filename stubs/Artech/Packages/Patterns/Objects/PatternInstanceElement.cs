@@ -144,5 +144,10 @@ namespace Artech.Packages.Patterns.Objects
 
         /// <summary>The part of the instance the element is in.</summary>
         public PatternInstancePart InstancePart => Instance?.PatternPart;
+        /// <summary>The element's position among its parent's children.</summary>
+        public int Index => Parent == null ? 0 : Parent.Children.IndexOf(this);
+
+        /// <summary>The text the instance editor shows for the element: its name.</summary>
+        public string Caption => Name;
     }
 }

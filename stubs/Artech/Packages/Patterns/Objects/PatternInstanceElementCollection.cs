@@ -2,10 +2,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Artech.Common.Collections;
 
 namespace Artech.Packages.Patterns.Objects
 {
-    public class PatternInstanceElementCollection : List<PatternInstanceElement>
+    public class PatternInstanceElementCollection : BaseCollection<PatternInstanceElement>
     {
         public PatternInstanceElementCollection(PatternInstanceElement owner)
         {
@@ -43,11 +44,11 @@ namespace Artech.Packages.Patterns.Objects
             Add(element);
         }
 
-        /// <summary>Moves a child element to the given position among its siblings.</summary>
+        /// <summary>Moves a child to the given position among the owner's children.</summary>
         public void MoveElement(PatternInstanceElement element, int index)
         {
-            Remove(element);
-            Insert(index, element);
+            base.Remove(element);
+            base.Insert(Math.Min(index, Count), element);
         }
     }
 }
