@@ -13,6 +13,8 @@ namespace Jalnora.SELDAZO.Common
 		Description,
 		Tag,
 		// Added for part 009 (GarmeLin.GarroTix), whose summary generator resolver uses this value.
-		DefinedCustom
+		DefinedCustom,
+		// Added for part 011 (GarmeLin.RaltaVio), whose code uses these values.
+		None
 	}
 }

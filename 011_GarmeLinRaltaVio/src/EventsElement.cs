@@ -11,7 +11,7 @@ namespace GarmeLin.RaltaVio
 	using GarmeLin.RaltaVio;
 	using Artech.Common.Properties;
 	using Jalnora.SELDAZO.Common.CommonElements;
-	using CommonEvent = GarmeLin.SELDAZO.Common.CommonElements.CommonEvent;
+	using CommonEvent = Jalnora.SELDAZO.Common.CommonElements.CommonEvent;
 
 	/// <summary>
 	/// Container for the prompt's events and subroutines; each item added to EventOrSubs gets this

@@ -10,7 +10,7 @@ namespace GarmeLin.RaltaVio
 	/// Property descriptor whose visibility depends on the data type of the element's attribute, or
 	/// its basedOn value when no attribute is set.
 	/// </summary>
-	public class IncludeAggregationProperty : Property<Jalnora.SELDAZO.Common.IncludeAggregation_Enum>
+	public class IncludeAggregationProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.IncludeAggregationProperty
 	{
 		private static IncludeAggregationProperty instance;
 
@@ -18,6 +18,14 @@ namespace GarmeLin.RaltaVio
 		static IncludeAggregationProperty()
 		{
 			instance = new IncludeAggregationProperty();
+		}
+
+		// The shared property ("includeAggregation"), with the resolvers below.
+		private IncludeAggregationProperty()
+		{
+			IncludeAggregationPropertyResolvers resolvers = new IncludeAggregationPropertyResolvers();
+			VisibleResolver = resolvers;
+			DefaultResolver = resolvers;
 		}
 
 		public static IncludeAggregationProperty Instance { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get

@@ -41,6 +41,7 @@ using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using GarmeLin.SELDAZO.Common.Item;
 
 using GarmeLin.RaltaVio.Helpers.ObjectLayout;
+using SELDAZOControlType = Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum;
 
 namespace GarmeLin.RaltaVio
 {
@@ -125,7 +126,7 @@ namespace GarmeLin.RaltaVio
 
 		public void PopOverGridLoadCode(StringBuilder sb)
 		{
-			PopOverHelper.AppendPopOverPlainCode(sb, Attributes, generatesMenu:true);
+			PopOverHelper.AppendPopOverPlainCode(sb, Attributes, true);
 		}
 
 		public bool GetHasNoPagingGridView()
@@ -154,7 +155,7 @@ namespace GarmeLin.RaltaVio
 			TemporaryVariableDefinitionSet variableDefinitions = new TemporaryVariableDefinitionSet();
 			IDictionary<string, string> definitions = new Dictionary<string, string>();
 
-			GetGridGenerationHelper().DefineVariablesRelatedToGrid(definitions);
+			GetGridGenerationHelper().DefineVariablesRelatedToGrid(definitions, false);
 
 			Instance.Settings.Context.DefineVariables(definitions);
 
@@ -170,12 +171,12 @@ namespace GarmeLin.RaltaVio
 
 			if (Filter != null)
 			{
-				Filter.DefineVariables(definitions);
+				Filter.DefineVariables(definitions, false);
 
 				// Previous-value filter variables are needed only when paging is generated without
 				// a page count and the screen refreshes automatically, the same condition checked
 				// in GeneratePreviousValueFiltersAssignment.
-				if (GetGridGenerationHelper().ShouldGeneratePaging() && !GetGridGenerationHelper().GetDisplayPageCount()
+				if (GetGridGenerationHelper().ShouldGeneratePaging(false) && !GetGridGenerationHelper().GetDisplayPageCount()
 					&& this.ValueAutomaticRefresh)//PreviousValue filters generates the count again for grid 
 				{
 					Filter.DefinePreviousValuesFilters(definitions);
@@ -200,7 +201,7 @@ namespace GarmeLin.RaltaVio
 			if (Actions != null)
 			{
 				Actions.DefineVariablesActionGroups("all", definitions);
-				Actions.DefineVariablesGridActions(definitions);
+				Actions.DefineVariablesGridActions(definitions, false);
 				Actions.DefineVariablesStandaloneActions("all", definitions);
 				if (Actions.HasRowSelection("Single") || Actions.HasRowSelection("Multiple"))
 				{
@@ -213,8 +214,8 @@ namespace GarmeLin.RaltaVio
 					Helper.AddVariable(definitions, "SelectedRow", Artech.Genexus.Common.Helpers.Variables.Sdt("SelectedRow", qualifiedNameItem));
 					Helper.AddVariable(definitions, "Selected", Artech.Genexus.Common.Helpers.Variables.Basic("Selected", null, eDBType.BOOLEAN));
 				}
-				Actions.DefineWindowsVariable(definitions);
-				Actions.DefineConfirmVariables(definitions);
+				Actions.DefineWindowsVariable(definitions, false);
+				Actions.DefineConfirmVariables(definitions, false);
 			}
 
 			if (FormSection != null)
@@ -312,10 +313,10 @@ namespace GarmeLin.RaltaVio
 												.SelectMany(i => LanviRaExtendedControlsHelper.GetExtendedControlValuesVariableDefinitions(
 																Instance.Model,
 																i.GetControlInfo(),
-																i.GetSELDAZODynamicComboValueVariableName(),
-																i.GetSELDAZODynamicComboValuesVariableName(),
-																i.GetSELDAZODynamicComboCategoryValueVariableName(),
-																i.GetSELDAZODynamicComboSourceDataProviderItemVariableName(),
+																i.GetK2BDynamicComboValueVariableName(),
+																i.GetK2BDynamicComboValuesVariableName(),
+																i.GetK2BDynamicComboCategoryValueVariableName(),
+																i.GetK2BDynamicComboSourceDataProviderItemVariableName(),
 																i.GetDomainElementVariableName(),
 																i.GetDataSourceFrom(),
 																i.GetControlInfoItemCategory(),
@@ -476,14 +477,14 @@ namespace GarmeLin.RaltaVio
 			{
 				if (Filter.HasVisibleDetailedFilters == false)
 				{
-					sb.Append(WebLayoutHelper.BeginTable(HiddenFiltersContainerTable));
+					sb.Append(WebLayoutHelper.BeginTable(HiddenFiltersContainerTable, null));
 					sb.Append(WebLayoutHelper.BeginTableRow());
 
-					var hiddenFilters = Filter.GetIItems().OfType<FilterAttributeElement>().Where(v => v.GetVisible() == false && v.GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.HIDDEN);
+					var hiddenFilters = Filter.GetIItems().OfType<FilterAttributeElement>().Where(v => v.GetVisible() == false && v.GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.Hidden);
 					foreach (CommonFilterAttribute attribute in hiddenFilters)
 					{
 						sb.Append(WebLayoutHelper.BeginTableCell());
-						sb.Append(attribute.AbstractLayoutValue());
+						sb.Append(attribute.AbstractLayoutValue(new Dictionary<string, object>()));
 						sb.Append(WebLayoutHelper.EndTableCell());
 					}
 					sb.Append(WebLayoutHelper.EndTableRow());
@@ -516,10 +517,10 @@ namespace GarmeLin.RaltaVio
 			{
 				if (Filter.HasVisibleDetailedFilters == false)
 				{
-					var hiddenFilters = Filter.GetIItems().Where(v => (v as CommonFilterAttribute).GetVisible() == false && (v as CommonFilterAttribute).GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.HIDDEN);
+					var hiddenFilters = Filter.GetIItems().Where(v => (v as CommonFilterAttribute).GetVisible() == false && (v as CommonFilterAttribute).GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.Hidden);
 					foreach (CommonFilterAttribute attribute in hiddenFilters)
 					{
-						sb.Append(attribute.HtmlValue());
+						sb.Append(attribute.HtmlValue(new Dictionary<string, object>()));
 					}
 				}
 			}
@@ -668,7 +669,7 @@ namespace GarmeLin.RaltaVio
 
 		internal bool ShouldGenerateGridTotalsUserControl()
 		{
-			return GetGridGenerationHelper().ShouldGenerateGridTotalsUserControl();
+			return GetGridGenerationHelper().ShouldGenerateGridTotalsUserControl(false);
 		}
 
 		internal bool ShouldGenerateGridFiltersUserControl()
@@ -806,7 +807,7 @@ namespace GarmeLin.RaltaVio
 
 			// Paging initialization precedes PrepareTransaction and LoadGridState, which are
 			// emitted later in the Start event.
-			GetGridGenerationHelper().AppendPagingInitializationCode(sb);
+			GetGridGenerationHelper().AppendPagingInitializationCode(sb, false);
 
 			if (!string.IsNullOrEmpty(Description) && !Instance.IsGeneratingResponsive)
 			{
@@ -913,9 +914,9 @@ namespace GarmeLin.RaltaVio
 				sb.AppendLine(multipleFilters);
 			}
 
-			GetGridGenerationHelper().AppendStartEventInitializationCode(sb);
+			GetGridGenerationHelper().AppendStartEventInitializationCode(sb, false);
 
-			PopOverHelper.AppendPopOverPlainCode(sb, this, skipPrompt:true);
+			PopOverHelper.AppendPopOverPlainCode(sb, this, false);
 
 			// Grid settings initialization comes after the popover code in the Start event.
 			GetGridGenerationHelper().GenerateGridSettingsInitializationCode(sb);
@@ -1031,7 +1032,7 @@ namespace GarmeLin.RaltaVio
 			{
 				GetGridGenerationHelper().AppendPagingRefreshCode(sb, Instance.Settings.Labels.UseDeprecatedTranslationScheme,
 																	  Instance.Settings.Labels.Page,
-																	  Instance.Settings.Labels.Of);
+																	  Instance.Settings.Labels.Of, false);
 			}
 
 			LoadActivityListSDT(sb, "refresh");
@@ -1058,8 +1059,8 @@ namespace GarmeLin.RaltaVio
 			sb.AppendLine("Grid.BackColorStyle = 3");
 
 			GetGridGenerationHelper().AppendRefreshEventCode(sb);
-			GetGridGenerationHelper().AppendContainerGridClasses(sb);
-			GetGridGenerationHelper().SetClassesToGridContainerCode(sb);
+			GetGridGenerationHelper().AppendContainerGridClasses(sb, false);
+			GetGridGenerationHelper().SetClassesToGridContainerCode(sb, false);
 
 			return sb.ToString();
 		}
@@ -1067,7 +1068,7 @@ namespace GarmeLin.RaltaVio
 		public void GeneratePreviousValueFiltersAssignment(StringBuilder sb)
 		{
 			if (!GetGridGenerationHelper().GetDisplayPageCount()
-				&& GetGridGenerationHelper().ShouldGeneratePaging()
+				&& GetGridGenerationHelper().ShouldGeneratePaging(false)
 				&& GetGridGenerationHelper().HasAutomaticRefresh())
 			{
 				if (Filter != null)
@@ -1080,11 +1081,11 @@ namespace GarmeLin.RaltaVio
 		public string NoStandardEventsCode()
 		{
 			StringBuilder sb = new StringBuilder();
-			GetGridGenerationHelper().AppendGridLoadEvents(sb);
-			GetGridGenerationHelper().AppendGridEventHandling(sb);
+			GetGridGenerationHelper().AppendGridLoadEvents(sb, false, ShouldGenerateGridWithoutBaseTable());
+			GetGridGenerationHelper().AppendGridEventHandling(sb, false);
 
 			bool saveGridState = this.Instance.Settings.Grid.PromptGrid.SaveGridState;
-			bool paging = GetGridGenerationHelper().ShouldGeneratePaging();
+			bool paging = GetGridGenerationHelper().ShouldGeneratePaging(false);
 			if (Filter != null)
 			{
 				GetGridGenerationHelper().SearchClickCode(sb, Filter.SearchButtonEvent);
@@ -1100,7 +1101,7 @@ namespace GarmeLin.RaltaVio
 
 			if (!SELDAZOGeneralSettings.Get(Instance.Model).HasSmoothUX())
 			{
-				GetGridGenerationHelper().ToEventsPagingSubAndEvents(sb);
+				GetGridGenerationHelper().ToEventsPagingSubAndEvents(sb, false);
 			}
 
 			bool generateGridSettings = GetGridGenerationHelper().ShouldGenerateGridSettings();
@@ -1122,11 +1123,11 @@ namespace GarmeLin.RaltaVio
 			{
 				Actions.StandaloneActionEvents(ref sb, "all");
 				sb.AppendLine();
-				Actions.GridActionEvents(sb);
+				Actions.GridActionEvents(sb, false);
 				sb.AppendLine();
 				Actions.ActionGroupEvents(ref sb, "all");
-				sb.AppendLine(Actions.AuxiliarSubroutines(Instance.Model));
-				Actions.ConfirmOkCancelEvents(sb);
+				sb.AppendLine(Actions.AuxiliarSubroutines(Instance.Model, ShouldGenerateGridWithoutBaseTable()));
+				Actions.ConfirmOkCancelEvents(sb, false);
 
 				sb.Append(Actions.GenerateRefreshActionsCode(Instance.Model, false, false, GetGridGenerationHelper()));
 			}
@@ -1194,7 +1195,7 @@ namespace GarmeLin.RaltaVio
 				Actions.InitializationCodeGridActions(sb);
 				if (Actions.HasConfirmAction())
 				{
-					Actions.InitializeConfirmDialog(sb);
+					Actions.InitializeConfirmDialog(sb, false);
 					// Without smooth UX, the in-grid selected-key variables are hidden at start;
 					// FormHiddenBottomItems puts them on the form under the same condition.
 					if (!SELDAZOGeneralSettings.Get(Instance.Model).HasSmoothUX())
@@ -1389,7 +1390,7 @@ namespace GarmeLin.RaltaVio
 			{
 				// The theme is looked up through the instance when it provides IGetObjectTheme.
 				var theme = Attributes.GetInstance<GarmeLin.SELDAZO.Common.IGetObjectTheme>()?.GetObjectTheme<IGridObjectTheme>(Attributes);
-				return WebForm.Image("SELDAZOSelectAttributes", theme.RuntimeColumnSelectionButtonTheme, "SELDAZOSelectColumn");
+				return WebForm.Image("SELDAZOSelectAttributes", theme.RuntimeColumnSelectionButtonTheme, "SELDAZOSelectColumn", null);
 			}
 			return string.Empty;
 		}
@@ -1465,18 +1466,18 @@ namespace GarmeLin.RaltaVio
 			foreach (var item in this.GetDataItemWithControlInfo())
 			{
 				item.AppendControlInfoRelatedMethods(sb);
-				item.AppendModalConfirmedCode(modalConfirmedSB);
-				item.AppendModalCancelledCode(modalCancelledSB);
+				(item as CommonVariableInFormSection)?.AppendModalConfirmedCode(modalConfirmedSB);
+				(item as CommonVariableInFormSection)?.AppendModalCancelledCode(modalCancelledSB);
 			}
 			if (this.ShouldGenerateModalWindow())
 			{
-				sb.AppendLine($"Event {LanviRa.Utils.Helpers.GlobalEventsHelper.GetGlobalEventsQualifiedName(Instance.Model)}.K2BT_ModalConfirmed(&ModalEventProgramName, &ModalEventReturnValues)");
+				sb.AppendLine($"Event {Artech.Architecture.Common.Objects.GlobalEventsHelper.GetGlobalEventsQualifiedName(Instance.Model)}.K2BT_ModalConfirmed(&ModalEventProgramName, &ModalEventReturnValues)");
 				sb.AppendLine("Do Case");
 				sb.Append(modalConfirmedSB);
 				sb.AppendLine("EndCase");
 				sb.AppendLine("EndEvent");
 
-				sb.AppendLine($"Event {LanviRa.Utils.Helpers.GlobalEventsHelper.GetGlobalEventsQualifiedName(Instance.Model)}.K2BT_ModalCancelled(&ModalEventProgramName)");
+				sb.AppendLine($"Event {Artech.Architecture.Common.Objects.GlobalEventsHelper.GetGlobalEventsQualifiedName(Instance.Model)}.K2BT_ModalCancelled(&ModalEventProgramName)");
 				sb.AppendLine("Do Case");
 				sb.Append(modalCancelledSB);
 				sb.AppendLine("EndCase");
@@ -1805,7 +1806,7 @@ namespace GarmeLin.RaltaVio
 				}
 
 				// Transaction conditions are listed after the filter conditions.
-				collection.AddRange(Conditions.GetConditionList());
+				collection.AddRange(Jalnora.SELDAZO.Common.Helpers.ConditionsHelper.GetConditionList(Conditions));
 
 				return collection;
 			}
@@ -1881,7 +1882,7 @@ namespace GarmeLin.RaltaVio
 
 		bool IGrid.GridContainsAggregations()
 		{
-			return GetGridGenerationHelper().GridContainsAggregations();
+			return GetGridGenerationHelper().GridContainsAggregations(false);
 		}
 
 		bool IGrid.ContainsOverflowActionMenu()
@@ -1916,7 +1917,7 @@ namespace GarmeLin.RaltaVio
 
 		string ICollectionView.GetViewSwitchToolbarControlName()
 		{
-			return this.GetGridGenerationHelper().GetGridName().GetViewSwitchToolbarControlName();
+			return Jalnora.SELDAZO.Common.IGridExtensions.GetViewSwitchToolbarControlName(this.GetGridGenerationHelper().GetGridName());
 		}
 
 		IEnumerable<IGridElementContent> ICollectionView.GetAvailableContentViewOptions()
@@ -1926,7 +1927,7 @@ namespace GarmeLin.RaltaVio
 
 		string ICollectionView.ViewSelectorVariableName()
 		{
-			return this.GetGridGenerationHelper().GetGridName().ViewSelectorVariableName();
+			return Jalnora.SELDAZO.Common.IGridExtensions.ViewSelectorVariableName(this.GetGridGenerationHelper().GetGridName());
 		}
 
 		string ICollectionView.GetContentsContainerControlName()

@@ -16,6 +16,21 @@ using GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills;
 using GarmeLin.RaltaVio.Editor;
 using GarmeLin.RaltaVio.PropertiesDefinition;
 using System;
+using CalculatedDescriptionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.CalculatedDescriptionProperty;
+using ElementRelativePositionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ElementRelativePositionProperty;
+using ConditionalPillsProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.ConditionalPillsProperty;
+using PillProviderProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.PillProviderProperty;
+using PillProviderParametersProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.PillProviderParametersProperty;
+using ShowPillsOnlyProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.Pills.ShowPillsOnlyProperty;
+using AllowRuntimeColumnReorderProperty = GarmeLin.SELDAZO.Common.AllowRuntimeColumnReorderProperty;
+using AggregateByProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.AggregateByProperty;
+using AutoResizeProperty = GarmeLin.RaltaVio.PropertiesDefinition.AutoResizeProperty;
+using WidthProperty = GarmeLin.RaltaVio.PropertiesDefinition.WidthProperty;
+using HeightProperty = GarmeLin.RaltaVio.PropertiesDefinition.HeightProperty;
+using VariableIsCollectionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.VariableIsCollectionProperty;
+using ColumnsContentDistributionProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.ColumnsContentDistributionProperty;
+using DateRangeSetProviderProperty = GarmeLin.SELDAZO.Common.PropertyDefinitions.DateRangeSetProviderProperty;
+using StandardActivityTypeProperty = Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityTypeProperty;
 
 namespace GarmeLin.RaltaVio
 {
@@ -69,8 +84,8 @@ namespace GarmeLin.RaltaVio
 					properties.Properties.Add(FreezeColumnTitleProperty.Instance.Definition);
 					properties.Properties.Add(HorizontalScrollProperty.Instance.Definition);
 					AddConditionalRowClassesProperty(properties);
-					properties.Properties.Add(GridRowDetailComponent.RowDetailWebComponentProperty.Instance.Definition);
-					properties.Properties.Add(GridRowDetailComponent.RowDetailWebComponentParametersProperty.Instance.Definition);
+					properties.Properties.Add(Jalnora.SELDAZO.Common.PropertyDefinitions.GridRowDetailComponent.RowDetailWebComponentProperty.Instance.Definition);
+					properties.Properties.Add(Jalnora.SELDAZO.Common.PropertyDefinitions.GridRowDetailComponent.RowDetailWebComponentParametersProperty.Instance.Definition);
 
 					break;
 				// Attributes and variables shown as grid columns share one set of settings,
@@ -181,7 +196,7 @@ namespace GarmeLin.RaltaVio
 			KBObjectReferenceSettingsAttribute refSettings = new KBObjectReferenceSettingsAttribute(new[] { ObjClass.Attribute });
 			// References are not declared, so choosing attributes here adds no dependency from
 			// this object to them.
-			refSettings.DeclareReferences = Udm.Framework.References.ReferenceType.None;
+			refSettings.DeclareReferences = Artech.Udm.Framework.References.ReferenceType.None;
 			// AllowNone permits an empty list; AllowMissingObject false rejects names that do not
 			// resolve to an existing attribute.
 			refSettings.AllowNone = true;
@@ -232,7 +247,7 @@ namespace GarmeLin.RaltaVio
 			// Same reference settings as the generic filter list: nothing declared, empty allowed,
 			// and names must resolve.
 			KBObjectReferenceSettingsAttribute refSettings = new KBObjectReferenceSettingsAttribute(new[] { ObjClass.Attribute });
-			refSettings.DeclareReferences = Udm.Framework.References.ReferenceType.None;
+			refSettings.DeclareReferences = Artech.Udm.Framework.References.ReferenceType.None;
 			refSettings.AllowNone = true;
 			refSettings.AllowMissingObject = false;
 			conditionAttributesProp.Attributes = new System.Attribute[] { refSettings };

@@ -11,6 +11,7 @@ using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using StandardActivityType = Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityType;
 
 namespace GarmeLin.RaltaVio
 {

@@ -275,7 +275,7 @@ namespace GarmeLin.RaltaVio
             // for them.
             if (descAttribute != null &&
                 descAttribute.Attribute.Type != eDBType.BLOB &&
-                descAttribute.Attribute.Type != eDBType.GEOSPATIAL &&
+                descAttribute.Attribute.Type != eDBType.GEOGRAPHY &&
                 descAttribute.Attribute.Type != eDBType.BITMAP &&
                 descAttribute.Attribute.Class != AttributeClass.Image &&
                 descAttribute.Attribute.Class != AttributeClass.Video &&
@@ -297,7 +297,7 @@ namespace GarmeLin.RaltaVio
             // Non-sortable key attributes are excluded when counting the key; the count picks
             // compound versus simple order.
             var primaryKeys = rootLevel.PrimaryKey.Where(pkAttribute => pkAttribute.Attribute.Type != eDBType.BLOB &&
-                    pkAttribute.Attribute.Type != eDBType.GEOSPATIAL &&
+                    pkAttribute.Attribute.Type != eDBType.GEOGRAPHY &&
                     pkAttribute.Attribute.Type != eDBType.BITMAP &&
                     pkAttribute.Attribute.Class != AttributeClass.Image &&
                     pkAttribute.Attribute.Class != AttributeClass.Video);

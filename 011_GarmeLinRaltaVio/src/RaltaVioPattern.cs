@@ -18,7 +18,7 @@ namespace GarmeLin.RaltaVio
         /// The pattern id is taken from the shared Prompt pattern entry, so the definition is
         /// looked up by that Guid.
         /// </summary>
-        public static Guid Id { get { return SELDAZOPattern.Prompt.Guid; } }
+        public static Guid Id { get { return Jalnora.SELDAZO.Common.K2BPattern.Prompt.Guid; } }
         public static Artech.Packages.Patterns.PatternDefinition Definition
         {
             get

@@ -13,6 +13,7 @@ using GarmeLin.SELDAZO.Common.Helpers;
 
 
 using Artech.Udm.Framework;
+using LayoutType_Enum = LanviRa.Utils.Constants.LayoutType_Enum;
 
 namespace GarmeLin.RaltaVio
 {
@@ -245,4 +246,11 @@ namespace GarmeLin.RaltaVio
             SetPropertyIfNotEmpty(panel, "LanviRa_LayoutTypeHasEventsCode", ruleLayout, "HasEventsCode");
         }
     }
+
+	// Written for part 011: marks a web panel as a layout object of the type given, in the property LayoutObject reads
+	// ("LanviRa_LayoutType").
+	internal static class LayoutObjectMarking
+	{
+		public static void SetAsLayoutObject(this WebPanel panel, LayoutType_Enum layoutType) => panel.SetPropertyValue(LanviRa.Utils.Constants.LayoutTypePropertyName, layoutType);
+	}
 }

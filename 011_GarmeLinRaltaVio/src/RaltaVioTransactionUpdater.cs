@@ -184,7 +184,7 @@ namespace GarmeLin.RaltaVio
             // only empty web braces.
             if (transaction.Structure.Root.DescriptionAttribute != null)
             {
-                taOneInfoBld.AppendLine($"SELDAZOSetPromptDA.Call(!\"{transaction.QualifiedName.ToString()}\", {((LeafItem<Artech.Genexus.Common.Objects.Attribute>)transaction.Structure.Root.DescriptionAttribute).Name}.ToString())");
+                taOneInfoBld.AppendLine($"SELDAZOSetPromptDA.Call(!\"{transaction.QualifiedName.ToString()}\", {transaction.Structure.Root.DescriptionAttribute.Name}.ToString())");
             }
 
             return taOneInfoBld.ToString();

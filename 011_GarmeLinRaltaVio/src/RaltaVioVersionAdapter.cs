@@ -23,6 +23,9 @@ using LanviRa.Utils;
 using Artech.Genexus.Common.CustomTypes;
 using Jalnora.SELDAZO.Common.Helpers;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
+using PropertyDefinitions = Jalnora.SELDAZO.Common.PropertyDefinitions;
+using ControlInfo = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo;
+using ConditionsHelper = GarmeLin.SELDAZO.Common.Helpers.ConditionsHelper;
 
 namespace GarmeLin.RaltaVio
 {

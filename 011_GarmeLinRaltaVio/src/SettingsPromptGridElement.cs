@@ -40,7 +40,7 @@ namespace GarmeLin.RaltaVio
             m_IsHeightDefault = true;
             m_Width = "";
             m_IsWidthDefault = true;
-            m_AutomaticRefresh = "";
+            m_AutomaticRefresh = false;
             m_IsAutomaticRefreshDefault = true;
             m_SearchButtonCaption = "";
             m_IsSearchButtonCaptionDefault = true;
@@ -178,7 +178,7 @@ namespace GarmeLin.RaltaVio
             set { m_Width = value; m_IsWidthDefault = false; }
         }
 
-        public string AutomaticRefresh
+        public bool AutomaticRefresh
         {
             get { return m_AutomaticRefresh; }
             set { m_AutomaticRefresh = value; m_IsAutomaticRefreshDefault = false; }
@@ -375,7 +375,7 @@ namespace GarmeLin.RaltaVio
             m_IsHeightDefault = element.Attributes.IsPropertyDefault("height");
             m_Width = element.Attributes.GetPropertyValue<string>("width");
             m_IsWidthDefault = element.Attributes.IsPropertyDefault("width");
-            m_AutomaticRefresh = element.Attributes.GetPropertyValue<string>("AutomaticRefresh");
+            m_AutomaticRefresh = element.Attributes.GetPropertyValue<bool>("AutomaticRefresh");
             m_IsAutomaticRefreshDefault = element.Attributes.IsPropertyDefault("AutomaticRefresh");
             m_SearchButtonCaption = element.Attributes.GetPropertyValue<string>("SearchButtonCaption");
             m_IsSearchButtonCaptionDefault = element.Attributes.IsPropertyDefault("SearchButtonCaption");
@@ -537,7 +537,7 @@ namespace GarmeLin.RaltaVio
         private bool m_IsHeightDefault;
         private string m_Width;
         private bool m_IsWidthDefault;
-        private string m_AutomaticRefresh;
+        private bool m_AutomaticRefresh;
         private bool m_IsAutomaticRefreshDefault;
         private string m_SearchButtonCaption;
         private bool m_IsSearchButtonCaptionDefault;

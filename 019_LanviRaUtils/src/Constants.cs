@@ -246,7 +246,9 @@ namespace LanviRa.Utils
             ImportPreview = 10,
             CollectionView = 11,
 			// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
-			BasicPELRETEC_500 = 12
+			BasicPELRETEC_500 = 12,
+			// Added for part 011 (GarmeLin.RaltaVio), whose settings adapter marks old rule layouts with it.
+			KBViewTable = 13
 		}
 		public class EventNamePrefix{
 			public const string ToggleGridViewPrefix = "ToggleContentView_";

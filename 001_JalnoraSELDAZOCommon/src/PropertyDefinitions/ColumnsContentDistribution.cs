@@ -15,6 +15,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Percentages,
         // Added for part 009 (GarmeLin.GarroTix), whose columns resolver uses this value.
-        Equal
+        Equal,
+        // Added for part 011 (GarmeLin.RaltaVio), whose code uses these values.
+        Not_Fit_Viewport
     }
 }

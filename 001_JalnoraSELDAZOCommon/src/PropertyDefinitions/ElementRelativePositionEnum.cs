@@ -28,6 +28,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         NoSkipLines = 18,
         Null = 19,
         SameLine = 20,
-        Side = 21
+        Side = 21,
+        // Added for part 011 (GarmeLin.RaltaVio), whose code uses these values.
+        FilterToAttribute = 22
     }
 }

@@ -11,6 +11,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         FullReordering,
         Never,
         // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
-        Fixed
+        Fixed,
+        // Added for part 011 (GarmeLin.RaltaVio), whose code uses these values.
+        DragAndDrop
     }
 }

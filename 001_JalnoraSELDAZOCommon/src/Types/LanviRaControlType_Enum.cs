@@ -130,6 +130,15 @@ namespace Jalnora.SELDAZO.Common.Types
         SELDAZOSplitDateInput = 444,
         // Added for part 008 (GarmeLin.SELDAZO.Common): the radio buttons a filter's dynamic values fill, turned into static ones.
         [Description("Dynamic Radio Button")]
-        DynamicRadioButton = 445
+        DynamicRadioButton = 445,
+        // Added for part 011 (GarmeLin.RaltaVio): the get controls whose values are not items (the prompt defines their value variables).
+        [Description("Extended Get LanviRa")]
+        LanviRaExtendedGet = 446,
+        [Description("Extended Image Get LanviRa")]
+        LanviRaExtendedImageGet = 447,
+        [Description("Attachment Get LanviRa")]
+        LanviRaAttachmentGet = 448,
+        [Description("Signature Control LanviRa")]
+        LanviRaSignatureControl = 449
     }
 }

@@ -30,7 +30,7 @@ namespace GarmeLin.RaltaVio.Editor
             // handling of a missing key.
             value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel<string>(model, new Dictionary<DesignSystemFamily, string>()
             {
-                { DesignSystemFamily.Flat, "LanviRaButton_GridSearch" },
+                { DesignSystemFamily.SELDAZOFlat, "LanviRaButton_GridSearch" },
                 { DesignSystemFamily.Classic, "Button_Standard" }
             });
             // Always reports a value was produced, even when the helper found no entry for the
@@ -143,13 +143,13 @@ namespace GarmeLin.RaltaVio.Editor
 
             switch (this.GetDesignSystemFamily(model))
             {
-                case DesignSystemFamily.Flat:
+                case DesignSystemFamily.SELDAZOFlat:
                     value = DefaultInteractionHelper.GetResponsiveLayout(model, "PromptLayoutFlat");
                     break;
-                case DesignSystemFamily.Orion:
+                case DesignSystemFamily.SELDAZOOrion:
                     value = DefaultInteractionHelper.GetResponsiveLayout(model, "PromptLayoutOrion");
                     break;
-                case DesignSystemFamily.Aries:
+                case DesignSystemFamily.SELDAZOAries:
                     // Aries uses a qualified name, so the object is looked up inside that module
                     // rather than at the root.
                     value = DefaultInteractionHelper.GetResponsiveLayout(model, "LanviRa.DesignSystems.Aries.PromptLayout");

@@ -11,6 +11,7 @@ using LanviRa.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Messages = GarmeLin.RaltaVio.Resources.Messages;
 
 namespace GarmeLin.RaltaVio.Editor
 {
@@ -330,7 +331,7 @@ namespace GarmeLin.RaltaVio.Editor
 				// attribute therefore does not disable this command.
 				return filterElement.SelectElements("//filterAttribute")
 									.Where(f => f.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.FilterDisplayIn_Enum>("displayIn")
-											 == Jalnora.SELDAZO.Common.FilterDisplayIn_Enum.Filter)
+											 == Jalnora.SELDAZO.Common.FilterDisplayIn_Enum.Filters)
 									.Select(f => ((Artech.Common.Properties.PropertiesObject)f.Attributes)["basedOnReference"] as KBObjectReference)
 									.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
@@ -390,8 +391,8 @@ namespace GarmeLin.RaltaVio.Editor
 
 		public override void Exec(Artech.Common.Framework.Commands.CommandData cmdData)
 		{
-			Artech.Architecture.UI.Framework.Services.AttributeVariableDialogInfo selInfo = new Artech.Architecture.UI.Framework.Services.AttributeVariableDialogInfo();
-			selInfo.Filter = Artech.Architecture.UI.Framework.Services.TypedObjectKind.Attribute;
+			Artech.Genexus.Common.Services.AttributeVariableDialogInfo selInfo = new Artech.Genexus.Common.Services.AttributeVariableDialogInfo();
+			selInfo.Filter = Artech.Genexus.Common.TypedObjectKind.Attribute;
 			selInfo.MultiSelection = true;
 
 			System.Collections.Generic.IList<object> chlist = Artech.Genexus.Common.Services.GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(selInfo);
@@ -428,8 +429,8 @@ namespace GarmeLin.RaltaVio.Editor
 
 		public override void Exec(Artech.Common.Framework.Commands.CommandData cmdData)
 		{
-			Artech.Architecture.UI.Framework.Services.AttributeVariableDialogInfo selInfo = new Artech.Architecture.UI.Framework.Services.AttributeVariableDialogInfo();
-			selInfo.Filter = Artech.Architecture.UI.Framework.Services.TypedObjectKind.Attribute;
+			Artech.Genexus.Common.Services.AttributeVariableDialogInfo selInfo = new Artech.Genexus.Common.Services.AttributeVariableDialogInfo();
+			selInfo.Filter = Artech.Genexus.Common.TypedObjectKind.Attribute;
 			selInfo.MultiSelection = true;
 
 			IList<object> chlist = Artech.Genexus.Common.Services.GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(selInfo);

@@ -8,6 +8,8 @@ namespace GarmeLin.RaltaVio.PropertiesDefinition
 	{
 		private static readonly WidthProperty instance = new WidthProperty();
 
+		private WidthProperty() : base(SizeableHelper.Instance) { }
+
 		new public static WidthProperty Instance
 		{
 			get { return instance; }
@@ -21,6 +23,8 @@ namespace GarmeLin.RaltaVio.PropertiesDefinition
 	public class HeightProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.HeightProperty
 	{
 		private static readonly HeightProperty instance = new HeightProperty();
+
+		private HeightProperty() : base(SizeableHelper.Instance) { }
 
 		new public static HeightProperty Instance
 		{

@@ -36,6 +36,11 @@ namespace LanviRa.Utils.PropertiesDefinition
         OutSystems,
         LegacyCore,
         OAF,
-        ResponsiveDesign
+        ResponsiveDesign,
+        // Added for part 011 (GarmeLin.RaltaVio), whose code uses these values.
+        EvoSentillo,
+        Unanimo,
+        EvoTravolta,
+        Responsive
     }
 }

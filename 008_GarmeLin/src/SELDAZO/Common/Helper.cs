@@ -327,7 +327,7 @@ namespace GarmeLin.SELDAZO.Common
         /// Linear search that matches when CompareTo returns 0, so matching follows the items'
         /// comparison rather than Equals.
         /// </summary>
-        public static bool PlainContains<TData>(IEnumerable<IComparable<TData>> coll, TData elem2)
+        public static bool PlainContains<TData>(this IEnumerable<IComparable<TData>> coll, TData elem2)
         {
             foreach (IComparable<TData> item in coll)
             {

@@ -44,7 +44,7 @@ namespace GarmeLin.RaltaVio.Helpers.Item
             // Only this exact string selects the legacy behavior; any other value, including null,
             // does not.
             bool isPreviousWebFormsDefaults = (raltaVioInstance.WebFormDefaults == "Previous versions compatible");
-            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.AboveElement && isPreviousWebFormsDefaults)
+            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top && isPreviousWebFormsDefaults)
             {
                 return (item as IK2BInstanceElement).GetInstance<RaltaVioInstance>().Settings.Theme.Prompt.AttributesSectionTopDescription + "_Block";
             }

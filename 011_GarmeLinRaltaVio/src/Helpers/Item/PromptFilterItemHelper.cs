@@ -42,7 +42,7 @@ namespace GarmeLin.RaltaVio.Helpers.Item
             // null from either cast throws on the next line.
             RaltaVioInstance raltaVioInstance = (item as IK2BInstanceElement).Instance as RaltaVioInstance;
             bool isPreviousWebFormsDefaults = (raltaVioInstance.WebFormDefaults == "Previous versions compatible");
-            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.AboveElement && isPreviousWebFormsDefaults)
+            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top && isPreviousWebFormsDefaults)
             {
                 return (item as IK2BInstanceElement).GetInstance<RaltaVioInstance>().Settings.Theme.Prompt.FilterAttributeDescription + "_Block";
             }

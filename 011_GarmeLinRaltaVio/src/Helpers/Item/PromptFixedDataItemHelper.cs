@@ -45,7 +45,7 @@ namespace GarmeLin.RaltaVio.Helpers.Item
             bool isPreviousWebFormsDefaults = (raltaVioInstance.WebFormDefaults == "Previous versions compatible");
             // The other branch only runs when the item implements IElementRelativePositionItem,
             // because && stops at the first false test.
-            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.AboveElement && isPreviousWebFormsDefaults)
+            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top && isPreviousWebFormsDefaults)
             {
                 return (item as IK2BInstanceElement).GetInstance<RaltaVioInstance>().Settings.Theme.Prompt.FixedDataBottomDescription + "_Block";
             }

@@ -46,7 +46,7 @@ namespace GarmeLin.RaltaVio.Helpers.Item
             bool isPreviousWebFormsDefaults = (raltaVioInstance.WebFormDefaults == "Previous versions compatible");
             // Items that do not implement IElementRelativePositionItem always get the plain class.
             // The type test runs before the cast, so the cast cannot yield null here.
-            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.AboveElement && isPreviousWebFormsDefaults)
+            if (item is IElementRelativePositionItem && (item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top && isPreviousWebFormsDefaults)
             {
                 return (item as IK2BInstanceElement).GetInstance<RaltaVioInstance>().Settings.Theme.Prompt.AttributeInGrid + "_Block";
             }

@@ -58,7 +58,7 @@ namespace GarmeLin.RaltaVio.Helpers.ObjectLayout
             // The first prompt layout setting whose layout object has the same key as the given
             // layout wins. Null is returned when none matches, including settings with no layout
             // object.
-            SettingsPromptRules promptSettings = (instance as RaltaVioInstance).Settings;
+            RaltaVioSettings promptSettings = (instance as RaltaVioInstance).Settings;
             foreach (SettingsPromptRulesLayoutElement layoutSetting in promptSettings.Layout.PromptLayouts)
             {
                 if ((layoutSetting.LayoutObject != null) && (layout.Layout.Key == layoutSetting.LayoutObject.Key))
@@ -203,39 +203,39 @@ namespace GarmeLin.RaltaVio.Helpers.ObjectLayout
         {
             string detailedControlName = null;
             FilterElement filter = promptElement.Filter;
-            FilterLayoutEnum filterLayout = filter != null ? filter.GetFiltersLayout() : FilterLayoutEnum.NONE;
+            FilterLayoutEnum filterLayout = filter != null ? filter.GetFiltersLayout() : FilterLayoutEnum.NoFilters;
             // Each case removes the template containers of the filter layouts not in use, so only
             // one layout variant survives. MULTIPLE_OFF_SECTION keeps OnlyOffSectionFilterLayout
             // and gets no invite message or detailed container.
             switch (filterLayout)
             {
-                case FilterLayoutEnum.NONE:
+                case FilterLayoutEnum.NoFilters:
                     XmlHelpers.RemoveNode(xmlDocumentForm, "//table[@controlName=\"FilterGlobalContainer\"]");
                     // With no filters, both detailed-filter sections go along with the global
                     // container.
                     XmlHelpers.RemoveNode(xmlDocumentForm, "//section[@controlName='DetailedFiltersContainer_OnlyDetailed']");
                     XmlHelpers.RemoveNode(xmlDocumentForm, "//section[@controlName='DetailedFiltersContainer_Combined']");
                     break;
-                case FilterLayoutEnum.ONLY_GENERIC:
+                case FilterLayoutEnum.OnlyGeneric:
                     DeleteOnlyDetailedLayout(xmlDocumentForm);
                     DeleteCombinedFiltersLayout(xmlDocumentForm);
                     DeleteOnlyOffSectionFiltersLayout(xmlDocumentForm);
                     UpdateGenericFilterInviteMessage(filter, xmlDocumentForm);
                     break;
-                case FilterLayoutEnum.ONLY_DETAILED:
+                case FilterLayoutEnum.OnlyDetailed:
                     DeleteOnlyGenericLayout(xmlDocumentForm);
                     DeleteCombinedFiltersLayout(xmlDocumentForm);
                     DeleteOnlyOffSectionFiltersLayout(xmlDocumentForm);
                     detailedControlName = "FiltersContainer_OnlyDetailed";
                     break;
-                case FilterLayoutEnum.COMBINED:
+                case FilterLayoutEnum.Combined:
                     DeleteOnlyDetailedLayout(xmlDocumentForm);
                     DeleteOnlyGenericLayout(xmlDocumentForm);
                     DeleteOnlyOffSectionFiltersLayout(xmlDocumentForm);
                     UpdateGenericFilterInviteMessage(filter, xmlDocumentForm);
                     detailedControlName = "FiltersContainer_Combined";
                     break;
-                case FilterLayoutEnum.MULTIPLE_OFF_SECTION:
+                case FilterLayoutEnum.OnlyOffSection:
                     DeleteCombinedFiltersLayout(xmlDocumentForm);
                     DeleteOnlyDetailedLayout(xmlDocumentForm);
                     DeleteOnlyGenericLayout(xmlDocumentForm);
@@ -246,7 +246,7 @@ namespace GarmeLin.RaltaVio.Helpers.ObjectLayout
 
             // filter is non-null here, because NONE is the only value produced when filter is
             // null.
-            if (filterLayout != FilterLayoutEnum.NONE)
+            if (filterLayout != FilterLayoutEnum.NoFilters)
             {
                 // Without a summary, the summary textblock is removed. With a summary and tags,
                 // the textblock is swapped for the tags user control. With a summary but no tags,
@@ -553,32 +553,32 @@ namespace GarmeLin.RaltaVio.Helpers.ObjectLayout
                 }
                 return;
             }
-            FilterLayoutEnum filterLayout = filter != null ? filter.GetFiltersLayout() : FilterLayoutEnum.NONE;
+            FilterLayoutEnum filterLayout = filter != null ? filter.GetFiltersLayout() : FilterLayoutEnum.NoFilters;
             // The slots kept here must match the containers kept in
             // UpdateFiltersWithGenericFilterSupport for the same layout value. ONLY_GENERIC keeps
             // the generic slot, ONLY_DETAILED keeps the detailed slot, COMBINED keeps the combined
             // slot, and MULTIPLE_OFF_SECTION keeps only the global slot.
             switch (filterLayout)
             {
-                case FilterLayoutEnum.NONE:
+                case FilterLayoutEnum.NoFilters:
                     DeleteGlobalFilterSlot(parser);
                     DeleteGenericFilterSlot(parser);
                     DeleteDetailedFilterSlot(parser);
                     DeleteCombinedFilterSlot(parser);
                     break;
-                case FilterLayoutEnum.ONLY_GENERIC:
+                case FilterLayoutEnum.OnlyGeneric:
                     DeleteDetailedFilterSlot(parser);
                     DeleteCombinedFilterSlot(parser);
                     break;
-                case FilterLayoutEnum.ONLY_DETAILED:
+                case FilterLayoutEnum.OnlyDetailed:
                     DeleteGenericFilterSlot(parser);
                     DeleteCombinedFilterSlot(parser);
                     break;
-                case FilterLayoutEnum.COMBINED:
+                case FilterLayoutEnum.Combined:
                     DeleteGenericFilterSlot(parser);
                     DeleteDetailedFilterSlot(parser);
                     break;
-                case FilterLayoutEnum.MULTIPLE_OFF_SECTION:
+                case FilterLayoutEnum.OnlyOffSection:
                     DeleteGenericFilterSlot(parser);
                     DeleteDetailedFilterSlot(parser);
                     DeleteCombinedFilterSlot(parser);
@@ -622,10 +622,10 @@ namespace GarmeLin.RaltaVio.Helpers.ObjectLayout
             if (layout.SupportsGenericFilters)
             {
                 PromptElement p = iReplaceOLObject as PromptElement;
-                FilterLayoutEnum filterLayout = p.Filter != null ? p.Filter.GetFiltersLayout() : FilterLayoutEnum.NONE;
+                FilterLayoutEnum filterLayout = p.Filter != null ? p.Filter.GetFiltersLayout() : FilterLayoutEnum.NoFilters;
                 // The generic search variable is only used by the ONLY_GENERIC, COMBINED and
                 // MULTIPLE_OFF_SECTION layouts, so it is dropped for the other two.
-                if (filterLayout == FilterLayoutEnum.NONE || filterLayout == FilterLayoutEnum.ONLY_DETAILED)
+                if (filterLayout == FilterLayoutEnum.NoFilters || filterLayout == FilterLayoutEnum.OnlyDetailed)
                 {
                     dicVariables.Remove("LanviRaGenericSearchField");
                 }

@@ -213,5 +213,10 @@ namespace Artech.Common.Properties
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+
+        /// <summary>The values set, as XML (an element per property, its value as text), as a pattern keeps an element's custom properties.</summary>
+        public string SerializeToXml() =>
+            new System.Xml.Linq.XElement("Properties", m_values.Select(p => new System.Xml.Linq.XElement("Property", new System.Xml.Linq.XAttribute("Name", p.Key),
+                Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture)))).ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
     }
 }

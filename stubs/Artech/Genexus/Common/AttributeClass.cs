@@ -8,5 +8,8 @@ namespace Artech.Genexus.Common
         ParametrizedCalculated,
         Counter,
         Autonumber,
+        // Added for part 011: media attributes.
+        Image,
+        Video
     }
 }

@@ -6,5 +6,7 @@ namespace Artech.Genexus.Common
         Regular,
         DataBase,
         Defined,
+        // Added for part 011: an index the user defined.
+        Index
     }
 }

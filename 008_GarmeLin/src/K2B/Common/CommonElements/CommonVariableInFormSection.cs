@@ -603,6 +603,17 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                                                                         this.VariableName, this.CollectionItemVariableName, this.ControlName, this.VariableName);
             }
         }
+
+        /// <summary>
+        /// Added for part 011: the modal window's cancellation for the same controls, which closes it (the prompt
+        /// gathers both in its global modal events).
+        /// </summary>
+        public void AppendModalCancelledCode(StringBuilder sb)
+        {
+            if ((this as IDataItemWithControlInfo).IsLanviRaControlWithCreateItemOption())
+                LanviRaExtendedControlsHelper.AppendModalCancelledCode(sb, "ModalEventProgramName", "ModalWindowOrigin", GetControlInfo().AddItemComponent?.GetKBObject(Model),
+                                                                        "K2BT_ModalWindow", "K2BT_ModalWindowComponent", this.VariableName);
+        }
        
         /// <summary>
         /// Non-responsive forms collect help entries in the &amp;ControlsList collection.

@@ -437,7 +437,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			return FindRelatedTransaction(baseTransaction, baseNode.ParentNode, model);
 		}
 
-		public static void SetPropertyAndAddAttribute(XmlNode baseElement, string attributeName, 	string attributeValue)
+		public static void SetPropertyAndAddAttribute(this XmlNode baseElement, string attributeName, 	string attributeValue)
 		{
 			XmlAttribute configToUse = baseElement.Attributes[attributeName];
 			if (configToUse == null)

@@ -121,7 +121,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		/// <summary>Conditional classes of the column's cells; null means no conditions.</summary>
 		public ConditionalThemeClasses ConditionalCellClasses { get; protected set; }
 
-		public ElementRelativePositionEnum ElementRelativePosition { get; private set; }
+		public ElementRelativePositionEnum ElementRelativePosition { get; set; }
 
 		public bool AutoResize { get; set; }
 		public string Width { get; protected set; }

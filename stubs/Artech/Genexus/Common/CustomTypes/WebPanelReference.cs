@@ -18,6 +18,9 @@ namespace Artech.Genexus.Common.CustomTypes
         public WebPanelReference(KBObject obj) : base(obj.Key) { }
 
         public EntityKey ObjKey => EntityKey;
+
+        /// <summary>A reference to no web panel.</summary>
+        public WebPanelReference() { }
         public string ObjName => NameKey?.Name?.ObjectName;
     }
 }

@@ -8,5 +8,8 @@ namespace Artech.Genexus.Common.Parts
         public Artech.Udm.Framework.EntityKey AttributeKey => Attribute?.Key;
 
         public IndexOrder Order { get; set; }
+
+        /// <summary>The member attribute's name.</summary>
+        public string Name => Attribute?.Name;
     }
 }

@@ -14,5 +14,8 @@ namespace Artech.Packages.Patterns.Objects
         public PatternInstancePart PatternPart { get; }
 
         public PatternDefinition Definition => PatternPart.Definition;
+
+        /// <summary>The object the instance (or settings) belongs to.</summary>
+        public KBObject ParentObject => Parent;
     }
 }

@@ -25,5 +25,27 @@ namespace Artech.Architecture.UI.Framework.Services
             }
             m_uiThread.BeginInvoke(method);
         }
+
+        /// <summary>The feedback dialogs open: a plain form with the message, shown without blocking.</summary>
+        readonly System.Collections.Generic.Dictionary<Guid, Form> m_feedback = new System.Collections.Generic.Dictionary<Guid, Form>();
+
+        public Guid StartFeedbackDialog(string message)
+        {
+            var form = new Form { Text = message, Width = 400, Height = 80 };
+            form.Controls.Add(new Label { Text = message, Dock = DockStyle.Fill });
+            form.Show();
+            Guid id = Guid.NewGuid();
+            m_feedback[id] = form;
+            return id;
+        }
+
+        public void EndFeedbackDialog(Guid dialogId)
+        {
+            if (m_feedback.TryGetValue(dialogId, out Form form))
+            {
+                m_feedback.Remove(dialogId);
+                form.Close();
+            }
+        }
     }
 }

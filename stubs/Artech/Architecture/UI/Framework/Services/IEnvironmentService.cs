@@ -11,5 +11,10 @@ namespace Artech.Architecture.UI.Framework.Services
         void BeginInvoke(Delegate method);
 
         IWin32Window MainWindow { get; }
+
+        /// <summary>Shows a message while work goes on (until EndFeedbackDialog with the id returned).</summary>
+        Guid StartFeedbackDialog(string message);
+
+        void EndFeedbackDialog(Guid dialogId);
     }
 }
