@@ -40,6 +40,8 @@ namespace GarmeLin.RaltaVio
 			if (!(baseObject is Transaction))
 				throw new PatternException(Messages.ParentMustBeATransaction);
 
+			// The instance's empty root, from the definition's instance structure, which the instance is loaded from.
+			base.Generate(baseObject, instance);
 			var raltaVioInstance = new RaltaVioInstance(instance);
 
 			var generalSettings = SELDAZOGeneralSettings.Get(instance.Model);

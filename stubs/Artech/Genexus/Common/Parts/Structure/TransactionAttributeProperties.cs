@@ -12,5 +12,10 @@ namespace Artech.Genexus.Common.Parts.Structure
         }
 
         public TransactionAttribute Attribute { get; }
+
+        /// <summary>An attribute is shown in the transaction's default forms unless set otherwise ("IncludeInForms").</summary>
+        public override PropDefinition GetPropertyDefinition(string name) => name == "IncludeInForms" ? s_includeInForms : base.GetPropertyDefinition(name);
+
+        static readonly PropDefinition s_includeInForms = new PropDefinition("IncludeInForms", typeof(bool)) { DefaultValue = true };
     }
 }
