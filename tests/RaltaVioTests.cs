@@ -31,20 +31,27 @@ namespace Tests
             Assert.Contains("orders/simpleOrder CustomerName", prompt);
         }
 
-        /// <summary>Run in the start's domain after the start: the sample opened afresh and the prompt instance generated on its transaction.</summary>
+        // In the start's domain: the sample opened afresh and the prompt instance generated on its transaction.
+        static PatternInstance Generated()
+        {
+            KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
+            AbstractPackage.RaiseAfterOpenKB(kb);
+            KBObject customer = kb.DesignModel.Objects.GetByName("Customer").First();
+            PatternDefinition pattern = PatternEngine.GetPatternDefinition("RaltaVio");
+            var instance = new PatternInstance(kb.DesignModel) { Name = "Customer_RaltaVio", Parent = customer };
+            instance.PatternPart.Definition = pattern;
+            pattern.Implementation.GetInstanceGenerator().Generate(customer, instance);
+            return instance;
+        }
+
+        static string Name(PatternInstanceElement e, string reference) => e.Attributes.GetPropertyValue<KBObject>(reference)?.Name;
+
+        /// <summary>Run in the start's domain after the start: the prompt instance generated on the sample's transaction.</summary>
         public static class PromptGeneration
         {
             public static string Run()
             {
-                KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
-                AbstractPackage.RaiseAfterOpenKB(kb);
-                KBObject customer = kb.DesignModel.Objects.GetByName("Customer").First();
-                PatternDefinition pattern = PatternEngine.GetPatternDefinition("RaltaVio");
-                var instance = new PatternInstance(kb.DesignModel) { Name = "Customer_RaltaVio", Parent = customer };
-                instance.PatternPart.Definition = pattern;
-                pattern.Implementation.GetInstanceGenerator().Generate(customer, instance);
-
-                string Name(PatternInstanceElement e, string reference) => e.Attributes.GetPropertyValue<KBObject>(reference)?.Name;
+                PatternInstance instance = Generated();
                 var text = new System.Text.StringBuilder();
                 text.AppendLine("transaction " + Name(instance.PatternPart.SelectSingleElement("//transaction"), "transaction"));
                 foreach (PatternInstanceElement parameter in instance.PatternPart.SelectElements("//prompt/parameters/parameter"))
@@ -53,6 +60,37 @@ namespace Tests
                     text.AppendLine($"attributes/attribute {Name(attribute, "attribute")} visible={attribute.Attributes["visible"]} returnOnClick={attribute.Attributes["returnOnClick"]}");
                 foreach (PatternInstanceElement order in instance.PatternPart.SelectElements("//prompt/orders/simpleOrder"))
                     text.AppendLine("orders/simpleOrder " + Name(order, "attribute"));
+                return text.ToString();
+            }
+        }
+    
+        // The editor's commands on a grid attribute of the prompt: its order exists already, so adding one is disabled; adding
+        // a filter for it adds a filter attribute based on it to the prompt's filter.
+        [Fact]
+        public void EditorCommands_OnAGridAttribute_AddItsFilter()
+        {
+            string output = StartDomain.Run(null, "", typeof(PromptEditing), out _, "apply-pattern", "RaltaVio", "Customer");
+            string edited = output.Substring(output.IndexOf("exit code"));
+            Assert.Contains("commands: Add order for attribute, Add filter for attribute, Add filter for attribute, Help, Show Preview", edited);
+            Assert.Contains("add order enabled: False", edited);
+            Assert.Contains("filter CustomerName_Filter on CustomerName", edited);
+        }
+
+        /// <summary>Run in the start's domain after the start: the editor's commands run on the generated prompt's CustomerName.</summary>
+        public static class PromptEditing
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated();
+                PatternInstanceElement name = instance.PatternPart.SelectElements("//prompt/attributes/attribute").Single(a => Name(a, "attribute") == "CustomerName");
+                var commands = instance.Definition.Implementation.GetInstanceEditorHelper().GetCommands(name).Cast<Artech.Packages.Patterns.Custom.PatternEditorCommand>().ToList();
+                var text = new System.Text.StringBuilder("commands: " + string.Join(", ", commands.Select(c => c.Text)) + "\n");
+                var status = new Artech.Common.Framework.Commands.CommandStatus(Artech.Common.Framework.Commands.CommandState.Disabled);
+                commands[0].Query(new Artech.Common.Framework.Commands.CommandData(), status);
+                text.AppendLine("add order enabled: " + (status.State == Artech.Common.Framework.Commands.CommandState.Enabled));
+                commands[1].Exec(new Artech.Common.Framework.Commands.CommandData());
+                foreach (PatternInstanceElement filter in instance.PatternPart.SelectElements("//prompt/filter/filterAttribute"))
+                    text.AppendLine($"filter {filter.Attributes["name"]} on {(filter.Attributes["basedOn"] as KBObject)?.Name}");
                 return text.ToString();
             }
         }

@@ -13,7 +13,7 @@ namespace GarmeLin.RaltaVio
     /// <summary>
     /// Defines SettingsPromptGridElement class (Element = PromptGrid)
     /// </summary>
-    public class SettingsPromptGridElement : IRaltaVioSettingsElement
+    public class SettingsPromptGridElement : IRaltaVioSettingsElement, GarmeLin.SELDAZO.Common.SettingInterfaces.IGridSettings
     {
         public SettingsPromptGridElement() { Initialize(); }
 
@@ -28,7 +28,7 @@ namespace GarmeLin.RaltaVio
             m_IsCellPaddingDefault = true;
             m_Page = 10;
             m_IsPageDefault = true;
-            m_CustomRender = false;
+            m_CustomRender = "";
             m_IsCustomRenderDefault = true;
             m_SaveGridState = false;
             m_IsSaveGridStateDefault = true;
@@ -142,7 +142,7 @@ namespace GarmeLin.RaltaVio
             set { m_Page = value; m_IsPageDefault = false; }
         }
 
-        public bool CustomRender
+        public string CustomRender
         {
             get { return m_CustomRender; }
             set { m_CustomRender = value; m_IsCustomRenderDefault = false; }
@@ -363,7 +363,7 @@ namespace GarmeLin.RaltaVio
             m_IsCellPaddingDefault = element.Attributes.IsPropertyDefault("CellPadding");
             m_Page = element.Attributes.GetPropertyValue<int>("Page");
             m_IsPageDefault = element.Attributes.IsPropertyDefault("Page");
-            m_CustomRender = element.Attributes.GetPropertyValue<bool>("CustomRender");
+            m_CustomRender = element.Attributes.GetPropertyValue<string>("CustomRender");
             m_IsCustomRenderDefault = element.Attributes.IsPropertyDefault("CustomRender");
             m_SaveGridState = element.Attributes.GetPropertyValue<bool>("SaveGridState");
             m_IsSaveGridStateDefault = element.Attributes.IsPropertyDefault("SaveGridState");
@@ -525,7 +525,7 @@ namespace GarmeLin.RaltaVio
         private bool m_IsCellPaddingDefault;
         private int m_Page;
         private bool m_IsPageDefault;
-        private bool m_CustomRender;
+        private string m_CustomRender;
         private bool m_IsCustomRenderDefault;
         private bool m_SaveGridState;
         private bool m_IsSaveGridStateDefault;

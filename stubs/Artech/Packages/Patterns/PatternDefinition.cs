@@ -71,6 +71,9 @@ namespace Artech.Packages.Patterns
                     type.Resolvers[a.Name.Substring(0, a.Name.Length - ".resolver".Length)] = a.Value;
                 else if (a.Name != "type" && a.Name != "name")
                     type.Defaults[a.Name] = a.Value;
+            // An attribute named as the element's own type or name is given by an Attribute child: <Attribute name="name" default="…"/>.
+            foreach (XmlElement a in e.SelectNodes("Attribute").Cast<XmlElement>())
+                type.Defaults[a.GetAttribute("name")] = a.GetAttribute("default");
             type.Children.AddRange(e.SelectNodes("Element").Cast<XmlElement>().Select(ReadType));
             return type;
         }
