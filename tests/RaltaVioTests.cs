@@ -40,6 +40,7 @@ namespace Tests
             PatternDefinition pattern = PatternEngine.GetPatternDefinition("RaltaVio");
             var instance = new PatternInstance(kb.DesignModel) { Name = "Customer_RaltaVio", Parent = customer };
             instance.PatternPart.Definition = pattern;
+            new Artech.Packages.Patterns.Custom.DefaultInstanceGenerator().Generate(customer, instance);
             pattern.Implementation.GetInstanceGenerator().Generate(customer, instance);
             return instance;
         }

@@ -12,7 +12,12 @@ namespace Jalnora.SELDAZO.Common
 		Update,
 		Delete,
 		None,
-		// Added for part 009 (GarmeLin.GarroTix): an action's default activity type when it is not a standard one.
+		// Added for part 009 (GarmeLin.GarroTix), whose actions and elements use these values (Write: an action's default
+		// activity type when it is not a standard one).
+		Export,
+		EntityInlineAction,
+		Undefined,
+		Unknown,
 		Write
 	}
 }

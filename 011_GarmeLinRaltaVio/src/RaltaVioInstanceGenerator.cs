@@ -40,8 +40,6 @@ namespace GarmeLin.RaltaVio
 			if (!(baseObject is Transaction))
 				throw new PatternException(Messages.ParentMustBeATransaction);
 
-			// The instance's empty root, from the definition's instance structure, which the instance is loaded from.
-			base.Generate(baseObject, instance);
 			var raltaVioInstance = new RaltaVioInstance(instance);
 
 			var generalSettings = SELDAZOGeneralSettings.Get(instance.Model);
@@ -220,7 +218,7 @@ namespace GarmeLin.RaltaVio
             {
                 foreach (var index in rootLevel.AssociatedTable.TableIndexes.Indexes)
                 {
-                    if (index.Index.Source == IndexSource.Index)
+                    if (index.Index.Source == IndexSource.Defined)
                     {
                         // Indexes with any bitmap member are skipped entirely.
                         if (index.Index.IndexStructure.Members.All(iatt => iatt.Attribute.Type != eDBType.BITMAP))

@@ -29,7 +29,11 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         Null = 19,
         SameLine = 20,
         Side = 21,
+        // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
+        AnotherCell = 22,
+        FromSDT = 23,
+        FromBAViewSDT = 24,
         // Added for part 011 (GarmeLin.RaltaVio), whose code uses these values.
-        FilterToAttribute = 22
+        FilterToAttribute = 25
     }
 }

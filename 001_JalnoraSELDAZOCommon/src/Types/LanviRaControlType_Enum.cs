@@ -131,14 +131,26 @@ namespace Jalnora.SELDAZO.Common.Types
         // Added for part 008 (GarmeLin.SELDAZO.Common): the radio buttons a filter's dynamic values fill, turned into static ones.
         [Description("Dynamic Radio Button")]
         DynamicRadioButton = 445,
+        // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
+        [Description("ComboColored")]
+        ComboColored = 446,
+        [Description("ComboWithSearch")]
+        ComboWithSearch = 447,
+        [Description("Error")]
+        Error = 448,
+        [Description("Mapview")]
+        Mapview = 449,
+        // Added for part 009 (GarmeLin.GarroTix): the older dynamic combo its validator still recognises.
+        [Description("K2BDynamicCombo_old")]
+        K2BDynamicCombo_old = 450,
         // Added for part 011 (GarmeLin.RaltaVio): the get controls whose values are not items (the prompt defines their value variables).
         [Description("Extended Get LanviRa")]
-        LanviRaExtendedGet = 446,
+        LanviRaExtendedGet = 451,
         [Description("Extended Image Get LanviRa")]
-        LanviRaExtendedImageGet = 447,
+        LanviRaExtendedImageGet = 452,
         [Description("Attachment Get LanviRa")]
-        LanviRaAttachmentGet = 448,
+        LanviRaAttachmentGet = 453,
         [Description("Signature Control LanviRa")]
-        LanviRaSignatureControl = 449
+        LanviRaSignatureControl = 454
     }
 }

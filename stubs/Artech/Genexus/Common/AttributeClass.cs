@@ -8,6 +8,8 @@ namespace Artech.Genexus.Common
         ParametrizedCalculated,
         Counter,
         Autonumber,
+        SDTKeyField,
+        SDTSimpleField,
         // Added for part 011: media attributes.
         Image,
         Video

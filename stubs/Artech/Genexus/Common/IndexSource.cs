@@ -6,7 +6,6 @@ namespace Artech.Genexus.Common
         Regular,
         DataBase,
         Defined,
-        // Added for part 011: an index the user defined.
-        Index
+        UserDefined,
     }
 }

@@ -55,6 +55,8 @@ namespace Artech.Packages.Patterns
         {
             var instance = new PatternInstance(parent.Model) { Name = parent.Name + "_" + definition.Name, Parent = parent };
             instance.PatternPart.Definition = definition;
+            // The new instance has its root element (of the definition's instance structure) before the pattern's generator fills it.
+            new DefaultInstanceGenerator().Generate(parent, instance);
             (definition.Implementation?.GetInstanceGenerator() ?? new DefaultInstanceGenerator()).Generate(parent, instance);
             IPatternValidator validator = definition.Implementation?.GetInstanceValidator();
             if (validator != null && !validator.Validate(instance, output))
@@ -67,7 +69,7 @@ namespace Artech.Packages.Patterns
         public static void ApplyPattern(PatternInstance instance, ApplySettings settings) => Build(instance);
 
         /// <summary>Builds the instance: the build process's steps around the generation and saving of the objects its definition names.</summary>
-        public static InstanceObjects Build(PatternInstance instance)
+        private static InstanceObjects BuildInContext(PatternInstance instance)
         {
             IPatternBuildProcess build = instance.Definition.Implementation?.GetBuildProcess() ?? new PatternBuildProcess();
             var objects = new InstanceObjects();
@@ -85,6 +87,8 @@ namespace Artech.Packages.Patterns
             build.BeforeSaveObjects(instance, objects);
             foreach (KBObject generated in objects.GeneratedObjects)
                 generated.Save();
+            instance.GeneratedObjects.Clear();
+            instance.GeneratedObjects.AddRange(objects.GeneratedObjects);
             build.AfterSaveObjects(instance, objects);
             build.UpdateParentObject(instance.Parent, instance);
             instance.Save();
@@ -148,5 +152,45 @@ namespace Artech.Packages.Patterns
         /// <summary>The text with each {attribute} replaced by the element's value and {parent} by the instance's object's name.</summary>
         public static string Fill(string text, PatternInstanceElement element) =>
             Regex.Replace(text ?? string.Empty, @"\{(\w+)\}", m => m.Groups[1].Value == "parent" ? element.Instance?.Parent?.Name : Convert.ToString(element.Attributes.GetPropertyValue(m.Groups[1].Value), System.Globalization.CultureInfo.InvariantCulture));
+
+        /// <summary>Builds the instance (see BuildInContext) in a context of its own, the current one while it lasts.</summary>
+        public static InstanceObjects Build(PatternInstance instance)
+        {
+            ApplyPatternContext outer = ApplyPatternContext.Current;
+            ApplyPatternContext.Current = new ApplyPatternContext();
+            try
+            {
+                return BuildInContext(instance);
+            }
+            finally
+            {
+                ApplyPatternContext.Current = outer;
+            }
+        }
+
+        /// <summary>
+        /// As the IDE imports an instance file of an older edition of a pattern: the pattern's import helper names the
+        /// object the instance applies to and converts the document, whose root element becomes that object's instance
+        /// (a new one when it has none); the helper then completes the instance, the objects it names obsolete are
+        /// deleted and the instance is saved.
+        /// </summary>
+        public static PatternInstance Import(PatternDefinition definition, KBModel model, OldInstanceFile file)
+        {
+            IPatternImportHelper helper = definition.Implementation?.GetImportHelper() ?? throw new PatternApplicationException($"The pattern '{definition.Name}' imports no instance files");
+            KBObjectNameKey parentKey = helper.GetParentObject(model, Module.GetRoot(model), file) ?? throw new PatternApplicationException($"The instance file '{file.Filename}' names no object");
+            KBObject parent = KBObject.Get(model, parentKey.Type, parentKey.Name) ?? throw new PatternApplicationException($"The object '{parentKey.Name}' of the instance file is not in the knowledge base");
+            helper.ConvertDocument(file);
+            PatternInstance instance = PatternInstance.Get(parent, definition.Id) ?? new PatternInstance(model) { Name = parent.Name + "_" + definition.Name, Parent = parent };
+            instance.PatternPart.Definition = definition;
+            System.Xml.XmlElement root = file.Document.DocumentElement;
+            var element = new PatternInstanceElement(System.Xml.XmlConvert.DecodeName(root.LocalName));
+            instance.PatternPart.RootElement = element;
+            element.FromXml(root, SerializationFormat.Internal);
+            helper.PostConvertInstance(instance, file);
+            foreach (KBObjectNameKey obsolete in helper.GetObsoleteObjects(instance, file))
+                KBObject.Get(model, obsolete.Type, obsolete.Name)?.Delete();
+            instance.Save();
+            return instance;
+        }
     }
 }

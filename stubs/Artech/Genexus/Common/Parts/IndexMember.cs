@@ -9,7 +9,6 @@ namespace Artech.Genexus.Common.Parts
 
         public IndexOrder Order { get; set; }
 
-        /// <summary>The member attribute's name.</summary>
         public string Name => Attribute?.Name;
     }
 }

@@ -33,6 +33,7 @@ namespace Artech.Packages.Patterns.Objects
             Complete,
             IgnoreRedirections,
             NotOpenChildren,
+            AutomaticFix,
         }
 
         public static IEnumerable<PatternInstance> GetInstances(KBModel model, PatternDefinition definition) => GetInstances(model, definition, OpenOptions.Open);
@@ -57,5 +58,7 @@ namespace Artech.Packages.Patterns.Objects
 
         /// <summary>The object that holds the instance's data: the instance itself.</summary>
         public KBObject OwnerObject => this;
+        /// <summary>The objects the instance's last build generated (none before it is built).</summary>
+        public List<KBObject> GeneratedObjects { get; } = new List<KBObject>();
     }
 }

@@ -35,5 +35,19 @@ namespace Artech.Packages.Patterns.Objects
             foreach (PatternInstanceElement element in elements.ToList())
                 Remove(element);
         }
+
+        /// <summary>Adds a child element made by CreateChildElement.</summary>
+        public void AddElement(PatternInstanceElement element)
+        {
+            element.Parent = Owner;
+            Add(element);
+        }
+
+        /// <summary>Moves a child element to the given position among its siblings.</summary>
+        public void MoveElement(PatternInstanceElement element, int index)
+        {
+            Remove(element);
+            Insert(index, element);
+        }
     }
 }

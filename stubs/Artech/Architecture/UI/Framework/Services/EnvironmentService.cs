@@ -26,26 +26,18 @@ namespace Artech.Architecture.UI.Framework.Services
             m_uiThread.BeginInvoke(method);
         }
 
-        /// <summary>The feedback dialogs open: a plain form with the message, shown without blocking.</summary>
-        readonly System.Collections.Generic.Dictionary<Guid, Form> m_feedback = new System.Collections.Generic.Dictionary<Guid, Form>();
+        private readonly System.Collections.Generic.Dictionary<Guid, string> m_feedbackDialogs = new System.Collections.Generic.Dictionary<Guid, string>();
+
+        /// <summary>The feedback dialogs open, by id, with their messages.</summary>
+        public System.Collections.Generic.IReadOnlyDictionary<Guid, string> FeedbackDialogs => m_feedbackDialogs;
 
         public Guid StartFeedbackDialog(string message)
         {
-            var form = new Form { Text = message, Width = 400, Height = 80 };
-            form.Controls.Add(new Label { Text = message, Dock = DockStyle.Fill });
-            form.Show();
             Guid id = Guid.NewGuid();
-            m_feedback[id] = form;
+            m_feedbackDialogs[id] = message;
             return id;
         }
 
-        public void EndFeedbackDialog(Guid dialogId)
-        {
-            if (m_feedback.TryGetValue(dialogId, out Form form))
-            {
-                m_feedback.Remove(dialogId);
-                form.Close();
-            }
-        }
+        public void EndFeedbackDialog(Guid dialogId) => m_feedbackDialogs.Remove(dialogId);
     }
 }

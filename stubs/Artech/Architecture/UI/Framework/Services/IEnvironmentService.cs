@@ -12,7 +12,7 @@ namespace Artech.Architecture.UI.Framework.Services
 
         IWin32Window MainWindow { get; }
 
-        /// <summary>Shows a message while work goes on (until EndFeedbackDialog with the id returned).</summary>
+        /// <summary>Opens a feedback dialog showing the message while work runs; its id closes it.</summary>
         Guid StartFeedbackDialog(string message);
 
         void EndFeedbackDialog(Guid dialogId);
