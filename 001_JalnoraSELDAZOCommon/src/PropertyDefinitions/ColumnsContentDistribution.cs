@@ -17,6 +17,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         // Added for part 009 (GarmeLin.GarroTix), whose columns resolver uses this value.
         Equal,
         // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
-        ByResponsiveSizes
+        ByResponsiveSizes,
+        // Added for part 011 (GarmeLin.RaltaVio), whose code uses these values.
+        Not_Fit_Viewport
     }
 }

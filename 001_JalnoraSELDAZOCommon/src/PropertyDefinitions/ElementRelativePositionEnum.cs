@@ -34,6 +34,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         FromSDT = 23,
         FromBAViewSDT = 24,
         // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
-        FloatLeft = 25
+        FloatLeft = 25,
+        // Added for part 011 (GarmeLin.RaltaVio), whose code uses these values.
+        FilterToAttribute = 26
     }
 }

@@ -165,6 +165,15 @@ namespace Jalnora.SELDAZO.Common.Types
         [Description("Work With Dynamic Combo")]
         LanviRaWWDynamicComboElement = 460,
         [Description("Data Viewer")]
-        DataViewer = 461
+        DataViewer = 461,
+        // Added for part 011 (GarmeLin.RaltaVio): the get controls whose values are not items (the prompt defines their value variables).
+        [Description("Extended Get LanviRa")]
+        LanviRaExtendedGet = 462,
+        [Description("Extended Image Get LanviRa")]
+        LanviRaExtendedImageGet = 463,
+        [Description("Attachment Get LanviRa")]
+        LanviRaAttachmentGet = 464,
+        [Description("Signature Control LanviRa")]
+        LanviRaSignatureControl = 465
     }
 }

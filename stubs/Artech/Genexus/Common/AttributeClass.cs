@@ -10,5 +10,8 @@ namespace Artech.Genexus.Common
         Autonumber,
         SDTKeyField,
         SDTSimpleField,
+        // Added for part 011: media attributes.
+        Image,
+        Video
     }
 }
