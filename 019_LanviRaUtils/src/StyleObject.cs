@@ -368,5 +368,26 @@ namespace LanviRa.Utils
 			}
 			return css.ToString();
 		}
+
+		public string Name => KBObject?.Name;
+
+		/// <summary>Writes the property's value for the selector into the style sheet edited (not into the style).</summary>
+		public void SetCssElementValue(Preview.CSS css, CssSelectorTypes selectorType, string selectorId, string variableId, CfgProperty property, string value)
+		{
+			css.SetElementValue(selectorType, selectorId, variableId, property, value);
+		}
+
+		/// <summary>Writes a color's new value into the style sheet edited: the color token of a design system; in a theme's sheet, each use of its stored value.</summary>
+		public void SetColorValueInCss(Preview.CSS css, string colorName, string htmlColor)
+		{
+			if (Theme == null)
+				css.SetDeclaration(":root", "--" + CfgProperty.CssVariableName(CfgProperty.TokenSets.Colors, colorName), htmlColor);
+			else if (ColorValue(colorName) is string stored)
+				css.Content = System.Text.RegularExpressions.Regex.Replace(css.Content, System.Text.RegularExpressions.Regex.Escape(stored), htmlColor, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+		}
+
+		/// <summary>The fonts the style defines: the tokens of its fonts set.</summary>
+		public IEnumerable<string> StyleFonts =>
+			KBObject.SetPropertyNames.Where(n => n.StartsWith(CfgProperty.TokenSets.Fonts + "_")).Select(n => n.Substring(CfgProperty.TokenSets.Fonts.Length + 1)).ToList();
 	}
 }

@@ -6,6 +6,8 @@ namespace LanviRa.Utils
     public enum StyleTypes
     {
         DesignSystem,
-        Theme
+        Theme,
+        // A style the user made, not one the tools ship (018's State names it).
+        UserDefined
     }
 }

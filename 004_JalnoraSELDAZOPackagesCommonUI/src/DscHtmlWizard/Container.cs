@@ -105,5 +105,29 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		{
 			ThemeChanged = true;
 		}
+
+		// Written for a gap: the wizard form creates its container with its browser, and no file held that constructor,
+		// the state the pages share (Result), the theme change flag the pages clear, nor the adding of the pages. The
+		// state is made for the open model; the pages follow the order of the design choices: theme, colors, master
+		// page and its headers and footers, options, then the sizes pages and the work with layout.
+		public Container(LanviRa.Utils.UI.Controls.WebBrowser browser) : base("Design System", browser, false, true)
+		{
+			Result = new State(Context.Model);
+			Result.ThemeChanged += OnThemeChanged;
+			AddPage(new ThemesPage(Result));
+			AddPage(new ColorsPage(Result));
+			AddPage(new MasterPagesPage(Result));
+			AddPage(new HeadersAndFootersPage(Result));
+			AddPage(new OptionsPage(Result));
+			AddPage(new ButtonsPage(Result));
+			AddPage(new ControlsPage(Result));
+			AddPage(new FormPage(Result));
+			AddPage(new GridsPage(Result));
+			AddPage(new WorkWithPage(Result));
+		}
+
+		public State Result { get; }
+
+		public bool ThemeChanged { get; set; }
 	}
 }

@@ -13,6 +13,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
 	public partial class FormPage : Page
 	{
+		// Written for a gap: the page takes the wizard's state like its siblings; no file held its constructor.
+		public FormPage(State result) : base(result, new JavascriptMethods()) { }
+
 		#region Overriden Methods
 
 		public override string Description

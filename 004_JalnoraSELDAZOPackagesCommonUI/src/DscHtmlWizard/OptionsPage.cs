@@ -14,7 +14,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		/// Every setter below writes straight into this shared State, so choices made on this page
 		/// are visible to later wizard steps without a separate save.
 		/// </summary>
-		public OptionsPage(DesignSystemConfiguration.State result)
+		public OptionsPage(LanviRa.KBUtilities.DesignSystemConfiguration.State result)
 			: base(result, new JavascriptMethods())
 		{
 			OptionsPageHtml = new OptionsPageHtml(this);

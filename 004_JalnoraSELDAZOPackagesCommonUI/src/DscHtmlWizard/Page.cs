@@ -4,6 +4,16 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 	public abstract class Page : LanviRa.Utils.UI.HtmlWizard.Page
 	{
+		// Written for a gap: every page of the wizard hands its base the wizard's state (and its script methods, when
+		// it has any), and reads it back as Result; no file held this constructor.
+		protected Page(LanviRa.KBUtilities.DesignSystemConfiguration.State result, IJavascriptMethods javascriptMethods = null)
+			: base(javascriptMethods)
+		{
+			Result = result;
+		}
+
+		public LanviRa.KBUtilities.DesignSystemConfiguration.State Result { get; }
+
 		/// <summary>
 		/// The frame argument is never used; the only effect is clearing a pending theme change.
 		/// </summary>

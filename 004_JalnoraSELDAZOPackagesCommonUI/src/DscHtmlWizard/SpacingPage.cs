@@ -12,6 +12,10 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
 	public abstract partial class SpacingPage : Page
 	{
+		// Written for a gap: the sizes pages (buttons, controls, grids, ...) hand their state to this base, which no
+		// file gave a constructor; it joins the page to its script methods, as the other pages do.
+		protected SpacingPage(State result) : base(result, new JavascriptMethods()) { }
+
 		public override string Html
 		{
 			get

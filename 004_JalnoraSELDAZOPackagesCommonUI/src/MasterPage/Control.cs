@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using Artech.Common.Properties;
+using Artech.Genexus.Common.Controls;
 using Newtonsoft.Json;
 using J = Newtonsoft.Json;
 

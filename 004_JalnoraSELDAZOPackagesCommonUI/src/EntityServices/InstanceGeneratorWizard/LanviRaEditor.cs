@@ -8,6 +8,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
     using Artech.Genexus.Common.Objects;
     using Artech.Packages.Patterns.Custom;
     using Artech.Packages.Patterns.Objects;
+    using Artech.Packages.Patterns.UI.Editor;
+    using Artech.Architecture.UI.Framework.Helper;
     using Artech.Architecture.BL.Framework.Services;
     using Artech.Architecture.Common.Objects;
     using Artech.Architecture.UI.Framework.Services;
@@ -29,7 +31,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
         private bool _instanceLoaded = false;
         private System.ComponentModel.IContainer components = null;
         private BaseEditor m_Site;
-        private PatternBase m_Instance;
+        private PatternBaseData m_Instance;
         private IPatternElementFactory m_Factory;
         private InstanceEditorControl _instanceEditorControl;
         private System.Windows.Forms.Label label1;
@@ -154,7 +156,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
         /// The site must be a BaseEditor, or the cast throws. The fields must be set before
         /// ShowHideControls, which reads them.
         /// </summary>
-        public void Initialize(System.Windows.Forms.Control site, PatternBase patternBase, IPatternElementFactory factory)
+        public void Initialize(System.Windows.Forms.Control site, PatternBaseData patternBase, IPatternElementFactory factory)
         {
             m_Site = (BaseEditor)site;
             m_Instance = patternBase;

@@ -63,7 +63,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 			// The theme import comes before the style object is looked up, so that lookup finds
 			// the style this import creates or resets.
-			ThemeImportHelper.UpdateTheme(model, Definitions.GetTheme(WizardResult.ActualStyleType, WizardResult.ActualStyleName), true, WizardResult.ResetStyle);
+			ThemeImportHelper.UpdateTheme(model, Definitions.GetTheme(WizardResult.ActualStyleName), true, WizardResult.ResetStyle);
 			BasicObjectsManagment.CheckAndUpdateAllResources(model, WizardResult.ActualStyleType, WizardResult.ActualStyleName);
 
 			activeColorScheme = StyleObject.GetKBObject(model, WizardResult.ActualStyleName);
@@ -106,7 +106,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 			// Colours are updated before images are recoloured, and both use the same selected
 			// colour map.
 			styleObj.UpdateColors(WizardResult.SelectedColorSchemeColors, WizardResult.ResetStyle);
-			styleObj.UpdateImagesColor(WizardResult.ColoredImages, WizardResult.SelectedColorSchemeColors, DesignSystemCfg.Xpz);
+			styleObj.UpdateImagesColor(WizardResult.ColoredImages, WizardResult.SelectedColorSchemeColors);
 
 			sizableElementsToApply = new List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.SizableElement>();
 			// On a reset, the sizes stored with the wizard's settings replace the current
@@ -186,7 +186,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 					}
 					catch (ValidationException vex)
 					{
-						SELDAZOOutput.Messages(vex.Output);
+						SELDAZOOutput.Messages(vex.Messages);
 					}
 					success = SELDAZOOutput.Success & success;
 				}
@@ -207,10 +207,10 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 				Context.ActiveVersion.Save();
 
 				WebPanelDesignerSettings.Get(model).MasterPage = new KBObjectReference(webMasterPage);
-				LanviRa.Utils.DesignSystemCfg.Utils.UpdateBasicLayoutsMasterPage(Definitions.GetTheme(LanviRa.Utils.StyleTypes.Style, WizardResult.ActualStyleName).Xpz, model, masterPageReference);
+				LanviRa.Utils.DesignSystemCfg.Utils.UpdateBasicLayoutsMasterPage(Definitions.GetTheme(WizardResult.ActualStyleName).Xpz, model, masterPageReference);
 			}
 
-			SELDAZOGeneralSettings.DefaultUXConfiguration = WizardResult.DefaultUX;
+			SELDAZOGeneralSettings.DefaultUXConfiguration = (LanviRa.Utils.PropertiesDefinition.DefaultUXConfiguration)WizardResult.DefaultUX;
 			LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.SetValue(SELDAZOGeneralSettings.Instance, colorSchemeRef);
 			WebPanelDesignerSettings.Get(model).ResponsiveTheme = colorSchemeRef;
 
@@ -224,14 +224,14 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 			SELDAZOGeneralSettings.Instance.Save();
 
 		   // Entity-services and prompt settings are saved only when something of theirs changed.
-		   if (layoutsChanged || WizardResult.LayoutItemsDefinition.Any(x => x.Changed && x.Obj is IGarroTixSettingsElement))
+		   if (layoutsChanged || WizardResult.LayoutItemsDefinition.Any(x => x.Changed && x.OfType(typeof(IGarroTixSettingsElement))))
 		   {
-		       GarroTixSettings.Save();
+		       GarroTixSettings.Get(model).Save(model);
 		   }
 
-		   if (WizardResult.LayoutItemsDefinition.Any(x => x.Changed && x.Obj is IRaltaVioSettingsElement))
+		   if (WizardResult.LayoutItemsDefinition.Any(x => x.Changed && x.OfType(typeof(IRaltaVioSettingsElement))))
 		   {
-		       RaltaVioSettings.Save();
+		       RaltaVioSettings.Get(model).Save(model);
 		   }
 
 			if (WebPanelDesignerSettings.Get(model).Dirty)

@@ -12,6 +12,7 @@ using GarmeLin.SELDAZO.Common;
 using static LanviRa.Utils.WebFormAttributes;
 using static LanviRa.Utils.Settings;
 using Artech.Genexus.Common.Parts.WebForm;
+using Artech.Genexus.Common.Controls;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using GarmeLin.SELDAZO.Common.SettingInterfaces;
 using Artech.Common.Properties;

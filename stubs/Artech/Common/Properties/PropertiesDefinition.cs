@@ -49,5 +49,8 @@ namespace Artech.Common.Properties
 
         public bool Contains(string name) => Get(name) != null;
 
+
+        /// <summary>The definition of the property of that name (null when there is none).</summary>
+        public PropDefinition this[string name] => Get(name);
     }
 }

@@ -46,5 +46,8 @@ namespace Artech.Architecture.Common.Objects
             key = new KBObjectNameKey(model, obj.Type, name);
             return true;
         }
+
+        /// <summary>The key of an object: its model, type and qualified name.</summary>
+        public KBObjectNameKey(KBObject obj) : this(obj.Model, obj.Type, obj.QualifiedName) { }
     }
 }

@@ -18,5 +18,8 @@ namespace Artech.Genexus.Common.Entities
         public string Name { get; set; }
         public PropertiesObject Properties => this;
         public override string ToString() => Name;
+
+        /// <summary>The model of the environment the generator belongs to.</summary>
+        public KBModel Model { get; set; }
     }
 }

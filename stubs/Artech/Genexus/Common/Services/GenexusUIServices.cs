@@ -4,5 +4,10 @@ namespace Artech.Genexus.Common.Services
     public static class GenexusUIServices
     {
         public static SelectAttributeVariableService SelectAttributeVariable { get; set; } = new SelectAttributeVariableService();
+
+        /// <summary>The IDE's build service (null while none is available).</summary>
+        public static IBuildService Build { get; set; } = new BuildService();
+
+        public static bool IsBuildAvailable => Build != null;
     }
 }

@@ -35,12 +35,18 @@ namespace Artech.Architecture.UI.Framework.Services
 
         public event System.EventHandler<DocumentEventArgs> AfterSaveDocument;
 
-        /// <summary>The host's call: saves the document's object, then raises AfterSaveDocument.</summary>
+        /// <summary>The host's call: raises BeforeSaveDocument (a cancel stops here), saves the document's object, then raises AfterSaveDocument.</summary>
         public void SaveDocument(IGxDocument document)
         {
+            var before = new DocumentCancelEventArgs(document);
+            BeforeSaveDocument?.Invoke(this, before);
+            if (before.Cancel)
+                return;
             document.Object.Save();
             document.Dirty = false;
             AfterSaveDocument?.Invoke(this, new DocumentEventArgs(document));
         }
+
+        public event System.EventHandler<DocumentCancelEventArgs> BeforeSaveDocument;
     }
 }

@@ -13,5 +13,8 @@ namespace Artech.Architecture.UI.Framework.Services
         void CloseDocument(KBObject obj);
 
         event System.EventHandler<DocumentEventArgs> AfterSaveDocument;
+
+        /// <summary>Raised before a document is saved; a handler that sets Cancel stops the save.</summary>
+        event System.EventHandler<DocumentCancelEventArgs> BeforeSaveDocument;
     }
 }

@@ -22,5 +22,7 @@ namespace Artech.Architecture.UI.Framework.Services
 
         /// <summary>The IDE's main window, owner of the dialogs (null when the host shows none).</summary>
         public static System.Windows.Forms.IWin32Window MainWindow { get; set; }
+
+        public static ICommandDispatcherService CommandDispatcher { get; set; } = new CommandDispatcherService();
     }
 }
