@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Artech.Architecture.BL.Framework.Packages;
 using Artech.Architecture.Common;
+using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Events;
 using Artech.Architecture.Common.Packages;
@@ -138,7 +139,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
 
             // Knowledge bases where the tool is not installed are skipped, so they are never
             // checked for themes.
-            if (LanviRaInstallationStatusProperty.Instance.GetValue(model) != LanviRaStatus.Installed)
+            if (LanviRaInstallationStatusProperty.Instance.GetValue(model) != LanviRaStatus.Active)
                 return;
 
             List<Theme> notUsedThemes = ThemeImportHelper.CheckNotUsedThemes(model);

@@ -20,6 +20,7 @@ using Jalnora.SELDAZO.Common.DesignSystemCfg;
 using Jalnora.SELDAZO.Common.ThemesManagment;
 using Jalnora.SELDAZO.Common.Entities;
 using System.Xml;
+using Context = LanviRa.Utils.Context;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 {

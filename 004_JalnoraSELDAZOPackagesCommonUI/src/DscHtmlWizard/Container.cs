@@ -18,6 +18,7 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using System.Windows.Forms;
 using Jalnora.SELDAZO.Common;
+using Context = LanviRa.Utils.Context;
 
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
@@ -84,7 +85,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
             // Generate method is called all the Instance objects have updated values
 
             // We will clear the instances that may have changed while the wizard was opened
-            K2B.Entities.K2BGeneralSettings.InstanceCache.ResetCache();
+            K2B.Entities.SELDAZOGeneralSettings.InstanceCache.ResetCache();
             // The web panel designer settings are cleared as well, because the wizard may have
             // changed them while it was open.
             WebPanelDesignerSettings.InstanceCache.ResetCache();

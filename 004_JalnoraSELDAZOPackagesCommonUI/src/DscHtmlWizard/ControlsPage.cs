@@ -16,7 +16,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
         /// <summary>
         /// Only form-control groups belong to this page. Grid groups are shown by GridsPage.
         /// </summary>
-        public override IEnumerable<ItemsGroup> ItemsGroups => this.Result.ItemsGroups.Where(x => x.Category == ItemCategory.FormControl);
+        public override IEnumerable<ItemsGroup> ItemsGroups => this.Result.ItemsGroups.Where(x => x.Category == ItemCategory.Controls);
 
         public override void OnActivate()
         {

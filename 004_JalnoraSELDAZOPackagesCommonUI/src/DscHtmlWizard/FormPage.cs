@@ -46,6 +46,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 		private partial class JavascriptMethods : IJavascriptMethods
 		{
+			// Written for a gap: the page the script methods serve, set through Parent and read by every method; no file declared it.
+			private FormPage Page;
 			public string JsNamespace
 			{
 				get { return "frm"; }

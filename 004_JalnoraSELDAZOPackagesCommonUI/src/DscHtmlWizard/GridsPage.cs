@@ -16,7 +16,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
         /// <summary>
         /// Only grid groups belong to this page. Form-control groups are shown by ControlsPage.
         /// </summary>
-        public override IEnumerable<ItemsGroup> ItemsGroups => this.Result.ItemsGroups.Where(x => x.Category == ItemCategory.Grid);
+        public override IEnumerable<ItemsGroup> ItemsGroups => this.Result.ItemsGroups.Where(x => x.Category == ItemCategory.Grids);
 
         public override void OnActivate()
         {

@@ -67,7 +67,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
         public override IEnumerable<ItemsGroup> ItemsGroups
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			get { return Result.ItemsGroups.Where(x => x.Category == ItemCategory.Main); }
+			get { return Result.ItemsGroups.Where(x => x.Category == ItemCategory.Headers); }
         }
     }
 }

@@ -38,6 +38,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 		private partial class JavascriptMethods : WebPage.IJavascriptMethods
 		{
+			// Written for a gap: the page the script methods serve, set through Parent and read by every method; no file declared it.
+			private OptionsPage OptionsPage;
 			public string JsNamespace
 			{
 				get

@@ -87,6 +87,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		
 		private partial class JavascriptMethods : IJavascriptMethods
 		{
+			// Joined from SpacingPage.2.2.cs: the page the script methods serve (set through Parent).
+			private SpacingPage Page;
 			public string JsNamespace
 			{
 				get
@@ -110,7 +112,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 	
 			internal void UpdatePreview()
 			{
-				Page.SetHtml(Page.Result.GetPreviewHtml(), Page.PreviewFrame);
+				Page.SetHtml(LanviRa.KBUtilities.DesignSystemConfiguration.Helpers.GetPreviewHtml(Page.Result), Page.PreviewFrame);
 			}
 
 			private void UpdateChangedProperty(SizableItem sizableItem)

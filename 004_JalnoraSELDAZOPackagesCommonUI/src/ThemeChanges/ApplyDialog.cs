@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils.UI;
+using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 {

@@ -18,9 +18,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 			var theme = parameters[0] as Theme;
 			var fromPath = parameters[1] as string;
 
-			K2BOutput.Clear(K2BOutput.DefaultWindow);
+			SELDAZOOutput.Clear(SELDAZOOutput.DefaultWindow);
 
-			K2BOutput.StartSection(string.Format("Apply changes from '{0}' to theme '{1}' version {2}.", fromPath, theme.Name, theme.VersionId));
+			SELDAZOOutput.StartSection(string.Format("Apply changes from '{0}' to theme '{1}' version {2}.", fromPath, theme.Name, theme.VersionId));
 
 			LanviRa.Utils.ThemeChanges.ThemeChanges changes = XmlUtils.Load<LanviRa.Utils.ThemeChanges.ThemeChanges>(fromPath);
 
@@ -32,7 +32,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 				theme.Save();
 			}
 
-			K2BOutput.EndSection();
+			SELDAZOOutput.EndSection();
 
 			return result;
 		}

@@ -37,9 +37,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 			var toTheme = parameters[1] as Theme;
 			var toPath = parameters[2] as string;
 
-			K2BOutput.Clear(K2BOutput.DefaultWindow);
+			SELDAZOOutput.Clear(SELDAZOOutput.DefaultWindow);
 
-			K2BOutput.StartSection(string.Format("Compare theme '{0}' version {1} to theme '{2}' version {3}.", fromTheme.Name, fromTheme.VersionId, toTheme.Name, toTheme.VersionId));
+			SELDAZOOutput.StartSection(string.Format("Compare theme '{0}' version {1} to theme '{2}' version {3}.", fromTheme.Name, fromTheme.VersionId, toTheme.Name, toTheme.VersionId));
 
 			LanviRa.Utils.ThemeChanges.ThemeChanges changes = null;
 			result = result && Find.Execute(fromTheme, toTheme, ref changes);
@@ -48,11 +48,11 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 			// existing file at toPath untouched.
 			if (result)
 			{
-				K2BOutput.Message("Saving comparison results to '" + toPath + "'.");
+				SELDAZOOutput.Message("Saving comparison results to '" + toPath + "'.");
 				XmlUtils.Save(changes, toPath);
 			}
 
-			K2BOutput.EndSection();
+			SELDAZOOutput.EndSection();
 
 			return result;
 		}

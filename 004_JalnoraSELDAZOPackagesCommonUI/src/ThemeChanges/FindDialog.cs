@@ -6,6 +6,7 @@ using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
 using LanviRa.Utils.UI;
 using static LanviRa.Utils.KBObjectUtils;
+using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 {

@@ -22,6 +22,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
     using LanviRa.Utils;
     using GarmeLin.GarroTix.Helpers;
     using GarmeLin.GarroTix.Editor;
+    using Messages = LanviRa.Resources.Messages;
 
     /// <summary>
     /// This class hosts the Pattern Instance Editor

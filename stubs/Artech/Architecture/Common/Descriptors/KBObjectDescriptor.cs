@@ -80,5 +80,8 @@ namespace Artech.Architecture.Common.Descriptors
 
         /// <summary>The provider of the type: its package's (a plain one for the host's own types).</summary>
         public KBObjectTypeProvider Provider => Package?.GetObjectTypeProvider() ?? new KBObjectTypeProvider();
+
+        /// <summary>The icon the IDE shows for objects of this type (a package may replace it).</summary>
+        public System.Drawing.Icon Icon { get; set; }
     }
 }

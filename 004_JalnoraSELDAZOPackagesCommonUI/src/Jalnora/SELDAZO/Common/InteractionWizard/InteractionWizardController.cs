@@ -31,6 +31,8 @@ using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 using GarmeLin.RaltaVio;
 using GarmeLin.GarroTix;
+using Messages = LanviRa.Resources.Messages;
+using Convert = System.Convert;
 
 namespace Jalnora.SELDAZO.Common.InteractionWizard
 {
@@ -399,7 +401,7 @@ namespace Jalnora.SELDAZO.Common.InteractionWizard
         /// </summary>
         private static void UpdatePatternSettings(KBModel model, WebFormDefaults selectedWFD, KBObjectReference masterPageRef, KBObjectReference themeRef, InteractionVariant variant)
         {
-            K2BGeneralSettings k2BGeneralSettings = (K2BGeneralSettings)K2BGeneralSettings.GetK2BGeneralSettings(model);
+            SELDAZOGeneralSettings k2BGeneralSettings = SELDAZOGeneralSettings.Get(model);
             if (selectedWFD == WebFormDefaults.ResponsiveWebDesign)
             {
                 k2BGeneralSettings.SetPropertyValue(ResponsiveWebThemeProperty.Instance.Name, themeRef);
