@@ -13,6 +13,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
 	public partial class FormPage : Page
 	{
+		// Written for a gap: the page takes the wizard's state like its siblings; no file held its constructor.
+		public FormPage(State result) : base(result, new JavascriptMethods()) { }
+
 		#region Overriden Methods
 
 		public override string Description
@@ -43,6 +46,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 		private partial class JavascriptMethods : IJavascriptMethods
 		{
+			// Written for a gap: the page the script methods serve, set through Parent and read by every method; no file declared it.
+			private FormPage Page;
 			public string JsNamespace
 			{
 				get { return "frm"; }

@@ -14,7 +14,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		/// Every setter below writes straight into this shared State, so choices made on this page
 		/// are visible to later wizard steps without a separate save.
 		/// </summary>
-		public OptionsPage(DesignSystemConfiguration.State result)
+		public OptionsPage(LanviRa.KBUtilities.DesignSystemConfiguration.State result)
 			: base(result, new JavascriptMethods())
 		{
 			OptionsPageHtml = new OptionsPageHtml(this);
@@ -38,6 +38,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 		private partial class JavascriptMethods : WebPage.IJavascriptMethods
 		{
+			// Written for a gap: the page the script methods serve, set through Parent and read by every method; no file declared it.
+			private OptionsPage OptionsPage;
 			public string JsNamespace
 			{
 				get

@@ -12,6 +12,10 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
 	public abstract partial class SpacingPage : Page
 	{
+		// Written for a gap: the sizes pages (buttons, controls, grids, ...) hand their state to this base, which no
+		// file gave a constructor; it joins the page to its script methods, as the other pages do.
+		protected SpacingPage(State result) : base(result, new JavascriptMethods()) { }
+
 		public override string Html
 		{
 			get
@@ -83,6 +87,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		
 		private partial class JavascriptMethods : IJavascriptMethods
 		{
+			// Joined from SpacingPage.2.2.cs: the page the script methods serve (set through Parent).
+			private SpacingPage Page;
 			public string JsNamespace
 			{
 				get
@@ -106,7 +112,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 	
 			internal void UpdatePreview()
 			{
-				Page.SetHtml(Page.Result.GetPreviewHtml(), Page.PreviewFrame);
+				Page.SetHtml(LanviRa.KBUtilities.DesignSystemConfiguration.Helpers.GetPreviewHtml(Page.Result), Page.PreviewFrame);
 			}
 
 			private void UpdateChangedProperty(SizableItem sizableItem)

@@ -21,5 +21,7 @@ namespace Artech.Genexus.Common.Entities
 
         /// <summary>The generator's kind, by number.</summary>
         public int Generator { get; set; }
+        /// <summary>The model of the environment the generator belongs to.</summary>
+        public KBModel Model { get; set; }
     }
 }
