@@ -50,6 +50,9 @@ using LanviRa.Utils.Helpers;
 using LanviRa.Utils.Preview;
 using KBVariable = Artech.Genexus.Common.Variable;
 using WebPanel = Artech.Genexus.Common.Objects.WebPanel;
+using Strings = LanviRa.Utils.Strings;
+using ConditionsHelper = GarmeLin.SELDAZO.Common.Helpers.ConditionsHelper;
+using ControlNames = LanviRa.Utils.ControlNames;
 
 namespace LanviRa.KBUtilities.DesignSystemConfiguration
 {
