@@ -248,7 +248,10 @@ namespace LanviRa.Utils
 			// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 			BasicPELRETEC_500 = 12,
 			// Added for part 011 (GarmeLin.RaltaVio), whose settings adapter marks old rule layouts with it.
-			KBViewTable = 13
+			KBViewTable = 13,
+			// Added for part 018 (LanviRa.KBUtilities): its layout preview shows a sample laid out as a form or a grid.
+			Form = 14,
+			Grid = 15
 		}
 		public class EventNamePrefix{
 			public const string ToggleGridViewPrefix = "ToggleContentView_";

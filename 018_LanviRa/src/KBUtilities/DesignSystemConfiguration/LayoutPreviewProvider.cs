@@ -21,26 +21,12 @@ using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Helpers;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
-using GarmeLin.SELDAZO.Common.Attachments.Form;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Helpers;
 using GarmeLin.SELDAZO.Common.Helpers.Form;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
-using GarmeLin.SELDAZO.Common.Helpers.ObjectsCreation;
-using GarmeLin.SELDAZO.Common.Helpers.ObjectsCreation.Actions;
-using GarmeLin.SELDAZO.Common.Helpers.ObjectsCreation.Variables;
-using GarmeLin.SELDAZO.Common.Helpers.Patterns;
-using GarmeLin.SELDAZO.Common.Helpers.WorkWith;
-using GarmeLin.SELDAZO.Common.HostObjectTypeSupport.Base;
-using GarmeLin.SELDAZO.Common.K2BObjectViews;
-using GarmeLin.SELDAZO.Common.ObjectModel.Objects;
-using GarmeLin.SELDAZO.Common.Properties.ATT;
-using GarmeLin.SELDAZO.Common.Properties.TRN;
-using GarmeLin.SELDAZO.Common.Properties.WP;
-using GarmeLin.K2B.WorkWith;
 using GarmeLin.GarroTix;
 using GarmeLin.GarroTix.Code;
-using GarmeLin.GarroTix.HostObjectTypeSupport;
 using GarmeLin.RaltaVio;
 using LanviRa.Resources;
 using LanviRa.Utils;
@@ -53,6 +39,13 @@ using WebPanel = Artech.Genexus.Common.Objects.WebPanel;
 using Strings = LanviRa.Utils.Strings;
 using ConditionsHelper = GarmeLin.SELDAZO.Common.Helpers.ConditionsHelper;
 using ControlNames = LanviRa.Utils.ControlNames;
+using TransactionElement = GarmeLin.GarroTix.TransactionElement;
+using AttributesElement = GarmeLin.GarroTix.AttributesElement;
+using AttributesInFormSectionElement = GarmeLin.GarroTix.AttributesInFormSectionElement;
+using ActionsElement = GarmeLin.GarroTix.ActionsElement;
+using ActionElement = GarmeLin.GarroTix.ActionElement;
+using FilterElement = GarmeLin.GarroTix.FilterElement;
+using FilterAttributeElement = GarmeLin.GarroTix.FilterAttributeElement;
 
 namespace LanviRa.KBUtilities.DesignSystemConfiguration
 {
@@ -96,7 +89,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                 if (importedObjectRoot == null)
                     continue;
 
-                var layoutType = sampleComponent.GetPropertyValue<LayoutType_Enum>(nameof(ObjectLayoutProperties.LanviRa_LayoutType));
+                var layoutType = sampleComponent.GetPropertyValue<LayoutType_Enum>(LayoutTypePropertyName);
                 FixWebComponentXml(layoutType, importedObjectRoot);
 
                 // ImportNode with deep=true is required because the node belongs to another
@@ -123,7 +116,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                     return $"<body><div style=\"color:red; border: red 1px solid\">The generated form preview has errors. The error message is: {System.Security.SecurityElement.Escape(exception.Message)}</div></body>";
                 }
             }
-            return GetHtmlBody(webPanel, style, styleName, colorVariant);
+            return GetHtmlBody(webPanel, style, styleName, colorVariant, null);
         }
         /// <summary>
         /// Removes the first row of the imported table when an error viewer is found, so the nested
@@ -172,7 +165,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             webPanel = new WebPanel(model) { Module = sampleObject.Module, Name = sampleObject.Name };
             Variables.Copy(sampleObject.Parts.Get<VariablesPart>(), webPanel.Variables);
             webPanel.WebForm.EditableContent = sampleObject.Parts.Get<WebFormPart>().EditableContent;
-            LayoutType_Enum layoutObjectType = sampleObject.GetPropertyValue<LayoutType_Enum>(nameof(ObjectLayoutProperties.LanviRa_LayoutType));
+            LayoutType_Enum layoutObjectType = sampleObject.GetPropertyValue<LayoutType_Enum>(LayoutTypePropertyName);
 
             // The pattern instance is only an in-memory container for the preview; its Parent is
             // the throwaway panel.
@@ -203,11 +196,11 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             IEnumerable<(string name, string description, ElementRelativePositionEnum elementRelativePosition, Domain baseOn, string themeClass)> sampleAttributes = new List<(string name, string description, ElementRelativePositionEnum elementRelativePosition, Domain baseOn, string themeClass)>
                 {
                     (customerIdAttName, "Id", ElementRelativePositionEnum.NewRow, GetTmpDomain(DomainTypes.Numeric), "Attribute_Trn"),
-                    (customerFirstNameAttName, "First Name", ElementRelativePositionEnum.SameRow, GetTmpDomain(DomainTypes.Character), "Attribute_Trn"),
+                    (customerFirstNameAttName, "First Name", ElementRelativePositionEnum.NewCell, GetTmpDomain(DomainTypes.Character), "Attribute_Trn"),
                     (customerLastNameAttName, "Last Name", ElementRelativePositionEnum.NewRow, GetTmpDomain(DomainTypes.Varchar), "Attribute_Trn"),
                     (customerBirthDateAttName, "BirthDate", ElementRelativePositionEnum.NewRow, GetTmpDomain(DomainTypes.Date), "Attribute_TrnDate"),
                     (customerAddedDateAttName, "Added", ElementRelativePositionEnum.NewRow, GetTmpDomain(DomainTypes.DateTime), "Attribute_TrnDateTime"),
-                    (customerIsLocalAttName, "Is Local", ElementRelativePositionEnum.SameRow, GetTmpDomain(DomainTypes.Boolean), "Attribute_Trn"),
+                    (customerIsLocalAttName, "Is Local", ElementRelativePositionEnum.NewCell, GetTmpDomain(DomainTypes.Boolean), "Attribute_Trn"),
                     (customerCommentsAttName, "Comments", ElementRelativePositionEnum.NewRow, GetTmpDomain(DomainTypes.LongVarchar), "Attribute_Trn")
                 };
 
@@ -332,7 +325,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                     (string, WebPanel) subSampleWebPanelData = default;
                     // The entity manager shows the SubWW header only when a component with that
                     // code is among the sample components.
-                    bool subWorkWithAdded = LanviRaPreviewProvider.HasComponentByCode(sampleComponents, "SubWW", ref subSampleWebPanelData);
+                    bool subWorkWithAdded = LanviRaPreviewProvider.HasComponentByCode(sampleComponents, "SubWW", out subSampleWebPanelData);
 
                     if (subWorkWithAdded)
                     {
@@ -481,7 +474,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             // Selected
             var = Variables.GetOrCreate("Selected", webPanel.Variables);
             var.Type = eDBType.BOOLEAN;
-            var.SetPropertyValue(nameof(ATTProperties.ControlType), ControlType_Enum.Checkbox);
+            var.SetPropertyValue("ControlType", ControlType_Enum.CHECKBOX);
 
             // Page Options
             gridElement.Attributes.AllowRuntimeColumnSelection = gridElement.Instance.Settings.Grid.AllowRuntimeColumnSelection;
@@ -493,8 +486,8 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             {
                 KBVariable rowsPerPageVar = Variables.GetOrCreate("GridSettingsRowsPerPageVariable", webPanel.Variables);
                 rowsPerPageVar.Type = eDBType.NUMERIC;
-                rowsPerPageVar.SetPropertyValue(nameof(ATTProperties.ControlType), ControlType_Enum.ComboBox);
-                rowsPerPageVar.SetPropertyValue(nameof(ATTProperties.ControlValues), CommonGridGenerationHelper.GetRowsPerPageVariableValues(gridElement.Instance.Settings.Grid.PageDefaultOptions));
+                rowsPerPageVar.SetPropertyValue("ControlType", ControlType_Enum.COMBO);
+                rowsPerPageVar.SetPropertyValue("ControlValues", CommonGridGenerationHelper.GetRowsPerPageVariableValues(gridElement.Instance.Settings.Grid.PageDefaultOptions));
             }
 
             gridElement.Filter = new FilterElement { IncludeGenericFilter = SELDAZOGeneralSettings.Get(webPanel.Model).IncludeGenericFilter };
@@ -517,7 +510,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             filterAttributeElement.FilterType = "NumericRange";
             // Grid instances whose name contains "Vertical" put the range filter on a new row;
             // others keep it beside the Name filter.
-            filterAttributeElement.ElementRelativePosition = gridElement.Instance.Name.Contains("Vertical") ? ElementRelativePositionEnum.NewRow : ElementRelativePositionEnum.SameRow;
+            filterAttributeElement.ElementRelativePosition = gridElement.Instance.Name.Contains("Vertical") ? ElementRelativePositionEnum.NewRow : ElementRelativePositionEnum.NewCell;
             // A numeric range filter needs both its from and its to variable.
             var = Variables.GetOrCreate(ConditionsHelper.GetFromVariable(filterAttributeElement.Name), webPanel.Variables);
             var.DomainBasedOn = filterAttributeElement.BasedOn as Domain;

@@ -23,7 +23,7 @@ namespace Artech.Genexus.Common
             Id = ++s_lastId;
         }
 
-        public int Id { get; }
+        public int Id { get; set; }
 
         public Variable(string name, VariablesPart part) : this(part)
         {
