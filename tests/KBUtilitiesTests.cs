@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Artech.Architecture.Common.Objects;
+using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Helpers.IO;
 using Jalnora.SELDAZO.Common.Entities;
 using Context = LanviRa.Utils.Context;
@@ -91,5 +93,53 @@ namespace Tests
             DesignSystemFamilyProperty.Instance.SetValue(settings, DesignSystemFamily.SELDAZOOrion);
             Assert.True(Context.IsUsingOrionInteraction(kb.DesignModel));
         }
-    }
+    
+        // In the start's domain, after the start: the style that the design system configuration service (set by the package
+        // the start created) gives the knowledge base the start opened; then the package created again.
+        public static class DesignStyleAfterStart
+        {
+            public static string Run()
+            {
+                LanviRa.Utils.Services.CommonServices.DSCService.GetDefaultDesignStyle(UIServices.KB.CurrentKB.DesignModel, out LanviRa.Utils.StyleTypes type, out string name);
+                try { new LanviRa.KBUtilities.Package().Initialize(null); }
+                catch (Exception e) { return $"design style {type} {name}\nsecond package: {e.Message}"; }
+                return $"design style {type} {name}\nsecond package initialized";
+            }
+        }
+
+        // In the start's domain, after the start: the basic objects' resources check, as the design system wizard runs it
+        // with the service's style, and the objects it added.
+        public static class ResourcesCheckAfterStart
+        {
+            public static string Run()
+            {
+                KBModel model = UIServices.KB.CurrentKB.DesignModel;
+                int objects = model.Objects.GetAll().Count();
+                LanviRa.Utils.Services.CommonServices.DSCService.GetDefaultDesignStyle(model, out LanviRa.Utils.StyleTypes type, out string name);
+                bool changed = LanviRa.KBUtilities.BasicObjectsManagment.CheckAndUpdateAllResources(model, type, name);
+                return $"resources changed {changed}, {model.Objects.GetAll().Count() - objects} objects added";
+            }
+        }
+
+        [Fact]
+        public void ThePackageTheStartCreates_SetsTheServiceThatGivesTheSampleItsDesignSystem_Once()
+        {
+            string output = StartDomain.Run(null, "", typeof(DesignStyleAfterStart), out _);
+
+            Assert.Contains("Created and initialized package LanviRa.KBUtilities", output);
+            // The sample's general settings keep the default family, SELDAZOFlat, whose theme the packages' Resources.xml lists.
+            Assert.Contains("design style Theme SELDAZOFlat", output);
+            Assert.Contains("second package: DSCService is already set", output);
+        }
+
+        // The sample with its design system object in place: the theme step finds it (no theme is imported, the service
+        // is not asked to set a style), and the designer's and the entity services pattern's resources are current.
+        [Fact]
+        public void CheckAndUpdateAllResources_LeavesASampleThatHoldsItsDesignSystemAsItIs()
+        {
+            string output = StartDomain.Run(null, "<Object type=\"DesignSystem\" name=\"SELDAZOFlat\" description=\"Flat\" />", typeof(ResourcesCheckAfterStart), out _);
+
+            Assert.Contains("resources changed False, 0 objects added", output);
+        }
+}
 }
