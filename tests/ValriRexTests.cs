@@ -1,4 +1,4 @@
-// Part 012 (the transaction form pattern): left out of the test build until 012 builds (see tests/Tests.csproj).
+// Part 012 (the transaction form pattern): the build of its form behind the licence check, the refusal, the version adapter.
 using System;
 using System.IO;
 using System.Linq;

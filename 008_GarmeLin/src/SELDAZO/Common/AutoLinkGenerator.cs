@@ -347,7 +347,7 @@ namespace GarmeLin.SELDAZO.Common
             // Both values come from the "Objects" element of the pattern settings. The
             // compatibility flag is true only when the text is "true", in any case.
             entityManagerObjectName = ps.PatternPart.RootElement.SelectSingleElement("Objects").Attributes["EntityManager"].ToString();
-            use90TransactionPrefixCompatibility = ps.PatternPart.RootElement.SelectSingleElement("Objects").Attributes["use90TransactionPrefixCompatibility"].ToString().ToLowerInvariant() == "true";
+            use90TransactionPrefixCompatibility = ps.PatternPart.RootElement.SelectSingleElement("Objects").Attributes["Use90TransactionPrefixCompatibility"].ToString().ToLowerInvariant() == "true";
         }
     }
 

@@ -25,7 +25,7 @@ namespace Artech.Packages.Patterns.Objects
 
         public PatternInstanceElement RootElement { get => PatternPart.RootElement; set => PatternPart.RootElement = value; }
 
-        /// <summary>The pattern's settings in the model; as the IDE has them for each registered pattern, they are made (with the definition's settings structure and its default attributes) when the model has none.</summary>
+        /// <summary>The pattern's settings in the model; as the IDE has them for each registered pattern, they are made (with the definition's settings structure: its default attributes and its first elements, such as Objects) when the model has none.</summary>
         public static PatternSettings Get(KBModel model, Guid patternId)
         {
             PatternSettings settings = model?.Objects.OfType<PatternSettings>().FirstOrDefault(s => s.PatternId == patternId);
@@ -36,6 +36,8 @@ namespace Artech.Packages.Patterns.Objects
             settings.RootElement = new PatternInstanceElement(definition.SettingsStructure.Name);
             foreach (System.Collections.Generic.KeyValuePair<string, string> attribute in definition.SettingsStructure.Defaults)
                 settings.RootElement.Attributes.SetPropertyValue(attribute.Key, attribute.Value);
+            foreach (Specification.SpecificationType child in definition.SettingsStructure.Children)
+                settings.RootElement.Children.AddNewElement(child.ElementName);
             settings.Save();
             return settings;
         }
