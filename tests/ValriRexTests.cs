@@ -4,9 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Artech.Architecture.Common.Objects;
+using Artech.Architecture.Common.Services;
+using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.Framework.Commands;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Custom;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.ValriRex;
 using Xunit;
@@ -45,8 +49,7 @@ namespace Tests
         [Fact]
         public void SettingsVersionAdapter_UpgradesOlderSettings()
         {
-            PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.ValriRexGUID) ??
-                PatternEngine.LoadPatterns(new[] { typeof(ValriRexPattern).Assembly }, AppDomain.CurrentDomain.BaseDirectory).Single();
+            PatternDefinition pattern = Pattern();
             KBModel model = new KnowledgeBase("FormKB", Path.GetTempPath()).DesignModel;
             var stored = new PatternSettings(model) { Name = "ValriRexSettings" };
             stored.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='10.0'><Config><Template /><Labels RequiredMessage='&lt;Description&gt; is required' /></Config></Instance>";
@@ -56,6 +59,47 @@ namespace Tests
             Assert.Equal("%1 is required", settings.Labels.RequiredMessage);
         }
 
+        // Saving the transaction from the UI after its structure changed: the save subscription Initialize joins runs the
+        // updater (ApplyAfterStructureChange), whose validator's licence check refuses at the start and says so; a save that
+        // left the structure alone leaves the instance alone.
+        [Fact]
+        public void SaveAfterStructureChange_RunsTheUpdater()
+        {
+            string output = StartDomain.Run(null, "", typeof(StructureSave), out _);
+            Assert.Contains("structure unchanged: 0 licence errors", output);
+            Assert.Contains("structure changed: 1 licence errors", output);
+        }
+
+        // An instance stored by version 10.6: the adapter names the attribute sections after the transaction (a repeated
+        // name numbered) and turns an action's confirm message into the expression the newer version reads.
+        [Fact]
+        public void InstanceVersionAdapter_UpgradesAnOlderInstance()
+        {
+            PatternDefinition pattern = Pattern();
+            KBModel model = new KnowledgeBase("FormKB", Path.GetTempPath()).DesignModel;
+            var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_ValriRex", Parent = new Transaction(model) { Name = "Customer" } };
+            instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='10.6'><instance><TrnForm><attributes /><action confirmMessage='Sure?' /><attributes /></TrnForm></instance></Instance>";
+
+            Assert.Equal(new[] { "Customer", "Customer1" }, instance.PatternPart.SelectElements("//attributes").Select(a => a.Attributes["name"]?.ToString()));
+            Assert.Equal("\"Sure?\"", instance.PatternPart.SelectSingleElement("//action").Attributes["confirmMessage"]);
+        }
+
+        // The editor's commands on the generated instance: help is offered on an attribute of a section; the preview only on
+        // the form node, where it opens the preview window on the transaction's form written from the instance.
+        [Fact]
+        public void EditorCommands_HelpOnAnAttribute_PreviewOfTheForm()
+        {
+            string output = StartDomain.Run(null, "", typeof(Commands), out _);
+            Assert.Contains("commands: Show information about the selected item in the TrnForm part", output);
+            Assert.Contains("if available., Show Preview\n", output);
+            Assert.Contains("help on attribute: Enabled", output);
+            Assert.Contains("preview visible on attribute: False, on TrnForm: True", output);
+            Assert.Contains("preview shows the form's CustomerName: True", output);
+        }
+
+        static PatternDefinition Pattern() => PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.ValriRexGUID) ??
+            PatternEngine.LoadPatterns(new[] { typeof(ValriRexPattern).Assembly }, AppDomain.CurrentDomain.BaseDirectory).Single();
+
         static string Between(string text, string from, string to)
         {
             int start = text.IndexOf(from) + from.Length;
@@ -63,21 +107,84 @@ namespace Tests
             return text.Substring(start, (end < 0 ? text.Length : end) - start);
         }
 
+        /// <summary>In the start's domain: the sample's transaction with the default instance generated and saved.</summary>
+        static Transaction Generated(out PatternInstance instance)
+        {
+            KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
+            var trn = kb.DesignModel.Objects.GetByName("Customer").OfType<Transaction>().Single();
+            PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.ValriRexGUID);
+            instance = new PatternInstance(trn.Model, pattern.Id) { Name = "Customer_ValriRex", Parent = trn };
+            new Artech.Packages.Patterns.Custom.DefaultInstanceGenerator().Generate(trn, instance);
+            pattern.Implementation.GetInstanceGenerator().Generate(trn, instance);
+            instance.Save();
+            return trn;
+        }
+
         /// <summary>Run in the start's domain after the start: the instance generated for the sample's transaction and built.</summary>
         public static class FormBuild
         {
             public static string Run()
             {
-                KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
-                var trn = kb.DesignModel.Objects.GetByName("Customer").OfType<Transaction>().Single();
-                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.ValriRexGUID);
-                var instance = new PatternInstance(trn.Model, pattern.Id) { Name = "Customer_ValriRex", Parent = trn };
-                new Artech.Packages.Patterns.Custom.DefaultInstanceGenerator().Generate(trn, instance);
-                pattern.Implementation.GetInstanceGenerator().Generate(trn, instance);
-                instance.Save();
-                pattern.Implementation.GetBuildProcess().UpdateParentObject(trn, instance);
+                Transaction trn = Generated(out PatternInstance instance);
+                instance.Definition.Implementation.GetBuildProcess().UpdateParentObject(trn, instance);
                 return "== form\n" + trn.Parts.Get<WebFormPart>().EditableContent + "\n== rules\n" + trn.Parts.Get<RulesPart>().Source +
                     "\n== events\n" + trn.Parts.Get<EventsPart>().Source + "\n== ";
+            }
+        }
+
+        /// <summary>Run in the start's domain after the start: the transaction saved from the UI, first as it is, then with an attribute added to its structure.</summary>
+        public static class StructureSave
+        {
+            public static string Run()
+            {
+                Transaction trn = Generated(out _);
+                var documents = (DocumentManagerService)UIServices.DocumentManager;
+                var output = (OutputService)CommonServices.Output;
+                int LicenceErrors() => output.GetLines(OutputService.DefaultOutputId).Count(l => l.Contains("license string is invalid"));
+                int before = LicenceErrors();
+                documents.SaveDocument(documents.OpenDocument(trn, new OpenDocumentOptions()));
+                string text = $"structure unchanged: {LicenceErrors() - before} licence errors\n";
+                before = LicenceErrors();
+                trn.Structure.Root.AddItem(new TransactionAttribute(trn.Structure, Artech.Genexus.Common.Objects.Attribute.Get(trn.Model, "InvoiceDate")));
+                trn.Structure.Dirty = true;
+                documents.SaveDocument(documents.OpenDocument(trn, new OpenDocumentOptions()));
+                return text + $"structure changed: {LicenceErrors() - before} licence errors\n";
+            }
+        }
+
+        /// <summary>Run in the start's domain after the start: the editor helper's commands on an attribute and on the form node of the generated instance.</summary>
+        public static class Commands
+        {
+            public static string Run()
+            {
+                Generated(out PatternInstance instance);
+                PatternInstanceElement attribute = instance.PatternPart.SelectElements("//attributes/attribute").First();
+                PatternInstanceElement form = instance.PatternPart.SelectSingleElement("//TrnForm");
+                var helper = instance.Definition.Implementation.GetInstanceEditorHelper();
+                var commands = helper.GetCommands(attribute).Cast<PatternEditorCommand>().ToList();
+                string text = "commands: " + string.Join(", ", commands.Select(c => c.Text)) + "\n";
+                CommandStatus Query(PatternEditorCommand command)
+                {
+                    var status = new CommandStatus(CommandState.Disabled);
+                    command.Query(new CommandData(), status);
+                    return status;
+                }
+                text += $"help on attribute: {Query(commands[0]).State}\n";
+                PatternEditorCommand preview = helper.GetCommands(form).Cast<PatternEditorCommand>().ElementAt(1);
+                text += $"preview visible on attribute: {Query(commands[1]).State != CommandState.Invisible}, on TrnForm: {Query(preview).State != CommandState.Invisible}\n";
+                // The preview styles the form with the instance's theme (the sample has none; a knowledge base of the IDE does).
+                var theme = new Artech.Genexus.Common.Objects.Theme(instance.Model) { Name = "FormTheme" };
+                theme.Save();
+                ValriRexInstance.Load(instance).Theme = theme;
+                preview.Exec(new CommandData());
+                Artech.Architecture.UI.Framework.Services.UIServices.ToolWindows.TryGet(SELDAZO.Packages.Editors.UI.LanviRaPreviewWindow.guid, out var shown);
+                var window = (SELDAZO.Packages.Editors.UI.LanviRaPreviewWindow)shown;
+                for (int i = 0; i < 500 && !window.m_html.Contains("data-abstract-form"); i++)
+                {
+                    System.Windows.Forms.Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+                return text + $"preview shows the form's CustomerName: {window.m_html.Contains("attribute=\"CustomerName\"")}\n";
             }
         }
     }

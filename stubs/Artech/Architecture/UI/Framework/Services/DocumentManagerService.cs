@@ -35,12 +35,15 @@ namespace Artech.Architecture.UI.Framework.Services
 
         public event System.EventHandler<DocumentEventArgs> AfterSaveDocument;
 
-        /// <summary>The host's call: raises BeforeSaveDocument (a cancel stops here), saves the document's object, then raises AfterSaveDocument.</summary>
+        /// <summary>The host's call: raises BeforeSaveDocument and the UI's BeforeSaveKBObject topic (a cancel stops here), saves the document's object, then raises AfterSaveDocument.</summary>
         public void SaveDocument(IGxDocument document)
         {
             var before = new DocumentCancelEventArgs(document);
             BeforeSaveDocument?.Invoke(this, before);
-            if (before.Cancel)
+            // The IDE-wide topic of an object saved from the UI (a participant may cancel it too).
+            var beforeObject = new Artech.Architecture.Common.Events.KBObjectCancelEventArgs(document.Object);
+            Artech.Architecture.Common.Services.EventsService.Events.Raise("event://UI/BeforeSaveKBObject", this, beforeObject);
+            if (before.Cancel || beforeObject.Cancel)
                 return;
             document.Object.Save();
             document.Dirty = false;
