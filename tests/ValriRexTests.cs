@@ -97,6 +97,16 @@ namespace Tests
             Assert.Contains("preview shows the form's CustomerName: True", output);
         }
 
+        // Past the licence check, the validator takes the generated instance and reports, without throwing, a form attribute
+        // that the transaction's structure no longer holds.
+        [Fact]
+        public void Validator_ReportsAFormAttributeMissingFromTheStructure()
+        {
+            string output = StartDomain.Run(null, "", typeof(Validation), out _);
+            Assert.Contains("as generated: True, 0 messages", output);
+            Assert.Contains("without CustomerName: False, 1 messages: The attribute CustomerName is not configured in the transaction Customer", output);
+        }
+
         static PatternDefinition Pattern() => PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.ValriRexGUID) ??
             PatternEngine.LoadPatterns(new[] { typeof(ValriRexPattern).Assembly }, AppDomain.CurrentDomain.BaseDirectory).Single();
 
@@ -185,6 +195,26 @@ namespace Tests
                     System.Threading.Thread.Sleep(10);
                 }
                 return text + $"preview shows the form's CustomerName: {window.m_html.Contains("attribute=\"CustomerName\"")}\n";
+            }
+        }
+
+        /// <summary>Run in the start's domain after the start: the validator's checks past its licence check, on the generated instance.</summary>
+        public static class Validation
+        {
+            public static string Run()
+            {
+                Transaction trn = Generated(out PatternInstance instance);
+                var check = typeof(ValriRexPattern).Assembly.GetType("GarmeLin.ValriRex.ValriRexInstanceValidator").GetMethod("ValidateAttributesInTransaction", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                object validator = instance.Definition.Implementation.GetInstanceValidator();
+                string Validate()
+                {
+                    var output = new Artech.Common.Diagnostics.OutputMessages();
+                    bool valid = (bool)check.Invoke(validator, new object[] { instance, output });
+                    return $"{valid}, {output.Count()} messages: {string.Join(" ", output.Select(m => m.Text))}";
+                }
+                string text = "as generated: " + Validate() + "\n";
+                trn.Structure.Root.Items.RemoveAll(i => i is TransactionAttribute a && a.Name == "CustomerName");
+                return text + "without CustomerName: " + Validate() + "\n";
             }
         }
     }

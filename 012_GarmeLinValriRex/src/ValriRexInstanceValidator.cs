@@ -590,7 +590,7 @@ namespace GarmeLin.ValriRex
 					// such error is reported.
 					if (!transaction.Structure.GetAttributes().Any(a => element.Attributes.GetPropertyValue<KBObjectReference>("attributeReference").EntityKey == a.Key))
 					{
-						output.Add(new OutputError(String.Format(Messages.AttributeNotPresentInTransactionStructure, element.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute").Name), MessageLevel.Error, new PatternElementPosition(element)));
+						output.Add(new OutputError(String.Format(Messages.AttributeNotPresentInTransactionStructure, element.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute").Name, transaction.Name), MessageLevel.Error, new PatternElementPosition(element)));
 						return false;
 					}
 				}
