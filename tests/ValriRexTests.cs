@@ -1,4 +1,5 @@
-// Part 012 (the transaction form pattern): the build of its form behind the licence check, the refusal, the version adapter.
+// Part 012 (the transaction form pattern): its jobs as the start reaches them (the build of the form behind the licence check, the
+// refusal, the save after a structure change, the editor commands), the validator past its licence check, the version adapters.
 using System;
 using System.IO;
 using System.Linq;
