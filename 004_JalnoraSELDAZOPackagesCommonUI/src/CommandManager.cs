@@ -3,6 +3,8 @@
 // the IDE; a command that names objects gets their names as its parameters. The keys whose work exists in no file
 // (the links, the folder, security, the transaction's default, forcing, initializing event types, converting old
 // attribute nodes, the two reference searches, the mobile design system wizard) are not added: the README names them.
+// The design system wizard (ChangeInteraction) and the conversion to entity services (ConvertWWToK2BES) join when the
+// wizard's pages and 018's conversion build.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -20,7 +22,6 @@ using Jalnora.SELDAZO.Common.ReapplyLanviRa;
 using Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges;
 using LanviRa.KBUtilities.MigrationUtils;
 using LanviRa.Utils;
-using WWToESConversion.Helper;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI
 {
@@ -36,14 +37,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
 			AddCommand(CommandKeys.ReapplyLanviRaAndBuild, d => Reapply(build => build.BuildAll()));
 			AddCommand(CommandKeys.ReapplyLanviRaAndRebuild, d => Reapply(build => build.RebuildAll()));
 			AddCommand(CommandKeys.CancelLanviRaReapply, d => { ReapplyLanviRaInvoker.Instance.CancelReapply(); return true; });
-			AddCommand(CommandKeys.DesignSystemConfiguration, d => { new DscHtmlWizard.WizardForm().ShowDialog(); return true; });
 			AddCommand(CommandKeys.InstallCollaborationModule, d => new CollaborationModuleImportTask().Enqueue(Model));
 			AddCommand(CommandKeys.InstallUserPreferencesModule, d => new UserPreferencesImportTask().Enqueue(Model));
 			AddCommand(CommandKeys.InstallIntentBasedNavigationModule, d => new IntentBasedNavigationModuleImportTask().Enqueue(Model));
 			AddCommand(CommandKeys.GenerateIntentBasedNavigationObjects, d => { IntentBasedNavigationModuleHelper.UpdateGeneratedProcedures(Model); return true; });
 			AddCommand(CommandKeys.GenerateEventTypeInitializationProcedure, d => CollaborationModuleHelper.UpdateEventTypeInitializationProcedure(Model));
 			AddCommand(CommandKeys.ConvertWebForm2WPDesigner, d => new ConvertToWebPanelDesigner { ObjectsList = string.Join(",", d.Parameters) }.Execute(Model));
-			AddCommand(CommandKeys.ConvertWWToK2BES, d => d.Parameters.All(name => ConvertWWTransactionToES.ConvertTransaction(KBObjectUtils.Get<Transaction>(Model, (string)name)) != null));
 			AddCommand(CommandKeys.AnalyzeThemeChanges, d => { new FindDialog().ShowDialog(); return true; });
 			AddCommand(CommandKeys.ApplyThemeChanges, d => { new ApplyDialog().ShowDialog(); return true; });
 			AddCommand(CommandKeys.LoadExportFromFile, d => ImportExport.ImportXPZ((string)d.Parameters[0], Model, ImportExport.DefaultImportOptions));

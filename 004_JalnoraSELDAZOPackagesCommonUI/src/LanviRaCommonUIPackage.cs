@@ -100,7 +100,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
 
             // Only objects whose parent is an instance of a pattern from this tool are checked;
             // other objects save with no prompt.
-            if (o.Parent is PatternInstance && LanviRaPatternsConstants.PatternsGuids.IsGeneratedByPattern(((PatternInstance)o.Parent).PatternPart.Specification.PatternDefinition.Id))
+            if (o.Parent is PatternInstance && LanviRaPatternsConstants.PatternsGuids.IsGeneratedByPattern(((PatternInstance)o.Parent).PatternPart.Definition.Id))
             {
                 List<string> nonDefaultParts = KBObjectPartDefaultsHelper.GetNonDefaultParts(o);
 			

@@ -55,7 +55,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
 
 	    public override bool GetContextMenu(out Guid package, out string key)
 	    {
-	        package = Architecture.UI.Framework.Packages.UIPackageGuid.Core;
+	        package = Artech.Architecture.UI.Framework.Packages.UIPackageGuid.Core;
 	        key = "TreeContext";
 	        return true;
 	    }

@@ -143,6 +143,11 @@ namespace Host
                 case "task":
                     RunTask(kb, arguments[0], arguments.Skip(1).ToArray());
                     break;
+                case "command":
+                    // command <command name> [parameter ...]: a package's command, as its menu runs it, through the packages' command targets.
+                    bool ran = AbstractPackage.Packages.Any(p => AbstractPackageUI.Exec(new CommandKey(p.GetType().GUID, arguments[0]), new CommandData(arguments.Skip(1).ToArray<object>()), null));
+                    Console.WriteLine(ran ? $"Ran {arguments[0]}" : $"{arguments[0]} was not run");
+                    break;
                 default:
                     throw new ArgumentException($"Unknown command '{command}'");
             }

@@ -42,7 +42,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 			SELDAZOOutput.StartSection(string.Format("Compare theme '{0}' version {1} to theme '{2}' version {3}.", fromTheme.Name, fromTheme.VersionId, toTheme.Name, toTheme.VersionId));
 
 			LanviRa.Utils.ThemeChanges.ThemeChanges changes = null;
-			result = result && Find.Execute(fromTheme, toTheme, ref changes);
+			result = result && Find.Execute(fromTheme, toTheme, out changes);
 
 			// The file is written only when Find succeeds, so a failed comparison leaves any
 			// existing file at toPath untouched.

@@ -252,7 +252,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
         /// </summary>
         private void SetApplyThisPatternOnSaveOldCode(Artech.Packages.Patterns.Objects.PatternInstance patternInstance)
         {
-            if (patternInstance.Parent.Parts.Get<PatternVirtualPart>().Items.FirstOrDefault(pv => pv.Pattern.Id == SELDAZOPattern.EntityServices.Guid) != null)
+            if (patternInstance.Parent.Parts.Get<PatternVirtualPart>().Items.FirstOrDefault(pv => pv.Pattern.Id == K2BPattern.EntityServices.Guid) != null)
             {
                 m_Site.DocumentPart.Dirty = true;
             }

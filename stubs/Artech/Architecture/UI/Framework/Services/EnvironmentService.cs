@@ -38,6 +38,6 @@ namespace Artech.Architecture.UI.Framework.Services
             return id;
         }
 
-        public void EndFeedbackDialog(Guid dialogId) => m_feedbackDialogs.Remove(dialogId);
+        public bool EndFeedbackDialog(Guid dialogId) => m_feedbackDialogs.Remove(dialogId);
     }
 }

@@ -15,6 +15,6 @@ namespace Artech.Architecture.UI.Framework.Services
         /// <summary>Opens a feedback dialog showing the message while work runs; its id closes it.</summary>
         Guid StartFeedbackDialog(string message);
 
-        void EndFeedbackDialog(Guid dialogId);
+        bool EndFeedbackDialog(Guid dialogId);
     }
 }
