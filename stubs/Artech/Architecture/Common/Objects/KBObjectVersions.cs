@@ -1,14 +1,12 @@
-// Stand-in for the host IDE SDK: an object's versions, newest first. The stand-in's knowledge base keeps one
-// version of each object, the current one.
+// Stand-in for the host IDE SDK: an object's versions (GetVersions: the object in each version of the knowledge base),
+// newest first.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Artech.Architecture.Common.Objects
 {
     public static class KBObjectVersions
     {
-        public static IEnumerable<KBObject> GetVersionsDescendent(this KBObject obj)
-        {
-            yield return obj;
-        }
+        public static IEnumerable<KBObject> GetVersionsDescendent(this KBObject obj) => obj.GetVersions().OrderByDescending(o => o.VersionId);
     }
 }
