@@ -22,6 +22,7 @@ using Artech.Packages.Patterns;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using GarmeLin.RaltaVio;
+using TransactionElement = GarmeLin.GarroTix.TransactionElement;
 using Artech.Udm.Framework;
 
 namespace SELDAZO.Patterns.FendaVio
