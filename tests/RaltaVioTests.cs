@@ -15,7 +15,7 @@ namespace Tests
         // Applied to the sample's transaction at the start, the validator's licence check refuses the pattern; behind it, in the
         // start's domain, the pattern's instance generator writes the default prompt of the transaction: its key as the in/out
         // parameter, its attributes in the grid (the description attribute returns the row), an order on the key and one on
-        // the description. (Building it needs the design system service of 018's package, which is not built yet.)
+        // the description.
         [Fact]
         public void Apply_GeneratesThePromptOfTheTransaction()
         {
@@ -43,6 +43,50 @@ namespace Tests
             new Artech.Packages.Patterns.Custom.DefaultInstanceGenerator().Generate(customer, instance);
             pattern.Implementation.GetInstanceGenerator().Generate(customer, instance);
             return instance;
+        }
+
+        // Behind the licence check, in the start's domain (where 018's package has set the design system configuration service
+        // that the build's first step reads; the model holds its design system), the prompt of the sample's transaction is built, its layout the sample's layout
+        // web panel (set on the prompt as the editor sets it): the prompt web panel gets its parameter rule, the grid's events
+        // (its attribute columns, not aggregated, load without aggregation code) and the variables they use.
+        [Fact]
+        public void Build_WritesThePromptWebPanel()
+        {
+            string output = StartDomain.Run(null, "", typeof(PromptBuild), out _, "apply-pattern", "RaltaVio", "Customer");
+            string prompt = output.Substring(output.IndexOf("exit code"));
+            Assert.Contains("== PromptCustomer", prompt);
+            Assert.Contains("rules: parm(Out: &pCustomerId);", prompt);
+            Assert.Contains("Event Grid.Load", prompt);
+            Assert.Contains("&LoadCount += 1", prompt);
+            Assert.Contains("Grid.Rows = &RowsPerPageVariable", prompt);
+            Assert.DoesNotContain("Aggregation", prompt);
+            string variables = prompt.Substring(prompt.IndexOf("variables: "));
+            Assert.Contains(" pCustomerId", variables);
+            Assert.Contains(" LoadCount", variables);
+            Assert.Contains(" RowsPerPageVariable", variables);
+        }
+
+        /// <summary>Run in the start's domain after the start: the generated prompt built, the web panel's parts written out.</summary>
+        public static class PromptBuild
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated();
+                // The model holds the design system of its family (SELDAZOFlat), so the build's first step imports no theme.
+                KBObject designSystem = KBObject.Create(instance.Model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DesignSystem").Id);
+                designSystem.Name = "SELDAZOFlat";
+                designSystem.Save();
+                instance.PatternPart.SelectSingleElement("//prompt").Attributes.SetPropertyValue("LayoutObjectReference",
+                    new KBObjectReference(instance.Model.Objects.GetByName("WebPanelDesignerLayoutFlat").First()));
+                instance.Save();
+                var text = new System.Text.StringBuilder();
+                foreach (Artech.Genexus.Common.Objects.WebPanel panel in PatternEngine.Build(instance).GeneratedObjects)
+                {
+                    text.AppendLine("== " + panel.Name).AppendLine("rules: " + panel.Rules.Source).AppendLine(panel.Events.Source);
+                    text.AppendLine("variables: " + string.Join(" ", panel.Variables.Variables.Select(v => v.Name).OrderBy(n => n)));
+                }
+                return text.ToString();
+            }
         }
 
         static string Name(PatternInstanceElement e, string reference) => e.Attributes.GetPropertyValue<KBObject>(reference)?.Name;

@@ -31,7 +31,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 	/// CommonVariable. The element subclasses supply the settings; this class derives the names
 	/// the generators use from them.
 	/// </summary>
-	public abstract class CommonAttribute : BaseAttributeElement, IGenericGridItem, IStandardGridItem, IBaseItem, ICustomizableColumn, IElementRelativePositionItem, IDataItemWithControlInfo
+	public abstract class CommonAttribute : BaseAttributeElement, IGenericGridItem, IStandardGridItem, IBaseItem, ICustomizableColumn, IElementRelativePositionItem, IDataItemWithControlInfo, IStandardGridDataColumn
 	{
 		/// <summary>Member of the grid configuration SDT that holds the user's column order.</summary>
 		public const string GridColumnsOrderPartKey = "GridColumnsOrder";
@@ -92,7 +92,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		}
 
 		/// <summary>The column's aggregation settings (None when the column is not aggregated), set by the element's loading.</summary>
-		protected IncludeAggregation_Enum m_IncludeAggregation;
+		protected IncludeAggregation_Enum m_IncludeAggregation = IncludeAggregation_Enum.None;
 		protected Attribute m_AggregateBy;
 
 		public virtual IncludeAggregation_Enum IncludeAggregation
@@ -589,5 +589,23 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			LanviRaExtendedControlsHelper.AppendModalCancelledCode(sb, "ModalEventProgramName", "ModalWindowOrigin", GetControlInfo().AddItemComponent?.GetKBObject(Model),
 				"K2BT_ModalWindow", "K2BT_ModalWindowComponent", GetAttributeName());
 		}
+
+		#region IStandardGridDataColumn members
+		// The grid's data columns are read through IStandardGridDataColumn, as CommonVariable's are; an attribute column
+		// is its attribute (006's attribute node answers the same), aggregated on that attribute.
+		public bool IsVisible => GetVisible();
+		public string AggregationRelatedAttribute => GetAttributeName();
+		public bool IsBasedOnAttribute() => true;
+		public string GetName() => GetAttributeName();
+		public string GetColumnType() => "att";
+		string Jalnora.SELDAZO.Common.Report.IDataItem.Description => GetDescription();
+		public void AppendAssignmentValueCode(StringBuilder sb) { }
+		public string FieldName => GetAttributeName();
+		public string ValueExpression => GetAttributeName();
+		public bool IsVariable => false;
+		public bool HasDefinedControlType => GetControlInfo() != null;
+		public LanviRaControlType_Enum DefinedControlType => GetControlInfo().ControlType;
+		public bool IsUseInReport => IsUsedInReport;
+		#endregion IStandardGridDataColumn members
 	}
 }

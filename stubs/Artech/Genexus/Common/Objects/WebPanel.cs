@@ -64,6 +64,9 @@ namespace Artech.Genexus.Common.Objects
                 props.Add(new PropDefinition("GenerateObject", typeof(bool), "General", "Generate object", true));
             if (props.Get("IntegratedSecurityLevel") == null)
                 props.Add(new PropDefinition("IntegratedSecurityLevel", typeof(string), "Security", "Integrated security level"));
+            // Its theme, too (a pattern's build resets it when no theme is given).
+            if (props.Get("Theme") == null)
+                props.Add(new PropDefinition("Theme", typeof(KBObjectReference), "Appearance", "Theme"));
         }
 
         public IEnumerable<Signature> GetSignatures() => Rules.Signatures;
