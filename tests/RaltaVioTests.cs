@@ -48,7 +48,7 @@ namespace Tests
         // Behind the licence check, in the start's domain (where 018's package has set the design system configuration service
         // that the build's first step reads; the model holds its design system), the prompt of the sample's transaction is built, its layout the sample's layout
         // web panel (set on the prompt as the editor sets it): the prompt web panel gets its parameter rule, the grid's events
-        // (its attribute columns, not aggregated, load without aggregation code) and the variables they use.
+        // (its attribute columns, not aggregated, load without aggregation code) and the variables they use, named without "&".
         [Fact]
         public void Build_WritesThePromptWebPanel()
         {
@@ -64,6 +64,9 @@ namespace Tests
             Assert.Contains(" pCustomerId", variables);
             Assert.Contains(" LoadCount", variables);
             Assert.Contains(" RowsPerPageVariable", variables);
+            // The order-by variables are named as the events use them (&OrderedBy), without an ampersand of their own.
+            Assert.Contains(" OrderedBy", variables);
+            Assert.DoesNotContain("&", variables.Split('\n')[0]);
         }
 
         /// <summary>Run in the start's domain after the start: the generated prompt built, the web panel's parts written out.</summary>

@@ -244,9 +244,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			}
 			else if (item.DbType != null)
 			{
-				// This branch alone passes Name, which may still hold the ampersand, as the first
-				// argument; the others pass NameNoAmp.
-				return Artech.Genexus.Common.Helpers.Variables.Basic(item.Name, item.NameNoAmp, item.DbType.Value, item.Precision, item.Scale, dynamicParameters: dktParameters);
+				return Artech.Genexus.Common.Helpers.Variables.Basic(item.NameNoAmp, item.NameNoAmp, item.DbType.Value, item.Precision, item.Scale, dynamicParameters: dktParameters);
 			}
 			else if (item.SdtType != null)
 			{
