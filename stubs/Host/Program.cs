@@ -95,8 +95,12 @@ namespace Host
                     KBObject obj = kb.DesignModel.Objects.GetByName(arguments[0]).First();
                     try
                     {
-                        obj.Save();
-                        Console.WriteLine($"Saved {obj.QualifiedNameString}");
+                        // As the IDE saves: through the document manager, which raises its before-save events and the UI's topic.
+                        var documents = (DocumentManagerService)UIServices.DocumentManager;
+                        IGxDocument document = documents.OpenDocument(obj, OpenDocumentOptions.CurrentVersion);
+                        document.Dirty = true;
+                        documents.SaveDocument(document);
+                        Console.WriteLine(document.Dirty ? $"Save of {obj.QualifiedNameString} cancelled" : $"Saved {obj.QualifiedNameString}");
                     }
                     catch (Artech.Common.Diagnostics.ValidationException e)
                     {
