@@ -141,5 +141,22 @@ namespace Tests
 
             Assert.Contains("resources changed False, 0 objects added", output);
         }
+
+        // The bare sample gets the default family's theme from its package, the master page made from the theme's, and both
+        // referenced as the style of the master page and of the general settings.
+        [Fact]
+        public void SetDesignStyle_OnTheBareSample_ImportsTheThemeAndMakesAMasterPageOfThatStyle()
+        {
+            string kbFile = WebPanelDesignerTests.CopyOfSample();
+
+            RunTask(kbFile, "SetDesignStyle", "DesignSystemConfiguration", "StyleName=SELDAZOFlat");
+
+            string kb = File.ReadAllText(kbFile);
+            Match theme = Regex.Match(kb, "<Object type=\"([^\"]*)\"[^>]*name=\"SELDAZOFlat\"");
+            Assert.True(theme.Success);
+            string style = theme.Groups[1].Value + ":\\d+";
+            Assert.Matches($"name=\"K2BT_MasterPage\"(?:(?!</Object>).)*<Name>Theme</Name>\\s*<Value>{style}</Value>", kb.Replace("\n", ""));
+            Assert.Matches($"name=\"SELDAZOGeneralSettings\"(?:(?!</Object>).)*<Name>ResponsiveTheme</Name>\\s*<Value>{style}</Value>", kb.Replace("\n", ""));
+        }
 }
 }

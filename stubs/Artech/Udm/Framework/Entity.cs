@@ -11,7 +11,7 @@ namespace Artech.Udm.Framework
         public virtual EntityKey Key { get; protected internal set; }
         public Artech.Architecture.Common.Objects.KBModel Model { get; protected internal set; }
         public int VersionId { get; set; } = 1;
-        public Guid Type => Key?.Type ?? Guid.Empty;
+        public Guid Type => Key?.Type ?? (this is Artech.Architecture.Common.Objects.KBObject o ? o.TypeGuid : Guid.Empty);
 
         /// <summary>Whether the text is a valid entity name: a letter or underscore, then letters, digits or underscores.</summary>
         public static bool MatchesNameRegEx(string name) => name != null && System.Text.RegularExpressions.Regex.IsMatch(name, @"^[A-Za-z_][A-Za-z0-9_]*$");

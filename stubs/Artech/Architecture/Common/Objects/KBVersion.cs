@@ -33,6 +33,10 @@ namespace Artech.Architecture.Common.Objects
             Environment = new KBEnvironment(this, Model, KB.NewModel(Name + " target"));
             Model.Environment = Environment;
             Environment.TargetModel.Environment = Environment;
+            // The environment's generator, as the IDE creates a knowledge base with its default environment.
+            var generators = new Artech.Genexus.Common.ModelParts.GeneratorsPart(Environment.TargetModel);
+            generators.Generators.Add(new Artech.Genexus.Common.Entities.GxGenerator("Default") { Model = Environment.TargetModel });
+            Environment.TargetModel.Parts.Add(generators);
         }
 
         public void Delete()
