@@ -136,6 +136,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
         private void AddWorkWith(Transaction trn, TransactionElement transactionElement, SELDAZOGeneralSettings generalSettings)
         {
             WorkWithElement workWithElement = transactionElement.AddWorkWith();
+            workWithElement.Name = transactionElement.Instance.Settings.Objects.WorkWith.Replace("<TrnName>", trn.Name);
             workWithElement.Attributes = new AttributesElement();
             AddTransactionAttributes((AttributesElement)workWithElement.Attributes, trn.Structure.Root, trn.Structure.Root.Attributes, AttributeTitle.AttributeNameOrDescription, ElementRelativePositionEnum.None);
             AddGridOrders(workWithElement, trn, null);
@@ -427,6 +428,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
         private void SetEntityManager(Transaction trn, EntityManagerElement entityManager, GarroTixInstance esInstance, SELDAZOGeneralSettings generalSettings)
         {
             TransactionLevel rootLevel = trn.Structure.Root;
+            entityManager.Name = esInstance.Settings.Objects.EntityManager.Replace("<TrnName>", trn.Name);
 
             entityManager.FixedData = new FixedDataElement();
             entityManager.Components.Code = "Components";

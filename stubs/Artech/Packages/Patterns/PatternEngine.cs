@@ -101,6 +101,7 @@ namespace Artech.Packages.Patterns
             build.UpdateParentObject(instance.Parent, instance);
             instance.Save();
             build.AfterEndBuild(instance);
+            instance.LastInstanceGeneration.Timestamp = DateTime.Now;
             return objects;
         }
 

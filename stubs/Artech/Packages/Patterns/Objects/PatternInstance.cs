@@ -60,5 +60,8 @@ namespace Artech.Packages.Patterns.Objects
         public KBObject OwnerObject => this;
         /// <summary>The objects the instance's last build generated (none before it is built).</summary>
         public List<KBObject> GeneratedObjects { get; } = new List<KBObject>();
+        /// <summary>When the instance was last built (read by patterns through reflection, as the IDE keeps it internal).</summary>
+        internal TimestampData LastInstanceGeneration { get; } = new TimestampData();
     }
 }
+
