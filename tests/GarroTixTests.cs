@@ -33,18 +33,57 @@ namespace Tests
             Assert.Contains("-- WebForm\nPatternApplicationException: Object instance/transaction/entityManager", manager);
         }
 
+        // The instance validator reports what it finds wrong (errors in the output, the instance refused) and does not throw: an
+        // instance whose entity manager takes the work with's name is refused with the duplicated name, at both elements.
+        [Fact]
+        public void Validator_ReportsABadInstance()
+        {
+            // A domain of the start's folder that is not named as the IDE's process: there the licence check does not run.
+            AppDomain domain = AppDomain.CreateDomain("validation", null, new AppDomainSetup { ApplicationBase = StartDomain.HostDir });
+            string output;
+            try { output = ((Validation)domain.CreateInstanceFromAndUnwrap(StartDomain.CopyOfTests(), typeof(Validation).FullName)).Run(); }
+            finally { AppDomain.Unload(domain); }
+            Assert.Contains("valid: False\n", output);
+            Assert.Contains("The object name 'WWCustomer' is used more than once in the instance. (instance/transaction/workWith, instance/transaction/entityManager)", output);
+        }
+
+        public class Validation : MarshalByRefObject
+        {
+            public string Run()
+            {
+                // The start registers the packages' object kinds and the patterns (on a copy of the sample, which it writes back).
+                string kb = Path.Combine(Path.GetTempPath(), $"GarroTix_{Guid.NewGuid():N}.kb.xml");
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"), kb);
+                AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "genexus.exe"), new[] { kb });
+                PatternInstance instance = Generated(out PatternDefinition pattern);
+                instance.PatternPart.SelectSingleElement("//entityManager").Attributes.SetPropertyValue("name", "WWCustomer");
+                var output = new Artech.Common.Diagnostics.OutputMessages();
+                string text = "valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + "\n";
+                foreach (Artech.Common.Diagnostics.BaseMessage message in output)
+                    text += message.Text + " (" + string.Join(", ", ((Artech.Common.Diagnostics.OutputError)message).Positions.OfType<PatternElementPosition>().Select(p => p.Element.InternalPath)) + ")\n";
+                return text;
+            }
+        }
+
+        /// <summary>In the start's domain: the sample opened afresh and the instance generated on its transaction.</summary>
+        static PatternInstance Generated(out PatternDefinition pattern)
+        {
+            KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
+            var trn = kb.DesignModel.Objects.GetByName("Customer").OfType<Transaction>().Single();
+            pattern = PatternEngine.GetPatternDefinition("GarroTix");
+            var instance = new PatternInstance(trn.Model, pattern.Id) { Name = "Customer_GarroTix", Parent = trn };
+            new Artech.Packages.Patterns.Custom.DefaultInstanceGenerator().Generate(trn, instance);
+            pattern.Implementation.GetInstanceGenerator().Generate(trn, instance);
+            instance.Save();
+            return instance;
+        }
+
         /// <summary>Run in the start's domain after the start: the instance generated for the sample's transaction, its objects named by the build process and their parts written by the definition's templates.</summary>
         public static class EntityBuild
         {
             public static string Run()
             {
-                KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
-                var trn = kb.DesignModel.Objects.GetByName("Customer").OfType<Transaction>().Single();
-                PatternDefinition pattern = PatternEngine.GetPatternDefinition("GarroTix");
-                var instance = new PatternInstance(trn.Model, pattern.Id) { Name = "Customer_GarroTix", Parent = trn };
-                new Artech.Packages.Patterns.Custom.DefaultInstanceGenerator().Generate(trn, instance);
-                pattern.Implementation.GetInstanceGenerator().Generate(trn, instance);
-                instance.Save();
+                PatternInstance instance = Generated(out PatternDefinition pattern);
                 var text = new System.Text.StringBuilder();
                 Artech.Packages.Patterns.Custom.IPatternBuildProcess build = pattern.Implementation.GetBuildProcess();
                 foreach (InstanceObject instanceObject in PatternEngine.GetInstanceObjects(instance).Where(o => o.Object.Parts.Count > 0))

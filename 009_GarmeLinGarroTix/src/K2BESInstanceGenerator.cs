@@ -446,6 +446,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             AddFixedDataAttributes(entityManager.FixedData, fixedAtts);
 
             AddGeneral(entityManager.Components);
+            entityManager.Components.General.Name = esInstance.Settings.Objects.GeneralComponent.Replace("<TrnName>", trn.Name);
 
             AddComponents(trn, entityManager.Components, esInstance, generalSettings);
         }
