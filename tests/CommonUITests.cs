@@ -25,10 +25,12 @@ namespace Tests
         }
 
         // The licence manager is the licence library's own program; the licence stand-in has none, so the command is refused.
+        // A reapply whose build program (msbuild) is missing fails as a command, and the start goes on.
         [Fact]
-        public void LicenceManager_IsRefused()
+        public void LicenceManagerAndReapply_WithoutTheirProgram_AreNotRun()
         {
             Assert.Contains("LanviRaLicenceManager was not run", StartDomain.Run(null, "", out _, "command", "LanviRaLicenceManager"));
+            Assert.Contains("ReapplyLanviRa was not run", StartDomain.Run(null, "", out _, "command", "ReapplyLanviRa"));
         }
 
         /// <summary>Run in the start's domain after the start: the tool's status, then StopLanviRa through the command targets.</summary>

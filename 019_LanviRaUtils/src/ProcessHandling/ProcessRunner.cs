@@ -55,7 +55,10 @@ namespace LanviRa.Utils.ProcessHandling
             SELDAZOOutput.CurrentWindow = OutputId;
             SELDAZOOutput.Clear(OutputId);
 
-            if (Process.Start())
+            bool started;
+            try { started = Process.Start(); }
+            catch (System.ComponentModel.Win32Exception) { started = false; } // the program is not found
+            if (started)
             {
                 // Asynchronous reading must begin only after Start succeeds, and needs the
                 // redirects set above.
