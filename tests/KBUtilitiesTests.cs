@@ -141,5 +141,58 @@ namespace Tests
 
             Assert.Contains("resources changed False, 0 objects added", output);
         }
+
+        // Converting a work-with transaction to entity services (004's ConvertWWToK2BES): in the start's domain, where the
+        // start has registered the entity services pattern, the sample's Customer with a work-with instance of its own.
+        [Fact]
+        public void ConvertTransaction_TurnsTheCustomerWorkWithIntoAnEntityServicesInstance_AndDeletesTheWorkWith()
+        {
+            string output = StartDomain.Run(null, "", typeof(WorkWithConversion), out _);
+            Assert.Contains("errors 0, work with left False, applied True", output);
+            Assert.Contains("<workWith caption=\"Customers\" conditions=\"\" isMain=\"True\"><modes Insert=\"False\" Update=\"True\"", output);
+            Assert.Single(Regex.Matches(output, "<attribute attributeReference=").Cast<Match>());
+        }
+
+        public static class WorkWithConversion
+        {
+            static Artech.Packages.Patterns.Objects.PatternInstanceElement Add(Artech.Packages.Patterns.Objects.PatternInstanceElement parent, string name, params (string, object)[] values)
+            {
+                var element = new Artech.Packages.Patterns.Objects.PatternInstanceElement(name);
+                foreach ((string key, object value) in values)
+                    element.Attributes.SetPropertyValue(key, value);
+                parent.Children.Add(element);
+                return element;
+            }
+
+            public static string Run()
+            {
+                KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
+                KBModel model = kb.DesignModel;
+                var trn = model.Objects.GetByName("Customer").OfType<Artech.Genexus.Common.Objects.Transaction>().Single();
+                Guid wwGuid = Jalnora.SELDAZO.Common.Helpers.LanviRaPatternsConstants.PatternsGuids.WorkWithGUID;
+                var ww = new Artech.Packages.Patterns.Objects.PatternInstance(model) { Name = "WorkWithCustomer", Parent = trn };
+                ww.PatternPart.Definition = new Artech.Packages.Patterns.PatternDefinition(wwGuid, "WorkWith");
+                ww.PatternPart.RootElement = new Artech.Packages.Patterns.Objects.PatternInstanceElement("instance");
+                var level = Add(Add(ww.PatternPart.RootElement, "transaction", ("Transaction", trn)), "level");
+                var selection = Add(level, "selection", ("Caption", "Customers"), ("IsMain", "true"));
+                Add(selection, "modes", ("Insert", "false"));
+                Add(Add(selection, "attributes"), "attribute", ("Attribute", Artech.Genexus.Common.Objects.Attribute.Get(model, "CustomerName")));
+                foreach (string list in new[] { "orders", "actions", "parameters" })
+                    Add(selection, list);
+                ww.Save();
+                var es = new Artech.Packages.Patterns.Objects.PatternInstance(model, Jalnora.SELDAZO.Common.K2BPattern.EntityServices.Guid) { Parent = trn };
+                // The part that lists the patterns applied to the transaction, as the IDE holds it.
+                var part = new Artech.Packages.Patterns.Objects.PatternVirtualPart(trn);
+                trn.Parts.Add(part);
+                var items = part.Items;
+                items.Add(new Artech.Packages.Patterns.Objects.PatternVirtualPartItem { Pattern = ww.Definition });
+                items.Add(new Artech.Packages.Patterns.Objects.PatternVirtualPartItem { Pattern = es.Definition, PatternInstance = es, ApplyPattern = false });
+
+                int errors = WWToESConversion.Helper.ConvertWWTransactionToES.ConvertTransaction(trn).Count;
+                var root = new System.Xml.XmlDocument().CreateElement("root");
+                es.PatternPart.RootElement.ToXml(root);
+                return $"errors {errors}, work with left {Artech.Packages.Patterns.Objects.PatternInstance.Get(trn, wwGuid) != null}, applied {items[1].ApplyPattern}\n{root.OuterXml}";
+            }
+        }
 }
 }

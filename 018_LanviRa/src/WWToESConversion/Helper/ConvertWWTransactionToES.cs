@@ -4,7 +4,7 @@ using System.Linq;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Objects;
-using GarmeLin.WorkWith;
+using Artech.Packages.Patterns.WorkWith;
 using Artech.Packages.Patterns.Engine;
 using Artech.Udm.Framework;
 using GarmeLin.GarroTix;
@@ -20,6 +20,7 @@ using OrderElement = GarmeLin.GarroTix.OrderElement;
 using TransactionElement = GarmeLin.GarroTix.TransactionElement;
 using EventElement = GarmeLin.GarroTix.EventElement;
 using EventsElement = GarmeLin.GarroTix.EventsElement;
+using TabElement = Artech.Packages.Patterns.WorkWith.TabElement;
 
 namespace WWToESConversion.Helper
 {
@@ -254,15 +255,15 @@ namespace WWToESConversion.Helper
         /// Joins the load code of every grid variable, one per line. It returns null, not an empty
         /// string, when no variable has any load code, so callers can skip creating the event.
         /// </summary>
-        private static string getLoadCodeForGridVariables(GarmeLin.WorkWith.AttributesElement atts)
+        private static string getLoadCodeForGridVariables(Artech.Packages.Patterns.WorkWith.AttributesElement atts)
         {
             StringBuilder sb = new StringBuilder();
             bool loadCode = false;
             foreach  (IWorkWithInstanceElement wwIE in atts.Items)
             {
-                if (wwIE is GarmeLin.WorkWith.VariableElement)
+                if (wwIE is Artech.Packages.Patterns.WorkWith.VariableElement)
                 {
-                    string variableLoadCode = (wwIE as GarmeLin.WorkWith.VariableElement).VariableLoadCode();
+                    string variableLoadCode = (wwIE as Artech.Packages.Patterns.WorkWith.VariableElement).VariableLoadCode();
                     if (variableLoadCode != null && variableLoadCode != string.Empty)
                     {
                         sb.AppendLine(variableLoadCode);
@@ -324,7 +325,7 @@ namespace WWToESConversion.Helper
             esTabModes.Update = false;
             if (tab.Actions != null)
             {
-                foreach (GarmeLin.WorkWith.ActionElement actionEl in tab.Actions)
+                foreach (Artech.Packages.Patterns.WorkWith.ActionElement actionEl in tab.Actions)
                 {
                     if (actionEl.Name == "Update")
                     {
@@ -509,7 +510,7 @@ namespace WWToESConversion.Helper
             return null;
         }
 
-        private static GarmeLin.GarroTix.FixedDataElement convertFixedData(GarmeLin.WorkWith.FixedDataElement fixedDataElement)
+        private static GarmeLin.GarroTix.FixedDataElement convertFixedData(Artech.Packages.Patterns.WorkWith.FixedDataElement fixedDataElement)
         {
             return new GarmeLin.GarroTix.FixedDataElement
             {
@@ -517,7 +518,7 @@ namespace WWToESConversion.Helper
             };
         }
 
-        private static GarmeLin.GarroTix.ModesElement convertModesElement(GarmeLin.WorkWith.ModesElement modes)
+        private static GarmeLin.GarroTix.ModesElement convertModesElement(Artech.Packages.Patterns.WorkWith.ModesElement modes)
         {
             return new GarmeLin.GarroTix.ModesElement
             {
@@ -552,12 +553,12 @@ namespace WWToESConversion.Helper
             }
         }
 
-        private static GarmeLin.GarroTix.FilterElement convertFilterElement(GarmeLin.WorkWith.FilterElement filter)
+        private static GarmeLin.GarroTix.FilterElement convertFilterElement(Artech.Packages.Patterns.WorkWith.FilterElement filter)
         {
             if (filter != null)
             {
                 GarmeLin.GarroTix.FilterElement esFilter = new GarmeLin.GarroTix.FilterElement();
-                foreach (GarmeLin.WorkWith.FilterAttributeElement fatt in filter.Attributes)
+                foreach (Artech.Packages.Patterns.WorkWith.FilterAttributeElement fatt in filter.Attributes)
                 {
                     esFilter.Add(convertFilterAttributeElement(fatt));
                 }
@@ -566,12 +567,12 @@ namespace WWToESConversion.Helper
             return null;
         }
 
-        private static GarmeLin.GarroTix.FilterAttributeElement convertFilterAttributeElement(GarmeLin.WorkWith.FilterAttributeElement fatt)
+        private static GarmeLin.GarroTix.FilterAttributeElement convertFilterAttributeElement(Artech.Packages.Patterns.WorkWith.FilterAttributeElement fatt)
         {
             GarmeLin.GarroTix.FilterAttributeElement esFilterAttribute = new GarmeLin.GarroTix.FilterAttributeElement(fatt.Name);
             esFilterAttribute.Description = fatt.Description;
             // A filter without a domain is based on the attribute with the same name in the model.
-            esFilterAttribute.BasedOn =  fatt.Domain !=null?fatt.Domain : Jalnora.Genexus.Common.Objects.Attribute.Get(fatt.Instance.Model, fatt.Name);
+            esFilterAttribute.BasedOn =  fatt.Domain !=null?fatt.Domain : Artech.Genexus.Common.Objects.Attribute.Get(fatt.Instance.Model, fatt.Name);
             esFilterAttribute.Default = fatt.Default;
             esFilterAttribute.AllValue = fatt.AllValue;
             if (fatt.Prompt != null)
@@ -588,41 +589,41 @@ namespace WWToESConversion.Helper
         /// Items that are not attributes are cast to variables, so any other element type throws
         /// here.
         /// </summary>
-        private static GarmeLin.GarroTix.AttributesElement convertAttributesElement(GarmeLin.WorkWith.AttributesElement atts)
+        private static GarmeLin.GarroTix.AttributesElement convertAttributesElement(Artech.Packages.Patterns.WorkWith.AttributesElement atts)
         {
             GarmeLin.GarroTix.AttributesElement esAtts = new GarmeLin.GarroTix.AttributesElement();
             foreach (IWorkWithInstanceElement wwAtt in atts.Items)
             {
-                if (wwAtt is GarmeLin.WorkWith.AttributeElement)
+                if (wwAtt is Artech.Packages.Patterns.WorkWith.AttributeElement)
                 {
-                    esAtts.Add(convertAttributeElement((GarmeLin.WorkWith.AttributeElement)wwAtt));
+                    esAtts.Add(convertAttributeElement((Artech.Packages.Patterns.WorkWith.AttributeElement)wwAtt));
                 }
                 else
                 {
-                    esAtts.Add(convertVariableElement((GarmeLin.WorkWith.VariableElement)wwAtt));
+                    esAtts.Add(convertVariableElement((Artech.Packages.Patterns.WorkWith.VariableElement)wwAtt));
                 }
             }
             return esAtts;
         }
 
-        private static AttributesInFormSectionElement convertAttributesElementToAttributesInFormSection(GarmeLin.WorkWith.AttributesElement attributesElement)
+        private static AttributesInFormSectionElement convertAttributesElementToAttributesInFormSection(Artech.Packages.Patterns.WorkWith.AttributesElement attributesElement)
         {
             AttributesInFormSectionElement esAtts = new AttributesInFormSectionElement();
             foreach (IWorkWithInstanceElement wwAtt in attributesElement.Items)
             {
-                if (wwAtt is GarmeLin.WorkWith.AttributeElement)
+                if (wwAtt is Artech.Packages.Patterns.WorkWith.AttributeElement)
                 {
-                    esAtts.Add(convertAttributeElement((GarmeLin.WorkWith.AttributeElement)wwAtt));
+                    esAtts.Add(convertAttributeElement((Artech.Packages.Patterns.WorkWith.AttributeElement)wwAtt));
                 }
                 else
                 {
-                    esAtts.Add(convertVariableElementToVariableInFormSectionElement((GarmeLin.WorkWith.VariableElement)wwAtt));
+                    esAtts.Add(convertVariableElementToVariableInFormSectionElement((Artech.Packages.Patterns.WorkWith.VariableElement)wwAtt));
                 }
             }
             return esAtts;
         }
 
-        private static VariableInFormSectionElement convertVariableElementToVariableInFormSectionElement(GarmeLin.WorkWith.VariableElement var)
+        private static VariableInFormSectionElement convertVariableElementToVariableInFormSectionElement(Artech.Packages.Patterns.WorkWith.VariableElement var)
         {
             VariableInFormSectionElement esVariable = new VariableInFormSectionElement(var.Name);
             esVariable.Description = var.Description;
@@ -637,7 +638,7 @@ namespace WWToESConversion.Helper
             return esVariable;
         }
 
-        private static GarmeLin.GarroTix.VariableElement convertVariableElement(GarmeLin.WorkWith.VariableElement var)
+        private static GarmeLin.GarroTix.VariableElement convertVariableElement(Artech.Packages.Patterns.WorkWith.VariableElement var)
         {
             GarmeLin.GarroTix.VariableElement esVariable = new GarmeLin.GarroTix.VariableElement(var.Name);
             esVariable.Description = var.Description;
@@ -651,7 +652,7 @@ namespace WWToESConversion.Helper
             }
             return esVariable;
         }
-        private static GarmeLin.GarroTix.AttributeElement convertAttributeElement(GarmeLin.WorkWith.AttributeElement att)
+        private static GarmeLin.GarroTix.AttributeElement convertAttributeElement(Artech.Packages.Patterns.WorkWith.AttributeElement att)
         {
             return new GarmeLin.GarroTix.AttributeElement(att.Attribute)
             {
@@ -663,7 +664,7 @@ namespace WWToESConversion.Helper
             };
         }
 
-        private static GarmeLin.GarroTix.LinkElement convertLinkElement(GarmeLin.WorkWith.LinkElement link)
+        private static GarmeLin.GarroTix.LinkElement convertLinkElement(Artech.Packages.Patterns.WorkWith.LinkElement link)
         {
             GarmeLin.GarroTix.LinkElement esLink = new GarmeLin.GarroTix.LinkElement();
             // The web panel is resolved only when a name is given. Arguments are always converted.
@@ -675,17 +676,17 @@ namespace WWToESConversion.Helper
             return esLink;
         }
 
-        private static ArgumentsElement convertParametersElementToArguments(GarmeLin.WorkWith.ParametersElement parametersElement)
+        private static ArgumentsElement convertParametersElementToArguments(Artech.Packages.Patterns.WorkWith.ParametersElement parametersElement)
         {
             GarmeLin.GarroTix.ArgumentsElement esArguments = new GarmeLin.GarroTix.ArgumentsElement();
-            foreach (GarmeLin.WorkWith.ParameterElement parm in parametersElement)
+            foreach (Artech.Packages.Patterns.WorkWith.ParameterElement parm in parametersElement)
             {
                 esArguments.Arguments.Add(convertParameterElementToArgument(parm));
             }
             return esArguments;
         }
 
-        private static ArgumentElement convertParameterElementToArgument(GarmeLin.WorkWith.ParameterElement parm)
+        private static ArgumentElement convertParameterElementToArgument(Artech.Packages.Patterns.WorkWith.ParameterElement parm)
         {
             GarmeLin.GarroTix.ArgumentElement esArgument = new GarmeLin.GarroTix.ArgumentElement();
             // Each parameter is passed as the variable with its name, for example a parameter
@@ -694,17 +695,17 @@ namespace WWToESConversion.Helper
             return esArgument;
         }
 
-        private static GarmeLin.GarroTix.ParametersElement convertParametersToParameters(GarmeLin.WorkWith.ParametersElement parametersElement)
+        private static GarmeLin.GarroTix.ParametersElement convertParametersToParameters(Artech.Packages.Patterns.WorkWith.ParametersElement parametersElement)
         {
             GarmeLin.GarroTix.ParametersElement esParameters = new GarmeLin.GarroTix.ParametersElement();
-            foreach (GarmeLin.WorkWith.ParameterElement parm in parametersElement)
+            foreach (Artech.Packages.Patterns.WorkWith.ParameterElement parm in parametersElement)
             {
                 esParameters.Parameters.Add(convertParameterElementToParameter(parm));
             }
             return esParameters;
         }
 
-        private static GarmeLin.GarroTix.ParameterElement convertParameterElementToParameter(GarmeLin.WorkWith.ParameterElement parm)
+        private static GarmeLin.GarroTix.ParameterElement convertParameterElementToParameter(Artech.Packages.Patterns.WorkWith.ParameterElement parm)
         {
             return new GarmeLin.GarroTix.ParameterElement(parm.Name)
             {
@@ -716,10 +717,10 @@ namespace WWToESConversion.Helper
         /// Orders without a name are numbered in sequence, counting only the unnamed ones. For
         /// example, the orders (unnamed, "ByDate", unnamed) become Order0, ByDate and Order1.
         /// </summary>
-        private static OrdersElement convertOrdersElement(GarmeLin.WorkWith.OrdersElement orders)
+        private static OrdersElement convertOrdersElement(Artech.Packages.Patterns.WorkWith.OrdersElement orders)
         {
             GarmeLin.GarroTix.OrdersElement esOrders = new GarmeLin.GarroTix.OrdersElement();
-            foreach (GarmeLin.WorkWith.OrderElement order in orders)
+            foreach (Artech.Packages.Patterns.WorkWith.OrderElement order in orders)
             {
                 convertOrderElement(esOrders.AddOrder(), order);
             }
@@ -735,16 +736,16 @@ namespace WWToESConversion.Helper
             return esOrders;
         }
 
-        private static GarmeLin.GarroTix.OrderElement convertOrderElement(GarmeLin.GarroTix.OrderElement esOrder, GarmeLin.WorkWith.OrderElement order)
+        private static GarmeLin.GarroTix.OrderElement convertOrderElement(GarmeLin.GarroTix.OrderElement esOrder, Artech.Packages.Patterns.WorkWith.OrderElement order)
         {
-            foreach (GarmeLin.WorkWith.OrderAttributeElement att in order.Attributes)
+            foreach (Artech.Packages.Patterns.WorkWith.OrderAttributeElement att in order.Attributes)
             {
                 esOrder.Attributes.Add(convertOrderAttributeElement(att));
             }
             return esOrder;
         }
 
-        private static GarmeLin.GarroTix.OrderAttributeElement convertOrderAttributeElement(GarmeLin.WorkWith.OrderAttributeElement ordatt)
+        private static GarmeLin.GarroTix.OrderAttributeElement convertOrderAttributeElement(Artech.Packages.Patterns.WorkWith.OrderAttributeElement ordatt)
         {
             return new GarmeLin.GarroTix.OrderAttributeElement(ordatt.Attribute)
             {
@@ -753,10 +754,10 @@ namespace WWToESConversion.Helper
             };
         }
 
-        private static ActionsElement convertActionsElement(GarmeLin.WorkWith.ActionsElement actions)
+        private static ActionsElement convertActionsElement(Artech.Packages.Patterns.WorkWith.ActionsElement actions)
         {
             GarmeLin.GarroTix.ActionsElement esActions = new GarmeLin.GarroTix.ActionsElement();
-            foreach (GarmeLin.WorkWith.ActionElement action in actions)
+            foreach (Artech.Packages.Patterns.WorkWith.ActionElement action in actions)
             {
                 // The standard mode actions are handled through modes, so only custom actions are
                 // copied.
@@ -768,7 +769,7 @@ namespace WWToESConversion.Helper
             return esActions;
         }
 
-        private static EventElement getEventElementForTransaction(GarmeLin.WorkWith.ActionElement action)
+        private static EventElement getEventElementForTransaction(Artech.Packages.Patterns.WorkWith.ActionElement action)
         {
             if (action.CustomCode != null && action.CustomCode != string.Empty)
             {
@@ -789,7 +790,7 @@ namespace WWToESConversion.Helper
         /// currentEvents is null. Returns currentEvents unchanged when the action has no custom
         /// code.
         /// </summary>
-        private static void addActionEventToEventsIfNecessary(GarmeLin.WorkWith.ActionElement action, EventsElement currentEvents, out EventsElement events)
+        private static void addActionEventToEventsIfNecessary(Artech.Packages.Patterns.WorkWith.ActionElement action, EventsElement currentEvents, out EventsElement events)
         {
             events = currentEvents;
             EventElement actionEvent = getEventElementForTransaction(action);
@@ -800,7 +801,7 @@ namespace WWToESConversion.Helper
             }
         }
 
-        private static ActionElement convertActionElement(GarmeLin.WorkWith.ActionElement action)
+        private static ActionElement convertActionElement(Artech.Packages.Patterns.WorkWith.ActionElement action)
         {
             ActionElement esAction = new ActionElement(GetValidControlName(action.Name));
             esAction.Caption = action.Caption;
@@ -841,12 +842,12 @@ namespace WWToESConversion.Helper
         /// Each condition is written on its own line ending with a semicolon. Null input gives an
         /// empty string.
         /// </summary>
-        private static string convertConditionsElement(GarmeLin.WorkWith.ConditionsElement conds)
+        private static string convertConditionsElement(Artech.Packages.Patterns.WorkWith.ConditionsElement conds)
         {
             StringBuilder sb = new StringBuilder();
             if (conds != null)
             {
-                foreach (GarmeLin.WorkWith.ConditionElement cond in conds)
+                foreach (Artech.Packages.Patterns.WorkWith.ConditionElement cond in conds)
                 {
                     sb.AppendLine(convertConditionElement(cond) + ";");
                 }
@@ -855,7 +856,7 @@ namespace WWToESConversion.Helper
             return sb.ToString();
         }
 
-        private static string convertConditionElement(GarmeLin.WorkWith.ConditionElement cond)
+        private static string convertConditionElement(Artech.Packages.Patterns.WorkWith.ConditionElement cond)
         {
             return cond.Value;
         }

@@ -240,5 +240,8 @@ namespace Artech.Architecture.Common.Objects
 
         /// <summary>Marks set on the object while tools work on it (not saved).</summary>
         public KBObjectFlags Flags { get; } = new KBObjectFlags();
+
+        /// <summary>Whether the object is as its pattern generates it (the pattern may regenerate it).</summary>
+        public bool IsDefault { get; set; }
     }
 }

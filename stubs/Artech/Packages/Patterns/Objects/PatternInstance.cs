@@ -17,10 +17,11 @@ namespace Artech.Packages.Patterns.Objects
         /// <summary>The element attribute set while an element is written (the elements' SaveTo sets and resets it).</summary>
         public const string PatternInstanceElementIsSerializing = "PatternInstanceElementIsSerializing";
 
-        /// <summary>A new instance of the pattern with that id.</summary>
+        /// <summary>A new instance of the pattern with that id, holding the root element its definition names.</summary>
         public PatternInstance(KBModel model, Guid patternId) : this(model)
         {
             PatternPart.Definition = PatternEngine.GetPatternDefinition(patternId);
+            new Custom.DefaultInstanceGenerator().Generate(null, this); // it holds the root element its definition names
         }
 
         /// <summary>The object the instance applies to.</summary>

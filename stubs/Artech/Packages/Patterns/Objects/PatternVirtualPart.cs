@@ -18,5 +18,11 @@ namespace Artech.Packages.Patterns.Objects
     public class PatternVirtualPartItem
     {
         public PatternDefinition Pattern { get; set; }
+
+        /// <summary>Whether the pattern is applied to the object.</summary>
+        public bool ApplyPattern { get; set; } = true;
+
+        /// <summary>The object's instance of the pattern.</summary>
+        public PatternInstance PatternInstance { get; set; }
     }
 }
