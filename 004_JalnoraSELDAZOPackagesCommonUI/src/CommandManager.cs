@@ -3,8 +3,7 @@
 // the IDE; a command that names objects gets their names as its parameters. The keys whose work exists in no file
 // (the links, the folder, security, the transaction's default, forcing, initializing event types, converting old
 // attribute nodes, the two reference searches, the mobile design system wizard) are not added: the README names them.
-// The design system wizard (ChangeInteraction) and the conversion to entity services (ConvertWWToK2BES) join when the
-// wizard's pages and 018's conversion build.
+// The design system wizard (ChangeInteraction) joins when the wizard's pages build.
 using System;
 using System.Diagnostics;
 using System.IO;
