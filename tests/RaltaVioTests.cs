@@ -142,5 +142,50 @@ namespace Tests
                 return text.ToString();
             }
         }
+
+        // An instance stored by version 11.2, read in the start's domain: the adapter copies the conditions of the prompt's grid
+        // of attributes up to the prompt, where the prompt element reads them (11.3).
+        [Fact]
+        public void InstanceVersionAdapter_UpgradesAnOlderInstance()
+        {
+            string output = StartDomain.Run(null, "", typeof(OlderInstance), out _);
+            Assert.Contains("prompt conditions: CustomerId > 1", output);
+        }
+
+        /// <summary>Run in the start's domain: an instance stored by version 11.2 read through the pattern.</summary>
+        public static class OlderInstance
+        {
+            public static string Run()
+            {
+                KBModel model = new KnowledgeBase("PromptKB", Path.GetTempPath()).DesignModel;
+                var instance = new PatternInstance(model) { Name = "Customer_RaltaVio", Parent = new Artech.Genexus.Common.Objects.Transaction(model) { Name = "Customer" } };
+                instance.PatternPart.SerializedContent = $"<Instance pattern='{PatternEngine.GetPatternDefinition("RaltaVio").Id}' version='11.2'><instance><transaction>" +
+                    "<prompt><attributes conditions='CustomerId &gt; 1' /></prompt></transaction></instance></Instance>";
+                return "prompt conditions: " + instance.PatternPart.SelectSingleElement("//prompt").Attributes["conditions"];
+            }
+        }
+
+        // Settings stored by version 11.0, read in the start's domain: the adapter turns the prompt description's <TrnDescription>
+        // into %1 (11.1) and empties the prompt theme's grid action (11.2).
+        [Fact]
+        public void SettingsVersionAdapter_UpgradesOlderSettings()
+        {
+            string output = StartDomain.Run(null, "", typeof(OlderSettings), out _);
+            Assert.Contains("PromptDescription=\"Select %1\"", output);
+            Assert.Contains("GridAction=\"\"", output);
+        }
+
+        /// <summary>Run in the start's domain: settings stored by version 11.0 read through the pattern, written back.</summary>
+        public static class OlderSettings
+        {
+            public static string Run()
+            {
+                KBModel model = new KnowledgeBase("PromptKB", Path.GetTempPath()).DesignModel;
+                var stored = new PatternSettings(model) { Name = "RaltaVioSettings" };
+                stored.PatternPart.SerializedContent = $"<Instance pattern='{PatternEngine.GetPatternDefinition("RaltaVio").Id}' version='11.0'><Config>" +
+                    "<Template PromptDescription='Select &lt;TrnDescription&gt;' /><Theme><Prompt GridAction='Select' /></Theme></Config></Instance>";
+                return stored.PatternPart.SerializedContent;
+            }
+        }
     }
 }

@@ -76,13 +76,18 @@ namespace Artech.Packages.Patterns.Objects
                 PatternImplementation implementation = Definition?.Implementation;
                 Custom.IPatternVersionAdapter adapter = KBObject is PatternSettings ? implementation?.GetSettingsVersionAdapter() : implementation?.GetInstanceVersionAdapter();
                 bool convert = adapter != null && stored != null && stored < Definition.Version && KBObject is PatternBaseData;
-                if (convert)
-                    adapter.ConvertBeforeRead((PatternBaseData)KBObject, doc, stored, Definition.Version);
+                // The adapters address the pattern's root element (Config, instance) as their document's.
                 XmlElement root = doc.DocumentElement.ChildNodes.OfType<XmlElement>().FirstOrDefault();
+                var data = new XmlDocument();
+                if (root != null)
+                    data.AppendChild(data.ImportNode(root, true));
+                if (convert)
+                    adapter.ConvertBeforeRead((PatternBaseData)KBObject, data, stored, Definition.Version);
+                root = data.DocumentElement;
                 RootElement = root == null ? null : new PatternInstanceElement(XmlConvert.DecodeName(root.LocalName));
                 RootElement?.FromXml(root, SerializationFormat.Internal);
                 if (convert)
-                    adapter.ConvertAfterRead((PatternBaseData)KBObject, doc, stored, Definition.Version);
+                    adapter.ConvertAfterRead((PatternBaseData)KBObject, data, stored, Definition.Version);
             }
         }
 
