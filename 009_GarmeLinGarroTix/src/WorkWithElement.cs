@@ -1595,7 +1595,7 @@ namespace GarmeLin.GarroTix
 
 		IEnumerable<IGridElementContent> ICollectionView.GetAvailableContentViewOptions()
 		{
-			return ((IGrid)this).GetAvailableContentViewOptions();
+			return Jalnora.SELDAZO.Common.IGridExtensions.GetAvailableContentViewOptions(this);
 		}
 
 		string ICollectionView.ViewSelectorVariableName()
