@@ -860,6 +860,8 @@ namespace GarmeLin.GarroTix
 				varDefinitions.AddVariable("ActivityListItem", Artech.Genexus.Common.Helpers.Variables.Sdt("ActivityListItem", "K2BActivityList.K2BActivityListItem"));
 			}
 
+			// A grid without a calendar view declares no calendar variables (as its events, above, write no calendar events).
+			if (IGridElement.CalendarViewElement != null)
 			foreach (var variableDefinition in CalendarViewHelper.GetVariables(IGridElement.CalendarViewElement).ConvertVariableDefinitionsToKWMDictionary())
 			{
 				varDefinitions.AddVariable(variableDefinition.Key, variableDefinition.Value);
