@@ -13,24 +13,26 @@ namespace Tests
     public class GarroTixTests
     {
         // Applied to the sample's transaction at the start, the validator's licence check refuses the pattern; behind it, in the
-        // start's domain, the instance generated for the transaction names its work with and entity manager from the settings'
-        // name templates, the build process names the objects by them, and the templates write the entity manager's rules and
-        // conditions from its parameters. (The build's first step imports the pattern's resources, the layout objects the web
-        // forms and events are laid out by among them, through the design system service of 018's package, not built yet: a
-        // part that needs a layout reports that it has none.)
+        // start's domain (018's package has set the design system configuration service the build's first step reads), the
+        // instance generated for the transaction is built: its work with and entity manager web panels get their parts.
         [Fact]
-        public void Build_NamesTheObjectsAndWritesTheEntityManagersRulesAndConditions()
+        public void Build_WritesTheWorkWithAndEntityManager()
         {
             string output = StartDomain.Run(null, "", typeof(EntityBuild), out _, "apply-pattern", "GarroTix", "Customer");
             Assert.Contains("GarroTix not applied to Customer", output);
-
-            string workWith = output.Substring(output.IndexOf("== WWCustomer"));
-            Assert.Contains("-- WebForm\nPatternApplicationException: Object instance/transaction/workWith", workWith);
-            Assert.Contains("-- Rules\n\n", workWith);
-            string manager = output.Substring(output.IndexOf("== EntityManagerCustomer"));
+            string built = output.Substring(output.IndexOf("exit code")).Replace("\r\n", "\n");
+            string workWith = built.Substring(built.IndexOf("== WWCustomer"), built.IndexOf("== EntityManagerCustomer") - built.IndexOf("== WWCustomer"));
+            Assert.Contains("-- WebForm\n<GxMultiForm rootId=\"1\"><Form id=\"1\" type=\"layout\"><table controlName=\"GlobalGridTable\">", workWith);
+            Assert.Contains("Event Grid.Refresh\n&UC_OrderedBy = &OrderedBy\nDo 'ApplyGridConfiguration'", workWith);
+            Assert.Contains("&GridMetadataColumn.Name = !\"att:CustomerName\"", workWith);
+            Assert.Contains("<Variable Name=\"OrderedBy\" Type=\"NUMERIC\">", workWith);
+            Assert.DoesNotContain("Calendar", workWith);
+            string manager = built.Substring(built.IndexOf("== EntityManagerCustomer"));
+            Assert.Contains("-- WebForm\n<GxMultiForm", manager);
             Assert.Contains("-- Rules\nparm(in: &Mode, in: &CustomerId, in: &TabCode);", manager);
+            Assert.Contains("<Variable Name=\"CustomerId\" Attribute=\"CustomerId\" />", manager);
+            Assert.Contains("<Variable Name=\"GE_EntityManagerName\"", manager);
             Assert.Contains("-- Conditions\nCustomerId = &CustomerId;", manager);
-            Assert.Contains("-- WebForm\nPatternApplicationException: Object instance/transaction/entityManager", manager);
         }
 
         // The instance validator reports what it finds wrong (errors in the output, the instance refused) and does not throw: an
@@ -78,24 +80,38 @@ namespace Tests
             return instance;
         }
 
-        /// <summary>Run in the start's domain after the start: the instance generated for the sample's transaction, its objects named by the build process and their parts written by the definition's templates.</summary>
+        /// <summary>Run in the start's domain after the start: the instance generated for the sample's transaction built, the web panels' parts written out.</summary>
         public static class EntityBuild
         {
             public static string Run()
             {
-                PatternInstance instance = Generated(out PatternDefinition pattern);
+                PatternInstance instance = Generated(out PatternDefinition pattern0);
+                // The model holds the design system of its family (SELDAZOFlat), so the build's first step imports no theme.
+                KBObject designSystem = KBObject.Create(instance.Model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DesignSystem").Id);
+                designSystem.Name = "SELDAZOFlat";
+                designSystem.Save();
+                // Each web panel element is laid out by the sample's layout web panel, as the editor sets it.
+                foreach (string element in new[] { "workWith", "entityManager", "general" })
+                    foreach (string layout in new[] { "ResponsiveLayoutObjectReference", "ComponentDefinedResponsiveLayoutObjectReference" })
+                        instance.PatternPart.SelectSingleElement("//" + element).Attributes.SetPropertyValue(layout,
+                            new KBObjectReference(instance.Model.Objects.GetByName("WebPanelDesignerLayoutFlat").First()));
+                // The stand-in tells of a changed tree (the pattern drops its parsed instance) when the tree is set again.
+                instance.PatternPart.RootElement = instance.PatternPart.RootElement;
+                instance.Save();
                 var text = new System.Text.StringBuilder();
-                Artech.Packages.Patterns.Custom.IPatternBuildProcess build = pattern.Implementation.GetBuildProcess();
+                // The build's steps up to the objects' parts (the save that follows is left out: the stand-in's engine hands the
+                // build process's BeforeSaveObjects the objects it did not generate as well).
+                Artech.Packages.Patterns.Custom.IPatternBuildProcess build = pattern0.Implementation.GetBuildProcess();
+                build.BeforeStartBuild(instance);
+                build.AfterImportResources(instance);
                 foreach (InstanceObject instanceObject in PatternEngine.GetInstanceObjects(instance).Where(o => o.Object.Parts.Count > 0))
                 {
                     build.BeforeGenerateObject(instance, instanceObject);
                     text.Append("== " + instanceObject.Name + "\n");
-                    foreach (PatternObjectPart part in instanceObject.Object.Parts.Where(p => p.Name == "Rules" || p.Name == "Conditions" || p.Name == "WebForm"))
+                    foreach (PatternObjectPart part in instanceObject.Object.Parts)
                     {
                         var template = (IPatternTemplate)Activator.CreateInstance(typeof(GarmeLin.GarroTix.K2BESPattern).Assembly.GetType(part.Generator));
-                        text.Append("-- " + part.Name + "\n");
-                        try { text.Append(template.Generate(instanceObject, part.Name) + "\n"); }
-                        catch (PatternApplicationException e) { text.Append(e.GetType().Name + ": " + e.Message + "\n"); }
+                        text.Append("-- " + part.Name + "\n" + template.Generate(instanceObject, part.Name) + "\n");
                     }
                 }
                 return text.ToString();
