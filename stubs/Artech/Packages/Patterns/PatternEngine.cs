@@ -88,8 +88,10 @@ namespace Artech.Packages.Patterns
             foreach (InstanceObject instanceObject in GetInstanceObjects(instance))
             {
                 build.BeforeGenerateObject(instance, instanceObject);
-                if (instanceObject.Generate)
-                    instanceObject.GeneratedObject = GenerateObject(instanceObject);
+                // The objects built are those generated (an object whose condition does not hold is not part of the build).
+                if (!instanceObject.Generate)
+                    continue;
+                instanceObject.GeneratedObject = GenerateObject(instanceObject);
                 objects.Objects.Add(instanceObject);
             }
             build.BeforeSaveObjects(instance, objects);
