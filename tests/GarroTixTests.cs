@@ -27,12 +27,15 @@ namespace Tests
             Assert.Contains("&GridMetadataColumn.Name = !\"att:CustomerName\"", workWith);
             Assert.Contains("<Variable Name=\"OrderedBy\" Type=\"NUMERIC\">", workWith);
             Assert.DoesNotContain("Calendar", workWith);
-            string manager = built.Substring(built.IndexOf("== EntityManagerCustomer"));
+            string manager = built.Substring(built.IndexOf("== EntityManagerCustomer"), built.IndexOf("saved: ") - built.IndexOf("== EntityManagerCustomer"));
             Assert.Contains("-- WebForm\n<GxMultiForm", manager);
             Assert.Contains("-- Rules\nparm(in: &Mode, in: &CustomerId, in: &TabCode);", manager);
             Assert.Contains("<Variable Name=\"CustomerId\" Attribute=\"CustomerId\" />", manager);
             Assert.Contains("<Variable Name=\"GE_EntityManagerName\"", manager);
             Assert.Contains("-- Conditions\nCustomerId = &CustomerId;", manager);
+            string saved = built.Substring(built.IndexOf("saved: "));
+            Assert.Contains("WebPanel WWCustomer", saved);
+            Assert.Contains("WebPanel EntityManagerCustomer", saved);
         }
 
         // The instance validator reports what it finds wrong (errors in the output, the instance refused) and does not throw: an
@@ -99,8 +102,7 @@ namespace Tests
                 instance.PatternPart.RootElement = instance.PatternPart.RootElement;
                 instance.Save();
                 var text = new System.Text.StringBuilder();
-                // The build's steps up to the objects' parts (the save that follows is left out: the stand-in's engine hands the
-                // build process's BeforeSaveObjects the objects it did not generate as well).
+                // The build's steps up to the objects' parts, each part as its template writes it.
                 Artech.Packages.Patterns.Custom.IPatternBuildProcess build = pattern0.Implementation.GetBuildProcess();
                 build.BeforeStartBuild(instance);
                 build.AfterImportResources(instance);
@@ -114,6 +116,9 @@ namespace Tests
                         text.Append("-- " + part.Name + "\n" + template.Generate(instanceObject, part.Name) + "\n");
                     }
                 }
+                // Then the engine's whole build, as it runs past validation: the objects generated are saved in the model.
+                PatternEngine.Build(instance);
+                text.Append("saved: " + string.Join(", ", instance.GeneratedObjects.Select(o => o.TypeDescriptor.Name + " " + o.Name)) + "\n");
                 return text.ToString();
             }
         }
