@@ -122,5 +122,36 @@ namespace Tests
                 return text.ToString();
             }
         }
+            // Saving the transaction from the UI after its structure changed: the save subscription Initialize joins runs the
+        // updater (ApplyAfterStructureChange) on the transaction's instance, whose validator's licence check refuses at the
+        // start and says so; a save that left the structure alone leaves the instance alone.
+        [Fact]
+        public void SaveAfterStructureChange_RunsTheUpdater()
+        {
+            string output = StartDomain.Run(null, "", typeof(StructureSave), out _);
+            Assert.Contains("structure unchanged: 0 licence errors", output);
+            Assert.Contains("structure changed: 1 licence errors", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the transaction saved from the UI, first as it is, then with an attribute added to its structure.</summary>
+        public static class StructureSave
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                var trn = (Transaction)instance.Parent;
+                var documents = (Artech.Architecture.UI.Framework.Services.DocumentManagerService)Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager;
+                var output = (Artech.Architecture.Common.Services.OutputService)Artech.Architecture.Common.Services.CommonServices.Output;
+                int LicenceErrors() => output.GetLines(Artech.Architecture.Common.Services.OutputService.DefaultOutputId).Count(l => l.Contains("license string is invalid"));
+                int before = LicenceErrors();
+                documents.SaveDocument(documents.OpenDocument(trn, new Artech.Architecture.UI.Framework.Services.OpenDocumentOptions()));
+                string text = $"structure unchanged: {LicenceErrors() - before} licence errors\n";
+                before = LicenceErrors();
+                trn.Structure.Root.AddItem(new Artech.Genexus.Common.Parts.TransactionAttribute(trn.Structure, Artech.Genexus.Common.Objects.Attribute.Get(trn.Model, "InvoiceDate")));
+                trn.Structure.Dirty = true;
+                documents.SaveDocument(documents.OpenDocument(trn, new Artech.Architecture.UI.Framework.Services.OpenDocumentOptions()));
+                return text + $"structure changed: {LicenceErrors() - before} licence errors\n";
+            }
+        }
     }
 }
