@@ -153,5 +153,27 @@ namespace Tests
                 return text + $"structure changed: {LicenceErrors() - before} licence errors\n";
             }
         }
-    }
+
+        // An instance stored by version 1.9: the adapter's 2.0 step turns a variable's start value into its onStartValue.
+        [Fact]
+        public void InstanceVersionAdapter_UpgradesAnOlderInstance()
+        {
+            string output = StartDomain.Run(null, "", typeof(OlderInstance), out _);
+            Assert.Contains("onStartValue: DSP, value: (none)", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: an instance stored by version 1.9 read through the pattern.</summary>
+        public static class OlderInstance
+        {
+            public static string Run()
+            {
+                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
+                KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
+                var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_GarroTix", Parent = new Transaction(model) { Name = "Customer" } };
+                instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='1.9'><instance><transaction><workWith><variables><variable name='Mode' value='DSP' /></variables></workWith></transaction></instance></Instance>";
+                PatternInstanceElement variable = instance.PatternPart.SelectSingleElement("//variable");
+                return $"onStartValue: {variable.Attributes["onStartValue"]}, value: {variable.Attributes["value"] ?? "(none)"}\n";
+            }
+        }
+}
 }
