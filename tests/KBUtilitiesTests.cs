@@ -159,13 +159,15 @@ namespace Tests
             Assert.Matches($"name=\"SELDAZOGeneralSettings\"(?:(?!</Object>).)*<Name>ResponsiveTheme</Name>\\s*<Value>{style}</Value>", kb.Replace("\n", ""));
         }
 
-        // Converting a work-with transaction to entity services (004's ConvertWWToK2BES): in the start's domain, where the
-        // start has registered the entity services pattern, the sample's Customer with a work-with instance of its own.
+        // Converting a work-with transaction to entity services: 004's command ConvertWWToK2BES, run by the start on the sample
+        // (whose Customer has no work with), then in the start's domain, through the command targets, on Customer given a
+        // work-with instance: the instance of the pattern part's entity services item is saved with the work with's first level.
         [Fact]
-        public void ConvertTransaction_TurnsTheCustomerWorkWithIntoAnEntityServicesInstance_AndDeletesTheWorkWith()
+        public void ConvertWWToK2BES_TurnsTheCustomerWorkWithIntoAnEntityServicesInstance_AndDeletesTheWorkWith()
         {
-            string output = StartDomain.Run(null, "", typeof(WorkWithConversion), out _);
-            Assert.Contains("errors 0, work with left False, applied True", output);
+            string output = StartDomain.Run(null, "", typeof(WorkWithConversion), out _, "command", "ConvertWWToK2BES", "Customer");
+            Assert.Contains("Ran ConvertWWToK2BES", output);
+            Assert.Contains("ran True, work with left False, entity services Customer_GarroTix", output);
             Assert.Contains("<workWith caption=\"Customers\" conditions=\"\" isMain=\"True\"><modes Insert=\"False\" Update=\"True\"", output);
             Assert.Single(Regex.Matches(output, "<attribute attributeReference=").Cast<Match>());
         }
@@ -183,8 +185,7 @@ namespace Tests
 
             public static string Run()
             {
-                KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
-                KBModel model = kb.DesignModel;
+                KBModel model = UIServices.KB.CurrentModel;
                 var trn = model.Objects.GetByName("Customer").OfType<Artech.Genexus.Common.Objects.Transaction>().Single();
                 Guid wwGuid = Jalnora.SELDAZO.Common.Helpers.LanviRaPatternsConstants.PatternsGuids.WorkWithGUID;
                 var ww = new Artech.Packages.Patterns.Objects.PatternInstance(model) { Name = "WorkWithCustomer", Parent = trn };
@@ -197,18 +198,12 @@ namespace Tests
                 foreach (string list in new[] { "orders", "actions", "parameters" })
                     Add(selection, list);
                 ww.Save();
-                var es = new Artech.Packages.Patterns.Objects.PatternInstance(model, Jalnora.SELDAZO.Common.K2BPattern.EntityServices.Guid) { Parent = trn };
-                // The part that lists the patterns applied to the transaction, as the IDE holds it.
-                var part = new Artech.Packages.Patterns.Objects.PatternVirtualPart(trn);
-                trn.Parts.Add(part);
-                var items = part.Items;
-                items.Add(new Artech.Packages.Patterns.Objects.PatternVirtualPartItem { Pattern = ww.Definition });
-                items.Add(new Artech.Packages.Patterns.Objects.PatternVirtualPartItem { Pattern = es.Definition, PatternInstance = es, ApplyPattern = false });
 
-                int errors = WWToESConversion.Helper.ConvertWWTransactionToES.ConvertTransaction(trn).Count;
+                bool ran = Artech.Architecture.UI.Framework.Packages.AbstractPackageUI.Exec(new Artech.Common.Framework.Commands.CommandKey(new Guid("EAC2F8AA-8590-11E2-9EA1-176D6188709B"), "ConvertWWToK2BES"), new Artech.Common.Framework.Commands.CommandData(new object[] { "Customer" }), null);
+                var es = Artech.Packages.Patterns.Objects.PatternInstance.Get(trn, Jalnora.SELDAZO.Common.K2BPattern.EntityServices.Guid);
                 var root = new System.Xml.XmlDocument().CreateElement("root");
                 es.PatternPart.RootElement.ToXml(root);
-                return $"errors {errors}, work with left {Artech.Packages.Patterns.Objects.PatternInstance.Get(trn, wwGuid) != null}, applied {items[1].ApplyPattern}\n{root.OuterXml}";
+                return $"ran {ran}, work with left {Artech.Packages.Patterns.Objects.PatternInstance.Get(trn, wwGuid) != null}, entity services {es.Name}\n{root.OuterXml}";
             }
         }
     }

@@ -36,6 +36,7 @@ namespace Artech.Genexus.Common.Objects
             new EventsPart(this);
             new VariablesPart(this);
             new WebFormPart(this);
+            new Artech.Packages.Patterns.Objects.PatternVirtualPart(this);
         }
 
         public StructurePart Structure => Parts.Get<StructurePart>();

@@ -1,7 +1,9 @@
 // Stand-in for the host IDE SDK: the part of an object that lists the patterns applied to it (the part type 001's
-// Compatibility.GetPatternVirtualPart looks up), one item per pattern.
+// Compatibility.GetPatternVirtualPart looks up), one item per registered pattern: the object's instance of it, applied, or
+// a new one, not applied. Saving the part saves the instances applied, then the object.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Artech.Architecture.Common.Objects;
 
 namespace Artech.Packages.Patterns.Objects
@@ -12,7 +14,22 @@ namespace Artech.Packages.Patterns.Objects
 
         public PatternVirtualPart(KBObject obj) : base(PartType, obj) { }
 
-        public List<PatternVirtualPartItem> Items { get; } = new List<PatternVirtualPartItem>();
+        private List<PatternVirtualPartItem> m_items;
+
+        public List<PatternVirtualPartItem> Items => m_items ?? (m_items = PatternEngine.GetPatternDefinitions().Select(NewItem).ToList());
+
+        private PatternVirtualPartItem NewItem(PatternDefinition pattern)
+        {
+            PatternInstance instance = PatternInstance.Get(KBObject, pattern.Id);
+            return new PatternVirtualPartItem { Pattern = pattern, ApplyPattern = instance != null, PatternInstance = instance ?? new PatternInstance(KBObject.Model, pattern.Id) { Name = KBObject.Name + "_" + pattern.Name, Parent = KBObject } };
+        }
+
+        public override void Save()
+        {
+            foreach (PatternVirtualPartItem item in Items.Where(i => i.ApplyPattern))
+                item.PatternInstance.Save();
+            base.Save();
+        }
     }
 
     public class PatternVirtualPartItem
