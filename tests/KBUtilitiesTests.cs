@@ -75,6 +75,33 @@ namespace Tests
             Assert.Contains($"<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.OrdersNode InternalName=\"Orders\" InternalNameUsedInGenerator=\"\"><Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.SimpleOrderNode InternalName=\"SimpleOrder\" InternalNameUsedInGenerator=\"\" Attribute=\"{date}\" Direction=\"Ascending\" /><Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.SimpleOrderNode InternalName=\"SimpleOrder\" InternalNameUsedInGenerator=\"\" Attribute=\"{id}\" Direction=\"Descending\" /></Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.OrdersNode>", designer);
         }
 
+        static string CustomerEntry(string kbFile) => Regex.Match(File.ReadAllText(kbFile), "name=\"CustomerEntry\"(?:(?!</Object>).)*", RegexOptions.Singleline).Value;
+
+        // The sample's CustomerEntry, designed from a non-responsive form, names in its events the text block that labelled its
+        // attribute there: both tasks point it at the label of the attribute's node, once.
+        [Fact]
+        public void ConverterTasks_PointTheNonResponsiveAttributeLabelAtTheLabelOfTheAttributeNode_Once()
+        {
+            string kbFile = WebPanelDesignerTests.CopyOfSample();
+
+            Assert.Contains("CustomerEntry: the references to attribute labels", RunTask(kbFile, "ConvertWebPanelDesignerComponentsTask", "MigrationUtils"));
+            Assert.Contains("TextBlock_var_CustomerName.Caption = !\"Name\"", CustomerEntry(kbFile));
+            Assert.DoesNotContain("CustomerEntry:", RunTask(kbFile, "TextblocksFromNonRWDConverterTask", "MigrationUtils"));
+        }
+
+        // 004's ExecuteMigrationFromHTMLUtils: in CustomerEntry, a non-responsive panel, the reference to a default-named text
+        // block no node holds is commented; the label reference is left.
+        [Fact]
+        public void MigrationFromHTMLUtils_CommentsTheReferenceToADefaultNamedControlOfTheNonResponsivePanel()
+        {
+            string kbFile = WebPanelDesignerTests.CopyOfSample();
+
+            Assert.Contains("Ran ExecuteMigrationFromHTMLUtils", WebPanelDesignerTests.RunStart(kbFile, "command", "ExecuteMigrationFromHTMLUtils"));
+            string panel = CustomerEntry(kbFile);
+            Assert.Contains("// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//Textblock1.Visible = False", panel.Replace("\r", ""));
+            Assert.Contains("\tTextBlockCustomerName.Caption", panel);
+        }
+
         [Fact]
         public void ContextFindsUXHelperInThePackagesFolder_WhereTheOrionFamilyIsAnOrionInteraction()
         {
@@ -157,6 +184,27 @@ namespace Tests
             string style = theme.Groups[1].Value + ":\\d+";
             Assert.Matches($"name=\"K2BT_MasterPage\"(?:(?!</Object>).)*<Name>Theme</Name>\\s*<Value>{style}</Value>", kb.Replace("\n", ""));
             Assert.Matches($"name=\"SELDAZOGeneralSettings\"(?:(?!</Object>).)*<Name>ResponsiveTheme</Name>\\s*<Value>{style}</Value>", kb.Replace("\n", ""));
+            // The wizard state's layout preview installs the user controls it needs.
+            Assert.Contains("name=\"K2BT_ModalWindow\"", kb);
+        }
+
+        // 019's Integration loads AuditIntegration from the packages folder (as an import of entity services instances
+        // reaches it), whose update of the resources turns the tool on in the model.
+        [Fact]
+        public void IntegrationUpdateAllResources_RunsTheAuditIntegrationOfThePackagesFolder()
+        {
+            Assert.Contains("status Inactive, updated True, status Active", StartDomain.Run(null, "", typeof(IntegrationAfterStart), out _));
+        }
+
+        public static class IntegrationAfterStart
+        {
+            public static string Run()
+            {
+                KBModel model = UIServices.KB.CurrentKB.DesignModel;
+                var status = Jalnora.SELDAZO.Common.PropertyDefinitions.LanviRaInstallationStatusProperty.Instance;
+                string before = $"status {status.GetValue(model)}";
+                return $"{before}, updated {LanviRa.Utils.Integration.UpdateAllResources(model)}, status {status.GetValue(model)}";
+            }
         }
 
         // Converting a work-with transaction to entity services: 004's command ConvertWWToK2BES, run by the start on the sample

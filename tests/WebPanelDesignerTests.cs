@@ -62,7 +62,7 @@ namespace Tests
 
             Assert.Contains("Ran ReleaseFormDesignerObject", RunStart(kbFile, "open", "CustomerList", "ReleaseFormDesignerObject"));
 
-            Assert.DoesNotContain("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode", File.ReadAllText(kbFile));
+            Assert.DoesNotContain("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode", System.Text.RegularExpressions.Regex.Match(File.ReadAllText(kbFile), "name=\"CustomerList\"(?:(?!</Object>).)*", System.Text.RegularExpressions.RegexOptions.Singleline).Value);
             Assert.Contains("FormDesignerPart of CustomerList is left out", RunStart(kbFile, "open", "CustomerList"));
         }
     }

@@ -46,7 +46,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
 			AddCommand(CommandKeys.ApplyThemeChanges, d => { new ApplyDialog().ShowDialog(); return true; });
 			AddCommand(CommandKeys.LoadExportFromFile, d => ImportExport.ImportXPZ((string)d.Parameters[0], Model, ImportExport.DefaultImportOptions));
 			AddCommand(CommandKeys.ExportToolsTranslations, d => KBObjectUtils.ExportToolsTranslations(Model));
-			AddCommand(CommandKeys.ExecuteMigrationFromHTMLUtils, d => MigrationFromHTMLUtils.ExecuteMigrationFromNonResponsiveKB(Model));
+			AddCommand(CommandKeys.ExecuteMigrationFromHTMLUtils, d => !MigrationFromHTMLUtils.ExecuteMigrationFromNonResponsiveKB(Model));
 			AddCommand(CommandKeys.ConvertWWToK2BES, d => d.Parameters.All(n => WWToESConversion.Helper.ConvertWWTransactionToES.ConvertTransaction(Transaction.Get(Model, new QualifiedName(n.ToString()))).Count == 0));
 			// The licence manager is the licence library's own program, where 002's HelperPol points a refused user.
 			AddCommand(CommandKeys.LanviRaLicenceManager, d => File.Exists(LicenceManagerPath) && Process.Start(LicenceManagerPath) != null);
