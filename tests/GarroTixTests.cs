@@ -175,5 +175,57 @@ namespace Tests
                 return $"onStartValue: {variable.Attributes["onStartValue"]}, value: {variable.Attributes["value"] ?? "(none)"}\n";
             }
         }
+
+        // Settings stored by version 10.80 read through the pattern: the settings adapter's steps up to 14.1 upgrade them.
+        [Fact]
+        public void SettingsVersionAdapter_UpgradesOlderSettings()
+        {
+            string output = StartDomain.Run(null, "", typeof(OlderSettings), out _);
+            string upgraded = output.Substring(output.IndexOf("exit code"));
+            Assert.Contains("<Insert />", upgraded);
+            Assert.Contains("<Export Image=\"Export\" showContextHeader=\"true\" />", upgraded);
+            Assert.Contains("<Transaction DefaultEditMode=\"Master Detail\" DefaultInsertTitle=\"Insert %1\" GenerateErrorViewerClassRules=\"true\" GeneratePromptRules=\"false\" GenerateFixedSlotForKey=\"False\" />", upgraded);
+            Assert.Contains("<Objects Use90TransactionPrefixCompatibility=\"True\" />", upgraded);
+            Assert.Contains("<Template /><Transaction", upgraded);
+            Assert.Contains("<WorkWithGrid />", upgraded);
+            Assert.Contains("<WorkWithTwoPaneRulesLayout />", upgraded);
+        }
+
+        /// <summary>Run in the start's domain after the start: settings stored by version 10.80 read through the pattern.</summary>
+        public static class OlderSettings
+        {
+            public static string Run()
+            {
+                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
+                var settings = new PatternSettings(new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel) { Name = "GarroTixSettings" };
+                settings.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='10.80'><Config><Objects /><Template ComponentsUIGeneration='TabbedView' />" +
+                    "<Transaction DefaultEditMode='TwoPane' DefaultInsertTitle='Insert &lt;TrnDescription&gt;' /><Theme><WorkWith /><SubWorkWith /></Theme>" +
+                    "<Grid><WorkWithGrid Page='Ten' /><SubWorkWithGrid /></Grid><StandardActions><Insert Caption='New' /><Export Image='Export' showInSmall='False' /><Report /></StandardActions>" +
+                    "<Layout WorkWithLayout='' SubWorkWithLayout='' /></Config></Instance>";
+                return settings.PatternPart.SerializedContent + "\n";
+            }
+        }
+
+        // The start imports an instance file of the older edition (its plainest form, beside the start's garrotix.config): the
+        // import helper converts it to its own format, the instance adapter upgrades it, and the transaction gets its instance.
+        [Fact]
+        public void ImportInstance_ConvertsAnOlderInstanceFile()
+        {
+            string output = StartDomain.Run(null, "", out string kb, "import-instance", "GarroTix", Path.Combine(StartDomain.HostDir, "Customer.GarroTix"));
+            Assert.Contains("Customer.GarroTix: instance Customer_GarroTix", output);
+            var file = new System.Xml.XmlDocument();
+            file.LoadXml(kb);
+            var instance = new System.Xml.XmlDocument();
+            instance.LoadXml(file.SelectSingleNode("//Object[@name='Customer_GarroTix']/Part").InnerText);
+            var transaction = (System.Xml.XmlElement)instance.SelectSingleNode("Instance/*/transaction");
+            Assert.StartsWith(file.SelectSingleNode("//Object[@name='Customer']/@type").Value + ":", transaction.GetAttribute("transaction"));
+            Assert.Equal("Apply ES Style", transaction.GetAttribute("updateTransaction"));
+            Assert.Equal("EntityManager", transaction.GetAttribute("afterInsert"));
+            Assert.Equal("Return to Caller", transaction.GetAttribute("afterDelete"));
+            // The main level without a view gets an entity manager with the general component; the adapter's 10.94 step codes its components.
+            Assert.Equal("General", ((System.Xml.XmlElement)transaction.SelectSingleNode("entityManager/components/general")).GetAttribute("code"));
+            Assert.Equal("components", ((System.Xml.XmlElement)transaction.SelectSingleNode("entityManager/components")).GetAttribute("code"));
+            Assert.NotNull(file.SelectSingleNode("//Object[@name='K2BConversionDummyObject']"));
+        }
 }
 }

@@ -182,8 +182,8 @@ namespace Artech.Packages.Patterns
         /// <summary>
         /// As the IDE imports an instance file of an older edition of a pattern: the pattern's import helper names the
         /// object the instance applies to and converts the document, whose root element becomes that object's instance
-        /// (a new one when it has none); the helper then completes the instance, the objects it names obsolete are
-        /// deleted and the instance is saved.
+        /// (a new one when it has none), upgraded from the helper's instance version by the pattern's version adapter; the
+        /// helper then completes the instance, the objects it names obsolete are deleted and the instance is saved.
         /// </summary>
         public static PatternInstance Import(PatternDefinition definition, KBModel model, OldInstanceFile file)
         {
@@ -192,11 +192,9 @@ namespace Artech.Packages.Patterns
             KBObject parent = KBObject.Get(model, parentKey.Type, parentKey.Name) ?? throw new PatternApplicationException($"The object '{parentKey.Name}' of the instance file is not in the knowledge base");
             helper.ConvertDocument(file);
             PatternInstance instance = PatternInstance.Get(parent, definition.Id) ?? new PatternInstance(model) { Name = parent.Name + "_" + definition.Name, Parent = parent };
-            instance.PatternPart.Definition = definition;
-            System.Xml.XmlElement root = file.Document.DocumentElement;
-            var element = new PatternInstanceElement(System.Xml.XmlConvert.DecodeName(root.LocalName));
-            instance.PatternPart.RootElement = element;
-            element.FromXml(root, SerializationFormat.Internal);
+            // The converted document is an instance of the helper's format: stored as such, the version adapter upgrades it.
+            System.Version version = (helper as PatternImportHelper)?.InstanceVersion ?? definition.Version;
+            instance.PatternPart.SerializedContent = $"<Instance pattern=\"{definition.Id}\" version=\"{version}\">{file.Document.DocumentElement.OuterXml}</Instance>";
             helper.PostConvertInstance(instance, file);
             foreach (KBObjectNameKey obsolete in helper.GetObsoleteObjects(instance, file))
                 KBObject.Get(model, obsolete.Type, obsolete.Name)?.Delete();
