@@ -227,5 +227,78 @@ namespace Tests
             Assert.Equal("components", ((System.Xml.XmlElement)transaction.SelectSingleNode("entityManager/components")).GetAttribute("code"));
             Assert.NotNull(file.SelectSingleNode("//Object[@name='K2BConversionDummyObject']"));
         }
+
+        // The settings validator the pattern hands out reports each automatic rule template whose name or name expression is
+        // not valid, at the template, and refuses the settings.
+        [Fact]
+        public void SettingsValidator_ReportsBadRuleTemplates()
+        {
+            string output = StartDomain.Run(null, "", typeof(BadSettings), out _);
+            Assert.Contains("valid: False\n", output);
+            Assert.Contains("Automatic rule template name is not valid. It should end with _init, _load, _enter, _width or _refresh. 1rule (Config/Transaction/AutomaticRuleTemplate)", output);
+            Assert.Contains("Automatic rule template regular expression is not valid.", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: settings with a bad rule template validated.</summary>
+        public static class BadSettings
+        {
+            public static string Run()
+            {
+                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
+                var settings = new PatternSettings(new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel) { Name = "GarroTixSettings" };
+                settings.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='{pattern.Version}'><Config><Transaction><AutomaticRuleTemplate name='1rule' nameMatchRegex='(' /></Transaction></Config></Instance>";
+                var output = new Artech.Common.Diagnostics.OutputMessages();
+                string text = "valid: " + pattern.Implementation.GetSettingsValidator().Validate(settings, output) + "\n";
+                foreach (Artech.Common.Diagnostics.BaseMessage message in output)
+                    text += message.Text + " (" + string.Join(", ", ((Artech.Common.Diagnostics.OutputError)message).Positions.OfType<PatternElementPosition>().Select(p => p.Element.InternalPath)) + ")\n";
+                return text;
+            }
+        }
+
+        // Deleting the instance (as the start's delete-instance): the delete process takes the pattern's fixed slots out of the
+        // transaction's rules and events, keeping its own code; the objects the instance generated go with it.
+        [Fact]
+        public void Delete_ClearsTheTransaction()
+        {
+            string output = StartDomain.Run(null, "", typeof(InstanceDelete), out _);
+            Assert.Contains("rules: [error('No name') if CustomerName.IsEmpty();]", output);
+            Assert.Contains("events: [Event Start\nEndEvent]", output);
+            Assert.Contains("left: Customer_GarroTix False, WWCustomer False", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the transaction's instance deleted, its fixed slots and work with there as a build leaves them.</summary>
+        public static class InstanceDelete
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                var trn = (Transaction)instance.Parent;
+                trn.Rules.Source = "//+ K2BES.Rules.Fixed\nparm(in: &Mode);\n//-\nerror('No name') if CustomerName.IsEmpty();";
+                trn.Events.Source = "Event Start\nEndEvent\n//+ K2BES.Events.Fixed\nEvent 'DoCancel'\nEndEvent\n//-";
+                KBObject workWith = KBObject.Create(trn.Model, Artech.Genexus.Common.ObjClass.WebPanel);
+                workWith.Name = "WWCustomer";
+                workWith.Save();
+                PatternEngine.Delete(instance);
+                bool Left(string name) => trn.Model.Objects.GetByName(name).Any();
+                return $"rules: [{trn.Rules.Source.Trim().Replace("\r\n", "\n")}]\nevents: [{trn.Events.Source.Trim().Replace("\r\n", "\n")}]\n" +
+                    $"left: Customer_GarroTix {Left("Customer_GarroTix")}, WWCustomer {Left("WWCustomer")}\n";
+            }
+        }
+
+        // The instance cache gives the model's instances of the pattern, fast loaded (as the menu pattern's scan reads them):
+        // the transaction's instance with its work with.
+        [Fact]
+        public void InstanceCache_GivesTheModelsInstances()
+        {
+            string output = StartDomain.Run(null, "", typeof(CachedInstances), out _);
+            Assert.Contains("cached: Customer WWCustomer\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the instances the cache gives once the transaction's is saved.</summary>
+        public static class CachedInstances
+        {
+            public static string Run() => "cached: " + string.Join(" | ", GarmeLin.GarroTix.GarroTixCache.AllInstances(Generated(out _).Model)
+                .SelectMany(i => i.Transactions).Select(t => t.TransactionName + " " + string.Join(",", t.WorkWiths.Select(w => w.Name)))) + "\n";
+        }
 }
 }
