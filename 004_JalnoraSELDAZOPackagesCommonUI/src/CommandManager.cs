@@ -2,7 +2,7 @@
 // held one. It joins each key of CommandKeys to the code of the parts that does its work, run on the model open in
 // the IDE; a command that names objects gets their names as its parameters. The keys whose work exists in no file
 // (the links, the folder, security, the transaction's default, forcing, initializing event types, converting old
-// attribute nodes, the two reference searches, the mobile design system wizard) are not added: the README names them.
+// attribute nodes, the two reference searches) are not added: the README names them.
 // The design system wizard (ChangeInteraction) joins when the wizard's pages build.
 using System;
 using System.Diagnostics;
@@ -50,6 +50,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
 			AddCommand(CommandKeys.ConvertWWToK2BES, d => d.Parameters.All(n => WWToESConversion.Helper.ConvertWWTransactionToES.ConvertTransaction(Transaction.Get(Model, new QualifiedName(n.ToString()))).Count == 0));
 			// The licence manager is the licence library's own program, where 002's HelperPol points a refused user.
 			AddCommand(CommandKeys.LanviRaLicenceManager, d => File.Exists(LicenceManagerPath) && Process.Start(LicenceManagerPath) != null);
+			// The mobile design system wizard: its container in a plain dialog (held as its Tag); finishing it queues its changes.
+			AddCommand(CommandKeys.MobileDSC, d => { using (var form = new System.Windows.Forms.Form { Text = "Mobile Design System", ClientSize = new System.Drawing.Size(1128, 552) })
+				{ form.Tag = new MobileDesignSystemConfiguration.Container(new LanviRa.Utils.UI.Controls.WebBrowser(form)); return form.ShowDialog() == System.Windows.Forms.DialogResult.OK; } });
 		}
 
 		private static string LicenceManagerPath => Path.GetFullPath(PathHelper.PackagesPath + @"\LanviRa\GxLMgr.exe");

@@ -57,6 +57,9 @@ namespace Host
             if (args.Length > 1)
             {
                 RunCommand(kb, args[1], args.Skip(2).ToArray());
+                // The IDE keeps running while the tools' background work goes on (LanviRa.Utils.Threading, e.g. the changes a
+                // wizard applies when it closes): it ends, its completion handled on this thread, before the file is written.
+                while (LanviRa.Utils.Threading.IsWorking) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(10); }
                 KnowledgeBaseFile.Save(kb, args[0]);
                 Console.WriteLine($"Wrote {args[0]}");
             }

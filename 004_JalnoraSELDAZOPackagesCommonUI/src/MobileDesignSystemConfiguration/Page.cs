@@ -7,6 +7,13 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {
     public abstract class Page : LanviRa.Utils.UI.HtmlWizard.Page
     {
+        // Written for a gap: every page of the mobile wizard hands its base the container and its script methods; no
+        // file held this constructor. The page belongs to the container from the start, so it reaches its Result.
+        protected Page(Container container, IJavascriptMethods javascriptMethods) : base(javascriptMethods)
+        {
+            Container = container;
+        }
+
         /// <summary>
         /// Null when the wizard container is not this Container type.
         /// </summary>

@@ -17,7 +17,8 @@ namespace Artech.Packages.Patterns
 {
     public static class PatternEngine
     {
-        private static readonly List<PatternDefinition> s_definitions = new List<PatternDefinition>();
+        // The IDE's own Work With Devices pattern (its settings hold the platforms: WorkWithDevices.WorkWithDevicesSettings) is always there.
+        private static readonly List<PatternDefinition> s_definitions = new List<PatternDefinition> { new PatternDefinition(new Guid("15CF49B5-FC38-4899-91B5-395D02D79889"), "WorkWithDevices") };
 
         public static void Register(PatternDefinition definition)
         {

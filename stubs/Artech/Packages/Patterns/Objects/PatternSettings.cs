@@ -30,6 +30,9 @@ namespace Artech.Packages.Patterns.Objects
         {
             PatternSettings settings = model?.Objects.OfType<PatternSettings>().FirstOrDefault(s => s.PatternId == patternId);
             PatternDefinition definition = PatternEngine.GetPatternDefinition(patternId);
+            // The knowledge base file names no pattern: the settings read from it are the pattern's by the name they are made with.
+            if (settings == null && definition != null)
+                settings = model?.Objects.OfType<PatternSettings>().FirstOrDefault(s => s.PatternId == Guid.Empty && s.Name == definition.Name + "Settings");
             if (settings != null || model == null || definition?.SettingsStructure == null)
                 return settings;
             settings = new PatternSettings(model) { Name = definition.Name + "Settings", PatternId = patternId };
