@@ -29,7 +29,9 @@ namespace Tests
                 content.LoadUrl(url);
             }
 
-            public static void Answer(Form dialog)
+            public static void Answer(Form dialog) => Drive(dialog, false);
+
+            public static void Drive(Form dialog, bool backToColors)
             {
                 var wizard = (Container)dialog.Tag;
                 PageLoads(wizard);
@@ -39,6 +41,13 @@ namespace Tests
                 Js(wizard.Pages[1], "ColorItemChanged", "Primary", "#CC3300");
                 Js(wizard, "NavigationButtonClick", "next");
                 PageLoads(wizard);
+                if (backToColors)
+                {
+                    Js(wizard, "NavigationButtonClick", "back");
+                    PageLoads(wizard);
+                    Js(wizard, "NavigationButtonClick", "next");
+                    PageLoads(wizard);
+                }
                 Js(wizard.Pages[2], "SelectMenu", "MobileMenu");
                 Js(wizard, "NavigationButtonClick", "next");
                 PageLoads(wizard);
@@ -59,6 +68,22 @@ namespace Tests
             Assert.True(kb.Contains("MainObjectName=\"MobileMain\"") && kb.Contains("&lt;Value&gt;#CC3300&lt;/Value&gt;"), output + kb);
             Assert.Contains("name=\"MobileMain\" fullyQualifiedName=\"MobileMain\" description=\"Mobile main\"", kb);
             Assert.Contains("NavigationStyle=\"Slide\" Theme=\"MobileAndroid\"", kb);
+        }
+
+        // As MainProgramMobileMain, going back to the colors page from the menu page before going on.
+        public static class BackToColors
+        {
+            public static void Answer(Form dialog) => MainProgramMobileMain.Drive(dialog, true);
+        }
+
+        // The colors edited by hand stay when their page is shown again (it showed the scheme's colors again, and those
+        // were applied).
+        [Fact]
+        public void MobileDSC_ColorsPageShownAgain_KeepsTheEditedColors()
+        {
+            string output = StartDomain.Run(typeof(BackToColors), "", out string kb, "command", "MobileDSC");
+
+            Assert.True(kb.Contains("&lt;Value&gt;#CC3300&lt;/Value&gt;"), output);
         }
     }
 }

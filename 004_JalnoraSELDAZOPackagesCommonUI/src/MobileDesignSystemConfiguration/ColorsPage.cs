@@ -112,6 +112,10 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 				if (colorScheme == null)
 					return;
 
+				ColorsPage.Result.ColorSchemeName = colorSchemeName;
+				// Must run before the payload is built, because the values sent to the page are
+				// read back from SelectedColors.
+				ColorsPage.Result.SetColorsFromScheme();
 				SetColorScheme(colorSchemeName);
 			}
 
@@ -119,10 +123,6 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 			public void SetColorScheme(string colorSchemeName)
 			{
 				ColorsPage.Result.ColorSchemeName = colorSchemeName;
-				// Must run before the payload is built, because the values sent to the page are
-				// read back from SelectedColors.
-				ColorsPage.Result.SetColorsFromScheme();
-
 
 				var data = new ColorScheme()
 				{
