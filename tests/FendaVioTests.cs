@@ -122,6 +122,41 @@ namespace Tests
             }
         }
 
+        // The scan, run on the menu as the editor runs it, adds the work with that the transaction's entity services include in
+        // menus (009's instance cache gives them) and drops an entry it added before that is no longer included.
+        [Fact]
+        public void ScanMenu_AddsTheIncludedWorkWith()
+        {
+            string output = StartDomain.Run(null, "", typeof(MenuScan), out _);
+            Assert.Contains("Removing from LOV WP: 'CustomerSelection' and related ES: \n", output);
+            Assert.Contains("Adding WP: 'WWCustomer', within menus: 'MainMenu', panel title: 'Work with customers' and printblock: ''\n", output);
+            // The sample's designed CustomerEntry is flagged for menus too.
+            Assert.Contains("WP removed from LOV: '1' (MainMenu)\nES added to KB: '1'\nSubmenu: 'MainMenu' PELRETEC added: '1'\n", output);
+            Assert.Contains("menu: CustomerList WWCustomer CustomerEntry\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the scan of a menu in the model of the transaction's entity services.</summary>
+        public static class MenuScan
+        {
+            public static string Run()
+            {
+                PatternInstance entityServices = GarroTixTests.Generated(out _);
+                entityServices.PatternPart.SelectSingleElement("//workWith").Attributes.SetPropertyValue("includeInMenu", true);
+                entityServices.Save();
+                KBModel model = entityServices.Model;
+                KBObject workWith = KBObject.Create(model, Artech.Genexus.Common.ObjClass.WebPanel);
+                workWith.Name = "WWCustomer";
+                workWith.Description = "Work with customers";
+                workWith.Module = model.RootModule; // the stand-in puts a new object in no module; the IDE, in the root module
+                workWith.Save();
+                PatternInstance menu = Menu(model, Web(model, "CustomerSelection", "generatedByScanMenu='True'"));
+                menu.Module = model.RootModule;
+                Pattern().Implementation.GetInstanceEditorHelper().GetCommands(menu.PatternPart.SelectSingleElement("instance/menu")).First().Exec(new CommandData());
+                return string.Join("\n", ((OutputService)CommonServices.Output).GetLines(OutputService.DefaultOutputId)) + "\nmenu: " +
+                    string.Join(" ", FendaVioInstance.Load(menu).Menu.WebObjects.Select(w => w.GxobjectName)) + "\n";
+            }
+        }
+
         static bool Validate(PatternInstance instance, OutputMessages output) => Pattern().Implementation.GetInstanceValidator().Validate(instance, output);
 
         [Fact]

@@ -86,9 +86,9 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
             instance.SaveTo(this.BaseElement.Instance as PatternInstance);
 
-            CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.FendaVioScanMenuWPRemoved, _currentObjectRemoved));
+            CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.FendaVioScanMenuWPRemoved, _currentObjectRemoved, LevelName(currentNode)));
             CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.FendaVioScanMenuESAdded, esObjects));
-            CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.FendaVioScanMenuPELRETECAdded, pelretecObjects));
+            CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.FendaVioScanMenuPELRETECAdded, LevelName(currentNode), pelretecObjects));
             CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.FendaVioScanMenuSubmenuAdded, _currentSubMenuAdded));
 
             CommonServices.Output.EndSection(LanviRa.Resources.Messages.FendaVioScanMenuSection, true);
@@ -194,7 +194,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                 if (!webObject.IncludeInMenu())
                 {
                     MenuLevel parent = webObject.Parent as MenuLevel;
-                    CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.FendaVioScanMenuRemovingWP, webObject.GxobjectName));
+                    CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.FendaVioScanMenuRemovingWP, webObject.GxobjectName, (webObject.Gxobject?.Parent as PatternInstance)?.Name));
                     _currentObjectRemoved++;
                     parent.RemoveWebObject(webObject);
                 }
@@ -224,10 +224,14 @@ namespace SELDAZO.Patterns.FendaVio.Editor
             }
         }
 
-        private void AddWebPanelMessage(WebPanel webPanel)
+        // A web panel has no printblock: that value is left empty.
+        private void AddWebPanelMessage(WebPanel webPanel, MenuLevel level)
         {
-            CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.FendaVioScanMenuAddingWP, webPanel.Name));
+            CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.FendaVioScanMenuAddingWP, webPanel.Name, LevelName(level), webPanel.Description, string.Empty));
         }
+
+        // A submenu by its code; the menu itself by its instance's name.
+        private string LevelName(MenuLevel level) => (level as SubMenuElement)?.Code ?? this.BaseElement.Instance.Name;
 
         /// <summary>
         /// Root-module panels go straight into the scanned level. Other panels descend one submenu
@@ -237,7 +241,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
         {
             if (webPanel.Module.IsRoot)
             {
-                AddWebPanelMessage(webPanel);
+                AddWebPanelMessage(webPanel, level);
                 level.AddWebObjectByScan(webPanel);
                 _currentObjectAdded++;
             }
@@ -279,7 +283,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
                 if (subMenu != null)
                 {
-                    AddWebPanelMessage(webPanel);
+                    AddWebPanelMessage(webPanel, subMenu);
                     subMenu.AddWebObjectByScan(webPanel);
                     _currentObjectAdded++;
                 }
