@@ -1,10 +1,15 @@
 // Part 004 (the common UI package): its commands, run by name as the start runs them, through the package the start
 // creates.
 using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Packages;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Framework.Commands;
+using Artech.Packages.Patterns;
+using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Xunit;
@@ -31,6 +36,110 @@ namespace Tests
         {
             Assert.Contains("LanviRaLicenceManager was not run", StartDomain.Run(null, "", out _, "command", "LanviRaLicenceManager"));
             Assert.Contains("ReapplyLanviRa was not run", StartDomain.Run(null, "", out _, "command", "ReapplyLanviRa"));
+        }
+
+        // The theme commands: the find dialog (the sample's theme, its one version against itself) hands the themes and the
+        // file typed in to its thread, which writes the comparison; the apply dialog hands the theme and that file to its
+        // thread, which applies it to the theme.
+        [Fact]
+        public void ThemeChanges_FindWritesTheComparisonAndApplyReadsIt()
+        {
+            File.Delete(ThemeAnswers.ChangesFile);
+            string found = StartDomain.Run(typeof(ThemeAnswers), "", typeof(ThemeWork), out _, "command", "AnalyzeThemeChanges");
+            Assert.Contains("Ran AnalyzeThemeChanges", found);
+            Assert.Contains("theme=\"SampleTheme\" version=\"1\" oldTheme=\"SampleTheme\" oldVersion=\"1\"", File.ReadAllText(ThemeAnswers.ChangesFile));
+            string applied = StartDomain.Run(typeof(ThemeAnswers), "", typeof(ThemeWork), out _, "command", "ApplyThemeChanges");
+            Assert.Contains($"Apply changes from '{ThemeAnswers.ChangesFile}' to theme 'SampleTheme' version 1.", applied);
+        }
+
+        public static class ThemeAnswers
+        {
+            public static readonly string ChangesFile = Path.Combine(Path.GetTempPath(), "CommonUITests_ThemeChanges.xml");
+
+            public static void Answer(Form dialog)
+            {
+                foreach (TextBox path in dialog.Controls.OfType<TextBox>())
+                    path.Text = ChangesFile;
+                dialog.Controls.OfType<Button>().First(b => b.Text == "Confirm").PerformClick();
+            }
+        }
+
+        /// <summary>Run in the start's domain after the start: waits for the command's thread, then the output's lines.</summary>
+        public static class ThemeWork
+        {
+            public static string Run()
+            {
+                // The thread's completion comes back through the UI thread's messages.
+                for (int i = 0; i < 1000 && LanviRa.Utils.Threading.IsWorking; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+                return string.Join("\n", ((Artech.Architecture.Common.Services.OutputService)Artech.Architecture.Common.Services.CommonServices.Output).GetLines(LanviRa.Utils.SELDAZOOutput.DefaultWindow));
+            }
+        }
+
+        // Saving through the start's save (the document manager) an object the entity services pattern generated, after its
+        // events were changed by hand, asks first: No cancels the save, Yes saves. ForceLanviRa then applies the instance again.
+        [Fact]
+        public void SaveOfAGeneratedObjectChangedByHand_AsksFirst()
+        {
+            string output = StartDomain.Run(typeof(NoThenYes), "", typeof(HandChangedSave), out _).Replace("\r\n", "\n");
+            Assert.Contains("Answered No\nSave of WWCustomer cancelled\nAnswered Yes\nSaved WWCustomer\n", output);
+            Assert.Contains("forced: True, Pattern instance will be updated. Previous instance will be removed<br />Instance code: Customer_GarroTix", output);
+        }
+
+        public static class NoThenYes
+        {
+            static int asked;
+
+            public static void Answer(Form dialog)
+            {
+                string answer = asked++ == 0 ? "No" : "Yes";
+                Console.WriteLine("Answered " + answer);
+                dialog.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == answer).PerformClick();
+            }
+        }
+
+        /// <summary>Run in the start's domain after the start: the sample's transaction's instance built, its work with's events changed and saved twice.</summary>
+        public static class HandChangedSave
+        {
+            public static string Run()
+            {
+                PatternInstance instance = GarroTixTests.Generated(out _);
+                // As the entity services build test sets it up: the design system of the model's family, the layouts of the web panels.
+                KBObject designSystem = KBObject.Create(instance.Model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DesignSystem").Id);
+                designSystem.Name = "SELDAZOFlat";
+                designSystem.Save();
+                foreach (string element in new[] { "workWith", "entityManager", "general" })
+                    foreach (string layout in new[] { "ResponsiveLayoutObjectReference", "ComponentDefinedResponsiveLayoutObjectReference" })
+                        instance.PatternPart.SelectSingleElement("//" + element).Attributes.SetPropertyValue(layout, new KBObjectReference(instance.Model.Objects.GetByName("WebPanelDesignerLayoutFlat").First()));
+                PatternEngine.Build(instance);
+                ((Artech.Genexus.Common.Objects.WebPanel)instance.Model.Objects.GetByName("WWCustomer").First()).Events.Source += "\n// changed by hand";
+                Host.Program.RunCommand(instance.Model.KB, "save", new[] { "WWCustomer" });
+                Host.Program.RunCommand(instance.Model.KB, "save", new[] { "WWCustomer" });
+                UIServices.KB.CurrentKB = instance.Model.KB;
+                bool forced = AbstractPackageUI.Exec(new CommandKey(new Guid("EAC2F8AA-8590-11E2-9EA1-176D6188709B"), "ForceLanviRa"), new CommandData(), null);
+                return $"forced: {forced}, " + ((Artech.Architecture.Common.Services.OutputService)Artech.Architecture.Common.Services.CommonServices.Output).GetLines(Artech.Architecture.Common.Services.OutputService.DefaultOutputId).Last(l => l.Contains("Instance code"));
+            }
+        }
+
+        // InitializeEventTypes builds and runs the event type initialization procedure that GenerateEventTypeInitializationProcedure
+        // wrote.
+        [Fact]
+        public void InitializeEventTypes_BuildsAndRunsTheProcedure()
+        {
+            Assert.Contains("builds: Build LanviRa.InitializeEventTypes", StartDomain.Run(null, "", typeof(EventTypes), out _, "command", "GenerateEventTypeInitializationProcedure"));
+        }
+
+        public static class EventTypes
+        {
+            public static string Run()
+            {
+                AbstractPackageUI.Exec(new CommandKey(new Guid("EAC2F8AA-8590-11E2-9EA1-176D6188709B"), "InitializeEventTypes"), new CommandData(), null);
+                KBModel model = UIServices.KB.CurrentModel;
+                return "builds: " + string.Join(", ", ((Artech.Genexus.Common.Services.BuildService)Artech.Genexus.Common.Services.GenexusUIServices.Build).Requests.Select(r => r.Replace(model.Objects.GetByName("InitializeEventTypes").First().Key.ToString(), "LanviRa.InitializeEventTypes")));
+            }
         }
 
         /// <summary>Run in the start's domain after the start: the tool's status, then StopLanviRa through the command targets.</summary>

@@ -71,7 +71,7 @@ namespace Tests
         }
 
         /// <summary>In the start's domain: the sample opened afresh and the instance generated on its transaction.</summary>
-        static PatternInstance Generated(out PatternDefinition pattern)
+        internal static PatternInstance Generated(out PatternDefinition pattern)
         {
             KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
             var trn = kb.DesignModel.Objects.GetByName("Customer").OfType<Transaction>().Single();

@@ -1,13 +1,14 @@
 // Written for a gap: LanviRaCommonUIPackage.Initialize adds a CommandManager as its command target, and no file
 // held one. It joins each key of CommandKeys to the code of the parts that does its work, run on the model open in
 // the IDE; a command that names objects gets their names as its parameters. The keys whose work exists in no file
-// (the links, the folder, security, the transaction's default, forcing, initializing event types, converting old
+// (the links, the folder, security, the transaction's default, converting old
 // attribute nodes, the two reference searches, the mobile design system wizard) are not added: the README names them.
 // The design system wizard (ChangeInteraction) joins when the wizard's pages build.
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Framework.Commands;
@@ -42,8 +43,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
 			AddCommand(CommandKeys.GenerateIntentBasedNavigationObjects, d => { IntentBasedNavigationModuleHelper.UpdateGeneratedProcedures(Model); return true; });
 			AddCommand(CommandKeys.GenerateEventTypeInitializationProcedure, d => CollaborationModuleHelper.UpdateEventTypeInitializationProcedure(Model));
 			AddCommand(CommandKeys.ConvertWebForm2WPDesigner, d => new ConvertToWebPanelDesigner { ObjectsList = string.Join(",", d.Parameters) }.Execute(Model));
-			AddCommand(CommandKeys.AnalyzeThemeChanges, d => { new FindDialog().ShowDialog(); return true; });
-			AddCommand(CommandKeys.ApplyThemeChanges, d => { new ApplyDialog().ShowDialog(); return true; });
+			// The theme dialogs hand what the user chose to their threads (a cancelled dialog does nothing).
+			AddCommand(CommandKeys.AnalyzeThemeChanges, d => { var find = new FindDialog(); return find.ShowDialog() != DialogResult.OK || new FindAndSaveThread().Enqueue(find.NewTheme, find.OldTheme, find.OutputFilePath); });
+			AddCommand(CommandKeys.ApplyThemeChanges, d => { var apply = new ApplyDialog(); return apply.ShowDialog() != DialogResult.OK || new ApplyThread().Enqueue(apply.Theme, apply.ChangesFilePath); });
+			AddCommand(CommandKeys.LanviRaForce, d => LanviRaUpdateInstancesService.ApplyLanviRaInstances(Model, true));
+			// The event type initialization procedure (written by GenerateEventTypeInitializationProcedure) is built and run.
+			AddCommand(CommandKeys.InitializeEventTypes, d => Context.BuildAndRun(Model, KBObjectUtils.Get<Procedure>(Model, CommonObjects.InitializeEventTypes).Key));
 			AddCommand(CommandKeys.LoadExportFromFile, d => ImportExport.ImportXPZ((string)d.Parameters[0], Model, ImportExport.DefaultImportOptions));
 			AddCommand(CommandKeys.ExportToolsTranslations, d => KBObjectUtils.ExportToolsTranslations(Model));
 			AddCommand(CommandKeys.ExecuteMigrationFromHTMLUtils, d => MigrationFromHTMLUtils.ExecuteMigrationFromNonResponsiveKB(Model));

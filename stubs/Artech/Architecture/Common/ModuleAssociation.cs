@@ -5,10 +5,11 @@ using System.Linq;
 
 namespace Artech.Architecture.Common
 {
+    /// <summary>The default (an object of the type sits in a module) comes first, as KBObjectUtils.New reads it.</summary>
     public enum ModuleAssociation
     {
-        None = 0,
-        Module = 1,
+        Module = 0,
+        None = 1,
         Optional = 2,
         External = 3,
         SpecifyAtRunTime = 4,

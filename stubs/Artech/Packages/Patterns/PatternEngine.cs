@@ -141,7 +141,8 @@ namespace Artech.Packages.Patterns
                 KBObjectDescriptor descriptor = KBObjectDescriptor.Get(instanceObject.Object.Type) ?? throw new PatternApplicationException($"Unknown object type '{instanceObject.Object.Type}'");
                 obj = descriptor.CreateInstance(instanceObject.Instance.Model);
                 obj.Name = instanceObject.Name;
-                obj.Module = instanceObject.Instance.Module;
+                // A generated object sits under its instance (and so in the instance's module).
+                obj.Parent = instanceObject.Instance;
             }
             foreach (PatternObjectPart partDefinition in instanceObject.Object.Parts.Where(p => p.Generator != null || File.Exists(p.Template)))
             {
@@ -156,6 +157,8 @@ namespace Artech.Packages.Patterns
                     Artech.Genexus.Common.VariableTransformation.Deserialize<object>(content, variables);
                 else
                     part.SerializedContent = content;
+                // The part holds what the pattern generates for it: its default, which the pattern can calculate again.
+                part.IsDefault = part.Default.CanCalculate = true;
             }
             return obj;
         }

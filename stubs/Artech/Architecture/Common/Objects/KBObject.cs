@@ -11,7 +11,9 @@ namespace Artech.Architecture.Common.Objects
 {
     public abstract class KBObject : Entity, IKBObject
     {
-        private readonly KBObjectParts m_parts = new KBObjectParts();
+        private KBObjectParts m_parts = new KBObjectParts();
+        /// <summary>The object as it was last saved: the revision stored under its VersionId.</summary>
+        private KBObject m_stored;
 
         private readonly HashSet<string> m_dirtyProperties = new HashSet<string>();
         private string m_name;
@@ -59,8 +61,8 @@ namespace Artech.Architecture.Common.Objects
         /// <summary>The stand-in always loads objects whole, never as a header only.</summary>
         public bool IsHeaderOnly() => false;
 
-        /// <summary>This object as held in each version of the knowledge base.</summary>
-        public IEnumerable<KBObject> GetVersions() => KB?.Versions.Select(v => v.Model?.Objects.Get(Key)).Where(o => o != null).ToList() ?? new List<KBObject>();
+        /// <summary>This object as stored in each version of the knowledge base (as it was last saved there).</summary>
+        public IEnumerable<KBObject> GetVersions() => KB?.Versions.Select(v => v.Model?.Objects.Get(Key)).Where(o => o != null).Select(o => o.m_stored ?? o).ToList() ?? new List<KBObject>();
         public override string Description { get; set; }
         public Guid Guid { get; set; }
         public Guid EntityGuid => Guid;
@@ -185,6 +187,12 @@ namespace Artech.Architecture.Common.Objects
                 part.DirtyProperties.Clear();
                 part.OnAfterSave();
             }
+            // The stored revision: a copy of the object and its parts as saved (their content and whether each is its default).
+            m_stored = null;
+            m_stored = (KBObject)MemberwiseClone();
+            m_stored.m_parts = new KBObjectParts();
+            foreach (KBObjectPart part in Parts)
+                m_stored.m_parts.Add(part.StoredCopy());
         }
 
         public void EnsureSave() => Save();

@@ -38,6 +38,9 @@ namespace Artech.Architecture.Common.Objects
         /// <summary>Whether the part holds its default (generated) content.</summary>
         public bool IsDefault { get; set; }
         public KBObjectPartDefault Default { get; }
+
+        /// <summary>A copy of the part as it stands (for the stored revision of its object).</summary>
+        internal KBObjectPart StoredCopy() => (KBObjectPart)MemberwiseClone();
         public KBObjectPartDescriptor TypeDescriptor => new KBObjectPartDescriptor(Type, Name);
 
         /// <summary>Checks the part before it is saved; the base part has nothing to check.</summary>

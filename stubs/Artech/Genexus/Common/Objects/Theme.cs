@@ -38,6 +38,13 @@ namespace Artech.Genexus.Common.Objects
         public ThemeStylesPart ThemeStyles => Parts.Get<ThemeStylesPart>();
         public ThemeFontsPart ThemeFonts => Parts.Get<ThemeFontsPart>();
 
+        /// <summary>A theme's color palette is a reference property.</summary>
+        protected override void ExtendObjectPropertyDefinition(PropertiesDefinition props)
+        {
+            if (props.Get("ColorPalette") == null)
+                props.Add(new PropDefinition("ColorPalette", typeof(KBObjectReference), "Appearance", "Color palette"));
+        }
+
         /// <summary>The color palette named by the ColorPalette property.</summary>
         public ColorPalette ColorPalette
         {

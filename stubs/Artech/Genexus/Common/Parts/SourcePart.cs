@@ -16,7 +16,10 @@ namespace Artech.Genexus.Common.Parts
     {
         protected SourcePart(KBObject obj) : base(obj) { }
 
-        public string Source { get; set; } = string.Empty;
+        private string m_source = string.Empty;
+
+        /// <summary>The source; once set (by hand: the pattern's generation marks its own content default again), the part is no longer its default.</summary>
+        public string Source { get => m_source; set { m_source = value; IsDefault = false; } }
 
         public override string SerializedContent { get => Source; set => Source = value ?? string.Empty; }
 
