@@ -142,6 +142,63 @@ namespace Tests
             }
         }
 
+        // The package's preferences node holds the general settings node, which saves the settings changed in it.
+        [Fact]
+        public void PreferencesGeneralSettingsNode_SavesTheSettings()
+        {
+            Assert.Contains("LanviRa - Preview > General: saved SELDAZOOrion", StartDomain.Run(null, "", typeof(PreferencesSave), out _));
+        }
+
+        public static class PreferencesSave
+        {
+            public static string Run()
+            {
+                KBModel model = UIServices.KB.CurrentModel;
+                LanviRa.Utils.Context.ForceChangeCurrentModel(model);
+                var root = (Artech.Architecture.UI.Framework.ModelExplorer.Nodes.VirtualNode)((AbstractPackageUI)Artech.Architecture.Common.Packages.AbstractPackage.Packages.First(p => p.Name == "LanviRaCommonUI")).GetPreferencesNodes().Single();
+                var general = (Artech.Architecture.UI.Framework.ModelExplorer.Nodes.VirtualNode)root.Nodes.First();
+                ((Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings)general.Data).DesignSystemFamily = LanviRa.Utils.PropertiesDefinition.DesignSystemFamily.SELDAZOOrion;
+                general.DataToSave.Save();
+                // Read back from the model, as the settings are read afresh.
+                Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.ResetCache(model);
+                return $"{root.Text} > {general.Text}: saved {Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(model).DesignSystemFamily}";
+            }
+        }
+
+        // The instance generator wizard the package registers, run by the entity services editor's command on the work with
+        // of the sample's transaction's instance: the option chosen (the only one its options file offers) sets the edit mode.
+        [Fact]
+        public void InstanceGeneratorWizard_AppliesTheChosenOption()
+        {
+            Assert.Contains("edit mode: Standard, then PopUp", StartDomain.Run(typeof(FirstOption), "", typeof(WorkWithWizard), out _));
+        }
+
+        public static class FirstOption
+        {
+            static void Js(LanviRa.Utils.UI.Controls.WebPage page, string method, object argument) => page.JavascriptMethodsClass.GetType().GetMethod(method).Invoke(page.JavascriptMethodsClass, new[] { argument });
+
+            public static void Answer(Form dialog)
+            {
+                var wizard = (LanviRa.Utils.UI.HtmlWizard.Container)dialog.GetType().GetField("wizardContainer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
+                Js(wizard.Pages[0], "ClickPredefinedOption", 1);
+                Js(wizard, "NavigationButtonClick", "finish");
+            }
+        }
+
+        public static class WorkWithWizard
+        {
+            public static string Run()
+            {
+                PatternInstance instance = GarroTixTests.Generated(out _);
+                // The pages take their accent color from the theme the general settings name: the sample's.
+                Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(instance.Model).SetPropertyValue(LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name, new KBObjectReference(instance.Model.Objects.GetByName("SampleTheme").First()));
+                PatternInstanceElement workWith = instance.PatternPart.SelectSingleElement("//workWith");
+                string before = workWith.Attributes.GetPropertyValueString("EditMode");
+                new GarmeLin.GarroTix.Editor.CommandRunInstanceGeneratorWizard(workWith).Exec(new CommandData());
+                return $"edit mode: {before}, then {workWith.Attributes.GetPropertyValueString("EditMode")}";
+            }
+        }
+
         /// <summary>Run in the start's domain after the start: the tool's status, then StopLanviRa through the command targets.</summary>
         public static class StopAfterStart
         {

@@ -1,4 +1,4 @@
-// Stand-in for the host IDE SDK: an object's versions (GetVersions: the object in each version of the knowledge base),
+// Stand-in for the host IDE SDK: an object's versions (GetVersions: the object as last saved in each version of the knowledge base),
 // newest first.
 using System.Collections.Generic;
 using System.Linq;
