@@ -3,7 +3,7 @@
 // the IDE; a command that names objects gets their names as its parameters. The keys whose work exists in no file
 // (the links, the folder, security, the transaction's default, forcing, initializing event types, converting old
 // attribute nodes, the two reference searches, the mobile design system wizard) are not added: the README names them.
-// The design system wizard (ChangeInteraction) joins when the wizard's pages build.
+// The design system wizard (ChangeInteraction) opens as a dialog; once it is closed its preview's temporary domains go.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -48,6 +48,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
 			AddCommand(CommandKeys.ExportToolsTranslations, d => KBObjectUtils.ExportToolsTranslations(Model));
 			AddCommand(CommandKeys.ExecuteMigrationFromHTMLUtils, d => MigrationFromHTMLUtils.ExecuteMigrationFromNonResponsiveKB(Model));
 			AddCommand(CommandKeys.ConvertWWToK2BES, d => d.Parameters.All(n => WWToESConversion.Helper.ConvertWWTransactionToES.ConvertTransaction(Transaction.Get(Model, new QualifiedName(n.ToString()))).Count == 0));
+			AddCommand(CommandKeys.DesignSystemConfiguration, d => { using (var wizard = new DscHtmlWizard.WizardForm()) { wizard.ShowDialog(); wizard.DropTmpDomains(); } return true; });
 			// The licence manager is the licence library's own program, where 002's HelperPol points a refused user.
 			AddCommand(CommandKeys.LanviRaLicenceManager, d => File.Exists(LicenceManagerPath) && Process.Start(LicenceManagerPath) != null);
 		}

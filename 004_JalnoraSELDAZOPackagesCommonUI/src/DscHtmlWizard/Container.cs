@@ -88,7 +88,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
             K2B.Entities.SELDAZOGeneralSettings.InstanceCache.ResetCache();
             // The web panel designer settings are cleared as well, because the wizard may have
             // changed them while it was open.
-            WebPanelDesignerSettings.InstanceCache.ResetCache();
+            WebPanelDesignerSettings.ResetCache(Context.Model);
             // This cache is cleared per model, unlike the two global caches above.
             GarroTixSettings.ResetCache(Context.Model);
         }
@@ -110,7 +110,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		// Written for a gap: the wizard form creates its container with its browser, and no file held that constructor,
 		// the state the pages share (Result), the theme change flag the pages clear, nor the adding of the pages. The
 		// state is made for the open model; the pages follow the order of the design choices: theme, colors, master
-		// page and its headers and footers, options, then the sizes pages and the work with layout.
+		// page and its headers and footers, options, then the sizes pages and the work with layout. The pages with no icon
+		// of their own stand in a group, under a separator (the icons' step list shows a group's icons at its heading).
 		public Container(LanviRa.Utils.UI.Controls.WebBrowser browser) : base("Design System", browser, false, true)
 		{
 			Result = new State(Context.Model);
@@ -118,8 +119,10 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			AddPage(new ThemesPage(Result));
 			AddPage(new ColorsPage(Result));
 			AddPage(new MasterPagesPage(Result));
+			Items.Add(new Separator("Master page options", "MasterPageOptions_Normal.svg", "MasterPageOptions_Selected.svg"));
 			AddPage(new HeadersAndFootersPage(Result));
 			AddPage(new OptionsPage(Result));
+			Items.Add(new Separator("Layout", "Layout_Normal.svg", "Layout_Selected.svg"));
 			AddPage(new ButtonsPage(Result));
 			AddPage(new ControlsPage(Result));
 			AddPage(new FormPage(Result));

@@ -16,6 +16,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		// Written for a gap: the page takes the wizard's state like its siblings; no file held its constructor.
 		public FormPage(State result) : base(result, new JavascriptMethods()) { }
 
+		// Written for a gap: the page's template, which Html reads and no file declared.
+		private FormPageHtml FormPageHtml => new FormPageHtml(this);
+
 		#region Overriden Methods
 
 		public override string Description
@@ -31,7 +34,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		public override void OnActivate()
 		{
 			Helpers.CheckMasterPage(Result);
-			JavascriptMethodsClass.SelectItem();
+			((JavascriptMethods)JavascriptMethodsClass).SelectItem();
 			base.OnActivate();
 		}
 

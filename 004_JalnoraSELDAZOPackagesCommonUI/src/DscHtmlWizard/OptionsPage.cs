@@ -10,6 +10,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 	public partial class OptionsPage : Page
 	{
+		// Written for a gap: the page's template, set by the constructor and read by Html; no file declared it.
+		private readonly OptionsPageHtml OptionsPageHtml;
+
 		/// <summary>
 		/// Every setter below writes straight into this shared State, so choices made on this page
 		/// are visible to later wizard steps without a separate save.

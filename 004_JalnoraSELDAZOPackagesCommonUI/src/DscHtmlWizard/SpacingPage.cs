@@ -16,6 +16,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		// file gave a constructor; it joins the page to its script methods, as the other pages do.
 		protected SpacingPage(State result) : base(result, new JavascriptMethods()) { }
 
+		// Written for a gap: the page's template, which Html reads and no file declared.
+		private SpacingPageHtml SpacingPageHtml => new SpacingPageHtml(this);
+
 		public override string Html
 		{
 			get
@@ -50,7 +53,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 		public override void OnActivate()
 		{
-			JavascriptMethodsClass.UpdatePreview();
+			((JavascriptMethods)JavascriptMethodsClass).UpdatePreview();
 			base.OnActivate();
 		}
 

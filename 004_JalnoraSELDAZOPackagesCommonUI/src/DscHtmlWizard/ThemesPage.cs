@@ -13,6 +13,13 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
 	public partial class ThemesPage : Page
 	{
+		// Written for a gap: the page's template, its text and its themes, kept until ShowDeprecatedStyles clears them;
+		// no file declared them (showDeprecatedStyles is themesPage.3.cs's).
+		private readonly ThemesPageHtml HtmlPage;
+		private string m_html;
+		private List<DscTheme> m_themes;
+		bool showDeprecatedStyles;
+
 		public override string Description => "Design System";
 		public override string SelectedIconName => "DesignSystem_Selected.svg";
 		public override string UnselectedIconName => "DesignSystem_Normal.svg";
@@ -121,6 +128,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		{
 			// Written for a gap: the page the script methods serve, set through Parent and read by every method; no file declared it.
 			private ThemesPage Page;
+			// Written for a gap: the number (from 1) of the theme shown, which ClickTheme and ChangeToTheme read and set.
+			private int SelectedThemeNo;
 			public string JsNamespace => "dscTheme";
 
 			public WebPage Parent

@@ -9,7 +9,7 @@ namespace LanviRa.Utils.ColorHandling
 {
     public static class Helpers
     {
-        public static string RgbToHex(string value)
+        public static string RgbToHex(this string value)
         {
             // The fourth group is optional alpha. The unescaped dot in it matches any character,
             // not only a decimal point.

@@ -156,7 +156,7 @@ namespace LanviRa.Utils.UI.Controls
 			Browser.RaiseEvent(eventName, jsonParameter, ContentFrame);
 		}
 		[MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public void RaiseEvent(string eventName, Object[] parameters)
+		public void RaiseEvent(string eventName, params Object[] parameters)
 		{
 			Browser.RaiseEvent(eventName, parameters, ContentFrame);
 		}

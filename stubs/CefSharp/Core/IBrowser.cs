@@ -3,6 +3,7 @@ namespace CefSharp
 {
     public interface IBrowser
     {
+        bool IsLoading { get; }
         IFrame MainFrame { get; }
         IFrame GetFrame(string name);
         void ShowDevTools();

@@ -17,6 +17,8 @@ namespace CefSharp.WinForms
 
         public IFrame MainFrame { get; }
 
+        public bool IsLoading => Owner.IsLoading;
+
         public bool DevToolsShown { get; private set; }
 
         public IFrame GetFrame(string name)

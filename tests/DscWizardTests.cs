@@ -1,0 +1,95 @@
+// Part 004's design system wizard (DscHtmlWizard), opened by "command ChangeInteraction" in the start, run in this
+// process (StartDomain). The wizard is a page shown in the browser stand-in, which runs no script: the answer plays
+// the browser, loading each page's frame as the page's script would and calling the pages' script methods.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using CefSharp.WinForms;
+using LanviRa.Utils.UI.Controls;
+using LanviRa.Utils.UI.HtmlWizard;
+using Xunit;
+
+namespace Tests
+{
+    public class DscWizardTests
+    {
+        static void Js(WebPage page, string method, params object[] arguments) => page.JavascriptMethodsClass.GetType().GetMethod(method).Invoke(page.JavascriptMethodsClass, arguments);
+
+        // The current page's frame loads the page the wizard sent it (the url its parent's script set), and the page's
+        // script calls back: its OnActivate runs.
+        static Page Load(Container wizard)
+        {
+            Page page = wizard.Pages[wizard.CurrentPage - 1];
+            var frame = (ChromiumFrame)wizard.ContentPage(page);
+            string script = ((ChromiumFrame)frame.Parent).ExecutedScripts.Last(s => s.Contains("getElementById('" + frame.Name + "').src"));
+            frame.LoadUrl(Regex.Match(script, "src = '([^']*)'").Groups[1].Value);
+            Console.WriteLine("Page " + page.Description);
+            return page;
+        }
+
+        // Steps through the wizard: the first theme, its color scheme, then on the options page a master page of its
+        // own set as the default, with the theme; then the button given (finish: and waits for the changes to be applied).
+        static void StepThroughAnd(Form dialog, string button)
+        {
+            Console.WriteLine("Answered " + dialog.GetType().Name);
+            var wizard = (Container)dialog.GetType().GetField("wizardContainer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+            Js(Load(wizard), "ClickTheme", 1);
+            for (int last = 0; wizard.CurrentPage != last; )
+            {
+                last = wizard.CurrentPage;
+                Js(wizard, "NavigationButtonClick", "next");
+                if (wizard.CurrentPage == last)
+                    break;
+                Page page = Load(wizard);
+                if (page.Description == "Colors")
+                    Js(page, "ColorSchemeClicked", "Default");
+                if (page.Description == "Options")
+                {
+                    Js(page, "masterpageNameChanged", "DscMasterPage");
+                    Js(page, "masterpageDescriptionChanged", "Master page of the wizard");
+                    Js(page, "masterpageSetAsDefaultChecked", true);
+                    Js(page, "themeSetAsDefaultChecked", true);
+                }
+            }
+            Js(wizard, "NavigationButtonClick", button);
+            for (int i = 0; i < 6000 && LanviRa.Utils.Threading.IsWorking; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            Console.WriteLine("Finished " + dialog.DialogResult + (LanviRa.Utils.Threading.IsWorking ? ", still applying" : ", done"));
+        }
+
+        public static class StepThrough
+        {
+            public static void Answer(Form dialog) => StepThroughAnd(dialog, "finish");
+        }
+
+        public static class CancelAtTheEnd
+        {
+            public static void Answer(Form dialog) => StepThroughAnd(dialog, "candel");
+        }
+
+        [Fact]
+        public void ChangeInteraction_StepsThroughTheWizard_AndWritesTheChosenMasterPage()
+        {
+            string output = StartDomain.Run(typeof(StepThrough), "", out string kb, "command", "ChangeInteraction");
+            Assert.True(output.Contains("Finished OK, done") && output.Contains("Ran ChangeInteraction"), output);
+            Assert.True(kb.Contains("name=\"DscMasterPage\" fullyQualifiedName=\"DscMasterPage\" description=\"Master page of the wizard\""), output);
+            // The designer's settings take it as their master page, and the theme as their style.
+            Assert.Matches("name=\"WebPanelDesignerSettings\"[^>]*>\\s*<Properties>\\s*<Property>\\s*<Name>MasterPage</Name>", kb);
+        }
+
+        // Cancelled at its end, the wizard applies none of the choices made on its way.
+        [Fact]
+        public void ChangeInteraction_Cancelled_WritesNoneOfTheChoices()
+        {
+            string output = StartDomain.Run(typeof(CancelAtTheEnd), "", out string kb, "command", "ChangeInteraction");
+            Assert.True(output.Contains("Finished Cancel, done") && output.Contains("Ran ChangeInteraction"), output);
+            Assert.DoesNotContain("DscMasterPage", kb);
+            Assert.DoesNotMatch("name=\"WebPanelDesignerSettings\"[^>]*>\\s*<Properties>\\s*<Property>\\s*<Name>MasterPage</Name>", kb);
+        }
+    }
+}
