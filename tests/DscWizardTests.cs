@@ -78,6 +78,8 @@ namespace Tests
             string output = StartDomain.Run(typeof(StepThrough), "", out string kb, "command", "ChangeInteraction");
             Assert.True(output.Contains("Finished OK, done") && output.Contains("Ran ChangeInteraction"), output);
             Assert.True(kb.Contains("name=\"DscMasterPage\" fullyQualifiedName=\"DscMasterPage\" description=\"Master page of the wizard\""), output);
+            // The theme's master page, which the preview read into a temporary object, is not written.
+            Assert.DoesNotContain("name=\"K2BWWMasterPageFlat\"", kb);
             // The designer's settings take it as their master page, and the theme as their style.
             Assert.Matches("name=\"WebPanelDesignerSettings\"[^>]*>\\s*<Properties>\\s*<Property>\\s*<Name>MasterPage</Name>", kb);
         }

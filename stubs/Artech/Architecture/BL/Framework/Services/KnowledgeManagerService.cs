@@ -86,6 +86,8 @@ namespace Artech.Architecture.BL.Framework.Services
             return Import(doc, model, options, null);
         }
 
+        /// <summary>Fills the object from the export's object; saving it is the caller's (the design system's preview
+        /// imports into temporary objects it never saves).</summary>
         public void ImportInObject(System.Xml.XmlReader reader, KBObject kbObject, ImportOptions options)
         {
             var doc = new System.Xml.XmlDocument();
@@ -94,7 +96,6 @@ namespace Artech.Architecture.BL.Framework.Services
             if (element != null)
             {
                 KBObjectXml.ReadInto(element, kbObject);
-                kbObject.Save();
             }
         }
 
