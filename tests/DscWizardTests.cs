@@ -59,6 +59,8 @@ namespace Tests
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(10);
             }
+            var window = (Artech.Architecture.Common.Services.OutputService)Artech.Architecture.Common.Services.CommonServices.Output;
+            Console.WriteLine(string.Join("\n", window.GetLines(window.SelectedOutput)));
             Console.WriteLine("Finished " + dialog.DialogResult + (LanviRa.Utils.Threading.IsWorking ? ", still applying" : ", done"));
         }
 
@@ -76,7 +78,7 @@ namespace Tests
         public void ChangeInteraction_StepsThroughTheWizard_AndWritesTheChosenMasterPage()
         {
             string output = StartDomain.Run(typeof(StepThrough), "", out string kb, "command", "ChangeInteraction");
-            Assert.True(output.Contains("Finished OK, done") && output.Contains("Ran ChangeInteraction"), output);
+            Assert.True(output.Contains("Applying changes to the design system succeeded") && output.Contains("Finished OK, done") && output.Contains("Ran ChangeInteraction"), output);
             Assert.True(kb.Contains("name=\"DscMasterPage\" fullyQualifiedName=\"DscMasterPage\" description=\"Master page of the wizard\""), output);
             // The theme's master page, which the preview read into a temporary object, is not written.
             Assert.DoesNotContain("name=\"K2BWWMasterPageFlat\"", kb);
@@ -92,6 +94,18 @@ namespace Tests
             Assert.True(output.Contains("Finished Cancel, done") && output.Contains("Ran ChangeInteraction"), output);
             Assert.DoesNotContain("DscMasterPage", kb);
             Assert.DoesNotMatch("name=\"WebPanelDesignerSettings\"[^>]*>\\s*<Properties>\\s*<Property>\\s*<Name>MasterPage</Name>", kb);
+        }
+
+        // A theme's package that is a plain export (not zipped) is read as is, and let go: the wizard's apply opens it
+        // again while it imports the theme.
+        [Fact]
+        public void ExportFile_NotZipped_IsReadAsIs_AndLetGo()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"DscWizard_{Guid.NewGuid():N}.xpz");
+            System.IO.File.WriteAllText(file, "<ExportFile />");
+            Assert.Equal(file, LanviRa.Utils.ExportHelper.GetExportFile(file));
+            using (new System.IO.FileStream(file, System.IO.FileMode.Open)) { }
+            System.IO.File.Delete(file);
         }
     }
 }

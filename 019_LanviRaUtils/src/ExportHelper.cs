@@ -261,7 +261,8 @@ namespace LanviRa.Utils {
             if (!StringComparer.InvariantCultureIgnoreCase.Equals(Path.GetExtension(sourceFile), ".xml")) {
                 //Is not pure xml file
                 try {
-                    using (var archive = new ZipArchive(new FileStream(sourceFile, FileMode.Open), ZipArchiveMode.Read)) {
+                    using (var stream = new FileStream(sourceFile, FileMode.Open))
+                    using (var archive = new ZipArchive(stream, ZipArchiveMode.Read)) {
                         var entry = archive.Entries[0];
                         var tmpFile = Path.Combine(temporaryPath, FileUtils.GetTemporaryFile(Path.GetFileNameWithoutExtension(sourceFile)) + ".xml");
 
