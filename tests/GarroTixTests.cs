@@ -6,6 +6,9 @@ using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Custom;
+using Artech.Common.Framework.Commands;
+using System.Collections.Generic;
 using Xunit;
 
 namespace Tests
@@ -50,6 +53,8 @@ namespace Tests
             finally { AppDomain.Unload(domain); }
             Assert.Contains("valid: False\n", output);
             Assert.Contains("The object name 'WWCustomer' is used more than once in the instance. (instance/transaction/workWith, instance/transaction/entityManager)", output);
+            // The generated attributes' descriptions come from their attributes (the definition's description resolver).
+            Assert.DoesNotContain("Description property was not set", output);
         }
 
         public class Validation : MarshalByRefObject
@@ -151,6 +156,135 @@ namespace Tests
                 trn.Structure.Dirty = true;
                 documents.SaveDocument(documents.OpenDocument(trn, new Artech.Architecture.UI.Framework.Services.OpenDocumentOptions()));
                 return text + $"structure changed: {LicenceErrors() - before} licence errors\n";
+            }
+        }
+
+        // The editor's commands on the work with's grid attribute CustomerName, queried and run as the editor does: its order
+        // exists (adding one is disabled); adding a filter for it adds CustomerName_Filter based on it to the work with's filter,
+        // then disabled, and the column filter CustomerName_Filter_Column, shown in the grid's column.
+        [Fact]
+        public void EditorCommands_OnAGridAttribute_AddItsFilters()
+        {
+            string output = StartDomain.Run(null, "", typeof(AttributeEditing), out _);
+            Assert.Contains("before: Restore to KB object defaults None, Add order for attribute Disabled, Add filter for attribute Enabled, Add filter for attribute Enabled, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("after: Restore to KB object defaults None, Add order for attribute Disabled, Add filter for attribute Disabled, Add filter for attribute Disabled, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("filter CustomerName_Filter on CustomerName in \nfilter CustomerName_Filter_Column on CustomerName in Column\n", output);
+        }
+
+        /// <summary>The editor's commands on an element, each with the state it reports when queried.</summary>
+        static List<PatternEditorCommand> Commands(PatternInstanceElement element) =>
+            element.Instance.Definition.Implementation.GetInstanceEditorHelper().GetCommands(element).Cast<PatternEditorCommand>().ToList();
+
+        static string States(IEnumerable<PatternEditorCommand> commands) => string.Join(", ", commands.Select(c =>
+        {
+            var status = new CommandStatus(CommandState.Enabled);
+            c.Query(new CommandData(), status);
+            return c.Text + " " + status.State;
+        })) + "\n";
+
+        /// <summary>Run in the start's domain after the start: the commands on the generated work with's CustomerName.</summary>
+        public static class AttributeEditing
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                PatternInstanceElement name = instance.PatternPart.SelectElements("//workWith/attributes/attribute").Single(a => ((KBObject)a.Attributes["attribute"]).Name == "CustomerName");
+                List<PatternEditorCommand> commands = Commands(name);
+                string text = "before: " + States(commands);
+                commands[2].Exec(new CommandData());
+                commands[3].Exec(new CommandData());
+                text += "after: " + States(Commands(name));
+                foreach (PatternInstanceElement filter in instance.PatternPart.SelectElements("//workWith/filter/filterAttribute"))
+                    text += $"filter {filter.Attributes["name"]} on {((KBObject)filter.Attributes["basedOn"]).Name} in {filter.Attributes["displayIn"]}\n";
+                return text;
+            }
+        }
+
+        // The commands that ask for attributes, answered with InvoiceDate: on the work with's orders, adding an order adds a
+        // simple order on it; on its filter, adding filter variables adds a filter attribute named and based on it.
+        [Fact]
+        public void EditorCommands_OnOrdersAndFilter_AddTheAttributesChosen()
+        {
+            string output = StartDomain.Run(typeof(ChooseInvoiceDate), "", typeof(OrdersAndFilterEditing), out _);
+            Assert.Contains("orders: Restore to KB object defaults, Add Order, Help, Show Preview\n", output);
+            Assert.Contains("filter: Restore to KB object defaults, Add Filter Variable, Help, Show Preview\n", output);
+            Assert.Contains("simple orders on CustomerId, CustomerName, InvoiceDate\nfilter InvoiceDate on InvoiceDate\n", output);
+        }
+
+        /// <summary>Answers a dialog with InvoiceDate chosen where its list offers it.</summary>
+        public static class ChooseInvoiceDate
+        {
+            public static void Answer(System.Windows.Forms.Form dialog)
+            {
+                foreach (System.Windows.Forms.ListBox list in dialog.Controls.OfType<System.Windows.Forms.ListBox>())
+                    foreach (object item in list.Items.Cast<object>().Where(i => list.GetItemText(i) == "InvoiceDate").ToList())
+                        list.SelectedItem = item;
+                dialog.Controls.OfType<System.Windows.Forms.Button>().First(b => b.DialogResult == System.Windows.Forms.DialogResult.OK).PerformClick();
+            }
+        }
+
+        /// <summary>Run in the start's domain after the start: the commands on the generated work with's orders and filter.</summary>
+        public static class OrdersAndFilterEditing
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                string text = "";
+                foreach (string element in new[] { "orders", "filter" })
+                {
+                    List<PatternEditorCommand> commands = Commands(instance.PatternPart.SelectSingleElement("//workWith/" + element));
+                    text += element + ": " + string.Join(", ", commands.Select(c => c.Text)) + "\n";
+                    commands[1].Exec(new CommandData());
+                }
+                text += "simple orders on " + string.Join(", ", instance.PatternPart.SelectElements("//workWith/orders/simpleOrder").Select(o => ((KBObject)o.Attributes["attribute"]).Name)) + "\n";
+                foreach (PatternInstanceElement filter in instance.PatternPart.SelectElements("//workWith/filter/filterAttribute"))
+                    text += $"filter {filter.Attributes["name"]} on {((KBObject)filter.Attributes["basedOn"]).Name}\n";
+                return text;
+            }
+        }
+
+        // The custom properties the pattern adds to each element of the sample's instance, asked as the engine asks for an
+        // element's properties (by its type in the definition), each read on the element with its default; and its custom type
+        // support: the responsive sizes type has its converter and the UI type editor's kind, an unknown type is refused.
+        [Fact]
+        public void CustomPropertiesAndTypes_AnswerForTheInstanceElements()
+        {
+            string output = StartDomain.Run(null, "", typeof(CustomProperties), out _);
+            Assert.Contains("\nWorkWith: Unique, MasterPageObject, SELDAZOActivityLog, SELDAZOActivityLogDefaultItems, SELDAZOActivityLogItems, SELDAZOActivityLogClass, GenerateRecordCountTextblock, RecordCountCaption, ExposeWorkWithAsIntentResolver, WorkWithIntentResolverDescription (record count: False)\n", output);
+            Assert.Contains("\nModes: ExportToCsvEnabled, ExportToCsvCondition, ExportToCsvLayoutObject, ImportFromCsvEnabled,", output);
+            Assert.Contains("\nAttribute: CalculatedDescription, conditionalCellClasses, IsMultiLineReportColumn, includeAggregation, AggregateBy, UseInCSVImportExport, AutoResize, Width, Height, ElementRelativePosition,", output);
+            Assert.Contains("\nOrders: \n", output);
+            Assert.Contains("ResponsiveSizes: converter K2BESResponsiveSizesTypeConverter, editor PatternCustomTypeEditorKindCustom\n", output);
+            Assert.Contains("Other: converter (none), editor refused: Unknown customization type: Other.", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the custom properties of the generated instance's elements, by type.</summary>
+        public static class CustomProperties
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out PatternDefinition pattern);
+                IPatternCustomProperties custom = pattern.Implementation.GetCustomProperties();
+                var text = new System.Text.StringBuilder();
+                var shown = new HashSet<string>();
+                var elements = new List<PatternInstanceElement> { instance.PatternPart.RootElement };
+                for (int i = 0; i < elements.Count; i++)
+                {
+                    elements.AddRange(elements[i].Children);
+                    if (!shown.Add(elements[i].Type))
+                        continue;
+                    var properties = new PatternElementCustomProperties();
+                    custom.GetElementProperties(instance, elements[i].Specification, properties);
+                    text.Append("\n" + elements[i].Type + ": " + string.Join(", ", properties.Properties.Select(p => p.Name)));
+                    if (elements[i].Type == "WorkWith")
+                        text.Append(" (record count: " + properties.Properties.Single(p => p.Name == "GenerateRecordCountTextblock").GetDefaultValue(elements[i].Attributes) + ")");
+                }
+                IPatternCustomTypeSupport types = pattern.Implementation.GetCustomTypeSupport();
+                text.Append("\nResponsiveSizes: converter " + types.GetTypeConverter("ResponsiveSizes").GetType().Name + ", editor " + types.GetTypeEditor("ResponsiveSizes").GetType().Name + "\n");
+                text.Append("Other: converter " + (types.GetTypeConverter("Other")?.GetType().Name ?? "(none)"));
+                try { types.GetTypeEditor("Other"); }
+                catch (PatternDefinitionException e) { text.Append(", editor refused: " + e.Message + "\n"); }
+                return text.ToString();
             }
         }
 

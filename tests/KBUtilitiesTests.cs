@@ -101,6 +101,8 @@ namespace Tests
             public static string Run()
             {
                 LanviRa.Utils.Services.CommonServices.DSCService.GetDefaultDesignStyle(UIServices.KB.CurrentKB.DesignModel, out LanviRa.Utils.StyleTypes type, out string name);
+                if (((Artech.Architecture.Common.Services.OutputService)Artech.Architecture.Common.Services.CommonServices.Output).GetLines(Artech.Architecture.Common.Services.OutputService.DefaultOutputId).Any(l => l.Contains("service not loaded")))
+                    return "the service was reported not loaded";
                 try { new LanviRa.KBUtilities.Package().Initialize(null); }
                 catch (Exception e) { return $"design style {type} {name}\nsecond package: {e.Message}"; }
                 return $"design style {type} {name}\nsecond package initialized";

@@ -32,7 +32,7 @@ namespace LanviRa.Utils.Services
         /// </summary>
         public static void SetDSCService(IDesignSystemConfigurationService value)
         {
-            if (DSCService!=null)
+            if (m_DSCService!=null)
             {
                 throw new Exception("DSCService is already set");
             }

@@ -21,6 +21,7 @@ namespace Artech.Genexus.Common.Resolvers
                 case KBObject obj: return obj.Model;
                 case KBObjectPart part: return part.Model;
                 case KBModelPart modelPart: return modelPart.Model;
+                case Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes element: return element.Element.Instance?.Model; // a pattern element's, its instance's
                 case PropertyManager manager when manager.Owner is IPropertyBag owner && owner != manager: return GetModel(owner);
                 default: return properties?.GetPropertyValue("Model") as KBModel; // a bag that carries its object's model, as a designer node's does
             }

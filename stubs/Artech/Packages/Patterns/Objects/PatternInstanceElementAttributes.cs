@@ -46,11 +46,13 @@ namespace Artech.Packages.Patterns.Objects
             }
         }
 
-        /// <summary>An object attribute (x) is kept as a reference to the object (xReference): read, it is the object.</summary>
+        /// <summary>An object attribute (x) is kept as a reference to the object (xReference): read, it is the object; an object set as x reads as its reference.</summary>
         public override object GetPropertyValue(string name)
         {
             if (base.IsPropertyDefault(name) && !base.IsPropertyDefault(name + "Reference"))
                 return GetPropertyValue<KBObjectReference>(name + "Reference")?.GetKBObject(Element.Instance?.Model);
+            if (name.EndsWith("Reference") && base.IsPropertyDefault(name) && base.GetPropertyValue(name.Substring(0, name.Length - "Reference".Length)) is KBObject set)
+                return new KBObjectReference(set);
             return base.GetPropertyValue(name);
         }
 
