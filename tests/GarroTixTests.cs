@@ -41,8 +41,9 @@ namespace Tests
             Assert.Contains("WebPanel EntityManagerCustomer", saved);
         }
 
-        // The instance validator reports what it finds wrong (errors in the output, the instance refused) and does not throw: an
-        // instance whose entity manager takes the work with's name is refused with the duplicated name, at both elements.
+        // The instance validator passes the generated instance, and reports what it finds wrong (errors in the output, the instance
+        // refused) and does not throw: an instance whose entity manager takes the work with's name is refused with the duplicated
+        // name, at both elements.
         [Fact]
         public void Validator_ReportsABadInstance()
         {
@@ -53,8 +54,9 @@ namespace Tests
             finally { AppDomain.Unload(domain); }
             Assert.Contains("valid: False\n", output);
             Assert.Contains("The object name 'WWCustomer' is used more than once in the instance. (instance/transaction/workWith, instance/transaction/entityManager)", output);
-            // The generated attributes' descriptions come from their attributes (the definition's description resolver).
-            Assert.DoesNotContain("Description property was not set", output);
+            // The generated instance is valid: its attributes' descriptions come from the attributes (the definition's description
+            // resolver), and the attributes are stored in the transaction's table.
+            Assert.Contains("generated valid: True, 0 messages\n", output);
         }
 
         public class Validation : MarshalByRefObject
@@ -66,9 +68,11 @@ namespace Tests
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"), kb);
                 AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "genexus.exe"), new[] { kb });
                 PatternInstance instance = Generated(out PatternDefinition pattern);
-                instance.PatternPart.SelectSingleElement("//entityManager").Attributes.SetPropertyValue("name", "WWCustomer");
                 var output = new Artech.Common.Diagnostics.OutputMessages();
-                string text = "valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + "\n";
+                string text = "generated valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + ", " + output.Count() + " messages\n";
+                output = new Artech.Common.Diagnostics.OutputMessages();
+                instance.PatternPart.SelectSingleElement("//entityManager").Attributes.SetPropertyValue("name", "WWCustomer");
+                text += "valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + "\n";
                 foreach (Artech.Common.Diagnostics.BaseMessage message in output)
                     text += message.Text + " (" + string.Join(", ", ((Artech.Common.Diagnostics.OutputError)message).Positions.OfType<PatternElementPosition>().Select(p => p.Element.InternalPath)) + ")\n";
                 return text;

@@ -48,7 +48,9 @@ namespace Artech.Architecture.Common.Objects
 
         public IList<EntityReference> References => m_references;
 
-        public IEnumerable<EntityReference> GetReferencesTo(EntityKey key) => m_references.Where(r => r.To == key).ToList();
+        /// <summary>The references to the entity: those recorded, and each table's to the attributes it stores.</summary>
+        public IEnumerable<EntityReference> GetReferencesTo(EntityKey key) => m_references.Where(r => r.To == key)
+            .Concat(Objects.Get(key) is Artech.Genexus.Common.Objects.Attribute attribute ? Artech.Genexus.Common.Objects.Table.GetAll(this).Where(t => t.GetAttributes().Contains(attribute)).Select(t => new EntityReference(this, t.Key, key, 0, ReferenceType.Hard)) : Enumerable.Empty<EntityReference>()).ToList();
         public IEnumerable<EntityReference> GetReferencesTo(EntityKey key, int linkType) => GetReferencesTo(key);
         public IEnumerable<EntityReference> GetReferencesFrom(EntityKey key) => m_references.Where(r => r.From == key).ToList();
         public IEnumerable<EntityReference> GetReferencesFrom(EntityKey key, int linkType) => GetReferencesFrom(key);

@@ -31,10 +31,10 @@ namespace Artech.Genexus.Common.Objects
 
         public Artech.Genexus.Common.Parts.TableIndexes TableIndexes { get; } = new Artech.Genexus.Common.Parts.TableIndexes();
 
-        /// <summary>The transaction levels stored in this table (the levels of the table's name), root levels first.</summary>
+        /// <summary>The transaction levels stored in this table (the levels of the table's name; a root level unnamed takes its transaction's), root levels first.</summary>
         private IEnumerable<TransactionLevel> Levels =>
             Transaction.GetAll(Model).Where(t => t.Structure != null).SelectMany(t => t.Structure.Root.GetAllItems<TransactionLevel>())
-                .Where(l => string.Equals(l.Name, Name, StringComparison.OrdinalIgnoreCase))
+                .Where(l => string.Equals(l.Parent == null ? l.Name ?? l.Transaction?.Name : l.Name, Name, StringComparison.OrdinalIgnoreCase))
                 .OrderBy(l => l.Parent == null ? 0 : 1);
 
         /// <summary>The attributes stored in the table (those of its levels that are not inferred).</summary>
