@@ -292,6 +292,51 @@ namespace Tests
             }
         }
 
+        // On the transaction, creating the summary panel (its dialog answered with the model's popover layout) opens the new web
+        // component CustomerSummary, with its parameter rule and the layout's content, named by an entity summary made the
+        // transaction's first child; the transaction then offers it no more, and the entity summary opens the saved panel.
+        [Fact]
+        public void EditorCommands_OnTheTransaction_CreateAndOpenItsSummaryPanel()
+        {
+            string output = StartDomain.Run(typeof(ChooseInvoiceDate), "", typeof(SummaryEditing), out _);
+            Assert.Contains("transaction: Restore to KB object defaults None, Create Summary Panel Enabled, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("first child entitySummary, panel CustomerSummary, web component Yes, open True, rules parm(In:CustomerId);\n", output);
+            Assert.Matches("<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.LayoutContentNode InternalName=\"LayoutContent\"[^>]* DynamicLayout=\"[^\"]+:\\d+\"", output);
+            Assert.Contains("after: Restore to KB object defaults None, Create Summary Panel None, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("entitySummary: Restore to KB object defaults None, Create Summary Panel None, Open Summary Panel Enabled, Help Enabled, Show Preview Invisible\nopen: True\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the summary panel commands on the generated instance's transaction.</summary>
+        public static class SummaryEditing
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                KBObject layout = KBObject.Create(instance.Model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DynamicLayoutWeb").Id);
+                layout.Name = "PopoverSummary";
+                layout.SetPropertyValue("SELDAZOObjectDesigner_IsDesignerDynamicLayout", true);
+                layout.Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().SerializedContent = "<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
+                    + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout' LayoutType='Detail' Title='Popover summary'>"
+                    + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout' /></Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>";
+                layout.Save();
+                PatternInstanceElement trn = instance.PatternPart.SelectSingleElement("//transaction");
+                string text = "transaction: " + States(Commands(trn));
+                Commands(trn)[1].Exec(new CommandData());
+                PatternInstanceElement summary = trn.Children.First();
+                var panel = (Artech.Genexus.Common.Objects.WebPanel)summary.Attributes["summaryPanel"];
+                text += $"first child {summary.Name}, panel {panel.Name}, web component {panel.GetPropertyValue("WEB_COMP")}, open {Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager.IsOpenDocument(panel, out _)}, rules {panel.Rules.Source}\n";
+                text += panel.Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().SerializedContent + "\n";
+                text += "after: " + States(Commands(trn));
+                // The panel saved from its document, then opened again from the entity summary.
+                panel.Save();
+                Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager.CloseDocument(panel);
+                List<PatternEditorCommand> commands = Commands(summary);
+                text += "entitySummary: " + States(commands);
+                commands[2].Exec(new CommandData());
+                return text + "open: " + Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager.IsOpenDocument(panel, out _) + "\n";
+            }
+        }
+
         // An instance stored by version 1.9: the adapter's 2.0 step turns a variable's start value into its onStartValue.
         [Fact]
         public void InstanceVersionAdapter_UpgradesAnOlderInstance()

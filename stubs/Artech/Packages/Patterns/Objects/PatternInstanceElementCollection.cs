@@ -28,7 +28,12 @@ namespace Artech.Packages.Patterns.Objects
         public PatternInstanceElement this[string name] => this.FirstOrDefault(e => e.Name == name) ?? AddNewElement(name);
 
         /// <summary>A new child element of the given type for the owner, not yet added.</summary>
-        public PatternInstanceElement CreateChildElement(string type) => new PatternInstanceElement(type) { Parent = Owner };
+        public PatternInstanceElement CreateChildElement(string type)
+        {
+            var element = new PatternInstanceElement(type) { Parent = Owner };
+            element.Type = element.Specification?.Name ?? type;
+            return element;
+        }
 
         /// <summary>Removes the children given.</summary>
         public void RemoveAll(IEnumerable<PatternInstanceElement> elements)
