@@ -215,13 +215,13 @@ namespace Tests
             Assert.Contains("simple orders on CustomerId, CustomerName, InvoiceDate\nfilter InvoiceDate on InvoiceDate\n", output);
         }
 
-        /// <summary>Answers a dialog with InvoiceDate chosen where its list offers it.</summary>
+        /// <summary>Answers a dialog with InvoiceDate, or the Cards layout, chosen where its list offers it.</summary>
         public static class ChooseInvoiceDate
         {
             public static void Answer(System.Windows.Forms.Form dialog)
             {
                 foreach (System.Windows.Forms.ListBox list in dialog.Controls.OfType<System.Windows.Forms.ListBox>())
-                    foreach (object item in list.Items.Cast<object>().Where(i => list.GetItemText(i) == "InvoiceDate").ToList())
+                    foreach (object item in list.Items.Cast<object>().Where(i => list.GetItemText(i) == "InvoiceDate" || list.GetItemText(i) == "Cards").ToList())
                         list.SelectedItem = item;
                 dialog.Controls.OfType<System.Windows.Forms.Button>().First(b => b.DialogResult == System.Windows.Forms.DialogResult.OK).PerformClick();
             }
@@ -312,13 +312,7 @@ namespace Tests
             public static string Run()
             {
                 PatternInstance instance = Generated(out _);
-                KBObject layout = KBObject.Create(instance.Model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DynamicLayoutWeb").Id);
-                layout.Name = "PopoverSummary";
-                layout.SetPropertyValue("SELDAZOObjectDesigner_IsDesignerDynamicLayout", true);
-                layout.Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().SerializedContent = "<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
-                    + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout' LayoutType='Detail' Title='Popover summary'>"
-                    + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout' /></Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>";
-                layout.Save();
+                AddLayout(instance.Model, "PopoverSummary", "Detail", "Popover summary");
                 PatternInstanceElement trn = instance.PatternPart.SelectSingleElement("//transaction");
                 string text = "transaction: " + States(Commands(trn));
                 Commands(trn)[1].Exec(new CommandData());
@@ -334,6 +328,52 @@ namespace Tests
                 text += "entitySummary: " + States(commands);
                 commands[2].Exec(new CommandData());
                 return text + "open: " + Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager.IsOpenDocument(panel, out _) + "\n";
+            }
+        }
+
+        /// <summary>A web panel dynamic layout of that type and title, empty, saved in the model.</summary>
+        static KBObject AddLayout(KBModel model, string name, string type, string title)
+        {
+            KBObject layout = KBObject.Create(model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DynamicLayoutWeb").Id);
+            layout.Name = name;
+            layout.SetPropertyValue("SELDAZOObjectDesigner_IsDesignerDynamicLayout", true);
+            layout.Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().SerializedContent = "<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
+                + $"<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout' LayoutType='{type}' Title='{title}'>"
+                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout' /></Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>";
+            layout.Save();
+            return layout;
+        }
+
+        // The work with's grid (the grid layout dialog answered with the model's Cards layout): changing the attributes' grid
+        // layout replaces them by a layout content of Cards, whose open command opens the layout.
+        [Fact]
+        public void EditorCommands_OnTheGrid_ChangeItToADynamicLayout()
+        {
+            string output = StartDomain.Run(typeof(ChooseInvoiceDate), "", typeof(GridLayoutEditing), out _);
+            Assert.Contains("attributes: Restore to KB object defaults None, Change Grid Layout Enabled, Add secondary grid view Enabled, Change Report Layout Disabled, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("changed: filter, orders, layoutContent Grid Cards\n", output);
+            Assert.Contains("layoutContent: Restore to KB object defaults None, Open Dynamic Layout Enabled, Change Grid Layout Enabled, Help Enabled, Show Preview Invisible\nopen: True\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the grid layout commands on the generated work with.</summary>
+        public static class GridLayoutEditing
+        {
+            static string Children(PatternInstanceElement element) => string.Join(", ", element.Children.Select(c => c.Name + (c.Name == "layoutContent" ? $" {c.Attributes["code"]} {((KBObject)c.Attributes["dynamicLayout"])?.Name}" : ""))) + "\n";
+
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                KBObject cards = AddLayout(instance.Model, "Cards", "Grid", "Cards");
+                PatternInstanceElement workWith = instance.PatternPart.SelectSingleElement("//workWith");
+                PatternInstanceElement attributes = workWith.Children.Single(c => c.Name == "attributes");
+                string text = "attributes: " + States(Commands(attributes));
+                Commands(attributes)[1].Exec(new CommandData());
+                text += "changed: " + Children(workWith).Replace("modes, ", "");
+                PatternInstanceElement content = workWith.Children.Last();
+                List<PatternEditorCommand> commands = Commands(content);
+                text += "layoutContent: " + States(commands);
+                commands[1].Exec(new CommandData());
+                return text + "open: " + Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager.IsOpenDocument(cards, out _) + "\n";
             }
         }
 
