@@ -377,6 +377,27 @@ namespace Tests
             }
         }
 
+        // The editor helper shows the entity manager's components group by its code.
+        [Fact]
+        public void EditorHelper_ShowsTheComponentsGroupByItsCode()
+        {
+            string output = StartDomain.Run(null, "", typeof(ComponentsShown), out _);
+            Assert.Contains("components: True Component Group (Code: \"Components\")\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the generated entity manager's components as the editor shows them.</summary>
+        public static class ComponentsShown
+        {
+            public static string Run()
+            {
+                PatternInstanceElement components = Generated(out PatternDefinition pattern).PatternPart.SelectSingleElement("//components");
+                string caption = "Components";
+                System.Drawing.Icon icon = null;
+                bool custom = pattern.Implementation.GetInstanceEditorHelper().CustomShowElement(components, ref caption, ref icon);
+                return $"{components.Name}: {custom} {caption}\n";
+            }
+        }
+
         // An instance stored by version 1.9: the adapter's 2.0 step turns a variable's start value into its onStartValue.
         [Fact]
         public void InstanceVersionAdapter_UpgradesAnOlderInstance()
