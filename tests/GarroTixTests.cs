@@ -6,6 +6,9 @@ using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
+using Artech.Packages.Patterns.Custom;
+using Artech.Common.Framework.Commands;
+using System.Collections.Generic;
 using Xunit;
 
 namespace Tests
@@ -38,8 +41,9 @@ namespace Tests
             Assert.Contains("WebPanel EntityManagerCustomer", saved);
         }
 
-        // The instance validator reports what it finds wrong (errors in the output, the instance refused) and does not throw: an
-        // instance whose entity manager takes the work with's name is refused with the duplicated name, at both elements.
+        // The instance validator passes the generated instance, and reports what it finds wrong (errors in the output, the instance
+        // refused) and does not throw: an instance whose entity manager takes the work with's name is refused with the duplicated
+        // name, at both elements.
         [Fact]
         public void Validator_ReportsABadInstance()
         {
@@ -50,6 +54,9 @@ namespace Tests
             finally { AppDomain.Unload(domain); }
             Assert.Contains("valid: False\n", output);
             Assert.Contains("The object name 'WWCustomer' is used more than once in the instance. (instance/transaction/workWith, instance/transaction/entityManager)", output);
+            // The generated instance is valid: its attributes' descriptions come from the attributes (the definition's description
+            // resolver), and the attributes are stored in the transaction's table.
+            Assert.Contains("generated valid: True, 0 messages\n", output);
         }
 
         public class Validation : MarshalByRefObject
@@ -61,9 +68,11 @@ namespace Tests
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"), kb);
                 AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "genexus.exe"), new[] { kb });
                 PatternInstance instance = Generated(out PatternDefinition pattern);
-                instance.PatternPart.SelectSingleElement("//entityManager").Attributes.SetPropertyValue("name", "WWCustomer");
                 var output = new Artech.Common.Diagnostics.OutputMessages();
-                string text = "valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + "\n";
+                string text = "generated valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + ", " + output.Count() + " messages\n";
+                output = new Artech.Common.Diagnostics.OutputMessages();
+                instance.PatternPart.SelectSingleElement("//entityManager").Attributes.SetPropertyValue("name", "WWCustomer");
+                text += "valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + "\n";
                 foreach (Artech.Common.Diagnostics.BaseMessage message in output)
                     text += message.Text + " (" + string.Join(", ", ((Artech.Common.Diagnostics.OutputError)message).Positions.OfType<PatternElementPosition>().Select(p => p.Element.InternalPath)) + ")\n";
                 return text;
@@ -151,6 +160,241 @@ namespace Tests
                 trn.Structure.Dirty = true;
                 documents.SaveDocument(documents.OpenDocument(trn, new Artech.Architecture.UI.Framework.Services.OpenDocumentOptions()));
                 return text + $"structure changed: {LicenceErrors() - before} licence errors\n";
+            }
+        }
+
+        // The editor's commands on the work with's grid attribute CustomerName, queried and run as the editor does: its order
+        // exists (adding one is disabled); adding a filter for it adds CustomerName_Filter based on it to the work with's filter,
+        // then disabled, and the column filter CustomerName_Filter_Column, shown in the grid's column.
+        [Fact]
+        public void EditorCommands_OnAGridAttribute_AddItsFilters()
+        {
+            string output = StartDomain.Run(null, "", typeof(AttributeEditing), out _);
+            Assert.Contains("before: Restore to KB object defaults None, Add order for attribute Disabled, Add filter for attribute Enabled, Add filter for attribute Enabled, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("after: Restore to KB object defaults None, Add order for attribute Disabled, Add filter for attribute Disabled, Add filter for attribute Disabled, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("filter CustomerName_Filter on CustomerName in \nfilter CustomerName_Filter_Column on CustomerName in Column\n", output);
+        }
+
+        /// <summary>The editor's commands on an element, each with the state it reports when queried.</summary>
+        static List<PatternEditorCommand> Commands(PatternInstanceElement element) =>
+            element.Instance.Definition.Implementation.GetInstanceEditorHelper().GetCommands(element).Cast<PatternEditorCommand>().ToList();
+
+        static string States(IEnumerable<PatternEditorCommand> commands) => string.Join(", ", commands.Select(c =>
+        {
+            var status = new CommandStatus(CommandState.Enabled);
+            c.Query(new CommandData(), status);
+            return c.Text + " " + status.State;
+        })) + "\n";
+
+        /// <summary>Run in the start's domain after the start: the commands on the generated work with's CustomerName.</summary>
+        public static class AttributeEditing
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                PatternInstanceElement name = instance.PatternPart.SelectElements("//workWith/attributes/attribute").Single(a => ((KBObject)a.Attributes["attribute"]).Name == "CustomerName");
+                List<PatternEditorCommand> commands = Commands(name);
+                string text = "before: " + States(commands);
+                commands[2].Exec(new CommandData());
+                commands[3].Exec(new CommandData());
+                text += "after: " + States(Commands(name));
+                foreach (PatternInstanceElement filter in instance.PatternPart.SelectElements("//workWith/filter/filterAttribute"))
+                    text += $"filter {filter.Attributes["name"]} on {((KBObject)filter.Attributes["basedOn"]).Name} in {filter.Attributes["displayIn"]}\n";
+                return text;
+            }
+        }
+
+        // The commands that ask for attributes, answered with InvoiceDate: on the work with's orders, adding an order adds a
+        // simple order on it; on its filter, adding filter variables adds a filter attribute named and based on it.
+        [Fact]
+        public void EditorCommands_OnOrdersAndFilter_AddTheAttributesChosen()
+        {
+            string output = StartDomain.Run(typeof(ChooseInvoiceDate), "", typeof(OrdersAndFilterEditing), out _);
+            Assert.Contains("orders: Restore to KB object defaults, Add Order, Help, Show Preview\n", output);
+            Assert.Contains("filter: Restore to KB object defaults, Add Filter Variable, Help, Show Preview\n", output);
+            Assert.Contains("simple orders on CustomerId, CustomerName, InvoiceDate\nfilter InvoiceDate on InvoiceDate\n", output);
+        }
+
+        /// <summary>Answers a dialog with InvoiceDate, or the Cards layout, chosen where its list offers it.</summary>
+        public static class ChooseInvoiceDate
+        {
+            public static void Answer(System.Windows.Forms.Form dialog)
+            {
+                foreach (System.Windows.Forms.ListBox list in dialog.Controls.OfType<System.Windows.Forms.ListBox>())
+                    foreach (object item in list.Items.Cast<object>().Where(i => list.GetItemText(i) == "InvoiceDate" || list.GetItemText(i) == "Cards").ToList())
+                        list.SelectedItem = item;
+                dialog.Controls.OfType<System.Windows.Forms.Button>().First(b => b.DialogResult == System.Windows.Forms.DialogResult.OK).PerformClick();
+            }
+        }
+
+        /// <summary>Run in the start's domain after the start: the commands on the generated work with's orders and filter.</summary>
+        public static class OrdersAndFilterEditing
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                string text = "";
+                foreach (string element in new[] { "orders", "filter" })
+                {
+                    List<PatternEditorCommand> commands = Commands(instance.PatternPart.SelectSingleElement("//workWith/" + element));
+                    text += element + ": " + string.Join(", ", commands.Select(c => c.Text)) + "\n";
+                    commands[1].Exec(new CommandData());
+                }
+                text += "simple orders on " + string.Join(", ", instance.PatternPart.SelectElements("//workWith/orders/simpleOrder").Select(o => ((KBObject)o.Attributes["attribute"]).Name)) + "\n";
+                foreach (PatternInstanceElement filter in instance.PatternPart.SelectElements("//workWith/filter/filterAttribute"))
+                    text += $"filter {filter.Attributes["name"]} on {((KBObject)filter.Attributes["basedOn"]).Name}\n";
+                return text;
+            }
+        }
+
+        // The custom properties the pattern adds to each element of the sample's instance, asked as the engine asks for an
+        // element's properties (by its type in the definition), each read on the element with its default; and its custom type
+        // support: the responsive sizes type has its converter and the UI type editor's kind, an unknown type is refused.
+        [Fact]
+        public void CustomPropertiesAndTypes_AnswerForTheInstanceElements()
+        {
+            string output = StartDomain.Run(null, "", typeof(CustomProperties), out _);
+            Assert.Contains("\nWorkWith: Unique, MasterPageObject, SELDAZOActivityLog, SELDAZOActivityLogDefaultItems, SELDAZOActivityLogItems, SELDAZOActivityLogClass, GenerateRecordCountTextblock, RecordCountCaption, ExposeWorkWithAsIntentResolver, WorkWithIntentResolverDescription (record count: False)\n", output);
+            Assert.Contains("\nModes: ExportToCsvEnabled, ExportToCsvCondition, ExportToCsvLayoutObject, ImportFromCsvEnabled,", output);
+            Assert.Contains("\nAttribute: CalculatedDescription, conditionalCellClasses, IsMultiLineReportColumn, includeAggregation, AggregateBy, UseInCSVImportExport, AutoResize, Width, Height, ElementRelativePosition,", output);
+            Assert.Contains("\nOrders: \n", output);
+            Assert.Contains("ResponsiveSizes: converter K2BESResponsiveSizesTypeConverter, editor PatternCustomTypeEditorKindCustom\n", output);
+            Assert.Contains("Other: converter (none), editor refused: Unknown customization type: Other.", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the custom properties of the generated instance's elements, by type.</summary>
+        public static class CustomProperties
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out PatternDefinition pattern);
+                IPatternCustomProperties custom = pattern.Implementation.GetCustomProperties();
+                var text = new System.Text.StringBuilder();
+                var shown = new HashSet<string>();
+                var elements = new List<PatternInstanceElement> { instance.PatternPart.RootElement };
+                for (int i = 0; i < elements.Count; i++)
+                {
+                    elements.AddRange(elements[i].Children);
+                    if (!shown.Add(elements[i].Type))
+                        continue;
+                    var properties = new PatternElementCustomProperties();
+                    custom.GetElementProperties(instance, elements[i].Specification, properties);
+                    text.Append("\n" + elements[i].Type + ": " + string.Join(", ", properties.Properties.Select(p => p.Name)));
+                    if (elements[i].Type == "WorkWith")
+                        text.Append(" (record count: " + properties.Properties.Single(p => p.Name == "GenerateRecordCountTextblock").GetDefaultValue(elements[i].Attributes) + ")");
+                }
+                IPatternCustomTypeSupport types = pattern.Implementation.GetCustomTypeSupport();
+                text.Append("\nResponsiveSizes: converter " + types.GetTypeConverter("ResponsiveSizes").GetType().Name + ", editor " + types.GetTypeEditor("ResponsiveSizes").GetType().Name + "\n");
+                text.Append("Other: converter " + (types.GetTypeConverter("Other")?.GetType().Name ?? "(none)"));
+                try { types.GetTypeEditor("Other"); }
+                catch (PatternDefinitionException e) { text.Append(", editor refused: " + e.Message + "\n"); }
+                return text.ToString();
+            }
+        }
+
+        // On the transaction, creating the summary panel (its dialog answered with the model's popover layout) opens the new web
+        // component CustomerSummary, with its parameter rule and the layout's content, named by an entity summary made the
+        // transaction's first child; the transaction then offers it no more, and the entity summary opens the saved panel.
+        [Fact]
+        public void EditorCommands_OnTheTransaction_CreateAndOpenItsSummaryPanel()
+        {
+            string output = StartDomain.Run(typeof(ChooseInvoiceDate), "", typeof(SummaryEditing), out _);
+            Assert.Contains("transaction: Restore to KB object defaults None, Create Summary Panel Enabled, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("first child entitySummary, panel CustomerSummary, web component Yes, open True, rules parm(In:CustomerId);\n", output);
+            Assert.Matches("<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.LayoutContentNode InternalName=\"LayoutContent\"[^>]* DynamicLayout=\"[^\"]+:\\d+\"", output);
+            Assert.Contains("after: Restore to KB object defaults None, Create Summary Panel None, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("entitySummary: Restore to KB object defaults None, Create Summary Panel None, Open Summary Panel Enabled, Help Enabled, Show Preview Invisible\nopen: True\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the summary panel commands on the generated instance's transaction.</summary>
+        public static class SummaryEditing
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                AddLayout(instance.Model, "PopoverSummary", "Detail", "Popover summary");
+                PatternInstanceElement trn = instance.PatternPart.SelectSingleElement("//transaction");
+                string text = "transaction: " + States(Commands(trn));
+                Commands(trn)[1].Exec(new CommandData());
+                PatternInstanceElement summary = trn.Children.First();
+                var panel = (Artech.Genexus.Common.Objects.WebPanel)summary.Attributes["summaryPanel"];
+                text += $"first child {summary.Name}, panel {panel.Name}, web component {panel.GetPropertyValue("WEB_COMP")}, open {Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager.IsOpenDocument(panel, out _)}, rules {panel.Rules.Source}\n";
+                text += panel.Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().SerializedContent + "\n";
+                text += "after: " + States(Commands(trn));
+                // The panel saved from its document, then opened again from the entity summary.
+                panel.Save();
+                Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager.CloseDocument(panel);
+                List<PatternEditorCommand> commands = Commands(summary);
+                text += "entitySummary: " + States(commands);
+                commands[2].Exec(new CommandData());
+                return text + "open: " + Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager.IsOpenDocument(panel, out _) + "\n";
+            }
+        }
+
+        /// <summary>A web panel dynamic layout of that type and title, empty, saved in the model.</summary>
+        static KBObject AddLayout(KBModel model, string name, string type, string title)
+        {
+            KBObject layout = KBObject.Create(model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DynamicLayoutWeb").Id);
+            layout.Name = name;
+            layout.SetPropertyValue("SELDAZOObjectDesigner_IsDesignerDynamicLayout", true);
+            layout.Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().SerializedContent = "<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
+                + $"<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout' LayoutType='{type}' Title='{title}'>"
+                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout' /></Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>";
+            layout.Save();
+            return layout;
+        }
+
+        // The work with's grid (the grid layout dialog answered with the model's Cards layout): changing the attributes' grid
+        // layout replaces them by a layout content of Cards, whose open command opens the layout.
+        [Fact]
+        public void EditorCommands_OnTheGrid_ChangeItToADynamicLayout()
+        {
+            string output = StartDomain.Run(typeof(ChooseInvoiceDate), "", typeof(GridLayoutEditing), out _);
+            Assert.Contains("attributes: Restore to KB object defaults None, Change Grid Layout Enabled, Add secondary grid view Enabled, Change Report Layout Disabled, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("changed: filter, orders, layoutContent Grid Cards\n", output);
+            Assert.Contains("layoutContent: Restore to KB object defaults None, Open Dynamic Layout Enabled, Change Grid Layout Enabled, Help Enabled, Show Preview Invisible\nopen: True\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the grid layout commands on the generated work with.</summary>
+        public static class GridLayoutEditing
+        {
+            static string Children(PatternInstanceElement element) => string.Join(", ", element.Children.Select(c => c.Name + (c.Name == "layoutContent" ? $" {c.Attributes["code"]} {((KBObject)c.Attributes["dynamicLayout"])?.Name}" : ""))) + "\n";
+
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                KBObject cards = AddLayout(instance.Model, "Cards", "Grid", "Cards");
+                PatternInstanceElement workWith = instance.PatternPart.SelectSingleElement("//workWith");
+                PatternInstanceElement attributes = workWith.Children.Single(c => c.Name == "attributes");
+                string text = "attributes: " + States(Commands(attributes));
+                Commands(attributes)[1].Exec(new CommandData());
+                text += "changed: " + Children(workWith).Replace("modes, ", "");
+                PatternInstanceElement content = workWith.Children.Last();
+                List<PatternEditorCommand> commands = Commands(content);
+                text += "layoutContent: " + States(commands);
+                commands[1].Exec(new CommandData());
+                return text + "open: " + Artech.Architecture.UI.Framework.Services.UIServices.DocumentManager.IsOpenDocument(cards, out _) + "\n";
+            }
+        }
+
+        // The editor helper shows the entity manager's components group by its code.
+        [Fact]
+        public void EditorHelper_ShowsTheComponentsGroupByItsCode()
+        {
+            string output = StartDomain.Run(null, "", typeof(ComponentsShown), out _);
+            Assert.Contains("components: True Component Group (Code: \"Components\")\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the generated entity manager's components as the editor shows them.</summary>
+        public static class ComponentsShown
+        {
+            public static string Run()
+            {
+                PatternInstanceElement components = Generated(out PatternDefinition pattern).PatternPart.SelectSingleElement("//components");
+                string caption = "Components";
+                System.Drawing.Icon icon = null;
+                bool custom = pattern.Implementation.GetInstanceEditorHelper().CustomShowElement(components, ref caption, ref icon);
+                return $"{components.Name}: {custom} {caption}\n";
             }
         }
 
