@@ -97,19 +97,7 @@ namespace Tests
         {
             public static string Run()
             {
-                PatternInstance instance = Generated(out PatternDefinition pattern0);
-                // The model holds the design system of its family (SELDAZOFlat), so the build's first step imports no theme.
-                KBObject designSystem = KBObject.Create(instance.Model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DesignSystem").Id);
-                designSystem.Name = "SELDAZOFlat";
-                designSystem.Save();
-                // Each web panel element is laid out by the sample's layout web panel, as the editor sets it.
-                foreach (string element in new[] { "workWith", "entityManager", "general" })
-                    foreach (string layout in new[] { "ResponsiveLayoutObjectReference", "ComponentDefinedResponsiveLayoutObjectReference" })
-                        instance.PatternPart.SelectSingleElement("//" + element).Attributes.SetPropertyValue(layout,
-                            new KBObjectReference(instance.Model.Objects.GetByName("WebPanelDesignerLayoutFlat").First()));
-                // The stand-in tells of a changed tree (the pattern drops its parsed instance) when the tree is set again.
-                instance.PatternPart.RootElement = instance.PatternPart.RootElement;
-                instance.Save();
+                PatternInstance instance = Prepared(out PatternDefinition pattern0);
                 var text = new System.Text.StringBuilder();
                 // The build's steps up to the objects' parts, each part as its template writes it.
                 Artech.Packages.Patterns.Custom.IPatternBuildProcess build = pattern0.Implementation.GetBuildProcess();
@@ -131,6 +119,58 @@ namespace Tests
                 return text.ToString();
             }
         }
+
+        /// <summary>In the start's domain: the generated instance as the build takes it.</summary>
+        internal static PatternInstance Prepared(out PatternDefinition pattern)
+        {
+            PatternInstance instance = Generated(out pattern);
+            // The model holds the design system of its family (SELDAZOFlat), so the build's first step imports no theme.
+            KBObject designSystem = KBObject.Create(instance.Model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DesignSystem").Id);
+            designSystem.Name = "SELDAZOFlat";
+            designSystem.Save();
+            // Each web panel element is laid out by the sample's layout web panel, as the editor sets it.
+            foreach (string element in new[] { "workWith", "entityManager", "general" })
+                foreach (string layout in new[] { "ResponsiveLayoutObjectReference", "ComponentDefinedResponsiveLayoutObjectReference" })
+                    instance.PatternPart.SelectSingleElement("//" + element).Attributes.SetPropertyValue(layout,
+                        new KBObjectReference(instance.Model.Objects.GetByName("WebPanelDesignerLayoutFlat").First()));
+            // The stand-in tells of a changed tree (the pattern drops its parsed instance) when the tree is set again.
+            instance.PatternPart.RootElement = instance.PatternPart.RootElement;
+            instance.Save();
+            return instance;
+        }
+
+        // Restore to KB object defaults on the built work with (the panel got as the IDE gets it): offered only once a generated
+        // part was changed by hand; it gives the part back its generated text and says so for the object.
+        [Fact]
+        public void EditorCommands_RestoreDefaults_GiveBackTheGeneratedPart()
+        {
+            string output = StartDomain.Run(null, "", typeof(DefaultsRestoring), out _);
+            Assert.Contains("built: Restore to KB object defaults None\nchanged: Restore to KB object defaults Enabled\n", output);
+            Assert.Contains("Restored property to default value for WorkWith workWith in KBObject WebPanel with name WWCustomer\n", output);
+            Assert.Contains("restored: True\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the built work with's events changed, then restored.</summary>
+        public static class DefaultsRestoring
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Prepared(out _);
+                PatternEngine.Build(instance);
+                PatternEditorCommand restore = Commands(instance.PatternPart.SelectSingleElement("//workWith"))[0];
+                string text = "built: " + States(new[] { restore });
+                WebPanel panel = WebPanel.Get(instance.Model, "WWCustomer");
+                string generated = panel.Events.Source;
+                panel.Events.Source += "\nEvent Start\nEndEvent";
+                panel.Save();
+                text += "changed: " + States(new[] { restore });
+                restore.Exec(new CommandData());
+                var output = (Artech.Architecture.Common.Services.OutputService)Artech.Architecture.Common.Services.CommonServices.Output;
+                return text + "restored: " + (WebPanel.Get(instance.Model, "WWCustomer").Events.Source == generated) + "\n"
+                    + output.GetLines(Artech.Architecture.Common.Services.OutputService.DefaultOutputId).Last() + "\n";
+            }
+        }
+
             // Saving the transaction from the UI after its structure changed: the save subscription Initialize joins runs the
         // updater (ApplyAfterStructureChange) on the transaction's instance, whose validator's licence check refuses at the
         // start and says so; a save that left the structure alone leaves the instance alone.

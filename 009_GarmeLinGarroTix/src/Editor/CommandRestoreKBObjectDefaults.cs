@@ -35,7 +35,7 @@ namespace GarmeLin.GarroTix.Editor
             foreach (var o in K2BESPattern.GetGeneratedObjectsForElement(BaseElement).Where(o => KBObjectPartDefaultsHelper.HasNonDefaultPart(o)))
                 if (KBObjectPartDefaultsHelper.ApplyDefaultAllParts(o, out errMsg))
                     CommonServices.Output.AddLine(
-                        string.Format(Messages.DefaultValueRestoredForObject, o.QualifiedNameString));
+                        string.Format(Messages.DefaultValueRestoredForObject, BaseElement.Type, BaseElement.Name, o.TypeDescriptor.Name, o.QualifiedNameString));
                 else if (!string.IsNullOrEmpty(errMsg))
                     CommonServices.Output.AddErrorLine(string.Format(Messages.ErrorRestoreDefault,
                         o.QualifiedNameString, errMsg));

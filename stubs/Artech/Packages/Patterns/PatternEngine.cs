@@ -157,7 +157,7 @@ namespace Artech.Packages.Patterns
                 if (part is Artech.Genexus.Common.Parts.VariablesPart variables)
                     Artech.Genexus.Common.VariableTransformation.Deserialize<object>(content, variables);
                 else
-                    part.SerializedContent = content;
+                    part.SerializedContent = part.Default.Content = content;
                 // The part holds what the pattern generates for it: its default, which the pattern can calculate again.
                 part.IsDefault = part.Default.CanCalculate = true;
             }

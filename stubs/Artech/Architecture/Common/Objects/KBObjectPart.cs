@@ -35,8 +35,10 @@ namespace Artech.Architecture.Common.Objects
         /// <summary>The part's name (its type's name unless set).</summary>
         public override string Name { get => base.Name ?? GetType().Name; set => base.Name = value; }
         public override string Description => Name;
-        /// <summary>Whether the part holds its default (generated) content.</summary>
-        public bool IsDefault { get; set; }
+        private bool m_isDefault;
+
+        /// <summary>Whether the part holds its default (generated) content; made default, it takes that content again.</summary>
+        public bool IsDefault { get => m_isDefault; set { if (value && Default.Content != null) SerializedContent = Default.Content; m_isDefault = value; } }
         public KBObjectPartDefault Default { get; }
 
         /// <summary>A copy of the part as it stands (for the stored revision of its object).</summary>

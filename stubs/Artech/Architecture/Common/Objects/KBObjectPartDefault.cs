@@ -12,6 +12,8 @@ namespace Artech.Architecture.Common.Objects
 
         public KBObjectPart Part { get; }
         public bool CanCalculate { get; set; }
+        /// <summary>The content the pattern generated for the part (null: none kept).</summary>
+        public string Content { get; set; }
 
         public bool CanCalculateDefault() => CanCalculate;
     }

@@ -29,6 +29,10 @@ namespace Artech.Genexus.Common.Objects
             loaded.Key = stored.Key;
             loaded.Guid = stored.Guid;
             loaded.Parent = stored.Parent;
+            // Each part is its default, or not, as the stored one is (its content as read), with the same generated content.
+            foreach (KBObjectPart part in loaded.Parts)
+                if (stored.Parts.Get(part.Type) is KBObjectPart from)
+                    (part.Default.CanCalculate, part.IsDefault, part.Default.Content) = (from.Default.CanCalculate, from.IsDefault, from.Default.Content);
             return loaded;
         }
 
