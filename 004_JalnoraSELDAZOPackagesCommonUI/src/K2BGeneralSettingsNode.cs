@@ -6,6 +6,7 @@ using Artech.Architecture.UI.Framework.Controls;
 using Artech.Architecture.UI.Framework.ModelExplorer.Nodes;
 using Artech.Architecture.UI.Framework.Packages;
 using Artech.Architecture.UI.Framework.Services;
+using Artech.Architecture.UI.Framework.Views;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UI.Settings;

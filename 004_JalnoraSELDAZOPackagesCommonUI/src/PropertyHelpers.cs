@@ -1,11 +1,11 @@
 namespace Jalnora.SELDAZO.Packages.Common.UI
 {
-    using static LanviRa.Utils.Constants;
-    using Artech.Architecture.Common.Objects;
-    using Artech.Genexus.Common.Objects;
-    using Artech.Genexus.Common.Parts;
+    using Jalnora.Architecture.Common.Objects;
+    using Jalnora.Genexus.Common.Objects;
+    using Jalnora.Genexus.Common.Parts;
     using LanviRa.Utils;
     using System.Runtime.CompilerServices;
+    using LanviRa.Utils.Constants;
     using LanviRa.Utils.DesignSystemCfg;
     using GarmeLin.GarroTix;
     using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;

@@ -1,6 +1,6 @@
-using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Services;
-using Artech.Udm.Framework.Exceptions;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Common.Services;
+using Jalnora.Udm.Framework.Exceptions;
 using LanviRa.Utils;
 using LanviRa.Utils.Preview;
 using System.Collections.Generic;
@@ -8,10 +8,10 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using System.Linq;
 using GarmeLin.GarroTix;
 using GarmeLin.RaltaVio;
-using Artech.Common.Diagnostics;
+using Jalnora.Common.Diagnostics;
 using Jalnora.SELDAZO.Packages.Common.UI.MasterPage;
-using Artech.Genexus.Common.CustomTypes;
-using Artech.Genexus.Common.Objects;
+using Jalnora.Genexus.Common.CustomTypes;
+using Jalnora.Genexus.Common.Objects;
 using LanviRa.Utils.PropertiesDefinition;
 using LanviRa.KBUtilities;
 using LanviRa.Resources;
@@ -20,7 +20,6 @@ using Jalnora.SELDAZO.Common.DesignSystemCfg;
 using Jalnora.SELDAZO.Common.ThemesManagment;
 using Jalnora.SELDAZO.Common.Entities;
 using System.Xml;
-using Context = LanviRa.Utils.Context;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 {
@@ -82,13 +81,13 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 				// Each property is reset to its enum default only when it differs, which avoids
 				// marking the version as changed when nothing changes. The version is saved once
 				// after all three properties.
-				if (DefaultWebFormEditorProperty.Instance.GetValue(Context.ActiveVersion) != default(Artech.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum))
+				if (DefaultWebFormEditorProperty.Instance.GetValue(Context.ActiveVersion) != default(Jalnora.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum))
 				{
-					DefaultWebFormEditorProperty.Instance.SetValue(Context.ActiveVersion, default(Artech.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum));
+					DefaultWebFormEditorProperty.Instance.SetValue(Context.ActiveVersion, default(Jalnora.Genexus.Common.Properties.MODEL.DefaultWebFormEditor_Enum));
 				}
-				if (WebFormDefaultsProperty.Instance.GetValue(Context.ActiveVersion) != default(Artech.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum))
+				if (WebFormDefaultsProperty.Instance.GetValue(Context.ActiveVersion) != default(Jalnora.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum))
 				{
-					WebFormDefaultsProperty.Instance.SetValue(Context.ActiveVersion, default(Artech.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum));
+					WebFormDefaultsProperty.Instance.SetValue(Context.ActiveVersion, default(Jalnora.Genexus.Common.Properties.MODEL.WebFormDefaults_Enum));
 				}
 				Context.ActiveVersion.Save();
 			}
@@ -169,7 +168,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 
 					if (success)
 					{
-						WebPanelTypeProperty.Instance.SetValue(masterPage, default(Artech.Genexus.Common.Properties.WBP.Type_Enum));
+						WebPanelTypeProperty.Instance.SetValue(masterPage, default(Jalnora.Genexus.Common.Properties.WBP.Type_Enum));
 						ThemeProperty.Instance.SetValue(masterPage, themeReference);
 						// The name and description are set after the import, because the import
 						// loads the template object's own name.
@@ -277,7 +276,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 
 			DesignSystemCfgSettings.Instance.SelectedThemeName = result.SelectedThemeItem.Value.Name;
 			DesignSystemCfgSettings.Instance.SelectedMasterPageName = result.SelectedMasterPageItem.Value.Name;
-			DesignSystemCfgSettings.Instance.MasterPageDefaults = new List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.MasterPageItemValue>(result.MasterPageDefaults);
+			DesignSystemCfgSettings.Instance.MasterPageDefaults = new List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.MasterPageElement>(result.MasterPageDefaults);
 			// Only sizes whose value differs from the old one are stored, so the wizard can later
 			// reapply just the user's changes.
 			DesignSystemCfgSettings.Instance.SelectedSizes = sizableElements.FindAll(x => x.Changed);

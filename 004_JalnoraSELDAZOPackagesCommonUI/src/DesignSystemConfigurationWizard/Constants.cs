@@ -1,5 +1,5 @@
-using static LanviRa.Utils.ImportExport;
 using LanviRa.Utils;
+using LanviRa.Utils.ImportExport;
 using System.Xml.Serialization;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard

@@ -1,7 +1,8 @@
-using Artech.Common.Controls;
-using Artech.Common.Helpers;
-using Artech.Common.Helpers.Structure;
+using Jalnora.Common.Controls;
+using Jalnora.Common.Helpers;
+using Jalnora.Common.Helpers.Structure;
 using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.Packages.Common.UI.ThemeBuilder.Engine;
 using LanviRa.Utils;
 using System;
 using System.Linq;

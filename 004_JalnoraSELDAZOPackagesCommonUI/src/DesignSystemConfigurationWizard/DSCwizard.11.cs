@@ -1,7 +1,9 @@
-using static LanviRa.Utils.ImportExport;
 using System.Windows.Forms;
 using Jalnora.SELDAZO.Common.DesignSystemCfg;
 
+using Artech.Architecture.Common.Xml;
+using Jalnora.SELDAZO.ObjectDesigner.GenerationService;
+using Jalnora.SELDAZO.ObjectDesigner.UI.WebPanelGenerator.Library;
 using LanviRa.Utils.Preview;
 using LanviRa.Utils;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
@@ -9,8 +11,12 @@ using LanviRa.Utils.UI;
 using Artech.Common.Controls;
 using LanviRa.Resources;
 
+using LanviRa.Utils.ImportExport;
 using LanviRa.Utils.PropertiesDefinition;
+using LanviRa.Utils.XmlTools;
 using Jalnora.SELDAZO.ObjectDesigner;
+using LanviRa.Utils.UI.Form;
+using WebPanelTypes = Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebPanelTypes;
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
@@ -19,10 +25,14 @@ using GarmeLin.RaltaVio;
 using GarmeLin.SELDAZO.Common;
 using GarmeLin.GarroTix;
 using Jalnora.SELDAZO.Common.Resolvers;
+using LanviRa.Utils.ExtensionMethods;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Packages.Common.UI.MasterPage;
+using LanviRa.Utils.XmlTools.Nodes;
 using System.Drawing;
+using Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard.RedesignLook;
+using static Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard.RedesignLook.RoundedPanel;
 
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard

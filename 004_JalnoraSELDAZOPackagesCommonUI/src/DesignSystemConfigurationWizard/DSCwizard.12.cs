@@ -7,6 +7,7 @@ using System.Xml;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Architecture.UI.Framework.Services;
+using Artech.Common.UI;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Services;
 using Jalnora.SELDAZO.Common.DesignSystemCfg;
@@ -173,7 +174,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 		{
 			// A null exception is passed on unchanged. Only the message cast needs a string or
 			// null.
-			Artech.Common.Tracing.TraceManager.Error((string)message, (Exception)exception);
+			Jalnora.Common.Tracing.TraceManager.Error((string)message, (Exception)exception);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -435,7 +436,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void SetFontCfgPropertyTheme(object property, object theme)
 		{
-			((FontCfgProperty)property).Theme = (Artech.Genexus.Common.Objects.Theme)theme;
+			((FontCfgProperty)property).Theme = (Jalnora.Genexus.Common.Objects.Theme)theme;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

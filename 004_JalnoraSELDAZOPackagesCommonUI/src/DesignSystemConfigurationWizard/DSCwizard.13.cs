@@ -1,8 +1,13 @@
-using Artech.Architecture.Common.Objects;
-using Artech.Common.Framework.Commands;
-using Artech.Common.Helpers;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Framework.Commands;
+using Jalnora.Common.Helpers;
+using Jalnora.Common.Helpers.Patterns;
+using Jalnora.Common.Helpers.Patterns.SELDAZOParametrizedPatterns;
 using Jalnora.SELDAZO.Common.Entities;
+using Jalnora.SELDAZO.Packages.PlatformServices.Common.Entities;
+using Jalnora.Packages.Patterns.Errors;
 using LanviRa.Utils.ColorHandling;
+using LanviRa.Utils.ColorHandling.ColorScheme;
 using LanviRa.Utils.Preview;
 using System;
 using System.ComponentModel;
@@ -13,7 +18,10 @@ using GarmeLin.GarroTix;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
-using Artech.Architecture.UI.Framework.Services;
+using Jalnora.Architecture.UI.Framework.Wizards;
+using Jalnora.Architecture.UI.Framework.Services;
+using Jalnora.SELDAZO.Common.Extensions;
+using Jalnora.Architecture.UI.Framework.CustomTypeEditors;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 {

@@ -1,5 +1,3 @@
-using static LanviRa.Utils.Settings.DesignSystemConfigurationWizard;
-using static LanviRa.Utils.Settings;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -14,10 +12,17 @@ using System.Windows.Forms;
 
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.BL.Framework;
+using Artech.Architecture.UI.Framework.Extensions;
+using Artech.Architecture.UI.Framework.Helpers;
+using Artech.Architecture.UI.Framework.Items;
+using Artech.Architecture.UI.Framework.SmartText;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.DesignSystemCfg;
+using Jalnora.SELDAZO.Common.Dialogs;
+using Artech.K2b.ObjectDesigner;
+using Jalnora.SELDAZO.Patterns.Common;
 using Artech.Packages.Patterns;
 using GarmeLin.RaltaVio;
 using Artech.Udm.Framework;
@@ -29,8 +34,16 @@ using LanviRa;
 using LanviRa.Utils;
 using LanviRa.Utils.Preview;
 using LanviRa.Resources;
+using LanviRa.Resources.Localization;
+using LanviRa.Utils.KBUtilities;
 using LanviRa.Utils.PropertiesDefinition;
+using LanviRa.Utils.Settings;
+using LanviRa.Utils.Settings.DesignSystemConfigurationWizard;
 
+using K2BWebPanelBuilderGen;
+using K2BWebPanelBuilderGen.PropertyDefinition;
+using Artech.Architecture.UI.Framework.Form;
+using Artech.Common.Helpers.LocalizationHelper;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 {
@@ -43,9 +56,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 
 			public TrackValue<ThemeItem> SelectedThemeItem = new TrackValue<ThemeItem>();
 			public TrackValue<WebPanelItem> SelectedMasterPageItem = new TrackValue<WebPanelItem>();
-			public List<MasterPageItemValue> MasterPageDefaults = new List<MasterPageItemValue>();
+			public List<MasterPageElement> MasterPageDefaults = new List<MasterPageElement>();
 			public List<SizableItem> SelectedSizes = new List<SizableItem>();
-			public TrackValue<LanviRa.Utils.DesignSystemCfg.WebLayoutSet> SelectedWebLayoutSet = new TrackValue<WebLayoutSet>();
+			public TrackValue<Jalnora.SELDAZO.Common.DesignSystemCfg.WebLayoutSet> SelectedWebLayoutSet = new TrackValue<WebLayoutSet>();
 			public TrackValue<string> SelectedColorSchemeName = new TrackValue<string>();
 			public string SelectedColorPaletteColor;
 
@@ -215,10 +228,10 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 			{
 				get
 				{
-					Theme theme = Theme.Get( (Artech.Architecture.Common.Objects.KBModel)LanviRa.Utils.Context.Model, Name );
+					Theme theme = Theme.Get( (Jalnora.Architecture.Common.Objects.KBModel)LanviRa.Utils.Context.Model, Name );
 					if ( theme == null )
 					{
-						theme = new Artech.Genexus.Common.Objects.Theme( (Artech.Architecture.Common.Objects.KBModel)LanviRa.Utils.Context.Model );
+						theme = new Jalnora.Genexus.Common.Objects.Theme( (Jalnora.Architecture.Common.Objects.KBModel)LanviRa.Utils.Context.Model );
 						// The bundled definition is looked up by this item's Name and the Theme
 						// type GUID. Name must therefore match a theme contained in the bundle.
 						LanviRa.Utils.ImportExport.ImportInObject( Jalnora.SELDAZO.Common.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml( Name, typeof( Theme ).GUID ).OuterXml, LanviRa.Utils.ImportExport.DefaultImportOptions, theme );
@@ -407,13 +420,11 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 			return ((Control)target).Controls;
 		}
 
-#if DSCWIZARD_COPY // SetControlName stands in DSCwizard.13.cs
 		[MethodImplAttribute( MethodImplOptions.NoInlining )]
 		internal static void SetControlName( object target, object value )
 		{
 			((Control)target).Name = (string)value;
 		}
-#endif
 
 		[MethodImplAttribute( MethodImplOptions.NoInlining )]
 		internal static void SetShowInTaskbar( object target, bool value )

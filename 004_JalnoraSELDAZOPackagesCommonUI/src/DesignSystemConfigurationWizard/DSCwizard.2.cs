@@ -1,18 +1,26 @@
-using static LanviRa.Utils.ImportExport;
-using Artech.Architecture.Common.Descriptors;
-using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Services;
-using Artech.Architecture.Language;
-using Artech.Architecture.UI.Framework;
-using Artech.Architecture.UI.Framework.Services;
-using Artech.Common.Framework;
-using Artech.Common.Framework.Commands;
-using Artech.Common.Helpers;
+using Jalnora.Architecture.Common.Descriptors;
+using Jalnora.Architecture.Common.Diagnostics;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Common.Properties;
+using Jalnora.Architecture.Common.Services;
+using Jalnora.Architecture.Language;
+using Jalnora.Architecture.UI.Framework;
+using Jalnora.Architecture.UI.Framework.Services;
+using Jalnora.Common.Framework;
+using Jalnora.Common.Framework.Commands;
+using Jalnora.Common.Framework.Core;
+using Jalnora.Common.Framework.Layout;
+using Jalnora.Common.Framework.Organizer;
+using Jalnora.Common.Helpers;
+using Jalnora.Common.Helpers.ImportExport;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.DesignSystemCfg;
-using Artech.Genexus.Common;
-using Artech.Genexus.Common.Objects;
-using Artech.Udm.Framework;
+using Jalnora.SELDAZO.Common.Infrastructure.WBP;
+using Jalnora.SELDAZO.ObjectDesigner.Builds;
+using Jalnora.Genexus.Common;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.Genexus.Common.Properties.WBP;
+using Jalnora.Udm.Framework;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -21,6 +29,8 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using LanviRa.Utils;
+using LanviRa.Utils.ImportExport;
+using Jalnora.Lanvira.Utils.UI;
 using LanviRa.KBUtilities;
 using Jalnora.SELDAZO.ObjectDesigner.UI;
 
@@ -37,7 +47,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 
 			foreach(Jalnora.SELDAZO.Common.DesignSystemCfg.Theme gxTheme in GetDesignSystemCfg().Themes)
 			{
-				IExportItem gxRelatedTheme = GetXpz().GetFirstByGuid (typeof(Artech.Genexus.Common.Objects.Theme).GUID, gxTheme.Name);
+				IExportItem gxRelatedTheme = GetXpz().GetFirstByGuid (typeof(Jalnora.Genexus.Common.Objects.Theme).GUID, gxTheme.Name);
 				// A configured theme missing from the export package is reported and left out, so
 				// it never shows in the grid or takes master pages.
 				if(gxRelatedTheme==null)
@@ -83,7 +93,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 					continue;
 
 				themeRef = 
-					(KBObjectReference)Artech.Common.Properties.Reference.Get(WbpProperties.Theme, xmlNode, Artech.Common.Properties.Reference.KeyName);
+					(KBObjectReference)Jalnora.Common.Properties.Reference.Get(WbpProperties.Theme, xmlNode, Jalnora.Common.Properties.Reference.KeyName);
 				// Master pages with no theme reference are skipped. References to a theme that is
 				// not available are dropped silently by the lookup below.
 				if(themeRef == null || themeRef == KBObjectReference.Empty)

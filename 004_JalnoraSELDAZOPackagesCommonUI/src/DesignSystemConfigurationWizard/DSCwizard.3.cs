@@ -1,18 +1,20 @@
 using System;
 using System.Linq;
-using Artech.Architecture.Common.Descriptors;
-using Artech.Architecture.Common.Objects;
-using Artech.Architecture.Common.Services;
-using Artech.Architecture.UI.Framework.Services;
-using Artech.Common.Framework.Commands;
-using Artech.Common.Helpers.Structure;
+using Jalnora.Architecture.Common.Descriptors;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Common.Services;
+using Jalnora.Architecture.UI.Framework.Services;
+using Jalnora.Common.Framework.Commands;
+using Jalnora.Common.Helpers.Structure;
+using Jalnora.Common.UI;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.DesignSystemCfg;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Packages.Common.UI.MasterPage;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using GarmeLin.GarroTix;
-using Artech.Udm.Framework;
+using Jalnora.Udm.Framework;
+using Jalnora.SELDAZO.Common.ExtensionMethods;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 {
@@ -78,7 +80,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 			SetSelectedMasterPage(((LanviRa.Utils.Settings.DesignSystemConfigurationWizard)DSCwizardSettings.InstanceCache).SelectedMasterPageName);
 			// A fresh list is always created, so MasterPageDefaults is empty rather than null when
 			// the stored settings have no defaults.
-			WizardResult.MasterPageDefaults = new System.Collections.Generic.List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.MasterPageItemValue>();
+			WizardResult.MasterPageDefaults = new System.Collections.Generic.List<LanviRa.Utils.Settings.DesignSystemConfigurationWizard.MasterPageElement>();
 			if (((LanviRa.Utils.Settings.DesignSystemConfigurationWizard)DSCwizardSettings.InstanceCache).MasterPageDefaults != null)
 				WizardResult.MasterPageDefaults.AddRange(((LanviRa.Utils.Settings.DesignSystemConfigurationWizard)DSCwizardSettings.InstanceCache).MasterPageDefaults);
 
@@ -148,7 +150,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 
 				// The cast assumes the referenced object is a knowledge base Image;
 				// DescriptionOrName is read from it for the row label.
-				Artech.Genexus.Common.Objects.Image kbImage = (Artech.Genexus.Common.Objects.Image)((Jalnora.SELDAZO.Common.DesignSystemCfg.RefToXpz)image).GetRefKBObject(KBModel);
+				Jalnora.Genexus.Common.Objects.Image kbImage = (Jalnora.Genexus.Common.Objects.Image)((Jalnora.SELDAZO.Common.DesignSystemCfg.RefToXpz)image).GetRefKBObject(KBModel);
 
 				System.Windows.Forms.Label namelbl = new System.Windows.Forms.Label();
 				namelbl.Text = kbImage.DescriptionOrName;
@@ -213,8 +215,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 		}
 		void FromImageButton_Clicked(LanviRa.Utils.Preview.StaticImage img)
 		{
-			Artech.Genexus.Common.CustomTypes.LocalizableImageReference img1;
-			if (!ServiceFactory.GetService<Artech.Genexus.Common.Services.ISelectImageService>().SelectImage(KBModel, out img1))
+			Jalnora.Genexus.Common.CustomTypes.LocalizableImageReference img1;
+			if (!ServiceFactory.GetService<Jalnora.Genexus.Common.Services.ISelectImageService>().SelectImage(KBModel, out img1))
 				return;
 			// The selection service can return success with no image reference; in that case the
 			// current image is kept and the preview is not refreshed.

@@ -4,12 +4,13 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using Artech.Architecture.Common.Services;
-using Artech.Architecture.UI.Framework.Services;
-using Artech.Genexus.Common.Objects;
+using Jalnora.Architecture.Common.Services;
+using Jalnora.Architecture.UI.Framework.Services;
+using Jalnora.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common.DesignSystemCfg;
+using Jalnora.SELDAZO.Packages.Common.UI.DesignSystemWizard;
 using LanviRa.Utils.Preview;
-using Artech.Common.Helpers.Structure;
+using Jalnora.Common.Helpers.Structure;
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 {
 	public partial class DSCwizard : WizardForm

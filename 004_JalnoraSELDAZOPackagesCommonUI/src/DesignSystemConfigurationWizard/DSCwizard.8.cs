@@ -1,17 +1,18 @@
-using static LanviRa.Utils.Settings;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Artech.Architecture.UI.Framework.Services;
-using Artech.Common.Properties;
+using Jalnora.Architecture.UI.Framework.Services;
+using Jalnora.Common.Properties;
 using LanviRa.Utils.Preview;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UI;
-using Artech.Genexus.Common;
-using Artech.Architecture.Common.Descriptors;
+using LanviRa.Utils.Settings.Controls;
+using LanviRa.Utils.Settings;
+using Jalnora.Genexus.Common;
+using Jalnora.Architecture.Common.Descriptors;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 {

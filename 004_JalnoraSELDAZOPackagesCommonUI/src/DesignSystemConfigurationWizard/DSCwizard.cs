@@ -3,21 +3,30 @@ using System.ComponentModel;
 using System.Data;
 using System.IO;
 
-using Artech.Architecture.Common.Objects;
-using Artech.Genexus.Common.Objects;
+using Jalnora.Architecture.Common.Collections;
+using Jalnora.Architecture.Common.Helpers.ObjectLock;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Common.Objects.WorkWithForWeb;
+using Jalnora.General.Svc;
+using Jalnora.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
+using Jalnora.SELDAZO.Common.Packages;
 using Jalnora.SELDAZO.Packages.Common.UI.MasterPage;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
 using LanviRa.Utils.UI.Controls;
 using LanviRa.Utils.Preview;
 using GarmeLin.GarroTix;
+using LanviRa.KbUtilities;
 using LanviRa.Utils.UI;
+using Jalnora.Genexus.Common.Parts.Expressions.Dynamic;
 using System.Runtime.CompilerServices;
+using Jalnora.SELDAZO.Common.SDT;
 using System.Data.SqlTypes;
-using Artech.Genexus.Common.Parts;
+using Jalnora.Genexus.Common.Parts;
 
 using System.Windows.Forms;
+using GarmeLin.RaltaVio.DsdDescriptors;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 {

@@ -1,8 +1,8 @@
-using static LanviRa.Utils.ImportExport;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common.Objects;
 using LanviRa.Utils;
+using LanviRa.Utils.ImportExport;
 using LanviRa.Utils.PropertiesDefinition;
 using System;
 using System.Collections.Generic;
@@ -232,15 +232,15 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 
 	public class Image : RefToXpz
 	{
-		public Image() : base(typeof(Artech.Genexus.Common.Objects.Image).GUID) { }
-		public Artech.Genexus.Common.Objects.Image Get(KBModel model)
+		public Image() : base(typeof(Jalnora.Genexus.Common.Objects.Image).GUID) { }
+		public Jalnora.Genexus.Common.Objects.Image Get(KBModel model)
 		{
-			return base.Get(model) as Artech.Genexus.Common.Objects.Image;
+			return base.Get(model) as Jalnora.Genexus.Common.Objects.Image;
 		}
 
-		public override Artech.Architecture.Common.Objects.KBObject GetNew(Artech.Architecture.Common.Objects.KBModel model)
+		public override Jalnora.Architecture.Common.Objects.KBObject GetNew(Jalnora.Architecture.Common.Objects.KBModel model)
 		{
-			return new Artech.Genexus.Common.Objects.Image(model);
+			return new Jalnora.Genexus.Common.Objects.Image(model);
 		}
 	}
 

@@ -1,4 +1,4 @@
-using Artech.Genexus.Common.Objects;
+using Jalnora.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
 using GarmeLin.GarroTix.Helpers.ObjectLayoutHelper;

@@ -1,22 +1,22 @@
-using static LanviRa.Utils.Constants;
-using Artech.Architecture.Common.Objects;
-using Artech.Common.Properties;
-using Artech.Genexus.Common;
-using Artech.Genexus.Common.Objects;
-using Artech.Genexus.Common.Parts;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.Genexus.Common.Parts;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.DesignSystemCfg;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Helpers;
-using Artech.Packages.Patterns.Objects;
+using Jalnora.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.GarroTix;
 using LanviRa.Utils;
+using LanviRa.Utils.Constants;
 using LanviRa.Utils.Preview;
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using ATT = Artech.Genexus.Common.Properties.ATT;
+using ATT = Jalnora.Genexus.Common.Properties.ATT;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 {

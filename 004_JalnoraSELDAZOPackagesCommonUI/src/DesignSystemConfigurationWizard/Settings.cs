@@ -1,5 +1,5 @@
-using static LanviRa.Utils.Settings;
 using LanviRa.Utils;
+using LanviRa.Utils.Settings;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common;
 using System.Runtime.CompilerServices;

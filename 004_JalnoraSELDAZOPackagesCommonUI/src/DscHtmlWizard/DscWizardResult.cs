@@ -1,10 +1,10 @@
-using static LanviRa.Utils.Settings.DesignSystemConfigurationWizard;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanviRa.Utils;
 using LanviRa.Utils.DesignSystemCfg;
 using LanviRa.Utils.Preview;
+using LanviRa.Utils.Settings.DesignSystemConfigurationWizard;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
@@ -12,7 +12,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
     {
         public string SelectedThemeName;
         public string ActualThemeName;
-        public LanviRa.Utils.PropertiesDefinition.DefaultUXConfiguration DefaultUX;
+        public PropertiesDefinition.DefaultUXConfiguration DefaultUX;
         public List<ImageDescription> ColoredImages;
 
         public List<MasterPageItemValue> MasterPageItemValues;

@@ -385,7 +385,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			}
 			catch (FileNotFoundException)
 			{
-				Artech.Genexus.Common.Objects.Image image = new Artech.Genexus.Common.Objects.Image(model);
+				Jalnora.Genexus.Common.Objects.Image image = new Jalnora.Genexus.Common.Objects.Image(model);
 				XmlNode objectXml = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(imageObjectName);
 				if (objectXml != null)
 				{

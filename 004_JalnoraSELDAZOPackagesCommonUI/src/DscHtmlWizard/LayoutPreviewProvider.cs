@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Runtime.CompilerServices;
+using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
@@ -15,15 +16,15 @@ using GarmeLin.GarroTix;
 using GarmeLin.GarroTix.Code;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Artech.Genexus.Common.Properties;
-using GarmeLin.SELDAZO.Common;
-using GarmeLin.SELDAZO.Common.CommonElements;
+using GarmeLin.K2B.Common;
+using GarmeLin.K2B.Common.CommonElements;
 using LanviRa.Utils;
 using LanviRa.Utils.Preview;
 using Artech.Udm.Framework;
 using System.Security;
 using System.Collections;
 using Artech.Common.Helpers;
-using GarmeLin.SELDAZO.Common.Helpers.Form;
+using GarmeLin.K2B.Common.Helpers.Form;
 using Artech.Packages.Patterns.Objects;
 using Artech.Common.Properties;
 using LayoutType_Enum = LanviRa.Utils.Constants.LayoutType_Enum;
@@ -517,9 +518,6 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
             variable = Variables.GetOrCreate(Conditions.GetToVariable(filterAttribute.Name), webPanel.Variables);
             variable.DomainBasedOn = filterAttribute.BasedOn as Domain;
         }
-
-        // Joined from the pieces (LayoutPreviewProvider.3.cs and others): the types of the temporary domains.
-        private enum DomainTypes { Numeric, Character, Varchar, DateTime, LongVarchar, Date, Boolean }
 
         /// <summary>
         /// Names the temporary domain based on the provided type.

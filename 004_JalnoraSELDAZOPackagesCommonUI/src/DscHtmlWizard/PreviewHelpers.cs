@@ -1,10 +1,10 @@
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
-using GarmeLin.SELDAZO.Common.Helpers.ObjectLayout;
-using GarmeLin.SELDAZO.Common;
+using GarmeLin.K2B.Common.Helpers.ObjectLayout;
+using GarmeLin.K2B.Common;
 using Jalnora.SELDAZO.Common;
 using GarmeLin.GarroTix.Helpers.ObjectLayoutHelper;
-using GarmeLin.SELDAZO.Common.SettingInterfaces;
+using GarmeLin.K2B.Common.SettingInterfaces;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {

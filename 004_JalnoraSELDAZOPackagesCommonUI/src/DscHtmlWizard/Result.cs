@@ -1,5 +1,3 @@
-using static LanviRa.Utils.ImportExport;
-using static LanviRa.Utils.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,9 +10,11 @@ using LanviRa.Utils.Preview;
 using LanviRa.Utils.DesignSystemCfg;
 using static LanviRa.Utils.Settings.DesignSystemConfigurationWizard;
 using Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings;
+using LanviRa.Utils.Settings;
 using Jalnora.SELDAZO.Common.Entities;
 using GarmeLin.GarroTix;
 using Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfiguration;
+using LanviRa.Utils.ImportExport;
 using Jalnora.SELDAZO.Packages.Common.UI.MasterPage;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard

@@ -1,4 +1,3 @@
-using static LanviRa.Utils.Settings;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,6 +9,7 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.Preview;
 using LanviRa.Utils;
+using LanviRa.Utils.Settings;
 using static LanviRa.Utils.Settings.DesignSystemConfigurationWizard;
 using LanviRa.Utils.DesignSystemCfg;
 using LanviRa.Utils.Preview;

@@ -1,6 +1,7 @@
-using static LanviRa.Utils.Threading;
+using Jalnora.Genexus.Common.Interfaces;
 using CefSharp;
 using LanviRa.Utils;
+using LanviRa.Utils.Threading;
 using LanviRa.Utils.UI.Controls;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using Artech.Common.Collections;
+using Jalnora.Common.Collections;
 using Jalnora.SELDAZO.Common.InteractionWizard;
 using Jalnora.SELDAZO.Common.ThemesManagment;
 using LanviRa.Resources;
@@ -11,7 +11,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.InteractionWizard
 {
 	public class IWInteractionSelection : Form
 	{
-		private readonly LanviRa.Utils.WebFormDefaults m_selectedWebFormDefault;
+		private readonly WebFormDefaults m_selectedWebFormDefault;
 
 		private InteractionVariant selectedVariant;
 
@@ -48,7 +48,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.InteractionWizard
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public IWInteractionSelection(LanviRa.Utils.WebFormDefaults selectedWebFormDefault)
+		public IWInteractionSelection(WebFormDefaults selectedWebFormDefault)
 		{
 			this.m_selectedWebFormDefault = selectedWebFormDefault;
 			this.InitializeComponent();

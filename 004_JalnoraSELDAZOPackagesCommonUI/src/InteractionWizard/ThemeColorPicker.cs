@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
-using Artech.Architecture.UI.Framework.Services;
+using Jalnora.Architecture.UI.Framework.Services;
 using Jalnora.SELDAZO.Common.InteractionWizard;
 using Jalnora.SELDAZO.Common.ThemesManagment;
 using LanviRa.Utils.PropertiesDefinition;

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using Artech.Common.Properties;
-using Artech.Genexus.Common.Controls;
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common.Controls;
 using Newtonsoft.Json;
 using J = Newtonsoft.Json;
 
@@ -95,7 +95,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MasterPage
             /// Null when no GxControl is attached.
             /// </summary>
             [XmlIgnore,JsonIgnore]
-            public Artech.Common.Properties.PropDefinition Definition
+            public Jalnora.Common.Properties.PropDefinition Definition
             {
                 get
                 {

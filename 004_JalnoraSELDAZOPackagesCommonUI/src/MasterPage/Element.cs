@@ -1,8 +1,8 @@
-using static LanviRa.Utils.Settings;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using LanviRa.Utils;
+using LanviRa.Utils.Settings;
 using System.Linq;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MasterPage
@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MasterPage
 		public bool EnabledByDefault { get; set; } = true;
 
 		[XmlAttribute("allowedStyle")]
-		public LanviRa.Utils.Settings.DesignSystemConfigurationWizard.AllowedStyles AllowedStyle { get; set; }
+		public DesignSystemConfigurationWizard.AllowedStyles AllowedStyle { get; set; }
 
 
 		[XmlIgnore]
@@ -31,7 +31,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MasterPage
 		{
 			// A value of All matches every style; anything else must equal the style the wizard
 			// derives from the given style.
-			return AllowedStyle == LanviRa.Utils.Settings.DesignSystemConfigurationWizard.AllowedStyles.All || AllowedStyle == DesignSystemConfigurationWizard.GetAllowedStyle(style);
+			return AllowedStyle == DesignSystemConfigurationWizard.AllowedStyles.All || AllowedStyle == DesignSystemConfigurationWizard.GetAllowedStyle(style);
 		}
 
 		[XmlArray("controls")]

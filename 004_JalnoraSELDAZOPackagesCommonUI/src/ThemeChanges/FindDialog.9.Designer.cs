@@ -232,7 +232,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
                 return
                     this.Theme.VersionId.ToString() + " - " +
                     (KBObjectUtils.GetCurrenInVersionNames(this.Theme) ??
-                    Artech.Common.Helpers.Dates.DateHelper.ToLocalString(this.Theme.Timestamp));
+                    Jalnora.Common.Helpers.Dates.DateHelper.ToLocalString(this.Theme.Timestamp));
             }
         }
 	}

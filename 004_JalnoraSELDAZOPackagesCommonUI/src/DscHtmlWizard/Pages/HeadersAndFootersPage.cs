@@ -34,6 +34,6 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard.Pages
 		/// This page shows only the header and footer groups out of the shared item groups.
 		/// </summary>
 		public override IEnumerable<ItemsGroup> ItemsGroups 
-			=> Result.ItemsGroups.Where(x => x.Category == ItemCategory.Headers);
+			=> Result.ItemsGroups.Where(x => x.Category == ItemCategory.HeaderAndFooter);
 	}	
 }

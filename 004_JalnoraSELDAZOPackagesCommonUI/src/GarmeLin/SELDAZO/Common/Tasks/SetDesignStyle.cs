@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Artech.Architecture.Common.Objects;
-using Artech.Common.Helpers.Structure;
-using Artech.Genexus.Common.Objects;
-using Artech.Architecture.UI.Framework.Forms.PropertyGrid;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Helpers.Structure;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.Architecture.UI.Framework.Forms.PropertyGrid;
 using LanviRa.Utils;
 using LanviRa.Utils.Preview;
 using LanviRa.Utils.DesignSystemCfg;
@@ -163,12 +163,12 @@ namespace GarmeLin.SELDAZO.Common.Tasks
             // Only web panels whose WEB_COMP property is exactly "Master" are master pages here.
             // Each one is saved on its own, so a failure partway leaves the earlier panels
             // changed.
-            using (var webPanels = Artech.Genexus.Common.Objects.WebPanel.GetAll(currentModel).Where(w => w.GetPropertyValue<string>("WEB_COMP") == "Master").GetEnumerator())
+            using (var webPanels = Jalnora.Genexus.Common.Objects.WebPanel.GetAll(currentModel).Where(w => w.GetPropertyValue<string>("WEB_COMP") == "Master").GetEnumerator())
             {
                 while (webPanels.MoveNext())
                 {
-                    Artech.Genexus.Common.Objects.WebPanel w = webPanels.Current;
-                    w.SetPropertyValue("Theme", new Artech.Genexus.Common.CustomTypes.ThemeWebReference(styleObject));
+                    Jalnora.Genexus.Common.Objects.WebPanel w = webPanels.Current;
+                    w.SetPropertyValue("Theme", new Jalnora.Genexus.Common.CustomTypes.ThemeWebReference(styleObject));
                     w.Save();
                     SELDAZOOutput.Message("Style set: Master Page: " + w.QualifiedNameString + " - Style: " + styleObject.QualifiedNameString);
                 }

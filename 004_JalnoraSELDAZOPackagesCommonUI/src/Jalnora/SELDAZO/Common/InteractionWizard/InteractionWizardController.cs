@@ -13,9 +13,13 @@ using Jalnora.SELDAZO.Common.Entities;
 using Jalnora.SELDAZO.Common.ThemesManagment;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Artech.Packages.Patterns.Objects;
+using Jalnora.SELDAZO.WebPanelBuilder;
+using Jalnora.SELDAZO.WebPanelBuilder.PanelBuilder.WorkWith;
+using Jalnora.SELDAZO.WebPanelBuilder.PanelBuilder.EntityManager;
 using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common.Services;
 using Artech.Common;
+using Jalnora.SELDAZO.WebPanelBuilder.PanelBuilder.Layout;
 using Artech.Common.Collections;
 using Artech.Common.Framework.Commands;
 using System.IO;
@@ -23,16 +27,23 @@ using Artech.Common.Helpers;
 using Artech.Genexus.Common;
 using System.Drawing;
 using System.Drawing.Imaging;
+using Artech.Common.UI.Forms;
 using System.Windows.Forms;
+using GarmeLin.K2B.BuildMessages;
 using LanviRa.Resources;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Architecture.Common.Cache;
+using Jalnora.SELDAZO.Common.GeneratorsProperties;
+using Jalnora.SELDAZO.Common.Services;
+using Jalnora.SELDAZO.Common.UI.Helpers;
 using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 using GarmeLin.RaltaVio;
 using GarmeLin.GarroTix;
-using Messages = LanviRa.Resources.Messages;
-using Convert = System.Convert;
+using Jalnora.SELDAZO.Common.ObjectsPatternsSync;
+using Artech.Genexus.Common.Properties.MODEL;
+using LanviRa.ApplicationServices;
+using LanviRa.ApplicationServices.KBServices.Impl;
 
 namespace Jalnora.SELDAZO.Common.InteractionWizard
 {
@@ -136,7 +147,7 @@ namespace Jalnora.SELDAZO.Common.InteractionWizard
 			if (selectedLogo != null)
 			{
 				MemoryStream ms = new MemoryStream();
-				Artech.Genexus.Common.Objects.Image sourceImage = (Artech.Genexus.Common.Objects.Image)ModelThemeProperties.GetApplicationLogo(model);
+				Jalnora.Genexus.Common.Objects.Image sourceImage = (Jalnora.Genexus.Common.Objects.Image)ModelThemeProperties.GetApplicationLogo(model);
 				string sourceImageData = null;
 
 				if (sourceImage != null)
@@ -155,7 +166,7 @@ namespace Jalnora.SELDAZO.Common.InteractionWizard
 				{
 					string logoName = GetImageName(model, selectedLogoName);
 
-					Artech.Genexus.Common.Objects.Image newImage = new Artech.Genexus.Common.Objects.Image(model);
+					Jalnora.Genexus.Common.Objects.Image newImage = new Jalnora.Genexus.Common.Objects.Image(model);
 					newImage.Name = logoName;
 
 					// The PNG is written to the temp folder under the final object name, because
@@ -193,14 +204,14 @@ namespace Jalnora.SELDAZO.Common.InteractionWizard
 		/// </summary>
 		private string GetImageName(KBModel model, string imageName)
 		{
-			if (Artech.Genexus.Common.Objects.Image.Get(model, imageName) == null)
+			if (Jalnora.Genexus.Common.Objects.Image.Get(model, imageName) == null)
 			{
 				return imageName;
 			}
 
 			int appendNumber = 1;
 
-			while (Artech.Genexus.Common.Objects.Image.Get(model, string.Format("{0}{1}", imageName, appendNumber)) != null)
+			while (Jalnora.Genexus.Common.Objects.Image.Get(model, string.Format("{0}{1}", imageName, appendNumber)) != null)
 			{
 				appendNumber++;
 			}
@@ -401,7 +412,7 @@ namespace Jalnora.SELDAZO.Common.InteractionWizard
         /// </summary>
         private static void UpdatePatternSettings(KBModel model, WebFormDefaults selectedWFD, KBObjectReference masterPageRef, KBObjectReference themeRef, InteractionVariant variant)
         {
-            SELDAZOGeneralSettings k2BGeneralSettings = SELDAZOGeneralSettings.Get(model);
+            K2BGeneralSettings k2BGeneralSettings = (K2BGeneralSettings)K2BGeneralSettings.GetK2BGeneralSettings(model);
             if (selectedWFD == WebFormDefaults.ResponsiveWebDesign)
             {
                 k2BGeneralSettings.SetPropertyValue(ResponsiveWebThemeProperty.Instance.Name, themeRef);
