@@ -9,8 +9,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
     using Artech.Packages.Patterns.Custom;
     using Artech.Packages.Patterns.Objects;
     using Artech.Packages.Patterns.UI.Editor;
-    using Artech.Architecture.UI.Framework.Helper;
     using Artech.Architecture.BL.Framework.Services;
+    using Artech.Architecture.UI.Framework.Helper;
     using Artech.Architecture.Common.Objects;
     using Artech.Architecture.UI.Framework.Services;
     using System;
