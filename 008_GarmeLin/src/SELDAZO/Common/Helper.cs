@@ -589,8 +589,9 @@ namespace GarmeLin.SELDAZO.Common
             }
         }
 
-        // Added for part 009: a data item's share of the modal window's confirmed and cancelled global events,
-        // for items that offer item creation (the origin variable names the item, as its CreateItem event sets it).
+        // A data item's share of the modal window's confirmed and cancelled global events (009's web objects, 011's
+        // prompt and 012's form call them for their attributes and variables), for items that offer item creation (the
+        // origin variable names the item, as its CreateItem event sets it).
         public static void AppendModalConfirmedCode(this IDataItemWithControlInfo dataItem, System.Text.StringBuilder sb)
         {
             if (dataItem is GarmeLin.SELDAZO.Common.CommonElements.CommonVariableInFormSection variable)

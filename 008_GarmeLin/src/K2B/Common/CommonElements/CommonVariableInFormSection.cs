@@ -603,17 +603,6 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                                                                         this.VariableName, this.CollectionItemVariableName, this.ControlName, this.VariableName);
             }
         }
-
-        /// <summary>
-        /// The modal window closed without an item, for a control that creates items (the origin and modal control
-        /// names of the CreateItem event).
-        /// </summary>
-        public void AppendModalCancelledCode(StringBuilder sb)
-        {
-            if ((this as IDataItemWithControlInfo).IsLanviRaControlWithCreateItemOption())
-                LanviRaExtendedControlsHelper.AppendModalCancelledCode(sb, "ModalEventProgramName", "ModalWindowOrigin", GetControlInfo().AddItemComponent?.GetKBObject(Model),
-                                                                        "K2BT_ModalWindow", "K2BT_ModalWindowComponent", this.VariableName);
-        }
        
         /// <summary>
         /// Non-responsive forms collect help entries in the &amp;ControlsList collection.

@@ -570,26 +570,6 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			}
 		}
 
-		/// <summary>The modal window's confirmation for a control that creates items (the origin is the attribute's name).</summary>
-		public void AppendModalConfirmedCode(StringBuilder sb)
-		{
-			if (!this.IsLanviRaControlWithCreateItemOption())
-				return;
-			CommonControlInfo controlInfo = GetControlInfo();
-			LanviRaExtendedControlsHelper.AppendModalConfirmedCode(sb, controlInfo.ControlType, false, "ModalEventProgramName", "ModalEventReturnValues", "ModalWindowOrigin",
-				controlInfo.AddItemComponent?.GetKBObject(Model), GetSetValuesSubroutineName(), "K2BT_ModalWindow", "K2BT_ModalWindowComponent",
-				GetAttributeName(), GetCollectionItemVariableName(), GetAttributeName(), GetAttributeName());
-		}
-
-		/// <summary>The modal window closed without an item, for a control that creates items.</summary>
-		public void AppendModalCancelledCode(StringBuilder sb)
-		{
-			if (!this.IsLanviRaControlWithCreateItemOption())
-				return;
-			LanviRaExtendedControlsHelper.AppendModalCancelledCode(sb, "ModalEventProgramName", "ModalWindowOrigin", GetControlInfo().AddItemComponent?.GetKBObject(Model),
-				"K2BT_ModalWindow", "K2BT_ModalWindowComponent", GetAttributeName());
-		}
-
 		#region IStandardGridDataColumn members
 		// The grid's data columns are read through IStandardGridDataColumn, as CommonVariable's are; an attribute column
 		// is its attribute (006's attribute node answers the same), aggregated on that attribute.
