@@ -86,7 +86,6 @@ namespace Tests
             var trn = kb.DesignModel.Objects.GetByName("Customer").OfType<Transaction>().Single();
             pattern = PatternEngine.GetPatternDefinition("GarroTix");
             var instance = new PatternInstance(trn.Model, pattern.Id) { Name = "Customer_GarroTix", Parent = trn };
-            new Artech.Packages.Patterns.Custom.DefaultInstanceGenerator().Generate(trn, instance);
             pattern.Implementation.GetInstanceGenerator().Generate(trn, instance);
             instance.Save();
             return instance;

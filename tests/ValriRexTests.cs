@@ -125,7 +125,6 @@ namespace Tests
             var trn = kb.DesignModel.Objects.GetByName("Customer").OfType<Transaction>().Single();
             PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.ValriRexGUID);
             instance = new PatternInstance(trn.Model, pattern.Id) { Name = "Customer_ValriRex", Parent = trn };
-            new Artech.Packages.Patterns.Custom.DefaultInstanceGenerator().Generate(trn, instance);
             pattern.Implementation.GetInstanceGenerator().Generate(trn, instance);
             instance.Save();
             return trn;
