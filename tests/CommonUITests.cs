@@ -106,14 +106,8 @@ namespace Tests
         {
             public static string Run()
             {
-                PatternInstance instance = GarroTixTests.Generated(out _);
                 // As the entity services build test sets it up: the design system of the model's family, the layouts of the web panels.
-                KBObject designSystem = KBObject.Create(instance.Model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DesignSystem").Id);
-                designSystem.Name = "SELDAZOFlat";
-                designSystem.Save();
-                foreach (string element in new[] { "workWith", "entityManager", "general" })
-                    foreach (string layout in new[] { "ResponsiveLayoutObjectReference", "ComponentDefinedResponsiveLayoutObjectReference" })
-                        instance.PatternPart.SelectSingleElement("//" + element).Attributes.SetPropertyValue(layout, new KBObjectReference(instance.Model.Objects.GetByName("WebPanelDesignerLayoutFlat").First()));
+                PatternInstance instance = GarroTixTests.Prepared(out _);
                 PatternEngine.Build(instance);
                 ((Artech.Genexus.Common.Objects.WebPanel)instance.Model.Objects.GetByName("WWCustomer").First()).Events.Source += "\n// changed by hand";
                 Host.Program.RunCommand(instance.Model.KB, "save", new[] { "WWCustomer" });
