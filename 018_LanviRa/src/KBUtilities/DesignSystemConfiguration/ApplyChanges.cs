@@ -192,6 +192,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 				}
 			}
 
+			WebPanelDesignerSettings designerSettings = WebPanelDesignerSettings.Get(model);
 			// This runs only if the master page was imported and saved. If the import was skipped,
 			// success stays true and the existing page becomes the default.
 			if (success && WizardResult.SetDefaultMasterPage)
@@ -206,13 +207,13 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 				LanviRa.Utils.PropertiesDefinition.MasterPageEnvironmentProperty.Instance.SetValue(Context.ActiveVersion, masterPageReference);
 				Context.ActiveVersion.Save();
 
-				WebPanelDesignerSettings.Get(model).MasterPage = new KBObjectReference(webMasterPage);
+				designerSettings.MasterPage = new KBObjectReference(webMasterPage);
 				LanviRa.Utils.DesignSystemCfg.Utils.UpdateBasicLayoutsMasterPage(Definitions.GetTheme(WizardResult.ActualStyleName).Xpz, model, masterPageReference);
 			}
 
 			SELDAZOGeneralSettings.DefaultUXConfiguration = (LanviRa.Utils.PropertiesDefinition.DefaultUXConfiguration)WizardResult.DefaultUX;
 			LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.SetValue(SELDAZOGeneralSettings.Instance, colorSchemeRef);
-			WebPanelDesignerSettings.Get(model).ResponsiveTheme = colorSchemeRef;
+			designerSettings.ResponsiveTheme = colorSchemeRef;
 
 			bool layoutsChanged = false;
 			foreach (WebLayout webLayout in WizardResult.SelectedWebLayoutSet.WebLayouts)
@@ -234,8 +235,8 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 		       RaltaVioSettings.Get(model).Save(model);
 		   }
 
-			if (WebPanelDesignerSettings.Get(model).Dirty)
-				WebPanelDesignerSettings.Get(model).Save();
+			if (designerSettings.Dirty)
+				designerSettings.Save();
 
             DesignSystemCfgSettings.Instance.SelectedThemeName = WizardResult.SelectedThemeName;
             DesignSystemCfgSettings.Instance.ActualThemeName = WizardResult.ActualStyleName;
