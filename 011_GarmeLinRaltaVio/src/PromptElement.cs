@@ -1466,8 +1466,8 @@ namespace GarmeLin.RaltaVio
 			foreach (var item in this.GetDataItemWithControlInfo())
 			{
 				item.AppendControlInfoRelatedMethods(sb);
-				(item as CommonVariableInFormSection)?.AppendModalConfirmedCode(modalConfirmedSB);
-				(item as CommonVariableInFormSection)?.AppendModalCancelledCode(modalCancelledSB);
+				item.AppendModalConfirmedCode(modalConfirmedSB);
+				item.AppendModalCancelledCode(modalCancelledSB);
 			}
 			if (this.ShouldGenerateModalWindow())
 			{
