@@ -1917,7 +1917,7 @@ namespace GarmeLin.RaltaVio
 
 		string ICollectionView.GetViewSwitchToolbarControlName()
 		{
-			return Jalnora.SELDAZO.Common.IGridExtensions.GetViewSwitchToolbarControlName(this.GetGridGenerationHelper().GetGridName());
+			return this.GetGridGenerationHelper().GetGridName().GetViewSwitchToolbarControlName();
 		}
 
 		IEnumerable<IGridElementContent> ICollectionView.GetAvailableContentViewOptions()
@@ -1927,7 +1927,7 @@ namespace GarmeLin.RaltaVio
 
 		string ICollectionView.ViewSelectorVariableName()
 		{
-			return Jalnora.SELDAZO.Common.IGridExtensions.ViewSelectorVariableName(this.GetGridGenerationHelper().GetGridName());
+			return this.GetGridGenerationHelper().GetGridName().ViewSelectorVariableName();
 		}
 
 		string ICollectionView.GetContentsContainerControlName()
