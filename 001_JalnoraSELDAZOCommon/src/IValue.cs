@@ -16,11 +16,10 @@ namespace Jalnora.SELDAZO.Common
         No,
         Sum,
         Average,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
-        False,
-        None,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
-        NoneAggregation,
-        NotSet
+        // Other names of No, under which parts 006 and 008 read "no aggregation".
+        False = No,
+        None = No,
+        NoneAggregation = No,
+        NotSet = No
     }
 }
