@@ -73,6 +73,21 @@ namespace Tests
             string date = Regex.Match(designer, "AttributeNode InternalName=\"InvoiceDate\" Attribute=\"([^\"]*)\"").Groups[1].Value;
             string id = Regex.Match(designer, "AttributeNode InternalName=\"InvoiceId\" Attribute=\"([^\"]*)\"").Groups[1].Value;
             Assert.Contains($"<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.OrdersNode InternalName=\"Orders\" InternalNameUsedInGenerator=\"\"><Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.SimpleOrderNode InternalName=\"SimpleOrder\" InternalNameUsedInGenerator=\"\" Attribute=\"{date}\" Direction=\"Ascending\" /><Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.SimpleOrderNode InternalName=\"SimpleOrder\" InternalNameUsedInGenerator=\"\" Attribute=\"{id}\" Direction=\"Descending\" /></Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.OrdersNode>", designer);
+            // The sample's variables, read from the file (the filter's Day is a date: its domain is made from its type), are the
+            // converted panel's, written back.
+            Assert.DoesNotContain("Variable Day is not defined", output);
+            Assert.Contains("name=\"DATE_8_0\"", File.ReadAllText(kbFile));
+            Assert.Contains("<Part type=\"a7e1c0de-0000-4000-9000-000000000001\"><Variables><Variable Name=\"Day\" Type=\"DATE\" Length=\"8\" Decimals=\"0\" /><Variable Name=\"Total\" Type=\"NUMERIC\" Length=\"10\" Decimals=\"2\" /><Variable Name=\"InvoiceIds\" Attribute=\"InvoiceId\" IsCollection=\"true\" /></Variables></Part>", designer);
+        }
+
+        // 004's command converts a new web panel (its form the multi-form a new object gets): its designer part is written.
+        [Fact]
+        public void ConvertWebForm2WPDesigner_ConvertsTheNewWebPanelCustomerSelection()
+        {
+            string kbFile = WebPanelDesignerTests.CopyOfSample();
+
+            Assert.Contains("Ran ConvertWebForm2WPDesigner", WebPanelDesignerTests.RunStart(kbFile, "command", "ConvertWebForm2WPDesigner", "CustomerSelection"));
+            Assert.Matches("(?s)name=\"CustomerSelection\"(?:(?!</Object>).)*&lt;FormDesignerData [^<]*&lt;Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode InternalName=\"WebForm\"", File.ReadAllText(kbFile));
         }
 
         static string CustomerEntry(string kbFile) => Regex.Match(File.ReadAllText(kbFile), "name=\"CustomerEntry\"(?:(?!</Object>).)*", RegexOptions.Singleline).Value;

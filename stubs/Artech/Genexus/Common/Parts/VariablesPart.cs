@@ -17,7 +17,28 @@ namespace Artech.Genexus.Common.Parts
     {
         public VariablesPart(KBObject obj) : base(obj) { }
 
-        public List<Variable> Variables { get; } = new List<Variable>();
+        private readonly List<Variable> m_variables = new List<Variable>();
+        private string m_content;
+
+        /// <summary>The variables; those read from text are made when first asked for (their attributes and domains may come later in the KB file).</summary>
+        public List<Variable> Variables
+        {
+            get
+            {
+                string content = m_content;
+                m_content = null;
+                if (!string.IsNullOrEmpty(content))
+                    VariableTransformation.Deserialize<Variable>(content, this);
+                return m_variables;
+            }
+        }
+
+        /// <summary>The variables as text (see Serialize; none: no content), and read back from it, replacing them.</summary>
+        public override string SerializedContent
+        {
+            get => m_content ?? (Variables.Count == 0 ? null : VariableTransformation.ToXml<Variable>(this));
+            set { m_variables.Clear(); m_content = value; }
+        }
 
         public void Add(Variable variable) => Variables.Add(variable);
 

@@ -33,8 +33,8 @@ namespace Artech.Genexus.Common.Parts
             }
         }
 
-        /// <summary>A new object's form is an empty multi-form, as the IDE creates it.</summary>
-        private string m_content = "<GxMultiForm />";
+        /// <summary>A new object's form is a multi-form holding an empty layout form, as the IDE creates it.</summary>
+        private string m_content = "<GxMultiForm rootId=\"1\"><Form id=\"1\" type=\"layout\" /></GxMultiForm>";
 
         public override string SerializedContent { get => EditableContent; set => EditableContent = value; }
 
