@@ -1175,14 +1175,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return true;
         }
 
+        // The filters' conditions first, then the advanced ones (as 014's grid and the collection view take them).
         public IEnumerable<string> AllContextConditions
         {
             get
             {
-                string conditions = AdvancedConditions?.StrCode;
-                if (string.IsNullOrEmpty(conditions))
-                    return Enumerable.Empty<string>();
-                return conditions.Split(';').Select(c => c.Trim()).Where(c => c.Length > 0).ToList();
+                return (Filters?.GetFilterConditions() ?? Enumerable.Empty<string>()).Concat(ConditionsHelper.GetConditionList(AdvancedConditions?.StrCode)).ToList();
             }
         }
 
@@ -1355,7 +1353,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         private string GetConditionsExpression()
         {
-            return AdvancedConditions?.StrCode ?? string.Empty;
+            return ConditionsHelper.DefineConditionsForWebFormProperty(AllContextConditions);
         }
 
         public string GetWebForm(WebFormPart webFormPart)
@@ -1405,6 +1403,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 yield return new FormVariable(new Variable(varPart) { Type = eDBType.Boolean }, VariablesId.HasNextPage);
                 yield return new FormVariable(new Variable(varPart) { Type = eDBType.NUMERIC, Length = 4 }, VariablesId.LoadCount);
+                yield return new FormVariable(new Variable(varPart) { Type = eDBType.NUMERIC, Length = 5 }, VariablesId.CurrentPage);
+                // The rows per page the user chose, which the form's start loads when the grid offers page sizes.
+                if (!string.IsNullOrEmpty(GetPageOptionsValue()))
+                {
+                    yield return new FormVariable(new Variable(varPart) { Type = eDBType.NUMERIC, Length = 4 }, VariablesId.RowsPerPage);
+                    yield return new FormVariable(new Variable(varPart) { Type = eDBType.Boolean }, VariablesId.RowsPerPageLoaded);
+                    yield return new FormVariable(new Variable(varPart) { Type = eDBType.NUMERIC, Length = 4 }, VariablesId.GridSettingsRowsPerPage);
+                }
             }
 
             // The selector variable holds the code of the active view; it exists only when the

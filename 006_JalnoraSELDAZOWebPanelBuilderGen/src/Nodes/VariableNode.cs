@@ -54,7 +54,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [IconDef("NoSkipVar")]
     [IconDef("InvisibleVar")]
     [IconDef("Variable")]
-    public class VariableNode : BaseDesignerNode, IGridVariableNode, ICustomizableColumn, IDynamicVariablesGenerator, IVariablesGenerator, IFilterAttribute
+    public class VariableNode : BaseDesignerNode, IGridVariableNode, ICustomizableColumn, IDynamicVariablesGenerator, IVariablesGenerator, IFilterAttribute, INodeGetDefaultValue
     {
         internal static class ControlsId
         {
@@ -252,10 +252,26 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         [NodePropertyDefinition]
         [Category("Filter")]
+        [BaseDesignerNodeDefaultValueResolver("BasedOn")]
         public ConditionType Condition
         {
             get { return GetPropertyValue<ConditionType>("Condition"); }
             set { SetPropertyValue("Condition", value); }
+        }
+
+        // A filter based on an attribute filters its grid by that attribute: a string one as the settings' StringSearch
+        // template says, any other by equality, while the filter has a value (014's FilterNode is the sibling).
+        public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
+        {
+            value = null;
+            Artech.Genexus.Common.Objects.Attribute att = propertyName == "Condition" && GetParent<FiltersNode>() != null && BasedOn?.BasedOn == BasedOnType.Attribute
+                ? Artech.Architecture.Common.Objects.KBObject.Get(Model, BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Attribute : null;
+            if (att != null)
+            {
+                string condition = Jalnora.SELDAZO.Common.Helpers.EDBTypeHelper.IsStringDataType(att.Type) ? FormDesignerPart.GetSettingsProperties<Settings.WebPanelDesignerSettings>().StringSearch : "<attName> = &<varName>";
+                value = new ConditionType(FormDesignerPart.KBObject, (condition + " when not &<varName>.IsEmpty()").Replace("<varName>", VariableName).Replace("<attName>", att.Name));
+            }
+            return value != null;
         }
 
         [NodePropertyDefinition]
