@@ -568,7 +568,9 @@ namespace Jalnora.SELDAZO.Common
                 }
                 else
                 {
-                    yield return (filter.FieldName, filter.FieldName);
+                    // The report declares the filter's variable (DefineFiltersForReports) and the caller passes its own.
+                    string variableName = "&" + filter.Name;
+                    yield return (variableName, variableName);
                 }
             }
 
