@@ -31,6 +31,7 @@ namespace Tests
         {
             string[] parts = InStart(d => d.GenerateWebPanel());
             string form = parts[0], events = parts[1], variables = parts[3];
+            string[] declared = variables.Split(',');
 
             // The layout's table holds a control per node: the group with its attribute, the grid of the transaction with its column, the action.
             Assert.Contains("<table controlName=\"GlobalGridTable\">", form);
@@ -50,7 +51,14 @@ namespace Tests
             Assert.DoesNotContain("K2BT_ModalWindow.OnClose", events);
             // A grid without row selection gets no select-all header over a variable it does not define.
             Assert.DoesNotContain("ItemSelected_Grid", events);
-            Assert.Contains("Reload_Grid", variables.Split(','));
+            Assert.Contains("Reload_Grid", declared);
+            // Each variable the events, rules and form use is declared (the paging ones too).
+            Assert.Empty(CodeChecks.Undeclared(declared, events, parts[2], System.Net.WebUtility.HtmlDecode(form)));
+            // Only the numeric column summed gets aggregation variables; the character column has no aggregation.
+            Assert.Contains("Aggregation_CustomerId", declared);
+            Assert.DoesNotContain(declared, v => v.StartsWith("Aggregation") && v.Contains("CustomerName"));
+            // The filter added to the grid filters it: its condition on its variable stands in the grid's conditions.
+            Assert.Matches("<simplegrid controlName=\"Grid\"[^>]*conditions=\"CustomerName like  &amp;CustomerName\\d* when not", form);
         }
 
         [Fact]
@@ -59,7 +67,18 @@ namespace Tests
             // The grid's export generator is found under the report type its export helper (001's ExportToExcel) asks for.
             string[] parts = InStart(d => d.GenerateWebPanel(export: true));
             Assert.Contains("Event 'Export_Grid'", parts[1]);
-            Assert.Contains("OutFile", parts[3].Split(','));
+            string[] declared = parts[3].Split(',');
+            Assert.Contains("OutFile", declared);
+            Assert.Empty(CodeChecks.Undeclared(declared, parts[1], parts[2]));
+            // The export procedure is generated under its settings' name and called by it, with the variables its parm rule takes
+            // (the filter's value among them); it declares what it uses and filters as the grid does.
+            string procedure = parts[4], rules = parts[5], source = parts[6];
+            Assert.Equal("ExportCustomerListGrid", procedure);
+            string arguments = System.Text.RegularExpressions.Regex.Match(parts[1], @"\bExportCustomerListGrid\(([^)]*)\)").Groups[1].Value;
+            Assert.Matches(@"^&CustomerName\d*, &OutFile$", arguments);
+            Assert.Equal(arguments, System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Match(rules, @"parm\((.*)\);").Groups[1].Value, @"\b(in|out|inout): ", ""));
+            Assert.Empty(CodeChecks.Undeclared(parts[7].Split(','), rules, source));
+            Assert.Contains("Where CustomerName like  " + arguments.Split(',')[0] + " when not", source);
         }
 
         [Fact]
@@ -88,8 +107,10 @@ namespace Tests
 
         public GenerationDomain()
         {
-            foreach (Type type in Host.Program.FindPackages(Host.Program.LoadParts(AppDomain.CurrentDomain.BaseDirectory)))
+            var parts = Host.Program.LoadParts(AppDomain.CurrentDomain.BaseDirectory);
+            foreach (Type type in Host.Program.FindPackages(parts))
                 Host.Program.CreatePackage(type);
+            Artech.Packages.Patterns.PatternEngine.LoadPatterns(parts, AppDomain.CurrentDomain.BaseDirectory).ToList();
         }
 
         // The sample, opened afresh as the start opens it.
@@ -124,12 +145,24 @@ namespace Tests
             grid.BaseTrn = customer;
             grid.Export = export;
             var columns = grid.GetChildByType<Web.GridColumnsNode>();
-            ((Web.AttributeNode)Add(columns, typeof(Web.AttributeNode))).Attribute = name;
+            var column = (Web.AttributeNode)Add(columns, typeof(Web.AttributeNode));
+            column.Attribute = name;
+            var id = (Web.AttributeNode)Add(columns, typeof(Web.AttributeNode));
+            id.Attribute = new KBObjectReference(Get("CustomerId"));
+            id.IncludeAggregation = Jalnora.SELDAZO.Common.IncludeAggregation_Enum.Sum;
+            // A filter on the column, added as the designer's command adds it.
+            object command = Activator.CreateInstance(Type.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands.AddFilterFromAttributeCommand, Jalnora.SELDAZO.WebPanelBuilderGen.UI", true));
+            command.GetType().GetMethod("Exec").Invoke(command, new object[] { column, null });
             Add(part.RootElement, typeof(Web.ActionNode));
 
+            // As the save does just behind the licence check: the objects the nodes generate (the grid's export), then the panel.
+            typeof(FormDesignerPart).GetMethod("UpdateGeneratedObjects", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { part });
             part.UpdateObject(true);
 
-            return new[] { panel.WebForm.EditableContent, panel.Events.Source, panel.Rules.Source, string.Join(",", panel.Variables.Variables.Select(v => v.Name)) };
+            // The procedure the grid's export generates, a child of the panel.
+            Procedure generated = m_kb.DesignModel.Objects.GetAll().OfType<Procedure>().FirstOrDefault(p => p.Parent == panel);
+            return new[] { panel.WebForm.EditableContent, panel.Events.Source, panel.Rules.Source, string.Join(",", panel.Variables.Variables.Select(v => v.Name)),
+                generated?.Name, generated?.Rules.Source, generated?.ProcedurePart.Source, generated == null ? null : string.Join(",", generated.Variables.Variables.Select(v => v.Name)) };
         });
 
         static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);
