@@ -52,8 +52,9 @@ namespace Tests
             // A grid without row selection gets no select-all header over a variable it does not define.
             Assert.DoesNotContain("ItemSelected_Grid", events);
             Assert.Contains("Reload_Grid", declared);
-            // Each variable the events, rules and form use is declared (the paging ones too).
+            // Each variable the events, rules and form use is declared (the paging ones too), each subroutine called is defined.
             Assert.Empty(CodeChecks.Undeclared(declared, events, parts[2], System.Net.WebUtility.HtmlDecode(form)));
+            Assert.Empty(CodeChecks.Undefined(events));
             // Only the numeric column summed gets aggregation variables; the character column has no aggregation.
             Assert.Contains("Aggregation_CustomerId", declared);
             Assert.DoesNotContain(declared, v => v.StartsWith("Aggregation") && v.Contains("CustomerName"));

@@ -25,7 +25,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         EventImplementer,
         ExternalInvocation,
         Generated,
-        Helper,
         Internal,
         Other,
         Reference,
@@ -33,7 +32,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         TypeEvent,
         User,
         UserInterfaceEvent,
-        WebFormLoadMethod
+        WebFormLoadMethod,
+        // Another name of Subroutine: 006's filters call their methods of this type with Do.
+        Helper = Subroutine
     }
 
     public enum MethodVisibilityType_Enum
