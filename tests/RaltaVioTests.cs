@@ -46,9 +46,11 @@ namespace Tests
         }
 
         // Behind the licence check, in the start's domain (where 018's package has set the design system configuration service
-        // that the build's first step reads; the model holds its design system), the prompt of the sample's transaction is built, its layout the sample's layout
-        // web panel (set on the prompt as the editor sets it): the prompt web panel gets its parameter rule, the grid's events
-        // (its attribute columns, not aggregated, load without aggregation code) and the variables they use, named without "&".
+        // that the build's first step reads), the prompt of the sample's transaction is built as the IDE builds it, its layout
+        // the one the settings name (the sample's PromptLayoutFlat): the prompt web panel gets its parameter rule, its form the
+        // layout with the grid and a column per grid attribute in the grid's place, the grid's events (its attribute columns, not
+        // aggregated, load without aggregation code) and the variables they use, named without "&"; each variable its code uses
+        // is declared and each subroutine it calls is defined.
         [Fact]
         public void Build_WritesThePromptWebPanel()
         {
@@ -56,6 +58,7 @@ namespace Tests
             string prompt = output.Substring(output.IndexOf("exit code"));
             Assert.Contains("== PromptCustomer", prompt);
             Assert.Contains("rules: parm(Out: &pCustomerId);", prompt);
+            Assert.Contains("grid Grid: CustomerId CustomerName", prompt);
             Assert.Contains("Event Grid.Load", prompt);
             Assert.Contains("&LoadCount += 1", prompt);
             Assert.Contains("Grid.Rows = &RowsPerPageVariable", prompt);
@@ -67,29 +70,41 @@ namespace Tests
             // The order-by variables are named as the events use them (&OrderedBy), without an ampersand of their own.
             Assert.Contains(" OrderedBy", variables);
             Assert.DoesNotContain("&", variables.Split('\n')[0]);
+            Assert.Contains("undeclared: []", prompt);
+            Assert.Contains("undefined: []", prompt);
         }
 
-        /// <summary>Run in the start's domain after the start: the generated prompt built, the web panel's parts written out.</summary>
+        /// <summary>Run in the start's domain after the start: the prompt built, the web panel's parts written out, the grids of its
+        /// form with their columns, the variables its code uses undeclared and the subroutines it calls undefined.</summary>
         public static class PromptBuild
         {
             public static string Run()
             {
-                PatternInstance instance = Generated();
-                // The model holds the design system of its family (SELDAZOFlat), so the build's first step imports no theme.
-                KBObject designSystem = KBObject.Create(instance.Model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DesignSystem").Id);
-                designSystem.Name = "SELDAZOFlat";
-                designSystem.Save();
-                instance.PatternPart.SelectSingleElement("//prompt").Attributes.SetPropertyValue("LayoutObjectReference",
-                    new KBObjectReference(instance.Model.Objects.GetByName("WebPanelDesignerLayoutFlat").First()));
-                instance.Save();
                 var text = new System.Text.StringBuilder();
-                foreach (Artech.Genexus.Common.Objects.WebPanel panel in PatternEngine.Build(instance).GeneratedObjects)
+                foreach (Artech.Genexus.Common.Objects.WebPanel panel in BuildPrompt())
                 {
                     text.AppendLine("== " + panel.Name).AppendLine("rules: " + panel.Rules.Source).AppendLine(panel.Events.Source);
-                    text.AppendLine("variables: " + string.Join(" ", panel.Variables.Variables.Select(v => v.Name).OrderBy(n => n)));
+                    string[] variables = panel.Variables.Variables.Select(v => v.Name).OrderBy(n => n).ToArray();
+                    text.AppendLine("variables: " + string.Join(" ", variables));
+                    text.AppendLine("form: " + panel.WebForm.EditableContent);
+                    var form = new System.Xml.XmlDocument();
+                    form.LoadXml(panel.WebForm.EditableContent);
+                    foreach (System.Xml.XmlElement grid in form.SelectNodes("//simplegrid"))
+                        text.AppendLine($"grid {grid.GetAttribute("controlName")}: " + string.Join(" ", grid.SelectNodes("item/@attribute").Cast<System.Xml.XmlNode>().Select(a => a.Value)));
+                    text.AppendLine($"undeclared: [{string.Join(" ", CodeChecks.Undeclared(variables, panel.Events.Source, panel.Rules.Source, panel.Conditions.Source))}]");
+                    text.AppendLine($"undefined: [{string.Join(" ", CodeChecks.Undefined(panel.Events.Source))}]");
                 }
                 return text.ToString();
             }
+        }
+
+        /// <summary>In the start's domain after the start: the prompt of the sample's transaction built as the IDE builds it (the
+        /// build's first step included, no layout set): the objects the build writes.</summary>
+        public static Artech.Genexus.Common.Objects.WebPanel[] BuildPrompt()
+        {
+            PatternInstance instance = Generated();
+            instance.Save();
+            return PatternEngine.Build(instance).GeneratedObjects.Cast<Artech.Genexus.Common.Objects.WebPanel>().ToArray();
         }
 
         static string Name(PatternInstanceElement e, string reference) => e.Attributes.GetPropertyValue<KBObject>(reference)?.Name;

@@ -90,8 +90,8 @@ namespace GarmeLin.RaltaVio
 		public override DataSelector FormDataSelector => Parent.DataSelector?.DataSelectorObject;
 		protected override string FormCustomRender => CustomRender;
 		public override string BaseTrn => Parent.ShouldUseBaseTrn() ? Parent.GetBaseTrn()?.QualifiedName.ToString() : string.Empty;
-		public override string GetCode() => Parent.ObjectName;
-		public override bool GenerateConditionsInConditionsPart() => Parent.GenerateConditionsInConditionsPart();
+		public override string GetCode() => Parent.ControlName; // the grid's name, as the grid helper writes it in the events
+		public override bool GenerateConditionsInConditionsPart() => false; // the grid holds its conditions, as 009's grid does
 		public override IEnumerable<string> GetAllContextConditions() => Parent.AllContextConditions;
 		public override UniqueType GetUnique() => Parent.GetUnique();
 		public override ConditionalThemeClasses GetConditionalRowClasses() => null;

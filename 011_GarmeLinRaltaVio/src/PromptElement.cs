@@ -1099,10 +1099,8 @@ namespace GarmeLin.RaltaVio
 
 			sb.AppendLine();
 
-			if (!SELDAZOGeneralSettings.Get(Instance.Model).HasSmoothUX())
-			{
-				GetGridGenerationHelper().ToEventsPagingSubAndEvents(sb, false);
-			}
+			// The paging subroutine and events, which the grid's load and refresh code and the paging controls call.
+			GetGridGenerationHelper().ToEventsPagingSubAndEvents(sb, false);
 
 			bool generateGridSettings = GetGridGenerationHelper().ShouldGenerateGridSettings();
 

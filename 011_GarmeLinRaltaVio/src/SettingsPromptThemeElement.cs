@@ -13,7 +13,9 @@ namespace GarmeLin.RaltaVio
     /// <summary>
     /// Defines SettingsPromptThemeElement class (Element = PromptTheme)
     /// </summary>
-    public class SettingsPromptThemeElement : IRaltaVioSettingsElement
+    public class SettingsPromptThemeElement : IRaltaVioSettingsElement, GarmeLin.SELDAZO.Common.SettingInterfaces.IGridObjectTheme, GarmeLin.SELDAZO.Common.SettingInterfaces.IActionsTheme,
+        GarmeLin.SELDAZO.Common.SettingInterfaces.IActionGroupTheme, GarmeLin.SELDAZO.Common.SettingInterfaces.IComboActionTheme, GarmeLin.SELDAZO.Common.SettingInterfaces.IFixedDataTheme,
+        GarmeLin.SELDAZO.Common.SettingInterfaces.IFormSectionTheme, GarmeLin.SELDAZO.Common.SettingInterfaces.IImageTheme, GarmeLin.SELDAZO.Common.SettingInterfaces.ISearchButtonTheme
     {
         public SettingsPromptThemeElement() { Initialize(); }
 
