@@ -223,12 +223,13 @@ namespace Tests
         [Fact]
         public void ConfigureSelectionSummary_OfAGridWithRowSelection_AddsTheSummary_WhoseLayoutOpenLayoutOpens()
         {
-            // A dynamic layout (25th object), a layout with the selection summary's regions whose summary content is it, and
-            // a panel with a grid of Customer whose rows are selected.
+            // A dynamic layout (the object after the sample's), a layout with the selection summary's regions whose summary content
+            // is it, and a panel with a grid of Customer whose rows are selected.
+            int summaryContent = System.IO.File.ReadAllText(System.IO.Path.Combine(StartDomain.HostDir, "sample.kb.xml")).Split(new[] { "<Object " }, StringSplitOptions.None).Length;
             string objects = "<Object type='DynamicLayoutWeb' name='SummaryContent'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
                 + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout'><Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout' />"
                 + "</Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>]]></Part></Object>"
-                + "<Object type='BasicLayoutWeb' name='SummaryLayout' description='Summary layout'><Properties><Property><Name>LayoutSelectionDynamicLayoutObject</Name><Value>a7e1c0de-0000-4000-8000-000000000011:25</Value></Property></Properties>"
+                + "<Object type='BasicLayoutWeb' name='SummaryLayout' description='Summary layout'><Properties><Property><Name>LayoutSelectionDynamicLayoutObject</Name><Value>a7e1c0de-0000-4000-8000-000000000011:" + summaryContent + "</Value></Property></Properties>"
                 + "<Part type='WebForm'>&lt;GxMultiForm&gt;&lt;Form&gt;&lt;textblock controlName='SelectionSummary' /&gt;&lt;table controlName='SelectionSummaryNoItemsTable'&gt;&lt;textblock controlName='SelectionSummaryNoItemsTextblock' /&gt;&lt;/table&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part></Object>"
                 + CustomerGrid.Replace("BaseTrn=", "ForceMultirow='True' BaseTrn=");
             string output = StartDomain.Run(typeof(FirstOfEach), objects, typeof(OpenObjects), out string kb, "open", "CustomerGrid", "BaseDesignerNodeUserCommand:CommandConfigureSelectionSummary:Grid",

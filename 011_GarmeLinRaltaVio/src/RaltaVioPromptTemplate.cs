@@ -2,7 +2,7 @@
 // (RaltaVio.pattern.xml), over the code the prompt element gives for each: its web form (by its layout helper, the
 // responsive one when the instance generates responsive forms), its rules, its variables, its conditions (when it puts
 // them in the conditions part), and its events (Start and Refresh around the code the element gives for them, then its
-// other events).
+// other events: the grid's, the filters', the order-by control's and, when the grid has them, the grid settings').
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 
@@ -25,7 +25,8 @@ namespace GarmeLin.RaltaVio
 					return prompt.GenerateConditionsInConditionsPart() ? prompt.GenerateConditions() : string.Empty;
 				default:
 					return "Event Start\r\n" + prompt.EventStartCode() + "EndEvent\r\n\r\nEvent Refresh\r\n" + prompt.EventRefreshCode() + "EndEvent\r\n\r\n" + prompt.NoStandardEventsCode()
-						+ prompt.GetFilterEventCode() + prompt.GenerateAdvancedFiltersEvents() + prompt.GenerateHeaderOrderByUCClickHandlerEvent();
+						+ prompt.GetFilterEventCode() + prompt.GenerateAdvancedFiltersEvents() + prompt.GenerateHeaderOrderByUCClickHandlerEvent()
+						+ (prompt.ShouldGenerateGridSettings() ? prompt.GenerateGridSettingsEvents() : string.Empty);
 			}
 		}
 	}
