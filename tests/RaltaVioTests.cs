@@ -48,9 +48,9 @@ namespace Tests
         // Behind the licence check, in the start's domain (where 018's package has set the design system configuration service
         // that the build's first step reads), the prompt of the sample's transaction is built as the IDE builds it, its layout
         // the one the settings name (the sample's PromptLayoutFlat): the prompt web panel gets its parameter rule, its form the
-        // layout with the grid and a column per grid attribute in the grid's place, the grid's events (its attribute columns, not
-        // aggregated, load without aggregation code) and the variables they use, named without "&"; each variable its code uses
-        // is declared and each subroutine it calls is defined.
+        // layout with the grid and a column per grid attribute in the grid's place (the description returns the row), the
+        // grid's events (its attribute columns, not aggregated, load without aggregation code) and the variables they use,
+        // named without "&"; each variable its code uses is declared and each subroutine it calls is defined.
         [Fact]
         public void Build_WritesThePromptWebPanel()
         {
@@ -58,7 +58,7 @@ namespace Tests
             string prompt = output.Substring(output.IndexOf("exit code"));
             Assert.Contains("== PromptCustomer", prompt);
             Assert.Contains("rules: parm(Out: &pCustomerId);", prompt);
-            Assert.Contains("grid Grid: CustomerId CustomerName", prompt);
+            Assert.Contains("grid Grid: CustomerId CustomerName (returns the row)", prompt);
             Assert.Contains("Event Grid.Load", prompt);
             Assert.Contains("&LoadCount += 1", prompt);
             Assert.Contains("Grid.Rows = &RowsPerPageVariable", prompt);
@@ -90,7 +90,8 @@ namespace Tests
                     var form = new System.Xml.XmlDocument();
                     form.LoadXml(panel.WebForm.EditableContent);
                     foreach (System.Xml.XmlElement grid in form.SelectNodes("//simplegrid"))
-                        text.AppendLine($"grid {grid.GetAttribute("controlName")}: " + string.Join(" ", grid.SelectNodes("item/@attribute").Cast<System.Xml.XmlNode>().Select(a => a.Value)));
+                        text.AppendLine($"grid {grid.GetAttribute("controlName")}: " + string.Join(" ", grid.SelectNodes("item").Cast<System.Xml.XmlElement>()
+                            .Select(i => i.GetAttribute("attribute") + (i.GetAttribute("ReturnOnClick") == "True" ? " (returns the row)" : ""))));
                     text.AppendLine($"undeclared: [{string.Join(" ", CodeChecks.Undeclared(variables, panel.Events.Source, panel.Rules.Source, panel.Conditions.Source))}]");
                     text.AppendLine($"undefined: [{string.Join(" ", CodeChecks.Undefined(panel.Events.Source))}]");
                 }

@@ -259,7 +259,9 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		{
 			if (shouldGenerateGridWithoutBaseTable)
 				return Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.SimpleGridVariable(GetInGridVariableName(), GetThemeClass(), GetDescription());
-			return GridColumn;
+			var properties = new Dictionary<string, object>();
+			AddGridColumnPatternSpecificProperties(properties);
+			return Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.SimpleGridAttribute(GetAttributeName(), GetThemeClass(), GetDescription(), null, properties);
 		}
 
 		/// <summary>Attributes have no section of column filters of their own.</summary>
