@@ -16,29 +16,31 @@ namespace Tests
     public class GarroTixTests
     {
         // Applied to the sample's transaction at the start, the validator's licence check refuses the pattern; behind it, in the
-        // start's domain (018's package has set the design system configuration service the build's first step reads), the
-        // instance generated for the transaction is built: its work with and entity manager web panels get their parts.
+        // start's domain, the instance generated for the transaction (with the standard actions, a filter and the general
+        // component's attributes set as the editor sets them) is built as the IDE builds it, its first step included: the design
+        // system brings the layouts its settings name, and each object the build writes is whole.
         [Fact]
-        public void Build_WritesTheWorkWithAndEntityManager()
+        public void Build_WritesWholeObjects()
         {
             string output = StartDomain.Run(null, "", typeof(EntityBuild), out _, "apply-pattern", "GarroTix", "Customer");
             Assert.Contains("GarroTix not applied to Customer", output);
             string built = output.Substring(output.IndexOf("exit code")).Replace("\r\n", "\n");
-            string workWith = built.Substring(built.IndexOf("== WWCustomer"), built.IndexOf("== EntityManagerCustomer") - built.IndexOf("== WWCustomer"));
-            Assert.Contains("-- WebForm\n<GxMultiForm rootId=\"1\"><Form id=\"1\" type=\"layout\"><table controlName=\"GlobalGridTable\">", workWith);
-            Assert.Contains("Event Grid.Refresh\n&UC_OrderedBy = &OrderedBy\nDo 'ApplyGridConfiguration'", workWith);
-            Assert.Contains("&GridMetadataColumn.Name = !\"att:CustomerName\"", workWith);
-            Assert.Contains("<Variable Name=\"OrderedBy\" Type=\"NUMERIC\">", workWith);
-            Assert.DoesNotContain("Calendar", workWith);
-            string manager = built.Substring(built.IndexOf("== EntityManagerCustomer"), built.IndexOf("saved: ") - built.IndexOf("== EntityManagerCustomer"));
-            Assert.Contains("-- WebForm\n<GxMultiForm", manager);
-            Assert.Contains("-- Rules\nparm(in: &Mode, in: &CustomerId, in: &TabCode);", manager);
-            Assert.Contains("<Variable Name=\"CustomerId\" Attribute=\"CustomerId\" />", manager);
-            Assert.Contains("<Variable Name=\"GE_EntityManagerName\"", manager);
-            Assert.Contains("-- Conditions\nCustomerId = &CustomerId;", manager);
-            string saved = built.Substring(built.IndexOf("saved: "));
-            Assert.Contains("WebPanel WWCustomer", saved);
-            Assert.Contains("WebPanel EntityManagerCustomer", saved);
+            // The work with's grid, with a column per grid attribute (and the row selection), the standard actions in the bottom
+            // actions' place and the filter in the detailed filters' place of its layout.
+            Assert.Contains("WWCustomer grid: &Selected CustomerId CustomerName\n", built);
+            Assert.Contains("WWCustomer actions: Insert Display Update Delete\n", built);
+            Assert.Contains("WWCustomer filter: &CustomerName_Filter\n", built);
+            Assert.Matches("-- Variables\n[^\n]* CustomerName_Filter OrderedBy ", built);
+            // The entity manager's tabs hold the general component; its Start and Refresh events are filled.
+            Assert.Contains("EntityManagerCustomer tabs: General ComponentWC_General\n", built);
+            Assert.Contains("-- Rules\nparm(in: &Mode, in: &CustomerId, in: &TabCode);", built);
+            Assert.Contains("-- Conditions\nCustomerId = &CustomerId;", built);
+            Assert.Matches("Event Start\n[^\n]+\nEndEvent\n\nEvent Refresh\n&SelectedTabCode = &TabCode", built);
+            // The general component's form holds the transaction's attributes.
+            Assert.Contains("CustomerGeneral attributes: CustomerId CustomerName\n", built);
+            // In every object written, each variable used is declared and each subroutine called is defined.
+            Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(built, "undeclared: \\[\\], undefined: \\[\\]").Count);
+            Assert.Contains("saved: WebPanel WWCustomer, WebPanel EntityManagerCustomer, WebPanel CustomerGeneral, SDT WWCustomerSDT\n", built);
         }
 
         // The instance validator passes the generated instance, and reports what it finds wrong (errors in the output, the instance
@@ -91,47 +93,68 @@ namespace Tests
             return instance;
         }
 
-        /// <summary>Run in the start's domain after the start: the instance generated for the sample's transaction built, the web panels' parts written out.</summary>
+        /// <summary>Run in the start's domain after the start: the objects the build writes, their parts and what their places hold.</summary>
         public static class EntityBuild
         {
             public static string Run()
             {
-                PatternInstance instance = Prepared(out PatternDefinition pattern0);
                 var text = new System.Text.StringBuilder();
-                // The build's steps up to the objects' parts, each part as its template writes it.
-                Artech.Packages.Patterns.Custom.IPatternBuildProcess build = pattern0.Implementation.GetBuildProcess();
-                build.BeforeStartBuild(instance);
-                build.AfterImportResources(instance);
-                foreach (InstanceObject instanceObject in PatternEngine.GetInstanceObjects(instance).Where(o => o.Object.Parts.Count > 0))
+                List<KBObject> built = Built();
+                foreach (KBObject obj in built.Where(o => o.Parts.OfType<Artech.Genexus.Common.Parts.EventsPart>().Any()))
                 {
-                    build.BeforeGenerateObject(instance, instanceObject);
-                    text.Append("== " + instanceObject.Name + "\n");
-                    foreach (PatternObjectPart part in instanceObject.Object.Parts)
-                    {
-                        var template = (IPatternTemplate)Activator.CreateInstance(typeof(GarmeLin.GarroTix.K2BESPattern).Assembly.GetType(part.Generator));
-                        text.Append("-- " + part.Name + "\n" + template.Generate(instanceObject, part.Name) + "\n");
-                    }
+                    string Part(string name) => obj.Parts.Cast<KBObjectPart>().Single(p => p.GetType().Name == name + "Part").SerializedContent;
+                    var form = new System.Xml.XmlDocument();
+                    form.LoadXml(Part("WebForm"));
+                    string Places(string xpath) => string.Join(" ", form.SelectNodes(xpath).Cast<System.Xml.XmlNode>().Select(n => n.Value));
+                    text.Append($"{obj.Name} grid: {Places("//table[@controlName='ContentTable']//simplegrid[@controlName='Grid']/item/@attribute")}\n"
+                        + $"{obj.Name} actions: {Places("//table[@controlName='ActionsBottomTable']//action/@controlName")}\n"
+                        + $"{obj.Name} filter: {Places("//table[@controlName='OnlyDetailedFilterLayout']//data/@attribute")}\n"
+                        + $"{obj.Name} tabs: {Places("//tab[@controlName='TabsControl']/tabpage/@controlName | //tab[@controlName='TabsControl']/tabpage/webcomponent/@controlName")}\n"
+                        + $"{obj.Name} attributes: {Places("//table[starts-with(@controlName, 'TableAttributes')]//data/@attribute")}\n");
+                    var variables = obj.Parts.OfType<Artech.Genexus.Common.Parts.VariablesPart>().Single();
+                    string events = Part("Events");
+                    text.Append($"== {obj.Name}\n-- Rules\n{Part("Rules")}\n-- Conditions\n{Part("Conditions")}\n-- Events\n{events}\n-- Variables\n{string.Join(" ", variables.Variables.Select(v => v.Name))}\n"
+                        + $"undeclared: [{string.Join(", ", CodeChecks.Undeclared(variables.Variables.Select(v => v.Name), events, Part("Rules"), Part("Conditions")))}], undefined: [{string.Join(", ", CodeChecks.Undefined(events))}]\n");
                 }
-                // Then the engine's whole build, as it runs past validation: the objects generated are saved in the model.
-                PatternEngine.Build(instance);
-                text.Append("saved: " + string.Join(", ", instance.GeneratedObjects.Select(o => o.TypeDescriptor.Name + " " + o.Name)) + "\n");
-                return text.ToString();
+                return text + "saved: " + string.Join(", ", built.Select(o => o.TypeDescriptor.Name + " " + o.Name)) + "\n";
             }
         }
 
-        /// <summary>In the start's domain: the generated instance as the build takes it.</summary>
+        /// <summary>
+        /// In the start's domain: the instance generated for the sample's transaction built as the IDE builds it (its first step
+        /// included, no layout set); the objects it wrote.
+        /// </summary>
+        public static List<KBObject> Built()
+        {
+            PatternInstance instance = Prepared(out _);
+            PatternEngine.Build(instance);
+            return instance.GeneratedObjects.ToList();
+        }
+
+        /// <summary>
+        /// In the start's domain: the sample opened as the IDE opens it (the current knowledge base, its version active) and the
+        /// instance generated on its transaction, with what the editor sets in it: the work with's standard actions (its key
+        /// selecting the row), a filter on CustomerName, the general component showing the transaction's attributes.
+        /// </summary>
         internal static PatternInstance Prepared(out PatternDefinition pattern)
         {
             PatternInstance instance = Generated(out pattern);
-            // The model holds the design system of its family (SELDAZOFlat), so the build's first step imports no theme.
-            KBObject designSystem = KBObject.Create(instance.Model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get("DesignSystem").Id);
-            designSystem.Name = "SELDAZOFlat";
-            designSystem.Save();
-            // Each web panel element is laid out by the sample's layout web panel, as the editor sets it.
-            foreach (string element in new[] { "workWith", "entityManager", "general" })
-                foreach (string layout in new[] { "ResponsiveLayoutObjectReference", "ComponentDefinedResponsiveLayoutObjectReference" })
-                    instance.PatternPart.SelectSingleElement("//" + element).Attributes.SetPropertyValue(layout,
-                        new KBObjectReference(instance.Model.Objects.GetByName("WebPanelDesignerLayoutFlat").First()));
+            KnowledgeBase kb = instance.Model.KB;
+            Artech.Architecture.UI.Framework.Services.UIServices.KB.CurrentKB = kb;
+            Artech.Architecture.Common.Packages.AbstractPackage.RaiseAfterOpenKB(kb);
+            Host.Program.RunCommand(kb, "set-active-version", new[] { kb.Name });
+            PatternInstanceElement modes = instance.PatternPart.SelectSingleElement("//workWith/modes");
+            foreach (string mode in new[] { "Insert", "Update", "Delete", "Display" })
+                modes.Attributes.SetPropertyValue(mode, true);
+            PatternInstanceElement Attribute(string name) => instance.PatternPart.SelectElements("//workWith/attributes/attribute").Single(a => ((KBObject)a.Attributes["attribute"]).Name == name);
+            Attribute("CustomerId").Attributes.SetPropertyValue("selectedKey", true);
+            PatternInstanceElement general = instance.PatternPart.SelectSingleElement("//general");
+            general.Attributes.SetPropertyValue("contentInDisplayMode", "Attributes");
+            general.Attributes.SetPropertyValue("contentInEditModes", "Attributes");
+            PatternInstanceElement attributes = general.Children.AddNewElement("attributes");
+            foreach (string name in new[] { "CustomerId", "CustomerName" })
+                attributes.Children.AddNewElement("attribute").Attributes.SetPropertyValue("attribute", Artech.Genexus.Common.Objects.Attribute.Get(instance.Model, name));
+            Commands(Attribute("CustomerName"))[2].Exec(new CommandData());
             // The stand-in tells of a changed tree (the pattern drops its parsed instance) when the tree is set again.
             instance.PatternPart.RootElement = instance.PatternPart.RootElement;
             instance.Save();

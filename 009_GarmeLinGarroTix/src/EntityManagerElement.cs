@@ -1541,6 +1541,22 @@ namespace GarmeLin.GarroTix
                 subComponent.AppendLoadTabVariableCode(sb);
             }
             sb.AppendLine("EndSub");
+            // Written for the gap (no file defined it): 'Load Tab', which the form's tabs call after 'LoadAllTabs', puts each
+            // loaded tab's component in its tab page.
+            if (!this.ShouldGenerateTabbedView())
+            {
+                sb.AppendLine("Sub 'Load Tab'");
+                sb.AppendLine("For &Tab in &Tabs");
+                sb.AppendLine("Do Case");
+                foreach (AbstractComponentElement subComponent in this.SubordinatedComponents())
+                {
+                    sb.AppendLine("Case &Tab.Code = !\"" + subComponent.GetCode() + "\"");
+                    sb.AppendLine(subComponent.GetComponentWCControlName() + ".Object = CreateFromURL(&Tab.WebComponent)");
+                }
+                sb.AppendLine("EndCase");
+                sb.AppendLine("EndFor");
+                sb.AppendLine("EndSub");
+            }
         }
 
         public string InitializeVariablesForComponentDynamicTitles()

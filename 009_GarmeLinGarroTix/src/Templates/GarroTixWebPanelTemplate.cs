@@ -2,7 +2,9 @@
 // the definition, GarroTix.pattern.xml, names in the parts' generator=): each part as the element's own helper object
 // writes it: the web form by the helper's layout helper (the responsive one when the instance generates responsive
 // forms), the variables, the conditions (when the helper puts them in the conditions part), the element's rules, and the
-// events: Start and Refresh around the code the helper gives for them, then the helper's other events.
+// events: Start and Refresh around the code the helper gives for them, then the helper's other events (each kind of object
+// adds its own events and subroutines in its template).
+using System.Linq;
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;
@@ -29,11 +31,20 @@ namespace GarmeLin.GarroTix.Templates
 				case "Rules":
 					return ((IRulesCode)element).RulesCode();
 				default:
-					return "Event Start\r\n" + StartCode(helper) + "EndEvent\r\n\r\nEvent Refresh\r\n" + helper.ItemsRefreshCode() + "EndEvent\r\n\r\n" + helper.GenerateEvents();
+					return Events(helper);
 			}
 		}
 
+		/// <summary>The panel's events: Start and Refresh, then the helper's events.</summary>
+		protected virtual string Events(WebObject helper) => Event("Start", StartCode(helper)) + Event("Refresh", helper.ItemsRefreshCode()) + helper.GenerateEvents();
+
 		/// <summary>The code of the panel's Start event.</summary>
-		protected abstract string StartCode(WebObject helper);
+		protected virtual string StartCode(WebObject helper) => helper.ItemsStartCode();
+
+		/// <summary>The pieces of code one after the other, each on lines of its own.</summary>
+		protected static string Lines(params string[] code) => string.Concat(code.Where(c => !string.IsNullOrEmpty(c)).Select(c => c.EndsWith("\n") ? c : c + "\r\n"));
+
+		/// <summary>An event with its code.</summary>
+		protected static string Event(string name, string code) => "Event " + name + "\r\n" + (string.IsNullOrWhiteSpace(code) ? "" : code.TrimEnd() + "\r\n") + "EndEvent\r\n\r\n";
 	}
 }

@@ -1,10 +1,27 @@
-// Written for part 009 (no file held it): the pattern's view of the work with web panel (its parts, as
-// GarroTixWebPanelTemplate writes them from the work with's helper, WorkWithObject): the Start event sets up the items,
-// then the filters, grid and actions.
+// Written for part 009 (no file held it): the pattern's view of a work with web panel (its parts, as
+// GarroTixWebPanelTemplate writes them from the grid object helper, WorkWithObject or SubWorkWithObject): the Start event
+// checks the list's security, sets the caption and sets up the items, actions, paging, filters and grid; the Refresh event
+// the items, the grid's container and the row actions; then the helper's events, the actions' and the report's events, and
+// the actions', grid state and transaction subroutines.
 namespace GarmeLin.GarroTix.Templates
 {
 	public class WorkWithTemplate : GarroTixWebPanelTemplate
 	{
-		protected override string StartCode(WebObject helper) => helper.ItemsStartCode() + ((WorkWithObject)helper).StartEventInitializationCode();
+		protected override string StartCode(WebObject helper)
+		{
+			var grid = (BaseGridObject)helper;
+			return Lines(grid.LoadActivityListSDT("start"), string.IsNullOrEmpty(grid.FormCaption) ? "" : "Form.Caption = " + LanviRa.Utils.Helpers.Strings.DelimitText(grid.FormCaption),
+				grid.ItemsStartCode(), grid.InitializeActionCode(), grid.GenerateRowsAndPaggingInitialization(), grid.StartEventInitializationCode());
+		}
+
+		protected override string Events(WebObject helper)
+		{
+			var grid = (BaseGridObject)helper;
+			return Event("Start", StartCode(helper))
+				+ Event("Refresh", Lines(grid.LoadActivityListSDT("refresh"), grid.ItemsRefreshCode(), grid.RefreshCodeFormSectionVariables(), grid.AdditionalRefreshCode(), grid.TwoPaneRefreshCode(), grid.InitializeRowRelatedActionsToString()))
+				+ Lines(grid.GenerateEvents(), grid.standaloneActionEvents(), grid.ActionGroupEvents(), grid.GridActionEvents(), grid.GenerateReportEvent(), grid.GenerateRefreshActionsCode(),
+					((IK2BESComponent)grid.IGridElement).Actions?.AuxiliarSubroutines(grid.IGridElement.Instance.Model, grid.ShouldGenerateGridWithoutBaseTable()), grid.GenerateGridStatePersistenceSubroutines(),
+					string.IsNullOrEmpty(grid.PrepareTransactionSub()) ? "" : "Sub 'PrepareTransaction'\r\n" + grid.PrepareTransactionSub() + "EndSub");
+		}
 	}
 }

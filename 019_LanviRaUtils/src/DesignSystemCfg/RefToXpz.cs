@@ -62,6 +62,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 				Object = KBObjectUtils.New<KBObject>(model, new QualifiedName(Name), type);
 
 				ImportExport.ImportInObject(DesignSystemCfg.Xpz.GetObjectXml(new QualifiedName(Name), type).OuterXml, ImportExport.DoNotUpdateToolsImportOptions, Object);
+				Object.Save();
 			}
 			return Object;
 		}

@@ -685,7 +685,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements {
 		}
 
 		public bool ContainsColumnFilters() {
-			return GetIItems().OfType<CommonFilterAttribute>().Any(a => a.GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.DetailsGridColumns);
+			return GetIItems().OfType<CommonFilterAttribute>().Any(a => a.GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.Column);
 		}
 
 		internal IEnumerable<CommonFilterAttribute> GetColumnFiltersForColumn(GarmeLin.SELDAZO.Common.Item.IStandardGridItem item) {
@@ -878,13 +878,13 @@ namespace GarmeLin.SELDAZO.Common.CommonElements {
 		/// item is cast to CommonFilterAttribute, so a non-filter item would make the cast yield
 		/// null and fail when visible is false.
 		/// </summary>
-		public virtual bool HasVisibleFilters => GetIItems().Any(item => ((item.GetVisible() || ((item as CommonFilterAttribute).GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.DetailsGridColumns))));
+		public virtual bool HasVisibleFilters => GetIItems().Any(item => ((item.GetVisible() || ((item as CommonFilterAttribute).GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.Column))));
 
 		/// <summary>
 		/// Detailed filters are the visible ones displayed in the form and toolbar. Only these make
 		/// ToHtml and ToAbstractLayout render the filter container.
 		/// </summary>
-		public virtual bool HasVisibleDetailedFilters => GetIItems().Any(item => (item.GetVisible() && ((item as CommonFilterAttribute).GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.DetailsFormAndToolbar)));
+		public virtual bool HasVisibleDetailedFilters => GetIItems().Any(item => (item.GetVisible() && ((item as CommonFilterAttribute).GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.DetailedFiltersSection)));
 
 		public bool HasContextualHelp {
 			get {

@@ -482,7 +482,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         {
             // This is the complement of column placement: a filter rendered inside a grid column
             // is kept out of the form layout.
-            return GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.None;
+            return GetEffectiveDisplayInValue() != FilterDisplayIn_Enum.Column;
         }
 
         public string GetDescriptionTheme()

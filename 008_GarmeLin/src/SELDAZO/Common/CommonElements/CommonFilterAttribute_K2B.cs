@@ -529,9 +529,9 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             string effectiveThemeClass = GetEffectiveThemeClass();
             UpdateProperties( properties, effectiveThemeClass );
             sb = new StringBuilder();
-            // In the detailed display the variable sits inside its own section and section item.
+            // In a column's display the variable sits inside its own section and section item.
             // The same condition opens and closes them, so the markup stays balanced.
-            if ( GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.DetailedFiltersSection )
+            if ( GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.Column )
             {
                 sb.AppendLine( WebLayoutHelper.BeginSection(
                     GetTableContainerControlName(),
@@ -546,7 +546,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
             sb.Append( WebLayoutHelper.Variable( GetName(), effectiveThemeClass, GetDescription(), null, properties ) );
 
-            if ( GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.DetailedFiltersSection )
+            if ( GetEffectiveDisplayInValue() == FilterDisplayIn_Enum.Column )
             {
                 sb.AppendLine( WebLayoutHelper.EndSectionItem() );
                 sb.AppendLine( WebLayoutHelper.EndSection() );

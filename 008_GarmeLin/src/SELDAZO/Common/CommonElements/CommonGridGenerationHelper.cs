@@ -309,6 +309,9 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 Helper.AddVariable(varDefinitions, Constants.ClassCollectionVarName,
                                    Artech.Genexus.Common.Helpers.Variables.Basic(Constants.ClassCollectionVarName, Constants.ClassCollectionVarName,
                                                            eDBType.VARCHAR, null, null, null, properties));
+                // The item the container's classes are walked with (GridContainerClassesHelper.SetClassesToGridContainer).
+                Helper.AddVariable(varDefinitions, Constants.ClassCollectionVarName + "Item",
+                                   Artech.Genexus.Common.Helpers.Variables.Basic(Constants.ClassCollectionVarName + "Item", Constants.ClassCollectionVarName, eDBType.VARCHAR));
 
             }
 

@@ -13,7 +13,7 @@ using Artech.Genexus.Common.Objects.Themes;
 namespace Artech.Genexus.Common.Objects
 {
     [System.Runtime.InteropServices.Guid("a7e1c0de-0000-4000-8000-000000000013")]
-    public partial class Attribute : KBObject, ITypedObject, IDomainTypedObject
+    public partial class Attribute : KBObject, ITypedObject, IDomainTypedObject, INamedObject
     {
         public Attribute(KBModel model) : base(model) { }
 

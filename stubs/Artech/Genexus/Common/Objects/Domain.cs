@@ -13,7 +13,7 @@ using Artech.Genexus.Common.Objects.Themes;
 namespace Artech.Genexus.Common.Objects
 {
     [System.Runtime.InteropServices.Guid("a7e1c0de-0000-4000-8000-000000000014")]
-    public partial class Domain : KBObject, ITypedObject
+    public partial class Domain : KBObject, ITypedObject, INamedObject
     {
         public Domain(KBModel model) : base(model) { }
 

@@ -1,0 +1,16 @@
+// Written for part 009 (no file held it): the pattern's view of the entity manager's tabular component (the general
+// component, or a parallel transaction's; its parts, as GarroTixWebPanelTemplate writes them from the helper,
+// GeneralObject): its Start, Refresh and Load events, the helper's events and the actions' events.
+namespace GarmeLin.GarroTix.Templates
+{
+	public class GeneralTemplate : GarroTixWebPanelTemplate
+	{
+		protected override string Events(WebObject helper)
+		{
+			var general = (GeneralObject)helper;
+			string load = general.EventLoadCode();
+			return Event("Start", general.EventStartCode()) + Event("Refresh", general.EventRefreshCode()) + (load.Length == 0 ? "" : Event("Load", load))
+				+ general.GenerateEvents() + general.EventActions();
+		}
+	}
+}
