@@ -36,8 +36,11 @@ namespace Tests
             Assert.Contains("-- Rules\nparm(in: &Mode, in: &CustomerId, in: &TabCode);", built);
             Assert.Contains("-- Conditions\nCustomerId = &CustomerId;", built);
             Assert.Matches("Event Start\n[^\n]+\nEndEvent\n\nEvent Refresh\n&SelectedTabCode = &TabCode", built);
-            // The general component's form holds the transaction's attributes.
+            // The general component's form holds the transaction's attributes (shown in display mode) and its actions, whose
+            // events call the entity manager.
             Assert.Contains("CustomerGeneral attributes: CustomerId CustomerName\n", built);
+            Assert.Contains("CustomerGeneral actions: Update Delete\n", built);
+            Assert.Contains("Event DoUpdate\nEntityManagerCustomer.Call(K2BTrnMode.Update, &CustomerId, !\"General\")\nEndEvent", built);
             // In every object written, each variable used is declared and each subroutine called is defined.
             Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(built, "undeclared: \\[\\], undefined: \\[\\]").Count);
             Assert.Contains("saved: WebPanel WWCustomer, WebPanel EntityManagerCustomer, WebPanel CustomerGeneral, SDT WWCustomerSDT\n", built);
@@ -134,7 +137,8 @@ namespace Tests
         /// <summary>
         /// In the start's domain: the sample opened as the IDE opens it (the current knowledge base, its version active) and the
         /// instance generated on its transaction, with what the editor sets in it: the work with's standard actions (its key
-        /// selecting the row), a filter on CustomerName, the general component showing the transaction's attributes.
+        /// selecting the row), a filter on CustomerName, the general component's update and delete, and the transaction's
+        /// attributes shown by it in display mode.
         /// </summary>
         internal static PatternInstance Prepared(out PatternDefinition pattern)
         {
@@ -150,7 +154,8 @@ namespace Tests
             Attribute("CustomerId").Attributes.SetPropertyValue("selectedKey", true);
             PatternInstanceElement general = instance.PatternPart.SelectSingleElement("//general");
             general.Attributes.SetPropertyValue("contentInDisplayMode", "Attributes");
-            general.Attributes.SetPropertyValue("contentInEditModes", "Attributes");
+            foreach (string mode in new[] { "Update", "Delete" })
+                general.Children.Single(c => c.Name == "modes").Attributes.SetPropertyValue(mode, true);
             PatternInstanceElement attributes = general.Children.AddNewElement("attributes");
             foreach (string name in new[] { "CustomerId", "CustomerName" })
                 attributes.Children.AddNewElement("attribute").Attributes.SetPropertyValue("attribute", Artech.Genexus.Common.Objects.Attribute.Get(instance.Model, name));
