@@ -36,10 +36,7 @@ namespace GarmeLin.GarroTix.Templates
 		}
 
 		/// <summary>The panel's events: Start and Refresh, then the helper's events.</summary>
-		protected virtual string Events(WebObject helper) => Event("Start", StartCode(helper)) + Event("Refresh", helper.ItemsRefreshCode()) + helper.GenerateEvents();
-
-		/// <summary>The code of the panel's Start event.</summary>
-		protected virtual string StartCode(WebObject helper) => helper.ItemsStartCode();
+		protected abstract string Events(WebObject helper);
 
 		/// <summary>The pieces of code one after the other, each on lines of its own.</summary>
 		protected static string Lines(params string[] code) => string.Concat(code.Where(c => !string.IsNullOrEmpty(c)).Select(c => c.EndsWith("\n") ? c : c + "\r\n"));

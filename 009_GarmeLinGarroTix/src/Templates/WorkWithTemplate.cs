@@ -7,9 +7,8 @@ namespace GarmeLin.GarroTix.Templates
 {
 	public class WorkWithTemplate : GarroTixWebPanelTemplate
 	{
-		protected override string StartCode(WebObject helper)
+		static string StartCode(BaseGridObject grid)
 		{
-			var grid = (BaseGridObject)helper;
 			return Lines(grid.LoadActivityListSDT("start"), string.IsNullOrEmpty(grid.FormCaption) ? "" : "Form.Caption = " + LanviRa.Utils.Helpers.Strings.DelimitText(grid.FormCaption),
 				grid.ItemsStartCode(), grid.InitializeActionCode(), grid.GenerateRowsAndPaggingInitialization(), grid.StartEventInitializationCode());
 		}
@@ -17,7 +16,7 @@ namespace GarmeLin.GarroTix.Templates
 		protected override string Events(WebObject helper)
 		{
 			var grid = (BaseGridObject)helper;
-			return Event("Start", StartCode(helper))
+			return Event("Start", StartCode(grid))
 				+ Event("Refresh", Lines(grid.LoadActivityListSDT("refresh"), grid.ItemsRefreshCode(), grid.RefreshCodeFormSectionVariables(), grid.AdditionalRefreshCode(), grid.TwoPaneRefreshCode(), grid.InitializeRowRelatedActionsToString()))
 				+ Lines(grid.GenerateEvents(), grid.standaloneActionEvents(), grid.ActionGroupEvents(), grid.GridActionEvents(), grid.GenerateReportEvent(), grid.GenerateRefreshActionsCode(),
 					((IK2BESComponent)grid.IGridElement).Actions?.AuxiliarSubroutines(grid.IGridElement.Instance.Model, grid.ShouldGenerateGridWithoutBaseTable()), grid.GenerateGridStatePersistenceSubroutines(),
