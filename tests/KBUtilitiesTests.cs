@@ -177,13 +177,14 @@ namespace Tests
         }
 
         // The sample with its design system object in place: the theme step finds it (no theme is imported, the service
-        // is not asked to set a style), and the designer's and the entity services pattern's resources are current.
+        // is not asked to set a style), and the designer's and the entity services pattern's resources are current; the mandatory
+        // user controls module (001's Modules.xml), which the sample lacks, brings its 22 user controls.
         [Fact]
         public void CheckAndUpdateAllResources_LeavesASampleThatHoldsItsDesignSystemAsItIs()
         {
             string output = StartDomain.Run(null, "<Object type=\"DesignSystem\" name=\"SELDAZOFlat\" description=\"Flat\" />", typeof(ResourcesCheckAfterStart), out _);
 
-            Assert.Contains("resources changed False, 0 objects added", output);
+            Assert.Contains("resources changed False, 22 objects added", output);
         }
 
         // The bare sample gets the default family's theme from its package, the master page made from the theme's, and both

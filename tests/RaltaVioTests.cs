@@ -59,6 +59,9 @@ namespace Tests
             Assert.Contains("== PromptCustomer", prompt);
             Assert.Contains("rules: parm(Out: &pCustomerId);", prompt);
             Assert.Contains("grid Grid: CustomerId CustomerName (returns the row)", prompt);
+            // The grid extensions control is in the form (the user controls module brought its object into the model).
+            Assert.Contains("user control ExtendedGridUC: K2BGridExtensions", prompt);
+            Assert.DoesNotContain("not found", prompt);
             Assert.Contains("Event Grid.Load", prompt);
             Assert.Contains("&LoadCount += 1", prompt);
             Assert.Contains("Grid.Rows = &RowsPerPageVariable", prompt);
@@ -89,6 +92,9 @@ namespace Tests
                     text.AppendLine("form: " + panel.WebForm.EditableContent);
                     var form = new System.Xml.XmlDocument();
                     form.LoadXml(panel.WebForm.EditableContent);
+                    foreach (System.Xml.XmlElement uc in form.SelectNodes("//ucw"))
+                        text.AppendLine($"user control {uc.GetAttribute("ControlName")}: " + Artech.Genexus.Common.Services.GenexusBLServices.UserControlsManager
+                            .GetControlInfoById(panel.Model, int.Parse(uc.GetAttribute("gxControlType")))?.Name);
                     foreach (System.Xml.XmlElement grid in form.SelectNodes("//simplegrid"))
                         text.AppendLine($"grid {grid.GetAttribute("controlName")}: " + string.Join(" ", grid.SelectNodes("item").Cast<System.Xml.XmlElement>()
                             .Select(i => i.GetAttribute("attribute") + (i.GetAttribute("ReturnOnClick") == "True" ? " (returns the row)" : ""))));

@@ -154,6 +154,9 @@ namespace Artech.Architecture.BL.Framework.Services
                     continue;
                 KBObject target = current ?? KBObject.Create(model, item.Type);
                 KBObjectXml.ReadInto(item.Xml, target);
+                // As in the IDE, an object the export puts in no module is imported into the root module.
+                if (target.Parent == null && !(target is Module))
+                    target.Module = Module.GetRoot(model);
                 target.Save();
             }
             return true;
