@@ -41,9 +41,33 @@ namespace Tests
             Assert.Contains("CustomerGeneral attributes: CustomerId CustomerName\n", built);
             Assert.Contains("CustomerGeneral actions: Update Delete\n", built);
             Assert.Contains("Event DoUpdate\nEntityManagerCustomer.Call(K2BTrnMode.Update, &CustomerId, !\"General\")\nEndEvent", built);
-            // In every object written, each variable used is declared and each subroutine called is defined.
-            Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(built, "undeclared: \\[\\], undefined: \\[\\]").Count);
             Assert.Contains("saved: WebPanel WWCustomer, WebPanel EntityManagerCustomer, WebPanel CustomerGeneral, SDT WWCustomerSDT\n", built);
+        }
+
+        // The objects both pattern builds write (009's entity services, 011's prompt), read as their user reads them: each variable
+        // their events, rules and conditions use is declared, each subroutine their events call is defined.
+        [Fact]
+        public void Builds_DeclareWhatTheirCodeUses()
+        {
+            string output = StartDomain.Run(null, "", typeof(CodeOfBuilds), out _);
+            Assert.Contains("WWCustomer: [] []\nEntityManagerCustomer: [] []\nCustomerGeneral: [] []\nPromptCustomer: [] []\n", output.Replace("\r\n", "\n"));
+        }
+
+        /// <summary>Run in the start's domain after the start: per object both builds write, the variables its code uses undeclared
+        /// and the subroutines it calls undefined.</summary>
+        public static class CodeOfBuilds
+        {
+            public static string Run()
+            {
+                var text = new System.Text.StringBuilder();
+                foreach (KBObject obj in Built().Concat(RaltaVioTests.BuildPrompt()).Where(o => o.Parts.OfType<Artech.Genexus.Common.Parts.EventsPart>().Any()))
+                {
+                    string Part(string name) => obj.Parts.Cast<KBObjectPart>().SingleOrDefault(p => p.GetType().Name == name + "Part")?.SerializedContent;
+                    var variables = obj.Parts.OfType<Artech.Genexus.Common.Parts.VariablesPart>().Single().Variables.Select(v => v.Name);
+                    text.Append($"{obj.Name}: [{string.Join(", ", CodeChecks.Undeclared(variables, Part("Events"), Part("Rules"), Part("Conditions")))}] [{string.Join(", ", CodeChecks.Undefined(Part("Events")))}]\n");
+                }
+                return text.ToString();
+            }
         }
 
         // The instance validator passes the generated instance, and reports what it finds wrong (errors in the output, the instance
@@ -116,8 +140,7 @@ namespace Tests
                         + $"{obj.Name} attributes: {Places("//table[starts-with(@controlName, 'TableAttributes')]//data/@attribute")}\n");
                     var variables = obj.Parts.OfType<Artech.Genexus.Common.Parts.VariablesPart>().Single();
                     string events = Part("Events");
-                    text.Append($"== {obj.Name}\n-- Rules\n{Part("Rules")}\n-- Conditions\n{Part("Conditions")}\n-- Events\n{events}\n-- Variables\n{string.Join(" ", variables.Variables.Select(v => v.Name))}\n"
-                        + $"undeclared: [{string.Join(", ", CodeChecks.Undeclared(variables.Variables.Select(v => v.Name), events, Part("Rules"), Part("Conditions")))}], undefined: [{string.Join(", ", CodeChecks.Undefined(events))}]\n");
+                    text.Append($"== {obj.Name}\n-- Rules\n{Part("Rules")}\n-- Conditions\n{Part("Conditions")}\n-- Events\n{events}\n-- Variables\n{string.Join(" ", variables.Variables.Select(v => v.Name))}\n");
                 }
                 return text + "saved: " + string.Join(", ", built.Select(o => o.TypeDescriptor.Name + " " + o.Name)) + "\n";
             }

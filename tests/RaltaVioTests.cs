@@ -50,7 +50,7 @@ namespace Tests
         // the one the settings name (the sample's PromptLayoutFlat): the prompt web panel gets its parameter rule, its form the
         // layout with the grid and a column per grid attribute in the grid's place (the description returns the row), the
         // grid's events (its attribute columns, not aggregated, load without aggregation code) and the variables they use,
-        // named without "&"; each variable its code uses is declared and each subroutine it calls is defined.
+        // named without "&" (GarroTixTests.Builds_DeclareWhatTheirCodeUses checks its code is whole).
         [Fact]
         public void Build_WritesThePromptWebPanel()
         {
@@ -73,8 +73,6 @@ namespace Tests
             // The order-by variables are named as the events use them (&OrderedBy), without an ampersand of their own.
             Assert.Contains(" OrderedBy", variables);
             Assert.DoesNotContain("&", variables.Split('\n')[0]);
-            Assert.Contains("undeclared: []", prompt);
-            Assert.Contains("undefined: []", prompt);
         }
 
         /// <summary>Run in the start's domain after the start: the prompt built, the web panel's parts written out, the grids of its
@@ -98,8 +96,6 @@ namespace Tests
                     foreach (System.Xml.XmlElement grid in form.SelectNodes("//simplegrid"))
                         text.AppendLine($"grid {grid.GetAttribute("controlName")}: " + string.Join(" ", grid.SelectNodes("item").Cast<System.Xml.XmlElement>()
                             .Select(i => i.GetAttribute("attribute") + (i.GetAttribute("ReturnOnClick") == "True" ? " (returns the row)" : ""))));
-                    text.AppendLine($"undeclared: [{string.Join(" ", CodeChecks.Undeclared(variables, panel.Events.Source, panel.Rules.Source, panel.Conditions.Source))}]");
-                    text.AppendLine($"undefined: [{string.Join(" ", CodeChecks.Undefined(panel.Events.Source))}]");
                 }
                 return text.ToString();
             }
