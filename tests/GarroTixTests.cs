@@ -28,7 +28,7 @@ namespace Tests
             // The work with's grid, with a column per grid attribute (and the row selection), the standard actions in the bottom
             // actions' place and the filter in the detailed filters' place of its layout.
             Assert.Contains("WWCustomer grid: &Selected CustomerId CustomerName\n", built);
-            Assert.Contains("WWCustomer actions: Insert Display Update Delete\n", built);
+            Assert.Contains("WWCustomer actions: Insert Display Update Delete\nWWCustomer captions: Insert Display Update Delete\n", built);
             Assert.Contains("WWCustomer filter: &CustomerName_Filter\n", built);
             Assert.Matches("-- Variables\n[^\n]* CustomerName_Filter OrderedBy ", built);
             // The entity manager's tabs hold the general component; its Start and Refresh events are filled.
@@ -135,6 +135,7 @@ namespace Tests
                     string Places(string xpath) => string.Join(" ", form.SelectNodes(xpath).Cast<System.Xml.XmlNode>().Select(n => n.Value));
                     text.Append($"{obj.Name} grid: {Places("//table[@controlName='ContentTable']//simplegrid[@controlName='Grid']/item/@attribute")}\n"
                         + $"{obj.Name} actions: {Places("//table[@controlName='ActionsBottomTable']//action/@controlName")}\n"
+                        + $"{obj.Name} captions: {Places("//table[@controlName='ActionsBottomTable']//action/@caption")}\n"
                         + $"{obj.Name} filter: {Places("//table[@controlName='OnlyDetailedFilterLayout']//data/@attribute")}\n"
                         + $"{obj.Name} tabs: {Places("//tab[@controlName='TabsControl']/tabpage/@controlName | //tab[@controlName='TabsControl']/tabpage/webcomponent/@controlName")}\n"
                         + $"{obj.Name} attributes: {Places("//table[starts-with(@controlName, 'TableAttributes')]//data/@attribute")}\n");
