@@ -16,11 +16,12 @@ namespace GarmeLin.GarroTix.Templates
 		protected override string Events(WebObject helper)
 		{
 			var grid = (BaseGridObject)helper;
+			string prepareTransaction = grid.PrepareTransactionSub();
 			return Event("Start", StartCode(grid))
 				+ Event("Refresh", Lines(grid.LoadActivityListSDT("refresh"), grid.ItemsRefreshCode(), grid.RefreshCodeFormSectionVariables(), grid.AdditionalRefreshCode(), grid.TwoPaneRefreshCode(), grid.InitializeRowRelatedActionsToString()))
 				+ Lines(grid.GenerateEvents(), grid.standaloneActionEvents(), grid.ActionGroupEvents(), grid.GridActionEvents(), grid.GenerateReportEvent(), grid.GenerateRefreshActionsCode(),
 					((IK2BESComponent)grid.IGridElement).Actions?.AuxiliarSubroutines(grid.IGridElement.Instance.Model, grid.ShouldGenerateGridWithoutBaseTable()), grid.GenerateGridStatePersistenceSubroutines(),
-					string.IsNullOrEmpty(grid.PrepareTransactionSub()) ? "" : "Sub 'PrepareTransaction'\r\n" + grid.PrepareTransactionSub() + "EndSub");
+					string.IsNullOrEmpty(prepareTransaction) ? "" : "Sub 'PrepareTransaction'\r\n" + prepareTransaction + "EndSub");
 		}
 	}
 }

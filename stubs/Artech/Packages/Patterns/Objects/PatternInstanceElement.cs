@@ -137,7 +137,13 @@ namespace Artech.Packages.Patterns.Objects
             map[node] = element;
             // An object set as an attribute (x) is written as its reference (xReference), as the attributes read it back.
             foreach (string name in element.Attributes.SetPropertyNames)
-                node.SetAttribute(XmlConvert.EncodeLocalName(element.Attributes.GetPropertyValue(name) is KBObject ? name + "Reference" : name), Convert.ToString(element.Attributes.GetPropertyValue(name) is KBObject o ? new KBObjectReference(o) : element.Attributes.GetPropertyValue(name), System.Globalization.CultureInfo.InvariantCulture));
+            {
+                object value = element.Attributes.GetPropertyValue(name);
+                if (value is KBObject o)
+                    node.SetAttribute(XmlConvert.EncodeLocalName(name + "Reference"), Convert.ToString(new KBObjectReference(o), System.Globalization.CultureInfo.InvariantCulture));
+                else
+                    node.SetAttribute(XmlConvert.EncodeLocalName(name), Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
+            }
             foreach (PatternInstanceElement child in element.Children)
                 node.AppendChild(Write(doc, child, map));
             return node;
