@@ -21,7 +21,10 @@ namespace Tests
         /// </summary>
         public static string Run(Type answers, string addedObjects, out string kb, params string[] arguments) => Run(answers, addedObjects, null, out kb, arguments);
 
-        /// <summary>As Run; then, in the start's domain, the afterStart type's static Run() runs and its text is added to the output.</summary>
+        /// <summary>
+        /// As Run; then, in the start's domain, the afterStart type's static Run() runs and its text is added to the output
+        /// (its static BeforeStart(), where it has one, runs there before the start).
+        /// </summary>
         public static string Run(Type answers, string addedObjects, Type afterStart, out string kb, params string[] arguments)
         {
             kb = Path.Combine(Path.GetTempPath(), $"StartDomain_{Guid.NewGuid():N}.kb.xml");
@@ -58,8 +61,10 @@ namespace Tests
             Application.Idle += idle;
             try
             {
+                Type afterStart = afterStartType == null ? null : Type.GetType(afterStartType, true);
+                afterStart?.GetMethod("BeforeStart")?.Invoke(null, null);
                 int exitCode = AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "genexus.exe"), arguments);
-                string after = afterStartType == null ? null : (string)Type.GetType(afterStartType, true).GetMethod("Run").Invoke(null, null);
+                string after = (string)afterStart?.GetMethod("Run").Invoke(null, null);
                 return $"{output}exit code {exitCode}\n{after}";
             }
             catch (Exception e) { return $"{output}{e}"; }

@@ -52,6 +52,9 @@ namespace Host
             KnowledgeBase kb = KnowledgeBaseFile.Open(args[0]);
             UIServices.KB.CurrentKB = kb;
             AbstractPackage.RaiseAfterOpenKB(kb);
+            // As the IDE's event broker wires each package it created, the packages take part in the knowledge base's events.
+            foreach (AbstractPackage package in AbstractPackage.Packages)
+                kb.Events.Participate(package);
             Console.WriteLine($"Opened knowledge base '{kb.Name}' with {kb.DesignModel.Objects.GetAll().Count()} objects.");
 
             if (args.Length > 1)
