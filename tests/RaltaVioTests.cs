@@ -101,6 +101,32 @@ namespace Tests
             }
         }
 
+        // Built for previous versions (not responsive) on the sample's PromptLayoutFlat, whose form has none of the sections the
+        // prompt's layout helper fills: 008's BaseObjectLayoutHelper reports the node it misses and the layout (it threw a
+        // FormatException, its message given fewer values than it took, which stopped the build).
+        [Fact]
+        public void Build_OnALayoutWithoutItsSections_ReportsTheMissingNode()
+        {
+            string output = StartDomain.Run(null, "", typeof(PreviousVersionsPromptBuild), out _);
+            Assert.Contains("error: Missing expected node: //div[@id=\"SELDAZOSectionPgmDescriptionContainer\"] in PromptLayoutFlat\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the prompt built for previous versions on PromptLayoutFlat; the
+        /// output's lines.</summary>
+        public static class PreviousVersionsPromptBuild
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated();
+                instance.PatternPart.RootElement.Attributes.SetPropertyValue("webFormDefaults", "Previous versions compatible");
+                instance.PatternPart.SelectSingleElement("//prompt").Attributes.SetPropertyValue("LayoutObjectReference", new KBObjectReference(instance.Model.Objects.GetByName("PromptLayoutFlat").Single()));
+                instance.Save();
+                PatternEngine.Build(instance);
+                var output = (Artech.Architecture.Common.Services.OutputService)Artech.Architecture.Common.Services.CommonServices.Output;
+                return string.Join("\n", output.GetLines(Artech.Architecture.Common.Services.OutputService.DefaultOutputId)) + "\n";
+            }
+        }
+
         /// <summary>In the start's domain after the start: the prompt of the sample's transaction built as the IDE builds it (the
         /// build's first step included, no layout set): the objects the build writes.</summary>
         public static Artech.Genexus.Common.Objects.WebPanel[] BuildPrompt()

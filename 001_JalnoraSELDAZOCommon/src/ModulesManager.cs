@@ -346,7 +346,7 @@ namespace Jalnora.SELDAZO.Common
 					KBObject deprecatedObj = KBObject.Get(model, deprecatedObjKey);
 					if (deprecatedObj != null)
 					{
-						CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.RemovingObjectFromModule, deprecatedObj.QualifiedNameString));
+						CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.RemovingObjectFromModule, deprecatedObj.Name, deprecatedObj.Module.Name));
 						deprecatedObj.Delete();
 					}
 				}

@@ -61,7 +61,7 @@ namespace SELDAZO.Patterns.FendaVio
 				}
 				else
 				{
-					CommonServices.Output.Add(new OutputError(string.Format(Messages.IncludedMenuNotCalledBecausePropertyFalse, instance.Name, menuProcedure.GetHasProcedurePropertyName()), MessageLevel.Error));
+					CommonServices.Output.Add(new OutputError(string.Format(Messages.IncludedMenuNotCalledBecausePropertyFalse, instance.Name, menuProcedure.GetHasProcedurePropertyName(), instance.Name), MessageLevel.Error));
 				}
 			}
 			else

@@ -1764,7 +1764,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Variable {0} of type: &apos;{1}&apos; found in {2} but neither {3} nor {4} nor custom types contained a definition for this type..
+        ///   Looks up a localized string similar to Variable {1} found in {0} but neither its node type nor its dynamic variables contained a definition for it..
         /// </summary>
         public static string FormDesignerDoesNotIncludeVariableDefinition {
             get {
@@ -3115,7 +3115,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Missing expected node: {0} in {1}, Route: {2}, XPATH: {3}, Position: {4}.
+        ///   Looks up a localized string similar to Missing expected node: {0} in {1}.
         /// </summary>
         public static string LayoutErrorMissingNode {
             get {
@@ -3196,7 +3196,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Because the grid layout object {0} contains element {1} but not element {2}, the {3} element was removed to avoid conflicts..
+        ///   Looks up a localized string similar to Because the grid layout object {0} contains element {1} but not element {2}, it is not valid: it must contain both or neither..
         /// </summary>
         public static string LayoutFilterSummaryBothOrNone {
             get {
@@ -5460,7 +5460,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SDT {0} must contain the {1} member..
+        ///   Looks up a localized string similar to SDT member {0} must be within a node that defines its SDT..
         /// </summary>
         public static string VariableNodeMustExistWithinSDTSection {
             get {
@@ -6198,7 +6198,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to WWLayout: {0} was not found in {1} size..
+        ///   Looks up a localized string similar to WWLayout: {0} was not found in the settings layouts..
         /// </summary>
         public static string WWLayoutNotConfiguredInSettingsExceptionMessage {
             get {

@@ -359,7 +359,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 					}
 
 				default:
-					throw new NotImplementedException(String.Format(Messages.DateRangeTypeNotSupportedExceptionMessage, numericRangeType));
+					throw new NotImplementedException(String.Format(Messages.DateRangeTypeNotSupportedExceptionMessage, numericRangeType, description));
 			}
 		}
 
@@ -424,7 +424,7 @@ namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 					}
 
 				default:
-					throw new NotImplementedException(String.Format(Messages.DateRangeTypeNotSupportedExceptionMessage, dateRangeType));
+					throw new NotImplementedException(String.Format(Messages.DateRangeTypeNotSupportedExceptionMessage, dateRangeType, description));
 			}
 		}
 

@@ -107,7 +107,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 				return (FormDesignerNodeAttribute)customAttributes[0];
 			}
 			// The message names the component type so the failing registration can be found.
-			throw new SELDAZOObjectDesignerException(string.Format(Messages.FormDesignerNoFormDesignerNodeAttributeDefined, componentType.Name), "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\LanviRa 14.2.1 - Nightbuild\\LanviRa\\Designer\\Jalnora.SELDAZO.FormDesigner\\Interop\\ComponentTypeInfo.cs", 74);
+			throw new SELDAZOObjectDesignerException(string.Format(Messages.FormDesignerNoFormDesignerNodeAttributeDefined, componentType.Name, componentType.Assembly.GetName().Version, componentType.Assembly.GetName().Name), "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\LanviRa 14.2.1 - Nightbuild\\LanviRa\\Designer\\Jalnora.SELDAZO.FormDesigner\\Interop\\ComponentTypeInfo.cs", 74);
 		}
 	}
 }

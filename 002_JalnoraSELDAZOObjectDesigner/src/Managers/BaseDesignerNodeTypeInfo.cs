@@ -78,7 +78,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Managers
             NodeDefinitionAttribute ret = nodeType.GetCustomAttributes(typeof(NodeDefinitionAttribute), true)[0] as NodeDefinitionAttribute;
             if (ret == null)
             {
-                throw new Exception.SELDAZOObjectDesignerException(string.Format(Messages.FormDesignerNodeDefinitionAttributeNotFoundForType, nodeType.Name), @"C:\ProgramData\Jenkins\.jenkins\workspace\LanviRa 15.1.2- Nightbuild\LanviRa\Designer\Jalnora.SELDAZO.FormDesigner\Managers\BaseDesignerNodeTypeInfo.cs", 67);
+                throw new Exception.SELDAZOObjectDesignerException(string.Format(Messages.FormDesignerNodeDefinitionAttributeNotFoundForType, nodeType.Name, nodeType.Assembly.GetName().Version), @"C:\ProgramData\Jenkins\.jenkins\workspace\LanviRa 15.1.2- Nightbuild\LanviRa\Designer\Jalnora.SELDAZO.FormDesigner\Managers\BaseDesignerNodeTypeInfo.cs", 67);
             }
             return ret;
         }

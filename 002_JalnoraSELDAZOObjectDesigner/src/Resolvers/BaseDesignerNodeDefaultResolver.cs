@@ -47,7 +47,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Resolvers
 						return ((Interop.INodeGetDefaultValue)node).GetDefaultValue(_propertyname,properties, out value);
 				}
 			}
-			throw new SELDAZOObjectDesignerException(string.Format(LanviRa.Resources.Messages.FormDesignerPropertyManagerCannotBeNullForProperty, _propertyname));
+			throw new SELDAZOObjectDesignerException(string.Format(LanviRa.Resources.Messages.FormDesignerPropertyManagerCannotBeNullForProperty, properties?.GetType().Name, _propertyname));
 		}
 
 		/// <summary>

@@ -53,7 +53,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Resolvers
 						return ((Interop.INodeIsReadonlyProperty)node).IsReadonlyProperty(this._propertyname, properties);
 				}
 			}
-			throw new SELDAZOObjectDesignerException(string.Format(LanviRa.Resources.Messages.FormDesignerPropertyManagerCannotBeNullForProperty, _propertyname));
+			throw new SELDAZOObjectDesignerException(string.Format(LanviRa.Resources.Messages.FormDesignerPropertyManagerCannotBeNullForProperty, properties?.GetType().Name, _propertyname));
 		}
 
 		#endregion

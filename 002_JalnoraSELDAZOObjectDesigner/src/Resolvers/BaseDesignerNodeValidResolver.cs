@@ -55,7 +55,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Resolvers
 				if (node is Interop.INodeValidProperty)
 					return ((Interop.INodeValidProperty)node).IsValid(this._propertyname, propertyBag, value);
 			}
-			throw new SELDAZOObjectDesignerException(string.Format(Messages.FormDesignerPropertyManagerCannotBeNullForProperty, _propertyname));
+			throw new SELDAZOObjectDesignerException(string.Format(Messages.FormDesignerPropertyManagerCannotBeNullForProperty, propertyBag?.GetType().Name, _propertyname));
 		}
 		#endregion
 	}

@@ -35,7 +35,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Resolvers
 				if (node is Interop.INodeGetValues)
 					return ((Interop.INodeGetValues)node).GetValues(_propertyname);
 			}
-			throw new SELDAZOObjectDesignerException(string.Format(Messages.FormDesignerPropertyManagerCannotBeNullForProperty, _propertyname));
+			throw new SELDAZOObjectDesignerException(string.Format(Messages.FormDesignerPropertyManagerCannotBeNullForProperty, properties?.GetType().Name, _propertyname));
 		}
 
 		public object GetValueFromName(string name)

@@ -515,7 +515,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 default:
                     throw new Exception.WebPanelDesignerException(
                         string.Format(Messages.PELRETECUnableToValidateProperty,
-                        propertyName));
+                        Path, propertyName, value));
             }
             return (value != null) ? true : false;
         }

@@ -310,7 +310,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             XmlNode wizardLayoutNode = GetWizardLayoutMainNode(wizardLayoutWebFormDoc);
             if (wizardLayoutNode == null)
             {
-                throw new WebPanelDesignerException(string.Format(Messages.WizardBasicLayout_Invalid, ((Entity)ResponsiveLayoutObject.GetKBObject(FormDesignerPart.Model)).Name));
+                throw new WebPanelDesignerException(string.Format(Messages.WizardBasicLayout_Invalid, ((Entity)ResponsiveLayoutObject.GetKBObject(FormDesignerPart.Model)).Name, TableMainWizadInLayoutName));
             }
             // Control names are replaced first. Each Update step below then looks up the
             // template's original names, such as "Next" or "Description", which the earlier pass

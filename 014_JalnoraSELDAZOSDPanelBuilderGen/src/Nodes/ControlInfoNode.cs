@@ -578,9 +578,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                         }
                         return true;
                 default:
-                    // Uses a different message from the other two resolvers and does not include
-                    // the node path.
-                    throw new SDPanelDesignerException(string.Format(Messages.PELRETECUnableToValidateProperty, propertyName));
+                    // Uses a different message from the other two resolvers.
+                    throw new SDPanelDesignerException(string.Format(Messages.PELRETECUnableToValidateProperty, Path, propertyName, value));
             }
             return true;
         }

@@ -87,7 +87,8 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
                     xmlDocumentWebForm.SelectSingleNode("//table[@controlName='CombinedFilterLayout']//textblock[@controlName='FilterSummary_Combined']") == null ||
                     xmlDocumentWebForm.SelectSingleNode("//table[@controlName='OnlyDetailedFilterLayout']//textblock[@controlName='FilterSummary_OnlyDetailed']") == null &&
                     xmlDocumentWebForm.SelectSingleNode("//table[@controlName='CombinedFilterLayout']//textblock[@controlName='FilterSummary_Combined']") != null) {
-                    outputMessages.Add(new OutputError(string.Format(Messages.LayoutFilterSummaryBothOrNone, webPanel.Name)));
+                    bool combined = xmlDocumentWebForm.SelectSingleNode("//table[@controlName='CombinedFilterLayout']//textblock[@controlName='FilterSummary_Combined']") != null;
+                    outputMessages.Add(new OutputError(string.Format(Messages.LayoutFilterSummaryBothOrNone, webPanel.Name, combined ? "FilterSummary_Combined" : "FilterSummary_OnlyDetailed", combined ? "FilterSummary_OnlyDetailed" : "FilterSummary_Combined")));
                     return false;
                 }
 

@@ -59,7 +59,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
             if (!(xmlDocumentWebForm.SelectSingleNode(ControlToFindRWDTable("ActionsContainer").XPath()) != null ||
                 xmlDocumentWebForm.SelectSingleNode(Jalnora.SELDAZO.Common.BasicLayout.ActionLayoutHelper.GetActionsPlaceHolderXpathExpressionForRegion("Grid-Associated (Left)").Expression) != null))
             {
-                outputMessages.Add(new OutputError(String.Format(Messages.PELRETECGridActionsLeftNotFoundInLayout, webPanel.Name), MessageLevel.DeprecatedApi));
+                outputMessages.Add(new OutputError(String.Format(Messages.PELRETECGridActionsLeftNotFoundInLayout, webPanel.Name, "ActionsContainer"), MessageLevel.DeprecatedApi));
                 isValid = false;
             }
 
@@ -67,7 +67,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
             if (!(xmlDocumentWebForm.SelectSingleNode(ControlToFindRWDTable("ActionsRightContainer").XPath()) != null ||
                 xmlDocumentWebForm.SelectSingleNode(Jalnora.SELDAZO.Common.BasicLayout.ActionLayoutHelper.GetActionsPlaceHolderXpathExpressionForRegion("Grid-Associated (Right)").Expression) != null))
             {
-                outputMessages.Add(new OutputError(String.Format(Messages.PELRETECGridActionsLeftNotFoundInLayout, webPanel.Name), MessageLevel.LayoutComplianceIssue));
+                outputMessages.Add(new OutputError(String.Format(Messages.PELRETECGridActionsLeftNotFoundInLayout, webPanel.Name, "ActionsRightContainer"), MessageLevel.LayoutComplianceIssue));
             }
 
             ResponsiveGridLayoutValidator.ShowDeprecatedWarningRunTimeColumnManagment(webPanel, xmlDocumentWebForm, outputMessages);
