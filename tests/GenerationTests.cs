@@ -14,8 +14,8 @@ using Web = Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 namespace Tests
 {
     // The designers' main job, just behind the licence check that refuses it at the start: a panel of the sample, loaded as
-    // the start loads it, is designed through its generator manager as the editor designs it, and FormDesignerPart.UpdateObject(true)
-    // writes its parts. Each test runs in a domain of the start's own folder (stubs/Host's output), whose packages are created
+    // the start loads it, is designed through its generator manager as the editor designs it, and the designer's save
+    // (FormDesignerPart.GenerateObjectContent) writes its parts. Each test runs in a domain of the start's own folder (stubs/Host's output), whose packages are created
     // by the start's code, so the web panel designer is 006 itself (in the test domain DesignerTestGenerator stands in its name).
     [Collection("Designer")] // run while no other test runs: run beside the UI tests, this domain made their browser calls fail under Mono
     public class GenerationTests
@@ -55,6 +55,8 @@ namespace Tests
             // Each variable the events, rules and form use is declared (the paging ones too), each subroutine called is defined.
             Assert.Empty(CodeChecks.Undeclared(declared, events, parts[2], System.Net.WebUtility.HtmlDecode(form)));
             Assert.Empty(CodeChecks.Undefined(events));
+            // The save's output names the new methods, as many as it counts.
+            Assert.Contains("'E_Action'", NewMethods(parts[8], "CustomerList"));
             // Only the numeric column summed gets aggregation variables; the character column has no aggregation.
             Assert.Contains("Aggregation_CustomerId", declared);
             Assert.DoesNotContain(declared, v => v.StartsWith("Aggregation") && v.Contains("CustomerName"));
@@ -97,7 +99,19 @@ namespace Tests
             Assert.DoesNotContain("ControlsDefinitionsTable", layout);
             Assert.Contains("Event FreeStyleGrid.Load", events);
             Assert.Contains("Event 'E_Action'", events);
+            // The form's and the grid's subroutines ('U_Start', 'U_LoadRowVarsFreeStyleGrid', ...) are defined as the subroutines they are called as.
+            Assert.Empty(CodeChecks.Undefined(events));
             Assert.Contains("<Variable Name=\"ActivityList\"", variables);
+            Assert.Contains("'E_Action'", NewMethods(parts[3], "CustomerPanel"));
+        }
+
+        // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
+        static string[] NewMethods(string output, string panel)
+        {
+            var listed = System.Text.RegularExpressions.Regex.Match(output, $@"New methods in {panel}: (\d+)\n(?:\w+: )?(.*)");
+            string[] names = listed.Groups[2].Value.Split(new[] { ", " }, StringSplitOptions.None);
+            Assert.Equal(listed.Groups[1].Value, names.Length.ToString());
+            return names;
         }
     }
 
@@ -133,6 +147,17 @@ namespace Tests
             catch (Exception e) { throw new InvalidOperationException((e as Artech.Common.Diagnostics.ValidationException)?.FullMessage + e); }
         }
 
+        // The designer's save, as the save hook runs it just behind the licence check (this domain is not named as the IDE):
+        // the objects the nodes generate (the grid's export), then the panel's parts; returns what it wrote to the output.
+        static string Save(FormDesignerPart part)
+        {
+            var output = (Artech.Architecture.Common.Services.OutputService)Artech.Architecture.Common.Services.CommonServices.Output;
+            output.SelectOutput("General");
+            output.Clear();
+            FormDesignerPart.GenerateObjectContent(part);
+            return string.Join("\n", output.GetLines("General"));
+        }
+
         public string[] GenerateWebPanel(bool export = false) => Reported(() =>
         {
             OpenSample();
@@ -156,14 +181,12 @@ namespace Tests
             command.GetType().GetMethod("Exec").Invoke(command, new object[] { column, null });
             Add(part.RootElement, typeof(Web.ActionNode));
 
-            // As the save does just behind the licence check: the objects the nodes generate (the grid's export), then the panel.
-            typeof(FormDesignerPart).GetMethod("UpdateGeneratedObjects", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { part });
-            part.UpdateObject(true);
+            string output = Save(part);
 
             // The procedure the grid's export generates, a child of the panel.
             Procedure generated = m_kb.DesignModel.Objects.GetAll().OfType<Procedure>().FirstOrDefault(p => p.Parent == panel);
             return new[] { panel.WebForm.EditableContent, panel.Events.Source, panel.Rules.Source, string.Join(",", panel.Variables.Variables.Select(v => v.Name)),
-                generated?.Name, generated?.Rules.Source, generated?.ProcedurePart.Source, generated == null ? null : string.Join(",", generated.Variables.Variables.Select(v => v.Name)) };
+                generated?.Name, generated?.Rules.Source, generated?.ProcedurePart.Source, generated == null ? null : string.Join(",", generated.Variables.Variables.Select(v => v.Name)), output };
         });
 
         static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);
@@ -181,11 +204,11 @@ namespace Tests
             ((SD.AttributeNode)Add(section.GetChildByType<SD.AttributesNode>(), typeof(SD.AttributeNode))).Attribute = name;
             Add(Add(part.RootElement, SDNode("ActionsNode")), typeof(SD.ActionNode));
 
-            part.UpdateObject(true);
+            string output = Save(part);
 
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
-            return new[] { written.InnerXml, written.GetAttribute("events"), written.GetAttribute("variables") };
+            return new[] { written.InnerXml, written.GetAttribute("events"), written.GetAttribute("variables"), output };
         });
     }
 }

@@ -1215,7 +1215,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			{
 				if (fvar.ReplacedFormVariable.Variable.Name != fvar.Variable.Name)
 				{
-					sameVariablesChangeName.Add(new OutputError(String.Format(Messages.VariableRenamedLine, fvar.ReplacedFormVariable.Variable.Name, fvar.Variable.Name)));
+					sameVariablesChangeName.Add(new OutputError(String.Format(Messages.VariableRenamedLine, sameVariablesChangeName.Count + 1, fvar.ReplacedFormVariable.Variable.Name, fvar.Variable.Name)));
 				}
 			}
 
@@ -1232,22 +1232,22 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					{
 						if (eventsPart != null)
 						{
-							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserEvent, newMethods[0].Name), MessageLevel.Warning, new EventPosition(eventsPart, newMethods[0].Name)));
+							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserEvent, newMethods[0].Name, KBObject.Name), MessageLevel.Warning, new EventPosition(eventsPart, newMethods[0].Name)));
 						}
 						else
 						{
-							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserEvent, newMethods[0].Name), MessageLevel.Warning));
+							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserEvent, newMethods[0].Name, KBObject.Name), MessageLevel.Warning));
 						}
 					}
 					else
 					{
 						if (eventsPart != null)
 						{
-							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserSubroutine, newMethods[0].Name), MessageLevel.Warning, new SubroutinePosition(eventsPart, newMethods[0].Name)));
+							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserSubroutine, newMethods[0].Name, KBObject.Name), MessageLevel.Warning, new SubroutinePosition(eventsPart, newMethods[0].Name)));
 						}
 						else
 						{
-							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserSubroutine, newMethods[0].Name), MessageLevel.Warning));
+							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserSubroutine, newMethods[0].Name, KBObject.Name), MessageLevel.Warning));
 						}
 					}
 				}
@@ -1264,22 +1264,22 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					{
 						if (eventsPart != null)
 						{
-							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserEvent, newMethods[i].Name), MessageLevel.Warning, new EventPosition(eventsPart, newMethods[i].Name)));
+							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserEvent, newMethods[i].Name, KBObject.Name), MessageLevel.Warning, new EventPosition(eventsPart, newMethods[i].Name)));
 						}
 						else
 						{
-							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserEvent, newMethods[i].Name), MessageLevel.Warning));
+							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserEvent, newMethods[i].Name, KBObject.Name), MessageLevel.Warning));
 						}
 					}
 					else
 					{
 						if (eventsPart != null)
 						{
-							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserSubroutine, newMethods[i].Name), MessageLevel.Warning, new SubroutinePosition(eventsPart, newMethods[i].Name)));
+							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserSubroutine, newMethods[i].Name, KBObject.Name), MessageLevel.Warning, new SubroutinePosition(eventsPart, newMethods[i].Name)));
 						}
 						else
 						{
-							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserSubroutine, newMethods[i].Name), MessageLevel.Warning));
+							userMethodsToCustomize.Add(new OutputError(string.Format(Messages.FormDesignerNewUserSubroutine, newMethods[i].Name, KBObject.Name), MessageLevel.Warning));
 						}
 					}
 				}
@@ -1308,42 +1308,42 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 			if (deleteVariables.Count > 0)
 			{
-				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerDeletedVariables, deleteVariables.Count)));
+				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerDeletedVariables, deleteVariables.Count, KBObject.Name)));
 				CommonServices.Output.Add(new OutputError(listDeleteVariables.ToString()));
 				CommonServices.Output.AddLine("");
 			}
 
 			if (sameVariablesChangeName.Count > 0)
 			{
-				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerRenamedVariables, sameVariablesChangeName.Count)));
+				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerRenamedVariables, sameVariablesChangeName.Count, KBObject.Name)));
 				CommonServices.Output.AddAll(sameVariablesChangeName, false);
 				CommonServices.Output.AddLine("");
 			}
 
 			if (newMethods.Count > 0)
 			{
-				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerNewMethods, newMethods.Count)));
+				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerNewMethods, KBObject.Name, newMethods.Count)));
 				CommonServices.Output.Add(new OutputError(listNewMethods.ToString()));
 				CommonServices.Output.AddLine("");
 			}
 
 			if (deleteMethods.Count > 0)
 			{
-				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerDeletedMethods, deleteMethods.Count)));
+				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerDeletedMethods, KBObject.Name, deleteMethods.Count)));
 				CommonServices.Output.Add(new OutputError(listDeleteMethods.ToString()));
 				CommonServices.Output.AddLine("");
 			}
 
 			if (sameMethodsChangeName.Count > 0)
 			{
-				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerRenamedMethods, sameMethodsChangeName.Count)));
+				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerRenamedMethods, KBObject.Name, sameMethodsChangeName.Count)));
 				CommonServices.Output.AddAll(sameMethodsChangeName, false);
 				CommonServices.Output.AddLine("");
 			}
 
 			if (userMethodsToCustomize.Count > 0)
 			{
-				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerUserMethodsToCustomize, userMethodsToCustomize.Count)));
+				CommonServices.Output.Add(new OutputError(String.Format(Messages.FormDesignerUserMethodsToCustomize, KBObject.Name, userMethodsToCustomize.Count)));
 				CommonServices.Output.AddAll(userMethodsToCustomize, false);
 				CommonServices.Output.AddLine("");
 			}

@@ -13,28 +13,29 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         Event,
         Subroutine,
         MethodInlined,
-        EventWithUserSection,
         Standard,
         Trigger,
         FormEvent,
-        Code,
         // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Data,
-        DefaultsArePrefixesWithInternalName,
         EventHandler,
         EventImplementer,
-        ExternalInvocation,
-        Generated,
-        Internal,
         Other,
-        Reference,
-        SubroutineImplementer,
         TypeEvent,
-        User,
         UserInterfaceEvent,
-        WebFormLoadMethod,
-        // Another name of Subroutine: 006's filters call their methods of this type with Do.
-        Helper = Subroutine
+        // Other names of Subroutine: the methods of these types are called with Do (014's form and grids; 006's filters,
+        // grids, action groups, collection views, pills, SDT loads, actions' user subroutines, layout definitions' grid subroutines).
+        Helper = Subroutine,
+        Code = Subroutine,
+        EventWithUserSection = Subroutine,
+        DefaultsArePrefixesWithInternalName = Subroutine,
+        ExternalInvocation = Subroutine,
+        Generated = Subroutine,
+        Internal = Subroutine,
+        Reference = Subroutine,
+        SubroutineImplementer = Subroutine,
+        User = Subroutine,
+        WebFormLoadMethod = Subroutine
     }
 
     public enum MethodVisibilityType_Enum
