@@ -1827,7 +1827,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to New user event {0} in {1}{2}.
+        ///   Looks up a localized string similar to New user event {0} in {1}.
         /// </summary>
         public static string FormDesignerNewUserEvent {
             get {
@@ -1836,7 +1836,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to New user subroutine {0} in {1}{2}.
+        ///   Looks up a localized string similar to New user subroutine {0} in {1}.
         /// </summary>
         public static string FormDesignerNewUserSubroutine {
             get {
@@ -1908,7 +1908,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Renamed method in {0}: {1} to {2}.
+        ///   Looks up a localized string similar to Renamed method in {0}: {1}.
         /// </summary>
         public static string FormDesignerRenamedMethods {
             get {
@@ -1917,7 +1917,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Renamed variable {0} in {1} to {2}.
+        ///   Looks up a localized string similar to Renamed variable {0} in {1}.
         /// </summary>
         public static string FormDesignerRenamedVariables {
             get {

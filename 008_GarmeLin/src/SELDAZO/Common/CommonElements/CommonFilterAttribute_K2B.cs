@@ -310,7 +310,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                     }
                 }
                 default:
-                    throw new PatternApplicationException(string.Format(CultureInfo.CurrentUICulture, Messages.DateRangeTypeNotSupportedExceptionMessage, GetDateRangeType()));
+                    throw new PatternApplicationException(string.Format(CultureInfo.CurrentUICulture, Messages.DateRangeTypeNotSupportedExceptionMessage, GetDateRangeType(), GetBasedOnName()));
 
             }
         }
@@ -335,7 +335,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                         return GetWebFormForSemanticRangeFilter(GetNumericRangeVariableName());
                     }
                 default:
-                    throw new PatternApplicationException(string.Format(CultureInfo.CurrentUICulture, Messages.DateRangeTypeNotSupportedExceptionMessage, GetDateRangeType()));
+                    throw new PatternApplicationException(string.Format(CultureInfo.CurrentUICulture, Messages.DateRangeTypeNotSupportedExceptionMessage, GetNumericRangeType(), GetBasedOnName()));
             }
         }
 
