@@ -1296,7 +1296,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			{
 				if (rpmtd.NewMethod.Name != rpmtd.OldMethod.Name)
 				{
-					sameMethodsChangeName.Add(new OutputError(String.Format(Messages.MethodRenamedLine, rpmtd.OldMethod.Name, rpmtd.NewMethod.Name, rpmtd.OldMethod.Type, rpmtd.NewMethod.Type)));
+					sameMethodsChangeName.Add(new OutputError(String.Format(Messages.MethodRenamedLine, sameMethodsChangeName.Count + 1, rpmtd.OldMethod.Name, rpmtd.NewMethod.Name, rpmtd.OldMethod.Type, rpmtd.NewMethod.Type)));
 				}
 			}
 			if (newVariables.Count > 0)
