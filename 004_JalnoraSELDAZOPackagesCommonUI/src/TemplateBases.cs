@@ -18,9 +18,10 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
     using System.Collections.Generic;
     using LanviRa.Utils;
 
-    // Written for gaps: the base of the page templates no file held (colors, themes, options, form, work with), with
-    // the writing they share: the page's head (its scripts given), its settings column, the preview frame the page
-    // sends its preview to, and the controls that call the page's script methods (namespace.method(value)).
+    // Written for gaps: the base of the page templates no file held (colors, themes, options, form, work with, and the
+    // mobile wizard's themes, colors, menu and options), with the writing they share: the page's head (its scripts given),
+    // its settings column, the preview frame the page sends its preview to, and the controls that call the page's script
+    // methods (namespace.method(value)).
     public class DscPageHtmlBase : global::LanviRa.Utils.Wizard.HtmlTransormation
     {
         protected void WriteValue(object value)
@@ -28,7 +29,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
             Write(ToStringHelper.ToStringWithCulture(value ?? string.Empty));
         }
 
-        protected void WriteStart(Page page, string script)
+        protected void WriteStart(LanviRa.Utils.UI.HtmlWizard.Page page, string script)
         {
             Write("<!DOCTYPE html>\r\n<html");
             WriteValue(page.HtmlHeadClass);
@@ -47,19 +48,19 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
         }
 
         /// <summary>A script call of the page: namespace.method(arguments).</summary>
-        protected static string Call(Page page, string method, string arguments)
+        protected static string Call(LanviRa.Utils.UI.HtmlWizard.Page page, string method, string arguments)
         {
             return page.JavascriptMethodsClass.JsNamespace + "." + method + "(" + arguments + ")";
         }
 
-        protected void WriteCheck(Page page, string id, string label, bool value, string method)
+        protected void WriteCheck(LanviRa.Utils.UI.HtmlWizard.Page page, string id, string label, bool value, string method)
         {
             Write("<div><label><input type=\"checkbox\" id=\"" + id + "\"" + (value ? " checked" : string.Empty) + " onchange=\"" + Call(page, method, "this.checked") + "\"/>");
             WriteValue(label);
             Write("</label></div>\r\n");
         }
 
-        protected void WriteText(Page page, string id, string label, string value, string method)
+        protected void WriteText(LanviRa.Utils.UI.HtmlWizard.Page page, string id, string label, string value, string method)
         {
             Write("<div><label>");
             WriteValue(label);
@@ -68,7 +69,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
             Write("\" onchange=\"" + Call(page, method, "this.value") + "\"/></label></div>\r\n");
         }
 
-        protected void WriteSelect(Page page, string id, string label, IEnumerable<string> values, string current, string method)
+        protected void WriteSelect(LanviRa.Utils.UI.HtmlWizard.Page page, string id, string label, IEnumerable<string> values, string current, string method)
         {
             Write("<div><label>");
             WriteValue(label);

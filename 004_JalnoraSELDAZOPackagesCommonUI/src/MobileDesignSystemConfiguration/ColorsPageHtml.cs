@@ -8,7 +8,7 @@ using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {
-	public class ColorsPageHtml : global::LanviRa.Utils.Wizard.HtmlTransormation
+	public class ColorsPageHtml : DscHtmlWizard.DscPageHtmlBase
 	{
 		private readonly ColorsPage Page;
 
@@ -28,24 +28,21 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 
 		public virtual string TransformText()
 		{
-			string ns = Page.JavascriptMethodsClass.JsNamespace;
-			Write("<!DOCTYPE html>\r\n<html" + Page.HtmlHeadClass + ">\r\n<head>" + Page.PageHeadHtml + "\r\n<script type=\"text/javascript\">\r\n"
-				+ "\tfunction colorSchemeChanged(json) {\r\n\t\tvar scheme = JSON.parse(json);\r\n\t\tdocument.getElementById('scheme_' + scheme.id).checked = true;\r\n"
-				+ "\t\tfor (var color of scheme.colors) {\r\n\t\t\tvar input = document.getElementById(color.id);\r\n\t\t\tinput.value = color.value;\r\n\t\t\tinput.disabled = !color.enabled;\r\n\t\t}\r\n\t}\r\n</script>\r\n</head>\r\n<body>\r\n<div class=\"column1\">\r\n");
-			Write("\t<h1>" + WebUtility.HtmlEncode(Page.Description) + "</h1>\r\n");
+			WriteStart(Page, "\tfunction colorSchemeChanged(json) {\r\n\t\tvar scheme = JSON.parse(json);\r\n\t\tdocument.getElementById('scheme_' + scheme.id).checked = true;\r\n"
+				+ "\t\tfor (var color of scheme.colors) {\r\n\t\t\tvar input = document.getElementById(color.id);\r\n\t\t\tinput.value = color.value;\r\n\t\t\tinput.disabled = !color.enabled;\r\n\t\t}\r\n\t}");
 			foreach (LanviRa.Utils.ColorScheme scheme in MobileDSCController.GetColorSchemes(Page.ThemeName))
 			{
 				Write("\t<label><input type=\"radio\" name=\"scheme\" id=\"scheme_" + WebUtility.HtmlEncode(scheme.Name) + "\"" + (scheme.Name == Page.Result.ColorSchemeName ? " checked" : "")
-					+ " onclick=\"" + ns + ".colorSchemeClicked(" + WebUtility.HtmlEncode(JavascriptHelpers.DelimitString(scheme.Name)) + ");\">"
+					+ " onclick=\"" + Call(Page, "colorSchemeClicked", WebUtility.HtmlEncode(JavascriptHelpers.DelimitString(scheme.Name))) + "\">"
 					+ WebUtility.HtmlEncode(scheme.Name) + "</label><br>\r\n");
 			}
 			foreach (var color in MobileDSCController.GetThemeColors(Page.ThemeName))
 			{
 				string value = Page.Result.SelectedColors?.FirstOrDefault(c => c.Name == color.Name)?.Value ?? "";
 				Write("\t<label>" + WebUtility.HtmlEncode(color.Name) + " <input type=\"color\" id=\"" + WebUtility.HtmlEncode(color.Name) + "\" value=\"" + WebUtility.HtmlEncode(value)
-					+ "\" onchange=\"" + ns + ".colorItemChanged(" + WebUtility.HtmlEncode(JavascriptHelpers.DelimitString(color.Name)) + ", this.value);\"></label><br>\r\n");
+					+ "\" onchange=\"" + Call(Page, "colorItemChanged", WebUtility.HtmlEncode(JavascriptHelpers.DelimitString(color.Name)) + ", this.value") + "\"></label><br>\r\n");
 			}
-			Write("</div>\r\n<iframe name=\"" + Page.PreviewFrameName + "\" id=\"" + Page.PreviewFrameName + "\"></iframe>\r\n</body>\r\n</html>\r\n");
+			WriteEnd();
 			return GenerationEnvironment.ToString();
 		}
 	}

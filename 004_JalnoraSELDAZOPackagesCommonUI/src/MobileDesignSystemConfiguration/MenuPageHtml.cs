@@ -7,7 +7,7 @@ using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {
-	public class MenuPageHtml : global::LanviRa.Utils.Wizard.HtmlTransormation
+	public class MenuPageHtml : DscHtmlWizard.DscPageHtmlBase
 	{
 		private readonly MenuPage Page;
 
@@ -27,19 +27,17 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 
 		public virtual string TransformText()
 		{
-			string ns = Page.JavascriptMethodsClass.JsNamespace;
 			MobileDSCOptions options = Page.MobileDSCContainer.Result;
-			Write("<!DOCTYPE html>\r\n<html" + Page.HtmlHeadClass + ">\r\n<head>" + Page.PageHeadHtml + "</head>\r\n<body>\r\n<div class=\"column1\">\r\n");
-			Write("\t<h1>" + WebUtility.HtmlEncode(Page.Description) + "</h1>\r\n");
+			WriteStart(Page, string.Empty);
 			foreach (MenuVariant menu in MobileDSCController.GetMenuVariantsForTheme(options.ThemeName))
 			{
 				Write("\t<label><input type=\"radio\" name=\"menu\" value=\"" + WebUtility.HtmlEncode(menu.ObjectName) + "\"" + (menu.ObjectName == options.MenuObjectName ? " checked" : "")
-					+ " onclick=\"" + ns + ".selectMenu(" + WebUtility.HtmlEncode(JavascriptHelpers.DelimitString(menu.ObjectName)) + ");\">"
+					+ " onclick=\"" + Call(Page, "selectMenu", WebUtility.HtmlEncode(JavascriptHelpers.DelimitString(menu.ObjectName))) + "\">"
 					+ WebUtility.HtmlEncode(menu.Description) + "</label><br>\r\n");
 			}
-			Write("\t<p>Application icon</p>\r\n\t<button onclick=\"" + ns + ".selectImageFromFile();\">From file...</button>\r\n"
-				+ "\t<button onclick=\"" + ns + ".selectImageFromKB();\">From knowledge base...</button>\r\n");
-			Write("</div>\r\n<iframe name=\"" + Page.PreviewFrameName + "\" id=\"" + Page.PreviewFrameName + "\"></iframe>\r\n</body>\r\n</html>\r\n");
+			Write("\t<p>Application icon</p>\r\n\t<button onclick=\"" + Call(Page, "selectImageFromFile", "") + "\">From file...</button>\r\n"
+				+ "\t<button onclick=\"" + Call(Page, "selectImageFromKB", "") + "\">From knowledge base...</button>\r\n");
+			WriteEnd();
 			return GenerationEnvironment.ToString();
 		}
 	}

@@ -8,7 +8,7 @@ using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {
-	public class ThemesPageHtml : global::LanviRa.Utils.Wizard.HtmlTransormation
+	public class ThemesPageHtml : DscHtmlWizard.DscPageHtmlBase
 	{
 		private readonly ThemesPage Page;
 
@@ -28,17 +28,16 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 
 		public virtual string TransformText()
 		{
-			string ns = Page.JavascriptMethodsClass.JsNamespace;
 			string selected = Page.MobileDSCContainer.Result.PresetName;
-			Write("<!DOCTYPE html>\r\n<html" + Page.HtmlHeadClass + ">\r\n<head>" + Page.PageHeadHtml + "</head>\r\n<body>\r\n<div class=\"column1\">\r\n");
-			Write("\t<h1>" + WebUtility.HtmlEncode(Page.Description) + "</h1>\r\n");
+			WriteStart(Page, string.Empty);
 			foreach (Preset preset in MobileDSCController.GetAllPresetOptions())
 			{
 				Write("\t<label><input type=\"radio\" name=\"preset\" value=\"" + WebUtility.HtmlEncode(preset.Name) + "\"" + (preset.Name == selected ? " checked" : "")
-					+ " onclick=\"" + ns + ".selectPreset(" + WebUtility.HtmlEncode(JavascriptHelpers.DelimitString(preset.Name)) + ");\">"
+					+ " onclick=\"" + Call(Page, "selectPreset", WebUtility.HtmlEncode(JavascriptHelpers.DelimitString(preset.Name))) + "\">"
 					+ WebUtility.HtmlEncode(preset.Name) + "</label><br>\r\n");
 			}
-			Write("\t<p id=\"presetDescription\"></p>\r\n</div>\r\n<iframe name=\"" + Page.PreviewFrameName + "\" id=\"" + Page.PreviewFrameName + "\"></iframe>\r\n</body>\r\n</html>\r\n");
+			Write("\t<p id=\"presetDescription\"></p>\r\n");
+			WriteEnd();
 			return GenerationEnvironment.ToString();
 		}
 	}
