@@ -13,6 +13,7 @@ using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Xunit;
+using static Tests.WizardPages;
 
 namespace Tests
 {
@@ -64,17 +65,11 @@ namespace Tests
             }
         }
 
-        /// <summary>Run in the start's domain after the start: waits for the command's thread, then the output's lines.</summary>
+        /// <summary>Run in the start's domain after the start (which waits for the command's thread): the output's lines.</summary>
         public static class ThemeWork
         {
             public static string Run()
             {
-                // The thread's completion comes back through the UI thread's messages.
-                for (int i = 0; i < 1000 && LanviRa.Utils.Threading.IsWorking; i++)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(10);
-                }
                 return string.Join("\n", ((Artech.Architecture.Common.Services.OutputService)Artech.Architecture.Common.Services.CommonServices.Output).GetLines(LanviRa.Utils.SELDAZOOutput.DefaultWindow));
             }
         }
@@ -106,13 +101,12 @@ namespace Tests
         {
             public static string Run()
             {
-                // As the entity services build test sets it up: the design system of the model's family, the layouts of the web panels.
+                // As the entity services build test prepares it: the sample opened as the IDE opens it, the instance as the editor sets it.
                 PatternInstance instance = GarroTixTests.Prepared(out _);
                 PatternEngine.Build(instance);
                 ((Artech.Genexus.Common.Objects.WebPanel)instance.Model.Objects.GetByName("WWCustomer").First()).Events.Source += "\n// changed by hand";
                 Host.Program.RunCommand(instance.Model.KB, "save", new[] { "WWCustomer" });
                 Host.Program.RunCommand(instance.Model.KB, "save", new[] { "WWCustomer" });
-                UIServices.KB.CurrentKB = instance.Model.KB;
                 bool forced = AbstractPackageUI.Exec(new CommandKey(new Guid("EAC2F8AA-8590-11E2-9EA1-176D6188709B"), "ForceLanviRa"), new CommandData(), null);
                 return $"forced: {forced}, " + ((Artech.Architecture.Common.Services.OutputService)Artech.Architecture.Common.Services.CommonServices.Output).GetLines(Artech.Architecture.Common.Services.OutputService.DefaultOutputId).Last(l => l.Contains("Instance code"));
             }
@@ -169,11 +163,9 @@ namespace Tests
 
         public static class FirstOption
         {
-            static void Js(LanviRa.Utils.UI.Controls.WebPage page, string method, object argument) => page.JavascriptMethodsClass.GetType().GetMethod(method).Invoke(page.JavascriptMethodsClass, new[] { argument });
-
             public static void Answer(Form dialog)
             {
-                var wizard = (LanviRa.Utils.UI.HtmlWizard.Container)dialog.GetType().GetField("wizardContainer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
+                var wizard = ContainerOf(dialog);
                 Js(wizard.Pages[0], "ClickPredefinedOption", 1);
                 Js(wizard, "NavigationButtonClick", "finish");
             }

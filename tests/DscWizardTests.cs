@@ -3,20 +3,18 @@
 // the browser, loading each page's frame as the page's script would and calling the pages' script methods.
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using CefSharp.WinForms;
 using LanviRa.Utils.UI.Controls;
 using LanviRa.Utils.UI.HtmlWizard;
 using Xunit;
+using static Tests.WizardPages;
 
 namespace Tests
 {
     public class DscWizardTests
     {
-        static void Js(WebPage page, string method, params object[] arguments) => page.JavascriptMethodsClass.GetType().GetMethod(method).Invoke(page.JavascriptMethodsClass, arguments);
-
         // The current page's frame loads the page the wizard sent it (the url its parent's script set), and the page's
         // script calls back: its OnActivate runs.
         static Page Load(Container wizard)
@@ -34,7 +32,7 @@ namespace Tests
         static void StepThroughAnd(Form dialog, string button)
         {
             Console.WriteLine("Answered " + dialog.GetType().Name);
-            var wizard = (Container)dialog.GetType().GetField("wizardContainer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+            Container wizard = ContainerOf(dialog);
             Js(Load(wizard), "ClickTheme", 1);
             for (int last = 0; wizard.CurrentPage != last; )
             {

@@ -27,4 +27,13 @@ namespace Tests
         public static T Find<T>(Control control) where T : Control =>
             control as T ?? control.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
     }
+
+    static class WizardPages
+    {
+        // Calls a method of a wizard page's script methods, as the page's script does.
+        public static void Js(LanviRa.Utils.UI.Controls.WebPage page, string method, params object[] arguments) => page.JavascriptMethodsClass.GetType().GetMethod(method).Invoke(page.JavascriptMethodsClass, arguments);
+
+        // The wizard an HTML wizard's form holds.
+        public static LanviRa.Utils.UI.HtmlWizard.Container ContainerOf(Form dialog) => (LanviRa.Utils.UI.HtmlWizard.Container)dialog.GetType().GetField("wizardContainer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
+    }
 }

@@ -102,13 +102,15 @@ namespace Tests
                 output = new Artech.Common.Diagnostics.OutputMessages();
                 instance.PatternPart.SelectSingleElement("//entityManager").Attributes.SetPropertyValue("name", "WWCustomer");
                 text += "valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + "\n";
-                foreach (Artech.Common.Diagnostics.BaseMessage message in output)
-                    text += message.Text + " (" + string.Join(", ", ((Artech.Common.Diagnostics.OutputError)message).Positions.OfType<PatternElementPosition>().Select(p => p.Element.InternalPath)) + ")\n";
-                return text;
+                return text + Positioned(output);
             }
         }
 
         /// <summary>In the start's domain: the sample opened afresh and the instance generated on its transaction.</summary>
+        // Each message with the paths of the instance elements it points at, a line each.
+        static string Positioned(Artech.Common.Diagnostics.OutputMessages output) => string.Concat(output.Cast<Artech.Common.Diagnostics.BaseMessage>().Select(message => message.Text + " ("
+            + string.Join(", ", ((Artech.Common.Diagnostics.OutputError)message).Positions.OfType<PatternElementPosition>().Select(p => p.Element.InternalPath)) + ")\n"));
+
         internal static PatternInstance Generated(out PatternDefinition pattern)
         {
             KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
@@ -584,9 +586,7 @@ namespace Tests
                 settings.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='{pattern.Version}'><Config><Transaction><AutomaticRuleTemplate name='1rule' nameMatchRegex='(' /></Transaction></Config></Instance>";
                 var output = new Artech.Common.Diagnostics.OutputMessages();
                 string text = "valid: " + pattern.Implementation.GetSettingsValidator().Validate(settings, output) + "\n";
-                foreach (Artech.Common.Diagnostics.BaseMessage message in output)
-                    text += message.Text + " (" + string.Join(", ", ((Artech.Common.Diagnostics.OutputError)message).Positions.OfType<PatternElementPosition>().Select(p => p.Element.InternalPath)) + ")\n";
-                return text;
+                return text + Positioned(output);
             }
         }
 

@@ -63,8 +63,7 @@ namespace Tests
             string output = RunTask(kbFile, "ConvertToWebPanelDesigner", "MigrationUtils", "ObjectsList=CustomerList,Billing.InvoiceSelection");
 
             Assert.Contains("Web panel CustomerList cannot be converted.", output);
-            Match panel = Regex.Match(File.ReadAllText(kbFile), "name=\"InvoiceSelection\"(?:(?!</Object>).)*", RegexOptions.Singleline);
-            string designer = System.Net.WebUtility.HtmlDecode(panel.Value);
+            string designer = System.Net.WebUtility.HtmlDecode(WebPanelDesignerTests.ObjectText(kbFile, "InvoiceSelection"));
             // The web form's grid with its two attribute columns, and its orders "InvoiceDate; (InvoiceId)" read by 017's parser.
             Assert.Matches("<[^>]*GridNode InternalName=\"Grid1\"[^>]*><[^>]*GridColumnsNode[^>]*><[^>]*AttributeNode InternalName=\"InvoiceId\"", designer);
             // Its conditions: one with no "when" stays the grid's, one whose "when" names a variable becomes a free-style filter.
@@ -87,10 +86,10 @@ namespace Tests
             string kbFile = WebPanelDesignerTests.CopyOfSample();
 
             Assert.Contains("Ran ConvertWebForm2WPDesigner", WebPanelDesignerTests.RunStart(kbFile, "command", "ConvertWebForm2WPDesigner", "CustomerSelection"));
-            Assert.Matches("(?s)name=\"CustomerSelection\"(?:(?!</Object>).)*&lt;FormDesignerData [^<]*&lt;Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode InternalName=\"WebForm\"", File.ReadAllText(kbFile));
+            Assert.Matches("&lt;FormDesignerData [^<]*&lt;Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode InternalName=\"WebForm\"", WebPanelDesignerTests.ObjectText(kbFile, "CustomerSelection"));
         }
 
-        static string CustomerEntry(string kbFile) => Regex.Match(File.ReadAllText(kbFile), "name=\"CustomerEntry\"(?:(?!</Object>).)*", RegexOptions.Singleline).Value;
+        static string CustomerEntry(string kbFile) => WebPanelDesignerTests.ObjectText(kbFile, "CustomerEntry");
 
         // The sample's CustomerEntry, designed from a non-responsive form, names in its events the text block that labelled its
         // attribute there: both tasks point it at the label of the attribute's node, once.

@@ -9,6 +9,7 @@ using CefSharp.WinForms;
 using LanviRa.Utils.UI.Controls;
 using LanviRa.Utils.UI.HtmlWizard;
 using Xunit;
+using static Tests.WizardPages;
 
 namespace Tests
 {
@@ -17,8 +18,6 @@ namespace Tests
         // The first preset, its primary color changed, its menu, and a main program named MobileMain; finish.
         public static class MainProgramMobileMain
         {
-            static void Js(WebPage page, string method, params object[] arguments) => page.JavascriptMethodsClass.GetType().GetMethod(method).Invoke(page.JavascriptMethodsClass, arguments);
-
             // The stand-in browser runs no script: as a browser does, the content frame loads the page the wizard's script
             // points it at (the wizard then activates the page); its html is printed.
             static void PageLoads(Container wizard)

@@ -35,6 +35,10 @@ namespace Tests
             return kbFile;
         }
 
+        // An object's entry in the knowledge base file, up to its end.
+        internal static string ObjectText(string kbFile, string name) =>
+            System.Text.RegularExpressions.Regex.Match(File.ReadAllText(kbFile), $"name=\"{name}\"(?:(?!</Object>).)*", System.Text.RegularExpressions.RegexOptions.Singleline).Value;
+
         [Fact]
         public void AddingANode_ToTheSampleWebPanel_IsSavedInItsDesignerPart()
         {
@@ -62,7 +66,7 @@ namespace Tests
 
             Assert.Contains("Ran ReleaseFormDesignerObject", RunStart(kbFile, "open", "CustomerList", "ReleaseFormDesignerObject"));
 
-            Assert.DoesNotContain("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode", System.Text.RegularExpressions.Regex.Match(File.ReadAllText(kbFile), "name=\"CustomerList\"(?:(?!</Object>).)*", System.Text.RegularExpressions.RegexOptions.Singleline).Value);
+            Assert.DoesNotContain("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.WebFormNode", ObjectText(kbFile, "CustomerList"));
             Assert.Contains("FormDesignerPart of CustomerList is left out", RunStart(kbFile, "open", "CustomerList"));
         }
     }

@@ -14,6 +14,7 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Xunit;
+using static Tests.WizardPages;
 
 namespace Tests
 {
@@ -128,8 +129,6 @@ namespace Tests
         // In the template wizard: a list of the sample's Customer, with the first template offered; then finish.
         public static class ListOfCustomers
         {
-            static void Js(WebPage page, string method, object argument) => page.JavascriptMethodsClass.GetType().GetMethod(method).Invoke(page.JavascriptMethodsClass, new[] { argument });
-
             public static void Answer(Form dialog)
             {
                 Console.WriteLine("Answered " + dialog.GetType().Name);
