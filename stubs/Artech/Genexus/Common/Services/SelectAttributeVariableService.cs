@@ -19,11 +19,17 @@ namespace Artech.Genexus.Common.Services
                 objects.AddRange(model.Objects.GetAll<Attribute>());
             if (model != null && (info.Filter & TypedObjectKind.Domain) != 0)
                 objects.AddRange(model.Objects.GetAll<Domain>());
-            using (var form = new Form { Text = info.DialogTitle ?? string.Empty })
+            return Choose(info.DialogTitle ?? string.Empty, info.DialogAction ?? "OK", objects, info.MultiSelection ? SelectionMode.MultiExtended : SelectionMode.One);
+        }
+
+        /// <summary>A plain dialog listing the objects by name: those chosen (empty when it is cancelled).</summary>
+        internal static IList<object> Choose(string title, string action, IEnumerable<KBObject> objects, SelectionMode mode)
+        {
+            using (var form = new Form { Text = title })
             {
-                var list = new ListBox { Dock = DockStyle.Fill, SelectionMode = info.MultiSelection ? SelectionMode.MultiExtended : SelectionMode.One, DisplayMember = "Name" };
+                var list = new ListBox { Dock = DockStyle.Fill, SelectionMode = mode, DisplayMember = "Name" };
                 list.Items.AddRange(objects.Cast<object>().ToArray());
-                var ok = new Button { Text = info.DialogAction ?? "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+                var ok = new Button { Text = action, DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
                 form.Controls.Add(list);
                 form.Controls.Add(ok);
                 form.AcceptButton = ok;

@@ -2,7 +2,6 @@
 using System.Linq;
 using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
-using Artech.Architecture.UI.Framework.Services;
 using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 
@@ -13,20 +12,9 @@ namespace Artech.Genexus.Common.Services
         /// <summary>False (and no image) when the dialog is cancelled or nothing is chosen.</summary>
         public bool SelectImage(KBModel model, out LocalizableImageReference image)
         {
-            image = null;
-            using (var form = new Form { Text = "Select image" })
-            {
-                var list = new ListBox { Dock = DockStyle.Fill, DisplayMember = "Name" };
-                list.Items.AddRange(model.Objects.GetAll<Image>().Cast<object>().ToArray());
-                var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
-                form.Controls.Add(list);
-                form.Controls.Add(ok);
-                form.AcceptButton = ok;
-                if (UIServices.Environment.ShowModalDialog(form) != DialogResult.OK || list.SelectedItem == null)
-                    return false;
-                image = new LocalizableImageReference((KBObject)list.SelectedItem);
-                return true;
-            }
+            KBObject chosen = (KBObject)SelectAttributeVariableService.Choose("Select image", "OK", model.Objects.GetAll<Image>(), SelectionMode.One).FirstOrDefault();
+            image = chosen == null ? null : new LocalizableImageReference(chosen);
+            return chosen != null;
         }
     }
 }
