@@ -264,8 +264,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public bool GetDefaultValue(string propertyName, Artech.Common.Properties.IPropertyBag properties, out object value)
         {
             value = null;
-            Artech.Genexus.Common.Objects.Attribute att = propertyName == "Condition" && GetParent<FiltersNode>() != null && BasedOn?.BasedOn == BasedOnType.Attribute
-                ? Artech.Architecture.Common.Objects.KBObject.Get(Model, BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Attribute : null;
+            Artech.Genexus.Common.Objects.Attribute att = propertyName == "Condition" && GetParent<FiltersNode>() != null && IsBasedOnAttribute()
+                ? BasedOnObject as Artech.Genexus.Common.Objects.Attribute : null;
             if (att != null)
             {
                 string condition = Jalnora.SELDAZO.Common.Helpers.EDBTypeHelper.IsStringDataType(att.Type) ? FormDesignerPart.GetSettingsProperties<Settings.WebPanelDesignerSettings>().StringSearch : "<attName> = &<varName>";

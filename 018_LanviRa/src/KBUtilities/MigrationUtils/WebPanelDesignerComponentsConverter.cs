@@ -5,6 +5,7 @@
 // references to such a text block that no node of the panel is named after are pointed at the label of the attribute's node,
 // and the panel is saved.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Artech.Architecture.Common.Objects;
@@ -25,11 +26,12 @@ namespace LanviRa.KBUtilities.MigrationUtils
             foreach (WebPanel panel in FormDesignerPart.GetObjects(Constants.WebPanelDesignerGeneratorGUID, model).OfType<WebPanel>().ToList())
             {
                 var nodes = panel.Parts.Get<FormDesignerPart>().GetNodesCollection(true).Cast<BaseDesignerNode>().ToList();
+                var names = new HashSet<string>(nodes.Select(n => n.InternalName), StringComparer.OrdinalIgnoreCase);
                 bool changed = false;
                 foreach (AttributeNode node in nodes.OfType<AttributeNode>().Where(n => n.GetAttribute() != null))
                 {
                     string textBlock = TabularWebFormHelper.GetDescriptionTextBlockControlId(node.GetAttribute().Name);
-                    if (nodes.Any(n => string.Equals(n.InternalName, textBlock, StringComparison.OrdinalIgnoreCase)))
+                    if (names.Contains(textBlock))
                         continue;
                     var reference = new Regex($@"\b{Regex.Escape(textBlock)}\.", RegexOptions.IgnoreCase);
                     foreach (SourcePart source in new SourcePart[] { panel.Events, panel.Rules }.Where(s => s?.Source != null && reference.IsMatch(s.Source)))
