@@ -88,6 +88,8 @@ namespace Tests
             Assert.NotNull(ex.Messages);
             Assert.NotEmpty(ex.Messages);
             Assert.Contains("BadLayout", ex.Message);
+            Assert.Contains(ex.Messages, m => m.Text.Contains("with control name K2BSectionGridContainer"));
+            Assert.All(ex.Messages, m => Assert.DoesNotContain("'BadLayout'", m.Text));
         }
 
         [Fact]

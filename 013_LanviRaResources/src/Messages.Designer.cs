@@ -339,7 +339,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Basic layout is not valid. Valid layouts are: ({0}).
+        ///   Looks up a localized string similar to Layout {0} is not valid.
         /// </summary>
         public static string BasicLayoutValidationError {
             get {
@@ -3313,7 +3313,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Element {0} cannot be child of {1}.
+        ///   Looks up a localized string similar to Layout {0}: element {1} cannot be child of {2}.
         /// </summary>
         public static string LayoutValidationErrorCannotBeChild {
             get {
@@ -3322,7 +3322,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Element not found: &apos;{0}&apos;.
+        ///   Looks up a localized string similar to Layout {0}: element not found: &apos;{1}&apos;.
         /// </summary>
         public static string LayoutValidationErrorElementNotFound {
             get {
@@ -3331,7 +3331,7 @@ namespace LanviRa.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Element {0} must be a child of one of the following: {1}.
+        ///   Looks up a localized string similar to Layout {0}: element {1} must be a child of one of the following: {2}.
         /// </summary>
         public static string LayoutValidationErrorMustBeChild {
             get {
