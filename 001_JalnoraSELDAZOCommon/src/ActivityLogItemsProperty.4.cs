@@ -41,6 +41,8 @@ namespace Jalnora.SELDAZO.Common
 
         class Resolver : IVisibleResolver
         {
+            private static readonly string[] dependencies;
+
             static Resolver()
             {
                 // Visibility is recomputed only when the activity log setting changes.
