@@ -82,14 +82,14 @@ namespace Jalnora.SELDAZO.Common
                     {
                         // Checks run in priority order: empty, then null value, then variable. An
                         // argument that matches several keys gets only the first rewrite.
-                        if (properties.ContainsKey("EmptyArgument") && Array.IndexOf((Array)properties["EmptyArgument"], arg.GetValue()) != -1)
+                        if (properties.ContainsKey("EmptyArgument") && properties["EmptyArgument"] != null && Array.IndexOf((Array)properties["EmptyArgument"], arg.GetValue()) != -1)
                         {
                             ValueDataType newArgument = new ValueDataType();
                             // Replaces the argument with the literal text !"" .
                             newArgument.SetValue("!\"\"");
                             newList.Add(newArgument);
                         }
-                        else if (properties.ContainsKey("NullValueArgument") && ((IBaseCollection<string>)properties["NullValueArgument"]).Contains(arg.GetValue()))
+                        else if (properties.ContainsKey("NullValueArgument") && properties["NullValueArgument"] != null && ((IBaseCollection<string>)properties["NullValueArgument"]).Contains(arg.GetValue()))
                         {
                             ValueDataType newArgument = new ValueDataType();
                             // When the name is also in the variable list and has no ampersand, one
