@@ -271,7 +271,7 @@ namespace Jalnora.SELDAZO.Common
 				
 				if(UseVariableRequired(GetContextSDTFieldType(variableName, fieldName)))
 				{
-					AddUseVariableParameter(query, GetUseDateParameterNameForContextField(variableName, fieldName));
+					AddQueryParameterIfNotExist(query, new QueryParameter(query.QueryStructurePart) { Name = GetUseDateParameterNameForContextField(variableName, fieldName), Type = eDBType.BOOLEAN });
 				}
 			}
 
