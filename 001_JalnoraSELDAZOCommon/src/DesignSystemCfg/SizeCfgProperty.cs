@@ -10,6 +10,7 @@ namespace Jalnora.SELDAZO.Common.DesignSystemCfg
             {
                 // Null when no value has been set or parsed, otherwise the number and unit joined,
                 // e.g. 12 and "px" give "12px".
+                InitValue();
                 return m_nullValue ? null : string.Format("{0}{1}", DecimalValue, Unit);
             }
             set
@@ -32,6 +33,7 @@ namespace Jalnora.SELDAZO.Common.DesignSystemCfg
             set
             {
                 // Setting either part marks the value as present, so Value stops returning null.
+                InitValue();
                 m_numericValue = value;
                 m_nullValue = false;
             }
@@ -46,6 +48,7 @@ namespace Jalnora.SELDAZO.Common.DesignSystemCfg
             }
             set
             {
+                InitValue();
                 m_unitValue = value;
                 m_nullValue = false;
             }
