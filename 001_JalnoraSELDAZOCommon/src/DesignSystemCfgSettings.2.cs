@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using LanviRa.Utils;
 namespace Jalnora.SELDAZO.Common
 {
-	public class DesignSystemCfgSettings : VersionSettings
+	public partial class DesignSystemCfgSettings : VersionSettings
 	{
 		private static DesignSystemCfgSettings m_settings;
 
