@@ -37,7 +37,7 @@ namespace GarmeLin.GarroTix.Editor
 						// Visible only when the model uses the Smooth web user experience and the
 						// action is outside the "general" and "paralelTransaction" interfaces, the
 						// same two excluded by the default.
-						if (((Artech.Common.Properties.PropertiesObject)(Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(((Artech.Architecture.Common.Objects.KBObject)(((Artech.Packages.Patterns.Objects.PatternInstanceElement)(patternInstanceElementAttributes.Element)).Instance as Artech.Packages.Patterns.Objects.PatternInstance)).Model))).GetPropertyValue<Artech.Genexus.Common.Properties.MODEL.WebUserExperience_Enum>("WebUserExperience") == Artech.Genexus.Common.Properties.MODEL.WebUserExperience_Enum.Smooth && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "general" && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "paralelTransaction")
+						if (((Artech.Common.Properties.PropertiesObject)(Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(((Artech.Architecture.Common.Objects.KBObject)(((Artech.Packages.Patterns.Objects.PatternInstanceElement)(patternInstanceElementAttributes.Element)).Instance as Artech.Packages.Patterns.Objects.PatternInstance)).Model))).GetPropertyValue<Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum.Smooth && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "general" && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "paralelTransaction")
 								return true;
 						return false;
 				}
