@@ -1102,7 +1102,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 		/// </summary>
 		public string GetSmoothUXValue()
 		{
-			if (GetPropertyValue<Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum.Smooth)
+			if (GetPropertyValue<Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum.Smooth)
 				return "SMOOTH";
 			return "COMPATIBLE";
 		}
