@@ -1168,7 +1168,7 @@ namespace Jalnora.SELDAZO.Common.Entities
 		[MethodImpl(MethodImplOptions.NoInlining)]
         public string GetSmoothUXValue()
 		{
-			if (GetPropertyValue<Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum.Smooth)
+			if (GetPropertyValue<Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum.Smooth)
 			{
 				return "SMOOTH";
 			}
