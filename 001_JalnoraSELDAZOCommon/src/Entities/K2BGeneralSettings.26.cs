@@ -1737,7 +1737,7 @@ namespace Jalnora.SELDAZO.Common.Entities
         /// </summary>
         public string GetSmoothUXValue()
         {
-            if (this.GetPropertyValue<Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum.Smooth)
+            if (this.GetPropertyValue<Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum.Smooth)
                 return "SMOOTH";
             else
                 return "COMPATIBLE";
