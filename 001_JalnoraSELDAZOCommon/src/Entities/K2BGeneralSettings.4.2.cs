@@ -22,7 +22,7 @@ namespace Jalnora.SELDAZO.Common.Entities
                                                                         ObjectTypeFlags.CreateDefault |
                                                                         ObjectTypeFlags.Private)]
     [Guid("75a2b955-749a-3f29-99e0-aec666f802a2")]
-    public class K2BGeneralSettings : KBObject
+    public partial class K2BGeneralSettings : KBObject
     {
         /// <summary>
         /// Nested holder that ties this type to the single-instance machinery; it declares no
