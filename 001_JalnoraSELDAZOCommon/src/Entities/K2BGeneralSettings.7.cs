@@ -68,11 +68,9 @@ namespace Jalnora.SELDAZO.Common.Entities
 				// Migrate level 1 grid Actions turn on to design system family Modern only if coming from version 14.1 or less
 				if (PropertiesDefinition.DesignSystemName.IfIsDefault(((GeneralSettingsVersionChangedEventArgs)e).GeneralSettings) && ((GeneralSettingsVersionChangedEventArgs)e).FromVersion < Version14_2)
 				{
-					// GridActionsVisibility is read from the static Instance, not from the
-					// settings in the event, so with several models the value may come from
-					// another model's settings. Anything other than Menu maps to the Modern
-					// family.
-					PropertiesDefinition.DesignSystemName.SetValue(((GeneralSettingsVersionChangedEventArgs)e).GeneralSettings, GridActionsVisibility != GridActionsVisibility.Menu ? PropertiesDefinition.DesignSystemFamily.ModernDesignSystem : PropertiesDefinition.DesignSystemFamily.DesignSystemofRecord);
+					// GridActionsVisibility is read from the settings in the event. Anything other
+					// than Menu maps to the Modern family.
+					PropertiesDefinition.DesignSystemName.SetValue(((GeneralSettingsVersionChangedEventArgs)e).GeneralSettings, Property<GridActionsVisibility>.ConvertTo(((GeneralSettingsVersionChangedEventArgs)e).GeneralSettings.GetPropertyValue("GridActionsVisibility")) != GridActionsVisibility.Menu ? PropertiesDefinition.DesignSystemFamily.ModernDesignSystem : PropertiesDefinition.DesignSystemFamily.DesignSystemofRecord);
 					((GeneralSettingsVersionChangedEventArgs)e).GeneralSettings.Save(true);
 				}
 			}
