@@ -19,7 +19,7 @@ using Artech.Genexus.Common.Objects;
 
 namespace Jalnora.SELDAZO.Common.Entities
 {
-		public class OverflowMenuPositionProperty : Property<OverflowMenuPositionEnum>
+		public partial class OverflowMenuPositionProperty : Property<OverflowMenuPositionEnum>
 		{
 			/// <summary>
 			/// Runs once before first use, so the property name and shared instance are set before
