@@ -1334,7 +1334,7 @@ namespace Jalnora.SELDAZO.Common.Entities
         {
             // Only Smooth maps to "SMOOTH". Any other value, including the resolved default,
             // returns "COMPATIBLE".
-            if (base.GetPropertyValue<Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum.Smooth)
+            if (base.GetPropertyValue<Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum.Smooth)
             {
                 return "SMOOTH";
             }
