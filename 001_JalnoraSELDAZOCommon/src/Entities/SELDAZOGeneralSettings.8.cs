@@ -1061,7 +1061,7 @@ namespace Jalnora.SELDAZO.Common.Entities
         /// </summary>
         public string GetSmoothUXValue()
         {
-            if (GetPropertyValue<Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.WBP.WebUserExperience_Enum.SmoothUX)
+            if (GetPropertyValue<Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum>("WebUserExperience") == Jalnora.Genexus.Common.Properties.MODEL.WebUserExperience_Enum.SmoothUX)
             {
                 return "SMOOTH";
             }
