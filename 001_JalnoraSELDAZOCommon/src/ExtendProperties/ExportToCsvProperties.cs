@@ -11,12 +11,12 @@ using LanviRa.Utils.PropertiesDefinition;
 
 namespace Jalnora.SELDAZO.Common.ExtendProperties
 {
-	public abstract class ExportToCsvProperty : Property<bool>
+	public abstract partial class ExportToCsvProperty : Property<bool>
 	{
 
 	}
 
-	public abstract class ExportToCsvLayoutObjectProperty : KBObjectReferenceProperty
+	public abstract partial class ExportToCsvLayoutObjectProperty : KBObjectReferenceProperty
 	{
 
 	}
@@ -69,7 +69,7 @@ namespace Jalnora.SELDAZO.Common.ExtendProperties
 		}
 	}
 
-	public abstract class UniqueProperty : Property<UniqueType>
+	public abstract partial class UniqueProperty : Property<UniqueType>
 	{
 	}
 }
