@@ -216,7 +216,7 @@ namespace Jalnora.SELDAZO.Common
 
 	/// <summary>
 	/// Default is true when there are no settings. Otherwise it is the settings value converted to
-	/// a string, not a bool.
+	/// a bool.
 	/// </summary>
 	public class PopUpAutoresizeResolver : IDefaultResolver
 	{
@@ -228,7 +228,7 @@ namespace Jalnora.SELDAZO.Common
 			value = true;
 			if (currentSettings != null)
 			{
-				value = ((PropertiesObject)currentSettings.Attributes)["DefaultPopUpAutoresize"].ToString();
+				value = bool.Parse(((PropertiesObject)currentSettings.Attributes)["DefaultPopUpAutoresize"].ToString());
 			}
 
 			return true;
