@@ -63,10 +63,9 @@ namespace Jalnora.SELDAZO.Common
 				value = EditMode_Enum.Standard.ToString();
 				if (currentSettings != null)
 				{
-					// Enum.Parse throws when the settings hold text that is not an EditMode_Enum
-					// name. The result is round-tripped to the enum name string, so that name must
-					// match an EditModeValues constant.
-					value =Enum.Parse(typeof(EditMode_Enum), ((PropertiesObject)currentSettings.Attributes)["DefaultEditMode"].ToString()).ToString();
+					// The settings hold the edit mode's display name, such as "Master Detail",
+					// which is mapped to its EditModeValues constant; other text throws.
+					value = GetValueFromName(((PropertiesObject)currentSettings.Attributes)["DefaultEditMode"].ToString());
 				}
 				
 				return true;
