@@ -194,7 +194,7 @@ namespace Jalnora.SELDAZO.Common.Helpers.Calendar
         {
             var firstSignature = dp.Rules.Signatures.FirstOrDefault();
             var existingParameterNames = firstSignature?.Parameters.Where(p => p.Accessor == RuleDefinition.ParameterAccess.ACCESS_IN).Select(p => p.Name);
-            return existingParameterNames.SequenceEqual(parameters.Select(v => v.NameNoAmp));
+            return existingParameterNames != null && existingParameterNames.SequenceEqual(parameters.Select(v => v.NameNoAmp));
         }
 
         private static string[] GetDataproviderParameterValues(this ICalendarNode cal)
