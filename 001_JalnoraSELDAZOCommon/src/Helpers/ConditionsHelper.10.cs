@@ -34,7 +34,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
 		public partial class ToolsCodeDocument : BaseCodeDocument
 		{
-			public class VariablesProvider : LanviRa.Utils.ExpressionValidation.VariablesProvider
+			public partial class VariablesProvider : LanviRa.Utils.ExpressionValidation.VariablesProvider
 			{
 				public override Jalnora.Genexus.Common.Variable GetVariable(string name)
 				{
