@@ -8,7 +8,7 @@ using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Common.Helpers
 {
-	public static class ConditionsHelper
+	public static partial class ConditionsHelper
 	{
 		private class ToolsCodeDocument : LanviRa.Utils.ExpressionValidation.BaseCodeDocument
 		{
