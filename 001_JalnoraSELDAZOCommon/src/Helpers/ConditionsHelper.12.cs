@@ -10,7 +10,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 {
 	public static partial class ConditionsHelper
 	{
-		private partial class ToolsCodeDocument : BaseCodeDocument
+		partial class ToolsCodeDocument : BaseCodeDocument
 		{
 
 			#region VariablesProvider
