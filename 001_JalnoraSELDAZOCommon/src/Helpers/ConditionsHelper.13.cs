@@ -14,7 +14,7 @@ using LanviRa.Utils.ExpressionValidation;
 
 namespace Jalnora.SELDAZO.Common.Helpers
 {
-    public static class ConditionsHelper
+    public static partial class ConditionsHelper
     {
         private class ToolsCodeDocument : BaseCodeDocument
         {
