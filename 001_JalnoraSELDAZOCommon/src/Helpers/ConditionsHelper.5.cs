@@ -53,12 +53,12 @@ namespace Jalnora.SELDAZO.Common.Helpers
 					var prefixes = GenericSearchFieldVariableNamePrefixes;
 
 					// Generic search field prefixes win over context variables and the collection
-					// suffix; such variables are always typed as GXTABLE.
+					// suffix; such variables are always typed as CHARACTER.
 					foreach (var prefixe in prefixes)
 					{
 						if (name.StartsWith(prefixe, StringComparison.InvariantCultureIgnoreCase))
 						{
-							variable.Type = eDBType.GXTABLE;
+							variable.Type = eDBType.CHARACTER;
 							return variable;
 						}
 					}
