@@ -163,7 +163,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
           foreach (XmlNode filter in allFilters)
           {
             if (filter.Attributes["name"] != null && filter.Attributes["name"].Value == variableName
-              && filter.Attributes["condition"] != null && filter.Attributes["condition"].Value == String.Empty)
+              && filter.Attributes["condition"] != null && filter.Attributes["condition"].Value == " ")
             {
               // A condition equal to the filter's generated default is not stored, so the filter
               // keeps following the default. Trailing ';' and spaces are ignored on both sides
