@@ -632,10 +632,9 @@ namespace Jalnora.SELDAZO.Common.Helpers
 					sb.AppendLine("&" + dynamicComboValues + " = " + dp.QualifiedNameString + ".Udp(" + (parameters ?? String.Empty).ToString().Trim() + ")");
 					sb.AppendLine(string.Format("&{0} = {1}", matchCountVariableName, ci.SuggestMaxItems));
 					sb.AppendLine("&" + iteratorVariableName + " = 1");
-					// The loop stops once the item list is exhausted, the match budget reaches
-					// zero, or every selected value has been seen; without the last two checks it
-					// would scan the whole provider output.
-					sb.AppendLine("Do While &" + iteratorVariableName + " <= &" + dynamicComboValues + ".Count and &" + matchCountVariableName + " > 0 and &" + pendingValuesVariableName + ".Count > 0");
+					// The loop runs until the item list is exhausted, so every item in the
+					// provider output is either kept or removed.
+					sb.AppendLine("Do While &" + iteratorVariableName + " <= &" + dynamicComboValues + ".Count");
 					sb.AppendLine("&" + dynamicComboValue + " = &" + dynamicComboValues + ".Item(&" + iteratorVariableName + ")");
 					sb.AppendLine("If &" + dynamicComboValue + ".items.Count <> 0");
 					// A non-empty items list marks a category node: it is removed and its children
@@ -654,7 +653,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 					string condition1 = isCollection ? "&" + pendingValuesVariableName + ".IndexOf(&" + collectionItemVariableName + ") <> 0" : attVarControlName + ".ToString().Trim() = &" + dynamicComboValue + ".value.Trim()";
 					string caseSensitiveCast = ci.CaseSensitive ? "" : ".ToLower()";
 					string filterCheck = ci.FilterOperator == ATT.FilterOperator_Enum.StartWith ? "StartsWith" : "Contains";
-					string condition2 = "&" + matchCountVariableName + " > 0 and &" + dynamicComboValue + ".description" + caseSensitiveCast + "." + filterCheck + "(" + attVarControlName + ".Prefix)";
+					string condition2 = "&" + matchCountVariableName + " > 0 and &" + dynamicComboValue + ".description" + caseSensitiveCast + "." + filterCheck + "(" + (ci.CaseSensitive ? attVarControlName + ".Prefix" : "lower(" + attVarControlName + ".Prefix)") + ")";
 					// An item is kept if it is one of the still-pending selected values or if it
 					// matches the prefix while the budget lasts; either way the iterator advances
 					// past it. Any other item is removed in place, so the next item slides into
@@ -1033,7 +1032,8 @@ namespace Jalnora.SELDAZO.Common.Helpers
 					else
 					{
 						UCProperties.Add(UserControlConstants.EditLanviRaCollectionProperties.Datatype, UserControlConstants.EditLanviRaCollectionProperties.Datatype_Char);
-						UCProperties.Add(UserControlConstants.EditLanviRaCollectionProperties.Length, typedVariable.Length);
+						if (typedVariable != null)
+							UCProperties.Add(UserControlConstants.EditLanviRaCollectionProperties.Length, typedVariable.Length);
 					}
 					break;
 				default:
