@@ -5,7 +5,7 @@ using Artech.Genexus.Common.Resolvers;
 
 namespace Jalnora.SELDAZO.Common
 {
-	public class HorizontalScrollProperty : Property<HorizontalScrollEnum>
+	public partial class HorizontalScrollProperty : Property<HorizontalScrollEnum>
 	{
 		private static readonly HorizontalScrollProperty instance;
 
