@@ -11,9 +11,9 @@ namespace Jalnora.SELDAZO.Common
         
         public static string RemoveSlot(string slotName, string source)
         {
-            // Singleline lets the greedy .* run across lines, so everything from the first
-            // matching slot start to the last end marker in the source is removed.
-            return Regex.Replace(source, string.Format("({0}\\.{2}\\s.*{1})",
+            // Singleline lets the lazy .*? run across lines, so each matching slot is removed
+            // from its start up to its own next end marker.
+            return Regex.Replace(source, string.Format("({0}\\.{2}\\s.*?{1})",
                                     Regex.Escape(LayoutConditionalSlotHelper.SlotBegin),
                                     Regex.Escape(LayoutConditionalSlotHelper.SlotEnd),
                                     Regex.Escape(slotName)),
