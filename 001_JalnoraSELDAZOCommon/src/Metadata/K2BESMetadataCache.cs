@@ -62,16 +62,19 @@ namespace Jalnora.SELDAZO.Common.Metadata
   }
 
   /// <summary>
-  /// These dictionaries are plain and unlocked, yet RebuildInstanceCache fills them on a background
+  /// These dictionaries are guarded by cacheLock, since RebuildInstanceCache fills them on a background
   /// thread while callers may read them.
   /// </summary>
   public static class K2BESMetadataCache
   {
     private readonly static Dictionary<EntityKey, List<K2BESActivity>> activitiesCache = new Dictionary<EntityKey, List<K2BESActivity>>();
     private readonly static Dictionary<EntityKey, IEnumerable<WorkWithMenuOption>> workWithActivityCache = new Dictionary<EntityKey, IEnumerable<WorkWithMenuOption>>();
+    private readonly static object cacheLock = new object();
 
     public static void RefreshCacheForInstance(PatternInstance ins, bool force)
     {
+      lock (cacheLock)
+      {
       // An instance is computed once and reused until force is set or the cache is cleared.
       if (force || !activitiesCache.ContainsKey(ins.Key))
       {
@@ -93,6 +96,7 @@ namespace Jalnora.SELDAZO.Common.Metadata
         workWithActivityCache[ins.Key] = ins.PatternPart.SelectElements("//workWith[@includeInMenu='True']")
                             .Where(ww => ww.Children.All(c => c.Type != @"Parameters" || c.Children.Count == 0))
                             .Select(ww => new WorkWithMenuOption(ww));
+      }
       }
     }
 
@@ -123,23 +127,32 @@ namespace Jalnora.SELDAZO.Common.Metadata
 
     public static void ClearCache()
     {
-      activitiesCache.Clear();
-      workWithActivityCache.Clear();
+      lock (cacheLock)
+      {
+        activitiesCache.Clear();
+        workWithActivityCache.Clear();
+      }
     }
 
     public static IEnumerable<WorkWithMenuOption> GetInstanceWWFormMenu(PatternInstance ins)
     {
-      RefreshCacheForInstance(ins, false);
+      lock (cacheLock)
+      {
+        RefreshCacheForInstance(ins, false);
 
-      return workWithActivityCache[ins.Key];
+        return workWithActivityCache[ins.Key];
+      }
     }
 
     public static List<K2BESActivity> GetInstanceActivities(PatternInstance ins)
     {
-      RefreshCacheForInstance(ins, false);
+      lock (cacheLock)
+      {
+        RefreshCacheForInstance(ins, false);
 
-      // Returns a copy so callers can change the list without touching the cache.
-      return new List<K2BESActivity>(activitiesCache[ins.Key]);
+        // Returns a copy so callers can change the list without touching the cache.
+        return new List<K2BESActivity>(activitiesCache[ins.Key]);
+      }
     }
 
     private static void AddBusinessAnalysisActivity(List<K2BESActivity> result, PatternInstanceElement businessAnalysisView)
