@@ -286,8 +286,8 @@ namespace Jalnora.SELDAZO.Common
 		}
 
 		/// <summary>
-		/// Always returns true; the result of the catalogue lookup is ignored, so failures show up
-		/// only through errors.
+		/// Returns false without importing when the catalogue lookup fails, with the reason in
+		/// errors; otherwise returns true.
 		/// </summary>
 		public static bool ImportModule(KBModel model, string moduleName, DesignSystemFamily dsFamily, IList<ImportItem> objectsImplementedByModule, out List<string> errors)
 		{
@@ -296,7 +296,8 @@ namespace Jalnora.SELDAZO.Common
 			BaseCollection<string> objectsToRemove;
 			string moduleDescription;
 			bool forceImportAllObjects;
-			GetModuleInformationForInteraction(moduleName, dsFamily, out xpzModuleToImport, out targetVersion, out objectsToRemove, out moduleDescription, out forceImportAllObjects, out errors);
+			if (!GetModuleInformationForInteraction(moduleName, dsFamily, out xpzModuleToImport, out targetVersion, out objectsToRemove, out moduleDescription, out forceImportAllObjects, out errors))
+				return false;
 
 			// Without ForceImportAllObjects, only objects the module implements are overwritten
 			// and the rest keep their local changes.
