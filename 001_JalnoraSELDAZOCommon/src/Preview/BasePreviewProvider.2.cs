@@ -27,6 +27,14 @@ namespace Jalnora.SELDAZO.Common.Preview
     /// </summary>
     public class BasePreviewProvider : LanviRaPreviewProvider
     {
+        public BasePreviewProvider()
+        {
+        }
+
+        public BasePreviewProvider(KBModel model) : base(model)
+        {
+        }
+
         public override string PreviewVariables()
         {
             StringBuilder sb = new StringBuilder (base.PreviewVariables());
