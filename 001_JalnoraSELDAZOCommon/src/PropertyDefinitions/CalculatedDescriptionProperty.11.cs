@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 
 		private static bool IsDynamicPropertyValue(object value)
 		{
-			return CalculatedDescriptionProperty.formulaMatcher.IsMatch((string)value);
+			return CalculatedDescriptionProperty.formulaMatcher.IsMatch((string)value ?? string.Empty);
 		}
 
 		/// <summary>
@@ -39,7 +39,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 		/// </summary>
 		private static bool GetDynamicPropertyParameters(object value, out string attName, out string propertyName)
 		{
-			Match match = CalculatedDescriptionProperty.formulaMatcher.Match((string)value);
+			Match match = CalculatedDescriptionProperty.formulaMatcher.Match((string)value ?? string.Empty);
 			if (match.Success)
 			{
 				attName = match.Groups[1].Value;
