@@ -15,7 +15,7 @@ using LanviRa.Utils;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 {
-    public abstract class CalculatedDescriptionProperty : Property<string>
+    public abstract partial class CalculatedDescriptionProperty : Property<string>
     {
         /// <summary>
         /// Shows the property only when the watched description matches the dynamic-description
