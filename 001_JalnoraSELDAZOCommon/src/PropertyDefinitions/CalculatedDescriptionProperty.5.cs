@@ -20,7 +20,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 
 		private static bool GetDynamicPropertyParameters(object value, out string attName, out string propertyName)
 		{
-			Match match = formulaMatcher.Match((string)value);
+			Match match = formulaMatcher.Match((string)value ?? string.Empty);
 			if (match.Success)
 			{
 				// Group 1 is the attribute name and group 2 the property name, as ordered in the
