@@ -8,7 +8,7 @@ using Attribute = Artech.Genexus.Common.Objects.Attribute;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 {
-	public class CalculatedDescriptionProperty : Property<string>
+	public partial class CalculatedDescriptionProperty : Property<string>
 	{
 		/// <summary>
 		/// The dot is unescaped, so any character between the attribute name and the property name
