@@ -25,7 +25,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 
 		private static bool IsDynamicPropertyValue(object value)
 		{
-			return formulaMatcher.IsMatch((string)value);
+			return value != null && formulaMatcher.IsMatch((string)value);
 		}
 
 		/// <summary>
