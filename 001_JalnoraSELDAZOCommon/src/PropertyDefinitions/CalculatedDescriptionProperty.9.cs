@@ -18,7 +18,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 		/// </summary>
 		private static bool IsDynamicPropertyValue(object value)
 		{
-			return formulaMatcher.IsMatch((string)value);
+			return value != null && formulaMatcher.IsMatch((string)value);
 		}
 
 		/// <summary>
