@@ -110,13 +110,13 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
 				else
 				{
 					KBModel modelType = Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties);
-					// The as cast yields null when the reference is not a data provider, and the
-					// following access would then throw.
+					// The as cast yields null when the reference is not a data provider, which is
+					// reported as an error below.
 					DataProvider dataProviderObject = dataProvider.GetKBObject(modelType) as DataProvider;
 
 					// The data provider must return a collection and the SDT must be named exactly
 					// "CalendarItem"; the name comparison is case-sensitive.
-					if (!((PropertiesObject)dataProviderObject).GetPropertyValue<bool>("OutputCollection") || DataProviderPropertyBase.GetReturnSDTName(properties) != "CalendarItem")
+					if (dataProviderObject == null || !((PropertiesObject)dataProviderObject).GetPropertyValue<bool>("OutputCollection") || DataProviderPropertyBase.GetReturnSDTName(properties) != "CalendarItem")
 					{
 						output.Add(new OutputError(Messages.CalendarDataproviderMustReturnCalendarItemCollection, MessageLevel.Error, position));
 						valid = false;
