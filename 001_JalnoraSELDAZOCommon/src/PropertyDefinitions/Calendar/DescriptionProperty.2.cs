@@ -6,7 +6,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
     /// <summary>
     /// Free text description of the calendar pattern, held as a string.
     /// </summary>
-    public abstract class DescriptionProperty : Property<string>
+    public abstract partial class DescriptionProperty : Property<string>
     {
     }
 }
