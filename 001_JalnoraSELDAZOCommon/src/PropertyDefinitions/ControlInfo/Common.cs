@@ -318,9 +318,9 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
                 if (xEndInstance != null)
                     outputName = (xEndInstance.GetKBObject(dataProvider.Model) as Jalnora.Udm.Framework.Entity)?.Name;
             }
-            // The expected name includes the full qualified path. It is compared ordinally and
+            // The expected name is the structure's short name. It is compared ordinally and
             // case-sensitively, so only that exact structure passes.
-            if (outputName != "LanviRa.ControlTypes.ColorOptionPicker.ColorOptions")
+            if (outputName != "ColorOptions")
             {
                 // One error covers every failure cause, so the message does not say which step
                 // failed.
