@@ -40,7 +40,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
         {
             var isValid = true;
             var dataprovider = objRef?.GetKBObject(model) as DataProvider;
-            var outputSDT = dataprovider?.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dataprovider.Model).Name;
+            var outputSDT = dataprovider?.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dataprovider.Model).QualifiedName.ToString();
             if (outputSDT != "LanviRa.ControlTypes.ColorOptionPicker.ColorOptions")
             {
                 messages.Add(new OutputError(LanviRa.Resources.Messages.ColorOptionPickerDataProviderReturnTypeError, MessageLevel.Error, position));

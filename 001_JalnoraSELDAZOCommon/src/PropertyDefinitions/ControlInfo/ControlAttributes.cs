@@ -220,7 +220,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 			if (dataProvider != null)
 			{
 				KBObjectReference outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT");
-				fullName = (outputSDT != null) ? outputSDT.GetKBObject(dataProvider.Model).Name : null;
+				fullName = (outputSDT != null) ? outputSDT.GetKBObject(dataProvider.Model).QualifiedName.ToString() : null;
 			}
 			// The comparison is exact and case-sensitive against the qualified name, so a
 			// structured type with the same short name in another module is still rejected.
