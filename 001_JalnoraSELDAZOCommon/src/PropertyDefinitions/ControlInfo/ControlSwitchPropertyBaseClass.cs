@@ -20,7 +20,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     /// Shared base for the switch on and off labels; each subclass picks one name, description and
     /// default from the values set below.
     /// </summary>
-    public abstract class ControlSwitchPropertyBaseClass : Property<string>
+    public abstract partial class ControlSwitchPropertyBaseClass : Property<string>
     {
         /// <summary>
         /// Sets the names, captions and defaults once, so SwitchOnProperty and SwitchOffProperty
