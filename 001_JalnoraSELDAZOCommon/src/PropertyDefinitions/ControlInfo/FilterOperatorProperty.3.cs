@@ -11,7 +11,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     /// Editor property for the filter operator; shown only for suggest-style controls and offers
     /// exactly two choices, Begins with and Contains.
     /// </summary>
-    public class FilterOperatorProperty : Property<FilterOperator_Enum>
+    public partial class FilterOperatorProperty : Property<FilterOperator_Enum>
     {
         public FilterOperatorProperty()
         {
