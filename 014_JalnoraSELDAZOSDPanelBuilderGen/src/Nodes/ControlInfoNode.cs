@@ -615,7 +615,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// </summary>
         private object GetFirstSDTItemByType(DataProvider dataProvider, Artech.Genexus.Common.eDBType type)
         {
-            SDT sdtOut = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+            SDT sdtOut = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(FormDesignerPart.Model) as SDT;
+            if (sdtOut == null)
+                return null;
             foreach (SDTItem item in sdtOut.SDTStructure.Root.GetItems<SDTItem>())
             {
                 if (item.IsLeafItem && item.Type == type)

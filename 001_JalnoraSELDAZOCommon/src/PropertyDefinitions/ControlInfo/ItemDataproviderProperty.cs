@@ -208,13 +208,16 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     {
         /// <summary>
         /// Scans only the root's direct items in declaration order and returns the first leaf
-        /// match. The output SDT reference and the SDT itself are dereferenced without null checks.
+        /// match. Returns null when the output SDT reference is not set or is not an SDT.
         /// </summary>
         protected string GetFirstSDTItemByType(DataProvider dataProvider, eDBType? type)
         {
-            foreach (SDTItem sdtItem in (dataProvider
+            var sdt = dataProvider
                 .GetPropertyValue<KBObjectReference>("OutputSDT")
-                .GetKBObject(dataProvider.Model) as SDT)
+                ?.GetKBObject(dataProvider.Model) as SDT;
+            if (sdt == null)
+                return null;
+            foreach (SDTItem sdtItem in sdt
                 .SDTStructure.Root.GetItems<SDTItem>())
             {
                 if (sdtItem.IsLeafItem && sdtItem.Type == type)
