@@ -20,7 +20,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 		{
 			get
 			{
-				return PhoneInputPlaceholderNumberType.Landline;
+				return PhoneInputPlaceholderNumberType.FIXED_LINE;
 			}
 		}
 
