@@ -17,6 +17,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 		public SuggestProperty()
 		{
 			this.ValuesResolver = new SuggestPropertyValuesResolver();
+			this.VisibleResolver = new SuggestPropertyVisibleResolver(null);
 		}
 		#pragma warning disable 1591
 
