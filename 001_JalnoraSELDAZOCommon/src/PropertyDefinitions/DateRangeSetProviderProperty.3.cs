@@ -54,7 +54,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 
                     // OutputSDT is resolved against the data provider's own model, not the model
                     // parameter.
-                    res = (outputSdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT")) != null ? outputSdt.GetKBObject(dp.Model).Name : null;
+                    res = (outputSdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT")) != null ? outputSdt.GetKBObject(dp.Model)?.Name : null;
                 }
             }
 
