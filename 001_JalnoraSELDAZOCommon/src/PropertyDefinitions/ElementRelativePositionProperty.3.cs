@@ -7,7 +7,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
     /// <summary>
     /// Names the three layout positions and maps them to and from stored strings.
     /// </summary>
-    public abstract class ElementRelativePositionProperty:Property<ElementRelativePositionEnum>
+    public abstract partial class ElementRelativePositionProperty:Property<ElementRelativePositionEnum>
     {
         public static readonly string NewCellName;
         public static readonly string SameCellName;
