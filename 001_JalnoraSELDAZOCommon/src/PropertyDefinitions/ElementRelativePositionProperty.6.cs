@@ -29,7 +29,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 	/// names below are the stored and displayed strings, so renaming one breaks matching of values
 	/// already saved under the old name.
 	/// </summary>
-	public abstract class ElementRelativePositionProperty : Property<ElementRelativePositionEnum>
+	public abstract partial class ElementRelativePositionProperty : Property<ElementRelativePositionEnum>
 	{		
 		public static string NewRowName = "New row";
 		public static string NewCellName = "New cell";
