@@ -35,7 +35,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 			// A required name counts as missing when no property definition of the control has
 			// that exact name. For example, a control that defines only Title and Icon reports
 			// "Open, ShowBorders".
-			IEnumerable<string> missingProperties = from p in RequiredProperties where !uc.GetDefinition().GetPropertiesDefinition().All(prop => prop.Name != p) select p;
+			IEnumerable<string> missingProperties = from p in RequiredProperties where uc.GetDefinition().GetPropertiesDefinition().All(prop => prop.Name != p) select p;
 
 			if (missingProperties.Any())
 			{
