@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 	/// Property holding the reusable component user control; ValidateSelectedUserControl checks
 	/// that the chosen control has the required settings.
 	/// </summary>
-	public class GeneralSettingsComponentUserControlProperty: Property<KBObjectReference>
+	public partial class GeneralSettingsComponentUserControlProperty: Property<KBObjectReference>
 	{
         public static bool ValidateSelectedUserControl(KBObjectReference r, KBModel model,
             OutputMessages messages, IPosition position)
