@@ -13,7 +13,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         {
             /// <summary>
             /// Uses the policy of the model's standard CSV import action; with no such action the
-            /// default is StopOnFirstError.
+            /// default is StopOnError.
             /// </summary>
             public bool GetDefaultValue(IPropertyBag properties, out object value)
             {
@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
                 object importFromCsvAI = Jalnora.SELDAZO.Common.Entities.GlobalSettings.GetImportFromCsvStandardAction(model);
                 // The action is cast directly, so a non-null action that is not an IImportAction
                 // throws here.
-                value = importFromCsvAI == null ? ImportErrorManagementPolicyOptions.StopOnFirstError : ((IImportAction)importFromCsvAI).ImportErrorManagementPolicy;
+                value = importFromCsvAI == null ? ImportErrorManagementPolicyOptions.StopOnError : ((IImportAction)importFromCsvAI).ImportErrorManagementPolicy;
                 return true;
             }
 
