@@ -75,9 +75,9 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 			// branch.
 			if (layout == null || layout.CSVImportLayout == null)
 			{
-				// This message reads layout.Layout.Name, so it relies on layout not being null
-				// when it is built.
-				messages.Add(new OutputError(string.Format(Messages.LayoutDoesNotSupportCSVImport, layout.Layout.Name), Jalnora.Common.Diagnostics.MessageLevel.Warning, position, new Jalnora.Common.Location.UrlPosition("https://wiki.example/wiki?22295", Messages.MoreInformation)));
+				// This message reads layout.Layout.Name only when layout is not null, and uses
+				// no name otherwise.
+				messages.Add(new OutputError(string.Format(Messages.LayoutDoesNotSupportCSVImport, layout?.Layout.Name), Jalnora.Common.Diagnostics.MessageLevel.Warning, position, new Jalnora.Common.Location.UrlPosition("https://wiki.example/wiki?22295", Messages.MoreInformation)));
 				return false;
 			}
 
