@@ -15,7 +15,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 			// "" and not the fallback.
 			if (HasValidRange(properties))
 			{
-				value = GetValueRangeEndValue(properties);
+				object? end = GetValueRangeEndValue(properties);
+				value = string.IsNullOrEmpty(end?.ToString()) ? "10" : end;
 			}
 			else
 			{

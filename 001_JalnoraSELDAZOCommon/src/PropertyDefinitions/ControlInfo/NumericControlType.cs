@@ -132,9 +132,9 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     {
         public bool GetDefaultValue(IPropertyBag properties, out object value)
         {
-            // For a range "5:20" the default is "20". For "5:" the range still matches the regex,
-            // so the default is "" and not "10".
-            if (HasValidRange(properties))
+            // For a range "5:20" the default is "20". For "5:" the end is empty, so the default
+            // is "10".
+            if (HasValidRange(properties) && !string.IsNullOrEmpty(GetValueRangeEndValue(properties)))
             {
                 value = GetValueRangeEndValue(properties);
             }
