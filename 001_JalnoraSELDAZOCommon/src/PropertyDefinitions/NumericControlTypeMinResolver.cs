@@ -11,7 +11,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 	{
 		public bool GetDefaultValue(IPropertyBag properties, out object? value)
 		{
-			if (HasValidRange(properties))
+			if (HasValidRange(properties) && !string.IsNullOrEmpty(GetValueRangeStartValue(properties)?.ToString()))
 			{
 				value = GetValueRangeStartValue(properties);
 			}

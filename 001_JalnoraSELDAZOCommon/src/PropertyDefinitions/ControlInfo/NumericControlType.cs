@@ -163,9 +163,9 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
     {
         public bool GetDefaultValue(IPropertyBag properties, out object value)
         {
-            // For a range "5:20" the default is "5". For ":20" the default is "", because the
-            // start group is empty.
-            if (HasValidRange(properties))
+            // For a range "5:20" the default is "5". For ":20" the start group is empty, so the
+            // default is "0".
+            if (HasValidRange(properties) && !string.IsNullOrEmpty(GetValueRangeStartValue(properties)))
             {
                 value = GetValueRangeStartValue(properties);
             }
