@@ -96,6 +96,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Pills
                 {
                     return true;
                 }
+                messages.Add(new OutputError(Messages.AttributePillsProviderIncorrectOutput, MessageLevel.Warning, position));
+                validResult = false;
             }
             return validResult;
         }
