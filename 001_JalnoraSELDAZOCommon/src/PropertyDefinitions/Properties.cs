@@ -254,7 +254,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 		}
 		private static bool GetDynamicPropertyParameters(string value, out string attName, out string propertyName)
 		{
-			Match match = formulaMatcher.Match(value);
+			Match match = value != null ? formulaMatcher.Match(value) : Match.Empty;
 			if (match.Success)
 			{
 				attName = match.Groups[1].Value;
