@@ -57,11 +57,12 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 					return (string[])m_dependsOn;
 				}
 				/// <summary>
-				/// Map type is relevant only when the output type is VisualizationCustom.
+				/// Map type is relevant only when the output type is Map or VisualizationCustom.
 				/// </summary>
 				public bool IsVisible(IPropertyBag properties)
 				{
-					return QueryViewerProperties.OutputTypeProperty.Instance.GetValue(properties) == QueryObjectPropertiesObject.OutputType_Enum.VisualizationCustom;
+					QueryObjectPropertiesObject.OutputType_Enum outputType = QueryViewerProperties.OutputTypeProperty.Instance.GetValue(properties);
+					return outputType == QueryObjectPropertiesObject.OutputType_Enum.Map || outputType == QueryObjectPropertiesObject.OutputType_Enum.VisualizationCustom;
 				}
 				static MyVisibleResolver()
 				{
