@@ -7,7 +7,7 @@ using LanviRa.Utils.PropertiesDefinition;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 {
-	public class QueryViewerProperties
+	public partial class QueryViewerProperties
 	{
 		/// <summary>
 		/// Defaults the theme class to the model's "QueryViewer" class.
