@@ -4,7 +4,7 @@ using Artech.Genexus.Common.Resolvers;
 
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 {
-	public abstract class RecordCountCaptionProperty : Property<string>
+	public abstract partial class RecordCountCaptionProperty : Property<string>
 	{
 		static RecordCountCaptionProperty()
 		{
