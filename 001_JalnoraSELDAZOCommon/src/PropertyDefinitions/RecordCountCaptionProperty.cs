@@ -28,7 +28,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
                 // itself being on, so the caption never shows when no textblock is generated.
                 return proxy.IsGeneratingResponsive(properties)
                     && proxy.GetDisplayPageCount(properties)
-                    && proxy.GetLayoutObject(properties).HasRecordCountTextblock
+                    && proxy.GetLayoutObject(properties)?.HasRecordCountTextblock == true
                     && properties.GetPropertyValue<bool>(GenerateRecordCountTextblockProperty.PropertyName);
             }
         }
