@@ -58,7 +58,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				columnNode.SetXmlProperty("attribute", $"&{GetGridColumnVariableNameForAttribute(att)}");
 				// First() throws when no printed item has this field name. The attributes come
 				// from ItemsToPrint, so a match is expected.
-				columnNode.SetXmlProperty("titleExp", importHelper.ItemsToPrint().First(i => i.FieldName == att.Name).Description);
+				columnNode.SetXmlProperty("titleExp", importHelper.ItemsToPrint().First(i => string.Equals(i.FieldName, att.Name, StringComparison.InvariantCultureIgnoreCase)).Description);
 				dataItems.Add(columnNode);
 			}
 
