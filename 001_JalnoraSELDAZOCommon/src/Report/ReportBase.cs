@@ -232,6 +232,7 @@ namespace Jalnora.SELDAZO.Common.Report
 		{
 			return typedItem.Type == eDBType.BLOB_TYPE ||
 				   typedItem.Type == eDBType.BOOLEAN ||
+				   typedItem.Type == eDBType.CHARACTER ||
 				   typedItem.Type == eDBType.DATE ||
 				   typedItem.Type == eDBType.DATETIME ||
 				   typedItem.Type == eDBType.GUID ||
@@ -307,7 +308,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				}
 				// Paging and count parameters are given 0 so the data provider is asked for its
 				// items without a page window.
-				if (Strings.EqualsIgnoreCase(parameter.Name, "PageSize") || Strings.EqualsIgnoreCase(parameter.Name, "Count"))
+				else if (Strings.EqualsIgnoreCase(parameter.Name, "PageSize") || Strings.EqualsIgnoreCase(parameter.Name, "Count"))
 				{
 					parameterValues[parameterIndex] = "0";
 				}
