@@ -49,14 +49,17 @@ namespace SELDAZO.Packages.SELDAZOCommonProperties
 		}
 
 		/// <summary>
-		/// A new handler instance is created on every knowledge base open and joins both the global
-		/// and the knowledge base event streams.
+		/// A single handler instance is created on the first knowledge base open and joins the global
+		/// event stream once; it joins each opened knowledge base's event stream.
 		/// </summary>
 		public override void OnAfterOpenKB(object sender, KBEventArgs e)
 		{
 			base.OnAfterOpenKB(sender, e);
-			_eventHandlers = new EventsHandlers();
-			EventsService.Events.Participate(_eventHandlers);
+			if (_eventHandlers == null)
+			{
+				_eventHandlers = new EventsHandlers();
+				EventsService.Events.Participate(_eventHandlers);
+			}
 			e.KB.Events.Participate(_eventHandlers);
 
 			CheckRemainingLanviRaLicences();
