@@ -94,7 +94,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
       </LayoutRule>
       <LayoutRule>
         <ConditionOp>
-          <PatternCondition />
+          <PatternCondition Condition=""Filters"" />
         </ConditionOp>
         <Transformations>
           <WebFormTransformation Tag=""div"" TagId=""SELDAZOSectionFiltersContainer"" />
@@ -422,7 +422,7 @@ namespace Jalnora.SELDAZO.Common.ThemesManagment
       </LayoutRule>
       <LayoutRule>
         <ConditionOp>
-          <PatternCondition />
+          <PatternCondition Condition=""Filters"" />
         </ConditionOp>
         <Transformations>
           <WebFormTransformation Tag=""div"" TagId=""SELDAZOSectionFiltersContainer"" />
