@@ -97,7 +97,7 @@ namespace Jalnora.SELDAZO.Common.Types
             {
                 if (CultureInfo.InvariantCulture.Equals(culture))
                 {
-                    return basedOnReference.ObjKey.ToString();
+                    return basedOnReference.ObjKey != null ? basedOnReference.ObjKey.ToString() : string.Empty;
                 }
                 // The ":" suffix with the full reference is added only where a domain and an
                 // attribute share one name, to tell them apart.
@@ -117,7 +117,7 @@ namespace Jalnora.SELDAZO.Common.Types
                 }
                 if (destinationType == typeof(StringStorage))
                 {
-                    return new StringStorage(basedOnReference.ObjKey.ToString());
+                    return new StringStorage(basedOnReference.ObjKey != null ? basedOnReference.ObjKey.ToString() : string.Empty);
                 }
                 return null;
             }

@@ -80,7 +80,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 			{
 				if (culture == CultureInfo.InvariantCulture)
 				{
-					return basedOnReference.ObjKey.ToString();
+					return basedOnReference.ObjKey != null ? basedOnReference.ObjKey.ToString() : string.Empty;
 				}
 				// Attributes and domains show the bare name.
 				if (context.Instance is Attribute || context.Instance is Domain)
@@ -100,7 +100,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 			}
 			if (destinationType == typeof(StringStorage)) 
 			{
-				return new StringStorage(basedOnReference.ObjKey.ToString());
+				return new StringStorage(basedOnReference.ObjKey != null ? basedOnReference.ObjKey.ToString() : string.Empty);
 			}
 
 			return null;
