@@ -20,7 +20,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		{
 			// Singleline lets the pattern span line breaks, so the whole section from the begin
 			// marker through the end marker is removed.
-			return Regex.Replace(source, string.Format("({0}\\.{2}\\s.*{1})", Regex.Escape(SlotBegin), Regex.Escape(SlotEnd), Regex.Escape(slotName)), string.Empty, RegexOptions.Singleline);
+			return Regex.Replace(source, string.Format("({0}\\.{2}\\s.*?{1})", Regex.Escape(SlotBegin), Regex.Escape(SlotEnd), Regex.Escape(slotName)), string.Empty, RegexOptions.Singleline);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
