@@ -14,12 +14,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         private static string SlotEnd = "//-";
 
         /// <summary>
-        /// The regex runs in single-line mode with a greedy ".*", so the match reaches the last
-        /// "//-" in the source, not the nearest one. The '.' before Fixed matches any character.
+        /// The regex runs in single-line mode with a lazy ".*?", so the match reaches the nearest
+        /// "//-" after the header. The '.' before Fixed matches any character.
         /// </summary>
         public static string RemoveSlot(string slotName, string source)
         {
-            return Regex.Replace(source, string.Format(@"({0}\.{2}.Fixed\s.*{1})", Regex.Escape(SlotBegin), Regex.Escape(SlotEnd), Regex.Escape(slotName)), string.Empty, RegexOptions.Singleline);
+            return Regex.Replace(source, string.Format(@"({0}\.{2}.Fixed\s.*?{1})", Regex.Escape(SlotBegin), Regex.Escape(SlotEnd), Regex.Escape(slotName)), string.Empty, RegexOptions.Singleline);
         }
 
         public static bool HasSlot(string slotName, string source)
@@ -34,12 +34,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         }
 
         /// <summary>
-        /// Uses the same greedy match as RemoveSlot. If no slot exists, the source comes back
+        /// Uses the same lazy match as RemoveSlot. If no slot exists, the source comes back
         /// unchanged.
         /// </summary>
         public static string ReplaceSlot(string slotName, string source, string slotCode)
         {
-            return Regex.Replace(source, string.Format(@"({0}\.{2}.Fixed\s.*{1})", Regex.Escape(SlotBegin), Regex.Escape(SlotEnd), Regex.Escape(slotName)), AddOpenAndCloseSlotToCode(slotName, slotCode), RegexOptions.Singleline);
+            return Regex.Replace(source, string.Format(@"({0}\.{2}.Fixed\s.*?{1})", Regex.Escape(SlotBegin), Regex.Escape(SlotEnd), Regex.Escape(slotName)), AddOpenAndCloseSlotToCode(slotName, slotCode), RegexOptions.Singleline);
         }
 
         public static string AddSlotAtStart(string slotName, string source, string slotCode)
