@@ -205,10 +205,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         protected override void DeserializeData(byte[] data)
         {
             XmlDocument document = new XmlDocument();
-            document.Load(new MemoryStream(data));
+            if (data.Length > 0)
+                document.Load(new MemoryStream(data));
             
             XmlElement xmlDataElement = (XmlElement)document.SelectSingleNode("FormDesignerData");
-            XmlAttribute generatorGuid = (XmlAttribute)xmlDataElement.Attributes["GeneratorId"];
+            XmlAttribute generatorGuid = xmlDataElement == null ? null : (XmlAttribute)xmlDataElement.Attributes["GeneratorId"];
             
             // A missing GeneratorId means the part was saved with no generator; clearing the guid
             // makes ShouldIgnorePart return true and leaves the root node untouched.
