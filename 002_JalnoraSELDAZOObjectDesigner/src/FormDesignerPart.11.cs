@@ -267,11 +267,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			// the version adapter can rewrite it without touching the loaded buffer.
 			var rootElement = XmlUtilities.LoadXmlDocumentFromBuffer(data, null).SelectSingleNode("FormDesignerData") as XmlElement;
 			var workDocument = new XmlDocument();
-			workDocument.AppendChild(workDocument.ImportNode(rootElement, true));
+			if (rootElement != null)
+				workDocument.AppendChild(workDocument.ImportNode(rootElement, true));
 
 			// Data saved without a generator keeps the part unbound, and ShouldIgnorePart then
 			// reports true.
-			if (rootElement.GetAttributeNode("GeneratorId") == null)
+			if (rootElement == null || rootElement.GetAttributeNode("GeneratorId") == null)
 			{
 				this.GeneratorManagerGuid = null;
 				return;

@@ -367,6 +367,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		{
 			XmlDocument xmlDocument = Artech.Common.Helpers.Convert.ToXmlDocument(data);
 			XmlElement dataElement = (XmlElement)xmlDocument.SelectSingleNode(k_DocumentData);
+			// A part saved with no generator holds an empty document: it loads with no generator.
+			if (dataElement == null)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
 
 			// The data element is imported into a separate document so the version adapter can
 			// rewrite that copy without touching the document parsed from the stored bytes.
