@@ -265,6 +265,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		{
             XmlElement dataElem = 
                 (XmlElement)new XmlDocument().Decode(data).SelectSingleNode("FormDesignerData");
+            if (dataElem == null)
+            {
+                this.GeneratorManagerGuid = null;
+                return;
+            }
 			
 
             // A separate copy of the data element is kept so the version adapter can rewrite it in
