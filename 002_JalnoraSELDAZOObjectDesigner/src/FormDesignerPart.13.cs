@@ -267,7 +267,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			XmlAttribute generatorVersionAttr = null;
 			Version version, formDesignerVersion;
 
-			sourceDoc.LoadXml(data.ToUTF8String());
+			string xmlText = System.Text.Encoding.Unicode.GetString(data);
+			if (string.IsNullOrEmpty(xmlText))
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
+			sourceDoc.LoadXml(xmlText);
 			XmlElement rootElement = sourceDoc.SelectElement("FormDesignerData");
 			XmlDocument dataDoc = new XmlDocument();
 			dataDoc.AppendChild(dataDoc.ImportNode(rootElement, true));
