@@ -256,9 +256,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             // The root is copied into a separate document so the version adapter can rewrite it
             // without touching the loaded bytes.
             XmlDocument document = new XmlDocument();
-            document.AppendChild(document.ImportNode(formDesignerData, true));
+            if (formDesignerData != null)
+                document.AppendChild(document.ImportNode(formDesignerData, true));
 
-            if (XmlHelper.GetAttribute(formDesignerData, "GeneratorId") != null)
+            if (formDesignerData != null && XmlHelper.GetAttribute(formDesignerData, "GeneratorId") != null)
             {
                 GeneratorManagerGuid = new Guid(formDesignerData.GetAttribute("GeneratorId"));
 
