@@ -449,6 +449,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			// without touching the parsed bytes.
 			Element = (XmlElement)XmlDocFromBytes(data).SelectSingleNode("FormDesignerData");
 
+			if (Element == null)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
+
 			Document = new XmlDocument();
 			Document.AppendChild(Document.ImportNode(Element, true));
 
