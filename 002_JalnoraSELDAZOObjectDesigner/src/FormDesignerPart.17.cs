@@ -166,7 +166,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			// Elements are disposed only after the layout preview upgrade has finished for this
 			// model. Clear() and dropping the root node run either way.
 			if (Framework.Upgrades.UpgradeTo177825.LayoutPreviewFinished(Model))			
-				RootElement.DisposeAllElements(includeRoot);
+				if (RootElement != null)
+					RootElement.DisposeAllElements(includeRoot);
 			_RootNode = null;
 			this.GeneratorManagerGuid = null;
 		}
