@@ -324,7 +324,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 						// nodes from an earlier load never stay in the tree. Parse errors are
 						// collected and then dropped.
 						_RootNode = (BaseDesignerRootNode)generatorManager.CreateRootNode(this);
-						RootElement.FromXml(editionNode, SerializationFormat.Internal, ref errors, ref errorList, true);
+						RootElement.FromXml(editionNode, format, ref errors, ref errorList, true);
 
 						return true;
 					}

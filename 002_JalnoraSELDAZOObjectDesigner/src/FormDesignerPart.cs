@@ -447,10 +447,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 						// A fresh root node always replaces any existing tree, so deserializing
 						// twice does not merge the two definitions.
 						_RootNode = generatorManager.CreateRootNode(this);
-						// Internal format is passed even when the caller asked for ImportExport,
-						// so the format argument here only reaches the caller's intent through the
-						// choice of data element.
-						RootElement.FromXml(node, SerializationFormat.Internal, ref lastVariables, ref lastEvents, true);
+						RootElement.FromXml(node, format, ref lastVariables, ref lastEvents, true);
 
 						return true;
 					}
