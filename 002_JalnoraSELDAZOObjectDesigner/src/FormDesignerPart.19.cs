@@ -198,7 +198,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                 // part.
                 if (GeneratorManagerGuid != null)
                 {
-                    return GeneratorManagers.FindGenerator(GeneratorManagerGuid.Value);
+                    return GeneratorManagers?.FindGenerator(GeneratorManagerGuid.Value);
                 }
                 return null;
             }
@@ -343,6 +343,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                 sourceDocument.Load(stream);
             }
             XmlElement element = (XmlElement)sourceDocument.SelectSingleNode("FormDesignerData");
+            if (element == null)
+            {
+                GeneratorManagerGuid = null;
+                return;
+            }
             XmlDocument m_Document = new XmlDocument();
             // Work on an imported copy so the upgrade adapter can change the XML without touching
             // the document that was just read from the stored bytes.
