@@ -67,13 +67,14 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 		public static void ImportGeneratorResources(FormDesignerPart part)
 		{
-			// The static flag stops nested imports. It is reset only on normal exit, so an
-			// exception from LoadResources or AddResource leaves it set and blocks later imports
-			// and generation.
+			// The static flag stops nested imports. It is reset on exit, including when
+			// LoadResources or AddResource throws.
 			if (_importingResources || IsModelReadOnly(part.KBModel))
 				return;
 
 			_importingResources = true;
+			try
+			{
 			part.GeneratorManager.LoadResources(part);
 			foreach (var resource in ((IGeneratorManager)part.GeneratorManager).GetResourcesDefinitionAttributes().Where(resource => part.KBObject.Model.ContainsPropertyDefinition(resource.PropertyName)))
 			{
@@ -83,7 +84,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				if (new Version(part.KBObject.Model.GetPropertyValue<string>(resource.PropertyName)) < resource.Version)
 					part.GeneratorManager.AddResource(part.KBModel, resource);
 			}
-			_importingResources = false;
+			}
+			finally
+			{
+				_importingResources = false;
+			}
 		}
 
 		public static void OnSaveKBObject(FormDesignerPart part, BaseCollection<Guid> importedWebPanels)
