@@ -83,18 +83,24 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					return;
 
 				_importingResources = true;
-				part.GetGeneratorManager().PrepareResourcesImport(part);
-
-				IEnumerable<ResourceDefAttribute> resourceDefAttributes = part.GetGeneratorManager().GetResourcesDefinitionAttributes();
-				foreach (ResourceDefAttribute resourceDefAttribute in resourceDefAttributes.Where(r => r.Type == ResourceTypes.Image))
+				try
 				{
-					// The model property holds a version string, and images are re-imported only
-					// when that stored version is older than the minimum the resource definition
-					// requires.
-					if (new Version(part.KBObject.Model.GetPropertyValue<string>(resourceDefAttribute.Attribute)) < resourceDefAttribute.MinDesignerVersion)
-						part.GetGeneratorManager().ImportResource(part.Model, resourceDefAttribute);
+					part.GetGeneratorManager().PrepareResourcesImport(part);
+
+					IEnumerable<ResourceDefAttribute> resourceDefAttributes = part.GetGeneratorManager().GetResourcesDefinitionAttributes();
+					foreach (ResourceDefAttribute resourceDefAttribute in resourceDefAttributes.Where(r => r.Type == ResourceTypes.Image))
+					{
+						// The model property holds a version string, and images are re-imported only
+						// when that stored version is older than the minimum the resource definition
+						// requires.
+						if (new Version(part.KBObject.Model.GetPropertyValue<string>(resourceDefAttribute.Attribute)) < resourceDefAttribute.MinDesignerVersion)
+							part.GetGeneratorManager().ImportResource(part.Model, resourceDefAttribute);
+					}
 				}
-				_importingResources = false;
+				finally
+				{
+					_importingResources = false;
+				}
 			}
 		}
 
