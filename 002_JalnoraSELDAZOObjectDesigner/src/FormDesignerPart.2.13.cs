@@ -104,7 +104,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				}
 
 				_importingResources = true;
-
+				try
+				{
 				part.GeneratorManager.ValidateResourcesDefinitionsOfOldObjects(part);
 
 				IEnumerable<ResourceDefAttribute> resDefAttributeList = part.GeneratorManager.GetResourcesDefinitionAttributes().Where(rda => rda.WebResource);
@@ -128,9 +129,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 					part.GeneratorManager.AddImportedResource(part.Model, resDefAttribute);
 				}
-				// The flag is cleared only on normal completion; an exception inside the loop
-				// leaves it set, and later imports and generations return early.
-				_importingResources = false;
+				}
+				finally
+				{
+					// The flag is cleared on normal completion and also when an exception is
+					// thrown inside the loop.
+					_importingResources = false;
+				}
 			}
 		}
 
