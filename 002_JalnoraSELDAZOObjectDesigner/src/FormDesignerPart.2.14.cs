@@ -127,9 +127,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					return;
 
 				// Static flag shared by every part, so only one import runs at a time across all
-				// forms. It is reset only on normal exit; an exception from the import leaves it
-				// set and blocks later imports and regenerations.
+				// forms. It is reset when the import ends, whether or not it succeeds.
 				_importingResources = true;
+				try
+				{
 
 				part.GeneratorManager.ImportResources(part);
 
@@ -143,8 +144,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 					part.GeneratorManager.AssignPackage(part.Model, resource);
 				}
-
+				}
+				finally
+				{
 				_importingResources = false;
+				}
 			}
 		}
 
