@@ -74,18 +74,24 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		public static void ImportGeneratorResources(FormDesignerPart part)
 		{
 			// The static flag stops a nested call from importing again while an import is running;
-			// it is not reset if an import step throws.
+			// it is reset even if an import step throws.
 			if (!_importingResources && !IsModelReadOnly(part.Model))
 			{
 				_importingResources = true;
+				try
+				{
 				part.GeneratorManager.InitializeResources(part);
 				// A resource is imported only when the version stored in the model property is
-				// newer than the generator's version for it.
-				foreach (var resource in part.GeneratorManager.GetResourcesDefinitionAttributes().Where(x => new Version(part.Properties.GetPropertyValue<string>(x.ModelVersionPropertyStaticName)).CompareTo(x.GeneratorVersion) > 0))
+				// older than the generator's version for it.
+				foreach (var resource in part.GeneratorManager.GetResourcesDefinitionAttributes().Where(x => new Version(part.Properties.GetPropertyValue<string>(x.ModelVersionPropertyStaticName)).CompareTo(x.GeneratorVersion) < 0))
 				{
 					part.GeneratorManager.AddOrUpdateResource(part.Model, resource);
 				}
+				}
+				finally
+				{
 				_importingResources = false;
+				}
 			}
 		}
 
