@@ -84,6 +84,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             // Must be set before UpdateFromProvider and the imports, since those are the calls
             // that can re-enter.
             _importingResources = true;
+            try
+            {
 
             part.GeneratorManager.UpdateFromProvider(part);
 
@@ -96,15 +98,18 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             foreach (ResourceDefAttribute resource in attributes.Where(a=>a.EntryKind == ResourceType.File && a.TypeConstraint == "Theme"))
             {
                 // The model property must hold a parseable version string; an empty or malformed
-                // value makes the Version constructor throw, which leaves _importingResources set
-                // to true and blocks every later import.
+                // value makes the Version constructor throw, which aborts the remaining imports.
                 Version currentVersion = new Version(((PropertiesObject)part.Model).GetPropertyValue<string>(resource.General.RefName));
                 if (!(currentVersion < resource.Version))
                     continue;
 
                 part.GeneratorManager.ImportFileResource(part.Model, resource);
             }
-            _importingResources = false;
+            }
+            finally
+            {
+                _importingResources = false;
+            }
         }
 
         public static void OnSaveKBObject(FormDesignerPart part, BaseCollection<Guid> importedWebPanels)
