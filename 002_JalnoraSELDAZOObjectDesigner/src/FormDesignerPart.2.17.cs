@@ -97,22 +97,25 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				return;
 
 			_importingResources = true;
-
-			part.GeneratorManager.InitializeResources(part);
-
-			// Resources are filtered by the object's BaseKB version here and checked again below
-			// against the model's version; a resource is imported only when both are at least
-			// Since.
-			var resources = part.GeneratorManager.GetResourcesDefinitionAttributes().Where(rd => (rd.BaseKB == null) || (new Version(part.KBObject.GetPropertyValue<String>(rd.BaseKB)) >= rd.Since));
-			foreach (ResourceDefAttribute resource in resources)
+			try
 			{
-				if (new Version(part.KBObject.Model.GetPropertyValue<string>(resource.BaseKB)) >= resource.Since)
-					part.GeneratorManager.ImportResources(part.Model, resource);
-			}
+				part.GeneratorManager.InitializeResources(part);
 
-			// The flag is reset only on normal completion; an exception in the import leaves it
-			// set.
-			_importingResources = false;
+				// Resources are filtered by the object's BaseKB version here and checked again below
+				// against the model's version; a resource with a BaseKB is imported only when both
+				// are at least Since, and one without a BaseKB is always imported.
+				var resources = part.GeneratorManager.GetResourcesDefinitionAttributes().Where(rd => (rd.BaseKB == null) || (new Version(part.KBObject.GetPropertyValue<String>(rd.BaseKB)) >= rd.Since));
+				foreach (ResourceDefAttribute resource in resources)
+				{
+					if ((resource.BaseKB == null) || (new Version(part.KBObject.Model.GetPropertyValue<string>(resource.BaseKB)) >= resource.Since))
+						part.GeneratorManager.ImportResources(part.Model, resource);
+				}
+			}
+			finally
+			{
+				// The flag is reset whether the import completes or throws.
+				_importingResources = false;
+			}
 		}
 
 		#region OnSaveKBObject comment
