@@ -92,24 +92,26 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             if (IsReadOnlyModel(part.Model))
                 return;
             // The flag is static, so it blocks re-entry for every part, not only this one. It is
-            // cleared only at the end; if anything below throws, it stays true and later imports
-            // and GenerateObjectContent calls return early.
+            // cleared when the import ends, whether or not anything below throws.
             _importingResources = true;
-
+            try
+            {
             part.GetGeneratorManager().PrepareResources(part);
 
             foreach (ResourceDefAttribute resourceAttr in part.GetGeneratorManager().GetResourcesDefinitionAttributes().Where(o => o.IsDeclared()))
             {
                 // Resources whose model version is below the attribute's minimum are skipped. A
-                // null or malformed version string makes the Version constructor throw, which also
-                // leaves the flag set.
+                // null or malformed version string makes the Version constructor throw.
                 if (!CheckVersion(new Version(part.KBObject.Model.GetPropertyValue<string>(resourceAttr.VersionProperty)), resourceAttr.MinVersion))
                     continue;
 
                 part.GetGeneratorManager().ImportResources(part.Model, resourceAttr);
             }
-
-            _importingResources = false;
+            }
+            finally
+            {
+                _importingResources = false;
+            }
         }
 
         public static void OnSaveKBObject(FormDesignerPart part, Jalnora.Common.Collections.BaseCollection<Guid> importedWebPanels)
