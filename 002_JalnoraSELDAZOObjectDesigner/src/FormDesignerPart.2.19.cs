@@ -85,9 +85,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
                 // This static flag keeps imports from nesting. ImportResource can trigger a save
                 // that reaches GenerateObjectContent, and that method returns early while the flag
-                // is set. The flag is not reset in a finally block, so an exception leaves it
-                // stuck until the process restarts.
+                // is set. The flag is reset in a finally block, so an exception does not leave it
+                // stuck.
                 _importingResources = true;
+                try
+                {
                 FormDesignerPart partI = part;
                 part.GeneratorManager.PrepareResources(part);
                 foreach (ResourceDefAttribute resource in part.GeneratorManager.GetResourcesDefinitionAttributes().Where(resource =>
@@ -98,8 +100,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                     }
 
                     // A property that exists but holds text that is not a valid version string
-                    // makes the Version constructor throw, which aborts the import and leaves
-                    // _importingResources set to true.
+                    // makes the Version constructor throw, which aborts the import.
                     Version part_version = new Version(partI.KBObject.PropertiesObject.GetPropertyValue<string>(resource.Name));
 
 
@@ -107,15 +108,18 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
                 }))
                 {
-                    // This rereads the property without checking that it exists. A resource whose
-                    // property is undefined passes the filter above, so this call depends on how
-                    // GetPropertyValue behaves for a missing definition.
-                    if (new Version(part.KBObject.PropertiesObject.GetPropertyValue<string>(resource.Name)) < resource.Version)
+                    // A resource whose property is undefined passes the filter above and is
+                    // imported without rereading the property.
+                    if (!part.KBObject.PropertiesObject.ContainsPropertyDefinition(resource.Name) || new Version(part.KBObject.PropertiesObject.GetPropertyValue<string>(resource.Name)) < resource.Version)
                     {
                         part.GeneratorManager.ImportResource(part.KBModel, resource);
                     }
                 }
-                _importingResources = false;
+                }
+                finally
+                {
+                    _importingResources = false;
+                }
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
