@@ -92,9 +92,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		public static void ImportGeneratorResources(FormDesignerPart part)
 		{
 			// A static flag, shared by every part, stops re-entry while an import is running,
-			// including when it is reached again through GenerateObjectContent. If UpdateLayout or
-			// an import throws, the flag stays true, and later imports and generations are
-			// skipped.
+			// including when it is reached again through GenerateObjectContent. The flag is
+			// cleared when the import ends, even if UpdateLayout or an import throws.
 			if (_importingResources)
 				return;
 
@@ -102,7 +101,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				return;
 
 			_importingResources= true;
-
+			try
+			{
 			part.GeneratorManager.UpdateLayout(part);
 
 			// This selects the resource definitions whose version stored in the model differs from
@@ -120,7 +120,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					part.GeneratorManager.ImportKBObjectResources(part.Model, resourceDefinition);
 			}
 
-			_importingResources= false;
+			}
+			finally
+			{
+				_importingResources= false;
+			}
 		}
 		#endregion
 		
