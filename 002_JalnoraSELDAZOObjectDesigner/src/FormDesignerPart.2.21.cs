@@ -80,6 +80,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             if (IsReadOnlyModel(part.Model))
                 return;
             _importingResources = true;
+            try
+            {
 
             LoadPatternDateToNode(part.GeneratorManager, part);
 
@@ -95,9 +97,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                     ImportSingleGeneratorResource(part.GeneratorManager, part.Model, resourceDefinition);
             }
 
-            // The flag is reset only on a normal return; if an import throws, it stays set and
-            // later imports and content generation return early for every part.
-            _importingResources = false;
+            }
+            finally
+            {
+                // The flag is reset whether the import completes or throws.
+                _importingResources = false;
+            }
         }
 
         public static void OnSaveKBObject(FormDesignerPart part, Jalnora.Common.Collections.BaseCollection<Guid> importedWebPanels)
