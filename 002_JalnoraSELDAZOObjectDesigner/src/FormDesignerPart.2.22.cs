@@ -63,25 +63,30 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				return;
 			}
 
-			// The flag is not reset if an import throws, which leaves GenerateObjectContent
-			// returning early for the rest of the session.
+			// The flag is reset even if an import throws, so GenerateObjectContent does not
+			// keep returning early for the rest of the session.
 			_importingResources = true;
 
-			part.GeneratorManager.InitializeResources(part);
-
-			foreach (ResourceDefAttribute resourceDefAttrib in part.GeneratorManager.GetResourcesDefinitionAttributes())
+			try
 			{
-				// Imports only resources whose stored product version is at least
-				// UseNewResourcesFrom, for example stored 2.1 against threshold 2.0. The Version
-				// constructor throws on a null or malformed property value.
-				if (!(new Version(((PropertiesObject)part.KBObject.Model).GetPropertyValue<string>(resourceDefAttrib.ProductVersionKey)) >= resourceDefAttrib.UseNewResourcesFrom))
-				{
-					continue;
-				}
-				part.GeneratorManager.ImportResource(part.Model, resourceDefAttrib);
-			}
+				part.GeneratorManager.InitializeResources(part);
 
-			_importingResources = false;
+				foreach (ResourceDefAttribute resourceDefAttrib in part.GeneratorManager.GetResourcesDefinitionAttributes())
+				{
+					// Imports only resources whose stored product version is at least
+					// UseNewResourcesFrom, for example stored 2.1 against threshold 2.0. The Version
+					// constructor throws on a null or malformed property value.
+					if (!(new Version(((PropertiesObject)part.KBObject.Model).GetPropertyValue<string>(resourceDefAttrib.ProductVersionKey)) >= resourceDefAttrib.UseNewResourcesFrom))
+					{
+						continue;
+					}
+					part.GeneratorManager.ImportResource(part.Model, resourceDefAttrib);
+				}
+			}
+			finally
+			{
+				_importingResources = false;
+			}
 		}
 
 		static public void OnSaveKBObject(FormDesignerPart part, BaseCollection<Guid> importedWebPanels)
