@@ -94,18 +94,24 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             else if (!HelperApplication.IsCallBackBuilder(part.Model))
             {
                 _importingResources = true;
+                try
+                {
                 IGeneratorManager generatorManager = part.GeneratorManager;
                 generatorManager.Initialize(part);
                 // Only resource definitions whose generator version, read from the object's
                 // property named by GeneratorProperty, is strictly greater than
                 // MinimumGeneratorVersion are imported; a property value that is not a version
-                // string makes the Version constructor throw, which leaves _importingResources set
-                // to true.
+                // string makes the Version constructor throw, and _importingResources is still
+                // reset to false.
                 foreach (ResourceDefAttribute resourceDefinition in generatorManager.GetResourcesDefinitionAttributes().Where(a => new Version((part.KBObject as PropertiesObject).GetPropertyValue<string>(a.GeneratorProperty)) > a.MinimumGeneratorVersion))
                 {
                     generatorManager.ImportResources(part.Model, resourceDefinition);
                 }
-                _importingResources = false;
+                }
+                finally
+                {
+                    _importingResources = false;
+                }
             }
         }
 
