@@ -79,6 +79,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			if (!_importingResources && !IsReadOnlyModel(part.Model))
 			{
 				_importingResources = true;
+				try
+				{
 				part.GeneratorManager.InitializeGenerator(part);
 
 				// Only resources marked for on-demand import are checked here; the others are
@@ -95,10 +97,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					}
 				}
 
-				// The flag is cleared only on normal completion; if InitializeGenerator or
-				// ImportResources throws, it stays set and later calls to this method and to
-				// GenerateObjectContent return without doing anything.
-				_importingResources = false;
+				}
+				finally
+				{
+					// The flag is cleared on normal completion and also when InitializeGenerator,
+					// ImportResources or the version parse throws.
+					_importingResources = false;
+				}
 			}
 		}
 
