@@ -109,9 +109,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
             // The static flag stops re-entry while AddResource runs: both this method and
             // GenerateObjectContent return early while it is set. It is shared by every part, and
-            // because it is reset without try/finally, an exception in the loop leaves it set and
-            // blocks later imports.
+            // it is reset in a finally block, so an exception in the loop does not leave it set.
             _importingResources = true;
+            try
+            {
 
             // Only resources whose version property is below their MaximumVersion are imported.
             // The stored value is parsed with System.Version, so an empty or malformed string
@@ -123,8 +124,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             {
                 part.GeneratorManagerInstance.AddResource(part.Model, resource);
             }
-
-            _importingResources = false;
+            }
+            finally
+            {
+                _importingResources = false;
+            }
         }
 
         /// <summary>
@@ -185,10 +189,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             }
 
             generatorManager.InitializeProperties(part.KBObject);
-            // Objects are released before UpdateObject and UpdateGeneratedObjects run. Generated
-            // objects that are still wanted get set up again in UpdateGeneratedObjects. Those that
-            // are not end up in UpdateGeneratedObjectsToRemove.
-            ReleaseGeneratedObjects(part);
+            // Generated objects that are still wanted get set up again in UpdateGeneratedObjects.
+            // Those that are not end up in UpdateGeneratedObjectsToRemove.
 
             UpdateObject(part, true, out var formVariablesCollection, out var optionModifierCollection, out var addCommentCollection, out var methodsToAddCollection, out var methodCollection, out var replaceMethodCollection);
             part.ShowMessages(formVariablesCollection, addCommentCollection, optionModifierCollection, methodsToAddCollection, methodCollection, replaceMethodCollection);
