@@ -92,10 +92,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                 foreach (ResourceDefAttribute attr in resources)
                 {
                     // Imports only when the version stored in the part's property is strictly
-                    // greater than the attribute's AutoImportVersion; equal versions are skipped.
+                    // less than the attribute's AutoImportVersion; equal versions are skipped.
                     // The stored value must parse as a version string, otherwise the Version
                     // constructor throws.
-                    if (new Version(designerPart.PropertiesObject.GetPropertyValue<string>(attr.PropertyNameResource)) > attr.AutoImportVersion)
+                    if (new Version(designerPart.PropertiesObject.GetPropertyValue<string>(attr.PropertyNameResource)) < attr.AutoImportVersion)
                     {
                         designerPart.AddResourcesDefinition(designerPart.GeneratorManager, designerPart.GeneratorManagerGuid, attr);
                     }
