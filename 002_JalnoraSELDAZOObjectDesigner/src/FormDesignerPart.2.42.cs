@@ -231,7 +231,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			}
 			else if (rText == "" && rMethodsText == "")
 			{
-				rSource.Source = rText;
+				rSource.Source = Generator.Generator.GetMergedRuleSource(rText, rMethodsText, eText, out bool isRepeatedIf);
+				rSource.IsRepeatedIf = isRepeatedIf;
 			}
 			else if (KBSource.IsLanguageSourceCode(rText, rSource.Language.LanguageName))
 			{
