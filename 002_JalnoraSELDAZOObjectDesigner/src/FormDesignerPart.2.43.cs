@@ -142,9 +142,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				return;
 			}
 
-			// Releasing runs before regeneration: each object flagged as generated has its flag
-			// cleared and is reparented and saved.
-			ReleaseGeneratedObjects(part);
 			CommonServices.Output.SelectOutput("General");
 			CommonServices.Output.Clear();
 			CommonServices.Output.AddLine(string.Format(LanviRa.Resources.Messages.DesignerGeneratingObject, part.KBObject.Guid.ToString()));
