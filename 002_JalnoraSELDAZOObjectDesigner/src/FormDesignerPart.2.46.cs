@@ -235,7 +235,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void ReleaseGeneratedObjects(object part)
         {
-            // Each object is renamed to the owning object's name, loses its generated flag and is
+            // Each object keeps its own name, loses its generated flag and is
             // checked out. After that it is no longer listed as generated.
             foreach (KBObject obj in ListOfGeneratedObjects(part))
             {
@@ -248,7 +248,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         {
             CommonServices.Output.AddLine(string.Format(Messages.FormDesignerReleasingGamObject, ((KBObject)objectToRelease).TypeName, ((KBObject)objectToRelease).Name, ((GeneratorManager)((FormDesignerPart)part).GeneratorManager).ID));
 
-			((KBObject)objectToRelease).Name = ((KBObjectPart)part).KBObject.Name;
             ((KBObject)objectToRelease).SetPropertyValue("SELDAZOObjectDesigner_GeneratedByDesigner", false);
             ((KBObject)objectToRelease).CheckOut();
         }
