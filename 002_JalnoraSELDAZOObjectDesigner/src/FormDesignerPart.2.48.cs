@@ -201,7 +201,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         /// <summary>
         /// Reconciles the rules part with the generated rules in three cases. If nothing was
         /// generated before, the generated rules are combined into the current source only when the
-        /// check finds generated rules there. If generated rules are absent from the current
+        /// check finds no generated rules there. If generated rules are absent from the current
         /// source, they are replaced using the last generated text. If they are present but differ
         /// from the last generated text, they are merged. Dirty is set only when the source
         /// changes.
@@ -215,7 +215,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
             if (lastGeneratedRules == null)
             {
-                if (ContainsGeneratedRules(generatedRules, currentRules))
+                if (!ContainsGeneratedRules(generatedRules, currentRules))
                 {
                     rulesPart.Source = CombineRules(generatedRules, currentRules);
                     rulesPart.Dirty = true;
