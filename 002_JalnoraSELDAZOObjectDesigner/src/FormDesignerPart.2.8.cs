@@ -111,6 +111,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				return;
 
 			_importingResources = true;
+			try
+			{
 			part.GeneratorManager.InitializeResources(part);
 
 			IEnumerable<ResourceDefAttribute> resourcesDefinitionAttributes = ((IGeneratorManager)part.GeneratorManager).GetResourcesDefinitionAttributes();
@@ -122,7 +124,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				if (IsNewerVersion(new Version(((PropertiesObject)part.KBObject.Model).GetPropertyValue<string>(current.PropertyKey)), current.AssemblyVersion))
 					UpdateResourceUsingTheIdentifierAttribute(part.GeneratorManager, part.Model, current);
 			}
-			_importingResources = false;
+			}
+			finally
+			{
+				_importingResources = false;
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
