@@ -108,6 +108,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			// Set only after the read-only check, so a read-only model never blocks later imports.
 			_importingResources = true;
 
+			try
+			{
 			part.GetGeneratorManager().LoadGenerator(part);
 
             // Excluyo de la lista aquellos que ya han sido instalados sobre esta parte.
@@ -121,7 +123,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             {
                 // The model property named after the resource holds the installed version string;
                 // it is parsed with System.Version, so a missing or malformed value throws here
-                // and leaves _importingResources set.
+                // and ends the import early.
                 Version installedVersion = new Version(part.KBObject.Model.GetPropertyValue<string>(att.Name));
                 // Version comparison is component-wise, e.g. 1.10 is newer than 1.9, so only
                 // strictly older installed resources are reinstalled.
@@ -130,8 +132,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                     part.GetGeneratorManager().InstallResource(part.Model, att);
                 }
             }
-
-			_importingResources = false;
+			}
+			finally
+			{
+				_importingResources = false;
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
