@@ -276,11 +276,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			XmlElement rootElement = (XmlElement)doc.SelectSingleNode("FormDesignerData");
 
 			XmlDocument rootTree = new XmlDocument();
-			rootTree.AppendChild(rootTree.ImportNode(rootElement, true));
+			if (rootElement != null)
+				rootTree.AppendChild(rootTree.ImportNode(rootElement, true));
 
 			// Data saved with no generator stays unbound: the guid is cleared and no tree is
 			// built, so ShouldIgnorePart reports true for this part.
-			if (rootElement.GetAttributeNode("GeneratorId") == null)
+			if (rootElement == null || rootElement.GetAttributeNode("GeneratorId") == null)
 			{
 				this.GeneratorManagerGuid = null;
 				return;
