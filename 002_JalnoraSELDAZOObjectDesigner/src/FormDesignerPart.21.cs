@@ -273,6 +273,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
     {
       XmlElement formDesignerDataElement = (XmlElement)SerializationUtilities.GetXmlDocument(data).SelectSingleNode("FormDesignerData");
 
+      if(formDesignerDataElement == null)
+      {
+        GeneratorManagerGuid = null;
+        return;
+      }
+
       XmlDocument document = new XmlDocument();
       // This works on a detached copy, so upgrading never changes the document parsed from the
       // stored bytes.
@@ -287,6 +293,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
       }
 
       GeneratorManagerGuid = new Guid(formDesignerDataElement.GetAttributeNode("GeneratorId").Value);
+
+      if(GeneratorManager == null)
+      {
+        GeneratorManagerGuid = null;
+        return;
+      }
 
       //Update Version Generator Entity for Backward compability
       System.Version instanceVersion = ((GeneratorManager as GeneratorManager).GeneratorVersion);
