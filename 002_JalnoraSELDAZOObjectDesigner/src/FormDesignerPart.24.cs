@@ -267,6 +267,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         protected override void DeserializeData(byte[] data)
         {
             XmlElement dataElement = (XmlElement)data.ByteArrayToXml(null).SelectSingleNode("FormDesignerData");
+            if (dataElement == null)
+            {
+                GeneratorManagerGuid = null;
+                return;
+            }
             XmlDocument metadataDocument = new XmlDocument();
             // The element is imported into a separate document so that the adapter can rewrite it
             // in place without touching the document parsed from the raw bytes.
