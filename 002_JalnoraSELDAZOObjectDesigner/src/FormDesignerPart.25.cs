@@ -314,16 +314,17 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			// XML names.
 			xmlDoc.XmlResolver = null;
 
-			using (MemoryStream stream = new MemoryStream(data))
-			{
-				xmlDoc.Load(stream);
-			}
+			if (data.Length > 0)
+				using (MemoryStream stream = new MemoryStream(data))
+				{
+					xmlDoc.Load(stream);
+				}
 			// The stored root element is FormDesignerData when a generator was present; see
 			// SerializeData.
 			formDesignerNodesElement = (XmlElement)xmlDoc.SelectSingleNode("FormDesignerData");
 
 			//First let's check if we are loading the document from a restore point.  That's why we need to get the generator that was used to save the document.
-			XmlAttribute generatorIdAttribute = (XmlAttribute)formDesignerNodesElement.Attributes["GeneratorId"];
+			XmlAttribute generatorIdAttribute = formDesignerNodesElement == null ? null : (XmlAttribute)formDesignerNodesElement.Attributes["GeneratorId"];
 
 			if (generatorIdAttribute != null)
 			{
