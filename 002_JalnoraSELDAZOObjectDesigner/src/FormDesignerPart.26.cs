@@ -238,9 +238,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			Version oldVersion;
 			Version currentVersion;
 
-			// Expects a FormDesignerData element; data without it yields a null element and the
-			// load fails.
+			// Expects a FormDesignerData element; data without it is read as having no generator.
 			XmlElement dataElement = (XmlElement)data.ImportFromByteArray(null).SelectSingleNode("FormDesignerData");
+			if (dataElement == null)
+			{
+				this.GeneratorManagerGuid = null;
+				return;
+			}
 			XmlDocument adaptedDocument = new XmlDocument();
 			adaptedDocument.AppendChild(adaptedDocument.ImportNode(dataElement, true));
 
