@@ -249,6 +249,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		protected override void DeserializeData(byte[] data)
 		{
 			XmlElement dataElement = (XmlElement)XmlDocumentExtensions.FromByteArray(data, null).SelectSingleNode("FormDesignerData");
+			if (dataElement == null)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
 
 			// A copy is made in a separate document because the version adapter rewrites
 			// dataDocument. After the first pass, dataElement is selected again from that copy so
