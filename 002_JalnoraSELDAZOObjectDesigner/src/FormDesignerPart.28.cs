@@ -251,6 +251,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		protected override void DeserializeData(byte[] data)
 		{
 			XmlElement itemOf = (XmlElement)(new XmlDocument()).FromByteArray(data, null)["FormDesignerData"];
+			if (itemOf == null)
+			{
+				this.GeneratorManagerGuid = new Guid?();
+				return;
+			}
 			XmlDocument xmlDocument = new XmlDocument();
 			xmlDocument.AppendChild(xmlDocument.ImportNode(itemOf, true));
 			if (itemOf.Attributes["GeneratorId"] == null)
