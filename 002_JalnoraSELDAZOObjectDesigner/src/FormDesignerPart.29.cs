@@ -262,6 +262,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		{
 			var xmlDocument = XmlDocumentHelper.FromArrayBuffer(data);
 			XmlElement element = (XmlElement)xmlDocument.SelectSingleNode("FormDesignerData");
+			if (element == null)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
 
 			// Copies the element into its own document so the adapter can transform that copy; the
 			// element is then re-selected from it.
