@@ -215,11 +215,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			RulesPart rulesPart = formDesignerPart.KBObject.Parts.Get<RulesPart>();
 			string currentRules = (string) rulesPart.Source;
 			string currentControlsBinding = (string)formDesignerPart.BindingControlRules;
-            // If the control-binding rules still begin with the last generated rules, nothing is
-            // rewritten and the stored last rules are not updated either.
-            if ((existingRules != null) && (currentControlsBinding != null) && currentControlsBinding.StartsWith(existingRules))
-                return;
-            else
             if (existingRules == null || existingRules != currentControlsBinding)
             {
                 // The rules has been modified. Add them to previous ones.
