@@ -380,10 +380,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                     if (IsRulesTargetRootLevel(newTarget, sheetName))
                         newTarget = UpdateTargetRootToSheet(newTarget, sheetName, null);
 
-                    // Here a FormDesignerPart is tested as a WebPanel. For a WebPanel, the sheet's
+                    // Here the part's KBObject is tested as a WebPanel. For a WebPanel, the sheet's
                     // own INCLUDE clause is removed from the target. The match is exact text, for
                     // example ".INCLUDE 'Sheet1'".
-                    if (formDesignerPart is WebPanel)
+                    if (formDesignerPart.KBObject is WebPanel)
                     {
                         rulesPart.Target = newTarget.Replace(".INCLUDE '" + sheetName + "'", string.Empty);
                     }
