@@ -233,7 +233,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			// old to replace.
 			if (lastGeneratedRules == null)
 			{
-				if (HasGeneratedRules(generatedRules, rulesSource))
+				if (!HasGeneratedRules(generatedRules, rulesSource))
 				{
 					part.Source = AddGeneratedRules(generatedRules, rulesSource);
 					part.Dirty = true;
