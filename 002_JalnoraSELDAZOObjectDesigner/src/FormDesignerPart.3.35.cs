@@ -217,16 +217,16 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             string strAux = ((FormDesignerPart)formDesignerPart).RootElement.GenRules();
 
             // An empty newRules always takes this first branch, because every string contains "".
-            // The second branch therefore applies only when the current rules equal the last
+            // The second branch therefore applies only when the current rules differ from the last
             // generated rules; it keeps them and appends the generated rules. Example: last "a;",
-            // current "a;", generated "b;" gives "a;b;". In the other cases the generated rules
+            // current "x;", generated "b;" gives "x;b;". In the other cases the generated rules
             // replace the source.
             if (strAux.Contains(newRules) || (string.IsNullOrEmpty(newRules) && strAux.Contains("//" + KBObjectDesigner_Constants.Form_GeneratedCode)))
             {
                 ((RulesPart)rulesPart).Source = (strAux);
                 ((RulesPart)rulesPart).OnInvalidate();
             }
-            else if (string.IsNullOrEmpty(newRules) || (!string.IsNullOrEmpty(lastRules) && lastRules.Equals(newRules)))
+            else if (string.IsNullOrEmpty(newRules) || string.IsNullOrEmpty(lastRules) || !lastRules.Equals(newRules))
             {
                 ((RulesPart)rulesPart).Source = (newRules + strAux);
                 ((RulesPart)rulesPart).OnInvalidate();
