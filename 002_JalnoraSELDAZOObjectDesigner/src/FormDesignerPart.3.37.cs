@@ -223,9 +223,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner {
 					if (!ruleCodeOutsideGenerationTags.Equals(formrule.Trim(' '))) {
 						if (isEditedByModifier) {
 							// The code outside the tags ends with ";" and the customized format
-							// appends its own ";", so the last character is dropped first; this
-							// assumes the trimmed text is not empty, otherwise Remove throws.
-							ruleCodeOutsideGenerationTags = ruleCodeOutsideGenerationTags.Remove(ruleCodeOutsideGenerationTags.Length - 1);//we have to remove the ";" 
+							// appends its own ";", so the last character is dropped first when
+							// the trimmed text is not empty.
+							if (ruleCodeOutsideGenerationTags.Length > 0)
+								ruleCodeOutsideGenerationTags = ruleCodeOutsideGenerationTags.Remove(ruleCodeOutsideGenerationTags.Length - 1);//we have to remove the ";" 
 
 							rule = String.Format(GeneratedDefaultRuleCodeCustomized, ruleCodeOutsideGenerationTags);
 							ReplaceDefaultRule(rp, rule, isEditedByModifier);
