@@ -291,8 +291,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		}
 
 		/// <summary>
-		/// Places the last generated rules ahead of the current rules, separated by the
-		/// DesignerNewRules marker. Null generated rules leave the Rules part untouched; identical
+		/// In merge mode places the last generated rules ahead of the current rules, separated by the
+		/// DesignerNewRules marker; otherwise they replace the current rules. Null generated rules leave the Rules part untouched; identical
 		/// text is not rewritten.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -314,7 +314,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					else if (string.CompareOrdinal(lastGeneratedRules, stringRules) != 0)
 					{
 						rulesPart.OnInvalidate();
-						rulesPart.Source = lastGeneratedRules + System.Environment.NewLine + Messages.DesignerNewRules + System.Environment.NewLine + stringRules;
+						rulesPart.Source = lastGeneratedRules;
 					}
 				}
 			}
