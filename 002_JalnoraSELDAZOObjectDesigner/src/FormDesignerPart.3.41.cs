@@ -188,7 +188,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					{
 						string text = new string(' ', (tuple.level - 1) * num);
 						string text3 = new string('-', num - 1);
-						stringBuilder.Append(string.Concat(text, text3, ">", tuple.node.Name, ";"));
+						stringBuilder.AppendLine(string.Concat(text, text3, ">", tuple.node.Name, ";"));
 					}
 					string text5 = new string(' ', tuple.level * num);
 					PropertiesObject properties = tuple.node.Properties;
@@ -206,7 +206,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 						}
 						string text6 = properties.GetPropertyDescriptor(property.Name).DisplayName;
 						string text2 = properties.GetPropertyValueString(property.Name);
-						stringBuilder.Append(string.Concat(text5, text6, " = ", text2, ";"));
+						stringBuilder.AppendLine(string.Concat(text5, text6, " = ", text2, ";"));
 					}
 					tuple.level++;
 					// Children are pushed in reverse so they pop, and print, in their original
