@@ -165,7 +165,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			{
 				// NOT DELETED BECAUSE IT HAS REFERENCES, THEN THE PROPERTY IS SET TO TRUE
 				CommonServices.Output.AddLine(String.Format(Messages.DesignerGeneratedObjectHasReferences, ((KBObject)objectToRemove).Guid.ToString()));
-				KBObjectUtils.SetPropertyFromObjectPart(((KBObjectPart)part).KBObject, (KBObject)objectToRemove, Common.Parts.Properties.Annotations.K2BPropertyForGenerators_AlwaysCompileProperty.PROPERTY.Name);
+				KBObjectUtils.SetPropertyFromObjectPart((KBObject)objectToRemove, ((KBObjectPart)part).KBObject, Common.Parts.Properties.Annotations.K2BPropertyForGenerators_AlwaysCompileProperty.PROPERTY.Name);
 			}
 		}
 
