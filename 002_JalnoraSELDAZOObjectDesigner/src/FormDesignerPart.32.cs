@@ -272,6 +272,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			xml = new XmlDocument();
 			xml.Load(data);            
 			formDesignerElement = xml.SelectSingleNode("FormDesignerData") as XmlElement;
+			if (formDesignerElement == null)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
 
 			// The element is copied into its own document so the adapter can change it without
 			// touching the document loaded from the stored bytes.
