@@ -253,8 +253,15 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			XmlAttribute attrGeneratorVersion = null;
 
 			XmlDocument dataDoc = new XmlDocument();
-			dataDoc.LoadXml(Encoding.UTF8.GetString(data));
+			string xml = Encoding.UTF8.GetString(data);
+			if (!string.IsNullOrEmpty(xml))
+				dataDoc.LoadXml(xml);
 			designerElement = (XmlElement)dataDoc.SelectSingleNode("FormDesignerData");
+			if (designerElement == null)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
 
 			// The adapter works on this separate copy, which holds only the FormDesignerData
 			// element, so it can rewrite the data without touching the document it was parsed
