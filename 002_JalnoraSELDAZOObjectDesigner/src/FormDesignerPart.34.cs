@@ -269,6 +269,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 			XmlElement element = MXmlHelper.FromByteArray(data).TryGetFirstChild("FormDesignerData");
 
+			if (element == null)
+			{
+				this.GeneratorManagerGuid = null;
+				return;
+			}
+
 			XmlDocument doc = new XmlDocument();
 			doc.AppendChild(doc.ImportNode(element, true));
 
