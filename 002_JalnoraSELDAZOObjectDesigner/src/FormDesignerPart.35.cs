@@ -240,11 +240,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         {
             if (dataElement == null)
                 return false;
-            // The root node name is registered with the manager before the null check below, so
-            // RootElement must already be set whenever a generator is assigned.
-            GeneratorManager.SetRootNodeName(RootElement.GetType().FullName);
+            // The root node name is registered with the manager only when RootElement is set.
             if (RootElement != null)
             {
+                GeneratorManager.SetRootNodeName(RootElement.GetType().FullName);
                 XmlElement xmltemp = (XmlElement)dataElement.AppendChild(dataElement.OwnerDocument.CreateElement(RootElement.GetType().FullName));
                 this.RootElement.ToXml(xmltemp, format);
             }
@@ -255,7 +254,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         {
             XmlDocument xDoc = new XmlDocument();
             XmlDocument source = new XmlDocument();
-            source.LoadXml(System.Text.Encoding.UTF8.GetString(data));
+            string text = System.Text.Encoding.UTF8.GetString(data);
+            if (string.IsNullOrEmpty(text))
+            {
+                GeneratorManagerGuid = null;
+                return;
+            }
+            source.LoadXml(text);
             XmlElement nodeToImport = source["FormDesignerData"];
             // The FormDesignerData element is copied into its own document so the adapter can edit
             // it apart from the raw source. A payload lacking that element makes ImportNode fail
