@@ -274,9 +274,14 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
         protected override void DeserializeData(byte[] data)
         {
-            // The stored bytes must hold a FormDesignerData root; SerializeData writes one even
-            // with no generator, then with no GeneratorId attribute.
+            // With no generator, SerializeData writes no FormDesignerData root, and the part is
+            // left unbound.
             XmlElement dataElement = data.GetXml(null)["FormDesignerData"];
+            if (dataElement == null)
+            {
+                GeneratorManagerGuid = null;
+                return;
+            }
 
             // Works on a detached copy so a version adapter can rewrite the layout before it is
             // parsed; dataElement is re-read from this copy after the rewrite.
