@@ -100,7 +100,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		/// </summary>
 		public void ReleaseObject()
 		{			
-			if (Model != null)
+			if (Model != null && RootElement != null)
 			{
 				System.Collections.Generic.List<string> callbackActions = new System.Collections.Generic.List<string>();
 				RootElement.ReleaseElementHierarchy(ref callbackActions);
