@@ -197,7 +197,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					{
 						string whiteSpace1 = new string(' ', (tuple.Item1 - 1) * tabSize);
 						string arrow = new string('-', tabSize - 1);
-						stringBuilder.Append(string.Concat(whiteSpace1, arrow, ">", tuple.Item2.Name, ";"));
+						stringBuilder.AppendLine(string.Concat(whiteSpace1, arrow, ">", tuple.Item2.Name, ";"));
 					}
 					string whiteSpace = new string(' ', tuple.Item1 * tabSize);
 					foreach (Property property in tuple.Item2.Properties.Properties)
@@ -206,7 +206,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 						{
 							string propertyName = tuple.Item2.Properties.GetPropertyDescriptor(property.Name).DisplayName;
 							string pValue = tuple.Item2.Properties.GetPropertyValueString(property.Name);
-							stringBuilder.Append(string.Concat(whiteSpace, propertyName, " = ", pValue, ";"));
+							stringBuilder.AppendLine(string.Concat(whiteSpace, propertyName, " = ", pValue, ";"));
 						}
 					}
 					// Children are pushed in reverse order so they pop, and are printed, in their
