@@ -191,7 +191,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 						// The root (level 0) gets no header line, only its properties.
 						string margin = new string(' ', (valueTuple.Item1 - 1) * num);
 						string arrow = new string('-', num - 1);
-						stringBuilder.Append(string.Concat(new string[] { margin, arrow, ">", valueTuple.Item2.InternalInstanceName, ";" }));
+						stringBuilder.AppendLine(string.Concat(new string[] { margin, arrow, ">", valueTuple.Item2.InternalInstanceName, ";" }));
 					}
 					string index = new string(' ', valueTuple.Item1 * num);
 					PropertiesObject propertiesObject = (PropertiesObject)valueTuple.Item2.PropertiesObject;
@@ -208,7 +208,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 						}
 						string propertyName = propertiesObject.GetPropertyDescriptor(item.Name).DisplayName;
 						string propertyValue = propertiesObject.GetPropertyValueString(item.Name);
-						stringBuilder.Append(string.Concat(new string[] { index, propertyName, " = ", propertyValue, ";" }));
+						stringBuilder.AppendLine(string.Concat(new string[] { index, propertyName, " = ", propertyValue, ";" }));
 					}
 					int childLevel = valueTuple.Item1 + 1;
 					// Children are pushed in reverse so they pop in their original order. This
