@@ -131,14 +131,14 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
          if (((FormDesignerPart)part).ObjectsToRemove != null)
          {
-            iEnum = ((FormDesignerPart)part).ObjectsToRemove.GetEnumerator();
+            iEnum = new List<KBObject>(((FormDesignerPart)part).ObjectsToRemove).GetEnumerator();
 
             while (iEnum.MoveNext())
             {
                KBObject objToRemove = iEnum.Current;
                // RemoveGeneratedObject can remove the current item from ObjectsToRemove when
-               // detaching fails. Removing from the collection while this enumerator walks it may
-               // invalidate the enumeration.
+               // detaching fails. This enumerator walks a copy of the collection, so such removal
+               // does not affect the enumeration.
                RemoveGeneratedObject(part, objToRemove);
             }
 
