@@ -70,9 +70,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
                     UserMethodCustomizationEventArgs arg = new UserMethodCustomizationEventArgs(methodCode.Owner, methodCode.Name, methodCode.Node as IMethodNode, methodCode.Def_Attribute);
                     ((FormDesignerPart)part).eh(part, arg);
-                    // The handler's result always replaces the method code, so a handler that
-                    // leaves Code unset changes the method.
-                    methodCode.Code = arg.Code;
+                    // The handler's result replaces the method code only when the handler sets
+                    // Code; otherwise the generated code is kept.
+                    if (!string.IsNullOrEmpty(arg.Code))
+                        methodCode.Code = arg.Code;
                 }
             }
 
