@@ -218,6 +218,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		protected override void DeserializeData(byte[] data)
 		{
 			XmlElement formDesignerDataElement = (XmlElement)XmlHelper.FromByteArray(data, null).SelectSingleNode("FormDesignerData");
+			if (formDesignerDataElement == null)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
 			// A standalone document is needed so the version adapter can rewrite the data without
 			// touching the document parsed from the stored bytes.
 			XmlDocument tmp = new XmlDocument();
