@@ -205,10 +205,14 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		}
 		protected override void DeserializeData(byte[] data)
 		{
-			// The stored bytes must hold a FormDesignerData element; a part saved with no
-			// generator has this element but no GeneratorId, so it loads with no generator and
-			// ShouldIgnorePart returns true.
+			// A part saved with no generator has no FormDesignerData element (or one with no
+			// GeneratorId), so it loads with no generator and ShouldIgnorePart returns true.
 			XmlElement dataElement = data.ToXml().GetSingleElement("FormDesignerData");
+			if (dataElement == null)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
 			XmlDocument document = new XmlDocument();
 			// The copy is what the version adapter rewrites; dataElement is re-read from it
 			// afterwards so the upgraded XML is the one deserialized.
