@@ -231,6 +231,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner {
 			using (MemoryStream stream = new MemoryStream(data))
 				dataDoc.Load(stream);
 			rootElement = (XmlElement)dataDoc.SelectSingleNode("FormDesignerData");
+			if (rootElement == null) {
+				GeneratorManagerGuid = null;
+				return;
+			}
 
 			xmlDoc = new System.Xml.XmlDocument();
 			// Work on a copy in a fresh document so the adapter can edit it without touching the
