@@ -320,10 +320,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             XmlAttribute genVerAtt = elData.GetAttributeNode("GeneratorVersion");
             srcVer = (genVerAtt != null) ? new Version(genVerAtt.Value) : new Version("10.8.1.6");
             IFormDesignerVersionAdapter adapter = this.GetGeneratorManager() != null ? this.GetGeneratorManager().GetVersionAdapter() as IFormDesignerVersionAdapter : null;
-            // This cast assumes a generator manager was found for the saved GeneratorId. If none
-            // is registered, GetGeneratorManager returns null and reading Version throws, even
-            // though the adapter line above allows for null.
-            genVer = (this.GetGeneratorManager() as GeneratorManager).Version;
+            // The version is read only when a generator manager was found for the saved
+            // GeneratorId. If none is registered, it stays null, as the adapter does.
+            genVer = this.GetGeneratorManager() != null ? this.GetGeneratorManager().Version : null;
 
             if (adapter != null && srcVer != genVer)
             {
