@@ -248,11 +248,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             Interop.IFormDesignerVersionAdapter formDesignerVersionAdapter;
 
             // The data is cast to XmlElement directly, so bytes without a top-level
-            // FormDesignerData element fail here with a null dataElement.
+            // FormDesignerData element give a null dataElement, read as having no generator.
             dataElement = (XmlElement)LoadXmlDocument(data, null).SelectSingleNode("FormDesignerData");
             partDoc = new XmlDocument();
-            partDoc.AppendChild(partDoc.ImportNode(dataElement, true));
-            if (dataElement.GetAttributeNode("GeneratorId") != null)
+            if (dataElement != null)
+                partDoc.AppendChild(partDoc.ImportNode(dataElement, true));
+            if (dataElement != null && dataElement.GetAttributeNode("GeneratorId") != null)
             {
                 generatorIdAttr = dataElement.GetAttributeNode("GeneratorId");
                 GeneratorManagerGuid = new Guid(generatorIdAttr.Value);
