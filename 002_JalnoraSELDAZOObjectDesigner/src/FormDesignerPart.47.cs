@@ -264,6 +264,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		protected override void DeserializeData(byte[] data)
 		{
 			System.Xml.XmlElement elem = ((System.Xml.XmlElement)(XmlUtils.CreateDocument(data).SelectSingleNode("FormDesignerData")));
+			if ((elem == null))
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
 			System.Xml.XmlDocument document = new System.Xml.XmlDocument();
 			// The element is copied into a document of its own so that the version adapter changes
 			// that copy and not the document parsed from the raw bytes.
