@@ -201,8 +201,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				return false;
 
 			// The child element is named with the full type name of the root node, and
-			// DeserializeDataFrom looks for a child named FormDesignerRootNode, so the two must
-			// agree.
+			// DeserializeDataFrom reads the data element's first child, whatever its name.
 			XmlElement formDesignerRootNode = (XmlElement)dataElement.AppendChild(dataElement.OwnerDocument.CreateElement(RootElement.GetType().FullName));
 			// The command named after the root node type runs before the tree is written out.
 			GeneratorManager.Commands.ExecuteCommand(RootElement.GetType().FullName);
@@ -224,7 +223,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			// Data without a GeneratorId attribute loads with no generator: the guid is cleared
 			// and no root node is built, so ShouldIgnorePart then reports true.
 			root = loadDataDocument.ReadFrom(data)["FormDesignerData"] as XmlElement;
-			if (root.Attributes["GeneratorId"] != null)
+			if (root != null && root.Attributes["GeneratorId"] != null)
 			{
 				guidAttribute = root.Attributes["GeneratorId"] as XmlAttribute;
 				GeneratorManagerGuid = new Guid(guidAttribute.Value);
@@ -234,8 +233,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 				// The version of the generator now installed is the target the adapter converts
 				// stored data to, with genVersionNumber as the stored source version.
-				readGenVersionNumber = (GeneratorManager as GeneratorManager).GetVersionNumber();
-				adaptor = GetGeneratorManager().GetVersionAdapter() as IFormDesignerVersionAdapter;
+				readGenVersionNumber = GetGeneratorManager() != null ? GetGeneratorManager().GetVersionNumber() : null;
+				adaptor = GetGeneratorManager() != null ? GetGeneratorManager().GetVersionAdapter() as IFormDesignerVersionAdapter : null;
 			}
 			else
 			{
@@ -265,9 +264,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 		private bool DeserializeDataFrom(XmlElement dataElement, IGeneratorManager generatorManager, SerializationFormat format)
 		{
-			// Data without a FormDesignerRootNode child leaves the existing root node untouched
-			// and returns false.
-			if (dataElement == null || dataElement.SelectSingleNode("FormDesignerRootNode") == null)
+			// Data without a root node child leaves the existing root node untouched and returns
+			// false.
+			if (dataElement == null || dataElement.FirstChild == null)
 				return false;
 
 			using (ScopedModelObjectCache cache = new ScopedModelObjectCache(ModelObjectCacheOptions.Default(this)))
@@ -275,8 +274,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				XmlDocument newDocument = new XmlDocument();
 				// The root node is copied into a fresh document so FromXml sees it as that
 				// document's element.
-				newDocument.AppendChild(newDocument.ImportNode(dataElement.SelectSingleNode("FormDesignerRootNode"), true));
-				XmlElement formDesignerRootNode = newDocument.SelectSingleNode("FormDesignerRootNode") as XmlElement;
+				newDocument.AppendChild(newDocument.ImportNode(dataElement.FirstChild, true));
+				XmlElement formDesignerRootNode = newDocument.DocumentElement;
 
 				if (formDesignerRootNode != null)
 				{
