@@ -303,14 +303,23 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             Xml.XmlDocument sourceDocument = new Xml.XmlDocument();
             // External entities and DTD resources are not resolved while loading the stored bytes.
             sourceDocument.XmlResolver = null;
+            if (data == null || data.Length == 0)
+            {
+                this.GeneratorManagerGuid = null;
+                return;
+            }
             using (MemoryStream memoryStream = new MemoryStream(data))
             {
                 sourceDocument.Load(memoryStream);
             }
-            // Assumes the stored bytes always have a FormDesignerData root. SerializeData writes
-            // an empty document when there is no generator manager, and then this select returns
-            // null.
+            // SerializeData writes an empty document when there is no generator manager, so the
+            // part is then loaded without a generator manager.
             Xml.XmlElement dataElement = (Xml.XmlElement)sourceDocument.SelectSingleNode("FormDesignerData");
+            if (dataElement == null)
+            {
+                this.GeneratorManagerGuid = null;
+                return;
+            }
 
             // A separate copy of the data element is made so the version adapter can rewrite it
             // without changing the loaded source document. After adapting, dataElement is selected
