@@ -255,9 +255,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             // The working copy goes into its own document so ConvertDocument can rewrite it
             // without touching the parsed input. After a conversion the element is fetched again
             // from this copy.
-            targetDocument.AppendChild(targetDocument.ImportNode(formDesignerData, true));
+            if (formDesignerData != null)
+                targetDocument.AppendChild(targetDocument.ImportNode(formDesignerData, true));
 
-            if (formDesignerData.GetAttributeNode("GeneratorId") == null)
+            if (formDesignerData == null || formDesignerData.GetAttributeNode("GeneratorId") == null)
             {
                 GeneratorManagerGuid = null;
                 return;
