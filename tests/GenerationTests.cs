@@ -105,6 +105,16 @@ namespace Tests
             Assert.Contains("'E_Action'", NewMethods(parts[3], "CustomerPanel"));
         }
 
+        [Fact]
+        public void DesignerSave_KeepsTheRulesAfterItsSlot()
+        {
+            // The designer's rules slot is followed by the panel's own rule and another slot, each closed by "//-".
+            string rules = InStart(d => d.GenerateRulesAfterSlots("//+ LanviRa.PELRETEC.Fixed\nparm(in: &Old);\n//-\nerror('No name') if CustomerName.IsEmpty();\n//+ K2BES.Rules.Fixed\nparm(in: &Mode);\n//-\n"))[0];
+            Assert.Contains("error('No name') if CustomerName.IsEmpty();", rules);
+            Assert.Contains("//+ K2BES.Rules.Fixed", rules);
+            Assert.DoesNotContain("&Old", rules);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -187,6 +197,15 @@ namespace Tests
             Procedure generated = m_kb.DesignModel.Objects.GetAll().OfType<Procedure>().FirstOrDefault(p => p.Parent == panel);
             return new[] { panel.WebForm.EditableContent, panel.Events.Source, panel.Rules.Source, string.Join(",", panel.Variables.Variables.Select(v => v.Name)),
                 generated?.Name, generated?.Rules.Source, generated?.ProcedurePart.Source, generated == null ? null : string.Join(",", generated.Variables.Variables.Select(v => v.Name)), output };
+        });
+
+        public string[] GenerateRulesAfterSlots(string rules) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            panel.Rules.Source = rules;
+            Save(panel.Parts.Get<FormDesignerPart>());
+            return new[] { panel.Rules.Source };
         });
 
         static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);
