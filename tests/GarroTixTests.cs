@@ -543,6 +543,29 @@ namespace Tests
             }
         }
 
+        // Settings whose default edit mode is master detail give the transaction's edit mode that default.
+        [Fact]
+        public void TransactionEditMode_DefaultsToTheSettingsEditMode()
+        {
+            string output = StartDomain.Run(null, "", typeof(MasterDetailSettings), out _);
+            Assert.Contains("edit mode: MasterDetail", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: a transaction's edit mode under settings whose default is master detail.</summary>
+        public static class MasterDetailSettings
+        {
+            public static string Run()
+            {
+                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
+                KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
+                var settings = new PatternSettings(model) { Name = "GarroTixSettings" };
+                settings.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='{pattern.Version}'><Config><Transaction DefaultEditMode='Master Detail' /></Config></Instance>";
+                settings.Save();
+                var trn = new Transaction(model) { Name = "Customer" };
+                return "edit mode: " + Jalnora.SELDAZO.Common.GeneralSettingsEditModeProperty.Instance.GetParsedValue(trn) + "\n";
+            }
+        }
+
         // The start imports an instance file of the older edition (its plainest form, beside the start's garrotix.config): the
         // import helper converts it to its own format, the instance adapter upgrades it, and the transaction gets its instance.
         [Fact]
