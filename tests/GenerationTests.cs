@@ -85,6 +85,15 @@ namespace Tests
         }
 
         [Fact]
+        public void GridWithExport_OfACharacterColumn_ExportsItsTitleAndValues()
+        {
+            // A column of a fixed-length character attribute is exported as a variable-length one is.
+            string source = InStart(d => d.GenerateWebPanel(export: true, characterName: true))[6];
+            Assert.Contains(".Text = \"Customer name\"", source);
+            Assert.Contains(".Text = CustomerName.TrimEnd()", source);
+        }
+
+        [Fact]
         public void DesignedSDPanel_IsGeneratedIntoItsLayoutEventsAndVariables()
         {
             string[] parts = InStart(d => d.GenerateSDPanel());
@@ -168,9 +177,11 @@ namespace Tests
             return string.Join("\n", output.GetLines("General"));
         }
 
-        public string[] GenerateWebPanel(bool export = false) => Reported(() =>
+        public string[] GenerateWebPanel(bool export = false, bool characterName = false) => Reported(() =>
         {
             OpenSample();
+            if (characterName)
+                ((Artech.Genexus.Common.Objects.Attribute)Get("CustomerName")).Type = Artech.Genexus.Common.eDBType.CHARACTER;
             var panel = (WebPanel)Get("CustomerList");
             FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
             var customer = new KBObjectReference(Get("Customer"));
