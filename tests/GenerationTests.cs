@@ -94,6 +94,13 @@ namespace Tests
         }
 
         [Fact]
+        public void Calendar_OnAReferenceThatIsNotADataProvider_IsInvalid()
+        {
+            // Its validation reports the reference instead of throwing.
+            Assert.False(s_start.Value.CalendarOnAWebPanelIsValid());
+        }
+
+        [Fact]
         public void DesignedSDPanel_IsGeneratedIntoItsLayoutEventsAndVariables()
         {
             string[] parts = InStart(d => d.GenerateSDPanel());
@@ -218,6 +225,18 @@ namespace Tests
             Save(panel.Parts.Get<FormDesignerPart>());
             return new[] { panel.Rules.Source };
         });
+
+        // A grid's calendar whose data provider reference names a web panel.
+        public bool CalendarOnAWebPanelIsValid()
+        {
+            OpenSample();
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            BaseDesignerNode calendar = Add(Add(grid, typeof(Web.CalendarViewNode)), typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.CalendarNode", true));
+            calendar.Attributes.SetPropertyValue("DatasourceFrom", Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.Dataprovider);
+            calendar.Attributes.SetPropertyValue("DataProvider", new KBObjectReference(Get("CustomerSelection")));
+            return calendar.IsValid();
+        }
 
         static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);
 
