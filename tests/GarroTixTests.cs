@@ -513,6 +513,29 @@ namespace Tests
             }
         }
 
+        // An instance stored by version 10.81: the adapter's 10.82 step moves a grid condition on a filter's variable to that filter.
+        [Fact]
+        public void InstanceVersionAdapter_MovesAConditionToItsFilter()
+        {
+            string output = StartDomain.Run(null, "", typeof(OlderConditions), out _);
+            Assert.Contains("condition: CustomerName like &Name;", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: an instance stored by version 10.81 with a condition on a filter's variable.</summary>
+        public static class OlderConditions
+        {
+            public static string Run()
+            {
+                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
+                KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
+                var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_GarroTix", Parent = new Transaction(model) { Name = "Customer" } };
+                instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='10.81'><instance><transaction><workWith><attributes /><filter><attributes><filterAttribute name='Name' /></attributes>" +
+                    "<conditions><condition value='CustomerName like &amp;Name' /></conditions></filter></workWith></transaction></instance></Instance>";
+                PatternInstanceElement filter = instance.PatternPart.SelectSingleElement("//filterAttribute");
+                return $"condition: {filter.Attributes["condition"]}\n";
+            }
+        }
+
         // Settings stored by version 10.80 read through the pattern: the settings adapter's steps up to 14.1 upgrade them.
         [Fact]
         public void SettingsVersionAdapter_UpgradesOlderSettings()
