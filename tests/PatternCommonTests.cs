@@ -10,6 +10,7 @@ using Artech.Common.Properties;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common.Helpers;
+using GarmeLin.SELDAZO.Common.PropertyDefinitions;
 using GarmeLin.SELDAZO.Common.Resolvers;
 using Jalnora.SELDAZO.Common;
 using Xunit;
@@ -130,6 +131,22 @@ namespace Tests
             attribute.Attributes.SetPropertyValue("displayIn", FilterDisplayIn_Enum.Column);
             Assert.True(resolver.GetDefaultValue(attribute.Attributes, out object column));
             Assert.Equal(new object[] { "MultipleList", "MultipleCombo" }, new[] { inside, column });
+        }
+
+        [Fact]
+        public void NumericRangeDefaultsFallBackForAnOpenEnd()
+        {
+            KBModel model = NewModel();
+            PatternInstanceElement attribute = NewInstanceTree(model, out _, out _);
+            var att = (Attribute)KBObject.Create(model, Artech.Genexus.Common.ObjClass.Attribute);
+            att.SetPropertyValue("AttValueRange", "5:");
+            attribute.Attributes.SetPropertyValue("attribute", att);
+            PatternInstanceElement controlInfo = attribute.Children.AddNewElement("controlInfo");
+
+            // "5:" sets only a minimum: the maximum falls back to 10, not to an empty value.
+            new NumericControlTypeMinResolver().GetDefaultValue(controlInfo.Attributes, out object min);
+            new NumericControlTypeMaxResolver().GetDefaultValue(controlInfo.Attributes, out object max);
+            Assert.Equal(new object[] { "5", "10" }, new[] { min, max });
         }
     }
 }
