@@ -148,6 +148,16 @@ namespace Tests
             Assert.Equal(m_part.SerializedContent, read.SerializedContent);
         }
 
+        // A part saved while no generator is set (e.g. released from the designer) reads back with no generator.
+        [Fact]
+        public void PartSavedWithoutGenerator_ReadsBackWithoutGenerator()
+        {
+            m_part.SerializedContent = NewPanelPart(m_model).SerializedContent;
+
+            Assert.Null(m_part.GeneratorManager);
+            Assert.True(m_part.ShouldIgnorePart());
+        }
+
         [Fact]
         public void StoredTreeNamingAnotherNodeType_IsRefused()
         {
