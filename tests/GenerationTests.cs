@@ -85,6 +85,22 @@ namespace Tests
         }
 
         [Fact]
+        public void GridWithExport_OfACharacterColumn_ExportsItsTitleAndValues()
+        {
+            // A column of a fixed-length character attribute is exported as a variable-length one is.
+            string source = InStart(d => d.GenerateWebPanel(export: true, characterName: true))[6];
+            Assert.Contains(".Text = \"Customer name\"", source);
+            Assert.Contains(".Text = CustomerName.TrimEnd()", source);
+        }
+
+        [Fact]
+        public void Calendar_OnAReferenceThatIsNotADataProvider_IsInvalid()
+        {
+            // Its validation reports the reference instead of throwing.
+            Assert.False(s_start.Value.CalendarOnAWebPanelIsValid());
+        }
+
+        [Fact]
         public void DesignedSDPanel_IsGeneratedIntoItsLayoutEventsAndVariables()
         {
             string[] parts = InStart(d => d.GenerateSDPanel());
@@ -103,6 +119,16 @@ namespace Tests
             Assert.Empty(CodeChecks.Undefined(events));
             Assert.Contains("<Variable Name=\"ActivityList\"", variables);
             Assert.Contains("'E_Action'", NewMethods(parts[3], "CustomerPanel"));
+        }
+
+        [Fact]
+        public void DesignerSave_KeepsTheRulesAfterItsSlot()
+        {
+            // The designer's rules slot is followed by the panel's own rule and another slot, each closed by "//-".
+            string rules = InStart(d => d.GenerateRulesAfterSlots("//+ LanviRa.PELRETEC.Fixed\nparm(in: &Old);\n//-\nerror('No name') if CustomerName.IsEmpty();\n//+ K2BES.Rules.Fixed\nparm(in: &Mode);\n//-\n"))[0];
+            Assert.Contains("error('No name') if CustomerName.IsEmpty();", rules);
+            Assert.Contains("//+ K2BES.Rules.Fixed", rules);
+            Assert.DoesNotContain("&Old", rules);
         }
 
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
@@ -158,9 +184,11 @@ namespace Tests
             return string.Join("\n", output.GetLines("General"));
         }
 
-        public string[] GenerateWebPanel(bool export = false) => Reported(() =>
+        public string[] GenerateWebPanel(bool export = false, bool characterName = false) => Reported(() =>
         {
             OpenSample();
+            if (characterName)
+                ((Artech.Genexus.Common.Objects.Attribute)Get("CustomerName")).Type = Artech.Genexus.Common.eDBType.CHARACTER;
             var panel = (WebPanel)Get("CustomerList");
             FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
             var customer = new KBObjectReference(Get("Customer"));
@@ -188,6 +216,27 @@ namespace Tests
             return new[] { panel.WebForm.EditableContent, panel.Events.Source, panel.Rules.Source, string.Join(",", panel.Variables.Variables.Select(v => v.Name)),
                 generated?.Name, generated?.Rules.Source, generated?.ProcedurePart.Source, generated == null ? null : string.Join(",", generated.Variables.Variables.Select(v => v.Name)), output };
         });
+
+        public string[] GenerateRulesAfterSlots(string rules) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            panel.Rules.Source = rules;
+            Save(panel.Parts.Get<FormDesignerPart>());
+            return new[] { panel.Rules.Source };
+        });
+
+        // A grid's calendar whose data provider reference names a web panel.
+        public bool CalendarOnAWebPanelIsValid()
+        {
+            OpenSample();
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            BaseDesignerNode calendar = Add(Add(grid, typeof(Web.CalendarViewNode)), typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.CalendarNode", true));
+            calendar.Attributes.SetPropertyValue("DatasourceFrom", Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.Dataprovider);
+            calendar.Attributes.SetPropertyValue("DataProvider", new KBObjectReference(Get("CustomerSelection")));
+            return calendar.IsValid();
+        }
 
         static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);
 
