@@ -18,12 +18,13 @@ namespace Jalnora.SELDAZO.Common.Resolvers
         public abstract string[] GetDependencies();
 
         /// <summary>
-        /// Always reports a value. A valid range with no end, such as "3:", yields "".
+        /// Always reports a value. A valid range with no end, such as "3:", yields "10".
         /// </summary>
         public bool GetDefaultValue(IPropertyBag properties, out object value)
         {
-            if (HasValidRange(properties))
-                value = GetValueRangeEndValue(properties);
+            string end = GetValueRangeEndValue(properties);
+            if (HasValidRange(properties) && !string.IsNullOrEmpty(end))
+                value = end;
             else
                 value = "10";
 

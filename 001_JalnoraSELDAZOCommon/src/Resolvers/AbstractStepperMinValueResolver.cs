@@ -18,12 +18,13 @@ namespace Jalnora.SELDAZO.Common.Resolvers
         public abstract string[] GetDependencies();
 
         /// <summary>
-        /// Always reports a value. A valid range with an empty start, such as ":10", yields "".
+        /// Always reports a value. A valid range with an empty start, such as ":10", yields "0".
         /// </summary>
         public bool GetDefaultValue(IPropertyBag properties, out object value)
         {
-            if (HasValidRange(properties))
-                value = GetValueRangeStartValue(properties);
+            string start = GetValueRangeStartValue(properties);
+            if (HasValidRange(properties) && !string.IsNullOrEmpty(start))
+                value = start;
             else
                 value = "0";
 

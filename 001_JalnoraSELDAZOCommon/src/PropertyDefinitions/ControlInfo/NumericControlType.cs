@@ -134,9 +134,10 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
         {
             // For a range "5:20" the default is "20". For "5:" the end is empty, so the default
             // is "10".
-            if (HasValidRange(properties) && !string.IsNullOrEmpty(GetValueRangeEndValue(properties)))
+            string end = GetValueRangeEndValue(properties);
+            if (HasValidRange(properties) && !string.IsNullOrEmpty(end))
             {
-                value = GetValueRangeEndValue(properties);
+                value = end;
             }
             else
             {
@@ -165,9 +166,10 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
         {
             // For a range "5:20" the default is "5". For ":20" the start group is empty, so the
             // default is "0".
-            if (HasValidRange(properties) && !string.IsNullOrEmpty(GetValueRangeStartValue(properties)))
+            string start = GetValueRangeStartValue(properties);
+            if (HasValidRange(properties) && !string.IsNullOrEmpty(start))
             {
-                value = GetValueRangeStartValue(properties);
+                value = start;
             }
             else
             {
