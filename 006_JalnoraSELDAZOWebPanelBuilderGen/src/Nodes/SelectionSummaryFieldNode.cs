@@ -113,7 +113,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public IEnumerable<FormVariable> GetVariables(VariablesPart varPart)
         {
-			if (!IsRelatedToGridField() && (GetParent<SelectionSummaryNode>()).GridSummaryRender == SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout)
+			if (!IsRelatedToGridField() && (GetParent<SelectionSummaryNode>()).GridSummaryRender == SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout && GetParent<SelectionSummaryNode>().DynamicLayout != null)
             {
 				// Runs only when no grid field matches and the parent renders through a dynamic
 				// layout. The slot is looked up by LayoutSlotName among the layout object's UI

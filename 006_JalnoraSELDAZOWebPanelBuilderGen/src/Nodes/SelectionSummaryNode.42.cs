@@ -661,7 +661,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					sb.AppendLine("&" + f.GetVariableNameFromId("EmptyVariable") + ".SetEmpty()");
 				}
-				LayoutDefinitionUIElementsNode uiElementsNode = GetUIElementsNode();
+				LayoutDefinitionUIElementsNode uiElementsNode = DynamicLayout != null ? GetUIElementsNode() : null;
+				if (uiElementsNode == null)
+					return;
 				LayoutDefinitionRootNode rootNode = (LayoutDefinitionRootNode)uiElementsNode.FormDesignerPart.RootElement;
 				// The layout's Load event source is rewritten through this node's name mappings
 				// before it is inserted.
