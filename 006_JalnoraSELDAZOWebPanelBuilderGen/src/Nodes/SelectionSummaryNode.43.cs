@@ -277,9 +277,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				formXml = new System.Xml.XmlDocument();
 				formXml.LoadXml(required);
 				System.Xml.XmlAttribute node;
-				// SelectSingleNode returns null when the layout form has no grid element, and the
-				// indexer then throws; a layout without a grid cannot supply column counts here.
-				node = (System.Xml.XmlAttribute)formXml.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+				// SelectSingleNode returns null when the layout form has no grid element, and node
+				// is then null; a layout without a grid cannot supply column counts here.
+				node = (System.Xml.XmlAttribute)formXml.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
 				if (node != null)
 				{
 					string data;
@@ -424,18 +424,23 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							{
 								Jalnora.Genexus.Common.Objects.Attribute tryattr_da;
 								// The "as" cast yields null when the base object is not a
-								// transaction, and a null description attribute makes
-								// tryattr_da.Key throw; unlike the image branch, neither is
-								// checked here.
-								tryattr_da = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(new_model) as Jalnora.Genexus.Common.Objects.Transaction).Structure.Root.DescriptionAttribute;
-								new_lv.GridFieldName = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == tryattr_da.Key)?.InternalName;
+								// transaction, and the description attribute may be null; as in
+								// the image branch, both are checked here.
+								tryattr_da = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(new_model) as Jalnora.Genexus.Common.Objects.Transaction)?.Structure.Root.DescriptionAttribute;
+								if (tryattr_da != null)
+								{
+									new_lv.GridFieldName = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == tryattr_da.Key)?.InternalName;
+								}
 							}
 						}
 						else if (grid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable && grid.BaseTrn != null)
 						{
 							Jalnora.Genexus.Common.Objects.Attribute tryattr_da;
-							tryattr_da = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(new_model) as Jalnora.Genexus.Common.Objects.Transaction).Structure.Root.DescriptionAttribute;
-							new_lv.GridFieldName = grid.GridVariables.FirstOrDefault(gridVar => gridVar.BasedOn.BasedOn == Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnType.Attribute && gridVar.BasedOn.ObjKey == tryattr_da.Key)?.InternalName;
+							tryattr_da = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(new_model) as Jalnora.Genexus.Common.Objects.Transaction)?.Structure.Root.DescriptionAttribute;
+							if (tryattr_da != null)
+							{
+								new_lv.GridFieldName = grid.GridVariables.FirstOrDefault(gridVar => gridVar.BasedOn.BasedOn == Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnType.Attribute && gridVar.BasedOn.ObjKey == tryattr_da.Key)?.InternalName;
+							}
 						}
 						// When no description attribute is found in the grid, the first numeric
 						// grid item is used instead.
