@@ -349,12 +349,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					if (gridNode.GridType == BaseGridNode.GridType_Enum.WithBaseTable && gridNode.BaseTrn != null)
 					{
 						Attribute descriptionAttribute = (Attribute)(gridNode.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-						f.GridFieldName = gridNode.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key)?.InternalName;
+						if (descriptionAttribute != null)
+						{
+							f.GridFieldName = gridNode.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key)?.InternalName;
+						}
 					}
 					else if (gridNode.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable && gridNode.BaseTrn != null)
 					{
 						Attribute descriptionAttribute = (Attribute)(gridNode.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-						f.GridFieldName = gridNode.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == (BasedOnType)2 && v.BasedOn.ObjKey == descriptionAttribute.Key)?.InternalName;
+						if (descriptionAttribute != null)
+						{
+							f.GridFieldName = gridNode.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == (BasedOnType)2 && v.BasedOn.ObjKey == descriptionAttribute.Key)?.InternalName;
+						}
 					}
 					// When neither the base-table attribute nor a variable based on it is found,
 					// this falls back to the first grid item whose data type is in a fixed set of
@@ -563,8 +569,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
 		{
-			// Load code is produced only for the layout rendering; the plain grid needs none.
-			if (GridSummaryRender != GridSummaryRender_Enum.DynamicLayout)
+			// Load code is produced only for the layout rendering with a selected layout; the plain grid needs none.
+			if (GridSummaryRender != GridSummaryRender_Enum.DynamicLayout || DynamicLayout == null)
 			{
 				return;
 			}
