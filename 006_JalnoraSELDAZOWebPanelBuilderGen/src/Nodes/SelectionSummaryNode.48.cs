@@ -383,18 +383,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         if (grid.BaseTrn != null)
                         {
-                            // The cast throws if the base transaction level has no description
-                            // attribute, and descriptionAttribute.Key throws if it is null. The
-                            // image branches below check for null, but this one does not.
+                            // When the base transaction level has no description attribute, no
+                            // grid attribute is matched and the fallback below applies.
                             Attribute descriptionAttribute = (Attribute)GetBaseTransactionLevel(grid, model).DescriptionAttribute;
-                            IGridAttributeNode gridAttribute = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key);
+                            IGridAttributeNode gridAttribute = descriptionAttribute != null ? grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key) : null;
                             field.GridFieldName = gridAttribute != null ? gridAttribute.InternalName : null;
                         }
                     }
                     else if (grid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable && grid.BaseTrn != null)
                     {
                         Attribute descriptionAttribute = (Attribute)GetBaseTransactionLevel(grid, model).DescriptionAttribute;
-                        IGridVariableNode gridVariable = grid.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == descriptionAttribute.Key);
+                        IGridVariableNode gridVariable = descriptionAttribute != null ? grid.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == descriptionAttribute.Key) : null;
                         field.GridFieldName = gridVariable != null ? gridVariable.InternalName : null;
                     }
 
@@ -630,10 +629,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine("&" + field.GetVariableNameFromId("EmptyVariable") + ".SetEmpty()");
             }
 
+            if (DynamicLayout == null)
+            {
+                return;
+            }
+
             LayoutDefinitionUIElementsNode uiElements = GetUIElementsNode();
             LayoutDefinitionRootNode layoutRoot = (LayoutDefinitionRootNode)uiElements.FormDesignerPart.RootElement;
-            // Assumes the dynamic layout reference is set. If it is not, GetUIElementsNode throws
-            // before the load source is read.
+            // Without a dynamic layout reference no load source is read, as returned above.
             string loadSource = (uiElements.Parent as LayoutDefinitionRootNode).GetMappedSource(layoutRoot.GetStandardEventNameSourceFromId("Load"), this);
             // When the layout's mapped Load source is blank, no inherited-code block is written at
             // all, not even the start and end marker comments.
