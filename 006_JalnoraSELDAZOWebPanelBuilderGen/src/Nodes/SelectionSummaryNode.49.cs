@@ -281,6 +281,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
 		{
+			if (DynamicLayout == null)
+				return null;
 			var definition = ((WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement as LayoutDefinitionRootNode;
 			Dictionary<string, string> methodNameTransformationMap = GetMethodNameTransformationMap(definition);
 			return definition.GetGridAbstractWebForm(this, this.FormDesignerPart.RootElement as WebFormNode, null, null, 0, null, false, methodNameTransformationMap);
@@ -378,7 +380,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							if (gridNode.BaseTrn != null)
 							{
 								var trnDA = (Jalnora.Genexus.Common.Objects.Attribute)(gridNode.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-								sf.GridFieldName = gridNode.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key)?.InternalName;
+								if (trnDA != null) sf.GridFieldName = gridNode.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key)?.InternalName;
 							}
 						}
 						else if (gridNode.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable)
@@ -386,7 +388,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							if (gridNode.BaseTrn != null)
 							{
 								var trnDA = (Jalnora.Genexus.Common.Objects.Attribute)(gridNode.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-								sf.GridFieldName = gridNode.GridVariables.FirstOrDefault(gv => gv.BasedOn.BasedOn == BasedOnType.Attribute && gv.BasedOn.ObjKey == trnDA.Key)?.InternalName;
+								if (trnDA != null) sf.GridFieldName = gridNode.GridVariables.FirstOrDefault(gv => gv.BasedOn.BasedOn == BasedOnType.Attribute && gv.BasedOn.ObjKey == trnDA.Key)?.InternalName;
 							}
 						}
 
@@ -619,6 +621,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					sb.AppendLine("&" + field.GetVariableNameFromId("EmptyVariable") + ".SetEmpty()");
 				}
+
+				if (this.DynamicLayout == null)
+					return;
 
 				var uiElementsNode = this.GetUIElementsNode();
 				// GetUIElementsNode returns null when the layout has no definition root, and this
