@@ -353,7 +353,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes{
                             if (gridNode.BaseTrn != null)
                             {
                                 Jalnora.Genexus.Common.Objects.Attribute trnDA = (Jalnora.Genexus.Common.Objects.Attribute)(gridNode.BaseTrn.GetKBObject(model) as Jalnora.Genexus.Common.Objects.Transaction).Structure.Root.DescriptionAttribute;
-                                IGridAttributeNode gridAttribute = gridNode.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key);
+                                IGridAttributeNode gridAttribute = trnDA != null ? gridNode.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key) : null;
                                 f.GridFieldName = gridAttribute != null ? gridAttribute.InternalName : null;
                             }
                         }
@@ -362,7 +362,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes{
                             if (gridNode.BaseTrn != null)
                             {
                                 Jalnora.Genexus.Common.Objects.Attribute trnDA = (Jalnora.Genexus.Common.Objects.Attribute)(gridNode.BaseTrn.GetKBObject(model) as Jalnora.Genexus.Common.Objects.Transaction).Structure.Root.DescriptionAttribute;
-                                IGridVariableNode gridVariable = gridNode.GridVariables.FirstOrDefault(var => var.BasedOn.BasedOn == Jalnora.SELDAZO.Common.Types.BasedOnType.Attribute && var.BasedOn.ObjKey == trnDA.Key);
+                                IGridVariableNode gridVariable = trnDA != null ? gridNode.GridVariables.FirstOrDefault(var => var.BasedOn.BasedOn == Jalnora.SELDAZO.Common.Types.BasedOnType.Attribute && var.BasedOn.ObjKey == trnDA.Key) : null;
                                 f.GridFieldName = gridVariable != null ? gridVariable.InternalName : null;
                             }
                         }
