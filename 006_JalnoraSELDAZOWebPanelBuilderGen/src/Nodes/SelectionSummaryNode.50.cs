@@ -310,6 +310,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
 		{
+			if (DynamicLayout == null)
+				return null;
+
 			LayoutDefinitionRootNode dynamicLayoutRootNode =
 				(LayoutDefinitionRootNode)(((WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement as LayoutDefinitionRootNode);
 
@@ -449,7 +452,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						else if (grid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable && grid.BaseTrn != null)
 						{
 							var imageAttribute = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.ImageAttribute;
-							var variable = grid.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == imageAttribute.Key);
+							var variable = grid.GridVariables.FirstOrDefault(v => imageAttribute != null && v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == imageAttribute.Key);
 							sf.GridFieldName = (variable == null) ? null : variable.InternalName;
 						}
 						if (string.IsNullOrEmpty(sf.GridFieldName))
@@ -634,6 +637,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// cleared on every load.
 			foreach (SelectionSummaryFieldNode f in GetChildrenByType<SelectionSummaryFieldNode>().Where(f => !f.IsRelatedToGridField()))
 				sb.AppendLine("&" + f.GetVariableNameFromId("EmptyVariable") + ".SetEmpty()");
+
+			if (DynamicLayout == null)
+				return;
 
 			LayoutDefinitionUIElementsNode layoutNode = GetUIElementsNode();
 			LayoutDefinitionRootNode rootNode = layoutNode.FormDesignerPart.RootElement as LayoutDefinitionRootNode;
