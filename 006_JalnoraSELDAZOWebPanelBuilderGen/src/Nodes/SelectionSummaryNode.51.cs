@@ -253,9 +253,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				XmlDocument domDoc = new XmlDocument();
 				domDoc.LoadXml(attValue);
-				// SelectSingleNode returns null when the layout form has no grid element, and
-				// reading Attributes on it then throws instead of falling back to 1.
-				properties = domDoc.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+				// SelectSingleNode returns null when the layout form has no grid element; the
+				// result then falls back to 1.
+				XmlNode gridElement = domDoc.SelectSingleNode("//grid");
+				if (gridElement == null)
+					return 1;
+				properties = gridElement.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
 			}
 			else
 			{
@@ -401,16 +404,22 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							if (gridNode.BaseTrn != null)
 							{
 								GxAttribute trnDA = (GxAttribute)(gridNode.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-								IGridAttributeNode descField = gridNode.GridAttributes.FirstOrDefault(a => a.Attribute.EntityKey == trnDA.Key);
-								field.GridFieldName = descField != null ? descField.InternalName : null;
+								if (trnDA != null)
+								{
+									IGridAttributeNode descField = gridNode.GridAttributes.FirstOrDefault(a => a.Attribute.EntityKey == trnDA.Key);
+									field.GridFieldName = descField != null ? descField.InternalName : null;
+								}
 							}
 						}
 						else if (gridNode.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable && gridNode.BaseTrn != null)
 						{
 							GxAttribute trnDA = (GxAttribute)(gridNode.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-							IGridVariableNode descVar = gridNode.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute
-							                                                                        && v.BasedOn.ObjKey == trnDA.Key);
-							field.GridFieldName = descVar != null ? descVar.InternalName : null;
+							if (trnDA != null)
+							{
+								IGridVariableNode descVar = gridNode.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute
+								                                                                        && v.BasedOn.ObjKey == trnDA.Key);
+								field.GridFieldName = descVar != null ? descVar.InternalName : null;
+							}
 						}
 
 						// Falls back to the first grid item whose data type is one of these three,
