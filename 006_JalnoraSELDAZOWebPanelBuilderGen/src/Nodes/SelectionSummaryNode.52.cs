@@ -282,6 +282,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
         {
+            if (this.DynamicLayout == null)
+                return null;
             LayoutDefinitionRootNode layoutDef = (LayoutDefinitionRootNode) ((WebPanel)this.DynamicLayout.GetKBObject(this.FormDesignerPart.Model)).Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().RootElement;
             Dictionary<string, string> methodNameTransformationMap = GetMethodNameTransformationMap(layoutDef);
             // Only the current node, the web form root node, the column count of 0, false and the
@@ -371,18 +373,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         {
                             if (baseGrid.BaseTrn != null)
                             {
-                                // The base transaction's description attribute is cast without a
-                                // null check, so a transaction with no description attribute fails
-                                // here. The image branch below does check for null.
+                                // When the base transaction has no description attribute, no grid
+                                // field is matched here and the text item fallback below applies.
                                 Jalnora.Genexus.Common.Objects.Attribute descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)(baseGrid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-                                IGridAttributeNode gridAttribute = baseGrid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key);
+                                IGridAttributeNode gridAttribute = descriptionAttribute != null ? baseGrid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key) : null;
                                 summaryField.GridFieldName = gridAttribute != null ? gridAttribute.InternalName : null;
                             }
                         }
                         else if (baseGrid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable && baseGrid.BaseTrn != null)
                         {
                             Jalnora.Genexus.Common.Objects.Attribute descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)(baseGrid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-                            IGridVariableNode gridVariable = baseGrid.GridVariables.FirstOrDefault(variable => variable.BasedOn.BasedOn == BasedOnType.Attribute && variable.BasedOn.ObjKey == descriptionAttribute.Key);
+                            IGridVariableNode gridVariable = descriptionAttribute != null ? baseGrid.GridVariables.FirstOrDefault(variable => variable.BasedOn.BasedOn == BasedOnType.Attribute && variable.BasedOn.ObjKey == descriptionAttribute.Key) : null;
                             summaryField.GridFieldName = gridVariable != null ? gridVariable.InternalName : null;
                         }
 
@@ -651,6 +652,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // on every load.
                 foreach (var summaryField in GetChildrenByType<SelectionSummaryFieldNode>().Where(f => !f.IsRelatedToGridField()))
                     sb.AppendLine("&" + summaryField.GetVariableNameFromId("EmptyVariable") + ".SetEmpty()");
+                if (this.DynamicLayout == null)
+                    return;
                 LayoutDefinitionUIElementsNode uiElemNode = GetUIElementsNode();
                 LayoutDefinitionRootNode layout = (LayoutDefinitionRootNode)((Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart)uiElemNode.FormDesignerPart).RootElement;
 
