@@ -288,6 +288,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
         {
+            if (DynamicLayout == null)
+                return null;
             var dynamicLayoutRootNode = (this.DynamicLayout.GetKBObject(this.FormDesignerPart.Model) as WebPanel).Parts.Get<FormDesignerPart>().RootElement as LayoutDefinitionRootNode;
             var nameMap = GetMethodNameTransformationMap(dynamicLayoutRootNode);
             // The layout generates the grid markup with this node as its content provider. The
@@ -466,6 +468,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // never show stale values.
                     sb.AppendLine("&" + emptyVariable.GetVariableNameFromId("EmptyVariable") + ".SetEmpty()");
                 }
+
+                if (DynamicLayout == null)
+                    return;
 
                 var layout = GetUIElementsNode();
                 var layoutRoot = (LayoutDefinitionRootNode)layout.FormDesignerPart.RootElement;
