@@ -497,7 +497,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						if (grid.BaseTrn != null)
 						{
 							var trnIA = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.ImageAttribute;
-							var variable = grid.GridVariables.FirstOrDefault(delegate (IGridVariableNode v) { return v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == trnIA.Key; });
+							var variable = trnIA == null ? null : grid.GridVariables.FirstOrDefault(delegate (IGridVariableNode v) { return v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == trnIA.Key; });
 
 							sf.GridFieldName = variable != null ? variable.InternalName : null;
 						}
