@@ -444,9 +444,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						{
 							// The "as Transaction" cast yields null for a non-transaction BaseTrn,
 							// which then throws on Structure. A transaction with no description
-							// attribute also throws when its Key is read.
+							// attribute leaves the field name unset here.
 							Attribute trnDescriptionAttribute = (Attribute)(parentGrid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-							field.GridFieldName = parentGrid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDescriptionAttribute.Key)?.InternalName;
+							if (trnDescriptionAttribute != null)
+							{
+								field.GridFieldName = parentGrid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDescriptionAttribute.Key)?.InternalName;
+							}
 						}
 					}
 					else if (parentGrid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable)
@@ -454,7 +457,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						if (parentGrid.BaseTrn != null)
 						{
 							Attribute trnDescriptionAttribute = (Attribute)(parentGrid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-							field.GridFieldName = parentGrid.GridVariables.FirstOrDefault(variable => variable.BasedOn.BasedOn == BasedOnType.Attribute && variable.BasedOn.ObjKey == trnDescriptionAttribute.Key)?.InternalName;
+							if (trnDescriptionAttribute != null)
+							{
+								field.GridFieldName = parentGrid.GridVariables.FirstOrDefault(variable => variable.BasedOn.BasedOn == BasedOnType.Attribute && variable.BasedOn.ObjKey == trnDescriptionAttribute.Key)?.InternalName;
+							}
 						}
 					}
 
