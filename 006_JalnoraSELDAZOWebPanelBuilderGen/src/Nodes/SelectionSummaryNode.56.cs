@@ -250,9 +250,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 XmlAttribute customPropertiesAttr;
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(layoutPart);
-                // SelectSingleNode returns null when the form has no grid element, and reading
-                // Attributes from it would then throw.
-                customPropertiesAttr = doc.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+                // SelectSingleNode returns null when the form has no grid element, and the
+                // attribute is then treated as absent.
+                customPropertiesAttr = doc.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
 
                 if (customPropertiesAttr != null)
                 {
