@@ -372,14 +372,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         if (parent.BaseTrn != null)
                         {
                             Attribute trnDescriptionAttribute = (Attribute)(parent.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-                            IGridAttributeNode gridAttributeNode = parent.GridAttributes.FirstOrDefault((IGridAttributeNode att) => att.Attribute.EntityKey == trnDescriptionAttribute.Key);
+                            IGridAttributeNode gridAttributeNode = parent.GridAttributes.FirstOrDefault((IGridAttributeNode att) => trnDescriptionAttribute != null && att.Attribute.EntityKey == trnDescriptionAttribute.Key);
                             selectionSummaryFieldNode.GridFieldName = gridAttributeNode?.InternalName;
                         }
                     }
                     else if (parent.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable && parent.BaseTrn != null)
                     {
                         Attribute trnDescriptionAttribute = (Attribute)(parent.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-                        IGridVariableNode gridVariableNode = parent.GridVariables.FirstOrDefault((IGridVariableNode varNode) => varNode.BasedOn.BasedOn == Jalnora.SELDAZO.Common.Types.BasedOnType.Attribute && varNode.BasedOn.ObjKey == trnDescriptionAttribute.Key);
+                        IGridVariableNode gridVariableNode = parent.GridVariables.FirstOrDefault((IGridVariableNode varNode) => trnDescriptionAttribute != null && varNode.BasedOn.BasedOn == Jalnora.SELDAZO.Common.Types.BasedOnType.Attribute && varNode.BasedOn.ObjKey == trnDescriptionAttribute.Key);
                         selectionSummaryFieldNode.GridFieldName = gridVariableNode?.InternalName;
                     }
                     // Fallback when the description attribute is not in the grid: take the first
