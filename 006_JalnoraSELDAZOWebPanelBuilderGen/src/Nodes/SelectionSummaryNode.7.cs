@@ -445,7 +445,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 											// matches it among variables based on that attribute.
 											Attribute trnDescriptionAttribute = (Attribute)(gridNode.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
 											newSummaryFieldNode.GridFieldName = gridNode.GridAttributes
-												.FirstOrDefault(att => att.Attribute.EntityKey == trnDescriptionAttribute.Key)?.InternalName;
+												.FirstOrDefault(att => trnDescriptionAttribute != null && att.Attribute.EntityKey == trnDescriptionAttribute.Key)?.InternalName;
 										}
 									}
 									else if (gridNode.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable)
@@ -455,7 +455,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 											Attribute trnDescriptionAttribute = (Attribute)(gridNode.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
 											newSummaryFieldNode.GridFieldName = gridNode.GridVariables
 												.FirstOrDefault(variable => variable.BasedOn.BasedOn == BasedOnType.Attribute
-																			&& variable.BasedOn.ObjKey == trnDescriptionAttribute.Key)?.InternalName;
+																			&& trnDescriptionAttribute != null && variable.BasedOn.ObjKey == trnDescriptionAttribute.Key)?.InternalName;
 										}
 									}
 									// If no description match is found, the first numeric, varchar
