@@ -254,8 +254,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
         {
-            // This assumes a layout is set. LayoutHasRemoveAction and UpdateLayoutContent check
-            // for null first, but this method does not.
+            // Like LayoutHasRemoveAction and UpdateLayoutContent, this checks for a missing
+            // layout first and then produces no web form.
+            if (DynamicLayout == null)
+            {
+                return null;
+            }
             LayoutDefinitionRootNode layoutDefinitionRootNode = (LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
             Dictionary<string, string> methodBackup = GetMethodNameTransformationMap(layoutDefinitionRootNode);
 
@@ -589,7 +593,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // Only the dynamic layout render emits load code. The plain grid render adds nothing
             // here.
-            if (GridSummaryRender != GridSummaryRender_Enum.DynamicLayout)
+            if (GridSummaryRender != GridSummaryRender_Enum.DynamicLayout || DynamicLayout == null)
             {
                 return;
             }

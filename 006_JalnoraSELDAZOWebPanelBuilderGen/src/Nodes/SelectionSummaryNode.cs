@@ -308,6 +308,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
 		{
+			if (DynamicLayout == null)
+				return null;
 			var layout = DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement as LayoutDefinitionRootNode;
 			var methodNameTransformationMap = GetMethodNameTransformationMap(layout);
 			// The summary grid is generated from the chosen layout with this node as the content
@@ -654,7 +656,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
         {
-			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
+			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout && DynamicLayout != null)
 			{
 				// Fields not related to a grid field still get a variable, which is cleared on
 				// each load so the slot shows nothing.
