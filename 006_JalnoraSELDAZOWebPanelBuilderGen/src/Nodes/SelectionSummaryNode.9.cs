@@ -173,10 +173,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "DynamicLayout":
                     // Visibility follows the render mode. The DynamicLayout reference and the four
                     // column counts appear only for DynamicLayout, and the remove action class
-                    // only for Grid.
+                    // only for Columns.
                     return GridSummaryRender == GridSummaryRender_Enum.DynamicLayout;
                 case "RemoveItemActionClass":
-                    return GridSummaryRender == GridSummaryRender_Enum.Grid; 
+                    return GridSummaryRender == GridSummaryRender_Enum.Columns; 
                 case "ColumnsExtraSmall":
                 case "ColumnsSmall":
                 case "ColumnsMedium":
