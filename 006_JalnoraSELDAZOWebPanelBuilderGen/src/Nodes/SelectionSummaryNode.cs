@@ -263,8 +263,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				var layoutDoc = new XmlDocument();
 				layoutDoc.LoadXml(layout);
 				// SelectSingleNode returns null when the layout markup has no grid element, and
-				// reading Attributes on it would then throw.
-				var gridElemPropsAttr = layoutDoc.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+				// the attribute is then treated as absent.
+				var gridElemPropsAttr = layoutDoc.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
 		
 				if(gridElemPropsAttr != null)
 				{
@@ -402,7 +402,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 									// variables based on that attribute for a hardcoded table,
 									// because the two grid types expose the same data differently.
 									var trnDA = (Attribute)((Transaction)gridNode.BaseTrn.GetKBObject(model)).Structure.Root.DescriptionAttribute;
-									var attByDA = gridNode.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key);
+									var attByDA = trnDA == null ? null : gridNode.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key);
 									newField.GridFieldName = attByDA?.InternalName;
 								}
 							}
@@ -411,7 +411,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 								if (gridNode.BaseTrn != null)
 								{
 									var trnDA = (Attribute)((Transaction)gridNode.BaseTrn.GetKBObject(model)).Structure.Root.DescriptionAttribute;
-									var varByDA = gridNode.GridVariables.FirstOrDefault(var => var.BasedOn.BasedOn == Common.Types.BasedOnType.TransactionAttribute && var.BasedOn.ObjKey == trnDA.Key);
+									var varByDA = trnDA == null ? null : gridNode.GridVariables.FirstOrDefault(var => var.BasedOn.BasedOn == Common.Types.BasedOnType.TransactionAttribute && var.BasedOn.ObjKey == trnDA.Key);
 									newField.GridFieldName = varByDA?.InternalName;
 								}
 							}
