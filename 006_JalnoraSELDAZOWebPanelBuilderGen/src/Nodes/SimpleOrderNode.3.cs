@@ -194,9 +194,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		private bool GetDefaultValueForAscendingCaption(out object value, WebPanelDesignerSettings settings)
 		{
 			string valueString = null;
-            // This checks only that the reference exists, while the descending version also checks
-            // EntityKey. Keep the two guards in mind together when changing either one.
-            Jalnora.Genexus.Common.eDBType type = (this.Attribute != null) ? (Attribute.GetKBObject(this.FormDesignerPart.Model) as Attribute).Type : default(Jalnora.Genexus.Common.eDBType);
+            // Like the descending version, this checks EntityKey, and it also falls back to the
+            // default type when the reference resolves to no object. Keep the two guards in mind
+            // together when changing either one.
+            Jalnora.Genexus.Common.eDBType type = (this.Attribute?.EntityKey != null) ? ((Attribute.GetKBObject(this.FormDesignerPart.Model) as Attribute)?.Type ?? default(Jalnora.Genexus.Common.eDBType)) : default(Jalnora.Genexus.Common.eDBType);
             switch (type)
             {
                 case Jalnora.Genexus.Common.eDBType.NUMERIC:
