@@ -179,9 +179,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             string result = settings.OtherTypeAscendingOrderCaption;
 
-            // This check covers only a null reference and does not test EntityKey, so an attribute
-            // reference that resolves to no Attribute object fails on the Type access below.
-            if (Attribute != null)
+            // The type lookup only runs when the reference has an entity key and resolves to an
+            // Attribute object; otherwise the caption for other types is kept.
+            if (Attribute?.EntityKey != null && AttributeObject != null)
             {
                 eDBType attributeType = (Attribute.GetKBObject(FormDesignerPart.Model) as Attribute).Type;
                 switch (attributeType)
