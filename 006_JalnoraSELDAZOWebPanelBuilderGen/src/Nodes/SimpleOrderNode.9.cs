@@ -130,9 +130,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         private bool GetDefaultValueForAscendingCaption(out object value, WebPanelDesignerSettings settings)
         {
             string defaultValue;
-            // This check covers only a null reference, unlike the descending resolver, which also
-            // treats a null EntityKey as "other type".
-            if (Attribute == null)
+            // Like the descending resolver, this check treats a null reference or a null EntityKey
+            // as "other type".
+            if (Attribute == null || Attribute.EntityKey == null)
             {
                 defaultValue = settings.OtherTypeAscendingOrderCaption;
             }

@@ -153,7 +153,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         private bool GetDefaultValueForAscendingCaption(out object value, WebPanelDesignerSettings settings)
         {
             var valueToAssign = settings.OtherTypeAscendingOrderCaption;
-            if (Attribute != null)
+            if (Attribute?.EntityKey != null)
             {
                 switch ((Attribute.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute).Type)
                 {
