@@ -93,7 +93,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					sb.Append(WebForm.TextBlock(string.Empty, "", tab.Description));
 					sb.Append(WebFormHelper.EndSection());
 				}
-				sb.Append(WebFormHelper.EndSection());
 
 				sb.Append(WebFormHelper.BeginSection("tabs_container"));
 				// Headers and bodies are walked over the same Children in the same order, so each
