@@ -76,7 +76,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			(this.FormDesignerPart.RootElement as WebFormNode).NonDeletableTables.Add(layout);
 			XmlDocument xmlWebForm = new XmlDocument();
 			XmlNode node=null;
-			xmlWebForm.LoadXml(webFormPart.EditableContent);
+			if (webFormPart.EditableContent != null)
+				xmlWebForm.LoadXml(webFormPart.EditableContent);
 			// A section already in the layout with this control name is returned as is, keeping
 			// any content the developer added.
 			node = xmlWebForm.SelectSingleNode("//section[@controlName=\"" + layout + "\"]");
