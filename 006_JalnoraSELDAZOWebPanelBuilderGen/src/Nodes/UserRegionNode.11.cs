@@ -74,7 +74,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			string controlName = GetControlNameFromId("UserRegion");
 			(this.FormDesignerPart.RootElement as WebFormNode).NonDeletableTables.Add(controlName);
 			XmlDocument xmlDocument = new XmlDocument();
-			xmlDocument.LoadXml(webFormPart.EditableContent);
+			if (webFormPart.EditableContent != null)
+				xmlDocument.LoadXml(webFormPart.EditableContent);
 			// A section under this control name means the page has already been migrated, so it is
 			// returned as is.
 			XmlNode nodeSection = xmlDocument.SelectSingleNode("//section[@controlName=\"" + controlName + "\"]");
