@@ -96,7 +96,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			string userRegion = (string)this.GetControlNameFromId("UserRegion");
 			(this.FormDesignerPart.RootElement as WebFormNode).NonDeletableTables.Add(userRegion);
 			XmlDocument doc = new XmlDocument();
-			doc.LoadXml(webFormPart.EditableContent);
+			if (webFormPart.EditableContent != null)
+				doc.LoadXml(webFormPart.EditableContent);
 
 			// An existing section already holds the region's content, so it is returned as is
 			// instead of being rebuilt.
