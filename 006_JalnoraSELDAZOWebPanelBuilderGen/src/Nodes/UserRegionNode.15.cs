@@ -80,8 +80,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			string controlName = this.GetControlNameFromId("UserRegion");
 			(this.FormDesignerPart.RootElement as WebFormNode).NonDeletableTables.Add(controlName);
 			XmlDocument xmlDocument = new XmlDocument();
-			// Unlike GetWebForm, editable content is loaded without a null check here.
-			xmlDocument.LoadXml(webFormPart.EditableContent);
+			// As in GetWebForm, editable content is loaded only when present.
+			if (webFormPart.EditableContent != null)
+				xmlDocument.LoadXml(webFormPart.EditableContent);
 			// A section already carrying this control name was built earlier and may hold
 			// hand-edited content, so it is returned as is instead of being regenerated.
 			XmlNode section = xmlDocument.SelectSingleNode("//section[@controlName=\"" + controlName + "\"]");
