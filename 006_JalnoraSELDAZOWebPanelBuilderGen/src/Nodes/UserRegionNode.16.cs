@@ -79,7 +79,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             (FormDesignerPart.RootElement as WebFormNode).NonDeletableTables.Add(controlName);
 
             XmlDocument xml = new XmlDocument();
-            xml.LoadXml(webFormPart.EditableContent);
+            if (webFormPart.EditableContent != null)
+                xml.LoadXml(webFormPart.EditableContent);
 
             // An already-built section for this control is returned as is, after its referenced
             // HTML forms are re-registered, so user edits survive regeneration.
