@@ -92,7 +92,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			(FormDesignerPart.RootElement as WebFormNode).NonDeletableTables.Add(controlName);
 			
 			XmlDocument doc = new XmlDocument();
-			doc.LoadXml(webFormPart.EditableContent);
+			if (webFormPart.EditableContent != null)
+			{
+				doc.LoadXml(webFormPart.EditableContent);
+			}
 
 			// An existing section means the content was already migrated; it is returned as saved,
 			// and only its HTML form references are renumbered.
