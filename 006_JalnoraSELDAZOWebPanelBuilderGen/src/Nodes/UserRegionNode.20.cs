@@ -80,7 +80,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // name is returned as is, else a matching table is wrapped in a new section, else a
             // placeholder text block is emitted.
             XmlDocument xmldoc = new XmlDocument();
-            xmldoc.LoadXml(webFormPart.EditableContent);
+            if (webFormPart.EditableContent != null)
+                xmldoc.LoadXml(webFormPart.EditableContent);
             XmlNode node = xmldoc.SelectSingleNode("//section[@controlName=\"" + userRegionControlName + "\"]");
             if (node != null)
             {
