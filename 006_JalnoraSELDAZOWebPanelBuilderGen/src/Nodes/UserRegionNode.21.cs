@@ -75,8 +75,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             (this.FormDesignerPart.RootElement as WebFormNode).NonDeletableTables.Add(userRegionControlName);
 
             XmlDocument xmlDocument = new XmlDocument();
-            // Unlike GetWebForm, EditableContent is loaded here without a null check.
-            xmlDocument.LoadXml(webFormPart.EditableContent);
+            // As in GetWebForm, EditableContent is loaded only when present.
+            if (webFormPart.EditableContent != null)
+                xmlDocument.LoadXml(webFormPart.EditableContent);
             // An existing section for this region is returned as is, so content the user already
             // edited in the abstract layout is kept and no new section is built around it.
             XmlNode sectionNode = xmlDocument.SelectSingleNode("//section[@controlName=\"" + userRegionControlName + "\"]") as XmlNode;
