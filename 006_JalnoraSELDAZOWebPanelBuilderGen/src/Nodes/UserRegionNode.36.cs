@@ -108,10 +108,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			str.Append(WebLayoutHelper.BeginTable(userRegionTable, (Theme == null ? string.Empty : Theme.ToString())));
 
 			XmlDocument xmlDocument = new XmlDocument();
-			// Unlike GetWebForm, EditableContent is loaded here without a null check, so this
-			// method expects edited content to be present.
-			xmlDocument.LoadXml(webFormPart.EditableContent);
-			XmlNode node = xmlDocument.SelectSingleNode(string.Format("//table[@controlName=\"{0}\"] | //table[@controlName=\"{0}\"]",userRegionTable));
+			// As in GetWebForm, EditableContent is loaded only when present; without it the
+			// placeholder table is written.
+			XmlNode node = null;
+			if (webFormPart.EditableContent != null)
+			{
+				xmlDocument.LoadXml(webFormPart.EditableContent);
+				node = xmlDocument.SelectSingleNode(string.Format("//table[@controlName=\"{0}\"] | //table[@controlName=\"{0}\"]",userRegionTable));
+			}
 
 			if (node != null)
 			{
