@@ -89,8 +89,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             webFormNode.NonDeletableTables.Add(name);
 
             XmlDocument doc = new XmlDocument();
-            // Unlike GetWebForm, EditableContent is not checked for null here before it is loaded.
-            doc.LoadXml(webFormPart.EditableContent);
+            // As in GetWebForm, EditableContent is only loaded when it is not null.
+            if (webFormPart.EditableContent != null)
+                doc.LoadXml(webFormPart.EditableContent);
 
             // If a section with this name is already in the layout, it is returned as it stands,
             // with only its HTML form references copied over.
@@ -117,7 +118,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 responseText.Append(userRegionNode.OuterXml);
                 responseText.Append(WebLayoutHelper.EndSectionItem());
             }
-            else if (doc.DocumentElement.Name == "GxMultiForm")
+            else if (doc.DocumentElement != null && doc.DocumentElement.Name == "GxMultiForm")
             {
                 XmlNode node = doc.SelectSingleNode(string.Format("//div[@id=\"{0}\"] | //DIV[@id=\"{0}\"]", InternalName));
                 // An empty div gives no content, so it falls through to the placeholder.
