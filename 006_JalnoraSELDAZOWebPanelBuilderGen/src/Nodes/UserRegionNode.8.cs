@@ -92,7 +92,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			string controlName = (string)this.GetControlNameFromId("UserRegion");
 			(FormDesignerPart.RootElement as WebFormNode).NonDeletableTables.Add(controlName);
 			XmlDocument document = new XmlDocument();
-			document.LoadXml(webFormPart.EditableContent);
+			if (webFormPart.EditableContent != null)
+			{
+				document.LoadXml(webFormPart.EditableContent);
+			}
 			// A section already saved under this control name is returned as it is, with only its
 			// form references renumbered, so hand-written content survives each regeneration.
 			XmlNode section = document.SelectSingleNode("//section[@controlName=\"" + controlName + "\"]");
