@@ -93,7 +93,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             XmlDocument xmlDocument = new XmlDocument();
 
-            xmlDocument.LoadXml(webFormPart.EditableContent);
+            if (webFormPart.EditableContent != null)
+                xmlDocument.LoadXml(webFormPart.EditableContent);
 
             // A section already tagged with this region's control name is returned whole as it
             // stands, so regenerating keeps the user's edited content unchanged.
@@ -127,7 +128,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 content.Append(legacyTableNode.OuterXml);
                 content.Append(WebLayoutHelper.EndSectionItem());
             }
-            else if (xmlDocument.DocumentElement.Name == "GxMultiForm")
+            else if (xmlDocument.DocumentElement != null && xmlDocument.DocumentElement.Name == "GxMultiForm")
             {
                 XmlNode divNode = xmlDocument.SelectSingleNode(string.Format("//div[@id=\"{0}\"] | //DIV[@id=\"{0}\"]", InternalName));
 
