@@ -231,9 +231,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         // and appears later in document order.
         public void RemoveXmlNodesIfEmpty(XPathExpression xPathExpression, XmlNode webPanelDocument)
         {
-            // SelectNodes returns a snapshot-like list for XPath queries, so removing a matched
-            // node does not disturb the iteration over the remaining matches.
-            foreach (XmlNode nodeToRemove in webPanelDocument.SelectNodes(xPathExpression.ToString()))
+            // The matches are copied with ToList before removal, so removing a matched node does
+            // not disturb the iteration over the remaining matches.
+            foreach (XmlNode nodeToRemove in webPanelDocument.SelectNodes(xPathExpression.ToString()).Cast<XmlNode>().ToList())
             {
                 if (nodeToRemove == null || nodeToRemove.ChildNodes.Count != 0)
                 {

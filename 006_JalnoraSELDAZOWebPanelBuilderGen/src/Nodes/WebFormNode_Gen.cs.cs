@@ -111,7 +111,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// Only matched nodes with no child nodes at all are removed. Whitespace or text
 			// children also count, so a node holding only whitespace is kept.
-			foreach (XmlNode oldParentSection in webPanelDocument.SelectNodes(xPathExpression.Expression))
+			foreach (XmlNode oldParentSection in webPanelDocument.SelectNodes(xPathExpression.Expression).Cast<XmlNode>().ToList())
 			{
 				if (oldParentSection == null)
 				{
