@@ -167,14 +167,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // grid types fall through with firstCond still true.
                     if (baseGridNode.Type == BaseGridNode.GridType_Enum.WithBaseTable)
                     {
-                        // In the emitted script, .Rows is assigned from the variable before the
-                        // default value is written to it below.
-                        sb.AppendLine(baseGridNode.Grid + ".Rows = &" + baseGridNode.RowsPerPage);
+                        // In the emitted script, .Rows is assigned from the variable after the
+                        // If below closes, once the loaded or default value is in place.
                         firstCond = false;
                     }
                     else if (baseGridNode.Type == BaseGridNode.GridType_Enum.SDTGrid)
                     {
-                        sb.AppendLine(baseGridNode.Grid + ".Rows = &" + baseGridNode.RowsPerPage);
                         firstCond = false;
                     }
                 }
@@ -191,11 +189,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // Without a rows-per-page variable, an assignment is emitted only when a
                     // loaded-flag variable exists.
                     if (!string.IsNullOrEmpty(baseGridNode.RowsPerPageLoaded))
-                        sb.AppendLine("&" + baseGridNode.GridSettingsRowsPerPage + " = &" + baseGridNode.RowsPerPage);
+                        sb.AppendLine(String.Format("&{0} = {1}", baseGridNode.GridSettingsRowsPerPage, baseGridNode.GetDefaultPageSize()));
                 }
                 // EndIf is always emitted, even when nothing was written inside the If, so every
                 // emitted If stays closed.
                 sb.AppendLine("EndIf");
+                if (!firstCond)
+                    sb.AppendLine(baseGridNode.Grid + ".Rows = &" + baseGridNode.RowsPerPage);
             }
         }
 
