@@ -214,9 +214,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
 			{
 				throw new WebPanelDesignerException(Messages.ERROR_GENERATING_XML);
 			}
-			// Only layouts that are a static table without cells can be turned into the abstract
-			// XML; any other layout is rejected with the skeleton message rather than converted.
-			if (!WebFormNode.IsStaticTableWithoutCells(layoutwithcells))
+			// A layout that is a static table without cells cannot be turned into the abstract
+			// XML and is rejected with the skeleton message; any other layout is converted.
+			if (WebFormNode.IsStaticTableWithoutCells(layoutwithcells))
 			{
 				throw new WebPanelDesignerException(Messages.MESSAGE_SKELETON_AUTO);
 			}
