@@ -184,7 +184,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					// This includes tables nested at any depth, not just direct children.
 					List<XmlNode> tablesContainedInCurrentRow = new List<XmlNode>(row.SelectNodes(".//table").OfType<XmlNode>());
-					if (tablesContainedInCurrentRow.All((XmlNode tableContainedInCurrentRow) => Array.IndexOf(nonDeletableTables, tableContainedInCurrentRow.Attributes["controlName"].Value) < 0))
+					if (tablesContainedInCurrentRow.All((XmlNode tableContainedInCurrentRow) => tableContainedInCurrentRow.Attributes["controlName"] == null || Array.IndexOf(nonDeletableTables, tableContainedInCurrentRow.Attributes["controlName"].Value) < 0))
 					{
 						// A row with no parent cannot be detached, so it is left alone.
 						if (row.ParentNode == null)
@@ -233,7 +233,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// The number of non-table elements found decides the outcome. Zero means the
 					// table is removed, one means it is replaced, and more means it is kept.
 					XmlNodeList navigationElementsContainingCurrentTable = table.SelectNodes(WebFormNode.NON_TABLE_XPATH_EXPRESSION);
-					if (navigationElementsContainingCurrentTable.Count == 0 && !nonDeletableTables.Any((string deletableControlName) => string.Equals(deletableControlName, table.Attributes["controlName"].Value)))
+					if (navigationElementsContainingCurrentTable.Count == 0 && (table.Attributes["controlName"] == null || !nonDeletableTables.Any((string deletableControlName) => string.Equals(deletableControlName, table.Attributes["controlName"].Value))))
 					{
 						table.ParentNode.RemoveChild(table);
 						removedEmpty = true;
