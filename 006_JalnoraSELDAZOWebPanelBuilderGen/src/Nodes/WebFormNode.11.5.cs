@@ -603,6 +603,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				foreach (VariableDefinition optionVariable in DesignSystemManagement.DefineOptionsCodeVariables())
 				{
+					variable = CodeParseUtility.InitializeVariable(new Variable(varPart));
+
 					optionVariable.SetVariableType(variable);
 
 					formVariablePart = new FormVariable(variable, optionVariable.Name);
