@@ -147,10 +147,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					List<XmlNode> nestedTables = new List<XmlNode>(rowNode.SelectNodes(".//table").OfType<XmlNode>());
 					// Going by the code, a row is collected only when it has no nested tables, or
-					// when every nested table's controlName is in NonDeletableTables. A nested
-					// table without a controlName never matches the list, so it keeps the row.
+					// when no nested table's controlName is in NonDeletableTables. A nested
+					// table without a controlName never matches the list, so it does not keep the row.
 					if (nestedTables == null || nestedTables.Count() == 0 ||
-					    nestedTables.All(deletableTable => nonDeletableTables.Any(value => value == deletableTable?.Attributes?["controlName"]?.Value)))
+					    !nestedTables.Any(deletableTable => nonDeletableTables.Any(value => value == deletableTable?.Attributes?["controlName"]?.Value)))
 					{
 						// Only rows that carry a "stored" attribute are ever removed. Other empty
 						// rows stay in the form.
