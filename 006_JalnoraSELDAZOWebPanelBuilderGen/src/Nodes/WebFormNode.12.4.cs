@@ -218,10 +218,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					folderControlsBuilder.Append(@"</div>");//GXHeaderControlsPanel
 				}
 			}
-			// Setting InnerText escapes the generated markup, so it is stored as text inside the
-			// node rather than parsed into child elements. With no contributing children, the
-			// table's content becomes an empty string.
-			xmlNode.InnerText = folderControlsBuilder.ToString();
+			// Setting InnerXml parses the generated markup into child elements of the node.
+			// With no contributing children, the table's content becomes empty.
+			xmlNode.InnerXml = folderControlsBuilder.ToString();
 			ReplaceNodes(xpathExpression, xmlNode, xmlDocument);
 		}
 
