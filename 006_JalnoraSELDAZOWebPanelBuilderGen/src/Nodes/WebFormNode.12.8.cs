@@ -186,7 +186,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return baseGridNode.GridType != BaseGridNode.GridType_Enum.SDTGrid
 				&& collectionFields.Contains(baseGridNode.InternalName)
 				&& baseGridNode.ShouldGenerateNewRowSelection()
-				&& System.Linq.Enumerable.All<IGridItem>(baseGridNode.GetSelectedKeyItems(), (IGridItem gridItem) => collectionFields.Contains(baseGridNode.GetVariableNameFromId(gridItem.Id)));
+				&& System.Linq.Enumerable.All<IGridItem>(baseGridNode.GetSelectedKeyItems(), (IGridItem gridItem) => this.GetSDTLevelItems(baseGridNode.InternalName).Contains(baseGridNode.GetVariableNameFromId(gridItem.Id)));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -71,12 +71,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// Selection is restored only for grids that are not SDT grids, whose own internal name
 			// is a field of the wizard collection, and that generate new-row selection. Every
-			// selected key item must also be a collection field, because a partial key cannot
+			// selected key item must also be a field of the grid's level, because a partial key cannot
 			// identify a row. If any check fails, no selection code is written.
 			return ((baseGridNode.GridType != BaseGridNode.GridType_Enum.SDTGrid)
 					&& (collectionFields.Contains(baseGridNode.InternalName))
 					&& (baseGridNode.ShouldGenerateNewRowSelection())
-					&& (baseGridNode.GetSelectedKeyItems().All(item => collectionFields.Contains(item.InternalName)))); //In order to load the selection all the key items need to be in the collection
+					&& (baseGridNode.GetSelectedKeyItems().All(item => GetSDTLevelItems(baseGridNode.InternalName).Contains(item.InternalName)))); //In order to load the selection all the key items need to be in the collection
 		}
 
 		// Writes the code that restores a grid's row selection from the wizard SDT collection
