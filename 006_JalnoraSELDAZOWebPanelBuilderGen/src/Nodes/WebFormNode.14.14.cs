@@ -136,10 +136,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool ShouldGenerateHiddenItemsAbstractForm()
         {
-            // Line separators or popover controls each require the hidden container; the confirm
-            // table alone does not make it worth generating.
+            // Line separators, popover controls or a conditional confirmation each require the
+            // hidden container.
             return ShouldGenerateLineSeparatorUserControl() ||
-              ShouldGeneratePopOverControlsComponents();
+              ShouldGeneratePopOverControlsComponents() ||
+              !string.IsNullOrEmpty(GenerateConditionalConfirmHiddenAbstractForm());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
