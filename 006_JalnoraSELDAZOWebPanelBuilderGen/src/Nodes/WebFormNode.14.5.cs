@@ -186,7 +186,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// The emitted code copies values into the wizard data only on the first confirm of
 				// a step; once StepCompleted is set, later confirms skip the save and the user
 				// procedure and go straight to the next-step event.
-				sb.AppendLine("If &" + StepCompleted);
+				sb.AppendLine("If not &" + StepCompleted);
 				sb.AppendLine("&" + StepCompleted + " = True");
 				AppendWizardConfirmMainSDTVariablesSave(sb);
 				sb.AppendLine("Do " + UserWizardConfirm);
