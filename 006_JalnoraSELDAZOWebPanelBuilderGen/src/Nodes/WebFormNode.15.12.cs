@@ -142,7 +142,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 variableProperties.Add("ReadOnly", true);
 
                 confirmationBldr.Append(GeneratorHelpers.HTMLTableStart("Section_CondConf_Dialog", "Section_CondConf_Dialog"));
-                confirmationBldr.Append(GeneratorHelpers.HTMLTableStart("Section_CondConf_DialogInner", "Section_CondConf_DialogInner"));
+                confirmationBldr.Append(GeneratorHelpers.HTMLTableStart("Section_CondConf_Dialog_Inner", "Section_CondConf_DialogInner"));
                 confirmationBldr.Append(WebForm.Variable(this.GetPropertyValueString("ConfirmMessage"), "Attribute_ConditionalConfirm", null, variableProperties));
 
                 confirmationBldr.Append(GeneratorHelpers.HTMLTableStart("ConditionalConfirmButtons", "Section_CondConf_Buttons"));
