@@ -180,7 +180,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// This pass emits a direct "ModalCancelledEvent" call for each combo whose
 				// reference is a VariableNode, using the same filter as the pass above. Its output
 				// always follows the SDT calls in the generated code.
-				foreach (VariableNode variableNode in SelectElements<ControlInfoNode>("//" + ControlInfoNode.TagName).Where(c => c.Control == ControlType_Enum.DynamicsCombo && c.IsWebInDynamicCondition && c.VariableReference is VariableNode).Select(c => c.VariableReference as VariableNode))
+				foreach (VariableNode variableNode in SelectElements<ControlInfoNode>("//" + ControlInfoNode.TagName).Where(c => c.Control == ControlType_Enum.DynamicsCombo && c.IsWebInDynamicCondition && c.VariableReference is VariableNode && !(c.VariableReference is SDTVariableNode)).Select(c => c.VariableReference as VariableNode))
 				{
 					s.Append(variableNode.CS_MethodCall("ModalCancelledEvent"));
 				}
@@ -220,7 +220,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// For combo references that are plain VariableNode instances, one direct call is
 				// made per combo. The filter must stay identical to the cancel event's so that
 				// both events reach the same combos.
-				foreach (VariableNode variableNode in SelectElements<ControlInfoNode>("//" + ControlInfoNode.TagName).Where(c => c.Control == ControlType_Enum.DynamicsCombo && c.IsWebInDynamicCondition && c.VariableReference is VariableNode).Select(c => c.VariableReference as VariableNode))
+				foreach (VariableNode variableNode in SelectElements<ControlInfoNode>("//" + ControlInfoNode.TagName).Where(c => c.Control == ControlType_Enum.DynamicsCombo && c.IsWebInDynamicCondition && c.VariableReference is VariableNode && !(c.VariableReference is SDTVariableNode)).Select(c => c.VariableReference as VariableNode))
 				{
 					s.Append(variableNode.CS_MethodCall("ModalEventTransactionConfirmed"));
 				}
