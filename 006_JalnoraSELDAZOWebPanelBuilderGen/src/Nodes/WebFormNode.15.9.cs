@@ -191,9 +191,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 List<XmlNode> nestedTableList = new List<XmlNode>(row.SelectNodes(".//table").OfType<XmlNode>());
                 // A row is deletable when it holds no nested tables, or only tables whose class
-                // marks them as non-deletable. With no tables at all the row holds just structural
+                // does not mark them as non-deletable. With no tables at all the row holds just structural
                 // elements, so the layout loses nothing.
-                if (nestedTableList.Count == 0 || nestedTableList.All(currTable => nonDeletableTables.Any(currTable.HasClass)))
+                if (nestedTableList.Count == 0 || nestedTableList.All(currTable => !nonDeletableTables.Any(currTable.HasClass)))
                 {
                     // The document root can be a row with no parent, and RemoveChild needs a
                     // parent. Such a row is skipped rather than collected.
