@@ -245,7 +245,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		// Deletes rows that hold only layout structure and no table worth keeping. Tables returned
-		// by GetNonDeletableTables keep their row only when that row also holds another table.
+		// by GetNonDeletableTables always keep their row.
 		private void CleanupEmptyRows(XmlDocument xmlDocumentWebForm)
 		{
 			var deletableRows = new List<XmlNode>();
@@ -265,10 +265,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// row.
 				var tables = new List<XmlNode>(row.SelectNodes(".//table").OfType<XmlNode>());
 
-				// A row is deletable when it holds no table at all, or when every table in it is
+				// A row is deletable when it holds no table at all, or when no table in it is
 				// one of the non-deletable tables. All() alone would be true for an empty list,
 				// but the Count check already covers that case.
-				if (tables == null || tables.Count() == 0 || tables.All(table => nonDeletableTables.Contains(table)))
+				if (tables == null || tables.Count() == 0 || tables.All(table => !nonDeletableTables.Contains(table)))
 				{
 					// A row without a parent cannot be detached with RemoveChild, so it is not
 					// queued.
