@@ -185,9 +185,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 			}
 
-			// InnerText is set, so the concatenated child markup is stored as escaped text inside
-			// ContentTable, not as parsed XML child nodes.
-			contentTableNode.InnerText = parts.ToString();
+			// InnerXml is set, so the concatenated child markup is parsed into XML child nodes
+			// inside ContentTable.
+			contentTableNode.InnerXml = parts.ToString();
 			ReplaceSingleNode(path, contentTableNode, xmlDocument);
 		}
 
