@@ -241,10 +241,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         // later.
         public void RemoveXmlNodesIfEmpty(XPathExpression xPathExpression, XmlNode webPanelDocument)
         {
-            // SelectNodes returns a snapshot-like list, so removing matched nodes from their
-            // parents while iterating is tolerated here; a node without a parent is treated as an
+            // The matched nodes are copied with ToList before removal because the SelectNodes list
+            // is evaluated lazily; a node without a parent is treated as an
             // error because the XPath match implies it should have one.
-            foreach (XmlNode current in webPanelDocument.SelectNodes(xPathExpression.Expression))
+            foreach (XmlNode current in webPanelDocument.SelectNodes(xPathExpression.Expression).Cast<XmlNode>().ToList())
             {
                 if (current == null || current.ChildNodes.Count != 0)
                     continue;
