@@ -220,7 +220,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             XmlNode nodeInfoSection = xmlDocument.SelectSingleNode(expression.Expression);
             if (nodeInfoSection == null)
-                throw new WebPanelDesignerException("Title textBlock control (SELDAZOTitle) must exist in AbstractForm.");
+                throw new WebPanelDesignerException("Title textBlock control (Title) must exist in AbstractForm.");
 
             // The matched textblock must carry a caption attribute; otherwise setting its value
             // fails.
