@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.XPath;
@@ -227,10 +228,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					XmlNodeList HTMLForms;
 					int formNum;
 
-					// SelectNodes returns a list of matches, and a node can be removed while that
-					// list is looped over. A matched table with no parent is left in place.
+					// SelectNodes returns a list of matches, which is copied before any node is
+					// removed. A matched table with no parent is left in place.
 					tableList = generatedWebForm.SelectNodes (tableNodeSearch.Expression);
-					foreach(XmlNode node in tableList)
+					foreach(XmlNode node in tableList.Cast<XmlNode>().ToList())
 					{
 						if (node.ParentNode != null)
 						{
