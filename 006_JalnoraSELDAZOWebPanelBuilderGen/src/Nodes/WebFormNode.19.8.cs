@@ -235,7 +235,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// </summary>
         public void RemoveXmlNodesIfEmpty(XPathExpression xPathExpression, XmlNode webPanelDocument)
         {
-            foreach (XmlNode node in webPanelDocument.SelectNodes(InternalUtils.ExtractNameFromPlaceholder(xPathExpression)))
+            foreach (XmlNode node in webPanelDocument.SelectNodes(InternalUtils.ExtractNameFromPlaceholder(xPathExpression)).Cast<XmlNode>().ToList())
             {
                 if (node == null)
                 {
