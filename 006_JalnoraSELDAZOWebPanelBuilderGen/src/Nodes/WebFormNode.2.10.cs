@@ -109,6 +109,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 if (node.IsPagingEnabled())
                 {
                     sb.AppendLineFormat("If &{0}.IsEmpty()", node.GetParameterValueAsString("CurrentPage"));
+                    sb.AppendLineFormat("&{0} = 1", node.GetParameterValueAsString("CurrentPage"));
                     sb.AppendLine("&" + node.GetParameterValueAsString("HasNextPage") + "= False");
                     sb.AppendLine("&" + node.GetParameterValueAsString("LoadCount") + "= 0");
                     // Infinite scrolling has no paging controls to update, so only classic paging
