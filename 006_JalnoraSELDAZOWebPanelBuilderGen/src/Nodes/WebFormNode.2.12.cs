@@ -97,7 +97,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Every code line appended after this one by the caller belongs to the authorized
             // path. AppendEndObjectSecurityCode must be called after that code to emit the
             // matching "EndIf".
-            sb.AppendLine("Else");
+            if (!this.UseSecurityStatement)
+            {
+                sb.AppendLine("Else");
+            }
 
         }
 
@@ -106,7 +109,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // This runs the same HasSecurity test as the start helper, so the "EndIf" appears only
             // when the start helper also wrote its header. If the two tests drift apart, the
             // generated block is unbalanced.
-            if (!this.HasSecurity())
+            if (!this.HasSecurity() || this.UseSecurityStatement)
             {
                 return;
             }
