@@ -133,8 +133,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // non-null.
             StringBuilder sbRefresh = null;
 
-            // A node whose parent is another WebFormNode takes the full branch below, with
-            // security, wizard, initialization and per-grid first-load code. Any other node takes
+            // A node whose parent is not another WebFormNode takes the full branch below, with
+            // security, wizard, initialization and per-grid first-load code. A sub web form takes
             // the shorter branch that only reloads grids and refreshes state.
             bool isSubWebForm = this.Parent as WebFormNode != null;
 
@@ -142,7 +142,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Layout-provided Refresh code always comes first and dynamic-layout code always comes
             // last, whichever branch runs.
             AppendEventCodeFromLayout(sbRefresh, "Refresh");
-            if (isSubWebForm)
+            if (!isSubWebForm)
             {
                 // The start of the object security block opens here and its end is appended last
                 // in this branch, so every generated line in between falls inside that block.
