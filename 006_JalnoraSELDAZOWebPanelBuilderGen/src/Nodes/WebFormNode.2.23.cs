@@ -207,14 +207,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			switch (propertyName)
 			{
 				// LayoutObject and ResponsiveLayoutObject are mutually exclusive: exactly one is
-				// visible, chosen by whether the parent's generator is External.
+				// visible, chosen by whether this node's generator is External.
 				case "LayoutObject":
-					// Parent is cast with "as" and dereferenced without a check, so these two
-					// cases assume the parent node is a WebFormNode. A non-WebFormNode parent
-					// throws NullReferenceException here.
-					return (Parent as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.External;
+					// These two cases read this node's own generator setting, so they work for a
+					// root node that has no parent.
+					return this.WebFormGenerator != WebFormGenerators_Enum.External;
 				case "ResponsiveLayoutObject":
-					return (Parent as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.External;
+					return this.WebFormGenerator == WebFormGenerators_Enum.External;
 				case "WizardMainPanel":
 					// Shown only when a wizard main panel is set, so the property never appears
 					// empty.
