@@ -191,12 +191,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
          }
          if (!baseGridNode.IsInfiniteScrolling())
          {
-            // These two appends add no line break, so the generated text for LoadCount,
-            // HasNextPage and the Do call runs together unless the caller has already started a
-            // new line; they are skipped for infinite scrolling, where the counters are kept
+            // These two appends each start a new line for LoadCount and HasNextPage; they are
+            // skipped for infinite scrolling, where the counters are kept
             // across loads.
-            sb.Append("&" + GetVariableName(baseGridNode, "LoadCount") + "= 0");
-            sb.Append("&" + GetVariableName(baseGridNode, "HasNextPage") + "= False");
+            sb.Append("\r\n&" + GetVariableName(baseGridNode, "LoadCount") + "= 0");
+            sb.Append("\r\n&" + GetVariableName(baseGridNode, "HasNextPage") + "= False");
          }
          // Each grid's UpdatePagingControls subroutine is called under its own internal name.
          sb.AppendFormat("\r\nDo {0}", this.ThisPart.GetInternalName(baseGridNode, "UpdatePagingControls"));
