@@ -251,8 +251,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// HasNextPage is cleared before the update subroutine runs.
 					if (!baseGridNode.ShowPage())
 					{
-						sb.AppendFormat("&{0}= 0", baseGridNode.GetVariableName("LoadCount"));
-						sb.AppendFormat("&{0}= False", baseGridNode.GetVariableName("HasNextPage"));
+						sb.AppendFormat("\r\n&{0}= 0", baseGridNode.GetVariableName("LoadCount"));
+						sb.AppendFormat("\r\n&{0}= False", baseGridNode.GetVariableName("HasNextPage"));
 					}
 					// The update subroutine is called in both cases, whether or not the page
 					// number is shown.
