@@ -119,7 +119,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// StartPage is called right after the layout code and before any grid, attribute or
 			// variable setup, so user code in StartPage sees none of that initialization yet.
-			sb.AppendFormat("\r\nDo {0}", GetReferenceMethod("StartPage"));
+			sb.AppendLine(String.Format("\r\nDo {0}", GetReferenceMethod("StartPage")));
 
 			if (this.HasConditionalConfirm())
 			{
