@@ -203,15 +203,20 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         // Follows WizardMainPanel to the main wizard page and checks that the link works in both
-        // directions. It returns false only when the main page has no designer part or no wizard
-        // main node. A main node that does not list this page gives warnings and still returns
+        // directions. It returns false only when the main page is missing, has no designer part or
+        // has no wizard main node. A main node that does not list this page gives warnings and still returns
         // true.
         private bool ValidateWizardReferences(OutputMessages output)
         {
             // WizardMainPanel is non-null here because the caller returns earlier when it is null.
-            // Get may still give null if the referenced object is gone, and the Parts access below
-            // would then throw.
+            // Get may still give null if the referenced object is gone, which is reported as an
+            // invalid property.
             Jalnora.Genexus.Common.Objects.WebPanel wizardMainPart = ((Jalnora.Genexus.Common.Objects.WebPanel)(this.WizardMainPanel.Get<Jalnora.Genexus.Common.Objects.WebPanel>()));
+            if (wizardMainPart == null)
+            {
+                output.Add(new OutputError(string.Format(Resources.WizardMainPanelPropertyInvalid, this.WizardMainPanel, "WizardMainPanel", this.Part.KBObject), MessageLevel.Error));
+                return false;
+            }
             Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart wizardMainPanelNode = wizardMainPart.Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>();
             // No designer part means the referenced page is a plain object, such as a component,
             // not a designer page. Both the positioned message and the property message are added
