@@ -391,10 +391,9 @@ EndIf");
             }
             else
             {
-                // Appended with no line break before or after, so the two assignments and any code
-                // written next run together on one line of output.
-                sb.AppendFormat(@"&{0}= 0", baseGridNode.GenerateFullName_LoadCountVarName());
-                sb.AppendFormat(@"&{0}= False", baseGridNode.GenerateFullName_HasNextPageVarName());
+                // Each assignment is written on its own line of output, followed by a line break.
+                sb.AppendFormat("\r\n&{0}= 0", baseGridNode.GenerateFullName_LoadCountVarName());
+                sb.AppendFormat("\r\n&{0}= False\r\n", baseGridNode.GenerateFullName_HasNextPageVarName());
             }
         }
 
