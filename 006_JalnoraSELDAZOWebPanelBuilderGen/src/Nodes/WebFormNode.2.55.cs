@@ -176,6 +176,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // WizardMainPanel is known to be non-null here, because the caller returns early when
             // it is null.
             WebPanel wizardMainPanel = WizardMainPanel.GetObject(Part.Model) as WebPanel;
+            if (wizardMainPanel == null)
+            {
+                output.Add(new OutputError(String.Format("Referenced wizard main panel in {0} is not a valid web panel", Part.KBObject.QualifiedName.ToString()), MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this, "WizardMainPanel") }));
+                return false;
+            }
+
             FormDesignerPart mainPanelDesignerPart = wizardMainPanel.Parts.Get<FormDesignerPart>();
 
             // A referenced panel with no form designer part, or with a part that has no document,
