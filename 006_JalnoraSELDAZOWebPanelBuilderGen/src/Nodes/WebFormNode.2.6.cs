@@ -172,7 +172,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							// The main panel must list this panel among its wizard-related panels.
 							// A missing back reference is only a warning, so validation still
 							// returns true.
-							if (!((WizardMainNode)wizardMainWebFormNode).GetWizardRelatedPanels().Contains(this.Source as WebPanel))
+							if (wizardMainWebFormNode.GetWizardMainNode() == null || !wizardMainWebFormNode.GetWizardMainNode().GetWizardRelatedPanels().Contains(this.Source as WebPanel))
 							{
 								// This message has no FormDesignerPosition, unlike the errors
 								// here, so it is not tied to the WizardMainPanel property.
