@@ -240,7 +240,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         // parent emptied here is not removed in the same call.
         public void RemoveXmlNodesIfEmpty(XPathExpression xPathExpression, XmlNode webPanelDocument)
         {
-            foreach (XmlNode xmlNode in webPanelDocument.SelectNodes(xPathExpression.Expression))
+            foreach (XmlNode xmlNode in webPanelDocument.SelectNodes(xPathExpression.Expression).Cast<XmlNode>().ToList())
             {
                 // Nodes that still have content are left in place.
                 if (xmlNode == null || xmlNode.ChildNodes.Count != 0)
