@@ -61,8 +61,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					// The wizard's main panel is taken from WizardMainPanel, but membership is
 					// decided by that panel's own list of related panels, so naming a main panel
-					// alone does not put this page inside the wizard.
-					return (part.RootElement as WebFormNode).GetWizardMainNode().GetWizardRelatedPanels().Contains(this.FormDesignerPart.KBObject as WebPanel);
+					// alone does not put this page inside the wizard; a main panel with no wizard
+					// main node puts no page inside one.
+					return (part.RootElement as WebFormNode).GetWizardMainNode()?.GetWizardRelatedPanels().Contains(this.FormDesignerPart.KBObject as WebPanel) == true;
 				}
 			}
 			return false;

@@ -246,9 +246,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					WebFormNode webFormNode = formDesignerPart.Node as WebFormNode;
 					// Having a WizardMainPanel reference is not enough: the page counts as inside
 					// the wizard only when that panel's wizard main node lists this page among its
-					// related panels. Note that GetWizardMainNode is cast without a null check
-					// here, unlike in GetMainWizardSDT.
-					if (webFormNode is WebFormNode && ((WizardMainNode)webFormNode.GetWizardMainNode()).GetWizardRelatedPanels().Contains(WebForm as WebPanel))
+					// related panels. As in GetMainWizardSDT, GetWizardMainNode is checked for null
+					// before it is cast.
+					if (webFormNode is WebFormNode && webFormNode.GetWizardMainNode() != null && ((WizardMainNode)webFormNode.GetWizardMainNode()).GetWizardRelatedPanels().Contains(WebForm as WebPanel))
 					{
 						return true;
 					}
