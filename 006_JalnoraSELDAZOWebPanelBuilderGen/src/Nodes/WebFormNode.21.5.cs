@@ -323,13 +323,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 if (wizardDesignerPart != null && wizardDesignerPart.RootNode is WebFormNode)
                 {
-                    // The result of GetWizardMainNode is used without a null check here.
+                    // A form without a wizard main node means this page is not inside a wizard.
                     var wizardMainNode = (wizardDesignerPart.RootNode as WebFormNode).GetWizardMainNode();
 
                     // Membership is decided by whether this page's web panel appears in the
                     // related panels list of the wizard main node. If KBObject is not a WebPanel,
                     // the cast yields null and that null is what gets looked up.
-                    return wizardMainNode.GetWizardRelatedPanels().Contains(KBObject as WebPanel);
+                    return wizardMainNode != null && wizardMainNode.GetWizardRelatedPanels().Contains(KBObject as WebPanel);
                 }
             }
             return false;
