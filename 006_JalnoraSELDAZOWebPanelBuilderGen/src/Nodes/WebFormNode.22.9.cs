@@ -173,7 +173,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// has no content at all (tables only used for formatting)
 						if (tableContent.Count == 0 && !NonDeletableTables.Any((nonDeletableTable) =>
 						{
-							return table.SelectNodes($"//*[name()='{nonDeletableTable}']").Count > 0;
+							return table.SelectNodes($".//*[name()='{nonDeletableTable}']").Count > 0;
 						}))
 						{
 							// Break right after the change so the enumerator over the old node
@@ -186,7 +186,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// a single content element -> replace the table by it
 						if (tableContent.Count == 1 && !NonDeletableTables.Any((nonDeletableTable) =>
 						{
-							return table.SelectNodes($"//*[name()='{nonDeletableTable}']").Count > 0;
+							return table.SelectNodes($".//*[name()='{nonDeletableTable}']").Count > 0;
 						}))
 						{
 							firstChild = tableContent.Item(0);
