@@ -238,6 +238,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // a WebFormNode and that node lists this panel among its related panels; a
                 // reference alone is not enough.
                 if (part != null && part.Entity is WebFormNode wizardMainWebPanel &&
+                    wizardMainWebPanel.GetWizardMainNode() != null &&
                     wizardMainWebPanel.GetWizardMainNode().GetWizardRelatedPanels().Contains(Entity as WebPanel))
                 {
                     return true;
