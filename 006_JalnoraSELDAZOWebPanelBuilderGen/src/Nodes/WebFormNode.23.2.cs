@@ -157,12 +157,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		// Throws a NullReferenceException when the XPath matches nothing or matches the document
-		// root. newNode must already belong to webPanelDocument, since ReplaceChild does not
-		// import it.
+		// root. The root of newNode is imported into webPanelDocument before it replaces the
+		// node.
 		internal static void ReplaceNode(XPathExpression nodeToReplaceXPathExpresison, XmlDocument newNode, XmlDocument webPanelDocument)
 		{
 			XmlNode nodeToReplace = (XmlNode)webPanelDocument.SelectSingleNode(nodeToReplaceXPathExpresison.Expression);
-			nodeToReplace.ParentNode.ReplaceChild(newNode, nodeToReplace);
+			nodeToReplace.ParentNode.ReplaceChild(webPanelDocument.ImportNode(newNode.DocumentElement, true), nodeToReplace);
 		}
 
 		// The short form always treats a missing node as an error, except for the runtime columns
