@@ -261,7 +261,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // on the WizardMainPanel form. Just having WizardMainPanel set is not enough. Each
             // step short-circuits, so a missing form part or a different root node type gives
             // false.
-            return WizardMainPanel != null && WizardMainPanel.GetObject(Model).Parts.Get<FormDesignerPart>() is FormDesignerPart wizardMainPart && wizardMainPart.RootNode is WebFormNode parentWebFormNode && parentWebFormNode.GetWizardMainNode().GetWizardRelatedPanels().Contains(this.KBObject as WebPanel);
+            return WizardMainPanel != null && WizardMainPanel.GetObject(Model).Parts.Get<FormDesignerPart>() is FormDesignerPart wizardMainPart && wizardMainPart.RootNode is WebFormNode parentWebFormNode && parentWebFormNode.GetWizardMainNode()?.GetWizardRelatedPanels().Contains(this.KBObject as WebPanel) == true;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
