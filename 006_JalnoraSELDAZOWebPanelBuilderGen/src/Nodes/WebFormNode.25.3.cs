@@ -211,7 +211,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // SelectNodes returns a node list that can be iterated. Removing the current node from
             // its parent does not stop the remaining matches from being visited.
-            foreach (XmlNode node in webPanelDocument.SelectNodes(xPathExpression.ToString()))
+            foreach (XmlNode node in webPanelDocument.SelectNodes(xPathExpression.Expression))
             {
                 if (node != null)
                 {
