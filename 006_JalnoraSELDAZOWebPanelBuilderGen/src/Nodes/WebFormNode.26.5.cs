@@ -186,9 +186,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         // Shared variables are only generated and instanced for CSharp and Java
         List<GeneratedVariable> sharedParms = new List<GeneratedVariable>();
-        // The shared variables collected here go into a local list that is not added to variables,
-        // so this call does not change the generated variable list.
+        // The shared variables collected here go into a local list that is then added to variables.
         JsonUtil.GetSharedVariablesFromRuleParmList(CustomRuleList, sharedParms);
+        variables.AddRange(sharedParms);
       }
     }
     #region IWebForm Members
