@@ -365,9 +365,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// MethodDef on the class. That procedure runs the welcome pre-process call.
 			if (this.RelatedFirstNodes.Count == 0)
 			{
-				// GetCustomAttribute throws AmbiguousMatchException when more than one attribute
-				// of this type is present. This class declares many MethodDef attributes.
-				MethodDefAttribute method = (MethodDefAttribute)(Attribute.GetCustomAttribute(this.GetType(), typeof(MethodDefAttribute))); //WelcomeWebFormNode
+				// All attributes of this type are read and the first one is used, because this
+				// class declares many MethodDef attributes.
+				MethodDefAttribute method = (MethodDefAttribute)(Attribute.GetCustomAttributes(this.GetType(), typeof(MethodDefAttribute))[0]); //WelcomeWebFormNode
 				this.CreateMethod(method.Name, MethodType.Procedure, MethodVisibilityType.Private, WelcomeWebPanelCall.PreProcess.DoExecute);
 			}
 
@@ -595,8 +595,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (this.IsSubLevel && this.Kernel.VirtualListPart4 && !DataPartitionNode.IsCommitScopeDisabled(this.Target))
             {
                 BaseDesignerRootNode designerRootNode = (BaseDesignerRootNode)this.Copy(this, CopyHelper.CopyOptions.DontCopyElements);
-                MethodDefAttribute attribute = (MethodDefAttribute)System.Attribute.GetCustomAttribute(this.GetType(),
+                System.Attribute[] methodDefAttributes = System.Attribute.GetCustomAttributes(this.GetType(),
                     typeof(MethodDefAttribute));
+                MethodDefAttribute attribute = methodDefAttributes.Length > 0 ? (MethodDefAttribute)methodDefAttributes[0] : null;
                 designerRootNode.CreateMethod((attribute != null ? attribute.Name : "") + "_AfterCommit", MethodType.Procedure, MethodVisibilityType.ApplicationMethod);
                 bool flag = false;
                 if (this.FirstParent is DataViewNode && !this.HasPopOvers())
@@ -676,15 +677,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 										parentEvent.ReferencedObjects[((UDMNode)this).ModelVersion] = this;
 
 									string methodImpFullName = methodCall.GetMethodImplementationFullName();
-									// goToStmts accumulates across all callers. Each later caller
-									// receives every statement added so far, not only its own.
+									// goToStmts holds only the statement of the current caller.
+									goToStmts = new List<string>();
 									goToStmts.Add("Start(); return; }//goto for the refresh call on: " + methodImpFullName);
 
 									if (goToStmts != null && goToStmts.Count > 0)
 									{
-										// This cast assumes the rule holding the Start call is an
-										// Event. A rule-method caller would throw here.
-										parentEvent.WriteArrayWithPosition("GOTO_" + ((Event)rule).Name + "_SOLVED", goToStmts);
+										// The position is keyed by the Event name, so only an
+										// Event caller receives the statement.
+										if (rule is Event)
+											parentEvent.WriteArrayWithPosition("GOTO_" + ((Event)rule).Name + "_SOLVED", goToStmts);
 										break; //Break because it's already solved.
 									}
 								}
