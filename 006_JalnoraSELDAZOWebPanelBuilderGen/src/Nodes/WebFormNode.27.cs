@@ -286,9 +286,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {           
             if (parentNode != null && replacedNode != null)
             {
-                // Only an abstract layout object is replaced here; a concrete one leaves the
+                // A missing or abstract layout object is replaced here; a concrete one leaves the
                 // header as it is.
-                if (UserAndDefaultWebFormLayoutObject.IsAbstractLayout)
+                if (UserAndDefaultWebFormLayoutObject == null || UserAndDefaultWebFormLayoutObject.IsAbstractLayout)
                 {
                     // The first non-abstract layout in the hierarchy supplies the abstract
                     // definition; when none exists, the fixed Custom Content layout is used
@@ -308,6 +308,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         }
 
                         XmlNode docNode = doc.DocumentElement;
+                        if (docNode == null)
+                        {
+                            ReplaceAbstractLayoutNode(parentNode, replacedNode);
+                            return;
+                        }
 
                         // The root is imported into the same document it came from, giving a
                         // detached copy to wrap in the abstract layout node.
@@ -326,12 +331,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public void ReplaceDefinedNode(XmlNode parentNode, XmlNode replacedXmlNode, BaseDesignerNode replacementNode)
         {
             // The replacement definition takes the old XML node's place first; the designer node
-            // is then looked up from the parent and removed so the tree matches the XML.
+            // is then looked up from the replaced node and removed so the tree matches the XML.
             parentNode.ReplaceChild(replacementNode.Definition, replacedXmlNode);
             BaseDesignerNode replacedNode;
-            if (!XmlHelper.TryGetBaseDesignerNode(parentNode, out replacedNode))
+            if (!XmlHelper.TryGetBaseDesignerNode(replacedXmlNode, out replacedNode))
             {
-                // Reaching here means the parent has no designer node; the assert only signals it
+                // Reaching here means the replaced node has no designer node; the assert only signals it
                 // in debug builds.
                 Debug.Assert(false, "No corresponding designer node");
             }
@@ -1242,7 +1247,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public void GetUserRefreshPageImpl(StringBuilder codeBuilder)
         {
             // Only the first non-abstract layout in the hierarchy is scanned for refresh events.
-            if(this.GetNonAbstractWebFormLayoutsInHierarchy() != null)
+            if(this.GetNonAbstractWebFormLayoutsInHierarchy() != null && this.GetNonAbstractWebFormLayoutsInHierarchy().Count > 0)
             {
                 foreach (Jalnora.SELDAZO.Common.FrontEventInfo eventInfo in this.GetNonAbstractWebFormLayoutsInHierarchy()[0].FrontEventInfos.Values)
                 {
