@@ -480,6 +480,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 foreach (VariableDefinition optionsCodeVariable in DesignSystemManagement.DefineOptionsCodeVariables())
                 {
+                    variable = new Variable(varsPart);
+
                     SetDesignSystemVariableType(optionsCodeVariable, variable);
 
                     yield return new FormVariable(variable, optionsCodeVariable.Name);
