@@ -127,11 +127,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	{
 		#region IWebFormGenerator Members
 
-		// Writes the wizard main link into the subroutines code. It writes nothing unless this
+		// Writes the wizard main link into the subroutines code. It writes nothing when this
 		// node is a wizard main.
 		protected virtual void AppendWizardMainSupport(ObjectDesignerDataBuffer data)
 		{
-			if (!this.IsWizardMain)
+			if (this.IsWizardMain)
 				return;
 			// With no wizard main node, a message text goes into the subroutines code instead of
 			// the parm rule. The inner text depends on the environment type: if it is non-empty, a
