@@ -122,12 +122,12 @@ public bool IsVisibleProperty(string propertyName, IPropertyBag propertyBag)
                     // in other bags that ask about the same name.
                     return propertyBag is WebFormNodePropertyBag;
                 case "LayoutObject":
-                    // Visibility follows the parent node's generator, not this node's. Exactly one
+                    // Visibility follows this node's own generator, as validation does. Exactly one
                     // of LayoutObject and ResponsiveLayoutObject is shown, depending on whether
-                    // the parent uses the Abstract generator.
-                    return ((this.GetParent() as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.Abstract);
+                    // this node uses the Abstract generator.
+                    return (WebFormGenerator != WebFormGenerators_Enum.Abstract);
                 case "ResponsiveLayoutObject":
-                    return ((this.GetParent() as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.Abstract);
+                    return (WebFormGenerator == WebFormGenerators_Enum.Abstract);
                 case "WizardMainPanel":
                     // The wizard main panel property is shown only once a panel is set.
                     return (WizardMainPanel != null);
