@@ -261,12 +261,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             CodeVariablesInitialization(sb);
 
-            // Grid initialization is tied to object security, so it only runs inside the security
-            // block opened above.
-            if (this.ExistObjectSecurityForGridLayout())
-            {
-                CodeGridsInitialization(sb);
-            }
+            // Grid initialization runs for every form, inside the security block opened above
+            // when one exists.
+            CodeGridsInitialization(sb);
 
             AppendLineSeparatorUserControlStartCode(sb);
 
@@ -286,7 +283,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                     // A grid without a Visible variable gets its settings only on the first GET
                     // request, so postbacks keep whatever the user changed. The matching "EndIf"
-                    // is left to the generated code that follows.
+                    // follows the grid settings.
                     if (!grid.HasVariableAs(AN.Variable.Visible))
                     {
                         sb.AppendWithNewLine("If &" + this.GetVariableName("HttpRequest") + ".Method = SELDAZOHttpMethod.Get");
@@ -309,6 +306,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                     // Initialize the grid settings outer table as not visible
                     sb.AppendWithNewLine(AppendObjectPropertyAssignment(grid.GetUniqueControlIdVariable("GridSettingsContentOuterTable"), "Visible") + " = False");
+
+                    if (!grid.HasVariableAs(AN.Variable.Visible))
+                    {
+                        sb.AppendWithNewLine("EndIf");
+                    }
                 }
             }
 
@@ -392,7 +394,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
 
                     // Uses the literal variable name "HttpRequest" rather than the resolved name
-                    // used in the other loop, and no "EndIf" is written for it in this method.
+                    // used in the other loop; its "EndIf" follows the grid settings.
                     sb.AppendWithNewLine("If &HttpRequest.Method = SELDAZOHttpMethod.Get");
 
                     sb.AppendWithNewLine(string.Format("{0}.BackColorStyle = {1}", grid.GetUniqueControlIdVariable("Grid"), (int)(WebPanelDesignerSettings.GridsDefaultRowBackgroundStyle)));
@@ -404,6 +406,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                     // Initialize the grid settings outer table as not visible
                     sb.AppendWithNewLine(AppendObjectPropertyAssignment(grid.GetUniqueControlIdVariable("GridSettingsContentOuterTable"), "Visible") + " = False");
+
+                    sb.AppendWithNewLine("EndIf");
                 }
             }
         }
