@@ -140,8 +140,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         // self-referencing case returns true.
         private bool ValidateWizardReferences(OutputMessages output)
         {
-            // A reference that is not a WebPanel becomes null through the "as" cast.
+            // A reference that is not a WebPanel, or to an object that no longer exists, becomes
+            // null through the "as" cast and is reported as a reference error.
             var wizardMainPanel = (WizardMainPanel.GetKBObject(Model) as WebPanel);
+            if (wizardMainPanel == null)
+            {
+                output.Add(new OutputError(string.Format(Strings.NotWizardMainPanelReferenceError, WizardMainPanel, "WizardMainPanel", this.Panel.ToString()), MessageLevel.Error, new FormDesignerPosition(this, "WizardMainPanel")));
+                return false;
+            }
             FormDesignerPart pnlPart = wizardMainPanel.Parts.Get<FormDesignerPart>();
             WebFormNode wfd = null;
             // A main panel without a FormDesignerPart falls through to the generic reference error

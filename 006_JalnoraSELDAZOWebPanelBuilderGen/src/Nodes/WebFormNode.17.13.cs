@@ -53,10 +53,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (WizardMainPanel != null)
 			{
-				FormDesignerPart part = WizardMainPanel.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>();
-				// Returns false when the main panel has no form designer part or its root is not a
-				// WebFormNode, so a main panel built with another designer never counts as a
-				// wizard host.
+				FormDesignerPart part = WizardMainPanel.GetKBObject(this.FormDesignerPart.Model)?.Parts.Get<FormDesignerPart>();
+				// Returns false when the main panel no longer exists, has no form designer part or
+				// its root is not a WebFormNode, so a main panel built with another designer never
+				// counts as a wizard host.
 				if (part != null && part.RootElement is WebFormNode)
 				{
 					// The wizard's main panel is taken from WizardMainPanel, but membership is

@@ -156,6 +156,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			wizardMainPanel = KBObject.Get(Model, WizardMainPanel) as WebPanel;
 
+			if (wizardMainPanel == null)
+			{
+				output.AddError(new OutputError(string.Format(Messages.KBInvalidWizardMainPanelReference_Error, Convert.ToString(WizardMainPanel), "WizardMainPanel", Part.KBObject.QualifiedName.ToString()), MessageLevel.Warning, new FormDesignerPosition(this, "WizardMainPanel")));
+				return false;
+			}
+
 			FormDesignerPart webFormPart = wizardMainPanel.Parts.Get<FormDesignerPart>();
 
 			if (webFormPart == null || webFormPart.Document == null)
