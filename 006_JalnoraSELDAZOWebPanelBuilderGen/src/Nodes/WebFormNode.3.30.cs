@@ -115,10 +115,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Layout-supplied Refresh code is appended first in both branches, so it always runs
             // before the generated checks and updates.
             AppendEventCodeFromLayout(body, "Refresh");
-            // When the pop-over URL variable is not used, the security, initialization and
-            // grid-update code is emitted once for every grid.
+            // When the pop-over URL variable is not used, the security and initialization code is
+            // emitted once, and the grid-update code once for every grid.
             if (!PopOver)
             {
+                // The security check is emitted once on this path, whatever the number of grids.
+                CodeCheckAllSecurity(body);
+
+                CodeVariablesInitialization(body);
+
+                AppendDynamicLayoutStandardCode(body, "Refresh");
+
                 // The enumerator is walked by hand, and the finally block disposes it whether the
                 // loop ends normally or throws. That matches what a foreach loop would do.
                 IEnumerator<BaseGridNode> enumerator = this.SelectGrids().GetEnumerator();
@@ -127,19 +134,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     while (enumerator.MoveNext())
                     {
                         BaseGridNode grid = enumerator.Current;
-
-                        // This sits inside the outer grid loop, so the security check is emitted
-                        // once per grid. With no grids it is never emitted on this path.
-                        CodeCheckAllSecurity(body);
-
-                        CodeVariablesInitialization(body);
-
-                        AppendDynamicLayoutStandardCode(body, "Refresh");
                         
-                        // The inner loop visits every grid again. With two grids, each grid's
-                        // paging, SDT, selection and confirm code ends up in the output twice,
-                        // once per pass of the outer loop.
-                        foreach (BaseGridNode grid2 in this.SelectGrids())
+                        // Each pass emits the paging, SDT, selection and confirm code for the
+                        // current grid only.
+                        BaseGridNode grid2 = grid;
                         {
                             CodeUpdatePagingControls(body, grid2);
                             CodeUpdateSDTRoutines(body, grid2);
@@ -179,10 +177,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 if (Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormPluginEditor.IsRunTimeSelectionPresent(this))
                 {
-                    // A single header builder is shared across all grids. Each grid adds its
-                    // filter values to it, and the whole header so far is written out again for
-                    // every grid that follows.
-                    StringBuilder header = new StringBuilder();
 
                     IEnumerator<BaseGridNode> enumerator = this.SelectGrids().GetEnumerator();
                     try
@@ -190,14 +184,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         while (enumerator.MoveNext())
                         {
                             BaseGridNode grid = enumerator.Current;
+                            // Each grid gets its own header builder for its filter values.
+                            StringBuilder header = new StringBuilder();
                             CodeUpdateRunTimeSelection(body, grid);
                             CodeUpdateSDTRoutines(body, grid);
 
 
                             if (Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormPluginEditor.IsAdvancedDataSelectorPresent(this))
                             {
-                                // With one grid and values A, this writes A. With a second grid
-                                // adding B, it writes A again followed by A and B.
+                                // The header holds only this grid's filter values.
                                 WriteFilterValues(grid, header);
 
                                 // An empty header gets no HTTP-method block, so no empty If/EndIf
