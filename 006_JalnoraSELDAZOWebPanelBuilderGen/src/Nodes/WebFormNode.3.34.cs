@@ -209,7 +209,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					StringBuilder filterValuesCode = new StringBuilder();
 
-					CodeUpdateMultipleSelectionVariables(code, grid);
+					CodeUpdateMultipleSelectionVariables(filterValuesCode, grid);
 					if (filterValuesCode.ToString() != "")
 					{
 						filterValuesCode.Insert(0, "If &HttpRequest.Method = HttpMethod.Get");
