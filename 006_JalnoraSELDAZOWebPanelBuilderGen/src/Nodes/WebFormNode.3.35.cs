@@ -95,6 +95,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// The lookup uses WizardMainPanel as the name and Part.Model as the model.
 			wizardMainPanel = GetObjectByName(WizardMainPanel, Part.Model) as WebPanel;
+			if (wizardMainPanel == null)
+			{
+				output.Add(new OutputError(string.Format(Resources.ReferenceFailed, WizardMainPanel, "WizardMainPanel", Part.KBObject.QualifiedName.ToString()), MessageLevel.Error, new IPosition[] { new FormDesignerPosition((BaseDesignerNode)this, "WizardMainPanel") }));
+				return false;
+			}
 			wizardMainPart = wizardMainPanel.Parts.Get<FormDesignerPart>();
 
 			// The main panel must have a designer with content
