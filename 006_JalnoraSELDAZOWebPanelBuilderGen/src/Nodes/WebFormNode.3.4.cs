@@ -137,6 +137,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Resolves the wizard main panel this page points to, from the same model as this
 			// part. The checks below read that panel's form to confirm it lists this page.
 			WebPanel wizardPanel = WizardMainPanel.GetObject(Part.Model) as WebPanel;
+			if (wizardPanel == null)
+			{
+				output.Add(new OutputError(string.Format(Messages.WPB_MissingReferenceMessage, Part.KBObject.Name, WizardMainPanel), MessageLevel.Warning,
+					new FormDesignerPosition(this, "WizardMainPanel")));
+				return false;
+			}
 
 			//Find the form in the wizard main panel
 			FormDesignerPart secureLayoutFormPart = wizardPanel.Parts.Get<FormDesignerPart>();
