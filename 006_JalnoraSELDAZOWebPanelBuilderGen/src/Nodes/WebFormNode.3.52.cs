@@ -395,11 +395,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			StringBuilder refreshEventCode;
 			StringBuilder gridCode;
-			// The check is on Parent's ancestors, not on this node, so a WebFormNode nested under
-			// another WebFormNode takes the first branch and a top-level one takes the else
-			// branch; swapping the branches changes which pages get security wrapping and
-			// StartPage.
-			bool isWebFormNode = this.Parent.FirstAncestor<WebFormNode>() != null;
+			// The check is on Parent's ancestors, not on this node, so a top-level WebFormNode
+			// (or one with no Parent) takes the first branch and one nested under another
+			// WebFormNode takes the else branch; swapping the branches changes which pages get
+			// security wrapping and StartPage.
+			bool isWebFormNode = this.Parent == null || this.Parent.FirstAncestor<WebFormNode>() == null;
 			refreshEventCode = new StringBuilder();
 			AppendEventCodeFromLayout(refreshEventCode, "Refresh");
 			if(isWebFormNode)
