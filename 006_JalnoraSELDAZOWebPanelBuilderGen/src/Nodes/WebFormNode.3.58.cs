@@ -208,9 +208,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // event.
                     if (string.IsNullOrEmpty(innerCode.ToString()))
                         continue;
-                    eventCode.Append("If &HttpRequest.Method = HttpMethod.Get");
+                    eventCode.Append(String.Format("\r\nIf &{0}.Method = K2BHttpMethod.Get\r\n", GetNodeVariableName("HttpRequest")));
                     eventCode.Append(innerCode);
-                    eventCode.Append("EndIf");
+                    eventCode.AppendLine("\r\nEndIf");
                 }
 
                 CodeInitializeComboActions(eventCode);
