@@ -112,9 +112,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			StringBuilder sb = new StringBuilder();
 
-			//Other standalone actions that don't need a wizard and could be contained in the Start event.
-			AppendStandaloneActionStartEventInitializationCode(sb);
-
 			// The security check is emitted before any variable setup or page code, so nothing
 			// else runs ahead of it in the generated event.
 			AppendMainObjectSecurityCode(sb);
@@ -197,9 +194,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				AppendLineSeparatorUserControlStartCode(sb);
 			}
 
-			// This is the second call to the standalone-action initialization; the same code is
-			// already appended at the top of the method, so any change to what it emits shows up
-			// twice in the Start event.
+			//Other standalone actions that don't need a wizard and could be contained in the Start event.
 			AppendStandaloneActionStartEventInitializationCode(sb);
 
 			return sb.ToString();
