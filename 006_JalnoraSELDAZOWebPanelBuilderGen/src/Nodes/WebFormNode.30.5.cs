@@ -339,28 +339,28 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     AddMultipleFilterVars(collectionHelper);
                     
                     // With no variables grid, the selector keeps both placeholders and the
-                    // pop-over argument fills them: %1 becomes the argument and %2 becomes
+                    // pop-over argument fills them: {0} becomes the argument and {1} becomes
                     // "_argument" when an attribute-based grid also exists, or "" when it does
                     // not.
-                    string moreThan1Selector = "%1%2";
+                    string moreThan1Selector = "{0}{1}";
                     
                     if (hasVariablesControls)
                     {
-                        // With a variables grid the name carries only %1, and the leading space
+                        // With a variables grid the name carries only {0}, and the leading space
                         // shows that the grid shares the filter-value variables with a selector
                         // pop-over or an attribute-based grid.
-                        moreThan1Selector = ((hasPopOverS || hasABCGrids) ? " " : "") + "%1";
+                        moreThan1Selector = ((hasPopOverS || hasABCGrids) ? " " : "") + "{0}";
                     }
 
                     if (hasPopOverS)
                     {
                         string argument = PopOverHelper.GetUniqueSelectorArgument(this);
                         // Example: for argument "X" with no variables grid and an attribute-based
-                        // grid present, "%1%2" becomes "X_X".
+                        // grid present, "{0}{1}" becomes "X_X".
                         moreThan1Selector = string.Format(moreThan1Selector, argument, (hasVariablesControls || hasABCGrids) ? "_" + argument : "");
                     }
 
-                    // The selector arrives already formatted or still holding "%1";
+                    // The selector arrives already formatted or still holding "{0}";
                     // AddFilterValuesVars formats it again with an empty argument, so any leftover
                     // placeholder is dropped from the name.
                     AddFilterValuesVars(collectionHelper, moreThan1Selector);
@@ -489,7 +489,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         private void AddFilterValuesVars(VariableCollectionHelper collectionHelper, string moreThan1Selector)
         {
             collectionHelper.AddSeparator("filtervaluesdefinition");
-            // The suffix is formatted with "" here, so any %1 left in moreThan1Selector disappears
+            // The suffix is formatted with "" here, so any {0} left in moreThan1Selector disappears
             // and only the part fixed earlier stays in the name.
             FormVariable variableSDT = collectionHelper.GetVariableForNode(ReplacePlaceholdersForVariableName("SELDAZOFilterValuesSDT", this.Variable_SELDAZOFilterValuesSDT, String.Format(moreThan1Selector, "")), String.Empty);
             collectionHelper.AddVariableDefinition(variableSDT);
