@@ -161,9 +161,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				for (int i = 0; i < layoutNode.LayoutLineNodeCollection.Count; i++)
 				{
 					BaseNode item = layoutNode.LayoutLineNodeCollection[i];
-					// Every item that is not a web component is cast to BaseHorizontalLayoutNode
-					// and searched in turn, so a layout line holding any other node type throws an
-					// invalid cast here.
+					// Web components are deleted and horizontal layout items are searched in turn;
+					// any other node type in a layout line is left as it is.
 					if (item is LayoutWebComponentNode)
 					{
 						item.Delete();
@@ -172,7 +171,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// every node right after a deleted web component would be skipped.
 						i--;
 					}
-					else
+					else if (item is BaseHorizontalLayoutNode)
 						RemoveLayoutWebComponentNodes((BaseHorizontalLayoutNode)item);
 				}
 			}
