@@ -383,10 +383,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				foreach (VariableDefinition definition in DesignSystemManagement.DefineOptionsCodeVariables())
 				{
-					// The same Variable instance is reused for every option definition and is
-					// still the one last built in an earlier block, not a new one. Each yielded
-					// FormVariable therefore shares one object, and its final state is whatever
-					// the last ApplyOptionTo left.
+					// Each option definition gets its own Variable instance, so every yielded
+					// FormVariable carries only that option's settings.
+					variable = new Variable(varPart);
 					definition.ApplyOptionTo(variable);
 					yield return new FormVariable(variable, definition.Name);
 				}
