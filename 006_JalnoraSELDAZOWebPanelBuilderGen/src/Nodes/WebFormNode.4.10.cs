@@ -198,9 +198,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				CodeActivityLog(ActivityLogClass, ActivityLogValue, ActivityLogDefaultItems, ActivityLogItems, ActivityLogDescriptionsList, stringBuilder);
 			}
 			CodeStartGridsEvent(stringBuilder);
-			AppendStartObjectSecurityCode(stringBuilder);
+			if (IsInsideWizard())
+			{
+				AppendStartObjectSecurityCode(stringBuilder);
+			}
 			AppendEndObjectSecurityCode(stringBuilder);
-			AppendStandaloneActionStartEventInitializationCode(stringBuilder);
 			AppendDynamicLayoutStandardCode(stringBuilder, "Start");
 			return stringBuilder.ToString();
 		}
