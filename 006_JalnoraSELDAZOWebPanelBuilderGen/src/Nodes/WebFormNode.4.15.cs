@@ -265,10 +265,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         continue;
                     }
                     XmlNodeList directChildrenNodeList = table.SelectNodes(NON_TABLE_XPATH_EXPRESSION);
-                    // This lookup reads controlName without a null check, while the earlier check
-                    // on line 241 guards it; a table with no controlName reaching this point
-                    // relies on the attribute being present.
-                    if (0 == directChildrenNodeList.Count && !nonDeletableTables.Any(s => s == table.Attributes["controlName"].Value))
+                    // This lookup checks controlName for null, as the earlier check on line 241
+                    // does; a table with no controlName reaching this point is not protected.
+                    if (0 == directChildrenNodeList.Count && !nonDeletableTables.Any(s => null != table.Attributes["controlName"] && s == table.Attributes["controlName"].Value))
                     {
                         table.ParentNode.RemoveChild(table);
                         cleanupRedundantTables = true;
@@ -287,7 +286,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // Repeats the protection from the top of the loop for the single-child case,
                     // so a protected table is never unwrapped even when it holds exactly one
                     // child.
-                    if (nonDeletableTables.Any(s => s == table.Attributes["controlName"].Value))
+                    if (nonDeletableTables.Any(s => null != table.Attributes["controlName"] && s == table.Attributes["controlName"].Value))
                     {
                         continue;
                     }
