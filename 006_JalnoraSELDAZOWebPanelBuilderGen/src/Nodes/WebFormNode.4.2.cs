@@ -114,13 +114,21 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		IAbstractWebFormGenerator, ISelectWebFormGenerator, INodeIsVisibleProperty, ILanviRaPreview, IHTMLFormProcessor, IDynamicVariablesGenerator, IPopOverGenerator, IForm
 	{
 		// Checks that the panel named in WizardMainPanel has a form designer, that its root has a
-		// wizard node, and that the wizard lists this panel. Returns false only for the first two
-		// failures.
+		// wizard node, and that the wizard lists this panel. Returns false for an unresolved
+		// reference and for the first two failures.
 		bool ValidateWizardReferences(OutputMessages output)
 		{
-			// Assumes the referenced object resolves and is a WebPanel; the as-cast gives null for
-			// any other type, and the next line would then throw instead of reporting an error.
+			// The as-cast gives null when the reference does not resolve or is not a WebPanel;
+			// that case is reported as an error.
 			WebPanel wizardMainWebPanel = this.WizardMainPanel.GetObject(this.Part.Model) as WebPanel;
+			if (wizardMainWebPanel == null)
+			{
+				output.Add(new OutputError(string.Format(Messages.InvalidWizardMainPanelReference, this.WizardMainPanel.ToString(), "WizardMainPanel", this.Part.KBObject.QualifiedName.ToString()), MessageLevel.Error, new IPosition[]
+				{
+					new FormDesignerPosition(this, "WizardMainPanel")
+				}));
+				return false;
+			}
 			FormDesignerPart mainFormPart = wizardMainWebPanel.Parts.Get<FormDesignerPart>();
 			string panelName = this.Part.KBObject.QualifiedName.ToString();
 			string wizardMainName = wizardMainWebPanel.QualifiedName.ToString();
