@@ -211,6 +211,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (isModalOrPopover)
             {
                 AppendLineSeparatorUserControlStartCode(sb);
+                AppendEndObjectSecurityCode(sb);
             }
             else
             {
@@ -249,12 +250,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine("EndIf");
                 // For wizards the dynamic layout standard code is not emitted at this point. When
                 // the form contains a K2B control with AddItem, that code was already emitted
-                // above; for a non-wizard form it is then emitted a second time here.
-                if (!IsWizard)
+                // above and is not emitted again here.
+                if (!IsWizard && !ContainsK2BControlWithAddItem())
                     AppendDynamicLayoutStandardCode(sb, "Start");
-                // This closes the object security block opened at the top of the method. It is
-                // only emitted on the non-nested path, so a modal or popover form never receives
-                // the closing code.
+                // This closes the object security block opened at the top of the method. The
+                // nested path emits the same closing code in its own branch.
                 AppendEndObjectSecurityCode(sb);
 
             }
