@@ -160,7 +160,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     output.Add(new Jalnora.Common.Diagnostics.OutputError(String.Format(Messages.CheckWizardMainPanel, WizardMainPanel, Guid.ToString()), String.Format(Messages.WizardMainPanelHasNoDesigner, WizardMainPanel, Guid.ToString()), FormDesignerPosition.GetStandardFormDesignerPosition(this, FormDesignerPosition.WIZARDMAINPANEL)));
                     return false; //No validation is needed, it returns false because there is an error on the references.
                 }
-                else if (!(formNodeDesignerPart.ParentStructureNode is WebFormNode))
+                else if (!(formNodeDesignerPart.ParentStructureNode is WizardMainNode))
                 {
                     output.Add(new Jalnora.Common.Diagnostics.OutputError(String.Format(Messages.WizardMainPanelDesignerIsNotWizard, WizardMainPanel, Guid.ToString()),
                                                                         String.Format(Messages.WizardMainPanelDesignerFormTemplateChanged, WizardMainPanel, Guid.ToString()), FormDesignerPosition.GetStandardFormDesignerPosition(this, FormDesignerPosition.WIZARDMAINPANEL)));
