@@ -140,9 +140,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             KBObject currentPanel = Part.KBObject;
             // The result of GetObject is cast with as, so a main panel that is not a WebPanel
-            // gives null and the next line dereferences it.
+            // gives null, which is reported as an error.
             WebPanel wizardMainPanel = WizardMainPanel.GetObject(Part.Model) as WebPanel;
             string currentPanelName = currentPanel.QualifiedName.ToString();
+            if (wizardMainPanel == null)
+            {
+                output.Add(new OutputError(String.Format(Messages.InvalidWizardMainPanel, WizardMainPanel.ToString(), "WizardMainPanel", currentPanelName), Jalnora.Common.Diagnostics.MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this, "WizardMainPanel") }));
+                return false;
+            }
             string wizardMainPanelName = wizardMainPanel.QualifiedName.ToString();
 
             FormDesignerPart formDesignerPart = wizardMainPanel.Parts.Get<FormDesignerPart>();
