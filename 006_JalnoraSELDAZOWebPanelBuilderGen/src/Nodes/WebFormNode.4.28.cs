@@ -143,7 +143,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     CodeAttributesInitialization(refreshEventCode);
 
                     //Call User Refresh event:
-                    if (HasUserMethod("StartPage"))
+                    if (HasUserMethod("RefreshPage"))
                         refreshEventCode.AppendFormat(Environment.NewLine + "Do {0}", GetWebPanelMethodName("RefreshPage"));
 
                     //Perform Security Code
