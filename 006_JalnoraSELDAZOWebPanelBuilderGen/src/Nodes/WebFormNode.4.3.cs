@@ -210,6 +210,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// The reference is resolved against the current model each time the method is called.
 			WebPanel referencedWebPanel = WizardMainPanel.GetObject(RootDesignerPart.Model) as WebPanel;
+			if (referencedWebPanel == null)
+			{
+				output.Add(new OutputError(MsgTagReferenceToNotExist(WizardMainPanel.ToString(), "WizardMainPanel", RootDesignerPart.KBObject.Name.ToString()), MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this, "WizardMainPanel") }));
+				return false;
+			}
 
 			FormDesignerPart remoteWebForm = referencedWebPanel.Parts.Get<FormDesignerPart>();
 
