@@ -119,6 +119,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				AppendStartObjectSecurityCode(sb);
 				AppendStandaloneActionStartEventInitializationCode(sb);
 				CodeVariablesInitialization(sb);
+				AppendEndObjectSecurityCode(sb);
 			}
 			else
 			{
@@ -156,11 +157,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// closed, so it only runs in the generated code once the security check has
 					// passed.
 					ActivityLogClass.CheckAndGenerate(ActivityLogValue, ActivityLogDefaultItems, ActivityLogItems, Nomenclature.GetObjectMethodNameFromObject(this), sb);
-					AppendEndObjectSecurityCode(sb);
-					// For this branch StartPage is emitted here and again after the multi-part
-					// wizard code below, since both are guarded by the same flag; a multi-part
-					// layout therefore gets wizard loading between two StartPage calls.
-					sb.Append($"\r\n	Do {Nomenclature.GetObjectMethodNameFromObject(this, "StartPage")}");
 				}
 				else
 				{
