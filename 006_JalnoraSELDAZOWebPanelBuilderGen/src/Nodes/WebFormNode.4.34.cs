@@ -131,7 +131,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 RefreshYUIAutocompleteIValue();
 
                 if (HasConditionalConfirm())
-                    sb.Append(Get("TableConditionalConfirm") + ".Visible=False");
+                    sb.Append("\r\n" + Get("TableConditionalConfirm") + ".Visible=False");
 
                 AppendLineSeparatorUserControlStartCode(sb);
                 AppendAttributesSectionsInitializationCode(sb);
