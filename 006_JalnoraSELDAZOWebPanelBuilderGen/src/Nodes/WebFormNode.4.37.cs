@@ -114,9 +114,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[BaseDesignerNodeMethodImplementer("Start")]
 		public string GenerateStartEvent()
 		{
-			// The transparency flag is read from the parent node's object, not from this node, and
-			// it picks which of the two event shapes below is generated.
-			bool isTransparent = (base.GetParentNode() as WebFormNode).ObjectIsWebTransparent();
+			// The transparency flag is read from the parent web form node's object, or from this
+			// node when it has no such parent, and it picks which of the two event shapes below is generated.
+			bool isTransparent = ((base.GetParentNode() as WebFormNode) ?? this).ObjectIsWebTransparent();
 			StringBuilder sb = new StringBuilder();
 			// Layout-supplied Start code is emitted first in both shapes, so it runs before any
 			// generated setup.
