@@ -191,7 +191,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				controlProperties = new Dictionary<string, object>();
 				controlProperties.Add("ReadOnly", true);
 				confirmHtml.Append(WebForm.BeginSection("Section_CondConf_Dialog", "Section_CondConf_Dialog"));
-				confirmHtml.Append(WebForm.BeginSection("Section_CondConf_DialogInner", "Section_CondConf_DialogInner"));
+				confirmHtml.Append(WebForm.BeginSection(this.GetControlName("Section_CondConf_DialogInner"), "Section_CondConf_DialogInner"));
 				confirmHtml.Append(WebForm.Variable(this.GetVariableName("ConfirmMessage"), "Attribute_ConditionalConfirm", null, controlProperties));
 				confirmHtml.Append(WebForm.BeginSection("ConditionalConfirmButtons", "Section_CondConf_Buttons"));
 				// Button captions and classes come from the designer settings of this part. Both
