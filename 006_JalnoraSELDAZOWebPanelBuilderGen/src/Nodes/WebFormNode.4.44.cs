@@ -176,6 +176,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// the security block in both branches.
 				ActivityLogHelper.AppendActivityLogCode(ActivityLogClass, ActivityLogValue, ActivityLogDefaultItems, ActivityLogItems, this.KBObject, sb);
 				AppendEndObjectSecurityCode(sb);
+				sb.AppendFormat("\r\nDo {0}", MethodDef("StartPage"));
 			}
 			else
 			{
