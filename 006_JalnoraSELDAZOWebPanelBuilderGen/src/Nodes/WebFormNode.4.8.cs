@@ -157,9 +157,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return true;
 
             WebFormNode wizardForm = wizardPart.RootNode as WebFormNode;
-            // A WebFormNode root without a main node is not a wizard main page, so linking to it
-            // is an error and validation fails.
-            if (wizardForm.MainNode == null)
+            // A WebFormNode root without a wizard main node is not a wizard main page, so linking
+            // to it is an error and validation fails.
+            if (!(wizardForm.MainNode is WizardMainNode))
             {
                 output.Add(new OutputError(string.Format(Messages.PanelNotRelatedToWizard, Part.KBObject.QualifiedName.ToString(), wizardMainPanel.QualifiedName.ToString()),
                     MessageLevel.Error, new FormDesignerPosition(this, "WizardMainPanel")));
