@@ -164,16 +164,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (Security)
 			{
-				// This builds the same authorization call text as the If below, using
-				// SELDAZOIsAuthorizedActivityFunctionName in place of the fixed name. It is
-				// passed only to the activity log helper, so the logged expression follows that
-				// property even when it differs from the name in the If.
+				// This builds the authorization call text from
+				// SELDAZOIsAuthorizedActivityFunctionName. It is used by the If below and by the
+				// activity log helper, so the logged expression matches the generated check.
 				string expression = String.Format("{0}( !\"{1}\", !\"{2}\", SELDAZOStandardActivityType.{3}, !\"{4}\", &PgmName)", SELDAZOIsAuthorizedActivityFunctionName, EntityName, TransactionName, StandardActivityType, ActivityName);
 
 				// The "!" prefix emits each name as a plain string literal in the generated code.
 				// The page logic that follows the "Else" runs only when the authorization call
 				// returns True.
-				sb.AppendInstruction(String.Format("If (SELDAZOIsAuthorizedActivityName.Udp(!\"{0}\",!\"{1}\", SELDAZOStandardActivityType.{2}, !\"{3}\" , &PgmName) = False)", EntityName, TransactionName, StandardActivityType, ActivityName));
+				sb.AppendInstruction(String.Format("If ({0} = False)", expression));
 				// Log lines are appended before the NotAuthorized call, so they land inside the
 				// unauthorized branch and run before that call.
 				LayoutGenHelper.AppendSELDAZOActivityLogInfo(ActivityLogClass, ActivityLogValue, ActivityLogDefaultItems, ActivityLogItems, KBObject, expression, sb);
