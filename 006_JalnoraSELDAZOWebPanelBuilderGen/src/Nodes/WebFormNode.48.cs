@@ -240,10 +240,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			switch (propertyName)
 			{
 				case "ActivityLogValue":
-					// ActivityLogValue and ActivityLogItems are shown in opposite cases, so
-					// exactly one of the two is visible at a time; ActivityLogDefaultItems follows
-					// ActivityLogItems.
-					return !this.ActivityLogValue;
+					// ActivityLogValue is always shown so logging can be switched on or off;
+					// ActivityLogItems and ActivityLogDefaultItems are shown only while it is on.
+					return true;
 				case "ActivityLogItems":
 					return this.ActivityLogValue;
 				case "LayoutObject":
