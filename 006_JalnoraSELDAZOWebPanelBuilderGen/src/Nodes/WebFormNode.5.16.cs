@@ -150,7 +150,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 					// All() is true for an empty sequence, so a structural-only row with no nested
 					// table is always collected.
-					if (nestedTables.All(t => IsNotDeletable(t, nonDeletableTables)))
+					if (nestedTables.All(t => !IsNotDeletable(t, nonDeletableTables)))
 					{
 						// A row with no parent cannot be removed through RemoveChild, so it is
 						// skipped.
