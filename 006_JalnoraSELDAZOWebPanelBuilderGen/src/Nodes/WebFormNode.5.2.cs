@@ -181,14 +181,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             AppendIfEnds(sb);
                         }
                         break;
-                    // Here CurrentPage is tested as a boolean, not as a page number. The Reload
+                    // Here the Reload flag is tested as a boolean, not the page number. The Reload
                     // flag is set only after the initialization subroutine has run, so any grids
                     // nested inside this one are repopulated from the initialized state.
                     case BaseGridNode.GridType_Enum.WithoutBaseTable:
                         // The two call within within the if, first to the initialization subroutine then to reload additional
                         // if there are grids in grids( grid into a grid), then call the reload after the inidialization, otherwise
                         // additional grid will not be populated.
-                        AppendIfBegins(sb, String.Format("If &{0}", gridNode.GetTextProperty("CurrentPage")));
+                        AppendIfBegins(sb, String.Format("If not &{0}", gridNode.GetTextProperty("Reload")));
                         AppendStatement(sb, String.Format("Do {0}", gridNode.GetIdentifierProperty("StandardActionsInitializationSubroutine")));
                         AppendStatement(sb, String.Format("&{0} = True", gridNode.GetTextProperty("Reload")));
                         AppendIfEnds(sb);
