@@ -159,11 +159,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // stale dialog never stays open after a refresh.
                 sb.AppendFormat("\r\nIf &{0} = True", GetVariableName("ConfirmationRequired"));
                 sb.AppendFormat("\r\n\t{0}.Visible = True", GetControlName("TableConditionalConfirm"));
-                // ConfirmationSubId is hidden only in the branch where the table is shown; the
-                // Else branch leaves its visibility as it was.
+                // ConfirmationSubId is hidden in both branches, so it never shows on the page.
                 sb.AppendFormat("\r\n\t&{0}.Visible = False", GetVariableName("ConfirmationSubId"));
                 sb.Append("\r\nElse");
                 sb.AppendFormat("\r\n\t{0}.Visible = False", GetControlName("TableConditionalConfirm"));
+                sb.AppendFormat("\r\n\t&{0}.Visible = False", GetVariableName("ConfirmationSubId"));
                 sb.Append("\r\nEndIf");
             }
             return;
