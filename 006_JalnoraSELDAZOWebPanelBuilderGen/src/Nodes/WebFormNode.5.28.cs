@@ -126,10 +126,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			StringBuilder sb;
 
-			// The property is read from the root WebFormNode of the layout currently loaded in the
-			// editor, not from this node. This throws if no layout is loaded or the current editor
-			// is not a LayoutNode.
-			bool liveGridLikeSubform = ((WebFormNode)(LayoutEditorLoader.Current as LayoutNode).RootNode).Object.GetPropertyValueBoolean(GenNames.LanviRa.PROPERTY_LIVE_GRID_LIKE_SUBFORM);
+			// The property is read from this node's own object.
+			bool liveGridLikeSubform = this.Object.GetPropertyValueBoolean(GenNames.LanviRa.PROPERTY_LIVE_GRID_LIKE_SUBFORM);
 
 			sb = new StringBuilder();
 			AppendEventCodeFromLayout(sb, "Start");
