@@ -136,9 +136,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     AppendWizardSDTLoad(sb);
                 }
-                // Appended with no leading line break, unlike the GET branch below. The next
+                // Appended with a leading line break, like the GET branch below. The next
                 // appended text follows directly on the same output.
-                sb.Append("Do " + GetMethodName("OpenPage"));
+                sb.Append("\r\nDo " + GetMethodName("OpenPage"));
                 AppendStartEventGridInitializationCode(sb);
                 AppendStandaloneActionStartEventInitializationCode(sb);
                 CodeGeneratorUtilities.WriteDragAndDropActionsEvents(sb);
@@ -146,7 +146,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     // The conditional confirmation table starts hidden and is emitted only when
                     // the form has a conditional confirmation.
-                    sb.Append(GetUIControlName("TableConditionalConfirm") + ".Visible=False");
+                    sb.Append("\r\n" + GetUIControlName("TableConditionalConfirm") + ".Visible=False");
                 }
                 AppendLineSeparatorUserControlStartCode(sb);
                 AppendAttributesSectionsInitializationCode(sb);
