@@ -125,11 +125,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// before the paging-controls subroutine call.
 				if (!baseGridNode.LoadAll)
 				{
-					// Each generated statement is appended with no leading line break here, while
-					// the Do line below starts with one. The text already in sb decides what these
-					// assignments follow.
-					sb.Append("&" + baseGridNode.LoadCount + "= 0");
-					sb.Append("&" + baseGridNode.HasNextPage + "= False");
+					// Each generated statement starts with a leading line break here, as does
+					// the Do line below.
+					sb.Append("\r\n&" + baseGridNode.LoadCount + "= 0");
+					sb.Append("\r\n&" + baseGridNode.HasNextPage + "= False");
 				}
 				// The Do call is appended after the resets, so the subroutine sees the counter at
 				// zero and the next-page flag false when LoadAll is off.
