@@ -259,6 +259,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			methodParser.RemoveCode(new string[] { "//+ If.CombinedFilters" }, new string[] { "//-" });
 			methodParser.RemoveCode(new string[] { "//+ If.OnlyDetailedFilter" }, new string[] { "//-" });
 			methodParser.RemoveCode(new string[] { "//+ If.OnlyGenericFilter" }, new string[] { "//-" });
+			methodParser.RemoveCode(new string[] { "//+ If.OnlyOffSectionFilter" }, new string[] { "//-" });
 
 			// Action-region blocks are named after each region the layout offers, upper-cased. For
 			// example, a region "Top" gives the marker "//+ If.TOP_Actions".
