@@ -265,10 +265,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // state.
                 if (!baseGridNode.ProcessToSQL)
                 {
-                    sb.Append("&" + baseGridNode.GetPropertyValue("LoadCount") + "= 0");
-                    sb.Append("&" + baseGridNode.GetPropertyValue("HasNextPage") + "= False");
+                    sb.Append("\r\n&" + baseGridNode.GetPropertyValue("LoadCount") + "= 0");
+                    sb.Append("\r\n&" + baseGridNode.GetPropertyValue("HasNextPage") + "= False");
                 }
-                // Unlike the two lines above, this call starts on a new line.
+                // Like the two lines above, this call starts on a new line.
                 sb.AppendFormat("\r\nDo {0}", baseGridNode.GetSubroutineName("UpdatePagingControls"));
             }
         }
