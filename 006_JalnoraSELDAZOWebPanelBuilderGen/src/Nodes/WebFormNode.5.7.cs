@@ -129,7 +129,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Event code written in the layout comes first in both branches, ahead of all
 			// generated code.
 			AppendEventCodeFromLayout(sbRefresh, "Refresh");
-			if (isLoginForm)
+			if (!isLoginForm)
 			{
 				// Opens the object security block, which must come before any other generated code
 				// in this branch so that the checks wrap the whole refresh body.
