@@ -222,12 +222,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// The WizardMainPanel setting is shown only while it has no value.
 					return WizardMainPanel == null;
 				case "ActivityLogDefaultItems":
-				// The three activity log settings share one visibility rule: they appear only
-				// while ActivityLogValue is true. ActivityLogItems also declares the
-				// ActivityLogValue resolver through its attribute.
+				// The two activity log item settings share one visibility rule: they appear only
+				// while ActivityLogValue is true, while the flag itself is always shown.
+				// ActivityLogItems also declares the ActivityLogValue resolver through its attribute.
 				case "ActivityLogItems":
-				case "ActivityLogValue": 
 					return ActivityLogValue;
+				case "ActivityLogValue": 
+					return true;
             }
             // As in GetDefaultValue, an unlisted property name throws rather than defaulting to
             // visible. A property that declares a visibility resolver pointing at this node must
