@@ -131,15 +131,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         , IPopOverGenerator, IForm
 #pragma warning restore 1591
     {
-        // Collapses layout tables that add nothing: a bare table with no children is removed, and
-        // one wrapping exactly one nested table is replaced by that table. It runs to a fixed
+        // Collapses layout tables that add nothing: a table with no content is removed, and one
+        // holding exactly one content element is replaced by that element. It runs to a fixed
         // point, one change per pass.
         private void CleanupRedundantTables(XmlDocument xmlDocumentWebForm)
         {
             string[] nonRemovableControlName = this.GetNonDeletableTables();
             // Selects tables whose parent is not an item, group, grid or layout element; tables
-            // directly under those are left alone. The same expression is used relative to a table
-            // to find its own qualifying descendant tables.
+            // directly under those are left alone.
             const string NON_TABLE_XPATH_EXPRESSION = "//*[not(self::item) and not(self::group) and not(self::grid) and not(self::layout)]/table";
 
             bool itemsWereRemoved = false;
@@ -168,9 +167,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 if (table.Attributes["containerSlotName"] != null)
                     continue;
 
-                // Counts all qualifying descendant tables at any depth, not only direct children.
+                // Counts the content elements (anything but rows, cells and tables) at any depth.
                 // A table holding two or more of them is never collapsed.
-                lastTables = table.SelectNodes(NON_TABLE_XPATH_EXPRESSION);
+                lastTables = table.SelectNodes(".//*[not(self::row or self::cell or self::table)]");
                 // Repeats the non-deletable check already made above, so for tables reaching here
                 // it is always true.
                 if (lastTables.Count == 0 && !nonRemovableControlName.Any(name => name == table.Attributes["controlName"]?.Value))
@@ -186,9 +185,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     XmlNode lastElement = lastTables[0];
 
-                    // Moves the single nested table, with its whole subtree, into the outer
-                    // table's position. Any non-table content of the outer table is discarded
-                    // along with it.
+                    // Moves the single content element, with its whole subtree, into the outer
+                    // table's position; the rows and cells around it are discarded.
                     table.ParentNode.ReplaceChild(lastElement, table);
                     itemsWereRemoved = true;
                     break;
