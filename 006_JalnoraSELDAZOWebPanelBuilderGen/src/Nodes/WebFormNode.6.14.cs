@@ -382,6 +382,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				foreach (VariableDefinition var in DesignSystemManagement.DefineOptionsCodeVariables())
 				{
+					variable = new Variable(varsPart);
 					UpdateOptionsVariable(var, variable);
 					yield return new FormVariable(variable, var.Name);
 				}
