@@ -386,6 +386,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				foreach (LanviRa.Utils.VariableDefinition definition in DesignSystemManagement.DefineOptionsCodeVariables())
 				{
+					variable = InitializeVariable(new Variable(varsPart));
 					ApplyVariableDefinition(definition, variable);
 					yield return new FormVariable(variable, definition.Name);
 				}
