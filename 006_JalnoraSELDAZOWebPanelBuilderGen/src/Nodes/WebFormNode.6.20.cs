@@ -209,6 +209,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return;
 			}
 			StringBuilder stringBuilder = new StringBuilder();
+			stringBuilder.Append("<textblock>");
 			// This container is always first whenever hidden items are generated, ahead of the
 			// pop-overs and the modal window.
 			stringBuilder.Append(GetLineSeparatorContextHelpAbstractForm(GetControlName("Table_LineSeparator_ContextHelp_Container"), "LanviRaTable_Invisible"));
