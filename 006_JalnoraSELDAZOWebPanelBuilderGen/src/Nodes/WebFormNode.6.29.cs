@@ -104,7 +104,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// below runs and is closed after the placeholder step.
 				sbRefresh.AppendLine("If &" + baseGridNode.CurrentPage + " = 1 and &" + baseGridNode.SDTVariable + ".Count = 0");
 				baseGridNode.UpdateWizardStepStatus(sbRefresh);
-				sbRefresh.AppendLine("EndIf");
 				// Everything appended from here until the matching EndIf belongs to the Else
 				// branch, so no early return may be added between this line and that EndIf.
 				sbRefresh.AppendLine("Else");
