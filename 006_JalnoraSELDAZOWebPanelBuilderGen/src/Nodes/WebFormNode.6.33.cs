@@ -147,9 +147,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					stringBuilder.Append((designerNode as IAbstractWebFormGenerator).UpdateWebFormPart(webFormPart));
 				}
 			}
-			// Setting InnerText replaces all existing children of the table with a single text
-			// node, so the children's markup is stored as text, not as parsed XML elements.
-			xmlNode.InnerText = stringBuilder.ToString();
+			// Setting InnerXml replaces all existing children of the table with the parsed
+			// children's markup, so it is stored as XML elements, not as text.
+			xmlNode.InnerXml = stringBuilder.ToString();
 			xpathExpression.ReplaceWith(xmlNode, xmlDocument);
 		}
 
