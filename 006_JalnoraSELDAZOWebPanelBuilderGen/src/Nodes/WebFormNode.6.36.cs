@@ -149,9 +149,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         sb.Append("</tr>");
                     }
                 }
-                // The rows are joined into one string and assigned as the node's text, then handed
+                // The rows are joined into one string and assigned as the node's markup, then handed
                 // to UpdateElement; each child contributes the cells of exactly one row.
-                node.InnerText = sb.ToString();
+                node.InnerXml = sb.ToString();
                 this.UpdateElement(xmlDocument, expression, node);
             }
             else
