@@ -157,7 +157,7 @@ wpForm.Append(WebForm.Variable(GetVariableName("ConfirmationSubId"), string.Empt
 parameters = new Dictionary<string, object>();
 parameters.Add("ReadOnly", true);
 wpForm.Append(OpenSectionHtml("Section_CondConf_Dialog", "Section_CondConf_Dialog"));
-wpForm.Append(OpenSectionHtml("Section_CondConf_DialogInner", "Section_CondConf_DialogInner"));
+wpForm.Append(OpenSectionHtml(GetControlName("Section_CondConf_DialogInner"), "Section_CondConf_DialogInner"));
 wpForm.Append(WebForm.Variable(GetVariableName("ConfirmMessage"), "Attribute_ConditionalConfirm", null, parameters));
 wpForm.Append(OpenSectionHtml("ConditionalConfirmButtons", "Section_CondConf_Buttons"));
 wpForm.Append(ButtonHtml("I_ButtonConfirmYes", wbSettings.ConfirmYesButtonType, wbSettings.ConfirmYesButtonSize, GetMethodName("ConfirmYes")));

@@ -99,7 +99,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				@params = new Dictionary<string, object>();
 				@params.Add("ReadOnly", true);
 				variableCollector.Append(WebForm.BeginSection("Section_CondConf_Dialog", "Section_CondConf_Dialog"));
-				variableCollector.Append(WebForm.BeginSection("Section_CondConf_DialogInner", "Section_CondConf_DialogInner"));
+				variableCollector.Append(WebForm.BeginSection(GetControlNameFromId("Section_CondConf_DialogInner"), "Section_CondConf_DialogInner"));
 				variableCollector.Append(WebForm.Variable(GetVariableNameFromId("ConfirmMessage"), "Attribute_ConditionalConfirm", null, @params));
 				variableCollector.Append(WebForm.BeginSection("ConditionalConfirmButtons", "Section_CondConf_Buttons"));
 				// The Yes/No images and tooltips come from the designer settings, and clicking
