@@ -257,7 +257,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 abstractForm.Append(WebLayoutHelper.UserControl(FormDesigner.Model, LineSeparatorUserControl(), "SELDAZOLineSeparator",
                     layoutBaseProps));
                 
-                abstractForm.Append(WebLayoutHelper.TableClose());
+                abstractForm.Append(WebLayoutHelper.TableCellClose());
 
                 return abstractForm.ToString();
             }
@@ -335,6 +335,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 // The invisible table class keeps these helper controls out of the visible page.
                 abstractForm.Append(WebLayoutHelper.TableOpen(Table_LineSeparator_ContextHelp_Container(), "LanviRaTable_Invisible"));
+                abstractForm.Append(WebLayoutHelper.TableRowOpen());
 
                 // This test repeats the one inside GenerateLineSeparatorHiddenAbstractForm, which
                 // returns null when it is false. Appending null to a StringBuilder adds nothing,
