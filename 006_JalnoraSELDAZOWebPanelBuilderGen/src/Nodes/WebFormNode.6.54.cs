@@ -181,7 +181,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 Dictionary<string,object> userVariableAttributes = new Dictionary<string, object>() { { "ReadOnly", true } };
 
                 confirmControls.Append(WebPanelGenHelper.GetResource("Section_CondConf_Dialog", "Section_CondConf_Dialog"));
-                confirmControls.Append(WebPanelGenHelper.GetResource("Section_CondConf_DialogInner", "Section_CondConf_DialogInner"));
+                confirmControls.Append(WebPanelGenHelper.GetResource(GetControlName("Section_CondConf_DialogInner"), "Section_CondConf_DialogInner"));
                 confirmControls.Append(WebForm.Variable(GetVariableName("ConfirmMessage"), "Attribute_ConditionalConfirm", null, userVariableAttributes));
                 confirmControls.Append(WebPanelGenHelper.GetResource("ConditionalConfirmButtons", "Section_CondConf_Buttons"));
 
