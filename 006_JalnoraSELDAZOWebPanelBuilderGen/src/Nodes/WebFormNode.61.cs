@@ -243,7 +243,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "ResponsiveLayoutObject":
 					// The responsive layout default is resolved from the settings, just like
 					// LayoutObject. Only one of the two is visible at a time, depending on the
-					// parent's generator.
+					// node's generator.
 					value = GetDefaultResponsiveLayoutObject(GetSettingsProperties<WebPanelDesignerSettings>());
 					return true;
 				case "ActivityLogDefaultItems":
@@ -267,16 +267,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			switch (propertyName)
 			{
 				case "LayoutObject":
-					// LayoutObject is decided by the parent node's WebFormGenerator, not this
-					// node's. It is shown only when the parent is not generated as a page. The
+					// LayoutObject is decided by this node's own WebFormGenerator. It is shown
+					// only when this node is not generated as a page. The
 					// ResponsiveLayoutObject case below tests the same value the opposite way, so
 					// exactly one of the two layout properties is ever visible.
-					return (((WebFormNode)this.Parent) as WebFormNode).WebFormGenerator != Interop.WebFormGenerators_Enum.AsPage;
+					return this.WebFormGenerator != Interop.WebFormGenerators_Enum.AsPage;
 				case "ResponsiveLayoutObject":
 					// This is the mirror of the LayoutObject rule: the responsive layout is shown
-					// only when the parent is generated as a page. Change both cases together, or
+					// only when this node is generated as a page. Change both cases together, or
 					// both layout properties could appear or both vanish.
-					return (((WebFormNode)this.Parent) as WebFormNode).WebFormGenerator == Interop.WebFormGenerators_Enum.AsPage;
+					return this.WebFormGenerator == Interop.WebFormGenerators_Enum.AsPage;
 				case "WizardMainPanel":
 					// WizardMainPanel is shown only when it already holds a value. An unset panel
 					// stays out of the property grid.
