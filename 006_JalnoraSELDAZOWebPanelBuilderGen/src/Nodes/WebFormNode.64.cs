@@ -192,19 +192,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
         public bool IsVisibleProperty(string propertyName, IPropertyBag propertyBag)
         {
-            // The two layout cases read ResponsiveDynamicLayout from the parent node cast to
-            // WebFormNode, so their result depends on the parent's generator choice and not on
-            // this node's own.
+            // The two layout cases read this node's own ResponsiveDynamicLayout, so their result
+            // depends on this node's generator choice.
             switch (propertyName)
             {
                 // ResponsiveLayoutObject and LayoutObject are exact complements. For any value of
                 // ResponsiveDynamicLayout, exactly one of the two is visible. Editing one
                 // condition without the other can show both or hide both.
                 case "ResponsiveLayoutObject":
-                    return (this.Parent as WebFormNode).ResponsiveDynamicLayout == WebFormGenerators_Enum.HTMLGenerator;
+                    return ResponsiveDynamicLayout == WebFormGenerators_Enum.HTMLGenerator;
 
                 case "LayoutObject":
-                    return (this.Parent as WebFormNode).ResponsiveDynamicLayout != WebFormGenerators_Enum.HTMLGenerator;
+                    return ResponsiveDynamicLayout != WebFormGenerators_Enum.HTMLGenerator;
 
                 // This setting is shown only when a wizard main panel is assigned, and stays
                 // hidden for panels that are not wizard steps.
