@@ -176,8 +176,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// The wizard main panel setting is shown only once a wizard panel exists.
 					return WizardMainPanel != null;
 				case "ActivityLogValue":
-					// The log value is shown only when the bag already holds activity log items.
-					return propertyBag.GetActivityLogItems().HasValue();
+					// The log value is shown wherever the model shows the activity log settings, so an
+					// activity log can be set up from an empty default.
+					return LanviRa.Utils.PropertiesDefinition.ActivityLogProperty.Instance.IsVisible(propertyBag);
 				case "ActivityLogDefaultItems":
 				case "ActivityLogItems":
 					// The default items and the item list are shown only after an activity log
