@@ -235,7 +235,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         // The hidden input's id is the InternalName of the
         // Table_LineSeparator_ContextHelp_Container control, and its class is
         // LanviRaTable_Invisible. Its value starts empty.
-        strBuilder.Append(string.Format("<input type=\"hidden\" value=\"\" id=\"{0}\" class=\"LanviRaTable_Invisible\">",
+        strBuilder.Append(string.Format("<input type=\"hidden\" value=\"\" id=\"{0}\" class=\"LanviRaTable_Invisible\" />",
           GetControl("Table_LineSeparator_ContextHelp_Container").InternalName));
         strBuilder.Append(Environment.NewLine);
         // A null result from the confirm generator appends nothing, but the line break that
