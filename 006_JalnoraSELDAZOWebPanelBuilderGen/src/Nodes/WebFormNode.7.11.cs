@@ -159,15 +159,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (row.SelectNodes(".//*[not(self::row or self::cell or self::table or self::section or self::item)]").Count != 0)
 					continue;
 
-				// A row that has <table> elements inside is only deleted when every table meets the condition below.
+				// A row that has <table> elements inside is only deleted when no table meets the condition below.
 				List<XmlNode> tableNodes = new List<XmlNode>(row.SelectNodes(".//table").OfType<XmlNode>());
 				if (tableNodes.Count() > 0)
 				{
-					// The row is kept unless every nested table is protected: a non-deletable
+					// The row is kept if any nested table is protected: a non-deletable
 					// controlName, a containerSlotName, or responsiveSizes other than "[]". The &&
 					// binds tighter than the ||, so the controlName test stands alone as the first
 					// alternative.
-					if (!tableNodes.All(table => table.Attributes["controlName"] != null &&
+					if (tableNodes.Any(table => table.Attributes["controlName"] != null &&
 						nonDeletableTables.Contains(table.Attributes["controlName"].InnerText) ||
 						(table.Attributes["containerSlotName"] != null) ||
 						(table.Attributes["responsiveSizes"] != null && table.Attributes["responsiveSizes"].InnerText != "[]")))
