@@ -212,12 +212,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // UserSub exactly, or no case fires and nothing runs.
                 actionCode.AppendLine("Case &" + this.GetPropertyValue("ConfirmationSubId") + " = !\"" + conditionalAction.GetPropertyValue("UserSub") + "\"");
 
-                // When SetRowPosition is set, that subroutine is run in place of UserSub, and the
-                // continue keeps UserSub from also being emitted for this case. The case condition
-                // still tests UserSub, so the stored id is UserSub either way.
+                // When SetRowPosition is set, the action's row-positioning subroutine is run in place
+                // of UserSub (it runs the user event on the stored row), and the continue keeps UserSub
+                // from also being emitted for this case. The case condition still tests UserSub, so
+                // the stored id is UserSub either way.
                 if (conditionalAction.BoolOrFalse("SetRowPosition"))
                 {
-                    actionCode.AppendLine("Do " + conditionalAction.GetPropertyValue("SetRowPosition"));
+                    actionCode.AppendLine("Do " + conditionalAction.SetRowPosition);
                     continue;
                 }
 
