@@ -127,6 +127,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             sb.AppendLine(string.Format("Do {0}", action.ConfirmNo));
                         }
                     }
+                    // Actions without a cancel subroutine match no branch, so their pending sub id
+                    // is cleared here.
+                    sb.AppendLine("Otherwise");
+                    sb.AppendLine(string.Format("&{0} = \"\"", this.ConfirmationSubId));
                     sb.AppendLine("EndCase");
                 }
                 else
