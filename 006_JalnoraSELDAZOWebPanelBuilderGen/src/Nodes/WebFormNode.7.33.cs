@@ -158,11 +158,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						{
 							continue;
 						}
-						// No line break is added before the If, after it, or before EndIf, so
-						// ifCode supplies whatever line breaks the generated source needs.
-						code.AppendFormat("If &HttpRequest.Method = HttpMethod.Get");
+						// A line break is added before the If and before EndIf; ifCode supplies
+						// any other line breaks the generated source needs.
+						code.AppendFormat("\r\nIf &HttpRequest.Method = HttpMethod.Get");
 						code.Append(ifCode);
-						code.AppendFormat("EndIf");
+						code.AppendFormat("\r\nEndIf");
 					}
 				}
 
