@@ -152,7 +152,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Running it earlier could keep tables that only become redundant afterwards.
 			CleanupRedundantTables(xmlLibrary);
 
-			return xmlLibrary.ToString();
+			return xmlLibrary.OuterXml;
 		}
 	}
 }
