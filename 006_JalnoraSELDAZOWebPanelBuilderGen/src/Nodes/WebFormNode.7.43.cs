@@ -182,7 +182,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // the three EndContainer calls below, so adding or removing a container means
                 // changing both places to keep the markup well-formed.
                 confirmHtml.Append(Jalnora.Genexus.Common.Helpers.WebForm.Container("Section_CondConf_Dialog", "Section_CondConf_Dialog"));
-                confirmHtml.Append(Jalnora.Genexus.Common.Helpers.WebForm.Container("Section_CondConf_DialogInner", "Section_CondConf_DialogInner"));
+                confirmHtml.Append(Jalnora.Genexus.Common.Helpers.WebForm.Container(GetControlName("Section_CondConf_DialogInner"), "Section_CondConf_DialogInner"));
                 confirmHtml.Append(Jalnora.Genexus.Common.Helpers.WebForm.Variable(GetVariableName("ConfirmMessage"), "Attribute_ConditionalConfirm", null, dic));
                 confirmHtml.Append(Jalnora.Genexus.Common.Helpers.WebForm.Container("ConditionalConfirmButtons", "Section_CondConf_Buttons"));
                 // Control names I_ButtonConfirmYes and I_ButtonConfirmNo match the ControlDef
