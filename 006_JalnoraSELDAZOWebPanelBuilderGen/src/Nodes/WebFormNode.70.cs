@@ -225,13 +225,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			switch (propertyName)
 			{
                 case "ResponsiveLayoutObject":
-					// Visibility is read from the parent node cast to WebFormNode, not from this
-					// node. If the parent is not a WebFormNode the cast is null and the call
-					// throws. The two layout cases are exact complements, so exactly one layout
+					// Visibility is read from this node's own WebFormGenerator.
+					// The two layout cases are exact complements, so exactly one layout
 					// property is ever visible.
-					return (this.Parent as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.SplitHTML;
+					return this.WebFormGenerator == WebFormGenerators_Enum.SplitHTML;
                 case "LayoutObject":
-                    return (this.Parent as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.SplitHTML;
+                    return this.WebFormGenerator != WebFormGenerators_Enum.SplitHTML;
 				case "ActivityLogItems":
 					// The activity log item lists are hidden until an activity log value exists.
 					return ActivityLogValue != null;
