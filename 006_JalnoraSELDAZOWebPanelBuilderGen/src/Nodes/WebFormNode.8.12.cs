@@ -168,10 +168,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             StringBuilder sb;
 
-            // A parent that is not a WebFormNode, or no parent at all, gives false and takes the
-            // first branch. Only a parent WebFormNode that reports itself as a web panel selects
-            // the second branch.
-            bool isWebPanel = (this.GetParent() as WebFormNode)?.IsWebPanel() ?? false;
+            // A form that does not report itself as a web panel takes the first branch. Only a
+            // form that reports itself as a web panel selects the second branch.
+            bool isWebPanel = this.IsWebPanel();
 
             sb = new StringBuilder();
             // Layout-defined Start code comes before everything else, in both branches, so it runs
@@ -299,8 +298,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     continue;
                 }
-
-                AppendGridInitializationCode(sb);
 
                 sb.AppendLine(string.Format("{0}.BackColorStyle = {1}", grid.Prefix("Grid"), 3));
 
