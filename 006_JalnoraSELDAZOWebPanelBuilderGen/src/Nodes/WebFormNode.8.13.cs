@@ -429,8 +429,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				foreach (VariableDefinition item in DesignSystemManagement.DefineOptionsCodeVariables())
 				{
-					// ApplyTo works on the variable already held in the local. The loop does not
-					// create a new Variable for each item.
+					// ApplyTo works on a new Variable that the loop creates for each item.
+					variable = VariablesHelper.Init(new Variable(varsPart));
 					item.ApplyTo(variable);
 					aux = new FormVariable(variable, item.Name);
 					yield return aux;
