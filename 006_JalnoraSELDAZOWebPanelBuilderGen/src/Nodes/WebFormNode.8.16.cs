@@ -415,9 +415,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 WebPanelProperties.MasterPage.GetValue((IPropertyBag)this.Part.KBObject)))
             {
                 // Each option definition applies its type to `variable` and yields it under the
-                // option's own name. No new Variable is constructed inside this loop.
+                // option's own name. A new Variable is constructed for each option.
                 foreach (var optionVariable in DesignSystemManagement.DefineOptionsCodeVariables())
                 {
+                    variable = VariablesHelper.InitializeVariable(new Variable(varsPart));
                     optionVariable.ApplyTo(variable);
                     yield return new FormVariable(variable, optionVariable.Name);
                 }
