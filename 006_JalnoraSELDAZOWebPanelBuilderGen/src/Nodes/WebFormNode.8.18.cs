@@ -120,11 +120,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			AppendEventCodeFromLayout(sbRefresh, "Refresh");
 
 			// The branch depends on whether a modal call defining this form resolves to a form
-			// through its parent. A null from either lookup sends generation to the lighter
-			// grid-only branch.
+			// through its parent. A null from either lookup sends generation to the full
+			// initialisation branch.
 			bool webFormCalledFromModal = WebNodeUtils.GetFormFromParentBPC(ModalEventNode.GetCallDefiningModal(this) as WebFormNode) != null;
 			//Para webpanel comprobar si se llamó desde Modal. Si no se llamó desde un Modal se debe inicializar la carga de los grids
-			if (webFormCalledFromModal)
+			if (!webFormCalledFromModal)
 			{
 				// The start security block is opened here and closed by
 				// AppendEndObjectSecurityCode at the end of this branch. Everything in between is
@@ -187,7 +187,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// branches.
 				CodeCheckAllSecurity(sbRefresh);
 				CodeUpdateAttributesSDTRoutines(sbRefresh);
-				// Action group visibility updates are emitted only in the modal branch, after
+				// Action group visibility updates are emitted only in this branch, after
 				// security checks. Visibility routines therefore run once security has been
 				// applied.
 				AppendActionGroupVisibilityUpdates(sbRefresh);
@@ -200,7 +200,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			else
 			{
-				// Without a defining modal, only grid refresh logic is emitted: conditional
+				// When called from a modal, only grid refresh logic is emitted: conditional
 				// updates, paging, selection and SDT refresh. The start, wizard, filter and
 				// security-block steps are left out.
 				foreach (BaseGridNode grid in SelectGrids())
@@ -211,7 +211,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					CodeUpdateRunTimeSelection(sbRefresh, grid);
 					AppendRefreshCodeForGridsBasedOnSDT(sbRefresh, grid);
 				}
-				// Conditional confirm variables are only updated here. The modal branch
+				// Conditional confirm variables are only updated here. The other branch
 				// initialises them through InitializeConditionalConfirm instead.
 				CodeUpdateConditionalConfirmVariables(sbRefresh);
 				CodeInitializeComboActions(sbRefresh);
