@@ -238,6 +238,24 @@ namespace Tests
             Assert.True(output.TrimEnd().EndsWith("SummaryContent,CustomerGrid"), output);
         }
 
+        [Fact]
+        public void ConfigureSelectionSummary_OnATransactionWithoutDescription_FillsTheDescriptionSlotWithACharacterColumn()
+        {
+            // As above, with a slot that prefers the description attribute, and the grid's transaction (Item) marks none.
+            int summaryContent = System.IO.File.ReadAllText(System.IO.Path.Combine(StartDomain.HostDir, "sample.kb.xml")).Split(new[] { "<Object " }, StringSplitOptions.None).Length;
+            string objects = "<Object type='DynamicLayoutWeb' name='SummaryContent'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
+                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout'><Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout'>"
+                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode InternalName='Title' PreferDescriptionAttribute='True' /></Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>"
+                + "</Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>]]></Part></Object>"
+                + "<Object type='BasicLayoutWeb' name='SummaryLayout' description='Summary layout'><Properties><Property><Name>LayoutSelectionDynamicLayoutObject</Name><Value>a7e1c0de-0000-4000-8000-000000000011:" + summaryContent + "</Value></Property></Properties>"
+                + "<Part type='WebForm'>&lt;GxMultiForm&gt;&lt;Form&gt;&lt;textblock controlName='SelectionSummary' /&gt;&lt;table controlName='SelectionSummaryNoItemsTable'&gt;&lt;textblock controlName='SelectionSummaryNoItemsTextblock' /&gt;&lt;/table&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part></Object>"
+                + "<Object type='Transaction' name='Item'><Part type='Structure'>&lt;Structure&gt;&lt;Attribute name=\"CustomerId\" key=\"true\" /&gt;&lt;/Structure&gt;</Part></Object>"
+                + CustomerGrid.Replace("BaseTrn='a7e1c0de-0000-4000-8000-000000000010:3'", "ForceMultirow='True' BaseTrn='a7e1c0de-0000-4000-8000-000000000010:" + (summaryContent + 2) + "'");
+            StartDomain.Run(typeof(FirstOfEach), objects, typeof(OpenObjects), out string kb, "open", "CustomerGrid", "BaseDesignerNodeUserCommand:CommandConfigureSelectionSummary:Grid");
+
+            Assert.Matches("SelectionSummaryFieldNode [^>]*(LayoutSlotName=\"Title\"[^>]* GridFieldName=\"CustomerName\"|GridFieldName=\"CustomerName\"[^>]* LayoutSlotName=\"Title\")", kb);
+        }
+
         // After the start: every property of the CustomerGrid panel's grid, read as the property grid reads them.
         public static class ReadGridProperties
         {
