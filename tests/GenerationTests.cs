@@ -48,6 +48,8 @@ namespace Tests
             // The grid pages by default: the form's start calls its paging controls subroutine, which the events hold.
             Assert.Contains("Do 'UpdatePagingControls(Grid)'", events);
             Assert.Contains("Sub 'UpdatePagingControls(Grid)'", events);
+            // A grid with no page number yet starts on its first page.
+            Assert.Matches(@"If &CurrentPage_Grid\.IsEmpty\(\)\s+&CurrentPage_Grid = 1", events);
             Assert.DoesNotContain("K2BT_ModalWindow.OnClose", events);
             // A grid without row selection gets no select-all header over a variable it does not define.
             Assert.DoesNotContain("ItemSelected_Grid", events);
