@@ -96,6 +96,13 @@ namespace Tests
         }
 
         [Fact]
+        public void WebPanel_WhoseWizardMainPanelHasNoWizard_IsGeneratedOutsideAWizard()
+        {
+            // Its wizard main panel is a designed web panel without a wizard node: the panel is in no wizard.
+            Assert.Contains("Event Start", InStart(d => d.GenerateWithWizardMainPanel("CustomerEntry"))[0]);
+        }
+
+        [Fact]
         public void Calendar_OnAReferenceThatIsNotADataProvider_IsInvalid()
         {
             // Its validation reports the reference instead of throwing.
@@ -226,6 +233,16 @@ namespace Tests
             panel.Rules.Source = rules;
             Save(panel.Parts.Get<FormDesignerPart>());
             return new[] { panel.Rules.Source };
+        });
+
+        public string[] GenerateWithWizardMainPanel(string mainPanel) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            ((Web.WebFormNode)part.RootElement).WizardMainPanel = new KBObjectReference(Get(mainPanel));
+            Save(part);
+            return new[] { panel.Events.Source };
         });
 
         // A grid's calendar whose data provider reference names a web panel.
