@@ -110,6 +110,13 @@ namespace Tests
         }
 
         [Fact]
+        public void WizardStep_OfADeletedMainPanel_IsInvalid()
+        {
+            // Its validation reports the reference instead of throwing.
+            Assert.False(s_start.Value.StepOfADeletedWizardIsValid());
+        }
+
+        [Fact]
         public void DesignedSDPanel_IsGeneratedIntoItsLayoutEventsAndVariables()
         {
             string[] parts = InStart(d => d.GenerateSDPanel());
@@ -255,6 +262,18 @@ namespace Tests
             calendar.Attributes.SetPropertyValue("DatasourceFrom", Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.Dataprovider);
             calendar.Attributes.SetPropertyValue("DataProvider", new KBObjectReference(Get("CustomerSelection")));
             return calendar.IsValid();
+        }
+
+        // A web form in the deprecated multirow mode (the mode that checks its wizard) naming a wizard main panel since deleted.
+        public bool StepOfADeletedWizardIsValid()
+        {
+            OpenSample();
+            var form = (Web.WebFormNode)((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>().RootElement;
+            KBObject main = Get("CustomerSelection");
+            form.WizardMainPanel = new KBObjectReference(main);
+            form.UseDeprecatedMultirowLogic = true;
+            main.Delete();
+            return form.IsValid();
         }
 
         static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);
