@@ -103,6 +103,13 @@ namespace Tests
         }
 
         [Fact]
+        public void SelectionSummary_InADynamicLayoutNotChosenYet_IsGenerated()
+        {
+            // A grid's summary rendered through a dynamic layout whose layout is not chosen yet, with a field added by hand.
+            Assert.Contains("Event Start", InStart(d => d.GenerateWithSummaryWithoutLayout())[0]);
+        }
+
+        [Fact]
         public void Calendar_OnAReferenceThatIsNotADataProvider_IsInvalid()
         {
             // Its validation reports the reference instead of throwing.
@@ -248,6 +255,21 @@ namespace Tests
             var panel = (WebPanel)Get("CustomerList");
             FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
             ((Web.WebFormNode)part.RootElement).WizardMainPanel = new KBObjectReference(Get(mainPanel));
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        public string[] GenerateWithSummaryWithoutLayout() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            grid.ResponsiveLayoutObject = new KBObjectReference(Get("WebPanelDesignerLayoutFlat"));
+            var summary = (Web.SelectionSummaryNode)Add(grid, typeof(Web.SelectionSummaryNode));
+            summary.GridSummaryRender = Web.SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout;
+            Add(summary, typeof(Web.SelectionSummaryFieldNode));
             Save(part);
             return new[] { panel.Events.Source };
         });
