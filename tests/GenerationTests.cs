@@ -48,6 +48,8 @@ namespace Tests
             // The grid pages by default: the form's start calls its paging controls subroutine, which the events hold.
             Assert.Contains("Do 'UpdatePagingControls(Grid)'", events);
             Assert.Contains("Sub 'UpdatePagingControls(Grid)'", events);
+            // A grid with no page number yet starts on its first page.
+            Assert.Matches(@"If &CurrentPage_Grid\.IsEmpty\(\)\s+&CurrentPage_Grid = 1", events);
             Assert.DoesNotContain("K2BT_ModalWindow.OnClose", events);
             // A grid without row selection gets no select-all header over a variable it does not define.
             Assert.DoesNotContain("ItemSelected_Grid", events);
@@ -94,10 +96,31 @@ namespace Tests
         }
 
         [Fact]
+        public void WebPanel_WhoseWizardMainPanelHasNoWizard_IsGeneratedOutsideAWizard()
+        {
+            // Its wizard main panel is a designed web panel without a wizard node: the panel is in no wizard.
+            Assert.Contains("Event Start", InStart(d => d.GenerateWithWizardMainPanel("CustomerEntry"))[0]);
+        }
+
+        [Fact]
+        public void SelectionSummary_InADynamicLayoutNotChosenYet_IsGenerated()
+        {
+            // A grid's summary rendered through a dynamic layout whose layout is not chosen yet, with a field added by hand.
+            Assert.Contains("Event Start", InStart(d => d.GenerateWithSummaryWithoutLayout())[0]);
+        }
+
+        [Fact]
         public void Calendar_OnAReferenceThatIsNotADataProvider_IsInvalid()
         {
             // Its validation reports the reference instead of throwing.
             Assert.False(s_start.Value.CalendarOnAWebPanelIsValid());
+        }
+
+        [Fact]
+        public void WizardStep_OfADeletedMainPanel_IsInvalid()
+        {
+            // Its validation reports the reference instead of throwing.
+            Assert.False(s_start.Value.StepOfADeletedWizardIsValid());
         }
 
         [Fact]
@@ -226,6 +249,31 @@ namespace Tests
             return new[] { panel.Rules.Source };
         });
 
+        public string[] GenerateWithWizardMainPanel(string mainPanel) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            ((Web.WebFormNode)part.RootElement).WizardMainPanel = new KBObjectReference(Get(mainPanel));
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        public string[] GenerateWithSummaryWithoutLayout() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            grid.ResponsiveLayoutObject = new KBObjectReference(Get("WebPanelDesignerLayoutFlat"));
+            var summary = (Web.SelectionSummaryNode)Add(grid, typeof(Web.SelectionSummaryNode));
+            summary.GridSummaryRender = Web.SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout;
+            Add(summary, typeof(Web.SelectionSummaryFieldNode));
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
         // A grid's calendar whose data provider reference names a web panel.
         public bool CalendarOnAWebPanelIsValid()
         {
@@ -236,6 +284,18 @@ namespace Tests
             calendar.Attributes.SetPropertyValue("DatasourceFrom", Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.Dataprovider);
             calendar.Attributes.SetPropertyValue("DataProvider", new KBObjectReference(Get("CustomerSelection")));
             return calendar.IsValid();
+        }
+
+        // A web form in the deprecated multirow mode (the mode that checks its wizard) naming a wizard main panel since deleted.
+        public bool StepOfADeletedWizardIsValid()
+        {
+            OpenSample();
+            var form = (Web.WebFormNode)((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>().RootElement;
+            KBObject main = Get("CustomerSelection");
+            form.WizardMainPanel = new KBObjectReference(main);
+            form.UseDeprecatedMultirowLogic = true;
+            main.Delete();
+            return form.IsValid();
         }
 
         static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);

@@ -53,16 +53,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (WizardMainPanel != null)
 			{
-				FormDesignerPart part = WizardMainPanel.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>();
-				// Returns false when the main panel has no form designer part or its root is not a
-				// WebFormNode, so a main panel built with another designer never counts as a
-				// wizard host.
+				FormDesignerPart part = WizardMainPanel.GetKBObject(this.FormDesignerPart.Model)?.Parts.Get<FormDesignerPart>();
+				// Returns false when the main panel no longer exists, has no form designer part or
+				// its root is not a WebFormNode, so a main panel built with another designer never
+				// counts as a wizard host.
 				if (part != null && part.RootElement is WebFormNode)
 				{
 					// The wizard's main panel is taken from WizardMainPanel, but membership is
 					// decided by that panel's own list of related panels, so naming a main panel
-					// alone does not put this page inside the wizard.
-					return (part.RootElement as WebFormNode).GetWizardMainNode().GetWizardRelatedPanels().Contains(this.FormDesignerPart.KBObject as WebPanel);
+					// alone does not put this page inside the wizard; a main panel with no wizard
+					// main node puts no page inside one.
+					return (part.RootElement as WebFormNode).GetWizardMainNode()?.GetWizardRelatedPanels().Contains(this.FormDesignerPart.KBObject as WebPanel) == true;
 				}
 			}
 			return false;
