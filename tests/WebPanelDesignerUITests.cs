@@ -219,17 +219,24 @@ namespace Tests
             public static string Run() => string.Join(",", UIServices.KB.CurrentModel.Objects.GetAll().Where(o => UIServices.DocumentManager.IsOpenDocument(o, out _)).Select(o => o.Name));
         }
 
+        // A dynamic layout holding the given slots (the object after the sample's, whose number is given out), and a layout with the
+        // selection summary's regions whose summary content is it.
+        static string SelectionSummaryLayouts(string slots, out int summaryContent)
+        {
+            summaryContent = System.IO.File.ReadAllText(System.IO.Path.Combine(StartDomain.HostDir, "sample.kb.xml")).Split(new[] { "<Object " }, StringSplitOptions.None).Length;
+            return "<Object type='DynamicLayoutWeb' name='SummaryContent'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
+                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout'><Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout'>" + slots + "</Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>"
+                + "</Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>]]></Part></Object>"
+                + "<Object type='BasicLayoutWeb' name='SummaryLayout' description='Summary layout'><Properties><Property><Name>LayoutSelectionDynamicLayoutObject</Name><Value>a7e1c0de-0000-4000-8000-000000000011:" + summaryContent + "</Value></Property></Properties>"
+                + "<Part type='WebForm'>&lt;GxMultiForm&gt;&lt;Form&gt;&lt;textblock controlName='SelectionSummary' /&gt;&lt;table controlName='SelectionSummaryNoItemsTable'&gt;&lt;textblock controlName='SelectionSummaryNoItemsTextblock' /&gt;&lt;/table&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part></Object>";
+        }
+
         [Fact]
         public void ConfigureSelectionSummary_OfAGridWithRowSelection_AddsTheSummary_WhoseLayoutOpenLayoutOpens()
         {
             // A dynamic layout (the object after the sample's), a layout with the selection summary's regions whose summary content
             // is it, and a panel with a grid of Customer whose rows are selected.
-            int summaryContent = System.IO.File.ReadAllText(System.IO.Path.Combine(StartDomain.HostDir, "sample.kb.xml")).Split(new[] { "<Object " }, StringSplitOptions.None).Length;
-            string objects = "<Object type='DynamicLayoutWeb' name='SummaryContent'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
-                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout'><Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout' />"
-                + "</Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>]]></Part></Object>"
-                + "<Object type='BasicLayoutWeb' name='SummaryLayout' description='Summary layout'><Properties><Property><Name>LayoutSelectionDynamicLayoutObject</Name><Value>a7e1c0de-0000-4000-8000-000000000011:" + summaryContent + "</Value></Property></Properties>"
-                + "<Part type='WebForm'>&lt;GxMultiForm&gt;&lt;Form&gt;&lt;textblock controlName='SelectionSummary' /&gt;&lt;table controlName='SelectionSummaryNoItemsTable'&gt;&lt;textblock controlName='SelectionSummaryNoItemsTextblock' /&gt;&lt;/table&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part></Object>"
+            string objects = SelectionSummaryLayouts("", out _)
                 + CustomerGrid.Replace("BaseTrn=", "ForceMultirow='True' BaseTrn=");
             string output = StartDomain.Run(typeof(FirstOfEach), objects, typeof(OpenObjects), out string kb, "open", "CustomerGrid", "BaseDesignerNodeUserCommand:CommandConfigureSelectionSummary:Grid",
                 "BaseDesignerNodeUserCommand:CommandOpenLayout:SelectionSummary");
@@ -242,13 +249,7 @@ namespace Tests
         public void ConfigureSelectionSummary_OnATransactionWithoutDescription_FillsTheDescriptionSlotWithACharacterColumn()
         {
             // As above, with a slot that prefers the description attribute, and the grid's transaction (Item) marks none.
-            int summaryContent = System.IO.File.ReadAllText(System.IO.Path.Combine(StartDomain.HostDir, "sample.kb.xml")).Split(new[] { "<Object " }, StringSplitOptions.None).Length;
-            string objects = "<Object type='DynamicLayoutWeb' name='SummaryContent'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
-                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout'><Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout'>"
-                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode InternalName='Title' PreferDescriptionAttribute='True' /></Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>"
-                + "</Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>]]></Part></Object>"
-                + "<Object type='BasicLayoutWeb' name='SummaryLayout' description='Summary layout'><Properties><Property><Name>LayoutSelectionDynamicLayoutObject</Name><Value>a7e1c0de-0000-4000-8000-000000000011:" + summaryContent + "</Value></Property></Properties>"
-                + "<Part type='WebForm'>&lt;GxMultiForm&gt;&lt;Form&gt;&lt;textblock controlName='SelectionSummary' /&gt;&lt;table controlName='SelectionSummaryNoItemsTable'&gt;&lt;textblock controlName='SelectionSummaryNoItemsTextblock' /&gt;&lt;/table&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part></Object>"
+            string objects = SelectionSummaryLayouts("<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode InternalName='Title' PreferDescriptionAttribute='True' />", out int summaryContent)
                 + "<Object type='Transaction' name='Item'><Part type='Structure'>&lt;Structure&gt;&lt;Attribute name=\"CustomerId\" key=\"true\" /&gt;&lt;/Structure&gt;</Part></Object>"
                 + CustomerGrid.Replace("BaseTrn='a7e1c0de-0000-4000-8000-000000000010:3'", "ForceMultirow='True' BaseTrn='a7e1c0de-0000-4000-8000-000000000010:" + (summaryContent + 2) + "'");
             StartDomain.Run(typeof(FirstOfEach), objects, typeof(OpenObjects), out string kb, "open", "CustomerGrid", "BaseDesignerNodeUserCommand:CommandConfigureSelectionSummary:Grid");
