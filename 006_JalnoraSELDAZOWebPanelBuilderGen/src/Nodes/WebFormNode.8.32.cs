@@ -189,7 +189,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				Dictionary<string, object> dict = new Dictionary<string, object>();
 				dict.Add("ReadOnly", true);
 				sb.Append(WebFormHelper.BeginSection("Section_CondConf_Dialog", "Section_CondConf_Dialog"));
-				sb.Append(WebFormHelper.BeginSection("Section_CondConf_DialogInner", "Section_CondConf_DialogInner"));
+				sb.Append(WebFormHelper.BeginSection(this.GetControlName("Section_CondConf_DialogInner"), "Section_CondConf_DialogInner"));
 				sb.Append(WebForm.Variable(this.GetVariableName("ConfirmMessage"), "Attribute_ConditionalConfirm", null, dict));
 				sb.Append(WebFormHelper.BeginSection("ConditionalConfirmButtons", "Section_CondConf_Buttons"));
 				// Button captions and tooltips come from the designer settings, so they can change
