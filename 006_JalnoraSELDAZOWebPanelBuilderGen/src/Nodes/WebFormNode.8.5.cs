@@ -154,9 +154,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.Append("			</xsl:if>\r\n");
                 }
             }
-			// Setting InnerText stores the xsl:if fragments as text, so their angle brackets are
-			// escaped rather than parsed into child elements of the content table.
-			contentTable.InnerText = sb.ToString();
+			// Setting InnerXml parses the xsl:if fragments into child elements of the content
+			// table rather than storing them as escaped text.
+			contentTable.InnerXml = sb.ToString();
 			ReplaceNode(contentTableExpression, contentTable, xmlDocument);
 		}
 
