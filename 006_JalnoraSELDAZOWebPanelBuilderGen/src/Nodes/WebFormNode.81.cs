@@ -163,15 +163,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             switch (propertyName)
             {
                 case "ResponsiveLayoutObject":
-                    // Shows the responsive layout object only when the owning form node generates
-                    // with ResponsiveDesign; this relies on the parent node being a WebFormNode,
-                    // so the "as" cast yields null and the access throws otherwise.
-                    return (this.ParentNode as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.ResponsiveDesign;
+                    // Shows the responsive layout object only when this form node generates
+                    // with ResponsiveDesign.
+                    return this.WebFormGenerator == WebFormGenerators_Enum.ResponsiveDesign;
                 case "LayoutObject":
                     // Mirror of the responsive case: exactly one of LayoutObject and
                     // ResponsiveLayoutObject is visible for any generator value, so both must be
                     // kept in step if a generator is added.
-                    return (this.ParentNode as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.ResponsiveDesign;
+                    return this.WebFormGenerator != WebFormGenerators_Enum.ResponsiveDesign;
                 case "WizardMainPanel":
                     // Visibility follows the current value of WizardMainPanel, read without a
                     // property bag; the cast assumes that value is a bool and throws if it is
