@@ -318,10 +318,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			else
 			{
-				// Without the leading line break this Do is joined to whatever text was last
-				// appended, unlike the branch above, which also indents it and adds a trailing
-				// break.
-				sb.AppendFormat("Do {0}", GetMethodCall("OpenPage")); //CALL USER DEFINED OPEN PAGE HANDLER
+				// Unlike the branch above, this Do is not indented and gets no trailing break.
+				sb.AppendFormat("\r\nDo {0}", GetMethodCall("OpenPage")); //CALL USER DEFINED OPEN PAGE HANDLER
 			}
 
 			AppendStartEventGridInitializationCode(sb);
@@ -360,7 +358,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			//Line Separator User Control
-			sb.AppendFormat(@"{0}.Visible=False", this.TableConditionalConfirmControl);
+			sb.AppendFormat("\r\n{0}.Visible=False", this.TableConditionalConfirmControl);
 
 			// Line separator, object security end and pop-over code come last so they follow the
 			// user start handler.
