@@ -198,10 +198,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// Once a value is assigned it is hidden.
 				return WizardMainPanel == null;
 			case "ActivityLogValue":
-				// The activity log switch is shown only when ActivityLogItems is true. The two
-				// properties below are in turn shown only when this switch is on, so the three
-				// form a dependent chain.
-				return ActivityLogItems;
+				// The activity log switch is always shown. The two properties below are shown
+				// only when this switch is on, so they depend on it.
+				return true;
 			case "ActivityLogDefaultItems":
 				// Default items only matter when activity logging is enabled, so they are hidden
 				// otherwise.
