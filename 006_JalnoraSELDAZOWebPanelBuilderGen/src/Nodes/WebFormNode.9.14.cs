@@ -392,6 +392,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 foreach (VariableDefinition definition in DesignSystemManagement.DefineOptionsCodeVariables())
                 {
+                    variable = VariablesHelper.Initialize(new Variable(varsPart));
                     definition.Configure(variable);
                     yield return new FormVariable(variable, definition.Name);
                 }
