@@ -170,10 +170,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                                     eventCode = (string)EventsCodeFinder.FindParsedEventCode("OnlyDetailedFilter", currentMethod.ToString());
                                     sb.AppendLine(GetParsedEventCodeFromContainer(grid, eventCode));
                                     break;
-                                // The event name "OnlyOffSectionFilter" is not among the blocks
-                                // removed in AppendUnconditionalEventCodeFromLayout, so if the
-                                // template marks it as an "If." block its text is also kept in the
-                                // unconditional part.
+                                // The event name "OnlyOffSectionFilter" is among the blocks
+                                // removed in AppendUnconditionalEventCodeFromLayout, so its text
+                                // appears only here, once per grid.
                                 case FilterLayoutEnum.InSideSection:
                                     eventCode = (string)EventsCodeFinder.FindParsedEventCode("OnlyOffSectionFilter", currentMethod.ToString());
                                     sb.AppendLine(GetParsedEventCodeFromContainer(grid, eventCode));
@@ -224,6 +223,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             parser.RemoveBetweenLimitsIncluding(new string[] { "//+ If.CombinedFilters" }, new string[] { "//-" });
             parser.RemoveBetweenLimitsIncluding(new string[] { "//+ If.OnlyGenericFilter" }, new string[] { "//-" });
             parser.RemoveBetweenLimitsIncluding(new string[] { "//+ If.OnlyDetailedFilter" }, new string[] { "//-" });
+            parser.RemoveBetweenLimitsIncluding(new string[] { "//+ If.OnlyOffSectionFilter" }, new string[] { "//-" });
             // Action region blocks are found by LayoutNode.CONTENT_PREFIX plus the region name, so
             // the same list of regions drives both their removal here and their per-grid
             // expansion.
