@@ -454,7 +454,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 // Confirmation variables come only from actions for which
                 // MustCreateConfirmVariables holds; each one is a varchar(100).
-                IEnumerable<IEnumerable<string>> actionVars = GetActionNodes().Where(a => MustCreateConfirmVariables(a)).Select(a => a.GenerateActionRelatedObjectVariables());
+                IEnumerable<IEnumerable<string>> actionVars = GetActionNodes().Where(a => a != null && MustCreateConfirmVariables(a)).Select(a => a.GenerateActionRelatedObjectVariables());
                 foreach (string s in actionVars.SelectMany(v => v))
                     yield return new FormVariable(kbDocument.GetInternalName(s), TOKEN_VARCHAR_100);
 
