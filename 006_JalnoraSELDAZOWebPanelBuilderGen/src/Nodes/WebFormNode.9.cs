@@ -156,11 +156,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 								// Security filter code is written straight into eventCode.
 								// haveSecurity only collects a marker that is tested below.
 								CodeGridPropertiesForGridSecurityFilter(eventCode, haveSecurity);
-								if (haveSecurity.ToString().Trim().Length > 0)
+								if (haveSecurity.ToString().Trim().Length == 0)
 								{
-									continue;
+									AppendRefreshCodeForGridsBasedOnSDT(eventCode, baseGrid);
 								}
-								AppendRefreshCodeForGridsBasedOnSDT(eventCode, baseGrid);
 								eventCode.AppendLine("EndIf");
 							}
 							else
