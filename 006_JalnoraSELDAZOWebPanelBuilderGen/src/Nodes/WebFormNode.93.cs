@@ -242,9 +242,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool ValidateWizardReferences(Jalnora.Common.Diagnostics.OutputMessages output)
         {
-            // Assumes WizardMainPanel resolves to a WebPanel in the current model; the caller only
+            // WizardMainPanel may not resolve to a WebPanel in the current model; the caller only
             // guarantees the reference itself is not null.
             Jalnora.Genexus.Common.Objects.WebPanel wizardMainHtmlPanel = this.WizardMainPanel.GetTarget(this.KBModel) as Jalnora.Genexus.Common.Objects.WebPanel;
+            if (wizardMainHtmlPanel == null)
+            {
+                output.Add(new OutputError(string.Format(Jalnora.SELDAZO.Common.Properties.Resources.WizardMainPanelNotLayoutNode, this.ParentKBName, "WizardMainPanel"), MessageLevel.Error, new Jalnora.Common.Location.IPosition[] { new Jalnora.SELDAZO.ObjectDesigner.FormDesignerPosition(this, "WizardMainPanel") }));
+                return false;
+            }
 
             var wizardMainPanelFormDesignerPart = wizardMainHtmlPanel.Parts.Get<FormDesignerPart>();
             // A main panel with no form designer part, or with an empty one, cannot hold the
