@@ -190,9 +190,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool ValidateWizardReferences(OutputMessages output)
 		{
-			// This assumes the reference resolves to a WebPanel. If the referenced object is
-			// missing or is of another type, myPanel is null and the lines below throw.
+			// If the referenced object is missing or is of another type, myPanel is null and an
+			// error is reported.
 			WebPanel myPanel = WizardMainPanel.Resolve(Part.KB) as WebPanel;
+			if (myPanel == null)
+			{
+				output.Add(new OutputError(string.Format("'{0}' is not valid because a reference to {1} was not found or is invalid", "WizardMainPanel", Part.KBObject.QualifiedName.ToString()), MessageLevel.Error, new FormDesignerPosition(this, "WizardMainPanel")));
+				return false;
+			}
 			FormDesignerPart wizardMainPart = myPanel.Parts.Get<FormDesignerPart>();
 			string invalidReferenceMessage = string.Format("{0} '{1}' is not valid because a reference to {2} was not found or is invalid", myPanel.QualifiedName.ToString(), "WizardMainPanel", Part.KBObject.QualifiedName.ToString());
 
