@@ -50,9 +50,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 }
             }
 
-            // The markup goes in as InnerText, so it is stored as escaped text and is not parsed
-            // into child nodes here.
-            node.InnerText = content.ToString();
+            // The markup goes in as InnerXml, so it is parsed into child nodes here.
+            node.InnerXml = content.ToString();
 
             ReplaceXpathWithNode(expr, node, xmlDocument);
         }
