@@ -208,10 +208,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
 
                     ActionsNode gridActions = grid.GetChildByType<ActionsNode>();
-                    if (gridActions != null)
+                    if (gridActions != null && GetLayoutObject() != null)
                     {
-                        // GetLayoutObject() is called here without a null check, so it must return
-                        // a layout whenever a grid has an ActionsNode.
+                        // Without a layout object no actions region code is added for this grid.
                         foreach (string region in GetLayoutObject().AvailableActionsRegions)
                         {
                             // Any() appends a region's block at most once per grid, however many

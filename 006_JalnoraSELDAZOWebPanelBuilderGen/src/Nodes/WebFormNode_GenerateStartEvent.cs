@@ -39,11 +39,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// The cast assumes the layout object is a WebPanel. Any other type throws
 			// InvalidCastException here.
-			Artech.Genexus.Common.Objects.WebPanel layout = this.GetLayoutObject().Layout;
-			// Layout event code is merged only when the layout has the
+			Artech.Genexus.Common.Objects.WebPanel layout = this.GetLayoutObject()?.Layout;
+			// Layout event code is merged only when there is a layout and it has the
 			// LanviRa_LayoutTypeHasEventsCode property set. Otherwise this method appends
 			// nothing.
-			if (layout.GetPropertyValue<bool>("LanviRa_LayoutTypeHasEventsCode"))
+			if (layout != null && layout.GetPropertyValue<bool>("LanviRa_LayoutTypeHasEventsCode"))
 			{
 				String eventCode = layout.Parts.Get<EventsPart>().Source;
 
