@@ -468,7 +468,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if (childNode.Name == node.Name)
 				{
-					childNode.Value = newContents;
+					childNode.InnerXml = newContents;
 					return;
 				}
 			}
