@@ -226,10 +226,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// </summary>
         private bool ValidateWizardReferences(OutputMessages output)
         {
-            // The cast to WebPanel is not null-checked. Reaching this point requires
-            // WizardMainPanel to be non-null, which InternalValidateData guarantees before
-            // calling.
+            // A reference that does not resolve to a web panel is reported as an error. Reaching
+            // this point requires WizardMainPanel to be non-null, which InternalValidateData
+            // guarantees before calling.
             var wizardPanel = WizardMainPanel.Resolve(Part.Model) as WebPanel;
+            if (wizardPanel == null)
+            {
+                output.Add(new OutputError(string.Format(Messages.WizardMainPanelWrong, Part.KBObject.QualifiedName.ToString(), WizardMainPanel.ToString())
+                    , MessageLevel.Error,
+                    new IPosition[] { new FormDesignerPosition(this, "WizardMainPanel") }));
+                return false;
+            }
             var formPart = wizardPanel.Parts.Get<FormDesignerPart>();
 
             // If the main panel has no form designer part or no document, the link cannot be
