@@ -43,10 +43,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				this.OutWriteLine("{");
 				this.IndentedWriteLine("webWidget.ExecuteJsMethod(ajaxJsCode);");
 				this.OutWriteLine("}");
-				// The grid reload must come before GenerateGxEvent. Both methods read and reset
-				// the shared grid-load flags.
+				// The grid reload must come before GenerateGxEvent. Both methods read the shared
+				// grid-load flags, which are reset once both have run.
 				this.GenerateGridsDataChanges();
 				this.GenerateGxEvent();
+
+				// E_NOTIFY events are removed once their grids and client event have been written
+				// out, so later passes do not write them again.
+				if (this.HasModifiedDataidNotify)
+					this.Model.Events.RemoveAll(item => item.Name == "E_NOTIFY");
+
+				// Resets the grid-load flags so that the next generated method starts clean.
+				gridsToLoadhasAllGXLoad = false;
+				gridsToLoadIsEmpty = true;
 			}
 			this.GenerateMethodFooter();
 		}
@@ -97,15 +106,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 			}
 
-			// E_NOTIFY events are removed once their grids have been written out, so later passes
-			// do not write them again. GenerateGxEvent runs after this and searches for the same
-			// events.
-			if (this.HasModifiedDataidNotify)
-				this.Model.Events.RemoveAll(item => item.Name == "E_NOTIFY");
-
-			// Resets the grid-load flags so that the next generated method starts clean.
-			gridsToLoadhasAllGXLoad = false;
-			gridsToLoadIsEmpty = true;
 		}
 		/// <summary>
 		/// Writes a LoadComplete client event and a K2BT_OnClientEvent function that calls each
@@ -231,7 +231,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private void GenerateMethodHeader()
 		{
-			this.OutWriteLine("this.onmessage_WEBGRID_ONPAGECHANGED=e=>{alert('TEST onmessage_WEBGRID_ONPAGECHANGED');};");
+			this.OutWriteLine("this.onmessage_WEBGRID_ONPAGECHANGED=e=>{};");
 
 			this.OutWriteLine("this.HasModalEnded = function(){");
 					IndentedWriteLine("gx.fn.setControlValue('TrnContext',TrnContext.ToJavaScriptSource());");
@@ -266,7 +266,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				this.IndentedWriteLine("this.webpanelgridfoldable = {};");
 				this.IndentedWriteLine("this.IsWebpanelGridVisible = function (p0,p1,p2,p3){");
-					this.IndentedWriteLine(string.Concat("if ('",keywordForCaptureWebPanelWebGridRef, "'==='UC_GridSection'" ));
+					this.IndentedWriteLine(string.Concat("if ('",keywordForCaptureWebPanelWebGridRef, "'==='UC_GridSection')" ));
 					this.IndentedWriteLine("{");
 						this.IndentedWriteLine("//After the master is loaded");
 					this.IndentedWriteLine("}");
@@ -329,7 +329,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (Jalnora.SELDAZO.Common.Entities.WebPanelHelper.HasUserCheckOutPagingEvent(this.Model))
 				{
 					this.IndentedWriteLine(Jalnora.SELDAZO.Common.Entities.WebPanelHelper.GenerateParametersForBrowserHandlersInUIUserCheck(false) + ".OnMessageRead('WEBGRID_ONPAGECHANGED', 'type_SdtActionResult', function(o,msg){");
-					this.IndentedWriteLine(Jalnora.SELDAZO.Common.Entities.WebPanelHelper.GenerateParametersForBrowserHandlersInUIUserCheck(false)+".MessageManager.Read_Run_Outparm_response({ "+Jalnora.SELDAZO.Common.Entities.WebPanelHelper.GenerateParametersForBrowserHandlersInUIUserCheck(false)+ ".MessageManager.frames[0],'type_SdtActionResult', msg, 'BsUIUserCheckPagingActionResult', false, ['BsUIUserCheckPagingActionResult']);");
+					this.IndentedWriteLine(Jalnora.SELDAZO.Common.Entities.WebPanelHelper.GenerateParametersForBrowserHandlersInUIUserCheck(false)+".MessageManager.Read_Run_Outparm_response("+Jalnora.SELDAZO.Common.Entities.WebPanelHelper.GenerateParametersForBrowserHandlersInUIUserCheck(false)+ ".MessageManager.frames[0],'type_SdtActionResult', msg, 'BsUIUserCheckPagingActionResult', false, ['BsUIUserCheckPagingActionResult']);");
 						IndentedWriteLine("var UIUserCheckPagingActionResult = gx.util.balloon.getNew('UIUserCheckPagingActionResult');");
 						IndentedWriteLine("var el = gx.fn.getControlValue('UIUSERCHECKPAGINGACTIONRESULT');");
 						IndentedWriteLine("if( ! el.match( /^\\s+$/ )){");
