@@ -201,7 +201,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (removeIdAttribute == true)
 			{
 				// Searches from the last occurrence of "id" for the first pair of adjacent double
-				// quotes, and cuts the markup there.
+				// quotes, then removes the id attribute from the node.
 				int unpatternize_node = NewNode.OuterXml.LastIndexOf("id");
 
 				Regex regex = new Regex("\"");
@@ -221,7 +221,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						}
 					}
 				}
-				NewNode.InnerXml = NewNode.OuterXml.Remove(unpatternize_node, NewNode.OuterXml.Length-unpatternize_node);
+				if (NewNode.Attributes != null)
+				{
+					NewNode.Attributes.RemoveNamedItem("id");
+				}
 			}
 
 			XmlNode NewNodeImported = Document.ImportNode(NewNode, true);
