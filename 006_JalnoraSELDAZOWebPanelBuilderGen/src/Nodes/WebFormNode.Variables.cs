@@ -254,7 +254,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public void RemoveXmlNodesIfEmpty(XPathExpression xPathExpression, XmlNode webPanelDocument)
 		{
 			// Every node that matches the XPath is considered, not just the first.
-			XmlNodeList nodeListToRemove = webPanelDocument.SelectNodes(xPathExpression.ToString());
+			XmlNodeList nodeListToRemove = webPanelDocument.SelectNodes(xPathExpression.Expression);
 			foreach (XmlNode nodeToRemove in nodeListToRemove)
 			{
 				// A node that still has any child, including text or whitespace nodes, is kept;
