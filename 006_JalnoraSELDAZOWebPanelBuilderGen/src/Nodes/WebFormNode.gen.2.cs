@@ -207,7 +207,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // CurrentPage is set to 1 only when it is empty, so a page number that
                         // already holds a value is kept. The generated code is an If block
                         // spanning three lines, with its own line breaks.
-                        sb.AppendLine().AppendFormat("If {0}.IsEmpty()", grid.GetGridPropertyValue("CurrentPage").Code);
+                        sb.AppendLine().AppendFormat("If &{0}.IsEmpty()", grid.GetGridPropertyValue("CurrentPage").Code);
                         sb.AppendFormat("\r\n\t&{0} = 1", grid.GetGridPropertyValue("CurrentPage").Code);
                         sb.AppendLine().Append("EndIf");
                     }
@@ -219,7 +219,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         sb.AppendFormat("{0}\r\n&{1} = True", KB.K2BTag.Assignment, grid.GetGridPropertyValue("Reload").Code);
                     }
     
-                    if (settings.UpperGridSettingsShow == false)
+                    if (settings.UpperGridSettingsShow == false && grid is GridNode)
                     {
                         sb.AppendLine().Append((grid as GridNode).GetGridSettingsTable("GridSettingsContentOuterTable") + ".Visible = False");
                     }
