@@ -138,6 +138,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				stringBuilder.Append(this.getOpenTag(IAbstractWebFormNames.Content));
 
 				stringBuilder.Append(this.getInnerContentXmlFor("ConditionalConfirmDialog"));
+				stringBuilder.Append("</" + IAbstractWebFormNames.Content + ">");
+				stringBuilder.Append("</" + Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesDefinitionGeneratorNames.Control + ">");
 				
 				return stringBuilder.ToString();
 			}
@@ -240,6 +242,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						this.attribute("name", ReferencedObjects.GetReferencedObjectPart(this.GetReferencedObjectName("ModalWebComponent"))),
 						this.attribute("dataref", ReferencedObjects.GetReferencedObjectGuid(this.GetReferencedObjectName("ModalWebComponent")))));
 					stringBuilder.Append(this.getTagWithInnerContent("dd", StringResources.Message_K2BT_ModalWindowComponent));
+					stringBuilder.Append("</" + IAbstractWebFormNames.Content + ">");
+					stringBuilder.Append("</" + Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesDefinitionGeneratorNames.Control + ">");
 					stringBuilder.Append(this.getOpenTag(Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesDefinitionGeneratorNames.Control,
 						this.ControlId));
 					stringBuilder.Append(this.getOpenTag(IAbstractWebFormNames.Content, IAbstractWebFormValues.Mode_DL));
@@ -248,7 +252,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						this.attribute("name", ReferencedObjects.GetReferencedObjectPart(this.GetReferencedObjectName("ModalWindow"))),
 						this.attribute("dataref", ReferencedObjects.GetReferencedObjectGuid(this.GetReferencedObjectName("ModalWindow")))));
 					stringBuilder.Append(this.getTagWithInnerContent("dd", StringResources.Message_ModalWindow));
+					stringBuilder.Append("</" + IAbstractWebFormNames.Content + ">");
+					stringBuilder.Append("</" + Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesDefinitionGeneratorNames.Control + ">");
 				}
+
+				stringBuilder.Append("</" + IAbstractWebFormNames.Container + ">");
+				stringBuilder.Append("</" + Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesDefinitionGeneratorNames.Control + ">");
 
 				document = new XmlDocument();
 				// As with the confirm dialog, the text built above is parsed as one element, so
