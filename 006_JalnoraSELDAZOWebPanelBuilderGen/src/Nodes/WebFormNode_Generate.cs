@@ -152,7 +152,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 divConditionalConfirmHiddenAbstract.AppendFormat(@"<div id=""{0}"" controlName=""{0}"" class=""LanviRaTable_ConditionalConfirm_Dialog"" style=""height:auto; display:none;"">", GetControlName("Section_CondConf_Dialog"));
                 // A single non-breaking space entity is placed before the message block inside the
                 // dialog section.
-                divConditionalConfirmHiddenAbstract.AppendFormat("&nbsp");
+                divConditionalConfirmHiddenAbstract.AppendFormat("&#160;");
                 // The message span id is the inner section's control name with the suffix "_Text",
                 // and its content is the ConfirmMessage variable name.
                 divConditionalConfirmHiddenAbstract.AppendFormat("<div id=\"{0}\" controlName=\"{0}\"><p class=\"LanviRaTable_ConditionalConfirm_Text\"><span id=\"{0}_Text\">{1}</span></p></div>", GetControlName("Section_CondConf_DialogInner"), GetVariableName("ConfirmMessage"));
@@ -160,10 +160,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 divConditionalConfirmHiddenAbstract.AppendFormat(@"<TD id=""{0}"" controlName=""{0}"" class=""LanviRaTable_Invisible"">", GetControlName("ButtonConfirmYes"));
                 // The onclick values are the generated names of the ConfirmYes and ConfirmNo
                 // events declared on this class.
-                divConditionalConfirmHiddenAbstract.AppendFormat(@"<input id=""{0}"" class=""LanviRaButton_Primary"" type=""button"" onclick=""{1}"">", GetControlName("ButtonConfirmYes"), GetMethodName("ConfirmYes"));
+                divConditionalConfirmHiddenAbstract.AppendFormat(@"<input id=""{0}"" class=""LanviRaButton_Primary"" type=""button"" onclick=""{1}"" />", GetControlName("ButtonConfirmYes"), GetMethodName("ConfirmYes"));
                 divConditionalConfirmHiddenAbstract.AppendFormat("</TD>");
                 divConditionalConfirmHiddenAbstract.AppendFormat(@"<TD id=""{0}"" controlName=""{0}"" class=""LanviRaTable_Invisible"">", GetControlName("ButtonConfirmNo"));
-                divConditionalConfirmHiddenAbstract.AppendFormat(@" <input id=""{0}"" class=""LanviRaButton_Secondary"" type=""button"" onclick=""{1}"">", GetControlName("ButtonConfirmNo"), GetMethodName("ConfirmNo"));
+                divConditionalConfirmHiddenAbstract.AppendFormat(@" <input id=""{0}"" class=""LanviRaButton_Secondary"" type=""button"" onclick=""{1}"" />", GetControlName("ButtonConfirmNo"), GetMethodName("ConfirmNo"));
                 divConditionalConfirmHiddenAbstract.AppendFormat("</TD>");
                 divConditionalConfirmHiddenAbstract.AppendFormat("</TR></table>");
                 divConditionalConfirmHiddenAbstract.AppendFormat(@"</div>");
