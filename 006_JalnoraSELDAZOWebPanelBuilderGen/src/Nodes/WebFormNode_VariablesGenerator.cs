@@ -373,6 +373,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// system.
 				foreach (VariableDefinition varDef in DesignSystemManagement.DefineOptionsCodeVariables())
 				{
+					variable = new Variable(varPart);
 					varDef.ApplyTo(variable);
 					yield return new FormVariable(variable, varDef.AttributeName);
 				}
