@@ -103,7 +103,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         protected void AppendStandaloneActionStartEventInitializationCode(StringBuilder sb)
         {
             // Start runs three passes in a fixed order: standalone ActionGroup nodes first, then
-            // every Action, then every Actions element. Each pass appends its initialization code
+            // standalone Action nodes, then every Actions element. Each pass appends its initialization code
             // to sb, so the generated lines come out in that same order.
             var stcActions = SelectElements<ActionGroupNode>(".//ActionGroup").GetEnumerator();
             while (stcActions.MoveNext())
@@ -118,13 +118,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 }
             }
 
-            // Unlike the ActionGroup pass above, this pass has no IsStandAlone test. Every element
-            // matched by .//Action appends its Start initialization, whatever the flag says.
+            // Like the ActionGroup pass above, only elements matched by .//Action that are
+            // flagged IsStandAlone append their Start initialization.
             var itActions = base.SelectElements<IInitialize>(".//Action").GetEnumerator();
             while (itActions.MoveNext())
             {
                 IInitialize action = itActions.Current;
-                sb.AppendLine(action.Initialize(string.Empty, Event_Type.Start));   // Initialize Global and Standalone variables used in Stand Alone Actions
+                if (action.IsStandAlone)
+                {
+                    sb.AppendLine(action.Initialize(string.Empty, Event_Type.Start));   // Initialize Global and Standalone variables used in Stand Alone Actions
+                }
             }
 
             // The enumerator is reused for the .//Actions query. If nothing matches, the loop
@@ -146,8 +149,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Initialize Global and Standalone variables used in StandAlone Actions
             it = base.SelectElements<IInitialize>(".//Action").GetEnumerator();
-            // For Refresh, only actions flagged IsStandAlone are initialized, unlike the Start
-            // pass, which initializes every Action. Dropping this test would also emit Refresh
+            // For Refresh, only actions flagged IsStandAlone are initialized, as in the Start
+            // pass. Dropping this test would also emit Refresh
             // code for actions that are not standalone.
             while (it.MoveNext())
             {
