@@ -40,6 +40,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("Event", MethodType_Enum.Event, MethodVisibilityType_Enum.Protected, @"'E_{InternalName}'", true)]
     [MethodDef("UserSub", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, @"'U_{InternalName}'", false)]
     [MethodDef("ConfirmNo", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, @"'U_ConfirmNo({InternalName})'", false)]
+    [MethodDef("RequiredConfirm", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, @"'U_RequiredConfirm({InternalName})'", false)]
     [MethodDef("SetRowPosition", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Protected, @"'E_SetRowPosition({InternalName})'", true)]
     public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
     {

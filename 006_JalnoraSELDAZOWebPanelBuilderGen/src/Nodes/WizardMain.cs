@@ -52,6 +52,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("UserAfterCompleteSub", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Procedure, MethodVisibilityType_Enum.User, "'U_AfterComplete({InternalName})'", true)]
     [MethodDef("UserBeforeCompleteWizard", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Procedure, MethodVisibilityType_Enum.User, "'U_BeforeComplete({InternalName})'", true)]
     [MethodDef("ConfirmNo", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Procedure, MethodVisibilityType_Enum.User, "'U_ConfirmNo({InternalName})'", false)]
+    [MethodDef("RequiredConfirm", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Procedure, MethodVisibilityType_Enum.User, "'U_RequiredConfirm({InternalName})'", false)]
     [MethodDef("InitializeWizardSDT", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Procedure, MethodVisibilityType_Enum.User, "'U_InitializeWizardSDT({InternalName})'", true)]
     [MethodDef("GlobalWizardNext", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Event, MethodVisibilityType_Enum.Always, "GlobalEvents.K2B_WizardNext", true)]
     [MethodDef("U_GlobalWizardNext", Jalnora.SELDAZO.Common.CodeParseHelper.MethodType_Enum.Procedure, MethodVisibilityType_Enum.User, "'U_WizardNext'", true)]

@@ -85,6 +85,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef(WizardMainNode.EventsInternalId.GoToStepSub, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Internal, @"'GoToStep({InternalName})'")]
 	[MethodDef(WizardMainNode.EventsInternalId.UserAfterCompleteSub, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.User, @"'U_AfterComplete({InternalName})'")]
 	[MethodDef(WizardMainNode.EventsInternalId.ConfirmNo, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.User, @"'U_ConfirmNo({InternalName})'", false)]
+	[MethodDef(WizardMainNode.EventsInternalId.RequiredConfirm, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.User, @"'U_RequiredConfirm({InternalName})'", false)]
 	[ChildDefinition(typeof(AttributesNode), false, true)]
 	[ChildDefinition(typeof(WizardStepsNode), false, false)]
 	[NodeDefinition("WizardMain", false, "Wizard_main", InternalNameVisible = false, InternalNameDescription = "Wizard")]
