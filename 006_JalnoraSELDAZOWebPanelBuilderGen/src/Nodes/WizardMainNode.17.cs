@@ -692,7 +692,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (propertyName == "AfterCompletePanelTitle")
 			{
 				Jalnora.Genexus.Common.Objects.WebPanel webPanel
-				  = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties))
+				  = AfterCompletePanel == null ? null : AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties))
 					  as Jalnora.Genexus.Common.Objects.WebPanel;
 
 				if (webPanel != null)
@@ -1099,10 +1099,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			XmlDocument wizardLayoutDoc = null;
 			Dictionary<string, string> controlMap = null, variableMap = null, routineMap = null;
 
-			// Control names are mapped from the root web form's layout object, not from this
-			// node's ResponsiveLayoutObject.
-			wizardLayoutDoc = (XmlDocument)LayoutObjectCache.GetLayoutObject((((FormDesignerPart)FormDesignerPart).RootElement as WebFormNode).ResponsiveLayoutObject.EntityKey
-					, Model).WebPanelDesignerGridLayout;
+			// Control names are mapped from this node's ResponsiveLayoutObject.
+			wizardLayoutDoc = (XmlDocument)LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey
+					, Model).WebFormContent;
 			controlMap = GetControlMap(wizardLayoutDoc);
 			variableMap = GetVariableNameMap();
 			routineMap = GetMethodNameTransformationMap();
@@ -1344,13 +1343,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine(cancelControlName + ".Visible = True");
 			}
 
-			sb.AppendLine("Do Case");
-
 			wizardSteps = this.GetChildByType<WizardStepsNode>();
 			index = 1;
 
 			if (wizardSteps != null)
 			{
+				sb.AppendLine("Do Case");
 				stepCount = wizardSteps.GetChildrenByType<WizardStepNode>().Count();
 				foreach (WizardStepNode step in wizardSteps.GetChildrenByType<WizardStepNode>())
 				{
@@ -1595,8 +1593,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
 			// This loop skips unavailable steps: forward when IncreaseStep is true, backward
-			// otherwise. Going backward stops at step 1, but that step's condition is still
-			// evaluated again, so a first step whose condition stays false keeps the loop running.
+			// otherwise. Going backward stops at step 1; if that step is unavailable, the loop
+			// turns forward instead.
 			// Going forward, the index can move past the conditional cases into the completion
 			// case, which leaves IsWizardStepAvailable true and ends the loop.
 			sb.AppendLine("Do While not &" + GetVariableNameFromId("IsWizardStepAvailable"));
@@ -1605,6 +1603,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine("Else");
 			sb.AppendLine("If &" + GetVariableNameFromId("WizardStep") + " > 1");
 			sb.AppendLine("&" + GetVariableNameFromId("WizardStep") + " -=1");
+			sb.AppendLine("Else");
+			sb.AppendLine("&" + GetVariableNameFromId("IncreaseStep") + " = True");
 			sb.AppendLine("EndIf");
 			sb.AppendLine("EndIf");
 			sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
