@@ -427,6 +427,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // Moving backward never goes below step 1.
                 result.AppendLine($"If &{indexStep} > 1");
                 result.AppendLine($"&{indexStep} -=1");
+                result.AppendLine($"Else");
+                // At step 1 the search turns forward instead.
+                result.AppendLine($"&{increaseStepVariable} = True");
                 result.AppendLine($"EndIf");
                 result.AppendLine($"EndIf");
                 result.AppendLine($"Do {GetEventNameFromId("CheckConditionsInSteps")}");
@@ -786,7 +789,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         internal string GetMappedSourceFromLayout(string source)
         {
-            XmlDocument layoutDocument = LayoutObjectCache.GetLayoutObject(((WebFormNode)FormDesignerPart.RootElement).ResponsiveLayoutObject.EntityKey, Model).WebPanelDesignerGridLayout;
+            XmlDocument layoutDocument = LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, Model).WebPanelDesignerGridLayout;
             Dictionary<string, string> controlMap = GetControlMap(layoutDocument);
             Dictionary<string, string> variableMap = GetVariableNameMap();
             Dictionary<string, string> methodMap = GetMethodNameTransformationMap();
@@ -810,7 +813,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 changed = false;
                 XmlNode controlNode = wizardLayoutDoc.SelectNodes(WebFormHelper.GetChangedControlNamesXPath(usedControlNames))
                     .Cast<XmlNode>()
-                    .FirstOrDefault(n => usedControlNames.All(cn => cn == n.Attributes["controlName"].Value));
+                    .FirstOrDefault(n => usedControlNames.All(cn => cn != n.Attributes["controlName"].Value));
                 if (controlNode != null)
                 {
                     changed = true;
@@ -1181,7 +1184,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "AfterCompletePanelTitle":
                     // The model comes from the property bag because this resolver can run while
                     // properties are being set.
-                    WebPanel afterCompletePanelObject = AfterCompletePanel.GetKBObject(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties)) as WebPanel;
+                    WebPanel afterCompletePanelObject = AfterCompletePanel?.GetKBObject(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties)) as WebPanel;
                     if (afterCompletePanelObject != null)
                     {                     
                         value = afterCompletePanelObject.Description;
