@@ -498,7 +498,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "AfterCompletePanelTitle":
                     // When the panel is unset or does not resolve, execution breaks out of the
                     // switch and the default is null.
-                    WebPanel afterCompletePanel = this.AfterCompletePanel.GetKBObject(global::Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties)) as WebPanel;
+                    WebPanel afterCompletePanel = this.AfterCompletePanel?.GetKBObject(global::Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties)) as WebPanel;
                     if (afterCompletePanel != null)
                     {
                         value = afterCompletePanel.Description;
@@ -842,12 +842,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 sb.AppendLine(scancel + ".Visible = True");
             }
-            sb.AppendLine("Do Case");
 
             wizardSteps = this.GetChildByType<WizardStepsNode>();
             stepNumber = 1;
             if (wizardSteps != null)
             {
+                sb.AppendLine("Do Case");
                 // lastStep is the count of step nodes, so the step at that position shows Finish
                 // instead of Next and sets IsFinish. With a single step it is both first and last,
                 // so Previous and Next are both hidden.
@@ -1278,8 +1278,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             Dictionary<string, string> variableNames;
             Dictionary<string, string> methodNames;
 
-            wizardLayout = LayoutObjectCache.GetLayoutObject((FormDesignerPart.RootElement as WebFormNode).ResponsiveLayoutObject.EntityKey, Model)
-                    .WebPanelDesignerGridLayout;
+            wizardLayout = LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, Model)
+                    .WebFormContent;
             controlNames = GetControlMap(wizardLayout);
             variableNames = GetVariableNameMap();
             methodNames = GetMethodNameTransformationMap();
