@@ -145,9 +145,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     sbAux.AppendLine("&" + (string)GetPropertyValue("Step") + " = new()");
                     sbAux.AppendLine("&" + (string)GetPropertyValue("Step") + ".StepNumber = " + i);
-                    // The title is inserted inside single quotes without escaping, so a quote in
-                    // the title produces broken generated source.
-                    sbAux.AppendLine("&" + (string)GetPropertyValue("Step") + ".StepName = " + "'" + AfterCompletePanelTitle + "'");
+                    // The title is delimited as a literal with each of its quotes concatenated in,
+                    // so a quote in the title stays part of the string.
+                    sbAux.AppendLine("&" + (string)GetPropertyValue("Step") + ".StepName = " + StringHelper.DelimitText(AfterCompletePanelTitle));
                     sbAux.AppendLine("&" + (string)GetPropertyValue("Step") + ".Available = True");
                     sbAux.AppendLine("&" + (string)GetPropertyValue("Steps") + ".Add(&" + (string)GetPropertyValue("Step") + ")");
                 }
