@@ -110,7 +110,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "AfterCompletePanelTitle":
 					// The default title is the panel's Description; an unresolved reference gives
 					// null.
-					WebPanel afterCompletePanel = AfterCompletePanel.Find(Part.Model) as WebPanel;
+					WebPanel afterCompletePanel = AfterCompletePanel != null ? AfterCompletePanel.Find(Part.Model) as WebPanel : null;
 					if (afterCompletePanel != null)
 						value = afterCompletePanel.Description;
 					else
