@@ -111,9 +111,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             WizardStepsNode wizardStepsNode = GetChildByType<WizardStepsNode>();
             int stepIndex = 1;
-            // Counted before the null check below, so a wizard without a WizardSteps child fails
-            // here rather than skipping the Do Case block.
-            int intWizardStepsCount = Enumerable.Count(wizardStepsNode.GetChildrenByType<WizardStepNode>());
+            // Counted before the null check below; a wizard without a WizardSteps child counts
+            // zero steps and skips the Do Case block.
+            int intWizardStepsCount = wizardStepsNode == null ? 0 : Enumerable.Count(wizardStepsNode.GetChildrenByType<WizardStepNode>());
 
             if (wizardStepsNode != null)
             {
