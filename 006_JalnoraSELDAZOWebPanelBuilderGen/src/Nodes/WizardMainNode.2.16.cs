@@ -81,7 +81,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// The title default follows the referenced panel's Description. An unresolved
 				// reference still returns true, with a null value.
-				WebPanel afterCompletePanel = AfterCompletePanel.Resolve(properties.GetModel()) as WebPanel;
+				WebPanel afterCompletePanel = AfterCompletePanel != null ? AfterCompletePanel.Resolve(properties.GetModel()) as WebPanel : null;
 				if (afterCompletePanel != null)
 					value = afterCompletePanel.Description;
 				else
