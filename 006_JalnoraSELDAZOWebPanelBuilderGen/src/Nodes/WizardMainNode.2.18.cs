@@ -100,7 +100,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
             counter = 1;
             // The number of steps decides which case is the last step and which is the completion
             // case, so it must be counted before the loop.
-            stepCount = stepNode.GetChildrenByType<WizardStepNode>().Count();
+            stepCount = stepNode != null ? stepNode.GetChildrenByType<WizardStepNode>().Count() : 0;
             if ((stepNode != null)) {
                 enumerator = stepNode.GetChildrenByType<WizardStepNode>().GetEnumerator();
                 try {
