@@ -135,6 +135,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // A missing control yields an empty string, and ReplaceLayoutNode then removes the
             // placeholder instead of failing.
             content = (this.GetControl("WizardStepComponent") ?? string.Empty).ToString();
+            // The control name becomes a web component element, which replaces the placeholder.
+            if (!String.IsNullOrEmpty(content))
+            {
+                content = Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.WebComponent(content, string.Empty);
+            }
 
             ReplaceLayoutNode(wizardLayout, xpath, content, String.Format(Properties.Resources.MissingWizardStepComponentInLayout, "WizardStepComponent"));
         }
