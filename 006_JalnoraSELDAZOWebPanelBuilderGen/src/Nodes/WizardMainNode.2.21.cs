@@ -105,9 +105,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             WizardStepsNode wizardStepsNode = base.GetChildByType<WizardStepsNode>();
             int stepNumber = 1;
-            // The count runs before the null check below, so a wizard with no steps node fails
-            // here rather than skipping the Do Case block.
-            int stepsCount = wizardStepsNode.GetChildrenByType<WizardStepNode>().Count();
+            // The count is zero when there is no steps node, so the case block below is skipped.
+            int stepsCount = wizardStepsNode != null ? wizardStepsNode.GetChildrenByType<WizardStepNode>().Count() : 0;
 
             if (wizardStepsNode != null)
             {
