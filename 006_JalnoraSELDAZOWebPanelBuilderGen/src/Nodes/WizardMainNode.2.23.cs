@@ -161,13 +161,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			builder.AppendLine("Do " + (string)this["CheckConditionsInSteps"]);
 			// The loop keeps moving one step in the direction given by IncreaseStep and
 			// re-evaluates conditions until the step is available. When moving back it stops
-			// decrementing at step 1, so if step 1 itself is unavailable this loop never ends.
+			// decrementing at step 1, and if step 1 itself is unavailable it turns to moving forward.
 			builder.AppendLine("Do While not &" + (string)this["IsWizardStepAvailable"]);
 			builder.AppendLine("If &" + (string)this["IncreaseStep"]);
 			builder.AppendLine("&" + (string)this["WizardStep"] + " +=1");
 			builder.AppendLine("Else");
 			builder.AppendLine("If &" + (string)this["WizardStep"] + " > 1");
 			builder.AppendLine("&" + (string)this["WizardStep"] + " -=1");
+			builder.AppendLine("Else");
+			builder.AppendLine("&" + (string)this["IncreaseStep"] + " = True");
 			builder.AppendLine("EndIf");
 			builder.AppendLine("EndIf");
 			builder.AppendLine("Do " + (string)this["CheckConditionsInSteps"]);
