@@ -125,6 +125,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Resets the step variable even when no steps node exists, so the output is never
 			// empty.
 			sb.AppendLine("&" + sStepVariable + " = new()");
+			sb.AppendLine("&" + sStepsVariable + ".Clear()");
 			iStepCounter = 1;
 			oStepsNode = this.GetChildByType<WizardStepsNode>();
 			// With no WizardStepsNode child, no entries are added and the generated Steps
