@@ -205,7 +205,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // GenerateInitializeStepsControlSub.
             int i = 1, stepsCount;
 
-            stepsCount = steps.GetChildrenByType<WizardStepNode>().Count();
+            stepsCount = steps != null ? steps.GetChildrenByType<WizardStepNode>().Count() : 0;
 
             if (steps != null)
             {
@@ -259,9 +259,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // runs, so that sub sees the finished state.
                 code.AppendLine(GetPropertyValue(this, "SELDAZOWizardStepsUC") + ".WizardCompleted = True");
                 code.AppendLine("Do " + GetPropertyValueString("UserAfterCompleteSub"));
-
-                code.AppendLine("EndCase");
             }
+
+            code.AppendLine("EndCase");
 
             // The user's load-step hook runs after every Case, including the completion state, and
             // it runs after the default visibility has been applied. Changes it makes to the
