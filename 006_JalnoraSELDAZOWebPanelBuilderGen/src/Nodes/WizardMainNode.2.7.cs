@@ -82,12 +82,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Index advances even when these helpers yield nothing, so the positions of later
             // commands stay fixed whether or not the optional commands apply.
-            base.TryGetInternalNameCommand(index++, this, InternalName);
-            base.TryGetRenameCommand(index++, this);
+            foreach (var command in base.TryGetInternalNameCommand(index++, this, InternalName))
+                yield return command;
+            foreach (var command in base.TryGetRenameCommand(index++, this))
+                yield return command;
             yield return new UserControlBaseNodeCommand(index++);
             yield return new ApplyTemplateBaseNodeCommand(index++);
-            base.TryGetReferencedMethodsCommand(index++, this);
-            base.TryGetReferencedVariablesCommand(index++, this);
+            foreach (var command in base.TryGetReferencedMethodsCommand(index++, this))
+                yield return command;
+            foreach (var command in base.TryGetReferencedVariablesCommand(index++, this))
+                yield return command;
             yield return new SimpleTabDefCommand(index++, true);
         }
         #endregion
