@@ -106,7 +106,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     value = GetWebPanelDesignerSettings().ResponsiveLayoutObject;
                     return true;
                 case "AfterCompletePanelTitle":
-                    WebPanel afterCompletePanel = AfterCompletePanel.Get(Model) as WebPanel;
+                    WebPanel afterCompletePanel = AfterCompletePanel?.Get(Model) as WebPanel;
                     // A missing panel, or one that is not a WebPanel, yields a null default but
                     // still reports that a value was supplied.
                     if (afterCompletePanel is null)
@@ -278,9 +278,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 ShortDescription = String.Empty
             };
 
-            // IncreaseStep is declared only for collapsible wizards, even though
-            // LoadStepMethodToCall assigns it whenever a conditional step exists.
-            if (Collapsible)
+            // IncreaseStep is declared for collapsible wizards and whenever a conditional step
+            // exists, since LoadStepMethodToCall assigns it then.
+            if (Collapsible || ShouldContainConditionalStep())
             {
                 yield return new FormVariable()
                 {
