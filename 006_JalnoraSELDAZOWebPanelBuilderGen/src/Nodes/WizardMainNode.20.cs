@@ -474,7 +474,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             else if (propertyName == "AfterCompletePanelTitle")
             {
-                WebPanel panel = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
+                WebPanel panel = AfterCompletePanel?.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
                 value = (panel == null) ? null : panel.Description;
                 return true;
             }
@@ -738,7 +738,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             WizardStepsNode stepsNode = GetChildByType<WizardStepsNode>();
             int index = 1;
-            int stepCount = stepsNode.GetChildrenByType<WizardStepNode>().Count();
+            int stepCount = stepsNode == null ? 0 : stepsNode.GetChildrenByType<WizardStepNode>().Count();
             if (stepsNode != null)
             {
                 foreach (WizardStepNode wizardStep in stepsNode.GetChildrenByType<WizardStepNode>())
@@ -1077,7 +1077,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             Dictionary<string, string> variableNameMap;
             Dictionary<string, string> methodNameMap;
 
-            XmlDocument wizardLayoutDoc = LayoutObjectCache.GetLayoutObject((FormDesignerPart.RootElement as WebFormNode).ResponsiveLayoutObject.EntityKey, Model).WebPanelDesignerGridLayout;
+            XmlDocument wizardLayoutDoc = LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, Model).WebPanelDesignerGridLayout;
             controlMap = GetControlMap(wizardLayoutDoc);
             variableNameMap = this.GetVariableNameMap();
             methodNameMap = this.GetMethodNameTransformationMap();
