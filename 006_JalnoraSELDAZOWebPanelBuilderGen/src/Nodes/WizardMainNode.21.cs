@@ -786,7 +786,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             int i = 1;
             // Steps are numbered from 1 in child order. This numbering has to match the StepNumber
             // values written in InitializeStepsControl.
-            int stepsCount = wizardStepsNode.GetChildrenByType<WizardStepNode>().Count();
+            int stepsCount = wizardStepsNode != null ? wizardStepsNode.GetChildrenByType<WizardStepNode>().Count() : 0;
             if (wizardStepsNode != null)
             {
                 IEnumerator<WizardStepNode> children = wizardStepsNode.GetChildrenByType<WizardStepNode>().GetEnumerator();
@@ -983,8 +983,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
 
             sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
-            // Skips unavailable steps in the direction of travel. Going back stops at step 1, but
-            // if step 1 is unavailable the loop keeps rechecking the same step. Going forward
+            // Skips unavailable steps in the direction of travel. Going back stops at step 1, and
+            // if step 1 is unavailable the loop switches to going forward. Going forward
             // keeps increasing with no upper bound in this loop.
             sb.AppendLine("Do While not &" + GetVariableNameFromId("IsWizardStepAvailable"));
             sb.AppendLine("If &" + GetVariableNameFromId("IncreaseStep"));
@@ -992,6 +992,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendLine("Else");
             sb.AppendLine("If &" + GetVariableNameFromId("WizardStep") + " > 1");
             sb.AppendLine("&" + GetVariableNameFromId("WizardStep") + " -=1");
+            sb.AppendLine("Else");
+            sb.AppendLine("&" + GetVariableNameFromId("IncreaseStep") + " = True");
             sb.AppendLine("EndIf");
             sb.AppendLine("EndIf");
             sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
@@ -1155,7 +1157,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         internal string GetMappedSourceFromLayout(string source)
         {
-            XmlDocument layoutDoc = (XmlDocument)LayoutObjectCache.GetLayoutObject((FormDesignerPart.RootElement as WebFormNode).ResponsiveLayoutObject.EntityKey, Model).WebPanelDesignerGridLayout;
+            XmlDocument layoutDoc = (XmlDocument)LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, Model).WebFormContent;
             Dictionary<String, String> CNMap = GetControlMap(layoutDoc);
             Dictionary<String, String> VNMap = GetVariableNameMap();
             Dictionary<String, String> MNMap = GetMethodNameTransformationMap();
