@@ -436,7 +436,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					return true;
 
 				case "AfterCompletePanelTitle":
-					Jalnora.Genexus.Common.Objects.WebPanel wp = this.AfterCompletePanel.GetKBObject(Genexus.Common.Resolvers.ResolverHelper.GetModel(properties)) as Genexus.Common.Objects.WebPanel;
+					Jalnora.Genexus.Common.Objects.WebPanel wp = this.AfterCompletePanel?.GetKBObject(Genexus.Common.Resolvers.ResolverHelper.GetModel(properties)) as Genexus.Common.Objects.WebPanel;
 					if (wp != null)
 					{
 						value = wp.Description;
@@ -797,7 +797,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			stepsNode = GetChildByType<WizardStepsNode>();
 			stepIndex = 1;
-			stepsCount = stepsNode.GetChildrenByType<WizardStepNode>().Count();
+			stepsCount = stepsNode != null ? stepsNode.GetChildrenByType<WizardStepNode>().Count() : 0;
 			if (stepsNode != null)
 			{
 				foreach (WizardStepNode step in stepsNode.GetChildrenByType<WizardStepNode>())
@@ -1018,14 +1018,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
 			// The generated loop moves &WizardStep forward when IncreaseStep is true and back
 			// otherwise, calling CheckConditionsInSteps again each time, until the current step is
-			// available. Going back it stops lowering at 1, so if step 1 is unavailable the loop
-			// only ends once a condition makes it available.
+			// available. Going back it stops lowering at 1, and if step 1 is unavailable the loop
+			// turns forward instead.
 			sb.AppendLine("Do While not " + isWizardStepAvailableVar);
 			sb.AppendLine("If " + increaseStepVar);
 			sb.AppendLine(wizardStepVar + " +=1");
 			sb.AppendLine("Else");
 			sb.AppendLine("If " + wizardStepVar + " > 1");
 			sb.AppendLine(wizardStepVar + " -=1");
+			sb.AppendLine("Else");
+			sb.AppendLine(increaseStepVar + " = True");
 			sb.AppendLine("EndIf");
 			sb.AppendLine("EndIf");
 			sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
@@ -1235,7 +1237,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal string GetMappedSourceFromLayout(string source)
 		{
-			XmlDocument layoutDoc = LayoutObjectCache.GetLayoutObject((((FormDesignerPart)this.FormDesignerPart).RootElement as WebFormNode).ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
+			XmlDocument layoutDoc = LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, this.Model).WebFormContent;
 			Dictionary<string, string> controlMap = GetControlMap(layoutDoc);
 			Dictionary<string, string> variableMap = GetVariableNameMap();
 			Dictionary<string, string> methodMap = GetMethodNameTransformationMap();
