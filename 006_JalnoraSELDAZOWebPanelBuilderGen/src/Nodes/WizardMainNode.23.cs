@@ -956,7 +956,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Steps are numbered from 1 in child order. The step whose number equals the count
 			// hides Next and shows Finish; the first step hides Previous. With a single step, both
 			// apply.
-			int cantSteps = wizardSteps.GetChildrenByType<WizardStepNode>().Count();
+			int cantSteps = wizardSteps?.GetChildrenByType<WizardStepNode>().Count() ?? 0;
 
 			if (wizardSteps != null)
 			{
@@ -1373,18 +1373,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		internal string GetMappedSourceFromLayout(string source)
 		{
 			WebFormNode webForm = ((FormDesignerPart)this.FormDesignerPart).RootElement as WebFormNode;
-			// The control map is built from the root form's layout grid document, not from this
-			// node's ResponsiveLayoutObject.
-			XmlDocument layoutDoc = LayoutObjectCache.GetLayoutObject(webForm.ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
+			// The control map is built from the layout grid document of this node's
+			// ResponsiveLayoutObject.
+			XmlDocument layoutDoc = LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
 			Dictionary<string, string> controlMap = GetControlMap(layoutDoc);
 			Dictionary<string, string> variableMap = GetVariableNameMap();
 			Dictionary<string, string> methodMap = GetMethodNameTransformationMap();
 
 			// Three passes rewrite layout source so it matches this node's generated names:
 			// control names first, then "&" variables, then quoted subroutine names after "Do".
-			// The control pattern needs a non-word character on each side, so a name at the very
-			// start or end of the source is not matched.
-			string mappedSource = Regex.Replace(source, "\\W(\\w+)\\W", new ControlMatchEvaluator(controlMap).Evaluator);
+			// The control pattern matches whole words, including names at the very start or end
+			// of the source.
+			string mappedSource = Regex.Replace(source, "(?<!\\w)(\\w+)(?!\\w)", new ControlMatchEvaluator(controlMap).Evaluator);
 			mappedSource = Regex.Replace(mappedSource, "(&[a-zA-Z][a-zA-Z_0-9]*)\\W?", new ControlMatchEvaluator(variableMap).Evaluator);
 			return Regex.Replace(mappedSource, "Do[\\s\\t]+([\\x27\\x22].+[\\x27\\x22])", new ControlMatchEvaluator(methodMap).Evaluator);
 		}

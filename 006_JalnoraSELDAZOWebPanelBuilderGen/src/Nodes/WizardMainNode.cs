@@ -1226,13 +1226,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             ControlMatchEvaluator methodEvaluator = new ControlMatchEvaluator(GetMethodNameTransformationMap());
 
             // Three passes run in a fixed order. The first pass renames layout control names found
-            // between non-word characters. The second pass renames &Steps and &StepNumber to this
-            // node's variables. The third pass rewrites 'Do' calls to layout events, such as
+            // as whole words, at the start or end of the source too. The second pass renames &Steps
+            // and &StepNumber to this node's variables. The third pass rewrites 'Do' calls to layout events, such as
             // 'GoToStep', into this node's subroutines. Only names present in each map are
             // rewritten; other tokens pass through unchanged.
             string finalCode = Regex.Replace(
                 Regex.Replace(
-                Regex.Replace(source, @"\W(\w+)\W", evaluator.Evaluator),
+                Regex.Replace(source, @"(?<!\w)(\w+)(?!\w)", evaluator.Evaluator),
                 @"(&[a-zA-Z][a-zA-Z_0-9]*)\W?", variableEvaluator.Evaluator),
                 @"Do[\s\t]+([\x27\x22].+[\x27\x22])",
                 methodEvaluator.Evaluator);
