@@ -1211,6 +1211,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     string oldControlName = node.Attributes["controlName"].Value;
                     string newControlName = WebFormHelper.GetLayoutDefiledControlNewControlName(oldControlName, InternalName);
                     controlMap[oldControlName] = newControlName;
+                    usedControlNames.Add(oldControlName);
                     usedControlNames.Add(newControlName);
                 }
             }
