@@ -456,7 +456,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // The default title is the panel's description, or null when the reference does
                 // not resolve to a web panel.
-                WebPanel panel = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
+                WebPanel panel = AfterCompletePanel?.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
                 if (panel != null)
                     value = panel.Description;
                 else
@@ -830,7 +830,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             stepIndex = 1;
             // Counts the steps so that the step equal to this count can show Finish instead of
             // Next.
-            numberOfSteps = wizardSteps.GetChildrenByType<WizardStepNode>().Count();
+            numberOfSteps = wizardSteps?.GetChildrenByType<WizardStepNode>().Count() ?? 0;
 
             if (wizardSteps != null)
             {
@@ -1322,7 +1322,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             Dictionary<string, string> methodNameMap;
             XmlDocument layout;
 
-            layout = (XmlDocument)LayoutObjectCache.GetLayoutObject((this.FormDesignerPart.RootElement as WebFormNode).ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
+            layout = (XmlDocument)LayoutObjectCache.GetLayoutObject(this.ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
             controlMap = GetControlMap(layout);
             variableMap = GetVariableNameMap();
             methodNameMap = GetMethodNameTransformationMap();
@@ -1348,8 +1348,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             changed = true;
             #endregion            
             // Each pass finds one layout control name that is not yet in usedControlNames and
-            // renames it. The new name is added to the list, so the XPath skips it on the next
-            // pass. The loop ends when a pass finds nothing.
+            // renames it. The old and new names are added to the list, so the XPath skips them on
+            // the next pass. The loop ends when a pass finds nothing.
             while (changed)
             {
                 changed = false;
@@ -1362,6 +1362,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     var oldControlName = controlNode.Attributes["controlName"].Value;
                     var newControlName = WebFormHelper.GetLayoutDefiledControlNewControlName(oldControlName, this.InternalName);
                     newControlNames[oldControlName] = newControlName;
+                    usedControlNames.Add(oldControlName);
                     usedControlNames.Add(newControlName);
 
                 }
