@@ -124,12 +124,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				LoadStepSource.AppendLine(CancelButton + ".Visible = True");
 			}
 
-			LoadStepSource.AppendLine("Do Case");
 			steps = GetChildByType<WizardStepsNode>();
 			int stepNumber = 1;
-			int stepCount = steps.GetChildrenByType<WizardStepNode>().Count();
+			int stepCount = steps != null ? steps.GetChildrenByType<WizardStepNode>().Count() : 0;
 			if (steps != null)
 			{
+				LoadStepSource.AppendLine("Do Case");
 				foreach (WizardStepNode step in steps.GetChildrenByType<WizardStepNode>())
 				{
 					LoadStepSource.AppendLine(String.Format("Case &{0} = {1}", TranslateMetaPropertyCodeValue("WizardStep"), stepNumber));
@@ -265,7 +265,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// The local DoNext subroutine only raises the global event. The actual forward or
 			// completion logic lives in the GlobalWizardNext handler.
-			return "GlobalEvents.K2B_WizardConfirm()";
+			return "GlobalEvents.SELDAZO_WizardConfirm()";
 		}
 	}
 }

@@ -898,10 +898,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseDesignerNodeMethodImplementer(EventsInternalId.DoNextSub)]
         public string GenerateDoNextSub()
         {
-            // DoNext does not advance WizardStep itself. It raises the global K2B_WizardConfirm
+            // DoNext does not advance WizardStep itself. It raises the global SELDAZO_WizardConfirm
             // event, and the step change then happens in the GlobalWizardNext handler. Next and
             // Finish both go through this path.
-            return String.Concat(GlobalEventsHelper.GetGlobalEventsQualifiedName(Model), ".", "K2B_WizardConfirm", "()");
+            return String.Concat(GlobalEventsHelper.GetGlobalEventsQualifiedName(Model), ".", "SELDAZO_WizardConfirm", "()");
         }
         [BaseDesignerNodeMethodImplementer(EventsInternalId.DoPreviousSub)]
         public string GenerateDoPreviousSub()
