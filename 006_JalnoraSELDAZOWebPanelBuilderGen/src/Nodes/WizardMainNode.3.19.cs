@@ -93,9 +93,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			stringBuilder.AppendLine("Do Case");
 			WizardStepsNode wizardStepsNode = GetChildByType<WizardStepsNode>();
 			int stepNumber = 1;
-			// The step count is read before the null check below, so a wizard with no
-			// WizardStepsNode fails here rather than skipping the Do Case block.
-			int stepCount = wizardStepsNode.GetChildrenByType<WizardStepNode>().Count();
+			// The step count is read before the null check below and is zero for a wizard
+			// with no WizardStepsNode, which then skips the Do Case block.
+			int stepCount = wizardStepsNode?.GetChildrenByType<WizardStepNode>().Count() ?? 0;
 			if (wizardStepsNode != null)
 			{
 				foreach (WizardStepNode step in wizardStepsNode.GetChildrenByType<WizardStepNode>())
