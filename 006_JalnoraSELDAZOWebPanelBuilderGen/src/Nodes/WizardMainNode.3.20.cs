@@ -288,11 +288,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         #region IGetCommands Members
 
-        // Offers MakeMainWizard only when a main wizard exists and it is this node. When no main
-        // wizard is set, no command is yielded at all.
+        // Offers MakeMainWizard when no main wizard is set, or when this node is the main
+        // wizard. When another node is main, no command is yielded at all.
         IEnumerable<Jalnora.Architecture.UI.Framework.Services.Command> IGetCommands.GetCommands(Type commandsHandlerType)
         {
-            if (Helper.GetMainWizard(Model).Exists &&
+            if (!Helper.GetMainWizard(Model).Exists ||
                 Helper.GetMainWizard(Model).Equals(this.Key))
                 yield return MakeMainWizard;
         }
