@@ -170,14 +170,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine("Do " + NameMethodToCall("CheckConditionsInSteps"));
 				// Loops until the current step is available, moving forward when IncreaseStep is
 				// set and backward otherwise. Going backward stops decreasing at 1, so if step 1
-				// and every earlier step are unavailable this loop has no exit in the generated
-				// code.
+				// is unavailable the direction turns forward, so the loop moves on to the next
+				// available step.
 				sb.AppendLine("Do While not &" + isWizardStepAvailableVariableName);
 				sb.AppendLine("If &" + increaseStepVariableName);
 				sb.AppendLine("&" + wizardStepVariableName + " +=1");
 				sb.AppendLine("Else");
 				sb.AppendLine("If &" + wizardStepVariableName + " > 1");
 				sb.AppendLine("&" + wizardStepVariableName + " -=1");
+				sb.AppendLine("Else");
+				sb.AppendLine("&" + increaseStepVariableName + " = True");
 				sb.AppendLine("EndIf");
 				sb.AppendLine("EndIf");
 				sb.AppendLine("Do " + NameMethodToCall("CheckConditionsInSteps"));
