@@ -92,9 +92,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.WriteLine("Do Case");
 			WizardStepsNode gxWizardStepsNode = this.GetChildByType<WizardStepsNode>();
 			int step = 1;
-			// The count is taken before the null check on gxWizardStepsNode, so a wizard with no
-			// WizardSteps child fails here rather than skipping the Do Case block.
-			int stepsCounter = gxWizardStepsNode.GetChildrenByType<WizardStepNode>().Count();
+			// The count is taken before the null check on gxWizardStepsNode and is zero for a
+			// wizard with no WizardSteps child.
+			int stepsCounter = gxWizardStepsNode?.GetChildrenByType<WizardStepNode>().Count() ?? 0;
 			if (gxWizardStepsNode != null)
 			{
 				foreach (var wemStep in gxWizardStepsNode.GetChildrenByType<WizardStepNode>())
