@@ -107,7 +107,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "AfterCompletePanelTitle":
                     // The title defaults to the after-complete web panel's description; if the
                     // reference does not resolve to a WebPanel the default is null.
-                    WebPanel aux = this.AfterCompletePanel.GetObject(properties.Model) as WebPanel;
+                    WebPanel aux = (this.AfterCompletePanel != null) ? this.AfterCompletePanel.GetObject(properties.Model) as WebPanel : null;
                     if (aux != null)
                         value = aux.Description;
                     else
