@@ -119,7 +119,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 var afterCompletePanel = AfterCompletePanel.GetTargetObject(Services.Helper.GetCurrentTransaction()) as WebPanel;
                 if (afterCompletePanel != null)
                 {
-                    value = afterCompletePanel.GetPropertyValue<bool>(WebPanelBuilderGenPropertiesConstants.WizardMainAfterCompletePanelTitle);
+                    value = afterCompletePanel.GetPropertyValue<string>(WebPanelBuilderGenPropertiesConstants.WizardMainAfterCompletePanelTitle);
                     return true;
                 }
                 else
