@@ -208,7 +208,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 					generatedExpression.AppendLine($"Case &{GetVariableValue("WizardStep")} = {stepNumber}");
 
-					generatedExpression.AppendLine($"{GetControlValue("WizardStepComponent")}.Object = {stepC.Component.GetObject(KBObject.Model).Name}.Create(&{wizardControlSDT})");
+					if (stepC.Component != null && stepC.Component.GetObject(KBObject.Model) != null)
+					{
+						generatedExpression.AppendLine($"{GetControlValue("WizardStepComponent")}.Object = {stepC.Component.GetObject(KBObject.Model).Name}.Create(&{wizardControlSDT})");
+					}
 
 					// The first and last checks are independent. With a single step, both apply:
 					// Previous and Next are hidden and Finish is shown.
@@ -252,9 +255,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				// The user's after-complete routine runs only inside the completion Case.
 				generatedExpression.AppendLine("Do " + GetMethodName("UserAfterCompleteSub"));
-
-				generatedExpression.AppendLine("EndCase");
 			}
+
+			generatedExpression.AppendLine("EndCase");
 
 			// The user's load-step hook runs after every Case, including the completion Case.
 			generatedExpression.AppendLine("Do " + GetMethodName("UserLoadStep"));

@@ -772,9 +772,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     sb.AppendLine(String.Format("Case &{0} = {1}", GetVariableNameFromId(VariablesInternalId.WizardStep), i));
                     // Each step's web component is created with the wizard SDT serialized to JSON.
-                    // That lets every step start from the data gathered so far. This line assumes
-                    // every step has its WebComponent set.
-                    sb.AppendLine(String.Format("{0}.Object = {1}.Create(&{2})", GetControlNameFromId(ControlsInternalId.WizardStepComponent), wizardStepNode.WebComponent.GetKBObject(FormDesignerPart.Model).QualifiedName, sdtCode));
+                    // That lets every step start from the data gathered so far. A step whose
+                    // WebComponent is unset or does not resolve creates none.
+                    if (wizardStepNode.WebComponent != null && wizardStepNode.WebComponent.GetKBObject(FormDesignerPart.Model) != null)
+                    {
+                        sb.AppendLine(String.Format("{0}.Object = {1}.Create(&{2})", GetControlNameFromId(ControlsInternalId.WizardStepComponent), wizardStepNode.WebComponent.GetKBObject(FormDesignerPart.Model).QualifiedName, sdtCode));
+                    }
                     //if first step hide previous button
                     if (i == 1)
                         sb.AppendLine(previousControlCode + ".Visible = False");
@@ -802,8 +805,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine(previousControlCode + ".Visible = False");
                 sb.AppendLine(GetControlNameFromId(ControlsInternalId.K2BWizardStepsUC) + ".WizardCompleted = True");
                 sb.AppendLine("Do " + GetEventNameFromId(EventsInternalId.UserAfterCompleteSub));
-                sb.AppendLine("EndCase");
             }
+            sb.AppendLine("EndCase");
             sb.AppendLine("Do " + GetEventNameFromId(EventsInternalId.UserLoadStep));
             return sb.ToString();
         }
