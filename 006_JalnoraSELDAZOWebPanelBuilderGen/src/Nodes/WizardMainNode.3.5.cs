@@ -171,9 +171,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			LoadStep.AppendLine("Do Case");
 			WizardStepsNode nodeSteps = GetChildByType<WizardStepsNode>();
 			StepCounter = 1;
-			// This dereferences nodeSteps before the null check below, so a wizard without a steps
-			// child fails here rather than skipping the Do Case body.
-			StepMax = nodeSteps.GetChildrenByType<WizardStepNode>().Count();
+			// A wizard without a steps child gets a step count of zero and skips the Do Case body.
+			StepMax = nodeSteps != null ? nodeSteps.GetChildrenByType<WizardStepNode>().Count() : 0;
 			if (nodeSteps != null)
             {
 				//One case for each step
