@@ -199,7 +199,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     response.AppendLine($"Case &{GetProperty("WizardStep")} = {currentStep}");
 
-                    response.AppendLine($"{GetProperty("WizardStepComponent")}.Object = {wizardStep.Resolve<WebUserControl>(this.GetKBModel().Environment.TargetKBVersion.GUID).GetFullyQualifiedName()}.Create(&{wizardData})");
+                    WebUserControl stepComponent = wizardStep.Resolve<WebUserControl>(this.GetKBModel().Environment.TargetKBVersion.GUID);
+                    if (stepComponent != null)
+                    {
+                        response.AppendLine($"{GetProperty("WizardStepComponent")}.Object = {stepComponent.GetFullyQualifiedName()}.Create(&{wizardData})");
+                    }
 
                     if (currentStep == 1)
                     {
@@ -240,8 +244,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 response.AppendLine($"{previous}.Visible = False");
                 response.AppendLine($"{GetProperty("SELDAZOWizardStepsUC")}.WizardCompleted = True");
                 response.AppendLine($"Do {GetProperty("UserAfterCompleteSub")}");
-                response.AppendLine("EndCase");
             }
+            response.AppendLine("EndCase");
 
             // The user hook runs after every load, including the completion case.
             response.AppendLine($"Do {GetProperty("UserLoadStep")}");
