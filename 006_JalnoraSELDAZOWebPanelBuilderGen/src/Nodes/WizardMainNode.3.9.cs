@@ -211,9 +211,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 foreach (WizardStepNode step in wizardSteps.GetChildrenByType<WizardStepNode>())
                 {
                     intUserLoadStep.AppendLine(String.Format("Case &{0} = {1}", GetVariableName("WizardStep"), cases));
-                    // This assumes each step's Component resolves in the model. The resolved
-                    // object's Name becomes the component that is created.
-                    intUserLoadStep.AppendLine(String.Format("{0}.Object = {1}.Create(&{2})", GetControlName("WizardStepComponent"), ObjectHelper.GetObject(step.Component, KBObject.Model).Name, sdt));
+                    // The component is created only when the step's Component resolves in the
+                    // model. The resolved object's Name becomes the component that is created.
+                    var stepObject = step.Component != null ? ObjectHelper.GetObject(step.Component, KBObject.Model) : null;
+                    if (stepObject != null)
+                        intUserLoadStep.AppendLine(String.Format("{0}.Object = {1}.Create(&{2})", GetControlName("WizardStepComponent"), stepObject.Name, sdt));
 
                     // The first step cannot go back, so its Previous button is hidden.
                     if (cases == 1)
@@ -254,8 +256,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 intUserLoadStep.AppendLine(GetControlName("SELDAZOWizardStepsUC") + ".WizardCompleted = True");
                 intUserLoadStep.AppendLine("Do " + GetMethodName("UserAfterCompleteSub"));
 
-                intUserLoadStep.AppendLine("EndCase");
             }
+
+            intUserLoadStep.AppendLine("EndCase");
 
             // The user hook runs after the Do Case for every step value, including the completion
             // value, so user code can override the visibility set above.
