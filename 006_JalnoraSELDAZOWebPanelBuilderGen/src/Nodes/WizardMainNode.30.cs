@@ -574,7 +574,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (propertyName == "AfterCompletePanelTitle")
 			{
-				WebPanel afterCompleteWebPanel = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
+				WebPanel afterCompleteWebPanel = AfterCompletePanel != null ? AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel : null;
 				if (afterCompleteWebPanel != null)
 				{
 					value = afterCompleteWebPanel.Description;
@@ -903,9 +903,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			steps = base.GetChildByType<WizardStepsNode>();
 			int currentStep = 1;
-			// count is read before the null check below, so a wizard with no WizardStepsNode child
-			// fails here instead of skipping the Do Case.
-			int count = steps.GetChildrenByType<WizardStepNode>().Count();
+			// count is zero when there is no WizardStepsNode child, and the Do Case body is skipped.
+			int count = steps != null ? steps.GetChildrenByType<WizardStepNode>().Count() : 0;
 			if (steps != null)
 			{
 				foreach (WizardStepNode step in steps.GetChildrenByType<WizardStepNode>())
@@ -1339,10 +1338,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal string GetMappedSourceFromLayout(string source)
 		{
-			// Control names are mapped from the layout of the root web form's
-			// ResponsiveLayoutObject, not this node's own ResponsiveLayoutObject, so the two
-			// layouts must define the same control names for the mapping to apply.
-			XmlDocument doc = (XmlDocument)LayoutObjectCache.GetLayoutObject((this.FormDesignerPart.RootElement as WebFormNode).ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
+			// Control names are mapped from the layout of this node's own ResponsiveLayoutObject.
+			XmlDocument doc = (XmlDocument)LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, this.Model).WebFormContent;
 			Dictionary<string, string> control = GetControlMap(doc);
 			var variableMap = GetVariableNameMap();
 			var methodMap = GetMethodNameTransformationMap();
