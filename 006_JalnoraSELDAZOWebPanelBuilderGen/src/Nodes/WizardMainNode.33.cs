@@ -239,9 +239,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return false;
             }
 
-            // The parent is cast with "as", so this check expects the parent to be a WebFormNode
-            // that can hold a wizard.
-            if (!(base.ParentNode as WebFormNode).IsWizardContainer())
+            // The parent must be a WebFormNode that can hold a wizard; any other parent is
+            // reported.
+            if (!(base.ParentNode is WebFormNode) || !(base.ParentNode as WebFormNode).IsWizardContainer())
 			{
 				output.Add((OutputMessage)new OutputError(Jalnora.SELDAZO.WebPanelBuilderGen.Properties.Resources.WizardMain_ParentNode, MessageLevel.Inconsistency, (IPosition)new FormDesignerPosition((BaseDesignerNode)this), (IPosition)new UrlPosition("http://wiki.toolsvendor.example/servlet/hwikibypageid?20802", Jalnora.SELDAZO.WebPanelBuilderGen.Properties.Resources.Online_Help)));
                 return false;
