@@ -617,9 +617,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             else if (propertyName == "AfterCompletePanelTitle")
             {
-                // AfterCompletePanel is dereferenced without a null check. The title is visible
-                // only when a panel resolves.
-                afterCompletePanel = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
+                // The title is visible only when a panel resolves.
+                afterCompletePanel = AfterCompletePanel != null ? AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel : null;
                 if (afterCompletePanel != null)
                     value = afterCompletePanel.Description;
                 else
@@ -1454,7 +1453,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     string newControlName = WebFormHelper.GetLayoutDefiledControlNewControlName(changedControlName, InternalName);
 
                     controlMap[changedControlName] = newControlName;
-                    // add the new control name to the avoid repited list
+                    // add the original and new control names to the avoid repited list
+                    usedControlNames.Add(changedControlName);
                     usedControlNames.Add(newControlName);
                 }
             }
