@@ -872,7 +872,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			wizardStepsNode = this.GetChildByType<WizardStepsNode>();
 			stepNumber = 1;
-			stepsCount = wizardStepsNode.GetChildrenByType<WizardStepNode>().Count();
+			stepsCount = wizardStepsNode?.GetChildrenByType<WizardStepNode>().Count() ?? 0;
 
 			if (wizardStepsNode != null)
 			{
@@ -1368,7 +1368,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal string GetMappedSourceFromLayout(string source)
 		{
-			XmlDocument layoutContent = LayoutObjectCache.GetLayoutObject((this.FormDesignerPart.RootElement as WebFormNode).ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
+			XmlDocument layoutContent = LayoutObjectCache.GetLayoutObject(this.ResponsiveLayoutObject.EntityKey, this.Model).WebFormContent;
 
 			Dictionary<string, string> controlMap = GetControlMap(layoutContent);
 			Dictionary<string, string> variableMap = GetVariableNameMap();
