@@ -134,8 +134,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 				// The loop keeps moving in the current direction until CheckConditionsInSteps
 				// reports an available step. Moving backward, it stops decreasing at step 1. If
-				// step 1 is also unavailable while going back, the loop keeps checking step 1 and
-				// never leaves.
+				// step 1 is also unavailable while going back, the loop turns forward from step 1.
 				sb.AppendLine("Do " + GetPropertyValue("CheckConditionsInSteps"));
 				sb.AppendLine("Do While not &" + GetPropertyValue("IsWizardStepAvailable"));
 				sb.AppendLine("If &" + GetPropertyValue("IncreaseStep"));
@@ -145,6 +144,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine("Else");
 				sb.AppendLine("If &" + GetPropertyValue("WizardStep") + " > 1");
 				sb.AppendLine("&" + GetPropertyValue("WizardStep") + " -=1");
+				sb.AppendLine("Else");
+				sb.AppendLine("&" + GetPropertyValue("IncreaseStep") + " = True");
 				sb.AppendLine("EndIf");
 				sb.AppendLine("EndIf");
 				sb.AppendLine("Do " + GetPropertyValue("CheckConditionsInSteps"));
