@@ -92,9 +92,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             builder.AppendLineTab((@"Do Case"));
             WizardStepsNode stepsNode = GetChildByType<WizardStepsNode>();
             int stepNumber = 1;
-            // Read before the null check on stepsNode, so a wizard with no steps container throws
-            // here rather than skipping the Do Case block.
-            int stepCount = stepsNode.GetChildrenByType<WizardStepNode>().Count();
+            // Zero when the wizard has no steps container; the null check below then skips the
+            // step cases.
+            int stepCount = stepsNode != null ? stepsNode.GetChildrenByType<WizardStepNode>().Count() : 0;
             if (stepsNode != null)
             {
                 foreach (WizardStepNode step in stepsNode.GetChildrenByType<WizardStepNode>())
