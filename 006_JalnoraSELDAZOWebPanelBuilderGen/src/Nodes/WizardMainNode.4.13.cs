@@ -94,11 +94,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("Do Case");
-            int i = 0;
+            int i = 1;
             foreach (WizardStepNode wizardStep in GetTypedParent<WizardNode>().GetChildByType<WizardStepsNode>().GetChildrenByType<WizardStepNode>())
             {
-                // The case index comes from the order of the WizardStep children, starting at 0.
-                // For three steps this emits "Case &WizardStep_X = 0", then "= 1", then "= 2".
+                // The case index comes from the order of the WizardStep children, starting at 1.
+                // For three steps this emits "Case &WizardStep_X = 1", then "= 2", then "= 3".
                 sb.AppendFormatLine("Case &{0} = {1}", WizardStep, i);
                 // The step variable itself is passed as the index, so the availability flag is
                 // written into the Steps item for the step that matched the case.
