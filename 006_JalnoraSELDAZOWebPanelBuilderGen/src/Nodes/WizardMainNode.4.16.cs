@@ -112,9 +112,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// is a separate object rather than one reused value.
 				sb.AppendLine($"&{step} = new()");
 				sb.AppendLine($"&{step}.StepNumber = {index}");
-				// The title is embedded inside double quotes as it stands, so a quote character in
-				// a step title ends up inside the generated string literal.
-				sb.AppendLine($"&{step}.StepName = \"{subStep.Title}\"");
+				// The title is delimited as a string literal; a quote character in it is appended
+				// as '"' between literals, so it does not end the literal.
+				sb.AppendLine($"&{step}.StepName = {LanviRa.Utils.Helpers.Strings.DelimitText(subStep.Title)}");
 				sb.AppendLine($"&{step}.Available = True");
 				sb.AppendLine($"&{steps}.Add(&{step})");
 				index++;
