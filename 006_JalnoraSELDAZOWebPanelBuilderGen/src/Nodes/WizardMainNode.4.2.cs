@@ -162,7 +162,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			WizardStepsNode stepsNode = GetChildByType<WizardStepsNode>();
 			int stepNumber = 1;
-			int stepCount = stepsNode.GetChildrenByType<WizardStepNode>().Count();
+			int stepCount = stepsNode != null ? stepsNode.GetChildrenByType<WizardStepNode>().Count() : 0;
 
 			if (stepsNode != null)
 			{
