@@ -101,8 +101,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				GeneratedCode.Append("Do ").Append(GetMethodNameFromId("CheckConditionsInSteps")).AppendLine();
 				// The generated loop keeps moving WizardStep in the current direction until it
 				// lands on an available step. Going forward nothing in this loop bounds it, so at
-				// least one later step must be able to be available. Going back it stops moving at
-				// step 1 but still loops while step 1 is unavailable.
+				// least one later step must be able to be available. Going back, if step 1 is
+				// unavailable, the direction turns forward from there.
 				GeneratedCode.Append("Do While not &").Append(GetVariableNameFromId("IsWizardStepAvailable")).AppendLine();
 				GeneratedCode.Append("If &").Append(GetVariableNameFromId("IncreaseStep")).AppendLine();
 				GeneratedCode.Append("&").Append(GetVariableNameFromId("WizardStep")).Append(" +=1").AppendLine();
@@ -110,6 +110,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// Stepping back never goes below 1, the first step.
 				GeneratedCode.Append("If &").Append(GetVariableNameFromId("WizardStep")).Append(" > 1").AppendLine();
 				GeneratedCode.Append("&").Append(GetVariableNameFromId("WizardStep")).Append(" -=1").AppendLine();
+				GeneratedCode.AppendLine("Else");
+				GeneratedCode.Append("&").Append(GetVariableNameFromId("IncreaseStep")).Append(" = True").AppendLine();
 				GeneratedCode.AppendLine("EndIf");
 				GeneratedCode.Append("EndIf").AppendLine();
 				// Availability is checked again after each move, because the Case in
