@@ -138,7 +138,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "ResponsiveLayoutObject": value = (this.GetPart<WebWizardDesignerPart>()).GetSettingsProperties<WebPanelDesignerSettings>().ResponsiveLayoutObject; return true;
 				// The default title is the description of the referenced web panel, or null when
 				// the reference does not resolve to a WebPanel.
-				case "AfterCompletePanelTitle": panel = this.AfterCompletePanel.GetKBObject(this.Model as KBModel) as WebPanel;
+				case "AfterCompletePanelTitle": panel = (this.AfterCompletePanel != null) ? this.AfterCompletePanel.GetKBObject(this.Model as KBModel) as WebPanel : null;
 							value = (panel != null) ? panel.Description : null; return true;
 				// With no title set the section uses the settings' default section class; with a
 				// title it uses the Section_Class setting.
