@@ -556,7 +556,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// The title of the after-complete step defaults to the selected panel's
 				// description, or null when no panel resolves.
-				webPanel = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
+				webPanel = AfterCompletePanel != null ? AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel : null;
 				if (webPanel != null)
 				{
 					value = webPanel.Description;
@@ -1090,6 +1090,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine("Else");
 				sb.AppendLine("If &" + GetVariableNameFromId("WizardStep") + " > 1");
 				sb.AppendLine("&" + GetVariableNameFromId("WizardStep") + " -=1");
+				sb.AppendLine("Else");
+				sb.AppendLine("&" + GetVariableNameFromId("IncreaseStep") + " = True");
 				sb.AppendLine("EndIf");
 				sb.AppendLine("EndIf");
 				sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
@@ -1319,7 +1321,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		// Do calls to quoted subroutines, each replaced only when present in its map.
 		internal string GetMappedSourceFromLayout(string source)
 		{
-			XmlDocument layoutXmlDoc = LayoutObjectCache.GetLayoutObject((FormDesignerPart.RootElement as WebFormNode).ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
+			XmlDocument layoutXmlDoc = LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
 			var controlMap = GetControlMap(layoutXmlDoc);
 			var variableMap = GetVariableNameMap();
 			var methodMap = GetMethodNameTransformationMap();
@@ -1345,7 +1347,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					string legacyControlName = controlNode.Attributes["controlName"].Value;
 					string actualControlName = WebFormHelper.GetLayoutDefiledControlNewControlName(legacyControlName, this.InternalName);
 					controlMap[legacyControlName] = actualControlName;
-					unavailableNames.Add(actualControlName);
+					unavailableNames.Add(legacyControlName);
 				}
 			}
 			controlMap["SELDAZOWizardSteps"] = GetControlNameFromId("SELDAZOWizardStepsUC");
