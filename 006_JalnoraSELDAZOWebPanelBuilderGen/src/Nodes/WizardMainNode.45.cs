@@ -108,7 +108,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             stepNumber = 1;
             // The step count decides which branch is treated as the last step. For three steps,
             // the Case for step 3 hides Next, shows Finish and sets IsFinish.
-            stepsCount = wizardSteps.GetChildrenByType<WizardStepNode>().Count();
+            stepsCount = wizardSteps != null ? wizardSteps.GetChildrenByType<WizardStepNode>().Count() : 0;
 
             if (wizardSteps != null)
             {
