@@ -97,7 +97,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "AfterCompletePanelTitle":
 					// The result is null when no panel resolves. The title default is the panel's
 					// qualified name.
-					WebPanel webPanel = AfterCompletePanel.Get<WebPanel>(this.KBModel) as WebPanel;
+					WebPanel webPanel = AfterCompletePanel == null ? null : AfterCompletePanel.Get<WebPanel>(this.KBModel) as WebPanel;
 					if( webPanel == null )
 					{
 						value = null;
