@@ -818,7 +818,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Step numbers are 1-based and follow child order. Step 1 hides Previous and the last
 			// step shows Finish. Example: with 3 steps, Case 1 hides Previous, Case 3 shows Finish
 			// and sets IsFinish, and Case 4 is the completed state.
-			int stepCount = stepsNode.GetChildrenByType<WizardStepNode>().Count();
+			int stepCount = stepsNode != null ? stepsNode.GetChildrenByType<WizardStepNode>().Count() : 0;
 			if (stepsNode != null)
 			{
 				foreach (var wizardStep in stepsNode.GetChildrenByType<WizardStepNode>())
@@ -1190,7 +1190,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// Map every control name changed in the layout to its generated name.
 			bool changedControlFound = true;
-			// Each pass renames one changed control and adds the new name to the exclusion list,
+			// Each pass renames one changed control and adds its old and new names to the exclusion list,
 			// so the same node is not matched again. The loop ends once the XPath finds no control
 			// outside the list.
 			while (changedControlFound)
@@ -1203,6 +1203,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					string controlName = changedControlNode.Attributes["controlName"].Value;
 					string newControlName = WebFormHelper.GetLayoutDefiledControlNewControlName(controlName, this.InternalName);
 					mapCtrl[controlName] = newControlName;
+					allControlNames.Add(controlName);
 					allControlNames.Add(newControlName);
 				}
 			}
