@@ -270,10 +270,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			var outputSource = new StringBuilder();
 			outputSource.AppendGeneratedByComment(this);
 
-			// The layout object is loaded straight as an XmlDocument with no null check on
-			// ResponsiveLayoutObject, so this path requires the property to be set to a web panel
-			// whose layout loads as XML.
-			XmlDocument wizardLayout = (XmlDocument)ResponsiveLayoutObject.Load(((FormDesignerPart)DesignPart).KBModel);
+			// The layout is read from a copy of the layout web panel's form document with no null
+			// check on ResponsiveLayoutObject, so this path requires the property to be set to a
+			// web panel whose form loads.
+			XmlDocument wizardLayout = (XmlDocument)GetLayoutObjectWebPanel().WebForm.Document.Clone();
 			XmlNode wizardLayoutNode = GetWizardLayoutMainNode(wizardLayout);
 			// A layout without a table whose controlName is "TableMainWizard" cannot host the
 			// wizard, so generation stops here instead of emitting an empty section.
