@@ -1010,10 +1010,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 sb.AppendLine(GetControlNameFromId("SELDAZOWizardStepsUC") + ".WizardCompleted = True");
                 sb.AppendLine("Do " + GetEventNameFromId("UserAfterCompleteSub"));
-                // EndCase is written only when a steps node exists, yet "Do Case" above is always
-                // written. A wizard with no steps node therefore emits an unclosed Do Case.
-                sb.AppendLine("EndCase");
             }
+
+            // EndCase is always written, closing the "Do Case" above.
+            sb.AppendLine("EndCase");
 
             sb.AppendLine("Do " + GetEventNameFromId("UserLoadStep"));
 
@@ -1190,7 +1190,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
                 // This skips unavailable steps, forwards or backwards depending on IncreaseStep.
-                // Going backwards it stops at step 1. Going forwards nothing here bounds the step
+                // Going backwards from step 1 it turns forwards. Going forwards nothing here bounds the step
                 // number, so the loop runs on until CheckConditionsInSteps reports a step as
                 // available.
                 sb.AppendLine("Do While not &" + isAvailableVariableName);
@@ -1199,6 +1199,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine("Else");
                 sb.AppendLine("If &" + variableWizardStep + " > 1");
                 sb.AppendLine(string.Format("&{0} -=1", variableWizardStep));
+                sb.AppendLine("Else");
+                sb.AppendLine(string.Format("&{0} = True", variableIncreaseStep));
                 sb.AppendLine("EndIf");
                 sb.AppendLine("EndIf");
                 sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
@@ -1513,8 +1515,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 repeat = false;
 
                 // This reruns the XPath query against the growing used list on every pass, so the
-                // loop ends only when GetNewControlName returns a name the query no longer
-                // selects.
+                // loop ends once every old name it selects has been added to that list.
                 XmlNode changedControlNameNode = wizardLayoutDoc.SelectSingleNode(WebFormHelper.GetChangedControlNamesXPath(usedControlNames));
 
                 if (changedControlNameNode != null)
@@ -1526,6 +1527,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                     controlMap[oldControlName] = internalNamebase;
                     usedControlNames.Add(internalNamebase);
+                    usedControlNames.Add(oldControlName);
                 }
             }
 
