@@ -155,12 +155,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // between the opening quote, the escaped sign and the closing quote-comma.
                         // Dots are removed and parentheses are escaped so the sign is matched
                         // literally inside the regex.
-                        strPatternConditionMethod = string.Join(@"(((K2BControlConditionHelper|_)\.Is[A-Z0-9]*)\()(.*)(, *{0}", @"""", WebComponentConstants.BUSCONDITION_SIGN.Replace(".", "").Replace("(", "\\(").Replace(")", "\\)"), @""",)");
+                        string strPatternConditionMethodCall = string.Join(@"(((K2BControlConditionHelper|_)\.Is[A-Z0-9]*)\()(.*)(, *{0}", @"""", WebComponentConstants.BUSCONDITION_SIGN.Replace(".", "").Replace("(", "\\(").Replace(")", "\\)"), @""",)");
                         // This builds the regex for a layout Variable element whose Name is the
                         // condition sign, followed by its Condition attribute.
                         string gridPattern = string.Join(@"{0}", @"<Variable Name=""", WebComponentConstants.BUSCONDITION_SIGN.Replace(".", "").Replace("(", "\\(").Replace(")", "\\)"), @""" Condition=""") + @"={0}<Condition ";
 
-                        conditionMethodReplaced = Regex.Replace(conditionMethodReplaced, strPatternConditionMethod, delegate (Match match)
+                        conditionMethodReplaced = Regex.Replace(conditionMethodReplaced, strPatternConditionMethodCall, delegate (Match match)
                         {
                             // Group 2 is the helper method name, for example
                             // "K2BControlConditionHelper.IsVisible". Group 6 is the text after the
@@ -505,16 +505,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
               delegate (object[] parms)
               {
                   StringBuilder call = new StringBuilder();
-                  call.Append($"IsFinish = True");
+                  call.AppendLine($"IsFinish = True");
+                  call.AppendLine($"if IsFinish");
                   // In Design state the finish path first checks whether the stored wizard data
                   // has changed.
                   if (this.Categories.GetPropertiesByType<WebComponentStateProperty>().FirstOrDefault().Value == WebComponentState.Design)
                      call.Append($"   WizardContentManager.CheckIfHasChanged" + System.Environment.NewLine);
-                  call.Append($"   U_BeforeComplete");
-                  call.Append($"   U_AfterComplete");
-                  call.Append($"endif");
-                  call.Append($"Cancel");
-                  call.Append($"Commit");
+                  call.AppendLine($"   U_BeforeComplete");
+                  call.AppendLine($"   U_AfterComplete");
+                  call.AppendLine($"endif");
+                  call.AppendLine($"Cancel");
+                  call.AppendLine($"Commit");
 
                   return call.ToString();
               }));
@@ -638,7 +639,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 builder.AppendLine("WizardStep_" + this.InternalName + " = WizardData.Property(\"WizardStep\")");
                 builder.AppendLine("Step_" + this.InternalName + " = WizardStep_" + this.InternalName);
                 builder.AppendLine("&Index_" + this.InternalName + " = 1");
-                builder.AppendLine("U_InitializeWizardSDT" + this.InternalName);
+                builder.AppendLine("U_InitializeWizardSDT_" + this.InternalName);
 
                 string conditionStepsMethod = this.GetMethodDefAttributeByInternalId("LoadConditionalStepControler").GetValue(MethodDefAttribute.PropertyName).ToString();
                 // If the conditional controller rejects the restored position, Step falls back to
@@ -794,13 +795,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 builder.AppendLine("for WizardStep_" + this.InternalName + " = 1 to WizardStep_" + this.InternalName + " +1");
 
-                builder.AppendLine("else if Index_" + this.InternalName + " <= CardIndex");
+                builder.AppendLine("if Index_" + this.InternalName + " <= CardIndex");
                 builder.AppendLine("   .h: *.h");
 
                 builder.AppendLine("// Set the panel to initializing");
                 builder.AppendLine("K2BInitState.IsInitializing = 0");
 
-                builder.AppendLine("endfor");
+                builder.AppendLine("endif");
 
                 builder.AppendLine("endfor");
 
@@ -886,11 +887,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // The auxiliary transactions are placed right after the first step, at positions 1
                 // and 2, so their data loads between the steps in that order.
-                stepsList.Insert(1, this.GetChildByType<AuxiliarTransaction1Node>());
+                stepsList.Insert(System.Math.Min(1, stepsList.Count), this.GetChildByType<AuxiliarTransaction1Node>());
             }
             if (this.GetChildByType<AuxiliarTransaction2Node>() != null)
             {
-                stepsList.Insert(2, this.GetChildByType<AuxiliarTransaction2Node>());
+                stepsList.Insert(System.Math.Min(2, stepsList.Count), this.GetChildByType<AuxiliarTransaction2Node>());
             }
 
 
