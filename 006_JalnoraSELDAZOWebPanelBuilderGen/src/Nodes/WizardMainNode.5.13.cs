@@ -4,6 +4,7 @@ using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using System.Collections.Generic;
+using System.Linq;
 using Jalnora.SELDAZO.ObjectDesigner.Commands;
 using System.Text;
 using LanviRa.Resources;
@@ -160,9 +161,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             else
             {
-                // Every child is cast to WizardStepNode, so a child of any other type makes this
-                // loop throw InvalidCastException.
-                foreach (WizardStepNode step in this.Children)
+                // Only children that are WizardStepNode are examined; children of any other type
+                // are skipped.
+                foreach (WizardStepNode step in this.Children.OfType<WizardStepNode>())
                 {
                     // The hidden auxiliary control of a step guarded by an expression condition
                     // gets no generated code here. The search stops, and only tooltip code, if
