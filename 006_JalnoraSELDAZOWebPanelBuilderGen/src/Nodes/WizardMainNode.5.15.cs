@@ -117,9 +117,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             wizardSteps = GetChildByType<WizardStepsNode>();
             increaseStep = 1;
-            // totalSteps is read from wizardSteps before the null check below, so a wizard with no
-            // WizardStepsNode child throws here rather than skipping the Case block.
-            totalSteps = wizardSteps.GetChildrenByType<WizardStepNode>().Count();
+            // totalSteps is zero when the wizard has no WizardStepsNode child, and the Case block
+            // below is skipped.
+            totalSteps = wizardSteps != null ? wizardSteps.GetChildrenByType<WizardStepNode>().Count() : 0;
 
             if (wizardSteps != null)
             {
