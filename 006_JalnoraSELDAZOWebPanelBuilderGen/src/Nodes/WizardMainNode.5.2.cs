@@ -149,6 +149,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			LoadStepMethodToCall(lines, true);
 			AddLine(lines, "EndIf");
+			AddLine(lines, "EndIf");
 			return lines.ToString();
 		}
 
