@@ -239,6 +239,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.WriteLine("Else");
             sb.WriteLine("If &" + GetVariableNameFromId("WizardStep") + " > 1");
             sb.WriteLine("&" + GetVariableNameFromId("WizardStep") + " -=1");
+            sb.WriteLine("Else");
+            sb.WriteLine("&" + GetVariableNameFromId("IncreaseStep") + " = True");
             sb.WriteLine("EndIf");
             sb.WriteLine("EndIf");
             sb.WriteLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
