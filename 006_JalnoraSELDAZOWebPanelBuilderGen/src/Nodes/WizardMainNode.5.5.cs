@@ -211,11 +211,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // The default is the responsive-table temporary user-control container.
             string[] names = new string[]{ResponsiveTables.tmpUCContainerName};
-            // The array always has exactly one entry. A wizard with a conditional step swaps the
-            // default responsive-table container name for the KPIs one rather than adding a second
-            // name, so callers never receive both.
+            // A wizard with a conditional step keeps the default responsive-table container name
+            // and adds the KPIs one as a second name, so callers then receive both.
             if (ShouldContainConditionalStep()) { 
-                names[0] = KPIs.tmpEnWizLK;
+                names = new string[]{ResponsiveTables.tmpUCContainerName, KPIs.tmpEnWizLK};
             }
             return names;
         }
