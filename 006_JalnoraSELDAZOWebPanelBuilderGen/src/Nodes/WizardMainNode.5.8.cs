@@ -72,13 +72,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			string previousButton;
 			string finishButton;
 			string cancelButton = string.Empty;
-			// wizardSteps is used to count steps before the null check further down, so a wizard
-			// without a WizardStepsNode child fails here instead of skipping the Do Case body.
+			// wizardSteps is null for a wizard without a WizardStepsNode child, in which case the
+			// step count is zero and the Do Case body is skipped.
 			WizardStepsNode wizardSteps = base.GetChildByType<WizardStepsNode>();
 			int i = 1;
 			// The step count decides which case shows Finish instead of Next, and it must match
 			// the order used in GenerateGlobalWizardNextEvent for the completion case to line up.
-			int stepsAmount = wizardSteps.GetChildrenByType<WizardStepNode>().Count();
+			int stepsAmount = wizardSteps != null ? wizardSteps.GetChildrenByType<WizardStepNode>().Count() : 0;
 			bool hasCancelAction = HasCancelAction();
 			string wizardSdtJson;
 			nextButton = (string)GetControlName("Next");
