@@ -176,10 +176,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             stb.AppendLine("If &" + GetProperty<string>("IncreaseStep"));
             stb.AppendLine("&" + GetProperty<string>("WizardStep") + " +=1");
             stb.AppendLine("Else");
-            // Backward moves stop at step 1, so if step 1 itself is unavailable this loop never
-            // exits.
+            // Backward moves stop at step 1; if step 1 itself is unavailable the direction turns
+            // forward so the loop goes on to a later available step.
             stb.AppendLine("If &" + GetProperty<string>("WizardStep") + " > 1");
             stb.AppendLine("&" + GetProperty<string>("WizardStep") + " -=1");
+            stb.AppendLine("Else");
+            stb.AppendLine("&" + GetProperty<string>("IncreaseStep") + " = True");
             stb.AppendLine("EndIf");
             stb.AppendLine("EndIf");
             stb.AppendLine("Do " + GetMethodName("CheckConditionsInSteps"));
