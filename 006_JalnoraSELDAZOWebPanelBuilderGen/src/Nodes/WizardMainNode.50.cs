@@ -535,7 +535,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					value = FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().WizardMainLayoutObject;
 					return true;
 				case "AfterCompletePanelTitle":
-					WebPanel webPanel = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
+					WebPanel webPanel = AfterCompletePanel?.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
 					if (webPanel != null)
 					{
 						value = webPanel.Description;
@@ -854,9 +854,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			WizardStepsNode steps = this.GetChildByType<WizardStepsNode>();
 			int stepNumber = 1;
-			// The step count is taken here before the null check below, so a wizard with no steps
-			// node fails at this line rather than skipping the Do Case block.
-			int cases = steps.GetChildrenByType<WizardStepNode>().Count();
+			// The step count is zero when the wizard has no steps node.
+			int cases = steps != null ? steps.GetChildrenByType<WizardStepNode>().Count() : 0;
 			if (steps != null)
 			{
 				foreach (WizardStepNode step in steps.GetChildrenByType<WizardStepNode>())
@@ -1052,14 +1051,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
 				// Keeps moving in the current direction until a step reports itself available.
-				// Backward moves stop decreasing at step 1, so if step 1 is unavailable the loop
-				// keeps re-checking the same step.
+				// Backward moves stop decreasing at step 1, and if step 1 is unavailable the loop
+				// turns forward instead.
 				sb.AppendLine("Do While not &" + GetVariableNameFromId("IsWizardStepAvailable"));
 				sb.AppendLine("If &" + GetVariableNameFromId("IncreaseStep"));
 				sb.AppendLine("&" + GetVariableNameFromId("WizardStep") + " +=1");
 				sb.AppendLine("Else");
 				sb.AppendLine("If &" + GetVariableNameFromId("WizardStep") + " > 1");
 				sb.AppendLine("&" + GetVariableNameFromId("WizardStep") + " -=1");
+				sb.AppendLine("Else");
+				sb.AppendLine("&" + GetVariableNameFromId("IncreaseStep") + " = True");
 				sb.AppendLine("EndIf");
 				sb.AppendLine("EndIf");
 				sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
@@ -1277,7 +1278,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Returns the mapped layout source of the method with the same internal id, or null
 			// when the layout has no such method.
 			MethodCode methodCode = codeFragments.FirstOrDefault((CodeFragment m) => m is MethodCode && ((MethodCode)m).Name == method.InternalId) as MethodCode;
-			return GetMappedSourceFromLayout(methodCode?.Source);
+			return methodCode == null ? null : GetMappedSourceFromLayout(methodCode.Source);
 		}
 
 		internal string GetMappedSourceFromLayout(string source)
