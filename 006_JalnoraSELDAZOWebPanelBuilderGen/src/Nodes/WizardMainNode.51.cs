@@ -280,10 +280,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             CardComponentGeneratorHelper.AppendAbstractWebFormStart(sb, this);
 
             // The layout must be a basic wizard layout whose web form contains a table named
-            // TableMainWizard; every later step edits a copy-free reference into that cached
-            // document, so the order of the Update calls matters only in that each one looks up
-            // the original layout control names.
-            XmlDocument wizardLayoutDoc = LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, FormDesignerPart.Model).WebFormContent;
+            // TableMainWizard; every later step edits a copy of that cached document, so the
+            // order of the Update calls matters only in that each one looks up the original
+            // layout control names.
+            XmlDocument wizardLayoutDoc = (XmlDocument)LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, FormDesignerPart.Model).WebFormContent.CloneNode(true);
             var wizardLayoutNode = GetWizardLayoutMainNode(wizardLayoutDoc);
             if (wizardLayoutNode == null)
             {
@@ -542,7 +542,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         // The after complete title defaults to the description of the chosen
                         // panel, or null when the reference does not resolve to a web panel.
-                        WebPanel panel = AfterCompletePanel.GetKBObject(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties)) as WebPanel;
+                        WebPanel panel = AfterCompletePanel?.GetKBObject(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties)) as WebPanel;
                         if (panel != null)
                         {
                             value = panel.Description;
@@ -831,9 +831,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             WizardStepsNode wizardSteps = this.GetChildByType<WizardStepsNode>();
             int count = 1;
-            // Counted before the null check below, so a wizard without a WizardStepsNode child
-            // throws here instead of skipping the cases.
-            int stepsCount = wizardSteps.GetChildrenByType<WizardStepNode>().Count();
+            // Counted before the null check below; a wizard without a WizardStepsNode child
+            // counts zero steps and skips the cases.
+            int stepsCount = wizardSteps != null ? wizardSteps.GetChildrenByType<WizardStepNode>().Count() : 0;
 
             if (wizardSteps != null)
             {
@@ -1052,14 +1052,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             sb.AppendLine(string.Format("Do {0}", GetEventNameFromId("CheckConditionsInSteps")));
             // The loop advances forward or back until CheckConditionsInSteps reports the current
-            // step available; moving back stops at step 1, and the step there ends the loop only
-            // if it is available.
+            // step available; moving back stops at step 1 and, if that step is not available,
+            // the search continues forward from there.
             sb.AppendLine("Do While not &" + variableIsAvailable);
             sb.AppendLine("If &" + variableIncreaseStep);
             sb.AppendLine(string.Format("&{0} +=1", variableWizardStep));
             sb.AppendLine("Else");
             sb.AppendLine(string.Format("If &{0} > 1", variableWizardStep));
             sb.AppendLine(string.Format("&{0} -=1", variableWizardStep));
+            sb.AppendLine("Else");
+            sb.AppendLine(string.Format("&{0} = True", variableIncreaseStep));
             sb.AppendLine("EndIf");
             sb.AppendLine("EndIf");
             sb.AppendLine(string.Format("Do {0}", GetEventNameFromId("CheckConditionsInSteps")));
