@@ -277,7 +277,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			CardComponentGeneratorHelper.AppendAbstractWebFormStart(sb, this);
 			// The layout is read from the cache using ResponsiveLayoutObject, so
 			// InternalValidateData must already have rejected a null reference.
-			XmlDocument wizardLayout = (XmlDocument)LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, this.FormDesignerPart.Model).WebFormContent;
+			XmlDocument wizardLayout = (XmlDocument)((XmlDocument)LayoutObjectCache.GetLayoutObject(ResponsiveLayoutObject.EntityKey, this.FormDesignerPart.Model).WebFormContent).Clone();
 			XmlNode wizardLayoutNode = GetWizardLayoutMainNode(wizardLayout);
 			if (wizardLayoutNode == null) throw new WebPanelDesignerException(string.Format(LanviRa.Resources.Messages.WizardBasicLayout_Invalid, ResponsiveLayoutObject.GetKBObject(this.FormDesignerPart.Model).Name));
 			ReplaceControlNames(wizardLayoutNode);
@@ -500,7 +500,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "AfterCompletePanelTitle":
                     // When the after-complete panel does not resolve, the title defaults to null.
                     // Otherwise it defaults to the panel's description.
-                    GenGX.Objects.WebPanel afterCompletePanel = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
+                    GenGX.Objects.WebPanel afterCompletePanel = AfterCompletePanel?.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
 					if (afterCompletePanel == null)
 					{
 						value = null;
