@@ -241,7 +241,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             else if (propertyName == "AfterCompletePanelTitle")
             {
-                var wizardLayout = AfterCompletePanel.GetKBObject(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties)) as WebPanel;
+                var wizardLayout = AfterCompletePanel?.GetKBObject(Jalnora.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties)) as WebPanel;
                 value = wizardLayout == null ? null : wizardLayout.Description;
                 return true;
             }
