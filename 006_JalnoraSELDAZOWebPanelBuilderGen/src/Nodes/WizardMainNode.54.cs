@@ -579,7 +579,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "AfterCompletePanelTitle":
 					// Always returns true; when the panel does not resolve, the default stays
 					// null.
-					WebPanel panel = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
+					WebPanel panel = AfterCompletePanel?.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
 					if (panel != null)
 					{
 						value = panel.Description;
@@ -850,9 +850,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine("Do Case");
 			WizardStepsNode stepSDTNode = GetChildByType<WizardStepsNode>();
 			int stepNumber = 1;
-			// Counted before the null check, so a wizard with no steps node fails here rather than
-			// inside the if below.
-			int stepCount = stepSDTNode.GetChildrenByType<WizardStepNode>().Count();
+			// Counted before the if below; a wizard with no steps node counts zero steps.
+			int stepCount = stepSDTNode != null ? stepSDTNode.GetChildrenByType<WizardStepNode>().Count() : 0;
 			if (stepSDTNode != null)
 			{
 				foreach (WizardStepNode step in stepSDTNode.GetChildrenByType<WizardStepNode>())
@@ -1250,7 +1249,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // variables through the variable map, then the quoted subroutine name after a "Do"
                 // through the event map. The control pass needs a non-word character on both sides
                 // of a name, so a name at the very start or end of the source is left unmapped.
-                return Regex.Replace(Regex.Replace(Regex.Replace(source, "\\W(\\w+)\\W", new ControlMatchEvaluator(controlMap).Evaluator), "(&[a-zA-Z][a-zA-Z_0-9]*)\\W?", new ControlMatchEvaluator(varMap).Evaluator), "Do[\\s\\t]+([\\x27\\x22].+[\\x27\\x22])", new ControlMatchEvaluator(eventMap).Evaluator);
+                return Regex.Replace(Regex.Replace(Regex.Replace(source, "(?<=\\W)(\\w+)(?=\\W)", new ControlMatchEvaluator(controlMap).Evaluator), "(&[a-zA-Z][a-zA-Z_0-9]*)\\W?", new ControlMatchEvaluator(varMap).Evaluator), "Do[\\s\\t]+([\\x27\\x22].+[\\x27\\x22])", new ControlMatchEvaluator(eventMap).Evaluator);
             }
         }
 
@@ -1259,9 +1258,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             List<string> usedControlNames = GetUsedControlNames();
             Dictionary<string, string> newControlNames = new Dictionary<string, string>();
 
-            // Each pass renames one control from the layout and adds its new name to the used
-            // list, so the loop runs until the XPath finds no control still outside that list. The
-            // new name must be added, or the same node would be found again on every pass.
+            // Each pass renames one control from the layout and adds its original and new names to
+            // the used list, so the loop runs until the XPath finds no control still outside that
+            // list. The original name must be added, or the same node would be found again on every pass.
             bool anyControlUpdated = true;
 
             while (anyControlUpdated)
@@ -1274,6 +1273,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     string originalName = control.Attributes["controlName"].Value;
                     string newName = WebFormHelper.GetNewControlName(originalName, this.InternalName);
                     newControlNames[originalName] = newName;
+                    usedControlNames.Add(originalName);
                     usedControlNames.Add(newName);
                 }
             }
