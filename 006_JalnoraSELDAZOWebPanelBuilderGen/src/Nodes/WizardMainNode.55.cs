@@ -1007,14 +1007,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
 			// This skips forward, or backward when going back, until an available step is found.
-			// Going back stops decreasing at step 1, yet the loop keeps evaluating, so an
-			// unavailable first step makes it repeat.
+			// Going back stops decreasing at step 1 and, if that step is unavailable, turns
+			// forward instead.
 			sb.AppendLine("Do While not &" + GetVariableNameFromId("IsWizardStepAvailable"));
 			sb.AppendLine("If &" + GetVariableNameFromId("IncreaseStep"));
 			sb.AppendLine("&" + GetVariableNameFromId("WizardStep") + " +=1");
 			sb.AppendLine("Else");
 			sb.AppendLine("If &" + GetVariableNameFromId("WizardStep") + " > 1");
 			sb.AppendLine("&" + GetVariableNameFromId("WizardStep") + " -=1");
+			sb.AppendLine("Else");
+			sb.AppendLine("&" + GetVariableNameFromId("IncreaseStep") + " = True");
 			sb.AppendLine("EndIf");
 			sb.AppendLine("EndIf");
 			sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
@@ -1255,6 +1257,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					string oldControlName = duplicatedControlNode.Attributes["controlName"].Value;
 					string newControlName = WebFormHelper.GetNewControlName(oldControlName, InternalName);
 					controlMap[oldControlName] = newControlName;
+					usedControlNames.Add(oldControlName);
 					usedControlNames.Add(newControlName);
 				}
 			}
