@@ -535,7 +535,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "AfterCompletePanelTitle":
                     // The title defaults to the panel's description, or null when the reference
                     // does not resolve to a web panel.
-                    panel = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
+                    panel = AfterCompletePanel?.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
 
                     if (panel != null)
                         value = panel.Description;
@@ -896,7 +896,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             WizardStepsNode wizardStepsNode = base.GetChildByType<WizardStepsNode>();
             stepNumber = 1;
-            int stepCount = wizardStepsNode.GetChildrenByType<WizardStepNode>().Count();
+            int stepCount = wizardStepsNode?.GetChildrenByType<WizardStepNode>().Count() ?? 0;
 
             if (wizardStepsNode != null)
             {
