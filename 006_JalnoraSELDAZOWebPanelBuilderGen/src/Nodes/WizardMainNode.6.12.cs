@@ -222,7 +222,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				XmlDocument wizardLayoutCopy = new XmlDocument();
 				wizardLayoutCopy.LoadXml(GetWizardLayoutMainNode(wizardLayout.WebForm.Document).OuterXml);
 
-				Dictionary<string, string> controlMapDefinitionGeneration = GetControlMap(wizardLayout.WebForm.Document);
+				Dictionary<string, string> controlMapDefinitionGeneration = GetControlMap(wizardLayoutCopy);
 
 				// Whitespace-only layout source yields no dynamic methods.
 				if (!string.IsNullOrEmpty(wizardLayoutSource.Trim()))
