@@ -88,10 +88,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendFormat("If &{0}{1}",GetVariableNameFromId("IncreaseStep"),System.Environment.NewLine);
 				sb.AppendFormat("&{0} +=1{1}",GetVariableNameFromId("WizardStep"),System.Environment.NewLine);
 				sb.AppendFormat("{0}{1}","Else",System.Environment.NewLine);
-				// Going backward stops at step 1, so the loop cannot index below the first step.
+				// Going backward turns forward at step 1, so the loop cannot index below the first step.
 				// Going forward has no upper bound in this code.
 				sb.AppendFormat("If &{0} > 1{1}",GetVariableNameFromId("WizardStep"),System.Environment.NewLine);
 				sb.AppendFormat("&{0} -=1{1}",GetVariableNameFromId("WizardStep"),System.Environment.NewLine);
+				sb.AppendFormat("{0}{1}","Else",System.Environment.NewLine);
+				sb.AppendFormat("&{0} = True{1}",GetVariableNameFromId("IncreaseStep"),System.Environment.NewLine);
 				sb.AppendFormat("{0}{1}","EndIf",System.Environment.NewLine);
 				sb.AppendFormat("{0}{1}","EndIf",System.Environment.NewLine);
 				// This re-check must stay inside the loop. Without it the flag never changes and
