@@ -370,14 +370,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						{
 							if (attribute.SelectSingleNode("Value") != null)
 							{
-								attribute.SelectSingleNode("Value").Value = "'" + wizardMetaData.DefaultContent + "'";
+								attribute.SelectSingleNode("Value").InnerText = "'" + wizardMetaData.DefaultContent + "'";
 							}
 						}
 						else if (attribute.Attributes["name"].Value == "Variable")
 						{
 							if (attribute.SelectSingleNode("Value") != null)
 							{
-								attribute.SelectSingleNode("Value").Value = GetVariableNameFromId(wizardMetaData.VariableId);
+								attribute.SelectSingleNode("Value").InnerText = GetVariableNameFromId(wizardMetaData.VariableId);
 							}
 						}
 
@@ -385,7 +385,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						{
 							if (attribute.SelectSingleNode("Value") != null)
 							{
-								attribute.SelectSingleNode("Value").Value = wizardMetaData.Class;
+								attribute.SelectSingleNode("Value").InnerText = wizardMetaData.Class;
 							}
 						}
 
@@ -405,7 +405,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// A path starting with "/" is evaluated from the document root, not from this
 				// control.
-				XmlNodeList attributesList = node.SelectNodes("/Attributes/Attribute[@descriptor='Icon']");
+				XmlNodeList attributesList = node.SelectNodes("Attributes/Attribute[@descriptor='Icon']");
 
 				if (attributesList.Count == 0)
 					continue;
@@ -416,7 +416,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					if (attribute.SelectSingleNode("Value") != null)
 					{
-						attribute.SelectSingleNode("Value").Value = WizardIcon;
+						attribute.SelectSingleNode("Value").InnerText = WizardIcon;
 					}
 				}
 
@@ -431,7 +431,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			XmlNodeList layoutNodeList = _modifiedLayoutObjectXmlDoc.SelectNodes("//Control[string(ControlName/Name)='" + WizardStepComponent + "']"); 
 			foreach (XmlNode node in layoutNodeList)
 			{
-				XmlNodeList attributesList = node.SelectNodes("/Attributes/Attribute[@descriptor='CollapsibleIcon']");
+				XmlNodeList attributesList = node.SelectNodes("Attributes/Attribute[@descriptor='CollapsibleIcon']");
 
 				if (attributesList.Count == 0)
 					continue;
@@ -442,7 +442,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					if (attribute.SelectSingleNode("Value") != null)
 					{
-						attribute.SelectSingleNode("Value").Value = CollapsedIcon;
+						attribute.SelectSingleNode("Value").InnerText = CollapsedIcon;
 					}
 				}
 
@@ -508,7 +508,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						if (wizardMetaData.DefaultContent == attributes.SelectSingleNode("Value").InnerText)
 						{
-							attributes.SelectSingleNode("Value").Value = "'" + wizardMetaData.DefaultContent + "'";
+							attributes.SelectSingleNode("Value").InnerText = "'" + wizardMetaData.DefaultContent + "'";
 						}
 					}
 				}
@@ -571,14 +571,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 			}
 
+			XmlNode currentParent = nodeToRemove.ParentNode;
+
 			if (nodeToRemove.ParentNode.SelectNodes("//Control").Count > 0)
 			{
 				nodeToRemove.ParentNode.RemoveChild(nodeToRemove);
 			}
 
-			if (parentNode == null && nodeToRemove.ParentNode.ParentNode.SelectNodes("//Control").Count == 0)
+			if (parentNode == null && currentParent.ParentNode.SelectNodes("//Control").Count == 0)
 			{
-				DeleteNode(nodeToRemove.ParentNode.ParentNode);
+				DeleteNode(currentParent.ParentNode);
 			}
 		}
 
@@ -610,15 +612,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return true;
 		}
 
-		// Sets the Type of the first Type attribute found for each variable definition, evaluated
-		// from the document root as above.
+		// Sets the Type of the first Type attribute found within each variable definition.
 		void UpdateVariableDefinition(WizardControlMetadata wizardMetaData)
 		{
 
 			XmlNodeList layoutNodeList = _modifiedLayoutObjectXmlDoc.SelectNodes("//VariableDefinition");
 			foreach (XmlNode node in layoutNodeList)
 			{
-				XmlNodeList attributesList = node.SelectNodes("/Attributes/Attribute[@descriptor='Type']");
+				XmlNodeList attributesList = node.SelectNodes("Attributes/Attribute[@descriptor='Type']");
 
 				if (attributesList.Count == 0)
 					continue;
@@ -629,7 +630,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					if (attribute.SelectSingleNode("Value") != null)
 					{
-						attribute.SelectSingleNode("Value").Value = wizardMetaData.Type;
+						attribute.SelectSingleNode("Value").InnerText = wizardMetaData.Type;
 					}
 				}
 
@@ -864,11 +865,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// several buttons match, the last one wins.
 				foreach (XmlNode node in wizardButtonList)
 				{
-					if (node.SelectSingleNode("//Attribute[string(Name)='Type']/Value").InnerText == "Back")
+					if (node.SelectSingleNode(".//Attribute[string(Name)='Type']/Value").InnerText == "Back")
 					{
 						buttonNode = node;                        
 					}
-					else if (node.SelectSingleNode("//Attribute[string(Name)='Type']/Value").InnerText == "Forward")
+					else if (node.SelectSingleNode(".//Attribute[string(Name)='Type']/Value").InnerText == "Forward")
 					{
 						stepperNode = node;
 					}
@@ -1032,7 +1033,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			tableEncloseManageNode = UpdateStepComponentId(tableEncloseManageNode);
 
 			_modifiedLayoutObjectXmlDoc.RemoveAll();
-			_modifiedLayoutObjectXmlDoc.ImportNode(root, true);
+			_modifiedLayoutObjectXmlDoc.AppendChild(_modifiedLayoutObjectXmlDoc.ImportNode(root, true));
 
 			return tableEncloseManageNode;
 		}
