@@ -76,7 +76,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[ControlDef("Description", ControlType_Enum.Basic, ControlVisibilityType_Enum.Protected, "Description_{InternalName}")]
 	[ControlDef("TableMainWizard", ControlType_Enum.Container, ControlVisibilityType_Enum.Protected, "TableMainWizard_{InternalName}")]
 	[ControlDef("ResponsiveTable_ContainerNode", ControlType_Enum.Container, ControlVisibilityType_Enum.Protected, "ResponsiveTable_MainAttributes_{InternalName}")]
-	public class WizardMainNode : BaseDesignerNode, IAbstractWebFormGenerator, INodeGetDefaultValue, IVariablesGenerator, INodeIsVisibleProperty, IDynamicMethodsGenerator, IMethodsGenerator, ICardComponent
+	public partial class WizardMainNode : BaseDesignerNode, IAbstractWebFormGenerator, INodeGetDefaultValue, IVariablesGenerator, INodeIsVisibleProperty, IDynamicMethodsGenerator, IMethodsGenerator, ICardComponent
 	{
 
 		/// <summary>
