@@ -111,9 +111,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			var events = CodeFragment.GetParsedEventLines(GetLayoutObjectWebPanel().Parts.Get<EventsPart>().Source);
 			// This matches the first parsed method whose name equals the requested name. When none
-			// matches, null is passed on as the source to map.
+			// matches, an empty source is passed on to map.
 			var wizardCode = events.FirstOrDefault(e => e is MethodCode && ((MethodCode)e).Name == method.Name) as MethodCode;
-			return GetMappedSourceFromLayout(wizardCode == null ? null : wizardCode.GetSourceWithHeader());
+			return GetMappedSourceFromLayout(wizardCode == null ? String.Empty : wizardCode.GetSourceWithHeader());
 		}
 
 		/// <summary>
@@ -134,7 +134,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Controls are renamed first, then variables, then Do calls. The control pattern needs
 			// a non-word character on each side of the name, so a name at the very start or end of
 			// the source is not matched.
-			var newExpr = Regex.Replace(source, @"\W(\w+)\W", new ControlMatchEvaluator(controlMap).Evaluator);
+			var newExpr = Regex.Replace(source, @"(?<=\W)(\w+)(?=\W)", new ControlMatchEvaluator(controlMap).Evaluator);
 			// Variables are matched by their ampersand prefix, so a variable whose name equals a
 			// control name is only renamed through the variable map.
 			newExpr = Regex.Replace(newExpr, @"(&[a-zA-Z][a-zA-Z_0-9]*)\W?", new ControlMatchEvaluator(variableNameMap).Evaluator);
