@@ -844,23 +844,23 @@ Return
 
 		}
 
-		// Rewrites the DoNext run call into a user-control call keyed by UCkey, and swaps numeric
-		// arguments for &CLASSES.
+		// Rewrites the DoNext run call into a user-control call keyed by UCkey, and swaps the
+		// numeric argument after UCkey for &CLASSES.
 		private void UpdateDoNextEventSourceCode(VEvent vevent, string UCkey)
 		{
 			StringBuilder source = new StringBuilder();
 			source.Append(Messages.UserControlCallMethod("dsbRefreshStep"));
 			source.Append("&" + StepsValue + StepValue + ".Refresh();");
 			string regexSecondParameter;
-			// The format string has no placeholder, so UCkey is ignored. The pattern matches any
-			// run of digits followed by a comma.
-			regexSecondParameter = string.Format("(\\d+,)", UCkey);
+			// The pattern matches a run of digits followed by a comma that directly follows
+			// UCkey and a comma.
+			regexSecondParameter = string.Format("(?<={0},)(\\d+,)", Regex.Escape(UCkey));
 			// The search text is built with '"' as {0}, so it looks for
 			// Call(Method(run',"&MODE,"&PANEL',WizardUserControl).
 			vevent.Block.Text = vevent.Block.Text.Replace(String.Format("Call(Method(run',{0}&MODE,{0}&PANEL',{1})", '"', UCkey), "UserControl(Method(run',\"&MODE\",\"&PANEL\"" + "," + UCkey);
 			var regex = new Regex(regexSecondParameter, RegexOptions.IgnoreCase);
-			// Every match in the block is replaced, not only the second parameter. For example,
-			// "Call(a,12,b)" becomes "Call(a,&CLASSES,b)".
+			// Only the numeric argument right after UCkey is replaced. For example,
+			// "WizardUserControl,12," becomes "WizardUserControl,&CLASSES,".
 			vevent.Block.Text = regex.Replace(vevent.Block.Text, "&CLASSES,");
 			UserControlHelper.Instance.UpdateUserControlCallMethod(vevent, UCkey);
 			InsertSourceCodeInUserControlBlock(vevent, UCkey, source.ToString());
@@ -915,11 +915,11 @@ Return
 			// before endif.
 			if (vEvent.Block.Text.Contains(@", " + StepsValue))
 				regexString = "(?<callUserControl>endif[\\s]*?\\s+)?(?<callUCmethod>if[\\s]*?&ISVALID[\\s]+?(?<methodname>Call[\\s]*?\\(([\\s]+?)\\'run\\',\\\'(" + UCkey + ")?(\\{MODE\\}|&MODE|&SMODE|&SdtInfo)?\\',\\\'(" +
-							  UCkey + ")?(\\{PANEL\\}|&PANEL|&SPANEL|&SdtPanelInfo)?\\\'\\)[\\s]*?\\);[\\s]*?)(?<remainder>(?<callagainWizard>else(?<callagain>\\s+Call[\\s\\n]*?\\(((?!endif)(?!" + StepsValue + ").)*?\\bendif[ ]*))|.*?$)";
+							  UCkey + ")?(\\{PANEL\\}|&PANEL|&SPANEL|&SdtPanelInfo)?\\\'\\)[\\s]*?\\);[\\s]*?)(?<remainder>(?<callagainWizard>else(?<callagain>\\s+Call[\\s\\n]*?\\(((?!endif)(?!" + Regex.Escape(StepsValue) + ").)*?\\bendif[ ]*))|.*?$)";
 			else
 				regexString = "(?<callUserControl>endif[\\s]*?\\s+)?(?<callUCmethod>if[\\s]*?&ISVALID[\\s]+?(?<methodname>Call[\\s]*?\\(([\\s]+?)\\'run\\',\\\'(" + UCkey + ")?(\\{MODE\\}|&MODE|&SMODE|&SdtInfo)?\\',\\\'(" +
 							  UCkey + ")?(\\{PANEL\\}|&PANEL|&SPANEL|&SdtPanelInfo)?\\\'\\)[\\s]*?\\);[\\s]*?)(?<remainder>(?<callagainWizard>else(?<callagain>\\s+Call[\\s\\n]*?\\(((?!" +
-							  StepsValue + ")((?!endif).)*)\\bendif[ ]*)+?(?= EndData))|.*?$)";
+							  Regex.Escape(StepsValue) + ")((?!endif).)*)\\bendif[ ]*)+?(?= EndData))|.*?$)";
 
 			regex = new Regex(regexString, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 			// The named groups callUserControl and remainder are copied back, so an endif before
@@ -930,15 +930,15 @@ Return
 			// may have changed whether ", "+StepsValue is present.
 			if (vEvent.Block.Text.Contains(@", " + StepsValue))
 				regexString = "(?<callUserControl>endif[\\s]*?\\s+)?(?<callUCmethod>if[\\s]*?&ISVALID[\\s]+?(?<methodname>Call[\\s]*?\\(([\\s]+?)\\'run\\',\\\'(" + UCkey + ")?(\\{MODE\\}|&MODE|&SMODE|&SdtInfo)?\\',\\\'(" +
-							  UCkey + ")?(\\{PANEL\\}|&PANEL|&SPANEL|&SdtPanelInfo)?\\\'\\)[\\s]*?\\);[\\s]*?)(?<remainder>(?<callagainWizard>else(?<callagain>\\s+Call[\\s\\n]*?\\(((?!endif)(?!" + StepsValue + ").)*?\\bendif[ ]*))|.*?$)";
+							  UCkey + ")?(\\{PANEL\\}|&PANEL|&SPANEL|&SdtPanelInfo)?\\\'\\)[\\s]*?\\);[\\s]*?)(?<remainder>(?<callagainWizard>else(?<callagain>\\s+Call[\\s\\n]*?\\(((?!endif)(?!" + Regex.Escape(StepsValue) + ").)*?\\bendif[ ]*))|.*?$)";
 			else
 				regexString = "(?<callUserControl>endif[\\s]*?\\s+)?(?<callUCmethod>if[\\s]*?&ISVALID[\\s]+?(?<methodname>Call[\\s]*?\\(([\\s]+?)\\'run\\',\\\'(" + UCkey + ")?(\\{MODE\\}|&MODE|&SMODE|&SdtInfo)?\\',\\\'(" +
 							  UCkey + ")?(\\{PANEL\\}|&PANEL|&SPANEL|&SdtPanelInfo)?\\\'\\)[\\s]*?\\);[\\s]*?)(?<remainder>(?<callagainWizard>else(?<callagain>\\s+Call[\\s\\n]*?\\(((?!" +
-							  StepsValue + ")((?!endif).)*)\\bendif[ ]*)+?(?= EndData))|.*?$)";
+							  Regex.Escape(StepsValue) + ")((?!endif).)*)\\bendif[ ]*)+?(?= EndData))|.*?$)";
 			regex = new Regex(regexString, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
 			bool match = regex.IsMatch(vEvent.Block.Text);
-			if (match)
+			if (!match)
 			{
 				// string.Replace is case-sensitive and changes every lowercase "else" in the
 				// block, not only the one the pattern matched.
@@ -1220,12 +1220,11 @@ Return
 			}
 			set
 			{
-				// Any value other than the two smooth UX names stores the generator's integer
-				// value instead of the chosen value. The element must already exist, or the
+				// Both branches store the chosen value. The element must already exist, or the
 				// indexer returns null.
 				if (value.ToString() != KBWPDSettingsManager.Instance.StepSmoothUX && value.ToString() != KBWPDSettingsManager.Instance.StepSmoothUXWw)
 				{
-					XmlElement[KBWPDSettingsManager.Instance.StepConditional].InnerText = ((int)this.WebFormGenerator).ToString();
+					XmlElement[KBWPDSettingsManager.Instance.StepConditional].InnerText = value.ToString();
 				}
 				else
 				{
