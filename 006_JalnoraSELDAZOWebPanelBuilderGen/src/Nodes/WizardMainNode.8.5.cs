@@ -257,13 +257,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             var s = String.Format(@"If {0} Then{1}
 	     {2}=true
 {3}Endif
-{5}If {4} Then
+{4}If {5} Then
 	{2}=true
 Endif ",
             wizardParentEvent,
             this.GetWizardParmRules(context.RenderContext.FormVariables),
             context.RenderContext.FormVariables.GetFormVariable("IsWizardStepAvailable"),
-            eventsNode.GetEventSource(context.RenderContext.FormGeneratorDesignerPart, WizardComponentNode.WIZARD_SDT_SOURCE),
+            eventsNode?.GetEventSource(context.RenderContext.FormGeneratorDesignerPart, WizardComponentNode.WIZARD_SDT_SOURCE),
             context.ParentMethod == WebCommandEvents.ON_GX_REFRESH ? "Else\r\n" : string.Empty,
             WebCommandEvents.COMMANDEVENT_IS_UI_REFRESH);
 
