@@ -129,11 +129,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			webForm.AllowVariable(this, ConditionedVariableDef.InternalName_Enum.AuxIndex);
 			webForm.AllowVariable(this, ConditionedVariableDef.InternalName_Enum.IncreaseStep);
 			webForm.AllowVariable(this, ConditionedVariableDef.InternalName_Enum.StepNumber);
-			webForm.AllowMethod(this, "U_InitializeWizardSDT");
-			webForm.AllowMethod(this, "U_LoadStep");
+			webForm.AllowMethod(this, "InitializeWizardSDT");
+			webForm.AllowMethod(this, "UserLoadStep");
 			webForm.AllowMethod(this, "U_GlobalWizardNext");
-			webForm.AllowMethod(this, "U_AfterComplete");
-			webForm.AllowMethod(this, "U_BeforeComplete");
+			webForm.AllowMethod(this, "UserAfterCompleteSub");
+			webForm.AllowMethod(this, "UserBeforeCompleteWizard");
 
 			#region WebApplication
 
