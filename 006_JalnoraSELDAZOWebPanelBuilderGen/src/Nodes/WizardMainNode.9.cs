@@ -70,8 +70,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			varWizardStep.Type = eDBType.VARCHAR;
 			yield return new FormVariable(varWizardStep, "WizardStep");
 
-			// StepNumber is declared as VARCHAR rather than a numeric type, and AuxIndex below is
-			// declared the same way.
+			// StepNumber is declared as VARCHAR rather than a numeric type.
 			Variable varStepNumber = new Variable(varPart);
 			varStepNumber.Type = eDBType.VARCHAR;
 			yield return new FormVariable(varStepNumber, "StepNumber");
@@ -123,7 +122,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				yield return new FormVariable(varIsWizardStepAvailable, "IsWizardStepAvailable");
 
 				Variable auxIndex = new Variable(varPart);
-				auxIndex.Type = eDBType.VARCHAR;
+				auxIndex.Type = eDBType.NUMERIC;
 				yield return new FormVariable(auxIndex, "AuxIndex");
 			}
 		}
