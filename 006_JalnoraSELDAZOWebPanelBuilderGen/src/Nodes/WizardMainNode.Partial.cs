@@ -111,6 +111,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// drive the step number below 1.
 				sb.AppendLine("If &" + GetVariableNameFromId("WizardStep") + " > 1");
 				sb.AppendLine("&" + GetVariableNameFromId("WizardStep") + " -=1");
+				sb.AppendLine("Else");
+				sb.AppendLine("&" + GetVariableNameFromId("IncreaseStep") + " = True");
 				sb.AppendLine("EndIf");
 				sb.AppendLine("EndIf");
 				sb.AppendLine("Do " + GetEventNameFromId("CheckConditionsInSteps"));
