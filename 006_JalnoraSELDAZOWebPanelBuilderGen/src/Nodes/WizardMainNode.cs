@@ -509,7 +509,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 case "ResponsiveLayoutObject": value = FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().WizardMainLayoutObject; break;
                 case "AfterCompletePanelTitle":
-                    WebPanel afterCompletePanel = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
+                    WebPanel afterCompletePanel = AfterCompletePanel != null ? AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel : null;
                     value = afterCompletePanel != null ? afterCompletePanel.Description : null; break;
                 case "SectionClass":
                     // The default class depends on whether Title is empty. Changing Title can
@@ -763,9 +763,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             WizardStepsNode stepsNode = GetChildByType<WizardStepsNode>();
             int i = 1;
             // This count decides which Case branch is treated as the last step, where Next is
-            // hidden and Finish is shown. It is read before the null check, so a missing steps
-            // child throws here.
-            int count = stepsNode.GetChildrenByType<WizardStepNode>().Count();
+            // hidden and Finish is shown. A missing steps child gives a count of zero.
+            int count = stepsNode != null ? stepsNode.GetChildrenByType<WizardStepNode>().Count() : 0;
             if (stepsNode != null)
             {
                 foreach (WizardStepNode wizardStepNode in stepsNode.GetChildrenByType<WizardStepNode>())
@@ -975,8 +974,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 }
                 sb.AppendLine("Do " + this.GetEventNameFromId(EventsInternalId.CheckConditionsInSteps));
                 // This skips over unavailable steps in the direction of travel: forward when
-                // IncreaseStep is true, backward otherwise. When moving back it stops at step 1
-                // rather than going below it. If no later step is available going forward,
+                // IncreaseStep is true, backward otherwise. When moving back from an unavailable
+                // step 1 it turns forward rather than going below it. If no later step is available going forward,
                 // WizardStep passes the last step and lands on the completion case that
                 // GenerateLoadStepSub generates.
                 sb.AppendLine("Do While not &" + this.GetVariableNameFromId(VariablesInternalId.IsWizardStepAvailable));
@@ -985,6 +984,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine("Else");
                 sb.AppendLine("If &" + this.GetVariableNameFromId(VariablesInternalId.WizardStep) + " > 1");
                 sb.AppendLine("&" + this.GetVariableNameFromId(VariablesInternalId.WizardStep) + " -=1");
+                sb.AppendLine("Else");
+                sb.AppendLine("&" + this.GetVariableNameFromId(VariablesInternalId.IncreaseStep) + " = True");
                 sb.AppendLine("EndIf");
                 sb.AppendLine("EndIf");
                 sb.AppendLine("Do " + this.GetEventNameFromId(EventsInternalId.CheckConditionsInSteps));
@@ -1221,9 +1222,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         internal string GetMappedSourceFromLayout(string source)
         {
-            // The control map here is built from the root element's responsive layout object, not
-            // from this node's ResponsiveLayoutObject.
-            XmlDocument LayoutWebForm = LayoutObjectCache.GetLayoutObject((this.FormDesignerPart.RootElement as WebFormNode).ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
+            // The control map here is built from this node's ResponsiveLayoutObject.
+            XmlDocument LayoutWebForm = LayoutObjectCache.GetLayoutObject(this.ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
             ControlMatchEvaluator evaluator = new ControlMatchEvaluator(GetControlMap(LayoutWebForm));
             ControlMatchEvaluator variableEvaluator = new ControlMatchEvaluator(GetVariableNameMap());
             ControlMatchEvaluator methodEvaluator = new ControlMatchEvaluator(GetMethodNameTransformationMap());
@@ -1259,7 +1259,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // This finds the first node whose controlName is not already in UsedControlNames.
                 // Its name is added to the list below, so each pass claims one new name and the
                 // loop stops once no unclaimed control remains.
-                XmlNode checker = wizardLayoutDoc.SelectNodes(WebFormHelper.GetChangedControlNamesXPath(UsedControlNames)).Cast<XmlNode>().FirstOrDefault(n => UsedControlNames.All(cn => cn == n.Attributes["controlName"].Value));
+                XmlNode checker = wizardLayoutDoc.SelectNodes(WebFormHelper.GetChangedControlNamesXPath(UsedControlNames)).Cast<XmlNode>().FirstOrDefault(n => UsedControlNames.All(cn => cn != n.Attributes["controlName"].Value));
 
                 if (checker != null)
                 {
