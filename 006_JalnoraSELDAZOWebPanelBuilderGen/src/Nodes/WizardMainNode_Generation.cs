@@ -157,6 +157,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 stepController.AppendLine($"Else");
                 stepController.AppendLine($"If &{GetVariablePropertyPlace("WizardStep")} > 1");
                 stepController.AppendLine($"&{GetVariablePropertyPlace("WizardStep")} -=1");
+                stepController.AppendLine("Else");
+                stepController.AppendLine($"&{GetVariablePropertyPlace("IncreaseStep")} = True");
                 stepController.AppendLine("EndIf");
                 stepController.AppendLine("EndIf");
                 stepController.AppendLine($"Do {GetMethodPropertyPlace("CheckConditionsInSteps")}");
