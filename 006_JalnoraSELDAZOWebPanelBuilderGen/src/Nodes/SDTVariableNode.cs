@@ -1083,7 +1083,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ControlInfoNode controlInfo = SelectSingleElement("ControlInfo") as ControlInfoNode;
 			if (controlInfo != null)
 			{
-				Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, ((ClassType)Theme).ToString());
+				Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, themeStr);
 			}
 		}
 

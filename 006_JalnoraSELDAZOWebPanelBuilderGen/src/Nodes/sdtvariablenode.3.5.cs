@@ -332,7 +332,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ControlInfoNode controlInfoNode = null;
 			if ((controlInfoNode = GetNode("ControlInfo") as ControlInfoNode) != null)
 			{
-				ControlInfoPropertiesHelper.ControlInfoProperties(controlInfoNode, properties, this.Theme.ToString());
+				ControlInfoPropertiesHelper.ControlInfoProperties(controlInfoNode, properties, themeStr);
 			}
 		}
 
