@@ -41,8 +41,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 					// An unset attribute reference, or one that does not resolve to an Attribute,
 					// hides the option.
 					Attribute sourceAttribute = (attributeReference != null ? attributeReference.GetKBObject(PropertyBag.Model(properties)) : null) as Attribute;
-					// Only long-text attributes qualify.
-					return ((sourceAttribute != null) && (sourceAttribute.Type == eDBType.LONGVARCHAR));
+					// Only numeric attributes qualify.
+					return ((sourceAttribute != null) && (sourceAttribute.Type == eDBType.NUMERIC));
 				}
 
 				return false;
