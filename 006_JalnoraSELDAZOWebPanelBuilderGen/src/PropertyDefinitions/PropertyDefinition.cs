@@ -107,9 +107,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
 		static FieldProperty()
 		{
 			FieldProperty.Instance = new FieldProperty();
-			// The resolver is attached in the static constructor, so every use of Instance already
-			// has it.
+			// The resolvers and handler are attached in the static constructor, so every use of
+			// Instance already has them.
 			FieldProperty.Instance.ValuesResolver = new LocalValuesResolver();
+			FieldProperty.Instance.AfterSetValueHandler = new LocalAfterSetValueHandler();
+			FieldProperty.Instance.ValidResolver = new LocalValidResolver();
 		}
 
 		private class LocalValuesResolver : IValuesResolver
