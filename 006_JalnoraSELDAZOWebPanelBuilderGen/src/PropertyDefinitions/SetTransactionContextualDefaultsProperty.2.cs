@@ -19,6 +19,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
         /// </summary>
         private class MyResolvers : IVisibleResolver
         {
+            private string[] dependencies;
+
             public MyResolvers()
             {
                 dependencies = new string[] { "BaseTrn" };
