@@ -275,7 +275,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
             foreach (IInitialize actionNode in ((BaseGridNode)originalGrid).InGridActions)
             {
                 if ((actionNode is ActionNode) || (actionNode is ActionGroupNode))
-                    ((BaseDesignerNode)contentContainer).AddNewChild(actionNode as ActionNode);
+                    ((BaseDesignerNode)contentContainer).AddNewChild((BaseDesignerNode)actionNode);
             }
         }
 

@@ -313,12 +313,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
 			{
 				contentContainer.AddNewChild(child);
 			}
-			// Action groups also pass the check, but the cast to ActionNode gives null for any
-			// group that is not an ActionNode.
+			// Action nodes and action groups are moved as they are.
 			foreach (var child in originalGrid.InGridActions)
 			{
-				if (child is ActionNode || child is ActionGroupNode)
+				if (child is ActionNode)
 					contentContainer.AddNewChild(child as ActionNode);
+				else if (child is ActionGroupNode)
+					contentContainer.AddNewChild(child as ActionGroupNode);
 			}
 		}
 
