@@ -591,7 +591,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
                             TransactionAttribute att = GetTransactionAttribute(member.Attribute, level);
                             // The index direction is kept here, unlike candidate orders, which are
                             // always ascending.
-                            AddOrderAttribute(order, att, member.Order == IndexOrder.Ascending ? true : false);
+                            if (att != null)
+                                AddOrderAttribute(order, att, member.Order == IndexOrder.Ascending ? true : false);
                         }
                     }
                     else if (tableIndex.Index.IndexStructure.Members.Count == 1)
