@@ -82,7 +82,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			// Candidate name is the source name plus "List", for example "CustomerList"; the type
 			// provider may adjust it.
 			string name = $"{obj.Name}List";
-			return Package.GetPackage.GetObjectTypeProvider().GetDefaultName(obj.Model, name, KBObjectDescriptor.Get(ObjClass.SDPanel));
+			return Package.GetPackage.GetObjectTypeProvider().GetDefaultName(obj.Model, name, KBObjectDescriptor.Get(ObjClass.WebPanel));
 		}
 	}
 }

@@ -59,9 +59,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
             const String SUFFIX = "List";
             string result = string.Format("{0}{1}", obj.Name, SUFFIX);
 
-            // The free name is checked against the SDPanel descriptor, while the object created is
+            // The free name is checked against the WebPanel descriptor, matching the object created,
             // a WebPanel.
-            return (Package.GetPackage).GetObjectTypeProvider().GetDefaultName(obj.Model, result, KBObjectDescriptor.Get(ObjClass.SDPanel));
+            return (Package.GetPackage).GetObjectTypeProvider().GetDefaultName(obj.Model, result, KBObjectDescriptor.Get(ObjClass.WebPanel));
         }
 	}
 }
