@@ -8,6 +8,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.TypeConverters
 {
     public class DisableTypeEnumConverter : EnumConverter
     {
+        public DisableTypeEnumConverter(System.Type type)
+            : base(type)
+        {
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
         {
