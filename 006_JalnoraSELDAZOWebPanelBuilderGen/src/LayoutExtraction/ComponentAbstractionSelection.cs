@@ -99,6 +99,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutExtraction
 			}
 			if (keyData == Keys.Return)
 			{
+				grid_components.EndEdit();
 				ExcecuteNext();
 				return true;
 			}

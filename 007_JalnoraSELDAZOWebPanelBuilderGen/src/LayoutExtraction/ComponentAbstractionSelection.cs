@@ -107,6 +107,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.LayoutExtraction
             }
             if (keyData == Keys.Return)
             {
+                grid_components.EndEdit();
                 ExcecuteNext();
                 return true;
             }

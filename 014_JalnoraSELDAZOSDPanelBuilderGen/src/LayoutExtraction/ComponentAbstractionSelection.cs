@@ -92,6 +92,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
             } else if (keyData == Keys.Return) {
                 // Return runs the same check as the Next button, so Enter cannot skip the
                 // single-selection rule.
+                grid_components.EndEdit();
                 ExcecuteNext();
                 return true;
             }
