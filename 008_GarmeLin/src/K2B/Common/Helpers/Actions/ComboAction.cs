@@ -149,7 +149,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
                 args["title"] = k2BGeneralSettings.GetPropertyValue<string>("SelectActionInComboTooltip");
                 args["alt"] = k2BGeneralSettings.GetPropertyValue<string>("SelectActionInComboTooltip");
                 code.Append(WebLayoutHelper.BeginTableCell());
-                code.Append(WebLayoutHelper.Image(ButtonTriggerActionName, "K2BActionImageCombo", imageReferenceObject.EntityKey.ToString(), args));
+                code.Append(WebLayoutHelper.Image(ButtonTriggerActionName, "K2BActionImageCombo", imageReferenceObject != null ? imageReferenceObject.EntityKey.ToString() : string.Empty, args));
                 code.Append(WebLayoutHelper.EndTableCell());
             }
 
