@@ -34,7 +34,7 @@ namespace GarmeLin.K2B.Common.Helpers.Arg_Par
         {
             if (properties != null)
             {
-                if ((properties["EmptyArgument"] != null) || (properties["NullValueArgument"] != null) || (properties["VariableArgument"] != null))
+                if ((properties.ContainsKey("EmptyArgument") && properties["EmptyArgument"] != null) || (properties.ContainsKey("NullValueArgument") && properties["NullValueArgument"] != null) || (properties.ContainsKey("VariableArgument") && properties["VariableArgument"] != null))
                 {
                     IBaseCollection<string> variableArgs = (properties.ContainsKey("VariableArgument")) ? (IBaseCollection<string>)properties["VariableArgument"] : null;
                     IBaseCollection<IValue> arguments = new BaseCollection<IValue>();
