@@ -274,9 +274,10 @@ namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout
                 }
                 else
                 {
-                    // ReplaceXmlNode searches again with only the lowercase-id paths, so a node
-                    // found through the "Id" fallback is not found there.
-                    ReplaceXmlNode(xmlDocumentWebForm, string.Format("//{0}[@id=\"{1}\"]", webFormTransformationElement.Tag, webFormTransformationElement.TagId), string.Format("//{0}[@id=\"{1}\"]", webFormTransformationElement.Tag.ToUpperInvariant(), webFormTransformationElement.TagId), content);
+                    // The node found above is replaced directly, whichever lookup matched it.
+                    XmlDocument xmlDocument = new XmlDocument();
+                    xmlDocument.LoadXml(content);
+                    node.ParentNode.ReplaceChild(xmlDocumentWebForm.ImportNode(xmlDocument.DocumentElement, true), node);
                 }
             }
             else
