@@ -606,8 +606,8 @@ namespace GarmeLin.SELDAZO.Common
                             }
                         }
                     }
-                    // The entry is keyed by the control's attribute name.
-                    attributeNamePopOverList.Add(new AttributeNamePopOver(commonAttribute.GetAttributeName(), popOver));
+                    // The entry is keyed by the name of the attribute used for the lookup.
+                    attributeNamePopOverList.Add(new AttributeNamePopOver(attribute.Name, popOver));
                 }
                 else
                 {
