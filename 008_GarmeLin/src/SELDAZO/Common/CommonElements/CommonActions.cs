@@ -795,7 +795,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements {
 
 		public void GenerateActionGroupClearCode(StringBuilder sb) {
 			foreach (CommonActionGroup combo in GetActionGroups()) {
-				sb.AppendLine((GetStandaloneActionGroupHelpers(All).First(hlp => (hlp as ActionGroup).ActionGroupElement.GetName() == combo.GetName()) as ActionGroup).GenerateClearCode());
+				sb.AppendLine((GetActionGroupHelpers(All).First(hlp => (hlp as ActionGroup).ActionGroupElement.GetName() == combo.GetName()) as ActionGroup).GenerateClearCode());
 			}
 		}
 
@@ -1247,7 +1247,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements {
 			// Action groups are cleared before any display subroutine runs, so the groups are
 			// filled again from scratch.
 			foreach (CommonActionGroup combo in GetActionGroups()) {
-				refreshGridActionsSB.AppendLine((GetStandaloneActionGroupHelpers(All).First(hlp => (hlp as ActionGroup).ActionGroupElement.GetName() == combo.GetName()) as ActionGroup).GenerateClearCode());
+				refreshGridActionsSB.AppendLine((GetActionGroupHelpers(All).First(hlp => (hlp as ActionGroup).ActionGroupElement.GetName() == combo.GetName()) as ActionGroup).GenerateClearCode());
 			}
 			if (persistentActions.Count() > 0) {
 				refreshGridActionsSB.AppendLine($"Do '{DisplayPersistentActions}'");
