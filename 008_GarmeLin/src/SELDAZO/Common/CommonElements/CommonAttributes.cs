@@ -782,10 +782,9 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 if (changed)
                 {
                     sb.AppendLine("Do 'LoadAvailableColumns'");
-                    // The settings save loads and saves the configuration under the fixed key
-                    // "Grid", while ApplyGridConfiguration and HideShowColumnsCode use GridName,
-                    // so the two only meet when the grid code is "Grid".
-                    sb.AppendLine("SELDAZOLoadGridConfiguration.Call(&Pgmname, !\"Grid\", &GridConfiguration)");
+                    // The settings save loads and saves the configuration under GridName, the
+                    // same key that ApplyGridConfiguration and HideShowColumnsCode use.
+                    sb.AppendLine("SELDAZOLoadGridConfiguration.Call(&Pgmname, !\"" + this.GridName + "\", &GridConfiguration)");
                     sb.AppendLine("For &GridColumn In &GridConfiguration." + GridColumnsPartKey);
                     sb.AppendLine("Do Case");
                     sb.AppendLine(sbInternal.ToString());
@@ -803,7 +802,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             // changed, and never when neither applies.
             if (changed || GetEffectiveFreezeColumnTitles() == FreezeColumnTitlesEnum.Runtime)
             {
-                sb.AppendLine("SELDAZOSaveGridConfiguration.Call(&Pgmname, !\"Grid\", &GridConfiguration, True)");
+                sb.AppendLine("SELDAZOSaveGridConfiguration.Call(&Pgmname, !\"" + this.GridName + "\", &GridConfiguration, True)");
             }
         }
 
