@@ -469,9 +469,11 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 					if (behavior == CleanFiltersActionBehavior_Enum.LoadDefaultValue)
 					{
 						// The default expressions are pasted in as they are, so an empty default
-						// would produce an assignment with no right-hand side.
-						sb.AppendLine("&" + GetRangeFromVariableName() + " = " + GetNumericRangeDefaultFrom());
-						sb.AppendLine("&" + GetRangeToVariableName() + " = " + GetNumericRangeDefaultTo());
+						// is skipped and its bound stays empty.
+						if (!string.IsNullOrEmpty(GetNumericRangeDefaultFrom()))
+							sb.AppendLine("&" + GetRangeFromVariableName() + " = " + GetNumericRangeDefaultFrom());
+						if (!string.IsNullOrEmpty(GetNumericRangeDefaultTo()))
+							sb.AppendLine("&" + GetRangeToVariableName() + " = " + GetNumericRangeDefaultTo());
 					}
 					if (GetNumericRangeType() == NumericRangeType_Enum.Dynamic)
 					{
