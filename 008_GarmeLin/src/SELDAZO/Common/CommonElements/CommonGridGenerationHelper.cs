@@ -1386,7 +1386,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                         AppendGridInferredForEachNavigationEnd(sb);
                         // The record count from the loop is turned into a page count. A zero
                         // result is raised to 1 so that an empty grid still reports one page.
-                        sb.AppendLine("&" + Constants.MaxPages + " = (&" + Constants.MaxPages + " / &" + Constants.RowsPerPageVariable + ") + 1");
+                        sb.AppendLine("&" + Constants.MaxPages + " = Int((&" + Constants.MaxPages + " + &" + Constants.RowsPerPageVariable + " - 1) / &" + Constants.RowsPerPageVariable + ")");
                         sb.AppendLine("If &" + Constants.MaxPages + " = 0");
                         sb.AppendLine("&" + Constants.MaxPages + " = 1");
                         sb.AppendLine("EndIf");
