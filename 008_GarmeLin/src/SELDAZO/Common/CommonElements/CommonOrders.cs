@@ -158,10 +158,10 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		public void AppendOrderByUserControlHTMLForm(StringBuilder sb)
 		{
 			// Quotes are escaped by hand and '&' is written as "&amp;" because this is form
-			// markup. The grid name is prefixed the same way as the variables.
+			// markup. The grid name is written as a plain control name, without the variable prefix.
 			sb.Append("<gxSELDAZOOrderBy ControlName =" + "\"" + GetSELDAZOOrderByUserControlControlName() + "\"" +
 				" GridOrders=" + "\"" + "&amp;" + GetGridOrdersVariableName() + "\"" +
-				" GridControlName=" + "\"" + "&amp;" + GetGridHelper().GetGridName() + "\"" + " SelectedOrderBy=" + "\"" + "&amp;UC_OrderedBy" + "\"" + " />"
+				" GridControlName=" + "\"" + GetGridHelper().GetGridName() + "\"" + " SelectedOrderBy=" + "\"" + "&amp;UC_OrderedBy" + "\"" + " />"
 				);
 		}
 
