@@ -342,7 +342,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
             if (this.ActionGroupElement.GetK2BInstance().IsGeneratingResponsive)
                 return this.GetActionGroupUCControlName() + ".Visible = True";
             else
-                return this.ActionGroupElement.GetName() + ".Count > 0";
+                return ControlName() + ".Count > 0";
         }
 
         internal object GetUpdateVisibilitySubroutineName()
