@@ -435,9 +435,9 @@ namespace Jalnora.SELDAZO.Common.Helpers
           {
             //less than (<) whole To date + 1, because To date can be a datetime (should exclud +1 to the date part)
             cond = "<";
-            // The " + 1" becomes part of the variable text, so it is also substituted into every
-            // <varName> placeholder of the template.
-            varName += " + 1";
+            // The " + 1" follows the variable in the comparison only; the IsEmpty() guard still
+            // tests the variable alone.
+            condString = "<attName> <comp> &<varName> + 1 when not &<varName>.IsEmpty();";
           }
         }
         else if (relatedToNextSibling)

@@ -539,11 +539,10 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 						else
 						{
 							comp = "<";
-							// Appending " + 1" to the variable makes the upper bound exclusive on
-							// the following day when a date-time is filtered by date only. The
-							// appended text also lands in the IsEmpty() guard, since that
-							// replacement comes after this line.
-							varName += " + 1";
+							// Adding " + 1" after the variable in the comparison makes the upper
+							// bound exclusive on the following day when a date-time is filtered by
+							// date only. The IsEmpty() guard still tests the variable alone.
+							result = "<attName> <comp> &<varName> + 1 when not &<varName>.IsEmpty();";
 						}
 					}
 					else if (RelatedFilters(instanceElement.SelectSingleElement("following-sibling::*[1]"), att))
