@@ -15,8 +15,8 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Form
 	{
 		/// <summary>
 		/// Counts the columns taken by the items after a row start until the next NextRow item: a
-		/// Simple description takes 2, Tabular takes 1, and an item without a description takes 0,
-		/// so it shares the previous cell. Hidden items are skipped.
+		/// Simple description takes 2, Tabular takes 1, and an item without a description that is not
+		/// required takes 0, so it shares the previous cell. Hidden items are skipped.
 		/// </summary>
 		private static int getColumnSize(int index, int itemsCount, IBaseCollection<IElementRelativePositionItem> itemCollection, ItemInForm itemInForm)
 		{
@@ -30,7 +30,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Form
 			if (item.GetElementRelativePosition() != ElementRelativePositionEnum.NewRow)
 			{
 				index++;
-				if (item.GetDescription().Equals(String.Empty))
+				if (item.GetDescription().Equals(String.Empty) && !item.IsRequired())
 					return getColumnSize(index, itemsCount, itemCollection, itemInForm);
 				if (item.DescriptionLayout() == DescriptionLayoutValue.Simple)
 					return 2 + getColumnSize(index, itemsCount, itemCollection, itemInForm);
