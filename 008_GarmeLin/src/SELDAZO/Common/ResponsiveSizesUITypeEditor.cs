@@ -36,7 +36,10 @@ namespace GarmeLin.SELDAZO.Common
 				}
 			}
 
-			// The result is always returned in the tool's own type, copying the widths from
+			if (value == null)
+				return value;
+
+			// When a value is present, the result is returned in the tool's own type, copying the widths from
 			// whichever value is current.
 			LanviRaResponsiveSizes valueToStore = new LanviRaResponsiveSizes();
 			valueToStore.Values.Clear();
