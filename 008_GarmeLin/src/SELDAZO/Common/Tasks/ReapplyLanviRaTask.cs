@@ -82,7 +82,8 @@ namespace GarmeLin.SELDAZO.Common.Tasks
 
 				if (Boolean.Parse(UpdateDesigner))
 				{
-					ApplyDesigner(model);
+					if (!ApplyDesigner(model))
+						hasError = true;
 				}
 
 				if (Boolean.Parse(UpdatePatterns))
@@ -112,7 +113,7 @@ namespace GarmeLin.SELDAZO.Common.Tasks
 			if (outFailedTransactionObjects.Count > 0)
 				CommonServices.Output.AddErrorLine(Messages.ApplyingLanviRaToSomeObjectsFailed + Environment.NewLine + string.Join(Environment.NewLine, outFailedTransactionObjects.ToArray()) + Environment.NewLine);
 
-			return b;
+			return b && outFailedTransactionObjects.Count == 0;
 		}
 	}
 }
