@@ -1179,7 +1179,7 @@ namespace GarmeLin.GarroTix
 		}
 
 		/// <summary>
-		/// These values are read from the element on every load. They are never written back by
+		/// These values are read from the element on every load. Only Layout is written back by
 		/// SaveTo, and Clone does not copy them.
 		/// </summary>
 		private void OnLoadedFrom(PatternInstanceElement element)
@@ -1251,6 +1251,7 @@ namespace GarmeLin.GarroTix
 			SaveAttribute(element, "showInSmall", m_ShowInSmall, m_IsShowInSmallDefault);
 			SaveAttribute(element, "showInMedium", m_ShowInMedium, m_IsShowInMediumDefault);
 			SaveAttribute(element, "showInLarge", m_ShowInLarge, m_IsShowInLargeDefault);
+			SaveAttribute(element, "layout", Layout, false);
 
 			// Arguments are written only when present. Loading a definition without an "arguments"
 			// child leaves them null.

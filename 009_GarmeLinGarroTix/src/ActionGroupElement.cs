@@ -235,7 +235,7 @@ namespace GarmeLin.GarroTix
 		
 		private void OnLoadedFrom(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
 		{
-			// Layout is loaded here but not written by SaveTo, and Clone does not copy it.
+			// Layout is loaded here and written by SaveTo, but Clone does not copy it.
 			Layout = element.Attributes.GetPropertyValue<String>("layout");
 		}
 		
@@ -252,6 +252,7 @@ namespace GarmeLin.GarroTix
 			
 			SaveAttribute(element, "name", this.m_Name, this.m_IsNameDefault);
 			SaveAttribute(element, "caption", this.m_Caption, this.m_IsCaptionDefault);
+			SaveAttribute(element, "layout", this.Layout, false);
 			
 			if (m_Actions != null)
 			foreach (ActionElement childPatternElement in this.Actions)
