@@ -276,7 +276,7 @@ namespace GarmeLin.GarroTix
 		// Only the reference is loaded. The Transaction object is resolved later, when the
 		// property is first read.
 		m_TransactionReference = element.Attributes.GetPropertyValue<KBObjectReference>("transactionReference");
-		m_IsTransactionDefault = element.Attributes.IsPropertyDefault("transaction");
+		m_IsTransactionDefault = element.Attributes.IsPropertyDefault("transactionReference");
 
 		m_IsCollection = element.Attributes.GetPropertyValue<bool>("isCollection");
 		m_IsIsCollectionDefault = element.Attributes.IsPropertyDefault("isCollection");
