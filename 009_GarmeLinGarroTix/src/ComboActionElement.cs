@@ -350,6 +350,7 @@ namespace GarmeLin.GarroTix
 
             this.SaveAttribute(element, "name", (object)this.m_Name, this.m_IsNameDefault);
             this.SaveAttribute(element, "caption", (object)this.m_Caption, this.m_IsCaptionDefault);
+            this.SaveAttribute(element, "layout", (object)this.m_Layout, false);
        
             if (this.m_ActionInComboes != null)
             {
