@@ -288,9 +288,9 @@ namespace GarmeLin.GarroTix
 		/// </summary>
 		private void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, string attName, object attValue, bool isAttDefault)
 		{
-			// An attribute is written when it has a value or was explicitly set. A null value that
-			// is still the default is left out, so the element keeps its default.
-			if ((attValue != null) || (!isAttDefault))
+			// An attribute is written only when it was explicitly set. A value that is still the
+			// default is left out, so the element keeps its default.
+			if (!isAttDefault)
 			{
 				element.Attributes.SilentSetPropertyValue(attName, attValue);
 			}
