@@ -1601,8 +1601,11 @@ namespace GarmeLin.GarroTix.Custom
 			{
 				string labelSize = node.Attributes["labelSize"].Value;
 				// Takes the first run of digits that is directly followed by '%'; "30%" gives 30.
-				// A value with no such run leaves the match list empty, and indexing it throws.
-				uint newLabelSize = uint.Parse(regex.Matches(labelSize)[0].Groups[1].Value);
+				// A value with no such run is left as it is.
+				MatchCollection labelSizeMatches = regex.Matches(labelSize);
+				if (labelSizeMatches.Count == 0)
+					continue;
+				uint newLabelSize = uint.Parse(labelSizeMatches[0].Groups[1].Value);
 
 				XmlNode parent = node.ParentNode;
 
