@@ -431,7 +431,7 @@ namespace GarmeLin.GarroTix.Custom
 				WebPanel panel = GetWebPanel(model.KB.DesignModel, ruleLayout);
 				if (panel != null) {
 					if (!IsStandardBasicLayout(panel, K2BGUIDs) && !IsAlreadyLayoutObject(panel)) {
-						WebPanel webPanelForModel = GetWebPanel(model, ruleLayout);
+						panel = GetWebPanel(model, ruleLayout);
 						Jalnora.SELDAZO.ObjectDesigner.Helpers.SetAsLayoutObject(panel, Constants.LayoutType_Enum.EntityManager);
 						SetHasEventsCodeProperty(panel, ruleLayout);
 						SetHasVariablesProperty(panel, ruleLayout);
