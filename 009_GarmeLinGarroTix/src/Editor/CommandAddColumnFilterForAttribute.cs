@@ -52,7 +52,7 @@ namespace GarmeLin.GarroTix.Editor
 						.SelectElements("//filterAttribute")
 						.Where(f => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.Column)
 						.Select(f => f.Attributes["basedOnReference"] as KBObjectReference)
-						.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+						.Any(k => k != null && attKey != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
 			return false;
 		}

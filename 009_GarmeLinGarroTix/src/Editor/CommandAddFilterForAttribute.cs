@@ -113,7 +113,7 @@ namespace GarmeLin.GarroTix.Editor
 						.Where(f =>
 							f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.DetailedFiltersSection)
 						.Select(f => f.Attributes["basedOnReference"] as KBObjectReference)
-						.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+						.Any(k => k != null && attKey != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
 			return false;
 		}
