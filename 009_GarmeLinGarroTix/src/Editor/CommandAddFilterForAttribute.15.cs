@@ -107,7 +107,7 @@ namespace GarmeLin.GarroTix.Editor
 							Select(f => f.Attributes["basedOnReference"] as KBObjectReference);
 				// An existing filter matches only when both entity id and type agree with this
 				// attribute's reference.
-				return filtersReferences.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+				return filtersReferences.Any(k => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
 			return false;
 		}
