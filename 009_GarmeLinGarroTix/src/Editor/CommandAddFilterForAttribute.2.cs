@@ -112,7 +112,7 @@ namespace GarmeLin.GarroTix.Editor
             bool exists = filterElement.SelectElements("//filterAttribute")
                                  .Where(f => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == default(FilterDisplayIn_Enum))
                                  .Select(new System.Func<PatternInstanceElement, KBObjectReference>(f => f.Attributes["basedOnReference"] as KBObjectReference))
-                                 .Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+                                 .Any(k => k != null && attKey != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 
             return exists;
         }
