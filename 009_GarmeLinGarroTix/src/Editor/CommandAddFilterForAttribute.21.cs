@@ -90,7 +90,7 @@ namespace GarmeLin.GarroTix.Editor
                      ).Select(f => f.Attributes["basedOnReference"] as KBObjectReference);
                 // Compares entity key id and type, not object identity; a filter element without a
                 // basedOnReference yields null here.
-                return filterReferences.Any(k => k.EntityKey.Id == key.EntityKey.Id && k.EntityKey.Type == key.EntityKey.Type);
+                return key != null && filterReferences.Any(k => k != null && k.EntityKey.Id == key.EntityKey.Id && k.EntityKey.Type == key.EntityKey.Type);
             }
             return false;
         }
