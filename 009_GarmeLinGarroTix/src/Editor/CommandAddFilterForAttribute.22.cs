@@ -131,7 +131,7 @@ namespace GarmeLin.GarroTix.Editor
 
 			// Two references match only when both the entity id and the entity type are equal.
 			// This is also the point where attKey and each collected reference are dereferenced.
-			return currentFilterAttributeReferences.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+			return attKey != null && currentFilterAttributeReferences.Any(k => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 		}
 	}
 }
