@@ -113,7 +113,7 @@ namespace GarmeLin.GarroTix.Editor
 				return existingFilter.SelectElements("//filterAttribute")
 							.Where(f => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.NotSet)
 							.Select(f => f.Attributes["basedOnReference"] as KBObjectReference)
-							.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+							.Any(k => k != null && attKey != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
 		}
 	}
