@@ -93,7 +93,7 @@ namespace GarmeLin.GarroTix.Editor
 				// Only filters shown in the filter area (displayIn is displayFilter) count, so an
 				// attribute whose filter is displayed elsewhere still gets the command enabled.
 				// Attributes are matched by entity id and type, not by name.
-				return filter.SelectElements("//filterAttribute").Where(f => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.displayFilter).Select(f => (f.Attributes["basedOnReference"] as KBObjectReference)).Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+				return filter.SelectElements("//filterAttribute").Where(f => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.displayFilter).Select(f => (f.Attributes["basedOnReference"] as KBObjectReference)).Any(k => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
 
 			return false;
