@@ -107,7 +107,7 @@ namespace GarmeLin.GarroTix.Editor
 			return filterElement.SelectElements("//filterAttribute").Cast<PatternInstanceElement>()
 										.Where(f => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == default(FilterDisplayIn_Enum))
 										.Select(f => f.Attributes["basedOnReference"] as KBObjectReference)
-										.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+										.Any(k => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 		}
 	}
 }
