@@ -53,7 +53,7 @@ namespace GarmeLin.GarroTix.Editor
 
 			// A new "filter" section is created only for an "Attributes" element under WorkWith or
 			// SubWorkWith; in other cases nothing is added.
-			if (filterSectionElement == null && this.BaseElement.Type == "Attributes")
+			if (filterSectionElement == null && this.BaseElement.Parent != null && this.BaseElement.Parent.Type == "Attributes")
 			{
 				if (this.BaseElement.Parent.Parent.Type == "WorkWith" || this.BaseElement.Parent.Parent.Type == "SubWorkWith")
 					filterSectionElement = this.BaseElement.Parent.Parent.Children.AddNewElement("filter");
@@ -98,7 +98,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			base.Query(cmdData, status);
 
-			if (this.BaseElement.Type == "Attributes" &&
+			if (this.BaseElement.Parent != null && this.BaseElement.Parent.Type == "Attributes" &&
 				(this.BaseElement.Parent.Parent.Type == "WorkWith" || this.BaseElement.Parent.Parent.Type == "SubWorkWith"))
 			{
 				status.Visible(true);
