@@ -70,7 +70,7 @@ namespace GarmeLin.GarroTix.Editor
 				KBObjectReference attKey = BaseElement.Attributes["attributeReference"] as KBObjectReference;
 				// Matches on entity key id and type, so a renamed attribute still counts as
 				// already filtered.
-				return attributeFilter.SelectElements("//filterAttribute").Where (f=>f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.Attribute).Select(f => f.Attributes["basedOnReference"] as KBObjectReference).Any(k=>k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+				return attributeFilter.SelectElements("//filterAttribute").Where (f=>f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.Attribute).Select(f => f.Attributes["basedOnReference"] as KBObjectReference).Any(k=>k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
 			return false;
 		}      
