@@ -115,7 +115,7 @@ namespace GarmeLin.GarroTix.Editor
 			// on the same attribute leaves the command enabled. Matching uses both the entity key
 			// id and the type.
 			if (filterElement != null)
-				return filterElement.SelectElements("//filterAttribute").Where(f => ((PropertiesObject)f.Attributes).GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.FilterBar).Select(f => f.Attributes["basedOnReference"] as KBObjectReference).Any(k => k.EntityKey.Id == attKey.EntityKey.Id &&
+				return filterElement.SelectElements("//filterAttribute").Where(f => ((PropertiesObject)f.Attributes).GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.FilterBar).Select(f => f.Attributes["basedOnReference"] as KBObjectReference).Any(k => k != null && k.EntityKey.Id == attKey.EntityKey.Id &&
 																																																												k.EntityKey.Type == attKey.EntityKey.Type);
 
 			return false;
