@@ -73,7 +73,7 @@ namespace GarmeLin.GarroTix.Editor
 
         }
 
-        public override void Query(Jalnora.Common.Framework.Commands.CommandData cmdData, Jalnora.Common.Framework.Commands.CommandStatus status)
+        public override void Query(CommandData cmdData, CommandStatus status)
         {
             base.Query(cmdData, status);
 
@@ -106,7 +106,7 @@ namespace GarmeLin.GarroTix.Editor
                 // names.
                 return (from f in filter.SelectElements("//filterAttribute")
                         where f.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.FilterDisplayIn_Enum>("displayIn") == Jalnora.SELDAZO.Common.FilterDisplayIn_Enum.Console
-                            select f.Attributes["basedOnReference"] as KBObjectReference).Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+                            select f.Attributes["basedOnReference"] as KBObjectReference).Any(k => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
                
             }
             return false;
