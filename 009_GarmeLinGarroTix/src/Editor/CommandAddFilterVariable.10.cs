@@ -27,14 +27,14 @@ namespace GarmeLin.GarroTix.Editor
 		}
 
 		/// <summary>
-		/// Lets the user pick several variables and adds one filterAttribute child per selected
+		/// Lets the user pick several attributes and adds one filterAttribute child per selected
 		/// item.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public override void Exec(CommandData cmdData)
 		{
 			var attributeVariableDialogInfo = new AttributeVariableDialogInfo();
-			attributeVariableDialogInfo.Filter = TypedObjectKind.Variable;
+			attributeVariableDialogInfo.Filter = TypedObjectKind.Attribute;
 			attributeVariableDialogInfo.MultiSelection = true;
 			var attributeVariableDialogResult = GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(attributeVariableDialogInfo);
 
@@ -43,7 +43,7 @@ namespace GarmeLin.GarroTix.Editor
 			{
 				foreach (Jalnora.Genexus.Common.Objects.Attribute item in attributeVariableDialogResult)
 				{
-					// Each selection adds a new element, so choosing the same variable twice gives
+					// Each selection adds a new element, so choosing the same attribute twice gives
 					// duplicate filters.
 					var filterElement = this.BaseElement.Children.AddNewElement("filterAttribute");
 					filterElement.Attributes["name"] = item.Name;
