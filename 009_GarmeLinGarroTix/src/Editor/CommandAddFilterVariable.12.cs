@@ -22,7 +22,7 @@ namespace GarmeLin.GarroTix.Editor
 		public override void Exec(CommandData cmdData)
 		{
 			AttributeVariableDialogInfo avifo = new AttributeVariableDialogInfo();
-			avifo.Filter = TypedObjectKind.Variable;
+			avifo.Filter = TypedObjectKind.Attribute;
 			avifo.MultiSelection = true;
 
 			IList<object> objects = GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(avifo);
@@ -30,9 +30,7 @@ namespace GarmeLin.GarroTix.Editor
 			if (objects == null)
 				return;
 
-			// The dialog is filtered to variables, yet each selected item is cast to Attribute
-			// here; an item of another type throws InvalidCastException and stops the loop,
-			// leaving elements added so far in place.
+			// The dialog is filtered to attributes, so each selected item is an Attribute.
 			foreach (Attribute attribute in objects)
 			{
 				PatternInstanceElement element = (PatternInstanceElement)BaseElement.Children.AddNewElement("filterAttribute");
@@ -44,7 +42,7 @@ namespace GarmeLin.GarroTix.Editor
 				{
 					element.Attributes["allValue"] = true;
 				}
-				// Both DATE and DATETIME variables become a date-range filter instead of a single
+				// Both DATE and DATETIME attributes become a date-range filter instead of a single
 				// value.
 				if (attribute.Type == eDBType.DATE || attribute.Type == eDBType.DATETIME)
 				{
