@@ -110,6 +110,13 @@ namespace Tests
         }
 
         [Fact]
+        public void WebPanel_OfAClassicFormWithoutAResponsiveLayout_IsGenerated()
+        {
+            // Its events take their layout code from no layout: they are generated without it.
+            Assert.Contains("Event Start", InStart(d => d.GenerateWithoutResponsiveLayout())[0]);
+        }
+
+        [Fact]
         public void Calendar_OnAReferenceThatIsNotADataProvider_IsInvalid()
         {
             // Its validation reports the reference instead of throwing.
@@ -270,6 +277,22 @@ namespace Tests
             var summary = (Web.SelectionSummaryNode)Add(grid, typeof(Web.SelectionSummaryNode));
             summary.GridSummaryRender = Web.SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout;
             Add(summary, typeof(Web.SelectionSummaryFieldNode));
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        // The classic form generator fills the sections of its layout object's form; no responsive layout is chosen.
+        public string[] GenerateWithoutResponsiveLayout() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var form = (Web.WebFormNode)part.RootElement;
+            var layout = (WebPanel)Get("CustomerEntry");
+            layout.WebForm.EditableContent = "<Form><DIV id=\"K2BSection_ErrorViewerContainer\"/><DIV id=\"K2BSection_AllGridContainer\"/><DIV id=\"K2BSection_DataGen\"/><DIV id=\"K2BSection_HiddenItemsContainer\"/></Form>";
+            form.WebFormGenerator = Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.PreviousVersionsCompatible;
+            form.LayoutObject = new KBObjectReference(layout);
+            form.ResponsiveLayoutObject = null;
             Save(part);
             return new[] { panel.Events.Source };
         });
