@@ -131,6 +131,14 @@ namespace Tests
         }
 
         [Fact]
+        public void WizardLayoutSubroutine_NamesTheWizardsControls_ItsFirstWordToo()
+        {
+            // A subroutine of the wizard's layout whose first word is a layout control, copied into the wizard.
+            string[] copied = InStart(d => d.CopyWizardLayoutSubroutine("Title.Visible = ContentTable.Visible"));
+            Assert.Equal($"LayoutDefined_Title_{copied[1]}.Visible = LayoutDefined_ContentTable_{copied[1]}.Visible", copied[0].Trim());
+        }
+
+        [Fact]
         public void DesignedSDPanel_IsGeneratedIntoItsLayoutEventsAndVariables()
         {
             string[] parts = InStart(d => d.GenerateSDPanel());
@@ -320,6 +328,24 @@ namespace Tests
             main.Delete();
             return form.IsValid();
         }
+
+        // A wizard on the panel, laid out by a wizard layout (the sample's layout, its form now a wizard's table holding two
+        // controls of its own) whose events hold subroutine 'Show' with the given body: the subroutine as the wizard copies
+        // it, and the wizard's internal name.
+        public string[] CopyWizardLayoutSubroutine(string body) => Reported(() =>
+        {
+            OpenSample();
+            var layout = (WebPanel)Get("WebPanelDesignerLayoutFlat");
+            layout.WebForm.EditableContent = "<GxMultiForm rootId=\"1\"><Form id=\"1\" type=\"layout\"><table controlName=\"TableMainWizard\"><row><cell>"
+                + "<textblock controlName=\"Title\" /></cell></row><row><cell><table controlName=\"ContentTable\" /></cell></row></table></Form></GxMultiForm>";
+            layout.Events.Source = "Sub 'Show'\r\n" + body + "\r\nEndSub";
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            var wizard = (Web.WizardMainNode)Add(part.RootElement, typeof(Web.WizardMainNode));
+            wizard.ResponsiveLayoutObject = new KBObjectReference(layout);
+            var show = new Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute("'Show'", Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.Subroutine,
+                Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum.Internal, "'Show'");
+            return new[] { wizard.GetMethod(show), wizard.InternalName };
+        });
 
         static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);
 
