@@ -139,6 +139,16 @@ namespace Tests
         }
 
         [Fact]
+        public void WizardStep_WithoutItsWebComponent_IsLoadedWithoutCreatingOne()
+        {
+            // A step added before its web component is chosen: the wizard's load-step subroutine is generated (it threw),
+            // the step's Case sets the buttons and creates no component.
+            string loadStep = InStart(d => d.GenerateWizardLoadStep())[0];
+            Assert.Matches(@"Case &WizardStep_\w+ = 1\s+Previous_\w+\.Visible = False", loadStep);
+            Assert.DoesNotContain(".Create(", loadStep);
+        }
+
+        [Fact]
         public void DesignedSDPanel_IsGeneratedIntoItsLayoutEventsAndVariables()
         {
             string[] parts = InStart(d => d.GenerateSDPanel());
@@ -345,6 +355,20 @@ namespace Tests
             var show = new Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute("'Show'", Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.Subroutine,
                 Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum.Internal, "'Show'");
             return new[] { wizard.GetMethod(show), wizard.InternalName };
+        });
+
+        // A wizard on the sample's panel, whose layout (another panel of the sample) holds the wizard's table, with one step whose
+        // web component is not set yet.
+        public string[] GenerateWizardLoadStep() => Reported(() =>
+        {
+            OpenSample();
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            var layout = (WebPanel)Get("CustomerEntry");
+            layout.WebForm.EditableContent = "<table controlName=\"TableMainWizard\" />";
+            var wizard = (Web.WizardMainNode)Add(part.RootElement, typeof(Web.WizardMainNode));
+            wizard.ResponsiveLayoutObject = new KBObjectReference(layout);
+            Add(wizard.GetChildByType<Web.WizardStepsNode>(), typeof(Web.WizardStepNode));
+            return new[] { wizard.GenerateLoadStepSub() };
         });
 
         static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);
