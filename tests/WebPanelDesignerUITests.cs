@@ -95,6 +95,18 @@ namespace Tests
             Assert.Contains(Nodes + "FreeStyleGridNode", kb);
         }
 
+        [Fact]
+        public void ChangeGridLayout_ToFreeStyle_KeepsTheGridsActionGroup()
+        {
+            // In the wizard flow a grid's in-grid actions take in its columns' action groups.
+            string grid = CustomerGrid.Replace("InternalName='WebForm'", "InternalName='WebForm' WebFormGenerator='acWWizardFlow'")
+                .Replace("InternalName='Columns'>", "InternalName='Columns'><" + Nodes + "ActionGroupNode InternalName='Group' />");
+
+            Run(typeof(PickCustomer), grid, out string kb, "CustomerGrid", "BaseDesignerNodeUserCommand:CommandChangeGridLayout:Grid");
+
+            Assert.Matches("FreeStyleGridNode .*ActionGroupNode InternalName=\"Group\"", kb);
+        }
+
         // Names the layout in the wizard's first step and takes every control each later step offers.
         public static class ExtractEverything
         {
