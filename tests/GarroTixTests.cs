@@ -149,6 +149,36 @@ namespace Tests
             }
         }
 
+        // Runtime column selection (on CustomerName) on a work with's grid whose code is not "Grid", its settings shown: the columns
+        // the user chooses are saved under the grid's code, the key the grid's configuration is loaded by.
+        [Fact]
+        public void Build_SavesTheGridSettingsUnderTheGridsCode()
+        {
+            string output = StartDomain.Run(null, "", typeof(GridSettingsBuild), out _);
+            Assert.Contains("SELDAZOLoadGridConfiguration.Call(&Pgmname, !\"Customers\", &GridConfiguration)", output);
+            Assert.Contains("SELDAZOSaveGridConfiguration.Call(&Pgmname, !\"Customers\", &GridConfiguration, True)", output);
+            Assert.DoesNotContain("!\"Grid\", &GridConfiguration", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the prepared instance, its grid coded "Customers", built.</summary>
+        public static class GridSettingsBuild
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Prepared(out _);
+                PatternInstanceElement workWith = instance.PatternPart.SelectSingleElement("//workWith");
+                workWith.Attributes.SetPropertyValue("generateGridSettings", true);
+                PatternInstanceElement grid = workWith.Children.Single(c => c.Name == "attributes");
+                grid.Attributes.SetPropertyValue("code", "Customers");
+                grid.Attributes.SetPropertyValue("AllowRuntimeColumnSelection", true);
+                grid.Children.Last().Attributes.SetPropertyValue("AllowRuntimeColumnSelection", true);
+                instance.PatternPart.RootElement = instance.PatternPart.RootElement;
+                instance.Save();
+                PatternEngine.Build(instance);
+                return instance.GeneratedObjects.Single(o => o.Name == "WWCustomer").Parts.Cast<KBObjectPart>().Single(p => p.GetType().Name == "EventsPart").SerializedContent;
+            }
+        }
+
         /// <summary>
         /// In the start's domain: the instance generated for the sample's transaction built as the IDE builds it (its first step
         /// included, no layout set); the objects it wrote.
