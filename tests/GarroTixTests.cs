@@ -566,6 +566,52 @@ namespace Tests
             }
         }
 
+        // An instance stored by version 10.83 whose label size has no percentage: the adapter's 10.84 step leaves it as it is.
+        [Fact]
+        public void InstanceVersionAdapter_KeepsALabelSizeWithoutAPercentage()
+        {
+            string output = StartDomain.Run(null, "", typeof(OlderLabelSize), out _);
+            Assert.Contains("labelSize: <default>", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: an instance stored by version 10.83 with a label size of no percentage.</summary>
+        public static class OlderLabelSize
+        {
+            public static string Run()
+            {
+                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
+                KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
+                var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_GarroTix", Parent = new Transaction(model) { Name = "Customer" } };
+                instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='10.83'><instance><transaction><workWith><attributes /><fixedData><attributes>" +
+                    "<attribute name='CustomerName' labelSize='&lt;default&gt;' /></attributes></fixedData></workWith></transaction></instance></Instance>";
+                return $"labelSize: {instance.PatternPart.SelectSingleElement("//attribute").Attributes["labelSize"]}\n";
+            }
+        }
+
+        // An instance read into the pattern's element classes and saved back (as the instance generator does) keeps its
+        // actions, and its action's and action group's layout.
+        [Fact]
+        public void InstanceSave_KeepsTheActionGroupsLayout()
+        {
+            string output = StartDomain.Run(null, "", typeof(ActionGroupSaved), out _);
+            Assert.Contains("<actions><action name=\"A1\" layout=\"InGrid\" /><actionGroup name=\"G\" layout=\"InGrid\"><action name=\"A2\" /></actionGroup></actions>", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: an instance with an action group in the grid, loaded and saved.</summary>
+        public static class ActionGroupSaved
+        {
+            public static string Run()
+            {
+                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
+                KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
+                var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_GarroTix", Parent = new Transaction(model) { Name = "Customer" } };
+                instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='{pattern.Version}'><instance><transaction><workWith><actions>" +
+                    "<action name='A1' layout='InGrid' /><actionGroup name='G' layout='InGrid'><action name='A2' /></actionGroup></actions></workWith></transaction></instance></Instance>";
+                new GarmeLin.GarroTix.GarroTixInstance(instance).SaveTo(instance);
+                return instance.PatternPart.SerializedContent + "\n";
+            }
+        }
+
         // Settings stored by version 10.80 read through the pattern: the settings adapter's steps up to 14.1 upgrade them.
         [Fact]
         public void SettingsVersionAdapter_UpgradesOlderSettings()
