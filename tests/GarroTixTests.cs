@@ -298,6 +298,30 @@ namespace Tests
             Assert.Contains("filter CustomerName_Filter on CustomerName in \nfilter CustomerName_Filter_Column on CustomerName in Column\n", output);
         }
 
+        // Beside a filter attribute just added to the work with's filter, not yet based on an attribute, the commands on a grid
+        // attribute are still queried: on CustomerName once its filter is added, and on a grid attribute just added, not yet set.
+        [Fact]
+        public void EditorCommands_OnAGridAttribute_PassOverUnsetOnes()
+        {
+            string output = StartDomain.Run(null, "", typeof(UnsetAttributeEditing), out _);
+            Assert.Contains("CustomerName: Restore to KB object defaults None, Add order for attribute Disabled, Add filter for attribute Disabled, Add filter for attribute Enabled, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("unset: Restore to KB object defaults None, Add order for attribute Enabled, Add filter for attribute Enabled, Add filter for attribute Enabled, Help Enabled, Show Preview Invisible\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the commands on CustomerName and on a new grid attribute.</summary>
+        public static class UnsetAttributeEditing
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                PatternInstanceElement name = instance.PatternPart.SelectElements("//workWith/attributes/attribute").Single(a => ((KBObject)a.Attributes["attribute"]).Name == "CustomerName");
+                instance.PatternPart.SelectSingleElement("//workWith/filter").Children.AddNewElement("filterAttribute");
+                Commands(name)[2].Exec(new CommandData());
+                PatternInstanceElement unset = name.Parent.Children.AddNewElement("attribute");
+                return "CustomerName: " + States(Commands(name)) + "unset: " + States(Commands(unset));
+            }
+        }
+
         /// <summary>The editor's commands on an element, each with the state it reports when queried.</summary>
         static List<PatternEditorCommand> Commands(PatternInstanceElement element) =>
             element.Instance.Definition.Implementation.GetInstanceEditorHelper().GetCommands(element).Cast<PatternEditorCommand>().ToList();
