@@ -131,6 +131,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ConditionalConfirm_OfAnActionAndOfAWizard_CallsItsRequiredConfirmSubroutine()
+        {
+            // An action and a wizard whose confirmation is conditional: each calls its own RequiredConfirm subroutine, which
+            // the save defines (generation stopped on the method it had not declared).
+            string[] events = InStart(d => d.GenerateWithConditionalConfirm());
+            Assert.Contains("Do 'U_RequiredConfirm(Action)'", events[0]);
+            Assert.Empty(CodeChecks.Undefined(events[0]));
+            Assert.Empty(CodeChecks.Undeclared(events[2].Split(','), events[0], events[3], System.Net.WebUtility.HtmlDecode(events[4])));
+            Assert.Matches(@"^'U_RequiredConfirm\(\w+\)'$", events[1]);
+        }
+
+        [Fact]
         public void WizardLayoutSubroutine_NamesTheWizardsControls_ItsFirstWordToo()
         {
             // A subroutine of the wizard's layout whose first word is a layout control, copied into the wizard.
@@ -338,6 +350,20 @@ namespace Tests
             main.Delete();
             return form.IsValid();
         }
+
+        // The sample's panel with an action confirmed on condition, saved: its events; and the subroutine that a wizard confirmed
+        // on condition calls before it finishes.
+        public string[] GenerateWithConditionalConfirm() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            ((Web.ActionNode)Add(part.RootElement, typeof(Web.ActionNode))).Confirm = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ConfirmTypeEnum.Conditional;
+            Save(part);
+            var wizard = (Web.WizardMainNode)Add(part.RootElement, typeof(Web.WizardMainNode));
+            wizard.Confirm = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ConfirmTypeEnum.Conditional;
+            return new[] { panel.Events.Source, wizard.GetEventNameFromId("RequiredConfirm"), string.Join(",", panel.Variables.Variables.Select(v => v.Name)), panel.Rules.Source, panel.WebForm.EditableContent };
+        });
 
         // A wizard on the panel, laid out by a wizard layout (the sample's layout, its form now a wizard's table holding two
         // controls of its own) whose events hold subroutine 'Show' with the given body: the subroutine as the wizard copies
