@@ -131,6 +131,14 @@ namespace Tests
         }
 
         [Fact]
+        public void WizardNext_RaisesTheEventThatItsStepsHandle()
+        {
+            // The wizard's next raises the global confirm event that each step's form handles (it raised another, so no step answered).
+            string[] events = InStart(d => d.WizardNextAndStepConfirm());
+            Assert.Equal(events[1] + "()", events[0]);
+        }
+
+        [Fact]
         public void ConditionalConfirm_OfAnActionAndOfAWizard_CallsItsRequiredConfirmSubroutine()
         {
             // An action and a wizard whose confirmation is conditional: each calls its own RequiredConfirm subroutine, which
@@ -350,6 +358,15 @@ namespace Tests
             main.Delete();
             return form.IsValid();
         }
+
+        // What a wizard on the sample's panel raises to go next, and the event that a step's form handles.
+        public string[] WizardNextAndStepConfirm() => Reported(() =>
+        {
+            OpenSample();
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            var wizard = (Web.WizardMainNode)Add(part.RootElement, typeof(Web.WizardMainNode));
+            return new[] { wizard.GenerateDoNextSub(), part.RootElement.GetEventNameFromId("GlobalWizardConfirm") };
+        });
 
         // The sample's panel with an action confirmed on condition, saved: its events; and the subroutine that a wizard confirmed
         // on condition calls before it finishes.
