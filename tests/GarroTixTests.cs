@@ -149,6 +149,36 @@ namespace Tests
             }
         }
 
+        // Runtime column selection (on CustomerName) on a work with's grid whose code is not "Grid", its settings shown: the columns
+        // the user chooses are saved under the grid's code, the key the grid's configuration is loaded by.
+        [Fact]
+        public void Build_SavesTheGridSettingsUnderTheGridsCode()
+        {
+            string output = StartDomain.Run(null, "", typeof(GridSettingsBuild), out _);
+            Assert.Contains("SELDAZOLoadGridConfiguration.Call(&Pgmname, !\"Customers\", &GridConfiguration)", output);
+            Assert.Contains("SELDAZOSaveGridConfiguration.Call(&Pgmname, !\"Customers\", &GridConfiguration, True)", output);
+            Assert.DoesNotContain("!\"Grid\", &GridConfiguration", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the prepared instance, its grid coded "Customers", built.</summary>
+        public static class GridSettingsBuild
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Prepared(out _);
+                PatternInstanceElement workWith = instance.PatternPart.SelectSingleElement("//workWith");
+                workWith.Attributes.SetPropertyValue("generateGridSettings", true);
+                PatternInstanceElement grid = workWith.Children.Single(c => c.Name == "attributes");
+                grid.Attributes.SetPropertyValue("code", "Customers");
+                grid.Attributes.SetPropertyValue("AllowRuntimeColumnSelection", true);
+                grid.Children.Last().Attributes.SetPropertyValue("AllowRuntimeColumnSelection", true);
+                instance.PatternPart.RootElement = instance.PatternPart.RootElement;
+                instance.Save();
+                PatternEngine.Build(instance);
+                return instance.GeneratedObjects.Single(o => o.Name == "WWCustomer").Parts.Cast<KBObjectPart>().Single(p => p.GetType().Name == "EventsPart").SerializedContent;
+            }
+        }
+
         /// <summary>
         /// In the start's domain: the instance generated for the sample's transaction built as the IDE builds it (its first step
         /// included, no layout set); the objects it wrote.
@@ -266,6 +296,30 @@ namespace Tests
             Assert.Contains("before: Restore to KB object defaults None, Add order for attribute Disabled, Add filter for attribute Enabled, Add filter for attribute Enabled, Help Enabled, Show Preview Invisible\n", output);
             Assert.Contains("after: Restore to KB object defaults None, Add order for attribute Disabled, Add filter for attribute Disabled, Add filter for attribute Disabled, Help Enabled, Show Preview Invisible\n", output);
             Assert.Contains("filter CustomerName_Filter on CustomerName in \nfilter CustomerName_Filter_Column on CustomerName in Column\n", output);
+        }
+
+        // Beside a filter attribute just added to the work with's filter, not yet based on an attribute, the commands on a grid
+        // attribute are still queried: on CustomerName once its filter is added, and on a grid attribute just added, not yet set.
+        [Fact]
+        public void EditorCommands_OnAGridAttribute_PassOverUnsetOnes()
+        {
+            string output = StartDomain.Run(null, "", typeof(UnsetAttributeEditing), out _);
+            Assert.Contains("CustomerName: Restore to KB object defaults None, Add order for attribute Disabled, Add filter for attribute Disabled, Add filter for attribute Enabled, Help Enabled, Show Preview Invisible\n", output);
+            Assert.Contains("unset: Restore to KB object defaults None, Add order for attribute Enabled, Add filter for attribute Enabled, Add filter for attribute Enabled, Help Enabled, Show Preview Invisible\n", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: the commands on CustomerName and on a new grid attribute.</summary>
+        public static class UnsetAttributeEditing
+        {
+            public static string Run()
+            {
+                PatternInstance instance = Generated(out _);
+                PatternInstanceElement name = instance.PatternPart.SelectElements("//workWith/attributes/attribute").Single(a => ((KBObject)a.Attributes["attribute"]).Name == "CustomerName");
+                instance.PatternPart.SelectSingleElement("//workWith/filter").Children.AddNewElement("filterAttribute");
+                Commands(name)[2].Exec(new CommandData());
+                PatternInstanceElement unset = name.Parent.Children.AddNewElement("attribute");
+                return "CustomerName: " + States(Commands(name)) + "unset: " + States(Commands(unset));
+            }
         }
 
         /// <summary>The editor's commands on an element, each with the state it reports when queried.</summary>
@@ -533,6 +587,52 @@ namespace Tests
                     "<conditions><condition value='CustomerName like &amp;Name' /></conditions></filter></workWith></transaction></instance></Instance>";
                 PatternInstanceElement filter = instance.PatternPart.SelectSingleElement("//filterAttribute");
                 return $"condition: {filter.Attributes["condition"]}\n";
+            }
+        }
+
+        // An instance stored by version 10.83 whose label size has no percentage: the adapter's 10.84 step leaves it as it is.
+        [Fact]
+        public void InstanceVersionAdapter_KeepsALabelSizeWithoutAPercentage()
+        {
+            string output = StartDomain.Run(null, "", typeof(OlderLabelSize), out _);
+            Assert.Contains("labelSize: <default>", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: an instance stored by version 10.83 with a label size of no percentage.</summary>
+        public static class OlderLabelSize
+        {
+            public static string Run()
+            {
+                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
+                KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
+                var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_GarroTix", Parent = new Transaction(model) { Name = "Customer" } };
+                instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='10.83'><instance><transaction><workWith><attributes /><fixedData><attributes>" +
+                    "<attribute name='CustomerName' labelSize='&lt;default&gt;' /></attributes></fixedData></workWith></transaction></instance></Instance>";
+                return $"labelSize: {instance.PatternPart.SelectSingleElement("//attribute").Attributes["labelSize"]}\n";
+            }
+        }
+
+        // An instance read into the pattern's element classes and saved back (as the instance generator does) keeps its
+        // actions, and its action's and action group's layout.
+        [Fact]
+        public void InstanceSave_KeepsTheActionGroupsLayout()
+        {
+            string output = StartDomain.Run(null, "", typeof(ActionGroupSaved), out _);
+            Assert.Contains("<actions><action name=\"A1\" layout=\"InGrid\" /><actionGroup name=\"G\" layout=\"InGrid\"><action name=\"A2\" /></actionGroup></actions>", output);
+        }
+
+        /// <summary>Run in the start's domain after the start: an instance with an action group in the grid, loaded and saved.</summary>
+        public static class ActionGroupSaved
+        {
+            public static string Run()
+            {
+                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
+                KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
+                var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_GarroTix", Parent = new Transaction(model) { Name = "Customer" } };
+                instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='{pattern.Version}'><instance><transaction><workWith><actions>" +
+                    "<action name='A1' layout='InGrid' /><actionGroup name='G' layout='InGrid'><action name='A2' /></actionGroup></actions></workWith></transaction></instance></Instance>";
+                new GarmeLin.GarroTix.GarroTixInstance(instance).SaveTo(instance);
+                return instance.PatternPart.SerializedContent + "\n";
             }
         }
 

@@ -110,6 +110,13 @@ namespace Tests
         }
 
         [Fact]
+        public void WebPanel_OfAClassicFormWithoutAResponsiveLayout_IsGenerated()
+        {
+            // Its events take their layout code from no layout: they are generated without it.
+            Assert.Contains("Event Start", InStart(d => d.GenerateWithoutResponsiveLayout())[0]);
+        }
+
+        [Fact]
         public void Calendar_OnAReferenceThatIsNotADataProvider_IsInvalid()
         {
             // Its validation reports the reference instead of throwing.
@@ -121,6 +128,44 @@ namespace Tests
         {
             // Its validation reports the reference instead of throwing.
             Assert.False(s_start.Value.StepOfADeletedWizardIsValid());
+        }
+
+        [Fact]
+        public void WizardNext_RaisesTheEventThatItsStepsHandle()
+        {
+            // The wizard's next raises the global confirm event that each step's form handles (it raised another, so no step answered).
+            string[] events = InStart(d => d.WizardNextAndStepConfirm());
+            Assert.Equal(events[1] + "()", events[0]);
+        }
+
+        [Fact]
+        public void ConditionalConfirm_OfAnActionAndOfAWizard_CallsItsRequiredConfirmSubroutine()
+        {
+            // An action and a wizard whose confirmation is conditional: each calls its own RequiredConfirm subroutine, which
+            // the save defines (generation stopped on the method it had not declared).
+            string[] events = InStart(d => d.GenerateWithConditionalConfirm());
+            Assert.Contains("Do 'U_RequiredConfirm(Action)'", events[0]);
+            Assert.Empty(CodeChecks.Undefined(events[0]));
+            Assert.Empty(CodeChecks.Undeclared(events[2].Split(','), events[0], events[3], System.Net.WebUtility.HtmlDecode(events[4])));
+            Assert.Matches(@"^'U_RequiredConfirm\(\w+\)'$", events[1]);
+        }
+
+        [Fact]
+        public void WizardLayoutSubroutine_NamesTheWizardsControls_ItsFirstWordToo()
+        {
+            // A subroutine of the wizard's layout whose first word is a layout control, copied into the wizard.
+            string[] copied = InStart(d => d.CopyWizardLayoutSubroutine("Title.Visible = ContentTable.Visible"));
+            Assert.Equal($"LayoutDefined_Title_{copied[1]}.Visible = LayoutDefined_ContentTable_{copied[1]}.Visible", copied[0].Trim());
+        }
+
+        [Fact]
+        public void WizardStep_WithoutItsWebComponent_IsLoadedWithoutCreatingOne()
+        {
+            // A step added before its web component is chosen: the wizard's load-step subroutine is generated (it threw),
+            // the step's Case sets the buttons and creates no component.
+            string loadStep = InStart(d => d.GenerateWizardLoadStep())[0];
+            Assert.Matches(@"Case &WizardStep_\w+ = 1\s+Previous_\w+\.Visible = False", loadStep);
+            Assert.DoesNotContain(".Create(", loadStep);
         }
 
         [Fact]
@@ -274,6 +319,22 @@ namespace Tests
             return new[] { panel.Events.Source };
         });
 
+        // The classic form generator fills the sections of its layout object's form; no responsive layout is chosen.
+        public string[] GenerateWithoutResponsiveLayout() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var form = (Web.WebFormNode)part.RootElement;
+            var layout = (WebPanel)Get("CustomerEntry");
+            layout.WebForm.EditableContent = "<Form><DIV id=\"K2BSection_ErrorViewerContainer\"/><DIV id=\"K2BSection_AllGridContainer\"/><DIV id=\"K2BSection_DataGen\"/><DIV id=\"K2BSection_HiddenItemsContainer\"/></Form>";
+            form.WebFormGenerator = Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.PreviousVersionsCompatible;
+            form.LayoutObject = new KBObjectReference(layout);
+            form.ResponsiveLayoutObject = null;
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
         // A grid's calendar whose data provider reference names a web panel.
         public bool CalendarOnAWebPanelIsValid()
         {
@@ -297,6 +358,61 @@ namespace Tests
             main.Delete();
             return form.IsValid();
         }
+
+        // What a wizard on the sample's panel raises to go next, and the event that a step's form handles.
+        public string[] WizardNextAndStepConfirm() => Reported(() =>
+        {
+            OpenSample();
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            var wizard = (Web.WizardMainNode)Add(part.RootElement, typeof(Web.WizardMainNode));
+            return new[] { wizard.GenerateDoNextSub(), part.RootElement.GetEventNameFromId("GlobalWizardConfirm") };
+        });
+
+        // The sample's panel with an action confirmed on condition, saved: its events; and the subroutine that a wizard confirmed
+        // on condition calls before it finishes.
+        public string[] GenerateWithConditionalConfirm() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            ((Web.ActionNode)Add(part.RootElement, typeof(Web.ActionNode))).Confirm = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ConfirmTypeEnum.Conditional;
+            Save(part);
+            var wizard = (Web.WizardMainNode)Add(part.RootElement, typeof(Web.WizardMainNode));
+            wizard.Confirm = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ConfirmTypeEnum.Conditional;
+            return new[] { panel.Events.Source, wizard.GetEventNameFromId("RequiredConfirm"), string.Join(",", panel.Variables.Variables.Select(v => v.Name)), panel.Rules.Source, panel.WebForm.EditableContent };
+        });
+
+        // A wizard on the panel, laid out by a wizard layout (the sample's layout, its form now a wizard's table holding two
+        // controls of its own) whose events hold subroutine 'Show' with the given body: the subroutine as the wizard copies
+        // it, and the wizard's internal name.
+        public string[] CopyWizardLayoutSubroutine(string body) => Reported(() =>
+        {
+            OpenSample();
+            var layout = (WebPanel)Get("WebPanelDesignerLayoutFlat");
+            layout.WebForm.EditableContent = "<GxMultiForm rootId=\"1\"><Form id=\"1\" type=\"layout\"><table controlName=\"TableMainWizard\"><row><cell>"
+                + "<textblock controlName=\"Title\" /></cell></row><row><cell><table controlName=\"ContentTable\" /></cell></row></table></Form></GxMultiForm>";
+            layout.Events.Source = "Sub 'Show'\r\n" + body + "\r\nEndSub";
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            var wizard = (Web.WizardMainNode)Add(part.RootElement, typeof(Web.WizardMainNode));
+            wizard.ResponsiveLayoutObject = new KBObjectReference(layout);
+            var show = new Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute("'Show'", Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.Subroutine,
+                Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum.Internal, "'Show'");
+            return new[] { wizard.GetMethod(show), wizard.InternalName };
+        });
+
+        // A wizard on the sample's panel, whose layout (another panel of the sample) holds the wizard's table, with one step whose
+        // web component is not set yet.
+        public string[] GenerateWizardLoadStep() => Reported(() =>
+        {
+            OpenSample();
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            var layout = (WebPanel)Get("CustomerEntry");
+            layout.WebForm.EditableContent = "<table controlName=\"TableMainWizard\" />";
+            var wizard = (Web.WizardMainNode)Add(part.RootElement, typeof(Web.WizardMainNode));
+            wizard.ResponsiveLayoutObject = new KBObjectReference(layout);
+            Add(wizard.GetChildByType<Web.WizardStepsNode>(), typeof(Web.WizardStepNode));
+            return new[] { wizard.GenerateLoadStepSub() };
+        });
 
         static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);
 

@@ -85,6 +85,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef(WizardMainNode.EventsInternalId.GoToStepSub, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Internal, @"'GoToStep({InternalName})'")]
 	[MethodDef(WizardMainNode.EventsInternalId.UserAfterCompleteSub, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.User, @"'U_AfterComplete({InternalName})'")]
 	[MethodDef(WizardMainNode.EventsInternalId.ConfirmNo, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.User, @"'U_ConfirmNo({InternalName})'", false)]
+	[MethodDef(WizardMainNode.EventsInternalId.RequiredConfirm, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.User, @"'U_RequiredConfirm({InternalName})'", false)]
 	[ChildDefinition(typeof(AttributesNode), false, true)]
 	[ChildDefinition(typeof(WizardStepsNode), false, false)]
 	[NodeDefinition("WizardMain", false, "Wizard_main", InternalNameVisible = false, InternalNameDescription = "Wizard")]
@@ -508,7 +509,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 case "ResponsiveLayoutObject": value = FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().WizardMainLayoutObject; break;
                 case "AfterCompletePanelTitle":
-                    WebPanel afterCompletePanel = AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel;
+                    WebPanel afterCompletePanel = AfterCompletePanel != null ? AfterCompletePanel.GetKBObject(ResolverHelper.GetModel(properties)) as WebPanel : null;
                     value = afterCompletePanel != null ? afterCompletePanel.Description : null; break;
                 case "SectionClass":
                     // The default class depends on whether Title is empty. Changing Title can
@@ -762,18 +763,20 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             WizardStepsNode stepsNode = GetChildByType<WizardStepsNode>();
             int i = 1;
             // This count decides which Case branch is treated as the last step, where Next is
-            // hidden and Finish is shown. It is read before the null check, so a missing steps
-            // child throws here.
-            int count = stepsNode.GetChildrenByType<WizardStepNode>().Count();
+            // hidden and Finish is shown. A missing steps child gives a count of zero.
+            int count = stepsNode != null ? stepsNode.GetChildrenByType<WizardStepNode>().Count() : 0;
             if (stepsNode != null)
             {
                 foreach (WizardStepNode wizardStepNode in stepsNode.GetChildrenByType<WizardStepNode>())
                 {
                     sb.AppendLine(String.Format("Case &{0} = {1}", GetVariableNameFromId(VariablesInternalId.WizardStep), i));
                     // Each step's web component is created with the wizard SDT serialized to JSON.
-                    // That lets every step start from the data gathered so far. This line assumes
-                    // every step has its WebComponent set.
-                    sb.AppendLine(String.Format("{0}.Object = {1}.Create(&{2})", GetControlNameFromId(ControlsInternalId.WizardStepComponent), wizardStepNode.WebComponent.GetKBObject(FormDesignerPart.Model).QualifiedName, sdtCode));
+                    // That lets every step start from the data gathered so far. A step whose
+                    // WebComponent is unset or does not resolve creates none.
+                    if (wizardStepNode.WebComponent != null && wizardStepNode.WebComponent.GetKBObject(FormDesignerPart.Model) != null)
+                    {
+                        sb.AppendLine(String.Format("{0}.Object = {1}.Create(&{2})", GetControlNameFromId(ControlsInternalId.WizardStepComponent), wizardStepNode.WebComponent.GetKBObject(FormDesignerPart.Model).QualifiedName, sdtCode));
+                    }
                     //if first step hide previous button
                     if (i == 1)
                         sb.AppendLine(previousControlCode + ".Visible = False");
@@ -801,8 +804,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine(previousControlCode + ".Visible = False");
                 sb.AppendLine(GetControlNameFromId(ControlsInternalId.K2BWizardStepsUC) + ".WizardCompleted = True");
                 sb.AppendLine("Do " + GetEventNameFromId(EventsInternalId.UserAfterCompleteSub));
-                sb.AppendLine("EndCase");
             }
+            sb.AppendLine("EndCase");
             sb.AppendLine("Do " + GetEventNameFromId(EventsInternalId.UserLoadStep));
             return sb.ToString();
         }
@@ -897,10 +900,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseDesignerNodeMethodImplementer(EventsInternalId.DoNextSub)]
         public string GenerateDoNextSub()
         {
-            // DoNext does not advance WizardStep itself. It raises the global K2B_WizardConfirm
+            // DoNext does not advance WizardStep itself. It raises the global SELDAZO_WizardConfirm
             // event, and the step change then happens in the GlobalWizardNext handler. Next and
             // Finish both go through this path.
-            return String.Concat(GlobalEventsHelper.GetGlobalEventsQualifiedName(Model), ".", "K2B_WizardConfirm", "()");
+            return String.Concat(GlobalEventsHelper.GetGlobalEventsQualifiedName(Model), ".", "SELDAZO_WizardConfirm", "()");
         }
         [BaseDesignerNodeMethodImplementer(EventsInternalId.DoPreviousSub)]
         public string GenerateDoPreviousSub()
@@ -971,8 +974,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 }
                 sb.AppendLine("Do " + this.GetEventNameFromId(EventsInternalId.CheckConditionsInSteps));
                 // This skips over unavailable steps in the direction of travel: forward when
-                // IncreaseStep is true, backward otherwise. When moving back it stops at step 1
-                // rather than going below it. If no later step is available going forward,
+                // IncreaseStep is true, backward otherwise. When moving back from an unavailable
+                // step 1 it turns forward rather than going below it. If no later step is available going forward,
                 // WizardStep passes the last step and lands on the completion case that
                 // GenerateLoadStepSub generates.
                 sb.AppendLine("Do While not &" + this.GetVariableNameFromId(VariablesInternalId.IsWizardStepAvailable));
@@ -981,6 +984,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine("Else");
                 sb.AppendLine("If &" + this.GetVariableNameFromId(VariablesInternalId.WizardStep) + " > 1");
                 sb.AppendLine("&" + this.GetVariableNameFromId(VariablesInternalId.WizardStep) + " -=1");
+                sb.AppendLine("Else");
+                sb.AppendLine("&" + this.GetVariableNameFromId(VariablesInternalId.IncreaseStep) + " = True");
                 sb.AppendLine("EndIf");
                 sb.AppendLine("EndIf");
                 sb.AppendLine("Do " + this.GetEventNameFromId(EventsInternalId.CheckConditionsInSteps));
@@ -1217,21 +1222,20 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         internal string GetMappedSourceFromLayout(string source)
         {
-            // The control map here is built from the root element's responsive layout object, not
-            // from this node's ResponsiveLayoutObject.
-            XmlDocument LayoutWebForm = LayoutObjectCache.GetLayoutObject((this.FormDesignerPart.RootElement as WebFormNode).ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
+            // The control map here is built from this node's ResponsiveLayoutObject.
+            XmlDocument LayoutWebForm = LayoutObjectCache.GetLayoutObject(this.ResponsiveLayoutObject.EntityKey, this.Model).WebPanelDesignerGridLayout;
             ControlMatchEvaluator evaluator = new ControlMatchEvaluator(GetControlMap(LayoutWebForm));
             ControlMatchEvaluator variableEvaluator = new ControlMatchEvaluator(GetVariableNameMap());
             ControlMatchEvaluator methodEvaluator = new ControlMatchEvaluator(GetMethodNameTransformationMap());
 
             // Three passes run in a fixed order. The first pass renames layout control names found
-            // between non-word characters. The second pass renames &Steps and &StepNumber to this
-            // node's variables. The third pass rewrites 'Do' calls to layout events, such as
+            // as whole words, at the start or end of the source too. The second pass renames &Steps
+            // and &StepNumber to this node's variables. The third pass rewrites 'Do' calls to layout events, such as
             // 'GoToStep', into this node's subroutines. Only names present in each map are
             // rewritten; other tokens pass through unchanged.
             string finalCode = Regex.Replace(
                 Regex.Replace(
-                Regex.Replace(source, @"\W(\w+)\W", evaluator.Evaluator),
+                Regex.Replace(source, @"(?<!\w)(\w+)(?!\w)", evaluator.Evaluator),
                 @"(&[a-zA-Z][a-zA-Z_0-9]*)\W?", variableEvaluator.Evaluator),
                 @"Do[\s\t]+([\x27\x22].+[\x27\x22])",
                 methodEvaluator.Evaluator);
@@ -1255,7 +1259,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // This finds the first node whose controlName is not already in UsedControlNames.
                 // Its name is added to the list below, so each pass claims one new name and the
                 // loop stops once no unclaimed control remains.
-                XmlNode checker = wizardLayoutDoc.SelectNodes(WebFormHelper.GetChangedControlNamesXPath(UsedControlNames)).Cast<XmlNode>().FirstOrDefault(n => UsedControlNames.All(cn => cn == n.Attributes["controlName"].Value));
+                XmlNode checker = wizardLayoutDoc.SelectNodes(WebFormHelper.GetChangedControlNamesXPath(UsedControlNames)).Cast<XmlNode>().FirstOrDefault(n => UsedControlNames.All(cn => cn != n.Attributes["controlName"].Value));
 
                 if (checker != null)
                 {
