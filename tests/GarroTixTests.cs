@@ -558,13 +558,21 @@ namespace Tests
         {
             public static string Run()
             {
-                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
-                KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
-                var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_GarroTix", Parent = new Transaction(model) { Name = "Customer" } };
-                instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='1.9'><instance><transaction><workWith><variables><variable name='Mode' value='DSP' /></variables></workWith></transaction></instance></Instance>";
+                PatternInstance instance = Stored("1.9", "<variables><variable name='Mode' value='DSP' /></variables>");
                 PatternInstanceElement variable = instance.PatternPart.SelectSingleElement("//variable");
                 return $"onStartValue: {variable.Attributes["onStartValue"]}, value: {variable.Attributes["value"] ?? "(none)"}\n";
             }
+        }
+
+        // An instance of the pattern on a transaction Customer of a new model, stored by the given version (the pattern's own
+        // when none) with the given content of its work with, read through the pattern.
+        static PatternInstance Stored(string version, string workWith)
+        {
+            PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
+            KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
+            var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_GarroTix", Parent = new Transaction(model) { Name = "Customer" } };
+            instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='{version ?? pattern.Version.ToString()}'><instance><transaction><workWith>{workWith}</workWith></transaction></instance></Instance>";
+            return instance;
         }
 
         // An instance stored by version 10.81: the adapter's 10.82 step moves a grid condition on a filter's variable to that filter.
@@ -580,11 +588,8 @@ namespace Tests
         {
             public static string Run()
             {
-                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
-                KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
-                var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_GarroTix", Parent = new Transaction(model) { Name = "Customer" } };
-                instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='10.81'><instance><transaction><workWith><attributes /><filter><attributes><filterAttribute name='Name' /></attributes>" +
-                    "<conditions><condition value='CustomerName like &amp;Name' /></conditions></filter></workWith></transaction></instance></Instance>";
+                PatternInstance instance = Stored("10.81", "<attributes /><filter><attributes><filterAttribute name='Name' /></attributes>" +
+                    "<conditions><condition value='CustomerName like &amp;Name' /></conditions></filter>");
                 PatternInstanceElement filter = instance.PatternPart.SelectSingleElement("//filterAttribute");
                 return $"condition: {filter.Attributes["condition"]}\n";
             }
@@ -603,11 +608,7 @@ namespace Tests
         {
             public static string Run()
             {
-                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
-                KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
-                var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_GarroTix", Parent = new Transaction(model) { Name = "Customer" } };
-                instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='10.83'><instance><transaction><workWith><attributes /><fixedData><attributes>" +
-                    "<attribute name='CustomerName' labelSize='&lt;default&gt;' /></attributes></fixedData></workWith></transaction></instance></Instance>";
+                PatternInstance instance = Stored("10.83", "<attributes /><fixedData><attributes><attribute name='CustomerName' labelSize='&lt;default&gt;' /></attributes></fixedData>");
                 return $"labelSize: {instance.PatternPart.SelectSingleElement("//attribute").Attributes["labelSize"]}\n";
             }
         }
@@ -626,11 +627,7 @@ namespace Tests
         {
             public static string Run()
             {
-                PatternDefinition pattern = PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.GarroTixGUID);
-                KBModel model = new KnowledgeBase("EntityKB", Path.GetTempPath()).DesignModel;
-                var instance = new PatternInstance(model, pattern.Id) { Name = "Customer_GarroTix", Parent = new Transaction(model) { Name = "Customer" } };
-                instance.PatternPart.SerializedContent = $"<Instance pattern='{pattern.Id}' version='{pattern.Version}'><instance><transaction><workWith><actions>" +
-                    "<action name='A1' layout='InGrid' /><actionGroup name='G' layout='InGrid'><action name='A2' /></actionGroup></actions></workWith></transaction></instance></Instance>";
+                PatternInstance instance = Stored(null, "<actions><action name='A1' layout='InGrid' /><actionGroup name='G' layout='InGrid'><action name='A2' /></actionGroup></actions>");
                 new GarmeLin.GarroTix.GarroTixInstance(instance).SaveTo(instance);
                 return instance.PatternPart.SerializedContent + "\n";
             }

@@ -773,10 +773,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // Each step's web component is created with the wizard SDT serialized to JSON.
                     // That lets every step start from the data gathered so far. A step whose
                     // WebComponent is unset or does not resolve creates none.
-                    if (wizardStepNode.WebComponent != null && wizardStepNode.WebComponent.GetKBObject(FormDesignerPart.Model) != null)
-                    {
-                        sb.AppendLine(String.Format("{0}.Object = {1}.Create(&{2})", GetControlNameFromId(ControlsInternalId.WizardStepComponent), wizardStepNode.WebComponent.GetKBObject(FormDesignerPart.Model).QualifiedName, sdtCode));
-                    }
+                    KBObject stepComponent = wizardStepNode.WebComponent?.GetKBObject(FormDesignerPart.Model);
+                    if (stepComponent != null)
+                        sb.AppendLine(String.Format("{0}.Object = {1}.Create(&{2})", GetControlNameFromId(ControlsInternalId.WizardStepComponent), stepComponent.QualifiedName, sdtCode));
                     //if first step hide previous button
                     if (i == 1)
                         sb.AppendLine(previousControlCode + ".Visible = False");
@@ -975,9 +974,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine("Do " + this.GetEventNameFromId(EventsInternalId.CheckConditionsInSteps));
                 // This skips over unavailable steps in the direction of travel: forward when
                 // IncreaseStep is true, backward otherwise. When moving back from an unavailable
-                // step 1 it turns forward rather than going below it. If no later step is available going forward,
-                // WizardStep passes the last step and lands on the completion case that
-                // GenerateLoadStepSub generates.
+                // step 1 it turns forward rather than going below it. If no later step is
+                // available going forward, WizardStep passes the last step and lands on the
+                // completion case that GenerateLoadStepSub generates.
                 sb.AppendLine("Do While not &" + this.GetVariableNameFromId(VariablesInternalId.IsWizardStepAvailable));
                 sb.AppendLine("If &" + this.GetVariableNameFromId(VariablesInternalId.IncreaseStep));
                 sb.AppendLine("&" + this.GetVariableNameFromId(VariablesInternalId.WizardStep) + " +=1");
@@ -1229,10 +1228,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             ControlMatchEvaluator methodEvaluator = new ControlMatchEvaluator(GetMethodNameTransformationMap());
 
             // Three passes run in a fixed order. The first pass renames layout control names found
-            // as whole words, at the start or end of the source too. The second pass renames &Steps
-            // and &StepNumber to this node's variables. The third pass rewrites 'Do' calls to layout events, such as
-            // 'GoToStep', into this node's subroutines. Only names present in each map are
-            // rewritten; other tokens pass through unchanged.
+            // as whole words, at the start or end of the source too. The second pass renames
+            // &Steps and &StepNumber to this node's variables. The third pass rewrites 'Do' calls
+            // to layout events, such as 'GoToStep', into this node's subroutines. Only names
+            // present in each map are rewritten; other tokens pass through unchanged.
             string finalCode = Regex.Replace(
                 Regex.Replace(
                 Regex.Replace(source, @"(?<!\w)(\w+)(?!\w)", evaluator.Evaluator),

@@ -316,10 +316,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
 			// Action nodes and action groups are moved as they are.
 			foreach (var child in originalGrid.InGridActions)
 			{
-				if (child is ActionNode)
-					contentContainer.AddNewChild(child as ActionNode);
-				else if (child is ActionGroupNode)
-					contentContainer.AddNewChild(child as ActionGroupNode);
+				if (child is ActionNode || child is ActionGroupNode)
+					contentContainer.AddNewChild((BaseDesignerNode)child);
 			}
 		}
 

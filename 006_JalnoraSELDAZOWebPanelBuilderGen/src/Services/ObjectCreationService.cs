@@ -59,8 +59,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
             const String SUFFIX = "List";
             string result = string.Format("{0}{1}", obj.Name, SUFFIX);
 
-            // The free name is checked against the WebPanel descriptor, matching the object created,
-            // a WebPanel.
+            // The free name is checked against the WebPanel descriptor, the type of the object
+            // created.
             return (Package.GetPackage).GetObjectTypeProvider().GetDefaultName(obj.Model, result, KBObjectDescriptor.Get(ObjClass.WebPanel));
         }
 	}
