@@ -28,9 +28,12 @@ namespace GarmeLin.GarroTix.Editor
 			if (list != null)
 			{
 				// The selection may hold variables as well as attributes, since the filter is Any;
-				// this cast assumes every item is an Attribute.
-				foreach (Attribute attribute in list)
+				// only the attributes are added as filters.
+				foreach (object item in list)
 				{
+					Attribute attribute = item as Attribute;
+					if (attribute == null)
+						continue;
                     Jalnora.Packages.Patterns.Objects.PatternInstanceElement element = (Jalnora.Packages.Patterns.Objects.PatternInstanceElement)base.BaseElement.Children.AddNewElement("filterAttribute");
 					element.Attributes["basedOn"] = attribute;
 					element.Attributes["name"] = attribute.Name;
