@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Artech.Architecture.UI.Framework.Services;
 using Artech.Common.Framework.Commands;
 using Artech.Genexus.Common;
@@ -31,9 +32,8 @@ namespace GarmeLin.GarroTix.Editor
                 return;
             }
 
-            // Each selected item is cast to Attribute, so any other item type would throw
-            // InvalidCastException partway through, leaving earlier filters already added.
-            foreach (Attribute attribute in list)
+            // Only selected items that are attributes get a filter; other item types are skipped.
+            foreach (Attribute attribute in list.OfType<Attribute>())
             {
                 PatternInstanceElement patternInstanceElement = (PatternInstanceElement)BaseElement.Children.AddNewElement("filterAttribute");
                 patternInstanceElement.Attributes["name"] = attribute.Name;
