@@ -30,7 +30,7 @@ namespace GarmeLin.GarroTix.Editor
 			// A null result means nothing is added.
 			if (result != null)
 			{
-				foreach (Jalnora.Genexus.Common.Objects.Attribute selection in result)
+				foreach (Jalnora.Genexus.Common.Objects.Attribute selection in result.OfType<Jalnora.Genexus.Common.Objects.Attribute>())
 				{
 					// Entries are appended without checking for an existing filter on the same
 					// attribute, so picking one twice gives two entries.
