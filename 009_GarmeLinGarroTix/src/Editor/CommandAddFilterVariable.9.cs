@@ -44,7 +44,7 @@ namespace GarmeLin.GarroTix.Editor
 
 					// Date and datetime attributes default to a date range filter, and other types
 					// get no filterType.
-					if (selected.Type == eDBType.DATE || selected.Type == eDBType.DATE_TIME)
+					if (selected.Type == eDBType.DATE || selected.Type == eDBType.DATETIME)
 					{
 						filterAtt.Attributes["filterType"] = "DateRange";
 					}
