@@ -30,7 +30,7 @@ namespace GarmeLin.GarroTix.Editor
 		public override void Exec(CommandData cmdData)
 		{
 			AttributeVariableDialogInfo dialogInfo = new AttributeVariableDialogInfo() { Filter = TypedObjectKind.Attribute, MultiSelection = true };
-			IList<KBObject> objs = GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(dialogInfo);
+			IList<object> objs = GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(dialogInfo);
 
 			// A null result is treated as a cancelled dialog, so nothing is added.
 			if (objs == null)
