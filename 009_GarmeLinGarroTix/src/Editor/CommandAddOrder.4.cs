@@ -63,11 +63,14 @@ namespace GarmeLin.GarroTix.Editor
 			// A null result means the dialog was cancelled, so nothing is added.
 			if (selectedAttrVars != null)  
 			{
-				// The loop casts every selected item to Attribute, so a variable in the selection
-				// would make the cast throw. Children are appended in selection order, one per
-				// item, and duplicates are not checked.
-				foreach (Jalnora.Genexus.Common.Objects.Attribute selectedAttr in selectedAttrVars)
+				// Only selected items that are attributes are used; variables in the selection
+				// are skipped. Children are appended in selection order, one per
+				// attribute, and duplicates are not checked.
+				foreach (object selectedItem in selectedAttrVars)
 				{
+					Jalnora.Genexus.Common.Objects.Attribute selectedAttr = selectedItem as Jalnora.Genexus.Common.Objects.Attribute;
+					if (selectedAttr == null)
+						continue;
 					((this.BaseElement as PatternInstanceElement).Children.AddNewElement("simpleOrder") as PatternInstanceElement).Attributes["attribute"] = selectedAttr;
 				}
 			}
