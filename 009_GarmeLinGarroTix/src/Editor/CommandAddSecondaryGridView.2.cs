@@ -29,7 +29,7 @@ namespace GarmeLin.GarroTix.Editor
 
         public override void Exec(CommandData cmdData)
         {
-            PatternInstanceElement elem = (PatternEditorCommand.BaseElement as PatternInstanceElement);
+            PatternInstanceElement elem = (BaseElement as PatternInstanceElement);
             // Mobile is the default target; it changes to Responsive only when the root's
             // webFormDefaults property says so.
             WebFormGenerators_Enum subApp = PatternDynamicLayoutHelper.Mobile;
@@ -55,7 +55,7 @@ namespace GarmeLin.GarroTix.Editor
 
         public override void Query(CommandData cmdData, CommandStatus status)
         {
-            PatternInstanceElement elem = (PatternEditorCommand.BaseElement as PatternInstanceElement);
+            PatternInstanceElement elem = (BaseElement as PatternInstanceElement);
             if (elem.Type == "Attributes")
                 elem = elem.Parent as PatternInstanceElement;
 
