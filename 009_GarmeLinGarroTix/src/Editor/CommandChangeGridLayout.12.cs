@@ -87,11 +87,16 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			PatternInstanceElement parent = BaseElement.Parent;
 
-			// An Attributes element beside a LayoutContent is shown but disabled; every other
-			// element hides the command.
+			// An Attributes element beside a LayoutContent is shown but disabled; other Attributes
+			// and LayoutContent elements enable the command, and every other element hides it.
 			if (BaseElement.Type == "Attributes" && parent.Children.Any(c => c.Type == "LayoutContent"))
 			{
 				status.State = CommandState.Disabled;
+				return;
+			}
+			if (BaseElement.Type == "Attributes" || BaseElement.Type == "LayoutContent")
+			{
+				status.State = CommandState.Enabled;
 				return;
 			}
 			status.State = CommandState.Invisible;
