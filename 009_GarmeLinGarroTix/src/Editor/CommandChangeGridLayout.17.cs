@@ -72,24 +72,24 @@ namespace GarmeLin.GarroTix.Editor
         }
 
         /// <summary>
-        /// The command stays invisible unless this is an Attributes node with a LayoutContent
-        /// sibling, and even then it is shown disabled.
+        /// The command stays invisible unless this is an Attributes or LayoutContent node; an
+        /// Attributes node with a LayoutContent sibling shows it disabled.
         /// </summary>
         public override void Query(CommandData cmdData, CommandStatus status)
         {
-            if (BaseElement.Type != "Attributes")
+            if (BaseElement.Type != "Attributes" && BaseElement.Type != "LayoutContent")
             {
                 status.State = CommandState.Invisible;
                 return;
             }
 
-            if (!BaseElement.Parent.Children.Any(c => c.Type == "LayoutContent"))
+            if (BaseElement.Type == "Attributes" && BaseElement.Parent.Children.Any(c => c.Type == "LayoutContent"))
             {
-                status.State = CommandState.Invisible;
+                status.State = CommandState.Disabled;
                 return;
             }
 
-            status.State = CommandState.Disabled;
+            status.State = CommandState.Enabled;
         }
 	}
 }
