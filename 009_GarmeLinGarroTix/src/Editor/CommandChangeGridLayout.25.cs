@@ -112,17 +112,17 @@ namespace GarmeLin.GarroTix.Editor
 		}
 
 		/// <summary>
-		/// Enabled only on an attribute list whose parent also holds a layout content element.
+		/// Enabled on a layout content element, or on an attribute list whose parent holds no layout content element.
 		/// </summary>
 		public override void Query(CommandData cmdData, CommandStatus status)
 		{
 			PatternInstanceElement elemDynamicLayout = (PatternInstanceElement)this.BaseElement.Parent;
-			if (this.BaseElement.Type != "Attributes")
+			if (this.BaseElement.Type != "Attributes" && this.BaseElement.Type != "LayoutContent")
 			{
 				status.State = CommandState.Disabled;
 				return;
 			}
-			if (!elemDynamicLayout.Children.Any(c => c.Type == "LayoutContent"))
+			if (this.BaseElement.Type == "Attributes" && elemDynamicLayout.Children.Any(c => c.Type == "LayoutContent"))
 			{
 				status.State = CommandState.Disabled;
 				return;
