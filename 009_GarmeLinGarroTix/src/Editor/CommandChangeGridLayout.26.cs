@@ -107,8 +107,8 @@ namespace GarmeLin.GarroTix.Editor
         }
 
         /// <summary>
-        /// Only an attribute list whose parent also holds a LayoutContent child enables this
-        /// command.
+        /// Only an attribute list or layout content whose parent also holds a LayoutContent child
+        /// enables this command.
         /// </summary>
         public override void Query(CommandData cmdData, CommandStatus status)
         {
@@ -120,7 +120,7 @@ namespace GarmeLin.GarroTix.Editor
                 return;
             }
 
-            if (BaseElement.Type == "Attributes")
+            if (BaseElement.Type == "Attributes" || BaseElement.Type == "LayoutContent")
             {
                 status.State = CommandState.Enabled;
             }
