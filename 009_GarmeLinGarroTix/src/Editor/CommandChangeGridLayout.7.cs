@@ -41,7 +41,7 @@ namespace GarmeLin.GarroTix.Editor
             WebFormGenerators_Enum defGenerator = WebFormGenerators_Enum.GeneXus;
             // Responsive Design Web
             if (((PropertiesObject)element.Instance.PatternPart.RootElement.Attributes).GetPropertyValue<string>("webFormDefaults") == "Responsive Web Design")
-                defGenerator = WebFormGenerators_Enum.SDPanels;
+                defGenerator = WebFormGenerators_Enum.AbstractLayout;
 
             // Attributes-only when the element is itself the Attributes node, or when no sibling
             // under the same parent is an Attributes node.
