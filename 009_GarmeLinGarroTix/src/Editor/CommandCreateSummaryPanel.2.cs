@@ -52,10 +52,10 @@ namespace GarmeLin.GarroTix.Editor
 			}
 			else
 			{
-				// On other elements the command stays unavailable until "summaryPanelReference"
+				// On other elements the command stays unavailable once "summaryPanelReference"
 				// holds a value.
 				KBObjectReference transactionReference = this.BaseElement.Attributes.GetPropertyValue<KBObjectReference>("summaryPanelReference");
-				if (transactionReference == null)
+				if (transactionReference != null)
 				{
 					status.State = CommandState.Unavailable;
 					return;
