@@ -47,7 +47,7 @@ namespace GarmeLin.GarroTix.Editor
                     status.State = CommandState.Enabled;
                 }
             }
-            else if (((PatternInstanceElement)this.BaseElement).Attributes.GetPropertyValue<KBObjectReference>("summaryPanelReference") != null)
+            else if (((PatternInstanceElement)this.BaseElement).Attributes.GetPropertyValue<KBObjectReference>("summaryPanelReference") == null)
             {
                 status.State = CommandState.Enabled;
             }
