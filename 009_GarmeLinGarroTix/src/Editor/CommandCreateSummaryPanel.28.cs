@@ -49,7 +49,7 @@ namespace GarmeLin.GarroTix.Editor
 				else
 					status.State = CommandState.Enabled;
 			}
-			else if (BaseElement.Attributes.GetPropertyValue<KBObjectReference>("summaryPanelReference") != null)
+			else if (BaseElement.Attributes.GetPropertyValue<KBObjectReference>("summaryPanelReference") == null)
 			{
 				status.State = CommandState.Enabled;
 			}
