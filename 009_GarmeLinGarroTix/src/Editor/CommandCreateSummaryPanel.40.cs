@@ -121,7 +121,7 @@ namespace GarmeLin.GarroTix.Editor
 			AddRulesToPanel(summaryPanel);
 
 			bool generateTransactionStructure = true;
-			AttributesAdditionActionHelper.GenerateAttributesStructure(node, Datasource_Enum.Generic, BaseElement.Instance.Parent, generateTransactionStructure, addDefaultActions, layout);
+			AttributesAdditionActionHelper.GenerateAttributesStructure(node, Datasource_Enum.Transaction, BaseElement.Instance.Parent, generateTransactionStructure, addDefaultActions, layout);
 
 			PatternInstanceElement summaryElement;
 
