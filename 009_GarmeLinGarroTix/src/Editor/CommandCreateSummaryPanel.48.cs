@@ -35,7 +35,7 @@ namespace GarmeLin.GarroTix.Editor
         public override void Query(Jalnora.Common.Framework.Commands.CommandData cmdData, Jalnora.Common.Framework.Commands.CommandStatus status)
         {
             // On a transaction element the command is available only while no "entitySummary"
-            // child exists; on any other element it needs a "summaryPanelReference" value.
+            // child exists; on any other element only while it has no "summaryPanelReference" value.
             if (IsCommandExecutedFromTransaction())
             {
                 if (BaseElement.SelectSingleElement("entitySummary") != null)
@@ -48,7 +48,7 @@ namespace GarmeLin.GarroTix.Editor
             }
             else
             {
-                if (BaseElement.Attributes.GetPropertyValue<KBObjectReference>("summaryPanelReference") == null)
+                if (BaseElement.Attributes.GetPropertyValue<KBObjectReference>("summaryPanelReference") != null)
                 {
                     status.State = Jalnora.Common.Framework.Commands.CommandState.Disabled;
                     return;
