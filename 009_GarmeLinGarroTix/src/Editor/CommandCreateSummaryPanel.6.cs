@@ -102,7 +102,7 @@ namespace GarmeLin.GarroTix.Editor
 			bool flag = selectAttributesRenderDialog.UseStandardAttributes;
 			DynamicLayoutDefinition selectedLayout = selectAttributesRenderDialog.SelectedLayout;
 			this.AddRulesToPanel(webPanel);
-			AttributesAdditionActionHelper.GenerateAttributesStructure(baseDesignerNode, Datasource_Enum.Attribute, this.BaseElement.Instance.Parent, true, flag, selectedLayout);
+			AttributesAdditionActionHelper.GenerateAttributesStructure(baseDesignerNode, Datasource_Enum.Transaction, this.BaseElement.Instance.Parent, true, flag, selectedLayout);
 			PatternInstanceElement patternInstanceElement;
 			if (this.IsCommandExecutedFromTransaction())
 			{
