@@ -32,7 +32,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			if ((BaseElement as PatternInstanceElement).Attributes.GetPropertyValue<Architecture.Common.Objects.KBObjectReference>("webComponentReference") == null)
 			{
-				status.State = CommandState.Disable;
+				status.State = CommandState.Disabled;
 			}
 		}
 	}
