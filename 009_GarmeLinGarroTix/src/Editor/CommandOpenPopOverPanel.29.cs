@@ -31,11 +31,15 @@ namespace GarmeLin.GarroTix.Editor
 
 		public override void Query(CommandData cmdData, CommandStatus status)
 		{
-			// Without a reference the state is left unchanged, so the command stays in whatever
-			// state it had before.
+			// Without a reference the command is disabled, so it cannot open a missing
+			// panel.
 			if (this.BaseElement.Attributes.GetPropertyValue<KBObjectReference>("webComponentReference") != null)
 			{
 				status.State = CommandState.Enabled;
+			}
+			else
+			{
+				status.State = CommandState.Disabled;
 			}
 		}
 	}
