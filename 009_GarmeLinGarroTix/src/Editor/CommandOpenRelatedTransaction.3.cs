@@ -30,16 +30,16 @@ namespace GarmeLin.GarroTix.Editor
 
 		public override void Exec(CommandData cmdData)
 		{
-            // Query only enables this when the transaction is linked and owns the instance.
+            // Query only enables this when the transaction is linked and is not the instance's parent.
             UIServices.DocumentManager.OpenDocument(GetRelatedTransaction(), new OpenDocumentOptions());
 		}
 
 		public override void Query(CommandData cmdData, CommandStatus status)
 		{
 			var entityKey = GetRelatedTransaction();
-			// Besides being linked, the transaction must be the instance's parent; a transaction
-			// that does not own the instance keeps the command disabled.
-			if(entityKey != null && entityKey.Key == BaseElement.Instance.Parent.Key)
+			// Besides being linked, the transaction must not be the instance's parent; the parent
+			// itself, already being edited, keeps the command disabled.
+			if(entityKey != null && entityKey.Key != BaseElement.Instance.Parent.Key)
 			{
 				status.State = CommandState.Enabled;
 			}
