@@ -25,11 +25,15 @@ namespace GarmeLin.GarroTix.Editor
 
 		public override void Query(CommandData cmdData, CommandStatus status)
 		{
-			// The state is set only when the reference exists, which Exec relies on before calling
+			// The state is enabled only when the reference exists, which Exec relies on before calling
 			// GetKBObject.
 			if (this.BaseElement.Attributes.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("summaryPanelReference") != null)
 			{
 				status.State = CommandState.Enabled;
+			}
+			else
+			{
+				status.State = CommandState.Disabled;
 			}
 		}
 	}
