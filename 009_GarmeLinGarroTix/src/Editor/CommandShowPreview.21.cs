@@ -17,7 +17,7 @@ namespace GarmeLin.GarroTix.Editor
 	/// Editor command that opens a preview window for the element it is attached to, choosing the
 	/// provider by element type.
 	/// </summary>
-	class CommandShowPreview : PatternEditorCommand
+	partial class CommandShowPreview : PatternEditorCommand
 	{
 		public override string Text
 		{
