@@ -36,9 +36,9 @@ namespace GarmeLin.GarroTix.Editor
                     case FilterTypes.Standard:
                         value = ConditionsHelper.GetDefaultCondition(currentPatternInstanceElementAttributes.Element, name, basedOn);
                         break;
-                    // The StringSearch condition is built from CONDITION_ATTRIBUTES, but that
-                    // property is not among the dependencies, so changing the attributes alone
-                    // does not recompute it.
+                    // The StringSearch condition is built from CONDITION_ATTRIBUTES, and that
+                    // property is among the dependencies, so changing the attributes alone
+                    // recomputes it.
                     case FilterTypes.StringSearch:
                         AttributeReferenceList conditionAttributes = properties.GetPropertyValue<AttributeReferenceList>(PropertiesNames.CONDITION_ATTRIBUTES);
                         value = ConditionsHelper.GetDefaultConditionForStringSearch(currentPatternInstanceElementAttributes.Element.Instance.Model, name, conditionAttributes);
@@ -64,7 +64,7 @@ namespace GarmeLin.GarroTix.Editor
 
         public string[] GetDependencies()
         {
-            return new string[] { PropertiesNames.NAME, PropertiesNames.BASED_ON, PropertiesNames.FILTER_TYPE};
+            return new string[] { PropertiesNames.NAME, PropertiesNames.BASED_ON, PropertiesNames.FILTER_TYPE, PropertiesNames.CONDITION_ATTRIBUTES};
         }
 
         #endregion
