@@ -142,12 +142,13 @@ namespace GarmeLin.GarroTix.Editor
 						else
 						{
 							WebPanel webComponent = element.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-							componentDocument.LoadXml(webComponent.WebForm.EditableContent);
+							if (webComponent != null)
+								componentDocument.LoadXml(webComponent.WebForm.EditableContent);
 						}
 
 						// If the template has no TransactionComponent, the external form is loaded
 						// but not inserted.
-						if (parent != null)
+						if (parent != null && componentDocument.DocumentElement != null)
 							parent.AppendChild(workWithDoc.ImportNode(componentDocument.SelectSingleNode("//layout/table"), true));
 						break;
 				}
