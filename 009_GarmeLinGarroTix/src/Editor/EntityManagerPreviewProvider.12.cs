@@ -156,12 +156,15 @@ namespace GarmeLin.GarroTix.Editor
 					else
 					{
 						WebPanel webComponent = general.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-						contentXDoc.LoadXml(webComponent.WebForm.EditableContent);
+						if (webComponent != null)
+						{
+							contentXDoc.LoadXml(webComponent.WebForm.EditableContent);
+						}
 					}
 
 					// The content table is inserted only where the placeholder was found. Without
 					// one, the loaded form is not used.
-					if (parent != null)
+					if (parent != null && contentXDoc.DocumentElement != null)
 					{
 						parent.AppendChild(tabularXDoc.ImportNode(contentXDoc.SelectSingleNode(string.Concat("//layout/table")), true));
 					}
