@@ -139,8 +139,9 @@ namespace GarmeLin.GarroTix.Editor
 
 						XmlDocument attributesFile = new XmlDocument();
 						// The Transaction mode uses the transaction found for this element; the
-						// WebComponent mode uses the configured web component. Either one must
-						// have a web form with a layout table, or the import fails.
+						// WebComponent mode uses the configured web component, and adds nothing
+						// while none is set. The chosen form must have a layout table, or the
+						// import fails.
 						if (contentInDisplayMode == "Transaction")
 						{
 							Transaction transaction = GetTransactionForTabularElement(component);
@@ -149,10 +150,11 @@ namespace GarmeLin.GarroTix.Editor
 						else
 						{
 							WebPanel wp = ((PropertiesObject)component.Attributes).GetPropertyValue<WebPanel>("contentWebComponent");
-							attributesFile.LoadXml(wp.WebForm.EditableContent);
+							if (wp != null)
+								attributesFile.LoadXml(wp.WebForm.EditableContent);
 						}
 
-						if (attributesComponent != null)
+						if (attributesComponent != null && attributesFile.DocumentElement != null)
 						{
 							attributesComponent.AppendChild(tabularFile.ImportNode(attributesFile.SelectSingleNode($"//layout/table"), true));
 						}
@@ -263,7 +265,9 @@ namespace GarmeLin.GarroTix.Editor
 			// added twice.
 			foreach (PatternInstanceElement tabular in m_element.SelectElements(".//general | .//paralelTransaction"))
 			{
-				foreach (Variable existingVariable in GetTransactionForTabularElement(tabular).Variables.Variables.Where(variable => !variable.IsStandard))
+				Transaction tabularTransaction = GetTransactionForTabularElement(tabular);
+				if (tabularTransaction != null)
+				foreach (Variable existingVariable in tabularTransaction.Variables.Variables.Where(variable => !variable.IsStandard))
 				{
 					if (obj.Variables.Variables.All(variable => variable.Name.ToLowerInvariant() != existingVariable.Name.ToLowerInvariant()))
 						obj.Variables.Variables.Add(existingVariable.Clone(obj.Variables));
