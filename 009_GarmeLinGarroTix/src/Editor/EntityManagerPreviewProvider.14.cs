@@ -133,11 +133,13 @@ namespace GarmeLin.GarroTix.Editor
 						else
 						{
 							wPanel = tabular.Attributes.GetPropertyValue<Jalnora.Genexus.Common.Objects.WebPanel>("contentWebComponent");
-							xmldocObject.LoadXml(wPanel.WebForm.EditableContent);
+							if (wPanel != null)
+								xmldocObject.LoadXml(wPanel.WebForm.EditableContent);
 						}
 						// The imported table is appended only when a transaction component was
-						// found, because its former parent is where the content goes.
-						if (fieldsParent != null)
+						// found, because its former parent is where the content goes, and only
+						// when there is content to import.
+						if (fieldsParent != null && xmldocObject.DocumentElement != null)
 						{
 							fieldsParent.AppendChild(xmldocPartial.ImportNode(xmldocObject.SelectSingleNode("//layout/table"), true));
 						}
