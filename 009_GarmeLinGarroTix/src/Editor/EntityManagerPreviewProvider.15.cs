@@ -147,12 +147,14 @@ namespace GarmeLin.GarroTix.Editor
                         else
                         {
                             WebPanel webPanel = ((PropertiesObject)elem.Attributes).GetPropertyValue<WebPanel>("contentWebComponent");
-                            formDoc.LoadXml(webPanel.WebForm.EditableContent);
+                            if (webPanel != null)
+                                formDoc.LoadXml(webPanel.WebForm.EditableContent);
                         }
 
                         // When the template has no TransactionComponent, there is no container to
-                        // receive the referenced layout, so nothing is added.
-                        if (containerNode != null)
+                        // receive the referenced layout, so nothing is added. The same holds when no
+                        // referenced form was loaded.
+                        if (containerNode != null && formDoc.DocumentElement != null)
                         {
                             containerNode.AppendChild(tabularDoc.ImportNode(formDoc.SelectSingleNode("//layout/table"), true));
                         }
@@ -266,6 +268,7 @@ namespace GarmeLin.GarroTix.Editor
             foreach (var elem in m_element.SelectElements(".//general | .//paralelTransaction")) {
 
                 Transaction referencedTransaction = this.GetTransactionForTabularElement(elem);
+                if (referencedTransaction != null)
                 foreach (Variable variable in referencedTransaction.Variables.Variables.Where(v => !v.IsStandard)) {
                     if (!obj.Variables.Variables.All(existingVariable => existingVariable.Name.ToLowerInvariant() != variable.Name.ToLowerInvariant()))
                         continue;
