@@ -54,7 +54,7 @@ namespace GarmeLin.GarroTix.Editor
 			UpdateTabsNotIncludedInUrl(patternInstance);
 
 			XmlDocument completeDocument = new XmlDocument();
-			completeDocument.LoadXml((string)GetWebFormSource((string)new GeneratedObject(GetPatternInstanceElement()).GetWebFormPartContent(obj)));
+			completeDocument.LoadXml((string)GetWebFormSource((string)new GeneratedObject((PatternInstanceElement)patternInstance.PatternPart.SelectSingleElement(GetPatternInstanceElement().Path)).GetWebFormPartContent(obj)));
 
 			// Sub-lists are inserted before tabular forms. Both look up their slots by the
 			// component control name built from the element code.
@@ -138,10 +138,11 @@ namespace GarmeLin.GarroTix.Editor
 					else
 					{
 						WebPanel contentWebComponent = child.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-						targetTableSizeDoc.LoadXml(contentWebComponent.WebForm.EditableContent);
+						if (contentWebComponent != null)
+							targetTableSizeDoc.LoadXml(contentWebComponent.WebForm.EditableContent);
 					}
 
-					if (tableSize != null)
+					if (tableSize != null && targetTableSizeDoc.DocumentElement != null)
 						tableSize.AppendChild(tabularComponentDoc.ImportNode(targetTableSizeDoc.SelectSingleNode("//layout/table"), true));
 				}
 
