@@ -126,8 +126,8 @@ namespace GarmeLin.GarroTix.Editor
                     }
 
                     XmlDocument relatedForm = new XmlDocument();
-                    // These loads expect the related transaction or panel to be present, because
-                    // EditableContent is read without a null check.
+                    // The transaction load expects the related transaction to be present, because
+                    // EditableContent is read without a null check. A missing panel loads nothing.
                     if (contentInDisplayMode == "Transaction")
                     {
                         Transaction relatedTransaction = GetTransactionForTabularElement(componentElement);
@@ -136,12 +136,13 @@ namespace GarmeLin.GarroTix.Editor
                     else
                     {
                         WebPanel webformRelated = ((PropertiesObject)componentElement.Attributes).GetPropertyValue<WebPanel>("contentWebComponent");
-                        relatedForm.LoadXml(webformRelated.WebForm.EditableContent);
+                        if (webformRelated != null)
+                            relatedForm.LoadXml(webformRelated.WebForm.EditableContent);
                     }
 
                     // If the template has no TransactionComponent, there is nowhere to insert the
                     // related form, so it is loaded but not used.
-                    if (componentContainer != null)
+                    if (componentContainer != null && relatedForm.DocumentElement != null)
                         componentContainer.AppendChild(embeddedComponent.ImportNode(relatedForm.SelectSingleNode("//layout/table"), true));
                 }
 
