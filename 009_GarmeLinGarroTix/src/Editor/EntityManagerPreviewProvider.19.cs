@@ -156,10 +156,11 @@ namespace GarmeLin.GarroTix.Editor
                     else
                     {
                         WebPanel webComponent = tabular.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-                        xmlDocument2.LoadXml(webComponent.WebForm.EditableContent);
+                        if (webComponent != null)
+                            xmlDocument2.LoadXml(webComponent.WebForm.EditableContent);
                     }
 
-                    if (parent != null)
+                    if (parent != null && xmlDocument2.DocumentElement != null)
                         parent.AppendChild(xmlDocument.ImportNode(xmlDocument2.SelectSingleNode("//layout/table"), true));
                 }
 
@@ -267,8 +268,8 @@ namespace GarmeLin.GarroTix.Editor
                 {
                     var tabularComponent = x.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
 
-                    // A missing web component is skipped here, while the form merge dereferences
-                    // it without a check.
+                    // A missing web component is skipped here, and the form merge inserts
+                    // nothing for it.
                     if (tabularComponent != null)
                     {
                         foreach (var variable in ((VariablesPart)tabularComponent.Variables).Variables.Where(v => !v.IsStandard))
