@@ -149,10 +149,13 @@ namespace GarmeLin.GarroTix.Editor
 					else
 					{
 						_webComponent = tabular.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-						_inputDoc.LoadXml(_webComponent.WebForm.EditableContent);
+						if (_webComponent != null)
+						{
+							_inputDoc.LoadXml(_webComponent.WebForm.EditableContent);
+						}
 					}
 
-					if (_transactionTabularContainer != null)
+					if (_transactionTabularContainer != null && _inputDoc.DocumentElement != null)
 					{
 						// The imported table takes the place of the removed TransactionComponent
 						// inside its original container; if no TransactionComponent was found,
@@ -272,7 +275,8 @@ namespace GarmeLin.GarroTix.Editor
 				// Tabular variables are merged here only after deserialization, so an existing
 				// variable always wins: a name already present in any case (for example "Code"
 				// against "CODE") is skipped rather than replaced.
-				foreach (Variable variable in GetTransactionForTabularElement(element).Variables.Variables.Where(v => !v.IsStandard))
+				Transaction tabularTransaction = GetTransactionForTabularElement(element);
+				foreach (Variable variable in (tabularTransaction != null ? tabularTransaction.Variables.Variables.Where(v => !v.IsStandard) : Enumerable.Empty<Variable>()))
 				{
 					// Equivalent to an Any check: skip when some existing variable has the same
 					// lower-cased name.
