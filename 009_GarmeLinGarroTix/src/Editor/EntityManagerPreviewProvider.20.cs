@@ -64,9 +64,8 @@ namespace GarmeLin.GarroTix.Editor
             UpdateTabsNotIncludedInUrl(patternInstance);
 
             XmlDocument doc = new XmlDocument();
-            // The main web form is generated from the real instance element, while the tab change
-            // above applies to the dummy copy.
-            doc.LoadXml(this.GetWebFormSource(new GeneratedObject((PatternInstanceElement)this.GetPatternInstanceElement()).GetWebFormPartContent(obj)));
+            // The main web form is generated from the dummy copy, so the tab change above applies.
+            doc.LoadXml(this.GetWebFormSource(new GeneratedObject((PatternInstanceElement)patternInstance.PatternPart.SelectSingleElement(this.GetPatternInstanceElement().Path)).GetWebFormPartContent(obj)));
 
             this.IncludeSubWorkWithForms(obj, doc);
             this.IncludeTabularForms(obj, doc);
@@ -153,12 +152,13 @@ namespace GarmeLin.GarroTix.Editor
                     else
                     {
                         Jalnora.Genexus.Common.Objects.WebPanel webComponent = element.Attributes.GetPropertyValue<Jalnora.Genexus.Common.Objects.WebPanel>("contentWebComponent");
-                        temp2.LoadXml(webComponent.WebForm.EditableContent);
+                        if (webComponent != null)
+                            temp2.LoadXml(webComponent.WebForm.EditableContent);
                     }
 
                     // If the template has no TransactionComponent placeholder there is nowhere to
                     // insert the content, so the loaded form is discarded.
-                    if (targetTable != null)
+                    if (targetTable != null && temp2.DocumentElement != null)
                     {
                         targetTable.AppendChild(temp.ImportNode(temp2.SelectSingleNode("//layout/table"), true));
                     }
@@ -283,7 +283,8 @@ namespace GarmeLin.GarroTix.Editor
                 // Only non-standard variables of the related transaction are copied. Each one is
                 // added only if no variable of the same name, ignoring case, is already on the
                 // preview object, so earlier sources take precedence.
-                IEnumerable<Variable> cloneStandardVariables = (from existingVariable in GetTransactionForTabularElement(patternInstanceElem).Variables.Variables where !existingVariable.IsStandard select existingVariable);
+                Jalnora.Genexus.Common.Objects.Transaction tabularTrn = GetTransactionForTabularElement(patternInstanceElem);
+                IEnumerable<Variable> cloneStandardVariables = tabularTrn == null ? Enumerable.Empty<Variable>() : (from existingVariable in tabularTrn.Variables.Variables where !existingVariable.IsStandard select existingVariable);
                 foreach (var v in cloneStandardVariables)
                 {
                     if (obj.Variables.Variables.All(existingVariable => existingVariable.Name.ToLowerInvariant() != v.Name.ToLowerInvariant()))
