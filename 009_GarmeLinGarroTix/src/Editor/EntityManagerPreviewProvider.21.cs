@@ -146,10 +146,11 @@ namespace GarmeLin.GarroTix.Editor
                     else
                     {
                         WebPanel componentObject = child.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-                        contentWebForm.LoadXml(componentObject.WebForm.EditableContent);
+                        if (componentObject != null)
+                            contentWebForm.LoadXml(componentObject.WebForm.EditableContent);
                     }
 
-                    if (tabParent != null)
+                    if (tabParent != null && contentWebForm.DocumentElement != null)
                     {
                         // The content layout is appended to the former parent of the transaction
                         // component, so nothing is inserted when that component was absent.
@@ -265,6 +266,7 @@ namespace GarmeLin.GarroTix.Editor
                 Transaction transaction = GetTransactionForTabularElement(element);
                 // Standard variables are skipped; only user-defined ones are cloned into the
                 // preview panel.
+                if (transaction != null)
                 foreach (Variable transactionVariable in transaction.Variables.Variables.Where(v => v.IsStandard == false))
                 {
                     var currVariable = transactionVariable;
