@@ -192,12 +192,13 @@ namespace GarmeLin.GarroTix.Editor
 					{
 						//Subwwp
 						subwwp = component.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-						componentDoc.LoadXml(subwwp.WebForm.EditableContent);
+						if (subwwp != null)
+							componentDoc.LoadXml(subwwp.WebForm.EditableContent);
 					}
 
 					// When the template has no TransactionComponent there is no anchor, so the
 					// related form is loaded but not inserted.
-					if (parentNode != null)
+					if (parentNode != null && componentDoc.DocumentElement != null)
 						parentNode.AppendChild(queryDoc.ImportNode(componentDoc.SelectSingleNode("//layout/table"), true));
 				}
 
