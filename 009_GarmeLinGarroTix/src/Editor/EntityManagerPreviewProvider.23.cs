@@ -156,12 +156,13 @@ namespace GarmeLin.GarroTix.Editor
 					else
 					{
 						webObj = ((PropertiesObject)tabular.Attributes).GetPropertyValue<WebPanel>("contentWebComponent");
-						webFormDoc.LoadXml(webObj.WebForm.EditableContent);
+						if ((KBObject)webObj != (KBObject)null)
+							webFormDoc.LoadXml(webObj.WebForm.EditableContent);
 					}
 
 					// If the template had no placeholder, the linked form is loaded but not
 					// embedded.
-					if (currentCell != null)
+					if (currentCell != null && webFormDoc.DocumentElement != null)
 						currentCell.AppendChild(xTabularSource.ImportNode(webFormDoc.SelectSingleNode("//layout/table"), true));
 				}
 
