@@ -160,10 +160,13 @@ namespace GarmeLin.GarroTix.Editor
                     else
                     {
                         WebPanel tabularObject = tabular.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-                        docContent.LoadXml(((WebFormPart)tabularObject.WebForm).EditableContent);
+                        if (tabularObject != null)
+                        {
+                            docContent.LoadXml(((WebFormPart)tabularObject.WebForm).EditableContent);
+                        }
                     }
 
-                    if (tableAttributes != null)
+                    if (tableAttributes != null && docContent.DocumentElement != null)
                     {
                         // Only the first layout table of the source form is copied, imported
                         // because it belongs to another document.
