@@ -143,16 +143,18 @@ namespace GarmeLin.GarroTix.Editor
                         if (tabType == "Transaction")
                         {
                             contentTransaction = GetTransactionForTabularElement(tabbedControl);
-                            tabNewDoc.LoadXml(contentTransaction.WebForm.EditableContent);
+                            if (contentTransaction != null)
+                                tabNewDoc.LoadXml(contentTransaction.WebForm.EditableContent);
                         }
                         else
                         {
                             contentWebComponent = tabbedControl.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-                            tabNewDoc.LoadXml(contentWebComponent.WebForm.EditableContent);
+                            if (contentWebComponent != null)
+                                tabNewDoc.LoadXml(contentWebComponent.WebForm.EditableContent);
                         }
                         // If the template has no TransactionComponent there is no place for the
                         // content, so it is left out.
-                        if (columnParentTable != null)
+                        if (columnParentTable != null && tabNewDoc.DocumentElement != null)
                         {
                             columnParentTable.AppendChild(sourceDocument.ImportNode(tabNewDoc.SelectSingleNode("//layout/table"), true));
                         }
@@ -254,7 +256,9 @@ namespace GarmeLin.GarroTix.Editor
             foreach (var tabbedControl in m_element.SelectElements(".//general | .//paralelTransaction"))
             {
                 // Standard variables are skipped because every object already has its own.
-                foreach (var v in GetTransactionForTabularElement(tabbedControl).Variables.Variables.Where(v => !v.IsStandard))
+                Transaction tabTransaction = GetTransactionForTabularElement(tabbedControl);
+                if (tabTransaction != null)
+                foreach (var v in tabTransaction.Variables.Variables.Where(v => !v.IsStandard))
                 {
                     if (obj.Variables.Variables.All(existingVariable => existingVariable.Name.ToLowerInvariant() != v.Name.ToLowerInvariant()))
                         obj.Variables.Variables.Add(v.Clone(obj.Variables));
