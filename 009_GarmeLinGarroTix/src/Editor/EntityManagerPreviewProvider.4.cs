@@ -136,9 +136,12 @@ namespace GarmeLin.GarroTix.Editor
                     else
                     {
                         WebPanel webComponent = generalElement.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-                        auxDoc.LoadXml(webComponent.WebForm.EditableContent);
+                        if (webComponent != null)
+                        {
+                            auxDoc.LoadXml(webComponent.WebForm.EditableContent);
+                        }
                     }
-                    if (tag != null)
+                    if (tag != null && auxDoc.DocumentElement != null)
                     {
                         // The transaction or web component layout table goes where the
                         // TransactionComponent node was removed; if the template had no such node,
@@ -250,9 +253,10 @@ namespace GarmeLin.GarroTix.Editor
             foreach (PatternInstanceElement tabularElem in this.m_element.SelectElements(".//general | .//paralelTransaction"))
             {
                 // GetTransactionForTabularElement can yield null when the instance parent is not a
-                // Transaction or no related transaction is set, and this loop does not check for
-                // that.
-                foreach (var existingVariable in GetTransactionForTabularElement(tabularElem).Variables.Variables.Where(v => !v.IsStandard))
+                // Transaction or no related transaction is set; in that case this loop is skipped.
+                Transaction tabularTransaction = GetTransactionForTabularElement(tabularElem);
+                if (tabularTransaction != null)
+                foreach (var existingVariable in tabularTransaction.Variables.Variables.Where(v => !v.IsStandard))
                 {
                     if (obj.Variables.Variables.All(v => v.Name.ToLowerInvariant() != existingVariable.Name.ToLowerInvariant()))
                     {

@@ -159,7 +159,8 @@ namespace GarmeLin.GarroTix.Editor
                         if (contentInDisplayMode == "Transaction")
                         {
                             Transaction relatedTransaction = GetTransactionForTabularElement(tabular);
-                            contentDoc.LoadXml(relatedTransaction.WebForm.EditableContent);
+                            if (relatedTransaction != null)
+                                contentDoc.LoadXml(relatedTransaction.WebForm.EditableContent);
                         }
                         else
                         {
@@ -277,7 +278,7 @@ namespace GarmeLin.GarroTix.Editor
             // tabs those of the component. Names already present are skipped, again ignoring case.
             foreach (PatternInstanceElement tabular in m_element.SelectElements(".//general | .//paralelTransaction"))
             {
-                foreach (Variable variable in GetTransactionForTabularElement(tabular).Variables.Variables.Where(v => !v.IsStandard))
+                foreach (Variable variable in GetTransactionForTabularElement(tabular)?.Variables.Variables.Where(v => !v.IsStandard) ?? Enumerable.Empty<Variable>())
                 {
                     if (obj.Variables.Variables.All(existingVariable => existingVariable.Name.ToLowerInvariant() != variable.Name.ToLowerInvariant()))
                         obj.Variables.Variables.Add(variable.Clone(obj.Variables));
