@@ -141,17 +141,19 @@ namespace GarmeLin.GarroTix.Editor
                     if (communicationType == "Transaction")
                     {
                         t = GetTransactionForTabularElement(elem);
-                        xdoc.LoadXml(t.WebForm.EditableContent);
+                        if (t != null)
+                            xdoc.LoadXml(t.WebForm.EditableContent);
                     }
                     else
                     {
                         baseWebComponent = elem.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-                        xdoc.LoadXml(baseWebComponent.WebForm.EditableContent);
+                        if (baseWebComponent != null)
+                            xdoc.LoadXml(baseWebComponent.WebForm.EditableContent);
                     }
 
                     // If the template has no transaction component placeholder there is nowhere to
-                    // put the imported form, so it is left out.
-                    if (trnContainer != null)
+                    // put the imported form, so it is left out; the same holds when there is no form.
+                    if (trnContainer != null && xdoc.DocumentElement != null)
                     {
                         trnContainer.AppendChild(componentDoc.ImportNode(xdoc.SelectSingleNode("//layout/table"), true));
                     }
@@ -263,7 +265,9 @@ namespace GarmeLin.GarroTix.Editor
             //Allowing for tableTab to have variables on the "parent base" :
             foreach (PatternInstanceElement general in m_element.SelectElements(".//general | .//paralelTransaction"))
             {
-                foreach (var var in GetTransactionForTabularElement(general).Variables.Variables.Where(v => !v.IsStandard))
+                Transaction trn = GetTransactionForTabularElement(general);
+                if (trn != null)
+                foreach (var var in trn.Variables.Variables.Where(v => !v.IsStandard))
                 {
                     if (obj.Variables.Variables.All(existingVariable => existingVariable.Name.ToLowerInvariant() != var.Name.ToLowerInvariant()))
                     {
