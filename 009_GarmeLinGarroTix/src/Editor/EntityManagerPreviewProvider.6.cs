@@ -151,12 +151,15 @@ namespace GarmeLin.GarroTix.Editor
 						else
 						{
 							contentWebPanel = element.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-							docTabularIncludedInTransaction.LoadXml(contentWebPanel.WebForm.EditableContent);
+							if (contentWebPanel != null)
+							{
+								docTabularIncludedInTransaction.LoadXml(contentWebPanel.WebForm.EditableContent);
+							}
 						}
 
-						// When the template has no TransactionComponent, there is no place to put
-						// the related form, so nothing is appended.
-						if (componentParent != null)
+						// When the template has no TransactionComponent, or no related form was
+						// loaded, there is nothing to place, so nothing is appended.
+						if (componentParent != null && docTabularIncludedInTransaction.DocumentElement != null)
 						{
 							componentParent.AppendChild(xmlDocument.ImportNode(docTabularIncludedInTransaction.SelectSingleNode("//layout/table"), true));
 						}
@@ -164,8 +167,9 @@ namespace GarmeLin.GarroTix.Editor
 
 					// Every child of the placeholder's parent is cleared, not just the
 					// placeholder, and is replaced by the generated layout table.
-					node.ParentNode.RemoveAll();
-					node.ParentNode.AppendChild(doc.ImportNode(xmlDocument.SelectSingleNode("//layout/table"), true));
+					XmlNode parentNode = node.ParentNode;
+					parentNode.RemoveAll();
+					parentNode.AppendChild(doc.ImportNode(xmlDocument.SelectSingleNode("//layout/table"), true));
 				}
 			}
 		}
@@ -210,8 +214,9 @@ namespace GarmeLin.GarroTix.Editor
 
 					// Same replacement as for tabular forms: the parent's whole content becomes
 					// the sub list's layout table.
-					node.ParentNode.RemoveAll();
-					node.ParentNode.AppendChild(doc.ImportNode(xmlDocument.SelectSingleNode("//layout/table"), true));
+					XmlNode parentNode = node.ParentNode;
+					parentNode.RemoveAll();
+					parentNode.AppendChild(doc.ImportNode(xmlDocument.SelectSingleNode("//layout/table"), true));
 				}
 			}
 		}
@@ -280,7 +285,7 @@ namespace GarmeLin.GarroTix.Editor
 			foreach (PatternInstanceElement element in m_element.SelectElements(".//general | .//paralelTransaction"))
 			{
 				Transaction relatedTransaction = this.GetTransactionForTabularElement(element);
-				foreach (Variable existingVariable in relatedTransaction.Variables.Variables.Where(v => !v.IsStandard))
+				foreach (Variable existingVariable in (relatedTransaction != null ? relatedTransaction.Variables.Variables.Where(v => !v.IsStandard) : Enumerable.Empty<Variable>()))
 				{
 					// This skips the variable when obj already holds one with the same name,
 					// compared in lower-invariant form. The clone is made against obj.Variables so
