@@ -135,10 +135,11 @@ namespace GarmeLin.GarroTix.Editor
 					else
 					{
 						WebPanel wpContent = tabular.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-						contentDoc.LoadXml(wpContent.WebForm.EditableContent);
+						if (wpContent != null)
+							contentDoc.LoadXml(wpContent.WebForm.EditableContent);
 					}
 
-					if (componentParent != null)
+					if (componentParent != null && contentDoc.DocumentElement != null)
 						componentParent.AppendChild(tabularFormDoc.ImportNode(contentDoc.SelectSingleNode("//layout/table"), true));
 				}
 
