@@ -156,20 +156,26 @@ namespace GarmeLin.GarroTix.Editor
 					XmlDocument contentDoc = new XmlDocument();
 					if (displayMode == "Transaction")
 					{
-						// A null result from GetTransactionForTabularElement is not checked here.
+						// A null result from GetTransactionForTabularElement leaves the content empty.
 						// Parent mode relies on the instance's parent being a Transaction.
 						Transaction transaction = this.GetTransactionForTabularElement(elem);
-						contentDoc.LoadXml(transaction.WebForm.EditableContent);
+						if (transaction != null)
+						{
+							contentDoc.LoadXml(transaction.WebForm.EditableContent);
+						}
 					}
 					else
 					{
 						WebPanel webComponent = elem.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-						contentDoc.LoadXml(webComponent.WebForm.EditableContent);
+						if (webComponent != null)
+						{
+							contentDoc.LoadXml(webComponent.WebForm.EditableContent);
+						}
 					}
 					// The foreign form's root table goes where the placeholder stood. If the
 					// template had no placeholder, nothing is inserted and only the attribute
 					// table has been removed.
-					if (transactionParent != null)
+					if (transactionParent != null && contentDoc.DocumentElement != null)
 					{
 						transactionParent.AppendChild(xmlDoc.ImportNode(contentDoc.SelectSingleNode("//layout/table"), true));
 					}
@@ -291,7 +297,7 @@ namespace GarmeLin.GarroTix.Editor
 			foreach (PatternInstanceElement elem3 in m_element.SelectElements(".//general | .//paralelTransaction"))
 			{
 				Transaction relatedObj = GetTransactionForTabularElement(elem3);
-				IEnumerable<Variable> enumerable = relatedObj.Variables.Variables.Where((Variable v) => !v.IsStandard);
+				IEnumerable<Variable> enumerable = relatedObj == null ? Enumerable.Empty<Variable>() : relatedObj.Variables.Variables.Where((Variable v) => !v.IsStandard);
 				foreach (Variable variable in enumerable)
 				{
 					// The check runs against the live collection, so a variable added earlier in
