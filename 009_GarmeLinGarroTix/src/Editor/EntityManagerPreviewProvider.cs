@@ -165,10 +165,11 @@ namespace GarmeLin.GarroTix.Editor
                         else
                         {
                             WebPanel componentWebPanel = tabular.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-                            contentDoc.LoadXml(componentWebPanel.WebForm.EditableContent);
+                            if (componentWebPanel != null)
+                                contentDoc.LoadXml(componentWebPanel.WebForm.EditableContent);
                         }
 
-                        if (relatedTransactionWebFormControls != null)
+                        if (relatedTransactionWebFormControls != null && contentDoc.DocumentElement != null)
                             relatedTransactionWebFormControls.AppendChild(tabularDoc.ImportNode(contentDoc.SelectSingleNode("//layout/table"), true));
                     }
 
