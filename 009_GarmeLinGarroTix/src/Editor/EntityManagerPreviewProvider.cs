@@ -74,7 +74,7 @@ namespace GarmeLin.GarroTix.Editor
             XmlDocument doc = new XmlDocument();
             // The generated part is passed through GetWebFormSource first, so the XML loaded is
             // the form source rather than the part wrapper.
-            doc.LoadXml(this.GetWebFormSource(new GeneratedObject(GetPatternInstanceElement()).GetWebFormPartContent(obj)));
+            doc.LoadXml(this.GetWebFormSource(new GeneratedObject(instance.PatternPart.SelectSingleElement(GetPatternInstanceElement().Path)).GetWebFormPartContent(obj)));
 
             // Sub lists and tabs are merged into the main form before the caption is set. The
             // final XML then replaces the panel's editable form.

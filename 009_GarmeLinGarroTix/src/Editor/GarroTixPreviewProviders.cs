@@ -205,7 +205,7 @@ namespace GarmeLin.GarroTix.Editor
 			PatternInstance instance = CreateDummyPatternInstanceFoPreview(GetPatternInstance());
 			UpdateTabsNotIncludedInUrl(instance);
 			XmlDocument doc = new XmlDocument();
-			doc.LoadXml(GetWebFormSource((new GeneratedObject(GetPatternInstanceElement())).GetWebFormPartContent(obj)));
+			doc.LoadXml(GetWebFormSource((new GeneratedObject(instance.PatternPart.SelectSingleElement(GetPatternInstanceElement().Path))).GetWebFormPartContent(obj)));
 
 			// Sub grids are merged before tabular forms; both replace placeholder components
 			// located by control name in the same document.
@@ -289,9 +289,12 @@ namespace GarmeLin.GarroTix.Editor
 							else
 							{
 								WebPanel webComponent = element.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-								webformComponentDoc.LoadXml(webComponent.WebForm.EditableContent);
+								if (webComponent != null)
+								{
+									webformComponentDoc.LoadXml(webComponent.WebForm.EditableContent);
+								}
 							}
-							if (parent != null)
+							if (parent != null && webformComponentDoc.DocumentElement != null)
 							{
 								parent.AppendChild(tabularRaw.ImportNode(webformComponentDoc.SelectSingleNode("//layout/table"), true));
 							}
