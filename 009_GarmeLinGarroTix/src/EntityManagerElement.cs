@@ -1498,9 +1498,9 @@ namespace GarmeLin.GarroTix
         public string GetStartEventInitializationCode()
         {
             StringBuilder code = new StringBuilder();
-            // This checks the stored setting, not the effective value. Non-responsive instances
-            // set to DefinedInComponents still get this initialization.
-            if (this.ComponentsUIGeneration == GarmeLin.GarroTix.EntityManagerElement.ComponentsUIGenerationValue.DefinedInComponents)
+            // This checks the effective value, so non-responsive instances set to
+            // DefinedInComponents do not get this initialization.
+            if (this.GetComponentsUIGenerationEffectiveValue() == GarmeLin.GarroTix.EntityManagerElement.ComponentsUIGenerationValue.DefinedInComponents)
             {
                 // Load the basic properties of the panel/container
                 foreach (ComponentsElement group in this.Components.GetComponentGroups().Where(g => g.Icon != null && (g.Parent is EntityManagerElement || ((ComponentsElement)g.Parent).ComponentDistribution == "Cards")))
@@ -1871,7 +1871,7 @@ namespace GarmeLin.GarroTix
             Artech.Architecture.Common.Objects.KBModel model = this.Instance.Model;
             // The global refresh event is only for DefinedInComponents. Link-list components are
             // skipped because they are shown in a modal rather than loaded in place.
-            if (this.ComponentsUIGeneration == ComponentsUIGenerationValue.DefinedInComponents)
+            if (this.GetComponentsUIGenerationEffectiveValue() == ComponentsUIGenerationValue.DefinedInComponents)
             {
                 code.AppendLine(string.Format(@"Event {0}.{1}(&{2}, &{3})", GlobalEventsHelper.GetGlobalEventsQualifiedName(model),
                     "K2BT_RefreshEntityManager",
@@ -2145,9 +2145,8 @@ namespace GarmeLin.GarroTix
             if (!this.Instance.Settings.Transaction.AllowNextTabOnUpdate)
             {
                 sb.AppendLine("If &Mode = K2BTrnMode.Update");
-                // This reads &NextTab.Code, not the next component code variable used elsewhere in
-                // this method.
-                sb.AppendLine("&TrnContext.EntityManagerNextTaskCode = &NextTab.Code");
+                // This reads the same next component code variable used elsewhere in this method.
+                sb.AppendLine("&TrnContext.EntityManagerNextTaskCode = &" + this.GetNextComponentCodeVariableName());
                 sb.AppendLine("&TrnContext.EntityManagerNextTaskMode = K2BTrnMode.Display");
                 sb.AppendLine("Else");
             }
