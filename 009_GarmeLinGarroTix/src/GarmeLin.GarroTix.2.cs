@@ -218,9 +218,9 @@ namespace GarmeLin.GarroTix
                 if (!String.IsNullOrEmpty(actionNode.Attributes["condition"].Value))
                 {
                     // Wrapping the existing condition keeps it intact and adds the display-mode
-                    // check with "and"; for example "&A > 0" becomes "&A > 0 and (&Mode =
+                    // check with "and"; for example "&A > 0" becomes "(&A > 0) and (&Mode =
                     // K2BTrnMode.Display)".
-                    actionNode.Attributes["condition"].Value = actionNode.Attributes["condition"].Value + " and (&Mode = K2BTrnMode.Display)";
+                    actionNode.Attributes["condition"].Value = "(" + actionNode.Attributes["condition"].Value + ") and (&Mode = K2BTrnMode.Display)";
                 }
                 else
                 {
