@@ -141,9 +141,9 @@ namespace GarmeLin.GarroTix
                 XmlNode transactionWorkWith = transactionElement.SelectSingleNode("workWith");
                 XmlNode transactionEntityManager = transactionElement.SelectSingleNode("entityManager");
 
-                // If the appended instance has several workWith nodes, each replaces the same
-                // original node. After the first replacement that node is detached, so a later
-                // ReplaceChild on it would throw.
+                // If the appended instance has several workWith nodes, the first replaces the
+                // original node and the rest are appended. After the first replacement that node
+                // is detached, so a later ReplaceChild on it would throw.
                 foreach (XmlElement workWithElement in appendDocument.DocumentElement.SelectNodes("//workWith"))
                 {
                     if (transactionWorkWith != null)
@@ -151,6 +151,7 @@ namespace GarmeLin.GarroTix
                         // ImportNode copies the node into documentET, because a node from another
                         // XmlDocument cannot be inserted directly.
                         transactionElement.ReplaceChild(documentET.ImportNode(workWithElement, true), transactionWorkWith);
+                        transactionWorkWith = null;
                     }
                     else
                     {
