@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Artech.Architecture.Language.Parser;
 using Artech.Common.Collections;
@@ -9,7 +10,7 @@ using GarmeLin.K2B.Common;
 
 namespace GarmeLin.GarroTix;
 
-internal class TalroVo : PatternImportHelper
+internal partial class TalroVo : PatternImportHelper
 {
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private string UpdateUserCode(string code, BaseCollection<ObjectTransformation> objectTransformationList, XmlNode parentNode)
@@ -129,9 +130,9 @@ internal class TalroVo : PatternImportHelper
 			// extra spaces still matches the case variants below.
 			value = value.Replace("  ", " ");
 			value = value.Replace("  ", " ");
-			// Every occurrence of the key name gets an "&" prefix, including ones inside longer
-			// names; for key "Id", "CustomerId" becomes "Customer&Id".
-			value = value.Replace(item.Name, $"&{item.Name}");
+			// Every whole-word occurrence of the key name that is not already a variable gets an
+			// "&" prefix; for key "Id", "CustomerId" and "&Id" stay as they are.
+			value = Regex.Replace(value, $@"(?<![&\w]){Regex.Escape(item.Name)}(?!\w)", $"&{item.Name}");
 			// The order clause of a For Each must stay an attribute, so the prefix added above is
 			// undone there for four casings, which are all normalized to "For Each Order".
 			value = value.Replace($"For Each Order &{item.Name}", $"For Each Order {item.Name}");

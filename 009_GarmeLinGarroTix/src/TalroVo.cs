@@ -834,7 +834,7 @@ namespace GarmeLin.GarroTix
 				// substitution for attribute not inside of strings. this solution broke if variable is concatenated with other var or text: &attribute&var"text"&var.
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
-				value = value.Replace(attPk.Name, "&" + attPk.Name);
+				value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(attPk.Name) + @"(?!\w)", "&" + attPk.Name);
 				value = value.Replace("For Each Order &" + attPk.Name, "For Each Order " + attPk.Name);
 				value = value.Replace("for Each Order &" + attPk.Name, "For Each Order " + attPk.Name);
 				value = value.Replace("for each Order &" + attPk.Name, "For Each Order " + attPk.Name);
