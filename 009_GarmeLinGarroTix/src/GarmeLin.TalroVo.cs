@@ -190,7 +190,7 @@ namespace GarmeLin.GarroTix
 				var component = instanceFile.DocumentElement.SelectSingleNode("//instance");
 				XmlNode objComponent = (XmlNode)instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 				XmlAttribute objName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				objName.Value = "&lt;default&gt;";
+				objName.Value = "<default>";
 				XmlAttribute objCode = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 				objCode.Value = "General";
 				XmlAttribute objCode2 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -209,11 +209,11 @@ namespace GarmeLin.GarroTix
 				EntityManagerNode.AppendChild(componentsNode);
 
 				XmlAttribute Attribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				Attribute.Value = "&lt;default&gt;";
+				Attribute.Value = "<default>";
 				XmlAttribute BackToWorkWith = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 				BackToWorkWith.Value = "True";
 				XmlAttribute masterPage = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-				masterPage.Value = "&lt;default&gt;";
+				masterPage.Value = "<default>";
 				XmlAttribute caption = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 				caption.Value = parameterInfo;
 				XmlAttribute description = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");

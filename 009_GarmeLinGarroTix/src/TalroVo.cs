@@ -1859,7 +1859,7 @@ namespace GarmeLin.GarroTix
 
                     XmlNode genaralEM = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
                     XmlAttribute genaralEmName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                    genaralEmName.Value = "&lt;default&gt;";
+                    genaralEmName.Value = "<default>";
                     XmlAttribute genaralEmCode = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
                     genaralEmCode.Value = "General";
                     XmlAttribute genaralEmDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -1874,11 +1874,11 @@ namespace GarmeLin.GarroTix
                     components.AppendChild(genaralEM);
                     entityManagerNode.AppendChild(components);
                     XmlAttribute entityManagerName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                    entityManagerName.Value = "&lt;default&gt;";
+                    entityManagerName.Value = "<default>";
                     XmlAttribute entityManagerBack = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
                     entityManagerBack.Value = "True";
                     XmlAttribute entityManagerMasterPage = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-                    entityManagerMasterPage.Value = "&lt;default&gt;";
+                    entityManagerMasterPage.Value = "<default>";
                     XmlAttribute entityManagerCaptionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
                     entityManagerCaptionAttribute.Value = entityManagerCaption;
                     XmlAttribute entityManagerDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
