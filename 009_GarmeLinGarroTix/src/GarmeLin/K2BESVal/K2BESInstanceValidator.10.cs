@@ -207,7 +207,7 @@ namespace GarmeLin.K2BESVal
             // not ends validation with false.
             foreach (var filterAttributeElement in instance.PatternPart.SelectElements("//filterAttribute[@filterType='StringSearch']"))
             {
-                eDBType entityType = (filterAttributeElement.Attributes.GetPropertyValue<KBObject>("basedOn") as ITypedObject).Type;
+                eDBType? entityType = (filterAttributeElement.Attributes.GetPropertyValue<KBObject>("basedOn") as ITypedObject)?.Type;
                 // Only CHARACTER, VARCHAR and LONGVARCHAR are accepted. Any other type is an
                 // error.
                 if (entityType == eDBType.CHARACTER || entityType == eDBType.VARCHAR || entityType == eDBType.LONGVARCHAR)
