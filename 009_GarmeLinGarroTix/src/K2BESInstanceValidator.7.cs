@@ -93,14 +93,12 @@ namespace GarmeLin.GarroTix
                                 AttributeElement attributeElement = subWorkWith.Attributes.Attributes.FirstOrDefault(att => att.AttributeName == trnAtt.Attribute.Name);
                                 if (attributeElement == null)
                                 {
-                                    // Unlike the work with loop, these errors go to the shared
-                                    // output service instead of the output parameter.
-                                    CommonServices.Output.Add(new OutputError(string.Format(Messages.PKAttributeMustBeInWW, trnAtt.Name, subWorkWith.Description, trn.Name), MessageLevel.Error));
+                                    output.Add(new OutputError(string.Format(Messages.PKAttributeMustBeInWW, trnAtt.Name, subWorkWith.Description, trn.Name), MessageLevel.Error));
                                     missingPKAtts = true;
                                 }
                                 else if (!attributeElement.UseInWorkWith)
                                 {
-                                    CommonServices.Output.Add(new OutputError(string.Format(Messages.PKAttributeMustHaveUseInWorkWith, trnAtt.Name, subWorkWith.Description, trn.Name), MessageLevel.Error));
+                                    output.Add(new OutputError(string.Format(Messages.PKAttributeMustHaveUseInWorkWith, trnAtt.Name, subWorkWith.Description, trn.Name), MessageLevel.Error));
                                     missingPKAtts = true;
                                 }
                             }
@@ -109,7 +107,7 @@ namespace GarmeLin.GarroTix
                                 LayoutVariableElement variableElement = subWorkWith.LayoutContentElement.LayoutVariables.FirstOrDefault(att => att.AttributeName == trnAtt.Attribute.Name);
                                 if (variableElement == null)
                                 {
-                                    CommonServices.Output.Add(new OutputError(string.Format(Messages.PKAttributeMustBeInWW, trnAtt.Name, subWorkWith.Description, trn.Name), MessageLevel.Error));
+                                    output.Add(new OutputError(string.Format(Messages.PKAttributeMustBeInWW, trnAtt.Name, subWorkWith.Description, trn.Name), MessageLevel.Error));
                                     missingPKAtts = true;
                                 }
                             }
@@ -118,7 +116,7 @@ namespace GarmeLin.GarroTix
                         // any key column is missing.
                         if (missingPKAtts && subWorkWith.Modes.MultipleDelete)
                         {
-                            CommonServices.Output.Add(new OutputError(string.Format(Messages.MultipleDeleteWillNotBeGeneratedMissingPK, trn.Name), MessageLevel.Error));
+                            output.Add(new OutputError(string.Format(Messages.MultipleDeleteWillNotBeGeneratedMissingPK, trn.Name), MessageLevel.Error));
                         }
                     }
                 }

@@ -293,14 +293,14 @@ namespace GarmeLin.K2BESVal
                                 AttributeElement gridAtt = subWorkWith.Grid.Attributes.FirstOrDefault(p => p.AttSubTypeEqualTo(trnAtt));
                                 if (gridAtt == null)
                                 {
-                                    CommonServices.Output.Add(new OutputError(
+                                    output.AddError(new OutputError(
                                         string.Format(ResponsiveMessages.K2BES_PkNotInGrid.GetDescription(), trnAtt.Name, subWorkWith.Name, trn.Name),
                                         MessageLevel.Error));
                                     pkMissing = true;
                                 }
                                 else if (!gridAtt.IsHidden)
                                 {
-                                    CommonServices.Output.Add(new OutputError(
+                                    output.AddError(new OutputError(
                                         string.Format(ResponsiveMessages.K2BES_PkNotHiddenInGrid.GetDescription(), trnAtt.Name, subWorkWith.Name, trn.Name),
                                         MessageLevel.Error));
                                     pkMissing = true;
@@ -310,7 +310,7 @@ namespace GarmeLin.K2BESVal
                             {
                                 if (subWorkWith.LayoutContent.LayoutVariables.FirstOrDefault(layoutVariable => layoutVariable.Variable.Attribute != null && layoutVariable.Variable.Attribute.AttSubTypeEqualTo(trnAtt)) == null)
                                 {
-                                    CommonServices.Output.Add(new OutputError(
+                                    output.AddError(new OutputError(
                                         string.Format(ResponsiveMessages.K2BES_PkNotInGrid.GetDescription(), trnAtt.Name, subWorkWith.Name, trn.Name),
                                         MessageLevel.Error));
                                     pkMissing = true;
@@ -321,7 +321,7 @@ namespace GarmeLin.K2BESVal
                         // when its grid is enhanced.
                         if (pkMissing && subWorkWith.GridSettings.IsEnhanced)
                         {
-                            CommonServices.Output.Add(new OutputError(
+                            output.AddError(new OutputError(
                                 string.Format(ResponsiveMessages.K2BES_PkNotInGridEnhancedOption.GetDescription(), trn.Name),
                                 MessageLevel.Error));
                         }
