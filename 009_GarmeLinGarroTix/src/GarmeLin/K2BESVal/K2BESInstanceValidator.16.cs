@@ -46,7 +46,7 @@ namespace GarmeLin.K2BESVal
 					// The selected-keys variable is reported only when it fails the
 					// row-selection-persistence check; every other variable skips this test. The
 					// error is added once per matching variable inside the loop.
-					if (variable==k2BESInstance.SelectedKeysVariable && !HasRowSelectionPersistanceButNoSelectedKey(variable))
+					if (variable==k2BESInstance.SelectedKeysVariable && HasRowSelectionPersistanceButNoSelectedKey(variable))
 						outputMessages.AddErrorMessage(Messages.WorkWithHasNoSelectedKey);
 
 					variable.ValidateName(k2BESInstance.Version, outputMessages);
@@ -106,7 +106,7 @@ namespace GarmeLin.K2BESVal
 
                 // Only the first filter's type is checked here. A multiple-filters descriptor in a
                 // later position does not trigger this rule.
-                if (k2BESInstance.Filters.Count > 1 && 
+                if (k2BESInstance.Filters.Count > 0 && 
 					k2BESInstance.Filters[0].FilterType == FilterDescriptorType.MultipleFilters )
                 {
                     if (k2BESInstance.UserExperience.UIPattern.ToUpper() != UIPattern.DEFAULT)
@@ -210,11 +210,11 @@ namespace GarmeLin.K2BESVal
 							}
 							else
 							{
-								// The provider is looked up by name and used without a null check.
-								// A name that does not resolve to a data provider throws here
-								// instead of producing a message.
+								// The provider is looked up by name. A name that does not resolve
+								// to a data provider reports the same message as a provider with
+								// no rules.
 								DataProvider numericRangeSetsProvider = LanviRa.DataProvider.DataProviderElement.Get(k2BESInstance.Root.ParentKB.Environment.TargetModel, attribute.NumericRangeSetsProvider);
-								if (numericRangeSetsProvider.Rules.Count == 0)
+								if (numericRangeSetsProvider == null || numericRangeSetsProvider.Rules.Count == 0)
 								{
 									outputMessages.AddErrorMessage(new NamedError(attribute.Name, Messages.NumericRangeFiltersMustSetNumericRangeSetProvider));
 								}
