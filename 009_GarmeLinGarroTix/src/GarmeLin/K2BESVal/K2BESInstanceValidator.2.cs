@@ -92,9 +92,9 @@ namespace GarmeLin.K2BESVal
 						MessageLevel.Warning, new PatternElementPosition(workWith)));
 				}
 			}
-			// SubWorkWith elements with persistence are gated by the master-pages setting instead.
+			// SubWorkWith elements with persistence are gated by the same setting.
 			// Both loops can warn in the same run.
-			if (!settings.AreMasterPagesEnabled)
+			if (!settings.IsSaveGridStateLogicIntegrationEnabled)
 			{
 				foreach (PatternInstanceElement subWorkWith in instance.AsPart().SelectElements("//subWorkWith[@allowGridViewPersistence='True']"))
 				{
