@@ -123,7 +123,8 @@ namespace GarmeLin.K2BESVal
 
 				if (!cache[key])
 				{
-					output.Add(new OutputError(string.Format(LanviRa.Resources.Messages.AttributeNotFoundInTable, KBObject.Get(el.Instance.Model, key).Name), level, new PatternElementPosition(el)));
+					KBObject referencedObject = KBObject.Get(el.Instance.Model, key);
+					output.Add(new OutputError(string.Format(LanviRa.Resources.Messages.AttributeNotFoundInTable, referencedObject != null ? referencedObject.Name : key.ToString()), level, new PatternElementPosition(el)));
 					return false;
 				}
 			}
