@@ -263,11 +263,10 @@ namespace GarmeLin.GarroTix
 		{
 			foreach (PatternInstanceElement item in instance.PatternPart.SelectElements("//workWith|//subWorkWith"))
 			{
-				if (item.Children.Any((PatternInstanceElement e) => e.Type == "BusinessAnalysisView"))
+				if (item.Children.Any((PatternInstanceElement e) => e.Type == "BusinessAnalysisView")
+					&& !BusinessAnalysisViewValidate.LayoutSupported(GetLayoutObjectFromGridElement(instance.Model, item), output))
 				{
-					// Only the first item with a BusinessAnalysisView is checked; its result is
-					// returned without looking at later items.
-					return BusinessAnalysisViewValidate.LayoutSupported(GetLayoutObjectFromGridElement(instance.Model, item), output);
+					return false;
 				}
 			}
 			return true;

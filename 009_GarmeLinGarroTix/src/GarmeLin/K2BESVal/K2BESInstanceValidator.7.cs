@@ -11,9 +11,8 @@ namespace GarmeLin.K2BESVal
     internal partial class K2BESInstanceValidator : PatternInstanceValidator
     {
         /// <summary>
-        /// Only the first workWith or subWorkWith that holds a BusinessAnalysisView decides the
-        /// result. The method returns that grid's layout check right away, so later grids are never
-        /// examined.
+        /// Every workWith or subWorkWith that holds a BusinessAnalysisView must have a layout that
+        /// supports it. The method returns false at the first grid whose layout check fails.
         /// </summary>
         private bool ValidateBusinessAnalysisLayoutSupport(PatternInstance instance, OutputMessages output)
         {
@@ -22,8 +21,9 @@ namespace GarmeLin.K2BESVal
             {
                 // A grid without a BusinessAnalysisView child puts no demand on its layout.
                 if (gridElement.Children
-                    .Any(e => e.Type == "BusinessAnalysisView"))
-                    return ValidateLayoutSupportsBusinessAnalysis(GetLayoutObjectFromGridElement(instance.Model, gridElement), output);
+                    .Any(e => e.Type == "BusinessAnalysisView")
+                    && !ValidateLayoutSupportsBusinessAnalysis(GetLayoutObjectFromGridElement(instance.Model, gridElement), output))
+                    return false;
             }
             return true;
         }
