@@ -102,7 +102,7 @@ namespace GarmeLin.K2BESVal
 				{
                     // SameCell is only meaningful for an element that follows a sibling; the first
                     // child of its parent has no earlier cell to share, so it gets a warning.
-                    if (el.Parent.Children[0] != el)
+                    if (el.Parent.Children[0] == el)
                     {
                         output.Add(new OutputError(Resources.WarningInvalidElementPositionSameCell, MessageLevel.Warning,
                             new PatternElementPosition(el),
