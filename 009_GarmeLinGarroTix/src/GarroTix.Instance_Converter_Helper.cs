@@ -215,10 +215,10 @@ namespace GarmeLin.GarroTix
                                 else
                                 { //General
                                     string newGeneralName = string.Empty;
-                                    // This compares against the level name trnName, while the
-                                    // no-transaction branch below uses mainTransactionName. Both
+                                    // This compares against mainTransactionName, as the
+                                    // no-transaction branch below does. Both
                                     // are reached only when the tab's transaction is the main one.
-                                    if (GeneXus90ConversionHelper.GetGeneralNameFromConfig(oldSettingsFile, trnName) == tabNode.Attributes["wcname"].Value)
+                                    if (GeneXus90ConversionHelper.GetGeneralNameFromConfig(oldSettingsFile, mainTransactionName) == tabNode.Attributes["wcname"].Value)
                                     {
                                         //It means this object exists into the new settings file
                                         newGeneralName = GeneXus90ConversionHelper.GetGeneralNameFromNewSettings(newSettingsFile, mainTransactionObject.Name);

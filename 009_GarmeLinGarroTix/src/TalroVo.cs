@@ -231,7 +231,7 @@ namespace GarmeLin.GarroTix
                                 {
                                     string newGeneralName = string.Empty;
 
-                                    if (GeneXus90ConversionHelper.GetGeneralNameFromConfig(oldSettingsFile, levelName) == tabNode.Attributes["wcname"].Value)
+                                    if (GeneXus90ConversionHelper.GetGeneralNameFromConfig(oldSettingsFile, mainTrnNameInSettings) == tabNode.Attributes["wcname"].Value)
                                         newGeneralName = GeneXus90ConversionHelper.GetGeneralNameFromNewSettings(newSettingsFile, mainTrnObject.Name);
                                     else
                                         newGeneralName = "H" + tabNode.Attributes["wcname"].Value;
