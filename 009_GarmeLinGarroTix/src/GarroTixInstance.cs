@@ -1122,9 +1122,8 @@ namespace GarmeLin.GarroTix
                     {
                         action.EntityName = ((EntitySecurityNameTrnProperty)EntitySecurityNameTrnProperty.Instance).GetValue(relatedTransaction);
                         action.TransactionName = relatedTransaction.Name;
-                        // Inline Update is given the Insert activity type for security, the same
-                        // value used by the Insert case.
-                        action.StandardActivityType = StandardActivityType.Insert;
+                        // Inline Update is given the Update activity type for security.
+                        action.StandardActivityType = StandardActivityType.Update;
                     }
                     break;
             }
