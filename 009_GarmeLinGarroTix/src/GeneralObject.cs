@@ -717,9 +717,9 @@ namespace GarmeLin.GarroTix
 
         public IEnumerable<IPopOverNode> GetPopOverDirectElements()
         {
-            // This tests the configured modes rather than the effective content, so Attributes is
-            // assumed to be non-null whenever either mode names "Attributes".
-            if ((TabularElement.ContentInDisplayMode == "Attributes" || TabularElement.ContentInEditModes == "Attributes"))
+            // This tests the effective content, so Attributes is non-null whenever either mode
+            // shows attributes.
+            if (ShouldGenerateAttributesSection())
             {
                 foreach (CommonAttribute att in TabularElement.Attributes.GetAttributes())
                 {
