@@ -29,9 +29,9 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
                 }
                 foreach (ActionGroupElement actionGroup in actions.ActionGroups)
                 {
-                    // Contains checks the raw Layout property while the other checks use
-                    // GetLayout(), so the two can disagree when GetLayout derives a value.
-                    if (!availableActionRegions.Contains(actionGroup.Layout) && actionGroup.GetLayout() != "TwoPane" && actionGroup.GetLayout() != "None")
+                    // Contains and the other checks all use GetLayout(), so a derived value
+                    // is checked the same way everywhere.
+                    if (!availableActionRegions.Contains(actionGroup.GetLayout()) && actionGroup.GetLayout() != "TwoPane" && actionGroup.GetLayout() != "None")
                     {
                         CommonServices.Output.Add(new OutputError(string.Format(LanviRa.Resources.Messages.LayoutDoesNotSupportPositionBottomWillBeUsed, actionGroup.GetLayout(), actionGroup.Name), MessageLevel.Warning));
                         actionGroup.Layout = "Bottom";
