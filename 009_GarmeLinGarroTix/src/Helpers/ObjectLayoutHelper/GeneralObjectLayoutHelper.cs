@@ -126,15 +126,14 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 			AddXmlNode(xmlDocumentForm, "//div[@id=\"" + TrnContainerSection + "\"]", "//DIV[@id=\"" + TrnContainerSection + "\"]", GeneralTransactionContent(generalObject), layoutObject);
 			AddXmlNode(xmlDocumentForm, "//div[@id=\"" + ActionsBottomSection + "\"]", "//DIV[@id=\"" + ActionsBottomSection + "\"]", GeneralButtonContent(generalObject), layoutObject);
 
-			// The left and right action sections are located by the same top-container path as the
-			// top actions, paired with their own uppercase ids, so which one a lowercase template
-			// fills depends on that shared path.
+			// The top, left and right action sections are each located by their own container id,
+			// in both lowercase and uppercase templates.
 			AddXmlNode(xmlDocumentForm, "//div[@id=\"K2BSectionActionsTopContainer\"]", "//DIV[@id=\"K2BSectionActionsTopContainer\"]", GeneralTopContent(generalObject), layoutObject);
-			AddXmlNode(xmlDocumentForm, "//div[@id=\"K2BSectionActionsTopContainer\"]", "//DIV[@id=\"K2BSectionActionsLeftContainer\"]", GeneralLeftContent(generalObject), layoutObject);
+			AddXmlNode(xmlDocumentForm, "//div[@id=\"K2BSectionActionsLeftContainer\"]", "//DIV[@id=\"K2BSectionActionsLeftContainer\"]", GeneralLeftContent(generalObject), layoutObject);
 			// Unlike the other sections, the confirmation slot is removed from the layout when no
 			// confirm action exists, rather than left empty.
 			AddXmlNodeOrRemoveIfEmpty(xmlDocumentForm, "//div[@id=\"K2BSection_ConditionalConfirm\"]", "//DIV[@id=\"K2BSection_ConditionalConfirm\"]", ConditionalConfirmContent(esInstance, generalObject), layoutObject);
-			AddXmlNode(xmlDocumentForm, "//div[@id=\"K2BSectionActionsTopContainer\"]", "//DIV[@id=\"K2BSectionActionsRightContainer\"]", GeneralRightContent(generalObject), layoutObject);
+			AddXmlNode(xmlDocumentForm, "//div[@id=\"K2BSectionActionsRightContainer\"]", "//DIV[@id=\"K2BSectionActionsRightContainer\"]", GeneralRightContent(generalObject), layoutObject);
 
 			AddXmlNode(xmlDocumentForm, "//div[@id=\"" + FormSectionTopSection + "\"]", "//DIV[@id=\"" + FormSectionTopSection + "\"]", FormSectionContent(generalObject, "Top", ItemInForm.GetItemInForm), layoutObject);
 			AddXmlNode(xmlDocumentForm, "//div[@id=\"" + FormSectionBottomSection + "\"]", "//DIV[@id=\"" + FormSectionBottomSection + "\"]", FormSectionContent(generalObject, "Bottom", ItemInForm.GetItemInForm), layoutObject);
