@@ -500,10 +500,10 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 
         private XmlNode AbstractHiddenItemsContent(BaseGridObject baseGridObject, XmlDocument xmlDocumentForm)
         {
-            // The hidden section is built when at least one of these parts is needed; the row
-            // detail component is not part of this test, so on its own it adds nothing.
+            // The hidden section is built when at least one of these parts is needed.
             if ((baseGridObject.IGridElement.Filter != null && !baseGridObject.IGridElement.Filter.HasVisibleDetailedFilters) || PopOverHelper.ShouldGeneratePopOverControls(baseGridObject) ||
-                baseGridObject.ShouldGenerateModalWindow() || baseGridObject.IGridElement.ShouldGenerateGridExtensionUC())
+                baseGridObject.ShouldGenerateModalWindow() || baseGridObject.IGridElement.ShouldGenerateGridExtensionUC() ||
+                baseGridObject.IGridElement.Attributes?.ShouldGenerateRowDetailComponent() == true)
             {
                 StringBuilder customTemplateHiddenItemsContents = new StringBuilder();
                 customTemplateHiddenItemsContents.Append(WebLayoutHelper.BeginSection("LanviRaAbstractHiddenItemsGrid", ""));
