@@ -34,7 +34,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
         protected IBaseCollection<TransactionAttribute> removeNoDisplayAttribute(IBaseCollection<TransactionAttribute> trnAttributes)
         {
             //Remove "No Display" attributes from the Content because they cannot appear in a web form
-            foreach (TransactionAttribute trnAtt in trnAttributes)
+            foreach (TransactionAttribute trnAtt in trnAttributes.Cast<TransactionAttribute>().ToList())
             {
                 ITypedObject typedObject = trnAtt.Attribute;
                 if (typedObject != null && typedObject is PropertiesObject)
@@ -56,8 +56,8 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
                                 string attributeDesc = attribute.GetPropertyValue<string>("ControlItemDescription");
 
                                 // Removes every attribute whose name equals the described
-                                // attribute, including duplicates, while the outer loop is still
-                                // enumerating the same collection.
+                                // attribute, including duplicates; the outer loop enumerates a
+                                // snapshot of the collection.
                                 trnAttributes.RemoveAll(trnAtt2 => trnAtt2.Name == attributeDesc);
                             }
                             break;
