@@ -44,7 +44,7 @@ namespace GarmeLin.GarroTix
                 ITypedObject attribute = GetDataType(properties);
                 if (attribute != null)
                 {
-                    return attribute.Type == eDBType.NUMERIC_NET;
+                    return attribute.Type == eDBType.NUMERIC || attribute.Type == eDBType.NUMERIC_NET;
                 }
                 return false;
             }
