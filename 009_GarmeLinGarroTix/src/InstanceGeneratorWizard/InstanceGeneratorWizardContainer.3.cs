@@ -9,7 +9,7 @@ namespace GarmeLin.GarroTix.InstanceGeneratorWizard
     /// Wizard that offers predefined option pages for the Work With and Entity Manager nodes and
     /// applies the chosen options to the model.
     /// </summary>
-    public class InstanceGeneratorWizardContainer : Container
+    public partial class InstanceGeneratorWizardContainer : Container
         {
       
         #region Fields
