@@ -44,7 +44,7 @@ namespace GarmeLin.GarroTix
             }
 
             /// <summary>
-            /// Only varchar, long varchar and SDT collection types can wrap; anything else, or no
+            /// Only character, varchar and long varchar types can wrap; anything else, or no
             /// type, hides the property.
             /// </summary>
             public bool IsVisible(IPropertyBag properties)
@@ -60,7 +60,7 @@ namespace GarmeLin.GarroTix
                     {
                         return true;
                     }
-                    if (attribute.Type == eDBType.GX_SDTCOLLECTION)
+                    if (attribute.Type == eDBType.CHARACTER)
                     {
                         return true;
                     }
