@@ -84,7 +84,7 @@ namespace GarmeLin.GarroTix
 
                     if (dataType == null)
                     {
-                        dataType = properties.GetPropertyValue<Genexus.Common.Objects.Attribute>("basedOn");
+                        dataType = properties.GetPropertyValue<Genexus.Common.ITypedObject>("basedOn");
                     }
                 }
 
