@@ -145,7 +145,7 @@ namespace GarmeLin.GarroTix {
 				if (!cache[key]) {
 					// Reports once per referencing element, not once per attribute, so the same
 					// attribute can yield several messages at different positions.
-					output.Add(new OutputError(string.Format(Messages.AttributeNotFoundInTable, KBObject.Get(el.Instance.Model, key).Name),
+					output.Add(new OutputError(string.Format(Messages.AttributeNotFoundInTable, KBObject.Get(el.Instance.Model, key)?.Name ?? key.ToString()),
 							level,
 							new PatternElementPosition(el)));
 					return false;
