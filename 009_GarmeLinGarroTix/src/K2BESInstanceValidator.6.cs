@@ -304,7 +304,8 @@ using global::SELDAZO.Packages.SELDAZOCommonProperties;
                 {
                         foreach (PatternInstanceElement filter in instance.PatternPart.SelectElements("//filterAttribute[@filterType='StringSearch']"))
                         {
-                                var basedOn = (filter.Attributes.GetPropertyValue<KBObject>("basedOn") as ITypedObject).Type;
+                                ITypedObject basedOnObject = filter.Attributes.GetPropertyValue<KBObject>("basedOn") as ITypedObject;
+                                eDBType? basedOn = basedOnObject != null ? basedOnObject.Type : (eDBType?)null;
                                 switch (basedOn)
                                 {
                                         case eDBType.VARCHAR:
