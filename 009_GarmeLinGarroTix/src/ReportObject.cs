@@ -748,7 +748,7 @@ namespace GarmeLin.GarroTix
             if (ReportLayoutDefinition.RowTitlesCtl == null || ReportLayoutDefinition.RowValuesCtl == null)
                 return m_RowElements;
             List<ReportItem> rowElements = new List<ReportItem>();
-            int availableWidth = HelperProcedure.Layout.Layout.PaperWidth - (ReportLayoutDefinition.LeftMargin + ReportLayoutDefinition.RightMargin);
+            int availableWidth = HelperProcedure.Layout.Layout.PaperWidth - ReportLayoutDefinition.RightMargin;
             foreach (IStandardGridDataColumn gridColumn in GridElement.Attributes.Items.OfType<IStandardGridDataColumn>())
             {
                 if (gridColumn.IsUseInReport && gridColumn.IsVisible)
