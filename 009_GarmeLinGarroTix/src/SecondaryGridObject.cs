@@ -122,11 +122,11 @@ namespace GarmeLin.GarroTix
 
 			XmlNode pagingContainerNode = xmlDocument.SelectSingleNode(".//table[@controlName=\"PagingContainer\"]");
 
-			// Here the PagingContainer table is assumed to exist, whereas the replace branch
-			// tolerates its absence.
+			// Both branches tolerate the absence of the PagingContainer table.
 			if (pagingBar == null)
 			{
-				pagingContainerNode.ParentNode.RemoveChild(pagingContainerNode);
+				if (pagingContainerNode != null)
+					pagingContainerNode.ParentNode.RemoveChild(pagingContainerNode);
 				
 			}
 			else
@@ -150,9 +150,8 @@ namespace GarmeLin.GarroTix
 				confirmActionSb.Append(WebLayoutHelper.EndTableRow());
 				XmlDocument d = new XmlDocument();
 				d.LoadXml(confirmActionSb.ToString());
-				// pagingContainerNode is used here only for its owner document, which is
-				// xmlDocument.
-				var confirmActionNode = pagingContainerNode.OwnerDocument.ImportNode(d.DocumentElement, true);
+				// The row is imported into xmlDocument, which owns globalActionBarNode.
+				var confirmActionNode = xmlDocument.ImportNode(d.DocumentElement, true);
 				globalActionBarNode.AppendChild(confirmActionNode);
 			}
 
@@ -170,7 +169,7 @@ namespace GarmeLin.GarroTix
 				sb.Append(WebLayoutHelper.EndTableRow());
 				XmlDocument d = new XmlDocument();
 				d.LoadXml(sb.ToString());
-				var popOverControlsNode = pagingContainerNode.OwnerDocument.ImportNode(d.DocumentElement, true);
+				var popOverControlsNode = xmlDocument.ImportNode(d.DocumentElement, true);
 				globalActionBarNode.AppendChild(popOverControlsNode);
 			}
 
