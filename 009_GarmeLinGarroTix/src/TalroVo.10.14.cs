@@ -113,28 +113,28 @@ namespace GarmeLin.GarroTix
                 entityManagerTab.AppendChild(modesNode);
             }
 
-            if ((modesNode.SelectNodes("Insert") == null))
+            if ((modesNode.Attributes["Insert"] == null))
             {
                 insertAttribute = modesNode.OwnerDocument.CreateAttribute("Insert");
                 insertAttribute.Value = "False";
                 modesNode.Attributes.Append(insertAttribute);
             }
 
-            if ((modesNode.SelectNodes("Update") == null))
+            if ((modesNode.Attributes["Update"] == null))
             {
                 updateAttribute = modesNode.OwnerDocument.CreateAttribute("Update");
                 updateAttribute.Value = "False";
                 modesNode.Attributes.Append(updateAttribute);
             }
 
-            if ((modesNode.SelectNodes("Delete") == null))
+            if ((modesNode.Attributes["Delete"] == null))
             {
                 deleteAttribute = modesNode.OwnerDocument.CreateAttribute("Delete");
                 deleteAttribute.Value = "False";
                 modesNode.Attributes.Append(deleteAttribute);
             }
 
-            if ((modesNode.SelectNodes("Display") == null))
+            if ((modesNode.Attributes["Display"] == null))
             {
                 displayAttribute = modesNode.OwnerDocument.CreateAttribute("Display");
                 displayAttribute.Value = "False";

@@ -2600,25 +2600,25 @@ namespace GarmeLin.GarroTix
                 entityManagerTab.AppendChild(modesNode);
             }
 
-            if (modesNode.SelectNodes("Insert") == null)
+            if (modesNode.Attributes["Insert"] == null)
             {
                 XmlAttribute InsertAttribute = modesNode.OwnerDocument.CreateAttribute("Insert");
                 InsertAttribute.Value = "False";
                 modesNode.Attributes.Append(InsertAttribute);
             }
-            if (modesNode.SelectNodes("Update") == null)
+            if (modesNode.Attributes["Update"] == null)
             {
                 XmlAttribute UpdateAttribute = modesNode.OwnerDocument.CreateAttribute("Update");
                 UpdateAttribute.Value = "False";
                 modesNode.Attributes.Append(UpdateAttribute);
             }
-            if (modesNode.SelectNodes("Delete") == null)
+            if (modesNode.Attributes["Delete"] == null)
             {
                 XmlAttribute DeleteAttribute = modesNode.OwnerDocument.CreateAttribute("Delete");
                 DeleteAttribute.Value = "False";
                 modesNode.Attributes.Append(DeleteAttribute);
             }
-            if (modesNode.SelectNodes("Display") == null)
+            if (modesNode.Attributes["Display"] == null)
             {
                 XmlAttribute DisplayAttribute = modesNode.OwnerDocument.CreateAttribute("Display");
                 DisplayAttribute.Value = "False";
