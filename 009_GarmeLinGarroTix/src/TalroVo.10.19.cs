@@ -13,7 +13,7 @@ namespace GarmeLin.GarroTix
 	/// Import helper for K2B entity-services instances; the conversion methods share the model,
 	/// main transaction and obsolete-object state kept by the base class.
 	/// </summary>
-	class TalroVo : PatternImportHelper
+	partial class TalroVo : PatternImportHelper
 	{
 		/// <summary>
 		/// Converts one tab in place. It returns true when the tab became the general tab and false
