@@ -132,7 +132,7 @@ namespace GarmeLin.GarroTix
                 {
                     if (node.SelectSingleNode("link") != null)
                     {
-                        var webPanelName = node.SelectSingleNode("link").Attributes["webpanel"].Value;
+                        var webPanelName = node.SelectSingleNode("link").Attributes["webpanel"]?.Value;
 
                         if (webPanelName == null)
                         {

@@ -1234,12 +1234,12 @@ namespace GarmeLin.GarroTix
                 // Link targets are checked under their "H"-prefixed generated name. When none
                 // exists, a warning is logged three levels up and the link points to the dummy
                 // panel, so the reference can still be converted.
-                if (KBObject.Get(currentModel, ObjClass.WebPanel, new QualifiedName("H" + ConvertReferenceToName(xmlNode.Attributes["webpanel"].Value.ToString()))) == null)
+                if (KBObject.Get(currentModel, ObjClass.WebPanel, new QualifiedName("H" + ConvertReferenceToName(xmlNode.GetAttribute("webpanel")))) == null)
                 {
-                    string warning = "Link to web panel " + xmlNode.Attributes["webpanel"].Value.ToString() + " doesn´t exist in Knowledge Base. Fix object name in converted instance";
+                    string warning = "Link to web panel " + xmlNode.GetAttribute("webpanel") + " doesn´t exist in Knowledge Base. Fix object name in converted instance";
                     LogWarning(warning);
                     LogInstanceError(xmlNode.ParentNode.ParentNode.ParentNode, warning);
-                    xmlNode.Attributes["webpanel"].Value = _dummyWebPanelObject.Name;
+                    xmlNode.SetAttribute("webpanel", _dummyWebPanelObject.Name);
                 }
                 ConvertReference(xmlNode, "webpanel", ObjClass.WebPanel);
             }
@@ -2437,7 +2437,7 @@ namespace GarmeLin.GarroTix
                     {
                         if (attribute.SelectSingleNode("link") != null)
                         {
-                            string webPanelToLink = attribute.SelectSingleNode("link").Attributes["webpanel"].Value;
+                            string webPanelToLink = attribute.SelectSingleNode("link").Attributes["webpanel"]?.Value;
                             if (webPanelToLink != null)
                             {
                                 WebPanel webPanelObjectToLink = WebPanel.Get(currentModel, new QualifiedName("H" + ConvertReferenceToName(webPanelToLink)));
