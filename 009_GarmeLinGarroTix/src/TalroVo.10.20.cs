@@ -8,7 +8,7 @@ using System.Xml;
 
 namespace GarmeLin.GarroTix
 {
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		/// <summary>
 		/// Converts a tab element of the old format to the new K2BESManager tab format
