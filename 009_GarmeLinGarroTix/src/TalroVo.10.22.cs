@@ -141,7 +141,7 @@ namespace GarmeLin.GarroTix
                     XmlNode link = xmlNode["link"];
                     if (link != null)
                     {
-                        string webpanelProperty = link.Attributes["webpanel"].Value;
+                        string webpanelProperty = link.Attributes["webpanel"]?.Value;
                         if (webpanelProperty == null)
                         {
                             this.LogInstanceError(entityManagerTab, string.Format("Link to web panel {0} not found. Add link to converted object in {1} transaction attribute webpanelproperty", webpanelProperty, xmlNode.Attributes["attribute"].Value));
@@ -173,14 +173,14 @@ namespace GarmeLin.GarroTix
                     }
                 }
                 // On the general tab, every action is limited to display mode. An existing
-                // condition C becomes "C and (&Mode = K2BTrnMode.Display)".
+                // condition C becomes "(C) and (&Mode = K2BTrnMode.Display)".
                 foreach (XmlNode node in entityManagerTab.SelectNodes("actions/action"))
                 {
                     XmlAttribute condition = node.Attributes["condition"];
                     if (string.IsNullOrEmpty(condition.Value))
                         condition.Value = "&Mode = K2BTrnMode.Display";
                     else
-                        condition.Value = condition.Value + " and (&Mode = K2BTrnMode.Display)";
+                        condition.Value = "(" + condition.Value + ") and (&Mode = K2BTrnMode.Display)";
                 }
                 this.ConvertNode(entityManagerTab, "general");
                 return true;

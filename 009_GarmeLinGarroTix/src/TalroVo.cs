@@ -2474,14 +2474,14 @@ namespace GarmeLin.GarroTix
                     foreach (XmlNode action in entityManagerTab.SelectNodes("actions/action"))
                     {
                         // An empty condition becomes "&Mode = K2BTrnMode.Display". An existing one
-                        // is extended with " and (&Mode = K2BTrnMode.Display)".
+                        // is put in brackets and extended with " and (&Mode = K2BTrnMode.Display)".
                         if (string.IsNullOrEmpty(action.Attributes["condition"].Value))
                         {
                             action.Attributes["condition"].Value = "&Mode = K2BTrnMode.Display";
                         }
                         else
                         {
-                            action.Attributes["condition"].Value += " and (&Mode = K2BTrnMode.Display)";
+                            action.Attributes["condition"].Value = "(" + action.Attributes["condition"].Value + ") and (&Mode = K2BTrnMode.Display)";
                         }
                     }
                     RenameElement(entityManagerTab, "general");
