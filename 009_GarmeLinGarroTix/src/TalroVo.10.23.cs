@@ -119,7 +119,7 @@ namespace GarmeLin.GarroTix
 			// became the general tab.
 			if ((string.Empty == transactionName || transactionName == mainTransactionName) && !hasGeneralTab)
 			{
-				if (entityManagerTab.Attributes["wcname"].Value == oldSettingsFile + mainTransactionName)
+				if (entityManagerTab.Attributes["wcname"].Value == GeneXus90ConversionHelper.GetGeneralNameFromConfig(oldSettingsFile, mainTransactionName))
 				{
 					entityManagerTab.Attributes["name"].Value = "<default>";
 				}
