@@ -118,7 +118,8 @@ namespace GarmeLin.GarroTix
                 {
                     if (levelAction.SelectSingleNode("link") != null)
                     {
-                        var tabTxtWebpanelProperty = levelAction.SelectSingleNode("link").Attributes.GetNamedItem("webpanel").Value;
+                        XmlNode tabTxtWebpanelNode = levelAction.SelectSingleNode("link").Attributes.GetNamedItem("webpanel");
+                        var tabTxtWebpanelProperty = tabTxtWebpanelNode == null ? null : tabTxtWebpanelNode.Value;
                         if (tabTxtWebpanelProperty == null)
                         {
                             LogInstanceError(entityManagerTab, string.Format("Link to web panel {0} not found. Add link to converted object in {1} transaction attribute webpanelproperty", tabTxtWebpanelProperty,
