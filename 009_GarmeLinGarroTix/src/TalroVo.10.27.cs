@@ -153,7 +153,7 @@ namespace GarmeLin.GarroTix
 						if (attributeNode.SelectSingleNode("link") != null)
 						{
 							// Get the web panel
-							webpanelProperty = attributeNode.SelectSingleNode("link").Attributes["webpanel"].Value;
+							webpanelProperty = attributeNode.SelectSingleNode("link").Attributes["webpanel"]?.Value;
 							if (webpanelProperty == null)
 							{
 								LogInstanceError(entityManagerTab, string.Format("Link to web panel {0} not found. Add link to converted object in {1} transaction attribute webpanelproperty", webpanelProperty, attributeNode.Attributes["attribute"].Value));
