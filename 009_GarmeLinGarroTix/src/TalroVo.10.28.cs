@@ -183,11 +183,11 @@ namespace GarmeLin.GarroTix
 
                         // Every remaining tab action is limited to display mode. An existing
                         // condition is kept and combined with "and", for example "&X > 0" becomes
-                        // "&X > 0 and (&Mode = K2BTrnMode.Display)".
+                        // "(&X > 0) and (&Mode = K2BTrnMode.Display)".
                         if (string.IsNullOrEmpty(XmlActionNode.Attributes["condition"].Value))
                             XmlActionNode.Attributes["condition"].Value = "&Mode = K2BTrnMode.Display";
                         else
-                            XmlActionNode.Attributes["condition"].Value += " and (&Mode = K2BTrnMode.Display)";
+                            XmlActionNode.Attributes["condition"].Value = "(" + XmlActionNode.Attributes["condition"].Value + ") and (&Mode = K2BTrnMode.Display)";
                     }
                 }
                 finally
