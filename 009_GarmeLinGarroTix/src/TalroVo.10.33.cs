@@ -193,7 +193,7 @@ namespace GarmeLin.GarroTix
 				}
 
 				// General tab actions may only run in display mode: an empty condition becomes
-				// "&Mode = K2BTrnMode.Display", and an existing condition "X" becomes "X and
+				// "&Mode = K2BTrnMode.Display", and an existing condition "X" becomes "(X) and
 				// (&Mode = K2BTrnMode.Display)".
 				foreach (XmlNode action in entityManagerTab.SelectNodes("actions/action"))
 				{
@@ -204,7 +204,7 @@ namespace GarmeLin.GarroTix
 					}
 					else
 					{
-						condition.Value = condition.Value + " and (&Mode = K2BTrnMode.Display)";
+						condition.Value = "(" + condition.Value + ") and (&Mode = K2BTrnMode.Display)";
 					}
 				}
 
