@@ -182,7 +182,7 @@ namespace GarmeLin.GarroTix
 				foreach (XmlNode actionNode in entityManagerTab.SelectNodes("actions/action"))
 				{
 					if (!String.IsNullOrEmpty(actionNode.Attributes["condition"].Value))
-						actionNode.Attributes["condition"].Value += " and (&Mode = K2BTrnMode.Display)";
+						actionNode.Attributes["condition"].Value = "(" + actionNode.Attributes["condition"].Value + ") and (&Mode = K2BTrnMode.Display)";
 					else
 						actionNode.Attributes["condition"].Value = "&Mode = K2BTrnMode.Display";
 				}
