@@ -4,7 +4,7 @@ using Jalnora.Packages.Patterns.Custom;
 using Jalnora.Genexus.Common.Parts;
 namespace GarmeLin.GarroTix
 {
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		/// <summary>
 		/// With no parameters and an empty primary key this returns true.
