@@ -187,7 +187,7 @@ namespace GarmeLin.GarroTix
 				{
 					if (!string.IsNullOrWhiteSpace(xmlNode.Attributes["condition"].Value))
 					{
-						xmlNode.Attributes["condition"].Value += " and (&Mode = K2BTrnMode.Display)";
+						xmlNode.Attributes["condition"].Value = "(" + xmlNode.Attributes["condition"].Value + ") and (&Mode = K2BTrnMode.Display)";
 					}
 					else
 					{
