@@ -77,12 +77,11 @@ namespace GarmeLin.GarroTix
             while (enumParameterNodeList.MoveNext())
             {
                 XmlNode parameterNode = (XmlNode)enumParameterNodeList.Current;
-                // This first pass returns false when there is at least one parameter and the
-                // level's primary key holds no non-null attribute. With no parameters the loop
-                // body never runs.
+                // This first pass returns false when a parameter names no attribute of the
+                // level's primary key. With no parameters the loop body never runs.
                 if (transactionLevel.PrimaryKey.Find(delegate(TransactionAttribute rootLevelTrnAtt)
                 {
-                    return rootLevelTrnAtt != null;
+                    return rootLevelTrnAtt != null && rootLevelTrnAtt.Name == parameterNode.Attributes["name"].Value;
                 }) == null)
                 {
                     return false;
