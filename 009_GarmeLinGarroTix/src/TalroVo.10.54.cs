@@ -62,25 +62,25 @@ namespace GarmeLin.GarroTix
 				modesNode = entityManagerTab.OwnerDocument.CreateElement("modes");
 				entityManagerTab.AppendChild(modesNode);
 			}
-			if (modesNode.SelectNodes("Insert") == null)
+			if (modesNode.Attributes["Insert"] == null)
 			{
 				XmlAttribute insertProp = modesNode.OwnerDocument.CreateAttribute("Insert");
 				insertProp.Value = "False";
 				modesNode.Attributes.Append(insertProp);
 			}
-			if (modesNode.SelectNodes("Update") == null)
+			if (modesNode.Attributes["Update"] == null)
 			{
 				XmlAttribute updateProp = modesNode.OwnerDocument.CreateAttribute("Update");
 				updateProp.Value = "False";
 				modesNode.Attributes.Append(updateProp);
 			}
-			if (modesNode.SelectNodes("Delete") == null)
+			if (modesNode.Attributes["Delete"] == null)
 			{
 				XmlAttribute deleteProp = modesNode.OwnerDocument.CreateAttribute("Delete");
 				deleteProp.Value = "False";
 				modesNode.Attributes.Append(deleteProp);
 			}
-			if (modesNode.SelectNodes("Display") == null)
+			if (modesNode.Attributes["Display"] == null)
 			{
 				XmlAttribute displayProp = modesNode.OwnerDocument.CreateAttribute("Display");
 				displayProp.Value = "False";
