@@ -167,7 +167,7 @@ namespace GarmeLin.GarroTix
 					if (!string.IsNullOrEmpty(condNode.Attributes["condition"].Value))
 					{
 						XmlAttribute condition = condNode.Attributes["condition"];
-						condition.Value = condition.Value + " and (&Mode = K2BTrnMode.Display)";
+						condition.Value = "(" + condition.Value + ") and (&Mode = K2BTrnMode.Display)";
 					}
 					else
 					{
