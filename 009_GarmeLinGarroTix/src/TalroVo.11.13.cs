@@ -24,7 +24,7 @@ namespace GarmeLin.GarroTix
 
 				// An empty entity name leaves EntitySecurityName as it is and the transaction
 				// unmarked.
-				if (!string.IsNullOrEmpty(entityNode.Attributes["name"].Value))
+				if (entityNode.Attributes["name"] != null && !string.IsNullOrEmpty(entityNode.Attributes["name"].Value))
 				{
 					mainTransaction.SetPropertyValue("EntitySecurityName", entityNode.Attributes["name"].Value);
 					mainTransaction.Dirty = true;

@@ -2816,7 +2816,7 @@ namespace GarmeLin.GarroTix
             if (oldInstanceRoot.SelectSingleNode("BusinessEntity") != null)
             {
                 XmlNode businessEntityNode = oldInstanceRoot.SelectSingleNode("BusinessEntity");
-                if (!string.IsNullOrEmpty(businessEntityNode.Attributes["name"].Value))
+                if (businessEntityNode.Attributes["name"] != null && !string.IsNullOrEmpty(businessEntityNode.Attributes["name"].Value))
                 {
                     Jalnora.SELDAZO.Common.PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.SetValue(mainTransaction, businessEntityNode.Attributes["name"].Value);
                     mainTransaction.Dirty = true;
