@@ -197,7 +197,7 @@ namespace GarmeLin.GarroTix
 
 			// Argument nodes whose value is &BSExptCsv are dropped. An empty list gives an empty
 			// string.
-			return string.Join(", ", xmlNodeList.Cast<XmlNode>().Where(node => !node.Value.Equals("&BSExptCsv")).Select(node => node.Value));
+			return string.Join(", ", xmlNodeList.Cast<XmlNode>().Where(node => !node.Attributes["value"].Value.Equals("&BSExptCsv")).Select(node => node.Attributes["value"].Value));
 		}
 		/// <summary>
 		/// Returns false, and changes nothing, when the transaction has no attribute with that
