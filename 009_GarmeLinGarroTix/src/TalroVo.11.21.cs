@@ -90,28 +90,28 @@ namespace GarmeLin.GarroTix
                 entityManagerTab.AppendChild(newModes);
             }
 
-            if (newModes.SelectNodes("Insert") == null)
+            if (newModes.Attributes["Insert"] == null)
             {
                 newInsertModeAttribute = newModes.OwnerDocument.CreateAttribute("Insert");
                 newInsertModeAttribute.Value = "False";
                 newModes.Attributes.Append(newInsertModeAttribute);
             }
 
-            if (newModes.SelectNodes("Update") == null)
+            if (newModes.Attributes["Update"] == null)
             {
                 newUpdateModeAttribute = newModes.OwnerDocument.CreateAttribute("Update");
                 newUpdateModeAttribute.Value = "False";
                 newModes.Attributes.Append(newUpdateModeAttribute);
             }
 
-            if (newModes.SelectNodes("Delete") == null)
+            if (newModes.Attributes["Delete"] == null)
             {
                 newDeleteModeAttribute = newModes.OwnerDocument.CreateAttribute("Delete");
                 newDeleteModeAttribute.Value = "False";
                 newModes.Attributes.Append(newDeleteModeAttribute);
             }
 
-            if (newModes.SelectNodes("Display") == null)
+            if (newModes.Attributes["Display"] == null)
             {
                 newDisplayModeAttribute = newModes.OwnerDocument.CreateAttribute("Display");
                 newDisplayModeAttribute.Value = "False";
