@@ -145,7 +145,7 @@ namespace GarmeLin.GarroTix
 				WebPanel linkedWebPanel = null;
 				if (attributeNode.SelectSingleNode("link") != null)
 				{
-					trnNameWebPanel = attributeNode.SelectSingleNode("link").Attributes["webpanel"].Value;
+					trnNameWebPanel = attributeNode.SelectSingleNode("link").Attributes["webpanel"] != null ? attributeNode.SelectSingleNode("link").Attributes["webpanel"].Value : null;
 
 					if (trnNameWebPanel == null)
 					{
