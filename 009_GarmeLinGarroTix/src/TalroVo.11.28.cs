@@ -233,15 +233,15 @@ namespace GarmeLin.GarroTix
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string ConvertParametersNodeToString(XmlNodeList xmlNodeList)
 		{
-			// An empty list gives an empty string. Otherwise only nodes named parameter are
-			// joined, separated by ", ".
+			// An empty list gives an empty string. Otherwise the values of the nodes named
+			// argument are joined, separated by ", ".
 			if (xmlNodeList.Count == 0)
 			{
 				return string.Empty;
 			}
 			else
 			{
-				return string.Join(", ", xmlNodeList.Cast<XmlNode>().Where(node => node.Name == "parameter").Select(node => node.InnerText));
+				return string.Join(", ", xmlNodeList.Cast<XmlNode>().Where(node => node.Name == "argument").Select(node => node.Attributes["value"].Value));
 			}
 		}
 
