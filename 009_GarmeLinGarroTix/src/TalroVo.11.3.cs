@@ -22,6 +22,7 @@ namespace GarmeLin.GarroTix
 		[MethodImpl(MethodImplOptions.NoInlining)] public void ConvertGridTab(XmlElement levelElement, XmlElement entityManagerTab, XmlNode entityManagerNode)
 		{
 			string relatedTransactionName = GetTabTransactionName(entityManagerTab);
+			string settingsTransactionName = relatedTransactionName;
 			XmlNode modes;
 
 			if (relatedTransactionName != "")
@@ -33,6 +34,7 @@ namespace GarmeLin.GarroTix
 				string compareValue = String.Concat(new string[] { "View  ", entityManagerNode.Attributes["name"].Value, " Tab Code: ", entityManagerTab.Attributes["name"].Value, " ObjectName: ", entityManagerTab.Attributes["wcname"].Value, ",  doesn't contain transaction node. Instance transaction node is added. Please verify transaction node is correct." });
 				LogInstanceWarning(entityManagerTab, compareValue);
 				relatedTransactionName = mainTransactionInKBName;
+				settingsTransactionName = mainTransactionName;
 
 				// The tab is pointed at the main transaction, so all four modes are forced to
 				// False, overwriting any value already saved.
@@ -106,7 +108,7 @@ namespace GarmeLin.GarroTix
 			// Customer and related transaction Invoice, it is oldSettingsFile followed by
 			// "CustomerInvoice". A "wcname" equal to it marks the default tab; any other value is
 			// a user-named tab.
-			string tabInternalName = String.Concat(oldSettingsFile, mainTransactionName, relatedTransactionName);
+			string tabInternalName = String.Concat(oldSettingsFile, mainTransactionName, settingsTransactionName);
 			string tabSettingsName = entityManagerTab.Attributes["wcname"].Value;
 			if (tabSettingsName != tabInternalName)
 			{

@@ -2548,6 +2548,7 @@ namespace GarmeLin.GarroTix
         {
             // Get element for releated transaction, if nonexistent take main transaction for grid's related transaction
             string releatedTransactionName = GetTabTransactionName(entityManagerTab);
+            string settingsTransactionName = releatedTransactionName;
 
             // A grid tab with no transaction uses the main transaction with all modes disabled,
             // and a warning is stored on the tab.
@@ -2560,6 +2561,7 @@ namespace GarmeLin.GarroTix
                     + ",  doesn't contain transaction node. Instance transaction node is added. Please verify transaction node is correct.";
                 LogInstanceWarning(entityManagerTab, warning);
                 releatedTransactionName = mainTransactionInKBName;
+                settingsTransactionName = mainTransactionName;
                 XmlNode archivo = entityManagerTab.SelectSingleNode("modes");
                 if (archivo.Attributes["Insert"] == null)
                 {
@@ -2629,7 +2631,7 @@ namespace GarmeLin.GarroTix
 
             // The tab takes the default name when its web component still has the generated name.
             // Otherwise it gets "H" plus that name.
-            string subWorkWithName = GeneXus90ConversionHelper.GetSubWorkWithNameFromConfig(oldSettingsFile, mainTransactionName, releatedTransactionName);
+            string subWorkWithName = GeneXus90ConversionHelper.GetSubWorkWithNameFromConfig(oldSettingsFile, mainTransactionName, settingsTransactionName);
             string newSubWorkWithName = entityManagerTab.Attributes["wcname"].Value;
             if (newSubWorkWithName == subWorkWithName)
             {
