@@ -52,9 +52,8 @@ namespace GarmeLin.GarroTix
 
             foreach (string mode in new string[] { "Insert", "Update", "Delete", "Display" })
             {
-                // SelectNodes returns an empty list, never null, when nothing matches, so this
-                // branch never runs; the modes filled in before come only from the branch above.
-                if (entityManagerTabModes.SelectNodes(mode) == null)
+                // Any mode attribute still missing is added with the value "False".
+                if (entityManagerTabModes.Attributes[mode] == null)
                 {
                     XmlAttribute modeAttribute = entityManagerTabModes.OwnerDocument.CreateAttribute(mode);
                     modeAttribute.Value = "False";
