@@ -86,6 +86,8 @@ namespace Tests
             // The generated instance is valid: its attributes' descriptions come from the attributes (the definition's description
             // resolver), and the attributes are stored in the transaction's table.
             Assert.Contains("generated valid: True, 0 messages\n", output);
+            Assert.Contains("deleted attribute: False\n", output);
+            Assert.Contains("Attribute was not found in the pattern structure. (instance/transaction/workWith/attributes/attribute[1])\n", output);
         }
 
         public class Validation : MarshalByRefObject
@@ -99,6 +101,13 @@ namespace Tests
                 PatternInstance instance = Generated(out PatternDefinition pattern);
                 var output = new Artech.Common.Diagnostics.OutputMessages();
                 string text = "generated valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + ", " + output.Count() + " messages\n";
+                // An attribute deleted from the model since: its element's reference is reported, not a crash.
+                PatternInstanceElement attribute = instance.PatternPart.SelectSingleElement("//attribute");
+                KBObjectReference kept = attribute.Attributes.GetPropertyValue<KBObjectReference>("attributeReference");
+                attribute.Attributes.SetPropertyValue("attributeReference", new KBObjectReference(new Artech.Udm.Framework.EntityKey(Artech.Genexus.Common.ObjClass.Attribute, 999)));
+                output = new Artech.Common.Diagnostics.OutputMessages();
+                text += "deleted attribute: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + "\n" + Positioned(output);
+                attribute.Attributes.SetPropertyValue("attributeReference", kept);
                 output = new Artech.Common.Diagnostics.OutputMessages();
                 instance.PatternPart.SelectSingleElement("//entityManager").Attributes.SetPropertyValue("name", "WWCustomer");
                 text += "valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + "\n";
