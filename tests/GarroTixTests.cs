@@ -717,6 +717,28 @@ namespace Tests
             Assert.NotNull(file.SelectSingleNode("//Object[@name='K2BConversionDummyObject']"));
         }
 
+        // An instance file of the older edition whose general tab links an attribute to no web panel and has an action with an
+        // "or" condition: the import reports the link on the general component and limits the whole condition to display mode.
+        [Fact]
+        public void ImportInstance_LimitsTheGeneralActionsToDisplayMode()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), $"Import_{Guid.NewGuid():N}")).FullName;
+            File.Copy(Path.Combine(StartDomain.HostDir, "garrotix.config"), Path.Combine(folder, "garrotix.config"));
+            File.WriteAllText(Path.Combine(folder, "Customer.GarroTix"), "<instance updateTransaction='Apply K2BWW Style' generateSlotsForFK='False' afterInsert='Go to view' afterUpdate='Go to view' afterDelete='Continue in transaction'>" +
+                "<transaction name='Customer' /><level name='Customer'><view caption='Customer' masterPage='&lt;default&gt;'><tabs>" +
+                "<tab type='Tabular' name='General' description='' wcname='TblCustomer' condition=''><attributes><attribute name='CustomerName' autolink='True' description='Name'><link /></attribute></attributes>" +
+                "<actions><action name='Other' gxobject='' condition='&amp;A = 1 or &amp;B = 2' /></actions></tab></tabs></view></level></instance>");
+            string output = StartDomain.Run(null, "", out string kb, "import-instance", "GarroTix", Path.Combine(folder, "Customer.GarroTix"));
+            Assert.Contains("Customer.GarroTix: instance Customer_GarroTix", output);
+            var file = new System.Xml.XmlDocument();
+            file.LoadXml(kb);
+            var instance = new System.Xml.XmlDocument();
+            instance.LoadXml(file.SelectSingleNode("//Object[@name='Customer_GarroTix']/Part").InnerText);
+            var general = (System.Xml.XmlElement)instance.SelectSingleNode("//entityManager/components/general[@wcname='TblCustomer']");
+            Assert.Equal("(&A = 1 or &B = 2) and (&Mode = K2BTrnMode.Display)", ((System.Xml.XmlElement)general.SelectSingleNode("actions/action")).GetAttribute("condition"));
+            Assert.Contains("Link to web panel  not found.", ((System.Xml.XmlElement)general.SelectSingleNode("GeneXus90ErrorToFixInConversion")).GetAttribute("errorMessage"));
+        }
+
         // The settings validator the pattern hands out reports each automatic rule template whose name or name expression is
         // not valid, at the template, and refuses the settings.
         [Fact]
