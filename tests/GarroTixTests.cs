@@ -714,6 +714,8 @@ namespace Tests
             // The main level without a view gets an entity manager with the general component; the adapter's 10.94 step codes its components.
             Assert.Equal("General", ((System.Xml.XmlElement)transaction.SelectSingleNode("entityManager/components/general")).GetAttribute("code"));
             Assert.Equal("components", ((System.Xml.XmlElement)transaction.SelectSingleNode("entityManager/components")).GetAttribute("code"));
+            // The entity manager the import adds gives its name and master page the default marker, not the marker's escaped text.
+            Assert.DoesNotContain(instance.SelectNodes("//@*").Cast<System.Xml.XmlNode>(), a => a.Value == "&lt;default&gt;");
             Assert.NotNull(file.SelectSingleNode("//Object[@name='K2BConversionDummyObject']"));
         }
 
