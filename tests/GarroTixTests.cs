@@ -86,6 +86,8 @@ namespace Tests
             // The generated instance is valid: its attributes' descriptions come from the attributes (the definition's description
             // resolver), and the attributes are stored in the transaction's table.
             Assert.Contains("generated valid: True, 0 messages\n", output);
+            Assert.Contains("deleted attribute: False\n", output);
+            Assert.Contains("Attribute was not found in the pattern structure. (instance/transaction/workWith/attributes/attribute[1])\n", output);
         }
 
         public class Validation : MarshalByRefObject
@@ -99,6 +101,13 @@ namespace Tests
                 PatternInstance instance = Generated(out PatternDefinition pattern);
                 var output = new Artech.Common.Diagnostics.OutputMessages();
                 string text = "generated valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + ", " + output.Count() + " messages\n";
+                // An attribute deleted from the model since: its element's reference is reported, not a crash.
+                PatternInstanceElement attribute = instance.PatternPart.SelectSingleElement("//attribute");
+                KBObjectReference kept = attribute.Attributes.GetPropertyValue<KBObjectReference>("attributeReference");
+                attribute.Attributes.SetPropertyValue("attributeReference", new KBObjectReference(new Artech.Udm.Framework.EntityKey(Artech.Genexus.Common.ObjClass.Attribute, 999)));
+                output = new Artech.Common.Diagnostics.OutputMessages();
+                text += "deleted attribute: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + "\n" + Positioned(output);
+                attribute.Attributes.SetPropertyValue("attributeReference", kept);
                 output = new Artech.Common.Diagnostics.OutputMessages();
                 instance.PatternPart.SelectSingleElement("//entityManager").Attributes.SetPropertyValue("name", "WWCustomer");
                 text += "valid: " + pattern.Implementation.GetInstanceValidator().Validate(instance, output) + "\n";
@@ -705,7 +714,31 @@ namespace Tests
             // The main level without a view gets an entity manager with the general component; the adapter's 10.94 step codes its components.
             Assert.Equal("General", ((System.Xml.XmlElement)transaction.SelectSingleNode("entityManager/components/general")).GetAttribute("code"));
             Assert.Equal("components", ((System.Xml.XmlElement)transaction.SelectSingleNode("entityManager/components")).GetAttribute("code"));
+            // The entity manager the import adds gives its name and master page the default marker, not the marker's escaped text.
+            Assert.DoesNotContain(instance.SelectNodes("//@*").Cast<System.Xml.XmlNode>(), a => a.Value == "&lt;default&gt;");
             Assert.NotNull(file.SelectSingleNode("//Object[@name='K2BConversionDummyObject']"));
+        }
+
+        // An instance file of the older edition whose general tab links an attribute to no web panel and has an action with an
+        // "or" condition: the import reports the link on the general component and limits the whole condition to display mode.
+        [Fact]
+        public void ImportInstance_LimitsTheGeneralActionsToDisplayMode()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), $"Import_{Guid.NewGuid():N}")).FullName;
+            File.Copy(Path.Combine(StartDomain.HostDir, "garrotix.config"), Path.Combine(folder, "garrotix.config"));
+            File.WriteAllText(Path.Combine(folder, "Customer.GarroTix"), "<instance updateTransaction='Apply K2BWW Style' generateSlotsForFK='False' afterInsert='Go to view' afterUpdate='Go to view' afterDelete='Continue in transaction'>" +
+                "<transaction name='Customer' /><level name='Customer'><view caption='Customer' masterPage='&lt;default&gt;'><tabs>" +
+                "<tab type='Tabular' name='General' description='' wcname='TblCustomer' condition=''><attributes><attribute name='CustomerName' autolink='True' description='Name'><link /></attribute></attributes>" +
+                "<actions><action name='Other' gxobject='' condition='&amp;A = 1 or &amp;B = 2' /></actions></tab></tabs></view></level></instance>");
+            string output = StartDomain.Run(null, "", out string kb, "import-instance", "GarroTix", Path.Combine(folder, "Customer.GarroTix"));
+            Assert.Contains("Customer.GarroTix: instance Customer_GarroTix", output);
+            var file = new System.Xml.XmlDocument();
+            file.LoadXml(kb);
+            var instance = new System.Xml.XmlDocument();
+            instance.LoadXml(file.SelectSingleNode("//Object[@name='Customer_GarroTix']/Part").InnerText);
+            var general = (System.Xml.XmlElement)instance.SelectSingleNode("//entityManager/components/general[@wcname='TblCustomer']");
+            Assert.Equal("(&A = 1 or &B = 2) and (&Mode = K2BTrnMode.Display)", ((System.Xml.XmlElement)general.SelectSingleNode("actions/action")).GetAttribute("condition"));
+            Assert.Contains("Link to web panel  not found.", ((System.Xml.XmlElement)general.SelectSingleNode("GeneXus90ErrorToFixInConversion")).GetAttribute("errorMessage"));
         }
 
         // The settings validator the pattern hands out reports each automatic rule template whose name or name expression is

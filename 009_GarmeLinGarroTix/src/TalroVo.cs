@@ -231,7 +231,7 @@ namespace GarmeLin.GarroTix
                                 {
                                     string newGeneralName = string.Empty;
 
-                                    if (GeneXus90ConversionHelper.GetGeneralNameFromConfig(oldSettingsFile, levelName) == tabNode.Attributes["wcname"].Value)
+                                    if (GeneXus90ConversionHelper.GetGeneralNameFromConfig(oldSettingsFile, mainTrnNameInSettings) == tabNode.Attributes["wcname"].Value)
                                         newGeneralName = GeneXus90ConversionHelper.GetGeneralNameFromNewSettings(newSettingsFile, mainTrnObject.Name);
                                     else
                                         newGeneralName = "H" + tabNode.Attributes["wcname"].Value;
@@ -834,7 +834,7 @@ namespace GarmeLin.GarroTix
 				// substitution for attribute not inside of strings. this solution broke if variable is concatenated with other var or text: &attribute&var"text"&var.
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
-				value = value.Replace(attPk.Name, "&" + attPk.Name);
+				value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(attPk.Name) + @"(?!\w)", "&" + attPk.Name);
 				value = value.Replace("For Each Order &" + attPk.Name, "For Each Order " + attPk.Name);
 				value = value.Replace("for Each Order &" + attPk.Name, "For Each Order " + attPk.Name);
 				value = value.Replace("for each Order &" + attPk.Name, "For Each Order " + attPk.Name);
@@ -1234,12 +1234,12 @@ namespace GarmeLin.GarroTix
                 // Link targets are checked under their "H"-prefixed generated name. When none
                 // exists, a warning is logged three levels up and the link points to the dummy
                 // panel, so the reference can still be converted.
-                if (KBObject.Get(currentModel, ObjClass.WebPanel, new QualifiedName("H" + ConvertReferenceToName(xmlNode.Attributes["webpanel"].Value.ToString()))) == null)
+                if (KBObject.Get(currentModel, ObjClass.WebPanel, new QualifiedName("H" + ConvertReferenceToName(xmlNode.GetAttribute("webpanel")))) == null)
                 {
-                    string warning = "Link to web panel " + xmlNode.Attributes["webpanel"].Value.ToString() + " doesn´t exist in Knowledge Base. Fix object name in converted instance";
+                    string warning = "Link to web panel " + xmlNode.GetAttribute("webpanel") + " doesn´t exist in Knowledge Base. Fix object name in converted instance";
                     LogWarning(warning);
                     LogInstanceError(xmlNode.ParentNode.ParentNode.ParentNode, warning);
-                    xmlNode.Attributes["webpanel"].Value = _dummyWebPanelObject.Name;
+                    xmlNode.SetAttribute("webpanel", _dummyWebPanelObject.Name);
                 }
                 ConvertReference(xmlNode, "webpanel", ObjClass.WebPanel);
             }
@@ -1859,7 +1859,7 @@ namespace GarmeLin.GarroTix
 
                     XmlNode genaralEM = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
                     XmlAttribute genaralEmName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                    genaralEmName.Value = "&lt;default&gt;";
+                    genaralEmName.Value = "<default>";
                     XmlAttribute genaralEmCode = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
                     genaralEmCode.Value = "General";
                     XmlAttribute genaralEmDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -1874,11 +1874,11 @@ namespace GarmeLin.GarroTix
                     components.AppendChild(genaralEM);
                     entityManagerNode.AppendChild(components);
                     XmlAttribute entityManagerName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                    entityManagerName.Value = "&lt;default&gt;";
+                    entityManagerName.Value = "<default>";
                     XmlAttribute entityManagerBack = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
                     entityManagerBack.Value = "True";
                     XmlAttribute entityManagerMasterPage = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-                    entityManagerMasterPage.Value = "&lt;default&gt;";
+                    entityManagerMasterPage.Value = "<default>";
                     XmlAttribute entityManagerCaptionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
                     entityManagerCaptionAttribute.Value = entityManagerCaption;
                     XmlAttribute entityManagerDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -2437,7 +2437,7 @@ namespace GarmeLin.GarroTix
                     {
                         if (attribute.SelectSingleNode("link") != null)
                         {
-                            string webPanelToLink = attribute.SelectSingleNode("link").Attributes["webpanel"].Value;
+                            string webPanelToLink = attribute.SelectSingleNode("link").Attributes["webpanel"]?.Value;
                             if (webPanelToLink != null)
                             {
                                 WebPanel webPanelObjectToLink = WebPanel.Get(currentModel, new QualifiedName("H" + ConvertReferenceToName(webPanelToLink)));
@@ -2474,14 +2474,14 @@ namespace GarmeLin.GarroTix
                     foreach (XmlNode action in entityManagerTab.SelectNodes("actions/action"))
                     {
                         // An empty condition becomes "&Mode = K2BTrnMode.Display". An existing one
-                        // is extended with " and (&Mode = K2BTrnMode.Display)".
+                        // is put in brackets and extended with " and (&Mode = K2BTrnMode.Display)".
                         if (string.IsNullOrEmpty(action.Attributes["condition"].Value))
                         {
                             action.Attributes["condition"].Value = "&Mode = K2BTrnMode.Display";
                         }
                         else
                         {
-                            action.Attributes["condition"].Value += " and (&Mode = K2BTrnMode.Display)";
+                            action.Attributes["condition"].Value = "(" + action.Attributes["condition"].Value + ") and (&Mode = K2BTrnMode.Display)";
                         }
                     }
                     RenameElement(entityManagerTab, "general");
@@ -2548,6 +2548,7 @@ namespace GarmeLin.GarroTix
         {
             // Get element for releated transaction, if nonexistent take main transaction for grid's related transaction
             string releatedTransactionName = GetTabTransactionName(entityManagerTab);
+            string settingsTransactionName = releatedTransactionName;
 
             // A grid tab with no transaction uses the main transaction with all modes disabled,
             // and a warning is stored on the tab.
@@ -2560,6 +2561,7 @@ namespace GarmeLin.GarroTix
                     + ",  doesn't contain transaction node. Instance transaction node is added. Please verify transaction node is correct.";
                 LogInstanceWarning(entityManagerTab, warning);
                 releatedTransactionName = mainTransactionInKBName;
+                settingsTransactionName = mainTransactionName;
                 XmlNode archivo = entityManagerTab.SelectSingleNode("modes");
                 if (archivo.Attributes["Insert"] == null)
                 {
@@ -2600,25 +2602,25 @@ namespace GarmeLin.GarroTix
                 entityManagerTab.AppendChild(modesNode);
             }
 
-            if (modesNode.SelectNodes("Insert") == null)
+            if (modesNode.Attributes["Insert"] == null)
             {
                 XmlAttribute InsertAttribute = modesNode.OwnerDocument.CreateAttribute("Insert");
                 InsertAttribute.Value = "False";
                 modesNode.Attributes.Append(InsertAttribute);
             }
-            if (modesNode.SelectNodes("Update") == null)
+            if (modesNode.Attributes["Update"] == null)
             {
                 XmlAttribute UpdateAttribute = modesNode.OwnerDocument.CreateAttribute("Update");
                 UpdateAttribute.Value = "False";
                 modesNode.Attributes.Append(UpdateAttribute);
             }
-            if (modesNode.SelectNodes("Delete") == null)
+            if (modesNode.Attributes["Delete"] == null)
             {
                 XmlAttribute DeleteAttribute = modesNode.OwnerDocument.CreateAttribute("Delete");
                 DeleteAttribute.Value = "False";
                 modesNode.Attributes.Append(DeleteAttribute);
             }
-            if (modesNode.SelectNodes("Display") == null)
+            if (modesNode.Attributes["Display"] == null)
             {
                 XmlAttribute DisplayAttribute = modesNode.OwnerDocument.CreateAttribute("Display");
                 DisplayAttribute.Value = "False";
@@ -2629,7 +2631,7 @@ namespace GarmeLin.GarroTix
 
             // The tab takes the default name when its web component still has the generated name.
             // Otherwise it gets "H" plus that name.
-            string subWorkWithName = GeneXus90ConversionHelper.GetSubWorkWithNameFromConfig(oldSettingsFile, mainTransactionName, releatedTransactionName);
+            string subWorkWithName = GeneXus90ConversionHelper.GetSubWorkWithNameFromConfig(oldSettingsFile, mainTransactionName, settingsTransactionName);
             string newSubWorkWithName = entityManagerTab.Attributes["wcname"].Value;
             if (newSubWorkWithName == subWorkWithName)
             {
@@ -2816,7 +2818,7 @@ namespace GarmeLin.GarroTix
             if (oldInstanceRoot.SelectSingleNode("BusinessEntity") != null)
             {
                 XmlNode businessEntityNode = oldInstanceRoot.SelectSingleNode("BusinessEntity");
-                if (!string.IsNullOrEmpty(businessEntityNode.Attributes["name"].Value))
+                if (businessEntityNode.Attributes["name"] != null && !string.IsNullOrEmpty(businessEntityNode.Attributes["name"].Value))
                 {
                     Jalnora.SELDAZO.Common.PropertyDefinitions.EntitySecurityNameTrnProperty.Instance.SetValue(mainTransaction, businessEntityNode.Attributes["name"].Value);
                     mainTransaction.Dirty = true;

@@ -74,7 +74,7 @@ namespace GarmeLin.GarroTix.Editor
             XmlDocument doc = new XmlDocument();
             // The generated part is passed through GetWebFormSource first, so the XML loaded is
             // the form source rather than the part wrapper.
-            doc.LoadXml(this.GetWebFormSource(new GeneratedObject(GetPatternInstanceElement()).GetWebFormPartContent(obj)));
+            doc.LoadXml(this.GetWebFormSource(new GeneratedObject(instance.PatternPart.SelectSingleElement(GetPatternInstanceElement().Path)).GetWebFormPartContent(obj)));
 
             // Sub lists and tabs are merged into the main form before the caption is set. The
             // final XML then replaces the panel's editable form.
@@ -159,15 +159,17 @@ namespace GarmeLin.GarroTix.Editor
                         if (contentInDisplayMode == "Transaction")
                         {
                             Transaction relatedTransaction = GetTransactionForTabularElement(tabular);
-                            contentDoc.LoadXml(relatedTransaction.WebForm.EditableContent);
+                            if (relatedTransaction != null)
+                                contentDoc.LoadXml(relatedTransaction.WebForm.EditableContent);
                         }
                         else
                         {
                             WebPanel componentWebPanel = tabular.Attributes.GetPropertyValue<WebPanel>("contentWebComponent");
-                            contentDoc.LoadXml(componentWebPanel.WebForm.EditableContent);
+                            if (componentWebPanel != null)
+                                contentDoc.LoadXml(componentWebPanel.WebForm.EditableContent);
                         }
 
-                        if (relatedTransactionWebFormControls != null)
+                        if (relatedTransactionWebFormControls != null && contentDoc.DocumentElement != null)
                             relatedTransactionWebFormControls.AppendChild(tabularDoc.ImportNode(contentDoc.SelectSingleNode("//layout/table"), true));
                     }
 
@@ -277,7 +279,7 @@ namespace GarmeLin.GarroTix.Editor
             // tabs those of the component. Names already present are skipped, again ignoring case.
             foreach (PatternInstanceElement tabular in m_element.SelectElements(".//general | .//paralelTransaction"))
             {
-                foreach (Variable variable in GetTransactionForTabularElement(tabular).Variables.Variables.Where(v => !v.IsStandard))
+                foreach (Variable variable in GetTransactionForTabularElement(tabular)?.Variables.Variables.Where(v => !v.IsStandard) ?? Enumerable.Empty<Variable>())
                 {
                     if (obj.Variables.Variables.All(existingVariable => existingVariable.Name.ToLowerInvariant() != variable.Name.ToLowerInvariant()))
                         obj.Variables.Variables.Add(variable.Clone(obj.Variables));
