@@ -702,10 +702,7 @@ namespace Tests
         {
             string output = StartDomain.Run(null, "", out string kb, "import-instance", "GarroTix", Path.Combine(StartDomain.HostDir, "Customer.GarroTix"));
             Assert.Contains("Customer.GarroTix: instance Customer_GarroTix", output);
-            var file = new System.Xml.XmlDocument();
-            file.LoadXml(kb);
-            var instance = new System.Xml.XmlDocument();
-            instance.LoadXml(file.SelectSingleNode("//Object[@name='Customer_GarroTix']/Part").InnerText);
+            var instance = ImportedInstance(kb, out var file);
             var transaction = (System.Xml.XmlElement)instance.SelectSingleNode("Instance/*/transaction");
             Assert.StartsWith(file.SelectSingleNode("//Object[@name='Customer']/@type").Value + ":", transaction.GetAttribute("transaction"));
             Assert.Equal("Apply ES Style", transaction.GetAttribute("updateTransaction"));
@@ -717,6 +714,16 @@ namespace Tests
             // The entity manager the import adds gives its name and master page the default marker, not the marker's escaped text.
             Assert.DoesNotContain(instance.SelectNodes("//@*").Cast<System.Xml.XmlNode>(), a => a.Value == "&lt;default&gt;");
             Assert.NotNull(file.SelectSingleNode("//Object[@name='K2BConversionDummyObject']"));
+        }
+
+        // The knowledge base file the start wrote, and the instance part of the transaction's imported instance in it.
+        static System.Xml.XmlDocument ImportedInstance(string kb, out System.Xml.XmlDocument file)
+        {
+            file = new System.Xml.XmlDocument();
+            file.LoadXml(kb);
+            var instance = new System.Xml.XmlDocument();
+            instance.LoadXml(file.SelectSingleNode("//Object[@name='Customer_GarroTix']/Part").InnerText);
+            return instance;
         }
 
         // An instance file of the older edition whose general tab links an attribute to no web panel and has an action with an
@@ -732,10 +739,7 @@ namespace Tests
                 "<actions><action name='Other' gxobject='' condition='&amp;A = 1 or &amp;B = 2' /></actions></tab></tabs></view></level></instance>");
             string output = StartDomain.Run(null, "", out string kb, "import-instance", "GarroTix", Path.Combine(folder, "Customer.GarroTix"));
             Assert.Contains("Customer.GarroTix: instance Customer_GarroTix", output);
-            var file = new System.Xml.XmlDocument();
-            file.LoadXml(kb);
-            var instance = new System.Xml.XmlDocument();
-            instance.LoadXml(file.SelectSingleNode("//Object[@name='Customer_GarroTix']/Part").InnerText);
+            var instance = ImportedInstance(kb, out _);
             var general = (System.Xml.XmlElement)instance.SelectSingleNode("//entityManager/components/general[@wcname='TblCustomer']");
             Assert.Equal("(&A = 1 or &B = 2) and (&Mode = K2BTrnMode.Display)", ((System.Xml.XmlElement)general.SelectSingleNode("actions/action")).GetAttribute("condition"));
             Assert.Contains("Link to web panel  not found.", ((System.Xml.XmlElement)general.SelectSingleNode("GeneXus90ErrorToFixInConversion")).GetAttribute("errorMessage"));

@@ -304,8 +304,7 @@ using global::SELDAZO.Packages.SELDAZOCommonProperties;
                 {
                         foreach (PatternInstanceElement filter in instance.PatternPart.SelectElements("//filterAttribute[@filterType='StringSearch']"))
                         {
-                                ITypedObject basedOnObject = filter.Attributes.GetPropertyValue<KBObject>("basedOn") as ITypedObject;
-                                eDBType? basedOn = basedOnObject != null ? basedOnObject.Type : (eDBType?)null;
+                                var basedOn = (filter.Attributes.GetPropertyValue<KBObject>("basedOn") as ITypedObject)?.Type;
                                 switch (basedOn)
                                 {
                                         case eDBType.VARCHAR:
