@@ -228,7 +228,7 @@ namespace GarmeLin.GarroTix
 			return string.Join(", ",
 				xmlNodeList
 				.Cast<XmlNode>()
-				.Where(n => n.Attributes[0] != null)
+				.Where(n => n.Attributes["value"] != null)
 				.Select(n => n.Attributes["value"].Value));
 		}
 
