@@ -95,25 +95,25 @@ namespace GarmeLin.GarroTix
                 entityManagerTab.AppendChild(modesNode);
             }
 
-            if (modesNode.SelectNodes("Insert") == null)
+            if (modesNode.Attributes["Insert"] == null)
             {
                 confirmInsert = modesNode.OwnerDocument.CreateAttribute("Insert");
                 confirmInsert.Value = "False";
                 modesNode.Attributes.SetNamedItem(confirmInsert);
             }
-            if (modesNode.SelectNodes("Update") == null)
+            if (modesNode.Attributes["Update"] == null)
             {
                 confirmUpdate = modesNode.OwnerDocument.CreateAttribute("Update");
                 confirmUpdate.Value = "False";
                 modesNode.Attributes.SetNamedItem(confirmUpdate);
             }
-            if (modesNode.SelectNodes("Delete") == null)
+            if (modesNode.Attributes["Delete"] == null)
             {
                 confirmDelete = modesNode.OwnerDocument.CreateAttribute("Delete");
                 confirmDelete.Value = "False";
                 modesNode.Attributes.SetNamedItem(confirmDelete);
             }
-            if (modesNode.SelectNodes("Display") == null)
+            if (modesNode.Attributes["Display"] == null)
             {
                 confirmDisplay = modesNode.OwnerDocument.CreateAttribute("Display");
                 confirmDisplay.Value = "False";
