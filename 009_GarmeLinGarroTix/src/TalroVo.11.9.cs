@@ -150,12 +150,12 @@ namespace GarmeLin.GarroTix
 				foreach (XmlNode action in entityManagerTab.SelectNodes("actions/action"))
 				{
 					// General-tab actions are limited to display mode; an existing condition is
-					// kept and combined with it, e.g. "X" becomes "X and (&Mode =
+					// kept and combined with it, e.g. "X" becomes "(X) and (&Mode =
 					// K2BTrnMode.Display)".
 					if (string.IsNullOrEmpty(action.Attributes["condition"].Value))
 						action.Attributes["condition"].Value = "&Mode = K2BTrnMode.Display";
 					else
-						action.Attributes["condition"].Value += " and (&Mode = K2BTrnMode.Display)";
+						action.Attributes["condition"].Value = "(" + action.Attributes["condition"].Value + ") and (&Mode = K2BTrnMode.Display)";
 				}
 
 				AddParalelAttribute(entityManagerTab, "general");
