@@ -23,7 +23,7 @@ namespace GarmeLin.GarroTix
 	/// Converts one entity-manager tab in place; the caller uses the return value to tell whether
 	/// the tab was handled as the general tab (true) or as a parallel transaction tab (false).
 	/// </summary>
-	class TalroVo : PatternImportHelper
+	partial class TalroVo : PatternImportHelper
 	{
 		public bool ConvertTabularNode(XmlElement levelElement, XmlElement entityManagerTab, bool useTransactionInTabularAttributes, bool hasGeneralTab)
 		{
