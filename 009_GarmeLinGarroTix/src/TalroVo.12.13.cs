@@ -82,30 +82,30 @@ namespace GarmeLin.GarroTix
                 entityManagerTab.AppendChild(modesNode);
             }
 
-            // These four checks look for child elements named after each mode, while the values
-            // they would add are attributes of the modes node.
-            if (modesNode.SelectNodes("Insert") == null)
+            // These four checks look for attributes of the modes node named after each mode, and
+            // add the ones that are missing.
+            if (modesNode.Attributes["Insert"] == null)
             {
                 XmlAttribute insertMode = modesNode.OwnerDocument.CreateAttribute("Insert");
                 insertMode.Value = "False";
                 modesNode.Attributes.Append(insertMode);
             }
 
-            if (modesNode.SelectNodes("Update") == null)
+            if (modesNode.Attributes["Update"] == null)
             {
                 XmlAttribute updateMode = modesNode.OwnerDocument.CreateAttribute("Update");
                 updateMode.Value = "False";
                 modesNode.Attributes.Append(updateMode);
             }
 
-            if (modesNode.SelectNodes("Delete") == null)
+            if (modesNode.Attributes["Delete"] == null)
             {
                 XmlAttribute deleteMode = modesNode.OwnerDocument.CreateAttribute("Delete");
                 deleteMode.Value = "False";
                 modesNode.Attributes.Append(deleteMode);
             }
 
-            if (modesNode.SelectNodes("Display") == null)
+            if (modesNode.Attributes["Display"] == null)
             {
                 XmlAttribute displayMode = modesNode.OwnerDocument.CreateAttribute("Display");
                 displayMode.Value = "False";
