@@ -17,7 +17,7 @@ namespace GarmeLin.GarroTix
 	/// Import helper that rewrites tab nodes of an older instance file into the current format,
 	/// logging unresolved references against the instance instead of failing.
 	/// </summary>
-	class TalroVo : PatternImportHelper
+	partial class TalroVo : PatternImportHelper
 	{
 		/// <summary>
 		/// Converts a grid tab. levelElement is not read here; the tab's name, wcname and
