@@ -63,28 +63,28 @@ namespace GarmeLin.GarroTix
                 entityManagerTab.AppendChild(permissions);
             }
             //Insert
-            if (permissions.SelectNodes("Insert") == null)
+            if (permissions.Attributes["Insert"] == null)
             {
                 XmlAttribute insert = permissions.OwnerDocument.CreateAttribute("Insert");
                 insert.Value = "False";
                 permissions.Attributes.Append(insert);
             }
             //Update
-            if (permissions.SelectNodes("Update") == null)
+            if (permissions.Attributes["Update"] == null)
             {
                 XmlAttribute update = permissions.OwnerDocument.CreateAttribute("Update");
                 update.Value = "False";
                 permissions.Attributes.Append(update);
             }
             //Delete
-            if (permissions.SelectNodes("Delete") == null)
+            if (permissions.Attributes["Delete"] == null)
             {
                 XmlAttribute delete = permissions.OwnerDocument.CreateAttribute("Delete");
                 delete.Value = "False";
                 permissions.Attributes.Append(delete);
             }
             //Display
-            if (permissions.SelectNodes("Display") == null)
+            if (permissions.Attributes["Display"] == null)
             {
                 XmlAttribute display = permissions.OwnerDocument.CreateAttribute("Display");
                 display.Value = "False";
