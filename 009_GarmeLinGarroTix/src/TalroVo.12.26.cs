@@ -91,25 +91,25 @@ namespace GarmeLin.GarroTix
 				entityManagerTab.AppendChild(tabModes);
 			}
 
-			if (tabModes.SelectNodes("Insert") == null)
+			if (tabModes.Attributes["Insert"] == null)
 			{
 				XmlAttribute tabInsert = tabModes.OwnerDocument.CreateAttribute("Insert");
 				tabInsert.Value = "False";
 				tabModes.Attributes.Append(tabInsert);
 			}
-			if (tabModes.SelectNodes("Update") == null)
+			if (tabModes.Attributes["Update"] == null)
 			{
 				XmlAttribute tabUpdate = tabModes.OwnerDocument.CreateAttribute("Update");
 				tabUpdate.Value = "False";
 				tabModes.Attributes.Append(tabUpdate);
 			}
-			if (tabModes.SelectNodes("Delete") == null)
+			if (tabModes.Attributes["Delete"] == null)
 			{
 				XmlAttribute tabDelete = tabModes.OwnerDocument.CreateAttribute("Delete");
 				tabDelete.Value = "False";
 				tabModes.Attributes.Append(tabDelete);
 			}
-			if (tabModes.SelectNodes("Display") == null)
+			if (tabModes.Attributes["Display"] == null)
 			{
 				XmlAttribute tabDisplay = tabModes.OwnerDocument.CreateAttribute("Display");
 				tabDisplay.Value = "False";
