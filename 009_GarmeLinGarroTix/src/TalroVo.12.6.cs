@@ -42,7 +42,7 @@ namespace GarmeLin.GarroTix {
 				entityManagerTab.AppendChild(modesNode);
 			}
 			foreach (string mode in GridTabModes) {
-				if (modesNode.SelectNodes(mode) == null) {
+				if (modesNode.Attributes[mode] == null) {
 					XmlAttribute attribute = modesNode.OwnerDocument.CreateAttribute(mode);
 					attribute.Value = "False";
 					modesNode.Attributes.Append(attribute);
