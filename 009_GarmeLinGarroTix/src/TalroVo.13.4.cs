@@ -24,7 +24,7 @@ namespace GarmeLin.GarroTix
 				bsin = root.SelectSingleNode("BusinessEntity");
 				// Only a non-empty name is copied, so an empty name attribute keeps the
 				// transaction's current security name.
-				if (!string.IsNullOrEmpty(bsin.Attributes["name"].Value))
+				if (bsin.Attributes["name"] != null && !string.IsNullOrEmpty(bsin.Attributes["name"].Value))
 				{
 					businessEntity.SetPropertyValue("EntitySecurityName", bsin.Attributes["name"].Value);
 					businessEntity.Dirty = true;
