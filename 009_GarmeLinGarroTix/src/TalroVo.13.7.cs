@@ -26,7 +26,7 @@ namespace GarmeLin.GarroTix
 			if (businessEntityNode != null)
 			{
 				//security name
-				if (!String.IsNullOrEmpty(businessEntityNode.Attributes["name"].Value))
+				if (businessEntityNode.Attributes["name"] != null && !String.IsNullOrEmpty(businessEntityNode.Attributes["name"].Value))
 				{
 					// Only a non-empty name is copied; an empty or blank-missing value keeps the
 					// transaction's existing security name.
