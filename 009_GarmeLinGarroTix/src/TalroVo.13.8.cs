@@ -23,7 +23,7 @@ namespace GarmeLin.GarroTix
 			{
 				XmlNode businessEntity = oldPatternPart.SelectSingleNode("BusinessEntity");
 				// An empty name is not copied, so an existing security entity name is kept.
-				if (!string.IsNullOrEmpty(businessEntity.Attributes["name"].Value))
+				if (businessEntity.Attributes["name"] != null && !string.IsNullOrEmpty(businessEntity.Attributes["name"].Value))
 				{
 					transaction.SetPropertyValue("EntitySecurityName", businessEntity.Attributes["name"].Value);
 					transaction.Dirty = true;
