@@ -33,7 +33,7 @@ namespace GarmeLin.GarroTix
                 transactionDefNode = instanceNode.SelectSingleNode("BusinessEntity");
 				// An empty entity name leaves the security name as it was and does not mark the
 				// transaction changed.
-				if (!string.IsNullOrEmpty(transactionDefNode.Attributes["name"].Value))
+				if (transactionDefNode.Attributes["name"] != null && !string.IsNullOrEmpty(transactionDefNode.Attributes["name"].Value))
                 {
 					tran.SetPropertyValue("EntitySecurityName", transactionDefNode.Attributes["name"].Value);
 					tran.Dirty = true;
