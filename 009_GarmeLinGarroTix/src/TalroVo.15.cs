@@ -182,9 +182,9 @@ namespace GarmeLin.GarroTix
 								else
 								{
 									string generalComponentName = string.Empty;
-									// This compares against the level's own transaction, but the
-									// tab has the main transaction here, so both names match.
-									if ( GeneXus90ConversionHelper.GetGeneralNameFromConfig( oldSettingsFile, transactionName ) == tabContentNode.Attributes[ "wcname" ].Value )
+									// This compares against the main transaction, since the
+									// tab has the main transaction here.
+									if ( GeneXus90ConversionHelper.GetGeneralNameFromConfig( oldSettingsFile, mainTransactionName ) == tabContentNode.Attributes[ "wcname" ].Value )
 									{
 										generalComponentName = GeneXus90ConversionHelper.GetGeneralNameFromNewSettings( newSettingsFile, mainTransaction.Name );
 									}
