@@ -53,10 +53,10 @@ namespace GarmeLin.GarroTix
                         newWWName, ObjectTransformation.K2BESGeneratedObjectType.WorkWith);
                     transformationList.Add(wwTransformation);
 
-                    // The level name is passed as the main transaction name, and isWorkWith is
-                    // true, so export and report names are looked up by transaction rather than by
-                    // grid.
-                    AddGridObjectTransformation(transformationList, oldSettingsFile, newSettingsFile, gridNode, oldWorkWithName, newWWName, levelName, true);
+                    // The level's own transaction name is passed as the main transaction name, and
+                    // isWorkWith is true, so export and report names are looked up by transaction
+                    // rather than by grid.
+                    AddGridObjectTransformation(transformationList, oldSettingsFile, newSettingsFile, gridNode, oldWorkWithName, newWWName, trnName, true);
                 }
 
                 XmlNode viewNode = levelNode.SelectSingleNode("view");
@@ -315,7 +315,7 @@ namespace GarmeLin.GarroTix
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected string GetBaseImagePath()
         {
-            return (string)oldSettingsFile.SelectSingleNode("Config/ImagePath").Value;
+            return (string)oldSettingsFile.DocumentElement.SelectSingleNode("Config/ImagePath").InnerText;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -130,7 +130,7 @@ namespace GarmeLin.GarroTix
                     objectTransformationList.Add(wrokWith);
 
                     AddGridObjectTransformation(objectTransformationList, oldSettingsFile, newSettingsFile, gridNode, oldWorkWithName,
-                        newWorkWithName, mainTrnNameInSettings, true);
+                        newWorkWithName, levelName, true);
                 }
 
                 XmlNode entityManagerNode = currentLevel.SelectSingleNode("view");
@@ -263,16 +263,16 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Adds the export ("P" prefix), report ("R" prefix) and multi-row SDT transformations for
         /// a grid, according to which standard actions the grid node has. A work-with grid names
-        /// its old export and report after the main transaction. Other grids use the old grid name.
+        /// its old export and report after its level. Other grids use the old grid name.
         /// </summary>
         public void AddGridObjectTransformation(BaseCollection<ObjectTransformation> transformationList, XmlDocument oldSettingsFile,
-            PatternSettings newSettingsFile, XmlNode gridNode, string oldGridName, string newGridName, string mainTransactionName, bool isWorkWith)
+            PatternSettings newSettingsFile, XmlNode gridNode, string oldGridName, string newGridName, string levelName, bool isWorkWith)
         {
             if (GeneXus90ConversionHelper.HasStandardReportAction(gridNode, "Excel"))
             {
                 if (isWorkWith)
                 {
-                    transformationList.Add(new ObjectTransformation("P" + GeneXus90ConversionHelper.GetExcelReportNameFromConfig(oldSettingsFile, mainTransactionName),
+                    transformationList.Add(new ObjectTransformation("P" + GeneXus90ConversionHelper.GetExcelReportNameFromConfig(oldSettingsFile, levelName),
                         ObjClass.Procedure, GeneXus90ConversionHelper.GetExportNameFromNewSettings(newSettingsFile, newGridName)
                             , ObjectTransformation.K2BESGeneratedObjectType.Export));
                 }
@@ -287,7 +287,7 @@ namespace GarmeLin.GarroTix
             {
                 if (isWorkWith)
                 {
-                    transformationList.Add(new ObjectTransformation("R" + GeneXus90ConversionHelper.GetReportNameFromConfig(oldSettingsFile, mainTransactionName),
+                    transformationList.Add(new ObjectTransformation("R" + GeneXus90ConversionHelper.GetReportNameFromConfig(oldSettingsFile, levelName),
                         ObjClass.Procedure, GeneXus90ConversionHelper.GetReportNameFromNewSettings(newSettingsFile, newGridName), ObjectTransformation.K2BESGeneratedObjectType.Report));
                 }
                 else
