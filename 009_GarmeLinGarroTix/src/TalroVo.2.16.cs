@@ -120,8 +120,8 @@ namespace GarmeLin.GarroTix
 			FixPatternInstanceToAppend(patternInstanceToAppend, Path.GetFileName(oldInstanceFile.FileName));
 
 			// When merging into an existing instance, its workWith and entityManager replace the
-			// converted ones; if several exist, the replaced reference stays the same node, so
-			// later matches are appended.
+			// converted ones; if several exist, only the first one replaces and later matches are
+			// appended.
 			if (patternInstanceToAppend != null)
 			{
 				XmlDocument appendDocument = patternInstanceToAppend.PatternPart.RootElement.ToXml().OwnerDocument;
@@ -130,14 +130,20 @@ namespace GarmeLin.GarroTix
 				foreach (XmlElement workWithNode in appendDocument.DocumentElement.SelectNodes("//workWith"))
 				{
 					if (workWithForTxtConditions != null)
+					{
 						transactionNode.ReplaceChild(instanceDoc.ImportNode(workWithNode, true), workWithForTxtConditions);
+						workWithForTxtConditions = null;
+					}
 					else
 						transactionNode.AppendChild(instanceDoc.ImportNode(workWithNode, true));
 				}
 				foreach (XmlElement entityManagerNode in appendDocument.DocumentElement.SelectNodes("//entityManager"))
 				{
 					if (entityManagerForTextConditions != null)
+					{
 						transactionNode.ReplaceChild(instanceDoc.ImportNode(entityManagerNode, true), entityManagerForTextConditions);
+						entityManagerForTextConditions = null;
+					}
 					else
 						transactionNode.AppendChild(instanceDoc.ImportNode(entityManagerNode, true));
 				}
