@@ -174,6 +174,7 @@ namespace GarmeLin.GarroTix
 						// The replacement target is read once before the loop, so if there are
 						// several matches, the later ones are appended.
 						instanceElementToAppend.ReplaceChild(oldXmlInstance.ImportNode(currentElementToAppendWorkWith, true), workWithToReplace);
+						workWithToReplace = null;
 					}
 					else
 					{
@@ -186,6 +187,7 @@ namespace GarmeLin.GarroTix
 					if (entityManagerToReplace != null)
 					{
 						instanceElementToAppend.ReplaceChild(oldXmlInstance.ImportNode(currentElementToAppendEntityManager, true), entityManagerToReplace);
+						entityManagerToReplace = null;
 					}
 					else
 					{
