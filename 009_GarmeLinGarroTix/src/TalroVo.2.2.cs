@@ -204,6 +204,7 @@ namespace GarmeLin.GarroTix
                 // Every occurrence of the name is prefixed, including names inside longer
                 // identifiers.
                 value = value.Replace(attr.Name, "&" + attr.Name);
+                value = value.Replace("&&" + attr.Name, "&" + attr.Name);
                 // Order clauses must keep the attribute, so the "&" is taken off again for four
                 // casings of "For Each Order", each normalised to "For Each Order".
                 value = value.Replace("For Each Order &" + attr.Name, "For Each Order " + attr.Name);
