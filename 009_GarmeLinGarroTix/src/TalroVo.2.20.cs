@@ -159,14 +159,15 @@ namespace GarmeLin.GarroTix
 				XmlNode currentWorkWithNode = updateTransactionElement.SelectSingleNode("workWith");
 				XmlNode currentEntityManagerNode = updateTransactionElement.SelectSingleNode("entityManager");
 
-				// When the existing instance has several workWith nodes, each replaces the same
-				// original node once and the later ones are appended, because currentWorkWithNode
-				// is not updated.
+				// When the existing instance has several workWith nodes, the first replaces the
+				// original node and the later ones are appended, because currentWorkWithNode
+				// is cleared after the replacement.
 				foreach (XmlElement element in instanceToAppendDocument.DocumentElement.SelectNodes("//workWith"))
 				{
 					if (currentWorkWithNode != null)
 					{
 						updateTransactionElement.ReplaceChild(document.ImportNode(element, true), currentWorkWithNode);
+						currentWorkWithNode = null;
 					}
 					else
 					{
