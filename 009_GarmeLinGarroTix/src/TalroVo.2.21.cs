@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Text.RegularExpressions;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Services;
 using Artech.Common.Diagnostics;
@@ -190,11 +191,11 @@ namespace GarmeLin.GarroTix
                 // double spaces.
                 value = value.Replace("  ", " ");
                 value = value.Replace("  ", " ");
-                // Every occurrence of the attribute name gets an "&" prefix, including inside
-                // longer names and names that already had "&" (giving "&&X"). The lines below undo
+                // Every whole-word occurrence of the attribute name that has no "&" yet gets an "&"
+                // prefix; longer names are left alone. The lines below undo
                 // the prefix only after "For Each Order" in the four capitalizations listed, and
                 // they also normalize those to "For Each Order".
-                value = value.Replace(primaryKeyAttribute.Name, "&" + primaryKeyAttribute.Name);
+                value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(primaryKeyAttribute.Name) + @"(?!\w)", "&" + primaryKeyAttribute.Name);
                 value = value.Replace("For Each Order &" + primaryKeyAttribute.Name, "For Each Order " + primaryKeyAttribute.Name);
                 value = value.Replace("for Each Order &" + primaryKeyAttribute.Name, "For Each Order " + primaryKeyAttribute.Name);
                 value = value.Replace("for each Order &" + primaryKeyAttribute.Name, "For Each Order " + primaryKeyAttribute.Name);
@@ -305,22 +306,21 @@ namespace GarmeLin.GarroTix
         public void PostConversionEventFixReservedWordsConversionChanged(XmlNode actionNode, string oldName, string newName)
         {
             // The event code is taken from the grandparent of the action (the node holding both
-            // "actions" and "events"). Its code is searched with plain substring Replace, so
-            // "Insert" also changes inside longer words such as "Inserted" or the earlier renamed
-            // "Insert" control name. When several actions share one grandparent, the replace runs
-            // once per action, but "UserInsert" already contains "Insert" and becomes
-            // "UserUserInsert" on a second run.
+            // "actions" and "events"). Its code is searched for whole words only, so longer words
+            // such as "Inserted" are left alone, while the earlier renamed "Insert" control name
+            // still changes. When several actions share one grandparent, the replace runs once
+            // per action, and an already renamed "UserInsert" is not matched again.
             foreach (XmlElement eventsElement in actionNode.ParentNode.ParentNode.SelectNodes("events/eventOrSub"))
             {
                 if (eventsElement.Attributes["beginCode"] != null)
                 {
-                    eventsElement.Attributes["beginCode"].Value = eventsElement.Attributes["beginCode"].Value.Replace(oldName, newName);
+                    eventsElement.Attributes["beginCode"].Value = Regex.Replace(eventsElement.Attributes["beginCode"].Value, @"\b" + Regex.Escape(oldName) + @"\b", newName);
                 }
 
                 if (eventsElement.Attributes["endCode"] == null)
                 { continue; }
 
-                eventsElement.Attributes["endCode"].Value = eventsElement.Attributes["endCode"].Value.Replace(oldName, newName);
+                eventsElement.Attributes["endCode"].Value = Regex.Replace(eventsElement.Attributes["endCode"].Value, @"\b" + Regex.Escape(oldName) + @"\b", newName);
             }
         }
 

@@ -888,7 +888,7 @@ namespace GarmeLin.GarroTix
 
         /// <summary>
         /// Actions named Insert, Update, Delete or Display are renamed with a "User" prefix. The
-        /// same plain replacement runs on the event code of the node that owns the actions.
+        /// same rename runs on the event code of the node that owns the actions.
         /// </summary>
         public void PostActionConversionFixReservedWords(XmlNode instanceNode)
         {
@@ -915,8 +915,8 @@ namespace GarmeLin.GarroTix
         }
 
         /// <summary>
-        /// This is a plain substring replace, so every occurrence of the old name in the events is
-        /// changed, not only the action references.
+        /// Only the old name standing alone is changed: longer identifiers, variables ("&amp;Insert")
+        /// and members such as "K2BTrnMode.Insert" keep it.
         /// </summary>
         public void PostConversionEventFixReservedWordsConversionChanged(XmlNode actionNode, string oldName, string newName)
         {
@@ -924,11 +924,11 @@ namespace GarmeLin.GarroTix
             {
                 if (events.Attributes["beginCode"] != null)
                 {
-                    events.Attributes["beginCode"].Value = events.Attributes["beginCode"].Value.Replace(oldName, newName);
+                    events.Attributes["beginCode"].Value = Regex.Replace(events.Attributes["beginCode"].Value, @"(?<![\w.&])" + Regex.Escape(oldName) + @"(?!\w)", newName);
                 }
                 if (events.Attributes["endCode"] != null)
                 {
-                    events.Attributes["endCode"].Value = events.Attributes["endCode"].Value.Replace(oldName, newName);
+                    events.Attributes["endCode"].Value = Regex.Replace(events.Attributes["endCode"].Value, @"(?<![\w.&])" + Regex.Escape(oldName) + @"(?!\w)", newName);
                 }
             }
         }
