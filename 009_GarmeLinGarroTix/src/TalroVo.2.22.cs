@@ -219,6 +219,7 @@ namespace GarmeLin.GarroTix
 					if (instanceWorkWithNode != null)
 					{
 						transaction.ReplaceChild(oldDocument.ImportNode(workWith, true), instanceWorkWithNode);
+						instanceWorkWithNode = null;
 					}
 					else
 					{
@@ -231,6 +232,7 @@ namespace GarmeLin.GarroTix
 					if (instanceEntityManager != null)
 					{
 						transaction.ReplaceChild(oldDocument.ImportNode(entityManager, true), instanceEntityManager);
+						instanceEntityManager = null;
 					}
 					else
 					{
