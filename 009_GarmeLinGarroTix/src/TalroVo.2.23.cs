@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Artech.Common.Exceptions;
 using GarmeLin.K2B.Common;
 using Artech.Packages.Patterns.Objects;
@@ -142,9 +143,8 @@ namespace GarmeLin.GarroTix
 				// patterns below match.
 				value =value.Replace("  "," ");
 				value =value.Replace("  "," ");
-				// Plain substring replacement, so the key name is also prefixed where it appears
-				// inside longer words.
-				value =value.Replace(key.Name,"&"+key.Name);
+				// Only whole words that are not already variables are prefixed.
+				value =Regex.Replace(value,@"(?<![&\w])"+Regex.Escape(key.Name)+@"(?!\w)","&"+key.Name);
 				// Order clauses must keep the attribute, so the prefix is removed again. Only
 				// these four casings are handled, and each is normalized to "For Each Order".
 				value = value.Replace("For Each Order &"+key.Name,"For Each Order "+key.Name);
