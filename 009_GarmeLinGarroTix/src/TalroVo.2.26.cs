@@ -161,7 +161,10 @@ namespace GarmeLin.GarroTix
 				foreach (XmlElement workWith in appendDocument.DocumentElement.SelectNodes("//workWith"))
 				{
 					if (workWithNode != null)
+					{
 						transactionElement.ReplaceChild(document.ImportNode(workWith, true), workWithNode);
+						workWithNode = null;
+					}
 					else
 						transactionElement.AppendChild(document.ImportNode(workWith, true));
 				}
