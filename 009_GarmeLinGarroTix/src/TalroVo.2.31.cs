@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Common.Collections;
@@ -140,10 +141,9 @@ namespace GarmeLin.GarroTix
                 // spaces still leave two.
                 value = value.Replace("  ", " ");
                 value = value.Replace("  ", " ");
-                // Plain substring replace: every occurrence of the key name gets an ampersand,
-                // including occurrences inside longer identifiers. Running this twice on the same
-                // text would yield "&&Name", so it must run once per instance.
-                value = value.Replace(attribute.Name, "&" + attribute.Name);
+                // Whole-identifier replace: each standalone occurrence of the key name that is not
+                // already a variable gets an ampersand; longer identifiers are left as they are.
+                value = Regex.Replace(value, @"(?<![\w&])" + Regex.Escape(attribute.Name) + @"(?!\w)", "&" + attribute.Name);
                 // Ordering clauses must keep the attribute, not the variable, so the ampersand
                 // added above is taken back for the four capitalisations handled here. Each is
                 // rewritten as "For Each Order".
@@ -219,9 +219,8 @@ namespace GarmeLin.GarroTix
             // the leading "//".
             foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Delete\"]"))
             {
-                // Renamed one action at a time. The code rewrite below is a plain substring
-                // replace, so any text containing "Delete" (for example "UserDelete" from an
-                // earlier run, or unrelated words) is changed too.
+                // Renamed one action at a time. The code rewrite below only replaces "Delete"
+                // as a standalone name, not inside longer identifiers or as a property.
                 actionNode.Attributes["name"].Value = "UserDelete";
                 PostConversionEventFixReservedWordsConversionChanged(actionNode, "Delete", "UserDelete");
             }
@@ -253,10 +252,10 @@ namespace GarmeLin.GarroTix
             foreach (XmlElement eventOrSubNode in actionNode.ParentNode.ParentNode.SelectNodes("events/eventOrSub"))
             {
                 if (eventOrSubNode.Attributes["beginCode"] != null)
-                    eventOrSubNode.Attributes["beginCode"].Value = eventOrSubNode.Attributes["beginCode"].Value.Replace(oldName, newName);
+                    eventOrSubNode.Attributes["beginCode"].Value = Regex.Replace(eventOrSubNode.Attributes["beginCode"].Value, @"(?<![\w&.])" + Regex.Escape(oldName) + @"(?!\w)", newName);
 
                 if (eventOrSubNode.Attributes["endCode"] != null)
-                    eventOrSubNode.Attributes["endCode"].Value = eventOrSubNode.Attributes["endCode"].Value.Replace(oldName, newName);
+                    eventOrSubNode.Attributes["endCode"].Value = Regex.Replace(eventOrSubNode.Attributes["endCode"].Value, @"(?<![\w&.])" + Regex.Escape(oldName) + @"(?!\w)", newName);
 
             }
 
