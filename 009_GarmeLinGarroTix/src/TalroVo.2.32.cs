@@ -184,6 +184,7 @@ namespace GarmeLin.GarroTix
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
 				value = value.Replace(transactionAttribute.Name, "&" + transactionAttribute.Name);
+				value = value.Replace("&&" + transactionAttribute.Name, "&" + transactionAttribute.Name);
 				// The blanket prefixing also hits For Each Order clauses, which must keep the
 				// attribute. These four lines undo it for the listed capitalisations only. Spaces
 				// were collapsed first so that "Order  &X" still matches the single-space pattern.
