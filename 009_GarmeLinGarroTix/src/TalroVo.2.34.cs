@@ -146,7 +146,10 @@ namespace GarmeLin.GarroTix
                 foreach (XmlElement workWith in defXmlDocument.DocumentElement.SelectNodes("//workWith"))
                 {
                     if (existingWorkWithNode != null)
+                    {
                         transactionNode.ReplaceChild(docXmlDocument.ImportNode(workWith, true), existingWorkWithNode);
+                        existingWorkWithNode = null;
+                    }
                     else
                         transactionNode.AppendChild(docXmlDocument.ImportNode(workWith, true));
                 }
@@ -154,7 +157,10 @@ namespace GarmeLin.GarroTix
                 foreach (XmlElement entityManager in defXmlDocument.DocumentElement.SelectNodes("//entityManager"))
                 {
                     if (existingEntityManagerNode != null)
+                    {
                         transactionNode.ReplaceChild(docXmlDocument.ImportNode(entityManager, true), existingEntityManagerNode);
+                        existingEntityManagerNode = null;
+                    }
                     else
                         transactionNode.AppendChild(docXmlDocument.ImportNode(entityManager, true));
                 }
