@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
@@ -31,14 +32,14 @@ namespace GarmeLin.GarroTix
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PostConversionEventFixReservedWordsConversionChanged(XmlNode actionNode, string oldName, string newName)
         {
-            // Only the beginCode and endCode text of each event is rewritten. Any text containing
-            // oldName as a substring is replaced as well, not only whole words.
+            // Only the beginCode and endCode text of each event is rewritten. Only whole-word
+            // occurrences of oldName are replaced, not parts of longer names.
             foreach (XmlElement eventOrSub in actionNode.GetKBDOMChildNodesByXPath("events/eventOrSub"))
             {
                 if (eventOrSub.GetKBDOMChildNodeByXPath("beginCode") != null)
-                    eventOrSub.GetKBDOMChildNodeByXPath("beginCode").KBDOMSetInnerText(eventOrSub.GetKBDOMChildNodeByXPath("beginCode").KBDOMGetInnerText().Replace(oldName, newName));
+                    eventOrSub.GetKBDOMChildNodeByXPath("beginCode").KBDOMSetInnerText(Regex.Replace(eventOrSub.GetKBDOMChildNodeByXPath("beginCode").KBDOMGetInnerText(), "(?<!\\w)" + Regex.Escape(oldName) + "(?!\\w)", m => newName));
                 if (eventOrSub.GetKBDOMChildNodeByXPath("endCode") != null)
-                    eventOrSub.GetKBDOMChildNodeByXPath("endCode").KBDOMSetInnerText(eventOrSub.GetKBDOMChildNodeByXPath("endCode").KBDOMGetInnerText().Replace(oldName, newName));
+                    eventOrSub.GetKBDOMChildNodeByXPath("endCode").KBDOMSetInnerText(Regex.Replace(eventOrSub.GetKBDOMChildNodeByXPath("endCode").KBDOMGetInnerText(), "(?<!\\w)" + Regex.Escape(oldName) + "(?!\\w)", m => newName));
             }
         }
 
