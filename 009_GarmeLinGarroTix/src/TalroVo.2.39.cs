@@ -146,12 +146,15 @@ namespace GarmeLin.GarroTix
 				XmlNode entityManagerNode = newTransactionNode.SelectSingleNode("entityManager");
 
 				// Settings from the target instance take precedence. If several workWith elements
-				// are found, each one replaces the same original node reference, or is appended
-				// when that node is missing.
+				// are found, the first replaces the original node and the rest are appended, as all
+				// are when that node is missing.
 				foreach (XmlElement workWithElement in instanceToAppendDocument.DocumentElement.SelectNodes("//workWith"))
 				{
 					if (workWithNode != null)
+					{
 						newTransactionNode.ReplaceChild(document.ImportNode(workWithElement, true), workWithNode);
+						workWithNode = null;
+					}
 					else
 						newTransactionNode.AppendChild(document.ImportNode(workWithElement, true));
 				}
