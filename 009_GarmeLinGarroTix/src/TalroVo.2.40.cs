@@ -110,6 +110,7 @@ namespace GarmeLin.GarroTix
 				// turning it into a variable reference. For example, "CustomerId" becomes
 				// "&CustomerId".
 				value = value.Replace(attribute.Name, "&" + attribute.Name);
+				value = value.Replace("&&" + attribute.Name, "&" + attribute.Name);
 
 				// The next four Replace calls undo the prefix after "Order" in the listed For Each
 				// spellings, so the ordering clause keeps the attribute. They also normalise those
@@ -181,27 +182,27 @@ namespace GarmeLin.GarroTix
 		public void PostActionConversionFixReservedWords(XmlNode instanceNode)
 		{
 			{
-				// The rename is applied to the name element. Each rename also rewrites the
+				// The rename is applied to the name attribute. Each rename also rewrites the
 				// matching text in all event code of the same instance.
 				foreach (XmlNode action in instanceNode.SelectNodes("//actions/action[@name=\"Insert\"]"))
 				{
-					action["name"].InnerText = "UserInsert";
+					action.Attributes["name"].Value = "UserInsert";
 					PostConversionEventFixReservedWordsConversionChanged(action, "Insert", "UserInsert");
 				}
 
 				foreach (XmlNode action in instanceNode.SelectNodes("//actions/action[@name=\"Update\"]"))
 				{
-					action["name"].InnerText = "UserUpdate";
+					action.Attributes["name"].Value = "UserUpdate";
 					PostConversionEventFixReservedWordsConversionChanged(action, "Update", "UserUpdate");
 				}
 				foreach (XmlNode action in instanceNode.SelectNodes("//actions/action[@name=\"Delete\"]"))
 				{
-					action["name"].InnerText = "UserDelete";
+					action.Attributes["name"].Value = "UserDelete";
 					PostConversionEventFixReservedWordsConversionChanged(action, "Delete", "UserDelete");
 				}
 				foreach (XmlNode action in instanceNode.SelectNodes("//actions/action[@name=\"Display\"]"))
 				{
-					action["name"].InnerText = "UserDisplay";
+					action.Attributes["name"].Value = "UserDisplay";
 					PostConversionEventFixReservedWordsConversionChanged(action, "Display", "UserDisplay");
 				}
 			}
