@@ -7,6 +7,7 @@ using Artech.Common.Collections;
 using System;
 
 using System.Linq;
+using System.Text.RegularExpressions;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Framework;
 
@@ -153,11 +154,11 @@ namespace GarmeLin.GarroTix
 				// longer runs keep extra spaces.
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
-				// Every occurrence of the key name, including inside longer identifiers, gets "&".
+				// Every standalone occurrence of the key name not already prefixed with "&" gets "&".
 				// Order clauses are then turned back into attributes, e.g. "for each Order
 				// &CustomerId" becomes "For Each Order CustomerId". Other casings or spacings keep
 				// the "&".
-				value = value.Replace(attribute.Name, "&" + attribute.Name);
+				value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(attribute.Name) + @"(?!\w)", "&" + attribute.Name);
 				value = value.Replace("For Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
 				value = value.Replace("for Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
 				value = value.Replace("for each Order &" + attribute.Name, "For Each Order " + attribute.Name);
@@ -219,25 +220,25 @@ namespace GarmeLin.GarroTix
 			// Insert
 			foreach (XmlNode node in instanceNode.SelectNodes("//actions/action[@name=\"Insert\"]"))
 			{
-				node.SelectSingleNode("name").InnerText = "UserInsert";
+				node.Attributes["name"].Value = "UserInsert";
 				PostConversionEventFixReservedWordsConversionChanged(node, "Insert", "UserInsert");
 			}
 
 			foreach (XmlNode node in instanceNode.SelectNodes("//actions/action[@name=\"Update\"]"))
 			{
-				node.SelectSingleNode("name").InnerText = "UserUpdate";
+				node.Attributes["name"].Value = "UserUpdate";
 				PostConversionEventFixReservedWordsConversionChanged(node, "Update", "UserUpdate");
 			}
 
 			foreach (XmlNode node in instanceNode.SelectNodes("//actions/action[@name=\"Delete\"]"))
 			{
-				node.SelectSingleNode("name").InnerText = "UserDelete";
+				node.Attributes["name"].Value = "UserDelete";
 				PostConversionEventFixReservedWordsConversionChanged(node, "Delete", "UserDelete");
 			}
 
 			foreach (XmlNode node in instanceNode.SelectNodes("//actions/action[@name=\"Display\"]"))
 			{
-				node.SelectSingleNode("name").InnerText = "UserDisplay";
+				node.Attributes["name"].Value = "UserDisplay";
 				PostConversionEventFixReservedWordsConversionChanged(node, "Display", "UserDisplay");
 			}
 		}
