@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Xml;
 
 using Artech.Architecture.Common.Objects;
@@ -175,11 +176,11 @@ namespace GarmeLin.GarroTix
                 // Applied twice because one pass turns four spaces into two, so the "For Each
                 // Order" patterns below can match even when extra spaces separate the words.
                 value = value.Replace("  ", " ");
-                // Every occurrence of the key name becomes a variable, including occurrences
-                // inside longer identifiers. The lines that follow put the attribute back only
+                // Every standalone occurrence of the key name becomes a variable; occurrences
+                // inside longer identifiers or already prefixed with "&" are kept. The lines that follow put the attribute back only
                 // after "For Each Order" in four casings, and each of them writes the "For Each
                 // Order" casing.
-                value = value.Replace(attribute.Name, "&" + attribute.Name);
+                value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(attribute.Name) + @"(?!\w)", "&" + attribute.Name);
                 value = value.Replace("For Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
                 value = value.Replace("for Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
                 value = value.Replace("for each Order &" + attribute.Name, "For Each Order " + attribute.Name);
