@@ -172,14 +172,15 @@ namespace GarmeLin.GarroTix
 		{
 			// Runs once per primary-key attribute, so the space collapsing and prefixing repeat
 			// each pass. Each pair of passes turns runs of up to four spaces into one. The replace
-			// is plain substring matching, so an attribute whose name contains another key name
-			// can get a doubled "&". "For Each Order" clauses are put back to the bare attribute
-			// name, because ordering needs the attribute, not a variable.
+			// is plain substring matching; a doubled "&" before a key name is collapsed.
+			// "For Each Order" clauses are put back to the bare attribute name, because ordering
+			// needs the attribute, not a variable.
 			foreach (Jalnora.Genexus.Common.Parts.TransactionAttribute attribute in _mainTransactionObject.Structure.Root.PrimaryKey)
 			{				
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
 				value = value.Replace(attribute.Name, "&" + attribute.Name);
+				value = value.Replace("&&" + attribute.Name, "&" + attribute.Name);
 				value = value.Replace("For Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
 				value = value.Replace("for Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
 				value = value.Replace("for each Order &" + attribute.Name, "For Each Order " + attribute.Name);
