@@ -17,7 +17,7 @@ namespace GarmeLin.GarroTix
 	/// user event code, reserved action names, key attributes and extended tab code are patched in
 	/// place on the XML.
 	/// </summary>
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string UpdateUserCode(string code, BaseCollection<ObjectTransformation> objectTransformationList, XmlNode parentNode)
