@@ -148,9 +148,9 @@ namespace GarmeLin.GarroTix
 			for (int i = 0; i < obj.Length; i++)
 			{
 				// Before each "&Tabs.Add(" line, the tab's link placeholder, component type and
-				// web component code are inserted. Only lines that start with it count, so
-				// indented lines are not matched.
-				if (obj[i].StartsWith("&Tabs.Add("))
+				// web component code are inserted. Leading whitespace is ignored, so indented
+				// lines are matched too.
+				if (obj[i].TrimStart().StartsWith("&Tabs.Add("))
 				{
 					baseCollection.Add("&Tab.Link = \"#EntityManagerLink#\"");//usamos un placeholder para que pueda ser reemplazado con el valor adecuado en el contexto de entityManager
 					baseCollection.Add("&Tab.ComponentType = K2BComponentType.UserDefined");
@@ -181,22 +181,22 @@ namespace GarmeLin.GarroTix
 			// the same owner node is renamed to keep references working.
 			foreach (XmlNode item in instanceNode.SelectNodes("//actions/action[@name=\"Insert\"]"))
 			{
-				item["name"].InnerText = "UserInsert";
+				item.Attributes["name"].Value = "UserInsert";
 				PostConversionEventFixReservedWordsConversionChanged(item, "Insert", "UserInsert");
 			}
 			foreach (XmlNode item2 in instanceNode.SelectNodes("//actions/action[@name=\"Update\"]"))
 			{
-				item2["name"].InnerText = "UserUpdate";
+				item2.Attributes["name"].Value = "UserUpdate";
 				PostConversionEventFixReservedWordsConversionChanged(item2, "Update", "UserUpdate");
 			}
 			foreach (XmlNode item3 in instanceNode.SelectNodes("//actions/action[@name=\"Delete\"]"))
 			{
-				item3["name"].InnerText = "UserDelete";
+				item3.Attributes["name"].Value = "UserDelete";
 				PostConversionEventFixReservedWordsConversionChanged(item3, "Delete", "UserDelete");
 			}
 			foreach (XmlNode item4 in instanceNode.SelectNodes("//actions/action[@name=\"Display\"]"))
 			{
-				item4["name"].InnerText = "UserDisplay";
+				item4.Attributes["name"].Value = "UserDisplay";
 				PostConversionEventFixReservedWordsConversionChanged(item4, "Display", "UserDisplay");
 			}
 		}
