@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Jalnora.Architecture.Language.Parser;
 using Jalnora.Common.Collections;
@@ -145,7 +146,7 @@ namespace GarmeLin.GarroTix
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string ConvertEntityManagerParmAttributeToVariable(string value)
         {
-            // Every key attribute name is prefixed with "&" anywhere it occurs, then the For Each
+            // Every key attribute name is prefixed with "&" wherever it stands alone, then the For Each
             // Order lines are put back, since an order clause must name the attribute, not a
             // variable. The four Replace calls cover the casings "For Each", "for Each", "for
             // each" and "For each", and each one rewrites to "For Each Order". Another casing
@@ -157,10 +158,9 @@ namespace GarmeLin.GarroTix
                 // survive. Because this runs inside the loop, it repeats once per key attribute.
                 value = value.Replace("  ", " ");
                 value = value.Replace("  ", " ");
-                // This is a plain substring replace. A key attribute named "Cust" also turns
-                // "CustName" into "&CustName", and text that already reads "&Cust" becomes
-                // "&&Cust".
-                value = value.Replace(transactionAttribute.Name, "&" + transactionAttribute.Name);
+                // Only whole names are matched, and a name already preceded by "&" is left as
+                // it is.
+                value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(transactionAttribute.Name) + @"(?!\w)", "&$0");
                 value = value.Replace("For Each Order &" + transactionAttribute.Name, "For Each Order " + transactionAttribute.Name);
                 value = value.Replace("for Each Order &" + transactionAttribute.Name, "For Each Order " + transactionAttribute.Name);
                 value = value.Replace("for each Order &" + transactionAttribute.Name, "For Each Order " + transactionAttribute.Name);
@@ -225,25 +225,25 @@ namespace GarmeLin.GarroTix
             // of their level is then rewritten to use the new name.
             foreach (XmlNode node in instanceNode.SelectNodes("//actions/action[@name=\"Insert\"]"))
             {
-                node.SelectSingleNode("name").InnerText = "UserInsert";
+                node.Attributes["name"].Value = "UserInsert";
                 PostConversionEventFixReservedWordsConversionChanged(node, "Insert", "UserInsert");
             }
             
             foreach (XmlNode node in instanceNode.SelectNodes("//actions/action[@name=\"Display\"]"))
             {
-                node.SelectSingleNode("name").InnerText = "UserDisplay";
+                node.Attributes["name"].Value = "UserDisplay";
                 PostConversionEventFixReservedWordsConversionChanged(node, "Display", "UserDisplay");
             }
 
             foreach (XmlNode node in instanceNode.SelectNodes("//actions/action[@name=\"Update\"]"))
             {
-                node.SelectSingleNode("name").InnerText = "UserUpdate"; ;
+                node.Attributes["name"].Value = "UserUpdate";
                 PostConversionEventFixReservedWordsConversionChanged(node, "Update", "UserUpdate");
             }
 
             foreach (XmlNode node in instanceNode.SelectNodes("//actions/action[@name=\"Delete\"]"))
             {
-                node.SelectSingleNode("name").InnerText = "UserDelete";
+                node.Attributes["name"].Value = "UserDelete";
                 PostConversionEventFixReservedWordsConversionChanged(node, "Delete", "UserDelete");
             }
         }
@@ -251,17 +251,17 @@ namespace GarmeLin.GarroTix
         public void PostConversionEventFixReservedWordsConversionChanged(XmlNode actionNode, string oldName, string newName)
         {
             // The two ParentNode steps climb from the action, past actions, to the level node, and
-            // only that level's events are rewritten. The replace is a plain substring, so
-            // "Insert" also matches inside longer words such as "InsertLine".
+            // only that level's events are rewritten. The replace matches whole words only, so
+            // longer words such as "InsertLine" are left as they are.
             foreach (XmlElement node in actionNode.ParentNode.ParentNode.SelectNodes("events/eventOrSub"))
             {
                 if (node.SelectSingleNode("beginCode") != null)
                 {
-                    node.SelectSingleNode("beginCode").InnerText = node.SelectSingleNode("beginCode").InnerText.Replace(oldName, newName);
+                    node.SelectSingleNode("beginCode").InnerText = Regex.Replace(node.SelectSingleNode("beginCode").InnerText, @"\b" + Regex.Escape(oldName) + @"\b", newName);
                 }
                 if (node.SelectSingleNode("endCode") != null)
                 {
-                    node.SelectSingleNode("endCode").InnerText = node.SelectSingleNode("endCode").InnerText.Replace(oldName, newName);
+                    node.SelectSingleNode("endCode").InnerText = Regex.Replace(node.SelectSingleNode("endCode").InnerText, @"\b" + Regex.Escape(oldName) + @"\b", newName);
                 }
             }
         }
