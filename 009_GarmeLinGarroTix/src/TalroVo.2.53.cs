@@ -146,10 +146,11 @@ namespace GarmeLin.GarroTix
 				// Longer runs still keep extra spaces.
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
-				// Prefixes every occurrence of the key attribute name with "&", including inside
-				// longer names. The lines below then restore the plain attribute after "For Each
+				// Prefixes every occurrence of the key attribute name that has no "&" yet with "&",
+				// including inside longer names. The lines below then restore the plain attribute after "For Each
 				// Order", which must name an attribute. Only these four casings are restored.
 				value = value.Replace(attribute.Name, "&" + attribute.Name);
+				value = value.Replace("&&" + attribute.Name, "&" + attribute.Name);
 				value = value.Replace("For Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
 				value = value.Replace("for Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
 				value = value.Replace("for each Order &" + attribute.Name, "For Each Order " + attribute.Name);
