@@ -145,10 +145,12 @@ namespace GarmeLin.GarroTix
 				//Remove double whitespaces
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
-				// Prefixes every occurrence of the key name, including inside longer words. The
-				// lines that follow undo the prefix only after "For Each Order" in these four
-				// casings, and normalise that phrase to "For Each Order".
+				// Prefixes every occurrence of the key name, including inside longer words. A
+				// doubled prefix on an existing variable is collapsed, and the later lines undo the
+				// prefix only after "For Each Order" in these four casings, and normalise that
+				// phrase to "For Each Order".
 				value = value.Replace(attribute.Name, "&" + attribute.Name);
+				value = value.Replace("&&" + attribute.Name, "&" + attribute.Name);
 				value = value.Replace("For Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
 				value = value.Replace("for Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
 				value = value.Replace("for each Order &" + attribute.Name, "For Each Order " + attribute.Name);
