@@ -190,6 +190,7 @@ namespace GarmeLin.GarroTix
                 // Prefixes every occurrence of the name with "&", including occurrences inside
                 // longer identifiers. A key "Id" would also turn "CustomerId" into "Customer&Id".
                 value = value.Replace(transactionAttribute.Name, "&" + transactionAttribute.Name);
+                value = value.Replace("&&" + transactionAttribute.Name, "&" + transactionAttribute.Name);
                 // The "Order" clause of a For Each must keep the attribute, so the "&" added above
                 // is taken back. Only these four casings are recognized, and each is normalized to
                 // "For Each Order".
@@ -263,22 +264,22 @@ namespace GarmeLin.GarroTix
             // prefix. The event code of the owning node is renamed to match.
             foreach (XmlNode insertNode in instanceNode.SelectNodes("//actions/action[@name=\"Insert\"]"))
             {
-                insertNode["name"].InnerText = "UserInsert";
+                insertNode.Attributes["name"].Value = "UserInsert";
                 PostConversionEventFixReservedWordsConversionChanged(insertNode, "Insert", "UserInsert");
             }
             foreach (XmlNode updateNode in instanceNode.SelectNodes("//actions/action[@name=\"Update\"]"))
             {
-                updateNode["name"].InnerText = "UserUpdate";
+                updateNode.Attributes["name"].Value = "UserUpdate";
                 PostConversionEventFixReservedWordsConversionChanged(updateNode, "Update", "UserUpdate");
             }
             foreach (XmlNode deleteNode in instanceNode.SelectNodes("//actions/action[@name=\"Delete\"]"))
             {
-                deleteNode["name"].InnerText = "UserDelete";
+                deleteNode.Attributes["name"].Value = "UserDelete";
                 PostConversionEventFixReservedWordsConversionChanged(deleteNode, "Delete", "UserDelete");
             }
             foreach (XmlNode displayNode in instanceNode.SelectNodes("//actions/action[@name=\"Display\"]"))
             {
-                displayNode["name"].InnerText = "UserDisplay";
+                displayNode.Attributes["name"].Value = "UserDisplay";
                 PostConversionEventFixReservedWordsConversionChanged(displayNode, "Display", "UserDisplay");
             }
         }
