@@ -218,6 +218,7 @@ namespace GarmeLin.GarroTix
 				// names; the replacements that follow then restore the attribute only in For Each
 				// Order clauses, with their case normalized to "For Each Order".
 				value = value.Replace(primaryKeyAttribute.Name, "&" + primaryKeyAttribute.Name);
+				value = value.Replace("&&" + primaryKeyAttribute.Name, "&" + primaryKeyAttribute.Name);
 				value = value.Replace("For Each Order &" + primaryKeyAttribute.Name, "For Each Order " + primaryKeyAttribute.Name);
 				value = value.Replace("for Each Order &" + primaryKeyAttribute.Name, "For Each Order " + primaryKeyAttribute.Name);
 				value = value.Replace("for each Order &" + primaryKeyAttribute.Name, "For Each Order " + primaryKeyAttribute.Name);
