@@ -157,10 +157,10 @@ namespace GarmeLin.GarroTix
 				{
 					if (workWithNode != null)
 					{
-						// Every workWith in the appended instance replaces the same original node.
-						// After the first replacement that node is detached, so a document with
-						// more than one workWith does not end with a single merged copy.
+						// The first workWith in the appended instance replaces the converted one;
+						// any later ones are appended below.
 						transactionNode.ReplaceChild(oldInstanceDocument.ImportNode(workWithElement, true), workWithNode);
+						workWithNode = null;
 					}
 					else
 					{
@@ -173,6 +173,7 @@ namespace GarmeLin.GarroTix
 					if (entityManagerNode != null)
 					{
 						transactionNode.ReplaceChild(oldInstanceDocument.ImportNode(entityManagerElement, true), entityManagerNode);
+						entityManagerNode = null;
 					}
 					else
 					{
