@@ -54,8 +54,8 @@ namespace GarmeLin.GarroTix
 
 
                     // isWorkWith is true here, so export and report names are looked up by the
-                    // root transaction rather than by the selection name.
-                    AddGridObjectTransformation(_objectTransformationList, oldSettingsFile, newSettingsFile, selectionNode, oldSelectionName, newSelectionName, mainTransactionName, true);
+                    // level's transaction rather than by the selection name.
+                    AddGridObjectTransformation(_objectTransformationList, oldSettingsFile, newSettingsFile, selectionNode, oldSelectionName, newSelectionName, transactionName, true);
                     
                 }
 
