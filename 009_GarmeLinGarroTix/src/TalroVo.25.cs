@@ -386,7 +386,7 @@ namespace GarmeLin.GarroTix
 		{
             // Every Trace.WriteLine from Log and LogWarning goes to this file while the listener
             // is registered.
-            TextWriterTraceListener listener = new TextWriterTraceListener(TalroVo.logFilePath);
+            TextWriterTraceListener listener = new TextWriterTraceListener(TalroVo.logFilePath, TalroVo.logFilePath);
 			Trace.Listeners.Add(listener); 		
 		}
 
@@ -394,7 +394,12 @@ namespace GarmeLin.GarroTix
 		private void ReleaseLog()
 		{
 			Trace.Flush();
-			Trace.Listeners.Remove(logFilePath);
+			TraceListener listener = Trace.Listeners[logFilePath];
+			if (listener != null)
+			{
+				Trace.Listeners.Remove(listener);
+				listener.Close();
+			}
 		}
 
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
