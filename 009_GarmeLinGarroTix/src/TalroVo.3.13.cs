@@ -194,6 +194,7 @@ namespace GarmeLin.GarroTix
                 value = value.Replace("  ", " ");
 
                 value = value.Replace(att.QualifiedName, "&" + att.QualifiedName);
+                value = value.Replace("&&" + att.QualifiedName, "&" + att.QualifiedName);
                 // Order clauses must keep the attribute itself and not a variable, so the '&' just
                 // added is taken off again. These four spellings are also made the same as "For
                 // Each Order".
