@@ -164,6 +164,7 @@ namespace GarmeLin.GarroTix
                 // where an attribute is required, covering the casings "For Each", "for Each",
                 // "for each" and "For each".
                 value = value.Replace(attribute.Name, "&" + attribute.Name);
+                value = value.Replace("&&" + attribute.Name, "&" + attribute.Name);
                 value = value.Replace("For Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
                 value = value.Replace("for Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
                 value = value.Replace("for each Order &" + attribute.Name, "For Each Order " + attribute.Name);
