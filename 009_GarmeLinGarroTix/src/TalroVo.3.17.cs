@@ -165,7 +165,7 @@ namespace GarmeLin.GarroTix
 				// Plain substring replace: every occurrence of a key attribute name, including
 				// inside longer identifiers, gains an "&" prefix. The next lines undo it only for
 				// the four listed casings of "For Each Order", all normalized to "For Each Order".
-				value = value.Replace(att.Name, "&" + att.Name);
+				value = value.Replace(att.Name, "&" + att.Name).Replace("&&" + att.Name, "&" + att.Name);
 				value = value.Replace("For Each Order &" + att.Name, "For Each Order " + att.Name);
 				value = value.Replace("for Each Order &" + att.Name, "For Each Order " + att.Name);
 				value = value.Replace("for each Order &" + att.Name, "For Each Order " + att.Name);
@@ -223,28 +223,28 @@ namespace GarmeLin.GarroTix
 		public void PostActionConversionFixReservedWords(XmlNode instanceNode)
 		{
 			// Each action renamed to avoid a reserved word is renamed in the sibling events code
-			// first, then in its own name element. The replace is a plain substring match, so any
+			// first, then in its own name attribute. The replace is a plain substring match, so any
 			// "Insert" in the code, including inside other words, becomes "UserInsert".
 			foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Insert\"]"))
 			{
 				PostConversionEventFixReservedWordsConversionChanged(actionNode, "Insert", "UserInsert");
-				actionNode.SelectSingleNode("name").InnerText = "UserInsert";
+				actionNode.Attributes["name"].Value = "UserInsert";
 			}
 
 			foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Update\"]"))
 			{
 				PostConversionEventFixReservedWordsConversionChanged(actionNode, "Update", "UserUpdate");
-				actionNode.SelectSingleNode("name").InnerText = "UserUpdate";
+				actionNode.Attributes["name"].Value = "UserUpdate";
 			}
 			foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Delete\"]"))
 			{
 				PostConversionEventFixReservedWordsConversionChanged(actionNode, "Delete", "UserDelete");
-				actionNode.SelectSingleNode("name").InnerText = "UserDelete";
+				actionNode.Attributes["name"].Value = "UserDelete";
 			}
 			foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Display\"]"))
 			{
 				PostConversionEventFixReservedWordsConversionChanged(actionNode, "Display", "UserDisplay");
-				actionNode.SelectSingleNode("name").InnerText = "UserDisplay";
+				actionNode.Attributes["name"].Value = "UserDisplay";
 			}
 		}
 
