@@ -170,8 +170,9 @@ namespace GarmeLin.GarroTix
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
 				// Every occurrence of each primary key attribute name is prefixed with "&",
-				// turning it into a variable.
+				// turning it into a variable; names already written as variables keep one "&".
 				value = value.Replace(item.Name, "&" + item.Name);
+				value = value.Replace("&&" + item.Name, "&" + item.Name);
 				// Undoes the prefix inside Order clauses, where an attribute is required. Only
 				// these four casings are restored, and all of them are rewritten as "For Each
 				// Order".
