@@ -218,25 +218,25 @@ namespace GarmeLin.GarroTix
 			// in every event of the owning level.
 			foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Delete\"]"))
 			{
-				actionNode.SelectSingleNode("name").InnerText = "UserDelete"; 
+				actionNode.Attributes["name"].Value = "UserDelete"; 
 				PostConversionEventFixReservedWordsConversionChanged(actionNode, "Delete", "UserDelete");
 			}
 
 			foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Insert\"]"))
 			{
-				actionNode.SelectSingleNode("name").InnerText = "UserInsert"; 
+				actionNode.Attributes["name"].Value = "UserInsert"; 
 				PostConversionEventFixReservedWordsConversionChanged(actionNode, "Insert", "UserInsert");
 			}
 
 			foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Update\"]"))
 			{
-				actionNode.SelectSingleNode("name").InnerText = "UserUpdate"; 
+				actionNode.Attributes["name"].Value = "UserUpdate"; 
 				PostConversionEventFixReservedWordsConversionChanged(actionNode, "Update", "UserUpdate");
 			}
 
 			foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Display\"]"))
 			{
-				actionNode.SelectSingleNode("name").InnerText = "UserDisplay"; 
+				actionNode.Attributes["name"].Value = "UserDisplay"; 
 				PostConversionEventFixReservedWordsConversionChanged(actionNode, "Display", "UserDisplay");
 			}
 		}
