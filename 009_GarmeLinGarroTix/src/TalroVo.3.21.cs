@@ -101,9 +101,10 @@ namespace GarmeLin.GarroTix
                     else
                     {
                         // Neither a structured type nor a domain matched, so the name is looked up
-                        // with no object class; the cast assumes any object found under that name
-                        // is a transaction.
-                        Transaction TRNBasedOn = (Transaction)this.currentModel.Objects.Get(new QualifiedName(dataType));
+                        // with no object class; an object found under that name that is not a
+                        // transaction leaves the variable as it is.
+                        object foundObject = this.currentModel.Objects.Get(new QualifiedName(dataType));
+                        Transaction TRNBasedOn = foundObject as Transaction;
                         if (TRNBasedOn != null)
                         {
                             // Only business-component transactions are converted to a typed
@@ -115,7 +116,7 @@ namespace GarmeLin.GarroTix
                                 TransformAttrValueIntoDataTypeXMLElement((XmlElement)node, "businessComponent");
                             }
                         }
-                        else
+                        else if (foundObject == null)
                         {
                             // Fallback for item references such as "Parent.Item": only the segment
                             // before the first dot is looked up, and the full dotted value is kept
