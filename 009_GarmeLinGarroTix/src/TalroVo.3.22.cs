@@ -270,30 +270,30 @@ namespace GarmeLin.GarroTix
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PostActionConversionFixReservedWords(XmlNode instanceNode)
         {
-            // The XPath matches a name attribute, while the new name is written to a child "name"
-            // element. The event code under the grandparent of the action is then updated to
+            // The XPath matches the "name" attribute, and the new name is written to that same
+            // attribute. The event code under the grandparent of the action is then updated to
             // match.
             foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Insert\"]"))
             {
-                actionNode.SelectSingleNode("name").InnerText = "UserInsert";
+                actionNode.Attributes["name"].Value = "UserInsert";
                 PostConversionEventFixReservedWordsConversionChanged(actionNode, "Insert", "UserInsert");
             }
 
             foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Update\"]"))
             {
-                actionNode.SelectSingleNode("name").InnerText = "UserUpdate";
+                actionNode.Attributes["name"].Value = "UserUpdate";
                 PostConversionEventFixReservedWordsConversionChanged(actionNode, "Update", "UserUpdate");
             }
 
             foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Delete\"]"))
             {
-                actionNode.SelectSingleNode("name").InnerText = "UserDelete";
+                actionNode.Attributes["name"].Value = "UserDelete";
                 PostConversionEventFixReservedWordsConversionChanged(actionNode, "Delete", "UserDelete");
             }
 
             foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Display\"]"))
             {
-                actionNode.SelectSingleNode("name").InnerText = "UserDisplay";
+                actionNode.Attributes["name"].Value = "UserDisplay";
                 PostConversionEventFixReservedWordsConversionChanged(actionNode, "Display", "UserDisplay");
             }
         }
