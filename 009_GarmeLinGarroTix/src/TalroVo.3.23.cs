@@ -269,10 +269,10 @@ namespace GarmeLin.GarroTix
                     {
                         continue;
                     }
-                    // The domain name is derived from the variable name. If no such domain exists,
-                    // basedOn stays empty.
+                    // The attribute name is derived from the variable name. If no such attribute
+                    // exists, basedOn stays empty.
                     if (this.currentModel.
-                        GetObjectByName(ObjClass.Domain,
+                        GetObjectByName(ObjClass.Attribute,
                         new QualifiedName(this.FixVariableDomainName(element.SelectSingleNode(nameAttribute).InnerText))) == null)
                     {
                         continue;
