@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Xml;
+using System.Text.RegularExpressions;
 using Artech.Common.Helpers.Structure;
 using Artech.Common.Helpers.Patterns;
 using Artech.Architecture.UI.Framework.Services;
@@ -159,10 +160,9 @@ namespace GarmeLin.GarroTix
                 // can match text that had doubled spaces.
                 value = value.Replace("  ", " "); //While different replace result in unassortened blank spaces, we replace to unify all to 1
                 value = value.Replace("  ", " "); //While different replace result in unassortened blank spaces, we replace to unify all to 1
-                // This prefixes every occurrence of the key name, including inside longer
-                // identifiers and ones already prefixed, so "&OrderId" becomes "&&OrderId"; the
-                // next lines only undo it after "For Each Order".
-                value = value.Replace(attribute.Name, String.Concat("&" , attribute.Name)); //OrderId -> &OrderId
+                // This prefixes every standalone occurrence of the key name that is not already
+                // prefixed; the next lines undo it after "For Each Order".
+                value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(attribute.Name) + @"(?!\w)", String.Concat("&" , attribute.Name)); //OrderId -> &OrderId
                 //&OrderId -> For Each Order OrderId
                 value = value.Replace(String.Concat("For Each Order &" , attribute.Name), "For Each Order " + attribute.Name);
                 value = value.Replace(String.Concat("for Each Order &" , attribute.Name), "For Each Order " + attribute.Name);
@@ -225,26 +225,25 @@ namespace GarmeLin.GarroTix
         public void PostActionConversionFixReservedWords(XmlNode instanceNode)
         {
             // Each action renamed to its "User" form also has the old name replaced in all event
-            // code of the level, as a plain substring replace, so words like "Updated" become
-            // "UserUpdated".
+            // code of the level, as a whole-word replace.
             foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Insert\"]"))
             {
-                actionNode.SelectSingleNode("name").InnerText = "UserInsert";
+                actionNode.Attributes["name"].Value = "UserInsert";
                 PostConversionEventFixReservedWordsConversionChanged(actionNode, "Insert", "UserInsert");
             }
             foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Update\"]"))
             {
-                actionNode.SelectSingleNode("name").InnerText = "UserUpdate";
+                actionNode.Attributes["name"].Value = "UserUpdate";
                 PostConversionEventFixReservedWordsConversionChanged(actionNode, "Update", "UserUpdate");
             }
             foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Delete\"]"))
             {
-                actionNode.SelectSingleNode("name").InnerText = "UserDelete";
+                actionNode.Attributes["name"].Value = "UserDelete";
                 PostConversionEventFixReservedWordsConversionChanged(actionNode, "Delete", "UserDelete");
             }
             foreach (XmlNode actionNode in instanceNode.SelectNodes("//actions/action[@name=\"Display\"]"))
             {
-                actionNode.SelectSingleNode("name").InnerText = "UserDisplay";
+                actionNode.Attributes["name"].Value = "UserDisplay";
                 PostConversionEventFixReservedWordsConversionChanged(actionNode, "Display", "UserDisplay");
 
             }
@@ -259,9 +258,9 @@ namespace GarmeLin.GarroTix
             foreach (XmlElement endCodeWithUpdateTxtThisWillBeConverted in actionNode.ParentNode.ParentNode.SelectNodes("events/eventOrSub"))
             {
                 if (endCodeWithUpdateTxtThisWillBeConverted.SelectSingleNode("beginCode") != null)
-                    endCodeWithUpdateTxtThisWillBeConverted.SelectSingleNode("beginCode").InnerText = endCodeWithUpdateTxtThisWillBeConverted.SelectSingleNode("beginCode").InnerText.Replace(oldName, newName);
+                    endCodeWithUpdateTxtThisWillBeConverted.SelectSingleNode("beginCode").InnerText = Regex.Replace(endCodeWithUpdateTxtThisWillBeConverted.SelectSingleNode("beginCode").InnerText, @"\b" + Regex.Escape(oldName) + @"\b", newName);
                 if (endCodeWithUpdateTxtThisWillBeConverted.SelectSingleNode("endCode") != null)
-                    endCodeWithUpdateTxtThisWillBeConverted.SelectSingleNode("endCode").InnerText = endCodeWithUpdateTxtThisWillBeConverted.SelectSingleNode("endCode").InnerText.Replace(oldName, newName);
+                    endCodeWithUpdateTxtThisWillBeConverted.SelectSingleNode("endCode").InnerText = Regex.Replace(endCodeWithUpdateTxtThisWillBeConverted.SelectSingleNode("endCode").InnerText, @"\b" + Regex.Escape(oldName) + @"\b", newName);
             }
         }
 
