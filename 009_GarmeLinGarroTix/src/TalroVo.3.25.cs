@@ -145,6 +145,7 @@ namespace GarmeLin.GarroTix
 				// plain attribute after "For Each Order", for four casings only, since a loop
 				// order must name the attribute, not a variable.
 				value = value.Replace(attribute.Name, "&" + attribute.Name);
+				value = value.Replace("&&" + attribute.Name, "&" + attribute.Name);
 				value = value.Replace("For Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
 				value = value.Replace("for Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
 				value = value.Replace("for each Order &" + attribute.Name, "For Each Order " + attribute.Name);
