@@ -21,6 +21,7 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Objects;
 using Jalnora.SELDAZO.ObjectDesigner.Objects;
 using Artech.Packages.Patterns.Sequences;
 using Artech.Common.Errors;
+using System.Text.RegularExpressions;
 
 namespace GarmeLin.GarroTix
 {
@@ -160,10 +161,10 @@ namespace GarmeLin.GarroTix
 				// become two and then one. This lets the "For Each Order" patterns below match.
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
-				// Every occurrence of each primary key name becomes a variable. The next lines
+				// Each whole-word primary key name not already a variable becomes one. The next lines
 				// turn it back into an attribute where it is an order key, and the result is
 				// always spelled "For Each Order".
-				value = value.Replace(tatt.Name, "&" + tatt.Name);
+				value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(tatt.Name) + @"(?!\w)", "&" + tatt.Name.Replace("$", "$$"));
 				value = value.Replace("For Each Order &" + tatt.Name, "For Each Order " + tatt.Name);
 				value = value.Replace("for Each Order &" + tatt.Name, "For Each Order " + tatt.Name);
 				value = value.Replace("for each Order &" + tatt.Name, "For Each Order " + tatt.Name);
