@@ -183,6 +183,7 @@ namespace GarmeLin.GarroTix
 
 				value = value.Replace(att.Name,
 										"&" + att.Name);
+				value = value.Replace("&&" + att.Name, "&" + att.Name);
 				value = value.Replace("For Each Order &" + att.Name,
 										"For Each Order " + att.Name);
 				value = value.Replace("for Each Order &" + att.Name,
