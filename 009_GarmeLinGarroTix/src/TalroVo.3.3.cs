@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -73,16 +74,17 @@ namespace GarmeLin.GarroTix
 		public void PostConversionEventFixReservedWordsConversionChanged(XmlNode actionNode, string oldName, string newName)
 		{
 			// Rewrites the events of the action list's grandparent node, so every event of that
-			// pattern element is affected, not only the renamed action's code. Replace is a plain
-			// substring match, so "Insert" inside a longer word such as "UserInsert" also changes,
-			// giving "UserUserInsert" on a second run.
+			// pattern element is affected, not only the renamed action's code. Only whole words that
+			// are not variables are renamed, so "Insert" inside a longer word such as "UserInsert"
+			// is left as it is.
+			string oldNamePattern = $@"(?<![&\w]){Regex.Escape(oldName)}(?!\w)";
 			foreach (XmlElement node in actionNode.ParentNode.ParentNode.SelectNodes("events/eventOrSub"))
 			{
 				if (node.Attributes["beginCode"] != null)
-					node.Attributes["beginCode"].Value = node.Attributes["beginCode"].Value.Replace(oldName, newName);
+					node.Attributes["beginCode"].Value = Regex.Replace(node.Attributes["beginCode"].Value, oldNamePattern, newName);
 
 				if (node.Attributes["endCode"] != null)
-					node.Attributes["endCode"].Value = node.Attributes["endCode"].Value.Replace(oldName, newName);
+					node.Attributes["endCode"].Value = Regex.Replace(node.Attributes["endCode"].Value, oldNamePattern, newName);
 			}
 		}
 
@@ -244,10 +246,9 @@ namespace GarmeLin.GarroTix
 				// two passes reduce a run of up to four spaces to one.
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
-				// Every occurrence of the key attribute name gets prefixed with "&", including
-				// occurrences inside longer identifiers, so a key "Id" also turns "CustomerId"
-				// into "Customer&Id".
-				value = value.Replace(attribute.Name, $"&{attribute.Name}");
+				// Every whole-word occurrence of the key attribute name that is not already a
+				// variable gets prefixed with "&"; longer identifiers such as "CustomerId" are kept.
+				value = Regex.Replace(value, $@"(?<![&\w]){Regex.Escape(attribute.Name)}(?!\w)", $"&{attribute.Name}");
 				// A For Each order clause must stay on the attribute, so the prefix just added is
 				// undone there; these four casings are the only ones handled, and each is
 				// normalised to "For Each Order".
