@@ -234,15 +234,12 @@ namespace GarmeLin.GarroTix
 			if (isTabular)
 			{
 				// Lookups are relative to this node, so only a direct "modes" child counts; if
-				// none exists, the parent's "modes" node is moved here by AppendChild, since
-				// appending a node that already has a parent detaches it from that parent first.
+				// none exists, an empty "modes" node is appended here.
 				modesNode = (System.Xml.XmlNode)objectNode.SelectSingleNode("modes");
 
 				if (modesNode == null)
 				{
-					// If neither this node nor its parent has a "modes" child, modesNode stays
-					// null and AppendChild throws.
-					modesNode = (System.Xml.XmlNode)objectNode.ParentNode.SelectSingleNode("modes");
+					modesNode = objectNode.OwnerDocument.CreateElement("modes");
 					objectNode.AppendChild(modesNode);
 				}
 			}
@@ -252,7 +249,7 @@ namespace GarmeLin.GarroTix
 
 				if (modesNode == null)
 				{
-					modesNode = (System.Xml.XmlNode)objectNode.ParentNode.SelectSingleNode("modes");
+					modesNode = objectNode.OwnerDocument.CreateElement("modes");
 					objectNode.AppendChild(modesNode);
 				}
 			}
