@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Xml;
+using System.Text.RegularExpressions;
 using System.Runtime.CompilerServices;
 
 using Artech.Architecture.Language.Parser;
@@ -41,7 +42,7 @@ namespace GarmeLin.GarroTix
 			{
 				// Calls of a structured type turned into a domain lose the type name, e.g.
 				// "Customer()" becomes "()".
-				result = result.Replace(string.Format("{0}()", val), "()");
+				result = Regex.Replace(result, @"(?<!\w)" + Regex.Escape(val) + @"\(\)", "()");
 			}
 
 			foreach (ObjectTransformation item in objectTransformationList)
@@ -149,10 +150,9 @@ namespace GarmeLin.GarroTix
 				// Each Order X" and the For Each fix-ups below can match; each pass halves a run,
 				// so two passes fully collapse runs of up to four spaces.
 				value = value.Replace("  ", " ");
-				// Plain substring replace: a key name inside a longer identifier also gets "&"
-				// prefixed. Every occurrence becomes a variable, including ones already written as
-				// "&Name", which then read "&&Name".
-				value = value.Replace(transactionAttribute.Name, "&" + transactionAttribute.Name);
+				// Whole-name replace: only standalone occurrences of the key name get "&" prefixed.
+				// Names inside longer identifiers and ones already written as "&Name" are kept.
+				value = Regex.Replace(value, @"(?<![\w&])" + Regex.Escape(transactionAttribute.Name) + @"(?!\w)", "&" + transactionAttribute.Name);
 				// Undoes the prefix only in For Each Order clauses, where the attribute itself is
 				// meant. Each of the four spellings is normalised to "For Each Order". Other
 				// casings keep the "&".
@@ -248,17 +248,17 @@ namespace GarmeLin.GarroTix
 		public void PostConversionEventFixReservedWordsConversionChanged(XmlNode actionNode, string oldName, string newName)
 		{
 			// Two levels up from the action is the node that owns both "actions" and "events".
-			// Replace is plain substring, so "Insert" inside longer names such as "InsertMode" is
-			// renamed too.
+			// Only standalone names are renamed; longer names such as "InsertMode" and member
+			// references such as "TrnMode.Insert" are kept.
 			foreach (XmlElement eventNode in actionNode.ParentNode.ParentNode.SelectNodes("events/eventOrSub"))
 			{
 				if (eventNode.Attributes["beginCode"] != null)
 				{
-					eventNode.Attributes["beginCode"].Value = eventNode.Attributes["beginCode"].Value.Replace(oldName, newName);
+					eventNode.Attributes["beginCode"].Value = Regex.Replace(eventNode.Attributes["beginCode"].Value, @"(?<![\w.&])" + Regex.Escape(oldName) + @"(?!\w)", newName);
 				}
 				if (eventNode.Attributes["endCode"] != null)
 				{
-					eventNode.Attributes["endCode"].Value = eventNode.Attributes["endCode"].Value.Replace(oldName, newName);
+					eventNode.Attributes["endCode"].Value = Regex.Replace(eventNode.Attributes["endCode"].Value, @"(?<![\w.&])" + Regex.Escape(oldName) + @"(?!\w)", newName);
 				}
 			}
 		}

@@ -723,7 +723,7 @@ namespace GarmeLin.GarroTix
             // "MyDomain()" turns into "()".
             foreach (string sdtName in sdtConvertedToDomain)
             {
-                changedCode = changedCode.Replace(string.Format("{0}()", sdtName), "()");
+                changedCode = Regex.Replace(changedCode, @"(?<!\w)" + Regex.Escape(sdtName) + @"\(\)", "()");
             }
 
             // These are plain substring replacements, so an old name inside a longer identifier is
