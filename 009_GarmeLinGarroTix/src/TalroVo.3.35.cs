@@ -74,8 +74,8 @@ namespace GarmeLin.GarroTix
 				{
 					continue;
 				}
-				// beginCode and endCode are joined directly with no separator, so when both are
-				// present the last line of one runs into the first line of the other.
+				// beginCode and endCode are joined with a line break between them when both are
+				// present.
 				string webComponentCode = string.Empty;
 				if (setWebComponentSub.Attributes["beginCode"] != null)
 				{
@@ -83,6 +83,10 @@ namespace GarmeLin.GarroTix
 				}
 				if (setWebComponentSub.Attributes["endCode"] != null)
 				{
+					if (webComponentCode.Length > 0)
+					{
+						webComponentCode = webComponentCode + "\n";
+					}
 					webComponentCode = webComponentCode + setWebComponentSub.Attributes["endCode"].Value;
 				}
 				if (loadAllTabsSub.Attributes["endCode"] == null)
@@ -141,6 +145,7 @@ namespace GarmeLin.GarroTix
 				// names. The four Replace calls after it turn the attribute in a For Each Order
 				// clause back into a plain attribute, and they match only these four casings.
 				value = value.Replace(current.Name, "&" + current.Name);
+				value = value.Replace("&&" + current.Name, "&" + current.Name);
 				value = value.Replace("For Each Order &" + current.Name, "For Each Order " + current.Name);
 				value = value.Replace("for Each Order &" + current.Name, "For Each Order " + current.Name);
 				value = value.Replace("for each Order &" + current.Name, "For Each Order " + current.Name);

@@ -774,7 +774,7 @@ namespace GarmeLin.GarroTix
                     }
                     if (webComponent.Attributes["endCode"] != null)
                     {
-                        webComponentCode += webComponent.Attributes["endCode"].Value;
+                        webComponentCode += (webComponentCode.Length > 0 && !webComponentCode.EndsWith("\n") ? "\n" : "") + webComponent.Attributes["endCode"].Value;
                     }
 
                     if (loadAllTabs.Attributes["endCode"] != null)
