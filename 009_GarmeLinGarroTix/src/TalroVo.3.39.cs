@@ -218,25 +218,25 @@ namespace GarmeLin.GarroTix
 			{
 				// Renames actions called Delete, Insert, Update or Display to a "User" prefixed
 				// name, then renames the same word in the events of the action list's parent.
-				deleteActionNode.SelectSingleNode("name").InnerText = "UserDelete";
+				deleteActionNode.Attributes["name"].Value = "UserDelete";
 				PostConversionEventFixReservedWordsConversionChanged(deleteActionNode, "Delete", "UserDelete");
 			}
 			
 			foreach (XmlNode deleteActionNode in instanceNode.SelectNodes("//actions/action[@name=\"Insert\"]"))
 			{
-				deleteActionNode.SelectSingleNode("name").InnerText = "UserInsert";
+				deleteActionNode.Attributes["name"].Value = "UserInsert";
 				PostConversionEventFixReservedWordsConversionChanged(deleteActionNode, "Insert", "UserInsert");
 			}
 			
 			foreach (XmlNode deleteActionNode in instanceNode.SelectNodes("//actions/action[@name=\"Update\"]"))
 			{
-				deleteActionNode.SelectSingleNode("name").InnerText = "UserUpdate";
+				deleteActionNode.Attributes["name"].Value = "UserUpdate";
 				PostConversionEventFixReservedWordsConversionChanged(deleteActionNode, "Update", "UserUpdate");
 			}
 			
 			foreach (XmlNode deleteActionNode in instanceNode.SelectNodes("//actions/action[@name=\"Display\"]"))
 			{
-				deleteActionNode.SelectSingleNode("name").InnerText = "UserDisplay";
+				deleteActionNode.Attributes["name"].Value = "UserDisplay";
 				PostConversionEventFixReservedWordsConversionChanged(deleteActionNode, "Display", "UserDisplay");
 			}
 		}
