@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Language.Definition;
@@ -142,10 +143,9 @@ namespace GarmeLin.GarroTix
                 // first attribute there is little left to collapse.
                 value = value.Replace("  ", " ");
                 value = value.Replace("  ", " ");
-                // Every occurrence of the attribute name is prefixed with "&", including inside
-                // longer names or names already written with "&". With key attributes Id and
-                // CustomerId, "CustomerId" becomes "Customer&Id" on the first pass.
-                value = value.Replace(pkAtt.Name, "&" + pkAtt.Name);
+                // Each whole occurrence of the attribute name is prefixed with "&". Occurrences
+                // inside longer names or already written with "&" are left as they are.
+                value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(pkAtt.Name) + @"(?!\w)", "&" + pkAtt.Name);
                 // Order clauses must keep the attribute itself, so the "&" is removed again for
                 // the four casings listed here. Any other casing or spacing keeps the variable
                 // form.
