@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Jalnora.Architecture.Language.Parser;
 using Jalnora.Common.Collections;
@@ -132,10 +133,10 @@ namespace GarmeLin.GarroTix
 				// order-clause restore below.
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
-				// Every occurrence of the attribute name gets an "&" prefix, including occurrences
-				// inside longer identifiers. The following lines strip it again only in the four
-				// casings of "For Each Order" listed here.
-				value = value.Replace(attribute.Name, "&" + attribute.Name);
+				// Every occurrence of the attribute name not already preceded by "&" gets an "&"
+				// prefix, including occurrences inside longer identifiers. The following lines strip
+				// it again only in the four casings of "For Each Order" listed here.
+				value = Regex.Replace(value, "(?<!&)" + Regex.Escape(attribute.Name), m => "&" + m.Value);
 				// The three lines after this one also normalize the keyword casing to "For Each
 				// Order".
 				value = value.Replace("For Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
