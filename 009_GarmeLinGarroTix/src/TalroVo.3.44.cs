@@ -17,7 +17,7 @@ using Jalnora.SELDAZO.Common;
 
 namespace GarmeLin.GarroTix
 {
-    internal class TalroVo : PatternImportHelper
+    internal partial class TalroVo : PatternImportHelper
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void ReplaceTrnNodeWithK2BTrnNode(XmlDocument instanceFile)
