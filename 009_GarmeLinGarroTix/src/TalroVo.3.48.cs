@@ -18,7 +18,7 @@ using Artech.Genexus.Common.Types;
 
 namespace GarmeLin.GarroTix
 {
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void ConvertStandardActionPrintAndExcelToModes(XmlNode objectNode, bool isTabular)
