@@ -159,7 +159,7 @@ namespace GarmeLin.GarroTix
 
 
             // Runs after all textual renames, so the order conversion sees the final identifiers.
-            updatedCode = ToEvo3OrderConverter.ConvertCardalSourceToTilo(updatedCode, ParserType.UserControl);
+            updatedCode = ToEvo3OrderConverter.ConvertCardalSourceToTilo(updatedCode, ParserType.Events);
           
           return updatedCode;
         }
@@ -293,6 +293,7 @@ namespace GarmeLin.GarroTix
                 value = value.Replace("  ", " ")
                              .Replace("  ", " ")
                              .Replace(att.Name, "&" + att.Name)
+                             .Replace("&&" + att.Name, "&" + att.Name)
                              .Replace("For Each Order &" + att.Name, "For Each Order " + att.Name)
                              .Replace("for Each Order &" + att.Name, "For Each Order " + att.Name)
                              .Replace("for each Order &" + att.Name, "For Each Order " + att.Name)
