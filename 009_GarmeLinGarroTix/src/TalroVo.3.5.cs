@@ -158,6 +158,7 @@ namespace GarmeLin.GarroTix
                 // This is a plain substring replace, so every occurrence of a key name gains "&",
                 // including inside longer identifiers that contain it.
                 value = value.Replace(pk.Name, $"&{pk.Name}");
+                value = value.Replace($"&&{pk.Name}", $"&{pk.Name}");
                 // A For Each Order clause has to keep naming the attribute, so the "&" just added
                 // is taken off again for the four capitalizations listed here; any other casing
                 // keeps the variable form.
