@@ -79,7 +79,7 @@ namespace GarmeLin.GarroTix
 						{
 							if (currentModel.Objects.Get(ObjClass.Domain, new QualifiedName(strVar)) != null)
 							{
-								xmlElement4.Attributes["basedOn"].Value = strVar;
+								xmlElement4.SetAttribute("basedOn", strVar);
 								ObjectNameToKey(xmlElement4, "basedOn", ObjClass.Domain);
 								// Records each name that was converted from SDT to domain. Its
 								// "SDT" attribute is not cleared here.

@@ -1024,7 +1024,7 @@ namespace GarmeLin.GarroTix
 
                         if (domainObject != null)
                         {
-                            variableNodes.Attributes["basedOn"].Value = variableSdtName;
+                            variableNodes.SetAttribute("basedOn", variableSdtName);
                             ConvertReference(variableNodes, "basedOn", ObjClass.Domain);
                             // The name is remembered so UpdateUserCode can strip "Name()"
                             // constructor calls from user code.
