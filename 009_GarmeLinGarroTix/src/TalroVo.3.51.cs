@@ -87,10 +87,10 @@ namespace GarmeLin.GarroTix
 						continue;
 					}
 
-					// A name matching no SDT or domain is looked up without a class. A non-null
-					// result is cast to Transaction, so another kind of object found under that
-					// name throws here.
-					Transaction transaction = (Transaction)this.currentModel.GetObjectDescriptor(new QualifiedName(sdt));
+					// A name matching no SDT or domain is looked up without a class. Only a
+					// transaction found under that name is used; any other kind of object is
+					// treated as not found.
+					Transaction transaction = this.currentModel.GetObjectDescriptor(new QualifiedName(sdt)) as Transaction;
 
 					if (transaction != null)
 					{
@@ -179,9 +179,9 @@ namespace GarmeLin.GarroTix
 
 				if (string.IsNullOrEmpty(domainAtt.Attributes[basedOnAttribute].InnerText))
 				{
-					if (this.currentModel.GetObjectDescriptor(new QualifiedName(domainAtt.Attributes[nameAttribute].InnerText.ToLowerInvariant())) != null)
+					if (this.currentModel.GetObjectDescriptor(new QualifiedName(domainAtt.Attributes[nameAttribute].InnerText.TrimEnd().ToLowerInvariant()), ObjClass.Attribute) != null)
 					{
-						domainAtt.Attributes[basedOnAttribute].InnerText = domainAtt.Attributes[nameAttribute].InnerText.ToLowerInvariant();
+						domainAtt.Attributes[basedOnAttribute].InnerText = domainAtt.Attributes[nameAttribute].InnerText.TrimEnd().ToLowerInvariant();
 						this.ChangeValueAttributeInElementAttribute(domainAtt, "basedOn", ObjClass.Attribute);
 					}
 				}

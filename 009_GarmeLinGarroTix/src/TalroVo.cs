@@ -1066,11 +1066,11 @@ namespace GarmeLin.GarroTix
                 }
             }
 
+            DeleteWhiteSpaceAtEndOfVariable(instanceFile.DocumentElement, "//variables/variable", "name");
+
             // Run last, so variables still without "basedOn" pick up an attribute of the same
             // name.
             FixVariableBasedOnProperty(instanceFile.DocumentElement, "//variables/variable", "name", "basedOn");
-
-            DeleteWhiteSpaceAtEndOfVariable(instanceFile.DocumentElement, "//variables/variable", "name");
         }
 
         /// <summary>
