@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Text.RegularExpressions;
 using System.Runtime.CompilerServices;
 using Jalnora.Common.Collections;
 using Jalnora.Common.Diagnostics;
@@ -128,13 +129,13 @@ namespace GarmeLin.GarroTix
                     lofOfExceptions += webcomponentEvent.SelectSingleNode("beginCode").InnerText;
 
                 if (webcomponentEvent.SelectSingleNode("endCode") != null)
-                    lofOfExceptions += webcomponentEvent.SelectSingleNode("endCode").InnerText;
+                    lofOfExceptions += (lofOfExceptions.Length > 0 && !lofOfExceptions.EndsWith("\n") ? "\n" : "") + webcomponentEvent.SelectSingleNode("endCode").InnerText;
 
                 if (loadAllTabsEvent.SelectSingleNode("endCode") == null)
                     continue;
 
 
-                // The begin and end code of SetWebComponent are joined with no separator and
+                // The begin and end code of SetWebComponent are joined on separate lines and
                 // copied into LoadAllTabs before each tab is added.
                 newLoadAllTabsCode = ParseExtendedTabsCode(loadAllTabsEvent.SelectSingleNode("endCode").InnerText, lofOfExceptions);
 
@@ -189,9 +190,9 @@ namespace GarmeLin.GarroTix
                 // Collapses runs of up to four spaces to one, so that the "For Each Order"
                 // patterns below match code typed with extra spaces between words.
                 value = value.Replace("  ", " ").Replace("  ", " ");
-                // Every occurrence of the key attribute name gets an "&" prefix, including ones
-                // that were already variables, which then read "&&" plus the name.
-                value = value.Replace($"{pkAttribute}", $"&{pkAttribute}");
+                // Every whole-word occurrence of the key attribute name that is not already a
+                // variable gets an "&" prefix.
+                value = Regex.Replace(value, $@"(?<![&\w]){Regex.Escape($"{pkAttribute}")}(?!\w)", $"&{pkAttribute}");
                 // Undoes the prefix in the four listed casings of "For Each Order" followed by the
                 // name, since an order clause names the attribute itself; any other casing keeps
                 // the "&".
