@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Xml;
 
 using Jalnora.Packages.Patterns.Custom;
@@ -150,10 +151,10 @@ namespace GarmeLin.GarroTix
 				// lets the "For Each Order" patterns below match text that had extra spaces.
 				value = value.Replace("  ", " ");
 				value = value.Replace("  ", " ");
-				// Prefixes every occurrence of the name, including inside longer identifiers.
+				// Prefixes each occurrence of the name that stands alone and has no "&" yet.
 				// Names in an Order clause are then put back as attributes, and the four spellings
 				// are written as "For Each Order". Other spellings keep the "&".
-				value = value.Replace(att.Name, "&" + att.Name);
+				value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(att.Name) + @"(?!\w)", "&$0");
 				value = value.Replace("For Each Order &" + att.Name, "For Each Order " + att.Name);
 				value = value.Replace("for Each Order &" + att.Name, "For Each Order " + att.Name);
 				value = value.Replace("for each Order &" + att.Name, "For Each Order " + att.Name);
