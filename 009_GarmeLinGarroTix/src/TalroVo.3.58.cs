@@ -14,10 +14,11 @@ using System.Windows.Forms;
 using Artech.Common.Helpers;
 using System;
 using Artech.Common.Diagnostics;
+using System.Text.RegularExpressions;
 
 namespace GarmeLin.GarroTix
 {
-    internal class TalroVo : PatternImportHelper
+    internal partial class TalroVo : PatternImportHelper
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string UpdateUserCode(string code, BaseCollection<ObjectTransformation> objectTransformationList, XmlNode parentNode)
@@ -159,12 +160,11 @@ namespace GarmeLin.GarroTix
             // restored. Any other casing or spacing keeps the "&".
             foreach (TransactionAttribute attribute in ((TransactionLevel)_mainTransactionObject.Structure.GetRoot()).PrimaryKey)
             {
-                // Replace works on plain substrings, so a key named "Id" also gains "&" inside
-                // longer names such as "CustomerId". If the code already has "&Id", it becomes
-                // "&&Id".
+                // Only whole names gain "&". A key named "Id" is left alone inside longer names
+                // such as "CustomerId", and an existing "&Id" stays as it is.
                 value = value.Replace("  ", " ")
-                    .Replace("  ", " ")
-                    .Replace(attribute.ToString(), "&" + attribute.ToString())
+                    .Replace("  ", " ");
+                value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(attribute.ToString()) + @"(?!\w)", "&$0")
                     .Replace("For Each Order &" + attribute.ToString(), "For Each Order " + attribute.ToString())
                     .Replace("for Each Order &" + attribute.ToString(), "For Each Order " + attribute.ToString())
                     .Replace("for each Order &" + attribute.ToString(), "For Each Order " + attribute.ToString())
