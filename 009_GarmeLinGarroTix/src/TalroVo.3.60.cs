@@ -83,9 +83,9 @@ namespace GarmeLin.GarroTix
                 }
                 else
                 {
-                    // This lookup has no object class, so the cast assumes that whatever carries
-                    // this name is a Transaction.
-                    trn = (Transaction)currentModel.Objects.Get(new QualifiedName(variableBasedon));
+                    // This lookup has no object class, so an object of any other kind carrying
+                    // this name yields null here.
+                    trn = currentModel.Objects.Get(new QualifiedName(variableBasedon)) as Transaction;
                     if (trn != null)
                     {
                         // Only business-component transactions become "transaction" references. A
