@@ -189,6 +189,7 @@ namespace GarmeLin.GarroTix
                 // the attribute only where it follows "For Each Order", because an order clause
                 // must name the attribute itself.
                 value = value.Replace(attribute.Name, "&" + attribute.Name);
+                value = value.Replace("&&" + attribute.Name, "&" + attribute.Name);
 
                 value = value.Replace("For Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
                 value = value.Replace("for Each Order &" + attribute.Name, "For Each Order " + attribute.Name);
@@ -264,25 +265,25 @@ namespace GarmeLin.GarroTix
             // level that owns the actions node are updated to match.
             foreach (XmlNode attNode in instanceNode.SelectNodes("//actions/action[@name=\"Delete\"]"))
             {
-                attNode.SelectNodes("name")[0].InnerText = "UserDelete";
+                (attNode.SelectSingleNode("name") ?? attNode.Attributes["name"]).InnerText = "UserDelete";
                 PostConversionEventFixReservedWordsConversionChanged(attNode, "Delete", "UserDelete");
             }
 
             foreach (XmlNode attNode in instanceNode.SelectNodes("//actions/action[@name=\"Display\"]"))
             {
-                attNode.SelectNodes("name")[0].InnerText = "UserDisplay";
+                (attNode.SelectSingleNode("name") ?? attNode.Attributes["name"]).InnerText = "UserDisplay";
                 PostConversionEventFixReservedWordsConversionChanged(attNode, "Display", "UserDisplay");
             }
 
             foreach (XmlNode attNode in instanceNode.SelectNodes("//actions/action[@name=\"Insert\"]"))
             {
-                attNode.SelectNodes("name")[0].InnerText = "UserInsert";
+                (attNode.SelectSingleNode("name") ?? attNode.Attributes["name"]).InnerText = "UserInsert";
                 PostConversionEventFixReservedWordsConversionChanged(attNode, "Insert", "UserInsert");
             }
 
             foreach (XmlNode attNode in instanceNode.SelectNodes("//actions/action[@name=\"Update\"]"))
             {
-                attNode.SelectNodes("name")[0].InnerText = "UserUpdate";
+                (attNode.SelectSingleNode("name") ?? attNode.Attributes["name"]).InnerText = "UserUpdate";
                 PostConversionEventFixReservedWordsConversionChanged(attNode, "Update", "UserUpdate");
             }
         }
