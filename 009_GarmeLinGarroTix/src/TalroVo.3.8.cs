@@ -82,7 +82,7 @@ namespace GarmeLin.GarroTix
                 }
                 else if (currentModel.Objects.Get(ObjClass.Domain, new QualifiedName(sdtName)) != null)
                 {
-                    variable.Attributes["basedOn"].Value = sdtName;
+                    ((XmlElement)variable).SetAttribute("basedOn", sdtName);
                     ConvertToReference((XmlElement)variable, "basedOn", ObjClass.Domain);
                     // The name is recorded in sdtConvertedToDomain because the SDT value named a
                     // domain, not a structured type.
