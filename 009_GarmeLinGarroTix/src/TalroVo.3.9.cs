@@ -2,6 +2,7 @@ namespace GarmeLin.GarroTix
 {
 	using System.Linq;
 	using System.Runtime.CompilerServices;
+	using System.Text.RegularExpressions;
 	using System.Xml;
 	using Artech.Packages.Patterns.Custom;
 	using GarmeLin.K2B.Common;
@@ -158,9 +159,9 @@ namespace GarmeLin.GarroTix
                 // passes repeat for each key attribute.
                 value = value.Replace("  ", " ");
                 value = value.Replace("  ", " ");
-                // This is a plain substring replace, so every occurrence of the key name gains an
-                // "&".
-                value = value.Replace(pk.Name, "&" + pk.Name);
+                // Every whole-word occurrence of the key name that is not already a variable gains
+                // an "&".
+                value = Regex.Replace(value, @"(?<![&\w])" + Regex.Escape(pk.Name) + @"(?!\w)", "&" + pk.Name);
 				// Undoes the "&" for keys that are an order clause of a For Each. Only these four
 				// casings are recognised, and each one is rewritten as "For Each Order".
 				value = value.Replace("For Each Order &" + pk.Name, "For Each Order " + pk.Name);
