@@ -259,6 +259,7 @@ namespace GarmeLin.GarroTix
 				// forms, written in the single canonical casing. A second key attribute whose name
 				// contains the first one would get "&" applied twice.
 				value = value.Replace(attr.Name, "&" + attr.Name);
+				value = value.Replace("&&" + attr.Name, "&" + attr.Name);
 				value = value.Replace("For Each Order &" + attr.Name, "For Each Order " + attr.Name);
 				value = value.Replace("for Each Order &" + attr.Name, "For Each Order " + attr.Name);
 				value = value.Replace("for each Order &" + attr.Name, "For Each Order " + attr.Name);
@@ -281,11 +282,10 @@ namespace GarmeLin.GarroTix
 
 			for (int i = 0; i < loadAllTabsCodeLines.Length; i++)
 			{
-				// Only lines that begin exactly with "&Tabs.Add(" trigger the insertion, so a line
-				// with leading indentation or a "\r" left over from a CRLF split before it does
-				// not match. The three setup lines go in before each Add, so every tab gets the
+				// Only lines that begin with "&Tabs.Add(", after any leading whitespace, trigger
+				// the insertion. The three setup lines go in before each Add, so every tab gets the
 				// same web component code.
-				if (loadAllTabsCodeLines[i].StartsWith("&Tabs.Add("))
+				if (loadAllTabsCodeLines[i].TrimStart().StartsWith("&Tabs.Add("))
 				{
 					newLoadAllTabsCode.Add("&Tab.Link = \"#EntityManagerLink#\"");
 					newLoadAllTabsCode.Add("&Tab.ComponentType = K2BComponentType.UserDefined");
