@@ -16,7 +16,7 @@ namespace GarmeLin.GarroTix
 	/// This class contains the methods that work with the xml definition, to change the instances of the 
 	/// pattern importer, to enhance the way that the importer work
 	/// </summary>
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		[SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
 		[MethodImpl(MethodImplOptions.NoInlining)]
