@@ -19,7 +19,7 @@ namespace GarmeLin.GarroTix
 	/// method edits the document in place, and the order of steps inside a method matters because
 	/// later XPath queries rely on names and shapes set by earlier ones.
 	/// </summary>
-	class TalroVo : PatternImportHelper
+	partial class TalroVo : PatternImportHelper
 	{
         public void ConvertStandardActionPrintAndExcelToModes(XmlNode objectNode, bool isTabular)
         {
