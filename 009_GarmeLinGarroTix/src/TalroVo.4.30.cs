@@ -213,7 +213,7 @@ namespace GarmeLin.GarroTix
 			catch (Jalnora.Udm.Framework.Exceptions.EntityInvalidNameException)
 			{
 				KBObjectDescriptor objDescriptor = image.Model.Domain.GetDescriptor(image.TypeDescriptor.KBType);
-				image.Description = objDescriptor.T("New_OR_0_1", image.Name, objDescriptor);
+				image.Name = objDescriptor.T("New_OR_0_1", image.Name, objDescriptor);
 				image.Save();
 			}
 
