@@ -258,6 +258,8 @@ namespace GarmeLin.GarroTix
 			if (!string.IsNullOrEmpty(importPath))
 			{
 				basePath = Path.GetFullPath(importPath);
+				if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
+					basePath = basePath + Path.DirectorySeparatorChar;
 				// When converting from 9.0, the import path is moved up one folder by appending
 				// "..\" before the source is added.
 				if (model.KB.DesignModel.Properties.GetPropertyValue<bool>("ConvertingFrom90"))
