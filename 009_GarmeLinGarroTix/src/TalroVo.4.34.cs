@@ -70,7 +70,7 @@ namespace GarmeLin.GarroTix
                 {
                     // The name is moved into basedOn and recorded in sdtConvertedToDomain; the SDT
                     // attribute itself is left in place.
-                    varNode.Attributes["basedOn"].Value = referencedSDTVarName;
+                    varNode.SetAttribute("basedOn", referencedSDTVarName);
                     ConvertNameToReference(varNode, "basedOn", ObjClass.Domain);
                     sdtConvertedToDomain.Add(referencedSDTVarName);
                 }
