@@ -26,7 +26,7 @@ using System.Runtime.CompilerServices;
 
 namespace GarmeLin.GarroTix
 {
-	class TalroVo : PatternImportHelper
+	partial class TalroVo : PatternImportHelper
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 public  void ConvertActions(XmlDocument instanceFile)
