@@ -243,11 +243,11 @@ namespace GarmeLin.GarroTix
 				}
 			}
 
-			// The last candidate, under the instance base path, is returned without checking that
-			// it exists.
+			// The last candidate, under the instance base path, is returned, and the result tells
+			// whether it exists.
 			fileSource = instanceBasePath + GetBaseImagePath();
 			fileSource = fileSource + src;
-			return true;
+			return File.Exists(fileSource);
 		}
 
 		/// <summary>

@@ -1383,8 +1383,8 @@ namespace GarmeLin.GarroTix
 
         /// <summary>
         /// The file is looked up first next to the import file (one folder up when converting from
-        /// 9.0), then under the KB image path plus the configured folder. The last candidate, the
-        /// base path plus the configured folder, is returned without checking that it exists.
+        /// 9.0), then under the KB image path plus the configured folder, and last under the base
+        /// path plus the configured folder. False means the file is in none of them.
         /// </summary>
         private bool GetFileSource(KBModel model, string src, out string fileSource)
         {
@@ -1420,7 +1420,7 @@ namespace GarmeLin.GarroTix
 
             fileSource = Path.Combine(instanceBasePath, GetBaseImagePath());
             fileSource = Path.Combine(fileSource, src);
-            return true;
+            return File.Exists(fileSource);
         }
 
         /// <summary>
