@@ -32,7 +32,7 @@ namespace GarmeLin.GarroTix
             ChangeTagsInsideTag(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
             ConvertEnumValues(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            ConvertEnumValues(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            ConvertEnumValues(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
             // These paths depend on the rename above, so they must stay after it.
             ChangeValueInAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");

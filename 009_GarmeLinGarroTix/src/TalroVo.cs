@@ -1467,7 +1467,7 @@ namespace GarmeLin.GarroTix
             ConvertReferences(instanceFile.DocumentElement, "//actions/comboAction/action", "gxobject", Guid.Empty);
             RenameElements(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
             RenameAttributes(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            RenameAttributes(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            RenameAttributes(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
             ConvertReferencesToNames(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
             RenameAttributes(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
             RenameElements(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
