@@ -245,7 +245,7 @@ namespace GarmeLin.GarroTix
             string basePath = Path.GetDirectoryName(modelPath);
             // Knowledge bases marked as converted from 9.0 look one level up.
             if (model.KB.DesignModel.Properties.GetPropertyValue<bool>("ConvertingFrom90"))
-               basePath = basePath + "..\\";
+               basePath = Path.Combine(basePath, "..\\");
 
             fileSource = basePath + src;
             if (File.Exists(fileSource))
