@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Xml;
 
 using Jalnora.Architecture.Common.Objects;
@@ -20,9 +21,9 @@ namespace GarmeLin.GarroTix
 			foreach (XmlElement eventSubEvent in actionNode.ParentNode.ParentNode.SelectNodes("events/eventOrSub"))
 			{
 				if (eventSubEvent.Attributes["beginCode"] != null)
-					eventSubEvent.Attributes["beginCode"].Value = eventSubEvent.Attributes["beginCode"].Value.Replace(oldName, newName);
+					eventSubEvent.Attributes["beginCode"].Value = Regex.Replace(eventSubEvent.Attributes["beginCode"].Value, @"(?<!\w)" + Regex.Escape(oldName) + @"(?!\w)", m => newName);
 				if (eventSubEvent.Attributes["endCode"] != null)
-					eventSubEvent.Attributes["endCode"].Value = eventSubEvent.Attributes["endCode"].Value.Replace(oldName, newName);
+					eventSubEvent.Attributes["endCode"].Value = Regex.Replace(eventSubEvent.Attributes["endCode"].Value, @"(?<!\w)" + Regex.Escape(oldName) + @"(?!\w)", m => newName);
 			}
 		}
 
