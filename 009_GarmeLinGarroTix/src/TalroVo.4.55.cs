@@ -98,11 +98,10 @@ namespace GarmeLin.GarroTix
             }
             #endregion
 
-            // This last candidate is returned without checking that it exists, so the method
-            // always returns true.
+            // This last candidate is used only if the file exists there.
             fileSource = instanceBasePath + GetBaseImagePath();
             fileSource = fileSource + src;
-            return true;
+            return File.Exists(fileSource);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -154,7 +153,7 @@ namespace GarmeLin.GarroTix
             RenameElement(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
             RenameAttribute(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
             ConvertParameterName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
             RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
@@ -236,7 +235,7 @@ namespace GarmeLin.GarroTix
                 if (ConvertUtilities.AreStringsEqual(node.Attributes["layout"].Value, "Bottom"))
                     node.Attributes["align"].Value = "Center";
                 else
-                    node.Attributes["align"].Value = "Rigth";
+                    node.Attributes["align"].Value = "Right";
             }
         }
 

@@ -1543,7 +1543,7 @@ namespace GarmeLin.GarroTix
                     }
                     else
                     {
-                        xmlNode.Attributes["align"].Value = "Rigth";
+                        xmlNode.Attributes["align"].Value = "Right";
                     }
                 }
             }
