@@ -87,9 +87,9 @@ namespace GarmeLin.GarroTix
                 else
                 {
                     // Reached only when the name is not an SDT in either module and not a domain.
-                    // The direct cast throws if the object found under this name is not a
-                    // transaction.
-                    Transaction trn = (Transaction)currentModel.GetByName(new QualifiedName(sdt));
+                    // An object found under this name that is not a transaction is treated as
+                    // not found.
+                    Transaction trn = currentModel.GetByName(new QualifiedName(sdt)) as Transaction;
                     if (trn != null)
                     {
                         // Only transactions marked as business components are rewritten, and other
