@@ -8,7 +8,7 @@ using Artech.Genexus.Common;
 
 namespace GarmeLin.GarroTix
 {
-    class TalroVo: PatternImportHelper
+    partial class TalroVo: PatternImportHelper
     {
         /// <summary>
         /// Turns Print and Excel actions into the Report and Export attributes on &lt;modes&gt;,
