@@ -181,10 +181,9 @@ namespace GarmeLin.GarroTix
                                 else
                                 {
                                     string newMainTabularComponentName = string.Empty;
-                                    // The expected name is taken from the current level's
-                                    // transaction, although the new name is taken from the main
-                                    // transaction.
-                                    string expectedMainTabularComponentName = GeneXus90ConversionHelper.GetGeneralNameFromConfig(oldSettingsFile, levelTransactionName);
+                                    // The expected name and the new name are both taken from
+                                    // the main transaction.
+                                    string expectedMainTabularComponentName = GeneXus90ConversionHelper.GetGeneralNameFromConfig(oldSettingsFile, mainTransactionName);
                                     if (tabNode.Attributes["wcname"].Value == expectedMainTabularComponentName)
                                     {
                                         newMainTabularComponentName = GeneXus90ConversionHelper.GetGeneralNameFromNewSettings(newSettingsFile, mainTransactionObject.Name);
