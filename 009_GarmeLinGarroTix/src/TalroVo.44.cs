@@ -159,6 +159,7 @@ namespace GarmeLin.GarroTix
                     if (currentWorkWith != null)
                     {
                         transactionNodeNew.ReplaceChild(newDocument.ImportNode(workWith, true), currentWorkWith);
+                        currentWorkWith = null;
                     }
                     else
                     {
@@ -171,6 +172,7 @@ namespace GarmeLin.GarroTix
                     if (currentEntityManager != null)
                     {
                         transactionNodeNew.ReplaceChild(newDocument.ImportNode(entityManager, true), currentEntityManager);
+                        currentEntityManager = null;
                     }
                     else
                     {
