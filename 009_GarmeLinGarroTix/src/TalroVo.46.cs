@@ -134,13 +134,13 @@ namespace GarmeLin.GarroTix
                 XmlNode existingEntityManagerNode = rootNode.SelectSingleNode("entityManager");
 
                 // Each workWith in the appended instance replaces the existing one. If several are
-                // found, each replaces the same original node, and after the first replacement
-                // that node no longer has the root as its parent.
+                // found, the first replaces the original node and the rest are appended.
                 foreach (XmlElement designWorkWithNode in designDocument.DocumentElement.SelectNodes("//workWith"))
                 {
                     if (existingWorkWithNode != null)
                     {
                         rootNode.ReplaceChild(xdoc.ImportNode(designWorkWithNode, true), existingWorkWithNode);
+                        existingWorkWithNode = null;
                     }
                     else
                     {
@@ -153,6 +153,7 @@ namespace GarmeLin.GarroTix
                     if (existingEntityManagerNode != null)
                     {
                         rootNode.ReplaceChild(xdoc.ImportNode(designEntityManagerNode, true), existingEntityManagerNode);
+                        existingEntityManagerNode = null;
                     }
                     else
                     {
