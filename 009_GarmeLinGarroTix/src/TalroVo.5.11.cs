@@ -27,7 +27,7 @@ namespace GarmeLin.GarroTix
 
 			if (!string.IsNullOrEmpty(modelLocation))
 			{
-				string wkgbasepath = Path.GetDirectoryName(modelLocation);
+				string wkgbasepath = Path.GetDirectoryName(modelLocation) + "\\";
 
 				if (model.KB.WorkingEnvironment.TargetModel.GetPropertyValue<bool>("ConvertingFrom90"))
 				{
@@ -58,7 +58,7 @@ namespace GarmeLin.GarroTix
 			fileSource = instanceBasePath + GetBaseImagePath();
 			fileSource = fileSource + src;
 
-			return true;
+			return File.Exists(fileSource);
 		}
 	
 		Image CreateImage(KBModel model, string src)
