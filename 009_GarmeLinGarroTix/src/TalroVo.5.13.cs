@@ -309,12 +309,12 @@ namespace GarmeLin.GarroTix
                 }
             }
 
-            // This last fallback builds a path under the instance base path and returns true
-            // without checking that the file exists.
+            // This last fallback builds a path under the instance base path and returns
+            // whether the file exists there.
             fileSource = instanceBasePath + GetBaseImagePath();
             fileSource = fileSource + src;
 
-            return true;
+            return File.Exists(fileSource);
         }
 
         public void ConvertImagesToReference(XmlElement documentElement, string xpath, string attribute)
