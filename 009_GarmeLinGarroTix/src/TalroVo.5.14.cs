@@ -84,7 +84,7 @@ namespace GarmeLin.GarroTix
             //try base path
             fileSource = Path.Combine(instanceBasePath, GetBaseImagePath());
             fileSource = Path.Combine(fileSource, srcWithMacro);
-            return true;
+            return File.Exists(fileSource);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -133,7 +133,7 @@ namespace GarmeLin.GarroTix
             // Renames the "Layout" attribute to lower-case "layout", matching the attribute name
             // read by later steps.
             ConvertAttribute(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            ConvertAttribute(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            ConvertAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
             ConvertActionParms(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
             ConvertAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
