@@ -244,11 +244,11 @@ namespace GarmeLin.GarroTix
             }
 
             // Reached only when neither the knowledge base folder nor IMAGE_PATH holds the file,
-            // so this path is returned as found even if it does not exist, and CreateImage then
-            // always adds from file rather than from the URL.
+            // so this path is returned as found only if it exists; otherwise CreateImage adds
+            // the image from the URL.
             fileSource = Path.Combine(instanceBasePath, GetBaseImagePath());
             fileSource = Path.Combine(fileSource, src);
-            return true;
+            return File.Exists(fileSource);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
