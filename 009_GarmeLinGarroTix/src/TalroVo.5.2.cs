@@ -160,7 +160,7 @@ namespace GarmeLin.GarroTix
 			// follow.
 			this.ReplaceElementName(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 			this.ConvertAttributeName(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			this.ConvertAttributeName(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			this.ConvertAttributeName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 			this.ConvertAttributeName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			this.ConvertAttributeName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
 			this.ReplaceElementName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
@@ -238,7 +238,7 @@ namespace GarmeLin.GarroTix
 						}
 						else 
 						{
-							element.Attributes["align"].Value = "Rigth";
+							element.Attributes["align"].Value = "Right";
 						}
 					}
 				}
