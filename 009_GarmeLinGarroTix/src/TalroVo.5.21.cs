@@ -102,12 +102,12 @@ namespace GarmeLin.GarroTix
                 }
             }
 
-            // Last fallback: returns true even when the file is not there, so the caller always
-            // loads from a file path and never reaches the cache branch.
+            // Last fallback: returns false when the file is not there, so the caller uses the
+            // cache branch instead.
             fileSource = Path.Combine(instanceBasePath, GetBaseImagePath());
             fileSource = Path.Combine(fileSource, src);
 
-            return true;
+            return File.Exists(fileSource);
         }
 
         #endregion
@@ -167,7 +167,7 @@ namespace GarmeLin.GarroTix
             ChangeNodesName(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
             ChangeAttributesName(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            ChangeAttributesName(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            ChangeAttributesName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
             ConvertTextToStaticExpressionDependingOnQuote(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
             ChangeAttributesName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
