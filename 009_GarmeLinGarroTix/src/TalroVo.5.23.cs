@@ -60,7 +60,7 @@ namespace GarmeLin.GarroTix
             modelPath = model.KB.Location;
             if (!string.IsNullOrEmpty(modelPath))
             {
-                imagePath = Path.GetDirectoryName(modelPath);
+                imagePath = Path.GetDirectoryName(modelPath) + Path.DirectorySeparatorChar;
                 if (model.GetKBModelInfo().GetPropertyValue<bool>("ConvertingFrom90"))
                 {
                     // Models converted from 9.0 keep images one level up, so the search moves to
@@ -141,9 +141,8 @@ namespace GarmeLin.GarroTix
             ConvertCollectionToElement(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
             ConvertAttribute(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            // This path uses ActionInCombo with a capital A, while the element created above is
-            // actionInCombo.
-            ConvertAttribute(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            // This path uses the actionInCombo element name created above.
+            ConvertAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
             RemoveAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
             ConvertAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
