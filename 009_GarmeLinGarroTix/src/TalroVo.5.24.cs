@@ -7,7 +7,7 @@ namespace GarmeLin.GarroTix
 	/// <summary>
 	/// Helper for upgrading pattern instance XML; each method edits the given document in place.
 	/// </summary>
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		public void ConvertStandardActionPrintAndExcelToModes(XmlNode objectNode, bool isTabular)
 		{
