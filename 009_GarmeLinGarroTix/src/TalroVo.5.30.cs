@@ -55,7 +55,7 @@ namespace GarmeLin.GarroTix
             // layout in action
             this.RenameAttributesInElements(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
             // layout in actionInCombo
-            this.RenameAttributesInElements(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            this.RenameAttributesInElements(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
             // Rename Parameter and Arguments in Combo Actions
             this.FormatAttributeValueInElements(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
