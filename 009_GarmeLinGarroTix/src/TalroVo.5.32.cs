@@ -85,9 +85,9 @@ namespace GarmeLin.GarroTix
             AddElementRef(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
             // Both action and combo layouts are renamed from "Layout" to "layout". The combo XPath
-            // uses the element name ActionInCombo.
+            // uses the element name actionInCombo.
             SetAttrValue(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            SetAttrValue(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            SetAttrValue(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
             ConvertParameterName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
             SetAttrValue(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
@@ -174,7 +174,7 @@ namespace GarmeLin.GarroTix
                             element.Attributes.GetNamedItem("align").Value = "Center";
                             break;
                         default:
-                            element.Attributes.GetNamedItem("align").Value = "Rigth";
+                            element.Attributes.GetNamedItem("align").Value = "Right";
                             break;
                     }
 
