@@ -258,11 +258,11 @@ namespace GarmeLin.GarroTix
                     return true;
             }
 
-            // Last fallback returns true without checking the file exists, so callers always get a
-            // path under instanceBasePath even when nothing is on disk there; the else branch in
-            // CreateImage is only reached if this changes.
+            // Last fallback gives a path under instanceBasePath and reports whether the file exists
+            // there; when it does not, CreateImage takes the else branch and looks in the
+            // database.
             fileSource = instanceBasePath + GetBaseImagePath() + src;
-            return true;
+            return File.Exists(fileSource);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ConvertImagesToReference(XmlElement documentElement, String xpath, String attribute)
