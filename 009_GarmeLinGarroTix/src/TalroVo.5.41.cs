@@ -128,7 +128,7 @@ namespace GarmeLin.GarroTix
 			SetObjectReference(instanceFile.DocumentElement, "//actions/comboAction/action", "gxobject", Guid.Empty); 
 			WrapNode(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 			CreateAttributeNodeFromAttribute(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			CreateAttributeNodeFromAttribute(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			CreateAttributeNodeFromAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
             RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			CreateAttributeNodeFromAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
 			WrapNode(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
