@@ -74,7 +74,7 @@ namespace GarmeLin.GarroTix
 				{
 					// When converting from the older format, the path is moved up one directory
 					// before the source is appended.
-					path = path + "..\\";
+					path = Path.Combine(path, "..\\");
 				}
 				fileSource = path + src;
 				if (File.Exists(fileSource))
@@ -152,7 +152,7 @@ namespace GarmeLin.GarroTix
 			ConvertReference(instanceFile.DocumentElement, "//actions/comboAction/action", "gxobject", Guid.Empty);
 			ConvertNodesIntoAttribute(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 			ConvertAttributeName(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			ConvertAttributeName(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			ConvertAttributeName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 			ConvertAttributeName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			ConvertAttributeName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
 			ConvertNodesIntoAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
