@@ -141,9 +141,9 @@ namespace GarmeLin.GarroTix
 			this.ConvertControl(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 			this.ConvertControl(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
 			
-			// This path uses "ActionInCombo" while the others use "actionInCombo"; XPath names are
+			// This path uses "actionInCombo" like the others; XPath names are
 			// case-sensitive, so it only matches elements spelled that way.
-			this.ConvertControl(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			this.ConvertControl(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 			this.ConvertAttributeReference(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			this.ConvertControl(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
 			this.ConvertControl(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
