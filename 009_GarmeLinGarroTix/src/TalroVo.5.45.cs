@@ -130,7 +130,7 @@ namespace GarmeLin.GarroTix
 
 					if (linkNode != null)
 					{
-						string webPanelName = linkNode.Attributes["webpanel"].Value;
+						string webPanelName = linkNode.Attributes["webpanel"] == null ? null : linkNode.Attributes["webpanel"].Value;
 						if (webPanelName == null)
 						{
 							LogInstanceError(entityManagerTab, string.Format("Link to web panel {0} not found. Add link to converted object in {1} transaction attribute webpanelproperty", webPanelName, attributeName));
