@@ -249,7 +249,7 @@ namespace GarmeLin.GarroTix
                     	}
                     	else
                     	{
-	                    	node.Attributes["align"].Value = "Rigth";
+	                    	node.Attributes["align"].Value = "Right";
                     	}
                     }
 					
