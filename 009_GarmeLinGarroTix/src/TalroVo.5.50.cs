@@ -222,7 +222,7 @@ namespace GarmeLin.GarroTix
 					if (node.Attributes["layout"].Value == "Bottom")
 						node.Attributes["align"].Value = "Center";
 					else
-						node.Attributes["align"].Value = "Rigth";
+						node.Attributes["align"].Value = "Right";
 				}
 			}
 		}
