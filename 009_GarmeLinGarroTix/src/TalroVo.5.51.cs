@@ -62,10 +62,10 @@ namespace GarmeLin.GarroTix
 				//Try the relative path to the model
 				string modelDirectory = Path.GetDirectoryName(modelLocation);
 				// Models converted from the older layout keep images one level up, so "..\\" is
-				// appended straight after the directory name with no separator.
+				// combined onto the directory name as a separate path segment.
 				if (((PropertiesObject)model.KB.DesignModel.Properties).GetPropertyValue<bool>("ConvertingFrom90"))
 				{
-					modelDirectory = modelDirectory + "..\\";
+					modelDirectory = Path.Combine(modelDirectory, "..\\");
 				}
 				// Plain concatenation: src is expected to start with a separator or relative
 				// segment that joins cleanly onto the directory.
@@ -142,7 +142,7 @@ namespace GarmeLin.GarroTix
 			RenameCurrentNodeOrChildrenOrDescendantElement(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
 			RenameCurrentNodeOrChildrenOrDescendantAttribute(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			RenameCurrentNodeOrChildrenOrDescendantAttribute(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			RenameCurrentNodeOrChildrenOrDescendantAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
 			ConvertAttributesAndVariables(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			RenameCurrentNodeOrChildrenOrDescendantAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
