@@ -115,7 +115,7 @@ namespace GarmeLin.GarroTix
 			// name.
 			RenameNode(instanceFile.DocumentElement, @"//actions/comboAction/action", @"actionInCombo");
 			RenameAttribute(instanceFile.DocumentElement, @"//actions/action", @"Layout", @"layout");
-			RenameAttribute(instanceFile.DocumentElement, @"//actions/comboAction/ActionInCombo", @"Layout", @"layout");
+			RenameAttribute(instanceFile.DocumentElement, @"//actions/comboAction/actionInCombo", @"Layout", @"layout");
 			ModifyObjName(instanceFile.DocumentElement, @"//actions/comboAction/actionInCombo/parameters/parameter", @"name");
 			RenameAttribute(instanceFile.DocumentElement, @"//actions/comboAction/actionInCombo/parameters/parameter", @"name", @"value");
 			RenameNode(instanceFile.DocumentElement, @"//actions/comboAction/actionInCombo/parameters/parameter", @"argument");
