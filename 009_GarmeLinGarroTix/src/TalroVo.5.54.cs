@@ -148,9 +148,9 @@ namespace GarmeLin.GarroTix
             // use that name must come after it.
             RenameElement(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
             RenameAttribute(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            // This path uses "ActionInCombo", while the rename above produces "actionInCombo".
+            // This path uses "actionInCombo", as produced by the rename above.
             // XPath is case-sensitive.
-            RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
             ConvertToAttributeReference(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
             RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
             RenameElement(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
