@@ -727,7 +727,9 @@ namespace Tests
         }
 
         // An instance file of the older edition whose general tab links an attribute to no web panel and has an action with an
-        // "or" condition: the import reports the link on the general component and limits the whole condition to display mode.
+        // "or" condition: the import reports the link on the general component and limits the whole condition to display mode;
+        // its view's SetWebComponent code goes into LoadAllTabs before the tab is added, its begin and end code on lines of
+        // their own.
         [Fact]
         public void ImportInstance_LimitsTheGeneralActionsToDisplayMode()
         {
@@ -736,13 +738,15 @@ namespace Tests
             File.WriteAllText(Path.Combine(folder, "Customer.GarroTix"), "<instance updateTransaction='Apply K2BWW Style' generateSlotsForFK='False' afterInsert='Go to view' afterUpdate='Go to view' afterDelete='Continue in transaction'>" +
                 "<transaction name='Customer' /><level name='Customer'><view caption='Customer' masterPage='&lt;default&gt;'><tabs>" +
                 "<tab type='Tabular' name='General' description='' wcname='TblCustomer' condition=''><attributes><attribute name='CustomerName' autolink='True' description='Name'><link /></attribute></attributes>" +
-                "<actions><action name='Other' gxobject='' condition='&amp;A = 1 or &amp;B = 2' /></actions></tab></tabs></view></level></instance>");
+                "<actions><action name='Other' gxobject='' condition='&amp;A = 1 or &amp;B = 2' /></actions></tab></tabs>" +
+                "<events><event type='Subroutine' name=\"'LoadAllTabs'\" endCode='&amp;TabOptions.Add(&amp;TabOption)' /><event type='Subroutine' name=\"'SetWebComponent'\" beginCode='&amp;A = 1' endCode='&amp;B = 2' /></events></view></level></instance>");
             string output = StartDomain.Run(null, "", out string kb, "import-instance", "GarroTix", Path.Combine(folder, "Customer.GarroTix"));
             Assert.Contains("Customer.GarroTix: instance Customer_GarroTix", output);
             var instance = ImportedInstance(kb, out _);
             var general = (System.Xml.XmlElement)instance.SelectSingleNode("//entityManager/components/general[@wcname='TblCustomer']");
             Assert.Equal("(&A = 1 or &B = 2) and (&Mode = K2BTrnMode.Display)", ((System.Xml.XmlElement)general.SelectSingleNode("actions/action")).GetAttribute("condition"));
             Assert.Contains("Link to web panel  not found.", ((System.Xml.XmlElement)general.SelectSingleNode("GeneXus90ErrorToFixInConversion")).GetAttribute("errorMessage"));
+            Assert.EndsWith("\n&A = 1\n&B = 2\n&Tabs.Add(&Tab)", ((System.Xml.XmlElement)instance.SelectSingleNode("//entityManager/events/eventOrSub[@name='LoadAllTabs']")).GetAttribute("endCode"));
         }
 
         // The settings validator the pattern hands out reports each automatic rule template whose name or name expression is
