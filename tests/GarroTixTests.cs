@@ -749,6 +749,41 @@ namespace Tests
             Assert.EndsWith("\n&A = 1\n&B = 2\n&Tabs.Add(&Tab)", ((System.Xml.XmlElement)instance.SelectSingleNode("//entityManager/events/eventOrSub[@name='LoadAllTabs']")).GetAttribute("endCode"));
         }
 
+        // An instance file of the older edition whose two levels have work withs (selections) exporting to Excel, the main
+        // level's with an action named Insert whose image is a web address, a combo action, a web component, a variable on a
+        // domain and one on an attribute (its name ending in a space, as old files hold) and event code. The import keeps each
+        // variable's type, the combo action's layout and the section's right alignment ("Right"), makes the image an external
+        // one, renames the action in its event code only where the name stands alone, leaves calls whose name merely ends in
+        // the domain's, and renames each level's old export to that level's new one.
+        [Fact]
+        public void ImportInstance_ConvertsTheWorkWithsOfTheLevels()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), $"Import_{Guid.NewGuid():N}")).FullName;
+            File.Copy(Path.Combine(StartDomain.HostDir, "garrotix.config"), Path.Combine(folder, "garrotix.config"));
+            File.WriteAllText(Path.Combine(folder, "Customer.GarroTix"), "<instance updateTransaction='Apply K2BWW Style' generateSlotsForFK='False' afterInsert='Go to view' afterUpdate='Go to view' afterDelete='Continue in transaction'>" +
+                "<transaction name='Customer' /><level name='Customer'><selection isMain='True' description='Customers' caption='Customers' masterPage='&lt;default&gt;'><actions>" +
+                "<action name='Insert' gxobject='' condition='' image='http://example.com/icons/AddCustomer.png' /><action name='Excel' gxobject='' condition='' />" +
+                "<comboAction name='More' Layout='Top' condition=''><action name='Other' gxobject='' condition='' Layout='Bottom' /></comboAction></actions>" +
+                "<componentSection type='WebComponent' layout='Top' align='&lt;default&gt;' gxobject='' />" +
+                "<variables><variable name='Total' sdt='Amount' value='' /><variable name='CustomerName ' sdt='' domain='' value='' /></variables>" +
+                "<events><event type='Event' name='Start' beginCode='&amp;Mode = TrnMode.Insert&#10;&amp;InsertDate = Today()&#10;&amp;Total = GetAmount()' endCode='' /></events></selection></level>" +
+                "<level name='Invoice'><selection isMain='False' description='Invoices' caption='Invoices' masterPage='&lt;default&gt;'><actions><action name='Excel' gxobject='' condition='' /></actions></selection></level></instance>");
+            string output = StartDomain.Run(null, "<Object type=\"Domain\" name=\"Amount\" /><Object type=\"Procedure\" name=\"PSPACustomerE\" /><Object type=\"Procedure\" name=\"PSPAInvoiceE\" />",
+                out string kb, "import-instance", "GarroTix", Path.Combine(folder, "Customer.GarroTix"));
+            Assert.Contains("Customer.GarroTix: instance Customer_GarroTix", output);
+            var instance = ImportedInstance(kb, out var file);
+            string Reference(string name) => file.SelectSingleNode($"//Object[@name='{name}']/@type")?.Value + ":";
+            var workWith = (System.Xml.XmlElement)instance.SelectSingleNode("//workWith[@description='Customers']");
+            Assert.StartsWith(Reference("Amount"), ((System.Xml.XmlElement)workWith.SelectSingleNode("variables/variable[@name='Total']")).GetAttribute("basedOn"));
+            Assert.StartsWith(Reference("CustomerName"), ((System.Xml.XmlElement)workWith.SelectSingleNode("variables/variable[@name='CustomerName']")).GetAttribute("basedOn"));
+            Assert.Equal("Bottom", ((System.Xml.XmlElement)workWith.SelectSingleNode("actions/actionGroup/action[@name='Other']")).GetAttribute("layout"));
+            Assert.Equal("Right", ((System.Xml.XmlElement)workWith.SelectSingleNode("formSection/webComponent")).GetAttribute("align"));
+            Assert.StartsWith(Reference("AddCustomer"), ((System.Xml.XmlElement)workWith.SelectSingleNode("actions/action[@name='UserInsert']")).GetAttribute("image"));
+            Assert.Equal("&Mode = TrnMode.Insert\n&InsertDate = Today()\n&Total = GetAmount()", ((System.Xml.XmlElement)workWith.SelectSingleNode("events/eventOrSub[@name='Start']")).GetAttribute("beginCode"));
+            Assert.NotNull(file.SelectSingleNode("//Object[@name='ExportWWCustomer']"));
+            Assert.NotNull(file.SelectSingleNode("//Object[@name='ExportSelInvoice']"));
+        }
+
         // The settings validator the pattern hands out reports each automatic rule template whose name or name expression is
         // not valid, at the template, and refuses the settings.
         [Fact]
