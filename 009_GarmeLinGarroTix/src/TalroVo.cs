@@ -130,7 +130,7 @@ namespace GarmeLin.GarroTix
                     objectTransformationList.Add(wrokWith);
 
                     AddGridObjectTransformation(objectTransformationList, oldSettingsFile, newSettingsFile, gridNode, oldWorkWithName,
-                        newWorkWithName, mainTrnNameInSettings, true);
+                        newWorkWithName, levelName, true);
                 }
 
                 XmlNode entityManagerNode = currentLevel.SelectSingleNode("view");
@@ -263,16 +263,16 @@ namespace GarmeLin.GarroTix
         /// <summary>
         /// Adds the export ("P" prefix), report ("R" prefix) and multi-row SDT transformations for
         /// a grid, according to which standard actions the grid node has. A work-with grid names
-        /// its old export and report after the main transaction. Other grids use the old grid name.
+        /// its old export and report after its level. Other grids use the old grid name.
         /// </summary>
         public void AddGridObjectTransformation(BaseCollection<ObjectTransformation> transformationList, XmlDocument oldSettingsFile,
-            PatternSettings newSettingsFile, XmlNode gridNode, string oldGridName, string newGridName, string mainTransactionName, bool isWorkWith)
+            PatternSettings newSettingsFile, XmlNode gridNode, string oldGridName, string newGridName, string levelName, bool isWorkWith)
         {
             if (GeneXus90ConversionHelper.HasStandardReportAction(gridNode, "Excel"))
             {
                 if (isWorkWith)
                 {
-                    transformationList.Add(new ObjectTransformation("P" + GeneXus90ConversionHelper.GetExcelReportNameFromConfig(oldSettingsFile, mainTransactionName),
+                    transformationList.Add(new ObjectTransformation("P" + GeneXus90ConversionHelper.GetExcelReportNameFromConfig(oldSettingsFile, levelName),
                         ObjClass.Procedure, GeneXus90ConversionHelper.GetExportNameFromNewSettings(newSettingsFile, newGridName)
                             , ObjectTransformation.K2BESGeneratedObjectType.Export));
                 }
@@ -287,7 +287,7 @@ namespace GarmeLin.GarroTix
             {
                 if (isWorkWith)
                 {
-                    transformationList.Add(new ObjectTransformation("R" + GeneXus90ConversionHelper.GetReportNameFromConfig(oldSettingsFile, mainTransactionName),
+                    transformationList.Add(new ObjectTransformation("R" + GeneXus90ConversionHelper.GetReportNameFromConfig(oldSettingsFile, levelName),
                         ObjClass.Procedure, GeneXus90ConversionHelper.GetReportNameFromNewSettings(newSettingsFile, newGridName), ObjectTransformation.K2BESGeneratedObjectType.Report));
                 }
                 else
@@ -723,7 +723,7 @@ namespace GarmeLin.GarroTix
             // "MyDomain()" turns into "()".
             foreach (string sdtName in sdtConvertedToDomain)
             {
-                changedCode = changedCode.Replace(string.Format("{0}()", sdtName), "()");
+                changedCode = Regex.Replace(changedCode, @"(?<!\w)" + Regex.Escape(sdtName) + @"\(\)", "()");
             }
 
             // These are plain substring replacements, so an old name inside a longer identifier is
@@ -774,7 +774,7 @@ namespace GarmeLin.GarroTix
                     }
                     if (webComponent.Attributes["endCode"] != null)
                     {
-                        webComponentCode += webComponent.Attributes["endCode"].Value;
+                        webComponentCode += (webComponentCode.Length > 0 && !webComponentCode.EndsWith("\n") ? "\n" : "") + webComponent.Attributes["endCode"].Value;
                     }
 
                     if (loadAllTabs.Attributes["endCode"] != null)
@@ -888,7 +888,7 @@ namespace GarmeLin.GarroTix
 
         /// <summary>
         /// Actions named Insert, Update, Delete or Display are renamed with a "User" prefix. The
-        /// same plain replacement runs on the event code of the node that owns the actions.
+        /// same rename runs on the event code of the node that owns the actions.
         /// </summary>
         public void PostActionConversionFixReservedWords(XmlNode instanceNode)
         {
@@ -915,8 +915,8 @@ namespace GarmeLin.GarroTix
         }
 
         /// <summary>
-        /// This is a plain substring replace, so every occurrence of the old name in the events is
-        /// changed, not only the action references.
+        /// Only the old name standing alone is changed: longer identifiers, variables ("&amp;Insert")
+        /// and members such as "K2BTrnMode.Insert" keep it.
         /// </summary>
         public void PostConversionEventFixReservedWordsConversionChanged(XmlNode actionNode, string oldName, string newName)
         {
@@ -924,11 +924,11 @@ namespace GarmeLin.GarroTix
             {
                 if (events.Attributes["beginCode"] != null)
                 {
-                    events.Attributes["beginCode"].Value = events.Attributes["beginCode"].Value.Replace(oldName, newName);
+                    events.Attributes["beginCode"].Value = Regex.Replace(events.Attributes["beginCode"].Value, @"(?<![\w.&])" + Regex.Escape(oldName) + @"(?!\w)", newName);
                 }
                 if (events.Attributes["endCode"] != null)
                 {
-                    events.Attributes["endCode"].Value = events.Attributes["endCode"].Value.Replace(oldName, newName);
+                    events.Attributes["endCode"].Value = Regex.Replace(events.Attributes["endCode"].Value, @"(?<![\w.&])" + Regex.Escape(oldName) + @"(?!\w)", newName);
                 }
             }
         }
@@ -1024,7 +1024,7 @@ namespace GarmeLin.GarroTix
 
                         if (domainObject != null)
                         {
-                            variableNodes.Attributes["basedOn"].Value = variableSdtName;
+                            variableNodes.SetAttribute("basedOn", variableSdtName);
                             ConvertReference(variableNodes, "basedOn", ObjClass.Domain);
                             // The name is remembered so UpdateUserCode can strip "Name()"
                             // constructor calls from user code.
@@ -1066,11 +1066,11 @@ namespace GarmeLin.GarroTix
                 }
             }
 
+            DeleteWhiteSpaceAtEndOfVariable(instanceFile.DocumentElement, "//variables/variable", "name");
+
             // Run last, so variables still without "basedOn" pick up an attribute of the same
             // name.
             FixVariableBasedOnProperty(instanceFile.DocumentElement, "//variables/variable", "name", "basedOn");
-
-            DeleteWhiteSpaceAtEndOfVariable(instanceFile.DocumentElement, "//variables/variable", "name");
         }
 
         /// <summary>
@@ -1383,8 +1383,8 @@ namespace GarmeLin.GarroTix
 
         /// <summary>
         /// The file is looked up first next to the import file (one folder up when converting from
-        /// 9.0), then under the KB image path plus the configured folder. The last candidate, the
-        /// base path plus the configured folder, is returned without checking that it exists.
+        /// 9.0), then under the KB image path plus the configured folder, and last under the base
+        /// path plus the configured folder. False means the file is in none of them.
         /// </summary>
         private bool GetFileSource(KBModel model, string src, out string fileSource)
         {
@@ -1420,7 +1420,7 @@ namespace GarmeLin.GarroTix
 
             fileSource = Path.Combine(instanceBasePath, GetBaseImagePath());
             fileSource = Path.Combine(fileSource, src);
-            return true;
+            return File.Exists(fileSource);
         }
 
         /// <summary>
@@ -1467,7 +1467,7 @@ namespace GarmeLin.GarroTix
             ConvertReferences(instanceFile.DocumentElement, "//actions/comboAction/action", "gxobject", Guid.Empty);
             RenameElements(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
             RenameAttributes(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            RenameAttributes(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            RenameAttributes(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
             ConvertReferencesToNames(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
             RenameAttributes(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
             RenameElements(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
@@ -1543,7 +1543,7 @@ namespace GarmeLin.GarroTix
                     }
                     else
                     {
-                        xmlNode.Attributes["align"].Value = "Rigth";
+                        xmlNode.Attributes["align"].Value = "Right";
                     }
                 }
             }
