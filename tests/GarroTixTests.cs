@@ -726,6 +726,15 @@ namespace Tests
             return instance;
         }
 
+        // Writes an instance file of the older edition, beside a copy of the start's garrotix.config, in a folder of its own.
+        static string OlderInstanceFile(string xml)
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), $"Import_{Guid.NewGuid():N}")).FullName;
+            File.Copy(Path.Combine(StartDomain.HostDir, "garrotix.config"), Path.Combine(folder, "garrotix.config"));
+            File.WriteAllText(Path.Combine(folder, "Customer.GarroTix"), xml);
+            return Path.Combine(folder, "Customer.GarroTix");
+        }
+
         // An instance file of the older edition whose general tab links an attribute to no web panel and has an action with an
         // "or" condition: the import reports the link on the general component and limits the whole condition to display mode;
         // its view's SetWebComponent code goes into LoadAllTabs before the tab is added, its begin and end code on lines of
@@ -733,14 +742,12 @@ namespace Tests
         [Fact]
         public void ImportInstance_LimitsTheGeneralActionsToDisplayMode()
         {
-            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), $"Import_{Guid.NewGuid():N}")).FullName;
-            File.Copy(Path.Combine(StartDomain.HostDir, "garrotix.config"), Path.Combine(folder, "garrotix.config"));
-            File.WriteAllText(Path.Combine(folder, "Customer.GarroTix"), "<instance updateTransaction='Apply K2BWW Style' generateSlotsForFK='False' afterInsert='Go to view' afterUpdate='Go to view' afterDelete='Continue in transaction'>" +
+            string instanceFile = OlderInstanceFile("<instance updateTransaction='Apply K2BWW Style' generateSlotsForFK='False' afterInsert='Go to view' afterUpdate='Go to view' afterDelete='Continue in transaction'>" +
                 "<transaction name='Customer' /><level name='Customer'><view caption='Customer' masterPage='&lt;default&gt;'><tabs>" +
                 "<tab type='Tabular' name='General' description='' wcname='TblCustomer' condition=''><attributes><attribute name='CustomerName' autolink='True' description='Name'><link /></attribute></attributes>" +
                 "<actions><action name='Other' gxobject='' condition='&amp;A = 1 or &amp;B = 2' /></actions></tab></tabs>" +
                 "<events><event type='Subroutine' name=\"'LoadAllTabs'\" endCode='&amp;TabOptions.Add(&amp;TabOption)' /><event type='Subroutine' name=\"'SetWebComponent'\" beginCode='&amp;A = 1' endCode='&amp;B = 2' /></events></view></level></instance>");
-            string output = StartDomain.Run(null, "", out string kb, "import-instance", "GarroTix", Path.Combine(folder, "Customer.GarroTix"));
+            string output = StartDomain.Run(null, "", out string kb, "import-instance", "GarroTix", instanceFile);
             Assert.Contains("Customer.GarroTix: instance Customer_GarroTix", output);
             var instance = ImportedInstance(kb, out _);
             var general = (System.Xml.XmlElement)instance.SelectSingleNode("//entityManager/components/general[@wcname='TblCustomer']");
@@ -758,9 +765,7 @@ namespace Tests
         [Fact]
         public void ImportInstance_ConvertsTheWorkWithsOfTheLevels()
         {
-            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), $"Import_{Guid.NewGuid():N}")).FullName;
-            File.Copy(Path.Combine(StartDomain.HostDir, "garrotix.config"), Path.Combine(folder, "garrotix.config"));
-            File.WriteAllText(Path.Combine(folder, "Customer.GarroTix"), "<instance updateTransaction='Apply K2BWW Style' generateSlotsForFK='False' afterInsert='Go to view' afterUpdate='Go to view' afterDelete='Continue in transaction'>" +
+            string instanceFile = OlderInstanceFile("<instance updateTransaction='Apply K2BWW Style' generateSlotsForFK='False' afterInsert='Go to view' afterUpdate='Go to view' afterDelete='Continue in transaction'>" +
                 "<transaction name='Customer' /><level name='Customer'><selection isMain='True' description='Customers' caption='Customers' masterPage='&lt;default&gt;'><actions>" +
                 "<action name='Insert' gxobject='' condition='' image='http://example.com/icons/AddCustomer.png' /><action name='Excel' gxobject='' condition='' />" +
                 "<comboAction name='More' Layout='Top' condition=''><action name='Other' gxobject='' condition='' Layout='Bottom' /></comboAction></actions>" +
@@ -769,7 +774,7 @@ namespace Tests
                 "<events><event type='Event' name='Start' beginCode='&amp;Mode = TrnMode.Insert&#10;&amp;InsertDate = Today()&#10;&amp;Total = GetAmount()' endCode='' /></events></selection></level>" +
                 "<level name='Invoice'><selection isMain='False' description='Invoices' caption='Invoices' masterPage='&lt;default&gt;'><actions><action name='Excel' gxobject='' condition='' /></actions></selection></level></instance>");
             string output = StartDomain.Run(null, "<Object type=\"Domain\" name=\"Amount\" /><Object type=\"Procedure\" name=\"PSPACustomerE\" /><Object type=\"Procedure\" name=\"PSPAInvoiceE\" />",
-                out string kb, "import-instance", "GarroTix", Path.Combine(folder, "Customer.GarroTix"));
+                out string kb, "import-instance", "GarroTix", instanceFile);
             Assert.Contains("Customer.GarroTix: instance Customer_GarroTix", output);
             var instance = ImportedInstance(kb, out var file);
             string Reference(string name) => file.SelectSingleNode($"//Object[@name='{name}']/@type")?.Value + ":";

@@ -920,15 +920,16 @@ namespace GarmeLin.GarroTix
         /// </summary>
         public void PostConversionEventFixReservedWordsConversionChanged(XmlNode actionNode, string oldName, string newName)
         {
+            string standAloneName = @"(?<![\w.&])" + Regex.Escape(oldName) + @"(?!\w)";
             foreach (XmlElement events in actionNode.ParentNode.ParentNode.SelectNodes("events/eventOrSub"))
             {
                 if (events.Attributes["beginCode"] != null)
                 {
-                    events.Attributes["beginCode"].Value = Regex.Replace(events.Attributes["beginCode"].Value, @"(?<![\w.&])" + Regex.Escape(oldName) + @"(?!\w)", newName);
+                    events.Attributes["beginCode"].Value = Regex.Replace(events.Attributes["beginCode"].Value, standAloneName, newName);
                 }
                 if (events.Attributes["endCode"] != null)
                 {
-                    events.Attributes["endCode"].Value = Regex.Replace(events.Attributes["endCode"].Value, @"(?<![\w.&])" + Regex.Escape(oldName) + @"(?!\w)", newName);
+                    events.Attributes["endCode"].Value = Regex.Replace(events.Attributes["endCode"].Value, standAloneName, newName);
                 }
             }
         }
