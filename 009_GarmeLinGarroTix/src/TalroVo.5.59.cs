@@ -152,7 +152,7 @@ namespace GarmeLin.GarroTix
 			ConvertCollectionNode(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 			//Layout attribute has been renamed to layout
 			ConvertAttributeNameAndValue(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			ConvertAttributeNameAndValue(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			ConvertAttributeNameAndValue(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 			ConvertParameterAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			ConvertAttributeNameAndValue(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
 			ConvertCollectionNode(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
