@@ -104,9 +104,9 @@ namespace GarmeLin.GarroTix
 			}
 
 			// When neither the package folder nor the image path holds the file, this path under
-			// the instance base is returned as the source whether or not it exists.
+			// the instance base is returned as the source, and the result tells whether it exists.
 			fileSource = instanceBasePath + GetBaseImagePath() + src;
-			return true;
+			return File.Exists(fileSource);
 		}
 
 		public void ConvertImagesToReference(XmlElement documentElement, string xpath, string attribute)
@@ -156,7 +156,7 @@ namespace GarmeLin.GarroTix
 			RemoveAttribute(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
 			MakeAttributeIndependent(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			MakeAttributeIndependent(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			MakeAttributeIndependent(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
 			MakeParameterIndependent(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			MakeAttributeIndependent(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
