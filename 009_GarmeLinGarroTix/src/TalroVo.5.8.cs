@@ -156,7 +156,7 @@ namespace GarmeLin.GarroTix
             // From here on, combo entries are matched as actionInCombo.
             ChangeNodeName(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
             ChangeAttributeName(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            ChangeAttributeName(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            ChangeAttributeName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
             ConvertParametersInComponentSection(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
             ChangeAttributeName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
             ChangeNodeName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
