@@ -179,7 +179,7 @@ namespace GarmeLin.GarroTix
 				// instances. Elements with no source instance name, or with this file's name
 				// compared case-insensitively, are removed so the freshly converted nodes replace
 				// them.
-				if (workWithInstanceElement.Name != "GeneXus90ErrorToFixInConversion" &&  workWithInstanceElement.Name != "GeneXus90WaringInConversion" &&  (string.IsNullOrEmpty(workWithInstanceElement.Properties.GetPropertyValueOrNull("ConvertedFrom90InstanceName").ToString()) || workWithInstanceElement.Properties.GetPropertyValueOrNull("ConvertedFrom90InstanceName").ToString().ToLower() == instanceFileName.ToLower()))
+				if (workWithInstanceElement.Name != "GeneXus90ErrorToFixInConversion" &&  workWithInstanceElement.Name != "GeneXus90WaringInConversion" &&  (string.IsNullOrEmpty(Convert.ToString(workWithInstanceElement.Properties.GetPropertyValueOrNull("ConvertedFrom90InstanceName"))) || Convert.ToString(workWithInstanceElement.Properties.GetPropertyValueOrNull("ConvertedFrom90InstanceName")).ToLower() == instanceFileName.ToLower()))
 				{
 					elementListToRemove.Add(workWithInstanceElement);
 				}

@@ -592,8 +592,8 @@ namespace GarmeLin.GarroTix
                 {
                     continue;
                 }
-                if (!string.IsNullOrEmpty(instanceElement.Attributes["ConvertedFrom90InstanceName"].ToString())  
-                    && instanceElement.Attributes["ConvertedFrom90InstanceName"].ToString().ToLowerInvariant() != instanceFileName.ToLowerInvariant() )
+                if (!string.IsNullOrEmpty(Convert.ToString(instanceElement.Attributes["ConvertedFrom90InstanceName"]))  
+                    && Convert.ToString(instanceElement.Attributes["ConvertedFrom90InstanceName"]).ToLowerInvariant() != instanceFileName.ToLowerInvariant() )
                 {
                     continue;
                 }
