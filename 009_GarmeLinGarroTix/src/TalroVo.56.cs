@@ -76,8 +76,8 @@ namespace GarmeLin.GarroTix
 					objectsTransformation.Add(objTrans);
 
 					// Passing true makes AddGridObjectTransformation look up the old report and
-					// export names by the main transaction rather than by the grid name.
-					this.AddGridObjectTransformation(objectsTransformation, oldSettingsFile, newSettingsFile, gridNode, oldWorkWithName, newGridName, mainTransactionName, true);
+					// export names by the level's transaction rather than by the grid name.
+					this.AddGridObjectTransformation(objectsTransformation, oldSettingsFile, newSettingsFile, gridNode, oldWorkWithName, newGridName, nodeTrnName, true);
 				}
 
 				// A level without a view element produces only WorkWith mappings. If there is no
