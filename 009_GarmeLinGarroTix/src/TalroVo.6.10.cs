@@ -217,7 +217,7 @@ namespace GarmeLin.GarroTix
 							continue;
 						}
 
-						node.Attributes["align"].Value = @"Rigth";
+						node.Attributes["align"].Value = @"Right";
 					}
 				}
 			}
