@@ -98,7 +98,7 @@ namespace GarmeLin.GarroTix
 				// KBs converted from the older format keep their images one directory higher.
 				if (model.KBVersion.GetPropertyValue<bool>("ConvertingFrom90"))
 				{
-					outportDirectory = outportDirectory + @"..\";
+					outportDirectory = Path.Combine(outportDirectory, "..");
 				}
 				fileSource = outportDirectory + src;
 				if (File.Exists(fileSource))
@@ -169,7 +169,7 @@ namespace GarmeLin.GarroTix
 			// After this rename, later steps must select "actionInCombo" instead of "action".
 			ConvertElementNameRename(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 			ConvertElementAttributeRename(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			ConvertElementAttributeRename(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			ConvertElementAttributeRename(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
 			ConvertParameterNameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			ConvertElementAttributeRename(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
