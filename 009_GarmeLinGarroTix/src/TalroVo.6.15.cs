@@ -147,7 +147,7 @@ namespace GarmeLin.GarroTix
 			this.ConvertToEntityFromX(instanceFile.DocumentElement, "//actions/comboAction/action", "gxobject", Guid.Empty);
 			this.RenameXAttributeFromPathToY(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 			this.RenameXAttributeFromPathToY(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			this.RenameXAttributeFromPathToY(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			this.RenameXAttributeFromPathToY(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 			this.CreateRelativeEntityNameFromX(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			this.RenameXAttributeFromPathToY(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
 			this.RenameXAttributeFromPathToY(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
