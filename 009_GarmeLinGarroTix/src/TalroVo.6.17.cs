@@ -91,11 +91,11 @@ namespace GarmeLin.GarroTix
 			}
 
 			// When neither candidate file exists, the path under the instance folder is returned
-			// as found without checking, so CreateImage always takes the CreateFromFile branch
-			// once this method is reached.
+			// and reported as found only if that file exists; otherwise CreateImage takes the
+			// CreateFromUrl branch.
 			fileSource = instanceBasePath + GetBaseImagePath();
 			fileSource = fileSource + src;
-			return true;
+			return File.Exists(fileSource);
 		}
 
 		[SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
@@ -222,7 +222,7 @@ namespace GarmeLin.GarroTix
 					}
 					else
 					{
-						node.Attributes["align"].Value = "Rigth";
+						node.Attributes["align"].Value = "Right";
 					}
 				}
 			}
