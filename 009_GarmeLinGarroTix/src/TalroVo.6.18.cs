@@ -139,7 +139,7 @@ namespace GarmeLin.GarroTix
 						if (node.GetAttribute("layout") == "Bottom")
 							node.SetAttribute("align", "Center");
 						else
-							node.SetAttribute("align", "Rigth");
+							node.SetAttribute("align", "Right");
 						break;
 				}
 			}
