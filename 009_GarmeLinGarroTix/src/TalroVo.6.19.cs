@@ -62,11 +62,11 @@ namespace GarmeLin.GarroTix
 				{
 					// The flag adds a trailing "..\" to the folder of the imported file, so the
 					// image path resolves one level above that folder.
-					baseExportFolder = baseExportFolder + "..\\";
+					baseExportFolder = Path.Combine(baseExportFolder, "..\\");
 				}
-				// If neither folder check finds the file, this still returns true with a path
-				// under the instance base path, so the else branch in CreateImage is taken only
-				// when no earlier step returns; the file at the returned path may not exist.
+				// If neither folder check finds the file, a path under the instance base path is
+				// tried, and false is returned when no file exists there, so CreateImage falls
+				// back to an image reference.
 				fileSource = baseExportFolder + src;
 				if (File.Exists(fileSource))
 				{
@@ -85,7 +85,7 @@ namespace GarmeLin.GarroTix
 			}
 			fileSource = this.instanceBasePath + this.GetBaseImagePath();
 			fileSource = fileSource + src;
-			return true;
+			return File.Exists(fileSource);
 		}
 
 		public void ConvertImagesToReference(System.Xml.XmlElement documentElement, string xpath, string attribute)
