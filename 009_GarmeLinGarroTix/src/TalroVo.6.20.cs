@@ -137,7 +137,7 @@ namespace GarmeLin.GarroTix
             ConvertAttribute(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
             ConvertAttributeValue(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            ConvertAttributeValue(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            ConvertAttributeValue(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
             ConvertAttributeValue(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 
