@@ -11,7 +11,7 @@ using Artech.Packages.Patterns.Custom;
 namespace GarmeLin.GarroTix
 {
 	
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
