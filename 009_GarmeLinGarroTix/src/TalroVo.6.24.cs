@@ -234,7 +234,7 @@ namespace GarmeLin.GarroTix
 				}
 				else
 				{
-					componentSectionNode.Attributes["align"].Value = "Rigth";
+					componentSectionNode.Attributes["align"].Value = "Right";
 				}
 			}
 		}
