@@ -125,7 +125,7 @@ namespace GarmeLin.GarroTix
 			ConvertAttributes(instanceFile.DocumentElement, "//actions/comboAction/action", "gxobject", Guid.Empty);
 			ConvertAttributesRenames(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 			ConvertAttributes(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			ConvertAttributes(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			ConvertAttributes(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 			ConvertParametersInElement(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			ConvertAttributes(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
 			ConvertAttributesRenames(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
