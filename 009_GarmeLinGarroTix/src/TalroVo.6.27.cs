@@ -141,7 +141,7 @@ namespace GarmeLin.GarroTix
 			this.ConvertAttributeToQualifiedValue(instanceFile.DocumentElement, "//actions/comboAction/action", "gxobject", Guid.Empty);
 			this.RenameElement(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 			this.RenameAttribute(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			this.RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			this.RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 			this.RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			this.RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
 			this.RenameElement(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
