@@ -241,7 +241,7 @@ namespace GarmeLin.GarroTix
                         node.Attributes["align"].Value = "Center";
                         continue;
                     }
-                    node.Attributes["align"].Value = "Rigth";
+                    node.Attributes["align"].Value = "Right";
                     continue;
                 }
             }
