@@ -81,10 +81,10 @@ namespace GarmeLin.GarroTix
 					return true;
 			}
 
-			// This last candidate is returned without checking that the file exists.
+			// This last candidate is reported found only when the file exists.
 			fileSource = instanceBasePath + GetBaseImagePath();
 			fileSource = fileSource + src;
-			return true;
+			return File.Exists(fileSource);
 		}
 
         public void ConvertImagesToReference(XmlElement documentElement, string xpath, string attribute)
@@ -124,7 +124,7 @@ namespace GarmeLin.GarroTix
             ConvertObjectsToReference(instanceFile.DocumentElement, "//actions/comboAction/action", "gxobject", Guid.Empty);
             RenameElement(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
             RenameAttribute(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
             ConvertNamesToReference(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
             RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
             RenameElement(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
