@@ -86,10 +86,10 @@ namespace GarmeLin.GarroTix
 					return true;
 				}
 			}
-			// This last candidate is returned without checking that the file exists.
+			// This last candidate is reported as found only when the file exists.
 			fileSource = Path.Combine(instanceBasePath, GetBaseImagePath());
 			fileSource = Path.Combine(fileSource, src);
-			return true;
+			return File.Exists(fileSource);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
