@@ -132,7 +132,7 @@ namespace GarmeLin.GarroTix
                 // are allowed because only leading/trailing whitespace was trimmed already. The
                 // original untrimmed text is kept and only the comparison is appended, e.g. "
                 // udp(A) " becomes " udp(A)  = K2BBoolean.True".
-                if (Regex.Match(maybeUdpCondition, @"^udp\(.*\)\s*$").Success)
+                if (Regex.Match(maybeUdpCondition, @"^udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)\s*$").Success)
                 {
                     actionInCombo.Attributes["condition"].Value = condition + " = K2BBoolean.True";
 

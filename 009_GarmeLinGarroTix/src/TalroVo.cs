@@ -1724,6 +1724,11 @@ namespace GarmeLin.GarroTix
         /// </summary>
         public void ReplaceUDPCondition(XmlDocument instanceFile) 
         {
+            // The call's arguments end at its own closing parenthesis (nested ones balanced), so a
+            // compound condition such as "udp(&a) or udp(&b)" is not taken for one call.
+            string udpArguments = @"\((?>[^()]+|\((?<open>)|\)(?<-open>))*(?(open)(?!))\)";
+            string objectUdpCall = @"^([a-z]|[A-Z])\S*\.udp" + udpArguments + "$";
+            string udpCall = @"^udp" + udpArguments + @"\s*$";
 
             string conditionValueExpresion = "";
             
@@ -1733,7 +1738,7 @@ namespace GarmeLin.GarroTix
                 conditionValueExpresion = tabNode.Attributes["condition"].Value;
                 conditionValueExpresion = conditionValueExpresion.ToLowerInvariant(); // Make string case insensitive
                        
-                if (Regex.IsMatch(conditionValueExpresion, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$") || Regex.IsMatch(conditionValueExpresion, @"^udp\(.*\)\s*$"))
+                if (Regex.IsMatch(conditionValueExpresion, objectUdpCall) || Regex.IsMatch(conditionValueExpresion, udpCall))
                 {
                     tabNode.Attributes["condition"].Value = tabNode.Attributes["condition"].Value + " = K2BBoolean.True";
                 }
@@ -1746,7 +1751,7 @@ namespace GarmeLin.GarroTix
                 conditionValueExpresion = actionNode.Attributes["condition"].Value;
                 conditionValueExpresion = conditionValueExpresion.ToLowerInvariant(); // Make string case insensitive
            
-                if (Regex.IsMatch(conditionValueExpresion, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$") || Regex.IsMatch(conditionValueExpresion, @"^udp\(.*\)\s*$"))
+                if (Regex.IsMatch(conditionValueExpresion, objectUdpCall) || Regex.IsMatch(conditionValueExpresion, udpCall))
                 {
                     actionNode.Attributes["condition"].Value = actionNode.Attributes["condition"].Value + " = K2BBoolean.True";
                 }        
@@ -1760,7 +1765,7 @@ namespace GarmeLin.GarroTix
                 conditionValueExpresion = actionInCombo.Attributes["condition"].Value;
                 conditionValueExpresion = conditionValueExpresion.ToLowerInvariant(); // Make string case insensitive
    
-                if (Regex.IsMatch(conditionValueExpresion, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$") || Regex.IsMatch(conditionValueExpresion, @"^udp\(.*\)\s*$"))
+                if (Regex.IsMatch(conditionValueExpresion, objectUdpCall) || Regex.IsMatch(conditionValueExpresion, udpCall))
                 {
                     actionInCombo.Attributes["condition"].Value = actionInCombo.Attributes["condition"].Value + " = K2BBoolean.True";
                 }
@@ -1778,7 +1783,7 @@ namespace GarmeLin.GarroTix
                         conditionValueExpresion = modesNode.Attributes["InsertCondition"].Value;
                         conditionValueExpresion = conditionValueExpresion.ToLowerInvariant(); // Make string case insensitive
 
-                        if (Regex.IsMatch(conditionValueExpresion, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$") || Regex.IsMatch(conditionValueExpresion, @"^udp\(.*\)\s*$"))
+                        if (Regex.IsMatch(conditionValueExpresion, objectUdpCall) || Regex.IsMatch(conditionValueExpresion, udpCall))
                         {
                             modesNode.Attributes["InsertCondition"].Value = modesNode.Attributes["InsertCondition"].Value + " = K2BBoolean.True";
                         }    
@@ -1791,7 +1796,7 @@ namespace GarmeLin.GarroTix
                     conditionValueExpresion = modesNode.Attributes["UpdateCondition"].Value;
                     conditionValueExpresion = conditionValueExpresion.ToLowerInvariant(); // Make string case insensitive
 
-                    if (Regex.IsMatch(conditionValueExpresion, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$") || Regex.IsMatch(conditionValueExpresion, @"^udp\(.*\)\s*$"))
+                    if (Regex.IsMatch(conditionValueExpresion, objectUdpCall) || Regex.IsMatch(conditionValueExpresion, udpCall))
                     {
                         modesNode.Attributes["UpdateCondition"].Value = modesNode.Attributes["UpdateCondition"].Value + " = K2BBoolean.True";
                     }    
@@ -1805,7 +1810,7 @@ namespace GarmeLin.GarroTix
                         conditionValueExpresion = modesNode.Attributes["DeleteCondition"].Value;
                         conditionValueExpresion = conditionValueExpresion.ToLowerInvariant(); // Make string case insensitive
 
-                        if (Regex.IsMatch(conditionValueExpresion, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$") || Regex.IsMatch(conditionValueExpresion, @"^udp\(.*\)\s*$"))
+                        if (Regex.IsMatch(conditionValueExpresion, objectUdpCall) || Regex.IsMatch(conditionValueExpresion, udpCall))
                         {
                             modesNode.Attributes["DeleteCondition"].Value = modesNode.Attributes["DeleteCondition"].Value + " = K2BBoolean.True";
                         }    
@@ -1818,7 +1823,7 @@ namespace GarmeLin.GarroTix
                         conditionValueExpresion = modesNode.Attributes["DisplayCondition"].Value;
                         conditionValueExpresion = conditionValueExpresion.ToLowerInvariant(); // Make string case insensitive
 
-                        if (Regex.IsMatch(conditionValueExpresion, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$") || Regex.IsMatch(conditionValueExpresion, @"^udp\(.*\)\s*$"))
+                        if (Regex.IsMatch(conditionValueExpresion, objectUdpCall) || Regex.IsMatch(conditionValueExpresion, udpCall))
                         {
                             modesNode.Attributes["DisplayCondition"].Value = modesNode.Attributes["DisplayCondition"].Value + " = K2BBoolean.True";
                         }    
@@ -1831,7 +1836,7 @@ namespace GarmeLin.GarroTix
                         conditionValueExpresion = modesNode.Attributes["ReportCondition"].Value;
                         conditionValueExpresion = conditionValueExpresion.ToLowerInvariant(); // Make string case insensitive
 
-                        if (Regex.IsMatch(conditionValueExpresion, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$") || Regex.IsMatch(conditionValueExpresion, @"^udp\(.*\)\s*$"))
+                        if (Regex.IsMatch(conditionValueExpresion, objectUdpCall) || Regex.IsMatch(conditionValueExpresion, udpCall))
                         {
                             modesNode.Attributes["ReportCondition"].Value = modesNode.Attributes["ReportCondition"].Value + " = K2BBoolean.True";
                         }    
