@@ -56,7 +56,7 @@ namespace GarmeLin.GarroTix
             // The combo steps below select actionInCombo, so this rename must come first.
             RenameChildNode(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
             RenameAttribute(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
             // Same parameter conversion as for plain actions, in the same attribute-then-element
             // order.
             SetAttributesFromUpperParent(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
