@@ -85,7 +85,7 @@ namespace GarmeLin.GarroTix
 			// below match only that new name.
 			ConvertElementName(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 			ConvertAttributeName(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			ConvertAttributeName(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			ConvertAttributeName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 			ConvertParameterNameAttributtesToModules(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			ConvertAttributeName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
 			ConvertElementName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
