@@ -63,8 +63,8 @@ namespace GarmeLin.GarroTix
 				// Instances converted from the older KB layout keep their images one directory
 				// higher, so that extra level is added to the base path.
 				if (((PropertiesObject)model.KB.DesignModel.Properties).GetPropertyValue<bool>("ConvertingFrom90"))
-					basePath = basePath + "..\\";
-				fileSource = basePath + src;
+					basePath = Path.Combine(basePath, "..\\");
+				fileSource = Path.Combine(basePath, src);
 				if (File.Exists(fileSource))
 					return true;
 			}
@@ -127,7 +127,7 @@ namespace GarmeLin.GarroTix
 			RenameElement(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
 			ConvertStringAttributeToType(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			ConvertStringAttributeToType(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			ConvertStringAttributeToType(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
 			ConvertStringAttributeToType(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			ConvertStringAttributeToType(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
