@@ -34,10 +34,9 @@ namespace GarmeLin.GarroTix
                 XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", string.Empty);
 
                 XmlAttribute nameAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", string.Empty);
-                // The value is assigned literally, so the attribute text itself contains the
-                // entity spelling, not angle brackets; the level conversions below write
-                // "<default>" instead.
-                nameAttribute.Value = "&lt;default&gt;";
+                // The value is assigned as plain text; the serializer escapes the angle brackets,
+                // matching the "<default>" written by the level conversions below.
+                nameAttribute.Value = "<default>";
 
                 XmlAttribute codeAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", string.Empty);
                 codeAttribute.Value = "General";
@@ -55,13 +54,13 @@ namespace GarmeLin.GarroTix
                 entityMannagerNode.AppendChild(componentsNode);
 
                 XmlAttribute entityManagerNameAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", string.Empty);
-                entityManagerNameAttribute.Value = "&lt;default&gt;";
+                entityManagerNameAttribute.Value = "<default>";
 
                 XmlAttribute backToWorkWithAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", string.Empty);
                 backToWorkWithAttribute.Value = "True";
 
                 XmlAttribute masterPageAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", string.Empty);
-                masterPageAttribute.Value = "&lt;default&gt;";
+                masterPageAttribute.Value = "<default>";
 
                 XmlAttribute entityManagerCaptionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", string.Empty);
                 // Caption and description both fall back to the bare transaction name derived
