@@ -7,7 +7,7 @@ using Artech.Packages.Patterns.Custom;
 
 namespace GarmeLin.GarroTix
 {
-	class TalroVo : PatternImportHelper
+	partial class TalroVo : PatternImportHelper
 	{
 		
 		public void UpdateTransactionNodeProperties(XmlNode instanceNode, XmlElement transactionNode)
