@@ -47,7 +47,7 @@ namespace GarmeLin.GarroTix
 			// old element name.
 			RenameElement(root, "//actions/comboAction/action", "actionInCombo");
 			RenameAttribute(root, "//actions/action", "Layout", "layout");
-			RenameAttribute(root, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			RenameAttribute(root, "//actions/comboAction/actionInCombo", "Layout", "layout");
 			ConvertAttributesInContextToReference(root, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			RenameAttribute(root, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
 			RenameElement(root, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
