@@ -161,7 +161,7 @@ namespace GarmeLin.GarroTix
                     // trimmed condition, so any surrounding spaces are kept before " =
                     // K2BBoolean.True". Running this twice would not match again, because the
                     // result no longer ends in ")".
-                    modeCondition.Attributes["condition"].InnerXml = modeCondition.Attributes["condition"].InnerText + " = K2BBoolean.True";
+                    modeCondition.Attributes["condition"].InnerText = modeCondition.Attributes["condition"].InnerText + " = K2BBoolean.True";
                 }
             }
 
@@ -173,7 +173,7 @@ namespace GarmeLin.GarroTix
                 condition = modeCondition.Attributes["condition"].InnerText.Trim();
                 if (Regex.IsMatch(condition, "^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$") || Regex.IsMatch(condition, "^udp\\(.*\\)\\s*$"))
                 {
-                    modeCondition.Attributes["condition"].InnerXml = modeCondition.Attributes["condition"].InnerText + " = K2BBoolean.True";
+                    modeCondition.Attributes["condition"].InnerText = modeCondition.Attributes["condition"].InnerText + " = K2BBoolean.True";
                 }
             }
 
@@ -184,7 +184,7 @@ namespace GarmeLin.GarroTix
                 condition = modeCondition.Attributes["condition"].InnerText.Trim();
                 if (Regex.IsMatch(condition, "^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$") || Regex.IsMatch(condition, "^udp\\(.*\\)\\s*$"))
                 {
-                    modeCondition.Attributes["condition"].InnerXml = modeCondition.Attributes["condition"].InnerText + " = K2BBoolean.True";
+                    modeCondition.Attributes["condition"].InnerText = modeCondition.Attributes["condition"].InnerText + " = K2BBoolean.True";
                 }
             }
 
@@ -200,7 +200,7 @@ namespace GarmeLin.GarroTix
                     condition = modeCondition.Attributes["InsertCondition"].InnerText.Trim();
                     if (Regex.IsMatch(condition, "^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$") || Regex.IsMatch(condition, "^udp\\(.*\\)\\s*$"))
                     {
-                        modeCondition.Attributes["InsertCondition"].InnerXml = modeCondition.Attributes["InsertCondition"].InnerText + " = K2BBoolean.True";
+                        modeCondition.Attributes["InsertCondition"].InnerText = modeCondition.Attributes["InsertCondition"].InnerText + " = K2BBoolean.True";
                     }
                 }
                 catch (Exception) { }
@@ -209,7 +209,7 @@ namespace GarmeLin.GarroTix
                     condition = modeCondition.Attributes["UpdateCondition"].InnerText.Trim();
                     if (Regex.IsMatch(condition, "^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$") || Regex.IsMatch(condition, "^udp\\(.*\\)\\s*$"))
                     {
-                        modeCondition.Attributes["UpdateCondition"].InnerXml = modeCondition.Attributes["UpdateCondition"].InnerText + " = K2BBoolean.True";
+                        modeCondition.Attributes["UpdateCondition"].InnerText = modeCondition.Attributes["UpdateCondition"].InnerText + " = K2BBoolean.True";
                     }
                 }
                 catch (Exception) { }
@@ -218,7 +218,7 @@ namespace GarmeLin.GarroTix
                     condition = modeCondition.Attributes["DeleteCondition"].InnerText.Trim();
                     if (Regex.IsMatch(condition, "^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$") || Regex.IsMatch(condition, "^udp\\(.*\\)\\s*$"))
                     {
-                        modeCondition.Attributes["DeleteCondition"].InnerXml = modeCondition.Attributes["DeleteCondition"].InnerText + " = K2BBoolean.True";
+                        modeCondition.Attributes["DeleteCondition"].InnerText = modeCondition.Attributes["DeleteCondition"].InnerText + " = K2BBoolean.True";
                     }
                 }
                 catch (Exception) { }
@@ -227,7 +227,7 @@ namespace GarmeLin.GarroTix
                     condition = modeCondition.Attributes["DisplayCondition"].InnerText.Trim();
                     if (Regex.IsMatch(condition, "^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$") || Regex.IsMatch(condition, "^udp\\(.*\\)\\s*$"))
                     {
-                        modeCondition.Attributes["DisplayCondition"].InnerXml = modeCondition.Attributes["DisplayCondition"].InnerText + " = K2BBoolean.True";
+                        modeCondition.Attributes["DisplayCondition"].InnerText = modeCondition.Attributes["DisplayCondition"].InnerText + " = K2BBoolean.True";
                     }
                 }
                 catch (Exception) { }
@@ -236,7 +236,7 @@ namespace GarmeLin.GarroTix
                     condition = modeCondition.Attributes["ReportCondition"].InnerText.Trim();
                     if (Regex.IsMatch(condition, "^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$") || Regex.IsMatch(condition, "^udp\\(.*\\)\\s*$"))
                     {
-                        modeCondition.Attributes["ReportCondition"].InnerXml = modeCondition.Attributes["ReportCondition"].InnerText + " = K2BBoolean.True";
+                        modeCondition.Attributes["ReportCondition"].InnerText = modeCondition.Attributes["ReportCondition"].InnerText + " = K2BBoolean.True";
                     }
                 }
                 catch (Exception) { }
