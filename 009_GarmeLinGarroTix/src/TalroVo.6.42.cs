@@ -82,10 +82,10 @@ namespace GarmeLin.GarroTix
 				}
 			}
 
-			// This last candidate is returned without checking that the file exists.
+			// This last candidate is reported as found only when the file exists.
 			fileSource = Path.Combine(instanceBasePath, GetBaseImagePath());
 			fileSource = Path.Combine(fileSource, src);
-			return true;
+			return File.Exists(fileSource);
 		}
 
 		public void ConvertImagesToReference(XmlElement documentElement, string xpath, string attribute)
