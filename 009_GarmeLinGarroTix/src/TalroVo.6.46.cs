@@ -62,9 +62,9 @@ namespace GarmeLin.GarroTix
                 XmlNode ggeneral = (XmlNode)instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 
                 XmlAttribute gg = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                // The value is stored already escaped, so serializing escapes the ampersands
-                // again, unlike the "<default>" used elsewhere in this class.
-                gg.Value = "&lt;default&gt;";
+                // The value is stored unescaped, like the "<default>" used elsewhere in this
+                // class; serializing escapes it once.
+                gg.Value = "<default>";
                 XmlAttribute gcode = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
                 gcode.Value = "General";
                 XmlAttribute gdesc = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -81,11 +81,11 @@ namespace GarmeLin.GarroTix
                 eentityManager.AppendChild(ccomponents);
 
                 XmlAttribute macro = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                macro.Value = "&lt;default&gt;";
+                macro.Value = "<default>";
                 XmlAttribute macrob = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
                 macrob.Value = "True";
                 XmlAttribute macroM = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-                macroM.Value = "&lt;default&gt;";
+                macroM.Value = "<default>";
                 XmlAttribute macroCP = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
                 macroCP.Value = caption;
                 XmlAttribute macroDT = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
