@@ -154,12 +154,12 @@ namespace GarmeLin.GarroTix
                     return true;
             }
 
-            // Last resort: the path under instanceBasePath is returned without checking that the
-            // file exists, so this method returns true on every path.
+            // Last resort: the path under instanceBasePath is returned, and the result tells
+            // whether that file exists.
             fileSource = instanceBasePath + GetBaseImagePath();
             fileSource = fileSource + src;
 
-            return true;
+            return File.Exists(fileSource);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
