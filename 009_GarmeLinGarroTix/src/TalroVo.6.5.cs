@@ -55,11 +55,11 @@ namespace GarmeLin.GarroTix
             string basePath = model.BasePath;
             if (!string.IsNullOrEmpty(basePath))
             {
-                string folder = Path.GetDirectoryName(basePath);
+                string folder = Path.GetDirectoryName(basePath) + Path.DirectorySeparatorChar;
                 PropertiesObject kbProperties = model.KB.DesignModel.Properties;
                 // Files from a 9.0 conversion sit one folder higher, so the lookup climbs one
-                // level. The suffix is appended without a separator, so it only works when the
-                // folder ends with one.
+                // level. The folder already ends with a separator, so the suffix can be appended
+                // directly.
                 if (kbProperties.GetPropertyValue<bool>("ConvertingFrom90"))
                     folder = folder + "..\\";
 
@@ -78,11 +78,11 @@ namespace GarmeLin.GarroTix
                     return true;
             }
 
-            // Last resort, returned as found without checking the file exists, so the caller never
-            // falls back to reading src as a URL.
+            // Last resort; when the file does not exist the caller falls back to reading src as a
+            // URL.
             fileSource = instanceBasePath + GetBaseImagePath();
             fileSource = fileSource + src;
-            return true;
+            return File.Exists(fileSource);
         }
 
         /// <summary>
