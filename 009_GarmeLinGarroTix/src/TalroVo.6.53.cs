@@ -35,7 +35,7 @@ namespace GarmeLin.GarroTix
 	/// Import-time upgrades that rewrite an older pattern instance document in place so it matches
 	/// the current instance structure.
 	/// </summary>
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void ReplaceUDPCondition(XmlDocument instanceFile)
