@@ -11,7 +11,7 @@ using System.Xml;
 
 namespace GarmeLin.GarroTix
 {
-	class TalroVo : PatternImportHelper
+	partial class TalroVo : PatternImportHelper
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool LevelNodeIsSuborLevel(string levelName)
