@@ -63,13 +63,13 @@ namespace GarmeLin.GarroTix
 				string source = Path.GetDirectoryName(kbLocation);
 
 				// For a KB flagged ConvertingFrom90, the search moves one folder up from the KB
-				// folder. The "..\\" is appended directly, with no separator added.
+				// folder. The "..\\" is joined to the folder with a separator between them.
 				if(((PropertiesObject)model.KB.DesignModel.Properties).GetPropertyValue<bool>("ConvertingFrom90"))
 				{
-					source = source + "..\\";
+					source = Path.Combine(source, "..\\");
 				}
 
-				fileSource = source + src;
+				fileSource = Path.Combine(source, src);
 				if(File.Exists(fileSource))
 				{
 					return true;
@@ -138,7 +138,7 @@ namespace GarmeLin.GarroTix
 			ConvertToReference<Jalnora.Genexus.Common.Objects.Transaction>((XmlElement)instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
 			ConvertObjectProperty((XmlElement)instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			ConvertObjectProperty((XmlElement)instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			ConvertObjectProperty((XmlElement)instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
 			ConvertAttributesToReference((XmlElement)instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			ConvertObjectProperty((XmlElement)instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
