@@ -100,12 +100,12 @@ namespace GarmeLin.GarroTix
                 }
             }
 
-            // Last fallback: a path under the instance base folder, returned as found without
-            // checking that the file exists, so the caller imports from it.
+            // Last fallback: a path under the instance base folder, which counts only if the file
+            // exists there.
             fileSource = instanceBasePath + GetBaseImagePath();
             fileSource = fileSource + src;
 
-            return true;
+            return File.Exists(fileSource);
         }
 
         /// <summary>
