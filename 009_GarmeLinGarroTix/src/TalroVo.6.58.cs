@@ -18,10 +18,10 @@ namespace GarmeLin.GarroTix
 	{
 		private Genexus.Common.Objects.Image CreateImage(KBModel model, string src)
 		{
-			string imageName = new Uri(src).LocalPath;
-			// The last segment of the URI's local path is used as the object name lookup key, so
-			// repeated imports of the same image path reuse the existing Image instead of creating
-			// a duplicate.
+			string imageName = Path.GetFileNameWithoutExtension(src);
+			// The file name of src, without folder or extension, is used as the object name lookup
+			// key, so repeated imports of the same image path reuse the existing Image instead of
+			// creating a duplicate.
 			Genexus.Common.Objects.Image image = (Genexus.Common.Objects.Image)KBObject.Get(model, imageName);
 			if (image != null)
 				return image;
@@ -45,7 +45,7 @@ namespace GarmeLin.GarroTix
 				// and the source file extension and saved again; a second failure propagates to
 				// the caller.
 				var imgDescriptor = image.GetDescriptor() as KBObjectDescriptor;
-				image.Name = String.Concat(imgDescriptor.Description, image.Source.Extension, imgDescriptor);
+				image.Name = String.Concat(imgDescriptor.Description, image.Source.Extension);
 				image.Save();
 			}
 			return image;
@@ -53,8 +53,8 @@ namespace GarmeLin.GarroTix
 
 		/// <summary>
 		/// Tries the KB location, then the IMAGE_PATH property, then the instance base path. The
-		/// last fallback always returns true without checking the file exists, so the URL branch in
-		/// CreateImage is never taken.
+		/// last fallback returns true only when the file exists there; otherwise CreateImage uses
+		/// the URL branch.
 		/// </summary>
 		private bool GetFileSource(KBModel model, string src, out string fileSource)
 		{
@@ -65,7 +65,7 @@ namespace GarmeLin.GarroTix
 				string baseDir = Path.GetDirectoryName(modelLocation);
 				// KBs converted from 9.0 keep their images one directory above the KB folder.
 				if (((PropertiesObject)model.KB.DesignModel.Properties).GetPropertyValue<bool>("ConvertingFrom90"))
-					baseDir = baseDir + "..\\";
+					baseDir = Path.Combine(baseDir, "..\\");
 
 				fileSource = baseDir + src;
 				if (File.Exists(fileSource))
@@ -83,7 +83,7 @@ namespace GarmeLin.GarroTix
 
 			fileSource = instanceBasePath + GetBaseImagePath();
 			fileSource = fileSource + src;
-			return true;
+			return File.Exists(fileSource);
 		}
 
 		public void ConvertImagesToReference(XmlElement documentElement, string xpath,string attribute)
@@ -132,7 +132,7 @@ namespace GarmeLin.GarroTix
 			ChangeAttributesName(instanceFile.DocumentElement, "//actions/comboAction/action", "gxobject", Guid.Empty);
 			ChangeAttributesName(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 			ChangeAttributesName(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			ChangeAttributesName(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			ChangeAttributesName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 			ReplaceAttributeValue(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			ChangeAttributesName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
 			ChangeAttributesName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "argument");
@@ -201,7 +201,7 @@ namespace GarmeLin.GarroTix
 					if (node.Attributes["layout"].Value == "Bottom")
 						node.Attributes["align"].Value = "Center";
 					else
-						node.Attributes["align"].Value = "Rigth";
+						node.Attributes["align"].Value = "Right";
 				}
 			}
 
