@@ -103,11 +103,10 @@ namespace GarmeLin.GarroTix
             }
 
             // Fallback when neither folder had the file: the path is built under the instance base
-            // folder and true is returned without checking that it exists, so this method never
-            // returns false and CreateImage always takes the file branch.
+            // folder and true is returned only when the file exists there.
             fileSource = instanceBasePath + GetBaseImagePath();
             fileSource = fileSource + src;
-            return true;
+            return File.Exists(fileSource);
         }
         #endregion
 
@@ -178,9 +177,8 @@ namespace GarmeLin.GarroTix
             RenameNodes(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
             RenameAttribute(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-            // The path uses "ActionInCombo", while the rename above produces "actionInCombo";
-            // XPath is case-sensitive.
-            RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+            // The path uses "actionInCombo", matching the rename above; XPath is case-sensitive.
+            RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
             ConvertParameterName(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
             RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
