@@ -236,7 +236,7 @@ namespace GarmeLin.GarroTix
 				if (xmlNode.Attributes["layout"].Value == "Bottom")
 					xmlNode.Attributes["align"].Value = "Center";
 				else
-					xmlNode.Attributes["align"].Value = "Rigth";
+					xmlNode.Attributes["align"].Value = "Right";
 			}
 		}
 
