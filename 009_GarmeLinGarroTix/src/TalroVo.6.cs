@@ -135,7 +135,7 @@ namespace GarmeLin.GarroTix
 			//Find in instance base path
 			fileSource = Path.Combine(instanceBasePath, GetBaseImagePath());
 			fileSource = Path.Combine(fileSource, src);
-			return true;
+			return File.Exists(fileSource);
 		}
 
 		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -188,7 +188,7 @@ namespace GarmeLin.GarroTix
 			FixAttributesName(instanceFile.DocumentElement, "//actions/comboAction/action", "actionInCombo");
 
 			RenameAttribute(instanceFile.DocumentElement, "//actions/action", "Layout", "layout");
-			RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/ActionInCombo", "Layout", "layout");
+			RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo", "Layout", "layout");
 
 			InsertOneValueFromAnother(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name");
 			RenameAttribute(instanceFile.DocumentElement, "//actions/comboAction/actionInCombo/parameters/parameter", "name", "value");
