@@ -203,6 +203,7 @@ namespace GarmeLin.GarroTix
                     if (workWithNode != null)
                     {
                         transactionElement.ReplaceChild(oldInstanceXMLDocument.ImportNode(workWithElement, true), workWithNode);
+                        workWithNode = null;
                     }
                     else
                     {
@@ -266,7 +267,7 @@ namespace GarmeLin.GarroTix
                     continue;
                 }
 
-                string convertedFromInstanceName = childElement.Attributes.GetPropertyValue("ConvertedFrom90InstanceName").ToString();
+                string convertedFromInstanceName = Convert.ToString(childElement.Attributes.GetPropertyValue("ConvertedFrom90InstanceName"));
 
                 // Removes elements that have no origin and elements converted from this same file,
                 // compared case-insensitively. Elements converted from other instance files stay.
