@@ -155,9 +155,9 @@ namespace GarmeLin.GarroTix
 				System.Xml.XmlNode instanceNode = instanceFile.SelectSingleNode("//instance");
 				System.Xml.XmlNode general = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 				System.Xml.XmlAttribute builderCaption = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "") as XmlAttribute;
-				// This text is set through InnerText, so it is stored escaped again rather than as
-				// a literal "<default>".
-				builderCaption.InnerText = "&lt;default&gt;";
+				// This text is set through InnerText, so it is stored as a literal "<default>"
+				// and escaped only when the document is written.
+				builderCaption.InnerText = "<default>";
 				System.Xml.XmlAttribute builderCode = instanceFile.CreateNode(XmlNodeType.Attribute, "code", "") as XmlAttribute;
 				builderCode.InnerText = "General";
 				System.Xml.XmlAttribute builderName = instanceFile.CreateNode(XmlNodeType.Attribute, "description", "") as XmlAttribute;
@@ -170,11 +170,11 @@ namespace GarmeLin.GarroTix
 				components.AppendChild(general);
 				entityManager.AppendChild(components);
 				System.Xml.XmlAttribute name = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "") as XmlAttribute;
-				name.InnerText = "&lt;default&gt;";
+				name.InnerText = "<default>";
 				System.Xml.XmlAttribute backToWorkWith = instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "") as XmlAttribute;
 				backToWorkWith.InnerText = "True";
 				System.Xml.XmlAttribute masterPage = instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "") as XmlAttribute;
-				masterPage.InnerText = "&lt;default&gt;";
+				masterPage.InnerText = "<default>";
 				System.Xml.XmlAttribute caption = instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "") as XmlAttribute;
 				// The caption and description both default to the trimmed transaction name.
 				caption.InnerText = transactionName;
