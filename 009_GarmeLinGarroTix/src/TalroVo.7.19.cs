@@ -14,7 +14,7 @@ using Artech.Packages.Patterns.Custom;
 using Jalnora.SELDAZO.ObjectDesigner.Helpers;
 using System.Xml;
 namespace GarmeLin.GarroTix { 
-internal class TalroVo: PatternImportHelper {
+internal partial class TalroVo: PatternImportHelper {
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	public  void ConvertReportAttributes(XmlDocument instanceFile)
 	{
