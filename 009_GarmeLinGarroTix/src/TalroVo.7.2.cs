@@ -263,10 +263,10 @@ namespace GarmeLin.GarroTix
 
 				XmlNode generalNode = (XmlNode)instanceFile.CreateNode(System.Xml.XmlNodeType.Element, "general", "");
 				XmlAttribute generalNodeNameAttribute = (XmlAttribute)instanceFile.CreateNode(System.Xml.XmlNodeType.Attribute, "name", "");
-				// The value is the literal escaped text "&lt;default&gt;". When saved, the '&' is
-				// escaped again, so it is stored the same way other attributes in the file store
+				// The value is the default marker "<default>". When saved, the angle brackets are
+				// escaped, so it is stored the same way other attributes in the file store
 				// the default marker.
-				generalNodeNameAttribute.Value = "&lt;default&gt;";
+				generalNodeNameAttribute.Value = "<default>";
 				XmlAttribute generalNodeCodeAttribute = (XmlAttribute)instanceFile.CreateNode(System.Xml.XmlNodeType.Attribute, "code", "");
 				generalNodeCodeAttribute.Value = "General";
 				XmlAttribute generalNodeDescriptionAttribute = (XmlAttribute)instanceFile.CreateNode(System.Xml.XmlNodeType.Attribute, "description", "");
@@ -281,11 +281,11 @@ namespace GarmeLin.GarroTix
 				entityManagerNode.AppendChild(componentsNode);
 
 				XmlAttribute entityManagerNodeNameAttribute = (XmlAttribute)instanceFile.CreateNode(System.Xml.XmlNodeType.Attribute, "name", "");
-				entityManagerNodeNameAttribute.Value = "&lt;default&gt;";
+				entityManagerNodeNameAttribute.Value = "<default>";
 				XmlAttribute entityManagerNodeBackToWorkWithAttribute = (XmlAttribute)instanceFile.CreateNode(System.Xml.XmlNodeType.Attribute, "backToWorkWith", "");
 				entityManagerNodeBackToWorkWithAttribute.Value = "True";
 				XmlAttribute entityManagerNodeMasterPageAttribute = (XmlAttribute)instanceFile.CreateNode(System.Xml.XmlNodeType.Attribute, "masterPage", "");
-				entityManagerNodeMasterPageAttribute.Value = "&lt;default&gt;";
+				entityManagerNodeMasterPageAttribute.Value = "<default>";
 				XmlAttribute entityManagerNodeCaptionAttribute = (XmlAttribute)instanceFile.CreateNode(System.Xml.XmlNodeType.Attribute, "caption", "");
 				entityManagerNodeCaptionAttribute.Value = transactionName;
 				XmlAttribute entityManagerNodeDescriptionAttribute = (XmlAttribute)instanceFile.CreateNode(System.Xml.XmlNodeType.Attribute, "description", "");
