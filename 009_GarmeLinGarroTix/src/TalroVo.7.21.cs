@@ -113,9 +113,9 @@ namespace GarmeLin.GarroTix
 			//<general name="&lt;default&gt;" code="General" description="General" />
 			XmlNode component = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 			XmlAttribute newAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			// Value is escaped on save, so the file stores "&amp;lt;default&amp;gt;", not the
-			// literal "<default>" shown in the comment above.
-			newAttribute.Value = "&lt;default&gt;";
+			// Value is escaped on save, so the file stores "&lt;default&gt;" as in the comment
+			// above.
+			newAttribute.Value = "<default>";
 			XmlAttribute newAttribute2 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 			newAttribute2.Value = "General";
 			XmlAttribute newAttribute3 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -131,11 +131,11 @@ namespace GarmeLin.GarroTix
 			entityManager.AppendChild(components);
 
 			XmlAttribute property = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			property.Value = "&lt;default&gt;";
+			property.Value = "<default>";
 			XmlAttribute property2 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 			property2.Value = "True";
 			XmlAttribute property3 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-			property3.Value = "&lt;default&gt;";
+			property3.Value = "<default>";
 			XmlAttribute property4 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 			// Caption and description both use the name derived from the transaction.
 			property4.Value = entityComponentValue;
