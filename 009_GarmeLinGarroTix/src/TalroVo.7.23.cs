@@ -146,7 +146,7 @@ namespace GarmeLin.GarroTix
 			// entityManager/components/general.
 			XmlNode instanceNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 			XmlAttribute nameAttribute = instanceFile.CreateAttribute("name", "");
-			nameAttribute.Value = "&lt;default&gt;";
+			nameAttribute.Value = "<default>";
 
 			XmlAttribute codeAttribute = instanceFile.CreateAttribute("code", "");
 			codeAttribute.Value = "General";
@@ -166,11 +166,11 @@ namespace GarmeLin.GarroTix
 			entityManagerNode.AppendChild(componentsNode);
 
 			XmlAttribute nameAttribute2 = instanceFile.CreateAttribute("name", "");
-			nameAttribute2.Value = "&lt;default&gt;";
+			nameAttribute2.Value = "<default>";
 			XmlAttribute backToWorkWithAttribute = instanceFile.CreateAttribute("backToWorkWith", "");
 			backToWorkWithAttribute.Value = "True";
 			XmlAttribute masterPageAttribute = instanceFile.CreateAttribute("masterPage", "");
-			masterPageAttribute.Value = "&lt;default&gt;";
+			masterPageAttribute.Value = "<default>";
 			XmlAttribute captionAttribute = instanceFile.CreateAttribute("caption", "");
 			captionAttribute.Value = caption;
 			XmlAttribute descriptionAttribute2 = instanceFile.CreateAttribute("description", "");
