@@ -10,7 +10,7 @@ using Artech.Genexus.Common.Objects;
 
 namespace GarmeLin.GarroTix
 {
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		#region Report attributes, events and subroutines
 		[MethodImpl(MethodImplOptions.NoInlining)]
