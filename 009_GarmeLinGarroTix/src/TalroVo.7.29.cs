@@ -11,7 +11,7 @@ namespace GarmeLin.GarroTix
 	/// Upgrade steps for imported instance XML; each public step rewrites the document in place and
 	/// GlobalReplacement runs them in a fixed order.
 	/// </summary>
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
 		public void ConvertReportAttributes(XmlDocument instanceFile)
