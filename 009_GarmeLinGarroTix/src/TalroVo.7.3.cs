@@ -20,7 +20,7 @@ using Artech.Packages.Patterns.Extensions;
 
 namespace GarmeLin.GarroTix
 {
-	class TalroVo : Jalnora.Packages.Patterns.Custom.PatternImportHelper
+	partial class TalroVo
 	{
 		#region Global Replacement
 
