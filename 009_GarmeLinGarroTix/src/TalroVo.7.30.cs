@@ -50,9 +50,9 @@ namespace GarmeLin.GarroTix
 
 			XmlNode general = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 			XmlAttribute generalName = instanceFile.CreateAttribute("name", "") as XmlAttribute;
-			// The value is written literally as "&lt;default&gt;", unlike the level conversion,
-			// which assigns "<default>" and lets the XML writer escape it.
-			generalName.Value = "&lt;default&gt;";
+			// The value is assigned as "<default>", like the level conversion, and the XML writer
+			// escapes it.
+			generalName.Value = "<default>";
 			XmlAttribute generalCode = instanceFile.CreateAttribute("code", "") as XmlAttribute;
 			generalCode.Value = "General";
 			XmlAttribute generalDescription = instanceFile.CreateAttribute("description", "") as XmlAttribute;
@@ -69,11 +69,11 @@ namespace GarmeLin.GarroTix
 			entityManager.AppendChild(components);
 
 			XmlAttribute entityManagerName = instanceFile.CreateAttribute("name", "") as XmlAttribute;
-			entityManagerName.Value = "&lt;default&gt;";
+			entityManagerName.Value = "<default>";
 			XmlAttribute entityManagerBackToWorkWith = instanceFile.CreateAttribute("backToWorkWith", "") as XmlAttribute;
 			entityManagerBackToWorkWith.Value = "True";
 			XmlAttribute entityManagerMasterPage = instanceFile.CreateAttribute("masterPage", "") as XmlAttribute;
-			entityManagerMasterPage.Value = "&lt;default&gt;";
+			entityManagerMasterPage.Value = "<default>";
 			XmlAttribute entityManagerCaption = instanceFile.CreateAttribute("caption", "") as XmlAttribute;
 			entityManagerCaption.Value = title;
 			XmlAttribute entityManagerDescription = instanceFile.CreateAttribute("description", "") as XmlAttribute;
