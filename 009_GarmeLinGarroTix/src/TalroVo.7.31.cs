@@ -51,9 +51,9 @@ namespace GarmeLin.GarroTix
 			XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 
 			XmlAttribute attribute1 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			// The text is set through InnerText, so these entities are escaped again when the
-			// document is saved rather than read as angle brackets.
-			attribute1.InnerText = "&lt;default&gt;";
+			// The text is set through InnerText, so the angle brackets are escaped when the
+			// document is saved.
+			attribute1.InnerText = "<default>";
 			XmlAttribute attribute2 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 			attribute2.InnerText = "General";
 			XmlAttribute attribute3 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -70,7 +70,7 @@ namespace GarmeLin.GarroTix
 			entityManagerNode.AppendChild(componentNode);
 
 			XmlAttribute nameAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			nameAttribute.InnerText = "&lt;default&gt;";
+			nameAttribute.InnerText = "<default>";
 
 
 			XmlAttribute backToWorkWithAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
@@ -78,7 +78,7 @@ namespace GarmeLin.GarroTix
 
 
 			XmlAttribute masterPageAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-			masterPageAttribute.InnerText = "&lt;default&gt;";
+			masterPageAttribute.InnerText = "<default>";
 
 
 			XmlAttribute captionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
