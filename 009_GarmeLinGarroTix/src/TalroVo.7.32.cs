@@ -28,9 +28,8 @@ namespace GarmeLin.GarroTix
 				XmlNode parameters = instanceFile.SelectSingleNode("//instance");
 				XmlNode tab = instanceFile.CreateNode(XmlNodeType.Element, "general", (string)null);
 				XmlAttribute attribute = instanceFile.CreateNode(XmlNodeType.Attribute, "name", (string)null) as XmlAttribute;
-				// This is set as already-escaped text, so on save the ampersands are escaped again
-				// rather than producing angle brackets.
-				attribute.Value = "&lt;default&gt;";
+				// This is set as plain text; escaping to entities happens on save.
+				attribute.Value = "<default>";
 				XmlAttribute attribute2 = instanceFile.CreateNode(XmlNodeType.Attribute, "code", (string)null) as XmlAttribute;
 				attribute2.Value = "General";
 				XmlAttribute attribute3 = instanceFile.CreateNode(XmlNodeType.Attribute, "description", (string)null) as XmlAttribute;
@@ -43,11 +42,11 @@ namespace GarmeLin.GarroTix
 				tabs.AppendChild(tab);
 				node.AppendChild(tabs);
 				XmlAttribute attribute4 = instanceFile.CreateNode(XmlNodeType.Attribute, "name", (string)null) as XmlAttribute;
-				attribute4.Value = "&lt;default&gt;";
+				attribute4.Value = "<default>";
 				XmlAttribute attribute5 = instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", (string)null) as XmlAttribute;
 				attribute5.Value = "True";
 				XmlAttribute attribute6 = instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", (string)null) as XmlAttribute;
-				attribute6.Value = "&lt;default&gt;";
+				attribute6.Value = "<default>";
 				XmlAttribute attribute7 = instanceFile.CreateNode(XmlNodeType.Attribute, "caption", (string)null) as XmlAttribute;
 				attribute7.Value = caption;
 				XmlAttribute attribute8 = instanceFile.CreateNode(XmlNodeType.Attribute, "description", (string)null) as XmlAttribute;
