@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace GarmeLin.GarroTix
 {
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		public override void GlobalPreInstanceValidation(XmlDocument instanceFile)
 		{
