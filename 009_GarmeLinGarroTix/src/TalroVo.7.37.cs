@@ -12,7 +12,7 @@ using GxObjects = Jalnora.Genexus.Common.Objects;
 
 namespace GarmeLin.GarroTix
 {
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void ConvertEntityManagerNode(XmlNode instanceNode, XmlElement levelElement, XmlElement entityManagerNode, bool isSubordLevel, string instanceName)
