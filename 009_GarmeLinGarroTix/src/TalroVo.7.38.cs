@@ -139,9 +139,9 @@ namespace GarmeLin.GarroTix
 
             XmlNode defaultComponent = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
             XmlAttribute general_attr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-            // The value is stored as literal text containing "&lt;" entities. On save the '&' is
-            // escaped again, so the file holds "&amp;lt;default&amp;gt;" and not "<default>".
-            general_attr.Value = "&lt;default&gt;";
+            // The value is stored as the literal marker "<default>". On save the angle brackets
+            // are escaped once, so the file holds "&lt;default&gt;".
+            general_attr.Value = "<default>";
             XmlAttribute general_code_attr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
             general_code_attr.Value = "General";
             XmlAttribute general_desc_attr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -156,11 +156,11 @@ namespace GarmeLin.GarroTix
             entityMgrNode.AppendChild(components);
 
             XmlAttribute entmgr_attr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-            entmgr_attr.Value = "&lt;default&gt;";
+            entmgr_attr.Value = "<default>";
             XmlAttribute entmgr_back_attr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
             entmgr_back_attr.Value = "True";
             XmlAttribute entmgr_master_attr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-            entmgr_master_attr.Value = "&lt;default&gt;";
+            entmgr_master_attr.Value = "<default>";
             XmlAttribute entmgr_caption_attr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
             entmgr_caption_attr.Value = transactionName;
             XmlAttribute entmgr_description_attr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
