@@ -186,7 +186,7 @@ namespace GarmeLin.GarroTix
 			// entityManager's components element.
 			XmlNode newChild = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 			XmlAttribute xmlAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			xmlAttribute.Value = "&lt;default&gt;";
+			xmlAttribute.Value = "<default>";
 			XmlAttribute xmlAttribute2 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 			xmlAttribute2.Value = "General";
 			XmlAttribute xmlAttribute3 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -199,11 +199,11 @@ namespace GarmeLin.GarroTix
 			newChild2.AppendChild(newChild);
 			xmlNode2.AppendChild(newChild2);
 			XmlAttribute xmlAttribute4 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			xmlAttribute4.Value = "&lt;default&gt;";
+			xmlAttribute4.Value = "<default>";
 			XmlAttribute xmlAttribute5 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 			xmlAttribute5.Value = "True";
 			XmlAttribute xmlAttribute6 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-			xmlAttribute6.Value = "&lt;default&gt;";
+			xmlAttribute6.Value = "<default>";
 			XmlAttribute xmlAttribute7 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 			xmlAttribute7.Value = caption;
 			XmlAttribute xmlAttribute8 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
