@@ -60,9 +60,9 @@ namespace GarmeLin.GarroTix
 			caption = caption.Remove(caption.Length - 1);
 			XmlNode general = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 			XmlAttribute generalName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			// The string is stored exactly as written, including the ampersand entity text. Saving
-			// the document escapes the ampersands again.
-			generalName.Value = "&lt;default&gt;";
+			// The string is stored exactly as written. Saving
+			// the document escapes the angle brackets.
+			generalName.Value = "<default>";
 			XmlAttribute generalCode = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 			generalCode.Value = "General";
 			XmlAttribute generalDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -77,11 +77,11 @@ namespace GarmeLin.GarroTix
 			entityManager.AppendChild(components);
 
 			XmlAttribute servicesName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			servicesName.Value = "&lt;default&gt;";
+			servicesName.Value = "<default>";
 			XmlAttribute servicesBackToWorkWith = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 			servicesBackToWorkWith.Value = "True";
 			XmlAttribute servicesMasterPage = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-			servicesMasterPage.Value = "&lt;default&gt;";
+			servicesMasterPage.Value = "<default>";
 			XmlAttribute servicesCaption = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 			// The same caption text serves as both caption and description of the new entity
 			// manager.
