@@ -186,10 +186,9 @@ namespace GarmeLin.GarroTix
             XmlNode instanceNode = instanceFile.DocumentElement.SelectSingleNode("//instance");
             XmlNode generalNode = (XmlNode)instanceFile.CreateNode(XmlNodeType.Element, "general", "");
             XmlAttribute nameAtt = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-            // The value is assigned as literal text with the entity already written out, so the
-            // serializer escapes the ampersand again and the saved value reads
-            // "&amp;lt;default&amp;gt;".
-            nameAtt.Value = "&lt;default&gt;";
+            // The value is assigned as literal text, so the serializer escapes the angle brackets
+            // when the document is saved.
+            nameAtt.Value = "<default>";
             XmlAttribute codeAtt = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
             codeAtt.Value = "General";
             XmlAttribute descrAtt = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -208,12 +207,12 @@ namespace GarmeLin.GarroTix
             // The earlier name attribute now belongs to the general node, so a new one must be
             // created. An attribute cannot have two owners.
             nameAtt = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-            nameAtt.Value = "&lt;default&gt;";
+            nameAtt.Value = "<default>";
             XmlAttribute backToWorkWithAtt = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
             backToWorkWithAtt.Value = "True";
 
             XmlAttribute masterPageAtt = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-            masterPageAtt.Value = "&lt;default&gt;";
+            masterPageAtt.Value = "<default>";
 
             XmlAttribute caption = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
             caption.Value = defaultName;
