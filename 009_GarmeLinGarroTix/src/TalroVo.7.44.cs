@@ -175,9 +175,9 @@ namespace GarmeLin.GarroTix
 			XmlNode instanceNode = instanceFile.SelectSingleNode("//instance");
 			XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 			XmlAttribute generalNameAttribute = (XmlAttribute) instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			// The value is set through the DOM, so the entities are escaped again when the
+			// The value is set through the DOM, so the angle brackets are escaped when the
 			// document is written.
-			generalNameAttribute.Value = "&lt;default&gt;";
+			generalNameAttribute.Value = "<default>";
 			XmlAttribute generalCodeAttribute = (XmlAttribute) instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 			generalCodeAttribute.Value = "General";
 			XmlAttribute generalDescriptionAttribute = (XmlAttribute) instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -190,11 +190,11 @@ namespace GarmeLin.GarroTix
 			componentsNode.AppendChild(generalNode);
 			entityManagerNode.AppendChild(componentsNode);
 			XmlAttribute nameAttribute = (XmlAttribute) instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			nameAttribute.Value = "&lt;default&gt;";
+			nameAttribute.Value = "<default>";
 			XmlAttribute backToWorkWithAttribute = (XmlAttribute) instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 			backToWorkWithAttribute.Value = "True";
 			XmlAttribute masterPageAttribute = (XmlAttribute) instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-			masterPageAttribute.Value = "&lt;default&gt;";
+			masterPageAttribute.Value = "<default>";
 			XmlAttribute captionAttribute = (XmlAttribute) instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 			// Caption and description both take the trimmed transaction name, so the new section
 			// is labelled after the transaction.
