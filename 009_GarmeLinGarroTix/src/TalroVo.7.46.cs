@@ -128,9 +128,9 @@ namespace GarmeLin.GarroTix
 				// General node
 				XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 				XmlAttribute generalAttributeName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				// This is stored as literal text, not as markup. The DOM escapes the ampersands
-				// again when the document is written.
-				generalAttributeName.Value = "&lt;default&gt;";
+				// This is stored as literal text, not as markup. The DOM escapes the angle brackets
+				// when the document is written.
+				generalAttributeName.Value = "<default>";
 				XmlAttribute generalAttributeCode = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 				generalAttributeCode.Value = "General";
 				XmlAttribute generalAttributeDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -149,11 +149,11 @@ namespace GarmeLin.GarroTix
 
 				//Create required attributes
 				XmlAttribute attributeName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				attributeName.Value = "&lt;default&gt;";
+				attributeName.Value = "<default>";
 				XmlAttribute attributeBackToWorkwith = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 				attributeBackToWorkwith.Value = "True";
 				XmlAttribute attributeMasterPage = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-				attributeMasterPage.Value = "&lt;default&gt;";
+				attributeMasterPage.Value = "<default>";
 				XmlAttribute attributeCaption = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 				attributeCaption.Value = caption;
 				XmlAttribute attributeDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
