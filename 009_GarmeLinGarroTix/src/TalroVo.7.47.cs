@@ -181,10 +181,10 @@ namespace GarmeLin.GarroTix
 			ConvertMasterPageProperty(entityManagerNode);
 			if (entityManagerNode != null)
 			{
-				// If the caption names an attribute in the model, it moves to captionValue.
+				// If the caption does not name an attribute in the model, it moves to captionValue.
 				// Otherwise it moves to captionAtt and is converted as an attribute reference. In
 				// both cases "caption" itself is cleared.
-				if (Jalnora.Genexus.Common.Objects.Attribute.Get(currentModel, entityManagerNode.Attributes["caption"].Value) != null)
+				if (Jalnora.Genexus.Common.Objects.Attribute.Get(currentModel, entityManagerNode.Attributes["caption"].Value) == null)
 				{
 					XmlAttribute attribute = entityManagerNode.OwnerDocument.CreateAttribute("captionValue");
 					attribute.Value = entityManagerNode.Attributes["caption"].Value;
