@@ -114,9 +114,9 @@ namespace GarmeLin.GarroTix
 				XmlNode generalInstanceNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 
 				XmlAttribute symbolicNameAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "") as XmlAttribute;
-				// XmlAttribute.Value escapes text when it is saved, so this literal is written
-				// with its ampersands escaped again, not as "<default>".
-				symbolicNameAttribute.Value = "&lt;default&gt;";
+				// XmlAttribute.Value escapes text when it is saved, so this literal is given
+				// unescaped and read back as "<default>".
+				symbolicNameAttribute.Value = "<default>";
 				XmlAttribute generalCodeAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "code", "") as XmlAttribute;
 				generalCodeAttribute.Value = "General";
 				XmlAttribute generalDescAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "description", "") as XmlAttribute;
@@ -133,11 +133,11 @@ namespace GarmeLin.GarroTix
 				entityInstanceNode.AppendChild(componentsNode);
 
 				XmlAttribute nameAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "") as XmlAttribute;
-				nameAttribute.Value = "&lt;default&gt;";
+				nameAttribute.Value = "<default>";
 				XmlAttribute backToWorkWith = instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "") as XmlAttribute;
 				backToWorkWith.Value = "True";
 				XmlAttribute masterPage = instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "") as XmlAttribute;
-				masterPage.Value = "&lt;default&gt;";
+				masterPage.Value = "<default>";
 				XmlAttribute caption = instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "") as XmlAttribute;
 				caption.Value = transactionName;
 				XmlAttribute topLevelDesc = instanceFile.CreateNode(XmlNodeType.Attribute, "description", "") as XmlAttribute;
