@@ -13,7 +13,7 @@ namespace GarmeLin.GarroTix
 	/// the import process from EntityServices 
 	/// pattern
 	/// </summary>
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		/// <summary>
 		/// Moves the paper type and orientation of each report 
