@@ -33,10 +33,8 @@ namespace GarmeLin.GarroTix
 				while (levels.MoveNext())
 				{
 					TransactionLevel level = levels.Current;
-					// The comparison is case-sensitive against the lowered level name, so a match
-					// is found only when the caller passes an all-lowercase name; mixed-case input
-					// always falls through to false.
-					if (level.Name.ToLower() == levelName)
+					// Both names are lowered before comparing, so the match ignores case.
+					if (level.Name.ToLower() == levelName.ToLower())
 					{
 						// The level whose name equals the main transaction is the root itself and
 						// is skipped, so only a differently named level counts as subordinated.
