@@ -141,7 +141,7 @@ namespace GarmeLin.GarroTix
 
 				System.Xml.XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 				XmlAttribute generalNameAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				generalNameAttribute.Value = "&lt;default&gt;";
+				generalNameAttribute.Value = "<default>";
 				XmlAttribute generalCodeAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 				generalCodeAttribute.Value = "General";
 				XmlAttribute generalDescriptionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -161,11 +161,11 @@ namespace GarmeLin.GarroTix
 				entityManagerNode.AppendChild(entityManagerAttributes);
 
 				XmlAttribute entityManagerNameAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				entityManagerNameAttribute.Value = "&lt;default&gt;";
+				entityManagerNameAttribute.Value = "<default>";
 				XmlAttribute entityManagerBackToWorkWithAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 				entityManagerBackToWorkWithAttribute.Value = "True";
 				XmlAttribute entityManagerMasterPageAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-				entityManagerMasterPageAttribute.Value = "&lt;default&gt;";
+				entityManagerMasterPageAttribute.Value = "<default>";
 				XmlAttribute entityManagerDisplayNameAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 				entityManagerDisplayNameAttribute.Value = transactionName;
 				XmlAttribute entityManagerDescriptionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
