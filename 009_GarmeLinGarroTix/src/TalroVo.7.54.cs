@@ -203,10 +203,10 @@ namespace GarmeLin.GarroTix
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string ConvertParametersNodeToString(XmlNodeList xmlNodeList)
         {
-            // Only arguments whose type is "attribute" are kept, joined with ", ". For example,
-            // attribute arguments A and B plus one variable argument give "A, B". An empty list
+            // The value attributes written by ConvertLink are joined with ", "; an argument
+            // without one is skipped. For example, values A and B give "A, B". An empty list
             // gives an empty string.
-            return xmlNodeList.Count > 0 ? string.Join(", ", xmlNodeList.Cast<XmlNode>().Where(node => node.SelectSingleNode("./@type/text()").Value == "attribute").Select(item => item.SelectSingleNode("./name/text()").Value)) : string.Empty;
+            return xmlNodeList.Count > 0 ? string.Join(", ", xmlNodeList.Cast<XmlNode>().Where(node => node.Attributes["value"] != null).Select(item => item.Attributes["value"].Value)) : string.Empty;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetPropertyInTransactionAttribute(Transaction trn, string attributeName, string propertyName, object value)
