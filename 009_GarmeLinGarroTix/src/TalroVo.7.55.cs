@@ -18,7 +18,7 @@ namespace GarmeLin.GarroTix
     /// <summary>
     /// Converts instance XML from the older file layout into the current pattern format.
     /// </summary>
-    class TalroVo : PatternImportHelper
+    partial class TalroVo : PatternImportHelper
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ConvertReportAttributes(XmlDocument instanceFile)
