@@ -172,8 +172,8 @@ namespace GarmeLin.GarroTix
             XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
             XmlAttribute generalName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
             // The string is stored in the attribute exactly as written; the XML writer escapes the
-            // '&' again when the document is saved.
-            generalName.Value = "&lt;default&gt;";
+            // angle brackets when the document is saved.
+            generalName.Value = "<default>";
             XmlAttribute generalCode = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
             generalCode.Value = "General";
             XmlAttribute generalDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -192,11 +192,11 @@ namespace GarmeLin.GarroTix
 
             //Adding default values.
             XmlAttribute name = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-            name.Value = "&lt;default&gt;";
+            name.Value = "<default>";
             XmlAttribute backToWW = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
             backToWW.Value = "True";
             XmlAttribute masterPage = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-            masterPage.Value = "&lt;default&gt;";
+            masterPage.Value = "<default>";
             XmlAttribute caption = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
             // Caption and description both start out as the bare transaction name worked out
             // above.
