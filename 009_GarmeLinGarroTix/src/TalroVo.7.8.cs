@@ -137,9 +137,9 @@ namespace GarmeLin.GarroTix
 			object propertyValueNode2 = instanceFile.DocumentElement.SelectSingleNode("//instance");
 			XmlNode node = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 			XmlAttribute xmlAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			// The value is already escaped text; when saved it gets escaped again and is written
-			// as "&amp;lt;default&amp;gt;".
-			xmlAttribute.Value = "&lt;default&gt;";
+			// The value is plain text; when saved it is escaped once and is written
+			// as "&lt;default&gt;".
+			xmlAttribute.Value = "<default>";
 			XmlAttribute xmlAttribute9 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 			xmlAttribute9.Value = "General";
 			XmlAttribute xmlAttribute10 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -154,11 +154,11 @@ namespace GarmeLin.GarroTix
 			xmlNode.AppendChild(node);
 			node3.AppendChild(xmlNode);
 			XmlAttribute xmlAttribute2 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			xmlAttribute2.Value = "&lt;default&gt;";
+			xmlAttribute2.Value = "<default>";
 			XmlAttribute xmlAttribute11 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 			xmlAttribute11.Value = "True";
 			XmlAttribute xmlAttribute12 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-			xmlAttribute12.Value = "&lt;default&gt;";
+			xmlAttribute12.Value = "<default>";
 			XmlAttribute xmlAttribute13 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 			xmlAttribute13.Value = propertyValueStr;
 			XmlAttribute xmlAttribute14 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
