@@ -147,8 +147,8 @@ namespace GarmeLin.GarroTix
 			XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 			XmlAttribute name = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "") as XmlAttribute;
 			// This is set through Value, so the text is escaped when written; the saved attribute
-			// holds the entity text itself, not "<default>".
-			name.Value = "&lt;default&gt;";
+			// reads back as "<default>".
+			name.Value = "<default>";
 
 			XmlAttribute code = instanceFile.CreateNode(XmlNodeType.Attribute, "code", "") as XmlAttribute;
 			code.Value = "General";
@@ -167,11 +167,11 @@ namespace GarmeLin.GarroTix
 
 
 			XmlAttribute entManagerNameAttibute = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "") as XmlAttribute;
-			entManagerNameAttibute.Value = "&lt;default&gt;";
+			entManagerNameAttibute.Value = "<default>";
 			XmlAttribute backToWorkWithAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "") as XmlAttribute;
 			backToWorkWithAttribute.Value = "True";
 			XmlAttribute masterpage = instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "") as XmlAttribute;
-			masterpage.Value = "&lt;default&gt;";
+			masterpage.Value = "<default>";
 			XmlAttribute entManagerCaption = instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "") as XmlAttribute;
 			entManagerCaption.Value = caption;
 			XmlAttribute entManagerDescription = instanceFile.CreateNode(XmlNodeType.Attribute, "description", "") as XmlAttribute;
