@@ -181,9 +181,9 @@ namespace GarmeLin.GarroTix
             // Create general.
             XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
             XmlAttribute nameAtt = instanceFile.CreateAttribute("name");
-            // XmlAttribute.Value is stored as given and escaped again when written, so the '&' is
-            // serialized as "&amp;".
-            nameAtt.Value = "&lt;default&gt;";
+            // XmlAttribute.Value is stored as given and escaped when written, so '<' and '>' are
+            // serialized as "&lt;" and "&gt;".
+            nameAtt.Value = "<default>";
             XmlAttribute codeAtt = instanceFile.CreateAttribute("code");
             codeAtt.Value = "General";
             XmlAttribute descriptionAtt = instanceFile.CreateAttribute("description");
@@ -201,11 +201,11 @@ namespace GarmeLin.GarroTix
 
             // Create entity manager properties.
             XmlAttribute em_nameAtt = instanceFile.CreateAttribute("name");
-            em_nameAtt.Value = "&lt;default&gt;";
+            em_nameAtt.Value = "<default>";
             XmlAttribute em_backToWorkWithAtt = instanceFile.CreateAttribute("backToWorkWith");
             em_backToWorkWithAtt.Value = "True";
             XmlAttribute em_masterPageAtt = instanceFile.CreateAttribute("masterPage");
-            em_masterPageAtt.Value = "&lt;default&gt;";
+            em_masterPageAtt.Value = "<default>";
             XmlAttribute em_captionAtt = instanceFile.CreateAttribute("caption");
             em_captionAtt.Value = caption;
             XmlAttribute em_descriptionAtt = instanceFile.CreateAttribute("description");
