@@ -73,9 +73,9 @@ namespace GarmeLin.GarroTix
 				XmlNode generalNode = (XmlNode)instanceFile.CreateElement("general");
 
 				XmlAttribute generalNameAtt = (XmlAttribute)instanceFile.CreateAttribute("name");
-				// The literal text is stored as the attribute value; the XML writer escapes the
-				// ampersands again when saving.
-				generalNameAtt.Value = "&lt;default&gt;";
+				// The default placeholder is stored as the attribute value; the XML writer escapes
+				// the angle brackets when saving.
+				generalNameAtt.Value = "<default>";
 
 				XmlAttribute codeAtt = (XmlAttribute)instanceFile.CreateAttribute("code");
 				codeAtt.Value = "General";
@@ -94,13 +94,13 @@ namespace GarmeLin.GarroTix
 				entityManagerNode.AppendChild(componentsNode);
 
 				XmlAttribute nameAtt = (XmlAttribute)instanceFile.CreateAttribute("name");
-				nameAtt.Value = "&lt;default&gt;";
+				nameAtt.Value = "<default>";
 
 				XmlAttribute backToWWAtt = (XmlAttribute)instanceFile.CreateAttribute("backToWorkWith");
 				backToWWAtt.Value = "True";
 
 				XmlAttribute masterPageAtt = (XmlAttribute)instanceFile.CreateAttribute("masterPage");
-				masterPageAtt.Value = "&lt;default&gt;";
+				masterPageAtt.Value = "<default>";
 
 				XmlAttribute captionAtt = (XmlAttribute)instanceFile.CreateAttribute("caption");
 				captionAtt.Value = transactionName;
