@@ -237,7 +237,7 @@ namespace GarmeLin.GarroTix
 				bool found = false;
 				foreach (XmlNode parameterNode in parameters)
 				{
-					if (String.Equals(parameterNode.Attributes["name"].InnerText, transPK.Name))
+					if (String.Equals(parameterNode.Attributes["name"].InnerText, transPK.Name, StringComparison.OrdinalIgnoreCase))
 					{
 						found = true;
 						break;
