@@ -197,9 +197,9 @@ namespace GarmeLin.GarroTix
             //Create and append the general section of the new form
             var general = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
             var nodeAttributeName = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-            // The value holds the entity text literally. When the document is saved, the ampersand
-            // is escaped again.
-            nodeAttributeName.Value= "&lt;default&gt;";
+            // The value holds the marker text itself. When the document is saved, the angle
+            // brackets are escaped.
+            nodeAttributeName.Value= "<default>";
             var nodeAttributeCode = instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
             nodeAttributeCode.Value = "General";
             var nodeAttributeDescription = instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -219,11 +219,11 @@ namespace GarmeLin.GarroTix
             entityManager.AppendChild(components);
             
             var nodeAttributeEM = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-            nodeAttributeEM.Value= "&lt;default&gt;";
+            nodeAttributeEM.Value= "<default>";
             var nodeAttributeBtwe = instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
             nodeAttributeBtwe.Value= "True";
             var nodeAttributeMaster = instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-            nodeAttributeMaster.Value= "&lt;default&gt;";
+            nodeAttributeMaster.Value= "<default>";
             var nodeAttributeCaption = instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
             nodeAttributeCaption.Value= app_name;
             var nodeAttributeDescr = instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
