@@ -157,7 +157,7 @@ namespace GarmeLin.GarroTix
 				XmlNode instanceNode = instanceFile.DocumentElement.SelectSingleNode("//instance");
 				XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 				XmlAttribute generalNameAttr = instanceFile.CreateAttribute("name");
-				generalNameAttr.Value = "&lt;default&gt;";
+				generalNameAttr.Value = "<default>";
 				XmlAttribute codeAttr = instanceFile.CreateAttribute("code");
 				codeAttr.Value = "General";
 				XmlAttribute descriptionAttr = instanceFile.CreateAttribute("description");
@@ -170,11 +170,11 @@ namespace GarmeLin.GarroTix
 				componentsNode.AppendChild(generalNode);
 				entityManagerNode.AppendChild(componentsNode);
 				XmlAttribute entityManagerNameAttr = instanceFile.CreateAttribute("name");
-				entityManagerNameAttr.Value = "&lt;default&gt;";
+				entityManagerNameAttr.Value = "<default>";
 				XmlAttribute backToWorkWithAttr = instanceFile.CreateAttribute("backToWorkWith");
 				backToWorkWithAttr.Value = "True";
 				XmlAttribute masterPageAttr = instanceFile.CreateAttribute("masterPage");
-				masterPageAttr.Value = "&lt;default&gt;";
+				masterPageAttr.Value = "<default>";
 				XmlAttribute entityManagerCaptionAttr = instanceFile.CreateAttribute("caption");
 				entityManagerCaptionAttr.Value = name;
 				XmlAttribute entityManagerDescriptionAttr = instanceFile.CreateAttribute("description");
