@@ -156,9 +156,9 @@ namespace GarmeLin.GarroTix
             XmlNode node_instance = instanceFile.DocumentElement.SelectSingleNode("//instance");
             XmlNode general = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
             XmlAttribute att_nameGeneral = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-            // The value is the escaped text itself, so on save the ampersands are escaped again
-            // and it is written as "&amp;lt;default&amp;gt;".
-            att_nameGeneral.Value = "&lt;default&gt;";
+            // The value is the plain default marker; on save the angle brackets are escaped
+            // and it is written as "&lt;default&gt;".
+            att_nameGeneral.Value = "<default>";
             XmlAttribute att_codeGeneral = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
             att_codeGeneral.Value = "General";
             XmlAttribute att_descGeneral = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -172,11 +172,11 @@ namespace GarmeLin.GarroTix
             node_components.AppendChild(general);
             node_entitymanger.AppendChild(node_components);
             XmlAttribute att_nameEM = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-            att_nameEM.Value = "&lt;default&gt;";
+            att_nameEM.Value = "<default>";
             XmlAttribute att_backtowork = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
             att_backtowork.Value = bool.TrueString;
             XmlAttribute att_masterpage = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-            att_masterpage.Value = "&lt;default&gt;";
+            att_masterpage.Value = "<default>";
             XmlAttribute att_emcaption = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
             att_emcaption.Value = nameTransaction;
             XmlAttribute att_emdescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
