@@ -190,9 +190,9 @@ namespace GarmeLin.GarroTix
 				XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 
 				XmlAttribute generalAttributeName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				// The value is assigned as literal text, so the XML writer escapes the ampersands
-				// again on save.
-				generalAttributeName.Value = ("&lt;default&gt;");
+				// The value is assigned as literal text, so the XML writer escapes the angle
+				// brackets on save.
+				generalAttributeName.Value = ("<default>");
 				XmlAttribute generalAttributeCode = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 				generalAttributeCode.Value = ("General");
 				XmlAttribute generalAttributeDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -209,11 +209,11 @@ namespace GarmeLin.GarroTix
 				entityManagerNode.AppendChild(componentsNode);
 
 				XmlAttribute entityManagerNameAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				entityManagerNameAttribute.Value = ("&lt;default&gt;");
+				entityManagerNameAttribute.Value = ("<default>");
 				XmlAttribute entityManagerBackToWorkWithAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 				entityManagerBackToWorkWithAttribute.Value = ("True");
 				XmlAttribute entityManagerMasterPageAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-				entityManagerMasterPageAttribute.Value = ("&lt;default&gt;");
+				entityManagerMasterPageAttribute.Value = ("<default>");
 				XmlAttribute entityManagerCaptionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 				entityManagerCaptionAttribute.Value = (lastTransactionName);
 				XmlAttribute entityManagerDescriptionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
