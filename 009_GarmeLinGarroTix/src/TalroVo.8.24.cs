@@ -201,9 +201,9 @@ namespace GarmeLin.GarroTix
                 // entityManager/components.
                 XmlNode xmlNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
                 XmlAttribute xmlAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                // The value is assigned literally, so when the document is saved, System.Xml
-                // escapes the ampersands again.
-                xmlAttribute.Value = "&lt;default&gt;";
+                // The value is assigned unescaped, and System.Xml escapes it when the document is
+                // saved.
+                xmlAttribute.Value = "<default>";
                 XmlAttribute xmlAttribute2 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
                 xmlAttribute2.Value = "General";
                 XmlAttribute xmlAttribute3 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -216,11 +216,11 @@ namespace GarmeLin.GarroTix
                 xmlNode3.AppendChild(xmlNode);
                 xmlNode2.AppendChild(xmlNode3);
                 XmlAttribute xmlAttribute4 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                xmlAttribute4.Value = "&lt;default&gt;";
+                xmlAttribute4.Value = "<default>";
                 XmlAttribute xmlAttribute5 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
                 xmlAttribute5.Value = "True";
                 XmlAttribute xmlAttribute6 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-                xmlAttribute6.Value = "&lt;default&gt;";
+                xmlAttribute6.Value = "<default>";
                 XmlAttribute xmlAttribute7 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
                 // The derived transaction name becomes both the caption and the description of the
                 // new entity manager.
