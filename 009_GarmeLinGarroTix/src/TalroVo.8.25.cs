@@ -170,18 +170,18 @@ namespace GarmeLin.GarroTix
                 }
                 XmlNode instanceNode = instanceFile.SelectSingleNode("//instance");
                 XmlElement generalNode = instanceFile.CreateElement("general");
-                // The value is given already entity-escaped. SetAttribute escapes the ampersand
-                // again when the document is written.
-                generalNode.SetAttribute("name", "&lt;default&gt;");
+                // The value is given unescaped. SetAttribute escapes it when the document is
+                // written.
+                generalNode.SetAttribute("name", "<default>");
                 generalNode.SetAttribute("code", "General");
                 generalNode.SetAttribute("description", "General");
                 XmlElement entityManagerNode = instanceFile.CreateElement("entityManager");
                 XmlElement componentsNode = instanceFile.CreateElement("components");
                 componentsNode.AppendChild(generalNode);
                 entityManagerNode.AppendChild(componentsNode);
-                entityManagerNode.SetAttribute("name", "&lt;default&gt;");
+                entityManagerNode.SetAttribute("name", "<default>");
                 entityManagerNode.SetAttribute("backToWorkWith", "True");
-                entityManagerNode.SetAttribute("masterPage", "&lt;default&gt;");
+                entityManagerNode.SetAttribute("masterPage", "<default>");
                 entityManagerNode.SetAttribute("caption", objectName);
                 entityManagerNode.SetAttribute("description", objectName);
                 // The new section is appended as the last child of the first instance element.
