@@ -54,14 +54,14 @@ namespace GarmeLin.GarroTix
          if (mainTranObject == null)
             mainTranObject = (Transaction)currentModel.Objects.Get(new QualifiedName(string.Format("T{0}", mainTransactionName)));
 
-         // A level counts as subordinated only when a level of the root carries the main
-         // transaction's name and its parent is named levelName. If neither lookup finds the
+         // A level counts as subordinated when a level under the root is named levelName and
+         // is not named after the main transaction. If neither lookup finds the
          // transaction, mainTranObject is null here and this line throws.
          foreach (TransactionLevel transactionLevel in mainTranObject.Structure.Root.Levels)
          {
-            if (mainTransactionName.Equals(transactionLevel.Name))
+            if (levelName.Equals(transactionLevel.Name))
             {
-               if (transactionLevel.Parent.Name == levelName)
+               if (mainTransactionName != transactionLevel.Name)
                {
                   return true;
                }
