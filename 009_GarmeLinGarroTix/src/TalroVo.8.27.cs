@@ -163,9 +163,9 @@ namespace GarmeLin.GarroTix
 
          System.Xml.XmlNode general = instanceFile.CreateNode(System.Xml.XmlNodeType.Element, "general", "");
          System.Xml.XmlAttribute name = instanceFile.CreateAttribute("name");
-         // The value is the escaped text itself; XmlDocument escapes '&' again when saving, so the
-         // stored attribute is not a bare <default>.
-         name.Value = "&lt;default&gt;";
+         // The value is the plain text; XmlDocument escapes '<' and '>' when saving, so the
+         // stored attribute reads back as a bare <default>.
+         name.Value = "<default>";
          System.Xml.XmlAttribute code = instanceFile.CreateAttribute("code");
          code.Value = "General";
          System.Xml.XmlAttribute description = instanceFile.CreateAttribute("description");
@@ -179,11 +179,11 @@ namespace GarmeLin.GarroTix
          components.AppendChild(general);
          entityManager.AppendChild(components);
          System.Xml.XmlAttribute entityManagerName = instanceFile.CreateAttribute("name");
-         entityManagerName.Value = "&lt;default&gt;";
+         entityManagerName.Value = "<default>";
          System.Xml.XmlAttribute entityManagerBackToWorkWith = instanceFile.CreateAttribute("backToWorkWith");
          entityManagerBackToWorkWith.Value = "True";
          System.Xml.XmlAttribute entityManagerMasterPage = instanceFile.CreateAttribute("masterPage");
-         entityManagerMasterPage.Value = "&lt;default&gt;";
+         entityManagerMasterPage.Value = "<default>";
          System.Xml.XmlAttribute entityManagerCaption = instanceFile.CreateAttribute("caption");
          entityManagerCaption.Value = transaction;
          System.Xml.XmlAttribute entityManagerDescription = instanceFile.CreateAttribute("description");
