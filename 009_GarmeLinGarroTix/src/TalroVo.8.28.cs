@@ -159,9 +159,9 @@ namespace GarmeLin.GarroTix
                 XmlNode generalNode = (XmlNode)instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 
                 XmlAttribute generalNameAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                // The value is stored exactly as written, ampersands included. The XML writer
-                // escapes them again when saving, so the saved text is not "<default>".
-                generalNameAttribute.Value = "&lt;default&gt;";
+                // The value is stored exactly as written. The XML writer escapes the angle
+                // brackets when saving, so reading the file back gives "<default>".
+                generalNameAttribute.Value = "<default>";
                 XmlAttribute generalCodeAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
                 generalCodeAttribute.Value = "General";
                 XmlAttribute generalDescriptionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -179,11 +179,11 @@ namespace GarmeLin.GarroTix
 
                 // entityManager.
                 XmlAttribute entityManagerNameAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                entityManagerNameAttribute.Value = "&lt;default&gt;";
+                entityManagerNameAttribute.Value = "<default>";
                 XmlAttribute entityManagerBackToWorkWithAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
                 entityManagerBackToWorkWithAttribute.Value = "True";
                 XmlAttribute entityManagerMasterPageAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-                entityManagerMasterPageAttribute.Value = "&lt;default&gt;";
+                entityManagerMasterPageAttribute.Value = "<default>";
 
                 XmlAttribute entityManagerCaptionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
                 entityManagerCaptionAttribute.Value = prefixLessSearchTag;
