@@ -130,7 +130,7 @@ namespace GarmeLin.GarroTix
 				XmlNode instanceNode = instanceFile.SelectSingleNode("//instance");
 				XmlNode general = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 				XmlAttribute nameAttributeG = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				nameAttributeG.Value = "&lt;default&gt;";
+				nameAttributeG.Value = "<default>";
 				XmlAttribute codeAttributeG = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 				codeAttributeG.Value = "General";
 				XmlAttribute descriptionAttributeG = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -143,11 +143,11 @@ namespace GarmeLin.GarroTix
 				components.AppendChild(general);
 				entityManager.AppendChild(components);
 				XmlAttribute nameAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				nameAttribute.Value = "&lt;default&gt;";
+				nameAttribute.Value = "<default>";
 				XmlAttribute backToWorkWithAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 				backToWorkWithAttribute.Value = "True";
 				XmlAttribute masterPageAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-				masterPageAttribute.Value = "&lt;default&gt;";
+				masterPageAttribute.Value = "<default>";
 				XmlAttribute captionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 				captionAttribute.Value = transaction;
 				XmlAttribute descriptionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
