@@ -209,14 +209,14 @@ namespace GarmeLin.GarroTix
 		}
 
 		/// <summary>
-		/// Joins link arguments with ", ", leaving out any argument whose expression is &amp;Mode.
+		/// Joins link arguments with ", ", leaving out any argument whose value is &amp;Mode.
 		/// Returns empty when there are no arguments.
 		/// </summary>
 		public string ConvertParametersNodeToString(XmlNodeList xmlNodeList)
 		{
 			if (xmlNodeList.Count == 0)
 				return string.Empty;
-			return string.Join(", ", xmlNodeList.Cast<XmlNode>().Where(node => !string.Equals(node.SelectSingleNode("expression").Value, "&Mode")).Select(node => GetExpression(node)));
+			return string.Join(", ", xmlNodeList.Cast<XmlNode>().Where(node => !string.Equals(node.Attributes["value"].Value, "&Mode")).Select(node => GetExpression(node)));
 		}
 
 		/// <summary>
