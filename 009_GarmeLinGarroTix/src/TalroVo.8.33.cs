@@ -52,9 +52,9 @@ namespace GarmeLin.GarroTix
 			XmlNode xmlNode = instanceFile.SelectSingleNode("//instance");
 			XmlNode generalTabNode = (XmlNode)instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 			XmlAttribute nameAttrb = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			// The text is already entity-escaped and goes through attribute serialization again,
-			// so the saved form differs from the "<default>" used in ConvertLevelNode.
-			nameAttrb.Value = "&lt;default&gt;";
+			// The raw marker is escaped by attribute serialization, so the saved form matches the
+			// "<default>" used in ConvertLevelNode.
+			nameAttrb.Value = "<default>";
 			XmlAttribute codeAttrb = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 			codeAttrb.Value = "General";
 			XmlAttribute desAttrb = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -67,11 +67,11 @@ namespace GarmeLin.GarroTix
 			componentsNode.AppendChild(generalTabNode);
 			entityManagerNode.AppendChild(componentsNode);
 			XmlAttribute nameAttrb2 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			nameAttrb2.Value = "&lt;default&gt;";
+			nameAttrb2.Value = "<default>";
 			XmlAttribute backTowWWAttr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 			backTowWWAttr.Value = "True";
 			XmlAttribute masterPageAttr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-			masterPageAttr.Value = "&lt;default&gt;";
+			masterPageAttr.Value = "<default>";
 			XmlAttribute captionAtrb = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 			captionAtrb.Value = suggString;
 			XmlAttribute desAtrb = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
