@@ -126,14 +126,14 @@ namespace GarmeLin.GarroTix
             {
                 transaction = (Transaction)currentModel.Environment.GetReferenceOrTypeDefinition(new QualifiedName($"T{mainTransactionName}"));
             }
-            // Levels are compared by description against the level name, and the level named like
+            // Levels are compared by name against the level name, and the level named like
             // the main transaction is skipped, so the main level is never reported as
             // subordinated.
             foreach (TransactionLevel level in transaction.Structure.Root.Levels)
             {
                 if (mainTransactionName == level.Name)
                     continue;
-                if (level.Description == levelName)
+                if (level.Name == levelName)
                 {
                     return true;
                 }
