@@ -36,7 +36,7 @@ namespace GarmeLin.GarroTix
 					// whitespace before ".udp(". Any trailing text after the closing parenthesis,
 					// e.g. "udp(a) and b", fails the first pattern, so compound conditions are
 					// left untouched.
-					if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$").IsMatch(condition) || new Regex("^udp\\(.*\\)\\s*$").IsMatch(condition))
+					if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)$").IsMatch(condition) || new Regex("^udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)\\s*$").IsMatch(condition))
 					{
 						// Appends to the original untrimmed value, so surrounding whitespace is
 						// kept, e.g. " udp(x) " becomes " udp(x)  = K2BBoolean.True".
@@ -59,7 +59,7 @@ namespace GarmeLin.GarroTix
 					XmlNode commandNode = nodes.Current as XmlNode;
 					condition = (commandNode.Attributes["condition"].Value as string);
 					condition = condition.Trim();
-					if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$").IsMatch(condition) || new Regex("^udp\\(.*\\)\\s*$").IsMatch(condition))
+					if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)$").IsMatch(condition) || new Regex("^udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)\\s*$").IsMatch(condition))
 					{
 						commandNode.Attributes["condition"].Value = commandNode.Attributes["condition"].Value + " = K2BBoolean.True";
 					}
@@ -81,7 +81,7 @@ namespace GarmeLin.GarroTix
 					XmlNode commandNode = nodes.Current as XmlNode;
 					condition = (commandNode.Attributes["condition"].Value as string);
 					condition = condition.Trim();
-					if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$").IsMatch(condition) || new Regex("^udp\\(.*\\)\\s*$").IsMatch(condition))
+					if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)$").IsMatch(condition) || new Regex("^udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)\\s*$").IsMatch(condition))
 					{
 						commandNode.Attributes["condition"].Value = commandNode.Attributes["condition"].Value + " = K2BBoolean.True";
 					}
@@ -108,7 +108,7 @@ namespace GarmeLin.GarroTix
 					{
 						condition = (commandNode.Attributes["InsertCondition"].Value as string);
 						condition = condition.Trim();
-						if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$").IsMatch(condition) || new Regex("^udp\\(.*\\)\\s*$").IsMatch(condition))
+						if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)$").IsMatch(condition) || new Regex("^udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)\\s*$").IsMatch(condition))
 						{
 							commandNode.Attributes["InsertCondition"].Value = commandNode.Attributes["InsertCondition"].Value + " = K2BBoolean.True";
 						}
@@ -120,7 +120,7 @@ namespace GarmeLin.GarroTix
 					{
 						condition = (commandNode.Attributes["UpdateCondition"].Value as string);
 						condition = condition.Trim();
-						if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$").IsMatch(condition) || new Regex("^udp\\(.*\\)\\s*$").IsMatch(condition))
+						if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)$").IsMatch(condition) || new Regex("^udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)\\s*$").IsMatch(condition))
 						{
 							commandNode.Attributes["UpdateCondition"].Value = commandNode.Attributes["UpdateCondition"].Value + " = K2BBoolean.True";
 						}
@@ -132,7 +132,7 @@ namespace GarmeLin.GarroTix
 					{
 						condition = (commandNode.Attributes["DeleteCondition"].Value as string);
 						condition = condition.Trim();
-						if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$").IsMatch(condition) || new Regex("^udp\\(.*\\)\\s*$").IsMatch(condition))
+						if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)$").IsMatch(condition) || new Regex("^udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)\\s*$").IsMatch(condition))
 						{
 							commandNode.Attributes["DeleteCondition"].Value = commandNode.Attributes["DeleteCondition"].Value + " = K2BBoolean.True";
 						}
@@ -144,7 +144,7 @@ namespace GarmeLin.GarroTix
 					{
 						condition = (commandNode.Attributes["DisplayCondition"].Value as string);
 						condition = condition.Trim();
-						if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$").IsMatch(condition) || new Regex("^udp\\(.*\\)\\s*$").IsMatch(condition))
+						if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)$").IsMatch(condition) || new Regex("^udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)\\s*$").IsMatch(condition))
 						{
 							commandNode.Attributes["DisplayCondition"].Value = commandNode.Attributes["DisplayCondition"].Value + " = K2BBoolean.True";
 						}
@@ -156,7 +156,7 @@ namespace GarmeLin.GarroTix
 					{
 						condition = (commandNode.Attributes["ReportCondition"].Value as string);
 						condition = condition.Trim();
-						if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\(.*\\)$").IsMatch(condition) || new Regex("^udp\\(.*\\)\\s*$").IsMatch(condition))
+						if (new Regex("^([a-z]|[A-Z])\\S*\\.udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)$").IsMatch(condition) || new Regex("^udp\\((?>[^()]+|\\((?<d>)|\\)(?<-d>))*(?(d)(?!))\\)\\s*$").IsMatch(condition))
 						{
 							commandNode.Attributes["ReportCondition"].Value = commandNode.Attributes["ReportCondition"].Value + " = K2BBoolean.True";
 						}
@@ -194,9 +194,9 @@ namespace GarmeLin.GarroTix
 				XmlNode node = instanceFile.SelectSingleNode("//instance");
 				XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 				XmlAttribute generalNameRemoveAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "") as XmlAttribute;
-				// The value is set as text, so the literal "&lt;default&gt;" is stored and
-				// serialised with its ampersands escaped, not as "<default>".
-				generalNameRemoveAttribute.Value = "&lt;default&gt;";
+				// The value is set as text, so "<default>" is stored and serialised with its
+				// angle brackets escaped.
+				generalNameRemoveAttribute.Value = "<default>";
 				XmlAttribute generalCodeRemoveAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "code", "") as XmlAttribute;
 				generalCodeRemoveAttribute.Value = "General";
 				XmlAttribute generalDescriptionRemoveAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "description", "") as XmlAttribute;
@@ -209,11 +209,11 @@ namespace GarmeLin.GarroTix
 				componentsNode.AppendChild(generalNode);
 				entityManagerNode.AppendChild(componentsNode);
 				XmlAttribute entityNameRemoveAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "") as XmlAttribute;
-				entityNameRemoveAttribute.Value = "&lt;default&gt;";
+				entityNameRemoveAttribute.Value = "<default>";
 				XmlAttribute backToWorkWithRemoveAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "") as XmlAttribute;
 				backToWorkWithRemoveAttribute.Value = "True";
 				XmlAttribute entityManagerMasterpageRemoveAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "") as XmlAttribute;
-				entityManagerMasterpageRemoveAttribute.Value = "&lt;default&gt;";
+				entityManagerMasterpageRemoveAttribute.Value = "<default>";
 				XmlAttribute entityCaptionRemoveAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "") as XmlAttribute;
 				entityCaptionRemoveAttribute.Value = caption;
 				XmlAttribute entityDescriptionRemoveAttribute = instanceFile.CreateNode(XmlNodeType.Attribute, "description", "") as XmlAttribute;
