@@ -23,10 +23,10 @@ namespace GarmeLin.GarroTix
 			// Only direct child levels of the root are checked, not deeper nesting.
 			foreach (TransactionLevel current in mainTransactionObject.Structure.Root.Levels)
 			{
-				// The comparison lowercases only the structure's level name, so a match requires
-				// levelName to be passed in lowercase already. The root's own name is skipped even
+				// The comparison lowercases both names, so levelName matches regardless of
+				// case. The root's own name is skipped even
 				// if it appears among the levels.
-				if (mainTransactionName != current.Name && current.Name.ToLower() == levelName)
+				if (mainTransactionName != current.Name && current.Name.ToLower() == levelName.ToLower())
 				{
 					return true;
 				}
