@@ -53,10 +53,9 @@ namespace GarmeLin.GarroTix
 				//Create tab general
 				XmlNode nodeGeneral = instanceFile.CreateNode(XmlNodeType.Element, "general", "") as XmlNode;
 				XmlAttribute attrName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				// The value is set as a literal escaped string, so XmlAttribute escapes the
-				// ampersands once more when the file is written. This differs from the "<default>"
-				// used in ConvertLevelNode.
-				attrName.Value = "&lt;default&gt;";
+				// The value is set as the plain marker, and XmlAttribute escapes it when the file
+				// is written. This matches the "<default>" used in ConvertLevelNode.
+				attrName.Value = "<default>";
 				XmlAttribute attrCode = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 				attrCode.Value = "General";
 				XmlAttribute attrDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -72,11 +71,11 @@ namespace GarmeLin.GarroTix
 
 				//Add default attributtes to EnityManager node
 				XmlAttribute attrEMName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				attrEMName.Value = "&lt;default&gt;";
+				attrEMName.Value = "<default>";
 				XmlAttribute attrEMGoBack = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 				attrEMGoBack.Value = "True";
 				XmlAttribute attrEMMasterPage = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-				attrEMMasterPage.Value = "&lt;default&gt;";
+				attrEMMasterPage.Value = "<default>";
 				XmlAttribute attrCaption = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 				// The caption and description start out as the bare transaction name taken from
 				// the transaction reference.
