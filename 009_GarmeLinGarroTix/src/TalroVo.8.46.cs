@@ -58,7 +58,7 @@ namespace GarmeLin.GarroTix
 	/// and entityManager, moves captions and parameters, and records old view pages that become
 	/// obsolete.
 	/// </summary>
-	class TalroVo : PatternImportHelper
+	partial class TalroVo : PatternImportHelper
 	{
 		/// <summary>
 		/// True when some level of the main transaction other than the main key has a parent key
