@@ -181,7 +181,7 @@ namespace GarmeLin.GarroTix
 			else
 			{
 				((XmlElement)selectionNode).RemoveAttributeNode(caption);
-				AppendAttributeWithValue(selectionNode, instanceName, instanceName);
+				AppendAttributeWithValue(selectionNode, "ConvertedFrom90InstanceName", instanceName);
 			}
 
 			// workWith is removed last, after all the properties above have been read and
