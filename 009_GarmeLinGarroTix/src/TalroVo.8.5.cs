@@ -176,9 +176,9 @@ namespace GarmeLin.GarroTix
 				XmlNode m_1 = instanceFile.DocumentElement.SelectSingleNode("//instance");
 				XmlNode m_2_general = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 				XmlAttribute m_3_name = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				// Value takes the text literally, so the ampersands are escaped again when the
+				// Value takes the text literally, and the markup characters are escaped when the
 				// document is written.
-				m_3_name.Value = ("&lt;default&gt;");
+				m_3_name.Value = ("<default>");
 				XmlAttribute m_4_code = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 				m_4_code.Value = ("General");
 				XmlAttribute m_5_description = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -192,11 +192,11 @@ namespace GarmeLin.GarroTix
 				m_6_entityManager.AppendChild(m_7_components);
 
 				XmlAttribute m_8_name = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				m_8_name.Value = ("&lt;default&gt;");
+				m_8_name.Value = ("<default>");
 				XmlAttribute m_9_backToWorkWith = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 				m_9_backToWorkWith.Value = ("True");
 				XmlAttribute m_10_masterPage = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-				m_10_masterPage.Value = ("&lt;default&gt;");
+				m_10_masterPage.Value = ("<default>");
 
 				XmlAttribute m_11_caption = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 				// Caption and description both use the trimmed transaction name.
