@@ -142,7 +142,7 @@ namespace GarmeLin.GarroTix
 				{
 					if (attributenode.SelectSingleNode("link") != null)
 					{
-						string linkWebPanelName = attributenode.SelectSingleNode("link").Attributes["webpanel"].Value;
+						string linkWebPanelName = attributenode.SelectSingleNode("link").Attributes["webpanel"]?.Value;
 						if (linkWebPanelName != null)
 						{
 							// Links point at the converted screen, named "H" plus the transaction
@@ -185,7 +185,7 @@ namespace GarmeLin.GarroTix
 				foreach (XmlNode actionnode in entityManagerTab.SelectNodes("actions/action"))
 				{
 					// Appending the display-mode test keeps each action's own condition, e.g. "&A
-					// > 0" becomes "&A > 0 and (&Mode = K2BTrnMode.Display)".
+					// > 0" becomes "(&A > 0) and (&Mode = K2BTrnMode.Display)".
 					if (string.IsNullOrEmpty(actionnode.Attributes["condition"].Value))
 					{
 						actionnode.Attributes["condition"].Value = "&Mode = K2BTrnMode.Display";
@@ -193,7 +193,7 @@ namespace GarmeLin.GarroTix
 					else
 					{
 						XmlAttribute conditionAttribute = actionnode.Attributes["condition"];
-						conditionAttribute.Value = conditionAttribute.Value + " and (&Mode = K2BTrnMode.Display)";
+						conditionAttribute.Value = "(" + conditionAttribute.Value + ") and (&Mode = K2BTrnMode.Display)";
 					}
 				}
 
