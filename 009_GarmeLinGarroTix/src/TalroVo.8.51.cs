@@ -4,7 +4,7 @@ using Jalnora.Genexus.Common;
 using Jalnora.Genexus.Common.Parts;
 using Jalnora.Packages.Patterns.Custom;
 namespace GarmeLin.GarroTix {
-	internal class TalroVo : PatternImportHelper {
+	internal partial class TalroVo : PatternImportHelper {
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool EntityManagerParametersEqualToLevel(
 		XmlNode entityManagerNode,
