@@ -60,25 +60,25 @@ namespace GarmeLin.GarroTix
 				entityManagerTab.AppendChild(modesNode);
 			}
 
-			if (modesNode.SelectNodes("Insert") == null)
+			if (modesNode.Attributes["Insert"] == null)
 			{
 				XmlAttribute modesNodeAttInsert = entityManagerTab.OwnerDocument.CreateAttribute("Insert");
 				modesNodeAttInsert.Value = "False";
 				modesNode.Attributes.Append(modesNodeAttInsert);
 			}
-			if (modesNode.SelectNodes("Update") == null)
+			if (modesNode.Attributes["Update"] == null)
 			{
 				XmlAttribute modesNodeAttUpdate = entityManagerTab.OwnerDocument.CreateAttribute("Update");
 				modesNodeAttUpdate.Value = "False";
 				modesNode.Attributes.Append(modesNodeAttUpdate);
 			}
-			if (modesNode.SelectNodes("Delete") == null)
+			if (modesNode.Attributes["Delete"] == null)
 			{
 				XmlAttribute modesNodeAttDelete = entityManagerTab.OwnerDocument.CreateAttribute("Delete");
 				modesNodeAttDelete.Value = "False";
 				modesNode.Attributes.Append(modesNodeAttDelete);
 			}
-			if (modesNode.SelectNodes("Display") == null)
+			if (modesNode.Attributes["Display"] == null)
 			{
 				XmlAttribute modesNodeAttDisplay = entityManagerTab.OwnerDocument.CreateAttribute("Display");
 				modesNodeAttDisplay.Value = "False";

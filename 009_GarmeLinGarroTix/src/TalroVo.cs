@@ -67,10 +67,10 @@ namespace GarmeLin.GarroTix
 
                     // The transaction is looked up by the name in the instance first and then with
                     // a "T" prefix. mainTransactionInKBName keeps whichever name was found in the
-                    // KB.
+                    // KB (none when neither is: the import then reports the object missing).
                     _mainTransactionObject = GetTransactionObject(mainTransactionName);
 
-                    mainTransactionInKBName = _mainTransactionObject.Name;
+                    mainTransactionInKBName = _mainTransactionObject?.Name;
 
                     patternInstanceToAppend = GetPatternInstanceToAppend(trnName);
 
