@@ -40,9 +40,9 @@ namespace GarmeLin.GarroTix
                 // gets " = K2BBoolean.True" appended so it becomes an explicit boolean check.
                 // Conditions that already compare or combine values do not match and are left as
                 // they are.
-                if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$"))
+                if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)$"))
                     node.Attributes["condition"].Value += " = K2BBoolean.True";
-                else if (Regex.IsMatch(condition, @"^udp\(.*\)\s*$"))
+                else if (Regex.IsMatch(condition, @"^udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)\s*$"))
                     node.Attributes["condition"].Value += " = K2BBoolean.True";
             }
 
@@ -51,9 +51,9 @@ namespace GarmeLin.GarroTix
                 condition = node.Attributes["condition"].Value;
                 condition = condition.Trim();
 
-                if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$"))
+                if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)$"))
                     node.Attributes["condition"].Value += " = K2BBoolean.True";
-                else if (Regex.IsMatch(condition, @"^udp\(.*\)\s*$"))
+                else if (Regex.IsMatch(condition, @"^udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)\s*$"))
                     node.Attributes["condition"].Value += " = K2BBoolean.True";
             }
 
@@ -62,9 +62,9 @@ namespace GarmeLin.GarroTix
                 condition = node.Attributes["condition"].Value;
                 condition = condition.Trim();
 
-                if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$"))
+                if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)$"))
                     node.Attributes["condition"].Value += " = K2BBoolean.True";
-                else if (Regex.IsMatch(condition, @"^udp\(.*\)\s*$"))
+                else if (Regex.IsMatch(condition, @"^udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)\s*$"))
                     node.Attributes["condition"].Value += " = K2BBoolean.True";
             }
 
@@ -77,9 +77,9 @@ namespace GarmeLin.GarroTix
                     condition = node.Attributes["InsertCondition"].Value;
                     condition = condition.Trim();
 
-                    if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$"))
+                    if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)$"))
                         node.Attributes["InsertCondition"].Value += " = K2BBoolean.True";
-                    else if (Regex.IsMatch(condition, @"^udp\(.*\)\s*$"))
+                    else if (Regex.IsMatch(condition, @"^udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)\s*$"))
                         node.Attributes["InsertCondition"].Value += " = K2BBoolean.True";
                 }
                 catch (Exception)
@@ -91,9 +91,9 @@ namespace GarmeLin.GarroTix
                     condition = node.Attributes["UpdateCondition"].Value;
                     condition = condition.Trim();
 
-                    if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$"))
+                    if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)$"))
                         node.Attributes["UpdateCondition"].Value += " = K2BBoolean.True";
-                    else if (Regex.IsMatch(condition, @"^udp\(.*\)\s*$"))
+                    else if (Regex.IsMatch(condition, @"^udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)\s*$"))
                         node.Attributes["UpdateCondition"].Value += " = K2BBoolean.True";
                 }
                 catch (Exception)
@@ -105,9 +105,9 @@ namespace GarmeLin.GarroTix
                     condition = node.Attributes["DeleteCondition"].Value;
                     condition = condition.Trim();
 
-                    if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$"))
+                    if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)$"))
                         node.Attributes["DeleteCondition"].Value += " = K2BBoolean.True";
-                    else if (Regex.IsMatch(condition, @"^udp\(.*\)\s*$"))
+                    else if (Regex.IsMatch(condition, @"^udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)\s*$"))
                         node.Attributes["DeleteCondition"].Value += " = K2BBoolean.True";
                 }
                 catch (Exception)
@@ -119,9 +119,9 @@ namespace GarmeLin.GarroTix
                     condition = node.Attributes["DisplayCondition"].Value;
                     condition = condition.Trim();
 
-                    if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$"))
+                    if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)$"))
                         node.Attributes["DisplayCondition"].Value += " = K2BBoolean.True";
-                    else if (Regex.IsMatch(condition, @"^udp\(.*\)\s*$"))
+                    else if (Regex.IsMatch(condition, @"^udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)\s*$"))
                         node.Attributes["DisplayCondition"].Value += " = K2BBoolean.True";
                 }
                 catch (Exception)
@@ -133,9 +133,9 @@ namespace GarmeLin.GarroTix
                     condition = node.Attributes["ReportCondition"].Value;
                     condition = condition.Trim();
 
-                    if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\(.*\)$"))
+                    if (Regex.IsMatch(condition, @"^([a-z]|[A-Z])\S*\.udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)$"))
                         node.Attributes["ReportCondition"].Value += " = K2BBoolean.True";
-                    else if (Regex.IsMatch(condition, @"^udp\(.*\)\s*$"))
+                    else if (Regex.IsMatch(condition, @"^udp\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)\s*$"))
                         node.Attributes["ReportCondition"].Value += " = K2BBoolean.True";
                 }
                 catch (Exception)
@@ -170,9 +170,8 @@ namespace GarmeLin.GarroTix
 
                 XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
                 XmlAttribute nameAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                // The entity text is set literally, so XML serialization escapes the ampersand
-                // again and the stored value is not a bare "<default>".
-                nameAttribute.Value = "&lt;default&gt;";
+                // The marker is set as plain text; XML serialization escapes it when saved.
+                nameAttribute.Value = "<default>";
                 XmlAttribute codeAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
                 codeAttribute.Value = "General";
                 XmlAttribute descriptionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -193,11 +192,11 @@ namespace GarmeLin.GarroTix
                 entityManagerNode.AppendChild(componentsNode);
 
                 XmlAttribute nameAttribute2 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                nameAttribute2.Value = "&lt;default&gt;";
+                nameAttribute2.Value = "<default>";
                 XmlAttribute backToWorkWithAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
                 backToWorkWithAttribute.Value = "True";
                 XmlAttribute masterPageAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-                masterPageAttribute.Value = "&lt;default&gt;";
+                masterPageAttribute.Value = "<default>";
                 XmlAttribute captionAttribute = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
                 // Caption and description both take the trimmed transaction name.
                 captionAttribute.Value = transactionName;
