@@ -139,9 +139,9 @@ namespace GarmeLin.GarroTix
             //Generate default general node and subnodes
             XmlNode generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
             XmlAttribute generalNamelAtt = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "") as XmlAttribute;
-            // The value is stored already escaped, and XmlAttribute escapes the ampersand again on
-            // save, so the serialized text keeps the "&lt;default&gt;" sequence literally.
-            generalNamelAtt.Value = "&lt;default&gt;";
+            // The value is stored unescaped, and XmlAttribute escapes the angle brackets on
+            // save, so the serialized text reads back as "<default>".
+            generalNamelAtt.Value = "<default>";
             XmlAttribute generalCodeAtt = instanceFile.CreateNode(XmlNodeType.Attribute, "code", "") as XmlAttribute;
             generalCodeAtt.Value = "General";
             XmlAttribute generalDescAtt = instanceFile.CreateNode(XmlNodeType.Attribute, "description", "") as XmlAttribute;
@@ -155,11 +155,11 @@ namespace GarmeLin.GarroTix
             componentsNode.AppendChild(generalNode);
             entityManagerNode.AppendChild(componentsNode);
             XmlAttribute entityManagerNameAtt = instanceFile.CreateNode(XmlNodeType.Attribute, "name", "") as XmlAttribute;
-            entityManagerNameAtt.Value = "&lt;default&gt;";
+            entityManagerNameAtt.Value = "<default>";
             XmlAttribute backToWorkWithAtt = instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "") as XmlAttribute;
             backToWorkWithAtt.Value = "True";
             XmlAttribute entityMasterPageAtt = instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "") as XmlAttribute;
-            entityMasterPageAtt.Value = "&lt;default&gt;";
+            entityMasterPageAtt.Value = "<default>";
             XmlAttribute entityCaptionAtt = instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "") as XmlAttribute;
             entityCaptionAtt.Value = transactionName;
             XmlAttribute entityDescAtt = instanceFile.CreateNode(XmlNodeType.Attribute, "description", "") as XmlAttribute;
