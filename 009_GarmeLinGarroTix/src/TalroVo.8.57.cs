@@ -137,9 +137,9 @@ namespace GarmeLin.GarroTix
                 XmlNode newChild1 = instanceFile.SelectSingleNode("//instance");
                 XmlElement xmlElement = (XmlElement)instanceFile.CreateNode(XmlNodeType.Element, "general", "");
                 XmlAttribute attribute1 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                // The value is set through the DOM, so the entity text is escaped again when saved
-                // and is stored literally as "&lt;default&gt;", not as "<default>".
-                attribute1.Value = "&lt;default&gt;";
+                // The value is set through the DOM, so it is escaped when saved and reads back
+                // as "<default>".
+                attribute1.Value = "<default>";
                 XmlAttribute attribute2 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
                 attribute2.Value = "General";
                 XmlAttribute attribute3 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -154,11 +154,11 @@ namespace GarmeLin.GarroTix
                 newChild3.AppendChild(xmlElement);
                 newChild2.AppendChild(newChild3);
                 XmlAttribute attribute4 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-                attribute4.Value = "&lt;default&gt;";
+                attribute4.Value = "<default>";
                 XmlAttribute attribute5 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
                 attribute5.Value = "True";
                 XmlAttribute attribute6 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-                attribute6.Value = "&lt;default&gt;";
+                attribute6.Value = "<default>";
                 XmlAttribute attribute7 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
                 attribute7.Value = N;
                 XmlAttribute attribute8 = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
