@@ -104,9 +104,9 @@ namespace GarmeLin.GarroTix
 				var instanceNode = instanceFile.SelectSingleNode(string.Format("//{0}", "instance"));
 				XmlElement parentComponentElement = (XmlElement)instanceFile.CreateNode(XmlNodeType.Element, "general", string.Empty);
 				XmlAttribute parentCompNameAttr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", string.Empty);
-				// Goes through the Value setter, so the text is escaped again when saved and is
-				// stored literally as "&lt;default&gt;".
-				parentCompNameAttr.Value = "&lt;default&gt;";
+				// Goes through the Value setter, so the text is escaped once when saved and is
+				// read back as "<default>".
+				parentCompNameAttr.Value = "<default>";
 
 				XmlAttribute parentCompCodeAttr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", string.Empty);
 				parentCompCodeAttr.Value = "General";
@@ -124,13 +124,13 @@ namespace GarmeLin.GarroTix
 				entityManagerElement.AppendChild(componentsParentElement);
 
 				XmlAttribute entityManagerNameAttr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", string.Empty);
-				entityManagerNameAttr.Value = "&lt;default&gt;";
+				entityManagerNameAttr.Value = "<default>";
 
 				XmlAttribute entityManagerBackToWorkWithAttr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", string.Empty);
 				entityManagerBackToWorkWithAttr.Value = "True";
 
 				XmlAttribute entityManagerMasterPageAttr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", string.Empty);
-				entityManagerMasterPageAttr.Value = "&lt;default&gt;";
+				entityManagerMasterPageAttr.Value = "<default>";
 
 				XmlAttribute entityManagerCaptionAttr = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", string.Empty);
 				entityManagerCaptionAttr.Value = transactionNamePascalCase;
