@@ -156,7 +156,7 @@ namespace GarmeLin.GarroTix
 			XmlNode instanceNode = instanceFile.DocumentElement.SelectSingleNode("//instance");
 			XmlNode general = (XmlNode)instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 			XmlAttribute generalName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			generalName.Value = "&lt;default&gt;";
+			generalName.Value = "<default>";
 			XmlAttribute generalCode = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 			generalCode.Value = "General";
 			XmlAttribute generalDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -169,11 +169,11 @@ namespace GarmeLin.GarroTix
 			components.AppendChild(general);
 			entityManager.AppendChild(components);
 			XmlAttribute masterPageName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-			masterPageName.Value = "&lt;default&gt;";
+			masterPageName.Value = "<default>";
 			XmlAttribute backToWorkWith = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 			backToWorkWith.Value = "True";
 			XmlAttribute masterPage = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-			masterPage.Value = "&lt;default&gt;";
+			masterPage.Value = "<default>";
 			XmlAttribute caption = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 			caption.Value = captionDescription;
 			XmlAttribute description = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
