@@ -205,9 +205,9 @@ namespace GarmeLin.GarroTix
 				
 			    generalNode = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 			    generalNodeName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-				// Value is stored as literal text, so the entity-like characters are escaped again
+				// Value is stored as literal text, so the angle brackets are escaped once
 				// when the document is written out.
-				generalNodeName.Value = "&lt;default&gt;";
+				generalNodeName.Value = "<default>";
 			    generalNodeCode = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "code", "");
 					generalNodeCode.Value = "General";
 			    generalNodeDescription = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
@@ -235,11 +235,11 @@ namespace GarmeLin.GarroTix
 				XmlAttribute  EMPropertiesDescription; 
 								
 			    EMPropertiesName = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "name", "");
-					EMPropertiesName.Value = "&lt;default&gt;";
+					EMPropertiesName.Value = "<default>";
 			    EMPropertiesBackToWorkWith = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "backToWorkWith", "");
 					EMPropertiesBackToWorkWith.Value = "True";
 			    EMPropertiesMasterPage = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "masterPage", "");
-					EMPropertiesMasterPage.Value = "&lt;default&gt;";
+					EMPropertiesMasterPage.Value = "<default>";
 			    EMPropertiesCaption = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "caption", "");
 					EMPropertiesCaption.Value = strEMDescription;
 			    EMPropertiesDescription  = (XmlAttribute)instanceFile.CreateNode(XmlNodeType.Attribute, "description", "");
