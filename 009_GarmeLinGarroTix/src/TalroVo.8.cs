@@ -199,7 +199,7 @@ namespace GarmeLin.GarroTix
                 XmlNode nodeComponent = instanceFile.CreateNode(XmlNodeType.Element, "general", "");
 
                 XmlAttribute attribute1 = instanceFile.CreateAttribute("name");
-                attribute1.Value = "&lt;default&gt;";
+                attribute1.Value = "<default>";
                 XmlAttribute attribute2 = instanceFile.CreateAttribute("code");
                 attribute2.Value = "General";
                 XmlAttribute attribute3 = instanceFile.CreateAttribute("description");
@@ -219,12 +219,12 @@ namespace GarmeLin.GarroTix
                 nodeEntityManager.AppendChild(NodeComponents);
 
                 XmlAttribute attribute4 = instanceFile.CreateAttribute("name");
-                attribute4.Value = "&lt;default&gt;";
+                attribute4.Value = "<default>";
                 XmlAttribute attribute5 = instanceFile.CreateAttribute("backToWorkWith");
                 // Back-to-work-with is turned on and the master page is left at its default value.
                 attribute5.Value = "True";
                 XmlAttribute attribute6 = instanceFile.CreateAttribute("masterPage");
-                attribute6.Value = "&lt;default&gt;";
+                attribute6.Value = "<default>";
                 XmlAttribute attribute7 = instanceFile.CreateAttribute("caption");
                 // The caption and the description both take the name derived from the transaction.
                 attribute7.Value = _caption;
