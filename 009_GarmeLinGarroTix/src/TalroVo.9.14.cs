@@ -174,7 +174,7 @@ namespace GarmeLin.GarroTix
 					XmlNode _link = _attribute.SelectSingleNode("link");
 					if (_link != null)
 					{
-						webPanelPropertiesValue = _link.Attributes["webpanel"].Value;
+						webPanelPropertiesValue = _link.Attributes["webpanel"] == null ? null : _link.Attributes["webpanel"].Value;
 						if (webPanelPropertiesValue == null)
 						{
 							LogInstanceError(entityManagerTab, string.Format("Link to web panel {0} not found. Add link to converted object in {1} transaction attribute webpanelproperty", webPanelPropertiesValue, _entityAttributeName));
