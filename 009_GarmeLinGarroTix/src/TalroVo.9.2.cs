@@ -104,7 +104,7 @@ namespace GarmeLin.GarroTix
 				code.InnerText = "General";
 				description.InnerText = "General";
 				// Name is derived from the level's "name" attribute, which must be present.
-				name.InnerText = StringUtil.Format(levelElement.Attributes["name"].InnerText, "General");
+				name.InnerText = levelElement.Attributes["name"].InnerText + "General";
 
 				generalElement.Attributes.Append(code);
 				generalElement.Attributes.Append(description);
