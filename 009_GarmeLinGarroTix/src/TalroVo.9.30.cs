@@ -16,7 +16,7 @@ using Artech.Packages.Patterns.PatternType;
 
 namespace GarmeLin.GarroTix
 {
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		public void ConvertGridTab(XmlElement levelElement, XmlElement entityManagerTab, XmlNode entityManagerNode)
 		{
