@@ -174,7 +174,7 @@ namespace GarmeLin.GarroTix
                     else
                     {
                         XmlAttribute condition = action.Attributes["condition"];
-                        condition.Value = condition.Value + " and (&Mode = K2BTrnMode.Display)";
+                        condition.Value = "(" + condition.Value + ") and (&Mode = K2BTrnMode.Display)";
                     }
                 }
 
