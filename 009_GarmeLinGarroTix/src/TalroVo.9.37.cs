@@ -84,28 +84,28 @@ namespace GarmeLin.GarroTix
 				entityManagerTab.AppendChild(modes);
 			}
 
-			if (modes.SelectNodes("Insert") == null)
+			if (modes.Attributes["Insert"] == null)
 			{
 				InsertSave = modes.OwnerDocument.CreateAttribute("Insert");
 				InsertSave.Value = "False";
 				modes.Attributes.Append(InsertSave);
 			}
 
-			if (modes.SelectNodes("Update") == null)
+			if (modes.Attributes["Update"] == null)
 			{
 				UpdateSave = modes.OwnerDocument.CreateAttribute("Update");
 				UpdateSave.Value = "False";
 				modes.Attributes.Append(UpdateSave);
 			}
 
-			if (modes.SelectNodes("Delete") == null)
+			if (modes.Attributes["Delete"] == null)
 			{
 				DeleteSave = modes.OwnerDocument.CreateAttribute("Delete");
 				DeleteSave.Value = "False";
 				modes.Attributes.Append(DeleteSave);
 			}
 
-			if (modes.SelectNodes("Display") == null)
+			if (modes.Attributes["Display"] == null)
 			{
 				DisplaySave = modes.OwnerDocument.CreateAttribute("Display");
 				DisplaySave.Value = "False";
