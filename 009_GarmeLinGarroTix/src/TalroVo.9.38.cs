@@ -22,7 +22,7 @@ using GarmeLin.K2B.Common;
 
 namespace GarmeLin.GarroTix
 {
-	class TalroVo : PatternImportHelper
+	partial class TalroVo : PatternImportHelper
 	{
 		private bool EntityManagerParametersEqualToSubordinatedLevel(XmlNode entityManagerNode, Transaction mainTransactionObject)
 		{
