@@ -118,7 +118,7 @@ namespace GarmeLin.GarroTix
 				{
 					if (attributeNode.SelectSingleNode("link") != null)
 					{
-						string wpName = attributeNode.SelectSingleNode("link").Attributes["webpanel"].Value;
+						string wpName = attributeNode.SelectSingleNode("link").Attributes["webpanel"]?.Value;
 						if (wpName == null)
 						{
 							LogInstanceError(entityManagerTab, string.Format("Link to web panel {0} not found. Add link to converted object in {1} transaction attribute webpanelproperty", wpName, attributeNode.Attributes["attribute"].Value));
