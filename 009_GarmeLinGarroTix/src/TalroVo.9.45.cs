@@ -16,7 +16,7 @@ namespace GarmeLin.GarroTix
 	/// Converts old entity-manager tab definitions in place; every method edits the passed XML
 	/// elements directly.
 	/// </summary>
-	internal class TalroVo : PatternImportHelper
+	internal partial class TalroVo : PatternImportHelper
 	{
 		//******************** GRID **********************
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
