@@ -94,7 +94,7 @@ namespace GarmeLin.GarroTix
             }
 
             /// INSERT
-            if (modesNode.SelectNodes("Insert") == null)
+            if (modesNode.Attributes["Insert"] == null)
             {
                 insertAttribute = modesNode.OwnerDocument.CreateAttribute("Insert");
                 insertAttribute.Value = "False";
@@ -103,7 +103,7 @@ namespace GarmeLin.GarroTix
             ///END INSERT
 
             /// UPDATE
-            if (modesNode.SelectNodes("Update") == null)
+            if (modesNode.Attributes["Update"] == null)
             {
                 updateAttribute = modesNode.OwnerDocument.CreateAttribute("Update");
                 updateAttribute.Value = "False";
@@ -112,7 +112,7 @@ namespace GarmeLin.GarroTix
             /// END UPDATE
 
             /// DELETE
-            if (modesNode.SelectNodes("Delete") == null)
+            if (modesNode.Attributes["Delete"] == null)
             {
                 deleteAttribute = modesNode.OwnerDocument.CreateAttribute("Delete");
                 deleteAttribute.Value = "False";
@@ -121,7 +121,7 @@ namespace GarmeLin.GarroTix
             /// END DELETE
 
             /// DISPLAY
-            if (modesNode.SelectNodes("Display") == null)
+            if (modesNode.Attributes["Display"] == null)
             {
                 displayAttribute = modesNode.OwnerDocument.CreateAttribute("Display");
                 displayAttribute.Value = "False";
