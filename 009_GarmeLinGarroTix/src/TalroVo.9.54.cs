@@ -24,8 +24,8 @@ namespace GarmeLin.GarroTix
 	internal class TalroVo : PatternImportHelper
 	{
 		/// <summary>
-		/// True when the level named by the main transaction's name has a parent level with the
-		/// given name. The object is looked up by its name, then by the name with a "T" prefix.
+		/// True when the level with the given name is a direct child level of the main
+		/// transaction's root. The object is looked up by its name, then by the name with a "T" prefix.
 		/// </summary>
 		public bool LevelNodeIsSuborLevel(string levelName)
 		{
@@ -37,10 +37,10 @@ namespace GarmeLin.GarroTix
 			// Only direct child levels of the root are checked.
 			foreach (TransactionLevel levelPart in tran.Structure.Root.Levels)
 			{
-				if (!mainTransactionName.Equals(levelPart.Name))
+				if (!levelName.Equals(levelPart.Name))
 					continue;
 
-				if (levelPart.ParentLevel.Name == levelName)
+				if (levelPart.ParentLevel.Name == tran.Structure.Root.Name)
 					return true;
 			}
 
