@@ -203,8 +203,8 @@ namespace GarmeLin.GarroTix
 					if (!String.IsNullOrEmpty(xmlCondition.Value))
 					{
 						// Wrapping keeps every action on the general tab limited to display mode;
-						// a condition "&A > 0" becomes "&A > 0 and (&Mode = K2BTrnMode.Display)".
-						xmlCondition.Value = xmlCondition.Value + " and (&Mode = K2BTrnMode.Display)";
+						// a condition "&A > 0" becomes "(&A > 0) and (&Mode = K2BTrnMode.Display)".
+						xmlCondition.Value = "(" + xmlCondition.Value + ") and (&Mode = K2BTrnMode.Display)";
 					}
 					else
 					{
