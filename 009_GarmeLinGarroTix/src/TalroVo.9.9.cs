@@ -13,8 +13,8 @@ namespace GarmeLin.GarroTix
     class TalroVo : PatternImportHelper
     {
         /// <summary>
-        /// Returns true only when levelName equals the main transaction name and a level of the
-        /// root has that same name.
+        /// Returns true only when a level of the root has the name levelName and that name
+        /// differs from the main transaction name.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool LevelNodeIsSuborLevel(string levelName)
@@ -31,7 +31,7 @@ namespace GarmeLin.GarroTix
 
             foreach (TransactionLevel level in mainTransactionObject.Structure.Root.Levels)
             {
-                if (mainTransactionName.Equals(level.Name))
+                if (!mainTransactionName.Equals(level.Name))
                 {
                     if (level.Name == levelName)
                     {
