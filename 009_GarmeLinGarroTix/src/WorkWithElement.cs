@@ -431,7 +431,7 @@ namespace GarmeLin.GarroTix
 
 		/// <summary>
 		/// Yields parameter variables, then filter variables for reports, then order variables.
-		/// Orders is used without a null check here, unlike in DefineOrderVariables.
+		/// Order variables are added only when there is an orders section.
 		/// </summary>
 		public IEnumerable<VariableDefinition> VariablesForGrid()
 		{
@@ -443,9 +443,12 @@ namespace GarmeLin.GarroTix
 			{
 				yield return item2;
 			}
-			foreach (VariableDefinition item3 in Orders.Variables(false, false))
+			if (Orders != null)
 			{
-				yield return item3;
+				foreach (VariableDefinition item3 in Orders.Variables(false, false))
+				{
+					yield return item3;
+				}
 			}
 		}
 
@@ -485,7 +488,7 @@ namespace GarmeLin.GarroTix
 		{
 			get
 			{
-				return Orders.NeedsChoice;
+				return Orders != null && Orders.NeedsChoice;
 			}
 		}
 
@@ -1418,12 +1421,12 @@ namespace GarmeLin.GarroTix
 						// Joins the first-row values pairwise through the fixed-data list label.
 						// For values a, b and c, the result is format(L, format(L, a, b), c). A
 						// single value is used as it is.
-						string str = enumerable.First() ?? "";
+						string str = enumerable.FirstOrDefault() ?? "";
 						foreach (string item in enumerable.Skip(1))
 						{
 							str = "format(\"" + settings.Labels.FixedDataListItem + "\", " + str + ", " + item + ")";
 						}
-						if (SELDAZOGeneralSettings.Get(Instance.Model).GeneratePanelTitles)
+						if (enumerable.Any() && SELDAZOGeneralSettings.Get(Instance.Model).GeneratePanelTitles)
 						{
 							// This overwrites the descriptor caption at refresh, combining the
 							// description with the fixed-data values.
