@@ -254,7 +254,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
             if (!webPanel.Module.IsRoot)
             {
-                Stack<Module> webPanelModulePath = GetModulePath(webPanel.Module, ((Module)((PatternInstanceElement)this.BaseElement).Instance.Module));
+                Stack<Module> webPanelModulePath = GetModulePath(webPanel.Module, (Module)level.GetBaseModule());
                 foreach (Module module in webPanelModulePath)
                 {
                     MenuLevel nextMenuLevel = null;

@@ -235,7 +235,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
         /// <summary>
         /// Root-module panels go straight into the scanned level. Other panels descend one submenu
-        /// per module below the instance's module, and missing submenus are created.
+        /// per module below the level's base module, and missing submenus are created.
         /// </summary>
         private void AddObjectToMenu(KBModel model, MenuLevel level, WebPanel webPanel)
         {
@@ -250,7 +250,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                 // The innermost module is pushed first, and a Stack enumerates last-pushed first.
                 // Example: with base B and a panel in B/X/Y, Y then X are pushed, so submenus are
                 // visited or created as X, then Y.
-                Stack<Module> stack = GetModulePath(webPanel.Module, this.BaseElement.Instance.Module);
+                Stack<Module> stack = GetModulePath(webPanel.Module, level.GetBaseModule());
 
                 MenuLevel subMenu = level;
 
