@@ -210,7 +210,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                 // Pushing goes from the panel's module upward, so enumerating the stack gives the
                 // outermost module first. For a panel in B/X/Y with base B, Y is pushed, then X,
                 // and the loop visits X and then Y, creating or entering submenu X and then Y.
-                path = GetModulePath((Module)webPanel.Module, (Module)this.BaseElement.Instance.Module); 
+                path = GetModulePath((Module)webPanel.Module, (Module)level.GetBaseModule()); 
                 MenuLevel menuLevel = level;
                 
                 foreach (Module module in path)
