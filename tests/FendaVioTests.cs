@@ -133,6 +133,8 @@ namespace Tests
             // The sample's designed CustomerEntry is flagged for menus too.
             Assert.Contains("WP removed from LOV: '1' (MainMenu)\nES added to KB: '1'\nSubmenu: 'MainMenu' PELRETEC added: '1'\n", output);
             Assert.Contains("menu: CustomerList WWCustomer CustomerEntry\n", output);
+            // Scanned, the submenu Sales adds the work with of the module Sales.Orders under a new submenu Orders.
+            Assert.Contains("Sales: Orders(Sales.Orders.WWCustomer)\n", output);
         }
 
         /// <summary>Run in the start's domain after the start: the scan of a menu in the model of the transaction's entity services.</summary>
@@ -152,8 +154,25 @@ namespace Tests
                 PatternInstance menu = Menu(model, Web(model, "CustomerSelection", "generatedByScanMenu='True'"));
                 menu.Module = model.RootModule;
                 Pattern().Implementation.GetInstanceEditorHelper().GetCommands(menu.PatternPart.SelectSingleElement("instance/menu")).First().Exec(new CommandData());
-                return string.Join("\n", ((OutputService)CommonServices.Output).GetLines(OutputService.DefaultOutputId)) + "\nmenu: " +
+                string output = string.Join("\n", ((OutputService)CommonServices.Output).GetLines(OutputService.DefaultOutputId)) + "\nmenu: " +
                     string.Join(" ", FendaVioInstance.Load(menu).Menu.WebObjects.Select(w => w.GxobjectName)) + "\n";
+
+                // A submenu whose code names a module is scanned below that module: the transaction and its work with in
+                // Sales/Orders go into a new submenu Orders of Sales.
+                var sales = new Module(model) { Name = "Sales", Module = model.RootModule };
+                sales.Save();
+                var orders = new Module(model) { Name = "Orders", Module = sales };
+                orders.Save();
+                entityServices.KBObject.Module = orders;
+                KBObject ordersWorkWith = KBObject.Create(model, Artech.Genexus.Common.ObjClass.WebPanel);
+                ordersWorkWith.Name = "WWCustomer";
+                ordersWorkWith.Module = orders;
+                ordersWorkWith.Save();
+                PatternInstanceElement subMenu = menu.PatternPart.SelectSingleElement("instance/menu").Children.AddNewElement("subMenu");
+                subMenu.Attributes.SetPropertyValue("code", "Sales");
+                Pattern().Implementation.GetInstanceEditorHelper().GetCommands(subMenu).First().Exec(new CommandData());
+                return output + "Sales: " + string.Join(" ", FendaVioInstance.FastLoad(menu).Menu.SubMenus.Single(s => s.Code == "Sales").SubMenus.Select(s =>
+                    s.Code + "(" + string.Join(" ", s.WebObjects.Select(w => w.Gxobject.QualifiedNameString)) + ")")) + "\n";
             }
         }
 
