@@ -714,6 +714,15 @@ namespace Tests
             // The entity manager the import adds gives its name and master page the default marker, not the marker's escaped text.
             Assert.DoesNotContain(instance.SelectNodes("//@*").Cast<System.Xml.XmlNode>(), a => a.Value == "&lt;default&gt;");
             Assert.NotNull(file.SelectSingleNode("//Object[@name='K2BConversionDummyObject']"));
+
+            // Imported again beside an entity summary added to the instance (it bears no file's mark), the file converts; one that
+            // names a transaction the knowledge base lacks stops on the engine's message.
+            output = StartDomain.Run(null, "<Object type=\"PatternInstance\" name=\"Customer_GarroTix\"><Part type=\"PatternInstance\"><![CDATA[<Instance pattern=\"" +
+                LanviRa.Utils.Constants.GarroTixGUID + "\" parent=\"Customer\"><instance><transaction updateTransaction=\"Apply ES Style\"><entitySummary /></transaction></instance></Instance>]]></Part></Object>",
+                out _, "import-instance", "GarroTix", Path.Combine(StartDomain.HostDir, "Customer.GarroTix"));
+            Assert.Contains("Customer.GarroTix: instance Customer_GarroTix", output);
+            output = StartDomain.Run(null, "", out _, "import-instance", "GarroTix", OlderInstanceFile("<instance><transaction name='Nope' /></instance>"));
+            Assert.Contains("The object 'Nope' of the instance file is not in the knowledge base", output);
         }
 
         // The knowledge base file the start wrote, and the instance part of the transaction's imported instance in it.
@@ -745,13 +754,17 @@ namespace Tests
             string instanceFile = OlderInstanceFile("<instance updateTransaction='Apply K2BWW Style' generateSlotsForFK='False' afterInsert='Go to view' afterUpdate='Go to view' afterDelete='Continue in transaction'>" +
                 "<transaction name='Customer' /><level name='Customer'><view caption='Customer' masterPage='&lt;default&gt;'><tabs>" +
                 "<tab type='Tabular' name='General' description='' wcname='TblCustomer' condition=''><attributes><attribute name='CustomerName' autolink='True' description='Name'><link /></attribute></attributes>" +
-                "<actions><action name='Other' gxobject='' condition='&amp;A = 1 or &amp;B = 2' /></actions></tab></tabs>" +
+                "<actions><action name='Other' gxobject='' condition='&amp;A = 1 or &amp;B = 2' /><action name='Either' gxobject='' condition='udp(&amp;A) or udp(&amp;B)' />" +
+                "<action name='Valid' gxobject='' condition='Trn.udp(Max(&amp;A, 1))' /></actions></tab></tabs>" +
                 "<events><event type='Subroutine' name=\"'LoadAllTabs'\" endCode='&amp;TabOptions.Add(&amp;TabOption)' /><event type='Subroutine' name=\"'SetWebComponent'\" beginCode='&amp;A = 1' endCode='&amp;B = 2' /></events></view></level></instance>");
             string output = StartDomain.Run(null, "", out string kb, "import-instance", "GarroTix", instanceFile);
             Assert.Contains("Customer.GarroTix: instance Customer_GarroTix", output);
             var instance = ImportedInstance(kb, out _);
             var general = (System.Xml.XmlElement)instance.SelectSingleNode("//entityManager/components/general[@wcname='TblCustomer']");
             Assert.Equal("(&A = 1 or &B = 2) and (&Mode = K2BTrnMode.Display)", ((System.Xml.XmlElement)general.SelectSingleNode("actions/action")).GetAttribute("condition"));
+            // Two udp calls are no call of their own; one call, whatever its arguments hold, is compared with true.
+            Assert.Equal("(udp(&A) or udp(&B)) and (&Mode = K2BTrnMode.Display)", ((System.Xml.XmlElement)general.SelectSingleNode("actions/action[@name='Either']")).GetAttribute("condition"));
+            Assert.Equal("(Trn.udp(Max(&A, 1)) = K2BBoolean.True) and (&Mode = K2BTrnMode.Display)", ((System.Xml.XmlElement)general.SelectSingleNode("actions/action[@name='Valid']")).GetAttribute("condition"));
             Assert.Contains("Link to web panel  not found.", ((System.Xml.XmlElement)general.SelectSingleNode("GeneXus90ErrorToFixInConversion")).GetAttribute("errorMessage"));
             Assert.EndsWith("\n&A = 1\n&B = 2\n&Tabs.Add(&Tab)", ((System.Xml.XmlElement)instance.SelectSingleNode("//entityManager/events/eventOrSub[@name='LoadAllTabs']")).GetAttribute("endCode"));
         }
