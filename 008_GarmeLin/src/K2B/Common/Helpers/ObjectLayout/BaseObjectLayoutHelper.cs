@@ -274,10 +274,8 @@ namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout
                 }
                 else
                 {
-                    // The node found above is replaced directly, whichever lookup matched it.
-                    XmlDocument xmlDocument = new XmlDocument();
-                    xmlDocument.LoadXml(content);
-                    node.ParentNode.ReplaceChild(xmlDocumentWebForm.ImportNode(xmlDocument.DocumentElement, true), node);
+                    // The node found above is replaced, whichever lookup matched it.
+                    ReplaceXmlNode(xmlDocumentWebForm, node, content);
                 }
             }
             else
@@ -288,18 +286,13 @@ namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout
             }
         }
 
-        private void ReplaceXmlNode(XmlDocument xmlDocumentForm, string XpathOld, string XpathOldUpper, string outerXmlNew)
+        private void ReplaceXmlNode(XmlDocument xmlDocumentForm, XmlNode nodeInOriginalForm, string outerXmlNew)
         {
             XmlDocument xmlDocument = new XmlDocument();
 
             xmlDocument.LoadXml(outerXmlNew);
             XmlNode newNode = xmlDocumentForm.ImportNode(xmlDocument.DocumentElement, true);
 
-            XmlNode nodeInOriginalForm = xmlDocumentForm.SelectSingleNode(XpathOld);
-            if (nodeInOriginalForm == null)
-                nodeInOriginalForm = xmlDocumentForm.SelectSingleNode(XpathOldUpper);
-
-            // Throws if neither path matches, because nodeInOriginalForm would be null.
             nodeInOriginalForm.ParentNode.ReplaceChild(newNode, nodeInOriginalForm);
         }
         
