@@ -299,7 +299,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 			Stack<Module> modulePath = new Stack<Module>();
 
 			if (module.IsRoot) return modulePath;
-			if (baseModule == module) return modulePath;
+			if (baseModule != null && baseModule.Guid == module.Guid) return modulePath;
 
 			// The same stack object is returned for every panel in this module. Callers only
 			// enumerate it, so it must not be popped or changed.
@@ -346,7 +346,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 		{
 			// Stops at the root or at the base module. Neither is pushed, so a panel directly in
 			// the base module yields an empty path.
-			if (!module.IsRoot && module != baseModule)
+			if (!module.IsRoot && (baseModule == null || module.Guid != baseModule.Guid))
 			{
 				stack.Push(module);
 				GetModulePath(module.Module, baseModule, stack);

@@ -315,7 +315,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                 return stack;
             }
 
-            if (baseModule == module)
+            if (baseModule.Guid == module.Guid)
             {
                 return stack;
             }
@@ -338,7 +338,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
         /// </summary>
         private void GetModulePath(Module module, Module baseModule, Stack<Module> stack)
         {
-            if (!(module.IsRoot || module == baseModule))
+            if (!(module.IsRoot || module.Guid == baseModule.Guid))
             {
                 stack.Push(module);
                 GetModulePath(module.Module, baseModule, stack);
