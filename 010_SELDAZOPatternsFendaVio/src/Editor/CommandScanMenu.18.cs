@@ -258,7 +258,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
             {
                 // The stack pops from the outermost module below the base module to the object's
                 // own module, so submenus are created top-down.
-                Stack<Module> modules = GetModulePath(((KBObject)webPanel).Module, ((KBObject)BaseElement.Instance).Module);
+                Stack<Module> modules = GetModulePath(((KBObject)webPanel).Module, ((Module)level.GetBaseModule()));
                 MenuLevel subLevel = level;
 
                 foreach (Module module in modules)
