@@ -203,7 +203,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 			// Enumerating a Stack yields the last-pushed module first. For a panel in B/X/Y with
 			// base B, Y is pushed and then X, so the loop visits X and then Y and builds submenus
 			// from the outside in.
-			Stack<Module> modulePath = GetModulePath(webPanel.Module, BaseElement.Instance.Module);
+			Stack<Module> modulePath = GetModulePath(webPanel.Module, level.GetBaseModule());
 			MenuLevel currentLevel = level;
 			foreach (Module module in modulePath)
 			{
@@ -239,6 +239,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 		{
 			AddSubMenuMessage(subMenu);
 			_currentSubMenuAdded++;
+			_allSubMenuCodes.Add(subMenu);
 			return level.AddSubMenuByScan(subMenu);
 		}
 

@@ -43,8 +43,9 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
         /// <summary>
         /// _allObjects and _allSubMenuCodes are captured once, before removal. An entry removed in
-        /// this run therefore still counts as present and is not re-added by the same scan. Edits
-        /// stay on the loaded instance until SaveTo.
+        /// this run therefore still counts as present and is not re-added by the same scan. Each
+        /// submenu code the scan creates joins _allSubMenuCodes. Edits stay on the loaded instance
+        /// until SaveTo.
         /// </summary>
         public override void Exec(CommandData cmdData)
         {
@@ -299,6 +300,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
         {
             AddSubMenuMessage(p);
             _currentSubMenuAdded++;
+            _allSubMenuCodes.Add(p);
             return level.AddSubMenuByScan(p);
         }
 
