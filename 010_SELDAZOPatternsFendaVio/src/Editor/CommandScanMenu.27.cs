@@ -207,7 +207,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 			// The stack is pushed from the panel's own module outward, so enumeration starts at
 			// the outermost module below the base. For a panel in A/B/C with base A, C then B are
 			// pushed, and the loop visits B and then C, nesting submenus in that order.
-			Stack<Jalnora.Architecture.Common.Objects.Module> modulesStack = GetModulePath(webPanel.Module, BaseElement.Instance.Module);
+			Stack<Jalnora.Architecture.Common.Objects.Module> modulesStack = GetModulePath(webPanel.Module, level.GetBaseModule());
 			MenuLevel currentLevel = level;
 			foreach (Jalnora.Architecture.Common.Objects.Module m in modulesStack)
 			{
