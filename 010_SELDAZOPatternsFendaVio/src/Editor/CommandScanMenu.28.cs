@@ -24,6 +24,8 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
     internal partial class CommandScanMenu : PatternEditorCommand
     {
+        // Panels added to the menu during the current run.
+        private HashSet<Guid> _scanAddedPanels = new HashSet<Guid>();
         /// <summary>
         /// Runs the scan in a fixed order: remove unflagged entries first, then add Entity Services
         /// work-with panels, then add designer panels. The totals are written only after the
@@ -40,6 +42,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
             // The module path cache lives for one run only. InsideModule also reads it, so it must
             // start empty before any module check.
             this._moduleCache = new Dictionary<Guid, Stack<Module>>();
+            this._scanAddedPanels = new HashSet<Guid>();
 
             FendaVioInstance menuInstance = FendaVioInstance.FastLoad(this.BaseElement.Instance as PatternInstance);
             this._allObjects = menuInstance.GetAllWebObjects();
@@ -106,7 +109,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                     // Skips panels outside the menu's base module and panels already in the menu.
                     // This also stops a panel added by the Entity Services pass from being added
                     // twice.
-                    if (!InsideModule(webpanel.Module as Module, originalModule) || _allObjects.Contains(webpanel))
+                    if (!InsideModule(webpanel.Module as Module, originalModule) || _allObjects.Contains(webpanel) || this._scanAddedPanels.Contains(webpanel.Guid))
                     {
                         continue;
                     }
@@ -281,6 +284,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                 {
                     AddWebPanelMessage(webPanel);
                     currentLevel.AddWebObjectByScan(webPanel);
+                    this._scanAddedPanels.Add(webPanel.Guid);
 
                     this._currentObjectAdded++;
                 }
@@ -289,6 +293,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
             {
                 AddWebPanelMessage(webPanel);
                 level.AddWebObjectByScan(webPanel);
+                this._scanAddedPanels.Add(webPanel.Guid);
 
                 this._currentObjectAdded++;
             }

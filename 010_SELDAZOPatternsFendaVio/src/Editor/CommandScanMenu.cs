@@ -44,8 +44,8 @@ namespace SELDAZO.Patterns.FendaVio.Editor
         /// <summary>
         /// _allObjects and _allSubMenuCodes are captured once, before removal. An entry removed in
         /// this run therefore still counts as present and is not re-added by the same scan. Each
-        /// submenu code the scan creates joins _allSubMenuCodes. Edits stay on the loaded instance
-        /// until SaveTo.
+        /// submenu code the scan creates joins _allSubMenuCodes, and each work with the ES pass adds
+        /// joins _allObjects. Edits stay on the loaded instance until SaveTo.
         /// </summary>
         public override void Exec(CommandData cmdData)
         {
@@ -118,7 +118,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
                     // A panel is added only if it is inside the base module, is not yet in the
                     // menu, and its designer root is a web form flagged IncludeInMenu.
-                    if ( InsideModule ( pelretecWp.Module , baseModule ) && !_allObjects.Contains ( pelretecWp ) )
+                    if ( InsideModule ( pelretecWp.Module , baseModule ) && !_allObjects.Exists ( o => o?.Guid == pelretecWp.Guid ) )
                     {
                         Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart webPanelDesignerPart = pelretecWp.Parts.Get < Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart > ();
 
@@ -173,6 +173,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                                 if (webPanel != null && !_allObjects.Contains(webPanel))
                                 {
                                     AddObjectToMenu(this.BaseElement.Instance.Model, currentNode, webPanel);
+                                    _allObjects.Add(webPanel);
                                 }
                             }
                         }
