@@ -270,7 +270,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
             // Each module between the menu's base module and the panel's module becomes one nested
             // submenu level, visited from the outermost module inward.
-            Stack<Jalnora.Architecture.Common.Objects.Module> stack = GetModulePath(webPanel.Module, this.BaseElement.Instance.Module);
+            Stack<Jalnora.Architecture.Common.Objects.Module> stack = GetModulePath(webPanel.Module, level.GetBaseModule());
             auxMenuLevel = level;
             foreach (Jalnora.Architecture.Common.Objects.Module module in stack)
             {
