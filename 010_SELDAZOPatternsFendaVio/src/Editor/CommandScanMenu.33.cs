@@ -225,7 +225,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                 // Enumerating a Stack yields the last pushed first, so the loop walks from the
                 // module just under the base down to the page's own module. For example, with base
                 // B and page module B.X.Y, the submenus are X then Y.
-                Stack<Module> stack = GetModulePath(webPanel.Module, BaseElement.Instance.Module);
+                Stack<Module> stack = GetModulePath(webPanel.Module, (Module)level.GetBaseModule());
                 MenuLevel subMenu = level;
                 foreach (Module module in stack)
                 {
@@ -249,6 +249,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                             return;
                         }
                         subMenu = AddSubMenuToMenu(subMenu, module.Name);
+                        _allSubMenuCodes.Add(module.Name);
                     }
                 }
                 if (subMenu != null)
