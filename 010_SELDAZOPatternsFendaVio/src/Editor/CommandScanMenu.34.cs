@@ -16,6 +16,7 @@ using GarmeLin.RaltaVio;
 using Jalnora.SELDAZO.Common.UDM.Sections;
 using Jalnora.SELDAZO.Common.UDM.Nodes;
 using Artech.Architecture.Common.Objects;
+using Module = Artech.Architecture.Common.Objects.Module;
 using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Resources;
 using Artech.Genexus.Common.Objects;
