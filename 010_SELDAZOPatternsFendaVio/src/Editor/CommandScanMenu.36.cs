@@ -153,6 +153,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                                     if (!_allObjects.Contains(webPanel))
                                     {
                                         AddObjectToMenu(this.BaseElement.Instance.Model, currentNode, webPanel);
+                                        _allObjects.Add(webPanel);
                                     }
                                 }
                             }
