@@ -223,7 +223,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 			// The path runs from the module just below the base module down to the panel's module.
 			// For a panel in B/X/Y with base B, Y is pushed, then X, and enumerating the stack
 			// yields X, then Y, so submenu X is found or created before Y inside it.
-			Stack<Module> stack = GetModulePath(webPanel.Module, BaseElement.Instance.Module);
+			Stack<Module> stack = GetModulePath(webPanel.Module, level.GetBaseModule());
 			MenuLevel level2 = level;
 			foreach (Module module in stack)
 			{
