@@ -248,9 +248,8 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 				_currentObjectAdded++;
 				return;
 			}
-			// The path is taken relative to the pattern instance's module, not to the menu's base
-			// module.
-			Stack<Module> _modulePath = GetModulePath(((KBObject)webPanel).Module, ((KBObject)((PatternInstanceElement)this.BaseElement).Instance).Module);
+			// The path is taken relative to the menu's base module.
+			Stack<Module> _modulePath = GetModulePath(((KBObject)webPanel).Module, (Module)level.GetBaseModule());
 
 			MenuLevel _currentLevel = level;
 			// The stack enumerates from the outermost module down to the page's own module, so
