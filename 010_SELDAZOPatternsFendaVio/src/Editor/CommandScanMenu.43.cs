@@ -244,6 +244,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 				else if (!this._allSubMenuCodes.Contains(module.Name))
 				{
 					subMenu = this.AddSubMenuToMenu(subMenu, module.Name);
+					this._allSubMenuCodes.Add(module.Name);
 				}
 				else
 				{
