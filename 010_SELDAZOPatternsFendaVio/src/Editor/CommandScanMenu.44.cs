@@ -267,7 +267,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 			}
 
 			//Get the sub menu path of the webobject
-			Stack<Module> stack = GetModulePath(webPanel.Module, ((PatternInstanceElement)this.BaseElement).Instance.Module);
+			Stack<Module> stack = GetModulePath(webPanel.Module, (Module)level.GetBaseModule());
 			MenuLevel current = level;
 
 			// The stack yields the outermost module first. Example: base module B and a panel in
