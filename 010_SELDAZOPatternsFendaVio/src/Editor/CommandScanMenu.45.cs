@@ -170,6 +170,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 								continue;
 
 							AddObjectToMenu(this.BaseElement.Instance.Model, currentNode, webPanel);
+							_allObjects.Add(webPanel);
 						}
 					}
 				}
@@ -237,7 +238,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 			// both ends out. For base B and panel module B.X.Y, Y is pushed first and then X, so
 			// enumerating the stack gives X and then Y. That way the outer submenu is found or
 			// created before the inner one.
-			Stack<Module> path = GetModulePath(webPanel.Module, this.BaseElement.Instance.Module);
+			Stack<Module> path = GetModulePath(webPanel.Module, (Module)level.GetBaseModule());
 			MenuLevel currentLevel = level;
 			
 			foreach (Module module in path)
