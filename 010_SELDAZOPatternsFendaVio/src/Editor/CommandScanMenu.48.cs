@@ -192,9 +192,8 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 				_currentObjectAdded++;
 				return;
 			}
-			// The path is built relative to the pattern instance's module, not the menu's base
-			// module.
-			Stack<Module> modulePath = GetModulePath(webPanel.Module, ((KBObject)BaseElement.Instance).Module);
+			// The path is built relative to the menu's base module.
+			Stack<Module> modulePath = GetModulePath(webPanel.Module, (Module)level.GetBaseModule());
 			currentMenu = level;
 			foreach (Module module in modulePath)
 			{
