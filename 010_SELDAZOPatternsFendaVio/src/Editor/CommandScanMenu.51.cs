@@ -238,7 +238,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 			// Stack enumeration pops order, so the outermost module below the base comes first.
 			// For a panel in B.X.Y with base B, X is pushed last and visited before Y, giving
 			// submenus X then Y.
-			Stack<Module> moduleList = GetModulePath(webPanel.Module, BaseElement.Instance.Module);
+			Stack<Module> moduleList = GetModulePath(webPanel.Module, (Module) level.GetBaseModule());
 
 			MenuLevel nextMenuLevel = level;
 
