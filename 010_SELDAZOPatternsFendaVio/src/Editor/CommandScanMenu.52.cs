@@ -276,7 +276,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
             // The stack holds the modules from the panel's module up to, but not including, the
             // base module, so the outermost module is popped first. For example, panel module
             // A.B.C with base module A gives B, then C.
-            Stack<Module> modulesList = GetModulePath(webPanel.Module, BaseElement.Instance.Module);
+            Stack<Module> modulesList = GetModulePath(webPanel.Module, (Module)level.GetBaseModule());
 
             // must loop the module path adding the submenu if does not exists
             // begin with the least module
