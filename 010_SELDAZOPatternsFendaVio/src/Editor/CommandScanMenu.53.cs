@@ -246,13 +246,12 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                 return;
             }
 
-            // The path is measured against the instance's own module, not the scanned level's base
-            // module.
-            Stack<Module> moduleStack = GetModulePath(webPanel.Module as Module, (BaseElement as PatternInstanceElement).Instance.Module as Module);
+            // The path is measured against the scanned level's base module.
+            Stack<Module> moduleStack = GetModulePath(webPanel.Module as Module, level.GetBaseModule() as Module);
             MenuLevel currentSubMenu = level;
 
             // The stack from GetModulePath enumerates last-pushed first, so this walks from the
-            // outermost module below the instance module down to the panel's own module. For
+            // outermost module below the level's base module down to the panel's own module. For
             // example, with base B and a panel in B.X.Y, Y is pushed then X, and the loop visits
             // X, then Y.
             foreach (Module module in moduleStack)
@@ -341,7 +340,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                 return true;
 
             // A module with a cached path counts as inside. The cache is filled by GetModulePath
-            // during this run, starting from the instance module.
+            // during this run, starting from the scanned level's base module.
             if (_moduleCache.ContainsKey(module.Guid))
                 return true;
 
