@@ -228,7 +228,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
       // Modules come out outermost first, because the walk pushed the innermost module first. For
       // a path A/B/C, C, B and A are pushed and read as A, B, C.
-      stack = GetModulePath(webPanel.Module, this.BaseElement.Instance.Module);
+      stack = GetModulePath(webPanel.Module, level.GetBaseModule());
       subMenu = level;
       foreach (Module module in stack)
       {
