@@ -253,6 +253,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                     return;
                 }
                 currentMenu = AddSubMenuToMenu(currentMenu, module.Name);
+                _allSubMenuCodes.Add(module.Name);
             }
             if (currentMenu != null)
             {
