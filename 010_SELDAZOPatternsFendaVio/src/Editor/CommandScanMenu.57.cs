@@ -219,7 +219,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
 			// The stack enumerates outermost module first, so submenus are walked or created from
 			// the top down.
-			foreach (var module in GetModulePath(webPanel.Module, (BaseElement as PatternInstanceElement).Instance.Module))
+			foreach (var module in GetModulePath(webPanel.Module, (Module)level.GetBaseModule()))
 			{
 				MenuLevel subMenu = null;
 				if (menuLevel.SubMenus() != null)
