@@ -222,7 +222,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
             }
 
             // Create module path
-            Stack<Module> modulePath = GetModulePath(webPanel.Module, this.BaseElement.Instance.Module);
+            Stack<Module> modulePath = GetModulePath(webPanel.Module, level.GetBaseModule());
             MenuLevel node = level;
 
             // The stack gives modules from the outermost to the innermost. For a panel in A.B.C
