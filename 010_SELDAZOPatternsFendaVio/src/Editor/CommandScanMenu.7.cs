@@ -149,6 +149,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 								continue;
 
 							AddObjectToMenu(BaseElement.Instance.Model, currentNode, pelretec);
+							_allObjects.Add(pelretec);
 						}
 					}
 				}
