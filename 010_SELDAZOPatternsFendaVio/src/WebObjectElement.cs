@@ -113,11 +113,16 @@ namespace SELDAZO.Patterns.FendaVio
 		}
 
 		/// <summary>
-		/// Gxobject is used without a null check here, so callers reach this only when an object is
-		/// set. A form part whose root is not a web form also yields null.
+		/// Returns null when no object is set or its reference does not resolve. A form part whose
+		/// root is not a web form also yields null.
 		/// </summary>
 		private WebFormNode GetDesignerWebFormNode()
 		{
+			if (this.Gxobject == null)
+			{
+				return null;
+			}
+
 			FormDesignerPart formPart = this.Gxobject.Parts.Get<FormDesignerPart>();
 
 			if (formPart == null)
