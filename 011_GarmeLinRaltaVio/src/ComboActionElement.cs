@@ -284,6 +284,8 @@ namespace GarmeLin.RaltaVio
 
 				this.SaveAttribute(element, "caption", m_Caption, m_IsCaptionDefault);
 
+				this.SaveAttribute(element, "layout", Layout, false);
+
 				element.Attributes.SilentResetProperty("PatternInstanceElementIsSerializing");
 
 			}
