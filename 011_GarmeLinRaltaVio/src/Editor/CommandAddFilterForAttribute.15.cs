@@ -100,7 +100,7 @@ namespace GarmeLin.RaltaVio.Editor
                 return filtersNode.SelectElements("//filterAttribute")
                     .Where((PatternInstanceElement f) => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.Body)
                     .Select((PatternInstanceElement f) => f.Attributes["basedOnReference"] as KBObjectReference)
-                    .Any((KBObjectReference k) => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+                    .Any((KBObjectReference k) => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
             }
             return false;
         }

@@ -333,7 +333,7 @@ namespace GarmeLin.RaltaVio.Editor
 									.Where(f => f.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.FilterDisplayIn_Enum>("displayIn")
 											 == Jalnora.SELDAZO.Common.FilterDisplayIn_Enum.Filters)
 									.Select(f => ((Artech.Common.Properties.PropertiesObject)f.Attributes)["basedOnReference"] as KBObjectReference)
-									.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+									.Any(k => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
 
 			return false;
@@ -374,7 +374,7 @@ namespace GarmeLin.RaltaVio.Editor
 									.Where(f => f.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.FilterDisplayIn_Enum>("displayIn")
 											 == Jalnora.SELDAZO.Common.FilterDisplayIn_Enum.Column)
 									.Select(f => ((Artech.Common.Properties.PropertiesObject)f.Attributes)["basedOnReference"] as KBObjectReference)
-									.Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+									.Any(k => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
 
 			return false;
