@@ -117,7 +117,7 @@ namespace GarmeLin.RaltaVio.Editor
                     filtersNode.SelectElements("//filterAttribute")
                         .Where(f => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.Filters)
                         .Select(f => f.Attributes["basedOnReference"] as Jalnora.Architecture.Common.Objects.KBObjectReference)
-                        .Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+                        .Any(k => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
             }
             // No filter node yet means no filter can exist.
             return false;
