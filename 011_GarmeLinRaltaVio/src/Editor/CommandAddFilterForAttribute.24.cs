@@ -123,7 +123,7 @@ namespace GarmeLin.RaltaVio.Editor
             return (from f in val.SelectElements("//filterAttribute")
                     where f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.Filters
                     select f.Attributes["basedOnReference"] as KBObjectReference)
-                   .Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+                   .Any(k => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
         }
     }
 }
