@@ -111,7 +111,7 @@ namespace GarmeLin.RaltaVio.Editor
 				// Only filters shown in both prompt and grid count as duplicates. Matching is by
 				// entity id and type, so a same-named filter on another object does not block the
 				// command.
-				return patternInstanceElement.SelectElements("//filterAttribute").Where((PatternInstanceElement f) => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.PromptAndGrid).Select((PatternInstanceElement f) => f.Attributes["basedOnReference"] as KBObjectReference).Any((KBObjectReference k) => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+				return patternInstanceElement.SelectElements("//filterAttribute").Where((PatternInstanceElement f) => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.PromptAndGrid).Select((PatternInstanceElement f) => f.Attributes["basedOnReference"] as KBObjectReference).Any((KBObjectReference k) => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
 			}
 			return false;
 		}
