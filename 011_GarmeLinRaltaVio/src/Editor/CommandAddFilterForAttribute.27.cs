@@ -101,7 +101,7 @@ namespace GarmeLin.RaltaVio.Editor
                 KBObjectReference attKey = BaseElement.Attributes["attributeReference"] as KBObjectReference;
                 // Only filters whose displayIn is Filters count, and a match needs the same entity
                 // id and type as the selected attribute's reference.
-                return elemFilters.SelectElements("//filterAttribute").Where(f => f.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.Filters).Select(f => f.Attributes["basedOnReference"] as KBObjectReference).Any(k => k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
+                return elemFilters.SelectElements("//filterAttribute").Where(f => f.Attributes.GetPropertyValue<Jalnora.SELDAZO.Common.FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.Filters).Select(f => f.Attributes["basedOnReference"] as KBObjectReference).Any(k => k != null && k.EntityKey.Id == attKey.EntityKey.Id && k.EntityKey.Type == attKey.EntityKey.Type);
             }
             return false;
         }
