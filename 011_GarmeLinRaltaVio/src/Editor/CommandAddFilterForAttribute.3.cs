@@ -121,7 +121,7 @@ namespace GarmeLin.RaltaVio.Editor
 			// Only filters shown in the attribute count, and a match needs both the entity id and
 			// the entity type to be equal.
 			return filtersElement.SelectElements("//filterAttribute").Where((f) => f.Attributes.GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.Attribute).Select((f) => f.Attributes["basedOnReference"] as KBObjectReference).
-				Any((k) => (k.EntityKey.Id == attKey.EntityKey.Id) &&
+				Any((k) => k != null && (k.EntityKey.Id == attKey.EntityKey.Id) &&
 				(k.EntityKey.Type == attKey.EntityKey.Type));
 		}
 	}
