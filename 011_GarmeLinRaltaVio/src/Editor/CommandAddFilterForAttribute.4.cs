@@ -103,7 +103,7 @@ namespace GarmeLin.RaltaVio.Editor
 				return filterAttElement.SelectElements("//filterAttribute").Where(
 							 f => (((PropertiesObject)f.Attributes).GetPropertyValue<FilterDisplayIn_Enum>("displayIn") == FilterDisplayIn_Enum.FILTER)).Select(
 							 f => f.Attributes["basedOnReference"] as KBObjectReference).Any(
-							 k => k.EntityKey.Id == attKey.EntityKey.Id
+							 k => k != null && k.EntityKey.Id == attKey.EntityKey.Id
 							 && k.EntityKey.Type == attKey.EntityKey.Type);
 
 			}
