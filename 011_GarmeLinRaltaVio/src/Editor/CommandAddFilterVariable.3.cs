@@ -29,10 +29,14 @@ namespace GarmeLin.RaltaVio.Editor
 			IList<object> variables = GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(info);
 			if (variables != null)
 			{
-				// Each item is cast to Attribute, so the selection must return only attributes. A
+				// Only the attributes in the selection are added; other items are skipped. A
 				// null result, as when the dialog is cancelled, adds nothing.
-				foreach (Jalnora.Genexus.Common.Objects.Attribute att in variables)
+				foreach (object selected in variables)
 				{
+					Jalnora.Genexus.Common.Objects.Attribute att = selected as Jalnora.Genexus.Common.Objects.Attribute;
+					if (att == null)
+						continue;
+
 					PatternInstanceElement element = this.BaseElement.Children.AddNewElement("filterAttribute");
 
 					element.Attributes["name"] = att.Name;
