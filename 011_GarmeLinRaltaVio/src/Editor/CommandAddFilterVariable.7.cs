@@ -76,7 +76,7 @@ namespace GarmeLin.RaltaVio.Editor
 					condition = "<=";
 					conditions.Add(String.Format("{0} {1} &To{0} when not &To{0}.IsEmpty()", att.Name, condition));
 			}
-			else if ((att.Type == Jalnora.Genexus.Common.eDBType.BOOLEAN || att.Type == Jalnora.Genexus.Common.eDBType.INTEGER))
+			else if ((att.Type == Jalnora.Genexus.Common.eDBType.BOOLEAN || att.Type == Jalnora.Genexus.Common.eDBType.INTEGER || att.Type == Jalnora.Genexus.Common.eDBType.NUMERIC))
 			{
 				string condition = "=";
 				conditions.Add(String.Format("{0} {1} &{0} when not &{0}.IsEmpty()", att.Name, condition));
