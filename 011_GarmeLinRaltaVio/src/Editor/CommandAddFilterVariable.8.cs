@@ -48,7 +48,7 @@ namespace GarmeLin.RaltaVio.Editor
 					}
 					// Date and datetime filters become a range, matching the From/To conditions
 					// built below.
-					if ((att.Type == Jalnora.Genexus.Common.eDBType.DATE) || (att.Type == Jalnora.Genexus.Common.eDBType.DATE_TIME))
+					if ((att.Type == Jalnora.Genexus.Common.eDBType.DATE) || (att.Type == Jalnora.Genexus.Common.eDBType.DATETIME))
 					{
 						element.Attributes["filterType"] = "DateRange";
 					}
@@ -64,7 +64,7 @@ namespace GarmeLin.RaltaVio.Editor
 		{
 			string conditionType;
 			List<string> conditions = new List<string>();
-			if ((att.Type == Jalnora.Genexus.Common.eDBType.DATE) || (att.Type == Jalnora.Genexus.Common.eDBType.DATE_TIME))
+			if ((att.Type == Jalnora.Genexus.Common.eDBType.DATE) || (att.Type == Jalnora.Genexus.Common.eDBType.DATETIME))
 			{
 				conditionType = ">=";
 				conditions.Add(string.Format("{0} {1} &From{0} when not &From{0}.IsEmpty()", att.Name, conditionType));
