@@ -37,9 +37,8 @@ namespace GarmeLin.RaltaVio.Editor
 			IList<object> objects = GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(attVariablesInfo);
 			if (objects != null)
 			{
-				// The cast assumes every selected object is an Attribute; any other item makes the
-				// loop throw.
-				foreach (Jalnora.Genexus.Common.Objects.Attribute att in objects)
+				// Only selected objects that are Attributes are used; any other item is skipped.
+				foreach (Jalnora.Genexus.Common.Objects.Attribute att in objects.OfType<Jalnora.Genexus.Common.Objects.Attribute>())
 				{
 					PatternInstanceElement filterAttElement = (PatternInstanceElement)this.BaseElement.Children.AddNewElement("filterAttribute");
 					filterAttElement.Attributes["name"] = att.Name;
@@ -169,7 +168,7 @@ namespace GarmeLin.RaltaVio.Editor
 			IList<object> objects = GenexusUIServices.SelectAttributeVariable.SelectAttributeVariable(attVariablesInfo);
 			if (objects != null)
 			{
-				foreach (Jalnora.Genexus.Common.Objects.Attribute att in objects)
+				foreach (Jalnora.Genexus.Common.Objects.Attribute att in objects.OfType<Jalnora.Genexus.Common.Objects.Attribute>())
 				{
 					// Each selected attribute gets its own simpleOrder element, in selection
 					// order; repeats are not checked.
