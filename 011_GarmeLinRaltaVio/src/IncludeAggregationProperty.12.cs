@@ -8,7 +8,7 @@ namespace GarmeLin.RaltaVio
 {
 	/// <summary>
 	/// Holds the include-totals option for an element; the editor shows it only when the typed
-	/// object it refers to is a character type.
+	/// object it refers to is a numeric type.
 	/// </summary>
 	public class IncludeAggregationProperty : Property<Jalnora.SELDAZO.Common.IncludeAggregation_Enum>
 	{
@@ -38,7 +38,7 @@ namespace GarmeLin.RaltaVio
 			public bool IsVisible(IPropertyBag properties)
 			{
 				var type = GetDataType(properties);
-				return type != null && type.Type == eDBType.CHARACTER;
+				return type != null && type.Type == eDBType.NUMERIC;
 			}
 
 			private ITypedObject GetDataType(IPropertyBag properties)
