@@ -392,7 +392,7 @@ namespace GarmeLin.RaltaVio
 		
 			// Uses the stored reference rather than the cached object, picking the responsive one
 			// when generating responsive output.
-			return LayoutObjectCache.GetLayoutObject(KBObjReference.EntityKey, Instance.Model);
+			return KBObjReference == null ? null : LayoutObjectCache.GetLayoutObject(KBObjReference.EntityKey, Instance.Model);
 		}
 
 		protected string GetSelectedKeyName(Artech.Genexus.Common.Objects.Attribute attribute)
@@ -565,8 +565,8 @@ namespace GarmeLin.RaltaVio
 				}
 				else
 				{
-					// With no default and no designer setting, the layout object's master page is
-					// used, or null when there is no layout object.
+					// Without a designer setting (default or not), the layout object's master page
+					// is used, or null when there is no layout object.
 					prompt.SetPropertyValue(MasterPagePropertyName, GetLayoutObject()?.MasterPageReference);
 				}
 			}
@@ -873,7 +873,7 @@ namespace GarmeLin.RaltaVio
 						{
 							first = false;
 							sb.AppendLine("For Each");
-							string where = Parameters.WhereCondition();
+							string where = Parameters?.WhereCondition();
 							if (!string.IsNullOrEmpty(where))
 							{
 								sb.AppendLine(where);
