@@ -108,9 +108,9 @@ namespace GarmeLin.RaltaVio
             }
 
             bool VersionUgraded = false;
-            // The range checked here is from below 11.1 to at least 11.2, which differs from the
-            // bounds used by the other steps.
-            if (fromVersion < new Version(11, 1) && toVersion >= new Version(11, 2))
+            // The range checked here is from below 11.2 to at least 11.2, matching the bounds
+            // used by the other steps.
+            if (fromVersion < new Version(11, 2) && toVersion >= new Version(11, 2))
             {
                 EmptyGridActionProperty(document);
                 VersionUgraded = true;
