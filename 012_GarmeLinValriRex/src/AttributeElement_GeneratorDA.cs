@@ -18,9 +18,9 @@ namespace GarmeLin.ValriRex
 					sb.AppendLine("[web]");
 					sb.AppendLine("{");
 					sb.AppendLine(this.AttributeName + ".TitleFormat = 3");
-					// Description is inserted into the single-quoted title without escaping, while
+					// Description is HTML-encoded when inserted into the single-quoted title, while
 					// ContextualHelpValue is encoded at runtime.
-					sb.AppendLine(this.AttributeName + ".Title = '<div class=\"LanviRaSection_FloatLeft\">" + Description + "</div>" +
+					sb.AppendLine(this.AttributeName + ".Title = '<div class=\"LanviRaSection_FloatLeft\">" + System.Net.WebUtility.HtmlEncode(Description) + "</div>" +
 					              "<div class=\"K2BContextHelp\" title=\"' + LanviRaEncodeForHtmlAttribute.Udp(" + this.ContextualHelpValue + ") + '\"/>'");
 					sb.AppendLine("}");
 				}

@@ -132,10 +132,10 @@ namespace GarmeLin.ValriRex
 				sb.AppendLine("[web]");
 				sb.AppendLine("{");
 				sb.AppendLine($"{VariableName}.TitleFormat = 3");
-				// Description is inserted into the generated string as it stands. The help value
+				// Description is HTML-encoded when inserted into the generated string. The help value
 				// goes through LanviRaEncodeForHtmlAttribute when the generated code runs,
 				// because it ends up inside a title="..." attribute.
-				sb.AppendLine($"{VariableName}.Title = '<div class=\"LanviRaSection_FloatLeft\">{Description}</div><div class=\"K2BContextHelp\" title=\"' + LanviRaEncodeForHtmlAttribute.Udp({ContextualHelpValue }) + '\"/>'");
+				sb.AppendLine($"{VariableName}.Title = '<div class=\"LanviRaSection_FloatLeft\">{System.Net.WebUtility.HtmlEncode(Description)}</div><div class=\"K2BContextHelp\" title=\"' + LanviRaEncodeForHtmlAttribute.Udp({ContextualHelpValue }) + '\"/>'");
 				sb.AppendLine("}");
 			}
 		}
