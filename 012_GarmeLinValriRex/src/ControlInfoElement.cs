@@ -144,11 +144,11 @@ namespace GarmeLin.ValriRex
 		
 		
 		/// <summary>
-		/// The copy carries no properties and no parent.
+		/// The copy carries the same properties, name, path and parent.
 		/// </summary>
 		public ControlInfoElement Clone()
 		{
-			ControlInfoElement cloned = new ControlInfoElement();
+			ControlInfoElement cloned = (ControlInfoElement)this.MemberwiseClone();
 
 			return cloned;
 		}
