@@ -121,11 +121,11 @@ namespace GarmeLin.ValriRex.Custom
 			if (transaction == null)
 				return converted;
 
-			// Each pass overwrites the flag, so the result reflects only the last attribute node,
-			// not whether any node changed.
+			// The flag is kept across passes, so the result reports whether any attribute node
+			// changed.
 			foreach (object node in document.SelectNodes("//attribute"))
 			{
-				converted = VersionAdapters.ConvertNodeItemDescriptionDefault((XmlNode)node, model, transaction, "attribute", DESCRIPTION, false);
+				converted = VersionAdapters.ConvertNodeItemDescriptionDefault((XmlNode)node, model, transaction, "attribute", DESCRIPTION, false) || converted;
 			}
 			return converted;
 		}
