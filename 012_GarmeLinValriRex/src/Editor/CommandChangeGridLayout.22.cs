@@ -30,9 +30,9 @@ namespace GarmeLin.ValriRex.Editor
 
         public override void Exec(CommandData cmdData)
         {
-            // Only the exact type "LevelFreeStyle" goes to the grid conversion. Every other
-            // element type is converted to free style.
-            if (BaseElement.Type == "LevelFreeStyle")
+            // Only the type "LevelFreeStyle", in any letter case, goes to the grid conversion.
+            // Every other element type is converted to free style.
+            if (string.Equals(BaseElement.Type, "LevelFreeStyle", StringComparison.OrdinalIgnoreCase))
             {
                 ConvertFreeStyleToGrid();
             }
