@@ -27,12 +27,12 @@ namespace GarmeLin.ValriRex.Editor
 		}
 
 		/// <summary>
-		/// Dispatches on the exact type string "LevelFreeStyle"; any other type, including a
-		/// differently cased one, is treated as a grid and converted to free style.
+		/// Dispatches on the type string "LevelFreeStyle", compared without regard to case; any
+		/// other type is treated as a grid and converted to free style.
 		/// </summary>
 		public override void Exec(CommandData cmdData)
 		{
-			if (this.BaseElement.Type == "LevelFreeStyle")
+			if (string.Equals(this.BaseElement.Type, "LevelFreeStyle", StringComparison.OrdinalIgnoreCase))
 			{
 				ConvertFreeStyleToGrid();
 			}
