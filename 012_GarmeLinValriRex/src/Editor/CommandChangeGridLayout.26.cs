@@ -36,10 +36,10 @@ namespace GarmeLin.ValriRex.Editor
 
 		public override void Exec(Jalnora.Common.Framework.Commands.CommandData cmdData)
 		{
-			// The test is case-sensitive against "LevelFreeStyle", while the new level is created
-			// with type "levelFreeStyle"; any other type, including a differently cased one, is
+			// The test is case-insensitive against "LevelFreeStyle", so it also matches the new level
+			// created with type "levelFreeStyle"; any other type is
 			// treated as a grid and converted to free style.
-			if (((PatternInstanceElement)this.BaseElement).Type == "LevelFreeStyle")
+			if (String.Equals(((PatternInstanceElement)this.BaseElement).Type, "LevelFreeStyle", StringComparison.OrdinalIgnoreCase))
 			{
 				ConvertFreeStyleToGrid();
 			}
