@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -20,9 +21,9 @@ namespace GarmeLin.ValriRex.Editor
 
 		public override void Exec(CommandData cmdData)
 		{
-			// Any section type other than this exact string is treated as a grid and converted to
+			// Any section type other than this string, in any letter case, is treated as a grid and converted to
 			// free-form.
-			if (BaseElement.Type == "LevelFreeStyle")
+			if (string.Equals(BaseElement.Type, "LevelFreeStyle", StringComparison.OrdinalIgnoreCase))
 				ConvertFreeStyleToGrid();
 			else
 				ConvertGridToFreeStyle();
