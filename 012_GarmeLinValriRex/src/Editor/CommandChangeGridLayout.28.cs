@@ -41,9 +41,9 @@ namespace GarmeLin.ValriRex.Editor
 
         public override void Exec(CommandData cmdData)
         {
-            // Only an element of type "LevelFreeStyle" goes to a grid. Any other type, including a
+            // Only an element of type "LevelFreeStyle", in any letter case, goes to a grid. Any other type, including a
             // grid, is treated as a grid and converted to free style.
-            if ((((PatternInstanceElement)BaseElement).Type == "LevelFreeStyle"))
+            if (string.Equals(((PatternInstanceElement)BaseElement).Type, "LevelFreeStyle", StringComparison.OrdinalIgnoreCase))
             {
                 ConvertFreeStyleToGrid();
             }
