@@ -34,7 +34,7 @@ namespace GarmeLin.ValriRex.Editor
 		public override void Exec(CommandData cmdData)
 		{
 			// Every other section type is treated as a grid and converted to free style.
-			if (BaseElement.Type == "LevelFreeStyle")
+			if (String.Equals(BaseElement.Type, "LevelFreeStyle", StringComparison.OrdinalIgnoreCase))
 			{
 				ConvertFreeStyleToGrid();
 			}
