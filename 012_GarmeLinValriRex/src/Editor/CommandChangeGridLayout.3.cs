@@ -29,9 +29,9 @@ namespace GarmeLin.ValriRex.Editor
 
 		public override void Exec(CommandData cmdData)
 		{
-            // Type is compared exactly; any other value, including a different case, is treated as
+            // Type is compared ignoring case; any other value is treated as
             // a grid and converted to free style.
-            if (((PatternInstanceElement)this.BaseElement).Type == "LevelFreeStyle")
+            if (string.Equals(((PatternInstanceElement)this.BaseElement).Type, "LevelFreeStyle", StringComparison.OrdinalIgnoreCase))
             {
 				ConvertFreeStyleToGrid();
 			}
