@@ -25,9 +25,9 @@ namespace GarmeLin.ValriRex.Editor {
 			status.State = CommandState.Enabled;
 		}
 		public override void Exec(CommandData cmdData) {
-			// The type check is an exact, case-sensitive string match, so any element whose type
-			// is not exactly this one is treated as a grid and converted to free style.
-			if (BaseElement.Type == "LevelFreeStyle") {
+			// The type check is a case-insensitive string match, so any element whose type
+			// is not this one is treated as a grid and converted to free style.
+			if (string.Equals(BaseElement.Type, "levelFreeStyle", StringComparison.OrdinalIgnoreCase)) {
 				ConvertFreeStyleToGrid();
 			} else {
 				ConvertGridToFreeStyle();
