@@ -21,9 +21,9 @@ namespace GarmeLin.ValriRex.Editor
 
         public override void Exec(CommandData cmdData)
         {
-            // Only the LevelFreeStyle type goes to the grid conversion; every other type is
-            // treated as a grid and converted to free style.
-            if (BaseElement.Type == "LevelFreeStyle")
+            // Only the levelFreeStyle type (matched regardless of case) goes to the grid conversion;
+            // every other type is treated as a grid and converted to free style.
+            if (string.Equals(BaseElement.Type, "levelFreeStyle", System.StringComparison.OrdinalIgnoreCase))
                 ConvertFreeStyleToGrid();
             else
                 ConvertGridToFreeStyle();
