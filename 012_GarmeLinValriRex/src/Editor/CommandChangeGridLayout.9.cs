@@ -22,9 +22,9 @@ namespace GarmeLin.ValriRex.Editor
 
         public override void Exec(CommandData cmdData)
         {
-            // The comparison is exact and case-sensitive. Any other type, grid or not, goes down
+            // The comparison ignores case. Any other type, grid or not, goes down
             // the grid-to-free-style path.
-            if (BaseElement.Type == "LevelFreeStyle")
+            if (string.Equals(BaseElement.Type, "LevelFreeStyle", StringComparison.OrdinalIgnoreCase))
             {
                 ConvertFreeStyleToGrid();
             }
