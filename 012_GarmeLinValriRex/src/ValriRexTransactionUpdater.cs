@@ -1315,7 +1315,11 @@ namespace GarmeLin.ValriRex
 				{
 					Variable variableConfirmMessage = AddVariable(trn, "ConfirmMessage");
 					variableConfirmMessage.Type = eDBType.CHARACTER;
-					variableConfirmMessage.Length = 20;
+					variableConfirmMessage.Length = Math.Max(20, trnFormInstance.TrnForm.GetAllActions()
+						.Where(a => a.Confirm && a.ConfirmMessage != null)
+						.Select(a => a.ConfirmMessage.Length)
+						.DefaultIfEmpty(0)
+						.Max());
 				}
 			}
 		}
