@@ -263,7 +263,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
 			var variables = this.LastGeneratedVariables();
 
             // Variables
-			foreach (XmlNode xmlNode2 in node.SelectNodes("//data"))
+			foreach (XmlNode xmlNode2 in node.SelectNodes(".//data"))
 			{
 				if (xmlNode2.Attributes["attribute"] != null && xmlNode2.Attributes["attribute"].Value != null)
 				{
@@ -289,7 +289,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
 			}
 
 			// Tables
-            foreach (XmlNode xmlNode in node.SelectNodes("//table"))
+            foreach (XmlNode xmlNode in node.SelectNodes(".//table"))
 			{
 				if (xmlNode.Attributes["controlName"] != null && xmlNode.Attributes["controlName"].Value != null)
 				{
@@ -326,7 +326,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
 			}
 
 			// Buttons
-            foreach (XmlNode xmlNode in node.SelectNodes("//action"))
+            foreach (XmlNode xmlNode in node.SelectNodes(".//action"))
             {
                 if (xmlNode.Attributes["controlName"] != null && xmlNode.Attributes["controlName"].Value != null)
                 {
@@ -343,7 +343,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
             }
 
             // Textblock
-            foreach (XmlNode xmlNode in node.SelectNodes("//textblock"))
+            foreach (XmlNode xmlNode in node.SelectNodes(".//textblock"))
             {
                 if (xmlNode.Attributes["controlName"] != null && xmlNode.Attributes["controlName"].Value != null)
                 {

@@ -232,8 +232,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
         }
 
         // Maps names from the last generation to the current ones, so a layout the user edited
-        // keeps pointing at renamed variables and controls. The queries start with "//", so they
-        // search the whole document that node belongs to, not only its subtree.
+        // keeps pointing at renamed variables and controls. The queries start with ".//", so they
+        // search only the subtree of node, not the other layouts of the document.
         private void UpdateLayoutNames(XmlNode node)
         {
             BaseDesignerNode layoutUIElementsNode = GetChildByType<LayoutDefinitionUIElementsNode>();
@@ -243,7 +243,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
                 // bindings are left as they are.
                 List<string> includedVariablesInLayout = LastGeneratedVariables();
 
-                foreach (XmlNode child in node.SelectNodes("//data"))
+                foreach (XmlNode child in node.SelectNodes(".//data"))
                 {
                     // This strips every "&" from the attribute value, and it throws when a data
                     // element has no "attribute" attribute.
@@ -264,7 +264,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
                 // Tables are looked up first among attributes nodes and then among actions nodes.
                 // Both lookups use the AttributesTable id, and the first match wins. A table with
                 // no match keeps its name.
-                foreach (XmlNode child in node.SelectNodes("//table"))
+                foreach (XmlNode child in node.SelectNodes(".//table"))
                 {
                     if (child.Attributes["controlName"] != null && child.Attributes["controlName"].Value != null)
                     {
@@ -294,7 +294,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
                     }
                 }
 
-                foreach (XmlNode child in node.SelectNodes("//action"))
+                foreach (XmlNode child in node.SelectNodes(".//action"))
                 {
                     if (child.Attributes["controlName"] != null && child.Attributes["controlName"].Value != null)
                     {
@@ -310,7 +310,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
                     }
                 }
 
-                foreach (XmlNode child in node.SelectNodes("//textblock"))
+                foreach (XmlNode child in node.SelectNodes(".//textblock"))
                 {
                     if (child.Attributes["controlName"] != null && child.Attributes["controlName"].Value != null)
                     {
