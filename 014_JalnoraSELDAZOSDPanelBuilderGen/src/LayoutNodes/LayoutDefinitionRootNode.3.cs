@@ -211,10 +211,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes {
 
             List<string> generatedVariables = LastGeneratedVariables();
 
-            // The XPath "//data" starts at the document root, not at the user region, so every
-            // data element in the whole panel document is visited, including those in other layout
+            // The XPath ".//data" starts at the user region, so only the data elements inside this
+            // region are visited, not those in other layout
             // nodes.
-            foreach (XmlNode attribute in node.SelectNodes("//data")) {
+            foreach (XmlNode attribute in node.SelectNodes(".//data")) {
                 // Variables are stored with a leading ampersand; stripping every "&" lets the name
                 // be compared with the generated variable names, which carry none. A data element
                 // without an "attribute" attribute would throw here.
@@ -233,9 +233,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes {
                     }
             }
 
-            // Like the data loop, "//table" searches from the document root, so tables outside
-            // this user region are renamed too. A table matching no known node keeps its name.
-            foreach (XmlNode name in node.SelectNodes("//table")) {
+            // Like the data loop, ".//table" searches only this user region. A table matching no
+            // known node keeps its name.
+            foreach (XmlNode name in node.SelectNodes(".//table")) {
                 if (name.Attributes["controlName"] != null && name.Attributes["controlName"].Value != null) {
                     var controlNoReplace = name.Attributes["controlName"].Value;
                     bool wasFound = false;
@@ -265,7 +265,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes {
             // Each renaming loop maps the control name used at generation time back to the current
             // name of the node that owns it, so later edits to control names reach layouts the
             // user has customized.
-            foreach (XmlNode name in node.SelectNodes("//action")) {
+            foreach (XmlNode name in node.SelectNodes(".//action")) {
                 if (name.Attributes["controlName"] != null && name.Attributes["controlName"].Value != null) {
                     var controlNoReplace = name.Attributes["controlName"].Value;
 
@@ -278,7 +278,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes {
                 }
             }
 
-            foreach (XmlNode name in node.SelectNodes("//textblock")) {
+            foreach (XmlNode name in node.SelectNodes(".//textblock")) {
                 if (name.Attributes["controlName"] != null && name.Attributes["controlName"].Value != null) {
                     var controlNoReplace = name.Attributes["controlName"].Value;
 
