@@ -571,8 +571,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
       {
         if (ButtonType == ButtonTypeEnum.Custom)
 				{
-					// A Custom button has no template, so its configured Width is used even when
-					// it is 0, giving "0dip".
+					// A Custom button has no template, so its configured Width is used. A Width
+					// of 0 is unknown and gives null.
+					if (Width == 0)
+						return null;
 					return string.Format("{0}dip", Width);
 				}
 
