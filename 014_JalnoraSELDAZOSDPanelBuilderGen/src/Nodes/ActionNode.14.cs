@@ -370,7 +370,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		public string GetLayout(LayoutSize s, XmlNode layoutRoot)
 		{
 			ActionsNode actionsNode = Parent as ActionsNode;
-			if (actionsNode != null && actionsNode.Render != ActionsNode.ActionsRender_Enum.Toolbar)
+			if (actionsNode != null && actionsNode.Render == ActionsNode.ActionsRender_Enum.Toolbar)
                 return GetLayoutForToolbarAction(layoutRoot);
 
 			ActionTypeEnum type = Type;
