@@ -525,7 +525,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				XmlNode node = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetImageActionLayoutObjectControlId()));
 
 				width_pixels = 0;
-				XmlAttribute attribWidth = (XmlAttribute)node.Attributes["width"];
+				XmlAttribute attribWidth = node == null ? null : (XmlAttribute)node.Attributes["width"];
 
 				if (attribWidth != null && int.TryParse(attribWidth.Value, out width_pixels) && width_pixels != 0)
 					return width_pixels.ToString();
@@ -543,7 +543,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					XmlNode node = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetButtonActionLayoutObjectControlId()));
 
 					width_pixels = 0;
-					XmlAttribute attribWidth = (XmlAttribute)node.Attributes["width"];
+					XmlAttribute attribWidth = node == null ? null : (XmlAttribute)node.Attributes["width"];
 
 					if (attribWidth != null && int.TryParse(attribWidth.Value, out width_pixels) && width_pixels != 0)
 						return width_pixels.ToString();
