@@ -455,11 +455,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					return string.Format("{0}dip", this.Width);
 
 				// SelectSingleNode returns null when the template lacks this button/variant pair,
-				// and the Attributes access below then throws; GetLayoutForButtonAction reports
+				// which is treated as a missing width; GetLayoutForButtonAction reports
 				// the same case with a designer exception instead.
 				XmlNode buttonAction = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", GetButtonActionLayoutObjectControlId()));
 				width = 0;
-				widthAttribute = buttonAction.Attributes.GetNamedItem("width") as XmlAttribute;
+				widthAttribute = buttonAction != null ? buttonAction.Attributes.GetNamedItem("width") as XmlAttribute : null;
 				if (widthAttribute != null && widthAttribute.Value != null)
 				{
 					if (int.TryParse(widthAttribute.Value, out width))
@@ -473,7 +473,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				XmlNode imageAction = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", GetImageActionLayoutObjectControlId()));
 				width = 0;
-				widthAttribute = imageAction.Attributes.GetNamedItem("width") as XmlAttribute;
+				widthAttribute = imageAction != null ? imageAction.Attributes.GetNamedItem("width") as XmlAttribute : null;
 				if (widthAttribute != null && widthAttribute.Value != null)
 				{
 					if (int.TryParse(widthAttribute.Value, out width))
