@@ -549,11 +549,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				ActionTypeEnum type = this.Type;
 				if (type == ActionTypeEnum.Button)
 				{
-					// actionNode is dereferenced without a check, so a missing template ends in a
-					// NullReferenceException.
+					// A missing template gives null.
 					XmlNode actionNode = layoutRoot.SelectSingleNode(String.Format("//action[@controlName=\"{0}\"]", GetButtonActionLayoutObjectControlId()));
 					int width = 0;
-					XmlAttribute widthAttribute = actionNode.Attributes["width"];
+					XmlAttribute widthAttribute = actionNode != null ? actionNode.Attributes["width"] : null;
 					if (widthAttribute != null)
 					{
 						if (int.TryParse((string)widthAttribute.Value, out width))
