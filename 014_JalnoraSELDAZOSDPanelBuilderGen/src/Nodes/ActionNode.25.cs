@@ -337,11 +337,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                         // Only Level1-3 presets reach this lookup. It finds the layout-definition
                         // action whose controlName matches the preset, e.g.
                         // "Action_Level2_HighPriority". SelectSingleNode returns null when no such
-                        // node exists, and the next line then throws a NullReferenceException
-                        // instead of a designer error.
+                        // node exists, and the method then returns null, meaning no estimate.
                         var node = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetButtonActionLayoutObjectControlId()));
                         int result = 0;
-                        var widthAttr = node.Attributes["width"];
+                        var widthAttr = node != null ? node.Attributes["width"] : null;
                         // A width that is missing, not an integer, or 0 falls through to return
                         // null, so the caller gets "no estimate" rather than a zero width.
                         if (widthAttr != null && int.TryParse(widthAttr.Value, out result) && result != 0)
@@ -353,11 +352,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
                 case ActionTypeEnum.Image:
                     // Image actions always resolve to the single "Action_Image" definition,
-                    // whatever ButtonType or Variant hold. A missing node fails with a
-                    // NullReferenceException on the next line, the same as for buttons.
+                    // whatever ButtonType or Variant hold. A missing node gives no estimate,
+                    // the same as for buttons.
                     var n = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetImageActionLayoutObjectControlId()));
                     int w = 0;
-                    var attr = n.Attributes["width"];
+                    var attr = n != null ? n.Attributes["width"] : null;
                     if (attr != null && int.TryParse(attr.Value, out w) && w != 0)
                         return w.ToString();
 
