@@ -590,8 +590,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 return String.Format("{0}dip", Width);
 
             // Custom buttons were already answered above, so this only sees the predefined style:
-            // Level1, Level2 or Level3 combined with a variant. Unlike the height estimate, a
-            // missing template is not checked for null here. A width attribute that is missing,
+            // Level1, Level2 or Level3 combined with a variant. As with the height estimate, a
+            // missing template gives no estimate here. A width attribute that is missing,
             // not an integer or zero gives null, which means no estimate. A custom button returns
             // its own Width with a "dip" suffix, for example Width 120 gives "120dip", while
             // layout widths come back as bare numbers such as "96".
@@ -599,12 +599,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 case ActionTypeEnum.Button:
                     action = layoutRoot.SelectSingleNode(String.Format("//action[@controlName=\"{0}\"]", GetButtonActionLayoutObjectControlId()));
+                    if (action == null)
+                        return null;
                     XmlAttribute buttonWidth = action.Attributes["width"];
                     if (buttonWidth != null && int.TryParse(buttonWidth.Value, out width) && width != 0)
                         return width.ToString();
                     return null;
                 case ActionTypeEnum.Image:
                     action = layoutRoot.SelectSingleNode(String.Format("//action[@controlName=\"{0}\"]", GetImageActionLayoutObjectControlId()));
+                    if (action == null)
+                        return null;
                     int imgWidth = 0;
                     XmlAttribute actionImgWidth = action.Attributes["width"];
                     if (actionImgWidth != null && int.TryParse(actionImgWidth.Value, out imgWidth) && imgWidth != 0)
