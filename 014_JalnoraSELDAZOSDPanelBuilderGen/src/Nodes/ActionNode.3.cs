@@ -550,11 +550,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 			if(Type == ActionTypeEnum.Button)
 			{
-				// The template node is dereferenced without a null check, so a template that lacks
-				// this control name throws here.
+				// A template that lacks this control name gives null, the same as a missing width
+				// attribute.
 				XmlNode button = layoutRoot.SelectSingleNode(String.Format("//action[@controlName=\"{0}\"]", GetButtonActionLayoutObjectControlId()));
 				buttonWidth = 0;
-				buttonAttribute = button.Attributes["width"];
+				buttonAttribute = button?.Attributes["width"];
 				if(buttonAttribute != null && buttonAttribute.Value != null)
 				{
 					if(!int.TryParse(buttonAttribute.Value, out buttonWidth))
