@@ -522,7 +522,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					}
 					else
 					{
-						XmlAttribute attribute = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetButtonActionLayoutObjectControlId())).Attributes["width"];
+						XmlNode buttonLayout = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetButtonActionLayoutObjectControlId()));
+						XmlAttribute attribute = (buttonLayout != null) ? buttonLayout.Attributes["width"] : null;
 						int width;
 						if (attribute != null && int.TryParse(attribute.Value, out width))
 						{
