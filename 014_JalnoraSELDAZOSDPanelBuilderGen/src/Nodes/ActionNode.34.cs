@@ -492,9 +492,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				System.Xml.XmlNode actNode = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetImageActionLayoutObjectControlId()));
 				width = 0;
-				// actNode is not null-checked here, so a layout definition without the image
-				// template action throws here instead of giving null.
-				widthAttr = actNode.Attributes["width"];
+				// A layout definition without the image template action gives null, which
+				// means the width is not known.
+				widthAttr = actNode?.Attributes["width"];
 				if (widthAttr != null && widthAttr.Value != null)
 				{
 					if (int.TryParse(widthAttr.Value, out width))
@@ -518,7 +518,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				System.Xml.XmlNode actNode = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetButtonActionLayoutObjectControlId()));
 				width = 0;
-				widthAttr = actNode.Attributes["width"];
+				widthAttr = actNode?.Attributes["width"];
 				if (widthAttr != null && widthAttr.Value != null)
 				{
 					if (int.TryParse(widthAttr.Value, out width))
