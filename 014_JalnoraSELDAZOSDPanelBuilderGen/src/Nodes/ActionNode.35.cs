@@ -465,11 +465,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     return string.Format("{0}dip", Width);
                 }
 
-                // For non-Custom buttons this lookup is used without a null check, unlike
+                // For non-Custom buttons a missing template gives no estimate, unlike
                 // GetLayoutForButtonAction, which throws a designer exception.
                 XmlNode buttonActionNode = layoutRoot.SelectSingleNode(string.Format(@"//action[@controlName=""{0}""]", this.GetButtonActionLayoutObjectControlId()));
 
-                XmlAttribute buttonActionEstimatedWidthAttr = buttonActionNode.Attributes["width"];
+                XmlAttribute buttonActionEstimatedWidthAttr = buttonActionNode?.Attributes["width"];
 
                 if (buttonActionEstimatedWidthAttr != null && buttonActionEstimatedWidthAttr.Value != null)
                 {
