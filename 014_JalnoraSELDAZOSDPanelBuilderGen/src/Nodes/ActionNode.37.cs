@@ -525,6 +525,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				if (ButtonType == ActionNode.ButtonTypeEnum.Custom)
 					return (string.Format("{0}dip", Width));
 				XmlNode buttonNode = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", GetButtonActionLayoutObjectControlId()));
+				if (buttonNode == null)
+					return null;
 				buttonWidth = 0;
 				buttonWidthAttr = buttonNode.Attributes["width"];
 				// A null return means the width could not be estimated; that covers a missing
@@ -539,6 +541,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			else if (Type == ActionTypeEnum.Image)
 			{
 				XmlNode imageNode = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", GetImageActionLayoutObjectControlId()));
+				if (imageNode == null)
+					return null;
 				imageWidth = 0;
 				imageWidthAttr = imageNode.Attributes["width"];
 				if (imageWidthAttr == null || imageWidthAttr.Value == null)
