@@ -679,12 +679,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     return string.Format("{0}dip", Width);
                 }
                 XmlNode action = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", GetButtonActionLayoutObjectControlId()));
-                width = action.Attributes["width"] as XmlAttribute;
+                width = action?.Attributes["width"] as XmlAttribute;
             }
             else if (type == ActionTypeEnum.Image)
 			{
                 XmlNode action = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", GetImageActionLayoutObjectControlId()));
-				width = action.Attributes["width"] as XmlAttribute;
+				width = action?.Attributes["width"] as XmlAttribute;
 			}
 
             // no se pudo determinar
