@@ -568,6 +568,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				}
 				XmlNode controlNode = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetButtonActionLayoutObjectControlId()));
 				var width = 0;
+				if (controlNode == null)
+				{
+					return null;
+				}
 				XmlAttribute widthAttr = controlNode.Attributes["width"];
 				// A missing, non-numeric or zero width gives null, so callers must treat null as
 				// having no fixed width.
