@@ -576,6 +576,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					return this.Width.ToString() + "dip";
 
 				object n = layoutRoot.SelectSingleNode(String.Format(@"//action[@controlName=""{0}""]", GetButtonActionLayoutObjectControlId()));
+				if (n == null)
+					return null;
 				layoutWidth = 0;
 				attWidth = (XmlAttribute)((XmlNode)n).Attributes["width"];
 				if (attWidth != null)
@@ -594,6 +596,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (this.Type == ActionTypeEnum.Image)
 			{
 				object n = (XmlNode)layoutRoot.SelectSingleNode(String.Format(@"//action[@controlName=""{0}""]", GetImageActionLayoutObjectControlId()));
+				if (n == null)
+					return null;
 				valueWidth = 0;
 				XmlAttribute attValueWidth = (XmlAttribute)((XmlNode)n).Attributes["width"];
 				if (attValueWidth != null)
