@@ -380,6 +380,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				node.SetProperty("image", this.Image);
 				node.SetProperty("enabled", true);
 				node.SetProperty("disabledImage", this.DisabledImage);
+				node.SetProperty("imagePosition", this.ImagePosition);
 				return node.OuterXml;
 			}
 			// The message is filled with ButtonType and Variant even on the image path, where
