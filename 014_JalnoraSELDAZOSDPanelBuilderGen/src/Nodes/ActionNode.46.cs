@@ -495,11 +495,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		    if (this.Type == ActionTypeEnum.Button && this.ButtonType != ButtonTypeEnum.Custom)
 		    {
-		        // This assumes the template exists; when it is missing, reading its Attributes
-		        // throws a NullReferenceException instead of returning null.
+		        // When the template is missing there is no width to read, so null is returned,
+		        // as the height estimate does.
 		        var button = (XmlNode)layoutRoot.SelectSingleNode(String.Format("//action[@controlName=\"{0}\"]", this.GetButtonActionLayoutObjectControlId()));
 		        var intWidth = 0;
-		        var widthNode = button.Attributes["width"];
+		        var widthNode = button != null ? button.Attributes["width"] : null;
 		        if (widthNode != null)
 		        {
 		            var widthValue = (string)widthNode.Value;
