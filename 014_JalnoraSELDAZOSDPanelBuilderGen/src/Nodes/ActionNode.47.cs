@@ -601,9 +601,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				case ActionTypeEnum.Button:
 					// A custom button reports its own Width property in dip. For example, Width
-					// 120 gives "120dip", and Width 0 gives "0dip" rather than null.
+					// 120 gives "120dip", and Width 0 gives null, meaning "as large as possible".
 					if (this.ButtonType == ActionNode.ButtonTypeEnum.Custom)
-						return string.Format ("{0}dip", this.Width);
+						return this.Width != 0 ? string.Format ("{0}dip", this.Width) : null;
 
 					action = layoutRoot.SelectSingleNode (string.Format ("//action[@controlName=\"{0}\"]", this.GetButtonActionLayoutObjectControlId ()));
 					break;
