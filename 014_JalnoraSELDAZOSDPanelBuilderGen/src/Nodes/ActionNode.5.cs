@@ -582,7 +582,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 							{
 								XmlNode actionNode = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetButtonActionLayoutObjectControlId()));
 								int buttonActionWidth = 0;
-								XmlAttribute buttonActionWidthAttrib = actionNode.Attributes["width"];
+								XmlAttribute buttonActionWidthAttrib = (actionNode == null) ? null : actionNode.Attributes["width"];
 								// A missing, non-numeric or zero width gives no estimate, and the
 								// method returns null.
 								if ((buttonActionWidthAttrib != null) && (buttonActionWidthAttrib.Value != null))
@@ -601,7 +601,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					break;
 				case ActionTypeEnum.Image:
 					{
-						XmlAttribute actionImageWidthAttrib = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetImageActionLayoutObjectControlId())).Attributes["width"];
+						XmlNode actionImageNode = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", this.GetImageActionLayoutObjectControlId()));
+						XmlAttribute actionImageWidthAttrib = (actionImageNode == null) ? null : actionImageNode.Attributes["width"];
 						if ((actionImageWidthAttrib != null) && (actionImageWidthAttrib.Value != null))
 						{
 							int actionImageWidth;
