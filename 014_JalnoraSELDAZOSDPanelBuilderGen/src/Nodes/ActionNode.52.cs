@@ -425,11 +425,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			switch(this.Type)
 			{
 				case ActionTypeEnum.Button:
-					// Unlike the height estimate, a missing template here throws a
-					// NullReferenceException on the Attributes access instead of returning a
-					// default.
+					// As in the height estimate, a missing template yields the default.
 					var button_action = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", GetButtonActionLayoutObjectControlId()));
-					var button_attr = (XmlAttribute)button_action.Attributes["width"];
+					var button_attr = button_action != null ? (XmlAttribute)button_action.Attributes["width"] : null;
 					if(button_attr != null)
 					{
 						if(int.TryParse(button_attr.Value, out button_width) && button_width != 0)
@@ -438,7 +436,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					break;
 				case ActionTypeEnum.Image:
 					var image_action = layoutRoot.SelectSingleNode(string.Format("//action[@controlName=\"{0}\"]", GetImageActionLayoutObjectControlId()));
-					var image_attr = (XmlAttribute)image_action.Attributes["width"];
+					var image_attr = image_action != null ? (XmlAttribute)image_action.Attributes["width"] : null;
 					if(image_attr != null)
 					{
 						if(int.TryParse(image_attr.Value, out image_width) && image_width != 0)
