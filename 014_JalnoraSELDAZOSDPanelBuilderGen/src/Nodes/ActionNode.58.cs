@@ -461,8 +461,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (buttonNode != null)
 			{
 				XmlAttribute height = buttonNode.Attributes["height"];
-				if (height != null)
-					return int.Parse(height.Value);
+				if (height != null && Int32.TryParse(height.Value, out int value))
+					return value;
 			}
 
 			return 0;
