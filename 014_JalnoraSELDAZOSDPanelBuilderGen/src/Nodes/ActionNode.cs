@@ -408,6 +408,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 SDLayoutHelper.SetProperty(ctrlTemplate, "image", Image);
                 SDLayoutHelper.SetProperty(ctrlTemplate, "enabled", true);
                 SDLayoutHelper.SetProperty(ctrlTemplate, "disabledImage", DisabledImage);
+                SDLayoutHelper.SetProperty(ctrlTemplate, "imagePosition", ImagePosition);
 
                 return ctrlTemplate.OuterXml;
             }
@@ -534,15 +535,18 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			if (Type == ActionTypeEnum.Button && ButtonType == ButtonTypeEnum.Custom)
 			{
+				if (this.Width == 0)
+					return null;
 				return string.Format("{0}dip", this.Width);
 			}
 
 			if (Type == ActionTypeEnum.Button)
 			{
-				// Unlike GetEstimatedHeight, the template lookup result is not checked for null
-				// before its attributes are read, so the template for this ButtonType and Variant
-				// must exist in layoutRoot.
+				// As in GetEstimatedHeight, a missing template for this ButtonType and Variant
+				// gives no estimate.
 				XmlNode actCtrl = layoutRoot.SelectSingleNode(string.Format(@"//action[@controlName=""{0}""]", GetButtonActionLayoutObjectControlId()));
+				if (actCtrl == null)
+					return null;
 				
 				int intw = 0;
 				var width = actCtrl.Attributes["width"];
@@ -555,9 +559,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			else if (Type == ActionTypeEnum.Image )
 			{
 				
-				// The "Action_Image" template must exist here as well, because its attributes are
-				// read without a null check.
+				// A missing "Action_Image" template gives no estimate here as well.
 				XmlNode actCtrl = layoutRoot.SelectSingleNode(string.Format(@"//action[@controlName=""{0}""]", GetImageActionLayoutObjectControlId()));
+				if (actCtrl == null)
+					return null;
 
 				int intw = 0;
 				var width = actCtrl.Attributes["width"];
