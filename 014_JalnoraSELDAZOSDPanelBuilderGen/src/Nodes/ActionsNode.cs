@@ -146,9 +146,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			StringBuilder sb = new StringBuilder();
 			
-			// Left-region tables get an empty cell before and after the action cells. That gives
-			// n+2 cells, while the columnsStyle lists n+1 widths.
-			if (region == Region_Enum.Left)
+			// Right-region tables get an empty cell before the action cells and left-region tables
+			// one after them. That gives n+1 cells, matching the n+1 widths in the columnsStyle.
+			if (region == Region_Enum.Right)
 			{
 				sb.Append(SDLayoutHelper.BeginTableCell());
 				sb.Append(SDLayoutHelper.EndTableCell());
@@ -238,9 +238,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// renamed.
 			doc.LoadXml(GenerateTableForActions(s, layoutRoot, actions));
 			string actionsTableContents = doc.DocumentElement.InnerXml;
-			// This assumes a layout slot named LayoutSlotName exists. If none matches, the cast
-			// gives null and the next member access throws.
-			LayoutDefinitionActionsNode actionsLayoutNode = (LayoutDefinitionActionsNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+			// If no actions slot of the layout is named LayoutSlotName, the actions are not placed.
+			LayoutDefinitionActionsNode actionsLayoutNode = layoutNode.Children.OfType<LayoutDefinitionActionsNode>().FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+			if (actionsLayoutNode == null)
+				return;
 			foreach (XmlNode attribTable in xml.SelectNodes(actionsLayoutNode.AttributesTableXpathSearchExpression))
 			{
 				// The first non-empty rowHeight is read before the contents are replaced. It is
@@ -261,7 +262,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			// This maps the slot's AttributesTable control name onto this node's ActionsTable
 			// name. It uses the same renaming that ApplyTransformation applies.
-			LayoutDefinitionActionsNode actionsLayoutNode = (LayoutDefinitionActionsNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+			LayoutDefinitionActionsNode actionsLayoutNode = layoutNode.Children.OfType<LayoutDefinitionActionsNode>().FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+			if (actionsLayoutNode == null)
+				return;
 			controlNameMap[actionsLayoutNode.GetControlNameFromId("AttributesTable")] = this.GetControlNameFromId(ActionsNode.ControlsId.ActionsTable);
 		}
 
