@@ -209,12 +209,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		#region INodeIsVisibleProperty Members
 
 		/// <summary>
-		/// InviteMessage is shown in the property grid only when the InviteMessage description
+		/// InviteMessage is hidden in the property grid when the InviteMessage description
 		/// layout is chosen; all other properties are always shown.
 		/// </summary>
 		public bool IsVisibleProperty(string propertyName, IPropertyBag propertyBag)
 		{
-			if ((propertyName == NodeProperties.INVITE_MESSAGE) && (this.DescriptionLayout != DescriptionLayoutEnum.InviteMessage))
+			if ((propertyName == NodeProperties.INVITE_MESSAGE) && (this.DescriptionLayout == DescriptionLayoutEnum.InviteMessage))
 				return false;
 			else
 				return true;
