@@ -180,7 +180,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
            
             string newInnerXML = tableStructureXML.DocumentElement.InnerXml;
 
-            LayoutDefinitionAttributesNode atts = (LayoutDefinitionAttributesNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+            LayoutDefinitionAttributesNode atts = layoutNode.Children.OfType<LayoutDefinitionAttributesNode>().FirstOrDefault(n => n.InternalName == LayoutSlotName);
+            if (atts == null)
+                return;
 
             // Every node that matches the slot's XPath gets this node's control name, and its
             // children are replaced by the generated table content.
@@ -193,7 +195,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
         public void AddControlsToTransformationMap(LayoutDefinitionUIElementsNode layoutNode, Dictionary<string, string> controlNameMap, Dictionary<string, string> variableNameMap)
         {
-            LayoutDefinitionAttributesNode atts = (LayoutDefinitionAttributesNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+            LayoutDefinitionAttributesNode atts = layoutNode.Children.OfType<LayoutDefinitionAttributesNode>().FirstOrDefault(n => n.InternalName == LayoutSlotName);
+            if (atts == null)
+                return;
 
             // Control references to the layout's AttributesTable are redirected to this node's
             // MainAttributesTable.

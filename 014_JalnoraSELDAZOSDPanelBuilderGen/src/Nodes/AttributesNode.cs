@@ -240,9 +240,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             string delayedResponsiveChildrenXML = doc.DocumentElement.InnerXml;
 
 
-            // The slot is found by LayoutSlotName. If no template child has that name,
-            // attributesSection is null and the XPath lookup below throws.
-            LayoutDefinitionAttributesNode attributesSection = (LayoutDefinitionAttributesNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+            // The slot is found by LayoutSlotName. If no attributes slot of the template has that
+            // name, the section is not placed.
+            LayoutDefinitionAttributesNode attributesSection = layoutNode.Children.OfType<LayoutDefinitionAttributesNode>().FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+            if (attributesSection == null)
+                return;
 
             // Every element that the slot's XPath matches is renamed to this section's table
             // control, and its children are replaced by the generated rows. Each match gets the
@@ -259,7 +261,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // This uses the same slot lookup as ApplyTransformation. The template's
             // "AttributesTable" control name is mapped to this section's own table name, so
             // references in the template point at the generated control.
-            LayoutDefinitionAttributesNode attributesSection = (LayoutDefinitionAttributesNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+            LayoutDefinitionAttributesNode attributesSection = layoutNode.Children.OfType<LayoutDefinitionAttributesNode>().FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+            if (attributesSection == null)
+                return;
 
             controlNameMap[attributesSection.GetControlNameFromId("AttributesTable")] = this.GetControlNameFromId(ControlsId.MainAttributesTable);
         }
