@@ -487,8 +487,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                             break;
                     }
 
-                    parameterIndex++;
                 }
+                parameterIndex++;
             }
             return string.Join(",", parameterNames);
         }
@@ -603,9 +603,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             if (this.DefinedBy != null && !string.IsNullOrEmpty(this.DefinedBy.Data))
             {
-                // The defined-by clause is appended with no trailing newline, so the LoadCount
-                // line that follows is written on the same generated line after it.
-                sb.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data);
+                // The defined-by clause ends its own line, so the LoadCount line that follows
+                // starts on a new generated line.
+                sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", this.DefinedBy.Data));
             }
 
             sb.AppendLine(string.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
