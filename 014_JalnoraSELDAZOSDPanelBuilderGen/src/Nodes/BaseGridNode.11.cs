@@ -328,10 +328,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				if(this.SummaryLocation == SummaryLocation_Enum.Bottom)
 				{
-					// The bottom summary is added only when fewer than count rows were loaded.
-					// This compares LoadCount to count alone, unlike the inferred For each
-					// variant, which compares against start + count.
-					sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("count")));
+					// The bottom summary is added only when fewer rows were loaded than the page
+					// window reaches: count with paging parameters, start + count otherwise.
+					if (ParametersHelper.ContainsPagingParameters(dataprovider))
+						sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("count")));
+					else
+						sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("start"), sdForm.GetVariableNameFromId("count")));
 					sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));
 					sb.AppendLine("Load");
 					sb.AppendLine("EndIf");
@@ -479,7 +481,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			return sb.ToString();
 		}
 		// The yielded conditions come in a fixed order: first filter conditions, then Conditions,
-		// then AdvancedConditions. Empty pieces from a trailing ';' are yielded as they are.
+		// then AdvancedConditions. Empty filter conditions and empty Conditions pieces are skipped.
 		private IEnumerable<string> GetGridConditions()
 		{
 			FiltersNode filtersNode = base.GetChildByType<FiltersNode>();
@@ -487,7 +489,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				foreach (string condition in filtersNode.GetChildrenByType<FilterNode>().Select((f) => { return f.Condition.Data; }))
 				{
-					yield return condition;
+					if (!string.IsNullOrWhiteSpace(condition))
+						yield return condition;
 				}
 			}
 
@@ -495,7 +498,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				foreach (string condition in this.Conditions.Data.Split(';'))
 				{
-					yield return condition;
+					if (!string.IsNullOrWhiteSpace(condition))
+						yield return condition;
 				}
 			}
 
@@ -538,8 +542,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			else
 				sb.AppendLine("\r\nFor each");
 
-			// Each condition becomes its own where clause. This includes every piece of the
-			// Conditions and AdvancedConditions split on ';'.
+			// Each condition becomes its own where clause. This includes every non-empty piece of
+			// the Conditions and every piece of AdvancedConditions split on ';'.
 			foreach (string condition in GetGridConditions())
 			{
 				sb.AppendLine(string.Format("where {0}", condition));
