@@ -355,9 +355,17 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				if (this.SummaryLocation == SummaryLocation_Enum.Bottom)
 				{
-					// Here LoadCount is compared with count alone, not with start + count as in
+					// A data provider that pages by itself returns only this page, so LoadCount is
+					// compared with count alone. Otherwise it is compared with start + count, as in
 					// the inferred For each version.
-					sb.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+					if (ParametersHelper.ContainsPagingParameters(dataprovider))
+					{
+						sb.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+					}
+					else
+					{
+						sb.AppendLine(String.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
+					}
 					sb.AppendLine(String.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
 					sb.AppendLine("Load");
 					sb.AppendLine("EndIf");
@@ -542,13 +550,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 			// The where clauses are emitted directly after the For each header, before any defined
 			// by clause.
-			foreach (string condition in GetGridConditions())
+			foreach (string condition in GetGridConditions().Where(c => !string.IsNullOrWhiteSpace(c)))
 			{
 				sb.AppendLine(String.Format("where {0}", condition));
 			}
 			if (this.DefinedBy != null && !string.IsNullOrEmpty(this.DefinedBy.Data))
 			{
-				sb.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data);
+				sb.AppendLine(String.Format("\r\n\t\tdefined by {0}", this.DefinedBy.Data));
 			}
 
 			sb.AppendLine(String.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
