@@ -440,8 +440,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 								}
 							}
 						}
-						paramPosition++;
 					}
+					paramPosition++;
 				}
 				// Arguments are joined in signature order, for example "&OrderBy,&start,&count"
 				// for a provider taking orderby, skip and count.
@@ -490,7 +490,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				foreach (FilterNode f in filters.GetChildrenByType<FilterNode>())
 				{
-					yield return f.Condition.Data;
+					if (!string.IsNullOrEmpty(f.Condition.Data))
+						yield return f.Condition.Data;
 				}
 			}
 
@@ -542,11 +543,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				sb.AppendLine(string.Format("where {0}", con));
 			}
-			// The defined by clause is appended without a line break so the next AppendLine closes
-			// it.
+			// The defined by clause is appended on its own line.
 			if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
 			{
-				sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+				sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
 			}
 			sb.AppendLine(string.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
 			sb.AppendLine(string.Format("&{0} = True", GetVariableNameFromId("LoadRow")));
