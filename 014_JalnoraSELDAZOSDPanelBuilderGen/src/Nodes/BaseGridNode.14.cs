@@ -560,7 +560,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             FiltersNode filtersNode = this.GetChildByType<FiltersNode>();
             if (filtersNode != null && !Jalnora.Common.Collections.Enumerable.IsEmpty<BaseDesignerNode>(filtersNode.Children))
             {
-                IEnumerable<string> filters = filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data);
+                IEnumerable<string> filters = filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrEmpty(c));
                 foreach (var condition in filters)
                 {
                     yield return condition;
@@ -627,7 +627,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
             {
-                sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+                sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
             }
 
             sb.AppendLine(string.Format("&{0} += 1", this.GetVariableNameFromId("LoadCount")));
@@ -779,7 +779,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     // A variable-only grid gets an inferred For each only when at least one
                     // variable is based on an attribute and loads from it. Otherwise the user
                     // writes the loading code by hand.
-                    if (GridVariables.Any(varNode => varNode.BasedOn.BasedOn == BasedOnType.VariableConstant && varNode.LoadFromAttribute))
+                    if (GridVariables.Any(varNode => varNode.BasedOn.BasedOn == BasedOnType.Attribute && varNode.LoadFromAttribute))
                     {
                         return GridType_Enum.WithoutBaseTableForEachInfered;
                     }
@@ -851,8 +851,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 yield return new FormVariable(variable, "DataProviderSdtItem");
             }
 
-            // LoadCount and LoadRow are declared only for base-table and data provider grids.
-            if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+            // LoadCount and LoadRow are declared only for inferred and data provider grids.
+            if (gridType == GridType_Enum.WithoutBaseTableForEachInfered || gridType == GridType_Enum.DataProviderGrid)
             {
                 yield return new FormVariable(new Jalnora.Genexus.Common.Variable(varPart) { Type = eDBType.INT }, "LoadCount");
                 yield return new FormVariable(new Jalnora.Genexus.Common.Variable(varPart) { Type = eDBType.Boolean }, "LoadRow");
@@ -872,14 +872,15 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
         }
 
-        // Paging variables are needed by base-table, variable-only and data provider grids.
-        // Inferred and SDT grids do not need them.
+        // Paging variables are needed by base-table, inferred, variable-only and data provider grids.
+        // SDT grids do not need them.
         public bool RequiresPagingVariables()
         {
             switch (GridType)
             {
                 case GridType_Enum.WithBaseTable:
                 case GridType_Enum.WithoutBaseTable:
+                case GridType_Enum.WithoutBaseTableForEachInfered:
                 case GridType_Enum.DataProviderGrid:
                     return true;
             }
