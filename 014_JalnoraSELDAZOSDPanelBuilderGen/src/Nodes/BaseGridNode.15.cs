@@ -553,7 +553,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (attributes != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				sbCode.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), sdform.GetVariableNameFromId("count")));
+				if (!ParametersHelper.ContainsPagingParameters(dataprov))
+					sbCode.AppendLine(string.Format("If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), sdform.GetVariableNameFromId("count"), sdform.GetVariableNameFromId("start")));
+				else
+					sbCode.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), sdform.GetVariableNameFromId("count")));
 				sbCode.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));
 				sbCode.AppendLine("Load");
 				sbCode.AppendLine("EndIf");
@@ -609,7 +612,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			FiltersNode filtersNode = GetChildByType<FiltersNode>();
 			if (filtersNode != null && !filtersNode.Children.IsEmpty())
 			{
-				foreach (string filter in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				foreach (string filter in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrEmpty(c)))
 				{
 					yield return filter;
 				}
@@ -1027,6 +1030,15 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		private bool ValidateDataProviderGrid(OutputMessages output)
 		{
 			bool validationResult = true;
+
+			if (this.DataProvider.GetKBObject(FormDesignerPart.Model) as DataProvider == null)
+			{
+				output.Add(new OutputError(
+					Messages.SDDataProviderMustBeSpecified,
+					MessageLevel.Error,
+					new FormDesignerPosition(this)));
+				return false;
+			}
 
 			List<string> validNames = GetValidNamesFromDataProvider();
 
