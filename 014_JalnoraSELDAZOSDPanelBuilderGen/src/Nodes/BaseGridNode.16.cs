@@ -360,10 +360,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // Repeat summary
             if (summaryAttributesNode != null && this.SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                // The bottom summary is added only when fewer rows than count were loaded, which
-                // means this page is the last one. Unlike the inferred For each variant, start is
-                // not added here.
-                sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+                // The bottom summary is added only when fewer rows than the page end were counted,
+                // which means this page is the last one. Without paging parameters LoadCount
+                // includes skipped rows, so start is added as in the inferred For each variant.
+                if (!ParametersHelper.ContainsPagingParameters(dataProvider))
+                    sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
+                else
+                    sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
                 sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));
                 sb.AppendLine("Load");
                 sb.AppendLine("EndIf");
@@ -541,9 +544,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				load.AppendLine("\r\nFor each");
 
 			// Every condition from filters, Conditions and AdvancedConditions becomes its own
-			// where clause. Empty pieces from splitting on ';' are passed through unchanged.
+			// where clause. Empty pieces from splitting on ';' are skipped.
 			foreach (string condition in this.GetGridConditions())
 			{
+				if (string.IsNullOrWhiteSpace(condition))
+					continue;
 				load.AppendLine(string.Format("where {0}", condition));
 			}
 
@@ -737,9 +742,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				yield return new FormVariable(var, "DataProviderSdtItem");
 			}
 
-			// LoadCount and LoadRow are declared only for base table and data provider grids,
-			// although the inferred For each load code also refers to them.
-			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+			// LoadCount and LoadRow are declared for base table, data provider and inferred For
+			// each grids, whose load code refers to them.
+			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered)
 			{
 				var = new Variable(varPart);
 				var.Type = eDBType.INT;
