@@ -182,7 +182,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				// data provider type takes priority.
 				if (DataProvider == null)
 				{
-					return !this.GridAttributes.IsEmpty();
+					return this.GridAttributes.IsEmpty();
 				}
 				else
 				{
@@ -554,10 +554,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				sb.AppendLine(String.Format("where {0}", s));
 			}
 
-			// The defined by clause is written with AppendFormat and no line break at the end; the
-			// next AppendLine ends its line.
+			// The defined by clause is written on its own line, ended with a line break.
 			if (this.DefinedBy != null && !string.IsNullOrEmpty(this.DefinedBy.Data))
-				sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+				sb.AppendLine(String.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
 
 			sb.AppendLine(String.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
 			sb.AppendLine(String.Format("&{0} = True", GetVariableNameFromId("LoadRow")));
