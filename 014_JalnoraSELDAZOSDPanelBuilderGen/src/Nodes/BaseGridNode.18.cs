@@ -343,7 +343,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
             else
             {
+                sb.AppendLine(String.Format("If &{0} = True", this.GetVariableNameFromId("LoadRow")));
                 sb.AppendLine("Load");
+                sb.AppendLine("EndIf");
             }
             sb.AppendLine("EndFor");
             if (attributesNode != null)
@@ -351,8 +353,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 if (this.SummaryLocation == SummaryLocation_Enum.Bottom)
                 {
                     // A bottom summary is added after the loop only when LoadCount stays below
-                    // count.
-                    sb.AppendLine(String.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), formNode.GetVariableNameFromId("count")));
+                    // count, or below start + count when the provider does not page itself.
+                    if (ParametersHelper.ContainsPagingParameters(dataprovider))
+                        sb.AppendLine(String.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), formNode.GetVariableNameFromId("count")));
+                    else
+                        sb.AppendLine(String.Format("If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), formNode.GetVariableNameFromId("count"), formNode.GetVariableNameFromId("start")));
                     sb.AppendLine(String.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));
                     sb.AppendLine("Load");
                     sb.AppendLine("EndIf");
@@ -493,7 +498,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             FiltersNode filters = this.GetChildByType<FiltersNode>();
             if (filters != null && !filters.Children.IsEmpty())
             {
-                foreach (string condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+                foreach (string condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !String.IsNullOrEmpty(c)))
                 {
                     yield return condition;
                 }
