@@ -314,7 +314,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
          sb.AppendLine(userMethodHelper.GetUserSectionEnd());
          sb.AppendLine($"Do {GetEventNameFromId("SubLoadRowVars")}");
          // When the data provider takes paging parameters itself, it already returns only the
-         // requested page, so every item it yields is loaded without the LoadCount window.
+         // requested page, so every item it yields that LoadRow keeps is loaded without the
+         // LoadCount window.
          if (!ParametersHelper.ContainsPagingParameters(dataProvider))
          {
             sb.AppendLine($"If &{GetVariableNameFromId("LoadRow")} = True");
@@ -332,16 +333,18 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
          }
          else
          {
+            sb.AppendLine($"If &{GetVariableNameFromId("LoadRow")} = True");
             sb.AppendLine("Load");
+            sb.AppendLine("EndIf");
          }
          sb.AppendLine("EndFor");
          if (attrs != null && this.SummaryLocation == SummaryLocation_Enum.Bottom)
          {
-            // The bottom summary is added only when fewer than count rows were counted, which
-            // signals that the source ran out before the page was full. Here LoadCount is compared
-            // with count alone, while the inferred For each variant compares it with start +
-            // count.
-            sb.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < &{sdForm.GetVariableNameFromId("count")}");
+            // The bottom summary is added only when fewer rows than expected were counted, which
+            // signals that the source ran out before the page was full. Without paging parameters
+            // LoadCount counts from the first item, so it is compared with start + count, as in the
+            // inferred For each variant; with paging parameters it is compared with count alone.
+            sb.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < &{sdForm.GetVariableNameFromId("count")}" + (ParametersHelper.ContainsPagingParameters(dataProvider) ? string.Empty : $" + &{sdForm.GetVariableNameFromId("start")}"));
             sb.AppendLine($"{GetControlNameFromId("Grid")}.ItemLayout = \"{GetControlNameFromId("GridSummary")}\"");
             sb.AppendLine("Load");
             sb.AppendLine($"EndIf");
@@ -479,8 +482,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
          {
             foreach (FilterNode f in filtersNode.GetChildrenByType<FilterNode>())
             {
-               // Filter conditions are yielded even when empty, unlike
-               // GenerateGridConditionsPropertyValue, which skips them.
+               // Empty filter conditions are skipped, as in GenerateGridConditionsPropertyValue.
+               if (string.IsNullOrWhiteSpace(f.Condition.Data))
+                  continue;
                yield return f.Condition.Data;
             }
          }
@@ -488,10 +492,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
          if (this.Conditions != null && !string.IsNullOrEmpty(this.Conditions.Data))
          {
             // Conditions are split on ';' and each piece becomes its own where clause. Empty
-            // pieces, such as the one after a trailing ';', are yielded too.
+            // pieces, such as the one after a trailing ';', are skipped.
             string[] conditions = this.Conditions.Data.Split(';');
             foreach (string condition in conditions)
             {
+               if (string.IsNullOrWhiteSpace(condition))
+                  continue;
                yield return condition;
             }
          }
