@@ -54,16 +54,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             if (attributes != null && this.SummaryLocation == SummaryLocation_Enum.Top)
             {
-                // The top summary row is emitted only on the first page, where &start is 0. It is
-                // counted in LoadCount, so with manual paging one data row fewer fits into the
-                // first page.
+                // The top summary row is emitted only on the first page, where &start is 0. Its slot
+                // is counted in LoadCount on every page, so with manual paging one data row fewer
+                // fits into the first page.
                 AppendLine(sb, $"If &{form.PlaceHolder("start")} = 0");
                 // The summary row uses its own item layout. It is switched before the Load so that
                 // this single row renders with that layout.
                 AppendLine(sb, $"{this.Attribute("Grid")}.ItemLayout = \"{this.Attribute("GridSummary")}\"");
                 AppendLine(sb, "Load");
-                AppendLine(sb, $"&{this.PlaceHolder("LoadCount")} += 1");
                 AppendLine(sb, "EndIf");
+                AppendLine(sb, $"&{this.PlaceHolder("LoadCount")} += 1");
             }
 
             // The filter parameters are mapped before PrepareDataProvider runs, so the user's code
@@ -93,11 +93,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             AppendLine(sb, $"Do {MethodParser.GenerateMethodCall(this, "SubLoadRowVars")}");
 
             // When the data provider pages by itself, every row it returns belongs to the page, so
-            // it is loaded without the start and count window. A &LoadRow of False does not stop
-            // the load on this branch.
+            // it is loaded without the start and count window. A &LoadRow of False still skips
+            // the row on this branch.
             if (DataProviderHandlesPaging(dataprovider))
             {
+                AppendLine(sb, $"If &{this.PlaceHolder("LoadRow")} = True");
                 AppendLine(sb, "Load");
+                AppendLine(sb, "EndIf");
                 AppendLine(sb, "EndFor");
             }
             else

@@ -415,8 +415,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				throw new Jalnora.SELDAZO.SDPanelBuilderGen.Exception.SDPanelDesignerException(Messages.SDDataProviderMustBeSpecified);
 			StringBuilder loadMethod = new StringBuilder();
 			loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} = 0");
-			// With the summary at the top it is emitted only on the first page (start = 0), and it
-			// counts as one loaded item, which shifts the paging window by one.
+			// With the summary at the top it is emitted only on the first page (start = 0), and its
+			// slot is counted as one loaded item on every page, so the paging window of each page
+			// is shifted alike and no row falls between two pages.
 			if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Top)
 			{
 				// The summary item is loaded through the grid's ItemLayout switched to the summary
@@ -424,8 +425,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				loadMethod.AppendLine($"If &{form.GetVariableNameFromId("start")} = 0");
 				loadMethod.AppendLine(GetControlNameFromId(BaseGridNode.ControlsId.Grid) + ".ItemLayout = \"" + GetControlNameFromId(BaseGridNode.ControlsId.GridSummary) + "\"");
 				loadMethod.AppendLine("Load");
-				loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} += 1");
 				loadMethod.AppendLine("EndIf");
+				loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} += 1");
 			}
 			// Filter mapping must come before the PrepareDataProvider call so the user subroutine
 			// can override the values taken from the filters.
@@ -594,8 +595,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				loadMethod.AppendLine($"If &{form.GetVariableNameFromId("start")} = 0");
 				loadMethod.AppendLine($"{GetControlNameFromId(BaseGridNode.ControlsId.Grid)}.ItemLayout = \"{GetControlNameFromId(BaseGridNode.ControlsId.GridSummary)}\"");
 				loadMethod.AppendLine("Load");
-				loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} += 1");
 				loadMethod.AppendLine("EndIf");
+				loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} += 1");
 			}
 			// Without a base transaction the For each is left unqualified, and its table is
 			// inferred from the attributes used.
