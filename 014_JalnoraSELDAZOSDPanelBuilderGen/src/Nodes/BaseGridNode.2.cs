@@ -85,10 +85,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			sb.AppendLine("Do " + GetMethodName("SubLoadRowVars"));
 
 			// A paging data provider already receives start and count as parameters, so each
-			// returned item is loaded directly without client-side windowing.
+			// returned item that LoadRow accepts is loaded without client-side windowing.
 			if (dataprovider.IsPaging)
 			{
+				sb.AppendLine("If &" + GetVariableName("LoadRow") + " = True");
 				sb.AppendLine("Load");
+				sb.AppendLine("EndIf");
 			}
 			else
 			{
@@ -110,9 +112,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				// The bottom summary row is only added when fewer rows than count were loaded,
-				// which is taken to mean the last page was reached.
-				sb.AppendLine("If &" + GetVariableName("LoadCount") + " < &" + form.GetGridProperty("count"));
+				// The bottom summary row is only added when the page window was not filled, or
+				// count is zero, which is taken to mean the last page was reached.
+				if (dataprovider.IsPaging)
+				{
+					sb.AppendLine("If &" + GetVariableName("LoadCount") + " < &" + form.GetGridProperty("count"));
+				}
+				else
+				{
+					sb.AppendLine("If &" + GetVariableName("LoadCount") + " < &" + form.GetGridProperty("start") + " + &" + form.GetGridProperty("count") + " or &" + form.GetGridProperty("count") + " = 0");
+				}
 				sb.AppendLine(GetControlName("Grid") + ".ItemLayout = \"" + GetControlName("GridSummary") + "\"");
 				sb.AppendLine("Load");
 				sb.AppendLine("EndIf");
