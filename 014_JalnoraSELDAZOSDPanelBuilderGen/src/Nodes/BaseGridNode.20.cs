@@ -408,9 +408,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (summaryNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
 				// The bottom summary is added only when this load filled fewer than &count rows,
-				// which marks the last page. This comparison uses &count alone; the inferred For
-				// each version adds &start because its counter includes skipped rows.
-				sb.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), pageSearchForm.GetVariableNameFromId("count")));
+				// which marks the last page. Without paging parameters the counter includes
+				// skipped rows, so &start is added, as in the inferred For each version.
+				if (!dp.ContainsPagingParameters())
+				{
+					sb.AppendLine(String.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), pageSearchForm.GetVariableNameFromId("count"), pageSearchForm.GetVariableNameFromId("start")));
+				}
+				else
+				{
+					sb.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), pageSearchForm.GetVariableNameFromId("count")));
+				}
 				sb.AppendLine(String.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
 				sb.AppendLine("Load");
 				sb.AppendLine("EndIf");
@@ -595,8 +602,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				sb.AppendLine(String.Format("\r\nFor each {0}", BaseTrn.GetFullQualifiedName(this.FormDesignerPart.Model)));
 			}
 			// Filter conditions come first, then the ';'-separated Conditions, then the
-			// ';'-separated AdvancedConditions. Each becomes its own where clause.
-			foreach (var condition in GetGridConditions())
+			// ';'-separated AdvancedConditions. Each non-empty one becomes its own where clause.
+			foreach (var condition in GetGridConditions().Where(c => !string.IsNullOrWhiteSpace(c)))
 			{
 				sb.AppendLine(String.Format("where {0}", condition));
 			}
@@ -773,8 +780,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				yield return new FormVariable(variable, "DataProviderSdtItem");
 			}
 
-			// The counter and row flag are declared only for these two grid types.
-			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+			// The counter and row flag are declared only for these grid types.
+			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered)
 			{
 				variable = new Variable(varPart);
 				variable.Type = eDBType.NUMERIC;
@@ -805,9 +812,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		public bool RequiresPagingVariables()
 		{
 			GridType_Enum mode = GridType;
-			// Inferred For each and SDT grids do not request the shared paging variables.
+			// SDT grids do not request the shared paging variables.
 			if ((mode == GridType_Enum.WithBaseTable)
 				|| (mode == GridType_Enum.WithoutBaseTable)
+				|| (mode == GridType_Enum.WithoutBaseTableForEachInfered)
 				|| (mode == GridType_Enum.DataProviderGrid))
 			{
 				return true;
