@@ -406,11 +406,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 stringBuilder.AppendLine("Load");
             }
             stringBuilder.AppendLine("EndFor");
-            // The bottom summary is added only when fewer rows than &count were counted, which is
-            // read as the last page having been reached.
+            // The bottom summary is added only when fewer rows than the page end were counted, which
+            // is read as the last page having been reached.
             if (childByType != null && SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                stringBuilder.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sDForm.GetVariableNameFromId("count")));
+                stringBuilder.AppendLine(ParametersHelper.ContainsPagingParameters(dataProvider)
+                    ? string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sDForm.GetVariableNameFromId("count"))
+                    : string.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), sDForm.GetVariableNameFromId("count"), sDForm.GetVariableNameFromId("start")));
                 stringBuilder.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
                 stringBuilder.AppendLine("Load");
                 stringBuilder.AppendLine("EndIf");
@@ -533,7 +535,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             FiltersNode filtersNode = GetChildByType<FiltersNode>();
             if (filtersNode != null && !Jalnora.Common.Collections.Enumerable.IsEmpty<BaseDesignerNode>((IEnumerable<BaseDesignerNode>)filtersNode.Children))
             {
-                foreach (string condition in filtersNode.GetChildrenByType<FilterNode>().Select((FilterNode f) => f.Condition.Data))
+                foreach (string condition in filtersNode.GetChildrenByType<FilterNode>().Select((FilterNode f) => f.Condition.Data).Where((string c) => !string.IsNullOrEmpty(c)))
                 {
                     yield return condition;
                 }
@@ -589,9 +591,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
             if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
             {
-                // The defined-by clause is appended without a trailing newline. The next
-                // AppendLine therefore ends it on the same line.
-                stringBuilder.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+                // The defined-by clause is written on its own line.
+                stringBuilder.AppendFormat("\r\n\t\tdefined by {0}\r\n", DefinedBy.Data);
             }
             stringBuilder.AppendLine(string.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
             stringBuilder.AppendLine(string.Format("&{0} = True", GetVariableNameFromId("LoadRow")));
@@ -765,7 +766,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 }
                 yield return new FormVariable(variable, "DataProviderSdtItem");
             }
-            if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+            if (gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered)
             {
                 variable = new Variable(varsPart);
                 variable.Type = eDBType.NUMERIC;
@@ -791,11 +792,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
         }
 
-        // Inferred For each and SDT grids get no paging variables from this check.
+        // SDT grids get no paging variables from this check.
         public bool RequiresPagingVariables()
         {
             GridType_Enum gridType = GridType;
-            return gridType == GridType_Enum.WithoutBaseTable || gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid;
+            return gridType == GridType_Enum.WithoutBaseTable || gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered;
         }
 
         // Search variables are needed only for a search bar that has at least one filter.
