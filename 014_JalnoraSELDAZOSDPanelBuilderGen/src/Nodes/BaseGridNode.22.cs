@@ -338,9 +338,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             sb.AppendLine("EndFor");
             if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                // The bottom summary is added only when fewer rows than &count were loaded, which
+                // The bottom summary is added only when fewer rows than requested were loaded, which
                 // is taken as the sign that this is the last page.
-                sb.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("count")));
+                if (!ParametersHelper.ContainsPagingParameters(dp))
+                {
+                    sb.AppendLine(String.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("count"), sdForm.GetVariableNameFromId("start")));
+                }
+                else
+                {
+                    sb.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("count")));
+                }
                 sb.AppendLine(String.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
                 sb.AppendLine("Load");
                 sb.AppendLine("EndIf");
@@ -530,7 +537,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 sb.AppendLine("\r\nFor each");
             }
 
-            foreach (String con in GetGridConditions())
+            foreach (String con in GetGridConditions().Where(c => !String.IsNullOrWhiteSpace(c)))
             {
                 sb.AppendLine(String.Format("where {0}", con));
             }
@@ -539,7 +546,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // requires.
             if (DefinedBy != null && !String.IsNullOrEmpty(DefinedBy.Data))
             {
-                sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+                sb.AppendLine(String.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
             }
 
             sb.AppendLine(String.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
@@ -728,9 +735,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 yield return new FormVariable(variable, "DataProviderSdtItem");
             }
 
-            // Only these grid types declare the counter and row flag here; the inferred For each
-            // also writes them, so it relies on them being declared elsewhere.
-            if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+            // Only these grid types declare the counter and row flag here.
+            if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered)
             {
                 Variable variable = new Variable(varsPart);
                 variable.Type = eDBType.INT;
@@ -763,8 +769,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             GridType_Enum gridType = this.GridType;
 
-            // SDT grids and inferred For each grids do not take the paging variables.
-            return ((gridType == GridType_Enum.WithoutBaseTable || gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid));
+            // SDT grids do not take the paging variables.
+            return ((gridType == GridType_Enum.WithoutBaseTable || gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered));
         }
 
         public bool RequiresSearchVariables()
