@@ -406,9 +406,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 if (this.SummaryLocation == SummaryLocation_Enum.Bottom)
                 {
-                    // Unlike the inferred For each variant, this compares LoadCount with count
-                    // alone, without adding start.
-                    sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+                    // When the data provider pages itself LoadCount holds only this page's rows,
+                    // so it is compared with count alone; otherwise with start+count.
+                    sb.AppendLine(string.Format(ParametersHelper.ContainsPagingParameters(dataProvider) ? "If &{0} < &{1}" : "If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
                     sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));
                     sb.AppendLine("Load");
                     sb.AppendLine("EndIf");
@@ -545,7 +545,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             FiltersNode filterNode = this.GetChildByType<FiltersNode>();
             if (filterNode != null && !filterNode.Children.IsEmpty())
             {
-                foreach (string condition in filterNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+                foreach (string condition in filterNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrEmpty(c)))
                 {
                     yield return condition;
                 }
@@ -598,7 +598,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // defined by is written after the where clauses and before the loop body starts.
             if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
             {
-                stringBuilder.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+                stringBuilder.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
             }
             stringBuilder.AppendLine(string.Format("&{0} += 1", this.GetVariableNameFromId("LoadCount")));
             stringBuilder.AppendLine(string.Format("&{0} = True", this.GetVariableNameFromId("LoadRow")));
