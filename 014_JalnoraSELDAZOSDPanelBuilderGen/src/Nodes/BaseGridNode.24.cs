@@ -431,10 +431,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// Footer security
 			if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				// The footer summary is added only while fewer than count items were loaded, which
-				// is taken to mean the last page was reached.
-				sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"),
-					rootForm.GetVariableNameFromId("count")));
+				// The footer summary is added only while the loaded count stays below the end of the
+				// requested page, which is taken to mean the last page was reached.
+				sb.AppendLine(string.Format("If &{0} < &{1}" + (ParametersHelper.ContainsPagingParameters(dataprov) ? "" : " + &{2}"), this.GetVariableNameFromId("LoadCount"),
+					rootForm.GetVariableNameFromId("count"), rootForm.GetVariableNameFromId("start")));
 				sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));
 				sb.AppendLine("Load");
 				sb.AppendLine("EndIf");
@@ -908,7 +908,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 
 			// Paging variables
-			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered)
 			{
 				v = new Variable(varsPart);
 				v.Type = Jalnora.Genexus.Common.eDBType.INT;
