@@ -397,7 +397,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// means the provider ran out of items on this page.
 			if (attributesNode != null && this.SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+				// Without paging parameters LoadCount also counts the items skipped before the page,
+				// so start is added to count.
+				if (dataProviderTrn.ContainsPagingParameters())
+					sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+				else
+					sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
 				sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));
 				sb.AppendLine("Load");
 				sb.AppendLine("EndIf");
@@ -544,14 +549,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			var filternode = GetChildByType<FiltersNode>();
 			if (filternode != null && !filternode.Children.IsEmpty())
 			{
-				foreach (var condition in filternode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				foreach (var condition in filternode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrWhiteSpace(c)))
 					yield return condition;
 			}
 			if (Conditions != null && !string.IsNullOrEmpty(Conditions.Data))
-				foreach (var condition in Conditions.Data.Split(';'))
+				foreach (var condition in Conditions.Data.Split(';').Where(c => !string.IsNullOrWhiteSpace(c)))
 					yield return condition;
 			if (AdvancedConditions != null && !string.IsNullOrEmpty(AdvancedConditions.StrCode))
-				foreach (var condition in AdvancedConditions.StrCode.Split(';'))
+				foreach (var condition in AdvancedConditions.StrCode.Split(';').Where(c => !string.IsNullOrWhiteSpace(c)))
 					yield return condition;
 		}
 
@@ -593,7 +598,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 
 			if (this.DefinedBy != null && !string.IsNullOrEmpty(this.DefinedBy.Data))
-				sb.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data);
+				sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", this.DefinedBy.Data));
 
 			sb.AppendLine(string.Format("&{0} += 1", this.GetVariableNameFromId("LoadCount")));
 			sb.AppendLine(string.Format("&{0} = True", this.GetVariableNameFromId("LoadRow")));
@@ -781,8 +786,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				yield return new FormVariable(varDef, "DataProviderSdtItem");
 			}
 
-			// LoadCount and LoadRow are declared for base-table and data provider grids.
-			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+			// LoadCount and LoadRow are declared for base-table, inferred For each and data provider grids.
+			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.WithoutBaseTableForEachInfered || gridType == GridType_Enum.DataProviderGrid)
 			{
 				varDef = new Jalnora.Genexus.Common.Variable(varsPart);
 				varDef.Type = (Jalnora.Genexus.Common.eDBType)4;
