@@ -634,7 +634,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (this.DefinedBy != null && !String.IsNullOrEmpty(this.DefinedBy.Data))
 			{
-				subContent.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data);
+				subContent.AppendLine(String.Format("\r\n\t\tdefined by {0}", this.DefinedBy.Data));
 			}
 
 			subContent.AppendLine(String.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
@@ -873,9 +873,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				yield return new FormVariable(dataProviderSdtItemVar, "DataProviderSdtItem");
 			}
 
-			// LoadCount is declared only for these two grid types, yet the inferred For each code
-			// also writes to it.
-			if (controlType == GridType_Enum.WithBaseTable || controlType == GridType_Enum.DataProviderGrid)
+			// LoadCount is declared for these grid types; the data provider and inferred For each
+			// code write to it.
+			if (controlType == GridType_Enum.DataProviderGrid || controlType == GridType_Enum.WithoutBaseTableForEachInfered)
 			{
 				Variable varLoadCnt = new Variable(varsPart);
 				varLoadCnt.Type = eDBType.NUMERIC;
