@@ -305,9 +305,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 if (this.SummaryLocation == SummaryLocation_Enum.Bottom)
                 {
                     // A bottom summary is added only when the page came up short, which for this
-                    // grid type means the end of the data. The check compares against count alone,
-                    // not start + count as the inferred for-each version does.
-                    sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), section.GetVariableNameFromId("count")));
+                    // grid type means the end of the data. With paging parameters the check compares
+                    // against count alone; otherwise every row is counted, so start + count is used.
+                    if (Jalnora.SELDAZO.ObjectDesigner.ParametersHelper.ContainsPagingParameters(dataprovider))
+                        sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), section.GetVariableNameFromId("count")));
+                    else
+                        sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), section.GetVariableNameFromId("count"), section.GetVariableNameFromId("start")));
                     sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
                     sb.AppendLine("Load");
                     sb.AppendLine("EndIf");
@@ -469,7 +472,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 sb.AppendLine("\r\nFor each");
             }
-            foreach (var condition in GetGridConditions())
+            foreach (var condition in GetGridConditions().Where(c => !string.IsNullOrWhiteSpace(c)))
             {
                 sb.AppendLine(string.Format("where {0}", condition));
             }
@@ -701,7 +704,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             KBModel model = FormDesignerPart.Model;
             var leaves = ((DataProvider)DataProvider.GetKBObject(model)).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(model) as SDT;
             // Only leaf items of the root are collected, so members of nested levels never count
-            // as valid names. The as-cast result is used without a null check.
+            // as valid names. When the output is not an SDT, no names are valid.
+            if (leaves == null)
+                return names;
             foreach (var leaf in leaves.SDTStructure.Root.GetItems<SDTItem>().Where(i => i.IsLeafItem))
             {
                 names.Add(leaf.Name);
