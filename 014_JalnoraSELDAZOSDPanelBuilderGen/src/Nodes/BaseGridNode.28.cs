@@ -581,7 +581,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				foreach (FilterNode filter in filtersNode.GetChildrenByType<FilterNode>())
 				{
-					yield return filter.Condition.Data;
+					if (!string.IsNullOrWhiteSpace(filter.Condition.Data))
+						yield return filter.Condition.Data;
 				}
 			}
 
@@ -593,20 +594,22 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					string[] array = s.Split(';');
 					foreach (string str in array)
 					{
-						yield return str;
+						if (!string.IsNullOrWhiteSpace(str))
+							yield return str;
 					}
 				}
 			}
 
 			// Conditions and advanced conditions are split on ';', so each part becomes its own
-			// where clause; empty parts are yielded as well.
+			// where clause; blank parts are skipped.
 			if (AdvancedConditions != null && !string.IsNullOrEmpty(AdvancedConditions.StrCode))
 			{
 				string s = AdvancedConditions.StrCode;
 				string[] array = s.Split(';');
 				foreach (string str in array)
 				{
-					yield return str;
+					if (!string.IsNullOrWhiteSpace(str))
+						yield return str;
 				}
 			}
 		}
@@ -650,9 +653,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				sb.AppendLine(string.Format("where {0}", c));
 			}
 
-			// The defined-by clause is appended without a line break after it, so the following
-			// assignment starts on the same line.
-			if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data)) sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+			// The defined-by clause is appended with a line break after it, so the following
+			// assignment starts on its own line.
+			if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data)) sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
 			sb.AppendLine(string.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
 			sb.AppendLine(string.Format("&{0} = True", GetVariableNameFromId("LoadRow")));
 			AppendInitializeInGridItemsCode(sb);
