@@ -521,9 +521,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                             }
                         }
 
-                        //Continue with next parameter
-                        i++;
                     }
+
+                    //Continue with next parameter
+                    i++;
                 }
 
                 return string.Join(",", paramList);
@@ -644,14 +645,15 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // semicolon-split Conditions, then the AdvancedConditions.
             foreach (string parm in this.GetGridConditions())
             {
-                sb.AppendLine(string.Format("where {0}", parm));
+                if (!string.IsNullOrWhiteSpace(parm))
+                    sb.AppendLine(string.Format("where {0}", parm));
             }
 
             if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
             {
-                // This is appended without a trailing newline. The LoadCount line that follows
-                // starts on the same text line.
-                sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+                // This is appended with a trailing newline. The LoadCount line that follows
+                // starts on its own text line.
+                sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
             }
 
             sb.AppendLine(string.Format("&{0} += 1", this.GetVariableNameFromId("LoadCount")));
