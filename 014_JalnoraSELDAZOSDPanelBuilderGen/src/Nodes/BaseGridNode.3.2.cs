@@ -399,9 +399,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // GridType is computed on each read, so it is read once here.
             GridType_Enum gridType = this.GridType; // once var to improve performance
 
-            // The inferred For each kind is left out on purpose because its Load code pages itself
-            // with the LoadCount counter.
-            return gridType == GridType_Enum.WithoutBaseTable || gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid;
+            // The inferred For each kind is included because its Load code pages itself with the
+            // LoadCount counter against the form's start and count.
+            return gridType == GridType_Enum.WithoutBaseTable || gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
