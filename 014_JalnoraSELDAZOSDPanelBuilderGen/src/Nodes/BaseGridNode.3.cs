@@ -58,10 +58,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// The counter is reset before any summary or row is counted, so paging positions start
 			// from zero on every load.
 			sbFor.AppendLine($"&{loadCount} = 0");
-			// With no summary location the summary item is emitted before the rows, and only on
+			// With a top summary location the summary item is emitted before the rows, and only on
 			// the first page (start = 0). It counts as one loaded item, so the first page shows
 			// one data row fewer.
-			if (attrsNode != null && SummaryLocation == SummaryLocation_Enum.None)
+			if (attrsNode != null && SummaryLocation == SummaryLocation_Enum.Top)
 			{
 				string varPagingStart = form.GetVariableName("start");
 				sbFor.AppendLine($"If &{varPagingStart} = 0");
@@ -271,10 +271,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			bool loadCountVariable = false;
 			bool loadRowVariable = false;
-			// The SDT variable is declared only for WithoutBaseTable grids. Note that GridType
-			// also returns WithoutBaseTable when GridSDT is null, and in that case GridSDT is
-			// dereferenced below.
-			bool sdtVariable = GridType == GridType_Enum.WithoutBaseTable;
+			// The SDT variable is declared only for SDT grids, where GridSDT is set.
+			bool sdtVariable = GridType == GridType_Enum.SDTGrid;
 			bool dataProviderSdtItem = GridType == GridType_Enum.DataProviderGrid;
 
 			if (RequiresPagingVariables())
