@@ -349,9 +349,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			generatedCode.AppendLine("EndFor");
 			if (attributeNodes != null && SummaryLocation == BaseGridNode.SummaryLocation_Enum.Bottom)
 			{
-				// The bottom summary is added only when fewer items than count were loaded, which
-				// marks the final page.
-				generatedCode.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < &{form.GetVariableNameFromId("count")}");
+				// The bottom summary is added only when fewer items than requested were loaded, which
+				// marks the final page. Without paging parameters the count includes the rows before start.
+				generatedCode.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < &{form.GetVariableNameFromId("count")}" + (ParametersHelper.ContainsPagingParameters(dp) ? "" : $" + &{form.GetVariableNameFromId("start")}"));
 				generatedCode.AppendLine($"{GetControlNameFromId("Grid")}.ItemLayout = \"{GetControlNameFromId("GridSummary")}\"");
 				generatedCode.AppendLine("Load");
 				generatedCode.AppendLine("EndIf");
@@ -429,12 +429,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 										throw new Exception.SDPanelDesignerException(string.Format(LanviRa.Resources.Messages.ParameterValueNotFoundForParameter, param.Name));
 									}
 								}
+								else
+									throw new Exception.SDPanelDesignerException(string.Format(LanviRa.Resources.Messages.ParameterValueNotFoundForParameter, param.Name));
 								break;
 						}
-						// Advances only for parameters with an object, so it keeps step with the
-						// slots filled above.
-						++i;
 					}
+					// Advances for every parameter, so each argument keeps its parameter's slot; a
+					// parameter with no object leaves its slot empty.
+					++i;
 				}
 				return string.Join(",", orderArray);
 			}
@@ -529,13 +531,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 			// Conditions come from filter nodes first, then the ';'-separated Conditions, then the
 			// ';'-separated advanced conditions. Each one becomes its own where clause.
-			foreach (string condition in GetGridConditions())
+			foreach (string condition in GetGridConditions().Where(c => !String.IsNullOrWhiteSpace(c)))
 			{
 				sb.AppendLine($"where {condition}");
 			}
 			if (DefinedBy != null && !String.IsNullOrEmpty(DefinedBy.Data))
 			{
-				sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+				sb.AppendFormat("\r\n\t\tdefined by {0}\r\n", DefinedBy.Data);
 			}
 
 			sb.AppendLine($"&{GetVariableNameFromId("LoadCount")} += 1");
@@ -724,8 +726,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				yield return new FormVariable(variable, dpSdtVariableName);
 			}
 
-			// LoadCount and LoadRow are declared only for base-table and Data Provider grids.
-			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+			// LoadCount and LoadRow are declared only for inferred-foreach and Data Provider grids.
+			if (gridType == GridType_Enum.WithoutBaseTableForEachInfered || gridType == GridType_Enum.DataProviderGrid)
 			{
 				variable = new Variable(varsPart);
 				variable.Type = eDBType.NUMERIC;
