@@ -524,7 +524,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			FiltersNode filtersNode = this.GetChildByType<FiltersNode>();
 			if ((filtersNode != null) && !filtersNode.Children.IsEmpty<BaseDesignerNode>())
 			{
-				foreach (string condition in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				foreach (string condition in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrEmpty(c)))
 				{
 					yield return condition;
 				}
@@ -579,11 +579,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				result.AppendLine(string.Format("where {0}", s));
 			}
 			
-			// Appended with Append rather than AppendLine, and the text has no trailing newline,
-			// so the line that follows is written straight after the defined by clause.
+			// The defined by clause ends its own line, so the line that follows starts on a new
+			// line.
 			if ((this.DefinedBy != null) && !string.IsNullOrEmpty(this.DefinedBy.Data))
 			{
-				result.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data);
+				result.AppendLine(string.Format("\r\n\t\tdefined by {0}", this.DefinedBy.Data));
 			}
 			
 			result.AppendLine(string.Format("&{0} += 1", this.GetVariableNameFromId("LoadCount")));
@@ -774,9 +774,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				yield return new FormVariable(var, "DataProviderSdtItem");
 			}
 			
-			// The inferred For each load code also uses LoadCount and LoadRow, yet they are
-			// declared here only for base-table and data provider grids.
-			if ((gridType == GridType_Enum.WithBaseTable) || (gridType == GridType_Enum.DataProviderGrid))
+			// LoadCount and LoadRow are declared for base-table, data provider and inferred For
+			// each grids.
+			if ((gridType == GridType_Enum.WithBaseTable) || (gridType == GridType_Enum.DataProviderGrid) || (gridType == GridType_Enum.WithoutBaseTableForEachInfered))
 			{
 				//LoadCount
 				var = new Variable(varsPart);

@@ -562,13 +562,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		}
 
 		// Yields filter conditions first, then the Conditions property, then advanced conditions.
-		// Each becomes one "where" line of the inferred For each.
+		// Each becomes one "where" line of the inferred For each, so empty ones are left out.
 		private IEnumerable<string> GetGridConditions()
 		{
 			FiltersNode filters = GetChildByType<FiltersNode>();
 			if (filters != null && !filters.Children.IsEmpty())
 			{
-				foreach (string condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				foreach (string condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrWhiteSpace(c)))
 				{
 					yield return condition;
 				}
@@ -614,11 +614,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				loadMethod.AppendLine($"where {condition}");
 			}
 
-			// Defined by is written after the where lines, so it stays inside the For each header
-			// ahead of the row body.
+			// Defined by is written after the where lines, on its own line, so it stays inside the
+			// For each header ahead of the row body.
 			if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
 			{
-				loadMethod.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+				loadMethod.AppendLine($"\r\n\t\tdefined by {DefinedBy.Data}");
 			}
 			loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} += 1");
 			loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadRow)} = True");
