@@ -414,7 +414,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// signals the last page.
 			if (attributeNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				sb.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < &{sdForm.GetVariableNameFromId("count")}");
+				sb.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < &{sdForm.GetVariableNameFromId("count")}" + (ParametersHelper.ContainsPagingParameters(dataprovider) ? "" : $" + &{sdForm.GetVariableNameFromId("start")}"));
 				sb.AppendLine($"{GetControlNameFromId("Grid")}.ItemLayout = \"{GetControlNameFromId("GridSummary")}\"");
 				sb.AppendLine("Load");
 				sb.AppendLine("EndIf");
@@ -609,11 +609,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 
 			// Each filter condition, each ";"-separated piece of Conditions and of
-			// AdvancedConditions becomes its own where clause, in that order. Empty filter
-			// conditions are not skipped here.
+			// AdvancedConditions becomes its own where clause, in that order. Empty conditions
+			// are skipped here.
 			foreach (string condition in GetGridConditions())
 			{
-				sbEvt.AppendLine($"where {condition}");
+				if (!String.IsNullOrWhiteSpace(condition))
+					sbEvt.AppendLine($"where {condition}");
 			}
 
 			if (DefinedBy != null && !String.IsNullOrEmpty(DefinedBy.Data))

@@ -464,13 +464,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				loadMethod.AppendLine("Load");
 			}
 			loadMethod.AppendLine("EndFor");
-			// The bottom summary is added only when fewer than count items were loaded, that is,
-			// when this looks like the last page. The data provider variant compares against count
-			// alone, while the inferred variant uses start + count because its counter runs over
-			// all rows seen.
+			// The bottom summary is added only when fewer items than the page needs were loaded,
+			// that is, when this looks like the last page, or when count is 0 and every item was
+			// loaded. A data provider with paging parameters is compared against count alone;
+			// without them the counter runs over all items from the first, so, as in the inferred
+			// variant, it is compared against start + count.
 			if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				loadMethod.AppendLine($"If &{GetVariableNameFromId(VariablesId.LoadCount)} < &{form.GetVariableNameFromId("count")}");
+				loadMethod.AppendLine(ParametersHelper.ContainsPagingParameters(dataprovider)
+					? $"If &{GetVariableNameFromId(VariablesId.LoadCount)} < &{form.GetVariableNameFromId("count")}"
+					: $"If &{GetVariableNameFromId(VariablesId.LoadCount)} < &{form.GetVariableNameFromId("count")} + &{form.GetVariableNameFromId("start")} or &{form.GetVariableNameFromId("count")} = 0");
 				loadMethod.AppendLine($"{GetControlNameFromId(BaseGridNode.ControlsId.Grid)}.ItemLayout = \"{GetControlNameFromId(BaseGridNode.ControlsId.GridSummary)}\"");
 				loadMethod.AppendLine("Load");
 				loadMethod.AppendLine("EndIf");
@@ -654,8 +657,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
 				// LoadCount here counts every matching row from the start, so the last-page test
-				// compares against start + count.
-				loadMethod.AppendLine($"If &{GetVariableNameFromId(VariablesId.LoadCount)} < &{form.GetVariableNameFromId("count")} + &{form.GetVariableNameFromId("start")}");
+				// compares against start + count; with count 0 every row was loaded.
+				loadMethod.AppendLine($"If &{GetVariableNameFromId(VariablesId.LoadCount)} < &{form.GetVariableNameFromId("count")} + &{form.GetVariableNameFromId("start")} or &{form.GetVariableNameFromId("count")} = 0");
 				loadMethod.AppendLine($"{GetControlNameFromId(BaseGridNode.ControlsId.Grid)}.ItemLayout = \"{GetControlNameFromId(BaseGridNode.ControlsId.GridSummary)}\"");
 				loadMethod.AppendLine("Load");
 				loadMethod.AppendLine("EndIf");
