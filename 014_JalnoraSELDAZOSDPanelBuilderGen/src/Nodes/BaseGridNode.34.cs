@@ -321,9 +321,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             if (attributes != null && SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                // The bottom summary row is added only while fewer than count items have been
-                // loaded, so a page that is already full leaves it out.
-                sb.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdp?.GetVariableNameFromId("count")));
+                // The bottom summary row is added only while the loaded items end before the end
+                // of the page, so a page that is already full leaves it out.
+                if (!ParametersHelper.ContainsPagingParameters(dp))
+                    sb.AppendLine(String.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), sdp?.GetVariableNameFromId("count"), sdp?.GetVariableNameFromId("start")));
+                else
+                    sb.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdp?.GetVariableNameFromId("count")));
                 sb.AppendLine(String.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
                 sb.AppendLine("Load");
                 sb.AppendLine("EndIf");
@@ -504,10 +507,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             foreach (var filterCondition in GetGridConditions())
                 sb.AppendLine(string.Format("where {0}", filterCondition));
 
-            // AppendFormat adds no line break, so the LoadCount line generated next has to go on a
-            // new line on its own; this relies on AppendLine below ending the defined by clause.
+            // The defined by clause ends with a line break, so the LoadCount line generated next
+            // goes on a new line on its own.
             if (DefinedBy != null && !String.IsNullOrEmpty(DefinedBy.Data))
-                sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+                sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
 
             sb.AppendLine(string.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
             sb.AppendLine(string.Format("&{0} = True", GetVariableNameFromId("LoadRow")));
@@ -684,9 +687,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 yield return new FormVariable(var, "DataProviderSdtItem");
             }
 
-            // LoadCount and LoadRow are declared for base table and data provider grids, yet the
-            // inferred For each code also refers to them.
-            if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+            // LoadCount and LoadRow are declared for the inferred For each and data provider
+            // grids, whose load code uses them.
+            if (gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered)
             {
                 Jalnora.Genexus.Common.Variable var = new Jalnora.Genexus.Common.Variable(varsPart);
                 var.Type = Jalnora.Genexus.Common.eDBType.NUMERIC;
@@ -722,8 +725,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             GridType_Enum gridType = GridType;
 
-            // The inferred For each and SDT grid types need no paging variables.
-            return gridType == GridType_Enum.WithoutBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithBaseTable;
+            // The SDT grid type needs no paging variables.
+            return gridType == GridType_Enum.WithoutBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.WithoutBaseTableForEachInfered;
         }
 
         public bool RequiresSearchVariables()
