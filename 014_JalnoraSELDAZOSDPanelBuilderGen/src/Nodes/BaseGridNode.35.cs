@@ -382,10 +382,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				if (this.SummaryLocation == SummaryLocation_Enum.Bottom)
 				{
 					// The bottom summary row is added only when fewer than count rows were loaded,
-					// meaning the last page has been reached. This comparison ignores start,
-					// unlike the one in the inferred For each, so on later pages it measures
-					// against the page size alone.
-					sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdmainform.GetVariableNameFromId("count")));
+					// meaning the last page has been reached. Without paging parameters LoadCount
+					// includes the rows before start, so it is measured against start + count.
+					if (!ParametersHelper.ContainsPagingParameters(dataprovider))
+						sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), sdmainform.GetVariableNameFromId("count"), sdmainform.GetVariableNameFromId("start")));
+					else
+						sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdmainform.GetVariableNameFromId("count")));
 					sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
 					sb.AppendLine("Load");
 					sb.AppendLine("EndIf");
@@ -416,7 +418,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				Signature signature = dataprovider.GetSignatures().FirstOrDefault();
 
 				// The Udp argument list has one slot per non-return parameter, so its length is
-				// ParametersCount - 1. Parameters with a null Object are skipped without advancing
+				// ParametersCount - 1. Parameters with a null Object are skipped but still advance
 				// index, which leaves their slot null; string.Join writes a null slot as an empty
 				// argument, so the positions of later arguments are kept.
 				string[] orderbyParameters = new string[signature.ParametersCount - 1];
@@ -473,8 +475,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 							}
 						}
 
-						index++;
 					}
+
+					index++;
 				}
 
 				return string.Join(",", orderbyParameters);
@@ -519,10 +522,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			FiltersNode filters = this.GetChildByType<FiltersNode>();
 			// Filter conditions are taken only when the FiltersNode has children. Filters whose
-			// condition is empty still yield an entry here, and so still produce a "where" clause.
+			// condition is empty yield no entry here, and so produce no "where" clause.
 			if (filters != null && !Jalnora.Common.Collections.Enumerable.IsEmpty<BaseDesignerNode>(filters.Children))
 			{
-				foreach (string condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				foreach (string condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrEmpty(c)))
 					yield return condition;
 			}
 

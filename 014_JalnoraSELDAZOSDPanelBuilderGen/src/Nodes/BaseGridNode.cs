@@ -516,12 +516,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		// Builds the call arguments in the data provider's parameter order. Parameters named
 		// OrderBy or OrderedBy map to the form's OrderBy variable, Count maps to count, Skip maps
 		// to start, and every other one maps to the grid's own variable for it. Name matching
-		// ignores case. Example: (Skip, Name, Count) gives "&start, &<Name var>, &count".
+		// ignores case. Example: (Skip, Name, Count) gives "&start, &<Name var>, &count". A
+		// parameter with no object gets an empty argument, so the later ones keep their position.
 		private string GenerateParameterOrdering(Artech.Genexus.Common.Objects.DataProvider dataprovider)
 		{
 			SDForm form = (SDForm)FormDesignerPart.RootElement;
-			return string.Join(", ", new List<Artech.Genexus.Common.Objects.Parameter>(DataProviders.Parameters(dataprovider))
-				.Select(parameter => !Strings.EqualsIgnoreCase(parameter.Name, "OrderBy")
+			return string.Join(", ", dataprovider.GetSignatures().First().Parameters.Where(parameter => !Strings.EqualsIgnoreCase(parameter.Name, "Returnvalue"))
+				.Select(parameter => parameter.Object == null ? string.Empty
+					: !Strings.EqualsIgnoreCase(parameter.Name, "OrderBy")
 					   && !Strings.EqualsIgnoreCase(parameter.Name, "OrderedBy")
 					   && !Strings.EqualsIgnoreCase(parameter.Name, "Count")
 					   && !Strings.EqualsIgnoreCase(parameter.Name, "Skip")
