@@ -334,7 +334,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
             else
             {
+                sb.AppendLine($"If &{GetVariableNameFromId("LoadRow")} = True");
                 sb.AppendLine("Load");
+                sb.AppendLine("EndIf");
             }
 
             sb.AppendLine("EndFor");
@@ -515,10 +517,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             FiltersNode filtersNode = GetChildByType<FiltersNode>();
             if (filtersNode != null && !filtersNode.Children.IsEmpty())
             {
-                // Filter conditions are returned even when empty, unlike
-                // GenerateGridConditionsPropertyValue, which skips empty ones.
+                // Empty filter conditions are skipped, as in
+                // GenerateGridConditionsPropertyValue.
                 foreach (string filterCondition in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
                 {
+                    if (string.IsNullOrEmpty(filterCondition))
+                    {
+                        continue;
+                    }
                     yield return filterCondition;
                 }
             }
@@ -526,10 +532,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (Conditions != null && !string.IsNullOrEmpty(Conditions.Data))
             {
                 // Conditions are separated by semicolons; empty pieces, such as one after a
-                // trailing semicolon, are returned as they are.
+                // trailing semicolon, are skipped.
                 string[] conditions = Conditions.Data.Split(';');
                 for (int i = 0; i < conditions.Length; ++i)
                 {
+                    if (string.IsNullOrWhiteSpace(conditions[i]))
+                    {
+                        continue;
+                    }
                     yield return conditions[i];
                 }
             }
@@ -578,9 +588,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
             if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
             {
-                // The defined by clause is written without a trailing newline, so the next
-                // appended line follows it directly.
-                sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+                // The defined by clause is written on its own line, so the next
+                // appended line starts on a new line.
+                sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
             }
             sb.AppendLine($"&{GetVariableNameFromId("LoadCount")} += 1");
             sb.AppendLine($"&{GetVariableNameFromId("LoadRow")} = True");

@@ -445,7 +445,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			loadMethod.AppendLine($"Do {GetEventNameFromId(EventsId.SubLoadRowVars)}");
 			// Paging is filtered here only when the data provider takes no paging parameters;
 			// otherwise it already received start and count through the call arguments and every
-			// returned item is loaded.
+			// returned item that LoadRow keeps is loaded.
 			if (!ParametersHelper.ContainsPagingParameters(dataprovider))
 			{
 
@@ -461,7 +461,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 			else
 			{
+				loadMethod.AppendLine($"If &{GetVariableNameFromId(VariablesId.LoadRow)} = True");
 				loadMethod.AppendLine("Load");
+				loadMethod.AppendLine("EndIf");
 			}
 			loadMethod.AppendLine("EndFor");
 			// The bottom summary is added only when fewer items than the page needs were loaded,
