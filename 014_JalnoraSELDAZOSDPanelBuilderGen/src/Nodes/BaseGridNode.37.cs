@@ -318,12 +318,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             loadMethodSB.AppendLine("EndFor");
 
             // In the generated code the bottom summary is added only while LoadCount is below
-            // count, meaning the page was not filled by data rows and this is the last page. This
-            // version compares against count alone, whereas the inferred For each version below
-            // compares against start + count.
+            // count, meaning the page was not filled by data rows and this is the last page. When
+            // the data provider does not page itself, LoadCount counts from the first row, so it
+            // is compared against start + count, as in the inferred For each version below.
             if (count != null && this.SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                loadMethodSB.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+                loadMethodSB.AppendLine(string.Format(ParametersHelper.ContainsPagingParameters(dataProvider) ? "If &{0} < &{1}" : "If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
                 loadMethodSB.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
                 loadMethodSB.AppendLine("Load");
                 loadMethodSB.AppendLine("EndIf");
@@ -377,8 +377,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 							default:
 								// Any other parameter must match a filter of this grid by internal
 								// name, and it receives that filter's load-event variable. When
-								// the grid has filters but none matches, generation stops with an
-								// error that names the parameter.
+								// the grid has no filters or none matches, generation stops with
+								// an error that names the parameter.
 								FiltersNode filters = base.GetChildByType<FiltersNode>();
 								if (filters != null)
 								{
@@ -396,6 +396,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 									if (!parameterFound)
 										throw new SDPanelDesignerException(string.Format(LanviRa.Resources.Messages.ParameterValueNotFoundForParameter, param.Name));
 								}
+								else
+									throw new SDPanelDesignerException(string.Format(LanviRa.Resources.Messages.ParameterValueNotFoundForParameter, param.Name));
 								break;
 						}
 						i++;
@@ -491,14 +493,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 loadMethodSB.AppendLine(string.Format("\r\nFor each {0}", this.BaseTrn.GetFullQualifiedName(this.FormDesignerPart.Model)));
             else
                 loadMethodSB.AppendLine("\r\nFor each");
-            // Each condition becomes its own where clause. Filter conditions come first, then
-            // Conditions, then AdvancedConditions, all split on semicolons.
-            foreach (string strCondition in this.GetGridConditions())
+            // Each non-empty condition becomes its own where clause. Filter conditions come first,
+            // then Conditions, then AdvancedConditions, all split on semicolons.
+            foreach (string strCondition in this.GetGridConditions().Where(c => !string.IsNullOrWhiteSpace(c)))
                 loadMethodSB.AppendLine(string.Format("where {0}", strCondition));
-            // AppendFormat adds no line break here, so the defined by clause continues the current
-            // statement before the next AppendLine.
+            // The defined by clause is written on its own line, ending the For each header before
+            // the next AppendLine.
             if (this.DefinedBy != null && !string.IsNullOrEmpty(this.DefinedBy.Data))
-                loadMethodSB.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data);
+                loadMethodSB.AppendLine(string.Format("\r\n\t\tdefined by {0}", this.DefinedBy.Data));
             // LoadRow is reset to True before each record. The user section and the LoadRowVars
             // subroutine may set it to False to drop the row.
             loadMethodSB.AppendLine(string.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
@@ -827,6 +829,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         private bool ValidateDataProviderGrid(OutputMessages output)
         {
             bool valid = true;
+            if ((DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider) == null)
+            {
+                output.Add(new OutputError(LanviRa.Resources.Messages.SDDataProviderMustBeSpecified, MessageLevel.Error, new FormDesignerPosition(this)));
+                return false;
+            }
             List<string> validNames = GetValidNamesFromDataProvider();
             foreach(IGridVariableNode varNode in GridVariables)
             {

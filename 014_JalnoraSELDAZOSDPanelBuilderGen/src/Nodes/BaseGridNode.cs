@@ -1010,6 +1010,20 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		// the output SDT, and keeps going after the first mismatch so that all errors are listed.
 		private bool ValidateDataProviderGrid(Artech.Common.Diagnostics.OutputMessages output)
 		{
+			// A data provider reference that no longer resolves is reported as the Load generation
+			// reports it, and a data provider whose output is not an SDT is reported too, since
+			// the grid's item variable is declared on that SDT.
+			DataProvider dataprovider = DataProvider.GetKBObject(FormDesignerPart.Model) as DataProvider;
+			if (dataprovider == null)
+			{
+				output.Add(new Artech.Common.Diagnostics.OutputError(Messages.SDDataProviderMustBeSpecified, Artech.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
+				return false;
+			}
+			if (!(dataprovider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(FormDesignerPart.Model) is SDT))
+			{
+				output.Add(new Artech.Common.Diagnostics.OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dataprovider.Name), Artech.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
+				return false;
+			}
 			bool res = true;
 			var validNames = GetValidNamesFromDataProvider();
 			foreach (var gridVariableNode in GridVariables)
