@@ -410,9 +410,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			
 			if(attNode != null && this.SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                // The bottom summary is loaded only when the loop filled fewer rows than count,
-                // that is, when this is the last page.
-                sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+                // The bottom summary is loaded only when the loop filled fewer rows than the
+                // requested page needs, that is, when this is the last page; without paging
+                // parameters LoadCount counts from the first row, so start is added.
+                if(ParametersHelper.ContainsPagingParameters(additionalDP))
+                    sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+                else
+                    sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
                 sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));
                 sb.AppendLine("Load");
                 sb.AppendLine("EndIf");
@@ -487,11 +491,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		                       			break;
 		                       		}
 		                        }			                      
-		                        // A parameter that matches no filter throws, but when the grid has
-		                        // no FiltersNode at all the slot is left null without an error.
+		                        // A parameter that matches no filter throws, as it does when the
+		                        // grid has no FiltersNode at all.
 		                        if(!ok)
 		                        	throw new SDPanelDesignerException(string.Format(Messages.ParameterValueNotFoundForParameter, p.Name));
 		                	}
+		                	else
+		                		throw new SDPanelDesignerException(string.Format(Messages.ParameterValueNotFoundForParameter, p.Name));
 		            	}
 	                	i++;
                 	}
@@ -555,8 +561,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (filtersNode != null && !filtersNode.Children.IsEmpty())
             {
                 // Filter conditions are yielded first, then Conditions, then AdvancedConditions;
-                // empty filter conditions are not skipped here.
+                // empty filter conditions are skipped here.
                 foreach (var condition in from x in filtersNode.GetChildrenByType<FilterNode>()
+                                          where !string.IsNullOrEmpty(x.Condition.Data)
                                           select x.Condition.Data)
                 {
                     yield return condition;
@@ -652,7 +659,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			
             if (attNode != null && this.SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                // Unlike the data provider grid, this test adds start, because LoadCount here
+                // As in the data provider grid without paging parameters, this test adds start, because LoadCount here
                 // counts every record from the beginning: with start = 20 and count = 10, a
                 // LoadCount of 27 means the data ran out and the summary row is added.
                 sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
