@@ -146,12 +146,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 				case "BaseTrn":
 					// Setting a data provider hides the base transaction. Otherwise the base
-					// transaction is shown only when the grid has attributes.
+					// transaction is shown when the grid has attributes or uses an inferred for each.
 					if (DataProvider != null)
 					{
 						return false;
 					}
-					return !GridAttributes.IsEmpty();
+					return !GridAttributes.IsEmpty() || GridType == GridType_Enum.WithoutBaseTableForEachInfered;
 
 				default:
 					return true;
@@ -318,8 +318,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			sb.AppendLine("EndFor");
 			if (attribute_part != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				// The bottom summary is added only when the final LoadCount is below count.
-				sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdForm_part.GetVariableNameFromId("count")));
+				// The bottom summary is added only when the final LoadCount is below count, or
+				// below count + start when the data provider does not page by itself.
+				if (!ParametersHelper.ContainsPagingParameters(dataprovider))
+				{
+					sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), sdForm_part.GetVariableNameFromId("count"), sdForm_part.GetVariableNameFromId("start")));
+				}
+				else
+				{
+					sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdForm_part.GetVariableNameFromId("count")));
+				}
 				sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
 				sb.AppendLine("Load");
 				sb.AppendLine("EndIf");

@@ -286,9 +286,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			switch (propertyName)
 			{
 				case "BaseTrn":
-					// BaseTrn is shown only for grids with attributes and no data provider, since
-					// a data provider grid never reads BaseTrn.
-					return DataProvider == null ? !GridAttributes.IsEmpty() : false;
+					// BaseTrn is shown only for grids with no data provider, since a data provider
+					// grid never reads BaseTrn: for grids with attributes, and for the inferred For
+					// each grid, whose Load is a For each on BaseTrn.
+					return DataProvider == null ? !GridAttributes.IsEmpty() || GridType == GridType_Enum.WithoutBaseTableForEachInfered : false;
 				case "SummaryLocation":
 					return GetChildByType<AttributesNode>() != null;
 				default:
