@@ -165,8 +165,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             List<string> validTableAttrs = new List<string>();
             var model = base.FormDesignerPart.Model;
             // Reads the data provider's OutputSDT property and casts the referenced object to SDT;
-            // if it is not an SDT the cast yields null and the next line fails.
-            var outputSdt = ((Jalnora.Common.Properties.PropertiesObject)DataProvider.GetKBObject(model)).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(model) as Jalnora.Genexus.Common.Objects.SDT;
+            // if it is unset or not an SDT, no valid names are returned.
+            var outputSdt = ((Jalnora.Common.Properties.PropertiesObject)DataProvider.GetKBObject(model)).GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(model) as Jalnora.Genexus.Common.Objects.SDT;
+            if (outputSdt == null)
+                return validTableAttrs;
             // Keeps group items and plain SDT fields; simple items flagged as member or variable
             // are excluded because they are not valid input names for the grid.
             var attrs = outputSdt.SDTStructure.Root.GetItems<SDTItem>().Where(i => !(i is SDTSimpleItem sdti) || (!sdti.IsMember && !sdti.IsVariable));
