@@ -349,9 +349,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (SummaryLocation == SummaryLocation_Enum.Bottom && this.GetChildByType<AttributesNode>() != null)
 			{
-				// Here the bottom summary is compared against count alone, while the inferred For
-				// each version compares against start + count.
-				sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), sdPanel.GetVariableNameFromId("count")));
+				// When the data provider pages itself, LoadCount covers only the page, so the
+				// bottom summary is compared against count. Otherwise it is compared against start + count.
+				sb.AppendLine(ParametersHelper.ContainsPagingParameters(dataprovider)
+					? string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), sdPanel.GetVariableNameFromId("count"))
+					: string.Format("If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), sdPanel.GetVariableNameFromId("count"), sdPanel.GetVariableNameFromId("start")));
 				sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));						
 				sb.AppendLine("Load");
 				sb.AppendLine("EndIf");
@@ -478,8 +480,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (filters != null && !filters.Children.IsEmpty())
 			{
-				// Unlike the conditions property, empty filter conditions are not skipped here.
-				foreach (string c in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				// As in the conditions property, empty filter conditions are skipped here.
+				foreach (string c in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrEmpty(c)))
 				{
 					yield return c;
 				}
@@ -528,10 +530,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			foreach (string condition in this.GetGridConditions())
 				sbLoadNode.AppendLine(string.Format("where {0}", condition));
 
-			// The defined by clause is written with AppendFormat and no newline. It ends up on the
-			// same output line as the following LoadCount increment.
+			// The defined by clause is written on its own line, before the LoadCount increment.
 			if(this.DefinedBy != null && !string.IsNullOrEmpty(this.DefinedBy.Data))
-				sbLoadNode.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data);
+				sbLoadNode.AppendLine(string.Format("\r\n\t\tdefined by {0}", this.DefinedBy.Data));
 
 			sbLoadNode.AppendLine(string.Format("&{0} += 1", this.GetVariableNameFromId("LoadCount")));
 			sbLoadNode.AppendLine(string.Format("&{0} = True", this.GetVariableNameFromId("LoadRow")));
