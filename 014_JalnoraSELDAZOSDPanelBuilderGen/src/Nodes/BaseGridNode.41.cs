@@ -428,8 +428,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (attributesChild != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
 				//Gets summary after the rows
-				//If &LoadCount < &count Then
-				loadCode.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < &{form.GetVariableNameFromId("count")}");
+				//If &LoadCount < &count (+ &start when paging is applied here) Then
+				loadCode.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < &{form.GetVariableNameFromId("count")}" + (ParametersHelper.ContainsPagingParameters(dataprovider) ? string.Empty : $" + &{form.GetVariableNameFromId("start")}"));
 				loadCode.AppendLine($"{GetControlNameFromId("Grid")}.ItemLayout = \"{GetControlNameFromId("GridSummary")}\"");
 				loadCode.AppendLine("Load");
 				loadCode.AppendLine("EndIf");
@@ -573,9 +573,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			FiltersNode filtersChild = this.GetChildByType<FiltersNode>();
 			if (filtersChild != null && !filtersChild.Children.IsEmpty())
 			{
-				// Each filter contributes its condition, even an empty one; the WithBaseTable
-				// property value below skips empty conditions instead.
-				foreach (var condition in filtersChild.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				// Each filter with a non-empty condition contributes it, as the WithBaseTable
+				// property value below also does.
+				foreach (var condition in filtersChild.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrEmpty(c)))
 					yield return condition;
 			}
 
@@ -631,10 +631,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			foreach (var condition in this.GetGridConditions())
 				loadCode.AppendLine($"where {condition}");
 
-			// AppendFormat adds no line break, so the defined by clause shares a line with the
-			// next generated statement.
+			// The defined by clause is written on its own line, ahead of the next generated
+			// statement.
 			if (this.DefinedBy != null && !string.IsNullOrEmpty(this.DefinedBy.Data))
-				loadCode.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data);
+				loadCode.AppendLine($"\r\n\t\tdefined by {this.DefinedBy.Data}");
 
 			//&LoadCount += 1;
 			loadCode.AppendLine($"&{GetVariableNameFromId("LoadCount")} += 1");
