@@ -314,9 +314,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				// The bottom summary is added only when fewer than count rows were loaded. This
-				// compares LoadCount against count alone, without start.
-				sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+				// The bottom summary is added only when fewer than count rows were loaded. Without
+				// paging parameters LoadCount also counts rows before the page, so start is added.
+				sb.AppendLine(ParametersHelper.ContainsPagingParameters(dataprovider)
+					? string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"))
+					: string.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
 				sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
 				sb.AppendLine("Load");
 				sb.AppendLine("EndIf");
@@ -493,7 +495,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 			// Each condition becomes its own where clause. Filter conditions come first, then the
 			// Conditions entries, then AdvancedConditions, each of the last two split on ';'.
-			foreach (string cond in GetGridConditions())
+			foreach (string cond in GetGridConditions().Where(c => !string.IsNullOrWhiteSpace(c)))
 			{
 				sb.AppendLine(string.Format("where {0}", cond));
 			}
