@@ -369,9 +369,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             if (this.GetChildByType<AttributesNode>() != null && this.SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                // With the summary at the bottom, it is added only when fewer than count rows were
-                // produced. This means the data ran out on this page.
-                strVars.AppendLine($"If &{this.GetVariableNameFromId("LoadCount")} < &{form.GetVariableNameFromId("count")}");
+                // With the summary at the bottom, it is added only when LoadCount stays below the
+                // end of the page (count, or start+count when paging is done here). This means
+                // the data ran out on this page.
+                string summaryLimit = ParametersHelper.ContainsPagingParameters(dataprovider) ? $"&{form.GetVariableNameFromId("count")}" : $"&{form.GetVariableNameFromId("count")} + &{form.GetVariableNameFromId("start")}";
+                strVars.AppendLine($"If &{this.GetVariableNameFromId("LoadCount")} < {summaryLimit}");
                 strVars.AppendLine($"{this.GetControlNameFromId("Grid")}.ItemLayout = \"{this.GetControlNameFromId("GridSummary")}\"");
                 strVars.AppendLine("Load");
                 strVars.AppendLine("EndIf");
@@ -563,14 +565,17 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             foreach (string condition in GetGridConditions())
             {
-                strVars.AppendLine($"where {condition}");
+                if (!String.IsNullOrWhiteSpace(condition))
+                {
+                    strVars.AppendLine($"where {condition}");
+                }
             }
 
             if (this.DefinedBy != null && !String.IsNullOrEmpty(this.DefinedBy.Data))
             {
-                // AppendFormat adds no line break, so the defined-by clause ends up on the same
-                // line as the next statement written.
-                strVars.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data);
+                // The defined-by clause is ended with a line break, so the next statement starts
+                // on its own line.
+                strVars.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data).AppendLine();
             }
 
             strVars.AppendLine($"&{this.GetVariableNameFromId("LoadCount")} += 1");
