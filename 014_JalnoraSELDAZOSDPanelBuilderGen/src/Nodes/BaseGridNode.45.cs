@@ -365,11 +365,18 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             sbCode.AppendLine("EndFor");
 
-            // The bottom summary row is added only when fewer than count rows were counted, which
-            // marks the last, partial page.
+            // The bottom summary row is added only when fewer rows were counted than the end of the
+            // requested page, which marks the last, partial page.
             if (attributesChild != null && SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                sbCode.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("count")));
+                if (ParametersHelper.ContainsPagingParameters(dp))
+                {
+                    sbCode.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("count")));
+                }
+                else
+                {
+                    sbCode.AppendLine(string.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("count"), sdForm.GetVariableNameFromId("start")));
+                }
                 sbCode.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
                 sbCode.AppendLine("Load");
                 sbCode.AppendLine("EndIf");
@@ -571,12 +578,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 // Each condition becomes its own where clause, so all conditions must hold
                 // together.
+                if (string.IsNullOrWhiteSpace(cond))
+                {
+                    continue;
+                }
                 sbCode.AppendLine(string.Format("where {0}", cond));
             }
 
             if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
             {
-                sbCode.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+                sbCode.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
             }
 
             sbCode.AppendLine(string.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
