@@ -401,8 +401,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                             }
                         }
 
-                        idx++;
                     }
+
+                    idx++;
                 }
 
                 return String.Join(",", parameters);
@@ -701,9 +702,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 yield return new FormVariable(dataProviderGridVariable, "DataProviderSdtItem");
             }
 
-            // LoadCount is declared only for base-table and data-provider grids, but the inferred
-            // For each code also writes it.
-            if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+            // LoadCount is declared for base-table, data-provider and inferred For each grids.
+            if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered)
             {
                 Variable loadCountVariable = new Variable(varsPart) { Type = eDBType.NUMERIC };
                 yield return new FormVariable(loadCountVariable, "LoadCount");
