@@ -330,7 +330,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				int i = 0;
 				foreach(Parameter p in signature.Parameters.Where(parameter => parameter.Name != "ReturnValue"))
 				{
-					// Parameters whose Object is null take no slot index and get no value.
+					// Parameters whose Object is null keep their slot index but get no value.
 					if (p.Object != null)
 					{
 						string param = p.Name.ToLowerInvariant();
@@ -372,9 +372,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 							}
 
 						}
-						/*Next Parameter*/
-						i++;
 					}
+					/*Next Parameter*/
+					i++;
 				}
 				return String.Join(",", parameterValues);
 			}
@@ -482,10 +482,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				loadMethodCode.AppendLine("\r\nFor each");
 			}
 
-			// Each condition becomes its own where clause; an empty text from a filter still
-			// produces a where line here.
+			// Each condition becomes its own where clause; an empty text produces no where line.
 			foreach (string condition in GetGridConditions())
 			{
+				if (String.IsNullOrWhiteSpace(condition))
+					continue;
 				loadMethodCode.AppendLine(String.Format("where {0}", condition));
 			}
 
@@ -679,9 +680,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				yield return new FormVariable(var, "DataProviderSdtItem");
 			}
 
-			// LoadCount and LoadRow are declared only for these two grid types, although the
-			// inferred For each code also uses them.
-			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+			// LoadCount and LoadRow are declared only for the grid types whose code uses them.
+			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered)
 			{
 				var = new Jalnora.Genexus.Common.Variable(varsPart);
 				var.Type = Jalnora.Genexus.Common.eDBType.NUMERIC;
@@ -714,9 +714,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		public bool RequiresPagingVariables()
 		{
 			GridType_Enum gridType = GridType;
-			// Grids bound to an SDT and inferred For each grids do not use the form's paging
-			// variables.
-			return (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.WithoutBaseTable || gridType == GridType_Enum.DataProviderGrid);
+			// Grids bound to an SDT do not use the form's paging variables.
+			return (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.WithoutBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
