@@ -408,7 +408,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (rowLayoutNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
 				// Insert grid summary layout - it should only be used when the end of page is reached
-				loadCode.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("count")));
+				if (!ParametersHelper.ContainsPagingParameters(dataprovider))
+					loadCode.AppendLine(string.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("count"), sdForm.GetVariableNameFromId("start")));
+				else
+					loadCode.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdForm.GetVariableNameFromId("count")));
 				loadCode.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
 				loadCode.AppendLine("Load");
 				loadCode.AppendLine("EndIf");
@@ -534,7 +537,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			FiltersNode filtersNode = GetChildByType<FiltersNode>();
 			if (filtersNode != null && filtersNode.Children.Any())
 			{
-				foreach (string condition in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				foreach (string condition in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrEmpty(c)))
 				{
 					yield return condition;
 				}
@@ -591,7 +594,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				loadCode.AppendLine($"where {condition}");
 			}
 			if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
-				loadCode.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+				loadCode.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
 
 			loadCode.AppendLine(string.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
 			loadCode.AppendLine(string.Format("&{0} = True", GetVariableNameFromId("LoadRow")));
