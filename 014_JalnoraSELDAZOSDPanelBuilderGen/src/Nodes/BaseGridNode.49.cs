@@ -447,9 +447,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				if (this.SummaryLocation == SummaryLocation_Enum.Bottom)
 				{
-					// The bottom summary is added only when fewer rows than count were loaded,
+					// The bottom summary is added only when the rows read end before the page does,
 					// i.e. on the last, partial page.
-					sb.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+					sb.AppendLine(String.Format("If &{0} < &{1}" + (ParametersHelper.ContainsPagingParameters(dataProvider) ? "" : " + &{2}"), GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
 					sb.AppendLine(String.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));
 					sb.AppendLine("Load");
 					sb.AppendLine("EndIf");
@@ -582,13 +582,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			FiltersNode filtersNode = this.GetChildByType<FiltersNode>();
 			if (filtersNode != null && !filtersNode.Children.IsEmpty())
 			{
-				foreach (string st in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				foreach (string st in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !String.IsNullOrEmpty(c)))
 				{
 					yield return st;
 				}
 			}
 			// Conditions and advanced conditions are split on ';' so each piece becomes its own
-			// where clause; filter conditions come first, one per filter, even when empty.
+			// where clause; filter conditions come first, one per filter with a condition.
 			if (Conditions != null && !String.IsNullOrEmpty(Conditions.Data))
 			{
 				foreach (string st in Conditions.Data.Split(';'))
@@ -846,9 +846,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				}
 				yield return new FormVariable(sdtVar, "DataProviderSdtItem");
 			}
-			// LoadCount and LoadRow are declared only for base-table and data provider grids,
-			// although the inferred For Each load code also refers to them.
-			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+			// LoadCount and LoadRow are declared for base-table, data provider and inferred For
+			// Each grids.
+			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid || gridType == GridType_Enum.WithoutBaseTableForEachInfered)
 			{
 				Variable loadCountVar = new Variable(varsPart);
 				loadCountVar.Type = eDBType.INT;
