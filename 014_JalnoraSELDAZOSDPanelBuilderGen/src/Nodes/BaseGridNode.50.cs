@@ -380,16 +380,19 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 // When the data provider pages itself through skip and count, every returned row
                 // is already in the requested window.
+                sbInitialize.AppendLine(String.Format("If &{0} = True", GetVariableNameFromId("LoadRow")));
                 sbInitialize.AppendLine("Load");
+                sbInitialize.AppendLine("EndIf");
             }
             sbInitialize.AppendLine("EndFor");
 
             if (attributes != null && SummaryLocation == SummaryLocation_Enum.Bottom)
             {
                 // The bottom summary is added only when fewer than count rows were loaded, which
-                // is taken to mean the last page was reached. This check does not add start,
-                // unlike the inferred For each version.
-                sbInitialize.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+                // is taken to mean the last page was reached. Without paging parameters LoadCount
+                // includes skipped rows, so start is added as in the inferred For each version.
+                string bottomCheck = ParametersHelper.ContainsPagingParameters(dataprovider) ? "If &{0} < &{1}" : "If &{0} < &{1} + &{2}";
+                sbInitialize.AppendLine(String.Format(bottomCheck, GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
                 sbInitialize.AppendLine(String.Format("{0}.ItemLayout = \"{1}\"", 
                     GetControlNameFromId("Grid"),
                     GetControlNameFromId("GridSummary")));
@@ -590,18 +593,18 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 sbInitialize.AppendLine("\r\nFor each");
             }
 
-            // Each condition becomes its own where clause. Split conditions are emitted as they
-            // are, so an empty segment after a trailing ';' yields a bare "where".
-            foreach (string condition in GetGridConditions())
+            // Each condition becomes its own where clause. Empty segments, such as one after a
+            // trailing ';', are skipped.
+            foreach (string condition in GetGridConditions().Where((c) => !String.IsNullOrWhiteSpace(c)))
             {
                 sbInitialize.AppendLine(String.Format("where {0}", condition));
             }
 
             if (DefinedBy != null && !String.IsNullOrEmpty(DefinedBy.Data))
             {
-                // AppendFormat adds no line break at the end, so the next AppendLine output
-                // follows directly after the defined by clause.
-                sbInitialize.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+                // The defined by clause ends with a line break, so the next statement starts on
+                // its own line.
+                sbInitialize.AppendLine(String.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
             }
 
             sbInitialize.AppendLine(String.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
