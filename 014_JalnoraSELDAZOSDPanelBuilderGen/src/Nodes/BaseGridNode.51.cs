@@ -306,8 +306,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				int i = 0;
 				foreach (Parameter p in signature.Parameters.Where(p => p.Name != "ReturnValue"))
 				{
-					// Parameters without an object do not advance i, so their slot stays null, and
-					// string.Join writes an empty entry for it.
+					// Parameters without an object keep their slot null, and string.Join writes an
+					// empty entry for it.
 					if (p.Object != null)
 					{
 						string name = p.Name.ToLowerInvariant();
@@ -342,8 +342,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 									throw new SDPanelDesignerException(String.Format(LanviRa.Resources.Messages.ParameterValueNotFoundForParameter, p.Name));
 							}
 						}
-						i++;
 					}
+					i++;
 				}
 				return string.Join(",", parameters);
 			}
@@ -401,7 +401,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				// Filter conditions come first, then the plain conditions, then the advanced
 				// conditions; each of the last two is split on ';' into separate where clauses.
-				var filterConditions = filters.GetChildrenByType<FilterNode>().Select(f => (string)f.Condition.Data);
+				var filterConditions = filters.GetChildrenByType<FilterNode>().Select(f => (string)f.Condition.Data).Where(c => !string.IsNullOrEmpty(c));
 				foreach (string condition in filterConditions)
 				{
 					yield return condition;
@@ -452,10 +452,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			foreach (string condition in GetGridConditions())
 				sb.AppendLine($"where {condition}");
 
-			// The defined-by clause is appended without a trailing line break, so the next
-			// generated line follows on after it.
+			// The defined-by clause is appended on its own line.
 			if (!string.IsNullOrEmpty(DefinedBy?.Data))
-				sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+				sb.AppendFormat("\r\n\t\tdefined by {0}\r\n", DefinedBy.Data);
 
 			sb.AppendLine($"&{this.GetVariableNameFromId("LoadCount")} += 1");
 			sb.AppendLine($"&{this.GetVariableNameFromId("LoadRow")} = True");
