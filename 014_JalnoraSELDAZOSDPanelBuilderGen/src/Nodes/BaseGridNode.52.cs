@@ -498,18 +498,18 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			FiltersNode filtersNode = GetChildByType<FiltersNode>();
 			if (filtersNode != null && !filtersNode.Children.IsEmpty<BaseDesignerNode>())
 			{
-				foreach (string condition in filtersNode.GetChildrenByType<FilterNode>().Select(filter => filter.Condition.Data))
+				foreach (string condition in filtersNode.GetChildrenByType<FilterNode>().Select(filter => filter.Condition.Data).Where(c => !string.IsNullOrWhiteSpace(c)))
 					yield return condition;
 			}
 			if (Conditions != null && !string.IsNullOrEmpty(Conditions.Data))
 			{
-				foreach (string condition in Conditions.Data.Split(';'))
+				foreach (string condition in Conditions.Data.Split(';').Where(c => !string.IsNullOrWhiteSpace(c)))
 					yield return condition;
 			}
 			if (AdvancedConditions != null && !string.IsNullOrEmpty(AdvancedConditions.StrCode))
 			{
 				string[] conditions = AdvancedConditions.StrCode.Split(';');
-				foreach (string condition in conditions)
+				foreach (string condition in conditions.Where(c => !string.IsNullOrWhiteSpace(c)))
 					yield return condition;
 			}
 		}
@@ -728,8 +728,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				}
 				yield return new FormVariable(variable, "DataProviderSdtItem");
 			}
-			// LoadCount and LoadRow are declared only for base-table and data provider grids.
-			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.DataProviderGrid)
+			// LoadCount and LoadRow are declared only for base-table, inferred For each and data provider grids.
+			if (gridType == GridType_Enum.WithBaseTable || gridType == GridType_Enum.WithoutBaseTableForEachInfered || gridType == GridType_Enum.DataProviderGrid)
 			{
 				variable = new Variable(varsPart);
 				variable.Type = eDBType.INTEGER;
