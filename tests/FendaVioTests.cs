@@ -135,6 +135,9 @@ namespace Tests
             Assert.Contains("menu: CustomerList WWCustomer CustomerEntry\n", output);
             // Scanned, the submenu Sales adds the work with of the module Sales.Orders under a new submenu Orders.
             Assert.Contains("Sales: Orders(Sales.Orders.WWCustomer)\n", output);
+            // Scanned, the menu of Purchases drops the entry of a deleted panel, adds the work with of Purchases/Suppliers,
+            // designed too, once, and creates no second submenu Suppliers.
+            Assert.Contains("Purchases: CustomerList | Suppliers(Purchases.Suppliers.WWCustomer) codes unique: True\n", output);
         }
 
         /// <summary>Run in the start's domain after the start: the scan of a menu in the model of the transaction's entity services.</summary>
@@ -171,8 +174,41 @@ namespace Tests
                 PatternInstanceElement subMenu = menu.PatternPart.SelectSingleElement("instance/menu").Children.AddNewElement("subMenu");
                 subMenu.Attributes.SetPropertyValue("code", "Sales");
                 Pattern().Implementation.GetInstanceEditorHelper().GetCommands(subMenu).First().Exec(new CommandData());
-                return output + "Sales: " + string.Join(" ", FendaVioInstance.FastLoad(menu).Menu.SubMenus.Single(s => s.Code == "Sales").SubMenus.Select(s =>
+                output += "Sales: " + string.Join(" ", FendaVioInstance.FastLoad(menu).Menu.SubMenus.Single(s => s.Code == "Sales").SubMenus.Select(s =>
                     s.Code + "(" + string.Join(" ", s.WebObjects.Select(w => w.Gxobject.QualifiedNameString)) + ")")) + "\n";
+
+                // A menu of the module Purchases, holding an entry the scan added for a panel since deleted. The work with,
+                // now in Purchases/Suppliers, is designed and flagged for menus too; a designed panel of Purchases/Archive/Suppliers
+                // would need a second submenu Suppliers. The scan drops the entry, adds the work with once and keeps codes unique.
+                var purchases = new Module(model) { Name = "Purchases", Module = model.RootModule };
+                purchases.Save();
+                var suppliers = new Module(model) { Name = "Suppliers", Module = purchases };
+                suppliers.Save();
+                var archive = new Module(model) { Name = "Archive", Module = purchases };
+                archive.Save();
+                var archivedSuppliers = new Module(model) { Name = "Suppliers", Module = archive };
+                archivedSuppliers.Save();
+                string designed = model.Objects.GetByName("CustomerEntry").Single().Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().SerializedContent;
+                entityServices.KBObject.Module = suppliers;
+                KBObject suppliersWorkWith = KBObject.Create(model, Artech.Genexus.Common.ObjClass.WebPanel);
+                suppliersWorkWith.Name = "WWCustomer";
+                suppliersWorkWith.Module = suppliers;
+                suppliersWorkWith.Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().SerializedContent = designed;
+                suppliersWorkWith.Save();
+                KBObject archived = KBObject.Create(model, Artech.Genexus.Common.ObjClass.WebPanel);
+                archived.Name = "SupplierEntry";
+                archived.Module = archivedSuppliers;
+                archived.Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().SerializedContent = designed;
+                archived.Save();
+                Create(model, Artech.Genexus.Common.ObjClass.WebPanel, "SupplierList");
+                PatternInstance purchasesMenu = Menu(model, Web(model, "SupplierList", "generatedByScanMenu='True'"));
+                purchasesMenu.Module = purchases;
+                model.Objects.GetByName("SupplierList").Single().Delete();
+                Pattern().Implementation.GetInstanceEditorHelper().GetCommands(purchasesMenu.PatternPart.SelectSingleElement("instance/menu")).First().Exec(new CommandData());
+                FendaVioInstance scanned = FendaVioInstance.FastLoad(purchasesMenu);
+                return output + "Purchases: " + string.Join(" ", scanned.Menu.WebObjects.Select(w => w.GxobjectName)) + " | Suppliers(" +
+                    string.Join(" ", scanned.Menu.SubMenus.Single(s => s.Code == "Suppliers").WebObjects.Select(w => w.Gxobject.QualifiedNameString)) +
+                    ") codes unique: " + scanned.ValidateCode(out _, out _) + "\n";
             }
         }
 
