@@ -157,7 +157,8 @@ namespace Tests
         }
     
         // The editor's commands on a grid attribute of the prompt: its order exists already, so adding one is disabled; adding
-        // a filter for it adds a filter attribute based on it to the prompt's filter.
+        // a filter for it adds a filter attribute based on it to the prompt's filter; beside a filter attribute whose attribute
+        // is not chosen yet, adding a filter stays enabled (its status query threw).
         [Fact]
         public void EditorCommands_OnAGridAttribute_AddItsFilter()
         {
@@ -166,6 +167,8 @@ namespace Tests
             Assert.Contains("commands: Add order for attribute, Add filter for attribute, Add filter for attribute, Help, Show Preview", edited);
             Assert.Contains("add order enabled: False", edited);
             Assert.Contains("filter CustomerName_Filter on CustomerName", edited);
+            // A filter attribute shown in the filters whose attribute is not chosen yet: the command's status still answers.
+            Assert.Contains("add filter enabled beside an unset filter: True", edited);
         }
 
         /// <summary>Run in the start's domain after the start: the editor's commands run on the generated prompt's CustomerName.</summary>
@@ -183,6 +186,11 @@ namespace Tests
                 commands[1].Exec(new Artech.Common.Framework.Commands.CommandData());
                 foreach (PatternInstanceElement filter in instance.PatternPart.SelectElements("//prompt/filter/filterAttribute"))
                     text.AppendLine($"filter {filter.Attributes["name"]} on {(filter.Attributes["basedOn"] as KBObject)?.Name}");
+                PatternInstanceElement unset = instance.PatternPart.SelectSingleElement("//prompt/filter").Children.AddNewElement("filterAttribute");
+                unset.Attributes.SetPropertyValue("displayIn", Jalnora.SELDAZO.Common.FilterDisplayIn_Enum.Filters);
+                status = new Artech.Common.Framework.Commands.CommandStatus(Artech.Common.Framework.Commands.CommandState.Disabled);
+                commands[1].Query(new Artech.Common.Framework.Commands.CommandData(), status);
+                text.AppendLine("add filter enabled beside an unset filter: " + (status.State == Artech.Common.Framework.Commands.CommandState.Enabled));
                 return text.ToString();
             }
         }
