@@ -108,6 +108,39 @@ namespace Tests
             Assert.Contains("without CustomerName: False, 1 messages: The attribute CustomerName is not configured in the transaction Customer", output);
         }
 
+        // A grid column (attribute or variable) with contextual help whose description holds an apostrophe: the description
+        // goes HTML-encoded into the generated single-quoted title, so the literal is not cut short.
+        [Fact]
+        public void Generation_GridColumnHelpTitleKeepsAnApostropheInItsDescription()
+        {
+            KBModel model = new KnowledgeBase("FormKB", Path.GetTempPath()).DesignModel;
+            var grid = new AttributesElement();
+            AttributeElement column = grid.AddAttribute(new Artech.Genexus.Common.Objects.Attribute(model) { Name = "CustomerName" });
+            column.Description = "Customer's name";
+            column.ContextualHelpValue = "\"Help\"";
+            VariableElement note = grid.AddVariable("Note");
+            note.Description = "Customer's note";
+            note.ContextualHelpValue = "\"Help\"";
+            var code = new System.Text.StringBuilder();
+            foreach (object item in new object[] { column, note })
+                item.GetType().GetMethod("AppendInitializeContextualHelpImageEventCode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(item, new object[] { code });
+
+            string[] titles = code.ToString().Split('\n').Where(l => l.Contains(".Title = ")).ToArray();
+            Assert.Equal(2, titles.Length);
+            Assert.Contains("CustomerName.Title = '<div class=\"LanviRaSection_FloatLeft\">Customer&#39;s name</div>", titles[0]);
+            Assert.Contains("Note.Title = '<div class=\"LanviRaSection_FloatLeft\">Customer&#39;s note</div>", titles[1]);
+        }
+
+        // The build of a form whose action asks for confirmation with a message longer than twenty characters: the
+        // variable the generated event puts the message in holds all of it.
+        [Fact]
+        public void Build_ConfirmMessageVariableHoldsTheWholeMessage()
+        {
+            string output = StartDomain.Run(null, "", typeof(ConfirmBuild), out _);
+            Assert.Contains("&ConfirmMessage = \"Are you sure you want to delete this customer?\"", output);
+            Assert.Contains("ConfirmMessage variable: CHARACTER(48)", output);
+        }
+
         static PatternDefinition Pattern() => PatternEngine.GetPatternDefinition(LanviRa.Utils.Constants.ValriRexGUID) ??
             PatternEngine.LoadPatterns(new[] { typeof(ValriRexPattern).Assembly }, AppDomain.CurrentDomain.BaseDirectory).Single();
 
@@ -139,6 +172,22 @@ namespace Tests
                 instance.Definition.Implementation.GetBuildProcess().UpdateParentObject(trn, instance);
                 return "== form\n" + trn.Parts.Get<WebFormPart>().EditableContent + "\n== rules\n" + trn.Parts.Get<RulesPart>().Source +
                     "\n== events\n" + trn.Parts.Get<EventsPart>().Source + "\n== ";
+            }
+        }
+
+        /// <summary>Run in the start's domain after the start: the generated instance given a Delete action that asks for confirmation, and built.</summary>
+        public static class ConfirmBuild
+        {
+            public static string Run()
+            {
+                Transaction trn = Generated(out PatternInstance instance);
+                PatternInstanceElement action = instance.PatternPart.SelectSingleElement("//TrnForm").Children.AddNewElement("action");
+                action.Attributes["name"] = "Delete";
+                action.Attributes["confirm"] = "True";
+                action.Attributes["confirmMessage"] = "\"Are you sure you want to delete this customer?\"";
+                instance.Definition.Implementation.GetBuildProcess().UpdateParentObject(trn, instance);
+                var variable = trn.Variables.GetVariable("ConfirmMessage");
+                return trn.Parts.Get<EventsPart>().Source + $"\nConfirmMessage variable: {variable.Type}({variable.Length})\n";
             }
         }
 
