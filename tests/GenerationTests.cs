@@ -199,6 +199,44 @@ namespace Tests
             Assert.DoesNotContain("&Old", rules);
         }
 
+        [Fact]
+        public void SDPanelActions_InBothRegions_GetACellPerColumnWidth()
+        {
+            // An actions node with a button and a custom button (its Width left at 0) on the left, and an image action (its image
+            // position set) on the right.
+            string layout = InStart(d => d.GenerateSDPanelActions())[0];
+            var tables = new System.Xml.XmlDocument();
+            tables.LoadXml("<detail>" + layout + "</detail>");
+            foreach (string region in new[] { "Left", "Right" })
+            {
+                var table = (System.Xml.XmlElement)tables.SelectSingleNode($"//table[@controlName='Actions_{region}Table']");
+                var cells = table.SelectNodes("row/cell").Cast<System.Xml.XmlNode>().ToList();
+                Assert.Equal(table.GetAttribute("columnsStyle").Split(';').Length, cells.Count);
+                // The empty cell sits where the spacer's width is: after the left actions, before the right ones.
+                Assert.False((region == "Left" ? cells.Last() : cells.First()).HasChildNodes);
+            }
+            // A custom button of no width takes a share of the table, not a zero-width column.
+            Assert.Equal("50%;50%;0%", ((System.Xml.XmlElement)tables.SelectSingleNode("//table[@controlName='Actions_LeftTable']")).GetAttribute("columnsStyle"));
+            Assert.Matches("<action controlName=\"Photo_Action\"[^>]* imagePosition=\"Below Text\"", layout);
+        }
+
+        [Fact]
+        public void DynamicLayout_OfSeveralLayouts_RenamesEachLayoutsControlsOnce()
+        {
+            // Two layouts whose user regions place the text blocks that were generated as First and Second, since renamed
+            // Second and Third: each layout names them once, Second and Third.
+            string[] regions = InStart(d => d.GenerateDynamicLayoutOfTwoLayouts());
+            Assert.Equal(2, regions.Length);
+            Assert.All(regions, r => Assert.Equal("Textblock_Second,Textblock_Third", r));
+        }
+
+        [Fact]
+        public void LayoutContent_WhoseAttributesSlotWasRenamed_IsGenerated()
+        {
+            // The panel's section still names the slot that the layout has renamed since (before the panel is updated).
+            Assert.Contains("<layout", InStart(d => d.GenerateWithRenamedAttributesSlot())[0]);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -434,6 +472,99 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.InnerXml, written.GetAttribute("events"), written.GetAttribute("variables"), output };
+        });
+
+        // The sample's layout template, with an image action's template beside the button's.
+        void AddImageActionTemplate()
+        {
+            var template = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("SDDesignerLayout");
+            var detail = new System.Xml.XmlDocument().CreateElement("detail");
+            template.PatternPart.PanelElement.ToXml(detail);
+            var button = (System.Xml.XmlElement)detail.SelectSingleNode("//action[@controlName='Action_Level2_HighPriority']");
+            var image = (System.Xml.XmlElement)button.CloneNode(true);
+            image.SetAttribute("controlName", "Action_Image");
+            button.ParentNode.AppendChild(image);
+            template.PatternPart.PanelElement.FromXml(detail, Artech.Packages.Patterns.Objects.SerializationFormat.Internal);
+        }
+
+        public string[] GenerateSDPanelActions() => Reported(() =>
+        {
+            OpenSample();
+            AddImageActionTemplate();
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            BaseDesignerNode actions = Add(part.RootElement, SDNode("ActionsNode"));
+            Add(actions, typeof(SD.ActionNode));
+            ((SD.ActionNode)Add(actions, typeof(SD.ActionNode))).ButtonType = SD.ActionNode.ButtonTypeEnum.Custom;
+            var image = (SD.ActionNode)Add(actions, typeof(SD.ActionNode));
+            image.InternalName = "Photo";
+            image.Type = SD.ActionTypeEnum.Image;
+            image.Region = SD.Region_Enum.Right;
+            image.ImagePosition = Jalnora.SELDAZO.SDPanelBuilderGen.Helpers.ImagePositionEnum.BelowText;
+
+            Save(part);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            panel.PatternPart.PanelElement.ToXml(written);
+            return new[] { written.InnerXml };
+        });
+
+        // The sample's card layout with two text block slots, generated as First and Second and renamed Second and Third since;
+        // its object holds two layouts whose user regions place both. Returns the control names in each user region.
+        public string[] GenerateDynamicLayoutOfTwoLayouts() => Reported(() =>
+        {
+            OpenSample();
+            var layout = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CardLayout");
+            FormDesignerPart part = layout.Parts.Get<FormDesignerPart>();
+            var root = (BaseDesignerDynamicLayoutRootNode)part.RootElement;
+            root.Title = "Card";
+            root.LayoutType = DynamicLayoutTypeEnum.Detail;
+            BaseDesignerNode elements = part.RootElement.GetChildByType<Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>();
+            BaseDesignerNode first = elements.Children.Single();
+            BaseDesignerNode second = Add(elements, typeof(Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionTextblockNode));
+            first.InternalName = "Second";
+            first.InternalNameUsedInGenerator = "First";
+            second.InternalName = "Third";
+            second.InternalNameUsedInGenerator = "Second";
+            string region = "<table controlName=\"UserRegion\"><row><cell><textblock controlName=\"Textblock_First\" /></cell><cell><textblock controlName=\"Textblock_Second\" /></cell></row></table>";
+            var detail = new System.Xml.XmlDocument();
+            detail.LoadXml("<detail><layout Platform=\"Any Android\">" + region + "</layout><layout Platform=\"Any iOS\">" + region + "</layout></detail>");
+            layout.PatternPart.PanelElement.FromXml(detail.DocumentElement, Artech.Packages.Patterns.Objects.SerializationFormat.Internal);
+
+            Save(part);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            layout.PatternPart.PanelElement.ToXml(written);
+            return written.SelectNodes("//table[@controlName='UserRegion']").Cast<System.Xml.XmlNode>()
+                .Select(r => string.Join(",", r.SelectNodes(".//textblock").Cast<System.Xml.XmlElement>().Select(t => t.GetAttribute("controlName")))).ToArray();
+        });
+
+        // The sample's card panel, its content given an attributes section in the card layout's attributes slot, which the
+        // layout then renames; the panel is saved before it is updated.
+        public string[] GenerateWithRenamedAttributesSlot() => Reported(() =>
+        {
+            OpenSample();
+            var layout = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CardLayout");
+            ((BaseDesignerDynamicLayoutRootNode)layout.Parts.Get<FormDesignerPart>().RootElement).Title = "Card";
+            BaseDesignerNode elements = layout.Parts.Get<FormDesignerPart>().RootElement.GetChildByType<Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>();
+            BaseDesignerNode slot = Add(elements, typeof(Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionAttributesNode));
+            slot.InternalName = "Fields";
+            var detail = new System.Xml.XmlDocument();
+            detail.LoadXml("<detail><layout Platform=\"Any Android\" /></detail>");
+            layout.PatternPart.PanelElement.FromXml(detail.DocumentElement, Artech.Packages.Patterns.Objects.SerializationFormat.Internal);
+            Save(layout.Parts.Get<FormDesignerPart>());
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CardPanel");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var content = part.RootElement.GetChildByType<SD.LayoutContentNode>();
+            var section = (SD.AttributesNode)Add(content, typeof(SD.AttributesNode));
+            section.LayoutSlotName = "Fields";
+            slot.InternalName = "Details";
+
+            Save(part);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            panel.PatternPart.PanelElement.ToXml(written);
+            return new[] { written.InnerXml };
         });
     }
 }
