@@ -190,6 +190,21 @@ namespace Tests
         }
 
         [Fact]
+        public void SDPanelGridOfVariablesLoadedFromAttributes_LoadsThemInAValidForEach()
+        {
+            string[] parts = InStart(d => d.GenerateSDPanelWithInferredGrid());
+            string events = parts[0];
+            string[] declared = System.Text.RegularExpressions.Regex.Matches(parts[1], "<Variable Name=\"(\\w+)\"").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value).ToArray();
+
+            // The grid's Load is a For each on the transaction: a filter left without a condition gives no where clause, the
+            // defined-by clause ends its line, and every variable the Load counts and pages with is declared.
+            Assert.Contains("For each Customer", events);
+            Assert.DoesNotMatch(@"(?im)^\s*where\s*$", events);
+            Assert.Matches(@"defined by CustomerId\s*\n\s*&LoadCount_\w+ \+= 1", events);
+            Assert.Empty(CodeChecks.Undeclared(declared, events));
+        }
+
+        [Fact]
         public void DesignerSave_KeepsTheRulesAfterItsSlot()
         {
             // The designer's rules slot is followed by the panel's own rule and another slot, each closed by "//-".
@@ -472,6 +487,30 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.InnerXml, written.GetAttribute("events"), written.GetAttribute("variables"), output };
+        });
+
+        // The sample's SD panel with a grid on the transaction whose only field is a variable based on an attribute (so the
+        // grid loads it in an inferred For each), filtered by an attribute filter whose condition is left empty and defined
+        // by another attribute, saved: its events and variables.
+        public string[] GenerateSDPanelWithInferredGrid() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var grid = (SD.FreeStyleGridNode)Add(part.RootElement, typeof(SD.FreeStyleGridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            grid.DefinedBy = new Artech.Genexus.Common.CustomTypes.ParseAttributesList("CustomerId");
+            BaseDesignerNode section = Add(grid, SDNode("FreeStyleSectionNode"));
+            ((SD.VariableNode)Add(section.GetChildByType<SD.AttributesNode>(), typeof(SD.VariableNode))).BasedOn = new Jalnora.SELDAZO.Common.Types.BasedOnReference(Get("CustomerName").Key);
+            var filter = Add(grid, typeof(SD.FiltersNode)).GetChildByType<SD.FilterNode>(); // the filter the filters node is created with
+            filter.BasedOn = new Jalnora.SELDAZO.Common.Types.BasedOnReference(Get("CustomerName").Key);
+            filter.Condition = new Jalnora.SELDAZO.Common.Types.ConditionType(panel, "");
+
+            Save(part);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            panel.PatternPart.PanelElement.ToXml(written);
+            return new[] { written.GetAttribute("events"), written.GetAttribute("variables") };
         });
 
         // The sample's layout template, with an image action's template beside the button's.
