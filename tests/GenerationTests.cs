@@ -205,6 +205,13 @@ namespace Tests
         }
 
         [Fact]
+        public void SDPanelGrid_OnADataProviderWithoutAnSDTOutput_OrDeleted_IsInvalid()
+        {
+            // The sample's data provider returns no SDT; validating the grid reports it instead of failing.
+            Assert.Equal(new[] { "False", "False" }, InStart(d => d.SDPanelDataProviderGridIsValid()));
+        }
+
+        [Fact]
         public void DesignerSave_KeepsTheRulesAfterItsSlot()
         {
             // The designer's rules slot is followed by the panel's own rule and another slot, each closed by "//-".
@@ -511,6 +518,20 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.GetAttribute("events"), written.GetAttribute("variables") };
+        });
+
+        // A grid of the sample's SD panel on the sample's data provider (which returns no SDT): whether it is valid, then
+        // whether it is valid once the data provider is deleted.
+        public string[] SDPanelDataProviderGridIsValid() => Reported(() =>
+        {
+            OpenSample();
+            FormDesignerPart part = ((Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel")).Parts.Get<FormDesignerPart>();
+            var grid = (SD.FreeStyleGridNode)Add(part.RootElement, typeof(SD.FreeStyleGridNode));
+            KBObject dataProvider = Get("CustomerData");
+            grid.DataProvider = new KBObjectReference(dataProvider);
+            bool withoutSDT = grid.IsValid();
+            dataProvider.Delete();
+            return new[] { withoutSDT.ToString(), grid.IsValid().ToString() };
         });
 
         // The sample's layout template, with an image action's template beside the button's.
