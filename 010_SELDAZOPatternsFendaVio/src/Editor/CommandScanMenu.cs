@@ -43,8 +43,9 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
         /// <summary>
         /// _allObjects and _allSubMenuCodes are captured once, before removal. An entry removed in
-        /// this run therefore still counts as present and is not re-added by the same scan. Edits
-        /// stay on the loaded instance until SaveTo.
+        /// this run therefore still counts as present and is not re-added by the same scan. Each
+        /// submenu code the scan creates joins _allSubMenuCodes, and each work with the ES pass adds
+        /// joins _allObjects. Edits stay on the loaded instance until SaveTo.
         /// </summary>
         public override void Exec(CommandData cmdData)
         {
@@ -117,7 +118,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
 
                     // A panel is added only if it is inside the base module, is not yet in the
                     // menu, and its designer root is a web form flagged IncludeInMenu.
-                    if ( InsideModule ( pelretecWp.Module , baseModule ) && !_allObjects.Contains ( pelretecWp ) )
+                    if ( InsideModule ( pelretecWp.Module , baseModule ) && !_allObjects.Exists ( o => o?.Guid == pelretecWp.Guid ) )
                     {
                         Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart webPanelDesignerPart = pelretecWp.Parts.Get < Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart > ();
 
@@ -172,6 +173,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                                 if (webPanel != null && !_allObjects.Contains(webPanel))
                                 {
                                     AddObjectToMenu(this.BaseElement.Instance.Model, currentNode, webPanel);
+                                    _allObjects.Add(webPanel);
                                 }
                             }
                         }
@@ -299,6 +301,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
         {
             AddSubMenuMessage(p);
             _currentSubMenuAdded++;
+            _allSubMenuCodes.Add(p);
             return level.AddSubMenuByScan(p);
         }
 
@@ -315,7 +318,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
                 return stack;
             }
 
-            if (baseModule == module)
+            if (baseModule.Guid == module.Guid)
             {
                 return stack;
             }
@@ -338,7 +341,7 @@ namespace SELDAZO.Patterns.FendaVio.Editor
         /// </summary>
         private void GetModulePath(Module module, Module baseModule, Stack<Module> stack)
         {
-            if (!(module.IsRoot || module == baseModule))
+            if (!(module.IsRoot || module.Guid == baseModule.Guid))
             {
                 stack.Push(module);
                 GetModulePath(module.Module, baseModule, stack);

@@ -286,9 +286,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			switch (propertyName)
 			{
 				case "BaseTrn":
-					// BaseTrn is shown only for grids with attributes and no data provider, since
-					// a data provider grid never reads BaseTrn.
-					return DataProvider == null ? !GridAttributes.IsEmpty() : false;
+					// BaseTrn is shown only for grids with no data provider, since a data provider
+					// grid never reads BaseTrn: for grids with attributes, and for the inferred For
+					// each grid, whose Load is a For each on BaseTrn.
+					return DataProvider == null ? !GridAttributes.IsEmpty() || GridType == GridType_Enum.WithoutBaseTableForEachInfered : false;
 				case "SummaryLocation":
 					return GetChildByType<AttributesNode>() != null;
 				default:
@@ -415,8 +416,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				throw new Jalnora.SELDAZO.SDPanelBuilderGen.Exception.SDPanelDesignerException(Messages.SDDataProviderMustBeSpecified);
 			StringBuilder loadMethod = new StringBuilder();
 			loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} = 0");
-			// With the summary at the top it is emitted only on the first page (start = 0), and it
-			// counts as one loaded item, which shifts the paging window by one.
+			// With the summary at the top it is emitted only on the first page (start = 0), and its
+			// slot is counted as one loaded item on every page, so the paging window of each page
+			// is shifted alike and no row falls between two pages.
 			if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Top)
 			{
 				// The summary item is loaded through the grid's ItemLayout switched to the summary
@@ -424,8 +426,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				loadMethod.AppendLine($"If &{form.GetVariableNameFromId("start")} = 0");
 				loadMethod.AppendLine(GetControlNameFromId(BaseGridNode.ControlsId.Grid) + ".ItemLayout = \"" + GetControlNameFromId(BaseGridNode.ControlsId.GridSummary) + "\"");
 				loadMethod.AppendLine("Load");
-				loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} += 1");
 				loadMethod.AppendLine("EndIf");
+				loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} += 1");
 			}
 			// Filter mapping must come before the PrepareDataProvider call so the user subroutine
 			// can override the values taken from the filters.
@@ -444,7 +446,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			loadMethod.AppendLine($"Do {GetEventNameFromId(EventsId.SubLoadRowVars)}");
 			// Paging is filtered here only when the data provider takes no paging parameters;
 			// otherwise it already received start and count through the call arguments and every
-			// returned item is loaded.
+			// returned item that LoadRow keeps is loaded.
 			if (!ParametersHelper.ContainsPagingParameters(dataprovider))
 			{
 
@@ -460,16 +462,21 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 			else
 			{
+				loadMethod.AppendLine($"If &{GetVariableNameFromId(VariablesId.LoadRow)} = True");
 				loadMethod.AppendLine("Load");
+				loadMethod.AppendLine("EndIf");
 			}
 			loadMethod.AppendLine("EndFor");
-			// The bottom summary is added only when fewer than count items were loaded, that is,
-			// when this looks like the last page. The data provider variant compares against count
-			// alone, while the inferred variant uses start + count because its counter runs over
-			// all rows seen.
+			// The bottom summary is added only when fewer items than the page needs were loaded,
+			// that is, when this looks like the last page, or when count is 0 and every item was
+			// loaded. A data provider with paging parameters is compared against count alone;
+			// without them the counter runs over all items from the first, so, as in the inferred
+			// variant, it is compared against start + count.
 			if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				loadMethod.AppendLine($"If &{GetVariableNameFromId(VariablesId.LoadCount)} < &{form.GetVariableNameFromId("count")}");
+				loadMethod.AppendLine(ParametersHelper.ContainsPagingParameters(dataprovider)
+					? $"If &{GetVariableNameFromId(VariablesId.LoadCount)} < &{form.GetVariableNameFromId("count")}"
+					: $"If &{GetVariableNameFromId(VariablesId.LoadCount)} < &{form.GetVariableNameFromId("count")} + &{form.GetVariableNameFromId("start")} or &{form.GetVariableNameFromId("count")} = 0");
 				loadMethod.AppendLine($"{GetControlNameFromId(BaseGridNode.ControlsId.Grid)}.ItemLayout = \"{GetControlNameFromId(BaseGridNode.ControlsId.GridSummary)}\"");
 				loadMethod.AppendLine("Load");
 				loadMethod.AppendLine("EndIf");
@@ -512,12 +519,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		// Builds the call arguments in the data provider's parameter order. Parameters named
 		// OrderBy or OrderedBy map to the form's OrderBy variable, Count maps to count, Skip maps
 		// to start, and every other one maps to the grid's own variable for it. Name matching
-		// ignores case. Example: (Skip, Name, Count) gives "&start, &<Name var>, &count".
+		// ignores case. Example: (Skip, Name, Count) gives "&start, &<Name var>, &count". A
+		// parameter with no object gets an empty argument, so the later ones keep their position.
 		private string GenerateParameterOrdering(Artech.Genexus.Common.Objects.DataProvider dataprovider)
 		{
 			SDForm form = (SDForm)FormDesignerPart.RootElement;
-			return string.Join(", ", new List<Artech.Genexus.Common.Objects.Parameter>(DataProviders.Parameters(dataprovider))
-				.Select(parameter => !Strings.EqualsIgnoreCase(parameter.Name, "OrderBy")
+			return string.Join(", ", dataprovider.GetSignatures().First().Parameters.Where(parameter => !Strings.EqualsIgnoreCase(parameter.Name, "Returnvalue"))
+				.Select(parameter => parameter.Object == null ? string.Empty
+					: !Strings.EqualsIgnoreCase(parameter.Name, "OrderBy")
 					   && !Strings.EqualsIgnoreCase(parameter.Name, "OrderedBy")
 					   && !Strings.EqualsIgnoreCase(parameter.Name, "Count")
 					   && !Strings.EqualsIgnoreCase(parameter.Name, "Skip")
@@ -561,13 +570,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		}
 
 		// Yields filter conditions first, then the Conditions property, then advanced conditions.
-		// Each becomes one "where" line of the inferred For each.
+		// Each becomes one "where" line of the inferred For each, so empty ones are left out.
 		private IEnumerable<string> GetGridConditions()
 		{
 			FiltersNode filters = GetChildByType<FiltersNode>();
 			if (filters != null && !filters.Children.IsEmpty())
 			{
-				foreach (string condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				foreach (string condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrWhiteSpace(c)))
 				{
 					yield return condition;
 				}
@@ -594,8 +603,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				loadMethod.AppendLine($"If &{form.GetVariableNameFromId("start")} = 0");
 				loadMethod.AppendLine($"{GetControlNameFromId(BaseGridNode.ControlsId.Grid)}.ItemLayout = \"{GetControlNameFromId(BaseGridNode.ControlsId.GridSummary)}\"");
 				loadMethod.AppendLine("Load");
-				loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} += 1");
 				loadMethod.AppendLine("EndIf");
+				loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} += 1");
 			}
 			// Without a base transaction the For each is left unqualified, and its table is
 			// inferred from the attributes used.
@@ -613,11 +622,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				loadMethod.AppendLine($"where {condition}");
 			}
 
-			// Defined by is written after the where lines, so it stays inside the For each header
-			// ahead of the row body.
+			// Defined by is written after the where lines, on its own line, so it stays inside the
+			// For each header ahead of the row body.
 			if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
 			{
-				loadMethod.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+				loadMethod.AppendLine($"\r\n\t\tdefined by {DefinedBy.Data}");
 			}
 			loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadCount)} += 1");
 			loadMethod.AppendLine($"&{GetVariableNameFromId(VariablesId.LoadRow)} = True");
@@ -653,8 +662,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
 				// LoadCount here counts every matching row from the start, so the last-page test
-				// compares against start + count.
-				loadMethod.AppendLine($"If &{GetVariableNameFromId(VariablesId.LoadCount)} < &{form.GetVariableNameFromId("count")} + &{form.GetVariableNameFromId("start")}");
+				// compares against start + count; with count 0 every row was loaded.
+				loadMethod.AppendLine($"If &{GetVariableNameFromId(VariablesId.LoadCount)} < &{form.GetVariableNameFromId("count")} + &{form.GetVariableNameFromId("start")} or &{form.GetVariableNameFromId("count")} = 0");
 				loadMethod.AppendLine($"{GetControlNameFromId(BaseGridNode.ControlsId.Grid)}.ItemLayout = \"{GetControlNameFromId(BaseGridNode.ControlsId.GridSummary)}\"");
 				loadMethod.AppendLine("Load");
 				loadMethod.AppendLine("EndIf");
@@ -1002,6 +1011,20 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		// the output SDT, and keeps going after the first mismatch so that all errors are listed.
 		private bool ValidateDataProviderGrid(Artech.Common.Diagnostics.OutputMessages output)
 		{
+			// A data provider reference that no longer resolves is reported as the Load generation
+			// reports it, and a data provider whose output is not an SDT is reported too, since
+			// the grid's item variable is declared on that SDT.
+			DataProvider dataprovider = DataProvider.GetKBObject(FormDesignerPart.Model) as DataProvider;
+			if (dataprovider == null)
+			{
+				output.Add(new Artech.Common.Diagnostics.OutputError(Messages.SDDataProviderMustBeSpecified, Artech.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
+				return false;
+			}
+			if (!(dataprovider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(FormDesignerPart.Model) is SDT))
+			{
+				output.Add(new Artech.Common.Diagnostics.OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dataprovider.Name), Artech.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
+				return false;
+			}
 			bool res = true;
 			var validNames = GetValidNamesFromDataProvider();
 			foreach (var gridVariableNode in GridVariables)
