@@ -1020,13 +1020,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				output.Add(new Artech.Common.Diagnostics.OutputError(Messages.SDDataProviderMustBeSpecified, Artech.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
 				return false;
 			}
-			if (!(dataprovider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(FormDesignerPart.Model) is SDT))
+			SDT outputSDT = dataprovider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(FormDesignerPart.Model) as SDT;
+			if (outputSDT == null)
 			{
 				output.Add(new Artech.Common.Diagnostics.OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dataprovider.Name), Artech.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
 				return false;
 			}
 			bool res = true;
-			var validNames = GetValidNamesFromDataProvider();
+			var validNames = GetValidNamesFromDataProvider(outputSDT);
 			foreach (var gridVariableNode in GridVariables)
 			{
 				if (gridVariableNode.LoadFromDataProvider)
@@ -1041,13 +1042,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			return res;
 		}
 
-		private List<string> GetValidNamesFromDataProvider()
+		private List<string> GetValidNamesFromDataProvider(SDT outputSDT)
 		{
 			List<string> validNames = new List<string>();
-			Artech.Architecture.Common.Objects.KBModel model = FormDesignerPart.Model;
 			// Only leaf items count, so a variable named after a compound member is reported as a
 			// mismatch.
-			foreach (var item in (DataProvider.GetKBObject(model).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(model) as SDT).SDTStructure.Root.GetItems<SDTItem>().Where(i => i.IsLeafItem))
+			foreach (var item in outputSDT.SDTStructure.Root.GetItems<SDTItem>().Where(i => i.IsLeafItem))
 			{
 				validNames.Add(item.Name);
 			}
