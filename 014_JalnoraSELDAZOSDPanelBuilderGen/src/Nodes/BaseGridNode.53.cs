@@ -142,7 +142,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         }
 
         // SummaryLocation is shown only when the grid has an attributes node. BaseTrn is shown
-        // only when there is no data provider and the grid has attributes.
+        // only when there is no data provider and the grid has attributes or is the inferred For
+        // each grid.
         public bool IsVisibleProperty(string propertyName, IPropertyBag propertyBag)
         {
 			if("SummaryLocation" == propertyName)
@@ -151,7 +152,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 			else if("BaseTrn" == propertyName)
 			{
-                return DataProvider == null && !GridAttributes.IsEmpty<IGridAttributeNode>();
+                return DataProvider == null && (!GridAttributes.IsEmpty<IGridAttributeNode>() || GridType == GridType_Enum.WithoutBaseTableForEachInfered);
 			}
 			return true;
         }
@@ -309,9 +310,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             sb.AppendLine("EndFor");
             if (gridAttributeNodes != null && this.SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                // The bottom summary is added only when fewer items than count were loaded, which
-                // means the data ran out and this is the last page.
-                sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), rootForm.GetVariableNameFromId("count")));
+                // The bottom summary is added only when the data ran out within the current page.
+                // Without paging parameters LoadCount counts every row, so start is added to count.
+                if (ParametersHelper.ContainsPagingParameters(dataprovider))
+                    sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), rootForm.GetVariableNameFromId("count")));
+                else
+                    sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), rootForm.GetVariableNameFromId("count"), rootForm.GetVariableNameFromId("start")));
                 sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));
                 sb.AppendLine("Load");
                 sb.AppendLine("EndIf");
@@ -483,7 +487,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             else
                 sb.AppendLine("\r\nFor each");
 
-            foreach (string condition in GetGridConditions())
+            foreach (string condition in GetGridConditions().Where(c => !string.IsNullOrWhiteSpace(c)))
             {
                 sb.AppendLine(string.Format("where {0}", condition));
             }
