@@ -298,9 +298,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 if (SummaryLocation == SummaryLocation_Enum.Bottom)
                 {
                     // The bottom summary is added only when the page was not filled, that is, on
-                    // the last page. This comparison ignores start, unlike the inferred For each
-                    // variant.
-                    dataBuilder.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdNode.GetVariableNameFromId("count")));
+                    // the last page. When rows are windowed here, the comparison includes start,
+                    // as in the inferred For each variant.
+                    if (!ParametersHelper.ContainsPagingParameters(dpNode))
+                        dataBuilder.AppendLine(String.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), sdNode.GetVariableNameFromId("count"), sdNode.GetVariableNameFromId("start")));
+                    else
+                        dataBuilder.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdNode.GetVariableNameFromId("count")));
                     dataBuilder.AppendLine($"{this.GetControlNameFromId("Grid")}.ItemLayout = \"{this.GetControlNameFromId("GridSummary")}\"");
                     dataBuilder.AppendLine("Load");
                     dataBuilder.AppendLine("EndIf");
@@ -377,10 +380,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                                     throw new SDPanelDesignerException(String.Format(LanviRa.Resources.Messages.ParameterValueNotFoundForParameter, parm.Name));
                             }
                         }
-                        // Advances only for parameters with an Object. This keeps slot positions
-                        // in step with the parameters written so far.
-                        i++;
                     }
+                    // Advances for every parameter, so each argument stays in its parameter's slot.
+                    i++;
                 }
                 return String.Join(",", directionVars);
             }
