@@ -160,10 +160,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		#region INodeIsVisibleProperty Members
 		public bool IsVisibleProperty(string propertyName, IPropertyBag propertyBag)
 		{
-			// BaseTrn is offered only when there is no data provider and the grid has attributes,
-			// because it names the table of the inferred For each.
+			// BaseTrn is offered only when there is no data provider and the grid has attributes or
+			// is the inferred For each grid, whose For each it names.
 			if (propertyName == "BaseTrn")
-				return DataProvider == null && !Jalnora.Common.Collections.Enumerable.IsEmpty(GridAttributes);
+				return DataProvider == null && (!Jalnora.Common.Collections.Enumerable.IsEmpty(GridAttributes) || GridType == GridType_Enum.WithoutBaseTableForEachInfered);
 
 			if (propertyName == "SummaryLocation")
 				return GetChildByType<AttributesNode>() != null;
@@ -341,9 +341,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (attNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				// The bottom summary test compares LoadCount with count alone, not with start +
-				// count as the inferred For each variant does.
-				sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), baseForm.GetVariableNameFromId("count")));
+				// Without paging parameters LoadCount counts every row, so the bottom summary test
+				// compares it with start + count; otherwise it compares with count alone.
+				if (Jalnora.SELDAZO.ObjectDesigner.ParametersHelper.ContainsPagingParameters(dataProvider))
+					sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), baseForm.GetVariableNameFromId("count")));
+				else
+					sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), baseForm.GetVariableNameFromId("count"), baseForm.GetVariableNameFromId("start")));
 				sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
 				sb.AppendLine("Load");
 				sb.AppendLine("EndIf");
