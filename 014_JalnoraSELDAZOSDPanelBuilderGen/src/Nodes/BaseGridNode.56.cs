@@ -551,17 +551,19 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				foreach (string condition in filterNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
 				{
-					yield return condition;
+					if (!string.IsNullOrWhiteSpace(condition))
+						yield return condition;
 				}
 			}
 
 			if (this.Conditions != null && !string.IsNullOrEmpty(this.Conditions.Data))
 			{
-				// Conditions are split on ';' with empty pieces kept, so "A;B;" yields "A", "B"
-				// and an empty entry.
+				// Conditions are split on ';' and empty pieces are skipped, so "A;B;" yields "A"
+				// and "B".
 				foreach (string condition in this.Conditions.Data.Split(';'))
 				{
-					yield return condition;
+					if (!string.IsNullOrWhiteSpace(condition))
+						yield return condition;
 				}
 			}
 
@@ -570,7 +572,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				var conditions = this.AdvancedConditions.StrCode.Split(';');
 				foreach (string condition in conditions)
 				{
-					yield return condition;
+					if (!string.IsNullOrWhiteSpace(condition))
+						yield return condition;
 				}
 			}
 		}
@@ -602,17 +605,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 
 			// Each condition becomes a separate where clause; empty pieces from a trailing ';' in
-			// the conditions text are also emitted.
+			// the conditions texts are skipped.
 			foreach (var condition in this.GetGridConditions())
 			{
 				sb.AppendLine($"where {condition}");
 			}
 
-			// The defined-by clause is written with AppendFormat and no line break, so the next
-			// appended line follows it on the same line.
+			// The defined-by clause is written on its own line, ending with a line break.
 			if (this.DefinedBy != null && !string.IsNullOrEmpty(this.DefinedBy.Data))
 			{
-				sb.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data);
+				sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", this.DefinedBy.Data));
 			}
 
 			// The count is raised before the user code runs so that LoadRow = False can undo it
