@@ -181,9 +181,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             if (propertyName == "BaseTrn")
             {
-                // The base transaction is offered only when no data provider is set and the grid
-                // holds attributes.
-                return DataProvider == null && !GridAttributes.IsEmpty();
+                // The base transaction is offered only when no data provider is set, for grids
+                // that hold attributes and for the inferred For each grid, where it is used.
+                return DataProvider == null && (!GridAttributes.IsEmpty() || GridType == GridType_Enum.WithoutBaseTableForEachInfered);
             }
             if (propertyName == "SummaryLocation")
             {
@@ -360,9 +360,17 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             if (summaryChildNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                // LoadCount is compared with &count alone. The bottom summary is added only when
-                // the page came back short of a full count.
-                grid_count_equal_zero.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), parentForm.GetVariableNameFromId("count")));
+                // When rows are paged here, LoadCount counts from the first record and is compared
+                // with start + count. Otherwise it is compared with &count alone. The bottom
+                // summary is added only when the page came back short of a full count.
+                if (!Jalnora.SELDAZO.ObjectDesigner.ParametersHelper.ContainsPagingParameters(dataNode))
+                {
+                    grid_count_equal_zero.AppendLine(string.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), parentForm.GetVariableNameFromId("count"), parentForm.GetVariableNameFromId("start")));
+                }
+                else
+                {
+                    grid_count_equal_zero.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), parentForm.GetVariableNameFromId("count")));
+                }
                 grid_count_equal_zero.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
                 grid_count_equal_zero.AppendLine("Load");
                 grid_count_equal_zero.AppendLine("EndIf");
