@@ -329,11 +329,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			
 			sb.AppendLine("EndFor");
 
-			// This compares LoadCount with count only, not start + count as the inferred For each
-			// does. The summary row is added when the loop produced fewer rows than the page size.
+			// A data provider with paging parameters compares LoadCount with count; otherwise it is
+			// compared with start + count, as the inferred For each does.
 			if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				sb.AppendLine(string.Format("If &{0} < &{1}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+				sb.AppendLine(string.Format(ParametersHelper.ContainsPagingParameters(dataProvider) ? "If &{0} < &{1}" : "If &{0} < &{1} + &{2}", this.GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
 				sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", this.GetControlNameFromId("Grid"), this.GetControlNameFromId("GridSummary")));
 				sb.AppendLine("Load");
 				sb.AppendLine("EndIf");
@@ -471,7 +471,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (this.Conditions != null && !string.IsNullOrEmpty(this.Conditions.Data))
 			{
 				// Conditions and AdvancedConditions hold several conditions separated by ';'. Each
-				// piece is emitted separately, including empty pieces after a trailing ';'.
+				// piece is yielded separately, including empty pieces after a trailing ';', which
+				// the caller skips.
 				var conditions = this.Conditions.Data.Split(';');
 				foreach (string condition in conditions)
 					yield return condition;
@@ -514,16 +515,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				sb.AppendLine(string.Format("\r\nFor each {0}", BaseTrn.GetFullQualifiedName((this.FormDesignerPart as FormDesignerPart).Model)));
 			}
 
-			// Each condition becomes its own where clause. Filter conditions come first, then the
+			// Each non-empty condition becomes its own where clause. Filter conditions come first, then the
 			// Conditions pieces, then the AdvancedConditions pieces.
-			foreach (string condition in this.GetGridConditions())
+			foreach (string condition in this.GetGridConditions().Where(c => !string.IsNullOrWhiteSpace(c)))
 			{
 				sb.AppendLine(string.Format("where {0}", condition));
 			}
 
 			if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
 			{
-				sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+				sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
 			}
 
 			sb.AppendLine(string.Format("&{0} += 1", this.GetVariableNameFromId("LoadCount")));
