@@ -348,16 +348,18 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
             else
             {
+                sb.AppendLine(String.Format("If &{0} = True", GetVariableNameFromId("LoadRow")));
                 sb.AppendLine("Load");
+                sb.AppendLine("EndIf");
             }
             sb.AppendLine("EndFor");
 
             // The bottom summary row is added only when fewer rows than count were loaded, which
-            // suggests the source ran out before the page filled. This comparison ignores start,
-            // unlike the inferred For Each variant.
+            // suggests the source ran out before the page filled. With client-side paging, start
+            // is added to count, as in the inferred For Each variant.
             if (attr != null && SummaryLocation == SummaryLocation_Enum.Bottom)
             {
-                sb.AppendLine(String.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+                sb.AppendLine(String.Format(ParametersHelper.ContainsPagingParameters(dataprovider) ? "If &{0} < &{1}" : "If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
                 sb.AppendLine(String.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
                 sb.AppendLine("Load");
                 sb.AppendLine("EndIf");
@@ -484,9 +486,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             if (filters != null && !filters.Children.IsEmpty())
             {
-                // Every filter's condition is yielded, including empty ones. This produces an
-                // empty where clause, unlike GenerateGridConditionsPropertyValue, which skips
-                // them.
+                // Every filter's condition is yielded, including empty ones. The caller skips
+                // empty ones when it emits where clauses, as GenerateGridConditionsPropertyValue
+                // does.
                 foreach (var filter in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
                 {
                     yield return filter;
@@ -541,7 +543,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             // Filter conditions come first, then the Conditions entries, then the
             // AdvancedConditions entries. Each becomes its own where clause.
-            foreach (string cond in GetGridConditions())
+            foreach (string cond in GetGridConditions().Where(c => !String.IsNullOrEmpty(c) && c.Trim().Length > 0))
             {
                 body.AppendLine(String.Format("where {0}", cond));
             }
