@@ -428,7 +428,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 			else
 			{
+				sb.AppendLine(string.Format("If &{0} = True", GetVariableNameFromId(GridLoadRowVarName)));
 				sb.AppendLine("Load");
+				sb.AppendLine("EndIf");
 			}
 
 			sb.AppendLine("EndFor");
@@ -557,7 +559,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				foreach (string filterCondition in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
 				{
-					yield return filterCondition;
+					if (!string.IsNullOrEmpty(filterCondition))
+						yield return filterCondition;
 				}
 			}
 
@@ -615,7 +618,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
 			{
-				sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+				sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
 			}
 
 			sb.AppendLine(string.Format("&{0} += 1", GetVariableNameFromId(GridLoadCountVarName)));
