@@ -147,13 +147,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		public bool IsVisibleProperty(string propertyName, IPropertyBag propertyBag)
 		{
 			// BaseTrn is hidden when a data provider is set, and shown only when the grid has
-			// attributes.
+			// attributes or its load is an inferred For each.
 			if (propertyName == "BaseTrn")
 			{
 				if (DataProvider != null)
 					return false;
 
-				return !GridAttributes.IsEmpty();
+				return !GridAttributes.IsEmpty() || GridType == GridType_Enum.WithoutBaseTableForEachInfered;
 			}
 			else if (propertyName == "SummaryLocation")
 			{
@@ -359,7 +359,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (attributesNode != null && this.SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
 				//Set the layout for the final summary values
-				sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), parentForm.GetVariableNameFromId("count")));
+				if (hasPagingParameters)
+					sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), parentForm.GetVariableNameFromId("count")));
+				else
+					sb.AppendLine(string.Format("If &{0} < &{1} + &{2}",
+						GetVariableNameFromId("LoadCount"),
+						parentForm.GetVariableNameFromId("count"),
+						parentForm.GetVariableNameFromId("start")));
 
 				sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
 
@@ -421,8 +427,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 							//Maybe it is a filter
 							FiltersNode filters = this.GetChildByType<FiltersNode>();
 
-							// Without a filters node there is nothing to match against, so the
-							// slot is left unfilled rather than raising an error.
+							// Without a filters node there is nothing to match against, so an
+							// error is raised.
 							if (filters != null)
 							{
 								bool found = false;
@@ -437,12 +443,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 									}
 								}
 
-								// A parameter with no matching filter stops generation here, but
-								// only when a filters node exists; with no filters node the slot
-								// stays null and the join writes an empty argument in its place.
+								// A parameter with no matching filter stops generation here.
 								if (!found)
 									throw new SDPanelDesignerException(string.Format(Messages.ParameterValueNotFoundForParameter, parameter.Name));
 							}
+							else
+								throw new SDPanelDesignerException(string.Format(Messages.ParameterValueNotFoundForParameter, parameter.Name));
 						}
 						counter++;
 					}
@@ -499,8 +505,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (filters != null && !filters.Children.IsEmpty())
 			{
-				// Unlike the base table case, filter conditions are not skipped when empty here.
-				foreach (var condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				// As in the base table case, empty filter conditions are skipped.
+				foreach (var condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrEmpty(c)))
 				{
 					yield return condition;
 				}
