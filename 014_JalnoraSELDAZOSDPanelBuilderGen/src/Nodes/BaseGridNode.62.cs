@@ -320,7 +320,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 // The bottom summary is added only when the page came back short (fewer rows than
                 // count), which marks the end of the data.
-                sb.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < &{form.GetVariableNameFromId("count")}");
+                string pageEnd = ParametersHelper.ContainsPagingParameters(dataProvider) ? $"&{form.GetVariableNameFromId("count")}" : $"&{form.GetVariableNameFromId("count")} + &{form.GetVariableNameFromId("start")}";
+                sb.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < {pageEnd}");
                 sb.AppendLine($"{GetControlNameFromId("Grid")}.ItemLayout = \"{GetControlNameFromId("GridSummary")}\"");
                 sb.AppendLine($"Load");
                 sb.AppendLine($"EndIf");
@@ -504,14 +505,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 sb.AppendLine("\r\nFor each");
             }
 
-            foreach (string clause in GetGridConditions())
+            foreach (string clause in GetGridConditions().Where(c => !string.IsNullOrWhiteSpace(c)))
             {
                 sb.AppendLine($"where {clause}");
             }
 
             if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
             {
-                sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+                sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
             }
 
             sb.AppendLine($"&{GetVariableNameFromId("LoadCount")} += 1");
