@@ -301,7 +301,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				// The bottom summary row is added only when the loop stopped with LoadCount below
 				// the page size, taken as the sign that no further page follows.
-				stringBuilder.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), formSDPanel.GetVariableNameFromId("count")));
+				if (ParametersHelper.ContainsPagingParameters(dataProvider))
+				{
+					stringBuilder.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), formSDPanel.GetVariableNameFromId("count")));
+				}
+				else
+				{
+					stringBuilder.AppendLine(string.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), formSDPanel.GetVariableNameFromId("count"), formSDPanel.GetVariableNameFromId("start")));
+				}
 				stringBuilder.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
 				stringBuilder.AppendLine("Load");
 				stringBuilder.AppendLine("EndIf");
@@ -416,8 +423,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (filtersNode != null && !Jalnora.Common.Collections.Enumerable.IsEmpty<BaseDesignerNode>(filtersNode.Children))
 			{
 				// Filter conditions come first, then the Conditions property, then the advanced
-				// conditions. Empty filter conditions are not skipped here.
-				foreach (string current in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+				// conditions. Empty filter conditions are skipped here.
+				foreach (string current in filtersNode.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrEmpty(c)))
 				{
 					yield return current;
 				}
