@@ -299,7 +299,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			sb.AppendLine("EndFor");
 			if (attributesNode != null && SummaryLocation == SummaryLocation_Enum.Bottom)
 			{
-				sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdform.GetVariableNameFromId("count")));
+				if (!ParametersHelper.ContainsPagingParameters(dataProvider))
+					sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), sdform.GetVariableNameFromId("count"), sdform.GetVariableNameFromId("start")));
+				else
+					sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), sdform.GetVariableNameFromId("count")));
 				sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
 				sb.AppendLine("Load");
 				sb.AppendLine("EndIf");
@@ -324,9 +327,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (signature != null)
 			{
 				var paramCount = 0;
-				// The array is sized for every parameter but ReturnValue, yet a slot is filled
-				// only for parameters with a non-null Object, so skipped parameters leave trailing
-				// null slots that Join turns into empty entries after the last comma.
+				// The array is sized for every parameter but ReturnValue, and each parameter keeps
+				// its own slot. A parameter with a null Object leaves its slot null, which Join
+				// writes as an empty argument, so the later ones keep their position.
 				paramOrdering = new string[signature.ParametersCount-1];
 				foreach (var param in signature.Parameters.Where(p=>p.Name != "ReturnValue"))
 				{
@@ -350,10 +353,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 						}
 						else
 						{
-							// With no filters node, a parameter that is not orderby, count or skip
-							// is left unfilled and no error is raised; the exception below fires
-							// only when a filters node exists but has no filter whose InternalName
-							// matches.
+							// A parameter that is not orderby, count or skip must match a filter;
+							// with no filters node, or no filter whose InternalName matches, the
+							// exception below stops generation.
 							var filtersNode = GetChildByType<FiltersNode>();
 							if (filtersNode != null)
 							{
@@ -376,9 +378,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 									throw new SDPanelDesignerException(string.Format(Messages.ParameterValueNotFoundForParameter,param.Name));
 								}
 							}
+							else
+							{
+								throw new SDPanelDesignerException(string.Format(Messages.ParameterValueNotFoundForParameter,param.Name));
+							}
 						}
-						paramCount++;
 					}
+					paramCount++;
 				}
 			}
 			if (paramOrdering != null)
@@ -480,7 +486,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				sb.AppendLine(string.Format("where {0}", condition));
 
 			if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
-				sb.AppendFormat("\r\n\t\tdefined by {0}", DefinedBy.Data);
+				sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
 			
 			sb.AppendLine(string.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
 			sb.AppendLine(string.Format("&{0} = True", GetVariableNameFromId("LoadRow")));
