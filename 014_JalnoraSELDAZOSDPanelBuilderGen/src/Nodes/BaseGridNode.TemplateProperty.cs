@@ -368,7 +368,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 if (this.SummaryLocation == SummaryLocation_Enum.Bottom)
                 {
-                    sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
+                    if (!Jalnora.SELDAZO.ObjectDesigner.ParametersHelper.ContainsPagingParameters(dp))
+                        sb.AppendLine(string.Format("If &{0} < &{1} + &{2}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count"), form.GetVariableNameFromId("start")));
+                    else
+                        sb.AppendLine(string.Format("If &{0} < &{1}", GetVariableNameFromId("LoadCount"), form.GetVariableNameFromId("count")));
                     sb.AppendLine(string.Format("{0}.ItemLayout = \"{1}\"", GetControlNameFromId("Grid"), GetControlNameFromId("GridSummary")));
                     sb.AppendLine("Load");
                     sb.AppendLine("EndIf");
@@ -552,11 +555,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             }
 
-            // Append is used here, not AppendLine, so the defined by clause runs straight into the
-            // following LoadCount line.
+            // The defined by clause ends its own line, so the following LoadCount line starts on a
+            // new line.
             if (DefinedBy != null && !string.IsNullOrEmpty(DefinedBy.Data))
             {
-                sb.Append(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
+                sb.AppendLine(string.Format("\r\n\t\tdefined by {0}", DefinedBy.Data));
             }
 
             sb.AppendLine(string.Format("&{0} += 1", GetVariableNameFromId("LoadCount")));
