@@ -404,7 +404,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (headers != null && SummaryLocation == SummaryLocation_Enum.Bottom)
             {
                 // If the summary is placed at the bottom, we cannot not know how many records are there until the loop ends...
-                stb.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < &{rootElement.GetVariableNameFromId("count")}");
+                stb.AppendLine($"If &{GetVariableNameFromId("LoadCount")} < &{rootElement.GetVariableNameFromId("count")}" + (ParametersHelper.ContainsPagingParameters(dataProvider) ? string.Empty : $" + &{rootElement.GetVariableNameFromId("start")}"));
                 stb.AppendLine($"{GetControlNameFromId("Grid")}.ItemLayout = \"{GetControlNameFromId("GridSummary")}\"");
                 stb.AppendLine("Load");
                 stb.AppendLine("EndIf");
@@ -566,9 +566,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             FiltersNode filters = this.GetChildByType<FiltersNode>();
             if (filters != null && !filters.Children.IsEmpty())
             {
-                // Filter conditions are yielded even when they are empty, unlike
-                // GenerateGridConditionsPropertyValue, which skips empty ones.
-                foreach (string condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data))
+                // Empty filter conditions are skipped, as in GenerateGridConditionsPropertyValue.
+                foreach (string condition in filters.GetChildrenByType<FilterNode>().Select(f => f.Condition.Data).Where(c => !string.IsNullOrEmpty(c)))
                 {
                     yield return condition;
                 }
@@ -576,9 +575,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             if (this.Conditions != null && !String.IsNullOrEmpty(this.Conditions.Data))
             {
-                // Splitting on ';' yields an empty string after a trailing ';', and each piece
-                // becomes its own where clause.
-                string[] splits = (this.Conditions.Data).Split(';');
+                // Splitting on ';' drops empty pieces, such as after a trailing ';', and each
+                // piece becomes its own where clause.
+                string[] splits = (this.Conditions.Data).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string condition in splits)
                 {
                     yield return condition;
@@ -628,15 +627,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 code.AppendLine("\r\nFor each");
             }
 
-            foreach (string condition in this.GetGridConditions())
+            // Blank pieces, such as the line break after a trailing ';' in the advanced
+            // conditions, give no where clause.
+            foreach (string condition in this.GetGridConditions().Where(c => !string.IsNullOrWhiteSpace(c)))
             {
                 code.AppendLine($"where {condition}");
             }
             if (this.DefinedBy != null && !string.IsNullOrEmpty(this.DefinedBy.Data))
             {
-                // The defined-by clause is appended with AppendFormat and no line break, so the
-                // LoadCount line after it starts on the same line as this text.
-                code.AppendFormat("\r\n\t\tdefined by {0}", this.DefinedBy.Data);
+                // The defined-by clause is appended on its own line, before the LoadCount line.
+                code.AppendLine($"\r\n\t\tdefined by {this.DefinedBy.Data}");
             }
 
             code.AppendLine($"&{this.GetVariableNameFromId("LoadCount")} += 1");
