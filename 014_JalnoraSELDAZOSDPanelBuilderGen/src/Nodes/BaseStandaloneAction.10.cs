@@ -140,7 +140,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				// The For Each stub is emitted only when the action sits two levels below a grid
 				// node, since the grid control name is read from Parent.Parent.
-				if (RowSelection == RowSelectionEnum.ForEachLine && this.IsGridAssociated())
+				if (RowSelection == RowSelectionEnum.SelectedRows && this.IsGridAssociated())
 				{
 					StringBuilder sb = new StringBuilder();
 					sb.AppendLine("/*");
