@@ -209,9 +209,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				{
 					SDForm designerLayout = FormDesignerPart.RootElement as SDForm;
 					sb.AppendLine("&" + designerLayout.GetVariableNameFromId("ConfirmationRequired") + " = True");
-					// ConfirmMessage is copied between double quotes exactly as entered, so a
-					// quote character inside the message ends the generated string early.
-					sb.AppendLine("&" + designerLayout.GetVariableNameFromId("ConfirmMessage") + " = \"" + ConfirmMessage + "\"");
+					// ConfirmMessage is copied between double quotes, with each quote character
+					// inside the message doubled so the generated string stays intact.
+					sb.AppendLine("&" + designerLayout.GetVariableNameFromId("ConfirmMessage") + " = \"" + (ConfirmMessage ?? string.Empty).Replace("\"", "\"\"") + "\"");
 					UserMethodGeneratorHelper userCode = new UserMethodGeneratorHelper("ConfirmationRequired");
 					sb.AppendLine(userCode.GetUserSectionStart());
 					sb.AppendLine(userCode.GetUserSectionEnd());
