@@ -229,9 +229,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				// The flag is set to True before the user section and the UserConfirmationRequired
 				// call. The user code can then clear it, and the If below reads the final value.
 				sbMethod.AppendLine("&" + sdForm.GetVariableNameFromId("ConfirmationRequired") + " = True");
-				// ConfirmMessage is inserted between double quotes without escaping, so a quote in
-				// the message changes the generated code.
-				sbMethod.AppendLine("&" + sdForm.GetVariableNameFromId("ConfirmMessage") + " = \"" + ConfirmMessage + "\"");
+				// ConfirmMessage is inserted between double quotes, with each quote in the message
+				// doubled so the literal stays intact.
+				sbMethod.AppendLine("&" + sdForm.GetVariableNameFromId("ConfirmMessage") + " = \"" + (ConfirmMessage ?? string.Empty).Replace("\"", "\"\"") + "\"");
 				UserMethodGeneratorHelper userHelper = new UserMethodGeneratorHelper("ConfirmationRequired");
 				sbMethod.AppendLine(userHelper.GetUserSectionStart());
 				sbMethod.AppendLine(userHelper.GetUserSectionEnd());
