@@ -239,10 +239,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                         // UserConfirmationRequired call, so user code can only switch confirmation
                         // off. If nothing changes it, the prompt is always shown.
                         sbMethod.AppendLine("&" + root.GetVariableNameFromId("ConfirmationRequired") + " = True");
-                        // ConfirmMessage is placed inside the string literal as it stands, so a
-                        // double quote in the message ends the literal early in the generated
-                        // code.
-                        sbMethod.AppendLine("&" + root.GetVariableNameFromId("ConfirmMessage") + " = \"" + this.ConfirmMessage + "\"");
+                        // ConfirmMessage is placed inside the string literal with each double
+                        // quote doubled, so the literal stays whole in the generated code.
+                        sbMethod.AppendLine("&" + root.GetVariableNameFromId("ConfirmMessage") + " = \"" + (this.ConfirmMessage ?? string.Empty).Replace("\"", "\"\"") + "\"");
 
                         UserMethodGeneratorHelper userMethodGeneratorHelper = new UserMethodGeneratorHelper("ConfirmationRequired");
                         sbMethod.AppendLine(userMethodGeneratorHelper.GetUserSectionStart());
