@@ -182,10 +182,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				// Confirm set to Conditional, that subroutine is where the flag is meant to be
 				// changed.
 				sb.AppendLine($"&{form.GetVariableNameFromId("ConfirmationRequired")} = True");
-				// The message is placed between double quotes without escaping, so a
-				// ConfirmMessage that contains a double quote ends the generated string literal
-				// early.
-				sb.AppendLine($"&{form.GetVariableNameFromId("ConfirmMessage")} = \"{this.ConfirmMessage}\"");
+				// The message is placed between double quotes, with any double quote inside it
+				// doubled so the generated string literal stays whole.
+				string confirmMessageText = (this.ConfirmMessage ?? string.Empty).Replace("\"", "\"\"");
+				sb.AppendLine($"&{form.GetVariableNameFromId("ConfirmMessage")} = \"{confirmMessageText}\"");
 				UserMethodGeneratorHelper confirmationMethod = new UserMethodGeneratorHelper("ConfirmationRequired");
 				sb.AppendLine(confirmationMethod.GetUserSectionStart());
 				sb.AppendLine(confirmationMethod.GetUserSectionEnd());
