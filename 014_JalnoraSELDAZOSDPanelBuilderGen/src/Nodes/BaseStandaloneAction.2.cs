@@ -188,9 +188,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					// UserConfirmationRequired subroutine after it may change it before the check
 					// below.
 					sb.AppendLine("&" + sdForm.GetVariableNameFromId("ConfirmationRequired") + " = True");
-					// The message is placed between double quotes exactly as entered, without
-					// escaping any characters.
-					sb.AppendLine("&" + sdForm.GetVariableNameFromId("ConfirmMessage") + " = \"" + this.ConfirmMessage + "\"");
+					// The message is placed between double quotes, with each double quote in it
+					// written twice.
+					sb.AppendLine("&" + sdForm.GetVariableNameFromId("ConfirmMessage") + " = \"" + (this.ConfirmMessage ?? string.Empty).Replace("\"", "\"\"") + "\"");
 
 					UserMethodGeneratorHelper confirmationRequiredUMHelper = new UserMethodGeneratorHelper("ConfirmationRequired");
 
