@@ -18,7 +18,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 	[MethodDef("UserSub", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.@internal, "'U_{InternalName}'")]
 	[MethodDef("Event", MethodType_Enum.Event, MethodVisibilityType_Enum.protected_abstract, "'E_{InternalName}'")]
 	[ControlDef("Action", ControlType_Enum.Textual, ControlVisibilityType_Enum.@private, "{InternalName}_Action", true)]
-	public abstract class BaseStandaloneAction : BaseDesignerNode, IMethodsGenerator, INodeIsVisibleProperty, INodeGetDefaultValue, INodeValidProperty
+	public abstract partial class BaseStandaloneAction : BaseDesignerNode, IMethodsGenerator, INodeIsVisibleProperty, INodeGetDefaultValue, INodeValidProperty
 	{
 		[BaseDesignerNodeDefaultValueResolver("OnParentChange")]
 		[NodePropertyDefinition]
