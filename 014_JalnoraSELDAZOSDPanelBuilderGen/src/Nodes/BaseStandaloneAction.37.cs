@@ -190,7 +190,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					UserMethodGeneratorHelper helper = new UserMethodGeneratorHelper("ConfirmationRequired");
 					sbMethod.AppendLine(helper.GetUserSectionStart());
 					sbMethod.AppendLine(helper.GetUserSectionEnd());
-					sbMethod.AppendLine("Do " + this.GetEventNameFromId("UserConfirmationRequired"));
+					if (Confirm == ConfirmTypeEnum.Conditional)
+						sbMethod.AppendLine("Do " + this.GetEventNameFromId("UserConfirmationRequired"));
 
 					sbMethod.AppendLine("If &" + rootElement.GetVariableNameFromId("ConfirmationRequired"));
 					sbMethod.AppendLine("&" + rootElement.GetVariableNameFromId("ConfirmResponse") + " = Interop.Confirm(&" + rootElement.GetVariableNameFromId("ConfirmMessage") + ")");
