@@ -141,7 +141,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             // The For Each template only applies to actions whose grandparent is a grid node and
             // that have a row selection mode set.
-            if (!IsGridAssociated() || RowSelection == RowSelectionEnum.None)
+            if (!IsGridAssociated() || RowSelection == RowSelectionEnum.No)
                 return string.Empty;
 
             StringBuilder subroutine = new StringBuilder();
