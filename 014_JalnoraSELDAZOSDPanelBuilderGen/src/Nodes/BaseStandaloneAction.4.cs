@@ -174,9 +174,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				SDForm sDForm = FormDesignerPart.RootElement as SDForm;
 				stringBuilder.AppendLine("&" + sDForm.GetVariableNameFromId("ConfirmationRequired") + " = True");
-				// The message is placed inside double quotes as is, so a quote character in
-				// ConfirmMessage ends the generated string literal early.
-				stringBuilder.AppendLine("&" + sDForm.GetVariableNameFromId("ConfirmMessage") + " = \"" + ConfirmMessage + "\"");
+				// The message is placed inside double quotes, with each quote character in
+				// ConfirmMessage doubled so the generated string literal stays intact.
+				stringBuilder.AppendLine("&" + sDForm.GetVariableNameFromId("ConfirmMessage") + " = \"" + (ConfirmMessage ?? string.Empty).Replace("\"", "\"\"") + "\"");
 				UserMethodGeneratorHelper userMethodGeneratorHelper = new UserMethodGeneratorHelper("ConfirmationRequired");
 				stringBuilder.AppendLine(userMethodGeneratorHelper.GetUserSectionStart());
 				stringBuilder.AppendLine(userMethodGeneratorHelper.GetUserSectionEnd());
