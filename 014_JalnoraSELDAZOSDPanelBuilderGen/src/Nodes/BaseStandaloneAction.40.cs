@@ -172,9 +172,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     // user routine can change it at run time, and that routine is generated only
                     // for Conditional.
                     sbEvent.AppendLine("&" + sdForm.GetVariableNameFromId("ConfirmationRequired") + " = True");
-                    // The message is placed inside quotes as is, so a double quote in
-                    // ConfirmMessage ends the generated string literal early.
-                    sbEvent.AppendLine("&" + sdForm.GetVariableNameFromId("ConfirmMessage") + " = \"" + ConfirmMessage + "\"");
+                    // The message is placed inside quotes, with each double quote in
+                    // ConfirmMessage written twice so the generated string literal stays whole.
+                    sbEvent.AppendLine("&" + sdForm.GetVariableNameFromId("ConfirmMessage") + " = \"" + ConfirmMessage?.Replace("\"", "\"\"") + "\"");
                     UserMethodGeneratorHelper confirmationHelper = new UserMethodGeneratorHelper("ConfirmationRequired");
                     sbEvent.AppendLine(confirmationHelper.GetUserSectionStart());
                     sbEvent.AppendLine(confirmationHelper.GetUserSectionEnd());
