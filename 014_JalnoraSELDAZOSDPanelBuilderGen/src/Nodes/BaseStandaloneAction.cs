@@ -37,6 +37,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 	ControlDef(BaseStandaloneAction.ControlsId.Action, ControlType_Enum.Control, ControlVisibilityType_Enum.DesignAndRenderAndRuntime, "{InternalName}_Action", true),
 	MethodDef(BaseStandaloneAction.EventsInternalId.Event, MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "'E_{InternalName}'"),
 	MethodDef(BaseStandaloneAction.EventsInternalId.UserSub, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Standard, "'U_{InternalName}'"),
+	MethodDef(BaseStandaloneAction.EventsInternalId.UserConfirmationRequired, MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Standard, "'U_ConfirmationRequired_{InternalName}'"),
 	]
 	public abstract class BaseStandaloneAction : BaseDesignerNode, IMethodsGenerator
 	, INodeIsVisibleProperty
@@ -261,9 +262,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					// the UserConfirmationRequired subroutine that follow can set it back to False
 					// before the prompt.
 					sbMethod.AppendLine("&" + sdPanel.GetVariableNameFromId(UserCodeSectionId.ConfirmationRequired) + " = True");
-					// ConfirmMessage is placed between double quotes as is, so a quote inside the
-					// message ends the literal early.
-					sbMethod.AppendLine("&" + sdPanel.GetVariableNameFromId("ConfirmMessage") + " = \"" + this.ConfirmMessage + "\"");
+					// ConfirmMessage is placed between double quotes, with any quote inside the
+					// message doubled so the literal stays whole.
+					sbMethod.AppendLine("&" + sdPanel.GetVariableNameFromId("ConfirmMessage") + " = \"" + (this.ConfirmMessage ?? string.Empty).Replace("\"", "\"\"") + "\"");
 					UserMethodGeneratorHelper userCode = new UserMethodGeneratorHelper(UserCodeSectionId.ConfirmationRequired);
 
 					sbMethod.AppendLine(userCode.GetUserSectionStart());
