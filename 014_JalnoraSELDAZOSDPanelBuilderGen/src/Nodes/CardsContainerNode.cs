@@ -192,10 +192,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (containerNode != null)
             {
                 // Calls CardsNode's non-public getLayoutFromContainer through reflection, with
-                // this container as the target instance; renaming or changing the signature of
+                // the first card child as the target instance; renaming or changing the signature of
                 // that method breaks this call only at run time.
                 string s2 = (string)typeof(CardsNode).GetMethod("getLayoutFromContainer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                        .Invoke(this, new object[] { containerNode });
+                        .Invoke(this.GetChildrenByType<CardsNode>().First(), new object[] { containerNode });
                 return s2;
             }
 
