@@ -350,7 +350,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				DataProvider dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 				value = null;
 
-				if (dataProvider != null)
+				VariableNode parentVariable = this.Parent as VariableNode;
+
+				// A parent variable without a base has no type to match, so it gets no default.
+				if (dataProvider != null && (parentVariable == null || parentVariable.BasedOn != null))
 					{
 					// The item-values field must match the data type of the parent field.
 					// GetDataType throws when the parent is neither an AttributeNode nor a

@@ -334,10 +334,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                         var dataProvider = KBObjectReferenceToDataProvider(
                             properties.GetPropertyValue<KBObjectReference>("DataProvider"));
                         value = null;
-                        if (dataProvider != null)
+                        VariableNode variableNode = Parent as VariableNode;
+                        // GetDataType throws when the parent is neither an attribute nor a
+                        // variable node, so this default only works under those two parents. A
+                        // variable not yet based on anything has no type to match, so it gets none.
+                        if (dataProvider != null && (variableNode == null || variableNode.BasedOn != null))
                         {
-                            // GetDataType throws when the parent is neither an attribute nor a
-                            // variable node, so this default only works under those two parents.
                             Artech.Genexus.Common.eDBType type = GetDataType(Parent);
                             value = GetFirstSDTItemByType(dataProvider, type);
                         }
