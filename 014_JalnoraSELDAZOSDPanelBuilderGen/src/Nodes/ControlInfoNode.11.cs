@@ -300,7 +300,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					// picked.
 					dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 					value = null;
-					if (dataProvider != null)
+					if (dataProvider != null && !(Parent is VariableNode && (Parent as VariableNode).BasedOn == null))
 					{
 						// The value item must have the parent field's type, so the suggested item
 						// can hold what the field stores.
