@@ -572,7 +572,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 Jalnora.Genexus.Common.Objects.Attribute att = (node as AttributeNode).Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
                 return att.Type;
             }
-            if (node is VariableNode)
+            if (node is VariableNode && (node as VariableNode).BasedOn != null)
                 return ((node as VariableNode).BasedOn.GetTypedObject(this.FormDesignerPart.Model)).Type;
             throw new SDPanelDesignerException(LanviRa.Resources.Messages.PELRETECErrorInGetNodeDataType);
         }
