@@ -256,7 +256,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				case "DataProviderItemValues":
 					DataProvider providerValues = this.KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 					value = null;
-					if (providerValues != null)
+					if (providerValues != null && !(this.Parent is VariableNode && ((VariableNode)this.Parent).BasedOn == null))
 					{
 						value = this.GetFirstSDTItemByType(providerValues, this.GetDataType((BaseDesignerNode)this.Parent));
 					}
