@@ -84,7 +84,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 
         [Category("Control Info")]
         [BaseDesignerNodeValidResolver("ControlType:Suggest:InputType:DataSourceFrom")]
-        [BaseDesignerNodeVisibleResolver("ControlType:Suggest")]
+        [BaseDesignerNodeVisibleResolver("ControlType:Suggest:InputType:DataSourceFrom")]
         [BaseDesignerNodeDefaultValueResolver("OnParentChange")]
         [NodePropertyDefinition()]
         [DescriptionHelper("Attribute used as the value for items in edits with suggest, dynamic combo boxes, and dynamic list boxes.")]

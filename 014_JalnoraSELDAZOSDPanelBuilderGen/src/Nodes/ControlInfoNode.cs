@@ -118,7 +118,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// </summary>
         [BaseDesignerNodeValidResolver("ControlType:Suggest:InputType:DataSourceFrom")]
         [BaseDesignerNodeDefaultValueResolver("OnParentChange")]
-        [BaseDesignerNodeVisibleResolver("ControlType:Suggest")]
+        [BaseDesignerNodeVisibleResolver("ControlType:Suggest:InputType:DataSourceFrom")]
         [DescriptionHelper("Attribute used as the value for items in edits with suggest, dynamic combo boxes, and dynamic list boxes.")]
         [Category("Control Info")]
         [NodePropertyDefinition]
