@@ -329,7 +329,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     // null.
                     Jalnora.Genexus.Common.Objects.DataProvider valuesDataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("DataProvider"));
                     value = null;
-                    if (valuesDataProvider != null)
+                    if (valuesDataProvider != null && !(this.Parent is VariableNode && (this.Parent as VariableNode).BasedOn == null))
                     {
                         // The value item has to match the parent field's type. GetDataType throws
                         // when the parent is neither an attribute nor a variable node.
