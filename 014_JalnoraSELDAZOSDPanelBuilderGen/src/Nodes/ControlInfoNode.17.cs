@@ -288,7 +288,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			// DataProvider Value property
 			dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
-			if(dataProvider != null)
+			if(dataProvider != null && (Parent is AttributeNode || Parent is VariableNode))
 				value = GetFirstSDTItemByType(dataProvider, GetDataType((ObjectDesigner.UDM.BaseDesignerNode)Parent));
 			return true;
 		}

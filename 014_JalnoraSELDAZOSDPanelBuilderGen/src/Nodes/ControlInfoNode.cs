@@ -335,10 +335,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                             properties.GetPropertyValue<KBObjectReference>("DataProvider"));
                         value = null;
                         VariableNode variableNode = Parent as VariableNode;
-                        // GetDataType throws when the parent is neither an attribute nor a
-                        // variable node, so this default only works under those two parents. A
-                        // variable not yet based on anything has no type to match, so it gets none.
-                        if (dataProvider != null && (variableNode == null || variableNode.BasedOn != null))
+                        // Only an attribute, or a variable based on something, has a type to
+                        // match; any other parent (a filter, an SDT variable) gets no default.
+                        if (dataProvider != null && (Parent is AttributeNode || (variableNode != null && variableNode.BasedOn != null)))
                         {
                             Artech.Genexus.Common.eDBType type = GetDataType(Parent);
                             value = GetFirstSDTItemByType(dataProvider, type);
