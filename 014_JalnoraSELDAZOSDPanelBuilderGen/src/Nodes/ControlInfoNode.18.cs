@@ -80,7 +80,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
         [NodePropertyDefinition()]
         [BaseDesignerNodeDefaultValueResolver("OnParentChange")]
-        [BaseDesignerNodeVisibleResolver("ControlType:Suggest")]
+        [BaseDesignerNodeVisibleResolver("ControlType:Suggest:InputType:DataSourceFrom")]
         [BaseDesignerNodeValidResolver("ControlType:Suggest:InputType:DataSourceFrom")]
         [DescriptionHelper("Attribute used as the value for items in edits with suggest, dynamic combo boxes, and dynamic list boxes.")]
         [Category("Control Info")]
