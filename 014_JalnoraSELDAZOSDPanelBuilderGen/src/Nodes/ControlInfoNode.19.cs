@@ -93,7 +93,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// list the sibling properties whose change makes the designer ask again.
         /// </summary>
         [NodePropertyDefinition]
-        [BaseDesignerNodeVisibleResolver("ControlType:Suggest")]
+        [BaseDesignerNodeVisibleResolver("ControlType:Suggest:InputType:DataSourceFrom")]
         [BaseDesignerNodeDefaultValueResolver("OnParentChange")]
         [BaseDesignerNodeValidResolver("ControlType:Suggest:InputType:DataSourceFrom")]
         [DescriptionHelper("Attribute used as the value for items in edits with suggest, dynamic combo boxes, and dynamic list boxes.")]
