@@ -293,9 +293,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					{
 						// The item value should match the field being entered, so its type comes
 						// from the parent attribute or variable. GetDataType throws for any other
-						// parent, so this default only works under those two node kinds.
-						eDBType dataType = GetDataType(this.Parent);
-						value = GetFirstSDTItemByType(dataProvider, dataType);
+						// parent, so other parents get no default.
+						if (this.Parent is AttributeNode || this.Parent is VariableNode)
+						{
+							eDBType dataType = GetDataType(this.Parent);
+							value = GetFirstSDTItemByType(dataProvider, dataType);
+						}
 					}
 					return true;
 				}
