@@ -290,7 +290,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 
 				value = null;
-				if (dataProvider != null)
+				VariableNode variableParent = typedNode as VariableNode;
+				if (dataProvider != null && (variableParent == null || variableParent.BasedOn != null))
 				{
 					// Picks the first leaf item of the output SDT whose type matches the parent
 					// field's type; GetDataType throws unless the parent is an attribute or
