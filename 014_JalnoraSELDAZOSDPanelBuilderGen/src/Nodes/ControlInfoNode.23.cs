@@ -289,7 +289,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				Jalnora.Genexus.Common.Objects.DataProvider dataProviderWhereSearch = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 				value = null;
-				if (dataProviderWhereSearch != null)
+				if (dataProviderWhereSearch != null && !(Parent is VariableNode && (Parent as VariableNode).BasedOn == null))
 				{
 					// GetDataType throws for any parent that is neither an attribute nor a
 					// variable node, so this default can only be computed under those two kinds of
