@@ -780,10 +780,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (Parameters != null)
                 properties.Add("DataProviderParameters", Parameters.Data);
 
-            if (ItemValues != null)
+            if (ItemValues != null && ItemValues.BasedOn == BasedOnType.Attribute)
             {
-                // Unlike the Edit path, BasedOn is not checked here, so ItemValues must hold an
-                // entity key that KBObject.Get resolves; otherwise reading Name fails.
+                // As in the Edit path, only attribute-based references are exported. The entity
+                // key must resolve through KBObject.Get; otherwise reading Name fails.
                 properties.Add("ControlItemValues", KBObject.Get(this.FormDesignerPart.Model, (EntityKey)ItemValues.ObjKey).Name);
             }
             if (ItemDescriptions != null && ItemDescriptions.BasedOn == BasedOnType.Attribute)

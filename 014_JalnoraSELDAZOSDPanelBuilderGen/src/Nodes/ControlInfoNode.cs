@@ -738,9 +738,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 properties.Add("DataProviderParameters", Parameters.Data);
             }
 
-            // Unlike the edit case, ItemValues is not checked for an SD base here. Its ObjKey is
-            // resolved directly and the object's name is written.
-            if (ItemValues != null)
+            // Only attribute-based item values are written, by the attribute's name.
+            if (ItemValues != null && ItemValues.BasedOn == BasedOnType.Attribute)
             {
                 properties.Add("ControlItemValues", KBObject.Get(FormDesignerPart.Model, ItemValues.ObjKey).Name);
             }
