@@ -680,12 +680,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (this.Parameters != null)
                 properties.Add("DataProviderParameters", this.Parameters.Data);
 
-            // Item values are exported whenever they are set, whatever their kind. Item
-            // descriptions are exported only when based on a data provider.
+            // Item values and item descriptions are exported whenever they are set, whatever
+            // their kind.
             if (this.ItemValues != null)
                 properties.Add("ControlItemValues", KBObject.Get(this.FormDesignerPart.Model, this.ItemValues.ObjKey).Name);
 
-            if (this.ItemDescriptions != null && this.ItemDescriptions.BasedOn == BasedOnType.DataProvider)
+            if (this.ItemDescriptions != null)
                 properties.Add("ControlItemDescription", KBObject.Get(this.FormDesignerPart.Model, this.ItemDescriptions.ObjKey).Name);
 
             // These are SDT item names in the data provider's output, kept apart from the

@@ -738,12 +738,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 properties.Add("DataProviderParameters", Parameters.Data);
             }
 
-            // Only attribute-based item values are written, by the attribute's name.
+            // Only attribute-based item values and descriptions are written, by the attribute's
+            // name.
             if (ItemValues != null && ItemValues.BasedOn == BasedOnType.Attribute)
             {
                 properties.Add("ControlItemValues", KBObject.Get(FormDesignerPart.Model, ItemValues.ObjKey).Name);
             }
-            if (ItemDescriptions != null && ItemDescriptions.BasedOn == BasedOnType.SD)
+            if (ItemDescriptions != null && ItemDescriptions.BasedOn == BasedOnType.Attribute)
             {
                 properties.Add("ControlItemDescription", KBObject.Get(FormDesignerPart.Model, ItemDescriptions.ObjKey).Name);
             }
