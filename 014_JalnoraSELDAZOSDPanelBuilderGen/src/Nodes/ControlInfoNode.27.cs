@@ -301,7 +301,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
                     value = null;
 
-                    if (dataProvider != null)
+                    VariableNode parentVariable = Parent as VariableNode;
+
+                    if (dataProvider != null && (parentVariable == null || parentVariable.BasedOn != null))
                     {
                         // The value item must share the data type of the field this control
                         // belongs to. For example, a numeric attribute field takes the first
@@ -619,9 +621,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // reference never marks the item fields invalid. Otherwise the value must name an item
             // directly under the root of the provider's output SDT; searchOnlyChar is passed in
             // but the lookup goes by name only.
-            var dataProviderSDT =
-                (dataProvider.GetPropertyValue<Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(
-                     FormDesignerPart.Model) as Genexus.Common.Objects.SDT);
+            var outputSDTReference =
+                dataProvider.GetPropertyValue<Architecture.Common.Objects.KBObjectReference>("OutputSDT");
+            var dataProviderSDT = outputSDTReference == null
+                ? null
+                : (outputSDTReference.GetKBObject(FormDesignerPart.Model) as Genexus.Common.Objects.SDT);
+
+            if (dataProviderSDT == null)
+            {
+                return true;
+            }
 
             return dataProviderSDT.SDTStructure.Root.GetItem(value.ToString()) != null;
         }

@@ -587,9 +587,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 
         /// <summary>
-        /// Looks the name up in the root of the data provider's output SDT. With no data provider
-        /// it returns true, so an unset provider never blocks a field name. searchOnlyChar is
-        /// accepted but not used by the lookup.
+        /// Looks the name up in the root of the data provider's output SDT. With no data provider,
+        /// or one whose output is not an SDT, it returns true, so an unset provider never blocks a
+        /// field name. searchOnlyChar is accepted but not used by the lookup.
         /// </summary>
         private bool SDTDataProviderContainsItem(DataProvider dataProvider, object value, bool searchOnlyChar)
         {
@@ -597,8 +597,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 return true;
             }
-            SDT itemsSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(
+            SDT itemsSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(
                 FormDesignerPart.Model) as SDT;
+            if (itemsSDT == null)
+            {
+                return true;
+            }
             // The value is matched by its string form.
             return itemsSDT.SDTStructure.Root.GetItem(value.ToString()) != null;
         }
