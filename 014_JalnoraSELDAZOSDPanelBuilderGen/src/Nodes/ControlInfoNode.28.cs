@@ -340,7 +340,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				case "DataProviderItemValues":
 					dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 					value = null;
-					if (dataProvider != null)
+					if (dataProvider != null && !(this.Parent is VariableNode && (this.Parent as VariableNode).BasedOn == null))
 						value = GetFirstSDTItemByType(dataProvider, GetDataType((BaseDesignerNode)this.Parent));
 					return true;
 				case "DataProviderItemDescriptions":
