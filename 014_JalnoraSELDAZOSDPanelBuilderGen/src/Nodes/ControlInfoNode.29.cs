@@ -90,7 +90,7 @@ namespace  Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 {
                     DataProvider dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>(Names.DataProvider));
                     value = null;
-                    if (dataProvider != null)
+                    if (dataProvider != null && !(Parent is VariableNode unbasedVariable && unbasedVariable.BasedOn == null))
                     {
                         // GetDataType accepts only an AttributeNode or VariableNode parent and
                         // throws for any other parent, so this default fails for a ControlInfo
