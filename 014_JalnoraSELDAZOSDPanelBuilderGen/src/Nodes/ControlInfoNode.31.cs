@@ -272,7 +272,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				// default follows the value being edited. When no data provider is set, the
 				// default is null.
 				var dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
-				if (dataProvider != null)
+				if (dataProvider != null && !(Parent is VariableNode && (Parent as VariableNode).BasedOn == null))
 				{
 					// Picks the first leaf of the output SDT whose type equals the parent field's
 					// type. For example, a numeric attribute defaults to the first numeric leaf.
