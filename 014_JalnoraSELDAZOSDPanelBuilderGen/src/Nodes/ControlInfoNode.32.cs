@@ -288,7 +288,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				// numeric leaf. With no data provider chosen the default stays null.
 				DataProvider providerClone = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 				value = null;
-				if (providerClone != null)
+				VariableNode parentVariable = Parent as VariableNode;
+				if (providerClone != null && (parentVariable == null || parentVariable.BasedOn != null))
 					value = GetFirstSDTItemByType(providerClone, GetDataType((BaseDesignerNode)Parent));
 				return true;
 			}
