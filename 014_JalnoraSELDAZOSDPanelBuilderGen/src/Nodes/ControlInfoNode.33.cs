@@ -313,7 +313,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     // node's stored property, so the default follows an unsaved choice.
                     dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("DataProvider"));
                     value = null;
-                    if (dataProvider != null)
+                    variableNode = this.Parent as VariableNode;
+                    if (dataProvider != null && (variableNode == null || variableNode.BasedOn != null))
                     {
                         // The value field defaults to an SDT item whose type matches the parent
                         // field's data type, so the chosen value can be stored in that field.
@@ -499,7 +500,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // Checks that the chosen field name is an item directly under the root of the data
             // provider's output SDT. A missing data provider counts as valid, so the field is not
             // flagged before a provider is picked.
-            return (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT).SDTStructure.Root.GetItem(value.ToString()) != null;
+            Jalnora.Genexus.Common.Objects.SDT outputSDT = GetOutputSDT(dataProvider);
+            if (outputSDT == null)
+                return false;
+            return outputSDT.SDTStructure.Root.GetItem(value.ToString()) != null;
         }
 
         private DataProvider KBObjectReferenceToDataProvider(Jalnora.Architecture.Common.Objects.KBObjectReference objectReference)
@@ -510,12 +514,22 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             return objectReference.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
         }
 
+        private Jalnora.Genexus.Common.Objects.SDT GetOutputSDT(DataProvider dataProvider)
+        {
+            KBObjectReference outputReference = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT");
+            if (outputReference == null)
+                return null;
+            return outputReference.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
+        }
+
         private object GetFirstSDTItemByType(DataProvider dataProvider, Jalnora.Genexus.Common.eDBType type)
         {
             // Returns the name of the first leaf item under the output SDT root whose type equals
             // the given type, in the order GetItems yields them. Returns null when no leaf
             // matches, so the default stays empty rather than guessing.
-            Jalnora.Genexus.Common.Objects.SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
+            Jalnora.Genexus.Common.Objects.SDT outputSDT = GetOutputSDT(dataProvider);
+            if (outputSDT == null)
+                return null;
 
                 foreach (var item in outputSDT.SDTStructure.Root.GetItems<SDTItem>())
                 {
