@@ -292,7 +292,7 @@ public bool GetDefaultValue(string propertyName, IPropertyBag properties, out ob
           // makes the default follow a provider that was just picked.
           dpGetDefaultValue = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
           value = null;
-          if (dpGetDefaultValue != null)
+          if (dpGetDefaultValue != null && !(Parent is VariableNode && (Parent as VariableNode).BasedOn == null))
           {
             // The default item value is the first SDT field whose type matches the field this
             // control belongs to, so values line up with the attribute or variable being edited.
