@@ -105,7 +105,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         }
 
         [NodePropertyDefinition()]
-        [BaseDesignerNodeVisibleResolver("ControlType:Suggest")]
+        [BaseDesignerNodeVisibleResolver("ControlType:Suggest:InputType:DataSourceFrom")]
         [Category("Control Info")]
         [BaseDesignerNodeDefaultValueResolver("OnParentChange")]
         [BaseDesignerNodeValidResolver("ControlType:Suggest:InputType:DataSourceFrom")]
@@ -311,7 +311,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     // the field this control edits.
                     dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
                     value = null;
-                    if (dataProvider != null)
+                    if (dataProvider != null && !(Parent is VariableNode && ((VariableNode)Parent).BasedOn == null))
                         value = GetFirstSDTItemByType(dataProvider, GetDataType((BaseDesignerNode)Parent));
                     return true;
                 case "DataProviderItemDescriptions":
