@@ -334,7 +334,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				KBObjectReference kbObjectReference = properties.GetPropertyValue<KBObjectReference>("DataProvider");
 	            DataProvider dataProvider = KBObjectReferenceToDataProvider(kbObjectReference);
 	            value = null;
-	            if(dataProvider != null)
+	            if(dataProvider != null && !((Parent is VariableNode) && (Parent as VariableNode).BasedOn == null))
 				{
 					// The value field is the first leaf of the output SDT whose type equals the
 					// parent field's type. For example, with an INT parent and leaves Code (INT),
