@@ -304,7 +304,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 				value = null;
 				
-				if (dataProvider != null)
+				VariableNode parentVariable = Parent as VariableNode;
+				if (dataProvider != null && (parentVariable == null || parentVariable.BasedOn != null))
 				{
 					value = GetFirstSDTItemByType(dataProvider, GetDataType(Parent as BaseDesignerNode));
 				}
