@@ -277,7 +277,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes {
 
 					dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 					value = null;
-					if (dataProvider != null) {
+					if (dataProvider != null && !(this.Parent is VariableNode && (this.Parent as VariableNode).BasedOn == null)) {
 						// Values default to the first leaf item whose type matches the field this
 						// control belongs to. GetDataType throws when the parent is neither an
 						// attribute nor a variable node.
