@@ -220,7 +220,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     // SDT whose type equals the type of the parent attribute or variable; with no
                     // match the default is null.
                     DataProvider dataProvider3 = this.KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
-                    if (dataProvider3 != null)
+                    if (dataProvider3 != null && !(this.Parent is VariableNode && (this.Parent as VariableNode).BasedOn == null))
                         value = GetFirstSDTItemByType(dataProvider3, GetDataType((BaseDesignerNode)this.Parent));
                     else
                         value = null;
