@@ -192,7 +192,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				KBObjectReference objectReference = properties.GetPropertyValue<KBObjectReference>( "DataProvider" );
 				DataProvider dataProvider = this.KBObjectReferenceToDataProvider( objectReference );
-				if( dataProvider != null )
+				if( dataProvider != null && !( this.Parent is VariableNode && ( this.Parent as VariableNode ).BasedOn == null ) )
 				{
 					// The item-value default takes the data type of the field that owns this node,
 					// so the proposed SDT item can hold the field's value. The parent must be an
