@@ -757,10 +757,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				properties.Add("DataProviderParameters", Parameters.Data);
 			}
 
-			if (ItemValues != null)
+			if (ItemValues != null && ItemValues.BasedOn == BasedOnType.KBObject)
 			{
-				// Unlike the edit path, the KB object kind of ItemValues is not checked before it
-				// is resolved by key.
+				// As in the edit path, ItemValues is resolved by key only when it is based on a
+				// KB object.
 				properties.Add("ControlItemValues", KBObject.Get(this.FormDesignerPart.Model, ItemValues.ObjKey).Name);
 			}
 
