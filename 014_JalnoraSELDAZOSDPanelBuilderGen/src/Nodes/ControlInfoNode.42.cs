@@ -70,7 +70,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		[DescriptionHelper(@"Attribute used as the value for items in edits with suggest, dynamic combo boxes, and dynamic list boxes.")]
 		[BaseDesignerNodeValidResolver(nameof(ControlType) + ":" + nameof(Suggest) + ":" + nameof(InputType) + ":" + nameof(DataSourceFrom))]
 		[BaseDesignerNodeDefaultValueResolver("OnParentChange")]
-		[BaseDesignerNodeVisibleResolver(nameof(ControlType) + ":" + nameof(Suggest))]
+		[BaseDesignerNodeVisibleResolver(nameof(ControlType) + ":" + nameof(Suggest) + ":" + nameof(InputType) + ":" + nameof(DataSourceFrom))]
 		public BasedOnReference ItemValues { get { return GetPropertyValue<BasedOnReference>("ItemValues"); } set { this.SetPropertyValue("ItemValues", value); } }
 
 		[Category("Control Info")]
@@ -207,7 +207,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					// so the default tracks the value currently being edited.
 					dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 					value = null;
-					if (dataProvider != null)
+					variableNode = this.Parent as VariableNode;
+					if (dataProvider != null && (variableNode == null || variableNode.BasedOn != null))
 						value = GetFirstSDTItemByType(dataProvider, GetDataType((BaseDesignerNode)this.Parent));
 					break;
 
