@@ -93,7 +93,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         [NodePropertyDefinition]
         [Category("Control Info")]
         [DescriptionHelper("Attribute used as the value for items in edits with suggest, dynamic combo boxes, and dynamic list boxes.")]
-        [BaseDesignerNodeVisibleResolver("ControlType" + ":" + "Suggest")]
+        [BaseDesignerNodeVisibleResolver("ControlType" + ":" +
+                                                "Suggest" + ":" +
+                                                "InputType" + ":" +
+                                                "DataSourceFrom")]
         [BaseDesignerNodeValidResolver("ControlType" + ":" +
                                                 "Suggest" + ":" +
                                                 "InputType" + ":" +
@@ -336,6 +339,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 // The value item must match the parent field's type. For a numeric parent, for
                 // example, the first numeric leaf item of the output SDT is chosen. GetDataType
                 // throws if the parent is neither an attribute nor a variable node.
+                if (this.Parent is VariableNode && (this.Parent as VariableNode).BasedOn == null)
+                {
+                    return true;
+                }
                 eDBType dataType = GetDataType((BaseDesignerNode)this.Parent);
                 value = GetFirstSDTItemByType(dp, dataType);
                 return true;
