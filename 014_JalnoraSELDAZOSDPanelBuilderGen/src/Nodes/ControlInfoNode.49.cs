@@ -323,6 +323,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     // The default value field is the first leaf item whose type matches the parent
                     // attribute or variable. For example, a numeric parent picks the first numeric
                     // leaf. Any other parent type makes GetDataType throw.
+                    varNode = this.Parent as VariableNode;
+                    if (varNode != null && varNode.BasedOn == null)
+                    {
+                        value = null;
+                        return true;
+                    }
                     value = GetFirstSDTItemByType(dataProvider, GetDataType(this.Parent));
                     return true;
                 #endregion
