@@ -303,7 +303,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					// saved.
 					DataProvider dataProviderItemValues = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 					value = null;
-					if (dataProviderItemValues != null)
+					if (dataProviderItemValues != null && !(Parent is VariableNode && ((VariableNode)Parent).BasedOn == null))
 					{
 						// Picks the first leaf of the provider's output SDT whose type matches the
 						// parent field's type; for example, with an integer field and leaves Name
