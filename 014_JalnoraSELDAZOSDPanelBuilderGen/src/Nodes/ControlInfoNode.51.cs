@@ -348,7 +348,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                         // this node, so the default follows the value the user has just picked.
                         DataProvider dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
                         value = null;
-                        if (dataProvider != null)
+                        if (dataProvider != null && !(this.Parent is VariableNode && (this.Parent as VariableNode).BasedOn == null))
                         {
                             // The item value defaults to the first leaf item of the output SDT
                             // whose type matches the parent field's type, so values line up with
@@ -572,7 +572,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
 
             SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(((BaseDesignerNode)(this)).FormDesignerPart.Model) as SDT;
-            return outputSDT.SDTStructure.Root.GetItem(value.ToString()) != null;           
+            return outputSDT == null || outputSDT.SDTStructure.Root.GetItem(value.ToString()) != null;           
         }
 
         private DataProvider KBObjectReferenceToDataProvider(KBObjectReference objectReference)
