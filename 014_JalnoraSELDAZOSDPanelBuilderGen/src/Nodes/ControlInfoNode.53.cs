@@ -320,7 +320,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 // default follows the value being edited before it is committed.
                 DataProvider dataProvider = this.KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
                 value = null;
-                if (dataProvider != null)
+                if (dataProvider != null && !(this.Parent is VariableNode && ((VariableNode)this.Parent).BasedOn == null))
                 {
                     // Picks the first leaf field of the output SDT whose type matches the parent's
                     // type. GetDataType throws if the parent is neither an attribute node nor a
