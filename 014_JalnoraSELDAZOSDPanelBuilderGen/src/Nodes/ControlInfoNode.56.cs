@@ -338,8 +338,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 						// stored.
 						dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 						value = null;
+						pDefinitionNode = this.Parent as VariableNode;
 
-						if (dataProvider != null)
+						if (dataProvider != null && (pDefinitionNode == null || pDefinitionNode.BasedOn != null))
 						{
 							// The value item must match the data type of the field this node
 							// belongs to, so a numeric attribute defaults to the first numeric
