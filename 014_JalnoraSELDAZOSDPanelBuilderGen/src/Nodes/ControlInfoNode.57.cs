@@ -394,7 +394,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
 
         value = null;
-        if (dataProvider == null)
+        if (dataProvider == null || (Parent is VariableNode && (Parent as VariableNode).BasedOn == null))
           return true;
         // The default value item must have the same data type as the field being edited, so a
         // numeric field picks the first numeric leaf of the output SDT. GetDataType throws if the
