@@ -104,7 +104,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		[NodePropertyDefinition]
 		[BaseDesignerNodeValidResolver("ControlType:Suggest:InputType:DataSourceFrom")]
 		[BaseDesignerNodeDefaultValueResolver("OnParentChange")]
-		[BaseDesignerNodeVisibleResolver("ControlType:Suggest")]
+		[BaseDesignerNodeVisibleResolver("ControlType:Suggest:InputType:DataSourceFrom")]
 		public BasedOnReference ItemValues
 		{
 			get { return GetPropertyValue<BasedOnReference>("ItemValues"); }
