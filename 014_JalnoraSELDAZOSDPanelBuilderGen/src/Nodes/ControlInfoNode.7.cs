@@ -317,7 +317,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                         // matches.
                         DataProvider dp = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
                         value = null;
-                        if (dp != null)
+                        if (dp != null && !(Parent is VariableNode && (Parent as VariableNode).BasedOn == null))
                             value = GetFirstSDTItemByType(dp, GetDataType((BaseDesignerNode)Parent));
                         return true;
                     }
@@ -650,10 +650,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (Parameters != null)
                 properties.Add("DataProviderParameters", Parameters.Data);
 
-            if (ItemValues != null)
+            if (ItemValues != null && ItemValues.BasedOn == BasedOnType.Attribute)
             {
-                // Unlike the edit export, ItemValues is resolved by ObjKey here without checking
-                // that it is based on an attribute.
+                // As in the edit export, ItemValues is resolved by ObjKey only when it is based
+                // on an attribute.
                 properties.Add("ControlItemValues", KBObject.Get(FormDesignerPart.Model, ItemValues.ObjKey).Name);        
             }
 
