@@ -319,7 +319,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 DataProvider dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
                 value = null;
-                if (dataProvider != null)
+                VariableNode parentVariable = this.Parent as VariableNode;
+                if (dataProvider != null && (parentVariable == null || parentVariable.BasedOn != null))
                 {
                     eDBType type = GetDataType(this.Parent as BaseDesignerNode);
                     value = GetFirstSDTItemByType(dataProvider, type);
