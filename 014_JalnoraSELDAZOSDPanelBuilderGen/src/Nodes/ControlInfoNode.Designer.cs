@@ -212,7 +212,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				{
 					Artech.Genexus.Common.Objects.DataProvider dataProvider;
 					dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));
-					if (dataProvider != null)
+					if (dataProvider != null && !(this.Parent is VariableNode && (this.Parent as VariableNode).BasedOn == null))
 					{
 						eDBType dataType;
 						dataType = GetDataType(this.Parent as Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode);
@@ -584,7 +584,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				properties.Add("DataProvider", this.DataProvider);
 			if (this.Parameters != null)
 				properties.Add("DataProviderParameters", this.Parameters.Data);
-			if (this.ItemValues != null)
+			if (this.ItemValues != null && this.ItemValues.BasedOn == Jalnora.SELDAZO.Common.Types.BasedOnType.Attribute)
 				properties.Add("ControlItemValues", KBObject.Get(this.FormDesignerPart.Model, this.ItemValues.ObjKey).Name);
 			if (this.ItemDescriptions != null && this.ItemDescriptions.BasedOn == Jalnora.SELDAZO.Common.Types.BasedOnType.Attribute)
 				properties.Add("ControlItemDescription", KBObject.Get(this.FormDesignerPart.Model, this.ItemDescriptions.ObjKey).Name);
