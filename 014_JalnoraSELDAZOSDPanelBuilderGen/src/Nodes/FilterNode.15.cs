@@ -102,7 +102,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 							value = GetStandardConditionDefaultValue(properties);
 							break;
 						case FilterTypeEnum.StringSearch:
-							value = GetStringSearchConditionDefaultValue();
+							string stringSearchCondition = GetStringSearchConditionDefaultValue();
+							value = stringSearchCondition != null ? new Jalnora.SELDAZO.ObjectDesigner.Types.ConditionType(this.FormDesignerPart.KBObject, stringSearchCondition) : null;
 							break;
 						default:
 							value = null;
