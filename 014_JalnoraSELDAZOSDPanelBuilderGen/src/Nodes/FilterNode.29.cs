@@ -65,7 +65,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
             else if (propertyName == "Condition")
             {
-                FilterTypeEnum filterType = this.FilterType;
+                FilterTypeEnum filterType = properties.GetPropertyValue<FilterTypeEnum>("FilterType");
 
                 if (filterType == FilterTypeEnum.Standard)
                 {

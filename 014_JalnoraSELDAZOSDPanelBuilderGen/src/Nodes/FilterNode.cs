@@ -116,7 +116,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             switch (propertyName)
             {
                 case PropertiesNames.Condition:
-                    switch (FilterType)
+                    switch (properties.GetPropertyValue<FilterTypeEnum>(PropertiesNames.FilterType))
                     {
                         case FilterTypeEnum.Standard:
                             value = GetStandardConditionDefaultValue(properties);
