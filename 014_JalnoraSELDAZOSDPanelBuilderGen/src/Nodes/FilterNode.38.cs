@@ -458,9 +458,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		public IEnumerable<Jalnora.SELDAZO.ObjectDesigner.Generator.FormVariable> GetVariables(VariablesPart varPart)
 		{
 			Variable filterVariable = new Variable(varPart);
-			// Automatic BasedOn types the variable from a domain. Every other BasedOn kind is
-			// treated as an attribute.
-			if (this.BasedOn.BasedOn == BasedOnType.Automatic)
+			// An Attribute BasedOn types the variable from the attribute. Every other BasedOn kind
+			// is typed from a domain.
+			if (this.BasedOn.BasedOn != BasedOnType.Attribute)
 				filterVariable.DomainBasedOn = Jalnora.Architecture.Common.Objects.KBObject.Get(this.FormDesignerPart.Model as Jalnora.Architecture.Common.Objects.KBModel, this.BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Domain;
 			else
 				filterVariable.AttributeBasedOn = Jalnora.Architecture.Common.Objects.KBObject.Get(this.FormDesignerPart.Model as Jalnora.Architecture.Common.Objects.KBModel, this.BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Attribute;
@@ -470,7 +470,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (((FiltersNode)this.Parent).VisualizationMode == VisualizationModeEnum.OnDemand)
 			{
 				Variable tempFilterVariable = new Variable(varPart);
-				if (this.BasedOn.BasedOn == BasedOnType.Automatic)
+				if (this.BasedOn.BasedOn != BasedOnType.Attribute)
 					tempFilterVariable.DomainBasedOn = Jalnora.Architecture.Common.Objects.KBObject.Get(this.FormDesignerPart.Model as Jalnora.Architecture.Common.Objects.KBModel, this.BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Domain;
 				else
 					tempFilterVariable.AttributeBasedOn = Jalnora.Architecture.Common.Objects.KBObject.Get(this.FormDesignerPart.Model as Jalnora.Architecture.Common.Objects.KBModel, this.BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Attribute;
