@@ -44,7 +44,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         [NodePropertyDefinition()]
         public FilterTypeEnum FilterType { get => GetPropertyValue<FilterTypeEnum>("FilterType"); set => SetPropertyValue("FilterType", value); }
 
-        [BaseDesignerNodeDefaultValueResolver("InternalName")]
+        [BaseDesignerNodeDefaultValueResolver("InternalName:BasedOn")]
         [BaseDesignerNodeVisibleResolver("FilterType")]
         [NodePropertyDefinition(NotNull = false)]
         public AttributeReferenceList ConditionAttributes { get => GetPropertyValue<AttributeReferenceList>("ConditionAttributes"); set => SetPropertyValue("ConditionAttributes", value); }

@@ -67,7 +67,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
         [NodePropertyDefinition(NotNull = false)]
         [BaseDesignerNodeVisibleResolver("FilterType")]
-        [BaseDesignerNodeDefaultValueResolver("InternalName")]
+        [BaseDesignerNodeDefaultValueResolver("InternalName:BasedOn")]
         public AttributeReferenceList ConditionAttributes
         {
             get { return GetPropertyValue<AttributeReferenceList>(PropertiesNames.ConditionAttributes); }
