@@ -166,7 +166,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (this.Parent is FiltersNode)
 			{
 				// Gridded filter
-				BaseGridNode gridNode = this.Parent as BaseGridNode;
+				BaseGridNode gridNode = ((FiltersNode)this.Parent).Parent as BaseGridNode;
 				if (gridNode != null && gridNode.GridType == GridType_Enum.WithBaseTable)
 				{
 					// Add all string attributes in grid
