@@ -115,7 +115,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 if (this.Children.Count > 0)
                 {
                     SDPanel panel = this.FormDesignerPart.KBObject as SDPanel;
-                    string rules = panel.Parts.Get<VirtualRulesPart>().Source.ToUpperInvariant();
+                    string rules = panel.Parts.Get<VirtualRulesPart>().Source;
+                    rules = rules != null ? rules.ToUpperInvariant() : null;
                     // Every filter variable must appear as "&NAME" somewhere in the panel's rules
                     // text. The check is a case-insensitive substring search. A missing variable
                     // only raises a warning, so validation still passes.
