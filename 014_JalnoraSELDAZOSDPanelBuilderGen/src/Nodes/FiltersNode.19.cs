@@ -122,7 +122,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 SDPanel sdForm = FormDesignerPart.KBObject as SDPanel;
 
                 var RulesPart = sdForm.Parts.Get<VirtualRulesPart>();
-                string rules = RulesPart.Source.ToUpper();
+                string rules = RulesPart.Source == null ? null : RulesPart.Source.ToUpper();
 
                 // Rules are upper-cased, so the check ignores case. It is a plain substring test:
                 // a variable whose name begins with the filter name also counts as present.
