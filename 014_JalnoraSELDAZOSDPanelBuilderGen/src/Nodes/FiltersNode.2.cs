@@ -94,7 +94,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (this.VisualizationMode != VisualizationModeEnum.Native && this.Children.Count > 0)
 			{
 				SDPanel panel = this.FormDesignerPart.KBObject as SDPanel;
-				string rules = ((string)panel.Parts.Get<VirtualRulesPart>().Source).ToUpperInvariant();
+				string rules = ((string)panel.Parts.Get<VirtualRulesPart>().Source)?.ToUpperInvariant();
 				if (rules == null || this.Children.Any(child => !rules.Contains("&" + ((string)child.GetVariableNameFromId("FilterVariable")).ToUpperInvariant())))
 				{
 					output.Add(new OutputError(Messages.SDFilterValidationMustBeInParm, MessageLevel.Warning, new UrlPosition("http://wiki.example/servlet/hwikibypageid?20773", Messages.MoreInformation)));
