@@ -112,9 +112,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (this.VisualizationMode != VisualizationModeEnum.Native && this.Children.Count > 0)
             {
                 SDPanel panel = FormDesignerPart.KBObject as SDPanel;
-                // ToUpper throws before the null check below if Source is null, and the cast of
-                // KBObject is not checked either.
-                string rules = panel.Parts.Get<VirtualRulesPart>().Source.ToUpper();
+                // A null Source is left as null for the check below. The cast of KBObject is not
+                // checked.
+                string rules = panel.Parts.Get<VirtualRulesPart>().Source;
+                rules = rules == null ? null : rules.ToUpper();
                 // The comparison is case-insensitive because both sides are upper-cased, and it is
                 // a plain substring match. A variable whose name starts with a filter name also
                 // satisfies it, for example &FILTERNAME1 for &FILTERNAME. A missing filter
