@@ -131,7 +131,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// Native rendering supports a single filter. Two or more filters make validation fail.
 			if (VisualizationMode == VisualizationModeEnum.Native && base.Children.Count > 1)
 			{
-				output.Add(new OutputError(Messages.SDFilterValidationOnlyOneNative, MessageLevel.NoError, new UrlPosition("http://docs.example/servlet/hwikibypageid?20774", Messages.MoreInformation)));
+				output.Add(new OutputError(Messages.SDFilterValidationOnlyOneNative, MessageLevel.Error, new UrlPosition("http://docs.example/servlet/hwikibypageid?20774", Messages.MoreInformation)));
 				return false;
 			}
 			return true;
