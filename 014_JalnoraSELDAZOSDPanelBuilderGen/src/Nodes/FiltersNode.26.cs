@@ -114,7 +114,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 // variable names does not matter. The check is a substring match on "&" plus the
                 // name, so a variable whose name starts with a filter variable's name also
                 // satisfies it.
-                string rules = sdPanelKbObject.Parts.Get<VirtualRulesPart>().Source.ToUpper();
+                string rules = sdPanelKbObject.Parts.Get<VirtualRulesPart>().Source?.ToUpper();
 
                 if (rules == null || Children.Any(child => !rules.Contains("&" + child.GetVariableNameFromId("FilterVariable").ToUpper())))
                 {
