@@ -112,8 +112,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				// Every filter variable must appear as "&Name" in the panel's rules, compared
 				// without regard to case. A missing one adds an error, but the method still
 				// returns true.
-				string rules = panel.Parts.Get<VirtualRulesPart>().Source.ToUpper();
-				if (rules == null || this.Children.Any(child => !rules.Contains("&" + child.GetVariableNameFromId("FilterVariable").ToUpper())))
+				string rules = panel.Parts.Get<VirtualRulesPart>().Source;
+				if (rules == null || this.Children.Any(child => !rules.ToUpper().Contains("&" + child.GetVariableNameFromId("FilterVariable").ToUpper())))
 				{
 					output.Add(new OutputError(Messages.SDFilterValidationMustBeInParm, MessageLevel.Error, new UrlPosition("http://help.example/wiki/servlet/hwikibypageid?20773", Messages.MoreInformation)));
 				}
