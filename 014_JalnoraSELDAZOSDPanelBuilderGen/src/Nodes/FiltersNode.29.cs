@@ -120,7 +120,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (Children.Count > 0)
 			{
 				var sdPanel = this.FormDesignerPart.KBObject as SDPanel;
-				var rules = sdPanel.Parts.Get<VirtualRulesPart>().Source.ToUpper();
+				var rules = sdPanel.Parts.Get<VirtualRulesPart>().Source?.ToUpper();
 				// The warning is raised when any filter variable is not named in the panel rules,
 				// so each filter should be received as a parameter. The text is upper-cased on
 				// both sides, which makes the match case-insensitive.
