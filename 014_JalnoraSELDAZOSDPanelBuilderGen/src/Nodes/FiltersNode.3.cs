@@ -112,7 +112,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (this.VisualizationMode != VisualizationModeEnum.Native && this.Children.Count > 0)
             {
                 var sdPanel = this.FormDesignerPart.KBObject as GarmeLin.WorkWithDevices.Objects.SDPanel;
-                string rules = sdPanel.Parts.Get<GarmeLin.WorkWithDevices.Parts.VirtualRulesPart>().Source.ToUpperInvariant();
+                string rules = sdPanel.Parts.Get<GarmeLin.WorkWithDevices.Parts.VirtualRulesPart>().Source?.ToUpperInvariant();
                 if (rules == null || this.Children.Any(child => !rules.Contains("&" + child.GetVariableNameFromId("FilterVariable").ToUpperInvariant())))
                 {
                     output.Add(new OutputError(LanviRa.Resources.Messages.SDFilterValidationMustBeInParm, MessageLevel.Warning, new UrlPosition("http://wiki.example/servlet/hwikibypageid?20773", LanviRa.Resources.Messages.MoreInformation)));
