@@ -110,7 +110,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (VisualizationMode != VisualizationModeEnum.Native && Children.Count > 0)
 			{
 				SDPanel sdPanel = FormDesignerPart.KBObject as SDPanel;
-				string rules = sdPanel.Parts.Get<VirtualRulesPart>().Source.ToUpper();
+				string rules = sdPanel.Parts.Get<VirtualRulesPart>().Source;
+				rules = rules != null ? rules.ToUpper() : null;
 				// Every filter variable must appear as "&name" in the panel's rules, compared
 				// without regard to case; one missing variable is enough to raise the warning.
 				// This is only a warning, so validation still passes.
