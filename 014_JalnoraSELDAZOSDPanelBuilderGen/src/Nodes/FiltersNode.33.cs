@@ -96,7 +96,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (this.VisualizationMode != VisualizationModeEnum.Native && this.Children.Count > 0)
             {
                 SDPanel p = this.FormDesignerPart.KBObject as SDPanel;
-                string rules = p.Parts.Get<VirtualRulesPart>().Source.ToUpper();
+                string rules = p.Parts.Get<VirtualRulesPart>().Source == null ? null : p.Parts.Get<VirtualRulesPart>().Source.ToUpper();
                 if (rules == null || this.Children.Any(child => !rules.Contains("&" + child.GetVariableNameFromId("FilterVariable").ToUpper())))
                 {
                     output.Add(new OutputError(Messages.SDFilterValidationMustBeInParm, MessageLevel.Warning, new UrlPosition("http://help.example/wiki/page?20773", Messages.MoreInformation)));
