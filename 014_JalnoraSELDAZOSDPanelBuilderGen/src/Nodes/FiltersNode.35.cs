@@ -126,10 +126,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if ((VisualizationMode != VisualizationModeEnum.Native) && (Children.Count > 0))
             {
                 SDPanel kbObject = FormDesignerPart.KBObject as SDPanel;
-                // ToUpper is applied before the null test, so a null Source throws here rather
-                // than reaching the check below. The comparison is case-insensitive because both
+                // A missing object, rules part or Source leaves rules null for the check below.
+                // The comparison is case-insensitive because both
                 // the rules and the variable names are upper-cased.
-                string rules = kbObject.Parts.Get<VirtualRulesPart>().Source.ToUpper();
+                VirtualRulesPart rulesPart = kbObject == null ? null : kbObject.Parts.Get<VirtualRulesPart>();
+                string rules = (rulesPart == null || rulesPart.Source == null) ? null : rulesPart.Source.ToUpper();
 
                 // A plain substring match is used. A variable whose name is a prefix of another
                 // name in the rules, such as &A inside &AB, counts as present.
