@@ -106,11 +106,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (this.VisualizationMode != VisualizationModeEnum.Native && this.Children.Count > 0)
             {
                 SDPanel panel = base.FormDesignerPart.KBObject as SDPanel;
-                // ToUpper is called on Source before the null test below, so a null Source throws
-                // here and never reaches that test.
-                string rules = panel.Parts.Get<VirtualRulesPart>().Source.ToUpper();
+                // Source is tested for null before ToUpper is called on it, so a panel with no
+                // rules text reports the error below.
+                string rules = panel.Parts.Get<VirtualRulesPart>().Source;
 
-                if (rules == null || this.Children.Any(child => !rules.Contains("&" + child.GetVariableNameFromId("FilterVariable").ToUpper())))
+                if (rules == null || this.Children.Any(child => !rules.ToUpper().Contains("&" + child.GetVariableNameFromId("FilterVariable").ToUpper())))
                 {
                     output.Add(new OutputError(LanviRa.Resources.Messages.SDFilterValidationMustBeInParm, MessageLevel.Error, new UrlPosition("http://wiki.example/help/servlet/hwikibypageid?20773", LanviRa.Resources.Messages.MoreInformation)));
                 }
