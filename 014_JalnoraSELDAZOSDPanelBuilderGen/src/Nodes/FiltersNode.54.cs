@@ -103,7 +103,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				SDPanel sdPanel = FormDesignerPart.KBObject as SDPanel;
 				// Rules are upper-cased so each "&VARIABLE" check below is case-insensitive.
-				string rules = sdPanel.Parts.Get<VirtualRulesPart>().Source.ToUpper();
+				string rules = sdPanel.Parts.Get<VirtualRulesPart>().Source?.ToUpper();
 
 				// Every non-native filter variable must appear in the rules, else only a warning
 				// is added and validation still succeeds.
