@@ -116,7 +116,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (VisualizationMode != VisualizationModeEnum.Native && Children.Count > 0)
 			{
 				SDPanel part = FormDesignerPart.KBObject as SDPanel;
-				string rules = part.Parts.Get<VirtualRulesPart>().Source.ToUpper();
+				string rules = part.Parts.Get<VirtualRulesPart>().Source;
+				rules = rules == null ? null : rules.ToUpper();
 				// Each filter's variable must appear as "&Name" in the panel rules, compared
 				// case-insensitively. Outside native mode the filters are read as panel
 				// parameters. The check is a substring match, so &Name also matches &NameX.
