@@ -91,7 +91,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (VisualizationMode != VisualizationModeEnum.Native && Children.Count > 0)
 			{
 				SDPanel sdPanel = this.FormDesignerPart.KBObject as SDPanel;
-				string rules = ((sdPanel.Parts.Get<VirtualRulesPart>()).Source).ToUpperInvariant();
+				string rules = ((sdPanel.Parts.Get<VirtualRulesPart>()).Source)?.ToUpperInvariant();
 				if (rules == null || Children.Any(child => !rules.Contains("&" + child.GetVariableNameFromId("FilterVariable").ToUpperInvariant())))
 				{
 					output.Add(new OutputError(Messages.SDFilterValidationMustBeInParm, MessageLevel.Warning,
