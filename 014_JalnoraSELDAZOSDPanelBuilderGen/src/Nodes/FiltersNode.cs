@@ -138,7 +138,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				SDPanel sdPanel = this.FormDesignerPart.KBObject as SDPanel;
 				// Both sides are upper-cased so the match ignores case. It is a plain substring
 				// test, so "&Name" also matches inside "&NameFull".
-				string rules = sdPanel.Parts.Get<VirtualRulesPart>().Source.ToUpperInvariant();
+				string rules = sdPanel.Parts.Get<VirtualRulesPart>().Source;
+				if (rules != null)
+					rules = rules.ToUpperInvariant();
 				//Check if all filters are in sdpanel parm rule
 				if (rules == null || this.Children.Any(child => !rules.Contains("&" + child.GetVariableNameFromId("FilterVariable").ToUpperInvariant())))
 				{
