@@ -22,7 +22,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		[NodePropertyDefinition]
 		[Category("Appearance")]
-		[BaseClassType(BaseClassTypesEnum.Blank)]
+		[BaseClassType(BaseClassTypesEnum.FreeStyleGrid)]
 		[DefaultResolver(typeof(ControlClassDefaultResolver))]
 		public ClassType Class
 		{
