@@ -9,7 +9,7 @@ using Jalnora.SELDAZO.ObjectDesigner.Types.Options;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Commands;
 using Jalnora.SELDAZO.SDPanelBuilderGen.Helpers;
-using LanviRa.Resources.Icons;
+using LanviRa.Resources;
 using System;
 using System.Collections;
 using System.Collections.Generic;
