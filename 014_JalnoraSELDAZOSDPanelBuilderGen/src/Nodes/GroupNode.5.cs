@@ -88,7 +88,7 @@ public bool GetDefaultValue(string propertyName, Jalnora.Common.Properties.IProp
 		{
 			switch (propertyName)
 			{
-				case "Caption": 
+				case "Title": 
 				{
 					// Inserts a space wherever a lowercase letter is directly followed by an
 					// uppercase one, so "CustomerName" becomes "Customer Name". Runs of capitals

@@ -163,7 +163,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			switch (propertyName)
 			{
-				case "Caption":
+				case nameof(Title):
 					// Splits camel case at each lower-to-upper change, so "CustomerInfo" gives
 					// "Customer Info". A run of capitals such as "URLText" stays whole.
 					value = Regex.Replace(properties.GetPropertyValue<string>(nameof(InternalName)), "([a-z])([A-Z])", "$1 $2");
