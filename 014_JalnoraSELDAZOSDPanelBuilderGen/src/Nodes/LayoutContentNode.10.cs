@@ -765,7 +765,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// Renaming runs in three passes: control names first, then &variables, then the quoted
 			// targets of Do calls. In the first pass a word counts only with a non-word character
 			// on each side, so a name at the very start or end of the source is not renamed.
-			string eventSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+			string eventSource = Regex.Replace(layoutSource, @"(?<=\W)(\w+)(?=\W)", new ControlMatchEvaluator(controlNameMap).Evaluator);
 			// A variable token is '&' plus a letter and then letters, digits or underscores. For
 			// example "&Count" is looked up under the key "&Count", which matches how the variable
 			// map is keyed in GetControlsAndVariablesTransformationMap.
@@ -903,7 +903,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		public bool Validate(string propName, object value)
 		{
 			// Choosing a new layout resyncs all slots at once, using the value being assigned.
-			if (propName == "DynamicLayout")
+			if (propName == "DynamicLayout" && value is KBObjectReference)
 				this.OnDynamicLayoutChanged(value as KBObjectReference);
 			return true;
 		}
