@@ -775,7 +775,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				// Changing the layout resyncs all slots before the value is stored. The check
 				// always accepts.
-				OnDynamicLayoutChanged(value as KBObjectReference);
+				if (value is KBObjectReference layoutRef)
+					OnDynamicLayoutChanged(layoutRef);
 			}
 			return true;
 		}
