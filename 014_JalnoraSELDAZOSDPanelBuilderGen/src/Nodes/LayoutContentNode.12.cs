@@ -228,7 +228,17 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // definition node's InternalName.
             foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
             {
-                this.Children.Add(dynamicVariables.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName));
+                BaseDesignerNode slotNode = dynamicVariables.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName);
+                if (slotNode != null)
+                {
+                    this.Children.Add(slotNode);
+                    dynamicVariables.Remove(slotNode);
+                }
+            }
+            // Children that match no slot are put back after the slot nodes.
+            foreach (BaseDesignerNode remainingNode in dynamicVariables)
+            {
+                this.Children.Add(remainingNode);
             }
         }
 
@@ -338,10 +348,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void UpdateAttributesSectionsInLayout(LayoutDefinitionUIElementsNode layoutElements)
 		{
-			// One AttributesNode is created for each attributes section of the layout, and it is
-			// filled from the candidate attributes of the current data source.
+			// One AttributesNode is created for each attributes section of the layout that has no
+			// node yet, and it is filled from the candidate attributes of the current data source.
 			foreach (LayoutDefinitionAttributesNode v in layoutElements.GetChildrenByType<LayoutDefinitionAttributesNode>())
 			{
+				if (Children.Any(n => n is AttributesNode && ((AttributesNode)n).LayoutSlotName == v.InternalName))
+					continue;
 				var layoutAttributeNode = new AttributesNode(this, FormDesignerPart);
 				layoutAttributeNode.CandidateInternalName = v.InternalName;
 				layoutAttributeNode.LayoutSlotName = v.InternalName;
@@ -425,8 +437,19 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 		    ActionsNode actionsNode;
 			
+		    List<BaseDesignerNode> currentActionsNodes = new List<BaseDesignerNode>();
+		    foreach (var staleNode in from v in this.GetChildrenByType<ActionsNode>()
+		                       where !layoutElements.GetChildrenByType<LayoutDefinitionActionsNode>().Any(d => d.InternalName == ((ActionsNode)v).LayoutSlotName)
+		                       select v)
+		    {
+		        currentActionsNodes.Add(staleNode);
+		    }
+		    Children.RemoveAll(currentActionsNodes);
+
 		    foreach(LayoutDefinitionActionsNode layoutDefinitionActionsNode in layoutElements.GetChildrenByType<LayoutDefinitionActionsNode>())
 			{
+				if (Children.Any(n => n is ActionsNode && ((ActionsNode)n).LayoutSlotName == layoutDefinitionActionsNode.InternalName))
+					continue;
 				actionsNode = new ActionsNode(this, (FormDesignerPart)this.FormDesignerPart);
 				actionsNode.CandidateInternalName = layoutDefinitionActionsNode.InternalName;
 				actionsNode.LayoutSlotName = layoutDefinitionActionsNode.InternalName;
