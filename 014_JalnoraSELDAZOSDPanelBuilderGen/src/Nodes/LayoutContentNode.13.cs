@@ -126,6 +126,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		 void OnDynamicLayoutChanged(KBObjectReference layoutRef)
 		{
+			if (layoutRef == null)
+				return;
+
 			// The layout is resolved from the given reference rather than from the property,
 			// because Validate calls this with the new value before it is stored.
 			LayoutDefinitionUIElementsNode layoutElements = ((LayoutDefinitionRootNode)layoutRef.GetKBObject(FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement).GetChildByType<LayoutDefinitionUIElementsNode>();
@@ -159,7 +162,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			foreach (BaseDesignerNode n in Children.Where(n => n is IDynamicLayoutContentNode))
 				all.Add(n);
 
-			// Every content node is detached first and then re-added in layout order. Nodes that
+			// Every content node is detached first and then re-added in layout order, with
+			// user-added variables appended last. Nodes that
 			// are not IDynamicLayoutContentNode keep their position ahead of them.
 			Children.RemoveAll(all);
 
@@ -170,6 +174,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				// node adds the FirstOrDefault result, which is null.
 				Children.Add(all.FirstOrDefault(n => ((IDynamicLayoutContentNode)n).LayoutSlotName == layoutDefinitionNode.InternalName));
 			}
+
+			foreach (LayoutVariableNode userVar in all.OfType<LayoutVariableNode>().Where(v => String.IsNullOrEmpty(v.LayoutSlotName)))
+				Children.Add(userVar);
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -433,10 +440,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		private void RemoveInvalidVariableNodes(LayoutDefinitionUIElementsNode layoutElements)
 		{
 			List<BaseDesignerNode> toRemove = new List<BaseDesignerNode>();
-			// Variable nodes without a matching slot are removed. That includes user-added ones
-			// with an empty slot name, which are the only deletable children.
+			// Variable nodes without a matching slot are removed. User-added ones with an empty
+			// slot name, which are the only deletable children, are kept.
 			foreach (LayoutVariableNode var in GetChildrenByType<LayoutVariableNode>())
-				if (!layoutElements.Children.OfType<LayoutDefinitionVariableNode>().Any(v => v.InternalName == var.LayoutSlotName))
+				if (!String.IsNullOrEmpty(var.LayoutSlotName) && !layoutElements.Children.OfType<LayoutDefinitionVariableNode>().Any(v => v.InternalName == var.LayoutSlotName))
 					toRemove.Add(var);
 			Children.RemoveAll(toRemove);
 		}
