@@ -142,11 +142,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			// The content nodes are rebuilt in the order of the layout definition's children.
 			// Definition children with no matching content node, such as sections created again
-			// elsewhere, add a null from FirstOrDefault. Content nodes with no matching definition
+			// elsewhere, are skipped. Content nodes with no matching definition
 			// are dropped.
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
 			{
-				this.Children.Add(nodesToReorder.FirstOrDefault(delegate(BaseDesignerNode node) { return (node as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName; }));
+				BaseDesignerNode contentNode = nodesToReorder.FirstOrDefault(delegate(BaseDesignerNode node) { return (node as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName; });
+				if (contentNode != null)
+					this.Children.Add(contentNode);
 			}
 		}
 
@@ -898,7 +900,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			// The slots are rebuilt while the new value is being validated, before the property is
 			// stored. That is why the value is passed in.
-			if (propName == "DynamicLayout")
+			if (propName == "DynamicLayout" && value is KBObjectReference)
 				OnDynamicLayoutChanged(value as KBObjectReference);
 			return true;
 		}
