@@ -168,9 +168,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			UpdateVariableSlotsInLayout(layoutElements);
 			UpdateActionSlotsInLayout(layoutElements);
 			UpdateTextblockSlotsInLayout(layoutElements);
-			// Unlike the variable, action and textblock updates, the attributes and actions
-			// sections are added on every run without checking for an existing node with the same
-			// slot name.
+			// As with the variable, action and textblock updates, the attributes and actions
+			// sections are added only for slot names not yet present.
 			UpdateAttributesSectionsInLayout(layoutElements);
 			UpdateActionsSectionsInLayout(layoutElements);
 			ReorderContentNodes(layoutElements);
@@ -200,9 +199,20 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				BaseDesignerNode layoutDefinitionNode = en.Current;
 				// Children are rebuilt in the order of the layout definition's slots. A definition
-				// slot with no matching content node adds null here. Content nodes whose slot name
-				// matches no definition are dropped from Children.
-				this.Children.Add(buffer.FirstOrDefault(n => ((n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName)));
+				// slot with no matching content node is skipped. Content nodes whose slot name
+				// matches no definition are added after the others.
+				BaseDesignerNode contentNode = buffer.FirstOrDefault(n => ((n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName));
+
+				if ((contentNode != null))
+				{
+					this.Children.Add(contentNode);
+					buffer.Remove(contentNode);
+				}
+			}
+
+			foreach (BaseDesignerNode remainingNode in buffer)
+			{
+				this.Children.Add(remainingNode);
 			}
 		}
 		#endregion
@@ -336,6 +346,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				LayoutDefinitionAttributesNode layoutAtts = en.Current;
 
+				if ((this.Children.Any(n => (n is AttributesNode) && (((AttributesNode)n).LayoutSlotName == layoutAtts.InternalName))))
+				{
+					continue;
+				}
+
 				AttributesNode attsNode = new AttributesNode(this, ((FormDesignerPart)this.FormDesignerPart));
 				attsNode.CandidateInternalName = layoutAtts.InternalName;
 				attsNode.LayoutSlotName = layoutAtts.InternalName;
@@ -419,12 +434,20 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				ActionsNode node;
 
+				if ((this.Children.Any(n => (n is ActionsNode) && (((ActionsNode)n).LayoutSlotName == layoutDefinition.InternalName))))
+				{
+					continue;
+				}
+
 				node = new ActionsNode(this, ((FormDesignerPart)this.FormDesignerPart));
 				node.CandidateInternalName = layoutDefinition.InternalName;
 				node.LayoutSlotName = layoutDefinition.InternalName;
 
 				this.AddNewChild(node);
 			}
+
+			List<BaseDesignerNode> buffer = GetChildrenByType<ActionsNode>().Where(a => layoutElements.GetChildrenByType<LayoutDefinitionActionsNode>().All(d => (d.InternalName != a.LayoutSlotName))).Cast<BaseDesignerNode>().ToList();
+			this.Children.RemoveAll(buffer);
 		}
 		#endregion
 		#region ExtractAttributesToInclude
@@ -976,11 +999,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			eventNameMap = GetMethodNameTransformationMap(rootElement);
 
 			// Three passes rewrite the layout's event source for the host screen: control names
-			// first, then &variables, then Do '...' event calls. The first pattern needs a
-			// non-word character on both sides, so a name at the very start or end of the source
-			// is not matched. Also, because each match consumes its surrounding characters, the
-			// second of two adjacent names, as in "A.B", is skipped.
-			string _return = Regex.Replace(layoutSource, @"\W(\w+)\W", new MatchEvaluator(new ControlMatchEvaluator(controlNameMap).Evaluator));
+			// first, then &variables, then Do '...' event calls. The first pattern matches whole
+			// words without consuming their surrounding characters.
+			string _return = Regex.Replace(layoutSource, @"(?<!\w)(\w+)(?!\w)", new MatchEvaluator(new ControlMatchEvaluator(controlNameMap).Evaluator));
 			_return = Regex.Replace(_return, @"(&[a-zA-Z][a-zA-Z_0-9]*)\W?", new MatchEvaluator(new ControlMatchEvaluator(variableNameMap).Evaluator));
 			_return = Regex.Replace(_return, @"Do[\s\t]+([\x27\x22].+[\x27\x22])", new MatchEvaluator(new ControlMatchEvaluator(eventNameMap).Evaluator));
 			_return = RemoveUnneededSlots(_return);
@@ -1132,8 +1153,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				// Slots are resynchronised as the property is validated, using the incoming
 				// reference because the property does not yet hold the new value. A null value
-				// will fail inside OnDynamicLayoutChanged.
-				this.OnDynamicLayoutChanged(value as KBObjectReference);
+				// leaves the slots as they are.
+				if ((value as KBObjectReference) != null)
+				{
+					this.OnDynamicLayoutChanged(value as KBObjectReference);
+				}
 			}
 
 			// Any value is accepted. Validation here serves only to trigger the slot refresh.
