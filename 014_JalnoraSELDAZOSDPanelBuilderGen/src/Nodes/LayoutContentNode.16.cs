@@ -145,6 +145,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// </summary>
         private void OnDynamicLayoutChanged(KBObjectReference layoutRef)
         {
+            if (layoutRef == null)
+                return;
             LayoutDefinitionUIElementsNode layoutElements = ((LayoutDefinitionRootNode)layoutRef.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement).GetChildByType<LayoutDefinitionUIElementsNode>();
             this.UpdateVariableSlotsInLayout(layoutElements);
             this.UpdateActionSlotsInLayout(layoutElements);
@@ -623,12 +625,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 string propertyEvaluators = gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"].Value;
                 // Variable names are replaced in both raw and XML-escaped form, because the
-                // property string may hold "&Var" or "&amp;Var". Replace works on substrings, so a
-                // name that is a prefix of another name, such as &A inside &AB, is also rewritten.
+                // property string may hold "&Var" or "&amp;Var". A name matches only when it is not
+                // followed by another name character, so &A inside &AB is left alone.
                 foreach (KeyValuePair<string, string> pair in variableNameMap)
                 {
-                    propertyEvaluators = propertyEvaluators.Replace(pair.Key, pair.Value);
-                    propertyEvaluators = propertyEvaluators.Replace(pair.Key.Replace("&", "&amp;"), pair.Value.Replace("&", "&amp;"));
+                    propertyEvaluators = System.Text.RegularExpressions.Regex.Replace(propertyEvaluators, System.Text.RegularExpressions.Regex.Escape(pair.Key) + @"(?![a-zA-Z_0-9])", m => pair.Value);
+                    propertyEvaluators = System.Text.RegularExpressions.Regex.Replace(propertyEvaluators, System.Text.RegularExpressions.Regex.Escape(pair.Key.Replace("&", "&amp;")) + @"(?![a-zA-Z_0-9])", m => pair.Value.Replace("&", "&amp;"));
                 }
                 gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"].Value = propertyEvaluators;
             }
@@ -884,9 +886,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             GetControlsAndVariablesTransformationMap(controlNameMap, variableNameMap);
             Dictionary<string, string> methodsNameMap = GetMethodNameTransformationMap(rootNode);
 
-            // \W(\w+)\W consumes the character on each side, so two names separated by one
-            // character do not both match in a single pass.
-            string eventSource = System.Text.RegularExpressions.Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+            // \b(\w+)\b matches whole words without consuming the characters around them, so
+            // adjacent names and a name at the start are all matched.
+            string eventSource = System.Text.RegularExpressions.Regex.Replace(layoutSource, @"\b(\w+)\b", new ControlMatchEvaluator(controlNameMap).Evaluator);
 
             // Variables are matched as & followed by a letter, then letters, digits and
             // underscores. The optional \W after the name is part of the match handed to the
