@@ -810,9 +810,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             if (propName == "DynamicLayout")
             {
-                // Changing the layout resyncs slots immediately with the new reference, before the
+                // Setting a layout resyncs slots immediately with the new reference, before the
                 // property value is stored. The change is always accepted.
-                OnDynamicLayoutChanged(value as KBObjectReference);
+                if (value is KBObjectReference)
+                {
+                    OnDynamicLayoutChanged(value as KBObjectReference);
+                }
             }
 
             return true;
