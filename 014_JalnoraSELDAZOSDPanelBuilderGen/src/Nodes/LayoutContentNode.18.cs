@@ -696,7 +696,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 // The three passes run in a fixed order: control names, then &variables, then the
                 // names in Do '...' calls. Each pass maps only names found in its own dictionary
                 // and leaves the rest unchanged.
-                layoutSource = System.Text.RegularExpressions.Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+                layoutSource = System.Text.RegularExpressions.Regex.Replace(layoutSource, @"(?<=\W|^)(\w+)(?=\W|$)", new ControlMatchEvaluator(controlNameMap).Evaluator);
 
                 // Variables are matched by a leading '&' followed by a letter, so a control name
                 // pass cannot pick them up as plain words.
@@ -1055,7 +1055,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             switch (propName)
             {
                 case "DynamicLayout":
-                    OnDynamicLayoutChanged(value as KBObjectReference);
+                    if (value is KBObjectReference)
+                        OnDynamicLayoutChanged(value as KBObjectReference);
                     break;
                 default:
                     break;
