@@ -155,10 +155,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // Now, let's insert them again in proper order.
             foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
             {
-                // Adds null when no slot node matches a definition child, for example a definition
+                // Skips definition children with no matching slot node, for example a definition
                 // type that got no slot. If two nodes share a slot name, only the first is kept
                 // and the rest are dropped.
-                Children.Add(dynamicNodes.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName));
+                BaseDesignerNode slotNode = dynamicNodes.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName);
+                if (slotNode != null)
+                    Children.Add(slotNode);
             }
         }
         #endregion
@@ -785,7 +787,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             // Changing the layout reference rebuilds the slots right away. Validation always
             // succeeds.
-            if (propName == "DynamicLayout")
+            if (propName == "DynamicLayout" && value is KBObjectReference)
             {
                 OnDynamicLayoutChanged(value as KBObjectReference);
             }
@@ -966,7 +968,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             Dictionary<string, string> methodNameMap = GetMethodNameTransformationMap(rootNode);
 
             // Controls
-            layoutSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+            layoutSource = Regex.Replace(layoutSource, @"\b(\w+)\b", new ControlMatchEvaluator(controlNameMap).Evaluator);
 
             // Attributes and variables 
             layoutSource = Regex.Replace(layoutSource, @"(&[a-zA-Z][a-zA-Z_0-9]*)\W?", new ControlMatchEvaluator(variableNameMap).Evaluator);
