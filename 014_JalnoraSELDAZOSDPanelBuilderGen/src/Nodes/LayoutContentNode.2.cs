@@ -136,6 +136,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // Slots are synced in a fixed order: variables, actions, text, attributes, actions
             // sections, then reorder. Reordering must come last so that it sees every node added
             // before it.
+            if (layoutRef == null)
+                return;
             LayoutDefinitionUIElementsNode layoutElements = ((LayoutDefinitionRootNode)(layoutRef.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement)).GetChildByType<LayoutDefinitionUIElementsNode>();
             UpdateVariableSlotsInLayout(layoutElements);
             UpdateActionSlotsInLayout(layoutElements);
@@ -151,28 +153,30 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             List<BaseDesignerNode> custom = new List<BaseDesignerNode>();
 
-            using ( IEnumerator<BaseDesignerNode> dynamicNodes = layoutElements.Children.GetEnumerator() )
+            using ( IEnumerator<BaseDesignerNode> dynamicNodes = this.Children.Where( n => n is IDynamicLayoutContentNode ).ToList().GetEnumerator() )
             {
 
                 while ( dynamicNodes.MoveNext() )
                     custom.Add( dynamicNodes.Current );
             }
 
-            // Slot nodes are taken out and then added back in the order of this node's structure
+            // Slot nodes are taken out and then added back in the order of the layout's element
             // children. This makes child order follow the layout's element order.
             this.Children.RemoveAll( custom );
             
-            using ( IEnumerator<BaseDesignerNode> structureNodes = this.Children.Where( n => n is IDynamicLayoutContentNode ).GetEnumerator() )
+            using ( IEnumerator<BaseDesignerNode> structureNodes = layoutElements.Children.GetEnumerator() )
             {
                 while ( structureNodes.MoveNext() )
                 {
                     BaseDesignerNode layoutDefinitionNode = structureNodes.Current;
-                    // FirstOrDefault can add null when no slot node matches a structure node. It
-                    // also throws if any collected node does not implement
-                    // IDynamicLayoutContentNode.
-                    this.Children.Add(custom.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName ));
+                    // Layout elements with no matching slot node add nothing.
+                    BaseDesignerNode match = custom.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName );
+                    if ( match != null && !this.Children.Contains( match ) )
+                        this.Children.Add( match );
                 }
             }
+            foreach ( BaseDesignerNode leftover in custom.Where( n => !this.Children.Contains( n ) && String.IsNullOrEmpty( (n as IDynamicLayoutContentNode).LayoutSlotName ) ).ToList() )
+                this.Children.Add( leftover );
         }
 
         private void UpdateVariableSlotsInLayout(LayoutDefinitionUIElementsNode layoutElements)
