@@ -171,8 +171,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
         private void OnDynamicLayoutChanged(KBObjectReference layoutRef)
         {
+            if (layoutRef == null)
+                return;
             // Assumes the referenced object is a panel whose designer root is a
-            // LayoutDefinitionRootNode; a null reference or another root type throws here.
+            // LayoutDefinitionRootNode; another root type throws here.
             LayoutDefinitionUIElementsNode uiRoot = ((LayoutDefinitionRootNode)layoutRef.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement).GetChildByType<LayoutDefinitionUIElementsNode>();
             //Controls are updated depending on the layout structure
             UpdateVariableSlotsInLayout(uiRoot);
@@ -902,10 +904,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             methodNameTransformationMap = GetMethodNameTransformationMap(rootNode);
 
             // The three passes run in order: control names first, then variables, then "Do '...'"
-            // calls to subroutines. The first pattern consumes one non-word character on each side
-            // of a name, so with "A B" only A is seen; B's leading separator was already used by
-            // A's match.
-            methodSource = Regex.Replace(methodSource, "\\W(\\w+)\\W", new MatchEvaluator(new ControlMatchEvaluator(controlNameTransformationMap).Evaluator));
+            // calls to subroutines. The first pattern matches whole words without consuming the
+            // characters around them, so with "A B" both A and B are seen.
+            methodSource = Regex.Replace(methodSource, "(?<!\\w)(\\w+)(?!\\w)", new MatchEvaluator(new ControlMatchEvaluator(controlNameTransformationMap).Evaluator));
             // Variables are matched with their leading '&', because the variable map keys include
             // it, for example "&Count" maps to the name derived from the "Count" id.
             methodSource = Regex.Replace(methodSource, "(&[a-zA-Z][a-zA-Z_0-9]*)\\W?", new MatchEvaluator(new ControlMatchEvaluator(variableNameTransformationMap).Evaluator));
