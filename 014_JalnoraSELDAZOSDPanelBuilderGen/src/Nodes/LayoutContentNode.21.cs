@@ -224,11 +224,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         private void UpdateAttributesSectionsInLayout(LayoutDefinitionUIElementsNode layoutElements)
         {
 
-            // Unlike the variable, action and text block slots, this loop does not check for an
-            // existing node, so each call adds another AttributesNode per section even when one is
-            // already bound to that slot.
+            // Like the variable, action and text block slots, this loop skips a section that
+            // already has an AttributesNode bound to its slot.
             foreach (LayoutDefinitionAttributesNode attributes in layoutElements.GetChildrenByType<LayoutDefinitionAttributesNode>())
             {
+                if (!Children.All(tv => !(tv is AttributesNode) || (tv as AttributesNode).LayoutSlotName != attributes.InternalName))
+                    continue;
+
                 AttributesNode attsNode = new AttributesNode(this, FormDesignerPart);
 
                 attsNode.CandidateInternalName = attributes.InternalName;
@@ -933,7 +935,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         public bool Validate(string propName, object value)
         {
             // Choosing a layout rebuilds the slots right away, and the value is always accepted.
-            if (propName == "DynamicLayout")
+            if (propName == "DynamicLayout" && value is KBObjectReference)
                 OnDynamicLayoutChanged(value as KBObjectReference);
             return true;
         }
