@@ -1023,7 +1023,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Validate(string propName, object value)
 		{
-			if (propName == "DynamicLayout")
+			if (propName == "DynamicLayout" && value is KBObjectReference)
 			OnDynamicLayoutChanged(value as KBObjectReference);
 			return true;
 		}
