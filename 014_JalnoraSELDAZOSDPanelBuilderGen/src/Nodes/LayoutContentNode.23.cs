@@ -123,6 +123,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// <param name="layoutRef"></param>
         private void OnDynamicLayoutChanged(KBObjectReference layoutRef)
         {
+            if (layoutRef == null)
+                return;
             // Loads the layout's UI element definitions from the referenced panel. The later steps
             // depend on this order: the slot nodes are added or removed first, and
             // ReorderContentNodes runs last so it reorders the final set of children.
@@ -155,19 +157,20 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             //Extract the dynamic content nodes, in this case grids, from the list of children
             foreach (BaseDesignerNode node  in Children.Where( n=>n is IDynamicLayoutContentNode))
                    dynamicContentNodes.Add(node);
-            // All dynamic content children are taken out first. They are then appended again, one
-            // per layout slot, in the order those slots appear in the layout definition.
+            // All dynamic content children are taken out first. They are then appended again in the
+            // order their slots appear in the layout definition, followed by any without a matching slot.
             Children.RemoveAll(dynamicContentNodes);
 
             //Placed the extracted dynamic content nodes in the new content base pattern instance layout first position
             foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
             {
-                // FirstOrDefault yields null when no extracted child matches a slot's name, so a
-                // null entry is appended in that case. If two children share a slot name, only the
-                // first is put back and the rest are dropped.
-                Children.Add(
-                    dynamicContentNodes.FirstOrDefault(n=>((IDynamicLayoutContentNode)n).LayoutSlotName == layoutDefinitionNode.InternalName));
+                // Every extracted child whose slot name matches is put back, and slots with no
+                // matching child add nothing.
+                foreach (BaseDesignerNode matched in dynamicContentNodes.Where(n => ((IDynamicLayoutContentNode)n).LayoutSlotName == layoutDefinitionNode.InternalName && !Children.Contains(n)).ToList())
+                    Children.Add(matched);
             }
+            foreach (BaseDesignerNode remaining in dynamicContentNodes.Where(n => !Children.Contains(n)).ToList())
+                Children.Add(remaining);
            
         }
 
@@ -264,13 +267,15 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         }
 
         /// <summary>
-        /// Unlike the variable, action and textblock slots, this step checks for no existing node.
-        /// A new AttributesNode is added for every attributes slot each time it runs.
+        /// As with the variable, action and textblock slots, a new AttributesNode is added only
+        /// for an attributes slot that has no existing node.
         /// </summary>
         private void UpdateAttributesSectionsInLayout(LayoutDefinitionUIElementsNode layoutElements)
         {
             foreach (LayoutDefinitionAttributesNode atts in layoutElements.GetChildrenByType<LayoutDefinitionAttributesNode>())
             {
+                if (this.Children.Any(n => n is AttributesNode && ((AttributesNode)n).LayoutSlotName == atts.InternalName))
+                    continue;
                 AttributesNode attributes = new AttributesNode(this, (FormDesignerPart)this.FormDesignerPart);
                 attributes.CandidateInternalName = atts.InternalName;
                 attributes.LayoutSlotName = atts.InternalName;
@@ -346,18 +351,30 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         }
 
         /// <summary>
-        /// As with attributes sections, a new ActionsNode is added for every actions slot on each
-        /// call, and nothing here removes obsolete ActionsNodes.
+        /// As with attributes sections, a new ActionsNode is added only for an actions slot that
+        /// has no existing node, and ActionsNodes whose slot is gone are removed.
         /// </summary>
         private void UpdateActionsSectionsInLayout(LayoutDefinitionUIElementsNode layoutElements)
         {
             foreach (LayoutDefinitionActionsNode atts in layoutElements.GetChildrenByType<LayoutDefinitionActionsNode>())
             {
+                if (this.Children.Any(n => n is ActionsNode && ((ActionsNode)n).LayoutSlotName == atts.InternalName))
+                    continue;
                 ActionsNode actions = new ActionsNode(this, (FormDesignerPart)this.FormDesignerPart);
                 actions.CandidateInternalName = atts.InternalName;
                 actions.LayoutSlotName = atts.InternalName;
                 this.AddNewChild(actions);
             }
+
+            IList<BaseDesignerNode> nodesToRemove = new List<BaseDesignerNode>();
+            foreach (ActionsNode node in this.GetChildrenByType<ActionsNode>())
+            {
+                if (!layoutElements.GetChildrenByType<LayoutDefinitionActionsNode>().Any(actionsDefinition => actionsDefinition.InternalName == node.LayoutSlotName))
+                {
+                    nodesToRemove.Add(node);
+                }
+            }
+            this.Children.RemoveAll(nodesToRemove);
         }
 
         /// <summary>
