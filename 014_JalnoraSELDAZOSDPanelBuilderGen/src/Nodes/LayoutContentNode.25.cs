@@ -748,7 +748,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			// Choosing a new layout panel rebuilds all slots at once from the new reference,
 			// before the property value is stored.
-			if (propName == "DynamicLayout")
+			if (propName == "DynamicLayout" && value is KBObjectReference)
 			{
 				this.OnDynamicLayoutChanged(value as KBObjectReference);
 			}
