@@ -162,8 +162,17 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             foreach (var layoutDefinitionNode in layoutElements.Children)
             {
                 // FirstOrDefault yields null when no child is bound to this definition slot, and
-                // that null is added to Children.
-                this.Children.Add(toLast.FirstOrDefault(i => (((IDynamicLayoutContentNode)i).LayoutSlotName == ((BaseDesignerNode)layoutDefinitionNode).InternalName)));
+                // that slot is then skipped.
+                BaseDesignerNode bound = toLast.FirstOrDefault(i => (((IDynamicLayoutContentNode)i).LayoutSlotName == ((BaseDesignerNode)layoutDefinitionNode).InternalName));
+                if (bound != null)
+                {
+                    this.Children.Add(bound);
+                    toLast.Remove(bound);
+                }
+            }
+            foreach (BaseDesignerNode remaining in toLast)
+            {
+                this.Children.Add(remaining);
             }
         }
 
@@ -249,11 +258,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
         private void UpdateAttributesSectionsInLayout(LayoutDefinitionUIElementsNode layoutElements)
         {
-            // A new AttributesNode is added for every attributes section on every change, even
-            // when one already exists for that section. Only sections missing from the definition
-            // are pruned afterwards.
+            // A new AttributesNode is added for every attributes section that has none yet. Only
+            // sections missing from the definition are pruned afterwards.
             foreach (LayoutDefinitionAttributesNode attsNodes in layoutElements.GetChildrenByType<LayoutDefinitionAttributesNode>())
             {
+                if (this.Children.Any(c => c is AttributesNode && ((AttributesNode)c).LayoutSlotName == attsNodes.InternalName))
+                    continue;
+
                 AttributesNode attributes = new AttributesNode(this, (FormDesignerPart)FormDesignerPart);
                 attributes.CandidateInternalName = attsNodes.InternalName;
                 attributes.LayoutSlotName = attsNodes.InternalName;
@@ -325,11 +336,24 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             foreach (LayoutDefinitionActionsNode actionsDefinition in layoutElements.GetChildrenByType<LayoutDefinitionActionsNode>())
             {
+                if (this.Children.Any(c => c is ActionsNode && ((ActionsNode)c).LayoutSlotName == actionsDefinition.InternalName))
+                    continue;
+
                 ActionsNode actions = new ActionsNode(this, (FormDesignerPart)FormDesignerPart);
                 actions.CandidateInternalName = actionsDefinition.InternalName;
                 actions.LayoutSlotName = actionsDefinition.InternalName;
                 this.AddNewChild(actions);
             }
+
+            List<BaseDesignerNode> toDelete = new List<BaseDesignerNode>();
+            foreach (ActionsNode layoutChild in this.GetChildrenByType<ActionsNode>())
+            {
+                if (layoutElements.Children.Where(v => v is LayoutDefinitionActionsNode).Select(v => v as LayoutDefinitionActionsNode).Count(v => v.InternalName == layoutChild.LayoutSlotName) == 0)
+                {
+                    toDelete.Add(layoutChild);
+                }
+            }
+            this.Children.RemoveAll(toDelete);
         }
 
         private IEnumerable<AbstractAttribute> ExtractAttributesToInclude(List<AbstractAttribute> candidateAtts,
@@ -820,7 +844,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// </summary>
         public bool Validate(string propName, object value)
         {
-            if (propName == "DynamicLayout")
+            if (propName == "DynamicLayout" && value is KBObjectReference)
                 OnDynamicLayoutChanged(value as KBObjectReference);
 
             return true;
@@ -923,10 +947,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             methodNameMap = GetMethodNameTransformationMap(layoutRootNode);
             // The three rewrites run in a fixed order. Control names are matched as whole words
-            // between two non-word characters, so a name at the very start or end of the source is
-            // not matched. Variables are then matched with their leading "&", and finally the
+            // between word boundaries, including at the very start or end of the source.
+            // Variables are then matched with their leading "&", and finally the
             // quoted subroutine names after "Do" are rewritten through the method map.
-            string eventSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+            string eventSource = Regex.Replace(layoutSource, @"\b(\w+)\b", new ControlMatchEvaluator(controlNameMap).Evaluator);
             // The variable pattern allows one trailing non-word character, so the evaluator sees a
             // match such as "&Name;" or "&Name" and has to look the name up without that
             // character.
