@@ -108,7 +108,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		public bool Validate(string propName, object value)
 		{
-			if (propName == "DynamicLayout")
+			if (propName == "DynamicLayout" && value is KBObjectReference)
 			{
 				// Choosing a new layout resyncs the children right away. Validation never rejects
 				// the value.
