@@ -149,11 +149,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             this.Children.RemoveAll(oldNodesList);
             foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
             {
-                // If a layout element has no matching slot, a null child is added. This keeps the
-                // position aligned with the layout, so every layout element needs a slot created
-                // before this runs.
+                // If a layout element has no matching slot, nothing is added for it, so only
+                // existing slots are placed in layout order.
                 BaseDesignerNode contentSlot = oldNodesList.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName);
-                this.Children.Add(contentSlot);
+                if (contentSlot != null)
+                    this.Children.Add(contentSlot);
             }
         }
 
@@ -739,7 +739,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // Three passes rename identifiers in the region's event source. The first maps control
             // names found between non-word characters, the second maps &variables, and the third
             // maps the quoted subroutine names that follow Do.
-            layoutSource = Regex.Replace(layoutSource, "\\W(\\w+)\\W", new MatchEvaluator(new ControlMatchEvaluator(dictionary).Evaluator));
+            layoutSource = Regex.Replace(layoutSource, "(?<!\\w)(\\w+)(?!\\w)", new MatchEvaluator(new ControlMatchEvaluator(dictionary).Evaluator));
             // Variable names must start with a letter after the ampersand. The pattern allows one
             // trailing non-word character, so a name at the very end of the text still matches.
             layoutSource = Regex.Replace(layoutSource, "(&[a-zA-Z][a-zA-Z_0-9]*)\\W?", new MatchEvaluator(new ControlMatchEvaluator(dictionary2).Evaluator));
