@@ -131,8 +131,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             List<BaseDesignerNode> return2bottomNodes = new List<BaseDesignerNode>();
 
             // Every layout-bound child is pulled out and then re-added in the order of the
-            // layout's slot definitions. A slot with no matching child adds a null from
-            // FirstOrDefault.
+            // layout's slot definitions. A slot with no matching child is skipped; children
+            // without a slot name are re-added at the end.
             using(IEnumerator<BaseDesignerNode> enumer = this.Children.Where(n => n is IDynamicLayoutContentNode).GetEnumerator())
             {
                 while (enumer.MoveNext())
@@ -154,7 +154,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     var layoutDefinitionNode = enumerator.Current;
                     // When two children name the same slot, FirstOrDefault returns the first one
                     // both times and the other one is dropped.
-                    this.Children.Add(return2bottomNodes.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName));
+                    BaseDesignerNode slotNode = return2bottomNodes.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName);
+                    if (slotNode != null)
+                        this.Children.Add(slotNode);
                 }
             }
             finally
@@ -162,6 +164,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 if (enumerator != null)
                     enumerator.Dispose();
             }
+
+            foreach (BaseDesignerNode userNode in return2bottomNodes.Where(n => String.IsNullOrEmpty((n as IDynamicLayoutContentNode).LayoutSlotName)))
+                this.Children.Add(userNode);
         }
 
         private void UpdateVariableSlotsInLayout(LayoutDefinitionUIElementsNode layoutElements)
@@ -423,8 +428,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     LayoutVariableNode var = enumer.Current;
                     var varDefs = layoutElements.Children.Where(v => v is LayoutDefinitionVariableNode).Select(v => v as LayoutDefinitionVariableNode);
                     // Variables whose slot is gone from the layout are dropped. User-added
-                    // variables have no slot name, so they match nothing and are removed as well.
-                    if (varDefs.Count(varDef => varDef.InternalName == var.LayoutSlotName) == 0)
+                    // variables have no slot name, so they are kept.
+                    if (!String.IsNullOrEmpty(var.LayoutSlotName) && varDefs.Count(varDef => varDef.InternalName == var.LayoutSlotName) == 0)
                         return2bottomNodes.Add(var);
                 }
             }
