@@ -145,7 +145,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		private void ReorderContentNodes(LayoutDefinitionUIElementsNode layoutElements)
 		{
 			// Content children are detached first and re-added one per layout element. A content
-			// child whose LayoutSlotName matches no layout element is not re-added. Children that
+			// child with no LayoutSlotName is re-added at the end. Children that
 			// are not IDynamicLayoutContentNode keep their place at the front.
 			List<BaseDesignerNode> oldChildren = new List<BaseDesignerNode>();
 			foreach (BaseDesignerNode node in this.Children.Where(n => n is IDynamicLayoutContentNode))
@@ -157,8 +157,17 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				// Rebuilds the content children in the order of the layout's element definitions,
 				// so generated code and XML follow the layout's order. A definition with no
-				// matching child yields FirstOrDefault's null, which is added to Children as is.
-				this.Children.Add(oldChildren.FirstOrDefault(n => ((IDynamicLayoutContentNode)n).LayoutSlotName == layoutDefinitionNode.InternalName));
+				// matching child adds nothing.
+				BaseDesignerNode match = oldChildren.FirstOrDefault(n => ((IDynamicLayoutContentNode)n).LayoutSlotName == layoutDefinitionNode.InternalName);
+				if (match != null)
+				{
+					this.Children.Add(match);
+					oldChildren.Remove(match);
+				}
+			}
+			foreach (BaseDesignerNode remaining in oldChildren.Where(n => String.IsNullOrEmpty(((IDynamicLayoutContentNode)n).LayoutSlotName)))
+			{
+				this.Children.Add(remaining);
 			}
 		}
 
@@ -922,7 +931,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		public bool Validate(string propName, object value)
 		{
-			if (propName == "DynamicLayout")
+			if (propName == "DynamicLayout" && value != null)
 			{
 				// Selecting a new layout resyncs the slots immediately, before the new value is
 				// stored, so the passed reference is used instead of the property.
