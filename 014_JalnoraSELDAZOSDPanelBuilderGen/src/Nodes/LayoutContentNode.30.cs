@@ -144,7 +144,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			foreach (BaseDesignerNode defChild in layoutElements.Children)
 			{
 				// Each layout child is matched to its content node by slot name.
-				this.Children.Add(childrenToRemove.FirstOrDefault(layoutNode => (layoutNode as IDynamicLayoutContentNode).LayoutSlotName == defChild.InternalName));
+				BaseDesignerNode contentNode = childrenToRemove.FirstOrDefault(layoutNode => (layoutNode as IDynamicLayoutContentNode).LayoutSlotName == defChild.InternalName);
+				if (contentNode != null)
+				{
+					this.Children.Add(contentNode);
+				}
 			}
 		}
 
