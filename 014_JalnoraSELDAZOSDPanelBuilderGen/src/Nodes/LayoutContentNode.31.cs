@@ -148,9 +148,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             while (enumerator.MoveNext())
             {
                 BaseDesignerNode layoutDefinitionNode = enumerator.Current;
-                // Every template element adds one entry. If no slot node has a matching
-                // LayoutSlotName, FirstOrDefault adds null to Children.
-                Children.Add(dynamicLayoutCandidates.FirstOrDefault(n => ((IDynamicLayoutContentNode)n).LayoutSlotName == layoutDefinitionNode.InternalName));
+                // Every template element adds one entry when a slot node has a matching
+                // LayoutSlotName; elements with no matching node are skipped.
+                BaseDesignerNode matchingNode = dynamicLayoutCandidates.FirstOrDefault(n => ((IDynamicLayoutContentNode)n).LayoutSlotName == layoutDefinitionNode.InternalName);
+
+                if (matchingNode != null)
+                    Children.Add(matchingNode);
             }
         }
 
