@@ -157,10 +157,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			foreach (var layoutDefinitionNode in layoutElements.Children)
 			{
 				// FirstOrDefault yields null when no existing content node matches a layout
-				// element, and that null is added to Children. Layout elements without a matching
-				// node therefore leave null entries.
+				// element; such layout elements are skipped.
 				Func<BaseDesignerNode, bool> lambda = delegate(BaseDesignerNode n) { return ((IDynamicLayoutContentNode) n).LayoutSlotName == layoutDefinitionNode.InternalName; };
-				this.Children.Add(auxVarNodesToKeepOrder.FirstOrDefault(lambda));
+				BaseDesignerNode orderedNode = auxVarNodesToKeepOrder.FirstOrDefault(lambda);
+				if (orderedNode != null)
+				{
+					this.Children.Add(orderedNode);
+				}
 			}
 		}
 
