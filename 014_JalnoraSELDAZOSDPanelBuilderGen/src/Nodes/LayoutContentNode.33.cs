@@ -211,8 +211,17 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				// Children are re-added in the order the layout definition lists its elements, so
 				// the node order follows the layout rather than the order in which they were
 				// created.
-				this.Children.Add(nodesToReorder.FirstOrDefault(x =>
-					(x as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName));
+				BaseDesignerNode match = nodesToReorder.FirstOrDefault(x =>
+					(x as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName);
+				if (match != null)
+				{
+					this.Children.Add(match);
+					nodesToReorder.Remove(match);
+				}
+			}
+			foreach (BaseDesignerNode remaining in nodesToReorder.Where(n => string.IsNullOrEmpty((n as IDynamicLayoutContentNode).LayoutSlotName)))
+			{
+				this.Children.Add(remaining);
 			}
 		}
 
@@ -310,8 +319,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				List<AbstractAttribute> candidateAttributes = ObjectStructureHelper.GetStructureInference(inferenceStrucutreObject).GetCandidateAttributes();
 				foreach (LayoutDefinitionAttributesNode attsNodes in layoutElements.GetChildrenByType<LayoutDefinitionAttributesNode>())
 				{
-					// A section node is created for every attributes section on each call, without
-					// looking for an existing child for that section.
+					// A section node is created only for an attributes section that has no child yet.
+					if (this.Children.Any(n => n is AttributesNode && (n as AttributesNode).LayoutSlotName == attsNodes.InternalName))
+					{
+						continue;
+					}
 					AttributesNode node = new AttributesNode(this, this.FormDesignerPart);
 					node.CandidateInternalName = attsNodes.InternalName;
 					node.LayoutSlotName = attsNodes.InternalName;
@@ -356,6 +368,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			foreach (LayoutDefinitionActionsNode actionsNode in layoutElements.GetChildrenByType<LayoutDefinitionActionsNode>())
 			{
+				if (this.Children.Any(n => n is ActionsNode && (n as ActionsNode).LayoutSlotName == actionsNode.InternalName))
+				{
+					continue;
+				}
 				ActionsNode actionNode = new ActionsNode(this, this.FormDesignerPart);
 				actionNode.CandidateInternalName = actionsNode.InternalName;
 				actionNode.LayoutSlotName = actionsNode.InternalName;
@@ -477,8 +493,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			foreach (LayoutVariableNode child in base.GetChildrenByType<LayoutVariableNode>())
 			{
 				// Keeps only children whose slot still exists in the layout; children with an
-				// empty slot name are removed too.
-				if (usableDefinitions.Where(v => v.InternalName == child.LayoutSlotName).Count() != 0)
+				// empty slot name were added by the user and are kept too.
+				if (string.IsNullOrEmpty(child.LayoutSlotName) || usableDefinitions.Where(v => v.InternalName == child.LayoutSlotName).Count() != 0)
 				{
 					continue;
 				}
