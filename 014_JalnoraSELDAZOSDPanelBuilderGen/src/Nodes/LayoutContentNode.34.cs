@@ -159,7 +159,11 @@ internal class LayoutContentNode : BaseDesignerNode, IGetCommands, IDynamicMetho
         // matches no definition child is not re-added, so it drops out here.
         foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
         {
-            this.Children.Add(layoutNodes.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName));
+            BaseDesignerNode contentNode = layoutNodes.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName);
+            if (contentNode != null)
+            {
+                this.Children.Add(contentNode);
+            }
         }
     }
 
