@@ -196,7 +196,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				// Each layout element picks the first removed node with the same slot name, so a
 				// second node for the same slot is not added back.
-				this.Children.Add(nodesToRemove.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName));
+				BaseDesignerNode contentNode = nodesToRemove.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName);
+				if (contentNode != null)
+					this.Children.Add(contentNode);
 			}
 		}
 
