@@ -838,7 +838,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             // Changing the layout resynchronizes children with the new layout before the value is
             // accepted.
-            if (propName == "DynamicLayout")
+            if (propName == "DynamicLayout" && value is KBObjectReference)
                 this.OnDynamicLayoutChanged(value as KBObjectReference);
 
             return true;
