@@ -836,7 +836,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		/// </summary>
 		public bool Validate(string propName, object value)
 		{
-			if (propName == "DynamicLayout")
+			if (propName == "DynamicLayout" && value as KBObjectReference != null)
 				this.OnDynamicLayoutChanged(value as KBObjectReference);
 			return true;
 		}
