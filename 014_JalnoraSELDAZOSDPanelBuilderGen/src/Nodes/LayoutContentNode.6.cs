@@ -853,7 +853,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // Control names are replaced only where a word is bounded by a non-word character on
             // each side, so a name at the very start or end of the source without a delimiter is
             // not matched.
-            string result = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+            string result = Regex.Replace(layoutSource, @"(?<=\W)(\w+)(?=\W)", new ControlMatchEvaluator(controlNameMap).Evaluator);
 
             //Replace all variables
             result = Regex.Replace(result, @"(&[a-zA-Z][a-zA-Z_0-9]*)\W?", new ControlMatchEvaluator(variableNameMap).Evaluator);
@@ -1063,7 +1063,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// </summary>
         public bool Validate(string propName, object value)
         {
-            if (propName == "DynamicLayout")
+            if (propName == "DynamicLayout" && value is KBObjectReference)
                 OnDynamicLayoutChanged(value as KBObjectReference);
             return true;
         }
