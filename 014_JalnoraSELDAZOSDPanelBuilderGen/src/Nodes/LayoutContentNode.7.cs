@@ -232,14 +232,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         }
 
         /// <summary>
-        /// For every attributes slot, creates a new AttributesNode and fills it from the data
-        /// source. There is no check for an existing node on the same slot. Afterwards, sections
+        /// For every attributes slot without a node, creates a new AttributesNode and fills it from the data
+        /// source. Slots that already have a node are skipped. Afterwards, sections
         /// whose slot is gone are removed.
         /// </summary>
         private void UpdateAttributesSectionsInLayout(LayoutDefinitionUIElementsNode layoutElements)
         {            
             foreach (LayoutDefinitionAttributesNode attrSection in layoutElements.GetChildrenByType<LayoutDefinitionAttributesNode>())
             {                
+                if (this.Children.Any(n => n is AttributesNode && (n as AttributesNode).LayoutSlotName == attrSection.InternalName))
+                    continue;
                 AttributesNode attributesNode = new AttributesNode(this, (FormDesignerPart)this.FormDesignerPart);
                 attributesNode.LayoutSlotName = attrSection.InternalName;
                 attributesNode.CandidateInternalName = attrSection.InternalName;
@@ -305,11 +307,21 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {                
             foreach (LayoutDefinitionActionsNode actSection in layoutElements.GetChildrenByType<LayoutDefinitionActionsNode>())
             {                
+                if (this.Children.Any(n => n is ActionsNode && (n as ActionsNode).LayoutSlotName == actSection.InternalName))
+                    continue;
                 ActionsNode actionsNode = new ActionsNode(this, (FormDesignerPart)this.FormDesignerPart);
                 actionsNode.CandidateInternalName = actSection.InternalName;
                 actionsNode.LayoutSlotName = actSection.InternalName;
                 this.AddNewChild(actionsNode);
             }
+
+            List<BaseDesignerNode> actsList = new List<BaseDesignerNode>();
+            foreach (ActionsNode actNode in base.GetChildrenByType<ActionsNode>())
+            {
+                if (!layoutElements.Children.OfType<LayoutDefinitionActionsNode>().Any(v => v.InternalName == actNode.LayoutSlotName))
+                    actsList.Add(actNode);
+            }
+            this.Children.RemoveAll(actsList);
         }
         
         /// <summary>
@@ -785,7 +797,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             MatchEvaluator evaluator = new ControlMatchEvaluator(controlNameMap).Evaluator;            
             // The pattern needs a non-word character on each side, so a name at the very start or
             // end of the source is not matched.
-            mappedSource = Regex.Replace(mappedSource, @"\W(\w+)\W", evaluator);
+            mappedSource = Regex.Replace(mappedSource, @"(?<=\W)(\w+)(?=\W)", evaluator);
 
             MatchEvaluator auxiliarVarsevaluator = new ControlMatchEvaluator(transformationMap).Evaluator;
             // For example, "&Count" is replaced by its map value when the map has the key
@@ -941,12 +953,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         }
 
         /// <summary>
-        /// Setting DynamicLayout re-syncs the slots at once with the new value. The value is always
+        /// Setting DynamicLayout to a layout re-syncs the slots at once with the new value. The value is always
         /// accepted.
         /// </summary>
         public bool Validate(string propName, object value)
         {
-            if (propName == "DynamicLayout")
+            if (propName == "DynamicLayout" && value != null)
             {
                 OnDynamicLayoutChanged(value as KBObjectReference);
             }
