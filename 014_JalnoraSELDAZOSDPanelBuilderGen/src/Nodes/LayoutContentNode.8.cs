@@ -132,7 +132,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             // Content nodes are taken out and added back in the order of the layout's slot
             // definitions. Other children stay ahead of them. A slot with no matching content node
-            // adds a null child, because FirstOrDefault returns null for it.
+            // adds nothing. Of several nodes on one slot only the first is kept, which drops the
+            // sections added again on each change, and nodes whose slot is gone are dropped.
             foreach (BaseDesignerNode node in (from n in this.Children where (n as IDynamicLayoutContentNode != null) select n))
                 contentNodes.Add(node);
 
@@ -140,7 +141,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             this.Children.RemoveAll(contentNodes);
 
             foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
-                this.Children.Add(contentNodes.FirstOrDefault(x => (x as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName));
+            {
+                BaseDesignerNode match = contentNodes.FirstOrDefault(x => (x as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName);
+                if (match != null)
+                    this.Children.Add(match);
+            }
         }
 
         private void UpdateVariableSlotsInLayout(LayoutDefinitionUIElementsNode layoutElements)
@@ -775,11 +780,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             GetControlsAndVariablesTransformationMap(controlNameMap = new Dictionary<string,string>(), variableNameMap = new Dictionary<string,string>());
 
             // Control names are replaced first, then variables, then the targets of Do calls. The
-            // control pattern needs a non-word character on both sides, so a name at the very
-            // start or end of the source is not replaced. Matches also consume their delimiters,
-            // so in "a.b.c" only "b" is seen as a candidate. Changing the order lets a later map
+            // control pattern matches whole words, including names at the start or end of the
+            // source and names sharing a single delimiter. Changing the order lets a later map
             // rewrite text that an earlier map just produced.
-            string finalSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+            string finalSource = Regex.Replace(layoutSource, @"\b(\w+)\b", new ControlMatchEvaluator(controlNameMap).Evaluator);
             // The trailing \W? is part of the match, so the evaluator gets for example "&Name)"
             // and has to look up the name without its delimiter.
             finalSource = Regex.Replace(finalSource, @"(&[a-zA-Z][a-zA-Z_0-9]*)\W?", new ControlMatchEvaluator(variableNameMap).Evaluator);
@@ -935,10 +939,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         #region NodeUIValidator
         public bool Validate(string propName, object value)
         {
-            if (propName == "DynamicLayout")
+            if (propName == "DynamicLayout" && value != null)
             {
-                // Validation is used as the change hook. It rebuilds the child slots from the new
-                // layout before the value is stored, and it always accepts the value.
+                // Validation is used as the change hook. It rebuilds the child slots from a new
+                // non-null layout before the value is stored, and it always accepts the value.
                 OnDynamicLayoutChanged(value as KBObjectReference);//Change the node's layout for the new one and update DefinitionNodes
             }
 
