@@ -885,9 +885,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
         public bool Validate(string propName, object value)
         {
-            // Changing the layout reference resyncs the children straight away, and the value is
-            // always accepted.
-            if (propName == "DynamicLayout")
+            // Setting a non-null layout reference resyncs the children straight away, and the value
+            // is always accepted.
+            if (propName == "DynamicLayout" && value as KBObjectReference != null)
                 this.OnDynamicLayoutChanged(value as KBObjectReference);
 
             return true;
