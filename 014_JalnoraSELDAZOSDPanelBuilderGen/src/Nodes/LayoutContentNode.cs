@@ -137,6 +137,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// </summary>
         private void OnDynamicLayoutChanged(KBObjectReference layoutRef)
         {
+            if (layoutRef == null)
+                return;
             LayoutDefinitionUIElementsNode elems = ((LayoutDefinitionRootNode)layoutRef.GetKBObject(FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement).GetChildByType<LayoutDefinitionUIElementsNode>();
             UpdateVariableSlotsInLayout(elems);
             UpdateActionSlotsInLayout(elems);
@@ -163,6 +165,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
             {
                 this.Children.Add(backup.FirstOrDefault(n => ((IDynamicLayoutContentNode)n).LayoutSlotName == layoutDefinitionNode.InternalName));
+            }
+            foreach (BaseDesignerNode manualNode in backup.Where(n => string.IsNullOrEmpty(((IDynamicLayoutContentNode)n).LayoutSlotName)))
+            {
+                this.Children.Add(manualNode);
             }
         }
 
@@ -409,7 +415,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             IEnumerable<LayoutDefinitionVariableNode> layoutActionDefinitions = layoutElements.Children.OfType<LayoutDefinitionVariableNode>();
             foreach (LayoutVariableNode var in GetChildrenByType<LayoutVariableNode>())
             {
-                if (!layoutActionDefinitions.Any(v => v.InternalName == var.LayoutSlotName))
+                if (!string.IsNullOrEmpty(var.LayoutSlotName) && !layoutActionDefinitions.Any(v => v.InternalName == var.LayoutSlotName))
                     bck.Add(var);
             }
             this.Children.RemoveAll(bck);
@@ -532,16 +538,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"] != null)
             {
                 string value = gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"].Value;
-                // The replacements are plain substring replacements applied in map order. A key
-                // that is a prefix of another variable's name also rewrites the start of that
-                // longer name.
+                // The replacements are applied in map order. A key matches only when no other name
+                // character follows it, so a key that is a prefix of another variable's name
+                // leaves that longer name alone.
                 foreach (var s1 in variableNameMap)
                 {
-                    value = value.Replace(s1.Key, s1.Value);
+                    value = Regex.Replace(value, Regex.Escape(s1.Key) + "(?![a-zA-Z_0-9])", m => s1.Value);
                     // Custom properties may hold variable names either raw or XML-escaped. Both
                     // forms are replaced so that "&Var" and "&amp;Var" each map to the renamed
                     // variable.
-                    value = value.Replace(s1.Key.Replace("&", "&amp;"), s1.Value.Replace("&", "&amp;"));
+                    value = Regex.Replace(value, Regex.Escape(s1.Key.Replace("&", "&amp;")) + "(?![a-zA-Z_0-9])", m => s1.Value.Replace("&", "&amp;"));
                 }
                 gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"].Value = value;
             }
@@ -777,7 +783,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             ControlMatchEvaluator eventMatchEvaluator = new ControlMatchEvaluator(methodNameMap);
 
             //Change Control Name
-            string source = Regex.Replace(layoutSource, @"\W(\w+)\W",
+            string source = Regex.Replace(layoutSource, @"\b(\w+)\b",
                 new MatchEvaluator(controlMatchEvaluator.Evaluator));
             //Change Variable Name
             source = Regex.Replace(source, @"(&[a-zA-Z][a-zA-Z_0-9]*)\W?",
