@@ -405,7 +405,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // An excluded slot is still validated when its definition is not optional, because
             // ApplyTransformation fills non-optional slots regardless of Include.
             if (!this.Include)
-                mustValidate = !((LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName)).Optional;
+            {
+                LayoutDefinitionVariableNode definitionNode = (LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+                mustValidate = definitionNode != null && !definitionNode.Optional;
+            }
 
             if (mustValidate)
             {

@@ -431,10 +431,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			bool valid = true;
 			// An excluded slot passes only if it is optional. An excluded optional slot skips the
-			// source checks below, since it produces no control.
+			// source checks below, since it produces no control. As in IsVisibleProperty, a slot
+			// with no matching definition counts as optional.
 			if (!Include)
 			{
-				valid = !((LayoutDefinitionVariableNode)((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName)).Optional;
+				valid = ((LayoutDefinitionVariableNode)((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName))?.Optional == false;
 
 			}
 			if (valid)
