@@ -484,7 +484,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             // An optional slot with Include off needs no further checks. Mandatory slots are
             // validated whatever Include says.
-            if (!Include && ((LayoutDefinitionVariableNode)((IEnumerable<BaseDesignerNode>)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children).FirstOrDefault(n => n.InternalName == LayoutSlotName)).Optional)
+            if (!Include && (((LayoutDefinitionVariableNode)((IEnumerable<BaseDesignerNode>)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children).FirstOrDefault(n => n.InternalName == LayoutSlotName))?.Optional ?? true))
                 return true;
 
             switch (Source)
@@ -779,7 +779,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             // A slot counts as included when Include is on or when the slot definition is not
             // optional.
-            return this.Include || !((LayoutDefinitionVariableNode)((IEnumerable<BaseDesignerNode>)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children).FirstOrDefault(n => n.InternalName == LayoutSlotName)).Optional;
+            return this.Include || !(((LayoutDefinitionVariableNode)((IEnumerable<BaseDesignerNode>)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children).FirstOrDefault(n => n.InternalName == LayoutSlotName))?.Optional ?? true);
         }
 
         #region IValidateNode members

@@ -629,11 +629,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		}
 
 		/// <summary>
-		/// A mandatory slot is always included; Include matters only for optional slots.
+		/// A mandatory slot is always included; Include matters only for optional slots, and for a
+		/// slot with no matching definition, as in IsVisibleProperty.
 		/// </summary>
 		private bool WillBeIncluded()
 		{
-			return Include || !((LayoutDefinitionVariableNode)((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName)).Optional;
+			return Include || ((LayoutDefinitionVariableNode)((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName))?.Optional == false;
 		}
 
 		#region IGridSelectedVariableNode Members
