@@ -641,8 +641,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				this.CandidateInternalName = selectedAtt.Name;
 				this.Field = selectedAtt.Name;
 				this.BasedOn = selectedAtt.BasedOn;
-				// The attribute reference is built from the selected attribute's BasedOn key.
-				this.Attribute = new KBObjectReference(selectedAtt.BasedOn.ObjKey);
+				// The attribute reference is built from the selected attribute's BasedOn key, only
+				// when that BasedOn refers to an attribute.
+				if (selectedAtt.BasedOn != null && selectedAtt.BasedOn.BasedOn == BasedOnType.Attribute)
+					this.Attribute = new KBObjectReference(selectedAtt.BasedOn.ObjKey);
 			}
 			else
 			{

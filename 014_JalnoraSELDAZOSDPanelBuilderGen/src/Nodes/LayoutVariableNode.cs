@@ -618,11 +618,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (candidate != null)
 			{
 				// The attribute reference is built from candidate.BasedOn, so a chosen candidate
-				// needs a non-null BasedOn.
+				// needs a non-null BasedOn; a candidate based on a domain (an SDT item) sets none.
 				this.CandidateInternalName = candidate.Name;
 				this.Field = candidate.Name;
 				this.BasedOn = candidate.BasedOn;
-				this.Attribute = new KBObjectReference(candidate.BasedOn.ObjKey);
+				if (candidate.BasedOn.BasedOn == BasedOnType.Attribute)
+					this.Attribute = new KBObjectReference(candidate.BasedOn.ObjKey);
 			}
 			else
 				this.CandidateInternalName = this.Source.ToString();
