@@ -652,7 +652,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 CandidateInternalName = attFound.Name;
                 Field = attFound.Name;
                 BasedOn = attFound.BasedOn;
-                Attribute = new KBObjectReference(attFound.BasedOn.ObjKey);
+                if (attFound.BasedOn != null && attFound.BasedOn.BasedOn == BasedOnType.Object)
+                    Attribute = new KBObjectReference(attFound.BasedOn.ObjKey);
             }
             else
                 CandidateInternalName = this.Source.ToString();
