@@ -666,9 +666,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				CandidateInternalName = att.Name;
 				Field = att.Name;
 				BasedOn = att.BasedOn;
-				// Attribute is taken from the chosen attribute's BasedOn key, so this step assumes
-				// that key is set.
-				Attribute = new KBObjectReference(att.BasedOn.ObjKey);
+				// Attribute is taken from the chosen attribute's BasedOn key, only when that key is
+				// set and refers to an attribute.
+				if (att.BasedOn != null && att.BasedOn.BasedOn == BasedOnType.Attribute)
+					Attribute = new KBObjectReference(att.BasedOn.ObjKey);
 			}
 			else
 				CandidateInternalName = this.Source.ToString();
