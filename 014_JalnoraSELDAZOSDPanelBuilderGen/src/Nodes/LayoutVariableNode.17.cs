@@ -401,10 +401,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				bool mustValidate = true;
 				
-				// This lookup expects a definition matching LayoutSlotName; FirstOrDefault
-				// returning null would throw on .Optional.
+				// This lookup expects a definition matching LayoutSlotName; without one the slot
+				// is validated.
 				if (!this.Include)
-					mustValidate = !((LayoutDefinitionVariableNode)((this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => ((BaseDesignerNode)n).InternalName == this.LayoutSlotName))).Optional;
+				{
+					LayoutDefinitionVariableNode slotDef = (LayoutDefinitionVariableNode)((this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => ((BaseDesignerNode)n).InternalName == this.LayoutSlotName));
+					mustValidate = (slotDef == null) || !slotDef.Optional;
+				}
 				
 				if (!mustValidate)
 					return true;
@@ -667,7 +670,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			LayoutDefinitionVariableNode varDef = (LayoutDefinitionVariableNode)((this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => ((BaseDesignerNode)n).InternalName == this.LayoutSlotName));
 							
 			// A slot is emitted when it is included or when its definition is not optional.
-			return (this.Include || !varDef.Optional);
+			return (this.Include || varDef == null || !varDef.Optional);
 		}
 	
 
