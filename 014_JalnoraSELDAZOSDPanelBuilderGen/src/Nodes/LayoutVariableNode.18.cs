@@ -369,8 +369,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			// Skips all further checks when the slot is optional and left out; nothing is
 			// generated for it, so missing SDT, attribute or based-on values are not errors. A
-			// slot name with no matching definition makes the cast result null here.
-			if (!Include && ((LayoutDefinitionVariableNode)(from n in (this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children where n.InternalName == this.LayoutSlotName select n).FirstOrDefault()).Optional)
+			// slot name with no matching definition is treated as not optional here.
+			LayoutDefinitionVariableNode slotDefinition = Include ? null : (LayoutDefinitionVariableNode)(from n in (this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children where n.InternalName == this.LayoutSlotName select n).FirstOrDefault();
+			if (!Include && slotDefinition != null && slotDefinition.Optional)
 			{
 				return true;
 			}
@@ -561,9 +562,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				this.CandidateInternalName = preferedAttribute.Name;
 				this.Field = preferedAttribute.Name;
 				this.BasedOn = preferedAttribute.BasedOn;
-				// Assumes the chosen attribute has a BasedOn reference; its key becomes the
+				// When the chosen attribute has a BasedOn reference, its key becomes the
 				// Attribute property, so all three sources are filled in from one choice.
-				this.Attribute = new KBObjectReference(preferedAttribute.BasedOn.ObjKey);
+				if (preferedAttribute.BasedOn != null)
+					this.Attribute = new KBObjectReference(preferedAttribute.BasedOn.ObjKey);
 			}
 			else
 			{
