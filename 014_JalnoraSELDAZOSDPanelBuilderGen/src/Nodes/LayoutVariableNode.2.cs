@@ -430,7 +430,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				// This is evaluated only when Include is off. isValid ends up false exactly when
 				// the slot is optional.
-				isValid = !((Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode).Optional;
+				isValid = !(((Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode)?.Optional == true);
 			}
 
 			// A slot that is optional and switched off is skipped entirely, so it reports valid
@@ -672,7 +672,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				//the unique way to set it right is setting basedon here, because changing Attribute will change basedon in the change trigger
 				this.BasedOn = attributeToUse.BasedOn;
 
-				this.Attribute = new KBObjectReference(attributeToUse.BasedOn.ObjKey);
+				if (attributeToUse.BasedOn != null && attributeToUse.BasedOn.BasedOn == BasedOnType.Attribute)
+					this.Attribute = new KBObjectReference(attributeToUse.BasedOn.ObjKey);
 			}
 			else
 			{
