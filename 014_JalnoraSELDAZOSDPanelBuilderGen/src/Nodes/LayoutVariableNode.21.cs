@@ -346,7 +346,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			bool mustValidate = true;
 			if (!this.Include)
 			{
-				mustValidate = !((LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => string.Equals(n.InternalName, this.LayoutSlotName))).Optional;
+				var slotDefinition = (LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => string.Equals(n.InternalName, this.LayoutSlotName));
+				mustValidate = slotDefinition != null && !slotDefinition.Optional;
 			}
 
 			if (mustValidate)
@@ -561,7 +562,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				this.CandidateInternalName = selectedAtt.Name;
 				this.Field = selectedAtt.Name;
 				this.BasedOn = selectedAtt.BasedOn;
-				this.Attribute = new KBObjectReference(selectedAtt.BasedOn.ObjKey);
+				this.Attribute = selectedAtt.BasedOn != null ? new KBObjectReference(selectedAtt.BasedOn.ObjKey) : null;
 				return;
 			}
 
