@@ -379,9 +379,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			bool validate = true;
 			if (!Include)
 			{
-				// Unlike the Include visibility check, this lookup has no null guard, so a
-				// LayoutSlotName with no matching definition in the parent's layout throws here.
-				bool optional = ((LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault((BaseDesignerNode n) => { return n.InternalName == LayoutSlotName; })).Optional;
+				// A LayoutSlotName with no matching definition in the parent's layout is treated as
+				// a required slot, so the checks below still run.
+				LayoutDefinitionVariableNode slotDefinition = (LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault((BaseDesignerNode n) => { return n.InternalName == LayoutSlotName; });
+				bool optional = slotDefinition != null && slotDefinition.Optional;
 				// An excluded optional slot skips every check below and counts as valid. An
 				// excluded required slot is still validated, because it is rendered anyway.
 				validate = !optional;
@@ -597,9 +598,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				CandidateInternalName = suggestedAtt.Name;
 				Field = suggestedAtt.Name;
 				BasedOn = suggestedAtt.BasedOn;
-				// The Attribute reference is built from the candidate's BasedOn key, not from the
-				// candidate's own key, so a candidate with a null BasedOn would throw here.
-				Attribute = new KBObjectReference(suggestedAtt.BasedOn.ObjKey);
+				// The Attribute reference is built from the candidate's BasedOn key, only when that
+				// BasedOn refers to an attribute.
+				if (suggestedAtt.BasedOn != null && suggestedAtt.BasedOn.BasedOn == BasedOnType.Attribute)
+				{
+					Attribute = new KBObjectReference(suggestedAtt.BasedOn.ObjKey);
+				}
 			}
 			else
 			{
