@@ -425,9 +425,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		protected override bool InternalValidateData(OutputMessages output)
 		{
 			// Validation is skipped for a slot that is optional and not included, because that
-			// slot is removed from the layout. The cast assumes a definition exists for
-			// LayoutSlotName.
-			bool condition = this.Include || !((LayoutDefinitionVariableNode)(Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName)).Optional;
+			// slot is removed from the layout. A slot with no definition for LayoutSlotName is
+			// treated as optional.
+			bool condition = this.Include || ((LayoutDefinitionVariableNode)(Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName))?.Optional == false;
 
 			if (!condition)
 				return true;
