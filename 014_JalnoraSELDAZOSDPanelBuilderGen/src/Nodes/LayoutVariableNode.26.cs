@@ -336,7 +336,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 // When Include is off, an optional slot is skipped entirely and passes validation.
                 // A mandatory slot is still validated as if it were included.
-                willBeIncluded = !((this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode).Optional;
+                willBeIncluded = WillBeIncluded();
             }
 
             if (!willBeIncluded)
@@ -556,7 +556,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         private bool WillBeIncluded()
         {
             // Included means Include is on or the slot is mandatory in the layout definition.
-            return Include || !((this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode).Optional;
+            LayoutDefinitionVariableNode varDefinition = (this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+            return Include || (varDefinition != null && !varDefinition.Optional);
         }
 
         #region Grid designer
