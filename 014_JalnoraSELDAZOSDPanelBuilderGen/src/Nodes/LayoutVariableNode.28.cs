@@ -507,9 +507,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 {
                     return n.InternalName == LayoutSlotName;
                 }).FirstOrDefault();
-                // varNode is not null-checked here, unlike in IsVisibleProperty, so a
-                // LayoutSlotName with no matching definition slot throws.
-                mustBeSet = !varNode.Optional;
+                // As in IsVisibleProperty, a LayoutSlotName with no matching definition slot is
+                // treated as optional.
+                mustBeSet = varNode != null && !varNode.Optional;
             }
 
             if (mustBeSet)
@@ -559,12 +559,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         public void ApplyTransformation(XmlNode xml, Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode layoutNode, List<XmlNode> modifiedNodes, XmlNode layoutRoot, LayoutSize s)
 		{
             // The slot is looked up by LayoutSlotName; FirstOrDefault returns null when no slot of
-            // the layout definition has that InternalName, and the next line dereferences the
-            // result.
+            // the layout definition has that InternalName, and then there is nothing to
+            // transform.
             Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode varNode = (Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode)layoutNode.Children.Where((BaseDesignerNode n) =>
             {
                 return n.InternalName == LayoutSlotName;
             }).FirstOrDefault();
+            if (varNode == null)
+            {
+                return;
+            }
             // A slot is dropped from the layout only when it is optional and excluded; a required
             // slot is always filled, even with Include set to false.
             if (varNode.Optional && !Include)
@@ -653,6 +657,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 return n.InternalName == LayoutSlotName;
             }).FirstOrDefault();
+            if (varNode == null)
+            {
+                return;
+            }
             // The same inclusion rule as ApplyTransformation: only slots that stay in the layout
             // get a variable mapping.
             if (!varNode.Optional || Include)
@@ -767,12 +775,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool WillBeIncluded()
         {
-            // Same inclusion rule as ApplyTransformation; the definition slot lookup is not
-            // null-checked, so an unmatched LayoutSlotName throws.
-            return Include || !((Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.Where((BaseDesignerNode n) =>
+            // Same inclusion rule as ApplyTransformation; as in IsVisibleProperty, an unmatched
+            // LayoutSlotName counts as optional.
+            return Include || ((Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.Where((BaseDesignerNode n) =>
             {
                 return n.InternalName == LayoutSlotName;
-            }).FirstOrDefault()).Optional;
+            }).FirstOrDefault())?.Optional == false;
         }
 
 #region "IGridVariableNode"

@@ -478,6 +478,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		public void ApplyTransformation(XmlNode xml, LayoutDefinitionUIElementsNode layoutNode, List<XmlNode> modifiedNodes, XmlNode layoutRoot, LayoutSize s)
 		{
 			LayoutDefinitionVariableNode variable = layoutNode.Children.FirstOrDefault<BaseDesignerNode>(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+			// A slot with no matching definition has no placeholder elements to transform.
+			if (variable == null)
+				return;
 			// An excluded optional slot has its placeholder elements removed from the layout XML;
 			// otherwise they are rewritten to bind this node's source.
 			if (variable.Optional && !Include)
@@ -554,7 +557,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		public void AddControlsToTransformationMap(LayoutDefinitionUIElementsNode layoutNode, Dictionary<string, string> controlNameMap, Dictionary<string, string> variableNameMap)
 		{
 			LayoutDefinitionVariableNode variable = layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
-			if (!variable.Optional || Include)
+			if (variable != null && (!variable.Optional || Include))
 			{
 				// The attribute case is mapped as well, because load definitions in the template
 				// refer to attributes too.
