@@ -653,11 +653,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             Jalnora.Genexus.Common.Variable variable = new Jalnora.Genexus.Common.Variable(varPart);
 
-            if (node.BasedOn.BasedOn != BasedOnType.Domain)
+            if (node.BasedOn != null && node.BasedOn.BasedOn != BasedOnType.Domain)
             {
                 variable.AttributeBasedOn = KBObject.Get(this.FormDesignerPart.Model, node.BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Attribute;
             }
-            else
+            else if (node.BasedOn != null)
             {
                 variable.DomainBasedOn = KBObject.Get(this.FormDesignerPart.Model, node.BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Domain;
             }

@@ -582,10 +582,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (Source == DynamicLayoutVariableSourceEnum.Variable)
 			{
 				Variable kbvar = new Variable(varPart);
-				// A BasedOn that is not a domain is treated as an attribute.
-				if (BasedOn.BasedOn==BasedOnType.Domain)
+				// A BasedOn that is not a domain is treated as an attribute. An excluded optional
+				// slot, which validation skips, may have none; its variable is then left untyped.
+				if (BasedOn?.BasedOn==BasedOnType.Domain)
 					kbvar.DomainBasedOn = KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Domain;
-				else
+				else if (BasedOn != null)
 					kbvar.AttributeBasedOn = KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Attribute;
 				yield return new FormVariable(kbvar, "Variable");
 			}
