@@ -693,7 +693,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			// Only the Variable source declares a variable of its own. The SDT and Attribute
 			// sources bind to names declared elsewhere.
-			if (node.Source == DynamicLayoutVariableSourceEnum.Variable)
+			if (node.Source == DynamicLayoutVariableSourceEnum.Variable && node.BasedOn != null)
 			{
 				Variable var = new Variable(varPart);
 				// Any kind other than Domain is treated as an attribute base. The object is
