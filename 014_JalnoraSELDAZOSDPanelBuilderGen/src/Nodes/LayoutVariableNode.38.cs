@@ -665,7 +665,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // attribute, for example "&CustomerName = CustomerName". For a data-provider grid, it
             // is copied from the same-named member of the provider's item variable. In every other
             // case the returned string is empty.
-            if (GridType == GridType_Enum.ServerFilteredGrid && BasedOn.BasedOn == BasedOnType.Attribute &&
+            if (GridType == GridType_Enum.ServerFilteredGrid && this.Source == DynamicLayoutVariableSourceEnum.Variable && BasedOn.BasedOn == BasedOnType.Attribute &&
                 LoadFromAttribute)
             {
                 //Populate it from the attribute
