@@ -668,10 +668,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (Source == DynamicLayoutVariableSourceEnum.Variable)
 			{
 				Variable definition = new Variable(varPart);
-				// BasedOn must be set here; validation reports it when missing. Any based-on type
-				// other than Domain is treated as an attribute.
-				switch (BasedOn.BasedOn)
+				// An excluded optional slot may have no BasedOn (validation skips it); its variable
+				// is then declared untyped. Any based-on type other than Domain is treated as an
+				// attribute.
+				switch (BasedOn?.BasedOn)
 				{
+					case null:
+						break;
 					case BasedOnType.Domain:
 						{
 							definition.DomainBasedOn = KBObject.Get(((KBObjectPart)this.FormDesignerPart).Model, BasedOn.ObjKey) as Genexus.Common.Objects.Domain;
