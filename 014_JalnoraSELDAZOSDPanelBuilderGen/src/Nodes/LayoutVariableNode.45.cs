@@ -620,7 +620,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 // For an attributes grid, only variables based on an attribute get an assignment,
                 // such as "&Price = Price".
-                if (BasedOn.BasedOn != BasedOnType.Attribute)
+                if (BasedOn == null || BasedOn.BasedOn != BasedOnType.Attribute)
                     return result.ToString();
 
                 if (LoadFromAttribute)
