@@ -243,6 +243,15 @@ namespace Tests
         }
 
         [Fact]
+        public void SDPanelAction_WithAConditionalConfirm_SetsItsWholeMessageAndDefinesItsSubroutine()
+        {
+            // A confirm message holding quotes stays one string, and the confirmation subroutine the event calls is defined.
+            string events = InStart(d => d.GenerateSDPanelActionWithConfirm("Delete \"this\" customer?"))[0];
+            Assert.Matches(@"(?m)^\s*&\w*ConfirmMessage\w* = ""Delete """"this"""" customer\?""\r?$", events);
+            Assert.Empty(CodeChecks.Undefined(events));
+        }
+
+        [Fact]
         public void DynamicLayout_OfSeveralLayouts_RenamesEachLayoutsControlsOnce()
         {
             // Two layouts whose user regions place the text blocks that were generated as First and Second, since renamed
@@ -567,6 +576,22 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.InnerXml };
+        });
+
+        public string[] GenerateSDPanelActionWithConfirm(string message) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var action = (SD.ActionNode)Add(Add(part.RootElement, SDNode("ActionsNode")), typeof(SD.ActionNode));
+            action.Confirm = SD.ActionNode.ConfirmTypeEnum.Conditional;
+            action.ConfirmMessage = message;
+
+            Save(part);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            panel.PatternPart.PanelElement.ToXml(written);
+            return new[] { written.GetAttribute("events") };
         });
 
         // The sample's card layout with two text block slots, generated as First and Second and renamed Second and Third since;
