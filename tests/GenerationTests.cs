@@ -205,6 +205,13 @@ namespace Tests
         }
 
         [Fact]
+        public void SDPanelGroup_WithoutATitle_IsTitledByItsName()
+        {
+            // A group whose title was never set shows its name, split into words, as its caption.
+            Assert.Matches("<group [^>]*controlName=\"Group_CustomerInfo\"[^>]*caption=\"Customer Info\"", InStart(d => d.GenerateSDPanelWithGroup())[0]);
+        }
+
+        [Fact]
         public void SDPanelGrid_OnADataProviderWithoutAnSDTOutput_OrDeleted_IsInvalid()
         {
             // The sample's data provider returns no SDT; validating the grid reports it instead of failing.
@@ -527,6 +534,21 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.GetAttribute("events"), written.GetAttribute("variables") };
+        });
+
+        // The sample's SD panel with a group named CustomerInfo whose title is left unset, saved: its layout.
+        public string[] GenerateSDPanelWithGroup() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            Add(part.RootElement, typeof(SD.GroupNode)).InternalName = "CustomerInfo";
+
+            Save(part);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            panel.PatternPart.PanelElement.ToXml(written);
+            return new[] { written.InnerXml };
         });
 
         // A grid of the sample's SD panel on the sample's data provider (which returns no SDT): whether it is valid, then
