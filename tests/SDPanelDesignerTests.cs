@@ -220,6 +220,43 @@ namespace Tests
                 grid.Children.Select(n => (n.GetType().FullName, n.InternalName)));
         }
 
+        // A variable added by hand to a layout content fills no slot of the layout, so the designer shows its Include;
+        // left out, it is validated, drawn and mapped as a left-out optional slot is.
+        [Fact]
+        public void HandAddedLayoutVariable_LeftOut_IsValidatedDrawnAndMapped()
+        {
+            LayoutContentNode content = ContentOf(Layout("CardLayout", "Title"), out SDPanel _);
+            BaseDesignerNode variable = Add(content, "LayoutVariableNode");
+            variable.Attributes.SetPropertyValue("Source", DynamicLayoutVariableSourceEnum.Variable);
+            variable.Attributes.SetPropertyValue("Include", false);
+
+            Assert.True(variable.IsValid());
+            Assert.Equal("InvisibleVar", variable.ImageName);
+            var variables = new System.Collections.Generic.Dictionary<string, string>();
+            content.GetControlsAndVariablesTransformationMap(new System.Collections.Generic.Dictionary<string, string>(), variables);
+            Assert.Empty(variables);
+        }
+
+        // An optional variable slot left out, its variable based on nothing (validation skips it), still declares its
+        // variable: the panel's variables are generated.
+        [Fact]
+        public void OptionalLayoutVariable_LeftOutWithoutBasedOn_DeclaresItsVariable()
+        {
+            SDPanel layout = Layout("CardLayout", "Title");
+            BaseDesignerNode slot = Add(Part(layout).RootElement.GetChildByType<LayoutDefinitionUIElementsNode>(), typeof(LayoutDefinitionVariableNode));
+            slot.InternalName = "Photo";
+            ((LayoutDefinitionVariableNode)slot).Optional = true;
+            layout.Save();
+            LayoutContentNode content = ContentOf(layout, out SDPanel panel);
+            content.OnDynamicLayoutChanged();
+            BaseDesignerNode variable = content.Children.Single(n => n.GetType().Name == "LayoutVariableNode");
+            variable.Attributes.SetPropertyValue("Source", DynamicLayoutVariableSourceEnum.Variable);
+            variable.Attributes.SetPropertyValue("Include", false);
+
+            Assert.True(variable.IsValid());
+            Assert.Single(((Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesGenerator)variable).GetVariables(panel.Parts.Get<Artech.Genexus.Common.Parts.VariablesPart>()));
+        }
+
         // A child declared by its type alone may repeat and is not required: a new group comes empty, and an actions
         // node takes a second action.
         [Fact]
