@@ -190,6 +190,14 @@ namespace Tests
         }
 
         [Fact]
+        public void SDPanelDynamicCombo_OnADataProvider_UnderAnUnbasedVariableOrAFilter_HasNoItemValueDefault_AndValidates()
+        {
+            // The sample's data provider returns no SDT: the item-values field gets no default, and a field name set by hand
+            // is not checked against an output that is not there, instead of either failing.
+            Assert.Equal(new[] { "", "True", "", "True" }, InStart(d => d.SDPanelDataProviderComboDefaults()));
+        }
+
+        [Fact]
         public void SDPanelGridOfVariablesLoadedFromAttributes_LoadsThemInAValidForEach()
         {
             string[] parts = InStart(d => d.GenerateSDPanelWithInferredGrid());
@@ -510,6 +518,27 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.InnerXml, written.GetAttribute("events"), written.GetAttribute("variables"), output };
+        });
+
+        // A dynamic combo on the sample's data provider under a variable not yet based on anything, then under a grid's
+        // filter: per combo, its item-values field as the property grid reads it (its default), and whether its values are
+        // valid once that field is set by hand.
+        public string[] SDPanelDataProviderComboDefaults() => Reported(() =>
+        {
+            OpenSample();
+            FormDesignerPart part = ((Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel")).Parts.Get<FormDesignerPart>();
+            BaseDesignerNode variable = Add(Add(part.RootElement, typeof(SD.AttributesNode)), typeof(SD.VariableNode));
+            BaseDesignerNode filter = Add(Add(part.RootElement, typeof(SD.FreeStyleGridNode)), typeof(SD.FiltersNode)).GetChildByType<SD.FilterNode>();
+            return new[] { variable, filter }.SelectMany(parent =>
+            {
+                var combo = (SD.ControlInfoNode)Add(parent, typeof(SD.ControlInfoNode));
+                combo.ControlType = SD.ControlInfoNode.ControlType_Enum.DynamicComboBox;
+                combo.DataSourceFrom = Artech.Genexus.Common.Properties.ATT.DataSourceFrom_Enum.DataProvider;
+                combo.DataProvider = new KBObjectReference(Get("CustomerData"));
+                string itemValues = combo.DataProviderItemValues ?? "";
+                combo.DataProviderItemValues = "CustomerName";
+                return new[] { itemValues, combo.Attributes.ValidateState(null).ToString() };
+            }).ToArray();
         });
 
         // The sample's SD panel with a grid on the transaction whose only field is a variable based on an attribute (so the
