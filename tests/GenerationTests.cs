@@ -283,6 +283,15 @@ namespace Tests
             Assert.Contains("<layout", InStart(d => d.GenerateWithRenamedAttributesSlot())[0]);
         }
 
+        [Fact]
+        public void LayoutContent_RenamesEveryControlOfItsLayout_InTheLayoutsCode()
+        {
+            // The layout's subroutine names its table right after "If " and its text block at the start of a line.
+            string start = InStart(d => d.LayoutSubroutineOfTheCardPanel())[0];
+            Assert.Contains("If LayoutContent_Card.Visible", start);
+            Assert.Contains("\nLayoutContent_Hint.Caption = 'Shown'", start);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -701,6 +710,29 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.InnerXml };
+        });
+
+        // The sample's card layout holding a table and a text block of its own, which its subroutine 'Show' uses: the
+        // subroutine as the card panel's content copies it.
+        public string[] LayoutSubroutineOfTheCardPanel() => Reported(() =>
+        {
+            OpenSample();
+            var layout = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CardLayout");
+            BaseDesignerNode root = layout.Parts.Get<FormDesignerPart>().RootElement;
+            Type eventsType = typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionEventsNode", true);
+            BaseDesignerNode events = root.Children.FirstOrDefault(n => n.GetType() == eventsType) ?? Add(root, eventsType);
+            BaseDesignerNode show = Add(events, typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionEventNode", true));
+            show.GetType().GetProperty("MethodType").SetValue(show, Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.Subroutine);
+            show.GetType().GetProperty("MethodName").SetValue(show, "'Show'");
+            typeof(BaseDesignerNode).GetMethod("UpdatePropertiesUsedInGenerator", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(show, null);
+            var detail = new System.Xml.XmlDocument();
+            detail.LoadXml("<detail><layout Platform=\"Any Android\"><table controlName=\"Card\"><textblock controlName=\"Hint\" /></table></layout></detail>");
+            layout.PatternPart.PanelElement.FromXml(detail.DocumentElement, Artech.Packages.Patterns.Objects.SerializationFormat.Internal);
+            layout.Parts.Get<Artech.Packages.Patterns.WorkWithDevices.Parts.VirtualEventsPart>().Source = "Sub 'Show'\n\tIf Card.Visible\nHint.Caption = 'Shown'\n\tEndIf\nEndSub\n";
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CardPanel");
+            var content = panel.Parts.Get<FormDesignerPart>().RootElement.GetChildByType<SD.LayoutContentNode>();
+            return new[] { content.GetMethod(new Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute("'Show'", Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.Subroutine,
+                Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum.Internal, "'Show'")) };
         });
     }
 }

@@ -152,6 +152,21 @@ namespace Tests
             Assert.Empty(otherContent.Children); // its panel uses another layout
         }
 
+        // A variable the user added to the LayoutContent (it fills no slot) stays when the content follows its layout again;
+        // clearing the content's layout in the property grid is accepted.
+        [Fact]
+        public void LayoutContent_KeepsAVariableOfTheUser_AndAcceptsAClearedLayout()
+        {
+            LayoutContentNode content = ContentOf(Layout("VariablesLayout", "Title"), out _);
+            BaseDesignerNode own = Add(content, "LayoutVariableNode");
+
+            content.OnDynamicLayoutChanged();
+
+            Assert.Contains(own, content.Children);
+            Assert.Single(content.Children.OfType<TextBlockNode>());
+            Assert.True(content.Validate("DynamicLayout", null));
+        }
+
         // Job 4 (005): 003's package loads 005's UI entry points by name, one per SD designer; the "Open Dynamic Layout"
         // command they register for LayoutContent opens the content's layout object.
         [Fact]
