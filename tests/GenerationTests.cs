@@ -190,6 +190,14 @@ namespace Tests
         }
 
         [Fact]
+        public void SDPanelDynamicCombo_OnADataProvider_UnderAnUnbasedVariableOrAFilter_HasNoItemValueDefault_AndValidates()
+        {
+            // The sample's data provider returns no SDT: the item-values field gets no default, and a field name set by hand
+            // is not checked against an output that is not there, instead of either failing.
+            Assert.Equal(new[] { "", "True", "", "True" }, InStart(d => d.SDPanelDataProviderComboDefaults()));
+        }
+
+        [Fact]
         public void SDPanelGridOfVariablesLoadedFromAttributes_LoadsThemInAValidForEach()
         {
             string[] parts = InStart(d => d.GenerateSDPanelWithInferredGrid());
@@ -202,6 +210,13 @@ namespace Tests
             Assert.DoesNotMatch(@"(?im)^\s*where\s*$", events);
             Assert.Matches(@"defined by CustomerId\s*\n\s*&LoadCount_\w+ \+= 1", events);
             Assert.Empty(CodeChecks.Undeclared(declared, events));
+        }
+
+        [Fact]
+        public void SDPanelGroup_WithoutATitle_IsTitledByItsName()
+        {
+            // A group whose title was never set shows its name, split into words, as its caption.
+            Assert.Matches("<group [^>]*controlName=\"Group_CustomerInfo\"[^>]*caption=\"Customer Info\"", InStart(d => d.GenerateSDPanelWithGroup())[0]);
         }
 
         [Fact]
@@ -243,6 +258,15 @@ namespace Tests
         }
 
         [Fact]
+        public void SDPanelAction_WithAConditionalConfirm_SetsItsWholeMessageAndDefinesItsSubroutine()
+        {
+            // A confirm message holding quotes stays one string, and the confirmation subroutine the event calls is defined.
+            string events = InStart(d => d.GenerateSDPanelActionWithConfirm("Delete \"this\" customer?"))[0];
+            Assert.Matches(@"(?m)^\s*&\w*ConfirmMessage\w* = ""Delete """"this"""" customer\?""\r?$", events);
+            Assert.Empty(CodeChecks.Undefined(events));
+        }
+
+        [Fact]
         public void DynamicLayout_OfSeveralLayouts_RenamesEachLayoutsControlsOnce()
         {
             // Two layouts whose user regions place the text blocks that were generated as First and Second, since renamed
@@ -257,6 +281,15 @@ namespace Tests
         {
             // The panel's section still names the slot that the layout has renamed since (before the panel is updated).
             Assert.Contains("<layout", InStart(d => d.GenerateWithRenamedAttributesSlot())[0]);
+        }
+
+        [Fact]
+        public void LayoutContent_RenamesEveryControlOfItsLayout_InTheLayoutsCode()
+        {
+            // The layout's subroutine names its table right after "If " and its text block at the start of a line.
+            string start = InStart(d => d.LayoutSubroutineOfTheCardPanel())[0];
+            Assert.Contains("If LayoutContent_Card.Visible", start);
+            Assert.Contains("\nLayoutContent_Hint.Caption = 'Shown'", start);
         }
 
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
@@ -496,6 +529,27 @@ namespace Tests
             return new[] { written.InnerXml, written.GetAttribute("events"), written.GetAttribute("variables"), output };
         });
 
+        // A dynamic combo on the sample's data provider under a variable not yet based on anything, then under a grid's
+        // filter: per combo, its item-values field as the property grid reads it (its default), and whether its values are
+        // valid once that field is set by hand.
+        public string[] SDPanelDataProviderComboDefaults() => Reported(() =>
+        {
+            OpenSample();
+            FormDesignerPart part = ((Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel")).Parts.Get<FormDesignerPart>();
+            BaseDesignerNode variable = Add(Add(part.RootElement, typeof(SD.AttributesNode)), typeof(SD.VariableNode));
+            BaseDesignerNode filter = Add(Add(part.RootElement, typeof(SD.FreeStyleGridNode)), typeof(SD.FiltersNode)).GetChildByType<SD.FilterNode>();
+            return new[] { variable, filter }.SelectMany(parent =>
+            {
+                var combo = (SD.ControlInfoNode)Add(parent, typeof(SD.ControlInfoNode));
+                combo.ControlType = SD.ControlInfoNode.ControlType_Enum.DynamicComboBox;
+                combo.DataSourceFrom = Artech.Genexus.Common.Properties.ATT.DataSourceFrom_Enum.DataProvider;
+                combo.DataProvider = new KBObjectReference(Get("CustomerData"));
+                string itemValues = combo.DataProviderItemValues ?? "";
+                combo.DataProviderItemValues = "CustomerName";
+                return new[] { itemValues, combo.Attributes.ValidateState(null).ToString() };
+            }).ToArray();
+        });
+
         // The sample's SD panel with a grid on the transaction whose only field is a variable based on an attribute (so the
         // grid loads it in an inferred For each), filtered by an attribute filter whose condition is left empty and defined
         // by another attribute, saved: its events and variables.
@@ -518,6 +572,21 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.GetAttribute("events"), written.GetAttribute("variables") };
+        });
+
+        // The sample's SD panel with a group named CustomerInfo whose title is left unset, saved: its layout.
+        public string[] GenerateSDPanelWithGroup() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            Add(part.RootElement, typeof(SD.GroupNode)).InternalName = "CustomerInfo";
+
+            Save(part);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            panel.PatternPart.PanelElement.ToXml(written);
+            return new[] { written.InnerXml };
         });
 
         // A grid of the sample's SD panel on the sample's data provider (which returns no SDT): whether it is valid, then
@@ -567,6 +636,22 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.InnerXml };
+        });
+
+        public string[] GenerateSDPanelActionWithConfirm(string message) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var action = (SD.ActionNode)Add(Add(part.RootElement, SDNode("ActionsNode")), typeof(SD.ActionNode));
+            action.Confirm = SD.ActionNode.ConfirmTypeEnum.Conditional;
+            action.ConfirmMessage = message;
+
+            Save(part);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            panel.PatternPart.PanelElement.ToXml(written);
+            return new[] { written.GetAttribute("events") };
         });
 
         // The sample's card layout with two text block slots, generated as First and Second and renamed Second and Third since;
@@ -625,6 +710,29 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.InnerXml };
+        });
+
+        // The sample's card layout holding a table and a text block of its own, which its subroutine 'Show' uses: the
+        // subroutine as the card panel's content copies it.
+        public string[] LayoutSubroutineOfTheCardPanel() => Reported(() =>
+        {
+            OpenSample();
+            var layout = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CardLayout");
+            BaseDesignerNode root = layout.Parts.Get<FormDesignerPart>().RootElement;
+            Type eventsType = typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionEventsNode", true);
+            BaseDesignerNode events = root.Children.FirstOrDefault(n => n.GetType() == eventsType) ?? Add(root, eventsType);
+            BaseDesignerNode show = Add(events, typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionEventNode", true));
+            show.GetType().GetProperty("MethodType").SetValue(show, Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.Subroutine);
+            show.GetType().GetProperty("MethodName").SetValue(show, "'Show'");
+            typeof(BaseDesignerNode).GetMethod("UpdatePropertiesUsedInGenerator", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(show, null);
+            var detail = new System.Xml.XmlDocument();
+            detail.LoadXml("<detail><layout Platform=\"Any Android\"><table controlName=\"Card\"><textblock controlName=\"Hint\" /></table></layout></detail>");
+            layout.PatternPart.PanelElement.FromXml(detail.DocumentElement, Artech.Packages.Patterns.Objects.SerializationFormat.Internal);
+            layout.Parts.Get<Artech.Packages.Patterns.WorkWithDevices.Parts.VirtualEventsPart>().Source = "Sub 'Show'\n\tIf Card.Visible\nHint.Caption = 'Shown'\n\tEndIf\nEndSub\n";
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CardPanel");
+            var content = panel.Parts.Get<FormDesignerPart>().RootElement.GetChildByType<SD.LayoutContentNode>();
+            return new[] { content.GetMethod(new Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute("'Show'", Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.Subroutine,
+                Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum.Internal, "'Show'")) };
         });
     }
 }

@@ -152,6 +152,21 @@ namespace Tests
             Assert.Empty(otherContent.Children); // its panel uses another layout
         }
 
+        // A variable the user added to the LayoutContent (it fills no slot) stays when the content follows its layout again;
+        // clearing the content's layout in the property grid is accepted.
+        [Fact]
+        public void LayoutContent_KeepsAVariableOfTheUser_AndAcceptsAClearedLayout()
+        {
+            LayoutContentNode content = ContentOf(Layout("VariablesLayout", "Title"), out _);
+            BaseDesignerNode own = Add(content, "LayoutVariableNode");
+
+            content.OnDynamicLayoutChanged();
+
+            Assert.Contains(own, content.Children);
+            Assert.Single(content.Children.OfType<TextBlockNode>());
+            Assert.True(content.Validate("DynamicLayout", null));
+        }
+
         // Job 4 (005): 003's package loads 005's UI entry points by name, one per SD designer; the "Open Dynamic Layout"
         // command they register for LayoutContent opens the content's layout object.
         [Fact]
@@ -218,6 +233,43 @@ namespace Tests
             Assert.IsType<FreeStyleGridNode>(grid);
             Assert.Equal(new[] { (NodesNs + "FreeStyleSectionNode", "Content"), (NodesNs + "ActionsNode", "Actions") },
                 grid.Children.Select(n => (n.GetType().FullName, n.InternalName)));
+        }
+
+        // A variable added by hand to a layout content fills no slot of the layout, so the designer shows its Include;
+        // left out, it is validated, drawn and mapped as a left-out optional slot is.
+        [Fact]
+        public void HandAddedLayoutVariable_LeftOut_IsValidatedDrawnAndMapped()
+        {
+            LayoutContentNode content = ContentOf(Layout("CardLayout", "Title"), out SDPanel _);
+            BaseDesignerNode variable = Add(content, "LayoutVariableNode");
+            variable.Attributes.SetPropertyValue("Source", DynamicLayoutVariableSourceEnum.Variable);
+            variable.Attributes.SetPropertyValue("Include", false);
+
+            Assert.True(variable.IsValid());
+            Assert.Equal("InvisibleVar", variable.ImageName);
+            var variables = new System.Collections.Generic.Dictionary<string, string>();
+            content.GetControlsAndVariablesTransformationMap(new System.Collections.Generic.Dictionary<string, string>(), variables);
+            Assert.Empty(variables);
+        }
+
+        // An optional variable slot left out, its variable based on nothing (validation skips it), still declares its
+        // variable: the panel's variables are generated.
+        [Fact]
+        public void OptionalLayoutVariable_LeftOutWithoutBasedOn_DeclaresItsVariable()
+        {
+            SDPanel layout = Layout("CardLayout", "Title");
+            BaseDesignerNode slot = Add(Part(layout).RootElement.GetChildByType<LayoutDefinitionUIElementsNode>(), typeof(LayoutDefinitionVariableNode));
+            slot.InternalName = "Photo";
+            ((LayoutDefinitionVariableNode)slot).Optional = true;
+            layout.Save();
+            LayoutContentNode content = ContentOf(layout, out SDPanel panel);
+            content.OnDynamicLayoutChanged();
+            BaseDesignerNode variable = content.Children.Single(n => n.GetType().Name == "LayoutVariableNode");
+            variable.Attributes.SetPropertyValue("Source", DynamicLayoutVariableSourceEnum.Variable);
+            variable.Attributes.SetPropertyValue("Include", false);
+
+            Assert.True(variable.IsValid());
+            Assert.Single(((Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesGenerator)variable).GetVariables(panel.Parts.Get<Artech.Genexus.Common.Parts.VariablesPart>()));
         }
 
         // A child declared by its type alone may repeat and is not required: a new group comes empty, and an actions

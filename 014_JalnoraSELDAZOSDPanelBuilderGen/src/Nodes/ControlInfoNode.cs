@@ -118,7 +118,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// </summary>
         [BaseDesignerNodeValidResolver("ControlType:Suggest:InputType:DataSourceFrom")]
         [BaseDesignerNodeDefaultValueResolver("OnParentChange")]
-        [BaseDesignerNodeVisibleResolver("ControlType:Suggest")]
+        [BaseDesignerNodeVisibleResolver("ControlType:Suggest:InputType:DataSourceFrom")]
         [DescriptionHelper("Attribute used as the value for items in edits with suggest, dynamic combo boxes, and dynamic list boxes.")]
         [Category("Control Info")]
         [NodePropertyDefinition]
@@ -334,10 +334,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                         var dataProvider = KBObjectReferenceToDataProvider(
                             properties.GetPropertyValue<KBObjectReference>("DataProvider"));
                         value = null;
-                        if (dataProvider != null)
+                        VariableNode variableNode = Parent as VariableNode;
+                        // Only an attribute, or a variable based on something, has a type to
+                        // match; any other parent (a filter, an SDT variable) gets no default.
+                        if (dataProvider != null && (Parent is AttributeNode || (variableNode != null && variableNode.BasedOn != null)))
                         {
-                            // GetDataType throws when the parent is neither an attribute nor a
-                            // variable node, so this default only works under those two parents.
                             Artech.Genexus.Common.eDBType type = GetDataType(Parent);
                             value = GetFirstSDTItemByType(dataProvider, type);
                         }
@@ -586,9 +587,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 
         /// <summary>
-        /// Looks the name up in the root of the data provider's output SDT. With no data provider
-        /// it returns true, so an unset provider never blocks a field name. searchOnlyChar is
-        /// accepted but not used by the lookup.
+        /// Looks the name up in the root of the data provider's output SDT. With no data provider,
+        /// or one whose output is not an SDT, it returns true, so an unset provider never blocks a
+        /// field name. searchOnlyChar is accepted but not used by the lookup.
         /// </summary>
         private bool SDTDataProviderContainsItem(DataProvider dataProvider, object value, bool searchOnlyChar)
         {
@@ -596,8 +597,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             {
                 return true;
             }
-            SDT itemsSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(
+            SDT itemsSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(
                 FormDesignerPart.Model) as SDT;
+            if (itemsSDT == null)
+            {
+                return true;
+            }
             // The value is matched by its string form.
             return itemsSDT.SDTStructure.Root.GetItem(value.ToString()) != null;
         }
@@ -737,13 +742,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 properties.Add("DataProviderParameters", Parameters.Data);
             }
 
-            // Unlike the edit case, ItemValues is not checked for an SD base here. Its ObjKey is
-            // resolved directly and the object's name is written.
-            if (ItemValues != null)
+            // Only attribute-based item values and descriptions are written, by the attribute's
+            // name.
+            if (ItemValues != null && ItemValues.BasedOn == BasedOnType.Attribute)
             {
                 properties.Add("ControlItemValues", KBObject.Get(FormDesignerPart.Model, ItemValues.ObjKey).Name);
             }
-            if (ItemDescriptions != null && ItemDescriptions.BasedOn == BasedOnType.SD)
+            if (ItemDescriptions != null && ItemDescriptions.BasedOn == BasedOnType.Attribute)
             {
                 properties.Add("ControlItemDescription", KBObject.Get(FormDesignerPart.Model, ItemDescriptions.ObjKey).Name);
             }

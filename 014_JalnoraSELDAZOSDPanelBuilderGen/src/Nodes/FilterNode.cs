@@ -67,7 +67,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
         [NodePropertyDefinition(NotNull = false)]
         [BaseDesignerNodeVisibleResolver("FilterType")]
-        [BaseDesignerNodeDefaultValueResolver("InternalName")]
+        [BaseDesignerNodeDefaultValueResolver("InternalName:BasedOn")]
         public AttributeReferenceList ConditionAttributes
         {
             get { return GetPropertyValue<AttributeReferenceList>(PropertiesNames.ConditionAttributes); }
@@ -116,7 +116,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             switch (propertyName)
             {
                 case PropertiesNames.Condition:
-                    switch (FilterType)
+                    switch (properties.GetPropertyValue<FilterTypeEnum>(PropertiesNames.FilterType))
                     {
                         case FilterTypeEnum.Standard:
                             value = GetStandardConditionDefaultValue(properties);

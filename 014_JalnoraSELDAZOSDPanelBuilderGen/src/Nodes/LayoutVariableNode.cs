@@ -431,10 +431,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			bool valid = true;
 			// An excluded slot passes only if it is optional. An excluded optional slot skips the
-			// source checks below, since it produces no control.
+			// source checks below, since it produces no control. As in IsVisibleProperty, a slot
+			// with no matching definition counts as optional.
 			if (!Include)
 			{
-				valid = !((LayoutDefinitionVariableNode)((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName)).Optional;
+				valid = ((LayoutDefinitionVariableNode)((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName))?.Optional == false;
 
 			}
 			if (valid)
@@ -477,6 +478,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		public void ApplyTransformation(XmlNode xml, LayoutDefinitionUIElementsNode layoutNode, List<XmlNode> modifiedNodes, XmlNode layoutRoot, LayoutSize s)
 		{
 			LayoutDefinitionVariableNode variable = layoutNode.Children.FirstOrDefault<BaseDesignerNode>(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+			// A slot with no matching definition has no placeholder elements to transform.
+			if (variable == null)
+				return;
 			// An excluded optional slot has its placeholder elements removed from the layout XML;
 			// otherwise they are rewritten to bind this node's source.
 			if (variable.Optional && !Include)
@@ -553,7 +557,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		public void AddControlsToTransformationMap(LayoutDefinitionUIElementsNode layoutNode, Dictionary<string, string> controlNameMap, Dictionary<string, string> variableNameMap)
 		{
 			LayoutDefinitionVariableNode variable = layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
-			if (!variable.Optional || Include)
+			if (variable != null && (!variable.Optional || Include))
 			{
 				// The attribute case is mapped as well, because load definitions in the template
 				// refer to attributes too.
@@ -578,10 +582,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (Source == DynamicLayoutVariableSourceEnum.Variable)
 			{
 				Variable kbvar = new Variable(varPart);
-				// A BasedOn that is not a domain is treated as an attribute.
-				if (BasedOn.BasedOn==BasedOnType.Domain)
+				// A BasedOn that is not a domain is treated as an attribute. An excluded optional
+				// slot, which validation skips, may have none; its variable is then left untyped.
+				if (BasedOn?.BasedOn==BasedOnType.Domain)
 					kbvar.DomainBasedOn = KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Domain;
-				else
+				else if (BasedOn != null)
 					kbvar.AttributeBasedOn = KBObject.Get(FormDesignerPart.Model, BasedOn.ObjKey) as Artech.Genexus.Common.Objects.Attribute;
 				yield return new FormVariable(kbvar, "Variable");
 			}
@@ -617,22 +622,24 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			if (candidate != null)
 			{
 				// The attribute reference is built from candidate.BasedOn, so a chosen candidate
-				// needs a non-null BasedOn.
+				// needs a non-null BasedOn; a candidate based on a domain (an SDT item) sets none.
 				this.CandidateInternalName = candidate.Name;
 				this.Field = candidate.Name;
 				this.BasedOn = candidate.BasedOn;
-				this.Attribute = new KBObjectReference(candidate.BasedOn.ObjKey);
+				if (candidate.BasedOn.BasedOn == BasedOnType.Attribute)
+					this.Attribute = new KBObjectReference(candidate.BasedOn.ObjKey);
 			}
 			else
 				this.CandidateInternalName = this.Source.ToString();
 		}
 
 		/// <summary>
-		/// A mandatory slot is always included; Include matters only for optional slots.
+		/// A mandatory slot is always included; Include matters only for optional slots, and for a
+		/// slot with no matching definition, as in IsVisibleProperty.
 		/// </summary>
 		private bool WillBeIncluded()
 		{
-			return Include || !((LayoutDefinitionVariableNode)((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName)).Optional;
+			return Include || ((LayoutDefinitionVariableNode)((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName))?.Optional == false;
 		}
 
 		#region IGridSelectedVariableNode Members
