@@ -429,15 +429,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		protected override bool InternalValidateData(OutputMessages output)
 		{
-			bool valid = true;
-			// An excluded slot passes only if it is optional. An excluded optional slot skips the
-			// source checks below, since it produces no control. As in IsVisibleProperty, a slot
-			// with no matching definition counts as optional.
-			if (!Include)
-			{
-				valid = ((LayoutDefinitionVariableNode)((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName))?.Optional == false;
-
-			}
+			// Only a slot that will be included gets the source checks below: an excluded optional
+			// slot produces no control. As in IsVisibleProperty, a slot with no matching definition
+			// counts as optional.
+			bool valid = WillBeIncluded();
 			if (valid)
 			{
 				switch (Source)
