@@ -322,7 +322,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				this.CandidateInternalName = candidateAttribute.Name;
 				this.Field = candidateAttribute.Name;
 				this.BasedOn = candidateAttribute.BasedOn;
-				this.Attribute = new KBObjectReference(candidateAttribute.BasedOn.ObjKey);
+				if (candidateAttribute.BasedOn.BasedOn == BasedOnType.Attribute)
+				{
+					this.Attribute = new KBObjectReference(candidateAttribute.BasedOn.ObjKey);
+				}
 			}
 			else
 			{
