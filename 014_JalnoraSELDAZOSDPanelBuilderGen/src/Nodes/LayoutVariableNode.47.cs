@@ -500,7 +500,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				// A slot that is not included skips validation only when its definition is
 				// Optional. A required slot is still checked even with Include false.
 				LayoutDefinitionVariableNode definitionNode = (LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault((BaseDesignerNode n) => (n.InternalName == this.LayoutSlotName));
-				validate = !definitionNode.Optional;
+				validate = definitionNode != null && !definitionNode.Optional;
 			}
 
 			if (!validate)
@@ -649,15 +649,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			LayoutVariableNode Bnode = this;
 			// Only the Variable source declares a variable, exactly one, named "Variable". A
-			// domain base sets the domain; any other base is taken as an attribute.
+			// domain base sets the domain; any other base is taken as an attribute. With no base
+			// the variable is left untyped.
 			if (Bnode.Source == DynamicLayoutVariableSourceEnum.Variable)
 			{
 				Jalnora.Genexus.Common.Variable var = new Jalnora.Genexus.Common.Variable(varPart);
-				if (Bnode.BasedOn.BasedOn == BasedOnType.Domain)
+				if (Bnode.BasedOn?.BasedOn == BasedOnType.Domain)
 				{
 					var.DomainBasedOn = KBObject.Get(this.FormDesignerPart.Model, Bnode.BasedOn.ObjKey) as Domain;
 				}
-				else
+				else if (Bnode.BasedOn != null)
 				{
 					var.AttributeBasedOn = KBObject.Get(this.FormDesignerPart.Model, Bnode.BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Attribute;
 				}
