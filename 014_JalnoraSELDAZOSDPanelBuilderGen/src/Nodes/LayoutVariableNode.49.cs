@@ -432,9 +432,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			{
 				// A variable excluded from an optional slot needs no further validation
 				Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode layoutDefinition = (Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode)(variableNode.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
-				// Throws if no slot definition matches LayoutSlotName, because the result is
-				// dereferenced without a check.
-				willBeIncluded = !layoutDefinition.Optional;
+				// When no slot definition matches LayoutSlotName the slot counts as optional, as
+				// in IsVisibleProperty.
+				willBeIncluded = layoutDefinition != null && !layoutDefinition.Optional;
 			}
 
 			if (!willBeIncluded)
@@ -600,15 +600,16 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// Generate the variable only if the "Variable" slot is active
 			if (variableNode.Source == DynamicLayoutVariableSourceEnum.Variable)
 			{
-				// BasedOn is dereferenced without a null check; validation rejects a Variable
-				// source with no BasedOn, so this relies on validation having run first.
-				if (variableNode.BasedOn.BasedOn != Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnType.Domain)
+				// An excluded optional slot, which validation skips, may have no BasedOn; its
+				// variable is then left untyped.
+				if (variableNode.BasedOn?.BasedOn != Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnType.Domain)
 				{
 					Jalnora.Genexus.Common.Variable varReference = new Jalnora.Genexus.Common.Variable(varPart);
 
 					// Anything not based on a domain is treated as attribute based; the "as" cast
 					// yields null if the key points to another object type.
-					varReference.AttributeBasedOn = (Jalnora.Architecture.Common.Objects.KBObject.Get(variableNode.FormDesignerPart.Model, variableNode.BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Attribute);
+					if (variableNode.BasedOn != null)
+						varReference.AttributeBasedOn = (Jalnora.Architecture.Common.Objects.KBObject.Get(variableNode.FormDesignerPart.Model, variableNode.BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Attribute);
 
 					yield return new Jalnora.SELDAZO.ObjectDesigner.Generator.FormVariable(varReference, "Variable");
 				}
@@ -728,7 +729,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					sb.AppendLine(string.Format("&{0} = &{1}.{0}", VariableName, baseGridNode.GetVariableNameFromId("DataProviderSdtItem")));
 				}
 			}
-			else if (GridType == GridType_Enum.TransactionGrid && this.BasedOn.BasedOn == Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnType.Attribute)
+			else if (GridType == GridType_Enum.TransactionGrid && this.BasedOn != null && this.BasedOn.BasedOn == Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnType.Attribute)
 			{
 				if (LoadFromAttribute)
 				{
