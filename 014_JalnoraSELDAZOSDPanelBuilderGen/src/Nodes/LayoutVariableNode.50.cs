@@ -377,11 +377,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (!Include)
 			{
-				// Unlike IsVisibleProperty and WillBeIncluded, this cast expects a matching slot
-				// definition: when Include is false and no child of the template has
-				// LayoutSlotName as its internal name, FirstOrDefault yields null and reading
-				// Optional throws.
-				slotIncluded = !((LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName)).Optional;
+				// When no child of the template has LayoutSlotName as its internal name, the
+				// slot counts as optional, as in IsVisibleProperty.
+				LayoutDefinitionVariableNode varDefinition = (LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+				slotIncluded = varDefinition != null && !varDefinition.Optional;
 			}
 
 			// A slot that is both optional and switched off is removed from the layout, so its
