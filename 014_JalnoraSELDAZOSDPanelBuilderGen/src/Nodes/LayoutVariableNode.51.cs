@@ -521,9 +521,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				this.CandidateInternalName = candidate.Name;
 				this.Field = candidate.Name;
 				this.BasedOn = candidate.BasedOn;
-				// The attribute reference uses the candidate's BasedOn key, not the candidate
-				// itself.
-				this.Attribute = new KBObjectReference(candidate.BasedOn.ObjKey);
+				// The attribute reference is set only from a candidate based on an attribute; one
+				// based on a domain sets none.
+				if (candidate.BasedOn.BasedOn == BasedOnType.Attribute)
+					this.Attribute = new KBObjectReference(candidate.BasedOn.ObjKey);
 			}
 			else
 				this.CandidateInternalName = this.Source.ToString();
