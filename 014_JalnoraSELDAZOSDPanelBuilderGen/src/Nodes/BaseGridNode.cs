@@ -743,7 +743,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
                 if (!GridVariables.IsEmpty())
                 {
-                    bool isForEachGrid = GridVariables.Any((varNode) => { return varNode.BasedOn.BasedOn == BasedOnType.Attribute && varNode.LoadFromAttribute; });
+                    bool isForEachGrid = GridVariables.Any((varNode) => { return varNode.BasedOn?.BasedOn == BasedOnType.Attribute && varNode.LoadFromAttribute; });
                     if (isForEachGrid)
                         return GridType_Enum.WithoutBaseTableForEachInfered;
                     else

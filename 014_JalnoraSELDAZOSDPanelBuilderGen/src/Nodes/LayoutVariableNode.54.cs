@@ -456,9 +456,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				Variable var = new Variable(varPart);
 
 				// Any BasedOn kind other than Domain is treated as an attribute reference.
-				if (varNode.BasedOn.BasedOn == BasedOnType.Domain)
+				if (varNode.BasedOn != null && varNode.BasedOn.BasedOn == BasedOnType.Domain)
 					var.DomainBasedOn = KBObject.Get(((KBObjectPart)varNode.FormDesignerPart).Model, varNode.BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Domain;
-				else
+				else if (varNode.BasedOn != null)
 					var.AttributeBasedOn = KBObject.Get(((KBObjectPart)varNode.FormDesignerPart).Model, varNode.BasedOn.ObjKey) as Jalnora.Genexus.Common.Objects.Attribute;
 
 				// The id "Variable" matches the VariableDefAttribute on the class.
@@ -555,7 +555,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// Price". This happens only when it is attribute-based and LoadFromAttribute is on.
 			if (GridType == default(GridType_Enum))
 			{
-				if (BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute)
+				if (Source == DynamicLayoutVariableSourceEnum.Variable && BasedOn != null && BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute)
 				{
 					KBObjectReference att = new KBObjectReference(BasedOn.ObjKey);
 

@@ -677,7 +677,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					break;
 				case GridType_Enum.WithoutBaseTableForEachInfered:
 					// Generates an assignment from the attribute, e.g. "&Price = ProductPrice".
-					if (BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute)
+					if (BasedOn?.BasedOn == BasedOnType.Attribute && LoadFromAttribute)
 					{
 						KBObjectReference attRef = new KBObjectReference(BasedOn.ObjKey);
 						sb.AppendLine(string.Format("&{0} = {1}", VariableName, attRef.GetName(this.FormDesignerPart.Model)));
