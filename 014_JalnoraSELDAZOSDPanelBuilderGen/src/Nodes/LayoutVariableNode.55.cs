@@ -371,7 +371,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			// Validation runs only for slots that will appear in the layout, using the same rule
 			// as WillBeIncluded; an omitted optional slot needs no source.
-			if (Include || !(((this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => ((BaseDesignerNode)n).InternalName == LayoutSlotName) as LayoutDefinitionVariableNode).Optional))
+			if (WillBeIncluded())
 			{
 				switch (Source)
 				{
@@ -576,7 +576,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		private bool WillBeIncluded()
 		{
-			return Include || !((this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => ((BaseDesignerNode)n).InternalName == LayoutSlotName) as LayoutDefinitionVariableNode).Optional;
+			var d = (this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => ((BaseDesignerNode)n).InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+			return Include || (d != null && !d.Optional);
 		}
 
 		#region IGridVariableNode Members
