@@ -317,7 +317,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             switch (propertyName)
             {
                 case "Description":
-                    if (this.Source == DynamicLayoutVariableSourceEnum.None)
+                    if (this.Source == DynamicLayoutVariableSourceEnum.Attribute)
                     {
                         value = GetDefaultDescriptionForAttribute(properties);
                     }
@@ -362,7 +362,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     break;
             }
             // Returning false means no default was produced. This includes Description when Source
-            // is neither None nor Variable, and any property name not listed here.
+            // is neither Attribute nor Variable, and any property name not listed here.
             return (value != null);
         }
 
