@@ -366,14 +366,15 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			bool mustValidate = true;
 			// An excluded slot is validated only when its definition is not optional, so an
-			// optional slot that was switched off never reports errors.
+			// optional slot that was switched off never reports errors. A slot with no
+			// definition counts as optional, as in IsVisibleProperty.
 			if (!Include)
 			{
 				LayoutDefinitionVariableNode optionalVariableDefinition =
 					(Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.
 					FirstOrDefault(n => (n.InternalName == LayoutSlotName)) as LayoutDefinitionVariableNode;
 
-				mustValidate = !optionalVariableDefinition.Optional;
+				mustValidate = optionalVariableDefinition != null && !optionalVariableDefinition.Optional;
 			}
 
 			if (!mustValidate)
