@@ -734,8 +734,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		/// <summary>
 		/// Returns GeneXus assignment lines that load the variable per grid row. The result is
-		/// empty when no loading option applies. BasedOn is dereferenced without a null check on
-		/// the SDT grid path.
+		/// empty when no loading option applies, including an unset BasedOn on the SDT grid
+		/// path.
 		/// </summary>
 		public string InitializeGridVariable(GridType_Enum GridType, BaseGridNode baseGridNode)
 		{
@@ -743,7 +743,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			if (GridType == GridType_Enum.SDTGrid)
 			{
-				if (BasedOn.BasedOn == BasedOnType.VariableAttribute)
+				if (BasedOn != null && BasedOn.BasedOn == BasedOnType.VariableAttribute)
 				{
 					if (this.LoadFromAttribute)
 					{
