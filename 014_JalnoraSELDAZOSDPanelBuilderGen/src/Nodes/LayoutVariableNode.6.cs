@@ -568,9 +568,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				CandidateInternalName = att.Name;
 				Field = att.Name;
 				BasedOn = att.BasedOn;
-				// Attribute is built from the BasedOn key of the chosen attribute, so att.BasedOn
-				// must be non-null on this path.
-				Attribute = new KBObjectReference(att.BasedOn.ObjKey);
+				// Attribute is built from the BasedOn key of the chosen attribute, which is non-null
+				// on this path, and only when that key is an attribute; one based on a domain sets
+				// none.
+				if (att.BasedOn.BasedOn == BasedOnType.Attribute)
+					Attribute = new KBObjectReference(att.BasedOn.ObjKey);
 			}
 		}
 
