@@ -443,7 +443,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     // of the parent attribute or variable. For example, a numeric attribute picks
                     // the first numeric leaf. GetDataType throws for any other parent kind.
                     dataProvider = KBObjectReferenceToDataProvider(properties.GetPropertyValue<KBObjectReference>("DataProvider"));                                       
-                    if (dataProvider != null) 
+                    if (dataProvider != null && !(this.Parent is VariableNode && ((VariableNode)this.Parent).BasedOn == null)) 
                         value = GetFirstSDTItemByType(dataProvider, GetDataType((BaseDesignerNode)this.Parent));
                     else                                                                        
                         value = null;
@@ -639,7 +639,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         /// <summary>
         /// A dynamic combo box passes both sets of settings, attribute-based and
         /// data-provider-based, whenever they are set, together with the DataSourceFrom text. Item
-        /// values are written here for any BasedOn kind, while descriptions require a domain.
+        /// values and descriptions are written here for any BasedOn kind.
         /// </summary>
         private void SetDynamicComboBoxControlInfo(ref Dictionary<string, object> properties)
         {
@@ -647,7 +647,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             if (this.ItemValues != null)            
                 properties.Add("ControlItemValues", KBObject.Get(this.FormDesignerPart.Model, this.ItemValues.ObjKey).Name);
             
-            if (this.ItemDescriptions != null && this.ItemDescriptions.BasedOn == BasedOnType.Domain)
+            if (this.ItemDescriptions != null)
                 properties.Add("ControlItemDescription", KBObject.Get(this.FormDesignerPart.Model, this.ItemDescriptions.ObjKey).Name);
 
             if (this.DataProviderItemValues != null)            
