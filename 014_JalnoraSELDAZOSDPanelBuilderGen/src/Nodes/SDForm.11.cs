@@ -349,7 +349,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     stringBuilder.Append(SDLayoutHelper.EndTableCell());
                     stringBuilder.Append(SDLayoutHelper.EndTableRow());
                 }
-                fabTable.InnerXml = stringBuilder.ToString();
+                if (fabTable != null)
+                {
+                    fabTable.InnerXml = stringBuilder.ToString();
+                }
                 return;
             }
         }
