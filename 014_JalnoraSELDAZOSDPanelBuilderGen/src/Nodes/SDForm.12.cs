@@ -152,7 +152,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {            
             // The formClass of the first table wins; the platform settings are consulted only when
             // that value is none of the four known sizes.
-            string layoutSize = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+            string layoutSize = layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 
             switch (layoutSize)
             {
