@@ -382,7 +382,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				buttonsLayout.Append(SDLayoutHelper.EndTableRow());
 			}
 			
-			floatingActionsNode.InnerXml = buttonsLayout.ToString();
+			if (floatingActionsNode != null)
+			{
+				floatingActionsNode.InnerXml = buttonsLayout.ToString();
+			}
 		}
 
 		private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
