@@ -147,7 +147,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		// falls back to ExtraSmall.
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
-			string layoutSize = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			string layoutSize = layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 			switch (layoutSize)
 			{
 				case "Small":
