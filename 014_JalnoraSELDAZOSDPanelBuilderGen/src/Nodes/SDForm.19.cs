@@ -303,6 +303,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 return;
             }
 
+            if (floatingActionsTable == null)
+                return;
+
             StringBuilder content = new StringBuilder();
 
             foreach (BaseDesignerNode node in SelectElements("//Action[@ButtonType=\"Level1\"]"))
