@@ -124,7 +124,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
 			// The form class of the layout table decides the size; otherwise the platform settings are used
-			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 			switch (formClass)
 			{
 				case "Small":
@@ -338,7 +338,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				cells.Append(SDLayoutHelper.EndTableCell());
 				cells.Append(SDLayoutHelper.EndTableRow());
 			}
-			fabLayoutNode.InnerXml = cells.ToString();
+			if (fabLayoutNode != null)
+				fabLayoutNode.InnerXml = cells.ToString();
 		}
 
 		private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
