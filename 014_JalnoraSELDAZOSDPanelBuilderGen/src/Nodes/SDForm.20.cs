@@ -117,7 +117,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			// An explicit formClass on the layout's table wins. Any other value falls back to the
 			// platform size below.
-			string size = (string)layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			string size = (string)layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 
 			if (size == "Small")
 				return LayoutSize.Small;
@@ -334,7 +334,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			// This replaces the whole content of FloatingActionsTable with one row per level-1
 			// action.
-			actionBarNode.InnerXml = ourInnerContent.ToString(); //Insert a complete set of table rows & cells
+			if (actionBarNode != null)
+				actionBarNode.InnerXml = ourInnerContent.ToString(); //Insert a complete set of table rows & cells
 		}
 
 		private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
