@@ -523,7 +523,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 }
             }
             // This replaces any template content of FloatingActionsTable, one row per action.
-            tableNode.InnerXml = sb.ToString();
+            if (tableNode != null)
+                tableNode.InnerXml = sb.ToString();
         }
 
         private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
