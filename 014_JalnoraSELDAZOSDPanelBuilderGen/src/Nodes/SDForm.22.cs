@@ -366,8 +366,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					}
 				}
 
-				// Assumes the layout contains a FloatingActionsTable; a null table here throws.
-				fltTable.InnerXml = sb.ToString();
+				// Nothing is written when the layout has no FloatingActionsTable.
+				if (fltTable != null)
+					fltTable.InnerXml = sb.ToString();
 			}
 			else if (fltTable != null)
 			{
