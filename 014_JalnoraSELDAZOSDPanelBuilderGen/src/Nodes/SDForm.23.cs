@@ -130,8 +130,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			// Only an explicit formClass of Small, Medium, Large or ExtraSmall maps straight to a
 			// size. Any other value falls back to the platform setting. The first table under the
-			// layout is read, so a layout with no table or no formClass attribute throws here.
-			var formClass = (string) layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			// layout is read, so a layout with no table throws here; one with no formClass
+			// attribute falls back to the platform setting.
+			var formClass = (string) layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 			switch (formClass)
 			{
 				case "Small":
@@ -330,7 +331,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			var sb = new StringBuilder();
 			// Level-1 actions already shown in the toolbar are skipped so that they do not appear
-			// twice. If the layout has no FloatingActionsTable, assigning InnerXml below throws.
+			// twice. If the layout has no FloatingActionsTable, nothing is assigned below.
 			foreach (var action in SelectElements(@"//Action[@ButtonType=""Level1""]"))
 			{
 				var actionNode = action as ActionNode;
@@ -346,7 +347,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				sb.Append(SDLayoutHelper.EndTableRow());
 			}
 
-			floatingActionsContainer.InnerXml = sb.ToString();
+			if (floatingActionsContainer != null)
+			{
+				floatingActionsContainer.InnerXml = sb.ToString();
+			}
 		}
 
 		private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
