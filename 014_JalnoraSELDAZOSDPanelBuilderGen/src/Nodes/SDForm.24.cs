@@ -380,7 +380,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 fabSb.Append(SDLayoutHelper.EndTableRow());
             }
 
-            floatingActionsTable.InnerXml = fabSb.ToString();
+            if (floatingActionsTable != null)
+            {
+                floatingActionsTable.InnerXml = fabSb.ToString();
+            }
         }
 
         // The controls definitions table only serves as a template source and is removed from the
