@@ -146,7 +146,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		// other value gives ExtraSmall.
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
-			var size = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			var size = layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 			switch (size)
 			{
 				case "Small":
@@ -335,7 +335,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 
 			// This assignment replaces any content the table already had.
-			floatingButtonsTable.InnerXml = sb.ToString();
+			if (floatingButtonsTable != null)
+				floatingButtonsTable.InnerXml = sb.ToString();
 		}
 		private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
 		{
