@@ -372,7 +372,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 content.Append(SDLayoutHelper.EndTableRow());
             }
 
-            floatingActionsTable.InnerXml = content.ToString();
+            if (floatingActionsTable != null)
+            {
+                floatingActionsTable.InnerXml = content.ToString();
+            }
         }
 
         private static void RemoveControlDefinitionsFromLayout(XmlNode layoutRoot)
