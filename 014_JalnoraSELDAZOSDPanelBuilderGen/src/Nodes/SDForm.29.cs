@@ -151,7 +151,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		
 		LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
-			string formSize = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			XmlAttribute formClassAttribute = layoutNode.SelectSingleNode("table").Attributes["formClass"];
+			string formSize = formClassAttribute != null ? formClassAttribute.Value : null;
 			if (formSize == "Small")
 				return LayoutSize.Small;
 			else if (formSize == "Medium")
@@ -339,7 +340,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				s1.Append(SDLayoutHelper.EndTableCell());
 				s1.Append(SDLayoutHelper.EndTableRow());
 			}
-			floatingActionsTableNode.InnerXml = s1.ToString();
+			if (floatingActionsTableNode != null)
+				floatingActionsTableNode.InnerXml = s1.ToString();
 		}
 
 		private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
