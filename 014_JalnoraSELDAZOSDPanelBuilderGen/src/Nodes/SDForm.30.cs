@@ -141,7 +141,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		// gives ExtraSmall.
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
-			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			XmlAttribute formClassAttribute = layoutNode.SelectSingleNode("table").Attributes["formClass"];
+			string formClass = formClassAttribute != null ? formClassAttribute.Value : null;
 			if (formClass == "ExtraSmall")
 				return LayoutSize.ExtraSmall;
 			else if (formClass == "Small")
@@ -335,7 +336,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					fabText.Append(SDLayoutHelper.EndTableRow());
 				}
 
-				fabXmlNode.InnerXml = fabText.ToString();
+				if (fabXmlNode != null)
+					fabXmlNode.InnerXml = fabText.ToString();
 			}
 		}
 
