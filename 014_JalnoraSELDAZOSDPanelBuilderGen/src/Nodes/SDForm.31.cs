@@ -135,9 +135,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
 			// An explicit formClass on the layout's first table wins, and its value maps to the
-			// size of the same name; this throws if the layout has no table or the table has no
-			// formClass attribute.
-			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			// size of the same name; this throws if the layout has no table, and a table without a
+			// formClass attribute falls back to the platform size.
+			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"] != null ? layoutNode.SelectSingleNode("table").Attributes["formClass"].Value : null;
 			switch (formClass)
 			{
 				case "ExtraSmall":
