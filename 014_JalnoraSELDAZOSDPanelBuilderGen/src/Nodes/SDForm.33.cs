@@ -369,7 +369,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					fabWebPanelDocument.Append(SDLayoutHelper.EndTableRow());
 				}
 			}
-			floatingActionsTableNode.InnerXml = fabWebPanelDocument.ToString();
+			if (floatingActionsTableNode != null)
+			{
+				floatingActionsTableNode.InnerXml = fabWebPanelDocument.ToString();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
