@@ -135,7 +135,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
-			string formClassValue = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			string formClassValue = layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 
 			// An explicit formClass on the layout's table decides the size. Only when it is absent
 			// or unrecognised does the platform setting apply.
@@ -364,7 +364,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				strFloatingActionButtons.Append(SDLayoutHelper.EndTableRow());
 			}
 
-			floatingActionsTable.InnerXml = strFloatingActionButtons.ToString();
+			if (floatingActionsTable != null)
+			{
+				floatingActionsTable.InnerXml = strFloatingActionButtons.ToString();
+			}
 		}
 
 		private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
