@@ -489,7 +489,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 dataSource.Append(SDLayoutHelper.EndTableRow());
             }
 
-            targetNode.InnerXml = dataSource.ToString();
+            if (targetNode != null)
+                targetNode.InnerXml = dataSource.ToString();
         }
 
         private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
