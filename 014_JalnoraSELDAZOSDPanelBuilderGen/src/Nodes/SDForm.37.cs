@@ -165,7 +165,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			// An explicit formClass on the layout's table wins. Otherwise the size falls back to
 			// the platform settings, shifted one step down.
-			string currentPlatform = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			string currentPlatform = layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 
 			if (currentPlatform == "Small")
 				return LayoutSize.Small;
@@ -390,7 +390,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				floatingActionsLayout.Append(SDLayoutHelper.EndTableRow());
 			}
 
-			floatingActionsTable.InnerXml = floatingActionsLayout.ToString();
+			if (floatingActionsTable != null)
+				floatingActionsTable.InnerXml = floatingActionsLayout.ToString();
 		}
 
 
