@@ -320,7 +320,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				sb.Append(SDLayoutHelper.EndTableCell());
 				sb.Append(SDLayoutHelper.EndTableRow());
 			}
-			container.InnerXml = sb.ToString();
+			if (container != null)
+			{
+				container.InnerXml = sb.ToString();
+			}
 		}
 
 		private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
