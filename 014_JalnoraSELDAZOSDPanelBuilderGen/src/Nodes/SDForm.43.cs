@@ -146,7 +146,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			// An explicit formClass on the layout's table decides the size; the platform size is
 			// only a fallback.
-			string orientation = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			XmlNode tableNode = layoutNode.SelectSingleNode("table");
+			string orientation = (tableNode != null && tableNode.Attributes["formClass"] != null) ? tableNode.Attributes["formClass"].Value : null;
 			switch (orientation)
 			{
 				case "Large":
