@@ -380,6 +380,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				return;
 			}
 
+			if (fabTableNode == null)
+				return;
+
 			sb = new StringBuilder();
 			fabNodes = this.SelectElements("//Action[@ButtonType=\"Level1\"]").Select(n => n as ActionNode);
 
