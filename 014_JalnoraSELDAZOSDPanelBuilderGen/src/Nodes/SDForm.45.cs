@@ -376,7 +376,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 layout.Append(SDLayoutHelper.EndTableRow());
             }
 
-            floatingActionButtonsTable.InnerXml = layout.ToString();
+            if (floatingActionButtonsTable != null)
+                floatingActionButtonsTable.InnerXml = layout.ToString();
         }
 
         private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
