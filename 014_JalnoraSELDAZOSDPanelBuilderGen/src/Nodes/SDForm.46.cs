@@ -360,7 +360,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 floatingContentBuilder.Append(SDLayoutHelper.EndTableRow());
             }
 
-            floatingActions.InnerXml = floatingContentBuilder.ToString();
+            if (floatingActions != null)
+                floatingActions.InnerXml = floatingContentBuilder.ToString();
         }
 
         //automatically remove the controls definitions table
