@@ -171,7 +171,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		// ExtraSmall.
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
-			string xmlString = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			XmlAttribute formClassAttribute = layoutNode.SelectSingleNode("table").Attributes["formClass"];
+			string xmlString = formClassAttribute != null ? formClassAttribute.Value : null;
 			switch (xmlString)
 			{
 				case "Large":
@@ -362,7 +363,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				}
 			}
 
-			floatingTableRow.InnerXml = sb.ToString();
+			if (floatingTableRow != null)
+				floatingTableRow.InnerXml = sb.ToString();
 		}
 
 		private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
