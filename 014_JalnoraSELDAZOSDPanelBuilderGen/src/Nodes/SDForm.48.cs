@@ -148,7 +148,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			// An explicit formClass on the layout's first table wins. Any other value falls back
 			// to the platform setting.
-			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			string formClass = layoutNode.SelectSingleNode("table")?.Attributes["formClass"]?.Value;
 
 			switch (formClass)
 			{
