@@ -345,8 +345,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             XmlNode nodeToReplace = (XmlNode)layoutRoot.SelectSingleNode(".//table[@controlName=\"FloatingActionsTable\"]");
 
             // When level-1 actions are not generated in the layout, they go into
-            // FloatingActionsTable; actions already included in a toolbar are skipped. This branch
-            // does not check for a null table, unlike the else branch.
+            // FloatingActionsTable; actions already included in a toolbar are skipped. When the
+            // table is absent from the template, the generated content is not placed anywhere.
             if (!settings.GenerateLevel1ActionsInLayout)
             {
                 StringBuilder generatedContent = new StringBuilder();
@@ -363,7 +363,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     generatedContent.Append(SDLayoutHelper.EndTableRow());
                 }
                 // An empty result leaves FloatingActionsTable present but with no content.
-                nodeToReplace.InnerXml = generatedContent.ToString();
+                if (nodeToReplace != null)
+                    nodeToReplace.InnerXml = generatedContent.ToString();
             }
             else if (nodeToReplace != null)
             {
