@@ -173,7 +173,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
 			// An explicit formClass on the layout's table takes precedence over the platform size.
-			string layoutSize = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			string layoutSize = layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 			switch (layoutSize)
 			{
 				case "Small":
@@ -414,7 +414,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				sb.Append(SDLayoutHelper.EndTableRow());
 			}
 			// Assigning InnerXml replaces any content the template had in this table.
-			floatingActionsTable.InnerXml = sb.ToString();
+			if (floatingActionsTable != null)
+			{
+				floatingActionsTable.InnerXml = sb.ToString();
+			}
 		}
 
 		/// <summary>
