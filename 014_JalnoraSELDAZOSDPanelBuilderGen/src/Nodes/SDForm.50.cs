@@ -120,7 +120,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		{
 			// The cache is cleared before and after generation, so GetCurrentLayoutFromXML reads
 			// the panel's current layouts during this run and never reuses data from an earlier
-			// one. The field is static, so it is shared by every SDForm instance.
+			// one. The field belongs to this instance, so other SDForm instances do not share it.
 			ClearCurrentLayoutCache();
 			XmlDocument layoutRoot = GetLayoutObjectXML(this.FormDesignerPart.Model);
 			(FormDesignerPart.KBObject as SDPanel).SetPropertyValue("description", this.Title);
@@ -497,7 +497,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		#endregion
 
 		#region LayoutCache
-		private static XmlDocument currentLayouts;
+		private XmlDocument currentLayouts;
 		/// <summary>
 		/// Clears the layout Cache
 		/// </summary>
