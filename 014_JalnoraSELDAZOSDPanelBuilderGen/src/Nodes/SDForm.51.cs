@@ -172,9 +172,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		// missing size falls back to ExtraSmall.
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
-			// Assumes every layout has a direct table child with a formClass attribute; if either
-			// is missing, a NullReferenceException is thrown.
-			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			// Assumes every layout has a direct table child; if the table has no formClass
+			// attribute, the platform size is used instead.
+			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 
 			switch (formClass)
 			{
