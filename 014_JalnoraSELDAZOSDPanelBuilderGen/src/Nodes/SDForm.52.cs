@@ -359,10 +359,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				sb.Append(SDLayoutHelper.EndTableCell());
 				sb.Append(SDLayoutHelper.EndTableRow());
 			}
-			// Throws if the template has no FloatingActionsTable while level 1 actions are not
-			// generated in the layout; an existing table's content is always replaced, even by an
+			// Nothing is filled if the template has no FloatingActionsTable; an existing table's
+			// content is always replaced, even by an
 			// empty string when every action is in a toolbar.
-			tableNode.InnerXml = sb.ToString();
+			if (tableNode != null)
+			{
+				tableNode.InnerXml = sb.ToString();
+			}
 		}
 
 		/// <summary>
