@@ -303,6 +303,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				}
 				return;
 			}
+			if (floatingActionTable == null)
+			{
+				return;
+			}
 			StringBuilder rowText = new StringBuilder();
 			foreach (ActionNode node in SelectElements("//Action[@ButtonType=\"Level1\"]"))
 			{
