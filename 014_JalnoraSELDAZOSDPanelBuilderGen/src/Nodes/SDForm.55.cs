@@ -267,7 +267,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				floatingActions.Append(SDLayoutHelper.EndTableCell());
 				floatingActions.Append(SDLayoutHelper.EndTableRow());
 			}
-			floatingActionsTable.InnerXml = floatingActions.ToString();
+			if (floatingActionsTable != null)
+				floatingActionsTable.InnerXml = floatingActions.ToString();
 		}
 		#endregion
 
