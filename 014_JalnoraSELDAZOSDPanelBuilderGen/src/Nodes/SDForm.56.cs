@@ -143,9 +143,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes {
         private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
         {
             string platform;
-            // The layout must have a direct "table" child with a formClass attribute. If either is
-            // missing, this line throws before the fallback is reached.
-            platform = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+            // When the layout has no direct "table" child, or that table has no formClass
+            // attribute, the platform fallback below is used.
+            XmlNode tableNode = layoutNode.SelectSingleNode("table");
+            platform = (tableNode != null && tableNode.Attributes["formClass"] != null) ? tableNode.Attributes["formClass"].Value : null;
 
             switch (platform)
             {
