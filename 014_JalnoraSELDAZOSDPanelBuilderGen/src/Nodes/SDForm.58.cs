@@ -145,7 +145,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
 			// The size class of the main table takes precedence
-			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			XmlAttribute formClassAttribute = layoutNode.SelectSingleNode("table").Attributes["formClass"];
+			string formClass = (formClassAttribute == null ? null : formClassAttribute.Value);
 			switch (formClass)
 			{
 				case "Small":
