@@ -169,7 +169,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		// falls back to ExtraSmall.
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
-			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 
 			switch (formClass)
 			{
@@ -396,7 +396,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			// This replaces the floating table's template content with the generated rows. It
 			// becomes empty when no action qualifies.
-			floatingActionsTable.InnerXml = buttons.ToString();
+			if (floatingActionsTable != null)
+			{
+				floatingActionsTable.InnerXml = buttons.ToString();
+			}
 		}
 
 		private static void RemoveControlDefinitionsFromLayout(XmlNode layoutRoot)
