@@ -416,7 +416,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			}
 
 			// No need to create the FloatingActionsTable, it's already present in the UI, but hidden by default.
-			(table as XmlNode).InnerXml = fabHTML.ToString();
+			if (table != null)
+			{
+				(table as XmlNode).InnerXml = fabHTML.ToString();
+			}
 		}
 
 		private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
