@@ -373,9 +373,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 builder.Append(SDLayoutHelper.EndTableRow());
             }
 
-            // The floating actions table is assumed to exist in the layout object here; its
+            // When the layout object has no floating actions table, nothing is written; otherwise its
             // previous content is replaced, and an empty string is written when there are no
             // floating buttons.
+            if (table == null)
+            {
+                return;
+            }
+
             table.InnerXml = builder.ToString();
         }
 
