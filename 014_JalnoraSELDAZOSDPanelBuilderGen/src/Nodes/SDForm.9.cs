@@ -360,7 +360,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				floatingActionsContent.Append(SDLayoutHelper.EndTableRow());
 			}
 
-			fabTable.InnerXml = floatingActionsContent.ToString();
+			if (fabTable != null)
+				fabTable.InnerXml = floatingActionsContent.ToString();
 		}
 
 		private static void RemoveControlDefinitionsFromLayout(object layoutRoot)
