@@ -231,8 +231,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 		private LayoutSize GetLayoutSizeFromLayout(XmlNode layoutNode)
 		{
-			// Throws if the layout has no table child or the table has no formClass attribute.
-			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"].Value;
+			// Throws if the layout has no table child. A table without a formClass attribute falls
+			// back to the platform size below.
+			string formClass = layoutNode.SelectSingleNode("table").Attributes["formClass"]?.Value;
 			switch (formClass)
 			{
 				case "Small":
@@ -445,7 +446,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					}
 				}
 
-				floatingActionsTable.InnerXml = sbFloatingActionsTable.ToString();
+				if (floatingActionsTable != null)
+				{
+					floatingActionsTable.InnerXml = sbFloatingActionsTable.ToString();
+				}
 			}
 			else
 			{
