@@ -124,9 +124,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 	public void ApplyTransformation(XmlNode xml, LayoutDefinitionUIElementsNode layoutNode, List<XmlNode> modifiedNodes, XmlNode layoutRoot, LayoutSize s)
 		{
 			// If no child of layoutNode has an InternalName equal to LayoutSlotName, slotNode is
-			// null and the next line throws a NullReferenceException; a child of another type
+			// null and the node is skipped; a child of another type
 			// throws InvalidCastException here.
 			var slotNode = (LayoutDefinitionTextblockNode)layoutNode.Children.FirstOrDefault(n => (string)n.InternalName == this.LayoutSlotName);
+			if (slotNode == null)
+				return;
 			// Every textblock in the layout that matches the slot's control name is rewritten, not
 			// just the first, and each one goes into modifiedNodes.
 			foreach (XmlNode xmlNode in xml.SelectNodes(slotNode.TextblockXpathSearchExpression))
@@ -139,7 +141,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 	public void AddControlsToTransformationMap(LayoutDefinitionUIElementsNode layoutNode, Dictionary<string, string> controlNameMap, Dictionary<string, string> variableNameMap)
 		{
-			// Same lookup as ApplyTransformation, so it throws the same way when LayoutSlotName
+			// Same lookup as ApplyTransformation, but with no null check, so it throws when LayoutSlotName
 			// matches no Textblock slot.
 			var slotNode = (LayoutDefinitionTextblockNode)layoutNode.Children.FirstOrDefault(n => (string)n.InternalName == this.LayoutSlotName);
 			// Maps the slot's control name to this node's control name; the indexer overwrites, so

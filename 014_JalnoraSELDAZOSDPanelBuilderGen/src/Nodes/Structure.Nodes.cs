@@ -671,6 +671,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // The template slot is matched by InternalName against LayoutSlotName. The slot's
             // XPath expression then selects every template element this text block fills.
             LayoutDefinitionTextblockNode node = (LayoutDefinitionTextblockNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+            // A slot renamed or removed from the layout since leaves this text block out.
+            if (node == null)
+                return;
 
             // Every element that matches the XPath gets the same control name and caption, so one
             // text block can fill several places in the template.
@@ -694,6 +697,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         public void AddControlsToTransformationMap(LayoutDefinitionUIElementsNode layoutNode, Dictionary<string, string> controlNameMap, Dictionary<string, string> variableNameMap)
         {
             LayoutDefinitionTextblockNode node = (LayoutDefinitionTextblockNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+            if (node == null)
+                return;
             // This maps the template slot's control name to this node's control name. An indexer
             // assignment is used, so a later mapping for the same template name replaces an
             // earlier one instead of throwing.
