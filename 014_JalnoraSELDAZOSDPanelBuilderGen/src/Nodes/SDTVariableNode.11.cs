@@ -273,7 +273,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // Base validation runs first. Its result is kept and only turned to false here, never
             // back to true.
             bool result = base.InternalValidateData(output);
-            SDT sdt = this.SDT.GetKBObject(this.Model) as SDT;
+            SDT sdt = this.SDT != null ? this.SDT.GetKBObject(this.Model) as SDT : null;
             object sdtItem = null;
             if (sdt != null)
             {
@@ -283,7 +283,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // cases sdtItem stays null.
             if (sdtItem == null)
             {
-                output.Add(new OutputError(string.Format(LanviRa.Resources.Messages.SDTUsedInVariableDoestNotContainItem, this.SDT.GetName(this.Model), this.FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
+                output.Add(new OutputError(string.Format(LanviRa.Resources.Messages.SDTUsedInVariableDoestNotContainItem, this.SDT != null ? this.SDT.GetName(this.Model) : string.Empty, this.FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
                 result = false;
             }
 
