@@ -250,10 +250,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		protected override bool InternalValidateData(OutputMessages output)
 		{
 			bool isValid = base.InternalValidateData(output);
-			SDT sdt = SDT.GetKBObject(this.Model) as SDT;
+			SDT sdt = SDT != null ? SDT.GetKBObject(this.Model) as SDT : null;
 			if (sdt == null || SDTHandlingHelper.GetSDTItem(sdt, FieldSpecifier) == null)
 			{
-				output.Add(new OutputError(string.Format(Messages.SDTUsedInVariableDoestNotContainItem, SDT.GetName(this.Model), this.FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
+				output.Add(new OutputError(string.Format(Messages.SDTUsedInVariableDoestNotContainItem, SDT != null ? SDT.GetName(this.Model) : string.Empty, this.FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
 				isValid = false;
 			}
 			return isValid;
