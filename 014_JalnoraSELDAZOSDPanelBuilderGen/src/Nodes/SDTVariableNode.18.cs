@@ -310,11 +310,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         protected override bool InternalValidateData(OutputMessages output)
         {
             bool enabled = base.InternalValidateData(output);
-            var sdt = this.SDT.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.SDT;
+            var sdt = this.SDT != null ? this.SDT.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.SDT : null;
             var item = sdt != null ? SDTHandlingHelper.GetSDTItem(sdt, this.FieldSpecifier) : null;
             if (item == null)
             {
-                output.Add(new OutputError(string.Format(Messages.SDTUsedInVariableDoestNotContainItem, this.SDT.GetName(this.Model), this.FieldSpecifier), MessageLevel.Error, new Jalnora.Common.Location.IPosition[] { new FormDesignerPosition(this) }));
+                output.Add(new OutputError(string.Format(Messages.SDTUsedInVariableDoestNotContainItem, this.SDT != null ? this.SDT.GetName(this.Model) : String.Empty, this.FieldSpecifier), MessageLevel.Error, new Jalnora.Common.Location.IPosition[] { new FormDesignerPosition(this) }));
                 enabled = false;
             }
 
