@@ -215,7 +215,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes {
 		/// </summary>
 		protected override bool InternalValidateData(OutputMessages output) {
 			bool validationOK = base.InternalValidateData(output);
-			SDT sdt = SDT.GetKBObject(Model) as SDT;
+			SDT sdt = (SDT != null) ? SDT.GetKBObject(Model) as SDT : null;
 			object field;
 			if (sdt != null) {
 				field = SDTHandlingHelper.GetSDTItem(sdt, FieldSpecifier);
@@ -224,7 +224,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes {
 			}
 
 			if (field == null) {
-				output.Add(new OutputError(string.Format(Messages.SDTUsedInVariableDoestNotContainItem, SDT.GetName(Model), FieldSpecifier), MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
+				output.Add(new OutputError(string.Format(Messages.SDTUsedInVariableDoestNotContainItem, (SDT != null) ? SDT.GetName(Model) : string.Empty, FieldSpecifier), MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
 				validationOK = false;
 			}
 			return validationOK;
