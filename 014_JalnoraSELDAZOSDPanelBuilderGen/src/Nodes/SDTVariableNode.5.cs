@@ -279,7 +279,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             // A missing or non-SDT object, or a field specifier that names no item, both produce
             // the same error, and validation fails even if the base checks passed.
-            SDT sdt = this.SDT.GetKBObject(this.Model) as SDT;
+            SDT sdt = (this.SDT != null) ? this.SDT.GetKBObject(this.Model) as SDT : null;
             object o = null;
             if (sdt != null)
             {
@@ -287,7 +287,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
             if (o == null)
             {
-                output.Add(new OutputError(String.Format(Messages.SDTUsedInVariableDoestNotContainItem, this.SDT.GetName(this.Model), FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
+                output.Add(new OutputError(String.Format(Messages.SDTUsedInVariableDoestNotContainItem, (this.SDT != null) ? this.SDT.GetName(this.Model) : String.Empty, FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
                 result = false;
             }
 
