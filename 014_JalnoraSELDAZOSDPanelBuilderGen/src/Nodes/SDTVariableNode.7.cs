@@ -242,12 +242,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         protected override bool InternalValidateData(OutputMessages output)
         {
             bool valid = base.InternalValidateData(output);
-            var sdt = this.SDT.GetKBObject(this.Model) as SDT;
+            var sdt = this.SDT == null ? null : this.SDT.GetKBObject(this.Model) as SDT;
             // A missing structured type and a field specifier that names no item of it are
             // reported as the same error.
             if ((sdt == null) || (SDTHandlingHelper.GetSDTItem(sdt, this.FieldSpecifier) == null))
             {
-                output.Add(new OutputError(string.Format(Messages.SDTUsedInVariableDoestNotContainItem, this.SDT.GetName(this.Model), this.FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
+                output.Add(new OutputError(string.Format(Messages.SDTUsedInVariableDoestNotContainItem, this.SDT == null ? string.Empty : this.SDT.GetName(this.Model), this.FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
                 valid = false;
             }
             return valid;
