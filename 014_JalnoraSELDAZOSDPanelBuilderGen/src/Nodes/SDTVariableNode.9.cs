@@ -254,15 +254,15 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
 			valid = base.InternalValidateData(output);
 
-			// SDT is marked NotNull, so the reference itself is assumed present here; only its
-			// resolution to an object may fail.
-			SDT sdt = SDT.GetKBObject(Model) as SDT;
+			// The reference may still be unset, and when set its resolution to an object may
+			// fail.
+			SDT sdt = SDT != null ? SDT.GetKBObject(Model) as SDT : null;
 
 			// Both a type reference that no longer resolves and a field that is absent from the
 			// type produce the same error.
 			if (sdt == null || SDTHandlingHelper.GetSDTItem(sdt, FieldSpecifier) == null)
 			{
-				output.Add(new OutputError(string.Format(LanviRa.Resources.Messages.SDTUsedInVariableDoestNotContainItem, SDT.GetName(Model), FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
+				output.Add(new OutputError(string.Format(LanviRa.Resources.Messages.SDTUsedInVariableDoestNotContainItem, SDT != null ? SDT.GetName(Model) : null, FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
 				valid = false;
 			}
 			
