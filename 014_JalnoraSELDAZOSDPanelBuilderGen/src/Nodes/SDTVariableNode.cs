@@ -244,10 +244,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             bool isOk = base.InternalValidateData(output);
 
-            SDT sdt = SDT.GetKBObject(Model) as SDT;
+            SDT sdt = SDT != null ? SDT.GetKBObject(Model) as SDT : null;
             if (sdt == null || SDTHandlingHelper.GetSDTItem(sdt, FieldSpecifier) == null)
             {
-                output.Add(new OutputError(string.Format(Messages.SDTUsedInVariableDoestNotContainItem, SDT.GetName(Model), FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
+                output.Add(new OutputError(string.Format(Messages.SDTUsedInVariableDoestNotContainItem, SDT != null ? SDT.GetName(Model) : string.Empty, FieldSpecifier), MessageLevel.Error, new FormDesignerPosition(this)));
                 isOk = false;
             }
             return isOk;
