@@ -74,7 +74,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes.Settings
             set { SetPropertyValue("MobileDSCOptions", value); }
         }
 
-        [KBObjectReferenceSettings(typeof(WebPanel))]
+        [KBObjectReferenceSettings(typeof(SDPanel))]
         [NodePropertyDefinition()]
         [Category("Layout")]
         [BaseDesignerNodeDefaultValueResolver("")]
