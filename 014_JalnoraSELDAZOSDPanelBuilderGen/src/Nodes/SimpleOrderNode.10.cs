@@ -156,6 +156,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			// The settings caption is a template. "<AttDescription>" is replaced by the
 			// attribute's description, so "Sort by <AttDescription>" with description "Customer
 			// Name" yields "Sort by Customer Name".
+			if (Attribute == null)
+			{
+				value = null;
+				return false;
+			}
 			value = text.Replace("<AttDescription>", Attribute.GetKBObject(FormDesignerPart.Model).Description);
 			return true;
 		}
@@ -187,6 +192,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					text = settings.DateAscendingOrderCaption;
 					break;
 				}
+			}
+			if (Attribute == null)
+			{
+				value = null;
+				return false;
 			}
 			value = text.Replace("<AttDescription>", Attribute.GetKBObject(FormDesignerPart.Model).Description);
 			return true;

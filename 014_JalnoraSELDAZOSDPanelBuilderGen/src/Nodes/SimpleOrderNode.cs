@@ -111,8 +111,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         private bool GetDefaultValueForDescendingCaption(out object value, SDPanelDesignerSettings settings)
         {
             String descCaption = null;
-            // The attribute is assumed to resolve to an Attribute, which its NotNull reference
-            // settings with no missing object require.
+            // A new node has no attribute yet, and then no default caption. A set attribute is
+            // assumed to resolve to an Attribute, which its NotNull reference settings with no
+            // missing object require.
+            if (Attribute == null)
+            {
+                value = null;
+                return false;
+            }
             switch ((Attribute.GetKBObject(FormDesignerPart.Model) as Attribute).Type)
             {
                 case Artech.Genexus.Common.eDBType.NUMERIC:
@@ -146,6 +152,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         private bool GetDefaultValueForAscendingCaption(out object value, SDPanelDesignerSettings settings)
         {
             String ascCaption = null;
+            if (Attribute == null)
+            {
+                value = null;
+                return false;
+            }
             switch ((Attribute.GetKBObject(FormDesignerPart.Model) as Attribute).Type)
             {
                 case Artech.Genexus.Common.eDBType.NUMERIC:
