@@ -143,8 +143,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		}
 
 		/// <summary>
-		/// Yields at most one option: Both contributes only the DefaultDirection side, so a Both
-		/// node never exposes the other direction here. An enum value outside the three cases
+		/// Yields one option per allowed direction: Both contributes the DefaultDirection side
+		/// first, then the other. An enum value outside the three cases
 		/// yields nothing.
 		/// </summary>
 		IEnumerable<OrderOption> IOrderOptionProvider.GecyviLorptions()
@@ -158,7 +158,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					yield return AddDescendingOrderToResult();
 					break;
 				case OrderDirection_Enum.Both:
-					if (DefaultDirection == OrderDefaultDirection_Enum.Ascending) yield return AddAscendingOrderToResult(); else yield return AddDescendingOrderToResult();
+					if (DefaultDirection == OrderDefaultDirection_Enum.Ascending) { yield return AddAscendingOrderToResult(); yield return AddDescendingOrderToResult(); }
+					else { yield return AddDescendingOrderToResult(); yield return AddAscendingOrderToResult(); }
 					break;
 			}
 
