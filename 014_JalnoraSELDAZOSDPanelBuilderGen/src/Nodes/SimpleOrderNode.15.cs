@@ -108,6 +108,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         private bool GetDefaultValueForDescendingCaption(out object value, SDPanelDesignerSettings settings)
         {
             string caption;
+            if (Attribute == null) { value = null; return false; }
             // The attribute's data type picks which settings caption is used. CHARACTER, VARCHAR
             // and LONGVARCHAR share the character caption, DATE and DATETIME share the date
             // caption, and every other type falls to the OtherType caption.
@@ -139,6 +140,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         private bool GetDefaultValueForAscendingCaption(out object value, SDPanelDesignerSettings settings)
         {
             string caption;
+            if (Attribute == null) { value = null; return false; }
             switch ((Attribute.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute).Type)
             {
                 case eDBType.NUMERIC:
