@@ -6,6 +6,7 @@ using Artech.Common.Properties;
 using Artech.Core.UI.UDM.Framework;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
+using Attribute = Artech.Genexus.Common.Objects.Attribute;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
