@@ -101,6 +101,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // The attribute's data type picks which settings caption is used: character, varchar
             // and long varchar share one caption, date and datetime share another, and any other
             // type falls to the "other type" caption.
+            if (Attribute == null)
+            {
+                value = null;
+                return false;
+            }
             switch ((Attribute.GetKBObject(FormDesignerPart.Model)as Attribute).Type)
             {
                     case eDBType.CHARACTER: 
