@@ -120,6 +120,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 		private bool GetDefaultValueForAscendingCaption(out object value, SDPanelDesignerSettings settings)
 		{
 			string defaultValue = null;
+			if (this.Attribute == null)
+			{
+				value = null;
+				return false;
+			}
 			switch ((this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Attribute).Type)
 			{
 				case Jalnora.Genexus.Common.eDBType.NUMERIC:
