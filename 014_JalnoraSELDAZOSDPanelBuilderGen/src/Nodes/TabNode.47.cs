@@ -21,8 +21,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
     /// The templates include InternalName, so each tab's control names stay unique while
     /// InternalName is unique.
     /// </summary>
-    [ControlDef("TabInnerTable", ControlType_Enum.Table, ControlVisibilityType_Enum.ToUpper, "TabInnerTable_{InternalName}", false)]
-    [ControlDef("Tab", ControlType_Enum.Table, ControlVisibilityType_Enum.ToUpper, "Tab_{InternalName}", false)]
+    [ControlDef("TabInnerTable", ControlType_Enum.Table, ControlVisibilityType_Enum.Both, "TabInnerTable_{InternalName}", false)]
+    [ControlDef("Tab", ControlType_Enum.Table, ControlVisibilityType_Enum.Both, "Tab_{InternalName}", false)]
     [NodeDefinition("Tab", false, "LanviRa.Resources.Icons, Tab", typeof(Icons),
        InternalNameVisible = true, InternalNameDescription = "ControlName", CaptionProperties = @"InternalName:Title")]                   
     public class TabNode : BaseDesignerNode, INodeIsVisibleProperty, ISDLayoutGenerator, INodeGetDefaultValue, IGetCommands
