@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 			
 			string controlid = (string)GetControlNameFromId("UserRegion");
 			// May return null; the placeholder is written then.
-			XmlNode containerNode = ((this.FormDesignerPart as SDForm).GetCurrentLayoutFromXML(this.FormDesignerPart.RootElement));
+			XmlNode containerNode = ((this.FormDesignerPart.RootElement as SDForm).GetCurrentLayoutFromXML(layoutRoot));
 			xml.Append(SDLayoutHelper.BeginTable(controlid, null, null));
 			XmlNode tableNode = null;
 			if (containerNode != null)
