@@ -32,7 +32,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             // May be null when no layout has been saved yet; the lookup below checks for that.
             XmlNode template = (FormDesignerPart.RootElement as SDForm).GetCurrentLayoutFromXML(layoutRoot);
             StringBuilder sb = new StringBuilder();
-            string targetNode = GetControlNameFromId("UserRegion");
+            string targetNode = (string)GetControlNameFromId("UserRegion");
 
             #region Load template
 
