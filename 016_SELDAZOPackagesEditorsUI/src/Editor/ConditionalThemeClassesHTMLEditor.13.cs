@@ -13,7 +13,7 @@ using Jalnora.SELDAZO.Common.Types;
 
 namespace SELDAZO.Packages.Editors.UI.Editor
 {
-	public class ConditionalThemeClassesHTMLEditor : K2BForm
+	public partial class ConditionalThemeClassesHTMLEditor : K2BForm
 	{
 		private ConditionalThemeClasses m_value;
 		private string[] m_availableClasses;
