@@ -12,7 +12,7 @@ namespace SELDAZO.Packages.Editors.UI.Editor
 	/// <summary>
 	/// ConditionalThemeClasses WebPage
 	/// </summary>
-	public class ConditionalThemeClassesWebPage : WebPage
+	public partial class ConditionalThemeClassesWebPage : WebPage
 	{
 		#region Data Members
 
