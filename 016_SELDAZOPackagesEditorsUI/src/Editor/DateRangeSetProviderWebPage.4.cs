@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace SELDAZO.Packages.Editors.UI.Editor
 {
-	public class DateRangeSetProviderWebPage : WebPage
+	public partial class DateRangeSetProviderWebPage : WebPage
 	{
 		void Control_Shown(object sender, EventArgs e)
 		{
