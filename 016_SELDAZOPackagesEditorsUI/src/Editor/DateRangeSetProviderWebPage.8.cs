@@ -6,7 +6,7 @@ using Artech.Architecture.Common.Forms;
 
 namespace SELDAZO.Packages.Editors.UI.Editor
 {
-	public class DateRangeSetProviderWebPage : LanviRa.Utils.UI.Controls.WebPage
+	public partial class DateRangeSetProviderWebPage : LanviRa.Utils.UI.Controls.WebPage
 	{
 		/// <summary>
 		/// Runs once on the first Shown of the form holding the browser; the handler unsubscribes
