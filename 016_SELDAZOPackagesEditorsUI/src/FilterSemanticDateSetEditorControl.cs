@@ -59,7 +59,7 @@ namespace SELDAZO.Packages.Editors.UI
 				// filled it with the default set's ranges.
 				foreach (SemanticDateRange r in Value.ManuallyDefinedRanges)
 				{
-					m_manuallyDefinedRanges.Add(r);
+					m_manuallyDefinedRanges.Add(CopyRange(r));
 				}
 			}
 			else
@@ -198,12 +198,22 @@ namespace SELDAZO.Packages.Editors.UI
 
 					foreach (SemanticDateRange r in set.Ranges)
 					{
-						m_manuallyDefinedRanges.Add(r);
+						m_manuallyDefinedRanges.Add(CopyRange(r));
 					}
 				}
 
 				UpdateDefaultRangeCombo();
 			}
+		}
+
+		private static SemanticDateRange CopyRange(SemanticDateRange r)
+		{
+			SemanticDateRange copy = new SemanticDateRange("", "", "", "");
+			copy.InternalName = r.InternalName;
+			copy.DescriptionExpression = r.DescriptionExpression;
+			copy.RangeFromExpression = r.RangeFromExpression;
+			copy.RangeToExpression = r.RangeToExpression;
+			return copy;
 		}
 
 		private void cb_DefaultRangeSet_SelectedIndexChanged(object sender, EventArgs e)
