@@ -42,10 +42,10 @@ namespace SELDAZO.Packages.Editors.UI
 
 		public override IToolWindow CreateToolWindow(Guid toolWindowId)
 		{
-			// The preview window is prepared by its own factory first. The base class still
-			// creates and returns the tool window for every id.
+			// The preview window is prepared and returned by its own factory. The base class
+			// creates and returns the tool window for every other id.
 			if (toolWindowId.Equals(LanviRaPreviewWindow.guid))
-				LanviRaPreviewWindow.GetPreviewWindow(null);
+				return LanviRaPreviewWindow.GetPreviewWindow(null);
 
 			return base.CreateToolWindow(toolWindowId);
 		}
