@@ -155,6 +155,12 @@ namespace SELDAZO.Packages.Editors.UI
 
         public override void OnClose()
         {
+			if (m_changeTimer != null)
+			{
+				m_changeTimer.Stop();
+				m_changeTimer.Dispose();
+				m_changeTimer = null;
+			}
 			browser.Close();
             base.OnClose();
 			LanviRaPreviewWindow_FormClosing();
@@ -310,9 +316,16 @@ namespace SELDAZO.Packages.Editors.UI
             {
                 if (m_provider != null)
 				{
-					m_html = m_provider.PreviewHtml;
-					// A null preview and an exception both end on the error page, with OBJECTXXX
-					// replaced by the object reference.
+					// An exception in the worker is logged as thrown there and ends on the error
+					// page, as does an exception or a null preview here, with OBJECTXXX replaced
+					// by the object reference.
+					if (e.Error != null)
+					{
+						ErrorHandler.ExceptionToAllLogs(e.Error, Context.Model);
+						m_html = null;
+					}
+					else
+						m_html = m_provider.PreviewHtml;
 					if (m_html == null)
 						m_html = m_previewCannotBeLoaded.Replace("OBJECTXXX", m_provider.GetCouldNotLoadPreviewErrorMessageReference());
 				}
