@@ -90,12 +90,12 @@ namespace LanviRa.GeneXus.Grammar
 
             public override string VisitFieldExpression([NotNullAttribute] Orders.FieldExpressionContext context)
             {
-                // The base visit covers the first child, and the remaining children are appended
-                // with no separator, so member access keeps its original form.
-                StringBuilder result = new StringBuilder(base.VisitFieldExpression(context));
+                // The first child is visited directly, and the remaining children are appended as
+                // written with no separator, so member access keeps its original form.
+                StringBuilder result = new StringBuilder(Visit(context.GetChild(0)));
                 foreach (var child in context.children.Skip(1))
                 {
-                    result.Append(Visit(child));
+                    result.Append(child.GetText());
                 }
 
                 return result.ToString();
