@@ -107,7 +107,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 			// Remove the row that holds the error viewer
 			if (webComponentXml.ChildNodes.Count > 0 &&
 				webComponentXml.ChildNodes[0].Name == "row" &&
-				webComponentXml.ChildNodes[0].SelectSingleNode("//errorviewer") != null)
+				webComponentXml.ChildNodes[0].SelectSingleNode(".//errorviewer") != null)
 				webComponentXml.ChildNodes[0].ParentNode.RemoveChild(webComponentXml.ChildNodes[0]);
 		}
 

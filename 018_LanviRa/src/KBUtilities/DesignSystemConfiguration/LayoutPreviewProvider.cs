@@ -148,7 +148,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
             if (webComponentXml.ChildNodes.Count > 0 && webComponentXml.ChildNodes[0].Name == "row")
             {
                 // Removing the ErrorViewer from the preview
-                if (webComponentXml.ChildNodes[0].SelectSingleNode("//errorviewer") != null)
+                if (webComponentXml.ChildNodes[0].SelectSingleNode(".//errorviewer") != null)
                 {
                     webComponentXml.ChildNodes[0].ParentNode.RemoveChild(webComponentXml.ChildNodes[0]);
                 }
