@@ -157,7 +157,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                 SelectedMasterPageItem = new WebPanelItem(masterPage.Name, masterPage.Description),
                 MasterPageItemValues = currentState.MasterPageItemsValues,
                 SelectedColorSchemeName = colorScheme,
-                SelectedColorSchemeColors = theme.SelectedColorSchemeColors(theme.ActualName, theme.ActualDefaultColorSchemeName),
+                SelectedColorSchemeColors = theme.SelectedColorSchemeColors(theme.ActualName, colorScheme),
                 Images = new List<StaticImage>(),
                 OutMasterPageName = "K2BT_MasterPage",
                 OutMasterPageDescription = "LanviRa Master Page",
