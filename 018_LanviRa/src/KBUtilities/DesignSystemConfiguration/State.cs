@@ -725,9 +725,9 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 			foreach (var colMap in updatedColorMaps)
 			{
 				this.SelectedColorSchemeColors[colMap.Name] = colMap;
-				// Dependent items get the source color's value. The result is ignored; the change
+				// Dependent items get the dependent map's own selected value. The result is ignored; the change
 				// was already counted above.
-				this.UpdateReferencesByColorVariableId(colMap.Name, newState.SelectedHtmlColor, designSystemOptions);
+				this.UpdateReferencesByColorVariableId(colMap.Name, colMap.GetColorState(colorVariant, baseColor).SelectedHtmlColor, designSystemOptions);
 			}
 			return changed;
 		}
