@@ -76,9 +76,9 @@ namespace LanviRa.KBUtilities.MigrationUtils
 
         public static bool ParseLine(string line, KBModel model, List<WebPanel> objects)
         {
-            // A null line, or one starting with "//", is treated as a comment and skipped with
-            // success.
-            if (line == null || line.StartsWith("//"))
+            // A null or empty line, or one starting with "//", is treated as a comment and skipped
+            // with success.
+            if (string.IsNullOrEmpty(line) || line.StartsWith("//"))
                 return true;
 
             // Pieces are not trimmed, so any spaces around commas become part of the name that is
