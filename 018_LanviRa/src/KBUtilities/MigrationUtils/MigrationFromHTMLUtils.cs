@@ -148,9 +148,9 @@ namespace LanviRa.KBUtilities.MigrationUtils
 			{
 				foreach (string t in columnReferencesToComment)
 				{
-					source = Regex.Replace(source, Regex.Escape(t + ".Visible"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Visible", RegexOptions.IgnoreCase);
-					source = Regex.Replace(source, Regex.Escape(t + ".Align"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Align", RegexOptions.IgnoreCase);
-					source = Regex.Replace(source, Regex.Escape(t + ".Caption"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Caption", RegexOptions.IgnoreCase);
+					source = Regex.Replace(source, @"^([ \t]*)(?![ \t]|//)([^\r\n]*" + Regex.Escape(t + ".Visible") + ")", "$1// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//$2", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+					source = Regex.Replace(source, @"^([ \t]*)(?![ \t]|//)([^\r\n]*" + Regex.Escape(t + ".Align") + ")", "$1// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//$2", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+					source = Regex.Replace(source, @"^([ \t]*)(?![ \t]|//)([^\r\n]*" + Regex.Escape(t + ".Caption") + ")", "$1// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//$2", RegexOptions.IgnoreCase | RegexOptions.Multiline);
 				}
 				actionsPerformed = true;
 				SELDAZOOutput.Warning($"{w.QualifiedName} contained references default named controls in event code, they were commented. A developer should test/check this web panel after migration.");
@@ -199,7 +199,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
 					string source = w.Events.Source;
 					foreach (string t in columnReferencesToComment)
 					{
-						source = Regex.Replace(source, Regex.Escape(t + ".Visible"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Visible", RegexOptions.IgnoreCase);
+						source = Regex.Replace(source, @"^([ \t]*)(?![ \t]|//)([^\r\n]*" + Regex.Escape(t + ".Visible") + ")", "$1// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//$2", RegexOptions.IgnoreCase | RegexOptions.Multiline);
 					}
 					w.Events.Source = source;
 					SELDAZOOutput.Warning($"{w.QualifiedName} contains references to user regions in event code. They were commented and should be checked manually.");
@@ -270,8 +270,8 @@ namespace LanviRa.KBUtilities.MigrationUtils
 			{
 				foreach (string t in columnReferencesToComment)
 				{
-					source = Regex.Replace(source, Regex.Escape(t + ".Visible"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + "_MainColumnsTable.Visible", RegexOptions.IgnoreCase);
-					source = Regex.Replace(source, Regex.Escape(t + ".Align"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + "_MainColumnsTable.Align", RegexOptions.IgnoreCase);
+					source = Regex.Replace(source, @"^([ \t]*)(?![ \t]|//)([^\r\n]*)" + Regex.Escape(t + ".Visible"), "$1// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//${2}" + t + "_MainColumnsTable.Visible", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+					source = Regex.Replace(source, @"^([ \t]*)(?![ \t]|//)([^\r\n]*)" + Regex.Escape(t + ".Align"), "$1// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//${2}" + t + "_MainColumnsTable.Align", RegexOptions.IgnoreCase | RegexOptions.Multiline);
 				}
 				actionsPerformed = true;
 				SELDAZOOutput.Warning($"{w.QualifiedName} contained references to columns in event code, they were commented. A developer should test/check this web panel after migration.");
@@ -300,8 +300,8 @@ namespace LanviRa.KBUtilities.MigrationUtils
 			{
 				foreach (string t in textblocksToComment)
 				{
-					source = Regex.Replace(source, Regex.Escape(t + ".Visible"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Visible", RegexOptions.IgnoreCase);
-					source = Regex.Replace(source, Regex.Escape(t + ".Caption"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Caption", RegexOptions.IgnoreCase);
+					source = Regex.Replace(source, @"^([ \t]*)(?![ \t]|//)([^\r\n]*" + Regex.Escape(t + ".Visible") + ")", "$1// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//$2", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+					source = Regex.Replace(source, @"^([ \t]*)(?![ \t]|//)([^\r\n]*" + Regex.Escape(t + ".Caption") + ")", "$1// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//$2", RegexOptions.IgnoreCase | RegexOptions.Multiline);
 				}
 				actionsPerformed = true;
 				SELDAZOOutput.Warning($"{w.QualifiedName} contained references to textblocks in event code, they were commented. A developer should test/check this web panel after migration.");
@@ -336,8 +336,8 @@ namespace LanviRa.KBUtilities.MigrationUtils
 			{
 				foreach (string t in textblocksToComment)
 				{
-					source = Regex.Replace(source, Regex.Escape(t + ".Visible"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Visible", RegexOptions.IgnoreCase);
-					source = Regex.Replace(source, Regex.Escape(t + ".Caption"), "// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//" + t + ".Caption", RegexOptions.IgnoreCase);
+					source = Regex.Replace(source, @"^([ \t]*)(?![ \t]|//)([^\r\n]*" + Regex.Escape(t + ".Visible") + ")", "$1// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//$2", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+					source = Regex.Replace(source, @"^([ \t]*)(?![ \t]|//)([^\r\n]*" + Regex.Escape(t + ".Caption") + ")", "$1// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//$2", RegexOptions.IgnoreCase | RegexOptions.Multiline);
 				}
 				actionsPerformed = true;
 				SELDAZOOutput.Warning($"{w.QualifiedName} contained references to paging textblocks in event code, they were commented. A developer should test/check this web panel after migration.");
