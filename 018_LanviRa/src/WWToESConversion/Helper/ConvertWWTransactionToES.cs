@@ -232,8 +232,8 @@ namespace WWToESConversion.Helper
                 wwElement.Events = new EventsElement();
                 wwElement.Events.EventOrSubs.Add(loadEvent);
             }
-            // The converted orders are discarded here; they are not assigned to wwElement.
-            convertOrdersElement(sel.Orders);
+            // The converted orders are assigned to wwElement.
+            wwElement.Orders = convertOrdersElement(sel.Orders);
             // Filter may be null. In that case the conditions become an empty string and the
             // filter stays null.
             wwElement.Conditions = convertConditionsElement(sel.Filter?.Conditions);
@@ -463,10 +463,10 @@ namespace WWToESConversion.Helper
                         subWWElement.Attributes = convertAttributesElement(tab.Attributes);
                     }
                     int pageParsed;
-                    if (int.TryParse(tab.Page, out pageParsed))
+                    if (tab.Attributes != null && int.TryParse(tab.Page, out pageParsed))
                     {
-                        // When tab.Attributes is null, Attributes is not set, so parsing the page
-                        // would fail.
+                        // When tab.Attributes is null, Attributes is not set, so the page is
+                        // skipped.
                         subWWElement.Attributes.Page = pageParsed;
                     }
                     if (tab.Parameters != null)
@@ -485,7 +485,7 @@ namespace WWToESConversion.Helper
 
                     subWWElement.Conditions = convertConditionsElement(tab.Filter?.Conditions);
                     subWWElement.Filter = convertFilterElement(tab.Filter);
-                    string loadCodeForGridVariables = getLoadCodeForGridVariables(tab.Attributes);
+                    string loadCodeForGridVariables = tab.Attributes != null ? getLoadCodeForGridVariables(tab.Attributes) : null;
                     if (loadCodeForGridVariables != null)
                     {
                         EventElement loadEvent = new EventElement();
