@@ -344,7 +344,7 @@ namespace LanviRa.WebFormToFormDesigner
         {
             Dictionary<string, string> ret = new Dictionary<string, string>();
 
-            string Pattern = @"event\s+((?:"".+? "")|(?:'.+?')|(?:.+?))(?:\s*\d+)?(\s+.*?)endevent";
+            string Pattern = @"event\s+((?:"".+?"")|(?:'.+?')|(?:.+?))(?:\s*\d+)?(\s+.*?)endevent";
             const RegexOptions RegexOptions = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline;
             Regex r = new Regex(Pattern, RegexOptions);
 
@@ -1000,7 +1000,8 @@ namespace LanviRa.WebFormToFormDesigner
                         Match Match = whenVariableRegex.Match(k2border.WhenCondition);
                         if (Match.Success)
                         {
-                            comboitemvalue = Match.Groups[2].Value;
+                            relatedVariables.AddVariable(Match.Groups[2].Value);
+                            comboitemvalue = Match.Groups[3].Value;
                         }
                     }
                     relatedVariables.AddOrder(gridOrder, comboitemvalue);
