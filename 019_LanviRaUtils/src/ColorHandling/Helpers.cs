@@ -47,9 +47,9 @@ namespace LanviRa.Utils.ColorHandling
             if (c.A != 255)
                 return "#" + c.R.ToString("X2") + c.G.ToString("X2") + c.B.ToString("X2") + c.A.ToString("X2");
 
-            // Grey shades collapse to the 3-digit form using the high nibble only, so R=G=B=0x80
-            // gives #888 and R=G=B=0x8F also gives #888, which drops the low nibble.
-            if (c.R == c.G && c.R == c.B)
+            // Grey shades whose high and low nibbles match collapse to the 3-digit form, so
+            // R=G=B=0x88 gives #888; other greys keep the 6-digit form.
+            if (c.R == c.G && c.R == c.B && (c.R >> 4) == (c.R & 0xF))
             {
                 var hex = ((byte)(c.R >> 4)).ToString("X1");
                 return $"#{hex}{hex}{hex}";
