@@ -23,7 +23,7 @@ namespace LanviRa.Utils
 
         public override int GetHashCode()
         {
-            return (ElementId + GxPropertyName).GetHashCode();
+            return (ElementId?.ToUpperInvariant() + GxPropertyName).GetHashCode();
         } // GetHashCode()
 
         public override bool Equals(object obj)
