@@ -127,7 +127,7 @@ namespace LanviRa.Utils
                                     // Example: a default with variant "dark" and ColorName
                                     // "primary" adds a dark version holding primary's dark html
                                     // color, or its default color if it has no dark version.
-                                    schemeColor.ColorVersions.Add(new SchemeColor.ColorVersion() { ColorVariant = colorDefault.ColorVariant, HtmlColor = refSchemeColor.HtmlColorString(colorDefault.ColorVariant, colorDefault.BaseColor) });
+                                    schemeColor.ColorVersions.Add(new SchemeColor.ColorVersion() { ColorVariant = colorDefault.ColorVariant, BaseColor = colorDefault.BaseColor, HtmlColor = refSchemeColor.HtmlColorString(colorDefault.ColorVariant, colorDefault.BaseColor) });
                                 }
                             }
                             // Runs after the defaults so that only variants still missing copy the
