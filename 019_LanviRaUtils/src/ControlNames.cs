@@ -31,7 +31,7 @@ namespace LanviRa.Utils
 		}
 
 		/// <summary>
-		/// Only the first brace group in the template is matched; its captures supply the
+		/// Every brace group in the template is matched; its captures supply the
 		/// identifier names to substitute.
 		/// </summary>
 		static readonly Regex ControlNamesIdentifiersRegEx = new Regex("{?(\\w+)}");
@@ -48,7 +48,7 @@ namespace LanviRa.Utils
 
 		public static string GetActualControlName(string template, IEnumerable<(string,string)> names)
 		{
-			foreach (Capture capture in ControlNamesIdentifiersRegEx.Match(template).Groups[1].Captures)
+			foreach (Capture capture in ControlNamesIdentifiersRegEx.Matches(template).Cast<Match>().Select(m => m.Groups[1]).ToList())
 			{
 				// An identifier with no matching pair leaves a null value in the template, and
 				// Replace with null removes the placeholder. Example: "Grid_{InternalName}" with
