@@ -46,7 +46,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 			{
 				foreach (CfgProperty change in sizableItem.CfgProperty.PropertiesToSet)
 				{
-					if (change.Changed() && changedOnly)
+					if (!changedOnly || change.Changed())
 					{
 						var sizableElement = DesignSystemCfgSettings.Instance.GetOrAddSizableElement(sizableItem.SelectorType, sizableItem.SelectorId, sizableItem.VariableId, change);
 						sizableElement.DefaultValueVariableId = sizableItem.DefaultValueVariableId;
