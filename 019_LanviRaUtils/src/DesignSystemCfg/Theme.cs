@@ -171,10 +171,9 @@ namespace LanviRa.Utils.DesignSystemCfg
 					return ParentTheme.DefaultUX;
 				else
 				{
-					result = DefaultUXConfiguration.SELDAZOOrion;
-					// TryParse resets result to the enum's default on failure, so a name that does
-					// not parse yields that default rather than SELDAZOOrion.
-					Enum.TryParse(Name, out result);
+					// A name that does not parse yields SELDAZOOrion.
+					if (!Enum.TryParse(Name, out result))
+						result = DefaultUXConfiguration.SELDAZOOrion;
 					return result;
 				}
 			}
