@@ -17,9 +17,8 @@ namespace LanviRa.Utils
             // base-color=green.
             if (activeOptions.ColorVariant != null)
                 result.Add(new Value(DesignSystemOptions.Definitions.ColorVariant.OptionName, activeOptions.ColorVariant));
-            // The base color is added only when the color variant is non-null. A null base color
-            // is still added as a value.
-            if (activeOptions.ColorVariant != null)
+            // The base color is added only when it is non-null.
+            if (activeOptions.BaseColor != null)
                 result.Add(new Value(DesignSystemOptions.Definitions.BaseColor.OptionName, activeOptions.BaseColor));
             return result;
         }
