@@ -81,7 +81,7 @@ namespace LanviRa.Utils
             }
             // Caps the text so EventLog.WriteEntry does not throw for an overlong message. The
             // trace receives the same capped report.
-            if (result.Length > 32667) result.Length = 32667;
+            if (result.Length > 31839) result.Length = 31839;
             return result.ToString();
         }
 
