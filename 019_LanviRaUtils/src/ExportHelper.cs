@@ -241,7 +241,7 @@ namespace LanviRa.Utils {
             var xmlFileOutput = FileUtils.GetTemporaryFile("SELDAZOExport") + ".xml";
             var result = BLServices.KnowledgeManager.Export(model, objects, xmlFileOutput, options);
             if (result) {
-                UpdateExportFile(outputFile, File.ReadAllText(xmlFileOutput, Encoding.UTF8));
+                result = UpdateExportFile(outputFile, File.ReadAllText(xmlFileOutput, Encoding.UTF8));
                 FileUtils.Delete(xmlFileOutput);
             }
             return result;
