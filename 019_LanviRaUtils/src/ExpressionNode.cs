@@ -158,10 +158,10 @@ namespace LanviRa.Utils
 				case TokenType.propertyName:
 					return "." + QualifiedNameString;
 				case TokenType.methodName:
-					// A method is written as ".Name arg1, arg2)", with the arguments separated by
+					// A method is written as ".Name( arg1, arg2)", with the arguments separated by
 					// ", ".
 					sb = new StringBuilder(".");
-					sb.Append(QualifiedNameString);
+					sb.Append(QualifiedNameString).Append("(");
 					if (HasChildren)
 					{
 						var enumerator = Children.GetEnumerator();
@@ -296,7 +296,7 @@ namespace LanviRa.Utils
 
 		public IEnumerable<EntityReference> GetReferences(Entity referer)
 		{
-			// Nodes only yields variable nodes, so only solved variables add references here.
+			// Nodes yields every node, so every solved attribute, domain or variable adds a reference here.
 			foreach (Identifier node in Nodes())
 			{
 				// The cast needs the solved object to be an Entity.
@@ -318,7 +318,7 @@ namespace LanviRa.Utils
 		}
 
 		/// <summary>
-		/// Walks the tree depth first, parent before children, and yields only variable nodes.
+		/// Walks the tree depth first, parent before children, and yields every node.
 		/// </summary>
 		IEnumerable<ExpressionNode> Nodes(ExpressionNode en)
 		{
@@ -326,8 +326,7 @@ namespace LanviRa.Utils
 				yield break;
 			else
 			{
-				if (en.Type == TokenType.variable)
-					yield return en;
+				yield return en;
 				foreach (ExpressionNode node in en.Children)
 				{
 					foreach (ExpressionNode child in Nodes(node))
