@@ -68,7 +68,7 @@ namespace LanviRa.Utils {
             srcFileName = srcFileName.Replace("/", @"\");
 
             // Decode every hexadecimal character (%xx).
-            srcFileName = HttpUtility.UrlDecode(srcFileName);
+            srcFileName = Uri.UnescapeDataString(srcFileName);
 
             return srcFileName;
         }
@@ -95,7 +95,7 @@ namespace LanviRa.Utils {
         }
 
         public static void Copy(string from, string to) {
-            using (var fileStream = new FileStream(from, FileMode.Open)) {
+            using (var fileStream = new FileStream(from, FileMode.Open, FileAccess.Read)) {
                 using (var outputFile = File.Create(to)) {
                     fileStream.CopyTo(outputFile);
                     outputFile.Close();
