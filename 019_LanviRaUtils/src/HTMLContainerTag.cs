@@ -122,9 +122,9 @@ namespace LanviRa.Utils
 		{
 			foreach(XmlNode childNode in xmlnode.ChildNodes)
 			{
-				// Text nodes are skipped; comments and other non-element nodes still reach the
-				// switch and land in the default branch.
-				if (childNode.NodeType!=XmlNodeType.Text)
+				// Text nodes, comments and other non-element nodes are skipped; only elements
+				// reach the switch.
+				if (childNode.NodeType==XmlNodeType.Element)
 				{
 					HTMLTag child=null;
 					// Matching uses the lower-cased name, so "gxGrid" and "GXGRID" pick the same
