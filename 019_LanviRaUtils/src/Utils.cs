@@ -87,7 +87,7 @@ namespace LanviRa.Utils
                             retVal = "NT AUTHORITY\\LOCAL SERVICE";
                             break;
                         case Microsoft.Web.Administration.ProcessModelIdentityType.LocalSystem:
-                            retVal = "NT AUTHORITY\\NETWORK SERVICE";
+                            retVal = "NT AUTHORITY\\SYSTEM";
                             break;
                         case Microsoft.Web.Administration.ProcessModelIdentityType.SpecificUser:
                             // For a specific user, the name is read from the processModel

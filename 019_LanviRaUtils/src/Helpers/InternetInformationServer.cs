@@ -37,7 +37,7 @@ namespace LanviRa.Utils.Helpers
 							iisUser = @"NT AUTHORITY\LOCAL SERVICE";
 							break;
 						case Microsoft.Web.Administration.ProcessModelIdentityType.LocalSystem:
-							iisUser = @"NT AUTHORITY\NETWORK SERVICE";
+							iisUser = @"NT AUTHORITY\SYSTEM";
 							break;
 						case Microsoft.Web.Administration.ProcessModelIdentityType.SpecificUser:
 							//Get the userName configured in the Application Pool
