@@ -20,7 +20,7 @@ namespace LanviRa.Utils.Helpers
         public UniqueWordList(bool caseSensitive)
         {
             m_caseSensitive = caseSensitive;
-            m_wordList = m_caseSensitive? new HashSet<string>(StringComparer.InvariantCultureIgnoreCase):new HashSet<string>();
+            m_wordList = m_caseSensitive? new HashSet<string>():new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
         }
 
         public UniqueWordList(string wordList, bool caseSensitive) : this(caseSensitive)
