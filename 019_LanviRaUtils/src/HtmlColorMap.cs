@@ -190,10 +190,13 @@ namespace LanviRa.Utils
 		{
 			foreach (var colorVariant in schemeColor.ColorVersions)
 			{
-				// GetColorState may return the nearest match instead of an exact one, so a
-				// definition entry can overwrite a state of another base color. It throws when the
-				// list is empty.
-				var cs = GetColorState(colorVariant.ColorVariant, colorVariant.BaseColor);
+				// Only an exact variant and base color match is updated; a missing state is added.
+				var cs = ColorStates.FirstOrDefault(x => x.ColorVariant.EqualsIgnoreCase(colorVariant.ColorVariant) && (x.BaseColor.EqualsIgnoreCase(colorVariant.BaseColor) || (String.IsNullOrEmpty(x.BaseColor) && String.IsNullOrEmpty(colorVariant.BaseColor))));
+				if (cs == null)
+				{
+					cs = new ColorState(colorVariant, null);
+					ColorStates.Add(cs);
+				}
 				cs.DefaultHtmlColor = colorVariant.HtmlColor;
 				// Selected and stored values are kept unless missing, so user customizations
 				// survive a definition refresh unless forceSelected is set.
