@@ -10,7 +10,7 @@ namespace LanviRa.Utils.ImageHandling
     public static class ImageItemMethods
     {
         /// <summary>
-        /// A null options dictionary counts as equal only when the item has options of its own.
+        /// A null options dictionary counts as equal only when the item has no options of its own.
         /// Otherwise both sides must hold the same keys and values; keys ignore case on the item's
         /// side, and values are compared exactly.
         /// </summary>
@@ -19,7 +19,7 @@ namespace LanviRa.Utils.ImageHandling
             Dictionary<string, string> currentOptions = imgItem.GetOptions();
 
             if (options == null)
-                return currentOptions.Count > 0;
+                return currentOptions.Count == 0;
 
             return options.All(x => currentOptions.ContainsKey(x.Key) && currentOptions[x.Key] == x.Value)
                 && currentOptions.All(x => options.ContainsKey(x.Key) && options[x.Key] == x.Value);
