@@ -229,7 +229,9 @@ namespace LanviRa.Utils.ImageHandling
             var newItem = new ImageItem(model)
             {
                 Image = SingleImage.FromFile(model, temp),
-                ThemeReference = themeReference
+                ThemeReference = themeReference,
+                LanguageReference = imgItem.LanguageReference,
+                Density = imgItem.Density
             };
             
             // Options are merged after the image is assigned, because they are stored as a
