@@ -33,8 +33,8 @@ namespace LanviRa.Utils
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ImageItem GetImageItemForWithDefault(Image img, EntityKey styleKey = null, EntityKey languageKey = null, string density = null, Dictionary<string, string> options = null)
         {
-            // The options argument is not passed on, so this lookup never filters by options.
-            return GetImageItemsForWithDefault(img, styleKey, languageKey, density).FirstOrDefault();
+            // The options argument is passed on, so this lookup filters by options when given.
+            return GetImageItemsForWithDefault(img, styleKey, languageKey, density, options).FirstOrDefault();
         }
 
         //Gets all image item that has image files for the reference style provided.
@@ -174,12 +174,14 @@ namespace LanviRa.Utils
             ChangeImageColor(new Bitmap(imgItem.Image.GetImage().Image), fromColor, toColor)
                 .Save(newImagePath, System.Drawing.Imaging.ImageFormat.Png);
 
-            // Only the image, theme and options are set on the new item; language and density are
-            // not carried over from the source item.
+            // The image, theme and options are set on the new item; language and density are
+            // carried over from the source item.
             ImageItem newImgItem = new ImageItem(model)
             {
                 Image = SingleImage.FromFile(model, newImagePath),
-                ThemeReference = themeReference
+                ThemeReference = themeReference,
+                LanguageReference = imgItem.LanguageReference,
+                Density = imgItem.Density
             };
             newImgItem.UpsertOptions(options);
 
