@@ -177,8 +177,8 @@ namespace LanviRa.Utils
 		}
 
 		/// <summary>
-		/// EndSection in finally overwrites result, so an exception's false is replaced by whatever
-		/// the section reports; the section is always closed.
+		/// An exception is reported and fails the section, and its false is kept; the section is
+		/// always closed.
 		/// </summary>
 		static public bool ImportXPZ(string xpz, string directory, KBModel model, IEnumerable<ImportItem> noOverwiteObjects, string sectionName)
 		{
@@ -192,13 +192,14 @@ namespace LanviRa.Utils
 					string file = Path.Combine(Context.InstallDirectory, directory, xpz);
 					SELDAZOOutput.Success = ImportXPZ(model, file, noOverwiteObjects);
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					SELDAZOOutput.InternalError(ex);
 					result = false;
 				}
 				finally
 				{
-					result = SELDAZOOutput.EndSection();
+					result = SELDAZOOutput.EndSection() && result;
 				}
 			}
 			return result;
@@ -232,13 +233,14 @@ namespace LanviRa.Utils
 				{
 					SELDAZOOutput.Success = ImportXPZ(Path.Combine(Context.InstallDirectory, directory, xpz), model, options);
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					SELDAZOOutput.InternalError(ex);
 					result = false;
 				}
 				finally
 				{
-					result = SELDAZOOutput.EndSection();
+					result = SELDAZOOutput.EndSection() && result;
 				}
 			}
 			return result;
@@ -371,11 +373,11 @@ namespace LanviRa.Utils
 			private static readonly IKnowledgeManagerService knowledgeManagerService = BLServices.KnowledgeManager;
 
 			/// <summary>
-			/// These are static, so they hold the actions and identity map from the last Xpz loaded
-			/// by any instance, and Import uses those.
+			/// These hold the actions and identity map from the last load of this instance, and
+			/// Import uses those.
 			/// </summary>
-			private static IList<ExportAction> m_exportActions;
-			private static IList<IdentityMapItem> m_identityMapItems;
+			private IList<ExportAction> m_exportActions;
+			private IList<IdentityMapItem> m_identityMapItems;
 
 			private IList<KBObjectDependency> m_dependencies;
 
