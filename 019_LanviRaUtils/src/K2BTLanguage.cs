@@ -29,6 +29,7 @@ namespace LanviRa.Utils
 		public K2BTLanguage(Artech.Genexus.Common.Objects.Language language)
 		{
 			m_language = language;
+			m_languageLoaded = true;
 			m_model = language.Model;
 		}
 
@@ -62,8 +63,7 @@ namespace LanviRa.Utils
 				{
 					m_languageLoaded = true;
 					// Only the reference constructor leaves the reference set; with a Language
-					// passed directly the flag path is never needed because Language is already
-					// non-null.
+					// passed directly the flag is already set, so this lookup never runs.
 					if (ExportFile != null)
 					{
 						XmlNode lngXml = ExportFile.GetObjectXml(m_languageReference.ObjName, m_languageReference.ObjKey.Type);
