@@ -101,9 +101,9 @@ namespace LanviRa.Utils
 				//Do NOT remove "standard variables" like &ThisForm, which are never declared
 				if (!var.IsStandard)
 				{
-					// Name comparison here is case-sensitive, unlike Get, so a reference spelled
-					// with different casing from the declaration does not keep that variable.
-					VariableReference varRef = referencedVars.Find(x => x.Name == var.Name);
+					// Name comparison here ignores case, like Get, so a reference spelled
+					// with different casing from the declaration still keeps that variable.
+					VariableReference varRef = referencedVars.Find(x => x.Name.EqualsIgnoreCase(var.Name));
 					if (varRef == null)
 						refVarsToRemove.Add(var);
 				}
