@@ -823,7 +823,7 @@ namespace LanviRa.Utils
                             foreach(var item in m_qualifiedLevelName.Split('.'))
                             {
                                 structureRoot = structureRoot
-                                    .GetAllItems<IStructureItem>().Where(x => x.Parent.Equals(structureRoot)) //Level direct children
+                                    .GetAllItems<IStructureItem>().Where(x => x.Parent?.Equals(structureRoot) ?? false) //Level direct children
                                     .FirstOrDefault(x => x.Name.EqualsIgnoreCase(item));
                             }
 
@@ -1277,6 +1277,8 @@ namespace LanviRa.Utils
                 yield break;
 
             var values = ATT.GetEnumValues(domain);
+            if (values == null)
+                yield break;
             foreach (var item in values.Values)
                 yield return item;
         }
