@@ -24,10 +24,10 @@ namespace LanviRa.Utils.ObjectParts
 			// empty piece between the two characters; line 24 drops those, and blank lines with
 			// them.
 			string[] lines = Constant.Split(System.Environment.NewLine.ToCharArray());
-			lines = lines.Where(x => !string.IsNullOrEmpty(x)).ToArray();
-			// With one line or none, only the closing quote follows; for several, each later line
+			lines = lines.Where(x => !string.IsNullOrEmpty(x)).Select(x => x.Replace("\"", "\" + '\"' + \"")).ToArray();
+			// With no lines, only the closing quote follows; for several, each later line
 			// becomes a "+=" statement, so "a\nb" gives Var = "a" then Var += "b".
-			if (lines.Length > 1)
+			if (lines.Length > 0)
 			{
 				Source.Append(lines[0]);
 				for (int i = 1; i < lines.Length; i++)
