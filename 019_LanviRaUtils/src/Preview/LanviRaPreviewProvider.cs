@@ -884,13 +884,16 @@ namespace LanviRa.Utils.Preview
                         html.Append(atts);
                         html.Append(">");
                         // The embedded screen is rendered by SampleProvider, which may be this
-                        // same instance. Its PreviewObject setter resets the cached HTML and the
-                        // original form copy, so a shared instance loses this object's state.
-                        SampleProvider.PreviewObject = sampleWebPanel;
-                        // This shares the dictionary object itself, not a copy, so components
-                        // added or removed on either provider show up in both.
-                        SampleProvider.m_sampleComponents = this.m_sampleComponents;
-                        SampleProvider.StyleObject = style;
+                        // same instance. Only a separate instance receives the sample object and
+                        // style, so a shared instance keeps this object's state.
+                        if (SampleProvider != this)
+                        {
+                            SampleProvider.PreviewObject = sampleWebPanel;
+                            // This shares the dictionary object itself, not a copy, so components
+                            // added or removed on either provider show up in both.
+                            SampleProvider.m_sampleComponents = this.m_sampleComponents;
+                            SampleProvider.StyleObject = style;
+                        }
                         html.Append(SampleProvider.GetSampleHtml(sampleWebPanel, style, styleName, colorVariant));
                         html.Append("</div>");
                     }
@@ -950,10 +953,9 @@ namespace LanviRa.Utils.Preview
                     html.Append("<div class=\"gx_usercontrol " + tabClasses.GetValueForWebFormProperty() + "\" data-gx-class=\"" + tabClasses.GetValueForWebFormProperty() + "\">");
                     html.Append("<ul class=\"nav nav-tabs\">");
                     int index2 = 0;
-                    // The XPath begins with "//", so it searches the whole document and not only
-                    // this tab. A form with several tabs collects every tab's titles and panels
-                    // here.
-                    foreach (XmlNode tabProperty in node.SelectNodes("//container[starts-with(@containerId, 'title')]"))
+                    // The XPath is relative to this tab, so only its own titles and panels are
+                    // collected.
+                    foreach (XmlNode tabProperty in node.SelectNodes("./container[starts-with(@containerId, 'title')]"))
                     {
                         // Only the first tab title and the first panel are marked active, so the
                         // preview shows the first page.
@@ -966,7 +968,7 @@ namespace LanviRa.Utils.Preview
                     html.Append("</ul>");
                     html.Append("<div class=\"tab-content\">");
                     index2 = 0;
-                    foreach (XmlNode tagProperty in node.SelectNodes("//container[starts-with(@containerId, 'panel')]"))
+                    foreach (XmlNode tagProperty in node.SelectNodes("./container[starts-with(@containerId, 'panel')]"))
                     {
                         string className = "tab-pane" + ((index2 == 0) ? " active" : string.Empty);
                         html.Append("<div class=\"" + className + "\">");                        
@@ -2356,7 +2358,7 @@ namespace LanviRa.Utils.Preview
             ImageStaticMap imageMap = LanviRaPreviewProvider.PreviewStaticMaps.GetObject(styleName, imageName) ?? LanviRaPreviewProvider.PreviewStaticMaps.GetObject(Constants.AnyThemeName, imageName);
             if (imageMap != null)
             {
-                if (filePath == null)
+                if (string.IsNullOrWhiteSpace(filePath))
                 {
                     // Static map images are copied to the temp folder under their map file name,
                     // overwriting any earlier copy.
