@@ -68,7 +68,7 @@ namespace LanviRa.Utils.PropertiesDefinition
     /// Base for object-reference properties. References are not declared in the KB and are not
     /// limited to the root module.
     /// </summary>
-    public abstract class KBObjectReferenceProperty : Property<SELDAZOObjectReference>
+    public abstract partial class KBObjectReferenceProperty : Property<SELDAZOObjectReference>
     {
         protected KBObjectReferenceProperty(string name, string displayName) : base(name, displayName)
         {
