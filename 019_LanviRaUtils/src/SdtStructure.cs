@@ -97,7 +97,7 @@ namespace LanviRa.Utils
                 }
                 // Example: collection "Lines" with item "Line" under non-collection root "Order"
                 // in module "Sales" gives "Order.Line, Sales".
-                m_dataType = ($"{m_dataType}, {Root.ModuleName}");
+                m_dataType = (Root?.ModuleName == null) ? m_dataType : ($"{m_dataType}, {Root.ModuleName}");
                 return m_dataType;
             }
         }
@@ -127,7 +127,7 @@ namespace LanviRa.Utils
                         m_itemDataType = ($"{current.Name}.{m_itemDataType}");
                     }
                 }
-                m_itemDataType = ($"{m_itemDataType}, {Root.ModuleName}");
+                m_itemDataType = (Root?.ModuleName == null) ? m_itemDataType : ($"{m_itemDataType}, {Root.ModuleName}");
                 return m_itemDataType;
             }
         }
