@@ -626,7 +626,7 @@ namespace LanviRa.Utils
 
 				public override int GetHashCode()
 				{
-					return Type.GetHashCode() + SelectorType.GetHashCode() + Name?.GetHashCode() ?? VariableId?.GetHashCode() ?? 0;
+					return Type.GetHashCode();
 				}
 				/// <summary>
 				/// Uses the same matching rules as IsSizebleElement, so Distinct and list lookups
