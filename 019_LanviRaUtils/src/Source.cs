@@ -44,8 +44,9 @@ namespace LanviRa.Utils
 			// "\r\n" yields an empty string between the two characters; the filter below drops
 			// those, along with blank lines.
 			string[] lines = Constant.Split( Environment.NewLine.ToCharArray() );
-			// Remove empty strings
-			lines = lines.Where(x => !String.IsNullOrEmpty(x)).ToArray();
+			// Remove empty strings; an embedded double quote closes the literal, appends '"' and
+			// reopens it, as DelimitText does.
+			lines = lines.Where(x => !String.IsNullOrEmpty(x)).Select(x => x.Replace("\"", "\" + '\"' + \"")).ToArray();
 
 			// The first line continues the opening quote, and each later line becomes a separate
 			// "+=" statement. For example, "a\r\nb" gives: X = "a" then X += "b". An empty or
