@@ -243,7 +243,7 @@ namespace LanviRa.Utils.ThemeChanges
 
 			/// <summary>
 			/// Each ruled property is matched to a responsive rule first by its guid, then by
-			/// treating its name as a rule id; a responsive variant of the style is created for
+			/// its name against the rule names; a responsive variant of the style is created for
 			/// that rule when missing.
 			/// </summary>
 			bool ApplyRuledProperties(ThemeStyle style, string context, List<RuledProperty> ruledProperties)
@@ -261,7 +261,7 @@ namespace LanviRa.Utils.ThemeChanges
 					// a null RuleId means the guid lookup failed and the rule name is tried
 					// instead.
 					if (ruleName.Value.RuleId == null)
-						ruleName = m_ruleNames.FirstOrDefault(x => x.RuleId == ruledProp.Name);
+						ruleName = m_ruleNames.FirstOrDefault(x => x.RuleName == ruledProp.Name);
 
 					bool testNew = false;
 
