@@ -159,10 +159,10 @@ namespace LanviRa.Utils
         #region Helpers
         public static void CancelAll()
         {
-            // Each dequeued job is made current before it is cancelled; the queue is empty when
-            // this returns.
+            // Each dequeued job is cancelled; the current job stays current, so IsWorking still
+            // follows the running job. The queue is empty when this returns.
             while (m_Queue.Count > 0)
-                currentThread.Set(m_Queue.Dequeue()).Cancel();
+                m_Queue.Dequeue().Cancel();
         } // CancelAll()
 
         public static void CancelAll(Type type)
@@ -276,12 +276,17 @@ namespace LanviRa.Utils
             // Start to log errors and messages of the output window.
             SELDAZOOutput.StartJob();
 
-            // ReturnValue stays null until Task returns.
-            ReturnValue = Task(parameters);
-
-            // When the job is done, free the threading counter and
-            // free the object from the queue, allowing a new instance or object to be ran.
-            SELDAZOOutput.EndJob();
+            try
+            {
+                // ReturnValue stays null until Task returns.
+                ReturnValue = Task(parameters);
+            }
+            finally
+            {
+                // When the job is done, free the threading counter and
+                // free the object from the queue, allowing a new instance or object to be ran.
+                SELDAZOOutput.EndJob();
+            }
         } // Worker()
 
         private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -289,6 +294,11 @@ namespace LanviRa.Utils
             // The slot is freed before WorkComplete handlers run and before CheckQueue starts the
             // next job.
             WorkingThreadsNo--;
+            if (e.Error != null)
+            {
+                ReturnValue = false;
+                SELDAZOOutput.Error(e.Error);
+            }
             if (WorkComplete != null)
                 // The object is free, we can call events safely.
                 // (Just in case any event invalidates g_CurrentThread.)
@@ -343,6 +353,7 @@ namespace LanviRa.Utils
             // before the thread is completely finished?
             while (m_Queue.Count > 0)
             {
+                if (Availability != Statuses.Available) break;
                 currentThread.Set(m_Queue.Dequeue());
                 if (!currentThread.Value.CancelRequested)
                 {
