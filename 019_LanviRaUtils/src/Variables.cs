@@ -152,9 +152,9 @@ namespace LanviRa.Utils
                     {
                         to.Variables.Remove(existing);
                     }
-                    // The source's variable instance is added to the target as it is, with no new
-                    // Variable built for the target part.
-                    to.Variables.Add(var);
+                    // A new Variable is built for the target part with the source's definition,
+                    // so the two parts do not share an instance.
+                    to.Variables.Add(var.Clone(to));
                 }
             }
         }
