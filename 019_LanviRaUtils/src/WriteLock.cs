@@ -40,9 +40,17 @@ namespace LanviRa.Utils
 			{
 				// Cached model-property values are saved and restored around the reload so that
 				// they are not lost.
-				CacheInModelProperty.SaveValues(model);
-				model.KB.ReloadModels();
-				CacheInModelProperty.RestoreValues(model);
+				try
+				{
+					CacheInModelProperty.SaveValues(model);
+					model.KB.ReloadModels();
+					CacheInModelProperty.RestoreValues(model);
+				}
+				catch
+				{
+					ret.Dispose();
+					throw;
+				}
 			}
 			return ret;
 		}
