@@ -15,8 +15,8 @@ namespace LanviRa.Utils.UI.Controls
 {
 	/// <summary>
 	/// Wraps a ChromiumWebBrowser that is created lazily. HTML sent to a named frame goes into a
-	/// per-frame queue. Only one load per frame runs at a time, and each load goes through a single
-	/// temporary .html file.
+	/// per-frame queue. Only one load per frame runs at a time, and each load goes through that
+	/// frame's own temporary .html file.
 	/// </summary>
 	public class WebBrowser
 	{
@@ -33,8 +33,6 @@ namespace LanviRa.Utils.UI.Controls
 		Control m_container;
 
 		Dictionary<string, FrameState> FrameRequests;
-		string m_tempFile = null;
-		string TempFileUrl = null;
 
 		private ChromiumWebBrowser ChromiumCtl
 		{
@@ -121,6 +119,10 @@ namespace LanviRa.Utils.UI.Controls
 				{
 					m_container.Controls.Remove(m_browser);
 				}
+			}
+			if (m_browser != null)
+			{
+				m_browser.Dispose();
 			}
 			// The next access to ChromiumCtl creates a new browser.
 			m_browser = null;
@@ -246,8 +248,11 @@ namespace LanviRa.Utils.UI.Controls
 			}
 			// Enqueue first, then try to show. If the frame is busy, the request waits for the
 			// current load to finish.
-			GetFrameState(frame.Name).Requests.Enqueue(new Request(frame, html));
-			ShowNextRequest(frame.Name);
+			lock (FrameRequests)
+			{
+				GetFrameState(frame.Name).Requests.Enqueue(new Request(frame, html));
+				ShowNextRequest(frame.Name);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -270,9 +275,12 @@ namespace LanviRa.Utils.UI.Controls
 			{
 				return;
 			}
-			frameState = GetFrameState(frameName);
-			frameState.IsLoading.Value = false;
-			ShowNextRequest(frameState);
+			lock (FrameRequests)
+			{
+				frameState = GetFrameState(frameName);
+				frameState.IsLoading.Value = false;
+				ShowNextRequest(frameState);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -307,18 +315,22 @@ namespace LanviRa.Utils.UI.Controls
 			{
 				return;
 			}
-			// Reading TempFilePath must come first because it fills TempFileUrl on first use;
-			// reading TempFileUrl before that gives null. All frames share this one file, and each
-			// request overwrites it just before its iframe is pointed at it.
-			tempFileUrl = this.TempFilePath;
+			// Each frame has its own temporary file, and each request for that frame overwrites
+			// it just before its iframe is pointed at it.
 			try
 			{
 				frameState.IsLoading.Value = true;
+				if (frameState.TempFile == null)
+				{
+					frameState.TempFile = Path.ChangeExtension(Path.GetTempFileName(), ".html");
+				}
+				tempFileUrl = frameState.TempFile;
 				File.WriteAllText(tempFileUrl, request.html);
-				LoadURLInIframe(request.frame, TempFileUrl);
+				LoadURLInIframe(request.frame, new Uri(tempFileUrl).AbsoluteUri);
 			}
 			catch (IOException exception)
 			{
+				frameState.IsLoading.Value = false;
 				ErrorHandler.ExceptionToAllLogs(exception, Context.Model);
 			}
 		}
@@ -331,25 +343,6 @@ namespace LanviRa.Utils.UI.Controls
 			frame.Parent.ExecuteJavaScriptAsync("document.getElementById('" + frame.Name + "').src = '" + url + "'", FileProtocol, 1);
 		}
 
-
-
-
-		private string TempFilePath
-		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			get
-			{
-				string ext;
-				if (m_tempFile == null)
-				{
-					m_tempFile = Path.GetTempFileName();
-					ext = Path.GetExtension(m_tempFile);
-					m_tempFile = m_tempFile.Substring(0, m_tempFile.Length - ext.Length) + ".html";
-					TempFileUrl = new Uri(m_tempFile).AbsoluteUri;
-				}
-				return m_tempFile;
-			}
-		}
 
 		#endregion
 
@@ -793,6 +786,7 @@ namespace LanviRa.Utils.UI.Controls
 		{
 			public SafeFlag IsLoading;
 			public Queue<Request> Requests;
+			public string TempFile;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public FrameState()
