@@ -163,7 +163,7 @@ namespace LanviRa.Utils.UI
             int lastPos = int.MinValue;
 
             m_Scintilla.BeginUndoAction();
-            foreach (ScintillaNET.Line line in GetSelectedLines(0))
+            foreach (ScintillaNET.Line line in GetSelectedLines(0).ToList())
             {
                 m_Scintilla.InsertText(line.Position, "//");
                 firstPos = Math.Min(firstPos, line.Position);
@@ -194,10 +194,9 @@ namespace LanviRa.Utils.UI
             var commentPrefix = new Regex(@"^\s*(//)");
 
             m_Scintilla.BeginUndoAction();
-            // Each yielded line may lose 2 characters, shifting later lines left. The enumerator
-            // lowers its saved selection end by 2 per line so it still compares against the
-            // shifted starts.
-            foreach (ScintillaNET.Line line in GetSelectedLines(2))
+            // The lines are collected before any edit, so the selection is compared against
+            // the unshifted line starts.
+            foreach (ScintillaNET.Line line in GetSelectedLines(0).ToList())
             {
                 Match match = commentPrefix.Match(line.Text);
                 if (match.Success)
@@ -344,6 +343,15 @@ namespace LanviRa.Utils.UI
 
                 Controls.Add(m_Scintilla);
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && m_Scintilla != null)
+            {
+                SourcePart.AfterSave -= new EventHandler<EntityEventArgs>(SourcePart_AfterSave);
+            }
+            base.Dispose(disposing);
         }
 
         private void InitializeComponent()
