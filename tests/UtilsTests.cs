@@ -264,6 +264,60 @@ namespace Tests
             Assert.Contains("========== Outer failed ==========", lines);
         }
 
+        // ---- issue 53 ----
+
+        [Fact]
+        public void VariablesCopy_GivesTheTargetItsOwnVariable()
+        {
+            var (model, _) = NewModel();
+            var source = new WebPanel(model) { Name = "Source" };
+            var target = new WebPanel(model) { Name = "Target" };
+            var original = new Artech.Genexus.Common.Variable("Total", source.Variables) { Length = 8 };
+            source.Variables.Add(original);
+
+            LanviRa.Utils.Variables.Copy(source.Variables, target.Variables);
+            var copy = target.Variables.Variables.Single(v => v.Name == "Total");
+            copy.Length = 12;
+
+            Assert.Same(target.Variables, copy.Part);
+            Assert.Equal(8, original.Length);
+        }
+
+        [Fact]
+        public void ExpressionNode_WritesBalancedMethodCallsAndReferencesItsAttributes()
+        {
+            var (model, root) = NewModel();
+            var att = new Artech.Genexus.Common.Objects.Attribute(model) { Name = "CustomerName", Module = root };
+            att.Save();
+            var call = new ExpressionNode("Trim", ExpressionNode.TokenType.methodName);
+            Assert.Equal(".Trim()", call.ToString());
+
+            var sum = new ExpressionNode("+", ExpressionNode.TokenType.arithmeticOperator);
+            sum.AddChild(new ExpressionNode(att));
+            sum.AddChild(new ExpressionNode("1", ExpressionNode.TokenType.constant));
+            Assert.Equal(new[] { att.Key }, sum.GetReferences(att).Select(r => r.To));
+        }
+
+        [Fact]
+        public void UrlToFile_ReadsBackThePlusSignsOfFileToUrl()
+        {
+            const string file = @"C:\Work\C++ notes\a+b.txt";
+            Assert.Equal(file, FileUtils.UrlToFile(FileUtils.FileToUrl(file)));
+        }
+
+        [Fact]
+        public void AssignStringConstant_KeepsASingleLineAndItsQuotes()
+        {
+            const string expected = "&Msg = \"Say \" + '\"' + \"hi\" + '\"' + \"\"\n";
+            var part = new LanviRa.Utils.ObjectParts.Source();
+            part.AssignStringConstant(new VariableDefinition("Msg"), "Say \"hi\"");
+            var source = new LanviRa.Utils.Source();
+            source.AssignStringConstant(new VariableDefinition("Msg"), "Say \"hi\"");
+
+            Assert.Equal(expected, part.Content);
+            Assert.Equal(expected, source.Content);
+        }
+
         [Fact]
         public void Output_Capture_CollectsTheMessagesOfAWindow()
         {
