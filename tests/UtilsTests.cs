@@ -319,6 +319,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ImportXPZ_ACorruptPackageFailsTheImportAndItsSection()
+        {
+            var (model, _) = NewModel();
+            string dir = Path.Combine(Path.GetTempPath(), "UtilsTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "broken.xml"), "<ExportFile><Objects>");
+
+            SELDAZOOutput.StartSection("Import", "UtilsTests.Import");
+            bool imported = ImportExport.ImportXPZ("broken.xml", dir, model, ImportExport.DoNotUpdateToolsImportOptions, "Package");
+            bool sectionSucceeded = SELDAZOOutput.EndSection();
+
+            Assert.False(imported);
+            Assert.False(sectionSucceeded);
+        }
+
+        [Fact]
         public void Output_Capture_CollectsTheMessagesOfAWindow()
         {
             const string window = "UtilsTests.Capture";
