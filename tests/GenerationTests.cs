@@ -220,6 +220,13 @@ namespace Tests
         }
 
         [Fact]
+        public void SDPanel_OnATemplateTableWithoutFormClass_IsGenerated()
+        {
+            // The template's table names no size: the size comes from the platform's, and the layout is written.
+            Assert.Contains("controlName=\"ContentTable\"", InStart(d => d.GenerateSDPanelOnTemplateWithoutFormClass())[0]);
+        }
+
+        [Fact]
         public void SDPanelGrid_OnADataProviderWithoutAnSDTOutput_OrDeleted_IsInvalid()
         {
             // The sample's data provider returns no SDT; validating the grid reports it instead of failing.
@@ -583,6 +590,24 @@ namespace Tests
             Add(part.RootElement, typeof(SD.GroupNode)).InternalName = "CustomerInfo";
 
             Save(part);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            panel.PatternPart.PanelElement.ToXml(written);
+            return new[] { written.InnerXml };
+        });
+
+        // The sample's SD panel on its layout template, the template's table left without a formClass, saved: its layout.
+        public string[] GenerateSDPanelOnTemplateWithoutFormClass() => Reported(() =>
+        {
+            OpenSample();
+            var template = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("SDDesignerLayout");
+            var detail = new System.Xml.XmlDocument().CreateElement("detail");
+            template.PatternPart.PanelElement.ToXml(detail);
+            ((System.Xml.XmlElement)detail.SelectSingleNode("layout/table")).RemoveAttribute("formClass");
+            template.PatternPart.PanelElement.FromXml(detail, Artech.Packages.Patterns.Objects.SerializationFormat.Internal);
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel");
+
+            Save(panel.Parts.Get<FormDesignerPart>());
 
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);

@@ -152,6 +152,18 @@ namespace Tests
             Assert.Empty(otherContent.Children); // its panel uses another layout
         }
 
+        // A template without a floating actions table gives the layout when level 1 actions are not placed in the layout
+        // (the default): there is no table to fill.
+        [Fact]
+        public void Layout_IsGeneratedForATemplateWithoutFloatingActionsTable()
+        {
+            SDPanel panel = NewPanel("NoFloating", SDPanelDesignerEntryPoint._Id);
+            var root = (SDForm)Part(panel).RootElement;
+            root.LayoutObject = new KBObjectReference(Template("NoFloatingLayout", "<layout><table formClass='Small' controlName='MainContainer'><row><cell><table controlName='ContentTable' /></cell></row></table></layout>"));
+
+            Assert.Contains("controlName=\"ContentTable\"", root.GetLayout());
+        }
+
         // A variable the user added to the LayoutContent (it fills no slot) stays when the content follows its layout again;
         // clearing the content's layout in the property grid is accepted.
         [Fact]
