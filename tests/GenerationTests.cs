@@ -299,6 +299,21 @@ namespace Tests
             Assert.Contains("\nLayoutContent_Hint.Caption = 'Shown'", start);
         }
 
+        [Fact]
+        public void LayoutContent_WhoseTextSlotWasRenamed_IsGenerated()
+        {
+            // The content's text block still names the slot that the layout has renamed since (before the panel is updated).
+            Assert.Contains("<layout", InStart(d => d.GenerateWithRenamedTextSlot())[0]);
+        }
+
+        [Fact]
+        public void LayoutGrid_WithALeftOutVariableBasedOnNothing_IsGenerated()
+        {
+            // Whether the grid loads its variables from attributes is asked of each of them: the left-out one, based on
+            // nothing, is not. The grid's load event is written.
+            Assert.Contains("Event LayoutGrid.Load", InStart(d => d.GenerateLayoutGridWithLeftOutVariable())[0]);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -758,6 +773,66 @@ namespace Tests
             var content = panel.Parts.Get<FormDesignerPart>().RootElement.GetChildByType<SD.LayoutContentNode>();
             return new[] { content.GetMethod(new Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute("'Show'", Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.Subroutine,
                 Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum.Internal, "'Show'")) };
+        });
+
+        // The sample's card panel, its content given a text block in the card layout's text slot, which the layout then
+        // renames; the panel is saved before it is updated.
+        public string[] GenerateWithRenamedTextSlot() => Reported(() =>
+        {
+            OpenSample();
+            var layout = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CardLayout");
+            ((BaseDesignerDynamicLayoutRootNode)layout.Parts.Get<FormDesignerPart>().RootElement).Title = "Card";
+            BaseDesignerNode slot = layout.Parts.Get<FormDesignerPart>().RootElement.GetChildByType<Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>().Children.Single();
+            var detail = new System.Xml.XmlDocument();
+            detail.LoadXml("<detail><layout Platform=\"Any Android\"><textblock controlName=\"Title\" /></layout></detail>");
+            layout.PatternPart.PanelElement.FromXml(detail.DocumentElement, Artech.Packages.Patterns.Objects.SerializationFormat.Internal);
+            Save(layout.Parts.Get<FormDesignerPart>());
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CardPanel");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var content = part.RootElement.GetChildByType<SD.LayoutContentNode>();
+            ((SD.TextBlockNode)Add(content, typeof(SD.TextBlockNode))).LayoutSlotName = "Title";
+            slot.InternalName = "Heading";
+
+            Save(part);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            panel.PatternPart.PanelElement.ToXml(written);
+            return new[] { written.InnerXml };
+        });
+
+        // The sample's SD panel with a grid laid out by the card layout, made a grid layout with an optional variable slot
+        // used in the grid's navigation; the grid's content takes variables, and the slot, which finds no attribute to be
+        // based on, is left out. The panel is saved: its events.
+        public string[] GenerateLayoutGridWithLeftOutVariable() => Reported(() =>
+        {
+            OpenSample();
+            var layout = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CardLayout");
+            var root = (BaseDesignerDynamicLayoutRootNode)layout.Parts.Get<FormDesignerPart>().RootElement;
+            root.Title = "Card";
+            root.LayoutType = DynamicLayoutTypeEnum.Grid;
+            BaseDesignerNode elements = root.GetChildByType<Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>();
+            var slot = (Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode)Add(elements, typeof(Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode));
+            slot.InternalName = "Photo";
+            slot.Optional = true;
+            slot.UseInGridNavigation = true;
+            var detail = new System.Xml.XmlDocument();
+            detail.LoadXml("<detail><layout Platform=\"Any Android\"><textblock controlName=\"Title\" /></layout></detail>");
+            layout.PatternPart.PanelElement.FromXml(detail.DocumentElement, Artech.Packages.Patterns.Objects.SerializationFormat.Internal);
+            Save(layout.Parts.Get<FormDesignerPart>());
+            var panel = (Artech.Packages.Patterns.WorkWithDevices.Objects.SDPanel)Get("CustomerPanel");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            BaseDesignerNode grid = Add(part.RootElement, SDNode("LayoutGridNode"));
+            var content = grid.GetChildByType<SD.LayoutContentNode>();
+            content.DefaultSource = SD.DynamicLayoutVariableSourceEnum.Variable;
+            content.DynamicLayout = new KBObjectReference(layout);
+            content.OnDynamicLayoutChanged();
+            content.Children.Single(n => n.GetType().Name == "LayoutVariableNode").Attributes.SetPropertyValue("Include", false);
+
+            Save(part);
+
+            var written = new System.Xml.XmlDocument().CreateElement("detail");
+            panel.PatternPart.PanelElement.ToXml(written);
+            return new[] { written.GetAttribute("events") };
         });
     }
 }

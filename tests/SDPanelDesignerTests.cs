@@ -284,6 +284,27 @@ namespace Tests
             Assert.Single(((Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesGenerator)variable).GetVariables(panel.Parts.Get<Artech.Genexus.Common.Parts.VariablesPart>()));
         }
 
+        // An SDT field placed where no node defines its SDT (a group of the panel) is reported invalid by validation.
+        [Fact]
+        public void SDTVariable_OutsideAnySDT_IsReportedInvalid()
+        {
+            BaseDesignerNode group = Add(Part(NewPanel("Fields", SDPanelDesignerEntryPoint._Id)).RootElement, typeof(GroupNode));
+            BaseDesignerNode field = Add(group, typeof(SDTVariableNode));
+
+            Assert.False(field.IsValid());
+        }
+
+        // A simple order just added to a grid, its attribute not chosen yet, offers no caption until it is.
+        [Fact]
+        public void NewSimpleOrder_OffersNoCaptionBeforeItsAttribute()
+        {
+            BaseDesignerNode grid = Add(Part(NewPanel("Ordered", SDPanelDesignerEntryPoint._Id)).RootElement, typeof(FreeStyleGridNode));
+            var order = (SimpleOrderNode)Add(Add(grid, typeof(OrdersNode)), typeof(SimpleOrderNode));
+
+            Assert.Null(order.AscendingCaption);
+            Assert.Null(order.DescendingCaption);
+        }
+
         // A child declared by its type alone may repeat and is not required: a new group comes empty, and an actions
         // node takes a second action.
         [Fact]
