@@ -136,5 +136,35 @@ namespace Tests
             Assert.Equal("Past", value.DefaultSetName);
             Assert.Empty(value.ManuallyDefinedRanges);
         }
+
+        // The grid edits copies of the ranges: an edit then Cancel leaves the value's own ranges, and an edit after overriding
+        // the followed set leaves the model's default set.
+        [Fact]
+        public void FilterDateSetEditor_EditsCopiesOfTheRanges_CancelKeepsTheValuesRanges_OverridingKeepsTheDefaultSet()
+        {
+            KBModel model = NewModel();
+            var set = new DefaultSemanticDateRangeSet("Past", new List<SemanticDateRange> { new SemanticDateRange("Today", "'Today'", "Today()", "Today()") });
+            SELDAZOGeneralSettings.Get(model).SetPropertyValue("DefaultSemanticDateRanges", new DefaultSemanticDateRangeSetCollection(new List<DefaultSemanticDateRangeSet> { set }));
+            var context = new TypeDescriptorContext(null, new PatternInstanceElement("filter") { Instance = new PatternInstance(model) }.Attributes);
+            var editor = new FilterSemanticDateSetEditor();
+            var old = new FilterSemanticDateSet("Past", new List<SemanticDateRange> { new SemanticDateRange("Week", "'Week'", "Today()-7", "Today()") }, "");
+
+            Assert.Same(old, ModalDialog.Edit<FilterSemanticDateSetEditorControl>(() => editor.EditValue(context, null, old), f =>
+            {
+                ((DataGridView)Find(f, "dgv_SetRanges")).Rows[0].Cells["InternalName"].Value = "Changed";
+                ((Button)Find(f, "btn_Cancel")).PerformClick();
+            }));
+            Assert.Equal("Week", old.ManuallyDefinedRanges[0].InternalName);
+
+            var value = (FilterSemanticDateSet)ModalDialog.Edit<FilterSemanticDateSetEditorControl>(() => editor.EditValue(context, null, new FilterSemanticDateSet()), f =>
+            {
+                ((ComboBox)Find(f, "cb_DefaultRangeSet")).SelectedItem = "Past";
+                ((CheckBox)Find(f, "chbx_overrideDefault")).Checked = true;
+                ((DataGridView)Find(f, "dgv_SetRanges")).Rows[0].Cells["InternalName"].Value = "Changed";
+                ((Button)Find(f, "btn_OK")).PerformClick();
+            });
+            Assert.Equal("Changed", value.ManuallyDefinedRanges[0].InternalName);
+            Assert.Equal("Today", set.Ranges[0].InternalName);
+        }
     }
 }

@@ -69,5 +69,14 @@ namespace Tests
             Assert.Equal("(InvoiceDate),InvoiceId", string.Join(",", order.Attributes));
             Assert.Equal("&Closed = true Or &Name <> 'x'", order.WhenCondition);
         }
+
+        [Fact]
+        public void MemberAccessInAWhenConditionKeepsTheVariableAndItsMember()
+        {
+            var orders = OrdersParser.Parse("InvoiceDate when &Day.Year = 1; InvoiceId when &Day.IsEmpty()", null, new OutputMessages());
+
+            Assert.Equal("&Day.Year = 1", orders[0].WhenCondition);
+            Assert.Equal("&Day.IsEmpty()", orders[1].WhenCondition);
+        }
     }
 }

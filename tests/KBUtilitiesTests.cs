@@ -237,6 +237,72 @@ namespace Tests
             Assert.Single(Regex.Matches(output, "<attribute attributeReference=").Cast<Match>());
         }
 
+        // An objects list file with an empty line between its entries: the empty line is skipped and the panel converted.
+        [Fact]
+        public void ConvertToWebPanelDesigner_SkipsAnEmptyLineOfTheObjectsListFile()
+        {
+            string kbFile = WebPanelDesignerTests.CopyOfSample();
+            string list = Path.Combine(Path.GetTempPath(), $"objects_{Guid.NewGuid():N}.txt");
+            File.WriteAllText(list, "CustomerList\n\nBilling.InvoiceSelection\n");
+
+            RunTask(kbFile, "ConvertToWebPanelDesigner", "MigrationUtils", "ObjectsListFile=" + list);
+
+            Assert.Contains("GridNode InternalName=\"Grid1\"", System.Net.WebUtility.HtmlDecode(WebPanelDesignerTests.ObjectText(kbFile, "InvoiceSelection")));
+        }
+
+        // A reference to a default-named control after other code on its line: the whole line is commented, under the TODO.
+        [Fact]
+        public void MigrationFromHTMLUtils_CommentsTheWholeLineOfAReferenceAfterOtherCode()
+        {
+            string kbFile = WebPanelDesignerTests.CopyOfSample();
+            File.WriteAllText(kbFile, File.ReadAllText(kbFile).Replace("\tTextblock1.Visible = False", "\t&amp;Shown = Textblock1.Visible"));
+
+            Assert.Contains("Ran ExecuteMigrationFromHTMLUtils", WebPanelDesignerTests.RunStart(kbFile, "command", "ExecuteMigrationFromHTMLUtils"));
+            Assert.Contains("\t// TODO: Following line modified in migration to RWD. Check if further actions are necessary.\n//&amp;Shown = Textblock1.Visible", CustomerEntry(kbFile).Replace("\r", ""));
+        }
+
+        // The work with's grid order (descending CustomerName) is the entity services work with's order.
+        [Fact]
+        public void ConvertWWToK2BES_KeepsTheOrdersOfTheWorkWith()
+        {
+            string output = StartDomain.Run(null, "", typeof(WorkWithOrdersConversion), out _);
+            Assert.Contains("ran True", output);
+            Assert.Matches("<workWith [^>]*>.*<orders><order name=\"Order0\"><attribute attributeReference=\"[^\"]*\" ascending=\"False\"", output);
+        }
+
+        public static class WorkWithOrdersConversion
+        {
+            static Artech.Packages.Patterns.Objects.PatternInstanceElement Add(Artech.Packages.Patterns.Objects.PatternInstanceElement parent, string name, string key = null, object value = null)
+            {
+                var element = new Artech.Packages.Patterns.Objects.PatternInstanceElement(name);
+                if (key != null)
+                    element.Attributes.SetPropertyValue(key, value);
+                parent.Children.Add(element);
+                return element;
+            }
+
+            public static string Run()
+            {
+                KBModel model = UIServices.KB.CurrentModel;
+                var trn = model.Objects.GetByName("Customer").OfType<Artech.Genexus.Common.Objects.Transaction>().Single();
+                var ww = new Artech.Packages.Patterns.Objects.PatternInstance(model) { Name = "WorkWithCustomer", Parent = trn };
+                ww.PatternPart.Definition = new Artech.Packages.Patterns.PatternDefinition(Jalnora.SELDAZO.Common.Helpers.LanviRaPatternsConstants.PatternsGuids.WorkWithGUID, "WorkWith");
+                ww.PatternPart.RootElement = new Artech.Packages.Patterns.Objects.PatternInstanceElement("instance");
+                var selection = Add(Add(Add(ww.PatternPart.RootElement, "transaction", "Transaction", trn), "level"), "selection", "Caption", "Customers");
+                var name = Artech.Genexus.Common.Objects.Attribute.Get(model, "CustomerName");
+                Add(Add(selection, "attributes"), "attribute", "Attribute", name);
+                Add(Add(Add(selection, "orders"), "order"), "attribute", "Attribute", name).Attributes.SetPropertyValue("Ascending", "false");
+                foreach (string list in new[] { "modes", "actions", "parameters" })
+                    Add(selection, list);
+                ww.Save();
+
+                bool ran = Artech.Architecture.UI.Framework.Packages.AbstractPackageUI.Exec(new Artech.Common.Framework.Commands.CommandKey(new Guid("EAC2F8AA-8590-11E2-9EA1-176D6188709B"), "ConvertWWToK2BES"), new Artech.Common.Framework.Commands.CommandData(new object[] { "Customer" }), null);
+                var root = new System.Xml.XmlDocument().CreateElement("root");
+                Artech.Packages.Patterns.Objects.PatternInstance.Get(trn, Jalnora.SELDAZO.Common.K2BPattern.EntityServices.Guid).PatternPart.RootElement.ToXml(root);
+                return $"ran {ran}\n{root.OuterXml}";
+            }
+        }
+
         public static class WorkWithConversion
         {
             static Artech.Packages.Patterns.Objects.PatternInstanceElement Add(Artech.Packages.Patterns.Objects.PatternInstanceElement parent, string name, params (string, object)[] values)
