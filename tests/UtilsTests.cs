@@ -245,6 +245,42 @@ namespace Tests
             Assert.Equal(expected, CacheToFile.StyleImageNameFromFileName(model, inCache ? cacheDir + "\\" + relative : relative));
         }
 
+        // ---- issue 53: colours and recoloured images ----
+
+        [Theory]
+        [InlineData(0x8F, "#8F8F8F")]
+        [InlineData(0x88, "#888")]
+        public void ToHtml_ShortensAGreyOnlyWhenBothNibblesMatch(int grey, string expected) =>
+            Assert.Equal(expected, LanviRa.Utils.ColorHandling.Helpers.ToHtml(new Artech.Genexus.Common.Objects.Themes.CustomTypes.ColorType2(Color.FromArgb(grey, grey, grey))));
+
+        [Fact]
+        public void UpdateData_AddsTheStatesAMapLacks()
+        {
+            var scheme = new SchemeColor { Name = "Primary" };
+            scheme.ColorVersions.Add(new SchemeColor.ColorVersion { ColorVariant = "light", BaseColor = "violet", HtmlColor = "#111111" });
+            scheme.ColorVersions.Add(new SchemeColor.ColorVersion { ColorVariant = "light", BaseColor = "green", HtmlColor = "#222222" });
+            var map = new HtmlColorMap("Primary");
+            map.UpdateData(scheme, false);
+            Assert.Equal(new[] { "#111111", "#222222" }, map.ColorStates.Select(s => s.SelectedHtmlColor));
+        }
+
+        [Fact]
+        public void ChangeImageItemColor_KeepsTheDensityOfThePicture()
+        {
+            var (model, _) = NewModel();
+            byte[] png;
+            using (var bm = new Bitmap(2, 2))
+            using (var ms = new MemoryStream())
+            {
+                bm.SetPixel(0, 0, Color.Red);
+                bm.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                png = ms.ToArray();
+            }
+            var item = new Artech.Genexus.Common.ImageItem(model) { Image = new Artech.Genexus.Common.Objects.SingleImage(model, png), Density = "xhdpi" };
+            Assert.Equal("xhdpi", LanviRa.Utils.ImageUtils.ChangeImageItemColor(item, Color.Red, Color.Blue, null, null, "Logo", model).Density);
+            Assert.Equal("xhdpi", LanviRa.Utils.ImageHandling.ImageUtils.ChangeImageItemColor(item, Color.Red, Color.Blue, null, null, "Logo", model).Density);
+        }
+
         // ---- output ----
 
         [Fact]
