@@ -97,6 +97,15 @@ namespace Tests
             Assert.DoesNotContain("\"URL\"", Html(preview));
         }
 
+        [Fact]
+        public void PreviewToolWindow_CreatedByThePackageIsTheWindowShown()
+        {
+            Artech.Architecture.UI.Framework.Controls.IToolWindow created = s_package.CreateToolWindow(LanviRaPreviewWindow.guid);
+            Assert.True(UIServices.ToolWindows.TryGet(LanviRaPreviewWindow.guid, out var shown));
+            Assert.NotNull(created);
+            Assert.Same(shown, created);
+        }
+
         // The size option fills the page's {{SIZE_CSS}} placeholder.
         [Theory]
         [InlineData(0, "width: 480px; min-width: 480px;")]

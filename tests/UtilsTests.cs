@@ -389,5 +389,64 @@ namespace Tests
             Assert.False(LanviRa.Utils.Context.IsRunningInGeneXus);
             Assert.False(LanviRa.Utils.Context.IsRunningWithUI);
         }
+
+        // ---- background jobs ----
+
+        class Job : LanviRa.Utils.Threading
+        {
+            public Func<bool> Work;
+            public override bool Task(params object[] parameters) => Work();
+        }
+
+        static void WaitForJobs()
+        {
+            for (int i = 0; i < 1000 && LanviRa.Utils.Threading.IsWorking; i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        [Fact]
+        public void Threading_AJobThatThrowsEndsItsSectionsAndCompletesFailedWithItsError()
+        {
+            const string window = "UtilsTests.Job";
+            bool? returned = true;
+            var job = new Job { Work = () => { SELDAZOOutput.StartSection("Job", window); throw new InvalidOperationException("job broke"); } };
+            job.WorkComplete += (sender, parameters) => returned = sender.ReturnValue;
+
+            SELDAZOOutput.StartSection("Jobs", window);
+            job.Enqueue();
+            WaitForJobs();
+            bool succeeded = SELDAZOOutput.EndSection();
+
+            Assert.False(returned);
+            Assert.False(succeeded);
+            var lines = ((OutputService)CommonServices.Output).GetLines(window);
+            Assert.Contains("========== Job succeeded ==========", lines);
+            Assert.Contains("error: job broke", lines);
+            Assert.Equal("========== Jobs failed ==========", lines.Last());
+        }
+
+        [Fact]
+        public void Threading_CancelAllCancelsTheQueuedJobsNotTheRunningOnes()
+        {
+            using (var release = new System.Threading.ManualResetEventSlim())
+            {
+                var running = Enumerable.Range(0, 4).Select(i => new Job { Work = () => release.Wait(10000) }).ToList();
+                running.ForEach(j => j.Enqueue());
+                // Every slot is taken, so this one waits in the queue.
+                var queued = new Job { Work = () => true };
+                queued.Enqueue();
+
+                LanviRa.Utils.Threading.CancelAll();
+                release.Set();
+                WaitForJobs();
+
+                Assert.True(queued.CancelRequested);
+                Assert.All(running, j => Assert.False(j.CancelRequested));
+                Assert.Null(queued.ReturnValue);
+            }
+        }
     }
 }

@@ -217,5 +217,22 @@ namespace Tests
             Assert.Equal("executeJavascriptCode('selected(true, 2.5, 7, null)');", mainFrame.ExecutedScripts.Last());
             Assert.Throws<ArgumentOutOfRangeException>(() => browser.RaiseEvent("selected", new object[] { DateTime.Now }));
         }
+
+        [Fact]
+        public void FramesShownTogetherEachLoadTheirOwnHtml()
+        {
+            WebBrowser browser = new WebBrowser(null);
+            var chromium = (ChromiumWebBrowser)browser.Control;
+            chromium.LoadHtml("<iframe name=\"first\" id=\"first\"></iframe><iframe name=\"second\" id=\"second\"></iframe>", WebBrowser.FileProtocol);
+            var page = chromium.GetBrowser();
+            browser.SetHtml("<p>one</p>", page.GetFrame("first"));
+            browser.SetHtml("<p>two</p>", page.GetFrame("second"));
+
+            // The page points each iframe at the file holding its html.
+            var scripts = ((ChromiumFrame)page.MainFrame).ExecutedScripts;
+            string FileOf(string frame) => new Uri(System.Text.RegularExpressions.Regex.Match(scripts.Last(c => c.Contains("'" + frame + "'")), "src = '([^']*)'").Groups[1].Value).LocalPath;
+            Assert.Equal("<p>one</p>", System.IO.File.ReadAllText(FileOf("first")));
+            Assert.Equal("<p>two</p>", System.IO.File.ReadAllText(FileOf("second")));
+        }
     }
 }
