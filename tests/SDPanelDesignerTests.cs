@@ -152,6 +152,18 @@ namespace Tests
             Assert.Empty(otherContent.Children); // its panel uses another layout
         }
 
+        // A template without a floating actions table gives the layout when level 1 actions are not placed in the layout
+        // (the default): there is no table to fill.
+        [Fact]
+        public void Layout_IsGeneratedForATemplateWithoutFloatingActionsTable()
+        {
+            SDPanel panel = NewPanel("NoFloating", SDPanelDesignerEntryPoint._Id);
+            var root = (SDForm)Part(panel).RootElement;
+            root.LayoutObject = new KBObjectReference(Template("NoFloatingLayout", "<layout><table formClass='Small' controlName='MainContainer'><row><cell><table controlName='ContentTable' /></cell></row></table></layout>"));
+
+            Assert.Contains("controlName=\"ContentTable\"", root.GetLayout());
+        }
+
         // A variable the user added to the LayoutContent (it fills no slot) stays when the content follows its layout again;
         // clearing the content's layout in the property grid is accepted.
         [Fact]
@@ -270,6 +282,27 @@ namespace Tests
 
             Assert.True(variable.IsValid());
             Assert.Single(((Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesGenerator)variable).GetVariables(panel.Parts.Get<Artech.Genexus.Common.Parts.VariablesPart>()));
+        }
+
+        // An SDT field placed where no node defines its SDT (a group of the panel) is reported invalid by validation.
+        [Fact]
+        public void SDTVariable_OutsideAnySDT_IsReportedInvalid()
+        {
+            BaseDesignerNode group = Add(Part(NewPanel("Fields", SDPanelDesignerEntryPoint._Id)).RootElement, typeof(GroupNode));
+            BaseDesignerNode field = Add(group, typeof(SDTVariableNode));
+
+            Assert.False(field.IsValid());
+        }
+
+        // A simple order just added to a grid, its attribute not chosen yet, offers no caption until it is.
+        [Fact]
+        public void NewSimpleOrder_OffersNoCaptionBeforeItsAttribute()
+        {
+            BaseDesignerNode grid = Add(Part(NewPanel("Ordered", SDPanelDesignerEntryPoint._Id)).RootElement, typeof(FreeStyleGridNode));
+            var order = (SimpleOrderNode)Add(Add(grid, typeof(OrdersNode)), typeof(SimpleOrderNode));
+
+            Assert.Null(order.AscendingCaption);
+            Assert.Null(order.DescendingCaption);
         }
 
         // A child declared by its type alone may repeat and is not required: a new group comes empty, and an actions

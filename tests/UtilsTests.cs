@@ -245,6 +245,42 @@ namespace Tests
             Assert.Equal(expected, CacheToFile.StyleImageNameFromFileName(model, inCache ? cacheDir + "\\" + relative : relative));
         }
 
+        // ---- issue 53: colours and recoloured images ----
+
+        [Theory]
+        [InlineData(0x8F, "#8F8F8F")]
+        [InlineData(0x88, "#888")]
+        public void ToHtml_ShortensAGreyOnlyWhenBothNibblesMatch(int grey, string expected) =>
+            Assert.Equal(expected, LanviRa.Utils.ColorHandling.Helpers.ToHtml(new Artech.Genexus.Common.Objects.Themes.CustomTypes.ColorType2(Color.FromArgb(grey, grey, grey))));
+
+        [Fact]
+        public void UpdateData_AddsTheStatesAMapLacks()
+        {
+            var scheme = new SchemeColor { Name = "Primary" };
+            scheme.ColorVersions.Add(new SchemeColor.ColorVersion { ColorVariant = "light", BaseColor = "violet", HtmlColor = "#111111" });
+            scheme.ColorVersions.Add(new SchemeColor.ColorVersion { ColorVariant = "light", BaseColor = "green", HtmlColor = "#222222" });
+            var map = new HtmlColorMap("Primary");
+            map.UpdateData(scheme, false);
+            Assert.Equal(new[] { "#111111", "#222222" }, map.ColorStates.Select(s => s.SelectedHtmlColor));
+        }
+
+        [Fact]
+        public void ChangeImageItemColor_KeepsTheDensityOfThePicture()
+        {
+            var (model, _) = NewModel();
+            byte[] png;
+            using (var bm = new Bitmap(2, 2))
+            using (var ms = new MemoryStream())
+            {
+                bm.SetPixel(0, 0, Color.Red);
+                bm.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                png = ms.ToArray();
+            }
+            var item = new Artech.Genexus.Common.ImageItem(model) { Image = new Artech.Genexus.Common.Objects.SingleImage(model, png), Density = "xhdpi" };
+            Assert.Equal("xhdpi", LanviRa.Utils.ImageUtils.ChangeImageItemColor(item, Color.Red, Color.Blue, null, null, "Logo", model).Density);
+            Assert.Equal("xhdpi", LanviRa.Utils.ImageHandling.ImageUtils.ChangeImageItemColor(item, Color.Red, Color.Blue, null, null, "Logo", model).Density);
+        }
+
         // ---- output ----
 
         [Fact]
@@ -262,6 +298,76 @@ namespace Tests
             Assert.Contains("warning: careful", lines);
             Assert.Contains("error: broken", lines);
             Assert.Contains("========== Outer failed ==========", lines);
+        }
+
+        // ---- issue 53 ----
+
+        [Fact]
+        public void VariablesCopy_GivesTheTargetItsOwnVariable()
+        {
+            var (model, _) = NewModel();
+            var source = new WebPanel(model) { Name = "Source" };
+            var target = new WebPanel(model) { Name = "Target" };
+            var original = new Artech.Genexus.Common.Variable("Total", source.Variables) { Length = 8 };
+            source.Variables.Add(original);
+
+            LanviRa.Utils.Variables.Copy(source.Variables, target.Variables);
+            var copy = target.Variables.Variables.Single(v => v.Name == "Total");
+            copy.Length = 12;
+
+            Assert.Same(target.Variables, copy.Part);
+            Assert.Equal(8, original.Length);
+        }
+
+        [Fact]
+        public void ExpressionNode_WritesBalancedMethodCallsAndReferencesItsAttributes()
+        {
+            var (model, root) = NewModel();
+            var att = new Artech.Genexus.Common.Objects.Attribute(model) { Name = "CustomerName", Module = root };
+            att.Save();
+            var call = new ExpressionNode("Trim", ExpressionNode.TokenType.methodName);
+            Assert.Equal(".Trim()", call.ToString());
+
+            var sum = new ExpressionNode("+", ExpressionNode.TokenType.arithmeticOperator);
+            sum.AddChild(new ExpressionNode(att));
+            sum.AddChild(new ExpressionNode("1", ExpressionNode.TokenType.constant));
+            Assert.Equal(new[] { att.Key }, sum.GetReferences(att).Select(r => r.To));
+        }
+
+        [Fact]
+        public void UrlToFile_ReadsBackThePlusSignsOfFileToUrl()
+        {
+            const string file = @"C:\Work\C++ notes\a+b.txt";
+            Assert.Equal(file, FileUtils.UrlToFile(FileUtils.FileToUrl(file)));
+        }
+
+        [Fact]
+        public void AssignStringConstant_KeepsASingleLineAndItsQuotes()
+        {
+            const string expected = "&Msg = \"Say \" + '\"' + \"hi\" + '\"' + \"\"\n";
+            var part = new LanviRa.Utils.ObjectParts.Source();
+            part.AssignStringConstant(new VariableDefinition("Msg"), "Say \"hi\"");
+            var source = new LanviRa.Utils.Source();
+            source.AssignStringConstant(new VariableDefinition("Msg"), "Say \"hi\"");
+
+            Assert.Equal(expected, part.Content);
+            Assert.Equal(expected, source.Content);
+        }
+
+        [Fact]
+        public void ImportXPZ_ACorruptPackageFailsTheImportAndItsSection()
+        {
+            var (model, _) = NewModel();
+            string dir = Path.Combine(Path.GetTempPath(), "UtilsTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "broken.xml"), "<ExportFile><Objects>");
+
+            SELDAZOOutput.StartSection("Import", "UtilsTests.Import");
+            bool imported = ImportExport.ImportXPZ("broken.xml", dir, model, ImportExport.DoNotUpdateToolsImportOptions, "Package");
+            bool sectionSucceeded = SELDAZOOutput.EndSection();
+
+            Assert.False(imported);
+            Assert.False(sectionSucceeded);
         }
 
         [Fact]
@@ -282,6 +388,65 @@ namespace Tests
         {
             Assert.False(LanviRa.Utils.Context.IsRunningInGeneXus);
             Assert.False(LanviRa.Utils.Context.IsRunningWithUI);
+        }
+
+        // ---- background jobs ----
+
+        class Job : LanviRa.Utils.Threading
+        {
+            public Func<bool> Work;
+            public override bool Task(params object[] parameters) => Work();
+        }
+
+        static void WaitForJobs()
+        {
+            for (int i = 0; i < 1000 && LanviRa.Utils.Threading.IsWorking; i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        [Fact]
+        public void Threading_AJobThatThrowsEndsItsSectionsAndCompletesFailedWithItsError()
+        {
+            const string window = "UtilsTests.Job";
+            bool? returned = true;
+            var job = new Job { Work = () => { SELDAZOOutput.StartSection("Job", window); throw new InvalidOperationException("job broke"); } };
+            job.WorkComplete += (sender, parameters) => returned = sender.ReturnValue;
+
+            SELDAZOOutput.StartSection("Jobs", window);
+            job.Enqueue();
+            WaitForJobs();
+            bool succeeded = SELDAZOOutput.EndSection();
+
+            Assert.False(returned);
+            Assert.False(succeeded);
+            var lines = ((OutputService)CommonServices.Output).GetLines(window);
+            Assert.Contains("========== Job succeeded ==========", lines);
+            Assert.Contains("error: job broke", lines);
+            Assert.Equal("========== Jobs failed ==========", lines.Last());
+        }
+
+        [Fact]
+        public void Threading_CancelAllCancelsTheQueuedJobsNotTheRunningOnes()
+        {
+            using (var release = new System.Threading.ManualResetEventSlim())
+            {
+                var running = Enumerable.Range(0, 4).Select(i => new Job { Work = () => release.Wait(10000) }).ToList();
+                running.ForEach(j => j.Enqueue());
+                // Every slot is taken, so this one waits in the queue.
+                var queued = new Job { Work = () => true };
+                queued.Enqueue();
+
+                LanviRa.Utils.Threading.CancelAll();
+                release.Set();
+                WaitForJobs();
+
+                Assert.True(queued.CancelRequested);
+                Assert.All(running, j => Assert.False(j.CancelRequested));
+                Assert.Null(queued.ReturnValue);
+            }
         }
     }
 }
