@@ -272,14 +272,7 @@ namespace Tests
 
         public static class WorkWithOrdersConversion
         {
-            static Artech.Packages.Patterns.Objects.PatternInstanceElement Add(Artech.Packages.Patterns.Objects.PatternInstanceElement parent, string name, string key = null, object value = null)
-            {
-                var element = new Artech.Packages.Patterns.Objects.PatternInstanceElement(name);
-                if (key != null)
-                    element.Attributes.SetPropertyValue(key, value);
-                parent.Children.Add(element);
-                return element;
-            }
+            static Artech.Packages.Patterns.Objects.PatternInstanceElement Add(Artech.Packages.Patterns.Objects.PatternInstanceElement parent, string name, params (string, object)[] values) => WorkWithConversion.Add(parent, name, values);
 
             public static string Run()
             {
@@ -288,10 +281,10 @@ namespace Tests
                 var ww = new Artech.Packages.Patterns.Objects.PatternInstance(model) { Name = "WorkWithCustomer", Parent = trn };
                 ww.PatternPart.Definition = new Artech.Packages.Patterns.PatternDefinition(Jalnora.SELDAZO.Common.Helpers.LanviRaPatternsConstants.PatternsGuids.WorkWithGUID, "WorkWith");
                 ww.PatternPart.RootElement = new Artech.Packages.Patterns.Objects.PatternInstanceElement("instance");
-                var selection = Add(Add(Add(ww.PatternPart.RootElement, "transaction", "Transaction", trn), "level"), "selection", "Caption", "Customers");
+                var selection = Add(Add(Add(ww.PatternPart.RootElement, "transaction", ("Transaction", trn)), "level"), "selection", ("Caption", "Customers"));
                 var name = Artech.Genexus.Common.Objects.Attribute.Get(model, "CustomerName");
-                Add(Add(selection, "attributes"), "attribute", "Attribute", name);
-                Add(Add(Add(selection, "orders"), "order"), "attribute", "Attribute", name).Attributes.SetPropertyValue("Ascending", "false");
+                Add(Add(selection, "attributes"), "attribute", ("Attribute", name));
+                Add(Add(Add(selection, "orders"), "order"), "attribute", ("Attribute", name), ("Ascending", "false"));
                 foreach (string list in new[] { "modes", "actions", "parameters" })
                     Add(selection, list);
                 ww.Save();
@@ -305,7 +298,7 @@ namespace Tests
 
         public static class WorkWithConversion
         {
-            static Artech.Packages.Patterns.Objects.PatternInstanceElement Add(Artech.Packages.Patterns.Objects.PatternInstanceElement parent, string name, params (string, object)[] values)
+            internal static Artech.Packages.Patterns.Objects.PatternInstanceElement Add(Artech.Packages.Patterns.Objects.PatternInstanceElement parent, string name, params (string, object)[] values)
             {
                 var element = new Artech.Packages.Patterns.Objects.PatternInstanceElement(name);
                 foreach ((string key, object value) in values)

@@ -208,12 +208,7 @@ namespace SELDAZO.Packages.Editors.UI
 
 		private static SemanticDateRange CopyRange(SemanticDateRange r)
 		{
-			SemanticDateRange copy = new SemanticDateRange("", "", "", "");
-			copy.InternalName = r.InternalName;
-			copy.DescriptionExpression = r.DescriptionExpression;
-			copy.RangeFromExpression = r.RangeFromExpression;
-			copy.RangeToExpression = r.RangeToExpression;
-			return copy;
+			return new SemanticDateRange(r.InternalName, r.DescriptionExpression, r.RangeFromExpression, r.RangeToExpression);
 		}
 
 		private void cb_DefaultRangeSet_SelectedIndexChanged(object sender, EventArgs e)

@@ -163,7 +163,7 @@ namespace LanviRa.Utils.UI
             int lastPos = int.MinValue;
 
             m_Scintilla.BeginUndoAction();
-            foreach (ScintillaNET.Line line in GetSelectedLines(0).ToList())
+            foreach (ScintillaNET.Line line in GetSelectedLines().ToList())
             {
                 m_Scintilla.InsertText(line.Position, "//");
                 firstPos = Math.Min(firstPos, line.Position);
@@ -196,7 +196,7 @@ namespace LanviRa.Utils.UI
             m_Scintilla.BeginUndoAction();
             // The lines are collected before any edit, so the selection is compared against
             // the unshifted line starts.
-            foreach (ScintillaNET.Line line in GetSelectedLines(0).ToList())
+            foreach (ScintillaNET.Line line in GetSelectedLines().ToList())
             {
                 Match match = commentPrefix.Match(line.Text);
                 if (match.Success)
@@ -209,7 +209,7 @@ namespace LanviRa.Utils.UI
             m_Scintilla.EndUndoAction();
         }
 
-        private IEnumerable<ScintillaNET.Line> GetSelectedLines(int RemovedCharsFromEachLine)
+        private IEnumerable<ScintillaNET.Line> GetSelectedLines()
         {
             // Taken once before any edit. With no selection every caret's own line is yielded.
             bool noSelection = m_Scintilla.Selections.IsEmpty;
@@ -223,7 +223,6 @@ namespace LanviRa.Utils.UI
                     if (selectionEnd > m_Scintilla.Lines[i].Position || noSelection)
                     {
                         yield return m_Scintilla.Lines[i];
-                        selectionEnd -= RemovedCharsFromEachLine;
                     }
                 }
             }

@@ -461,13 +461,11 @@ namespace WWToESConversion.Helper
                     if (tab.Attributes != null)
                     {
                         subWWElement.Attributes = convertAttributesElement(tab.Attributes);
-                    }
-                    int pageParsed;
-                    if (tab.Attributes != null && int.TryParse(tab.Page, out pageParsed))
-                    {
-                        // When tab.Attributes is null, Attributes is not set, so the page is
-                        // skipped.
-                        subWWElement.Attributes.Page = pageParsed;
+                        int pageParsed;
+                        if (int.TryParse(tab.Page, out pageParsed))
+                        {
+                            subWWElement.Attributes.Page = pageParsed;
+                        }
                     }
                     if (tab.Parameters != null)
                     {
