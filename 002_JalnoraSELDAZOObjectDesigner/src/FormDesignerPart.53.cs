@@ -300,10 +300,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 			// Get the version interop
 			IFormDesignerVersionAdapter versionLayerInterop = this.GetGeneratorManager().GetVersionAdapter();
-			// The migration adapter runs only when the stored GeneratorVersion equals the running
-			// generator's version; data from any other version is loaded without it. Data with no
+			// The migration adapter runs only when the stored GeneratorVersion is older than the running
+			// generator's version; data from the same version is loaded without it. Data with no
 			// GeneratorVersion attribute is treated as version 10.8.1.6.
-			bool updateVersion = versionLayerInterop != null && dataGeneratingVersion == serializedGeneratingwithVersion;
+			bool updateVersion = versionLayerInterop != null && dataGeneratingVersion < serializedGeneratingwithVersion;
 			if (updateVersion)
 			{
 				// Switch to the copy held in dataXML so that the element loaded into the tree and
