@@ -179,7 +179,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				GeneratorManagerGuid = generatorManager.GeneratorGuid;
 
 			//get the root element
-			_RootNode = (BaseDesignerRootNode)GeneratorManager.InternalCreateRootNode(this);
+			_RootNode = GeneratorManager == null ? null : (BaseDesignerRootNode)GeneratorManager.InternalCreateRootNode(this);
 			//attach the events
 			InternalAttachEvents(true);
 		}
@@ -349,6 +349,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 			//Change the data to xml document
 			XmlDocument doc = new XmlDocument();
+			if (data.Length == 0)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
 			doc.Load(new MemoryStream(data));
 
 			dataElement = (XmlElement)doc.SelectSingleNode("FormDesignerData");
@@ -365,6 +370,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			GeneratorManagerGuid = new Guid(generatorIdAttr.Value);
 			// GeneratorManagerGuid has to be set before this call, since GetGeneratorManager
 			// resolves the manager from it.
+			if (GetGeneratorManager() == null)
+				return;
 			currentVersion = GetGeneratorManager().GeneratorVersion;
 
 			//Read the generator version, if null use the default version.
