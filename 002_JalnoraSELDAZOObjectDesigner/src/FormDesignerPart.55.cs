@@ -228,6 +228,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		protected override void DeserializeData(byte[] data)
 		{
 			XmlElement root = (XmlElement)KB.CreateFromBuffer(data, null).SelectSingleNode("FormDesignerData");
+			if (root == null)
+			{
+				this.GeneratorManagerGuid = null;
+				return;
+			}
 			XmlDocument doc = new XmlDocument();
 			doc.AppendChild((XmlElement)doc.ImportNode(root, true));
 			// Without a GeneratorId the part has no generator, ShouldIgnorePart returns true, and
@@ -313,7 +318,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		}
 		public BaseDesignerNode SelectSingleElement(string xpath)
 		{
-			return (BaseDesignerNode)this.SelectElements(xpath);
+			foreach (BaseDesignerNode node in this.SelectElements(xpath))
+				return node;
+			return null;
 		}
 		#endregion
 	}
