@@ -256,12 +256,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			XmlElement dataElement = Jalnora.Common.Helpers.Convert.ToXmlDocument(data, null).SelectSingleNode("FormDesignerData") as XmlElement;
 
 			XmlDocument xmlDocument = new XmlDocument();
-			xmlDocument.AppendChild(xmlDocument.ImportNode(dataElement, true));
+			if (dataElement != null)
+				xmlDocument.AppendChild(xmlDocument.ImportNode(dataElement, true));
 
-			// GetAttribute returns an empty string, not null, for a missing attribute, so this
-			// branch is always taken and the Guid constructor is what fails on data without a
-			// GeneratorId.
-			if (dataElement.GetAttribute("GeneratorId") != null)
+			// GetAttribute returns an empty string, not null, for a missing attribute, so data
+			// without a GeneratorId falls through to the null-guid case below.
+			if (dataElement != null && !string.IsNullOrEmpty(dataElement.GetAttribute("GeneratorId")))
 			{
 				XmlAttribute guidAttribute = dataElement.GetAttributeNode("GeneratorId");
 				this.GeneratorManagerGuid = new Guid(guidAttribute.Value);

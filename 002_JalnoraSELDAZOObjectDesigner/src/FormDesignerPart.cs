@@ -381,10 +381,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 			#region Generator Info
 
-			// XmlElement.GetAttribute returns an empty string, never null, for a missing
-			// attribute, so this branch is always taken. A missing GeneratorId then reaches new
-			// Guid with no value.
-			if (dataElement.GetAttribute(GeneratorIdAttributeName) != null)
+			// Data without a GeneratorId loads with no generator.
+			if (dataElement.HasAttribute(GeneratorIdAttributeName))
 			{
 
 				XmlAttribute attributeGeneratorId = dataElement.GetAttributeNode(GeneratorIdAttributeName);
