@@ -231,14 +231,14 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			// because the original reference points at the unconverted data.
 			XmlElement formElement = Jalnora.Common.Helpers.Convert.ToXmlDocument(data, null).SelectSingleNode("FormDesignerData") as XmlElement;
 
-			XmlDocument s = new XmlDocument();
-			s.AppendChild(s.ImportNode(formElement, true));
-
-			if (null == formElement.GetAttribute("GeneratorId"))
+			if (formElement == null || string.IsNullOrEmpty(formElement.GetAttribute("GeneratorId")))
 			{
 				this.GeneratorManagerGuid = null;
 				return;
 			}
+
+			XmlDocument s = new XmlDocument();
+			s.AppendChild(s.ImportNode(formElement, true));
 
 			XmlAttribute generatorId = formElement.GetAttributeNode("GeneratorId");
 			this.GeneratorManagerGuid = new Guid(generatorId.Value);
