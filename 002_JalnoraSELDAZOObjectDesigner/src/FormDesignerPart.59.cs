@@ -294,9 +294,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			// The data element is copied into its own document so the version adapter can rewrite
 			// it without touching the loaded source document.
 			XmlDocument document=new XmlDocument();
-			document.AppendChild(document.ImportNode(dataElement, true));
+			if (dataElement!=null)
+				document.AppendChild(document.ImportNode(dataElement, true));
 
-			if (dataElement.GetAttribute("GeneratorId")!=null)
+			if (dataElement!=null && dataElement.GetAttribute("GeneratorId")!=null)
 			{
 				XmlAttribute att=(XmlAttribute)dataElement.GetAttributeNode("GeneratorId");
 				GeneratorManagerGuid=new Guid(att.Value);
