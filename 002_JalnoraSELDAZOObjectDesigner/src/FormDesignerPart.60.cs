@@ -247,6 +247,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		protected override void DeserializeData(byte[] data)
 		{
             XmlElement dataElement = (XmlElement)Jalnora.Common.Helpers.Convert.ToXmlDocument(data, null).SelectSingleNode("FormDesignerData");
+            if(dataElement == null)
+            {
+                GeneratorManagerGuid = null;
+                return;
+            }
             XmlDocument doc = new XmlDocument();
             doc.AppendChild(doc.ImportNode(dataElement, true));
 
@@ -294,7 +299,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		/// <summary>
 		/// Builds a new root node through the generator and loads it from the first child element.
 		/// It returns false when there is no element or the element has no children. The tree is
-		/// always read as Internal, whatever format is passed in.
+		/// read in the format passed in.
 		/// </summary>
 		private bool DeserializeDataFrom(XmlElement dataElement, IGeneratorManager generatorManager, SerializationFormat format)
 		{
@@ -319,7 +324,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 					_RootNode = (BaseDesignerRootNode)generatorManager.CreateRootNode(this);
 
-					RootElement.FromXml(rootElement, SerializationFormat.Internal, ref disregardVariables, ref disregardEvents, true);
+					RootElement.FromXml(rootElement, format, ref disregardVariables, ref disregardEvents, true);
 
 					return true;
 				}
@@ -1199,7 +1204,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             // When the imported part carries a Data element, its object is removed from
             // importedWebPanels. OnSaveKBObject releases only objects still left in that list, so
             // a panel imported with designer data keeps its part.
-            if(((XPathNavigator)partNavigator).SelectChildren("Data", ((XPathNavigator)partNavigator).BaseURI).Count > 0)
+            if(((XPathNavigator)partNavigator).SelectChildren("Data", string.Empty).Count > 0)
             {
                 if(importedWebPanels != null && importedWebPanels.Contains(((Jalnora.Udm.Framework.Entity)((KBObjectPart)formDesignerPart).KBObject).Guid))
                     importedWebPanels.Remove(((Jalnora.Udm.Framework.Entity)((KBObjectPart)formDesignerPart).KBObject).Guid);

@@ -1474,7 +1474,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		/// </summary>
 		internal static void Import(FormDesignerPart formDesignerPart, XPathNavigator partNavigator, ImportOptions options, BaseCollection<Guid> importedWebPanels)
 		{
-			if (partNavigator.SelectChildren("Data", partNavigator.BaseURI).Count > 0)
+			if (partNavigator.SelectChildren("Data", string.Empty).Count > 0)
 			{
 
 				if (importedWebPanels != null && importedWebPanels.Contains(formDesignerPart.KBObject.Guid))
