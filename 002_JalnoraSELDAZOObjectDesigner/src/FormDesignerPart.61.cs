@@ -239,9 +239,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             // The element is copied into its own document so the adapter can rewrite it without
             // touching the loaded byte data.
             XmlDocument xmlDocument = new XmlDocument();
-            xmlDocument.AppendChild(xmlDocument.ImportNode(internalElement, true));
+            if (internalElement != null)
+                xmlDocument.AppendChild(xmlDocument.ImportNode(internalElement, true));
 
-            if (internalElement.GetAttributeNode("GeneratorId") != null)
+            if (internalElement != null && internalElement.GetAttributeNode("GeneratorId") != null)
             {
                 XmlAttribute typeAttr = internalElement.GetAttributeNode("GeneratorId");
                 GeneratorManagerGuid = new Guid(typeAttr.Value);
@@ -306,7 +307,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                         // Every load creates a new root node, so any previous model is discarded,
                         // not merged.
                         _RootNode = generatorManager.CreateRootNode(this);
-                        this.RootElement.FromXml(rootElement, SerializationFormat.Internal, ref rootAttributeNames, ref rootElementNames, true);
+                        this.RootElement.FromXml(rootElement, format, ref rootAttributeNames, ref rootElementNames, true);
                         return true;
                     }
                 }
