@@ -163,7 +163,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		{
 			XmlDocument doc = new XmlDocument();
 			// With no generator the saved document is empty. That data has no FormDesignerData
-			// element, so DeserializeData depends on SelectSingleNode finding it.
+			// element, so DeserializeData treats it as a part with no generator.
 			if (GeneratorManager != null)
 			{
 				XmlElement xml = doc.CreateElement("FormDesignerData");
@@ -198,6 +198,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		protected override void DeserializeData(byte[] data)
 		{
 			XmlElement serializedRoot = (XmlElement)Jalnora.Common.Helpers.Convert.ToXmlDocument(data, null).SelectSingleNode("FormDesignerData");
+			if (serializedRoot == null)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
 			XmlDocument doc = new XmlDocument();
 			// A standalone copy is built because the version adapter rewrites a whole XmlDocument,
 			// and serializedRoot is re-read from this copy after conversion.
@@ -253,7 +258,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 							// A fresh root is created for every load. The lists filled by FromXml
 							// are local and are discarded.
 							_RootNode = (BaseDesignerRootNode)generatorManager.CreateRootNode(this);
-							RootElement.FromXml(serializedRoot, SerializationFormat.Internal, ref lastVariables, ref lastEvents, true);
+							RootElement.FromXml(serializedRoot, format, ref lastVariables, ref lastEvents, true);
 							serialized = true;
 						}
 					}
