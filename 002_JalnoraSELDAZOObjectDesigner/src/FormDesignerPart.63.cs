@@ -214,9 +214,14 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 		protected override void DeserializeData(byte[] data)
 		{
-			// The stored blob always has a FormDesignerData root; its first child element holds
+			// A blob saved with a generator has a FormDesignerData root; its first child element holds
 			// the root node, written under the node type's full name.
 			XmlElement xmlElement = (XmlElement)Jalnora.Common.Helpers.Convert.ToXmlDocument(data, null).SelectSingleNode("FormDesignerData");
+			if (xmlElement == null)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
 			XmlDocument xmlDocument = new XmlDocument();
 			xmlDocument.AppendChild(xmlDocument.ImportNode(xmlElement, true));
 
@@ -288,7 +293,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					// The root node is recreated on every load, dropping any previous tree before
 					// FromXml fills it.
 					_RootNode = generatorManager.CreateRootNode(this);
-					this.RootElement.FromXml(rootElement, SerializationFormat.Internal, ref lastVariables, ref lastControls, true);
+					this.RootElement.FromXml(rootElement, format, ref lastVariables, ref lastControls, true);
 
 					return true;
 				}
