@@ -278,7 +278,7 @@ public partial class FormDesignerPart : KBObjectPart, IXPathNavigable, IOptional
             // dropped.
             _RootNode = (BaseDesignerRootNode)generatorManager.CreateRootNode(this);
 
-            RootElement.FromXml(rootElement, FormDesignerPart.SerializationFormat.Internal,
+            RootElement.FromXml(rootElement, format,
                 ref actualGeneratedVariables, ref actualGeneratedEvents, true);
 
             return true;
