@@ -293,6 +293,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 
 			dataElement = (XmlElement)Jalnora.Common.Helpers.Convert.ToXmlDocument(data, null).SelectSingleNode("FormDesignerData");
 
+			if (dataElement == null)
+			{
+				GeneratorManagerGuid = null;
+				return;
+			}
+
 			serializationContainer = new XmlDocument();
 			// Works on a copy in a fresh document so the version adapter can rewrite it without
 			// touching the loaded bytes.
