@@ -260,12 +260,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             // rewrite it in place without touching the buffer that was read.
             XmlElement dataElement = (XmlElement)Jalnora.Common.Helpers.Convert.ToXmlDocument(data, null).SelectSingleNode("FormDesignerData");
             XmlDocument doc = new XmlDocument();
-            doc.AppendChild(doc.ImportNode(dataElement, true));
+            if (dataElement != null)
+                doc.AppendChild(doc.ImportNode(dataElement, true));
 
-            // GetAttribute returns an empty string rather than null when the attribute is missing,
-            // so this branch is always taken and a missing GeneratorId fails inside the Guid
-            // constructor.
-            if (dataElement.GetAttribute("GeneratorId") != null)
+            // This branch is taken only when FormDesignerData carries a GeneratorId attribute;
+            // otherwise the part is left with no generator.
+            if (dataElement != null && dataElement.HasAttribute("GeneratorId"))
             {
                 XmlAttribute attr = dataElement.GetAttributeNode("GeneratorId");
                 this.GeneratorManagerGuid = new Guid(attr.Value);
