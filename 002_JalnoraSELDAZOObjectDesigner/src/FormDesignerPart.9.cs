@@ -398,7 +398,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                 this._RootNode = (BaseDesignerRootNode)generatorManager.CreateRootNode(formDesigner: this);
                 // bContinueOnError is true, so the load goes on past faulty nodes, and result
                 // stays true even when some nodes were skipped.
-                this.RootElement.FromXml(xmlElement: xmlElement, format: FormDesignerPart.SerializationFormat.Internal, linkGuids: ref linkGuids, instancedObjectGuids: ref instancedObjectGuids, bContinueOnError: true);
+                this.RootElement.FromXml(xmlElement: xmlElement, format: format, linkGuids: ref linkGuids, instancedObjectGuids: ref instancedObjectGuids, bContinueOnError: true);
                 result = true;
             }
             finally
