@@ -424,6 +424,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				}
 				else if (!rule.Contains(lastRules))
 				{
+					newRulesSource.AppendLine(rule);
 					newRulesSource.AppendLine();
 					newRulesSource.AppendLine(rulesPart.GetHandlerStart(false, "=========Rules Begin========="));
 					newRulesSource.AppendLine(currentRules);
@@ -435,9 +436,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				else
 				{				
 					string newRule;
-					// Only the old generated text is swapped for the new, and the entire result is
-					// then wrapped in fresh markers. For example, rule "A X" with lastRules "X"
-					// and currentRules "Y" gives the markers around "A Y". Every occurrence of
+					// Only the old generated text is swapped for the new, and the markers already
+					// in the source are kept. For example, rule "A X" with lastRules "X"
+					// and currentRules "Y" gives "A Y". Every occurrence of
 					// lastRules is replaced.
 					newRule = rule.Replace(lastRules, currentRules);
 
@@ -446,7 +447,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					newRulesSource.AppendLine(newRule);
 					newRulesSource.AppendLine(rulesPart.GetHandlerEnd(false, "=========Rules End========="));
 					newRulesSource.AppendLine();
-					rulesPart.Source = newRulesSource.ToString();
+					rulesPart.Source = newRule;
 					rulesPart.OnInvalidate(true);
 				}
 			}
