@@ -44,7 +44,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			if (((IObjectGenerator) objectGenerator).ShouldGenerateObject())
 			{
 				KBObject kbObject = null;
-				// No GUID stored yet means this is the first generation. The new object's Id is
+				// No GUID stored yet means this is the first generation. The new object's GUID is
 				// recorded on the node.
 				if (((BaseDesignerNode)node).GetGeneratedObjectGUIDFromId(((IObjectGenerator)objectGenerator).Id) == null)
 				{
@@ -108,7 +108,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			// earlier reference.
 			if (setGuidToProperty)
 			{
-				((BaseDesignerNode)node).SetGeneratedObjectGUIDFromId(((IObjectGenerator)objectGenerator).Id, kbObjectGenerated.Id.ToString());
+				((BaseDesignerNode)node).SetGeneratedObjectGUIDFromId(((IObjectGenerator)objectGenerator).Id, kbObjectGenerated.Guid.ToString());
 			}
 			
 			if (created)
