@@ -45,7 +45,7 @@ string nodeName;
 // Node must not be null here, because its InternalName is read without a check.
 if (string.IsNullOrEmpty(_node.InternalName))
 {
-nodeName = ((KBObjectPosition)this).ToString();
+nodeName = base.ToString();
 }
 else
 {
