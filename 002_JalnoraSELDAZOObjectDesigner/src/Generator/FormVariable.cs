@@ -14,6 +14,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
 		internal FormVariable(FormVariable formVariable)
 		{
 			InternalId = formVariable.InternalId;
+			IdIsActualName = formVariable.IdIsActualName;
 			// The copy starts with no replacement link.
 			ReplacedFormVariable = null;
 			// Reloads the variable by name from its part so the copy points at the current
