@@ -34,7 +34,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
 	/// </summary>
 	[System.AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	[System.Diagnostics.DebuggerDisplay("InternalId={_internalId},ImageName={_ImageName}, ResourceType={_resource}")]
-	sealed public class IconDefAttribute : BaseDescriptor
+	sealed public partial class IconDefAttribute : BaseDescriptor
 	{
 		/// <summary>
 		/// This property is read-only and backed by a field of BaseDescriptor, so it cannot be set
