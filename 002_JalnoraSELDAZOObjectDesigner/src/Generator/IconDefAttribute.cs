@@ -6,7 +6,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
     /// Multiple icons may be declared on one class, and subclasses inherit them.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
-    public sealed class IconDefAttribute : Attribute
+    public sealed partial class IconDefAttribute : Attribute
     {
         /// <summary>
         /// The image name is stored as given, with no check.
