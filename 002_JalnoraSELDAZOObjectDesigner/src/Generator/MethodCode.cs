@@ -12,7 +12,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
     {
         Event,
         Subroutine,
-        MethodInlined,
         Standard,
         Trigger,
         FormEvent,

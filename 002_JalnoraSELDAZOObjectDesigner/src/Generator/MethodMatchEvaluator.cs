@@ -27,9 +27,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
                 // Stored names carry one extra character at each end, so a 6-character name
                 // compares by its middle 4. A name shorter than 2 characters throws here.
                 string actualOldName = item.OldMethod.Name.Substring(1, item.OldMethod.Name.Length - 2);
-                // Only inlined methods whose name actually changed are rewritten. The first
+                // Only subroutines whose name actually changed are rewritten. The first
                 // matching entry wins.
-                if (item.OldMethod.Type == MethodType_Enum.MethodInlined &&
+                if (item.OldMethod.Type == MethodType_Enum.Subroutine &&
                     string.Equals(matchValue, actualOldName) && !string.Equals(item.NewMethod.Name, item.OldMethod.Name))
                 {
                     return match.ToString().Replace(matchValue, item.NewMethod.Name.Substring(1, item.NewMethod.Name.Length - 2));
