@@ -33,10 +33,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 	public sealed class ChildDefinitionAttribute : BaseDescriptor
 	{
 		/// <summary>
-		/// Get-only, so these stay at their defaults in attribute usage.
+		/// Settable as named arguments in attribute usage.
 		/// </summary>
-		public bool Optional { get; }
-		public bool Multiple { get; }
+		public bool Optional { get; set; }
+		public bool Multiple { get; set; }
 		public string Category { get; set; }
 		public bool IncludeInDefault { get; set; }
 	}
