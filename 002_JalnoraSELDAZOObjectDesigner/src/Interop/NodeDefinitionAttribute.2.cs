@@ -8,7 +8,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
     /// definition.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
-    public sealed class NodeDefinitionAttribute : BaseDescriptor
+    public sealed partial class NodeDefinitionAttribute : BaseDescriptor
     {
         /// <summary>
         /// Has no setter, so it cannot be set as a named argument when the attribute is applied.
