@@ -9,7 +9,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 	/// One per node class, not inherited by subclasses.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
-	public sealed class NodeDefinitionAttribute : BaseDescriptor
+	public sealed partial class NodeDefinitionAttribute : BaseDescriptor
 	{
 		/// <summary>
 		/// Has no setter, so it can only be fixed in code, not in attribute usage syntax.
