@@ -8,7 +8,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
     /// It is obligatory.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
-	public sealed class NodeDefinitionAttribute : Attribute
+	public sealed partial class NodeDefinitionAttribute : Attribute
 	{
 		
 
