@@ -22,9 +22,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Resolvers
 		{
 			if (value != null)
 			{
-				// == on object compares references, so a boxed value equal to an item's value but
-				// not the same instance falls through to ToString.
-				IEnumerable<ValuesItem> result = _values.Where(v => v.Value == value);
+				// Equals compares by value, so a boxed value equal to an item's value matches
+				// even when it is not the same instance.
+				IEnumerable<ValuesItem> result = _values.Where(v => object.Equals(v.Value, value));
 				if (result != null && result.Any())
 					return result.First().Name;
 				return value.ToString();
