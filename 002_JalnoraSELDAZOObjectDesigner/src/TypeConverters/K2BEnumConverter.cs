@@ -31,7 +31,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.TypeConverters
         {
             if (value != null)
             {
-                if (value.GetType() == typeof(string))
+                if (value.GetType() != typeof(string))
                 {
                     return null;
                 }
