@@ -25,15 +25,15 @@ namespace Jalnora.SELDAZO.ObjectDesigner.TypeConverters
 			if (value == null)
 				return null;
 
-			// Any string input yields null, so text typed in the grid is never parsed back into an
-			// enum value.
-			if (value.GetType() == typeof(string))
+			// Non-string input yields null; text typed in the grid is matched against the member
+			// names.
+			if (value.GetType() != typeof(string))
 			{
 				return null;
 			}
 			else
 			{
-				// For non-string input, the result is the matching field name as a string, not the
+				// For string input, the result is the matching field name as a string, not the
 				// enum value itself.
 				foreach (FieldInfo fi in _EnumType.GetFields())
 				{
