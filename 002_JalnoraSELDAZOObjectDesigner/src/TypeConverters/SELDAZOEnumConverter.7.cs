@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.TypeConverters
 {
-	public class SELDAZOEnumConverter : EnumConverter
+	public partial class SELDAZOEnumConverter : EnumConverter
 	{
 		public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
 		{
