@@ -812,11 +812,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 		{
 			if (_FormDesignerPart.GeneratorManager.GetNodeInfo(GetType()).NodeDefinitionAttribute.ChildrenOrdered)
 			{
-				// For ordered children this always returns false. The result of the bounds check
-				// is discarded.
+				// For ordered children the index must fall within the type's current bounds.
 				var bounds = CurrentChildBounds(type);
-				bounds?.BetweenRange(suggestIndex);
-				return false;
+				return bounds?.BetweenRange(suggestIndex) ?? false;
 			}
 
 			return SupportChildType(type);
@@ -858,10 +856,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 			{
 				if (onlyOne)
 				{
-					// If an only-one child type is not present yet, control falls through to the
-					// exception below.
+					// If an only-one child type is not present yet, it can go anywhere.
 					if (GetChildByType(type) != null)
 						return null;
+					return new Bounds(-1, Children.Count);
 				}
 				else
 				{
@@ -1456,9 +1454,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
                 string controlInGenerator = control;
                 foreach (Capture capt in match.Groups[1].Captures)
                 {
-                    // Every placeholder takes this node's generated name, including
-                    // ParentInternalName.
-                    controlInGenerator = control.Replace("{" + capt.Value + "}", InternalNameUsedInGenerator);
+                    // ParentInternalName takes the parent's generated name. Every other
+                    // placeholder takes this node's generated name.
+                    controlInGenerator = control.Replace("{" + capt.Value + "}", capt.Value.Equals("ParentInternalName", StringComparison.InvariantCultureIgnoreCase) ? Parent.InternalNameUsedInGenerator : InternalNameUsedInGenerator);
                 }
                 return controlInGenerator;
             }
@@ -2103,9 +2101,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 
             // Every slot between the current and the target index must hold the same type. A node
             // can move only within its own run of siblings. For example, at index 2 with target 4,
-            // slots 2 and 3 are checked.
+            // slots 2 to 4 are checked.
             int min = Index;
-            int max = Math.Min(suggestIndex, Parent.Children.Count);
+            int max = Math.Min(suggestIndex + 1, Parent.Children.Count);
             if (suggestIndex < this.Index)
             {
                 min = Math.Max(0, suggestIndex);
