@@ -209,9 +209,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner.XPathNavegators
             else if (_NodeType == XPathNodeType.Element)
             {
                 // The parent may be the root node, in which case MoveNavigator switches the node
-                // type to Root. From an attribute this returns false instead of going back to the
-                // owning element.
+                // type to Root. From an attribute this goes back to the owning element.
                 MoveNavigator(_CurrentNode.Parent);
+                return true;
+            }
+            else if (_NodeType == XPathNodeType.Attribute)
+            {
+                MoveNavigator(_CurrentNode);
                 return true;
             }
 
