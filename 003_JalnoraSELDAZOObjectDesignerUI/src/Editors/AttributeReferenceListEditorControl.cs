@@ -101,6 +101,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
         private void InitializeGridValues()
         {
             this.dgv_Attributes.Rows.Clear();
+            if (this.m_value == null)
+            {
+                return;
+            }
             foreach (var attr in this.m_value.ReferencedAttributes)
             {
                 this.AddKBObjectReference(attr);
