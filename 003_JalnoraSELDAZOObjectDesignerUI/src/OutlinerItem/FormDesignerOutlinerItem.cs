@@ -33,8 +33,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem
             _parent = parent;
 			_dataNode = baseDesignerNode;
 		   
-			// Handlers are attached before the children are built. Nothing unsubscribes them, so
-			// the node keeps this item alive.
+			// Handlers are attached before the children are built. They are detached when the node
+			// moves to another parent and a new item replaces this one.
 			_dataNode.OnAddNode += DataNode_OnAddNode;
 			_dataNode.OnRemoveNode += DataNode_OnRemoveNode;
 			_dataNode.OnIndexChange += DataNode_OnIndexChange;
@@ -62,6 +62,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem
 		{
 			//Insert new DataNode
             this.Parent._outlinerItems.Insert(e.Node.Index, new FormDesignerOutlinerItem(e.Node, _editor, this.Parent));
+            Detach();
 
             ((Artech.Common.Properties.PropertiesObject)e.Node.Attributes).ResetProperty("OnParentChange");
 		}
@@ -110,6 +111,19 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem
 		internal BaseDesignerNode DataNode
 		{
 			get { return _dataNode; }
+		}
+
+		private void Detach()
+		{
+			_dataNode.OnAddNode -= DataNode_OnAddNode;
+			_dataNode.OnRemoveNode -= DataNode_OnRemoveNode;
+			_dataNode.OnIndexChange -= DataNode_OnIndexChange;
+			_dataNode.AfterParentChange -= DataNode_AfterParentChange;
+			_dataNode.BeforeParentChange -= DataNode_BeforeParentChange;
+			foreach (IOutlinerItem child in _outlinerItems)
+			{
+				((FormDesignerOutlinerItem)child).Detach();
+			}
 		}
 
 		#region IOutlinerItem Members
