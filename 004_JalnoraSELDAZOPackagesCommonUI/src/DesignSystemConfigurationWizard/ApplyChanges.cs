@@ -283,9 +283,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 			DesignSystemCfgSettings.Instance.ColorScheme.Name = result.SelectedColorSchemeName.Value;
 			// Only changed colours are stored. The selected colour is passed twice to
 			// HtmlColorMap.
-			DesignSystemCfgSettings.Instance.ColorScheme.ChangedColors = new List<HtmlColorMap>(from x in result.SelectedColorSchemeColors.Values
+			if (result.SelectedColorSchemeColors != null)
+			{
+				DesignSystemCfgSettings.Instance.ColorScheme.ChangedColors = new List<HtmlColorMap>(from x in result.SelectedColorSchemeColors.Values
 																								where x.Changed == true
 																								select new HtmlColorMap(x.Name, x.DefaultHtmlColor, x.SelectedHtmlColor, x.SelectedHtmlColor));
+			}
 			DesignSystemCfgSettings.Instance.SelectedWebLayoutSetDescription = result.SelectedWebLayoutSet.Value.Description;
 			DesignSystemCfgSettings.Instance.OutputMasterPageName = result.OutMasterPageName;
 			DesignSystemCfgSettings.Instance.OutputMasterPageDescription = result.OutMasterPageDescription;
