@@ -734,7 +734,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static void DisposeForm(object a, bool e)
 		{
-			((Form)a).Dispose(e);
+			((DSCwizard)a).Dispose(e);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
