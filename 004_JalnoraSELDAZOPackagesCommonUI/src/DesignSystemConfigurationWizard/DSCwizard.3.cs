@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 			// The preview provider is refreshed before the settings caches are reloaded and the
 			// theme's DefaultUX is applied, so the values read below reflect the newly selected
 			// theme.
-			PagePreviewProvider.RefreshObject(new KBObjectNameKey(KBModel, typeof(Theme).GUID, new QualifiedName(WizardResult.SelectedThemeItem.Value.Name)));
+			PagePreviewProvider.RefreshObject(new KBObjectNameKey(KBModel, typeof(Jalnora.Genexus.Common.Objects.Theme).GUID, new QualifiedName(WizardResult.SelectedThemeItem.Value.Name)));
 
 			SELDAZOGeneralSettings.InstanceCache.Reload();
 			WebPanelDesignerSettings.InstanceCache.Reload();
