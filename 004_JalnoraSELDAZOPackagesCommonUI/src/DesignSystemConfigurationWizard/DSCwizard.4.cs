@@ -102,8 +102,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 
 		private bool SelectSizes_Applies()
 		{
-			// The step is shown only when the theme has more than one items group.
-			return this.WizardResult.SelectedThemeItem.Value.ItemsGroup.Count > 1;
+			// The step is shown only when the theme has at least one items group.
+			return this.WizardResult.SelectedThemeItem.Value.ItemsGroup.Count > 0;
 		}
 
 		private void SelectSizes_OnActivate()
