@@ -85,9 +85,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 
 
 			GridActionsVisibilityCtl.Items.Clear();
-			// The cast to string[] is done on the array returned by Enum.GetValues; it holds only
-			// if GridActionsVisibility's values can be read as strings.
-			string[] visibilities = (string[])Enum.GetValues(typeof(GridActionsVisibility));
+			// The names of GridActionsVisibility's values are read as strings from
+			// Enum.GetNames.
+			string[] visibilities = Enum.GetNames(typeof(GridActionsVisibility));
 			for (int i = 0; i < visibilities.Length; i++)
 			{
 				string s = visibilities[i];
