@@ -160,9 +160,9 @@ private string ChangeThemeImagesColors(string css, Dictionary<string, HtmlColorM
 		{
 			if (selectedColorSchemeColors == null)
 				return css;
-			// Each url('...') match is passed whole, including the url(' wrapper, to
-			// ChangeThemeImageColor, and the return value replaces the whole match.
-			css = Regex.Replace(css, @"url\('(.*?)'\)", m => ChangeThemeImageColor(m.Value, selectedColorSchemeColors), RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			// Only the path inside each url('...') match is passed to ChangeThemeImageColor,
+			// and the return value is put back inside the url(' wrapper.
+			css = Regex.Replace(css, @"url\('(.*?)'\)", m => "url('" + ChangeThemeImageColor(m.Groups[1].Value, selectedColorSchemeColors) + "')", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 			return css;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
