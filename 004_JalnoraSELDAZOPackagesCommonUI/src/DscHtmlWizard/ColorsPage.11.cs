@@ -81,7 +81,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				// would still trigger an update.
 				value = ColorHandling.Helpers.RgbToHex(value);
 				var colorState = (HtmlColorMap.ColorState)item.GetColorState(ColorsPage.Result.SelectedColorVariant);
-				if(colorState.SelectedHtmlColor == value)
+				if(colorState != null && colorState.SelectedHtmlColor == value)
 					return;
 
 				var updateDscPropertiesResult = ColorsPage.Result.SetColorMap(item, ColorsPage.Result.SelectedColorVariant, value);
