@@ -126,7 +126,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					return;
 				}
 
-				if (colorMap.GetColorState(ColorsPage.Result.SelectedColorVariant).IsDefaultColor)
+				if (colorMap.GetColorState(ColorsPage.Result.SelectedColorVariant)?.IsDefaultColor != false)
 				{
 					return;
 				}
