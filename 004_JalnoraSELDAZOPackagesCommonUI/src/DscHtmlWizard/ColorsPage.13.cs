@@ -236,7 +236,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
             Helpers.CheckMasterPage(Result);
             // The sample layout object is set before the sample components are rebuilt, and the
             // variant is set again because it may have changed on another page.
-            Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(LanviRa.Utils.Context.Model);
+            Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(LanviRa.Utils.Context.Model);
             Result.PreviewProvider.ColorVariant = Result.SelectedColorVariant;
 
             // Components are cleared first so activating the page again does not add the samples
