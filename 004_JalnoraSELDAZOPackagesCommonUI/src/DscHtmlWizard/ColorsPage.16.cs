@@ -71,8 +71,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				// Convert to hex before comparing, so an unchanged color given in RGB form is not
 				// treated as an edit.
 				value = LanviRa.Utils.ColorHandling.Helpers.RgbToHex(value);
-				LanviRa.Utils.HtmlColorMap.ColorState colorState = colorMap.GetColorState(Result.SelectedColorVariant);
-                if (colorState.SelectedHtmlColor == value)
+				LanviRa.Utils.HtmlColorMap.ColorState colorState = GetVariantColorState(colorMap, colorName);
+                if (colorState == null || colorState.SelectedHtmlColor == value)
 					return;
 				// The scheme colors are re-sent only when SetColorMap returns true. Otherwise only
 				// this color changed, and the page already shows its new value.
@@ -86,13 +86,23 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				HtmlColorMap colorMap = Result.GetColorMap(colorName);
 				if (colorMap == null)
 					return;
-				if (colorMap.GetColorState(Result.SelectedColorVariant).IsDefaultColor)
+				HtmlColorMap.ColorState resetState = GetVariantColorState(colorMap, colorName);
+				if (resetState == null || resetState.IsDefaultColor)
 					return;
-				if (Result.SetColorMap(colorMap, Result.SelectedColorVariant, colorMap.GetColorState(Result.SelectedColorVariant).DefaultHtmlColor))
+				if (Result.SetColorMap(colorMap, Result.SelectedColorVariant, resetState.DefaultHtmlColor))
 					ChangeColorSchemeColors(Result.SelectedColorScheme, Result.SelectedColorVariant);
 				else
 					ColorsPage.RaiseEvent("reset", new object[] { colorName });
 				UpdatePreview();
+			}
+
+			private HtmlColorMap.ColorState GetVariantColorState(HtmlColorMap colorMap, string colorName)
+			{
+				HtmlColorMap.ColorState colorState = colorMap.GetColorState(Result.SelectedColorVariant);
+				if (colorState != null)
+					return colorState;
+				LanviRa.Utils.SchemeColor.ColorVariant schemeColorVariant = Result.DscTheme.GetColorScheme(Result.SelectedColorScheme)?.GetSchemeColorVariant(colorMap.Name, Result.SelectedColorVariant);
+				return schemeColorVariant == null ? null : new HtmlColorMap.ColorState(schemeColorVariant, colorName);
 			}
 
 			class ColorScheme
