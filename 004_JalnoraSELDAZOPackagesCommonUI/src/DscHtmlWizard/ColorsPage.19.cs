@@ -40,7 +40,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		public override void OnActivate()
 		{
 		    Helpers.CheckMasterPage(Result);
-		    Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(LanviRa.Utils.Context.Model);
+		    Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(LanviRa.Utils.Context.Model);
 		    Result.PreviewProvider.ColorVariant = Result.SelectedColorVariant;
 		    Result.PreviewProvider.ClearSampleComponents();
 		    Result.PreviewProvider.AddSampleComponent("General", Result.SelectedWebLayoutSet.NonGridSampleLayout?.FormComponentSample(LanviRa.Utils.Context.Model));
