@@ -315,7 +315,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// The sample layout and variant must be set on the preview provider before
 			// SetColorScheme renders the preview.
 			Helpers.CheckMasterPage( Result );
-			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout.Get( LanviRa.Utils.Context.Model );
+			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get( LanviRa.Utils.Context.Model );
 			Result.PreviewProvider.ColorVariant = Result.SelectedColorVariant;
 			Result.PreviewProvider.ClearSampleComponents();
 			// The null-conditional passes null as the sample component when the layout set has no
