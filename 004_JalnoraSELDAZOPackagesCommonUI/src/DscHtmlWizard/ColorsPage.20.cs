@@ -37,7 +37,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
             // preview from this setup.
             WebLayoutSet webLayoutSet = (WebLayoutSet)this.Result.SelectedWebLayoutSet;
 
-            ((LanviRaPreviewProvider)this.Result.PreviewProvider).ObjectInContentPlaceHolder = webLayoutSet.NonGridSampleLayout.Get(LanviRa.Utils.Context.Model);
+            ((LanviRaPreviewProvider)this.Result.PreviewProvider).ObjectInContentPlaceHolder = webLayoutSet.NonGridSampleLayout?.Get(LanviRa.Utils.Context.Model);
 
             ((LanviRaPreviewProvider)this.Result.PreviewProvider).ColorVariant = this.Result.SelectedColorVariant;
 
