@@ -37,7 +37,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		{
 			Helpers.CheckMasterPage(Result);
 			// The sample layout must be set before the sample components are rebuilt for it.
-			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(Context.Model);
+			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(Context.Model);
 			Result.PreviewProvider.ClearSampleComponents();
 			Result.PreviewProvider.AddSampleComponent("General",
 				Result.SelectedWebLayoutSet.NonGridSampleLayout?.FormComponentSample(Context.Model));
