@@ -137,7 +137,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				// the stored format and an unchanged color is a no-op.
 				value = LanviRa.Utils.ColorHandling.Helpers.RgbToHex(value);
 
-				if (htmlColorMap.GetColorState(ColorsPage.Result.SelectedColorVariant, ColorsPage.Result.SelectedBaseColor).SelectedHtmlColor == value)
+				if (htmlColorMap.GetColorState(ColorsPage.Result.SelectedColorVariant, ColorsPage.Result.SelectedBaseColor)?.SelectedHtmlColor == value)
 				{
 					return;
 				}
@@ -160,7 +160,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					return;
 				}
 
-				if (htmlColorMap.GetColorState(ColorsPage.Result.SelectedColorVariant, ColorsPage.Result.SelectedBaseColor).IsDefaultColor)
+				if (htmlColorMap.GetColorState(ColorsPage.Result.SelectedColorVariant, ColorsPage.Result.SelectedBaseColor)?.IsDefaultColor ?? true)
 				{
 					return;
 				}
