@@ -133,7 +133,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				// The page sends RGB text; converting to hex first lets the equality check below
 				// compare in the same format as SelectedHtmlColor.
 				value = LanviRa.Utils.ColorHandling.Helpers.RgbToHex(value);
-				if (colorMap.GetColorState(this.ColorsPage.Result.SelectedColorVariant, this.ColorsPage.Result.SelectedBaseColor).SelectedHtmlColor == value)
+				if (colorMap.GetColorState(this.ColorsPage.Result.SelectedColorVariant, this.ColorsPage.Result.SelectedBaseColor)?.SelectedHtmlColor == value)
 				{
 					return;
 				}
