@@ -106,7 +106,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				// Converts the value to hex before comparing, so the same color in another
 				// notation counts as unchanged and triggers no refresh.
 				value = LanviRa.Utils.ColorHandling.Helpers.RgbToHex(value);
-				if (htmlColorMap.GetColorState(this.ColorsPage.Result.SelectedColorVariant, this.ColorsPage.Result.SelectedBaseColor).SelectedHtmlColor == value)
+				if (htmlColorMap.GetColorState(this.ColorsPage.Result.SelectedColorVariant, this.ColorsPage.Result.SelectedBaseColor)?.SelectedHtmlColor == value)
 					return;
 				// The full color list is resent only when SetColorMap reports a change. The
 				// preview is rebuilt in either case.
