@@ -63,7 +63,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
         {
             Helpers.CheckMasterPage(Result);
 
-            ((LanviRaPreviewProvider)Result.PreviewProvider).ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(Context.Model);
+            ((LanviRaPreviewProvider)Result.PreviewProvider).ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(Context.Model);
             ((LanviRaPreviewProvider)Result.PreviewProvider).ColorVariant = Result.SelectedColorVariant;
 
             ((LanviRaPreviewProvider)Result.PreviewProvider).ClearSampleComponents();
