@@ -64,7 +64,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				// Converts the incoming value to hex first, so the comparison below matches the
 				// format of the stored colours.
 				value = LanviRa.Utils.ColorHandling.Helpers.RgbToHex(value);
-				if (colorMap.GetColorState(ColorsPage.Result.SelectedColorVariant).SelectedHtmlColor == value)
+				HtmlColorMap.ColorState colorState = colorMap.GetColorState(ColorsPage.Result.SelectedColorVariant);
+				if (colorState == null || colorState.SelectedHtmlColor == value)
 					return;
 				// The scheme colours are resent only when SetColorMap returns true. The preview is
 				// refreshed in either case.
@@ -78,9 +79,10 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				HtmlColorMap colorMap = ColorsPage.Result.GetColorMap(colorName);
 				if (colorMap == null)
 					return;
-				if (colorMap.GetColorState(ColorsPage.Result.SelectedColorVariant).IsDefaultColor)
+				HtmlColorMap.ColorState colorState = colorMap.GetColorState(ColorsPage.Result.SelectedColorVariant);
+				if (colorState == null || colorState.IsDefaultColor)
 					return;
-				if (ColorsPage.Result.SetColorMap(colorMap, ColorsPage.Result.SelectedColorVariant, colorMap.GetColorState(ColorsPage.Result.SelectedColorVariant).DefaultHtmlColor))
+				if (ColorsPage.Result.SetColorMap(colorMap, ColorsPage.Result.SelectedColorVariant, colorState.DefaultHtmlColor))
 					ChangeColorSchemeColors(ColorsPage.Result.SelectedColorScheme, ColorsPage.Result.SelectedColorVariant);
 				else
 					ColorsPage.RaiseEvent("reset", new object[] { colorName });
