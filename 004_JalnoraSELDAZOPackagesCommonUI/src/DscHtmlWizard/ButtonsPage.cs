@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
         public override void OnActivate()
         {
             Helpers.CheckMasterPage(Result);
-            ((LanviRaPreviewProvider)Result.PreviewProvider).ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(Context.Model);
+            ((LanviRaPreviewProvider)Result.PreviewProvider).ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(Context.Model);
             ((LanviRaPreviewProvider)Result.PreviewProvider).ClearSampleComponents();
             ((LanviRaPreviewProvider)Result.PreviewProvider).AddSampleComponent("General", Result.SelectedWebLayoutSet.NonGridSampleLayout?.FormComponentSample(Context.Model));
             base.OnActivate();

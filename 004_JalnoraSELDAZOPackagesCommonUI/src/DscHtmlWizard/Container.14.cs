@@ -96,7 +96,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		public override void OnActivate()
 		{
 			Helpers.CheckMasterPage(Result);
-			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(Context.Model);
+			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout == null ? null : Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(Context.Model);
 			Result.PreviewProvider.ClearSampleComponents();
 			WebLayout sampleLayout = Result.SelectedWebLayoutSet.NonGridSampleLayout;
 			// Sample components are added only after the previous ones are cleared, so
