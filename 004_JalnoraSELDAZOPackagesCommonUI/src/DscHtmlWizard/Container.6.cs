@@ -149,7 +149,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// CheckMasterPage runs before the preview is set up.
 			Helpers.CheckMasterPage(Result);
             // The non-grid sample layout is placed in the preview's content placeholder.
-            Result.PreviewProvider.ObjectInContentPlaceHolder = (Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(Context.Model));
+            Result.PreviewProvider.ObjectInContentPlaceHolder = (Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(Context.Model));
             // Sample components are cleared first so ones added on an earlier activation do not
             // accumulate.
             Result.PreviewProvider.ClearSampleComponents();
