@@ -35,7 +35,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		public override void OnActivate()
 		{
 			Helpers.CheckMasterPage(Result);
-			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(Context.Model);
+			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout == null ? null : Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(Context.Model);
 			Result.PreviewProvider.ColorVariant = Result.SelectedColorVariant;
 			Result.PreviewProvider.ClearSampleComponents();
 
