@@ -26,7 +26,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		public override void OnActivate()
 		{
 			Helpers.CheckMasterPage(Result);
-			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.GridSampleLayout.Get(Context.Model);
+			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.GridSampleLayout?.Get(Context.Model);
 			// Clearing first leaves "SubWW" as the only sample component, dropping any added while
 			// another page was active.
 			Result.PreviewProvider.ClearSampleComponents();
