@@ -32,7 +32,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// The master page is checked before the preview provider is reconfigured.
 			Helpers.CheckMasterPage(Result);
 
-			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.GridSampleLayout.Get(Context.Model);
+			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.GridSampleLayout?.Get(Context.Model);
 			// Clearing first keeps sample components from a previously activated page out of this
 			// preview.
 			Result.PreviewProvider.ClearSampleComponents();
