@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
         public override void OnActivate()
         {
             Helpers.CheckMasterPage(Result);
-            Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.GridSampleLayout.Get(LanviRa.Utils.Context.Model);
+            Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.GridSampleLayout?.Get(LanviRa.Utils.Context.Model);
             // Clearing drops samples left by another page, such as "General" from ControlsPage, so
             // only "SubWW" stays.
             Result.PreviewProvider.ClearSampleComponents();
