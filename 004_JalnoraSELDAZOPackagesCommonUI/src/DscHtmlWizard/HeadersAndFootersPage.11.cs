@@ -24,7 +24,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		public override void OnActivate()
 		{
 			Helpers.CheckMasterPage(Result);
-			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(Context.Model);
+			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(Context.Model);
 			Result.PreviewProvider.ClearSampleComponents();
 			// If there is no non-grid sample layout, both sample components are added with null.
 			Result.PreviewProvider.AddSampleComponent("General", Result.SelectedWebLayoutSet.NonGridSampleLayout?.FormComponentSample(Context.Model));
