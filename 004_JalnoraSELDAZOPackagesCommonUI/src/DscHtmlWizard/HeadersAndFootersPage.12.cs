@@ -42,7 +42,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// The content placeholder is set and the sample components are rebuilt before
 			// base.OnActivate, so the preview shows this page's samples. A null
 			// NonGridSampleLayout is passed on as a null sample.
-			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(LanviRa.Utils.Context.Model);
+			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(LanviRa.Utils.Context.Model);
 			Result.PreviewProvider.ClearSampleComponents();
 			Result.PreviewProvider.AddSampleComponent("General", Result.SelectedWebLayoutSet.NonGridSampleLayout?.FormComponentSample(LanviRa.Utils.Context.Model));
 			Result.PreviewProvider.AddSampleComponent("SubWW", Result.SelectedWebLayoutSet.NonGridSampleLayout?.GridComponentSample(LanviRa.Utils.Context.Model));
