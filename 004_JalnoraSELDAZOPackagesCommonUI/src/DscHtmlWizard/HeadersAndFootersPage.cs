@@ -42,9 +42,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// The master page is checked first, so the preview below is built on a valid
 			// selection.
 			LanviRa.KBUtilities.DesignSystemConfiguration.Helpers.CheckMasterPage(Result);		
-			// The non-grid sample layout fills the content placeholder. It is dereferenced here
-			// without a null check, unlike the two calls below.
-			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout.Get(Context.Model);				
+			// The non-grid sample layout fills the content placeholder. It may be null here,
+			// as in the two calls below.
+			Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(Context.Model);				
 
 			// Samples left over from a previous activation are removed, so "General" and "SubWW"
 			// are not added twice.
