@@ -381,7 +381,10 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				// Copying into a new Bitmap detaches it from the loaded image. When the file is
 				// missing, the image object is imported from the package instead, and null is
 				// returned if that also fails.
-				bitmap = new Bitmap(System.Drawing.Image.FromFile(imageFile));
+				using (System.Drawing.Image loadedImage = System.Drawing.Image.FromFile(imageFile))
+				{
+					bitmap = new Bitmap(loadedImage);
+				}
 			}
 			catch (FileNotFoundException)
 			{
@@ -444,7 +447,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					HtmlColorMap.ColorState colorState = result.SelectedColorSchemeColors[colorName].GetColorState(result.SelectedColorVariant);
 					if (colorState.ColorChanged)
 					{
-						using (Bitmap bitmap = new Bitmap(System.Drawing.Image.FromFile(file)))
+						using (System.Drawing.Image loadedImage = System.Drawing.Image.FromFile(file))
+						using (Bitmap bitmap = new Bitmap(loadedImage))
 						{
 							using (Bitmap bitmap2 = ImageUtils.ChangeImageColor(bitmap, colorState.StoredColor, colorState.SelectedColor))
 							{

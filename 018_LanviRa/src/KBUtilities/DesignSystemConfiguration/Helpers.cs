@@ -376,8 +376,10 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 					svg.Load(imageFile);
 					return ImageUtils.GetImageUrlEncodingForSVG(colorState, svg);
 				} else {
-					var oldBitmap = new Bitmap(System.Drawing.Image.FromFile(imageFile));
-					return ImageUtils.GetImageUrlEncodingForPNG(colorState, oldBitmap);
+					using (var loadedImage = System.Drawing.Image.FromFile(imageFile)) {
+						var oldBitmap = new Bitmap(loadedImage);
+						return ImageUtils.GetImageUrlEncodingForPNG(colorState, oldBitmap);
+					}
 				}
 			}
 
@@ -428,7 +430,8 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 					if (colorState.ColorChanged)
                     {
-						using (bmp = new Bitmap(System.Drawing.Image.FromFile(imageFile)))
+						using (var loadedImage = System.Drawing.Image.FromFile(imageFile))
+						using (bmp = new Bitmap(loadedImage))
 						using (var changedBmp = ImageColorChanger.ChangePngImageColor(bmp, colorState.StoredColor, colorState.SelectedColor))
 						{
 							var newName = Path.Combine(Path.GetTempPath(), imageType + "_" + imageName + "_" + imageColor + Path.GetExtension(imageCacheName));
