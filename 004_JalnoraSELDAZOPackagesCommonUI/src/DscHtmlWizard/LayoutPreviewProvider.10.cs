@@ -156,6 +156,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                     wwPreviewWindow.PageCount = wwPreviewWindow.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
                     WebPanel wwPreviewObject = new WebPanel((KBModel)model);
                     var componentXmlWW = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+                    if (componentXmlWW == null)
+                    {
+                        LanviRa.Utils.SELDAZOOutput.InternalError($"Object {webPanel.QualifiedNameString} not found in Design System Configuration export file.");
+                        content = $"<body><div style=\"color:red; border: red 1px solid\">Object {webPanel.QualifiedNameString} not found in Design System Configuration export file.</div></body>";
+                        break;
+                    }
                     LanviRa.Utils.ImportExport.ImportInObject(componentXmlWW.OuterXml, wwPreviewObject);
                     wwPreviewWindow.PreviewLayoutObject = new Jalnora.SELDAZO.Common.LayoutObject(wwPreviewObject);
 
