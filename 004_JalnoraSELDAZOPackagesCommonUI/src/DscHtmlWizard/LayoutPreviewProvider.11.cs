@@ -203,6 +203,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 					WebPanel layoutWebPanel = new WebPanel(model);
 					XmlNode layoutWorkWithXml = DesignSystemCfg.Xpz.GetObjectXml(((KBObject)webPanel).QualifiedNameString, ((Entity)webPanel).Type);
+					if (layoutWorkWithXml == null)
+					{
+						K2BOutput.InternalError("Object " + ((KBObject)webPanel).QualifiedNameString + " not found in Design System Configuration export file.");
+						webForm = "<body><div style=\"color:red; border: red 1px solid\">Object " + ((KBObject)webPanel).QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+						break;
+					}
 					ImportExport.ImportInObject(layoutWorkWithXml.OuterXml, layoutWebPanel);
 					workWithElement.PreviewLayoutObject = new LayoutObject(layoutWebPanel);
 					workWithElement.Attributes = new AttributesElement(model);
@@ -217,8 +223,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					layoutWebPanel = new WebPanel(model);
 					XmlNode layoutXml = DesignSystemCfg.Xpz.GetObjectXml(((KBObject)webPanel).QualifiedNameString, ((Entity)webPanel).Type);
 					// When the layout is missing from the export, an HTML error body is returned
-					// as the form; a WorkWith layout is not checked this way and would fail on
-					// OuterXml instead.
+					// as the form, in the same way as for a WorkWith layout.
 					if (layoutXml == null)
 					{
 						K2BOutput.InternalError("Object " + ((KBObject)webPanel).QualifiedNameString + " not found in Design System Configuration export file.");
