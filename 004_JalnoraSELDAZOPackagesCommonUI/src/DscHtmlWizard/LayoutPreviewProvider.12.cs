@@ -158,8 +158,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			Variables.Copy(((KBObject)sampleObject).Parts.Get<VariablesPart>(), webPanel.Variables);
 
 			// This starts as the sample's own form. Every known layout branch overwrites it,
-			// except the sub layout branch when its export entry is missing, which replaces it
-			// with an error page.
+			// except the general and sub layout branches when their export entry is missing, which
+			// replace it with an error page.
 			string result = webPanel.WebForm.EditableContent = ((KBObject)sampleObject).Parts.Get<WebFormPart>().EditableContent;
 
 			LayoutType_Enum layoutType = ((PropertiesObject)sampleObject).GetPropertyValue<LayoutType_Enum>("LanviRa_LayoutType");
@@ -210,6 +210,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					var component = new WebPanel((KBModel)model);
 					//Get Configured w/wp from DSC
 					var webPanelRelatedXml = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+					if (webPanelRelatedXml == null)
+					{
+						SELDAZOOutput.InternalError($"Object {webPanel.QualifiedNameString} not found in Design System Configuration export file.");
+						result = $"<body><div style=\"color:red; border: red 1px solid\">Object {webPanel.QualifiedNameString} not found in Design System Configuration export file.</div></body>";
+						break;
+					}
 					LanviRa.Utils.ImportExport.ImportInObject(webPanelRelatedXml.OuterXml, component);
 					workWith.PreviewLayoutObject = new Jalnora.SELDAZO.Common.LayoutObject(component);
 
