@@ -122,7 +122,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// errorviewer element.
 			if (webComponentXml.ChildNodes.Count > 0 && webComponentXml.ChildNodes[0].Name == "row")
 			{
-				if (webComponentXml.ChildNodes[0].SelectSingleNode("//errorviewer") != null)
+				if (webComponentXml.ChildNodes[0].SelectSingleNode(".//errorviewer") != null)
 				{
 					// Error viewer should not be included
 					webComponentXml.ChildNodes[0].ParentNode.RemoveChild(webComponentXml.ChildNodes[0]);
@@ -192,6 +192,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					// The wrapper layout comes from the Design System Configuration export, looked
 					// up by the sample's qualified name and type.
 					XmlNode wrapperXml = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+					if (wrapperXml == null)
+					{
+						K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+						newWebFormContent = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+						break;
+					}
 					ImportExport.ImportInObject(wrapperXml.OuterXml, wpForWorkWithWrapper);
 					wwElement.PreviewLayoutObject = new Jalnora.SELDAZO.Common.LayoutObject(wpForWorkWithWrapper);
 
