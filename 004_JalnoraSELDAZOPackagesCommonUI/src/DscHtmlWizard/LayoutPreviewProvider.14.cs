@@ -162,6 +162,11 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard {
                     workWwithElement.PageCount = workWwithElement.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
                     WebPanel workWithLayout = new WebPanel(model);
                     XmlNode workWithXml = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+                    if (workWithXml == null) {
+                        LanviRa.Utils.K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+                        previewContent = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file." + "</div></body>";
+                        break;
+                    }
                     ImportExport.ImportInObject(workWithXml.OuterXml, workWithLayout);
                     workWwithElement.PreviewLayoutObject = new LayoutObject(workWithLayout);
                     workWwithElement.Attributes = new AttributesElement(model);
@@ -179,7 +184,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard {
                     XmlNode subWorkWithXml = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
                     // If the object is missing from the design-system export, an error body is
                     // returned instead of a layout. The break leaves the switch, so the error body
-                    // is still stored as the panel's form below. The WorkWith case makes no such
+                    // is still stored as the panel's form below. The WorkWith case makes the same
                     // check before using the XML.
                     if (subWorkWithXml == null) {
                         LanviRa.Utils.K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
