@@ -161,6 +161,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				workWithElement.PageCount = workWithElement.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
 				Gx.Objects.WebPanel webPanel2 = new Gx.Objects.WebPanel(model);
 				XmlNode xmlNode = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+				if (xmlNode == null)
+				{
+					K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+					layoutContent = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+					break;
+				}
 				ImportExport.ImportInObject(xmlNode.OuterXml, webPanel2);
 				workWithElement.PreviewLayoutObject = new LayoutObject(webPanel2);
 				workWithElement.Attributes = new AttributesElement(model);
@@ -175,8 +181,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				SubWorkWithElement subWorkWithElement = AddSubWorkWithHeader(entityManagerElement, model);
 				Gx.Objects.WebPanel webPanel3 = new Gx.Objects.WebPanel(model);
 				XmlNode xmlNode = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
-				// Only this branch handles a layout missing from the configuration export. The
-				// WorkWith branch dereferences xmlNode without a check.
+				// A layout missing from the configuration export is reported as an error block,
+				// as in the WorkWith branch.
 				if (xmlNode == null)
 				{
 					K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
