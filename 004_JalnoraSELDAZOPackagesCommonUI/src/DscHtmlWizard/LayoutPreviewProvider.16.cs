@@ -191,8 +191,14 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					sdpGridElement.PageCount = sdpGridElement.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
 					WebPanel wwObjectGrid = new WebPanel((KBModel)model);
 					// The preview layout is taken from the Design System Configuration export.
-					// Unlike the SubWW branch, this branch does not check for a missing entry.
+					// As in the SubWW branch, a missing entry is shown as an inline red error.
 					XmlNode wwObjectGridXml = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+					if (wwObjectGridXml == null)
+					{
+						K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+						html = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+						break;
+					}
 					LanviRa.Utils.ImportExport.ImportInObject(wwObjectGridXml.OuterXml, wwObjectGrid);
 					sdpGridElement.PreviewLayoutObject = new LayoutObject(wwObjectGrid);
 					sdpGridElement.Attributes = new AttributesElement((KBModel)model);
