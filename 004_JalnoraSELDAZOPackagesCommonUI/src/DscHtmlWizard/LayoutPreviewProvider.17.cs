@@ -177,8 +177,14 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                     workWithElement.PageCount = workWithElement.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
                     WebPanel obj = new WebPanel((KBModel)model);
                     // The reference layout comes from the design system configuration export;
-                    // unlike the SubWorkWithList case, a missing entry is not checked here.
+                    // as in the SubWorkWithList case, a missing entry is rendered as an error block.
                     XmlNode objectXml = DesignSystemCfg.Xpz.GetObjectXml(((KBObject)webPanel).QualifiedNameString, ((Entity)webPanel).Type);
+                    if (objectXml == null)
+                    {
+                        K2BOutput.InternalError("Object " + ((KBObject)webPanel).QualifiedNameString + " not found in Design System Configuration export file.");
+                        sampleContent = "<body><div style=\"color:red; border: red 1px solid\">Object " + ((KBObject)webPanel).QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+                        break;
+                    }
                     ImportExport.ImportInObject(objectXml.OuterXml, obj);
                     workWithElement.PreviewLayoutObject = new LayoutObject(obj);
                     workWithElement.Attributes = new AttributesElement((KBModel)model);
