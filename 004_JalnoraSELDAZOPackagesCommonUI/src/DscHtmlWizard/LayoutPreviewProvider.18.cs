@@ -202,7 +202,13 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                     WebPanel replaceObject = new WebPanel((KBModel)model);
                     // The preview layout is rebuilt from the object stored in the Design System
                     // Configuration export under the same qualified name.
-                    string replaceObjectXml = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type).OuterXml;
+                    string replaceObjectXml = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type)?.OuterXml;
+                    if (replaceObjectXml == null)
+                    {
+                        K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+                        webFormContent = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+                        break;
+                    }
                     ImportExport.ImportInObject(replaceObjectXml, replaceObject);
                     workWithElement.PreviewLayoutObject = new Jalnora.SELDAZO.Common.LayoutObject(replaceObject);
                     workWithElement.Attributes = new AttributesElement((KBModel)model);
