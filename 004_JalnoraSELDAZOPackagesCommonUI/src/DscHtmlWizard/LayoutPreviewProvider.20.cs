@@ -284,9 +284,16 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                     wwElement.PageCount = wwElement.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
                     WebPanel wwLayoutPanel = new WebPanel((KBModel)model);
                     // The layout comes from the design-system export using the sample's qualified
-                    // name. Unlike the SubWorkWith case, a missing entry is not checked here
-                    // before OuterXml is read.
+                    // name. As in the SubWorkWith case, a missing entry yields an inline error
+                    // body.
                     XmlNode wwLayoutXml = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+                    if (wwLayoutXml == null)
+                    {
+                        K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+                        output = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+                        break;
+                    }
+
                     ImportExport.ImportInObject(wwLayoutXml.OuterXml, wwLayoutPanel);
                     wwElement.PreviewLayoutObject = new LayoutObject(wwLayoutPanel);
                     wwElement.Attributes = new AttributesElement((KBModel)model);
