@@ -149,6 +149,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					workWithElement.PageCount = workWithElement.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
 					var layoutPanel = new Jalnora.Genexus.Common.Objects.WebPanel(model);
 					XmlNode layoutXml = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+					if (layoutXml == null)
+					{
+						LanviRa.Utils.K2BOutput.InternalError($"Object {webPanel.QualifiedNameString} not found in Design System Configuration export file.");
+						formResult = $"<body><div style=\"color:red; border: red 1px solid\">Object {webPanel.QualifiedNameString} not found in Design System Configuration export file.</div></body>";
+						break;
+					}
 					LanviRa.Utils.ImportExport.ImportInObject(layoutXml.OuterXml, layoutPanel);
 					workWithElement.PreviewLayoutObject = new Jalnora.SELDAZO.Common.LayoutObject(layoutPanel);
 					workWithElement.Attributes = new GarmeLin.GarroTix.AttributesElement(model);
