@@ -124,7 +124,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// Remove the leading row when it holds an error viewer
 			if (webComponentXml.ChildNodes.Count > 0
 			    && webComponentXml.ChildNodes[0].Name == "row"
-			    && webComponentXml.ChildNodes[0].SelectSingleNode("//errorviewer") != null)
+			    && webComponentXml.ChildNodes[0].SelectSingleNode(".//errorviewer") != null)
 			{
 				webComponentXml.ChildNodes[0].ParentNode.RemoveChild(webComponentXml.ChildNodes[0]);
 			}
@@ -188,6 +188,14 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					workWithElement.PageCount = workWithElement.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
 					var layoutPanel = new WebPanel((KBModel)model);
 					XmlNode exportedXml = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+					if (exportedXml == null)
+					{
+						string message = "Object " + webPanel.QualifiedNameString +
+						                 " not found in Design System Configuration export file.";
+						K2BOutput.InternalError(message);
+						html = "<body><div style=\"color:red; border: red 1px solid\">" + message + "</div></body>";
+						break;
+					}
 					ImportExport.ImportInObject(exportedXml.OuterXml, layoutPanel);
 					workWithElement.PreviewLayoutObject = new LayoutObject(layoutPanel);
 					workWithElement.Attributes = new AttributesElement((KBModel)model);
