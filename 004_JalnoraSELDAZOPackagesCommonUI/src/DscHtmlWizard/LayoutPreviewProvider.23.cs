@@ -125,9 +125,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                 }
             }
 
-            // The "//" path makes SelectSingleNode search the whole owner document, not only this
-            // row.
-            if(webComponentXml.ChildNodes.Count > 0 && webComponentXml.ChildNodes[0].Name == "row" && webComponentXml.ChildNodes[0].SelectSingleNode("//errorviewer") != null)
+            // The ".//" path makes SelectSingleNode search only within this row, not the whole
+            // owner document.
+            if(webComponentXml.ChildNodes.Count > 0 && webComponentXml.ChildNodes[0].Name == "row" && webComponentXml.ChildNodes[0].SelectSingleNode(".//errorviewer") != null)
             {
                 webComponentXml.RemoveChild(webComponentXml.ChildNodes[0]);
             }
