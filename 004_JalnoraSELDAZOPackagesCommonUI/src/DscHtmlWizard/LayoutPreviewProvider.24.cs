@@ -145,7 +145,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// show a second error area inside the host form.
 			if (webComponentXml.ChildNodes.Count > 0
 				&& webComponentXml.ChildNodes[0].Name == "row"
-				&& webComponentXml.ChildNodes[0].SelectSingleNode("//errorviewer") != null)
+				&& webComponentXml.ChildNodes[0].SelectSingleNode(".//errorviewer") != null)
 			{
 				webComponentXml.ChildNodes[0].ParentNode.RemoveChild(webComponentXml.ChildNodes[0]);
 			}
@@ -216,6 +216,13 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 					var layoutWebPanel = new WebPanel((KBModel)model);
 					XmlNode layoutXml = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+					if (layoutXml == null)
+					{
+						K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+						wweContent = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+						break;
+					}
+
 					ImportExport.ImportInObject(layoutXml.OuterXml, layoutWebPanel);
 					workWithElement.PreviewLayoutObject = new LayoutObject(layoutWebPanel);
 					workWithElement.Attributes = new AttributesElement((KBModel)model);
