@@ -122,7 +122,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			// Remove the <errorviewer> tag (is a div we must remove)
 			if (webComponentXml.ChildNodes.Count > 0
 				&& webComponentXml.ChildNodes[0].Name == "row"
-				&& webComponentXml.ChildNodes[0].SelectSingleNode(xpath: "//errorviewer") != null)
+				&& webComponentXml.ChildNodes[0].SelectSingleNode(xpath: ".//errorviewer") != null)
 			{
 				// Removes the first row once the check above has matched an errorviewer, so the
 				// merged form starts with the component's real content.
@@ -191,9 +191,15 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					// pages like generated grids.
 					workWith.PageCount = workWith.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
 					var layoutPanel = new WebPanel(model);
-					// The Work With layout is imported from the design-system export without a
-					// null check. The Grid branch below checks for null first.
+					// The Work With layout is imported from the design-system export. When the
+					// object is missing, the error HTML becomes the returned content, as in the Grid branch.
 					XmlNode objectXml = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+					if (objectXml == null)
+					{
+						K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+						styleEditModes = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+						break;
+					}
 					ImportExport.ImportInObject(objectXml.OuterXml, layoutPanel);
 					workWith.PreviewLayoutObject = new LayoutObject(layoutPanel);
 					workWith.Attributes = new AttributesElement(model);
