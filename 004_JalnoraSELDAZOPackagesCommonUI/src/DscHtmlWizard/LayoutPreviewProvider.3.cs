@@ -194,9 +194,15 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					workWithComponent.NoResultsLabel = "There are no objects to show.";
 					workWithComponent.PageCount = workWithComponent.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
 					WebPanel layoutPreview = new WebPanel((KBModel)model);
-					// Unlike the SubGrid branch, a null result is not checked here, so a missing
-					// object fails at OuterXml.
+					// As in the SubGrid branch, a missing export object yields an inline error body
+					// instead of an exception.
 					XmlNode xml = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+					if (xml == null)
+					{
+						K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+						pageContent = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+						break;
+					}
 					ImportExport.ImportInObject(xml.OuterXml, layoutPreview);
 					workWithComponent.PreviewLayoutObject = new LayoutObject(layoutPreview);
 
