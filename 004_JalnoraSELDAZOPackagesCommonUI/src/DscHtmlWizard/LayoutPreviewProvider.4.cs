@@ -166,9 +166,16 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                     ww.PageCount = ww.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
                     WebPanel layoutObject = new WebPanel((KBModel)model);
                     // The layout source comes from the design system configuration export by
-                    // qualified name; here a missing object is not checked, unlike the child
-                    // subform branch.
+                    // qualified name; a missing object becomes an inline error form, as in the
+                    // child subform branch.
                     XmlNode layoutObjectSource = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+                    if (layoutObjectSource == null)
+                    {
+                        string errorMessage = "Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.";
+                        K2BOutput.InternalError(errorMessage);
+                        previewWebForm = "<body><div style=\"color:red; border: red 1px solid\">" + errorMessage + "</div></body>";
+                        break;
+                    }
                     ImportExport.ImportInObject(layoutObjectSource.OuterXml, layoutObject);
                     ww.PreviewLayoutObject = new LayoutObject(layoutObject);
                     ww.Attributes = new AttributesElement((KBModel)model);
