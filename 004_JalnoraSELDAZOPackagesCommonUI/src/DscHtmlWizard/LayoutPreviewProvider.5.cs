@@ -228,6 +228,14 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                     // The common panel is loaded from the design system export by the preview
                     // panel's qualified name, which is the sample's module and name.
                     commonXML = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+
+                    if (commonXML == null)
+                    {
+                        SELDAZOOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+                        sampleContent = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+                        break;
+                    }
+
                     ImportExport.ImportInObject(commonXML.OuterXml, tmpCommonWP);
 
                     workWith.PreviewLayoutObject = new LayoutObject(tmpCommonWP);
