@@ -190,6 +190,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                     var tmpPanelGrid1 = new WebPanel((KBModel)model);
 
                     var xmlToImportAux = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+                    if (xmlToImportAux == null)
+                    {
+                        SELDAZOOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+                        html = $"<body><div style=\"color:red; border: red 1px solid\">Object {webPanel.QualifiedNameString} not found in Design System Configuration export file.</div></body>";
+                        break;
+                    }
                     LanviRa.Utils.ImportExport.ImportInObject(xmlToImportAux.OuterXml, tmpPanelGrid1);
                     ww.PreviewLayoutObject = new Jalnora.SELDAZO.Common.LayoutObject(tmpPanelGrid1);
                     ww.Attributes = new AttributesElement((KBModel)model);
@@ -205,8 +211,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                     var tmpPanelGrid2 = new WebPanel((KBModel)model);
 
                     var xmlToImportAux2 = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
-                    // Only this branch checks the export lookup. A missing object yields an error
-                    // body instead of a layout.
+                    // The export lookup is checked. A missing object yields an error body instead
+                    // of a layout.
                     if (xmlToImportAux2 == null)
                     {
                         SELDAZOOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
