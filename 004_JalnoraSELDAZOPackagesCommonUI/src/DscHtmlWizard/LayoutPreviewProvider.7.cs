@@ -177,6 +177,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					// The sample's exported XML is imported into a separate panel that serves as
 					// the layout template, apart from the panel being filled.
 					XmlNode exportToWebPanelString = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+					if (exportToWebPanelString == null)
+					{
+						K2BOutput.InternalError(String.Format("Object {0} not found in Design System Configuration export file.", webPanel.QualifiedNameString));
+						result = String.Format("<body><div style=\"color:red; border: red 1px solid\">Object {0} not found in Design System Configuration export file.</div></body>", webPanel.QualifiedNameString);
+						break;
+					}
 					ImportExport.ImportInObject(exportToWebPanelString.OuterXml, webPanelPreview);
 					workWithElement.PreviewLayoutObject = new Jalnora.SELDAZO.Common.LayoutObject(webPanelPreview);
 					workWithElement.Attributes = new AttributesElement(model);
@@ -189,7 +195,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 					SubWorkWithElement subWorkWithElement = AddSubWorkWithHeader(entityManagerElement, model);
 					WebPanel webPanelPreviewSubWorkWith = new WebPanel(model);
 					XmlNode exportToWebPanelStringSubWorkWith = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
-					// Unlike VerticalS1, this branch checks for a missing export and returns an
+					// As in VerticalS1, this branch checks for a missing export and returns an
 					// error body instead of failing on null.
 					if (exportToWebPanelStringSubWorkWith == null)
 					{
