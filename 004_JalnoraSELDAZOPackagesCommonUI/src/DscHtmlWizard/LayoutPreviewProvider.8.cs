@@ -181,9 +181,15 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				workWithElement.NoResultsLabel = "There are no objects to show.";
 				workWithElement.PageCount = workWithElement.Instance.Settings.Grid.WorkWithGrid.DisplayPageCount;
 				Jalnora.Genexus.Common.Objects.WebPanel webPanel2 = new Jalnora.Genexus.Common.Objects.WebPanel((Jalnora.Architecture.Common.Objects.KBModel)model);
-				// No null check is done here, unlike the Grid branch. The WorkWith case assumes
-				// the object is present in the design-system export.
+				// As in the Grid branch, when the object is missing from the design-system export,
+				// an error is logged and an error body is returned as the form content.
 				XmlNode objectXml = DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+				if (objectXml == null)
+				{
+					K2BOutput.InternalError("Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.");
+					text = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+					break;
+				}
 				ImportExport.ImportInObject(objectXml.OuterXml, webPanel2);
 				workWithElement.PreviewLayoutObject = new Jalnora.SELDAZO.Common.LayoutObject(webPanel2);
 				workWithElement.Attributes = new GarmeLin.GarroTix.AttributesElement((Jalnora.Architecture.Common.Objects.KBModel)model);
