@@ -229,9 +229,15 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                     workWithPanel = new WebPanel(model);
                     // The sample panel's definition is read from the Design System Configuration
                     // export by qualified name, then imported into a fresh panel that serves as
-                    // the preview layout. The SubWorkWith branch checks for a null result and
-                    // returns an inline error message instead.
+                    // the preview layout. As in the SubWorkWith branch, a null result returns an
+                    // inline error message instead.
                     mainLayoutElement = LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Xpz.GetObjectXml(webPanel.QualifiedNameString, webPanel.Type);
+                    if (mainLayoutElement == null)
+                    {
+                        K2BOutput.InternalError($"Object {webPanel.QualifiedNameString} not found in Design System Configuration export file.");
+                        workWithContent = "<body><div style=\"color:red; border: red 1px solid\">Object " + webPanel.QualifiedNameString + " not found in Design System Configuration export file.</div></body>";
+                        break;
+                    }
                     ImportExport.ImportInObject(mainLayoutElement.OuterXml, workWithPanel);
                     workWith.PreviewLayoutObject = new LayoutObject(workWithPanel);
                     workWith.Attributes = new AttributesElement(model);
