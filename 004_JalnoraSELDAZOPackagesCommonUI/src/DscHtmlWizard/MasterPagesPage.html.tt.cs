@@ -87,7 +87,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                     "\t\t\tif(element.id === \"UIConfiguration\" && !item.disabled){\r\n\t\t\t\t\t// UI configurati" +
                     "on is available, show specific section\r\n\t\t\t\t\tdiv.style.display = \"block\";\r\n\r\n\t\t\t\t" +
                     "\tif(!item.on){\r\n\t\t\t\t\t\tdocument.getElementById(\"BaseColorSelection\").disabled=\"disabl" +
-                    "ed\";\r\n\t\t\t\t\t\tdocument.getElementById(\"DarkModeSelection\").disabled=\"disabled\";\r\n\t\t\t" +
+                    "ed\";\r\n\t\t\t\t\t\tvar darkMode = document.getElementById(\"DarkModeSelection\");\r\n\t\t\t\t\t\tif (darkMode) darkMode.disabled=\"disabled\";\r\n\t\t\t" +
                     "\t\t\tdocument.getElementById(\"LanguageSelection\").disabled=\"disabled\";\r\n\t\t\t\t\t}\r\n\t\t\t" +
                     "\t}\r\n\t\t\t}\r\n\t\t}\r\n\t\t/* This function is a patch to Gemini as of version 18 U8. */" +
                     "\r\n\t\t/* According to Alex Sample, the next version will not require this patch */\r\n" +
