@@ -2,7 +2,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
 	using CefSharp;
 
-	public abstract class Page : LanviRa.Utils.UI.HtmlWizard.Page
+	public abstract partial class Page : LanviRa.Utils.UI.HtmlWizard.Page
 	{
 		// Written for a gap: every page of the wizard hands its base the wizard's state (and its script methods, when
 		// it has any), and reads it back as Result; no file held this constructor.
