@@ -24,7 +24,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
 	public abstract partial class SpacingPage : Page
 	{
-		private class JavascriptMethods : IJavascriptMethods
+		private partial class JavascriptMethods : IJavascriptMethods
 		{
 			private SpacingPage Page;
 
