@@ -637,9 +637,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			foreach (var cm in list)
 			{
 				SelectedColorSchemeColors[cm.Name] = cm;
-				// Dependents are given the source colour's value rather than their own, which is
-				// the same value when they were on their default.
-				UpdateReferencesByColorVariableId(cm.Name, selectedColorState.SelectedHtmlColor, designValues);
+				// Dependents are given their own selected value, which is the source colour's
+				// value when they were on their default.
+				UpdateReferencesByColorVariableId(cm.Name, cm.GetColorState(colorVariant).SelectedHtmlColor, designValues);
 			}
 			return isDcafaultColor;
 		}
