@@ -110,11 +110,11 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && (components != null))
+            if (disposing)
             {
                 if (_instanceLoaded)
                 {
-                    components.Dispose();
+                    components?.Dispose();
                 }
                 else
                 {
@@ -124,8 +124,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.EntityServices.InstanceGeneratorWiz
                     this.label1.Dispose();
                 }
             }
-            if (components != null)
-                base.Dispose(disposing);
+            base.Dispose(disposing);
         }
 
         public bool IsDefaultWebFormsResponsive(KBModel model)
