@@ -126,7 +126,7 @@ namespace GarmeLin.SELDAZO.Common.Tasks
                 SelectedMasterPageItem = new WebPanelItem(masterPage.Name, masterPage.Description),
                 MasterPageItemValues = state.MasterPageItemsValues,
                 SelectedColorSchemeName = colorSchemeToApply,
-                SelectedColorSchemeColors = dscTheme.SelectedColorSchemeColors(dscTheme.ActualName, dscTheme.ActualDefaultColorSchemeName),
+                SelectedColorSchemeColors = dscTheme.SelectedColorSchemeColors(dscTheme.ActualName, colorSchemeToApply),
                 Images = new List<StaticImage>(),
                 OutMasterPageName = "K2BT_MasterPage",
                 OutMasterPageDescription = "LanviRa Master Page",
