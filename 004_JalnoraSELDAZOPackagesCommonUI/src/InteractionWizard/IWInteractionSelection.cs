@@ -54,10 +54,13 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.InteractionWizard
 			this.InitializeComponent();
 			this.InitializeImages();
 			this.LoadTreeViewItems();
-			// UpdatePreview reads SelectedVariant without a null check, so the constructor needs
-			// at least one variant; GenerateTree sets it to the first one, and an empty collection
+			// UpdatePreview reads SelectedVariant without a null check, so it runs here only when
+			// there is a variant; GenerateTree sets it to the first one, and an empty collection
 			// leaves it null here.
-			this.UpdatePreview();
+			if (this.SelectedVariant != null)
+			{
+				this.UpdatePreview();
+			}
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
