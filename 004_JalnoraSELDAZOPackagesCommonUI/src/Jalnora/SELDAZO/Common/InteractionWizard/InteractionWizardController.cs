@@ -231,6 +231,13 @@ namespace Jalnora.SELDAZO.Common.InteractionWizard
 				return;
 			}
 
+			if (e.Error != null)
+			{
+				CommonServices.Output.AddErrorLine(e.Error.Message);
+				CommonServices.Output.EndSection(Messages.LanviRaInteractionChangeSection, false);
+				return;
+			}
+
 			List<object> res = e.Result as List<object>;
 
 			KBModel model             = res[0] as KBModel;
@@ -328,6 +335,12 @@ namespace Jalnora.SELDAZO.Common.InteractionWizard
 			{
 				CommonServices.Output.AddWarningLine(Messages.OperationCancelledByUser);
 
+				return;
+			}
+
+			if (e.Error != null)
+			{
+				CommonServices.Output.AddErrorLine(e.Error.Message);
 				return;
 			}
 
