@@ -55,9 +55,8 @@ namespace Jalnora.SELDAZO.Packages.Common
 				if (curValue == null && value == null)
 					return;
 
-				// Null replacing a value counts as a change; a value replacing null does not pass
-				// this test, so it is neither stored nor marked changed.
-				if (value == null || (curValue != null && !curValue.Equals(value)))
+				// Null replacing a value, or a value replacing null, counts as a change.
+				if (value == null || curValue == null || !curValue.Equals(value))
 				{
 					Changed = true;
 					m_value = value;
