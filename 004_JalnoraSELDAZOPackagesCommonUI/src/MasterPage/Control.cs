@@ -223,7 +223,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MasterPage
             // When parent is the document itself and no row was found, the child goes under the
             // document element, because a document allows only one root element.
             if (result is XmlDocument)
-                result = result.FirstChild;
+                result = ((XmlDocument)result).DocumentElement;
 
             // A null class leaves any existing cellClass untouched, while an empty string
             // overwrites it. When no row is involved, the class is set on parent itself, not on a

@@ -456,11 +456,10 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 				// appended inside it.
 				target = prepend ? target.PrependChild(parent.OwnerDocument.CreateElement("cell")) : target.AppendChild(parent.OwnerDocument.CreateElement("cell"));
 			}
-			// When parent is the document itself, the child goes under its first node, which is
-			// normally the root element.
+			// When parent is the document itself, the child goes under its root element.
 			if (target is XmlDocument)
 			{
-				target = ((XmlDocument)target).FirstChild;
+				target = ((XmlDocument)target).DocumentElement;
 			}
 
 			// With a null containerClass the cellClass attribute is left untouched. Otherwise it
