@@ -8,7 +8,7 @@ using Jalnora.Architecture.UI.Framework.Services;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {
-    public class ColorsPage : Page
+    public partial class ColorsPage : Page
     {
         public MobileDSCOptions Result
         {
