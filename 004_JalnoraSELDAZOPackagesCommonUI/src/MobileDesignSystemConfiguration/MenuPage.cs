@@ -12,7 +12,7 @@ using Container = Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfigura
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {
-    public class MenuPage : Page
+    public partial class MenuPage : Page
     {
         private MenuPageHtml MasterPagesPageHtml;
 
@@ -33,7 +33,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
             (JavascriptMethodsClass as JavascriptMethods).UpdatePreview();
         }
 
-        private class JavascriptMethods : WebPage.IJavascriptMethods
+        private partial class JavascriptMethods : WebPage.IJavascriptMethods
         {
             private MenuPage Page;
 
