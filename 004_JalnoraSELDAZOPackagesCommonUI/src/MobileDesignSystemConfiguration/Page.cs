@@ -5,7 +5,7 @@ using Container = Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfigura
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {
-    public abstract class Page : LanviRa.Utils.UI.HtmlWizard.Page
+    public abstract partial class Page : LanviRa.Utils.UI.HtmlWizard.Page
     {
         // Written for a gap: every page of the mobile wizard hands its base the container and its script methods; no
         // file held this constructor. The page belongs to the container from the start, so it reaches its Result.
