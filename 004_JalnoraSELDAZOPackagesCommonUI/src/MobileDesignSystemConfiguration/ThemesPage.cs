@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {
-    public class ThemesPage : Page
+    public partial class ThemesPage : Page
     {
         public override string Description => "Design System";
 
