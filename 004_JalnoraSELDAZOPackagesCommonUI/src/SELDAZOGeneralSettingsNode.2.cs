@@ -13,7 +13,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
     /// Explorer node for the shared general settings; it is its own save target, so saving the node
     /// saves the settings entity.
     /// </summary>
-    public class SELDAZOGeneralSettingsNode : VirtualNode, ISaveableNodeData
+    public partial class SELDAZOGeneralSettingsNode : VirtualNode, ISaveableNodeData
     {
         public override object Data 
 		{ 
