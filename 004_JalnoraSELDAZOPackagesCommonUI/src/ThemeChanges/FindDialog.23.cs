@@ -16,7 +16,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 
         private void FindDialog_Load(object sender, EventArgs e){
             int oldThemeSelectedItem = 0;
-            int newThemeSelectedItem = 0;
+            int newThemeSelectedItem = -1;
 
             OutputFilePathCtl.Text = OutputFilePath;
 
@@ -38,6 +38,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
             // Set after the current theme, because selecting a reference theme overwrites the
             // current theme selection with the same name.
             OldThemeNameCtl.SelectedIndex = oldThemeSelectedItem >= 0 ? oldThemeSelectedItem : 0;
+
+            // Restore the current theme passed in, which the reference theme selection replaced.
+            if (newThemeSelectedItem >= 0)
+            {
+                NewThemeNameCtl.SelectedIndex = newThemeSelectedItem;
+            }
         }
 
         private void ToThemeVersionCtl_SelectedIndexChanged(object sender, EventArgs e)
