@@ -34,6 +34,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 			// The caller presets OutputFilePath, NewTheme and OldTheme before showing the dialog;
 			// they become the initial selections.
 			OutputFilePathCtl.Text = OutputFilePath;
+			Theme presetNewTheme = NewTheme;
 			if (NewTheme != null)
 			{
 				int index = NewThemeNameCtl.Items.IndexOf(NewTheme.QualifiedNameString);
@@ -50,6 +51,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 			}
 			else
 				OldThemeNameCtl.SelectedIndex = 0;
+			// Selecting the old name mirrors it into the new list, so the preset new theme is selected again.
+			if (presetNewTheme != null && NewThemeNameCtl.Items.IndexOf(presetNewTheme.QualifiedNameString) >= 0)
+				NewThemeNameCtl.SelectedItem = presetNewTheme.QualifiedNameString;
 		}
 
 		private void ToThemeVersionCtl_SelectedIndexChanged(object sender, EventArgs e)

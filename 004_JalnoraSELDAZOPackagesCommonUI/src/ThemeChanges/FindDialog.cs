@@ -89,19 +89,22 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 			
 			// A preset NewTheme only picks the name. A null or unknown theme falls back to the
 			// first name, since IndexOf gives -1.
+			Theme presetNewTheme = NewTheme;
 			int selectedIndex = 0;
 			if (NewTheme != null)
 				selectedIndex = NewThemeNameCtl.Items.IndexOf(NewTheme.QualifiedNameString);
 			selectedIndex = selectedIndex < 0 ? 0 : selectedIndex;
 			NewThemeNameCtl.SelectedIndex = selectedIndex;
 			
-			// Selected after the current theme, so its name handler then forces the current theme
-			// name to the same theme.
+			// Its name handler forces the current theme name to the same theme, so a preset current
+			// theme is selected again below.
 			selectedIndex = 0;
 			if (OldTheme != null)
 				selectedIndex = OldThemeNameCtl.Items.IndexOf(OldTheme.QualifiedNameString);
 			selectedIndex = selectedIndex < 0 ? 0 : selectedIndex;
 			OldThemeNameCtl.SelectedIndex = selectedIndex;
+			if (presetNewTheme != null && NewThemeNameCtl.Items.IndexOf(presetNewTheme.QualifiedNameString) >= 0)
+				NewThemeNameCtl.SelectedItem = presetNewTheme.QualifiedNameString;
 		}
 		
 
