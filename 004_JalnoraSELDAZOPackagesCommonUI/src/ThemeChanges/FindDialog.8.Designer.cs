@@ -128,7 +128,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
             // 
             // OpenSelectOutputFileCtl
             // 
-            this.OpenSelectOutputFileCtl.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.OpenSelectOutputFileCtl.DialogResult = System.Windows.Forms.DialogResult.None;
             this.OpenSelectOutputFileCtl.Location = new System.Drawing.Point(315, 111);
             this.OpenSelectOutputFileCtl.Name = "OpenSelectOutputFileCtl";
             this.OpenSelectOutputFileCtl.Size = new System.Drawing.Size(75, 23);
