@@ -109,6 +109,7 @@ using Jalnora.SELDAZO.ObjectDesigner.Generator;using Jalnora.SELDAZO.ObjectDesig
                         }
                         else
                         {
+                            stb.AppendLine("Do " + grid.GetPropertyValue("ResetMultirowIterator"));
                             DoUserEvent(stb);
                         }
                         stb.Append("\r\nEndIf");
