@@ -223,11 +223,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 			}
 			else if (sortOnlyBy == ListPredefinedOptionMetadata.SortOnlyByValue.NewestFirst)
 			{
-				// First throws InvalidOperationException when the root level has no date-typed
-				// attribute, so NewestFirst requires at least one; DAAscending instead skips
-				// silently when no description attribute exists.
-				TransactionAttribute first = ((TransactionLevel)transaction.Structure.Root).Attributes.First((TransactionAttribute att) => Jalnora.SELDAZO.Common.Helpers.Helpers.IsDateTypedObject(att.Attribute));
-				AddOrder(ordersNode, first, OrderDirection_Enum.Descending);
+				// When the root level has no date-typed attribute no order is added, as
+				// DAAscending does when no description attribute exists.
+				TransactionAttribute first = ((TransactionLevel)transaction.Structure.Root).Attributes.FirstOrDefault((TransactionAttribute att) => Jalnora.SELDAZO.Common.Helpers.Helpers.IsDateTypedObject(att.Attribute));
+				if (first != null)
+				{
+					AddOrder(ordersNode, first, OrderDirection_Enum.Descending);
+				}
 			}
 
 			void AddOrder(OrdersNode parent, TransactionAttribute trnAttribute, OrderDirection_Enum direction)
@@ -262,8 +264,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void AddSelectionSummaryRender(BaseGridNode gridNode, KBObject layoutObject)
 		{
-			// layoutObject stays null when the option has no grid basic layout, and dereferencing
-			// its Key then throws; a selection summary therefore needs a grid basic layout.
+			// layoutObject stays null when the option has no grid basic layout; no selection
+			// summary render is added then.
+			if (layoutObject == null)
+			{
+				return;
+			}
 			LayoutObject layoutObject2 = LayoutObjectCache.GetLayoutObject(layoutObject.Key, gridNode.Model);
 			if (layoutObject2 != null)
 			{

@@ -213,8 +213,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
                 if (predefinedOption.HasSelectionSummary == true)
                 {
                     gridNode.GenerateSelectionSummary = true;
-                    // This dereferences layoutObject.Key, so HasSelectionSummary needs a
-                    // resolvable GridBasicLayoutQualifiedName.
                     AddSelectionSummaryRender(gridNode, gridResponsiveLayoutObject);
                 }
             }
@@ -301,11 +299,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
                 }
                 else if (sortOnlyBy == ListPredefinedOptionMetadata.SortOnlyByValue.NewestFirst)
                 {
-                    // First throws InvalidOperationException when no root-level attribute has a
-                    // time-based type. When there are several, the earliest one in structure order
-                    // is used.
-                    Artech.Genexus.Common.Parts.TransactionAttribute timeBasedAttribute = trn.Structure.Root.Attributes.First(att => Jalnora.SELDAZO.Common.Helpers.Helpers.IsTimeBasedTypedObject(att.Attribute));
-                    AddOrderBy(ordersNode, timeBasedAttribute, OrderDirection_Enum.Descending);
+                    // With no root-level attribute of a time-based type, the orders node stays
+                    // empty. When there are several, the earliest one in structure order is used.
+                    Artech.Genexus.Common.Parts.TransactionAttribute timeBasedAttribute = trn.Structure.Root.Attributes.FirstOrDefault(att => Jalnora.SELDAZO.Common.Helpers.Helpers.IsTimeBasedTypedObject(att.Attribute));
+                    if (timeBasedAttribute != null)
+                    {
+                        AddOrderBy(ordersNode, timeBasedAttribute, OrderDirection_Enum.Descending);
+                    }
                 }
             }
         }
@@ -331,6 +331,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.BasedOnTemplateWizard
 
         private void AddSelectionSummaryRender(BaseGridNode gridNode, KBObject layoutObject)
         {
+            // Without a grid layout object no selection summary render is added.
+            if (layoutObject == null)
+            {
+                return;
+            }
             LayoutObject layoutDefinition = LayoutObjectCache.GetLayoutObject(layoutObject.Key, gridNode.Model);
             if (layoutDefinition != null)
             {
