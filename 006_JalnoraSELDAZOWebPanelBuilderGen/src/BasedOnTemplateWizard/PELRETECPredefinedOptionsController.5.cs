@@ -50,10 +50,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 		{
 			if (listPredefinedOption.ShowOnlyIfHasDetailedFilters)
 			{
-				// Built as a Wizard interaction so ApplyOption sees the same context the list
+				// Built as a List interaction so ApplyOption sees the same context the list
 				// options are generated for.
 				var pelretecResult = new PELRETECResult {BaseObject = m_BaseObject};
-				pelretecResult.Interaction = InteractionType.Wizard;
+				pelretecResult.Interaction = InteractionType.List;
 				pelretecResult.SelectedOption = listPredefinedOption.Name;
 				var dummyNode = ((WebFormNode) CreateDummyDesigner(pelretecResult, listPredefinedOption.Name).RootElement).GetChildByType<BaseGridNode>();
 				if (dummyNode != null)
@@ -85,7 +85,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 
 
 		/// <summary>
-		/// Remembers a non-null base object for later filter checks. Prompt maps to the wizard
+		/// Remembers a non-null base object for later filter checks. Wizard maps to the wizard
 		/// option set; any other interaction yields no options.
 		/// </summary>
 		public override IEnumerable<GenericPredefinedOptionMetadata> GetAllPredefinedOptionsFromMetadata(Result result)
@@ -94,7 +94,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 			{
 				m_BaseObject = result.BaseObject;
 			}
-			if (result.Interaction == InteractionType.Wizard)
+			if (result.Interaction == InteractionType.List)
 			{
 				return PELRETECPredefinedOptionGenerator.OptionGenerator.ListPredefinedOptions();
 			}
@@ -109,7 +109,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 				return PELRETECPredefinedOptionGenerator.OptionGenerator.EditDataPredefinedOptions();
 			}
 
-			if (result.Interaction == InteractionType.Prompt)
+			if (result.Interaction == InteractionType.Wizard)
 			{
 				return PELRETECPredefinedOptionGenerator.OptionGenerator.WizardPredefinedOptions();
 			}
