@@ -14,7 +14,7 @@ using LanviRa.Resources;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 {
-	public class PELRETECWizardContainer : Container
+	public partial class PELRETECWizardContainer : Container
 	{
 		private PELRETECPredefinedOptionsController _pelretecController;
 
