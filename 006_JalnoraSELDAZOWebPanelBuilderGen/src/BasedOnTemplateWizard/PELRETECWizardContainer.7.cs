@@ -11,7 +11,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard {
 	/// Two-page wizard: the interaction page comes before the template page, and both pages share
 	/// the same controller and the same result object.
 	/// </summary>
-	public class PELRETECWizardContainer : Container {
+	public partial class PELRETECWizardContainer : Container {
 		void Initialize() {
 			m_result = new PELRETECResult();
 			// Needs _fromDesignerPart set before it runs, because both the model and the web panel
