@@ -24,7 +24,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 	/// <summary>
 	/// Wizard container offering the interaction template choice when a web panel is created.
 	/// </summary>
-	public class PELRETECWizardContainer : Container
+	public partial class PELRETECWizardContainer : Container
 	{
 		private void Initialize()
 		{
