@@ -7,7 +7,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.BasedOnTemplateWizard
 	/// <summary>
 	/// Wizard container that offers a page for choosing a predefined interaction pattern.
 	/// </summary>
-	public class PELRETECWizardContainer : Container
+	public partial class PELRETECWizardContainer : Container
 	{
 		private void Initialize()
 		{
