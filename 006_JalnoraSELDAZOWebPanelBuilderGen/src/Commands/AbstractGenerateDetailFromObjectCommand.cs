@@ -35,7 +35,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 			// skipped.
 			bool result = true, generateAttributes = true, useStandardAttributes = true;
 			DynamicLayoutDefinition layout = null;
-			CommandHelpers.CheckResourcesVersion(obj.Model);
+			if (!CommandHelpers.CheckResourcesVersion(obj.Model))
+				return;
 			WebFormGenerators_Enum webFormGenerator = WebFormGenerators_Enum.Bootstrap;
 			// The responsive generator replaces the Bootstrap default only when the model's web
 			// form defaults say so; the choice also goes to the attribute dialog.

@@ -30,8 +30,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands
             bool showUseStandardAttributes = true;
             DynamicLayoutDefinition layoutDefinition = null;
 
-            // The return value is ignored, so a declined resource update does not stop generation.
-            CommandHelpers.CheckResourcesVersion(obj.Model);
+            // A declined resource update stops the command before anything is created.
+            if (!CommandHelpers.CheckResourcesVersion(obj.Model))
+                return;
 
             #region Select Generator
             // Responsive models get the responsive generator and all others the legacy one.
