@@ -99,7 +99,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands
 		/// </summary>
 		protected override KBObject GetStyleObject()
 		{
-			var currentFormWebPanel = m_node.Model as WebPanel;
+			var currentFormWebPanel = m_node.FormDesignerPart.KBObject as WebPanel;
 			return currentFormWebPanel.GetPropertyValue<KBObjectReference>("Theme").GetKBObject(Model);
 		}
 	}
