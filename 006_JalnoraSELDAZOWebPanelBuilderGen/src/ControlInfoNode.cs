@@ -821,14 +821,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                 if (this.DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider &&
                     Jalnora.SELDAZO.Common.Helpers.Helpers.HasItemDescriptions(this.ControlType, this.InputType))
                 {
-                    if (this.DataProvider == null)
+                    DataProvider dataProvider = this.DataProvider?.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
+                    if (dataProvider == null)
                     {
                         output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
                         ret = false;
                     }
                     else
                     {
-                        DataProvider dataProvider = this.DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
                         // The output structure is read through the "OutputSDT" property. A missing
                         // reference, or one that does not resolve to an SDT, ends up null and is
                         // reported below.
