@@ -27,6 +27,7 @@ namespace Jalnora.SELDAZO.Common
 		Date,
 		DateInterval,
 		From,
+		To,
 		MaxFilter,
 		MinFilter,
 		Normal,

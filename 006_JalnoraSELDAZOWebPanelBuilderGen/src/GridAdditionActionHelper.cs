@@ -225,7 +225,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
                             if (!string.IsNullOrEmpty(filter.CandidateInternalName))
                                 toVar.CandidateInternalName = $"{filter.CandidateInternalName}_To";
                             toVar.BasedOn = filter.BasedOn;
-                            toVar.Type = FilterType.From;
+                            toVar.Type = FilterType.To;
                             toVar.ElementRelativePosition = ElementRelativePositionEnum.Left;
                             filtersNode.AddNewChild(toVar);
                         }
