@@ -1051,7 +1051,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 			#region Control Names
 			// Word tokens bounded by non-word characters are looked up in the control map; a token
 			// at the very start or end of the source has no bounding character and is not matched.
-			eventSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlsTransformationMap).Evaluator);
+			eventSource = Regex.Replace(layoutSource, @"(?<=\W)(\w+)(?=\W)", new ControlMatchEvaluator(controlsTransformationMap).Evaluator);
 			#endregion
 			#region Control Properties
 			// Only "&var.Property" references whose property is in webControlProperties are
