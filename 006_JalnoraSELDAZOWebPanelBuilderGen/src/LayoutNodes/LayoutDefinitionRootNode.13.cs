@@ -1007,7 +1007,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 			// then plain variables, then "Do '...'" subroutine calls. A variable followed by a web
 			// control property is renamed by the varAsControlNameMap before the plain variable
 			// pass sees it.
-			retSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+			retSource = Regex.Replace(layoutSource, @"(?<!\w)(\w+)(?!\w)", new ControlMatchEvaluator(controlNameMap).Evaluator);
 			// Matching ignores case, so "&Var.Visible" and "&var.visible" are both rewritten
 			// through varAsControlNameMap.
 			retSource = Regex.Replace(retSource, @"(&[a-zA-Z][a-zA-Z_0-9]*).(" + string.Join("|", webControlProperties) + @")\W?", new ControlMatchEvaluator(varAsControlNameMap).Evaluator, RegexOptions.IgnoreCase);

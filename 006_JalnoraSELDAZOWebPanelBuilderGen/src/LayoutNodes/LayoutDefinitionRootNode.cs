@@ -902,9 +902,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
             GetControlsAndVariablesTransformationMap(content, controlNameMap, variablesTransformationMap, variableAsControlTransformationMap);
             Dictionary<String, String> methodNameMap = content.GetMethodNameTransformationMap(this);
 
-            // Control names are renamed first. Only a word with a non-word character on each side
-            // matches, so a name at the very start or end of the source text is not matched.
-            string mappedSource = Regex.Replace(layoutSource, "\\W(\\w+)\\W", new Common.ControlMatchEvaluator(controlNameMap).Evaluator);
+            // Control names are renamed first. Every whole word is matched, also at the very start
+            // or end of the source text and beside another name with one separator.
+            string mappedSource = Regex.Replace(layoutSource, "(?<!\\w)(\\w+)(?!\\w)", new Common.ControlMatchEvaluator(controlNameMap).Evaluator);
             // Runs after the control pass and before the plain variable pass below. An
             // "&Var.Property" reference (for example "&Name.Visible") must be matched through the
             // variable-as-control map while the variable still has its layout name. Once the next
