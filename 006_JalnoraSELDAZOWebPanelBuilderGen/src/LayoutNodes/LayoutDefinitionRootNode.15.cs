@@ -917,7 +917,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 
             // Matches a word with a non-word character on each side; a name at the very start or
             // end of the source has no such neighbour and is left unmapped.
-            string eventSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(namesMap).Evaluator);
+            string eventSource = Regex.Replace(layoutSource, @"(?<=\W)(\w+)(?=\W)", new ControlMatchEvaluator(namesMap).Evaluator);
             eventSource = Regex.Replace(eventSource, @"(&[a-zA-Z][a-zA-Z_0-9]*).(" + string.Join("|", webControlProperties) + @")\W?", new ControlMatchEvaluator(varAsControlNameMap).Evaluator, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             eventSource = Regex.Replace(eventSource, @"(&[a-zA-Z][a-zA-Z_0-9]*)\W?", new ControlMatchEvaluator(variableNamesMap).Evaluator);
             // Only subroutine calls with a quoted name (single or double quote) are remapped; the
