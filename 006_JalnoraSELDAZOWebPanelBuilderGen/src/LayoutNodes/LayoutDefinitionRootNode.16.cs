@@ -690,12 +690,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
                 string customProperties = gridInstanceNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"].Value;
                 // Variable names are replaced both in raw form and in their XML-escaped &amp;
                 // form, because the custom properties are stored as escaped XML inside an
-                // attribute. This is plain substring replacement. A key that is a prefix of
-                // another variable name will also rewrite that longer name.
+                // attribute. All names are replaced in a single pass, and only whole variable
+                // names match, so a key that is a prefix of another name leaves that name intact.
+                Dictionary<string, string> replacements = new Dictionary<string, string>();
                 foreach (KeyValuePair<string, string> variableMapping  in variableNameMap)
                 {
-                    customProperties = customProperties.Replace(variableMapping.Key, variableMapping.Value);
-                    customProperties = customProperties.Replace(variableMapping.Key.Replace("&", "&amp;") , variableMapping.Value.Replace("&", "&amp;"));
+                    replacements[variableMapping.Key] = variableMapping.Value;
+                    replacements[variableMapping.Key.Replace("&", "&amp;")] = variableMapping.Value.Replace("&", "&amp;");
+                }
+                if (replacements.Count > 0)
+                {
+                    string pattern = "(" + string.Join("|", replacements.Keys.OrderByDescending(k => k.Length).Select(k => System.Text.RegularExpressions.Regex.Escape(k))) + ")(?![A-Za-z0-9_])";
+                    customProperties = System.Text.RegularExpressions.Regex.Replace(customProperties, pattern, m => replacements[m.Value]);
                 }
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(customProperties);

@@ -622,14 +622,20 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
             {
                 string propXml = gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"].Value;
                 // Map entries whose value is null are skipped, since Replace cannot take a null
-                // replacement.
+                // replacement. All names are replaced in one pass, and only whole names match, so
+                // a name that is a prefix of another leaves the longer name intact.
+                Dictionary<string, string> replacements = new Dictionary<string, string>();
                 foreach (KeyValuePair<string, string> nameValue in variableNameMap.Where(x => x.Value != null))
                 {
-                    propXml = propXml.Replace(nameValue.Key, nameValue.Value);
+                    replacements[nameValue.Key] = nameValue.Value;
                     // Inside the serialized property XML a variable reference may appear raw or
                     // with "&" escaped as "&amp;". For example, "&Selected_X" also appears as
                     // "&amp;Selected_X", so both forms are replaced.
-                    propXml = propXml.Replace(nameValue.Key.Replace("&", "&amp;"), nameValue.Value.Replace("&", "&amp;"));
+                    replacements[nameValue.Key.Replace("&", "&amp;")] = nameValue.Value.Replace("&", "&amp;");
+                }
+                if (replacements.Count > 0)
+                {
+                    propXml = Regex.Replace(propXml, "(" + string.Join("|", replacements.Keys.OrderByDescending(k => k.Length).Select(Regex.Escape)) + ")(?![A-Za-z0-9_])", m => replacements[m.Value]);
                 }
 
                 XmlDocument xd = new XmlDocument();
