@@ -997,7 +997,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
             // The four passes run in a fixed order: plain control names first, then variables used
             // as controls (followed by a web control property), then bare variables, then Do
             // subroutine calls. Each pass sees the text left by the one before it.
-            layoutSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+            layoutSource = Regex.Replace(layoutSource, @"(?<!\w)(\w+)(?!\w)", new ControlMatchEvaluator(controlNameMap).Evaluator);
             // The property names are joined with "|" into one alternation. With IgnoreCase,
             // "&Var.visible" and "&Var.Visible" both go through the varAsControlNameMap evaluator.
             layoutSource = Regex.Replace(layoutSource, @"(&[a-zA-Z][a-zA-Z_0-9]*).(" + webControlProperties + @")\W?", new ControlMatchEvaluator(varAsControlNameMap).Evaluator, RegexOptions.IgnoreCase);
