@@ -105,5 +105,27 @@ namespace Tests
             using (new System.IO.FileStream(file, System.IO.FileMode.Open)) { }
             System.IO.File.Delete(file);
         }
+
+        // A theme whose layout set names no non-grid sample, with a headers group: the Headers and footers page is shown
+        // with no object in the preview's content placeholder, and the wizard goes on to its end.
+        public static class NoNonGridSample
+        {
+            public static void Answer(Form dialog)
+            {
+                foreach (var theme in LanviRa.Utils.DesignSystemCfg.DesignSystemCfg.Instance.Themes)
+                {
+                    theme.ItemsGroups.Add(new LanviRa.Utils.DesignSystemCfg.ItemsGroup { Category = LanviRa.Utils.DesignSystemCfg.ItemCategory.Headers, Title = "Headers" });
+                    theme.ActualWebLayoutSets.ForEach(set => set.NonGridSampleObjectName = null);
+                }
+                StepThroughAnd(dialog, "finish");
+            }
+        }
+
+        [Fact]
+        public void ChangeInteraction_LayoutSetWithNoNonGridSample_ShowsHeadersAndFooters()
+        {
+            string output = StartDomain.Run(typeof(NoNonGridSample), "", out string kb, "command", "ChangeInteraction");
+            Assert.True(output.Contains("Page Headers and footers\nPage Options") && output.Contains("Finished OK, done"), output);
+        }
     }
 }
