@@ -196,5 +196,49 @@ namespace Tests
                 return $"started {started}, stopped {LanviRaInstallationStatusProperty.Instance.GetValue(model)}";
             }
         }
+
+        // The find dialog's Select button opens the file picker (cancelled here) and does not close the dialog: the path typed
+        // in afterwards is confirmed and the comparison written.
+        [Fact]
+        public void ThemeChanges_FindAfterTheFilePicker_StillConfirms()
+        {
+            File.Delete(ThemeAnswers.ChangesFile);
+            StartDomain.Run(typeof(SelectThenConfirm), "", out _, "command", "AnalyzeThemeChanges");
+            Assert.True(File.Exists(ThemeAnswers.ChangesFile));
+        }
+
+        public static class SelectThenConfirm
+        {
+            public static void Answer(Form dialog)
+            {
+                if (dialog.Name != "FindDialog")
+                {
+                    dialog.DialogResult = DialogResult.Cancel;
+                    return;
+                }
+                bool closed = false;
+                dialog.FormClosed += (s, e) => closed = true;
+                dialog.Controls.OfType<Button>().First(b => b.Text == "Select").PerformClick();
+                if (!closed)
+                    ThemeAnswers.Answer(dialog);
+            }
+        }
+
+        // The entity services editor the package registers for the pattern, closed as the IDE closes an editor, is disposed.
+        [Fact]
+        public void EntityServicesEditor_WhenClosed_IsDisposed()
+        {
+            Assert.Contains("disposed: True", StartDomain.Run(null, "", typeof(EditorClosed), out _));
+        }
+
+        public static class EditorClosed
+        {
+            public static string Run()
+            {
+                var editor = (Control)PatternEngine.GetPatternDefinition("GarroTix").Implementation.GetInstanceEditorHelper().CreateEditors().First();
+                editor.Dispose();
+                return $"disposed: {editor.IsDisposed}";
+            }
+        }
     }
 }
