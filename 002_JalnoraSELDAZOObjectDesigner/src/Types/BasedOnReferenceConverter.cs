@@ -90,7 +90,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 				// need to qualify dup names
 				if (Duplicate(model,basedOnReference))
 				{
-					return GetName(model, basedOnReference) + ":" + basedOnReference.BasedOn.ToString(); 	
+					return basedOnReference.BasedOn.ToString() + ":" + GetName(model, basedOnReference); 	
 				}
 				return GetName(model, basedOnReference); 
 			}
@@ -109,7 +109,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 		private bool Duplicate(KBModel model, BasedOnReference basedOnRef)
 		{
 			string name = GetName(model, basedOnRef);
-			object dom = Domain.Get(model, basedOnRef.ObjKey.Id);
+			object dom = Domain.Get(model, GetQualifiedNameFromDomainFullName(name));
 			Attribute attr = (Attribute)Attribute.Get(model, name);
 			return (dom != null) && (attr!= null);
 		}
