@@ -158,6 +158,16 @@ namespace Tests
             Assert.True(m_part.ShouldIgnorePart());
         }
 
+        // Stored designer data that names no generator reads back with no generator too.
+        [Fact]
+        public void StoredDataWithoutGeneratorId_ReadsBackWithoutGenerator()
+        {
+            m_part.SerializedContent = "<FormDesignerData />";
+
+            Assert.Null(m_part.GeneratorManager);
+            Assert.True(m_part.ShouldIgnorePart());
+        }
+
         [Fact]
         public void StoredTreeNamingAnotherNodeType_IsRefused()
         {
