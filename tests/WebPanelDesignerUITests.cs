@@ -280,6 +280,29 @@ namespace Tests
             }
         }
 
+        // After the start: the CustomerGrid panel checked as its save checks it; whether it is valid, and the messages.
+        public static class ValidateCustomerGrid
+        {
+            public static string Run()
+            {
+                var output = new Artech.Common.Diagnostics.OutputMessages();
+                bool valid = UIServices.KB.CurrentModel.Objects.GetByName("CustomerGrid").Single().Validate(output);
+                return valid + ": " + string.Join(" ", output.Select(m => m.Text));
+            }
+        }
+
+        [Fact]
+        public void Validation_OfAColumnsDynamicCombo_WhoseDataProviderWasDeleted_ReportsTheMissingDataProvider()
+        {
+            // The column CustomerName shown as a dynamic combo whose items come from the sample's data provider CustomerData (its 9th object).
+            string panel = CustomerGrid.Replace("Attribute='a7e1c0de-0000-4000-8000-000000000013:5' />", "Attribute='a7e1c0de-0000-4000-8000-000000000013:5'><" + Nodes + "ControlInfoNode InternalName='ControlInfo' "
+                + "ControlType='DynamicComboBox' DataSourceFrom='DataProvider' DataProvider='a7e1c0de-0000-4000-8000-000000000018:9' /></" + Nodes + "AttributeNode>");
+
+            string output = StartDomain.Run(null, panel, typeof(ValidateCustomerGrid), out string _, "delete", "CustomerData");
+
+            Assert.True(output.TrimEnd().EndsWith("False: The dataprovider property cannot be empty."), output);
+        }
+
         [Fact]
         public void GridProperties_WithoutThePatternPackage_ReadWithoutAnExportToCsvName()
         {
