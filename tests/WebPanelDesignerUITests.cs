@@ -269,6 +269,43 @@ namespace Tests
             Assert.Matches("SelectionSummaryFieldNode [^>]*(LayoutSlotName=\"Title\"[^>]* GridFieldName=\"CustomerName\"|GridFieldName=\"CustomerName\"[^>]* LayoutSlotName=\"Title\")", kb);
         }
 
+        // The CardWebPanel panel saved by the designer's save as the knowledge base closes (the layouts it reads need it open): its events.
+        public static class SaveCardWebPanel
+        {
+            static string events;
+
+            public static void BeforeStart() => LanviRa.Utils.Context.Closed += model =>
+            {
+                var panel = model.Objects.GetByName("CardWebPanel").Single();
+                FormDesignerPart.GenerateObjectContent(panel.Parts.Get<FormDesignerPart>());
+                events = panel.Parts.Get<Artech.Genexus.Common.Parts.EventsPart>().Source;
+            };
+
+            public static string Run() => events;
+        }
+
+        [Fact]
+        public void StartEvent_OfAPanelLaidOutByADynamicLayout_RenamesTheLayoutsControlStartingItsCode()
+        {
+            // A dynamic layout (the object after the sample's) whose Start event hides its table Card (its Refresh event empty), and a web panel laid out by it.
+            int layout = System.IO.File.ReadAllText(System.IO.Path.Combine(StartDomain.HostDir, "sample.kb.xml")).Split(new[] { "<Object " }, StringSplitOptions.None).Length;
+            string objects = "<Object type='DynamicLayoutWeb' name='CardLayoutWeb'><Part type='WebForm'>&lt;GxMultiForm&gt;&lt;Form&gt;&lt;table controlName='UserRegion'&gt;&lt;table controlName='Card' /&gt;&lt;/table&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part>"
+                + "<Part type='Events'>Event Start\nCard.Visible = False\nEndEvent\nEvent Refresh\nEndEvent\n</Part>"
+                + "<Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
+                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout'><Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout' />"
+                + "</Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>]]></Part></Object>"
+                + "<Object type='WebPanel' name='CardWebPanel'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='562b39a3-dde2-4349-9252-e9e69090c53e' GeneratorVersion='14.5'>"
+                + "<" + Nodes + "WebFormNode InternalName='WebForm' LayoutObject='a7e1c0de-0000-4000-8000-000000000011:11'><" + Nodes + "LayoutContentNode InternalName='LayoutContent' DynamicLayout='a7e1c0de-0000-4000-8000-000000000011:" + layout + "' /></" + Nodes + "WebFormNode></FormDesignerData>]]></Part></Object>";
+
+            // The start run in a domain not named as the IDE, so the save runs just behind the licence check that refuses it there.
+            string kb = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"CardWebPanel_{Guid.NewGuid():N}.kb.xml");
+            System.IO.File.WriteAllText(kb, System.IO.File.ReadAllText(System.IO.Path.Combine(StartDomain.HostDir, "sample.kb.xml")).Replace("</KnowledgeBase>", objects + "</KnowledgeBase>"));
+            var start = (StartDomain)AppDomain.CreateDomain("Start", null, new AppDomainSetup { ApplicationBase = StartDomain.HostDir }).CreateInstanceFromAndUnwrap(StartDomain.CopyOfTests(), typeof(StartDomain).FullName);
+            string output = start.RunHere(null, typeof(SaveCardWebPanel).AssemblyQualifiedName, new[] { kb });
+
+            Assert.True(output.Contains("\tLayoutContent_Card.Visible = False"), output);
+        }
+
         // After the start: every property of the CustomerGrid panel's grid, read as the property grid reads them.
         public static class ReadGridProperties
         {
