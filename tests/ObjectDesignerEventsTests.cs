@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Artech.Architecture.BL.Framework.Services;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Packages;
@@ -10,6 +11,7 @@ using Artech.Genexus.Common.CustomTypes;
 using Artech.Genexus.Common.Objects;
 using Artech.Genexus.Common.Parts;
 using Jalnora.SELDAZO.ObjectDesigner;
+using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.WebPanelBuilderGen;
 using Xunit;
 using HelperPol = Jalnora.SELDAZO.ObjectDesigner.HelperPol;
@@ -143,6 +145,18 @@ namespace Tests
             finally { AppDomain.Unload(ide); }
         }
 
+        // The designer's save of the sample's web panel, in a domain of the start's folder as GenerationTests runs 006: the
+        // action's subroutine 'U_Action', called by an event of the user, is renamed with the action; the event calls it by its new name.
+        [Fact]
+        public void RenamingAnAction_RenamesItsSubroutineInTheUsersDoCalls()
+        {
+            var start = (RenameDomain)AppDomain.CreateDomain("Rename", null, new AppDomainSetup { ApplicationBase = StartDomain.HostDir })
+                .CreateInstanceFromAndUnwrap(StartDomain.CopyOfTests(), typeof(RenameDomain).FullName);
+            string events = start.RenameActionCalledByAUserEvent();
+            Assert.Contains("Sub 'U_Approve'", events);
+            Assert.Matches(@"Event 'Mine'\s+Do 'U_Approve'", events);
+        }
+
         static void CheckAuthorizationInIDE()
         {
             AppDomain d = AppDomain.CurrentDomain;
@@ -150,6 +164,26 @@ namespace Tests
             d.SetData("web", HelperPol.CheckAuthorization(LanviRa.Utils.Constants.WebPanelDesignerGeneratorGUID, null, out int days, out _, out byte code));
             d.SetData("code", code);
             d.SetData("days", days);
+        }
+    }
+
+    /// <summary>GenerationTests' domain of the start's folder (its packages created by the start's code), with a rename.</summary>
+    public class RenameDomain : GenerationDomain
+    {
+        // The sample opened as the start opens it; its web panel given an action and saved by the designer, then an event of
+        // the user that calls the action's subroutine; the action renamed and the panel saved again. Returns its events.
+        public string RenameActionCalledByAUserEvent()
+        {
+            KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
+            AbstractPackage.RaiseAfterOpenKB(kb);
+            var panel = (WebPanel)kb.DesignModel.Objects.GetByName("CustomerList").First();
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            BaseDesignerNode action = part.GeneratorManager.CreateNode(part.RootElement, typeof(Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ActionNode), true, out int _);
+            FormDesignerPart.GenerateObjectContent(part);
+            panel.Events.Source += "\r\nEvent 'Mine'\r\n\tDo 'U_Action'\r\nEndEvent\r\n";
+            action.InternalName = "Approve";
+            FormDesignerPart.GenerateObjectContent(part);
+            return panel.Events.Source;
         }
     }
 }
