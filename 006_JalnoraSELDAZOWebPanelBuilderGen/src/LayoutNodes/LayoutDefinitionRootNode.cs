@@ -622,14 +622,20 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
             {
                 string propXml = gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"].Value;
                 // Map entries whose value is null are skipped, since Replace cannot take a null
-                // replacement.
+                // replacement. All names are replaced in one pass, and only whole names match, so
+                // a name that is a prefix of another leaves the longer name intact.
+                Dictionary<string, string> replacements = new Dictionary<string, string>();
                 foreach (KeyValuePair<string, string> nameValue in variableNameMap.Where(x => x.Value != null))
                 {
-                    propXml = propXml.Replace(nameValue.Key, nameValue.Value);
+                    replacements[nameValue.Key] = nameValue.Value;
                     // Inside the serialized property XML a variable reference may appear raw or
                     // with "&" escaped as "&amp;". For example, "&Selected_X" also appears as
                     // "&amp;Selected_X", so both forms are replaced.
-                    propXml = propXml.Replace(nameValue.Key.Replace("&", "&amp;"), nameValue.Value.Replace("&", "&amp;"));
+                    replacements[nameValue.Key.Replace("&", "&amp;")] = nameValue.Value.Replace("&", "&amp;");
+                }
+                if (replacements.Count > 0)
+                {
+                    propXml = Regex.Replace(propXml, "(" + string.Join("|", replacements.Keys.OrderByDescending(k => k.Length).Select(Regex.Escape)) + ")(?![A-Za-z0-9_])", m => replacements[m.Value]);
                 }
 
                 XmlDocument xd = new XmlDocument();
@@ -902,9 +908,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
             GetControlsAndVariablesTransformationMap(content, controlNameMap, variablesTransformationMap, variableAsControlTransformationMap);
             Dictionary<String, String> methodNameMap = content.GetMethodNameTransformationMap(this);
 
-            // Control names are renamed first. Only a word with a non-word character on each side
-            // matches, so a name at the very start or end of the source text is not matched.
-            string mappedSource = Regex.Replace(layoutSource, "\\W(\\w+)\\W", new Common.ControlMatchEvaluator(controlNameMap).Evaluator);
+            // Control names are renamed first. Every whole word is matched, also at the very start
+            // or end of the source text and beside another name with one separator.
+            string mappedSource = Regex.Replace(layoutSource, "(?<!\\w)(\\w+)(?!\\w)", new Common.ControlMatchEvaluator(controlNameMap).Evaluator);
             // Runs after the control pass and before the plain variable pass below. An
             // "&Var.Property" reference (for example "&Name.Visible") must be matched through the
             // variable-as-control map while the variable still has its layout name. Once the next
