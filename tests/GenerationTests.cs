@@ -338,16 +338,16 @@ namespace Tests
         }
 
         // The sample, opened afresh as the start opens it.
-        void OpenSample()
+        protected void OpenSample()
         {
             m_kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
             AbstractPackage.RaiseAfterOpenKB(m_kb);
         }
 
-        KBObject Get(string name) => m_kb.DesignModel.Objects.GetByName(name).First();
+        protected KBObject Get(string name) => m_kb.DesignModel.Objects.GetByName(name).First();
 
         // A node added as the editor adds one: with its required children.
-        static BaseDesignerNode Add(BaseDesignerNode parent, Type type) => parent.FormDesignerPart.GeneratorManager.CreateNode(parent, type, true, out int _);
+        protected static BaseDesignerNode Add(BaseDesignerNode parent, Type type) => parent.FormDesignerPart.GeneratorManager.CreateNode(parent, type, true, out int _);
 
         // An exception of a part's own type does not cross domains: its text does.
         static string[] Reported(Func<string[]> run)
@@ -358,7 +358,7 @@ namespace Tests
 
         // The designer's save, as the save hook runs it just behind the licence check (this domain is not named as the IDE):
         // the objects the nodes generate (the grid's export), then the panel's parts; returns what it wrote to the output.
-        static string Save(FormDesignerPart part)
+        protected static string Save(FormDesignerPart part)
         {
             var output = (Artech.Architecture.Common.Services.OutputService)Artech.Architecture.Common.Services.CommonServices.Output;
             output.SelectOutput("General");

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Artech.Architecture.BL.Framework.Services;
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.Common.Packages;
@@ -174,15 +173,14 @@ namespace Tests
         // the user that calls the action's subroutine; the action renamed and the panel saved again. Returns its events.
         public string RenameActionCalledByAUserEvent()
         {
-            KnowledgeBase kb = Host.KnowledgeBaseFile.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.kb.xml"));
-            AbstractPackage.RaiseAfterOpenKB(kb);
-            var panel = (WebPanel)kb.DesignModel.Objects.GetByName("CustomerList").First();
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
             FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
-            BaseDesignerNode action = part.GeneratorManager.CreateNode(part.RootElement, typeof(Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ActionNode), true, out int _);
-            FormDesignerPart.GenerateObjectContent(part);
+            BaseDesignerNode action = Add(part.RootElement, typeof(Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ActionNode));
+            Save(part);
             panel.Events.Source += "\r\nEvent 'Mine'\r\n\tDo 'U_Action'\r\nEndEvent\r\n";
             action.InternalName = "Approve";
-            FormDesignerPart.GenerateObjectContent(part);
+            Save(part);
             return panel.Events.Source;
         }
     }

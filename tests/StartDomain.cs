@@ -25,11 +25,17 @@ namespace Tests
         /// As Run; then, in the start's domain, the afterStart type's static Run() runs and its text is added to the output
         /// (its static BeforeStart(), where it has one, runs there before the start).
         /// </summary>
-        public static string Run(Type answers, string addedObjects, Type afterStart, out string kb, params string[] arguments)
+        public static string Run(Type answers, string addedObjects, Type afterStart, out string kb, params string[] arguments) => RunIn("genexus.exe", answers, addedObjects, afterStart, out kb, arguments);
+
+        /// <summary>
+        /// As Run, in a domain of the name given: in one not named as the IDE (as "Start"), the jobs run just behind the
+        /// licence checks that refuse them in the start.
+        /// </summary>
+        public static string RunIn(string domainName, Type answers, string addedObjects, Type afterStart, out string kb, params string[] arguments)
         {
             kb = Path.Combine(Path.GetTempPath(), $"StartDomain_{Guid.NewGuid():N}.kb.xml");
             File.WriteAllText(kb, File.ReadAllText(Path.Combine(HostDir, "sample.kb.xml")).Replace("</KnowledgeBase>", addedObjects + "</KnowledgeBase>"));
-            AppDomain domain = AppDomain.CreateDomain("genexus.exe", null, new AppDomainSetup { ApplicationBase = HostDir });
+            AppDomain domain = AppDomain.CreateDomain(domainName, null, new AppDomainSetup { ApplicationBase = HostDir });
             // Mono shares an assembly file's image, and the references resolved in it, between the domains that load it:
             // the start's domain loads this assembly from a copy of its own, so its references there (to the parts in the
             // start's folder) do not stand in for this domain's.

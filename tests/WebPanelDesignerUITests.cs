@@ -298,10 +298,7 @@ namespace Tests
                 + "<" + Nodes + "WebFormNode InternalName='WebForm' LayoutObject='a7e1c0de-0000-4000-8000-000000000011:11'><" + Nodes + "LayoutContentNode InternalName='LayoutContent' DynamicLayout='a7e1c0de-0000-4000-8000-000000000011:" + layout + "' /></" + Nodes + "WebFormNode></FormDesignerData>]]></Part></Object>";
 
             // The start run in a domain not named as the IDE, so the save runs just behind the licence check that refuses it there.
-            string kb = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"CardWebPanel_{Guid.NewGuid():N}.kb.xml");
-            System.IO.File.WriteAllText(kb, System.IO.File.ReadAllText(System.IO.Path.Combine(StartDomain.HostDir, "sample.kb.xml")).Replace("</KnowledgeBase>", objects + "</KnowledgeBase>"));
-            var start = (StartDomain)AppDomain.CreateDomain("Start", null, new AppDomainSetup { ApplicationBase = StartDomain.HostDir }).CreateInstanceFromAndUnwrap(StartDomain.CopyOfTests(), typeof(StartDomain).FullName);
-            string output = start.RunHere(null, typeof(SaveCardWebPanel).AssemblyQualifiedName, new[] { kb });
+            string output = StartDomain.RunIn("Start", null, objects, typeof(SaveCardWebPanel), out string _);
 
             Assert.True(output.Contains("\tLayoutContent_Card.Visible = False"), output);
         }

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 namespace Jalnora.SELDAZO.ObjectDesigner.Generator
 {
     /// <summary>
-    /// Regex match evaluator that renames inlined methods inside generated code.
+    /// Regex match evaluator that renames the subroutines called inside generated code.
     /// </summary>
     internal class MethodMatchEvaluator
     {

@@ -89,22 +89,20 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.ThemeChanges
 			
 			// A preset NewTheme only picks the name. A null or unknown theme falls back to the
 			// first name, since IndexOf gives -1.
-			Theme presetNewTheme = NewTheme;
-			int selectedIndex = 0;
+			int newThemeIndex = -1;
 			if (NewTheme != null)
-				selectedIndex = NewThemeNameCtl.Items.IndexOf(NewTheme.QualifiedNameString);
-			selectedIndex = selectedIndex < 0 ? 0 : selectedIndex;
-			NewThemeNameCtl.SelectedIndex = selectedIndex;
+				newThemeIndex = NewThemeNameCtl.Items.IndexOf(NewTheme.QualifiedNameString);
+			NewThemeNameCtl.SelectedIndex = newThemeIndex < 0 ? 0 : newThemeIndex;
 			
 			// Its name handler forces the current theme name to the same theme, so a preset current
 			// theme is selected again below.
-			selectedIndex = 0;
+			int selectedIndex = 0;
 			if (OldTheme != null)
 				selectedIndex = OldThemeNameCtl.Items.IndexOf(OldTheme.QualifiedNameString);
 			selectedIndex = selectedIndex < 0 ? 0 : selectedIndex;
 			OldThemeNameCtl.SelectedIndex = selectedIndex;
-			if (presetNewTheme != null && NewThemeNameCtl.Items.IndexOf(presetNewTheme.QualifiedNameString) >= 0)
-				NewThemeNameCtl.SelectedItem = presetNewTheme.QualifiedNameString;
+			if (newThemeIndex >= 0)
+				NewThemeNameCtl.SelectedIndex = newThemeIndex;
 		}
 		
 
