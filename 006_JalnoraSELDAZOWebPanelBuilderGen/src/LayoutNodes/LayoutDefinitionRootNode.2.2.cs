@@ -410,7 +410,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
             Dictionary<string, string> methodNameMap = content.GetMethodNameTransformationMap(this);
 
             // Change control names
-            returnSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+            returnSource = Regex.Replace(layoutSource, @"(?<!\w)(\w+)(?!\w)", new ControlMatchEvaluator(controlNameMap).Evaluator);
 
             // Change VarAsControl names + svar.name and uvar.name 
             returnSource = Regex.Replace(returnSource, @"(&[a-zA-Z][a-zA-Z_0-9]*).(" + String.Join("|", webControlProperties) + @")\W?", new ControlMatchEvaluator(varAsControlNameMap).Evaluator, RegexOptions.IgnoreCase);
