@@ -628,13 +628,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 
 				// The custom properties are stored as escaped XML inside an attribute. Each
 				// variable is replaced both raw and with & written as &amp;, so references in
-				// either form get the generated name. Plain string replacement also changes longer
-				// names that start with a mapped key.
+				// either form get the generated name. All names are replaced in one pass and only
+				// whole names match, so longer names that start with a mapped key stay as they are.
 				string content = grid.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"].Value;
+				Dictionary<string, string> replacements = new Dictionary<string, string>();
 				foreach (var transformation in variableNameMap)
 				{
-					content = content.Replace(transformation.Key, transformation.Value);
-					content = content.Replace(transformation.Key.Replace("&","&amp;"), transformation.Value.Replace("&", "&amp;"));
+					replacements[transformation.Key] = transformation.Value;
+					replacements[transformation.Key.Replace("&","&amp;")] = transformation.Value.Replace("&", "&amp;");
+				}
+				if (replacements.Count > 0)
+				{
+					content = Regex.Replace(content, "(" + string.Join("|", replacements.Keys.OrderByDescending(k => k.Length).Select(Regex.Escape)) + ")(?![A-Za-z0-9_])", m => replacements[m.Value]);
 				}
 
 				var customPropsDoc = new XmlDocument();
@@ -899,7 +904,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 			// &Var.Visible through varAsControlNameMap, then plain &variables, then Do 'Method'
 			// calls. Running the plain variable pass first would rename the &Var prefix before the
 			// property pass could match it.
-			eventSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+			eventSource = Regex.Replace(layoutSource, @"(?<!\w)(\w+)(?!\w)", new ControlMatchEvaluator(controlNameMap).Evaluator);
 			// The pattern matches an ampersand variable followed by one of webControlProperties,
 			// ignoring case. Those variables are looked up in varAsControlNameMap rather than
 			// variableNameMap, so a variable used as a control can map to a different name than
