@@ -823,9 +823,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 			GetControlsAndVariablesTransformationMap(content, controlNameMap, abstractFormVariableNameMap, 
 				htmlFormControlNameMap);
 			var abstractFormMethodNameMap = content.GetMethodNameTransformationMap(this);
-			// Control names are matched only when surrounded by non-word characters, so a name at
-			// the very start or end of the source is not renamed.
-			eventSource = Regex.Replace(eventSource, @"\W(\w+)\W", 
+			// Every whole word is matched as a control name, also at the very start or end of the
+			// source and beside another name with one separator.
+			eventSource = Regex.Replace(eventSource, @"(?<!\w)(\w+)(?!\w)", 
 				new ControlMatchEvaluator(controlNameMap).Evaluator);
 			// The property regex runs before the plain variable regex so that "&var.Property"
 			// references resolve through the HTML-form control map before the bare "&var" pass
