@@ -892,7 +892,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
             // The substitutions run in order: control names, then variable properties used as
             // controls, then plain variables, then Do event names. Earlier passes change the text
             // that later passes see.
-            string generatedLayoutSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlMap).Evaluator);
+            string generatedLayoutSource = Regex.Replace(layoutSource, @"(?<!\w)(\w+)(?!\w)", new ControlMatchEvaluator(controlMap).Evaluator);
             // The property list is joined into alternatives, for example "Visible|Class". The dot
             // is not escaped, so it matches any character.
             generatedLayoutSource = Regex.Replace(generatedLayoutSource, @"(&[a-zA-Z][a-zA-Z_0-9]*).(" + String.Join("|", webControlProperties) + @")\W?", new ControlMatchEvaluator(varAsControlMap).Evaluator, RegexOptions.IgnoreCase);
