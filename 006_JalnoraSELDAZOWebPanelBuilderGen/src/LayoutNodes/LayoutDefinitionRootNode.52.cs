@@ -906,10 +906,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 
 			var methodNameMap = content.GetMethodNameTransformationMap(this);
 
-            // Each identifier bounded by non-word characters is looked up in the control map; the
-            // evaluator decides what replaces a match. A name at the very start or end of the
-            // source has no bounding character and is never matched by this pattern.
-            var mappedEvent = Regex.Replace(layoutSource, "\\W(\\w+)\\W", new ControlMatchEvaluator(webControlMap).Evaluator);
+            // Each whole identifier is looked up in the control map; the evaluator decides what
+            // replaces a match. Names at the very start or end of the source are matched too.
+            var mappedEvent = Regex.Replace(layoutSource, "(?<!\\w)(\\w+)(?!\\w)", new ControlMatchEvaluator(webControlMap).Evaluator);
 
             // Runs before the plain variable pass so that "&Var.Property" forms use the
             // variable-as-control map; if the plain pass ran first, the variable would already be
