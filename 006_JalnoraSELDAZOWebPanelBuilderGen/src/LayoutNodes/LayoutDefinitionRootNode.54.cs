@@ -1148,11 +1148,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 
         private void UpdateHtmlForms(XmlNode node, Dictionary<string, XmlNode> htmlFormNodes, IHTMLFormProcessor processor)
         {
+            Dictionary<string, XmlNode> htmlNodes = new Dictionary<string, XmlNode>();
+            foreach (string formId in htmlFormNodes.Keys)
+                htmlNodes[formId] = node.SelectSingleNode(".//html[@formId=\"" + formId + "\"]");
+
             foreach (KeyValuePair<string, XmlNode> kp in htmlFormNodes)
             {
-                // Looks the html element up again by its original formId; the id is overwritten in
-                // this loop, so each key is matched once.
-                XmlNode htmlNode = node.SelectSingleNode(".//html[@formId=\"" + kp.Key + "\"]");
+                // The html elements are resolved by their original formId before any id is
+                // overwritten in this loop, so each key is matched once.
+                XmlNode htmlNode = htmlNodes[kp.Key];
                 int index = processor.AddHTMLFormSection(kp.Value.InnerXml);
                 htmlNode.Attributes["formId"].Value = index.ToString();
             }
