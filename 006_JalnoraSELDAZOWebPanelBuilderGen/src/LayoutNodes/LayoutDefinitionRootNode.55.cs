@@ -958,9 +958,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 
 			var methodNameMap = content.GetMethodNameTransformationMap(this);
 
-			// A name is only matched when a non-word character stands on each side of it. A name
-			// at the very start or end of the source is therefore not matched.
-			string mappedSource = Regex.Replace(layoutSource, @"\W(\w+)\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+			// Every whole word is matched as a name, also at the very start or end of the source
+			// and beside another name with one separator.
+			string mappedSource = Regex.Replace(layoutSource, @"(?<!\w)(\w+)(?!\w)", new ControlMatchEvaluator(controlNameMap).Evaluator);
 
 			// Property accesses such as "&Var.Visible" are mapped before plain variables. If the
 			// plain variable pass ran first, the variable part would already be renamed and would
