@@ -660,13 +660,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 			{
 				string customPropValue = gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"].Value;
 				// Each variable is replaced both in its plain form and in its "&amp;" escaped
-				// form, because custom properties are stored as XML text and may hold either. A
-				// plain Replace also hits any longer name that starts with the key, for example
-				// &Sel inside &Selected.
+				// form, because custom properties are stored as XML text and may hold either. All
+				// names are replaced in one pass and only whole names match, so a longer name that
+				// starts with the key, for example &Selected for &Sel, is left alone.
+				Dictionary<string, string> replacements = new Dictionary<string, string>();
 				foreach (KeyValuePair<string, string> controlVariableMatch in variableNameMap)
 				{
-					customPropValue = customPropValue.Replace(controlVariableMatch.Key, controlVariableMatch.Value);
-					customPropValue = customPropValue.Replace(controlVariableMatch.Key.Replace("&", "&amp;"), controlVariableMatch.Value.Replace("&", "&amp;"));
+					replacements[controlVariableMatch.Key] = controlVariableMatch.Value;
+					replacements[controlVariableMatch.Key.Replace("&", "&amp;")] = controlVariableMatch.Value.Replace("&", "&amp;");
+				}
+				if (replacements.Count > 0)
+				{
+					customPropValue = Regex.Replace(customPropValue, "(" + string.Join("|", replacements.Keys.OrderByDescending(k => k.Length).Select(Regex.Escape)) + ")(?![A-Za-z0-9_])", m => replacements[m.Value]);
 				}
 
 				XmlDocument docTrans = new XmlDocument();
