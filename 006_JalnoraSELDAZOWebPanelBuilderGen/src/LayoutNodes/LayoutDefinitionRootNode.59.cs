@@ -920,11 +920,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes
 
             Dictionary<string, string> eventNameTransformationMap = content.GetMethodNameTransformationMap(this);
 
-            // The first pattern needs a non-word character on both sides of a name. A control name
-            // at the very start or end of the source is therefore not matched, and the separators
-            // on either side are consumed, so two names separated by a single character cannot
-            // both match.
-            string generatedEvent = Regex.Replace(layoutSource, "\\W(\\w+)\\W", new ControlMatchEvaluator(controlNameMap).Evaluator);
+            // The first pattern matches each whole word without consuming the characters around
+            // it, so names at the start or end of the source and names separated by a single
+            // character are all matched.
+            string generatedEvent = Regex.Replace(layoutSource, "(?<!\\w)(\\w+)(?!\\w)", new ControlMatchEvaluator(controlNameMap).Evaluator);
             // The "." between the variable and the property is an unescaped regex dot, so it
             // matches any character. Variables that are used as controls are rewritten before the
             // general variable pass runs.
