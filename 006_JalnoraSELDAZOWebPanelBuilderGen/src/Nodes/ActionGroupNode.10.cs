@@ -310,11 +310,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public string GenerateUpdateVisibilitySubroutineCode()
         {
             // Emits "If a.Visible = True or b.Visible = True …" so the group is shown only while
-            // at least one child is visible. With no child actions the condition after If would be
-            // empty, so the result depends on there being children.
+            // at least one child is visible. With no child actions the group is simply hidden.
             if ((this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.HTMLLayout && !IsInsideParentType<GridColumnsNode>())
             {
                 StringBuilder sb = new StringBuilder();
+                if (!GetChildrenByType<ActionNode>().Any())
+                {
+                    sb.AppendLine(this.GetControlNameFromId("ActionGroupUC") + ".Visible = False");
+                    return sb.ToString();
+                }
                 sb.AppendLine("If " + string.Join(" or ", GetChildrenByType<ActionNode>().Select(a => a.GetControlNameFromId("ActionControl") + ".Visible = True")));
                 sb.AppendLine(this.GetControlNameFromId("ActionGroupUC") + ".Visible = True");
                 sb.AppendLine("Else");
