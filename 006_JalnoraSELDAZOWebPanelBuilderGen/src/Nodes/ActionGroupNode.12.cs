@@ -308,10 +308,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				StringBuilder code = new StringBuilder();
 				// The group user control is visible when any child button is visible. With no
-				// ActionNode children the join is empty and the emitted condition reads "If " with
-				// nothing after it.
+				// ActionNode children the emitted condition is False, so the group is hidden.
 				code.AppendLine("If " + string.Join(" or ", 
-					this.GetChildrenByType<ActionNode>().Select(a => a.GetControlNameFromId("ActionControl") + ".Visible = True")));
+					this.GetChildrenByType<ActionNode>().Select(a => a.GetControlNameFromId("ActionControl") + ".Visible = True").DefaultIfEmpty("False")));
 
 				code.AppendLine(this.GetControlNameFromId("ActionGroupUC") + ".Visible = True");
 				code.AppendLine("Else");

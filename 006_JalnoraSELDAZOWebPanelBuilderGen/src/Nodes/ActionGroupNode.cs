@@ -331,8 +331,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 // This is a disjunction over the children's visibility. The group container is
                 // shown if any contained action is visible and hidden when all are hidden. With no
-                // child actions the generated If has an empty condition.
-                stb.AppendLine("If " + string.Join(" or ", GetChildrenByType<ActionNode>().Select(a => a.GetControlNameFromId("ActionControl") + ".Visible = True")));
+                // child actions the condition is False, so the group is hidden.
+                stb.AppendLine("If " + string.Join(" or ", GetChildrenByType<ActionNode>().Select(a => a.GetControlNameFromId("ActionControl") + ".Visible = True").DefaultIfEmpty("False")));
                 stb.AppendLine(GetControlNameFromId(ControlsInternalId.ActionGroupUC) + ".Visible = True");
                 stb.AppendLine("Else");
                 stb.AppendLine(GetControlNameFromId(ControlsInternalId.ActionGroupUC) + ".Visible = False");
@@ -591,7 +591,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         return string.Empty;
                     }
-                case Event_Type.New:
+                case Event_Type.Start:
                     webFormNode = FormDesignerPart.RootElement as WebFormNode;
                     if (webFormNode.WebFormGenerator == WebFormGenerators_Enum.NativeResponsive)
                     {
@@ -617,7 +617,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         return string.Empty;
                     }
             }
-            // Event types other than Refresh, Load and New are not supported for this node.
+            // Event types other than Refresh, Load and Start are not supported for this node.
             throw new WebPanelDesignerException(String.Format(Messages.PELRETECUnableToInitializeComboAction, Description));
         }
         #endregion

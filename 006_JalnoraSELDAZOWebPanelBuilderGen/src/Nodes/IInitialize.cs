@@ -7,10 +7,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		Start,
 		Refresh,
 		Load,
-		// Written for the gap: callers also initialize for no event (None), a new row (New),
+		// Written for the gap: callers also initialize for no event (None),
 		// the local variables and the configuration step.
 		None,
-		New,
 		LocalVariables,
 		Configuration
 	}
