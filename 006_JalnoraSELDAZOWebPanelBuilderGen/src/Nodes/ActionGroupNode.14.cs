@@ -329,7 +329,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if ((((WebFormNode)(this.FormDesignerPart.RootElement))).WebFormGenerator == WebFormGenerators_Enum.Original && !this.IsInsideParentType<GridColumnsNode>())
             {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
-                // With no child actions, Join yields an empty condition after "If".
+                // With no child actions there is no condition to test, so the group is just hidden.
+                if (!this.GetChildrenByType<ActionNode>().Any())
+                {
+                    sb.AppendLine(this.GetControlNameFromId("ActionGroupUC") + ".Visible = False");
+                    return sb.ToString();
+                }
                 sb.AppendLine("If " + String.Join(" or ", this.GetChildrenByType<ActionNode>().Select(b => b.GetControlNameFromId("ActionControl") + ".Visible = True")));
                 sb.AppendLine(this.GetControlNameFromId("ActionGroupUC") + ".Visible = True");
                 sb.AppendLine("Else");
