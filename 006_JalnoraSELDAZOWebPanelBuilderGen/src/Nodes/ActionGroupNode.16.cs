@@ -398,7 +398,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					if (!String.IsNullOrEmpty(Caption))
 					{
 						sb.AppendLine("Case &" + this.GetVariableNameFromId("Combo") + " = !''");
-						sb.AppendLine("msg(!'" + this.PleaseSelectItemMessage + "')");
+						sb.AppendLine("msg(!'" + EscapeQuotes(this.PleaseSelectItemMessage) + "')");
 					}
 					
 					foreach (var action in this.GetChildrenByType<ActionNode>())
@@ -558,7 +558,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// The cast is to ActionNode, so every child is assumed to be an action node.
 					foreach (ActionNode action in this.Children)
 					{
-						sb.AppendLine("&" + this.GetVariableNameFromId("Combo") + ".AddItem(!'" + action.InternalName + "', !'" + action.Caption + "')");
+						sb.AppendLine("&" + this.GetVariableNameFromId("Combo") + ".AddItem(!'" + action.InternalName + "', !'" + EscapeQuotes(action.Caption) + "')");
 					}
 
 					// isFirst makes the activity list be created once, and only if some child
@@ -669,17 +669,22 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (!String.IsNullOrEmpty(Caption))
 				{
 					// With the setting on, the caption is wrapped in the start and end symbols.
-					// The caption's value is inserted into the generated string literal as is.
+					// The caption's value is inserted into the generated string literal with its apostrophes doubled.
 					if (FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().AddStartEndCaptionInComboActions)
 					{
-						sb.AppendLine("&" + this.GetVariableNameFromId("Combo") + ".AddItem(!'', SELDAZOSymbols.ComboActionStartCaption + '" + this.Caption + "' + SELDAZOSymbols.ComboActionEndCaption)");
+						sb.AppendLine("&" + this.GetVariableNameFromId("Combo") + ".AddItem(!'', SELDAZOSymbols.ComboActionStartCaption + '" + EscapeQuotes(this.Caption) + "' + SELDAZOSymbols.ComboActionEndCaption)");
 					}
 					else
 					{
-						sb.AppendLine("&" + this.GetVariableNameFromId("Combo") + ".AddItem(!'', '" + this.Caption + "')");
+						sb.AppendLine("&" + this.GetVariableNameFromId("Combo") + ".AddItem(!'', '" + EscapeQuotes(this.Caption) + "')");
 					}
 				}
 			}
+		}
+
+		private static string EscapeQuotes(string value)
+		{
+			return value == null ? null : value.Replace("'", "''");
 		}
 
 		#endregion

@@ -387,7 +387,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         if (!String.IsNullOrEmpty(Caption))
                         {
                             stb.AppendLine("Case &" + GetVariableNameFromId(VariablesInternalId.Combo) + " = !''");
-                            stb.AppendLine("msg(!" + "'" + PleaseSelectItemMessage + "')");
+                            stb.AppendLine("msg(!" + "'" + EscapeQuotes(PleaseSelectItemMessage) + "')");
                         }
 
                         foreach (var action in GetChildrenByType<ActionNode>())
@@ -532,7 +532,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                         foreach (var action in Children.OfType<ActionNode>())
                         {
-                            stb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'" + action.InternalName + "', !'" + action.Caption + "')");
+                            stb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'" + action.InternalName + "', !'" + EscapeQuotes(action.Caption) + "')");
                         }
 
                         bool isFirstAction = true;
@@ -654,14 +654,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // The caption entry has an empty value so that it matches the "no
                         // selection" Case in the event code. The start and end symbols only
                         // decorate its displayed text.
-                        sb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'', SELDAZOSymbols.ComboActionStartCaption + '" + Caption + "' + SELDAZOSymbols.ComboActionEndCaption)");
+                        sb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'', SELDAZOSymbols.ComboActionStartCaption + '" + EscapeQuotes(Caption) + "' + SELDAZOSymbols.ComboActionEndCaption)");
                     }
                     else
                     {
-                        sb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'', '" + Caption + "')");
+                        sb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'', '" + EscapeQuotes(Caption) + "')");
                     }
                 }
             }
+        }
+
+        private static string EscapeQuotes(string value)
+        {
+            return value?.Replace("'", "''");
         }
 
         #endregion
