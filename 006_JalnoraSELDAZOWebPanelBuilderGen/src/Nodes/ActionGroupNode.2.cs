@@ -315,6 +315,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if ((((FormDesignerPart.RootElement) as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.V2Backward) && (!IsInsideParentType<GridColumnsNode>()))
             {
                 StringBuilder sb = new StringBuilder();
+                if (!GetChildrenByType<ActionNode>().Any())
+                {
+                    sb.AppendLine(this.GetControlNameFromId("ActionGroupUC") + ".Visible = False");
+                    return sb.ToString();
+                }
                 // The group stays visible while any child button is visible. With children A and B
                 // this produces "If A.Visible = True or B.Visible = True".
                 string expression = "If " + string.Join(" or ", GetChildrenByType<ActionNode>().Select(a => a.GetControlNameFromId("ActionControl") + ".Visible = True"));
