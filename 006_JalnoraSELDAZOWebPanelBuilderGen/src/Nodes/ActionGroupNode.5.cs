@@ -780,9 +780,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				return GetControlNameFromId("ActionGroupUC") + ".Visible = True";
 			}
-			// In HTML forms the group counts as visible while the combo still has items, meaning
-			// not every action was removed.
-			return "&" + GetVariableNameFromId("Combo") + ".Count > 0";
+			// In HTML forms the group counts as visible while the combo still has action items
+			// besides the caption item, meaning not every action was removed.
+			return "&" + GetVariableNameFromId("Combo") + ".Count > " + (String.IsNullOrEmpty(this.Caption) ? "0" : "1");
 		}
 
 		public bool HasConditionalVisibility()

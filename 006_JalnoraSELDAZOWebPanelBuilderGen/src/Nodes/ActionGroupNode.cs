@@ -719,8 +719,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             else
             {
                 // In the literal generator the group counts as visible while its combo still holds
-                // at least one item. If a caption is set, its placeholder item also counts.
-                return "&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".Count > 0";
+                // at least one action item. If a caption is set, its placeholder item is not counted.
+                return "&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".Count > " + (String.IsNullOrEmpty(Caption) ? "0" : "1");
             }
         }
 
