@@ -315,7 +315,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         StringBuilder sb = new StringBuilder();
         // The group's user control is visible when at least one child action control is visible.
         // With two actions A and B the line reads "If A.Visible = True or B.Visible = True". With
-        // no child actions the condition is left empty after "If ".
+        // no child actions the user control is hidden without a condition.
+        if (!this.GetChildrenByType<ActionNode>().Any())
+          return this.GetControlNameFromId("ActionGroupUC") + ".Visible = " + bool.FalseString + Environment.NewLine;
         sb.AppendLine("If " + string.Join(" or ", this.GetChildrenByType<ActionNode>().Select(a => a.GetControlNameFromId("ActionControl") + ".Visible = " + bool.TrueString)));
         sb.AppendLine(this.GetControlNameFromId("ActionGroupUC") + ".Visible = " + bool.TrueString);
         sb.AppendLine("Else");
