@@ -809,9 +809,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					image = this.Image.GetKBObject(base.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
 				}
-				// Unlike Button and Text, Image always uses the action's own event name, ignoring
-				// EventType.
-				eventName = base.GetEventNameFromId("Event");
+				// Like Button and Text, Image uses the action's own event name only for standard
+				// events.
+				eventName = (this.EventType == EventTypes.Standard) ? base.GetEventNameFromId("Event") : "Enter";
 				baseTheme = this.Theme.ToString();
 				controlName = base.GetControlNameFromId("ActionControl");
 				break;

@@ -639,14 +639,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			string eventCtrl = null;
 			switch (Type)
 			{
-				// Image actions always bind to their own event name, even when the event type is
-				// not Event, unlike the Button and Text branches.
 				case ActionTypeEnum.Image:
 					if (Image != null)
 					{
 						customData = Image.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Image;
 					}
-					eventCtrl = GetEventNameFromId("Event");
+					eventCtrl = (EventType == EventTypeEnum.Custom ? GetEventNameFromId("Event") : "Enter");
 					image = Theme.ToString();
 					varCtrlName = GetControlNameFromId("ActionControl");
 					break;
