@@ -941,9 +941,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						{
 							image = Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
 						}
-						// Image actions always use their own event name and ignore EventType,
-						// unlike the button and text branches.
-						eventName = GetEventNameFromId("Event");
+						// Image actions pick their event name from EventType, like the button
+						// and text branches.
+						eventName = (EventType == EventRefType_Enum.Own) ? GetEventNameFromId("Event") : "Enter";
 						theme = Theme.ToString();
 						controlName = GetControlNameFromId("ActionControl");
 						break;
