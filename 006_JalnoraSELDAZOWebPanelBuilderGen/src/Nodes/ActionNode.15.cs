@@ -899,14 +899,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
                 case ActionTypeEnum.Image:
                     {
-                        // Unlike the other types, the image action here always uses its generated
-                        // event, even in Insert mode. If the image reference does not resolve, the
-                        // image name passed on is empty.
+                        // If the image reference does not resolve, the image name passed on is
+                        // empty.
                         if (Image != null)
                         {
                             image = Image.GetKBObject(FormDesignerPart.Model) as Image;
                         }
-                        eventName = GetEventNameFromId("Event");
+                        eventName = EventType == ActionModeEnum.Insert ? "Enter" : GetEventNameFromId("Event");
                         theme = Theme.ToString();
                         controlName = GetControlNameFromId("ActionControl");
                         break;
