@@ -792,7 +792,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         case ActionTypeEnum.Image:
           if( this.Image != null )
             image = this.Image.GetKBObject( FormDesignerPart.Model ) as Image;
-          eventName = GetEventNameFromId( "Event" );
+          eventName = ( this.EventType == ParmEvent.Enter ) ? GetEventNameFromId( "Event" ) : "Enter";
           themeClass = Theme.ToString();
           controlName = GetControlNameFromId( "ActionControl" );
           break;
