@@ -760,8 +760,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         /// <summary>
-        /// Collects the inputs for the static builder per type. Unlike the other types, Image
-        /// always uses the Event name, regardless of EventType.
+        /// Collects the inputs for the static builder per type. Every type uses the Event name
+        /// only when EventType is EventId; otherwise the click raises Enter.
         /// </summary>
         private string GenerateActionOutsideGrid()
         {
@@ -777,7 +777,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case ActionTypeEnum.Image:
                     if (Image != null)
                         image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
-                    eventName = this.GetEventNameFromId("Event");
+                    eventName = (this.EventType == EventId ? this.GetEventNameFromId("Event") : "Enter");
                     theme = this.Theme.ToString();
                     controlName = this.GetControlNameFromId("ActionControl");
                     break;
