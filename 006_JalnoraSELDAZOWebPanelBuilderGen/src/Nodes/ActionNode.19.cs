@@ -785,9 +785,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case ActionTypeEnum.Image:
 					if (this.Image != null)
 						image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
-					// Unlike Button and Text, the image event here is always the named event,
-					// whatever EventType is.
-					eventName = GetEventNameFromId("Event");
+					// As with Button and Text, the image event here is the named event only for
+					// startup-event actions.
+					eventName = EventType == EventType_Enum.StartupEvent ? GetEventNameFromId("Event") : "Enter";
 					theme = this.Theme.ToString();
 					controlName = this.GetControlNameFromId("ActionControl");
 					break;
