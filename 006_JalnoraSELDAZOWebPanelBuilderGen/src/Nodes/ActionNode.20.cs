@@ -730,7 +730,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case ActionTypeEnum.Image:
 					if (this.Image != null)
 						image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Image;
-					eventName = this.GetEventNameFromId("Event");
+					eventName = ((int)this.EventType != (int)EventType_Enum.OnEnterKey) ? this.GetEventNameFromId("Event") : "Enter";
 					theme = this.Theme.ToString();
 					controlName = this.GetControlNameFromId("ActionControl");
 					break;
