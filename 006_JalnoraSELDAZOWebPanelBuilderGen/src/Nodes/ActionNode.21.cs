@@ -717,7 +717,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						gxImage = this.Image.GetKBObject(this.FormDesignerPart.Model) as Image;
 					}
-					eventName = GetEventNameFromId("Event");
+					eventName = this.EventType == Jalnora.SELDAZO.ObjectDesigner.Interop.EventType_Enum.Custom ? GetEventNameFromId("Event") : "Enter";
 					baseTheme = Theme.ToString();
 					btnControlName = this.GetControlNameFromId("ActionControl");
 					break;
