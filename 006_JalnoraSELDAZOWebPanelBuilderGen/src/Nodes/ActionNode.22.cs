@@ -813,7 +813,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			case ActionTypeEnum.Image:
 				if (Image != null)
 					image = Image.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
-				eventName = GetEventNameFromId("Event");
+				eventName = (EventType == EventType_Enum.GX) ? GetEventNameFromId("Event") : "Enter";
 				theme = Theme.ToString();
 				controlName = GetControlNameFromId( "ActionControl" );
 				break;
