@@ -647,8 +647,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		/// <summary>
-		/// Gathers this node's values for the static builder. Image actions always use the node's
-		/// own event, whereas text and button actions fall back to Enter when no event is set.
+		/// Gathers this node's values for the static builder. Every action type uses the node's
+		/// own event, falling back to Enter when no event is set.
 		/// </summary>
 		private string GenerateActionOutsideGrid()
 		{
@@ -673,7 +673,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					if (imageRef != null)
 						image = imageRef.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
 
-					evenName = GetEventNameFromId("Event");
+					evenName = (EventType == ValueOrEventType.Event) ? GetEventNameFromId("Event") : "Enter";
 					currClass = Theme.ToString();
 					ctlName = (string)GetControlNameFromId("ActionControl");
 					break;
