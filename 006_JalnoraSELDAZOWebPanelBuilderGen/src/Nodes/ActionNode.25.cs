@@ -571,7 +571,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
 					if (Image != null) {
 						image = Image.GetKBObject(((KBObjectPart)this.FormDesignerPart).Model) as Image;
 					}
-					specificEvent = this.GetEventNameFromId("Event");
+					specificEvent = this.EventType == EventTypeEnum.Action ? this.GetEventNameFromId("Event") : "Enter";
 					theme = Theme.ToString();
 					controlName = this.GetControlNameFromId("ActionControl");
 					break;
