@@ -693,9 +693,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         {
                             image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Image;
                         }
-                        // Unlike Button and Text, the Image event name here does not switch to
+                        // Like Button and Text, the Image event name here switches to
                         // "Enter" for non-Execute event types.
-                        eventName = this.GetEventNameFromId("Event");
+                        eventName = EventType == EventTypeEnum.Execute ? this.GetEventNameFromId("Event") : "Enter";
                         controlTheme = this.Theme.ToString();
                         controlName = this.GetControlNameFromId("ActionControl");
                         break;
