@@ -672,9 +672,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						image = this.Image.GetKBObject(((KBObjectPart)this.FormDesignerPart).Model) as Jalnora.Genexus.Common.Objects.Image;
 					}
-					// Unlike the Button and Text branches, the image branch here uses the event
-					// name with no Enter fallback.
-					eventName = (string)this.GetEventNameFromId("Event");
+					// Like the Button and Text branches, the image branch here falls back to the
+					// Enter event when the event type is not Click.
+					eventName = (EventType == EventTypeEnum.Click) ? (string)this.GetEventNameFromId("Event") : "Enter";
 					baseThemeClass = this.Theme.ToString();
 					nodeControlName = (string)this.GetControlNameFromId("ActionControl");
 					break;
