@@ -616,10 +616,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case ActionTypeEnum.Image:
                     if (Image != null)
                         image = Image.GetKBObject(FormDesignerPart.Model) as Image;
-                    // Image actions always use the internal event name here, whatever the event
-                    // type, unlike buttons and text actions, which fall back to "Enter" for
-                    // non-internal events.
-                    eventName = GetEventNameFromId("Event");
+                    // Image actions use the internal event name for internal events and fall
+                    // back to "Enter" otherwise, like buttons and text actions.
+                    eventName = EventType == ActionEventTypeEnum.Internal ? GetEventNameFromId("Event") : "Enter";
                     theme = Theme.ToString();
                     controlName = GetControlNameFromId("ActionControl");
                     break;
