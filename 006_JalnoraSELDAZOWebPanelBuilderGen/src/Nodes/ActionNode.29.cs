@@ -596,9 +596,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case ActionTypeEnum.Image:
                     if (this.Image != null)
                         image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
-                    // For images the event name is always taken from the "Event" id, whatever the
-                    // event type.
-                    eventName = this.GetEventNameFromId("Event");
+                    // Only User events use the action's own event name; every other event type
+                    // fires "Enter".
+                    eventName = (this.EventType == ActionEventTypeEnum.User ? this.GetEventNameFromId("Event") : "Enter");
                     baseTheme = this.Theme.ToString();
                     controlName = this.GetControlNameFromId("ActionControl");
                     break;
