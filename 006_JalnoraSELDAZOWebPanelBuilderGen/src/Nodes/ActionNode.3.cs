@@ -935,9 +935,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						{
 							image = Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
 						}
-						// Image actions outside a grid always use their own generated event, never
-						// "Enter", unlike buttons and text actions.
-						eventName = (String) this.GetEventNameFromId("Event");
+						// Image actions outside a grid are wired like buttons and text actions:
+						// "Enter" when bound to a standard event, else their own generated event.
+						eventName = (String) (this.EventType == EventType.None ? this.GetEventNameFromId("Event") : "Enter");
 						theme = Theme.ToString();
 						controlName=GetControlNameFromId("ActionControl");
 						break;
