@@ -636,14 +636,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					controlName = GetControlNameFromId("ActionControl");
 					eventName = this.EventType == ActionEventTypeEnum.Form ? this.GetEventNameFromId("Event") : "Enter";
 					break;
-				// Unlike Button and Text, the image event name is always taken from the id,
-				// whatever EventType is.
+				// As for Button and Text, the image event name is taken from the id only for a
+				// Form event; any other event type triggers "Enter".
 				case ActionTypeEnum.Image:
 					if(this.Image!=null)
 					{
 						image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Image;
 					}
-					eventName = this.GetEventNameFromId("Event");
+					eventName = this.EventType == ActionEventTypeEnum.Form ? this.GetEventNameFromId("Event") : "Enter";
 					theme = this.Theme.ToString();
 					controlName = GetControlNameFromId("ActionControl");
 					break;
