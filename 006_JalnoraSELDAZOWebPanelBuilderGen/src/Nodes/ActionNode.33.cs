@@ -674,7 +674,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						image = Image.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
 					}
 
-					eventName = GetEventNameFromId("Event");
+					eventName = (EventType == EventTypeEnum.Server) ? GetEventNameFromId("Event") : "Enter";
 					theme = Theme.ToString();
 					actionControlName = GetControlNameFromId("ActionControl");
 					break;
