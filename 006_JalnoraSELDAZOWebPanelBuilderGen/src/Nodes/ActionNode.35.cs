@@ -647,7 +647,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         image = Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
                     }
-                    eventName = GetEventNameFromId("Event");
+                    eventName = EventType == EventTypeEnum.Event ? GetEventNameFromId("Event") : "Enter";
                     baseTheme = Theme.ToString();
                     controlName = GetControlNameFromId("ActionControl");
                     break;
