@@ -678,7 +678,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         image = Image.GetKBObject(FormDesignerPart.Model) as Image;
                     }
-                    eventName = GetEventNameFromId("Event");
+                    eventName = (EventType == EventTypeEnum.Default ? GetEventNameFromId("Event") : "Enter");
                     theme = (Theme).ToString();
                     controlName = (string)GetControlNameFromId("ActionControl");
                     break;
