@@ -673,9 +673,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						image = Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
 					}
-					// Image actions always use the named event here. Button and Text actions fall
-					// back to "Enter" when the event type is not OnClick.
-					eventName = (string)this.GetEventNameFromId("Event");
+					// Like Button and Text actions, Image actions fall back to "Enter" when the
+					// event type is not OnClick.
+					eventName = (string)((EventType == EventType_Enum.OnClick) ? this.GetEventNameFromId("Event") : "Enter");
 					theme = ((object)this.Theme).ToString();
 					controlName = (string)this.GetControlNameFromId("ActionControl");
 					break;
