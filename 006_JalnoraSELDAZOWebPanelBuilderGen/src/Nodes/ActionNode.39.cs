@@ -451,7 +451,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
 				case ActionTypeEnum.Image:
 					if (Image != null)
 						image = Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
-					eventName = GetEventNameFromId("Event");
+					eventName = EventType == EventTypeEnum.Event ? GetEventNameFromId("Event") : "Enter";
 					baseTheme = Theme.ToString();
 					actionControlId = GetControlNameFromId("ActionControl");
 					break;
@@ -489,7 +489,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
 			// Builds a GeneXus string expression by joining theme classes with a space literal.
 			// For example, classes A and B give: ThemeClass:A + !" " + ThemeClass:B.
 			string className = string.Join(" + !\" \" + ", classes.Select(s => "ThemeClass:" + s).ToArray());
-			sb.AppendLine(resource + ".ColumnHeaderClass = " + className);
+			if (classes.Count > 0)
+				sb.AppendLine(resource + ".ColumnHeaderClass = " + className);
 		}
 
 		public void AppendConditionalCellClassCode(StringBuilder sb, string rowClass) {

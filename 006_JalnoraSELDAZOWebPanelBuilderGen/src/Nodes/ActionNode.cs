@@ -690,13 +690,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			string actionLocalVarVar = "&" + GetVariableNameFromId("Action");
 			CssClasses columnClassList = new CssClasses();
-			// Outside the upgrade generator the header class is assigned from an empty class list.
+			// Outside the upgrade generator the class list is empty and no header class is assigned.
 			if (((WebFormNode)base.FormDesignerPart.RootElement).WebFormGenerator == WebFormGenerators_Enum.GX_EV2_Upgrade)
 			{
 				columnClassList = GetColumnClassListForAction();
 			}
 			string code = columnClassList.GetValueForEventCodeAssignment();
-			sb.AppendLine(actionLocalVarVar + ".ColumnHeaderClass = " + code);
+			if (!string.IsNullOrEmpty(code))
+				sb.AppendLine(actionLocalVarVar + ".ColumnHeaderClass = " + code);
 		}
 
 		public void AppendConditionalCellClassCode(StringBuilder sb, string rowClass)
