@@ -774,9 +774,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case ActionTypeEnum.Image:
 					if (Image != null)
 						image = Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
-					// Unlike the other types, the image branch always uses the action's own event
-					// name and ignores EventType, so an image never maps to "Enter" here.
-					eventName = GetEventNameFromId("Event");
+					// Old-style events bind to this action's own event name. Any other event
+					// type is wired to "Enter".
+					eventName = EventType == EventType_Enum.Old ? GetEventNameFromId("Event") : "Enter";
 					baseTheme = Theme.ToString();
 					controlName = GetControlNameFromId("ActionControl");
 					break;
