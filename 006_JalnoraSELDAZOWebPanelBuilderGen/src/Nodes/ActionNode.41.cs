@@ -604,7 +604,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						img = this.Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
 					}
-					eventName = this.GetEventNameFromId("Event");
+					eventName = this.EventType == EventTypeEnum.ActionEvent ? this.GetEventNameFromId("Event") : "Enter";
 					theme = this.Theme.ToString();
 					controlName = this.GetControlNameFromId("ActionControl");
 					break;
