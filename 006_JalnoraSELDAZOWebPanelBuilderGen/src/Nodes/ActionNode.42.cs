@@ -724,7 +724,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						image = Image.GetKBObject(FormDesignerPart.Model) as Image;
 					}
-					eventName = (string)GetEventNameFromId("Event");
+					eventName = EventType == ActionEventTypeEnum.Link ? (string)GetEventNameFromId("Event") : "Enter";
 					baseTheme = Theme.ToString();
 					controlName = (string)GetControlNameFromId("ActionControl");
 					break;
