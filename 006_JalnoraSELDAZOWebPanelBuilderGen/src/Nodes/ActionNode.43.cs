@@ -515,9 +515,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case ActionTypeEnum.Image:
 					if (Image != null)
 						imageObject = Image.GetKBObject(((KBObjectPart)FormDesignerPart).Model) as Jalnora.Genexus.Common.Objects.Image;
-					// Unlike the Button and Text branches, Image always uses the action's own
-					// event and ignores EventType.
-					eventName = GetEventNameFromId("Event");
+					// As in the Button and Text branches, a non-zero EventType maps to Enter.
+					eventName = EventType == 0 ? GetEventNameFromId("Event") : "Enter";
 					theme = Theme.ToString();
 					controlName = GetControlNameFromId("ActionControl");
 					break;
