@@ -724,9 +724,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					if (this.Image != null)
 						image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Image;
 
-					// The Image branch does not map CheckInvalidValues to "Enter" as the Button
-					// and Text branches do; it always uses the generated event name.
-					eventName = this.GetEventNameFromId("Event");
+					// The Image branch maps CheckInvalidValues to "Enter" as the Button and Text
+					// branches do.
+					eventName = this.EventType == EventTypeEnum.CheckInvalidValues ? "Enter" : this.GetEventNameFromId("Event");
                     defaultClass = this.Theme.ToString();
 					controlName = GetControlNameFromId("ActionControl");
 					break;
