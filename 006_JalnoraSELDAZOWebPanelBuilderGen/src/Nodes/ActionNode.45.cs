@@ -646,9 +646,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         webPanelImage = Image.GetKBObject(FormDesignerPart.Model) as Image;
                     }
-                    // Unlike Button and Text, Image always binds this action's own event, whatever
-                    // EventType is.
-                    variableEvent = GetEventNameFromId("Event");
+                    // Object-type events are bound to this action's own generated event. Any
+                    // other event type triggers the standard Enter event.
+                    variableEvent = (EventType == ActionEventType_Enum.Object) ? GetEventNameFromId("Event") : "Enter";
                     variableTheme = Theme.ToString();
                     variableControlName = GetControlNameFromId("ActionControl");
                     break;
