@@ -561,9 +561,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						imageObject = Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
 					}
-					// Unlike Button and Text, the image branch always uses the user-defined event
-					// name and never falls back to Enter.
-					eventName = base.GetEventNameFromId("Event");
+					// Like Button and Text, the image branch uses the user-defined event name and
+					// falls back to Enter otherwise.
+					eventName = (EventType == EventType_Enum.UserDefined) ? base.GetEventNameFromId("Event") : "Enter";
 					baseTheme = Theme.ToString();
 					controlName = (string)base.GetControlNameFromId("ActionControl");
 					break;
@@ -612,8 +612,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			string columnVarName = "&" + base.GetVariableNameFromId("Action");
 			List<string> themeClasses;
 			// Responsive column classes apply only under the responsive generator; otherwise the
-			// header class expression is built from an empty list, which yields an empty
-			// right-hand side.
+			// list is empty and no header class assignment is emitted.
 			if (!(FormDesignerPart.RootElement is WebFormNode && ((WebFormNode)FormDesignerPart.RootElement).WebFormGenerator == WebFormGenerators_Enum.Responsive))
 			{
 				themeClasses = new List<string>();
@@ -626,7 +625,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// ThemeClass:a + !" " + ThemeClass:b.
 			string themeClass = string.Join(" + !\" \" + ", themeClasses.Select(s => "ThemeClass:" + s).ToArray());
 
-			sb.AppendLine(columnVarName + ".ColumnHeaderClass = " + themeClass);
+			if (themeClasses.Count > 0)
+				sb.AppendLine(columnVarName + ".ColumnHeaderClass = " + themeClass);
 		}
 
 		/// <summary>
