@@ -683,8 +683,11 @@ bool ShowInExtraSmall, bool ShowInSmall, bool ShowInMedium, bool ShowInLarge)
             img = this.Image.GetKBObject(this.FormDesignerPart.Model) as Image;
           }
 
-          // The Image branch does not check EventType; it always takes the name of the "Event" id.
-          actionEvent = (string)this.GetEventNameFromId("Event");
+          // Any event type other than Click is wired to the "Enter" event.
+          if (this.EventType == EventTypeEnum.Click)
+            actionEvent = (string)this.GetEventNameFromId("Event");
+          else
+            actionEvent = "Enter";
           baseTheme = Theme.ToString();
           actionControlName = (string)this.GetControlNameFromId("ActionControl");
           break;
