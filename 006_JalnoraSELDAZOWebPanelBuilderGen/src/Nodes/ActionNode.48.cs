@@ -508,9 +508,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     if (image != null)
                         imgFilename = image.Key.ToString();
                     Dictionary<string, object> atributesImg = new Dictionary<string, object>();
-                    // This path always binds the image to the generated event name and does not
-                    // fall back to "Enter" as the other types do.
-                    atributesImg.Add("eventGX", this.GetEventNameFromId("Event"));
+                    // User events are bound by their generated event name. Any other event
+                    // type is bound to "Enter".
+                    atributesImg.Add("eventGX", (this.EventType == EventType_Enum.GX_EV_USER) ? this.GetEventNameFromId("Event") : "Enter");
                     atributesImg.Add("title", this.Tooltip);
                     if (this.AlternateText != null)
                         atributesImg.Add("alt", this.AlternateText);
