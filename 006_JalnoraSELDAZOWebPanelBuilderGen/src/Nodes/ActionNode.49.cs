@@ -310,9 +310,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     Genexus.Common.Objects.Image imageObject = (imageReference != null) ? imageReference.GetKBObject(FormDesignerPart.Model) as Genexus.Common.Objects.Image : null;
                     string imageName = (imageObject != null) ? imageObject.Key.ToString() : string.Empty;
                     Dictionary<string, object> additionalnameImageParameters = new Dictionary<string, object>() { };
-                    // Unlike the other branches, the image always binds the generated event name,
-                    // whatever EventType holds.
-                    additionalnameImageParameters.Add("eventGX", GetEventNameFromId("Event"));
+                    // As in the other branches, the image binds the generated event name only for
+                    // an OnClick event type and falls back to "Enter" otherwise.
+                    additionalnameImageParameters.Add("eventGX", (EventType == EventType_Enum.OnClick) ? GetEventNameFromId("Event") : "Enter");
                     additionalnameImageParameters.Add("title", Tooltip);
                     if (AlternateText != null)
                         additionalnameImageParameters.Add("alt", AlternateText);
