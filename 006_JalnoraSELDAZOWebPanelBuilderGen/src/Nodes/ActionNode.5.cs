@@ -911,9 +911,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Image;
                     }
 
-                    // Unlike the button and text branches, the image branch always uses the named
-                    // event and never "Enter", whatever the event type.
-                    eventName = this.GetEventNameFromId("Event");
+                    // Non-regular event types are bound to the "Enter" event instead of a named
+                    // event, as in the button and text branches.
+                    eventName = (this.EventType == EventType.Regular) ? this.GetEventNameFromId("Event") : "Enter";
                     baseTheme = this.Theme.ToString();
                     controlName = this.GetControlNameFromId("ActionControl");
                     break;
