@@ -370,9 +370,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							fname = f.Key.ToString();
 					}
 					var actionAttributes = new Dictionary<string, object>();
-					// Unlike the other variants, the image outside a grid always uses the explicit
-					// event name and has no "Enter" fallback.
-					actionAttributes.Add("eventGX", GetEventNameFromId("Event"));
+					// Without an explicit event the action falls back to the "Enter" event.
+					actionAttributes.Add("eventGX", EventType == ActionEventType.ExplicitEvent ? GetEventNameFromId("Event") : "Enter");
 					actionAttributes.Add("title", Tooltip);
 					if (AlternateText != null)
 						actionAttributes.Add("alt", AlternateText);
