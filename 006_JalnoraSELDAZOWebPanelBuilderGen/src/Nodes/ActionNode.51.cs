@@ -206,9 +206,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					_img = _imgRef?.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image;
 					_repeater = _img != null ? _img.Key.ToString() : string.Empty;
 					parms = new Dictionary<string, object>();
-					// The image outside a grid always uses the action's own event name, with no
-					// Enter fallback for server events.
-					parms.Add("eventGX", this.GetEventNameFromId("Event"));
+					// Server events are routed through the Enter event; only client events
+					// use the action's own event name.
+					parms.Add("eventGX", this.EventType == Jalnora.SELDAZO.ObjectDesigner.Interop.WebEvent_Enum.Client ? this.GetEventNameFromId("Event") : "Enter");
 					parms.Add("title", _tip);
 					if (this.AlternateText != null)
 					{
