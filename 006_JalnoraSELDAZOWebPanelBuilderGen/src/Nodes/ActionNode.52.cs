@@ -622,7 +622,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                         optionsDictionary = new Dictionary<string, object> 
                         { 
-                            { "eventGX", GetEventNameFromId("Event") }
+                            { "eventGX", (this.EventType == EventType.Internal ? GetEventNameFromId("Event") : "Enter") }
                         };
 
                         optionsDictionary.Add("title", Tooltip);
