@@ -580,7 +580,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					   
 					dictionary = new Dictionary<string, object>();
-					dictionary.Add("eventGX", this.GetEventNameFromId("Event"));
+					dictionary.Add("eventGX", this.EventType == EventTypeEnum.UserDefined ? this.GetEventNameFromId("Event") : "Enter");
 					dictionary.Add("title", this.Tooltip);
 					if (AlternateText != null)
 					{
