@@ -722,9 +722,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						}
 					}
 					extendedPropertiesButton = new Dictionary<string, object>();
-					// Unlike the other cases, this one always passes the action's own event name,
-					// whatever the EventType.
-					extendedPropertiesButton.Add("eventGX", this.GetEventNameFromId("Event"));
+					// Server events fire the action's own generated event name; any other
+					// event type falls back to the standard Enter event.
+					extendedPropertiesButton.Add("eventGX", this.EventType == EventTypeEnum.Server ? this.GetEventNameFromId("Event") : "Enter");
 					extendedPropertiesButton.Add("title", this.Tooltip);
 					if (this.AlternateText != null)
 						extendedPropertiesButton.Add("alt", this.AlternateText);
