@@ -571,9 +571,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					string textAlternative = (image != null) ? image.Key.ToString() : string.Empty;
 
 					htmlAttributes = new Dictionary<string, object>();
-					// Unlike every other branch, the image outside a grid always uses the node's
-					// own event name and never falls back to "Enter".
-					htmlAttributes.Add("eventGX", GetEventNameFromId("Event"));
+					// When EventType is not Event, the control triggers the "Enter" event
+					// instead of a named one.
+					htmlAttributes.Add("eventGX", (EventType == IconType_Enum.Event ? GetEventNameFromId("Event") : "Enter"));
 					htmlAttributes.Add("title", Tooltip);
 					if (AlternateText != null)
 					{
