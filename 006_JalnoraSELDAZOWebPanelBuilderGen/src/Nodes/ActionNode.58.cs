@@ -647,8 +647,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         }
 
                         var parameters = new Dictionary<string, object>();
-                        // This branch always passes the named event and never falls back to Enter.
-                        parameters.Add("eventGX", this.GetEventNameFromId("Event"));
+                        // A non-standard event type is bound to the Enter event instead of a
+                        // named event.
+                        parameters.Add("eventGX", this.EventType == EventType_Enum.Standard ? this.GetEventNameFromId("Event") : "Enter");
                         parameters.Add("title", this.Tooltip);
                         if (this.AlternateText != null)
                             parameters.Add("alt", this.AlternateText);
