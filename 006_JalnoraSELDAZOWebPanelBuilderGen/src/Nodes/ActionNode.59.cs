@@ -274,7 +274,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             imageKey = image.Key.ToString();
                     }
                     Dictionary<string, object> imageProperties = new Dictionary<string, object>();
-                    imageProperties.Add("eventGX", this.GetEventNameFromId("Event"));
+                    imageProperties.Add("eventGX", this.EventType == EventTypeEnum.Custom ? this.GetEventNameFromId("Event") : "Enter");
                     imageProperties.Add("title", this.Tooltip);
                     if (this.AlternateText != null)
                         imageProperties.Add("alt", this.AlternateText);
