@@ -675,7 +675,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
                     if ((this.Image != null)) {
                         image = (this.Image.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Image);
                     }
-                    eventName = this.GetEventNameFromId("Event");
+                    eventName = ((this.EventType == EventTypeEnum.ClientSide) ? this.GetEventNameFromId("Event") : "Enter");
                     themeName = this.Theme.ToString();
                     controlName = this.GetControlNameFromId("ActionControl");
                     break;
