@@ -666,7 +666,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         image = Image.GetKBObject(FormDesignerPart.Model) as Elderen.Common.Objects.Image;
                     }
-                    eventType = GetEventNameFromId("Event");
+                    eventType = EventType == EventTypeEnum.Regular ? GetEventNameFromId("Event") : "Enter";
                     baseTheme = Theme.ToString();
                     controlName = GetControlNameFromId("ActionControl");
                     break;
