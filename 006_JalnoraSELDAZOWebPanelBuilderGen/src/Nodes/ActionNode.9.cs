@@ -773,7 +773,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					image = this.Image.GetKBObject(base.FormDesignerPart.Model) as global::Jalnora.Genexus.Common.Objects.Image;
 				}
-				eventName = this.GetEventNameFromId("Event");
+				eventName = (this.EventType == Event_Enum.Server) ? this.GetEventNameFromId("Event") : "Enter";
 				baseTheme = this.Theme.ToString();
 				controlName = base.GetControlNameFromId("ActionControl");
 				break;
