@@ -812,9 +812,9 @@ using LanviRa.Resources;
                     {
                         theImage = this.Image.GetKBObject(this.FormDesignerPart.Model) as Image;
                     }
-                    // Unlike Text and Button, Image always asks for the event name, even when
-                    // EventType is not Event, so no "Enter" fallback applies here.
-                    eventName = this.GetEventNameFromId("Event");
+                    // Like Text and Button, Image falls back to "Enter" when EventType is not
+                    // Event.
+                    eventName = (EventType == Jalnora.SELDAZO.ObjectDesigner.Types.EventTypeEnum.Event) ? this.GetEventNameFromId("Event") : "Enter";
                     themeName = this.Theme.ToString();
                     theControlName = this.GetControlNameFromId("ActionControl");
                     break;
@@ -870,10 +870,13 @@ using LanviRa.Resources;
             }
 
             // Joins classes as GeneXus expression terms, e.g. classes A and B give "ThemeClass:A +
-            // !" " + ThemeClass:B". With an empty list the assignment right-hand side is empty,
-            // which happens when the generator is not GeneXusWebPanel.
+            // !" " + ThemeClass:B". With an empty list, which happens when the generator is not
+            // GeneXusWebPanel, no assignment is emitted.
             classString = string.Join(" + !\" \" + ", classList.Select(s => string.Format("ThemeClass:{0}", s)).ToArray());
-            sb.AppendLine(string.Concat(columnName, ".ColumnHeaderClass = ", classString));
+            if (classList.Count > 0)
+            {
+                sb.AppendLine(string.Concat(columnName, ".ColumnHeaderClass = ", classString));
+            }
         }
 
         public void AppendConditionalCellClassCode(StringBuilder sb, string rowClass)
