@@ -392,7 +392,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(this.GetWebForm(this.FormDesignerPart.KBObject.Parts.Get<WebFormPart>()));
-                abstractWebFormForAction = doc.DocumentElement.InnerXml;
+                abstractWebFormForAction = Render == RenderEnum.gxui ? doc.DocumentElement.OuterXml : doc.DocumentElement.InnerXml;
 
                 LayoutDefinitionActionsNode actionsLayoutNode = (LayoutDefinitionActionsNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
 
