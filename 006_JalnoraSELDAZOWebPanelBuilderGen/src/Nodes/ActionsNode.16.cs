@@ -468,7 +468,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 XmlDocument document = new XmlDocument();
                 document.LoadXml(this.GetWebForm(this.FormDesignerPart.KBObject.Parts.Get<WebFormPart>()));
-                contents = document.DocumentElement.InnerXml;
+                contents = this.Render == RenderEnum.gxui ? document.DocumentElement.OuterXml : document.DocumentElement.InnerXml;
 
                 foreach (XmlNode current in htmlForm.SelectNodes(parentNode.AttributesTableHTMLXpathSearchExpression))
                 {
