@@ -451,7 +451,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // Uses the rendered form instead of the abstract form, so the HTML layout follows
                 // the Render setting.
                 actionsWebFormXmlDoc.LoadXml(GetWebForm(this.FormDesignerPart.KBObject.Parts.Get<WebFormPart>()));
-                string webFormString = actionsWebFormXmlDoc.DocumentElement.InnerXml;
+                string webFormString = Render == RenderEnum.gxui ? actionsWebFormXmlDoc.DocumentElement.OuterXml : actionsWebFormXmlDoc.DocumentElement.InnerXml;
 
                 foreach (XmlNode childNode in childNodes)
                 {
