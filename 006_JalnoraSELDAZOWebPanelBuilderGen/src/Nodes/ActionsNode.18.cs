@@ -454,7 +454,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 var webFormPart = this.FormDesignerPart.KBObject.Parts.Get<WebFormPart>();
                 var webFormDocument = new XmlDocument();
                 webFormDocument.LoadXml(GetWebForm(webFormPart));
-                var abstractWebForm = webFormDocument.DocumentElement.InnerXml;
+                var abstractWebForm = webFormDocument.DocumentElement.HasChildNodes
+                    ? webFormDocument.DocumentElement.InnerXml
+                    : webFormDocument.DocumentElement.OuterXml;
 
                 var action = layoutNode.Children.FirstOrDefault(n => (n.InternalName == this.LayoutSlotName)) as LayoutDefinitionActionsNode;
                 XmlNodeList actionsToReplace = htmlForm.SelectNodes(action.AttributesTableHTMLXpathSearchExpression);
