@@ -533,7 +533,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			abstractDoc.LoadXml(this.GetWebForm(this.FormDesignerPart.KBObject.Parts.Get<WebFormPart>()));
 			// The HTML form is loaded as XML, so the Default render output must be well-formed.
 			// For a render that produces nothing, LoadXml fails on the empty string.
-			string abstractForm = abstractDoc.DocumentElement.InnerXml;
+			string abstractForm = this.Render == RenderEnum.gxui ? abstractDoc.DocumentElement.OuterXml : abstractDoc.DocumentElement.InnerXml;
 
 			var actionsNode = (LayoutDefinitionActionsNode)(layoutNode.Children).FirstOrDefault((BaseDesignerNode n) =>
 			{
