@@ -377,7 +377,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 XmlDocument webForm = new XmlDocument();
                 webForm.LoadXml(GetWebForm(this.FormDesignerPart.KBObject.Parts.Get<Jalnora.Genexus.Common.Parts.WebFormPart>()));
-                string htmlNodes = webForm.DocumentElement.InnerXml;
+                string htmlNodes = (Render == RenderEnum.gxui) ? webForm.DocumentElement.OuterXml : webForm.DocumentElement.InnerXml;
 
                 var actionsNode = (LayoutDefinitionActionsNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
 
