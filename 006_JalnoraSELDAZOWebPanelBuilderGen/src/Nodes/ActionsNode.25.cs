@@ -339,10 +339,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 XmlDocument doc = new XmlDocument();
                 // GetWebForm must return a single well-formed root element for LoadXml; with the
-                // gxui render that root is the Toolbar element itself, so only its inner XML is
-                // inserted.
+                // gxui render that root is the Toolbar element itself, so it is inserted whole;
+                // otherwise only the root's inner XML is inserted.
                 doc.LoadXml(GetWebForm(FormDesignerPart.KBObject.Parts.Get<WebFormPart>()));
-                string generatedWebForm = doc.DocumentElement.InnerXml;
+                string generatedWebForm = Render == RenderEnum.gxui ? doc.DocumentElement.OuterXml : doc.DocumentElement.InnerXml;
 
                 foreach (XmlNode node in htmlForm.SelectNodes(layoutActionsNode.AttributesTableHTMLXpathSearchExpression))
                 {
