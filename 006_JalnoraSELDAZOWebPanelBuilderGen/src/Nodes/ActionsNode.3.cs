@@ -459,9 +459,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// <param name="layoutNode">The layout node reference.</param>
 		public void ApplyTransformation(XmlNode xml, LayoutDefinitionUIElementsNode layoutNode)
 		{
-			// Runs only when ActionNode children exist, because GetAbstractWebForm returns an
+			// Runs only when children exist, because GetAbstractWebForm returns an
 			// empty string otherwise and LoadXml would throw on it.
-			if (base.GetChildrenByType<ActionNode>().Any())
+			if (base.Children.Any())
 			{
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(this.GetAbstractWebForm(base.FormDesignerPart.KBObject.Parts.Get<WebFormPart>()));

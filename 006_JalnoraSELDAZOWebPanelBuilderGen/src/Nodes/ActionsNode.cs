@@ -263,7 +263,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Generate only associated with grid
             StringBuilder sb = new StringBuilder();
             // With no children this returns an empty string. ApplyTransformation calls it only
-            // when ActionNode children exist, since LoadXml would reject empty input.
+            // when children (actions or action groups) exist, since LoadXml would reject empty input.
             if (this.Children.Any())
             {
                 sb.Append(WebLayoutHelper.BeginResponsiveTable(null, GetControlNameFromId(Nodes.ActionsNode.ControlsId.ActionsContainerResponsiveTable), "LanviRaTable_FullWidth"));
@@ -434,7 +434,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public void ApplyTransformation(XmlNode xml, LayoutDefinitionUIElementsNode layoutNode)
         {
-            if (GetChildrenByType<ActionNode>().Any())
+            if (Children.Any())
             {
                 XmlDocument d = new XmlDocument();
                 d.LoadXml(this.GetAbstractWebForm(FormDesignerPart.KBObject.Parts.Get<WebFormPart>()));
