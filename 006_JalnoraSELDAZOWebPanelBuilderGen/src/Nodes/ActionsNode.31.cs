@@ -241,7 +241,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				XmlDocument webformDocument = new XmlDocument();
 				webformDocument.LoadXml(GetWebForm(this.FormDesignerPart.KBObject.Parts.Get<WebFormPart>()));
-				string webformHtml = webformDocument.DocumentElement.InnerXml;
+				string webformHtml = Render == RenderEnum.gxui ? webformDocument.DocumentElement.OuterXml : webformDocument.DocumentElement.InnerXml;
 				var actionsLayoutNode = layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutNodes.LayoutDefinitionActionsNode;
 				System.Collections.IEnumerator enumen = htmlForm.SelectNodes(actionsLayoutNode.AttributesTableHTMLXpathSearchExpression).GetEnumerator();
 				while (enumen.MoveNext())
