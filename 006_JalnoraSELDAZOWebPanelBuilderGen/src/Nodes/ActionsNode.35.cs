@@ -464,7 +464,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// Same as ApplyTransformation, but for the HTML outliner. It uses GetWebForm and
 				// sets controlName instead of id.
 				doc.LoadXml(this.GetWebForm(this.FormDesignerPart.KBObject.Parts.Get<Jalnora.Genexus.Common.Parts.WebFormPart>()));
-				string innerXml = doc.DocumentElement.InnerXml;
+				string innerXml = Render == RenderEnum.gxui ? doc.DocumentElement.OuterXml : doc.DocumentElement.InnerXml;
 
 				//search for divs which id matches layoutNode.HTMLActionsTableId
 				LayoutDefinitionActionsNode actionsLayoutNode = layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionActionsNode;
