@@ -431,7 +431,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // The markup from GetWebForm must be a single well-formed root element for LoadXml
                 // to succeed. The gxui branch's self-closing Toolbar tag satisfies this.
                 htmlDocument.LoadXml(GetWebForm(((WebPanel)FormDesignerPart.KBObject).Parts.Get<WebFormPart>()));
-                html = htmlDocument.DocumentElement.InnerXml;
+                html = Render == RenderEnum.gxui ? htmlDocument.DocumentElement.OuterXml : htmlDocument.DocumentElement.InnerXml;
 
                 foreach (XmlNode xn in htmlForm.SelectNodes(ln.AttributesTableHTMLXpathSearchExpression))
                 {
