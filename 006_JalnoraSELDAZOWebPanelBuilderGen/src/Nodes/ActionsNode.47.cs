@@ -334,7 +334,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// This is the same replacement as the one above, applied to the HTML form. It uses
 				// the render-specific form and sets controlName instead of id.
 				d.LoadXml(GetWebForm((FormDesignerPart.KBObject.Parts.Get<WebFormPart>())));
-				htmlActionsToolbar = d.DocumentElement.InnerXml;
+				htmlActionsToolbar = Render == RenderEnum.gxui ? d.DocumentElement.OuterXml : d.DocumentElement.InnerXml;
 
 				LayoutDefinitionActionsNode actionsNode = (LayoutDefinitionActionsNode)layoutNode.Children.FirstOrDefault(n => ((BaseDesignerNode)n).InternalName == LayoutSlotName);
 				// Replace action controls with the action toolbar
