@@ -390,7 +390,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             XmlDocument receptorsDocument = new XmlDocument();
             receptorsDocument.LoadXml(this.GetWebForm(this.FormDesignerPart.KBObject.Parts.Get<WebFormPart>()));      //Generate the transformation XML to ResponsiveTable HTML form.
-            LayoutDefinitionActionsResponsiveTable = receptorsDocument.DocumentElement.InnerXml;
+            LayoutDefinitionActionsResponsiveTable = (Render == RenderEnum.gxui) ? receptorsDocument.DocumentElement.OuterXml : receptorsDocument.DocumentElement.InnerXml;
             lAction = (LayoutDefinitionActionsNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
             XmlNodeList nl = htmlForm.SelectNodes(lAction.AttributesTableHTMLXpathSearchExpression);
 
