@@ -384,7 +384,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				doc.LoadXml(GetWebForm(this.FormDesignerPart.KBObject.Parts.Get<WebFormPart>()));
 
-				string innerXml = doc.DocumentElement.InnerXml;
+				string innerXml = Render == RenderEnum.gxui ? doc.DocumentElement.OuterXml : doc.DocumentElement.InnerXml;
 
 				// This assumes a slot with InternalName equal to LayoutSlotName exists and is an
 				// actions slot. Otherwise actionsNode is null and the XPath lookup throws.
