@@ -304,10 +304,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				String webForm;
 				{
 					XmlDocument doc = new XmlDocument();
-					// This parses the rendered form, which depends on Render. Its root element is
-					// dropped and only the content is placed in the slot.
+					// This parses the rendered form, which depends on Render. For the default render
+					// its root element is dropped and only the content is placed in the slot; the
+					// gxui toolbar is a single element and is placed whole.
 					doc.LoadXml(GetWebForm(FormDesignerPart.KBObject.Parts.Get<WebFormPart>()));
-					webForm = doc.DocumentElement.InnerXml;
+					webForm = Render == RenderEnum.gxui ? doc.DocumentElement.OuterXml : doc.DocumentElement.InnerXml;
 				}
 
 				// A slot name that does not match any layout node gives null here, and the
