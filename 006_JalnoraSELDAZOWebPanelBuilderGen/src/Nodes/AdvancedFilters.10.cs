@@ -441,7 +441,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					sb.AppendLine($"&{GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1))} = 0");
 					foreach (var filter in GetChildrenByType<VariableNode>())
 					{
-						if (filter.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) == eDBType.Boolean)
+						if (filter.BasedOn != null && filter.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) == eDBType.Boolean)
 							sb.AppendLine($"&{filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(i + 1))} = False");
 						else
 							sb.AppendLine($"&{filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(i + 1))}.SetEmpty()");
@@ -484,7 +484,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine($"&{GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1))} = &{GetVariableNameFromId("SelectedOption")}");
 				foreach (var filter in GetChildrenByType<VariableNode>())
 				{
-					if (filter.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) == eDBType.Boolean)
+					if (filter.BasedOn != null && filter.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) == eDBType.Boolean)
 						sb.AppendLine($"&{filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(i + 1))} = False");
 					else
 						sb.AppendLine($"&{filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(i + 1))}.SetEmpty()");
@@ -525,7 +525,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine($"&{GetVariableNameFromId(GetVariableInternalIdForFilterOption(GetOptionalFilterCount()))} = 0");
 			foreach (var filter in GetChildrenByType<VariableNode>())
 			{
-				if (filter.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) == eDBType.Boolean)
+				if (filter.BasedOn != null && filter.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) == eDBType.Boolean)
 					sb.AppendLine($"&{filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(GetOptionalFilterCount()))} = False");
 				else
 					sb.AppendLine($"&{filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(GetOptionalFilterCount()))}.SetEmpty()");

@@ -535,7 +535,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     // Boolean filters are reset with False rather than SetEmpty(). The same rule
                     // is used in every reset path in this class.
-                    if (variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                    if (variable.BasedOn != null && variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                     {
                         sb.AppendLine(String.Format("&{0} = False", variable.GetVariableNameFromId(variable.GetVariableInternalIdForOptionalFilter(i + 1))));
                     }
@@ -583,7 +583,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 foreach (VariableNode variable in this.GetChildrenByType<VariableNode>())
                 {
-                    if (variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                    if (variable.BasedOn != null && variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                     {
                         sb.AppendLine(String.Format("&{0} = False", variable.GetVariableNameFromId(variable.GetVariableInternalIdForOptionalFilter(i + 1))));
                     }
@@ -642,7 +642,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             foreach (VariableNode variable in this.GetChildrenByType<VariableNode>())
             {
-                if (variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                if (variable.BasedOn != null && variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                 {
                     sb.AppendLine(String.Format("&{0} = False", variable.GetVariableNameFromId(variable.GetVariableInternalIdForOptionalFilter(optionalFilterCount))));
                 }
