@@ -876,7 +876,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     Dictionary<string, object> toggleEventProperties = new Dictionary<string, object>();
                     toggleEventProperties["Event"] = GetEventNameFromId("ToggleSection");
 
-                    sb.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, toggleEventProperties));
+                    sb.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), this.Title, toggleEventProperties));
 
                     sb.Append(WebLayoutHelper.EndTableCell());
 

@@ -851,7 +851,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 html.Append(WebLayoutHelper.BeginTableCell());
                 Dictionary<string, object> headerProperties = new Dictionary<string, object>();
                 headerProperties["Event"] = this.GetEventNameFromId("ToggleSection");
-                html.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerProperties));
+                html.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), Title, headerProperties));
                 html.Append(WebLayoutHelper.EndTableCell());
                 html.Append(WebLayoutHelper.EndTableRow());
                 html.Append(WebLayoutHelper.EndTable());
