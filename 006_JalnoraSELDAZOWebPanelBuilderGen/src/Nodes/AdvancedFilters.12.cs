@@ -487,9 +487,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 					foreach (VariableNode filter in base.GetChildrenByType<VariableNode>())
 					{
-						// BasedOn is dereferenced without a null check here, unlike in
+						// A filter with no BasedOn is treated as non-Boolean, as in
 						// AppendGridRefreshCode.
-						if (filter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+						if (filter.BasedOn != null && filter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 						{
 							sb.AppendLine(string.Format("&{0} = False", filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(i + 1))));
 						}
@@ -545,7 +545,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				foreach (VariableNode filterVar in base.GetChildrenByType<VariableNode>())
 				{
-					if (filterVar.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+					if (filterVar.BasedOn != null && filterVar.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 					{
 						sb.AppendLine(string.Format("&{0} = False", filterVar.GetVariableNameFromId(filterVar.GetVariableInternalIdForOptionalFilter(i + 1))));
 					}
@@ -610,7 +610,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			foreach (VariableNode filterVar in base.GetChildrenByType<VariableNode>())
 			{
-				if (filterVar.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+				if (filterVar.BasedOn != null && filterVar.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 				{
 					deleteEventMethod.AppendLine(string.Format("&{0} = False", filterVar.GetVariableNameFromId(filterVar.GetVariableInternalIdForOptionalFilter(filterCount))));
 				}
@@ -798,7 +798,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 					Dictionary<string, object> headerProperties = new Dictionary<string, object>();
 					headerProperties["Event"] = GetEventNameFromId("ToggleSection");
-					sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerProperties));
+					sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, headerProperties));
 
 					sb.Append(WebLayoutHelper.EndTableCell());
 					sb.Append(WebLayoutHelper.EndTableRow());
