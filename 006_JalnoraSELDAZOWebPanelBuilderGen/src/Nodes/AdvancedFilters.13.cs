@@ -853,7 +853,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                     Dictionary<string, object> controlProps = new Dictionary<string, object>();
                     controlProps["Event"] = GetEventNameFromId("ToggleSection");
-                    sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, controlProps));
+                    sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), Title, controlProps));
 
                     sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableCell());
                     sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableRow());
