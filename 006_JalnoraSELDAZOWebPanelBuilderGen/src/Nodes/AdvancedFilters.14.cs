@@ -528,6 +528,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			WebPanelDesignerSettings settings = ((FormDesignerPart)FormDesignerPart).GetSettingsProperties<WebPanelDesignerSettings>();
 			int filterCount = GetOptionalFilterCount();
+
+			if (filterCount == 0)
+			{
+				return null;
+			}
 			StringBuilder sb = new StringBuilder();
 
 			if (settings.GenerateCollapsibleAdvancedFilters && settings.CollapsibleAdvancedFiltersStartState == CollapsibleAdvancedFiltersStartState_Enum.CollapsedByDefault)
