@@ -478,9 +478,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine("&" + GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1)) + " = 0");
 				foreach (VariableNode optionalFilter in GetChildrenByType<VariableNode>())
 				{
-					// This line reads BasedOn without the null check used in
+					// This line reads BasedOn with the same null check used in
 					// AppendGridRefreshCode.
-					if (optionalFilter.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
+					if (optionalFilter.BasedOn == null || optionalFilter.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
 					{
 						sb.AppendLine("&" + optionalFilter.GetVariableNameFromId(optionalFilter.GetVariableInternalIdForOptionalFilter(i + 1)) + ".SetEmpty()");
 						continue;
@@ -522,7 +522,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine("&" + GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1)) + " = &" + GetVariableNameFromId("SelectedOption"));
 				foreach (VariableNode optionalFilter in GetChildrenByType<VariableNode>())
 				{
-					if (optionalFilter.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
+					if (optionalFilter.BasedOn == null || optionalFilter.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
 					{
 						sb.AppendLine("&" + optionalFilter.GetVariableNameFromId(optionalFilter.GetVariableInternalIdForOptionalFilter(i + 1)) + ".SetEmpty()");
 						continue;
@@ -569,7 +569,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine("&" + GetVariableNameFromId(GetVariableInternalIdForFilterOption(count)) + " = 0");
 			foreach (VariableNode optionalFilter in GetChildrenByType<VariableNode>())
 			{
-				if (optionalFilter.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
+				if (optionalFilter.BasedOn == null || optionalFilter.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
 				{
 					sb.AppendLine("&" + optionalFilter.GetVariableNameFromId(optionalFilter.GetVariableInternalIdForOptionalFilter(count)) + ".SetEmpty()");
 					continue;
@@ -824,7 +824,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.Append(WebLayoutHelper.EndTableRow());
 		}
 
-		// Combo controls become Edit and RadioButton controls become CheckBox in the static
+		// Combo and RadioButton controls keep their control type in the static
 		// layout, and their data source properties are removed. The item list is then filled only
 		// by the generated event code in AppendRefreshFilterDynamicContent.
 		private void TransformDynamicControlInfoToStatic(Dictionary<string, object> varProps)
@@ -832,17 +832,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (varProps.ContainsKey("ControlType"))
 			{
 				bool isDynamicControlInfo = false;
-				// Both checks read the current value. A Combo that has already been changed to
-				// Edit does not match the RadioButton test.
+				// Both checks read the current value. A Combo keeps its type and does not
+				// match the RadioButton test.
 				if (varProps["ControlType"] is int && (int)varProps["ControlType"] == (int)LanviRaControlType_Enum.Combo)
 				{
 					isDynamicControlInfo = true;
-					varProps["ControlType"] = (int)LanviRaControlType_Enum.Edit;
+					varProps["ControlType"] = (int)LanviRaControlType_Enum.Combo;
 				}
 				if (varProps["ControlType"] is int && (int)varProps["ControlType"] == (int)LanviRaControlType_Enum.RadioButton)
 				{
 					isDynamicControlInfo = true;
-					varProps["ControlType"] = (int)LanviRaControlType_Enum.CheckBox;
+					varProps["ControlType"] = (int)LanviRaControlType_Enum.RadioButton;
 				}
 				if (isDynamicControlInfo)
 				{
