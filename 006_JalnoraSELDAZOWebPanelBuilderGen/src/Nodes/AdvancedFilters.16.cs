@@ -526,7 +526,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 					foreach (VariableNode @var in this.GetChildrenByType<VariableNode>())
 					{
-						if (@var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
+						if (@var.BasedOn == null || @var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
 							sb.AppendLine($"&{@var.GetVariableNameFromId(@var.GetVariableInternalIdForOptionalFilter(i + 1))}.SetEmpty()");
 						else
 							sb.AppendLine($"&{@var.GetVariableNameFromId(@var.GetVariableInternalIdForOptionalFilter(i + 1))} = False");
@@ -577,7 +577,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				foreach (VariableNode @var in this.GetChildrenByType<VariableNode>())
 				{
-					if (@var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
+					if (@var.BasedOn == null || @var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
 						sb.AppendLine($"&{@var.GetVariableNameFromId(@var.GetVariableInternalIdForOptionalFilter(filter + 1))}.SetEmpty()");
 					else
 						sb.AppendLine($"&{@var.GetVariableNameFromId(@var.GetVariableInternalIdForOptionalFilter(filter + 1))} = False");
@@ -638,7 +638,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			foreach (VariableNode @var in this.GetChildrenByType<VariableNode>())
 			{
-				if (@var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
+				if (@var.BasedOn == null || @var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
 					sb.AppendLine($"&{@var.GetVariableNameFromId(@var.GetVariableInternalIdForOptionalFilter(totalFilters))}.SetEmpty()");
 				else
 					sb.AppendLine($"&{@var.GetVariableNameFromId(@var.GetVariableInternalIdForOptionalFilter(totalFilters))} = False");
