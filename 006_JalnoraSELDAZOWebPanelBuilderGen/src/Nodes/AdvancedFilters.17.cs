@@ -544,7 +544,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     // Boolean filters are reset to False, and every other type is reset with
                     // SetEmpty().
-                    if (var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
+                    if (var.BasedOn == null || var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
                     {
                         sb.AppendLine(String.Format("&{0}.SetEmpty()", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(row + 1))));
                     }
@@ -587,7 +587,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine(String.Format("&{0} = &{1}", this.GetVariableNameFromId(this.GetVariableInternalIdForFilterOption(row + 1)), this.GetVariableNameFromId("SelectedOption")));
                 foreach (VariableNode var in base.GetChildrenByType<VariableNode>())
                 {
-                    if (var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
+                    if (var.BasedOn == null || var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
                     {
                         sb.AppendLine(String.Format("&{0}.SetEmpty()", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(row + 1))));
                     }
@@ -636,7 +636,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendLine(String.Format("&{0} = 0", this.GetVariableNameFromId(GetVariableInternalIdForFilterOption(filterCount))));
             foreach (VariableNode var in base.GetChildrenByType<VariableNode>())
             {
-                if (var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
+                if (var.BasedOn == null || var.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.BOOLEAN)
                 {
                     sb.AppendLine(String.Format("&{0}.SetEmpty()", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(filterCount))));
                 }
