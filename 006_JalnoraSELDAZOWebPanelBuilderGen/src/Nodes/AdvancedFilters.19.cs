@@ -134,7 +134,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				for (int i = 1; i <= GetOptionalFilterCount(); i++)
 				{
 					var v = new Variable(varPart) { Type = eDBType.NUMERIC };
-					v.SetPropertyValue("ControlType", (int)Controls.ControlType_Enum.Edit);
+					v.SetPropertyValue("ControlType", (int)Controls.ControlType_Enum.ComboStatic);
 					yield return new FormVariable(v, GetVariableInternalIdForFilterOption(i));
 				}
 			}
