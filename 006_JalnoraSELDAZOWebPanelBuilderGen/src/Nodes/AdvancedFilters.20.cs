@@ -823,7 +823,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	            sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.BeginTableCell());
 	            Dictionary<string, Object> headerProperties = new Dictionary<string, Object>();
 	            headerProperties["Event"] = this.GetEventNameFromId("ToggleSection");
-	            sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerProperties));
+	            sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), this.Title, headerProperties));
 	            sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableCell());
 	            sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableRow());
 	            sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTable());
