@@ -801,7 +801,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb = new StringBuilder();
 
                 // Collapsible mode replaces the group with a container whose header textblock
-                // fires ToggleSection; it is rendered with the open classes and the settings
+                // fires ToggleSection; it is rendered with the open classes and the node's
                 // title.
                 if (settings.GenerateCollapsibleAdvancedFilters)
                 {
@@ -814,7 +814,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.Append(WebLayoutHelper.BeginTableCell());
                     Dictionary<string, object> properties = new Dictionary<string, object>();
                     properties["Event"] = this.GetEventNameFromId("ToggleSection");
-                    sb.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, properties));
+                    sb.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), this.Title, properties));
                     sb.Append(WebLayoutHelper.EndTableCell());
                     sb.Append(WebLayoutHelper.EndTableRow());
                     sb.Append(WebLayoutHelper.EndTable());
