@@ -486,8 +486,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine(string.Format("&{0} = 0", GetVariableNameFromId(GetVariableInternalIdForFilterOption(row + 1))));
 				foreach (VariableNode var in this.GetChildrenByType<VariableNode>())
 				{
-					// Unlike the refresh code, this dereferences BasedOn without a null check.
-					if (var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+					// Like the refresh code, a filter without BasedOn is treated as non-Boolean.
+					if (var.BasedOn != null && var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 						sb.AppendLine(string.Format("&{0} = False", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(row + 1))));
 					else
 						sb.AppendLine(string.Format("&{0}.SetEmpty()", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(row + 1))));
@@ -530,7 +530,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine(string.Format("&{0} = &{1}", GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1)), GetVariableNameFromId("SelectedOption")));
 				foreach (VariableNode var in GetChildrenByType<VariableNode>())
 				{
-					if (var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+					if (var.BasedOn != null && var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 						sb.AppendLine(string.Format("&{0} = False", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(i + 1))));
 					else
 						sb.AppendLine(string.Format("&{0}.SetEmpty()", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(i + 1))));
@@ -580,7 +580,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine(string.Format("&{0} = 0", GetVariableNameFromId(GetVariableInternalIdForFilterOption(optionalFilterCount))));
 			foreach (VariableNode var in GetChildrenByType<VariableNode>())
 			{
-				if (var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+				if (var.BasedOn != null && var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 					sb.AppendLine(string.Format("&{0} = False", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(optionalFilterCount))));
 				else
 					sb.AppendLine(string.Format("&{0}.SetEmpty()", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(optionalFilterCount))));
