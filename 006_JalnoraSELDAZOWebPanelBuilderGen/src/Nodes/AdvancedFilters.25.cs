@@ -399,12 +399,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     if (dataSourceFrom == Jalnora.Genexus.Common.Properties.ATT.DataSourceFrom_Enum.Attributes)
                     {
                         Jalnora.Genexus.Common.Objects.Attribute attValues = control.ItemValues.GetTypedObject(this.GetKBModel()) as Jalnora.Genexus.Common.Objects.Attribute;
-                        Jalnora.Genexus.Common.Objects.Attribute attDescriptions = (control.ItemDescriptions == null) ? null : control.ItemDescriptions.GetTypedObject(this.GetKBModel()) as Jalnora.Genexus.Common.Objects.Attribute;
+                        Jalnora.Genexus.Common.Objects.Attribute attDescriptions = (control.ItemDescriptions == null) ? attValues : control.ItemDescriptions.GetTypedObject(this.GetKBModel()) as Jalnora.Genexus.Common.Objects.Attribute;
                         sb.AppendLine("For Each");
                         if (control.SortDescriptions)
                         {
-                            // This dereferences attDescriptions and does not check it for null,
-                            // even though it is null when ItemDescriptions is unset.
+                            // When ItemDescriptions is unset, attDescriptions is the values
+                            // attribute, so the order uses the values.
                             sb.AppendLine("order " + attDescriptions.Name);
                         }
                         if ((control.Conditions != null) && (control.Conditions.Data != null))
@@ -466,7 +466,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.AppendLine("&{0} = 0"._Format(GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1))));
                     foreach (var child in this.GetChildrenByType<VariableNode>())
                     {
-                        Jalnora.Genexus.Common.eDBType DBType = child.BasedOn.GeteDBType(this.GetKBModel());
+                        Jalnora.Genexus.Common.eDBType? DBType = (child.BasedOn == null) ? null : (Jalnora.Genexus.Common.eDBType?)child.BasedOn.GeteDBType(this.GetKBModel());
 
                         if (DBType == Jalnora.Genexus.Common.eDBType.Boolean)
                             sb.AppendLine("&{0} = False"._Format(child.GetVariableNameFromId(child.GetVariableInternalIdForOptionalFilter(i + 1))));
@@ -510,7 +510,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine("&" + GetVariableNameFromId(GetVariableInternalIdForFilterOption(i+1)) + " = &" + GetVariableNameFromId("SelectedOption") + "");
                 foreach (var child in this.GetChildrenByType<VariableNode>())
                 {
-                    Jalnora.Genexus.Common.eDBType DBType = child.BasedOn.GeteDBType(this.GetKBModel());
+                    Jalnora.Genexus.Common.eDBType? DBType = (child.BasedOn == null) ? null : (Jalnora.Genexus.Common.eDBType?)child.BasedOn.GeteDBType(this.GetKBModel());
                     if (DBType == Jalnora.Genexus.Common.eDBType.Boolean)
                         sb.AppendLine("&{0} = False"._Format(child.GetVariableNameFromId(child.GetVariableInternalIdForOptionalFilter(i + 1))));
                     else
@@ -561,7 +561,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             foreach (var child in this.GetChildrenByType<VariableNode>())
             {                
-                Jalnora.Genexus.Common.eDBType DBType = child.BasedOn.GeteDBType(this.GetKBModel());
+                Jalnora.Genexus.Common.eDBType? DBType = (child.BasedOn == null) ? null : (Jalnora.Genexus.Common.eDBType?)child.BasedOn.GeteDBType(this.GetKBModel());
 
                 if (DBType == Jalnora.Genexus.Common.eDBType.Boolean)
                     sb.AppendLine("&{0} = False"._Format(child.GetVariableNameFromId(child.GetVariableInternalIdForOptionalFilter(GetOptionalFilterCount()))));
