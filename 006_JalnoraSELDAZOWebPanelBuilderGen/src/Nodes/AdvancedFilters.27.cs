@@ -997,7 +997,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 										{
 											Dictionary<string, object> props = new Dictionary<string, object>();
 											props["Event"] = this.GetEventNameFromId("ToggleSection");
-											sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, props));
+											sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, props));
 										}
 										sb.Append(WebLayoutHelper.EndTableCell());
 									}
