@@ -554,7 +554,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                     foreach (VariableNode varNode in this.GetChildrenByType<VariableNode>())
                     {
-                        if (varNode.BasedOn.GeteDBType(model) == eDBType.Boolean)
+                        if (varNode.BasedOn != null && varNode.BasedOn.GeteDBType(model) == eDBType.Boolean)
                         {
                             sb.AppendLine(String.Format("&{0} = False", varNode.GetVariableNameFromId(varNode.GetVariableInternalIdForOptionalFilter(i + 1))));
                             continue;
@@ -605,7 +605,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 //Set Empty for variables
                 foreach (VariableNode varNode in this.GetChildrenByType<VariableNode>())
                 {
-                    if (varNode.BasedOn.GeteDBType(model) == eDBType.Boolean)
+                    if (varNode.BasedOn != null && varNode.BasedOn.GeteDBType(model) == eDBType.Boolean)
                     {
                         sb.AppendLine(String.Format("&{0} = False", varNode.GetVariableNameFromId(varNode.GetVariableInternalIdForOptionalFilter(i + 1))));
                         continue;
@@ -663,7 +663,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             foreach (VariableNode varNode in this.GetChildrenByType<VariableNode>())
             {
-                if (varNode.BasedOn.GeteDBType(model) == eDBType.Boolean)
+                if (varNode.BasedOn != null && varNode.BasedOn.GeteDBType(model) == eDBType.Boolean)
                 {
                     sb.AppendLine(String.Format("&{0} = False", varNode.GetVariableNameFromId(varNode.GetVariableInternalIdForOptionalFilter(optionalFilterCount))));
                     continue;
