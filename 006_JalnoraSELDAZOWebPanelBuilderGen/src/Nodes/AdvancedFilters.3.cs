@@ -831,7 +831,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.Append(WebLayoutHelper.BeginTableCell());
                 var headerProperties = new Dictionary<string, object>();
                 headerProperties["Event"] = GetEventNameFromId("ToggleSection");
-                sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerProperties));
+                sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, headerProperties));
                 sb.Append(WebLayoutHelper.EndTableCell());
                 sb.Append(WebLayoutHelper.EndTableRow());
                 sb.Append(WebLayoutHelper.EndTable());
