@@ -504,7 +504,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					sb.AppendLine("&" + GetVariableNameFromId(GetVariableInternalIdForFilterOption(rowNumber + 1)) + " = 0");
 					foreach (VariableNode var in GetChildrenByType<VariableNode>())
 					{
-						if (var.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) != eDBType.BOOLEAN)
+						if (var.BasedOn == null || var.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) != eDBType.BOOLEAN)
 						{
 							sb.AppendLine("&" + var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(rowNumber + 1)) + ".SetEmpty()");
 							continue;
@@ -550,7 +550,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine("&" + GetVariableNameFromId(GetVariableInternalIdForFilterOption(rowNumber + 1)) + " = &" + GetVariableNameFromId("SelectedOption"));
 				foreach (var varNode in GetChildrenByType<VariableNode>())
 				{
-					if (varNode.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) != eDBType.BOOLEAN)
+					if (varNode.BasedOn == null || varNode.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) != eDBType.BOOLEAN)
 					{
 						sb.AppendLine("&" + varNode.GetVariableNameFromId(varNode.GetVariableInternalIdForOptionalFilter(rowNumber + 1)) + ".SetEmpty()");
 						continue;
@@ -598,7 +598,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine("&" + GetVariableNameFromId(GetVariableInternalIdForFilterOption(maxRows)) + " = 0");
 			foreach (VariableNode varNode in GetChildrenByType<VariableNode>())
 			{
-				if (varNode.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) != eDBType.BOOLEAN)
+				if (varNode.BasedOn == null || varNode.BasedOn.GeteDBType(((FormDesignerPart)FormDesignerPart).Model) != eDBType.BOOLEAN)
 				{
 					sb.AppendLine("&" + varNode.GetVariableNameFromId(varNode.GetVariableInternalIdForOptionalFilter(maxRows)) + ".SetEmpty()");
 					continue;
