@@ -550,6 +550,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			var settings = (WebPanelDesignerSettings)FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>();
 			int count = GetOptionalFilterCount();
+			if (count <= 0)
+				return null;
 			var sb = new StringBuilder();
 			// The section only opens itself on a restored filter in the ExpandedIfFiltersApplied
 			// start state. In the other states its visibility is left as it is.
