@@ -956,10 +956,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			foreach (var child in GetChildrenByType<VariableNode>())
 			{
-				// BasedOn is dereferenced without a null check here, unlike AppendGridRefreshCode.
+				// BasedOn is checked for null here, as in AppendGridRefreshCode.
 				// Boolean filters are reset to False because SetEmpty is emitted only for
 				// non-boolean types.
-				if (child.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+				if (child.BasedOn != null && child.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 				{
 					sb.AppendLine(string.Format("&{0} = False", child.GetVariableNameFromId(child.GetVariableInternalIdForOptionalFilter(optionalFilterCount))));
 				}
@@ -1009,7 +1009,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				foreach (var optionalFilter in GetChildrenByType<VariableNode>())
 				{
-					if (optionalFilter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+					if (optionalFilter.BasedOn != null && optionalFilter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 					{
 						sb.AppendLine(string.Format("&{0} = False", optionalFilter.GetVariableNameFromId(optionalFilter.GetVariableInternalIdForOptionalFilter(i + 1))));
 					}
@@ -1064,7 +1064,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				foreach (var optionalFilter in this.GetChildrenByType<VariableNode>())
 				{
-					if (optionalFilter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+					if (optionalFilter.BasedOn != null && optionalFilter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 					{
 						sb.AppendLine(string.Format("&{0} = False", optionalFilter.GetVariableNameFromId(optionalFilter.GetVariableInternalIdForOptionalFilter(i + 1))));
 					}
