@@ -605,8 +605,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.AppendLine(String.Format("&{0} = 0", this.GetVariableNameFromId(this.GetVariableInternalIdForFilterOption(row + 1))));
                     foreach (VariableNode v in this.GetChildrenByType<VariableNode>())
                     {
-                        // BasedOn is dereferenced without a null check here.
-                        if (v.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
+                        // A variable with no BasedOn is cleared with SetEmpty.
+                        if (v.BasedOn == null || v.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
                         {
                             sb.AppendLine(String.Format("&{0}.SetEmpty()", v.GetVariableNameFromId(v.GetVariableInternalIdForOptionalFilter(row + 1))));
                         }
@@ -654,7 +654,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 foreach (VariableNode v in this.GetChildrenByType<VariableNode>())
                 {
-                    if (v.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
+                    if (v.BasedOn == null || v.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
                     {
                         sb.AppendLine(String.Format("&{0}.SetEmpty()", v.GetVariableNameFromId(v.GetVariableInternalIdForOptionalFilter(row + 1))));
                     }
@@ -1079,7 +1079,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendLine(String.Format("&{0} = 0", this.GetVariableNameFromId(this.GetVariableInternalIdForFilterOption(filterCount))));
             foreach (VariableNode v in this.GetChildrenByType<VariableNode>())
             {
-                if (v.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
+                if (v.BasedOn == null || v.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
                 {
                     sb.AppendLine(String.Format("&{0}.SetEmpty()", v.GetVariableNameFromId(v.GetVariableInternalIdForOptionalFilter(filterCount))));
                 }
