@@ -842,9 +842,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				Dictionary<string, object> headerProps = new Dictionary<string, object>();
 				headerProps["Event"] = this.GetEventNameFromId("ToggleSection");
-				// The header always takes the title from the settings, not from this node's Title
-				// property.
-				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerProps));
+				// The header takes its text from this node's Title, which falls back to the settings.
+				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), this.Title, headerProps));
 
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableCell());
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableRow());
