@@ -757,7 +757,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                     Dictionary<String, Object> customProperties = new Dictionary<string, object>();
                     customProperties["Event"] = GetEventNameFromId("ToggleSection");
-                    sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, customProperties));
+                    sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, customProperties));
 
                     sb.Append(WebLayoutHelper.EndTableCell());
                     sb.Append(WebLayoutHelper.EndTableRow());
