@@ -455,7 +455,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     // Boolean filters are reset with False rather than SetEmpty, as everywhere
                     // else in this class.
-                    if (filter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+                    if (filter.BasedOn != null && filter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
                         sb.AppendLine(string.Format("&{0} = False", filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(enabled + 1))));
                     else
                         sb.AppendLine(string.Format("&{0}.SetEmpty()", filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(enabled + 1))));
@@ -491,7 +491,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine(string.Format("&{0} = &{1}", GetVariableNameFromId(GetVariableInternalIdForFilterOption(enabled + 1)), GetVariableNameFromId("SelectedOption")));
                 foreach (VariableNode filter in GetChildrenByType<VariableNode>())
                 {
-                    if (filter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+                    if (filter.BasedOn != null && filter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
                         sb.AppendLine(string.Format("&{0} = False", filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(enabled + 1))));
                     else
                         sb.AppendLine(string.Format("&{0}.SetEmpty()", filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(enabled + 1))));
@@ -539,7 +539,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendLine(string.Format("&{0} = 0", GetVariableNameFromId(GetVariableInternalIdForFilterOption(filterCount))));
             foreach (VariableNode filter in GetChildrenByType<VariableNode>())
             {
-                if (filter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+                if (filter.BasedOn != null && filter.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
                     sb.AppendLine(string.Format("&{0} = False", filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(filterCount))));
                 else
                     sb.AppendLine(string.Format("&{0}.SetEmpty()", filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(filterCount))));
