@@ -497,7 +497,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.AppendLine(String.Format("&{0} = 0", this.GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1))));
                     foreach (VariableNode child in this.GetChildrenByType<VariableNode>())
                     {
-                        if (child.BasedOn.GeteDBType(model) == eDBType.Boolean)
+                        if (child.BasedOn != null && child.BasedOn.GeteDBType(model) == eDBType.Boolean)
                         {
                             sb.AppendLine(String.Format("&{0} = False", child.GetVariableNameFromId(child.GetVariableInternalIdForOptionalFilter(i + 1))));
                         }
@@ -546,7 +546,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine(String.Format("&{0} = &{1}", this.GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1)), this.GetVariableNameFromId("SelectedOption")));
                 foreach (VariableNode child in this.GetChildrenByType<VariableNode>())
                 {
-                    if (child.BasedOn.GeteDBType(model) == eDBType.Boolean)
+                    if (child.BasedOn != null && child.BasedOn.GeteDBType(model) == eDBType.Boolean)
                     {
                         sb.AppendLine(String.Format("&{0} = False", child.GetVariableNameFromId(child.GetVariableInternalIdForOptionalFilter(i + 1))));
                     }
@@ -598,7 +598,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendLine(String.Format("&{0} = 0", this.GetVariableNameFromId(GetVariableInternalIdForFilterOption(optCount))));
             foreach (VariableNode child in this.GetChildrenByType<VariableNode>())
             {
-                if (child.BasedOn.GeteDBType(model) == eDBType.Boolean)
+                if (child.BasedOn != null && child.BasedOn.GeteDBType(model) == eDBType.Boolean)
                 {
                     sb.AppendLine(String.Format("&{0} = False", child.GetVariableNameFromId(child.GetVariableInternalIdForOptionalFilter(optCount))));
                 }
@@ -782,7 +782,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.Append(WebLayoutHelper.BeginTableCell());
                     Dictionary<string, object> props = new Dictionary<string, object>();
                     props["Event"] = this.GetEventNameFromId("ToggleSection");
-                    sb.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, props));
+                    sb.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), Title, props));
                     sb.Append(WebLayoutHelper.EndTableCell());
                     sb.Append(WebLayoutHelper.EndTableRow());
                     sb.Append(WebLayoutHelper.EndTable());
