@@ -493,7 +493,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 					foreach (VariableNode v in GetChildrenByType<VariableNode>())
 					{
-						if (v.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+						if (v.BasedOn != null && v.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 						{
 							sb.AppendLine(string.Format("&{0} = False", v.GetVariableNameFromId(v.GetVariableInternalIdForOptionalFilter(i + 1))));
 						}
@@ -541,7 +541,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				foreach (VariableNode v in GetChildrenByType<VariableNode>())
 				{
-					if (v.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+					if (v.BasedOn != null && v.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 					{
 						sb.AppendLine(string.Format("&{0} = False", v.GetVariableNameFromId(v.GetVariableInternalIdForOptionalFilter(i + 1))));
 					}
@@ -593,7 +593,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine(string.Format("&{0} = 0", GetVariableNameFromId(GetVariableInternalIdForFilterOption(maximumFilterCount))));
 			foreach (VariableNode v in GetChildrenByType<VariableNode>())
 			{
-				if (v.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+				if (v.BasedOn != null && v.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 				{
 					sb.AppendLine(string.Format("&{0} = False", v.GetVariableNameFromId(v.GetVariableInternalIdForOptionalFilter(maximumFilterCount))));
 				}
