@@ -778,7 +778,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.Append(WebLayoutHelper.BeginTableCell());
                 Dictionary<string, object> headerProps = new Dictionary<string, object>();
                 headerProps["Event"] = GetEventNameFromId("ToggleSection");
-                sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerProps));
+                sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, headerProps));
                 sb.Append(WebLayoutHelper.EndTableCell());
                 sb.Append(WebLayoutHelper.EndTableRow());
                 sb.Append(WebLayoutHelper.EndTable());
