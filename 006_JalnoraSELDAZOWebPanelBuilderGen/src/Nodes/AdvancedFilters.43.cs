@@ -789,7 +789,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     var props = new System.Collections.Generic.Dictionary<string, object>();
                     props["Event"] = GetEventNameFromId("ToggleSection");
 
-                    companion.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, props));
+                    companion.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, props));
                     companion.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableCell());
                     companion.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableRow());
                     companion.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTable());
