@@ -920,7 +920,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     var headerProperties = new Dictionary<string, object>();
                     headerProperties["Event"] = GetEventNameFromId("ToggleSection");
 
-                    sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerProperties));
+                    sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, headerProperties));
 
                     sb.Append(WebLayoutHelper.EndTableCell());
 
