@@ -880,7 +880,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.Append(WebLayoutHelper.TextBlock(
                         this.GetControlNameFromId("HeaderTextblock"),
                         GetOpenHeaderTextblockClass(),
-                        settings.AdvancedFiltersTitle,
+                        this.Title,
                         props));
 
                     sb.Append(WebLayoutHelper.EndTableCell());
