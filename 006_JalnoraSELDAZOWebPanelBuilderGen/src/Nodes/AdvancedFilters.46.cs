@@ -526,7 +526,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 foreach (VariableNode required in this.GetChildrenByType<VariableNode>())
                 {
                     string requiredVariableName = required.GetVariableNameFromId(required.GetVariableInternalIdForOptionalFilter(i + 1));
-                    if (required.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
+                    if (required.BasedOn == null || required.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
                     {
                         sb.AppendLine(string.Format("&{0}.SetEmpty()", requiredVariableName));
                     }
@@ -576,7 +576,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 foreach (VariableNode required in this.GetChildrenByType<VariableNode>())
                 {
                     string requiredVariableName = required.GetVariableNameFromId(required.GetVariableInternalIdForOptionalFilter(i + 1));
-                    if (required.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
+                    if (required.BasedOn == null || required.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
                     {
                         sb.AppendLine(string.Format("&{0}.SetEmpty()", requiredVariableName));
                     }
@@ -633,7 +633,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             foreach (VariableNode required in this.GetChildrenByType<VariableNode>())
             {
                 string requiredVariableName = required.GetVariableNameFromId(required.GetVariableInternalIdForOptionalFilter(optionalFilterCount));
-                if (required.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
+                if (required.BasedOn == null || required.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
                 {
                     sb.AppendLine(string.Format("&{0}.SetEmpty()", requiredVariableName));
                 }
