@@ -533,7 +533,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     foreach (VariableNode variable in GetChildrenByType<VariableNode>())
                     {
                         string rowVariableName = variable.GetVariableNameFromId(variable.GetVariableInternalIdForOptionalFilter(i + 1));
-                        if (variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                        if (variable.BasedOn != null && variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                         {
                             sb.AppendLine(string.Format("&{0} = False", rowVariableName));
                         }
@@ -585,7 +585,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 foreach (VariableNode variable in GetChildrenByType<VariableNode>())
                 {
                     string rowVariableName = variable.GetVariableNameFromId(variable.GetVariableInternalIdForOptionalFilter(i + 1));
-                    if (variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                    if (variable.BasedOn != null && variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                     {
                         sb.AppendLine(string.Format("&{0} = False", rowVariableName));
                     }
@@ -643,7 +643,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             foreach (VariableNode var in this.GetChildrenByType<VariableNode>())
             {
                 string rowVariableName = var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(varCount));
-                if (var.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                if (var.BasedOn != null && var.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                 {
                     sb.AppendLine(string.Format("&{0} = False", rowVariableName));
                 }
