@@ -452,7 +452,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					sb.AppendLine(string.Format("&{0} = 0", GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1))));
 					foreach (VariableNode optionalFilterVariable in GetChildrenByType<VariableNode>())
 					{
-						if (optionalFilterVariable.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+						if (optionalFilterVariable.BasedOn != null && optionalFilterVariable.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 							sb.AppendLine(string.Format("&{0} = False", optionalFilterVariable.GetVariableNameFromId(optionalFilterVariable.GetVariableInternalIdForOptionalFilter(i + 1))));
 						else
 							sb.AppendLine(string.Format("&{0}.SetEmpty()", optionalFilterVariable.GetVariableNameFromId(optionalFilterVariable.GetVariableInternalIdForOptionalFilter(i + 1))));
@@ -496,7 +496,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine(string.Format("&{0} = &{1}", GetVariableNameFromId(GetVariableInternalIdForFilterOption(index + 1)), GetVariableNameFromId("SelectedOption")));
 				foreach (VariableNode filterVariable in GetChildrenByType<VariableNode>())
 				{
-					if (filterVariable.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+					if (filterVariable.BasedOn != null && filterVariable.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 						sb.AppendLine(string.Format("&{0} = False", filterVariable.GetVariableNameFromId(filterVariable.GetVariableInternalIdForOptionalFilter(index + 1))));
 					else
 						sb.AppendLine(string.Format("&{0}.SetEmpty()", filterVariable.GetVariableNameFromId(filterVariable.GetVariableInternalIdForOptionalFilter(index + 1))));
@@ -543,7 +543,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine(string.Format("&{0} = 0", GetVariableNameFromId(GetVariableInternalIdForFilterOption(filterCount))));
 			foreach (VariableNode filterVariable in GetChildrenByType<VariableNode>())
 			{
-				if (filterVariable.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
+				if (filterVariable.BasedOn != null && filterVariable.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean)
 					sb.AppendLine(string.Format("&{0} = False", filterVariable.GetVariableNameFromId(filterVariable.GetVariableInternalIdForOptionalFilter(filterCount))));
 				else
 					sb.AppendLine(string.Format("&{0}.SetEmpty()", filterVariable.GetVariableNameFromId(filterVariable.GetVariableInternalIdForOptionalFilter(filterCount))));
@@ -713,7 +713,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				Dictionary<string, object> headerProps = new Dictionary<string, object>();
 				headerProps["Event"] = GetEventNameFromId("ToggleSection");
-				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), designerSettings.AdvancedFiltersTitle, headerProps));
+				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, headerProps));
 
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableCell());
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableRow());
