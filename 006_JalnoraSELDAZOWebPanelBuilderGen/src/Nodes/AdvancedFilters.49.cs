@@ -844,7 +844,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     WebLayoutHelper.BeginResponsiveTable(null, GetControlNameFromId("HeaderSection"), GetOpenHeaderSectionClass()) +
                     WebLayoutHelper.BeginTableRow() +
                     WebLayoutHelper.BeginTableCell() +
-                    WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerProps) +
+                    WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), this.Title, headerProps) +
                     WebLayoutHelper.EndTableCell() +
                     WebLayoutHelper.EndTableRow() +
                     WebLayoutHelper.EndTable() +
