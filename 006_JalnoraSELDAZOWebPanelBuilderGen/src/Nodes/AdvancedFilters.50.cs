@@ -488,7 +488,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     foreach (VariableNode filter in this.GetChildrenByType<VariableNode>())
                     {
                         // Boolean variables are set to False rather than SetEmpty.
-                        if (filter.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
+                        if (filter.BasedOn is null || filter.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
                         {
                             code.AppendLine(string.Format(CultureInfo.InvariantCulture, "&{0}.SetEmpty()", filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(j + 1))));
                         }
@@ -541,7 +541,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 foreach (VariableNode filter in this.GetChildrenByType<VariableNode>())
                 {
-                    if (filter.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
+                    if (filter.BasedOn is null || filter.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
                     {
                         code.AppendLine($"&{filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(i + 1))}.SetEmpty()");
                     }
@@ -600,7 +600,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             code.AppendLine(string.Format(CultureInfo.InvariantCulture, "&{0} = 0", GetVariableNameFromId(GetVariableInternalIdForFilterOption(filterCount))));
             foreach (VariableNode filter in this.GetChildrenByType<VariableNode>())
             {
-                if (filter.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
+                if (filter.BasedOn is null || filter.BasedOn.GeteDBType(this.FormDesignerPart.Model) != eDBType.Boolean)
                 {
                     code.AppendLine($"&{filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(filterCount))}.SetEmpty()");
                 }
