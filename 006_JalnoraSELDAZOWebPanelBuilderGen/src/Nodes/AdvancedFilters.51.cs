@@ -460,7 +460,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine("&" + GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1)) + " = 0");
 				foreach (VariableNode var in GetChildrenByType<VariableNode>())
 				{
-					if (var.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
+					if (var.BasedOn == null || var.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
 					{
 						sb.AppendLine("&" + var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(i + 1)) + ".SetEmpty()");
 					}
@@ -499,7 +499,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine("&" + GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1)) + " = &" + GetVariableNameFromId("SelectedOption"));
 				foreach (VariableNode var in GetChildrenByType<VariableNode>())
 				{
-					if (var.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
+					if (var.BasedOn == null || var.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
 					{
 						sb.AppendLine("&" + var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(i + 1)) + ".SetEmpty()");
 					}
@@ -546,7 +546,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine("&" + GetVariableNameFromId(GetVariableInternalIdForFilterOption(optionalFilters)) + " = 0");
 			foreach (VariableNode var in GetChildrenByType<VariableNode>())
 			{
-				if (var.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
+				if (var.BasedOn == null || var.BasedOn.GeteDBType(FormDesignerPart.Model) != eDBType.Boolean)
 				{
 					sb.AppendLine("&" + var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(optionalFilters)) + ".SetEmpty()");
 				}
@@ -716,7 +716,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.BeginResponsiveTable(null, GetControlNameFromId("HeaderSection"), GetOpenHeaderSectionClass()));
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.BeginTableRow());
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.BeginTableCell());
-				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerProps));
+				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, headerProps));
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableCell());
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableRow());
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTable());
