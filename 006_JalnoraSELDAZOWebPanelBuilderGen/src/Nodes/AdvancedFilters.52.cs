@@ -511,7 +511,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				foreach (VariableNode var in base.GetChildrenByType<VariableNode>())
 				{
-					if (var.BasedOn.GeteDBType(base.FormDesignerPart.Model) == eDBType.Boolean)
+					if (var.BasedOn != null && var.BasedOn.GeteDBType(base.FormDesignerPart.Model) == eDBType.Boolean)
 					{
 						sb.AppendLine(string.Format("&{0} = False", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(enabledFilters + 1))));
 						continue;
@@ -558,7 +558,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				foreach (VariableNode var in base.GetChildrenByType<VariableNode>())
 				{
-					if (var.BasedOn.GeteDBType(base.FormDesignerPart.Model) == eDBType.Boolean)
+					if (var.BasedOn != null && var.BasedOn.GeteDBType(base.FormDesignerPart.Model) == eDBType.Boolean)
 					{
 						sb.AppendLine(string.Format("&{0} = False", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(i + 1))));
 						continue;
@@ -618,7 +618,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			foreach (VariableNode var in base.GetChildrenByType<VariableNode>())
 			{
-				if (var.BasedOn.GeteDBType(base.FormDesignerPart.Model) == eDBType.Boolean)
+				if (var.BasedOn != null && var.BasedOn.GeteDBType(base.FormDesignerPart.Model) == eDBType.Boolean)
 				{
 					sb.AppendLine(string.Format("&{0} = False", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(optionalFilterCount))));
 					continue;
@@ -798,7 +798,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.BeginTableCell());
 				Dictionary<string, object> headerProps = new Dictionary<string, object>();
 				headerProps["Event"] = this.GetEventNameFromId("ToggleSection");
-				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerProps));
+				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, headerProps));
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableCell());
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableRow());
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTable());
