@@ -534,7 +534,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					// Boolean filters are reset to False rather than SetEmpty(); the same rule is
 					// used wherever a row is cleared.
-					if (@var.BasedOn.GeteDBType(((KBObjectPart)FormDesignerPart).Model) == eDBType.BOOLEAN)
+					if (@var.BasedOn != null && @var.BasedOn.GeteDBType(((KBObjectPart)FormDesignerPart).Model) == eDBType.BOOLEAN)
 					{
 						sb.AppendLine(string.Format("&{0} = False", @var.GetVariableNameFromId(@var.GetVariableInternalIdForOptionalFilter(i + 1))));
 					}
@@ -586,7 +586,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				foreach (VariableNode @var in base.GetChildrenByType<VariableNode>())
 				{
-					if (@var.BasedOn.GeteDBType(((KBObjectPart)FormDesignerPart).Model) == eDBType.BOOLEAN)
+					if (@var.BasedOn != null && @var.BasedOn.GeteDBType(((KBObjectPart)FormDesignerPart).Model) == eDBType.BOOLEAN)
 					{
 						sb.AppendLine(string.Format("&{0} = False", @var.GetVariableNameFromId(@var.GetVariableInternalIdForOptionalFilter(i + 1))));
 					}
@@ -643,7 +643,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine(string.Format("&{0} = 0", GetVariableNameFromId(GetVariableInternalIdForFilterOption(optionalFilterCount))));
 			foreach (VariableNode @var in base.GetChildrenByType<VariableNode>())
 			{
-				if (@var.BasedOn.GeteDBType(((KBObjectPart)FormDesignerPart).Model) == eDBType.BOOLEAN)
+				if (@var.BasedOn != null && @var.BasedOn.GeteDBType(((KBObjectPart)FormDesignerPart).Model) == eDBType.BOOLEAN)
 				{
 					sb.AppendLine(string.Format("&{0} = False", @var.GetVariableNameFromId(@var.GetVariableInternalIdForOptionalFilter(optionalFilterCount))));
 				}
