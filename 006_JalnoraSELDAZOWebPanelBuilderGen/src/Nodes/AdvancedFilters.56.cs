@@ -1072,7 +1072,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(
 							GetControlNameFromId("HeaderTextblock"),
 							GetOpenHeaderTextblockClass(),
-							settings.AdvancedFiltersTitle,
+							Title,
 							attribs
 						)
 					);
