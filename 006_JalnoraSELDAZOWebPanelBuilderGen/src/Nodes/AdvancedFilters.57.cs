@@ -519,7 +519,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.AppendLine(string.Format("&{0} = 0", GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1))));
                     foreach (VariableNode var in GetChildrenByType<VariableNode>())
                     {
-                        if (var.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                        if (var.BasedOn != null && var.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                         {
                             sb.AppendLine(string.Format("&{0} = False", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(i + 1))));
                         }
@@ -571,7 +571,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 foreach (VariableNode var in GetChildrenByType<VariableNode>())
                 {
-                    if (var.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                    if (var.BasedOn != null && var.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                     {
                         sb.AppendLine(string.Format("&{0} = False", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(i + 1))));
                     }
@@ -622,7 +622,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendLine(string.Format("&{0} = 0", GetVariableNameFromId(GetVariableInternalIdForFilterOption(filterCount))));
             foreach (VariableNode var in GetChildrenByType<VariableNode>())
             {
-                if (var.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                if (var.BasedOn != null && var.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                 {
                     sb.AppendLine(string.Format("&{0} = False", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(filterCount))));
                 }
