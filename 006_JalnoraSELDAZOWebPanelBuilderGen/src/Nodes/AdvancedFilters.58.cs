@@ -793,7 +793,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.Append(WebLayoutHelper.BeginTableCell());
                 Dictionary<string, object> headerEvents = new Dictionary<string, object>();
                 headerEvents["Event"] = GetEventNameFromId(METHOD_TOGGLE_SECTION);
-                sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId(CONTROL_HEADER_TEXTBLOCK), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerEvents));
+                sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId(CONTROL_HEADER_TEXTBLOCK), GetOpenHeaderTextblockClass(), Title, headerEvents));
                 sb.Append(WebLayoutHelper.EndTableCell());
                 sb.Append(WebLayoutHelper.EndTableRow());
                 sb.Append(WebLayoutHelper.EndTable());
