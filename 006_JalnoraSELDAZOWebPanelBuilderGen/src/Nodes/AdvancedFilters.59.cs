@@ -437,7 +437,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						// Boolean variables are reset to False instead of SetEmpty, the same rule
 						// used in the grid refresh code and the delete event.
-						if (filterVar.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == eDBType.BOOLEAN)
+						if (filterVar.BasedOn != null && filterVar.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == eDBType.BOOLEAN)
 							sb.AppendLine(String.Format("&{0} = False", filterVar.GetVariableNameFromId(filterVar.GetVariableInternalIdForOptionalFilter(i + 1))));
 						else
 							sb.AppendLine(String.Format("&{0}.SetEmpty()", filterVar.GetVariableNameFromId(filterVar.GetVariableInternalIdForOptionalFilter(i + 1))));
@@ -477,7 +477,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine(String.Format("&{0} = &{1}", GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1)), GetVariableNameFromId("SelectedOption")));
 				foreach (VariableNode filterVar in GetChildrenByType<VariableNode>())
 				{
-					if (filterVar.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == eDBType.BOOLEAN)
+					if (filterVar.BasedOn != null && filterVar.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == eDBType.BOOLEAN)
 						sb.AppendLine(String.Format("&{0} = False", filterVar.GetVariableNameFromId(filterVar.GetVariableInternalIdForOptionalFilter(i + 1))));
 					else
 						sb.AppendLine(String.Format("&{0}.SetEmpty()", filterVar.GetVariableNameFromId(filterVar.GetVariableInternalIdForOptionalFilter(i + 1))));
@@ -527,7 +527,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine(String.Format("&{0} = 0", GetVariableNameFromId(GetVariableInternalIdForFilterOption(filters))));
 			foreach (VariableNode filterVar in GetChildrenByType<VariableNode>())
 			{
-				if (filterVar.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == eDBType.BOOLEAN)
+				if (filterVar.BasedOn != null && filterVar.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == eDBType.BOOLEAN)
 					sb.AppendLine(String.Format("&{0} = False", filterVar.GetVariableNameFromId(filterVar.GetVariableInternalIdForOptionalFilter(filters))));
 				else
 					sb.AppendLine(String.Format("&{0}.SetEmpty()", filterVar.GetVariableNameFromId(filterVar.GetVariableInternalIdForOptionalFilter(filters))));
@@ -731,7 +731,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					sb.Append(WebLayoutHelper.BeginTableCell());
 					Dictionary<string, object> properties = new Dictionary<string, object>();
 					properties["Event"] = GetEventNameFromId("ToggleSection");
-					sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, properties));
+					sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, properties));
 					sb.Append(WebLayoutHelper.EndTableCell());
 					sb.Append(WebLayoutHelper.EndTableRow());
 					sb.Append(WebLayoutHelper.EndTable());
