@@ -817,7 +817,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					sb.Append(WebLayoutHelper.BeginTableCell());
 					headerHtmlProps = new Dictionary<string, object>();
 					headerHtmlProps["Event"] = this.GetEventNameFromId("ToggleSection");
-					sb.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerHtmlProps));
+					sb.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), this.Title, headerHtmlProps));
 					sb.Append(WebLayoutHelper.EndTableCell());
 					sb.Append(WebLayoutHelper.EndTableRow());
 					sb.Append(WebLayoutHelper.EndTable());
