@@ -578,7 +578,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						// Boolean filters are reset to False rather than SetEmpty(). The same
 						// split is used everywhere a filter value is cleared.
-						if (filter.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == Jalnora.Genexus.Common.eDBType.BOOLEAN)
+						if (filter.BasedOn != null && filter.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == Jalnora.Genexus.Common.eDBType.BOOLEAN)
 						{
 							sb.AppendLine(string.Format("&{0} = False", filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(i + 1))));
 						}
@@ -632,7 +632,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				foreach (VariableNode filter in this.GetChildrenByType<VariableNode>())
 				{
-					if (filter.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == Jalnora.Genexus.Common.eDBType.BOOLEAN)
+					if (filter.BasedOn != null && filter.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == Jalnora.Genexus.Common.eDBType.BOOLEAN)
 					{
 						sb.AppendLine(string.Format("&{0} = False", filter.GetVariableNameFromId(filter.GetVariableInternalIdForOptionalFilter(i + 1))));
 					}
@@ -695,7 +695,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			foreach (VariableNode v in this.GetChildrenByType<VariableNode>())
 			{
-				if (v.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == Jalnora.Genexus.Common.eDBType.BOOLEAN)
+				if (v.BasedOn != null && v.BasedOn.GeteDBType(((FormDesignerPart)this.FormDesignerPart).Model) == Jalnora.Genexus.Common.eDBType.BOOLEAN)
 				{
 					sb.AppendLine(string.Format("&{0} = False", v.GetVariableNameFromId(v.GetVariableInternalIdForOptionalFilter(numberOfOptionalFilters))));
 				}
