@@ -558,7 +558,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine($"&{GetVariableNameFromId(GetVariableInternalIdForFilterOption(i + 1))} = 0");
 				foreach ( VariableNode var in GetChildrenByType<VariableNode>() )
 				{
-					if ( var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean )
+					if ( var.BasedOn != null && var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean )
 					{
 						sb.AppendLine($"&{var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(i + 1))} = False");
 					}
@@ -602,7 +602,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				foreach ( VariableNode var in GetChildrenByType<VariableNode>() )
 				{
-					if ( var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean )
+					if ( var.BasedOn != null && var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean )
 					{
 						sb.AppendLine($"&{var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(i + 1))} = False");
 					}
@@ -652,7 +652,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine($"&{GetVariableNameFromId(GetVariableInternalIdForFilterOption(count))} = 0");
 			foreach ( VariableNode var in GetChildrenByType<VariableNode>() )
 			{
-				if ( var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean )
+				if ( var.BasedOn != null && var.BasedOn.GeteDBType(FormDesignerPart.Model) == eDBType.Boolean )
 				{
 					sb.AppendLine($"&{var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(count))} = False");
 				}
@@ -851,7 +851,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					var properties = new Dictionary<string, object>();
 					properties["Event"] = GetEventNameFromId("ToggleSection");
-					sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, properties));
+					sb.Append(WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, properties));
 				}
 				sb.Append(WebLayoutHelper.EndTableCell());
 				sb.Append(WebLayoutHelper.EndTableRow());
