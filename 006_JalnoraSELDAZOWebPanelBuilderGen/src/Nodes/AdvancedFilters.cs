@@ -734,7 +734,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.BeginTableCell());
 				Dictionary<string, object> dictionary = new Dictionary<string, object>();
 				dictionary["Event"] = GetEventNameFromId("ToggleSection");
-				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, dictionary));
+				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.TextBlock(GetControlNameFromId("HeaderTextblock"), GetOpenHeaderTextblockClass(), Title, dictionary));
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableCell());
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTableRow());
 				sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndTable());
