@@ -561,6 +561,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseDesignerNodeMethodImplementer("AddSavedAdvancedFilter")]
         public string GenerateAddSavedFilterSubroutine()
         {
+            if (this.GetOptionalFilterCount() <= 0)
+            {
+                return null;
+            }
+
             WebPanelDesignerSettings settings = this.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>();
             int optionalFilterCount = this.GetOptionalFilterCount();
             StringBuilder sb = new StringBuilder();
