@@ -95,12 +95,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     if (parentGrid != null && parentGrid.DataSource != null)
                     {
                         // The cast can yield null if the grid's data source is not a transaction,
-                        // and the Structure access that follows would then throw.
+                        // in which case no attribute matches and the field is not shown.
                         Transaction gridTransaction = parentGrid.DataSource.GetKBObject(Model) as Transaction;
                         // Matches by attribute name against the grid transaction's whole
                         // structure; the field shows on extra-small screens only when the first
                         // match is a key attribute.
-                        IEnumerable<TransactionAttribute> matchingAttributes = gridTransaction.Structure.GetAttributes()
+                        IEnumerable<TransactionAttribute> matchingAttributes = gridTransaction?.Structure.GetAttributes()
                             .Where(tAtt => tAtt.Name == Attribute?.GetName(Model));
                         value = matchingAttributes != null && matchingAttributes.Any() && matchingAttributes.First().IsKey;
                     }
