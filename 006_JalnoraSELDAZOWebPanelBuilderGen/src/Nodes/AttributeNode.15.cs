@@ -71,10 +71,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					if (parentGridNode != null && parentGridNode.Source != null)
 					{
 						// Inside a grid with a source, only a key attribute of the source
-						// transaction's structure defaults to visible on extra-small screens. The
-						// "as Transaction" cast is dereferenced directly, so the source must
-						// resolve to a transaction.
-						var attributes = (parentGridNode.Source.GetKBObject(Node.Model) as Transaction).Structure.GetAttributes().Where(tAtt => tAtt.Name == Attribute?.GetName(Node.Model));
+						// transaction's structure defaults to visible on extra-small screens. A
+						// source that does not resolve to a transaction defaults to hidden.
+						var attributes = (parentGridNode.Source.GetKBObject(Node.Model) as Transaction)?.Structure.GetAttributes().Where(tAtt => tAtt.Name == Attribute?.GetName(Node.Model));
 						value = attributes != null && attributes.Any() && attributes.First().IsKey;
 						return true;
 					}
