@@ -109,10 +109,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					gridNode = GetParentBaseGridNode();
 					if (gridNode != null && gridNode.DataSource != null)
 					{
-						// Matches by attribute name against the data source structure; the "as
-						// Transaction" cast assumes the data source is a transaction, otherwise
-						// Structure is read on null.
-						IEnumerable<TransactionAttribute> gridAttributes = (gridNode.DataSource.GetObject(KbModel) as Transaction).Structure.GetAttributes().Where(tAtt => tAtt.Name == Attribute?.GetName(KbModel));
+						// Matches by attribute name against the data source structure; a data
+						// source that is not a transaction yields no attributes.
+						IEnumerable<TransactionAttribute> gridAttributes = (gridNode.DataSource.GetObject(KbModel) as Transaction)?.Structure.GetAttributes().Where(tAtt => tAtt.Name == Attribute?.GetName(KbModel));
 						// Only key attributes of the grid's transaction show on extra small
 						// screens by default.
 						value = gridAttributes != null && gridAttributes.Any() && gridAttributes.First().IsKey;
