@@ -176,7 +176,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "ConditionalCellClasses":
 					return (this.ParentNode is GridColumnsNode);
 				case "AlternateText":
-					return IsImageAttribute(propertyBag.GetPropertyValue<KBObjectReference>("attribute"), Part.Model);
+					return IsImageAttribute(propertyBag.GetPropertyValue<KBObjectReference>("Attribute"), Part.Model);
 				case "Width":
 				case "Height":
 					return !propertyBag.GetPropertyValue<bool>("AutoResize");

@@ -870,7 +870,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return this.Parent is GridColumnsNode && (this.Parent.Parent as GridNode).GetAllowRuntimeColumnSelectionValue();
 
                 case "AlternateText":
-                    return this.IsImageAttribute(propertyBag.GetPropertyValue<KBObjectReference>("attribute"), this.FormDesignerPart.Model);
+                    return this.IsImageAttribute(propertyBag.GetPropertyValue<KBObjectReference>("Attribute"), this.FormDesignerPart.Model);
 
                 case "ConditionalCellClasses":
                     return this.Parent is GridColumnsNode;
