@@ -121,7 +121,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "AlternateText":
                     // Alternate text is offered only for image attributes. A missing reference
                     // counts as not an image.
-                    return IsImageAttribute(propertyBag.GetPropertyValue<KBObjectReference>("attribute"),
+                    return IsImageAttribute(propertyBag.GetPropertyValue<KBObjectReference>("Attribute"),
                         (KBModel) Part.Model);
 
                 case "Display":
