@@ -170,7 +170,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "AlternateText":
                     // Reads the reference from the property bag rather than from this.Attribute,
                     // so the visibility follows the value being edited.
-                    return this.IsImageAttribute(propertyBag.GetPropertyValue<KBObjectReference>("attribute"), this.Instance.Model);
+                    return this.IsImageAttribute(propertyBag.GetPropertyValue<KBObjectReference>("Attribute"), this.Instance.Model);
                 case "ContextualHelpValue":
                     return this.Visible;
                 case "DescriptionTheme":
