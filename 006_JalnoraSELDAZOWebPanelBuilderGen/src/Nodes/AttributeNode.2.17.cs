@@ -85,20 +85,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			else if (propertyName.Equals("LeftText") || propertyName.Equals("RightText"))
 			{
-				// This test uses exact type equality, unlike the `is` checks elsewhere, so a
-				// parent that merely derives from GridColumnsNode hides the side texts and their
-				// themes.
-				return this.Visible && this.Parent.GetType() == typeof(GridColumnsNode);
+				// The side texts and their themes show only outside grid columns, where they are
+				// emitted.
+				return this.Visible && !(this.Parent is GridColumnsNode);
 			}
 			else if (propertyName.Equals("LeftTextTheme"))
 			{
 				// The theme shows only once the matching side text is non-empty, so the editor
 				// never offers styling for a text that is not emitted.
-				return this.Visible && !String.IsNullOrEmpty(propertyBag.GetPropertyValue<string>("LeftText")) && this.Parent.GetType() == typeof(GridColumnsNode);
+				return this.Visible && !String.IsNullOrEmpty(propertyBag.GetPropertyValue<string>("LeftText")) && !(this.Parent is GridColumnsNode);
 			}
 			else if (propertyName.Equals("RightTextTheme"))
 			{
-				return this.Visible && !String.IsNullOrEmpty(propertyBag.GetPropertyValue<string>("RightText")) && this.Parent.GetType() == typeof(GridColumnsNode);
+				return this.Visible && !String.IsNullOrEmpty(propertyBag.GetPropertyValue<string>("RightText")) && !(this.Parent is GridColumnsNode);
 			}
 			else if (propertyName.Equals("ContextualHelpValue"))
 			{
