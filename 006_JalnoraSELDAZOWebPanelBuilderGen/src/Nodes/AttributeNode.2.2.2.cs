@@ -141,10 +141,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// produces a numeric total variable.
 			if (GetEffectiveIncludeAggregation() != IncludeAggregation_Enum.False)
 			{
-				// The attribute is looked up again and used without a null check, so a node whose
-				// attribute no longer resolves to an Attribute fails here whenever aggregation is
-				// enabled.
+				// The attribute is looked up again, and a node whose attribute no longer resolves
+				// to an Attribute gets no aggregation variable.
 				Jalnora.Genexus.Common.Objects.Attribute att = (Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute);
+				if (att == null)
+				{
+					yield break;
+				}
 				Jalnora.Genexus.Common.Variable aggregation = new Jalnora.Genexus.Common.Variable(varParts);
 				aggregation.Type = eDBType.NUMERIC;
 				aggregation.Decimals = att.Decimals;
