@@ -122,7 +122,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "AlternateText":
 					// Alternate text is only meaningful for image attributes; a missing or
 					// non-attribute reference hides it.
-					return IsImageAttribute(propertyBag.GetPropertyValue<KBObjectReference>("attribute"), this.PartOfType<FormDesignerPart>().GetKBObjectModel());
+					return IsImageAttribute(propertyBag.GetPropertyValue<KBObjectReference>("Attribute"), this.PartOfType<FormDesignerPart>().GetKBObjectModel());
 				case "ConditionalCellClasses":
 					return this.Parent is GridColumnsNode;
 				case "IncludeAggregation":
