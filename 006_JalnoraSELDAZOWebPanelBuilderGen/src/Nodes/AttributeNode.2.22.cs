@@ -162,12 +162,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "ShowInExtraSmall":
 				{
 					BaseGridNode gridNode = GetParentBaseGridNode();
+					Transaction gridTransaction = (gridNode != null && gridNode.GridReference != null) ? gridNode.GridReference.GetInstance(Model) as Transaction : null;
 					// With a grid bound to a transaction, an attribute is shown on extra-small
 					// screens only if it is a key attribute of that transaction; otherwise only
 					// the first sibling node is shown.
-					if (gridNode != null && gridNode.GridReference != null)
+					if (gridTransaction != null)
 					{
-						var trnAtt = (gridNode.GridReference.GetInstance(Model) as Transaction).Structure.GetAttributes().Where(tAtt => tAtt.Name == Attribute?.GetName(Model));
+						var trnAtt = gridTransaction.Structure.GetAttributes().Where(tAtt => tAtt.Name == Attribute?.GetName(Model));
 						value = trnAtt != null && trnAtt.Count() > 0 && trnAtt.First().IsKey;
 					}
 					else
