@@ -41,10 +41,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // The name, the theme's text (empty when no theme is set) and the description are
-                // joined with no separator.
-                return string.Format("TextBlock_att_{0}",
-                    InternalName) + (DescriptionTheme != null ? DescriptionTheme.ToString() : string.Empty) + Description;
+                // The description text block: its control name is built from the internal name
+                // only, and the theme and description are passed as its class and caption.
+                return Artech.Genexus.Common.Helpers.WebForm.TextBlock(string.Format("TextBlock_att_{0}",
+                    InternalName), DescriptionTheme != null ? DescriptionTheme.ToString() : string.Empty, Description);
             }
         }
 
