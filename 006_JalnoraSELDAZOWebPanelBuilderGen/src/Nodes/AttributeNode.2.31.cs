@@ -139,9 +139,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "ConditionalCellClasses":
                     return (this.Parent as GridColumnsNode) != null;
                 case "IncludeRefresh":
-                    // Unlike the cases above, the parent is not checked first, so this throws when
+                    // Like the cases above, the parent is checked first, so this is hidden when
                     // the parent is not a GridColumnsNode.
-                    return UsesAjax((this.Parent as GridColumnsNode).Parent as GridNode);
+                    return (this.Parent as GridColumnsNode) != null && UsesAjax((this.Parent as GridColumnsNode).Parent as GridNode);
                 case "AlternateText":
                     return this.Parent is GridColumnsNode || this.Parent is FileUploadColumnsNode;
                 case "NoSkip":
