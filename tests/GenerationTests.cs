@@ -314,6 +314,15 @@ namespace Tests
             Assert.Contains("Event LayoutGrid.Load", InStart(d => d.GenerateLayoutGridWithLeftOutVariable())[0]);
         }
 
+        [Fact]
+        public void ImageAction_OfTheEnterEventType_IsBoundToEnter()
+        {
+            // An image action on the panel whose event type is Enter has no event of its own: its image raises Enter, as a
+            // button's does (it raised its own event, which is not generated).
+            string form = InStart(d => d.GenerateImageActionOfTheEnterEventType())[0];
+            Assert.Matches("<image controlName=\"Action\"[^>]*eventGX=\"Enter\"", form);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -833,6 +842,20 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.GetAttribute("events") };
+        });
+
+        // The sample's web panel with an image action of the Enter event type outside any grid, saved: its form.
+        public string[] GenerateImageActionOfTheEnterEventType() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var action = (Web.ActionNode)Add(part.RootElement, typeof(Web.ActionNode));
+            action.Type = Web.ActionTypeEnum.Image;
+            action.Image = new KBObjectReference(Get("K2BActionAdd"));
+            action.EventType = Web.BaseStandaloneAction.EventTypeEnum.Enter;
+            Save(part);
+            return new[] { panel.WebForm.EditableContent };
         });
     }
 }
