@@ -323,6 +323,17 @@ namespace Tests
             Assert.Matches("<image controlName=\"Action\"[^>]*eventGX=\"Enter\"", form);
         }
 
+        [Fact]
+        public void AdvancedFilter_OfAVariableBasedOnNothing_IsGeneratedWithItsAddAndDeleteEvents()
+        {
+            // The advanced filter's variable stands for a variable of the panel (based on nothing): its row is emptied on
+            // add, on restoring a saved filter and on delete, as the grid's refresh empties it (generation threw).
+            string events = InStart(d => d.GenerateAdvancedFilterOfAnUnbasedVariable())[0];
+            Assert.Matches(@"Event 'E_AdvancedFilters_AddFilter'[^']*&Search_OptionalFilter1\.SetEmpty\(\)", events);
+            Assert.Matches(@"Sub 'E_AdvancedFilters_AddSavedFilter'[^']*&Search_OptionalFilter1\.SetEmpty\(\)", events);
+            Assert.Matches(@"Event 'E_AdvancedFilters_DeleteRow1'[^']*&Search_OptionalFilter1\.SetEmpty\(\)", events);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -856,6 +867,24 @@ namespace Tests
             action.EventType = Web.BaseStandaloneAction.EventTypeEnum.Enter;
             Save(part);
             return new[] { panel.WebForm.EditableContent };
+        });
+
+        // The sample's panel with a grid of customers whose filters hold advanced filters of one variable based on nothing,
+        // which stands for a variable of the panel. The panel is saved: its events.
+        public string[] GenerateAdvancedFilterOfAnUnbasedVariable() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            part.RootElement.Attributes.SetPropertyValue("WebUX", "SMOOTH"); // advanced filters are for smooth panels
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            BaseDesignerNode advanced = Add(Add(grid, typeof(Web.FiltersNode)), typeof(Web.AdvancedFilters));
+            Add(advanced, typeof(Web.VariableNode)).InternalName = "Search";
+
+            Save(part);
+
+            return new[] { panel.Events.Source };
         });
     }
 }
