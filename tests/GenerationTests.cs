@@ -334,6 +334,13 @@ namespace Tests
             Assert.Matches(@"Event 'E_AdvancedFilters_DeleteRow1'[^']*&Search_OptionalFilter1\.SetEmpty\(\)", events);
         }
 
+        [Fact]
+        public void AttributeOfAnImage_OffersItsAlternateText()
+        {
+            // Whether the alternate text is shown asks the node's property bag for its Attribute, the property's own name.
+            Assert.True(s_start.Value.AlternateTextIsOfferedForAnImageAttribute());
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -886,5 +893,17 @@ namespace Tests
 
             return new[] { panel.Events.Source };
         });
+
+        // An attribute field in a group of the panel, on an attribute of type image: whether the designer shows its alternate text.
+        public bool AlternateTextIsOfferedForAnImageAttribute()
+        {
+            OpenSample();
+            var image = (Artech.Genexus.Common.Objects.Attribute)Get("CustomerName");
+            image.Type = Artech.Genexus.Common.eDBType.IMAGE;
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            var field = (Web.AttributeNode)Add(Add(part.RootElement, typeof(Web.GroupNode)), typeof(Web.AttributeNode));
+            field.Attribute = new KBObjectReference(image);
+            return field.Attributes.GetProperties()["AlternateText"].IsBrowsable;
+        }
     }
 }
