@@ -341,6 +341,15 @@ namespace Tests
             Assert.True(s_start.Value.AlternateTextIsOfferedForAnImageAttribute());
         }
 
+        [Fact]
+        public void ActionGroup_WithoutActionsYet_IsGeneratedHiddenByItsVisibilitySubroutine()
+        {
+            // A group outside any grid (the start event initializes it) hides itself while none of its actions shows: with no
+            // actions yet its condition is False (generation threw on the start event, and the If had no condition).
+            string events = InStart(d => d.GenerateActionGroupWithoutActions())[0];
+            Assert.Matches(@"Sub 'UpdateVisibility_ActionGroup'\s+If False\s", events);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -905,5 +914,24 @@ namespace Tests
             field.Attribute = new KBObjectReference(image);
             return field.Attributes.GetProperties()["AlternateText"].IsBrowsable;
         }
+
+        // The sample's web panel, of the native responsive generator on the classic layout, with an action group outside any grid and no actions
+        // in it yet, saved: its events.
+        public string[] GenerateActionGroupWithoutActions() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var form = (Web.WebFormNode)part.RootElement;
+            var layout = (WebPanel)Get("CustomerEntry");
+            layout.WebForm.EditableContent = "<Form><DIV id=\"K2BSection_ErrorViewerContainer\"/><DIV id=\"K2BSection_AllGridContainer\"/><DIV id=\"K2BSection_DataGen\"/><DIV id=\"K2BSection_HiddenItemsContainer\"/></Form>";
+            form.WebFormGenerator = Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.NativeResponsive;
+            form.LayoutObject = new KBObjectReference(layout);
+            form.ResponsiveLayoutObject = null;
+            foreach (Web.ActionNode action in Add(part.RootElement, typeof(Web.ActionGroupNode)).GetChildrenByType<Web.ActionNode>().ToList())
+                action.Parent.RemoveChild(action);
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
     }
 }
