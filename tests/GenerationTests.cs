@@ -314,6 +314,42 @@ namespace Tests
             Assert.Contains("Event LayoutGrid.Load", InStart(d => d.GenerateLayoutGridWithLeftOutVariable())[0]);
         }
 
+        [Fact]
+        public void ImageAction_OfTheEnterEventType_IsBoundToEnter()
+        {
+            // An image action on the panel whose event type is Enter has no event of its own: its image raises Enter, as a
+            // button's does (it raised its own event, which is not generated).
+            string form = InStart(d => d.GenerateImageActionOfTheEnterEventType())[0];
+            Assert.Matches("<image controlName=\"Action\"[^>]*eventGX=\"Enter\"", form);
+        }
+
+        [Fact]
+        public void AdvancedFilter_OfAVariableBasedOnNothing_IsGeneratedWithItsAddAndDeleteEvents()
+        {
+            // The advanced filter's variable stands for a variable of the panel (based on nothing): its row is emptied on
+            // add, on restoring a saved filter and on delete, as the grid's refresh empties it (generation threw).
+            string events = InStart(d => d.GenerateAdvancedFilterOfAnUnbasedVariable())[0];
+            Assert.Matches(@"Event 'E_AdvancedFilters_AddFilter'[^']*&Search_OptionalFilter1\.SetEmpty\(\)", events);
+            Assert.Matches(@"Sub 'E_AdvancedFilters_AddSavedFilter'[^']*&Search_OptionalFilter1\.SetEmpty\(\)", events);
+            Assert.Matches(@"Event 'E_AdvancedFilters_DeleteRow1'[^']*&Search_OptionalFilter1\.SetEmpty\(\)", events);
+        }
+
+        [Fact]
+        public void AttributeOfAnImage_OffersItsAlternateText()
+        {
+            // Whether the alternate text is shown asks the node's property bag for its Attribute, the property's own name.
+            Assert.True(s_start.Value.AlternateTextIsOfferedForAnImageAttribute());
+        }
+
+        [Fact]
+        public void ActionGroup_WithoutActionsYet_IsGeneratedHiddenByItsVisibilitySubroutine()
+        {
+            // A group outside any grid (the start event initializes it) hides itself while none of its actions shows: with no
+            // actions yet its condition is False (generation threw on the start event, and the If had no condition).
+            string events = InStart(d => d.GenerateActionGroupWithoutActions())[0];
+            Assert.Matches(@"Sub 'UpdateVisibility_ActionGroup'\s+If False\s", events);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -833,6 +869,69 @@ namespace Tests
             var written = new System.Xml.XmlDocument().CreateElement("detail");
             panel.PatternPart.PanelElement.ToXml(written);
             return new[] { written.GetAttribute("events") };
+        });
+
+        // The sample's web panel with an image action of the Enter event type outside any grid, saved: its form.
+        public string[] GenerateImageActionOfTheEnterEventType() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var action = (Web.ActionNode)Add(part.RootElement, typeof(Web.ActionNode));
+            action.Type = Web.ActionTypeEnum.Image;
+            action.Image = new KBObjectReference(Get("K2BActionAdd"));
+            action.EventType = Web.BaseStandaloneAction.EventTypeEnum.Enter;
+            Save(part);
+            return new[] { panel.WebForm.EditableContent };
+        });
+
+        // The sample's panel with a grid of customers whose filters hold advanced filters of one variable based on nothing,
+        // which stands for a variable of the panel. The panel is saved: its events.
+        public string[] GenerateAdvancedFilterOfAnUnbasedVariable() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            part.RootElement.Attributes.SetPropertyValue("WebUX", "SMOOTH"); // advanced filters are for smooth panels
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            BaseDesignerNode advanced = Add(Add(grid, typeof(Web.FiltersNode)), typeof(Web.AdvancedFilters));
+            Add(advanced, typeof(Web.VariableNode)).InternalName = "Search";
+
+            Save(part);
+
+            return new[] { panel.Events.Source };
+        });
+
+        // An attribute field in a group of the panel, on an attribute of type image: whether the designer shows its alternate text.
+        public bool AlternateTextIsOfferedForAnImageAttribute()
+        {
+            OpenSample();
+            var image = (Artech.Genexus.Common.Objects.Attribute)Get("CustomerName");
+            image.Type = Artech.Genexus.Common.eDBType.IMAGE;
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            var field = (Web.AttributeNode)Add(Add(part.RootElement, typeof(Web.GroupNode)), typeof(Web.AttributeNode));
+            field.Attribute = new KBObjectReference(image);
+            return field.Attributes.GetProperties()["AlternateText"].IsBrowsable;
+        }
+
+        // The sample's web panel, of the native responsive generator on the classic layout, with an action group outside any grid and no actions
+        // in it yet, saved: its events.
+        public string[] GenerateActionGroupWithoutActions() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var form = (Web.WebFormNode)part.RootElement;
+            var layout = (WebPanel)Get("CustomerEntry");
+            layout.WebForm.EditableContent = "<Form><DIV id=\"K2BSection_ErrorViewerContainer\"/><DIV id=\"K2BSection_AllGridContainer\"/><DIV id=\"K2BSection_DataGen\"/><DIV id=\"K2BSection_HiddenItemsContainer\"/></Form>";
+            form.WebFormGenerator = Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.NativeResponsive;
+            form.LayoutObject = new KBObjectReference(layout);
+            form.ResponsiveLayoutObject = null;
+            foreach (Web.ActionNode action in Add(part.RootElement, typeof(Web.ActionGroupNode)).GetChildrenByType<Web.ActionNode>().ToList())
+                action.Parent.RemoveChild(action);
+            Save(part);
+            return new[] { panel.Events.Source };
         });
     }
 }

@@ -331,8 +331,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 // This is a disjunction over the children's visibility. The group container is
                 // shown if any contained action is visible and hidden when all are hidden. With no
-                // child actions the generated If has an empty condition.
-                stb.AppendLine("If " + string.Join(" or ", GetChildrenByType<ActionNode>().Select(a => a.GetControlNameFromId("ActionControl") + ".Visible = True")));
+                // child actions the condition is False, so the group is hidden.
+                stb.AppendLine("If " + string.Join(" or ", GetChildrenByType<ActionNode>().Select(a => a.GetControlNameFromId("ActionControl") + ".Visible = True").DefaultIfEmpty("False")));
                 stb.AppendLine(GetControlNameFromId(ControlsInternalId.ActionGroupUC) + ".Visible = True");
                 stb.AppendLine("Else");
                 stb.AppendLine(GetControlNameFromId(ControlsInternalId.ActionGroupUC) + ".Visible = False");
@@ -387,7 +387,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         if (!String.IsNullOrEmpty(Caption))
                         {
                             stb.AppendLine("Case &" + GetVariableNameFromId(VariablesInternalId.Combo) + " = !''");
-                            stb.AppendLine("msg(!" + "'" + PleaseSelectItemMessage + "')");
+                            stb.AppendLine("msg(!" + "'" + EscapeQuotes(PleaseSelectItemMessage) + "')");
                         }
 
                         foreach (var action in GetChildrenByType<ActionNode>())
@@ -532,7 +532,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                         foreach (var action in Children.OfType<ActionNode>())
                         {
-                            stb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'" + action.InternalName + "', !'" + action.Caption + "')");
+                            stb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'" + action.InternalName + "', !'" + EscapeQuotes(action.Caption) + "')");
                         }
 
                         bool isFirstAction = true;
@@ -591,7 +591,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         return string.Empty;
                     }
-                case Event_Type.New:
+                case Event_Type.Start:
                     webFormNode = FormDesignerPart.RootElement as WebFormNode;
                     if (webFormNode.WebFormGenerator == WebFormGenerators_Enum.NativeResponsive)
                     {
@@ -617,7 +617,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         return string.Empty;
                     }
             }
-            // Event types other than Refresh, Load and New are not supported for this node.
+            // Event types other than Refresh, Load and Start are not supported for this node.
             throw new WebPanelDesignerException(String.Format(Messages.PELRETECUnableToInitializeComboAction, Description));
         }
         #endregion
@@ -654,14 +654,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // The caption entry has an empty value so that it matches the "no
                         // selection" Case in the event code. The start and end symbols only
                         // decorate its displayed text.
-                        sb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'', SELDAZOSymbols.ComboActionStartCaption + '" + Caption + "' + SELDAZOSymbols.ComboActionEndCaption)");
+                        sb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'', SELDAZOSymbols.ComboActionStartCaption + '" + EscapeQuotes(Caption) + "' + SELDAZOSymbols.ComboActionEndCaption)");
                     }
                     else
                     {
-                        sb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'', '" + Caption + "')");
+                        sb.AppendLine("&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".AddItem(!'', '" + EscapeQuotes(Caption) + "')");
                     }
                 }
             }
+        }
+
+        private static string EscapeQuotes(string value)
+        {
+            return value?.Replace("'", "''");
         }
 
         #endregion
@@ -714,8 +719,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             else
             {
                 // In the literal generator the group counts as visible while its combo still holds
-                // at least one item. If a caption is set, its placeholder item also counts.
-                return "&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".Count > 0";
+                // at least one action item. If a caption is set, its placeholder item is not counted.
+                return "&" + GetVariableNameFromId(VariablesInternalId.Combo) + ".Count > " + (String.IsNullOrEmpty(Caption) ? "0" : "1");
             }
         }
 

@@ -535,7 +535,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     // Boolean filters are reset with False rather than SetEmpty(). The same rule
                     // is used in every reset path in this class.
-                    if (variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                    if (variable.BasedOn != null && variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                     {
                         sb.AppendLine(String.Format("&{0} = False", variable.GetVariableNameFromId(variable.GetVariableInternalIdForOptionalFilter(i + 1))));
                     }
@@ -561,6 +561,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [BaseDesignerNodeMethodImplementer("AddSavedAdvancedFilter")]
         public string GenerateAddSavedFilterSubroutine()
         {
+            if (this.GetOptionalFilterCount() <= 0)
+            {
+                return null;
+            }
+
             WebPanelDesignerSettings settings = this.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>();
             int optionalFilterCount = this.GetOptionalFilterCount();
             StringBuilder sb = new StringBuilder();
@@ -583,7 +588,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 foreach (VariableNode variable in this.GetChildrenByType<VariableNode>())
                 {
-                    if (variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                    if (variable.BasedOn != null && variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                     {
                         sb.AppendLine(String.Format("&{0} = False", variable.GetVariableNameFromId(variable.GetVariableInternalIdForOptionalFilter(i + 1))));
                     }
@@ -642,7 +647,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             foreach (VariableNode variable in this.GetChildrenByType<VariableNode>())
             {
-                if (variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
+                if (variable.BasedOn != null && variable.BasedOn.GeteDBType(this.FormDesignerPart.Model) == eDBType.BOOLEAN)
                 {
                     sb.AppendLine(String.Format("&{0} = False", variable.GetVariableNameFromId(variable.GetVariableInternalIdForOptionalFilter(optionalFilterCount))));
                 }
@@ -851,7 +856,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 html.Append(WebLayoutHelper.BeginTableCell());
                 Dictionary<string, object> headerProperties = new Dictionary<string, object>();
                 headerProperties["Event"] = this.GetEventNameFromId("ToggleSection");
-                html.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), settings.AdvancedFiltersTitle, headerProperties));
+                html.Append(WebLayoutHelper.TextBlock(this.GetControlNameFromId("HeaderTextblock"), this.GetOpenHeaderTextblockClass(), Title, headerProperties));
                 html.Append(WebLayoutHelper.EndTableCell());
                 html.Append(WebLayoutHelper.EndTableRow());
                 html.Append(WebLayoutHelper.EndTable());
