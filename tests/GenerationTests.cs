@@ -476,15 +476,21 @@ namespace Tests
             OpenSample();
             var panel = (WebPanel)Get("CustomerList");
             FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
-            var form = (Web.WebFormNode)part.RootElement;
-            var layout = (WebPanel)Get("CustomerEntry");
-            layout.WebForm.EditableContent = "<Form><DIV id=\"K2BSection_ErrorViewerContainer\"/><DIV id=\"K2BSection_AllGridContainer\"/><DIV id=\"K2BSection_DataGen\"/><DIV id=\"K2BSection_HiddenItemsContainer\"/></Form>";
-            form.WebFormGenerator = Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.PreviousVersionsCompatible;
-            form.LayoutObject = new KBObjectReference(layout);
-            form.ResponsiveLayoutObject = null;
+            UseClassicLayout(part, Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.PreviousVersionsCompatible);
             Save(part);
             return new[] { panel.Events.Source };
         });
+
+        // The panel's form, of a classic form generator, laid out by a layout object's form with the sections it fills, and no responsive layout.
+        void UseClassicLayout(FormDesignerPart part, Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum generator)
+        {
+            var form = (Web.WebFormNode)part.RootElement;
+            var layout = (WebPanel)Get("CustomerEntry");
+            layout.WebForm.EditableContent = "<Form><DIV id=\"K2BSection_ErrorViewerContainer\"/><DIV id=\"K2BSection_AllGridContainer\"/><DIV id=\"K2BSection_DataGen\"/><DIV id=\"K2BSection_HiddenItemsContainer\"/></Form>";
+            form.WebFormGenerator = generator;
+            form.LayoutObject = new KBObjectReference(layout);
+            form.ResponsiveLayoutObject = null;
+        }
 
         // A grid's calendar whose data provider reference names a web panel.
         public bool CalendarOnAWebPanelIsValid()
@@ -922,12 +928,7 @@ namespace Tests
             OpenSample();
             var panel = (WebPanel)Get("CustomerList");
             FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
-            var form = (Web.WebFormNode)part.RootElement;
-            var layout = (WebPanel)Get("CustomerEntry");
-            layout.WebForm.EditableContent = "<Form><DIV id=\"K2BSection_ErrorViewerContainer\"/><DIV id=\"K2BSection_AllGridContainer\"/><DIV id=\"K2BSection_DataGen\"/><DIV id=\"K2BSection_HiddenItemsContainer\"/></Form>";
-            form.WebFormGenerator = Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.NativeResponsive;
-            form.LayoutObject = new KBObjectReference(layout);
-            form.ResponsiveLayoutObject = null;
+            UseClassicLayout(part, Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.NativeResponsive);
             foreach (Web.ActionNode action in Add(part.RootElement, typeof(Web.ActionGroupNode)).GetChildrenByType<Web.ActionNode>().ToList())
                 action.Parent.RemoveChild(action);
             Save(part);
