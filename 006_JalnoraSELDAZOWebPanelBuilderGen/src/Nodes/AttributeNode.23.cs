@@ -303,12 +303,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						// Inside a grid bound to a transaction, only key attributes of that
 						// transaction default to visible on extra-small screens. If the bound
-						// object is not a transaction, the cast gives null and the Structure
-						// access throws.
+						// object is not a transaction, the cast gives null and the default is
+						// false.
 						BaseGridNode gridNode = this.GetParentBaseGridNode();
 						if (gridNode != null && gridNode.AttributeObject != null)
 						{
-							IEnumerable<Jalnora.Genexus.Common.Parts.TransactionAttribute> trnAtts = (Helper.GetObjectReferenceKBObject(gridNode.AttributeObject, this.KBModel) as Genexus.Common.Objects.Transaction).Structure.GetAttributes()
+							IEnumerable<Jalnora.Genexus.Common.Parts.TransactionAttribute> trnAtts = (Helper.GetObjectReferenceKBObject(gridNode.AttributeObject, this.KBModel) as Genexus.Common.Objects.Transaction)?.Structure.GetAttributes()
 								.Where(tAtt => tAtt.Name == (Attribute == null ? null : Helper.GetObjectReferenceKBObject(Attribute, this.KBModel) as Attribute)?.Name);
 							value = trnAtts != null && trnAtts.Count() > 0 && trnAtts.First().IsKey;
 						}
