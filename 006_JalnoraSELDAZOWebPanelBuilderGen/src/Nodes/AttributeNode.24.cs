@@ -104,9 +104,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
           value = (object) properties.GetPropertyValue<bool>("ShowInLarge");
           return true;
         case "AutoResize":
-          // An explicitly referenced attribute always auto-resizes. Otherwise the value comes from
+          // A node without an attribute reference always auto-resizes. Otherwise the value comes from
           // the attribute's own AutoResize property.
-          if (properties.GetPropertyValue<KBObjectReference>("Attribute") != null)
+          if (properties.GetPropertyValue<KBObjectReference>("Attribute") == null)
           {
             value = (object) true;
             return true;
