@@ -80,7 +80,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					if (properties.GetPropertyValue<KBObjectReference>("Attribute") != null)
 					{
-						if (GetAttribute().Type != eDBType.BITMAP)
+						if (GetAttribute()?.Type != eDBType.BITMAP)
 						{
 							value = new ClassType((KBModel)Model, "Attribute_Grid");
 						}
@@ -159,8 +159,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (propertyName == "AutoResize")
 			{
-				// Without an attribute reference auto-resize defaults to true; otherwise it is
-				// copied from the attribute.
+				// Without an attribute reference, or when the attribute cannot be resolved,
+				// auto-resize defaults to true; otherwise it is copied from the attribute.
 				if (properties.GetPropertyValue<KBObjectReference>("Attribute") == null)
 				{
 					value = true;
@@ -168,7 +168,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 
 				Jalnora.Genexus.Common.Objects.Attribute attribute = GetAttribute();
-				value = ((PropertiesObject)attribute).GetPropertyValue<bool>("AutoResize");
+				value = attribute == null || ((PropertiesObject)attribute).GetPropertyValue<bool>("AutoResize");
 				return true;
 			}
 
@@ -224,7 +224,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// Default for extra-small screens is true only when the attribute is a key of the
 				// grid's transaction, so narrow layouts keep identifying columns.
 				Transaction gridTransaction = gridNode.Trn.Resolve((KBModel)Model) as Transaction;
-				IEnumerable<TransactionAttribute> transactionAttributes = gridTransaction.Structure.GetAttributes()
+				IEnumerable<TransactionAttribute> transactionAttributes = gridTransaction?.Structure.GetAttributes()
 					.Where(tAtt => Equals(tAtt.Attribute.Key, Attribute?.Resolve((KBModel)Model)?.Key));
 				// Only the first structure match is checked; an attribute that appears in several
 				// levels takes the IsKey of the first one listed.

@@ -735,8 +735,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     if (baseGridNode != null && baseGridNode.BaseTrn != null)
                     {
                         // Matches by attribute name. When Attribute is null the names compare
-                        // against null, so no attribute matches and value becomes false.
-                        IEnumerable<TransactionAttribute> trnAtts = (baseGridNode.BaseTrn.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Transaction).Structure.GetAttributes().Where(tAtt => tAtt.Name == Attribute?.GetName(this.FormDesignerPart.Model));
+                        // against null, so no attribute matches and value becomes false. When the
+                        // transaction no longer resolves (deleted since) there is nothing to match either.
+                        IEnumerable<TransactionAttribute> trnAtts = (baseGridNode.BaseTrn.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Transaction)?.Structure.GetAttributes().Where(tAtt => tAtt.Name == Attribute?.GetName(this.FormDesignerPart.Model));
                         value = (trnAtts != null && trnAtts.Any() && trnAtts.First().IsDescriptionAttribute);
                     }
                     else
