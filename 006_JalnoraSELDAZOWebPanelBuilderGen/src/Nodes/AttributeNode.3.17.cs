@@ -203,7 +203,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // designed web form.
             List<string> columnClasses = this.GetParent<WebPanelNode>().WebFormGenerator != default(WebFormGenerators_Enum) ?
                     Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetHTMLColumnClasses(this.ShouldGenerateOrderOnColumnTitle() && ((FormDesignerPart)this.CastObject<FormDesignerPart>()).GetSettingsProperties<WebPanelDesignerSettings>().WFInAdaptTranslations) :
-                    Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetResponsiveColumnClasses(this.GetParent<GridNode>().GetWebFormNodeDesigned(this), this.ShouldGenerateOrderOnColumnTitle(), this.ShowInExtraSmall, this.ShowInSmall, this.ShowInMedium, this.ShowInLarge);
+                    Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetResponsiveColumnClasses(this.GetParent<GridNode>().GetWebFormNodeDesigned(this), this.ShouldGenerateOrderOnColumnTitle() && ((FormDesignerPart)this.CastObject<FormDesignerPart>()).GetSettingsProperties<WebPanelDesignerSettings>().WFInAdaptTranslations, this.ShowInExtraSmall, this.ShowInSmall, this.ShowInMedium, this.ShowInLarge);
 
             // Each class becomes a text constant, and the constants are joined into one generated
             // expression with a literal space between them. For two classes A and B the output has
@@ -219,7 +219,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             string columnControlName = this.Attribute.GetInternalName<AttributeNode>(base.CastObject());
             List<string> columnClasses = this.GetParent<WebPanelNode>().WebFormGenerator != default(WebFormGenerators_Enum) ?
                     Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetHTMLColumnClasses(this.ShouldGenerateOrderOnColumnTitle() && ((FormDesignerPart)this.CastObject<FormDesignerPart>()).GetSettingsProperties<WebPanelDesignerSettings>().WFInAdaptTranslations) :
-                    Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetResponsiveColumnClasses(this.GetParent<GridNode>().GetWebFormNodeDesigned(this), this.ShouldGenerateOrderOnColumnTitle(), this.ShowInExtraSmall, this.ShowInSmall, this.ShowInMedium, this.ShowInLarge);
+                    Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetResponsiveColumnClasses(this.GetParent<GridNode>().GetWebFormNodeDesigned(this), this.ShouldGenerateOrderOnColumnTitle() && ((FormDesignerPart)this.CastObject<FormDesignerPart>()).GetSettingsProperties<WebPanelDesignerSettings>().WFInAdaptTranslations, this.ShowInExtraSmall, this.ShowInSmall, this.ShowInMedium, this.ShowInLarge);
 
             if (this.ConditionalCellClasses != null && !this.ConditionalCellClasses.ConditionalClasses.IsEmpty())
             {
