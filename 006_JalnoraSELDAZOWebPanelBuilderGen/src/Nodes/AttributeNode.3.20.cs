@@ -195,7 +195,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public bool Required => false;
 		// True only when the chosen description theme differs from the default theme, compared by
 		// their string forms.
-		public bool ForceGenerateSeparateDescription => DescriptionTheme.ToString() != GetDescriptionThemeDefaultValue().ToString();
+		public bool ForceGenerateSeparateDescription => GetDescriptionTheme() != GetDescriptionThemeDefaultValue().ToString();
 
 		public bool IsVariableControl => true;
 
