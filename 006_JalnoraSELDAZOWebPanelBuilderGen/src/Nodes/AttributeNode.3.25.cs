@@ -222,13 +222,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public IncludeAggregation_Enum GetEffectiveIncludeAggregation()
 		{
-			// Only grid columns whose attribute resolves to a DATETIME type keep their configured
+			// Only grid columns whose attribute resolves to a NUMERIC type keep their configured
 			// aggregation. Every other case, including a null attribute, reports None.
 			if (Parent is GridColumnsNode &&
 				(Attribute != null
 					? Jalnora.Genexus.Common.Objects.Attribute.FromKey(this.KB, Attribute.Key)
 					: null) is Jalnora.Genexus.Common.Objects.Attribute a &&
-				a.Type == eDBType.DATETIME)
+				a.Type == eDBType.NUMERIC)
 				return IncludeAggregation;
 			else
 				return IncludeAggregation_Enum.None;
@@ -297,10 +297,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			columnName = ((ReferenceProperty_Base<Jalnora.Architecture.Common.Objects.KBObjectReference>)Attribute).GetFriendlyName();
 
 			// The Abstract generator takes responsive classes built from the next sibling column
-			// and the screen-size flags. The OrderOnColumnTitle setting is not consulted here,
-			// unlike the HTML branch and GetResponsiveWebFormGrid.
+			// and the screen-size flags. The OrderOnColumnTitle setting is consulted here,
+			// as in the HTML branch and GetResponsiveWebFormGrid.
 			if ((Part.RootNode as WebFormNode).WebFormGenerator == Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.Abstract)
-				classes = Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetResponsiveColumnClasses(GetParent<GridNode>().FindSiblingAftafer(this), ShouldGenerateOrderOnColumnTitle(),
+				classes = Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetResponsiveColumnClasses(GetParent<GridNode>().FindSiblingAftafer(this), ShouldGenerateOrderOnColumnTitle() && ((FormDesignerPart)Part).GetSettingsProperties<WebPanelDesignerSettings>().OrderOnColumnTitle,
 					 ShowInExtraSmall, ShowInSmall, ShowInMedium, ShowInLarge);
 			else
 				classes = Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetHTMLColumnClasses(ShouldGenerateOrderOnColumnTitle() && ((FormDesignerPart)Part).GetSettingsProperties<WebPanelDesignerSettings>().OrderOnColumnTitle);
