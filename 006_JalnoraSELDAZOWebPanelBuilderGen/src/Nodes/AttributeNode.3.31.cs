@@ -203,7 +203,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // A separate description is forced only when the theme differs from the default. The
             // comparison is done on string form.
-            get { return DescriptionTheme.ToString() != GetDescriptionThemeDefaultValue().ToString(); }
+            get { return GetDescriptionTheme() != GetDescriptionThemeDefaultValue().ToString(); }
         }
 
         public bool IsVariableControl { get { return true; } }
