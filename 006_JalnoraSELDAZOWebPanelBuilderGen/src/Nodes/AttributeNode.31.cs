@@ -144,7 +144,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         {
                             if (properties.GetPropertyValue<KBObjectReference>("Attribute") != null)
                             {
-                                if (GetAttribute().Type == eDBType.BITMAP)
+                                if (GetAttribute()?.Type == eDBType.BITMAP)
                                 {
                                     value = new ClassType(KBModel, "Attribute_Image_Grid");
                                 }
@@ -300,7 +300,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         if (properties.GetPropertyValue<KBObjectReference>("Attribute") != null)
                         {
                             Jalnora.Genexus.Common.Objects.Attribute att = GetAttribute();
-                            value = att.GetPropertyValue<bool>("AutoResize");
+                            value = (att != null) ? att.GetPropertyValue<bool>("AutoResize") : true;
                         }
                         else
                         {
