@@ -251,11 +251,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     BaseGridNode parentGrid = this.GetParentBaseGridNode();
                     if (parentGrid != null && parentGrid.RelatedKBObject != null)
                     {
-                        // The as-cast yields null if the related object is not a transaction, and
-                        // the Attribute lookup is not null-checked either, so both must resolve
-                        // for this case to work.
+                        // The as-cast yields null if the related object is not a transaction, which
+                        // leaves the field hidden; the Attribute lookup is not null-checked, so it
+                        // must resolve for this case to work.
                         Transaction gridTransaction = KBObject.Get(this.Model, parentGrid.RelatedKBObject) as Transaction;
-                        IEnumerable<TransactionAttribute> matchingAttributes = gridTransaction.Structure.GetAttributes()
+                        IEnumerable<TransactionAttribute> matchingAttributes = gridTransaction == null ? null : gridTransaction.Structure.GetAttributes()
                             .Where(tAtt => tAtt.Name == (KBObject.Get(this.Model, this.Attribute) as Jalnora.Genexus.Common.Objects.Attribute).Name);
                         // Only the first attribute with a matching name decides the key flag.
                         value = matchingAttributes != null && matchingAttributes.Count() > 0 && matchingAttributes.First().IsKey;
