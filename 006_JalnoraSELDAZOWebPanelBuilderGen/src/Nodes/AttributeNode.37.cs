@@ -109,6 +109,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         return true;
                     }
                     Transaction gridTransaction = gridNode.Transaction.GetObject(KBModel) as Transaction;
+                    if (gridTransaction == null)
+                    {
+                        value = (object)Parent.Children.First() == (object)this;
+                        return true;
+                    }
                     // The attribute is matched by name against the whole transaction structure.
                     // Only the first match counts, and it must be a key for the attribute to stay
                     // visible on extra-small screens.
@@ -142,7 +147,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         {
                             // Bitmap attributes get the image grid class; every other type gets
                             // the plain grid class.
-                            if (GetAttribute().Type == eDBType.BITMAP)
+                            if (GetAttribute() != null && GetAttribute().Type == eDBType.BITMAP)
                                 value = new ClassType(KBModel, "Attribute_Image_Grid");
                             else
                                 value = new ClassType(KBModel, "Attribute_Grid");
@@ -182,7 +187,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         value = new ClassType(KBModel, "SideLabel");
                     return true;
                 case "AutoResize":
-                    if (properties.GetPropertyValue<KBObjectReference>("Attribute") != null)
+                    if (properties.GetPropertyValue<KBObjectReference>("Attribute") != null && GetAttribute() != null)
                         value = GetAttribute().GetPropertyValue<bool>("AutoResize");
                     else
                         value = true;

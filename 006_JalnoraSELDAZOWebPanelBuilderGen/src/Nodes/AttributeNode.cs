@@ -699,7 +699,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         if (properties.GetPropertyValue<KBObjectReference>("Attribute") != null)
                         {
-                            if (this.GetAttribute().Type == eDBType.IMAGE)
+                            if (this.GetAttribute()?.Type == eDBType.IMAGE)
                                 value = new ClassType(this.FormDesignerPart.Model, "Attribute_Image_Grid");
                             else
                                 value = new ClassType(this.FormDesignerPart.Model, "Attribute_Grid");
