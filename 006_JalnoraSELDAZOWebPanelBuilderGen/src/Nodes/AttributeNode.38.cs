@@ -127,7 +127,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (baseGridNode != null && baseGridNode.Transaction != null)
 				{
 					var transaction = baseGridNode.Transaction.GetKBObject(this.Model) as Transaction;
-					var baseAttributes = transaction.Structure.GetAttributes().Where(tAtt => tAtt.Name == Attribute.GetName(this.Model));
+					var baseAttributes = transaction.Structure.GetAttributes().Where(tAtt => Attribute != null && tAtt.Name == Attribute.GetName(this.Model));
 
 					// False when no transaction attribute matches this attribute's name.
 					value = baseAttributes != null && baseAttributes.Count() > 0 && baseAttributes.First().IsKey;
@@ -192,7 +192,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (transaction == null)
 					return true;
 
-				var attr = transaction.Structure.Root.PrimaryKey.Find(trnAtt => trnAtt.Name == (Attribute.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute).Name);
+				var gxAttr = Attribute != null ? Attribute.GetKBObject(this.Model) as Jalnora.Genexus.Common.Objects.Attribute : null;
+				if (gxAttr == null)
+					return true;
+
+				var attr = transaction.Structure.Root.PrimaryKey.Find(trnAtt => trnAtt.Name == gxAttr.Name);
 				if (attr != null)
 					value = true;
 
