@@ -95,7 +95,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			KBObjectReference attributeReference = this.Attribute;
 
-			if (this.SelectedKey && this.NeedShowGridKey)
+			if (this.NeedShowGridKey)
 			{
 				Variable gridKey = new Variable(varParts);
 				gridKey.AttributeBasedOn = attributeReference.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
