@@ -87,7 +87,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 var isVisibleVariable = new Variable(varParts)
                 {
-                    Type = eDBType.Boolean
+                    Type = eDBType.BOOLEAN
                 };
                 yield return new FormVariable(isVisibleVariable, "IsVisibleVariable");
             }
