@@ -738,7 +738,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				flag1 = this.ColumnNearestThisNode is ColumnSummary;
 				// Reads as: when this node is in a summary column and its parent is not a
 				// Description node, check the query. Otherwise flag2 stays false.
-				if (!(!flag1 ? false : !(this.ParentNode is Nodes.Description)))
+				if (!flag1 ? false : !(this.ParentNode is Nodes.Description))
 				{
 					flag1 = this.Query != null;
 					if (flag1)
