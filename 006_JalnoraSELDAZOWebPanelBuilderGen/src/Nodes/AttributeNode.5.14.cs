@@ -90,7 +90,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[ControlDef("GridSettingsContainer", ControlType_Enum.WAVariable, ControlVisibilityType_Enum.Optional, "{InternalName}_GridSettingsContainer", true)]
 	[ControlDef("ColumnsFilterSection", ControlType_Enum.WAVariable, ControlVisibilityType_Enum.Optional, "{InternalName}_ColumnsFilterSection", true)]
 	[ControlDef("RunTimeSelectionTextBlock", ControlType_Enum.WAVariable, ControlVisibilityType_Enum.Optional, "RunTimeSelection_TextBlock_{InternalName}", true)]
-	public class AttributeNode : BaseDesignerNode, INoSkip, IWebFormGenerator, IAbstractWebFormGenerator, INodeIsVisibleProperty, INodeGetDefaultValue, IVariablesGenerator, IGridAttributeNode, IGridItem, IGetAvailableConditionalColumnClasses, IGetCommands, IDataItem, ICustomizableColumn
+	public partial class AttributeNode : BaseDesignerNode, INoSkip, IWebFormGenerator, IAbstractWebFormGenerator, INodeIsVisibleProperty, INodeGetDefaultValue, IVariablesGenerator, IGridAttributeNode, IGridItem, IGetAvailableConditionalColumnClasses, IGetCommands, IDataItem, ICustomizableColumn
 	{
 	}
 }
