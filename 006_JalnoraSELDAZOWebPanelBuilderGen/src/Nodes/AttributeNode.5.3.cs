@@ -282,12 +282,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         // The order of the yielded variables follows the order of the checks below.
         public IEnumerable<FormVariable> GetVariables(VariablesPart varPart)
         {
-            // The data item variable is yielded only when a visible variable is also configured.
-            // The IsVisible variable is added only if its child node is found.
-            if (DataItemVariable != null && VisibleVariable != null)
+            // The data item variable is yielded whenever it is configured.
+            // The IsVisible variable is added only if a visible variable is configured and its child node is found.
+            if (DataItemVariable != null)
             {
                 yield return this.GetFormVariable(DataItemVariable, null, true);
-                SpecialVariableNode isVisibleVariable = this.GetChild<SpecialVariableNode>(VisibleVariable);
+                SpecialVariableNode isVisibleVariable = VisibleVariable != null ? this.GetChild<SpecialVariableNode>(VisibleVariable) : null;
                 if (isVisibleVariable != null)
                 {
                     // The variable should not be local so that it can be used in a response
