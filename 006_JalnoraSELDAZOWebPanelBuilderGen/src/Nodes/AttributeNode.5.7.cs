@@ -78,15 +78,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 }
 
                 // The aggregation variable is produced only inside a grid and only when the
-                // effective aggregation setting is anything other than NoSumYes.
-                if (GetEffectiveIncludeAggregation() != IncludeAggregation_Enum.NoSumYes) //Variable only if summary configuration is not "No".
+                // effective aggregation setting is anything other than None.
+                if (GetEffectiveIncludeAggregation() != IncludeAggregation_Enum.None) //Variable only if summary configuration is not "No".
                 {
                     Jalnora.Genexus.Common.Objects.Attribute attribute = this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
                     Variable aggregationVariable = new Variable(varPart);
-                    // The aggregation variable is a VARCHAR holding the formatted total; decimals
-                    // and sign are still copied so the total keeps the attribute's precision and
+                    // The aggregation variable is a NUMERIC holding the total; decimals
+                    // and sign are copied so the total keeps the attribute's precision and
                     // can show negative sums.
-                    aggregationVariable.Type = eDBType.VARCHAR;
+                    aggregationVariable.Type = eDBType.NUMERIC;
                     aggregationVariable.Decimals = attribute.Decimals;
                     aggregationVariable.Signed = attribute.Signed;
 
