@@ -142,8 +142,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (controlInfo != null)
 			{
 				// The control-info helper runs after the base properties, so it can see and extend
-				// them. Theme is dereferenced here without the null check used below.
-				Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme.ToString());
+				// them. A missing theme is passed as an empty string.
+				Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme != null ? this.Theme.ToString() : string.Empty);
 			}
 			themeStr = this.Theme != null ? this.Theme.ToString() : string.Empty;
 		}
@@ -177,7 +177,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ControlInfoNode controlInfo = this.GetChild("ControlInfo") as ControlInfoNode;
 			if (controlInfo != null)
 			{
-				Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme.ToString());
+				Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, themeStr);
 			}
 		}
 	}
