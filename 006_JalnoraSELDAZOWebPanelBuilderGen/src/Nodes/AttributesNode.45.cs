@@ -589,9 +589,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 Variable variable = new Variable(varsPart);
                 SDT sdt = this.BasedOnSDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
-                // The variable is typed as a collection of the chosen SDT. If the reference does
+                // The variable is typed as a single item of the chosen SDT. If the reference does
                 // not resolve to an SDT, the cast gives null.
-                variable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, Jalnora.Genexus.Common.eDBType.COLLECTION));
+                variable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, Jalnora.Genexus.Common.eDBType.GX_SDT));
                 yield return new FormVariable(variable, "SDTVariable");
             }
         }
