@@ -594,13 +594,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         #region IVariablesGenerator Members
         public IEnumerable<FormVariable> GetVariables(VariablesPart varPart)
         {
-            // The SDT variable is declared as a collection of the SDT and only when BasedOnSDT is
+            // The SDT variable is declared as a single item of the SDT and only when BasedOnSDT is
             // set; with no SDT no variable is yielded.
             if (BasedOnSDT != null)
             {
                 Variable v = new Variable(varPart);
                 SDT sdt = this.BasedOnSDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
-                v.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.COLLECTION));
+                v.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.GX_SDT));
                 yield return new FormVariable(v, "SDTVariable");
             }
         }
