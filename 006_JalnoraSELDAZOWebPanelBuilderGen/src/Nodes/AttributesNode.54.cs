@@ -731,10 +731,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal string GetLevelSDT()
 		{
-			// A section that has both its own SDT and a level uses its own variable. Otherwise the
+			// A section bound to the root of its own SDT (no level set) uses its own variable. Otherwise the
 			// name is resolved through the nearest SDT-bound ancestor, and this can recurse up
 			// through nested sections.
-			if (this.BasedOnSDT != null && !string.IsNullOrEmpty(BasedOnSDTLevel))
+			if (this.BasedOnSDT != null && string.IsNullOrEmpty(BasedOnSDTLevel))
 				return BasedOnSDTVariableName();
 
 			BaseDesignerNode n = CommonHelpers.GetParentSDTNode(this);
