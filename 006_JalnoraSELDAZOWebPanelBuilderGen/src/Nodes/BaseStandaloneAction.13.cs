@@ -53,9 +53,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         switch (properties.GetPropertyValue<ActionTypeEnum>("Type"))
         {
           case ActionTypeEnum.Image:
-            // Unlike the Caption branch, this one has no empty-string fallback, so InternalName
-            // has to be set on image actions.
-            value = (object) Regex.Replace(properties.GetPropertyValue<string>("InternalName"), "([a-z])([A-Z])", "$1 $2");
+            // As in the Caption branch, a missing InternalName becomes an empty string.
+            value = (object) Regex.Replace(properties.GetPropertyValue<string>("InternalName") ?? string.Empty, "([a-z])([A-Z])", "$1 $2");
             break;
           default:
             value = (object) string.Empty;
