@@ -49,7 +49,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				else if (baseGridNode.GridType == BaseGridNode.GridType_Enum.SDTGrid)
 				{
 					// Only non-collection SDT members go into the row condition.
-					var naturalTypeVariables = baseGridNode.GridSDTVariables.Where(varNode => varNode.AttOrVar is SDTVariableNode && !(varNode.AttOrVar as SDTVariableNode).IsCollection).Cast<SDTVariableNode>().Select(varNode => varNode.BuildExpression());
+					var naturalTypeVariables = baseGridNode.GridSDTVariables.Where(varNode => varNode.AttOrVar is SDTVariableNode && !(varNode.AttOrVar as SDTVariableNode).IsCollection).Select(varNode => varNode.AttOrVar).Cast<SDTVariableNode>().Select(varNode => varNode.BuildExpression());
 
 					sb = new StringBuilder();
 					AppendLine(sb, "For Each line in " + baseGridNode.ResolveControlName("Grid"));
