@@ -124,9 +124,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (Confirm == ConfirmTypeEnum.Conditional)
 			{
-				// Expects the direct parent to be a WebFormNode. Any other parent makes oWebForm
+				// Expects a WebFormNode among the ancestors. Without one, oWebForm is
 				// null, and GetProperty then throws.
-				WebFormNode oWebForm = DesignerNode.GetParent(this) as WebFormNode;
+				WebFormNode oWebForm = this.GetParent<WebFormNode>();
 				// Emits two commented hint lines followed by one live assignment, so the generated
 				// code requires confirmation by default.
 				return string.Format("//&{0} = True\r\n//&{1} = \".........\"", oWebForm.GetProperty("ConfirmationRequired"), oWebForm.GetProperty("ConfirmMessage")) +
