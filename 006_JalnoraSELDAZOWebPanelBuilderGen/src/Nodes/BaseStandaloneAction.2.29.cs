@@ -91,7 +91,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // attributes the emitted If has an empty condition.
                     List<string> compareKeysToCurrentItemVariableExpressions = (from gridAttribute in baseGridNode.GridAttributes
                                                                                 where gridAttribute.IsKey
-                                                                                select gridAttribute.NomiSDMirrorProperty + "<>" + gridAttribute.NomiSDMirrorProperty + "{Current}").ToList<string>();
+                                                                                select gridAttribute.NomiSDMirrorProperty + "=" + gridAttribute.NomiSDMirrorProperty + "{Current}").ToList<string>();
                     // This branch alone uses Append then AppendLine and emits an Exit after the
                     // user code, so the loop stops at the first matching row; the SDT and variable
                     // branches keep iterating.
@@ -113,7 +113,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // which must be an SDTVariableNode or the cast throws.
                     List<string> compareKeysToCurrentItemVariableExpressions = (from gridSDTVariable in baseGridNode.GridSDTVariables
                                                                                 where gridSDTVariable.IsKey
-                                                                                select ((SDTVariableNode)((BaseDesignerNode)gridSDTVariable).Reference).Name + "<>" + ((SDTVariableNode)((BaseDesignerNode)gridSDTVariable).Reference).Name + "{Current}").ToList<string>();
+                                                                                select ((SDTVariableNode)((BaseDesignerNode)gridSDTVariable).Reference).Name + "=" + ((SDTVariableNode)((BaseDesignerNode)gridSDTVariable).Reference).Name + "{Current}").ToList<string>();
 
                     sbHelp.AppendLine("For Each line in " + baseGridNode.GetTransactionNameForGridEditableRows("Grid"));
                     sbHelp.AppendLine("If " + string.Join(" and ", compareKeysToCurrentItemVariableExpressions.ToArray<string>()));
@@ -127,7 +127,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     var compareKeysToCurrentItemVariableExpressions = (from gridVariable in baseGridNode.GridVariables
                                                                        where gridVariable.IsKey
-                                                                       select gridVariable.ExpandedNomiDProperty + "<>" + gridVariable.ExpandedNomiDProperty + "{Current}").ToList<string>();
+                                                                       select gridVariable.ExpandedNomiDProperty + "=" + gridVariable.ExpandedNomiDProperty + "{Current}").ToList<string>();
                     sbHelp.AppendLine("For Each line in " + baseGridNode.GetTransactionNameForGridEditableRows("Grid"));
                     sbHelp.AppendLine("If " + string.Join(" and ", compareKeysToCurrentItemVariableExpressions.ToArray<string>()));
                     DoUserEvent(sbHelp);
