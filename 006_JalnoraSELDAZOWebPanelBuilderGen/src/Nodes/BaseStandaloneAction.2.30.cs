@@ -68,9 +68,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sbHelp.AppendLine("For Each line in " + this.GetParent<BaseGridNode>().GetControlName("Grid"));
                 sbHelp.AppendLine("If " + string.Join(" and ", gridAttributes.ToArray()));
                 DoUserEvent(sbHelp);
-                // Only the base-table branch exits the loop after the first match; the SDT and
-                // variable branches go on through the remaining lines and can run the user event
-                // more than once.
+                // Every branch exits the loop after the first match, so the user event runs at
+                // most once.
                 sbHelp.AppendLine("Exit");
                 sbHelp.AppendLine("EndIf");
                 sbHelp.AppendLine("EndFor");
@@ -85,6 +84,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sbHelp.AppendLine("For Each line in " + this.GetParent<BaseGridNode>().GetControlName("Grid"));
                 sbHelp.AppendLine("If " + string.Join(" and ", sdtVariables.ToArray()));
                 DoUserEvent(sbHelp);
+                sbHelp.AppendLine("Exit");
                 sbHelp.AppendLine("EndIf");
                 sbHelp.AppendLine("EndFor");
                 return sbHelp.ToString();
@@ -96,6 +96,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sbHelp.AppendLine("For Each line in " + this.GetParent<BaseGridNode>().GetControlName("Grid"));
             sbHelp.AppendLine("If " + string.Join(" and ", gridVariables.ToArray()));
             DoUserEvent(sbHelp);
+            sbHelp.AppendLine("Exit");
             sbHelp.AppendLine("EndIf");
             sbHelp.AppendLine("EndFor");
             return sbHelp.ToString();

@@ -597,8 +597,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 BaseGridNode baseGridNode = GetParent<BaseGridNode>();
 
-                // With a base table the first match ends the loop with Exit. The SDT and variable
-                // branches have no Exit, so every matching line runs the event.
+                // In every branch the first match ends the loop with Exit, so the event runs once.
                 if (baseGridNode.GridType == BaseGridNode.GridType_Enum.WithBaseTable)
                 {
                     IEnumerable<string> attributes = baseGridNode.GridAttributes.Where(a => a.IsSelectedKey()).
@@ -628,6 +627,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     //Do the Event
                     DoUserEvent(stringBuilder);
                     //End do the Event
+                    stringBuilder.AppendLine("Exit");
                     stringBuilder.AppendLine("EndIf");
                     stringBuilder.AppendLine("EndFor");
                     return stringBuilder.ToString();
@@ -642,6 +642,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     //Do the Event
                     DoUserEvent(stringBuilder);
                     //End do the Event
+                    stringBuilder.AppendLine("Exit");
                     stringBuilder.AppendLine("EndIf");
                     stringBuilder.AppendLine("EndFor");
                     return stringBuilder.ToString();
