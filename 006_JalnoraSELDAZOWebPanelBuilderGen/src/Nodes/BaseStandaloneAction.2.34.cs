@@ -78,8 +78,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 set.AppendLine($"For Each line in {grid.GetProperty("Grid")}");
                 set.AppendLine($"If {string.Join(" and ", attrsCollectionstrings.ToArray())}");
                 DoUserEvent(set);
-                // The base-table branch leaves the loop after the first matching row, while the
-                // SDT and variable branches run the user event for every matching row.
+                // Like the SDT and variable branches, the base-table branch leaves the loop after
+                // the first matching row.
                 set.AppendLine("Exit");
                 set.AppendLine("EndIf");
                 set.AppendLine("EndFor");
@@ -94,6 +94,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 set.AppendLine($"For Each line in {grid.GetProperty("Grid")}");
                 set.AppendLine($"If {string.Join(" and ", varsCollectionSdtstrings.ToArray())}");
                 DoUserEvent(set);
+                set.AppendLine("Exit");
                 set.AppendLine("EndIf");
                 set.AppendLine("EndFor");
                 return set.ToString();
@@ -107,6 +108,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             set.AppendLine($"For Each line in {grid.GetProperty("Grid")}");
             set.AppendLine($"If {string.Join(" and ", varsCollectionModestrings.ToArray())}");
             DoUserEvent(set);
+            set.AppendLine("Exit");
             set.AppendLine("EndIf");
             set.AppendLine("EndFor");
             return set.ToString();
