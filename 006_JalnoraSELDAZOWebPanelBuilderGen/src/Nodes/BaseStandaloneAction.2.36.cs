@@ -215,11 +215,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             else if (grid.GridType == BaseGridNode.GridType_Enum.SDTGrid)
             {
-                // The first format argument is the grid name, so every test compares the
-                // collection member named after the grid with the variable of the same name,
-                // whichever key variable produced it.
+                // Each test compares the collection member named after the key variable with
+                // the variable of the same name.
                 var gridSDTVariables = grid.GridSDTVariables.Where(v => v.IsKeyAttribute).Cast<SDTVariableNode>().Select(v =>
-                    string.Format("&{4}.{0}=&{0}", base.GetParent<BaseGridNode>().Name,
+                    string.Format("&{4}.{1}=&{1}", base.GetParent<BaseGridNode>().Name,
                                          v.Name, v.GetParent<ISDTNode>().Name.ToCamelCase(), v.Index,
                                          GetGridVariablesCollectionName()));
 
