@@ -48,7 +48,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return (propertyBag.GetPropertyValue<ActionTypeEnum> ("Type") == ActionTypeEnum.Image);
 			}
 			if (propertyName == "ActivityLogItems")
-				return ActivityLogValue.IsBoolean ();
+				return ActivityLogValue != null && ActivityLogValue.IsBoolean ();
 			if (propertyName == "Caption")
 				return (propertyBag.GetPropertyValue<ActionTypeEnum> ("Type") != ActionTypeEnum.Image);
 
@@ -83,7 +83,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (propertyName == "RowSelection" || propertyName == "RowSelectionScope")
 				return IsStandaloneActionRelatedToGridOrFreestyle;
 
-			// The null check guards IsBoolean here, unlike the ActivityLogItems branch above.
+			// The null check guards IsBoolean here, as in the ActivityLogItems branch above.
 			if (propertyName == "ActivityLogDefaultItems")
 				return ActivityLogValue != null && ActivityLogValue.IsBoolean();
 
@@ -210,9 +210,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // is a bare "If" with no condition.
                 sBuilder.AppendLine("If " + conditions.ToArray().Join<string>(" and "));
 				DoUserEvent(sBuilder);
-				// Only the base table variant leaves the loop with Exit after the match; the SDT
-				// and plain variable variants keep scanning, so the user event runs for every
-				// matching row.
+				// Every variant leaves the loop with Exit after the first match.
 				sBuilder.AppendLine("Exit");
 				sBuilder.AppendLine("EndIf");
 				sBuilder.AppendLine("EndFor");
@@ -227,6 +225,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sBuilder.AppendLine("For Each line in " + gridNode.GetParent<GridNode>().Name);
 				sBuilder.AppendLine("If " + conditions.ToArray().Join<string>(" and "));
 				DoUserEvent(sBuilder);
+				sBuilder.AppendLine("Exit");
 				sBuilder.AppendLine("EndIf");
 				sBuilder.AppendLine("EndFor");
 				return sBuilder.ToString();
@@ -240,6 +239,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sBuilder.AppendLine("For Each line in " + gridNode.GetParent<GridNode>().Name);
 				sBuilder.AppendLine("If " + conditions.ToArray().Join<string>(" and "));
 				DoUserEvent(sBuilder);
+				sBuilder.AppendLine("Exit");
 				sBuilder.AppendLine("EndIf");
 				sBuilder.AppendLine("EndFor");
 				return sBuilder.ToString();
