@@ -192,11 +192,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (relatedGrid.GridTypeValue == BaseGridNode.GridType_Enum.WithBaseTable)
 			{
-				// Builds one "Attr_N<>&Var" test per key attribute, so the loop stops on the row
-				// whose key differs from the stored value. With keys A and B this yields "A_N<>&A
-				// and B_N<>&B".
+				// Builds one "Attr_N=&Var" test per key attribute, so the loop stops on the row
+				// whose key matches the stored value. With keys A and B this yields "A_N=&A
+				// and B_N=&B".
 				IEnumerable<string> keyConditions = relatedGrid.GridAttributes.Where(x => x.IsKey).Select(x => {
-					return String.Format("{0}_N<>{1}{0}", x.AttributeName, AttributeVariableCodeBuilder.GetAttributeVariableCode(x.AttributeReference, !x.IsOrdered, false, LoadMode.False));
+					return String.Format("{0}_N={1}{0}", x.AttributeName, AttributeVariableCodeBuilder.GetAttributeVariableCode(x.AttributeReference, !x.IsOrdered, false, LoadMode.False));
 				});
 
 				sb.AppendLine("For Each line in " + relatedGrid.GetProperty("Grid"));
