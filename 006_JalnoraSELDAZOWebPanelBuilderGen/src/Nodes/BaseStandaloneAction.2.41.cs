@@ -111,8 +111,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             switch (propertyName)
             {
                 case NodePropertyDefinitions.TEXT:
-                    // Text is reported invalid whenever the type is Text, regardless of value.
-                    return propertyBag.GetPropertyValue<ActionTypeEnum>(NodePropertyDefinitions.TYPE) != ActionTypeEnum.Text;
+                    // Text must be given only when the action type is Text; other types accept an
+                    // empty value.
+                    return propertyBag.GetPropertyValue<ActionTypeEnum>(NodePropertyDefinitions.TYPE) != ActionTypeEnum.Text || (value != null && !String.IsNullOrEmpty(value.ToString()));
                 case NodePropertyDefinitions.IMAGE:
                     // An image must be given only when the action type is Image; other types
                     // accept null.
