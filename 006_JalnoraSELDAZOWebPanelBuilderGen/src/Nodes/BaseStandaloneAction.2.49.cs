@@ -175,7 +175,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			else if (grid.GridType == BaseGridNode.GridType_Enum.SDTGrid)
 				matchingConditions = grid.GridSDTVariables.Where(v => v.HasControl).Cast<SDTVariableNode>().Select(v => $"SDT{v.PrettyName}.{v.DataItemProperty.Name} = {v.GridControlVariable.PrettyName}");
 			else
-				matchingConditions = grid.GridVariables.Where(v => v.HasControl).Select(v => $"{v.GridControlVariable.Name}{v.GridControlIndex} = {v.GridControlVariable.PrettyName}");
+				matchingConditions = grid.GridVariables.Where(v => v.HasControl).Select(v => $"&{v.Name}{v.GridControlIndex} = {v.GridControlVariable.PrettyName}");
 
 			// The builder is recreated here, so anything appended before this point would be
 			// discarded.
