@@ -122,10 +122,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return Type != ActionTypeEnum.Image || (value != null);
                 case "DisableType":
                 case "DisableImage":
-                    // The value is cast both to DisableTypeEnum and to string, so a single value
-                    // can satisfy only one of the casts; any non-Text action passes before either
-                    // cast runs.
-                    return (Type != ActionTypeEnum.Text || DisableType != (DisableTypeEnum)value || !string.IsNullOrEmpty((string)value));
+                    // The value is compared as a DisableTypeEnum only when it is one, and read as
+                    // text otherwise; any non-Text action passes before either check runs.
+                    return (Type != ActionTypeEnum.Text || !(value is DisableTypeEnum) || DisableType != (DisableTypeEnum)value || !string.IsNullOrEmpty(Convert.ToString(value)));
                 case "AlternateText":
                     return (Type != ActionTypeEnum.Image || !string.IsNullOrEmpty((string) value));
                 case "Condition":
@@ -196,17 +195,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 // Emits a loop that loads the grid at the first line where every IsSelected grid
                 // variable is false and every IsSelected SDT variable is not true, then exits.
-                // With no matching variables of one kind, the join gives an empty string and the
-                // generated If has a dangling "and".
+                // Both kinds of conditions are joined into a single list, so a missing kind adds
+                // no operand.
                 return string.Format("For Each line in {0}\n" +
-                                        "If {1} and {2}\n" +
+                                        "If {1}\n" +
                                         "&{0}.Load(RecordsCount)\n" +
                                         "Exit\n" +
                                         "EndIf\n" +
                                         "EndFor",
                                         GetParent<BaseGridNode>().Grid,
-                                        String.Join(" and ", gridVariable.ToArray()),
-                                        String.Join(" and ", gridSDTVariable.ToArray()));
+                                        String.Join(" and ", gridVariable.Concat(gridSDTVariable).ToArray()));
             }
             else if (NeedSetRowPositionSubrutine)
             {
