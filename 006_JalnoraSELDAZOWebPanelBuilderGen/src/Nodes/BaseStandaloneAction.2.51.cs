@@ -288,8 +288,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             switch (rowSelectionScope)
             {
                 case "AllSelectedRows":
-                    // Only this scope resets the collection with new() before the loop. The
-                    // default branch adds to whatever the collection already holds.
+                    // This scope and "SpecificSelectedRows" reset the collection with new() before the
+                    // loop. The default branch adds to whatever the collection already holds.
                     sb
                     .AppendLine($"&{baseGridNode.GetPropertyValue("SelectedItems")} = new()")
                     .AppendLine($"For Each Line in {baseGridNode.GetPropertyValue("Grid")}")
@@ -300,14 +300,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     .AppendLine("EndFor");
                     break;
                 case "SpecificSelectedRows":
-                    // The loop walks the full selection and assigns the whole collection to the
-                    // selected items, then the key-match If follows. Because "Exit" comes after it
-                    // inside the loop, the loop always ends on its first pass.
+                    // The collection is reset, then the loop walks the full selection and adds the
+                    // item whose keys match, leaving the loop once it is found.
                     sb
-                        .AppendLine($"For &{baseGridNode.GetPropertyValue("SelectedItem")} in &{baseGridNode.GetPropertyValue("AllSelectedItems")}")
-                        .AppendLine($"&{baseGridNode.GetPropertyValue("SelectedItems")} = &{baseGridNode.GetPropertyValue("AllSelectedItems")}");
+                        .AppendLine($"&{baseGridNode.GetPropertyValue("SelectedItems")} = new()")
+                        .AppendLine($"For &{baseGridNode.GetPropertyValue("SelectedItem")} in &{baseGridNode.GetPropertyValue("AllSelectedItems")}");
                     baseGridNode.GenerateSelectedKeysMatchSDTConditionInIf(sb, baseGridNode.ConvertKeyMatchCollectionToValueExpressionCollection(), gridItemVariableName: (string)baseGridNode.GetPropertyValue("SelectedItem"));
-                    sb.AppendLine("Exit")
+                    sb.AppendLine($"&{baseGridNode.GetPropertyValue("SelectedItems")}.Add(&{baseGridNode.GetPropertyValue("SelectedItem")})")
+                        .AppendLine("Exit")
+                        .AppendLine("EndIf")
                         .AppendLine("EndFor");
                     break;
                 case "CurrentRowOrLine":
