@@ -78,11 +78,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			else
 			{
-				// Other grids use "<>" against each variable's Value, unlike the equality used by
+				// Other grids use "=" against each variable's Value, like the equality used by
 				// the two branches above.
 				conditions = baseGridNode.GridVariables
 					.Where(x => Generator.GetIsVariableCoded(x, GetGenerationContext()))
-					.Select(x => x.Name + " <> " + x.Value);
+					.Select(x => x.Name + " = " + x.Value);
 			}
 
 			sb.Append(String.Format("For Each line in {0}", baseGridNode.LocalInstanceName("Grid")))
