@@ -192,9 +192,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // Reads the node's current values, not the bag being edited, so visibility follows
                 // the stored settings. Item choice is only offered when the primary key is logged
-                // and logging is not BeforeTransaction.
+                // and logging is not BeforeTransaction; the default items only need the latter.
                 var activityLogDefaultItems = ActivityLogDefaultItems;
-                return ((activityLogDefaultItems.HasFlag(ActivityLogDefaultItems.PrimaryKey) &&
+                return (((CommonUtil.StringEquals(propertyName, "ActivityLogDefaultItems") || activityLogDefaultItems.HasFlag(ActivityLogDefaultItems.PrimaryKey)) &&
                     (ActivityLogValue != ActivityLogValue.BeforeTransaction)));
             }
             #endregion
