@@ -128,9 +128,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							output.AppendLine("EndIf");
 							output.AppendLine("EndFor");
 							output.AppendLine("If &" + grid.GetVariableName("SelectedRows") + " = 0");
+							if (resetReload)
+								output.AppendLine("&" + grid.GetVariableName("Reload") + " = False");
 							output.AppendLine("msg(\"" + this.ErrorNoSelectLineMessage + "\")");
 							output.AppendLine("Else");
 							output.AppendLine("If &" + grid.GetVariableName("SelectedRows") + " > 1");
+							if (resetReload)
+								output.AppendLine("&" + grid.GetVariableName("Reload") + " = False");
 							output.AppendLine("msg(\"" + this.ErrorSelectMoreThanOneLineMessage + "\")");
 						}
 						// This Else closes the inner "more than one row" check from either branch

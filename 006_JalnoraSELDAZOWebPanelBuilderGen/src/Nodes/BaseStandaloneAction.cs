@@ -917,9 +917,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             sbHelp.AppendLine("EndIf");
                             sbHelp.AppendLine("EndFor");
                             sbHelp.AppendLine("If &" + baseGridNode.GetVariableNameFromId("SelectedRows") + " = 0");
+                            if ((gridType == BaseGridNode.GridType_Enum.WithoutBaseTable) || (gridType == BaseGridNode.GridType_Enum.Empty))
+                            {
+                                sbHelp.AppendLine("&" + baseGridNode.GetVariableNameFromId("Reload") + " = False");
+                            }
                             sbHelp.AppendLine("LanviRaMsg(\"" + this.ErrorNoSelectLineMessage + "\", LanviRaMessageType.Info)");
                             sbHelp.AppendLine("Else");
                             sbHelp.AppendLine("If &" + baseGridNode.GetVariableNameFromId("SelectedRows") + " > 1");
+                            if ((gridType == BaseGridNode.GridType_Enum.WithoutBaseTable) || (gridType == BaseGridNode.GridType_Enum.Empty))
+                            {
+                                sbHelp.AppendLine("&" + baseGridNode.GetVariableNameFromId("Reload") + " = False");
+                            }
                             sbHelp.AppendLine("LanviRaMsg(\"" + this.ErrorSelectMoreThanOneLineMessage + "\", LanviRaMessageType.Info)");
                         }
                         else
