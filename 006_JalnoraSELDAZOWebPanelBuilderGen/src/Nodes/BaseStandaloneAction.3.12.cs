@@ -118,9 +118,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         actionCode.AppendLine("EndIf");
                         actionCode.AppendLine("EndFor");
                         actionCode.AppendLine("If &" + grid.GetVariableName("SelectedRows") + " = 0");
+                        if (gridType == BaseGridNode.GridType_Enum.WithoutBaseTable)
+                            actionCode.AppendLine("&" + grid.GetVariableName("Reload") + " = False");
                         actionCode.AppendLine("msg(\"" + ErrorNoSelectLineMessage + "\")");
                         actionCode.AppendLine("Else");
                         actionCode.AppendLine("If &" + grid.GetVariableName("SelectedRows") + " > 1");
+                        if (gridType == BaseGridNode.GridType_Enum.WithoutBaseTable)
+                            actionCode.AppendLine("&" + grid.GetVariableName("Reload") + " = False");
                         actionCode.AppendLine("msg(\"" + ErrorSelectMoreThanOneLineMessage + "\")");
                     }
                     else
