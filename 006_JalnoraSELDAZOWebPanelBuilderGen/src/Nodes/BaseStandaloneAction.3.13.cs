@@ -15,7 +15,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef("ConfirmNo", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_ConfirmNo({InternalName})'", false)]
 	[MethodDef("Event", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "'E_{InternalName}'", true)]
 	[VariableDef("Action", VariableVisibilityType_Enum.Public, "{InternalName}_Action", true)]
-	public abstract class BaseStandaloneAction : Jalnora.SELDAZO.WebPanelBuilderGen.NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
+	public abstract partial class BaseStandaloneAction : Jalnora.SELDAZO.WebPanelBuilderGen.NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
     {
 	    /// <summary>
 	    /// Writes generated source lines into sb.
