@@ -14,7 +14,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef("Event", MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "'E_{InternalName}'", true)]
 	[MethodDef("ConfirmNo", MethodType_Enum.Method, MethodVisibilityType_Enum.Public, "'U_ConfirmNo({InternalName})'", false)]
 	[MethodDef("UserSub", MethodType_Enum.Method, MethodVisibilityType_Enum.Public, "'U_{InternalName}'", false)]
-	public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
+	public abstract partial class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
 	{
 		public static void AppendMainMethodMultipleSelectionScopeCode(StringBuilder sb, BaseGridNode baseGridNode, string rowSelectionScope)
 		{
