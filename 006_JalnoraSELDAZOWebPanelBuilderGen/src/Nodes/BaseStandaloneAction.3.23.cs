@@ -131,6 +131,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         }
                         else
                         {
+                            sbReturn.AppendLine(String.Format("Do {0}", grid.GetMethodName("ResetMultirowIterator")));
                             DoUserEvent(sbReturn);
                         }
 
