@@ -154,6 +154,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
                     else
                     {
+                        sb.AppendLine("Do " + gridNode.ResetMultirowIterator);
                         DoUserEvent(sb);
                     }
 
@@ -174,9 +175,21 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         sb.AppendLine("EndIf");
                         sb.AppendLine("EndFor");
                         sb.AppendLine("If &" + gridNode.SelectedRows + " = 0");
+
+                        if (reloadGrid)
+                        {
+                            sb.AppendLine("&" + gridNode.Reload + " = False");
+                        }
+
                         sb.AppendLine("msg(\"" + ErrorNoSelectLineMessage + "\")");
                         sb.AppendLine("Else");
                         sb.AppendLine("If &" + gridNode.SelectedRows + " > 1");
+
+                        if (reloadGrid)
+                        {
+                            sb.AppendLine("&" + gridNode.Reload + " = False");
+                        }
+
                         sb.AppendLine("msg(\"" + ErrorSelectMoreThanOneLineMessage + "\")");
                     }
                     else
