@@ -36,7 +36,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDefAttribute("ConfirmNo", MethodType_Enum.Sub, MethodVisibilityType_Enum.NoGeneration, "'U_ConfirmNo({InternalName})'", false)]
     [MethodDefAttribute("Event", MethodType_Enum.Event, MethodVisibilityType_Enum.Generation_Only, "'E_{InternalName}'", true)]
     [MethodDefAttribute("SetRowPosition", MethodType_Enum.Sub, MethodVisibilityType_Enum.Generation_Only, "'E_SetRowPosition({InternalName})'", true)]
-    public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, Jalnora.SELDAZO.ObjectDesigner.UDM.IBaseDesignerNode, IVariablesGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.INodeValidProperty
+    public abstract partial class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, Jalnora.SELDAZO.ObjectDesigner.UDM.IBaseDesignerNode, IVariablesGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.INodeValidProperty
     {
         /// <summary>
         /// Writes script lines that fill &amp;SelectedItems for a standalone grid action, either as
