@@ -111,6 +111,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					else
 					{
+						security.AppendLine("Do " + baseGrid.GetMethodFormattedName("ResetMultirowIterator"));
 						DoUserEvent(security);
 					}
 					// This closes the If opened by the MultiRowHasNext check.
