@@ -122,6 +122,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
                     else
                     {
+                        sb.AppendLine("Do " + grid.GetMethod("ResetMultirowIterator"));
                         DoUserEvent(sb);
                     }
 
