@@ -16,7 +16,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("Event", MethodType_Enum.Control, MethodVisibilityType_Enum.Internal, "'E_{InternalName}'", isVarWithProperties: true)]
     [ControlDef("ActionControl", ControlType_Enum.Object, ControlVisibilityType_Enum.Internal, "{InternalName}", isRestore: true)]
     [MethodDef("SetRowPosition", MethodType_Enum.Code, MethodVisibilityType_Enum.Internal, "'E_SetRowPosition({InternalName})'", isVarWithProperties: true)]
-    public abstract class BaseStandaloneAction : NoSkipAction
+    public abstract partial class BaseStandaloneAction : NoSkipAction
     {
         /// <summary>
         /// Writes script that fills SelectedItems. "AllSelectedRows" copies the whole selection;
