@@ -112,7 +112,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						sb.Append("\r\n\tEndIf");
 					}
 					else
+					{
+						sb.AppendLine("Do " + grid.GetMethodName("ResetMultirowIterator"));
 						DoUserEvent(sb);
+					}
 					// This closes the If that tests for an empty selection.
 					sb.Append("\r\nEndIf");
 				}
