@@ -132,6 +132,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					else
 					{
+						sb.AppendLine("Do " + baseGridNode.GetProcedureName("ResetMultirowIterator"));
 						DoUserEvent(sb);
 					}
 					sb.Append("\r\nEndIf");
