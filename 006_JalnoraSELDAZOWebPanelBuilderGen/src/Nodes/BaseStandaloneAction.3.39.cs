@@ -116,7 +116,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						ActionCode.Append("\r\n\tEndIf");
 					}
 					else
+					{
+						ActionCode.AppendLine("Do " + parentGridNode.GetMethodName("ResetMultirowIterator"));
 						DoUserEvent(ActionCode);
+					}
 
 					ActionCode.Append("\r\nEndIf");
 				}
