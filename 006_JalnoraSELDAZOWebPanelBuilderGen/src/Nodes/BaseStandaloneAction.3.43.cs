@@ -145,6 +145,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
                     else
                     {
+                        subMethod.AppendLine($"Do {grid.GetMethodName("ResetMultirowIterator")}");
                         DoUserEvent(subMethod);
                     }
 
