@@ -136,6 +136,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					else
 					{
+						content.AppendLine("Do " + grid.Disp("ResetMultirowIterator"));
 						DoUserEvent(content);
 					}
 					content.Append("\r\nEndIf");
