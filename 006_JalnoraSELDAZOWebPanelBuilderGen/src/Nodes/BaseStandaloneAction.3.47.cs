@@ -48,39 +48,28 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			else
 			{
-				gridType = grid.Type;
+				gridType = grid != null ? grid.Type : BaseGridNode.GridType_Enum.WithoutBaseTable;
 				parentGridType = gridType;
 			}
 
-			// Security code goes into variablesSources, not sourceBuilder. Only sourceBuilder is
-			// returned, so none of these lines reach the result. The closing "Else"/"EndIf" lines
-			// below are still written to sourceBuilder.
+			// Security code goes into sourceBuilder ahead of the event body: the Activity fields are
+			// filled, then the authorization "If" opens. The closing "Else"/"EndIf" lines below are
+			// written to the same builder.
 			if (HasSecurityEnabled)
 			{
-				variablesSources.AppendLine(variablesSources.ToString());
-				if (gridType == BaseGridNode.GridType_Enum.WithBaseTable)
-				{
-					variablesSources.AppendLine(string.Format("msg(\"No select lines\")"));
-				}
-				else
-				{
-					variablesSources.AppendLine(string.Format("If SELDAZOIsAuthorizedActivity({0})", StandardVariables.Activity));
-				}
-				variablesSources.AppendLine(string.Format("{0}.StandardActivityType = SELDAZOStandardActivityType.{1}", StandardVariables.Activity, StandardActivityType));
-				variablesSources.AppendLine(string.Format("{0}.EntityName = !\"{1}\"", StandardVariables.Activity, EntityName));
-				variablesSources.AppendLine(string.Format("{0}.TransactionName = !\"{1}\"", StandardVariables.Activity, TransactionName));
-				variablesSources.AppendLine(string.Format("{0}.UserActivityType = !\"{1}\"", StandardVariables.Activity, ActivityName));
-				variablesSources.AppendLine(string.Format("{0}.PgmName = &PgmName", StandardVariables.Activity));
-				// Logging writes into the same builder, so it has to run before the "Else" line
-				// that follows.
-				Log(ActivityLogClass, this, ActivityLogValue, ActivityLogDefaultItems, ActivityLogItems, $"{Template.GetSituationParameters()}({StandardVariables.Activity})", variablesSources);
-				variablesSources.AppendLine("Else");
+				sourceBuilder.AppendLine(string.Format("{0}.StandardActivityType = SELDAZOStandardActivityType.{1}", StandardVariables.Activity, StandardActivityType));
+				sourceBuilder.AppendLine(string.Format("{0}.EntityName = !\"{1}\"", StandardVariables.Activity, EntityName));
+				sourceBuilder.AppendLine(string.Format("{0}.TransactionName = !\"{1}\"", StandardVariables.Activity, TransactionName));
+				sourceBuilder.AppendLine(string.Format("{0}.UserActivityType = !\"{1}\"", StandardVariables.Activity, ActivityName));
+				sourceBuilder.AppendLine(string.Format("{0}.PgmName = &PgmName", StandardVariables.Activity));
+				sourceBuilder.AppendLine(string.Format("If SELDAZOIsAuthorizedActivity({0})", StandardVariables.Activity));
 			}
 
-			// Actions under an actions node or any grid ancestor only run the user's routine.
+			// Actions under an actions node or a grid ancestor outside the grid's columns only
+			// run the user's routine.
 			// Because the security and row-selection closers further down still depend on their
 			// own flags, this branch ends without any selection checks.
-			if (InsideActionsNode || IsInsideParentType<BaseGridNode>())
+			if (InsideActionsNode || (IsInsideParentType<BaseGridNode>() && !InsideGridColumnsNode))
 			{
 				DoUserEvent(sourceBuilder);
 			}
@@ -245,11 +234,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			}
 
-			// Closes the security "If" that the authorization check opens. "Else" reports a failed
-			// check using the no-selection message text.
+			// Closes the security "If" that the authorization check opens. "Else" logs and reports a
+			// failed check using the no-selection message text.
 			if (HasSecurityEnabled)
 			{
 				sourceBuilder.AppendLine("Else");
+				Log(ActivityLogClass, this, ActivityLogValue, ActivityLogDefaultItems, ActivityLogItems, $"{Template.GetSituationParameters()}({StandardVariables.Activity})", sourceBuilder);
 				sourceBuilder.AppendLine(string.Format("\tmsg(\"{0}\")", ErrorNoSelectLineMessage));
 			}
 			else if ((InsideGridColumnsNode) && (gridType != BaseGridNode.GridType_Enum.WithoutBaseTable))
@@ -275,8 +265,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (gridType == BaseGridNode.GridType_Enum.WithBaseTable)
 				{
 					sourceBuilder.AppendLine("EndIf");
-					sourceBuilder.AppendLine(string.Format("\tIf &{0} = False", grid.MultiRowHasNext));
+					sourceBuilder.AppendLine(string.Format("\tIf &{0} = True", grid.MultiRowHasNext));
 					sourceBuilder.AppendLine(string.Format("Do {0}",grid.GetNextMultirowItem));
+					sourceBuilder.AppendLine("\tElse");
 					sourceBuilder.AppendLine(string.Format("\tmsg(\"{0}\")", ErrorNoSelectLineMessage));
 					sourceBuilder.AppendLine("\tEndIf");
 				}
