@@ -70,8 +70,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			Debug.Assert(webFormNode != null);
 			// Confirmation code is emitted only for non-BC forms, when Confirm is not No and the
-			// legacy option allows one-level-down calls. Always wraps the message and sub id in an
-			// If on ConfirmationRequired; the conditional branch leaves its If to be closed below.
+			// legacy option allows one-level-down calls. Both branches wrap the message and sub id in an
+			// If on ConfirmationRequired; the conditional branch shows the dialog before closing it.
 			if (!webFormNode.IsBC && Confirm != WPBPropertyDefinitions.ConfirmTypeEnum.No 
 				&& ExtendLegacyKBCode.Confirm == ExtendLegacyKBCode.ConfirmOption.AllowOneLevelDownCall)
 			{
@@ -82,6 +82,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 				else
 				{
+					sb.AppendLine("If &" + webFormNode.ConfirmationRequired + @" = True");
 					sb.AppendLine("&" + webFormNode.ConfirmMessage + @" = " + ConfirmMessage);
 				}
 				sb.AppendLine("&" + webFormNode.ConfirmationSubId + @" = !""" + this.GetMethodNameByType("UserSub") + @"""");
@@ -143,12 +144,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// especially for EXCEL propagation
 			// historical: It has been ported from WPB C++ RefreshActionsInMultirow(...) method			
 			bool NeedSetRowPositionSubrutine = webFormNode.EffectiveGenerator() != WebFormGenerators_Enum.AvantX;
-			// The user event call is placed here, ahead of the confirmation logic, so that events
+			// The set-row-position call is placed here, ahead of the confirmation logic, so that events
 			// in the user sub run once per row, N+1 items in all.
 			if (NeedSetRowPositionSubrutine)
 			{
 				//Generate "SetRowPosition" subroutine, if it's necessary
-				DoUserEvent(sb);
+				sb.AppendLine("Do " + this.GetMethodNameByType("SetRowPosition"));
 			}
 
 			// Runs the user event now or defers it behind a confirmation. The emitted
