@@ -54,7 +54,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			WebFormNode topLevelForm = this.WebPanel as WebFormNode;
 			StringBuilder sbActivityData = new StringBuilder();
 			BaseGridNode grid = GetParent<BaseGridNode>();
-			BaseGridNode.GridType_Enum gridType = BaseGridNode.GridType_Enum.Normal;
+			BaseGridNode.GridType_Enum gridType = grid != null ? grid.GetGridType() : BaseGridNode.GridType_Enum.Normal;
 			BaseGridNode parentGrid = GetParent<BaseGridNode>();
 
 			BaseGridNode.GridType_Enum parentGridType = BaseGridNode.GridType_Enum.Normal;
@@ -254,6 +254,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// The condition text is written verbatim as an If expression.
 				sbActivityDataFinal.AppendLine("If " + Condition.ToString());
 			}
+			sbActivityDataFinal.AppendLine(sbOuter.ToString());
 			sbActivityDataFinal.AppendLine(sbActivityData.ToString());
 
 			// A single Else is appended when either the security If or the condition If was
