@@ -125,6 +125,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					else
 					{
+						callBuilder.AppendLine("Do " + parentGridNode.GetMethodName("ResetMultirowIterator"));
 						DoUserEvent(callBuilder);
 					}
 					callBuilder.Append("\r\nEndIf");
