@@ -107,12 +107,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (baseGridNode.GridType == BaseGridNode.GridType_Enum.WithBaseTable)
 			{
-				// The row counts as the changed one only when every non-key column reports
-				// .Changed, so the generated If joins the conditions with " and ". With no non-key
+				// The row counts as the changed one when any non-key column reports
+				// .Changed, so the generated If joins the conditions with " or ". With no non-key
 				// items the If is left with an empty condition.
 				conditions = baseGridNode.GridAttributes.Where(gridItem => !gridItem.IsKey).Select(gridAttNode => gridAttNode.AttributeName + ".Changed");
 				sb.KBAppendLine(string.Format("For Each line in {0}", this.GetGridName(baseGridNode)));
-				sb.KBAppendLine(string.Format("If {0}", string.Join(" and ", conditions.ToArray())));
+				sb.KBAppendLine(string.Format("If {0}", string.Join(" or ", conditions.ToArray())));
 				DoUserEvent(sb);
 				// Attribute-based grids leave the loop after the first matching row; the SDT and
 				// variable branches have no Exit and run the user event for every matching row.
@@ -125,7 +125,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// Cast throws if any non-key SDT item is not an SDTVariableNode.
 				conditions = baseGridNode.GridSDTVariables.Where(gridItem => !gridItem.IsKey).Cast<SDTVariableNode>().Select(gridVarNode => gridVarNode.VariableName + ".Changed");
 				sb.KBAppendLine(string.Format("For Each line in {0}", this.GetGridName(baseGridNode)));
-				sb.KBAppendLine(string.Format("If {0}", string.Join(" and ", conditions.ToArray())));
+				sb.KBAppendLine(string.Format("If {0}", string.Join(" or ", conditions.ToArray())));
 				DoUserEvent(sb);
 				sb.KBAppendLine("EndIf");
 				sb.KBAppendLine("EndFor");
@@ -136,7 +136,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// grid.
 				conditions = baseGridNode.GridVariables.Where(gridItem => !gridItem.IsKey).Select(gridVarNode => gridVarNode.VariableName + ".Changed");
 				sb.KBAppendLine(string.Format("For Each line in {0}", this.GetGridName(baseGridNode)));
-				sb.KBAppendLine(string.Format("If {0}", string.Join(" and ", conditions.ToArray())));
+				sb.KBAppendLine(string.Format("If {0}", string.Join(" or ", conditions.ToArray())));
 				DoUserEvent(sb);
 				sb.KBAppendLine("EndIf");
 				sb.KBAppendLine("EndFor");
