@@ -122,8 +122,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			StringBuilder sbHelp = new StringBuilder();
 
 			// The grid is looked up at most two levels up: direct parent, or the parent of an
-			// ActionsNode or ActionGroupNode. If none matches, baseGridNode stays null and the
-			// helpers below dereference it.
+			// ActionsNode or ActionGroupNode. If none matches, baseGridNode stays null and no
+			// helper code is generated.
 			BaseGridNode baseGridNode = null;
 			if (GetParent() is BaseGridNode)
 				baseGridNode = GetParent() as BaseGridNode;
@@ -139,6 +139,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (((ParametrizedPartGroupNode)GetParent()).GetParent() is BaseGridNode)
 					baseGridNode = ((ParametrizedPartGroupNode)GetParent()).GetParent() as BaseGridNode;
 			}
+
+			if (baseGridNode == null)
+				return null;
 
 			if (EffectiveRowSelection() == RowSelectionEnum.Single)
 			{
