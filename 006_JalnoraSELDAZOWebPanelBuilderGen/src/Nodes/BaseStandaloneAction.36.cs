@@ -218,7 +218,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						return true;
 					// For text actions, DisableType is invalid when the condition text contains
 					// "enabled" in any letter case.
-					return !propertyBag.GetPropertyValue<ConditionType>("Condition").ToLower().Contains("enabled");
+					var disableCondition = propertyBag.GetPropertyValue<ConditionType>("Condition");
+					return disableCondition == null || !disableCondition.ToLower().Contains("enabled");
 				case "Condition":
 					// An empty Condition is accepted unless DisableType is Disable, which needs a
 					// condition to act on.
