@@ -275,8 +275,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					if (propertyBag.GetPropertyValue<ActionTypeEnum>("Type") == ActionTypeEnum.Text && (DisableTypeEnum)value == DisableTypeEnum.Disable)
 					{
 						var condition = ((Types.ConditionType)propertyBag.GetPropertyValue<Types.ConditionType>("Condition"));
-						if (condition != null)
-							return false;
+						if (condition == null)
+							return true;
 						return string.IsNullOrEmpty(ConditionHelper.GetConditionText(condition));
 					}
 					return true;
