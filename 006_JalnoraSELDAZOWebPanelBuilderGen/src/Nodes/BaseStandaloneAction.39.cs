@@ -177,11 +177,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			switch (propertyName)
 			{
 				case "DisableType":
-					// A text action may use Disable only if its condition is both null and a null
+					// A text action may use Disable only if its condition is either null or a null
 					// condition; any other type or disable mode passes.
 					return propertyBag.GetPropertyValue<ActionTypeEnum>("Type") != ActionTypeEnum.Text
 						|| (DisableTypeEnum)value != DisableTypeEnum.Disable
-						|| (propertyBag.GetPropertyValue<ConditionType>("Condition") == null && ConditionTypes.IsNullCondition(propertyBag.GetPropertyValue<ConditionType>("Condition")));
+						|| (propertyBag.GetPropertyValue<ConditionType>("Condition") == null || ConditionTypes.IsNullCondition(propertyBag.GetPropertyValue<ConditionType>("Condition")));
 				case "Image":
 					// An image action must have an image; other types accept anything, including
 					// null.
