@@ -18,7 +18,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[VariableDef("Activity")]
 	[MethodDef("ClickEvent", MethodType_Enum.Block, MethodVisibilityType_Enum.Private, "&{InternalName}_Action.Click", true)]
 	[MethodDef("SetRowPosition", MethodType_Enum.Internal, MethodVisibilityType_Enum.Private, "'E_SetRowPosition({InternalName})'", true)]
-	public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
+	public abstract partial class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
 	{
 		private void AppendDisplayConfirmDialogCode(StringBuilder sb, WebFormNode webformNode)
 		{
