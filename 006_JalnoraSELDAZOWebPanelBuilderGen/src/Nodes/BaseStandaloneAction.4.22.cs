@@ -26,7 +26,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         "'E_SetRowPosition({InternalName})'", true)]
     [ControlDef("ActionControl", ControlType_Enum.ActionButton, ControlVisibilityType_Enum.All,
         "{InternalName}", true)]
-    public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize,
+    public abstract partial class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize,
         IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
     {
         /// <summary>
