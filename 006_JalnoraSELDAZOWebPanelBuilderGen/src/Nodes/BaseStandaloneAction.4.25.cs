@@ -128,6 +128,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         }
                         else
                         {
+                            sbEvent.Append(string.Format("Do {0}", GridNode.ResetMultirowIterator()));
                             DoUserEvent(sbEvent);
                         }
                         sbEvent.Append("EndIf");
