@@ -161,7 +161,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (this.IsComboAction)
             {
                 ComboNode comboNode = this.ComboReference as ComboNode;
-                sb.Append("&" + comboNode.ComboInstanceName + ".RemoveItem(\"" + this.InternalName + "\")");
+                sb.Append(Environment.NewLine + tabs + "&" + comboNode.ComboInstanceName + ".RemoveItem(\"" + this.InternalName + "\")");
                 return;
             }
             sb.Append(String.Format(@"
