@@ -188,7 +188,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			string separator = string.Empty;
 			foreach (IGridVariableNode variableNode in gridVariables)
 			{
-				string gridVariableName = "&" + variableNode.GetEffectiveVariableName() + " = &" + variableNode.GridKeyVariableName;
+				string gridVariableName = "&" + variableNode.GridKeyVariableName;
 				methodBody.Append(separator + gridVariableName);
 				separator = " + '' + ";
 			}
