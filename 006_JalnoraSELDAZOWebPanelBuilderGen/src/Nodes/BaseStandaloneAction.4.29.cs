@@ -128,6 +128,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					else
 					{
+						sb.AppendLine("Do " + grid.GetMethodName("ResetMultirowIterator"));
 						DoUserEvent(sb);
 					}
 					sb.Append("\r\nEndIf");
