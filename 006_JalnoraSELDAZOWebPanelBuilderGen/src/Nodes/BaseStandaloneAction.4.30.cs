@@ -122,6 +122,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					else
 					{
+						output.AppendLine("Do " + baseGrid.GetSubroutines().GetValue("ResetMultirowIterator"));
 						DoUserEvent(output);
 					}
 					output.Append("\r\nEndIf");
@@ -141,9 +142,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						output.AppendLine("EndIf");
 						output.AppendLine("EndFor");
 						output.AppendLine("If &" + baseGrid.GetVariables().GetValue("SelectedRows") + " = 0");
+						if (resetReload)
+						{
+							output.AppendLine("&" + baseGrid.GetVariables().GetValue("Reload") + " = False");
+						}
 						output.AppendLine("msg(\"" + ErrorNoSelectLineMessage + "\")");
 						output.AppendLine("Else");
 						output.AppendLine("If &" + baseGrid.GetVariables().GetValue("SelectedRows") + " > 1");
+						if (resetReload)
+						{
+							output.AppendLine("&" + baseGrid.GetVariables().GetValue("Reload") + " = False");
+						}
 						output.AppendLine("msg(\"" + ErrorSelectMoreThanOneLineMessage + "\")");
 					}
 					else
