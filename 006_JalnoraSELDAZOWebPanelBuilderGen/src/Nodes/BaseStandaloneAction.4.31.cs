@@ -129,9 +129,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.AppendFormat("\r\n\t\tmsg(\"{0}\")", ErrorNoSelectLineMessage);
 
                     {
-                        sb.AppendFormat("\r\n" + "EndIf");
-                    }
-                    {
                         sb.AppendFormat("\r\nElse");
                     }
                 }
@@ -175,9 +172,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 else
                 {
-                    // This line has no leading CRLF, so the For Each continues the previous
-                    // emitted line.
-                    sb.AppendFormat("For Each Line in {0}", gridNode.GetVariableClosedReference("Grid"));
+                    // This line has a leading CRLF, so the For Each starts its own emitted line.
+                    sb.AppendFormat("\r\nFor Each Line in {0}", gridNode.GetVariableClosedReference("Grid"));
                 }
 
                 // Calls tied to a saved record are generated only for grids inside a table node,
