@@ -88,6 +88,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 					if (Confirm != ConfirmTypeEnum.Conditional)
 					{
+						code.AppendLine("Do " + parent.GetMethodName("ResetMultirowIterator"));
 						DoUserEvent(code);
 					}
 					else
