@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
 	[MethodDef("Event", MethodType_Enum.Action, MethodVisibilityType_Enum.Public, "'E_{InternalName}'", true)]
 	[ControlDef("ActionControl", ControlType_Enum.Action, ControlVisibilityType_Enum.Public, "{InternalName}", true)]
 	[MethodDef("SetRowPosition", MethodType_Enum.Range, MethodVisibilityType_Enum.Public, "'E_SetRowPosition({InternalName})'", true)]
-	public abstract class BaseStandaloneAction: NoSkipAction, Jalnora.SELDAZO.ObjectDesigner.Interop.IMethodsGenerator, IInitialize, IBaseDesignerNode, Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.INodeValidProperty {
+	public abstract partial class BaseStandaloneAction: NoSkipAction, Jalnora.SELDAZO.ObjectDesigner.Interop.IMethodsGenerator, IInitialize, IBaseDesignerNode, Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.INodeValidProperty {
 
 		/// <summary>
 		/// Once security is enabled, this action uses exactly one entry of the activity list, at
