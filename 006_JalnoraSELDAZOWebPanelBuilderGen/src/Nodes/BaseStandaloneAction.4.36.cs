@@ -134,6 +134,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
                     else
                     {
+                        mainContent.AppendLine("Do " + gridNode.GetMethodName("ResetMultirowIterator"));
                         DoUserEvent(mainContent);
                     }
                     mainContent.Append("\r\nEndIf");
