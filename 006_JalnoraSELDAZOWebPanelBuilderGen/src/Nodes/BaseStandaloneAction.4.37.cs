@@ -134,6 +134,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
                     else
                     {
+                        sb.AppendLine("Do " + grid.ResetMultirowIterator);
                         DoUserEvent(sb);
                     }
 
