@@ -92,6 +92,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					mainMethodContent.AppendLine("\r\nElse");
 					if (Confirm != BaseStandaloneAction.ConfirmTypeEnum.Conditional)
 					{
+						mainMethodContent.AppendLine("Do " + gridParentNode.GetMethodName("ResetMultirowIterator"));
 						DoUserEvent(mainMethodContent);
 					}
 					else
