@@ -210,8 +210,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
                     else
                     {
-                        // Without confirmation, the iterator is not reset here, so the user event
-                        // starts after the item already read by the check.
+                        // Without confirmation, the iterator is also reset here, so the user event
+                        // starts from the item already read by the check.
+                        result.AppendLine("Do " + gridParent.GetMethodName("ResetMultirowIterator"));
                         DoUserEvent(result);
                     }
 
