@@ -49,10 +49,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			switch (Confirm)
 			{
 				case ConfirmTypeEnum.Always:
-					main.AppendFormatWithNewLineTabs(1, "Do {0}", form.GetProperty("RequiredConfirm"));
-					if (InsideActionsNode)
-						DoUserEvent(main);
-					main.AppendFormatWithNewLineTabs(1, "\r\nElse");
+					main.AppendFormatWithNewLineTabs(1, "\r\nIf &{0} = True", form.GetPropertyValueString("ConfirmationRequired"));
 					if (InsideActionsNode)
 						DoUserEvent(main);
 					if (NeedSetRowPositionSubrutine)					
@@ -60,6 +57,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// In each case the reload flag is set to False after the user event and
 					// row-position steps, so that assignment comes last.
 					main.AppendFormatWithNewLineTabs(1, "\r\n\t&{0} = False", form.GetPropertyValueString("ReloadTransaction"));
+					main.AppendFormatWithNewLineTabs(1, "\r\nElse");
+					main.AppendFormatWithNewLineTabs(1, "\r\n\tDo {0}", form.GetProperty("RequiredConfirm"));
 					main.AppendFormatWithNewLineTabs(1, "\r\nEndIf");
 					break;
 				case ConfirmTypeEnum.Never:
@@ -93,7 +92,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					main.AppendFormatWithNewLineTabs(1, "\r\n\tIf &{0} = True",
 						form.GetPropertyValueString("ConfirmationRequired"));
 					main.AppendFormatWithNewLineTabs(1, "\r\n\t\tDo {0}",
-						GetProperty("RequiredConfirm"));
+						form.GetProperty("RequiredConfirm"));
 					main.AppendFormatWithNewLineTabs(1, "\r\n\t\t&{0} = False",
 						form.GetPropertyValueString("ReloadTransaction"));
 					main.AppendFormatWithNewLineTabs(1, "\r\n\t\tElse");
@@ -104,7 +103,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					if (!InsideActionsNode)
 						main.AppendFormatWithNewLineTabs(1, "\r\n\t\t{0}.Visible=True", form.GetPropertyValueString("TableConditionalConfirm"));
 					if (NeedSetRowPositionSubrutine)
-						main.AppendFormatWithNewLineTabs(1, "\r\n\t\t&{0} = False", form.GetPropertyValueString("ReloadTransaction"));
+						DoSetRowPositionCallFromAction(main);
+					main.AppendFormatWithNewLineTabs(1, "\r\n\t\t&{0} = False", form.GetPropertyValueString("ReloadTransaction"));
 					main.AppendFormatWithNewLineTabs(1, "\r\n\tEndIf");
 					main.AppendFormatWithNewLineTabs(1, "\r\nEndIf");
 					break;
