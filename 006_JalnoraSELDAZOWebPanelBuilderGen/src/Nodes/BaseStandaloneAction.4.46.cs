@@ -57,8 +57,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						if(HasSecurityEnabled)
 						{
 							// The activity record goes to its own buffer while the authorization
-							// test goes to the main buffer, so the log lines sit apart from the If
-							// they belong to.
+							// test goes to the main buffer; the log lines are added after the If
+							// once complete.
 							activityLogBuffer.AppendLine(Activity.ToString() + " = new()");
 							if(StandardActivityType != SELDAZOStorableStandardActivityType.None)
 								activityLogBuffer.AppendLine(Activity.ToString() + ".StandardActivityType = SELDAZOStandardActivityType." + StandardActivityType);
@@ -66,15 +66,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							activityLogBuffer.AppendLine(Activity.ToString() + ".UserActivityType = !\"" + ActivityName + "\"");
 							activityLogBuffer.AppendLine(Activity.ToString() + ".EntityName = !\"" + EntityName + "\"");
 							activityLogBuffer.AppendLine(Activity.ToString() + ".TransactionName = !\"" + TransactionName + "\"");
-							// AppendLine here starts no new line first, unlike the Append calls
-							// around it that begin with a line break, so the If is joined onto the
-							// end of the previous line.
-							actionMethodBuffer.AppendLine("If SELDAZOIsAuthorizedActivity(" + Activity.ToString() + ")");
+							// The If begins with a line break, like the Append calls around it,
+							// so it starts on its own line.
+							actionMethodBuffer.AppendLine("\r\n\t\tIf SELDAZOIsAuthorizedActivity(" + Activity.ToString() + ")");
 							// For SelectedLinesDefaultItems the iterator is reset in the log
 							// buffer, so logging walks the selected rows again from the start.
 							if(ActivityLogValue == ActivityLogValue.SelectedLinesDefaultItems)									
 								activityLogBuffer.AppendLine("Do " + gridNode.GetPropertyValueString(BaseGridNode.PropertyName.ResetMultirowIterator));
 							WriteLogText(ActivityLogClass, ActivityLogValue, ActivityLogDefaultItems, ActivityLogItems, GetReferences(), "&" + UserID + "(" + Activity.ToString() + ")", activityLogBuffer);
+							actionMethodBuffer.Append(activityLogBuffer);
+							actionMethodBuffer.Append("\r\n\t\tEndIf\r\n");
 						}
 						actionMethodBuffer.AppendLine("Else");
 						actionMethodBuffer.AppendFormat("\r\n\t\t&{0} = {1}", panelNode.GetPropertyValueString(WebFormNode.PropertyName.ConfirmMessage), ConfirmMessage);
@@ -178,7 +179,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				  }
 				  else{
 					  if(RowSelectionScope == RowSelectionScopeEnum.SelectedLines)
-							actionMethodBuffer.Append("Do " + gridNode.GetPropertyValueString(BaseGridNode.PropertyName.ResetMultirowIterator));
+							actionMethodBuffer.Append("\r\nDo " + gridNode.GetPropertyValueString(BaseGridNode.PropertyName.ResetMultirowIterator));
 					  actionMethodBuffer.Append("\r\nElse");
 					  actionMethodBuffer.Append("\r\n\t&" + gridNode.GetPropertyValueString(BaseGridNode.PropertyName.Reload) + " = False");
 				  }
@@ -196,7 +197,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						activityLogBuffer.AppendLine(Activity.ToString() + ".UserActivityType = !\"" + ActivityName + "\"");
 						activityLogBuffer.AppendLine(Activity.ToString() + ".EntityName = !\"" + EntityName + "\"");
 						activityLogBuffer.AppendLine(Activity.ToString() + ".TransactionName = !\"" + TransactionName + "\"");
-						actionMethodBuffer.AppendLine("If SELDAZOIsAuthorizedActivity(" + Activity.ToString() + ")");
+						actionMethodBuffer.AppendLine("\r\nIf SELDAZOIsAuthorizedActivity(" + Activity.ToString() + ")");
 						WriteLogText(ActivityLogClass, ActivityLogValue, ActivityLogDefaultItems, ActivityLogItems, GetReferences(), "&" + UserID + "(" + Activity.ToString() + ")", activityLogBuffer);
 					  }
 				  }
