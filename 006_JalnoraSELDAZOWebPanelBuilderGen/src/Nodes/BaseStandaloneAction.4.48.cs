@@ -139,6 +139,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					else
 					{
+						methodContent.AppendLine("Do " + parentGridNode.GetMethodName("ResetMultirowIterator"));
 						DoUserEvent(methodContent);
 					}
 
