@@ -124,7 +124,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return;
 			}
 			ComboNode comboNode = Parent as ComboNode;
-			sb.Append("&" + WebPanelBuilderHelper.GetVariableName(comboNode, "Combo") + ".RemoveItem(\"" + UCGridReference + "\")");
+			sb.Append("\r\n" + tabs + "&" + WebPanelBuilderHelper.GetVariableName(comboNode, "Combo") + ".RemoveItem(\"" + UCGridReference + "\")");
 		}
 
 		/// <summary>
