@@ -46,9 +46,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Without a scope, the generated code runs the confirmation or user event directly.
             if (RowSelectionScope != null)
             {
-                // Any mode other than Single emits a guard that rejects more than one selected
+                // Single mode emits a guard that rejects more than one selected
                 // row. Its trailing "else" chains into the next generated If, so the blocks nest.
-                if (EffectiveRowSelection() != BaseStandaloneAction.RowSelectionEnum.Single)
+                if (EffectiveRowSelection() == BaseStandaloneAction.RowSelectionEnum.Single)
                 {
                     mainMethod.AppendFormatLine("\r\nif &{0}>1",
                         RowSelectionScope.FieldSelectedRows.GetCompleteItemName());
