@@ -16,7 +16,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
     [VariableDef("Activity")]
     [VariableDef("Action", VariableVisibilityType_Enum.Local, "{InternalName}_Action", true)]
-    [ControlDef("ActionControl", ControlType_Enum.DateTime, ControlVisibilityType_Enum.Local, "{InternalName}", true)]
+    [ControlDef("ActionControl", ControlType_Enum.Action, ControlVisibilityType_Enum.Local, "{InternalName}", true)]
     [MethodDef("ClickEvent", MethodType_Enum.EventWithBasicConstructor, MethodVisibilityType_Enum.Local, "&{InternalName}_Action.Click", true)]
     [MethodDef("ConfirmNo", MethodType_Enum.Sub, MethodVisibilityType_Enum.ProtectedVB, "'U_ConfirmNo({InternalName})'", false)]
     [MethodDef("SetRowPosition", MethodType_Enum.Sub, MethodVisibilityType_Enum.Local, "'E_SetRowPosition({InternalName})'")]
