@@ -56,11 +56,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
           if (UserSub)
             sb.AppendLine("&" + formNode.ConfirmationSubId + " = !\"" + UserSubSubName + "\"");
 
+          methodLogContents.AppendLine(StandardVariables.Activity + " = new()");
           if (StandardActivityType != StandardActivityTypeValues.None)
             methodLogContents.AppendLine(string.Format("{0}.StandardActivityType = SELDAZOStandardActivityType.{1}", StandardVariables.Activity, StandardActivityType));
           if (ActivityName.Length > 0)
             methodLogContents.AppendLine(StandardVariables.Activity + ".UserActivityType = !\"" + ActivityName + "\"");
-          methodLogContents.AppendLine(StandardVariables.Activity + " = new()");
           if (TransactionName.Length > 0)
             methodLogContents.AppendLine(StandardVariables.Activity + ".TransactionName = !\"" + TransactionName + "\"");
           if (EntityName.Length > 0)
