@@ -193,9 +193,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					if (propertyBag.GetPropertyValue<ActionTypeEnum>("Type") != ActionTypeEnum.Text || (BaseStandaloneAction.DisableTypeEnum)value != BaseStandaloneAction.DisableTypeEnum.Disable)
 						return true;
 					condition = propertyBag.GetPropertyValue<ConditionType>("Condition");
-					// Disable on a Text action is accepted only when there is no condition. With a
-					// non-null condition the && short-circuits to false, so the value is rejected.
-					return condition == null && string.IsNullOrEmpty(ConditionType.GetText(condition));
+					// Disable on a Text action is accepted only when there is no condition. A
+					// condition object with empty text counts as no condition.
+					return condition == null || string.IsNullOrEmpty(ConditionType.GetText(condition));
 				case "DisableImage":
 					if (propertyBag.GetPropertyValue<ActionTypeEnum>("Type") != ActionTypeEnum.Image || propertyBag.GetPropertyValue<BaseStandaloneAction.DisableTypeEnum>("DisableType") != BaseStandaloneAction.DisableTypeEnum.Disable)
 						return true;
