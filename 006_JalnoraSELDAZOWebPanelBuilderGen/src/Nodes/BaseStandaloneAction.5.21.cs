@@ -33,7 +33,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef("ClickEvent", MethodType_Enum.RuleStatement, MethodVisibilityType_Enum.Public, "&{InternalName}_Action.Click", true)]
 	[MethodDef("Event", MethodType_Enum.RuleStatement, MethodVisibilityType_Enum.Public, "'E_{InternalName}'", true)]
     [VariableDef("Action", VariableVisibilityType_Enum.Public, "{InternalName}_Action", true)]
-    public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
+    public abstract partial class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
     {
         /// <summary>
         /// Resolves the activity-log item choices for the property editor by passing each call to
