@@ -98,7 +98,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						sb.AppendLine("EndIf");
 					}
 					else
+					{
+						sb.AppendLine("Do " + grid.GetMethodName("ResetMultirowIterator"));
 						DoUserEvent(sb);
+					}
 
 					sb.AppendLine("EndIf");
 				}
