@@ -124,20 +124,20 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (ActivityLogValue == ActivityLogValue.Disabled)
 					ClickEvents.Do_ButtonClickGuard(sb, "Do " + GetTempMethodName("UserSub"));
 			}
-			else
+			else if (rowSelection != RowSelectionEnum.None)
 				LogActionAccess(sb, containerGrid, gridKey);
 		}
 
 		/// <summary>
-		/// Writes log entries only when logging is Enabled. Other values leave sb and gridKey
-		/// untouched. A null grid still writes the default items with whatever keys gridKey already
+		/// Writes log entries unless logging is Disabled. Grid keys are gathered here only when
+		/// logging is Enabled. A null grid still writes the default items with whatever keys gridKey already
 		/// holds.
 		/// </summary>
 		private void LogActionAccess(StringBuilder sb, BaseGridNode containerGrid, ActivityLog.GridKey gridKey)
 		{
-			if (ActivityLogValue == ActivityLogValue.Enabled)
+			if (ActivityLogValue != ActivityLogValue.Disabled)
 			{
-				if (containerGrid != null)
+				if (ActivityLogValue == ActivityLogValue.Enabled && containerGrid != null)
 				{
 					foreach (IGridItem gridItem in containerGrid.GridItems)
 					{
