@@ -132,7 +132,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (this.IsComboAction)
 			{
 				ComboNode comboNode = Parent as ComboNode;
-				sb.Append("&" + comboNode.Combo + ".RemoveItem(\"" + Name + "\")");
+				sb.Append("\r\n" + tabs + "&" + comboNode.Combo + ".RemoveItem(\"" + Name + "\")");
 			}            
 			else
 			{
