@@ -123,8 +123,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (IsComboAction)
 			{
 				ComboNode comboParent = Parent as ComboNode;
-				sb.AppendFormat(@"&{0}.RemoveItem(""{1}"")",
-					comboParent.InternalName, this.InternalName);
+				sb.AppendFormat(@"
+{2}&{0}.RemoveItem(""{1}"")",
+					comboParent.InternalName, this.InternalName, tabs);
 			}
 			else
 				sb.AppendFormat(@"
