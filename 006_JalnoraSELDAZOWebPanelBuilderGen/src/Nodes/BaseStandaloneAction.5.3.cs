@@ -172,16 +172,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						throw new UnexpectedSwitchValueException(nameof(EffectiveRowSelection), EffectiveRowSelection());
 				}
 
-				if (Confirm == ConfirmTypeEnum.Conditional)
-				{
-					// Closes the conditional-confirmation If opened before the selection switch;
-					// the Else stores the user subroutine id so the confirmation dialog can resume
-					// it.
-					event_code.AppendLine("Else");
-					event_code.AppendLine("&" + webform.ConfirmationSubId + " = !\"" + UserSub + "\"");
-					AppendDisplayConfirmDialogCode(event_code, webform);
-					event_code.AppendLine("EndIf");
-				}
 				if (HasSecurityEnabled)
 				{
 					// When the activity is not authorized, the generated code fills in the
@@ -198,7 +188,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 				if (Confirm == ConfirmTypeEnum.Conditional)
 				{
+					// Closes the conditional-confirmation If opened before the selection switch;
+					// the Else stores the user subroutine id so the confirmation dialog can resume
+					// it.
 					event_code.AppendLine("Else");
+					event_code.AppendLine("&" + webform.ConfirmationSubId + " = !\"" + UserSub + "\"");
 					AppendDisplayConfirmDialogCode(event_code, webform);
 					event_code.AppendLine("EndIf");
 				}
