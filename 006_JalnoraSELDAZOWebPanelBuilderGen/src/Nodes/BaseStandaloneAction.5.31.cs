@@ -256,7 +256,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (this.IsComboAction)
 			{
 				ComboNode comboNode = ActionParent as ComboNode;
-				sb.Append("&" + comboNode.GetVariableName("Combo") + ".RemoveItem(\"" + InternalName + "\")");
+				sb.Append("\r\n" + tabs + "&" + comboNode.GetVariableName("Combo") + ".RemoveItem(\"" + InternalName + "\")");
 			}
 			else
 				sb.Append(String.Format("\r\n{1}{0}.Visible = False", LinkableName, tabs));
