@@ -121,7 +121,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (this.IsComboAction)
 			{
 				ComboNode comboNode = Parent as ComboNode;
-				sb.Append("&" + comboNode.Combo + ".RemoveItem(\"" + this.Name + "\")");
+				sb.Append("\r\n" + tabs + "&" + comboNode.Combo + ".RemoveItem(\"" + this.Name + "\")");
 			}
 			else
 			{
