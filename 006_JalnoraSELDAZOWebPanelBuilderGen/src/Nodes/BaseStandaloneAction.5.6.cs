@@ -99,9 +99,8 @@ public void DoUserEvent(StringBuilder sb)
          [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 private void LogActionAccess(StringBuilder sb, BaseGridNode containerGrid, ActivityLog.GridKey gridKey)
         {
-            // Only ActivityLogItems collects grid keys; any other log value emits no log code from
-            // this method.
-            if (ActivityLogValue != LanviRa.Utils.ActivityLogValue.ActivityLogItems) return;
+            // Only ActivityLogItems collects grid keys; any other log value logs with an empty key.
+            if (ActivityLogValue == LanviRa.Utils.ActivityLogValue.ActivityLogItems)
 
             foreach (var item in containerGrid.GridItems)
             {
