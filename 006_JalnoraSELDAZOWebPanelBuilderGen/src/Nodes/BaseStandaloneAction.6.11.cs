@@ -55,7 +55,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 [MethodDef("ClickEvent", MethodType_Enum.EVENT, MethodVisibilityType_Enum.SKIP, "&{InternalName}_Action.Click", true)]
 [MethodDef("Event", MethodType_Enum.EVENT, MethodVisibilityType_Enum.SKIP, "'E_{InternalName}'", true)]
 [ControlDef("ActionControl", ControlType_Enum.EDITCONTROL, ControlVisibilityType_Enum.SKIP, "{InternalName}", true)]
-public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
+public abstract partial class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
 {
 	/// <summary>
 	/// Supplies the values list for the activity-log default items property. Every call is passed
