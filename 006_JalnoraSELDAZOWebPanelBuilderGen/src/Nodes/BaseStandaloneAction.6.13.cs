@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("UserSub",       MethodType_Enum.Private, MethodVisibilityType_Enum.Protected, "'U_{InternalName}'", false)]
     [MethodDef("ClickEvent",    MethodType_Enum.Class,   MethodVisibilityType_Enum.Private, "&{InternalName}_Action.Click", true)]
     [VariableDef("Action", VariableVisibilityType_Enum.Private, "{InternalName}_Action", true)]
-    public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator
+    public abstract partial class BaseStandaloneAction : NoSkipAction, IMethodsGenerator
     {
         /// <summary>
         /// Supplies the selectable activity-log items for an action's property, forwarding every
