@@ -28,7 +28,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [VariableDef("Action", VariableVisibilityType_Enum.InternalPrivate, "{InternalName}_Action", true)]
     [MethodDef("ConfirmNo", MethodType_Enum.Inline, MethodVisibilityType_Enum.Public, "'U_ConfirmNo({InternalName})'")]
     [MethodDef("SetRowPosition", MethodType_Enum.Inline, MethodVisibilityType_Enum.InternalPrivate, "'E_SetRowPosition({InternalName})'", true)]
-    public abstract class BaseStandaloneAction : NoSkipAction, Jalnora.SELDAZO.ObjectDesigner.Interop.IMethodsGenerator, IInitialize, Jalnora.SELDAZO.ObjectDesigner.UDM.IBaseDesignerNode, Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.INodeValidProperty
+    public abstract partial class BaseStandaloneAction : NoSkipAction, Jalnora.SELDAZO.ObjectDesigner.Interop.IMethodsGenerator, IInitialize, Jalnora.SELDAZO.ObjectDesigner.UDM.IBaseDesignerNode, Jalnora.SELDAZO.ObjectDesigner.Interop.IVariablesGenerator, Jalnora.SELDAZO.ObjectDesigner.Interop.INodeValidProperty
     {
         /// <summary>
         /// Supplies the activity-log choices for an action's properties by delegating each call to
