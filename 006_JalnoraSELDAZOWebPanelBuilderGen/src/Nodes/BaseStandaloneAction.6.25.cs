@@ -191,7 +191,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		string GetRowExistsAssignment(IGridAttributeNode item)
 		{
-			return FormDesignerPart.RootElement.GetVariableNameFromId(item.GetAttributeIdBasedOnName())  + " = &" + item.AssignedVariableName;
+			return "&" + FormDesignerPart.RootElement.GetVariableNameFromId(item.GetAttributeIdBasedOnName())  + " = &" + item.AssignedVariableName;
 		}
 
 		#endregion
