@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("Event", MethodType_Enum.Function, MethodVisibilityType_Enum.Private, "'E_{InternalName}'", true)]
     [VariableDef("Action", VariableVisibilityType_Enum.Private, "{InternalName}_Action", true)]
     [MethodDef("SetRowPosition", MethodType_Enum.Procedure, MethodVisibilityType_Enum.Private, "'E_SetRowPosition({InternalName})'", true)]
-    public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
+    public abstract partial class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
     {
 
         /// <summary>
