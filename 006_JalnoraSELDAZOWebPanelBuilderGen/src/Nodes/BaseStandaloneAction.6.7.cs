@@ -16,7 +16,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("ConfirmNo", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Always, "'U_ConfirmNo({InternalName})'", UseUserCode = false)]
     [MethodDef("Event", MethodType_Enum.Event, MethodVisibilityType_Enum.RegisteredFunctions, "'E_{InternalName}'", UseUserCode = true)]
     [VariableDef("Action", VariableVisibilityType_Enum.RegisteredFunctions, "{InternalName}_Action", true)]
-    public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
+    public abstract partial class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IBaseDesignerNode, IVariablesGenerator, INodeValidProperty
     {
 	private void AppendDisplayConfirmDialogCode(StringBuilder sb, WebFormNode webformNode)
 	{
