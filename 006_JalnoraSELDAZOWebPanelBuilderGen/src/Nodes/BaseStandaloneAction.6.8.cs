@@ -117,7 +117,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (item is VariableNode)
 			{
 				VariableNode variable = (VariableNode)item;
-				value = variable.Name;
+				value = "&" + variable.Name;
 				name = variable.Name;
 			}
 			else if (item is AttributeNode)
