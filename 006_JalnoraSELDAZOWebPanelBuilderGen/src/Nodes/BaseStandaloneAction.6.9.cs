@@ -23,7 +23,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
    [MethodDef("ConfirmNo", MethodType_Enum.Event, MethodVisibilityType_Enum.OVERRIDABLE, "'U_ConfirmNo({InternalName})'", false)]
    [MethodDef("Event", MethodType_Enum.Control, MethodVisibilityType_Enum.PRIVATE, "'E_{InternalName}'", true)]
    [VariableDef("Action", VariableVisibilityType_Enum.PRIVATE, "{InternalName}_Action", true)]
-   public abstract class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IVariablesGenerator, INodeValidProperty
+   public abstract partial class BaseStandaloneAction : NoSkipAction, IMethodsGenerator, IInitialize, IVariablesGenerator, INodeValidProperty
    {
       /// <summary>
       /// Forwards every call to ActivityLog so the property grid lists activity-log items scoped to
