@@ -594,7 +594,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// condition is: A = &AKey and B = &BKey.
 				sb.Append(string.Join(" and ", lstAttrSelected.ToArray()));
 				sb.AppendFormat("\r\n\t\tDo {0}", this.GetEventNameFromId("UserSub"));
-				sb.AppendLine("Exit");
+				sb.Append("\r\n\t\tExit");
 				sb.Append("\r\n\tEndIf");
 				sb.Append("\r\nEndFor");
 			}
