@@ -471,7 +471,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				cmdSB.AppendFormat("\r\n\t\tDo {0}", GetEventNameFromId("UserSub"));
 				// With a base table, the loop stops at the first matching row.
 				if (baseGridNode.GridType == BaseGridNode.GridType_Enum.WithBaseTable)
-					cmdSB.AppendLine("Exit");
+					cmdSB.Append("\r\n\t\tExit");
 				cmdSB.Append("\r\n\tEndIf");
 				cmdSB.Append("\r\nEndFor");
 
