@@ -534,9 +534,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // condition reads "If " with nothing after it.
                     sbSetRowPositionCodeContent.Append(string.Join(" and ", gridKeyVariableAssignmentListWBT.ToArray()));
                     sbSetRowPositionCodeContent.AppendFormat("\r\n\t\tDo {0}", this.GetEventNameFromId("UserSub"));
-                    // AppendLine puts "Exit" directly after the Do text on the same line, with no
-                    // newline between them. Only the base-table variant emits Exit.
-                    sbSetRowPositionCodeContent.AppendLine("Exit");
+                    // "Exit" goes on its own line after the Do call, so the loop ends after the
+                    // first match. Only the base-table variant emits Exit.
+                    sbSetRowPositionCodeContent.Append("\r\n\t\tExit");
                     sbSetRowPositionCodeContent.Append("\r\n\tEndIf");
                     sbSetRowPositionCodeContent.Append("\r\nEndFor");
                     break;
