@@ -231,7 +231,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						return true;
 				case "DisableType":
 					if (propertyBag.GetPropertyValue<ActionTypeEnum>("Type") == ActionTypeEnum.Text && (DisableTypeEnum)value == DisableTypeEnum.Disable)
-						return propertyBag.GetPropertyValue<ConditionType>("Condition") == null && String.IsNullOrEmpty(propertyBag.GetPropertyValue<ConditionType>("Condition").Data);
+						return propertyBag.GetPropertyValue<ConditionType>("Condition") == null || String.IsNullOrEmpty(propertyBag.GetPropertyValue<ConditionType>("Condition").Data);
 					else
 						return true;
 			}
@@ -337,7 +337,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 				sb.Append(String.Format("\r\n\tIf {0}", String.Join(" and ", rowPositionConditions.ToArray())));
 				sb.Append(String.Format("\r\n\t\tDo {0}", this.GetEventNameFromId("UserSub")));
-				sb.AppendLine("Exit");
+				sb.Append("\r\n\t\tExit");
 				sb.Append("\r\n\tEndIf");
 				sb.Append("\r\nEndFor");
 			}
