@@ -181,6 +181,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 LocalUtils.AppendLine(builder, "gx_msg_str = " + GetVariableNameFromId(parentEvent.VariableInternalId) + ".ErrorMessage " + Constants.SEPARATOR + " goto Msg");
                 LocalUtils.AppendLine(builder, "else");
                 LocalUtils.AppendLine(builder, GetVariableNameFromId(parentEvent.VariableInternalId) + " = \"\"");
+                LocalUtils.AppendLine(builder, "endif");
+                LocalUtils.AppendLine(builder, "endif");
 			}
 			else if (this.HandlesActionInvocation)
 			{
@@ -199,7 +201,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// is told to keep working, otherwise the transaction is cancelled.
 				if (this.Type == ActionTypeEnum.Transaction)
 				{
-					builder.AppendLine("if (" + GetVariableNameFromId(actionParameterNode.ReturnValue.ValueExpression) + " = true" + Constants.SEPARATOR + this.VariableInternalId + ".MessagesType = 'W')");
+					builder.AppendLine("if (" + GetVariableNameFromId(actionParameterNode.ReturnValue.ValueExpression) + " = true and " + this.VariableInternalId + ".MessagesType = 'W')");
 					builder.AppendLine(Constants.TAB + "msg('" + Jalnora.SELDAZO.Resources.Labels.KeepWorkingOnChanges + "')" + Constants.SEPARATOR);
 					builder.AppendLine("else");
 					builder.AppendLine(Constants.TAB + this.VariableInternalId + ".Cancel()" + Constants.SEPARATOR);
@@ -227,8 +229,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				grid.EndCommentedForeachSelected(builder);
 			}
 			accessor.Source.Append(builder.ToString());
-
-			this.GenerateCode(accessor);
 		}
 
 		void IMethodsGenerator.GenerateClickEvent(SourceAccessor accessor)
