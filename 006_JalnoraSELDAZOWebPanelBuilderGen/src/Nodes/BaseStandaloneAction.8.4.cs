@@ -101,13 +101,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						string.Concat("&", item.GetVariableSDT(), ".CurrentItem.", item.Field,
 						"= &", item.GridKeyVariableName)))
 					{
-						body += line;
+						body += new string(' ', indentSize) + line + Environment.NewLine;
 					}
 					// Plain variable keys become "&Var = &Key", using the effective variable name.
 					foreach (string line in getVariableList(this.getComposedGridAttributes()).Select(item =>
 						string.Concat("&", item.GetEffectiveVariableName(), " = &", item.GridKeyVariableName)))
 					{
-						body += line;
+						body += new string(' ', indentSize) + line + Environment.NewLine;
 					}
 					break;
 			}
