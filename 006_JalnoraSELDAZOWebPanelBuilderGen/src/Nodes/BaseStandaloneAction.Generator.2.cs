@@ -129,6 +129,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						output.Append(String.Format("\r\n\t\t{0}.Visible=True", (rootForm as INodeWithParameterized).GetParameterizedProperty("TableConditionalConfirm")));
 						output.Append(String.Format("\r\n\tEndIf"));
 					}
+					else
+					{
+						output.Append(String.Format("\r\n\tEndIf"));
+					}
 				}
 				else
                 {									
@@ -136,11 +140,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						output.Append(String.Format("\r\n\t&{0} = False", grid.GetParameterizedProperty("Reload")));
 					else
 						output.Append(String.Format("\r\n{0}", grid.GetMethodCall("ResetMultirowIterator")));
-
-					if (Confirm == ConfirmTypeEnum.Conditional)
-					{
-						output.Append(String.Format("\r\n\tIf &{0} = True", (rootForm as INodeWithParameterized).GetParameterizedProperty("ConfirmationRequired")));
-					}
 
 					output.Append(String.Format("\r\n\tIf &{0} = 0", grid.GetParameterizedProperty("SelectedRows")));
 					output.Append(String.Format("\r\n\t\tmsg(\"{0}\")", ErrorNoSelectLineMessage));
