@@ -73,7 +73,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					"if (8<1) " + Environment.NewLine +
 					"{" + Environment.NewLine +
 					"} else {" + Environment.NewLine +
-					"response.redirect(" + "CurrentPage" + ");" + Environment.NewLine + "}" + Environment.NewLine + "try" + Environment.NewLine + "{" + Environment.NewLine + "this.NavigateToDefTableHandle();" + Environment.NewLine + "}catch" + Environment.NewLine + "{" + Environment.NewLine + "}" + Environment.NewLine + "return" + Environment.NewLine);
+					"response.redirect(" + "CurrentPage" + ");" + Environment.NewLine + "}" + Environment.NewLine + "try" + Environment.NewLine + "{" + Environment.NewLine + "this.NavigateToDefTableHandle();" + Environment.NewLine + "}catch" + Environment.NewLine + "{" + Environment.NewLine + "}");
 				// Keeps the action from running until confirmation is given.
 				generator.AppendLine("return;");
 				generator.AppendLine("}");
