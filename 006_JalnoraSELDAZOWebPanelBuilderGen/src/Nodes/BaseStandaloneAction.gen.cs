@@ -327,6 +327,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// The generated variable is named after the owning actions node, not after this
 			// action. For example, an actions node with internal name "Toolbar" yields a variable
 			// "SdtToolbar" of type SdtInfoshort.
+			if (actionsNode == null)
+			{
+				yield break;
+			}
 			string internalName = actionsNode.InternalName;
 			yield return new FormVariable("Sdt" + internalName, "SdtInfoshort", WebPanelAttributeNode.EmptyConstString, DomainXPropertyValue.BuiltIn)
 			{
