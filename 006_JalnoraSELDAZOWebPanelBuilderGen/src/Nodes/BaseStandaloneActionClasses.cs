@@ -144,6 +144,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					else
 					{
+						sb.AppendLine("Do " + gridNode.ResetMultirowIterator());
 						DoUserEvent(sb);
 					}
 					sb.Append("\r\nEndIf");
