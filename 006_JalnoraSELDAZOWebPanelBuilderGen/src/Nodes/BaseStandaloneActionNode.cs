@@ -94,7 +94,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// The user routine is called only after the log code, so the access is logged before
 			// the user's action runs.
-			sb.Append($"Do {this.GetInternalName("UserSub")}");
+			sb.AppendLine($"Do {this.GetInternalName("UserSub")}");
 		}
 
 		private void LogActionAccess(StringBuilder sb, BaseGridNode containerGrid, ActivityLog.GridKey gridKey)
@@ -253,18 +253,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				StringBuilder sb = new StringBuilder();
 				string actvar = "&" + FormDesignerPart.RootElement.GetInternalName("ActivityListItem");
 
-				// Each statement is appended with no separator between them, so the caller
-				// receives one unbroken string of generated statements.
-				sb.Append($"{actvar} = new()");
+				// Each statement is appended on its own line, so the caller receives one
+				// generated statement per line.
+				sb.AppendLine($"{actvar} = new()");
 				// Names are emitted as !"..." literals with the property text inserted as is; a
 				// value containing a double quote would break the generated literal.
-				sb.Append($"{actvar}.Activity.EntityName = !\"{EntityName}\"");
-				sb.Append($"{actvar}.Activity.TransactionName = !\"{TransactionName}\"");
-				sb.Append($"{actvar}.Activity.UserActivityType = !\"{ActivityName}\"");
-				sb.Append($"{actvar}.Activity.PgmName = &Pgmname");
-				sb.Append($"{actvar}.Activity.StandardActivityType = SELDAZOStandardActivityType.{StandardActivityType}");
+				sb.AppendLine($"{actvar}.Activity.EntityName = !\"{EntityName}\"");
+				sb.AppendLine($"{actvar}.Activity.TransactionName = !\"{TransactionName}\"");
+				sb.AppendLine($"{actvar}.Activity.UserActivityType = !\"{ActivityName}\"");
+				sb.AppendLine($"{actvar}.Activity.PgmName = &Pgmname");
+				sb.AppendLine($"{actvar}.Activity.StandardActivityType = SELDAZOStandardActivityType.{StandardActivityType}");
 				// The item is only added to the list after all its Activity fields are assigned.
-				sb.Append("&" + FormDesignerPart.RootElement.GetInternalName("ActivityList") + ".Add(" + actvar + ")");
+				sb.AppendLine("&" + FormDesignerPart.RootElement.GetInternalName("ActivityList") + ".Add(" + actvar + ")");
 
 				return sb.ToString();
 			}
