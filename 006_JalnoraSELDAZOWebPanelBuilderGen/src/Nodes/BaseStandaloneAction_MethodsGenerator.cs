@@ -60,8 +60,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 eventCode.AppendLine(@"For Each line in " + Wrap(this.GetParent<BaseGridNode>(), "Grid"));
                 eventCode.AppendLine(@"If " + string.Join(@" and ", equalCodeConditions.ToArray()));
                 DoUserEvent(eventCode);
-                // Leaves the loop after the first match; the SDT and variable branches below have
-                // no Exit and run the event for every matching row.
+                // Leaves the loop after the first match, as do the SDT and variable branches
+                // below.
                 eventCode.AppendLine(@"Exit");
                 eventCode.AppendLine(@"EndIf");
                 eventCode.AppendLine(@"EndFor");
@@ -74,6 +74,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 eventCode.AppendLine(@"For Each line in " + Wrap(this.GetParent<BaseGridNode>(), "Grid"));
                 eventCode.AppendLine(@"If " + string.Join(@" and ", rowCodeConditions.ToArray()));
                 DoUserEvent(eventCode);
+                eventCode.AppendLine(@"Exit");
                 eventCode.AppendLine(@"EndIf");
                 eventCode.AppendLine(@"EndFor");
             }
@@ -84,6 +85,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 eventCode.AppendLine(@"For Each line in " + Wrap(this.GetParent<BaseGridNode>(), "Grid"));
                 eventCode.AppendLine(@"If " + string.Join(@" and ", variableCodeConditions.ToArray()));
                 DoUserEvent(eventCode);
+                eventCode.AppendLine(@"Exit");
                 eventCode.AppendLine(@"EndIf");
                 eventCode.AppendLine(@"EndFor");
             }
