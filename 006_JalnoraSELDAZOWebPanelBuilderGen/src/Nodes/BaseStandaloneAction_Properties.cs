@@ -98,8 +98,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // Disable on a text action is only valid with a condition whose version is not
                     // below 7; image actions and other disable types always pass.
                     return (!(propertyBag.GetPropertyValue<ActionTypeEnum>("Type") == ActionTypeEnum.Text) || (((BaseStandaloneAction.DisableTypeEnum)value) != BaseStandaloneAction.DisableTypeEnum.Disable) || ((propertyBag.GetPropertyValue<Jalnora.SELDAZO.ObjectDesigner.Types.ConditionType>("Condition") != null) && !VersionNumber.LessThan(propertyBag.GetPropertyValue<Jalnora.SELDAZO.ObjectDesigner.Types.ConditionType>("Condition").GXVersion, 7, true)));
-                // Returns true only when the type is not Image.
-                case "DisableImage": return propertyBag.GetPropertyValue<ActionTypeEnum>("Type") != ActionTypeEnum.Image;
+                // Any value is accepted, whatever the type.
+                case "DisableImage": return true;
             }
             throw new WebPanelDesignerException(string.Format(Constants.PropertyValidation_PropertyNotFound, propertyName));
         }
