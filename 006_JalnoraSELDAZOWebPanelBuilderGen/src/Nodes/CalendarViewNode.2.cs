@@ -99,11 +99,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             set { Common.PropertyDefinitions.Calendar.ShowCalendarSelectionProperty.Instance.SetValue(this.Attributes, value); }
         }
 
-        [NodePropertyDefinition(Definition = typeof(Common.PropertyDefinitions.Calendar.ShowCalendarSelectionProperty))]
+        [NodePropertyDefinition(Definition = typeof(Common.PropertyDefinitions.Calendar.ShowViewSelectionProperty))]
         public bool ShowViewSelection
         {
-            get { return Common.PropertyDefinitions.Calendar.ShowCalendarSelectionProperty.Instance.GetValue(this.Attributes); }
-            set { Common.PropertyDefinitions.Calendar.ShowCalendarSelectionProperty.Instance.SetValue(this.Attributes, value); }
+            get { return Common.PropertyDefinitions.Calendar.ShowViewSelectionProperty.Instance.GetValue(this.Attributes); }
+            set { Common.PropertyDefinitions.Calendar.ShowViewSelectionProperty.Instance.SetValue(this.Attributes, value); }
         }
 
         [NodePropertyDefinition(Definition = typeof(Common.PropertyDefinitions.Calendar.StartHourProperty))]
