@@ -94,11 +94,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             set => ShowCalendarSelectionProperty.Instance.SetValue(Attributes, value);
         }
 
-        [NodePropertyDefinition(Definition = typeof(ShowCalendarSelectionProperty))]
+        [NodePropertyDefinition(Definition = typeof(ShowViewSelectionProperty))]
         public bool ShowViewSelection
         {
-            get => ShowCalendarSelectionProperty.Instance.GetValue(Attributes);
-            set => ShowCalendarSelectionProperty.Instance.SetValue(Attributes, value);
+            get => ShowViewSelectionProperty.Instance.GetValue(Attributes);
+            set => ShowViewSelectionProperty.Instance.SetValue(Attributes, value);
         }
 
         [NodePropertyDefinition(Definition = typeof(StartHourProperty))]
