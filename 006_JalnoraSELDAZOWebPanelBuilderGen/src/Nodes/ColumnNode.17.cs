@@ -185,7 +185,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// Wraps the generated attributes in one table cell, passing the alignment enum names plus
         /// Width and Height as given.
         /// </summary>
-        public string GetWebForm(Genexus.Common.Parts.WebFormPart webFormPart)
+        public string GetWebForm(Artech.Genexus.Common.Parts.WebFormPart webFormPart)
         {
             StringBuilder str = new StringBuilder();
 
