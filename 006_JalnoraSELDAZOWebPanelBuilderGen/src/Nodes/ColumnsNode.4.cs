@@ -43,7 +43,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// The default value resolver for Theme is GetDefaultValue below; note its result depends
         /// on ContentDistribution, not on ResponsiveSizes.
         /// </summary>
-        [BaseDesignerNodeDefaultValueResolver("ResponsiveSizes")]
+        [BaseDesignerNodeDefaultValueResolver("ContentDistribution")]
         [NodePropertyDefinition]
         [Description("Class")]
         [BaseClassType(BaseClassTypesEnum.FlexContainerStyle)]

@@ -58,7 +58,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         [NodePropertyDefinition]
-        [BaseDesignerNodeDefaultValueResolver(nameof(ResponsiveSizes))]
+        [BaseDesignerNodeDefaultValueResolver(nameof(ContentDistribution))]
         [BaseClassType(BaseClassTypesEnum.WebPanel | BaseClassTypesEnum.Block)]
         [Category("Appearance")]
         [System.ComponentModel.Description("Class")]
