@@ -46,10 +46,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         #endregion
 		#region Properties
 		/// <summary>
-		/// Theme's default is recomputed when ResponsiveSizes changes, through GetDefaultValue
+		/// Theme's default is recomputed when ContentDistribution changes, through GetDefaultValue
 		/// below.
 		/// </summary>
-		[BaseDesignerNodeDefaultValueResolver("ResponsiveSizes")]
+		[BaseDesignerNodeDefaultValueResolver("ContentDistribution")]
 		[NodePropertyDefinition]
 		[Description("Class")]
 		[Jalnora.SELDAZO.ObjectDesigner.Types.Options.BaseClassType(BaseClassTypesEnum.WebObjectsStyles)]
@@ -90,10 +90,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (propertyName == "CellPadding" || propertyName == "CellSpacing")
 			{
-				// Padding and spacing are hidden when the root web form uses the standard
+				// Padding and spacing are shown only when the root web form uses the standard
 				// generator. The cast assumes the root element is a WebFormNode.
 				WebFormNode webFormNode = FormDesignerPart.RootElement as WebFormNode;
-				return webFormNode.WebFormGenerator != WebFormGenerators_Enum.StandardGenerator;
+				return webFormNode.WebFormGenerator == WebFormGenerators_Enum.StandardGenerator;
 			}
 			throw new WebPanelDesignerException(string.Format(Messages.PELRETECNoVisibleResolverImplemented, propertyName, Path));
 		}
