@@ -94,8 +94,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case nameof(CellPadding):
 				case nameof(CellSpacing):
 					// Cell padding and spacing apply only to the classic table markup, so they are
-					// hidden when the root form uses the Original generator.
-					return ((FormDesignerPart.RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.Original);
+					// hidden when the root form uses the Responsive generator.
+					return ((FormDesignerPart.RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.Responsive);
 				default:
 					// Any property routed here without its own case throws, so a new
 					// visibility-resolved property needs a case here.
