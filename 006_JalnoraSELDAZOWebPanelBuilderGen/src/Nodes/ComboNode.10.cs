@@ -488,12 +488,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
 				if (FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().AddStartEndCaptionInComboActions) {
 					// The placeholder item always has the empty value, and the Do Case in
-					// GetMethod tests for that value. The caption is placed inside quotes without
-					// escaping, so a quote character in it ends the literal early.
-					sb.AppendLine("&" + GetVariableNameFromId("Combo") + ".AddItem(!'', K2BSymbols.ComboActionStartCaption + '" + Caption + "' + K2BSymbols.ComboActionEndCaption)");
+					// GetMethod tests for that value. The caption is placed inside quotes with any
+					// quote character in it doubled, so the literal stays whole.
+					sb.AppendLine("&" + GetVariableNameFromId("Combo") + ".AddItem(!'', K2BSymbols.ComboActionStartCaption + '" + Caption.Replace("'", "''") + "' + K2BSymbols.ComboActionEndCaption)");
 				}
 				else {
-	                sb.AppendLine("&" + this.GetVariableNameFromId("Combo") + ".AddItem(!'', '" + Caption + "')");
+	                sb.AppendLine("&" + this.GetVariableNameFromId("Combo") + ".AddItem(!'', '" + Caption.Replace("'", "''") + "')");
 				}
             }
         }
