@@ -539,7 +539,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// </summary>
         public void AppendClearComboContentsCode(string tabs, StringBuilder sb)
         {
-            sb.AppendLine("&" + GetVariableNameFromId("Combo") + ".Clear()");
+            sb.AppendLine("\r\n" + tabs + "&" + GetVariableNameFromId("Combo") + ".Clear()");
             if (!string.IsNullOrEmpty(Caption))
             {
                 if (FormDesignerPart.GetSettingsProperties<Settings.WebPanelDesignerSettings>().AddStartEndCaptionInComboActions)
