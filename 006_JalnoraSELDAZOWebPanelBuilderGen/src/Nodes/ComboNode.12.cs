@@ -454,6 +454,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (event_type == Event_Type.Load && this.Parent is GridColumnsNode)
 				{
 					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})", this.GetVariableNameFromId("Action"), this.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(((KBObjectPart)this.FormDesignerPart).Model), tabs);
+					sb.AppendLine();
 				}
 
 				// The list is cleared before items are added, so running it again on each Refresh
