@@ -407,7 +407,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// in Load.
 				if (event_type == Event_Type.Load && this.Parent is GridColumnsNode)
 				{
-					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})", 
+					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})\r\n", 
 						GetVariableNameFromId("Action"),
 						FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model),
 						tabs);
