@@ -350,6 +350,13 @@ namespace Tests
             Assert.Matches(@"Sub 'UpdateVisibility_ActionGroup'\s+If False\s", events);
         }
 
+        [Fact]
+        public void GridColumn_OfAnAttributeDeletedSince_IsGenerated()
+        {
+            // The column takes the grid's attribute class (the save threw reading the deleted attribute's type for it).
+            Assert.Contains("<item class=\"Attribute_Grid\"", InStart(d => d.GenerateGridColumnOfADeletedAttribute())[0]);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -933,6 +940,21 @@ namespace Tests
                 action.Parent.RemoveChild(action);
             Save(part);
             return new[] { panel.Events.Source };
+        });
+
+        // The sample's panel with a grid of customers holding a column on an attribute deleted since, saved: its form.
+        public string[] GenerateGridColumnOfADeletedAttribute() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            KBObject deleted = Get("InvoiceDate");
+            ((Web.AttributeNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.AttributeNode))).Attribute = new KBObjectReference(deleted);
+            deleted.Delete();
+            Save(part);
+            return new[] { panel.WebForm.EditableContent };
         });
     }
 }
