@@ -357,6 +357,22 @@ namespace Tests
             Assert.Contains("<item class=\"Attribute_Grid\"", InStart(d => d.GenerateGridColumnOfADeletedAttribute())[0]);
         }
 
+        [Fact]
+        public void CalendarView_WithoutViewSelection_KeepsItsCalendarSelection()
+        {
+            // The calendar's user control takes each of the two selections from its own property.
+            string form = InStart(d => d.CalendarViewWithoutViewSelectionForm())[0];
+            Assert.Contains("ShowViewSelection=\"False\"", form);
+            Assert.Contains("ShowCalendarSelection=\"True\"", form);
+        }
+
+        [Fact]
+        public void Columns_OfEveryClassicGenerator_OfferTheirCellPadding()
+        {
+            // Every generator but the responsive one writes the columns' classic table, which takes their padding and spacing.
+            Assert.Equal(new[] { true, true, false }, s_start.Value.CellPaddingOfColumnsIsOffered());
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -956,5 +972,38 @@ namespace Tests
             Save(part);
             return new[] { panel.WebForm.EditableContent };
         });
+
+        // A calendar view of a collection view of the sample's panel, whose view selection is turned off: the form it writes in
+        // its collection view (the collection view's save calls it), with the tools' user controls imported as the preview imports them.
+        public string[] CalendarViewWithoutViewSelectionForm() => Reported(() =>
+        {
+            OpenSample();
+            LanviRa.Utils.ImportExport.ImportXPZ(m_kb.DesignModel, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Packages", "LanviRa", "UserControls.xml"), null);
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            BaseDesignerNode view = Add(part.RootElement, typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.CollectionViewNode", true));
+            var calendar = (Web.CalendarViewNode)Add(view, typeof(Web.CalendarViewNode));
+            calendar.ShowViewSelection = false;
+            return new[] { calendar.GetAbstractWebForm() };
+        });
+
+        // Columns in a group of the panel: whether the designer shows their cell padding under the Original, Standard and Responsive generators.
+        public bool[] CellPaddingOfColumnsIsOffered()
+        {
+            OpenSample();
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            BaseDesignerNode columns = Add(Add(part.RootElement, typeof(Web.GroupNode)), typeof(Web.ColumnsNode));
+            var form = (Web.WebFormNode)part.RootElement;
+            var generators = new[] { Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.Original,
+                Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.Standard, Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.Responsive };
+            // A loop, not a lambda: a closure over the part's nodes would hold a field of the part's type, which the test assembly's
+            // own domain cannot load.
+            bool[] offered = new bool[generators.Length];
+            for (int i = 0; i < generators.Length; i++)
+            {
+                form.WebFormGenerator = generators[i];
+                offered[i] = columns.Attributes.GetProperties()["CellPadding"].IsBrowsable;
+            }
+            return offered;
+        }
     }
 }
