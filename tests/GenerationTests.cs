@@ -373,6 +373,26 @@ namespace Tests
             Assert.Equal(new[] { true, true, false }, s_start.Value.CellPaddingOfColumnsIsOffered());
         }
 
+        [Fact]
+        public void SingleSelectionAction_OnAGridWithoutBaseTable_KeepsTheGridFromReloadingWhenItStops()
+        {
+            // A grid of variables whose rows are selected the current way: the single-selection action stops with a message
+            // when no row or more than one is selected, and turns the grid's Reload off first, as the multiple-selection
+            // action does (it showed both messages with Reload left on).
+            string events = InStart(d => d.GenerateSingleSelectionActionOnAGridOfVariables())[0];
+            Assert.Matches(@"Event 'E_Action'\s[^']*If &SelectedRows_Grid = 0\s+&Reload_Grid = False\s+LanviRaMsg", events);
+            Assert.Matches(@"Event 'E_Action'\s[^']*If &SelectedRows_Grid > 1\s+&Reload_Grid = False\s+LanviRaMsg", events);
+        }
+
+        [Fact]
+        public void ConditionalConfirmAction_InAGridOfVariables_RunsItsEventOnTheFirstMatchingLineOnly()
+        {
+            // A row action confirmed on condition in a grid of variables: once confirmed, its row-position subroutine runs the
+            // event on the line whose key matches and leaves the loop, as with a base table (it ran it on every matching line).
+            string events = InStart(d => d.GenerateConditionalConfirmActionInAGridOfVariables())[0];
+            Assert.Matches(@"Sub 'E_SetRowPosition\(Action\)'\s[^']*If &Code = &GridKey_Code\s+Do 'U_Action'\s+Exit\s+EndIf", events);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -1005,5 +1025,43 @@ namespace Tests
             }
             return offered;
         }
+
+        // The sample's smooth panel, on the current row selection, with a grid of one variable, its selected key, and two actions
+        // of the grid: one of single selection and one of multiple selection (which makes the grid's rows selectable). Saved: its events.
+        public string[] GenerateSingleSelectionActionOnAGridOfVariables() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            part.RootElement.Attributes.SetPropertyValue("WebUX", "SMOOTH");
+            ((Web.WebFormNode)part.RootElement).UseDeprecatedMultirowLogic = false;
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            var code = (Web.VariableNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.VariableNode));
+            code.InternalName = "Code";
+            code.SelectedKey = true;
+            BaseDesignerNode actions = Add(grid, typeof(Web.ActionsNode));
+            ((Web.ActionNode)Add(actions, typeof(Web.ActionNode))).RowSelection = Web.BaseStandaloneAction.RowSelectionEnum.Single;
+            ((Web.ActionNode)Add(actions, typeof(Web.ActionNode))).RowSelection = Web.BaseStandaloneAction.RowSelectionEnum.Multiple;
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        // The sample's panel with a grid of one variable, its selected key, and a text action among its columns confirmed on
+        // condition. Saved: its events.
+        public string[] GenerateConditionalConfirmActionInAGridOfVariables() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var columns = Add(part.RootElement, typeof(Web.GridNode)).GetChildByType<Web.GridColumnsNode>();
+            var code = (Web.VariableNode)Add(columns, typeof(Web.VariableNode));
+            code.InternalName = "Code";
+            code.SelectedKey = true;
+            var action = (Web.ActionNode)Add(columns, typeof(Web.ActionNode));
+            action.Type = Web.ActionTypeEnum.Text;
+            action.Confirm = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ConfirmTypeEnum.Conditional;
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
     }
 }
