@@ -393,6 +393,15 @@ namespace Tests
             Assert.Matches(@"Sub 'E_SetRowPosition\(Action\)'\s[^']*If &Code = &GridKey_Code\s+Do 'U_Action'\s+Exit\s+EndIf", events);
         }
 
+        [Fact]
+        public void GridColumn_OfAGridWhoseTransactionIsDeletedSince_IsGenerated()
+        {
+            // A grid whose base transaction was deleted since has no description attribute to show at extra small widths, so its
+            // column hides there (the save threw reading the deleted transaction's structure for that default).
+            Assert.Matches("<item class=\"Attribute_Grid\" attribute=\"CustomerName\"[^>]* ColumnClass=\"LanviRaGridColumn InvisibleInExtraSmallColumn\"",
+                InStart(d => d.GenerateGridColumnOfADeletedTransaction())[0]);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -1062,6 +1071,22 @@ namespace Tests
             action.Confirm = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ConfirmTypeEnum.Conditional;
             Save(part);
             return new[] { panel.Events.Source };
+        });
+
+        // The sample's panel with a grid of customers holding a column on the customer's name, the transaction deleted since,
+        // saved: its form.
+        public string[] GenerateGridColumnOfADeletedTransaction() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            KBObject deleted = Get("Customer");
+            grid.BaseTrn = new KBObjectReference(deleted);
+            ((Web.AttributeNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.AttributeNode))).Attribute = new KBObjectReference(Get("CustomerName"));
+            deleted.Delete();
+            Save(part);
+            return new[] { panel.WebForm.EditableContent };
         });
     }
 }
