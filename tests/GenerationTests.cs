@@ -350,6 +350,58 @@ namespace Tests
             Assert.Matches(@"Sub 'UpdateVisibility_ActionGroup'\s+If False\s", events);
         }
 
+        [Fact]
+        public void GridColumn_OfAnAttributeDeletedSince_IsGenerated()
+        {
+            // The column takes the grid's attribute class (the save threw reading the deleted attribute's type for it).
+            Assert.Contains("<item class=\"Attribute_Grid\"", InStart(d => d.GenerateGridColumnOfADeletedAttribute())[0]);
+        }
+
+        [Fact]
+        public void CalendarView_WithoutViewSelection_KeepsItsCalendarSelection()
+        {
+            // The calendar's user control takes each of the two selections from its own property.
+            string form = InStart(d => d.CalendarViewWithoutViewSelectionForm())[0];
+            Assert.Contains("ShowViewSelection=\"False\"", form);
+            Assert.Contains("ShowCalendarSelection=\"True\"", form);
+        }
+
+        [Fact]
+        public void Columns_OfEveryClassicGenerator_OfferTheirCellPadding()
+        {
+            // Every generator but the responsive one writes the columns' classic table, which takes their padding and spacing.
+            Assert.Equal(new[] { true, true, false }, s_start.Value.CellPaddingOfColumnsIsOffered());
+        }
+
+        [Fact]
+        public void SingleSelectionAction_OnAGridWithoutBaseTable_KeepsTheGridFromReloadingWhenItStops()
+        {
+            // A grid of variables whose rows are selected the current way: the single-selection action stops with a message
+            // when no row or more than one is selected, and turns the grid's Reload off first, as the multiple-selection
+            // action does (it showed both messages with Reload left on).
+            string events = InStart(d => d.GenerateSingleSelectionActionOnAGridOfVariables())[0];
+            Assert.Matches(@"Event 'E_Action'\s[^']*If &SelectedRows_Grid = 0\s+&Reload_Grid = False\s+LanviRaMsg", events);
+            Assert.Matches(@"Event 'E_Action'\s[^']*If &SelectedRows_Grid > 1\s+&Reload_Grid = False\s+LanviRaMsg", events);
+        }
+
+        [Fact]
+        public void ConditionalConfirmAction_InAGridOfVariables_RunsItsEventOnTheFirstMatchingLineOnly()
+        {
+            // A row action confirmed on condition in a grid of variables: once confirmed, its row-position subroutine runs the
+            // event on the line whose key matches and leaves the loop, as with a base table (it ran it on every matching line).
+            string events = InStart(d => d.GenerateConditionalConfirmActionInAGridOfVariables())[0];
+            Assert.Matches(@"Sub 'E_SetRowPosition\(Action\)'\s[^']*If &Code = &GridKey_Code\s+Do 'U_Action'\s+Exit\s+EndIf", events);
+        }
+
+        [Fact]
+        public void GridColumn_OfAGridWhoseTransactionIsDeletedSince_IsGenerated()
+        {
+            // A grid whose base transaction was deleted since has no description attribute to show at extra small widths, so its
+            // column hides there (the save threw reading the deleted transaction's structure for that default).
+            Assert.Matches("<item class=\"Attribute_Grid\" attribute=\"CustomerName\"[^>]* ColumnClass=\"LanviRaGridColumn InvisibleInExtraSmallColumn\"",
+                InStart(d => d.GenerateGridColumnOfADeletedTransaction())[0]);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -933,6 +985,108 @@ namespace Tests
                 action.Parent.RemoveChild(action);
             Save(part);
             return new[] { panel.Events.Source };
+        });
+
+        // The sample's panel with a grid of customers holding a column on an attribute deleted since, saved: its form.
+        public string[] GenerateGridColumnOfADeletedAttribute() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            KBObject deleted = Get("InvoiceDate");
+            ((Web.AttributeNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.AttributeNode))).Attribute = new KBObjectReference(deleted);
+            deleted.Delete();
+            Save(part);
+            return new[] { panel.WebForm.EditableContent };
+        });
+
+        // A calendar view of a collection view of the sample's panel, whose view selection is turned off: the form it writes in
+        // its collection view (the collection view's save calls it), with the tools' user controls imported as the preview imports them.
+        public string[] CalendarViewWithoutViewSelectionForm() => Reported(() =>
+        {
+            OpenSample();
+            LanviRa.Utils.ImportExport.ImportXPZ(m_kb.DesignModel, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Packages", "LanviRa", "UserControls.xml"), null);
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            BaseDesignerNode view = Add(part.RootElement, typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.CollectionViewNode", true));
+            var calendar = (Web.CalendarViewNode)Add(view, typeof(Web.CalendarViewNode));
+            calendar.ShowViewSelection = false;
+            return new[] { calendar.GetAbstractWebForm() };
+        });
+
+        // Columns in a group of the panel: whether the designer shows their cell padding under the Original, Standard and Responsive generators.
+        public bool[] CellPaddingOfColumnsIsOffered()
+        {
+            OpenSample();
+            FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            BaseDesignerNode columns = Add(Add(part.RootElement, typeof(Web.GroupNode)), typeof(Web.ColumnsNode));
+            var form = (Web.WebFormNode)part.RootElement;
+            var generators = new[] { Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.Original,
+                Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.Standard, Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.Responsive };
+            // A loop, not a lambda: a closure over the part's nodes would hold a field of the part's type, which the test assembly's
+            // own domain cannot load.
+            bool[] offered = new bool[generators.Length];
+            for (int i = 0; i < generators.Length; i++)
+            {
+                form.WebFormGenerator = generators[i];
+                offered[i] = columns.Attributes.GetProperties()["CellPadding"].IsBrowsable;
+            }
+            return offered;
+        }
+
+        // The sample's smooth panel, on the current row selection, with a grid of one variable, its selected key, and two actions
+        // of the grid: one of single selection and one of multiple selection (which makes the grid's rows selectable). Saved: its events.
+        public string[] GenerateSingleSelectionActionOnAGridOfVariables() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            part.RootElement.Attributes.SetPropertyValue("WebUX", "SMOOTH");
+            ((Web.WebFormNode)part.RootElement).UseDeprecatedMultirowLogic = false;
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            var code = (Web.VariableNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.VariableNode));
+            code.InternalName = "Code";
+            code.SelectedKey = true;
+            BaseDesignerNode actions = Add(grid, typeof(Web.ActionsNode));
+            ((Web.ActionNode)Add(actions, typeof(Web.ActionNode))).RowSelection = Web.BaseStandaloneAction.RowSelectionEnum.Single;
+            ((Web.ActionNode)Add(actions, typeof(Web.ActionNode))).RowSelection = Web.BaseStandaloneAction.RowSelectionEnum.Multiple;
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        // The sample's panel with a grid of one variable, its selected key, and a text action among its columns confirmed on
+        // condition. Saved: its events.
+        public string[] GenerateConditionalConfirmActionInAGridOfVariables() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var columns = Add(part.RootElement, typeof(Web.GridNode)).GetChildByType<Web.GridColumnsNode>();
+            var code = (Web.VariableNode)Add(columns, typeof(Web.VariableNode));
+            code.InternalName = "Code";
+            code.SelectedKey = true;
+            var action = (Web.ActionNode)Add(columns, typeof(Web.ActionNode));
+            action.Type = Web.ActionTypeEnum.Text;
+            action.Confirm = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ConfirmTypeEnum.Conditional;
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        // The sample's panel with a grid of customers holding a column on the customer's name, the transaction deleted since,
+        // saved: its form.
+        public string[] GenerateGridColumnOfADeletedTransaction() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            KBObject deleted = Get("Customer");
+            grid.BaseTrn = new KBObjectReference(deleted);
+            ((Web.AttributeNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.AttributeNode))).Attribute = new KBObjectReference(Get("CustomerName"));
+            deleted.Delete();
+            Save(part);
+            return new[] { panel.WebForm.EditableContent };
         });
     }
 }
