@@ -351,10 +351,15 @@ namespace Tests
         }
 
         [Fact]
-        public void GridColumn_OfAnAttributeDeletedSince_IsGenerated()
+        public void GridColumn_OnAnObjectDeletedSince_IsGenerated()
         {
-            // The column takes the grid's attribute class (the save threw reading the deleted attribute's type for it).
-            Assert.Contains("<item class=\"Attribute_Grid\"", InStart(d => d.GenerateGridColumnOfADeletedAttribute())[0]);
+            // A column on an attribute deleted since takes the grid's attribute class (the save threw reading the deleted
+            // attribute's type for it).
+            Assert.Contains("<item class=\"Attribute_Grid\"", InStart(d => d.GenerateGridColumnAfterDeleting("InvoiceDate", "InvoiceDate"))[0]);
+            // A grid whose base transaction was deleted since has no description attribute to show at extra small widths, so its
+            // column hides there (the save threw reading the deleted transaction's structure for that default).
+            Assert.Matches("<item class=\"Attribute_Grid\" attribute=\"CustomerName\"[^>]* ColumnClass=\"LanviRaGridColumn InvisibleInExtraSmallColumn\"",
+                InStart(d => d.GenerateGridColumnAfterDeleting("CustomerName", "Customer"))[0]);
         }
 
         [Fact]
@@ -391,15 +396,6 @@ namespace Tests
             // event on the line whose key matches and leaves the loop, as with a base table (it ran it on every matching line).
             string events = InStart(d => d.GenerateConditionalConfirmActionInAGridOfVariables())[0];
             Assert.Matches(@"Sub 'E_SetRowPosition\(Action\)'\s[^']*If &Code = &GridKey_Code\s+Do 'U_Action'\s+Exit\s+EndIf", events);
-        }
-
-        [Fact]
-        public void GridColumn_OfAGridWhoseTransactionIsDeletedSince_IsGenerated()
-        {
-            // A grid whose base transaction was deleted since has no description attribute to show at extra small widths, so its
-            // column hides there (the save threw reading the deleted transaction's structure for that default).
-            Assert.Matches("<item class=\"Attribute_Grid\" attribute=\"CustomerName\"[^>]* ColumnClass=\"LanviRaGridColumn InvisibleInExtraSmallColumn\"",
-                InStart(d => d.GenerateGridColumnOfADeletedTransaction())[0]);
         }
 
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
@@ -987,17 +983,17 @@ namespace Tests
             return new[] { panel.Events.Source };
         });
 
-        // The sample's panel with a grid of customers holding a column on an attribute deleted since, saved: its form.
-        public string[] GenerateGridColumnOfADeletedAttribute() => Reported(() =>
+        // The sample's panel with a grid of customers holding a column on the given attribute, the given object (the attribute
+        // or the grid's transaction) deleted since, saved: its form.
+        public string[] GenerateGridColumnAfterDeleting(string attribute, string deleted) => Reported(() =>
         {
             OpenSample();
             var panel = (WebPanel)Get("CustomerList");
             FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
             var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
             grid.BaseTrn = new KBObjectReference(Get("Customer"));
-            KBObject deleted = Get("InvoiceDate");
-            ((Web.AttributeNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.AttributeNode))).Attribute = new KBObjectReference(deleted);
-            deleted.Delete();
+            ((Web.AttributeNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.AttributeNode))).Attribute = new KBObjectReference(Get(attribute));
+            Get(deleted).Delete();
             Save(part);
             return new[] { panel.WebForm.EditableContent };
         });
@@ -1071,22 +1067,6 @@ namespace Tests
             action.Confirm = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ConfirmTypeEnum.Conditional;
             Save(part);
             return new[] { panel.Events.Source };
-        });
-
-        // The sample's panel with a grid of customers holding a column on the customer's name, the transaction deleted since,
-        // saved: its form.
-        public string[] GenerateGridColumnOfADeletedTransaction() => Reported(() =>
-        {
-            OpenSample();
-            var panel = (WebPanel)Get("CustomerList");
-            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
-            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
-            KBObject deleted = Get("Customer");
-            grid.BaseTrn = new KBObjectReference(deleted);
-            ((Web.AttributeNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.AttributeNode))).Attribute = new KBObjectReference(Get("CustomerName"));
-            deleted.Delete();
-            Save(part);
-            return new[] { panel.WebForm.EditableContent };
         });
     }
 }
