@@ -1031,6 +1031,17 @@ namespace Tests
             return offered;
         }
 
+        // A grid of the panel whose one column is a variable, Code, marked as its selected key. (Typed by the designer's own
+        // node class: a signature naming the part's types fails the test discovery, which cannot load the part.)
+        static BaseDesignerNode AddGridKeyedByAVariable(FormDesignerPart part)
+        {
+            BaseDesignerNode grid = Add(part.RootElement, typeof(Web.GridNode));
+            var code = (Web.VariableNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.VariableNode));
+            code.InternalName = "Code";
+            code.SelectedKey = true;
+            return grid;
+        }
+
         // The sample's smooth panel, on the current row selection, with a grid of one variable, its selected key, and two actions
         // of the grid: one of single selection and one of multiple selection (which makes the grid's rows selectable). Saved: its events.
         public string[] GenerateSingleSelectionActionOnAGridOfVariables() => Reported(() =>
@@ -1040,11 +1051,7 @@ namespace Tests
             FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
             part.RootElement.Attributes.SetPropertyValue("WebUX", "SMOOTH");
             ((Web.WebFormNode)part.RootElement).UseDeprecatedMultirowLogic = false;
-            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
-            var code = (Web.VariableNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.VariableNode));
-            code.InternalName = "Code";
-            code.SelectedKey = true;
-            BaseDesignerNode actions = Add(grid, typeof(Web.ActionsNode));
+            BaseDesignerNode actions = Add(AddGridKeyedByAVariable(part), typeof(Web.ActionsNode));
             ((Web.ActionNode)Add(actions, typeof(Web.ActionNode))).RowSelection = Web.BaseStandaloneAction.RowSelectionEnum.Single;
             ((Web.ActionNode)Add(actions, typeof(Web.ActionNode))).RowSelection = Web.BaseStandaloneAction.RowSelectionEnum.Multiple;
             Save(part);
@@ -1058,11 +1065,7 @@ namespace Tests
             OpenSample();
             var panel = (WebPanel)Get("CustomerList");
             FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
-            var columns = Add(part.RootElement, typeof(Web.GridNode)).GetChildByType<Web.GridColumnsNode>();
-            var code = (Web.VariableNode)Add(columns, typeof(Web.VariableNode));
-            code.InternalName = "Code";
-            code.SelectedKey = true;
-            var action = (Web.ActionNode)Add(columns, typeof(Web.ActionNode));
+            var action = (Web.ActionNode)Add(AddGridKeyedByAVariable(part).GetChildByType<Web.GridColumnsNode>(), typeof(Web.ActionNode));
             action.Type = Web.ActionTypeEnum.Text;
             action.Confirm = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ConfirmTypeEnum.Conditional;
             Save(part);
