@@ -440,6 +440,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					//In grid columns the action image is set in the load event.
 					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})", GetVariableNameFromId("Action"), FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
+					sb.AppendLine();
 				}
 
 				// The combo is cleared before refilling because this code runs on every Refresh or
