@@ -421,7 +421,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// so its image is assigned only in that case.
 				if (event_type == Event_Type.Load && base.Parent is GridColumnsNode)
 				{
-					stringBuilder.AppendFormat("\r\n{2}&{0}.FromImage({1})", GetVariableNameFromId("Action"), base.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
+					stringBuilder.AppendFormat("\r\n{2}&{0}.FromImage({1})\r\n", GetVariableNameFromId("Action"), base.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
 				}
 				// The list is cleared first so that repeated Refresh or per-row Load calls do not
 				// accumulate duplicate items.
