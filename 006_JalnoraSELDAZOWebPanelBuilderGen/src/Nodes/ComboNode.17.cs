@@ -430,7 +430,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// it is set only there.
 				if(event_type == Event_Type.Load && this.Parent is GridColumnsNode)
 				{
-					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})", GetVariableNameFromId("Action"), FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
+					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})\r\n", GetVariableNameFromId("Action"), FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
 				}
 
 				// Clearing first keeps repeated Refresh or Load runs from piling up duplicate
