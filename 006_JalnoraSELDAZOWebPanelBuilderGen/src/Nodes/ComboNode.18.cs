@@ -553,9 +553,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public string GetVisibilityCheckCondition()
         {
-            // The combo counts as visible while any item remains after permission and condition
+            // The combo counts as visible while any action item remains after permission and condition
             // removals.
-            return "&" + GetVariableNameFromId("Combo") + ".Count > 0";
+            return "&" + GetVariableNameFromId("Combo") + ".Count > " + (string.IsNullOrEmpty(Caption) ? "0" : "1");
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
