@@ -454,7 +454,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// configured selector image.
 				if (event_type == Event_Type.Load && this.Parent is GridColumnsNode)
 				{
-					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})", GetVariableNameFromId("Action"),
+					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})\r\n", GetVariableNameFromId("Action"),
 						FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
 				}
 
