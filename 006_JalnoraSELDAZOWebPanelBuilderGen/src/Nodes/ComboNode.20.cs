@@ -632,12 +632,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
         /// <summary>
-        /// The combo counts as visible while it still has at least one item after the security and
-        /// condition removals.
+        /// The combo counts as visible while it still has at least one action item after the security
+        /// and condition removals.
         /// </summary>
         public string GetVisibilityCheckCondition()
         {
-            return "&" + this.GetVariableNameFromId("Combo") + ".Count > 0";
+            return "&" + this.GetVariableNameFromId("Combo") + ".Count > " + (string.IsNullOrEmpty(this.Caption) ? "0" : "1");
         }
 
         public bool HasConditionalVisibility()
