@@ -539,7 +539,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		public void AppendClearComboContentsCode(string tabs, StringBuilder sb)
 		{
-			sb.AppendLine("&" + this.GetVariableNameFromId("Combo") + ".Clear()");
+			sb.AppendLine("\r\n" + tabs + "&" + this.GetVariableNameFromId("Combo") + ".Clear()");
 			if (!String.IsNullOrEmpty(this.Caption))
 			{
 				if (!this.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().AddStartEndCaptionInComboActions)
