@@ -381,7 +381,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				StringBuilder sb = new StringBuilder();
 				if (event_type == Event_Type.Load && this.Parent is GridColumnsNode)
-					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})", GetVariableNameFromId("Action"), FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
+					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})\r\n", GetVariableNameFromId("Action"), FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
 
 				// Clearing first keeps a Refresh-time rebuild from duplicating items. The
 				// placeholder item with an empty key is added before the actions so it is listed
