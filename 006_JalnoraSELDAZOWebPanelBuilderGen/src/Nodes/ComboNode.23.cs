@@ -271,7 +271,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             variableprops["ColAutoResize"] = false;
             variableprops["ColWidth"] = FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorWidth;
 
-            sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.SimpleGridVariable(GetVariableNameFromId("Combo"), null, "", null, null));
+            sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.SimpleGridVariable(GetVariableNameFromId("Combo"), null, "", null, variableprops));
 
             if (!s.ExecuteComboActionOnClick)
             {
