@@ -464,7 +464,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // per-row value.
                 if (event_type == Event_Type.Load && Parent is GridColumnsNode)
                 {
-                    sb.AppendFormat("\r\n{2}&{0}.FromImage({1})", this.GetVariableNameFromId("Action"), this.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
+                    sb.AppendFormat("\r\n{2}&{0}.FromImage({1})\r\n", this.GetVariableNameFromId("Action"), this.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
                 }
 
                 // Clearing first and then re-adding keeps the item list from growing each time
