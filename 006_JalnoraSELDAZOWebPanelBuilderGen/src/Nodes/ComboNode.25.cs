@@ -466,7 +466,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // in Load.
                 if (event_type == Event_Type.Load && Parent is GridColumnsNode)
                 {
-                    lInitializeSource.AppendFormat("\r\n{2}&{0}.FromImage({1})", GetVariableNameFromId("Action"),
+                    lInitializeSource.AppendFormat("\r\n{2}&{0}.FromImage({1})\r\n", GetVariableNameFromId("Action"),
                         FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(this.FormDesignerPart.Model),
                         tabs);
                 }
