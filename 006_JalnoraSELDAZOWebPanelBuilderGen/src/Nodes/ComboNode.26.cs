@@ -417,6 +417,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// The grid action column is a bitmap variable, so its image is set per row in
 					// Load. Outside a grid the image is a static control and needs no code.
 					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})", GetVariableNameFromId("Action"), FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
+					sb.AppendLine();
 				}
 				// Clearing comes first so that Refresh, which can run many times, does not pile up
 				// duplicate items.
@@ -554,9 +555,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		#region IGenerator
 		public string GetVisibilityCheckCondition()
 		{
-			// The count includes the blank caption item when one was added. The result is greater
-			// than zero even when every action was removed.
-			return string.Concat("&", GetVariableNameFromId("Combo"), ".Count > 0");
+			// The count includes the blank caption item when one was added, so that item is
+			// excluded from the threshold.
+			return string.Concat("&", GetVariableNameFromId("Combo"), ".Count > ", string.IsNullOrEmpty(this.Caption) ? "0" : "1");
 		}
 
 		public bool HasConditionalVisibility()
