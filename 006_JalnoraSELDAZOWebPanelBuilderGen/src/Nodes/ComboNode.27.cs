@@ -463,7 +463,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         // In grids, the action image is loaded in the load event.
         if (event_type == Event_Type.Load && this.Parent is GridColumnsNode)
         {
-          sb.AppendFormat("\r\n{2}&{0}.FromImage({1})", this.GetVariableNameFromId("Action"), base.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
+          sb.AppendFormat("\r\n{2}&{0}.FromImage({1})\r\n", this.GetVariableNameFromId("Action"), base.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
         }
 
         // The clear must come before the AddItem calls; otherwise items from a previous Load or
