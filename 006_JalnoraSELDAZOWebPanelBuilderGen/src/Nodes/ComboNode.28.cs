@@ -630,8 +630,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public string GetVisibilityCheckCondition()
 		{
 			// After security and condition removals the combo is visible only if some entry
-			// remains; the empty-key caption entry also counts toward Count.
-			return ("&" + GetVariableNameFromId("Combo") + ".Count > 0");
+			// remains; the empty-key caption entry is not counted as an action.
+			return ("&" + GetVariableNameFromId("Combo") + ".Count > " + (string.IsNullOrEmpty(Caption) ? "0" : "1"));
 		}
 		#endregion
 
