@@ -428,7 +428,7 @@ FormDesignerPart.RootElement.GetVariableNameFromId("ActivityList"), afterIndex, 
                 // Si hay un combo dentro de un grid, el valor de la action tiene que estar inicializado en load porque en el refresh el grid no estaría visible, y cargarlo el load no es que sea asi como de rendimiento,
                 // pero es mucho mas impactante cargarlo en el load de los comboactions que muestra el grid
                 if (event_type == Event_Type.Load && Parent is GridColumnsNode)
-                    sb.AppendFormat("\r\n{2}&{0}.FromImage({1})", GetVariableNameFromId("Action"),
+                    sb.AppendFormat("\r\n{2}&{0}.FromImage({1})\r\n", GetVariableNameFromId("Action"),
                         FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
 
                 // The combo is cleared and refilled on every run, so Refresh does not pile up
