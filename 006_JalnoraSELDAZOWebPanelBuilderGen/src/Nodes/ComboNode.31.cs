@@ -415,7 +415,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// The image column variable is assigned per row, which is only possible in Load.
 				if (event_type == Event_Type.Load && Parent is GridColumnsNode)
 				{
-					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})", this.GetVariableNameFromId("Action"), this.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
+					sb.AppendFormat("\r\n{2}&{0}.FromImage({1})\r\n", this.GetVariableNameFromId("Action"), this.FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorImage.GetName(FormDesignerPart.Model), tabs);
 				}
 
 				// The list is cleared before items are added, so repeated Refresh or Load runs do
