@@ -277,7 +277,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			variableProperties["ColAutoResize"] = false;
 			variableProperties["ColWidth"] = FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().ComboSelectorWidth;
 
-			fullTable.Append(WebLayoutHelper.SimpleGridVariable(GetVariableNameFromId("Combo"), null, "", null, null));
+			fullTable.Append(WebLayoutHelper.SimpleGridVariable(GetVariableNameFromId("Combo"), null, "", null, variableProperties));
 			
 			// Action
 			if (!settings.ExecuteComboActionOnClick)
