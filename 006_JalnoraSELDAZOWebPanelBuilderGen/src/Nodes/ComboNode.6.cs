@@ -574,9 +574,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public string GetVisibilityCheckCondition()
 		{
-			// The combo counts as visible only while at least one item is left after permission
-			// and condition trimming, including the caption item if there is one.
-			return "&" + GetVariableNameFromId("Combo") + ".Count > 0";
+			// The combo counts as visible only while at least one action item is left after
+			// permission and condition trimming, not counting the caption item if there is one.
+			return "&" + GetVariableNameFromId("Combo") + ".Count > " + (string.IsNullOrEmpty(Caption) ? "0" : "1");
 		}
 
 
