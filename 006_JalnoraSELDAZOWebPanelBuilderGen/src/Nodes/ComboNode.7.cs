@@ -580,9 +580,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public string GetVisibilityCheckCondition()
         {
-            // The combo counts as visible while any items remain after the permission and
-            // condition removals.
-            return string.Concat("&", this.GetVariableNameFromId("Combo"), ".Count > 0");
+            // The combo counts as visible while any action items remain after the permission and
+            // condition removals; the caption placeholder item is not counted.
+            return string.Concat("&", this.GetVariableNameFromId("Combo"), string.IsNullOrEmpty(this.Caption) ? ".Count > 0" : ".Count > 1");
         }
 
         public bool HasConditionalVisibility()
