@@ -474,13 +474,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// </summary>
         public void AppendClearComboContentsCode(string tabs, StringBuilder sb)
         {
-            sb.AppendLine(@"&" + GetVariableNameFromId("Combo") + @".Clear()");
+            sb.AppendLine();
+            sb.AppendLine(tabs + @"&" + GetVariableNameFromId("Combo") + @".Clear()");
             if (!string.IsNullOrEmpty(Caption))
             {
                 if (FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().AddStartEndCaptionInComboActions)
-                    sb.AppendLine(@"&" + GetVariableNameFromId("Combo") + @".AddItem(!'', SELDAZOSymbols.ComboActionStartCaption + '" + Caption + "' + SELDAZOSymbols.ComboActionEndCaption)");
+                    sb.AppendLine(tabs + @"&" + GetVariableNameFromId("Combo") + @".AddItem(!'', SELDAZOSymbols.ComboActionStartCaption + '" + Caption + "' + SELDAZOSymbols.ComboActionEndCaption)");
                 else
-                    sb.AppendLine(@"&" + GetVariableNameFromId("Combo") + @".AddItem(!'', '" + Caption + "')");
+                    sb.AppendLine(tabs + @"&" + GetVariableNameFromId("Combo") + @".AddItem(!'', '" + Caption + "')");
             }
         }
 
@@ -527,7 +528,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// </summary>
         public string GetVisibilityCheckCondition()
         {
-            return "&" + GetVariableNameFromId("Combo") + ".Count > 0";
+            return "&" + GetVariableNameFromId("Combo") + ".Count > " + (string.IsNullOrEmpty(Caption) ? "0" : "1");
         }
 
         public bool HasConditionalVisibility()
