@@ -626,13 +626,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 				else
 				{
-					// The data provider object is cast without a null check, and its OutputSDT
-					// property is read straight away, so the reference is expected to resolve to a
-					// DataProvider in this model.
+					// A reference that does not resolve to a DataProvider in this model is reported
+					// as an error; otherwise its OutputSDT property is read.
 					Jalnora.Genexus.Common.Objects.DataProvider dataProviderObj = this.DataProvider.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
-					SDT dataProviderSDT = ((PropertiesObject)dataProviderObj).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProviderObj.Model) as SDT;
+					SDT dataProviderSDT = dataProviderObj == null ? null : ((PropertiesObject)dataProviderObj).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProviderObj.Model) as SDT;
 
-					if (dataProviderSDT == null)
+					if (dataProviderObj == null)
+					{
+						output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
+						valid = false;
+					}
+					else if (dataProviderSDT == null)
 					{
 						output.Add(new OutputError(String.Format(Messages.DataProviderOutputSDTNotFound, dataProviderObj.Name), MessageLevel.Error, new FormDesignerPosition(this)));
 						valid = false;
