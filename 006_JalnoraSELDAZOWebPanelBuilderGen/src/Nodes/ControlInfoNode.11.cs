@@ -330,11 +330,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // The reference is resolved against the designer part's model, and the output
                     // SDT against the provider's own model.
                     DataProvider dp = this.DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
-                    SDT dataProviderSDT = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as SDT;
+                    SDT dataProviderSDT = dp?.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dp.Model) as SDT;
 
                     if (dataProviderSDT == null)
                     {
-                        output.Add(new OutputError(string.Format(Resources.Messages.DataProviderOutputSDTNotFound, dp.Name), MessageLevel.Error, new FormDesignerPosition(this)));
+                        output.Add(new OutputError(string.Format(Resources.Messages.DataProviderOutputSDTNotFound, dp?.Name), MessageLevel.Error, new FormDesignerPosition(this)));
                         isValid = false;
                     }
                     else
