@@ -922,11 +922,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 else
                 {
                     DataProvider dp = DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
-                    SDT sdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as SDT;
+                    SDT sdt = dp?.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dp.Model) as SDT;
                     if (sdt == null)
                     {
                         isValid = false;
-                        output.Add(new OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dp.Name), MessageLevel.Error, 
+                        output.Add(new OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dp?.Name), MessageLevel.Error, 
                             new FormDesignerPosition(this)));
                     }
                     else
