@@ -596,7 +596,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                  ControlType == LanviRaControlType_Enum.MultiSelection ||
                  (ControlType == LanviRaControlType_Enum.Edit && InputType == Jalnora.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions)))
             {
-                if (DataProvider == null)
+                if (DataProvider == null || !(DataProvider.GetKBObject(this.FormDesignerPart.Model) is Jalnora.Genexus.Common.Objects.DataProvider))
                 {
                     output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
                     valid = false;
@@ -604,13 +604,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 else
                 {
                     // DataProvider is a reference, so it is resolved against the current model.
-                    // The result is used with no null check, so the referenced object must resolve
-                    // to a DataProvider for the lines below to run.
+                    // The check above ensures that the referenced object resolves to a
+                    // DataProvider before the lines below run.
                     var dp = DataProvider.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
                     // The items the control lists come from the output SDT named by the provider's
                     // OutputSDT property. If that SDT cannot be resolved, every field check below
                     // is skipped and only the missing-SDT error is reported.
-                    var dataProviderSDT = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as SDT;
+                    var outputSDTReference = dp.GetPropertyValue<KBObjectReference>("OutputSDT");
+                    var dataProviderSDT = outputSDTReference == null ? null : outputSDTReference.GetKBObject(dp.Model) as SDT;
                     if (dataProviderSDT == null)
                     {
                         output.Add(new OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dp.Name), MessageLevel.Error,
