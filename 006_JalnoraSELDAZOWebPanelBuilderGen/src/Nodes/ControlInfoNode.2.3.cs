@@ -213,10 +213,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             properties.Add("NotifyContextChange", this.NotifyContextChange);
 
-            // The Attributes branch writes DataProvider and DataProviderParameters, while the
-            // DataProvider branch writes neither DataProvider nor DataProviderParameters when
-            // instantiated attributes are set. Any other DataSourceFrom value writes no source
-            // keys at all.
+            // The Attributes and DataProvider branches both write DataProvider and
+            // DataProviderParameters when they are set. Any other DataSourceFrom value writes no
+            // source keys at all.
             if (this.DataSourceFrom == ControlDataSourceFrom_Enum.Attributes)
             {
                 properties.Add("DataSourceFrom", "Attributes");
@@ -247,11 +246,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 properties.Add("DataSourceFrom", "DataProvider");
 
-                // In the DataProvider branch the instantiated attributes take the place of the
-                // parameters: when both are set, DataProviderParameters is not written.
+                if (this.DataProvider != null)
+                    properties.Add("DataProvider", this.DataProvider);
+
+                // In the DataProvider branch the instantiated attributes are written alongside
+                // the parameters.
                 if (this.InstantiatedAttributes != null)
                     properties.Add("ControlRestrictedBy", this.InstantiatedAttributes.HighSecurityString(this.InstantiatedAttributes.IsSecure, this.InstantiatedAttributes));
-                else if (this.Parameters != null)
+                if (this.Parameters != null)
                     properties.Add("DataProviderParameters", this.Parameters.HighSecurityString(this.Parameters.IsSecure, this.Parameters));
 
                 if (this.ItemValues != null && this.ItemValues.Type == BasedOnType.Attribute)
@@ -371,12 +373,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SetCheckBoxControlInfo(ref Dictionary<string, object> properties)
         {
-            // Only a non-numeric checked value writes ControlType, so a numeric CheckedValue
-            // leaves the control type unset in the property set.
-            if (!this.CheckedValue.IsNumeric())
-            {
-                properties.Add("ControlType", (int)this.ControlType);
-            }
+            // ControlType is written whatever the checked value is.
+            properties.Add("ControlType", (int)this.ControlType);
 
             // ControlTitle is written only when it is not null; the checked and unchecked values
             // are always written, even when null.
