@@ -72,14 +72,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             sb = new StringBuilder();
             sb.Append("<Properties>");
-            // Values are interpolated without XML escaping, so an EmptyItemText or
-            // NoResultsFoundText containing "<" or "&" ends up as raw markup inside the properties
-            // string. Booleans come out as "True" or "False" from bool.ToString.
+            // EmptyItemText and NoResultsFoundText are XML-escaped before they are interpolated
+            // into the properties string. Booleans come out as "True" or "False" from bool.ToString.
             sb.Append($"<Property><Name>{WebPanelPropConstants.IncludeEmptyItem}</Name><Value>{EmptyItem.ToString()}</Value></Property>");            
 
-            sb.Append($"<Property><Name>{WebPanelPropConstants.EmptyItemText}</Name><Value>{EmptyItemText}</Value></Property>");
+            sb.Append($"<Property><Name>{WebPanelPropConstants.EmptyItemText}</Name><Value>{System.Security.SecurityElement.Escape(EmptyItemText)}</Value></Property>");
 
-            sb.Append($"<Property><Name>{WebPanelPropConstants.NoResultsFoundText}</Name><Value>{NoResultsFoundText}</Value></Property>");
+            sb.Append($"<Property><Name>{WebPanelPropConstants.NoResultsFoundText}</Name><Value>{System.Security.SecurityElement.Escape(NoResultsFoundText)}</Value></Property>");
 
             // ToggleStyle is written by its ToString form, which for an enum is the member name
             // rather than its number.
@@ -109,9 +108,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             sb.Append($"<Property><Name>{WebPanelPropConstants.IncludeEmptyItem}</Name><Value>{EmptyItem.ToString()}</Value></Property>");
 
-            sb.Append($"<Property><Name>{WebPanelPropConstants.EmptyItemText}</Name><Value>{EmptyItemText}</Value></Property>");
+            sb.Append($"<Property><Name>{WebPanelPropConstants.EmptyItemText}</Name><Value>{System.Security.SecurityElement.Escape(EmptyItemText)}</Value></Property>");
 
-            sb.Append($"<Property><Name>{WebPanelPropConstants.NoResultsFoundText}</Name><Value>{NoResultsFoundText}</Value></Property>");
+            sb.Append($"<Property><Name>{WebPanelPropConstants.NoResultsFoundText}</Name><Value>{System.Security.SecurityElement.Escape(NoResultsFoundText)}</Value></Property>");
 
             sb.Append($"<Property><Name>{WebPanelPropConstants.AddItemCaption}</Name><Value>{AddItemCaption}</Value></Property>");
 
