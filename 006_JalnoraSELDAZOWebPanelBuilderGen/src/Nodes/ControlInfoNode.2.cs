@@ -683,17 +683,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 }
                 else
                 {
-                    // If the reference does not resolve to a DataProvider, dp is null and the next
-                    // line throws.
+                    // If the reference does not resolve to a DataProvider, dp is null and is
+                    // reported below.
                     Jalnora.Genexus.Common.Objects.DataProvider dp = DataProvider.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
                     // The output SDT is read through the generic property "OutputSDT". A missing
-                    // SDT object becomes null and is reported below, but a null reference value
-                    // would throw here.
-                    Jalnora.Genexus.Common.Objects.SDT dataProviderSDT = ((PropertiesObject)dp).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as Jalnora.Genexus.Common.Objects.SDT;
+                    // SDT object or reference value becomes null and is reported below.
+                    Jalnora.Genexus.Common.Objects.SDT dataProviderSDT = dp == null ? null : ((PropertiesObject)dp).GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dp.Model) as Jalnora.Genexus.Common.Objects.SDT;
 
                     if (dataProviderSDT == null)
                     {
-                        output.Add(new OutputError(String.Format(Messages.DataProviderOutputSDTNotFound, dp.Name), MessageLevel.Error, new FormDesignerPosition(this)));
+                        output.Add(new OutputError(dp == null ? Messages.DataProviderPropertyCannotBeEmpty : String.Format(Messages.DataProviderOutputSDTNotFound, dp.Name), MessageLevel.Error, new FormDesignerPosition(this)));
                         result = false;
                     }
                     else
