@@ -761,6 +761,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "StepperMaxValue":
 					return (ControlType == LanviRaControlType_Enum.Stepper);
 
+				case "DataProviderItemDescriptions":
+				case "DataProviderItemValues":
+				case "DataProviderItemImages":
+				case "DataProviderItemDetails":
+				case "DataProviderItemTrailingText":
+					return ((ControlType == LanviRaControlType_Enum.DynamicCombo ||
+					         ControlType == LanviRaControlType_Enum.DynamicListBox ||
+					         ControlType == LanviRaControlType_Enum.LanviRaDynamicCombo) &&
+					        this.DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider);
+
 				default:
 					throw new WebPanelDesignerException(string.Format(Messages.PELRETECNoVisibleResolverImplemented,
 						propertyName, this.Path));
@@ -960,6 +970,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 
 				Jalnora.Genexus.Common.Objects.DataProvider dp = this.DataProvider.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
+				if (dp == null)
+				{
+					output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
+					return false;
+				}
 				SDT dataProviderSDT = ((PropertiesObject)dp).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as SDT;
 				if (dataProviderSDT == null)
 				{
