@@ -780,6 +780,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "RadioDirection":
                     return this.ControlType == LanviRaControlType_Enum.RadioButtonControl;
 
+                case "DataProviderItemValues":
+                case "DataProviderItemDescriptions":
+                case "DataProviderItemImages":
+                case "DataProviderItemDetails":
+                case "DataProviderItemTrailingText":
+                    return (this.ControlType == LanviRaControlType_Enum.DynamicComboBoxControl ||
+                            this.ControlType == LanviRaControlType_Enum.DynamicListBoxControl ||
+                            this.ControlType == LanviRaControlType_Enum.LanviRaDynamicComboControl) &&
+                           this.DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider;
+
                 // The empty-item option is offered for the combo, list and radio types, both
                 // dynamic kinds, and both enhanced controls.
                 case "EmptyItem":
@@ -1086,7 +1096,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // DataProvider before its OutputSDT reference is read.
                     DataProvider dataProvider = DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
 
-                    Jalnora.Genexus.Common.Objects.SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as Jalnora.Genexus.Common.Objects.SDT;
+                    if (dataProvider == null)
+                    {
+                        output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
+                        return false;
+                    }
+
+                    Jalnora.Genexus.Common.Objects.SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dataProvider.Model) as Jalnora.Genexus.Common.Objects.SDT;
 
                     // If the output SDT cannot be resolved, the field checks below cannot run, so
                     // validation returns now.
@@ -1197,7 +1213,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return true;
             }
 
-            Jalnora.Genexus.Common.Objects.SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
+            KBObjectReference outputSDTReference = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT");
+            if (outputSDTReference == null)
+            {
+                return true;
+            }
+
+            Jalnora.Genexus.Common.Objects.SDT outputSDT = outputSDTReference.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
+
+            if (outputSDT == null)
+            {
+                return true;
+            }
 
             if (outputSDT.SDTStructure.Root.GetItem(value.ToString()) != null)
                 return true;
