@@ -1304,8 +1304,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			DataProvider dataProvider = DataProvider.GetKBObject(FormDesignerPart.Model) as DataProvider;
 
+			if (dataProvider == null)
+			{
+				output.Add(new OutputError(LanviRa.Resources.Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
+				return false;
+			}
+
 			// The output structure is taken from the provider's OutputSDT property.
-			SDT dataProviderSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
+			KBObjectReference outputSDTReference = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT");
+			SDT dataProviderSDT = outputSDTReference == null ? null : outputSDTReference.GetKBObject(dataProvider.Model) as SDT;
 
 			if (dataProviderSDT == null)
 			{
