@@ -753,6 +753,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						return ControlType == LanviRaControlType_Enum.Stepper;
 					}
+				case "DataProviderItemValues":
+				case "DataProviderItemDescriptions":
+				case "DataProviderItemImages":
+				case "DataProviderItemDetails":
+				case "DataProviderItemTrailingText":
+					{
+						return (ControlType == LanviRaControlType_Enum.DynamicComboBox || ControlType == LanviRaControlType_Enum.DynamicListBox ||
+							ControlType == LanviRaControlType_Enum.DynamicComboLanviRa) &&
+							this.DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider;
+					}
 				// Every property tagged with a visible resolver must have a case here. An unlisted
 				// name throws at design time, and the message includes the node path.
 				default:
