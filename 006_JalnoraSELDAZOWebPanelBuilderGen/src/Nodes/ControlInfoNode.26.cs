@@ -841,6 +841,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                            this.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider;
                 case "DataProviderItemValues":
                 case "DataProviderItemDescriptions":
+                case "DataProviderItemImages":
+                case "DataProviderItemDetails":
+                case "DataProviderItemTrailingText":
                     if (this.ControlType == LanviRaControlType_Enum.LanviRa_Dynamic_Combo_Box_Searchable)
                     {
                         if (this.DataSourceFrom != ATT.DataSourceFrom_Enum.DataProvider)
@@ -1134,8 +1137,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             DataProvider dp = this.DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
 
-            SDT dataProviderSDT = dp.GetPropertyValue<KBObjectReference>("OutputSDT")
-                                    .GetKBObject(dp.Model) as SDT;
+            if (dp == null)
+            {
+                output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
+                return false;
+            }
+
+            KBObjectReference outputSDTReference = dp.GetPropertyValue<KBObjectReference>("OutputSDT");
+            SDT dataProviderSDT = (outputSDTReference == null) ? null : outputSDTReference.GetKBObject(dp.Model) as SDT;
 
             // Reached when the data provider's OutputSDT does not resolve to an SDT. Every later
             // check reads dataProviderSDT, so validation stops here.
@@ -1249,9 +1258,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // The lookup goes through Root.GetItem using value.ToString(). It is not the
             // case-insensitive search over top-level items that InternalValidateData uses.
-            return (
-              (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT")
-              .GetKBObject(this.FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItem(value.ToString()) != null);
+            // An output SDT that is unset or does not resolve is treated as valid too;
+            // InternalValidateData reports it.
+            SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(this.FormDesignerPart.Model) as SDT;
+            if (outputSDT == null)
+                return true;
+
+            return (outputSDT.SDTStructure.Root.GetItem(value.ToString()) != null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
