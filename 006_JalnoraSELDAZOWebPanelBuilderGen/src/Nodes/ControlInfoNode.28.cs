@@ -866,6 +866,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return true;
 
 			SDT dataProviderOutputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as SDT;
+			if (dataProviderOutputSDT == null)
+				return true;
 
 			return dataProviderOutputSDT.SDTStructure.Root.GetItem(value.ToString()) != null;
 		}
@@ -954,6 +956,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		private object GetFirstSDTItemByType(DataProvider dataProvider, eDBType type)
 		{
 			SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as SDT;
+			if (outputSDT == null)
+				return null;
 			foreach (SDTItem item in outputSDT.SDTStructure.Root.GetItems<SDTItem>())
 			{
 				if (item.IsLeafItem && item.Type == type)
