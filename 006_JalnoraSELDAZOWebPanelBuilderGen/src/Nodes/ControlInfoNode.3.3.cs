@@ -115,6 +115,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "StepperStep":
 				case "StepperMaxValue":
 					return ControlType == LanviRaControlType_Enum.Stepper;
+				case "DataProviderItemDescriptions":
+				case "DataProviderItemValues":
+				case "DataProviderItemDetails":
+				case "DataProviderItemImages":
+				case "DataProviderItemTrailingText":
+					return (ControlType == LanviRaControlType_Enum.DynamicComboBox || ControlType == LanviRaControlType_Enum.DynamicListBox)
+						&& DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider;
 				default:
 					throw new WebPanelDesignerException(string.Format(DesignerMessages.MethodOrPropertyNotSupported, propertyName, TypeDescriptor.Name));
 			}
