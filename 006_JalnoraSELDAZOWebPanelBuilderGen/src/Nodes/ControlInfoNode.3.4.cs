@@ -80,6 +80,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "StepperMaxValue":
 				case "StepperStep":
 					return this.ControlType == LanviRaControlType_Enum.STEPPER;
+				case "DataProviderItemDetails":
+				case "DataProviderItemDescriptions":
+				case "DataProviderItemImages":
+				case "DataProviderItemTrailingText":
+				case "DataProviderItemValues":
+					return (this.ControlType == LanviRaControlType_Enum.DYNAMIC_COMBO || this.ControlType == LanviRaControlType_Enum.DYNAMIC_LIST_BOX) && this.DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider;
 				default:
 					// Any property the designer asks about must have a case here, or the designer
 					// gets an exception.
