@@ -89,6 +89,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // than from this node's ControlType. It checks against
                     // ATT.DataSourceFrom_Enum.Values.
                     return propertyBag.GetPropertyValue<ATT.DataSourceFrom_Enum>("DataSourceFrom") == ATT.DataSourceFrom_Enum.Values;
+                case "DataProviderItemValues":
+                case "DataProviderItemDetails":
+                case "DataProviderItemImages":
+                case "DataProviderItemTrailingText":
+                case "DataProviderItemDescriptions":
+                    return DataSourceFrom != ControlDataSourceFrom_Enum.Attribute && DataSourceFrom != ControlDataSourceFrom_Enum.Values;
                 case "EmptyItem":
                 	return this.ControlType == LanviRaControlType_Enum.Combo;
                 case "EmptyItemText":
@@ -121,13 +127,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "DataProviderItemDetails":
                 case "DataProviderItemImages":
                 case "DataProviderItemTrailingText":
-                    // None of these names has a case in IsVisibleProperty except ItemValues, so
-                    // the others reach its throw.
+                    // Each of these names has a case in IsVisibleProperty.
                     return IsVisibleProperty(propertyName, propertyBag);
                 case "DataProviderItemDescriptions":
                     ATT.ControlType_Enum controlType = propertyBag.GetPropertyValue<ATT.ControlType_Enum>("ControlType");
                     // For Checkbox and Switch, any value is accepted. Other types defer to
-                    // IsVisibleProperty, which has no case for this name.
+                    // IsVisibleProperty, which has a case for this name.
                     if (controlType != ATT.ControlType_Enum.Checkbox && controlType != ATT.ControlType_Enum.Switch)
                     {
                         return IsVisibleProperty(propertyName, propertyBag);
