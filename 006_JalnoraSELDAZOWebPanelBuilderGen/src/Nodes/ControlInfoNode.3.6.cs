@@ -111,6 +111,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						|| ControlType == LanviRaControlType_Enum.RadioButton
 						|| ControlType == LanviRaControlType_Enum.MultipleSelection
 						|| ControlType == LanviRaControlType_Enum.ListWithFilter);
+				case "DataProviderItemDescriptions":
+				case "DataProviderItemTrailingText":
+				case "DataProviderItemImages":
+				case "DataProviderItemValues":
+				case "DataProviderItemDetails":
+					return ((ControlType == LanviRaControlType_Enum.DynamicCombo || ControlType == LanviRaControlType_Enum.DynamicListBox)
+						&& DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider);
 				default:
 					throw new WebPanelDesignerException(string.Format(ControlInfoNodeResources.UnknownVisibleProperty, propertyName, Name));
 			}
