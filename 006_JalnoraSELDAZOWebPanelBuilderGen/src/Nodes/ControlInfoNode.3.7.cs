@@ -136,6 +136,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                            (int)ControlType == LanviRaControlTypeEx_Enum.Autocomplete;
                 case "RadioDirection":
                     return (ControlType == LanviRaControlType_Enum.RadioButton);
+                case "DataProviderItemImages":
+                case "DataProviderItemValues":
+                case "DataProviderItemDescriptions":
+                case "DataProviderItemTrailingText":
+                case "DataProviderItemDetails":
+                    return (ControlType == LanviRaControlType_Enum.DynamicComboBox ||
+                            ControlType == LanviRaControlType_Enum.DynamicListBox) &&
+                           DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider;
                 #endregion
                 #region Empty item
                 case "EmptyItem":
