@@ -160,6 +160,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							  || (int)ControlType == (int)LanviRaControlType_Enum.DataProviderUserControl);
 				}
 
+				case "DataProviderItemDescriptions":
+				case "DataProviderItemValues":
+				case "DataProviderItemDetails":
+				case "DataProviderItemImages":
+				case "DataProviderItemTrailingText":
+				{
+					return (ControlType == LanviRaControlType_Enum.DynamicComboBox || ControlType == LanviRaControlType_Enum.DynamicListBox)
+						   && DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider;
+				}
+
 				default:
 				{
 					// Every property this node lists must have a case here; an unlisted name
