@@ -132,6 +132,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     return (base.ControlType == LanviRaControlType_Enum.Checkbox);
                 }
+                if ((str == "DataProviderItemValues") || (str == "DataProviderItemDescriptions") || (str == "DataProviderItemTrailingText") || (str == "DataProviderItemImages") || (str == "DataProviderItemDetails"))
+                {
+                    return (((base.ControlType == LanviRaControlType_Enum.DynamicCombo) || (base.ControlType == LanviRaControlType_Enum.DynamicListBox)) && (this.DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider));
+                }
             }
             // Reached both when propertyName is null and when it is not one of the names handled
             // above; callers must ask only about these properties.
