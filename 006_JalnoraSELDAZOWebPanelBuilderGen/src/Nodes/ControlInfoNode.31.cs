@@ -896,7 +896,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
                 return true;
             }
 
-            return (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItem(value.ToString()) != null;
+            var outputSdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as SDT;
+            return outputSdt != null && outputSdt.SDTStructure.Root.GetItem(value.ToString()) != null;
         }
 
         /// <summary>
