@@ -933,11 +933,11 @@ namespace Jalnora.SELDAZO.Common.Helpers
 					}
 					break;
 				case ControlDataSourceFrom_Enum.DataProvider:
-					SDT dpOutputSDT = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as SDT;
+					SDT dpOutputSDT = dp?.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dp.Model) as SDT;
 					// A separate item variable is declared only when the provider returns its own
 					// SDT. If the root is a collection, the item variable is typed to the root
 					// item rather than to the whole SDT.
-					if (dpOutputSDT.QualifiedNameString != "K2BT_ExtendedControlValues")
+					if (dpOutputSDT != null && dpOutputSDT.QualifiedNameString != "K2BT_ExtendedControlValues")
 					{
 						if (!dpOutputSDT.SDTStructure.Root.IsCollection)
 						{

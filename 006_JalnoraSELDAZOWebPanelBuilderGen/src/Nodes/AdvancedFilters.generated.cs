@@ -480,14 +480,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 sb.AppendLine("EndFor");
             }
-            else if (dataSourceFrom == ControlDataSourceFrom_Enum.DataProvider)
+            else if (dataSourceFrom == ControlDataSourceFrom_Enum.DataProvider && var.GetValuesDataProvider()?.GetKBObject(this.Model) is DataProvider dp
+                && dp.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(this.FormDesignerPart.Model) is Artech.Genexus.Common.Objects.SDT outputSdt)
             {
-                DataProvider dp = var.GetValuesDataProvider().GetKBObject(this.Model) as DataProvider;
                 string dpItem = var.GetVariableNameFromId("ControlInfoDataProviderItem");
                 string dpItemDesc = var.GetDataProviderItemDescription();
                 string dpItemValue = var.GetDataProviderItemValue();
 
-                Artech.Genexus.Common.Objects.SDT outputSdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.SDT;
                 SDTItem itemDesc = (SDTItem)outputSdt.SDTStructure.Root.GetItem(dpItemDesc);
 
                 // The data provider's output is iterated through the item variable. Value and

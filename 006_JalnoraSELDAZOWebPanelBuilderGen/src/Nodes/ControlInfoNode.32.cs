@@ -1090,7 +1090,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if (this.GetParent<AdvancedFilters>() != null)
 				{
-					if (this.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider)
+					if (this.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider && this.DataProvider != null)
 					{
 						Jalnora.Genexus.Common.Variable dataProviderSDTitem;
 						SDT dataProviderSDT = (this.DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as SDT;

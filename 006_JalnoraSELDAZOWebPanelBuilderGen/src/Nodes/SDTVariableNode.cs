@@ -1208,7 +1208,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				variables = variables.Union(Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.GetExtendedControlValuesVariableDefinitions(Model, GetChildByType<ControlInfoNode>(), 
 					VariablesInternalId.SELDAZODynamicComboValue, VariablesInternalId.SELDAZODynamicComboValues, VariablesInternalId.SELDAZODynamicComboCategoryValue, VariablesInternalId.SELDAZODynamicComboSourceDPItem, null, GetChildByType<ControlInfoNode>().DataSourceFrom,
-					GetChildByType<ControlInfoNode>().ItemCategory?.GetKBObject(Model).Name, enumeratedDomain, (GetChildByType<ControlInfoNode>().DataProvider.GetKBObject(Model) as DataProvider), VariablesInternalId.MatchCount, VariablesInternalId.Iterator));
+					GetChildByType<ControlInfoNode>().ItemCategory?.GetKBObject(Model).Name, enumeratedDomain, (GetChildByType<ControlInfoNode>().DataProvider?.GetKBObject(Model) as DataProvider), VariablesInternalId.MatchCount, VariablesInternalId.Iterator));
 			}
 			variables = variables.Union(DataItemWithPillsHelper.GetPillDefinitionVariables(this, Model));
 			return variables;
