@@ -839,8 +839,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			DataProvider dataProvider = DataProvider.GetKBObject(FormDesignerPart.Model) as DataProvider;
-			// The DataProvider reference is cast without a null check, so it must resolve to a
-			// data provider in the model; only a missing output SDT is reported as an error.
+			// The DataProvider reference must resolve to a data provider in the model; otherwise,
+			// as with a missing output SDT, an error is reported.
+			if (dataProvider == null)
+			{
+				output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
+				return false;
+			}
 			SDT sdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
 			if (sdt == null)
 			{
@@ -907,7 +912,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Unlike the top-level match in InternalValidateData, this lookup goes through GetItem
             // on the value's string form.
-            return ((dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItem(value.ToString()) != null);
+            KBObjectReference outputSdtReference = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT");
+            SDT outputSdt = outputSdtReference == null ? null : outputSdtReference.GetKBObject(FormDesignerPart.Model) as SDT;
+            if (outputSdt == null)
+            {
+                return true;
+            }
+            return (outputSdt.SDTStructure.Root.GetItem(value.ToString()) != null);
 	    }
 	    
 	    /// <summary>
@@ -1066,7 +1077,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if((controlInfo.ControlType == LanviRaControlType_Enum.DynamicComboBox ||
 				controlInfo.ControlType == LanviRaControlType_Enum.DynamicListBox) &&
 				controlInfo.GetParent<AdvancedFilters>() != null &&
-				controlInfo.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider)
+				controlInfo.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider &&
+				controlInfo.DataProvider != null)
 			{
 				SDT sdt = controlInfo.DataProvider.GetKBObject(controlInfo.FormDesignerPart.Model).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(controlInfo.FormDesignerPart.Model) as SDT;
 
