@@ -835,6 +835,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			else
 			{
 				Jalnora.Genexus.Common.Objects.SDT sdt = ((KBObjectReference)((Jalnora.Common.Properties.PropertiesObject)dataProvider).GetPropertyValue<KBObjectReference>("OutputSDT")).GetKBObject(((Jalnora.Architecture.Common.Objects.KBObjectPart)FormDesignerPart).Model) as Jalnora.Genexus.Common.Objects.SDT;
+				if (sdt == null)
+					return true;
 				SDTLevel items = sdt.SDTStructure.Root;
 				return items.GetItem(value.ToString()) != null;
 			}
@@ -919,6 +921,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			Jalnora.Genexus.Common.Objects.SDT sdt = ((KBObjectReference)((Jalnora.Common.Properties.PropertiesObject)dataProvider).GetPropertyValue<KBObjectReference>("OutputSDT")).GetKBObject(((Jalnora.Architecture.Common.Objects.KBObjectPart)FormDesignerPart).Model) as Jalnora.Genexus.Common.Objects.SDT;
 			// Items are checked in the order GetItems returns them, and the first match wins. With
 			// no match the result is null.
+			if (sdt == null)
+				return null;
 			foreach (SDTItem item in sdt.SDTStructure.Root.GetItems<SDTItem>())
 			{
 				if (item.IsLeafItem && item.Type == type)
@@ -954,11 +958,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if ((node.ControlType == LanviRaControlType_Enum.DynamicComboBox ||
 				 node.ControlType == LanviRaControlType_Enum.DynamicListBox) &&
 				 node.GetParent<AdvancedFilters>() != null &&
-				 node.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider)
+				 node.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider &&
+				 node.DataProvider != null)
 			{
 				KBModel model = ((Jalnora.Architecture.Common.Objects.KBObjectPart)node.FormDesignerPart).Model;
 				// This assumes DataProvider is set. The null case is reported by
-				// InternalValidateData, but this method does not check for it.
+				// InternalValidateData, and this method yields nothing for it.
 				KBObject dataProvider = node.DataProvider.GetKBObject(model);
 				Jalnora.Genexus.Common.Objects.SDT sdt = ((KBObjectReference)((Jalnora.Common.Properties.PropertiesObject)dataProvider).GetPropertyValue<KBObjectReference>("OutputSDT")).GetKBObject(model) as Jalnora.Genexus.Common.Objects.SDT;
 				bool outputCollection = ((Jalnora.Common.Properties.PropertiesObject)dataProvider).GetPropertyValue<bool>("OutputCollection");
