@@ -877,7 +877,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 return true;
             }
-            return (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItem(value.ToString()) != null;
+            SDT sdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+            return sdt != null && sdt.SDTStructure.Root.GetItem(value.ToString()) != null;
         }
 
         /// <summary>
