@@ -947,7 +947,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return true;
 			}
 
-			SDT sdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as SDT;
+			KBObjectReference outputSdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT");
+			SDT sdt = outputSdt == null ? null : outputSdt.GetKBObject(this.FormDesignerPart.Model) as SDT;
+			if (sdt == null)
+			{
+				return true;
+			}
 			// The lookup goes through GetItem on the SDT root, using the value's string form.
 			SDTItem item = sdt.SDTStructure.Root.GetItem(value.ToString());
 			return (item != null);
@@ -1044,9 +1049,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private object GetFirstSDTItemByType(DataProvider dataProvider, Jalnora.Genexus.Common.eDBType type)
 		{
-			// The provider must have a resolvable OutputSDT. Only the caller checks that the
+			// An unset or unresolvable OutputSDT yields null. Only the caller checks that the
 			// provider itself is non-null.
-			foreach (SDTItem item in (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItems<SDTItem>())
+			KBObjectReference outputSdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT");
+			SDT sdt = outputSdt == null ? null : outputSdt.GetKBObject(this.FormDesignerPart.Model) as SDT;
+			if (sdt == null)
+			{
+				return null;
+			}
+			foreach (SDTItem item in sdt.SDTStructure.Root.GetItems<SDTItem>())
 			{
 				if (item.IsLeafItem)
 				{
