@@ -874,7 +874,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				SDT sdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
 				// Looks the name up with the SDT root's GetItem, using value.ToString().
-				return sdt.SDTStructure.Root.GetItem(value.ToString()) != null;
+				return sdt != null && sdt.SDTStructure.Root.GetItem(value.ToString()) != null;
 			}
 		}
 
@@ -997,7 +997,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public IEnumerable<FormVariable> GetVariables(VariablesPart varPart)
 		{
 			if ((ControlType == LanviRaControlType_Enum.DynamicComboBoxType || ControlType == LanviRaControlType_Enum.DynamicListBoxType) &&
-				this.GetParent<AdvancedFilters>() != null && DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider)
+				this.GetParent<AdvancedFilters>() != null && DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider && DataProvider != null)
 			{
 				Jalnora.Genexus.Common.Objects.DataProvider dataProvider = DataProvider.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
 				SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
