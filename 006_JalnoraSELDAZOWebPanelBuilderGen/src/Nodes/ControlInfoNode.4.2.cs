@@ -137,6 +137,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "StepperMinValue":
                 case "StepperStep":
                     return (this.ControlType == LanviRaControlType_Enum.Stepper);
+
+                case "DataProviderItemValues":
+                case "DataProviderItemDescriptions":
+                case "DataProviderItemDetails":
+                case "DataProviderItemImages":
+                case "DataProviderItemTrailingText":
+                    // As the data provider item resolvers decide: shown only for control types
+                    // that take a data source, and only while the items come from a data provider.
+                    return this.DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider
+                        && System.Array.IndexOf(Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.DatasourceFromProperty.ControlTypesWherePropertyApplies, this.ControlType) >= 0;
             }
             throw new Jalnora.SELDAZO.WebPanelBuilderGen.Exception.WebPanelDesignerException("IsVisibleProperty: Unknown Property" + propertyName + ". " + Name);
         }
