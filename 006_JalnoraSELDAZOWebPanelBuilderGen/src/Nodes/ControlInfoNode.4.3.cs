@@ -24,7 +24,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// <summary>
 		/// Collects every settings problem for this control into output and returns false if any
 		/// was found. Most checks keep going after a failure so the designer sees all errors at
-		/// once; only the stepper value checks stop at the first problem.
+		/// once; only the stepper value checks and an unresolved data provider stop at the first problem.
 		/// </summary>
 		protected override bool InternalValidateData( OutputMessages output)
 		{
@@ -157,9 +157,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 				else
 				{
-					// Assumes the chosen data provider resolves; dataProvider is used without a
-					// null check on the next line.
+					// A chosen data provider that no longer resolves is reported as missing.
 					Jalnora.Genexus.Common.Objects.DataProvider dataProvider = ObjectHelper.GetObject(DataProvider, Instance.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
+					if ( dataProvider == null )
+					{
+						output.Add(new OutputError( Strings.DataProviderRequired, MessageLevel.Error, new FormDesignerPosition(this)));
+						return false;
+					}
 					Jalnora.Genexus.Common.Objects.SDT dataProviderSDT = ObjectHelper.GetObject(dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT"), dataProvider.Model) as Jalnora.Genexus.Common.Objects.SDT;
 
 					if ( dataProviderSDT == null )
@@ -271,7 +275,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			
 			Jalnora.Genexus.Common.Objects.SDT dataProviderSDT = ObjectHelper.GetObject(dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT"), Instance.Model) as Jalnora.Genexus.Common.Objects.SDT;
-			return dataProviderSDT.SDTStructure.Root.GetItem(value.ToString()) != null;
+			return dataProviderSDT != null && dataProviderSDT.SDTStructure.Root.GetItem(value.ToString()) != null;
 		}
 	}
 }
