@@ -202,10 +202,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         dp = DataProvider.Get(
                             ((Jalnora.Genexus.Common.Wrappers.IContextualizablePropertyWrapper)Source).GetContextKB()) as Jalnora.Genexus.Common.Objects.DataProvider;
 
-                        dataProviderSDT = ((PropertiesObject)dp).GetPropertyValue<KBObjectReference>("OutputSDT").Get(
+                        dataProviderSDT = dp == null ? null : ((PropertiesObject)dp).GetPropertyValue<KBObjectReference>("OutputSDT").Get(
                             ((Jalnora.Genexus.Common.Wrappers.IContextualizablePropertyWrapper)dp).GetContextKB()) as Jalnora.Genexus.Common.Objects.SDT;
 
-                        if (dataProviderSDT == null)
+                        if (dp == null)
+                        {
+                            output.Add(new OutputError(Messages.PropMustBeSetEnum_Property_Control(Jalnora.Genexus.Common.Resources.Messages.PropertyDataProvider(), ControlType.ToString("G")), MessageLevel.Error, new FormDesignerPosition(this)));
+                            result = false;
+                        }
+                        else if (dataProviderSDT == null)
                         {
                             output.Add(new OutputError(Messages.K2BT_ControlDataProvider_Error_OutputSDTNotFound(dp.Name), MessageLevel.Error, new FormDesignerPosition(this)));
                             result = false;
