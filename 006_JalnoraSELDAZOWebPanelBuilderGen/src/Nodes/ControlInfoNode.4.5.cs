@@ -146,15 +146,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if (this.DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider)
 				{
-					if (this.DataProvider == null)
+					Jalnora.Genexus.Common.Objects.DataProvider dp = this.DataProvider == null ? null : Util.GetKBObject(this.DataProvider, this.Model.KBModel) as Jalnora.Genexus.Common.Objects.DataProvider;
+					if (dp == null)
 					{
 						output.Add(new OutputError(Resources.DataProviderNotSpecified, MessageLevel.Error, new FormDesignerPosition(this)));
 						ret = false;
 					}
 					else
 					{
-						Jalnora.Genexus.Common.Objects.DataProvider dp = Util.GetKBObject(this.DataProvider, this.Model.KBModel) as Jalnora.Genexus.Common.Objects.DataProvider;
-
 						// The provider's OutputSDT property names the structure whose members are
 						// checked below.
 						Jalnora.Genexus.Common.Objects.SDT sdtOutput = Util.GetKBObject(dp.GetPropertyValue<KBObjectReference>("OutputSDT"), dp.Model) as Jalnora.Genexus.Common.Objects.SDT;
