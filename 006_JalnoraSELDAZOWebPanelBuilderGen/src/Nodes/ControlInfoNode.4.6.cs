@@ -143,14 +143,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (usesDataProviderItems && DataSourceFrom == ControlDataSourceFrom_Enum.DataProvider)
 			{
-				if (DataProvider == null)
+				DataProvider dp = DataProvider == null ? null : Helper.GetObject(DataProvider, Instance.Model) as DataProvider;
+				if (dp == null)
 				{
 					output.Add(new OutputError(DataProviderRequiredMessage(), MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
 					res = false;
 				}
 				else
 				{
-					DataProvider dp = Helper.GetObject(DataProvider, Instance.Model) as DataProvider;
 					SDT dataProviderSDT = Helper.GetObject(dp.GetPropertyValue<KBObjectReference>("OutputSDT"), dp.Model) as SDT;
 					if (dataProviderSDT == null)
 					{
@@ -224,7 +224,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					res = false;
 					output.Add(new OutputError(ImageRegionsGeneratorMessage(), MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
 				}
-				res = ValidateImageRegionsDefinition(KBModel, ImageRegionsDefinitionDataprovider, output, new FormDesignerPosition(this));
+				res = ValidateImageRegionsDefinition(KBModel, ImageRegionsDefinitionDataprovider, output, new FormDesignerPosition(this)) & res;
 			}
 
 			return res;
