@@ -52,7 +52,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Checkbox controls only need a caption; returning here skips the naming checks
 			// further down.
 			if (this.ControlType == LanviRaControlType_Enum.Checkbox)
-				return new NodePropertyRestriction_IsRequired(MatrixHelper.IsNotEmpty(this.LabelCaption, base.GetFQNProperty(Lib.LanviRa.Constants.LanviRaLibrary), "ReqLabelCaption")).HasErrors(output);
+				return !new NodePropertyRestriction_IsRequired(MatrixHelper.IsNotEmpty(this.LabelCaption, base.GetFQNProperty(Lib.LanviRa.Constants.LanviRaLibrary), "ReqLabelCaption")).HasErrors(output);
 
 			if (ControlType == LanviRaControlType_Enum.Edit)
 			{
@@ -108,13 +108,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// Edit controls inside a free-style section fail here even after the stepper
 				// checks passed.
 				if (this.IsInsideParentType<FreeStyleSectionNode>())
-					return new NodePropertyRestriction_IsValid(false, Messages.NODE_IS_NOT_VALID_FOR_FREESTYLE, this.NodeTypeDescriptor.Name).HasErrors(output);
+					return !new NodePropertyRestriction_IsValid(false, Messages.NODE_IS_NOT_VALID_FOR_FREESTYLE, this.NodeTypeDescriptor.Name).HasErrors(output);
 			}
 
 			if (this.ControlType == LanviRaControlType_Enum.Image)
 			{
 				if (this.IsInsideParentType<GridColumnsNode>() || this.IsInsideParentType<FormLevelNode>() || this.IsInsideParentType<FreeStyleSectionNode>())
-					return new NodePropertyRestriction_IsValid(false, Messages.NODE_IS_NOT_VALID_FOR_FREESTYLE, this.NodeTypeDescriptor.Name).HasErrors(output);
+					return !new NodePropertyRestriction_IsValid(false, Messages.NODE_IS_NOT_VALID_FOR_FREESTYLE, this.NodeTypeDescriptor.Name).HasErrors(output);
 
 				// The FileName attribute's control type decides whether image regions apply; value
 				// 7 inside a form item requires a region data provider.
@@ -148,11 +148,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						this.ControlType == LanviRaControlType_Enum.RadioButton ||
 						this.ControlType == LanviRaControlType_Enum.FileUpload ||
 						this.ControlType == LanviRaControlType_Enum.DateComboWeb)
-					return new NodePropertyRestriction_IsValid(MatrixHelper.IsNotEmpty(this.LabelCaption, base.GetFQNProperty(Lib.LanviRa.Constants.LanviRaLibrary), "ReqLabelCaption")).HasErrors(output);
+					return !new NodePropertyRestriction_IsValid(MatrixHelper.IsNotEmpty(this.LabelCaption, base.GetFQNProperty(Lib.LanviRa.Constants.LanviRaLibrary), "ReqLabelCaption")).HasErrors(output);
 
 
 			if (this.ControlType == LanviRaControlType_Enum.Grid && this.IsInsideParentType<FreeStyleSectionNode>())
-				return new NodePropertyRestriction_IsValid(false, Messages.NODE_IS_NOT_VALID_FOR_FREESTYLE, this.NodeTypeDescriptor.Name).HasErrors(output);
+				return !new NodePropertyRestriction_IsValid(false, Messages.NODE_IS_NOT_VALID_FOR_FREESTYLE, this.NodeTypeDescriptor.Name).HasErrors(output);
 
 			if (this.ControlType == LanviRaControlType_Enum.CheckboxListCollection ||
 					this.ControlType == LanviRaControlType_Enum.RadioGroupCollection ||
@@ -174,7 +174,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (this.DataProvider.IsNullOrEmpty())
 				{
 					if (this.ControlType == LanviRaControlType_Enum.ColorPalette)
-						return new NodePropertyRestriction_IsValid(MatrixHelper.IsNotEmpty(this.LabelCaption, base.GetFQNProperty(Lib.LanviRa.Constants.LanviRaLibrary), "ReqLabelCaption")).HasErrors(output);
+						return !new NodePropertyRestriction_IsValid(MatrixHelper.IsNotEmpty(this.LabelCaption, base.GetFQNProperty(Lib.LanviRa.Constants.LanviRaLibrary), "ReqLabelCaption")).HasErrors(output);
 
 					return false;
 				}
@@ -203,8 +203,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						}
 
 
+						if (datasourceDataProvider == null)
+							return false;
+
 						SDT sdt_sournondataprovider;
 						sdt_sournondataprovider = KBObject.FromKBObjectReference(datasourceDataProvider.GetPropertyValue<KBObjectReference>("OutputSDT"), datasourceDataProvider.Model) as SDT;
+						if (sdt_sournondataprovider == null)
+							return false;
 
 						// This predicate picks the first SDTItem of any type for the description
 						// check at 201.
