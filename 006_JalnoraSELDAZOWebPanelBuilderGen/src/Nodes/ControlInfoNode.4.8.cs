@@ -162,9 +162,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					output.AddError("Data Source Type - Data Provider is required", new FormDesignerPosition(this));
 					valid = false;
 				}
+				else if ((dataProvider = NodeUtils.GetRelatedObject(DataProvider, ParentObject) as DataProvider) == null)
+				{
+					output.AddError("Data Source Type - Data Provider could not be found", new FormDesignerPosition(this));
+					valid = false;
+				}
 				else
 				{
-					dataProvider = NodeUtils.GetRelatedObject(DataProvider, ParentObject) as DataProvider;
 					dataProviderSDT = NodeUtils.GetRelatedObject(dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT"), dataProvider) as SDT;
 
 					if (dataProviderSDT == null)
@@ -265,7 +269,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			SDTLevelEntity sdtLevel = dataProviderSDT.StructureIncludingParents.Root;
 			// Only the top level of the output SDT, including inherited parents, is searched.
 			// Items inside nested levels do not count.
-			if (!sdtLevel.Items.Any(item => item.Name.ToLower() == fieldName))
+			if (!sdtLevel.Items.Any(item => string.Equals(item.Name, fieldName, StringComparison.OrdinalIgnoreCase)))
 			{
 				output.AddError(NodeUtils.GetMessage(MsgType.NODES_DATAPROVIDER_ATTRIBUTE, fieldName, dp.Name), new FormDesignerPosition(this));
 				return false;
