@@ -157,11 +157,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// Resolves the reference against the current model to read the data
 						// provider's OutputSDT property.
 						DataProvider dataProvider = DataProvider.GetKBObject(Instance.Model) as DataProvider;
-						SDT dataProviderSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
+						SDT dataProviderSDT = dataProvider?.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dataProvider.Model) as SDT;
 
 						if (dataProviderSDT == null)
 						{
-							AddOutputError(output, string.Format("One or more errors detected: {0}", dataProvider.Name));
+							AddOutputError(output, string.Format("One or more errors detected: {0}", dataProvider?.Name));
 							result = false;
 						}
 						else
