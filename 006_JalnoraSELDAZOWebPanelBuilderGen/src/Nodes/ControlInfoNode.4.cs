@@ -673,7 +673,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                  this.ControlType == LanviRaControlType_Enum.MultipleSelectionCombo ||
                  (this.ControlType == LanviRaControlType_Enum.Edit && this.InputType == InputType_Enum.Descriptions)))
             {
-                if (this.DataProvider == null)
+                if (this.DataProvider == null || !(this.DataProvider.GetKBObject(this.FormDesignerPart.Model) is Jalnora.Genexus.Common.Objects.DataProvider))
                 {
                     output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
                     result = false;
