@@ -687,10 +687,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // Without an SDT neither field name can be resolved, so both field checks are
                     // skipped.
                     DataProvider dp = DataProvider.GetKBObject(FormDesignerPart.Model) as DataProvider;
-                    SDT sdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as SDT;
+                    SDT sdt = dp == null ? null : dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as SDT;
                     if (sdt == null)
                     {
-                        output.Add(new OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dp.Name), MessageLevel.Error, new FormDesignerPosition(this)));
+                        output.Add(new OutputError(dp == null ? Messages.DataProviderPropertyCannotBeEmpty : string.Format(Messages.DataProviderOutputSDTNotFound, dp.Name), MessageLevel.Error, new FormDesignerPosition(this)));
                         isValid = false;
                     }
                     else
@@ -749,7 +749,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // The lookup goes through GetItem on the SDT root with the value as text, and
             // searchOnlyChar plays no part.
-            return (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItem(value.ToString()) != null;    
+            SDT sdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+            if (sdt == null)
+                return true;
+            return sdt.SDTStructure.Root.GetItem(value.ToString()) != null;    
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -864,7 +867,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [MethodImpl(MethodImplOptions.NoInlining)]
         private object GetFirstSDTItemByType(DataProvider dataProvider, eDBType type)
         {
-            foreach (SDTItem item in (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItems<SDTItem>())
+            SDT sdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+            if (sdt == null)
+                return null;
+            foreach (SDTItem item in sdt.SDTStructure.Root.GetItems<SDTItem>())
             {
                 if (item.IsLeafItem)
                 {
@@ -907,7 +913,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // A variable is declared only for a dynamic combo or list inside AdvancedFilters whose
             // items come from a data provider. Otherwise no variable is produced.
             if ((ControlType == LanviRaControlType_Enum.DynamicComboBox || ControlType == LanviRaControlType_Enum.DynamicListBox) &&
-                GetParent<AdvancedFilters>() != null && DataSourceFrom == DataSourceFrom_Enum.DataProvider)
+                GetParent<AdvancedFilters>() != null && DataSourceFrom == DataSourceFrom_Enum.DataProvider && DataProvider != null)
             {
                 SDT sdt = ((DataProvider)(DataProvider.GetKBObject(FormDesignerPart.Model))).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
                 bool isCollection = ((DataProvider)(DataProvider.GetKBObject(FormDesignerPart.Model))).GetPropertyValue<bool>("OutputCollection");
