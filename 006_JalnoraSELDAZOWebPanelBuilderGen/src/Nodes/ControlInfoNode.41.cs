@@ -872,7 +872,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // A missing provider counts as valid, so the item fields are not flagged while no
             // DataProvider is chosen. InternalValidateData reports the empty DataProvider on its
             // own. The lookup goes through Root.GetItem by the value's string form.
-            return (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItem(value.ToString()) != null;
+            SDT sdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+            return sdt != null && sdt.SDTStructure.Root.GetItem(value.ToString()) != null;
         }
 
         private DataProvider KBObjectReferenceToDataProvider(KBObjectReference objectReference)
@@ -967,6 +968,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         private object GetFirstSDTItemByType(Jalnora.Genexus.Common.Objects.DataProvider dataProvider, Jalnora.Genexus.Common.eDBType type)
         {
             SDT sdt = dataProvider.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+            if (sdt == null)
+                return null;
             // Items are visited in the order GetItems returns them and the first leaf match wins.
             // Group items are skipped, and null is returned when nothing matches, which leaves the
             // property unset.
