@@ -937,7 +937,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return true;
 			}
 			SDT sdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
-			return ((SDTLevel)sdt.SDTStructure.Root).GetItem(value.ToString()) != null;
+			return sdt != null && ((SDTLevel)sdt.SDTStructure.Root).GetItem(value.ToString()) != null;
 		}
 
 		private Genexus.Common.Objects.DataProvider KBObjectReferenceToDataProvider(KBObjectReference objectReference)
@@ -1041,7 +1041,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private object GetFirstSDTItemByType(Genexus.Common.Objects.DataProvider dataProvider, eDBType type)
 		{
-			foreach (var item in (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItems<SDTItem>())
+			SDT sdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+			if (sdt == null)
+			{
+				return null;
+			}
+			foreach (var item in sdt.SDTStructure.Root.GetItems<SDTItem>())
 			{
 				if (item.IsLeafItem)
 				{
