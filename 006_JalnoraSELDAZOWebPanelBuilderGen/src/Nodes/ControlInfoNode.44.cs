@@ -994,6 +994,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// DataProvider is non-null at this point. The output SDT is resolved from the data
 			// provider's "OutputSDT" property.
 			DataProvider dataProvider = this.DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
+			if (dataProvider == null)
+			{
+				output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
+				return false;
+			}
 			Jalnora.Genexus.Common.Objects.SDT dpSDT = dataProvider.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as Jalnora.Genexus.Common.Objects.SDT;
 
 			if (dpSDT == null)
@@ -1052,7 +1057,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (dataProvider == null) { return true; }
 
 			Jalnora.Genexus.Common.Objects.SDT sdt = dataProvider.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
-			return (sdt.SDTStructure.Root.GetItem(value.ToString()) != null);
+			return (sdt == null || sdt.SDTStructure.Root.GetItem(value.ToString()) != null);
 		}
 
 		/// <summary>
@@ -1170,7 +1175,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private object GetFirstSDTItemByType(DataProvider dataProvider, eDBType type)
 		{
-			foreach (SDTItem item in (dataProvider.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT).SDTStructure.Root.GetItems<SDTItem>())
+			Jalnora.Genexus.Common.Objects.SDT outputSDT = dataProvider.GetPropertyValue<Jalnora.Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
+			if (outputSDT == null)
+				return null;
+
+			foreach (SDTItem item in outputSDT.SDTStructure.Root.GetItems<SDTItem>())
 			{
 				if (item.IsLeafItem)
 				{
