@@ -876,7 +876,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if (this.DataSourceFrom == DataSourceFrom_Enum.DataProvider)
 				{
-					if (DataProvider == null)
+					if (DataProvider == null || KBObjectReferenceToDataProvider(DataProvider) == null)
 					{
 						result = false;
 						output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
@@ -944,7 +944,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (dataProvider == null)
 				return true;
 
-			return (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItem(value.ToString()) != null;
+			SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+			return outputSDT != null && outputSDT.SDTStructure.Root.GetItem(value.ToString()) != null;
 		}
 
 		private DataProvider KBObjectReferenceToDataProvider(KBObjectReference objectReference)
@@ -1064,6 +1065,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		private object GetFirstSDTItemByType(DataProvider dataProvider, Jalnora.Genexus.Common.eDBType type)
 		{
 			SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+			if (outputSDT == null)
+				return null;
 			foreach (SDTItem item in outputSDT.SDTStructure.Root.GetItems<SDTItem>())
 			{
 				if (item.IsLeafItem)
