@@ -1017,11 +1017,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if ((this.ControlType == LanviRaControlType_Enum.DynamicComboBox ||
                this.ControlType == LanviRaControlType_Enum.DynamicListBox) &&
                this.GetParent<AdvancedFilters>() != null &&
-               this.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider)
+               this.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider &&
+               this.DataProvider != null)
             {
-                // The guard above does not check DataProvider for null, so with a DataProvider
-                // source and no reference set, this line dereferences null. InternalValidateData
-                // reports that case as a warning.
+                // With a DataProvider source and no reference set, no variable is yielded.
+                // InternalValidateData reports that case as a warning.
                 SDT sdt = this.DataProvider.GetKBObject(this.FormDesignerPart.Model).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as SDT;
 
                 // A data provider that outputs a collection gets a variable typed on the whole
