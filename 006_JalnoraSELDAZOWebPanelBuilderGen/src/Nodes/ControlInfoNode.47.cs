@@ -759,9 +759,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			// The cast gives null when the reference points at something that is not a
-			// DataProvider. The next line then dereferences it.
+			// DataProvider. That case is reported as an error.
 			DataProvider dataProvider = DataProvider.GetKBObject(FormDesignerPart.Model) as DataProvider;
-			SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
+			if (dataProvider == null)
+			{
+				output.Add(new OutputError(LanviRaMessages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
+				return false;
+			}
+			SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dataProvider.Model) as SDT;
 
 			if (outputSDT == null)
 			{
@@ -818,7 +823,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (dataProvider == null)
 				return true;
-			SDT sdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as SDT;
+			SDT sdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(this.FormDesignerPart.Model) as SDT;
+			if (sdt == null)
+				return true;
 			// Looks the name up with SDTLevel.GetItem, which differs from the case-insensitive
 			// linear search in InternalValidateData.
 			return ((SDTLevel)sdt.SDTStructure.Root).GetItem(value.ToString()) != null;
@@ -902,7 +909,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private object GetFirstSDTItemByType(DataProvider dataProvider, eDBType type)
 		{
-			SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+			SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(FormDesignerPart.Model) as SDT;
+			if (outputSDT == null)
+				return null;
 			// Searches the items in the order GetItems returns them and yields the first match, or
 			// null when no leaf matches.
 			foreach (SDTItem item in outputSDT.SDTStructure.Root.GetItems<SDTItem>())
