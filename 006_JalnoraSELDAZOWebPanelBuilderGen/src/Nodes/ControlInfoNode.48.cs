@@ -905,6 +905,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (dataProvider == null)
 				return true;
 			SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+			if (outputSDT == null)
+				return true;
 			return outputSDT.SDTStructure.Root.GetItem(value.ToString()) != null;
 		}
 
@@ -930,7 +932,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private object GetFirstSDTItemByType(Jalnora.Genexus.Common.Objects.DataProvider dataProvider, eDBType type)
 		{
-			var output = ((dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT).SDTStructure).Root.GetItems<SDTItem>();
+			SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+			if (outputSDT == null)
+				return null;
+			var output = outputSDT.SDTStructure.Root.GetItems<SDTItem>();
 			foreach (SDTItem item in output)
 			{				
 				if (item.IsLeafItem && item.Type == type)
@@ -1054,7 +1059,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		/// <summary>
 		/// Adds the private DataProviderSdtItem variable declared on the class only for a dynamic
-		/// combo or list inside AdvancedFilters whose source is a data provider. In every other
+		/// combo or list inside AdvancedFilters whose source is a selected data provider. In every other
 		/// case it yields nothing.
 		/// </summary>
 		public IEnumerable<FormVariable> GetVariables(VariablesPart varPart)
@@ -1062,7 +1067,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ControlInfoNode controlInfo = this;
 			if ((controlInfo.ControlType == LanviRaControlType_Enum.DynamicComboBox || controlInfo.ControlType == LanviRaControlType_Enum.DynamicListBox)
 				&& controlInfo.GetParent<AdvancedFilters>() != null
-				&& controlInfo.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider)
+				&& controlInfo.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider
+				&& controlInfo.DataProvider != null)
 			{
 				Jalnora.Genexus.Common.Objects.SDT sdt = (controlInfo.DataProvider.GetKBObject(controlInfo.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(controlInfo.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
 				Jalnora.Genexus.Common.Objects.DataProvider dataProviderObj = controlInfo.DataProvider.GetKBObject(controlInfo.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
