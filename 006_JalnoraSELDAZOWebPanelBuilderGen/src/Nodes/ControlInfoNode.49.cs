@@ -105,7 +105,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         Category("Control Info"),
         BaseDesignerNodeValidResolver("ControlType:Suggest:InputType:DataSourceFrom"),
         BaseDesignerNodeDefaultValueResolver("OnParentChange"),
-        BaseDesignerNodeVisibleResolver("ControlType:Suggest"),
+        BaseDesignerNodeVisibleResolver("ControlType:Suggest:InputType:DataSourceFrom"),
         DescriptionHelper("Attribute used as the value for items in edits with suggest, dynamic combo boxes, and dynamic list boxes.")
 		]
         public BasedOnReference ItemValues { get => GetPropertyValue<BasedOnReference>("ItemValues"); set => SetPropertyValue("ItemValues", value); }
