@@ -178,7 +178,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// data source modes are not checked here.
 			if ((ControlType == LanviRaControlType_Enum.ComboBox || ControlType == LanviRaControlType_Enum.RadioButton || ControlType == LanviRaControlType_Enum.ExtendedCombo || (ControlType == LanviRaControlType_Enum.Edit && InputType == ATT.InputType_Enum.Descriptions)) && DataSourceFrom == ControlDataSourceFrom_Enum.DataProviderViaProperty)
 			{
-				if (DataProvider == null)
+				if (DataProvider == null || !(DataProvider.GetObject(Instance.Model) is DataProvider))
 				{
 					output.Add(new OutputError(FORM.Message.ERR_RequiredDataProvider, MessageLevel.Error, new IPosition[]
 					{
