@@ -356,15 +356,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
                 }
                 else {
                     // The reference is resolved against the form designer part's model. The result
-                    // is cast to DataProvider and used directly.
+                    // is cast to DataProvider, and a reference that does not resolve to one gives null.
                     Jalnora.Genexus.Common.Objects.DataProvider dp = this.DataProvider.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.DataProvider;
                     // The output SDT is read through the "OutputSDT" property of the resolved data
                     // provider. A reference that does not resolve to an SDT gives null, which is
                     // reported below instead of throwing.
-                    Jalnora.Genexus.Common.Objects.SDT sdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as Jalnora.Genexus.Common.Objects.SDT;
+                    Jalnora.Genexus.Common.Objects.SDT sdt = dp?.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as Jalnora.Genexus.Common.Objects.SDT;
 
                     if (sdt == null) {
-                        output.Add(new OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dp.Name), MessageLevel.Error, new FormDesignerPosition(this)));
+                        output.Add(new OutputError(dp == null ? Messages.DataProviderPropertyCannotBeEmpty : string.Format(Messages.DataProviderOutputSDTNotFound, dp.Name), MessageLevel.Error, new FormDesignerPosition(this)));
                         flag = false;
                     }
                     else {
