@@ -783,6 +783,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
          }
 
          DataProvider dataProvider = this.DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
+         if (dataProvider == null)
+         {
+            output.Add(new OutputError(LanviRa.Resources.Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
+            return false;
+         }
          // This reads the OutputSDT property of the provider; if that reference does not resolve
          // to an SDT, validation stops with an error naming the provider.
          SDT outputSdt = ((PropertiesObject)dataProvider).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
