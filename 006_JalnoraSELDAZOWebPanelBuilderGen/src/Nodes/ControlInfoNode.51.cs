@@ -809,7 +809,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (dataProvider == null)
 				return true;
 
-			SDT outputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+			KBObjectReference outputSDTReference = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT");
+			SDT outputSDT = outputSDTReference != null ? outputSDTReference.GetKBObject(FormDesignerPart.Model) as SDT : null;
+			if (outputSDT == null)
+				return false;
 
 			return outputSDT.SDTStructure.Root.GetItem(value.ToString()) != null;
 		}
