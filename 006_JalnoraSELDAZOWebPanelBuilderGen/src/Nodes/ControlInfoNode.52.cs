@@ -748,7 +748,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 
 					DataProvider dataProvider = this.DataProvider.GetKBObject(FormDesignerPart.Model) as DataProvider;
-					SDT outputSdt = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
+					if (dataProvider == null)
+					{
+						output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new IPosition[] { new Jalnora.SELDAZO.ObjectDesigner.FormDesignerPosition(this) }));
+						return false;
+					}
+					KBObjectReference outputSdtReference = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT");
+					SDT outputSdt = outputSdtReference == null ? null : outputSdtReference.GetKBObject(dataProvider.Model) as SDT;
 					if (outputSdt == null)
 					{
 						output.Add(new OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dataProvider.Name), MessageLevel.Error, new IPosition[] { new Jalnora.SELDAZO.ObjectDesigner.FormDesignerPosition(this) }));
