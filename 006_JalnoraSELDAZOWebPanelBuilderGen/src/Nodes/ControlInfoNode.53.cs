@@ -1037,7 +1037,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             if ((this.ControlType == LanviRaControlType_Enum.DynamicComboBox || this.ControlType == LanviRaControlType_Enum.DynamicListBox) && (this.GetParent<AdvancedFilters>() != null))
             {
-                if(this.DataSourceFrom==ATT.DataSourceFrom_Enum.DataProvider)
+                if(this.DataSourceFrom==ATT.DataSourceFrom_Enum.DataProvider && this.DataProvider != null)
                 {
                     SDT dpOutputCol= 
                         ((Jalnora.Common.Properties.PropertiesObject)(((this.DataProvider.GetKBObject(this.FormDesignerPart.Model)) as Jalnora.Common.Properties.PropertiesObject))).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model) as SDT;
