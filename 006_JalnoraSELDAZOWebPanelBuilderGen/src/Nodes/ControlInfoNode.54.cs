@@ -791,9 +791,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (dataProvider == null)
 				return true;
-			// The output SDT is not null-checked here, unlike InternalValidateData, so a data
-			// provider without an output SDT would fail here instead of reporting an error.
+			// A data provider without an output SDT makes the value invalid, as in
+			// InternalValidateData.
 			SDT dataProviderSdt = (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model)) as SDT;
+			if (dataProviderSdt == null)
+				return false;
 			SDTLevel sdtItems = dataProviderSdt.SDTStructure.Root;
 			SDTItem sdtItem = sdtItems.GetItem(value.ToString());
 			return sdtItem != null;
@@ -854,11 +856,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		
 		/// <summary>
 		/// Returns the name of the first top-level leaf item of exactly the given type, or null
-		/// when none matches. The output SDT is assumed to exist.
+		/// when none matches or the output SDT does not exist.
 		/// </summary>
 		private object GetFirstSDTItemByType(DataProvider dataProvider, Jalnora.Genexus.Common.eDBType type)
 		{
 			SDT dataProviderSdt = (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(this.FormDesignerPart.Model)) as SDT;
+			if (dataProviderSdt == null)
+				return null;
 			SDTLevel sdtItems = dataProviderSdt.SDTStructure.Root;
 		
 			foreach (SDTItem sdtItem in sdtItems.GetItems<SDTItem>())
