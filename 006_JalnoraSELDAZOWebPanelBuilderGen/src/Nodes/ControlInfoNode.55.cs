@@ -914,7 +914,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// The item names are checked against the provider's OutputSDT. If that SDT
 						// cannot be resolved, the whole block reports
 						// DataProviderOutputSDTNotFound instead.
-						outputSdt = ((PropertiesObject)dataProvider).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
+						KBObjectReference outputSdtReference = dataProvider == null ? null : ((PropertiesObject)dataProvider).GetPropertyValue<KBObjectReference>("OutputSDT");
+						outputSdt = outputSdtReference == null ? null : outputSdtReference.GetKBObject(dataProvider.Model) as SDT;
 						if (outputSdt != null)
 						{
 							dpItemValue = DataProviderItemValues;
@@ -962,7 +963,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						}
 						else
 						{
-							output.Add(new OutputError(string.Format(_.DataProviderOutputSDTNotFound, dataProvider.Name)
+							output.Add(new OutputError(string.Format(_.DataProviderOutputSDTNotFound, dataProvider != null ? dataProvider.Name : DataProvider.ToString())
 												, MessageLevel.Error, new FormDesignerPosition(this)));
 							valid = false;
 						}
