@@ -869,7 +869,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 if( DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider )
                 {
-                    if( this.DataProvider == null )
+                    if( this.DataProvider == null || KBObjectReferenceToDataProvider( this.DataProvider ) == null )
                     {
                         output.Add( new OutputError( LanviRa.Resources.Messages.DataProviderPropertyCannotBeEmpty,
                             MessageLevel.Error, new IPosition[] { new FormDesignerPosition( this ) } ) );
@@ -1126,7 +1126,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if( node.ControlType == LanviRaControlType_Enum.DynamicComboBox ||
                 node.ControlType == LanviRaControlType_Enum.DynamicListBox )
             {
-                if( node.GetParent<AdvancedFilters>() != null && node.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider )
+                if( node.GetParent<AdvancedFilters>() != null && node.DataSourceFrom == ATT.DataSourceFrom_Enum.DataProvider && node.DataProvider != null )
                 {
                     Variable variable;
                     SDT sdt;
