@@ -837,6 +837,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						DataProvider dataProvider = DataProvider.GetKBObject(FormDesignerPart.Model) as DataProvider;
 
+						if (dataProvider == null)
+						{
+							output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
+							return false;
+						}
+
 						// The item names must be looked up in the data provider's OutputSDT. A
 						// missing or non-SDT output is reported as an error instead of being
 						// dereferenced.
