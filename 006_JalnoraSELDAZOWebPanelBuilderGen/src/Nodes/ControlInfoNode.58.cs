@@ -844,6 +844,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return isValid;
 			}
 			DataProvider dataProvider = DataProvider.GetKBObject(FormDesignerPart.Model) as DataProvider;
+			if (dataProvider == null)
+			{
+				output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
+				isValid = false;
+				return isValid;
+			}
 			SDT sdt = ((PropertiesObject)dataProvider).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
 			// The item checks need the provider's output SDT, so a missing SDT stops validation
 			// here.
@@ -1062,6 +1068,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (controlInfo.GetParent<AdvancedFilters>() == null)
 				yield break;
 			if (controlInfo.DataSourceFrom != ATT.DataSourceFrom_Enum.DataProvider)
+				yield break;
+			if (controlInfo.DataProvider == null)
 				yield break;
 			// Reaching this point requires DataProvider to be set.
 			SDT dataProviderSdt = ((PropertiesObject)controlInfo.DataProvider.GetKBObject(FormDesignerPart.Model)).GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
