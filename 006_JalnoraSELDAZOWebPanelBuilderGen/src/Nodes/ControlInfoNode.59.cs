@@ -809,7 +809,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// shown for an Edit.
 				if (DataSourceFrom == Genexus.Common.Properties.ATT.DataSourceFrom_Enum.DataProvider)
 				{
-					if (DataProvider == null)
+					if (DataProvider == null || KBObjectReferenceToDataProvider(DataProvider) == null)
 					{
 						output.Add(new OutputError(LanviRa.Resources.Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new FormDesignerPosition(this)));
 						returnvalue = false;
@@ -819,7 +819,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						DataProvider dp = DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
 						// The provider's OutputSDT reference is resolved in the provider's own
 						// model. A missing SDT ends the field checks with a single error.
-						SDT outputSdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as SDT;
+						SDT outputSdt = dp.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dp.Model) as SDT;
 						if (outputSdt == null)
 						{
 							output.Add(new OutputError(string.Format(LanviRa.Resources.Messages.DataProviderOutputSDTNotFound, dp.Name), MessageLevel.Error, new FormDesignerPosition(this)));
@@ -881,8 +881,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (dataProvider == null)
 				return true;
 
-			return (dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT")
-				.GetKBObject(this.FormDesignerPart.Model) as SDT).SDTStructure.Root.GetItem(value.ToString()) != null;
+			KBObjectReference sdtRef = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT");
+			SDT outputSdt = sdtRef == null ? null : sdtRef.GetKBObject(this.FormDesignerPart.Model) as SDT;
+			return outputSdt != null && outputSdt.SDTStructure.Root.GetItem(value.ToString()) != null;
 		}
 
 		/// <summary>
