@@ -50,7 +50,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (dataProvider == null)
                 return true;
             
-            SDT dataProviderSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(FormDesignerPart.Model) as SDT;
+            KBObjectReference outputReference = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT");
+            SDT dataProviderSDT = outputReference == null ? null : outputReference.GetKBObject(FormDesignerPart.Model) as SDT;
+
+            // With no structured output there is likewise nothing to check against.
+            if (dataProviderSDT == null)
+                return true;
 
             // Unlike the field check above, this match is exact: case and spaces must agree with
             // the item name.
