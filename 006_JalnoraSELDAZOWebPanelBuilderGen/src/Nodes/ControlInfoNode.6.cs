@@ -1142,8 +1142,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         DataProvider dataProvider = DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
                         // The item fields below are resolved against the SDT the data provider
                         // declares as its output.
-                        SDT dataProviderSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
-                        if (dataProviderSDT == null)
+                        SDT dataProviderSDT = (dataProvider == null) ? null : dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
+                        if (dataProvider == null)
+                        {
+                            output.Add(new OutputError(Resources.Messages.DataProviderPropertyCannotBeEmpty, new FormDesignerPosition(this)));
+                            ret = false;
+                        }
+                        else if (dataProviderSDT == null)
                         {
                             output.Add(new OutputError(string.Format(Resources.Messages.DataProviderOutputSDTNotFound, dataProvider.Name), new FormDesignerPosition(this)));
                             ret = false;
