@@ -613,11 +613,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					else
 					{
 						dataProvider = DataProvider.GetKBObject(FormDesignerPart.Model) as Genexus.Common.Objects.DataProvider;
-						sdtFromDataProvider = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as Genexus.Common.Objects.SDT;
+						sdtFromDataProvider = dataProvider?.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dataProvider.Model) as Genexus.Common.Objects.SDT;
 
 						if (sdtFromDataProvider == null)
 						{
-							output.Add(new OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dataProvider.Name), MessageLevel.Error, new FormDesignerPosition(this)));
+							output.Add(new OutputError(dataProvider == null ? Messages.DataProviderPropertyCannotBeEmpty : string.Format(Messages.DataProviderOutputSDTNotFound, dataProvider.Name), MessageLevel.Error, new FormDesignerPosition(this)));
 							ret = false;
 						}
 						else
