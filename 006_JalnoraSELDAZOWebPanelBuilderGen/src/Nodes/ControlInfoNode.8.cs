@@ -543,11 +543,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// The output structure is read from the data provider's "OutputSDT" property,
 					// resolved in the data provider's own model.
 					DataProvider dataProvider = this.DataProvider.GetKBObject(this.FormDesignerPart.Model) as DataProvider;
-					SDT dataProviderOutputSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;
+					SDT dataProviderOutputSDT = dataProvider?.GetPropertyValue<KBObjectReference>("OutputSDT")?.GetKBObject(dataProvider.Model) as SDT;
 
 					if(dataProviderOutputSDT == null)
 					{
-						output.Add(new OutputError(String.Format(Messages.DataProviderOutputSDTNotFound, dataProvider.Name), MessageLevel.Error, new FormDesignerPosition(this)));
+						output.Add(new OutputError(String.Format(Messages.DataProviderOutputSDTNotFound, dataProvider?.Name), MessageLevel.Error, new FormDesignerPosition(this)));
 						isOk = false;
 					}
 					else
