@@ -649,10 +649,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // The SDT is read from the data provider's OutputSDT property. If it does not
                     // resolve to an SDT, the field checks below cannot run and only the not-found
                     // error is given.
-                    SDT dataProviderSDT = dp.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dp.Model) as SDT;
+                    KBObjectReference outputSDTReference = dp == null ? null : dp.GetPropertyValue<KBObjectReference>("OutputSDT");
+                    SDT dataProviderSDT = outputSDTReference == null ? null : outputSDTReference.GetKBObject(dp.Model) as SDT;
                     if (dataProviderSDT == null)
                     {
-                        output.Add(new OutputError(String.Format(Messages.DataProviderOutputSDTNotFound, dp.Name), MessageLevel.Error, new FormDesignerPosition(this)));
+                        output.Add(new OutputError(String.Format(Messages.DataProviderOutputSDTNotFound, dp != null ? dp.Name : this.DataProvider.ToString()), MessageLevel.Error, new FormDesignerPosition(this)));
                         valid = false;
                     }
                     else
