@@ -694,11 +694,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 					// The output SDT is resolved in the data provider's own model. A reference
 					// that does not resolve to an SDT is reported below as not found.
-					SDT dataProviderSDT = dp.GetPropertyValue<KBObjectReference>("OutputSDT")
-						.GetKBObject(dp.Model) as SDT;
+					SDT dataProviderSDT = dp?.GetPropertyValue<KBObjectReference>("OutputSDT")
+						?.GetKBObject(dp.Model) as SDT;
 					if (dataProviderSDT == null)
 					{
-						output.Add(new OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dp.Name),
+						output.Add(new OutputError(string.Format(Messages.DataProviderOutputSDTNotFound, dp?.Name),
 							MessageLevel.Error, new FormDesignerPosition(this)));
 						isValid = false;
 					}
