@@ -666,9 +666,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		                image = this.Image.GetKBObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Image;
 
 		            }
-					// Unlike the other types, image actions always use the generated event name
-					// here, whatever EventType is set.
-					eventName = this.GetEventNameFromId("Event");
+					// Like the other types, image actions use the generated event name only for
+					// BeforeShow_Default and are bound to Enter otherwise.
+					eventName = this.EventType == EventType_Enum.BeforeShow_Default ? this.GetEventNameFromId("Event") : "Enter";
 					theme = Theme.ToString();
 					controlName = this.GetControlNameFromId("ActionControl");
 					break;
