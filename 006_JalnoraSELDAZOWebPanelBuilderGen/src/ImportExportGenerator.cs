@@ -192,7 +192,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 			if (CollectionProcessingObject.CallSecurityProcedure())
 				conditions.Add(CollectionProcessingObject.SecurityCondition());
 			if (!string.IsNullOrEmpty(Condition))
-				conditions.Add(Condition);
+				conditions.Add("(" + Condition + ")");
 			if (conditions.Count > 0)
 			{
 				StringBuilder builder = new StringBuilder();

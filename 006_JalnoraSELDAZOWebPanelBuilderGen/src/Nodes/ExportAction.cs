@@ -84,7 +84,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     // When both apply, the button shows only if the security check and the
                     // developer condition both hold.
-                    condition = condition + " And " + _gridNode.ExportCondition;
+                    condition = condition + " And (" + _gridNode.ExportCondition + ")";
                 }
                 else
                 {
