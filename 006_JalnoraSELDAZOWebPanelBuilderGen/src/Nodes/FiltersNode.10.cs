@@ -315,6 +315,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// The footer row is empty and is written even when no search button is generated.
 			sb.Append(@"<TR class=""ContainerFooter""><TD class=""FiltersFooter"">");
 			sb.Append("</TD></TR>");
+			sb.Append("</TABLE>");
 			sb.Append("</TD></TR>");
 		}
 		private string GenerateSearchButtonWebForm(WebPanelDesignerSettings settings)
