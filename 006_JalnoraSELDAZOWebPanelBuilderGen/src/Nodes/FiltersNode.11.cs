@@ -469,9 +469,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 
-			// Every child is cast to VariableNode, so this form expects the node to hold only
-			// variable children.
-			foreach (VariableNode variable in this.Children)
+			// Only direct variable children are written to this form; other children are skipped.
+			foreach (VariableNode variable in this.GetChildrenByType<VariableNode>())
 			{
 				sb.Append(variable.GetHiddenWebForm());
 			}
