@@ -349,7 +349,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						Jalnora.Genexus.Common.Objects.Attribute var = gridVariableNodeEnumerator.Current.BasedOn.GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
 
-						if (AddAttributeToGenericFilter(var))
+						if (var != null && AddAttributeToGenericFilter(var))
 							if (atts.ReferencedAttributes.All(refAtt => refAtt.EntityKey != gridVariableNodeEnumerator.Current.BasedOn.ObjKey))
 								atts.ReferencedAttributes.Add(new Jalnora.Architecture.Common.Objects.KBObjectReference(var));
 					}
@@ -427,7 +427,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 
-			foreach (VariableNode node in this.Children)
+			foreach (VariableNode node in this.GetChildrenByType<VariableNode>())
 			{
 				sb.Append(node.GetHiddenWebForm());
 			}
