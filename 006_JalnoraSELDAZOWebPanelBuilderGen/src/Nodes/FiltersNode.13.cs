@@ -348,15 +348,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		/// <summary>
-		/// Emits each child variable's hidden markup inside one section. The foreach casts every
-		/// child to VariableNode.
+		/// Emits each child variable's hidden markup inside one section. Only children that are
+		/// VariableNode instances are included.
 		/// </summary>
 		internal string GetHiddenWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
 			StringBuilder sb = new StringBuilder();
 
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			foreach (VariableNode var in this.Children)
+			foreach (VariableNode var in this.Children.OfType<VariableNode>())
 				sb.Append(var.GetHiddenWebForm());
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
 			return sb.ToString();
@@ -557,7 +557,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public bool LayoutSupportsCleanFiltersAction()
 		{
-			return (this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.Advantage && LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model).CleanActionControlList.Any();
+			return (this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.Advantage && (LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model)?.CleanActionControlList.Any() ?? false);
 		}
 
 		internal bool ShouldIncludeGenericFilter()
