@@ -293,9 +293,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				foreach (IGridVariableNode var in globalFilters)
 				{
 					Attribute att = var.BasedOn.GetTypedObject(this.FormDesignerPart.Model) as Attribute;
-					// att may be null when BasedOn does not resolve to an Attribute; it is passed
-					// straight to the check above.
-					if (AddAttributeToGenericFilter(att))
+					// att may be null when BasedOn does not resolve to an Attribute; such variables
+					// are skipped.
+					if (att != null && AddAttributeToGenericFilter(att))
 					{
 						// Dedupes against attributes already added from grid columns, so a column
 						// and a variable on the same attribute yield one entry.
