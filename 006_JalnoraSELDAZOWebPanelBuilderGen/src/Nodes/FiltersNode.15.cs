@@ -420,9 +420,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			StringBuilder sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 
-			// Every direct child is cast to VariableNode here, so a child of any other type
-			// throws.
-			foreach (VariableNode var in this.Children)
+			// Only direct children that are VariableNode instances are included; children of any
+			// other type are skipped.
+			foreach (VariableNode var in this.Children.OfType<VariableNode>())
 				sb.Append(var.GetHiddenWebForm());
 
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
@@ -645,10 +645,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public bool LayoutSupportsCleanFiltersAction()
 		{
-			// This dereferences the responsive layout object and the cached layout without null
-			// checks, unlike LayoutSupportsGenericFilters.
+			// Like LayoutSupportsGenericFilters, a missing responsive layout object or cached
+			// layout means the clean-filters action is unsupported.
 			return ((WebFormNode)this.FormDesignerPart.RootElement).WebFormGenerator == WebFormGenerators_Enum.Advanced &&
-				((LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model)).CleanActionControlList.Any();
+				(((LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model))?.CleanActionControlList.Any() ?? false);
 		}
 
 		internal bool ShouldIncludeGenericFilter()
