@@ -444,9 +444,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			StringBuilder sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 
-			// Every child is cast to VariableNode, so this section is expected to hold only filter
-			// variables.
-			foreach (VariableNode child in Children)
+			// Only the filter variables that are direct children are emitted; children of other
+			// types are skipped.
+			foreach (VariableNode child in GetChildrenByType<VariableNode>())
 			{
 				sb.Append(child.GetHiddenWebForm());
 			}
