@@ -475,9 +475,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 
-			// Every child is cast to VariableNode, so this block assumes the node holds only
-			// filter variables as direct children.
-			foreach (VariableNode var in this.Children)
+			// Only the filter variables that are direct children are included.
+			foreach (VariableNode var in this.GetChildrenByType<VariableNode>())
 			{
 				sb.Append(var.GetHiddenWebForm());
 			}
@@ -668,7 +667,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return false;
 			}
 
-			LayoutObject layoutObject = (LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model);
+			LayoutObject layoutObject = (LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model);
+			if (layoutObject == null)
+			{
+				return false;
+			}
 
 			// Global support on the layout object wins. Otherwise support depends on the current
 			// filter layout.
@@ -728,8 +731,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			WebFormGenerators_Enum generator = (((FormDesignerPart)this.FormDesignerPart).RootElement as WebFormNode).WebFormGenerator;
 
-			return generator == WebFormGenerators_Enum.WorkWithDevices &&
-					((LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(((KBObjectReference)this.GetParent<BaseGridNode>().ResponsiveLayoutObject).EntityKey, this.Model)).CleanActionControlList.Any();
+			if (generator != WebFormGenerators_Enum.WorkWithDevices)
+			{
+				return false;
+			}
+
+			LayoutObject layoutObject = (LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(((KBObjectReference)this.GetParent<BaseGridNode>().ResponsiveLayoutObject)?.EntityKey, this.Model);
+			return layoutObject != null && layoutObject.CleanActionControlList.Any();
 		}
 
 
