@@ -266,7 +266,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				foreach (IGridVariableNode var in gridNode.GridVariables.Where(v => v.ShouldLoadFromAttribute() && v.Visible))
 				{
 					Jalnora.Genexus.Common.Objects.Attribute att = var.BasedOn.GetTypedObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
-					if (AddAttributeToGenericFilter(att))
+					if (att != null && AddAttributeToGenericFilter(att))
 					{
 						// Compares against the variable's based-on key so an attribute already
 						// added from a grid column is not added again through a variable.
@@ -579,7 +579,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public bool LayoutSupportsCleanFiltersAction()
 		{
 			return (FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.Default &&
-				   ((LayoutObject)LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model)).CleanActionControlList.Any();
+				   ((LayoutObject)LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model))?.CleanActionControlList.Any() == true;
 		}
 
 		internal bool ShouldIncludeGenericFilter()
