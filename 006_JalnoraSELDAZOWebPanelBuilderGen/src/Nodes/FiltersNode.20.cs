@@ -499,8 +499,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-            // Every child is cast to VariableNode, so a child of another type would throw here.
-            foreach (VariableNode var in Children)
+            // Only variable nodes contribute; children of other types are not cast.
+            foreach (VariableNode var in GetChildrenByType<VariableNode>())
             {
                 sb.Append(var.GetHiddenWebForm());
             }
@@ -749,13 +749,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool LayoutSupportsCleanFiltersAction()
 		{
-			// Unlike LayoutSupportsGenericFilters, this dereferences the layout reference and the
-			// cached layout without null checks, so both must exist under the variable layout
+			// As in LayoutSupportsGenericFilters, a missing layout reference or a layout not
+			// found in the cache yields false under the variable layout
 			// generator.
 			if ((FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.VariableLayout)
 			{
-				LayoutObject layout = LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, Model);
-				return layout.CleanActionControlList.Any();
+				KBObjectReference layoutReference = GetParent<BaseGridNode>().ResponsiveLayoutObject;
+				LayoutObject layout = LayoutObjectCache.GetLayoutObject(layoutReference?.EntityKey, Model);
+				return layout != null && layout.CleanActionControlList.Any();
 			}
 			return false;
 		}
