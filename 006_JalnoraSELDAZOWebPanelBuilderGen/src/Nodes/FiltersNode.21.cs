@@ -356,7 +356,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			foreach (VariableNode varNode in Children)
+			foreach (VariableNode varNode in GetChildrenByType<VariableNode>())
 			{
 				sb.Append(varNode.GetHiddenWebForm());
 			}
@@ -567,7 +567,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public bool LayoutSupportsCleanFiltersAction()
 		{
 			return (FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.Combined
-				&& ((LayoutObject)LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model)).CleanActionControlList.Any();
+				&& GetParent<BaseGridNode>().ResponsiveLayoutObject != null
+				&& (((LayoutObject)LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model))?.CleanActionControlList.Any() ?? false);
 		}
 
 		internal bool ShouldIncludeGenericFilter()
