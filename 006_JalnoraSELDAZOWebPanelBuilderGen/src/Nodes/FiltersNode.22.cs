@@ -338,7 +338,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             foreach (IGridVariableNode var in grid.GridVariables.Where(delegate(IGridVariableNode v) { return v.ShouldLoadFromAttribute() && v.Visible == true; }))
             {
                 Jalnora.Genexus.Common.Objects.Attribute attr = var.BasedOn.GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
-                if (FiltersNode.AddAttributeToGenericFilter(attr))
+                if (attr != null && FiltersNode.AddAttributeToGenericFilter(attr))
                     if (value.ReferencedAttributes.All(delegate(Jalnora.Architecture.Common.Objects.KBObjectReference refAtt) { return refAtt.EntityKey != var.BasedOn.ObjKey; }))
                         value.ReferencedAttributes.Add(new Jalnora.Architecture.Common.Objects.KBObjectReference(attr));
             }
