@@ -225,12 +225,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public static bool AddAttributeToGenericFilter(Jalnora.Genexus.Common.Objects.Attribute att)
         {
-            // Formula attributes are always excluded; of the rest, only boolean, long varchar,
-            // date and varchar types are searchable.
+            // Formula attributes are always excluded; of the rest, only character, boolean, long
+            // varchar and varchar types are searchable.
             if (att.GetPropertyValue<bool>("idATTISFORMULA")) return false;
+            if (att.Type == Jalnora.Genexus.Common.eDBType.CHARACTER) return true;
             if (att.Type == Jalnora.Genexus.Common.eDBType.BOOLEAN) return true;
             if (att.Type == Jalnora.Genexus.Common.eDBType.LONGVARCHAR) return true;
-            if (att.Type == Jalnora.Genexus.Common.eDBType.DATE) return true;
 
             return att.Type == Jalnora.Genexus.Common.eDBType.VARCHAR;
         }
@@ -259,10 +259,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 //Add based on attributes of variables - only visible variables
                 foreach (IGridVariableNode var in grid.GridVariables.Where(v => v.ShouldLoadFromAttribute() && v.Visible))
                 {
-                    // The as-cast can yield null, and AddAttributeToGenericFilter(att) reads att
-                    // without a null check.
+                    // The as-cast can yield null; such variables are skipped.
                     Jalnora.Genexus.Common.Objects.Attribute att = var.BasedOn.GetTypedObject(designer.Model) as Jalnora.Genexus.Common.Objects.Attribute;
-                    if (!AddAttributeToGenericFilter(att)) continue;
+                    if (att == null || !AddAttributeToGenericFilter(att)) continue;
 
                     // This compares against the BasedOn object key, so a variable based on an
                     // attribute already taken from a grid column is not added twice.
@@ -382,8 +381,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             StringBuilder sb = new StringBuilder();
 
             sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-            // Every child is cast to VariableNode, so a child of any other type throws here.
-            foreach (VariableNode var in this.Children)
+            // Only direct children that are VariableNode instances are emitted here.
+            foreach (VariableNode var in this.Children.OfType<VariableNode>())
             {
                 sb.Append(var.GetHiddenWebForm());
             }
