@@ -368,7 +368,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             StringBuilder sb = new StringBuilder();
             sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 
-            foreach (VariableNode node in Children)
+            foreach (VariableNode node in Children.OfType<VariableNode>())
             {
                 sb.Append(node.GetHiddenWebForm());
             }
