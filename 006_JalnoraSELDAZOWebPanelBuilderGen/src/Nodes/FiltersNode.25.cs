@@ -611,7 +611,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (!IncludeCleanFiltersAction)
                 return false;
 
-            LayoutObject layout = LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, Model);
+            LayoutObject layout = LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, Model);
+            if (layout == null)
+                return false;
             // A layout that supports the action globally wins, whatever the current filter layout.
             if (layout.SupportsCleanFiltersActionGlobal)
                 return true;
@@ -664,7 +666,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             return
                 (FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.StandardGenexusProperties
-                && LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, Model).CleanActionControlList.Any();
+                && (LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, Model)?.CleanActionControlList.Any() ?? false);
         }
 
         internal bool ShouldIncludeGenericFilter()
