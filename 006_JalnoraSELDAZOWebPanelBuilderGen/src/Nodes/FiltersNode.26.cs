@@ -293,10 +293,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                     // Visible variables loaded from an attribute add their base attribute too,
                     // again skipping keys already present; if the reference does not resolve, att
-                    // is null and the static check dereferences it.
+                    // is null and the variable is skipped.
                     Jalnora.Genexus.Common.Objects.Attribute att = @var.BasedOn.GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
 
-                    if (FiltersNode.AddAttributeToGenericFilter(att) && list.ReferencedAttributes.All(w => w.EntityKey != @var.BasedOn.ObjKey))
+                    if (att != null && FiltersNode.AddAttributeToGenericFilter(att) && list.ReferencedAttributes.All(w => w.EntityKey != @var.BasedOn.ObjKey))
                         list.ReferencedAttributes.Add(new KBObjectReference(att));
                 }
 
@@ -406,9 +406,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 
-            // Every direct child is cast to VariableNode by the foreach, so a child of another
-            // type throws InvalidCastException.
-            foreach (VariableNode item in this.Children)
+            // Only direct children of type VariableNode are emitted; children of other types are
+            // skipped.
+            foreach (VariableNode item in this.GetChildrenByType<VariableNode>())
             {
                 sb.Append(item.GetHiddenWebForm());
             }
