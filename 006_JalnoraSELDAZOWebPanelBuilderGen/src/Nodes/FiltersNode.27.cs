@@ -326,15 +326,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		/// <summary>
-		/// Emits each child's hidden markup inside one section; every direct child is handled as a
-		/// VariableNode.
+		/// Emits each child's hidden markup inside one section; only direct VariableNode children
+		/// are handled.
 		/// </summary>
 		internal string GetHiddenWebForm(WebFormPart webFormPart)
 		{
 			StringBuilder sb = new StringBuilder();
 
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			foreach (VariableNode var in this.Children)
+			foreach (VariableNode var in this.GetChildrenByType<VariableNode>())
 			{
 				sb.Append(var.GetHiddenWebForm());
 			}
