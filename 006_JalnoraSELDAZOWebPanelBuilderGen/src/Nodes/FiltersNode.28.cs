@@ -303,7 +303,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // For a variable that is not based on an Attribute, att is null here.
                 Jalnora.Genexus.Common.Objects.Attribute att = gridVariable.BasedOn.GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
 
-                if (AddAttributeToGenericFilter(att))
+                if ((att != null) && AddAttributeToGenericFilter(att))
                 {
                     if (defaultValue.ReferencedAttributes.All(refAtt => refAtt.EntityKey != gridVariable.BasedOn.ObjKey))
                     {
@@ -657,7 +657,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public bool LayoutSupportsCleanFiltersAction()
         {
             return ((WebFormNode)FormDesignerPart.RootElement).WebFormGenerator == WebFormGenerators_Enum.WebLayout &&
-                LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, Model).CleanActionControlList.Any();
+                (LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, Model)?.CleanActionControlList.Any() ?? false);
         }
 
         internal bool ShouldIncludeGenericFilter()
