@@ -270,7 +270,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					// The cast yields null when the based-on object is not an attribute.
 					var attribute = gridVar.BasedOn.GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
-					if (FiltersNode.AddAttributeToGenericFilter(attribute) && condttributess.ReferencedAttributes.All(refAtt => refAtt.EntityKey != gridVar.BasedOn.ObjKey))
+					if (attribute != null && FiltersNode.AddAttributeToGenericFilter(attribute) && condttributess.ReferencedAttributes.All(refAtt => refAtt.EntityKey != gridVar.BasedOn.ObjKey))
 						condttributess.ReferencedAttributes.Add(new KBObjectReference(attribute));
 				}
 			}
@@ -415,8 +415,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 
-			// Every child is cast to a variable node, so any other child type here would throw.
-			foreach (VariableNode node in this.Children)
+			// Only direct variable children contribute their hidden web form; other children are
+			// skipped.
+			foreach (VariableNode node in this.GetChildrenByType<VariableNode>())
 			{
 				sb.Append(node.GetHiddenWebForm());
 			}
@@ -613,11 +614,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public bool LayoutSupportsCleanFiltersAction()
 		{			
-            // This, unlike the generic-filter check, reads the layout object's entity key without
-            // a null guard, so it expects a responsive layout object and a cached layout when the
-            // generator is responsive.
+            // Like the generic-filter check, a missing responsive layout object or cached layout
+            // yields false.
             return (this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.ResponsiveWebPanel &&
-                    LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model).CleanActionControlList.Any();
+                    (LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model)?.CleanActionControlList.Any() ?? false);
 		}
 
 		/// <summary>
