@@ -552,7 +552,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				return false;
 			}
-			layoutObject = (LayoutObject)LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model);
+			layoutObject = this.GetParent<BaseGridNode>().ResponsiveLayoutObject == null ? null : (LayoutObject)LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model);
 			if (layoutObject == null)
 			{
 				return false;
@@ -622,13 +622,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if ((this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.ResponsiveLayout)
 				{
-					// Unlike the generic-filter check, this assumes the grid has a layout object
-					// and that the cache resolves it; a missing one fails rather than returning
-					// false.
-					return ((LayoutObject)LayoutObjectCache.
+					// Like the generic-filter check, a missing or unresolved layout object
+					// returns false.
+					LayoutObject layoutObject = this.GetParent<BaseGridNode>().ResponsiveLayoutObject == null ? null : (LayoutObject)LayoutObjectCache.
 						GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey,
-						this.Model)).
-						CleanActionControlList.Any();
+						this.Model);
+					return layoutObject != null && layoutObject.CleanActionControlList.Any();
 				}
 			}
 			return false;
