@@ -570,7 +570,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// A missing layout, or one with no clean action controls, gives false.
 			return ((LayoutObject)LayoutObjectCache.GetLayoutObject(
-				(EntityKey)((KBObjectReference)this.GetParent<BaseGridNode>().ResponsiveLayoutObject).EntityKey, this.Model))
+				((KBObjectReference)this.GetParent<BaseGridNode>().ResponsiveLayoutObject)?.EntityKey, this.Model))
 				?.CleanActionControlList.Any() ?? false;
 		}
 
