@@ -608,7 +608,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public bool LayoutSupportsCleanFiltersAction()
 		{
 			return (this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.SELDAZO &&
-				LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model).CleanActionControlList.Any();
+				LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model)?.CleanActionControlList.Any() == true;
 		}
 
 		internal bool ShouldIncludeGenericFilter()
