@@ -319,7 +319,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					Jalnora.Genexus.Common.Objects.Attribute att = var.BasedOn.GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
 
 					// Only include if the attribute can be used on a generic filter
-					if (!AddAttributeToGenericFilter(att))
+					if (att == null || !AddAttributeToGenericFilter(att))
 					{
 						continue;
 					}
@@ -650,9 +650,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if ((this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.GeneXus)
 			{
 				BaseGridNode baseGridNode = this.GetParent<BaseGridNode>();
-				LayoutObject layoutObj = LayoutObjectCache.GetLayoutObject(baseGridNode.ResponsiveLayoutObject.EntityKey, this.Model);
+				LayoutObject layoutObj = LayoutObjectCache.GetLayoutObject(baseGridNode.ResponsiveLayoutObject == null ? null : baseGridNode.ResponsiveLayoutObject.EntityKey, this.Model);
 
-				return layoutObj.CleanActionControlList.Any();
+				return layoutObj != null && layoutObj.CleanActionControlList.Any();
 			}
 
 			return false;
