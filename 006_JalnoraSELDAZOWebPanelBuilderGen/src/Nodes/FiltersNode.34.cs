@@ -652,10 +652,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public bool LayoutSupportsCleanFiltersAction()
 		{
-			// Unlike LayoutSupportsGenericFilters, this reads the layout object without a null
-			// check, so the grid must have a responsive layout object that the cache resolves.
+			// Like LayoutSupportsGenericFilters, a grid with no responsive layout object, or one
+			// that is not found in the cache, yields false instead of failing.
 			return (this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.Responsive &&
-				LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model).CleanActionControlList.Any();
+				(LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model)?.CleanActionControlList.Any() ?? false);
 		}
 
 		/// <summary>
