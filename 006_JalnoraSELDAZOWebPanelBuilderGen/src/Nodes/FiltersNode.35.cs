@@ -560,11 +560,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if ((((FormDesignerPart)FormDesignerPart).RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.Abstract)
 				return false;
 
-			var layout = LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, Model);
+			var layout = LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, Model);
 
 			// The layout supports the clean action when it declares at least one clean-action
 			// control.
-			return layout.CleanActionControlList.Any();
+			return layout?.CleanActionControlList.Any() ?? false;
 		}
 
 		internal bool ShouldIncludeGenericFilter()
