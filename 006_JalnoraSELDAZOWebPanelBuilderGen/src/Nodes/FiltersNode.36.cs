@@ -538,11 +538,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public bool LayoutSupportsCleanFiltersAction()
         {
-            // Unlike LayoutSupportsGenericFilters, this does not check for a missing layout
-            // reference or layout object. Support means the layout lists at least one clean-action
+            // Like LayoutSupportsGenericFilters, a missing layout reference or layout object
+            // counts as no support. Support means the layout lists at least one clean-action
             // control.
-            return (FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.Default && 
-                LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model).CleanActionControlList.Any();
+            if ((FormDesignerPart.RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.Default)
+                return false;
+            var layoutReference = GetParent<BaseGridNode>().ResponsiveLayoutObject;
+            var layoutObject = LayoutObjectCache.GetLayoutObject(layoutReference != null ? layoutReference.EntityKey : null, this.Model);
+            return layoutObject != null && layoutObject.CleanActionControlList.Any();
         }
 
         /// <summary>
