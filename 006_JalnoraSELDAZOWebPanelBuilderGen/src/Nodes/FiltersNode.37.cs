@@ -623,10 +623,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public bool LayoutSupportsCleanFiltersAction()
 		{
-			// Unlike LayoutSupportsGenericFilters, this dereferences the layout reference and the
-			// cached object directly, so both must exist on layout-based panels.
-			return (FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.LayoutBased
-				&& ((LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model)).CleanActionControlList.Any();
+			// Like LayoutSupportsGenericFilters, a missing layout reference or cached object
+			// means the action is unsupported on layout-based panels.
+			if ((FormDesignerPart.RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.LayoutBased)
+				return false;
+			KBObjectReference layoutReference = this.GetParent<BaseGridNode>().ResponsiveLayoutObject;
+			LayoutObject layoutObj = layoutReference == null ? null : (LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(layoutReference.EntityKey, this.Model);
+			return layoutObj != null && layoutObj.CleanActionControlList.Any();
 
 		}
 
