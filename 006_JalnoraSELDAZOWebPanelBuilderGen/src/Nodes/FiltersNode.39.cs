@@ -575,7 +575,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return false;
             }
 
-            var result = ((LayoutObject)LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model)).CleanActionControlList.Any();
+            object layoutObject = LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model);
+            if (layoutObject == null)
+                return false;
+
+            var result = ((LayoutObject)layoutObject).CleanActionControlList.Any();
             return result;
         }
 
