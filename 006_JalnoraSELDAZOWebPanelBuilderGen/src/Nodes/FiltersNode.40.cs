@@ -309,7 +309,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-            foreach (VariableNode v in this.Children)
+            foreach (VariableNode v in GetChildrenByType<VariableNode>())
             {
                 sb.Append(v.GetHiddenWebForm());
             }
