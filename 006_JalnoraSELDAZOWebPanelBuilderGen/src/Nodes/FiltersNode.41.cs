@@ -757,10 +757,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return false;
 			}
 
-			var packageObj = LayoutObjectCache.GetLayoutObject( this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model );
+			var layoutObjectReference = this.GetParent<BaseGridNode>().ResponsiveLayoutObject;
+			var packageObj = layoutObjectReference == null ? null : LayoutObjectCache.GetLayoutObject( layoutObjectReference.EntityKey, this.Model );
 			// The property is offered whenever the layout defines at least one clean action
 			// control, regardless of the current filters layout.
-			return ( packageObj as LayoutObject ).CleanActionControlList.Any();
+			return packageObj != null && ( packageObj as LayoutObject ).CleanActionControlList.Any();
 		}
 
 		/// <summary>
