@@ -574,8 +574,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (IncludeCleanFiltersAction == false)
                 return false;
 
-            layout = (LayoutObject)LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey,
+            layout = (LayoutObject)LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey,
                 this.Model);
+
+            if (layout == null)
+                return false;
 
             // A layout that supports the action globally wins before the filter layout is even
             // examined. Otherwise, support depends on the combination of generic and detailed
@@ -632,8 +635,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public bool LayoutSupportsCleanFiltersAction()
         {
             return ((WebFormNode)((FormDesignerPart)this.FormDesignerPart).RootElement).WebFormGenerator == WebFormGenerators_Enum.AbstractLayout
-                && ((LayoutObject)LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey,
-                this.Model)).CleanActionControlList.Any();
+                && (((LayoutObject)LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey,
+                this.Model))?.CleanActionControlList.Any() ?? false);
         }
 
         internal bool ShouldIncludeGenericFilter()
