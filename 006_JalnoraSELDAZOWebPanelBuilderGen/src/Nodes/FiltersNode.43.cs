@@ -389,14 +389,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         /// <summary>
-        /// Emits each child variable's hidden markup inside one section; every child is cast to
-        /// VariableNode.
+        /// Emits each child variable's hidden markup inside one section; children that are not
+        /// VariableNode are skipped.
         /// </summary>
         internal string GetHiddenWebForm(WebFormPart webFormPart)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-            foreach (VariableNode variable in Children)
+            foreach (VariableNode variable in GetChildrenByType<VariableNode>())
             {
                 sb.Append(variable.GetHiddenWebForm());
             }
