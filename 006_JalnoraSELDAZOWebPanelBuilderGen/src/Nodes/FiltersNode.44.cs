@@ -365,8 +365,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			// The foreach casts every child to VariableNode.
-			foreach (VariableNode var in this.Children)
+			// The foreach takes every direct VariableNode child.
+			foreach (VariableNode var in this.GetChildrenByType<VariableNode>())
 				sb.Append(var.GetHiddenWebForm());
 
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
@@ -501,7 +501,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!this.IncludeCleanFiltersAction)
 				return false;
 
-			LayoutObject layout = (LayoutObject)LayoutObjectCache.GetLayoutObject(((KBObjectReference)this.GetParent<BaseGridNode>().ResponsiveLayoutObject).EntityKey, this.Model);
+			LayoutObject layout = LayoutObjectCache.GetLayoutObject((this.GetParent<BaseGridNode>().ResponsiveLayoutObject as KBObjectReference)?.EntityKey, this.Model) as LayoutObject;
+			if (layout == null)
+				return false;
 			// Global support on the layout wins over the per-layout checks below.
 			if (layout.SupportsCleanFiltersActionGlobal)
 				return true;
@@ -552,8 +554,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if ((this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.AbstractHTML)
 				return false;
 
-			EntityKey layoutEntityKey = ((KBObjectReference)this.GetParent<BaseGridNode>().ResponsiveLayoutObject).EntityKey;
-			LayoutObject layout = (LayoutObject)LayoutObjectCache.GetLayoutObject(layoutEntityKey, this.Model);
+			EntityKey layoutEntityKey = (this.GetParent<BaseGridNode>().ResponsiveLayoutObject as KBObjectReference)?.EntityKey;
+			LayoutObject layout = LayoutObjectCache.GetLayoutObject(layoutEntityKey, this.Model) as LayoutObject;
+			if (layout == null)
+				return false;
 
 			// Support means the layout lists at least one clean action control.
 			return layout.CleanActionControlList.Any();
