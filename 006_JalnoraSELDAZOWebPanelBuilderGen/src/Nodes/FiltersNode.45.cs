@@ -368,9 +368,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             //Hidden Attributes
             sb.Append(CommonWebFormHelper.BeginSection());
             {
-                // Every direct child is cast to VariableNode, so a child of another type here
-                // would raise an invalid cast.
-                foreach (VariableNode v in this.Children)
+                // Only direct children that are VariableNode are included; children of other
+                // types are skipped.
+                foreach (VariableNode v in this.Children.OfType<VariableNode>())
                 {
                     sb.Append(v.GetHiddenWebForm());
                 }
@@ -547,9 +547,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // Only the responsive generator can offer the clean action, and only when the layout
             // defines at least one clean action control.
-            return ((((FormDesignerPart)FormDesignerPart).RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.ResponsiveGenerator) &&
-                        ((Jalnora.SELDAZO.Common.LayoutObject)LayoutObjectCache.GetLayoutObject(base.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model)).
-                            CleanActionControlList.Any();
+            if ((((FormDesignerPart)FormDesignerPart).RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.ResponsiveGenerator)
+                return false;
+            KBObjectReference responsiveLayoutObject = base.GetParent<BaseGridNode>().ResponsiveLayoutObject;
+            KBObject layout = LayoutObjectCache.GetLayoutObject(responsiveLayoutObject != null ? responsiveLayoutObject.EntityKey : null, this.Model);
+            return layout != null && ((Jalnora.SELDAZO.Common.LayoutObject)layout).CleanActionControlList.Any();
         }
 
         internal bool ShouldIncludeGenericFilter()
