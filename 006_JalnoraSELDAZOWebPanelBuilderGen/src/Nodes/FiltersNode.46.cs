@@ -365,7 +365,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			foreach (VariableNode var in Children)
+			foreach (VariableNode var in this.GetChildrenByType<VariableNode>())
 			{
 				sb.Append(var.GetHiddenWebForm());
 			}
@@ -565,7 +565,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public bool LayoutSupportsCleanFiltersAction()
 		{
 			return ((FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.ResponsiveWebForm)
-				&& LayoutObjectCache.GetLayoutObject((base.GetParent<BaseGridNode>()).ResponsiveLayoutObject.EntityKey, Model).CleanActionControlList.Any();
+				&& LayoutObjectCache.GetLayoutObject((base.GetParent<BaseGridNode>()).ResponsiveLayoutObject?.EntityKey, Model)?.CleanActionControlList.Any() == true;
 		}
 
 
