@@ -347,7 +347,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// Every child is treated as a VariableNode in this loop; the hidden form is each
 			// child's hidden markup wrapped in a single section.
-			foreach (VariableNode node in Children)
+			foreach (VariableNode node in GetChildrenByType<VariableNode>())
 			{
 				sb.Append(node.GetHiddenWebForm());
 			}
@@ -484,7 +484,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return false;
 			if (!IncludeCleanFiltersAction)
 				return false;
-			LayoutObject layoutObject = (LayoutObject)LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model);
+			LayoutObject layoutObject = GetGridLayoutObject();
+			if (layoutObject == null)
+				return false;
 			// A layout that supports the clean action globally wins over the per-layout flags, so
 			// GetFiltersLayout is only consulted when the global flag is off.
 			if (layoutObject.SupportsCleanFiltersActionGlobal)
@@ -534,8 +536,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// action control.
 			bool supportsCleanAction =
 					(FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.ClassicLayout &&
-					 ((LayoutObject)LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model)).CleanActionControlList.Any();
+					 GetGridLayoutObject() != null && GetGridLayoutObject().CleanActionControlList.Any();
 			return supportsCleanAction;
+		}
+
+		private LayoutObject GetGridLayoutObject()
+		{
+			KBObjectReference layoutRef = GetParent<BaseGridNode>().ResponsiveLayoutObject;
+			return (LayoutObject)LayoutObjectCache.GetLayoutObject(layoutRef != null ? layoutRef.EntityKey : null, this.Model);
 		}
 
 		internal bool ShouldIncludeGenericFilter()
