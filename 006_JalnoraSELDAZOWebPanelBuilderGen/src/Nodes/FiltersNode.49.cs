@@ -295,7 +295,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             StringBuilder hiddenStruct = new StringBuilder();
             hiddenStruct.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-            foreach (VariableNode v in this.Children)
+            foreach (VariableNode v in this.GetChildrenByType<VariableNode>())
             {
                 hiddenStruct.Append(v.GetHiddenWebForm()); 
             }
@@ -511,7 +511,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (this.IncludeCleanFiltersAction == false)
 				return false;
 
-            var layoutObject = (Jalnora.SELDAZO.Common.LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model);
+            var layoutObject = (Jalnora.SELDAZO.Common.LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model);
+			if (layoutObject == null)
+				return false;
 			// Global support in the layout enables the action whatever the filter layout is.
 			if (layoutObject.SupportsCleanFiltersActionGlobal)
 				return true;
@@ -570,7 +572,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// Support here means the layout defines at least one clean-action control. It is
 			// limited to web panels.
-			return ((WebFormNode)FormDesignerPart.RootElement).WebFormGenerator == WebFormGenerators_Enum.WebPanel && ((Jalnora.SELDAZO.Common.LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model)).CleanActionControlList.Any();
+			return ((WebFormNode)FormDesignerPart.RootElement).WebFormGenerator == WebFormGenerators_Enum.WebPanel && ((Jalnora.SELDAZO.Common.LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model))?.CleanActionControlList.Any() == true;
 		}
 
 		/// <summary>
