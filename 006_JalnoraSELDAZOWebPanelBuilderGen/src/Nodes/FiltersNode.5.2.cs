@@ -189,10 +189,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			AdvancedFilters advancedFilters = GetFilterProperties() as AdvancedFilters;
 
 			int? key = GetFilterDefinitionKeyFromGrid(GetGrid(ParentNode), out af, advancedFilters);
-			// The explicit FiltersLayout override is used and the layout object is not consulted,
-			// so an unset layout renders as OnlyDetailedFilter even where GetFiltersLayout would
-			// return CombinedFilters.
-			FilterLayoutEnum filterslayout = FiltersLayout ?? FilterLayoutEnum.OnlyDetailedFilter;
+			// The explicit FiltersLayout override is used when set; otherwise the layout object
+			// decides, as in GetFiltersLayout.
+			FilterLayoutEnum filterslayout = GetFiltersLayout();
 
 			if (!String.IsNullOrEmpty(NewLayoutThemeClass))
 			{
