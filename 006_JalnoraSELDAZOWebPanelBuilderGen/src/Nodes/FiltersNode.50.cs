@@ -342,8 +342,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 
-			// Every child is cast to VariableNode. A child of another type makes the loop throw.
-			foreach (VariableNode var in this.Children)
+			// Only VariableNode children are included. Children of other types are skipped.
+			foreach (VariableNode var in this.GetChildrenByType<VariableNode>())
 			{
 				sb.Append(var.GetHiddenWebForm());
 			}
@@ -488,6 +488,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (this.IncludeCleanFiltersAction)
 			{
 				LayoutObject layoutObject = (LayoutObject)LayoutObjectCache.GetLayoutObject(((KBObjectReference)this.GetParent<BaseGridNode>().ResponsiveLayoutObject).EntityKey, Model);
+				if (layoutObject == null)
+				{
+					return false;
+				}
 
 				// Global support in the layout wins over the per-layout flags below. With the Off
 				// layout, the result is false.
@@ -545,7 +549,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			WebFormNode node = this.FormDesignerPart.RootElement as WebFormNode;
 			// The action is supported only on SDForm forms whose layout defines at least one
 			// clean-action control.
-			return node.WebFormGenerator == WebFormGenerators_Enum.SDForm && ((LayoutObject)LayoutObjectCache.GetLayoutObject(((KBObjectReference)this.GetParent<BaseGridNode>().ResponsiveLayoutObject).EntityKey, Model)).CleanActionControlList.Any(); 
+			return node.WebFormGenerator == WebFormGenerators_Enum.SDForm && ((LayoutObject)LayoutObjectCache.GetLayoutObject(((KBObjectReference)this.GetParent<BaseGridNode>().ResponsiveLayoutObject).EntityKey, Model))?.CleanActionControlList.Any() == true; 
 		}
 
 		internal bool ShouldIncludeGenericFilter()
