@@ -312,8 +312,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             StringBuilder sb = new StringBuilder();
 
             sb.Append(CommonWebFormHelper.BeginSection());
-            // This cast assumes every direct child is a VariableNode.
-            foreach (VariableNode variable in Children)
+            // Only direct children that are VariableNodes are emitted.
+            foreach (VariableNode variable in GetChildrenByType<VariableNode>())
             {
                 sb.Append(variable.GetHiddenWebForm());
             }
