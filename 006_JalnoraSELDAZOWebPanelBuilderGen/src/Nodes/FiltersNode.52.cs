@@ -592,8 +592,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // The clean action is offered only in CSS-only forms whose layout object lists at
             // least one clean action control.
-            return (this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.CSSOnly
-                   && LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model).CleanActionControlList.Any();
+            if ((this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.CSSOnly) return false;
+
+            KBObjectReference layoutReference = this.GetParent<BaseGridNode>().ResponsiveLayoutObject;
+            LayoutObject layoutObj = LayoutObjectCache.GetLayoutObject(layoutReference != null ? layoutReference.EntityKey : default(EntityKey), this.Model);
+            return layoutObj != null && layoutObj.CleanActionControlList.Any();
         }
 
         internal bool ShouldIncludeGenericFilter()
