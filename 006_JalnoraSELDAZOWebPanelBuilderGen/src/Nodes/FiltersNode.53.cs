@@ -317,9 +317,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 			
-			// Every direct child is cast to VariableNode, so a child of any other type would throw
-			// here.
-			foreach (VariableNode var in this.Children)
+			// Only direct children of type VariableNode contribute to the hidden form.
+			foreach (VariableNode var in this.GetChildrenByType<VariableNode>())
 				sb.Append(var.GetHiddenWebForm());
 							
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
@@ -464,7 +463,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!IncludeCleanFiltersAction)
 				return false;
 
-			LayoutObject layout = LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, Model);
+			LayoutObject layout = LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, Model);
+			if (layout == null)
+				return false;
 			if (layout.SupportsCleanFiltersActionGlobal)
 				return true;
 
@@ -518,9 +519,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public bool LayoutSupportsCleanFiltersAction()
         {
-            // Unlike LayoutSupportsGenericFilters, this dereferences the layout object and its
-            // result without null checks.
-            return (FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.AppWeb && LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, Model).CleanActionControlList.Any();
+            // As in LayoutSupportsGenericFilters, a missing layout object or layout yields false.
+            return (FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.AppWeb && LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, Model)?.CleanActionControlList.Any() == true;
         }
 
         internal bool ShouldIncludeGenericFilter()
