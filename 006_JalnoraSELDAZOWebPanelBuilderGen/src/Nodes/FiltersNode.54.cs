@@ -463,7 +463,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             while (enumerator.MoveNext())
             {
                 VariableNode var = enumerator.Current as VariableNode;
-                sb.Append(var.GetHiddenWebForm());
+                if (var != null)
+                {
+                    sb.Append(var.GetHiddenWebForm());
+                }
             }
 
             sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
@@ -631,7 +634,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
 
 
-            LayoutObject layout = LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model);
+            LayoutObject layout = LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model);
+            if (layout == null)
+            {
+                return false;
+            }
             // Global support wins over the per-layout flags below; otherwise support depends on
             // which kinds of filters are present.
             if (layout.SupportsCleanFiltersActionGlobal)
@@ -695,10 +702,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return false;
             }
 
-            LayoutObject layoutObj = LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model) as LayoutObject;
+            LayoutObject layoutObj = LayoutObjectCache.GetLayoutObject(this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model) as LayoutObject;
             // Here the layout is considered to support the action only if it lists at least one
             // clean action control.
-            return layoutObj.CleanActionControlList != null && layoutObj.CleanActionControlList.Any();
+            return layoutObj != null && layoutObj.CleanActionControlList != null && layoutObj.CleanActionControlList.Any();
         }
 
         internal bool ShouldIncludeGenericFilter()
