@@ -597,8 +597,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// Clean filters are supported only in WebForm and only when the layout defines at
 			// least one clean action control.
-			return (FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.WebForm
-				&& ((LayoutObject)LayoutObjectCache.GetLayoutObject(GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, Model)).CleanActionControlList.Any();
+			if ((FormDesignerPart.RootElement as WebFormNode).WebFormGenerator != WebFormGenerators_Enum.WebForm)
+				return false;
+			KBObjectReference lastLayoutUsed = GetParent<BaseGridNode>().ResponsiveLayoutObject;
+			object layoutObj = LayoutObjectCache.GetLayoutObject(lastLayoutUsed == null ? null : lastLayoutUsed.EntityKey, Model);
+			return layoutObj != null && ((LayoutObject)layoutObj).CleanActionControlList.Any();
 		}
 
 		internal bool ShouldIncludeGenericFilter()
