@@ -376,9 +376,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			// Every child is cast to VariableNode here, so this assumes the node holds only
-			// variable children when hidden markup is generated.
-			foreach (VariableNode var in this.Children)
+			// Only the variable children produce hidden markup; other children are skipped.
+			foreach (VariableNode var in this.Children.OfType<VariableNode>())
 			{
 				sb.Append(var.GetHiddenWebForm());
 			}
@@ -608,7 +607,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// one clean-action control.
 			return (this.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.Standard
 					&& ((Jalnora.SELDAZO.Common.LayoutObject)Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(
-					this.GetParent<BaseGridNode>().ResponsiveLayoutObject.EntityKey, this.Model)).CleanActionControlList.Any();
+					this.GetParent<BaseGridNode>().ResponsiveLayoutObject?.EntityKey, this.Model))?.CleanActionControlList.Any() == true;
 		}
 
 		#endregion
