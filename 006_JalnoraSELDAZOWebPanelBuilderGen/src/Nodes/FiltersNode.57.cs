@@ -414,9 +414,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			// Every child is cast to VariableNode, so this expects the node's direct children to
-			// be variables.
-			foreach (VariableNode v in ((BaseCollection<BaseDesignerNode>)this.Children))
+			// Only the node's direct children that are variables are included.
+			foreach (VariableNode v in ((BaseCollection<BaseDesignerNode>)this.Children).OfType<VariableNode>())
 			{
 				sb.Append(v.GetHiddenWebForm());
 			}
