@@ -411,7 +411,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			foreach (VariableNode variable in this.Children)
+			foreach (VariableNode variable in this.Children.OfType<VariableNode>())
 			{
 				sb.Append(variable.GetHiddenWebForm());
 			}
