@@ -437,13 +437,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// </summary>
         internal string GetHiddenWebForm(WebFormPart webFormPart)
         {
-            // Emits a hidden form for every direct child inside one section. Each child is cast to
-            // VariableNode.
+            // Emits a hidden form for every direct child inside one section. Only children that are
+            // VariableNode are included.
             StringBuilder sb = new StringBuilder();
 
             sb.Append(Artech.K2B.Common.Helpers.WebFormHelper.BeginSection());
 
-            foreach (VariableNode child in this.Children)
+            foreach (VariableNode child in this.Children.OfType<VariableNode>())
             {
                 sb.Append(child.GetHiddenWebForm());
             }
