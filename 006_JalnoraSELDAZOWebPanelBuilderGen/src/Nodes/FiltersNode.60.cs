@@ -429,9 +429,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 
-			foreach (VariableNode variable in this.Children)
+			foreach (object child in this.Children)
 			{
-				sb.Append(variable.GetHiddenWebForm());
+				VariableNode variable = child as VariableNode;
+				if (variable != null)
+				{
+					sb.Append(variable.GetHiddenWebForm());
+				}
 			}
 
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
