@@ -392,10 +392,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-            // Every child is cast to VariableNode, so a child of another type throws here.
-            foreach (VariableNode v in Children)
+            // Only VariableNode children contribute hidden controls; children of other types are skipped.
+            foreach (object child in Children)
             {
-                sb.Append(v.GetHiddenWebForm());
+                VariableNode v = child as VariableNode;
+                if (v != null)
+                    sb.Append(v.GetHiddenWebForm());
             }
             sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.EndSection());
             return sb.ToString();
