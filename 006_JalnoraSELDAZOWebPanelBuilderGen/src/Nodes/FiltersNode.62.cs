@@ -432,7 +432,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			foreach(VariableNode variable in this.Children)
+			foreach(VariableNode variable in this.Children.OfType<VariableNode>())
 			{
 				sb.Append(variable.GetHiddenWebForm());
 			}
@@ -482,9 +482,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string GenerateSearchButtonAbstractForm(WebPanelDesignerSettings settings)
 		{
-			// The search event comes from the parent grid, so this path assumes the filters sit
-			// under a grid.
-			string searchButtonEventName = (this.Parent as BaseGridNode).GetEventNameFromId("GridSearch");
+			// The search event comes from the parent grid. Without a parent grid the event name
+			// is empty.
+			string searchButtonEventName = (this.Parent as BaseGridNode)?.GetEventNameFromId("GridSearch") ?? string.Empty;
 			string searchButtonAbstractForm = null;
 
 			if (settings.SearchButtonImage != null)
