@@ -498,10 +498,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			// Every child is cast to VariableNode, so this loop expects every child to be a
-			// variable node.
-			foreach(VariableNode v in Children)
+			// Only children that are variable nodes add hidden form content; other children are
+			// skipped.
+			foreach(object child in Children)
 			{
+				VariableNode v = child as VariableNode;
+				if (v == null)
+					continue;
 				sb.Append(v.GetHiddenWebForm());
 			}
 
