@@ -304,6 +304,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				foreach (KBObjectReference refAtt in GenericFilterConditionAttributes.ReferencedAttributes)
 				{
 					Attribute att = (Attribute)refAtt.GetKBObject(mdl);
+					if (att == null)
+						continue;
 					if (att != null && att.DomainBasedOn != null && att.DomainBasedOn.IsEnumerated)
 					{
 						foreach (EnumValue value in att.DomainBasedOn.GetPropertyValue<EnumValues>("IDEnumDefinedValues").Values)
@@ -434,7 +436,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
 
-			foreach (VariableNode var in Children)
+			foreach (VariableNode var in Children.OfType<VariableNode>())
 			{
 				sb.Append(var.GetHiddenWebForm());
 			}
