@@ -388,8 +388,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append(BeginSection());
-			// Every child is cast to VariableNode; a child of another type raises an invalid cast.
-			foreach (VariableNode v in Children)
+			// Only children that are VariableNode are included; children of other types are skipped.
+			foreach (VariableNode v in Children.OfType<VariableNode>())
 			{
 				sb.Append(v.GetHiddenWebForm());
 			}
