@@ -347,9 +347,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-            // Only direct children are visited here, while the start-event code walks all
-            // descendant Variable elements.
-            foreach (VariableNode variable in this.Children)
+            // Like the start-event code, this walks all descendant Variable elements.
+            foreach (VariableNode variable in this.SelectElements(".//Variable"))
             {
                 sb.Append(variable.GetHiddenWebForm());
             }
