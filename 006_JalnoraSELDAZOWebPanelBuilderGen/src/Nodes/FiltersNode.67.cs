@@ -377,7 +377,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			foreach(VariableNode vNode in this.Children)
+			foreach(VariableNode vNode in this.Children.OfType<VariableNode>())
 			{
 				sb.Append(vNode.GetHiddenWebForm());
 			}
