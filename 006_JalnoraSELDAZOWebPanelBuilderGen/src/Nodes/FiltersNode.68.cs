@@ -381,9 +381,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			sb.Append(Jalnora.SELDAZO.Common.Helpers.WebFormHelper.BeginSection());
-			// Every child is cast to VariableNode; this method expects that all children are
-			// variables.
-			foreach (VariableNode variable in Children)
+			// Only the direct children that are variables are included; other children are
+			// skipped.
+			foreach (VariableNode variable in Children.OfType<VariableNode>())
 			{
 				sb.Append(variable.GetHiddenWebForm());
 			}
