@@ -45,13 +45,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (ShouldIncludeGenericFilter())
 			{
 				var conditionAttributes = GenericFilterConditionAttributes;
-				// The inner source does not depend on the outer variable, so the whole set of
-				// search variables is produced once for each variable carrying the
-				// enumerated-search property. If no variable carries it, the result is empty.
-				var attributes = from variable in SelectElements<VariableNode>(".//Variable")
-								 where variable.HasProperty(KBObjectPropertiesDefaults.EnumeratedStringSearchVariableObjPropName)
-								 from attribute in ConditionsHelper.GetEnumeratedDomainStringSearchVariables(Model, GetVariableNameFromId(this.LanviRaGenericSearchField), conditionAttributes)
-								 select attribute;
+				// The whole set of search variables is produced once for the generic filter.
+				var attributes = ConditionsHelper.GetEnumeratedDomainStringSearchVariables(Model, GetVariableNameFromId(this.LanviRaGenericSearchField), conditionAttributes);
 				foreach (var attribute in attributes)
 				{
 					// Only name, type and length are copied over, and the variable is always
