@@ -288,6 +288,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return
 				!att.GetPropertyValue<bool>("idATTISFORMULA") &&
 				(
+					att.Type == eDBType.CHARACTER ||
 					att.Type == eDBType.VARCHAR ||
 					att.Type == eDBType.BOOLEAN ||
 					att.Type == eDBType.LONGVARCHAR ||
@@ -695,7 +696,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal void AppendFixFilterValuesInvokation(StringBuilder sb)
 		{
-			if (SelectElements<VariableNode>(".//Variable").Any(v => FilterHelper.CanBeValidatedBasedOnControlInfo(v)))
+			if ((FormDesignerPart.RootElement as WebFormNode).HasSmoothUX() && SelectElements<VariableNode>(".//Variable").Any(v => FilterHelper.CanBeValidatedBasedOnControlInfo(v)))
 			{
 				sb.AppendLine("Do " + GetEventNameFromId(EventsInternalId.FixFilterValues));
 			}
@@ -1382,14 +1383,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 		}
 
-		// This strips every conditional filter block from the template. The OnlyOffSectionFilter
-		// marker is not among them.
+		// This strips every conditional filter block from the template, including the
+		// OnlyOffSectionFilter marker.
 		internal static void DeleteConditionalBlocks(LanviRa.Utils.Helpers.BasicParser parser)
 		{
 			parser.DeleteBlocks(new string[] { "//+ If.Filters" }, new string[] { "//-" });
 			parser.DeleteBlocks(new string[] { "//+ If.CombinedFilters" }, new string[] { "//-" });
 			parser.DeleteBlocks(new string[] { "//+ If.OnlyDetailedFilter" }, new string[] { "//-" });
 			parser.DeleteBlocks(new string[] { "//+ If.OnlyGenericFilter" }, new string[] { "//-" });
+			parser.DeleteBlocks(new string[] { "//+ If.OnlyOffSectionFilter" }, new string[] { "//-" });
 		}
 
 	}
