@@ -218,11 +218,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			else if (useAttributes)
 			{
-				// Only Transaction-based candidates produce a node in this branch. Any other
+				// Only Attribute-based candidates produce a node in this branch. Any other
 				// BasedOn kind adds nothing.
 				switch (att.BasedOn.BasedOn)
 				{
-					case BasedOnType.Transaction:
+					case BasedOnType.Attribute:
 						attNode = new AttributeNode(atts, atts.FormDesignerPart);
 						attNode.CandidateInternalName = att.CandidateInternalName;
 						attNode.Attribute = new KBObjectReference(att.BasedOn.ObjKey);
