@@ -322,9 +322,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 if (useAttributes)
                 {
-                    // When attributes are requested, only Transaction-based candidates are added;
+                    // When attributes are requested, only Attribute-based candidates are added;
                     // candidates based on anything else are skipped silently and leave no child.
-                    if (att.BasedOn.BasedOn == BasedOnType.Transaction)
+                    if (att.BasedOn.BasedOn == BasedOnType.Attribute)
                     {
                         attNode = new AttributeNode(atts, (FormDesignerPart)atts.FormDesignerPart);
                         attNode.Attribute = new KBObjectReference(att.BasedOn.ObjKey);
