@@ -221,10 +221,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if (useAttributes)
             {
-                // With useAttributes set, only candidates based on a reference become attribute
+                // With useAttributes set, only candidates based on an attribute become attribute
                 // nodes. All other candidates are dropped without a node rather than becoming
                 // variables.
-                if (att.BasedOn.BasedOn == BasedOnType.Reference)
+                if (att.BasedOn.BasedOn == BasedOnType.Attribute)
                 {
                     AttributeNode new_att_real = new AttributeNode(atts, atts.FormDesignerPart);
                     new_att_real.CandidateInternalName = att.CandidateInternalName;
