@@ -66,7 +66,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                   
                   Artech.Architecture.Common.Objects.KBObject  sDTObj = Part.Model.Objects.Get(bORef.ObjectKey);
                   
-                  value = sDTObj.GetPropertyValue<bool>("AutoResize");
+                  value = sDTObj != null ? sDTObj.GetPropertyValue<bool>("AutoResize") : true;
                }
                
                return true;
