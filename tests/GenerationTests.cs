@@ -398,6 +398,15 @@ namespace Tests
             Assert.Matches(@"Sub 'E_SetRowPosition\(Action\)'\s[^']*If &Code = &GridKey_Code\s+Do 'U_Action'\s+Exit\s+EndIf", events);
         }
 
+        [Fact]
+        public void GridWithExport_OnAConditionOfTwoTerms_ShowsItsButtonOnlyWhenAuthorized()
+        {
+            // The export button of a grid on a secured transaction shows when the security check and the whole export
+            // condition hold (without brackets, an Or in the condition let it show to whoever was not authorized).
+            string events = InStart(d => d.GenerateWebPanel(export: true, exportCondition: "CustomerId > 0 Or CustomerName <> ''"))[1];
+            Assert.Matches(@"If \S.* And \(CustomerId > 0 Or CustomerName <> ''\)\s+Export_Grid\.Visible = True", events);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -451,7 +460,7 @@ namespace Tests
             return string.Join("\n", output.GetLines("General"));
         }
 
-        public string[] GenerateWebPanel(bool export = false, bool characterName = false) => Reported(() =>
+        public string[] GenerateWebPanel(bool export = false, bool characterName = false, string exportCondition = null) => Reported(() =>
         {
             OpenSample();
             if (characterName)
@@ -465,6 +474,7 @@ namespace Tests
             var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
             grid.BaseTrn = customer;
             grid.Export = export;
+            grid.ExportCondition = exportCondition;
             var columns = grid.GetChildByType<Web.GridColumnsNode>();
             var column = (Web.AttributeNode)Add(columns, typeof(Web.AttributeNode));
             column.Attribute = name;
@@ -1071,5 +1081,6 @@ namespace Tests
             Save(part);
             return new[] { panel.Events.Source };
         });
+
     }
 }
