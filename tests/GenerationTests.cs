@@ -407,6 +407,16 @@ namespace Tests
             Assert.Matches(@"If \S.* And \(CustomerId > 0 Or CustomerName <> ''\)\s+Export_Grid\.Visible = True", events);
         }
 
+        [Fact]
+        public void AdvancedFilterCombo_OnADataProviderNotChosenOrWithoutAnSDTOutput_IsSavedWithItsListRefreshed()
+        {
+            // A data-source combo among the advanced filters, its data provider not chosen yet or returning no SDT (the sample's):
+            // the save writes the row's refresh, which clears the list and keeps the value (it threw before).
+            foreach (string dataProvider in new[] { null, "CustomerData" })
+                Assert.Matches(@"&Search = &Search_OptionalFilter1\s+&Search_OptionalFilter1\.Clear\(\)\s+&Search_OptionalFilter1 = &Search",
+                    InStart(d => d.GenerateAdvancedFilterComboOnADataProvider(dataProvider))[0]);
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -1082,5 +1092,25 @@ namespace Tests
             return new[] { panel.Events.Source };
         });
 
+        // The sample's smooth panel with a grid whose advanced filter Search is a data-source combo on the given data provider
+        // (none if null), saved: its events.
+        public string[] GenerateAdvancedFilterComboOnADataProvider(string dataProvider) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            part.RootElement.Attributes.SetPropertyValue("WebUX", "SMOOTH");
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            BaseDesignerNode search = Add(Add(Add(grid, typeof(Web.FiltersNode)), typeof(Web.AdvancedFilters)), typeof(Web.VariableNode));
+            search.InternalName = "Search";
+            var combo = (Web.ControlInfoNode)Add(search, typeof(Web.ControlInfoNode));
+            combo.ControlType = Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.DataSourceComboBox;
+            combo.DataSourceFrom = Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum.DataProvider;
+            if (dataProvider != null)
+                combo.DataProvider = new KBObjectReference(Get(dataProvider));
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
     }
 }
