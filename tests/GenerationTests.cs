@@ -417,6 +417,14 @@ namespace Tests
                     InStart(d => d.GenerateAdvancedFilterComboOnADataProvider(dataProvider))[0]);
         }
 
+        [Fact]
+        public void GridFilter_OnANumericRangeBySlider_OutsideTheSmoothUX_CallsOnlyDefinedSubroutines()
+        {
+            // The subroutine that keeps a slider's range within its bounds is written under the smooth UX alone, and so is
+            // its call (the refresh called it on every other panel too, where the events did not define it).
+            Assert.Empty(CodeChecks.Undefined(InStart(d => d.GenerateWithNumericRangeSliderFilter())[0]));
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -1109,6 +1117,25 @@ namespace Tests
             combo.DataSourceFrom = Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum.DataProvider;
             if (dataProvider != null)
                 combo.DataProvider = new KBObjectReference(Get(dataProvider));
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        // The sample's panel, of its default UX, with a grid filtered by a numeric range on CustomerId entered by a slider: its events.
+        public string[] GenerateWithNumericRangeSliderFilter() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            var id = (Web.AttributeNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.AttributeNode));
+            id.Attribute = new KBObjectReference(Get("CustomerId"));
+            object command = Activator.CreateInstance(Type.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands.AddFilterFromAttributeCommand, Jalnora.SELDAZO.WebPanelBuilderGen.UI", true));
+            command.GetType().GetMethod("Exec").Invoke(command, new object[] { id, null });
+            var filter = grid.GetChildByType<Web.FiltersNode>().SelectElements<Web.VariableNode>(".//Variable").First();
+            filter.Type = Jalnora.SELDAZO.Common.FilterType.NumericRange;
+            filter.NumericRangeManualInputType = Jalnora.SELDAZO.Common.ManualInputType_Enum.Slider;
             Save(part);
             return new[] { panel.Events.Source };
         });
