@@ -398,6 +398,33 @@ namespace Tests
             Assert.Matches(@"Sub 'E_SetRowPosition\(Action\)'\s[^']*If &Code = &GridKey_Code\s+Do 'U_Action'\s+Exit\s+EndIf", events);
         }
 
+        [Fact]
+        public void GridWithExport_OnAConditionOfTwoTerms_ShowsItsButtonOnlyWhenAuthorized()
+        {
+            // The export button of a grid on a secured transaction shows when the security check and the whole export
+            // condition hold (without brackets, an Or in the condition let it show to whoever was not authorized).
+            string events = InStart(d => d.GenerateWebPanel(export: true, exportCondition: "CustomerId > 0 Or CustomerName <> ''"))[1];
+            Assert.Matches(@"If \S.* And \(CustomerId > 0 Or CustomerName <> ''\)\s+Export_Grid\.Visible = True", events);
+        }
+
+        [Fact]
+        public void AdvancedFilterCombo_OnADataProviderNotChosenOrWithoutAnSDTOutput_IsSavedWithItsListRefreshed()
+        {
+            // A data-source combo among the advanced filters, its data provider not chosen yet or returning no SDT (the sample's):
+            // the save writes the row's refresh, which clears the list and keeps the value (it threw before).
+            foreach (string dataProvider in new[] { null, "CustomerData" })
+                Assert.Matches(@"&Search = &Search_OptionalFilter1\s+&Search_OptionalFilter1\.Clear\(\)\s+&Search_OptionalFilter1 = &Search",
+                    InStart(d => d.GenerateAdvancedFilterComboOnADataProvider(dataProvider))[0]);
+        }
+
+        [Fact]
+        public void GridFilter_OnANumericRangeBySlider_OutsideTheSmoothUX_CallsOnlyDefinedSubroutines()
+        {
+            // The subroutine that keeps a slider's range within its bounds is written under the smooth UX alone, and so is
+            // its call (the refresh called it on every other panel too, where the events did not define it).
+            Assert.Empty(CodeChecks.Undefined(InStart(d => d.GenerateWithNumericRangeSliderFilter())[0]));
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -451,7 +478,7 @@ namespace Tests
             return string.Join("\n", output.GetLines("General"));
         }
 
-        public string[] GenerateWebPanel(bool export = false, bool characterName = false) => Reported(() =>
+        public string[] GenerateWebPanel(bool export = false, bool characterName = false, string exportCondition = null) => Reported(() =>
         {
             OpenSample();
             if (characterName)
@@ -465,6 +492,7 @@ namespace Tests
             var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
             grid.BaseTrn = customer;
             grid.Export = export;
+            grid.ExportCondition = exportCondition;
             var columns = grid.GetChildByType<Web.GridColumnsNode>();
             var column = (Web.AttributeNode)Add(columns, typeof(Web.AttributeNode));
             column.Attribute = name;
@@ -1068,6 +1096,46 @@ namespace Tests
             var action = (Web.ActionNode)Add(AddGridKeyedByAVariable(part).GetChildByType<Web.GridColumnsNode>(), typeof(Web.ActionNode));
             action.Type = Web.ActionTypeEnum.Text;
             action.Confirm = Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions.ConfirmTypeEnum.Conditional;
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        // The sample's smooth panel with a grid whose advanced filter Search is a data-source combo on the given data provider
+        // (none if null), saved: its events.
+        public string[] GenerateAdvancedFilterComboOnADataProvider(string dataProvider) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            part.RootElement.Attributes.SetPropertyValue("WebUX", "SMOOTH");
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            BaseDesignerNode search = Add(Add(Add(grid, typeof(Web.FiltersNode)), typeof(Web.AdvancedFilters)), typeof(Web.VariableNode));
+            search.InternalName = "Search";
+            var combo = (Web.ControlInfoNode)Add(search, typeof(Web.ControlInfoNode));
+            combo.ControlType = Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.DataSourceComboBox;
+            combo.DataSourceFrom = Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum.DataProvider;
+            if (dataProvider != null)
+                combo.DataProvider = new KBObjectReference(Get(dataProvider));
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        // The sample's panel, of its default UX, with a grid filtered by a numeric range on CustomerId entered by a slider: its events.
+        public string[] GenerateWithNumericRangeSliderFilter() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            var id = (Web.AttributeNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.AttributeNode));
+            id.Attribute = new KBObjectReference(Get("CustomerId"));
+            object command = Activator.CreateInstance(Type.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands.AddFilterFromAttributeCommand, Jalnora.SELDAZO.WebPanelBuilderGen.UI", true));
+            command.GetType().GetMethod("Exec").Invoke(command, new object[] { id, null });
+            var filter = grid.GetChildByType<Web.FiltersNode>().SelectElements<Web.VariableNode>(".//Variable").First();
+            filter.Type = Jalnora.SELDAZO.Common.FilterType.NumericRange;
+            filter.NumericRangeManualInputType = Jalnora.SELDAZO.Common.ManualInputType_Enum.Slider;
             Save(part);
             return new[] { panel.Events.Source };
         });
