@@ -696,7 +696,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal void AppendFixFilterValuesInvokation(StringBuilder sb)
 		{
-			if ((FormDesignerPart.RootElement as WebFormNode).HasSmoothUX() && SelectElements<VariableNode>(".//Variable").Any(v => FilterHelper.CanBeValidatedBasedOnControlInfo(v)))
+			if (ShouldGenerateFixFilterValues())
 			{
 				sb.AppendLine("Do " + GetEventNameFromId(EventsInternalId.FixFilterValues));
 			}
@@ -749,17 +749,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return false;
 		}
 
+		// Auto-fix code is generated only with smooth UX, and only when at least one filter
+		// variable can be validated from its control info; its call is made on the same terms.
+		private bool ShouldGenerateFixFilterValues()
+		{
+			return (FormDesignerPart.RootElement as WebFormNode).HasSmoothUX() && SelectElements<VariableNode>(".//Variable").Any(v => FilterHelper.CanBeValidatedBasedOnControlInfo(v));
+		}
+
 		[BaseDesignerNodeMethodImplementer(EventsInternalId.FixFilterValues)]
 		public string GenerateFixFilterValuesSubroutine()
 		{
 
-			// Auto-fix code is generated only with smooth UX, and only when at least one filter
-			// variable can be validated from its control info.
-			if (!(FormDesignerPart.RootElement as WebFormNode).HasSmoothUX())
-			{
-				return null;
-			}
-			if (SelectElements<VariableNode>(".//Variable").All(v => !FilterHelper.CanBeValidatedBasedOnControlInfo(v)))
+			if (!ShouldGenerateFixFilterValues())
 			{
 				return null;
 			}
