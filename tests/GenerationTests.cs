@@ -460,6 +460,13 @@ namespace Tests
         // A node added as the editor adds one: with its required children.
         protected static BaseDesignerNode Add(BaseDesignerNode parent, Type type) => parent.FormDesignerPart.GeneratorManager.CreateNode(parent, type, true, out int _);
 
+        // A filter on the given grid column, added as the designer's command adds it.
+        static void AddFilterFromAttribute(BaseDesignerNode column)
+        {
+            object command = Activator.CreateInstance(Type.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands.AddFilterFromAttributeCommand, Jalnora.SELDAZO.WebPanelBuilderGen.UI", true));
+            command.GetType().GetMethod("Exec").Invoke(command, new object[] { column, null });
+        }
+
         // An exception of a part's own type does not cross domains: its text does.
         static string[] Reported(Func<string[]> run)
         {
@@ -499,9 +506,7 @@ namespace Tests
             var id = (Web.AttributeNode)Add(columns, typeof(Web.AttributeNode));
             id.Attribute = new KBObjectReference(Get("CustomerId"));
             id.IncludeAggregation = Jalnora.SELDAZO.Common.IncludeAggregation_Enum.Sum;
-            // A filter on the column, added as the designer's command adds it.
-            object command = Activator.CreateInstance(Type.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands.AddFilterFromAttributeCommand, Jalnora.SELDAZO.WebPanelBuilderGen.UI", true));
-            command.GetType().GetMethod("Exec").Invoke(command, new object[] { column, null });
+            AddFilterFromAttribute(column);
             Add(part.RootElement, typeof(Web.ActionNode));
 
             string output = Save(part);
@@ -1131,8 +1136,7 @@ namespace Tests
             grid.BaseTrn = new KBObjectReference(Get("Customer"));
             var id = (Web.AttributeNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.AttributeNode));
             id.Attribute = new KBObjectReference(Get("CustomerId"));
-            object command = Activator.CreateInstance(Type.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands.AddFilterFromAttributeCommand, Jalnora.SELDAZO.WebPanelBuilderGen.UI", true));
-            command.GetType().GetMethod("Exec").Invoke(command, new object[] { id, null });
+            AddFilterFromAttribute(id);
             var filter = grid.GetChildByType<Web.FiltersNode>().SelectElements<Web.VariableNode>(".//Variable").First();
             filter.Type = Jalnora.SELDAZO.Common.FilterType.NumericRange;
             filter.NumericRangeManualInputType = Jalnora.SELDAZO.Common.ManualInputType_Enum.Slider;
