@@ -186,11 +186,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				case "AllowRuntimeColumnSelection":
 				{
-					bool gridGeneratesGridSettings = GetParentBaseGridNode().GenerateGridSettings;
+					bool gridGeneratesGridSettings = GetParentBaseGridNode()?.GenerateGridSettings == true;
 					// The column-selection option is shown whenever the parent grid generates grid
 					// settings, or otherwise when the root web form uses the responsive generator.
-					// The parent must be a BaseGridNode here, because the result of
-					// GetParentBaseGridNode is used directly.
+					// A parent that is not a BaseGridNode counts as not generating grid settings.
 					return gridGeneratesGridSettings || (((FormDesignerPart)this.FormDesignerPart).RootElement as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.Responsive;
 				}
 				case "Page":
