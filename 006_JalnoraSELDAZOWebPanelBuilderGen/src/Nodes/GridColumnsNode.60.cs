@@ -68,9 +68,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             else if (useAttributes)
             {
-                // Only candidates based on a table become attribute columns; any other candidate
+                // Only candidates based on an attribute become attribute columns; any other candidate
                 // is skipped and adds no column.
-                if (att.BasedOn.BasedOn == BasedOnType.Tables)
+                if (att.BasedOn.BasedOn == BasedOnType.Attribute)
                 {
                     AttributeNode node = new AttributeNode(this, FormDesignerPart);
                     node.Attribute = new KBObjectReference(att.BasedOn.ObjKey);
