@@ -155,7 +155,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // data type. Otherwise it is silently skipped.
                         if (DataType.ParseInto(variable.Model, location.AttTypeName, variable))
                         {
-                            FormVariable filterVariable = new FormVariable("&" + exportToCsvFilter, variable.GetPropertyValueString("Name"));
+                            FormVariable filterVariable = new FormVariable("&" + exportToCsvFilter, location.AttTypeName);
                             codePartVariables = FormVariableCodeCompletionHelper.InsertVariable(codePartVariables, filterVariable);
                         }
                     }
