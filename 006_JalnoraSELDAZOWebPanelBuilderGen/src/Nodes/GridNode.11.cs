@@ -138,8 +138,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Reached only when the order has an attribute and no grid attribute is marked for
             // action, so an order is then reported to bring actions exactly when some grid
-            // variable is marked for sorting.
-            return this.GridVariables.Any(p => p.UseForSorting);
+            // variable is marked for action.
+            return this.GridVariables.Any(p => p.UseForAction);
         }
     }
 }
