@@ -310,7 +310,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// control child other than dynamic menus and action links is removed.
 			if(node is ActionsControlColumnsNode && (base.ModuleProperties.Model.IsModelTagAvailable(KBModelTags.SmartDevices) || this.Errors != null))
 			{
-				foreach(BaseControlNode child in GetChildren<BaseControlNode, BaseControlNode>())
+				foreach(BaseControlNode child in (node.ChildrenNode?.OfType<BaseControlNode>() ?? Enumerable.Empty<BaseControlNode>()).ToList())
 				{
 					if(child.GetType() != typeof(DynamicMenuNode) && child.GetType() != typeof(ActionLinkControlNode))
 					{
