@@ -208,7 +208,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				parms.Add(GetParameterVar(BaseGridNode.OrderIndexGlobalVariableName));
 			// Callers other than OnLineActivate itself get a single false argument instead of the
 			// record references.
-			if (callingMethod != BaseGridNode.OnLineActivateMethod)
+			if (callingMethod != InternalName + '.' + BaseGridNode.OnLineActivateMethod)
 				parms.Add(CreateFalse());
 			else
 			{
@@ -879,8 +879,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ifParmsEmptyPipe.EndIf();
 			comands.Add(ifParmsEmptyPipe);
 
-			// This checks the export parameter variable, not the import one.
-			Sentence ifParmsEmpty = If(Expression.Create(Expression.Create(ExportToCsvParmVar, "Count"), Operator.Equal, CommonMainObject.ZeroIntValue));
+			// This checks the import parameter variable.
+			Sentence ifParmsEmpty = If(Expression.Create(Expression.Create(FacetHelper.Instance.AllParmsVar, "Count"), Operator.Equal, CommonMainObject.ZeroIntValue));
 			ifParmsEmpty.Then(Sentence.GenerateAssignment(CommonMainObject.ExtCgiErrorVar, CommonMainObject.OneIntValue),
 				Sentence.GenerateAssignment(ImportFromCsvCtlProp, NoTemplateFileName));
 			ifParmsEmpty.EndIf();
