@@ -233,7 +233,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine(varPrefix + "GXV1 = " + StringHelper.AsCharLiteral(ActualCssRowClass));
 			else
 			{
-				var classes = this.CssGridFieldClasses();
+				var classes = new List<string> { StringHelper.AsCharLiteral(ActualCssRowClass) };
+				classes.AddRange(from x in Settings.ConditionalThemeList
+								 select String.IsNullOrEmpty(x.Condition) ? StringHelper.AsCharLiteral(x.ClassName) : ConditionalThemeCssClass(x));
 
 				var classStr = String.Join("+' '+", classes);
 
@@ -500,7 +502,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 									 .Append("(")
 									 .Append("Result=" + CollectionProcessingGenerator.ConditionResultVarName)
 									 .Append(string.Format("{0}Sender={1}", CommaSeparator, collectionProcessingName))
-									 .Append("Mode=GX_MODE").Append(CommaSeparator).Append("Form=Form")
+									 .Append(CommaSeparator).Append("Mode=GX_MODE").Append(CommaSeparator).Append("Form=Form")
 									 .Append(CommaSeparator)
 									 .Append("ComponentObject=Form")
 									 .Append(")").AppendLine();
