@@ -278,10 +278,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         // Procedure.
         public Genexus.Common.Objects.Procedure ImportFromCsvLayoutProcedure => this.ImportFromCsvLayoutObject?.Resolve(this.FormDesignerPart.Model) as Genexus.Common.Objects.Procedure;
 
-        // GetChildrenByType returns a collection, and this only tests it for null, not for
-        // emptiness. Use HasOrderSelection to find out whether an OrdersNode child actually
-        // exists.
-        public bool HasOrders => GetChildrenByType<OrdersNode>() != null;
+        // True when an OrdersNode child exists. Use HasOrderSelection to find out whether that
+        // child has an order selection.
+        public bool HasOrders => GetChildByType<OrdersNode>() != null;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerable<VariableDefinition> VariablesForGrid()
