@@ -337,13 +337,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
         }
 
-        // GetChildrenByType returns a collection, so this tests the collection for null, not
-        // whether any OrdersNode exists.
+        // True when at least one OrdersNode child exists.
         public bool HasOrders
         {
             get
             {
-                return (GetChildrenByType<OrdersNode>() != null);
+                return (GetChildByType<OrdersNode>() != null);
             }
         }
 
