@@ -191,9 +191,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			sb.Append(GetChildByType<GridColumnsNode>().GetAbstractWebForm(webFormPart));
 			sb.Append(WebLayoutHelper.EndSimpleGrid());
-			// Without a select-all box or a footer, only the grid markup built so far is returned,
+			// Without any of the container features, only the grid markup built so far is returned,
 			// and the footer and column filter steps below are skipped.
-			if (!ShouldIncludeCheckAll() && !ShouldIncludeGridFooter())
+			if (!(ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldIncludeGridFooter()))
 			{
 				return sb.ToString();
 			}
