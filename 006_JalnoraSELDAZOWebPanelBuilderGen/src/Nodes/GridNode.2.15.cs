@@ -195,7 +195,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.Append(WebLayoutHelper.EndSimpleGrid());
 
 			// The grid's row is closed before the footer and filter rows are appended below it.
-			if (ShouldIncludeCheckAll() || ShouldIncludeGridFooter())
+			if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldIncludeGridFooter())
 			{
 				sb.Append(WebLayoutHelper.EndRow());
 
