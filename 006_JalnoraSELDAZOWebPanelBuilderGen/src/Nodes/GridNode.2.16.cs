@@ -170,7 +170,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.Append(controlContainerName);
 			sb.Append(WebLayoutHelper.EndSimpleGrid());
 
-			if (ShouldIncludeCheckAll() || ShouldGenerateFreezeColumnTitles())
+			if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldGenerateFreezeColumnTitles())
 			{
 				sb.Append(Environment.NewLine);
 				// Freeze-column-titles output comes after the grid and before the filter sections.
