@@ -291,7 +291,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// Closes the row that holds the grid. The user control and each filter section then
 			// follow in rows of their own, before the container table is closed.
-			if (ShouldIncludeCheckAll() || ShouldGenerateGridUserControl())
+			if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldGenerateGridUserControl())
 			{
 				sb.Append(WebLayoutHelper.EndRow());
 
