@@ -165,9 +165,9 @@ protected override string GetGridAbstractWebForm( WebFormPart webFormPart , stri
 	sb.Append( this.GetChildByType<GridColumnsNode>().GetGridColumnsAbstractWebForm( webFormPart ) );
 	sb.Append(WebLayoutHelper.EndSimpleGrid());
 
-	// The container is closed here only when check-all or the footer is present, so filter
+	// The container is closed here whenever it was opened above, so filter
 	// sections and the footer are emitted only on this path.
-	if ( this.ShouldIncludeCheckAll() || this.ShouldIncludeGridFooter() )
+	if ( includeGridContainer )
 	{
 		sb.Append(WebLayoutHelper.EndFieldRow());
 		if ( this.ShouldIncludeGridFooter() )
