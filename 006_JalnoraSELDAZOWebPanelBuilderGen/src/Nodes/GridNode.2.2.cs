@@ -221,7 +221,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// The configured ExportObjectName pattern has its "<ObjectName>" placeholder
 				// replaced by the generated export object name. For example, a pattern
 				// "Export<ObjectName>" with a generated name "GridExp" gives "ExportGridExp".
-				value = Invariant.Format(properties.GetPropertyValue<string>(K2BPropertyDef.ExportObjectName), "<ObjectName>", exportObjectName);
+				value = properties.GetPropertyValue<string>(K2BPropertyDef.ExportObjectName).Replace("<ObjectName>", exportObjectName);
 			}
 			else if(propertyName.EqualsIgnoreCase("GeneratedExportObjectName"))
 			{
