@@ -195,10 +195,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       sb.Append(columnsNode.RenderGridProperties(webFormPart));
       sb.Append(WebLayoutHelper.EndSimpleGrid());
 
-      // The opening test above lists more conditions than this one, so the container is only
-      // closed here when a checkbox or an add action is present; keep the two tests in step when
-      // changing either.
-      if (ShouldIncludeCheckAll() || HasAddMethods())
+      // This test matches the opening test above, so the container is closed whenever it was
+      // opened; keep the two tests in step when changing either.
+      if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || HasAddMethods())
       {
         sb.Append(CommonLayoutGenerator.EmptyLine());
 
