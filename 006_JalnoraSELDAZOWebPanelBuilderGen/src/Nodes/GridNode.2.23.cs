@@ -243,8 +243,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				.GetByFullyQualifiedName(KnowledgeBase.DefaultModel, "Image", "SELDAZOSelectColumn");
 
 			// Invariant culture keeps the markup independent of the designer's locale; the control
-			// name is "Gx_" plus the runtime type name, e.g. "Gx_GridNode" for this class.
-			return string.Format(CultureInfo.InvariantCulture, "<SELDAZOActionGridImage Object=\"{0}\" Name=\"{1}\" />", image.Guid.ToString(), string.Format(CultureInfo.InvariantCulture, "Gx_{0}", this.GetType().Name));
+			// name is "Gx_" plus this grid's internal name, so each grid gets its own control.
+			return string.Format(CultureInfo.InvariantCulture, "<SELDAZOActionGridImage Object=\"{0}\" Name=\"{1}\" />", image.Guid.ToString(), string.Format(CultureInfo.InvariantCulture, "Gx_{0}", InternalName));
 		}
 
 		#endregion
