@@ -61,11 +61,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if (GetPagingMode() == PagingMode.InfiniteScrolling)
 				{
-					// Aggregations cannot be combined with infinite scrolling. This error is added
-					// but isValid stays true, so the later checks still run.
+					// Aggregations cannot be combined with infinite scrolling. This failure returns
+					// at once and skips the later checks.
 					if (this.GridContainsAggregations())
 					{
 						output.Add(new OutputError(GridResources.ErrorInfiniteScrollingWithAggregate, MessageLevel.Error, new FormDesignerPosition(this)));
+						return false;
 					}
 				}
 
