@@ -151,17 +151,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				gridClass = "Grid_AllowSelection " + gridClass;
 			}
 
-			// The container table is opened when any side section will follow the grid; the
-			// closing block below must test the same flag so Begin/End calls stay paired.
-			bool includeGridContainer = ShouldGenerateGridSettings() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters();
+			// The container table is opened when the select-all cell or any side section will
+			// accompany the grid; the closing block below must test the same flag so Begin/End
+			// calls stay paired.
+			bool includeGridContainer = ShouldGenerateNewCheckAll() || ShouldGenerateGridSettings() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters();
 			if (includeGridContainer)
 			{
 				sb.Append(WebLayoutHelper.BeginTable(GetControlName("TableGridContainer"), webPanelSettings.TableGridContainerClass));
 				sb.Append(WebLayoutHelper.BeginRow());
 				sb.Append(WebLayoutHelper.BeginCell());
-				// ShouldGenerateGridSettings is already true inside the container, so the CheckAll
-				// variable gets its own cell and a new cell is opened for the grid.
-				if (ShouldGenerateGridSettings())
+				// With the new select-all (row selection, one page at a time, not the deprecated
+				// multirow logic), the CheckAll variable gets its own cell and a new cell is
+				// opened for the grid.
+				if (ShouldGenerateNewCheckAll())
 				{
 					Dictionary<string, object> variableProperties = new Dictionary<string, object>();
 					variableProperties["labelPosition"] = "None";
