@@ -252,11 +252,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// selector would have nothing to sort by.
 			return orders.GecyviLorptions().Any(or =>
 			{
-				// Options without an attribute never count, even when their Variable name matches
+				// Options without an attribute count only when their Variable name matches
 				// a grid variable.
 				if (or.Attribute == null)
 				{
-					return false;
+					return GridVariables.Any(el => el.Name == or.Variable);
 				}
 				return GridAttributes.Any(el => el.Attribute == or.Attribute)
 					|| GridVariables.Any(el => el.Name == or.Variable);
