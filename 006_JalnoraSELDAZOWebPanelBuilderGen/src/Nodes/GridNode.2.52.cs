@@ -97,10 +97,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// still matches its order option; -1 means no ascending order matches this
 						// column.
 						orderIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(o => RemoveFormatting(o.Description) == RemoveFormatting(att.Description));
-						// The descending option is found by appending " (Descending)" to each
-						// option's description, so an option described "Name" matches a column
-						// described "Name (Descending)".
-						descIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(o => RemoveFormatting(o.Description + " (Descending)") == RemoveFormatting(att.Description));
+						// The descending option is found by appending " (Descending)" to the
+						// column's description, so an option described "Name (Descending)" matches
+						// a column described "Name".
+						descIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(o => RemoveFormatting(o.Description) == RemoveFormatting(att.Description + " (Descending)"));
 					}
 					else if (node is VariableNode)
 					{
@@ -111,7 +111,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							// a description, and only when the variable is marked Orderable;
 							// otherwise both indexes stay -1 and the column is skipped.
 							orderIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(o => RemoveFormatting(o.Description) == var.Name);
-							descIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(o => RemoveFormatting(o.Description + " (Descending)") == var.Name);
+							descIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(o => RemoveFormatting(o.Description) == var.Name + " (Descending)");
 						}
 					}
 
