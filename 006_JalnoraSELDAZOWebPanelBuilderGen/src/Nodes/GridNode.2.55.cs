@@ -186,8 +186,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// property, and a bare name marks an attribute.
 					sb.AppendLine("&" + wfNode.GetVariableName("GridColumn") + ".AttributeName = !\"&" + var.Name + "\"");
 					sb.AppendLine("&" + wfNode.GetVariableName("GridColumn") + ".ColumnTitle = !\"" + var.Title + "\"");
-					// For variables the shown flag is IsAttribute, not a visibility property.
-					sb.AppendLine("&" + wfNode.GetVariableName("GridColumn") + ".ShowAttribute = " + var.IsAttribute);
+					// For variables the shown flag is taken from their visibility in the UI.
+					sb.AppendLine("&" + wfNode.GetVariableName("GridColumn") + ".ShowAttribute = " + var.IsVisibleInUI);
 					sb.AppendLine("&" + wfNode.GetVariableName("GridColumns") + ".Add(&" + wfNode.GetVariableName("GridColumn") + ")");
 				}
 				// Properties are added after attributes and variables, so list order is
