@@ -90,10 +90,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         internal override IEnumerable<IGridVariableNode> GetMultirowSDTVariables()
         {
-            // Walks GridVariables, which yields only Columns/Variable elements, so any
-            // SDTVariableNode check applies to that list.
+            // Walks GridVariables (the Columns/Variable elements) and returns those that go into
+            // the multirow selection: selected keys and variables shown in the selected grid.
             foreach (var gridVariable in this.GridVariables)
-                if (gridVariable is SDTVariableNode)
+                if (gridVariable.IsSelectedKey() || gridVariable.ShouldShowInSelectedGrid())
                     yield return gridVariable;
             yield break;
         }
