@@ -78,7 +78,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendFormatLine("&{0}.AscendingOrder = {1}", Name2VarName("GridOrder"), ascendingOrderIndex);
 				sb.AppendFormatLine("&{0}.DescendingOrder = {1}", Name2VarName("GridOrder"), descendingOrderIndex);
 				sb.AppendFormatLine("&{0}.GridColumnIndex = {1}", Name2VarName("GridOrder"), columnIndex);
-				sb.AppendLine("&" + Name2VarName("GridOrders") + " = &" + Name2VarName("GridOrders") + ".Add(&" + Name2VarName("GridOrder") + ")");
+				sb.AppendLine("&" + Name2VarName("GridOrders") + ".Add(&" + Name2VarName("GridOrder") + ")");
 			}
 		}
 
