@@ -141,7 +141,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// change together or the table tags will not balance.
 			if (HasMultipleSelection() || ShouldGenerateOrderByUserControl())
 			{
-				stringBuilder.Append(WebLayoutHelper.TableCell((string)this.Get("TableGridContainer"), webSettings.GridContainerTableClass));
+				stringBuilder.Append(WebLayoutHelper.BeginTable((string)this.Get("TableGridContainer"), webSettings.GridContainerTableClass));
 				stringBuilder.Append(WebLayoutHelper.BeginRow());
 				stringBuilder.Append(WebLayoutHelper.BeginCell());
 				if (HasMultipleSelection())
