@@ -85,17 +85,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// Reordering the options changes the generated numbers.
 						ascending = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(delegate(OrderOption x)
 						{
-							// The cast assumes every order option holds an AttributeNode. An
-							// option built on a variable would make this cast throw while the
-							// column is an attribute.
+							// Order options that hold no AttributeNode, such as options built on
+							// a variable, never match an attribute column.
 							AttributeNode orderAttrdNode = (AttributeNode)x.AttributeNode;
-							return orderAttrdNode.AttributeName == col.AttributeName && x.IsDescending == false;
+							return orderAttrdNode != null && orderAttrdNode.AttributeName == col.AttributeName && x.IsDescending == false;
 						});
 
 						descending = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(delegate(OrderOption x)
 						{
 							AttributeNode orderAttrdNode = (AttributeNode)x.AttributeNode;
-							return orderAttrdNode.AttributeName == col.AttributeName && x.IsDescending == true;
+							return orderAttrdNode != null && orderAttrdNode.AttributeName == col.AttributeName && x.IsDescending == true;
 						});
 					}
 					else if (colAuxNode is VariableNode)
@@ -107,16 +106,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						{
 							ascending = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(delegate(OrderOption x)
 							{
-								// Same assumption as the attribute case, in reverse: every option
-								// is cast to VariableNode when the column is a variable.
+								// Same rule as the attribute case, in reverse: options that hold
+								// no VariableNode never match a variable column.
 								VariableNode orderVarNode = (VariableNode)x.VariableNode;
-								return orderVarNode.VarName == col.VarName && x.IsDescending == false;
+								return orderVarNode != null && orderVarNode.VarName == col.VarName && x.IsDescending == false;
 							});
 
 							descending = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(delegate(OrderOption x)
 							{
 								VariableNode orderVarNode = (VariableNode)x.VariableNode;
-								return orderVarNode.VarName == col.VarName && x.IsDescending == true;
+								return orderVarNode != null && orderVarNode.VarName == col.VarName && x.IsDescending == true;
 							});
 						}
 					}
