@@ -178,9 +178,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		protected override string GetRuntimeColumnSelectionAbstractWebForm(WebFormPart webFormPart)
 		{
 			// Returns null, so no image is rendered, when the setting reports runtime column
-			// selection as unavailable or when the AllowRuntimeColumnSelection property is set;
+			// selection as unavailable or when the AllowRuntimeColumnSelection property is not set;
 			// only the remaining case gets the image action.
-			if (!GetAllowRuntimeColumnSelectionValue() || AllowRuntimeColumnSelection)
+			if (!GetAllowRuntimeColumnSelectionValue() || !AllowRuntimeColumnSelection)
 			{
 				return null;
 			}
