@@ -148,8 +148,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				gridClass = "Grid_AllowSelection " + gridClass;
 			}
 
-			// The container is opened when any of these features is present, but it is closed at
-			// 180 only for check-all or frozen titles; both conditions must be changed together or
+			// The container is opened when any of these features is present, and it is closed after
+			// the grid under the same condition; both conditions must be changed together or
 			// the section and div markup will not balance.
 			if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldIncludeFreezeColumnTitles())
 			{
@@ -196,7 +196,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// This must mirror the condition that opened TableGridContainer and its first section,
 			// because EndSection and EndControlDiv here close what 145 and 146 opened.
-			if (ShouldIncludeCheckAll() || ShouldIncludeFreezeColumnTitles())
+			if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldIncludeFreezeColumnTitles())
 			{
 				str.AppendLine(WebLayoutHelper.EndSection());
 
@@ -210,7 +210,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 
 				// Column filter sections are emitted only inside the container branch, so they
-				// appear only when check-all or frozen titles also opened the container.
+				// appear only when the container was opened.
 				if ((GridContainsColumnFilters()))
 				{
 					AppendColumnFilterSections(str);
