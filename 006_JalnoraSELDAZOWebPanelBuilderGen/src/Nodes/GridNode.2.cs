@@ -69,10 +69,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (ret)
 			{
 				// Aggregations are not supported together with infinite scrolling. This adds an
-				// error but leaves ret unchanged, so the remaining checks still run and can report
-				// their own errors beside it, while the method may still return true.
+				// error and sets ret to false, while the remaining checks still run and can report
+				// their own errors beside it.
 				if (GetPagingMode() == PagingMode.InfiniteScrolling && GridContainsAggregations())
+				{
 					output.Add(new OutputError(MessagesValidation.AGGREGATIONS_NOT_SUPPORTED_WITH_INFINITE_SCROLLING, MessageLevel.Error, new FormDesignerPosition(this)));
+					ret = false;
+				}
 				// A header freeze needs the generated grid settings, so this combination is
 				// rejected. Unlike the other checks it returns false straight away, which also
 				// skips the analysis-view check and the import layout validation below, leaving
@@ -83,10 +86,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					return false;
 				}
 				// Only grids placed inside a business analysis view must have a grid collection in
-				// their layout object. Here ret is overwritten by that result rather than combined
-				// with it.
+				// their layout object. Here ret is combined with that result.
 				if (HasAscendantOfType(typeof(BusinessAnalysisViewNode)))
-					ret = GetLayoutObject().HasGridCollection(output);
+					ret = GetLayoutObject().HasGridCollection(output) && ret;
 			}
 			if (ret)
 			{
