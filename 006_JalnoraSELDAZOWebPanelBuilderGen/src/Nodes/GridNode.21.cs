@@ -311,7 +311,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // replaced by the grid's export name template. For example, a layout named
                 // "<ObjectName>Export" and a template "Customers" give "CustomersExport".
                 var baseName = this.GridExportNameTemplate();
-                value = properties.GetPropertyValue<KBObject>("ExportLayout").Name.Replace("<ObjectName>", baseName);
+                value = properties.GetPropertyValue<KBObject>("ExportLayout")?.Name.Replace("<ObjectName>", baseName);
                 return true;
             }
             // Any property not handled above falls back to the base default.
