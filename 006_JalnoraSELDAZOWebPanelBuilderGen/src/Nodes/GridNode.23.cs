@@ -233,7 +233,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					return false;
 				}
-				return ((this.GetChildByType<GridColumnsNode>().SelectElements<ActionNode>(".//Action[@Confirm = \"Conditional\"]").Any()) || (this.ShouldGenerateNewRowSelection()));
+				return ((this.GetChildByType<GridColumnsNode>()?.SelectElements<ActionNode>(".//Action[@Confirm = \"Conditional\"]").Any() == true) || (this.ShouldGenerateNewRowSelection()));
 			}
 		}
 		// The new check-all is generated only for non-legacy grids paged one page at a time, and
