@@ -253,7 +253,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					return false;
 				}
-				return GetChildByType<GridColumnsNode>().SelectElements<ActionNode>(".//Action[@Confirm = \"Conditional\"]").Any() || ShouldGenerateNewRowSelection();
+				return GetChildByType<GridColumnsNode>()?.SelectElements<ActionNode>(".//Action[@Confirm = \"Conditional\"]").Any() == true || ShouldGenerateNewRowSelection();
 			}
 		}
 
