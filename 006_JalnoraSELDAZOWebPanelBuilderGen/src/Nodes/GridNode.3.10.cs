@@ -143,8 +143,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				gridControlId = "Grid_AllowSelection " + gridControlId;
 			}
 
-			// The wrapper container is opened for any of these conditions, but it is closed
-			// further down only when check-all-outside or a footer is present. Any change to one
+			// The wrapper container is opened for any of these conditions, and it is closed
+			// further down under the same conditions. Any change to one
 			// condition list has to be mirrored in the other, or the begin and end calls no longer
 			// pair up.
 			if (this.ShowCheckAllOutsideGrid() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || this.HasGridFooter())
@@ -187,7 +187,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// Closes the cell opened after the optional check-all cell, then adds the footer cell
 			// and column-filter sections inside the same container before closing it.
-			if (this.ShowCheckAllOutsideGrid() || this.HasGridFooter())
+			if (this.ShowCheckAllOutsideGrid() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || this.HasGridFooter())
 			{
 				sb.Append(WebLayoutHelper.EndCell());
 				if (this.HasGridFooter())
@@ -196,8 +196,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					this.AppendGridFooter(sb);
 					sb.Append(WebLayoutHelper.EndCell());
 				}
-				// Column-filter sections are appended only inside this branch, so they appear only
-				// when the grid also shows check-all outside the grid or has a footer.
+				// Column-filter sections are appended inside this branch, which is always entered
+				// when the grid contains column filters.
 				if (GridContainsColumnFilters())
 				{
 					AppendColumnFilterSections(sb);
