@@ -176,10 +176,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.Append(base.GetChildByType<GridColumnsNode>().GetAbstractWebForm(webFormPart));
             sb.Append(WebLayoutHelper.EndSimpleGrid());
 
-            // The grid's row and the container table are closed only when the grid is free style
-            // or has an action bar. The action bar and the column filter sections are written only
+            // The grid's row and the container table are closed whenever the container was
+            // opened. The action bar and the column filter sections are written only
             // inside this branch.
-            if (IsFreeStyle() || ShouldGenerateActionBar())
+            if (generateContainer)
             {
                 sb.Append(WebLayoutHelper.EndRow());
                 if (ShouldGenerateActionBar())
