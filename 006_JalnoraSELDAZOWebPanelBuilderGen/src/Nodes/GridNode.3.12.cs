@@ -195,7 +195,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // The paging bar and the column filter sections are written only inside this branch.
             // Each goes into its own cell after the grid's cell, and the paging bar comes first.
-            if (ShouldIncludeCheckAll() || ShouldGeneratePagingBar())
+            if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters()
+                || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldGeneratePagingBar())
             {
                 sb.Append(WebLayoutHelper.EndCell());
 
