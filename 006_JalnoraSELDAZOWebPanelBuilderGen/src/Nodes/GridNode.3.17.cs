@@ -192,7 +192,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Paging bar and column filter sections are added after the grid is closed, so they
             // appear below it inside the container table. The paging bar comes before the filters.
-            if (this.ShouldIncludeSelectAll() || this.ShouldIncludePagingBar())
+            if (this.ShouldIncludeSelectAll() || this.ShouldGenerateOrderByUserControl() || this.GridContainsAggregations()
+                || this.GridContainsColumnFilters() || this.ContainsOverflowActionMenu() || this.ContainsActionGroups()
+                || this.ShouldIncludePagingBar())
             {
                 sb.AppendLine(WebLayoutHelper.EndRow());
                 if (this.ShouldIncludePagingBar())
