@@ -162,10 +162,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             WriteHtmlLine(html, GetChildByType<GridColumnsNode>().GetColumnsAbstractWebForm(webFormPart));
             WriteHtmlLine(html, WebLayoutHelper.EndGrid());
 
-            // With neither check-all nor a footer, the markup is returned here, so the row end,
-            // footer, filter sections and table end below are only written when one of those two
-            // is present.
-            if (!ShouldIncludeCheckAll() && !ShouldIncludeGridFooter())
+            // Without the outer container table, the markup is returned here, so the row end,
+            // footer, filter sections and table end below are only written when that table was
+            // opened.
+            if (!(ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters()
+                || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldIncludeGridFooter()))
                 return html.ToString();
 
             WriteHtmlLine(html, WebLayoutHelper.EndRow());
