@@ -192,7 +192,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 				else
 				{
-					return GetChildByType<GridColumnsNode>().SelectElements(@".//Action[@Confirm = ""Conditional""]").Any() || ShouldGenerateNewRowSelection();
+					return (GetChildByType<GridColumnsNode>()?.SelectElements(@".//Action[@Confirm = ""Conditional""]").Any() ?? false) || ShouldGenerateNewRowSelection();
 				}
 			}
 		}
