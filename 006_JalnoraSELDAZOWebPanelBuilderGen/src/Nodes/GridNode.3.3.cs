@@ -282,7 +282,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 // A key is needed when any action asks for conditional confirmation, or when new
                 // row selection is generated.
-                return GetChildByType<GridColumnsNode>().SelectElements<ActionNode>(".//Action[@Confirm = \"Conditional\"]").Any() || (((IGrid)(this)).ShouldGenerateNewRowSelection());
+                return GetChildByType<GridColumnsNode>()?.SelectElements<ActionNode>(".//Action[@Confirm = \"Conditional\"]").Any() == true || (((IGrid)(this)).ShouldGenerateNewRowSelection());
             }
         }
 
