@@ -81,12 +81,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Orders that exist but are not included never make the control appear.
             if (ordersNode != null && ordersNode.Include == true)
             {
-                // An order option counts only when its Attribute is set and either that attribute
-                // is a grid attribute or its Variable names a grid variable. One such option is
+                // An order option counts when its Attribute is set and is a grid attribute, or
+                // when its Variable names a grid variable. One such option is
                 // enough to need the control.
-                return ((IEnumerable<OrderOption>)ordersNode.GecyviLorptions()).Any(or => or.Attribute != null
-                    && (((IEnumerable<IGridAttributeNode>)GridAttributes).Any(gridAttribute => gridAttribute.Attribute.Name == or.Attribute)
-                        || ((IEnumerable<IGridVariableNode>)GridVariables).Any(gridVariable => gridVariable.Name == or.Variable)));
+                return ((IEnumerable<OrderOption>)ordersNode.GecyviLorptions()).Any(or => (or.Attribute != null
+                    && ((IEnumerable<IGridAttributeNode>)GridAttributes).Any(gridAttribute => gridAttribute.Attribute.Name == or.Attribute))
+                        || ((IEnumerable<IGridVariableNode>)GridVariables).Any(gridVariable => gridVariable.Name == or.Variable));
             }
             return false;
         }
@@ -99,6 +99,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             base.AppendGridStartEventCode(sb);
             sb.AppendLine();
             AppendOrderByUCInitializationCode(sb);
+            AppendGridFiltersUCInitializationCode(sb);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
