@@ -70,7 +70,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// The default ShowAttribute is the column's current Visible state, so a newly
 					// added column keeps the visibility set at design time until the user changes
 					// it.
-					strBuilder.AppendLine("&" + webFormNode.GetProperty("GridColumn") + ".ShowAttribute = " + Operation.GetXpathSource(attribute));
+					strBuilder.AppendLine("&" + webFormNode.GetProperty("GridColumn") + ".ShowAttribute = " + Operation.GetXpathSource(attribute) + ".Visible");
 					strBuilder.AppendLine("&" + webFormNode.GetProperty("GridColumns") + ".Add(&" + webFormNode.GetProperty("GridColumn") + ")");
 				}
 
