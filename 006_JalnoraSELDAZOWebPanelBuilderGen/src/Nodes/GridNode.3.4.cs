@@ -79,8 +79,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	{
 		protected override string GetGridAbstractWebForm(WebFormPart webFormPart, string orders, string conditions, int maxRows)
 		{
-			// The wrapping table is opened when any of seven conditions holds, but it is closed
-			// only when HasMultipleSelection3Mode or ShouldGenerateGridFooter is true, so the two
+			// The wrapping table is opened and closed under the same seven conditions, so the two
 			// condition sets must be kept in step by hand.
 			var gridSettings = ((FormDesignerPart)Part).GetSettingsProperties<Settings.WebPanelDesignerSettings>();
 			// Initial capacity is only a hint; the dictionary grows as paging, selection,
@@ -168,10 +167,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// throws a NullReferenceException.
 			sb.AppendLine(GetChildByType<GridColumnsNode>().GetAbstractWebForm(webFormPart));
 			sb.AppendLine(WebLayoutHelper.EndSimpleGrid());
-			// This test is narrower than the one that opened the container table; column filter
-			// sections are emitted only inside this block, so they are written only when there is
-			// also a footer or a 3-mode multiple selection.
-			if (HasMultipleSelection3Mode || ShouldGenerateGridFooter())
+			// This test matches the one that opened the container table; column filter
+			// sections are emitted only inside this block.
+			if (HasMultipleSelection3Mode || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldGenerateGridFooter())
 			{
 				sb.AppendLine(WebLayoutHelper.EndRowAndCell());
 				// The footer row sits between the grid row and the filter sections.
