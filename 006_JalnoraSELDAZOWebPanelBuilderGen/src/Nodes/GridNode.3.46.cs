@@ -290,8 +290,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// VariableName. Options for values the grid does not show never enable the control.
 			return orders.GecyviLorptions().Any(or => 
 							or.Order != null &&
-							(GridAttributes.Any(a => a.GetProperty("DataBase") == or.GetProperty("DataBase") && a.GetProperty("AttributeName") == or.GetProperty("AttributeName")) || 
-							GridVariables.Any(v => v.Name == or.GetProperty("VariableName")))
+							(GridAttributes.Any(a => object.Equals(a.GetProperty("DataBase"), or.GetProperty("DataBase")) && object.Equals(a.GetProperty("AttributeName"), or.GetProperty("AttributeName"))) || 
+							GridVariables.Any(v => object.Equals(v.Name, or.GetProperty("VariableName"))))
 			);
 
 		}
