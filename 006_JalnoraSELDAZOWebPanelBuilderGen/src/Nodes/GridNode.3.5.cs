@@ -250,10 +250,9 @@ public partial class GridNode : BaseGridNode, IVariablesGenerator, IGrid, IStand
 			gridClass = "Grid_AllowSelection " + gridClass;
 		}
 
-		// The container opens on a wider condition than the one that closes it below:
-		// aggregations, column filters, overflow menus, action groups or the order-by control
-		// alone open TableGridContainer and a row that only the multiple-selection or paging
-		// branch ends. Keep both conditions in step when changing either.
+		// The container opens on the same condition that closes it below: aggregations, column
+		// filters, overflow menus, action groups, the order-by control, multiple selection or
+		// paging open TableGridContainer and a row. Keep both conditions in step when changing either.
 		if (AllowMultipleSelection || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters()
 			|| ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldGeneratePaging())
 		{
@@ -296,9 +295,9 @@ public partial class GridNode : BaseGridNode, IVariablesGenerator, IGrid, IStand
 		sbGridOpen.AppendLine(WebLayoutHelper.EndSimpleGrid());
 
 		// Closes the row and the TableGridContainer item opened above. Column filter sections are
-		// emitted only inside this branch, so with filters but neither multiple selection nor
-		// paging they are not appended.
-		if (AllowMultipleSelection || ShouldGeneratePaging())
+		// emitted only inside this branch.
+		if (AllowMultipleSelection || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters()
+			|| ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldGeneratePaging())
 		{
 			sbGridOpen.AppendLine(WebLayoutHelper.EndSimpleRow());
 			if (ShouldGeneratePaging())
