@@ -189,7 +189,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			base.AppendSpecificSaveSettingsCode(sb);
 
-			if (AllowRuntimeColumnSelection)
+			if (AllowRuntimeColumnSelection && UsesColumnVisibilityVariables)
 			{
 				WebFormNode webForm = this.GetDesigner() as WebFormNode;
 				IEnumerable<AttributeNode> generatedAttributeColumns;
