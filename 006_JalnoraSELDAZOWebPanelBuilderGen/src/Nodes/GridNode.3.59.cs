@@ -14,7 +14,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("OnLineActivateSubroutine", MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "'U_OnLineActivate({InternalName})'", true)]
     [ControlDef("SelectColumns", ControlType_Enum.Datasource, ControlVisibilityType_Enum.Public, "SELDAZOSelectColumns{InternalName}", false)]
     [MethodDef("OrderByUCClick", MethodType_Enum.ControlEvent, MethodVisibilityType_Enum.Public, "OrderByUC_{InternalName}.OrderByChanged", true)]
-    [MethodDef("SelectColumns", MethodType_Enum.ControlEvent, MethodVisibilityType_Enum.Public, "'E_SelectColumns({InternalName})'", true)]
+    [MethodDef("SelectColumns", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "'E_SelectColumns({InternalName})'", true)]
     [VariableDef("GridOrder", VariableVisibilityType_Enum.Public, "GridOrder_{InternalName}", true)]
     [VariableDef("SelectedOrderBy", VariableVisibilityType_Enum.Public, "SelectedOrderBy_{InternalName}", true)]
     [MethodDef("OnLineActivateEvent", MethodType_Enum.ControlEvent, MethodVisibilityType_Enum.Public, "{InternalName}.OnLineActivate", true)]
@@ -51,7 +51,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // Every hideable column is first made visible; the Case block built
                         // alongside hides only those whose saved setting is off, so a column with
                         // no saved entry stays visible.
-                        sb.AppendLine(string.Format("{0}.Visible = true", Expression.RemoveSingleQuotes(att.Expression) + (Parent as BaseGridNode).ColumnSuffix));
+                        sb.AppendLine(string.Format("{0}.Visible = true", Expression.RemoveSingleQuotes(att.Expression) + ColumnSuffix));
                         if (OrderByUserControl)
                             sb.AppendLine("&" + att.IsVisibleVariable + " = true");
                         // Attribute columns are matched by class name with no prefix, plain
@@ -59,7 +59,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // the ones written in AppendSpecificSaveSettingsCode, or saved settings
                         // never match a column.
                         sbCase.AppendLine(string.Format("Case &{0}.AttributeName =!\"{1}\"", webForm.GridColumn, att.gxClassName()));
-                        sbCase.AppendLine(string.Format("{0}.Visible = False", Expression.RemoveSingleQuotes(att.Expression) + (Parent as BaseGridNode).ColumnSuffix));
+                        sbCase.AppendLine(string.Format("{0}.Visible = False", Expression.RemoveSingleQuotes(att.Expression) + ColumnSuffix));
                         if (OrderByUserControl)
                             sbCase.AppendLine("&" + att.IsVisibleVariable + " = false");
                     }
