@@ -205,7 +205,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Closes the cell that holds the grid, which was opened before the grid began. Footer
             // and filter cells are appended after it, and the container table is closed last.
-            if (ShouldIncludeCheckAll() || ShouldIncludeGridFooter())
+            if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters()
+                || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldIncludeGridFooter())
             {
                 sb.AppendLine(WebLayoutHelper.EndControl());
 
