@@ -148,10 +148,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// EndSimpleGrid, which must stay paired.
 			gridLayout.Append(this.GetChildByType<GridColumnsNode>().ToWebLayout(webFormPart));
 			gridLayout.Append(WebLayoutHelper.EndSimpleGrid());
-			// The container's last row and closing div are emitted only under this narrower
-			// condition. Column filter sections are therefore written only when multiple selection
-			// or collapsible columns is also active.
-			if (this.ShouldSelectMultiple() || this.ShouldGenerateColumnsCollapsable())
+			// The container's last row and closing div are emitted under the same condition that
+			// opened the container, so column filter sections are written whenever it exists.
+			if (this.ShouldSelectMultiple() || this.ShouldGenerateOrderByUserControl() || this.GridContainsAggregations() || this.GridContainsColumnFilters() || this.ContainsOverflowActionMenu() || this.ContainsActionGroups() || this.ShouldGenerateColumnsCollapsable())
 			{
 				gridLayout.Append(WebLayoutHelper.Exit());
 				// Freeze column titles get their own row, with an Enter and Exit of their own,
