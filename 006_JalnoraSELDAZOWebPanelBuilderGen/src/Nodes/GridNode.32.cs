@@ -239,7 +239,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// Clicking the image raises the SelectColumns event.
 				parameters["eventGX"] = Method("SelectColumns");
 
-				return WebLayoutHelper.Image(Control("SelectColumns"), "K2BActionGridImage", ((int)img.ImageType).ToString(), parameters);
+				return WebLayoutHelper.Image(Control("SelectColumns"), "K2BActionGridImage", img.Name, parameters);
 			}
 
 			return null;
