@@ -275,9 +275,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					return false;
 
 				// A key is needed when any action below the columns has a conditional
-				// confirmation, or when the new row selection is generated. This path dereferences
-				// the columns node without a null check.
-				return GetChildByType<GridColumnsNode>().SelectElements(@".//Action[@Confirm = ""Conditional""]").Any()
+				// confirmation, or when the new row selection is generated. Without a columns
+				// node, only the new row selection counts.
+				return GetChildByType<GridColumnsNode>()?.SelectElements(@".//Action[@Confirm = ""Conditional""]").Any() == true
 					|| ShouldGenerateNewRowSelection();
 			}
 		}
