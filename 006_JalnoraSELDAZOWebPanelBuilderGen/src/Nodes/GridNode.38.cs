@@ -349,9 +349,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public bool HasOrders
         {
             get { 
-                // Compares the returned collection itself with null, not its count, so the result
-                // depends on what GetChildrenByType returns when there are no OrdersNode children.
-                return GetChildrenByType<OrdersNode>() != null; 
+                // True only when at least one OrdersNode child exists.
+                return GetChildrenByType<OrdersNode>()?.Any() == true; 
             }
         }
 
