@@ -52,9 +52,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Aggregations are rejected under infinite scrolling. This is reported as an error but
 			// validation continues, so the freeze-titles and analysis-view checks still run and
 			// can add more messages.
+			bool valid = true;
 			if (GetPagingMode() == PagingMode.InfiniteScrolling && GridContainsAggregations())
 			{
 				output.Write(new OutputError(Messages.GridWithAggregationsNotAllowedWithInfiniteScrolling, MessageLevel.Error, new FormDesignerPosition(this)));
+				valid = false;
 			}
 
 			// Freeze column titles set to UI needs the generated grid settings. Without them this
@@ -81,12 +83,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			// Only grids inside an analysis view get the layout optimization check, and its result
-			// becomes the result of the whole validation. Any other grid that reaches this point
-			// is valid.
+			// is combined with the aggregation check above. Any other grid that reaches this point
+			// is valid unless the aggregation check failed.
 			if (insideAnalysisView)
-				return GetLayoutObject().IsValidForGridOptimization(output);
+				return GetLayoutObject().IsValidForGridOptimization(output) && valid;
 
-			return true;
+			return valid;
 		}
 
 		// An empty or null name falls back to "Grid" so the designer caption is never blank.
@@ -271,9 +273,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if(!this.GenerateGridSettings)
 			{
-				// This cast assumes the direct parent is a WebFormNode. If the parent is another
-				// kind of node, the cast gives null and the call throws.
-				if((GetParentNode() as WebFormNode).GetGenerator() == WebFormGenerators_Enum.Native)
+				// The web form is the designer part's root element, so a grid nested in another
+				// container (a group, a tab) is checked against its form's generator as well.
+				if((FormDesignerPart.RootElement as WebFormNode)?.GetGenerator() == WebFormGenerators_Enum.Native)
 					return false;
 			}
 
