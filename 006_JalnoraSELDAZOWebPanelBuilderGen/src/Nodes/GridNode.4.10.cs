@@ -104,16 +104,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             int gridColumnIndex = 0;
             foreach (BaseDesignerNode node in this.GetChildByType<GridColumnsNode>())
             {
-                // Me aseguro que no es una variable control.
-                if (node is VariableNode)
-                    continue;
-
                 if (node is AttributeNode att)
                 {
-                    // This uses GetChildByType<OrdersNode>() without a null check, so a grid
-                    // holding attribute columns but no OrdersNode throws here.
-                    // ShouldGenerateOrderByUserControl does check for a null OrdersNode.
-                    int index = this.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.AttributeOrVariableName == att.Name);
+                    // A grid with no OrdersNode yields no order entries.
+                    int index = this.GetChildByType<OrdersNode>()?.GecyviLorptions().FindIndex(or => or.AttributeOrVariableName == att.Name) ?? -1;
                     if (index != -1)
                     {
                         AppendString(sb, "&" + this.GetInternalName("GridOrder") +" = new()");
@@ -139,10 +133,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // Tambien la descripcion, si no fue incluida en la columna correspondiente de la grilla.
                 if (node is VariableNode vn)
                 {
-                    // This block is reached only for nodes that are not VariableNode, because
-                    // those skip ahead with continue earlier in the loop. As written, it never
-                    // emits anything.
-                    int index = this.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.AttributeOrVariableName == vn.Name);
+                    // Variable columns get an order entry the same way attribute columns do.
+                    int index = this.GetChildByType<OrdersNode>()?.GecyviLorptions().FindIndex(or => or.AttributeOrVariableName == vn.Name) ?? -1;
                     if (index != -1)
                     {
                         AppendString(sb, "&" + this.GetInternalName("GridOrder") + " = new()");
