@@ -98,12 +98,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				OrdersNode ordersNode = this.GetChildByType<OrdersNode>();
 				if (ordersNode != null)
 				{
-					// Returns true when any order option either matches no grid attribute of this
+					// Returns true when any order option either matches a grid attribute of this
 					// root with the same sequence number, or matches a grid variable with that
 					// sequence number.
 					return ordersNode.GecyviLorptions().Any((OrderOption or) =>
 					{
-						if (!this.GridAttributes.Any(x => (IRootNode)x.RootNode == this.RootNode && x.SequenceNumber == or.SequenceNumber))
+						if (this.GridAttributes.Any(x => (IRootNode)x.RootNode == this.RootNode && x.SequenceNumber == or.SequenceNumber))
 							return true;
 						return this.GridVariables.Any(x => x.SequenceNumber == or.SequenceNumber);
 					});
@@ -141,9 +141,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				int gridColumnIndex = 0;
 				OrdersNode ordersNode = this.GetChildByType<OrdersNode>();
-				// ordersNode is not checked for null in this loop.
+				// The loop is skipped when ordersNode is null.
 				// ShouldGenerateOrderByUserControl can return true for a WebFormNode root when
 				// there is no OrdersNode child.
+				if (ordersNode != null)
 				foreach (BaseDesignerNode node in this.GetChildByType<GridColumnsNode>().Children)
 				{
 					int ascending = -1;
