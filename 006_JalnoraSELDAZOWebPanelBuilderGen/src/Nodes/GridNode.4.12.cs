@@ -72,9 +72,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     {
         public bool ShouldGenerateOrderByUserControl()
         {
-            // This cast assumes the root node is a FormDesignerPart. Any other root type throws
-            // here.
-            WebPanelDesignerSettings settings = ((FormDesignerPart)RootNode).GetSettingsProperties<WebPanelDesignerSettings>();
+            // The root node is the web form node, not the designer part, so the settings come
+            // from the node's own FormDesignerPart.
+            WebPanelDesignerSettings settings = FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>();
             OrdersNode ordersNode = GetChildByType<OrdersNode>();
             // The order-by control is generated only when all of these hold: the grid has an
             // orders node, the root is a web form, the settings enable OrderByUserControl, and at
@@ -98,11 +98,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         private void AppendOrderByUCInitializationCode(StringBuilder sb)
         {
-            // The grid control name is emitted even when the rest of the order-by setup is
-            // skipped, so the control always knows which grid it belongs to.
-            sb.AppendLine(Sharp(OrderByUC) + ".GridControlName = " + Sharp(Grid) + ".InternalName");
+            // The grid control name is emitted only when the order-by control is generated, so the
+            // control knows which grid it belongs to.
             if (ShouldGenerateOrderByUserControl())
             {
+                sb.AppendLine(Sharp(OrderByUC) + ".GridControlName = " + Sharp(Grid) + ".InternalName");
                 // The collection is recreated each time the start code runs, so entries from an
                 // earlier run do not stay in the list.
                 sb.AppendLine(Amp(GridOrders) + " = new()");
@@ -120,7 +120,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // FindIndex returns a zero-based position in the order options, or -1 when
                         // no option matches the attribute name.
                         ascIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.AttributeName == att.Attribute.Name);
-                        desIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.AttributeName == att.Attribute.Name);
+                        desIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindLastIndex(or => or.AttributeName == att.Attribute.Name);
                     }
                     else if (child is VariableNode)
                     {
@@ -128,7 +128,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // Variables are matched by variable name, the same way attributes are
                         // matched by attribute name.
                         ascIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.VariableName == var.Variable.Name);
-                        desIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.VariableName == var.Variable.Name);
+                        desIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindLastIndex(or => or.VariableName == var.Variable.Name);
                     }
 
                     // A column that matches no order option gets no entry, and the counter does
@@ -212,7 +212,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.AppendLine(Amp(this.GridSettingsOrderedBy) + " = &" + this.OrderedBy);
 
                 GridType_Enum gridType = this.GridType;
-                var settings = ((FormDesignerPart)this.RootNode).GetSettingsProperties<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings.WebPanelDesignerSettings>();
+                var settings = this.FormDesignerPart.GetSettingsProperties<Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings.WebPanelDesignerSettings>();
 
                 // The default grid type is handled the same way as grids without a base table and
                 // data-provider grids.
