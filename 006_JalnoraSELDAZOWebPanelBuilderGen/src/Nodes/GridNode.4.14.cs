@@ -202,9 +202,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendLine(GetChildByType<GridColumnsNode>().GetOpenGX(webFormPart));
             sb.AppendLine(WebLayoutHelper.EndSimpleGrid());
 
-            // Rows and the table are closed here only when check-all or the extended grid control
-            // is generated.
-            if (ShouldIncludeCheckAll() || ShouldGenerateExtendedGridUC())
+            // Rows and the table are closed here whenever the surrounding table was opened above.
+            if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters()
+                || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldGenerateExtendedGridUC())
             {
                 sb.AppendLine(WebLayoutHelper.EndRow());
 
