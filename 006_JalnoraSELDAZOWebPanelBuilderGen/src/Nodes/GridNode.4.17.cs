@@ -96,12 +96,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			// The control is emitted only when at least one enabled order option sorts by
-			// something shown in the grid. Options without an attribute are rejected before the
-			// variable name is checked, so an order option has to carry an attribute to count.
+			// something shown in the grid. Options without an attribute count through their
+			// variable name.
 			return order != null && order.Enabled && order.GecyviLorptions().Any(or =>
 			{
 				if (or.Attribute == null)
-					return false;
+					return GridVariables.Any(var => var.Name == or.VariableName);
 				if (GridAttributes.Any(attr => attr.Name == or.Attribute.Name))
 					return true;
 				return GridVariables.Any(var => var.Name == or.VariableName);
