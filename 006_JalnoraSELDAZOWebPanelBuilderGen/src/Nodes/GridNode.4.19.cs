@@ -211,6 +211,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				//Init the GridMetadataColumn
 				foreach (AttributeNode attNode in individualColumns)
 				{
+					if (sb.Length > 0)
+						sb.Append(Environment.NewLine);
 					// Each entry reuses one column variable: it is reset with new() before being
 					// added, so every Add receives a fresh object rather than the previous column
 					// again.
@@ -239,6 +241,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// last, so this loop order sets the order of entries in the column list.
 				foreach (VariableNode varNode in columnGroups)
 				{
+					if (sb.Length > 0)
+						sb.Append(Environment.NewLine);
 					sb.Append("&").Append(p.NameGridColumn).Append(" = new()");
 					sb.Append(Environment.NewLine);
 					sb.Append("&").Append(p.NameGridColumns).Append(".Add(&").Append(p.NameGridColumn).Append(")");
@@ -251,6 +255,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 				foreach (SDTVariableNode varNode in columnSDTs)
 				{
+					if (sb.Length > 0)
+						sb.Append(Environment.NewLine);
 					sb.Append("&").Append(p.NameGridColumn).Append(" = new()");
 					sb.Append(Environment.NewLine);
 					sb.Append("&").Append(p.NameGridColumns).Append(".Add(&").Append(p.NameGridColumn).Append(")");
