@@ -166,10 +166,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendLine(base.GetChildByType<GridColumnsNode>().GetAbstractWebForm(webFormPart));
             sb.AppendLine(LayoutItemsHelper.EndSimpleGrid());
 
-            // The row and group closed here are the ones opened above when the check-all or paging
+            // The row and group closed here are the ones opened above when the outer container
             // condition holds. Column filter sections are added only inside this branch, so they
             // go after paging and before the outer group closes.
-            if (ShouldIncludeCheckAll() || ShouldIncludePaging())
+            if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters()
+                || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldIncludePaging())
             {
                 sb.AppendLine(LayoutItemsHelper.EndRow());
                 if (ShouldIncludePaging())
