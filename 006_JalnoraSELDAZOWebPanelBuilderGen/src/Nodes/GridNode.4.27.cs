@@ -63,12 +63,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (ordersNode == null) return false;
 			if (!ordersNode.Visible) return false;
 
-			// Only options whose VariableAttribute names a grid variable or grid attribute count.
-			// An option with a null VariableAttribute never enables the control, even when its
-			// attribute is shown in the grid.
-			return ordersNode.GecyviLorptions().Any(or => or.VariableAttribute != null && (
-				GridVariables.Any(v => v.VariableName == or.VariableAttribute.Name) ||
-				GridAttributes.Any(a => a.AttributeName == or.VariableAttribute.Name)));
+			// Only options whose VariableAttribute names a grid variable, or whose AttributeAttribute
+			// names a grid attribute, count. An option with a null VariableAttribute enables the
+			// control when its attribute is shown in the grid.
+			return ordersNode.GecyviLorptions().Any(or =>
+				(or.VariableAttribute != null && GridVariables.Any(v => v.VariableName == or.VariableAttribute.Name)) ||
+				(or.VariableAttribute == null && or.AttributeAttribute != null && GridAttributes.Any(a => a.AttributeName == or.AttributeAttribute.QualifiedName)));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
