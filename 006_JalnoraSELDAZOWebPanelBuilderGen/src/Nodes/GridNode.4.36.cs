@@ -96,10 +96,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		internal override void AppendGridStartEventCode(StringBuilder sb)
 		{
 			base.AppendGridStartEventCode(sb);
-			if(!GridContainsColumnFilters())
-			{
-				AppendGridFiltersUCInitializationCode(sb);
-			}
+			AppendGridFiltersUCInitializationCode(sb);
 
 			AppendOrderByUCInitializationCode(sb);
 		}
