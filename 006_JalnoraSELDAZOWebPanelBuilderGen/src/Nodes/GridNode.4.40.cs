@@ -119,10 +119,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     int descendingOrderIndex = -1;
                     if (node is VariableNode var)
                     {
-                        // This lookup for variables matches on equality and ignores Descending, so
-                        // it can return the index of a descending option when that comes first;
-                        // the attribute branch below requires !Descending.
-                        ascendingOrderIndex = this.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(o => o.Element == var);
+                        // This lookup for variables matches on equality and requires !Descending,
+                        // like the attribute branch below.
+                        ascendingOrderIndex = this.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(o => o.Element == var && !o.Descending);
                         descendingOrderIndex = this.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(o => ReferenceEquals(o.Element, var) && o.Descending);
                     }
                     else if (node is AttributeNode att)
