@@ -136,7 +136,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				flag = true;
 			}
 			string text = GeneratorNodeHelper.GetExportControlHelper(ParentObject).GeneratedExportObjectName;
-			stringBuilder.AppendLine(text + ".Call(" + GetExportParameters() + ")");
+			stringBuilder.AppendLine(text + ".Call(" + GetExportParameters().TrimStart(',', ' ') + ")");
 			// When the generator emits its own specific events, the file-link and message handling
 			// here is left out. GetExportParameters leaves out the two output variables in the
 			// same case.
