@@ -116,13 +116,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						// The index is the position within the order options list, so reordering
 						// the order options changes the numbers written into the page code.
-						ascOrderIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.AscendingAttributeNode == att);
-						descOrderIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.DescendingAttributeNode == att);
+						ascOrderIndex = GetChildByType<OrdersNode>()?.GecyviLorptions().FindIndex(or => or.AscendingAttributeNode == att) ?? -1;
+						descOrderIndex = GetChildByType<OrdersNode>()?.GecyviLorptions().FindIndex(or => or.DescendingAttributeNode == att) ?? -1;
 					}
 					else if (node is VariableNode v)
 					{
-						ascOrderIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.AscendingVariableNode == v);
-						descOrderIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.DescendingVariableNode == v);
+						ascOrderIndex = GetChildByType<OrdersNode>()?.GecyviLorptions().FindIndex(or => or.AscendingVariableNode == v) ?? -1;
+						descOrderIndex = GetChildByType<OrdersNode>()?.GecyviLorptions().FindIndex(or => or.DescendingVariableNode == v) ?? -1;
 					}
 					// A column that is sortable in only one direction still gets an entry, with -1
 					// for the missing direction.
