@@ -156,7 +156,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (this.HasMultirrow(out hasConditionalVars, out hasConditionalSDTVars, out hasConditionalCombos))
 			{
 				List<string> classes = new List<string>();
-				classes.Add(((FormDesignerPart)this.Part).GetSettingsProperties<WebPanelDesignerSettings>().GridColumnClass);
+				classes.Add("ThemeClass:" + ((FormDesignerPart)this.Part).GetSettingsProperties<WebPanelDesignerSettings>().GridColumnClass);
 				if (!string.IsNullOrEmpty(rowClass))
 				{
 					classes.Add(rowClass);
@@ -238,7 +238,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (this.HasMultirrow(out hasConditionalVars, out hasConditionalSDTVars, out hasConditionalCombos))
 				{
 					// The header class uses the ThemeClass: prefix. The per-row ColumnClass in the
-					// load code uses the setting name without that prefix.
+					// load code uses the same prefix.
 					sb.AppendLine("&" + this.GetVariableName("ItemSelected") + ".ColumnHeaderClass = ThemeClass:" + ((FormDesignerPart)this.Part).GetSettingsProperties<WebPanelDesignerSettings>().GridColumnClass);
 				}
 				foreach (AttributeNode att in cols.GetChildrenByType<AttributeNode>())
