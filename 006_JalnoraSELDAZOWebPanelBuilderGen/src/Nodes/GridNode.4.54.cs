@@ -176,10 +176,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 
 				// Each non-empty class is wrapped in double quotes and joined with a space
-				// literal, producing generated code like "EvenRow" + !" " + "Danger". An empty
-				// EvenRowClass setting becomes an empty token rather than a quoted empty string,
-				// so the joined expression can come out malformed.
-				string rowClassConditionStr = string.Join(" + !\" \" + ", rowClassCondition.Select(value => !string.IsNullOrEmpty(value) ? $"\"{value}\"" : "").ToArray());
+				// literal, producing generated code like "EvenRow" + !" " + "Danger". Empty
+				// classes are skipped, and if none remain a quoted empty string is assigned.
+				string rowClassConditionStr = string.Join(" + !\" \" + ", rowClassCondition.Where(value => !string.IsNullOrEmpty(value)).Select(value => $"\"{value}\"").ToArray());
+				if (string.IsNullOrEmpty(rowClassConditionStr))
+				{
+					rowClassConditionStr = "\"\"";
+				}
 
 				sb.Append("&" + ItemSelected + ".ColumnClass = " + rowClassConditionStr);
 			}
