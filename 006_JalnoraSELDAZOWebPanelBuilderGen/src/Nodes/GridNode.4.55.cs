@@ -184,7 +184,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// Base settings code is appended first. The column and order-by code below adds to it.
 			base.AppendSpecificSaveSettingsCode(sb);
-			if (AllowRuntimeColumnSelection)
+			if (AllowRuntimeColumnSelection && UseColumnVisibilityVariables)
 			{
 				WebFormNode webform = GetParent(typeof(WebFormNode)) as WebFormNode;
 				IEnumerable<AttributeNode> attributeVars;
