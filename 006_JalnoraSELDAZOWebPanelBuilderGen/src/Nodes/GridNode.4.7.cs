@@ -127,13 +127,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (baseDesignerNode is AttributeNode)
 				{
 					AttributeNode att = baseDesignerNode as AttributeNode;
-					// The OrderByColumn.Equals call here dereferences every order option. An
-					// option with a null OrderByColumn would throw at this point, which
-					// ShouldGenerateOrderByUserControl tolerates but this loop does not.
-					childAscendingIndex = base.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex((OrderOption or) => or.OrderByColumn.Equals(att.Id));
+					// The string.Equals comparison here tolerates an option with a null
+					// OrderByColumn, as ShouldGenerateOrderByUserControl does.
+					childAscendingIndex = base.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex((OrderOption or) => string.Equals(or.OrderByColumn, att.Id));
 					// A descending option is identified by the same column id with a leading "-".
 					// For example, "-CustomerName" is the descending form of "CustomerName".
-					childDescendingIndex = base.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex((OrderOption or) => or.OrderByColumn.Equals("-" + att.Id));
+					childDescendingIndex = base.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex((OrderOption or) => string.Equals(or.OrderByColumn, "-" + att.Id));
 				}
 				else if (baseDesignerNode is VariableNode)
 				{
@@ -143,8 +142,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// or not.
 					if (variableNode.Visible)
 					{
-						childAscendingIndex = base.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex((OrderOption or) => or.OrderByColumn.Equals(variableNode.GetName()));
-						childDescendingIndex = base.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex((OrderOption or) => or.OrderByColumn.Equals("-" + variableNode.GetName()));
+						childAscendingIndex = base.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex((OrderOption or) => string.Equals(or.OrderByColumn, variableNode.GetName()));
+						childDescendingIndex = base.GetChildByType<OrdersNode>().GecyviLorptions().FindIndex((OrderOption or) => string.Equals(or.OrderByColumn, "-" + variableNode.GetName()));
 					}
 				}
 				// A column that matches no order option in either direction is skipped, so it gets
