@@ -214,10 +214,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             html.Append(GetChildByType<GridColumnsNode>().GetAbstractWebForm(webFormPart));
             html.Append(WebLayoutHelper.EndGrid());
 
-            // This closes the row and table opened above, but only for header edit or footer. If
-            // the table was opened for another reason, such as order-by, aggregations, column
-            // filters, overflow menu or action groups, it is not closed here.
-            if (ShouldIncludeHeaderEdit() || ShouldIncludeFooterSection())
+            // This closes the row and table opened above, under the same condition that opened
+            // them.
+            if (ShouldIncludeHeaderEdit() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldIncludeFooterSection())
             {
                 html.Append(WebLayoutHelper.EndRow());
                 if (ShouldIncludeFooterSection())
@@ -227,7 +226,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     html.Append(WebLayoutHelper.EndRow());
                 }
                 // Column filter sections are appended inside the container table, after the footer
-                // row, and only along this header/footer path.
+                // row.
                 if (GridContainsColumnFilters())
                 {
                     AppendColumnFilterSections(html);
