@@ -269,9 +269,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					sb.AppendLine($"Do {GetBaseDesignerImplementationMethodName("ApplyFreezeColumnTitles")}");
 
 				// The saved column order is copied into SelectedColumnOrder only when runtime
-				// reordering is None; any other setting leaves SelectedColumnOrder unassigned
+				// reordering is not None; when it is None, SelectedColumnOrder is left unassigned
 				// here.
-				if (GetAllowRuntimeColumnOrderCustomizationEffectiveValue() == RuntimeColumnReorderValue.None)
+				if (GetAllowRuntimeColumnOrderCustomizationEffectiveValue() != RuntimeColumnReorderValue.None)
 					sb.AppendLine($"&{this.SelectedColumnOrder} = &{webFormNode.GridConfiguration}.GridColumnsOrder");
 
 				if (ShouldGenerateAllowRuntimeColumnSelection())
