@@ -65,8 +65,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	public class GridNode : BaseGridNode, IVariablesGenerator, IGrid, IStandardActionsSecurity, IGenerateObject
 	{
 
-		// Returns false on a base failure, on frozen titles without grid settings, or on a failed
-		// export layout check. A totals error alone leaves the result true.
+		// Returns false on a base failure, on a totals error, on frozen titles without grid
+		// settings, or on a failed export layout check.
 		protected override bool InternalValidateData(Jalnora.Common.Diagnostics.OutputMessages output)
 		{
 			bool internalValidateResult = false;
@@ -84,6 +84,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (this.GetPagingMode() == PagingMode.InfiniteScrolling && this.GridContainsAggregations())
 			{
 				output.WriteLine(new OutputError(Messages.CannotUseTotalsInInfiniteScrolling, Jalnora.Common.Diagnostics.MessageLevel.Error, new FormDesignerPosition(this)));
+				internalValidateResult = false;
 			}
 
 			// Frozen column titles need the generated grid settings. Unlike the totals check, this
@@ -94,15 +95,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return false;
 			}
 
-			// When the layout object is a business analysis view, the result comes entirely from
-			// the export layout parent check, so a view node can still fail validation after every
+			// When the layout object is a business analysis view, the export layout parent check
+			// also decides the result, so a view node can still fail validation after every
 			// earlier check has passed.
 			if (this.GetLayoutObject() is BusinessAnalysisViewNode)
 			{
-				return GridNode.CheckExportLayoutParent(this.GetLayoutObject(), output);
+				return GridNode.CheckExportLayoutParent(this.GetLayoutObject(), output) && internalValidateResult;
 			}
 
-			return true;
+			return internalValidateResult;
 		}
 
 		public override string InternalCaption
