@@ -210,7 +210,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// <summary>
         /// Verifies if the grid contains orders
         /// </summary>
-        public bool HasOrders => GetChildrenByType<OrdersNode>() != null;
+        public bool HasOrders => GetChildrenByType<OrdersNode>().Any();
 
         /// <summary>
         /// Defines the order variables
