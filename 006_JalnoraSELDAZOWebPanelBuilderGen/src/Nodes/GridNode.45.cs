@@ -190,14 +190,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		protected override string getRuntimeColumnSelectionWebForm(WebFormPart webFormPart)
 		{
-			// An empty string, not null, means there is no column-selection image. Here the
-			// SELDAZOSelectColumn image is cast and used without a null check, so the image must
-			// exist in the knowledge base.
+			// An empty string, not null, means there is no column-selection image. This is also
+			// returned when the SELDAZOSelectColumn image is not in the knowledge base.
 			if (!this.GetAllowRuntimeColumnSelectionValue())
 			{
 				return string.Empty;
 			}
 			Image condImage = (Image)webFormPart.KnowledgeBase.DesignModel.Objects.Get(ObjClass.Image, new QualifiedName("SELDAZOSelectColumn"));
+			if (condImage == null)
+			{
+				return string.Empty;
+			}
 			return WebLayoutHelper.Image(this.GetObjectName("SelectColumns"), "SELDAZOActionGridImage", condImage.Width.ToString(), this.GetObjectEvent("SelectColumns"));
 		}
 
