@@ -117,9 +117,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (UDMHelper.AreEqual(propertyName, "ExportCondition"))
 			{
 				// Uses the name of the object chosen in ExportLayout when it resolves to a KB
-				// object, otherwise the name of the object to be generated. ExportLayout.Value
-				// must hold a valid GUID string or the Guid constructor throws.
-				value = StringUtil.ReplaceTranslations(Messages.ExportConditionToSubtypeDefault, "<ObjectName>", KB.DesignModel.Objects.Get(new Guid(ExportLayout.Value)) != null ? KB.DesignModel.Objects.Get(new Guid(ExportLayout.Value)).Name : NameOfGeneratedExportObject);
+				// object, otherwise the name of the object to be generated. An unset layout or a
+				// value that is not a GUID string also uses the generated name.
+				Guid layoutGuid;
+				KBObject layoutObject = (ExportLayout != null && Guid.TryParse(ExportLayout.Value, out layoutGuid)) ? KB.DesignModel.Objects.Get(layoutGuid) : null;
+				value = StringUtil.ReplaceTranslations(Messages.ExportConditionToSubtypeDefault, "<ObjectName>", layoutObject != null ? layoutObject.Name : NameOfGeneratedExportObject);
 				return true;
 			}
 			return base.GetDefaultValue(propertyName, properties, out value);
@@ -174,7 +176,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// it is used only where that attribute is unsupported and only with one-page-at-a-time
 			// paging, for command or SDT multirow selection.
 			return (bCommandCheckAll || bSDTCheckAll) &&
-					!(this.Parent as WebFormNode).SupportsCheckAllAttribute() &&
+					!((FormDesignerPart.RootElement as WebFormNode)?.SupportsCheckAllAttribute() ?? true) &&
 					this.GetPagingMode() == PagingMode.OnePageAtATime;
 		}
 
