@@ -221,6 +221,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (!this.GetAllowRuntimeColumnSelectionValue())
                 return string.Empty;
             Image webFormObject = webFormPart.GetWebFormObject<Image>("SELDAZOSelectColumn");
+            if (webFormObject == null)
+                return string.Empty;
 
             return WebForm.GetColumnSelectionHTML("tab", "vSELCOL+gridTableCol", Constants.LABELCONTROLNAMEVALUE + WebPanelInternalProperties.INTERNAL_NAME_SEPARATOR + "SelectColumns", "SELDAZOActionGridImage", webFormObject.HelperSet.ToString(), this.GetVariableValueExpression("", "SelectColumns"));
         }
