@@ -169,7 +169,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// </value>
         internal override bool NeedGenerateGridKey =>
             !this.IsNestedGrid &&
-            (this.GetChildByType<GridColumnsNode>().SelectElements(@".//Action[@Confirm = ""Conditional""]").Count() > 0 ||
+            (this.GetChildByType<GridColumnsNode>()?.SelectElements(@".//Action[@Confirm = ""Conditional""]").Count() > 0 ||
              this.ShouldGenerateNewRowSelection());
 
         // Decides whether the newer check-all cell is generated. Legacy layouts never get it.
@@ -216,6 +216,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return string.Empty;
             }
             Jalnora.Genexus.Common.Objects.Image image = (Jalnora.Genexus.Common.Objects.Image)Jalnora.Genexus.Common.Objects.Image.Get(((FormDesignerPart)this.GetBubbleOwner()).Model, "SELDAZOSelectColumn");
+            if (image == null)
+            {
+                return string.Empty;
+            }
 
             string icon = WebLayoutHelper.Image(this.GetControlName("SelectColumns"),
                 "SELDAZOActionGridImage",
