@@ -81,10 +81,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 attList.AppendLine("&" + webForm.GetVariableName("GridColumn") + " = new()");
                 attList.AppendLine("&" + webForm.GetVariableName("GridColumn") + ".AttributeName = !\"" + attColumnAvail.Name + "\"");
                 attList.AppendLine("&" + webForm.GetVariableName("GridColumn") + ".ColumnTitle = " + Quote(attColumnAvail.Description));
-                // ShowAttribute is seeded from the key flag, so only key columns start visible
-                // until the loaded configuration says otherwise; a C# bool formats here as "True"
+                // ShowAttribute is seeded from the column's SelectedByDefault setting (true unless
+                // the designer cleared it) until the loaded configuration says otherwise; a C# bool formats here as "True"
                 // or "False".
-                attList.AppendLine(String.Format("&{0}.ShowAttribute = {1}", webForm.GetVariableName("GridColumn"), attColumnAvail.IsKey));
+                attList.AppendLine(String.Format("&{0}.ShowAttribute = {1}", webForm.GetVariableName("GridColumn"), attColumnAvail.SelectedByDefault));
                 attList.AppendLine("&" + webForm.GetVariableName("GridColumns") + ".Add(&" + webForm.GetVariableName("GridColumn") + ")");
             }
 
@@ -95,7 +95,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // of the same name.
                 attList.AppendLine("&" + webForm.GetVariableName("GridColumn") + ".AttributeName = !\"&" + varColumnAvail.Name + "\"");
                 attList.AppendLine("&" + webForm.GetVariableName("GridColumn") + ".ColumnTitle = " + Quote(varColumnAvail.Description));
-                attList.AppendLine(String.Format("&{0}.ShowAttribute = {1}", webForm.GetVariableName("GridColumn"), varColumnAvail.IsKey));
+                attList.AppendLine(String.Format("&{0}.ShowAttribute = {1}", webForm.GetVariableName("GridColumn"), varColumnAvail.SelectedByDefault));
                 attList.AppendLine("&" + webForm.GetVariableName("GridColumns") + ".Add(&" + webForm.GetVariableName("GridColumn") + ")");
             }
 
@@ -107,8 +107,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // same name still gets distinct entries.
                 attList.AppendLine("&" + webForm.GetVariableName("GridColumn") + ".AttributeName = !\"SDT:" + sdtVarColumnAvail.Name + "\"");
                 attList.AppendLine("&" + webForm.GetVariableName("GridColumn") + ".ColumnTitle = " + Quote(sdtVarColumnAvail.Description));
-                // SDT items use IsKeyAttribute rather than IsKey for the initial visibility.
-                attList.AppendLine(String.Format("&{0}.ShowAttribute = {1}", webForm.GetVariableName("GridColumn"), sdtVarColumnAvail.IsKeyAttribute));
+                // SDT items are seeded from their SelectedByDefault setting as well.
+                attList.AppendLine(String.Format("&{0}.ShowAttribute = {1}", webForm.GetVariableName("GridColumn"), sdtVarColumnAvail.SelectedByDefault));
                 attList.AppendLine("&" + webForm.GetVariableName("GridColumns") + ".Add(&" + webForm.GetVariableName("GridColumn") + ")");
             }
 
