@@ -84,7 +84,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// showSb is the whole generated method: visibility resets for every column, then
 				// the save call, then a loop that hides columns using the case branches collected
 				// in hideSb.
-				showSb.Append("// Snyc columns (important if the program changed from the last time the columns were saved)");
+				showSb.AppendLine("// Snyc columns (important if the program changed from the last time the columns were saved)");
 
 				StringBuilder hideSb = new StringBuilder();
 
@@ -96,79 +96,79 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// Every column is first made visible, so a column missing from the saved
 					// configuration stays shown and only columns the configuration marks hidden
 					// get turned off.
-					showSb.Append(ControlNameHelper.GetControlName(attribute.Attribute, WebFormModel.KBObject) + ".Visible = true");
+					showSb.AppendLine(ControlNameHelper.GetControlName(attribute.Attribute, WebFormModel.KBObject) + ".Visible = true");
 
 					// Free style grids also need their per-column IsVisibleVariable set, in step
 					// with the control's Visible property.
 					if (IsFreeStyleGrid())
 					{
-						showSb.Append("&" + attribute.GetPropertyValue("IsVisibleVariable") + " = true");
+						showSb.AppendLine("&" + attribute.GetPropertyValue("IsVisibleVariable") + " = true");
 					}
 
 					// The configuration matches attribute columns by their bare name, so this
 					// literal has to match the AttributeName that was saved for the column.
-					hideSb.Append("Case &" + webForm.GetPropertyValue("GridColumn") + ".AttributeName =!\"" + attribute.Name + "\"");
-					hideSb.Append(ControlNameHelper.GetControlName(attribute.Attribute, WebFormModel.KBObject) + ".Visible = False");
+					hideSb.AppendLine("Case &" + webForm.GetPropertyValue("GridColumn") + ".AttributeName =!\"" + attribute.Name + "\"");
+					hideSb.AppendLine(ControlNameHelper.GetControlName(attribute.Attribute, WebFormModel.KBObject) + ".Visible = False");
 
 					if (IsFreeStyleGrid())
 					{
-						hideSb.Append("&" + attribute.GetPropertyValue("IsVisibleVariable") + " = false");
+						hideSb.AppendLine("&" + attribute.GetPropertyValue("IsVisibleVariable") + " = false");
 					}
 				}
 
 				foreach (VariableNode variable in externalVariables)
 				{
-					showSb.Append("&" + variable.Variable + ".Visible = true");
+					showSb.AppendLine("&" + variable.Variable + ".Visible = true");
 
 					if (IsFreeStyleGrid())
 					{
-						showSb.Append("&" + variable.GetPropertyValue("IsVisibleVariable") + " = true");
+						showSb.AppendLine("&" + variable.GetPropertyValue("IsVisibleVariable") + " = true");
 					}
 
 					// External variables are matched with a leading "&" on the name, which keeps
 					// them apart from an attribute that has the same name.
-					hideSb.Append("Case &" + webForm.GetPropertyValue("GridColumn") + ".AttributeName =!\"&" + variable.Name + "\"");
-					hideSb.Append("&" + variable.Variable + ".Visible = False");
+					hideSb.AppendLine("Case &" + webForm.GetPropertyValue("GridColumn") + ".AttributeName =!\"&" + variable.Name + "\"");
+					hideSb.AppendLine("&" + variable.Variable + ".Visible = False");
 
 					if (IsFreeStyleGrid())
 					{
-						hideSb.Append("&" + variable.GetPropertyValue("IsVisibleVariable") + " = false");
+						hideSb.AppendLine("&" + variable.GetPropertyValue("IsVisibleVariable") + " = false");
 					}
 				}
 
 				foreach (SDTVariableNode sdtVariable in sdtVariables)
 				{
-					showSb.Append(sdtVariable.GetPropertyValue<string>("Variable") + ".Visible = true");
+					showSb.AppendLine(sdtVariable.GetPropertyValue<string>("Variable") + ".Visible = true");
 
 					if (IsFreeStyleGrid())
 					{
-						showSb.Append("&" + sdtVariable.GetPropertyValue("IsVisibleSDTVariable") + " = true");
+						showSb.AppendLine("&" + sdtVariable.GetPropertyValue("IsVisibleSDTVariable") + " = true");
 					}
 
 					// SDT columns are matched with an "SDT:" prefix, which keeps them apart from
 					// attributes and variables.
-					hideSb.Append("Case &" + webForm.GetPropertyValue("GridColumn") + ".AttributeName =!\"SDT:" + sdtVariable.Name + "\"");
-					hideSb.Append(sdtVariable.GetPropertyValue<string>("Variable") + ".Visible = False");
+					hideSb.AppendLine("Case &" + webForm.GetPropertyValue("GridColumn") + ".AttributeName =!\"SDT:" + sdtVariable.Name + "\"");
+					hideSb.AppendLine(sdtVariable.GetPropertyValue<string>("Variable") + ".Visible = False");
 
 					if (IsFreeStyleGrid())
 					{
-						hideSb.Append("&" + sdtVariable.GetPropertyValue("IsVisibleSDTVariable") + " = false");
+						hideSb.AppendLine("&" + sdtVariable.GetPropertyValue("IsVisibleSDTVariable") + " = false");
 					}
 				}
 
 				// The configuration is saved before the hide loop so it is synced with the columns
 				// that exist now; the final false argument is part of that call.
-				showSb.Append("SELDAZOSaveGridConfiguration.Call(&Pgmname, !\"" + CodeName + "\",&" + webForm.GetPropertyValue("GridConfiguration") + ", false)");
+				showSb.AppendLine("SELDAZOSaveGridConfiguration.Call(&Pgmname, !\"" + CodeName + "\",&" + webForm.GetPropertyValue("GridConfiguration") + ", false)");
 
-				showSb.Append("For &" + webForm.GetPropertyValue("GridColumn") + " in &" + webForm.GetPropertyValue("GridConfiguration") + ".GridColumns");
-				showSb.Append("If &" + webForm.GetPropertyValue("GridColumn") + ".ShowAttribute = False");
-				showSb.Append("Do Case");
+				showSb.AppendLine("For &" + webForm.GetPropertyValue("GridColumn") + " in &" + webForm.GetPropertyValue("GridConfiguration") + ".GridColumns");
+				showSb.AppendLine("If &" + webForm.GetPropertyValue("GridColumn") + ".ShowAttribute = False");
+				showSb.AppendLine("Do Case");
 				// hideSb holds only Case branches, so it must sit between Do Case and EndCase. A
 				// saved column with no matching branch is left visible.
 				showSb.Append(hideSb.ToString());
-				showSb.Append("EndCase");
-				showSb.Append("EndIf");
-				showSb.Append("EndFor");
+				showSb.AppendLine("EndCase");
+				showSb.AppendLine("EndIf");
+				showSb.AppendLine("EndFor");
 
 				return showSb.ToString();
 			}
@@ -184,7 +184,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (GetAllowRuntimeColumnSelectionValue() && !IsFreeStyleGrid() && ShouldGenerateAllowRuntimeColumnSelection())
 			{
 				StringBuilder selectSb = new StringBuilder();
-				selectSb.Append("SELDAZOSelectColumns.Popup(&Pgmname,!\"" + CodeName + "\")");
+				selectSb.AppendLine("SELDAZOSelectColumns.Popup(&Pgmname,!\"" + CodeName + "\")");
 				// After the popup closes, refresh redraws the grid so the column choice takes
 				// effect.
 				selectSb.Append("refresh");
