@@ -71,7 +71,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// An option counts only if it has an item and that item is one of this grid's
 				// attributes or variables.
-				if (orders != null && orders.Visible && orders.GecyviLorptions().Any(or => or.OrderItem != null && (GridAttributes.Any(att => att.Equals(or)) || GridVariables.Any(v => v.Equals(or)))))
+				if (orders != null && orders.Visible && orders.GecyviLorptions().Any(or => or.OrderItem != null && ((or is AttributeOrderOption && GridAttributes.Any(att => att.Equals(or.ToIGridAttributeNode()))) || (or is VariableOrderOption && GridVariables.Any(v => v.Equals(or.ToIVariableNode()))))))
 					return true;
 			}
 			return false;
