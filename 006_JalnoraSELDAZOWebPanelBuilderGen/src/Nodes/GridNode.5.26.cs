@@ -127,11 +127,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					if (item is AttributeNode)
 					{
 						AttributeNode att = item as AttributeNode;
-						// FindIndex returns the position of the first order option behind this
-						// attribute in either direction, so AscendingOrder can point at a
-						// descending option when that is the only one; -1 means no option refers
-						// to the column.
-						aoorder = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.Behind == att);
+						// FindIndex returns the position of the first ascending order option
+						// behind this attribute; -1 means no ascending option refers to the
+						// column.
+						aoorder = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.Behind == att && or.Ascending == true);
 						// DescendingOrder is the first option behind the same attribute with
 						// Ascending false. Example: options [A asc, B desc, A desc] give A
 						// AscendingOrder 0 and DescendingOrder 2.
@@ -140,7 +139,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					else if (item is VariableNode)
 					{
 						VariableNode var = item as VariableNode;
-						aoorder = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.Behind == var);
+						aoorder = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.Behind == var && or.Ascending == true);
 						booldesc = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(or => or.Behind == var && or.Ascending == false);
 					}
 					// A column is emitted when either index is found; the missing direction is
