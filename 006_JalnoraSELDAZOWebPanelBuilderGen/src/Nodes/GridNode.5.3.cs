@@ -141,7 +141,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // This condition opens a container table and a first row around the grid. The matching
             // EndRow and EndTable are written only in the block after EndSimpleGrid, which runs
-            // when check-all or a footer applies. The two conditions must be kept in step when
+            // under the same condition. The two conditions must be kept in step when
             // either one changes.
             if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters()
                 || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldAppendGridFooter())
@@ -191,7 +191,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // This block closes the row opened before the grid. It then adds the optional footer
             // row and the column filter sections, and closes the container table.
-            if (ShouldIncludeCheckAll() || ShouldAppendGridFooter())
+            if (ShouldIncludeCheckAll() || ShouldGenerateOrderByUserControl() || GridContainsAggregations() || GridContainsColumnFilters()
+                || ContainsOverflowActionMenu() || ContainsActionGroups() || ShouldAppendGridFooter())
             {
                 sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndRow());
                 if (ShouldAppendGridFooter())
@@ -200,8 +201,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     AppendGridFooter(sb);
                     sb.Append(Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.EndRow());
                 }
-                // Filter sections are written only inside this block. When there is no check-all
-                // and no footer, they are not emitted even if column filters exist.
+                // Filter sections are written only inside this block, which always runs when
+                // column filters exist.
                 if (GridContainsColumnFilters())
                 {
                     AppendColumnFilterSections(sb);
