@@ -291,9 +291,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		// suffix.
 		public override IEnumerable<FormVariable> GetVariables(VariablesPart varPart)
 		{
-			// Unlike the other checks in this class, this loop reads the row class list without a
-			// null check on the holder or list.
-			foreach (ConditionalThemeClass item in this.ConditionalRowClasses.ConditionalClasses)
+			// Like the other checks in this class, this loop reads the row class list only when
+			// the holder and list are present and non-empty.
+			foreach (ConditionalThemeClass item in this.HasConditionalRowClasses() ? this.ConditionalRowClasses.ConditionalClasses : Enumerable.Empty<ConditionalThemeClass>())
 			{
 				// A row class variable is declared for a column kind only if at least one column
 				// of that kind uses the class, so unused kinds add no variables.
