@@ -143,44 +143,43 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			IEnumerable<VariableNode> boundColumns;
 			IEnumerable<SDTVariableNode> sdtColumns;
 			this.GetHideableColumns(out visibleColumns, out boundColumns, out sdtColumns);
-			// wf is used without a null check, so the designer part's Source has to be a
-			// WebFormNode here.
+			// wf holds the designer part's Source as a WebFormNode.
 			WebFormNode wf = this.GetDesignerPart().Source as WebFormNode;
 
 			// The collection is recreated on every run, so calling the routine again rebuilds the
 			// list from scratch.
-			sb.AppendFormatWithNewLine("&{0} = new()", wf.GridColumns);
+			sb.AppendFormatWithNewLine("&{0} = new()", this.GridColumns);
 
 			// Columns are added in three groups, attributes first, then variables, then SDT
 			// members. Inside each group the order is the one GetHideableColumns gives.
 			foreach (AttributeNode column in visibleColumns)
 			{
-				sb.AppendFormatWithNewLine("&{0} = new()", wf.GridColumn);
-				sb.AppendFormatWithNewLine("&{0}.AttributeName = !\"{1}\"", wf.GridColumn, column.Name);
-				sb.AppendFormatWithNewLine("&{0}.ColumnTitle = !\"{1}\"", wf.GridColumn, Helper.GetAttributeLabel(column));
-				sb.AppendFormatWithNewLine("&{0}.ShowAttribute = {1}", wf.GridColumn, Helper.GetAttributeVisible(column));
-				sb.AppendFormatWithNewLine("&{0}.Add(&{1})", wf.GridColumns, wf.GridColumn);
+				sb.AppendFormatWithNewLine("&{0} = new()", this.GridColumn);
+				sb.AppendFormatWithNewLine("&{0}.AttributeName = !\"{1}\"", this.GridColumn, column.Name);
+				sb.AppendFormatWithNewLine("&{0}.ColumnTitle = !\"{1}\"", this.GridColumn, Helper.GetAttributeLabel(column));
+				sb.AppendFormatWithNewLine("&{0}.ShowAttribute = {1}", this.GridColumn, Helper.GetAttributeVisible(column));
+				sb.AppendFormatWithNewLine("&{0}.Add(&{1})", this.GridColumns, this.GridColumn);
 			}
 
 			foreach (VariableNode column in boundColumns)
 			{
-				sb.AppendFormatWithNewLine("&{0} = new()", wf.GridColumn);
+				sb.AppendFormatWithNewLine("&{0} = new()", this.GridColumn);
 				// The AttributeName value tells the column kinds apart: an attribute gets its bare
 				// name, a variable gets its name after "&", and an SDT member gets its name after
 				// "SDT:". For a variable named Total the stored name is "&Total".
-				sb.AppendFormatWithNewLine("&{0}.AttributeName = !\"&{1}\"", wf.GridColumn, column.Name);
-				sb.AppendFormatWithNewLine("&{0}.ColumnTitle = !\"{1}\"", wf.GridColumn, column.Description);
-				sb.AppendFormatWithNewLine("&{0}.ShowAttribute = {1}", wf.GridColumn, column.Visible);
-				sb.AppendFormatWithNewLine("&{0}.Add(&{1})", wf.GridColumns, wf.GridColumn);
+				sb.AppendFormatWithNewLine("&{0}.AttributeName = !\"&{1}\"", this.GridColumn, column.Name);
+				sb.AppendFormatWithNewLine("&{0}.ColumnTitle = !\"{1}\"", this.GridColumn, column.Description);
+				sb.AppendFormatWithNewLine("&{0}.ShowAttribute = {1}", this.GridColumn, column.Visible);
+				sb.AppendFormatWithNewLine("&{0}.Add(&{1})", this.GridColumns, this.GridColumn);
 			}
 
 			foreach (SDTVariableNode column in sdtColumns)
 			{
-				sb.AppendFormatWithNewLine("&{0} = new()", wf.GridColumn);
-				sb.AppendFormatWithNewLine("&{0}.AttributeName = !\"SDT:{1}\"", wf.GridColumn, column.Name);
-				sb.AppendFormatWithNewLine("&{0}.ColumnTitle = !\"{1}\"", wf.GridColumn, column.Description);
-				sb.AppendFormatWithNewLine("&{0}.ShowAttribute = {1}", wf.GridColumn, column.Visible);
-				sb.AppendFormatWithNewLine("&{0}.Add(&{1})", wf.GridColumns, wf.GridColumn);
+				sb.AppendFormatWithNewLine("&{0} = new()", this.GridColumn);
+				sb.AppendFormatWithNewLine("&{0}.AttributeName = !\"SDT:{1}\"", this.GridColumn, column.Name);
+				sb.AppendFormatWithNewLine("&{0}.ColumnTitle = !\"{1}\"", this.GridColumn, column.Description);
+				sb.AppendFormatWithNewLine("&{0}.ShowAttribute = {1}", this.GridColumn, column.Visible);
+				sb.AppendFormatWithNewLine("&{0}.Add(&{1})", this.GridColumns, this.GridColumn);
 			}
 			return sb.ToString();
 		}
