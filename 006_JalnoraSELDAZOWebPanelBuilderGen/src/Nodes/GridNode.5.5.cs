@@ -166,10 +166,6 @@ using MethodVisibilityType_Enum = Jalnora.SELDAZO.Common.CodeParseHelper.MethodV
                 StringBuilder generationCode = new StringBuilder();
                 var wfNode = GetParent() as WebFormNode;
                 generationCode.AppendLine($"&{GetVariableName("FreezeColumnTitles")} = &{wfNode.GetVariableName("GridConfiguration")}.FreezeColumnTitles");
-                // Every occurrence of the FreezeColumnTitles variable name in the emitted text is
-                // replaced by the ClassCollection variable name. As a result, the generated
-                // statement assigns to ClassCollection.
-                generationCode.Replace(GetVariableName("FreezeColumnTitles"), GetVariableName("ClassCollection"));
                 return generationCode.ToString();
             }
             else
