@@ -167,11 +167,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.AppendLine("Do " + GetMethodName("ApplyFreezeColumnTitles"));
                 }
 
-                // Restoring the saved column order only runs when runtime reordering is "No". Note
+                // Restoring the saved column order only runs when runtime reordering is not "No". Note
                 // that SelectedColumnOrder is copied from the loaded configuration, so this step
                 // must stay after the K2BLoadGridConfiguration call or it would read an empty
                 // order.
-                if (GetAllowRuntimeColumnOrderCustomizationEffectiveValue() == RuntimeColumnReorderValue.No)
+                if (GetAllowRuntimeColumnOrderCustomizationEffectiveValue() != RuntimeColumnReorderValue.No)
                 {
                     sb.AppendLine(KBConstants.Operators.Variable + GetVariableName("SelectedColumnOrder") + " = " + KBConstants.Operators.Variable + nodeWebForm.GetVariableName(VariableData.GridConfiguration) + ".GridColumnsOrder");
                 }
