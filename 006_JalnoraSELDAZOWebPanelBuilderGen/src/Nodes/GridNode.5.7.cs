@@ -80,7 +80,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.AppendLine("&" + webForm.GridColumn + ".ColumnTitle = " + KB.I18N.Strings.QuoteEscape(useraction.Title));
                     // The boolean is written straight into the script through string.Format, which
                     // yields "True" or "False" as the initial visibility of the column.
-                    sb.AppendLine(string.Format("&{0}.ShowAttribute = {1}", webForm.GridColumn, useraction.IsPublicAddMemberVisible));
+                    sb.AppendLine(string.Format("&{0}.ShowAttribute = {1}", webForm.GridColumn, useraction.IsRuntimeColumn));
                     sb.AppendLine("&" + webForm.GridColumns + ".Add(&" + webForm.GridColumn + ")");
                 }
                 foreach (VariableNode var in runtimeColumnSelectionVariables)
@@ -122,7 +122,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 sb.AppendLine("&" + FreezeColumnTitles + " = &" + webForm.GridConfiguration + ".FreezeColumnTitles");
                 // The class is set again after the copy so the page reflects the value just
                 // loaded.
-                sb.AppendLine(FreezeColumnTitles + ".Class = " + ClassCollection);
+                sb.AppendLine("&" + FreezeColumnTitles + ".Class = " + ClassCollection);
                 return sb.ToString();
             }
             return null;
