@@ -155,10 +155,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			newLns.Append(WebLayoutHelper.EndGrid());
 
 			// This condition must stay in step with the opening condition at 110. The closing div
-			// is written only for row selection or the extended grid control. Other triggers of
-			// the opening div, such as aggregations, overflow menus, action groups or column
-			// filters alone, get no matching EndDivTag here.
-			if (ShouldIncludeRowSelection() || this.ShouldGenerateExtendedGridUserControl())
+			// is written for every trigger of the opening div, so each opened container gets a
+			// matching EndDivTag here.
+			if (ShouldIncludeRowSelection() || this.ShouldGenerateOrderByUserControl() || GridContainsAggregations() || this.GridContainsColumnFilters() || ContainsOverflowActionMenu() || ContainsActionGroups() || this.ShouldGenerateExtendedGridUserControl())
 			{
 				newLns.AppendLine();
 				if (this.ShouldGenerateExtendedGridUserControl())
@@ -167,9 +166,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					this.AppendExtendedGridUserControl(newLns);
 					newLns.AppendLine();
 				}
-				// Column filter sections are emitted only inside this block. A grid with column
-				// filters but neither row selection nor the extended grid control gets no filter
-				// sections in the preview.
+				// Column filter sections are emitted only inside this block, which is always
+				// entered when the grid has column filters.
 				if (this.GridContainsColumnFilters())
 				{
 					this.AppendColumnFilterSections(newLns);
