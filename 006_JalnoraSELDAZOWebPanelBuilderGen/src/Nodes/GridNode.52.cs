@@ -203,9 +203,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!this.AllowRuntimeColumnSelection)
 				return string.Empty;
 
-			// Unlike the abstract web form variant below, this cast and Picture access assume the
-			// image object exists in the model.
+			// As in the abstract web form variant below, nothing is emitted when the image object
+			// is absent from the model.
 			var image = (Image)this.Part.Model.Objects.Get(ObjClass.Image, new QualifiedName("SELDAZOSelectColumn"));
+			if (image == null)
+				return string.Empty;
 			return WebLayoutHelper.Image(this.GetUCInstanceName("SelectColumns"), "SELDAZOActionGridImage", image.Picture.Id.ToString(), GetEventName("SelectColumns"));
 
 		}
