@@ -175,9 +175,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				return string.Empty;
 			}
-			// The cast assumes the "SELDAZOSelectColumn" image exists in the model. The
-			// abstract-layout version below checks for null instead.
+			// When the "SELDAZOSelectColumn" image is missing from the model, no markup is written,
+			// as in the abstract-layout version below.
 			Image image = (Image)Image.Get(this.Part.Model, "SELDAZOSelectColumn");
+			if (image == null)
+			{
+				return string.Empty;
+			}
 			return WebLayoutHelper.Image(this.GetConditionalControlName("SelectColumns"), "SELDAZOActionGridImage", image.Reference.ToString(), this.GetConditionalMethodName("SelectColumns"));
 		}
 
