@@ -203,6 +203,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return string.Empty;
             }
             Image image = (Image)Part.KBDocument.Get(ObjClass.Image, new QualifiedName("SELDAZOSelectColumn"));
+            if (image == null)
+            {
+                return string.Empty;
+            }
             return WebForm.ActionGridImage(GetMemberControlName("SelectColumns"), "SELDAZOActionGridImage", image.Id.ToString(), GetMethodName("SelectColumns"));
         }
 
