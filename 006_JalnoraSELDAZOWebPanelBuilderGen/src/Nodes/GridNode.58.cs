@@ -139,7 +139,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// By default, runtime column selection is offered only when the grid is based on
 				// an abstract data provider.
-				value = this.BasedOn.IsAbstractDataProviderBased();
+				value = this.BasedOn != null && this.BasedOn.IsAbstractDataProviderBased();
 				return true;
 			}
 			else if (propertyName == "ExportLayout")
@@ -249,6 +249,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return string.Empty;
             }
             Image image = (Image)Image.Get(this.DataProvider.Model, "K2BSelectColumn");
+            if (image == null)
+            {
+                return string.Empty;
+            }
             return WebForm.Image(this.GetDesignerControlByName("SelectColumns"), "K2BActionGridImage", image.Id.ToString(), this.GetDesignerMethodByName("SelectColumns"));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
