@@ -133,7 +133,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // it. For any other value the loaded setting is saved back as it was.
                 if (FreezeColumnTitles == FreezeColumnTitlesEnum.UserDecides)
                 {
-                    sb.AppendLine("&" + webFormNode.GridConfiguration + ".FreezeColumnTitles = &" + FreezeColumnTitles);
+                    sb.AppendLine("&" + webFormNode.GridConfiguration + ".FreezeColumnTitles = &FreezeColumnTitles_" + this.InternalName);
                 }
 
                 sb.AppendLine(StringUtil.Format("K2BSaveGridConfiguration.Call(&Pgmname, !\"{1}\",&{0}, True)", webFormNode.GridConfiguration, this.InternalName));
