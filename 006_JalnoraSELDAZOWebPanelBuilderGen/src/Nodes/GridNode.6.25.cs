@@ -155,9 +155,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// shares a key with an attribute of the same name.
 					retStr.AppendLine($"&{parent.GetVariableName("GridColumn")}.AttributeName = !\"&{variable.Name}\"");
 					retStr.AppendLine($"&{parent.GetVariableName("GridColumn")}.ColumnTitle = {GetGridColumnVariableTitleValue(variable).QuoteValue()}");
-					// Unlike the other two loops, ShowAttribute here takes
+					// Unlike the other two loops, ShowAttribute here takes the negation of
 					// IsVariableHiddenByDefault rather than IsColumnVisibleByDefault.
-					retStr.AppendLine($"&{parent.GetVariableName("GridColumn")}.ShowAttribute = {IsVariableHiddenByDefault(variable)}");
+					retStr.AppendLine($"&{parent.GetVariableName("GridColumn")}.ShowAttribute = {!IsVariableHiddenByDefault(variable)}");
 					retStr.AppendLine($"&{parent.GetVariableName("GridColumns")}.Add(&{parent.GetVariableName("GridColumn")})");
 				}
 
