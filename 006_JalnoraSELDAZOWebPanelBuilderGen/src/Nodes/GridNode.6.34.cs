@@ -257,7 +257,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// DynBool_Name.
 					mtd.Params.AddNewParam(
 						Parameter_ModeType_Enum.Out,
-						string.Format("DynBool_{0}", col.variableName.Replace("&","")), "Bool");
+						"Boolean", string.Format("DynBool_{0}", col.variableName.Replace("&","")));
 				}
 
 				yield return new FormVariable(mtd);
