@@ -229,7 +229,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						   where att.IsHideable && att.IsInDefaultGrid
 						   select att;
 			hideableVars = from var in GetChildByType<GridColumnsNode>().GetChildrenByType<VariableNode>()
-						   where var.IsDisplayable && !var.Basedon.Trim().ToLower().StartsWith("subtitle[") && var.IsInDefaultGrid
+						   where var.IsHideable && var.IsDisplayable && !var.Basedon.Trim().ToLower().StartsWith("subtitle[") && var.IsInDefaultGrid
 						   select var;
 
 			// SDT columns are filtered on IsHideable and IsVisible2 only, not on IsInDefaultGrid
