@@ -179,7 +179,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			hideableAtts = GetChildByType<GridColumnsNode>().GetChildrenByType<AttributeNode>()
 				.Where(att => att.HasPropertyValue("IsVisibleVariable") && !att.IsAutoNumber());
 			hideableVars = GetChildByType<GridColumnsNode>().GetChildrenByType<VariableNode>()
-				.Where(var => var.HasPropertyValue("IsVisibleVariable") && !var.IsMultirow() && var.IsCollection());
+				.Where(var => var.HasPropertyValue("IsVisibleVariable") && !var.IsMultirow());
 			hideableSDTVars = GetChildByType<GridColumnsNode>().GetChildrenByType<SDTVariableNode>()
 				.Where(var => var.HasPropertyValue("IsVisibleSDTVariable") && var.IsCollection());
 		}
