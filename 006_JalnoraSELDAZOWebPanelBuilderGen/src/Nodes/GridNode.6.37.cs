@@ -156,7 +156,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 GetHideableColumns(out hideableAtts, out hideableVars, out hideableSDTVars);
 
-                if (!hideableAtts.IsEmpty() || !hideableVars.IsEmpty() || !hideableSDTVars.IsEmpty())
+                if (selectedWebForm != null && (!hideableAtts.IsEmpty() || !hideableVars.IsEmpty() || !hideableSDTVars.IsEmpty()))
                 {
                     // Available columns are loaded first so the saved per-user list read next can
                     // be merged over them. The Do Case loop below then overwrites only
@@ -244,6 +244,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // SDT resolves, has parameters and a first parameter, and the rules allow it in a
             // multirow grid.
             var variables = GetOrderableVariables();
+
+            foreach (var orderable in variables)
+            {
+                yield return orderable;
+            }
 
             foreach (var variable in GridSDTVariables)
             {
