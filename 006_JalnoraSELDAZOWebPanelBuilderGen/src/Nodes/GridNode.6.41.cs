@@ -139,8 +139,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (AllowRuntimeColumnSelection)
 			{
-				// Variable names for the column collection are taken from the parent web form, not
-				// from this grid.
+				// Variable names for the column collection are taken from this grid's own variables.
 				wf = GetParent() as WebFormNode;
 
 				GetHideableColumns(out hideableAtts, out hideableVars, out hideableSDTVars);
@@ -151,15 +150,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// The column collection is loaded fresh for this program and grid, then each
 					// entry's visibility is overwritten from the current visibility variables
 					// before saving back.
-					sb.AppendLine(string.Format("K2BLoadGridColumns.Call(&Pgmname, !\"{1}\", &{0})", wf.GetAttributeValue("GridColumns"), this.InternalName));
-					sb.AppendLine(string.Format("For &{0} In &{1}", wf.GetAttributeValue("GridColumn"), wf.GetAttributeValue("GridColumns")));
+					sb.AppendLine(string.Format("K2BLoadGridColumns.Call(&Pgmname, !\"{1}\", &{0})", this.GetAttributeValue("GridColumns"), this.InternalName));
+					sb.AppendLine(string.Format("For &{0} In &{1}", this.GetAttributeValue("GridColumn"), this.GetAttributeValue("GridColumns")));
 					sb.AppendLine("\tDo Case");
 
 					// Attributes
 					foreach (AttributeNode att in hideableAtts)
 					{
-						sb.AppendLine(string.Format("\tCase &{1}.AttributeName = !\"{0}\"", att.AttributeName, wf.GetAttributeValue("GridColumn")));
-						sb.AppendLine(string.Format("\t\t&{1}.ShowAttribute = &{0}", att.GetAttributeValue("IsVisibleVariable"), wf.GetAttributeValue("GridColumn")));
+						sb.AppendLine(string.Format("\tCase &{1}.AttributeName = !\"{0}\"", att.AttributeName, this.GetAttributeValue("GridColumn")));
+						sb.AppendLine(string.Format("\t\t&{1}.ShowAttribute = &{0}", att.GetAttributeValue("IsVisibleVariable"), this.GetAttributeValue("GridColumn")));
 					}
 
 					// Variables 
@@ -169,20 +168,20 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// "SDT:" prefix, so a variable and an attribute sharing a name land in
 						// different cases; these keys must match whatever wrote the stored column
 						// list.
-						sb.AppendLine(string.Format("\tCase &{1}.AttributeName = !\"&{0}\"", var.AttributeName, wf.GetAttributeValue("GridColumn")));
-						sb.AppendLine(string.Format("\t\t&{1}.ShowAttribute = &{0}", var.GetAttributeValue("IsVisibleVariable"), wf.GetAttributeValue("GridColumn")));
+						sb.AppendLine(string.Format("\tCase &{1}.AttributeName = !\"&{0}\"", var.AttributeName, this.GetAttributeValue("GridColumn")));
+						sb.AppendLine(string.Format("\t\t&{1}.ShowAttribute = &{0}", var.GetAttributeValue("IsVisibleVariable"), this.GetAttributeValue("GridColumn")));
 					}
 
 					// SDTVariables
 					foreach (SDTVariableNode var in hideableSDTVars)
 					{
-						sb.AppendLine(string.Format("\tCase &{1}.AttributeName = !\"SDT:{0}\"", var.AttributeName, wf.GetAttributeValue("GridColumn")));
+						sb.AppendLine(string.Format("\tCase &{1}.AttributeName = !\"SDT:{0}\"", var.AttributeName, this.GetAttributeValue("GridColumn")));
 						// SDT columns read IsVisibleSDTVariable rather than IsVisibleVariable.
-						sb.AppendLine(string.Format("\t\t&{1}.ShowAttribute = &{0}", var.GetAttributeValue("IsVisibleSDTVariable"), wf.GetAttributeValue("GridColumn")));
+						sb.AppendLine(string.Format("\t\t&{1}.ShowAttribute = &{0}", var.GetAttributeValue("IsVisibleSDTVariable"), this.GetAttributeValue("GridColumn")));
 					}
 					sb.AppendLine("\t\tEndCase");
 					sb.AppendLine("EndFor");
-					sb.AppendLine(string.Format("K2BSaveGridColumns.Call(&Pgmname, !\"{1}\",&{0}, True)", wf.GetAttributeValue("GridColumns"), this.InternalName));
+					sb.AppendLine(string.Format("K2BSaveGridColumns.Call(&Pgmname, !\"{1}\",&{0}, True)", this.GetAttributeValue("GridColumns"), this.InternalName));
 					// Hiding and showing runs after the save so the grid on screen reflects the
 					// visibility just stored.
 					sb.AppendLine(string.Format("Do {0}", this.GetMethod("HideShowColumns")));
