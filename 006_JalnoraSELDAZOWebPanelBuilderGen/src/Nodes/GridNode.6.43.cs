@@ -205,10 +205,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			hideableVars = from var in GetChildByType<GridColumnsNode>().GetChildrenByType<VariableNode>()
 						   where (!Property.SHOW_ON_GRID_INITIALIZATION.GetValueOrDefault(var) && !Generator.GetHasComputedValue(var.PropertiesValues, KBObject.PROPERTY_FORMULA) && var.GetPropertyValueBoolean(Property.VISIBLE))
 						   select var;
-			// Unlike variables and attributes, SDT variables are hideable only when
-			// SHOW_ON_GRID_INITIALIZATION is true, and the filter applies no formula check.
+			// Like variables and attributes, SDT variables are hideable only when
+			// SHOW_ON_GRID_INITIALIZATION is false, and the filter applies no formula check.
 			hideableSDTVars = from var in GetChildByType<GridColumnsNode>().GetChildrenByType<SDTVariableNode>()
-							  where (Property.SHOW_ON_GRID_INITIALIZATION.GetValueOrDefault(var) && var.GetPropertyValueBoolean(Property.VISIBLE))
+							  where (!Property.SHOW_ON_GRID_INITIALIZATION.GetValueOrDefault(var) && var.GetPropertyValueBoolean(Property.VISIBLE))
 							  select var;
 			hideableAtts = from att in GetChildByType<GridColumnsNode>().GetChildrenByType<AttributeNode>()
 						   where (!Property.SHOW_ON_GRID_INITIALIZATION.GetValueOrDefault(att) && att.GetPropertyValueBoolean(Property.VISIBLE))
