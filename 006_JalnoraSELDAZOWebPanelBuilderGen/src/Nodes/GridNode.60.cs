@@ -203,6 +203,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // The image is looked up in the web form by the name "K2BSelectColumn"; its Level
             // becomes the image control's level.
             var imageSelectColumns = webFormPart.FindObject<Image>("K2BSelectColumn");
+            if (imageSelectColumns == null)
+                return string.Empty;
             return Jalnora.Genexus.Common.Helpers.WebForm.Image(SelectColumns, "K2BActionGridImage", ((WebFormObject)imageSelectColumns).Level.ToString(), HideShowColumns);
         }
 
