@@ -182,6 +182,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return string.Empty;
 
 			Image image = (Image)Part.Model.Objects.Get(ObjClass.Image, new Jalnora.Architecture.Common.Objects.QualifiedName("SELDAZOSelectColumn"));
+			if (image == null)
+				return string.Empty;
 			return WebLayoutHelper.Image(this.GetControlWithIDEvent("SelectColumns"), "SELDAZOActionGridImage", image.getDefaultKBPath().ToString(), this.GetEventGX("SelectColumns"));
 
 		}
