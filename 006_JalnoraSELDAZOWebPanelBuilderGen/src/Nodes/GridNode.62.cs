@@ -208,9 +208,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return WebLayoutHelper.Image(this.GetControlName("SelectColumns"), "K2BActionGridImage", imageBurger.GetFullyQualifiedName().ToString(), Parameters);
         }
 
-        // Unlike the abstract-layout version, this does not check whether K2BSelectColumn exists.
-        // If the image is missing from the model, the call on imageBurger fails. When the feature
-        // is off, it returns an empty string rather than null.
+        // Like the abstract-layout version, this checks whether K2BSelectColumn exists.
+        // If the image is missing from the model, no picker is written. When the feature
+        // is off, or the image is missing, it returns an empty string rather than null.
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override string getRuntimeColumnSelectionWebForm(WebFormPart webFormPart)
         {
@@ -221,6 +221,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             kbc.Objects.Image imageBurger = (kbc.Objects.Image)KBObject.Get(this.Node.Model,
                                                                ObjClass.Image,
                                                                new QualifiedName("K2BSelectColumn"));
+            if (imageBurger == null)
+            {
+                return String.Empty;
+            }
             return WebFormHelper.Image(this.GetControlName("SelectColumns"), "K2BActionGridImage", imageBurger.GetFullyQualifiedName().ToString(), this.GetMethodName("SelectColumns"));
         }
 
