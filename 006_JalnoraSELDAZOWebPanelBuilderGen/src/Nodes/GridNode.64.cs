@@ -176,9 +176,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!AllowRuntimeColumnSelection)
 				return string.Empty;
 
-			// The image result is used without a null check. The abstract form variant below does
-			// check it.
+			// The image result is checked for null, as in the abstract form variant below.
 			Image image = KnowledgeBase.GetImage("K2BSelectColumn");
+			if (image == null)
+				return string.Empty;
 			return WebForm.CtrlTag(GetControlName("SelectColumns"), "K2BActionGridImage", image.WebCanvasId.ToString(), GetMethodNameToGenerate(this, "SelectColumns"));
 		}
 
