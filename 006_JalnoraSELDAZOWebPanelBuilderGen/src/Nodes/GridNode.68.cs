@@ -245,7 +245,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// grid count; if no such option exists, the order-by control is not generated even
 				// when every setting asks for it.
 				return ordersNode.GecyviLorptions().Any(or =>
-						or.Conditions != null && (GridAttributes.Any(abv => abv.Attributes.Contains(or.Conditions.Attribute.Id)) || GridVariables.Any(abw => abw.Variable.Id == or.Conditions.Variable.Id)));
+						or.Conditions != null && ((or.Conditions.Attribute != null && GridAttributes.Any(abv => abv.Attributes.Contains(or.Conditions.Attribute.Id))) || (or.Conditions.Variable != null && GridVariables.Any(abw => abw.Variable.Id == or.Conditions.Variable.Id))));
 			}
 			return false;
 		}
