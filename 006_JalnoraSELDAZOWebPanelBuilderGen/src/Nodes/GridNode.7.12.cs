@@ -175,7 +175,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // Only SDT-typed variables with no array index (null or blank) count as multirow. An
             // indexed SDT variable refers to a single element.
-            foreach (VariableNode SDTType in this.GetChildByType<GridColumnsNode>().GetChildrenByType<SDTVariableNode>().
+            foreach (VariableNode SDTType in this.GetChildByType<GridColumnsNode>().GetChildrenByType<VariableNode>().
                 Where(var => var.Type.ToUpper() == Jalnora.Architecture.Common.Objects.KBObject.SDT_TYPE_NAME.ToUpperInvariant() && (var.IndexOfArray == null || var.IndexOfArray.Trim() == string.Empty)))
             {
                 yield return SDTType as IGridVariableNode;
