@@ -177,7 +177,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 var columnVariables = new List<string>();
                 // The web panel's designer style class always comes first, so the row selection
                 // column keeps the panel theme even when no row class is given.
-                columnVariables.Add(((FormDesignerPart)this.OwnerFormDesignerPart).GetSettingsProperties<WebPanelDesignerSettings>().StyleClass);
+                columnVariables.Add("StyleClass:" + ((FormDesignerPart)this.OwnerFormDesignerPart).GetSettingsProperties<WebPanelDesignerSettings>().StyleClass);
 
                 // A null or empty row class adds nothing, leaving only the panel style class in
                 // the generated assignment.
