@@ -149,9 +149,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return true;
                 }
 
-                // Read-only variables are ignored here, so a grid whose only conditional classes
-                // sit on read-only variables does not trigger initialization.
-                if (col is VariableNode && !(col as VariableNode).IsReadOnly && (col as VariableNode).ConditionalClasses != null && !Enumerable.IsEmpty<ConditionalThemeClass>((col as VariableNode).ConditionalClasses.ConditionalClasses))
+                // Variables count whether or not they are read-only.
+                if (col is VariableNode && (col as VariableNode).ConditionalClasses != null && !Enumerable.IsEmpty<ConditionalThemeClass>((col as VariableNode).ConditionalClasses.ConditionalClasses))
                 {
                     return true;
                 }
@@ -275,16 +274,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         #endregion
 
         #region IGridNode Members
-        // Read-only columns are left out of the columns offered for runtime column selection.
+        // Every base column, read-only or not, is offered for runtime column selection.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override IEnumerable<ICustomizableColumn> GetRuntimeColumnSelectionColumns()
         {
             foreach (var column in base.GetRuntimeColumnSelectionColumns())
             {
-                if (!column.IsReadOnly)
-                {
-                    yield return column;
-                }
+                yield return column;
             }
         }
 
