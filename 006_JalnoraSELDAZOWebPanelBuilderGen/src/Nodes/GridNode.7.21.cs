@@ -103,7 +103,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				List<string> conditions = new List<string>();
 				// The grid class always comes first, so the selection column keeps the grid
 				// styling even when no row class applies.
-				conditions.Add(WebPanel.GetSettingsProperties<WebPanelDesignerSettings>().GridClass);
+				conditions.Add("StyleClass:" + WebPanel.GetSettingsProperties<WebPanelDesignerSettings>().GridClass);
 				// An empty or null row class is left out, so the generated expression never ends
 				// with a dangling space term.
 				if(!string.IsNullOrEmpty(rowClass))
