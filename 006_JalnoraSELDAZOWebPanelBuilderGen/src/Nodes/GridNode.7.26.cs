@@ -42,10 +42,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			StringBuilder stringBuilder = new StringBuilder();
 			WebFormNode webFormNode = base.RootAsDeepest as WebFormNode;
 			stringBuilder.AppendLine("&" + this.GetAttributeValue("FreezeColumnTitles") + " = &" + webFormNode.GetAttributeValue("GridConfiguration") + ".FreezeColumnTitles");
-			// Every occurrence of the FreezeColumnTitles variable name in the generated line is
-			// replaced with the ClassCollection value. The assignment therefore targets that name,
-			// and any other text that contains the same string is rewritten too.
-			stringBuilder.Replace(this.GetAttributeValue("FreezeColumnTitles"), this.GetAttributeValue("ClassCollection"));
 			return stringBuilder.ToString();
 		}
 		
