@@ -309,6 +309,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 foreach (AttributeNode itemNode in itemsWithTitles)
                 {
+                    configArgs[2] = "25px";
                     // The comparison ignores case, so "DTM" and "dtm" both count as date-time.
                     if (string.Equals(itemNode.GetAttribute().Type, "dtm", StringComparison.OrdinalIgnoreCase))
                     {
