@@ -67,8 +67,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// generated empty.
 				if (!hideableAtts.IsEmpty<AttributeNode>() || !hideableVars.IsEmpty<VariableNode>() || !hideableSDTVars.IsEmpty<SDTVariableNode>())
 				{
-					string gridColumn = VariableHelper.GetInternalVariableName(webForm, "GridColumn");
-					string gridColumns = VariableHelper.GetInternalVariableName(webForm, "GridColumns");
+					string gridColumn = VariableHelper.GetInternalVariableName(this, "GridColumn");
+					string gridColumns = VariableHelper.GetInternalVariableName(this, "GridColumns");
 
 					sb.AppendLine("Do " + VariableHelper.GetInternalSubroutineName(this, "LoadAvailableColumns"));
 					// The saved column list is loaded before the loop so each entry's
