@@ -147,20 +147,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		// result is true when any of them yields a column.
 		public bool ShouldGenerateRuntimeColumnSelection(out IEnumerable<AttributeNode> hideableAtts, out IEnumerable<VariableNode> hideableVars, out IEnumerable<SDTVariableNode> hideableSDTVars)
 		{
-			// When RuntimeColumnSelection is All, only log-responsible columns qualify. Otherwise
-			// only columns that are not log-responsible qualify, so log columns are never mixed
-			// with others.
+			// When RuntimeColumnSelection is All, log-responsible columns qualify along with the
+			// others. Otherwise only columns that are not log-responsible qualify.
 			bool hideLogColumns = this.RuntimeColumnSelection == Common.RuntimeColumnSelectionEnum.All;
 
 			hideableAtts = from att in GetChildByType<GridColumnsNode>().GetChildrenByType<AttributeNode>()
-						   where Utilities.GetAttributeIsLogResponsible(att) == hideLogColumns &&
+						   where (hideLogColumns || Utilities.GetAttributeIsLogResponsible(att) == false) &&
 						   Utilities.GetAttributeIsMandatory(att) == false
 						   select att;
 
 			// Standard and mandatory variables are always excluded, so they stay visible.
 			hideableVars = from var in GetChildByType<GridColumnsNode>().GetChildrenByType<VariableNode>()
 						   where Utilities.GetVariableIsStandard(var) == false &&
-						   Utilities.GetVariableIsLogResponsible(var) == hideLogColumns &&
+						   (hideLogColumns || Utilities.GetVariableIsLogResponsible(var) == false) &&
 						   Utilities.GetVariableIsMandatory(var) == false
 						   select var;
 
