@@ -163,7 +163,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // The per-grid FreezeColumnTitles variable is set from the loaded configuration first,
             // because the next line passes that variable to freezeGridHeaders.
             generatedSources.AppendLine(string.Format("&{0} = &{1}.FreezeColumnTitles", this.GetVariableName("FreezeColumnTitles"), formNode.GetVariableName("GridConfiguration")));
-            generatedSources.AppendLine(string.Format("gx.ew.freezeGridHeaders(this,{0},{1})", this.GetVariableName("FreezeColumnTitles"), this.GetVariableName("ClassCollection")));
+            generatedSources.AppendLine(string.Format("gx.ew.freezeGridHeaders(this,&{0},&{1})", this.GetVariableName("FreezeColumnTitles"), this.GetVariableName("ClassCollection")));
             return generatedSources.ToString();
         }
     }
