@@ -283,7 +283,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return webFormNode.ShowOrderByUserControl && webPanelDesignerSettings.DataSelectorOnGrid && orders != null && orders.HasOrderOptions &&
 				 orders.GecyviLorptions().Any(or => or.Attribute != null &&
 					 (GridAttributes.Any(ga => (ga.Attribute == or.Attribute && ga.Descending == or.Descending && ga.Order != "0" && ga.OnlyCodeBehind == false && ga.Visible) || ga.OnlyCodeBehind || !ga.Visible)
-					 || GridVariables.Any(gv => (gv.Name == (or.Attribute as VariableNode).Name && gv.Descending == or.Descending && gv.Order != "0" && gv.OnlyCodeBehind == false && gv.Visible || gv.OnlyCodeBehind || !gv.Visible))));
+					 || GridVariables.Any(gv => (gv.Name == (or.Attribute as VariableNode)?.Name && gv.Descending == or.Descending && gv.Order != "0" && gv.OnlyCodeBehind == false && gv.Visible || gv.OnlyCodeBehind || !gv.Visible))));
 		}
 	}
 }
