@@ -211,9 +211,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!this.AllowRuntimeColumnSelection)
 				return string.Empty;
 
-			// The image is only cast, never checked for null; a missing "SELDAZOSelectColumn"
-			// image would surface here when runtime column selection is on.
+			// No column chooser markup is generated when the "SELDAZOSelectColumn" image is not
+			// found in the model.
 			Image image = (Image)ImageHelper.GetImage(FormDesignerPart.Model, "SELDAZOSelectColumn");
+			if (image == null)
+				return string.Empty;
 			return Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.Image(this.GetControlName("SelectColumns"), "SELDAZOActionGridImage", image.Size.ToString(), this.GetEventName("SelectColumns"));
 
 		}
