@@ -278,7 +278,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// true, the first one listed wins.
 					foreach (ConditionalThemeClass themeClass in ConditionalRowClasses.ConditionalClasses)
 					{
-						sb.AppendLine("Case " + themeClass.TargetThemeClass);
+						sb.AppendLine("Case " + themeClass.Condition);
 						// Each branch passes its base class on to the cell-level code, so cell
 						// classes are applied on top of the chosen row class.
 						AppendChildConditionalClassCodeForRowClass(sb, (string)themeClass.HBaseClass);
