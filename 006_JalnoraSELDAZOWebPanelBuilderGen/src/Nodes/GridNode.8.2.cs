@@ -146,7 +146,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				if (ShouldIncludeRowSelection())
 				{
-					yield return new FormVariable("&SelectedColumnOrder_" + InternalName);
+					yield return new FormVariable(GetVariableName("SelectedColumnOrder"));
 				}
 			}
 		}
