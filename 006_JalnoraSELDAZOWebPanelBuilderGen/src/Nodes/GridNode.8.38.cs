@@ -295,13 +295,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						tableBlock.DataSourcePart = ((EditingForm)this.ParentGenerator.ParentPart).GetFirstTablePart();
 						attExpr.Table = tableBlock;
 						// With several arguments, the one at this item's index is dropped and the
-						// attribute expression alone feeds the URL assignment. With a single
+						// call with the remaining arguments feeds the URL assignment. With a single
 						// argument, it is replaced by the attribute expression and the whole call
 						// feeds the assignment.
 						if (call.Arguments.Count > 1)
 						{
 							call.Arguments.RemoveAt(dataItem.Index);
-							AddURLAssignement(method, attExpr, tempParam);
+							AddURLAssignement(method, call, tempParam);
 						}
 						else
 						{
