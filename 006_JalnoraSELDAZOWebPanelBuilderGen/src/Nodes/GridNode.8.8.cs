@@ -255,7 +255,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						   select att;
 			hideableVars = from @var
 						   in this.GetChildByType<GridColumnsNode>().GetChildrenByType<VariableNode>()
-						   where Filter.Hideable(@var) && !HideableVar(@var) && Filter.Hideable(@var)
+						   where Filter.Hideable(@var) && HideableVar(@var) && Filter.Hideable(@var)
 						   select @var;
 			hideableSDTVars = from @var in this.GetChildByType<GridColumnsNode>().GetChildrenByType<SDTVariableNode>()
 							  where Filter.Hideable(@var) && HideableSDT(@var)
