@@ -87,7 +87,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // start out visible.
                 foreach(AttributeNode v in gridVariables)
                 {
-                    strResult.AppendLine(v.Attribute.ParentKB.UserInterfaceLanguage.VariableName + ".Visible = true");
+                    strResult.AppendLine(v.Attribute.Name + ".Visible = true");
                     // With row selection on, each column also has an IsVisible variable. It is set
                     // together with the control's Visible property so the two stay in step.
                     if (this.AllowSelection)
@@ -99,7 +99,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // must write the same keys, or a saved hidden column never matches a case and
                     // stays visible.
                     strN.AppendLine("Case &" + contextNode.GridColumn + ".AttributeName =!\"" + v.Attribute.Name + "\"");
-                    strN.AppendLine(v.Attribute.ParentKB.UserInterfaceLanguage.VariableName + ".Visible = False");
+                    strN.AppendLine(v.Attribute.Name + ".Visible = False");
                     if (this.AllowSelection)
                         strN.AppendLine("&" + v.IsVisibleVariable + " = false");
                 }
