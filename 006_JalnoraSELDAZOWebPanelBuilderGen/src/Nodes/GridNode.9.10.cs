@@ -33,7 +33,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[VariableDef("FreezeColumnTitles", VariableVisibilityType_Enum.Auto, "FreezeColumnTitles_{InternalName}", true)]
 	[VariableDef("ExcelFileName", VariableVisibilityType_Enum.Auto, "ExcelFileName_{InternalName}", true)]
 	[VariableDef("ErrorMesasge", VariableVisibilityType_Enum.Auto, "ExcelErr_{InternalName}", true)]
-	[MethodDef("SwitchToGridView", MethodType_Enum.Event, MethodVisibilityType_Enum.Constructor, "'ToggleContentView_{InternalName}'", true)]
+	[MethodDef("SwitchToGridView", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "'ToggleContentView_{InternalName}'", true)]
 	[MethodDef("ApplyFreezeColumnTitles", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Public, "'E_ApplyFreezeColumnTitles({InternalName})'", true)]
 	[MethodDef("ApplyGridConfiguration", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Public, "'E_ApplyGridConfiguration({InternalName})'", true)]
 	[ControlDef("ImportFromCsvCtl", ControlType_Enum.Private, ControlVisibilityType_Enum.Public, "ImportFromCsvControl_{InternalName}", false)]
