@@ -149,9 +149,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string GenerateSelectColumnsMethod()
         {
-            // Returns null, so no action code is emitted, unless row selection is enabled and
-            // runtime column selection is both allowed and applicable to this grid.
-            if (AllowSelection && GetAllowRuntimeColumnSelectionValue() && ShouldGenerateAllowRuntimeColumnSelection())
+            // Returns null, so no action code is emitted, unless runtime column selection is
+            // both allowed and applicable to this grid.
+            if (GetAllowRuntimeColumnSelectionValue() && ShouldGenerateAllowRuntimeColumnSelection())
             {
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine("K2BSelectColumns.Popup(&Pgmname,!\"" + this.Name + "\")");
