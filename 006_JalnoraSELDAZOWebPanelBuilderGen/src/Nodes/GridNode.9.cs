@@ -211,14 +211,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 		}
 
-		// Variables are taken from GridVariables, which holds only Columns/Variable nodes; any of
-		// them that is an SDTVariableNode is returned here.
+		// Variables are taken from GridVariables, which holds the Columns/Variable nodes; those
+		// that go into the multirow selection (selected keys, or shown in the selected grid) are
+		// returned here.
 		internal override IEnumerable<IGridVariableNode> GetMultirowSDTVariables()
 		{
 			foreach (var variable in this.GridVariables)
 			{
-				if (variable is SDTVariableNode)
-					yield return variable as IGridVariableNode;
+				if (variable.IsSelectedKey() || variable.ShouldShowInSelectedGrid())
+					yield return variable;
 			}
 		}
 
