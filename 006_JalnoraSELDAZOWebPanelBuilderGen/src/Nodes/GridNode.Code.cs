@@ -97,12 +97,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						attribute = (AttributeNode)column;
 
-						// Matches on either side of the option, so a column that is only some
-						// option's reverse order also gets an ascending index equal to that
-						// option's position.
+						// Matches only the ascending side of the option; a column that is only some
+						// option's reverse order gets no ascending index.
 						orderByIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(delegate(OrderOption option)
 						{
-							return option.OrderBy == attribute || option.ReverseOrderBy == attribute;
+							return option.OrderBy == attribute;
 						});
 
 						reverseOrderByIndex = GetChildByType<OrdersNode>().GecyviLorptions().FindIndex(delegate(OrderOption option)
