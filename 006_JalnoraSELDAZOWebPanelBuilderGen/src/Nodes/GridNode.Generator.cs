@@ -143,17 +143,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     
                     if (node is AttributeNode att)
                     {
-                        // FindIndex with no direction test matches the first order option for this
-                        // attribute, whichever direction it has. If the first matching option is
-                        // descending, both indexes come out equal.
-                        ascendingIndex = orders.GecyviLorptions().FindIndex(@or => Object.Equals(@or.Attribute, att.Attribute));
+                        // FindIndex matches the first ascending order option for this attribute,
+                        // giving -1 when no ascending option exists.
+                        ascendingIndex = orders.GecyviLorptions().FindIndex(@or => Object.Equals(@or.Attribute, att.Attribute) && !@or.IsDescending());
                         // Gives -1 when no descending option exists for the attribute, so the
                         // emitted DescendingOrder carries -1 into the generated code.
                         descendingIndex = orders.GecyviLorptions().FindIndex(@or => Object.Equals(@or.Attribute, att.Attribute) && @or.IsDescending());
                     }
                     else if (node is VariableNode var)
                     {
-                        ascendingIndex = orders.GecyviLorptions().FindIndex(@or => Object.Equals(@or.Variable, var.Variable));
+                        ascendingIndex = orders.GecyviLorptions().FindIndex(@or => Object.Equals(@or.Variable, var.Variable) && !@or.IsDescending());
                         descendingIndex = orders.GecyviLorptions().FindIndex(@or => Object.Equals(@or.Variable, var.Variable) && @or.IsDescending());
                     }
                     
