@@ -69,9 +69,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // "SDT:" further down, so the three kinds cannot collide when a variable and
                     // an attribute share a name.
                     sb.AppendLine("&" + wf.GridColumn + ".AttributeName = !\"" + att.Name + "\"");
-                    // The description goes in between quotes without escaping, so a quote
-                    // character inside it ends the literal early.
-                    sb.AppendLine("&" + wf.GridColumn + ".ColumnTitle = !\"" + att.Description + "\"");
+                    // The description is delimited by Strings.DelimitText: a quote character inside
+                    // it closes the literal, is appended as '"' and the literal reopens.
+                    sb.AppendLine("&" + wf.GridColumn + ".ColumnTitle = !" + LanviRa.Utils.Helpers.Strings.DelimitText(att.Description));
                     // ShowAttribute starts from the designer's Visible flag, and
                     // SELDAZOLoadGridColumns may then overwrite it with the user's saved choice.
                     sb.AppendLine(string.Format(@"&{0}.ShowAttribute = {1}", wf.GridColumn, att.Visible.AsConstant()));
@@ -81,7 +81,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     sb.AppendLine("&" + wf.GridColumn + " = new()");
                     sb.AppendLine(@"&" + wf.GridColumn + @".AttributeName = !""&" + att.Name + @"""");
-                    sb.AppendLine("&" + wf.GridColumn + ".ColumnTitle = !\"" + att.Description + "\"");
+                    sb.AppendLine("&" + wf.GridColumn + ".ColumnTitle = !" + LanviRa.Utils.Helpers.Strings.DelimitText(att.Description));
                     sb.AppendLine(string.Format(@"&{0}.ShowAttribute = {1}", wf.GridColumn, att.Visible.AsConstant()));
                     sb.AppendLine("&" + wf.GridColumns + ".Add(&" + wf.GridColumn + ")");
                 }
@@ -89,7 +89,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     sb.AppendLine("&" + wf.GridColumn + " = new()");
                     sb.AppendLine("&" + wf.GridColumn + ".AttributeName = !\"SDT:" + sdt.Name + "\"");
-                    sb.AppendLine("&" + wf.GridColumn + ".ColumnTitle = !\"" + sdt.Description + "\"");
+                    sb.AppendLine("&" + wf.GridColumn + ".ColumnTitle = !" + LanviRa.Utils.Helpers.Strings.DelimitText(sdt.Description));
                     sb.AppendLine(string.Format(@"&{0}.ShowAttribute = {1}", wf.GridColumn, sdt.Visible.AsConstant()));
                     sb.AppendLine("&" + wf.GridColumns + ".Add(&" + wf.GridColumn + ")");
                 }
