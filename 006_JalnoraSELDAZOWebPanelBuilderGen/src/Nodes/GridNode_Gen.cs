@@ -81,7 +81,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // SDT members get an "SDT:" prefix for the same reason.
                     eventCode.AppendLine($"&{webForm.GetPropertyValue("GridColumn")}.AttributeName = !\"SDT:{node.ToExternalFullName()}\"");
                     eventCode.AppendLine($"&{webForm.GetPropertyValue("GridColumn")}.ColumnTitle = {DQuote(node.GetPropertyValueString("Description"))}");
-                    eventCode.AppendLine($"&{webForm.GetPropertyValue("GridColumn")}.ShowAttribute = {node.GetPropertyValueString("IsVisibleVariable")}");
+                    eventCode.AppendLine($"&{webForm.GetPropertyValue("GridColumn")}.ShowAttribute = {node.GetPropertyValueString("IsVisibleSDTVariable")}");
                     eventCode.AppendLine($"&{webForm.GetPropertyValue("GridColumns")}.Add(&{webForm.GetPropertyValue("GridColumn")})");
                 }
                 return eventCode.ToString();
