@@ -166,7 +166,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void AppendSpecificSaveSettingsCode(StringBuilder sb){
 			base.AppendSpecificSaveSettingsCode(sb);
-			if (AllowRuntimeColumnSelection)
+			if (AllowRuntimeColumnSelection && AllowColumnSelectionOnlyAtRunTime)
 			{
 				WebFormNode webform = KnowledgeBase.DefaultInstance.GetTypeDescriptor(this) as WebFormNode;
 				GetHideableColumns(out IEnumerable<AttributeNode> hideableAttributes, out IEnumerable<VariableNode> hideableVariables, out IEnumerable<SDTVariableNode> hideableSDTVariables);
