@@ -198,7 +198,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				// A key is needed when any action has conditional confirmation, or when new row
 				// selection is generated.
-				return GetChildByType<GridColumnsNode>().SelectElements(".//Action[@Confirm = \"Conditional\"]").Any()
+				return (GetChildByType<GridColumnsNode>()?.SelectElements(".//Action[@Confirm = \"Conditional\"]").Any() ?? false)
 					   || ShouldGenerateNewRowSelection();
 			}
 		}
