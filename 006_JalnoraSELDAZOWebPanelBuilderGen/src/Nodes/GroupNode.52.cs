@@ -51,7 +51,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[Category("Appearance")]
 		[Description("Class")]
 		[NodePropertyDefinition]
-		[BaseClassType(BaseClassTypesEnum.WebPanel)]
+		[BaseClassType(BaseClassTypesEnum.Group)]
 		public ClassType Theme
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
