@@ -95,7 +95,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// Splits camel-case names into words for the default title, e.g.
 					// "CustomerData" becomes "Customer Data"; a lowercase letter followed by an
 					// uppercase one gets a space, runs of capitals stay together.
-					value = Regex.Replace(properties.GetPropertyValue<string>("InternalName"), "([a-z])([A-Z])", "$1 $2");
+					string internalName = properties.GetPropertyValue<string>("InternalName");
+					value = internalName == null ? null : Regex.Replace(internalName, "([a-z])([A-Z])", "$1 $2");
 					break;
 				}
 				default:
