@@ -73,6 +73,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("OnLineActivateSubroutine", MethodType_Enum.SubroutineImplementer, MethodVisibilityType_Enum.PrivateNotOverridable, "'U_OnLineActivate({InternalName})'", true)]
     [MethodDef("ApplyGridConfiguration", MethodType_Enum.SubroutineImplementer, MethodVisibilityType_Enum.PublicNotStandardAction, "'E_ApplyGridConfiguration({InternalName})'", true)]
     [MethodDef("ApplyFreezeColumnTitles", MethodType_Enum.SubroutineImplementer, MethodVisibilityType_Enum.PublicNotStandardAction, "'E_ApplyFreezeColumnTitles({InternalName})'", true)]
+    [MethodDef("LoadAvailableColumns", MethodType_Enum.SubroutineImplementer, MethodVisibilityType_Enum.PublicNotStandardAction, "'E_LoadAvailableColumns({InternalName})'", true)]
     [MethodDef("HideShowColumns", MethodType_Enum.SubroutineImplementer, MethodVisibilityType_Enum.PublicNotStandardAction, "'E_HideShowColumns({InternalName})'", true)]
     [MethodDef("SelectColumns", MethodType_Enum.EventImplementer, MethodVisibilityType_Enum.PublicNotStandardAction, "'E_SelectColumns({InternalName})'", true)]
     [MethodDef(Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.GridNode.EventIds.ColumnOrderChanged, MethodType_Enum.EventImplementer, MethodVisibilityType_Enum.PublicNotStandardAction, "ExtendedGridUC_{InternalName}.ColumnOrderChanged", true)]

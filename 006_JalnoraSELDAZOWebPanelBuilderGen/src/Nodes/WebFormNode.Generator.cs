@@ -176,6 +176,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				yield return new FormVariable(variable, "GridColumn");
 			}
 
+			// The grids' configuration subroutines load, apply and save it.
+			if (SelectElements(".//Grid").Any(grid => (grid as GridNode)?.ShouldGenerateGridConfiguration() == true))
+			{
+				variable = new Variable(varsPart);
+				VariablesHelper.SetSDTType(webPanel.Model, "SELDAZOGridConfiguration", variable);
+				yield return new FormVariable(variable, "GridConfiguration");
+			}
+
 			// Semantic date ranges are computed from the server's date and datetime, so both are
 			// needed even if a filter uses only one.
 			if (this.IncludesSemanticDateRangeFilter())
