@@ -96,6 +96,35 @@ namespace Tests
         }
 
         [Fact]
+        public void GridWithExport_WithoutOrders_ExportsWithoutAnOrderVariable()
+        {
+            // A grid whose orders were deleted has no order to hand its export procedure.
+            string[] parts = InStart(d => d.GenerateWebPanel(export: true, withoutOrders: true));
+            Assert.DoesNotContain(parts[7].Split(','), v => v.StartsWith("OrderedBy"));
+        }
+
+        [Fact]
+        public void GridOfAClassicForm_WithRuntimeColumnSelection_IsGeneratedWithoutTheMissingSelectColumnImage()
+        {
+            // The sample has no select-column image: the grid's form is generated without the image that opens the column chooser,
+            // and its events load, apply and save the columns shown, on variables they declare and subroutines they define.
+            string[] parts = InStart(d => d.GenerateClassicGridWithRuntimeColumnSelection());
+            Assert.Contains("<grid id=\"Grid\"", parts[0]);
+            Assert.DoesNotContain("SelectColumns", parts[0]);
+            Assert.Contains("Do 'E_LoadAvailableColumns(Grid)'", parts[1]);
+            Assert.Empty(CodeChecks.Undeclared(parts[2].Split(','), parts[1]));
+            Assert.Empty(CodeChecks.Undefined(parts[1]));
+        }
+
+        [Fact]
+        public void GridOfInfiniteScrolling_WithAnAggregation_IsRefused()
+        {
+            // Its save is refused with the error that says why.
+            var refused = Assert.Throws<InvalidOperationException>(() => InStart(d => d.GenerateWebPanel(infiniteScrolling: true)));
+            Assert.Contains("Aggregations cannot be displayed on a grid using infinite scrolling", refused.Message);
+        }
+
+        [Fact]
         public void WebPanel_WhoseWizardMainPanelHasNoWizard_IsGeneratedOutsideAWizard()
         {
             // Its wizard main panel is a designed web panel without a wizard node: the panel is in no wizard.
@@ -485,7 +514,7 @@ namespace Tests
             return string.Join("\n", output.GetLines("General"));
         }
 
-        public string[] GenerateWebPanel(bool export = false, bool characterName = false, string exportCondition = null) => Reported(() =>
+        public string[] GenerateWebPanel(bool export = false, bool characterName = false, string exportCondition = null, bool withoutOrders = false, bool infiniteScrolling = false) => Reported(() =>
         {
             OpenSample();
             if (characterName)
@@ -500,7 +529,11 @@ namespace Tests
             grid.BaseTrn = customer;
             grid.Export = export;
             grid.ExportCondition = exportCondition;
+            if (withoutOrders && grid.GetChildByType<Web.OrdersNode>() != null)
+                grid.RemoveChild(grid.GetChildByType<Web.OrdersNode>());
             var columns = grid.GetChildByType<Web.GridColumnsNode>();
+            if (infiniteScrolling)
+                columns.PagingMode = Web.PagingMode.InfiniteScrolling;
             var column = (Web.AttributeNode)Add(columns, typeof(Web.AttributeNode));
             column.Attribute = name;
             var id = (Web.AttributeNode)Add(columns, typeof(Web.AttributeNode));
@@ -515,6 +548,25 @@ namespace Tests
             Procedure generated = m_kb.DesignModel.Objects.GetAll().OfType<Procedure>().FirstOrDefault(p => p.Parent == panel);
             return new[] { panel.WebForm.EditableContent, panel.Events.Source, panel.Rules.Source, string.Join(",", panel.Variables.Variables.Select(v => v.Name)),
                 generated?.Name, generated?.Rules.Source, generated?.ProcedurePart.Source, generated == null ? null : string.Join(",", generated.Variables.Variables.Select(v => v.Name)), output };
+        });
+
+        // The sample's panel, of a classic form generator, with a grid of the transaction whose column the user may hide at run
+        // time: its form.
+        public string[] GenerateClassicGridWithRuntimeColumnSelection() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            UseClassicLayout(part, Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.PreviousVersionsCompatible);
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            var columns = grid.GetChildByType<Web.GridColumnsNode>();
+            columns.AllowRuntimeColumnSelection = true;
+            var column = (Web.AttributeNode)Add(columns, typeof(Web.AttributeNode));
+            column.Attribute = new KBObjectReference(Get("CustomerName"));
+            column.AllowRuntimeColumnSelection = true;
+            Save(part);
+            return new[] { panel.WebForm.EditableContent, panel.Events.Source, string.Join(",", panel.Variables.Variables.Select(v => v.Name)) };
         });
 
         public string[] GenerateRulesAfterSlots(string rules) => Reported(() =>

@@ -394,9 +394,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public bool HasOrders
         {
-            // GetChildrenByType returns a collection, not a single node, so this is true whenever
-            // that call returns a non-null collection.
-            get { return GetChildrenByType<OrdersNode>() != null; }
+            // True when the grid has an Orders child.
+            get { return GetChildByType<OrdersNode>() != null; }
         }
 
         public IEnumerable<VariableDefinition> VariablesForGrid()
@@ -508,8 +507,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         #region Validation
         // Each check runs only if the earlier checks passed, so only the first group of errors is
-        // reported. The aggregations-with-infinite-scroll error is added to the output without
-        // clearing valid, so the checks that follow still run.
+        // reported. The aggregations-with-infinite-scroll error clears valid; the frozen-titles
+        // check in the same block still runs.
         protected override bool InternalValidateData(OutputMessages output)
         {
             bool valid = base.InternalValidateData(output);
@@ -524,6 +523,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 if (GetPagingMode() == PagingMode.InfiniteScrolling && GridContainsAggregations())
                 {
                     output.Add(new OutputError(Messages.AggregationsWithInfiniteScrollingnotSupported, MessageLevel.Error, new FormDesignerPosition(this)));
+                    valid = false;
                 }
 
                 // Runtime-controlled frozen titles keep their state in the grid settings, so grid
@@ -887,6 +887,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
 
             Image image = Image.Get(FormDesignerPart.Model, "K2BSelectColumn");
+            if (image == null)
+            {
+                return string.Empty;
+            }
             return WebForm.Image(GetControlNameFromId("SelectColumns"), "K2BActionGridImage", image.Key.ToString(), GetEventNameFromId("SelectColumns"));
         }
 
