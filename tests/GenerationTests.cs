@@ -83,6 +83,8 @@ namespace Tests
             Assert.Matches(@"^&CustomerName\d*, &OutFile$", arguments);
             Assert.Equal(arguments, System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Match(rules, @"parm\((.*)\);").Groups[1].Value, @"\b(in|out|inout): ", ""));
             Assert.Empty(CodeChecks.Undeclared(parts[7].Split(','), rules, source));
+            // The grid has no orders (the designer adds them on demand): its export procedure declares no order variable.
+            Assert.DoesNotContain(parts[7].Split(','), v => v.StartsWith("OrderedBy"));
             Assert.Contains("Where CustomerName like  " + arguments.Split(',')[0] + " when not", source);
         }
 
@@ -93,14 +95,6 @@ namespace Tests
             string source = InStart(d => d.GenerateWebPanel(export: true, characterName: true))[6];
             Assert.Contains(".Text = \"Customer name\"", source);
             Assert.Contains(".Text = CustomerName.TrimEnd()", source);
-        }
-
-        [Fact]
-        public void GridWithExport_WithoutOrders_ExportsWithoutAnOrderVariable()
-        {
-            // A grid whose orders were deleted has no order to hand its export procedure.
-            string[] parts = InStart(d => d.GenerateWebPanel(export: true, withoutOrders: true));
-            Assert.DoesNotContain(parts[7].Split(','), v => v.StartsWith("OrderedBy"));
         }
 
         [Fact]
@@ -514,7 +508,7 @@ namespace Tests
             return string.Join("\n", output.GetLines("General"));
         }
 
-        public string[] GenerateWebPanel(bool export = false, bool characterName = false, string exportCondition = null, bool withoutOrders = false, bool infiniteScrolling = false) => Reported(() =>
+        public string[] GenerateWebPanel(bool export = false, bool characterName = false, string exportCondition = null, bool infiniteScrolling = false) => Reported(() =>
         {
             OpenSample();
             if (characterName)
@@ -529,8 +523,6 @@ namespace Tests
             grid.BaseTrn = customer;
             grid.Export = export;
             grid.ExportCondition = exportCondition;
-            if (withoutOrders && grid.GetChildByType<Web.OrdersNode>() != null)
-                grid.RemoveChild(grid.GetChildByType<Web.OrdersNode>());
             var columns = grid.GetChildByType<Web.GridColumnsNode>();
             if (infiniteScrolling)
                 columns.PagingMode = Web.PagingMode.InfiniteScrolling;
@@ -551,7 +543,7 @@ namespace Tests
         });
 
         // The sample's panel, of a classic form generator, with a grid of the transaction whose column the user may hide at run
-        // time: its form.
+        // time: its form, events and variables.
         public string[] GenerateClassicGridWithRuntimeColumnSelection() => Reported(() =>
         {
             OpenSample();
