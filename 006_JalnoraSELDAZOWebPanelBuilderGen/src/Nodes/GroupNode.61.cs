@@ -91,7 +91,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// Inserts a space wherever a lowercase letter is followed by an uppercase one,
 					// so an internal name of "CustomerData" gives the title "Customer Data". Runs
 					// of capitals are left unchanged.
-					value = System.Text.RegularExpressions.Regex.Replace(properties.GetPropertyValue<string>("InternalName"), "([a-z])([A-Z])", "$1 $2");
+					value = properties.GetPropertyValue<string>("InternalName") == null ? null : System.Text.RegularExpressions.Regex.Replace(properties.GetPropertyValue<string>("InternalName"), "([a-z])([A-Z])", "$1 $2");
 					break;
 				case "ResponsiveSizes":
 					value = WebFormHelper.GetDefaultResponsiveSizesValueForAttributesSection(this);
