@@ -264,9 +264,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Every other method gets none.
 			if (AllowDragAndDrop && method.InternalId == "SelectedGridDrop")
 			{
-				// The Drop event gets one parameter for each variable shown in the selected grid,
-				// in grid order. GenerateSelectedGridDropMethod reads those same names.
-				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				// The Drop event gets one parameter for each key or shown variable of the selected
+				// grid, in grid order. GenerateSelectedGridDropMethod reads those same names.
+				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			}
 			return null;
 		}
@@ -356,9 +356,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private BaseGridNode ChildGridNode
 		{
-			// This indexes the first child directly and throws when the node has no children.
+			// This returns the grid child, or null when the node has no grid child.
 			// Callers that can run before a grid is added check GetChildByType first.
-			get { return (this as Jalnora.SELDAZO.ObjectDesigner.UDM.BaseDesignerNode).Children[0] as BaseGridNode; }
+			get { return this.GetChildByType<BaseGridNode>() as BaseGridNode; }
 		}
 		#endregion
 
@@ -1025,12 +1025,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		protected override bool InternalValidateData(Jalnora.Common.Diagnostics.OutputMessages output)
 		{
 			bool result = true;
-			// ChildGridNode reads Children[0], so only the first child is checked. A node whose
-			// first child is not a grid reports the missing-grid error.
+			// ChildGridNode looks up the grid child. A node without a grid child reports the
+			// missing-grid error.
 			if (this.ChildGridNode != null)
 			{
 				Jalnora.Genexus.Common.Objects.SDT sdt = this.SDT.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
-				if (!sdt.SDTStructure.Root.IsCollection)
+				if (sdt == null || !sdt.SDTStructure.Root.IsCollection)
 				{
 					output.Add(new Jalnora.Common.Diagnostics.OutputError(Messages.MultipleSelectionSDTRootMustBeCollection, Jalnora.Common.Diagnostics.MessageLevel.Error, new Jalnora.SELDAZO.ObjectDesigner.FormDesignerPosition(this, Messages.SDT)));
 					result = false;
@@ -1062,7 +1062,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// root. The name match is case-sensitive, and checking stops at the first miss.
 				foreach(IGridVariableNode gridvar in this.ChildGridNode.GridVariables)
 				{
-					if(gridvar.IsSelectedKey() || gridvar.ShouldShowInSelectedGrid())
+					if(sdt != null && (gridvar.IsSelectedKey() || gridvar.ShouldShowInSelectedGrid()))
 					{ //the variable goes to the selected items, so the SDT must have a matching item
 						string grivarname = gridvar.GetEffectiveVariableName();
 						bool varfound = false;
