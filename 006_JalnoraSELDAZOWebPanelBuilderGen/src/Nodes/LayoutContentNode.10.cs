@@ -214,7 +214,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "PageOptions":
                     // The paging settings share one visibility rule, decided by a helper that
                     // receives this node and the property name.
-                    return SearchPropertyBaseTrnAndRiskLevel(propertyName, this);
+                    return ContentPagePropertiesBasicFunctions.IsVisibleProperty(propertyName, this);
 
                 case "ColumnsExtraSmall":
                 case "ColumnsSmall":
