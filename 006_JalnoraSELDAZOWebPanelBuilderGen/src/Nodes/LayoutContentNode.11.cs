@@ -268,7 +268,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// Reads the layout page's web form as XML and parses it on each visibility check,
 				// so a malformed form makes LoadXml throw instead of returning false.
-				layout = DynamicLayout.GetKBObject(this.KBObject.Model).Parts.Get<WebFormPart>().EditableContent;
+				KBObject layoutObject = DynamicLayout.GetKBObject(this.KBObject.Model);
+				if (layoutObject == null)
+				{
+					return true;
+				}
+				layout = layoutObject.Parts.Get<WebFormPart>().EditableContent;
 				XmlDocument xmlDoc = new XmlDocument();
 				xmlDoc.LoadXml(layout);
 				var nodeGrid = xmlDoc.SelectSingleNode("//grid");
@@ -296,8 +301,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 				}
 			}
-			// Every case without a usable setting ends here and shows the column counts: no layout
-			// selected, no grid element, no custom-properties attribute, or no SflRender entry.
+			// Every case without a usable setting shows the column counts: no layout selected or
+			// found, no grid element, no custom-properties attribute, or no SflRender entry.
 			return true;
 		}
 
