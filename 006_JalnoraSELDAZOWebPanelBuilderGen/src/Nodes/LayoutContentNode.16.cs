@@ -268,7 +268,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						if (formFactorNode == null)
 							return true; //To maintain backward compatibility if contentPage is inside a Webpanel with PATTERN_ELEMENT_CUSTOM_PROPERTIES but no broken grid
 						else
-							return formFactorNode.NextSibling.SelectSingleNode("./Value").InnerText == "FlexGrid";
+							return formFactorNode.NextSibling.InnerText == "FlexGrid";
 					}
 				}
 			}
