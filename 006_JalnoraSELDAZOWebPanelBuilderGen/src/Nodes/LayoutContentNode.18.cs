@@ -251,6 +251,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (DynamicLayout != null)
 			{
+				try
+				{
 				// Resolves the referenced layout web panel and reads the raw XML of its web form.
 				// The responsive-grid decision depends on the custom properties stored on its
 				// first grid element.
@@ -275,6 +277,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// SflRender value keeps the per-screen-size column properties visible.
 						return oVarVwStrucChk != "FlexGrid";
 					}
+				}
+				}
+				catch (System.NullReferenceException)
+				{
+				}
+				catch (XmlException)
+				{
 				}
 			}
 			// Column properties stay visible whenever any step finds nothing: no layout, no grid
