@@ -113,9 +113,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			foreach (BaseDesignerNode current in layoutElements.GetChildren())
 			{
 				// A layout element with no matching content node yields null, and that null is
-				// added to the children as it stands.
+				// skipped.
 				BaseDesignerNode baseDesignerNode = list.FirstOrDefault((BaseDesignerNode node) => (node as IDynamicLayoutContentNode).GetInnerLayoutDefinitionNode() == current);
-				baseCollection.Add(baseDesignerNode);
+				if (baseDesignerNode != null)
+				{
+					baseCollection.Add(baseDesignerNode);
+				}
 			}
 			// Nodes whose layout element is deleted are appended after the ordered ones, so a
 			// deleted slot may appear twice: once in layout order and once here.
