@@ -136,9 +136,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.GetChildren())
             {
                 // Matching is by Description, and only the first match is used. A layout element
-                // with no matching content node adds null; a content node whose Description
+                // with no matching content node adds nothing; a content node whose Description
                 // matches no element and that has a LayoutElementName is dropped.
-                GetChildren().Add(nodesToMove.FirstOrDefault((x) => { return x.Description == layoutDefinitionNode.Description; }));
+                BaseDesignerNode matchingNode = nodesToMove.FirstOrDefault((x) => { return x.Description == layoutDefinitionNode.Description; });
+                if (matchingNode != null)
+                    GetChildren().Add(matchingNode);
             }
 
             // Content nodes not bound to any layout element go after the ordered ones, keeping
