@@ -78,7 +78,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			this.Children.RemoveAll(nodes);
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
 			{
-				this.Children.Add(nodes.FirstOrDefault(o => o == layoutDefinitionNode));
+				BaseDesignerNode contentNode = nodes.FirstOrDefault(o => o.PropertiesObject.GetPropertyValue<string>("InternalName") == layoutDefinitionNode.PropertiesObject.GetPropertyValue<string>("InternalName"));
+				if (contentNode != null)
+					this.Children.Add(contentNode);
 			}
 			// Content nodes not re-added by the loop above are appended in their previous relative
 			// order, so none are lost by the RemoveAll.
