@@ -74,6 +74,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		protected override bool InternalValidateData(OutputMessages output)
 		{
 			WebFormNode webFormNode = FormDesignerPart.RootElement as WebFormNode;
+			if (DynamicLayout == null)
+			{
+				output.Add(new OutputError(Messages.DynamicLayoutDoesNotExist));
+				return (false);
+			}
 			LayoutDefinitionRootNode layoutDefinitionRootNode = (LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
 
 			// The form can use the layout only when both are rooted in the same parent node type.
@@ -129,11 +134,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			Children.RemoveAll(nodesToMove);
 
 			// Each layout element appends the content node bound to it. When none is bound,
-			// FirstOrDefault yields null and null is what gets added.
+			// nothing is added.
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
 			{
-				Children.Add(nodesToMove.FirstOrDefault(d => (d as IDynamicLayoutContentNode != null) &&
-					((d as IDynamicLayoutContentNode).GetAssociatedLayoutNode() == layoutDefinitionNode)));
+				BaseDesignerNode contentNode = nodesToMove.FirstOrDefault(d => (d as IDynamicLayoutContentNode != null) &&
+					((d as IDynamicLayoutContentNode).GetAssociatedLayoutNode() == layoutDefinitionNode));
+				if (contentNode != null)
+				{
+					Children.Add(contentNode);
+				}
 			}
 
 			// Content nodes with no associated layout element go last, after all the bound ones,
