@@ -69,7 +69,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ChildrenRelations.RemoveAll(tempContentContainer);
 
 			foreach (var layoutDefinitionNode in layoutElements.Children)
-				ChildrenRelations.Add(tempContentContainer.FirstOrDefault(x => layoutDefinitionNode.Identifier.Name == (x as IDynamicLayoutContentNode)?.LayoutElementName));
+			{
+				var matchingContentNode = tempContentContainer.FirstOrDefault(x => layoutDefinitionNode.Identifier.Name == (x as IDynamicLayoutContentNode)?.LayoutElementName);
+				if (matchingContentNode != null)
+					ChildrenRelations.Add(matchingContentNode);
+			}
 
 			ChildrenRelations.AddRange(tempContentContainer.Where(c => (c as IDynamicLayoutContentNode)?.LayoutElementName == null));
 		}
