@@ -97,7 +97,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			Children.AddRange(dynamicLayoutContentChildren.Where(n => 
 			                                 	{
 			                                 		IDynamicLayoutContentNode contentNode = n as IDynamicLayoutContentNode;
-			                                 		return contentNode != null;
+			                                 		return contentNode != null && !Children.Any(c => c == n);
 			                                 	}));
 		}
 		
