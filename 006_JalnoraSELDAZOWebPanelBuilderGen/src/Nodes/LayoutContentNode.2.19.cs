@@ -101,11 +101,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// Picks the detached node that references this layout element, so the children end
 				// up in layout order.
-				this.Add(toRemove.FirstOrDefault(v => v is IDynamicLayoutContentNode && (v as IDynamicLayoutContentNode).ReferencedNode == designerNode));
+				BaseDesignerNode match = toRemove.FirstOrDefault(v => v is IDynamicLayoutContentNode && (v as IDynamicLayoutContentNode).ReferencedNode == designerNode);
+				if (match != null)
+				{
+					this.Add(match);
+					toRemove.Remove(match);
+				}
 			}
 
 			//Add remaining
-			this.AddRange(toRemove.Where(c => ((IDynamicLayoutContentNode)c).CompleteRef != null));
+			this.AddRange(toRemove);
 		}
 
 		/// <summary>
