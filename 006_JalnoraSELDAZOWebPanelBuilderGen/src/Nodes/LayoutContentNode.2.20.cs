@@ -156,9 +156,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
 			{
-				// FirstOrDefault yields null when no slot carries this element's name, so a null
-				// child is added for every layout element without a matching slot.
-				Children.Add(freemarkerVarsList.FirstOrDefault(c => (c as IDynamicLayoutContentNode).LayoutElementName == layoutDefinitionNode.InternalName));
+				// FirstOrDefault yields null when no slot carries this element's name, so layout
+				// elements without a matching slot are skipped.
+				BaseDesignerNode matchingSlot = freemarkerVarsList.FirstOrDefault(c => (c as IDynamicLayoutContentNode).LayoutElementName == layoutDefinitionNode.InternalName);
+				if (matchingSlot != null)
+				{
+					Children.Add(matchingSlot);
+				}
 			}
 
 			// Slots with no layout element name keep their relative order and always end up after
