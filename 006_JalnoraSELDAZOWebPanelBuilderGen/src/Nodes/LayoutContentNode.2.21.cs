@@ -95,20 +95,22 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // order comes from the template, not from when they were added.
             this.RemoveAll(LayoutNodes);
             
+            List<BaseDesignerNode> placedNodes = new List<BaseDesignerNode>();
             foreach (BaseDesignerNode layoutDefinitionNode in layoutElements)
             {
                 // Each slot of the template is placed in template order by the first removed child
-                // that points at it. If no child matches, FirstOrDefault yields null and null is
-                // added, so every template element is expected to already have a matching child
-                // when this runs.
-                this.Add(LayoutNodes.FirstOrDefault(v => v is IDynamicLayoutContentNode dynamicLayoutNode && dynamicLayoutNode.LayoutDefinitionActionNode == layoutDefinitionNode));
+                // that points at it through its action or text block link. Template elements with
+                // no matching child are skipped.
+                BaseDesignerNode matchingNode = LayoutNodes.FirstOrDefault(v => v is IDynamicLayoutContentNode dynamicLayoutNode && (dynamicLayoutNode.LayoutDefinitionActionNode == layoutDefinitionNode || dynamicLayoutNode.LayoutDefinitionTextblockNode == layoutDefinitionNode));
+                if (matchingNode != null)
+                {
+                    this.Add(matchingNode);
+                    placedNodes.Add(matchingNode);
+                }
             }
 
-            // Children are appended after the template-ordered ones when either link is null. A
-            // text slot's action link and an action slot's text link are null, so any child linked
-            // to one kind of template element but not the other passes, and it can land in the
-            // list a second time.
-            this.AddRange(LayoutNodes.Where(v => (v is IDynamicLayoutContentNode dynamicLayoutNode && (dynamicLayoutNode.LayoutDefinitionActionNode == null || dynamicLayoutNode.LayoutDefinitionTextblockNode == null))));
+            // Children not placed in template order are appended after the template-ordered ones.
+            this.AddRange(LayoutNodes.Where(v => !placedNodes.Contains(v)));
 
         }
 
