@@ -88,6 +88,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		
 		public void OnDynamicLayoutChanged()
 		{
+			if ((DynamicLayout == null))
+				return;
 			LayoutDefinitionRootNode root = (LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject(((KBObjectPart)FormDesignerPart).Model)).Parts.Get<FormDesignerPart>().RootElement;
 			{
 				// The layout structure is unchanged since the last sync, so the child nodes
