@@ -172,12 +172,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Variable slots come from the structure of the object that owns this designer, not
             // from the layout.
             var kbObject = (KBObject)GetBaseKBObjectFromParent();
-            IStructureInference structureInference = kbObject.StructureInference();
+            IStructureInference structureInference = kbObject?.StructureInference();
             List<AbstractAttribute> attributes;
 
             // Without candidate attributes from structure inference, the variable slots are
             // neither added nor removed.
-            if ((attributes = structureInference.GetCandidateAttributes()) == null || attributes.Count <= 0)
+            if (structureInference == null || (attributes = structureInference.GetCandidateAttributes()) == null || attributes.Count <= 0)
                 return;
 
             // The attributes used in input controls, output controls and grids decide how each
