@@ -71,7 +71,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
 			{
-				Children.Add(contentNodes.FirstOrDefault(node => ((IDynamicLayoutContentNode)node).SlotName == layoutDefinitionNode.Name));
+				BaseDesignerNode contentNode = contentNodes.FirstOrDefault(node => ((IDynamicLayoutContentNode)node).SlotName == layoutDefinitionNode.Name);
+				if (contentNode != null)
+					Children.Add(contentNode);
 			}
 			// Content nodes with a null or empty SlotName belong to no layout element and go after
 			// all slotted nodes.
