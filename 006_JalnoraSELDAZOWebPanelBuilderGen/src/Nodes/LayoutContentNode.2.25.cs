@@ -83,11 +83,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			this.Children.RemoveAll(layoutContentNodes);
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
 			{
-				this.Children.Add(
+				BaseDesignerNode contentNode =
 					layoutContentNodes.FirstOrDefault(
 					                  (BaseDesignerNode node) => 
 											((node is IDynamicLayoutContentNode)
-											&& ((IDynamicLayoutContentNode)node).LayoutDefinitionNode == layoutDefinitionNode)));
+											&& ((IDynamicLayoutContentNode)node).LayoutDefinitionNode == layoutDefinitionNode));
+				if (contentNode != null)
+					this.Children.Add(contentNode);
 			}
 			// Content nodes with no layout element are appended after the ordered ones, keeping
 			// their previous relative order; nodes bound to an element that is no longer in the
