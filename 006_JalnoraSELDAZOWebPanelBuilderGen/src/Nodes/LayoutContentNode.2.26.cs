@@ -82,6 +82,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			foreach (LayoutDefinitionAttributesNode attributesNodes in layoutElements.GetChildrenByType<LayoutDefinitionAttributesNode>())
 			{
+				if (this.GetChildrenByType<AttributesNode>().Any(_v => _v.Code == attributesNodes.Text))
+					continue;
 
 				AttributesNode attributes = new AttributesNode(this, FormDesigner);
 				attributes.Code = attributesNodes.Text;
@@ -129,11 +131,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void UpdateActionsSectionsInLayout(LayoutDefinitionUIElementsNode layoutElements)
 		{
-			// One actions section is added per definition. Name and Code both take the
+			// At most one actions section is added per definition. Name and Code both take the
 			// definition's Text.
 			foreach (LayoutDefinitionActionsNode actions in layoutElements.GetChildrenByType<LayoutDefinitionActionsNode>())
 			{
 				ActionsNode action;
+				if (this.GetChildrenByType<ActionsNode>().Any(_v => _v.Code == actions.Text))
+					continue;
 				action = new ActionsNode(this, FormDesigner);
 				action.Name = actions.Text;
 				action.Code = actions.Text;
