@@ -123,11 +123,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
 			}
 			((BaseCollection<BaseDesignerNode>)base.Children).RemoveAll(list);
 			// Appends in layout-definition order, one node per definition. A definition with no
-			// matching content node adds the null from FirstOrDefault, and when two content nodes
+			// matching content node adds nothing, and when two content nodes
 			// share a definition only the first is re-added.
 			foreach (BaseDesignerNode layoutDefinitionNode in (BaseCollection<BaseDesignerNode>)layoutElements.Children)
 			{
-				((BaseCollection<BaseDesignerNode>)base.Children).Add(list.FirstOrDefault(c => (c as IDynamicLayoutContentNode).LayoutDefinitionNode == layoutDefinitionNode));
+				BaseDesignerNode contentNode = list.FirstOrDefault(c => (c as IDynamicLayoutContentNode).LayoutDefinitionNode == layoutDefinitionNode);
+				if (contentNode != null)
+				{
+					((BaseCollection<BaseDesignerNode>)base.Children).Add(contentNode);
+				}
 			}
 			((BaseCollection<BaseDesignerNode>)base.Children).AddRange(list.Where(c => (c as IDynamicLayoutContentNode).LayoutDefinitionNode.IsRemoved));
 		}
