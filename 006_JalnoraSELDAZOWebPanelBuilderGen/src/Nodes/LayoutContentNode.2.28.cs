@@ -50,7 +50,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			gridDocument.LoadXml(xml);
 			// Only the first grid element in the web form source is read. The attribute holds a
 			// second XML document, which is parsed below.
-			XmlAttribute attr = gridDocument.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+			XmlNode gridNode = gridDocument.SelectSingleNode("//grid");
+			if (gridNode == null)
+				return 1;
+			XmlAttribute attr = gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
 			if (attr == null)
 				return 1;
 			string td = (string)attr.Value;
@@ -72,6 +75,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		protected override bool InternalValidateData(Jalnora.Common.Diagnostics.OutputMessages output)
 		{
 			WebFormNode webFormNode = FormDesignerPart.RootElement as WebFormNode;
+			if (DynamicLayout == null)
+			{
+				output.Add(new OutputError(Messages.DynamicLayoutDoesNotExist));
+				return false;
+			}
 			LayoutDefinitionRootNode layoutDefinitionNode = (LayoutDefinitionRootNode)DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().RootElement;
 			if (webFormNode.Theme != layoutDefinitionNode.Theme)
 			{
@@ -112,10 +120,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				list.Add(contentNode);
 			this.Children.RemoveAll(list);
 
-			// When no content node equals a layout element, FirstOrDefault yields null and that
-			// null is added as a child.
+			// Layout elements with no content node of the same name are skipped.
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
-				this.Children.Add(list.FirstOrDefault(c => layoutDefinitionNode.Equals(c as IDynamicLayoutContentNode)));
+			{
+				BaseDesignerNode match = list.FirstOrDefault(c => !string.IsNullOrEmpty((c as IDynamicLayoutContentNode).LayoutElementName) && (c as IDynamicLayoutContentNode).LayoutElementName == layoutDefinitionNode.Name);
+				if (match != null)
+					this.Children.Add(match);
+			}
 
 			this.Children.AddRange(list.Where(c => string.IsNullOrEmpty((c as IDynamicLayoutContentNode).LayoutElementName)));
 		}
