@@ -74,10 +74,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			candidateAtts = (baseKBObject as IStructureInference).GetCandidateAttributes();
 
 			IEnumerable<LayoutDefinitionAttributesNode> attributesSections = layoutElements.GetChildrenByType<LayoutDefinitionAttributesNode>();
-			// Each run adds a new AttributesNode per definition without checking for existing
-			// ones, so repeated calls on the same layout produce duplicate sections.
+			// A new AttributesNode is added only when no section with the same DataItemName
+			// exists, so repeated calls on the same layout do not duplicate sections.
 			foreach (LayoutDefinitionAttributesNode item in attributesSections)
 			{
+				if (base.GetChildrenByType<AttributesNode>().Any(a => a.DataItemName == item.DataItemName))
+					continue;
 				AttributesNode attributesNode = new AttributesNode(this, (FormDesignerPart)FormDesignerPart);
 				attributesNode.DataItemName = item.DataItemName;
 				this.Nodes.Add(attributesNode);
