@@ -121,10 +121,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
 			{
-				// Every layout definition child adds one entry here; when no removed node points
-				// at that definition, FirstOrDefault yields null and that null is added to
-				// Children as it stands.
-				Children.Add(toBeMoved.FirstOrDefault(c => ((IDynamicLayoutContentNode)c).LayoutDefinitionNode == layoutDefinitionNode));
+				// Every layout definition child adds its matching removed node here; when no removed
+				// node points at that definition, FirstOrDefault yields null and nothing is added
+				// for it.
+				BaseDesignerNode matchingNode = toBeMoved.FirstOrDefault(c => ((IDynamicLayoutContentNode)c).LayoutDefinitionNode == layoutDefinitionNode);
+				if (matchingNode != null)
+				{
+					Children.Add(matchingNode);
+				}
 			}
 
 			// Content nodes bound to no definition are kept and go after all the
