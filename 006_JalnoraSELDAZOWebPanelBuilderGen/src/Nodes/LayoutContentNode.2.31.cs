@@ -78,7 +78,11 @@ private void ReorderContentNodes(LayoutDefinitionUIElementsNode layoutElements)
 			// element name.
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
 			{
-				Children.Add(contentNodes.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutElementName == layoutDefinitionNode.Name));
+				BaseDesignerNode contentNode = contentNodes.FirstOrDefault(n => (n as IDynamicLayoutContentNode).LayoutElementName == layoutDefinitionNode.Name);
+				if (contentNode != null)
+				{
+					Children.Add(contentNode);
+				}
 			}
 			// Content nodes with no layout element name go last, keeping their relative order.
 			Children.AddRange(contentNodes.Where(c => string.IsNullOrEmpty((c as IDynamicLayoutContentNode).LayoutElementName)));
