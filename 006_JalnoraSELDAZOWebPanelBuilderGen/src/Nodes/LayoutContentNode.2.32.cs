@@ -120,7 +120,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         }
                         // The result is lazy; it reads usedAttsKeys when enumerated, after the
                         // list is fully built.
-                        result = System.Linq.Enumerable.Where(candidateAtts, (Jalnora.SELDAZO.ObjectDesigner.AbstractAttribute attribute) => usedAttsKeys.Contains(attribute.BasedOn.ObjKey));
+                        result = System.Linq.Enumerable.Where(candidateAtts, (Jalnora.SELDAZO.ObjectDesigner.AbstractAttribute attribute) => !usedAttsKeys.Contains(attribute.BasedOn.ObjKey));
                         break;
                     }
                 case Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.AttributeImportInferenceEnum.None:
