@@ -127,10 +127,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (model != null)
 			{
-				IStructureInference structureInference = model as IStructureInference;
+				// The model itself is not an IStructureInference; the helper builds the inference
+				// for its type.
+				IStructureInference structureInference = ObjectStructureHelper.GetStructureInference(model);
 
-				// The model must implement IStructureInference, or this call throws on the null
-				// cast.
 				candidates = structureInference.GetCandidateAttributes();
 
 				// An empty or null candidate list skips inference, so no significant, multimedia
@@ -198,14 +198,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				foreach (LayoutNodes.LayoutDefinitionTextblockNode txtDefinition in textblockDefinitions)
 				{
-					// A text block is matched by its related definition node, but new text blocks
-					// take only the name and caption, so the match depends on the link being set
-					// elsewhere.
+					// A text block is matched by its related definition node, which new text
+					// blocks are linked to here.
 					if (Children.All(n => !(n is TextBlockNode) || (n as TextBlockNode).RelatedLayoutDefinitionNode != txtDefinition))
 					{
 						TextBlockNode txtNode = new TextBlockNode(this, FormDesignerPart);
 						txtNode.InternalName = txtDefinition.InternalName;
 						txtNode.Caption = txtDefinition.InternalName;
+						txtNode.RelatedLayoutDefinitionNode = txtDefinition;
 						AddChild(txtNode);
 					}
 				}
