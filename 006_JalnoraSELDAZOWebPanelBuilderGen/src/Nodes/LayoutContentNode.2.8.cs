@@ -67,6 +67,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		protected override bool InternalValidateData(OutputMessages output)
 		{
 			WebFormNode webform = FormDesignerPart.RootElement as WebFormNode;
+			if (DynamicLayout == null)
+			{
+				output.Add(new OutputError(Messages.DynamicLayoutDoesNotExist));
+				return false;
+			}
 			LayoutDefinitionRootNode layoutRoot = (LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
 			// The content is valid only when the form's caption equals the caption of the layout
 			// definition's root node.
@@ -116,11 +121,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			Children.RemoveAll(nodes);
 
 			// Content nodes follow the order of the layout definition's children. When no content
-			// node points at a definition, FirstOrDefault yields null and that null is still added
-			// as a child.
+			// node points at a definition, FirstOrDefault yields null and that definition is
+			// skipped.
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
 			{
-				Children.Add(nodes.FirstOrDefault(d => d is IDynamicLayoutContentNode && ((IDynamicLayoutContentNode)d).LayoutDefinitionNode == layoutDefinitionNode));
+				BaseDesignerNode contentNode = nodes.FirstOrDefault(d => d is IDynamicLayoutContentNode && ((IDynamicLayoutContentNode)d).LayoutDefinitionNode == layoutDefinitionNode);
+				if (contentNode != null)
+				{
+					Children.Add(contentNode);
+				}
 			}
 
 			// Content nodes not linked to any definition node go after all the linked ones.
