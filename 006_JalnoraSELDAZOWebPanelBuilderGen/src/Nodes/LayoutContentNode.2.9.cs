@@ -64,7 +64,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		protected override bool InternalValidateData(OutputMessages output)
 		{
 			WebFormNode webFormNode = FormDesignerPart.RootElement as WebFormNode;
-			LayoutDefinitionRootNode layoutDefinitionRootNode = (LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
+			WebPanel layoutPanel = DynamicLayout != null ? (WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model) : null;
+			if (layoutPanel == null)
+			{
+				output.Add(new OutputError("The dynamic layout is not set or cannot be found."));
+				return false;
+			}
+			LayoutDefinitionRootNode layoutDefinitionRootNode = (LayoutDefinitionRootNode)layoutPanel.Parts.Get<FormDesignerPart>().RootElement;
 			if (webFormNode.MasterPage == layoutDefinitionRootNode.MasterPage)
 			{
 				return true;
@@ -112,10 +118,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			Children.RemoveAll(list);
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.GetChildren())
 			{
-				// If no content node matches a layout element, FirstOrDefault yields null and null
-				// is added as a child. If two content nodes share one layout element, only the
+				// If no content node matches a layout element, that element is skipped. If two
+				// content nodes share one layout element, only the
 				// first is placed and the other is dropped from Children.
-				Children.Add(list.FirstOrDefault(c => ((IDynamicLayoutContentNode)c).LayoutDefinitionNode == layoutDefinitionNode));
+				BaseDesignerNode matchingNode = list.FirstOrDefault(c => ((IDynamicLayoutContentNode)c).LayoutDefinitionNode == layoutDefinitionNode);
+				if (matchingNode != null)
+				{
+					Children.Add(matchingNode);
+				}
 			}
 			Children.AddRange(list.Where(c => (c as IDynamicLayoutContentNode).LayoutDefinitionNode == null));
 		}
