@@ -95,11 +95,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// Each template element is matched to the content node that points at that
 					// exact definition node. If several match, only the first is put back.
 					BaseDesignerNode matchingChild = contents.FirstOrDefault((BaseDesignerNode n) => n is IDynamicLayoutContentNode && ((IDynamicLayoutContentNode)n).LayoutDefinitionNode == layoutDefinitionNode);
-					this.Nodes.Add(matchingChild);
+					if (matchingChild != null)
+					{
+						this.Nodes.Add(matchingChild);
+					}
 				}
 			}
 			this.Nodes.AddRange(from c in contents
-			where !(c is IDynamicLayoutContentNode)
+			where ((IDynamicLayoutContentNode)c).LayoutDefinitionNode == null
 			select c);
 		}
 
