@@ -51,10 +51,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				LayoutDefinitionTextblockNode actionDefinition = declaredTextBlocks.Current;
 
 				// Slot matching compares a child's LayoutContentSlot value with the definition's
-				// TextblockType, while a new block takes its slot from the definition's Name; a
-				// definition whose Name differs from its TextblockType is never seen as already
-				// added.
-				bool isAlreadyAdded = (from n in this.ChildNodes where (n.GetPropertyValue(Properties.LayoutContentSlot.Name) as string == actionDefinition.TextblockType) select n).Count() > 0;
+				// Name, which is also the slot a new block takes.
+				bool isAlreadyAdded = (from n in this.ChildNodes where (n.GetPropertyValue(Properties.LayoutContentSlot.Name) as string == actionDefinition.Name) select n).Count() > 0;
 
 				if (isAlreadyAdded)
 					continue;
@@ -94,8 +92,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			KBObject baseObject = GetBaseKBObjectFromParent();
 
-			List<AbstractAttribute> candidateAtts = null;
-			// With no base object, candidateAtts stays null and is passed on as is.
+			List<AbstractAttribute> candidateAtts = new List<AbstractAttribute>();
+			// With no base object, candidateAtts stays empty.
 			if (baseObject != null)
 				candidateAtts = (baseObject as IStructureInference).GetCandidateAttributes();
 
