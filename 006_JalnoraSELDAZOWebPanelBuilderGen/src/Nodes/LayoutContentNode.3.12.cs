@@ -233,10 +233,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			foreach (Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode varDefinition in layoutElements.GetChildrenByType<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode>())
 			{
 				// A slot is only filled when no child already claims it, so running this again
-				// over the same template adds nothing twice. The cast yields null for children
-				// that are not LayoutVariableNode, and reading LayoutSlotName on it would throw,
-				// so every child is expected to be a LayoutVariableNode here.
-				if (Children.All((BaseDesignerNode lvn) => (lvn as LayoutVariableNode).LayoutSlotName != varDefinition.InternalName))
+				// over the same template adds nothing twice. Children that are not
+				// LayoutVariableNode never claim a slot.
+				if (Children.All((BaseDesignerNode lvn) => (lvn as LayoutVariableNode)?.LayoutSlotName != varDefinition.InternalName))
 				{
 					LayoutVariableNode layoutVariableNode = new LayoutVariableNode(this, base.FormDesignerPart);
 					layoutVariableNode.LayoutSlotName = varDefinition.InternalName;
