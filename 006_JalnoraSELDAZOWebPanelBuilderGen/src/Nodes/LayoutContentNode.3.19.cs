@@ -249,6 +249,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			// PK:
+			foreach (LayoutVariableNode existingVar in GetChildrenByType<LayoutVariableNode>())
+			{
+				if (existingVar.BasedOn != null)
+				{
+					basedOns.Add(existingVar.BasedOn.ObjKey);
+				}
+			}
+
 			foreach (var patt in pkAtts.Where(v => !basedOns.Contains(v.BasedOn.EntityKey)))
 			{
 				LayoutVariableNode newVar = new LayoutVariableNode(this, this.FormDesignerPart);
