@@ -65,6 +65,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					TextBlockNode txt2 = new TextBlockNode(this, base.FormDesigner);
 					txt2.TextType = txtDefinition.Name;
+					txt2.Name = txtDefinition.Name;
 					txt2.InternalName = txtDefinition.Name;
 					AddChild(txt2);
 				}
