@@ -72,8 +72,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (sourceSDT == null)
                 return;
 
-            // Null when the source object offers no structure inference.
-            var candidateAtts = (sourceSDT as IStructureInference)?.GetCandidateAttributes();
+            // Empty when the source object offers no structure inference.
+            var candidateAtts = (sourceSDT as IStructureInference)?.GetCandidateAttributes() ?? new List<AbstractAttribute>();
             foreach (LayoutDefinitionAttributesNode attsNode in layoutElements.GetChildrenByType<LayoutDefinitionAttributesNode>())
             {
                 AttributesNode newSection = new AttributesNode(this, this.GetFormDesigner());
