@@ -214,7 +214,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 		private void UpdateVariableContents(List<AbstractAttribute> candidateAttributes, LayoutDefinitionUIElementsNode layoutElements, List<AbstractAttribute> pkAtts, AbstractAttribute datt, AbstractAttribute iatt)
 		{
-			List<EntityKey> usedAttributesBasedOn = new List<EntityKey>();
+			List<EntityKey> usedAttributesBasedOn = this.GetChildrenByType<LayoutVariableNode>().Where(v => v.BasedOn != null).Select(v => v.BasedOn.ObjKey).ToList();
 			using (IEnumerator<LayoutDefinitionVariableNode> varEnumerator = layoutElements.GetChildrenByType<LayoutDefinitionVariableNode>().GetEnumerator())
 			{
 				while (varEnumerator.MoveNext())
@@ -237,7 +237,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 			}
 
-			// Every primary key attribute not already covered by a slot variable gets a key
+			// Every primary key attribute not already covered by a variable gets a key
 			// variable with no slot. RemoveInvalidVariableNodes skips such variables, so they are
 			// never removed there.
 			foreach (var att in pkAtts.Where(a => !usedAttributesBasedOn.Contains(a.BasedOn.ObjKey)))
