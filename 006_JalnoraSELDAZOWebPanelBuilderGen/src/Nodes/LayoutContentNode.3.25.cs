@@ -152,7 +152,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							{
 								placeHolders[0] |= hasPlaceHolders[0];
 								placeHolders[1] |= hasPlaceHolders[1];
-								placeHolders[2] |= hasPlaceHolders[2];
+								placeHolders[2] |= hasPlaceHolders[3];
 							}
 						}
 					}
