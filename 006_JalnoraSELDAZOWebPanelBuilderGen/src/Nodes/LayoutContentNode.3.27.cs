@@ -178,11 +178,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         {
                             varNames.Add(varDef);
                         }
-                        if (attrDef != null)
+                        if (attrDef != null && varDef != null && !varAttrs.ContainsKey(varDef))
                         {
-                            // The key is the variable name even when it is null, so a variable
-                            // slot with an attribute but no variable name makes Add throw; a
-                            // second slot with the same variable name also throws.
+                            // The key is the variable name; slots without a variable name are
+                            // skipped, and for a repeated variable name the first slot is kept.
                             varAttrs.Add(varDef, attrDef.ToString());
                         }
                     }
