@@ -216,6 +216,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							List<AbstractAttribute> pkAtts, AbstractAttribute datt, AbstractAttribute iatt)
 		{
 			List<EntityKey> keyAtts = new List<EntityKey>();
+			foreach (LayoutVariableNode existingVar in GetChildrenByType<LayoutVariableNode>())
+			{
+				if (existingVar.BasedOn != null)
+					keyAtts.Add(existingVar.BasedOn.ObjKey);
+			}
 			foreach (LayoutDefinitionVariableNode varDefinition in layoutElements.GetChildrenByType<LayoutDefinitionVariableNode>())
 			{
 				//Already exists, don't add again
@@ -235,7 +240,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 			}
 
-			// Every primary key attribute not already covered by a slot variable gets its own key
+			// Every primary key attribute not already covered by a variable gets its own key
 			// variable. This keeps the full key in the layout even when the layout defines no slot
 			// for it.
 			foreach (AbstractAttribute kVar in pkAtts.Where(delegate(AbstractAttribute att)
