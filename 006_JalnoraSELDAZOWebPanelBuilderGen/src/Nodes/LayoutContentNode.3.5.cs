@@ -58,7 +58,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // already exists, matched by InternalName, is not duplicated.
             foreach (LayoutDefinitionTextblockNode txtDefinition in layoutElements.GetChildrenByType<LayoutDefinitionTextblockNode>())
             {
-                if (Enumerable.All<BaseDesignerNode>(base.Children, (BaseDesignerNode c) => (c as TextBlockNode).InternalName != (string)txtDefinition.Definition))
+                if (Enumerable.All<BaseDesignerNode>(base.Children, (BaseDesignerNode c) => !(c is TextBlockNode) || ((TextBlockNode)c).InternalName != (string)txtDefinition.Definition))
                 {
                     TextBlockNode tb = new TextBlockNode(this, base.Part);
                     tb.Definition = (string)txtDefinition.Definition;
@@ -96,7 +96,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// InternalName is set to the definition, and that is the key the matching uses, so
 				// repeated calls do not add the same slot twice.
-				if (Enumerable.All<BaseDesignerNode>(base.Children, (BaseDesignerNode c) => (c as ImageNode).InternalName != (string)txtDefinition.Definition))
+				if (Enumerable.All<BaseDesignerNode>(base.Children, (BaseDesignerNode c) => !(c is ImageNode) || ((ImageNode)c).InternalName != (string)txtDefinition.Definition))
 				{
 					ImageNode image = new ImageNode(this, base.Part);
 					image.Definition = (string)txtDefinition.Definition;
