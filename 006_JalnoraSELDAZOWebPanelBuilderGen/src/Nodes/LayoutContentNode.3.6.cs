@@ -269,9 +269,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (string.IsNullOrEmpty(varNode.Definition))
 					continue;
 				// Keeps a defined variable only while some layout variable definition has the same
-				// BasedOn key string; BasedOn on the variable is dereferenced without a null
-				// check.
-				if (!varsDefinitions.Any(vd => General.Equals(varNode.BasedOn.ObjKeyStr, vd.BasedOn)))
+				// BasedOn key string; a variable with no BasedOn compares as a null key.
+				if (!varsDefinitions.Any(vd => General.Equals(varNode.BasedOn?.ObjKeyStr, vd.BasedOn)))
 				{
 					variablesToRemove.Add(varNode);
 				}
