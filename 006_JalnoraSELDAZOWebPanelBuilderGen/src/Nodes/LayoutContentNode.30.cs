@@ -244,9 +244,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(layoutDataStr);
 				// Only the first grid element in the layout's web form is read; any later grid is
-				// ignored. If the document has no grid at all, SelectSingleNode returns null and
-				// this line throws.
-				XmlAttribute wwGridTypeNode = doc.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+				// ignored. If the document has no grid at all, there is no attribute to read.
+				XmlNode gridNode = doc.SelectSingleNode("//grid");
+				XmlAttribute wwGridTypeNode = gridNode != null ? gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"] : null;
 				if (wwGridTypeNode != null)
 				{
 					string propertyList = wwGridTypeNode.InnerText;
