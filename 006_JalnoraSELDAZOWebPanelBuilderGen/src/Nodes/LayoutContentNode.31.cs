@@ -281,15 +281,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             //Check if it uses dynamic layout
             if (DynamicLayout != null)
             {
-                // The source must be well-formed XML containing a grid element. If it has none,
-                // SelectSingleNode returns null and the next line throws.
+                // The source must be well-formed XML. If it has no grid element, the layout is
+                // treated as responsive.
                 WebFormPart wfp = DynamicLayout.GetObject().Parts.Get<WebFormPart>();
                 layoutXml = wfp.Source;
                 var doc = new System.Xml.XmlDocument();
                 doc.LoadXml(layoutXml);
 
                 //Find grid element
-                XmlAttribute attribute = doc.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+                XmlNode gridNode = doc.SelectSingleNode("//grid");
+                if (gridNode == null)
+                    return true;
+                XmlAttribute attribute = gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
                 // A grid without custom properties is treated as responsive, so the column
                 // settings stay visible; this matches the default of 1 column returned by
                 // GetColumnsForScreenSize.
@@ -377,7 +380,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 doc.LoadXml(layoutXml);
 
                 //Find grid element
-                XmlAttribute attribute = doc.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+                XmlNode gridNode = doc.SelectSingleNode("//grid");
+                if (gridNode == null)
+                    return 1;
+                XmlAttribute attribute = gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
                 if (attribute == null)
                 {
                     //the grid element does not have PATTERN_ELEMENT_CUSTOM_PROPERTIES
