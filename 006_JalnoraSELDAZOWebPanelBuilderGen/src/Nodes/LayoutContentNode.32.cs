@@ -283,7 +283,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 if (sflRenderProp != null)
                 {
-                    return sflRenderProp.SelectSingleNode("./Value").InnerText.Equals("FlexGrid");
+                    return sflRenderProp.SelectSingleNode("../Value").InnerText.Equals("FlexGrid");
                 }
                 else
                 {
@@ -361,7 +361,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     // The value must be a plain integer string, because Int32.Parse throws on
                     // empty or non-numeric text instead of falling back to 1.
-                    return Int32.Parse(prop.SelectSingleNode("./Value").InnerText);
+                    return Int32.Parse(prop.SelectSingleNode("../Value").InnerText);
                 }
             }
             return 1;
