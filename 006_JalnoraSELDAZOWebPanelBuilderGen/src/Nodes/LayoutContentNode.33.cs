@@ -225,7 +225,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// The grid's custom properties are stored as a second XML document inside this
 				// attribute, so it is parsed again below. A layout with no such attribute counts
 				// as using the responsive grid.
-				System.Xml.XmlAttribute patternAttribute = (System.Xml.XmlAttribute)doc.SelectSingleNode("//grid").Attributes.GetNamedItem("PATTERN_ELEMENT_CUSTOM_PROPERTIES");
+				System.Xml.XmlAttribute patternAttribute = (System.Xml.XmlAttribute)doc.SelectSingleNode("//grid")?.Attributes?.GetNamedItem("PATTERN_ELEMENT_CUSTOM_PROPERTIES");
 				if (patternAttribute == null)
 					return true;
 				string patternString = patternAttribute.Value;
@@ -289,7 +289,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				doc.LoadXml(patternString);
 				// Same nested-XML lookup as the visibility check. A missing attribute, a missing
 				// property entry or no linked layout all give one column.
-				System.Xml.XmlAttribute patternAttribute = (System.Xml.XmlAttribute)doc.SelectSingleNode("//grid").Attributes.GetNamedItem("PATTERN_ELEMENT_CUSTOM_PROPERTIES");
+				System.Xml.XmlAttribute patternAttribute = (System.Xml.XmlAttribute)doc.SelectSingleNode("//grid")?.Attributes?.GetNamedItem("PATTERN_ELEMENT_CUSTOM_PROPERTIES");
 				if (patternAttribute == null)
 					return 1;
 				string patternString2 = patternAttribute.Value;
