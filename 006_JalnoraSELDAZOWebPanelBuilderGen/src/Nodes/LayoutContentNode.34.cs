@@ -393,7 +393,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				layoutDocument.LoadXml(layoutContent);
 				// The custom properties are an XML document stored as the text of an attribute, so
 				// they are parsed a second time below.
-				XmlAttribute xmlAttribute = layoutDocument.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+				XmlAttribute xmlAttribute = layoutDocument.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
 				if (xmlAttribute != null)
 				{
 					string code = xmlAttribute.Value;
