@@ -313,9 +313,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 doc.LoadXml(xml);
 
                 // Only the first grid element in the expanded form is inspected. If the form has
-                // no grid element, SelectSingleNode returns null and this line throws a
-                // NullReferenceException.
-                XmlAttribute att = doc.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+                // no grid element, the column counts stay visible.
+                XmlNode gridNode = doc.SelectSingleNode("//grid");
+                if (gridNode == null)
+                {
+                    return true;
+                }
+                XmlAttribute att = gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
 
                 // A grid without custom properties is treated as responsive, so the column counts
                 // stay visible.
