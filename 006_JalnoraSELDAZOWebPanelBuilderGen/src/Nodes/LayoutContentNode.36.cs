@@ -255,8 +255,8 @@ private bool GetDynamicLayoutUsesResponsiveGrid()
                 XmlDocument xmlDocument = new XmlDocument();
                 xmlDocument.LoadXml(dynamicLayoutAsXml);
                 // Only the first grid element in the layout is checked; if the layout has no grid
-                // element, SelectSingleNode returns null and this line throws.
-                sflRenderAttr = xmlDocument.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+                // element, the attribute stays null and the column counts stay visible.
+                sflRenderAttr = xmlDocument.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
 
                 string propertiesAsString = null;
                 if (sflRenderAttr != null)
