@@ -347,11 +347,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 XmlDocument docXML = new XmlDocument();
                 docXML.LoadXml(xmlInfo);
-                // Assumes the layout contains a grid element; if "//grid" matches nothing,
-                // SelectSingleNode returns null and the Attributes access throws. A grid without
+                // If "//grid" matches nothing, customProperties stays null and falls through
+                // to true. A grid without
                 // the custom properties attribute leaves customProperties null and falls through
                 // to true.
-                customProperties = (XmlAttribute)docXML.SelectSingleNode("//grid").Attributes.GetNamedItem("PATTERN_ELEMENT_CUSTOM_PROPERTIES");
+                XmlNode gridNode = docXML.SelectSingleNode("//grid");
+                if (gridNode != null)
+                {
+                    customProperties = (XmlAttribute)gridNode.Attributes.GetNamedItem("PATTERN_ELEMENT_CUSTOM_PROPERTIES");
+                }
             }
 
             // Get the "SflRender" property of the grid node.
