@@ -262,10 +262,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			var list = layoutElements.Children.Where(v => v is LayoutDefinitionVariableNode).Select(v => v as LayoutDefinitionVariableNode);
 			foreach (LayoutVariableNode var in GetChildrenByType<LayoutVariableNode>())
 			{
-				if (string.IsNullOrEmpty(var.Name))
+				if (string.IsNullOrEmpty(var.Name) || var.Attribute == null)
 					continue;
-				// Reads var.Attribute.KBObject without a null check, so a named node without an
-				// attribute reference throws here.
+				// Named nodes without an attribute reference are kept, as they have no attribute
+				// GUID to compare.
 				if (list.Where(v => v.Variable.Id == var.Attribute.KBObject.Guid).Count() == 0)
 				{
 					toDelete.Add(var);
