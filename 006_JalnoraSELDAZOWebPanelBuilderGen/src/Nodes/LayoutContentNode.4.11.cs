@@ -412,14 +412,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                                     // cleared below.
                                     hasOtherDynamicLayoutVariable = false;
                                 }
-                                break;
+                                continue;
                             }
                         }
                         else
                         {
                             if (slotVariable.Source == DynamicLayoutVariableSourceEnum.Variable && slotVariable.SourceKey == var.SourceKey)
                             {
-                                break;
+                                continue;
                             }
                         }
                     }
@@ -1191,6 +1191,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
                 }
             }
+            List<RulePart> removedParts = new List<RulePart>();
             try
             {
                 foreach (KeyValuePair<RulePart, BaseDesignerNode> kvp in controls)
@@ -1198,6 +1199,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     if (kvp.Key is RulePartObject)
                     {
                         rule.RemovePart(Customizations.Parts.ControlAttribute.Key, ((RulePartObject)kvp.Key).ObjRef);
+                        removedParts.Add(kvp.Key);
                         foreach (GeneratorMethod method in ((IDynamicMethodsGenerator)this).GenerateDynamicMethods(ctx))
                         {
                             foreach (MethodRule methodRule in method.Rules)
@@ -1208,7 +1210,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                                 {
                                     rulesContext.CalculateMethodRulesAndEvents(bypartmethods, rulePart, false);
                                 }
-                                rule.AddPart(kvp.Key);
+                                if (removedParts.Remove(kvp.Key))
+                                    rule.AddPart(kvp.Key);
                                 if (rulesContext.MethodContainsStatement)
                                 {
                                     return methodRule.Rule;
@@ -1216,6 +1219,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                                 else if (methodRule.Statements.Count == 1)
                                 {
                                     rule.RemovePart(Customizations.Parts.ControlAttribute.Key, ((RulePartObject)kvp.Key).ObjRef);
+                                    removedParts.Add(kvp.Key);
                                 }
                             }
                         }
@@ -1241,9 +1245,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             finally
             {
-                foreach (KeyValuePair<RulePart, BaseDesignerNode> kvp in controls)
+                foreach (RulePart removedPart in removedParts)
                 {
-                    rule.AddPart(kvp.Key);
+                    rule.AddPart(removedPart);
                 }
             }   
             return null;
