@@ -81,7 +81,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (layoutDefinition != null)
 			{
-				foreach (LayoutDefinitionVariableNode varDefinition in layoutDefinition.GetNodes<LayoutDefinitionVariableNode>())
+				foreach (LayoutDefinitionVariableNode varDefinition in layoutDefinition.GetNodes<LayoutDefinitionVariableNode>()
+					.Where(v => v.LayoutSlotName == LayoutSlotName))
 				{
 					// Slot variables are matched to child nodes through LayoutSlotName against the
 					// slot definition's InternalName, so each definition uses at most the first
