@@ -55,7 +55,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             foreach (LayoutDefinitionVariableNode varDefinition in layoutElements.GetChildrenByType<LayoutDefinitionVariableNode>())
             {
                 // Si no hay otra Variable con mismo Slot indicado:
-                if (Children.All(child => (child is LayoutVariableNode) &&
+                if (Children.All(child => !(child is LayoutVariableNode) ||
                 (child as LayoutVariableNode).LayoutSlotName != varDefinition.InternalName))
                 {
                     LayoutVariableNode lv = new LayoutVariableNode(this, this.FormDesignerPart);
