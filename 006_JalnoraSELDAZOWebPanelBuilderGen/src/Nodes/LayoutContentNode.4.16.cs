@@ -113,10 +113,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 if (LayoutExpression != null)
                     return parms.ToArray();
+
+                return parms.ToArray();
             }
 
-            // Layout is only ever null here when LayoutExpression is also null, and then the next
-            // line fails on Layout; the expression case has already returned.
+            // Layout is never null here; both the expression case and the no-layout case have
+            // already returned.
             KBObject obj = KBObject.Get(Layout.KBVersion, Layout.EntityKey);
             if (obj != null)
             {
