@@ -246,6 +246,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// so every key is present even when the layout definition names no slot for it. The
 			// comparison is by object key, so a key that a slot already covers is not added a
 			// second time.
+			foundVariables.AddRange(GetChildrenByType<LayoutVariableNode>().Where(v => v.BasedOn != null).Select(v => v.BasedOn.ObjKey));
 			foreach (AbstractAttribute att in pkAtts.Where(x => !foundVariables.Contains(x.BasedOn.ObjKey)))
 			{
 				LayoutVariableNode node = new LayoutVariableNode(this, this.FormDesignerPart);
