@@ -38,7 +38,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// If the reference does not resolve to an SDT, sdt is null and is still passed on
 				// as the custom type.
 				SDT sdt = BasedOnSDT.GetKBObject(FormDesignerPart.Model) as SDT;
-				variable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.UNDEFINED));
+				variable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.GX_SDT));
 				yield return new FormVariable(variable, "SDTVariable");
 			}			
 
