@@ -51,7 +51,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				SDT sdt = BasedOnSDT.GetKBObject(FormDesignerPart.Model) as SDT;
 				// The variable's type comes from the SDT found in the form designer's model, not
 				// from the variable part.
-				sdtVariable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.NULL));
+				sdtVariable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.GX_SDT));
 				// "SDTVariable" matches the name in the VariableDef attribute on this class.
 				yield return new FormVariable(sdtVariable, "SDTVariable");
 			}
