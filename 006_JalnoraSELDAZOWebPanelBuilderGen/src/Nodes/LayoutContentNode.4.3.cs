@@ -126,7 +126,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             LayoutDefinitionUIElementsNode layoutElements, List<AbstractAttribute> pkAtts, 
             AbstractAttribute datt, AbstractAttribute iatt)
         {
-            List<Jalnora.Udm.Framework.EntityKey> currentVariableBasedOn = new List<Jalnora.Udm.Framework.EntityKey>();
+            List<Jalnora.Udm.Framework.EntityKey> currentVariableBasedOn = GetChildrenByType<LayoutVariableNode>()
+                .Where(v => v.BasedOn != null).Select(v => v.BasedOn.ObjKey).ToList();
 
             // Creamos los nodos asociados a los fields del layout según el layout.
             foreach (LayoutDefinitionVariableNode varDefinition in layoutElements.GetChildrenByType<LayoutDefinitionVariableNode>())
