@@ -62,7 +62,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 var sdt = this.BasedOnSDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
 
                 Variable sdtVariable = new Variable(varPart);
-                sdtVariable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.GX_NONE));
+                sdtVariable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.GX_SDT));
 
                 yield return new FormVariable(sdtVariable, "SDTVariable");
             }
