@@ -99,11 +99,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             get
             {
-                // DynamicLayout.Key.GetObject() is dereferenced without a null check, so a
-                // reference whose object can't be loaded throws here rather than falling back to
-                // the base caption.
-                if (DynamicLayout != null)
-                    return "Content (" + DynamicLayout.Key.GetObject().Name + ")";
+                // A reference whose object can't be loaded falls back to the base caption.
+                var dynamicLayoutObject = DynamicLayout?.Key.GetObject();
+                if (dynamicLayoutObject != null)
+                    return "Content (" + dynamicLayoutObject.Name + ")";
                 else
                     return base.InternalCaption;
             }
