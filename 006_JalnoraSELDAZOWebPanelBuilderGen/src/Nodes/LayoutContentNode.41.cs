@@ -278,9 +278,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             XmlDocument xWebForm = new XmlDocument();
             xWebForm.LoadXml(WebFormContent);
             // Only the first grid element in the form is examined. If the form has no grid
-            // element, SelectSingleNode returns null and this line throws rather than falling back
+            // element, CustomProperties is null and the method falls back
             // to true.
-            XmlAttribute CustomProperties = xWebForm.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+            XmlAttribute CustomProperties = xWebForm.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
             if (CustomProperties == null)
                 return true;
             string Structure = CustomProperties.Value;
