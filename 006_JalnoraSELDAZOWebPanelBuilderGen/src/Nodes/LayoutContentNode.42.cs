@@ -170,7 +170,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				// Custom properties are stored as an XML document inside an attribute of the
 				// template's grid element, so a second parse is needed.
-				XmlAttribute customPropertiesAttribute = doc.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+				XmlNode gridNode = doc.SelectSingleNode("//grid");
+				XmlAttribute customPropertiesAttribute = gridNode != null ? gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"] : null;
 
 				if (customPropertiesAttribute != null)
 				{
@@ -227,7 +228,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				var doc = new XmlDocument();
 				doc.LoadXml(flexGridPattern);
 
-				XmlAttribute customPropertiesAttribute = doc.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+				XmlNode gridNode = doc.SelectSingleNode("//grid");
+				XmlAttribute customPropertiesAttribute = gridNode != null ? gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"] : null;
 
 				if (customPropertiesAttribute != null)
 				{
@@ -308,7 +310,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			foreach (BaseDesignerNode layoutDefinitionNode in layoutElements.Children)
 			{
-				Children.Add(content.FirstOrDefault((BaseDesignerNode c) => (c as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName));
+				BaseDesignerNode slotNode = content.FirstOrDefault((BaseDesignerNode c) => (c as IDynamicLayoutContentNode).LayoutSlotName == layoutDefinitionNode.InternalName);
+				if (slotNode != null)
+					Children.Add(slotNode);
 			}
 			// Slotless nodes keep their relative order at the end.
 			Children.AddRange(content.Where((BaseDesignerNode c) => string.IsNullOrEmpty((c as IDynamicLayoutContentNode).LayoutSlotName)));
