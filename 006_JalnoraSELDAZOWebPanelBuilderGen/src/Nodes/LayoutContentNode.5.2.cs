@@ -133,7 +133,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					yield return ((TextBlockNode)layoutNode).KBObject;
 			}
 			// Unlike the loops above, these condition checks cast the version directly, so they
-			// run even when the version is null.
+			// are skipped when the version is null.
+			if (version == null)
+				yield break;
 			if (((IWebFormLayout)version).LayoutIfEmpty is LayoutCondition && ((LayoutCondition)((IWebFormLayout)version).LayoutIfEmpty).ConditionComponent.IsNotBlank())
 			{
 				yield return ((LayoutCondition)((IWebFormLayout)version).LayoutIfEmpty).ObjectDocument.KBObject;
