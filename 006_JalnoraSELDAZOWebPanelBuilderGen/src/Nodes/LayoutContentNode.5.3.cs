@@ -479,7 +479,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 }
                 else
                 {
-                    result.Add(new Jalnora.SELDAZO.Common.Types.BasedOnReference(x.BasedOn.ToString(), KBObject.GetKBObjectDescriptor(x.BasedOn.ToString())));
+                    result.Add(new Jalnora.SELDAZO.Common.Types.BasedOnReference(x.ToString(), KBObject.GetKBObjectDescriptor(x.ToString())));
                 }
             }
 
