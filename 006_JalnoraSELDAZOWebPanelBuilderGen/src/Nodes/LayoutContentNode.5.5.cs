@@ -67,7 +67,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // is then passed on to CreateFromObject.
                 SDT sdt = BasedOnSDT.GetKBObject(FormDesignerPart.Model) as SDT;
                 Variable variable = new Variable(varPart);
-                variable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.TYPE_UNDEFINED));
+                variable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.GX_SDT));
                 // "SDTVariable" matches the VariableDef on this class, so the variable is named
                 // "{InternalName}_SDT".
                 yield return new FormVariable(variable, "SDTVariable");
