@@ -203,7 +203,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       protected override void OnDeleted()
       {
          base.OnDeleted();
-         ContentSDT.Delete();
+         ContentSDT?.Delete();
       }
 
       protected override void OnPropertyChanged(PropertyDescriptor propertyDescriptor)
