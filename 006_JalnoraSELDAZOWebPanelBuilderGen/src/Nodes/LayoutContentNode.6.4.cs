@@ -28,7 +28,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				Variable variable = new Variable(varPart);
 				SDT sdt = this.BasedOnSDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
-				variable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.NONE));
+				variable.SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(sdt, eDBType.GX_SDT));
 				yield return new FormVariable(variable, "SDTVariable"); 
 			}
 
