@@ -348,6 +348,7 @@ ILayoutContent, ICanDeleteChildNode, INodeGetDefaultValue, IContentPagePropertie
     private void GenerateMethodForNestedLayouts()
     {
         DynamicLayoutActionNode nestedLayout = (DynamicLayoutActionNode)AncestorsGridContent
+            .Where(n => n != null)
             .SelectMany(n => n.ChildNodes.OfType<DynamicLayoutActionNode>())
             .FirstOrDefault(tv => tv.LayoutSlotName != this.LayoutSlotName);
 
