@@ -317,11 +317,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (this.Content == ContentView.Listing) return;
 
+			ICollection<string> nameCollection = names as ICollection<string>;
+			ICollection<LayoutDefinitionActionNode> actionCollection = usedActions as ICollection<LayoutDefinitionActionNode>;
 			//Me fijo si la variable tiene alguna action de tipo "on Modified"
-			names = names.Concat(usedActions.Where(x => x.IsOnModifiedAction).Select(x => x.InternalName));
+			string[] onModified = usedActions.Where(x => x.IsOnModifiedAction).Select(x => x.InternalName).ToArray();
 			//Me fijo si tiene inferencia
-			IEnumerable<string> actions = GetActions(var, Enumerable.Union<BaseDesignerNode>(LayoutActionsDefinitions, LayoutActionsDefinitions.SelectMany(x => x.Actions)), names).ToArray();
-			names = names.Concat(actions);
+			IEnumerable<string> actions = GetActions(var, Enumerable.Union<BaseDesignerNode>(LayoutActionsDefinitions, LayoutActionsDefinitions.SelectMany(x => x.Actions)), names.Concat(onModified)).ToArray();
+			if (nameCollection != null)
+				foreach (string n in onModified.Concat(actions).ToArray())
+					nameCollection.Add(n);
+			if (actionCollection != null)
+				foreach (LayoutDefinitionActionNode a in LayoutActionsDefinitions.Where(a => actions.Contains(a.InternalName)).ToArray())
+					actionCollection.Add(a);
 		}
 		#endregion
 
