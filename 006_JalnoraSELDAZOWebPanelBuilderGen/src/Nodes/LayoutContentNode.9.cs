@@ -285,7 +285,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         // Only the exact text "FlexGrid" counts as a responsive grid; the
                         // comparison is case sensitive.
-                        return ((string)sflRender.SelectSingleNode("./Value").InnerText) == "FlexGrid";
+                        return ((string)sflRender.SelectSingleNode("../Value").InnerText) == "FlexGrid";
                     }
                 }
             }
@@ -367,7 +367,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // Convert.ToInt32 throws on a value that is not an integer, and
                         // SelectSingleNode returns null when the property has a Name but no Value,
                         // so the InnerText read then throws.
-                        return Convert.ToInt32(colSm.SelectSingleNode("./Value").InnerText);
+                        return Convert.ToInt32(colSm.SelectSingleNode("../Value").InnerText);
                     }
                 }
             }
