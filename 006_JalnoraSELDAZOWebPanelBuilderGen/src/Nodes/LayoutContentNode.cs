@@ -901,8 +901,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				foreach (LayoutDefinitionEventNode md in layoutUIElementsRoot.GetLayoutDefinitionEventNodes())
 				{
 					// Events that require selectable elements are left out unless the parent grid
-					// has row selection; a non-grid parent is not checked for them.
-					if (!md.IncludeOnlyIfGridElementsAreSelectable || (Parent as BaseGridNode).ShouldIncludeRowSelection())
+					// has row selection; a non-grid parent leaves them out.
+					if (!md.IncludeOnlyIfGridElementsAreSelectable || ((Parent as BaseGridNode)?.ShouldIncludeRowSelection() ?? false))
 					{
 						MethodDefAttribute mdNode = new MethodDefAttribute(md.MethodName, (MethodType_Enum)md.MethodType, (MethodVisibilityType_Enum)md.MethodVisibilityTypeEnum, md.GetFinalGenerationEventNamePattern(layoutControlGeneratedNames, layoutSlotNamesInLayout, layoutVariableNamesInLayout), false);
 						dynamicMethods.Add(mdNode);
