@@ -231,10 +231,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				string sourceCode = this.DynamicLayout.GetPart<Artech.Genexus.Common.Parts.WebFormPart>().Source;
 				var doc = new XmlDocument();
 				doc.LoadXml(sourceCode);
-				// Assumes the form contains a grid element. SelectSingleNode returns null when
-				// none exists, so the Attributes access would then throw rather than fall back to
-				// true.
-				XmlAttribute attribute = doc.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+				// SelectSingleNode returns null when the form contains no grid element, in which
+				// case the attribute is treated as absent and the result falls back to true.
+				XmlAttribute attribute = doc.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
 				if (attribute != null)
 				{
 					sourceCode = attribute.Value;
