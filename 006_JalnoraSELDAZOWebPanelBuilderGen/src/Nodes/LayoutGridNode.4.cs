@@ -93,6 +93,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         internal override SelectionSummaryNode GenerateSelectionSummaryBasedOnContent()
         {
             LayoutContentNode contentNode = this.GetChildByType<LayoutContentNode>();
+            if (contentNode == null)
+                throw new WebPanelDesignerException(string.Format(LanviRa.Resources.Messages.PELRETECLayoutGridMustIncludeContentNode, this.InternalCaption));
 
             SelectionSummaryNode result = new SelectionSummaryNode(this, (FormDesignerPart)this.FormDesignerPart);
             result.CandidateInternalName = this.InternalName + "_SelectionSummary";
@@ -266,7 +268,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // A grid key is needed when any action in the layout has conditional confirmation,
                 // or when new row selection is generated. The XPath searches every descendant of
                 // the content node, not only its direct children.
-                return (layout.SelectElements<ActionNode>(".//Action[@Confirm = \"Conditional\"]").Any()
+                return ((layout != null && layout.SelectElements<ActionNode>(".//Action[@Confirm = \"Conditional\"]").Any())
                          || this.ShouldGenerateNewRowSelection());
             }
         }
