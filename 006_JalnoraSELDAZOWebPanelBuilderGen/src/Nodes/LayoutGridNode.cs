@@ -121,7 +121,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						if (node.Source == DynamicLayoutVariableSourceEnum.Variable)
 						{
 							// Get corresponding definition
-							LayoutDefinitionVariableNode definitionVariable = (LayoutDefinitionVariableNode)definitionElements.Children.FirstOrDefault((n) => n.InternalName == node.LayoutSlotName);
+							LayoutDefinitionVariableNode definitionVariable = (LayoutDefinitionVariableNode)definitionElements?.Children.FirstOrDefault((n) => n.InternalName == node.LayoutSlotName);
 							if (definitionVariable?.UseInGridNavigation ?? true)
 								variables.Add(node);
 						}
@@ -180,7 +180,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					foreach (DynamicLayoutActionNode node in layoutContent.GetChildrenByType<DynamicLayoutActionNode>())
 					{
 						// Get corresponding definition
-						LayoutDefinitionActionNode definitionAction = (LayoutDefinitionActionNode)definitionElements.Children.FirstOrDefault((n) => n.InternalName == node.LayoutSlotName);
+						LayoutDefinitionActionNode definitionAction = (LayoutDefinitionActionNode)definitionElements?.Children.FirstOrDefault((n) => n.InternalName == node.LayoutSlotName);
 						if (definitionAction != null && definitionAction.UseAsInGridAction)
 							inGridActions.Add(node);
 
@@ -210,7 +210,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						if (node.Source == DynamicLayoutVariableSourceEnum.SDT)
 						{
 							// Get corresponding definition
-							LayoutDefinitionVariableNode definitionVariable = (LayoutDefinitionVariableNode)definitionElements.Children.FirstOrDefault((n) => n.InternalName == node.LayoutSlotName);
+							LayoutDefinitionVariableNode definitionVariable = (LayoutDefinitionVariableNode)definitionElements?.Children.FirstOrDefault((n) => n.InternalName == node.LayoutSlotName);
 							if (definitionVariable?.UseInGridNavigation ?? true)
 								variables.Add(node);
 						}
