@@ -338,9 +338,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "LoadFromAttribute":
 				{
 					BaseGridNode gridNode = GetParent<BaseGridNode>();
-					// Both load flags default on whenever the grid has a data provider, and stay
+					// LoadFromAttribute defaults on when the grid has a base transaction, and stays
 					// off when the node is not in a grid.
-					value = gridNode != null && gridNode.DataProvider != null;
+					value = gridNode != null && gridNode.BaseTrn != null;
 					break;
 				}
 				case "LoadFromDataProvider":
@@ -380,7 +380,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
 		{
 			if((this.Source == DynamicLayoutVariableSourceEnum.Attribute))
-				return Attribute.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+				return Attribute?.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
 
 			if ((this.Source == DynamicLayoutVariableSourceEnum.Variable) && BasedOn != null)
 			{
