@@ -98,13 +98,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					case DynamicLayoutVariableSourceEnum.Attribute:
 						// The icon is greyed when the item is excluded from an optional slot, or
 						// when it has no slot.
-						if (!WillBeIncluded() || string.IsNullOrEmpty(LayoutSlotName))
+						if (string.IsNullOrEmpty(LayoutSlotName) || !WillBeIncluded())
 							return "NOT_INCLUDED_ATT";
 
 						return "Attribute";
 					
 					default:
-						if (!WillBeIncluded() || string.IsNullOrEmpty(LayoutSlotName))
+						if (string.IsNullOrEmpty(LayoutSlotName) || !WillBeIncluded())
 							return "NOT_INCLUDED_VAR";
 
 						return "Variable";
@@ -422,7 +422,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!Include)
 			{
 				LayoutDefinitionVariableNode parentVar = (LayoutDefinitionVariableNode)Enumerable.FirstOrDefault<BaseDesignerNode>(((LayoutContentNode)this.Parent).GetLayoutDefinitionUIElements().Children, (BaseDesignerNode n) => n.InternalName == this.LayoutSlotName);
-				mustValidate = !parentVar.Optional;
+				mustValidate = parentVar != null && !parentVar.Optional;
 			}
 
 			if (!mustValidate)
