@@ -387,7 +387,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					BaseGridNode gridNode = GetParent<BaseGridNode>();
 					// The value is always a boxed bool and never null, so this default is always
 					// supplied.
-					value = gridNode != null && gridNode.DataProvider != null;
+					value = gridNode != null && gridNode.BaseTrn != null;
 					return value != null;
 				case "SDT":
 					value = GetParentSDTAndLevel(this, out _);
