@@ -405,7 +405,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "LoadFromAttribute":
 				{
 					BaseGridNode gridNode = this.GetParent<BaseGridNode>();
-					value = gridNode != null && gridNode.DataProvider != null;
+					value = gridNode != null && gridNode.BaseTrn != null;
 					break;
 				}
 
