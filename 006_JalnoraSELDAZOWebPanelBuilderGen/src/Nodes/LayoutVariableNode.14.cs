@@ -443,7 +443,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				case "LoadFromAttribute":
 					BaseGridNode gridNode = GetParent<BaseGridNode>();
-					value = (gridNode != null && gridNode.DataProvider != null);
+					value = (gridNode != null && gridNode.BaseTrn != null);
 					break;
 
 				case "LoadFromDataProvider":
@@ -1270,7 +1270,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return;
 			}
 
-			if (Source == DynamicLayoutVariableSourceEnum.SDT)
+			if (Source != DynamicLayoutVariableSourceEnum.Variable)
 			{
 				return;
 			}
