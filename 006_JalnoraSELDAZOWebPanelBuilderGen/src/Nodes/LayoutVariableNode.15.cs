@@ -423,7 +423,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "LoadFromAttribute":
 					{
 						BaseGridNode grid = GetParent<BaseGridNode>();
-						value = grid != null && grid.DataProvider != null;
+						value = grid != null && grid.BaseTrn != null;
 						break;
 					}
 
@@ -1132,6 +1132,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					+ "." + (string)this.GetVariableNameFromId("Variable"));
 			}
 			else if (this.Source != DynamicLayoutVariableSourceEnum.SDT
+				&& this.BasedOn != null
 				&& this.BasedOn.BasedOn == BasedOnType.Attribute
 				&& this.LoadFromAttribute
 				&& grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
