@@ -531,9 +531,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         .Children.FirstOrDefault<BaseDesignerNode>(n => n.InternalName == this.LayoutSlotName)
                         as LayoutDefinitionVariableNode;
 
-                // This assumes the slot definition exists; it is only reached when Include is
-                // false.
-                mustValidate = !varDefinition.Optional;
+                // A missing slot definition counts as optional, as in IsVisibleProperty; this is
+                // only reached when Include is false.
+                mustValidate = varDefinition != null && !varDefinition.Optional;
             }
 
             if (mustValidate)
@@ -945,12 +945,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		/// <summary>
 		/// A slot is included when Include is set or its definition is not optional; a missing
-		/// definition throws.
+		/// definition counts as not included.
 		/// </summary>
 		private bool WillBeIncluded()
 		{
-			return this.Include || !((this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements()
-				.Children.FirstOrDefault<BaseDesignerNode>(n => n.InternalName == this.LayoutSlotName) as LayoutDefinitionVariableNode).Optional;
+			LayoutDefinitionVariableNode varDefinition = (this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements()
+				.Children.FirstOrDefault<BaseDesignerNode>(n => n.InternalName == this.LayoutSlotName) as LayoutDefinitionVariableNode;
+			return this.Include || (varDefinition != null && !varDefinition.Optional);
         }
 
         /// <summary>
