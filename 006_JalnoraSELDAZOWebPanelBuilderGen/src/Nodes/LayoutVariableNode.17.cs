@@ -588,7 +588,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!Include)
 			{
 				LayoutDefinitionVariableNode varDefinition = (LayoutDefinitionVariableNode)(Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault<BaseDesignerNode>((BaseDesignerNode n) => (n.InternalName == this.LayoutSlotName));
-				mustBeDefined = !varDefinition.Optional;
+				mustBeDefined = varDefinition != null && !varDefinition.Optional;
 			}
 
 			if (!mustBeDefined)
@@ -1136,7 +1136,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (Source == DynamicLayoutVariableSourceEnum.SDT)
 				return;
 
-			if (BasedOn.BasedOn == BasedOnType.BasedOnAttribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+			if (BasedOn != null && BasedOn.BasedOn == BasedOnType.BasedOnAttribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
 			{
 				KBObjectReference refObjRef = new KBObjectReference(this.BasedOn.ObjKey);
 				sb.AppendLine("&" + GetVariableNameFromId("Variable") + " = " + refObjRef.GetName(this.FormDesignerPart.Model));
