@@ -927,7 +927,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private bool WillBeIncluded()
 		{
-			return this.Include || !this.GetSlotDefinition((base.Parent as LayoutContentNode).GetLayoutDefinitionUIElements()).Optional;
+			LayoutDefinitionVariableNode node = this.GetSlotDefinition((base.Parent as LayoutContentNode).GetLayoutDefinitionUIElements());
+			return this.Include || (node != null && !node.Optional);
 		}
 
 		/// <summary>
