@@ -344,7 +344,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     BaseGridNode gridNode = GetParent<BaseGridNode>();
                     // The value is a boxed bool and is never null, so a default of true or false
                     // is always supplied.
-                    value = gridNode != null && gridNode.DataProvider != null;
+                    value = gridNode != null && gridNode.BaseTrn != null;
                     return value != null;
                 case "LoadFromDataProvider":
                     BaseGridNode gridNode2 = GetParent<BaseGridNode>();
@@ -763,7 +763,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         private bool WillBeIncluded()
         {
-            return Include || !((LayoutDefinitionVariableNode)(Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName)).Optional;
+            return Include || ((LayoutDefinitionVariableNode)(Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName))?.Optional == false;
         }
 
         internal KBObjectReference GetParentSDTAndLevel(BaseDesignerNode node, out string levelSDT)
@@ -954,7 +954,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return;
             // Attribute loading applies only outside data provider grids, and only for variables
             // based on an attribute with LoadFromAttribute set.
-            if (this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+            if (this.BasedOn != null && this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
             {
                 attributeReference = new Jalnora.Architecture.Common.Objects.KBObjectReference(BasedOn.ObjKey);
                 sb.AppendLine("&" + GetVariableNameFromId("Variable") + " = " + attributeReference.GetName(FormDesignerPart.Model));
