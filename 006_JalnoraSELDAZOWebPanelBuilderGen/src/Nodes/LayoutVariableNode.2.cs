@@ -248,11 +248,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             get
             {
-                return GetPropertyValue<bool>("LoadFromAttribute");
+                return GetPropertyValue<bool>("LoadFromDataProvider");
             }
             set
             {
-                SetPropertyValue("LoadFromAttribute", value);
+                SetPropertyValue("LoadFromDataProvider", value);
             }
         }
 
@@ -1166,6 +1166,20 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public void AppendLoadEventInitializationCode(BaseGridNode.GridType_Enum grid_type, BaseGridNode gridNode, System.Text.StringBuilder sb)
 	{
+        // Variable-source slots are also reset, before any load line below: booleans to False and
+        // other types via SetEmpty().
+        if (Source == DynamicLayoutVariableSourceEnum.Variable)
+        {
+			if (DataType == eDBType.Boolean)
+			{
+                sb.AppendLine("&" + GetVariableNameFromId("Variable") + " = False");
+			}
+			else
+			{ 
+                sb.AppendLine("&" + GetVariableNameFromId("Variable") + ".SetEmpty()");
+			}
+        }
+
 		switch (grid_type)
 		{
 			case BaseGridNode.GridType_Enum.WithoutBaseTableForEachInfered:
@@ -1189,20 +1203,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			default:
 				break;
 		}
-
-        // Variable-source slots are also reset, after any load line above: booleans to False and
-        // other types via SetEmpty().
-        if (Source == DynamicLayoutVariableSourceEnum.Variable)
-        {
-			if (DataType == eDBType.Boolean)
-			{
-                sb.AppendLine("&" + GetVariableNameFromId("Variable") + " = False");
-			}
-			else
-			{ 
-                sb.AppendLine("&" + GetVariableNameFromId("Variable") + ".SetEmpty()");
-			}
-        }
 	}
 
         public bool IsBasedOnAttribute()
