@@ -1159,9 +1159,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (Source == DynamicLayoutVariableSourceEnum.SDT)
                 return;
 
-            // Requires BasedOn to be set; reached for the Attribute source as well, where BasedOn
+            // Only emitted when BasedOn is set; reached for the Attribute source as well, where BasedOn
             // may be null.
-            if (BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+            if (BasedOn != null && BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
             {
                 KBObjectReference att = new KBObjectReference(BasedOn.ObjKey);
                 sb.AppendLine("&" + GetVariableNameFromId("Variable") + " = " + att.GetName(FormDesignerPart.Model));
