@@ -424,7 +424,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     break;
                 case "LoadFromAttribute":
                     BaseGridNode parentGrid = GetParent<BaseGridNode>();
-                    value = parentGrid != null && parentGrid.DataProvider != null;
+                    value = parentGrid != null && parentGrid.BaseTrn != null;
                     break;
                 case "LoadFromDataProvider":
                     parentGrid = GetParent<BaseGridNode>();
@@ -1150,8 +1150,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if (this.Source != DynamicLayoutVariableSourceEnum.SDT)
             {
-                // BasedOn must be set here for non-SDT sources, including Attribute sources.
-                if (BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute)
+                // Slots without a BasedOn value, such as Attribute sources, generate no load code here.
+                if (BasedOn != null && BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute)
                 {
                     // Data-provider grids are excluded from assigning the attribute directly,
                     // since their values come from the provider item.
