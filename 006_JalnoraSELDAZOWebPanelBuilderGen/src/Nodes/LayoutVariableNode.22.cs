@@ -511,10 +511,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (!Include)
 			{
-				// The matching definition is dereferenced without a null test; a LayoutSlotName
-				// with no matching definition throws here.
+				// A LayoutSlotName with no matching definition is treated as an optional slot.
 				LayoutDefinitionVariableNode variableDefinition = (LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault((BaseDesignerNode n) => n.InternalName == this.LayoutSlotName);
-				if (variableDefinition.Optional)
+				if (variableDefinition == null || variableDefinition.Optional)
 				{
 					return true;
 				}
@@ -881,7 +880,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private bool WillBeIncluded()
 		{
-			return this.Include || !((LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault((BaseDesignerNode n) => n.InternalName == this.LayoutSlotName)).Optional;
+			if (this.Include)
+			{
+				return true;
+			}
+			LayoutDefinitionVariableNode variableDefinition = (LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault((BaseDesignerNode n) => n.InternalName == this.LayoutSlotName);
+			return variableDefinition != null && !variableDefinition.Optional;
 		}
 		
 		/// <summary>
@@ -1091,9 +1095,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				return;
 			}
-			// BasedOn is dereferenced here without a null test; validation requires it for the
-			// Variable source.
-			if (this.BasedOn.BasedOn != BasedOnType.Attribute || !this.LoadFromAttribute || grid_type == BaseGridNode.GridType_Enum.DataProviderGrid)
+			// Slots without a BasedOn reference, such as attribute slots, load nothing here.
+			if (this.BasedOn == null || this.BasedOn.BasedOn != BasedOnType.Attribute || !this.LoadFromAttribute || grid_type == BaseGridNode.GridType_Enum.DataProviderGrid)
 			{
 				return;
 			}
