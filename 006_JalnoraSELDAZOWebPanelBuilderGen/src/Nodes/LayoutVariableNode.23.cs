@@ -350,8 +350,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "LoadFromAttribute":
 					BaseGridNode parentGrid = this.GetParent<BaseGridNode>();
 					// The value is a boxed bool and never null, so a default is always reported;
-					// it is true only inside a grid that has a data provider.
-					value = (parentGrid != null && parentGrid.DataProvider != null);
+					// it is true only inside a grid that has a base transaction.
+					value = (parentGrid != null && parentGrid.BaseTrn != null);
 					return value != null;
 				case "LoadFromDataProvider":
 					//Default value if the grid has a data provider
@@ -1042,7 +1042,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	        {
 	            sb.AppendLine("&" + GetVariableNameFromId("Variable") + " = &" + gridNode.GetVariableNameFromId("DataProviderSdtItem") + "." + GetVariableNameFromId("Variable"));
             }
-            else if (this.Source != DynamicLayoutVariableSourceEnum.SDT && this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute)
+            else if (this.Source != DynamicLayoutVariableSourceEnum.SDT && this.BasedOn != null && this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute)
             {
 				//Variables used to map SDTs not handled here
 				if (grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
