@@ -489,7 +489,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			bool result = true;
 			if (!Include)
-				result = !((LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName)).Optional;
+				result = !(((LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName))?.Optional ?? true);
 
 			if (result)
 			{
@@ -1031,7 +1031,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private bool WillBeIncluded()
 		{
-			return Include || !((LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName)).Optional;
+			return Include || !(((LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName))?.Optional ?? true);
 		}
 
 		public IncludeAggregation_Enum GetEffectiveIncludeAggregation()
@@ -1071,9 +1071,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return;
 			}
 
-			// This assumes BasedOn is set. That holds for Variable sources that passed validation,
-			// but an Attribute source reaching this line would dereference a null BasedOn.
-			if (this.BasedOn.BasedOn == BasedOnType.Attribute)
+			// BasedOn is set for Variable sources that passed validation. When it is not set, as
+			// for Attribute sources, nothing is emitted.
+			if (this.BasedOn != null && this.BasedOn.BasedOn == BasedOnType.Attribute)
 			{
 				if (LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
 				{
