@@ -437,12 +437,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             value = Field;
                         return value != null;
                     }
-                // Both load flags default to true exactly when the grid has a data provider. The
+                // LoadFromAttribute defaults to true when the grid has a base transaction, and
+                // LoadFromDataProvider when the grid has a data provider. The
                 // value is a bool and never null, so a default is always reported.
                 case "LoadFromAttribute":
                     {
                         BaseGridNode gridNode = GetParent<BaseGridNode>();
-                        value = gridNode != null && gridNode.DataProvider != null;
+                        value = gridNode != null && gridNode.BaseTrn != null;
                         return value != null;
 
                     }
