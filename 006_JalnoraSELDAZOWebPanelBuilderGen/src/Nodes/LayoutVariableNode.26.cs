@@ -1157,7 +1157,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				return;
 			}
-			else if (this.BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+			else if (this.BasedOn != null && this.BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
 			{
 				KBObjectReference attRef = new KBObjectReference(this.BasedOn.ObjKey);
 				sb.AppendFormat("\r\n" + "&{0} = {1}", GetVariableNameFromId("Variable"), attRef.GetName((this.FormDesignerPart).Model));
