@@ -1082,9 +1082,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
 
             // Outside data-provider grids, a variable based on an attribute is loaded directly
-            // from it. For example, "\r\n&Price = ProductPrice". BasedOn must be set for non-SDT
-            // sources when this runs.
-            if (this.Source != DynamicLayoutVariableSourceEnum.SDT && this.BasedOn.BasedOn == BasedOnType.IAttribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+            // from it. For example, "\r\n&Price = ProductPrice". Nothing is loaded when BasedOn
+            // is not set.
+            if (this.Source != DynamicLayoutVariableSourceEnum.SDT && this.BasedOn != null && this.BasedOn.BasedOn == BasedOnType.IAttribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
             {
                 KBObjectReference keyAttribute = new KBObjectReference(this.BasedOn.ObjKey);
                 sb.AppendFormat("\r\n&{0} = {1}", this.GetVariableNameFromId("Variable"), keyAttribute.GetName(this.FormDesignerPart.Model));
