@@ -337,7 +337,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					break;
 				case "LoadFromAttribute":
 					BaseGridNode parent = GetParent<BaseGridNode>();
-					value = (parent != null && parent.DataProvider != null);
+					value = (parent != null && parent.BaseTrn != null);
 					break;
 				case "LoadFromDataProvider":
 
@@ -433,7 +433,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				LayoutDefinitionVariableNode layoutDefinitionVariable =
 					(LayoutDefinitionVariableNode)(Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
-				shouldValidate = !layoutDefinitionVariable.Optional;
+				shouldValidate = layoutDefinitionVariable != null && !layoutDefinitionVariable.Optional;
 			}
 
 			if (!shouldValidate)
@@ -994,8 +994,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			// An attribute load is emitted only for non-SDT sources based on an attribute with
-			// LoadFromAttribute set. It reads BasedOn, which must be non-null here.
+			// LoadFromAttribute set. It is skipped when BasedOn is null.
 			if (Source != DynamicLayoutVariableSourceEnum.SDT
+				&& BasedOn != null
 				&& BasedOn.BasedOn == Jalnora.SELDAZO.ObjectDesigner.Types.BasedOnType.Attribute
 				&& LoadFromAttribute
 				&& grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
