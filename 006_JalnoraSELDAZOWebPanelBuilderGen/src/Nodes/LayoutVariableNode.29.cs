@@ -341,7 +341,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					return ( value != null);
 				case "LoadFromAttribute":
 					parentGrid = ( this.GetParent<BaseGridNode>() );
-					value = (parentGrid != null && parentGrid.DataProvider != null);
+					value = (parentGrid != null && parentGrid.BaseTrn != null);
 					return ( value != null);
 				case "FieldSpecifier":
 					// With no level path the default is just Field. Otherwise the level and the
