@@ -435,8 +435,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			else
 			{
-				LayoutDefinitionVariableNode varDefinition = (LayoutDefinitionVariableNode)((this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName));
-				optional = varDefinition.Optional;
+				var uiElements = (this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements();
+				LayoutDefinitionVariableNode varDefinition = uiElements != null
+					? (LayoutDefinitionVariableNode)uiElements.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName)
+					: null;
+				optional = varDefinition == null || varDefinition.Optional;
 			}
 
 			// Validation messages are issued at warning level, but a failed check still returns
@@ -946,7 +949,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					break;
 				case BaseGridNode.GridType_Enum.DataProviderGrid:
-					if (this.LoadFromDataProvider)
+					if (this.Source == DynamicLayoutVariableSourceEnum.Variable && this.LoadFromDataProvider)
 					{
 						// Copies the same-named member of the data provider item, as in "&X =
 						// &Item.X".
