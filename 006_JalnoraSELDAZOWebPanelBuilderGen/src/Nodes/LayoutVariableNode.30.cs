@@ -354,7 +354,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				#region VariableDefinition Node
 				case "LoadFromAttribute":
 					BaseGridNode attParent = this.GetParent<BaseGridNode>();
-					value = (attParent != null && attParent.DataProvider != null);
+					value = (attParent != null && attParent.BaseTrn != null);
 					return value != null;
 				case "LoadFromDataProvider":
 					BaseGridNode dpParent = this.GetParent<BaseGridNode>();
@@ -977,7 +977,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				sb.AppendLine(string.Format("&{0} = &{1}.{0}", this.GetVariableNameFromId("Variable"), gridNode.GetVariableNameFromId("DataProviderSdtItem")));
 			}
-			else if (Source != DynamicLayoutVariableSourceEnum.SDT && BasedOn.BasedOn == BasedOnType.KBObjectReference && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+			else if (Source != DynamicLayoutVariableSourceEnum.SDT && BasedOn != null && BasedOn.BasedOn == BasedOnType.KBObjectReference && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
 			{
 				KBObjectReference attRef = new KBObjectReference(BasedOn.ObjKey);
 				sb.AppendFormat("\r\n&{0} = {1}", this.GetVariableNameFromId("Variable"), attRef.GetName(FormDesignerPart.Model));
