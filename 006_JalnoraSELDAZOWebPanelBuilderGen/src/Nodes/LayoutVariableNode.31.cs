@@ -110,7 +110,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					case DynamicLayoutVariableSourceEnum.Attribute:
 						// The visible icon is shown only for slots that will be emitted and are
 						// bound to a layout slot; anything else gets the "not included" icon.
-						if (WillBeIncluded() && !string.IsNullOrEmpty(LayoutSlotName))
+						if (!string.IsNullOrEmpty(LayoutSlotName) && WillBeIncluded())
 						{
 							return "Attribute";
 						}
@@ -121,7 +121,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 					case DynamicLayoutVariableSourceEnum.Variable:
 					default:
-						if (WillBeIncluded() && !string.IsNullOrEmpty(LayoutSlotName))
+						if (!string.IsNullOrEmpty(LayoutSlotName) && WillBeIncluded())
 						{
 							return "Variable";
 						}
