@@ -383,7 +383,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
 		{
 			if (this.Source == DynamicLayoutVariableSourceEnum.Attribute)
-				return Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+				return Attribute != null ? Attribute.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute : null;
 
 			else if (this.Source == DynamicLayoutVariableSourceEnum.Variable && BasedOn != null && BasedOn.BasedOn == BasedOnType.Attribute)
 			{
@@ -943,9 +943,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				return;
 			}
-			// BasedOn is dereferenced without a null check here, so a Variable source with a valid
-			// BasedOn is assumed.
-			if (BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+			// Only a source with an attribute-based BasedOn gets load code here; sources without
+			// a BasedOn, such as attribute sources, get none.
+			if (BasedOn != null && BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
 			{
 				KBObjectReference attReference = new KBObjectReference(BasedOn.ObjKey);
 				sb.AppendFormat("\r\n&{0} = {1}", GetVariableNameFromId("Variable"), attReference.GetName(FormDesignerPart.Model));
