@@ -872,7 +872,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private bool WillBeIncluded()
 		{
-			return Include || !((LayoutDefinitionVariableNode)(Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName)).Optional;
+			return Include || ((LayoutDefinitionVariableNode)(Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName))?.Optional == false;
 		}
 
 		/// <summary>
