@@ -419,9 +419,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		/// <summary>
-		/// The return value does not have one meaning for every property. Cases that return early
-		/// report whether a value was produced. Cases that break ("Source", "Description") fall
-		/// through to "value == null", so they return true only when no value was found.
+		/// The return value reports whether a value was produced. Cases that break ("Source",
+		/// "Description") fall through to the same "value != null" check.
 		/// </summary>
 		public bool GetDefaultValue(string propertyName, IPropertyBag properties, out object value)
 		{
@@ -498,7 +497,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						return value != null;
 					}
 			}
-			return value == null;
+			return value != null;
 		}
 
 		#region GetDefaultValue auxiliar methods
@@ -1182,7 +1181,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			//Read value from attribute
-			if (BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+			if (BasedOn != null && BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
 			{
 				KBObjectReference attRef = new KBObjectReference((EntityKey)BasedOn.ObjKey);
 				sb.AppendFormat("\r\n&{0} = {1}", GetVariableNameFromId("Variable"), attRef.GetName(FormDesignerPart.Model));
