@@ -520,10 +520,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 			}
 
-			// Returns true when no default was set, which covers unlisted properties and
-			// Description or Source resolving to null. Cases that return earlier report true only
+			// Returns true when a default was set, so unlisted properties and Description or
+			// Source resolving to null report false. Cases that return earlier report true only
 			// when they produced a value.
-			return value == null;
+			return value != null;
 		}
 
 		private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
@@ -593,7 +593,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				LayoutDefinitionVariableNode d = (Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
 
-				mustValidate = !d.Optional;
+				mustValidate = d != null && !d.Optional;
 			}
 
 			if (!mustValidate)
