@@ -329,7 +329,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// <summary>
 		/// SDT, LoadFromAttribute, LoadFromDataProvider, FieldSpecifier and SelectedKey return true
 		/// when a value was produced. Source and Description break out to the final return, which
-		/// is true only when value stayed null.
+		/// is true only when a value was produced.
 		/// </summary>
 		public bool GetDefaultValue(string propertyName, IPropertyBag properties, out object value)
 		{
@@ -343,8 +343,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					BaseGridNode grid = GetParent<BaseGridNode>();
 					// The value is a boxed bool and so is never null. This case therefore always
 					// returns true, with false when the node is not under a grid or the grid has
-					// no data provider.
-					value = (grid != null && grid.DataProvider != null);
+					// no base transaction.
+					value = (grid != null && grid.BaseTrn != null);
 					return value != null;
 				case "LoadFromDataProvider":
 					BaseGridNode parentGrid = this.GetParent<BaseGridNode>();
@@ -387,7 +387,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					break;
 			}
 
-			return value == null;
+			return value != null;
 		}
 
 		private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
