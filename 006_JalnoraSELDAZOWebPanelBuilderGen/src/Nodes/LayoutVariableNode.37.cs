@@ -320,7 +320,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		/// <summary>
 		/// The return value is how the property bag learns whether a default was produced. The
-		/// cases differ in which comparison they use, so each must be kept as written.
+		/// cases differ in which comparison they use.
 		/// </summary>
 		public bool GetDefaultValue(string propertyName, IPropertyBag properties, out object value)
 		{
@@ -352,7 +352,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "Source":
 					DynamicLayoutVariableSourceEnum result = (Parent as LayoutContentNode).DefaultSource;
 					value = result;
-					return value == null;
+					return value != null;
 
 				case "Description":
 					switch (Source)
@@ -365,7 +365,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							value = GetDefaultDescriptionForVariable(properties);
 							break;
 					}
-					return value == null;
+					return value != null;
 
 				case "SDT":
 					value = GetParentSDTAndLevel(this, out sdtLevelName);
