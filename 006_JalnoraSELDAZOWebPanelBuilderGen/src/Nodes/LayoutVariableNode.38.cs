@@ -208,7 +208,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					break;
 			}
-			return value == null;
+			return value != null;
 		}
 
 		private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
