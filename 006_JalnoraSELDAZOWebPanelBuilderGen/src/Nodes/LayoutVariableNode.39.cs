@@ -377,8 +377,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						var parentGrid = GetParent<BaseGridNode>();
 						// The comparison always yields a boxed bool, so this branch always reports
-						// a value, false when there is no grid or data provider.
-						value = parentGrid != null && parentGrid.DataProvider != null;
+						// a value, false when there is no grid or base transaction.
+						value = parentGrid != null && parentGrid.BaseTrn != null;
 						return value != null;
 					}
 
@@ -427,10 +427,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					break;
 			}
 
-			// Returns true only when no value was produced; the SelectedKey, LoadFrom*, SDT and
-			// FieldSpecifier branches return early with the opposite meaning (true when a value
+			// Returns true only when a value was produced, matching the SelectedKey, LoadFrom*,
+			// SDT and FieldSpecifier branches that return early (true when a value
 			// exists).
-			return value == null;
+			return value != null;
 		}
 
 		private Attribute GetRelatedAttribute()
