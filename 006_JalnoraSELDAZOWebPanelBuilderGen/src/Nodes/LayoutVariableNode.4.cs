@@ -342,9 +342,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "LoadFromAttribute":
                     {
                         BaseGridNode parentGrid = GetParent<BaseGridNode>();
-                        // Loading from an attribute defaults to on only when the grid has a data
-                        // provider, the same rule as LoadFromDataProvider.
-                        value = parentGrid != null && parentGrid.DataProvider != null;
+                        // Loading from an attribute defaults to on only when the grid has a base
+                        // transaction.
+                        value = parentGrid != null && parentGrid.BaseTrn != null;
                         break;
                     }
                 case "FieldSpecifier":
@@ -487,11 +487,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if (!Include)
             {
-                // Unlike IsVisibleProperty, this lookup assumes the slot definition exists.
+                // As in IsVisibleProperty, a slot with no definition is treated as optional.
                 LayoutDefinitionVariableNode layoutDefinitionVariable = (LayoutDefinitionVariableNode)(from n in ((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children where n.InternalName == LayoutSlotName select n).FirstOrDefault();
                 // An excluded slot is validated anyway when the layout definition makes it
                 // mandatory, since it will still be generated.
-                mustValidate = !layoutDefinitionVariable.Optional;
+                mustValidate = layoutDefinitionVariable != null && !layoutDefinitionVariable.Optional;
             }
 
             if (!mustValidate)
@@ -885,10 +885,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         private bool WillBeIncluded()
         {
-            // Assumes the slot definition exists; callers such as ImageName rely on it.
+            // A slot with no definition is treated as optional; callers such as ImageName rely on it.
             LayoutDefinitionVariableNode layoutDefinitionVariable = (LayoutDefinitionVariableNode)(from n in ((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children where n.InternalName == LayoutSlotName select n).FirstOrDefault();
 
-            return Include || !layoutDefinitionVariable.Optional;
+            return Include || (layoutDefinitionVariable != null && !layoutDefinitionVariable.Optional);
         }
         #endregion
 
