@@ -402,10 +402,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 			}
 
-			// The return value is inverted for the cases that break: SDT, FieldSpecifier,
-			// LoadFrom* and SelectedKey return from inside the switch, so only Source, Description
-			// and unknown names reach this line, where true means no default was produced.
-			return value == null;
+			// SDT, FieldSpecifier, LoadFrom* and SelectedKey return from inside the switch, so
+			// only Source, Description and unknown names reach this line, where true means a
+			// default was produced.
+			return value != null;
 		}
 
 		#endregion
