@@ -314,7 +314,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		/// <summary>
 		/// Returns true when this resolver supplied the value. For property names not handled here,
-		/// value stays null, so the final return value == null yields true with a null value.
+		/// value stays null and the method returns false.
 		/// </summary>
 		public bool GetDefaultValue(string propertyName, IPropertyBag properties, out object value)
 		{
@@ -381,7 +381,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						return value != null;
 					}
 			}
-			return value == null;
+			return value != null;
 		}
 
 		/// <summary>
@@ -460,7 +460,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!Include)
 			{
 				LayoutDefinitionVariableNode node = (Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
-				isRequired = !node.Optional;
+				isRequired = node != null && !node.Optional;
 			}
 
 			if (!isRequired)
@@ -876,7 +876,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		private bool WillBeIncluded()
 		{
 			LayoutDefinitionVariableNode node = (Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
-			return Include || !node.Optional;
+			return Include || (node != null && !node.Optional);
 		}
 
 		/// <summary>
@@ -1142,7 +1142,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return;
 			}
 
-			if (Source != DynamicLayoutVariableSourceEnum.SDT && BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute
+			if (Source != DynamicLayoutVariableSourceEnum.SDT && BasedOn != null && BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute
 				&& grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
 			{
 				Jalnora.Architecture.Common.Objects.KBObjectReference relatedAtt = new KBObjectReference(BasedOn.ObjKey);
