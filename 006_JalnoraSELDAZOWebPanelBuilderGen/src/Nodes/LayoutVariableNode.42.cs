@@ -391,7 +391,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					break;
 			}
 
-			return value == null;
+			return value != null;
 		}
 
 		/// <summary>
@@ -400,7 +400,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private Genexus.Common.Objects.Attribute GetRelatedAttribute()
 		{
-			if (Source == DynamicLayoutVariableSourceEnum.Attribute)
+			if (Source == DynamicLayoutVariableSourceEnum.Attribute && Attribute != null)
 			{
 				return Attribute.GetKBObject(base.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
 			}
@@ -958,11 +958,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		public void AppendLoadEventInitializationCode(BaseGridNode.GridType_Enum grid_type, BaseGridNode gridNode, StringBuilder sb)
 		{
-			if (grid_type == BaseGridNode.GridType_Enum.DataProviderGrid && LoadFromDataProvider)
+			if (grid_type == BaseGridNode.GridType_Enum.DataProviderGrid && LoadFromDataProvider && Source == DynamicLayoutVariableSourceEnum.Variable)
 			{
 				sb.AppendLine(string.Format("&{0} = &{1}.{0}", this.GetVariableNameFromId("Variable"), gridNode.GetVariableNameFromId("DataProviderSdtItem")));
 			}
 			else if (Source != DynamicLayoutVariableSourceEnum.SDT
+				&& BasedOn != null
 				&& BasedOn.BasedOn == BasedOnType.Attribute
 				&& LoadFromAttribute
 				&& grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
