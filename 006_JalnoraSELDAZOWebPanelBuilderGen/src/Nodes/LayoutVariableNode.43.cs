@@ -408,11 +408,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		bool ValidateDataSource(Jalnora.Common.Diagnostics.OutputMessages output) {
 			bool mustValidate = true;
 			if (!Include) {
-				mustValidate = !((LayoutDefinitionVariableNode)((this.Parent as LayoutContentNode)
+				LayoutDefinitionVariableNode slotDefinition = (LayoutDefinitionVariableNode)((this.Parent as LayoutContentNode)
 						.GetLayoutDefinitionUIElements()
 						.Children
 						.Where(n => n.InternalName == LayoutSlotName)
-						.FirstOrDefault())).Optional;
+						.FirstOrDefault());
+				mustValidate = slotDefinition != null && !slotDefinition.Optional;
 			}
 			if (!mustValidate) {
 				return true;
@@ -717,7 +718,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
         private bool WillBeIncluded() {
-			return (Include || !((LayoutDefinitionVariableNode)(((LayoutContentNode)this.Parent).GetLayoutDefinitionUIElements().Children.Where(n => n.InternalName == LayoutSlotName).FirstOrDefault())).Optional);
+			return (Include || ((LayoutDefinitionVariableNode)(((LayoutContentNode)this.Parent).GetLayoutDefinitionUIElements().Children.Where(n => n.InternalName == LayoutSlotName).FirstOrDefault()))?.Optional == false);
         }
 
 		/// <summary>
