@@ -352,7 +352,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 default:
                     break;
             }
-            return value == null;
+            return value != null;
         }
 
         private Genexus.Common.Objects.Attribute GetRelatedAttribute()
@@ -959,7 +959,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Emits a new line such as "&Price = Price", copying the attribute's value into the
             // variable during load.
-            if (this.BasedOn.BasedOn == ObjectDesigner.Types.BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+            if (this.BasedOn != null && this.BasedOn.BasedOn == ObjectDesigner.Types.BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
             {
                 Architecture.Common.Objects.KBObjectReference attRef = new Architecture.Common.Objects.KBObjectReference(this.BasedOn.ObjKey);
                 sb.AppendFormat("\r\n&{0} = {1}", this.GetVariableNameFromId("Variable"), attRef.GetName(this.FormDesignerPart.Model));
