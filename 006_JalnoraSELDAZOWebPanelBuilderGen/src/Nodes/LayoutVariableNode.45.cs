@@ -291,7 +291,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// <summary>
 		/// For LoadFromAttribute, LoadFromDataProvider, SDT, FieldSpecifier and SelectedKey, the
 		/// return value is true only when a value was produced. The remaining cases fall through to
-		/// "value == null", which returns true only when no default was set.
+		/// "value != null", which likewise returns true only when a default was set.
 		/// </summary>
 		public bool GetDefaultValue(string propertyName, IPropertyBag properties, out object value)
 		{
@@ -358,7 +358,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 			}
 
-			return (value == null);
+			return (value != null);
 		}
 
 		private Attribute GetRelatedAttribute()
@@ -986,10 +986,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return;
 			}
 
-			// Requires BasedOn to be non-null for non-SDT sources. The variable is assigned from
+			// Nothing is generated when BasedOn is not set. The variable is assigned from
 			// the attribute of the same reference, which only makes sense in the context of a
 			// transaction grid.
-			if (this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+			if (this.BasedOn != null && this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
 			{
 				KBObjectReference trnRef = new KBObjectReference(this.BasedOn.ObjKey);
 
