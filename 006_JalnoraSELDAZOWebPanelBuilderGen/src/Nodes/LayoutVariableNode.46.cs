@@ -306,9 +306,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         /// <summary>
-        /// Returns whether a default was produced. The final `value == null` return reports true
-        /// for unlisted properties and for the Source/Description cases only when no value was set,
-        /// so callers read the result together with the value.
+        /// Returns whether a default was produced. The final `value != null` return reports false
+        /// for unlisted properties and for the Source/Description cases when no value was set.
         /// </summary>
         public bool GetDefaultValue(string propertyName, IPropertyBag properties, out Object value)
         {
@@ -374,7 +373,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return value != null;
             }
             
-            return value == null;
+            return value != null;
         }
 
         private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
