@@ -318,9 +318,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		#endregion
 
 		/// <summary>
-		/// Return convention is inverted per case: the first four cases return true when a value
-		/// was found, while Source and Description fall through to return true only when no value
-		/// was produced.
+		/// Every case returns true when a value was found; Source and Description fall through to
+		/// the final return.
 		/// </summary>
 		public bool GetDefaultValue(string propertyName, IPropertyBag properties, out object value)
 		{
@@ -372,7 +371,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 				case "Source":
 					// Source and Description break out instead of returning, so they rely on the
-					// final "value == null" return.
+					// final "value != null" return.
 					value = (Parent as LayoutContentNode).DefaultSource;
 					break;
 				case "Description":
@@ -387,7 +386,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					break;
 			}
-			return value == null;
+			return value != null;
 		}
 
 		private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
@@ -832,7 +831,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return true;
             // Excluded mandatory slots are still generated, so they count as included.
             var layoutDefinition = (Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault((n) => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
-            return !layoutDefinition.Optional;
+            return layoutDefinition != null && !layoutDefinition.Optional;
         }
 
 #endregion
