@@ -333,8 +333,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		/// <summary>
-		/// Returns true when no default was produced (value is null), which is the opposite of the
-		/// per-case "return value != null". Callers read the result with that inverted meaning.
+		/// Returns true when a default was produced (value is not null), the same as the per-case
+		/// "return value != null".
 		/// </summary>
 		public bool GetDefaultValue(string propertyName, IPropertyBag properties, out object value)
 		{
@@ -403,7 +403,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					break;
 			}
 
-			return value == null;
+			return value != null;
 		}
 
 		/// <summary>
@@ -415,6 +415,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			switch (this.Source)
 			{
 				case DynamicLayoutVariableSourceEnum.Attribute:
+					if (this.Attribute == null)
+						break;
 					return this.Attribute.GetKBObject(this.FormDesignerPart.Model) as Attribute;
 				case DynamicLayoutVariableSourceEnum.Variable:
 					if (this.BasedOn == null)
@@ -803,15 +805,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private bool WillBeIncluded()
 		{
-			// The node is included when Include is set or the slot is not Optional. This throws if
-			// the slot is not in the layout definition.
-			return Include || !((LayoutDefinitionVariableNode)((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName)).Optional;
+			// The node is included when Include is set or the slot is not Optional. A slot that is
+			// not in the layout definition counts as not included.
+			if (Include)
+				return true;
+			LayoutDefinitionVariableNode definition = (LayoutDefinitionVariableNode)((LayoutContentNode)Parent).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+			return definition != null && !definition.Optional;
 		}
 
 		/// <summary>
 		/// An SDT set on the layout itself takes priority and has no level. Otherwise the parent
-		/// grid's SDT and its level are used. The code assumes the grandparent is a BaseGridNode in
-		/// that case.
+		/// grid's SDT and its level are used. If the grandparent is not a BaseGridNode either, no
+		/// SDT is returned.
 		/// </summary>
 		internal KBObjectReference GetParentSDTAndLevel(BaseDesignerNode node, out string levelSDT)
 		{
@@ -827,6 +832,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return layout.BasedOnSDT;
 			}
 			BaseGridNode gridNode = node.Parent.Parent as BaseGridNode;
+			if (gridNode == null)
+			{
+				levelSDT = string.Empty;
+				return null;
+			}
 			levelSDT = gridNode.LevelGridSDT;						
 			return gridNode.GridSDT;
 		}
@@ -957,7 +967,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				sb.AppendLine(string.Format("&{0} = &{1}.{0}", this.GetVariableNameFromId("Variable"), gridNode.GetVariableNameFromId("DataProviderSdtItem")));
 			}
-			else if (this.Source != DynamicLayoutVariableSourceEnum.SDT && this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+			else if (this.Source != DynamicLayoutVariableSourceEnum.SDT && this.BasedOn != null && this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
 			{
 				KBObjectReference att = new KBObjectReference(this.BasedOn.ObjKey);
 				sb.AppendFormat("\r\n&{0} = {1}", this.GetVariableNameFromId("Variable"), att.GetName(this.FormDesignerPart.Model));
