@@ -333,7 +333,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         value = Field;
                     return value != null;
             }
-            return value == null;
+            return value != null;
         }
 
         private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
@@ -888,7 +888,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (Source == DynamicLayoutVariableSourceEnum.SDT)
                 return;
 
-            if (BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+            if (BasedOn != null && BasedOn.BasedOn == BasedOnType.Attribute && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
             {
                 KBObjectReference att = new KBObjectReference((EntityKey)BasedOn.ObjKey);
                 sb.AppendFormat("\r\n&{0} = {1}", GetVariableNameFromId("Variable"), att.GetName(FormDesignerPart.Model));
