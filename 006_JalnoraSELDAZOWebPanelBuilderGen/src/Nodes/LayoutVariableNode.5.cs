@@ -325,6 +325,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 
 				case "LoadFromAttribute":
+					{
+						var grid = GetParent<BaseGridNode>();
+						value = (grid != null && grid.BaseTrn != null);
+						break;
+					}
+
 				case "LoadFromDataProvider":
 					{
 						var grid = GetParent<BaseGridNode>();
