@@ -387,8 +387,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     break;
             }
             // Cases that break out of the switch, such as Description and Source, fall through to
-            // here and report true only when value is null.
-            return value == null;
+            // here and report true only when a value was found.
+            return value != null;
         }
 
         private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
@@ -796,6 +796,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
 
             BaseGridNode gridNode = node.Parent.Parent as BaseGridNode;
+            if (gridNode == null)
+            {
+                levelSDT = string.Empty;
+                return null;
+            }
             levelSDT = gridNode.LevelGridSDT;
             return gridNode.GridSDT;
         }
@@ -974,7 +979,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return;
 
             Jalnora.Architecture.Common.Objects.KBObjectReference a;
-            if (BasedOn.BasedOn == BasedOnType.AttributeBased && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+            if (BasedOn != null && BasedOn.BasedOn == BasedOnType.AttributeBased && LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
             {
                 a = new KBObjectReference((Jalnora.Udm.Framework.EntityKey)BasedOn.ObjKey);
                 sb.AppendFormat("\r\n&{0} = {1}", GetVariableNameFromId("Variable"), a.GetName(FormDesignerPart.Model));
