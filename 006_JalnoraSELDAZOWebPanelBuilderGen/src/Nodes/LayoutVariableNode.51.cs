@@ -1223,8 +1223,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// <summary>
 		/// Writes the load code for the variable. Data provider grids copy the value from the
 		/// provider's SDT item, for example "&amp;Price = &amp;Item.Price". Other grids assign the
-		/// based-on attribute when LoadFromAttribute is set. BasedOn must not be null when that
-		/// second branch is checked.
+		/// based-on attribute when LoadFromAttribute is set. A null BasedOn skips that second
+		/// branch.
 		/// </summary>
 		public void AppendLoadEventInitializationCode(BaseGridNode.GridType_Enum grid_type,BaseGridNode gridNode, StringBuilder sb)
 		{
@@ -1232,7 +1232,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				sb.AppendLine(string.Format("&{0} = &{1}.{0}", this.GetVariableNameFromId("Variable"), gridNode.GetVariableNameFromId("DataProviderSdtItem")));
 			}
-			else if (this.Source != DynamicLayoutVariableSourceEnum.SDT && this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+			else if (this.Source != DynamicLayoutVariableSourceEnum.SDT && this.BasedOn != null && this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
 			{
 				KBObjectReference basedOnReference = new KBObjectReference(this.BasedOn.ObjKey);
 				//Example &State = State
