@@ -291,7 +291,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		/// <summary>
 		/// Returning true means a default was supplied in value. For cases that break out of the
-		/// switch, the final value == null makes the return true only when nothing was set.
+		/// switch, the final value != null makes the return true only when a value was set.
 		/// </summary>
 		public bool GetDefaultValue(string propertyName, IPropertyBag properties, out object value)
 		{
@@ -343,7 +343,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					return value != null;
 			}
-			return value == null;
+			return value != null;
 		}
 
 		private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
