@@ -791,8 +791,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			BaseGridNode gridNode = node.Parent.Parent as BaseGridNode;
-			levelSDT = gridNode.LevelGridSDT;
-			return gridNode.GridSDT;
+			levelSDT = gridNode != null ? gridNode.LevelGridSDT : string.Empty;
+			return gridNode != null ? gridNode.GridSDT : null;
 		}
 
 		public Jalnora.Genexus.Common.Objects.SDT GetSDTFromReference(KBObjectReference objref)
