@@ -372,9 +372,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					value = (dpGrid != null && dpGrid.DataProvider != null);
 					return (value != null);
 			}
-			// Properties not handled above report true with a null value; handled cases that break
-			// out, Source and Description, report false even though they set a value.
-			return (value == null);
+			// Properties not handled above report false with a null value; handled cases that break
+			// out, Source and Description, report true when they set a value.
+			return (value != null);
 		}
 		private Jalnora.Genexus.Common.Objects.Attribute GetRelatedAttribute()
 		{
@@ -832,7 +832,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// A slot counts as included when Include is set or when its slot definition is
 			// mandatory.
-			return Include == true || ((LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName)).Optional == false;
+			return Include == true || ((LayoutDefinitionVariableNode)(this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName))?.Optional == false;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -849,6 +849,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					return parentContent.BasedOnSDT;
 				}
 				BaseGridNode grid = node.Parent.Parent as BaseGridNode;
+				if (grid == null)
+				{
+					levelSDT = string.Empty;
+					return null;
+				}
 				levelSDT = grid.LevelGridSDT;
 				return grid.GridSDT;
 			}
