@@ -458,9 +458,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         }
                 }
 
-                // Cases that break out of the switch report success only when no value was
-                // produced; cases that return early report success only when they produced one.
-                return value == null;
+                // Cases that break out of the switch report success only when they produced a
+                // value, as do cases that return early.
+                return value != null;
 
             }
 
@@ -528,7 +528,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 if (!Include)
                 {
                     LayoutDefinitionVariableNode layoutNode = (this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
-                    shouldValidate = !layoutNode.Optional;
+                    shouldValidate = layoutNode != null && !layoutNode.Optional;
                 }
 
                 if (!shouldValidate)
@@ -909,7 +909,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             private bool WillBeIncluded()
             {
 				LayoutDefinitionVariableNode varDefinition = (this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName) as LayoutDefinitionVariableNode;
-				return Include || !varDefinition.Optional;
+				return Include || (varDefinition != null && !varDefinition.Optional);
             }
 		
 			/// <summary>
