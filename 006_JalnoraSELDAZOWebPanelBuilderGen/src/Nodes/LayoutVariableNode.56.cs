@@ -376,10 +376,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					return value != null;
 				}
 			}
-			// For the cases above that break instead of returning, true is reported only when no
-			// default value was computed, so an unhandled property name also returns true with a
+			// For the cases above that break instead of returning, true is reported only when a
+			// default value was computed, so an unhandled property name returns false with a
 			// null value.
-			return value == null;
+			return value != null;
 		}
 
         #region GetDefaultValue Methods
@@ -478,9 +478,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private bool WillBeIncluded()
 		{             
-			// A required slot is always included whatever Include says. Assumes the slot exists in
-			// the layout definition; a missing slot throws on the cast result.
-			return this.Include || !((LayoutDefinitionVariableNode)(Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName)).Optional;
+			// A required slot is always included whatever Include says. A slot missing from the
+			// layout definition is treated as optional.
+			return this.Include || ((LayoutDefinitionVariableNode)(Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName))?.Optional == false;
 		}
 
 
@@ -892,7 +892,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// Loading from the attribute requires a variable based on an attribute; SDT sources
 			// never get load code.
-			if (this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
+			if (this.BasedOn != null && this.BasedOn.BasedOn == BasedOnType.Attribute && this.LoadFromAttribute && grid_type != BaseGridNode.GridType_Enum.DataProviderGrid)
 			{
 				sb.AppendFormat("\r\n&{0} = {1}", GetVariableNameFromId("Variable"), new KBObjectReference(this.BasedOn.ObjKey).GetName(FormDesignerPart.Model));
 			}
