@@ -113,7 +113,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 switch (Source)
                 {
                     case DynamicLayoutVariableSourceEnum.Attribute:
-                        if (!WillBeIncluded() || string.IsNullOrEmpty(LayoutSlotName))
+                        if (string.IsNullOrEmpty(LayoutSlotName) || !WillBeIncluded())
                         {
                             return "NOT_INCLUDED_ATT";
                         }
@@ -123,7 +123,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         return "SDTVariable";
 
                     default:
-                        if (!WillBeIncluded() || string.IsNullOrEmpty(LayoutSlotName))
+                        if (string.IsNullOrEmpty(LayoutSlotName) || !WillBeIncluded())
                         {
                             return "NOT_INCLUDED_VAR";
                         }
@@ -1256,9 +1256,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 case "LoadFromAttribute":
                     gridParent = this.GetParent<BaseGridNode>();
-                    value = (gridParent != null && (gridParent.DataProvider != null));
+                    value = (gridParent != null && (gridParent.BaseTrn != null));
                     // The boxed bool is never null, so this case always reports a default, true
-                    // only when the grid has a data provider.
+                    // only when the grid has a base transaction.
                     return (value != null);
 
                 case "LoadFromDataProvider":
