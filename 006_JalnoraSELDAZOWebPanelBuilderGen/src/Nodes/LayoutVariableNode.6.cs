@@ -496,7 +496,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (!Include)
             {
                 LayoutDefinitionVariableNode varDefinition = (this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName) as LayoutDefinitionVariableNode;
-                validDataSource = !varDefinition.Optional;
+                validDataSource = varDefinition != null && !varDefinition.Optional;
             }
 
             if (!validDataSource)
