@@ -314,7 +314,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return value != null;
                 case "LoadFromAttribute":
                     BaseGridNode parent = GetParent<BaseGridNode>();
-                    value = ((parent != null) && (parent.DataProvider != null));
+                    value = ((parent != null) && (parent.BaseTrn != null));
                     return value != null;
                 case "LoadFromDataProvider":
                     parent = GetParent<BaseGridNode>();
@@ -990,6 +990,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         /// </summary>
         public void AppendLoadEventInitializationCode(BaseGridNode.GridType_Enum grid_type, BaseGridNode gridNode, StringBuilder sb)
         {
+            // Variable-sourced slots also get an emptying statement. Booleans are set to False,
+            // and every other type uses SetEmpty().
+            if (Source == DynamicLayoutVariableSourceEnum.Variable)
+            {
+                if (DataType == eDBType.Boolean)
+                    sb.AppendLine("&" + (string)GetVariableNameFromId("Variable") + " = False");
+                else
+                    sb.AppendLine("&" + (string)GetVariableNameFromId("Variable") + ".SetEmpty()");
+            }
+
             switch (grid_type)
             {
                 case BaseGridNode.GridType_Enum.WithoutBaseTableForEachInfered:
@@ -1006,16 +1016,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         sb.AppendLine("&" + (string)GetVariableNameFromId("Variable") + " = &" + (string)gridNode.GetVariableNameFromId("DataProviderSdtItem") + "." + (string)GetVariableNameFromId("Variable"));
                     }
                     break;
-            }
-
-            // Variable-sourced slots also get an emptying statement. Booleans are set to False,
-            // and every other type uses SetEmpty().
-            if (Source == DynamicLayoutVariableSourceEnum.Variable)
-            {
-                if (DataType == eDBType.Boolean)
-                    sb.AppendLine("&" + (string)GetVariableNameFromId("Variable") + " = False");
-                else
-                    sb.AppendLine("&" + (string)GetVariableNameFromId("Variable") + ".SetEmpty()");
             }
         }
 
