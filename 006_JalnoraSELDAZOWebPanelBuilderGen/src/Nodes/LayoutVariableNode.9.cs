@@ -388,7 +388,7 @@
 
                     case DynamicLayoutVariableSourceEnum.Attribute:
                         {
-                            return Attribute.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
+                            return Attribute?.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
                         }
                 }
 
@@ -446,7 +446,7 @@
                 if (!this.Include)
                 {
                     var parent = (this.Parent as LayoutContentNode).GetLayoutDefinitionUIElements().Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
-                    mustBeDefined = !((LayoutDefinitionVariableNode)parent).Optional;
+                    mustBeDefined = parent != null && !((LayoutDefinitionVariableNode)parent).Optional;
                 }
 
                 if (!mustBeDefined)
@@ -1138,7 +1138,7 @@
                                 .Children
                                 .FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
 
-                return (this.Include || !((LayoutDefinitionVariableNode)parent).Optional);
+                return (this.Include || (parent != null && !((LayoutDefinitionVariableNode)parent).Optional));
             }
 
             bool IValidateNode.IsValid() { return base.IsValid(); }
