@@ -430,7 +430,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal void AppendLineSeparatorInitializtionCode(StringBuilder sb)
 		{
-			if (StartCollapsed)
+			if (StartCollapsed && this.Children.Count > 0)
 			{
 				// Hiding the content and setting the closed classes at start keeps the runtime
 				// state consistent with what the TitleClick toggle expects to find.
