@@ -460,9 +460,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Boolean.ToString gives "True" or "False", which the generated code must accept as
             // boolean literals.
             sb.AppendLine("&" + variableName + ".StartCollapsed = " + this.StartCollapsed.ToString());
-            // The label is inserted between double quotes without escaping, so a label containing
-            // a double quote breaks the generated code.
-            sb.AppendLine("&" + variableName + ".Title = \"" + this.Label + "\"");
+            // The label is inserted between double quotes, with any double quote in it doubled so
+            // the generated string literal stays intact.
+            sb.AppendLine("&" + variableName + ".Title = \"" + (this.Label ?? string.Empty).Replace("\"", "\"\"") + "\"");
             sb.AppendLine("&" + root.GetVariableNameFromId("LineSeparatorControlsList") + ".Add(&" + variableName + ")");
         }
 
