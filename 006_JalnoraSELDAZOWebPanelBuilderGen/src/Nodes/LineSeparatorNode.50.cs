@@ -570,9 +570,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine(string.Format("&{0}.AttachedControl = {1}.InternalName", newVariable, this.GetControlNameFromId("LineSeparatorContent")));
 			// The bool is written with .NET formatting, as True or False.
 			sb.AppendLine(string.Format("&{0}.StartCollapsed = {1}", newVariable, this.StartCollapsed));
-			// Label goes in between double quotes without escaping, so a quote in the title ends
-			// the literal early.
-			sb.AppendLine(string.Format("&{0}.Title = \"{1}\"", newVariable, this.Label));
+			// Label goes in between double quotes, with each double quote in the title doubled so
+			// the literal stays whole.
+			sb.AppendLine(string.Format("&{0}.Title = \"{1}\"", newVariable, (this.Label ?? string.Empty).Replace("\"", "\"\"")));
 			sb.AppendLine(string.Format("&{1}.Add(&{0})", newVariable, wfNode.GetVariableNameFromId("LineSeparatorControlsList")));
 		}
 	}
