@@ -356,7 +356,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// This assumes the grid is the first child. If the first child is the
 				// AttributesNode, the property returns null, which InternalValidateData reports as
 				// a missing grid.
-				return Children[0] as BaseGridNode;
+				return Children.Count > 0 ? Children[0] as BaseGridNode : null;
 			}
 		}
 
@@ -952,7 +952,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if(!AllowDragAndDrop)
 				return null;
 			if(method.InternalId == "SelectedGridDrop")
-				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			return null;
 		}
 		
