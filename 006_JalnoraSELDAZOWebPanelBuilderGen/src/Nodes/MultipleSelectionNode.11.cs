@@ -45,10 +45,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[ControlDef("MainMultipleSelectionResponsiveTable", ControlType_Enum.Table, ControlVisibilityType_Enum.Public, "MainMultipleSelectionResponsiveTable_{InternalName}", true)]
 	[ControlDef("SelectedItemsResponsiveTableContainer", ControlType_Enum.Table, ControlVisibilityType_Enum.Public, "SelectedItemsResponsiveTableContainer_{InternalName}", true)]
 	[ControlDef("SelectedItemsResponsiveTable", ControlType_Enum.Table, ControlVisibilityType_Enum.Public, "SelectedItemsResponsiveTable_{InternalName}", true)]
-	[ControlDef("AddItem", ControlType_Enum.Image, ControlVisibilityType_Enum.Public, "{InternalName}_Remove", true)]
+	[ControlDef("AddItem", ControlType_Enum.Image, ControlVisibilityType_Enum.Public, "{InternalName}_Add", true)]
 	[ControlDef("GridSelectedItems", ControlType_Enum.Image, ControlVisibilityType_Enum.Public, "SelectedGrid_{InternalName}", false)]
 	[ControlDef("SelectedItemsMainTable", ControlType_Enum.Table, ControlVisibilityType_Enum.Public, "SelectedUItemsMainTable_{InternalName}", true)]
-	[ControlDef("RemoveItem", ControlType_Enum.Image, ControlVisibilityType_Enum.Public, "{InternalName}_Add", true)]
+	[ControlDef("RemoveItem", ControlType_Enum.Image, ControlVisibilityType_Enum.Public, "{InternalName}_Remove", true)]
 	[MethodDef("IsInCollection", MethodType_Enum.BaseMethod, MethodVisibilityType_Enum.Public, "'IsInCollection({InternalName})'", false)]
 	[MethodDef("SelectedClick", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "&SelectedGridMultiRowItemSelected_{InternalName}.Click", true)]
 	[MethodDef("LoadOtherColumns", MethodType_Enum.BaseMethod, MethodVisibilityType_Enum.Private, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
@@ -266,9 +266,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// This assumes the grid is the first child. The value is null when the first child
-				// is something else, such as an attributes node.
-				return Children[0] as BaseGridNode;
+				// The value is null when the node has no grid child.
+				return this.GetChildByType<BaseGridNode>();
 			}
 		}
 
@@ -887,13 +886,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public string GetMethodParameters(MethodDefAttribute method)
 		{
 			// The Drop event takes parameters only when drag and drop is enabled. It receives the
-			// shown columns in grid order, and key-only columns are not passed.
+			// shown and key columns in grid order.
 			if(!AllowDragAndDrop)
 				return null;
 			switch(method.InternalId)
 			{
 				case "SelectedGridDrop":
-					return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+					return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			}
 
 			return null;
@@ -1008,6 +1007,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			SDT sdt = SDT.GetKBObject(FormDesignerPart.Model) as SDT;
+			if (sdt == null)
+			{
+				output.Add(new OutputError(LanviRa.Resources.Messages.MultipleSelectionSDTMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, LanviRa.Resources.Messages.SDT)));
+				return false;
+			}
 			if (!sdt.SDTStructure.Root.IsCollection)
 			{
 				output.Add(new OutputError(LanviRa.Resources.Messages.MultipleSelectionSDTRootMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, LanviRa.Resources.Messages.SDT)));
