@@ -305,9 +305,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         private BaseGridNode ChildGridNode
         {
-            // Only the first child is read as the grid. If that child is not a BaseGridNode, the
-            // result is null.
-            get { return this.Children.Count > 0 ? this.Children[0] as BaseGridNode : null; }
+            // The grid child is found by type, whatever its position. Without one, the result is
+            // null.
+            get { return this.GetChildByType<BaseGridNode>(); }
         }
 
         #region IGenerator Members
@@ -944,10 +944,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if (method.InternalId == "SelectedGridDrop")
             {
-                // Only columns shown in the selected grid become parameters, named by
+                // Columns shown in the selected grid and key columns become parameters, named by
                 // InternalName. These must match the &InternalName reads in
                 // GenerateSelectedGridDropMethod.
-                return String.Join(", ", from v in ChildGridNode.GridVariables where v.ShouldShowInSelectedGrid() select "&" + v.InternalName);
+                return String.Join(", ", from v in ChildGridNode.GridVariables where v.ShouldShowInSelectedGrid() || v.IsSelectedKey() select "&" + v.InternalName);
             }
 
             return null;
@@ -1017,7 +1017,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             yield return new FormVariable(new Variable(varPart) { Type = eDBType.LONGVARCHAR }, "XMLItems");
             yield return new FormVariable(new Variable(varPart) { Type = eDBType.Boolean }, "SelectedGrid_Reload");
             yield return new FormVariable(new Variable(varPart) { Type = eDBType.Boolean }, "SelectedGrid_MultiRowItemSelected");
-            yield return new FormVariable(new Variable(varPart) { Type = eDBType.VARCHAR }, "SelectedGrid_LoadCount");
+            yield return new FormVariable(new Variable(varPart) { Type = eDBType.NUMERIC }, "SelectedGrid_LoadCount");
 
             // SelectedCheckAll exists only when the new check-all is generated, matching the only
             // layouts and events that use it.
