@@ -35,6 +35,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[NodeDefinition("MultipleSelection", false, "LanviRa.Resources.Icons, WebPanel", typeof(Icons), ChildrenOrdered = false, InternalNameVisible = true)]
 
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.UserMethod, MethodVisibilityType_Enum.Internal, "'U_RemoveMultipleSelection({InternalName})'", false)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.UserMethod, MethodVisibilityType_Enum.Internal, "'U_AddMultipleSelection({InternalName})'", false)]
 	[VariableDef("Item", VariableVisibilityType_Enum.Public, "{InternalName}Item", true)]
 	[VariableDef("Items", VariableVisibilityType_Enum.Public, "{InternalName}Items", true)]
 	[VariableDef("XMLItems", VariableVisibilityType_Enum.Public, "XMLItems_{InternalName}", false)]
@@ -239,7 +240,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// The grid is taken as the first child; code calling this relies on a grid being added
 			// before any other child.
-			get { return (Children[0] as BaseGridNode); }
+			get { return Children.Count > 0 ? (Children[0] as BaseGridNode) : null; }
 		}
 
 		public string GetWebForm(WebFormPart webFormPart)
@@ -817,10 +818,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Parameters are generated only for the Drop event and only when drag and drop is on.
 			if (!AllowDragAndDrop)
 				return null;
-			// The Drop event receives one parameter per column shown in the selected grid, in
-			// grid-variable order, for example "&Name, &Code".
+			// The Drop event receives one parameter per column shown in the selected grid or
+			// selected as key, in grid-variable order, for example "&Name, &Code".
 			if (method.InternalId == "SelectedGridDrop")
-				return string.Join(", ", from IGridVariableNode v in ChildGridNode.GridVariables where v.ShouldShowInSelectedGrid() select "&" + v.InternalName);
+				return string.Join(", ", from IGridVariableNode v in ChildGridNode.GridVariables where v.ShouldShowInSelectedGrid() || v.IsSelectedKey() select "&" + v.InternalName);
 			return null;
 		}
 
