@@ -56,6 +56,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Web, "SelectedGrid_{InternalName}.Drop", true)]
 	[NodeDefinition("MultipleSelection", false, "LanviRa.Resources.Icons, WebPanel", typeof(Icons), InternalNameVisible = true, ChildrenOrdered = false)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Public, "'U_RemoveMultipleSelection({InternalName})'", false)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Public, "'U_AddMultipleSelection({InternalName})'", false)]
 	public class MultipleSelectionNode : BaseDesignerNode, IGetCommands, IWebFormGenerator, IMethodsGenerator, IVariablesGenerator, INodeIsVisibleProperty, INodeGetDefaultValue, IAbstractWebFormGenerator, IGetRowsCells
 	{
 		#region GET & SET
@@ -256,9 +257,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// This assumes the grid is the first child. The "as" cast yields null when the
-				// first child is not a grid, and InternalValidateData relies on that null.
-				return this.Children[0] as BaseGridNode;
+				// The grid may be at any child position. This yields null when there is no grid
+				// child, and InternalValidateData relies on that null.
+				return GetChildByType<BaseGridNode>();
 			}
 		}
 		#endregion
@@ -875,9 +876,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (method.InternalId == "SelectedGridDrop")
 			{
-				// The Drop event takes one parameter for each variable shown in the selected grid,
-				// separated by commas. For two shown variables A and B the list is "&A, &B".
-				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v =>
+				// The Drop event takes one parameter for each variable shown in the selected grid
+				// or used as a selected key, separated by commas. For two such variables A and B
+				// the list is "&A, &B".
+				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v =>
 					"&" + v.InternalName
 				));
 			}
