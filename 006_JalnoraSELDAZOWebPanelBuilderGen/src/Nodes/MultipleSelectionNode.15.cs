@@ -60,6 +60,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef("LoadOtherColumns", MethodType_Enum.MethodFixedRootName, MethodVisibilityType_Enum.Always, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
 	[MethodDef("IsInCollection", MethodType_Enum.MethodFixedRootName, MethodVisibilityType_Enum.PropertyDriven, "'IsInCollection({InternalName})'", false)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.MethodFixedRootName, MethodVisibilityType_Enum.Always, "'U_RemoveMultipleSelection({InternalName})'", false)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.MethodFixedRootName, MethodVisibilityType_Enum.Always, "'U_AddMultipleSelection({InternalName})'", false)]
 	public class MultipleSelectionNode : BaseDesignerNode, IGetCommands, IWebFormGenerator, IMethodsGenerator, IVariablesGenerator, INodeIsVisibleProperty, INodeGetDefaultValue, IAbstractWebFormGenerator, IGetRowsCells
 	{
 		[NodePropertyDefinition(NotNull = true)]
@@ -261,9 +262,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// Returns the first child cast to a grid node, or null when the first child isn't
-				// a grid. Every generator below relies on the grid being the first child.
-				return (Children[0] as BaseGridNode);
+				// Returns the grid child, or null when the node has no grid child. Every generator
+				// below relies on this grid.
+				return GetChildByType<BaseGridNode>();
 			}
 		}
 		public string GetWebForm(WebFormPart webFormPart)
@@ -839,9 +840,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				case "SelectedGridDrop":
 					// With drag and drop, the Drop event gets one parameter for each column shown
-					// in the selected grid, in grid order, named &InternalName. These are the
-					// names the drop handler reads when it fills &Item.
-					return String.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => String.Concat("&", v.InternalName)));
+					// in the selected grid or used as a selection key, in grid order, named
+					// &InternalName. These are the names the drop handler reads when it fills &Item.
+					return String.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => String.Concat("&", v.InternalName)));
 			}
 
 			return null;
