@@ -65,6 +65,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("LoadOtherColumns", MethodType_Enum.External, MethodVisibilityType_Enum.Always, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
     [MethodDef("SelectedGridLoad", MethodType_Enum.Internal, MethodVisibilityType_Enum.ByObject, "SelectedGrid_{InternalName}.Load", false)]
     [MethodDef("U_RemoveMultipleSelection", MethodType_Enum.External, MethodVisibilityType_Enum.Always, "'U_RemoveMultipleSelection({InternalName})'", false)]
+    [MethodDef("U_AddMultipleSelection", MethodType_Enum.External, MethodVisibilityType_Enum.Always, "'U_AddMultipleSelection({InternalName})'", false)]
     [MethodDef("IsInCollection", MethodType_Enum.External, MethodVisibilityType_Enum.ByObject, "'IsInCollection({InternalName})'", false)]
     [MethodDef("Add", MethodType_Enum.Internal, MethodVisibilityType_Enum.ByObject, "'Add({InternalName})'", true)]
     [MethodDef("Remove", MethodType_Enum.Internal, MethodVisibilityType_Enum.ByObject, "'Remove({InternalName})'", true)]
@@ -263,9 +264,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return properties;
         }
 
-        // The grid is assumed to be the first child. Callers check GetChildByType first, but an
-        // attributes node added before the grid would make this null.
-        private BaseGridNode ChildGridNode => this.Children[0] as BaseGridNode;
+        // The grid is found by type among the children, and is null when there is none.
+        private BaseGridNode ChildGridNode => GetChildByType<BaseGridNode>();
 
         public string GetWebForm(WebFormPart webFormPart)
         {
@@ -904,10 +904,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             if (AllowDragAndDrop && method.InternalId == "SelectedGridDrop")
             {
-                // The Drop event receives one parameter for each column shown in the selected
-                // grid, in grid-variable order. The assignments in the drop handler read these
+                // The Drop event receives one parameter for each key or shown column of the
+                // selected grid, in grid-variable order. The assignments in the drop handler read these
                 // same names. Returns null when drag and drop is off or for any other method.
-                return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+                return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
             }
             return null;
         }
@@ -1058,7 +1058,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 if (gridVar.IsSelectedKey() || gridVar.ShouldShowInSelectedGrid())
                 {
-                    string attributeName = gridVar.GetEffectiveVariableName();
+                    string attributeName = gridVar.InternalName;
                     bool found = false;
                     foreach (IStructureItem i in sdt.SDTStructure.Root.Items)
                     {
