@@ -42,10 +42,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
     // Designer node that lays out a source grid, add and remove images, and a grid of chosen
     // items. The chosen items are held in an SDT collection and round-tripped through the XMLItems
-    // variable between events. The child grid must be Children[0], because ChildGridNode reads
-    // that index directly.
+    // variable between events. ChildGridNode finds the child grid by type, wherever it sits among
+    // the children.
     [NodeDefinition("MultipleSelection", false, "LanviRa.Resources.Icons, WebPanel", typeof(Icons), InternalNameVisible = true, ChildrenOrdered = false)]
     [MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_RemoveMultipleSelection({InternalName})'", UseRegion = false)]
+    [MethodDef("U_AddMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_AddMultipleSelection({InternalName})'", UseRegion = false)]
     [MethodDef("SelectedGridLoad", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "SelectedGrid_{InternalName}.Load", UseRegion = false)]
     [MethodDef("IsInCollection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Public, "'IsInCollection({InternalName})'", UseRegion = false)]
     [MethodDef("CheckAll", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "&SelectedCheckAll_{InternalName}.Click", UseRegion = true)]
@@ -278,7 +279,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         private BaseGridNode ChildGridNode
         {
-            get { return this.Children[0] as BaseGridNode; }
+            get { return GetChildByType<BaseGridNode>(); }
         }
 
         // Classic layout: a single row holding the source grid, the remove and add images, and
@@ -927,9 +928,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             yield return new FormVariable(new Genexus.Common.Variable(varParts) { Type = eDBType.LONGVARCHAR }, "XMLItems");
             yield return new FormVariable(new Genexus.Common.Variable(varParts) { Type = eDBType.BOOLEAN }, "SelectedGrid_Reload");
             yield return new FormVariable(new Genexus.Common.Variable(varParts) { Type = eDBType.BOOLEAN }, "SelectedGrid_MultiRowItemSelected");
-            // The LoadCount variable is created as a character type even though the generated code
-            // uses it as a counter and index.
-            yield return new FormVariable(new Genexus.Common.Variable(varParts) { Type = eDBType.CHARACTER }, "SelectedGrid_LoadCount");
+            // The LoadCount variable is numeric because the generated code uses it as a counter
+            // and index.
+            yield return new FormVariable(new Genexus.Common.Variable(varParts) { Type = eDBType.NUMERIC }, "SelectedGrid_LoadCount");
 
             // The check-all variable exists only when the new check-all is generated. The CheckAll
             // and SelectedClick events return null in the other case.
