@@ -36,6 +36,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Automatic, "SelectedGrid_{InternalName}.Drop", true)]
 	[MethodDef("LoadOtherColumns", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Visible, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Visible, "'U_RemoveMultipleSelection({InternalName})'", false)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Visible, "'U_AddMultipleSelection({InternalName})'", false)]
 	[VariableDef("Item", VariableVisibilityType_Enum.Automatic, "{InternalName}Item", true)]
 	[VariableDef("XMLItems", VariableVisibilityType_Enum.Automatic, "XMLItems_{InternalName}", false)]
 	[MethodDef("CheckAll", MethodType_Enum.Event, MethodVisibilityType_Enum.Automatic, "&SelectedCheckAll_{InternalName}.Click", true)]
@@ -239,10 +240,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private BaseGridNode ChildGridNode
 		{
-			// Assumes the grid is the first child. GetSupportChildsTypes allows an AttributesNode
-			// too, so if that node is first, this returns null even though GetChildByType finds a
-			// grid.
-			get { return Children[0] as BaseGridNode; }
+			// Finds the grid child wherever it is. GetSupportChildsTypes allows an AttributesNode
+			// too, which may come before the grid.
+			get { return GetChildByType<BaseGridNode>(); }
 		}
 
 		public string GetWebForm(WebFormPart webFormPart)
@@ -738,7 +738,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!AllowDragAndDrop)
 				return null;
 			if (method.InternalId == "SelectedGridDrop")
-				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			return null;
 		}
 
@@ -871,9 +871,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if (varNode.IsSelectedKey() || varNode.ShouldShowInSelectedGrid())
 				{
-					// The effective variable name is the one the generated Add code reads from the
-					// source grid, so it must exist as a member of the SDT item.
-					string variableName = varNode.GetEffectiveVariableName();
+					// The internal name is the SDT item member the generated code assigns and
+					// reads, so it must exist as a member of the SDT item.
+					string variableName = varNode.InternalName;
 					bool found = false;
 					// Only leaf SDTItem entries directly under the root level are compared, and
 					// names must match exactly (ordinal, case-sensitive). A matching name nested
