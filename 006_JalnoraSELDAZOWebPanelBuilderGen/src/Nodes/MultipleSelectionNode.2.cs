@@ -240,7 +240,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             get
             {
-                return this.Children[0] as BaseGridNode;
+                return GetChildByType<BaseGridNode>();
             }
         }
 
@@ -945,8 +945,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             bool valid = true;
 
-            // ChildGridNode reads Children[0] only, so this test depends on the grid being the
-            // first child.
+            // ChildGridNode returns the grid child wherever it sits among the children, or null.
             if (ChildGridNode == null)
             {
                 output.Add(new OutputError(Messages.MultipleSelectionErrorChildGridNotFound, MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
