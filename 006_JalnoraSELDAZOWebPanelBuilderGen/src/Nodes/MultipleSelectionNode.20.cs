@@ -280,10 +280,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             get
             {
-                // Assumes the grid is the first child. GetSupportChildsTypes allows one grid and
+                // Returns the grid child wherever it sits. GetSupportChildsTypes allows one grid and
                 // one AttributesNode, and validation checks for null here before any generation
                 // step uses it.
-                return this.Children[0] as BaseGridNode;
+                return this.GetChildByType<BaseGridNode>();
             }
         }
 
@@ -567,9 +567,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         // column in the source grid.
                         props["ColumnClass"] = String.Join(" ", WebLayoutHelper.GetResponsiveColumnClasses(false, false, varNode.ShowInExtraSmall, varNode.ShowInSmall, varNode.ShowInMedium, varNode.ShowInLarge).ToArray());
 
-                        // ColVisible follows the source variable, so a hidden key is still present
+                        // ColVisible follows the selected-grid flag, so a hidden key is still present
                         // in the line for Remove to read.
-                        props["ColVisible"] = varNode.Visible;
+                        props["ColVisible"] = varNode.ShouldShowInSelectedGrid();
 
                         sb.Append(Jalnora.Genexus.Common.Helpers.WebLayout.SimpleGridVariable(varNode.SelectedVariableName, "Attribute_Grid", varNode.Description, null, props));
                     }
@@ -967,11 +967,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (!this.AllowDragAndDrop)
                 return null;
 
-            // The drop event receives the visible grid variables in grid order, for example
-            // "&Code, &Name". Key variables not shown in the selected grid are not passed.
+            // The drop event receives the visible and key grid variables in grid order, for example
+            // "&Code, &Name". Key variables not shown in the selected grid are also passed.
             if (method.InternalId == "SelectedGridDrop")
                 return string.Join(", ", (from v in this.ChildGridNode.GridVariables
-                                          where v.ShouldShowInSelectedGrid()
+                                          where v.ShouldShowInSelectedGrid() || v.IsSelectedKey()
                                           select "&" + v.InternalName).ToArray());
 
             return null;
