@@ -264,9 +264,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		return properties;
 	}
 
-	// Assumes the grid is the first child; callers check for a grid child first, but adding an
-	// attributes node first would make this null.
-	private BaseGridNode ChildGridNode { get { return this.Children[0] as BaseGridNode; } }
+	// The grid child, wherever it sits among the children; null when there is no grid child.
+	private BaseGridNode ChildGridNode { get { return this.GetChildByType<BaseGridNode>(); } }
 	#endregion Private
 
 	#region WebForm
@@ -871,12 +870,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     public string GetMethodParameters(MethodDefAttribute method)
     {
         // Only the Drop event takes parameters, and only when drag and drop is on; they are the
-        // source grid's shown variables in grid order, which must match the values the Drop code
+        // source grid's shown and key variables in grid order, which must match the values the Drop code
         // copies into the item.
         if (!AllowDragAndDrop)
             return null;
         if (method.InternalId == "SelectedGridDrop")
-            return string.Join(", ", ChildGridNode.GridVariables.Where(delegate(IGridVariableNode v) { return v.ShouldShowInSelectedGrid(); }).Select(delegate(IGridVariableNode v) { return "&" + v.InternalName; }));
+            return string.Join(", ", ChildGridNode.GridVariables.Where(delegate(IGridVariableNode v) { return v.ShouldShowInSelectedGrid() || v.IsSelectedKey(); }).Select(delegate(IGridVariableNode v) { return "&" + v.InternalName; }));
         return null;
     }
 
