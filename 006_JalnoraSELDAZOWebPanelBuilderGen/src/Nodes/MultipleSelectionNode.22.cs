@@ -53,6 +53,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef(WebPanelMethodsNames.LoadOtherColumns, MethodType_Enum.Client, MethodVisibilityType_Enum.Private, "'U_LoadSelectedGridRowVars({InternalName})'")]
     [MethodDef(WebPanelMethodsNames.CheckAll, MethodType_Enum.Event, MethodVisibilityType_Enum.ReadOnly, "&SelectedCheckAll_{InternalName}.Click", AlwaysGenerate = true)]
     [MethodDef(WebPanelMethodsNames.U_RemoveMultipleSelection, MethodType_Enum.Client, MethodVisibilityType_Enum.Private, "'U_RemoveMultipleSelection({InternalName})'")]
+    [MethodDef(WebPanelMethodsNames.U_AddMultipleSelection, MethodType_Enum.Client, MethodVisibilityType_Enum.Private, "'U_AddMultipleSelection({InternalName})'")]
     [MethodDef(WebPanelMethodsNames.SelectedClick, MethodType_Enum.Event, MethodVisibilityType_Enum.ReadOnly, "&SelectedGridMultiRowItemSelected_{InternalName}.Click", AlwaysGenerate = true)]
     [MethodDef(WebPanelMethodsNames.Remove, MethodType_Enum.Event, MethodVisibilityType_Enum.ReadOnly, "'Remove({InternalName})'", AlwaysGenerate = true)]
     [MethodDef(WebPanelMethodsNames.IsInCollection, MethodType_Enum.Client, MethodVisibilityType_Enum.ReadOnly, "'IsInCollection({InternalName})'")]
@@ -326,15 +327,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		/// <summary>
-		/// Assumes the grid is the first child. Children[0] is null-cast when another node type is
-		/// first and throws when there are no children.
+		/// Returns the grid child, whatever its position, or null when there is none.
 		/// </summary>
-		private BaseGridNode ChildGridNode => Children[0] as BaseGridNode;
+		private BaseGridNode ChildGridNode => GetChildByType<BaseGridNode>();
 
 		public String GetWebForm(WebFormPart webFormPart)
 		{
-			// The child grid's presence is checked by type, but ChildGridNode still reads
-			// Children[0].
+			// The child grid's presence is checked by type, as ChildGridNode also does.
 			if (GetChildByType<BaseGridNode>() != null)
 			{
                 StringBuilder sbHtml = new StringBuilder();
@@ -541,7 +540,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     columnProperties["ReturnOnClick"] = false;
                     columnProperties["ColReadOnly"] = true;
                     columnProperties["ColumnClass"] = String.Join(" ", WebLayoutHelper.GetResponsiveColumnClasses(false, false, varNode.ShowInExtraSmall, varNode.ShowInSmall, varNode.ShowInMedium, varNode.ShowInLarge).ToArray());
-                    columnProperties["ColVisible"] = varNode.Visible;
+                    columnProperties["ColVisible"] = varNode.ShouldShowInSelectedGrid();
                     sbHtml.Append(WebLayout.SimpleGridVariable(varNode.SelectedVariableName, "Attribute_Grid", varNode.Description, null, columnProperties));
                 }
             }
@@ -866,10 +865,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (method.InternalId == WebPanelMethodsNames.SelectedGridDrop)
 			{
-				// Only ShouldShowInSelectedGrid variables are passed. The drop body, however, also
-				// assigns key-only variables, which then take whatever value those variables
-				// already hold.
-				var parms = this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName);
+				// Key and ShouldShowInSelectedGrid variables are passed, matching the variables
+				// the drop body assigns.
+				var parms = this.ChildGridNode.GridVariables.Where(v => v.IsSelectedKey() || v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName);
 				return String.Join(", ", parms.ToArray());
 			}
 
@@ -987,11 +985,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return false;
 			}
 
-			// Unlike GetVariables, the result is not null-checked before use.
+			// As in GetVariables, an unresolved SDT is reported as an error.
 			SDT sdt = this.SDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
-			if (!sdt.SDTStructure.Root.IsCollection)
+			if (sdt == null || !sdt.SDTStructure.Root.IsCollection)
 			{
 				output.Add(new OutputError(LanviRa.Resources.Messages.MultipleSelectionSDTRootMustBeCollection, MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this, LanviRa.Resources.Messages.SDT) }));
+				if (sdt == null)
+					return false;
 				isValid = false;
 			}
 
