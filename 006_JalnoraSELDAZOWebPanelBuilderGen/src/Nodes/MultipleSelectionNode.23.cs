@@ -251,13 +251,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return controlProperties;
         }
 
-        // Assumes the grid is the first child. The add-grid commands run only on an empty node,
-        // which puts the grid in that position.
+        // Returns the grid child wherever it sits among the children, or null when there is none.
         private BaseGridNode ChildGridNode
         {
             get
             {
-                return this.Children[0] as BaseGridNode;
+                return this.GetChildByType<BaseGridNode>();
             }
         }
         #endregion
@@ -809,7 +808,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         // Only the Drop event takes parameters: the source-grid variables shown in the selected
-        // grid, passed by InternalName. This matches the names the Drop body reads.
+        // grid or used as selected keys, passed by InternalName. This matches the names the Drop
+        // body reads.
         public string GetMethodParameters(Jalnora.SELDAZO.Common.CodeParseHelper.MethodDefAttribute method)
         {
             if (AllowDragAndDrop == false)
@@ -819,7 +819,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if (method.InternalId == "SelectedGridDrop")
             {
-                return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(varNode => "&" + varNode.InternalName));
+                return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(varNode => "&" + varNode.InternalName));
             }
             return null;
         }
