@@ -55,6 +55,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [VariableDef("Item", VariableVisibilityType_Enum.PrivateNotVisible, "{InternalName}Item", true)]
     [VariableDef("XMLItems", VariableVisibilityType_Enum.PrivateNotVisible, "XMLItems_{InternalName}", false)]
     [MethodDef("CheckAll", MethodType_Enum.Event, MethodVisibilityType_Enum.PrivateNotVisible, "&SelectedCheckAll_{InternalName}.Click", true)]
+    [MethodDef("U_AddMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_AddMultipleSelection({InternalName})'", false)]
     [MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_RemoveMultipleSelection({InternalName})'", false)]
     [MethodDef("SelectedClick", MethodType_Enum.Event, MethodVisibilityType_Enum.PrivateNotVisible, "&SelectedGridMultiRowItemSelected_{InternalName}.Click", true)]
     [MethodDef("Remove", MethodType_Enum.Event, MethodVisibilityType_Enum.PrivateNotVisible, "'Remove({InternalName})'", true)]
@@ -248,7 +249,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         // This assumes the grid is the first child. An AttributesNode placed first would make this
         // null, even though GetChildByType would still find the grid.
-        private BaseGridNode ChildGridNode { get { return Children[0] as BaseGridNode; } }
+        private BaseGridNode ChildGridNode { get { return Children.Count > 0 ? Children[0] as BaseGridNode : null; } }
 
         public String GetWebForm(WebFormPart webFormPart)
         {
@@ -885,7 +886,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if(method.InternalId == "SelectedGridDrop")
             {
-                return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(varNode =>
+                return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(varNode =>
                     {
                         return string.Format("&{0}", varNode.InternalName);
                     }).ToArray());
