@@ -35,8 +35,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 			
 			public IEnumerable<IBaseDesignerNodeCommand> GetCommands()
 			{
-				// The commands that create a grid are offered only on an empty node, because the
-				// grid has to be the first child.
+				// The commands that create a grid are offered only on an empty node.
 				if ( this.Children.Count == 0 )
 				{
 					yield return new CommandAddGridFromTransaction();

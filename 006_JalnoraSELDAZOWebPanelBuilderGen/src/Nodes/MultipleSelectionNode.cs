@@ -48,6 +48,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef("SelectedGridLoad", MethodType_Enum.Event, MethodVisibilityType_Enum.Visible, "SelectedGrid_{InternalName}.Load", false)]
 	[MethodDef("LoadOtherColumns", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
 	[MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Visible, "SelectedGrid_{InternalName}.Drop", true)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_AddMultipleSelection({InternalName})'", false)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_RemoveMultipleSelection({InternalName})'", false)]
 
 	[VariableDef("XMLItems", VariableVisibilityType_Enum.Visible, "XMLItems_{InternalName}", false)]
@@ -245,9 +246,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             get
             {
-				// The source grid is assumed to be the first child, and all generation code reads
-				// it from there.
-				return (Children[0] as BaseGridNode);
+				// The source grid is found by type, wherever it stands among the children, and all
+				// generation code reads it from here.
+				return GetChildByType<BaseGridNode>();
             }
         }
 
@@ -471,7 +472,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					gridVariableProperties["ReturnOnClick"] = false;
 					gridVariableProperties["ColReadOnly"] = true;
 					gridVariableProperties["ColumnClass"] = string.Join(" ", WebLayoutHelper.GetResponsiveColumnClasses(false, false, varNode.ShowInExtraSmall, varNode.ShowInSmall, varNode.ShowInMedium, varNode.ShowInLarge).ToArray());
-					gridVariableProperties["ColVisible"] = varNode.Visible;
+					gridVariableProperties["ColVisible"] = varNode.ShouldShowInSelectedGrid();
 					sb.Append(WebLayoutHelper.SimpleGridVariable(varNode.SelectedVariableName, "Attribute_Grid", varNode.Description, null, gridVariableProperties));
 				}
 			}
@@ -858,9 +859,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if (method.InternalId == "SelectedGridDrop")
             {
-                // Only the columns shown in the selected grid become Drop parameters, in the order
-                // of the child grid's variables; the Drop body reads these same variables by name.
-                return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v =>
+                // The key columns and the columns shown in the selected grid become Drop parameters,
+                // in the order of the child grid's variables; the Drop body reads these same
+                // variables by name.
+                return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v =>
                     "&" + v.InternalName));
             }
 
@@ -997,8 +999,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
         }
 
-        // Validation stops at the first structural error, missing grid, wrong grid type or missing
-        // SDT member, because the later checks depend on it. The collection, key and
+        // Validation stops at the first structural error, missing grid, wrong grid type, missing
+        // SDT or missing SDT member, because the later checks depend on it. The collection, key and
         // visible-column errors are collected before that point.
         protected override bool InternalValidateData(OutputMessages output)
         {
@@ -1016,6 +1018,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return false;
             }
             SDT sdt = SDT.GetKBObject(FormDesignerPart.Model) as SDT;
+            if (sdt == null)
+            {
+                output.Add(new OutputError(Messages.MultipleSelectionSDTMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, Messages.SDT)));
+                return false;
+            }
 
             if (!sdt.SDTStructure.Root.IsCollection)
             {
