@@ -481,6 +481,34 @@ namespace Tests
             Assert.Equal("False: Multiple selection SDT must be collection with same name as grid.", validated[1]);
         }
 
+        [Fact]
+        public void LayoutContentKeyVariable_LeftOut_ShowsTheLeftOutIcon_AndIsSavedUndeclared()
+        {
+            // The key variable a content on a transaction adds fills no slot: left out, the designer's tree shows its left-out icon,
+            // and it is not declared (the tree and the save's validation met its missing slot); the slot's variable is.
+            Assert.Equal("InvisibleVar", InStart(d => d.LeftOutKeyVariableOfALayoutContent(false))[0]);
+            string[] variables = InStart(d => d.LeftOutKeyVariableOfALayoutContent(true));
+            Assert.Contains("CustomerName", variables);
+            Assert.DoesNotContain("CustomerId", variables);
+        }
+
+        [Fact]
+        public void LayoutGrid_OnATransaction_WithItsKeyVariableAlone_IsNotACalculatedGrid()
+        {
+            // The key variable loads from its attribute by default: the grid is a for each on Customer, not one of computed rows
+            // (whose start and refresh reload it).
+            string events = InStart(d => d.GenerateLayoutGridOfItsKeyVariableAlone())[0];
+            Assert.Contains("Event LayoutGrid.Load", events);
+            Assert.DoesNotContain("&Reload_LayoutGrid = True", events);
+        }
+
+        [Fact]
+        public void LayoutGrid_OnADataProvider_LoadsItsVariableFromTheDataProviderOnly()
+        {
+            // The inference sets the slot variable's own flag, as the property grid reads it, and not the one of the attribute.
+            Assert.Equal(new[] { "LoadFromAttribute=False", "LoadFromDataProvider=True" }, InStart(d => d.LoadingFlagsOfALayoutGridVariableOnADataProvider()));
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -1275,6 +1303,82 @@ namespace Tests
                 validated[i] = part.Validate(output) + ": " + string.Join(" / ", output.Select(m => m.Text));
             }
             return validated;
+        });
+
+        // A node type the web panel designer keeps internal, by its name.
+        static Type WebNode(string name) => typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes." + name, true);
+
+        // The given layout content (its variables taken as variables) laid out by a new web layout of the given type (Detail
+        // or Grid) holding one slot: Name, a variable slot that prefers the description attribute, or Title, a text block.
+        void LayOut(BaseDesignerNode content, string type, bool variableSlot)
+        {
+            string slot = variableSlot ? "LayoutDefinitionVariableNode InternalName='Name' PreferDescriptionAttribute='True'" : "LayoutDefinitionTextblockNode InternalName='Title'";
+            var e = new System.Xml.XmlDocument();
+            e.LoadXml("<Object name='CardLayoutWeb'><Part type='WebForm'>&lt;GxMultiForm&gt;&lt;Form&gt;&lt;table controlName='UserRegion'&gt;"
+                + (type == "Grid" ? "&lt;grid controlName='Grid'&gt;&lt;table controlName='GridTable' /&gt;&lt;/grid&gt;" : "") + "&lt;/table&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part>"
+                + "<Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
+                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout' Title='Card' LayoutType='" + type + "'>"
+                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout'><Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes." + slot + " />"
+                + "</Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode></Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>]]></Part></Object>");
+            KBObject layout = KBObject.Create(m_kb.DesignModel, Artech.Genexus.Common.ObjClass.WebPanel);
+            layout.SetPropertyValue("SELDAZOObjectDesigner_IsDesignerDynamicLayout", true);
+            KBObjectXml.ReadInto(e.DocumentElement, layout);
+            layout.Save();
+            var laidOut = (Web.LayoutContentNode)content;
+            laidOut.DefaultSource = Web.DynamicLayoutVariableSourceEnum.Variable;
+            laidOut.DynamicLayout = new KBObjectReference(layout);
+            laidOut.OnDynamicLayoutChanged();
+        }
+
+        // The sample's panel, laid out by CustomerLayout, with a content on the transaction Customer laid out by a web layout
+        // of the variable slot Name; the content adds the key variable CustomerId, which is left out. Returns the icon the
+        // designer's tree shows for it or, saved, the panel's variables.
+        public string[] LeftOutKeyVariableOfALayoutContent(bool save) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            ((Web.WebFormNode)part.RootElement).LayoutObject = new KBObjectReference(Get("CustomerLayout"));
+            BaseDesignerNode content = Add(part.RootElement, typeof(Web.LayoutContentNode));
+            content.Attributes.SetPropertyValue("BaseTrn", new KBObjectReference(Get("Customer")));
+            LayOut(content, "Detail", true);
+            BaseDesignerNode key = content.Children.Single(n => n.InternalName == "CustomerId");
+            key.Attributes.SetPropertyValue("Include", false);
+            if (!save)
+                return new[] { key.ImageName };
+            Save(part);
+            return panel.Variables.Variables.Select(v => v.Name).ToArray();
+        });
+
+        // The sample's panel, laid out by CustomerLayout, with a grid on the transaction Customer laid out by a web grid layout
+        // of the text block Title alone; its content adds the key variable CustomerId. Saved: its events.
+        public string[] GenerateLayoutGridOfItsKeyVariableAlone() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            ((Web.WebFormNode)part.RootElement).LayoutObject = new KBObjectReference(Get("CustomerLayout"));
+            BaseDesignerNode grid = Add(part.RootElement, WebNode("LayoutGridNode"));
+            grid.Attributes.SetPropertyValue("BaseTrn", new KBObjectReference(Get("Customer")));
+            LayOut(grid.GetChildByType<Web.LayoutContentNode>(), "Grid", false);
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        // A grid of the sample's panel on the data provider CustomerData, whose output is the transaction Customer, laid out by
+        // a web grid layout of the variable slot Name: the loading flags of the slot's variable, read as the property grid reads them.
+        public string[] LoadingFlagsOfALayoutGridVariableOnADataProvider() => Reported(() =>
+        {
+            OpenSample();
+            KBObject data = Get("CustomerData");
+            data.SetPropertyValue("OutputSDT", new KBObjectReference(Get("Customer")));
+            BaseDesignerNode grid = Add(((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>().RootElement, WebNode("LayoutGridNode"));
+            grid.Attributes.SetPropertyValue("DataProvider", new KBObjectReference(data));
+            BaseDesignerNode content = grid.GetChildByType<Web.LayoutContentNode>();
+            LayOut(content, "Grid", true);
+            BaseDesignerNode name = content.Children.Single();
+            return name.Attributes.GetProperties().Cast<System.ComponentModel.PropertyDescriptor>().Where(p => p.Name.StartsWith("LoadFrom"))
+                .Select(p => p.Name + "=" + p.GetValue(name.Attributes)).ToArray();
         });
     }
 }

@@ -206,8 +206,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [NodePropertyDefinition]
         public bool LoadFromDataProvider
         {
-            get { return GetPropertyValue<bool>(LoadFromAttributePropertyName); }
-            set { SetPropertyValue(LoadFromAttributePropertyName, value); }
+            get { return GetPropertyValue<bool>(LoadFromDataProviderPropertyName); }
+            set { SetPropertyValue(LoadFromDataProviderPropertyName, value); }
         }
 
         [KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.Attribute), AllowNone=false, AllowMissingObject=false)]
@@ -362,7 +362,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         var content = Parent as LayoutContentNode;
                         return (value = content.DefaultSource) != null;
                     }
-                // Both loading flags default to true only inside a grid that has a data provider.
+                // Each loading flag defaults to true inside a grid that has its source: a data
+                // provider for LoadFromDataProvider, a base transaction for LoadFromAttribute.
                 case LoadFromDataProviderPropertyName:
                     {
                         BaseGridNode grid = GetParent<BaseGridNode>();
@@ -372,7 +373,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case LoadFromAttributePropertyName:
                     {
                         BaseGridNode grid = GetParent<BaseGridNode>();
-                        value = (grid != null && grid.DataProvider != null);
+                        value = (grid != null && grid.BaseTrn != null);
                         return true;
                     }
                 case SdtPropertyName:
@@ -506,7 +507,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 var contentNode = Parent as LayoutContentNode;
                 var definitionNode = contentNode.GetLayoutDefinitionUIElements();
                 var relatedSlotInDefinition = definitionNode?.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
-                isValid = !relatedSlotInDefinition.Optional;
+                isValid = relatedSlotInDefinition?.Optional == false;
             }
 
             if (isValid)
@@ -920,7 +921,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             var contentNode = Parent as LayoutContentNode;
             var definitionNode = contentNode.GetLayoutDefinitionUIElements();
             var relatedSlotInDefinition = definitionNode?.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
-            return Include || !(relatedSlotInDefinition as LayoutDefinitionVariableNode).Optional;
+            return Include || (relatedSlotInDefinition as LayoutDefinitionVariableNode)?.Optional == false;
         }
         #endregion
 
