@@ -517,6 +517,29 @@ namespace Tests
             Assert.Equal(listed.Groups[1].Value, names.Length.ToString());
             return names;
         }
+
+        [Fact]
+        public void UpdateRelatedPanels_OfAWebLayout_UpdatesItsContentBesideContentsWithoutALayout()
+        {
+            // A web layout changed since its panel's content followed it; the panel also holds a content of a deleted layout and one of no layout yet (the command threw).
+            int layout = File.ReadAllText(Path.Combine(StartDomain.HostDir, "sample.kb.xml")).Split(new[] { "<Object " }, StringSplitOptions.None).Length;
+            const string Key = "a7e1c0de-0000-4000-8000-000000000011:";
+            string Node(string type, string attributes, string children = "") => $"<Jalnora.SELDAZO.WebPanelBuilderGen.{type} {attributes}>{children}</Jalnora.SELDAZO.WebPanelBuilderGen.{type}>";
+            string objects = "<Object type='DynamicLayoutWeb' name='CardLayoutWeb'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
+                + Node("LayoutNodes.LayoutDefinitionRootNode", "InternalName='WebDynamicLayout' Title='Card' DynamicLayoutVersion='1'",
+                    Node("LayoutNodes.LayoutDefinitionUIElementsNode", "InternalName='Layout'", Node("LayoutNodes.LayoutDefinitionTextblockNode", "InternalName='Title'")))
+                + "</FormDesignerData>]]></Part></Object><Object type='WebPanel' name='CardWebPanel'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='562b39a3-dde2-4349-9252-e9e69090c53e' GeneratorVersion='14.5'>"
+                + Node("Nodes.WebFormNode", $"InternalName='WebForm' ResponsiveLayoutObject='{Key}11'",
+                    Node("Nodes.LayoutGridNode", "InternalName='GoneGrid'", Node("Nodes.LayoutContentNode", $"InternalName='Gone' DynamicLayout='{Key}{layout + 2}'"))
+                    + Node("Nodes.LayoutGridNode", "InternalName='CardGrid'", Node("Nodes.LayoutContentNode", $"InternalName='Card' DynamicLayout='{Key}{layout}'"))
+                    + Node("Nodes.LayoutContentNode", "InternalName='Other'"))
+                + "</FormDesignerData>]]></Part></Object>";
+
+            string output = StartDomain.Run(null, objects, out string kb, "open", "CardLayoutWeb", "UpdateRelatedPanels");
+
+            Assert.True(output.Contains("Ran UpdateRelatedPanels"), output);
+            Assert.Matches("LayoutContentNode InternalName=\"Card\"[^&]*&gt;&lt;Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.TextBlockNode [^&]*LayoutSlotName=\"Title\"", kb);
+        }
     }
 
     /// <summary>The start's packages and the sample, in a domain of the start's folder; each method returns what was written.</summary>

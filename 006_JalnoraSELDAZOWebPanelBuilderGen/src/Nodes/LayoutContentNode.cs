@@ -279,9 +279,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private bool GetDynamicLayoutUsesResponsiveGrid()
 		{
-			if (DynamicLayout != null)
+			WebPanel layoutObject = (WebPanel)DynamicLayout?.GetKBObject(this.FormDesignerPart.Model);
+			if (layoutObject != null)
 			{
-				string webpanelXML = ((WebPanel)DynamicLayout.GetKBObject(this.FormDesignerPart.Model)).Parts.Get<WebFormPart>().EditableContent;
+				string webpanelXML = layoutObject.Parts.Get<WebFormPart>().EditableContent;
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(webpanelXML);
 				XmlAttribute att = doc.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
@@ -335,9 +336,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private int GetColumnsForScreenSize(string propName)
 		{
-			if (DynamicLayout != null)
+			WebPanel layoutObject = (WebPanel)DynamicLayout?.GetKBObject(this.FormDesignerPart.Model);
+			if (layoutObject != null)
 			{
-				string webpanelXML = ((WebPanel)DynamicLayout.GetKBObject(this.FormDesignerPart.Model)).Parts.Get<WebFormPart>().EditableContent;
+				string webpanelXML = layoutObject.Parts.Get<WebFormPart>().EditableContent;
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(webpanelXML);
 				XmlAttribute att = doc.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
@@ -386,7 +388,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		public void OnDynamicLayoutChanged()
 		{
-			LayoutDefinitionRootNode layoutRootElement = ((WebPanel)DynamicLayout.GetKBObject(this.FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement as LayoutDefinitionRootNode;
+			WebPanel layoutObject = (WebPanel)DynamicLayout?.GetKBObject(this.FormDesignerPart.Model);
+			// A content whose layout is not chosen yet, or was deleted since, has no slots to follow.
+			if (layoutObject == null)
+				return;
+			LayoutDefinitionRootNode layoutRootElement = layoutObject.Parts.Get<FormDesignerPart>().RootElement as LayoutDefinitionRootNode;
 			if (layoutRootElement.StructureVersionNumber != LastDynamicLayoutStructureVersionNumber)
 			{
 				LayoutDefinitionUIElementsNode uiElementsNode = layoutRootElement.GetChildByType<LayoutDefinitionUIElementsNode>();
