@@ -540,6 +540,13 @@ namespace Tests
             Assert.True(output.Contains("Ran UpdateRelatedPanels"), output);
             Assert.Matches("LayoutContentNode InternalName=\"Card\"[^&]*&gt;&lt;Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.TextBlockNode [^&]*LayoutSlotName=\"Title\"", kb);
         }
+
+        [Fact]
+        public void LineSeparator_OfASmartphoneForm_TitlesItsControlWithItsWholeTitle()
+        {
+            // A separator whose title holds quotes: its start code sets the title as one string (the quotes ended the string).
+            Assert.Contains(".Title = \"Say \" + '\"' + \"hi\" + '\"' + \"\"", InStart(d => d.GenerateSmartphoneLineSeparator("Say \"hi\""))[0]);
+        }
     }
 
     /// <summary>The start's packages and the sample, in a domain of the start's folder; each method returns what was written.</summary>
@@ -1402,6 +1409,20 @@ namespace Tests
             BaseDesignerNode name = content.Children.Single();
             return name.Attributes.GetProperties().Cast<System.ComponentModel.PropertyDescriptor>().Where(p => p.Name.StartsWith("LoadFrom"))
                 .Select(p => p.Name + "=" + p.GetValue(name.Attributes)).ToArray();
+        });
+
+        // The sample's panel under the Smartphone form generator with a line separator of the given title holding a text block, saved: its events.
+        public string[] GenerateSmartphoneLineSeparator(string title) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            UseClassicLayout(part, Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.Smartphone);
+            var separator = (Web.LineSeparatorNode)Add(part.RootElement, typeof(Web.LineSeparatorNode));
+            separator.Label = title;
+            Add(separator, typeof(Web.TextBlockNode));
+            Save(part);
+            return new[] { panel.Events.Source };
         });
     }
 }

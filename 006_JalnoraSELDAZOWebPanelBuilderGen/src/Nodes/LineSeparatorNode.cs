@@ -575,7 +575,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendLine(string.Format("&{0}.AttachedControl = {1}.InternalName", completeVariableName, GetControlNameFromId("LineSeparatorContent")));
 			// A bool is formatted through ToString, so the emitted text is "True" or "False".
 			sb.AppendLine(string.Format("&{0}.StartCollapsed = {1}", completeVariableName, this.StartCollapsed));
-			sb.AppendLine(string.Format("&{0}.Title = \"{1}\"", completeVariableName, this.Label));
+			sb.AppendLine(string.Format("&{0}.Title = {1}", completeVariableName, LanviRa.Utils.Helpers.Strings.DelimitText(this.Label)));
 			// The placeholders are intentionally swapped: {1} is the list variable and {0} is the
 			// item, giving "&List.Add(&Item)".
 			sb.AppendLine(string.Format("&{1}.Add(&{0})", completeVariableName, webForm.GetVariableNameFromId("LineSeparatorControlsList")));
