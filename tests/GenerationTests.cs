@@ -448,6 +448,67 @@ namespace Tests
             Assert.Empty(CodeChecks.Undefined(InStart(d => d.GenerateWithNumericRangeSliderFilter())[0]));
         }
 
+        [Fact]
+        public void MultipleSelection_OfDragAndDrop_IsSavedWithItsAddSubroutine_ItsKeyDropped_AndHiddenInTheSelectedGrid()
+        {
+            // Its add and drop events call its add subroutine, which the save defines (it stopped on the method it had not
+            // declared); the drop takes the key as well as the column shown, as its body reads both; the selected grid of the
+            // responsive form hides the key not marked to show there, as the classic form does.
+            string[] parts = InStart(d => d.GenerateMultipleSelection(false));
+            Assert.Contains("Sub 'U_AddMultipleSelection(MultipleSelection)'", parts[1]);
+            Assert.Empty(CodeChecks.Undefined(parts[1]));
+            Assert.Contains("Event SelectedGrid_MultipleSelection.Drop(&Code, &Name)", parts[1]);
+            Assert.Matches("attribute=\"&amp;S_Code\"[^>]* ColVisible=\"False\"", parts[0]);
+            Assert.Matches("attribute=\"&amp;S_Name\"[^>]* ColVisible=\"True\"", parts[0]);
+        }
+
+        [Fact]
+        public void MultipleSelection_WhoseAttributesComeBeforeItsGrid_IsSaved()
+        {
+            // Its children are in no order: its grid, after its attributes, is still its source grid (the save took its first child
+            // for the grid, and failed).
+            string form = InStart(d => d.GenerateMultipleSelection(true))[0];
+            Assert.Contains("ControlName=\"Attributes\"", form);
+            Assert.Contains("<simplegrid controlName=\"SelectedGrid_MultipleSelection\"", form);
+        }
+
+        [Fact]
+        public void MultipleSelection_WithoutItsGridOrItsSDT_IsInvalid()
+        {
+            // Its validation reports each instead of throwing.
+            string[] validated = InStart(d => d.ValidateMultipleSelectionWithoutItsGridOrSDT());
+            Assert.Equal("False: Child grid not found", validated[0]);
+            Assert.Equal("False: Multiple selection SDT must be collection with same name as grid.", validated[1]);
+        }
+
+        [Fact]
+        public void LayoutContentKeyVariable_LeftOut_ShowsTheLeftOutIcon_AndIsSavedUndeclared()
+        {
+            // The key variable a content on a transaction adds fills no slot: left out, the designer's tree shows its left-out icon,
+            // and it is not declared (the tree and the save's validation met its missing slot); the slot's variable is.
+            Assert.Equal("InvisibleVar", InStart(d => d.LeftOutKeyVariableOfALayoutContent(false))[0]);
+            string[] variables = InStart(d => d.LeftOutKeyVariableOfALayoutContent(true));
+            Assert.Contains("CustomerName", variables);
+            Assert.DoesNotContain("CustomerId", variables);
+        }
+
+        [Fact]
+        public void LayoutGrid_OnATransaction_WithItsKeyVariableAlone_IsNotACalculatedGrid()
+        {
+            // The key variable loads from its attribute by default: the grid is a for each on Customer, not one of computed rows
+            // (whose start and refresh reload it).
+            string events = InStart(d => d.GenerateLayoutGridOfItsKeyVariableAlone())[0];
+            Assert.Contains("Event LayoutGrid.Load", events);
+            Assert.DoesNotContain("&Reload_LayoutGrid = True", events);
+        }
+
+        [Fact]
+        public void LayoutGrid_OnADataProvider_LoadsItsVariableFromTheDataProviderOnly()
+        {
+            // The inference sets the slot variable's own flag, as the property grid reads it, and not the one of the attribute.
+            Assert.Equal(new[] { "LoadFromAttribute=False", "LoadFromDataProvider=True" }, InStart(d => d.LoadingFlagsOfALayoutGridVariableOnADataProvider()));
+        }
+
         // The names the save's output lists under its count of new methods in the panel; the count is checked against them.
         static string[] NewMethods(string output, string panel)
         {
@@ -455,6 +516,36 @@ namespace Tests
             string[] names = listed.Groups[2].Value.Split(new[] { ", " }, StringSplitOptions.None);
             Assert.Equal(listed.Groups[1].Value, names.Length.ToString());
             return names;
+        }
+
+        [Fact]
+        public void UpdateRelatedPanels_OfAWebLayout_UpdatesItsContentBesideContentsWithoutALayout()
+        {
+            // A web layout changed since its panel's content followed it; the panel also holds a content of a deleted layout and one of no layout yet (the command threw).
+            int layout = File.ReadAllText(Path.Combine(StartDomain.HostDir, "sample.kb.xml")).Split(new[] { "<Object " }, StringSplitOptions.None).Length;
+            const string Key = "a7e1c0de-0000-4000-8000-000000000011:";
+            string Node(string type, string attributes, string children = "") => $"<Jalnora.SELDAZO.WebPanelBuilderGen.{type} {attributes}>{children}</Jalnora.SELDAZO.WebPanelBuilderGen.{type}>";
+            string objects = "<Object type='DynamicLayoutWeb' name='CardLayoutWeb'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
+                + Node("LayoutNodes.LayoutDefinitionRootNode", "InternalName='WebDynamicLayout' Title='Card' DynamicLayoutVersion='1'",
+                    Node("LayoutNodes.LayoutDefinitionUIElementsNode", "InternalName='Layout'", Node("LayoutNodes.LayoutDefinitionTextblockNode", "InternalName='Title'")))
+                + "</FormDesignerData>]]></Part></Object><Object type='WebPanel' name='CardWebPanel'><Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='562b39a3-dde2-4349-9252-e9e69090c53e' GeneratorVersion='14.5'>"
+                + Node("Nodes.WebFormNode", $"InternalName='WebForm' ResponsiveLayoutObject='{Key}11'",
+                    Node("Nodes.LayoutGridNode", "InternalName='GoneGrid'", Node("Nodes.LayoutContentNode", $"InternalName='Gone' DynamicLayout='{Key}{layout + 2}'"))
+                    + Node("Nodes.LayoutGridNode", "InternalName='CardGrid'", Node("Nodes.LayoutContentNode", $"InternalName='Card' DynamicLayout='{Key}{layout}'"))
+                    + Node("Nodes.LayoutContentNode", "InternalName='Other'"))
+                + "</FormDesignerData>]]></Part></Object>";
+
+            string output = StartDomain.Run(null, objects, out string kb, "open", "CardLayoutWeb", "UpdateRelatedPanels");
+
+            Assert.True(output.Contains("Ran UpdateRelatedPanels"), output);
+            Assert.Matches("LayoutContentNode InternalName=\"Card\"[^&]*&gt;&lt;Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.TextBlockNode [^&]*LayoutSlotName=\"Title\"", kb);
+        }
+
+        [Fact]
+        public void LineSeparator_OfASmartphoneForm_TitlesItsControlWithItsWholeTitle()
+        {
+            // A separator whose title holds quotes: its start code sets the title as one string (the quotes ended the string).
+            Assert.Contains(".Title = \"Say \" + '\"' + \"hi\" + '\"' + \"\"", InStart(d => d.GenerateSmartphoneLineSeparator("Say \"hi\""))[0]);
         }
     }
 
@@ -1184,6 +1275,152 @@ namespace Tests
             var filter = grid.GetChildByType<Web.FiltersNode>().SelectElements<Web.VariableNode>(".//Variable").First();
             filter.Type = Jalnora.SELDAZO.Common.FilterType.NumericRange;
             filter.NumericRangeManualInputType = Jalnora.SELDAZO.Common.ManualInputType_Enum.Slider;
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        // The sample's panel with a multiple selection of drag and drop (its attributes added first, if asked) whose grid holds two
+        // variables: Code, its selected key not shown in the selected grid, and Name, shown there. Saved: its form, events and variables.
+        public string[] GenerateMultipleSelection(bool attributesFirst) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            AddMultipleSelection(part, attributesFirst);
+            Save(part);
+            return new[] { panel.WebForm.EditableContent, panel.Events.Source, string.Join(",", panel.Variables.Variables.Select(v => v.Name)) };
+        });
+
+        // That multiple selection, with its images and its data SDT, GridSDT, generated by the designer's command.
+        BaseDesignerNode AddMultipleSelection(FormDesignerPart part, bool attributesFirst)
+        {
+            var selection = (Web.MultipleSelectionNode)Add(part.RootElement, typeof(Web.MultipleSelectionNode));
+            if (attributesFirst)
+                Add(selection, typeof(Web.AttributesNode));
+            BaseDesignerNode columns = Add(selection, typeof(Web.GridNode)).GetChildByType<Web.GridColumnsNode>();
+            var code = (Web.VariableNode)Add(columns, typeof(Web.VariableNode));
+            code.InternalName = "Code";
+            code.BasedOn = new Jalnora.SELDAZO.Common.Types.BasedOnReference(Get("CustomerId").Key);
+            code.LoadFromAttribute = false;
+            code.SelectedKey = true;
+            var name = (Web.VariableNode)Add(columns, typeof(Web.VariableNode));
+            name.InternalName = "Name";
+            name.BasedOn = new Jalnora.SELDAZO.Common.Types.BasedOnReference(Get("CustomerName").Key);
+            name.LoadFromAttribute = false;
+            name.ShowInSelectedGrid = true;
+            selection.AllowDragAndDrop = true;
+            selection.AddImage = selection.RemoveImage = new KBObjectReference(Get("K2BActionAdd"));
+            object command = Activator.CreateInstance(typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Commands.CommandGenerateDataSDT", true));
+            command.GetType().GetMethod("Exec").Invoke(command, new object[] { selection, null });
+            return selection;
+        }
+
+        // The panel's validation, as the designer's reapply runs it before saving each panel, on that multiple selection once its
+        // grid is removed and once its SDT is deleted: for each, whether valid and the messages.
+        public string[] ValidateMultipleSelectionWithoutItsGridOrSDT() => Reported(() =>
+        {
+            var validated = new string[2];
+            for (int i = 0; i < 2; i++)
+            {
+                OpenSample();
+                FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+                BaseDesignerNode selection = AddMultipleSelection(part, false);
+                if (i == 0)
+                    selection.RemoveChild(selection.Children.First());
+                else
+                    Get("GridSDT").Delete();
+                var output = new Artech.Common.Diagnostics.OutputMessages();
+                validated[i] = part.Validate(output) + ": " + string.Join(" / ", output.Select(m => m.Text));
+            }
+            return validated;
+        });
+
+        // A node type the web panel designer keeps internal, by its name.
+        static Type WebNode(string name) => typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes." + name, true);
+
+        // The given layout content (its variables taken as variables) laid out by a new web layout of the given type (Detail
+        // or Grid) holding one slot: Name, a variable slot that prefers the description attribute, or Title, a text block.
+        void LayOut(BaseDesignerNode content, string type, bool variableSlot)
+        {
+            string slot = variableSlot ? "LayoutDefinitionVariableNode InternalName='Name' PreferDescriptionAttribute='True'" : "LayoutDefinitionTextblockNode InternalName='Title'";
+            var e = new System.Xml.XmlDocument();
+            e.LoadXml("<Object name='CardLayoutWeb'><Part type='WebForm'>&lt;GxMultiForm&gt;&lt;Form&gt;&lt;table controlName='UserRegion'&gt;"
+                + (type == "Grid" ? "&lt;grid controlName='Grid'&gt;&lt;table controlName='GridTable' /&gt;&lt;/grid&gt;" : "") + "&lt;/table&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part>"
+                + "<Part type='0b6c8a65-e172-4196-a2b6-abd64ebd96d6'><![CDATA[<FormDesignerData GeneratorId='bd7c4dea-c08c-498e-9f27-00d0e8a2c8c6' GeneratorVersion='14.5'>"
+                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode InternalName='WebDynamicLayout' Title='Card' LayoutType='" + type + "'>"
+                + "<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode InternalName='Layout'><Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes." + slot + " />"
+                + "</Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode></Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode></FormDesignerData>]]></Part></Object>");
+            KBObject layout = KBObject.Create(m_kb.DesignModel, Artech.Genexus.Common.ObjClass.WebPanel);
+            layout.SetPropertyValue("SELDAZOObjectDesigner_IsDesignerDynamicLayout", true);
+            KBObjectXml.ReadInto(e.DocumentElement, layout);
+            layout.Save();
+            var laidOut = (Web.LayoutContentNode)content;
+            laidOut.DefaultSource = Web.DynamicLayoutVariableSourceEnum.Variable;
+            laidOut.DynamicLayout = new KBObjectReference(layout);
+            laidOut.OnDynamicLayoutChanged();
+        }
+
+        // The sample's panel, laid out by CustomerLayout, with a content on the transaction Customer laid out by a web layout
+        // of the variable slot Name; the content adds the key variable CustomerId, which is left out. Returns the icon the
+        // designer's tree shows for it or, saved, the panel's variables.
+        public string[] LeftOutKeyVariableOfALayoutContent(bool save) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            ((Web.WebFormNode)part.RootElement).LayoutObject = new KBObjectReference(Get("CustomerLayout"));
+            BaseDesignerNode content = Add(part.RootElement, typeof(Web.LayoutContentNode));
+            content.Attributes.SetPropertyValue("BaseTrn", new KBObjectReference(Get("Customer")));
+            LayOut(content, "Detail", true);
+            BaseDesignerNode key = content.Children.Single(n => n.InternalName == "CustomerId");
+            key.Attributes.SetPropertyValue("Include", false);
+            if (!save)
+                return new[] { key.ImageName };
+            Save(part);
+            return panel.Variables.Variables.Select(v => v.Name).ToArray();
+        });
+
+        // The sample's panel, laid out by CustomerLayout, with a grid on the transaction Customer laid out by a web grid layout
+        // of the text block Title alone; its content adds the key variable CustomerId. Saved: its events.
+        public string[] GenerateLayoutGridOfItsKeyVariableAlone() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            ((Web.WebFormNode)part.RootElement).LayoutObject = new KBObjectReference(Get("CustomerLayout"));
+            BaseDesignerNode grid = Add(part.RootElement, WebNode("LayoutGridNode"));
+            grid.Attributes.SetPropertyValue("BaseTrn", new KBObjectReference(Get("Customer")));
+            LayOut(grid.GetChildByType<Web.LayoutContentNode>(), "Grid", false);
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+
+        // A grid of the sample's panel on the data provider CustomerData, whose output is the transaction Customer, laid out by
+        // a web grid layout of the variable slot Name: the loading flags of the slot's variable, read as the property grid reads them.
+        public string[] LoadingFlagsOfALayoutGridVariableOnADataProvider() => Reported(() =>
+        {
+            OpenSample();
+            KBObject data = Get("CustomerData");
+            data.SetPropertyValue("OutputSDT", new KBObjectReference(Get("Customer")));
+            BaseDesignerNode grid = Add(((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>().RootElement, WebNode("LayoutGridNode"));
+            grid.Attributes.SetPropertyValue("DataProvider", new KBObjectReference(data));
+            BaseDesignerNode content = grid.GetChildByType<Web.LayoutContentNode>();
+            LayOut(content, "Grid", true);
+            BaseDesignerNode name = content.Children.Single();
+            return name.Attributes.GetProperties().Cast<System.ComponentModel.PropertyDescriptor>().Where(p => p.Name.StartsWith("LoadFrom"))
+                .Select(p => p.Name + "=" + p.GetValue(name.Attributes)).ToArray();
+        });
+
+        // The sample's panel under the Smartphone form generator with a line separator of the given title holding a text block, saved: its events.
+        public string[] GenerateSmartphoneLineSeparator(string title) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            UseClassicLayout(part, Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.Smartphone);
+            var separator = (Web.LineSeparatorNode)Add(part.RootElement, typeof(Web.LineSeparatorNode));
+            separator.Label = title;
+            Add(separator, typeof(Web.TextBlockNode));
             Save(part);
             return new[] { panel.Events.Source };
         });

@@ -279,9 +279,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private bool GetDynamicLayoutUsesResponsiveGrid()
 		{
-			if (DynamicLayout != null)
+			WebPanel layoutObject = (WebPanel)DynamicLayout?.GetKBObject(this.FormDesignerPart.Model);
+			if (layoutObject != null)
 			{
-				string webpanelXML = ((WebPanel)DynamicLayout.GetKBObject(this.FormDesignerPart.Model)).Parts.Get<WebFormPart>().EditableContent;
+				string webpanelXML = layoutObject.Parts.Get<WebFormPart>().EditableContent;
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(webpanelXML);
 				XmlAttribute att = doc.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
@@ -335,9 +336,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private int GetColumnsForScreenSize(string propName)
 		{
-			if (DynamicLayout != null)
+			WebPanel layoutObject = (WebPanel)DynamicLayout?.GetKBObject(this.FormDesignerPart.Model);
+			if (layoutObject != null)
 			{
-				string webpanelXML = ((WebPanel)DynamicLayout.GetKBObject(this.FormDesignerPart.Model)).Parts.Get<WebFormPart>().EditableContent;
+				string webpanelXML = layoutObject.Parts.Get<WebFormPart>().EditableContent;
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(webpanelXML);
 				XmlAttribute att = doc.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
@@ -386,7 +388,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		public void OnDynamicLayoutChanged()
 		{
-			LayoutDefinitionRootNode layoutRootElement = ((WebPanel)DynamicLayout.GetKBObject(this.FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement as LayoutDefinitionRootNode;
+			WebPanel layoutObject = (WebPanel)DynamicLayout?.GetKBObject(this.FormDesignerPart.Model);
+			// A content whose layout is not chosen yet, or was deleted since, has no slots to follow.
+			if (layoutObject == null)
+				return;
+			LayoutDefinitionRootNode layoutRootElement = layoutObject.Parts.Get<FormDesignerPart>().RootElement as LayoutDefinitionRootNode;
 			if (layoutRootElement.StructureVersionNumber != LastDynamicLayoutStructureVersionNumber)
 			{
 				LayoutDefinitionUIElementsNode uiElementsNode = layoutRootElement.GetChildByType<LayoutDefinitionUIElementsNode>();
@@ -901,8 +907,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				foreach (LayoutDefinitionEventNode md in layoutUIElementsRoot.GetLayoutDefinitionEventNodes())
 				{
 					// Events that require selectable elements are left out unless the parent grid
-					// has row selection; a non-grid parent is not checked for them.
-					if (!md.IncludeOnlyIfGridElementsAreSelectable || (Parent as BaseGridNode).ShouldIncludeRowSelection())
+					// has row selection; a non-grid parent leaves them out.
+					if (!md.IncludeOnlyIfGridElementsAreSelectable || ((Parent as BaseGridNode)?.ShouldIncludeRowSelection() ?? false))
 					{
 						MethodDefAttribute mdNode = new MethodDefAttribute(md.MethodName, (MethodType_Enum)md.MethodType, (MethodVisibilityType_Enum)md.MethodVisibilityTypeEnum, md.GetFinalGenerationEventNamePattern(layoutControlGeneratedNames, layoutSlotNamesInLayout, layoutVariableNamesInLayout), false);
 						dynamicMethods.Add(mdNode);
