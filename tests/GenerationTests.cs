@@ -574,12 +574,15 @@ namespace Tests
         // A node added as the editor adds one: with its required children.
         protected static BaseDesignerNode Add(BaseDesignerNode parent, Type type) => parent.FormDesignerPart.GeneratorManager.CreateNode(parent, type, true, out int _);
 
-        // A filter on the given grid column, added as the designer's command adds it.
-        static void AddFilterFromAttribute(BaseDesignerNode column)
+        // The designer's command of the given assembly-qualified type, run on the given node as the designer runs it.
+        static void RunCommand(string type, BaseDesignerNode node)
         {
-            object command = Activator.CreateInstance(Type.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands.AddFilterFromAttributeCommand, Jalnora.SELDAZO.WebPanelBuilderGen.UI", true));
-            command.GetType().GetMethod("Exec").Invoke(command, new object[] { column, null });
+            object command = Activator.CreateInstance(Type.GetType(type, true));
+            command.GetType().GetMethod("Exec").Invoke(command, new object[] { node, null });
         }
+
+        // A filter on the given grid column, added as the designer's command adds it.
+        static void AddFilterFromAttribute(BaseDesignerNode column) => RunCommand("Jalnora.SELDAZO.WebPanelBuilderGen.UI.Commands.AddFilterFromAttributeCommand, Jalnora.SELDAZO.WebPanelBuilderGen.UI", column);
 
         // An exception of a part's own type does not cross domains: its text does.
         static string[] Reported(Func<string[]> run)
@@ -714,7 +717,7 @@ namespace Tests
             OpenSample();
             FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
             var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
-            BaseDesignerNode calendar = Add(Add(grid, typeof(Web.CalendarViewNode)), typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.CalendarNode", true));
+            BaseDesignerNode calendar = Add(Add(grid, typeof(Web.CalendarViewNode)), WebNode("CalendarNode"));
             calendar.Attributes.SetPropertyValue("DatasourceFrom", Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.Dataprovider);
             calendar.Attributes.SetPropertyValue("DataProvider", new KBObjectReference(Get("CustomerSelection")));
             return calendar.IsValid();
@@ -788,6 +791,9 @@ namespace Tests
         });
 
         static Type SDNode(string name) => typeof(SD.SDForm).Assembly.GetType("Jalnora.SELDAZO.SDPanelBuilderGen.Nodes." + name, true);
+
+        // A node type the web panel designer keeps internal, by its name.
+        static Type WebNode(string name) => typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes." + name, true);
 
         public string[] GenerateSDPanel() => Reported(() =>
         {
@@ -1173,7 +1179,7 @@ namespace Tests
             OpenSample();
             LanviRa.Utils.ImportExport.ImportXPZ(m_kb.DesignModel, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Packages", "LanviRa", "UserControls.xml"), null);
             FormDesignerPart part = ((WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
-            BaseDesignerNode view = Add(part.RootElement, typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.CollectionViewNode", true));
+            BaseDesignerNode view = Add(part.RootElement, WebNode("CollectionViewNode"));
             var calendar = (Web.CalendarViewNode)Add(view, typeof(Web.CalendarViewNode));
             calendar.ShowViewSelection = false;
             return new[] { calendar.GetAbstractWebForm() };
@@ -1310,8 +1316,7 @@ namespace Tests
             name.ShowInSelectedGrid = true;
             selection.AllowDragAndDrop = true;
             selection.AddImage = selection.RemoveImage = new KBObjectReference(Get("K2BActionAdd"));
-            object command = Activator.CreateInstance(typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Commands.CommandGenerateDataSDT", true));
-            command.GetType().GetMethod("Exec").Invoke(command, new object[] { selection, null });
+            RunCommand("Jalnora.SELDAZO.WebPanelBuilderGen.Commands.CommandGenerateDataSDT, Jalnora.SELDAZO.WebPanelBuilderGen", selection);
             return selection;
         }
 
@@ -1334,9 +1339,6 @@ namespace Tests
             }
             return validated;
         });
-
-        // A node type the web panel designer keeps internal, by its name.
-        static Type WebNode(string name) => typeof(Web.GridNode).Assembly.GetType("Jalnora.SELDAZO.WebPanelBuilderGen.Nodes." + name, true);
 
         // The given layout content (its variables taken as variables) laid out by a new web layout of the given type (Detail
         // or Grid) holding one slot: Name, a variable slot that prefers the description attribute, or Title, a text block.
