@@ -91,6 +91,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
 	[ControlDef("SelectedItemsMainTable", ControlType_Enum.HtmlBlock, ControlVisibilityType_Enum.Private, "SelectedUItemsMainTable_{InternalName}", Construction = true)]
 	[MethodDef("SelectedClick", MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "&SelectedGridMultiRowItemSelected_{InternalName}.Click", Construction=true)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Public, "'U_RemoveMultipleSelection({InternalName})'", IsAbstract=false)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Public, "'U_AddMultipleSelection({InternalName})'", IsAbstract=false)]
 	[MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "SelectedGrid_{InternalName}.Drop", Construction=true)]
 	[VariableDef("Items", VariableVisibilityType_Enum.Private, "{InternalName}Items", IsArray=true)]
 	[VariableDef("Item", VariableVisibilityType_Enum.Private, "{InternalName}Item", IsArray=true)]
@@ -639,7 +640,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
 			sb.AppendLine(string.Concat("For &",this.GetVariableNameFromId("Item")," in &",this.GetVariableNameFromId("Items")));
 			
 			var testClauses = this.ChildGridNode.GridVariables.Where(v => v.IsSelectedKey())
-				.Select(v => "&" + v.GetEffectiveVariableName() + " = &" + this.GetVariableNameFromId("Item") + "." + v.InternalName);
+				.Select(v => "&" + v.SelectedVariableName + " = &" + this.GetVariableNameFromId("Item") + "." + v.InternalName);
 			sb.AppendLine(string.Concat("If ", string.Join(" and ", testClauses.ToArray())));
 			// The position is captured with IndexOf before the loop exits, because Remove works by
 			// position and the loop variable is only a copy of the matched entry.
@@ -857,6 +858,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
 				return false;
 			}
 			Jalnora.Genexus.Common.Objects.SDT sdt = this.SDT.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
+			if (sdt == null) {
+				output.Add(new OutputError(LanviRa.Resources.Messages.MultipleSelectionSDTMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, LanviRa.Resources.Messages.SDT)));
+				return false;
+			}
 			// Validation needs the SDT to be a collection at its root. This is reported as an
 			// error, but the remaining checks still run.
 			if (!sdt.SDTStructure.Root.IsCollection) {
