@@ -245,9 +245,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
         private BaseGridNode ChildGridNode
         {
-            // Resolves to the first child only. It yields null when that child is not a grid, a
+            // Resolves to the grid child. It yields null when there is no grid child, a
             // case InternalValidateData reports before generation relies on it.
-            get { return Children[0] as BaseGridNode; }
+            get { return GetChildByType<BaseGridNode>(); }
         }
         public string GetWebForm(WebFormPart webFormPart)
         {
@@ -745,7 +745,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (AllowDragAndDrop == false)
                 return null;
             if (method.InternalId == "SelectedGridDrop")
-                return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(vn => "&" + vn.InternalName));
+                return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(vn => "&" + vn.InternalName));
             return null;
         }
 
