@@ -289,9 +289,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		#endregion
 		BaseGridNode ChildGridNode
 		{
-			// The grid is taken from the first child. Callers check for a grid with GetChildByType
+			// The grid is taken from the children by type. Callers check for a grid with GetChildByType
 			// first.
-			get { return (this.Children[0] as BaseGridNode); }
+			get { return this.GetChildByType<BaseGridNode>(); }
 		}
 		#region IWebFormGenerator Members
 
@@ -927,8 +927,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (method.InternalId == "SelectedGridDrop")
             {
                 // The Drop event parameter list is the "&"-prefixed InternalName of each variable
-                // shown in the selected grid, joined by ", ", for example "&Name, &Code".
-                return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+                // shown in the selected grid or used as its key, joined by ", ", for example "&Name, &Code".
+                return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
             }
             return null;
 		}
@@ -1017,9 +1017,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			SDT sdt = this.SDT.GetKBObject(((FormDesignerPart)this.FormDesignerPart).Model) as SDT;
 
-			if (!sdt.SDTStructure.Root.IsCollection)
+			if (sdt == null || !sdt.SDTStructure.Root.IsCollection)
 			{
 				output.Add(new OutputError(Messages.MultipleSelectionSDTRootMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, Messages.SDT)));
+				if (sdt == null)
+					return false;
 				seccessfulValidation = false;
 			}
 
