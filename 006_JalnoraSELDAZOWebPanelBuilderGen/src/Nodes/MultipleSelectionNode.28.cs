@@ -35,6 +35,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[NodeDefinition("MultipleSelection", false, @"LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons),
 		InternalNameVisible = true,
 		ChildrenOrdered = false)]
+	[MethodDefAttribute("U_AddMultipleSelection", MethodType_Enum.Include, MethodVisibilityType_Enum.Private, "'U_AddMultipleSelection({InternalName})'", false)]
 	[MethodDefAttribute("U_RemoveMultipleSelection", MethodType_Enum.Include, MethodVisibilityType_Enum.Private, "'U_RemoveMultipleSelection({InternalName})'", false)]
 	[MethodDefAttribute("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, @"SelectedGrid_{InternalName}.Drop", true)]
 	[MethodDefAttribute("IsInCollection", MethodType_Enum.Include, MethodVisibilityType_Enum.Public, "'IsInCollection({InternalName})'", false)]
@@ -265,10 +266,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// Assumes the grid is the first child. Children are unordered and an
-				// AttributesNode may also be present, so if the attributes node comes first this
-				// returns null even though a grid exists.
-				return this.Children[0] as BaseGridNode;
+				// Children are unordered and an AttributesNode may also be present, so the grid
+				// is looked up by type rather than by position.
+				return this.GetChildByType<BaseGridNode>();
 			}
 		}
 
@@ -560,7 +560,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 										Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetResponsiveColumnClasses(false, false,
 											selectedGridVariable.ShowInExtraSmall, selectedGridVariable.ShowInSmall,
 											selectedGridVariable.ShowInMedium, selectedGridVariable.ShowInLarge).ToArray());
-					attributes["ColVisible"] = selectedGridVariable.Visible;
+					attributes["ColVisible"] = selectedGridVariable.ShouldShowInSelectedGrid();
 
 					code.Append(Jalnora.Genexus.Common.Helpers.WebLayout.SimpleGridVariable(selectedGridVariable.SelectedVariableName,
 									"Attribute_Grid", selectedGridVariable.Description, null, attributes));
@@ -960,10 +960,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if (string.Equals(method.InternalId, "SelectedGridDrop"))
 				{
-					// The drop parameters list only the columns shown in the selected grid. A
-					// selected-key column that is not shown is still copied in
-					// GenerateSelectedGridDropMethod, yet it has no matching parameter here.
-					return String.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid())
+					// The drop parameters list the columns shown in the selected grid and the
+					// selected-key columns, matching those copied in
+					// GenerateSelectedGridDropMethod.
+					return String.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey())
 							.Select(v => "&" + v.InternalName).ToArray());
 				}
 			}
@@ -1063,9 +1063,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			bool valid = true;
 
-			// This check relies on ChildGridNode, which reads Children[0]. With no children at all
-			// that indexer throws before the null test is reached, so the test only catches the
-			// case where the first child is not a grid.
+			// This check relies on ChildGridNode, which is null when no grid child exists.
 			if (this.ChildGridNode == null)
 			{
 				output.Add(new OutputError(LanviRa.Resources.Messages.MultipleSelectionErrorChildGridNotFound,
