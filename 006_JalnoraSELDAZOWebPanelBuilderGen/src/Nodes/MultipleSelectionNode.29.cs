@@ -54,6 +54,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [VariableDef("SelectedGrid_MultiRowItemSelected", VariableVisibilityType_Enum.Public, "SelectedGridMultiRowItemSelected_{InternalName}")]
     [VariableDef("SelectedCheckAll", VariableVisibilityType_Enum.Public, "SelectedCheckAll_{InternalName}")]
     [VariableDef("Items", VariableVisibilityType_Enum.Public, "{InternalName}Items", IsSDTVariable = true)]
+    [MethodDef("U_AddMultipleSelection", MethodType_Enum.AfterSubroutine, MethodVisibilityType_Enum.Private, InternalIdFormatString = "'U_AddMultipleSelection({InternalName})'")]
     [MethodDef("U_RemoveMultipleSelection", MethodType_Enum.AfterSubroutine, MethodVisibilityType_Enum.Private, InternalIdFormatString = "'U_RemoveMultipleSelection({InternalName})'")]
     [MethodDef("SelectedClick", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, InternalIdFormatString = "&SelectedGridMultiRowItemSelected_{InternalName}.Click", SupportsAdd = true)]
     [MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, InternalIdFormatString = "SelectedGrid_{InternalName}.Drop", SupportsAdd = true)]
@@ -284,10 +285,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         private BaseGridNode ChildGridNode
         {
-            // Assumes the grid child is always the first child. GetSupportChildsTypes allows an
-            // AttributesNode as well, so if that were ever first this returns null and every
-            // generator below fails on the null.
-            get { return Children[0] as BaseGridNode; }
+            // Returns the grid child wherever it sits among the children, or null when the node
+            // has no grid child yet.
+            get { return GetChildByType<BaseGridNode>(); }
         }
 
         public string GetWebForm(WebFormPart webFormPart)
@@ -977,7 +977,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public string GetMethodParameters(MethodDefAttribute method)
         {
-            // Drop parameters exist only when drag and drop is on. They list the visible
+            // Drop parameters exist only when drag and drop is on. They list the key and visible
             // selected-grid variables in grid order, for example "&Code, &Name", and that order
             // must match the Drop event signature.
             if (AllowDragAndDrop)
@@ -986,7 +986,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 {
                     case "SelectedGridDrop":
                         return String.Join(", ", ChildGridNode.GridVariables
-                            .Where(v => v.ShouldShowInSelectedGrid())
+                            .Where(v => v.IsSelectedKey() || v.ShouldShowInSelectedGrid())
                             .Select(v => "&" + v.InternalName)
                             .ToArray());
                 }
@@ -1090,8 +1090,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             bool isValid = true;
             
-            // ChildGridNode indexes Children[0] and throws on an empty child list before this null
-            // check can run. The check only catches a first child that is not a grid.
+            // ChildGridNode is null when the node has no grid child, including an empty child
+            // list, so the missing grid is reported here.
             if (ChildGridNode == null)
             {
                 output.Add(new OutputError(Messages.MultipleSelectionErrorChildGridNotFound, MessageLevel.Error,
