@@ -58,6 +58,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("Add", MethodType_Enum.Event, MethodVisibilityType_Enum.Default, "'Add({InternalName})'", true)]
     [MethodDef("SelectedClick", MethodType_Enum.Event, MethodVisibilityType_Enum.Default, "&SelectedGridMultiRowItemSelected_{InternalName}.Click", true)]
     [MethodDef("U_RemoveMultipleSelection", MethodType_Enum.SubRoutine, MethodVisibilityType_Enum.Virtual, "'U_RemoveMultipleSelection({InternalName})'", false)]
+    [MethodDef("U_AddMultipleSelection", MethodType_Enum.SubRoutine, MethodVisibilityType_Enum.Virtual, "'U_AddMultipleSelection({InternalName})'", false)]
     [MethodDef("CheckAll", MethodType_Enum.Event, MethodVisibilityType_Enum.Default, "&SelectedCheckAll_{InternalName}.Click", true)]
     [MethodDef("SelectedGridLoad", MethodType_Enum.Event, MethodVisibilityType_Enum.Default, "SelectedGrid_{InternalName}.Load", false)]
     [MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Default, "SelectedGrid_{InternalName}.Drop", true)]
@@ -227,9 +228,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return propertiesGrid;
         }
 
-        // This assumes the grid is the first child. GetSupportChildsTypes allows one grid and one
+        // The grid child is found by type. GetSupportChildsTypes allows one grid and one
         // AttributesNode in any order.
-        private BaseGridNode ChildGridNode => Children[0] as BaseGridNode;
+        private BaseGridNode ChildGridNode => GetChildByType<BaseGridNode>();
 
         #region Web Form
         public string GetWebForm(WebFormPart webFormPart)
@@ -810,10 +811,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             switch (method.InternalId)
             {
                 case "SelectedGridDrop":
-                    // Drop parameters are the visible selected-grid variables by internal name.
-                    // Key-only variables are not included, although the Drop body also assigns
-                    // them.
-                    return string.Join(", ", from v in ChildGridNode.GridVariables where v.ShouldShowInSelectedGrid() select string.Format("&{0}", v.InternalName));
+                    // Drop parameters are the visible and key selected-grid variables by internal
+                    // name, matching the variables the Drop body assigns.
+                    return string.Join(", ", from v in ChildGridNode.GridVariables where v.ShouldShowInSelectedGrid() || v.IsSelectedKey() select string.Format("&{0}", v.InternalName));
             }
             return null;
         }
@@ -890,8 +890,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             bool retValue = true;
 
-            // ChildGridNode casts Children[0], so this is null when the first child is not a grid,
-            // even if a grid appears later in the children.
+            // ChildGridNode looks the grid up by type, so this is null only when no grid child
+            // exists.
             if (this.ChildGridNode == null)
             {
                 output.Add(new OutputError(C.MultipleSelectionErrorChildGridNotFound, MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
