@@ -301,10 +301,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// Assumes the grid is the first child. If the first child is an AttributesNode or
-				// there are no children, this returns null, and callers that use it without
-				// checking will fail.
-				return Children[0] as BaseGridNode;
+				// Returns the grid child wherever it sits among the children. If there is no grid
+				// child, this returns null, and callers that use it without checking will fail.
+				return GetChildByType<BaseGridNode>();
 			}
 		}
 
@@ -641,8 +640,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// The drop event receives the source columns as parameters named after each
 					// InternalName (see GetMethodParameters), so the right-hand side uses
 					// InternalName directly rather than the effective variable name.
-					// GetMethodParameters lists only the columns shown in the selected grid, while
-					// this loop also assigns selected-key columns.
+					// GetMethodParameters lists the same columns that this loop assigns.
 					methodCode.AppendFormat("\t&{0}.{1}= &{1}\r\n", GetVariableNameFromId("Item"), gridVariable.InternalName);
 				}
 			}
@@ -949,9 +947,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (this.AllowDragAndDrop && method.InternalId == "SelectedGridDrop")
 			{
 				// Builds the parameter list of the Drop event from the columns shown in the
-				// selected grid only, for example "&Id, &Name". It returns null when drag and drop
-				// is off or for any other method, so those methods get no generated parameters.
-				string listGridVars = string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				// selected grid and the selected-key columns, for example "&Id, &Name". It returns
+				// null when drag and drop is off or for any other method, so those methods get no
+				// generated parameters.
+				string listGridVars = string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 				return listGridVars;
 			}
 			return null;
@@ -1097,7 +1096,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if (v.IsSelectedKey() || v.ShouldShowInSelectedGrid())
 				{
-					string variableName = v.GetEffectiveVariableName();
+					string variableName = v.InternalName;
 					bool found = false;
 
 					// Only leaf items at the top level of the structure are searched. Members
