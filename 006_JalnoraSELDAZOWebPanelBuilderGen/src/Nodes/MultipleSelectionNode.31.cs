@@ -34,6 +34,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "SelectedGrid_{InternalName}.Drop", true)]
 	[ControlDef("GridSelectedItems", ControlType_Enum.Grid, ControlVisibilityType_Enum.Public, "SelectedGrid_{InternalName}", false)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_RemoveMultipleSelection({InternalName})'", false)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_AddMultipleSelection({InternalName})'", false)]
 	[NodeDefinition("MultipleSelection", false, "LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons), InternalNameVisible = true, ChildrenOrdered = false)]
 	[VariableDef("SelectedGrid_MultiRowItemSelected", VariableVisibilityType_Enum.Private, "SelectedGridMultiRowItemSelected_{InternalName}", false)]
 	[VariableDef("SelectedGrid_LoadCount", VariableVisibilityType_Enum.Private, "SelectedGridLoadCount_{InternalName}", false)]
@@ -43,8 +44,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[ControlDef("SelectedItemsResponsiveTable", ControlType_Enum.Table, ControlVisibilityType_Enum.Public, "SelectedItemsResponsiveTable_{InternalName}", true)]
 	[ControlDef("SelectedItemsMainTable", ControlType_Enum.Table, ControlVisibilityType_Enum.Public, "SelectedUItemsMainTable_{InternalName}", true)]
 	[MethodDef("LoadOtherColumns", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
-	[ControlDef("AddItem", ControlType_Enum.Grid, ControlVisibilityType_Enum.Public, "{InternalName}_Remove", true)]
-	[ControlDef("RemoveItem", ControlType_Enum.Grid, ControlVisibilityType_Enum.Public, "{InternalName}_Add", true)]
+	[ControlDef("AddItem", ControlType_Enum.Grid, ControlVisibilityType_Enum.Public, "{InternalName}_Add", true)]
+	[ControlDef("RemoveItem", ControlType_Enum.Grid, ControlVisibilityType_Enum.Public, "{InternalName}_Remove", true)]
 	[ControlDef("SelectedItemsResponsiveTableContainer", ControlType_Enum.Table, ControlVisibilityType_Enum.Public, "SelectedItemsResponsiveTableContainer_{InternalName}", true)]
 	[MethodDef("SelectedClick", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "&SelectedGridMultiRowItemSelected_{InternalName}.Click", true)]
 	[MethodDef("CheckAll", MethodType_Enum.Event, MethodVisibilityType_Enum.Public, "&SelectedCheckAll_{InternalName}.Click", true)]
@@ -231,9 +232,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private BaseGridNode ChildGridNode
 		{
-			// Assumes the grid is the first child; the supported child types allow a grid and an
-			// attributes node, so the order of children matters here.
-			get { return this.Children[0] as BaseGridNode; }
+			// Finds the grid among the children; the supported child types allow a grid and an
+			// attributes node in any order.
+			get { return GetChildByType<BaseGridNode>(); }
 		}
 		public string GetWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
 		{
@@ -792,7 +793,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return null;
 			}
 			if (method.InternalId == "SelectedGridDrop")
-				return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			return null;
 		}
 		
@@ -889,13 +890,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return result;
 			}
 
-			// A missing SDT makes the cast give null; the property is marked not null, but nothing
-			// here guards against it.
+			// A missing SDT makes the cast give null; the property is marked not null, and a
+			// missing SDT is reported as an error here.
 			pSDT = this.SDT.GetKBObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
-			if (!pSDT.SDTStructure.Root.IsCollection)
+			if (pSDT == null || !pSDT.SDTStructure.Root.IsCollection)
 			{
 				output.Add(new OutputError(LanviRa.Resources.Messages.MultipleSelectionSDTRootMustBeCollection , MessageLevel.Error, new Jalnora.SELDAZO.ObjectDesigner.FormDesignerPosition(this, Messages.SDT)));
 				result = false;
+				if (pSDT == null)
+					return result;
 			}
 			containsKey = false;
 			containsVisibleVariable = false;
