@@ -42,6 +42,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
 	[NodeDefinition("MultipleSelection", false, "LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons), InternalNameVisible = true, ChildrenOrdered = false)]
 
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.SubRoutine, MethodVisibilityType_Enum.Private, "'U_AddMultipleSelection({InternalName})'", false)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.SubRoutine, MethodVisibilityType_Enum.Private, "'U_RemoveMultipleSelection({InternalName})'", false)]
 	[MethodDef("IsInCollection", MethodType_Enum.SubRoutine, MethodVisibilityType_Enum.Public, "'IsInCollection({InternalName})'", false)]
 	[MethodDef("Add", MethodType_Enum.FormEvent, MethodVisibilityType_Enum.Public, "'Add({InternalName})'", true)]
@@ -233,10 +234,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// Assumes the grid is the first child. GetSupportChildsTypes offers the grid types
+				// Returns the grid child wherever it sits, or null when there is none. GetSupportChildsTypes offers the grid types
 				// only while no grid child exists, and the generators check
 				// GetChildByType<BaseGridNode> before using this.
-				return Children[0] as BaseGridNode;
+				return this.GetChildByType<BaseGridNode>();
 			}
 		}
 
@@ -1003,7 +1004,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return false;
 			}
 			SDT sdt = this.SDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
-			// Here sdt is used without a null check, unlike GetVariables.
+			// A missing SDT is reported as an error, as GetVariables also rejects it.
+			if (sdt == null)
+			{
+				output.Add(new OutputError(LanviRa.Resources.Messages.MultipleSelectionSDTMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, LanviRa.Resources.Messages.SDT)));
+				return false;
+			}
 			if (!sdt.SDTStructure.Root.IsCollection)
 			{
 				output.Add(new OutputError(LanviRa.Resources.Messages.MultipleSelectionSDTRootMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, LanviRa.Resources.Messages.SDT)));
