@@ -231,7 +231,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public IEnumerable<IBaseDesignerNodeCommand> GetCommands()
 		{
 			// The "add grid" commands are offered only while the node is empty. After that, the
-			// first child is treated as the grid (see ChildGridNode).
+			// grid child is found by its type (see ChildGridNode).
 			if (Children.Count == 0)
 			{
 				yield return new CommandAddGridFromTransaction();
@@ -261,9 +261,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		/// <summary>
-		/// Gets the first child of this node as a "BaseGridNode".
+		/// Gets the child of this node that is a "BaseGridNode", or null when there is none.
 		/// </summary>
-		private BaseGridNode ChildGridNode { get { return Children[0] as BaseGridNode; } }
+		private BaseGridNode ChildGridNode { get { return GetChildByType<BaseGridNode>() as BaseGridNode; } }
 
 		#endregion
 
