@@ -59,6 +59,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [ControlDef("TableGridContainerMultipleSelection", Jalnora.SELDAZO.ObjectDesigner.Generator.ControlType_Enum.Table, ControlVisibilityType_Enum.InternalWithID, "TableGridContainerMultipleSelection_{InternalName}", true)]
 
     [MethodDef("SelectedGridDrop", MethodType_Enum.Main, Common.CodeParseHelper.MethodVisibilityType_Enum.InternalWithID, "SelectedGrid_{InternalName}.Drop", true)]
+    [MethodDef("U_AddMultipleSelection", MethodType_Enum.Sub, Common.CodeParseHelper.MethodVisibilityType_Enum.Internal, "'U_AddMultipleSelection({InternalName})'", false)]
     [MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Sub, Common.CodeParseHelper.MethodVisibilityType_Enum.Internal, "'U_RemoveMultipleSelection({InternalName})'", false)]
     [MethodDef("LoadOtherColumns", MethodType_Enum.Sub, Common.CodeParseHelper.MethodVisibilityType_Enum.Internal, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
 
@@ -254,9 +255,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             get
             {
-                // Takes the first child. Supported child types allow at most one grid, but an
-                // attributes node could come first, and then this returns null.
-                return Children[0] as BaseGridNode;
+                // Takes the grid child. Supported child types allow at most one grid; this
+                // returns null when there is none.
+                return GetChildByType<BaseGridNode>();
             }
         }
 
@@ -933,9 +934,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if (method.InternalId == "SelectedGridDrop")
             {
-                // The drop event receives only the columns that are shown in the selected grid, in
-                // grid order, each prefixed with "&". For example, columns A and B give "&A, &B".
-                return String.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => String.Concat("&", v.InternalName)));
+                // The drop event receives the columns that are shown in the selected grid or are
+                // selected keys, in grid order, each prefixed with "&". For example, columns A and B give "&A, &B".
+                return String.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => String.Concat("&", v.InternalName)));
             }
             else
                 return null;
