@@ -49,6 +49,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		"SelectedGrid_{InternalName}.Load", false)]
 	[MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Public,
 		"SelectedGrid_{InternalName}.Drop", true)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.Main, MethodVisibilityType_Enum.Private,
+		"'U_AddMultipleSelection({InternalName})'", false)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Main, MethodVisibilityType_Enum.Private,
 		"'U_RemoveMultipleSelection({InternalName})'", false)]
 	[MethodDef("IsInCollection", MethodType_Enum.Main, MethodVisibilityType_Enum.Public,
@@ -247,10 +249,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private BaseGridNode ChildGridNode
 		{
-			// Assumes the first child is the grid; callers check for a BaseGridNode child first or
-			// the cast yields null. GetSupportChildsTypes allows at most one grid and one
-			// attributes node.
-			get { return this.Children[0] as BaseGridNode; }
+			// Returns the grid child, or null when there is none. GetSupportChildsTypes allows at
+			// most one grid and one attributes node.
+			get { return this.GetChildByType<BaseGridNode>(); }
 		}
 
 		public string GetWebForm(WebFormPart webFormPart)
@@ -825,11 +826,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (this.AllowDragAndDrop == false)
 				return null;
 
-			// Only the drop event takes parameters: one per variable shown in the selected grid,
-			// in grid order, for example "&CustomerName, &CustomerCity".
+			// Only the drop event takes parameters: one per variable shown in the selected grid or
+			// used as a selected key, in grid order, for example "&CustomerName, &CustomerCity".
 			if (String.Equals(method.InternalId, "SelectedGridDrop"))
 			{
-				return String.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				return String.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			}
 			return null;
 		}
