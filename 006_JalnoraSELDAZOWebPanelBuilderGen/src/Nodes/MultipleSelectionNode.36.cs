@@ -278,9 +278,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// The grid is assumed to be the first child, so it must be added before the
-				// attributes node.
-				return Children[0] as BaseGridNode;
+				// The grid child is found by type, whatever its position among the children.
+				return GetChildByType<BaseGridNode>();
 			}
 		}
 
