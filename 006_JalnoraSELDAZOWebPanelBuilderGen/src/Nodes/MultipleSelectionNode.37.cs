@@ -295,7 +295,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				return (this.Children[0] as BaseGridNode);
+				return (this.GetChildByType<BaseGridNode>());
 			}
 		}
 
@@ -503,7 +503,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					gridVariablesProperties["ReturnOnClick"] = false;
 					gridVariablesProperties["ColReadOnly"] = true;
 					gridVariablesProperties["ColumnClass"] = string.Join(" ", Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetResponsiveColumnClasses(false, false, var.ShowInExtraSmall, var.ShowInSmall, var.ShowInMedium, var.ShowInLarge).ToArray());
-					gridVariablesProperties["ColVisible"] = var.Visible;
+					gridVariablesProperties["ColVisible"] = var.ShouldShowInSelectedGrid();
 					result.Append(Jalnora.Genexus.Common.Helpers.WebLayout.SimpleGridVariable(var.SelectedVariableName, "Attribute_Grid", var.Description, null, gridVariablesProperties));
 				}
 			}
@@ -834,7 +834,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			if (method.InternalId == "SelectedGridDrop")
 			{
-				return (string.Join(", ", System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(this.ChildGridNode.GridVariables, (v) => v.ShouldShowInSelectedGrid()), (v) => "&" + v.InternalName)));
+				return (string.Join(", ", System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(this.ChildGridNode.GridVariables, (v) => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()), (v) => "&" + v.InternalName)));
 			}
 			return (null);
 		}
@@ -944,7 +944,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if (var.IsSelectedKey() || var.ShouldShowInSelectedGrid())
 				{
-					string varName = var.GetEffectiveVariableName();
+					string varName = var.InternalName;
 					bool found = false;
 					// Only leaf items at the SDT root are matched, by exact case-sensitive name,
 					// because the generated code reads and writes these names as direct members of
