@@ -37,6 +37,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("LoadOtherColumns", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Public, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
     [MethodDef("SelectedGridLoad", MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "SelectedGrid_{InternalName}.Load", false)]
     [MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "SelectedGrid_{InternalName}.Drop", true)]
+    [MethodDef("U_AddMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Public, "'U_AddMultipleSelection({InternalName})'", false)]
     [MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Public, "'U_RemoveMultipleSelection({InternalName})'", false)]
     [MethodDef("IsInCollection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Private, "'IsInCollection({InternalName})'", false)]
     [MethodDef("Add", MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "'Add({InternalName})'", true)]
@@ -241,12 +242,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return properties;
         }
 
-        // The grid is taken to be the first child. Supported child types allow at most one grid
-        // and one attributes node, so this relies on the grid having been added first. A first
-        // child of another type gives null.
+        // The grid is the child of grid type, whatever its position. Supported child types allow
+        // at most one grid and one attributes node. With no grid child this gives null.
         private BaseGridNode ChildGridNode
         {
-            get { return Children[0] as BaseGridNode; }
+            get { return this.GetChildByType<BaseGridNode>() as BaseGridNode; }
         }
 
         public string GetWebForm(WebFormPart webFormPart)
