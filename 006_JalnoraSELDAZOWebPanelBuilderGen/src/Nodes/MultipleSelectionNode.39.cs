@@ -42,6 +42,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef("LoadOtherColumns", MethodType_Enum.User, MethodVisibilityType_Enum.Public, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
 	[MethodDef("SelectedGridLoad", MethodType_Enum.Main, MethodVisibilityType_Enum.Protected, "SelectedGrid_{InternalName}.Load", false)]
 	[MethodDef("SelectedGridDrop", MethodType_Enum.Main, MethodVisibilityType_Enum.Protected, "SelectedGrid_{InternalName}.Drop", true)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.User, MethodVisibilityType_Enum.Public, "'U_AddMultipleSelection({InternalName})'", false)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.User, MethodVisibilityType_Enum.Public, "'U_RemoveMultipleSelection({InternalName})'", false)]
 	[MethodDef("IsInCollection", MethodType_Enum.User, MethodVisibilityType_Enum.Protected, "'IsInCollection({InternalName})'", false)]
 	[MethodDef("Add", MethodType_Enum.Main, MethodVisibilityType_Enum.Protected, "'Add({InternalName})'", true)]
@@ -286,11 +287,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		#region ChildGridNode
 
-		// Assumes the grid is the first child; if the first child is an AttributesNode this
-		// returns null even though a grid exists further on.
+		// Returns the grid child wherever it sits among the children, or null when there is none.
 		BaseGridNode ChildGridNode
 		{
-			get { return Children[0] as BaseGridNode; }
+			get { return GetChildByType<BaseGridNode>(); }
 		}
 		#endregion
 
@@ -862,9 +862,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return null;
 			if (method.InternalId == "SelectedGridDrop")
 			{
-				// The Drop parameters are the shown columns, named after InternalName, which is
+				// The Drop parameters are the shown and key columns, named after InternalName, which is
 				// what GenerateSelectedGridDropMethod reads from.
-				String[] variableNames = ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => $"&{v.InternalName}").ToArray();
+				String[] variableNames = ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => $"&{v.InternalName}").ToArray();
 				return String.Join(", ", variableNames);
 			}
 			return null;
