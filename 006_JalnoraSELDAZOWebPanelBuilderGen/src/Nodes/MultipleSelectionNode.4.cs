@@ -60,6 +60,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[ControlDefAttribute("GridSelectedItems", ControlType_Enum.IMAGE, ControlVisibilityType_Enum.PUBLIC, "SelectedGrid_{InternalName}", false)]
 	[ControlDefAttribute("GridContainer", ControlType_Enum.IMAGE, ControlVisibilityType_Enum.PUBLIC, "GridContainer_{InternalName}", false)]
 
+	[MethodDefAttribute("U_AddMultipleSelection", MethodType_Enum.EVENT, MethodVisibilityType_Enum.PRIVATE, "'U_AddMultipleSelection({InternalName})'", false)]
 	[MethodDefAttribute("U_RemoveMultipleSelection", MethodType_Enum.EVENT, MethodVisibilityType_Enum.PRIVATE, "'U_RemoveMultipleSelection({InternalName})'", false)]
 	[MethodDefAttribute("IsInCollection", MethodType_Enum.EVENT, MethodVisibilityType_Enum.PUBLIC, "'IsInCollection({InternalName})'", false)]
 	[MethodDefAttribute("LoadOtherColumns", MethodType_Enum.EVENT, MethodVisibilityType_Enum.PRIVATE, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
@@ -578,8 +579,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				// The drop is added only when the dropped row's keys are not already in the
 				// collection, which keeps duplicates out. The dropped values arrive as the event
-				// parameters that GetMethodParameters builds from the variables shown in the
-				// selected grid.
+				// parameters that GetMethodParameters builds from the key variables and the
+				// variables shown in the selected grid.
 				methodCode.AppendLine("&" + this.GetVariableNameFromId("Items") + ".FromXml(&" + this.GetVariableNameFromId("XMLItems") + ")");
 				methodCode.AppendLine("Do " + this.GetEventNameFromId("IsInCollection"));
 				// This condition tests the InCollection variable that the IsInCollection
@@ -893,12 +894,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!AllowDragAndDrop)
 				return null;
 
-			// Only the Drop event takes parameters: one "&Name" per variable shown in the selected
-			// grid, in grid order. This must stay in sync with the assignments generated in
+			// Only the Drop event takes parameters: one "&Name" per key variable or variable shown
+			// in the selected grid, in grid order. This must stay in sync with the assignments generated in
 			// GenerateSelectedGridDropMethod. When drag and drop is off, no event gets parameters.
 			if (method.InternalId== "SelectedGridDrop")
 			{
-				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName).ToArray());
+				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.IsSelectedKey() || v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName).ToArray());
 			}
 
 			return null;
@@ -977,9 +978,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				yield return new FormVariable(variable, "SelectedGrid_MultiRowItemSelected");
 
 				variable = new Variable(varPart);
-				// LoadCount is used as a numeric counter and index in the generated code, but it
-				// is declared as VARCHAR.
-				variable.Type = eDBType.VARCHAR;
+				// LoadCount is used as a numeric counter and index in the generated code.
+				variable.Type = eDBType.NUMERIC;
 				yield return new FormVariable(variable, "SelectedGrid_LoadCount");
 
 				// The SelectedCheckAll variable exists only when the grid uses the new check-all
@@ -1000,7 +1000,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// Validation relies on ChildGridNode being null when the grid is not the first child,
 			// and it stops here because every later check dereferences the grid.
-			if (ChildGridNode == null)
+			if (this.Children.Count == 0 || ChildGridNode == null)
 			{
 				output.Add(new OutputError(Messages.MultipleSelectionErrorChildGridNotFound, MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
 				return false;
