@@ -335,7 +335,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		// This assumes the grid is the first child. If another child comes first, the cast yields
 		// null, which validation reports.
-		private BaseGridNode ChildGridNode => (this.Children[0] as BaseGridNode);
+		private BaseGridNode ChildGridNode => (this.Children.Count > 0 ? this.Children[0] as BaseGridNode : null);
 
 		public string GetWebForm(WebFormPart webFormPart)
 		{
@@ -1023,10 +1023,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return false;
 			}
 
-			SDT sdt = this.SDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
+			SDT sdt = this.SDT?.GetKBObject(this.FormDesignerPart.Model) as SDT;
 			// A non-collection SDT is reported but validation goes on, so the grid errors below
 			// are also listed.
-			if (!sdt.SDTStructure.Root.IsCollection)
+			if (sdt == null || !sdt.SDTStructure.Root.IsCollection)
 			{
 				output.Add(new OutputError(Messages.MultipleSelectionSDTRootMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, Messages.SDT)));
 				placeOperationInValidationOk = false;
@@ -1056,7 +1056,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// name ends validation.
 			foreach (IGridVariableNode gridVariable in this.ChildGridNode.GridVariables)
 			{
-				if (gridVariable.IsSelectedKey() || gridVariable.ShouldShowInSelectedGrid())
+				if (sdt != null && (gridVariable.IsSelectedKey() || gridVariable.ShouldShowInSelectedGrid()))
 				{
 					string var = gridVariable.GetEffectiveVariableName();
 					bool found = false;
