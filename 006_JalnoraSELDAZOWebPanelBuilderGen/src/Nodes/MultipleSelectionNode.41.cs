@@ -36,6 +36,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef("LoadOtherColumns", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Visible, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
 	[MethodDef("SelectedGridLoad", MethodType_Enum.Event, MethodVisibilityType_Enum.InternalUse, "SelectedGrid_{InternalName}.Load", false)]
 	[MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.InternalUse, "SelectedGrid_{InternalName}.Drop", true)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Visible, "'U_AddMultipleSelection({InternalName})'", false)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.Visible, "'U_RemoveMultipleSelection({InternalName})'", false)]
 	[MethodDef("IsInCollection", MethodType_Enum.Subroutine, MethodVisibilityType_Enum.InternalUse, "'IsInCollection({InternalName})'", false)]
 	[MethodDef("Add", MethodType_Enum.Event, MethodVisibilityType_Enum.InternalUse, "'Add({InternalName})'", true)]
@@ -263,9 +264,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private BaseGridNode ChildGridNode
 		{
-			// This takes the first child as the grid. It assumes the grid is Children[0], whereas
-			// GetChildByType searches all children.
-			get { return Children[0] as BaseGridNode; }
+			// This takes the grid child, searching all children the same way GetChildByType does.
+			get { return GetChildByType<BaseGridNode>(); }
 		}
 
 		public string GetWebForm(WebFormPart webFormPart)
@@ -1135,9 +1135,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (method.InternalId == "SelectedGridDrop")
 			{
-				// The Drop event takes one parameter per shown column, in grid order, so that the
-				// drop code can copy each one by name into the new item.
-				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				// The Drop event takes one parameter per key or shown column, in grid order, so
+				// that the drop code can copy each one by name into the new item.
+				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			}
 			return null;
 		}
@@ -1313,6 +1313,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			sdt = SDT.GetKBObject(FormDesignerPart.Model) as SDT;
+
+			if (sdt == null)
+			{
+				output.Add(new OutputError(Messages.MultipleSelectionSDTMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, Messages.SDT)));
+				return false;
+			}
 
 			if (!sdt.SDTStructure.Root.IsCollection)
 			{
