@@ -255,8 +255,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private BaseGridNode ChildGridNode
 		{
-			// Assumes the grid is the first child. It is null when the first child is not a grid.
-			get	{ return Children[0] as BaseGridNode;  }
+			// The grid child of any kind. It is null when the node has no grid.
+			get	{ return GetChildByType<BaseGridNode>();  }
 		}
 
 		public string GetWebForm(WebFormPart webFormPart)
@@ -876,6 +876,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			SDT Sdt = SDT.GetKBObject(FormDesignerPart.Model) as SDT;
+			if (Sdt == null)
+			{
+				output.Add(new OutputError(Messages.MultipleSelectionSDTMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, Messages.SDT)));
+				return false;
+			}
 			if (!Sdt.SDTStructure.Root.IsCollection)
 			{
 				output.Add(new OutputError(Messages.MultipleSelectionSDTRootMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, Messages.SDT)));
