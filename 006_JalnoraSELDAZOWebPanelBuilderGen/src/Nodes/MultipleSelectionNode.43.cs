@@ -824,7 +824,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (!this.AllowDragAndDrop)
                 return null;
             if (method.InternalId == "SelectedGridDrop")
-                return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+                return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
             return null;
         }
         public bool KeepUserParameters(MethodDefAttribute method) 
