@@ -36,6 +36,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[MethodDef("SelectedGridLoad", MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "SelectedGrid_{InternalName}.Load")]
 	[MethodDef("LoadOtherColumns", MethodType_Enum.Method, MethodVisibilityType_Enum.Public, "'U_LoadSelectedGridRowVars({InternalName})'")]
 	[MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "SelectedGrid_{InternalName}.Drop", true)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.Method, MethodVisibilityType_Enum.Public, "'U_AddMultipleSelection({InternalName})'")]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Method, MethodVisibilityType_Enum.Public, "'U_RemoveMultipleSelection({InternalName})'")]
 	[MethodDef("IsInCollection", MethodType_Enum.Method, MethodVisibilityType_Enum.Private, "'IsInCollection({InternalName})'")]
 	[MethodDef("Add", MethodType_Enum.Event, MethodVisibilityType_Enum.Private, "'Add({InternalName})'", true)]
@@ -252,7 +253,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private BaseGridNode ChildGridNode
 		{
-			get { return this.Children[0] as BaseGridNode; }
+			get { return this.Children.Count > 0 ? this.Children[0] as BaseGridNode : null; }
 		}
 
 		/// <summary>
@@ -812,7 +813,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		/// <summary>
-		/// The Drop event signature takes one parameter per visible selected-grid column, for
+		/// The Drop event signature takes one parameter per selected key or visible selected-grid column, for
 		/// example "&amp;Name, &amp;Price". These are exactly the variables the Drop body reads.
 		/// Without drag and drop, or for any other method, there are no parameters.
 		/// </summary>
@@ -821,7 +822,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!AllowDragAndDrop)
 				return null;
 			return method.InternalId == "SelectedGridDrop"
-				? string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => ("&" + v.InternalName))) : null;
+				? string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => ("&" + v.InternalName))) : null;
 		}
 
 		/// <summary>
