@@ -258,10 +258,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         private BaseGridNode ChildGridNode
         {
-            // This assumes the grid is the first child. GetSupportChildsTypes lets an
-            // AttributesNode be added too, and if it sits first this returns null even though
-            // GetChildByType finds a grid.
-            get { return Children[0] as BaseGridNode; }
+            // The grid child is found by type, so an AttributesNode may sit before it.
+            get { return GetChildByType<BaseGridNode>(); }
         }
 
         public string GetWebForm(WebFormPart webFormPart)
@@ -942,11 +940,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             if (method.InternalId == "SelectedGridDrop")
             {
-                // Only columns shown in the selected grid become drop parameters. Key-only columns
-                // are not passed, yet the Drop body also assigns key-only columns, from variables
-                // named after them.
+                // Columns shown in the selected grid and key columns become drop parameters,
+                // matching the members the Drop body assigns.
                 return string.Join(", ", ChildGridNode.GridVariables
-                    .Where(v => v.ShouldShowInSelectedGrid())
+                    .Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey())
                     .Select(v => "&" + v.InternalName));
             }
             return null;
@@ -1058,8 +1055,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             bool result = true;
 
-            // ChildGridNode reads Children[0], so with no children this throws before the null
-            // check is reached. The check only covers a first child that is not a grid.
+            // ChildGridNode is null when no grid child exists, including when there are no children.
             if (ChildGridNode == null)
             {
                 output.Add(new OutputError(Messages.MultipleSelectionErrorChildGridNotFound, MessageLevel.Error, new FormDesignerPosition(this)));
