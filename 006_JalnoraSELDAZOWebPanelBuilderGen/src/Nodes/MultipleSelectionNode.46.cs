@@ -550,7 +550,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					propertiesDictionary["ReturnOnClick"] = false;
 					propertiesDictionary["ColReadOnly"] = true;
 					propertiesDictionary["ColumnClass"] = string.Join(" ", Jalnora.SELDAZO.Common.Helpers.WebLayoutHelper.GetResponsiveColumnClasses(false, false, variable.ShowInExtraSmall, variable.ShowInSmall, variable.ShowInMedium, variable.ShowInLarge).ToArray());
-					propertiesDictionary["ColVisible"] = variable.Visible;
+					propertiesDictionary["ColVisible"] = variable.ShouldShowInSelectedGrid();
 					sb.Append(Jalnora.Genexus.Common.Helpers.WebLayout.SimpleGridVariable(variable.SelectedVariableName, "Attribute_Grid", variable.Description, null, propertiesDictionary));
 				}
 			}
@@ -949,10 +949,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if (method.InternalId == "SelectedGridDrop")
 				{
-					// Only shown columns become parameters, yet the code above also assigns
-					// key-only fields from "&InternalName". A key that is not shown is therefore
-					// not passed into the Drop event.
-					return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName).ToArray());
+					// Shown columns and key columns become parameters, matching the fields the
+					// code above assigns from "&InternalName".
+					return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName).ToArray());
 				}
 			}
 			return null;
@@ -1064,11 +1063,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			SDT sdt = this.SDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
+			// When the SDT reference does not resolve to an SDT, the error is reported and
+			// validation stops here, as GetVariables also rejects a null object.
+			if (sdt == null)
+			{
+				output.Add(new OutputError(LanviRa.Resources.Messages.MultipleSelectionSDTMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, LanviRa.Resources.Messages.SDT)));
+				return false;
+			}
 			if (!sdt.SDTStructure.Root.IsCollection)
 			{
-				// When the SDT reference does not resolve to an SDT, this line throws, because the
-				// cast yields null and the collection check does not guard against it.
-				// GetVariables does test for null before using the object.
 				output.Add(new OutputError(LanviRa.Resources.Messages.MultipleSelectionSDTRootMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, LanviRa.Resources.Messages.SDT)));
 				valid = false;
 			}
