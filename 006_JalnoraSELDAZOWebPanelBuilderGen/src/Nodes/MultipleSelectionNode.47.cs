@@ -279,14 +279,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			return selectedGridProperties;
 		}
-		// This reads only the first child. It is null when that child is not a grid, even if a
-		// grid sits later in Children. InternalValidateData depends on that null to report a
+		// This returns the grid child wherever it sits in Children. It is null when there is no
+		// grid child. InternalValidateData depends on that null to report a
 		// missing grid.
 		private BaseGridNode ChildGridNode
 		{
 			get
 			{
-				return this.Children[0] as BaseGridNode; 
+				return this.GetChildByType<BaseGridNode>(); 
 			}
 		}
 		#region IWebFormGenerator Members
