@@ -275,7 +275,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
         // Reads the first child only and yields null when that child is not a BaseGridNode. Every
         // generator below dereferences it without a check, so the grid is expected to be child 0.
-        private BaseGridNode ChildGridNode { get { return Children[0] as BaseGridNode; } }
+        private BaseGridNode ChildGridNode { get { return Children.Count > 0 ? Children[0] as BaseGridNode : null; } }
 
         // Classic layout, one table row with three cells: source grid, Remove/Add images, selected
         // grid. GetRowsCells names the same three cells. Without a grid child it throws instead of
@@ -928,7 +928,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return null;
         }
         #region IMethods implementations
-        // Drop is the only method given parameters. It receives one "&Name" per variable shown in
+        // Drop is the only method given parameters. It receives one "&Name" per key or variable shown in
         // the selected grid, in grid order. For example, shown variables Code and Name give
         // "&Code, &Name". With drag and drop off, every method gets null.
         public string GetMethodParameters(Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute method)
@@ -936,7 +936,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (AllowDragAndDrop && method.InternalId == "SelectedGridDrop")
             {
                 return string.Join(", ", (from v in ChildGridNode.GridVariables
-                                          where v.ShouldShowInSelectedGrid()
+                                          where v.ShouldShowInSelectedGrid() || v.IsSelectedKey()
                                           select "&" + v.InternalName).ToArray());
             }
             return null;
