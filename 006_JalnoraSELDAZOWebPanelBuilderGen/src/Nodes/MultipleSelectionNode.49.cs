@@ -281,13 +281,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return properties;
 		}
 
-		// This assumes the grid is the first child. GetSupportChildsTypes also allows an
-		// AttributesNode child. If that node were added first, this would return null even though
-		// GetChildByType<BaseGridNode> would find the grid.
+		// The grid child is found by type. GetSupportChildsTypes also allows an AttributesNode
+		// child, which may come before the grid.
 		private BaseGridNode ChildGridNode
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			get { return this.Children[0] as BaseGridNode; }
+			get { return this.GetChildByType<BaseGridNode>(); }
 		}
 
 		#region GetWebForm
@@ -655,8 +654,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					// The right-hand side uses the variable's InternalName, which matches the
 					// parameter names produced by GetMethodParameters. Add, by contrast, uses the
-					// effective variable name. Key-only variables are read here but are not in the
-					// parameter list.
+					// effective variable name. Key-only variables are also in the parameter list.
 					sb.AppendFormat("\t&{0}.{1}= &{1}\r\n", this.GetVariableNameFromId("Item"), variable.InternalName);
 				}
 			}
@@ -926,7 +924,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// Example: visible variables CustomerId and CustomerName yield "&CustomerId,
 				// &CustomerName".
-				return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			}
 
 			return null;
@@ -1078,9 +1076,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			bool keyExist = false;
 			SDT sdt = null;
 
-			// ChildGridNode indexes Children[0]. If there are no children at all, that index fails
-			// before this null check is reached, so the check only guards against a first child
-			// that is not a grid.
+			// ChildGridNode looks the grid up by type, so this check guards against a node with
+			// no grid child.
 			if (this.ChildGridNode != null)
 			{
 				sdt = this.SDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
