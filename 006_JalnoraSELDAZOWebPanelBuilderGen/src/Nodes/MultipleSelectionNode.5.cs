@@ -35,6 +35,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [VariableDef("Items", VariableVisibilityType_Enum.Protected, "{InternalName}Items", true)]
     [MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Protected, "SelectedGrid_{InternalName}.Drop", true)]
     [MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Utility, MethodVisibilityType_Enum.Private, "'U_RemoveMultipleSelection({InternalName})'", false)]
+    [MethodDef("U_AddMultipleSelection", MethodType_Enum.Utility, MethodVisibilityType_Enum.Private, "'U_AddMultipleSelection({InternalName})'", false)]
     [VariableDef("SelectedGrid_LoadCount", VariableVisibilityType_Enum.Protected, "SelectedGridLoadCount_{InternalName}", false)]
     [VariableDef("SelectedGrid_Reload", VariableVisibilityType_Enum.Protected, "Reload_{InternalName}", false)]
     [VariableDef("SelectedGrid_MultiRowItemSelected", VariableVisibilityType_Enum.Protected, "SelectedGridMultiRowItemSelected_{InternalName}", false)]
@@ -849,10 +850,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             if (method.InternalId == "SelectedGridDrop")
             {
-                // The Drop event receives one parameter per show-in-selected-grid column, in grid
-                // order, such as "&Name, &Price". Key-only columns are not passed, so the values
-                // Drop assigns from them come from the current row variables.
-                return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select((varNode) => "&" + varNode.InternalName).ToArray());
+                // The Drop event receives one parameter per key or show-in-selected-grid column,
+                // in grid order, such as "&Name, &Price". These are the values Drop stores in
+                // Item.
+                return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.IsSelectedKey() || v.ShouldShowInSelectedGrid()).Select((varNode) => "&" + varNode.InternalName).ToArray());
             }
             return null;
         }
@@ -958,7 +959,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // ChildGridNode indexes Children[0], so it needs at least one child. Its cast gives
             // null when the first child is not a grid.
-            if (this.ChildGridNode == null)
+            if (this.Children.Count == 0 || this.ChildGridNode == null)
             {
                 output.Add(new OutputError(Messages.MultipleSelectionErrorChildGridNotFound,
                     MessageLevel.Error, new FormDesignerPosition(this)));
