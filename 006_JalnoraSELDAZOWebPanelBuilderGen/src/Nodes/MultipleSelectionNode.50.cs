@@ -262,13 +262,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return properties;
 		}
 
-		// The grid is taken to be the first child; if the first child is not a grid this returns
-		// null.
+		// The grid is the child of grid type, wherever it sits among the children; with no grid
+		// child this returns null.
 		private BaseGridNode ChildGridNode
 		{
 			get
 			{
-				return (this.Children[0] as BaseGridNode);
+				return this.GetChildByType<BaseGridNode>();
 			}
 		}
 
@@ -522,7 +522,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							variable.ShowInSmall,
 							variable.ShowInMedium,
 							variable.ShowInLarge).ToArray());
-					properties["ColVisible"] = variable.Visible;
+					properties["ColVisible"] = variable.ShouldShowInSelectedGrid();
 					strRet.Append(Jalnora.Genexus.Common.Helpers.WebLayout.SimpleGridVariable(variable.SelectedVariableName, "Attribute_Grid", variable.Description, null, properties));
 				}
 			}
