@@ -42,6 +42,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[ControlDef("AddItem", ControlType_Enum.Image, ControlVisibilityType_Enum.InternalOnlyVisible, "{InternalName}_Remove", true)]
 	[MethodDef("SelectedGridLoad", MethodType_Enum.Regular, MethodVisibilityType_Enum.InternalOnlyVisible, "SelectedGrid_{InternalName}.Load", false)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Function, MethodVisibilityType_Enum.Protected, "'U_RemoveMultipleSelection({InternalName})'", false)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.Function, MethodVisibilityType_Enum.Protected, "'U_AddMultipleSelection({InternalName})'", false)]
 	[MethodDef("LoadOtherColumns", MethodType_Enum.Function, MethodVisibilityType_Enum.Protected, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
 	[MethodDef("SelectedGridDrop", MethodType_Enum.Regular, MethodVisibilityType_Enum.InternalOnlyVisible, "SelectedGrid_{InternalName}.Drop", true)]
 	[MethodDef("Add", MethodType_Enum.Regular, MethodVisibilityType_Enum.InternalOnlyVisible, "'Add({InternalName})'", true)]
@@ -246,9 +247,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		BaseGridNode ChildGridNode
 		{
-			// Only the first child is read, and the cast yields null when that child is not a
-			// grid; every generator below assumes the grid is that first child.
-			get { return this.Children[0] as BaseGridNode; }
+			// The grid child is looked up by type, and the result is null when there is no grid
+			// child.
+			get { return this.GetChildByType<BaseGridNode>(); }
 		}
 
 		public string GetWebForm(WebFormPart webFormPart)
@@ -828,9 +829,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Every other method is generated without parameters.
 			if (method.InternalId == "SelectedGridDrop")
 			{
-				// Only variables shown in the selected grid become drop parameters, not key-only
-				// ones; the order follows GridVariables.
-				return string.Join(", ", from IGridVariableNode v in ChildGridNode.GridVariables where v.ShouldShowInSelectedGrid() select "&" + v.InternalName);
+				// Key variables and variables shown in the selected grid become drop parameters;
+				// the order follows GridVariables.
+				return string.Join(", ", from IGridVariableNode v in ChildGridNode.GridVariables where v.IsSelectedKey() || v.ShouldShowInSelectedGrid() select "&" + v.InternalName);
 			}
 			return null;
 		}
