@@ -320,11 +320,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return properties;
 		}
 
-		// Assumes the grid is the first child. If the first child is another node type, this
+		// Returns the grid child in any position. If there is no grid child, this
 		// returns null.
 		private BaseGridNode ChildGridNode
 		{
-			get { return this.Children[0] as BaseGridNode; }
+			get { return this.GetChildByType<BaseGridNode>() as BaseGridNode; }
 		}
 		#endregion Private things
 		#region IWebFormGenerator Members
@@ -1030,6 +1030,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			SDT sdt = this.SDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
+			if (sdt == null)
+			{
+				output.Add(new OutputError(
+					Messages.MultipleSelectionSDTMustBeCollection,
+					MessageLevel.Error,
+					new FormDesignerPosition(this, Messages.SDT)));
+				return false;
+			}
 			if (!sdt.SDTStructure.Root.IsCollection)
 			{
 				output.Add(new OutputError(
