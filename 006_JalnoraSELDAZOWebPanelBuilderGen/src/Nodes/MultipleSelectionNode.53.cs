@@ -49,6 +49,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [ControlDef("RemoveItem", ControlType_Enum.Others, ControlVisibilityType_Enum.Hidden, "{InternalName}_Add", true)]
     [ControlDef("AddItem", ControlType_Enum.Others, ControlVisibilityType_Enum.Hidden, "{InternalName}_Remove", true)]
     [MethodDef("SelectedGridLoad", MethodType_Enum.Event, MethodVisibilityType_Enum.Hidden, "SelectedGrid_{InternalName}.Load")]
+    [MethodDef("U_AddMultipleSelection", MethodType_Enum.Method, MethodVisibilityType_Enum.Public, "'U_AddMultipleSelection({InternalName})'")]
     [MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Method, MethodVisibilityType_Enum.Public, "'U_RemoveMultipleSelection({InternalName})'")]
     [MethodDef("LoadOtherColumns", MethodType_Enum.Method, MethodVisibilityType_Enum.Public, "'U_LoadSelectedGridRowVars({InternalName})'")]
     [MethodDef("SelectedGridDrop", MethodType_Enum.Event, MethodVisibilityType_Enum.Hidden, "SelectedGrid_{InternalName}.Drop", true)]
@@ -272,9 +273,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         private BaseGridNode ChildGridNode
         {
-            // Only the first child is checked. This is null when the first child is not a
-            // BaseGridNode, so callers that dereference it rely on the grid being the first child.
-            get { return this.Children[0] as BaseGridNode; }
+            // Returns the grid child wherever it sits among the children. This is null when there
+            // is no BaseGridNode child.
+            get { return this.GetChildByType<BaseGridNode>(); }
         }
         #region Generacion de WebForm
         public string GetWebForm(WebFormPart webFormPart)
