@@ -258,7 +258,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				return this.Children[0] as BaseGridNode;
+				return this.GetChildByType<BaseGridNode>();
 			}
 		}
 
@@ -859,9 +859,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			else if (method.InternalId == "SelectedGridDrop")
 			{
-				// Drop parameters are only the columns shown in the selected grid, passed in grid
-				// order. Key-only columns are not included.
-				return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				// Drop parameters are the key columns and the columns shown in the selected grid,
+				// passed in grid order.
+				return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			}
 			return null;
 		}
