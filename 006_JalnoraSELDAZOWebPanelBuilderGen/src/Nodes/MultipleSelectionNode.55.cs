@@ -290,10 +290,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// This assumes the grid is the first child. The checks elsewhere use
-				// GetChildByType, so this holds only while a grid is added before the attributes
-				// block.
-				return this.Children[0] as BaseGridNode;
+				// The grid is found by type, so the order of the children does not matter.
+				return base.GetChildByType<BaseGridNode>();
 			}
 		}
 
@@ -838,10 +836,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			if (method.InternalId == "SelectedGridDrop")
 			{
-				// The parameter list holds only the variables shown in the selected grid. Key-only
-				// variables that are not shown are not passed to the drop event.
+				// The parameter list holds the variables shown in the selected grid and the
+				// selected keys, the same variables the drop body reads.
 				return string.Join(", ", from v in this.ChildGridNode.GridVariables
-					where v.ShouldShowInSelectedGrid()
+					where v.ShouldShowInSelectedGrid() || v.IsSelectedKey()
 					select "&" + v.InternalName);
 			}
 			return null;
