@@ -304,8 +304,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		protected override IEnumerable<Type> GetSupportChildsTypes()
 		{
 			// At most one grid child and one AttributesNode child are offered. Once a grid of any
-			// kind exists, no grid type is offered again, because ChildGridNode always reads the
-			// first child.
+			// kind exists, no grid type is offered again, because ChildGridNode reads only one
+			// grid child.
 			if (GetChildByType<BaseGridNode>() == null)
 			{
 				yield return typeof(GridNode);
@@ -350,15 +350,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return Properties;
 		}
 
-		// Assumes the grid is the first child. This is null when the first child is not a grid,
-		// and Children[0] throws when there are no children, so callers check for the grid first.
+		// Finds the grid child of any grid type. This is null when there is no grid child, so
+		// callers check for the grid first.
 		private BaseGridNode ChildGridNode
 		{
 			get
 			{
-				// The "as" cast returns null instead of throwing when the first child is of
-				// another type.
-				return this.Children[0] as BaseGridNode;
+				// GetChildByType returns null instead of throwing when no child is a grid.
+				return GetChildByType<BaseGridNode>();
 			}
 		}
 
@@ -982,14 +981,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		#endregion
 
 		// Only the Drop event takes parameters, and only when drag and drop is on. They are the
-		// variables shown in the selected grid, in grid order, each prefixed with '&'.
+		// key variables and the variables shown in the selected grid, in grid order, each prefixed with '&'.
 		public string GetMethodParameters(MethodDefAttribute method)
 		{
 			if (!AllowDragAndDrop)
 			{
 				return null;
 			}
-			return method.InternalId == "SelectedGridDrop" ? string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName)) : null;
+			return method.InternalId == "SelectedGridDrop" ? string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName)) : null;
 		}
 
 		// The parameter list above is always regenerated, never kept from user edits.
@@ -1079,8 +1078,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		#region ProcessChildNodeDataChange
 
-		// Problems are reported as warnings. A missing grid or an unmatched SDT member stops the
-		// checks at once, and the other problems are collected before returning.
+		// Problems are reported as warnings. A missing grid, a missing SDT or an unmatched SDT
+		// member stops the checks at once, and the other problems are collected before returning.
 		protected override bool InternalValidateData(OutputMessages output)
 		{
 			bool retVal = true;
@@ -1091,9 +1090,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return false;
 			}
 
-			// Unlike GetVariables, this line assumes the SDT resolves, and a null result would
-			// throw.
+			// As in GetVariables, an SDT that does not resolve is reported.
 			sdt = SDT.GetKBObject(((KBObjectPart)FormDesignerPart).Model) as Jalnora.Genexus.Common.Objects.SDT;
+			if (sdt == null)
+			{
+				output.Add(new OutputError(Messages.MultipleSelectionSDTMustBeCollection, MessageLevel.Warning, new FormDesignerPosition(this, Messages.SDT)));
+				return false;
+			}
 			if (!sdt.SDTStructure.Root.IsCollection)
 			{
 				output.Add(new OutputError(Messages.MultipleSelectionSDTRootMustBeCollection, MessageLevel.Warning, new FormDesignerPosition(this, Messages.SDT)));
