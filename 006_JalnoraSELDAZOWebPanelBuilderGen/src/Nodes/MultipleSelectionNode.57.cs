@@ -42,6 +42,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[VariableDef("XMLItems", VariableVisibilityType_Enum.Internal, @"XMLItems_{InternalName}", false)]
 	[VariableDef("Item", VariableVisibilityType_Enum.Internal, @"{InternalName}Item", true)]
 	[MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Abstract, MethodVisibilityType_Enum.Hidden, "'U_RemoveMultipleSelection({InternalName})'", false)]
+	[MethodDef("U_AddMultipleSelection", MethodType_Enum.Abstract, MethodVisibilityType_Enum.Hidden, "'U_AddMultipleSelection({InternalName})'", false)]
 	[MethodDef("Add", MethodType_Enum.Event, MethodVisibilityType_Enum.Internal, @"'Add({InternalName})'", true)]
 	[MethodDef("Remove", MethodType_Enum.Event, MethodVisibilityType_Enum.Internal, @"'Remove({InternalName})'", true)]
 
@@ -250,10 +251,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// Assumes the grid is the first child. GetSupportChildsTypes allows one grid plus
-				// one attributes node, and the add-grid commands are offered only while there are
-				// no children.
-				return this.Children[0] as BaseGridNode;
+				// Finds the grid child by type, in any position. GetSupportChildsTypes allows one
+				// grid plus one attributes node, and the add-grid commands are offered only while
+				// there are no children.
+				return this.GetChildByType<BaseGridNode>();
 			}
 		}
 
@@ -867,14 +868,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/****************/
 		public string GetMethodParameters(MethodDefAttribute method)
 		{
-			// The drop event parameters are the source variables shown in the selected grid. The
-			// generated drop body assigns from variables with those internal names, so the two
-			// lists must stay in step.
+			// The drop event parameters are the source variables that are selected keys or shown
+			// in the selected grid. The generated drop body assigns from variables with those
+			// internal names, so the two lists must stay in step.
 			if (!AllowDragAndDrop) return null;
 
 			if (method.InternalId == "SelectedGridDrop")
 			{
-				return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid())
+				return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.IsSelectedKey() || v.ShouldShowInSelectedGrid())
 					.Select(v => string.Concat("&", v.InternalName)));
 			}
 
@@ -1000,7 +1001,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				if (variable.IsSelectedKey() || variable.ShouldShowInSelectedGrid())
 				{
-					string variableName = variable.GetEffectiveVariableName();
+					string variableName = variable.InternalName;
 					bool sdtHasGridVariable = false;
 					// Only top-level leaf SDT items count, matched by exact case-sensitive name.
 					// Nested levels never satisfy a grid variable.
