@@ -62,6 +62,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDefAttribute("SelectedGrid_MultiRowItemSelected", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Internal, "SelectedGridMultiRowItemSelected_{InternalName}", false)]
 	[Jalnora.SELDAZO.ObjectDesigner.Generator.VariableDefAttribute("SelectedCheckAll", Jalnora.SELDAZO.ObjectDesigner.Generator.VariableVisibilityType_Enum.Internal, "SelectedCheckAll_{InternalName}", false)]
 	[Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute("U_RemoveMultipleSelection", Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.SubRoutine, Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum.Private, "'U_RemoveMultipleSelection({InternalName})'", false)]
+	[Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute("U_AddMultipleSelection", Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.SubRoutine, Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum.Private, "'U_AddMultipleSelection({InternalName})'", false)]
 	[Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute("LoadOtherColumns", Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.SubRoutine, Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum.Private, "'U_LoadSelectedGridRowVars({InternalName})'", false)]
 	[Jalnora.SELDAZO.ObjectDesigner.Generator.MethodDefAttribute("SelectedGridDrop", Jalnora.SELDAZO.ObjectDesigner.Generator.MethodType_Enum.Event, Jalnora.SELDAZO.ObjectDesigner.Generator.MethodVisibilityType_Enum.Public, "SelectedGrid_{InternalName}.Drop", true)]
 	[Jalnora.SELDAZO.ObjectDesigner.Interop.NodeDefinitionAttribute("MultipleSelection", false, "LanviRa.Resources.Icons, WebPanel", typeof(LanviRa.Resources.Icons), InternalNameVisible = true, ChildrenOrdered = false)]
@@ -370,9 +371,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// This takes the first child. It is null when that child is not a grid, even if a
-				// grid exists in another position.
-				return Children[0] as BaseGridNode;
+				// This takes the grid child, whatever its position. It is null when there is no
+				// grid child.
+				return this.GetChildByType<BaseGridNode>();
 			}
 		}
 		
@@ -970,10 +971,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if (string.Equals(method.InternalId, "SelectedGridDrop"))
 			{
-				// The Drop event's parameters are the shown columns, written as &InternalName and
+				// The Drop event's parameters are the shown and key columns, written as &InternalName and
 				// in GridVariables order. The drop body assigns from those same names, so the two
 				// lists must stay in step.
-				return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => (string)("&" + v.InternalName)));
+				return string.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => (string)("&" + v.InternalName)));
 			}
 			return null;
 		}
