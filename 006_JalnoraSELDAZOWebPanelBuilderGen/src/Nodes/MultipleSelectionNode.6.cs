@@ -296,9 +296,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// The main grid must be the first child. Any other first child gives null here,
+				// The main grid is the grid child, in any position. Without one this gives null,
 				// which InternalValidateData reports as a missing grid.
-				return Children[0] as BaseGridNode;
+				return GetChildByType<BaseGridNode>();
 			}
 		}
 
@@ -895,12 +895,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!this.AllowDragAndDrop)
 				return null;
 
-			// The drop event gets one parameter per column shown in the selected grid, in grid
-			// order. The body assigns from those same names, so the two lists must stay
+			// The drop event gets one parameter per key or shown column of the selected grid, in
+			// grid order. The body assigns from those same names, so the two lists must stay
 			// consistent.
 			if (method.InternalId == "SelectedGridDrop")
 			{
-				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			}
 
 			return null;
