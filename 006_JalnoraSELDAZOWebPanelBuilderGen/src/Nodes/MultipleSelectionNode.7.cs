@@ -240,9 +240,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private BaseGridNode ChildGridNode
 		{
-			// Assumes the first child is the grid. The public generators check for a grid child
-			// but then read Children[0], so a grid not placed first would not be found here.
-			get { return Children[0] as BaseGridNode; }
+			// Returns the grid child wherever it is placed, or null when there is none.
+			get { return GetChildByType<BaseGridNode>(); }
 		}
 
 		#region WebForm Methods
@@ -793,7 +792,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!AllowDragAndDrop)
 				return null;
 			if (method.InternalId == "SelectedGridDrop")
-				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			else
 				return null;
 		}
@@ -882,13 +881,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		protected override bool InternalValidateData(OutputMessages output)
 		{
 			bool ok = true;
-			// Children[0] is assumed to be the grid. If there are no children or the first child
-			// is not a grid, validation reports that the child grid was not found.
+			// If there is no grid child, validation reports that the child grid was not found.
 			if (ChildGridNode != null)
 			{
 				var sdt = SDT.GetKBObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.SDT;
-				// Validation reads sdt without a null check. GetVariables, by contrast, throws its
-				// own exception when the SDT cannot be resolved.
+				// An SDT that cannot be resolved is reported as an error and ends validation.
+				if (sdt == null)
+				{
+					output.Add(new OutputError(Messages.MultipleSelectionSDTMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, Messages.SDT)));
+					return false;
+				}
 				if (!sdt.SDTStructure.Root.IsCollection)
 				{
 					output.Add(new OutputError(Messages.MultipleSelectionSDTRootMustBeCollection, MessageLevel.Error, new FormDesignerPosition(this, Messages.SDT)));
