@@ -245,9 +245,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		private BaseGridNode ChildGridNode
 		{
-			// This property assumes the first child is the grid. Callers check with GetChildByType
-			// before using it.
-			get { return this.Children[0] as BaseGridNode; }
+			// This property returns the grid child, or null when there is none. Callers check with
+			// GetChildByType before using it.
+			get { return this.GetChildByType<BaseGridNode>(); }
 		}
 
 		public string GetWebForm(WebFormPart webFormPart)
@@ -556,8 +556,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						continue;
 
 					// The item is filled from the handler parameters named after each variable's
-					// internal name. GetMethodParameters supplies these only for variables shown
-					// in the selected grid.
+					// internal name. GetMethodParameters supplies these for key variables and
+					// variables shown in the selected grid.
 					sb.AppendLine("&" + this.GetVariableNameFromId("Item") + "." + varNode.InternalName + "= &" + varNode.InternalName);
 				}
 
@@ -849,9 +849,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return null;
 			if (method.InternalId == "SelectedGridDrop")
 			{
-				// The Drop handler takes one parameter per variable shown in the selected grid,
-				// for example "&Code, &Name". Key variables that are not shown are not passed.
-				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select(v => "&" + v.InternalName));
+				// The Drop handler takes one parameter per key variable or variable shown in the
+				// selected grid, for example "&Code, &Name".
+				return string.Join(", ", ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select(v => "&" + v.InternalName));
 			}
 			return null;
 		}
