@@ -84,6 +84,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             InternalNameVisible = true, ChildrenOrdered = false),
         MethodDef("U_RemoveMultipleSelection", MethodType_Enum.Internal, MethodVisibilityType_Enum.Global,
             "'U_RemoveMultipleSelection({InternalName})'", false),
+        MethodDef("U_AddMultipleSelection", MethodType_Enum.Internal, MethodVisibilityType_Enum.Global,
+            "'U_AddMultipleSelection({InternalName})'", false),
         VariableDef("Item", VariableVisibilityType_Enum.Local, "{InternalName}Item", true),
         VariableDef("SelectedGrid_LoadCount", VariableVisibilityType_Enum.Local,
             "SelectedGridLoadCount_{InternalName}", false)]
@@ -289,9 +291,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         private BaseGridNode ChildGridNode
         {
-            // This reads the first child only. It is null when that child is not a BaseGridNode,
-            // for example when only an AttributesNode is present.
-            get { return this.Children[0] as BaseGridNode; }
+            // This returns the grid child in any position. It is null when no child is a
+            // BaseGridNode, for example when only an AttributesNode is present.
+            get { return base.GetChildByType<BaseGridNode>(); }
         }
 
         #region IWebFormGenerator Members
@@ -920,9 +922,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 if (method.InternalId == "SelectedGridDrop")
                 {
-                    // Drop parameters are the variables shown in the selected grid, in
-                    // GridVariables order, and they are joined as "&A, &B".
-                    return String.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid()).Select((v) => $"&{v.InternalName}"));
+                    // Drop parameters are the key variables and the variables shown in the selected
+                    // grid, in GridVariables order, and they are joined as "&A, &B".
+                    return String.Join(", ", this.ChildGridNode.GridVariables.Where(v => v.ShouldShowInSelectedGrid() || v.IsSelectedKey()).Select((v) => $"&{v.InternalName}"));
                 }
             }
             return null;
@@ -1026,8 +1028,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 SDT sdt = this.SDT.GetKBObject(this.FormDesignerPart.Model) as SDT;
 
-                // A root that is not a collection is reported, and the remaining checks still run.
-                if (!sdt.SDTStructure.Root.IsCollection)
+                // A missing SDT or a root that is not a collection is reported, and the remaining
+                // checks still run.
+                if (sdt == null || !sdt.SDTStructure.Root.IsCollection)
                 {
                     output.Add(new Jalnora.Common.Diagnostics.OutputError(
                         LanviRa.Resources.Messages.MultipleSelectionSDTRootMustBeCollection,
@@ -1068,7 +1071,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 foreach (IGridVariableNode var in this.ChildGridNode.GridVariables)
                 {
-                    if (var.IsSelectedKey() || var.ShouldShowInSelectedGrid())
+                    if (sdt != null && (var.IsSelectedKey() || var.ShouldShowInSelectedGrid()))
                     {
                         string sdtVariableName = var.GetEffectiveVariableName();
                         bool found = false;
