@@ -19,7 +19,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	/// getter returns a fixed neutral value, so derived nodes only need to supply the form markup
 	/// itself.
 	/// </summary>
-	public abstract class NoSkipAction : BaseDesignerNode, IElementRelativePosition, IWebFormGenerator, IAbstractWebFormGenerator
+	public abstract partial class NoSkipAction : BaseDesignerNode, IElementRelativePosition, IWebFormGenerator, IAbstractWebFormGenerator
 	{
 		#region IElementRelativePosition Members
 		public bool Visible
