@@ -63,9 +63,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (Arguments != null && Arguments.Data != null)
 			{
 				// Each line of Arguments.Data becomes one argument, so "a\r\nb" gives "a,b".
-				// TrimEnd strips newline characters, not commas, so a trailing empty line still
-				// leaves a trailing comma.
-				arguments = string.Join(",", Arguments.Data.Split(new string[] { Environment.NewLine }, StringSplitOptions.None)).TrimEnd(Environment.NewLine.ToCharArray());
+				// Trailing newline characters are trimmed before splitting, so a trailing empty
+				// line adds no trailing comma.
+				arguments = string.Join(",", Arguments.Data.TrimEnd(Environment.NewLine.ToCharArray()).Split(new string[] { Environment.NewLine }, StringSplitOptions.None));
 			}
 			
 			// WebComponent is assumed non-null here. Validation reports a missing reference but
