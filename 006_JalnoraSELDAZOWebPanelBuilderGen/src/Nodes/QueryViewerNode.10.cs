@@ -502,8 +502,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             return string.Format("<gxQueryViewer {0} />", GetUserControlProperties(webFormPart));
         }
 
-		// Writes each setting as a Name="value" attribute followed by a space. Values are inserted
-		// without escaping, so a quote in a text setting would end the attribute early.
+		// Writes each setting as a Name="value" attribute followed by a space. Free-text values
+		// are XML-escaped so they stay inside their attribute.
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private string GetUserControlProperties(WebFormPart webFormPart)
 		{
@@ -518,11 +518,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Color.Name gives the known color name, for example "Black", or a hex string for
             // custom colors.
             properties.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
-            properties.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-            properties.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
-            properties.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+            properties.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+            properties.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
+            properties.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(AutoRefreshGroup));
             properties.AppendFormat("PageSize=\"{0}\" ", PageSize);
-            properties.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+            properties.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
             // Booleans are written as "True" or "False", the same on both page formats.
             properties.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
             properties.AppendFormat("ExportToPDF=\"{0}\" ", ExportToPDF ? "True" : "False");
@@ -544,11 +544,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (Object != null && Object != default(KBObjectReference))
             {
                 // GetKBObject resolves the reference against the current model. If the referenced
-                // object can no longer be found, reading reference.Name would fail on null.
+                // object can no longer be found, ObjectName is left out.
                 KBObject reference = Object.GetKBObject(webFormPart.Model);
                 
                 properties.AppendFormat("Object=\"{0}\" ", Object);
-                properties.AppendFormat("ObjectName=\"{0}\" ", reference.Name);
+                if (reference != null)
+                    properties.AppendFormat("ObjectName=\"{0}\" ", reference.Name);
             }
 
             // Event and data bindings point at the variables declared in GetVariables. "&amp;" is
@@ -746,7 +747,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject reference = Object.GetKBObject(webFormPart.Model);
                 properties.Add("Object", Object.ToString());
-                properties.Add("ObjectName", reference.Name);
+                if (reference != null)
+                    properties.Add("ObjectName", reference.Name);
             }
 
             // The dictionary holds the raw "&" prefix, unlike the escaped form in the markup path;
