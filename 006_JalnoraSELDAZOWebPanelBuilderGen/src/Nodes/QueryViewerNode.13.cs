@@ -997,10 +997,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					properties.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					properties.Add("ChartType", "Column &amp; Line");
+					properties.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					properties.Add("ChartType", "Column 3D &amp; Line");
+					properties.Add("ChartType", "Column3DLine");
 					break;
 			}
 			// Uses the enum member names, unlike the display words in the markup form.
