@@ -469,14 +469,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       properties.AppendFormat("ExportToXLSX=\"{0}\" ", ExportToXLSX ? "True" : "False");
       properties.AppendFormat("ShrinkToFit=\"{0}\" ", ShrinkToFit ? "True" : "False");
 
-      // Object and ObjectName are only emitted when a query is referenced. GetKBObject is called
-      // without a null check, so a reference whose object is not in the model fails here rather
-      // than being skipped.
+      // Object and ObjectName are only emitted when a query is referenced. ObjectName is left
+      // out when the referenced object is not in the model.
       if (Object != null)
       {
         KBObject objReference = Object.GetKBObject(webFormPart.Model);
         properties.AppendFormat("Object=\"{0}\" ", Object.ToString());
-        properties.AppendFormat("ObjectName=\"{0}\" ", objReference.Name);
+        if (objReference != null)
+          properties.AppendFormat("ObjectName=\"{0}\" ", objReference.Name);
       }
 
       // Event-data attributes bind to form variables. In markup the variable prefix "&" has to be
@@ -653,7 +653,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       {
         KBObject objReference = Object.GetKBObject(webFormPart.Model);
         properties.Add("Object", this.Object.ToString());
-        properties.Add("ObjectName", objReference.Name);
+        if (objReference != null)
+          properties.Add("ObjectName", objReference.Name);
       }
 
       properties.Add("Axes", string.Format("&{0}", this.GetVariableNameFromId("Axes")));
