@@ -759,10 +759,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     queryViewerProperties.Add("ChartType", "Funnel");
                     break;
                 case ChartTypeEnum.ColumnLine:
-                    queryViewerProperties.Add("ChartType", "Column &amp; Line");
+                    queryViewerProperties.Add("ChartType", "ColumnLine");
                     break;
                 case ChartTypeEnum.Column3DLine:
-                    queryViewerProperties.Add("ChartType", "Column 3D &amp; Line");
+                    queryViewerProperties.Add("ChartType", "Column3DLine");
                     break;
             }
 
