@@ -419,8 +419,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     {
       StringBuilder sb = new StringBuilder();
 
-      // Attribute values are inserted unescaped, so a title or header containing a double quote
-      // would break the tag.
+      // Free-text values (axis titles, refresh group and export header) are XML-escaped before
+      // they are inserted into the tag.
       sb.AppendFormat("ControlName=\"{0}\" ", GetControlNameFromId("QueryViewer")); //BaseDesignerNode
 
       sb.AppendFormat("Height=\"{0}\" ", Height);
@@ -432,12 +432,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       // Color.Name gives a known color's name ("Black") or, for other colors, its ARGB hex text.
       sb.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
 
-      sb.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-      sb.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
-      sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+      sb.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+      sb.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
+      sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(AutoRefreshGroup));
 
       sb.AppendFormat("PageSize=\"{0}\" ", PageSize);
-      sb.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);      
+      sb.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));      
       // Booleans are written as literal "True"/"False", not bool.ToString(), so the casing stays
       // fixed.
       sb.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
@@ -458,14 +458,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       
       sb.AppendFormat("ShrinkToFit=\"{0}\" ", ShrinkToFit ? "True" : "False");
 
-      // Object and ObjectName are written only when a query is bound. GetKBObject's result is
-      // dereferenced directly, so a reference that does not resolve in this model throws.
+      // Object and ObjectName are written only when a query is bound. ObjectName is omitted when
+      // the reference does not resolve in this model.
       if (this.Object != null)
       {
         KBObject theObject = Object.GetKBObject(webFormPart.Model);
 
         sb.AppendFormat("Object=\"{0}\" ", Object.ToString());
-        sb.AppendFormat("ObjectName=\"{0}\" ", theObject.Name); 
+        if (theObject != null)
+          sb.AppendFormat("ObjectName=\"{0}\" ", theObject.Name); 
       }
 
       // Event and axis data are bound to variables. "&amp;" is the escaped form of the "&"
@@ -627,7 +628,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         KBObject theObject = Object.GetKBObject(webFormPart.Model);
 
         d.Add("Object", Object.ToString());
-        d.Add("ObjectName", theObject.Name); 
+        if (theObject != null)
+          d.Add("ObjectName", theObject.Name); 
       }
 
       d.Add("Axes", string.Format("&{0}", GetVariableNameFromId("Axes")));
