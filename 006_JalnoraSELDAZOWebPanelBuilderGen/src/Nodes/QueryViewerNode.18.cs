@@ -650,8 +650,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return string.Format(template, GetUserControlProperties(webFormPart));
 		}
 
-		// Builds the attribute list for the gxQueryViewer tag. String properties are inserted
-		// exactly as stored.
+		// Builds the attribute list for the gxQueryViewer tag. Free-text string properties are
+		// escaped for use inside attribute values.
 		private string GetUserControlProperties(WebFormPart webFormPart)
 		{
 			StringBuilder props = new StringBuilder();
@@ -665,11 +665,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Color.Name gives the known name for named colors ("Black"). For a custom color it
 			// gives the ARGB hex digits, for example "ff336699".
 			props.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
-			props.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-			props.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
-			props.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+			props.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+			props.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
+			props.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(AutoRefreshGroup));
 			props.AppendFormat("PageSize=\"{0}\" ", PageSize);
-			props.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+			props.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
 
 			// Booleans are written as the literal words "True"/"False" rather than
 			// bool.ToString(), so the output does not vary with culture.
