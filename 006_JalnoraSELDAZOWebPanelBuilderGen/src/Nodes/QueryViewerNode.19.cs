@@ -647,11 +647,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Color.Name gives a known color name such as "Black", or an ARGB hex string such as
             // "ff336699" for custom colors.
             stringBuilder.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
-            stringBuilder.AppendFormat("XAxisTitle=\"{0}\" ", this.xAxisTitle);
-            stringBuilder.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
+            stringBuilder.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.xAxisTitle));
+            stringBuilder.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.yAxisTitle));
             stringBuilder.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
             stringBuilder.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-            stringBuilder.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+            stringBuilder.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(this.ExportHeader));
             // Booleans are written as "True" or "False" text attributes.
             stringBuilder.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", this.HideMeasuresPropertiesBox ? "True" : "False");
             stringBuilder.AppendFormat("ExportToPDF=\"{0}\" ", this.ExportToPDF ? "True" : "False");
