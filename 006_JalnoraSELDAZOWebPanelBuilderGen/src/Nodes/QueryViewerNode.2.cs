@@ -358,7 +358,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject queryKBObject = Object.GetKBObject(webFormPart.Model);
                 properties.AppendFormat("Object=\"{0}\" ", Object.ToString());
-                properties.AppendFormat("ObjectName=\"{0}\" ", queryKBObject.Name);
+                if (queryKBObject != null) properties.AppendFormat("ObjectName=\"{0}\" ", queryKBObject.Name);
             }
 
             // The bound variables are written as "&" plus the variable name, which is GeneXus'
@@ -520,7 +520,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject queryKBObject = Object.GetKBObject(webFormPart.Model);
                 properties.Add("Object", Object.ToString());
-                properties.Add("ObjectName", queryKBObject.Name);
+                if (queryKBObject != null) properties.Add("ObjectName", queryKBObject.Name);
             }
 
             properties.Add("XAxisLabels", XAxisLabels);
