@@ -498,15 +498,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendFormat("ExportToXLSX=\"{0}\" ", this.ExportToXLSX ? "True" : "False");
 			sb.AppendFormat("ShrinkToFit=\"{0}\" ", this.ShrinkToFit ? "True" : "False");
 			// Object and ObjectName are both written only when a query reference is set.
-			// GetKBObject is not null-checked, so a reference that no longer resolves in the model
-			// throws on kbObject.Name.
+			// ObjectName is left out when the reference no longer resolves in the model.
 			if(this.Object!= null)
 			{
                 // The object is looked up in the model of the web form part being generated, not
                 // in this node's designer model.
                 KBObject kbObject = this.Object.GetKBObject(webFormPart.Model);
 				sb.AppendFormat("Object=\"{0}\" ", this.Object.ToString());
-				sb.AppendFormat("ObjectName=\"{0}\" ", kbObject.Name);
+				if (kbObject != null)
+					sb.AppendFormat("ObjectName=\"{0}\" ", kbObject.Name);
 			}
 			// The event-data attributes point the control at the node's generated variables by
 			// name. These IDs must match the VariableDef attributes on the class and the variables
@@ -667,11 +667,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			if(this.Object != null)
 			{
-				// Same lookup as the HTML form, with the same failure when the reference no longer
+				// Same lookup as the HTML form; ObjectName is left out when the reference no longer
 				// resolves.
 				KBObject kbObject = this.Object.GetKBObject(webFormPart.Model);
 				properties.Add("Object", this.Object.ToString());
-				properties.Add("ObjectName", kbObject.Name);
+				if (kbObject != null)
+					properties.Add("ObjectName", kbObject.Name);
 			}
 			// Here the variable references use a bare "&". The HTML form writes "&amp;" because
 			// that text goes straight into markup.
