@@ -642,8 +642,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         // Builds the attribute list for the gxQueryViewer tag. Every attribute ends with a space
-        // so they can be joined without separators. Values are inserted unescaped, so a quote in a
-        // text property such as ExportHeader ends the attribute early.
+        // so they can be joined without separators. Free-text properties such as ExportHeader are
+        // escaped for markup before they are inserted.
         private string GetUserControlProperties(WebFormPart webFormPart)
         {
             StringBuilder result = new StringBuilder();
@@ -656,11 +656,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Color.Name gives a named color such as "Black" for known colors, and a hex ARGB
             // string for others.
             result.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
-            result.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-            result.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
-            result.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+            result.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+            result.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
+            result.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(AutoRefreshGroup));
             result.AppendFormat("PageSize=\"{0}\" ", PageSize);
-            result.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+            result.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
             result.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
             result.AppendFormat("ExportToPDF=\"{0}\" ", ExportToPDF ? "True" : "False");
             result.AppendFormat("UseCache=\"{0}\" ", UseCache ? "True" : "False");
