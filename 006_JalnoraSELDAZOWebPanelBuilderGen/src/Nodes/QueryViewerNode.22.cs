@@ -19,6 +19,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	using System.Drawing;
 	using System.Linq;
 	using System.Reflection;
+	using System.Security;
 	using System.Text;
 
 	[VariableDef("Axis", VariableVisibilityType_Enum.Client, "{InternalName}_Axis", false)]
@@ -409,11 +410,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			properties.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
 			
 			//chart properties
-			properties.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-			properties.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
+			properties.AppendFormat("XAxisTitle=\"{0}\" ", SecurityElement.Escape(xAxisTitle));
+			properties.AppendFormat("YAxisTitle=\"{0}\" ", SecurityElement.Escape(yAxisTitle));
 			properties.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
 			properties.AppendFormat("PageSize=\"{0}\" ", PageSize);
-			properties.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+			properties.AppendFormat("ExportHeader=\"{0}\" ", SecurityElement.Escape(ExportHeader));
 			// Booleans are always written as the literal strings "True" and "False" rather than
 			// bool.ToString, so the casing stays fixed.
 			properties.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
@@ -432,14 +433,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			properties.AppendFormat("ShrinkToFit=\"{0}\" ", ShrinkToFit ? "True" : "False");
 
-			// Object is read only when a query is referenced. Both the reference text and the
-			// resolved object's name are written. The same guard appears in the abstract layout,
-			// so both outputs either include or omit the pair.
+			// Object is read only when a query is referenced. The reference text is written, and
+			// the object's name too when it resolves. The same guards appear in the abstract
+			// layout, so both outputs include or omit the same attributes.
 			if (Object != null)
 			{
 				KBObject cObject = Object.GetKBObject(webFormPart.Model);
 				properties.AppendFormat("Object=\"{0}\" ", Object);
-				properties.AppendFormat("ObjectName=\"{0}\" ", cObject.Name);
+				if (cObject != null) properties.AppendFormat("ObjectName=\"{0}\" ", cObject.Name);
 			}
 
 			// Event and data attributes point at the helper variables declared in GetVariables.
@@ -611,7 +612,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject cObject = Object.GetKBObject(webFormPart.Model);
 				properties.Add("Object", Object.ToString());
-				properties.Add("ObjectName", cObject.Name);
+				if (cObject != null) properties.Add("ObjectName", cObject.Name);
 			}
 
 			properties.Add("Axes", string.Format("&{0}", GetVariableNameFromId("Axes")));
@@ -672,10 +673,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					properties.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					properties.Add("ChartType", "Column &amp; Line");
+					properties.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					properties.Add("ChartType", "Column 3D &amp; Line");
+					properties.Add("ChartType", "Column3DLine");
 					break;
 			}
 
