@@ -905,12 +905,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					queryProperties.Add("ChartType", "Funnel");
 					break;
 				case QueryViewerNode.ChartTypeEnum.ColumnLine:
-					// These two chart names still carry "&amp;" even though the other values in
-					// this dictionary are unescaped.
-					queryProperties.Add("ChartType", "Column &amp; Line");
+					// These two chart names use the enum-style value, like the other chart types.
+					queryProperties.Add("ChartType", "ColumnLine");
 					break;
 				case QueryViewerNode.ChartTypeEnum.Column3DLine:
-					queryProperties.Add("ChartType", "Column 3D &amp; Line");
+					queryProperties.Add("ChartType", "Column3DLine");
 					break;
 			}
 			switch (this.AxesSelectors)
