@@ -375,11 +375,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// any other color it gives the ARGB value as hex digits, so that is what the
 				// control receives.
 				controlProperties.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
-				controlProperties.AppendFormat("XAxisTitle=\"{0}\" ", this.xAxisTitle);
-				controlProperties.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
-				controlProperties.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
+				controlProperties.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.xAxisTitle));
+				controlProperties.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.yAxisTitle));
+				controlProperties.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(this.AutoRefreshGroup));
 				controlProperties.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-				controlProperties.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+				controlProperties.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(this.ExportHeader));
 				// Booleans are written as the literals "True" and "False", the same spelling used
 				// in the abstract layout, so both outputs carry identical values.
 				controlProperties.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", this.HideMeasuresPropertiesBox ? "True" : "False");
