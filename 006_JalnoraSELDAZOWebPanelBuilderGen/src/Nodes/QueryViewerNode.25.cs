@@ -441,7 +441,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject obj = Object.GetKBObject(webFormPart.Model);
 				queryPropertiesBuilder.AppendFormat("Object=\"{0}\" ", Object.ToString());
-				queryPropertiesBuilder.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
+				if(obj != null)
+					queryPropertiesBuilder.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
 			}
 			// Each binding points at a hidden variable declared by a VariableDef attribute on the
 			// class. With the pattern "{InternalName}_Axes" and an InternalName of "Sales", this
@@ -610,7 +611,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject obj = Object.GetKBObject(webFormPart.Model);
 				queryPropAbstract.Add("Object", Object.ToString());
-				queryPropAbstract.Add("ObjectName", obj.Name);
+				if(obj != null)
+					queryPropAbstract.Add("ObjectName", obj.Name);
 			}
 			// Bindings here use a plain "&" prefix, since the dictionary value is not markup text.
 			queryPropAbstract.Add("Axes", string.Format("&{0}", GetVariableNameFromId("Axes")));
@@ -674,10 +676,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					queryPropAbstract.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					queryPropAbstract.Add("ChartType", "Column &amp; Line");
+					queryPropAbstract.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					queryPropAbstract.Add("ChartType", "Column 3D &amp; Line");
+					queryPropAbstract.Add("ChartType", "Column3DLine");
 					break;
 			}
 
