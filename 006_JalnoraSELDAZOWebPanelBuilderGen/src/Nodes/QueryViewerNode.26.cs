@@ -819,11 +819,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (this.Object != null)
 			{
 				// GetKBObject is called with the model of the part being generated. If the
-				// reference no longer resolves, obj is null and reading obj.Name throws. Only a
+				// reference no longer resolves, obj is null and ObjectName is left out. Only a
 				// null Object reference skips this block.
 				KBObject obj = Object.GetKBObject(webFormPart.Model);
 				properties.AppendFormat("Object=\"{0}\" ", this.Object.ToString());
-				properties.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
+				if (obj != null)
+					properties.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
 			}
 
 			// These bind control events to the node's variables. The "&amp;" is the escaped "&"
@@ -1007,7 +1008,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				Jalnora.Architecture.Common.Objects.KBObject obj = Object.GetKBObject(webFormPart.Model);
 				properties.Add("Object", this.Object.ToString());
-				properties.Add("ObjectName",obj.Name);
+				if (obj != null)
+					properties.Add("ObjectName",obj.Name);
 			}
 
 			// This uses a plain "&" prefix and not "&amp;", because these values are not written
