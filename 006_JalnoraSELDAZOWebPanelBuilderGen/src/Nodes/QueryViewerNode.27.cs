@@ -381,11 +381,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             attrBuilder.AppendFormat("FontFamily=\"{0}\" ", FontFamily);
             attrBuilder.AppendFormat("FontSize=\"{0}\" ", FontSize);
             attrBuilder.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
-            attrBuilder.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-            attrBuilder.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
-            attrBuilder.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+            attrBuilder.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+            attrBuilder.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
+            attrBuilder.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(AutoRefreshGroup));
             attrBuilder.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-            attrBuilder.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+            attrBuilder.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
             attrBuilder.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
             attrBuilder.AppendFormat("ExportToPDF=\"{0}\" ", ExportToPDF ? "True" : "False");
             attrBuilder.AppendFormat("UseCache=\"{0}\" ", UseCache ? "True" : "False");
