@@ -607,7 +607,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject queryToShow = Object.GetKBObject(webFormPart.Model);                            
                 properties.AppendFormat("Object=\"{0}\" ", Object.ToString());
-                properties.AppendFormat("ObjectName=\"{0}\" ", queryToShow.Name);
+                if (queryToShow != null)
+                    properties.AppendFormat("ObjectName=\"{0}\" ", queryToShow.Name);
             }
 
             // The ampersand is written as &amp; because this text goes into markup. Once read, the
@@ -799,7 +800,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject queryToShow = Object.GetKBObject(webFormPart.Model);
                 properties.Add("Object", Object.ToString());
-                properties.Add("ObjectName", queryToShow.Name);
+                if (queryToShow != null)
+                    properties.Add("ObjectName", queryToShow.Name);
             }
             // A plain ampersand is used here because the value is not written as markup text by
             // this method, unlike the &amp; form in GetUserControlProperties.
