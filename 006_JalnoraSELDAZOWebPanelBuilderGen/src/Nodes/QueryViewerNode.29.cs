@@ -443,12 +443,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// Empty titles are still written here as empty attributes, whereas the abstract form
 			// omits them.
-			sb.AppendFormat("XAxisTitle=\"{0}\" ",this.xAxisTitle);
-			sb.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
-			sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
+			sb.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.xAxisTitle));
+			sb.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.yAxisTitle));
+			sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(this.AutoRefreshGroup));
 
 			sb.AppendFormat("PageSize=\"{0}\" ", PageSize);
-			sb.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+			sb.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
 
 			sb.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
 			sb.AppendFormat("ExportToPDF=\"{0}\" ", ExportToPDF ? "True" : "False");
@@ -700,10 +700,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					properties.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					properties.Add("ChartType", "Column &amp; Line");
+					properties.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					properties.Add("ChartType", "Column 3D &amp; Line");
+					properties.Add("ChartType", "Column3DLine");
 					break;
 			}
 
