@@ -452,13 +452,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			userControlProps.AppendFormat("ExportToXLSX=\"{0}\" ", ExportToXLSX ? "True" : "False");
 
 			// The referenced object is resolved against the model of the part being generated. If
-			// the reference cannot be resolved, obj is null and reading obj.Name throws. The cast
+			// the reference cannot be resolved, obj is null and ObjectName is left out. The cast
 			// requires webFormPart to be a KBObjectPart.
 			if (Object != null)
 			{
 				KBObject obj = Object.GetKBObject(((KBObjectPart)webFormPart).Model);
 				userControlProps.AppendFormat("Object=\"{0}\" ", Object.ToString());
-				userControlProps.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
+				if (obj != null)
+					userControlProps.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
 			}
 
 			// Event data attributes bind to the page variables declared by GetVariables. The
@@ -585,7 +586,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject obj = Object.GetKBObject(((KBObjectPart)webFormPart).Model);
 				userControlProps.Add("Object", Object.ToString());
-				userControlProps.Add("ObjectName", obj.Name);
+				if (obj != null)
+					userControlProps.Add("ObjectName", obj.Name);
 			}
 			
 			userControlProps.Add("XAxisLabels", XAxisLabels);
