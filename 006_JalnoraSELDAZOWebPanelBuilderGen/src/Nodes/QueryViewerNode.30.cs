@@ -427,9 +427,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             get { return String.IsNullOrEmpty(this.InternalName) ? base.InternalCaption : this.InternalName; }
         }        
 
-        // Emits the control as a single self-closing gxQueryViewer tag. Attribute values are
-        // inserted without XML escaping, so a quote, ampersand or angle bracket in a text property
-        // such as a title or export header is written into the markup unchanged.
+        // Emits the control as a single self-closing gxQueryViewer tag. Text properties such as
+        // the titles and export header are XML-escaped before they are written into the markup.
         public string GetWebForm(WebFormPart webFormPart)
         {
             return string.Format("<gxQueryViewer {0} />", GetUserControlProperties(webFormPart));
@@ -452,12 +451,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // colors it gives an ARGB hex string.
             sb.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
 
-            sb.AppendFormat("XAxisTitle=\"{0}\" ", this.xAxisTitle);
-            sb.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
+            sb.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.xAxisTitle));
+            sb.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.yAxisTitle));
 
-            sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
+            sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(this.AutoRefreshGroup));
             sb.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-            sb.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+            sb.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(this.ExportHeader));
             // Booleans are written as "True" or "False" explicitly rather than through
             // bool.ToString. This keeps the casing fixed in the generated markup.
             sb.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", this.HideMeasuresPropertiesBox ? "True" : "False");
@@ -475,15 +474,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendFormat("ExportToXLSX=\"{0}\" ", this.ExportToXLSX ? "True" : "False");
             sb.AppendFormat("ShrinkToFit=\"{0}\" ", this.ShrinkToFit ? "True" : "False");
 
-            // ObjectName is read from the resolved KBObject. GetKBObject is used without a null
-            // check, so a reference that no longer resolves in this model stops generation. The
-            // same pattern appears in the abstract path.
+            // ObjectName is read from the resolved KBObject. When the reference no longer resolves
+            // in this model, ObjectName is omitted. The same pattern appears in the abstract path.
             if (this.Object != null)
             {
                 KBObject obj = this.Object.GetKBObject(webFormPart.Model);
 
                 sb.AppendFormat("Object=\"{0}\" ", this.Object.ToString());
-                sb.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
+                if (obj != null)
+                    sb.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
             }
 
 
@@ -640,7 +639,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 KBObject obj = this.Object.GetKBObject(webFormPart.Model);
 
                 properties.Add("Object", this.Object.ToString());
-                properties.Add("ObjectName", obj.Name);
+                if (obj != null)
+                    properties.Add("ObjectName", obj.Name);
             }
 
 
