@@ -832,12 +832,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				dictionary.Add("ChartType", (object)"Timeline");
 				break;
 			case ChartTypeEnum.ColumnLine:
-				// This value keeps the escaped "&amp;" text even though the other abstract values
-				// are unescaped.
-				dictionary.Add("ChartType", (object)"Column &amp; Line");
+				// These two use the enum-style names, like the other abstract values.
+				dictionary.Add("ChartType", (object)"ColumnLine");
 				break;
 			case ChartTypeEnum.Column3DLine:
-				dictionary.Add("ChartType", (object)"Column 3D &amp; Line");
+				dictionary.Add("ChartType", (object)"Column3DLine");
 				break;
 			}
 			switch (AxesSelectors)
