@@ -415,11 +415,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       // Color.Name gives a known color's name, such as "Black" for the default; for a color built
       // from ARGB values it gives the hex ARGB string.
       builder.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
-      builder.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-      builder.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
-      builder.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+      builder.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+      builder.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
+      builder.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(AutoRefreshGroup));
       builder.AppendFormat("PageSize=\"{0}\" ", PageSize);
-      builder.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+      builder.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
       // The bools are spelled out explicitly, so the output does not depend on bool.ToString()
       // formatting.
       builder.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
@@ -437,14 +437,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       builder.AppendFormat("ExportToXLSX=\"{0}\" ", ExportToXLSX ? "True" : "False");
       builder.AppendFormat("ShrinkToFit=\"{0}\" ", ShrinkToFit ? "True" : "False");
 
-      // Both the KB object reference and its resolved name are written. GetKBObject is
-      // dereferenced without a check, so a reference that does not resolve in this model throws
-      // here rather than writing an empty name.
+      // Both the KB object reference and its resolved name are written. A reference that does
+      // not resolve in this model leaves ObjectName out.
       if(Object != null)
       {
         KBObject queryObject = Object.GetKBObject(webFormPart.Model);
         builder.AppendFormat("Object=\"{0}\" ", Object.ToString());
-        builder.AppendFormat("ObjectName=\"{0}\" ", queryObject.Name);
+        if(queryObject != null)
+          builder.AppendFormat("ObjectName=\"{0}\" ", queryObject.Name);
       }
 
       // Each binding attribute holds an entity-escaped "&" before the variable name, because this
@@ -604,13 +604,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
       props.Add("ShrinkToFit", ShrinkToFit ? "True" : "False");
       props.Add("AllowChangeAxesOrder", AllowChangeAxesOrder ? "True" : "False");
       props.Add("ExportHeaderHeight", ExportHeaderSize);
-      // Same rule as in the markup writer: the resolved object is dereferenced unchecked. Object
+      // Same rule as in the markup writer: an unresolved object leaves ObjectName out. Object
       // and ObjectName are added only when a reference is set.
       if(Object != null)
       {
         var reportObject = Object.GetKBObject(webFormPart.Model);
         props.Add("Object", Object.ToString());
-        props.Add("ObjectName", reportObject.Name);
+        if(reportObject != null)
+          props.Add("ObjectName", reportObject.Name);
       }
       // Unlike the markup writer, these values carry a plain "&", not "&amp;". Escaping here would
       // put an escaped ampersand in the value, unlike the ChartType cases below, which pass
