@@ -655,10 +655,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					queryProperties.Add("ChartType", "Funnel");
 					break;
 				case QueryViewerNode.ChartTypeEnum.ColumnLine:
-					queryProperties.Add("ChartType", "Column &amp; Line");
+					queryProperties.Add("ChartType", "ColumnLine");
 					break;
 				case QueryViewerNode.ChartTypeEnum.Column3DLine:
-					queryProperties.Add("ChartType", "Column 3D &amp; Line");
+					queryProperties.Add("ChartType", "Column3DLine");
 					break;
 			}
 			switch (this.AxesSelectors)
