@@ -382,8 +382,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return string.Format("<gxQueryViewer {0} />", GetUserControlProperties(webFormPart));
 		}
 
-		// Collects every attribute of the tag as name="value" pairs. Property values are inserted
-		// as they stand, with no XML escaping applied here.
+		// Collects every attribute of the tag as name="value" pairs. Free-text property values are
+		// XML-escaped; the others are inserted as they stand.
 		private string GetUserControlProperties(WebFormPart webFormPart)
         {
 			StringBuilder parameters = new StringBuilder();
@@ -396,11 +396,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Color.Name gives a known color's name, such as "Black" for the default, and a
 			// hexadecimal ARGB string for a custom color.
 			parameters.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
-			parameters.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-			parameters.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
-			parameters.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+			parameters.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+			parameters.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
+			parameters.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(AutoRefreshGroup));
 			parameters.AppendFormat("PageSize=\"{0}\" ", PageSize);
-			parameters.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+			parameters.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
 			// Booleans are written as "True" or "False" with a capital first letter, the form the
 			// control's properties are given in; the same convention is used for the abstract
 			// parameters.
@@ -669,10 +669,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					parametros.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					parametros.Add("ChartType", "Column &amp; Line");
+					parametros.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					parametros.Add("ChartType", "Column 3D &amp; Line");
+					parametros.Add("ChartType", "Column3DLine");
 					break;
 			}
 
