@@ -488,11 +488,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Color.Name returns the known color name, such as "Black", for named colors and a hex
             // ARGB string for custom ones, so both forms can reach the viewer.
             builder.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
-            builder.AppendFormat("XAxisTitle=\"{0}\" ", this.xAxisTitle);
-            builder.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
+            builder.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.xAxisTitle));
+            builder.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.yAxisTitle));
             builder.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
             builder.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-            builder.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+            builder.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(this.ExportHeader));
             builder.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", this.HideMeasuresPropertiesBox ? "True" : "False");
             builder.AppendFormat("ExportToPDF=\"{0}\" ", this.ExportToPDF ? "True" : "False");
             builder.AppendFormat("UseCache=\"{0}\" ", this.UseCache ? "True" : "False");
@@ -511,12 +511,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // With no query object selected, neither Object nor ObjectName is written.
             if (Object != null)
             {
-                // The Name read below relies on this reference resolving to an object in the
+                // ObjectName is written only when this reference resolves to an object in the
                 // model.
                 KBObject queryObject = Object.GetKBObject(webFormPart.Model);
 
                 builder.AppendFormat("Object=\"{0}\" ", Object.ToString());
-                builder.AppendFormat("ObjectName=\"{0}\" ", queryObject.Name);
+                if (queryObject != null)
+                    builder.AppendFormat("ObjectName=\"{0}\" ", queryObject.Name);
             }
 
             // Each event and data attribute points to a page variable declared in GetVariables.
@@ -693,7 +694,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 KBObject queryObject = Object.GetKBObject(webFormPart.Model);
 
                 parameters.Add("Object", Object.ToString());
-                parameters.Add("ObjectName", queryObject.Name);
+                if (queryObject != null)
+                    parameters.Add("ObjectName", queryObject.Name);
             }
 
             // Variable references here use a bare "&" prefix, because the values are not written
@@ -757,10 +759,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     parameters.Add("ChartType", "Funnel");
                     break;
                 case ChartTypeEnum.ColumnLine:
-                    parameters.Add("ChartType", "Column &amp; Line");
+                    parameters.Add("ChartType", "Column & Line");
                     break;
                 case ChartTypeEnum.Column3DLine:
-                    parameters.Add("ChartType", "Column 3D &amp; Line");
+                    parameters.Add("ChartType", "Column 3D & Line");
                     break;
             }
 
