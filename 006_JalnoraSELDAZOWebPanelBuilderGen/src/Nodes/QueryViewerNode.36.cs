@@ -399,7 +399,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject queryObject = Object.GetKBObject(webFormPart.Model);
 				sb.AppendFormat("Object=\"{0}\" ", Object.ToString());
-				sb.AppendFormat("ObjectName=\"{0}\" ", queryObject.Name);
+				if (queryObject != null)
+					sb.AppendFormat("ObjectName=\"{0}\" ", queryObject.Name);
 			}
 
 			// The ampersand is written as "&amp;" because this text sits inside markup. The
@@ -580,7 +581,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject queryObject = Object.GetKBObject(webFormPart.Model);
 				properties.Add("Object", Object.ToString());
-				properties.Add("ObjectName", queryObject.Name);
+				if (queryObject != null)
+					properties.Add("ObjectName", queryObject.Name);
 			}
 
 			// These use a plain "&" because the value goes into a dictionary, not straight into
