@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
+using System.Security;
 using Jalnora.Genexus.Common.Nodes;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
@@ -371,8 +372,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// The control name comes from the ControlDef id "QueryViewer", whose pattern gives
 			// names like QueryViewer_Sales.
 			queryBuilder.AppendFormat("ControlName=\"{0}\" ", GetControlNameFromId("QueryViewer"));
-			// String properties are inserted as typed, so any quote in a value such as a title
-			// ends up inside the attribute.
+			// The free-text values (axis titles, AutoRefreshGroup, ExportHeader) are escaped so that
+			// quotes and angle brackets in them stay inside the attribute.
 			queryBuilder.AppendFormat("Height=\"{0}\" ", this.Height);
 			queryBuilder.AppendFormat("Width=\"{0}\" ", this.Width);
 			queryBuilder.AppendFormat("FontFamily=\"{0}\" ", this.FontFamily);
@@ -380,11 +381,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Color.Name gives a known color name such as "Black", or hex digits for a custom
 			// color that has no name.
 			queryBuilder.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
-			queryBuilder.AppendFormat("XAxisTitle=\"{0}\" ", this.xAxisTitle);
-			queryBuilder.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
-			queryBuilder.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+			queryBuilder.AppendFormat("XAxisTitle=\"{0}\" ", SecurityElement.Escape(this.xAxisTitle));
+			queryBuilder.AppendFormat("YAxisTitle=\"{0}\" ", SecurityElement.Escape(this.yAxisTitle));
+			queryBuilder.AppendFormat("AutoRefreshGroup=\"{0}\" ", SecurityElement.Escape(AutoRefreshGroup));
 			queryBuilder.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-			queryBuilder.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+			queryBuilder.AppendFormat("ExportHeader=\"{0}\" ", SecurityElement.Escape(this.ExportHeader));
 			queryBuilder.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", this.HideMeasuresPropertiesBox ? "True" : "False");
 			queryBuilder.AppendFormat("ExportToPDF=\"{0}\" ", this.ExportToPDF ? "True" : "False");
 			queryBuilder.AppendFormat("UseCache=\"{0}\" ", this.UseCache ? "True" : "False");
@@ -644,13 +645,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					queryProps.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					// The abstract form carries the same pre-escaped ampersand as the HTML form,
-					// so the stored value holds "&amp;" literally unless WebLayoutHelper decodes
-					// it.
-					queryProps.Add("ChartType", "Column &amp; Line");
+					// The abstract form uses the identifier spelling, as for the other chart
+					// types.
+					queryProps.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					queryProps.Add("ChartType", "Column 3D &amp; Line");
+					queryProps.Add("ChartType", "Column3DLine");
 					break;
 				default:
 					break;
