@@ -20,6 +20,7 @@ using Artech.Architecture.Common.Services;
 using Artech.Genexus.Common.Objects;
 using Jalnora.SELDAZO.Common;
 using System.Drawing;
+using System.Security;
 using Artech.Architecture.Common.Collections;
 using Artech.Architecture.Common.Objects.Patterns;
 
@@ -234,7 +235,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		// Builds the attribute list for the gxQueryViewer tag. Every entry ends in a space, so the
 		// pieces can be appended in any order, and the trailing space is harmless inside the
-		// self-closing tag. Values are inserted exactly as the properties hold them.
+		// self-closing tag. The titles, refresh group and export header are escaped for use
+		// inside an attribute.
 		private string GetUserControlProperties(WebFormPart webFormPart)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -245,11 +247,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendFormat("FontFamily=\"{0}\" ", FontFamily);
 			sb.AppendFormat("FontSize=\"{0}\" ", FontSize);
 			sb.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
-			sb.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-			sb.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
-			sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+			sb.AppendFormat("XAxisTitle=\"{0}\" ", SecurityElement.Escape(xAxisTitle));
+			sb.AppendFormat("YAxisTitle=\"{0}\" ", SecurityElement.Escape(yAxisTitle));
+			sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", SecurityElement.Escape(AutoRefreshGroup));
 			sb.AppendFormat("PageSize=\"{0}\" ", PageSize);
-			sb.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+			sb.AppendFormat("ExportHeader=\"{0}\" ", SecurityElement.Escape(ExportHeader));
 			// Booleans are written as explicit "True" or "False" strings so the casing stays fixed
 			// and matches the abstract dictionary.
 			sb.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
@@ -273,7 +275,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject query = Object.GetKBObject(webFormPart.Model);
 				sb.AppendFormat("Object=\"{0}\" ", Object.ToString());
-				sb.AppendFormat("ObjectName=\"{0}\" ", query.Name);
+				if (query != null)
+					sb.AppendFormat("ObjectName=\"{0}\" ", query.Name);
 			}
 
 			//Actions
@@ -433,7 +436,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject query = Object.GetKBObject(webFormPart.Model);
 				properties.Add("Object", Object.ToString());
-				properties.Add("ObjectName", query.Name);
+				if (query != null)
+					properties.Add("ObjectName", query.Name);
 			}
 
 			//Actions
@@ -498,10 +502,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					properties.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					properties.Add("ChartType", "Column &amp; Line");
+					properties.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					properties.Add("ChartType", "Column 3D &amp; Line");
+					properties.Add("ChartType", "Column3DLine");
 					break;
 			}
 			// The abstract layout takes the enum member names themselves, whereas the markup uses
