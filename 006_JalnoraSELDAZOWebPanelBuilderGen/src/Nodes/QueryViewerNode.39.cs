@@ -429,13 +429,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			stb.AppendFormat("ExportToXLSX=\"{0}\" ", (this.ExportToXLSX) ? "True" : "False");
 			stb.AppendFormat("ShrinkToFit=\"{0}\" ", (this.ShrinkToFit) ? "True" : "False");
 
-			// Object and ObjectName are written only when a query is bound. GetKBObject is not
-			// checked, so a reference that no longer resolves in webFormPart.Model throws here.
+			// Object and ObjectName are written only when a query is bound. ObjectName is left out
+			// when the reference no longer resolves in webFormPart.Model.
 			if (Object != null)
 			{
 				KBObject obj = Object.GetKBObject(webFormPart.Model);
 				stb.AppendFormat("Object=\"{0}\" ", Object.ToString());
-				stb.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
+				if (obj != null)
+					stb.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
 			}
 
 			// Each data variable is referenced as "&" plus its name, escaped as "&amp;" inside the
@@ -603,10 +604,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (Object != null)
 			{
 				// Same rule as the markup path: no Object or ObjectName entries without a binding,
-				// and an unresolved reference throws on obj.Name.
+				// and no ObjectName entry for an unresolved reference.
 				KBObject obj = Object.GetKBObject(webFormPart.Model);
 				properties.Add("Object", Object.ToString());
-				properties.Add("ObjectName", obj.Name);
+				if (obj != null)
+					properties.Add("ObjectName", obj.Name);
 			}
 
 			// This path uses a bare "&" because the helper receives raw values. The markup path
@@ -668,13 +670,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					properties.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					// These two entries keep the entity "&amp;", while the other ChartType values
-					// here are compact names like "StackedColumn". The raw "&" variable references
-					// added above show that the two styles are mixed in one dictionary.
-					properties.Add("ChartType", "Column &amp; Line");
+					// These two entries use compact names, like the other ChartType values here
+					// such as "StackedColumn".
+					properties.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					properties.Add("ChartType", "Column 3D &amp; Line");
+					properties.Add("ChartType", "Column3DLine");
 					break;
 			}
 
