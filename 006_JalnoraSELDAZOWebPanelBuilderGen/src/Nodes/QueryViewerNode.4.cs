@@ -455,7 +455,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject objRef = this.Object.GetKBObject(webFormPart.Model);
 				userControlProperties.AppendFormat("Object=\"{0}\" ", this.Object.ToString());
-				userControlProperties.AppendFormat("ObjectName=\"{0}\" ", objRef.Name);
+				if (objRef != null) userControlProperties.AppendFormat("ObjectName=\"{0}\" ", objRef.Name);
 			}
 
 			// Event and data properties are bound to the node's generated variables with a leading
@@ -619,7 +619,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject objRef = this.Object.GetKBObject(webFormPart.Model);
 				properties.Add("Object", Object.ToString());
-				properties.Add("ObjectName", objRef.Name);
+				if (objRef != null) properties.Add("ObjectName", objRef.Name);
 			}
 
 			properties.Add("XAxisLabels", XAxisLabels);
