@@ -713,12 +713,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
                 case ChartTypeEnum.ColumnLine:
                     {
-                        properties.Add("ChartType", "Column &amp; Line");
+                        properties.Add("ChartType", "ColumnLine");
                         break;
                     }
                 case ChartTypeEnum.Column3DLine:
                     {
-                        properties.Add("ChartType", "Column 3D &amp; Line");
+                        properties.Add("ChartType", "Column3DLine");
                         break;
                     }
             }
