@@ -399,7 +399,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject o = this.Object.GetKBObject(webFormPart.Model);
                 sb.AppendFormat("Object=\"{0}\" ", this.Object.ToString());
-                sb.AppendFormat("ObjectName=\"{0}\" ", o.Name);
+                if (o != null) sb.AppendFormat("ObjectName=\"{0}\" ", o.Name);
             }
 
             // The bound variables are written as "&name". The ampersand is entered as "&amp;"
@@ -564,7 +564,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject o = this.Object.GetKBObject(webFormPart.Model);
                 properties.Add("Object", this.Object.ToString());
-                properties.Add("ObjectName", o.Name);
+                if (o != null) properties.Add("ObjectName", o.Name);
             }
             // The ampersand is plain here, not "&amp;", because these values go into a dictionary
             // instead of being written into markup text.
