@@ -382,11 +382,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Color.Name gives the known color name, such as "Black" for the default. For a color
 			// with no name it gives the hex ARGB value, for example "ff336699".
 			sb.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
-			sb.AppendFormat("XAxisTitle=\"{0}\" ", this.xAxisTitle);
-			sb.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
+			sb.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.xAxisTitle));
+			sb.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.yAxisTitle));
 			sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
 			sb.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-			sb.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+			sb.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(this.ExportHeader));
 			// Booleans are written as literal "True" and "False" so that the markup and abstract
 			// outputs use identical spellings.
 			sb.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", this.HideMeasuresPropertiesBox ? "True" : "False");
@@ -595,10 +595,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					prop.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine : 
-					prop.Add("ChartType", "Column &amp; Line");
+					prop.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine : 
-					prop.Add("ChartType", "Column 3D &amp; Line");
+					prop.Add("ChartType", "Column3DLine");
 					break;
 			}
 			switch (this.AxesSelectors)
