@@ -408,11 +408,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
             // The titles and the refresh group are written even when empty, unlike in the abstract
             // form, where empty values are left out.
-            sb.AppendFormat("XAxisTitle=\"{0}\" ", this.xAxisTitle);
-            sb.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
-            sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
+            sb.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.xAxisTitle));
+            sb.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.yAxisTitle));
+            sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(this.AutoRefreshGroup));
             sb.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-            sb.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+            sb.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(this.ExportHeader));
             // Booleans are written as the literal strings "True" and "False" so the markup uses
             // one fixed spelling.
             sb.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", this.HideMeasuresPropertiesBox ? "True" : "False");
@@ -436,7 +436,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject searchObject = this.Object.GetKBObject(webFormPart.Model);
                 sb.AppendFormat("Object=\"{0}\" ", this.Object.ToString());
-                sb.AppendFormat("ObjectName=\"{0}\" ", searchObject.Name);
+                if (searchObject != null)
+                    sb.AppendFormat("ObjectName=\"{0}\" ", searchObject.Name);
             }
 
             // The ampersand is written as "&amp;" because it sits inside a markup attribute. The
@@ -578,7 +579,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject searchObject = this.Object.GetKBObject(webFormPart.Model);
                 propertiesAbstract.Add("Object", this.Object.ToString());
-                propertiesAbstract.Add("ObjectName", searchObject.Name);
+                if (searchObject != null)
+                    propertiesAbstract.Add("ObjectName", searchObject.Name);
             }
 
             // A plain "&" prefix marks a variable reference here. Unlike the markup, the map
