@@ -307,7 +307,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		private string GetUserControlProperties(WebFormPart webFormPart)
 		{
 			// Each attribute ends with a trailing space so that the next Append can follow
-			// directly; values are concatenated as they are, without XML escaping.
+			// directly; free-text values are XML-escaped, and the rest are concatenated as they are.
 			StringBuilder keywordParts = new StringBuilder();
 			
 			keywordParts.Append("ControlName=\"" + GetControlNameFromId("QueryViewer") + "\" ");
@@ -318,11 +318,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Color.Name gives a known color's name, such as "Black", or a hex ARGB string for a
 			// custom color.
 			keywordParts.Append("FontColor=\"" + FontColor.Name + "\" ");
-			keywordParts.Append("XAxisTitle=\"" + xAxisTitle + "\" ");
-			keywordParts.Append("YAxisTitle=\"" + yAxisTitle + "\" ");
+			keywordParts.Append("XAxisTitle=\"" + System.Security.SecurityElement.Escape(xAxisTitle) + "\" ");
+			keywordParts.Append("YAxisTitle=\"" + System.Security.SecurityElement.Escape(yAxisTitle) + "\" ");
 			keywordParts.Append("AutoRefreshGroup=\"" + AutoRefreshGroup + "\" ");
 			keywordParts.Append("PageSize=\"" + PageSize + "\" ");
-			keywordParts.Append("ExportHeader=\"" + ExportHeader + "\" ");
+			keywordParts.Append("ExportHeader=\"" + System.Security.SecurityElement.Escape(ExportHeader) + "\" ");
 			// Booleans are written as the literal strings "True" and "False", capitalized, in both
 			// layouts.
 			keywordParts.Append("HideMeasuresPropertiesBox=\"" + ((HideMeasuresPropertiesBox) ? "True" : "False") + "\" ");
@@ -341,13 +341,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			keywordParts.Append("ShrinkToFit=\"" + ((ShrinkToFit) ? "True" : "False") + "\" ");
 			
 			// Object and ObjectName are written only when a query is bound. GetKBObject is
-			// resolved against the page's model, and its Name is read without a null check.
+			// resolved against the page's model, and ObjectName is written only when it resolves.
 			if (Object != null)
 			{
 				KBObject targetObject = ((KBObjectReference)Object).GetKBObject(webFormPart.Model);
 				
 				keywordParts.Append("Object=\"" + Object.ToString() + "\" ");
-				keywordParts.Append("ObjectName=\"" + targetObject.Name + "\" ");
+				if (targetObject != null)
+					keywordParts.Append("ObjectName=\"" + targetObject.Name + "\" ");
 			}
 
 			// The "&amp;" is the escaped form of "&", which marks the value as a reference to a
@@ -518,7 +519,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				KBObject targetObject = ((KBObjectReference)Object).GetKBObject(webFormPart.Model);
 
 				properties.Add("Object", Object.ToString());
-				properties.Add("ObjectName", targetObject.Name);
+				if (targetObject != null)
+					properties.Add("ObjectName", targetObject.Name);
 			}
 
 			// Here "&" stays unescaped because the value goes into a dictionary rather than into
@@ -582,12 +584,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					break;
 				case ChartTypeEnum.ColumnLine:
 					// Unlike the other abstract chart names, which use compact names such as
-					// "Column3D", these two keep the escaped "&amp;" and spaces exactly as the
-					// markup writer does.
-					properties.Add("ChartType", "Column &amp; Line");
+					// "Column3D", these two keep the spaces of the markup writer, with a plain
+					// "&" since dictionary values are escaped on output.
+					properties.Add("ChartType", "Column & Line");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					properties.Add("ChartType", "Column 3D &amp; Line");
+					properties.Add("ChartType", "Column 3D & Line");
 					break;
 			}
 			
