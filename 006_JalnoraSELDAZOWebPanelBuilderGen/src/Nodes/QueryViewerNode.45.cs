@@ -404,11 +404,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
             // The titles and AutoRefreshGroup are always written here, even when empty, which
             // gives an empty attribute value. The layout dictionary leaves them out instead.
-            sb.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-            sb.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
-            sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+            sb.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+            sb.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
+            sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(AutoRefreshGroup));
             sb.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-            sb.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+            sb.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(this.ExportHeader));
             sb.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", (this.HideMeasuresPropertiesBox) ? "True" : "False");
             sb.AppendFormat("ExportToPDF=\"{0}\" ", (this.ExportToPDF) ? "True" : "False");
             sb.AppendFormat("UseCache=\"{0}\" ", (this.UseCache) ? "True" : "False");
