@@ -369,11 +369,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			builder.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
 			// The designer property is xAxisTitle, but the markup attribute is spelled XAxisTitle.
 			// The same applies to the Y axis title on the next line.
-			builder.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-			builder.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
+			builder.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+			builder.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
 			builder.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
 			builder.AppendFormat("PageSize=\"{0}\" ", PageSize);
-			builder.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+			builder.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
 
 			// Booleans are written as the literal "True" or "False", so the spelling stays fixed
 			// no matter how the value is formatted elsewhere.
@@ -399,7 +399,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject o = Object.GetKBObject(webFormPart.Model);
 				builder.AppendFormat("Object=\"{0}\" ", Object.ToString());
-				builder.AppendFormat("ObjectName=\"{0}\" ", o.Name);
+				if (o != null)
+					builder.AppendFormat("ObjectName=\"{0}\" ", o.Name);
 			}
 
 			// The variable references are written as "&amp;" because this text becomes markup
@@ -571,7 +572,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject o = Object.GetKBObject(webFormPart.Model);
 				propertyBag.Add("Object", Object.ToString());
-				propertyBag.Add("ObjectName", o.Name);
+				if (o != null)
+					propertyBag.Add("ObjectName", o.Name);
 			}
 
 			// Unlike the markup, these values go into a dictionary that this method does not
@@ -590,7 +592,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			propertyBag.Add("PreferredRendererForQueryViewerPivotsAndTables", GetValueForQueryRenderEnumAbstract(PreferredRendererForQueryViewerPivotsAndTables));
 			propertyBag.Add("XAxisLabels", XAxisLabels.ToString());
 
-			// Abstract chart names are mostly the enum names without spaces, unlike the spaced
+			// Abstract chart names are the enum names without spaces, unlike the spaced
 			// spellings used in the markup. An unlisted value adds no ChartType key.
 			switch (ChartType)
 			{
@@ -637,10 +639,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					propertyBag.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					propertyBag.Add("ChartType", "Column &amp; Line");
+					propertyBag.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					propertyBag.Add("ChartType", "Column 3D &amp; Line");
+					propertyBag.Add("ChartType", "Column3DLine");
 					break;
 			}
 
