@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Text;
+using System.Security;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;
 using Artech.Genexus.Common.Objects;
@@ -229,8 +230,8 @@ public partial class QueryViewerNode : BaseDesignerNode, IWebFormGenerator, IAbs
          // QueryViewer_Sales.
          retVal.AppendFormat("ControlName=\"{0}\" ", GetControlNameFromId("QueryViewer"));
 
-         // Values are written without any XML escaping. A title, header or font name that holds a
-         // quote, an ampersand or an angle bracket ends up as raw markup inside the attribute.
+         // The axis titles, export header and group name are XML-escaped before being written
+         // into their attributes.
          retVal.AppendFormat("Height=\"{0}\" ", Height);
          retVal.AppendFormat("Width=\"{0}\" ", Width);
          retVal.AppendFormat("FontFamily=\"{0}\" ", FontFamily);
@@ -238,11 +239,11 @@ public partial class QueryViewerNode : BaseDesignerNode, IWebFormGenerator, IAbs
          // Color.Name yields a known color name such as "Black" for the default. A color without a
          // known name comes out as its hex ARGB string instead.
          retVal.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
-         retVal.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-         retVal.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
-         retVal.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+         retVal.AppendFormat("XAxisTitle=\"{0}\" ", SecurityElement.Escape(xAxisTitle));
+         retVal.AppendFormat("YAxisTitle=\"{0}\" ", SecurityElement.Escape(yAxisTitle));
+         retVal.AppendFormat("AutoRefreshGroup=\"{0}\" ", SecurityElement.Escape(AutoRefreshGroup));
          retVal.AppendFormat("PageSize=\"{0}\" ", PageSize);
-         retVal.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+         retVal.AppendFormat("ExportHeader=\"{0}\" ", SecurityElement.Escape(ExportHeader));
          // Booleans are written as "True"/"False" with a capital first letter. The same literals
          // are used in the abstract projection, so both layouts describe the control identically.
          retVal.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
@@ -263,11 +264,12 @@ public partial class QueryViewerNode : BaseDesignerNode, IWebFormGenerator, IAbs
          // When no query object is bound, both Object and ObjectName are left out of the tag.
          if (Object != null)
          {
-            // This assumes the reference resolves in the model. If GetKBObject returns null, for
-            // example because the query was deleted, obj.Name throws.
+            // If GetKBObject returns null, for example because the query was deleted, ObjectName
+            // is left out.
             KBObject obj = Object.GetKBObject(webFormPart.Model);
             retVal.AppendFormat("Object=\"{0}\" ", Object);
-            retVal.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
+            if (obj != null)
+               retVal.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
          }
 
          // The event-data attributes point at the panel variables declared by the VariableDef
@@ -443,13 +445,14 @@ public partial class QueryViewerNode : BaseDesignerNode, IWebFormGenerator, IAbs
          userControlProperties.Add("AllowChangeAxesOrder", AllowChangeAxesOrder ? "True" : "False");
          userControlProperties.Add("ExportHeaderHeight", ExportHeaderSize);
          // Comparing against default(KBObjectReference) is the same null check as in the classic
-         // projection, because KBObjectReference is a reference type here. The null-resolution
-         // risk on obj.Name also applies.
+         // projection, because KBObjectReference is a reference type here. ObjectName is
+         // likewise left out when the reference does not resolve.
          if (Object != default(KBObjectReference))
          {
             KBObject obj = Object.GetKBObject((webFormPart).Model);
             userControlProperties.Add("Object", Object.ToString());
-            userControlProperties.Add("ObjectName", obj.Name);
+            if (obj != null)
+               userControlProperties.Add("ObjectName", obj.Name);
          }
          // No &amp; escaping is applied here, unlike the classic tag. The value is a plain "&"
          // plus the variable name, for example "&Sales_Axes".
