@@ -404,11 +404,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sbProperties.AppendFormat("FontFamily=\"{0}\" ", FontFamily);
             sbProperties.AppendFormat("FontSize=\"{0}\" ", FontSize);
             sbProperties.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
-            sbProperties.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-            sbProperties.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
+            sbProperties.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+            sbProperties.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
             sbProperties.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
             sbProperties.AppendFormat("PageSize=\"{0}\" ", PageSize);
-	        sbProperties.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+	        sbProperties.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
             sbProperties.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
 
             sbProperties.AppendFormat("ExportToPDF=\"{0}\" ", ExportToPDF ? "True" : "False");
