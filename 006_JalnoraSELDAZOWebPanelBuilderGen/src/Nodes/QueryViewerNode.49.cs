@@ -421,13 +421,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 properties.AppendFormat("ShrinkToFit=\"{0}\" ", ShrinkToFit ? "True" : "False");
 
                 // The object attributes are emitted only when a query is bound. When Object is
-                // set, objRef is used without a null check, so a reference that no longer resolves
-                // in webFormPart.Model would throw here.
+                // set but no longer resolves in webFormPart.Model, ObjectName is left out.
                 if (Object != null)
                 {
                     KBObject objRef = Object.GetKBObject(webFormPart.Model);
                     properties.AppendFormat("Object=\"{0}\" ", Object.ToString());
-                    properties.AppendFormat("ObjectName=\"{0}\" ", objRef.Name);
+                    if (objRef != null)
+                        properties.AppendFormat("ObjectName=\"{0}\" ", objRef.Name);
                 }
 
                 // The ampersand marks a variable reference. It is escaped as "&amp;" because this
@@ -558,7 +558,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject objRef = Object.GetKBObject(webFormPart.Model);
                 queryViewerProps.Add("Object", Object.ToString());
-                queryViewerProps.Add("ObjectName", objRef.Name);
+                if (objRef != null)
+                    queryViewerProps.Add("ObjectName", objRef.Name);
             }
 
 			// The abstract form takes a bare "&" before the variable name. With InternalName
@@ -591,10 +592,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case ChartTypeEnum.Pie3D: queryViewerProps.Add("ChartType", "Pie3D"); break;
 				case ChartTypeEnum.Doughnut: queryViewerProps.Add("ChartType", "Doughnut"); break;
 				case ChartTypeEnum.Funnel: queryViewerProps.Add("ChartType", "Funnel"); break;
-				// This value keeps the escaped "&amp;" even though the dictionary holds plain
-				// values, so the string differs from the unescaped enum-style names around it.
-				case ChartTypeEnum.ColumnLine: queryViewerProps.Add("ChartType", "Column &amp; Line"); break;
-				case ChartTypeEnum.Column3DLine: queryViewerProps.Add("ChartType", "Column 3D &amp; Line"); break;
+				// These values use the plain enum-style names, like the cases around them.
+				case ChartTypeEnum.ColumnLine: queryViewerProps.Add("ChartType", "ColumnLine"); break;
+				case ChartTypeEnum.Column3DLine: queryViewerProps.Add("ChartType", "Column3DLine"); break;
 			}
 
 			switch (AxesSelectors)
