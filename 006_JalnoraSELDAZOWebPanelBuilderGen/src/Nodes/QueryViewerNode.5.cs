@@ -468,7 +468,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				var objRef = Object.GetKBObject(webFormPart.Model);
 				sb.AppendFormat("Object=\"{0}\" ", Object.ToString());
-				sb.AppendFormat("ObjectName=\"{0}\" ", objRef.Name);
+				if (objRef != null)
+					sb.AppendFormat("ObjectName=\"{0}\" ", objRef.Name);
 			}
 
 			// Event and data attributes bind to the auto-created variables declared on the class.
@@ -643,12 +644,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			queryWebPart.Add("AllowChangeAxesOrder", AllowChangeAxesOrder);
 
 			// The referenced object is resolved against the web form's model. A reference that
-			// does not resolve would make objRef null, and reading Name would then throw.
+			// does not resolve leaves objRef null, and ObjectName is then left out.
 			if (Object != null)
 			{
 				var objRef = Object.GetKBObject(webFormPart.Model);
 				queryWebPart.Add("Object", Object.ToString());
-				queryWebPart.Add("ObjectName", objRef.Name);
+				if (objRef != null)
+					queryWebPart.Add("ObjectName", objRef.Name);
 			}
 
 			queryWebPart.Add("XAxisLabels", XAxisLabels);
