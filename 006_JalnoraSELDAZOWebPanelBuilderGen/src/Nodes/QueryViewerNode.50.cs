@@ -379,9 +379,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return string.Format("<gxQueryViewer {0} />", GetUserControlProperties(webFormPart));
 		}
 
-		// Values are inserted without escaping. A quote inside a text property such as
-		// ExportHeader or an axis title ends the attribute early. Every attribute carries a
-		// trailing space, so the pieces can be concatenated directly.
+		// Text properties such as ExportHeader and the axis titles are escaped for the
+		// attribute. Every attribute carries a trailing space, so the pieces can be concatenated
+		// directly.
 		private string GetUserControlProperties(WebFormPart webFormPart)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -393,11 +393,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Color.Name gives a known color name, such as "Black", or a hex ARGB string for
 			// custom colors.
 			sb.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
-			sb.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-			sb.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
+			sb.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+			sb.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
 			sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
 			sb.AppendFormat("PageSize=\"{0}\" ", PageSize);
-			sb.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+			sb.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
 			// Booleans are written as the literals "True" and "False" rather than with
 			// bool.ToString, so the casing is fixed in the output.
 			sb.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
