@@ -444,11 +444,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			builder.AppendFormat("FontFamily=\"{0}\" ", this.FontFamily);
 			builder.AppendFormat("FontSize=\"{0}\" ", this.FontSize);
 			builder.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
-			builder.AppendFormat("XAxisTitle=\"{0}\" ", this.xAxisTitle);
-            builder.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
-            builder.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
+			builder.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.xAxisTitle));
+            builder.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.yAxisTitle));
+            builder.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(this.AutoRefreshGroup));
 			builder.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-			builder.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+			builder.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(this.ExportHeader));
 			builder.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox ? "True" : "False");
 			builder.AppendFormat("ExportToPDF=\"{0}\" ", this.ExportToPDF ? "True" : "False");
 			builder.AppendFormat("UseCache=\"{0}\" ", this.UseCache ? "True" : "False");
