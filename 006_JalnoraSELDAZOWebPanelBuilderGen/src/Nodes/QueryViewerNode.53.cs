@@ -359,12 +359,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// ARGB hex.
 			sb.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
 
-			sb.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-			sb.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
+			sb.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+			sb.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
             sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
 
 			sb.AppendFormat("PageSize=\"{0}\" ", PageSize);
-			sb.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+			sb.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
 
 			// Booleans are written as capitalized "True"/"False" strings in both outputs, not as
 			// bool.ToString() of the property.
@@ -390,7 +390,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // for ObjectName.
                 KBObject selectedObject = Object.GetKBObject(webFormPart.Model);
 				sb.AppendFormat("Object=\"{0}\" ", Object.ToString());
-                sb.AppendFormat("ObjectName=\"{0}\" ", selectedObject.Name);
+                if (selectedObject != null)
+                    sb.AppendFormat("ObjectName=\"{0}\" ", selectedObject.Name);
             }
 
             // Event data attributes point at the node's variables; "&amp;" is the escaped "&"
@@ -604,7 +605,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject selectedObject = Object.GetKBObject(webFormPart.Model);
                 properties.Add("Object", Object.ToString());
-				properties.Add("ObjectName", selectedObject.Name);
+				if (selectedObject != null)
+					properties.Add("ObjectName", selectedObject.Name);
 			}
             // The abstract layout stores raw values, so the variable prefix is a plain "&" here,
             // unlike the escaped form in GetWebForm.
