@@ -339,16 +339,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// built from ARGB values it gives the hex ARGB text instead.
 			properties.AppendFormat("FontColor=\"{0}\" ", FontColor.Name);
 			
-			// Titles and other free text are placed inside double quotes as they are, so a quote
-			// or ampersand in the value ends up in the markup unescaped.
-			properties.AppendFormat("XAxisTitle=\"{0}\" ", xAxisTitle);
-			properties.AppendFormat("YAxisTitle=\"{0}\" ", yAxisTitle);
+			// Titles and other free text are escaped before being placed inside double quotes, so
+			// a quote or ampersand in the value stays valid markup.
+			properties.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(xAxisTitle));
+			properties.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(yAxisTitle));
 			
-			properties.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
+			properties.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(AutoRefreshGroup));
 			
 			properties.AppendFormat("PageSize=\"{0}\" ", PageSize);
 			
-			properties.AppendFormat("ExportHeader=\"{0}\" ", ExportHeader);
+			properties.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(ExportHeader));
 			
 			properties.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", HideMeasuresPropertiesBox? "True" : "False");
 			
@@ -376,13 +376,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			properties.AppendFormat("ShrinkToFit=\"{0}\" ", ShrinkToFit ? "True" : "False");
 			
 			// The object name is read from the resolved knowledge base object, so the reference
-			// has to resolve against the form's model; GetKBObject returning null here would throw
-			// on kbObject.Name.
+			// has to resolve against the form's model; when GetKBObject returns null the
+			// ObjectName attribute is left out.
 			if (Object != null)
 			{
 				KBObject kbObject = Object.GetKBObject(webFormPart.Model);
 				properties.AppendFormat("Object=\"{0}\" ", Object.ToString());
-				properties.AppendFormat("ObjectName=\"{0}\" ", kbObject.Name);
+				if (kbObject != null)
+					properties.AppendFormat("ObjectName=\"{0}\" ", kbObject.Name);
 			}
 			
 			// "&amp;" is the escaped form of "&", the prefix that marks a variable name, because
@@ -588,7 +589,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject kbObject = Object.GetKBObject(webFormPart.Model);
 				properties.Add("Object", Object.ToString());
-				properties.Add("ObjectName", kbObject.Name);
+				if (kbObject != null)
+					properties.Add("ObjectName", kbObject.Name);
 			}
 			
 			// Variable references use a plain "&" prefix here, because escaping is left to
@@ -617,8 +619,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			
 			properties.Add("XAxisLabels", XAxisLabels.ToString());
 			
-			// Chart type names here are compact, such as "Column3D", yet the two combined types
-			// still carry the escaped "&amp;" exactly as in the HTML form.
+			// Chart type names here are compact, such as "Column3D", and the two combined types
+			// follow the same spelling ("ColumnLine", "Column3DLine").
 			switch (ChartType)
 			{
 				case ChartTypeEnum.Column:
@@ -664,10 +666,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					properties.Add("ChartType","Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					properties.Add("ChartType","Column &amp; Line");
+					properties.Add("ChartType","ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					properties.Add("ChartType","Column 3D &amp; Line");
+					properties.Add("ChartType","Column3DLine");
 					break;
 			}
 			
