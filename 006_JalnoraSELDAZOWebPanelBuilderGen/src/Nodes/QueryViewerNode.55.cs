@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Security;
 using System.Text;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Common.Properties;
@@ -273,11 +274,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Color.Name yields the known color name, such as "Black", for named colors. For
 			// colors built from ARGB values it yields a hex string instead.
 			stringBuilder.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
-			stringBuilder.AppendFormat("XAxisTitle=\"{0}\" ", this.xAxisTitle);
-			stringBuilder.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
+			stringBuilder.AppendFormat("XAxisTitle=\"{0}\" ", SecurityElement.Escape(this.xAxisTitle));
+			stringBuilder.AppendFormat("YAxisTitle=\"{0}\" ", SecurityElement.Escape(this.yAxisTitle));
 			stringBuilder.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
 			stringBuilder.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-			stringBuilder.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+			stringBuilder.AppendFormat("ExportHeader=\"{0}\" ", SecurityElement.Escape(this.ExportHeader));
 			// Booleans are written as literal "True"/"False" rather than through bool.ToString, so
 			// the casing is fixed in the source.
 			stringBuilder.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", this.HideMeasuresPropertiesBox ? "True" : "False");
