@@ -597,9 +597,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ret.Add("PreferredRendererForQueryViewerPivotsAndTables", GetValueForQueryRenderEnumAbstract(PreferredRendererForQueryViewerPivotsAndTables));
 			ret.Add("XAxisLabels", this.XAxisLabels.ToString());
 			
-			// The abstract names are mostly compact identifiers such as "StackedColumn3D". The two
-			// ampersand cases keep the same escaped text as the markup form. Any unlisted value
-			// leaves the key out of the dictionary.
+			// The abstract names are compact identifiers such as "StackedColumn3D", including the two
+			// combined charts. Any unlisted value leaves the key out of the dictionary.
 			switch (ChartType)
 			{
 				case ChartTypeEnum.Bar:
@@ -621,13 +620,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					ret.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					ret.Add("ChartType", "Column 3D &amp; Line");
+					ret.Add("ChartType", "Column3DLine");
 					break;
 				case ChartTypeEnum.Area:
 					ret.Add("ChartType", "Area");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					ret.Add("ChartType", "Column &amp; Line");
+					ret.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Timeline:
 					ret.Add("ChartType", "Timeline");
