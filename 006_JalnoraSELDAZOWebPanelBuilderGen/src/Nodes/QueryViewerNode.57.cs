@@ -372,11 +372,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			sb.AppendFormat("FontFamily=\"{0}\" ", this.FontFamily);
 			sb.AppendFormat("FontSize=\"{0}\" ", this.FontSize);
 			sb.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
-			sb.AppendFormat("XAxisTitle=\"{0}\" ", this.xAxisTitle);
-			sb.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
+			sb.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.xAxisTitle));
+			sb.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.yAxisTitle));
 			sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
 			sb.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-			sb.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+			sb.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(this.ExportHeader));
 			sb.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", this.HideMeasuresPropertiesBox ? "True" : "False");
 			sb.AppendFormat("ExportToPDF=\"{0}\" ", this.ExportToPDF ? "True" : "False");
 			sb.AppendFormat("UseCache=\"{0}\" ", this.UseCache ? "True" : "False");
@@ -599,10 +599,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					diccionario.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					diccionario.Add("ChartType", "Column &amp; Line");
+					diccionario.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					diccionario.Add("ChartType", "Column 3D &amp; Line");
+					diccionario.Add("ChartType", "Column3DLine");
 					break;
 			}
 			switch (this.AxesSelectors)
