@@ -409,13 +409,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             props.AppendFormat("ExportToXLSX=\"{0}\" ", ExportToXLSX ? "True" : "False");
             props.AppendFormat("ShrinkToFit=\"{0}\" ", ShrinkToFit ? "True" : "False");
             // Object is optional. When it is unset, neither Object nor ObjectName is written. When
-            // it is set, the reference must resolve in this model, because query.Name is read
-            // without a null check.
+            // it is set but does not resolve in this model, only Object is written.
             if (Object != null)
             {
                 KBObject query = Object.GetKBObject(webFormPart.Model);
                 props.AppendFormat("Object=\"{0}\" ", Object.ToString());
-                props.AppendFormat("ObjectName=\"{0}\" ", query.Name);
+                if (query != null)
+                    props.AppendFormat("ObjectName=\"{0}\" ", query.Name);
             }
 
             // Each event-data property is bound to a page variable, not a literal. The value is
@@ -580,7 +580,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject query = Object.GetKBObject(webFormPart.Model);
                 dic.Add("Object", Object.ToString());
-                dic.Add("ObjectName", query.Name);
+                if (query != null)
+                    dic.Add("ObjectName", query.Name);
             }
 
             // Variable bindings here use a bare "&" prefix, because this map is not written as raw
