@@ -679,8 +679,8 @@ RowsArea
 			return string.Format("<gxQueryViewer {0} />", this.GetUserControlProperties(webFormPart));
 		}
 
-		// Property values are inserted without XML escaping, so a quote or ampersand in a title or
-		// header ends up in the markup as typed.
+		// Free-text property values are XML-escaped, so a quote or ampersand in a title or header
+		// keeps the markup well formed.
 		private string GetUserControlProperties(WebFormPart webFormPart)
 		{
 			StringBuilder stringBuilder = new StringBuilder();
@@ -694,11 +694,11 @@ RowsArea
 			// Color.Name gives a known-color name such as "Black", or a hex ARGB string for custom
 			// colors.
 			stringBuilder.AppendFormat("FontColor=\"{0}\" ", this.FontColor.Name);
-			stringBuilder.AppendFormat("XAxisTitle=\"{0}\" ", this.xAxisTitle);
-			stringBuilder.AppendFormat("YAxisTitle=\"{0}\" ", this.yAxisTitle);
-			stringBuilder.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
+			stringBuilder.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.xAxisTitle));
+			stringBuilder.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.yAxisTitle));
+			stringBuilder.AppendFormat("AutoRefreshGroup=\"{0}\" ", System.Security.SecurityElement.Escape(this.AutoRefreshGroup));
 			stringBuilder.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
-			stringBuilder.AppendFormat("ExportHeader=\"{0}\" ", this.ExportHeader);
+			stringBuilder.AppendFormat("ExportHeader=\"{0}\" ", System.Security.SecurityElement.Escape(this.ExportHeader));
 			// Booleans are written as "True"/"False" with a capital letter, as the control markup
 			// expects, rather than relying on bool.ToString culture or casing.
 			stringBuilder.AppendFormat("HideMeasuresPropertiesBox=\"{0}\" ", this.HideMeasuresPropertiesBox ? "True" : "False");
@@ -722,7 +722,10 @@ RowsArea
 			{
 				KBObject kBObject = this.Object.GetKBObject(webFormPart.Model);
 				stringBuilder.AppendFormat("Object=\"{0}\" ", this.Object.ToString());
-				stringBuilder.AppendFormat("ObjectName=\"{0}\" ", kBObject.Name);
+				if (kBObject != null)
+				{
+					stringBuilder.AppendFormat("ObjectName=\"{0}\" ", kBObject.Name);
+				}
 			}
 			// Event and data properties are bound to variables rather than literals. The leading
 			// "&" marks a variable reference and is written as "&amp;" because it sits inside an
@@ -897,7 +900,10 @@ RowsArea
 			{
 				KBObject kBObject = this.Object.GetKBObject(webFormPart.Model);
 				queryProp.Add("Object", this.Object.ToString());
-				queryProp.Add("ObjectName", kBObject.Name);
+				if (kBObject != null)
+				{
+					queryProp.Add("ObjectName", kBObject.Name);
+				}
 			}
 			// The abstract layout takes the raw "&" prefix here, unlike the entity-escaped form in
 			// GetWebForm.
@@ -915,8 +921,7 @@ RowsArea
 			queryProp.Add("XAxisLabels", this.XAxisLabels.ToString());
 
 			// The abstract form uses the enum member names, for example "StackedColumn3D", not the
-			// spaced display text used in GetWebForm. The two combined line types keep their
-			// display text.
+			// spaced display text used in GetWebForm.
 			switch (this.ChartType)
 			{
 				case ChartTypeEnum.Column:
@@ -962,10 +967,10 @@ RowsArea
 					queryProp.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					queryProp.Add("ChartType", "Column &amp; Line");
+					queryProp.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					queryProp.Add("ChartType", "Column 3D &amp; Line");
+					queryProp.Add("ChartType", "Column3DLine");
 					break;
 			}
 
