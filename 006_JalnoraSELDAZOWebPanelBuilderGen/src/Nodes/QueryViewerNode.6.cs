@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
@@ -450,16 +451,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         private string GetUserControlProperties(WebFormPart webFormPart)
         {
             // Builds the attribute list for the gxQueryViewer tag. Each entry ends with a space so
-            // that they can be concatenated. Booleans are written as "True"/"False", and strings
-            // are inserted without escaping.
+            // that they can be concatenated. Booleans are written as "True"/"False", and the
+            // axis titles and refresh group are XML-escaped.
             StringBuilder sb = new StringBuilder();
 
             sb.AppendFormat("ControlName=\"{0}\" ", this.GetControlNameFromId("QueryViewer"));
             sb.AppendFormat("Height=\"{0}\" ", this.Height);
             sb.AppendFormat("Width=\"{0}\" ", this.Width);
-            sb.AppendFormat("XAxisTitle=\"{0}\" ", this.XAxisTitle);
-            sb.AppendFormat("YAxisTitle=\"{0}\" ", this.YAxisTitle);
-            sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
+            sb.AppendFormat("XAxisTitle=\"{0}\" ", SecurityElement.Escape(this.XAxisTitle));
+            sb.AppendFormat("YAxisTitle=\"{0}\" ", SecurityElement.Escape(this.YAxisTitle));
+            sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", SecurityElement.Escape(this.AutoRefreshGroup));
             // PageSize is validated as a measure but written as the raw string.
             sb.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
             // Boolean flags are spelled out as "True"/"False" rather than bool.ToString(), so the
@@ -476,12 +477,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendFormat("ExportToXLSX=\"{0}\" ", this.ExportToXLSX ? "True" : "False");
 
             // Object and ObjectName are emitted only when a query is bound. If the reference does
-            // not resolve in this model, query is null and reading Name throws.
+            // not resolve in this model, query is null and ObjectName is left out.
             if (this.Object != null)
             {
                 KBObject query = this.Object.GetKBObject(webFormPart.Model);
                 sb.AppendFormat("Object=\"{0}\" ", this.Object.ToString());
-                sb.AppendFormat("ObjectName=\"{0}\" ", query.Name);
+                if (query != null)
+                    sb.AppendFormat("ObjectName=\"{0}\" ", query.Name);
 
             }
 
@@ -630,12 +632,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             dict.Add("AllowChangeAxesOrder", this.AllowChangeAxesOrder);
 
             // The KB object is resolved against the web form part's model. If the reference cannot
-            // be resolved, query.Name throws before ObjectName is added.
+            // be resolved, query is null and ObjectName is not added.
             if (this.Object != null)
             {
                 KBObject query = this.Object.GetKBObject(webFormPart.Model);
                 dict.Add("Object", this.Object.ToString());
-                dict.Add("ObjectName", query.Name);
+                if (query != null)
+                    dict.Add("ObjectName", query.Name);
             }
             dict.Add("XAxisLabels", this.XAxisLabels);
             dict.Add("ChartType", this.ChartType);
