@@ -666,13 +666,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     record.Add("ChartType", "Funnel");
                     break;
                 case ChartTypeEnum.ColumnLine:
-                    // These two chart names keep the "&amp;" entity even in the abstract form,
-                    // while every other chart name here uses the compact enum spelling. Matching
-                    // the markup text exactly for these two is part of what this method emits.
-                    record.Add("ChartType", "Column &amp; Line");
+                    // These two chart names keep the display text with a raw "&", since the
+                    // abstract form stores unescaped values, while every other chart name here
+                    // uses the compact enum spelling.
+                    record.Add("ChartType", "Column & Line");
                     break;
                 case ChartTypeEnum.Column3DLine:
-                    record.Add("ChartType", "Column 3D &amp; Line");
+                    record.Add("ChartType", "Column 3D & Line");
                     break;
             }
 
