@@ -440,8 +440,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             sb.AppendFormat("ControlName=\"{0}\" ", GetControlNameFromId("QueryViewer"));
             sb.AppendFormat("Height=\"{0}\" ", Height);
             sb.AppendFormat("Width=\"{0}\" ", Width);
-            sb.AppendFormat("XAxisTitle=\"{0}\" ", XAxisTitle);
-            sb.AppendFormat("YAxisTitle=\"{0}\" ", YAxisTitle);
+            sb.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(XAxisTitle));
+            sb.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(YAxisTitle));
             sb.AppendFormat("AutoRefreshGroup=\"{0}\" ", AutoRefreshGroup);
             sb.AppendFormat("PageSize=\"{0}\" ", PageSize);
             sb.AppendFormat("ExportToPDF=\"{0}\" ", ExportToPDF ? "True" : "False");
@@ -462,7 +462,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject obj = objectReference.GetKBObject(webFormPart.Model);
                 sb.AppendFormat("Object=\"{0}\" ", Object.ToString());
-                sb.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
+                if (obj != null)
+                    sb.AppendFormat("ObjectName=\"{0}\" ", obj.Name);
             }
 
             // Event and axis bindings point at the node's generated variables. In markup the "&"
@@ -637,7 +638,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject obj = objectReference.GetKBObject(webFormPart.Model);
                 prop.Add("Object", Object.ToString());
-                prop.Add("ObjectName", obj.Name);
+                if (obj != null)
+                    prop.Add("ObjectName", obj.Name);
             }
 
             prop.Add("XAxisLabels", XAxisLabels);
