@@ -389,7 +389,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 
 		// Each attribute is written as name="value" followed by a space, so the attributes can be
-		// appended in any order. Text values are inserted as they are, without escaping.
+		// appended in any order. Axis titles are escaped; other text values are inserted as they are.
 		private string GetUserControlProperties(WebFormPart webFormPart)
 		{
 			StringBuilder controlProperties = new StringBuilder();
@@ -397,8 +397,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			controlProperties.AppendFormat("ControlName=\"{0}\" ", GetControlNameFromId("QueryViewer"));
 			controlProperties.AppendFormat("Height=\"{0}\" ", this.Height);
 			controlProperties.AppendFormat("Width=\"{0}\" ", this.Width);
-			controlProperties.AppendFormat("XAxisTitle=\"{0}\" ", this.XAxisTitle);
-			controlProperties.AppendFormat("YAxisTitle=\"{0}\" ", this.YAxisTitle);
+			controlProperties.AppendFormat("XAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.XAxisTitle));
+			controlProperties.AppendFormat("YAxisTitle=\"{0}\" ", System.Security.SecurityElement.Escape(this.YAxisTitle));
 			controlProperties.AppendFormat("AutoRefreshGroup=\"{0}\" ", this.AutoRefreshGroup);
 			controlProperties.AppendFormat("PageSize=\"{0}\" ", this.PageSize);
 			// Booleans are written as the literals True and False so the casing in the markup
@@ -420,7 +420,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject queryObject = this.Object.GetKBObject(webFormPart.Model);
 				controlProperties.AppendFormat("Object=\"{0}\" ", this.Object.ToString());
-				controlProperties.AppendFormat("ObjectName=\"{0}\" ", queryObject.Name);
+				if (queryObject != null)
+					controlProperties.AppendFormat("ObjectName=\"{0}\" ", queryObject.Name);
 			}
 
 			// Variable bindings go into attribute text, so the ampersand is written as "&amp;".
@@ -548,7 +549,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject queryObject = this.Object.GetKBObject(webFormPart.Model);
 				webFormAbstract.Add("Object", this.Object.ToString());
-				webFormAbstract.Add("ObjectName", queryObject.Name);
+				if (queryObject != null)
+					webFormAbstract.Add("ObjectName", queryObject.Name);
 			}
 
 			webFormAbstract.Add("XAxisLabels", XAxisLabels);
