@@ -563,13 +563,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			properties.AppendFormat("ExportToXLSX=\"{0}\" ", this.ExportToXLSX ? "True" : "False");
 			properties.AppendFormat("ShrinkToFit=\"{0}\" ", ShrinkToFit ? "True" : "False");
 
-			// The query reference is optional. When set, it must resolve in the part's model,
-			// because Name is read from the result without a null check.
+			// The query reference is optional. When set but not found in the part's model,
+			// ObjectName is left out.
 			if (Object != null)
 			{
 				KBObject queryObject = Object.GetKBObject(webFormPart.Model);
 				properties.AppendFormat("Object=\"{0}\" ", Object.ToString());
-				properties.AppendFormat("ObjectName=\"{0}\" ", queryObject.Name);
+				if (queryObject != null)
+				{
+					properties.AppendFormat("ObjectName=\"{0}\" ", queryObject.Name);
+				}
 			}
 
 			// Event and data attributes bind to page variables: "&amp;" is the escaped ampersand,
@@ -761,7 +764,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				KBObject queryObject = this.Object.GetKBObject(webFormPart.Model);
 				constructorArgs.Add("Object", this.Object.ToString());
-				constructorArgs.Add("ObjectName", queryObject.Name);
+				if (queryObject != null)
+				{
+					constructorArgs.Add("ObjectName", queryObject.Name);
+				}
 			}
 
 			// The abstract form takes a plain "&" prefix, while the markup uses "&amp;" because it
