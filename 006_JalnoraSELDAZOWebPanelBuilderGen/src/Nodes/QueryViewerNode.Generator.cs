@@ -960,12 +960,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					queryProperties.Add("ChartType", "Funnel");
 					break;
 				case ChartTypeEnum.ColumnLine:
-					// This entry holds the same escaped text the markup uses rather than an
-					// enum-style name.
-					queryProperties.Add("ChartType", "Column &amp; Line");
+					// This entry holds the enum-style name, like every other entry here.
+					queryProperties.Add("ChartType", "ColumnLine");
 					break;
 				case ChartTypeEnum.Column3DLine:
-					queryProperties.Add("ChartType", "Column 3D &amp; Line");
+					queryProperties.Add("ChartType", "Column3DLine");
 					break;
 			}
 			#region AxesSelectors
