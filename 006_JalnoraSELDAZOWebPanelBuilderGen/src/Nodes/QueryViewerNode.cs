@@ -526,8 +526,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         // Each attribute ends with a trailing space so the next one can be appended directly.
-        // Booleans are written as the literals True and False. String values are inserted as they
-        // are, so a quote inside a title would end the attribute early.
+        // Booleans are written as the literals True and False. Axis titles are XML-escaped; other
+        // string values are inserted as they are, so a quote inside one would end the attribute early.
         private string GetUserControlProperties(WebFormPart webFormPart)
         {
             StringBuilder stb = new StringBuilder();
@@ -535,8 +535,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             stb.AppendFormat(@"ControlName=""{0}"" ", this.GetControlNameFromId(ControlsId.QueryViewer));
             stb.AppendFormat(@"Height=""{0}"" ", Height);
             stb.AppendFormat(@"Width=""{0}"" ", Width);
-            stb.AppendFormat(@"XAxisTitle=""{0}"" ", XAxisTitle);
-            stb.AppendFormat(@"YAxisTitle=""{0}"" ", YAxisTitle);
+            stb.AppendFormat(@"XAxisTitle=""{0}"" ", System.Security.SecurityElement.Escape(XAxisTitle));
+            stb.AppendFormat(@"YAxisTitle=""{0}"" ", System.Security.SecurityElement.Escape(YAxisTitle));
             stb.AppendFormat(@"AutoRefreshGroup=""{0}"" ", AutoRefreshGroup);
             stb.AppendFormat(@"PageSize=""{0}"" ", PageSize);
             stb.AppendFormat(@"ExportToPDF=""{0}"" ", ExportToPDF ? "True" : "False");
