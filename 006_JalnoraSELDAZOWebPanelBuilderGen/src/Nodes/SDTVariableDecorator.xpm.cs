@@ -160,7 +160,8 @@ public partial class SDTVariableNode : BaseDesignerNode, IElementRelativePositio
                     // GridColumnsNode do not take this branch.
                     if (this.GetParent().GetType() == typeof(GridColumnsNode))
                     {
-                        SDTItem sdtItem = (SDTItem)this.GetSDTFromReference(this.SDT).GetItemFromPath(FieldSpecifier);
+                        SDT sdt = this.GetSDTFromReference(this.SDT);
+                        SDTItem sdtItem = sdt != null ? (SDTItem)sdt.GetItemFromPath(FieldSpecifier) : null;
                         // Bitmap fields in a grid get the image grid class; every other type gets
                         // the plain grid class.
                         if (sdtItem != null && sdtItem.Type == eDBType.BITMAP)
