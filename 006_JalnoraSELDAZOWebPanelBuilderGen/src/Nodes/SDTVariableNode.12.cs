@@ -135,9 +135,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// An explicit Description wins, even when empty. When it is null, a transaction
 			// supplies the attribute's own description; any other object gives an empty string. A
-			// transaction without that attribute makes GetByName return null, so the lookup's
-			// result must exist before this runs.
-			return Description ?? ((SDTObject is Jalnora.Genexus.Common.Objects.Transaction) ? ((Jalnora.Genexus.Common.Objects.Transaction)SDTObject).AttDefList.GetByName(FieldSpecifier).Description : "");
+			// transaction without that attribute makes GetByName return null, which also gives an
+			// empty string.
+			return Description ?? ((SDTObject is Jalnora.Genexus.Common.Objects.Transaction) ? (((Jalnora.Genexus.Common.Objects.Transaction)SDTObject).AttDefList.GetByName(FieldSpecifier)?.Description ?? "") : "");
 		}
 
 		public string GridKeyVariableName
