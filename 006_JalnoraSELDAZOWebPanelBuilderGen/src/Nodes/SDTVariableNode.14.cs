@@ -243,7 +243,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return false;
                 // Collection items never get a per-row selection variable. Only scalar fields
                 // produce the "S_{InternalName}" variable.
-                return !sDTItem.IsCollection;
+                return sDTItem != null && !sDTItem.IsCollection;
             }
         }
 
