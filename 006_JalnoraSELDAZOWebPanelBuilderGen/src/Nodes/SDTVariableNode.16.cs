@@ -134,9 +134,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return !propertyBag.GetPropertyValue<bool>("ReadOnly");
                
                case "DatePicker":
-                    // The SDT item is resolved before the Readonly check and is dereferenced
-                    // without a null check, unlike the AlternateText case.
+                    // The SDT item is resolved before the Readonly check; as in the AlternateText
+                    // case, an unresolved item hides the setting.
                     SDTItem dateItem = PropertyToSDTITem(propertyBag);
+                    if (dateItem == null)
+                        return false;
                     if (Readonly)
                         return false;
                     return IsDateVariable(dateItem.Basedon, Model);
