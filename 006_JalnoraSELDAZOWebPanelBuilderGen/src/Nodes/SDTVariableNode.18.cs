@@ -143,11 +143,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return GetRelativeContainer().GetType() != typeof(GridColumnsNode);
 			case "DatePicker":
 			{
-				// The item is read before the Readonly check, so a null item only causes trouble
-				// on editable nodes, where its BasedOn is read without a null check, unlike in
-				// AlternateText.
+				// The item is read before the Readonly check; a null item hides the property,
+				// as in AlternateText.
 				SDTItem dateItem = PropertyToSDTITem(propertyBag);
 				if (Readonly)
+				{
+					return false;
+				}
+				if (dateItem == null)
 				{
 					return false;
 				}
