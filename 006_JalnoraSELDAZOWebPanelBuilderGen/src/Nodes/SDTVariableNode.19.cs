@@ -244,10 +244,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		protected override bool InternalValidateData(OutputMessages output)
 		{
 			bool result = base.InternalValidateData(output);
-			// The base validation result is overwritten here, so a failure reported by the base
-			// class does not make this method return false; only the rename check and the checks
-			// below decide the result.
-			result = InternalValidateRenameInline(output);
+			// The base validation result is combined with the rename check and the checks below;
+			// any failure makes this method return false.
+			result = InternalValidateRenameInline(output) && result;
 
 			// A pop-over child requires the field to be read-only; an editable field with a
 			// pop-over is reported as an error at this node's position in the form designer.
