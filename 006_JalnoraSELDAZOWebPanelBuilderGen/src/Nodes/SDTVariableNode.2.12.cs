@@ -155,7 +155,21 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// non-grid branches below.
 						if (Parent.GetType() == typeof(GridColumnsNode))
 						{
-							SDTItem sdtItem = GetSDTFromReference(SDT).GetPartByReference<SDTItem>(FieldSpecifier);
+							SDTItem sdtItem = null;
+							SDT sdt = GetSDTFromReference(SDT);
+							if (sdt != null)
+							{
+								try
+								{
+									sdtItem = sdt.GetPartByReference<SDTItem>(FieldSpecifier);
+								}
+								catch (System.Exception)
+								{
+									// A field that does not resolve in the structure gets the
+									// plain grid class below.
+									sdtItem = null;
+								}
+							}
 
 							// Bitmap fields in a grid column get an image-specific class; every
 							// other type gets the plain grid class.
