@@ -167,8 +167,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     if (Parent.GetType().IsAssignableFrom(typeof(GridColumnsNode)))
                     {
 						// This reads the node's own SDT and FieldSpecifier, not the property bag.
-						// The result of GetSDTFromReference is dereferenced without a null check.
-						Jalnora.Genexus.Common.Parts.SDT.SDTItem eGridSdtItem = GetSDTFromReference(SDT).GetItemByFieldSpecifier(FieldSpecifier);
+						// When GetSDTFromReference returns null, no item is resolved.
+						Jalnora.Genexus.Common.Objects.SDT eGridSDT = GetSDTFromReference(SDT);
+						Jalnora.Genexus.Common.Parts.SDT.SDTItem eGridSdtItem = eGridSDT != null ? eGridSDT.GetItemByFieldSpecifier(FieldSpecifier) : null;
 						if (eGridSdtItem != null && eGridSdtItem.Type == eDBType.BITMAP)
 						{
 							value = new ClassType(Model, "Attribute_Image_Grid");
