@@ -115,10 +115,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     }
                 case "DatePicker":
                     {
-                        // Unlike the AlternateText case, sdtItem is dereferenced without a null
-                        // check.
+                        // Like the AlternateText case, a missing sdtItem hides the setting.
                         SDTItem sdtItem = PropertyToSDTITem(propertyBag);
-                        return !Readonly && IsDateVariable(sdtItem.BasedOn, Model);
+                        return sdtItem != null && !Readonly && IsDateVariable(sdtItem.BasedOn, Model);
                     }
                 case "AlternateText":
                     {
