@@ -150,7 +150,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// through to the attribute or box themes below.
 					if (Parent.GetType() == typeof(GridColumnsNode))
 					{
-						SDTItem sdtItem = GetSDTFromReference(SDT)[FieldSpecifier];
+						SDT gridSdt = GetSDTFromReference(SDT);
+						SDTItem sdtItem = (gridSdt != null) ? gridSdt[FieldSpecifier] : null;
 						// Bitmap fields in a grid get an image-specific class so they are laid out
 						// differently from text columns.
 						if ((sdtItem != null) && (sdtItem.DBType == eDBType.BITMAP))
