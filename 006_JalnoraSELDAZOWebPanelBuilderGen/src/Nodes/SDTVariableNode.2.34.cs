@@ -79,7 +79,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         {
                             // Image fields in a grid column need their own class so pictures are
                             // styled apart from text cells.
-                            SDTItem gridSdtItem = (SDTItem)this.GetSDTFromReference(SDT).GetFromHierarchy(FieldSpecifier);
+                            SDTItem gridSdtItem = null;
+                            SDT gridSdt = this.GetSDTFromReference(SDT);
+                            if (gridSdt != null && FieldSpecifier != null)
+                            {
+                                try
+                                {
+                                    gridSdtItem = (SDTItem)gridSdt.GetFromHierarchy(FieldSpecifier);
+                                }
+                                catch (System.Exception)
+                                {
+                                    gridSdtItem = null;
+                                }
+                            }
                             if (gridSdtItem != null && gridSdtItem.Type == Jalnora.Genexus.Common.eDBType.BITMAP)
                             {
                                 value = new ClassType(this.WebFormNode().Model, "Attribute_Image_Grid");
