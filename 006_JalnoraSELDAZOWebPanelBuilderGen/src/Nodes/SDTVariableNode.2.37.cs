@@ -68,7 +68,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // fall through to the non-grid branch below.
                     if (this.GetParent().GetType() == typeof(GridColumnsNode))
                     {
-                        Jalnora.Genexus.Common.Parts.SDT.SDTItem gridItem = GetSDTFromReference(SDT).FindSDTItem(FieldSpecifier);
+                        Genexus.Objects.SDT gridSDT = GetSDTFromReference(SDT);
+                        Jalnora.Genexus.Common.Parts.SDT.SDTItem gridItem = gridSDT != null ? gridSDT.FindSDTItem(FieldSpecifier) : null;
                         // Bitmap fields inside grid columns take the image grid theme, and every
                         // other field takes the plain grid theme.
                         if (gridItem != null && gridItem.GetBaseType() == eDBType.BITMAP)
