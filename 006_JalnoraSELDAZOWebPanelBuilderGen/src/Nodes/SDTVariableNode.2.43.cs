@@ -112,7 +112,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// node's own values, not the ones in the passed property bag.
 					if (Parent.GetType() == typeof(GridColumnsNode))
 					{
-						SDTItem sDTItem = (SDTItem)GetSDTFromReference(SDT).Structure.GetItem(FieldSpecifier);
+						SDTItem sDTItem = null;
+						try
+						{
+							Jalnora.Genexus.Common.Objects.SDT sDTFromReference = GetSDTFromReference(SDT);
+							if (sDTFromReference != null && FieldSpecifier != null)
+							{
+								sDTItem = (SDTItem)sDTFromReference.Structure.GetItem(FieldSpecifier);
+							}
+						}
+						catch (System.Exception)
+						{
+							sDTItem = null;
+						}
 						if (((object)sDTItem) != null && sDTItem.Type == eDBType.IMAGE)
 						{
 							value = new ClassType(GetModel(), "Attribute_Image_Grid");
