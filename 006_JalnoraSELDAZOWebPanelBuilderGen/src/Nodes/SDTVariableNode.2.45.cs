@@ -160,7 +160,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// the form branch.
 					if (Parent.GetType() == typeof(GridColumnsNode))
 					{
-						SDTItem item = GetSDTFromReference(SDT).GetSDTItemFromPath(FieldSpecifier);
+						Jalnora.Genexus.Common.Objects.SDT sdtObject = GetSDTFromReference(SDT);
+						SDTItem item = sdtObject != null ? sdtObject.GetSDTItemFromPath(FieldSpecifier) : null;
 						if (item != null && item.Type == eDBType.IMAGE)
 							value = new ClassType(this.Model, "Attribute_Image_Grid");
 						else
