@@ -98,12 +98,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						else
 						{
 							basedOn = properties.GetPropertyValue<BasedOnReference>("BasedOn");
-							// KBObject.Get is not checked for null here, so a BasedOn that points
-							// to a deleted object fails when it is dereferenced on the next line.
+							// KBObject.Get returns null when BasedOn points to a deleted object,
+							// and the width is then left empty.
 							basedOnObj = KBObject.Get(Part.Model, basedOn.ObjKey);
 							// The ternary is always "GxWidth" here because this case only handles
 							// Width. The Height case repeats it and always gets "GxHeight".
-							value = basedOnObj.GetPropertyValue<string>(propertyName == "Width" ? "GxWidth" : "GxHeight");
+							value = basedOnObj != null ? basedOnObj.GetPropertyValue<string>(propertyName == "Width" ? "GxWidth" : "GxHeight") : "";
 						}
 						return true;
 					}
@@ -117,7 +117,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						{
 							basedOn = properties.GetPropertyValue<BasedOnReference>("BasedOn");
 							basedOnObj = KBObject.Get(Part.Model, basedOn.ObjKey);
-							value = basedOnObj.GetPropertyValue<string>(propertyName == "Width" ? "GxWidth" : "GxHeight");
+							value = basedOnObj != null ? basedOnObj.GetPropertyValue<string>(propertyName == "Width" ? "GxWidth" : "GxHeight") : "";
 						}
 						return true;
 					}
@@ -152,7 +152,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						{
 							basedOn = properties.GetPropertyValue<BasedOnReference>("BasedOn");
 							basedOnObj = KBObject.Get(Part.Model, basedOn.ObjKey);
-							value = basedOnObj.GetPropertyValue<bool>("AutoResize");
+							value = basedOnObj != null ? basedOnObj.GetPropertyValue<bool>("AutoResize") : true;
 						}
 						return true;
 					}
