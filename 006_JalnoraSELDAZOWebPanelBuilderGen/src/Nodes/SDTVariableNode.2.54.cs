@@ -57,15 +57,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					value = this.Parent.Children.First() == this;
 					return true;
 				case "AutoResize":
-					// Without a based-on reference the field auto-resizes; otherwise it follows
-					// the referenced object's AutoResize setting.
+					// Without a resolvable based-on reference the field auto-resizes; otherwise it
+					// follows the referenced object's AutoResize setting.
 					if (properties.GetPropertyValue<BasedOnReference>("BasedOn") == null)
 						 value = true;
 					else
 					{
 						BasedOnReference basedOn = properties.GetPropertyValue<BasedOnReference>("BasedOn");
 						KBObject basedOnObject = this.Model.Model.Get(basedOn.ReferencedFullName) as KBObject;
-						value = ((PropertiesObject)basedOnObject).GetPropertyValue<bool>("AutoResize");
+						value = basedOnObject != null ? ((PropertiesObject)basedOnObject).GetPropertyValue<bool>("AutoResize") : true;
 					}
 
 					return true;
