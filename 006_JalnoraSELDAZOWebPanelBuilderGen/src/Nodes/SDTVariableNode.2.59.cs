@@ -86,7 +86,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							return true;
 						}
 						KBObject basedOnObject = Part.Model.Objects.Get(basedOnRef.ObjectKey);
-						value = basedOnObject.GetPropertyValue<string>(string.Equals(propertyName, "Width") ? "GxWidth" : "GxHeight");
+						value = basedOnObject == null ? "" : basedOnObject.GetPropertyValue<string>(string.Equals(propertyName, "Width") ? "GxWidth" : "GxHeight");
 						return true;
 					}
 				case "DescriptionTheme":
