@@ -111,11 +111,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "InviteMessage":
 					return !propertyBag.GetPropertyValue<bool>("Readonly");
 				case "DatePicker":
-					// The item is read before the read-only check. It is then dereferenced without
-					// a null check, unlike the AlternateText case, so it must resolve for any
-					// editable variable.
+					// The item is read before the read-only check. As in the AlternateText case,
+					// an item that cannot be resolved from the bag hides the property.
 					sDTItem = this.PropertyToSDTITem(propertyBag);
-					if ( this.Readonly )
+					if ( this.Readonly || sDTItem == null )
 					{
 						return false;
 					}
