@@ -167,7 +167,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "DatePicker" :
 				{
 					SDTItem sdtItemDatePickerProperty = PropertyToSDTITem(propertyBag);
-					return !Readonly && IsDateVariable(sdtItemDatePickerProperty.BasedOn, Model);
+					return !Readonly && sdtItemDatePickerProperty != null && IsDateVariable(sdtItemDatePickerProperty.BasedOn, Model);
 				}
 				case "DisplayFlat":
 				{
