@@ -213,10 +213,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 output.Add(new OutputError(string.Format(MessageProvider.Popover_Not_Allowed, FieldSpecifier), MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
                 ret = false;
             }
-            // Only the chosen field's existence is checked here; the result of GetSDTFromReference
-            // is dereferenced directly, so this step assumes SDT resolves to a type. A
-            // FieldSpecifier that names no item in that type adds an error and fails validation.
-            if (GetSDTFromReference(SDT).Get(FieldSpecifier) == null)
+            // Only the chosen field's existence is checked here; a type that does not resolve, or
+            // a FieldSpecifier that names no item in that type, adds an error and fails validation.
+            if (GetSDTFromReference(SDT) == null || GetSDTFromReference(SDT).Get(FieldSpecifier) == null)
             {
                 output.Add(new OutputError(string.Format(MessageProvider.Invalid_Field, GetTypeName(SDT, GetSDTFromReference(SDT)), FieldSpecifier), MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
                 ret = false;
@@ -241,11 +240,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 BaseGridNode grid = GetBaseGridNodeIfInsideGrid();
                 // The cast assumes Get returns an SDTItem for the chosen field; the field is read
                 // even when the node is not inside a grid.
-                Jalnora.Genexus.Common.Parts.SDT.SDTItem field = (Jalnora.Genexus.Common.Parts.SDT.SDTItem)GetSDTFromReference(SDT).Get(FieldSpecifier);
+                Jalnora.Genexus.Common.Parts.SDT.SDTItem field = GetSDTFromReference(SDT) == null ? null : (Jalnora.Genexus.Common.Parts.SDT.SDTItem)GetSDTFromReference(SDT).Get(FieldSpecifier);
                 // A row selection variable is generated only inside a grid that allows selection,
                 // and never for a collection field, since one row then holds several values rather
                 // than one to select on.
-                return (grid != null) && grid.AllowSelection && !field.IsCollection;
+                return (grid != null) && grid.AllowSelection && field != null && !field.IsCollection;
               }
         }
 
