@@ -145,7 +145,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "DatePicker":
 				{
 					var sdtItem = PropertyToSDTITem(propertyBag);
-					if (Readonly)
+					if (Readonly || sdtItem == null)
 					{
 						return false;
 					}
