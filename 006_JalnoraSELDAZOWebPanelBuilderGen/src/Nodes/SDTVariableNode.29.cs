@@ -148,7 +148,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					// against the model so image variables can be excluded. Alternate text is
 					// shown only for virtual grids and only for non-image items.
 					SDTItem sdtITem = PropertyToSDTITem(propertyBag);
-					return ((this.ParentRow() as GridNode).IsGridVirtual()) &&
+					return (this.ParentRow() is GridNode alternateTextGrid && alternateTextGrid.IsGridVirtual()) &&
 							!IsImageVariable(sdtITem.Type, KBObject.Get(Model, sdtITem.Type.DBObject));
 				case "DatePicker":
 					// Date picker settings are shown only when the resolved SDT item type is a
