@@ -276,15 +276,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// numbered member would pick the wrong description or go out of range.
 			properties.Add("GxFormat", typeof(Format_Enum).GetEnumValuesDescription()[(int)Format]);
 			
+			themeStr = Theme != null ? Theme.ToString() : string.Empty;
+			
 			if ((controlInfoNode = GetChild("ControlInfo") as ControlInfoNode) != null)
 			{
 				// Runs after the base properties are added, so ControlInfo settings can override
-				// them. Theme is read with ToString here without the null check used for themeStr
-				// below, so this line assumes Theme is set whenever a ControlInfo child exists.
-				Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfoNode, properties, Theme.ToString());
+				// them. The null-safe themeStr computed above is passed on.
+				Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfoNode, properties, themeStr);
 			}
-			
-			themeStr = Theme != null ? Theme.ToString() : string.Empty;
 		}
 		private void GetPropertiesForGridVariable(out Dictionary<string, object> properties, out string themeStr)
 		{
