@@ -280,7 +280,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // same dictionary.
             if ((controlInfo = this.GetFirstDescendant<ControlInfoNode>()) != null)
             {
-                Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme.ToString());
+                Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme != null ? this.Theme.ToString() : string.Empty);
             }
 
             // An unset theme becomes an empty string, not null.
@@ -323,7 +323,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             ControlInfoNode controlInfo;
             if ((controlInfo = (this.GetFirstDescendant<ControlInfoNode>())) != null)
             {
-                Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme.ToString());
+                Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, themeStr);
             }
         }
 
