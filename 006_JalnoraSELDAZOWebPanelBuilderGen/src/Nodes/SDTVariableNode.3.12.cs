@@ -157,11 +157,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         // Picks the default theme by the item's data type first, then by control type: date and
         // datetime win over checkbox or radio button, so a date shown as a checkbox still gets the
-        // date theme. Unlike PropertyToSDTITem, this does not guard against an unresolved SDT or
-        // field.
+        // date theme. An unresolved SDT falls back to the default theme; unlike PropertyToSDTITem,
+        // this does not guard against an unresolved field.
         internal object GetDefaultThemeForItem(KBModel model, string defaultTheme, string dateTheme, string dateTimeTheme, string checkBoxTheme)
         {
-            SDTItem sdtItem = (SDTItem)GetSDTFromReference(this.SDT).GetAt(this.FieldSpecifier);
+            SDT sdtCollection = GetSDTFromReference(this.SDT);
+            if (sdtCollection == null)
+                return defaultTheme;
+            SDTItem sdtItem = (SDTItem)sdtCollection.GetAt(this.FieldSpecifier);
             if (((eDBType)GetDBType(sdtItem)) == eDBType.DATE)
             {
                 return new ClassType(model, dateTheme);
@@ -344,9 +347,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             ControlInfoNode controlInfo = this.SlaveNodesByName("ControlInfo") as ControlInfoNode;
             if (controlInfo != null)
             {
-                // Unlike the themeStr assignment below, this reads Theme without a null check, so
-                // a field with control info but no theme throws here.
-                ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme.ToString());
+                // Like the themeStr assignment below, a missing theme is passed as an empty string.
+                ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme != null ? this.Theme.ToString() : string.Empty);
             }
 
             themeStr = this.Theme != null ? this.Theme.ToString() : string.Empty;
@@ -386,7 +388,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // Runs last so control-info settings are added after the base column keys; the
                 // same Theme null rule as in the section builder applies.
-                ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme.ToString());
+                ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, themeStr);
             }
         }
 
