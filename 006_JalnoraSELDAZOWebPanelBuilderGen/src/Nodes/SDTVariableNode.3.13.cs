@@ -351,7 +351,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ControlInfoNode controlInfoNode;
 			if ((controlInfoNode = GetChildByType("ControlInfo") as ControlInfoNode) != null)
 			{
-				ControlInfoPropertiesHelper.ControlInfoProperties((IControlInfoProperties)controlInfoNode, properties, Theme.ToString());
+				ControlInfoPropertiesHelper.ControlInfoProperties((IControlInfoProperties)controlInfoNode, properties, this.Theme != null ? this.Theme.ToString() : string.Empty);
 			}
 
 			themeStr = this.Theme != null ? this.Theme.ToString() : string.Empty;
@@ -386,7 +386,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			ControlInfoNode controlInfoNode;
 			if ((controlInfoNode = GetChildByType("ControlInfo") as ControlInfoNode) != null)
 			{
-				ControlInfoPropertiesHelper.ControlInfoProperties((IControlInfoProperties)controlInfoNode, properties, Theme.ToString());
+				ControlInfoPropertiesHelper.ControlInfoProperties((IControlInfoProperties)controlInfoNode, properties, themeStr);
 			}
 		}
 
