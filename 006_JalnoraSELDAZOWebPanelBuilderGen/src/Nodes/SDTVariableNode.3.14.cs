@@ -107,7 +107,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				case "DatePicker":
 				var column = PropertyToSDTITem(propertyBag);
-				return !Readonly && this.IsDateVariable((BasedOnReference)column.GetEffectiveType(), Model);
+				return column != null && !Readonly && this.IsDateVariable((BasedOnReference)column.GetEffectiveType(), Model);
 
 				case "DisplayFlat":
 				return DatePicker && IsVisibleProperty("DatePicker", propertyBag);
