@@ -547,6 +547,26 @@ namespace Tests
             // A separator whose title holds quotes: its start code sets the title as one string (the quotes ended the string).
             Assert.Contains(".Title = \"Say \" + '\"' + \"hi\" + '\"' + \"\"", InStart(d => d.GenerateSmartphoneLineSeparator("Say \"hi\""))[0]);
         }
+
+        [Fact]
+        public void QueryViewer_OfADeletedQuery_IsSavedWithItsTitlesWhole()
+        {
+            // Its object deleted, the save leaves out its name (reading it failed), in the markup and in the responsive layout; titles
+            // and refresh group holding quotes and ampersands are escaped in the markup's attributes (they ended them).
+            string[] forms = InStart(d => d.GenerateQueryViewerOfADeletedQuery());
+            Assert.Contains("XAxisTitle=\"Say &quot;hi&quot;\" YAxisTitle=\"Sales &amp; costs\" AutoRefreshGroup=\"A&amp;B\"", forms[0]);
+            Assert.Contains("Object=", forms[0]);
+            Assert.DoesNotContain("ObjectName", forms[0]);
+            Assert.Contains("QueryViewer", forms[1]);
+            Assert.DoesNotContain("ObjectName", forms[1]);
+        }
+
+        [Fact]
+        public void PopOver_WhoseArgumentsEndWithANewLine_LinksItsComponentWithTheseArgumentsAlone()
+        {
+            // An argument a line, the last line ended as editors end it: its link takes no empty argument (it ended with a comma).
+            Assert.Contains("CustomerSelection.Link(A,B)", InStart(d => d.GeneratePopOver("A" + Environment.NewLine + "B" + Environment.NewLine))[0]);
+        }
     }
 
     /// <summary>The start's packages and the sample, in a domain of the start's folder; each method returns what was written.</summary>
@@ -1423,6 +1443,45 @@ namespace Tests
             var separator = (Web.LineSeparatorNode)Add(part.RootElement, typeof(Web.LineSeparatorNode));
             separator.Label = title;
             Add(separator, typeof(Web.TextBlockNode));
+            Save(part);
+            return new[] { panel.Events.Source };
+        });
+        // A query viewer of the sample's data provider, titled with quotes and ampersands, the data provider deleted; saved under the
+        // classic generator, then in the sample's responsive layout: its forms.
+        public string[] GenerateQueryViewerOfADeletedQuery() => Reported(() =>
+        {
+            var forms = new string[2];
+            for (int i = 0; i < 2; i++)
+            {
+                OpenSample();
+                var panel = (WebPanel)Get("CustomerList");
+                FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+                if (i == 0)
+                    UseClassicLayout(part, Jalnora.SELDAZO.ObjectDesigner.Interop.WebFormGenerators_Enum.PreviousVersionsCompatible);
+                BaseDesignerNode viewer = Add(part.RootElement, WebNode("QueryViewerNode"));
+                viewer.Attributes.SetPropertyValue("Object", new KBObjectReference(Get("CustomerData")));
+                viewer.Attributes.SetPropertyValue("XAxisTitle", "Say \"hi\"");
+                viewer.Attributes.SetPropertyValue("YAxisTitle", "Sales & costs");
+                viewer.Attributes.SetPropertyValue("AutoRefreshGroup", "A&B");
+                Get("CustomerData").Delete();
+                Save(part);
+                forms[i] = panel.WebForm.EditableContent;
+            }
+            return forms;
+        });
+        // The sample's panel with a popover of the web panel CustomerSelection, made a component, of the given arguments, on the attribute CustomerName:
+        // saved, its events.
+        public string[] GeneratePopOver(string arguments) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var name = (Web.AttributeNode)Add(part.RootElement, typeof(Web.AttributeNode));
+            name.Attribute = new KBObjectReference(Get("CustomerName"));
+            var popOver = (Web.PopOverNode)Add(name, typeof(Web.PopOverNode));
+            Get("CustomerSelection").SetPropertyValue("WEB_COMP", "Yes");
+            popOver.WebComponent = new KBObjectReference(Get("CustomerSelection"));
+            popOver.Arguments = new Artech.Genexus.Common.CustomTypes.ObjectParametersType(arguments);
             Save(part);
             return new[] { panel.Events.Source };
         });

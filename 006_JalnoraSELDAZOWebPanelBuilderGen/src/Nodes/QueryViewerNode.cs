@@ -526,8 +526,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         // Each attribute ends with a trailing space so the next one can be appended directly.
-        // Booleans are written as the literals True and False. Axis titles are XML-escaped; other
-        // string values are inserted as they are, so a quote inside one would end the attribute early.
+        // Booleans are written as the literals True and False. Axis titles and the refresh group
+        // are XML-escaped, so a quote inside one does not end the attribute early.
         private string GetUserControlProperties(WebFormPart webFormPart)
         {
             StringBuilder stb = new StringBuilder();
@@ -537,7 +537,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             stb.AppendFormat(@"Width=""{0}"" ", Width);
             stb.AppendFormat(@"XAxisTitle=""{0}"" ", System.Security.SecurityElement.Escape(XAxisTitle));
             stb.AppendFormat(@"YAxisTitle=""{0}"" ", System.Security.SecurityElement.Escape(YAxisTitle));
-            stb.AppendFormat(@"AutoRefreshGroup=""{0}"" ", AutoRefreshGroup);
+            stb.AppendFormat(@"AutoRefreshGroup=""{0}"" ", System.Security.SecurityElement.Escape(AutoRefreshGroup));
             stb.AppendFormat(@"PageSize=""{0}"" ", PageSize);
             stb.AppendFormat(@"ExportToPDF=""{0}"" ", ExportToPDF ? "True" : "False");
             stb.AppendFormat(@"RememberLayout=""{0}"" ", RememberLayout ? "True" : "False");
@@ -551,12 +551,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             stb.AppendFormat(@"ExportToXLSX=""{0}"" ", ExportToXLSX ? "True" : "False");
 
             // Object and ObjectName are left out entirely when no data source is bound, so the
-            // markup carries no object reference in that case.
+            // markup carries no object reference in that case; ObjectName is also left out when
+            // the bound object no longer resolves in the model.
             if (Object != null)
             {
                 KBObject queryObject = Object.GetKBObject(webFormPart.Model);
                 stb.AppendFormat(@"Object=""{0}"" ", Object.ToString());
-                stb.AppendFormat(@"ObjectName=""{0}"" ", queryObject.Name);
+                if (queryObject != null)
+                    stb.AppendFormat(@"ObjectName=""{0}"" ", queryObject.Name);
             }
             // The values are variable references. The ampersand is written as the XML entity
             // because it sits inside an attribute value; the abstract layout stores the same
@@ -715,12 +717,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             props.Add(ExportToXLSXPropertyName, ExportToXLSX);
             props.Add(AllowChangeAxesOrderPropertyName, AllowChangeAxesOrder);
             // As in the markup, both Object and ObjectName are present only when a data source is
-            // bound.
+            // bound, and ObjectName only when it resolves.
             if (Object != null)
             {
                 KBObject queryObject = Object.GetKBObject(webFormPart.Model);
                 props.Add(ObjectPropertyName, Object.ToString());
-                props.Add("ObjectName", queryObject.Name);
+                if (queryObject != null)
+                    props.Add("ObjectName", queryObject.Name);
             }
 
             props.Add(XAxisLabelsPropertyName, XAxisLabels);

@@ -15,7 +15,7 @@ namespace Artech.Genexus.Common.CustomTypes
 
         public GenericThemeClassReference(EntityKey key) : base(key) { }
 
-        public GenericThemeClassReference(KBObject obj) : base(obj.Key) { }
+        public GenericThemeClassReference(KBObject obj) : base(obj?.Key ?? KBObjectReference.None.EntityKey) { }
 
         public EntityKey ObjKey => EntityKey;
         public string ObjName => NameKey?.Name?.ObjectName;
