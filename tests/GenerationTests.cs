@@ -567,6 +567,25 @@ namespace Tests
             // An argument a line, the last line ended as editors end it: its link takes no empty argument (it ended with a comma).
             Assert.Contains("CustomerSelection.Link(A,B)", InStart(d => d.GeneratePopOver("A" + Environment.NewLine + "B" + Environment.NewLine))[0]);
         }
+
+        [Fact]
+        public void SDTVariable_WithControlInfo_WhoseClassWasCleared_IsSaved()
+        {
+            // A field of an attributes section on a business component, with control info and its class cleared (the class's list
+            // offers an empty first entry): the save writes it without a class (it threw reading the class it had not checked).
+            Assert.Contains("<data class=\"\" attribute=\"&amp;Attributes_SDT\"", InStart(d => d.GenerateSDTVariableWithControlInfoWithoutClass())[0]);
+        }
+
+        [Fact]
+        public void SDTVariable_OfASelectableGrid_OnAnItemRemovedSince_IsRefused()
+        {
+            // A column of a grid on a business component whose rows are selectable is saved with its row selection variable; on an
+            // attribute removed from the transaction since, the save is refused with the error that says why (it threw on the
+            // missing item's type, declaring the variable and writing the column).
+            Assert.Contains("S_SDTVariable", InStart(d => d.GenerateSelectableGridOfAnSDTItem(false)));
+            var refused = Assert.Throws<InvalidOperationException>(() => InStart(d => d.GenerateSelectableGridOfAnSDTItem(true)));
+            Assert.Contains("SDT used by this variable does not contain element mentioned in this rule.", refused.Message);
+        }
     }
 
     /// <summary>The start's packages and the sample, in a domain of the start's folder; each method returns what was written.</summary>
@@ -1484,6 +1503,43 @@ namespace Tests
             popOver.Arguments = new Artech.Genexus.Common.CustomTypes.ObjectParametersType(arguments);
             Save(part);
             return new[] { panel.Events.Source };
+        });
+        // The sample's panel with an attributes section on the business component Customer holding the field CustomerName,
+        // with control info and its class cleared. Saved: its form.
+        public string[] GenerateSDTVariableWithControlInfoWithoutClass() => Reported(() =>
+        {
+            OpenSample();
+            ((Transaction)Get("Customer")).IsBusinessComponent = true;
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            BaseDesignerNode section = Add(part.RootElement, typeof(Web.AttributesNode));
+            section.Attributes.SetPropertyValue("BasedOnSDT", new KBObjectReference(Get("Customer")));
+            var field = (Web.SDTVariableNode)Add(section, typeof(Web.SDTVariableNode));
+            field.Field = "CustomerName";
+            Add(field, typeof(Web.ControlInfoNode));
+            field.Theme = null;
+            Save(part);
+            return new[] { panel.WebForm.EditableContent };
+        });
+
+        // The sample's smooth panel with a grid on the business component Customer whose rows are selectable, holding a column
+        // on CustomerName, the attribute then removed from the transaction's structure if asked. Saved: its variables.
+        public string[] GenerateSelectableGridOfAnSDTItem(bool removed) => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            part.RootElement.Attributes.SetPropertyValue("WebUX", "SMOOTH");
+            ((Web.WebFormNode)part.RootElement).UseDeprecatedMultirowLogic = false;
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.SdtOrBC = new KBObjectReference(Get("Customer"));
+            grid.ForceMultirow = true;
+            ((Web.SDTVariableNode)Add(grid.GetChildByType<Web.GridColumnsNode>(), typeof(Web.SDTVariableNode))).Field = "CustomerName";
+            var root = ((Transaction)Get("Customer")).Structure.Root;
+            if (removed)
+                root.Items.Remove(root.GetAttribute("CustomerName"));
+            Save(part);
+            return panel.Variables.Variables.Select(v => v.Name).ToArray();
         });
     }
 }

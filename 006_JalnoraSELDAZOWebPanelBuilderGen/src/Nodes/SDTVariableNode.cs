@@ -304,11 +304,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			get
 			{
 				// Row selection needs a grid that uses new row selection and a field type
-				// supported for selection.
+				// supported for selection; a field that no longer resolves gets none.
 				BaseGridNode grid = GetBaseGridNodeIfInsideGrid();
+				var fieldType = StructureObject?.GetFieldType(FieldSpecifier);
 				return grid != null &&
 					grid.ShouldGenerateNewRowSelection() &&
-					!EDBTypeHelper.IsSelectionUnsupportedDataType(StructureObject.GetFieldType(FieldSpecifier).Type);
+					fieldType != null && !EDBTypeHelper.IsSelectionUnsupportedDataType(fieldType.Type);
 			}
 		}
 
@@ -1049,15 +1050,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			properties.Add("GxFormat", (int)Format);
 
+			themeStr = Theme != null ? Theme.ToString() : string.Empty;
+
 			ControlInfoNode controlInfo = SelectSingleElement("ControlInfo") as ControlInfoNode;
 			if (controlInfo != null)
 			{
-				// The direct cast of Theme assumes it is a ClassType. The "Theme" default can
-				// return a plain string, which would fail this cast.
-				Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, ((ClassType)Theme).ToString());
+				// A cleared class is passed as an empty string, as in the grid variant.
+				Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, themeStr);
 			}
-
-			themeStr = Theme != null ? Theme.ToString() : string.Empty;
 		}
 
 		private void GetPropertiesForGridVariable(out Dictionary<string, object> properties, out string themeStr)
@@ -1174,11 +1174,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 
 		// The datepicker is turned off only for date fields whose DatePicker is false. Every other
-		// case, including non-date fields, emits FLAT_DATEPICKER. This throws when the type is
-		// unresolved.
+		// case, including non-date fields, emits FLAT_DATEPICKER. An unresolved type counts as
+		// CHARACTER.
 		private void AppendDatePickerProperties(Dictionary<string, object> properties)
 		{
-			eDBType eDBType = StructureObject.GetFieldType(FieldSpecifier).Type;
+			eDBType eDBType = StructureObject?.GetFieldType(FieldSpecifier)?.Type ?? eDBType.CHARACTER;
 			if (IsDateVariable(eDBType) && !DatePicker)
 			{
 				properties.Add("USE_DATEPICKER", false);
