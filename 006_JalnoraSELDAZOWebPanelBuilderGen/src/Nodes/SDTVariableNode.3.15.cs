@@ -133,12 +133,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal object GetDefaultThemeForItem(KBModel model, string defaultTheme, string dateTheme, string dateTimeTheme, string checkBoxTheme)
 		{
-			SDTItem sdtItem = this.GetSDTFromReference(this.SDT).FindItemById(this.FieldSpecifier);
+			SDT sdtOfRef = this.GetSDTFromReference(this.SDT);
+			SDTItem sdtItem = (sdtOfRef != null && this.FieldSpecifier != null) ? sdtOfRef.FindItemById(this.FieldSpecifier) : null;
 			// Date and datetime items are checked before the control kind. A date item shown as a
 			// switch or checkbox therefore still gets the date theme.
-			if ((sdtItem as SDTItem).Type == eDBType.DATE)
+			if (sdtItem != null && (sdtItem as SDTItem).Type == eDBType.DATE)
 				return new ClassType(model, dateTheme);
-			else if ((sdtItem as SDTItem).Type == eDBType.DATETIME)
+			else if (sdtItem != null && (sdtItem as SDTItem).Type == eDBType.DATETIME)
 				return new ClassType(model, dateTimeTheme);
 			else if (this.IsControlInfo(LanviRaControlType_Enum.Switch) || this.IsControlInfo(LanviRaControlType_Enum.CheckBox))
 				return new ClassType(model, checkBoxTheme);
