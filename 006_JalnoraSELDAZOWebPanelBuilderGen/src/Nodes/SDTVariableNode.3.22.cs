@@ -203,7 +203,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					if (Readonly)
 						return false;
 					// Read-only variables never offer the date picker, whatever the field type.
-					return IsDateVariable(sdtItem1.FieldRef, KBModel);
+					return sdtItem1 != null && IsDateVariable(sdtItem1.FieldRef, KBModel);
 
 				case "SelectedKey":
 					return NeedShowGridKey;
