@@ -123,7 +123,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// need their own class so pictures render inside grid cells.
 						if (Parent.GetType() == typeof(GridColumnsNode))
 						{
-							SDTItem sdtItem = GetSDTFromReference(SDT).GetStructurePart().GetItemByName(FieldSpecifier) as SDTItem;
+							SDTItem sdtItem = GetSDTFromReference(SDT)?.GetStructurePart().GetItemByName(FieldSpecifier) as SDTItem;
 							if (sdtItem != null && sdtItem.Type == eDBType.Bitmap)
 							{
 								value = new ClassType(GetModel(), "Attribute_Image_Grid");
