@@ -134,10 +134,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				return Readonly;
 			case "DatePicker":
 			{
-				// The resolved SDT item's type decides whether DatePicker applies. Unlike
-				// AlternateText, there is no null check here.
+				// The resolved SDT item's type decides whether DatePicker applies. As with
+				// AlternateText, an unresolved SDT item keeps it hidden.
 				SDTItem sDTItem = PropertyToSDTITem(propertyBag);
-				if (!Readonly)
+				if (!Readonly && sDTItem != null)
 				{
 					return IsDateVariable((BasedOnReference)sDTItem.Type, Model);
 				}
