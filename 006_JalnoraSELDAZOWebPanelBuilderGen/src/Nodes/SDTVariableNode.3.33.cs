@@ -162,7 +162,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // The required mark is emitted only for an editable, required field, so a
                 // read-only required field shows no mark.
-                return string.Format(@"<div class=""{0}{1}"">{2}</div>{3}",
+                return string.Format(@"<div class=""{0} {1}"">{2}</div>{3}",
                 $"TextBlock_var_{this.InternalName}", $"{(this.DescriptionTheme != null ? this.DescriptionTheme.ToString() : string.Empty)}", this.Description,
                 (this.Readonly == false && this.Required == true ? $@"<div class=""TextBlock_var_Required_{this.InternalName}{(this.RequiredSymbolTheme != null ? this.RequiredSymbolTheme.ToString() : string.Empty)}"">{this.RequiredSymbol}</div>" : string.Empty));
             }
