@@ -94,6 +94,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				if (layoutContentNode.SdtRef != null)
 					return layoutContentNode.ContainerSDT;
+
+				return GetVariableSDT(baseDesignerNode.ParentNode as BaseDesignerNode);
 			}
 
 			// An empty string, not null, means no enclosing SDT was found. This also covers a null
