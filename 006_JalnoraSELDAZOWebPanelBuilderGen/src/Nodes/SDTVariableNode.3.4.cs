@@ -258,8 +258,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // control types declare none.
             if (HasDynamicComboboxLanviRaControlType() || HasToggleLanviRaControlType() || HasSuggestLanviRaControlType())
             {
-                // The control info child must exist here, and its item category and data provider
-                // are read without null checks.
+                // The control info child must exist here; a missing or unresolved item category
+                // passes a null name, and the data provider is read without a null check.
                 variables = variables.Union(LanviRaExtendedControlsHelper.GetExtendedControlValuesVariableDefinitions(
                                                 Model,
                                                 GetChildByType<ControlInfoNode>(),
@@ -269,7 +269,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                                                 "SELDAZODynamicComboSourceDPItem",
                                                 "DomainElement",                                                
                                                 GetChildByType<ControlInfoNode>().DataSourceFrom,
-                                                GetChildByType<ControlInfoNode>().ItemCategory.GetKBObject(Model).Name,
+                                                GetChildByType<ControlInfoNode>().ItemCategory?.GetKBObject(Model)?.Name,
                                                 enumeratedDomain,
                                                 GetChildByType<ControlInfoNode>().DataProvider.GetKBObject(Model) as DataProvider,
                                                 "MatchCount",
