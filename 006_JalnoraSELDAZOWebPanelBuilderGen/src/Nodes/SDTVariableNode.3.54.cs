@@ -373,6 +373,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// GridKeysSDT variable
 			foreach (var items in VariableDefManager.GetVariableDefinitions(GetType(), "GridKeySDT"))
 			{
+				if (items.skipAssignment)
+					continue;
+
 				varParts.ResetActive();
 
 				var requirements = VariableDefManager.GetVariableRequirements(this, "GridKeySDT");
