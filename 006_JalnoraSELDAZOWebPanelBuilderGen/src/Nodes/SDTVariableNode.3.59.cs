@@ -64,9 +64,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			SDTItem sdtItem = null;
 
 			// The cast and lookup run inside the condition so sdtItem is assigned before the later
-			// branches read its Type; a null SDT reference or an unknown FieldSpecifier throws
-			// here rather than falling back to defaultTheme.
-			if (Jalnora.Genexus.Common.eDBType.DATE == (sdtItem = (SDTItem)GetSDTFromReference(SDT).GetItemByFQN(FieldSpecifier)).Type 
+			// branches read its Type; a null SDT reference falls back to defaultTheme, while an
+			// unknown FieldSpecifier throws here.
+			SDT sdt = GetSDTFromReference(SDT);
+			if (sdt == null)
+			{
+				return defaultTheme;
+			}
+			if (Jalnora.Genexus.Common.eDBType.DATE == (sdtItem = (SDTItem)sdt.GetItemByFQN(FieldSpecifier)).Type 
 				|| (IsControlInfo(ControlInfoNode.LanviRaControlType_Enum.RadioButton) && sdtItem.Type == Jalnora.Genexus.Common.eDBType.NUMERIC))
 			{
 				return new ClassType(model, dateTheme);
