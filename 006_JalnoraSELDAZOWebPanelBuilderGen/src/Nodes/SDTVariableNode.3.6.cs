@@ -213,7 +213,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // when the node has no ControlInfo child.
             if ((controlInfo = this.GetChildNode("ControlInfo") as ControlInfoNode) != null)
             {
-                Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme.ToString());
+                Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme != null ? this.Theme.ToString() : string.Empty);
             }
 
             themeStr = this.Theme != null ? this.Theme.ToString() : string.Empty;
@@ -248,7 +248,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if ((controlInfo = this.GetChildNode("ControlInfo") as ControlInfoNode) != null)
             {
-               Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme.ToString());
+               Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme != null ? this.Theme.ToString() : string.Empty);
             }
         }
 
