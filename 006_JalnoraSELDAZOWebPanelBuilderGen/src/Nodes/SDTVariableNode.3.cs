@@ -111,10 +111,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					return (ParentData.GetBaseNodeFromRoot() as WebFormNode).WebFormGenerator == WebFormGenerators_Enum.AbstractLayout;
 				case "DatePicker":
 				{
-					// Unlike AlternateText, sdtItem is not checked for null here, and its result
-					// is not used when the node is read-only.
+					// As with AlternateText, an unresolved sdtItem hides the property, and its
+					// result is not used when the node is read-only.
 					SDTItem sdtItem = PropertyToSDTITem(propertyBag);
 					if (Readonly)
+					{
+						return false;
+					}
+					if (sdtItem == null)
 					{
 						return false;
 					}
