@@ -138,6 +138,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         if (Readonly == true)
                             return false;
 
+                        if (item == null)
+                            return false;
+
                         return IsDateVariable(item.TypeReference, KBObject.Model);
                     }
 
