@@ -232,14 +232,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 BaseGridNode gridNode = GetBaseGridNodeIfInsideGrid();
                 // The cast assumes GetByPath returns an SDTItem. A missing field gives null here,
-                // and that null is dereferenced only when the grid defines row selection.
+                // and then no row-selection variable is generated.
                 Jalnora.Genexus.Common.Parts.SDT.SDTItem attributeItem = (Jalnora.Genexus.Common.Parts.SDT.SDTItem)GetSDTFromReference(this.SDT).GetByPath(FieldSpecifier);
                 // A row-selection variable is generated only inside a grid that defines row
                 // selection. Fields already in the grid's default key are skipped, because that
                 // key already identifies the row.
                 if ((gridNode != null) && gridNode.IsRowSelectionDefined())
                 {
-                    return !attributeItem.IsPartOfDefaultKeyForParentGrid();
+                    return attributeItem != null && !attributeItem.IsPartOfDefaultKeyForParentGrid();
                 }
                 return false;
             }
