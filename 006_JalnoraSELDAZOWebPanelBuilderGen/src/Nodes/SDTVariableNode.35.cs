@@ -92,10 +92,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			switch (propertyName)
 			{
 				case nameof(DatePicker):
-					// The SDT item is read before the read-only check, and its VariableReference
-					// is used without a null check, unlike the AlternateText case.
+					// The SDT item is read before the read-only check; a null item hides the
+					// property, as in the AlternateText case.
 					SDTItem sdtItemDP = PropertyToSDTITem(propertyBag);
-					if ( Readonly )
+					if ( Readonly || sdtItemDP == null )
 						return false;
 					return IsDateVariable(sdtItemDP.VariableReference, Model);
 				case nameof(Tooltip):
