@@ -134,9 +134,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return Readonly;
                 case "DatePicker":
                     {
-                        // Unlike AlternateText, the SDT item is dereferenced without a null check.
+                        // As with AlternateText, the setting is hidden when the SDT item is null.
                         SDTItem sdtItem = PropertyToSDTITem(propertyBag);
-                        return !Readonly && IsDateVariable(sdtItem.BasedOn, this.Model);
+                        return !Readonly && sdtItem != null && IsDateVariable(sdtItem.BasedOn, this.Model);
                     }
                 case "DisplayFlat":
                     // Depends both on the node's current DatePicker value and on DatePicker itself
