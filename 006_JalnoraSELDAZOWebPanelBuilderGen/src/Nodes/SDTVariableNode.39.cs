@@ -70,9 +70,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "NoSkip":
                     return this.GetType().IsCompatibleWith(typeof(GridColumnsNode));
                 case "Readonly":
-                    // Readonly is offered only while the field is hidden, both in the node's
+                    // Readonly is offered only while the field is visible, both in the node's
                     // current state and in the value being edited in the property bag.
-                    return !Visible && !propertyBag.GetPropertyValue<bool>("Visible");
+                    return Visible && propertyBag.GetPropertyValue<bool>("Visible");
                 case "AlternateText":
                     var sdtItem = PropertyToSDTITem(propertyBag);
                     if (sdtItem == null)
@@ -99,8 +99,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return this.GetType().IsCompatibleWith(typeof(GridColumnsNode));
                 case "DatePicker":
                     var datePickerItem = PropertyToSDTITem(propertyBag);
-                    // Unlike AlternateText, there is no null check here, so this case assumes
-                    // PropertyToSDTITem always resolves an item for this property bag.
+                    // As with AlternateText, the property is hidden when no item is resolved.
+                    if (datePickerItem == null)
+                        return false;
                     return IsDateVariable(datePickerItem.BasedOn, NodeModel);
                 case "WebFormNameInternal":
                     // The internal web form name only applies when the top WebFormNode uses a
