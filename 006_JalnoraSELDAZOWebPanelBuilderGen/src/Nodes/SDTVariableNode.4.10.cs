@@ -443,7 +443,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             else
             {
-                return GetVariableSDT(baseDesignerNode);
+                return GetVariableSDT(GetParent<BaseDesignerNode>() ?? baseDesignerNode);
             }
         }
 
