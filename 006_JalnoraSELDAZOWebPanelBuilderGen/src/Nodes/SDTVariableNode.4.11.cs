@@ -218,9 +218,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					"SELDAZODynamicComboSourceDPItem", 
 					"DomainElement", 
 					GetChildByType<ControlInfoNode>().DataSourceFrom, 
-					GetChildByType<ControlInfoNode>().ItemCategory.GetKBObject(Model).Name, 
+					GetChildByType<ControlInfoNode>().ItemCategory != null ? GetChildByType<ControlInfoNode>().ItemCategory.GetKBObject(Model).Name : null, 
 					domain, 
-					GetChildByType<ControlInfoNode>().DataProvider.GetKBObject(Model) as DataProvider,
+					GetChildByType<ControlInfoNode>().DataProvider != null ? GetChildByType<ControlInfoNode>().DataProvider.GetKBObject(Model) as DataProvider : null,
 					"MatchCount",
 					"Iterator"));
 			}
