@@ -243,8 +243,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return layoutContentNode.SDTVariableName;
                 }
             }
-            // Empty when no ancestor binds an SDT, including layout content without one; callers
-            // then build the control path on an empty variable name.
+            BaseDesignerNode parentDesignerNode = baseDesignerNode?.ParentNode as BaseDesignerNode;
+            if (parentDesignerNode != null)
+            {
+                return this.GetVariableSDT(parentDesignerNode);
+            }
+            // Empty when no ancestor binds an SDT; callers then build the control path on an
+            // empty variable name.
             return string.Empty;
         }
 
