@@ -138,7 +138,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public void DefineVariableBasedOnSDTITem(Variable var)
 		{
-			Jalnora.Genexus.Common.Parts.SDT.SDTItem sdtItem = (Jalnora.Genexus.Common.Parts.SDT.SDTItem)GetSDTFromReference(this.SDT).GetProperty(this.FieldSpecifier);
+			Jalnora.Genexus.Common.Parts.SDT.SDTItem sdtItem = (Jalnora.Genexus.Common.Parts.SDT.SDTItem)CommonHelpers.GetSDTItem(GetSDTFromReference(this.SDT), this.FieldSpecifier);
 			DefineVariableFromSDTItem(var, sdtItem);
 		}
 		
