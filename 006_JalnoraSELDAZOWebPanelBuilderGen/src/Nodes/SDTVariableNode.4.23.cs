@@ -137,7 +137,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			EDBTypeHelper.IsBasedOnEnumeratedDomain(this.TypeInfo, out domain);
 
 			if (HasDynamicComboboxLanviRaControlType() || HasToggleLanviRaControlType())
-				LanviRaExtendedControlsHelper.GetVariableDefinitions(Model,
+				returnValue = LanviRaExtendedControlsHelper.GetVariableDefinitions(Model,
 														"SELDAZODynamicComboValue",
 														"SELDAZODynamicComboValues",
 														"SELDAZODynamicComboCategoryValue",
