@@ -172,7 +172,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if (HasDynamicComboboxLanviRaControlType() || HasToggleLanviRaControlType())
             {
-                LanviRaExtendedControlsHelper.GetVariableDefinitions(Model, "SELDAZODynamicComboValue", "SELDAZODynamicComboValues",
+                varDefinition = LanviRaExtendedControlsHelper.GetVariableDefinitions(Model, "SELDAZODynamicComboValue", "SELDAZODynamicComboValues",
                 "SELDAZODynamicComboCategoryValue", "SELDAZODynamicComboSourceDPItem", "DomainElement", GetChildByType<ControlInfoNode>().DataSourceFrom,
                 GetChildByType<ControlInfoNode>().ItemCategory.GetKBObject(Model).Name, sdtDomain, GetChildByType<ControlInfoNode>().DataProvider.GetKBObject(Model) as DataProvider);
             }
