@@ -419,7 +419,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return info.InputType == InputType_Enum.Descriptions;
                 }
 
-                SDTItem baseAttribute = (SDTItem)this.GetSDTFromReference(this.SDT).GetSDTItem(this.FieldSpecifier);
+                SDT sdt = this.GetSDTFromReference(this.SDT);
+                SDTItem baseAttribute = sdt == null ? null : (SDTItem)sdt.GetSDTItem(this.FieldSpecifier);
+                if (baseAttribute == null || baseAttribute.BasedOn == null)
+                {
+                    return false;
+                }
+
                 PropertiesObject controlInfo = (PropertiesObject)KBObject.Get(this.Instance.Model, baseAttribute.BasedOn.Key);
                 return controlInfo.GetPropertyValue<int>("InputType") == 1;
             }
