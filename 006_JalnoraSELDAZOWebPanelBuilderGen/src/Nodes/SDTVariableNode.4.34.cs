@@ -220,9 +220,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public bool ForceGenerateSeparateDescription
 		{
-			// DescriptionTheme must not be null here, unlike in GetDescriptionTheme, which maps
-			// null to an empty string.
-			get { return this.DescriptionTheme.ToString() != this.GetDefaultDescriptionThemeValue().ToString(); }
+			// Reads the class through GetDescriptionTheme, which maps a null DescriptionTheme to
+			// an empty string.
+			get { return this.GetDescriptionTheme() != this.GetDefaultDescriptionThemeValue().ToString(); }
 		}
 
 		public bool IsVariableControl { get { return true; } }
