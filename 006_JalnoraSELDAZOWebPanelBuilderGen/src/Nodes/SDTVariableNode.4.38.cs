@@ -192,7 +192,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// Compares string forms against the default theme, so any non-default description
 				// theme forces a separate description.
-				return (DescriptionTheme.ToString() != GetDefaultDescriptionThemeValue().ToString());
+				return (GetDescriptionTheme() != GetDefaultDescriptionThemeValue().ToString());
 			}
 		}
 
