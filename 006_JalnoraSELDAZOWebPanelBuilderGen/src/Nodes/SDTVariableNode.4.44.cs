@@ -54,7 +54,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public string GetVariableSDT(BaseDesignerNode baseDesignerNode)
         {
             // The search walks up the tree until it hits a node that declares its own SDT. A grid
-            // that is not SDT-based, or an attributes node with no level, hands the question to
+            // that is not SDT-based, or an attributes node with no SDT reference, hands the question to
             // its parent.
             if (baseDesignerNode is BaseGridNode gridNode)
             {
@@ -66,9 +66,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             if (baseDesignerNode is AttributesNode attributesNode)
             {
-                // A non-empty LevelSDT is what marks this attributes node as bound to a structured
+                // A ReferenceSDT is what marks this attributes node as bound to a structured
                 // data type. Without it, the search keeps climbing to the parent.
-                if (!string.IsNullOrEmpty(attributesNode.LevelSDT))
+                if (attributesNode.ReferenceSDT != null)
                     return attributesNode.SDT;
 
                 return GetVariableSDT((BaseDesignerNode)baseDesignerNode.Parent);
@@ -238,12 +238,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
         }
 
-        // This expects the parent to be a WebFormNode, whose generated names give the shared list
+        // This expects an enclosing WebFormNode, whose generated names give the shared list
         // item variable and the list that collects all help entries. The item variable is reused,
         // so each entry is created anew before it is added.
         private void AppendContextHelpUserControlLoadCode(StringBuilder sb)
         {
-            WebFormNode webFormNode = this.Parent as WebFormNode;
+            object webFormParent = this.Parent;
+            while (webFormParent != null && !(webFormParent is WebFormNode))
+                webFormParent = ((BaseDesignerNode)webFormParent).Parent;
+            WebFormNode webFormNode = webFormParent as WebFormNode;
             string controlItemName = webFormNode.GetGeneratedName("ContextualHelpControlsListItem");
 
             _ = sb.AppendLine("&" + controlItemName + " = new K2BControlsList.ControlsListItem()");
