@@ -57,7 +57,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (layoutContentNode.GetAuxiliarProcedure() != null)
 				return layoutContentNode.CheckboxGridSDT;
 			else
-				return String.Empty;
+				return GetVariableSDT(layoutContentNode.Parent);
 				
 		return String.Empty;
 	}
@@ -256,7 +256,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		SDTItem field = (SDTItem)GetSDTFromReference(this.SDT).GetItemOrNull(this.FieldSpecifier);
 		// A field with no target attribute or domain has no declared control type, so it never
 		// matches.
-		if (field.GetSDTTarget() == null)
+		if (field == null || field.GetSDTTarget() == null)
 			return false;
     		
 		KBObject target = KBObject.Get(this.Model, field.GetSDTTarget());
