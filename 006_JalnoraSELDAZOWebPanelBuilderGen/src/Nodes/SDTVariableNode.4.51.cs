@@ -109,9 +109,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			else if (node.ParentInstance.ParentInstance is LayoutContentNode ||
 				node.ParentInstance.ParentInstance.ParentInstance is LayoutContentNode)
 			{
-				// This cast only covers a layout node two levels up. When the match is three
-				// levels up, formContent is null.
-				LayoutContentNode formContent = node.ParentInstance.ParentInstance as LayoutContentNode;
+				// The layout node may sit two or three levels up; the nearer one is taken first.
+				LayoutContentNode formContent = (node.ParentInstance.ParentInstance as LayoutContentNode) ??
+					(node.ParentInstance.ParentInstance.ParentInstance as LayoutContentNode);
 				levelSDT = string.Empty;
 				return formContent.SDT;
 			}
