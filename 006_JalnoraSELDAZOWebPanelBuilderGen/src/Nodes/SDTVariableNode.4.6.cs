@@ -210,9 +210,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                                                                 "K2BDynamicComboSourceDPItem", 
                                                                 "DomainElement",
                                                                 this.GetChildByType<ControlInfoNode>().DataSourceFrom,
-                                                                ((Entity)((GetChildByType<ControlInfoNode>().ItemCategory as KBObjectReference).GetKBObject(Model))).Name,
+                                                                ((GetChildByType<ControlInfoNode>().ItemCategory as KBObjectReference) == null ? null : ((Entity)((GetChildByType<ControlInfoNode>().ItemCategory as KBObjectReference).GetKBObject(Model))).Name),
                                                                 dom,
-                                                                ((GetChildByType<ControlInfoNode>().DataProvider as KBObjectReference).GetKBObject(Model) as DataProvider), 
+                                                                ((GetChildByType<ControlInfoNode>().DataProvider as KBObjectReference) == null ? null : ((GetChildByType<ControlInfoNode>().DataProvider as KBObjectReference).GetKBObject(Model) as DataProvider)), 
                                                                 "MatchCount",
                                                                 "Iterator"));
             }
