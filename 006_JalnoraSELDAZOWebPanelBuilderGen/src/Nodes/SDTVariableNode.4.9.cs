@@ -316,6 +316,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (parent == null)
 				throw new WebPanelDesignerException(string.Format(Resources.WP_VariableOutsideLayout, Field));
 
+			// The nearest enclosing attributes section or grid, when there is one, decides the structure.
+			AttributesNode attributesNode = GetParent<AttributesNode>();
+			BaseGridNode gridNode = GetParent<BaseGridNode>();
+			if (gridNode != null && (attributesNode == null || attributesNode.GetParent<BaseGridNode>() != gridNode))
+				parent = (BaseDesignerNode)gridNode;
+			else if (attributesNode != null)
+				parent = (BaseDesignerNode)attributesNode;
+
 			return GetVariableSDT(parent);
 		}
 
