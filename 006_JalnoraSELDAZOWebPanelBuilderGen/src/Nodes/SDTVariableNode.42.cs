@@ -129,10 +129,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					return NeedShowGridKey;
 
                 case "DatePicker":
-                    // The item is dereferenced without a null check, unlike the AlternateText
-                    // case.
+                    // As in the AlternateText case, a missing SDT item hides the property
+                    // instead of failing.
                     var sdtItem2= PropertyToSDTITem(propertyBag);
-					return !Readonly && IsDateVariable((BasedOnReference)sdtItem2.BasedOn, GetModel());
+					return !Readonly && sdtItem2 != null && IsDateVariable((BasedOnReference)sdtItem2.BasedOn, GetModel());
 
 				case "DisplayFlat":
 					// Recurses into the DatePicker case, so flat display also requires an editable
