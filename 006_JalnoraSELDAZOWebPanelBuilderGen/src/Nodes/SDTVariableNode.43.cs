@@ -85,13 +85,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						return true;
 					}
 
+				// Readonly is always shown, so the user can turn it on and off again.
 				case "Readonly":
 					{
-						if (Readonly)
-						{
-							return true;
-						}
-						return false;
+						return true;
 					}
 
 				case "AlternateText":
@@ -248,8 +245,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						return this.GetParentNode() is GridColumnsNode;
 					}
 
-				// "ReadOnly" differs in case from "Readonly" above and gets its own case. Both
-				// return the Readonly flag.
+				// "ReadOnly" differs in case from "Readonly" above and gets its own case, which
+				// returns the Readonly flag.
 				case "ReadOnly":
 					{						
 						return this.Readonly;
