@@ -83,9 +83,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     return sdtItem != null && this.IsImageVariable((BasedOnReference)sdtItem.AttributeType, (KBModel)this.KBObject.KBModel);
                 case "DatePicker":
                     sdtItem = PropertyToSDTITem(propertyBag);
-                    // Unlike AlternateText there is no null check on the item, so a bag that maps
-                    // to no SDT item throws here.
-                    return !this.Readonly && this.IsDateVariable((BasedOnReference)sdtItem.AttributeType, (KBModel)this.KBObject.KBModel);
+                    // As with AlternateText, a bag that maps to no SDT item hides the property.
+                    return !this.Readonly && sdtItem != null && this.IsDateVariable((BasedOnReference)sdtItem.AttributeType, (KBModel)this.KBObject.KBModel);
                 case "DisplayFlat":
                     // Depends on the DatePicker rule above, so flat display is offered only when a
                     // date picker could itself be shown.
