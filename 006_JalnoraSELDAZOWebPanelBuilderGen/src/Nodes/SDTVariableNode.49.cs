@@ -125,7 +125,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// whose attributes container sits in a grid or multiple selection use the box
 				// theme. Everything else falls back to the type-based transaction themes.
 				case "Theme":
-					if (GetParent().GetType().IsSubclassOf(typeof(GridColumnsNode)))
+					if (GetParent() is GridColumnsNode)
 					{
 						// This reads the resolved SDT and FieldSpecifier properties rather than
 						// the bag, so those defaults must resolve first. A null SDT here throws.
