@@ -268,15 +268,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     properties.Add("GxHeight", Height);
             }
 
+            themeStr = Theme != null ? Theme.ToString() : string.Empty;
+
             ControlInfoNode controlInfo = GetFirstChild<ControlInfoNode>();
             if (controlInfo != null)
             {
-                // Theme.ToString() is called without a null check here, unlike the themeStr
-                // assignment below.
-                ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, Theme.ToString());
+                // A missing theme is passed as an empty string.
+                ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, themeStr);
             }
-
-            themeStr = Theme != null ? Theme.ToString() : string.Empty;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
