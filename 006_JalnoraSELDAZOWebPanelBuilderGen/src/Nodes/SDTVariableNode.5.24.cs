@@ -164,7 +164,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // expects a ControlInfoNode child whose ItemCategory and DataProvider resolve in the
             // model.
             if (HasDynamicComboboxLanviRaControlType() || HasToggleLanviRaControlType())
-                LanviRaExtendedControlsHelper.GetVariableDefinitions(
+                variableDefinitionList = LanviRaExtendedControlsHelper.GetVariableDefinitions(
                     Model,
                     "SELDAZODynamicComboValue",
                     "SELDAZODynamicComboValues",
