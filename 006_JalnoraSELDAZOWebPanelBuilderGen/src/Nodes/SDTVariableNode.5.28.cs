@@ -474,16 +474,16 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						// after it is kept while the original test itself is dropped; it only
 						// works while that test text has this exact length, so changing the
 						// matched string means recounting this number.
-						tmpRunTime = tmpRunTime.Substring(0, tmpRunTime.IndexOf("if (true))")) + initCode.Substring(initCode.IndexOf("{")) + tmpRunTime.Substring(tmpRunTime.IndexOf("!!(" + varName + " != Null()) && gx_empty_" + varName + " == 1)") + 53);
+						tmpRunTime = tmpRunTime.Substring(0, tmpRunTime.IndexOf("if (true))")) + initCode.Substring(initCode.IndexOf("{")) + generatedRunTime.Substring(generatedRunTime.IndexOf("!!(" + varName + " != Null()) && gx_empty_" + varName + " == 1)") + 53);
 						// The Start event is cleared before being redefined so the rewritten code
 						// replaces the original instead of being added next to it.
 						scope.ClearEvent(CommonConstants.StartEvent);
 						scope.DefineEvent(CommonConstants.StartEvent, new ClassEventHandler(tmpRunTime, CommonConstants.StartEvent, CommonConstants.ClientLanguage));
 						ISourcePart internalTask = webFormGenerator.WebProject.Instance() as ISourcePart;
 						var tmp = internalTask.Sources.Load(Jalnora.Genexus.Common.SourceCode.ClientLanguage);
-						// The loaded source is inserted at the front only when the result casts to
-						// false, so sources already present are not added twice.
-						if (!(bool)tmp)
+						// The loaded source is inserted at the front only when it is not already
+						// in the list, so sources already present are not added twice.
+						if (!internalTask.Sources.Contains(tmp))
 						{
 							internalTask.Sources.Insert(0, tmp);
 						}
