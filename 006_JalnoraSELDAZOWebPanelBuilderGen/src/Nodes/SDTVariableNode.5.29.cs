@@ -302,9 +302,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			get
 			{
 				// True when the description theme equals its default value, compared as strings.
-				// DescriptionTheme is dereferenced without the null check GetDescriptionTheme
-				// uses.
-				return (DescriptionTheme.ToString())==(GetDefaultDescriptionThemeValue().ToString());
+				// DescriptionTheme is read through GetDescriptionTheme, so null reads as empty.
+				return (GetDescriptionTheme())==(GetDefaultDescriptionThemeValue().ToString());
 			}
 		}
 
