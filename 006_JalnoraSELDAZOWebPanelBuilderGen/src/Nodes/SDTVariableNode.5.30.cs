@@ -251,7 +251,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 			   // True when the theme differs from the default, which forces a separate description
 			   // even when it would otherwise not be generated.
-			   return this.DescriptionTheme.ToString() != this.GetDefaultDescriptionThemeValue().ToString();
+			   return this.GetDescriptionTheme() != this.GetDefaultDescriptionThemeValue().ToString();
 			}
 		}
 		
