@@ -652,10 +652,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 if (!string.IsNullOrEmpty(lockAttribute))
                 {
-                    // Precedence makes this either the level name alone or the grid variable
-                    // joined to the lock name, and the lock attribute is dropped in the first
-                    // case; the level branches below rely on that result.
-                    lockAttribute = grid.LevelGridSDT != null ? grid.LevelGridSDT.Name : grid.VariableName() + "." + lockAttribute;
+                    // The level name, or the grid variable when there is no level, is joined to
+                    // the lock name; the level branches below rely on that result.
+                    lockAttribute = (grid.LevelGridSDT != null ? grid.LevelGridSDT.Name : grid.VariableName()) + "." + lockAttribute;
 
                     if (grid.LevelGridSDT != null)
                     {
@@ -666,7 +665,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             sdtItem = ((SDTLevelBasedOnReference)grid.TableBasedOn).SDTItemReference.GetItem() as Jalnora.Genexus.Common.Parts.SDT.SDTItem;
                             (sdtItem as Jalnora.Genexus.Common.Parts.SDT.SDTLevel).BasedOn.ToLevelAttribute(out wpKey, out instance);
                             // Joins the current value, " ? ", the level name and the current value
-                            // again, so with a level named L this becomes "L ? L.L".
+                            // again.
                             lockAttribute = lockAttribute + " ? " + grid.LevelGridSDT.Name + "." + lockAttribute;
                         }
                         else if (grid.TableBasedOn is BasicBasedOnReference)
