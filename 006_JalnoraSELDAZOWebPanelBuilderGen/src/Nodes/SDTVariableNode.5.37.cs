@@ -420,7 +420,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// The required text block takes its text from the control built for the node
 				// variable name.
-				case "TextBlock_var_Required_{InternalName}":
+				case "TextBlock_var_Required_{INTERNALNAME}":
 					{
 						((ControlWebText)control)[ControlData.PROPERTY_TEXT] = GetControlValue(ControlVisibilityType_Enum.AddReference, INTERNALNAME_NODEVAR);
 					}
