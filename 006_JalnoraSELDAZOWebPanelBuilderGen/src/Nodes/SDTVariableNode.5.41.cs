@@ -392,7 +392,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public EntityKey GetSDTItemKey()
 		{
 			if (SDTLevel != null)
-		    	return SDTLevel.ChildrenForSDTItemNameGeneration.FirstOrDefault(item => IsSDTItemEqual(item.SdtItem)).SdtItem;
+		    	return SDTLevel.ChildrenForSDTItemNameGeneration.Where(item => IsSDTItemEqual(item.SdtItem)).Select(item => item.SdtItem).FirstOrDefault();
 			else
 				return null;
 		}
