@@ -199,8 +199,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             get
             {
-                // DescriptionTheme is read here without a null check, unlike GetDescriptionTheme.
-                return this.DescriptionTheme.ToString() != this.GetDefaultDescriptionThemeValue().ToString();
+                // DescriptionTheme is read through GetDescriptionTheme, so an unset theme counts as an empty string.
+                return this.GetDescriptionTheme() != this.GetDefaultDescriptionThemeValue().ToString();
             }
         }
 
