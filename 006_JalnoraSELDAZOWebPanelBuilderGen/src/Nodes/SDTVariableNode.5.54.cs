@@ -213,7 +213,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		public bool ForceGenerateSeparateDescription
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			get { return this.DescriptionTheme.ToString() != this.GetDefaultDescriptionThemeValue().ToString(); }
+			get { return this.GetDescriptionTheme() != this.GetDefaultDescriptionThemeValue().ToString(); }
 		}
 
 		public bool IsVariableControl
