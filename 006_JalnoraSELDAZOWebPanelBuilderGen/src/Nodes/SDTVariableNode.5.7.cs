@@ -309,16 +309,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Format is written through its TypeConverter so the enum's display text is emitted
             // rather than the member name.
             properties.Add("GxFormat", TypeDescriptor.GetConverter(typeof(SDTVariableNode.Format_Enum)).ConvertToString(Format));
+            themeStr = (this.Theme != null ? this.Theme.ToString() : string.Empty);
             ControlInfoNode ctrlInfo = FindChild("ControlInfo") as ControlInfoNode;
 
             if (ctrlInfo != null)
             {
                 // Control-info properties are merged after the base ones, so they can add to or
                 // override the same keys.
-                ControlInfoPropertiesHelper.ControlInfoProperties(ctrlInfo, properties, Theme.ToString());
+                ControlInfoPropertiesHelper.ControlInfoProperties(ctrlInfo, properties, themeStr);
             }
-
-            themeStr = (this.Theme != null ? this.Theme.ToString() : string.Empty);
         }
     }
 }
