@@ -220,9 +220,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (controlInfo != null)
             {
                 // Control info may overwrite the base properties set above. This runs after them
-                // on purpose, so control info has the last word. Theme is dereferenced without a
-                // null check, unlike themeStr below.
-                ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme.ToString());
+                // on purpose, so control info has the last word. A null theme is passed as an
+                // empty string, as with themeStr below.
+                ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme != null ? this.Theme.ToString() : string.Empty);
             }
             themeStr = this.Theme != null ? this.Theme.ToString() : string.Empty;
         }
@@ -249,7 +249,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             ControlInfoNode controlInfo = this.GetComponent("ControlInfo") as ControlInfoNode;
             if (controlInfo != null)
             {
-                ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, this.Theme.ToString());
+                ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, themeStr);
             }
         }
         
@@ -347,12 +347,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
 
         // A date field with the picker turned off gets USE_DATEPICKER=false. Every other field,
-        // including non-date fields, gets FLAT_DATEPICKER. An unresolvable field type throws here,
-        // because the type result is dereferenced directly.
+        // including non-date fields, gets FLAT_DATEPICKER. An unresolvable field type counts as a
+        // non-date field, as in GetDefaultThemeForItem.
         private void AppendDatePickerProperties(Dictionary<string, object> properties)
         {
-            eDBType dbType = StructureObject.GetFieldType(FieldSpecifier).Type;
-            if (IsDateVariable(dbType) && !this.DatePicker)
+            var fieldType = StructureObject.GetFieldType(FieldSpecifier);
+            if (fieldType != null && IsDateVariable(fieldType.Type) && !this.DatePicker)
             {
                 if (!IsInsideParentType<GridColumnsNode>())
                 {
