@@ -138,7 +138,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     {
                         // This uses the node's own SDT and FieldSpecifier values, not the property
                         // bag passed in.
-                        Jalnora.Genexus.Common.Parts.SDT.SDTItem gridItem = (Jalnora.Genexus.Common.Parts.SDT.SDTItem)GetSDTFromReference(SDT).SDTItems.Get(FieldSpecifier);
+                        Jalnora.Genexus.Common.Objects.SDT gridSdt = GetSDTFromReference(SDT);
+                        Jalnora.Genexus.Common.Parts.SDT.SDTItem gridItem = gridSdt != null ? (Jalnora.Genexus.Common.Parts.SDT.SDTItem)gridSdt.SDTItems.Get(FieldSpecifier) : null;
                         if (gridItem != null && gridItem.Type == eDBType.BITMAP)
                             value = new ClassType(Model, "Attribute_Image_Grid");
                         else
