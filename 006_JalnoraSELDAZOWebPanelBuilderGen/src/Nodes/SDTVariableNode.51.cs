@@ -90,12 +90,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             value = "";
                             return true;
                         }
-                        // Only a missing BasedOn or a grid-column parent yields an empty size;
-                        // otherwise the size is read from the referenced object's GxWidth or
-                        // GxHeight property, so a key the model cannot resolve leaves basedOnObj
-                        // null here.
+                        // A missing BasedOn, a grid-column parent or a key the model cannot resolve
+                        // yields an empty size; otherwise the size is read from the referenced
+                        // object's GxWidth or GxHeight property.
                         KBObject basedOnObj = Part.Model.Get(basedOn.GetReferenceKey());
-                        value = basedOnObj.GetPropertyValue<string>(propertyName == "Width" ? "GxWidth" : "GxHeight");
+                        value = basedOnObj == null ? "" : basedOnObj.GetPropertyValue<string>(propertyName == "Width" ? "GxWidth" : "GxHeight");
                         return true;
                     }
                 case "AutoResize":
@@ -109,7 +108,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             return true;
                         }
                         KBObject basedOnObj = Part.Model.Get(basedOn.GetReferenceKey());
-                        value = basedOnObj.GetPropertyValue<bool>("AutoResize");
+                        value = basedOnObj == null ? true : basedOnObj.GetPropertyValue<bool>("AutoResize");
                         return true;
                     }
                 case "Description":
