@@ -105,7 +105,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // Data source kinds not listed here fall through and return an empty string, not null.
             switch (dataSourceFrom)
             {
-                case ControlDataSourceFrom_Enum.HTTPGet:
+                case ControlDataSourceFrom_Enum.Attributes:
                     LanviRaExtendedControlsHelper.GenerateSetValuesSubroutineForDatasourceAttributes(sb, controlInfoNode.ControlType, dataValueAtt, itemTitleAtt, sortingValueAtt, statusAtt, filterAtt, groupAtt, staticValues, hasNoneOption, staticValuesProperty, categoryValue, actualVariable, Variable, controlInfoNode.SortingType, controlInfoNode.SortingExpression, controlInfoNode.StaticSortingList);
                     break;
                 case ControlDataSourceFrom_Enum.DataProvider:
