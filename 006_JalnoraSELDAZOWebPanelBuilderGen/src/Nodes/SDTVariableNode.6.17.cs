@@ -165,7 +165,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					{
 						StringBuilder result = new StringBuilder();
 						result.Append(LanviRaRunTimeSelectorHelper.CreateTextBlockRuntimeModeMethodCall(this.ParentNode.ObjectName, this.ParentNode.InternalName, this.Name, controlVariable.Name, _CommonHelpers.GetControlLeafClasses()));
-						controlInfo.AppendDefinitionResult(result.ToString());
+						controlInfo.AppendInitializationResult(result.ToString());
 					}
 					break;
 				// The selector setup only applies to editable nodes. Multiple selection takes
