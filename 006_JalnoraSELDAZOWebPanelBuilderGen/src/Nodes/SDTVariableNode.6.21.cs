@@ -194,7 +194,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			
 			if (HasDynamicComboboxLanviRaControlType() || HasToggleLanviRaControlType())
 			{
-				K2BCommons.GetVariableDefinitions(Model, "K2BDynamicComboValue", "K2BDynamicComboValues",
+				retVal = K2BCommons.GetVariableDefinitions(Model, "K2BDynamicComboValue", "K2BDynamicComboValues",
 					"K2BDynamicComboCategoryValue", "K2BDynamicComboSourceDPItem", "DomainElement",
 					GetChildByType<ControlInfoNode>().DataSourceFrom, GetChildByType<ControlInfoNode>().ItemCategory.GetKBObject(Model).Name,
 					dom, GetChildByType<ControlInfoNode>().DataProvider.GetKBObject(Model) as DataProvider);
