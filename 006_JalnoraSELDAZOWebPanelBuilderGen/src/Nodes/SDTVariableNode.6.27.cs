@@ -48,7 +48,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	[VariableDef("SelectionSummaryVariable", VariableVisibilityType_Enum.PRIVATE, "SelectionSummary_{InternalName}", true)]
 	[ControlDef("ColumnsFilterSection", ControlType_Enum.DEFINE, ControlVisibilityType_Enum.VISIBLE, "{InternalName}_ColumnsFilterSection", true)]
 	[VariableDef("GridKeySDT", VariableVisibilityType_Enum.PRIVATE, "GridKey_{InternalName}", true)]
-	public class SDTVariableNode : BaseDesignerNode, INoSkip, IWebFormGenerator, IAbstractWebFormGenerator, INodeIsVisibleProperty, INodeGetDefaultValue, IVariablesGenerator, IGridSDTVariableNode, IGridItem, IGetAvailableConditionalColumnClasses, ICustomizableColumn
+	public partial class SDTVariableNode : BaseDesignerNode, INoSkip, IWebFormGenerator, IAbstractWebFormGenerator, INodeIsVisibleProperty, INodeGetDefaultValue, IVariablesGenerator, IGridSDTVariableNode, IGridItem, IGetAvailableConditionalColumnClasses, ICustomizableColumn
 	{
 		/// <summary>
 		/// These static helpers take and return object and cast inside, so a caller passing the
