@@ -485,14 +485,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			get 
 			{ 
 				// This is false when the entity is not an SDTItemEntity or has no HasVariable
-				// link. Otherwise it returns the link's nullable flag.
+				// link. Otherwise it returns the negation of the link's nullable flag.
 				SDTItemEntity entity = this.GetEntity() as SDTItemEntity; 
 				if (entity != null)
 				{
 					ISDTItem link = entity.GetLink<ISDTItem>(ISDTItem.Relationships.HasVariable);
 					if (link != null)
 					{
-						return link.nullable;
+						return !link.nullable;
 					}
 				} 
 				return false;
