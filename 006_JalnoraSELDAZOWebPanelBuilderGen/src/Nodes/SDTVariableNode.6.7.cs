@@ -108,7 +108,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             ControlInfoNode controlInfo = GetChild("ControlInfo") as ControlInfoNode;
             if (controlInfo != null)
             {
-                ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, Theme.ToString());
+                ControlInfoPropertiesHelper.ControlInfoProperties(controlInfo, properties, themeStr);
             }
         }
 
@@ -236,7 +236,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             var sdtitem = CommonHelpers.GetSDTItem(this.GetSDTFromReference(this.SDT), this.FieldSpecifier);
 
             // BasedOn is checked first so that IsDateVariable is never called with null.
-            if (sdtitem.BasedOn != null && IsDateVariable(sdtitem.BasedOn, ((KBObjectPart)FormDesignerPart).Model) && !DatePicker)
+            if (sdtitem != null && sdtitem.BasedOn != null && IsDateVariable(sdtitem.BasedOn, ((KBObjectPart)FormDesignerPart).Model) && !DatePicker)
             {
                 if (IsInsideParentType<GridColumnsNode>())
                 {
