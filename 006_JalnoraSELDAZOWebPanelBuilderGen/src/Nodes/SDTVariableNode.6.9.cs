@@ -89,9 +89,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [SuppressMessage("Microsoft.Usage", "CA1806:DoNotIgnoreMethodResults", MessageId = "Artech.Genexus.Common.Parts.SDT.SDTItemEntity")]
         private bool PopulateSDTItem(string sdtItem, bool populateAttributes)
         {
-            // The SDT comes from the parent node cast to SDTVariableNode, so this throws when the
-            // parent is not that type or when ParentNode is null.
-            SDTEntity sdt = ((SDTVariableNode)ParentNode).SDT;
+            // The SDT comes from the parent node when it is an SDTVariableNode; otherwise the item
+            // cannot be resolved and the check fails.
+            SDTVariableNode sdtParent = ParentNode as SDTVariableNode;
+            if (sdtParent == null)
+                return false;
+            SDTEntity sdt = sdtParent.SDT;
             // With attributes populated, success means the item resolves to a typed attribute;
             // otherwise it only requires the item to resolve to a part, skipping attribute and
             // user control population. Errors during population are skipped either way, so a bad
