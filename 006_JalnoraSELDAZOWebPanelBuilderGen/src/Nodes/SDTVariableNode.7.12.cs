@@ -340,7 +340,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				
 				// A new-item component alone is enough. Otherwise the parameters must contain more
 				// than whitespace.
-				return ControlInfoNode.NewItemComponent != null || ControlInfoNode.NewItemParameters.Trim().Length > 0;
+				return ControlInfoNode.NewItemComponent != null || (ControlInfoNode.NewItemParameters != null && ControlInfoNode.NewItemParameters.Trim().Length > 0);
 			}
 		}
 		
