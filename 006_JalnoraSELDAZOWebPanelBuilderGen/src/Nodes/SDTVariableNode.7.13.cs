@@ -157,10 +157,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		#region Implementation of IVariablesDefinitionGenerator
 
-		// Unlike GenerateMethodCode, this runs with no condition and no null check:
-		// GetChildInDataMemberNode() must return a node here, or the Id access throws.
+		// Like GenerateMethodCode, this runs only when a limited domain data source needs it
+		// and GetChildInDataMemberNode() returns a node.
 		public void GenerateVariablesDefinition(StringBuilder sb)
 		{
+			if (NeedSetValuesSubroutineForDatasourceDomainLimited() && GetChildInDataMemberNode() != null)
 			{
 				Domain domain = Cache.GetCheckout(GetChildInDataMemberNode().Id) as Domain;
 				LanviRaExtendedControlsHelper.GenerateSetValuesSubroutineForDatasourceDomain(sb, InternalName, NormalizedMappedTo, Entity.Name,
