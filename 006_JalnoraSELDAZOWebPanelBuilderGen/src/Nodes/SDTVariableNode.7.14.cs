@@ -78,7 +78,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				Jalnora.Genexus.Common.Variable isVisibleVariable = new Jalnora.Genexus.Common.Variable(varParts);
 				// The visibility flag is always Boolean and does not depend on the type of the
 				// structured-data field.
-				isVisibleVariable.Type = eDBType.Boolean;
+				isVisibleVariable.Type = eDBType.BOOLEAN;
 				yield return new FormVariable(isVisibleVariable, "IsVisibleSDTVariable");
 			}
 
