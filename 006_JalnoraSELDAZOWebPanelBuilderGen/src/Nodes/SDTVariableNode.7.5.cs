@@ -153,13 +153,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return this.DescriptionTheme.ToString();
 		}
 
-		// True only when the theme differs from the default, compared as strings. Unlike
-		// GetDescriptionTheme, this dereferences DescriptionTheme without a null check.
+		// True only when the theme differs from the default, compared as strings. A missing
+		// theme is read as an empty string, as GetDescriptionTheme returns it.
 		public bool ForceGenerateSeparateDescription
 		{
 			get
 			{
-				return (this.DescriptionTheme.ToString() != this.GetDefaultDescriptionThemeValue().ToString());
+				return (this.GetDescriptionTheme() != this.GetDefaultDescriptionThemeValue().ToString());
 			}
 		}
 
