@@ -244,7 +244,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             get
             {
                 // This is true when the chosen description theme equals the default one.
-                return DescriptionTheme.ToString().Equals(this.GetDefaultDescriptionThemeValue().ToString());
+                return GetDescriptionTheme().Equals(this.GetDefaultDescriptionThemeValue().ToString());
             }
         }
 
@@ -334,7 +334,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// The field is looked up by FieldSpecifier in the SDT structure and cast to
 				// ITypedObject, which DataType then converts to a database type.
-				return (Jalnora.Genexus.Common.ITypedObject)StructureObject.Find(this.FieldSpecifier);
+				return (Jalnora.Genexus.Common.ITypedObject)StructureObject?.Find(this.FieldSpecifier);
 			}
 		}
 
