@@ -262,7 +262,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			// The two themes are compared by their string forms, not by reference. A separate
 			// description is generated only when the theme differs from the default.
-			get { return this.DescriptionTheme.ToString() != this.GetDefaultDescriptionThemeValue().ToString(); }
+			get { return this.GetDescriptionTheme() != this.GetDefaultDescriptionThemeValue().ToString(); }
 		}
 
 		public bool IsVariableControl
