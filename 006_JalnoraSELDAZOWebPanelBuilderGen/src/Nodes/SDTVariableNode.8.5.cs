@@ -188,11 +188,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			return (DescriptionTheme == null) ? string.Empty: DescriptionTheme.ToString();
 		}
-		// Forces a separate description whenever the theme differs from the default. Unlike
-		// GetDescriptionTheme, this getter does not guard against a null DescriptionTheme.
+		// Forces a separate description whenever the theme differs from the default. A null
+		// DescriptionTheme is read through GetDescriptionTheme, so it compares as an empty class.
 		public bool ForceGenerateSeparateDescription
 		{
-			get { return DescriptionTheme.ToString() != GetDefaultDescriptionThemeValue().ToString(); }
+			get { return GetDescriptionTheme() != GetDefaultDescriptionThemeValue().ToString(); }
 		}
 
 		#endregion
