@@ -200,9 +200,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 ControlInfoNode ctrInfoNode = base.GetChildByType<ControlInfoNode>();
                 if ((ctrInfoNode != null) && ctrInfoNode.EnableAddItem)
                 {
-                    // The modal settings come from the direct parent. If that parent is not a
-                    // WebFormNode the cast gives null, and the dereferences below throw.
-                    WebFormNode webFormNode = GetParent<Node>() as WebFormNode;
+                    // The modal settings come from the enclosing WebFormNode, found by searching
+                    // up through any tables or grids.
+                    WebFormNode webFormNode = this.GetParentByType<WebFormNode>();
                     var sb = new StringBuilder();
                     CommonGenerationHelpers.GenerateLanviRaDynamicComboCreateItem(sb,
                                                                                    webFormNode.ModalWindowOrigin,
