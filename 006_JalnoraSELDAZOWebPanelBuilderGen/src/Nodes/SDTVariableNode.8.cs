@@ -206,9 +206,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				// Unlike GetDescriptionTheme, this reads DescriptionTheme without a null check, so
-				// a null theme throws here instead of comparing as empty.
-				return this.DescriptionTheme.ToString().Equals(GetDefaultDescriptionThemeValue().ToString());
+				// This reads the theme through GetDescriptionTheme, so a null theme compares as
+				// empty.
+				return GetDescriptionTheme().Equals(GetDefaultDescriptionThemeValue().ToString());
 			}
 		}
 		#endregion
