@@ -258,8 +258,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         private void AppendContextHelpUserControlLoadCode(StringBuilder sb)
         {
 			// This guard sits inside a method whose callers have already checked that the field is
-			// not in a grid. In those paths the body never runs, and the method adds nothing.
-			if (IsInsideGrid)
+			// not in a grid. In those paths the body always runs and adds the help-list entry.
+			if (!IsInsideGrid)
 			{
                 WebFormNode wf = this.Parent.Parent as WebFormNode;
                 string controlInfo = (string)wf.GetVariableName("ContextualHelpControlsListItem");
