@@ -304,9 +304,8 @@ Jalnora.SELDAZO.Common.CommonGenerationHelpers.GridHelper.AppendSELDAZODynamicCo
         public string GetDescriptionTheme()
             {
                 {
-                    // A null DescriptionTheme yields an empty string, while
-                    // ForceGenerateSeparateDescription calls ToString on it without that guard and
-                    // throws when it is null.
+                    // A null DescriptionTheme yields an empty string, and
+                    // ForceGenerateSeparateDescription compares through this method.
                     if ( this.DescriptionTheme is null )
                     {
                         return string.Empty;
@@ -324,7 +323,7 @@ Jalnora.SELDAZO.Common.CommonGenerationHelpers.GridHelper.AppendSELDAZODynamicCo
             {
                 // This returns true only when the theme's text differs from the default theme's
                 // text, so two themes with the same name count as equal.
-                return DescriptionTheme.ToString() != GetDefaultDescriptionThemeValue().ToString();
+                return GetDescriptionTheme() != GetDefaultDescriptionThemeValue().ToString();
             }
         }
         /// <summary>
