@@ -285,7 +285,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 // A separate description is forced only when the description theme differs from
                 // the default one, compared by their string forms.
-                return DescriptionTheme.ToString() != GetDefaultDescriptionThemeValue().ToString();
+                return GetDescriptionTheme() != GetDefaultDescriptionThemeValue().ToString();
             }
         }
 
