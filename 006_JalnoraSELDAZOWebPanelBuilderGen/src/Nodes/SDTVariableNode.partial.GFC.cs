@@ -162,9 +162,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return DescriptionTheme.ToString();
 		}
 		public bool ForceGenerateSeparateDescription {
-			// This is true when the theme equals the default theme value. Unlike
-			// GetDescriptionTheme, it does not guard against a null DescriptionTheme.
-			get { return DescriptionTheme.ToString().Equals(GetDefaultDescriptionThemeValue().ToString()); }
+			// This is true when the theme equals the default theme value. A null
+			// DescriptionTheme reads as an empty string, as in GetDescriptionTheme.
+			get { return GetDescriptionTheme().Equals(GetDefaultDescriptionThemeValue().ToString()); }
 		}
 		
 		public bool IsVariableControl 
