@@ -67,9 +67,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case "DatePicker":
 				{
 					SDTItem sdtItem = PropertyToSDTITem(propertyBag);
-					// This assumes PropertyToSDTITem returns a non-null item, unlike the
-					// AlternateText case, which checks for null first.
-					return !this.Readonly && IsDateVariable(sdtItem.BasedOn, this.KBModel);
+					// Like the AlternateText case, this checks for a null item first.
+					return !this.Readonly && sdtItem != null && IsDateVariable(sdtItem.BasedOn, this.KBModel);
 				}
 
 				case "DisplayFlat":
