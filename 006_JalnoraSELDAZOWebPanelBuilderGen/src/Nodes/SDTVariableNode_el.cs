@@ -161,6 +161,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 	{       
 
 			SDTItem item = GetSDTFromReference(SDT).Item(FieldSpecifier) as SDTItem;
+			if (item == null)
+				return defaultTheme;
 				var dataType = item.Type;
 				switch (dataType)
 				{
@@ -325,7 +327,7 @@ return Artech.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock_var_{InternalN
 	// above.
 	if( (ciNode = GetChildNode("ControlInfo") as ControlInfoNode) != null)    
 	{   
-		Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(ciNode, properties, this.Theme.ToString());
+		Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(ciNode, properties, this.Theme == null ? string.Empty : this.Theme.ToString());
 	}
 
 	themeStr = Theme == null ? string.Empty : Theme.ToString();
@@ -357,7 +359,7 @@ return Artech.Genexus.Common.Helpers.WebForm.TextBlock("TextBlock_var_{InternalN
 	properties.Add("ReturnOnClick", ReturnOnClick);
 	if( (ciNode = GetChildNode("ControlInfo") as ControlInfoNode) != null)
 
-		Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(ciNode, properties, this.Theme.ToString());
+		Jalnora.SELDAZO.Common.ControlInfoHelpers.ControlInfoPropertiesHelper.ControlInfoProperties(ciNode, properties, themeStr);
 	}
 
 	// The label position and width apply only to the attributes section; grid columns ignore them.
