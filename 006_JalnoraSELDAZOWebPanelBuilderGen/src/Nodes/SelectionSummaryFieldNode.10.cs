@@ -212,6 +212,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (string.IsNullOrEmpty(LayoutSlotName))
 				return;
 			LayoutDefinitionVariableNode layoutDefinitionVariable = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+			if (layoutDefinitionVariable == null)
+				return;
 			XmlNodeList nodes = xml.SelectNodes(layoutDefinitionVariable.VariableXpathSearchExpression);
 			foreach (XmlNode node in nodes)
 			{
@@ -255,6 +257,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			IGridItem gridItem = this.GetRelatedGridField();
 			LayoutDefinitionVariableNode layoutDefinitionVariable = (LayoutDefinitionVariableNode) layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+			if (layoutDefinitionVariable == null)
+				return;
 
 			if (gridItem != null)
 			{
