@@ -110,9 +110,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (GetParent<SelectionSummaryNode>().GridSummaryRender == SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout)
             {
                 // The cast and the lookup by LayoutSlotName assume the dynamic layout has a
-                // variable node with that name; if none matches, node is null and reading its
-                // Prefer properties throws.
+                // variable node with that name; if none matches, no variable is generated.
                 LayoutDefinitionVariableNode node = (LayoutDefinitionVariableNode)GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(x => x.InternalName == this.LayoutSlotName);
+                if (node == null)
+                    yield break;
 
                 // Create new attribute just for this variable. Sharing this variable could lead to bugs.
                 if (node.PreferDescriptionAttribute)
@@ -193,6 +194,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return;
 
             LayoutDefinitionVariableNode layoutVariableNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+            if (layoutVariableNode == null)
+                return;
 
             // Every node matching the slot's XPath is rebound, so a slot appearing more than once
             // is updated everywhere.
