@@ -104,6 +104,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // Looks up the layout slot by LayoutSlotName in the dynamic layout's UI elements;
                 // the cast assumes the matching child is a LayoutDefinitionVariableNode.
                 LayoutDefinitionVariableNode layoutDefinitionVariable = (LayoutDefinitionVariableNode)GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+                if (layoutDefinitionVariable == null)
+                    yield break;
 
                 if (layoutDefinitionVariable.PreferDescriptionAttribute)
                 {
