@@ -222,6 +222,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!string.IsNullOrEmpty(LayoutSlotName))
 			{
 				LayoutDefinitionVariableNode layoutVariableNode = (LayoutDefinitionVariableNode)(layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName));
+				if (layoutVariableNode == null)
+					return;
 				foreach (System.Xml.XmlNode node in xml.SelectNodes(layoutVariableNode.VariableXpathSearchExpression))
 				{
 					IGridItem gridItem = GetRelatedGridField();
@@ -267,6 +269,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				IGridItem gridItem = GetRelatedGridField();
 				LayoutDefinitionVariableNode layoutVariableNode = (LayoutDefinitionVariableNode)(layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName));
+				if (layoutVariableNode == null)
+					return;
 				if (gridItem != null)
 				{
 					// Dictionary.Add throws on a duplicate key, so two fields mapped to the same
