@@ -200,6 +200,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				LayoutDefinitionVariableNode lfvNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
 
+				if (lfvNode == null)
+					return;
+
 				foreach (XmlNode node in xml.SelectNodes(lfvNode.VariableXpathSearchExpression))
 				{
 					IGridItem gridItem = GetRelatedGridField();
@@ -247,6 +250,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				IGridItem gridItem = GetRelatedGridField();
 
 				LayoutDefinitionVariableNode lfvNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+
+				if (lfvNode == null)
+					return;
 
 				if (gridItem != null)
 				{
