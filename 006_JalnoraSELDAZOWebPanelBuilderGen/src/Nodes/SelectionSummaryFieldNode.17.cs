@@ -225,6 +225,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return;
 
             var layoutNodeV = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+            if (layoutNodeV == null)
+                return;
             foreach (XmlNode transformationNode in xml.SelectNodes(layoutNodeV.VariableXpathSearchExpression))
             {
                 // This value is the same for every matched node, so each node below receives the
@@ -268,6 +270,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (!string.IsNullOrEmpty(LayoutSlotName))
             {
                 var layoutNodeV = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+                if (layoutNodeV == null)
+                    return;
                 IGridItem gridRelatedField = GetRelatedGridField();
                 if (gridRelatedField != null)
                 {
