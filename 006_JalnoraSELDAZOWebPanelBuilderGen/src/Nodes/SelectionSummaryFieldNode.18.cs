@@ -195,6 +195,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return;
 
             LayoutDefinitionVariableNode varNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+            if (varNode == null)
+                return;
 
             foreach (XmlNode node in xml.SelectNodes(varNode.VariableXpathSearchExpression))
             {
@@ -237,6 +239,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 IGridItem relatedField = this.GetRelatedGridField();
                 LayoutDefinitionVariableNode varNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+                if (varNode == null)
+                    return;
                 if (relatedField != null)
                 {
                     // Maps the slot's generic "Variable" to the column's selection summary
