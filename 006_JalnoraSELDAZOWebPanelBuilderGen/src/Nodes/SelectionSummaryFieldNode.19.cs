@@ -249,6 +249,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // layoutNode is the group being filled, not the root, so the slot is searched
                 // among its direct children.
                 LayoutDefinitionVariableNode layoutVariable = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+                if (layoutVariable == null)
+                    return;
                 System.Collections.IEnumerator controlsWithAttributes = xml.SelectNodes(layoutVariable.VariableXpathSearchExpression).GetEnumerator();
                 while (controlsWithAttributes.MoveNext())
                 {
@@ -297,6 +299,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 IGridItem gridItem = this.GetRelatedGridField();
                 LayoutDefinitionVariableNode layoutVariable = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+                if (layoutVariable == null)
+                    return;
                 if (gridItem != null)
                 {
                     // A bound column always wins, whatever render mode is set.
