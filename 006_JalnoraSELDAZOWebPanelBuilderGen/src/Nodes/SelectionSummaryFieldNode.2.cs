@@ -128,6 +128,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode var = (Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode)gridParent.DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().RootElement.GetChildByType<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
 
+                if (var == null)
+                    yield break;
+
                 // The slot's preference decides the placeholder type, checked in this order:
                 // description (VARCHAR), then image (BITMAP), then a domain. If the slot has none
                 // of these, no placeholder variable is yielded.
