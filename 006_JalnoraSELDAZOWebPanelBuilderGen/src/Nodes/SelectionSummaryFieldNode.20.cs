@@ -209,6 +209,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!string.IsNullOrEmpty(this.LayoutSlotName))
 			{
 				Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode layoutVariable = (Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => string.Equals(n.InternalName, this.LayoutSlotName));
+				if (layoutVariable == null)
+				{
+					return;
+				}
 				XmlNodeList xmlSlots = xml.SelectNodes(layoutVariable.VariableXpathSearchExpression);
 				IGridItem gridField = this.GetRelatedGridField();
 				foreach (XmlNode xmlNode in xmlSlots)
