@@ -114,8 +114,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 LayoutDefinitionUIElementsNode layoutNode = GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>();
                 // The slot is matched by internal name. A missing slot, or one that is not a
-                // variable node, leaves varNode null and fails on the next line.
+                // variable node, leaves varNode null and no variable is yielded.
                 LayoutDefinitionVariableNode varNode = layoutNode.Children.FirstOrDefault(n => (n.InternalName == LayoutSlotName)) as LayoutDefinitionVariableNode;
+                if (varNode == null)
+                    yield break;
                 if (varNode.PreferDescriptionAttribute)
                 {
                     Variable var = new Variable(varPart);
