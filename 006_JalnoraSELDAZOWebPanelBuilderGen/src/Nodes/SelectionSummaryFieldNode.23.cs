@@ -119,9 +119,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 KBObject layoutObject = summary.DynamicLayout.GetKBObject(this.FormDesignerPart.Model);
                 var layout = layoutObject.Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>();
-                // The slot must name a variable node in the layout, because its preferences are
-                // read without a null check.
+                // A slot that names no variable node in the layout yields no variable.
                 var variableNode = layout.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+                if (variableNode == null)
+                    yield break;
 
                 if (variableNode.PreferDescriptionAttribute)
                 {
