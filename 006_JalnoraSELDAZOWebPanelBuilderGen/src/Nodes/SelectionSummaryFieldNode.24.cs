@@ -214,6 +214,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				var layoutVariable = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
 
+				if (layoutVariable == null)
+					return;
+
 				// Every layout control matched by the slot's XPath is rebound to this node's
 				// variable and made read-only, so the slot only displays the value.
 				foreach (XmlNode node in xml.SelectNodes(layoutVariable.VariableXpathSearchExpression))
@@ -264,6 +267,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// The slot's own variable is mapped to whichever variable this node supplies, so
 				// references to it in the layout are renamed.
 				var layoutVariable = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+
+				if (layoutVariable == null)
+					return;
 
 				if (gridSummaryField != null)
 				{
