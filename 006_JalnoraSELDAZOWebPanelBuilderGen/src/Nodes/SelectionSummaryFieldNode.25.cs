@@ -124,6 +124,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				BaseDesignerNode layoutRoot = node.GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(node.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement;
 				LayoutDefinitionVariableNode variableNode = (LayoutDefinitionVariableNode)layoutRoot.GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(n => n.InternalName == node.LayoutSlotName);
+				if (variableNode == null)
+					yield break;
 				if (variableNode.PreferDescriptionAttribute)
 				{
 					Variable var = new Variable(varPart);
