@@ -234,6 +234,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 return;
 
             LayoutDefinitionVariableNode defNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault((n) => n.InternalName == this.LayoutSlotName);
+            if (defNode == null)
+                return;
 
             // Every control matching the slot's XPath is rebound, so a slot repeated in the layout
             // gets the same binding each time.
@@ -280,6 +282,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 IGridItem gridItem = GetRelatedGridField();
                 LayoutDefinitionVariableNode defNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault((n) => n.InternalName == this.LayoutSlotName);
+                if (defNode == null)
+                    return;
                 if (gridItem != null)
                 {
                     // Maps the slot's generic "Variable" to the real variable name. Dictionary.Add
