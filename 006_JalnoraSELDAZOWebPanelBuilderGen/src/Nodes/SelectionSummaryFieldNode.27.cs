@@ -135,7 +135,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					else if (layoutNode.PreferImageAttribute)
 					{
 						Variable varAttribute = new Variable(varPart);
-						varAttribute.Type = eDBType.BLOB;
+						varAttribute.Type = eDBType.IMAGE;
 						yield return new FormVariable(varAttribute, "EmptyVariable");
 					}
 					else if (layoutNode.PreferAttributesBasedOnDomain != null)
