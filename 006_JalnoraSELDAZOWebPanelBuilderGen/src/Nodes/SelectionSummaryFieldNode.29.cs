@@ -224,6 +224,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				IGridItem relatedGridField = GetRelatedGridField();
 				LayoutDefinitionVariableNode layoutVariableNode = (LayoutDefinitionVariableNode) layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+				if (layoutVariableNode == null)
+					return;
 
 				foreach (XmlNode node in xml.SelectNodes(layoutVariableNode.VariableXpathSearchExpression))
 				{
