@@ -107,7 +107,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				// In a dynamic layout an unbound field still fills a slot, so an empty helper
 				// variable is created whose type follows the slot's preference: description first,
-				// then image, then domain. If none applies, no variable is produced.
+				// then image, then domain. If none applies, a character variable is produced.
 				LayoutDefinitionVariableNode variableNode = (LayoutDefinitionVariableNode)GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
 				if (variableNode != null)
 				{
@@ -128,6 +128,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						Variable domvar = new Variable(varPart);
 						domvar.DomainBasedOn = variableNode.PreferAttributesBasedOnDomain.GetTypedObject(this.FormDesignerPart.Model) as Domain;
 						yield return new FormVariable(domvar, "EmptyVariable");
+					}
+					else
+					{
+						Variable defvar = new Variable(varPart);
+						defvar.Type = eDBType.VARCHAR;
+						yield return new FormVariable(defvar, "EmptyVariable");
 					}
 				}
 			}
