@@ -123,6 +123,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// Attempt to find Layout Slot
 				LayoutDefinitionVariableNode field = (LayoutDefinitionVariableNode)((BaseDesignerNode)this.GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement).GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(
 					n => ((n.InternalName == this.LayoutSlotName)));
+				if (field == null)
+					yield break;
 
 				Variable v;
 				// The placeholder's type follows the slot's preference, checked in this order:
