@@ -129,6 +129,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Find the layout variable definition related to this node, to see which kind of attribute it prefers
             LayoutNodes.LayoutDefinitionVariableNode varLayoutNode = (LayoutNodes.LayoutDefinitionVariableNode)GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutNodes.LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(b => b.InternalName == LayoutSlotName);
+            if (varLayoutNode == null)
+                yield break;
+
             if (varLayoutNode.PreferDescriptionAttribute)
             {
                 Variable emptyVariable = new Variable(varPart);
