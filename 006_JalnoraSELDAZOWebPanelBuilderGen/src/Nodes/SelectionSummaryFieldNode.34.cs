@@ -200,6 +200,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!string.IsNullOrEmpty(this.LayoutSlotName))
 			{
 				var varNode = layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName) as LayoutDefinitionVariableNode;
+				if (varNode == null)
+				{
+					return;
+				}
 				System.Collections.IEnumerator en = xml.SelectNodes(varNode.VariableXpathSearchExpression).GetEnumerator();
 				while (en.MoveNext())
 				{
@@ -241,6 +245,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				IGridItem gridControl = this.GetRelatedGridField();
 				var varNode = layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName) as LayoutDefinitionVariableNode;
+				if (varNode == null)
+				{
+					return;
+				}
 				if (gridControl != null)
 				{
 					// Dictionary.Add throws if the slot's variable name is already a key. For
