@@ -225,8 +225,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				// The slot lookup matches by InternalName and casts with "as"; a slot name not
 				// found in the layout, or found on a non-variable node, leaves slotNode null and
-				// the next line throws.
+				// nothing is rewritten.
 				LayoutDefinitionVariableNode slotNode = layoutNode.Children.FirstOrDefault(n => ((BaseDesignerNode)n).InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+				if (slotNode == null)
+				{
+					return;
+				}
 
 				// Every node the slot's XPath matches is rewritten, so one slot can bind several
 				// controls in the generated layout to the same summary variable.
@@ -281,6 +285,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 IGridItem relatedNode = this.GetRelatedGridField();
 
                 LayoutDefinitionVariableNode slotNode = layoutNode.Children.FirstOrDefault(n => ((BaseDesignerNode)n).InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+                if (slotNode == null)
+                {
+                    return;
+                }
 
                 if (relatedNode != null)
                 {
