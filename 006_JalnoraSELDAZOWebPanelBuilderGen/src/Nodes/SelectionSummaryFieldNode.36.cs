@@ -142,8 +142,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 Variable emptyVariable;
                 // The slot is looked up by LayoutSlotName in the dynamic layout's own designer
-                // part; the result is cast without a null check, so a slot name that matches no
-                // child of the layout fails here.
+                // part; a slot name that matches no child of the layout gets no placeholder
+                // variable.
                 LayoutDefinitionVariableNode variableNode = (LayoutDefinitionVariableNode)this
                     .GetParent<SelectionSummaryNode>()
                     .DynamicLayout
@@ -151,6 +151,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     .Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>()
                     .Children
                     .FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+                if (variableNode == null)
+                {
+                    yield break;
+                }
 
                 // Checks run in a fixed order: description preference wins over image, image over
                 // domain. A slot with none of these gets no placeholder variable at all.
