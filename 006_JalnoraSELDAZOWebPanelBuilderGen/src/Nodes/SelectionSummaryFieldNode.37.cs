@@ -214,6 +214,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				LayoutDefinitionVariableNode layoutVariable = (LayoutDefinitionVariableNode)
 					layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+				if (layoutVariable == null)
+					return;
 				foreach (XmlNode node in xml.SelectNodes(layoutVariable.VariableXpathSearchExpression))
 				{
 					IGridItem attOrVarHoldingGridField = this.GetRelatedGridField();
@@ -266,6 +268,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				IGridItem attOrVarHoldingGridField = this.GetRelatedGridField();
 				LayoutDefinitionVariableNode layoutVariable = (LayoutDefinitionVariableNode)
 					layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+				if (layoutVariable == null)
+					return;
 				if (attOrVarHoldingGridField != null)
 				{
 					variableNameMap.Add("&" + layoutVariable.GetVariableNameFromId("Variable"),
