@@ -121,6 +121,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// layout's UI elements. The first match wins.
 				LayoutDefinitionVariableNode layoutVar = (LayoutDefinitionVariableNode)GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<FormDesignerPart>().
 					RootElement.GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+				if (layoutVar == null)
+				{
+					yield break;
+				}
 				// The slot's preferences are checked in a fixed order: description, then image,
 				// then domain. Only the first that applies is used, and if none applies no
 				// variable is yielded, so the slot has no placeholder.
