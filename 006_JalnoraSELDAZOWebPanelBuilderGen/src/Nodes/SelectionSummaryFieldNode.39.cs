@@ -111,12 +111,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (ssNode.GridSummaryRender == SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout)
 				{
 					// The slot is looked up by name in the dynamic layout's own designer part. If
-					// no child matches, node is null and the property reads below fail.
+					// no child matches, node is null and no placeholder variable is made.
 					LayoutDefinitionVariableNode node = ssNode.DynamicLayout.GetKBObject(this.FormDesignerPart.Model).
 															Parts.Get<FormDesignerPart>().RootElement.
 															GetChildByType<LayoutDefinitionUIElementsNode>().
 															Children.
 															FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+
+					if (node == null)
+						yield break;
 
 					// Only the first preference that applies creates a variable, checked in this
 					// order: description, then image, then domain. A slot with none of them gets
@@ -216,9 +219,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			LayoutDefinitionVariableNode variableNode = layoutNode.Children.
 										FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
 		
+			if (variableNode == null)
+				return;
+
 			// Every node that matches the slot's search expression is rewritten, so one slot can
-			// map to several controls. If no slot has a name equal to LayoutSlotName, variableNode
-			// is null here.
+			// map to several controls. If no slot has a name equal to LayoutSlotName, the method
+			// returns above.
 			foreach (XmlNode node in xml.SelectNodes(variableNode.VariableXpathSearchExpression))
 			{
 				// The caption attribute is added before it is written, because the assignments
@@ -260,6 +266,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				IGridItem gridItem = GetRelatedGridField();
 				LayoutDefinitionVariableNode variableNode = layoutNode.Children.
 											FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+
+				if (variableNode == null)
+					return;
 
 				// Maps the slot's template variable to the one actually used. Add throws if the
 				// same slot variable is mapped twice.
