@@ -129,9 +129,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
                 FormDesignerPart layoutPart = this.GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>();
                 // The slot is found by matching LayoutSlotName against the internal names of the
-                // layout's UI elements. The result is dereferenced at once, so the slot name has
-                // to exist in the layout.
+                // layout's UI elements. When the slot name is empty or matches no element, no
+                // variable is declared.
                 LayoutDefinitionVariableNode layoutVariable = (LayoutDefinitionVariableNode)layoutPart.RootElement.GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(n => String.Equals(n.InternalName, LayoutSlotName));
+                if (layoutVariable == null)
+                    yield break;
 
                 // The placeholder's type follows the slot's preference, checked in this order:
                 // description text as long varchar, then image as bitmap, then a domain. When the
