@@ -134,6 +134,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// element matches LayoutSlotName, variableElem is null.
 				LayoutDefinitionVariableNode variableElem = (LayoutDefinitionVariableNode) ((BaseDesignerNode)layoutPart.RootElement).GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(
 					n => ((BaseDesignerNode)n).InternalName == this.LayoutSlotName);
+				if (variableElem == null)
+					yield break;
 
 				// The first matching preference decides the placeholder's type: description gives
 				// VARCHAR, image gives BITMAP, otherwise a domain-based variable.
