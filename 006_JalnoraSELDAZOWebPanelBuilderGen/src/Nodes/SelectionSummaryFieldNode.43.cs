@@ -163,6 +163,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // The slot is found by LayoutSlotName; the cast assumes a layout variable
                     // node.
                     LayoutDefinitionVariableNode layoutVar = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(  n => n.InternalName == LayoutSlotName);
+                    if (layoutVar == null)
+                        yield break;
                     // The placeholder type follows the slot's preference: text for a description
                     // slot, an image for an image slot, otherwise the slot's preferred domain.
                     // When the slot states none of these, no placeholder variable is produced.
