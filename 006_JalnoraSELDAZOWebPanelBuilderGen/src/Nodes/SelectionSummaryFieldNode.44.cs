@@ -182,6 +182,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!string.IsNullOrEmpty(this.LayoutSlotName))
 			{
 				LayoutDefinitionVariableNode layoutNodeDef = layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName) as LayoutDefinitionVariableNode;
+				if (layoutNodeDef == null)
+					return;
 				// Only one slot definition is looked up, but every XML node matching its search
 				// expression is rewritten, so one slot can repeat in the layout.
 				foreach (XmlNode item in xml.SelectNodes(layoutNodeDef.VariableXpathSearchExpression))
@@ -225,6 +227,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				IGridItem gridItem = GetRelatedGridField();
 				LayoutDefinitionVariableNode layoutNodeDef = layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName) as LayoutDefinitionVariableNode;
+				if (layoutNodeDef == null)
+					return;
 				if (gridItem != null)
 				{
 					// The key is the slot's own variable name and the value is the name it is
