@@ -232,6 +232,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			LayoutDefinitionVariableNode theLayoutNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+			if (theLayoutNode == null)
+			{
+				return;
+			}
 			// Every node that matches the slot's XPath expression is rewritten, so one slot can
 			// map to several form nodes.
 			foreach (XmlNode node in xml.SelectNodes(theLayoutNode.VariableXpathSearchExpression))
@@ -277,6 +281,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!String.IsNullOrEmpty(LayoutSlotName))
 			{
 				LayoutDefinitionVariableNode theLayoutNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+				if (theLayoutNode == null)
+				{
+					return;
+				}
 
 				IGridItem field = GetRelatedGridField();
 				if (field != null)
