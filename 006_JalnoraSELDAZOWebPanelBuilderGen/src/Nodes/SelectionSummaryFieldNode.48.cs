@@ -223,9 +223,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             if (!string.IsNullOrEmpty(LayoutSlotName))
             {
                 field = GetRelatedGridField();
-                // Unlike GetVariables, there is no null check here. The slot name is expected to
-                // exist in this layoutNode.
+                // As in GetVariables, a slot name with no matching child in this layoutNode is
+                // skipped.
                 LayoutDefinitionVariableNode varNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+                if (varNode == null)
+                    return;
                 foreach (XmlNode controlXmlNode in xml.SelectNodes(varNode.VariableXpathSearchExpression))
                 {
                     // The labelCaption attribute is created first so the assignments below can set
@@ -266,6 +268,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
                 var gridField = this.GetRelatedGridField();
                 LayoutDefinitionVariableNode varNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+                if (varNode == null)
+                    return;
                 if (gridField != null)
                 {
                     // Dictionary.Add throws if the same slot variable is already mapped. Two
