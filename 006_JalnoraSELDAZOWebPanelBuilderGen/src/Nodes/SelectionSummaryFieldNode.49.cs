@@ -117,7 +117,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 			// Looks up the slot in the chosen layout object's own designer part; an empty
 			// LayoutSlotName matches only a child whose InternalName is also empty.
-			var dynLayoutNode = summaryNode.DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+			var dynLayoutNode = summaryNode.DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
 			if (dynLayoutNode == null)
 				yield break;
 
@@ -209,10 +209,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!string.IsNullOrEmpty(LayoutSlotName))
 			{
 				LayoutDefinitionVariableNode defaultNode = layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+				if (defaultNode == null)
+					return;
 
-				// Assumes the slot named by LayoutSlotName exists in layoutNode and is a
+				// Expects the slot named by LayoutSlotName to exist in layoutNode and be a
 				// LayoutDefinitionVariableNode; a missing slot or another node type leaves
-				// defaultNode null and this line throws.
+				// defaultNode null and nothing is transformed.
 				var nodes = xml.SelectNodes(defaultNode.VariableXpathSearchExpression).GetEnumerator();
 				while (nodes.MoveNext())
 				{
@@ -256,6 +258,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				var gridField = GetRelatedGridField();
 				LayoutDefinitionVariableNode defaultNode = layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+				if (defaultNode == null)
+					return;
 				if (gridField != null)
 				{
 					// Dictionary.Add throws on a duplicate key, so two field nodes naming the same
