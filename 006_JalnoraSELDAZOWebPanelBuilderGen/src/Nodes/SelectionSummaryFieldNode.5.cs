@@ -116,10 +116,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 			KBObject dynamicLayoutObject = selectionSummaryNode.DynamicLayout.GetKBObject(FormDesignerPart.Model);
 			LayoutDefinitionUIElementsNode uiElementsNode = dynamicLayoutObject.Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>();
-			// FirstOrDefault returns null when no layout child has the slot name, and the cast
-			// then fails only at the member access below; LayoutSlotName must name a variable node
-			// of the chosen layout.
+			// FirstOrDefault returns null when no layout child has the slot name, and such a slot
+			// yields no variable.
 			LayoutDefinitionVariableNode layoutVariableNode = (LayoutDefinitionVariableNode)uiElementsNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+			if (layoutVariableNode == null)
+			{
+				yield break;
+			}
 			// The checks run in priority order: description, then image, then domain. A slot with
 			// none of these preferences yields no variable at all.
 			if (layoutVariableNode.PreferDescriptionAttribute)
