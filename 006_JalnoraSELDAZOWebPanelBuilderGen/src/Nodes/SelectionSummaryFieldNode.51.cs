@@ -108,7 +108,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public IEnumerable<FormVariable> GetVariables(VariablesPart varPart)
         {
-            if (!IsRelatedToGridField() && GetParent<SelectionSummaryNode>().GridSummaryRender == SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout)
+            if (!IsRelatedToGridField() && !String.IsNullOrEmpty(LayoutSlotName) && GetParent<SelectionSummaryNode>().GridSummaryRender == SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout)
             {
                 LayoutDefinitionUIElementsNode layoutNode = GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<Jalnora.SELDAZO.ObjectDesigner.FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>();
                 // The slot is matched by internal name and cast without a null check, so the
