@@ -205,9 +205,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (String.IsNullOrEmpty(this.LayoutSlotName))
 				return;
 
-			// Assumes the slot name matches a child of the layout node; if it does not,
-			// variableNode is null and reading its search expression throws.
+			// The slot name is looked up among the children of the layout node; if it does not
+			// match one, there is nothing to transform.
 			LayoutDefinitionVariableNode variableNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault((n) => { return n.InternalName == this.LayoutSlotName; });
+			if (variableNode == null)
+				return;
 
 			foreach (XmlNode item in xml.SelectNodes(variableNode.VariableXpathSearchExpression))
 			{
@@ -254,6 +256,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				IGridItem field = GetRelatedGridField();
 				LayoutDefinitionVariableNode varNode = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == this.LayoutSlotName);
+				if (varNode == null)
+					return;
 				if (field != null)
 				{
 					// Maps the layout's placeholder variable to this column's summary variable.
