@@ -130,6 +130,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// The slot is looked up in the dynamic layout object's own designer part by
 				// matching LayoutSlotName against slot InternalName.
 				LayoutDefinitionVariableNode layoutNode = (LayoutDefinitionVariableNode)GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault((n => n.InternalName == LayoutSlotName));
+				if (layoutNode == null)
+				{
+					yield break;
+				}
 
 				// The placeholder's type follows the slot's preferences in this order:
 				// description, then image, then domain. When the slot has none of these, no
