@@ -102,9 +102,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!this.IsRelatedToGridField() && this.GetParent<SelectionSummaryNode>().GridSummaryRender == SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout)
 			{
 				// Finds the layout slot whose InternalName equals LayoutSlotName in the dynamic
-				// layout's UI elements; FirstOrDefault gives null when no slot matches, and the
-				// branches below read varNode without a check.
+				// layout's UI elements; FirstOrDefault gives null when no slot matches, and then
+				// no variable is yielded.
 				LayoutDefinitionVariableNode varNode = (LayoutDefinitionVariableNode)this.GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement.GetChildByType<LayoutDefinitionUIElementsNode>().Children.FirstOrDefault((BaseDesignerNode n) => n.InternalName == this.LayoutSlotName);
+				if (varNode == null)
+					yield break;
 				// The slot's preferences are tested in order: description first, then image, then
 				// domain. At most one variable is yielded, and none when no preference is set.
 				if(varNode.PreferDescriptionAttribute)
