@@ -197,6 +197,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!string.IsNullOrEmpty(LayoutSlotName))
 			{
 				LayoutDefinitionVariableNode node = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+				if (node == null)
+					return;
 				IGridItem gridItem = GetRelatedGridField();
 				// Every node the slot's XPath finds is rewritten, so one slot can bind several
 				// places in the layout.
@@ -243,6 +245,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				IGridItem gridItem = GetRelatedGridField();
 				LayoutDefinitionVariableNode node = (LayoutDefinitionVariableNode)layoutNode.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+				if (node == null)
+					return;
 				if (gridItem != null)
 				{
 					variableNameMap.Add("&" + node.GetVariableNameFromId("Variable"), "&" + gridItem.SelectionSummaryVariableName);
