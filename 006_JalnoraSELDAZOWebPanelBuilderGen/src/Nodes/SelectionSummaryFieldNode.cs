@@ -122,6 +122,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						.RootElement.GetChildByType<LayoutDefinitionUIElementsNode>()
 							.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
 
+				if (layoutSlotNode == null)
+					yield break;
 				if (layoutSlotNode.PreferDescriptionAttribute)
 				{
 					var outputVariable = new Variable(varPart);
