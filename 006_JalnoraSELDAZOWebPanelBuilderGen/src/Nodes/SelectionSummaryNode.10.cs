@@ -381,7 +381,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							if (grid.BaseTrn != null)
 							{
 								var trnDA = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-								selectionSummaryField.GridFieldName = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key)?.InternalName;
+								if (trnDA != null)
+									selectionSummaryField.GridFieldName = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key)?.InternalName;
 							}
 						}
 						else if (grid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable)
@@ -389,7 +390,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							if (grid.BaseTrn != null)
 							{
 								var trnDA = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-								selectionSummaryField.GridFieldName = grid.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == trnDA.Key)?.InternalName;
+								if (trnDA != null)
+									selectionSummaryField.GridFieldName = grid.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == trnDA.Key)?.InternalName;
 							}
 						}
 
@@ -612,8 +614,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
 		{
-			// Load code is generated only for layout rendering; the plain grid needs none.
-			if (this.GridSummaryRender != SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout)
+			// Load code is generated only for layout rendering with a layout set; the plain grid needs none.
+			if (this.GridSummaryRender != SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout || this.DynamicLayout == null)
 				return;
 
 			var selectionSummaryFields = this.GetChildrenByType<SelectionSummaryFieldNode>().Where(f => !f.IsRelatedToGridField());
