@@ -293,6 +293,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public string GetDynamicLayoutAbstractWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
         {
+            if (DynamicLayout == null)
+                return null;
             LayoutDefinitionRootNode layoutRoot = (LayoutDefinitionRootNode)((Source.WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
             Dictionary<string, string> transformationMap = GetMethodNameTransformationMap(layoutRoot);
             return layoutRoot.GetGridAbstractWebForm(this, FormDesignerPart.RootElement as WebFormNode, null, null, 0, null, false, transformationMap);
@@ -557,6 +559,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
             {
+                if (DynamicLayout == null)
+                    return;
                 foreach(var f in GetChildrenByType<SelectionSummaryFieldNode>().Where(f => !f.IsRelatedToGridField()))
                 {
                     sb.AppendLine("&" + f.GetVariableNameFromId("EmptyVariable") + ".SetEmpty()");
