@@ -316,9 +316,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
 		{
-			// This assumes DynamicLayout is set and that its root element is a
-			// LayoutDefinitionRootNode. Unlike GetColumnsForScreenSize, there is no null check
-			// here.
+			// When DynamicLayout is not set no markup is produced. Otherwise its root element is
+			// assumed to be a LayoutDefinitionRootNode.
+			if (DynamicLayout == null)
+				return null;
 			LayoutDefinitionRootNode dynamicLayout = (LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject((KBModel)FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
 			Dictionary<string, string> methodNameTransformationMap = GetMethodNameTransformationMap(dynamicLayout);
 
@@ -508,8 +509,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		private Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode GetUIElementsNode()
 		{
 			var layout = DynamicLayout.GetKBObject((KBModel)FormDesignerPart.Model);
-			// Returns null when the layout's root is not a LayoutDefinitionRootNode. Callers
-			// dereference the result without checking for null.
+			// Returns null when the layout's root is not a LayoutDefinitionRootNode.
+			// UpdateLayoutContent dereferences the result without checking for null.
 			var layoutNode = (layout.Parts.Get<FormDesignerPart>().RootElement as LayoutDefinitionRootNode)?.GetChildByType<Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionUIElementsNode>();
 			return layoutNode;
 		}
@@ -707,11 +708,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
 			{
+				if (DynamicLayout == null)
+					return;
 				// Summary fields that are not bound to a grid field get their empty variable
 				// cleared on each load.
 				foreach (SelectionSummaryFieldNode sf in GetChildrenByType<SelectionSummaryFieldNode>().Where(f => !f.IsRelatedToGridField()))
 					sb.AppendLine("&" + sf.GetVariableNameFromId("EmptyVariable") + ".SetEmpty()");
 				var uiELementsNode = GetUIElementsNode();
+				if (uiELementsNode == null)
+					return;
 				var parentParent = (LayoutDefinitionRootNode)uiELementsNode.FormDesignerPart.RootElement;
 				string code = ((uiELementsNode.Parent as Jalnora.SELDAZO.WebPanelBuilderGen.LayoutNodes.LayoutDefinitionRootNode).GetMappedSource(parentParent.GetStandardEventNameSourceFromId("Load"), this));
 
