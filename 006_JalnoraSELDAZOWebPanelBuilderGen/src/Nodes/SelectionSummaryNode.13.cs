@@ -331,6 +331,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
 		{
+			if (DynamicLayout == null)
+				return null;
 			LayoutDefinitionRootNode layoutDefinitionRootNode = (LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject((KBModel)FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
 			var methodNameTransformationMap = GetMethodNameTransformationMap(layoutDefinitionRootNode);
 			return layoutDefinitionRootNode.GetGridAbstractWebForm(this, FormDesignerPart.RootElement as WebFormNode, null, null, 0, null, false, methodNameTransformationMap);
@@ -653,7 +655,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
 		{
-			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
+			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout && DynamicLayout != null)
 			{
 				foreach (SelectionSummaryFieldNode fieldNode in GetChildrenByType<SelectionSummaryFieldNode>().Where(f => !f.IsRelatedToGridField()))
 				{
