@@ -309,8 +309,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			XmlDocument documentToSearch = new XmlDocument();
 			documentToSearch.LoadXml(themePropertiesXml);
 			// SelectSingleNode returns null when the form has no grid element. In that case
-			// reading Attributes on it throws.
-			XmlNode gridCustomProperties = documentToSearch.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+			// no properties are read and the default applies.
+			XmlNode gridCustomProperties = documentToSearch.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
 			if (gridCustomProperties != null)
 			{
 				string gridCustomPropertiesXml = gridCustomProperties.Value;
