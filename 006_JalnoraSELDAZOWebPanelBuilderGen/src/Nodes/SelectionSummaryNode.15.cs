@@ -320,6 +320,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
 		{
+			if (DynamicLayout == null)
+			{
+				return null;
+			}
 			LayoutDefinitionRootNode layoutRoot = (LayoutDefinitionRootNode)DynamicLayout.GetKBObject(((KBObjectPart)FormDesignerPart).Model).Parts.Get<FormDesignerPart>().RootElement;
 			Dictionary<string, string> methodNameTransformationMap = GetMethodNameTransformationMap(layoutRoot);
 			return layoutRoot.GetGridAbstractWebForm(this, ((FormDesignerPart)FormDesignerPart).RootElement as WebFormNode, null, null, 0, null, false, methodNameTransformationMap);
@@ -408,13 +412,19 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						if (grid.BaseTrn != null)
 						{
 							Jalnora.Genexus.Common.Objects.Attribute descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-							f.GridFieldName = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key)?.InternalName;
+							if (descriptionAttribute != null)
+							{
+								f.GridFieldName = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key)?.InternalName;
+							}
 						}
 					}
 					else if (grid.GridType == 0 && grid.BaseTrn != null)
 					{
 						Jalnora.Genexus.Common.Objects.Attribute descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-						f.GridFieldName = grid.GridVariables.FirstOrDefault(variable => variable.BasedOn.BasedOn == BasedOnType.Attribute && variable.BasedOn.ObjKey == descriptionAttribute.Key)?.InternalName;
+						if (descriptionAttribute != null)
+						{
+							f.GridFieldName = grid.GridVariables.FirstOrDefault(variable => variable.BasedOn.BasedOn == BasedOnType.Attribute && variable.BasedOn.ObjKey == descriptionAttribute.Key)?.InternalName;
+						}
 					}
 					// If neither a base-table attribute nor a variable based on the description
 					// attribute was found, fall back to the first grid item of any of these data
@@ -656,7 +666,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
 		{
-			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
+			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout && DynamicLayout != null)
 			{
 				// Fields not related to a grid field have their empty variable cleared on every
 				// load.
