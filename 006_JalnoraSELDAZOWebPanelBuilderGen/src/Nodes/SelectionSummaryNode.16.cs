@@ -367,6 +367,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // The referenced layout must be a panel whose designer root is a layout definition;
             // the cast throws otherwise.
+            if (DynamicLayout == null)
+            {
+                return null;
+            }
             LayoutDefinitionRootNode root = (LayoutDefinitionRootNode)(DynamicLayout.GetKBObject(this.FormDesignerPart.Model as KBModel).Parts.Get<FormDesignerPart>().RootElement);
 
             Dictionary<string, string> methodNameReplaces = GetMethodNameTransformationMap(root);
@@ -753,7 +757,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
         internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
         {
-            if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
+            if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout && this.DynamicLayout != null)
             {
                 // Fields with no related grid field have no data source, so their placeholder
                 // variables are cleared explicitly on each load.
