@@ -306,6 +306,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
         public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
         {
+            if (DynamicLayout == null)
+                return null;
             WebPanel dynamicLayoutWebPanel = (WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model);
             LayoutDefinitionRootNode dynamicLayoutRootNode = (LayoutDefinitionRootNode)(dynamicLayoutWebPanel.Parts.Get<FormDesignerPart>()).RootElement;
             var methodNameTransformationMap = GetMethodNameTransformationMap(dynamicLayoutRootNode);
@@ -399,12 +401,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         if (parent.GridType == BaseGridNode.GridType_Enum.WithBaseTable && parent.BaseTrn != null)
                         {
                             Jalnora.Genexus.Common.Objects.Attribute descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)(parent.BaseTrn.GetKBObject(model) as Jalnora.Genexus.Common.Objects.Transaction).Structure.Root.DescriptionAttribute;
-                            field.GridFieldName = parent.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key)?.InternalName;
+                            if (descriptionAttribute != null)
+                                field.GridFieldName = parent.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key)?.InternalName;
                         }
                         else if (parent.GridType == BaseGridNode.GridType_Enum.NoBaseTable && parent.BaseTrn != null)
                         {
                             Jalnora.Genexus.Common.Objects.Attribute descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)(parent.BaseTrn.GetKBObject(model) as Jalnora.Genexus.Common.Objects.Transaction).Structure.Root.DescriptionAttribute;
-                            field.GridFieldName = parent.GridVariables.FirstOrDefault(@var => @var.BasedOn.BasedOn == (BasedOnType)2 && @var.BasedOn.ObjKey == descriptionAttribute.Key)?.InternalName;
+                            if (descriptionAttribute != null)
+                                field.GridFieldName = parent.GridVariables.FirstOrDefault(@var => @var.BasedOn.BasedOn == (BasedOnType)2 && @var.BasedOn.ObjKey == descriptionAttribute.Key)?.InternalName;
                         }
 
                         // If the transaction's description attribute is not among the grid items,
