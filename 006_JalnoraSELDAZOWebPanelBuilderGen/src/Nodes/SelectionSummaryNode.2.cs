@@ -396,14 +396,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             if (grid.BaseTrn != null)
                             {
                                 Jalnora.Genexus.Common.Objects.Attribute trnDA = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-                                IGridAttributeNode gridAttribute = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key);
+                                IGridAttributeNode gridAttribute = trnDA != null ? grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key) : null;
                                 field.GridFieldName = gridAttribute != null ? gridAttribute.InternalName : null;
                             }
                         }
                         else if (grid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable && grid.BaseTrn != null)
                         {
                             Jalnora.Genexus.Common.Objects.Attribute trnDA = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-                            IGridVariableNode gridVariable = grid.GridVariables.FirstOrDefault(var => var.BasedOn.BasedOn == (BasedOnType)2 && var.BasedOn.ObjKey == trnDA.Key);
+                            IGridVariableNode gridVariable = trnDA != null ? grid.GridVariables.FirstOrDefault(var => var.BasedOn.BasedOn == (BasedOnType)2 && var.BasedOn.ObjKey == trnDA.Key) : null;
                             field.GridFieldName = gridVariable != null ? gridVariable.InternalName : null;
                         }
 
@@ -651,7 +651,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
         {
             // The user has selected to use the dynamic layout
-            if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
+            if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout && DynamicLayout != null)
             {
                 // Fields with no related grid field are bound to an empty variable, and that
                 // variable is cleared on every load so stale values do not show.
