@@ -415,7 +415,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             // With a base table, the transaction's description attribute is looked
                             // for among the grid attributes.
                             Genexus.Common.Objects.Attribute descriptionAttribute = (Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-                            IGridAttributeNode gridAttribute = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key);
+                            IGridAttributeNode gridAttribute = grid.GridAttributes.FirstOrDefault(att => descriptionAttribute != null && att.Attribute.EntityKey == descriptionAttribute.Key);
                             selectionSummaryField.GridFieldName = gridAttribute != null ? gridAttribute.InternalName : null;
                         }
                     }
@@ -427,7 +427,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             // same attribute, compared by key.
                             Genexus.Common.Objects.Attribute descriptionAttribute = (Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
                             IGridVariableNode gridVar = grid.GridVariables.FirstOrDefault(v => ((BasedOnReference)v.BasedOn).BasedOn == BasedOnType.Attribute
-                                && ((BasedOnReference)v.BasedOn).ObjKey == descriptionAttribute.Key);
+                                && descriptionAttribute != null && ((BasedOnReference)v.BasedOn).ObjKey == descriptionAttribute.Key);
                             selectionSummaryField.GridFieldName = gridVar != null ? gridVar.InternalName : null;
                         }
                     }
