@@ -306,6 +306,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             // The chosen layout must be a web panel whose designer root is a layout definition,
             // otherwise the casts throw.
+            if (DynamicLayout == null)
+            {
+                return null;
+            }
+
             LayoutDefinitionRootNode rootNode = (LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject(this.FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
             Dictionary<string, string> methodNameTransformationMap = GetMethodNameTransformationMap(rootNode);
 
@@ -677,6 +682,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         {
             if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
             {
+                if (DynamicLayout == null)
+                {
+                    return;
+                }
+
                 foreach (var item in GetChildrenByType<SelectionSummaryFieldNode>().Where(f => !f.IsRelatedToGridField()))
                 {
                     // Fields not tied to a grid field show an empty variable, so it is reset on
