@@ -406,14 +406,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							if (parentGrid.BaseTrn != null)
 							{
 								Jalnora.Genexus.Common.Objects.Attribute descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)(parentGrid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-								var gridAttribute = parentGrid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key);
+								var gridAttribute = descriptionAttribute != null ? parentGrid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key) : null;
 								selectionSummaryField.GridFieldName = gridAttribute != null ? gridAttribute.InternalName : null;
 							}
 						}
 						else if (parentGrid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable && parentGrid.BaseTrn != null)
 						{
 							Jalnora.Genexus.Common.Objects.Attribute descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)(parentGrid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-							var gridVariable = parentGrid.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == descriptionAttribute.Key);
+							var gridVariable = descriptionAttribute != null ? parentGrid.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == descriptionAttribute.Key) : null;
 							selectionSummaryField.GridFieldName = gridVariable != null ? gridVariable.InternalName : null;
 						}
 
