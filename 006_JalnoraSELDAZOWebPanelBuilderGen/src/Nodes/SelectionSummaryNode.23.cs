@@ -393,7 +393,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 									if (grid.BaseTrn != null)
 									{
 										Jalnora.Genexus.Common.Objects.Attribute trnDA = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-										field.GridFieldName = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key)?.InternalName;
+										if (trnDA != null)
+											field.GridFieldName = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key)?.InternalName;
 									}
 								}
 								else if (grid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable && grid.BaseTrn != null)
@@ -619,6 +620,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				case GridSummaryRender_Enum.DynamicLayout:
 					{
+						if (DynamicLayout == null)
+							break;
 						// Fields not linked to a grid field are bound to an empty variable, and it
 						// is cleared on each load.
 						foreach (SelectionSummaryFieldNode field in GetChildrenByType<SelectionSummaryFieldNode>().Where(f => !f.IsRelatedToGridField()))
