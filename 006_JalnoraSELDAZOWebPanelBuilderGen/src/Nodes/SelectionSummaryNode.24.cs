@@ -289,6 +289,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
 		{
+			if (DynamicLayout == null)
+			{
+				return null;
+			}
 			LayoutDefinitionRootNode layoutDefinition = (LayoutDefinitionRootNode)DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement;
 			Dictionary<string, string> methodMap = GetMethodNameTransformationMap(layoutDefinition);
 			return layoutDefinition.GetGridAbstractWebForm(this, FormDesignerPart.RootElement as WebFormNode, null, null, 0, null, false, methodMap);
@@ -367,13 +371,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							if (grid.BaseTrn != null)
 							{
 								Attribute descriptionAttribute = (Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-								selectionFieldNode.GridFieldName = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key)?.InternalName;
+								selectionFieldNode.GridFieldName = descriptionAttribute == null ? null : grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key)?.InternalName;
 							}
 						}
 						else if (grid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable && grid.BaseTrn != null)
 						{
 							Attribute descriptionAttribute = (Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-							selectionFieldNode.GridFieldName = grid.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == descriptionAttribute.Key)?.InternalName;
+							selectionFieldNode.GridFieldName = descriptionAttribute == null ? null : grid.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == descriptionAttribute.Key)?.InternalName;
 						}
 						// If the description attribute is not among the grid's items, the first
 						// character-typed column is used instead.
@@ -578,7 +582,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
 		{
 			string loadBeforeCallUpdates;
-			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
+			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout && DynamicLayout != null)
 			{
 				// Fields not tied to a grid field are bound to their own EmptyVariable, which is
 				// cleared on every load.
