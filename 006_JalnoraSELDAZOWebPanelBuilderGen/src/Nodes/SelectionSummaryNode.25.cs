@@ -664,7 +664,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
 		{
-			if (this.GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
+			// Layout code is appended only when a layout is set.
+			if (this.GridSummaryRender == GridSummaryRender_Enum.DynamicLayout && this.DynamicLayout != null)
 			{
 				// Fields not tied to a grid column get their placeholder variable emptied on each
 				// row load, so no stale value is shown.
@@ -672,7 +673,6 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				{
 					sb.AppendLine("&" + f.GetVariableNameFromId("EmptyVariable") + ".SetEmpty()");
 				}
-				// Assumes a layout is set; with DynamicLayout null, GetUIElementsNode throws.
 				var uiElementsNode = this.GetUIElementsNode();
 				var rootNode = (LayoutDefinitionRootNode)uiElementsNode.FormDesignerPart.RootElement;
 				// The layout's Load event source is mapped onto this node's names and wrapped in
