@@ -680,7 +680,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
 		{
-			if (GridSummaryRender != GridSummaryRender_Enum.DynamicLayout)
+			if (GridSummaryRender != GridSummaryRender_Enum.DynamicLayout || DynamicLayout == null)
 			{
 				return;
 			}
@@ -730,6 +730,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
 		{
+			if (DynamicLayout == null)
+			{
+				return null;
+			}
 			var layoutDefinitionRoowNode =
 			(LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
 
