@@ -275,7 +275,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				xmlDocument.LoadXml(str);
 				// The custom properties are taken only from the first grid found in the layout
 				// form.
-				xmlAttribute = xmlDocument.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+				xmlAttribute = xmlDocument.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
 			}
 			else
 			{
