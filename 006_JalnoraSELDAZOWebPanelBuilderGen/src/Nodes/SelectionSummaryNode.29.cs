@@ -443,7 +443,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						if (grid.BaseTrn != null)
 						{
 							Jalnora.Genexus.Common.Objects.Attribute trnDA = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-							f.GridFieldName = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key)?.InternalName;
+							if (trnDA != null)
+							{
+								f.GridFieldName = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == trnDA.Key)?.InternalName;
+							}
 						}
 					}
 					else if (grid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable)
@@ -451,7 +454,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						if (grid.BaseTrn != null)
 						{
 							Jalnora.Genexus.Common.Objects.Attribute trnDA = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-							f.GridFieldName = grid.GridVariables.FirstOrDefault(var => var.BasedOn.BasedOn == BasedOnType.Attribute && var.BasedOn.ObjKey == trnDA.Key)?.InternalName;
+							if (trnDA != null)
+							{
+								f.GridFieldName = grid.GridVariables.FirstOrDefault(var => var.BasedOn.BasedOn == BasedOnType.Attribute && var.BasedOn.ObjKey == trnDA.Key)?.InternalName;
+							}
 						}
 					}
 
@@ -703,6 +709,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (this.GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
 			{
+				if (DynamicLayout == null)
+				{
+					return;
+				}
+
 				// Summary fields not tied to a grid field have no value to load, so their
 				// placeholder variables are emptied on each load.
 				foreach (SelectionSummaryFieldNode f in this.GetChildrenByType<SelectionSummaryFieldNode>().Where(f => !f.IsRelatedToGridField()))
