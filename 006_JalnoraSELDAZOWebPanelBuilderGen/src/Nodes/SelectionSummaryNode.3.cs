@@ -489,7 +489,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							if (grid.BaseTrn != null)
 							{
 								Jalnora.Genexus.Common.Objects.Attribute descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-								IGridAttributeNode node = grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key);
+								IGridAttributeNode node = (descriptionAttribute != null) ? grid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key) : null;
 								@var.GridFieldName = (node != null) ? node.InternalName : null;
 							}
 						}
@@ -498,7 +498,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							if (grid.BaseTrn != null)
 							{
 								Jalnora.Genexus.Common.Objects.Attribute descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)(grid.BaseTrn.GetKBObject(model) as Transaction).Structure.Root.DescriptionAttribute;
-								IGridVariableNode gridVariable = grid.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == descriptionAttribute.Key);
+								IGridVariableNode gridVariable = (descriptionAttribute != null) ? grid.GridVariables.FirstOrDefault(v => v.BasedOn.BasedOn == BasedOnType.Attribute && v.BasedOn.ObjKey == descriptionAttribute.Key) : null;
 								@var.GridFieldName = (gridVariable != null) ? gridVariable.InternalName : null;
 							}
 						}
@@ -762,6 +762,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (this.GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
 			{
+				if (DynamicLayout == null)
+				{
+					return;
+				}
 				foreach (SelectionSummaryFieldNode child in base.GetChildrenByType<SelectionSummaryFieldNode>().Where(f => !f.IsRelatedToGridField()))
 				{
 					// Fields not bound to a grid field get their empty variable cleared on each
