@@ -306,6 +306,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
 		{
+			if (DynamicLayout == null)
+				return null;
 			LayoutDefinitionRootNode layoutRootNode = (LayoutDefinitionRootNode)DynamicLayout.GetKBObject((KBModel)FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement;
 			Dictionary<string, string> methodNameTransformationMap = GetMethodNameTransformationMap(layoutRootNode);
 			// The method name map is always empty here, so layout method names pass through
