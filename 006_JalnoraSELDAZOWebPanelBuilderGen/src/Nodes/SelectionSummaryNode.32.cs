@@ -319,6 +319,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
 		{
+			if (DynamicLayout == null)
+			{
+				return null;
+			}
 			LayoutDefinitionRootNode dynamicLayoutContent =
 				(LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
 			Dictionary<string, string> transformationMap = GetMethodNameTransformationMap(dynamicLayoutContent);
