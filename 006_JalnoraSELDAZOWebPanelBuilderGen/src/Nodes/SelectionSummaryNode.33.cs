@@ -332,6 +332,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
         {
             // first convert it to a grid, and then get the Abstract Web Form from there
+            if (DynamicLayout == null)
+                return null;
 
             LayoutDefinitionRootNode dynamicLayoutRootNode = (LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject(FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
 
