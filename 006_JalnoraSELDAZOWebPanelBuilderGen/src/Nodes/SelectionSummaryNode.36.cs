@@ -466,7 +466,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						if (parentGrid.BaseTrn != null)
 						{
 							var descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)GetBaseTransactionRoot(parentGrid, model).DescriptionAttribute;
-							columnValue.GridFieldName = parentGrid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key)?.InternalName;
+							if (descriptionAttribute != null)
+								columnValue.GridFieldName = parentGrid.GridAttributes.FirstOrDefault(att => att.Attribute.EntityKey == descriptionAttribute.Key)?.InternalName;
 						}
 					}
 					else if (parentGrid.GridType == BaseGridNode.GridType_Enum.WithoutBaseTable)
@@ -474,7 +475,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						if (parentGrid.BaseTrn != null)
 						{
 							var descriptionAttribute = (Jalnora.Genexus.Common.Objects.Attribute)GetBaseTransactionRoot(parentGrid, model).DescriptionAttribute;
-							columnValue.GridFieldName = parentGrid.GridVariables.FirstOrDefault(var => var.BasedOn.BasedOn == BasedOnType.Attribute && var.BasedOn.ObjKey == descriptionAttribute.Key)?.InternalName;
+							if (descriptionAttribute != null)
+								columnValue.GridFieldName = parentGrid.GridVariables.FirstOrDefault(var => var.BasedOn.BasedOn == BasedOnType.Attribute && var.BasedOn.ObjKey == descriptionAttribute.Key)?.InternalName;
 						}
 					}
 
