@@ -309,6 +309,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public string GetDynamicLayoutAbstractWebForm(WebFormPart webFormPart)
 		{
+			if (DynamicLayout == null)
+			{
+				return null;
+			}
 			LayoutDefinitionRootNode driverRoot = (LayoutDefinitionRootNode)((WebPanel)DynamicLayout.GetKBObject(this.FormDesignerPart.Model)).Parts.Get<FormDesignerPart>().RootElement;
 
 			Dictionary<String, String> methodNameTransformationMap = GetMethodNameTransformationMap(driverRoot);
