@@ -310,8 +310,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetDynamicLayoutAbstractWebForm(Jalnora.Genexus.Common.Parts.WebFormPart webFormPart)
         {
-            // This assumes DynamicLayout is set. GetAbstractWebForm reaches here only for the
-            // DynamicLayout render, and a null layout would throw.
+            // GetAbstractWebForm reaches here only for the DynamicLayout render. With no layout
+            // chosen there is no form, so this returns null.
+            if (this.DynamicLayout == null)
+                return null;
             LayoutDefinitionRootNode layoutNode = (LayoutDefinitionRootNode)this.DynamicLayout.GetKBObject(this.FormDesignerPart.Model).Parts.Get<FormDesignerPart>().RootElement;
             Dictionary<string, string> map = this.GetMethodNameTransformationMap(layoutNode);
             return layoutNode.GetGridAbstractWebForm(this, this.FormDesignerPart.RootElement as WebFormNode, null, null, 0, null, false, map);
@@ -679,7 +681,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
         {
-            if (this.GridSummaryRender != GridSummaryRender_Enum.DynamicLayout)
+            if (this.GridSummaryRender != GridSummaryRender_Enum.DynamicLayout || this.DynamicLayout == null)
                 return;
             // Summary fields with no related grid field get an emptied variable on each load, so
             // they do not keep values from a previous row.
