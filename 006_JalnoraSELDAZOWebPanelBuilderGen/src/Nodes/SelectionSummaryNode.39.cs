@@ -590,6 +590,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
 			{
+				if (DynamicLayout == null)
+					return;
 				foreach (SelectionSummaryFieldNode field in GetChildrenByType<SelectionSummaryFieldNode>().Where(f => !f.IsRelatedToGridField()))
 				{
 					// Fields not tied to a grid field are bound to a placeholder variable that is
