@@ -318,9 +318,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 string contents = DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<WebFormPart>().EditableContent;
                 XmlDocument doc = new XmlDocument();
                 // Parses the layout's editable web form. Non-XML content throws, and a document
-                // without a grid element makes the next line throw.
+                // without a grid element falls back to 1 column.
                 doc.LoadXml(contents);
-                XmlAttribute att = doc.SelectSingleNode("//grid").Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
+                XmlAttribute att = doc.SelectSingleNode("//grid")?.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"];
                 if (att != null)
                 {
                     XmlDocument xml = new XmlDocument();
