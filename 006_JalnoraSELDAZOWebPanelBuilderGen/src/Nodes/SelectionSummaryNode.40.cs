@@ -534,7 +534,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		internal void AppendSelectionSummaryGridLoadCode(StringBuilder sb)
 		{
 			// Load code is emitted only for the layout render; the grid render needs none here.
-			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout)
+			if (GridSummaryRender == GridSummaryRender_Enum.DynamicLayout && DynamicLayout != null)
 			{
 				// Fields not tied to a grid field are cleared on each load so that their slots
 				// show empty.
