@@ -133,6 +133,16 @@ namespace Tests
         }
 
         [Fact]
+        public void SelectionSummary_OfFieldsBoundToNoGridField_DeclaresTheirEmptyVariables()
+        {
+            // Fields of a summary rendered through a layout, one for a slot that prefers no item, one for a slot the layout lacks:
+            // each declares the empty variable that the summary's load code clears and its layout's slot is mapped to (none
+            // was, and the missing slot threw).
+            string variables = InStart(d => d.GenerateWithSummaryOfUnboundFields())[0];
+            Assert.Contains(",EmptyVariable_SelectionSummaryField,EmptyVariable_SelectionSummaryField1", variables);
+        }
+
+        [Fact]
         public void WebPanel_OfAClassicFormWithoutAResponsiveLayout_IsGenerated()
         {
             // Its events take their layout code from no layout: they are generated without it.
@@ -726,6 +736,26 @@ namespace Tests
             Add(summary, typeof(Web.SelectionSummaryFieldNode));
             Save(part);
             return new[] { panel.Events.Source };
+        });
+
+        // A grid's summary rendered through a web layout of one variable slot Name that prefers no item, with two fields added
+        // by hand and bound to no grid field: one for the slot Name, one for a slot Gone the layout lacks. Saved: its
+        // variables.
+        public string[] GenerateWithSummaryOfUnboundFields() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            grid.ResponsiveLayoutObject = new KBObjectReference(Get("WebPanelDesignerLayoutFlat"));
+            var summary = (Web.SelectionSummaryNode)Add(grid, typeof(Web.SelectionSummaryNode));
+            summary.GridSummaryRender = Web.SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout;
+            summary.DynamicLayout = new KBObjectReference(NewLayout("Detail", "LayoutDefinitionVariableNode InternalName='Name'"));
+            ((Web.SelectionSummaryFieldNode)Add(summary, typeof(Web.SelectionSummaryFieldNode))).LayoutSlotName = "Name";
+            ((Web.SelectionSummaryFieldNode)Add(summary, typeof(Web.SelectionSummaryFieldNode))).LayoutSlotName = "Gone";
+            Save(part);
+            return new[] { string.Join(",", panel.Variables.Variables.Select(v => v.Name)) };
         });
 
         // The classic form generator fills the sections of its layout object's form; no responsive layout is chosen.
@@ -1383,7 +1413,16 @@ namespace Tests
         // or Grid) holding one slot: Name, a variable slot that prefers the description attribute, or Title, a text block.
         void LayOut(BaseDesignerNode content, string type, bool variableSlot)
         {
-            string slot = variableSlot ? "LayoutDefinitionVariableNode InternalName='Name' PreferDescriptionAttribute='True'" : "LayoutDefinitionTextblockNode InternalName='Title'";
+            KBObject layout = NewLayout(type, variableSlot ? "LayoutDefinitionVariableNode InternalName='Name' PreferDescriptionAttribute='True'" : "LayoutDefinitionTextblockNode InternalName='Title'");
+            var laidOut = (Web.LayoutContentNode)content;
+            laidOut.DefaultSource = Web.DynamicLayoutVariableSourceEnum.Variable;
+            laidOut.DynamicLayout = new KBObjectReference(layout);
+            laidOut.OnDynamicLayoutChanged();
+        }
+
+        // A new web layout of the given type holding the given slot (a layout node's name and attributes).
+        KBObject NewLayout(string type, string slot)
+        {
             var e = new System.Xml.XmlDocument();
             e.LoadXml("<Object name='CardLayoutWeb'><Part type='WebForm'>&lt;GxMultiForm&gt;&lt;Form&gt;&lt;table controlName='UserRegion'&gt;"
                 + (type == "Grid" ? "&lt;grid controlName='Grid'&gt;&lt;table controlName='GridTable' /&gt;&lt;/grid&gt;" : "") + "&lt;/table&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part>"
@@ -1395,10 +1434,7 @@ namespace Tests
             layout.SetPropertyValue("SELDAZOObjectDesigner_IsDesignerDynamicLayout", true);
             KBObjectXml.ReadInto(e.DocumentElement, layout);
             layout.Save();
-            var laidOut = (Web.LayoutContentNode)content;
-            laidOut.DefaultSource = Web.DynamicLayoutVariableSourceEnum.Variable;
-            laidOut.DynamicLayout = new KBObjectReference(layout);
-            laidOut.OnDynamicLayoutChanged();
+            return layout;
         }
 
         // The sample's panel, laid out by CustomerLayout, with a content on the transaction Customer laid out by a web layout

@@ -117,14 +117,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             {
 				// Runs only when no grid field matches and the parent renders through a dynamic
 				// layout. The slot is looked up by LayoutSlotName among the layout object's UI
-				// elements.
-				LayoutDefinitionVariableNode layoutSlotNode = (LayoutDefinitionVariableNode)GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<FormDesignerPart>()
+				// elements. The load code clears this variable, so a slot that is missing or prefers
+				// nothing gets a character variable too.
+				LayoutDefinitionVariableNode layoutSlotNode = GetParent<SelectionSummaryNode>().DynamicLayout.GetKBObject(FormDesignerPart.Model).Parts.Get<FormDesignerPart>()
 						.RootElement.GetChildByType<LayoutDefinitionUIElementsNode>()
-							.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+							.Children.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
 
-				if (layoutSlotNode == null)
-					yield break;
-				if (layoutSlotNode.PreferDescriptionAttribute)
+				if (layoutSlotNode == null || layoutSlotNode.PreferDescriptionAttribute || !layoutSlotNode.PreferImageAttribute && layoutSlotNode.PreferAttributesBasedOnDomain == null)
 				{
 					var outputVariable = new Variable(varPart);
 					outputVariable.Type = eDBType.VARCHAR;
@@ -204,8 +203,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			if (!string.IsNullOrEmpty(LayoutSlotName))
 			{
-				LayoutDefinitionVariableNode layoutSlotNode = (LayoutDefinitionVariableNode)layoutNode.Children
-					.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+				LayoutDefinitionVariableNode layoutSlotNode = layoutNode.Children
+					.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+				if (layoutSlotNode == null)
+					return;
 
 				foreach (XmlNode variableNode in xml.SelectNodes(layoutSlotNode.VariableXpathSearchExpression))
 				{
@@ -248,8 +249,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			if (!string.IsNullOrEmpty(LayoutSlotName))
 			{
 				IGridItem relatedField = GetRelatedGridField();
-				LayoutDefinitionVariableNode layoutSlotNode = (LayoutDefinitionVariableNode)layoutNode.Children
-					.FirstOrDefault(n => n.InternalName == LayoutSlotName);
+				LayoutDefinitionVariableNode layoutSlotNode = layoutNode.Children
+					.FirstOrDefault(n => n.InternalName == LayoutSlotName) as LayoutDefinitionVariableNode;
+				if (layoutSlotNode == null)
+					return;
 				if (relatedField != null)
 				{
 					// Dictionary.Add throws on a duplicate key, so each slot's "Variable" may be
