@@ -587,6 +587,24 @@ namespace Tests
         }
 
         [Fact]
+        public void SDTVariable_WithoutADescriptionClass_OrADeletedCategory_IsSaved()
+        {
+            // A field of an attributes section whose description class was cleared is described (the save threw asking whether
+            // its class differs from the default); a dynamic combo box whose category attribute was deleted since declares its
+            // values without a category (the save threw reading the deleted category's name).
+            Assert.Contains("<textblock controlName=\"TextBlock_var_SDTVariable\" class=\"K2BT_LabelLeft\" caption=\"Customer name\" />", InStart(d => d.GenerateSDTVariableWithout("class"))[0]);
+            Assert.EndsWith(",Attributes_SDT,SDTVariable_DynamicComboValues,SDTVariable_DynamicComboValue", InStart(d => d.GenerateSDTVariableWithout("category"))[1]);
+        }
+
+        [Fact]
+        public void SDTVariable_OfADeletedBusinessComponent_IsRefused()
+        {
+            // Its save is refused with the error that says why (it threw reading the deleted structure's field type).
+            var refused = Assert.Throws<InvalidOperationException>(() => InStart(d => d.GenerateSDTVariableWithout("business component")));
+            Assert.Contains("SDT Object does not exist in tree.", refused.Message);
+        }
+
+        [Fact]
         public void SDTVariable_OfASelectableGrid_OnAnItemRemovedSince_IsRefused()
         {
             // A column of a grid on a business component whose rows are selectable is saved with its row selection variable; on an
@@ -1556,6 +1574,37 @@ namespace Tests
             field.Theme = null;
             Save(part);
             return new[] { panel.WebForm.EditableContent };
+        });
+
+        // A field of an attributes section on the business component Customer, without its description class (cleared), its
+        // category (a dynamic combo box whose categories are the values of the attribute InvoiceDate, deleted since) or its
+        // business component (deleted since). Saved: its form and variables.
+        public string[] GenerateSDTVariableWithout(string what) => Reported(() =>
+        {
+            OpenSample();
+            ((Transaction)Get("Customer")).IsBusinessComponent = true;
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            BaseDesignerNode section = Add(part.RootElement, typeof(Web.AttributesNode));
+            section.Attributes.SetPropertyValue("BasedOnSDT", new KBObjectReference(Get("Customer")));
+            var field = (Web.SDTVariableNode)Add(section, typeof(Web.SDTVariableNode));
+            field.Field = "CustomerName";
+            if (what == "class")
+                field.DescriptionTheme = null;
+            else if (what == "business component")
+                Get("Customer").Delete();
+            else
+            {
+                var info = (Web.ControlInfoNode)Add(field, typeof(Web.ControlInfoNode));
+                info.ControlType = Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.DynamicComboBoxLanviRa;
+                info.DataSourceFrom = Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum.Attributes;
+                info.ItemValues = new Jalnora.SELDAZO.Common.Types.BasedOnReference(Get("CustomerId").Key);
+                info.ItemDescriptions = new Jalnora.SELDAZO.Common.Types.BasedOnReference(Get("CustomerName").Key);
+                info.ItemCategory = new Jalnora.SELDAZO.Common.Types.BasedOnReference(Get("InvoiceDate").Key);
+                Get("InvoiceDate").Delete();
+            }
+            Save(part);
+            return new[] { panel.WebForm.EditableContent, string.Join(",", panel.Variables.Variables.Select(v => v.Name)) };
         });
 
         // The sample's smooth panel with a grid on the business component Customer whose rows are selectable, holding a column

@@ -1208,7 +1208,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				variables = variables.Union(Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.GetExtendedControlValuesVariableDefinitions(Model, GetChildByType<ControlInfoNode>(), 
 					VariablesInternalId.SELDAZODynamicComboValue, VariablesInternalId.SELDAZODynamicComboValues, VariablesInternalId.SELDAZODynamicComboCategoryValue, VariablesInternalId.SELDAZODynamicComboSourceDPItem, null, GetChildByType<ControlInfoNode>().DataSourceFrom,
-					GetChildByType<ControlInfoNode>().ItemCategory?.GetKBObject(Model).Name, enumeratedDomain, (GetChildByType<ControlInfoNode>().DataProvider?.GetKBObject(Model) as DataProvider), VariablesInternalId.MatchCount, VariablesInternalId.Iterator));
+					GetChildByType<ControlInfoNode>().ItemCategory?.GetKBObject(Model)?.Name, enumeratedDomain, (GetChildByType<ControlInfoNode>().DataProvider?.GetKBObject(Model) as DataProvider), VariablesInternalId.MatchCount, VariablesInternalId.Iterator));
 			}
 			variables = variables.Union(DataItemWithPillsHelper.GetPillDefinitionVariables(this, Model));
 			return variables;
@@ -1529,7 +1529,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						return controlInfoNode.InputType == Artech.Genexus.Common.Properties.ATT.InputType_Enum.Descriptions;
 					}
 
-					PropertiesObject attBasedOn = StructureObject.GetBasedOn(FieldSpecifier);
+					PropertiesObject attBasedOn = StructureObject?.GetBasedOn(FieldSpecifier);
 					return attBasedOn != null && attBasedOn.GetPropertyValue<int>("InputType") == 1;
 				}
 
@@ -1819,7 +1819,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		// Compares the rendered class names, so a description class set equal to its default does
 		// not force a separate description.
-		public bool ForceGenerateSeparateDescription => DescriptionTheme.ToString() != GetDefaultDescriptionThemeValue().ToString();
+		public bool ForceGenerateSeparateDescription => GetDescriptionTheme() != GetDefaultDescriptionThemeValue().ToString();
 
 		public bool IsVariableControl => true;
 
@@ -1884,9 +1884,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		public eDBType DataType => TypeInfo.Type;
 
-		// Throws when the type cannot be resolved, because StructureObject is null then. Used by
+		// Null when the type cannot be resolved, as StructureObject is null then. Used by
 		// DataType and variable definitions.
-		public ITypedObject TypeInfo => StructureObject.GetFieldType(FieldSpecifier);
+		public ITypedObject TypeInfo => StructureObject?.GetFieldType(FieldSpecifier);
 
 		public string DataItemControlName => GetControlNameFromId(ControlsId.Variable);
 
