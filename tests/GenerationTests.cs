@@ -133,6 +133,16 @@ namespace Tests
         }
 
         [Fact]
+        public void SelectionSummary_OfFieldsBoundToNoGridField_DeclaresTheirEmptyVariables()
+        {
+            // Fields of a summary rendered through a layout, one for a slot that prefers no item, one for a slot the layout lacks:
+            // each declares the empty variable that the summary's load code clears and its layout's slot is mapped to (none
+            // was, and the missing slot threw).
+            string variables = InStart(d => d.GenerateWithSummaryOfUnboundFields())[0];
+            Assert.Contains(",EmptyVariable_SelectionSummaryField,EmptyVariable_SelectionSummaryField1", variables);
+        }
+
+        [Fact]
         public void WebPanel_OfAClassicFormWithoutAResponsiveLayout_IsGenerated()
         {
             // Its events take their layout code from no layout: they are generated without it.
@@ -577,6 +587,24 @@ namespace Tests
         }
 
         [Fact]
+        public void SDTVariable_WithoutADescriptionClass_OrADeletedCategory_IsSaved()
+        {
+            // A field of an attributes section whose description class was cleared is described (the save threw asking whether
+            // its class differs from the default); a dynamic combo box whose category attribute was deleted since declares its
+            // values without a category (the save threw reading the deleted category's name).
+            Assert.Contains("<textblock controlName=\"TextBlock_var_SDTVariable\" class=\"K2BT_LabelLeft\" caption=\"Customer name\" />", InStart(d => d.GenerateSDTVariableWithout("class"))[0]);
+            Assert.EndsWith(",Attributes_SDT,SDTVariable_DynamicComboValues,SDTVariable_DynamicComboValue", InStart(d => d.GenerateSDTVariableWithout("category"))[1]);
+        }
+
+        [Fact]
+        public void SDTVariable_OfADeletedBusinessComponent_IsRefused()
+        {
+            // Its save is refused with the error that says why (it threw reading the deleted structure's field type).
+            var refused = Assert.Throws<InvalidOperationException>(() => InStart(d => d.GenerateSDTVariableWithout("business component")));
+            Assert.Contains("SDT Object does not exist in tree.", refused.Message);
+        }
+
+        [Fact]
         public void SDTVariable_OfASelectableGrid_OnAnItemRemovedSince_IsRefused()
         {
             // A column of a grid on a business component whose rows are selectable is saved with its row selection variable; on an
@@ -726,6 +754,26 @@ namespace Tests
             Add(summary, typeof(Web.SelectionSummaryFieldNode));
             Save(part);
             return new[] { panel.Events.Source };
+        });
+
+        // A grid's summary rendered through a web layout of one variable slot Name that prefers no item, with two fields added
+        // by hand and bound to no grid field: one for the slot Name, one for a slot Gone the layout lacks. Saved: its
+        // variables.
+        public string[] GenerateWithSummaryOfUnboundFields() => Reported(() =>
+        {
+            OpenSample();
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
+            grid.BaseTrn = new KBObjectReference(Get("Customer"));
+            grid.ResponsiveLayoutObject = new KBObjectReference(Get("WebPanelDesignerLayoutFlat"));
+            var summary = (Web.SelectionSummaryNode)Add(grid, typeof(Web.SelectionSummaryNode));
+            summary.GridSummaryRender = Web.SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout;
+            summary.DynamicLayout = new KBObjectReference(NewLayout("Detail", "LayoutDefinitionVariableNode InternalName='Name'"));
+            ((Web.SelectionSummaryFieldNode)Add(summary, typeof(Web.SelectionSummaryFieldNode))).LayoutSlotName = "Name";
+            ((Web.SelectionSummaryFieldNode)Add(summary, typeof(Web.SelectionSummaryFieldNode))).LayoutSlotName = "Gone";
+            Save(part);
+            return new[] { string.Join(",", panel.Variables.Variables.Select(v => v.Name)) };
         });
 
         // The classic form generator fills the sections of its layout object's form; no responsive layout is chosen.
@@ -1383,7 +1431,16 @@ namespace Tests
         // or Grid) holding one slot: Name, a variable slot that prefers the description attribute, or Title, a text block.
         void LayOut(BaseDesignerNode content, string type, bool variableSlot)
         {
-            string slot = variableSlot ? "LayoutDefinitionVariableNode InternalName='Name' PreferDescriptionAttribute='True'" : "LayoutDefinitionTextblockNode InternalName='Title'";
+            KBObject layout = NewLayout(type, variableSlot ? "LayoutDefinitionVariableNode InternalName='Name' PreferDescriptionAttribute='True'" : "LayoutDefinitionTextblockNode InternalName='Title'");
+            var laidOut = (Web.LayoutContentNode)content;
+            laidOut.DefaultSource = Web.DynamicLayoutVariableSourceEnum.Variable;
+            laidOut.DynamicLayout = new KBObjectReference(layout);
+            laidOut.OnDynamicLayoutChanged();
+        }
+
+        // A new web layout of the given type holding the given slot (a layout node's name and attributes).
+        KBObject NewLayout(string type, string slot)
+        {
             var e = new System.Xml.XmlDocument();
             e.LoadXml("<Object name='CardLayoutWeb'><Part type='WebForm'>&lt;GxMultiForm&gt;&lt;Form&gt;&lt;table controlName='UserRegion'&gt;"
                 + (type == "Grid" ? "&lt;grid controlName='Grid'&gt;&lt;table controlName='GridTable' /&gt;&lt;/grid&gt;" : "") + "&lt;/table&gt;&lt;/Form&gt;&lt;/GxMultiForm&gt;</Part>"
@@ -1395,10 +1452,7 @@ namespace Tests
             layout.SetPropertyValue("SELDAZOObjectDesigner_IsDesignerDynamicLayout", true);
             KBObjectXml.ReadInto(e.DocumentElement, layout);
             layout.Save();
-            var laidOut = (Web.LayoutContentNode)content;
-            laidOut.DefaultSource = Web.DynamicLayoutVariableSourceEnum.Variable;
-            laidOut.DynamicLayout = new KBObjectReference(layout);
-            laidOut.OnDynamicLayoutChanged();
+            return layout;
         }
 
         // The sample's panel, laid out by CustomerLayout, with a content on the transaction Customer laid out by a web layout
@@ -1520,6 +1574,37 @@ namespace Tests
             field.Theme = null;
             Save(part);
             return new[] { panel.WebForm.EditableContent };
+        });
+
+        // A field of an attributes section on the business component Customer, without its description class (cleared), its
+        // category (a dynamic combo box whose categories are the values of the attribute InvoiceDate, deleted since) or its
+        // business component (deleted since). Saved: its form and variables.
+        public string[] GenerateSDTVariableWithout(string what) => Reported(() =>
+        {
+            OpenSample();
+            ((Transaction)Get("Customer")).IsBusinessComponent = true;
+            var panel = (WebPanel)Get("CustomerList");
+            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+            BaseDesignerNode section = Add(part.RootElement, typeof(Web.AttributesNode));
+            section.Attributes.SetPropertyValue("BasedOnSDT", new KBObjectReference(Get("Customer")));
+            var field = (Web.SDTVariableNode)Add(section, typeof(Web.SDTVariableNode));
+            field.Field = "CustomerName";
+            if (what == "class")
+                field.DescriptionTheme = null;
+            else if (what == "business component")
+                Get("Customer").Delete();
+            else
+            {
+                var info = (Web.ControlInfoNode)Add(field, typeof(Web.ControlInfoNode));
+                info.ControlType = Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.DynamicComboBoxLanviRa;
+                info.DataSourceFrom = Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum.Attributes;
+                info.ItemValues = new Jalnora.SELDAZO.Common.Types.BasedOnReference(Get("CustomerId").Key);
+                info.ItemDescriptions = new Jalnora.SELDAZO.Common.Types.BasedOnReference(Get("CustomerName").Key);
+                info.ItemCategory = new Jalnora.SELDAZO.Common.Types.BasedOnReference(Get("InvoiceDate").Key);
+                Get("InvoiceDate").Delete();
+            }
+            Save(part);
+            return new[] { panel.WebForm.EditableContent, string.Join(",", panel.Variables.Variables.Select(v => v.Name)) };
         });
 
         // The sample's smooth panel with a grid on the business component Customer whose rows are selectable, holding a column
