@@ -129,7 +129,7 @@ namespace Tests
         public void SelectionSummary_InADynamicLayoutNotChosenYet_IsGenerated()
         {
             // A grid's summary rendered through a dynamic layout whose layout is not chosen yet, with a field added by hand.
-            Assert.Contains("Event Start", InStart(d => d.GenerateWithSummaryWithoutLayout())[0]);
+            Assert.Contains("Event Start", InStart(d => d.GenerateWithSummaryOfUnboundFields(false))[0]);
         }
 
         [Fact]
@@ -138,7 +138,7 @@ namespace Tests
             // Fields of a summary rendered through a layout, one for a slot that prefers no item, one for a slot the layout lacks:
             // each declares the empty variable that the summary's load code clears and its layout's slot is mapped to (none
             // was, and the missing slot threw).
-            string variables = InStart(d => d.GenerateWithSummaryOfUnboundFields())[0];
+            string variables = InStart(d => d.GenerateWithSummaryOfUnboundFields(true))[1];
             Assert.Contains(",EmptyVariable_SelectionSummaryField,EmptyVariable_SelectionSummaryField1", variables);
         }
 
@@ -583,7 +583,7 @@ namespace Tests
         {
             // A field of an attributes section on a business component, with control info and its class cleared (the class's list
             // offers an empty first entry): the save writes it without a class (it threw reading the class it had not checked).
-            Assert.Contains("<data class=\"\" attribute=\"&amp;Attributes_SDT\"", InStart(d => d.GenerateSDTVariableWithControlInfoWithoutClass())[0]);
+            Assert.Contains("<data class=\"\" attribute=\"&amp;Attributes_SDT\"", InStart(d => d.GenerateSDTVariableWithout("class"))[0]);
         }
 
         [Fact]
@@ -592,7 +592,7 @@ namespace Tests
             // A field of an attributes section whose description class was cleared is described (the save threw asking whether
             // its class differs from the default); a dynamic combo box whose category attribute was deleted since declares its
             // values without a category (the save threw reading the deleted category's name).
-            Assert.Contains("<textblock controlName=\"TextBlock_var_SDTVariable\" class=\"K2BT_LabelLeft\" caption=\"Customer name\" />", InStart(d => d.GenerateSDTVariableWithout("class"))[0]);
+            Assert.Contains("<textblock controlName=\"TextBlock_var_SDTVariable\" class=\"K2BT_LabelLeft\" caption=\"Customer name\" />", InStart(d => d.GenerateSDTVariableWithout("description class"))[0]);
             Assert.EndsWith(",Attributes_SDT,SDTVariable_DynamicComboValues,SDTVariable_DynamicComboValue", InStart(d => d.GenerateSDTVariableWithout("category"))[1]);
         }
 
@@ -741,7 +741,10 @@ namespace Tests
             return new[] { panel.Events.Source };
         });
 
-        public string[] GenerateWithSummaryWithoutLayout() => Reported(() =>
+        // A grid's summary rendered through a dynamic layout, with fields added by hand and bound to no grid field: without a
+        // layout chosen yet, one field; or laid out by a web layout of one variable slot Name that prefers no item, one field
+        // for the slot Name and one for a slot Gone the layout lacks. Saved: its events and variables.
+        public string[] GenerateWithSummaryOfUnboundFields(bool layout) => Reported(() =>
         {
             OpenSample();
             var panel = (WebPanel)Get("CustomerList");
@@ -751,29 +754,16 @@ namespace Tests
             grid.ResponsiveLayoutObject = new KBObjectReference(Get("WebPanelDesignerLayoutFlat"));
             var summary = (Web.SelectionSummaryNode)Add(grid, typeof(Web.SelectionSummaryNode));
             summary.GridSummaryRender = Web.SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout;
-            Add(summary, typeof(Web.SelectionSummaryFieldNode));
+            if (!layout)
+                Add(summary, typeof(Web.SelectionSummaryFieldNode));
+            else
+            {
+                summary.DynamicLayout = new KBObjectReference(NewLayout("Detail", "LayoutDefinitionVariableNode InternalName='Name'"));
+                ((Web.SelectionSummaryFieldNode)Add(summary, typeof(Web.SelectionSummaryFieldNode))).LayoutSlotName = "Name";
+                ((Web.SelectionSummaryFieldNode)Add(summary, typeof(Web.SelectionSummaryFieldNode))).LayoutSlotName = "Gone";
+            }
             Save(part);
-            return new[] { panel.Events.Source };
-        });
-
-        // A grid's summary rendered through a web layout of one variable slot Name that prefers no item, with two fields added
-        // by hand and bound to no grid field: one for the slot Name, one for a slot Gone the layout lacks. Saved: its
-        // variables.
-        public string[] GenerateWithSummaryOfUnboundFields() => Reported(() =>
-        {
-            OpenSample();
-            var panel = (WebPanel)Get("CustomerList");
-            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
-            var grid = (Web.GridNode)Add(part.RootElement, typeof(Web.GridNode));
-            grid.BaseTrn = new KBObjectReference(Get("Customer"));
-            grid.ResponsiveLayoutObject = new KBObjectReference(Get("WebPanelDesignerLayoutFlat"));
-            var summary = (Web.SelectionSummaryNode)Add(grid, typeof(Web.SelectionSummaryNode));
-            summary.GridSummaryRender = Web.SelectionSummaryNode.GridSummaryRender_Enum.DynamicLayout;
-            summary.DynamicLayout = new KBObjectReference(NewLayout("Detail", "LayoutDefinitionVariableNode InternalName='Name'"));
-            ((Web.SelectionSummaryFieldNode)Add(summary, typeof(Web.SelectionSummaryFieldNode))).LayoutSlotName = "Name";
-            ((Web.SelectionSummaryFieldNode)Add(summary, typeof(Web.SelectionSummaryFieldNode))).LayoutSlotName = "Gone";
-            Save(part);
-            return new[] { string.Join(",", panel.Variables.Variables.Select(v => v.Name)) };
+            return new[] { panel.Events.Source, string.Join(",", panel.Variables.Variables.Select(v => v.Name)) };
         });
 
         // The classic form generator fills the sections of its layout object's form; no responsive layout is chosen.
@@ -1559,26 +1549,9 @@ namespace Tests
             return new[] { panel.Events.Source };
         });
         // The sample's panel with an attributes section on the business component Customer holding the field CustomerName,
-        // with control info and its class cleared. Saved: its form.
-        public string[] GenerateSDTVariableWithControlInfoWithoutClass() => Reported(() =>
-        {
-            OpenSample();
-            ((Transaction)Get("Customer")).IsBusinessComponent = true;
-            var panel = (WebPanel)Get("CustomerList");
-            FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
-            BaseDesignerNode section = Add(part.RootElement, typeof(Web.AttributesNode));
-            section.Attributes.SetPropertyValue("BasedOnSDT", new KBObjectReference(Get("Customer")));
-            var field = (Web.SDTVariableNode)Add(section, typeof(Web.SDTVariableNode));
-            field.Field = "CustomerName";
-            Add(field, typeof(Web.ControlInfoNode));
-            field.Theme = null;
-            Save(part);
-            return new[] { panel.WebForm.EditableContent };
-        });
-
-        // A field of an attributes section on the business component Customer, without its description class (cleared), its
-        // category (a dynamic combo box whose categories are the values of the attribute InvoiceDate, deleted since) or its
-        // business component (deleted since). Saved: its form and variables.
+        // without its class (cleared, with control info), its description class (cleared), its category (a dynamic combo box
+        // whose categories are the values of the attribute InvoiceDate, deleted since) or its business component (deleted
+        // since). Saved: its form and variables.
         public string[] GenerateSDTVariableWithout(string what) => Reported(() =>
         {
             OpenSample();
@@ -1590,6 +1563,11 @@ namespace Tests
             var field = (Web.SDTVariableNode)Add(section, typeof(Web.SDTVariableNode));
             field.Field = "CustomerName";
             if (what == "class")
+            {
+                Add(field, typeof(Web.ControlInfoNode));
+                field.Theme = null;
+            }
+            else if (what == "description class")
                 field.DescriptionTheme = null;
             else if (what == "business component")
                 Get("Customer").Delete();
