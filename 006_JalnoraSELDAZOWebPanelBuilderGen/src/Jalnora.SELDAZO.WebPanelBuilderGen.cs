@@ -27,8 +27,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 {
 	namespace Nodes
 	{
-		// Joins MultipleSelectionNode (src/Nodes/MultipleSelectionNode.cs): this file held a second copy of the whole
-		// node; only its IGetCommands part, which no other file has, stays here.
+		// The IGetCommands part of MultipleSelectionNode; the rest of the node is in
+		// src/Nodes/MultipleSelectionNode.cs.
 		public partial class MultipleSelectionNode : IGetCommands
 		{
 			/*---- Interfaces Implementation ----*/

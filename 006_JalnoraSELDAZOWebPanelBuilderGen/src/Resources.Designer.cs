@@ -1,4 +1,4 @@
-// Written for the gap: no file declared the resource class Jalnora.SELDAZO.WebPanelBuilderGen.Resources; its callers are the web form, SDT variable and defaults/visibility nodes (Resources.NoPlaceholder, NodeNotFound, ...). Its strings are in src/Resources.resx.
+// The resource class Jalnora.SELDAZO.WebPanelBuilderGen.Resources; its callers are the web form, SDT variable and defaults/visibility nodes (Resources.NoPlaceholder, NodeNotFound, ...). Its strings are in src/Resources.resx.
 namespace Jalnora.SELDAZO.WebPanelBuilderGen {
     
     

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared CreateWizardStepSelectObjectName; its caller is CommandCreateWizardStep, which creates the step's web panel from the name given here.
+// Its caller is CommandCreateWizardStep, which creates the step's web panel from the name given here.
 using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;
 using Artech.Genexus.Common;

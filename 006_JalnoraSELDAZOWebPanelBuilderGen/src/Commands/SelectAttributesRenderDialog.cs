@@ -1,4 +1,4 @@
-// Written for the gap: no file declared SelectAttributesRenderDialog; its callers are the add-attributes, generate-detail, change-layout and layout-content creation commands (as in the SD panel generator, 014, for web panels).
+// Its callers are the add-attributes, generate-detail, change-layout and layout-content creation commands (as in the SD panel generator, 014, for web panels).
 using System;
 using System.Collections.Generic;
 using System.Linq;

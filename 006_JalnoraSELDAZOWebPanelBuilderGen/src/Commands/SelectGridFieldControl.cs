@@ -1,4 +1,4 @@
-// Written for the gap: no file declared SelectGridFieldControl; its callers are the add-attributes, add-grid and generate commands for transactions (as in the SD panel generator, 014).
+// Its callers are the add-attributes, add-grid and generate commands for transactions (as in the SD panel generator, 014).
 using System.Windows.Forms;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Commands

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared SelectGridRenderDialog; its callers are the add-grid, generate-list and change-grid-layout commands (as in the SD panel generator, 014, for web panels).
+// Its callers are the add-grid, generate-list and change-grid-layout commands (as in the SD panel generator, 014, for web panels).
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;

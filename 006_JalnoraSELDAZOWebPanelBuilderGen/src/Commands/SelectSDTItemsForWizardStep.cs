@@ -1,4 +1,4 @@
-// Written for the gap: no file declared SelectSDTItemsForWizardStep; its caller is CommandCreateWizardStep, which builds the step's form from the SDT items chosen here.
+// Its caller is CommandCreateWizardStep, which builds the step's form from the SDT items chosen here.
 using System.Linq;
 using System.Windows.Forms;
 using Artech.Architecture.Common.Objects;

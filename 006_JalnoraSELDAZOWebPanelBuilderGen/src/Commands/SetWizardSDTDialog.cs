@@ -1,4 +1,4 @@
-// Written for the gap: no file declared SetWizardSDTDialog; its caller is CommandCreateWizardStep, which asks for the wizard's SDT when the main panel has none.
+// Its caller is CommandCreateWizardStep, which asks for the wizard's SDT when the main panel has none.
 using System.Linq;
 using System.Windows.Forms;
 using Artech.Architecture.Common.Descriptors;

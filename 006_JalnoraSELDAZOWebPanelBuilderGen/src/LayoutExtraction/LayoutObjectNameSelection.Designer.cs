@@ -1,4 +1,4 @@
-// Written for the gap: the designer half of LayoutObjectNameSelection (see LayoutObjectNameSelection.cs), as in the SD panel generator (014).
+// The designer half of LayoutObjectNameSelection (see LayoutObjectNameSelection.cs), as in the SD panel generator (014).
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.LayoutExtraction
 {
     partial class LayoutObjectNameSelection

@@ -1,4 +1,4 @@
-// Written for the gap: no file of 006 declared LayoutObjectNameSelection; its caller is LayoutExtractionWizard.GetLayoutObjectName. It follows the SD panel generator's form (014), for web panel layouts.
+// Its caller is LayoutExtractionWizard.GetLayoutObjectName. It follows the SD panel generator's form (014), for web panel layouts.
 using Artech.Architecture.Common.Objects;
 using Artech.Architecture.UI.Framework.Services;
 using System;

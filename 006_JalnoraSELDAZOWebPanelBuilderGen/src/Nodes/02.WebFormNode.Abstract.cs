@@ -201,9 +201,9 @@ public partial class WebFormNode
 			}
 		}
 	
-		// Written for the gap: no file declared RenderControl; its caller renders the conditional
-		// confirm dialog. It writes the K2BT_ConfirmDialog user control under the given control
-		// name, with no custom properties, as ActionGroupNode writes its user control.
+		// Its caller renders the conditional confirm dialog. It writes the K2BT_ConfirmDialog
+		// user control under the given control name, with no custom properties, as
+		// ActionGroupNode writes its user control.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void RenderControl(StringBuilder sb, Artech.Architecture.Common.Objects.KBModel model, string controlName)
 		{

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared BaseGridNode; GridNode, FreeStyleGridNode and LayoutGridNode derive from it and the web panel nodes, services and commands call it (014's SD panel BaseGridNode is the sibling).
+// GridNode, FreeStyleGridNode and LayoutGridNode derive from it and the web panel nodes, services and commands call it (014's SD panel BaseGridNode is the sibling).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -106,7 +106,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             NoSecurity,
             HtmlFragment,
             Folder,
-            // Written for the gap: the form's grid initialization has a branch for a grid shown as a combo.
+            // The form's grid initialization has a branch for a grid shown as a combo.
             Combo
         }
 
@@ -122,7 +122,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             public const string PopOverUserControlName = "PopOverUserControlName";
             public const string PopOverWebComponent = "PopOverWebComponent";
             public const string PopOverSection = "PopOverSection";
-            // Written for the gap: the form's refresh code shows this table when the grid is empty.
+            // The form's refresh code shows this table when the grid is empty.
             public const string NoResultsFoundTable = "NoResultsFoundTable";
         }
 
@@ -958,14 +958,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
         }
 
-        // Written for the gap: the form's refresh code shows or hides the grid's "no results" table.
+        // The form's refresh code shows or hides the grid's "no results" table.
         // Its control is named like the grid's other tables ("NoResultsFoundTable_<grid>").
         public string NoResultsFoundTableName
         {
             get { return GetControlNameFromId(ControlsId.NoResultsFoundTable); }
         }
 
-        // Written for the gap: the form's Refresh restores, on the first load (GET) only, the state
+        // The form's Refresh restores, on the first load (GET) only, the state
         // of each grid that keeps it (SaveGridState), as the sibling pattern generator (008's
         // CommonGridGenerationHelper 'LoadGridState') does.
         public bool HasApplyCode()
@@ -987,7 +987,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
         }
 
-        // Written for the gap: the form takes conditional blocks ("//+ If.<slot>" ... "//-") of a
+        // The form takes conditional blocks ("//+ If.<slot>" ... "//-") of a
         // layout event and writes them once per grid. The layout names its grid "Grid" (the
         // layout extraction renames the extracted grid so); in this grid's copy of the code the
         // name becomes the grid's control name.

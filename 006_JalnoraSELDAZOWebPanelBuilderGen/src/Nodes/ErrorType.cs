@@ -1,4 +1,4 @@
-// Written for the gap: no file declared ErrorType; its caller (WebFormNode.GetWebForm) raises a designer exception with the description of ErrorType.LayoutError when the layout template does not have the sections the web form is built from.
+// Its caller (WebFormNode.GetWebForm) raises a designer exception with the description of ErrorType.LayoutError when the layout template does not have the sections the web form is built from.
 using System;
 using System.ComponentModel;
 using System.Reflection;

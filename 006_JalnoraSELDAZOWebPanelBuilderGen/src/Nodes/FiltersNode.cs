@@ -1049,8 +1049,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return FiltersType_Enum.HasCommonFilters;
 		}
 
-		// Written for the gap: WebFormNode's layout code calls it and no file declared it. True
-		// when the node holds any filter: the generic filter or a filter variable, visible or not.
+		// WebFormNode's layout code calls it. True when the node holds any filter: the generic
+		// filter or a filter variable, visible or not.
 		internal bool IncludesFilters()
 		{
 			return ShouldIncludeGenericFilter() || SelectElements<VariableNode>(".//Variable").Any();

@@ -205,8 +205,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 
     
-        // Written for the gap: no file declared Panel; the validations read the web panel that
-        // owns this designer (its rule parts and names) through it.
+        // The validations read the web panel that owns this designer (its rule parts and names)
+        // through it.
         public WebPanel Panel
         {
             get { return KBObject as WebPanel; }

@@ -7,7 +7,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     public enum ActionTypeEnum
     {
         Button, Image, Text,
-        // Added for the layout-definition and dynamic-layout action nodes of this part, which use these values.
+        // The layout-definition and dynamic-layout action nodes of this part use these values.
         Link,
         Both,
         Variable,

@@ -7,7 +7,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		Start,
 		Refresh,
 		Load,
-		// Written for the gap: callers also initialize for no event (None),
+		// Callers also initialize for no event (None),
 		// the local variables and the configuration step.
 		None,
 		LocalVariables,

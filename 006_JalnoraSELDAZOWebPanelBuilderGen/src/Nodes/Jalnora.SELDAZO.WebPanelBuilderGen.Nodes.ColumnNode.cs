@@ -25,7 +25,7 @@ using Jalnora.SELDAZO.WebPanelBuilderGen.Exception;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
-    // Joined with ColumnNode.cs: only the members that file lacks (IGetCommands) stay here.
+    // The IGetCommands part of ColumnNode; the rest of the node is in ColumnNode.cs.
     public partial class ColumnNode : IGetCommands
     {
 		#region IGetCommands Members

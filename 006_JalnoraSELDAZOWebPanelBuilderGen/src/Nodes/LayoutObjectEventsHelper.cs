@@ -1,4 +1,4 @@
-// Written for the gap: no file declared LayoutObjectEventsHelper.AddMethodsFromLayoutSource or GetFinalGenerationEventNamePattern;
+// LayoutObjectEventsHelper.AddMethodsFromLayoutSource and GetFinalGenerationEventNamePattern:
 // their callers (ActionsNode, CollectionViewNode, WizardMainNode) declare the events and subroutines of a layout's events source
 // as the node's methods, named as LayoutDefinitionEventNode names a layout event. 001's LayoutObjectEventsHelper cannot take
 // the designer's method definitions (002 is built on 001), so these sit beside the nodes.

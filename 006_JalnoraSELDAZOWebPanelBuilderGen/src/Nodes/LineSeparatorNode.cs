@@ -563,8 +563,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 		#endregion
 
-		// Joined from the piece LineSeparatorNode.59.cs (this file lacked it): the start code that
-		// registers this separator in the form's LineSeparatorControlsList for the user control.
+		// The start code that registers this separator in the form's LineSeparatorControlsList
+		// for the user control.
 		internal void AppendUserControlLoadCode(StringBuilder sb)
 		{
 			WebFormNode webForm = this.FormDesignerPart.RootElement as WebFormNode;

@@ -31,7 +31,7 @@ using CommonWebFormHelper = Jalnora.SELDAZO.Common.Helpers.WebFormHelper;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
-	// Joined with LineSeparatorNode.cs: only the members that file lacks (IGetCommands) stay here.
+	// The IGetCommands part of LineSeparatorNode; the rest of the node is in LineSeparatorNode.cs.
 	public partial class LineSeparatorNode : IGetCommands
 	{
 		#region IGetCommands Members

@@ -14,7 +14,7 @@ using LanviRa.Resources;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
-    // Joined with FreeStyleSectionNode.cs: only the members that file lacks (IGetCommands) stay here.
+    // The IGetCommands part of FreeStyleSectionNode; the rest of the node is in FreeStyleSectionNode.cs.
     public partial class FreeStyleSectionNode : IGetCommands
     {
         #region IGetCommands implementation

@@ -24,7 +24,7 @@ using Artech.Common.Properties;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
-	// Joined with TabNode.cs: only the members that file lacks (IGetCommands) stay here.
+	// The IGetCommands part of TabNode; the rest of the node is in TabNode.cs.
 	public partial class TabNode : IGetCommands
 	{
 

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared ObjectActivityLog; its caller (WebFormNode.AppendStartObjectSecurityCode) writes, inside the "not authorized" branch of the page's security block, the activity-log entry of the refused access and then the forbidden-access call it is given.
+// Its caller (WebFormNode.AppendStartObjectSecurityCode) writes, inside the "not authorized" branch of the page's security block, the activity-log entry of the refused access and then the forbidden-access call it is given.
 using System.Text;
 using LanviRa.Utils;
 

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared OrderOption; its callers are OrderNode, SimpleOrderNode, OrdersNode and GridNode (shape of 008's CommonOrders.OrderOption).
+// Its callers are OrderNode, SimpleOrderNode, OrdersNode and GridNode (shape of 008's CommonOrders.OrderOption).
 using Artech.Genexus.Common.Objects;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared OrdersNode; its callers are GridNode, FreeStyleGridNode, LayoutGridNode, GridActionsService, InstanceNodeCreationService, the order commands (014's OrdersNode is the sibling).
+// Its callers are GridNode, FreeStyleGridNode, LayoutGridNode, GridActionsService, InstanceNodeCreationService, the order commands (014's OrdersNode is the sibling).
 using System.Collections.Generic;
 using System.Linq;
 using Artech.Udm.Framework;

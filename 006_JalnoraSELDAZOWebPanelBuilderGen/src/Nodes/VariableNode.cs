@@ -1,4 +1,4 @@
-// Written for the gap: no file declared Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.VariableNode; its callers are the filters, grids, attributes sections, commands and services of this part (014's SD panel VariableNode and this part's AttributeNode/LayoutVariableNode are the siblings followed).
+// Its callers are the filters, grids, attributes sections, commands and services of this part (014's SD panel VariableNode and this part's AttributeNode/LayoutVariableNode are the siblings).
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
     using System;

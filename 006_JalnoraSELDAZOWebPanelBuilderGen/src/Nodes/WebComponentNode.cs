@@ -1,4 +1,4 @@
-// Written for the gap: no file declared WebComponentNode; its callers are the child lists of TabNode, GroupNode, LineSeparatorNode, FreeStyleSectionNode, ColumnNode, AttributesNode (typeof(WebComponentNode)) and NodeNames.WebComponentNode; it follows EmbeddedPageNode and the SD panel's ComponentNode.
+// Its callers are the child lists of TabNode, GroupNode, LineSeparatorNode, FreeStyleSectionNode, ColumnNode, AttributesNode (typeof(WebComponentNode)) and NodeNames.WebComponentNode; it follows EmbeddedPageNode and the SD panel's ComponentNode.
 using System;
 using System.Collections.Generic;
 

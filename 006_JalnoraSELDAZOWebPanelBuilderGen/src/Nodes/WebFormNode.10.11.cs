@@ -63,8 +63,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 #region IWebGenerator Members
 #endregion
     
-        // Written for the gap: no file declared HasUserSDTLoad. A grid has a user-defined SDT load
-        // when it defines a UserSDTLoad method of its own.
+        // A grid has a user-defined SDT load when it defines a UserSDTLoad method of its own.
         private static bool HasUserSDTLoad(BaseGridNode baseGridNode)
         {
             return baseGridNode.GetMethodDefinitionDictionary().ContainsKey("UserSDTLoad");

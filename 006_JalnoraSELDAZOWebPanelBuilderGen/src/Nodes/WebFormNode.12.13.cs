@@ -118,11 +118,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return ((IPopOverGenerator)this).GeneratePopOverClearComponent();
 		}
 		
-		// Written for the gap: no file declared the model property the populated layout XML was read
-		// from (Properties.KBModel.XmlPopulated). The populated layout is the abstract web form of the
-		// responsive layout web panel, read as the layout pieces (WebFormNode.6.47/9.34.cs) and
-		// LayoutExtractionWizard read it: null when the layout object or its form is missing, the
-		// form's text when the form is not an abstract (XML) form, else the parsed document.
+		// The populated layout is the abstract web form of the responsive layout web panel, read
+		// as LayoutExtractionWizard reads it: null when the layout object or its form is missing,
+		// the form's text when the form is not an abstract (XML) form, else the parsed document.
 		private object GetPopulatedLayoutXml(KBModel model)
 		{
 			WebPanel layout = ResponsiveLayoutObject.GetKBObject(model) as WebPanel;

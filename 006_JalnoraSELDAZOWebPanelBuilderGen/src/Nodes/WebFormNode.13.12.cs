@@ -191,9 +191,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 #region Private Methods
 		#endregion
 	
-		// Written for the gap: no file declared HasEmptyTableProperties. A table has empty
-		// properties when, by the rules CleanupRedundantTables keeps tables by, it carries no class
-		// attribute and no responsive sizes other than "[]".
+		// A table has empty properties when, by the rules CleanupRedundantTables keeps tables by,
+		// it carries no class attribute and no responsive sizes other than "[]".
 		private static bool HasEmptyTableProperties(XmlNode table)
 		{
 			if (table.Attributes == null)

@@ -150,14 +150,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
         }
     
-        // Written for the gap: no file declared IsMasterDetailForm. A master-detail form shows a
-        // record in an attributes section (master) together with at least one grid (detail).
+        // A master-detail form shows a record in an attributes section (master) together
+        // with at least one grid (detail).
         private bool IsMasterDetailForm()
         {
             return GetNodesByType<AttributesNode>().Any() && SelectGrids().Any();
         }
 
-        // Written for the gap: no file declared InsertDefaultStructureInitializationForSDTArguments.
         // Each attributes section reads its values from its SDT variable, so that variable gets a
         // new (default) structure before the attribute assignments that use it.
         private void InsertDefaultStructureInitializationForSDTArguments(StringBuilder sb)

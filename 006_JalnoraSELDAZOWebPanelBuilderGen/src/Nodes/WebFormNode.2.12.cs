@@ -119,9 +119,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         }
         #endregion
     
-        // Written for the gap: no file declared UseSecurityStatement. When set, the start code
-        // uses the SELDAZONotAuthorized statement instead of the SELDAZOIsAuthorizedActivityName
-        // test; it is kept in the node's property bag and is off by default.
+        // When set, the start code uses the SELDAZONotAuthorized statement instead of the
+        // SELDAZOIsAuthorizedActivityName test; it is kept in the node's property bag and is off
+        // by default.
         public bool UseSecurityStatement
         {
             get { return GetPropertyValue<bool>("UseSecurityStatement"); }

@@ -48,8 +48,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [MethodDef("ModalWindowCloseEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "K2BT_ModalWindow.OnClose", true)]
     [MethodDef("ModalCancelledGlobalEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "GlobalEvents.K2BT_ModalCancelled", true)]
     [MethodDef("TransactionConfirmedGlobalEvent", MethodType_Enum.Event, MethodVisibilityType_Enum.Standard, "GlobalEvents.K2BT_ModalConfirmed", true)]
-    // Written for the gap: no file declared the web form's children, so the designer knew no node under the root;
-    // the form holds the same content as a tab (TabNode), the wizard main node at most once.
+    // The web form's children: the form holds the same content as a tab (TabNode), the wizard main node at most once.
     [ChildDefinition(typeof(VariableNode), true, true)]
     [ChildDefinition(typeof(AttributeNode), true, true)]
     [ChildDefinition(typeof(GroupNode), true, true)]
@@ -128,8 +127,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     [VariableDef("OutFile")]
     public partial class WebFormNode : BaseDesignerRootNode, IVariablesGenerator, IMethodsGenerator, IWebFormGenerator, IRulesGenerator, IVariablesDefinitionGenerator, IGetCommands, INodeGetDefaultValue, IAbstractWebFormGenerator, ISelectWebFormGenerator, INodeIsVisibleProperty, ILanviRaPreview, IHTMLFormProcessor, IDynamicVariablesGenerator, IPopOverGenerator, Jalnora.SELDAZO.Common.IForm
     {
-        // Written for the gap: no WebFormNode part declared a constructor; the designer creates the
-        // root node through its (FormDesignerPart) constructor, as 014's SDForm does.
+        // The designer creates the root node through its (FormDesignerPart)
+        // constructor, as 014's SDForm does.
         public WebFormNode(FormDesignerPart formDesignerPart) :
             base(formDesignerPart)
         {

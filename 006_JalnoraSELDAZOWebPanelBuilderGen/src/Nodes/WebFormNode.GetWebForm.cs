@@ -173,8 +173,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			return m_xmlDoc.OuterXml;
 		}
 	
-		// Written for the gap: no file declared RemoveElement; GetWebForm drops the template
-		// sections it does not fill. A section the template lacks is left as it is.
+		// GetWebForm drops the template sections it does not fill. A section the
+		// template lacks is left as it is.
 		private static void RemoveElement(string xpath, XmlDocument xmlDocument)
 		{
 			XmlNode node = xmlDocument.SelectSingleNode(xpath);
@@ -184,10 +184,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 		}
 
-		// Written for the gap: no file declared InsertElement; GetWebForm fills the template
-		// sections with generated markup. The root of the generated document goes into the section
-		// found by the xpath, after its current content when append is true, in place of it
-		// otherwise. A template without the section is a layout error.
+		// GetWebForm fills the template sections with generated markup. The root of the generated
+		// document goes into the section found by the xpath, after its current content when append
+		// is true, in place of it otherwise. A template without the section is a layout error.
 		private static void InsertElement(string xpath, XmlDocument content, XmlDocument xmlDocument, bool append)
 		{
 			XmlNode node = xmlDocument.SelectSingleNode(xpath);

@@ -1,7 +1,7 @@
-// Written for the gap: the web form declares the modal window's events (ModalWindowCloseEvent, ModalCancelledGlobalEvent,
-// TransactionConfirmedGlobalEvent) and no built file implemented them (the pieces that do call helpers no file declares).
-// As those pieces do, the events exist only when a control on the form adds items through the modal window: closing it
-// hides it, and each SDT variable whose control adds items answers the cancelled and confirmed events in one Do Case.
+// The modal window's events the web form declares (ModalWindowCloseEvent, ModalCancelledGlobalEvent,
+// TransactionConfirmedGlobalEvent). They exist only when a control on the form adds items through the modal window:
+// closing it hides it, and each SDT variable whose control adds items answers the cancelled and confirmed events in
+// one Do Case.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -85,8 +85,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             ReplaceNode(hiddenItemsXPathExpression, container, xmlDocument);
         }
 
-        // Written for the gap: no part declared the list that AddHTMLFormSection fills and
-        // UpdateHtmlFormSections reads; GetAbstractWebForm resets it on every call.
+        // The list that AddHTMLFormSection fills and UpdateHtmlFormSections reads;
+        // GetAbstractWebForm resets it on every call.
         private List<string> htmlFormSections = new List<string>();
 
         // Appends each collected section as a new last child of the root element, in list order.

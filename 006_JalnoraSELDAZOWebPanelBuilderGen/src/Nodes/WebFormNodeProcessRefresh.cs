@@ -210,9 +210,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		}
 		#endregion
 	
-		// Written for the gap: no file declared IsMainForm; GenerateRefreshEvent passes the web
-		// form that encloses this form's root. A form no other web form encloses (null) is the
-		// main form and gets the full refresh sequence.
+		// GenerateRefreshEvent passes the web form that encloses this form's root. A form no
+		// other web form encloses (null) is the main form and gets the full refresh sequence.
 		private static bool IsMainForm(WebFormNode enclosingForm)
 		{
 			return enclosingForm == null;

@@ -200,39 +200,35 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             PopOverHelper.AppendPopOverPlainCode(sb, this, false);
         }
     
-        // Written for the gap: no file declared IsGridPreferencesEnabled. Grid preferences (the
-        // user's page size and order kept per grid) are on when the designer settings save the
-        // grid state.
+        // Grid preferences (the user's page size and order kept per grid) are on when the
+        // designer settings save the grid state.
         private bool IsGridPreferencesEnabled()
         {
             return FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().SaveGridState;
         }
 
-        // Written for the gap: no file declared IsGridTitleVisible. A grid shows a title when it
-        // has one.
+        // A grid shows a title when it has one.
         private static bool IsGridTitleVisible(BaseGridNode grid)
         {
             return !string.IsNullOrEmpty(grid.Title);
         }
 
-        // Written for the gap: no file declared IsStartWebPanelFirstRun. The page-level start code
-        // (selection and stand-alone action set-up, the page subroutine call, line separators) is
-        // written once, by the main form: the form no other web form encloses (as the Refresh event
-        // decides with IsMainForm).
+        // The page-level start code (selection and stand-alone action set-up, the page subroutine
+        // call, line separators) is written once, by the main form: the form no other web form
+        // encloses (as the Refresh event decides with IsMainForm).
         private bool IsStartWebPanelFirstRun()
         {
             return IsMainForm(RootElement.Parent as WebFormNode);
         }
 
-        // Written for the gap: no file declared AreWebPanelsOpenedInSameTab; it reads the designer
-        // setting OpenWebPanelsInSameTab.
+        // Reads the designer setting OpenWebPanelsInSameTab.
         private bool AreWebPanelsOpenedInSameTab()
         {
             return FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>().OpenWebPanelsInSameTab;
         }
 
-        // Written for the gap: no file declared IsStartWebPanel. The start web panel is the one
-        // marked as a main program (the object's "IsMain" property).
+        // The start web panel is the one marked as a main program
+        // (the object's "IsMain" property).
         private bool IsStartWebPanel()
         {
             return KBObject != null && LanviRa.Utils.PropertiesDefinition.MainObjectProperty.Instance.GetValue(KBObject);

@@ -264,9 +264,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         #endregion
         #endregion
     
-        // Written for the gap: no file declared the grid checks CodeUpdateSDTRoutines uses.
-        // Paging controls exist only where the grid generates paging (a page size, not a nested
-        // SDT grid).
+        // The grid checks CodeUpdateSDTRoutines uses. Paging controls exist only where the grid
+        // generates paging (a page size, not a nested SDT grid).
         private static bool HasValidPagingControls(BaseGridNode baseGridNode)
         {
             return baseGridNode.ShouldGeneratePaging();

@@ -225,9 +225,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 		}
 	
-		// Written for the gap: no file declared GetAllLayoutContentNodes. Returns the layout
-		// contents under this form that pass the filter, in tree order. maxDepth limits how many
-		// node levels below the form are searched; a negative value searches the whole tree.
+		// Returns the layout contents under this form that pass the filter, in tree order.
+		// maxDepth limits how many node levels below the form are searched; a negative value
+		// searches the whole tree.
 		private IEnumerable<LayoutContentNode> GetAllLayoutContentNodes(Func<LayoutContentNode, bool> filter, int maxDepth)
 		{
 			List<LayoutContentNode> result = new List<LayoutContentNode>();

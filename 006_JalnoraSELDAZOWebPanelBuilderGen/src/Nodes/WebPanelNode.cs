@@ -1,4 +1,4 @@
-// Written for the gap: no file declared WebPanelNode; its callers are CommandView (ShowInView, opening the node's form), WebPanelNodesHelper (GetUserControlAsset, IsInterfaceExport: the root as WebPanelNode) and WebFormNode.Design (InternalName of the first such child).
+// Its callers are CommandView (ShowInView, opening the node's form), WebPanelNodesHelper (GetUserControlAsset, IsInterfaceExport: the root as WebPanelNode) and WebFormNode.Design (InternalName of the first such child).
 using System;
 
 using Jalnora.SELDAZO.ObjectDesigner;

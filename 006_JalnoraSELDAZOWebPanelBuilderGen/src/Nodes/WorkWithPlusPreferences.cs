@@ -1,4 +1,4 @@
-// Written for the gap: no file declared WorkWithPlusPreferences; its caller (WebFormNode.AppendGridRelatedEventCodeFromLayout) takes from a layout event the conditional block of a filter layout (CombinedFilters, OnlyGenericFilter, OnlyDetailedFilter) or of an actions region, marked "//+ If.<region>" ... "//-" like the other layout blocks it reads with BasicParser.
+// Its caller (WebFormNode.AppendGridRelatedEventCodeFromLayout) takes from a layout event the conditional block of a filter layout (CombinedFilters, OnlyGenericFilter, OnlyDetailedFilter) or of an actions region, marked "//+ If.<region>" ... "//-" like the other layout blocks it reads with BasicParser.
 using LanviRa.Utils.Helpers;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes

@@ -12,9 +12,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
         Attribute,
         Variable,
         StructItem,
-        // Added for part 007 (Jalnora.SELDAZO.WebPanelBuilderGen.UI), whose code uses this value.
+        // Used by part 007 (Jalnora.SELDAZO.WebPanelBuilderGen.UI).
         GenericAttributes,
-        // Added for part 009 (GarmeLin.GarroTix), whose create summary panel command uses this value.
+        // Used by the create summary panel command of part 009 (GarmeLin.GarroTix).
         SortedByPKandAttrName
     }
 }

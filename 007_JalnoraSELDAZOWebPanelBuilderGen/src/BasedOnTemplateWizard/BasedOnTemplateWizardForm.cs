@@ -1,5 +1,5 @@
-// Written for the gap: no file declared the dialog the web panel designer's UI entry point shows for "create based on
-// template" (its caller: WebPanelDesignerEntryPoint.CreateBasedOnTemplate). It hosts the template selection wizard
+// The dialog the web panel designer's UI entry point shows for "create based on template" (its caller:
+// WebPanelDesignerEntryPoint.CreateBasedOnTemplate). It hosts the template selection wizard
 // (PELRETECWizardContainer) in a browser, as the other HTML wizard forms do; the wizard closes it with OK or Cancel.
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared SelectAttributesRenderDialog; its callers are the add-attributes, generate-detail and change-layout commands.
+// Its callers are the add-attributes, generate-detail and change-layout commands.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared SelectGridFieldControl; its callers are the add-attributes, add-grid and generate commands for transactions.
+// Its callers are the add-attributes, add-grid and generate commands for transactions.
 using System.Windows.Forms;
 
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands

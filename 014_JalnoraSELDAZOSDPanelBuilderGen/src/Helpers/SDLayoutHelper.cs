@@ -673,7 +673,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.EndTag("group");
 		}
 
-		// Written for the gap: the dynamic layout's grid (LayoutDefinitionRootNode) sets no rows, selector or selection type.
+		// The dynamic layout's grid (LayoutDefinitionRootNode): no rows, selector or selection type are set.
 		public static string BeginGrid(string controlName, bool autoGrow, ClassType c, bool visible, InvisibleModeEnum invisibleMode, bool enabled)
 		{
 			return Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.General.BeginTag(Constants.Grid, GridProperties(null, controlName, autoGrow, c, visible, invisibleMode, enabled));

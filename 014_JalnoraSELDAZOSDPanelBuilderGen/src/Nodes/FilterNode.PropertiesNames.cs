@@ -1,4 +1,4 @@
-// Written for the gap: no file declared FilterNode.PropertiesNames; its callers are FilterNode's properties, resolvers and default values.
+// Its callers are FilterNode's properties, resolvers and default values.
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
 	public partial class FilterNode

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared SDNames; its callers are TabNode, TabsNode, TextBlockNode and UserRegionNode in Structure.Nodes.cs (values as the other copies of those nodes spell them).
+// Its callers are TabNode, TabsNode, TextBlockNode and UserRegionNode in Structure.Nodes.cs.
 namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 {
 	/// <summary>

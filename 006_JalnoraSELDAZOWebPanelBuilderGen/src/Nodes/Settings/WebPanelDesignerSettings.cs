@@ -2132,8 +2132,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.Settings
         }
         #endregion
 
-        // Written for the gap: the form's Start event calls the start web panel's StartPage
-        // subroutine only when web panels are opened in the same browser tab (OpenPage otherwise).
+        // The form's Start event calls the start web panel's StartPage subroutine only when web
+        // panels are opened in the same browser tab (OpenPage otherwise).
         [Category("User Interface")]
         [DefaultValue(true)]
         [NodePropertyDefinition]
