@@ -5,7 +5,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
 	internal static class StringBuilderCodeExtensions
 	{
-		// One generated GeneXus command per line.
+		// One generated command per line.
 		internal static StringBuilder AppendCmdLine(this StringBuilder sb, string command)
 		{
 			return sb.AppendLine(command);

@@ -156,7 +156,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Nothing is emitted when no node of the form is secured. The nodes' security code
             // comes in two parts: openBlock adds their items to the activity list (from index 1,
-            // GeneXus collections being 1-based) and closeBlock hides each node whose item is not
+            // the generated language's collections being 1-based) and closeBlock hides each node whose item is not
             // authorized; the next free index is not needed here.
             if (this.GetSecurityCode(1, out openBlock, out closeBlock, out _))
             {
