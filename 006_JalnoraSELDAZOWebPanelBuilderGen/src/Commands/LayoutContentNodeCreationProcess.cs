@@ -16,11 +16,11 @@ public class LayoutContentNodeCreationProcess : ICustomNodeCreationProcess
   {
     // The resources version check comes before any dialog, so a failed check returns null without
     // prompting.
-    bool flag1 = CommandHelpers.CheckResourcesVersion(node.FormDesignerPart.Model);
+    bool resourcesUpToDate = CommandHelpers.CheckResourcesVersion(node.FormDesignerPart.Model);
     WebFormGenerators_Enum webFormGenerator = (node.FormDesignerPart.RootElement as WebFormNode).WebFormGenerator;
-    if (!flag1)
+    if (!resourcesUpToDate)
       return (BaseDesignerNode) null;
-    bool flag2 = false;
+    bool generateAttributes = false;
     bool includeStandardVariables = false;
     DynamicLayoutDefinition layoutDefinition = (DynamicLayoutDefinition) null;
     SelectAttributesRenderDialog attributesRenderDialog = new SelectAttributesRenderDialog(node.FormDesignerPart.Model, webFormGenerator, "ROOT_NODE", false);
@@ -31,6 +31,6 @@ public class LayoutContentNodeCreationProcess : ICustomNodeCreationProcess
     layoutDefinition = attributesRenderDialog.SelectedLayout;
     // The structure is generated from data structures with no object and no standard variables,
     // using the picked layout.
-    return AttributesAdditionActionHelper.GenerateAttributesStructure(node, Datasource_Enum.Data_Structures, (KBObject) null, flag2, includeStandardVariables, layoutDefinition);
+    return AttributesAdditionActionHelper.GenerateAttributesStructure(node, Datasource_Enum.Data_Structures, (KBObject) null, generateAttributes, includeStandardVariables, layoutDefinition);
   }
 }

@@ -441,15 +441,15 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					sb.AppendFormat("\r\n{3}&{0}.AddItem(!'{1}', !'{2}')", GetVariableNameFromId("Combo"), action.InternalName, action.Caption, tabs);
 				}
 
-				// index2 numbers only the children that return code, starting at 1. The LoadSDT
+				// childIndex numbers only the children that return code, starting at 1. The LoadSDT
 				// and CheckSecurity passes for one child share the same index, so the load entry
 				// and its permission check point to the same ActivityList item.
 				bool first = true;
-				int index2 = 1;
+				int childIndex = 1;
 				StringBuilder sbPermission = new StringBuilder();
 				foreach (IInitialize child in this.Children)
 				{
-					string initialize = child.Initialize(tabs, Event_Type.Refresh, "LoadSDT", index2);
+					string initialize = child.Initialize(tabs, Event_Type.Refresh, "LoadSDT", childIndex);
 					if (!String.IsNullOrEmpty(initialize))
 					{
 						if (first)
@@ -460,7 +460,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 							sb.AppendFormat("\r\n{1}&{0} = new SELDAZOActivityList()", this.FormDesignerPart.RootElement.GetVariableNameFromId("ActivityList"), tabs);
 						}
 						sb.Append(initialize);
-						sbPermission.Append(child.Initialize(tabs, Event_Type.Refresh, "CheckSecurity", index2++));
+						sbPermission.Append(child.Initialize(tabs, Event_Type.Refresh, "CheckSecurity", childIndex++));
 					}
 				}
 

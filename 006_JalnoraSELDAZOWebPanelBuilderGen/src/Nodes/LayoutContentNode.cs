@@ -289,11 +289,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (att != null)
 				{
 					string customProps = att.Value;
-					XmlDocument doc2 = new XmlDocument();
+					XmlDocument customPropsDoc = new XmlDocument();
 					// The custom properties attribute holds an XML document of its own, so it is
 					// parsed a second time.
-					doc2.LoadXml(customProps);
-					XmlNode propValueNode = doc2.SelectSingleNode("//Property/Name[text()='SflRender']");
+					customPropsDoc.LoadXml(customProps);
+					XmlNode propValueNode = customPropsDoc.SelectSingleNode("//Property/Name[text()='SflRender']");
 					if (propValueNode != null)
 					{
 						return propValueNode.ParentNode.SelectSingleNode("./Value").InnerText != "FlexGrid";
@@ -346,10 +346,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				if (att != null)
 				{
 					string customProps = att.Value;
-					XmlDocument doc2 = new XmlDocument();
-					doc2.LoadXml(customProps);
+					XmlDocument customPropsDoc = new XmlDocument();
+					customPropsDoc.LoadXml(customProps);
 					// propName is put straight into the XPath; the callers pass only fixed names.
-					XmlNode propValueNode = doc2.SelectSingleNode("//Property/Name[text()='" + propName + "']");
+					XmlNode propValueNode = customPropsDoc.SelectSingleNode("//Property/Name[text()='" + propName + "']");
 					if (propValueNode != null)
 					{
 						return int.Parse(propValueNode.ParentNode.SelectSingleNode("./Value").InnerText);

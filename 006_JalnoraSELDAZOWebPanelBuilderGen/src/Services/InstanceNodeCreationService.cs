@@ -944,11 +944,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Services
                 var att = item as TransactionAttribute;
                 if (att != null)
                 {
-                    var att2 = new SDTVariableNode(node, node.FormDesignerPart)
+                    var sdtVariable = new SDTVariableNode(node, node.FormDesignerPart)
                     {
                         Field = att.Attribute.Name
                     };
-                    node.AddNewChild(att2);
+                    node.AddNewChild(sdtVariable);
                 }
             }
         }

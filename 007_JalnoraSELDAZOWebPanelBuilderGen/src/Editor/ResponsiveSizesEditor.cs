@@ -25,7 +25,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Editor
 				BusinessAnalysisViewNode businessAnalysisViewNode = baseDesignerNodeAttributes.Node as BusinessAnalysisViewNode;
 				if (businessAnalysisViewNode != null)
 				{
-					List<string> list2 = new List<string>();
+					List<string> currentRow = new List<string>();
 					using (BaseCollection<BaseDesignerNode>.Enumerator enumerator = businessAnalysisViewNode.Children.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
@@ -36,32 +36,32 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.UI.Editor
 								ComponentPosition position = ComponentPositionProperty.Instance.GetValue(current.Attributes);
 								// A NewRow position starts a new row unless the current row is
 								// empty, so children A, B(NewRow), C give rows [A] and [B, C].
-								if (position == ComponentPosition.NewRow && list2.Count > 0)
+								if (position == ComponentPosition.NewRow && currentRow.Count > 0)
 								{
-									list.Add(list2);
-									list2 = new List<string>();
+									list.Add(currentRow);
+									currentRow = new List<string>();
 								}
-								list2.Add(QueryCodeProperty.Instance.GetValue(current.Attributes) ?? current.InternalName);
+								currentRow.Add(QueryCodeProperty.Instance.GetValue(current.Attributes) ?? current.InternalName);
 							}
 						}
 					}
-					if (list2.Count > 0)
+					if (currentRow.Count > 0)
 					{
-						list.Add(list2);
+						list.Add(currentRow);
 					}
 				}
 			}
 			// Any other context instance yields an empty array, never null.
 			string[][] array = new string[list.Count][];
 			int num = 0;
-			foreach (List<string> current2 in list)
+			foreach (List<string> row in list)
 			{
-				array[num] = new string[current2.Count];
-				int num2 = 0;
-				foreach (string current3 in current2)
+				array[num] = new string[row.Count];
+				int cellIndex = 0;
+				foreach (string cell in row)
 				{
-					array[num][num2] = current3;
-					num2++;
+					array[num][cellIndex] = cell;
+					cellIndex++;
 				}
 				num++;
 			}

@@ -46,10 +46,10 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 				// that grid is its direct parent. Otherwise the search goes on upward.
 				if (attributesNode.Parent is BaseGridNode)
 				{
-					BaseGridNode baseGridNode2 = attributesNode.Parent as BaseGridNode;
-					if (baseGridNode2.GridSDT != null)
+					BaseGridNode attributesParentGrid = attributesNode.Parent as BaseGridNode;
+					if (attributesParentGrid.GridSDT != null)
 					{
-						return baseGridNode2;
+						return attributesParentGrid;
 					}
 					return null;
 				}
@@ -157,11 +157,11 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 				{
 					// Layout content has no type of its own. It borrows the type from its direct
 					// grid parent, if there is one.
-					BaseGridNode baseGridNode2 = node.Parent.Parent as BaseGridNode;
-					if (baseGridNode2 != null && baseGridNode2.GridSDT != (KBObjectReference)null)
+					BaseGridNode contentParentGrid = node.Parent.Parent as BaseGridNode;
+					if (contentParentGrid != null && contentParentGrid.GridSDT != (KBObjectReference)null)
 					{
-						levelSDT = baseGridNode2.LevelGridSDT;
-						sdt = baseGridNode2.GridSDT;
+						levelSDT = contentParentGrid.LevelGridSDT;
+						sdt = contentParentGrid.GridSDT;
 					}
 				}
 				// When this ancestor supplies nothing, the search climbs one more level. It stops
@@ -183,8 +183,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 			SDTStructurePart part = sdt.Parts.Get<SDTStructurePart>();
 			string[] array = fieldSpecifier.Split('.');
 			ISDTStructureItem iSDTStructureItem = part.Root;
-			string[] array2 = array;
-			foreach (string field in array2)
+			foreach (string field in array)
 			{
 				// After a missing segment the current item is null and the remaining segments are
 				// skipped, so a bad path gives null rather than throwing.

@@ -142,8 +142,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutNodes
 			// Rewrites identifiers through the control map first, then &-prefixed variables
 			// through the variable map; the second pattern also consumes one following non-word
 			// character.
-			string s0 = Regex.Replace(MethodName, "([a-zA-Z][a-zA-Z_0-9]*)", new MatchEvaluator(new ControlMatchEvaluator(controlNameMap).Evaluator));
-			return Regex.Replace(s0, "(&[a-zA-Z][a-zA-Z_0-9]*)\\W?", new MatchEvaluator(new ControlMatchEvaluator(variableNameMap).Evaluator));
+			string controlsRenamed = Regex.Replace(MethodName, "([a-zA-Z][a-zA-Z_0-9]*)", new MatchEvaluator(new ControlMatchEvaluator(controlNameMap).Evaluator));
+			return Regex.Replace(controlsRenamed, "(&[a-zA-Z][a-zA-Z_0-9]*)\\W?", new MatchEvaluator(new ControlMatchEvaluator(variableNameMap).Evaluator));
 		}
 
 		/// <summary>

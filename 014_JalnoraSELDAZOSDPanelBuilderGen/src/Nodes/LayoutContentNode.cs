@@ -541,13 +541,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 // The replacements are applied in map order. A key matches only when no other name
                 // character follows it, so a key that is a prefix of another variable's name
                 // leaves that longer name alone.
-                foreach (var s1 in variableNameMap)
+                foreach (var variableRename in variableNameMap)
                 {
-                    value = Regex.Replace(value, Regex.Escape(s1.Key) + "(?![a-zA-Z_0-9])", m => s1.Value);
+                    value = Regex.Replace(value, Regex.Escape(variableRename.Key) + "(?![a-zA-Z_0-9])", m => variableRename.Value);
                     // Custom properties may hold variable names either raw or XML-escaped. Both
                     // forms are replaced so that "&Var" and "&amp;Var" each map to the renamed
                     // variable.
-                    value = Regex.Replace(value, Regex.Escape(s1.Key.Replace("&", "&amp;")) + "(?![a-zA-Z_0-9])", m => s1.Value.Replace("&", "&amp;"));
+                    value = Regex.Replace(value, Regex.Escape(variableRename.Key.Replace("&", "&amp;")) + "(?![a-zA-Z_0-9])", m => variableRename.Value.Replace("&", "&amp;"));
                 }
                 gridNode.Attributes["PATTERN_ELEMENT_CUSTOM_PROPERTIES"].Value = value;
             }
