@@ -1,11 +1,11 @@
-// Written for the gap: no file declared the StringBuilder helpers AppendCmdLine/AppendLineFormat; their callers are the WebFormNode start-event and initialization code generators (WebFormNode_Events.cs, WebFormNode.2.10.cs).
+// The StringBuilder helpers AppendCmdLine/AppendLineFormat; their callers are the WebFormNode start-event and initialization code generators (WebFormNode_Events.cs, WebFormNode.2.10.cs).
 using System.Text;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
 	internal static class StringBuilderCodeExtensions
 	{
-		// One generated GeneXus command per line.
+		// One generated command per line.
 		internal static StringBuilder AppendCmdLine(this StringBuilder sb, string command)
 		{
 			return sb.AppendLine(command);
