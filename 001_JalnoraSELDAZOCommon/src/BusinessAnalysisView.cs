@@ -179,19 +179,19 @@ namespace Jalnora.SELDAZO.Common
 
 			AddFilterParametersAndConditions(query, allGridConditions, additionalConditions, queriesConditions);
 
-			((Entity)query.QueryStructurePart).Save();
+			query.QueryStructurePart.Save();
 
 			// A save failure does not stop generation. The error and the conditions that were
 			// attempted are written to the output so they can be corrected in the query, and the
 			// loop moves on to the next query.
 			try
 			{
-				((Entity)query).Save();
+				query.Save();
 			}
 			catch (Exception ex)
 			{
 				SELDAZOOutput.Error(ex.Message);
-				SELDAZOOutput.Error(string.Format(Messages.QueryConditionsCouldNotBeUpdated, ((Entity)query).Name));
+				SELDAZOOutput.Error(string.Format(Messages.QueryConditionsCouldNotBeUpdated, query.Name));
 				foreach (QueryElement element in query.QueryStructurePart.Filter.OtherFiltersChilds)
 				{
 					SELDAZOOutput.Message(element.Expression);

@@ -147,9 +147,9 @@ namespace Jalnora.SELDAZO.Common
                 // The whole source is replaced on each run, so manual edits to this procedure are
                 // lost.
                 sourcePart.Source = EventCodeIndenter.IndentEventCode(initializeEventTypesBody.ToString());
-                (sourcePart as Entity).Dirty = true;
+                sourcePart.Dirty = true;
                 VariablesPart variablesPart = procedure.Parts.Get<Artech.Genexus.Common.Parts.VariablesPart>();
-                (variablesPart as Entity).Dirty = true;
+                variablesPart.Dirty = true;
                 // Variables are cleared and rebuilt so each run leaves exactly one variable,
                 // CommentIcon, based on the K2BImage domain, which the generated source depends
                 // on.
@@ -161,7 +161,7 @@ namespace Jalnora.SELDAZO.Common
                 procedure.SetPropertyValue("IsMain", true);
                 procedure.SetPropertyValue("CommitOnExit", false);
                 procedure.SetPropertyValue("CALL_PROTOCOL", "CLINE");
-                (procedure as Entity).Save();
+                procedure.Save();
             }
             catch (Exception e)
             {

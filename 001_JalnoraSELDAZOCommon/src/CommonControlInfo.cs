@@ -563,7 +563,7 @@ namespace Jalnora.SELDAZO.Common
 		{
 			get
 			{
-				CommonControlInfoValues values = (CommonControlInfoValues)this.GetControlInfoValues();
+				CommonControlInfoValues values = this.GetControlInfoValues();
 				if (values == null)
 					return null;
 				CT_GXTXVAL_type result = new CT_GXTXVAL_type();
@@ -730,7 +730,7 @@ namespace Jalnora.SELDAZO.Common
 
 			// Unlike the other setters, this one dereferences the typed object, so GetTypedObject
 			// must return a non-null value here.
-			ITypedObject typedObject = (ITypedObject)this.GetTypedObject();
+			ITypedObject typedObject = this.GetTypedObject();
 			if (typedObject.Type == eDBType.NUMERIC)
 			{
 				// Integer digits are the length minus one for the sign, minus the decimals. For
@@ -763,11 +763,11 @@ namespace Jalnora.SELDAZO.Common
 							basedOnDomain = true;
 						}
 					}
-					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("ThousandsSeparator", ((Artech.Common.Properties.PropertiesObject)kbObj).GetPropertyValue<Boolean>("idTHOUSANDSEP")));
-					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("Prefix", ((Artech.Common.Properties.PropertiesObject)kbObj).GetPropertyValue<string>("idNUMPREFIX")));
+					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("ThousandsSeparator", kbObj.GetPropertyValue<Boolean>("idTHOUSANDSEP")));
+					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("Prefix", kbObj.GetPropertyValue<string>("idNUMPREFIX")));
 					// Only the zero-fill option maps to "Zero"; every other value, including
 					// unset, becomes "Blank".
-					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("LeftFill", ((Artech.Common.Properties.PropertiesObject)kbObj).GetPropertyValue<String>("idNUMNUMBERS") == "idNUMNUMBERS_ZERO" ? "Zero" : "Blank"));
+					sProperties.Append(Helpers.Helpers.GetPropertyObjectString("LeftFill", kbObj.GetPropertyValue<String>("idNUMNUMBERS") == "idNUMNUMBERS_ZERO" ? "Zero" : "Blank"));
 				}
 			}
 

@@ -15,7 +15,7 @@ namespace Jalnora.SELDAZO.Common
         {
             // All three must hold: the model has an options object, the style is a design system,
             // and no master page is set (a null reference counts as none).
-            if ((KBObjectReference)PropertyDefinitions.GetDesignSystemOptionsObjectProperty.Instance.GetValue(model.KB.DesignModel) != null
+            if (PropertyDefinitions.GetDesignSystemOptionsObjectProperty.Instance.GetValue(model.KB.DesignModel) != null
                 && styleReference?.Type == ObjClass.DesignSystem && EntityKey.IsNullOrEmpty(masterPage?.ObjKey))
             {
                 return true;
@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.Common
             sb.AppendLine("// Set design system options. Required when used in a pop up.");
             // Assumes the options object property is set; call only when RequiresSetOptionsCode
             // returned true, or the cast result is null and this throws.
-            sb.AppendLine("for " + StandardVariables.AttributeValueItem.Name + " in " + ((KBObjectReference)PropertyDefinitions.GetDesignSystemOptionsObjectProperty.Instance.GetValue(model.KB.DesignModel)).GetFullQualifiedName(model) + "()");
+            sb.AppendLine("for " + StandardVariables.AttributeValueItem.Name + " in " + PropertyDefinitions.GetDesignSystemOptionsObjectProperty.Instance.GetValue(model.KB.DesignModel).GetFullQualifiedName(model) + "()");
             sb.AppendLine( "DesignSystem.SetOption(" + StandardVariables.AttributeValueItem_Name + ", " + StandardVariables.AttributeValueItem_Value + ")");
             sb.AppendLine("endfor");
         }

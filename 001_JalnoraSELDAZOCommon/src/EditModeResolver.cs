@@ -9,7 +9,7 @@ namespace Jalnora.SELDAZO.Common
 	{
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			PatternInstanceElement node = (PatternInstanceElement)ExtendTransaction.GetSettingsTransactionNode(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
+			PatternInstanceElement node = ExtendTransaction.GetSettingsTransactionNode(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
 			// Without a settings transaction node the default is Standard; with one,
 			// DefaultEditMode must name an EditMode_Enum member or Enum.Parse throws.
 			if (node != null)

@@ -1183,7 +1183,7 @@ namespace Jalnora.SELDAZO.Common
                 string valueProperty = filter.GetDataProviderItemValue();
                 string descriptionProperty = filter.GetDataProviderItemDescription();
 
-                if (LanviRaExtendedControlsHelper.ControlTypeSupportsExtendedControlSDT((LanviRaControlType_Enum?)(controlInfo?.ControlType)) &&
+                if (LanviRaExtendedControlsHelper.ControlTypeSupportsExtendedControlSDT(controlInfo?.ControlType) &&
                     LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(controlInfo?.ValuesDataProvider.GetKBObject(model) as DataProvider))
                 {
                     // Use K2BT_GetCollectionDescriptionsFromExtendedControlValuesSDT.

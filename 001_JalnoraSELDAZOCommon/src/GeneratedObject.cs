@@ -66,12 +66,12 @@ namespace Jalnora.SELDAZO.Common
         /// </summary>
         public string GetWebFormPartContent(KBObject obj)
         {
-            return GetPartContent(obj, (KBObjectPart)obj.Parts.Get<WebFormPart>(), m_webformTemplatePath);
+            return GetPartContent(obj, obj.Parts.Get<WebFormPart>(), m_webformTemplatePath);
         }
 
         public string GetVariablesPartContent(KBObject obj)
         {
-            return GetPartContent(obj, (KBObjectPart)obj.Parts.Get<VariablesPart>(), m_variablesTemplatePath);
+            return GetPartContent(obj, obj.Parts.Get<VariablesPart>(), m_variablesTemplatePath);
         }
 
         public void AddVariablesToObject(KBObject obj)

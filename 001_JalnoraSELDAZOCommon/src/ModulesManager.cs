@@ -160,10 +160,10 @@ namespace Jalnora.SELDAZO.Common
 			string versionDesc = string.Format("{0}|{1}", interaction, version);
 			// The model is saved only when the value changes, which avoids needless saves on
 			// repeated imports.
-			if (!string.Equals(((Artech.Common.Properties.PropertiesObject)model).GetPropertyValueString(Module_PropertyName(moduleName)), versionDesc))
+			if (!string.Equals(model.GetPropertyValueString(Module_PropertyName(moduleName)), versionDesc))
 			{
-				((Artech.Common.Properties.PropertiesObject)model).SetPropertyValue(Module_PropertyName(moduleName), string.Format("{0}|{1}", interaction, version));
-				((Entity)model).Save();
+				model.SetPropertyValue(Module_PropertyName(moduleName), string.Format("{0}|{1}", interaction, version));
+				model.Save();
 			}
 		}
 
@@ -453,7 +453,7 @@ namespace Jalnora.SELDAZO.Common
 		private static bool CheckModuleMinorUpdatePreConditions(KBModel model, string moduleName)
 		{
 			if (moduleName == ModulesManager.GAMINTEGRATION_MODULENAME)
-				return ((Artech.Common.Properties.PropertiesObject)model).GetPropertyValue<bool>("EnableIntegratedSecurity");
+				return model.GetPropertyValue<bool>("EnableIntegratedSecurity");
 			return true;
 		}
 

@@ -150,7 +150,7 @@ namespace Jalnora.SELDAZO.Common
 				if (!string.IsNullOrWhiteSpace(filterData.ComboSearchInListInviteMessage))
 					properties["inviteMessage"] = filterData.ComboSearchInListInviteMessage;
 
-				sb.Append(WebLayoutHelper.Variable(filterData.ComboListFilterVariable, filterData.ComboListFilterVariableClass, (ControlInfo)null, properties));
+				sb.Append(WebLayoutHelper.Variable(filterData.ComboListFilterVariable, filterData.ComboListFilterVariableClass, null, properties));
 				sb.Append(WebLayoutHelper.EndSectionItem());
 			}
 
@@ -203,7 +203,7 @@ namespace Jalnora.SELDAZO.Common
 			sb.Append(WebLayoutHelper.BeginTableCell());
 			sb.Append(WebLayoutHelper.BeginSection(filterData.itemContainerControlName, "K2BT_MultipleFilterItem"));
 			sb.Append(WebLayoutHelper.BeginSectionItem());
-			sb.Append(WebLayoutHelper.Variable(filterData.ComboSelectedItemVariable, null, null, (ControlInfo)null, labelProperties));
+			sb.Append(WebLayoutHelper.Variable(filterData.ComboSelectedItemVariable, null, null, null, labelProperties));
 			sb.Append(WebLayoutHelper.EndSectionItem());
 			sb.Append(WebLayoutHelper.BeginSectionItem());
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
@@ -211,7 +211,7 @@ namespace Jalnora.SELDAZO.Common
 			// The value variable is emitted with its input type set to values, so it shows stored
 			// values rather than descriptions.
 			dictionary.Add("InputType", ATT.InputType_Enum.Values);
-			sb.Append(WebLayoutHelper.Variable(filterData.variableName, null, null, (ControlInfo)null, dictionary));
+			sb.Append(WebLayoutHelper.Variable(filterData.variableName, null, null, null, dictionary));
 			sb.Append(WebLayoutHelper.EndSectionItem());
 			sb.Append(WebLayoutHelper.BeginSectionItem());
 			sb.Append(WebLayoutHelper.TextBlock(filterData.ComboLabelItemToSelectControlName, filterData.ComboLabelItemToSelectClass, ""));
@@ -361,12 +361,12 @@ namespace Jalnora.SELDAZO.Common
 								sb.Append(WebLayoutHelper.BeginSectionItem());
 								// The description variable gets an empty string where the value
 								// and actual variables get null.
-								sb.Append(WebLayoutHelper.Variable(data.descVariableId, data.descVariableClass, "", (ControlInfo)null, data.descVariableProperties));
+								sb.Append(WebLayoutHelper.Variable(data.descVariableId, data.descVariableClass, "", null, data.descVariableProperties));
 								sb.Append(WebLayoutHelper.EndSectionItem());
 
 
 								sb.Append(WebLayoutHelper.BeginSectionItem());
-								sb.Append(WebLayoutHelper.Variable(data.valueVariableId, data.valueVariableClass, null, (ControlInfo)null, data.valueVariableProperties));
+								sb.Append(WebLayoutHelper.Variable(data.valueVariableId, data.valueVariableClass, null, null, data.valueVariableProperties));
 								sb.Append(WebLayoutHelper.EndSectionItem());
 								sb.Append(WebLayoutHelper.EndSection());
 								sb.Append(WebLayoutHelper.EndSectionItem());
@@ -374,7 +374,7 @@ namespace Jalnora.SELDAZO.Common
 								sb.Append(WebLayoutHelper.BeginSectionItem());
 								sb.Append(WebLayoutHelper.BeginSection(data.itemsToSelectId, data.itemsToSelectClass));
 								sb.Append(WebLayoutHelper.BeginSectionItem());
-								sb.Append(WebLayoutHelper.Variable(data.actualVariableId, data.actualVariableClass, null, (ControlInfo)null, data.actualVariableProperties));
+								sb.Append(WebLayoutHelper.Variable(data.actualVariableId, data.actualVariableClass, null, null, data.actualVariableProperties));
 								sb.Append(WebLayoutHelper.EndSectionItem());
 
 

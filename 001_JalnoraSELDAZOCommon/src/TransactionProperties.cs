@@ -82,7 +82,7 @@ namespace Jalnora.SELDAZO.Common
 				value = null;
 				// When no object resolves, value stays null and false reports that there is no
 				// default.
-				KBObject kBObject = (KBObject)ResolverHelper.GetObject(properties);
+				KBObject kBObject = ResolverHelper.GetObject(properties);
 				if (kBObject != null)
 				{
 					value = kBObject.GetPropertyValue<string>("EntitySecurityName");

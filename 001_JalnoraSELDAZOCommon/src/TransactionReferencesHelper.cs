@@ -42,7 +42,7 @@ namespace Jalnora.SELDAZO.Common
 					{
 						atts[i++] = member.Attribute;
 					}
-					((ICollection<Attribute[]>)cks).Add(atts);
+					cks.Add(atts);
 				}
 			}
 			return cks;
@@ -59,7 +59,7 @@ namespace Jalnora.SELDAZO.Common
 			{
 				if (att.IsForeignKey && att.ForeignKeyTo.TableRelation.RelatedTable == table)
 				{
-					((ICollection<TransactionAttribute>)res).Add(att);
+					res.Add(att);
 				}
 			}
 			return res;
@@ -76,7 +76,7 @@ namespace Jalnora.SELDAZO.Common
 			{
 				if (att != fk && att.IsInferred && att.InferredIn.TableRelation.RelatedTable == fk.ForeignKeyTo.TableRelation.RelatedTable)
 				{
-					((ICollection<TransactionAttribute>)res).Add(att);
+					res.Add(att);
 				}
 			}
 			return res;

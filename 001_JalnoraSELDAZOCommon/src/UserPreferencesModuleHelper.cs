@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.Common
 		public static bool UpdateVersion(KBModel model, out List<string> errors)
 		{
 			return ModulesManager.ImportModule(model, ModulesManager.USERPREFERENCESMODULE_MODULENAME,
-				((Property<DesignSystemFamily>)DesignSystemFamilyProperty.Instance).GetValue(SELDAZOGeneralSettings.Get(model)),
+				DesignSystemFamilyProperty.Instance.GetValue(SELDAZOGeneralSettings.Get(model)),
 				ObjectsImplementedByModule, out errors);
 		}
 

@@ -480,7 +480,7 @@ namespace Jalnora.SELDAZO.Common.ControlInfoHelpers
             {
                 // The cast assumes Parameters is a ParseableString. Another type would throw
                 // InvalidCastException.
-                properties.Add("DataProviderParameters", ((ParseableString)controlInfo.Parameters).Data);
+                properties.Add("DataProviderParameters", controlInfo.Parameters.Data);
             }
 
             if (controlInfo.DataProviderItemValues != null)
@@ -560,7 +560,7 @@ namespace Jalnora.SELDAZO.Common.ControlInfoHelpers
 
             if (controlInfo.Parameters != null)
             {
-                properties.Add("DataProviderParameters", ((ParseableString)controlInfo.Parameters).Data);
+                properties.Add("DataProviderParameters", controlInfo.Parameters.Data);
             }
 
             if (controlInfo.DataProviderItemValues != null)
@@ -592,7 +592,7 @@ namespace Jalnora.SELDAZO.Common.ControlInfoHelpers
 
             if (!string.IsNullOrEmpty(((ParseableString)controlInfo.InstantiatedAttributes)?.Data.Trim()))
             {
-                properties.Add("ControlRestrictedBy", ((ParseableString)controlInfo.InstantiatedAttributes).Data);
+                properties.Add("ControlRestrictedBy", controlInfo.InstantiatedAttributes.Data);
             }
             properties.Add("FilterOperator", (int)controlInfo.FilterOperator);
             properties.Add("MaxItems", controlInfo.SuggestMaxItems);
@@ -770,7 +770,7 @@ namespace Jalnora.SELDAZO.Common.ControlInfoHelpers
             {
                 // The edit control stores the trimmed Data. The dynamic combo stores the untrimmed
                 // Data.
-                properties.Add("ControlRestrictedBy", ((ParseableString)controlInfo.InstantiatedAttributes).Data.Trim());
+                properties.Add("ControlRestrictedBy", controlInfo.InstantiatedAttributes.Data.Trim());
             }
             properties.Add("FilterOperator", (int)controlInfo.FilterOperator);
             properties.Add("MaxItems", controlInfo.SuggestMaxItems);

@@ -99,7 +99,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
                     {
                         return "nullvalue(" + (p.Object as Variable)?.AttributeBasedOn?.Name + ")";
                     }
-                    if (((ITypedObject)p.Object).Type == eDBType.NUMERIC)
+                    if (p.Object.Type == eDBType.NUMERIC)
                     {
                         return "0";
                     }
@@ -340,7 +340,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
                 // otherwise it takes the SDT itself.
                 if (comboValuesSDT.SDTStructure.Root.IsCollection)
                 {
-                    yield return new VariableDefinition(sourceDPItemVariablename, comboValuesSDT.SDTStructure.Root as SDTLevel);
+                    yield return new VariableDefinition(sourceDPItemVariablename, comboValuesSDT.SDTStructure.Root);
                 }
                 else
                 {

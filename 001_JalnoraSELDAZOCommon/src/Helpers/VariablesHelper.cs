@@ -20,7 +20,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			{
 				// Objects in the root module are named alone; others get ", " and the module's
 				// qualified name, and a null transaction gives an empty value.
-				string value = t != null ? t.Module.IsRoot ? t.Name : string.Format("{0}, {1}", t.Name, ((KBObject)t.Module).QualifiedName) : string.Empty;
+				string value = t != null ? t.Module.IsRoot ? t.Name : string.Format("{0}, {1}", t.Name, t.Module.QualifiedName) : string.Empty;
 
 				return Variables.BusinessComponent(name, value, properties);
 			}

@@ -427,7 +427,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         /// </summary>
         public static string Variable(string name, string themeClass, Dictionary<string, object> properties)
         {
-            return Variable(name, themeClass, (ControlInfo)null, properties);
+            return Variable(name, themeClass, null, properties);
         }
 
         public static string Variable(string name, string themeClass, string labelCaption, ControlInfo controlInfo)

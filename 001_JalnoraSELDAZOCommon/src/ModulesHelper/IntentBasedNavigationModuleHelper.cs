@@ -470,7 +470,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             subroutines.AppendLine($"{MetadataProcedureVariables.ParameterRealm.Name} = new()");
             subroutines.AppendLine($"{MetadataProcedureVariables.ParameterRealm.Name}.Name = !\"{GetParameterRealmNameForDomain(d)}\"");
             // Instructions are emitted only when the domain description property is not blank.
-            string description = PropertyDefinitions.IntentbasedNavigation.DomainDescriptionForLLMProperty.Instance.GetValue((IPropertyBag)d);
+            string description = PropertyDefinitions.IntentbasedNavigation.DomainDescriptionForLLMProperty.Instance.GetValue(d);
             if (!string.IsNullOrWhiteSpace(description))
             {
                 subroutines.AppendLine($"{MetadataProcedureVariables.ParameterRealm.Name}.Instructions = !{Strings.DelimitText(description)}");
@@ -479,7 +479,7 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             // with descriptions quoted through DelimitText.
             subroutines.AppendLine($"{MetadataProcedureVariables.ParameterRealm.Name}.DescriptionMapper = !\"\"");
             subroutines.AppendLine($"{MetadataProcedureVariables.ParameterRealm.Name}.FeedbackMsgUsage = ParameterRealmUsageInFeedbackMessage.MappedDescription");
-            foreach (Artech.Genexus.Common.CustomTypes.EnumValue element in ((PropertiesObject)d).GetPropertyValue<Artech.Genexus.Common.CustomTypes.EnumValues>("IDEnumDefinedValues").Values)
+            foreach (Artech.Genexus.Common.CustomTypes.EnumValue element in d.GetPropertyValue<Artech.Genexus.Common.CustomTypes.EnumValues>("IDEnumDefinedValues").Values)
             {
                 subroutines.AppendLine($"{MetadataProcedureVariables.KnownValue.Name} = new()");
                 subroutines.AppendLine($"{MetadataProcedureVariables.KnownValue.Name}.Value = !\"{element.Value}\"");

@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 				IImportAction ImportFromCSV = GetImportFromCsvStandardAction(ResolverHelper.GetModel(properties));
 				// Takes the standard Import from CSV action's policy; Stop is used when that
 				// action or its policy is absent.
-				value = (ImportErrorManagementPolicyOptions)(ImportFromCSV?.ImportErrorManagementPolicy ?? ImportErrorManagementPolicyOptions.StopOnError);
+				value = ImportFromCSV?.ImportErrorManagementPolicy ?? ImportErrorManagementPolicyOptions.StopOnError;
 				return true;
 			}
 

@@ -44,7 +44,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 		{
 			public bool GetDefaultValue(IPropertyBag properties, out object value)
 			{
-				value = (LanviRaStatus)(SELDAZOGeneralSettings.IsSaved(PropertyBag.Model(properties)) ? LanviRaStatus.Active : LanviRaStatus.Inactive);
+				value = SELDAZOGeneralSettings.IsSaved(PropertyBag.Model(properties)) ? LanviRaStatus.Active : LanviRaStatus.Inactive;
 				return true;
 			}
 

@@ -53,7 +53,7 @@ namespace Jalnora.SELDAZO.Common.Report
 			_iSecurity = security;
 			_exportStandardAction = (IExportStandardAction)GlobalSettings.GetExportStandardAction(model);
 			_model = model;
-			_exportHelper = (IBaseReportHelper)_iGrid.GetReportHelper(ReportTypes.Export);
+			_exportHelper = _iGrid.GetReportHelper(ReportTypes.Export);
 			_IncrementCellRow = true;
 		}
 
@@ -597,7 +597,7 @@ namespace Jalnora.SELDAZO.Common.Report
 
 		private void AppendGenericFiltersPrintCode(StringBuilder sb)
 		{
-			SELDAZOGeneralSettings properties = (SELDAZOGeneralSettings)SELDAZOGeneralSettings.Get(_model);
+			SELDAZOGeneralSettings properties = SELDAZOGeneralSettings.Get(_model);
 
 			sb.AppendLine("If not &" + _iGrid.Filters.GenericFilterVariableName + ".IsEmpty()");
 			sb.AppendLine("&ExcelDocument.Cells(&CellRow, &FirstColumn + 0).Bold = True");
@@ -627,7 +627,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				}
 				else if (item.FilterType == FilterType.DateRange || item.FilterType == FilterType.NumericRange)
 				{
-					properties = (SELDAZOGeneralSettings)SELDAZOGeneralSettings.Get(_model);
+					properties = SELDAZOGeneralSettings.Get(_model);
 					delimiter = properties.GetPropertyValue<string>("DateRangeSeparatorText");
 					// The row is printed when either end of the range is set. The other end then
 					// shows as its empty ToString() value.
@@ -706,8 +706,8 @@ namespace Jalnora.SELDAZO.Common.Report
 
 		protected void GetFilterDescriptionValue(IFilterAttribute filterAttribute, StringBuilder result)
 		{
-			Attribute attribute = (Attribute)filterAttribute.GetItemValue();
-			Attribute descriptionAttribute = (Attribute)filterAttribute.GetItemDescription();
+			Attribute attribute = filterAttribute.GetItemValue();
+			Attribute descriptionAttribute = filterAttribute.GetItemDescription();
 			string dataSourceFrom = filterAttribute.GetDataSourceFrom().ToString();
 			// Attribute lookup is used only for a value and description attribute pair that is not
 			// data-provider based. The ControlInfo conditions are split on ';', and blank pieces
@@ -893,7 +893,7 @@ namespace Jalnora.SELDAZO.Common.Report
 				// Check boxes show the configured checked and unchecked texts. Other booleans show
 				// their domain's true and false values when the control type is the default, and
 				// ToString() otherwise.
-				SELDAZOGeneralSettings properties = (SELDAZOGeneralSettings)SELDAZOGeneralSettings.Get(_model);
+				SELDAZOGeneralSettings properties = SELDAZOGeneralSettings.Get(_model);
 				result = "iif(" + name + ", \"" + properties.GetPropertyValue<string>("CheckBoxCheckedDescription") + "\", \"" + properties.GetPropertyValue<string>("CheckBoxUnchedkedDescription") + "\")";
 			}
 			else if (type.Type == eDBType.BOOLEAN && controlType == default(LanviRaControlType_Enum) && Jalnora.SELDAZO.Common.Helpers.Helpers.Item.HasTrueAndFalseValue(type, out trueValue, out falseValue))
@@ -1015,8 +1015,8 @@ namespace Jalnora.SELDAZO.Common.Report
 		{
 			string value;
 			string expression;
-			Attribute valueAttribute = (Attribute)filterAttribute.GetItemValue();
-			Attribute descriptionAttribute = (Attribute)filterAttribute.GetItemDescription();
+			Attribute valueAttribute = filterAttribute.GetItemValue();
+			Attribute descriptionAttribute = filterAttribute.GetItemDescription();
 			if (valueAttribute != null && descriptionAttribute != null)
 			{
 				sb.AppendLine("For Each");

@@ -114,8 +114,8 @@ public class ExportToExcel : ReportBase
 	/// </summary>
 	public override void SetProperties(Artech.Architecture.Common.Objects.KBObject generatedObject)
 	{
-		((Artech.Common.Properties.PropertiesObject)generatedObject).ResetProperty("IsMain");
-		((Artech.Common.Properties.PropertiesObject)generatedObject).ResetProperty("CALL_PROTOCOL");
+		generatedObject.ResetProperty("IsMain");
+		generatedObject.ResetProperty("CALL_PROTOCOL");
 	}
 
 	/// <summary>
@@ -449,7 +449,7 @@ public class ExportToExcel : ReportBase
 				Artech.Genexus.Common.Objects.DataProvider valuesDataProvider = filterItem.GetValuesDataProvider();
 				// For a data provider source, the cell type is taken from the description item of
 				// the provider's output SDT rather than from the filter's own type.
-				typedObject = (((Artech.Common.Properties.PropertiesObject)valuesDataProvider).GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(valuesDataProvider.Model) as Artech.Genexus.Common.Objects.SDT).SDTStructure.Root.GetItem(filterItem.GetDataProviderItemDescription()) as Artech.Genexus.Common.Parts.SDT.SDTItem;
+				typedObject = (valuesDataProvider.GetPropertyValue<Artech.Architecture.Common.Objects.KBObjectReference>("OutputSDT").GetKBObject(valuesDataProvider.Model) as Artech.Genexus.Common.Objects.SDT).SDTStructure.Root.GetItem(filterItem.GetDataProviderItemDescription()) as Artech.Genexus.Common.Parts.SDT.SDTItem;
 			}
 			else
 			{

@@ -73,7 +73,7 @@ namespace Jalnora.SELDAZO.Common.Report
 		{
 			// Left margin is the X of the RowTitles control; 10 when the block or control is
 			// absent.
-			get { return (int?)GetPrintBlockDefinition(PrintBlockNames.RowTitles)?.GetControl(ControlNames.RowTitles)?.ReportElement.X ?? 10; }
+			get { return (GetPrintBlockDefinition(PrintBlockNames.RowTitles)?.GetControl(ControlNames.RowTitles)?.ReportElement.X) ?? 10; }
 		}
 
 		public int RightMargin

@@ -22,9 +22,9 @@ namespace Jalnora.SELDAZO.Common.Resolvers
         {
             // Assumes the property bag is a PropertyManager owned by pattern element attributes.
             // Any other owner throws on the cast or on a null member.
-            Image image = Image.Get(((KBObject)((properties as Artech.Common.Properties.PropertyManager).
+            Image image = Image.Get(((properties as PropertyManager).
                 Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes).Element.
-                Instance).Model, imageName);
+                Instance.Model, imageName);
 
             return image != null? new KBObjectReference(image.Key) : null;
         }

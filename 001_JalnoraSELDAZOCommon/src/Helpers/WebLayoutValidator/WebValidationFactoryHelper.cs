@@ -20,21 +20,21 @@ namespace Jalnora.SELDAZO.Common.Helpers.WebLayoutValidator
             switch (layoutType)
             {
                 case LayoutType_Enum.WorkWith:
-                    return (isAbstract ? (BaseLayoutValidator)ResponsiveWWLayoutValidator.GetInstance() : WWLayoutValidator.GetInstance());
+                    return (isAbstract ? ResponsiveWWLayoutValidator.GetInstance() : WWLayoutValidator.GetInstance());
                 case LayoutType_Enum.SubWorkWith:
-                    return (isAbstract ? (BaseLayoutValidator)ResponsiveSubWWValidator.GetInstance() : SubWwLayoutValidator.GetInstance());
+                    return (isAbstract ? ResponsiveSubWWValidator.GetInstance() : SubWwLayoutValidator.GetInstance());
                 case LayoutType_Enum.General:
-                    return (isAbstract ? (BaseLayoutValidator)ResponsiveGeneralLayoutValidator.GetInstance() : GeneralLayoutValidator.GetInstance());
+                    return (isAbstract ? ResponsiveGeneralLayoutValidator.GetInstance() : GeneralLayoutValidator.GetInstance());
                 case LayoutType_Enum.EntityManager:
-                    return (isAbstract ? (BaseLayoutValidator)ResponsiveEntityManagerLayoutValidator.GetInstance() : EntityManagerLayoutValidator.GetInstance());
+                    return (isAbstract ? ResponsiveEntityManagerLayoutValidator.GetInstance() : EntityManagerLayoutValidator.GetInstance());
                 case LayoutType_Enum.Prompt:
-                    return (isAbstract ? (BaseLayoutValidator)ResponsivePromptValidator.GetInstance() : PromptLayoutValidator.GetInstance());
+                    return (isAbstract ? ResponsivePromptValidator.GetInstance() : PromptLayoutValidator.GetInstance());
                 case LayoutType_Enum.TwoPaneWorkWith:
-                    return (isAbstract ? (BaseLayoutValidator)ResponsiveWWMasterDetailValidator.GetInstance() : MasterDetailWWLayoutValidator.GetInstance());
+                    return (isAbstract ? ResponsiveWWMasterDetailValidator.GetInstance() : MasterDetailWWLayoutValidator.GetInstance());
                 case LayoutType_Enum.TwoPaneSubWorkWith:
-                    return (isAbstract ? (BaseLayoutValidator)ResponsiveSubWWMasterDetailValidator.GetInstance() : MasterDetailSubWWLayoutValidator.GetInstance());
+                    return (isAbstract ? ResponsiveSubWWMasterDetailValidator.GetInstance() : MasterDetailSubWWLayoutValidator.GetInstance());
                 case LayoutType_Enum.WebPanelDesigner:
-                    return (isAbstract ? (BaseLayoutValidator)ResponsivePELRETECValidator.GetInstance() : PELRETECLayoutValidator.GetInstance());
+                    return (isAbstract ? ResponsivePELRETECValidator.GetInstance() : PELRETECLayoutValidator.GetInstance());
                 case LayoutType_Enum.WizardLayout:
                     return ResponsiveBasicWizardLayoutValidator.GetInstance();
                 case LayoutType_Enum.GridSettings:

@@ -116,7 +116,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
 
 					// The data provider must return a collection and the SDT must be named exactly
 					// "CalendarItem"; the name comparison is case-sensitive.
-					if (dataProviderObject == null || !((PropertiesObject)dataProviderObject).GetPropertyValue<bool>("OutputCollection") || DataProviderPropertyBase.GetReturnSDTName(properties) != "CalendarItem")
+					if (dataProviderObject == null || !dataProviderObject.GetPropertyValue<bool>("OutputCollection") || DataProviderPropertyBase.GetReturnSDTName(properties) != "CalendarItem")
 					{
 						output.Add(new OutputError(Messages.CalendarDataproviderMustReturnCalendarItemCollection, MessageLevel.Error, position));
 						valid = false;

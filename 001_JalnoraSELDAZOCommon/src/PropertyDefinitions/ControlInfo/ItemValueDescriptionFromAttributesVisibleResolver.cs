@@ -21,7 +21,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 		public bool IsVisible(IPropertyBag properties)
 		{
 			LanviRaControlType_Enum controlType = GetControlType(properties);
-			if ((int)GetDatasourceFromProperty().GetValue(properties) != (int)ControlDataSourceFrom_Enum.Attributes)
+			if (GetDatasourceFromProperty().GetValue(properties) != (int)ControlDataSourceFrom_Enum.Attributes)
 			{
 				return false;
 			}
