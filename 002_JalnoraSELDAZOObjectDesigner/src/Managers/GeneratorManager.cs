@@ -335,7 +335,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Managers
         public TData GetSettingsProperties<TData>(KBModel model) where TData : BaseDesignerNodeSettings
         {
             var data = _settings as TData;
-            BaseDesignerNodeSettings designerNode = data as BaseDesignerNodeSettings;
+            BaseDesignerNodeSettings designerNode = data;
             if (designerNode != null)
             {
                 designerNode.SetKBObject(this, model);
@@ -391,7 +391,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Managers
             // Version throw, and no resource is then reported.
             foreach (ResourceDefAttribute att in GetResourcesDefinitionAttributes().Where(r => r.GeneratorId == this.Id))
             {
-                string xpzCurrentVersion = ((Artech.Common.Properties.PropertiesObject)model).GetPropertyValue<string>(att.GetResourcePropertyName());
+                string xpzCurrentVersion = model.GetPropertyValue<string>(att.GetResourcePropertyName());
                 if (new Version(xpzCurrentVersion) < att.Version)
                 {
                     outdatedResources.Add(att);

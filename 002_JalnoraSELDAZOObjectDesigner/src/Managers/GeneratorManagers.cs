@@ -45,7 +45,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Managers
                     IGeneratorEntryPoint entrypoint = entrypointType.GetConstructor(new Type[0]).Invoke(new object[0]) as IGeneratorEntryPoint;
                     // Two entry points with the same Id make Add throw, and the second one is
                     // logged and skipped. Its assembly is then not passed to TypeLoader.
-                    _Generators.Add(entrypoint.Id, (IGeneratorManager)new GeneratorManager(entrypoint));
+                    _Generators.Add(entrypoint.Id, new GeneratorManager(entrypoint));
                     TypeLoader.AddAssembly(entrypointType.Assembly);
                 }
                 catch (System.Exception ex)

@@ -88,7 +88,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 						
 		public KBObject GetKBObject(KBModel model)
 		{
-			return KBObject.Get(model, this.ObjKey) as KBObject;
+			return KBObject.Get(model, this.ObjKey);
 		}
 
 		public ITypedObject GetTypedObject(KBModel model)

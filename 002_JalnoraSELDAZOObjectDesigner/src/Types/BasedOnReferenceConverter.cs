@@ -44,10 +44,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 		{
 			ArrayList list = new ArrayList();
 			// The null entry comes first so "(none)" can be chosen.
-			list.Add(new BasedOnReference((EntityKey)null));
-			KBModel model = (KBModel)ConverterHelper.GetModelFromContext(context);
+			list.Add(new BasedOnReference(null));
+			KBModel model = ConverterHelper.GetModelFromContext(context);
 
-			foreach (Domain dom in ((DataTypeProvider) DataTypeProvider.GetProvider(model)).GetDomainsTypes(model,Artech.Common.Properties.PropertiesObject.GetFrom(context.Instance).GetType()))
+			foreach (Domain dom in DataTypeProvider.GetProvider(model).GetDomainsTypes(model,Artech.Common.Properties.PropertiesObject.GetFrom(context.Instance).GetType()))
 			{
 				list.Add(new BasedOnReference(dom.Key));
 			}
@@ -68,7 +68,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 
 		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
 		{
-			KBModel model = (KBModel)ConverterHelper.GetModelFromContext(context);
+			KBModel model = ConverterHelper.GetModelFromContext(context);
 
 			BasedOnReference basedOnReference = value as BasedOnReference;
 			if (basedOnReference == null) 
@@ -110,7 +110,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 		{
 			string name = GetName(model, basedOnRef);
 			object dom = Domain.Get(model, GetQualifiedNameFromDomainFullName(name));
-			Attribute attr = (Attribute)Attribute.Get(model, name);
+			Attribute attr = Attribute.Get(model, name);
 			return (dom != null) && (attr!= null);
 		}
 
@@ -119,7 +119,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 			if ((basedOnRef == null) ||(basedOnRef.ObjKey == null))
 				return "(none)";
 
-			KBObject obj = (KBObject) KBObject.Get(model, basedOnRef.ObjKey);
+			KBObject obj = KBObject.Get(model, basedOnRef.ObjKey);
 			if(obj == null)
 				return "(none)";
 			
@@ -141,7 +141,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 				return null;
 			}
 
-			KBModel model = (KBModel)ConverterHelper.GetModelFromContext(context);
+			KBModel model = ConverterHelper.GetModelFromContext(context);
 			if (!(value is string || value is KMString || (value is StringStorage)))
 			{
 				return null;
@@ -166,7 +166,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 				// Unknown type GUIDs fall through to the name lookup below.
 				if (new Guid(tokens[0]) == typeof(Attribute).GUID)
 				{
-					Attribute attribute = (Attribute)Attribute.Get(model, int.Parse(tokens[1]));
+					Attribute attribute = Attribute.Get(model, int.Parse(tokens[1]));
 					if (attribute!=null)
 					{
 						return new BasedOnReference(attribute.Key);
@@ -175,7 +175,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 				}
 				if (new Guid(tokens[0]) == typeof(Domain).GUID)
 				{
-					Domain domain = (Domain)Domain.Get(model, int.Parse(tokens[1]));
+					Domain domain = Domain.Get(model, int.Parse(tokens[1]));
 					if (domain!=null)
 					{
 						return new BasedOnReference(domain.Key);
@@ -196,7 +196,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 			if (tokens[0].ToLowerInvariant() == "domain")
 			{
 				QualifiedName qname = GetQualifiedNameFromDomainFullName(tokens[1]);
-				Domain domain = (Domain)Domain.Get(model,qname);							
+				Domain domain = Domain.Get(model, qname);							
 				if (domain!=null)
 				{
 					return new BasedOnReference(domain.Key);
@@ -206,7 +206,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types
 			}
 			if (tokens[0].ToLowerInvariant() == "attribute")
 			{
-				Attribute attribute = (Attribute)Attribute.Get(model,tokens[1]);
+				Attribute attribute = Attribute.Get(model, tokens[1]);
 				if (attribute!=null)
 				{
 					return new BasedOnReference(attribute.Key);
