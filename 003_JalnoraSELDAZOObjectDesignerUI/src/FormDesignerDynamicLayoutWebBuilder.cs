@@ -35,7 +35,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI
                 Parent = parent.Object
             };
             // The category is optional; the casts compare as KBObject.
-            if ((KBObject)inCategory != (KBObject)null)
+            if (inCategory != null)
             {
                 wp.AddCategory(inCategory);
             }

@@ -77,8 +77,8 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
             opt.MultipleSelection = false;
             opt.ObjectTypes.Add(KBObjectDescriptor.Get(ObjClass.Attribute));
             selObj.CreateDialog(opt);
-            ((Form)selObj).ShowDialog();
-            if (((Form)selObj).DialogResult == DialogResult.OK)
+            selObj.ShowDialog();
+            if (selObj.DialogResult == DialogResult.OK)
             {
                 this.AddKBObjectReference(new Artech.Architecture.Common.Objects.KBObjectReference(selObj.SelectedObject));
             }

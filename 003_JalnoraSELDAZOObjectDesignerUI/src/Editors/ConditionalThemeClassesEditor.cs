@@ -45,7 +45,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Editors
                 BaseDesignerNode designerNode = ((BaseDesignerNodeAttributes)context.Instance).Node;
                 // The theme comes from the "Theme" property of the KB object that owns the node's
                 // form designer part.
-                ThemeWebReference theme = ((KBObjectPart)designerNode.FormDesignerPart).KBObject.GetPropertyValue<ThemeWebReference>("Theme");
+                ThemeWebReference theme = designerNode.FormDesignerPart.KBObject.GetPropertyValue<ThemeWebReference>("Theme");
                 return new StyleObject(theme.GetKBObject(designerNode.Model));
             }
             // Outside a designer node there is no theme, so callers must handle null.

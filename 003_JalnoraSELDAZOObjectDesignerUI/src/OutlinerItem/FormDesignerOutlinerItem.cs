@@ -64,7 +64,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem
             this.Parent._outlinerItems.Insert(e.Node.Index, new FormDesignerOutlinerItem(e.Node, _editor, this.Parent));
             Detach();
 
-            ((Artech.Common.Properties.PropertiesObject)e.Node.Attributes).ResetProperty("OnParentChange");
+            e.Node.Attributes.ResetProperty("OnParentChange");
 		}
 
 		/// <summary>
@@ -91,9 +91,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem
 		{
 			// Index events arrive on the parent node, so the insertion goes into this item's own
 			// list.
-			_outlinerItems.Insert(e.Index, new FormDesignerOutlinerItem((BaseDesignerNode) e.NewNode, _editor, this));
-			((Artech.Common.Properties.PropertiesObject)e.ParentNode.Attributes).ResetProperty("OnAddOrRemoveNode");
-            ((Artech.Common.Properties.PropertiesObject)e.NewNode.Attributes).ResetProperty("OnParentChange");
+			_outlinerItems.Insert(e.Index, new FormDesignerOutlinerItem(e.NewNode, _editor, this));
+			e.ParentNode.Attributes.ResetProperty("OnAddOrRemoveNode");
+            e.NewNode.Attributes.ResetProperty("OnParentChange");
 		}
 
 		private void DataNode_OnRemoveNode(object sender, OnRemoveNodeArgs e)
@@ -105,7 +105,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem
             _outlinerItems.RemoveAt(e.Index);
             //Reload outliner to change the node order
             UIServices.Outliner.Reload(_editor);
-            ((Artech.Common.Properties.PropertiesObject)e.ParentNode.Attributes).ResetProperty("OnAddOrRemoveNode");
+            e.ParentNode.Attributes.ResetProperty("OnAddOrRemoveNode");
 		}
 
 		internal BaseDesignerNode DataNode

@@ -67,7 +67,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.Settings
 				{
 					m_data = BaseDesignerNodeSettingsAttributes.GetDesignerObject(model, genManager);
 				}
-				return (BaseDesignerNodeSettingsAttributes)m_data;
+				return m_data;
 			}
 
 			public override string Name
