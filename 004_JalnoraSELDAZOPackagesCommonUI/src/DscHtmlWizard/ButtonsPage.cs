@@ -30,9 +30,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
         public override void OnActivate()
         {
             Helpers.CheckMasterPage(Result);
-            ((LanviRaPreviewProvider)Result.PreviewProvider).ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(Context.Model);
-            ((LanviRaPreviewProvider)Result.PreviewProvider).ClearSampleComponents();
-            ((LanviRaPreviewProvider)Result.PreviewProvider).AddSampleComponent("General", Result.SelectedWebLayoutSet.NonGridSampleLayout?.FormComponentSample(Context.Model));
+            Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(Context.Model);
+            Result.PreviewProvider.ClearSampleComponents();
+            Result.PreviewProvider.AddSampleComponent("General", Result.SelectedWebLayoutSet.NonGridSampleLayout?.FormComponentSample(Context.Model));
             base.OnActivate();
         }
 

@@ -63,12 +63,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
         {
             Helpers.CheckMasterPage(Result);
 
-            ((LanviRaPreviewProvider)Result.PreviewProvider).ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(Context.Model);
-            ((LanviRaPreviewProvider)Result.PreviewProvider).ColorVariant = Result.SelectedColorVariant;
+            Result.PreviewProvider.ObjectInContentPlaceHolder = Result.SelectedWebLayoutSet.NonGridSampleLayout?.Get(Context.Model);
+            Result.PreviewProvider.ColorVariant = Result.SelectedColorVariant;
 
-            ((LanviRaPreviewProvider)Result.PreviewProvider).ClearSampleComponents();
-            ((LanviRaPreviewProvider)Result.PreviewProvider).AddSampleComponent("General", Result.SelectedWebLayoutSet.NonGridSampleLayout?.FormComponentSample(Context.Model));
-            ((LanviRaPreviewProvider)Result.PreviewProvider).AddSampleComponent("SubWW", Result.SelectedWebLayoutSet.NonGridSampleLayout?.GridComponentSample(Context.Model));
+            Result.PreviewProvider.ClearSampleComponents();
+            Result.PreviewProvider.AddSampleComponent("General", Result.SelectedWebLayoutSet.NonGridSampleLayout?.FormComponentSample(Context.Model));
+            Result.PreviewProvider.AddSampleComponent("SubWW", Result.SelectedWebLayoutSet.NonGridSampleLayout?.GridComponentSample(Context.Model));
 
 
             ((JavascriptMethods)JavascriptMethodsClass).SetColorScheme(Result.SelectedColorScheme);
@@ -264,8 +264,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
                 ColorsPage.Result.SelectedColorVariant = colorVariant;
                 ColorsPage.Result.SelectedBaseColor = baseColor;
                 
-                ((LanviRaPreviewProvider)ColorsPage.Result.PreviewProvider).ColorVariant = ColorsPage.Result.SelectedColorVariant;
-                ((LanviRaPreviewProvider)ColorsPage.Result.PreviewProvider).BaseColor = ColorsPage.Result.SelectedBaseColor;
+                ColorsPage.Result.PreviewProvider.ColorVariant = ColorsPage.Result.SelectedColorVariant;
+                ColorsPage.Result.PreviewProvider.BaseColor = ColorsPage.Result.SelectedBaseColor;
 
                 ChangeColorSchemeColors(colorSchemeName, colorVariant, baseColor);
             }

@@ -29,7 +29,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			get
 			{
 				if (m_html == null)
-					m_html = ((ThemesPageHtml)HtmlPage).PageText;
+					m_html = HtmlPage.PageText;
 				return m_html;
 			}
 		}
@@ -72,19 +72,19 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		public override void OnActivate()
 		{
 			base.OnActivate();
-			Result.EnableBaseColorSelection = ((DesignSystemConfigurationWizard)DesignSystemCfgSettings.Instance).EnableBaseColorSelection.Value;
-			Result.EnableDarkModeSelection = ((DesignSystemConfigurationWizard)DesignSystemCfgSettings.Instance).EnableDarkModeSelection.Value;
-			Result.EnableLanguageSelection = ((DesignSystemConfigurationWizard)DesignSystemCfgSettings.Instance).EnableLanguageSelection.Value;
-			Result.DefaultBaseColor = ((DesignSystemConfigurationWizard)DesignSystemCfgSettings.Instance).DefaultBaseColor;
+			Result.EnableBaseColorSelection = DesignSystemCfgSettings.Instance.EnableBaseColorSelection.Value;
+			Result.EnableDarkModeSelection = DesignSystemCfgSettings.Instance.EnableDarkModeSelection.Value;
+			Result.EnableLanguageSelection = DesignSystemCfgSettings.Instance.EnableLanguageSelection.Value;
+			Result.DefaultBaseColor = DesignSystemCfgSettings.Instance.DefaultBaseColor;
 			// The selected colour and variant are reset to the saved defaults on every activation.
-			Result.SelectedBaseColor = ((DesignSystemConfigurationWizard)DesignSystemCfgSettings.Instance).DefaultBaseColor;
-			Result.DefaultColorVariant = ((DesignSystemConfigurationWizard)DesignSystemCfgSettings.Instance).DefaultColorVariant;
-			Result.SelectedColorVariant = ((DesignSystemConfigurationWizard)DesignSystemCfgSettings.Instance).DefaultColorVariant;
+			Result.SelectedBaseColor = DesignSystemCfgSettings.Instance.DefaultBaseColor;
+			Result.DefaultColorVariant = DesignSystemCfgSettings.Instance.DefaultColorVariant;
+			Result.SelectedColorVariant = DesignSystemCfgSettings.Instance.DefaultColorVariant;
 			if (Result.DscTheme == null)
 			{
-				if (((DesignSystemConfigurationWizard)DesignSystemCfgSettings.Instance).SelectedThemeName != null)
+				if (DesignSystemCfgSettings.Instance.SelectedThemeName != null)
 				{
-					Result.DscTheme = DesignSystemCfg.GetTheme(((DesignSystemConfigurationWizard)DesignSystemCfgSettings.Instance).SelectedThemeName);
+					Result.DscTheme = DesignSystemCfg.GetTheme(DesignSystemCfgSettings.Instance.SelectedThemeName);
 				}
 				if (Result.DscTheme == null)
 				{
@@ -100,7 +100,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			{
 				Thread.Sleep(num);
 			}
-			((JavascriptMethods)((LanviRa.Utils.UI.Controls.WebPage)this).JavascriptMethodsClass).ChangeToTheme(GetThemeIndex(Result.DscTheme.Name) + 1);
+			((JavascriptMethods)this.JavascriptMethodsClass).ChangeToTheme(GetThemeIndex(Result.DscTheme.Name) + 1);
 		}
 
 		private bool IsVisibleTheme(DscTheme x)
@@ -113,7 +113,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			{
 				return true;
 			}
-			if (x.Name == ((DesignSystemConfigurationWizard)DesignSystemCfgSettings.Instance).SelectedThemeName)
+			if (x.Name == DesignSystemCfgSettings.Instance.SelectedThemeName)
 			{
 				return true;
 			}
@@ -134,7 +134,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 			public WebPage Parent
 			{
-				get { return (WebPage)this.Page; }
+				get { return Page; }
 				set { this.Page = (ThemesPage)value; }
 			}
 
@@ -143,7 +143,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			public void ClickTheme(int themeNo)
 			{
 				// Ignores out-of-range numbers and clicks on the theme already selected.
-				if (themeNo >= 1 && themeNo <= ((ThemesPage)Page).Themes.Count && themeNo != SelectedThemeNo)
+				if (themeNo >= 1 && themeNo <= Page.Themes.Count && themeNo != SelectedThemeNo)
 				{
 					this.ChangeToTheme(themeNo);
 				}
@@ -156,18 +156,18 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			public void ChangeToTheme(int themeNo)
 			{
 				SelectedThemeNo = themeNo;
-				var contentFrame = ((WebPage)this.Page).ContentFrame;
+				var contentFrame = Page.ContentFrame;
 				if (contentFrame != null)
 				{
-					contentFrame.ExecuteJavaScriptAsync(string.Format("setDesignSystemPreviews({0}, [{1}])", SelectedThemeNo - 1, string.Join(",", from f in ((ThemesPage)this.Page).Themes[SelectedThemeNo - 1].SampleImageFiles
+					contentFrame.ExecuteJavaScriptAsync(string.Format("setDesignSystemPreviews({0}, [{1}])", SelectedThemeNo - 1, string.Join(",", from f in Page.Themes[SelectedThemeNo - 1].SampleImageFiles
 																																select "'" + FileUtils.FileToUrl(f) + "'")), "about:blank", 1);
 				}
-				DscResult.DscTheme = ((ThemesPage)this.Page).Themes[SelectedThemeNo - 1];
+				DscResult.DscTheme = Page.Themes[SelectedThemeNo - 1];
 			}
 
 			public void setShowDeprecatedStyles(bool value)
 			{
-				((ThemesPage)Page).ShowDeprecatedStyles = value;
+				Page.ShowDeprecatedStyles = value;
 			}
 
 			public JavascriptMethods()

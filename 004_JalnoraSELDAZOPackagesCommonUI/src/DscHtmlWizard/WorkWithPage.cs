@@ -84,9 +84,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 				CurrentWorkWithNo = workWithNo;
 				// Converts back to a zero-based index, e.g. number 3 selects the set at index 2.
 				Page.Result.SelectedWebLayoutSet = Page.Result.DscTheme.GetWebLayoutSet(CurrentWorkWithNo - 1);
-				((LanviRaPreviewProvider)Page.Result.PreviewProvider).ObjectInContentPlaceHolder =
+				Page.Result.PreviewProvider.ObjectInContentPlaceHolder =
                     Page.Result.SelectedWebLayoutSet.GridSampleLayout.Get(Context.Model);
-				((LanviRaPreviewProvider)Page.Result.PreviewProvider).ClearSampleComponents();
+				Page.Result.PreviewProvider.ClearSampleComponents();
 				// Shows the wait content in the preview frame before the slower preview rebuild
 				// replaces it.
 				Page.SetWaitHtml(Page.PreviewFrame);

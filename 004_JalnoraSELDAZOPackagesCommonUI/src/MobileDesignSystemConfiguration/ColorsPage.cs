@@ -145,7 +145,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 				}
 
 				string serializedObject = JsonConvert.SerializeObject(data);
-				((WebPage)ColorsPage).RaiseEvent("colorSchemeChanged", serializedObject);
+				ColorsPage.RaiseEvent("colorSchemeChanged", serializedObject);
 
 				UpdatePreview();
 			}

@@ -48,8 +48,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
             {
                 // Assumes the container's Result is MobileDSCOptions; any other type throws
                 // InvalidCastException.
-                get { return ((MobileDSCOptions)Page.MobileDSCContainer.Result).MenuObjectName; }
-                set { ((MobileDSCOptions)Page.MobileDSCContainer.Result).MenuObjectName = value; }
+                get { return Page.MobileDSCContainer.Result.MenuObjectName; }
+                set { Page.MobileDSCContainer.Result.MenuObjectName = value; }
             }
 
             public void SelectMenu(string objectName)
@@ -70,7 +70,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
                     // On cancel the previous image path and preview stay as they were.
                     if (fileDialog.ShowDialog() == DialogResult.OK)
                     {
-                        ((MobileDSCOptions)Page.MobileDSCContainer.Result).AppIconMenuImagePath = fileDialog.FileName;
+                        Page.MobileDSCContainer.Result.AppIconMenuImagePath = fileDialog.FileName;
                         UpdatePreview();
                     }
                 });
@@ -84,7 +84,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
                     // current icon is kept.
                     if (GenexusUIServices.SelectImage.SelectImage(Context.Model, out LocalizableImageReference localizableImageReference) && localizableImageReference.EntityKey != null)
                     {
-                        ((MobileDSCOptions)Page.MobileDSCContainer.Result).AppIconMenuObject = localizableImageReference;
+                        Page.MobileDSCContainer.Result.AppIconMenuObject = localizableImageReference;
                             UpdatePreview();
                     }
                 });
@@ -93,7 +93,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
             /// <summary>
             /// Rebuilds the whole preview from the current options and model on every change.
             /// </summary>
-            public void UpdatePreview() => Page.SetHtml(MobileDSCController.GetPreview((MobileDSCOptions)Page.MobileDSCContainer.Result, UIServices.KB.CurrentModel), Page.PreviewFrame);
+            public void UpdatePreview() => Page.SetHtml(MobileDSCController.GetPreview(Page.MobileDSCContainer.Result, UIServices.KB.CurrentModel), Page.PreviewFrame);
         }
     }
 }

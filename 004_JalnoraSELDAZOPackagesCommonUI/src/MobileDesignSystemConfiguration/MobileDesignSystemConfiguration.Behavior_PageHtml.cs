@@ -92,7 +92,7 @@ using LanviRa.Utils.UI.HtmlWizard;
 			public void UpdateSelectedPreset()
 			{
 				this.Page.SetHtml(MobileDSCController.GetPreview(this.Page.MobileDSCContainer.Result, Artech.Architecture.UI.Framework.Services.UIServices.KB.CurrentModel), this.Page.PreviewFrame);
-				this.Page.SetText("presetDescription", ((Preset)SelectedPreset).Description);
+				this.Page.SetText("presetDescription", SelectedPreset.Description);
 			}
 		}
 	}

@@ -43,12 +43,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
             /// </summary>
             public void mainProgramNameChanged(string value)
             {
-                ((MobileDSCOptions) OptionsPage.MobileDSCContainer.Result).MainObjectName = value;
+                OptionsPage.MobileDSCContainer.Result.MainObjectName = value;
             }
 
             public void mainProgramDescriptionChanged(string value)
             {
-                ((MobileDSCOptions) OptionsPage.MobileDSCContainer.Result).MainObjectDescription = value;
+                OptionsPage.MobileDSCContainer.Result.MainObjectDescription = value;
             }
 
             /// <summary>
@@ -56,12 +56,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
             /// </summary>
             public void mainProgramOverwriteChecked(bool value)
             {
-                ((MobileDSCOptions) OptionsPage.MobileDSCContainer.Result).OverwriteMainProgram = value;
+                OptionsPage.MobileDSCContainer.Result.OverwriteMainProgram = value;
             }
 
             public void importGAMObjectsChecked(bool value)
             {
-                ((MobileDSCOptions) OptionsPage.MobileDSCContainer.Result).ImportGAMObjects = value;
+                OptionsPage.MobileDSCContainer.Result.ImportGAMObjects = value;
             }
         }
     }
