@@ -612,7 +612,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			{
 				OutputMessages outputMessages = new OutputMessages();
 				if (!Jalnora.SELDAZO.Common.PropertyDefinitions.GeneralSettings.ComponentUserControlProperty.ValidateSelectedUserControl(ComponentUserControl, base.Model, outputMessages,
-					new FormDesignerPosition((BaseDesignerNode)this)))
+					new FormDesignerPosition(this)))
 				{
 					foreach (OutputError e in outputMessages.OfType<OutputError>())
 					{

@@ -58,18 +58,18 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                             // this error is reported and the layout type is not examined.
                             if (!layoutObject.GetPropertyValue<bool>(global::SELDAZO.Packages.SELDAZOCommonProperties.PropertiesConstants.IsLayout))
                             {
-                                output.Add(new OutputError(string.Format(Strings.LayoutIsNotAnAFPanel, layoutObject.Name), MessageLevel.Error, new FormDesignerPosition(this), new UrlPosition(@"http://wiki.example/servlet/hwikibypageid?20802", (string)Strings.NotAllowPramRuleLinkWiki)));
+                                output.Add(new OutputError(string.Format(Strings.LayoutIsNotAnAFPanel, layoutObject.Name), MessageLevel.Error, new FormDesignerPosition(this), new UrlPosition(@"http://wiki.example/servlet/hwikibypageid?20802", Strings.NotAllowPramRuleLinkWiki)));
                             }
                             else if (layoutObject.GetPropertyValue<LayoutType_Enum>("LanviRa_LayoutType") == global::SELDAZO.Packages.SELDAZOCommonProperties.LayoutType_Enum.ResponsiveLayout)
                             {
                                 if (WebFormGenerator == WebFormGenerators_Enum.AF)
                                 {
-                                    output.Add(new OutputError(Strings.ResponsiveInUsingLogicError, MessageLevel.Error, new FormDesignerPosition(this), new UrlPosition(@"http://wiki.example/servlet/hwikibypageid?20802", (string)Strings.NotAllowPramRuleLinkWiki)));
+                                    output.Add(new OutputError(Strings.ResponsiveInUsingLogicError, MessageLevel.Error, new FormDesignerPosition(this), new UrlPosition(@"http://wiki.example/servlet/hwikibypageid?20802", Strings.NotAllowPramRuleLinkWiki)));
                                 }
                             }
                             else if (WebFormGenerator == WebFormGenerators_Enum.SmoothUI)
                             {
-                                output.Add(new OutputError(Strings.ResponsiveNotInUsingLogicError, MessageLevel.Error, new FormDesignerPosition(this), new UrlPosition(@"http://wiki.example/servlet/hwikibypageid?20802", (string)Strings.NotAllowPramRuleLinkWiki)));
+                                output.Add(new OutputError(Strings.ResponsiveNotInUsingLogicError, MessageLevel.Error, new FormDesignerPosition(this), new UrlPosition(@"http://wiki.example/servlet/hwikibypageid?20802", Strings.NotAllowPramRuleLinkWiki)));
                             }
                         }
                     }
@@ -128,7 +128,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 // This error carries only a wiki link, with no designer position. It is reported
                 // against the panel's reference name.
                 output.Add(new OutputError(string.Format(Strings.NotAllowPramRuleInsideSlot, this.Panel.Name), MessageLevel.Error,
-                    new UrlPosition(@"http://wiki.example/servlet/wiki?21515", (string)Strings.NotAllowPramRuleLinkWiki)));
+                    new UrlPosition(@"http://wiki.example/servlet/wiki?21515", Strings.NotAllowPramRuleLinkWiki)));
 
                 return false;
             }

@@ -49,7 +49,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 case "WebFormGenerator":
                     // The default generator follows the knowledge base object's responsive
                     // setting: Responsive when it is activated, Standard otherwise.
-                    bool IsResponsiveLayoutActivated = LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.IsResponsive((KBObject)this.KBObject);
+                    bool IsResponsiveLayoutActivated = LanviRa.Utils.PropertiesDefinition.WebFormDefaultsProperty.IsResponsive(KBObject);
                     value = IsResponsiveLayoutActivated ? WebFormGenerators_Enum.Responsive : WebFormGenerators_Enum.Standard;
                     return true;
                 case "IncludeInMenu":

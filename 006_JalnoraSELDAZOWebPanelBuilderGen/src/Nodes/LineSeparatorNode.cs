@@ -568,7 +568,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		internal void AppendUserControlLoadCode(StringBuilder sb)
 		{
 			WebFormNode webForm = this.FormDesignerPart.RootElement as WebFormNode;
-			string completeVariableName = (string)webForm.GetVariableNameFromId("LineSeparatorControlsListItem");
+			string completeVariableName = webForm.GetVariableNameFromId("LineSeparatorControlsListItem");
 			// Emits generated source for one list item. The item is created, then its fields are
 			// set, and only then is it added to the list.
 			sb.AppendLine(string.Format("&{0} = new()", completeVariableName));

@@ -972,7 +972,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 var = new Variable(varPart);
                 // The Item variable takes the level named after the SDT plus "Item", so the SDT's
                 // collection item has to be named that way.
-                VariableDefinitionHelper.DefineVariableOnSDTOrBCLevel(var, sdt, (sdt as SDT).Name + "Item");
+                VariableDefinitionHelper.DefineVariableOnSDTOrBCLevel(var, sdt, sdt.Name + "Item");
                 yield return new FormVariable(var, VariablesInternalId.Item);
 
                 // The XML variable holds the serialized collection between requests, so it needs a

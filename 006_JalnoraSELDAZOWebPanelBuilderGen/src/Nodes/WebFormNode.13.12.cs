@@ -165,7 +165,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						continue;
 					}
 
-					XmlNode gridTable = (XmlNode)gridTables[0];
+					XmlNode gridTable = gridTables[0];
 					// The lone child replaces its wrapper in the same position, so the wrapper's
 					// attributes are dropped and the child moves up one level.
 					table.ParentNode.ReplaceChild(gridTable, table);

@@ -113,7 +113,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				return (string)GetControlNameFromId("PopOverUserControlName");
+				return GetControlNameFromId("PopOverUserControlName");
 			}
 		}
 
@@ -121,7 +121,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				return (string)GetControlNameFromId("PopOverWebComponent");
+				return GetControlNameFromId("PopOverWebComponent");
 			}
 		}
 
@@ -129,7 +129,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				return (string)GetControlNameFromId("PopOverSection");
+				return GetControlNameFromId("PopOverSection");
 			}
 		}
 
@@ -137,7 +137,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				return (string)GetVariableNameFromId("PopOverControlsSDT");
+				return GetVariableNameFromId("PopOverControlsSDT");
 			}
 		}
 
@@ -145,7 +145,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				return (string)GetVariableNameFromId("PopOverControlsSDTItem");
+				return GetVariableNameFromId("PopOverControlsSDTItem");
 			}
 		}
 
@@ -153,7 +153,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		{
 			get
 			{
-				return (string)GetVariableNameFromId("PopOverSelectedUrl");
+				return GetVariableNameFromId("PopOverSelectedUrl");
 			}
 		}
 

@@ -58,7 +58,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                         if (node is GridNode && node.ShouldIncludeRowSelection())
                         {
-                            string itemSelected = (string)node.GetParameterValueAsString("ItemSelected");
+                            string itemSelected = node.GetParameterValueAsString("ItemSelected");
                             // Emits a header checkbox as the selection column's title, so one
                             // click toggles every row's checkbox; the column name is passed to
                             // checkallgrid inside quotes so the script can find that column.

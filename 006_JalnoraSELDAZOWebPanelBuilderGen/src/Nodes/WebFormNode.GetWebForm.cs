@@ -85,7 +85,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// must be matched by a DivEnd and the table must be closed, or LoadXml throws.
 			if(HasConditionalConfirm())
 			{
-				WebPanelDesignerSettings graphicOptions = ((FormDesignerPart)this.FormDesignerPart).GetSettingsProperties<WebPanelDesignerSettings>();
+				WebPanelDesignerSettings graphicOptions = FormDesignerPart.GetSettingsProperties<WebPanelDesignerSettings>();
 				variableCollector = new StringBuilder();
 				variableCollector.Append(WebForm.BeginTable(GetControlNameFromId("TableConditionalConfirm"), "Table_ConditionalConfirm"));
 				variableCollector.Append("<TR align=\"center\" valign=\"middle\"><TD>");

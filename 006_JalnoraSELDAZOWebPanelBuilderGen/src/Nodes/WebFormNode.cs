@@ -36,8 +36,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			// Security goes through the shared SecurityProperty definition rather than a named
 			// key, so it reads and writes the same stored value as every other node using that
 			// definition.
-			get { return ((Property<bool>)SecurityProperty.Instance).GetValue(Attributes); }
-			set { ((Property<bool>)SecurityProperty.Instance).SetValue(Attributes, value); }
+			get { return SecurityProperty.Instance.GetValue(Attributes); }
+			set { SecurityProperty.Instance.SetValue(Attributes, value); }
 		}
 #endregion //IWebFormGenerator
 #region ISelectWebFormGenerator Members

@@ -132,7 +132,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             // Visibility is re-evaluated when the parent changes. The null default means no wizard
             // main panel is referenced until one is chosen.
-            [DefaultValue((string)null), NodePropertyDefinition, KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.WebPanel)), BaseDesignerNodeVisibleResolver("OnParentChange")]
+            [DefaultValue(null), NodePropertyDefinition, KBObjectReferenceSettings(typeof(Artech.Genexus.Common.Objects.WebPanel)), BaseDesignerNodeVisibleResolver("OnParentChange")]
             public KBObjectReference WizardMainPanel
             {
                 get

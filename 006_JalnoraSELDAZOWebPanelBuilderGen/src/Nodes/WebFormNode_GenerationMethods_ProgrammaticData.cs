@@ -83,7 +83,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 		/// </summary>
 		private void GetWizardSDTFields(BaseCollection<string> plainFields, BaseCollection<string> collectionFields)
 		{
-			SDT sdt = GetMainWizardSDT() as SDT;
+			SDT sdt = GetMainWizardSDT();
 			foreach (ISDTStructureItem item in sdt.Parts.Get<SDTStructurePart>().Root.Items)
 			{
 				if (item.IsLeafItem)

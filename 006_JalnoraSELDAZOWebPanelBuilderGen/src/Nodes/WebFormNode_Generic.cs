@@ -132,11 +132,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             // otherwise does it fall back to the WizardMain node's WizardSDT attribute.
             if (IsInsideWizard())
             {
-                return (string) GetVariableNameFromId("WizardMainSDT");
+                return GetVariableNameFromId("WizardMainSDT");
             }
             if (GetWizardMainNode() != null)
             {
-                return (string) GetWizardMainNode().GetVariableNameFromId("WizardSDT");
+                return GetWizardMainNode().GetVariableNameFromId("WizardSDT");
             }
             return null;
         }
