@@ -27,7 +27,7 @@ namespace GarmeLin.SELDAZO.Common
 		{
 			// The general setting overrides isTitle: when it is on, the contextual title is
 			// returned for both form and column captions.
-			if (((PropertiesObject)SELDAZOGeneralSettings.Get(model)).GetPropertyValue<bool>("UseContextualTitleForDescriptions"))
+			if (SELDAZOGeneralSettings.Get(model).GetPropertyValue<bool>("UseContextualTitleForDescriptions"))
 				return att.ContextualTitleProperty;
 
 			else if (isTitle)

@@ -26,7 +26,7 @@ namespace GarmeLin.SELDAZO.Common
                 }
             }
 
-            return null as TData;
+            return null;
         }
         #endregion
     }

@@ -184,7 +184,7 @@ namespace GarmeLin.SELDAZO.Common
 		{
 			IEnumerable<EntityReference> referencesTo = att.GetReferencesTo();
 			IEnumerable<EntityReference> refsToTransactions = referencesTo.Where(r => r.From.Type == ObjClass.Transaction);
-			IEnumerable<Transaction> transactions = refsToTransactions.Select(r => (Transaction)Transaction.Get(att.Model, r.From.Id));
+			IEnumerable<Transaction> transactions = refsToTransactions.Select(r => Transaction.Get(att.Model, r.From.Id));
 			IEnumerable<Transaction> withDescriptionAttribute = transactions.Where(t => t.Structure.Root.DescriptionAttribute?.Attribute == att);
 			Transaction descriptionTrn = withDescriptionAttribute.FirstOrDefault();
 			return descriptionTrn;

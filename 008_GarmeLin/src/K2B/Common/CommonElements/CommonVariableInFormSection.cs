@@ -485,7 +485,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 }
                 else if (this.GetBasedOn() != null)
                 {
-                    return DatasourceFromProperty.GetDataSourceFrom((string)this.GetBasedOn().GetPropertyValue<string>("DataSourceFrom"));
+                    return DatasourceFromProperty.GetDataSourceFrom(this.GetBasedOn().GetPropertyValue<string>("DataSourceFrom"));
                 }
             }
             return ControlDataSourceFrom_Enum.Values;
@@ -594,7 +594,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         /// </summary>
         public void AppendModalConfirmedCode(StringBuilder sb)
         {
-            if ((this as IDataItemWithControlInfo).IsLanviRaControlWithCreateItemOption())
+            if (this.IsLanviRaControlWithCreateItemOption())
             {
                 CommonControlInfo controlInfo = GetControlInfo();
                 LanviRaExtendedControlsHelper.AppendModalConfirmedCode(sb, controlInfo.ControlType, 

@@ -273,7 +273,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 				{
 					// The cast result is dereferenced directly, so every existing rules element
 					// must carry a LayoutObject that resolves.
-					if (((KBObject)ConvertReferenceToKBObject(entityManagerLayoutRules.Attributes["LayoutObject"].Value, model)).Name == layoutObjectName)
+					if (ConvertReferenceToKBObject(entityManagerLayoutRules.Attributes["LayoutObject"].Value, model).Name == layoutObjectName)
 					{
 						hasLayoutObject = true;
 						break;
@@ -365,7 +365,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 		{
 			foreach (XmlNode entityManagerLayoutRules in layoutNode.SelectNodes("EntityManagerRulesLayout"))
 			{
-				if (((KBObject)ConvertReferenceToKBObject(entityManagerLayoutRules.Attributes["LayoutObject"].Value, model)).Name == layoutObjectName)
+				if (ConvertReferenceToKBObject(entityManagerLayoutRules.Attributes["LayoutObject"].Value, model).Name == layoutObjectName)
 				{
 					XmlAttribute tabbedViewAttribute = entityManagerLayoutRules.Attributes["TabbedViewWebCompoent"];
 					if (tabbedViewAttribute == null || ConvertReferenceToKBObject(tabbedViewAttribute.Value, model) == null)

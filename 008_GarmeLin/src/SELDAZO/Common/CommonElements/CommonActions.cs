@@ -803,7 +803,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements {
 			// Each grouped action is loaded through the matching ActionInActionGroup inside its
 			// group's helper. Groups are matched by group name and actions by action name.
 			foreach (CommonAction action in GetAllActions().Where(a => a.GetActionGroup() != null).Cast<CommonAction>()) {
-				((GetActionGroupHelpers(All).First(hlp => (hlp as ActionGroup).ActionGroupElement.GetName() == action.GetActionGroup().GetName()) as ActionGroup).ActionImplementations.First(hlp => (hlp as ActionInActionGroup).Action.GetName() == action.GetName()) as IActionImplementation).LoadAction(checkSB);
+				((GetActionGroupHelpers(All).First(hlp => (hlp as ActionGroup).ActionGroupElement.GetName() == action.GetActionGroup().GetName()) as ActionGroup).ActionImplementations.First(hlp => hlp.Action.GetName() == action.GetName()) as IActionImplementation).LoadAction(checkSB);
 			}
 		}
 

@@ -183,7 +183,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			string themeClass = GetPropertiesAndThemeForControl(properties);
 			if (!string.IsNullOrWhiteSpace(GetInviteMessage()))
 				properties["inviteMessage"] = GetInviteMessage().ParseQuotesInText();
-			return WebLayoutHelper.Attribute(GetAttributeName(), themeClass, null, (Artech.Packages.Patterns.WorkWithDevices.Copy.InstanceAttributes.ControlInfo)null, properties);
+			return WebLayoutHelper.Attribute(GetAttributeName(), themeClass, null, null, properties);
 		}
 
 		/// <summary>A caller-supplied "ThemeClass" wins over the attribute's own; grid columns get the pattern's column properties.</summary>
@@ -395,7 +395,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		/// </summary>
 		public void VisibilityCode(StringBuilder sb, bool useInRule)
 		{
-			IElementRelativePositionItem item = this as IElementRelativePositionItem;
+			IElementRelativePositionItem item = this;
 			if (item == null || item.GetVisible())
 				return;
 			string semicolon = useInRule ? ";" : string.Empty;

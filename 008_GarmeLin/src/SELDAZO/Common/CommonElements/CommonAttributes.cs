@@ -105,7 +105,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
         public bool GetUseBaseTrn()
         {
-            IGrid c = (IGrid)GetGridObjectElement();
+            IGrid c = GetGridObjectElement();
             return c?.ShouldUseBaseTrn() ?? false;
         }
 

@@ -114,7 +114,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             //we do not need to manage each column differently since it is a simple table
             LanviRaResponsiveSizes responsiveSizes = GetLanviRaResponsiveSizes();
             StringBuilder sb = new StringBuilder();
-            sb.Append(WebLayoutHelper.BeginResponsiveTable((ResponsiveSizes)responsiveSizes, GetGeneratedControlName(),
+            sb.Append(WebLayoutHelper.BeginResponsiveTable(responsiveSizes, GetGeneratedControlName(),
                 GetThemeClass()));
             sb.Append(WebLayoutHelper.BeginTableRow());
 

@@ -145,7 +145,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			Dictionary<string, object> controlProperties = new Dictionary<string, object>();
 			// The item helper must implement ITabularSectionThemeHelper; otherwise the cast yields
 			// null and the StandardThemeClass call below fails.
-			ITabularSectionThemeHelper iIGetItemHelper = GetIGetItemHelper().GetItemHelper(this as IK2BInstanceElement) as ITabularSectionThemeHelper;
+			ITabularSectionThemeHelper iIGetItemHelper = GetIGetItemHelper().GetItemHelper(this as IK2BInstanceElement);
 			UpdateProperties(controlProperties, this.GetEffectiveThemeClass());
 			// Per-row advanced filter controls are made static here, unlike the HTML variant
 			// below, which keeps the control info as it is.
@@ -215,7 +215,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 		internal string GenerateHTMLAdvancedFiltersControlForRow(int row)
 		{
 			Dictionary<string, object> controlProperties = new Dictionary<string, object>();
-			ITabularSectionThemeHelper iIGetItemHelper = GetIGetItemHelper().GetItemHelper(this as IK2BInstanceElement) as ITabularSectionThemeHelper;
+			ITabularSectionThemeHelper iIGetItemHelper = GetIGetItemHelper().GetItemHelper(this as IK2BInstanceElement);
 			UpdateProperties(controlProperties, this.GetEffectiveThemeClass());
 			string themeClass = Helper.MergeProperty(GetThemeClass(), iIGetItemHelper.StandardThemeClass(new Dictionary<string, object>(), this));
 			controlProperties["labelPosition"] = "None";

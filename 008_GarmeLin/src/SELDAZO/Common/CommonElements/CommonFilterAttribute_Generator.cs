@@ -445,12 +445,12 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				// otherwise null is returned. The same rule is repeated in the methods that
 				// follow.
 				if (controlInfoObject.ControlType != LanviRaControlType_Enum.DynamicComboBox || controlInfoObject.InputType == ATT.InputType_Enum.Descriptions)
-					return ControlInfoPropertiesHelper.GetItemDescriptionsAttribute((IControlInfoProperties)controlInfoObject);
+					return ControlInfoPropertiesHelper.GetItemDescriptionsAttribute(controlInfoObject);
 			}
 			else if (GetBasedOn() != null)
 			{
 				// Only an attribute reference is resolved here; a variable reference yields null.
-				AttributeVariableReference descriptionAttributeProperty = ((PropertiesObject)GetBasedOn()).GetPropertyValue<AttributeVariableReference>("ControlItemDescription");
+				AttributeVariableReference descriptionAttributeProperty = GetBasedOn().GetPropertyValue<AttributeVariableReference>("ControlItemDescription");
 				if ((descriptionAttributeProperty != null) && (descriptionAttributeProperty.IsAttribute))
 					return Attribute.Get(GetIK2BInstance().Model, descriptionAttributeProperty.Name);
 			}
@@ -469,7 +469,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				}
 				else if (GetBasedOn() != null)
 				{
-					ParseAttributesList parseAttributesList = ((PropertiesObject)GetBasedOn()).GetPropertyValue<ParseAttributesList>("ControlRestrictedBy");
+					ParseAttributesList parseAttributesList = GetBasedOn().GetPropertyValue<ParseAttributesList>("ControlRestrictedBy");
 					return parseAttributesList?.Data;
 				}
 			}
@@ -483,10 +483,10 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
 			CommonControlInfo controlInfoObject = this.GetControlInfo();
 			if (controlInfoObject != null)
-				return ControlInfoPropertiesHelper.GetItemValuesAttribute((IControlInfoProperties)controlInfoObject);
+				return ControlInfoPropertiesHelper.GetItemValuesAttribute(controlInfoObject);
 			else if (GetBasedOn() != null)
 			{
-				AttributeVariableReference descriptionAttributeProperty = ((PropertiesObject)GetBasedOn()).GetPropertyValue<AttributeVariableReference>("ControlItemValues");
+				AttributeVariableReference descriptionAttributeProperty = GetBasedOn().GetPropertyValue<AttributeVariableReference>("ControlItemValues");
 				if ((descriptionAttributeProperty != null) && (descriptionAttributeProperty.IsAttribute))
 					return Attribute.Get(GetIK2BInstance().Model, descriptionAttributeProperty.Name);
 			}
@@ -506,7 +506,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				}
 				else if (GetBasedOn() != null)
 				{
-					return DatasourceFromProperty.GetDataSourceFrom(((PropertiesObject)GetBasedOn()).GetPropertyValue<string>("DataSourceFrom"));
+					return DatasourceFromProperty.GetDataSourceFrom(GetBasedOn().GetPropertyValue<string>("DataSourceFrom"));
 				}
 			}
 			// Outside the dynamic-with-description branches, the result falls back to
@@ -527,7 +527,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 						return controlInfoObject.DataProviderItemDescriptions;
 				}
 				else if (GetBasedOn() != null)
-					return ((PropertiesObject)GetBasedOn()).GetPropertyValue<string>("DPItemDescriptionFieldSpecifier");
+					return GetBasedOn().GetPropertyValue<string>("DPItemDescriptionFieldSpecifier");
 			}
 			return null;
 		}
@@ -543,7 +543,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 						return controlInfoObject.DataProviderItemValues;
 				}
 				else if (GetBasedOn() != null)
-					return ((PropertiesObject)GetBasedOn()).GetPropertyValue<string>("DPItemValuesFieldSpecifier");
+					return GetBasedOn().GetPropertyValue<string>("DPItemValuesFieldSpecifier");
 			}
 			return null;
 		}
@@ -556,10 +556,10 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				if (controlInfoObject != null)
 				{
 					if (controlInfoObject.ControlType != LanviRaControlType_Enum.DynamicComboBox || controlInfoObject.InputType == ATT.InputType_Enum.Descriptions)
-						return ControlInfoPropertiesHelper.GetDataProvider((IControlInfoProperties)controlInfoObject);
+						return ControlInfoPropertiesHelper.GetDataProvider(controlInfoObject);
 				}
 				else if (GetBasedOn() != null)
-					return ((PropertiesObject)GetBasedOn()).GetPropertyValue<KBObjectReference>("DataProvider").GetKBObject(this.GetIK2BInstance().Model) as DataProvider;
+					return GetBasedOn().GetPropertyValue<KBObjectReference>("DataProvider").GetKBObject(this.GetIK2BInstance().Model) as DataProvider;
 			}
 			return null;
 		}
@@ -576,7 +576,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				}
 				else if (GetBasedOn() != null)
 				{
-					string parameters = ((PropertiesObject)GetBasedOn()).GetPropertyValue<ObjectParametersType>("DataProviderParameters")?.Data;
+					string parameters = GetBasedOn().GetPropertyValue<ObjectParametersType>("DataProviderParameters")?.Data;
 					// Based-on parameters are trimmed, and a missing value becomes an empty string
 					// rather than null.
 					return parameters != null ? parameters.Trim() : string.Empty;
@@ -594,7 +594,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			if (controlInfoObject != null)
 				return controlInfoObject.SortDescriptions;
 			else
-				return ((PropertiesObject)GetBasedOn()).GetPropertyValue<bool>("ControlSortDescription");
+				return GetBasedOn().GetPropertyValue<bool>("ControlSortDescription");
 		}
 
 		public string GetControlInfoConditionString()
@@ -606,7 +606,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 			if (controlInfoObject != null)
 				return controlInfoObject.Conditions?.Data;
 			else
-				return ConditionType.GetConditionTypePropertyValue((IPropertyBag)GetBasedOn(), "ControlWhere")?.Data;
+				return ConditionType.GetConditionTypePropertyValue(GetBasedOn(), "ControlWhere")?.Data;
 		}
 
 		public bool HasEnumDefinedInControlInfoNode()

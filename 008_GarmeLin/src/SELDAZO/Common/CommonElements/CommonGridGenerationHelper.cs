@@ -342,7 +342,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                     Attribute att_or_dom = att.GetAttribute();
                     // Number formatting is taken from the domain when the attribute is based on
                     // one, so the total looks like the column.
-                    IPropertyBag properties_holder = att_or_dom.DomainBasedOn != null ? (IPropertyBag)att_or_dom.DomainBasedOn : att_or_dom;
+                    IPropertyBag properties_holder = att_or_dom.DomainBasedOn != null ? att_or_dom.DomainBasedOn : att_or_dom;
                     properties["idTHOUSANDSEP"] = ATT.GetThousandSeparator(properties_holder);
                     properties["idNUMNUMBERS"] = ATT.GetLeftFill(properties_holder);
                     if (!String.IsNullOrEmpty(ATT.GetPrefix(properties_holder)))
@@ -355,7 +355,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                                    Artech.Genexus.Common.Helpers.Variables.Basic(att.AggregationVariableName, 
                                                            Variables.DefaultDescription, 
                                                            eDBType.TINYINT,
-                                                           ((PropertiesObject)GetModel().KB.Properties).GetPropertyValue<int>("MAX_NUMERIC_LEN"),
+                                                           GetModel().KB.Properties.GetPropertyValue<int>("MAX_NUMERIC_LEN"),
                                                            att.GetAttribute().Decimals,
                                                            att.GetAttribute().Signed,
                                                            properties));
@@ -1183,7 +1183,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             if (ShouldGeneratePaging(isGeneratingSeconrdaryView))
             {
                 KBModel model = GetIK2BInstance().Model;
-                bool usePaginationBar = ((PropertiesObject)SELDAZOGeneralSettings.Get(model)).GetPropertyValue<bool>("UseNewPagination");
+                bool usePaginationBar = SELDAZOGeneralSettings.Get(model).GetPropertyValue<bool>("UseNewPagination");
                 AppendUpdatePaginationVariableValuesCode(usePaginationBar, sb);
 
                 //If we're not showing the number of pages, show the next record link
@@ -1280,10 +1280,10 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(GetIK2BInstance().Model);
                 // The expand symbol is added to the label only when one is configured and the
                 // toggle is a text block.
-                if (!string.IsNullOrEmpty(((PropertiesObject)settings).GetPropertyValue<string>("GridSettingsExpandSymbol")) && GetGridSettingsLayout().GridSettingsToggleIsTextblock)
+                if (!string.IsNullOrEmpty(settings.GetPropertyValue<string>("GridSettingsExpandSymbol")) && GetGridSettingsLayout().GridSettingsToggleIsTextblock)
                 {
-                    sb.AppendLine("SELDAZOGridSettingsLabel.Caption = \"" + ((PropertiesObject)settings).GetPropertyValue<string>("GridSettingsLabel") +
-                                           "\" + !\" " + ((PropertiesObject)settings).GetPropertyValue<string>("GridSettingsExpandSymbol") + "\"");
+                    sb.AppendLine("SELDAZOGridSettingsLabel.Caption = \"" + settings.GetPropertyValue<string>("GridSettingsLabel") +
+                                           "\" + !\" " + settings.GetPropertyValue<string>("GridSettingsExpandSymbol") + "\"");
                 }
             }
         }
@@ -1300,7 +1300,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(GetIK2BInstance().Model);
                 // The new bar is used only in responsive generation. Classic generation keeps the
                 // separate buttons even when the setting is on.
-                bool usePaginationBar = ((PropertiesObject)settings).GetPropertyValue<bool>("UseNewPagination") && GetIK2BInstance().IsGeneratingResponsive;
+                bool usePaginationBar = settings.GetPropertyValue<bool>("UseNewPagination") && GetIK2BInstance().IsGeneratingResponsive;
 
                 GenerateDisplayPagingButtonsSub(sb, settings, isGeneratingSecondaryGrid);
                 
@@ -1574,7 +1574,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
             // Only the classic layout has a separate control for each paging button. The new
             // pagination bar in responsive generation is updated as a whole.
-            if (!((PropertiesObject)settings).GetPropertyValue<bool>("UseNewPagination") || !GetIK2BInstance().IsGeneratingResponsive) //Only Classic ToGo has separate paging tables for each button
+            if (!settings.GetPropertyValue<bool>("UseNewPagination") || !GetIK2BInstance().IsGeneratingResponsive) //Only Classic ToGo has separate paging tables for each button
             {
                 //Generate the code for the paging buttons
                 this.GetPagingButton("First").LoadAction(sb);
@@ -2659,7 +2659,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 bool hasndlesOrderSelection = HandlesOrderSelectionInGrid();
 
                 //...we want to show it anyway...
-                bool showOrderByWhenOnlySimpleOrders = ((PropertiesObject)settings).GetPropertyValue<bool>("ShowOrderByWhenOnlySimpleOrders");
+                bool showOrderByWhenOnlySimpleOrders = settings.GetPropertyValue<bool>("ShowOrderByWhenOnlySimpleOrders");
 
                 //...or we have compound orders
                 bool hasCompoundOrders = orders.ContainsCompoundOrders();
@@ -2781,7 +2781,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             // Paging is generated only when GeneXus paging is off, the page size is not 0 and the
             // mode is not infinite scrolling. GetPageSize throws when there are neither attributes
             // nor layout content.
-            return !((PropertiesObject)SELDAZOGeneralSettings.Get(m_element.GetModel())).GetPropertyValue<bool>("UseGenexusPaging") &&
+            return !SELDAZOGeneralSettings.Get(m_element.GetModel()).GetPropertyValue<bool>("UseGenexusPaging") &&
                    GetPageSize(isGeneratingSecondaryView) != 0 &&
             GetPagingMode(isGeneratingSecondaryView) != "InfiniteScrolling";
         }
@@ -2876,7 +2876,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
         bool IGridSettingsCaller.HasSaveGridState => m_element.GetIGridSettings().SaveGridState;
 
-        string IGridSettingsCaller.TitleText => ((PropertiesObject)SELDAZOGeneralSettings.Get(GetModel())).GetPropertyValue<string>("GridSettingsLabel");
+        string IGridSettingsCaller.TitleText => SELDAZOGeneralSettings.Get(GetModel()).GetPropertyValue<string>("GridSettingsLabel");
         string IGridSettingsCaller.ContentOuterTableControlName => SELDAZOGridSettingsContentOuterTable;
         string IGridSettingsCaller.CustomizationContentTableControlName => GridSettingsTable_Content;
 
@@ -2921,8 +2921,8 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
         string IGridSettingsCaller.ApplyGridConfigurationSubroutineName => ApplyGridConfigurationSubroutineName;
 
         string IGridSettingsCaller.LoadGridStateSubroutineName => LoadGridStateSubroutineName;
-        string IGridSettingsCaller.OrderByCaption => ((PropertiesObject)SELDAZOGeneralSettings.Get(GetModel())).GetPropertyValue<string>("OrderedBy");
-        string IGridSettingsCaller.RowsPerPageCaption => ((PropertiesObject)SELDAZOGeneralSettings.Get(GetModel())).GetPropertyValue<string>("RowsPerPage");
+        string IGridSettingsCaller.OrderByCaption => SELDAZOGeneralSettings.Get(GetModel()).GetPropertyValue<string>("OrderedBy");
+        string IGridSettingsCaller.RowsPerPageCaption => SELDAZOGeneralSettings.Get(GetModel()).GetPropertyValue<string>("RowsPerPage");
 
         string IGridSettingsCaller.UnkownElementsPrefix => string.Empty;
 

@@ -34,7 +34,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 
 			// The section is named "Table" plus the unique name, so unique names must not collide
 			// within a form.
-			TabularWebFormHelper.GenerateResponsiveAttributesInFormSection("Table" + GetUniqueName(), (Artech.Genexus.Common.CustomTypes.ResponsiveSizes)GetLanviRaResponsiveSizes(), IItems, sb, itemInForm);
+			TabularWebFormHelper.GenerateResponsiveAttributesInFormSection("Table" + GetUniqueName(), GetLanviRaResponsiveSizes(), IItems, sb, itemInForm);
 
 			return sb.ToString();
 		}

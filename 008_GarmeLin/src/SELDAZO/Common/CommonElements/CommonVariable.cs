@@ -331,7 +331,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
 				properties["inviteMessage"] = GetInviteMessage().ParseQuotesInText();
 			}
 
-			return WebLayoutHelper.Variable(GetName(), themeClass, null, (ControlInfo)null, properties);
+			return WebLayoutHelper.Variable(GetName(), themeClass, null, null, properties);
 		}
 
         /// <summary>

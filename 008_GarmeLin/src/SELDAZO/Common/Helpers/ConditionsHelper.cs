@@ -160,7 +160,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 					// A string-typed attribute uses the StringSearch text from the general
 					// settings in place of the comparison template. That text is expected to
 					// contain the <attName> and <varName> placeholders that are replaced below.
-					result = ((PropertiesObject)SELDAZOGeneralSettings.Get(element.Instance.Model)).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
+					result = SELDAZOGeneralSettings.Get(element.Instance.Model).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
 				}
 
 				result = result.Replace("<comp>", comp);
@@ -190,7 +190,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			}
 			if (basedOn != null && basedOn is Artech.Genexus.Common.Objects.Attribute)
 			{
-				AttributeVariableReference itemValue = ((PropertiesObject)(basedOn as Artech.Genexus.Common.Objects.Attribute)).GetPropertyValue<Artech.Genexus.Common.CustomTypes.AttributeVariableReference>("ControlItemValues");
+				AttributeVariableReference itemValue = (basedOn as Artech.Genexus.Common.Objects.Attribute).GetPropertyValue<Artech.Genexus.Common.CustomTypes.AttributeVariableReference>("ControlItemValues");
 				if (itemValue != null && itemValue.IsAttribute)
 				{
 					return Artech.Genexus.Common.Objects.Attribute.Get(((PatternInstanceElement)element).Instance.Model, itemValue.Name);
@@ -202,7 +202,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 
 		static Artech.Genexus.Common.Objects.Attribute GetItemValueFromControlInfoNode(object controlInfo)
 		{
-			PropertiesObject attributes = (PropertiesObject)((PatternInstanceElement)controlInfo).Attributes;
+			PropertiesObject attributes = ((PatternInstanceElement)controlInfo).Attributes;
 			if (attributes["itemValue"] != null)
 			{
 
@@ -216,7 +216,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 
 		static Artech.Genexus.Common.Objects.Attribute GetItemDescriptionFromControlInfoNode(object controlInfo)
 		{
-			PropertiesObject attributes = (PropertiesObject)((PatternInstanceElement)controlInfo).Attributes;
+			PropertiesObject attributes = ((PatternInstanceElement)controlInfo).Attributes;
 			string controlType = attributes["controlType"] != null ? attributes["controlType"].ToString() : null;
 
 			// An Edit control, or one with no controlType, yields a description only when it is a
@@ -365,7 +365,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			MatchCollection vars = Regex.Matches((string)condition, @"&([a-zA-Z][a-zA-Z_0-9]*)");
 			if (vars.Count > 0)
 			{
-				string varName = (string)vars[0].Value;
+				string varName = vars[0].Value;
 				foreach (Capture var in vars)
 				{
 					if (varName != var.Value)
@@ -385,7 +385,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 
 		public static bool ValidateConditions(PatternInstanceElement attributesElement, string conditionAttribute)
 		{
-			PropertiesObject attributes = (PropertiesObject)attributesElement.Attributes;
+			PropertiesObject attributes = attributesElement.Attributes;
 			if (attributes[conditionAttribute] != null)
 			{
 				if (!string.IsNullOrEmpty(attributes[conditionAttribute].ToString()))
@@ -410,7 +410,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 		public static KBObject ConvertReferenceToKBObject(KBModel currentModel, string objectReference)
 		{
 			KBObjectReferenceConverter converter = new KBObjectReferenceConverter();
-			ITypeDescriptorContext context = new TypeDescriptorContext((PropertyDescriptor)null, currentModel);
+			ITypeDescriptorContext context = new TypeDescriptorContext(null, currentModel);
 			// The reference string is parsed with the invariant culture. An unresolvable reference
 			// returns null rather than throwing.
 			KBObjectReference reference = converter.ConvertFrom(context, CultureInfo.InvariantCulture, new StringStorage(objectReference)) as KBObjectReference;
@@ -428,7 +428,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 		{
 			if (toRelatedInstance != null)
 			{
-				PropertiesObject attributes = (PropertiesObject)((PatternInstanceElement)toRelatedInstance).Attributes;
+				PropertiesObject attributes = ((PatternInstanceElement)toRelatedInstance).Attributes;
 				Artech.Genexus.Common.Objects.Attribute att = attributes["basedOn"] as Artech.Genexus.Common.Objects.Attribute;
 				// A related filter must be based on the same attribute name and must not be a
 				// DateRange filter, because a DateRange filter already covers both bounds.
@@ -459,7 +459,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 
 		public static string GetEffectiveDateTimeFilterGranularity(PatternInstanceElement instanceElement)
 		{
-			PropertiesObject attributes = (PropertiesObject)instanceElement.Attributes;
+			PropertiesObject attributes = instanceElement.Attributes;
 			string filterType = attributes.GetPropertyValue<string>("filterType");
 			string dateRangeType = attributes.GetPropertyValue<string>("dateRangeType");
 			bool includeManualOption = attributes.GetPropertyValue<bool>("includeManualOption");
@@ -503,7 +503,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 			}
 			else if (SELDAZOHelpers.IsStringITypedObject(attribute))
 			{
-				condition = ((PropertiesObject)SELDAZOGeneralSettings.Get((KBModel)model)).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
+				condition = SELDAZOGeneralSettings.Get((KBModel)model).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
 			}
 
 			condition = condition.Replace("<comp>", comp);
@@ -556,7 +556,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 				}
 				else if (SELDAZOHelpers.IsStringITypedObject(att))
 				{
-					result = ((PropertiesObject)SELDAZOGeneralSettings.Get(instanceElement.Instance.Model)).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
+					result = SELDAZOGeneralSettings.Get(instanceElement.Instance.Model).GetPropertyValue<string>("StringSearch") + " when not &<varName>.IsEmpty();";
 				}
 				result = result.Replace("<comp>", comp);
 				result = result.Replace("<varName>", varName);
@@ -582,7 +582,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 						// enum value adds one alternative to the combined condition.
 						if (att.DomainBasedOn != null && att.DomainBasedOn.IsEnumerated)
 						{
-							foreach (EnumValue value in ((PropertiesObject)att.DomainBasedOn).GetPropertyValue<EnumValues>("IDEnumDefinedValues").Values)
+							foreach (EnumValue value in att.DomainBasedOn.GetPropertyValue<EnumValues>("IDEnumDefinedValues").Values)
 							{
 								allConditions.Add($"({att.Name} = {att.DomainBasedOn.Name}.{value.Name} and strsearch(\"{value.Description.ToLowerInvariant()}\", &{filterName}.ToLower()) <> 0)");
 							}

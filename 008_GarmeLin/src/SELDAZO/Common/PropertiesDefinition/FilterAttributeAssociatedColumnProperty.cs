@@ -140,7 +140,7 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 
 			public static IEnumerable<string> GetColumnNames(PatternInstanceElement el)
 			{
-				KBModel model = ((IPropertyBag)el.Instance.Model).GetModel();
+				KBModel model = el.Instance.Model.GetModel();
 				// The empty name always comes first, so "no column" stays selectable even when
 				// there are no candidates.
 				yield return string.Empty;
@@ -163,7 +163,7 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 					// Hidden columns are left out; a column without a "useInWorkWith" property
 					// counts as used, while one that has it must be true.
 					return from att in attSet.SelectElements("./attribute")
-						   where att.Attributes.GetPropertyValue<bool>("visible") && (((PropertiesObject)att.Attributes).GetProperty("useInWorkWith") == null || att.Attributes.GetPropertyValue<bool>("useInWorkWith"))
+						   where att.Attributes.GetPropertyValue<bool>("visible") && (att.Attributes.GetProperty("useInWorkWith") == null || att.Attributes.GetPropertyValue<bool>("useInWorkWith"))
 						   select att;
 				}
 				return Enumerable.Empty<PatternInstanceElement>();

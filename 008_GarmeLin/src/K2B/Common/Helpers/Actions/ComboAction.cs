@@ -60,7 +60,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
         {
             // The model is reached through the element's instance. The general settings and the
             // image reference are resolved against it.
-            return (_comboActionElement as IK2BInstanceElement).Instance.Model as KBModel;
+            return (_comboActionElement as IK2BInstanceElement).Instance.Model;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

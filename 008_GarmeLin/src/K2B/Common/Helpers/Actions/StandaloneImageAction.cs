@@ -91,7 +91,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 			{
 				sb.Append(WebLayoutHelper.Image(this.ControlName(),
 												imageClass,
-												((Artech.Udm.Framework.Entity)Action.GetImage()).Key.ToString(),
+												Action.GetImage().Key.ToString(),
 												properties
 											  ));
 			}

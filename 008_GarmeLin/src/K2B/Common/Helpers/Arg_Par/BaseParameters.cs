@@ -29,10 +29,10 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
         /// </summary>
         public virtual string WhereCondition()
         {
-            IBaseCollection<string> baseCollection = (IBaseCollection<string>)new Artech.Common.Collections.BaseCollection<string>();
+            IBaseCollection<string> baseCollection = new Artech.Common.Collections.BaseCollection<string>();
             defineParametersConditionForWhere(baseCollection);
             if (baseCollection.Count > 0)
-                return string.Format("Where {0}", (object)string.Join("\r\nWhere ", baseCollection.ToArray()));
+                return string.Format("Where {0}", string.Join("\r\nWhere ", baseCollection.ToArray()));
             return string.Empty;
         }
 

@@ -27,9 +27,9 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
         /// </summary>
         public override IBaseCollection<IValue> getArgumentsList(IDictionary<string, object> properties)
         {
-            IBaseCollection<IValue> baseCollection = (IBaseCollection<IValue>)new BaseCollection<IValue>();
+            IBaseCollection<IValue> baseCollection = new BaseCollection<IValue>();
             ValueDataType valueDataType = new ValueDataType(this._sdtVariable);
-            baseCollection.Add((IValue)valueDataType);
+            baseCollection.Add(valueDataType);
             this._arguments.ForEach(new Action<IValue>(argt => baseCollection.Add(argt)));
             return baseCollection;
         }

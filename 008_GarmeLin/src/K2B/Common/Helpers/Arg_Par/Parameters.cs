@@ -21,19 +21,19 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
             if (elementWithParameters.IParameters != null)
                 this._parametersElement = elementWithParameters.IParameters.GetParameters();
             else
-                this._parametersElement = (IBaseCollection<CommonParameter>)new BaseCollection<CommonParameter>();
+                this._parametersElement = new BaseCollection<CommonParameter>();
         }
 
         public override bool containParamenter(string paramenter)
         {
             // Names are compared without regard to case. A null name, either in the argument or in
             // a parameter, throws.
-            return this._parametersElement.Find((Predicate<CommonParameter>)(parameterElement => parameterElement.GetName().ToLowerInvariant() == paramenter.ToLowerInvariant())) != null;
+            return this._parametersElement.Find(parameterElement => parameterElement.GetName().ToLowerInvariant() == paramenter.ToLowerInvariant()) != null;
         }
 
         public override IBaseCollection<IValue> getParametersList(bool onlyVariables, string prefix)
         {
-            IBaseCollection<IValue> baseCollection = (IBaseCollection<IValue>)new BaseCollection<IValue>();
+            IBaseCollection<IValue> baseCollection = new BaseCollection<IValue>();
             foreach (CommonParameter parameters in (IEnumerable<CommonParameter>)this._parametersElement)
             {
                 string str = parameters.GetName();
@@ -45,8 +45,8 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
                 ValueDataType valueDataType = new ValueDataType();
                 // The "&" is added only when the name does not already have one, and the prefix
                 // goes before the "&": the prefix "x" and the name "A" give "x&A".
-                valueDataType.SetValue(string.Format("{0}{1}{2}", (object)prefix, str.StartsWith("&") ? (object)string.Empty : (object)"&", (object)str));
-                baseCollection.Add((IValue)valueDataType);
+                valueDataType.SetValue(string.Format("{0}{1}{2}", prefix, str.StartsWith("&") ? string.Empty : "&", str));
+                baseCollection.Add(valueDataType);
             }
             return baseCollection;
         }
@@ -55,15 +55,15 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
         {
             get
             {
-                IBaseCollection<string> baseCollection = (IBaseCollection<string>)new Artech.Common.Collections.BaseCollection<string>();
-                using (IEnumerator<CommonParameter> enumerator = (IEnumerator<CommonParameter>)this._parametersElement.GetEnumerator())
+                IBaseCollection<string> baseCollection = new Artech.Common.Collections.BaseCollection<string>();
+                using (IEnumerator<CommonParameter> enumerator = this._parametersElement.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
                         CommonParameter current = enumerator.Current;
                         // Only parameters based on an attribute, or based on nothing, count as
                         // attributes, and names written as variables are skipped.
-                        if (current.GetBasedOn() == (KBObject)null || current.GetBasedOn() is Artech.Genexus.Common.Objects.Attribute)
+                        if (current.GetBasedOn() == null || current.GetBasedOn() is Artech.Genexus.Common.Objects.Attribute)
                         {
                             if (!Variables.IsVariableName(current.GetName()))
                                 baseCollection.Add(current.GetName());
@@ -107,9 +107,9 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
                 if (parameters.IsAttribute)
                 {
                     if (addSemicolom)
-                        conditions.Add(string.Format("{0};", (object)parameters.GetParameterCondition1()));
+                        conditions.Add(string.Format("{0};", parameters.GetParameterCondition1()));
                     else
-                        conditions.Add(string.Format("{0}", (object)parameters.GetParameterCondition1()));
+                        conditions.Add(string.Format("{0}", parameters.GetParameterCondition1()));
                 }
             }
         }
@@ -131,7 +131,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
                 if (parameters.GetBasedOn() != null)
                     GarmeLin.SELDAZO.Common.Helper.AddVariable(varDefinitions, name, GarmeLin.SELDAZO.Common.Helper.ItemHelper.DefineVariable(name, GarmeLin.SELDAZO.Common.Helper.TypeInfo(name, parameters.GetBasedOn() as ITypedObject, model)));
                 else if (!flag)
-                    GarmeLin.SELDAZO.Common.Helper.AddVariable(varDefinitions, name, GarmeLin.SELDAZO.Common.Helper.ItemHelper.DefineVariable(name, GarmeLin.SELDAZO.Common.Helper.TypeInfo(name, (ITypedObject)null, model)));
+                    GarmeLin.SELDAZO.Common.Helper.AddVariable(varDefinitions, name, GarmeLin.SELDAZO.Common.Helper.ItemHelper.DefineVariable(name, GarmeLin.SELDAZO.Common.Helper.TypeInfo(name, null, model)));
             }
         }
 
@@ -147,7 +147,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
                 if (parameters.GetBasedOn() != null)
                     varDefinition.Add(new VariableDefinition(name, GarmeLin.SELDAZO.Common.Helper.TypeInfo(name, parameters.GetBasedOn() as ITypedObject, model)));
                 else if (!flag)
-                    varDefinition.Add(new VariableDefinition(name, GarmeLin.SELDAZO.Common.Helper.TypeInfo(name, (ITypedObject)null, model)));
+                    varDefinition.Add(new VariableDefinition(name, GarmeLin.SELDAZO.Common.Helper.TypeInfo(name, null, model)));
             }
         }
     }

@@ -30,7 +30,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
         /// </summary>
         public override IBaseCollection<IValue> getArgumentsList(IDictionary<string, object> properties)
         {
-            IBaseCollection<IValue> baseCollection = (IBaseCollection<IValue>)new BaseCollection<IValue>();
+            IBaseCollection<IValue> baseCollection = new BaseCollection<IValue>();
             foreach (IValue argument in (IEnumerable<IValue>)this._arguments)
             {
                 bool flag = true;
@@ -38,8 +38,8 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Arg_Par
                 {
                     if (genericGridItem.GetColumnName().ToLowerInvariant() == argument.GetValue().ToLowerInvariant())
                     {
-                        ValueDataType valueDataType = new ValueDataType(string.Format("{0}.Item(1).{1}", (object)this._sdtVariable, (object)genericGridItem.GetMultiRowSdtMemberName()));
-                        baseCollection.Add((IValue)valueDataType);
+                        ValueDataType valueDataType = new ValueDataType(string.Format("{0}.Item(1).{1}", _sdtVariable, genericGridItem.GetMultiRowSdtMemberName()));
+                        baseCollection.Add(valueDataType);
                         flag = false;
                         break;
                     }

@@ -792,7 +792,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Form
 			IDataItemWithPills dataItem = nsItem as IDataItemWithPills;
 			if (dataItem != null)
 			{
-				DataItemWithPillsHelper.AppendPillUserControlWebFormIfNecessary(dataItem, sb, ((IK2BInstanceElement)item).Instance.Model);
+				DataItemWithPillsHelper.AppendPillUserControlWebFormIfNecessary(dataItem, sb, item.Instance.Model);
 			}
 		}
 

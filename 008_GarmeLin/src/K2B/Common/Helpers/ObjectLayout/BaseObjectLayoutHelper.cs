@@ -496,7 +496,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.ObjectLayout
 			if (layout?.HasEventsCode == true)
 			{
 				// Load the parser
-				BasicParser parser = new BasicParser(((EventsPart)layout.Layout.Events).Source);
+				BasicParser parser = new BasicParser(layout.Layout.Events.Source);
 
 				// Apply the transformation only to desired slots
 				RemoveSlotsBasedOnLayoutRulesFromSettings(instance, iReplaceOLObject, layout, parser);
