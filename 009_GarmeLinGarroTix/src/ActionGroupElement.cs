@@ -281,7 +281,7 @@ namespace GarmeLin.GarroTix
 			clone.Caption = this.Caption;
 			
 			foreach (ActionElement action in this.Actions)
-				clone.Actions.Add((ActionElement)action.Clone());
+				clone.Actions.Add(action.Clone());
 			
 			return clone;
 		}

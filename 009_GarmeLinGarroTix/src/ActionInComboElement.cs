@@ -656,7 +656,7 @@ namespace GarmeLin.GarroTix
 			// Requires a parent that implements IGarroTixInstanceElement and an instance
 			// of type GarroTixInstance; with no parent this throws, unlike the explicit
 			// interface version below, which returns null.
-			get { return (GarroTixInstance)((IGarroTixInstanceElement)Parent).Instance ; }
+			get { return ((IGarroTixInstanceElement)Parent).Instance; }
 		}
 		IK2BInstance IK2BInstanceElement.Instance
 		{
@@ -751,7 +751,7 @@ namespace GarmeLin.GarroTix
 				}
 				else
 				{
-					return  (string)Gxobject.Name;
+					return Gxobject.Name;
 				}
 			}
 		}
@@ -1030,7 +1030,7 @@ namespace GarmeLin.GarroTix
 			// Resets every field, including the resolved GX object and the arguments, so nothing
 			// from a previous load survives when the element has no "arguments" child.
 			Initialize();
-			m_ElementName = (string)element.Name;
+			m_ElementName = element.Name;
 			m_Name = element.Attributes.GetPropertyValue<string>("name");
 			m_IsNameDefault = element.Attributes.IsPropertyDefault("name");
 			// Only the reference is loaded; the KBObject is resolved lazily by the Gxobject getter
@@ -1081,7 +1081,7 @@ namespace GarmeLin.GarroTix
 			// exist, the last one loaded wins.
 			foreach(PatternInstanceElement childElement in element.Children)
 			{
-				string name = (string)childElement.Name;
+				string name = childElement.Name;
 			if(name == "arguments")
 				{
 					ArgumentsElement child = new ArgumentsElement();child.LoadFrom(childElement);
@@ -1123,27 +1123,27 @@ namespace GarmeLin.GarroTix
 			SaveAttribute(element, "caption", m_Caption, m_IsCaptionDefault);
 			SaveAttribute(element, "condition", m_Condition, m_IsConditionDefault);
 			SaveAttribute(element, "target", m_Target, m_IsTargetDefault);
-			SaveAttribute(element, "popUpAutoresize", (object)m_PopUpAutoresize, m_IsPopUpAutoresizeDefault);
+			SaveAttribute(element, "popUpAutoresize", m_PopUpAutoresize, m_IsPopUpAutoresizeDefault);
 			SaveAttribute(element, "popUpHeight", m_PopUpHeight, m_IsPopUpHeightDefault);
 			SaveAttribute(element, "popUpWidth", m_PopUpWidth, m_IsPopUpWidthDefault);
 			SaveAttribute(element, "rowSelection", m_RowSelection, m_IsRowSelectionDefault);
 			SaveAttribute(element, "rowSelectionScope", m_RowSelectionScope, m_IsRowSelectionScopeDefault);
-			SaveAttribute(element, "clearSelectionAfterActionExecution", (object)m_ClearSelectionAfterActionExecution, m_IsClearSelectionAfterActionExecutionDefault);
-			SaveAttribute(element, "errorNotSelectedLines", (object)m_ErrorNotSelectedLines, m_IsErrorNotSelectedLinesDefault);
+			SaveAttribute(element, "clearSelectionAfterActionExecution", m_ClearSelectionAfterActionExecution, m_IsClearSelectionAfterActionExecutionDefault);
+			SaveAttribute(element, "errorNotSelectedLines", m_ErrorNotSelectedLines, m_IsErrorNotSelectedLinesDefault);
 			SaveAttribute(element, "errorMessage", m_ErrorMessage, m_IsErrorMessageDefault);
-			SaveAttribute(element, "showActionOnlyIfAvailable", (object)m_ShowActionOnlyIfAvailable, m_IsShowActionOnlyIfAvailableDefault);
+			SaveAttribute(element, "showActionOnlyIfAvailable", m_ShowActionOnlyIfAvailable, m_IsShowActionOnlyIfAvailableDefault);
 			SaveAttribute(element, "EventBeginCode", m_EventBeginCode, m_IsEventBeginCodeDefault);
 			SaveAttribute(element, "EventEndCode", m_EventEndCode, m_IsEventEndCodeDefault);
 			SaveAttribute(element, "entityName", m_EntityName, m_IsEntityNameDefault);
 			SaveAttribute(element, "transactionName", m_TransactionName, m_IsTransactionNameDefault);
 			SaveAttribute(element, "standardActivityType", m_StandardActivityType, m_IsStandardActivityTypeDefault);
 			SaveAttribute(element, "activityName", m_ActivityName, m_IsActivityNameDefault);
-			SaveAttribute(element, "refreshGrid", (object)m_RefreshGrid, m_IsRefreshGridDefault);
+			SaveAttribute(element, "refreshGrid", m_RefreshGrid, m_IsRefreshGridDefault);
 			if(m_Arguments != null)
 			{
 				// A fresh "arguments" child is added only when arguments exist, so an action
 				// without arguments saves no child at all.
-				PatternInstanceElement child = (PatternInstanceElement)element.Children.AddNewElement("arguments");
+				PatternInstanceElement child = element.Children.AddNewElement("arguments");
 				m_Arguments.SaveTo(child);
 			}
 			InternalPath = element.InternalPath;

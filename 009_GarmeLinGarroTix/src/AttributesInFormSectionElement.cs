@@ -248,7 +248,7 @@ namespace GarmeLin.GarroTix
 		{
 			// Both sides are cast to KBObject so the comparison uses the KBObject equality
 			// operator rather than the Attribute type's own.
-			return Attributes.Find(attributeElement => { return (KBObject)attributeElement.Attribute == (KBObject)attribute; });
+			return Attributes.Find(attributeElement => { return attributeElement.Attribute == attribute; });
 		}
 
 		private void Attributes_ItemAdded(object sender, CollectionItemEventArgs<AttributeElement> e)

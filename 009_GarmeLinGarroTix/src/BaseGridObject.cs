@@ -179,7 +179,7 @@ namespace GarmeLin.GarroTix
 			// attributes take precedence over layout variables.
 			if (!SELDAZOGeneralSettings.Get(IGarroTixInstanceElement.Instance.Model).HasSmoothUX())
 			{
-				if ((IGridElement as IK2BESComponent).Actions != null && (IGridElement as IK2BESComponent).Actions.HasInGridConfirmAction())
+				if (IGridElement.Actions != null && IGridElement.Actions.HasInGridConfirmAction())
 				{
 					if (IGridElement.Attributes != null)
 					{
@@ -210,7 +210,7 @@ namespace GarmeLin.GarroTix
 				return false;
 
 			if (IGridElement.Filter != null && IGridElement.Filter.HasContextualHelp
-				|| (IGridElement as IK2BESComponent).FormSection != null && (IGridElement as IK2BESComponent).FormSection.HasContextualHelp
+				|| IGridElement.FormSection != null && IGridElement.FormSection.HasContextualHelp
 				|| (IGridElement.Attributes != null && IGridElement.Attributes.HasContextualHelp)
 				|| (IGridElement is WorkWithElement && (IGridElement as WorkWithElement).FixedData != null && (IGridElement as WorkWithElement).FixedData.Attributes.HasContextualHelp))
 			{
@@ -271,9 +271,9 @@ namespace GarmeLin.GarroTix
 				}
 			}
 
-			if ((IGridElement as IK2BESComponent).FormSection != null)
+			if (IGridElement.FormSection != null)
 			{
-				foreach (var separator in (IGridElement as IK2BESComponent).FormSection.AttributesSections.SelectMany(att => att.Attributes.GetLineSeparators()))
+				foreach (var separator in IGridElement.FormSection.AttributesSections.SelectMany(att => att.Attributes.GetLineSeparators()))
 				{
 					yield return separator;
 				}
@@ -282,13 +282,13 @@ namespace GarmeLin.GarroTix
 
 		public override IEnumerable<IDataItemWithControlInfo> GetDataItemWithControlInfo()
 		{
-			return ((IGridElement as IK2BESComponent).FormSection?.AttributesSections?.SelectMany(a => a.Attributes?.GetVariables() ?? Enumerable.Empty<IDataItemWithControlInfo>()) ?? Enumerable.Empty<IDataItemWithControlInfo>())
+			return (IGridElement.FormSection?.AttributesSections?.SelectMany(a => a.Attributes?.GetVariables() ?? Enumerable.Empty<IDataItemWithControlInfo>()) ?? Enumerable.Empty<IDataItemWithControlInfo>())
 				.Union(IGridElement.Filter?.GetIItems()?.Cast<IDataItemWithControlInfo>() ?? Enumerable.Empty<IDataItemWithControlInfo>());
 		}
 
 		public override IEnumerable<IDataItemWithPills> GetDataItemWithPills()
 		{
-			return ((IGridElement as IK2BESComponent).FormSection?.AttributesSections?.SelectMany(a => a.Attributes?.GetVariables() ?? Enumerable.Empty<IDataItemWithPills>()) ?? Enumerable.Empty<IDataItemWithPills>())
+			return (IGridElement.FormSection?.AttributesSections?.SelectMany(a => a.Attributes?.GetVariables() ?? Enumerable.Empty<IDataItemWithPills>()) ?? Enumerable.Empty<IDataItemWithPills>())
 				.Union(IGridElement.Filter?.GetIItems()?.Cast<IDataItemWithPills>() ?? Enumerable.Empty<IDataItemWithPills>())
 				.Union(IGridElement.Attributes?.Columns.OfType<IDataItemWithPills>() ?? Enumerable.Empty<IDataItemWithPills>());
 		}
@@ -300,13 +300,13 @@ namespace GarmeLin.GarroTix
 
 		public bool HasActions()
 		{
-			return (IGridElement as IK2BESComponent).Actions != null && (IGridElement as IK2BESComponent).Actions.Count() > 0;
+			return IGridElement.Actions != null && IGridElement.Actions.Count() > 0;
 		}
 
 		public string GenerateRefreshActionsCode()
 		{
-			if ((IGridElement as IK2BESComponent).Actions != null)
-				return (IGridElement as IK2BESComponent).Actions.GenerateRefreshActionsCode(IGridElement.Instance.Model, IGridElement.GetGridGenerationHelper().GenerateCheckAll(), IGridElement.ShouldGenerateGridWithoutBaseTable(), IGridElement.GetGridGenerationHelper());
+			if (IGridElement.Actions != null)
+				return IGridElement.Actions.GenerateRefreshActionsCode(IGridElement.Instance.Model, IGridElement.GetGridGenerationHelper().GenerateCheckAll(), IGridElement.ShouldGenerateGridWithoutBaseTable(), IGridElement.GetGridGenerationHelper());
 			else
 				return null;
 		}
@@ -326,10 +326,10 @@ namespace GarmeLin.GarroTix
 
 		public virtual string GridActionEvents()
 		{
-			if ((IGridElement as IK2BESComponent).Actions != null)
+			if (IGridElement.Actions != null)
 			{
 				StringBuilder strActions = new StringBuilder();
-				(IGridElement as IK2BESComponent).Actions.GridActionEvents(strActions, false);
+				IGridElement.Actions.GridActionEvents(strActions, false);
 
 				return strActions.ToString().IndentEventCode();
 			}
@@ -338,11 +338,11 @@ namespace GarmeLin.GarroTix
 
 		public string PrepareTransactionSub()
 		{
-			if (((IGetRelatedTransactionElement)IGridElement).RelatedTransactionElement == null)
+			if (IGridElement.RelatedTransactionElement == null)
 			{
 				return string.Empty;
 			}
-			return ((IGetRelatedTransactionElement)IGridElement).RelatedTransactionElement.PrepareTransaction(ParametersHelper.Attributes, "Stack", IGridElement.EditMode, IGridElement.Filters?.FilterAttributes, IGridElement.Instance.Model);
+			return IGridElement.RelatedTransactionElement.PrepareTransaction(ParametersHelper.Attributes, "Stack", IGridElement.EditMode, IGridElement.Filters?.FilterAttributes, IGridElement.Instance.Model);
 		}
 
 		void ProgramSecurity(StringBuilder sb, out int indexFirstAction)
@@ -353,10 +353,10 @@ namespace GarmeLin.GarroTix
 			// paired.
 			indexFirstAction = IGridElement.Instance.GetNextNumber;
 			sb.AppendLine("&ActivityListItem = new K2BActivityList.K2BActivityListItem()");
-			sb.AppendLine("&ActivityListItem.Activity.EntityName = !\"" + ((IGetRelatedTransactionElement)IGridElement).EntitySecurityName + "\"");
-			sb.AppendLine("&ActivityListItem.Activity.TransactionName = !\"" + ((IGetRelatedTransactionElement)IGridElement).RelatedTransactionName + "\"");
+			sb.AppendLine("&ActivityListItem.Activity.EntityName = !\"" + IGridElement.EntitySecurityName + "\"");
+			sb.AppendLine("&ActivityListItem.Activity.TransactionName = !\"" + IGridElement.RelatedTransactionName + "\"");
 			sb.AppendLine("&ActivityListItem.Activity.StandardActivityType = K2BStandardActivityType.List");
-			sb.AppendLine("&ActivityListItem.Activity.UserActivityType = !\"" + ((IGetRelatedTransactionElement)IGridElement).UserActivityList + "\"");
+			sb.AppendLine("&ActivityListItem.Activity.UserActivityType = !\"" + IGridElement.UserActivityList + "\"");
 			sb.AppendLine("&ActivityListItem.Activity.PgmName = &pgmName");
 			sb.AppendLine("&ActivityList.Add(&ActivityListItem)");
 		}
@@ -382,7 +382,7 @@ namespace GarmeLin.GarroTix
 			IGridElement.Instance.ResetAutoNumber();
 			var hasSmooth = SELDAZOGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX();
 			var sb = new StringBuilder();
-			bool generateSecurityProgram = ((IStandardActionsSecurity)IGridElement).GenerateStandardActionsSecurity;
+			bool generateSecurityProgram = IGridElement.GenerateStandardActionsSecurity;
 			// Security code is emitted in exactly one of the two events. Without smooth UX it goes
 			// in Start, with smooth UX it goes in Refresh. Any other event name throws, so callers
 			// may only pass "start" or "refresh", in any letter case.
@@ -460,7 +460,7 @@ namespace GarmeLin.GarroTix
 
 		public static bool HasRowSelectionPersistanceButNoSelectedKey(IGridElement currentGridElement)
 		{
-			if ((currentGridElement as IK2BESComponent).Actions != null && (currentGridElement as IK2BESComponent).Actions.Count() > 0 && !(currentGridElement as IK2BESComponent).Actions.ShouldGenerateDeprecatedRowSelection(currentGridElement.Instance.Model) && (currentGridElement as IK2BESComponent).Actions.GenerateSelectedClick(currentGridElement.Instance.Model))
+			if (currentGridElement.Actions != null && currentGridElement.Actions.Count() > 0 && !currentGridElement.Actions.ShouldGenerateDeprecatedRowSelection(currentGridElement.Instance.Model) && currentGridElement.Actions.GenerateSelectedClick(currentGridElement.Instance.Model))
 			{
 				if (!IncludesSelectionKey(currentGridElement))
 					return true;
@@ -548,7 +548,7 @@ namespace GarmeLin.GarroTix
 				jsGenerator.AppendLine("Event 'DoReport' " + reportEventKey);
 				// When security applies, the If opened here is closed by the matching EndIf
 				// further down. Both lines are guarded by the same condition.
-				if (((IStandardActionsSecurity)IGridElement).GenerateStandardActionsSecurity)
+				if (IGridElement.GenerateStandardActionsSecurity)
 				{
 					jsGenerator.AppendLine("If " + ReportObject.GetReportSecurityCallCode(this.IGridElement));
 				}
@@ -577,7 +577,7 @@ namespace GarmeLin.GarroTix
 				{
 					jsGenerator.AppendLine("K2BT_JavaScriptWindowObject.open(" + reportUrl + ", !\"_blank\")");					
 				}
-				if (((IStandardActionsSecurity)IGridElement).GenerateStandardActionsSecurity)
+				if (IGridElement.GenerateStandardActionsSecurity)
 				{
 					jsGenerator.AppendLine("EndIf");
 				}
@@ -676,7 +676,7 @@ namespace GarmeLin.GarroTix
 					{
 						// The export action is found by the generator's Id. If no action matches,
 						// the Event line is emitted with an empty name and key.
-						var action = (IGridElement as IK2BESComponent).Actions.Actions.Find(x => x.Name == exportGeneratorDefinition.ObjectGenerator.Id.ToString());
+						var action = IGridElement.Actions.Actions.Find(x => x.Name == exportGeneratorDefinition.ObjectGenerator.Id.ToString());
 
 						sb.AppendLine();
 						sb.AppendLine("Event \"" + action?.EventName + "\" " + action?.EventKey);
@@ -730,7 +730,7 @@ namespace GarmeLin.GarroTix
 				PopOverHelper.AppendPopOverPlainCode(sb, this, false);
 			}
 
-			(IGridElement as IK2BESComponent).Actions?.AppendStartEventInitializationCode(sb);
+			IGridElement.Actions?.AppendStartEventInitializationCode(sb);
 			StartEventEndCode(sb);
 
 			return sb.ToString();
@@ -763,7 +763,7 @@ namespace GarmeLin.GarroTix
 				varDefinitions.AddVariable("AttributeValueItem", Artech.Genexus.Common.Helpers.Variables.Sdt(StandardVariables.AttributeValueItem.Name, StandardVariables.GetAttributeValueItemDefinition(IGridElement.Instance.Model)));
 				varDefinitions.AddVariable("TransactionEventArgs", Artech.Genexus.Common.Helpers.Variables.Sdt("TransactionEventArgs", "TransactionEventArgs, LanviRa.TransactionUtils"));
 				varDefinitions.AddVariable("RecordFound", Artech.Genexus.Common.Helpers.Variables.Basic("RecordFound", "RecordFound", eDBType.BOOLEAN));
-				foreach (TransactionAttribute pk in ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.Structure.Root.PrimaryKey)
+				foreach (TransactionAttribute pk in IGridElement.RelatedTransaction.Structure.Root.PrimaryKey)
 				{
 					// Example: a primary key attribute CustomerId gives the variable &pCustomerId,
 					// which has the attribute's type.
@@ -772,9 +772,9 @@ namespace GarmeLin.GarroTix
 				}
 			}
 
-			if ((IGridElement as IK2BESComponent).Actions != null)
+			if (IGridElement.Actions != null)
 			{
-				if ((IGridElement as IK2BESComponent).Actions.HasRowSelection(SELDAZOActionElement.RowSelectionValue.Single) || (IGridElement as IK2BESComponent).Actions.HasRowSelection(SELDAZOActionElement.RowSelectionValue.Multiple))
+				if (IGridElement.Actions.HasRowSelection(SELDAZOActionElement.RowSelectionValue.Single) || IGridElement.Actions.HasRowSelection(SELDAZOActionElement.RowSelectionValue.Multiple))
 				{
 					varDefinitions.AddVariable("Selected", Artech.Genexus.Common.Helpers.Variables.Basic("Selected", null, eDBType.BOOLEAN));
 					var gridSDTName = IGridElement.GeneratedGridSdtName;
@@ -789,7 +789,7 @@ namespace GarmeLin.GarroTix
 					}
 					// Index and AllSelectedRows are defined only for the non-deprecated row
 					// selection.
-					if (!(IGridElement as IK2BESComponent).Actions.ShouldGenerateDeprecatedRowSelection(IGridElement.Instance.Model))
+					if (!IGridElement.Actions.ShouldGenerateDeprecatedRowSelection(IGridElement.Instance.Model))
 					{
 						varDefinitions.AddVariable("Index", Artech.Genexus.Common.Helpers.Variables.Basic("Index", null, eDBType.SHORTINTEGER));
 						varDefinitions.AddVariable("AllSelectedRows", Artech.Genexus.Common.Helpers.Variables.Sdt("AllSelectedRows", gridSdtQualifiedName));
@@ -807,11 +807,11 @@ namespace GarmeLin.GarroTix
 					}
 				}
 			}
-			(IGridElement as IK2BESComponent).Actions?.DefineVariablesForActionsRefresh(varDefinitions, IGridElement.Instance.Model);
+			IGridElement.Actions?.DefineVariablesForActionsRefresh(varDefinitions, IGridElement.Instance.Model);
 
 			var editMode = IGridElement.EditMode;
 			if (editMode == LanviRa.Utils.PatternPropertyConstants.EditModeValue.Inline)
-				InlineEditModeHelper.DefineVariables(varDefinitions, ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction);
+				InlineEditModeHelper.DefineVariables(varDefinitions, IGridElement.RelatedTransaction);
 
 			var generateMessageQueue = SELDAZOGeneralSettings.Get(IGridElement.Instance.Model).GetPropertyValue<bool>("GenerateMessageQueueDisplayCode");
 			// The Messages SDT is shared by multiple delete, inline edit mode and message queue
@@ -825,7 +825,7 @@ namespace GarmeLin.GarroTix
 			{
 				varDefinitions.AddVariable(GetDeletedCountVariable(), Artech.Genexus.Common.Helpers.Variables.Basic(GetDeletedCountVariable(), GetDeletedCountVariable(), eDBType.SHORTINTEGER));
 				varDefinitions.AddVariable(GetErrorCountVariable(), Artech.Genexus.Common.Helpers.Variables.Basic(GetErrorCountVariable(), GetErrorCountVariable(), eDBType.SHORTINTEGER));
-				varDefinitions.AddVariable(GetMultipleDeleteBCVariable(), Jalnora.SELDAZO.Common.Helpers.Helpers.VariablesHelper.BusinessComponent(GetMultipleDeleteBCVariable(), ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction));
+				varDefinitions.AddVariable(GetMultipleDeleteBCVariable(), Jalnora.SELDAZO.Common.Helpers.Helpers.VariablesHelper.BusinessComponent(GetMultipleDeleteBCVariable(), IGridElement.RelatedTransaction));
 				varDefinitions.AddVariable(GetErrorMessageVariable(), Artech.Genexus.Common.Helpers.Variables.Basic(GetErrorMessageVariable(), GetErrorMessageVariable(), eDBType.VARCHAR, 1000));
 			}
 			if (IGridElement.HasAlternateContentViews())
@@ -833,10 +833,10 @@ namespace GarmeLin.GarroTix
 				varDefinitions.AddVariable("SelectedContentView", Artech.Genexus.Common.Helpers.Variables.Basic("SelectedContentView", LanviRa.Utils.Variables.DefaultDescription, eDBType.VARCHAR, 100));
 			}
 
-			if ((IGridElement as IK2BESComponent).Actions != null)
+			if (IGridElement.Actions != null)
 			{
-				(IGridElement as IK2BESComponent).Actions.DefineVariablesGridActions(varDefinitions, false);
-				(IGridElement as IK2BESComponent).Actions.DefineConfirmVariables(varDefinitions, false);
+				IGridElement.Actions.DefineVariablesGridActions(varDefinitions, false);
+				IGridElement.Actions.DefineConfirmVariables(varDefinitions, false);
 			}
 
 			varDefinitions.AddVariable("TrnContext", Artech.Genexus.Common.Helpers.Variables.Sdt("TrnContext", "K2BTrnContext"));
@@ -844,12 +844,12 @@ namespace GarmeLin.GarroTix
 
 			// ActivityListItem is defined whenever any kind of security applies. Each of the two
 			// activity lists is defined only for its own kind of security.
-			if (((IGetRelatedTransactionElement)IGridElement).GenerateAnyNoStandardActionsSecurity ||
-				((IStandardActionsSecurity)IGridElement).GenerateStandardActionsSecurity ||
+			if (IGridElement.GenerateAnyNoStandardActionsSecurity ||
+				IGridElement.GenerateStandardActionsSecurity ||
 				(IGridElement.Attributes != null && IGridElement.Attributes.HasAutolinkSecurity()))
 			{
-				if (((IGetRelatedTransactionElement)IGridElement).GenerateAnyNoStandardActionsSecurity ||
-					((IStandardActionsSecurity)IGridElement).GenerateStandardActionsSecurity)
+				if (IGridElement.GenerateAnyNoStandardActionsSecurity ||
+					IGridElement.GenerateStandardActionsSecurity)
 				{
 					varDefinitions.AddVariable("ActivityList", Artech.Genexus.Common.Helpers.Variables.Sdt("ActivityList", "K2BActivityList"));
 				}
@@ -907,7 +907,7 @@ namespace GarmeLin.GarroTix
 		{
 			if (!SELDAZOGeneralSettings.Get(IGridElement.Instance.Model).HasSmoothUX())
 			{
-				if ((IGridElement as IK2BESComponent).Actions != null && (IGridElement as IK2BESComponent).Actions.HasInGridConfirmAction())
+				if (IGridElement.Actions != null && IGridElement.Actions.HasInGridConfirmAction())
 				{
 					// IGridElement.Attributes is dereferenced here without a null check, unlike in
 					// FormHiddenBottomItems. This path assumes that a grid with an in-grid confirm
@@ -988,7 +988,7 @@ namespace GarmeLin.GarroTix
 			sb.AppendLine($"Event {Artech.Architecture.Common.Objects.GlobalEventsHelper.GetGlobalEventsQualifiedName(_model)}.K2BT_TransactionCancelled(&TransactionEventArgs)");
 			// Only events from the related transaction are handled. Cancelling reloads the saved
 			// key and shows the empty state when the record no longer exists.
-			sb.AppendLine($"If &TransactionEventArgs.ProgramName = !\"{((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.QualifiedName}\"");
+			sb.AppendLine($"If &TransactionEventArgs.ProgramName = !\"{IGridElement.RelatedTransaction.QualifiedName}\"");
 			sb.AppendLine("&AttributeValue = &TransactionEventArgs.KeyValue");
 			sb.AppendLine("Do 'SetPKForDetail'");
 			sb.AppendLine("If not &RecordFound");
@@ -1001,7 +1001,7 @@ namespace GarmeLin.GarroTix
 		void TwoPaneGlobalEventTransactionConfirmed(StringBuilder sb)
 		{
 			sb.AppendLine($"Event {Artech.Architecture.Common.Objects.GlobalEventsHelper.GetGlobalEventsQualifiedName(_model)}.K2BT_TransactionConfirmed(&TransactionEventArgs)");
-			sb.AppendLine($"If &TransactionEventArgs.ProgramName = !\"{((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.QualifiedName}\"");
+			sb.AppendLine($"If &TransactionEventArgs.ProgramName = !\"{IGridElement.RelatedTransaction.QualifiedName}\"");
 			if (Jalnora.SELDAZO.Common.Helpers.MessageQueueHelper.GenerateMessageQueueCode(_model))
 				Jalnora.SELDAZO.Common.Helpers.MessageQueueHelper.AppendShowAllMessagesCode(sb);
 			// A Delete confirmation shows the empty state. Other confirmations reload the detail,
@@ -1036,7 +1036,7 @@ namespace GarmeLin.GarroTix
 			sb.AppendLine("if &AttributeValue.Count > 0");
 			sb.AppendLine("For &AttributeValueItem in &AttributeValue");
 			sb.AppendLine("Do Case");
-			foreach (TransactionAttribute pk in ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.Structure.Root.PrimaryKey)
+			foreach (TransactionAttribute pk in IGridElement.RelatedTransaction.Structure.Root.PrimaryKey)
 			{
 				sb.AppendLine($"Case &AttributeValueItem.AttributeName= !\"{pk.Name}\"");
 				sb.AppendLine($"&p{pk.Name}.FromString(&AttributeValueItem.AttributeValue)");
@@ -1044,8 +1044,8 @@ namespace GarmeLin.GarroTix
 			sb.AppendLine("EndCase");
 			sb.AppendLine("EndFor");
 			sb.AppendLine("&RecordFound = False");
-			sb.AppendLine($"For Each {((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.QualifiedName}");
-			foreach (TransactionAttribute pk in ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.Structure.Root.PrimaryKey)
+			sb.AppendLine($"For Each {IGridElement.RelatedTransaction.QualifiedName}");
+			foreach (TransactionAttribute pk in IGridElement.RelatedTransaction.Structure.Root.PrimaryKey)
 			{
 				sb.AppendLine($"Where {pk.Name} = &p{pk.Name}");
 			}
@@ -1080,14 +1080,14 @@ namespace GarmeLin.GarroTix
 			// The list is rebuilt from the current p<PK> values and stored for the transaction by
 			// qualified name, in the same name/value shape that SetPKForDetail reads back.
 			sb.AppendLine("&AttributeValue = new()");
-			foreach (TransactionAttribute pk in ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.Structure.Root.PrimaryKey)
+			foreach (TransactionAttribute pk in IGridElement.RelatedTransaction.Structure.Root.PrimaryKey)
 			{
 				sb.AppendLine("&AttributeValueItem = new()");
 				sb.AppendLine($"&AttributeValueItem.AttributeName = !\"{pk.Name}\"");
 				sb.AppendLine($"&AttributeValueItem.AttributeValue = &p{pk.Name}.ToString()");
 				sb.AppendLine("&AttributeValue.Add(&AttributeValueItem)");
 			}
-			sb.AppendLine($"K2BSetTransactionPK.Call(!\"{((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.QualifiedName.ToString()}\", &AttributeValue)");
+			sb.AppendLine($"K2BSetTransactionPK.Call(!\"{IGridElement.RelatedTransaction.QualifiedName.ToString()}\", &AttributeValue)");
 			sb.AppendLine("EndSub");
 			sb.AppendLine();
 		}
@@ -1101,12 +1101,12 @@ namespace GarmeLin.GarroTix
 			// A single null entry is passed as the empty argument to the Display create call.
 			argumentsInfo.Add("EmptyArgument", new string[1]);
 
-			var arguments = TransactionArguments.GetArgumentsList(((IGetRelatedTransactionElement)IGridElement).RelatedTransaction, argumentsInfo);
-			var argumentsPrefixed = TransactionArguments.AddPrefixToPKArguments("p", ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction, arguments);
+			var arguments = TransactionArguments.GetArgumentsList(IGridElement.RelatedTransaction, argumentsInfo);
+			var argumentsPrefixed = TransactionArguments.AddPrefixToPKArguments("p", IGridElement.RelatedTransaction, arguments);
 
 			StringBuilder sb = new StringBuilder();
 			sb.AppendLine("TwoPaneComponent.Visible = True");
-			sb.AppendLine($"TwoPaneComponent.Object = {((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.QualifiedName}.Create(" + BaseArguments.GenerateArguments(false, argumentsPrefixed) + ")");
+			sb.AppendLine($"TwoPaneComponent.Object = {IGridElement.RelatedTransaction.QualifiedName}.Create(" + BaseArguments.GenerateArguments(false, argumentsPrefixed) + ")");
 			return sb.ToString();
 		}
 
@@ -1119,16 +1119,16 @@ namespace GarmeLin.GarroTix
 			// &Tab.Code is passed as an empty argument in the more-information link.
 			argumentsInfo.Add("EmptyArgument", new string[] { "&Tab.Code" });
 
-			var arguments = EntityManagerArguments.GetArgumentsList(EntityManagerArguments.GetArgumentsList(((IGetRelatedTransactionElement)IGridElement).RelatedTransactionElement.ParametersCollection, ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction), argumentsInfo, null);
-			var argumentsPrefixed = TransactionArguments.AddPrefixToPKArguments("p", ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction, arguments);
+			var arguments = EntityManagerArguments.GetArgumentsList(EntityManagerArguments.GetArgumentsList(IGridElement.RelatedTransactionElement.ParametersCollection, IGridElement.RelatedTransaction), argumentsInfo, null);
+			var argumentsPrefixed = TransactionArguments.AddPrefixToPKArguments("p", IGridElement.RelatedTransaction, arguments);
 
-			return $"TwoPaneMoreInformation.Link = {new QualifiedName (((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.Module, ((IGetRelatedTransactionElement)IGridElement).RelatedTransactionElement.EntityManagerName).ToString()}.Link(" + BaseArguments.GenerateArguments(false, argumentsPrefixed) + ")";
+			return $"TwoPaneMoreInformation.Link = {new QualifiedName (IGridElement.RelatedTransaction.Module, IGridElement.RelatedTransactionElement.EntityManagerName).ToString()}.Link(" + BaseArguments.GenerateArguments(false, argumentsPrefixed) + ")";
 		}
 
 		void TwoPaneSelectRecordSubroutine(StringBuilder sb)
 		{
 			sb.AppendLine("Sub 'SelectRecord'");
-			sb.AppendLine("TwoPaneTitle.Caption = " + ((IGetRelatedTransactionElement)IGridElement).RelatedTransaction.GetPropertyValue<string>("LanviRa_DisplayTitle"));
+			sb.AppendLine("TwoPaneTitle.Caption = " + IGridElement.RelatedTransaction.GetPropertyValue<string>("LanviRa_DisplayTitle"));
 			sb.AppendLine(TwoPaneComponentDisplayCreate());
 			sb.AppendLine("TwoPaneNoItemSelectedContainer.Visible = False");
 			if (HasTwoPaneActions)
@@ -1152,7 +1152,7 @@ namespace GarmeLin.GarroTix
 		public bool HasTwoPaneActions
 		{
 			// This assumes Actions is not null.
-			get { return (IGridElement as IK2BESComponent).Actions.ContainsMasterDetailActions(); }
+			get { return IGridElement.Actions.ContainsMasterDetailActions(); }
 		}
 
 		bool HasTwoPaneEditMode()
@@ -1189,7 +1189,7 @@ namespace GarmeLin.GarroTix
 			// one. Items without a pop-over are skipped.
 			if ((this.IGridElement as IK2BESComponent)?.FormSection?.GetAttributesSections() != null)
 			{
-				foreach (var attSection in (this.IGridElement as IK2BESComponent).FormSection?.GetAttributesSections())
+				foreach (var attSection in IGridElement.FormSection?.GetAttributesSections())
 				{
 					var commonAtt = attSection.GetAttributes();
 					if (commonAtt != null)
@@ -1240,8 +1240,8 @@ namespace GarmeLin.GarroTix
 			return IGridElement.ShouldGenerateGridWithoutBaseTable();
 		}
 
-		public override GarmeLin.SELDAZO.Common.Helpers.Arg_Par.BaseParameters ParametersHelper => ((IGetParmArgHelper)IGridElement).ParametersHelper;
+		public override GarmeLin.SELDAZO.Common.Helpers.Arg_Par.BaseParameters ParametersHelper => IGridElement.ParametersHelper;
 
-		public override BaseArguments ArgumentsHelper => ((IGetParmArgHelper)IGridElement).ArgumentsHelper;
+		public override BaseArguments ArgumentsHelper => IGridElement.ArgumentsHelper;
 	}
 }

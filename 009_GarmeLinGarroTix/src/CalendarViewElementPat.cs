@@ -122,9 +122,9 @@ namespace GarmeLin.GarroTix
 		/// interfaces, so both must be implemented.
 		/// </summary>
 		public override GarmeLin.SELDAZO.Common.CommonElements.CommonActions GetRelatedActions() =>
-			((IK2BESComponent)(IGridElement) Parent).Actions;
+			((IGridElement)Parent).Actions;
 
-		public override Artech.Genexus.Common.Objects.Transaction GetRelatedTransaction() => ((IGetRelatedTransactionElement)(IGridElement) Parent).RelatedTransaction;
+		public override Artech.Genexus.Common.Objects.Transaction GetRelatedTransaction() => ((IGridElement)Parent).RelatedTransaction;
 
 		// Serialization ==========================================
 

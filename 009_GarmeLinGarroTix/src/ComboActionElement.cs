@@ -108,7 +108,7 @@ namespace GarmeLin.GarroTix
             get
             {
            
-                return (GarroTixInstance)this.Parent.Instance;
+                return Parent.Instance;
             }
         }
 
@@ -290,12 +290,12 @@ namespace GarmeLin.GarroTix
 
         internal void LoadFrom(PatternInstanceElement element)
         {
-            this.InternalPath = (string)element.InternalPath;
+            this.InternalPath = element.InternalPath;
             if (element == null)
                 throw new ArgumentNullException("element");
 
             if (element.Type != "ComboAction")
-                throw new PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", (object)this.GetType().FullName, (object)"ComboAction"));
+                throw new PatternInstanceException(string.Format("Objects of class '{0}' can only be loaded from elements of type '{1}'", GetType().FullName, "ComboAction"));
 
             // Initialize resets the fields, replaces the child collection and hooks ItemAdded
             // again, so a second load does not keep children from the first.
@@ -316,7 +316,7 @@ namespace GarmeLin.GarroTix
                     case "actionInCombo":
                         ActionInComboElement inCombo = new ActionInComboElement();
                         inCombo.LoadFrom(patternInstanceElement);
-                        ((ICollection<ActionInComboElement>)this.ActionInComboes).Add(inCombo);
+                        ActionInComboes.Add(inCombo);
                         break;
                 }
             }
@@ -338,7 +338,7 @@ namespace GarmeLin.GarroTix
                 throw new ArgumentNullException("element");
        
             if (element.Type != "ComboAction")
-                throw new PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", (object)this.GetType().FullName, (object)"ComboAction"));
+                throw new PatternInstanceException(string.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", GetType().FullName, "ComboAction"));
             // The target element is cleared first, so children left from an earlier save are not
             // kept next to the ones added below.
             element.Initialize();
@@ -346,11 +346,11 @@ namespace GarmeLin.GarroTix
             // The serializing flag is set before any attribute is written and reset only after all
             // children are saved, so listeners on the element can tell these writes apart from
             // user edits.
-            element.Attributes.SilentSetPropertyValue("PatternInstanceElementIsSerializing", (object)true);
+            element.Attributes.SilentSetPropertyValue("PatternInstanceElementIsSerializing", true);
 
-            this.SaveAttribute(element, "name", (object)this.m_Name, this.m_IsNameDefault);
-            this.SaveAttribute(element, "caption", (object)this.m_Caption, this.m_IsCaptionDefault);
-            this.SaveAttribute(element, "layout", (object)this.m_Layout, false);
+            this.SaveAttribute(element, "name", m_Name, this.m_IsNameDefault);
+            this.SaveAttribute(element, "caption", m_Caption, this.m_IsCaptionDefault);
+            this.SaveAttribute(element, "layout", m_Layout, false);
        
             if (this.m_ActionInComboes != null)
             {
@@ -363,7 +363,7 @@ namespace GarmeLin.GarroTix
            
             // The internal path is taken only after the element has been filled, so GetElement
             // paths are built against the saved layout.
-            this.InternalPath = (string)element.InternalPath;
+            this.InternalPath = element.InternalPath;
            
             element.Attributes.SilentResetProperty("PatternInstanceElementIsSerializing");
         }
@@ -405,7 +405,7 @@ namespace GarmeLin.GarroTix
             {
                 // Adding to the copy's collection raises ItemAdded, so each cloned child's parent
                 // becomes the copy.
-                comboAction.ActionInComboes.Add((ActionInComboElement)element.Clone());
+                comboAction.ActionInComboes.Add(element.Clone());
             }
 
             return comboAction;
@@ -434,7 +434,7 @@ namespace GarmeLin.GarroTix
             {
                 // An index outside the collection gives null rather than an exception, while an
                 // unknown node name throws below.
-                if (this.ActionInComboes != null && index >= 0 && index < ((ICollection<ActionInComboElement>)this.ActionInComboes).Count)
+                if (this.ActionInComboes != null && index >= 0 && index < ActionInComboes.Count)
                 {
                     return ((IList<ActionInComboElement>)this.ActionInComboes)[index].GetElement(path);
                 }

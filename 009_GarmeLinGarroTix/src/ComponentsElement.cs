@@ -1678,34 +1678,34 @@ namespace GarmeLin.GarroTix
 			m_ElementName = element.Name;
 
 			this.m_Code = element.Attributes.GetPropertyValue<string>("code");
-			this.m_IsCodeDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("code");
+			this.m_IsCodeDefault = element.Attributes.IsPropertyDefault("code");
 
 			this.m_Title = element.Attributes.GetPropertyValue<string>("title");
-			this.m_IsTitleDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("title");
+			this.m_IsTitleDefault = element.Attributes.IsPropertyDefault("title");
 
 			this.m_IconReference = element.Attributes.GetPropertyValue<KBObjectReference>("iconReference");
-			this.m_IsIconDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("icon");
+			this.m_IsIconDefault = element.Attributes.IsPropertyDefault("icon");
 
 			this.m_ComponentDistribution = element.Attributes.GetPropertyValue<string>("componentDistribution");
-			this.m_IsComponentDistributionDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("componentDistribution");
+			this.m_IsComponentDistributionDefault = element.Attributes.IsPropertyDefault("componentDistribution");
 
 			this.m_TabCodeIncludedInURL = element.Attributes.GetPropertyValue<bool>("tabCodeIncludedInURL");
-			this.m_IsTabCodeIncludedInURLDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("tabCodeIncludedInURL");
+			this.m_IsTabCodeIncludedInURLDefault = element.Attributes.IsPropertyDefault("tabCodeIncludedInURL");
 
 			this.m_TabClass = element.Attributes.GetPropertyValue<string>("tabClass");
-			this.m_IsTabClassDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("tabClass");
+			this.m_IsTabClassDefault = element.Attributes.IsPropertyDefault("tabClass");
 
 			this.m_TableGrouping = element.Attributes.GetPropertyValue<string>("tableGrouping");
-			this.m_IsTableGroupingDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("tableGrouping");
+			this.m_IsTableGroupingDefault = element.Attributes.IsPropertyDefault("tableGrouping");
 
 			this.m_ResponsiveSizes = element.Attributes.GetPropertyValue<K2BESResponsiveSizes>("responsiveSizes");
-			this.m_IsResponsiveSizesDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("responsiveSizes");
+			this.m_IsResponsiveSizesDefault = element.Attributes.IsPropertyDefault("responsiveSizes");
 
 			this.m_Collapsible = element.Attributes.GetPropertyValue<bool>("collapsible");
-			this.m_IsCollapsibleDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("collapsible");
+			this.m_IsCollapsibleDefault = element.Attributes.IsPropertyDefault("collapsible");
 
 			this.m_StartCollapsed = element.Attributes.GetPropertyValue<bool>("startCollapsed");
-			this.m_IsStartCollapsedDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("startCollapsed");
+			this.m_IsStartCollapsedDefault = element.Attributes.IsPropertyDefault("startCollapsed");
 
 			foreach (PatternInstanceElement child in element.Children)
 			{
@@ -1843,7 +1843,7 @@ namespace GarmeLin.GarroTix
 			// property defaults.
 			if (!isAttDefault && attValue != null)
 			{
-				((PropertiesObject)element.Attributes).SilentSetPropertyValue(attName, attValue);
+				element.Attributes.SilentSetPropertyValue(attName, attValue);
 			}
 		}
 

@@ -51,7 +51,7 @@ namespace GarmeLin.GarroTix
 			{
 				// Throws if Parent is null, unlike the IK2BInstanceElement version below, which
 				// returns null.
-				return (GarroTixInstance)((IGarroTixInstanceElement)Parent).Instance;
+				return ((IGarroTixInstanceElement)Parent).Instance;
 			}
 		}
 		
@@ -96,7 +96,7 @@ namespace GarmeLin.GarroTix
 		
 		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone()
 		{
-			return (GarmeLin.SELDAZO.Common.IK2BInstanceElement)this.Clone();
+			return this.Clone();
 		}
 		
 		

@@ -50,7 +50,7 @@ namespace GarmeLin.GarroTix
 		{
 			// This throws if Parent is not set. The explicit interface version below returns null
 			// in that case.
-			get { return (GarroTixInstance)((IGarroTixInstanceElement)Parent).Instance; }
+			get { return ((IGarroTixInstanceElement)Parent).Instance; }
 		}
 
 		/// <summary>

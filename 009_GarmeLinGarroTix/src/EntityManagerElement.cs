@@ -1230,7 +1230,7 @@ namespace GarmeLin.GarroTix
                 {
                     if (sibling is WorkWithElement)
                         workWith = sibling as WorkWithElement;
-                    if ((object)sibling == this)
+                    if (sibling == this)
                         return workWith;
                 }
                 return workWith;

@@ -23,7 +23,7 @@ namespace GarmeLin.GarroTix
 
 		public override string UserActivityType
 		{
-			get { return ((IGarroTixInstanceElement)GridElement).Instance.Settings.Template.ExportUserActivityType; }
+			get { return GridElement.Instance.Settings.Template.ExportUserActivityType; }
 		}
 		
 		protected override bool IncludeEvent(EventElement eventElement)
@@ -33,12 +33,12 @@ namespace GarmeLin.GarroTix
 
 		public override BaseArguments ArgumentsHelper
 		{
-			get { return new BaseReportObjectArguments(((IGetParmArgHelper)GridElement).ParametersHelper, GridElement.Filter , GridElement.Orders); }
+			get { return new BaseReportObjectArguments(GridElement.ParametersHelper, GridElement.Filter , GridElement.Orders); }
 		}
 
 		public override BaseParameters ParametersHelper
 		{
-			get { return new ExportObjectParameters(((IGetParmArgHelper)GridElement).ParametersHelper, GridElement.Filter, GridElement.Orders); }
+			get { return new ExportObjectParameters(GridElement.ParametersHelper, GridElement.Filter, GridElement.Orders); }
 		}
 
 		/// <summary>
@@ -76,7 +76,7 @@ namespace GarmeLin.GarroTix
 		{
 			foreach (var item in attributesElement.GetIItems())
 			{
-				if (this.CanPutITypedItem((IBaseItem)item))
+				if (this.CanPutITypedItem(item))
 				return true;
 			}
 			return false;

@@ -820,7 +820,7 @@ namespace GarmeLin.GarroTix
 
         public override string GridName
         {
-            get { return ((IK2BESComponent)(IGridElement)Parent).Name; }
+            get { return ((IGridElement)Parent).Name; }
         }
 
         public override AttributeReferenceList GetGenericFilterConditionAttributes()

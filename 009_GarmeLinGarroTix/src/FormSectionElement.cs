@@ -193,7 +193,7 @@ namespace GarmeLin.GarroTix
 			}
 			else
 			{
-				throw new PatternInstanceException($"An object of an unexpected type {((object)e.Data).GetType()} was added as child of {GetType()}.");
+				throw new PatternInstanceException($"An object of an unexpected type {e.Data.GetType()} was added as child of {GetType()}.");
 			}
 		}
 
@@ -325,13 +325,13 @@ namespace GarmeLin.GarroTix
 			case "webComponent":
 				// Each check rebuilds the snapshot; an index outside the range returns null
 				// instead of throwing.
-				if (WebComponents != null && index >= 0 && index < ((ICollection<WebComponentElement>)WebComponents).Count)
+				if (WebComponents != null && index >= 0 && index < WebComponents.Count)
 				{
 					return ((IList<WebComponentElement>)WebComponents)[index].GetElement(path);
 				}
 				return null;
 			case "attributesSection":
-				if (AttributesSections != null && index >= 0 && index < ((ICollection<AttributesSectionElement>)AttributesSections).Count)
+				if (AttributesSections != null && index >= 0 && index < AttributesSections.Count)
 				{
 					return ((IList<AttributesSectionElement>)AttributesSections)[index].GetElement(path);
 				}

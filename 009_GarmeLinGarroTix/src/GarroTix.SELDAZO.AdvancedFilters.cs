@@ -51,12 +51,12 @@ namespace GarmeLin.GarroTix
 		{
 			// Throws when Parent is null, while the interface version below returns null in that
 			// case.
-			get { return (GarroTixInstance)((IGarroTixInstanceElement)this.Parent).Instance; }
+			get { return ((IGarroTixInstanceElement)Parent).Instance; }
 		}
 
 		IK2BInstance IK2BInstanceElement.Instance
 		{
-			get { return (IK2BInstance)((IK2BInstanceElement)this.Parent)?.Instance; }
+			get { return ((IK2BInstanceElement)this.Parent)?.Instance; }
 		}
 
 		public TData GetInstance<TData>()

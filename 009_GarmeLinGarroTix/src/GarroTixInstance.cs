@@ -181,7 +181,7 @@ namespace GarmeLin.GarroTix
 
                 if (workWith.Modes.GenerateStandardAction("Report"))
                 {
-                    standartActions.Add("Report", CreateReportAction((IGridElement)workWith));
+                    standartActions.Add("Report", CreateReportAction(workWith));
                 }
                 AddInlineEditModeStandardActions(workWith, standartActions);
                 LocateStandardGridActions(workWith, standartActions);
@@ -211,7 +211,7 @@ namespace GarmeLin.GarroTix
 
                 if (subWorkWith.Modes.GenerateStandardAction("Report"))
                 {
-                    standartActions.Add("Report", CreateReportAction((IGridElement)subWorkWith));
+                    standartActions.Add("Report", CreateReportAction(subWorkWith));
                 }
                 AddInlineEditModeStandardActions(subWorkWith, standartActions);
                 LocateStandardGridActions(subWorkWith, standartActions);
@@ -1094,11 +1094,11 @@ namespace GarmeLin.GarroTix
                     SetEntitymanagerStandardParameters(igridElement, action, pkAssignments, relatedTransaction);
                     break;
                 case "Delete":
-                    action.EventBeginCode = InlineEditModeHelper.GetDeleteAtionCode(relatedTransaction, "Grid", "Message", igridElement.Attributes.Attributes, ((IGarroTixInstanceElement)igridElement).Instance.Settings.Transaction.GenerateAfterTrnMessages);
-                    action.HasSecurity = ((SecurityTrnProperty)SecurityTrnProperty.Instance).GetValue(relatedTransaction);
+                    action.EventBeginCode = InlineEditModeHelper.GetDeleteAtionCode(relatedTransaction, "Grid", "Message", igridElement.Attributes.Attributes, igridElement.Instance.Settings.Transaction.GenerateAfterTrnMessages);
+                    action.HasSecurity = SecurityTrnProperty.Instance.GetValue(relatedTransaction);
                     if (action.HasSecurity)
                     {
-                        action.EntityName = ((EntitySecurityNameTrnProperty)EntitySecurityNameTrnProperty.Instance).GetValue(relatedTransaction);
+                        action.EntityName = EntitySecurityNameTrnProperty.Instance.GetValue(relatedTransaction);
                         action.TransactionName = relatedTransaction.Name;
                         action.StandardActivityType = StandardActivityType.Delete;
                     }
@@ -1106,10 +1106,10 @@ namespace GarmeLin.GarroTix
                 case "Insert":
                     action.EventBeginCode = InlineEditModeHelper.GetInsertActionCode(relatedTransaction, "Grid", igridElement.Attributes.Attributes, GetParameters(igridElement), GetInGridActionNames(igridElement),
                         "LanviRa_InlineSave", "LanviRa_InlineCancel");
-                    action.HasSecurity = ((SecurityTrnProperty)SecurityTrnProperty.Instance).GetValue(relatedTransaction);
+                    action.HasSecurity = SecurityTrnProperty.Instance.GetValue(relatedTransaction);
                     if (action.HasSecurity)
                     {
-                        action.EntityName = ((EntitySecurityNameTrnProperty)EntitySecurityNameTrnProperty.Instance).GetValue(relatedTransaction);
+                        action.EntityName = EntitySecurityNameTrnProperty.Instance.GetValue(relatedTransaction);
                         action.TransactionName = relatedTransaction.Name;
                         action.StandardActivityType = StandardActivityType.Insert;
                     }
@@ -1117,10 +1117,10 @@ namespace GarmeLin.GarroTix
                 case "Update":
                     action.EventBeginCode = InlineEditModeHelper.GetUpdateActionCode(relatedTransaction, igridElement.Attributes.Attributes, GetParameters(igridElement), GetInGridActionNames(igridElement),
                         "LanviRa_InlineSave", "LanviRa_InlineCancel");
-                    action.HasSecurity = ((SecurityTrnProperty)SecurityTrnProperty.Instance).GetValue(relatedTransaction);
+                    action.HasSecurity = SecurityTrnProperty.Instance.GetValue(relatedTransaction);
                     if (action.HasSecurity)
                     {
-                        action.EntityName = ((EntitySecurityNameTrnProperty)EntitySecurityNameTrnProperty.Instance).GetValue(relatedTransaction);
+                        action.EntityName = EntitySecurityNameTrnProperty.Instance.GetValue(relatedTransaction);
                         action.TransactionName = relatedTransaction.Name;
                         // Inline Update is given the Update activity type for security.
                         action.StandardActivityType = StandardActivityType.Update;

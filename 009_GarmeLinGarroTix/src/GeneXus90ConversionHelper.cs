@@ -101,7 +101,7 @@ namespace GarmeLin.GarroTix
         {
             // Throws if the part is not a PatternInstancePart; returns whatever the children lookup
             // gives when there is no "Objects" node.
-            return ((PatternInstancePart) newSettingsFile.PatternPart).RootElement.Children["Objects"];
+            return newSettingsFile.PatternPart.RootElement.Children["Objects"];
         }
 
 

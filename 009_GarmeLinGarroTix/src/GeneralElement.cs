@@ -365,7 +365,7 @@ namespace GarmeLin.GarroTix
 
             webPanel.Description = this.Description;
 
-            GarroTixInstance entityServicesInstance = (GarroTixInstance)this.Instance;
+            GarroTixInstance entityServicesInstance = Instance;
             // Theme priority is the instance's theme first, then the settings theme, and otherwise
             // the property is reset. When SetObjectTheme is off, the theme is always reset, so a
             // stale theme never survives regeneration.

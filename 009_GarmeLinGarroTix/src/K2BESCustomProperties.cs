@@ -314,9 +314,9 @@ namespace GarmeLin.GarroTix
             // resolver. It is registered once for each interface, and the cast chooses which role
             // each registration fills.
             var resolver = new MoveToOverflowMenuValuesResolver();
-            propDefinition.Resolvers.Add((IVisibleResolver)resolver);
-            propDefinition.Resolvers.Add((IValuesResolver)resolver);
-            propDefinition.Resolvers.Add((IDefaultResolver)resolver);
+            propDefinition.Resolvers.Add(resolver);
+            propDefinition.Resolvers.Add(resolver);
+            propDefinition.Resolvers.Add(resolver);
             properties.Properties.Add(propDefinition);
         }
 
@@ -335,8 +335,8 @@ namespace GarmeLin.GarroTix
                 ConverterTypeName = typeof(StandardValuesConverter).AssemblyQualifiedName
             };
             var actionLayoutValuesResolver = new ActionLayoutValuesResolver();
-            actionButtonPosition.Resolvers.Add((IDefaultResolver)actionLayoutValuesResolver);
-            actionButtonPosition.Resolvers.Add((IValuesResolver)actionLayoutValuesResolver);
+            actionButtonPosition.Resolvers.Add(actionLayoutValuesResolver);
+            actionButtonPosition.Resolvers.Add(actionLayoutValuesResolver);
             properties.Properties.Add(actionButtonPosition);
         }
         #endregion // End of Action properties
@@ -373,8 +373,8 @@ namespace GarmeLin.GarroTix
             // One resolver instance serves as both the visibility resolver and the default
             // resolver.
             var genericConditionAttResolver = new GenericFilterConditionAttributesResolver();
-            genericConditionProperty.Resolvers.Add((IVisibleResolver)genericConditionAttResolver);
-            genericConditionProperty.Resolvers.Add((IDefaultResolver)genericConditionAttResolver);
+            genericConditionProperty.Resolvers.Add(genericConditionAttResolver);
+            genericConditionProperty.Resolvers.Add(genericConditionAttResolver);
             properties.Properties.Add(genericConditionProperty);
         }
         #endregion // End of generic filter properties
@@ -438,8 +438,8 @@ namespace GarmeLin.GarroTix
             };
 
             var conditionAttResolver = new ConditionAttributesResolver();
-            conditionProperty.Resolvers.Add((IVisibleResolver)conditionAttResolver);
-            conditionProperty.Resolvers.Add((IDefaultResolver)conditionAttResolver);
+            conditionProperty.Resolvers.Add(conditionAttResolver);
+            conditionProperty.Resolvers.Add(conditionAttResolver);
             properties.Properties.Add(conditionProperty);
 
             // Semantic Date Range properties

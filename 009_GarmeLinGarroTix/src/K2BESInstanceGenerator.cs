@@ -138,7 +138,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
             WorkWithElement workWithElement = transactionElement.AddWorkWith();
             workWithElement.Name = transactionElement.Instance.Settings.Objects.WorkWith.Replace("<TrnName>", trn.Name);
             workWithElement.Attributes = new AttributesElement();
-            AddTransactionAttributes((AttributesElement)workWithElement.Attributes, trn.Structure.Root, trn.Structure.Root.Attributes, AttributeTitle.AttributeNameOrDescription, ElementRelativePositionEnum.None);
+            AddTransactionAttributes(workWithElement.Attributes, trn.Structure.Root, trn.Structure.Root.Attributes, AttributeTitle.AttributeNameOrDescription, ElementRelativePositionEnum.None);
             AddGridOrders(workWithElement, trn, null);
             AddGridFilter(workWithElement, trn, null, generalSettings);
         }
@@ -416,7 +416,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
                 filterAtt.ElementRelativePosition = elementRelativePositionValue;
 
                 //Check if its an attribute
-                var att = defaultValue != null ? (PropertiesObject)typedObject : (PropertiesObject)Artech.Genexus.Common.Objects.Attribute.Get(model, name);
+                var att = defaultValue != null ? (PropertiesObject)typedObject : Artech.Genexus.Common.Objects.Attribute.Get(model, name);
                 // A control type of zero gets an All value.
                 if (att != null && att.GetPropertyValue<int>("ControlType") == 0)
                 {
@@ -522,7 +522,7 @@ new List<IPhysicalAttributeService> { new GenericFilterAttService() });
         {
             GarroTixInstance esInstance = componentsElement.Instance;
             SubWorkWithElement subWorkWithElement = componentsElement.AddSubWorkWith();
-            subWorkWithElement.RelatedTransaction = (Transaction)relation.RelatedTransaction;
+            subWorkWithElement.RelatedTransaction = relation.RelatedTransaction;
 
             // The count includes the element added just above, hence the minus one; the first sub
             // work with for a transaction keeps its default name and later ones get a 1, 2, ...

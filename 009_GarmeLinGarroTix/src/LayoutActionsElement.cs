@@ -84,7 +84,7 @@ namespace GarmeLin.GarroTix
 		/// </summary>
 		private string GenerateActionsTableAbstractWebForm(LayoutDefinitionActionsNode actDef)
 		{
-			ActionsElement actions = ((IK2BESComponent)(this.Parent.Parent as IGridElement)).Actions;
+			ActionsElement actions = (this.Parent.Parent as IGridElement).Actions;
 			if (actions != null && IncludeAllInstanceActions)
 			{
 				StringBuilder sb = new StringBuilder();
@@ -123,7 +123,7 @@ namespace GarmeLin.GarroTix
 		/// </summary>
 		private string GenerateActionsTableHTMLWebForm(LayoutDefinitionActionsNode actDef)
 		{
-			ActionsElement actions = ((IK2BESComponent)(this.Parent.Parent as IGridElement)).Actions;
+			ActionsElement actions = (this.Parent.Parent as IGridElement).Actions;
 			if (actions != null && IncludeAllInstanceActions)
 			{
 				StringBuilder sb = new StringBuilder();

@@ -167,7 +167,7 @@ namespace GarmeLin.GarroTix
 
             if (!onlyIncludeCustomActivities && !ignoreStandardActivityType)
             {
-                foreach (PatternInstanceElement element in ((PatternInstancePart)ins.PatternPart).SelectElements("//workWith | //subWorkWith"))
+                foreach (PatternInstanceElement element in ins.PatternPart.SelectElements("//workWith | //subWorkWith"))
                 {
                     Transaction trn = null;
                     if (element.Type == "SubWorkWith")
@@ -256,7 +256,7 @@ namespace GarmeLin.GarroTix
                         }
                     }
                 }
-                foreach (PatternInstanceElement element in ((PatternInstancePart)ins.PatternPart).SelectElements("//entityManager"))
+                foreach (PatternInstanceElement element in ins.PatternPart.SelectElements("//entityManager"))
                 {
                     Transaction trn = element.Parent.Attributes.GetPropertyValue<Transaction>("transaction");
 

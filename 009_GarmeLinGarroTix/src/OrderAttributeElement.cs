@@ -115,7 +115,7 @@ namespace GarmeLin.GarroTix {
 		}
 		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent {
 			get {
-				return (Parent as GarmeLin.SELDAZO.Common.IK2BInstanceElement);
+				return Parent;
 			}
 		}
 		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone() {

@@ -103,7 +103,7 @@ namespace GarmeLin.GarroTix {
 		}
 		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent {
 			get {
-				return (Parent as GarmeLin.SELDAZO.Common.IK2BInstanceElement);
+				return Parent;
 			}
 		}
 		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone() {
@@ -202,13 +202,13 @@ namespace GarmeLin.GarroTix {
 		
 		public SimpleOrderElement AddSimpleOrder() {
 			SimpleOrderElement elem = new SimpleOrderElement();
-			m_Items.Add((IGarroTixInstanceElement)elem);
+			m_Items.Add(elem);
 			return elem;
 		}
 
 		public SimpleOrderElement AddSimpleOrder(Artech.Genexus.Common.Objects.Attribute attribute) {
 			SimpleOrderElement elem = new SimpleOrderElement(attribute);
-			m_Items.Add((IGarroTixInstanceElement)elem);
+			m_Items.Add(elem);
 			return elem;
 		}
 		/// <summary>
@@ -228,13 +228,13 @@ namespace GarmeLin.GarroTix {
 		
 		public OrderElement AddOrder() {
 			OrderElement elem = new OrderElement();
-			m_Items.Add((IGarroTixInstanceElement)elem);
+			m_Items.Add(elem);
 			return elem;
 		}
 
 		public OrderElement AddOrder(string name) {
 			OrderElement elem = new OrderElement(name);
-			m_Items.Add((IGarroTixInstanceElement)elem);
+			m_Items.Add(elem);
 			return elem;
 		}
 		/// <summary>
@@ -258,11 +258,11 @@ namespace GarmeLin.GarroTix {
 		private void Items_ItemAdded(object sender, CollectionItemEventArgs<IGarroTixInstanceElement> e) {
 		//  - Set the new children Parent property.
 			if (e.Data is SimpleOrderElement) {
-				((SimpleOrderElement)(e.Data)).Parent = (OrdersElement)this;
+				((SimpleOrderElement)(e.Data)).Parent = this;
 				return;
 			}
 			if (e.Data is OrderElement) {
-				((OrderElement)(e.Data)).Parent = (OrdersElement)this;
+				((OrderElement)(e.Data)).Parent = this;
 				return;
 			}
 		//  - Throw an exception if the object is not of the expected type.

@@ -103,7 +103,7 @@ namespace GarmeLin.GarroTix {
 		}
 		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Parent {
 			get {
-				return (Parent as GarmeLin.SELDAZO.Common.IK2BInstanceElement);
+				return Parent;
 			}
 		}
 		GarmeLin.SELDAZO.Common.IK2BInstanceElement GarmeLin.SELDAZO.Common.IK2BInstanceElement.Clone() {

@@ -282,7 +282,7 @@ namespace GarmeLin.GarroTix
                     ConditionsHelper.AppendEnumeratedDomainStringSearchCollectionInitializationCode(result, this.IGridElement.Instance.Model, this.IGridElement?.Filters?.GenericFilterVariableName, this.IGridElement?.Filters?.GenericFilterConditionAttributes);
 
                 foreach (IFilterAttribute filter in GridElement.Filter.GetAllFilters().Where(f => f.FilterType == FilterType.SpecificFilter))
-                    ConditionsHelper.AppendEnumeratedDomainStringSearchCollectionInitializationCode(result, this.IGridElement.Instance.Model, (filter as IVariableInWebForm).Name, (filter as IFilterAttribute).ConditionAttributes);
+                    ConditionsHelper.AppendEnumeratedDomainStringSearchCollectionInitializationCode(result, this.IGridElement.Instance.Model, filter.Name, filter.ConditionAttributes);
             }
 
             result.AppendLine();
@@ -568,12 +568,12 @@ namespace GarmeLin.GarroTix
             if (Strings.EqualsIgnoreCase("TitleText", component.Name))
             {
                 result = new ReportLabel(component);
-                ((ReportLabel)result).Text = DynamicDescriptionResolver.GetDescriptionValue(((IK2BESComponent)GridElement).Description, Model);
+                ((ReportLabel)result).Text = DynamicDescriptionResolver.GetDescriptionValue(GridElement.Description, Model);
             }
             else if (Strings.EqualsIgnoreCase("FirstPageTitleText", component.Name))
             {
                 result = new ReportLabel(component);
-                ((ReportLabel)result).Text = DynamicDescriptionResolver.GetDescriptionValue(((IK2BESComponent)GridElement).Description, Model);
+                ((ReportLabel)result).Text = DynamicDescriptionResolver.GetDescriptionValue(GridElement.Description, Model);
             }
             else
                 result = ReportComponentFactory.CreateComponent(component) as ReportElement;
@@ -615,7 +615,7 @@ namespace GarmeLin.GarroTix
                 {
                     FilterAttributeElement filter = new FilterAttributeElement("LanviRaGenericSearchField")
                     {
-                        Description = ((PropertiesObject)GeneralSettings).GetPropertyValue<string>("GenericFilterReportLabel"),
+                        Description = GeneralSettings.GetPropertyValue<string>("GenericFilterReportLabel"),
                         FilterType = "Standard",
                         BasedOn = new Domain(this.IGridElement.Instance.Model) { Type = Jalnora.SELDAZO.Common.IGridExtensions.GenericSearchFieldVariable.DbType ?? eDBType.CHARACTER, Length = Jalnora.SELDAZO.Common.IGridExtensions.GenericSearchFieldVariable.Precision ?? 100 }
                     };

@@ -633,7 +633,7 @@ namespace GarmeLin.GarroTix
 		{
 			get 
 			{
-				return (GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsConditionOpElement)this;
+				return this;
 			}
 		}
 		

@@ -559,9 +559,9 @@ namespace GarmeLin.GarroTix
                 // ShowCalendarViewImage
                 ShowCalendarViewImage = this.ShowCalendarViewImage,
                 // WorkWithGrid
-                WorkWithGrid = (SettingsWWGridElement)this.WorkWithGrid.Clone(),
+                WorkWithGrid = this.WorkWithGrid.Clone(),
                 // SubWorkWithGrid
-                SubWorkWithGrid = (SettingsSubWWGridElement)this.SubWorkWithGrid.Clone()            
+                SubWorkWithGrid = this.SubWorkWithGrid.Clone()
 			};
 		}
 

@@ -282,7 +282,7 @@ namespace GarmeLin.GarroTix
         {
             // Matching is by object reference through the KBObject cast, not by name. The first
             // match is returned.
-            return Attributes.Find(delegate(AttributeElement attributeElement) { return (KBObject)attributeElement.Attribute == (KBObject)attribute; });
+            return Attributes.Find(delegate(AttributeElement attributeElement) { return attributeElement.Attribute == attribute; });
         }
 
         private void Attributes_ItemAdded(object sender, CollectionItemEventArgs<AttributeElement> e)
@@ -553,7 +553,7 @@ namespace GarmeLin.GarroTix
             // clone rather than this tab. ResponsiveSizes itself is assigned by reference.
             foreach (IGarroTixInstanceElement item in this)
             {
-                clone.Add((IGarroTixInstanceElement)item.Clone());
+                clone.Add(item.Clone());
             }
 
             return clone;

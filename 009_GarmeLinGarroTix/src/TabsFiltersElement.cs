@@ -580,7 +580,7 @@ namespace GarmeLin.GarroTix
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return (System.Collections.IEnumerator)m_Items.GetEnumerator();
+            return m_Items.GetEnumerator();
         }
 
         #endregion

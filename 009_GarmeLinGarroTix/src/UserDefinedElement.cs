@@ -576,12 +576,12 @@ namespace GarmeLin.GarroTix
 
 		private void OnLoadedFrom(PatternInstanceElement element)
 		{
-			HasSecurity = Jalnora.SELDAZO.Common.PropertyDefinitions.SecurityProperty.Instance.GetValue((IPropertyBag)element.Attributes);
-			EntityName = Jalnora.SELDAZO.Common.PropertyDefinitions.EntitySecurityNameProperty.Instance.GetValue((IPropertyBag)element.Attributes);
-			TransactionName = Jalnora.SELDAZO.Common.PropertyDefinitions.TransactionNameProperty.Instance.GetValue((IPropertyBag)element.Attributes);
-			StandardActivityType = (StandardActivityType)Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityTypeProperty.Instance.GetValue((IPropertyBag)element.Attributes);
-			UserActivity = Jalnora.SELDAZO.Common.PropertyDefinitions.ActivityNameProperty.Instance.GetValue((IPropertyBag)element.Attributes);
-			ComponentPosition = ComponentPositionProperty.Instance.GetValue((IPropertyBag)element.Attributes);
+			HasSecurity = Jalnora.SELDAZO.Common.PropertyDefinitions.SecurityProperty.Instance.GetValue(element.Attributes);
+			EntityName = Jalnora.SELDAZO.Common.PropertyDefinitions.EntitySecurityNameProperty.Instance.GetValue(element.Attributes);
+			TransactionName = Jalnora.SELDAZO.Common.PropertyDefinitions.TransactionNameProperty.Instance.GetValue(element.Attributes);
+			StandardActivityType = (StandardActivityType)Jalnora.SELDAZO.Common.PropertyDefinitions.StandardActivityTypeProperty.Instance.GetValue(element.Attributes);
+			UserActivity = Jalnora.SELDAZO.Common.PropertyDefinitions.ActivityNameProperty.Instance.GetValue(element.Attributes);
+			ComponentPosition = ComponentPositionProperty.Instance.GetValue(element.Attributes);
 		}
 
 		/// <summary>

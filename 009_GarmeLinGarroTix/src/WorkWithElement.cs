@@ -876,7 +876,7 @@ namespace GarmeLin.GarroTix
 			if (DataSelector == null)
 			{
 				KBModel model = Instance.Model;
-				DataSelector dataSelector = (((PropertiesObject)SELDAZOGeneralSettings.Get(model)).GetPropertyValue<KBObjectReference>("UniversalDefaultDataSelector")?.GetKBObject(model) as DataSelector);
+				DataSelector dataSelector = (SELDAZOGeneralSettings.Get(model).GetPropertyValue<KBObjectReference>("UniversalDefaultDataSelector")?.GetKBObject(model) as DataSelector);
 				if (dataSelector != null && UseDefaultDataselectorIfAvailable)
 				{
 					return dataSelector;
@@ -896,7 +896,7 @@ namespace GarmeLin.GarroTix
 			if (DataSelector == null)
 			{
 				KBModel model = Instance.Model;
-				KBObject kBObject = ((PropertiesObject)SELDAZOGeneralSettings.Get(model)).GetPropertyValue<KBObjectReference>("UniversalDefaultDataSelector")?.GetKBObject(model);
+				KBObject kBObject = SELDAZOGeneralSettings.Get(model).GetPropertyValue<KBObjectReference>("UniversalDefaultDataSelector")?.GetKBObject(model);
 				if (kBObject != null && kBObject is DataSelector && UseDefaultDataselectorIfAvailable)
 				{
 					SettingsContextVariableElement firstContextVariable = Instance.Settings.Context.GetFirstContextVariable();
@@ -1177,7 +1177,7 @@ namespace GarmeLin.GarroTix
 					return new ThemeWebReference(Instance.Theme);
 				}
 				string name = (Instance.ShouldGenerateResponsive() ? LanviRa.Utils.PropertiesDefinition.ResponsiveWebThemeProperty.Instance.Name : PropertiesDefinition.DevicesThemeProperty.Instance.Name);
-				KBObjectReference propertyValue = ((PropertiesObject)SELDAZOGeneralSettings.Get(Instance.Model)).GetPropertyValue<KBObjectReference>(name);
+				KBObjectReference propertyValue = SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<KBObjectReference>(name);
 				if (propertyValue != null)
 				{
 					return new ThemeWebReference(propertyValue.EntityKey);
@@ -1467,7 +1467,7 @@ namespace GarmeLin.GarroTix
 		/// </summary>
 		public bool ShouldGenerateOrderByUserControl()
 		{
-			if (!((PropertiesObject)SELDAZOGeneralSettings.Get(Instance.Model)).GetPropertyValue<bool>("GenerateColumnHeaderSortingInServer"))
+			if (!SELDAZOGeneralSettings.Get(Instance.Model).GetPropertyValue<bool>("GenerateColumnHeaderSortingInServer"))
 			{
 				return false;
 			}

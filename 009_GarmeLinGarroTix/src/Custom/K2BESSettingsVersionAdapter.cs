@@ -313,7 +313,7 @@ namespace GarmeLin.GarroTix.Custom
 		private bool ResetComponentsUIGenerationProperty(XmlDocument document)
 		{
 			XmlNode templateNode = document.SelectSingleNode("Config/Template");
-			XmlAttribute UIGenerationAttribute = (XmlAttribute)templateNode.Attributes["ComponentsUIGeneration"];
+			XmlAttribute UIGenerationAttribute = templateNode.Attributes["ComponentsUIGeneration"];
 			if (UIGenerationAttribute != null && UIGenerationAttribute.Value == "TabbedView")
 			{
 				templateNode.Attributes.Remove(UIGenerationAttribute);

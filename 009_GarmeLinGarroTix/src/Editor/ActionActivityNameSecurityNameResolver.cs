@@ -14,7 +14,7 @@ namespace GarmeLin.GarroTix.Editor
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
 		{
-			PatternInstanceElement patternInstanceElement = (PatternInstanceElement)GetPatternInstanceElement(properties);
+			PatternInstanceElement patternInstanceElement = GetPatternInstanceElement(properties);
 			string actionName = GetActionName(patternInstanceElement);
 			Transaction relatedTransactionForStandardAction = GetRelatedTransactionForStandardAction(properties);
 			if (relatedTransactionForStandardAction != null && relatedTransactionForStandardAction.GetPropertyValue<bool>("Security"))

@@ -30,7 +30,7 @@ namespace GarmeLin.GarroTix.Editor
 
         protected string GetActionName(PatternInstanceElement element)
         {
-            return ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("name");
+            return element.Attributes.GetPropertyValue<string>("name");
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace GarmeLin.GarroTix.Editor
                 if (parent.Type == "General" ||
                     parent.Type == "ParalelTransaction")
                 {
-                    settingsElement = GarroTixSettings.Get(model).StandardActions.FindTabularAction(((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("name"));
+                    settingsElement = GarroTixSettings.Get(model).StandardActions.FindTabularAction(element.Attributes.GetPropertyValue<string>("name"));
                     isInGridInterface = false;
                     break;
                 }
@@ -63,7 +63,7 @@ namespace GarmeLin.GarroTix.Editor
                 if (parent.Type == "WorkWith" ||
                      parent.Type == "SubWorkWith")
                 {
-                    settingsElement = GarroTixSettings.Get(model).StandardActions.FindAction(((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("name"));
+                    settingsElement = GarroTixSettings.Get(model).StandardActions.FindAction(element.Attributes.GetPropertyValue<string>("name"));
                     isInGridInterface = true;
                     break;
                 }
@@ -232,7 +232,7 @@ namespace GarmeLin.GarroTix.Editor
             // Non-standard actions and actions without a configured width fall back to the
             // model-wide image column width.
             Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
-            return ((PropertiesObject)settings).GetPropertyValue<int>("ImageActionColumnWidth");
+            return settings.GetPropertyValue<int>("ImageActionColumnWidth");
         }
 
         public override string[] GetDependencies()
@@ -339,7 +339,7 @@ namespace GarmeLin.GarroTix.Editor
     
         public bool GetDefaultValue(IPropertyBag properties, out object value)
         {
-            value = ((PropertiesObject)GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.GetK2BGeneralSettingsFromPropertyBag(properties)).GetPropertyValue<string>("RowSelectionScope");
+            value = GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.GetK2BGeneralSettingsFromPropertyBag(properties).GetPropertyValue<string>("RowSelectionScope");
             return true;
         }
 
@@ -422,14 +422,14 @@ namespace GarmeLin.GarroTix.Editor
                     case "WorkWith":
                         // Main interfaces belong to the transaction that owns the pattern
                         // instance.
-                        relatedTrn = ((KBObject)(actionElement.Instance)).Parent as Artech.Genexus.Common.Objects.Transaction;
+                        relatedTrn = actionElement.Instance.Parent as Artech.Genexus.Common.Objects.Transaction;
                         break;
                     case "ParalelTransaction":
                     case "SubWorkWith":
                         // Parallel transactions and sub work-withs name their own transaction by
                         // reference; a missing reference throws here, and a non-transaction result
                         // leaves the loop climbing nothing, since parent is not advanced.
-                        relatedTrn = parent.Attributes.GetPropertyValue<KBObjectReference>("relatedTransactionReference").GetKBObject(((KBObject)(actionElement.Instance)).Model) as Artech.Genexus.Common.Objects.Transaction;
+                        relatedTrn = parent.Attributes.GetPropertyValue<KBObjectReference>("relatedTransactionReference").GetKBObject(actionElement.Instance.Model) as Artech.Genexus.Common.Objects.Transaction;
                         break;
                     default:
                         parent = parent.Parent;
@@ -604,7 +604,7 @@ namespace GarmeLin.GarroTix.Editor
 
 		private IEnumerable<string> GetAvailableRegionsFromLayout(PatternInstanceElement element)
 		{
-			var model = ((KBObject)element.Instance).Model;
+			var model = element.Instance.Model;
 			bool isRWD = element.Instance.PatternPart.RootElement.Attributes.GetPropertyValue<string>("webFormDefaults") == "Responsive Web Design";
 			KBObjectReference layoutReference = null;
 			// Climbs until an interface element supplies a layout reference; reaching the root
@@ -619,18 +619,18 @@ namespace GarmeLin.GarroTix.Editor
 						// layout object, so four combinations exist for WorkWith screens.
 						if (isRWD)
 						{
-							if (((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("EditMode") == "Master Detail")
-								layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("MasterDetailResponsiveLayoutObjectReference");
+							if (element.Attributes.GetPropertyValue<string>("EditMode") == "Master Detail")
+								layoutReference = element.Attributes.GetPropertyValue<KBObjectReference>("MasterDetailResponsiveLayoutObjectReference");
 							else
-								layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("ResponsiveLayoutObjectReference");
+								layoutReference = element.Attributes.GetPropertyValue<KBObjectReference>("ResponsiveLayoutObjectReference");
 
 						}
 						else
 						{
-							if (((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<string>("EditMode") == "Master Detail")
-								layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("MasterDetailLayoutObjectReference");
+							if (element.Attributes.GetPropertyValue<string>("EditMode") == "Master Detail")
+								layoutReference = element.Attributes.GetPropertyValue<KBObjectReference>("MasterDetailLayoutObjectReference");
 							else
-								layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("LayoutObjectReference");
+								layoutReference = element.Attributes.GetPropertyValue<KBObjectReference>("LayoutObjectReference");
 						}
 						// A null reference property on an interface element keeps the loop running
 						// without advancing element, so it repeats on the same element.
@@ -639,9 +639,9 @@ namespace GarmeLin.GarroTix.Editor
 					case "EntityManager":
 					case "ParalelTransaction":
 						if (isRWD)
-							layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("ResponsiveLayoutObjectReference");
+							layoutReference = element.Attributes.GetPropertyValue<KBObjectReference>("ResponsiveLayoutObjectReference");
 						else
-							layoutReference = ((Artech.Common.Properties.PropertiesObject)(element.Attributes)).GetPropertyValue<KBObjectReference>("LayoutObjectReference");
+							layoutReference = element.Attributes.GetPropertyValue<KBObjectReference>("LayoutObjectReference");
 						break;
 					default:
 						element = element.Parent;
@@ -677,7 +677,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			var settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
 
-			value = ((PropertiesObject)settings).GetPropertyValue<string>("AdvancedFiltersTitle");
+			value = settings.GetPropertyValue<string>("AdvancedFiltersTitle");
 			// Returning false when the setting is absent tells the caller no default is available.
 			return value != null;
 		}
@@ -693,7 +693,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			var settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(Artech.Genexus.Common.Resolvers.ResolverHelper.GetModel(properties));
 
-			value = ((PropertiesObject)settings).GetPropertyValue<string>("AdvancedFiltersEmptyStateText");
+			value = settings.GetPropertyValue<string>("AdvancedFiltersEmptyStateText");
 			return value != null;
 		}
 		public string[] GetDependencies()

@@ -13,11 +13,11 @@ namespace GarmeLin.GarroTix.Editor
 
 				public bool GetDefaultValue(Artech.Common.Properties.IPropertyBag properties, out object value)
 				{
-						Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes paramAttri = ((Artech.Common.Properties.PropertyManager)(((Artech.Common.Properties.IPropertyBag)(properties)))).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes;
-						Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings generalSettings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(((Artech.Architecture.Common.Objects.KBObject)(((Artech.Packages.Patterns.Objects.PatternInstanceElement)(paramAttri.Element)).Instance as Artech.Packages.Patterns.Objects.PatternInstance)).Model);
+						Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes paramAttri = ((Artech.Common.Properties.PropertyManager)properties).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes;
+						Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings generalSettings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get((paramAttri.Element.Instance as Artech.Packages.Patterns.Objects.PatternInstance).Model);
 						// No per-action logic applies: every action in the model gets the same
 						// setting value.
-						value = ((Artech.Common.Properties.PropertiesObject)(generalSettings)).GetPropertyValue<bool>("PopUpAutoresize");
+						value = generalSettings.GetPropertyValue<bool>("PopUpAutoresize");
 						return true;
 				}
 		}

@@ -15,7 +15,7 @@ namespace GarmeLin.GarroTix.Editor
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override object GetDefaultValueFromSettings(SettingsActionElement actionSettings, IPropertyBag properties, bool isInGridInterface)
 		{
-			PatternInstanceElement patternInstanceElement = (PatternInstanceElement)GetPatternInstanceElement(properties);
+			PatternInstanceElement patternInstanceElement = GetPatternInstanceElement(properties);
 			Transaction relatedTransactionForStandardAction = GetRelatedTransactionForStandardAction(properties);
 			// Without a related transaction, or with its Security property false, the action falls
 			// back to the non-standard default.

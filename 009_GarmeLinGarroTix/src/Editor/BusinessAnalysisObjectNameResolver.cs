@@ -35,7 +35,7 @@ namespace GarmeLin.GarroTix.Editor
 		{
 			value = null;
 			PatternInstanceElementAttributes patternInstanceElementAttributes = ((PropertyManager)properties).Owner as PatternInstanceElementAttributes;
-			GarroTixSettings settings = GarroTixSettings.Get(((PatternInstanceElement)patternInstanceElementAttributes.Element).Instance.Model);
+			GarroTixSettings settings = GarroTixSettings.Get(patternInstanceElementAttributes.Element.Instance.Model);
 			// When no work-with name resolves, value stays null but true is still returned, so an
 			// empty default is reported as supplied.
 			if (GetRelatedWorkWithName(settings, patternInstanceElementAttributes.Element) != string.Empty)

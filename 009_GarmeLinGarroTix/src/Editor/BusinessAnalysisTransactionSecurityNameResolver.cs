@@ -20,7 +20,7 @@ namespace GarmeLin.GarroTix.Editor
 			{
 				// A found transaction always gives a default here, because its name is used
 				// directly.
-				value = ((Entity)relatedTransaction).Name;
+				value = relatedTransaction.Name;
 			}
 			else
 			{

@@ -40,14 +40,14 @@ namespace GarmeLin.GarroTix.Editor
 				return false;
 			}
 
-			if (((PropertiesObject)entityManager.Attributes).GetPropertyValue<string>("componentsUIGeneration") != "DefinedInComponents")
+			if (entityManager.Attributes.GetPropertyValue<string>("componentsUIGeneration") != "DefinedInComponents")
 			{
 				return false;
 			}
 
 			// The object casts make this a reference comparison, so any overloaded equality
 			// operator is bypassed.
-			return (object)pattern.Parent != entityManager;
+			return pattern.Parent != entityManager;
 		}
 	}
 }

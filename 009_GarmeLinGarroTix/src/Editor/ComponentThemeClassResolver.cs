@@ -19,7 +19,7 @@ namespace GarmeLin.GarroTix.Editor
 
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			KBModel model = ((((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance as PatternSettings) as KBObject).Model;
+			KBModel model = (((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance as PatternSettings).Model;
 			value = SELDAZOGeneralSettings.Get(model).GetPropertyValue<string>(GetClassProperty());
 			return value != null;
 		}

@@ -209,7 +209,7 @@ namespace GarmeLin.GarroTix.Editor
       {
          // With no related transaction there is no per-transaction setting to inherit, so the
          // default is to return to the caller.
-         if (relatedTransaction == (Transaction)null)
+         if (relatedTransaction == null)
          {
             return K2BCommonProperties.AfterNavigation_Enum.ReturnToCaller;
          }
@@ -230,7 +230,7 @@ namespace GarmeLin.GarroTix.Editor
    {
       protected override K2BCommonProperties.AfterNavigation_Enum GetDefaultValueForMode(IPropertyBag properties, Transaction relatedTransaction)
       {
-         if (relatedTransaction == (Transaction)null)
+         if (relatedTransaction == null)
          {
             return K2BCommonProperties.AfterNavigation_Enum.ReturnToCaller;
          }
@@ -250,7 +250,7 @@ namespace GarmeLin.GarroTix.Editor
    {
       protected override K2BCommonProperties.AfterNavigation_Enum GetDefaultValueForMode(IPropertyBag properties, Transaction relatedTransaction)
       {
-         if (relatedTransaction == (Transaction)null)
+         if (relatedTransaction == null)
          {
             return K2BCommonProperties.AfterNavigation_Enum.ReturnToCaller;
          }
@@ -294,7 +294,7 @@ namespace GarmeLin.GarroTix.Editor
 
          // Column selection is offered when grid settings are generated, or always in the
          // "Previous versions compatible" web form mode, whatever the grid settings say.
-         bool visibilityFlag = ((((PatternInstanceElementAttributes)((PropertyManager)properties).Owner).Element.Parent.Attributes as PropertiesObject).GetPropertyValue<bool>("generateGridSettings")
+         bool visibilityFlag = (((PatternInstanceElementAttributes)((PropertyManager)properties).Owner).Element.Parent.Attributes.GetPropertyValue<bool>("generateGridSettings")
                    || (ESResolversHelper.GetInstanceWebFormDefaults(properties) == "Previous versions compatible"));
 
          return visibilityFlag;
@@ -474,7 +474,7 @@ namespace GarmeLin.GarroTix.Editor
       {
          // Both the grid and this column must allow runtime selection before "selected by default"
          // is offered.
-         return ((((PatternInstanceElementAttributes)((PropertyManager)properties).Owner).Element.Parent.Attributes as PropertiesObject).GetPropertyValue<bool>("AllowRuntimeColumnSelection") && properties.GetPropertyValue<bool>("AllowRuntimeColumnSelection"));
+         return (((PatternInstanceElementAttributes)((PropertyManager)properties).Owner).Element.Parent.Attributes.GetPropertyValue<bool>("AllowRuntimeColumnSelection") && properties.GetPropertyValue<bool>("AllowRuntimeColumnSelection"));
       }
    }
 
@@ -495,7 +495,7 @@ namespace GarmeLin.GarroTix.Editor
 
       public bool IsVisible(IPropertyBag properties)
       {
-         return ((((PatternInstanceElementAttributes)((PropertyManager)properties).Owner).Element.Parent.Attributes as PropertiesObject).GetPropertyValue<bool>("AllowRuntimeColumnSelection"));
+         return (((PatternInstanceElementAttributes)((PropertyManager)properties).Owner).Element.Parent.Attributes.GetPropertyValue<bool>("AllowRuntimeColumnSelection"));
       }
    }
    #endregion
@@ -524,7 +524,7 @@ namespace GarmeLin.GarroTix.Editor
          Attribute att = properties.GetPropertyValue<Attribute>("attribute");
 
          // With no attribute selected the default is false, but a value is still reported.
-         if (att == (Attribute)null)
+         if (att == null)
          {
             value = false;
             return true;
@@ -542,14 +542,14 @@ namespace GarmeLin.GarroTix.Editor
             trn = patternInstance.OwnerObject.Parent as Transaction;
          }
          value = false;
-         if (trn != (Transaction)null)
+         if (trn != null)
          {
             // The match is by attribute name; only the first match is used.
             IEnumerable<TransactionAttribute> transactionAtt = trn.Structure.GetAttributes().Where(tAtt => tAtt.Name == att.Name);
             TransactionAttribute descriptionAtt = transactionAtt != null && transactionAtt.Any() ? transactionAtt.FirstOrDefault() : null;
             // On extra-small screens only the description attribute is shown by default; any
             // attribute not found in the transaction defaults to hidden.
-            value = descriptionAtt != (TransactionAttribute)null && descriptionAtt.IsDescriptionAttribute;
+            value = descriptionAtt != null && descriptionAtt.IsDescriptionAttribute;
          }
 
          return true;

@@ -119,7 +119,7 @@ namespace GarmeLin.GarroTix.Editor
         {
             var transformations = new Dictionary<string, string>();
 
-            SettingsStandardActionsElement standardActions = GarroTixSettings.Get(((KBObject)m_element.Instance).Model).StandardActions;
+            SettingsStandardActionsElement standardActions = GarroTixSettings.Get(m_element.Instance.Model).StandardActions;
 
 
             // The backslash-escaped quotes keep the HTML valid once it is embedded inside the

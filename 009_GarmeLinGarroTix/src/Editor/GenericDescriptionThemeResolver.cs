@@ -32,7 +32,7 @@ namespace GarmeLin.GarroTix.Editor
 
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			var model = (((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance as KBObject).Model;
+			var model = ((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance.Model;
 			value = ValueForDesignSystemFamilyResolverHelper.GetValueForModel<string>(model, new Dictionary<DesignSystemFamily, string>() { { DesignSystemFamily.SELDAZOFlat, _flatValue }, { DesignSystemFamily.Old, _oldValue } });
 			return value != null;
 		}

@@ -287,16 +287,16 @@ namespace GarmeLin.GarroTix.Editor
 					break;
 				}
 				case "QueryObject":
-					caption = Jalnora.SELDAZO.Common.Helpers.Helpers.GetQueryNodeDescription((KBObjectReference)QueryObjectProperty.Instance.GetValue(element.Attributes), element.Instance.Model);
+					caption = Jalnora.SELDAZO.Common.Helpers.Helpers.GetQueryNodeDescription(QueryObjectProperty.Instance.GetValue(element.Attributes), element.Instance.Model);
 					break;
 				case "ControlInfo":
-					caption = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ControlTypeProperty.GetControlTypeDescription((LanviRaControlType_Enum)GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue(element.Attributes));
+					caption = Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo.ControlTypeProperty.GetControlTypeDescription(GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue(element.Attributes));
 					break;
 				case "CalendarView":
-					caption = (string)GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarViewControlNameProperty.Instance.GetValue(element.Attributes);
+					caption = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarViewControlNameProperty.Instance.GetValue(element.Attributes);
 					break;
 				case "Calendar":
-					caption = (string)GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarIdProperty.Instance.GetValue(element.Attributes) + " - " + (string)GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DescriptionProperty.Instance.GetValue(element.Attributes);
+					caption = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarIdProperty.Instance.GetValue(element.Attributes) + " - " + GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DescriptionProperty.Instance.GetValue(element.Attributes);
 					break;
 			}
 			return result;

@@ -105,7 +105,7 @@ namespace GarmeLin.GarroTix.Editor
             {
                 // A NewRow child closes the current row only when that row already has cells. This
                 // keeps a leading NewRow from producing an empty row.
-                if ((ComponentPosition)ComponentPositionProperty.Instance.GetValue(child.Attributes) == ComponentPosition.NewRow && !currentRow.IsEmpty())
+                if (ComponentPositionProperty.Instance.GetValue(child.Attributes) == ComponentPosition.NewRow && !currentRow.IsEmpty())
                 {
                     cellsPerRow.Add(currentRow);
                     currentRow = new List<PatternInstanceElement>();

@@ -27,7 +27,7 @@ namespace GarmeLin.GarroTix.Editor
             {
                 // The placeholder needs a related transaction. If none is found, or it is not an
                 // Entity, reading Description throws.
-                Entity transaction = GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(attributes.Element.Parent) as Entity;
+                Entity transaction = GarmeLin.SELDAZO.Common.Resolvers.ResolversBasicFunctions.FindRelatedTransaction(attributes.Element.Parent);
                 // Example: "Select a <TrnDescription>" with the description "Customer" gives
                 // "Select a Customer". Every occurrence is replaced.
                 value = settings.Transaction.NoItemSelectedDefaultCaption.Replace("<TrnDescription>", transaction.Description);

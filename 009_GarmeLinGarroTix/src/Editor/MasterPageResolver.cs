@@ -29,7 +29,7 @@ namespace GarmeLin.GarroTix.Editor
 			{
 				// The layout object is looked up through a cache by entity key within the
 				// instance's model; a missing object yields a null default.
-				LayoutObject layoutObject = LayoutObjectCache.GetLayoutObject(masterEntity, (element.Instance as KBObject).Model);
+				LayoutObject layoutObject = LayoutObjectCache.GetLayoutObject(masterEntity, element.Instance.Model);
 				WebPanelReference masterObject = layoutObject != null ? layoutObject.MasterPageReference : null;
 				value = masterObject;				
 			}

@@ -24,7 +24,7 @@ namespace GarmeLin.GarroTix.Editor
 			// BI108948: set the forceDisplayInProperty property from the filter (NextButtonAndPreviousButtonFromFilter.htm)
 			UpdateForceDisplayInProperty(attributes, tableElements);
 
-			Artech.Genexus.Common.CustomTypes.ResponsiveSizes responsiveSizes = GarmeLin.SELDAZO.Common.Helpers.Form.TabularWebFormHelper.GetDefaultResponsiveSizesValueForAttributesSection(tableElements, (attributes.Element.Instance as Artech.Architecture.Common.Objects.KBObject).Model);
+			Artech.Genexus.Common.CustomTypes.ResponsiveSizes responsiveSizes = GarmeLin.SELDAZO.Common.Helpers.Form.TabularWebFormHelper.GetDefaultResponsiveSizesValueForAttributesSection(tableElements, attributes.Element.Instance.Model);
 
 			if (responsiveSizes != null)
 			{

@@ -22,7 +22,7 @@ namespace GarmeLin.GarroTix.Editor
 			}
 
 			// The cast assumes the referenced object resolves to an Entity in the current model.
-			value = ((Entity)reference.GetKBObject(ResolverHelper.GetModel(properties))).Description;
+			value = reference.GetKBObject(ResolverHelper.GetModel(properties)).Description;
 			return true;
 		}
 

@@ -42,7 +42,7 @@ namespace GarmeLin.GarroTix.Editor
 
                 // Hidden when the layout reference is missing or unresolved, or the layout has no
                 // record-count textblock.
-                if (layout != null && ((LayoutObject)layout).HasRecordCountTextblock)
+                if (layout != null && layout.HasRecordCountTextblock)
                 {
                     return SELDAZOGeneralSettings.Get(model).GetPropertyValue<bool>("GenerateRecordCountTextblock");
                 }

@@ -8,8 +8,8 @@ namespace GarmeLin.GarroTix.Editor
 		{
 				public bool GetDefaultValue(Artech.Common.Properties.IPropertyBag properties, out object value)
 				{
-						Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes patternInstanceElementAttributes = ((Artech.Common.Properties.PropertyManager)(((Artech.Common.Properties.IPropertyBag)(properties)))).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes;
-						Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(((Artech.Architecture.Common.Objects.KBObject)(((Artech.Packages.Patterns.Objects.PatternInstanceElement)(patternInstanceElementAttributes.Element)).Instance as Artech.Packages.Patterns.Objects.PatternInstance)).Model);
+						Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes patternInstanceElementAttributes = ((Artech.Common.Properties.PropertyManager)properties).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes;
+						Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings settings = Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get((patternInstanceElementAttributes.Element.Instance as Artech.Packages.Patterns.Objects.PatternInstance).Model);
 						// The great-grandparent of the attributes' element names the interface;
 						// actions under "general" or "paralelTransaction" never default to
 						// refreshing a grid.
@@ -21,7 +21,7 @@ namespace GarmeLin.GarroTix.Editor
 						{
 								// Every other interface takes the default from the general
 								// settings of the model that owns the pattern instance.
-								value = ((Artech.Common.Properties.PropertiesObject)(settings)).GetPropertyValue<bool>("DefaultActionRefreshInGridValue");
+								value = settings.GetPropertyValue<bool>("DefaultActionRefreshInGridValue");
 						}
 						return true;
 				}
@@ -33,11 +33,11 @@ namespace GarmeLin.GarroTix.Editor
 
 				public bool IsVisible(Artech.Common.Properties.IPropertyBag properties)
 				{
-						Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes patternInstanceElementAttributes = ((Artech.Common.Properties.PropertyManager)(((Artech.Common.Properties.IPropertyBag)(properties)))).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes;
+						Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes patternInstanceElementAttributes = ((Artech.Common.Properties.PropertyManager)properties).Owner as Artech.Packages.Patterns.Objects.PatternInstanceElementAttributes;
 						// Visible only when the model uses the Smooth web user experience and the
 						// action is outside the "general" and "paralelTransaction" interfaces, the
 						// same two excluded by the default.
-						if (((Artech.Common.Properties.PropertiesObject)(Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get(((Artech.Architecture.Common.Objects.KBObject)(((Artech.Packages.Patterns.Objects.PatternInstanceElement)(patternInstanceElementAttributes.Element)).Instance as Artech.Packages.Patterns.Objects.PatternInstance)).Model))).GetPropertyValue<Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum.Smooth && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "general" && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "paralelTransaction")
+						if (Jalnora.SELDAZO.Common.Entities.SELDAZOGeneralSettings.Get((patternInstanceElementAttributes.Element.Instance as Artech.Packages.Patterns.Objects.PatternInstance).Model).GetPropertyValue<Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum>("WebUserExperience") == Artech.Genexus.Common.Properties.WBP.WebUserExperience_Enum.Smooth && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "general" && patternInstanceElementAttributes.Element.Parent.Parent.Parent.Name != "paralelTransaction")
 								return true;
 						return false;
 				}

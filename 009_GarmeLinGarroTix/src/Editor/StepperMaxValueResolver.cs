@@ -20,11 +20,11 @@ namespace GarmeLin.GarroTix.Editor
 		
         protected override Artech.Architecture.Common.Objects.KBObject GetTypedObject(Artech.Common.Properties.IPropertyBag properties)
         {
-            Artech.Packages.Patterns.Objects.PatternInstanceElement element = (Artech.Packages.Patterns.Objects.PatternInstanceElement)GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.GetPatternElement((Artech.Common.Properties.IPropertyBag)(properties));
+            Artech.Packages.Patterns.Objects.PatternInstanceElement element = GarmeLin.SELDAZO.Common.Helpers.ResolversHelper.GetPatternElement(properties);
 
             // Attribute owners store their object under "attribute"; the filter attribute and
             // variable types use "basedOn".
-            switch ((String)element.Parent.Type)
+            switch (element.Parent.Type)
             {
                 case "Attribute":
                     return element.Parent.Attributes.GetPropertyValue<KBObject>("attribute");

@@ -12,7 +12,7 @@ namespace GarmeLin.GarroTix.Editor
         {
             GarroTixSettings settings = GarroTixSettings.Get(((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance.Model);
             // Only a web panel counts as a layout; any other object type gives no default.
-            WebPanel webPanelLayout =  settings.Layout.ResponsiveSubWorkWithTwoPaneLayout as WebPanel;
+            WebPanel webPanelLayout =  settings.Layout.ResponsiveSubWorkWithTwoPaneLayout;
 
             // The default stores a reference by key instead of the object itself.
             value = webPanelLayout != null ? new KBObjectReference(webPanelLayout.Key) : null;

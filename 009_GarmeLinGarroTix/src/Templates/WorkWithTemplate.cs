@@ -20,7 +20,7 @@ namespace GarmeLin.GarroTix.Templates
 			return Event("Start", StartCode(grid))
 				+ Event("Refresh", Lines(grid.LoadActivityListSDT("refresh"), grid.ItemsRefreshCode(), grid.RefreshCodeFormSectionVariables(), grid.AdditionalRefreshCode(), grid.TwoPaneRefreshCode(), grid.InitializeRowRelatedActionsToString()))
 				+ Lines(grid.GenerateEvents(), grid.standaloneActionEvents(), grid.ActionGroupEvents(), grid.GridActionEvents(), grid.GenerateReportEvent(), grid.GenerateRefreshActionsCode(),
-					((IK2BESComponent)grid.IGridElement).Actions?.AuxiliarSubroutines(grid.IGridElement.Instance.Model, grid.ShouldGenerateGridWithoutBaseTable()), grid.GenerateGridStatePersistenceSubroutines(),
+					grid.IGridElement.Actions?.AuxiliarSubroutines(grid.IGridElement.Instance.Model, grid.ShouldGenerateGridWithoutBaseTable()), grid.GenerateGridStatePersistenceSubroutines(),
 					string.IsNullOrEmpty(prepareTransaction) ? "" : "Sub 'PrepareTransaction'\r\n" + prepareTransaction + "EndSub");
 		}
 	}

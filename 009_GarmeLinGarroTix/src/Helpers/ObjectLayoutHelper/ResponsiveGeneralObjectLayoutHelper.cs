@@ -80,7 +80,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
             GeneralObject generalObject = replaceWebFormObject as GeneralObject;
             // Action availability is checked against the layout before any content is written, so
             // an unsupported layout fails before the form document is modified.
-            ActionObjectLayoutHelper.CheckActionsLayoutAvailability(((IK2BESComponent)generalObject.TabularElement).Actions, layout);
+            ActionObjectLayoutHelper.CheckActionsLayoutAvailability(generalObject.TabularElement.Actions, layout);
             // The base replacement runs first and the steps after it look up placeholders by
             // controlName in the document it leaves behind. The confirm step runs last because,
             // without its placeholder, it appends to the root table.
@@ -175,7 +175,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
         {
             // The confirm markup is built only when the component has actions and at least one of
             // them is a confirm action.
-            if (((IK2BESComponent)generalObject.TabularElement).Actions != null && ((IK2BESComponent)generalObject.TabularElement).Actions.HasConfirmAction())
+            if (generalObject.TabularElement.Actions != null && generalObject.TabularElement.Actions.HasConfirmAction())
             {
                 StringBuilder abstractContent = new StringBuilder();
                 CommonActions.AbstractFormConfirmActions(esInstance.Model, abstractContent);
@@ -203,7 +203,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
                 abstractContent.Append(WebLayoutHelper.BeginSection("LanviRaAbstractHiddenItemsGeneral"));
                 if(PopOverHelper.ShouldGeneratePopOverControls(generalObject))
                 {
-                    abstractContent.Append(PopOverHelper.GetAbstractPopOverControls(generalObject, ((IGarroTixInstanceElement)generalObject.TabularElement).Instance.Model));
+                    abstractContent.Append(PopOverHelper.GetAbstractPopOverControls(generalObject, generalObject.TabularElement.Instance.Model));
                 }
                 if (generalObject.ShouldGenerateModalWindow())
                 {
@@ -225,9 +225,9 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 
         XmlNode AbstractActionsContentForRegion(string region, BaseGridObject BaseGridObject, XmlDocument xmlDocumentForm)
         {
-            if (((IK2BESComponent)BaseGridObject.IGridElement).Actions != null)
+            if (BaseGridObject.IGridElement.Actions != null)
             {
-                string abstractContent = ((IK2BESComponent)BaseGridObject.IGridElement).Actions.ToAbstractLayoutActionsForRegion(region);
+                string abstractContent = BaseGridObject.IGridElement.Actions.ToAbstractLayoutActionsForRegion(region);
                 if (!string.IsNullOrEmpty(abstractContent))
                 {
                     // Each fragment is parsed in its own XmlDocument and then imported, because
@@ -290,9 +290,9 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 
         XmlNode FormSectionContent(GeneralObject generalObject, string layout, ItemInForm itemInForm, XmlDocument xmlDocumentForm)
         {
-            if (((IK2BESComponent)generalObject.TabularElement).FormSection != null)
+            if (generalObject.TabularElement.FormSection != null)
             {
-                string abstractContent = ((IK2BESComponent)generalObject.TabularElement).FormSection.ToAbstractLayout(layout, itemInForm);
+                string abstractContent = generalObject.TabularElement.FormSection.ToAbstractLayout(layout, itemInForm);
                 // An empty string means the form section has no items for this position; null is
                 // returned so the placeholder is handled as absent content.
                 if (!string.IsNullOrEmpty(abstractContent))
@@ -324,7 +324,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 
         protected override CommonActions GetCommonActionsNode(IReplaceObjectLayoutObject replaceWebFormObject)
         {
-            return ((replaceWebFormObject as GeneralObject).TabularElement as IK2BESComponent).Actions;
+            return (replaceWebFormObject as GeneralObject).TabularElement.Actions;
         }
         #endregion
         #endregion

@@ -79,7 +79,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
         {
             // The cast assumes the grid element implements IK2BESComponent; if it does not, the
             // cast throws InvalidCastException.
-            string actions = ((IK2BESComponent)workWithObject.IGridElement).Actions.AbstractFormStandaloneActions("TwoPane");
+            string actions = workWithObject.IGridElement.Actions.AbstractFormStandaloneActions("TwoPane");
 
             // Empty text becomes null, so an empty action list is passed the same way as no
             // actions at all.

@@ -76,7 +76,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 
         private string GetTwoPaneActions(WorkWithObject workWithObject)
         {
-            string actions = ((IK2BESComponent)workWithObject.IGridElement).Actions.AbstractFormStandaloneActions("TwoPane");
+            string actions = workWithObject.IGridElement.Actions.AbstractFormStandaloneActions("TwoPane");
 
             // Whitespace-only text also counts as no actions here, where the sub work-with variant
             // checks only for empty text.

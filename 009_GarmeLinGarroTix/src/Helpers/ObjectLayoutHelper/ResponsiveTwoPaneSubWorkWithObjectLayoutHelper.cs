@@ -49,7 +49,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 
             // Cast first, so a layout that is not a WebPanel fails before the base content is
             // replaced.
-            var layoutWebPanel = (WebPanel)layout.Layout;
+            var layoutWebPanel = layout.Layout;
 
             // Base content runs first so the two-pane controls located below by controlName are
             // already in the document.
@@ -74,7 +74,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetMoreInformationCaption(GarroTixInstance esInstance, SubWorkWithObject workWithObject)
         {
-            var settings = (GarroTixSettings)esInstance.Settings;
+            var settings = esInstance.Settings;
             // With no more-information action, null is passed as the caption.
             if (!workWithObject.IGridElement.HasMasterDetailMoreInformationAction)
             {

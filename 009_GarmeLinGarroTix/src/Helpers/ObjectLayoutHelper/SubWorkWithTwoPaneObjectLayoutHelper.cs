@@ -81,7 +81,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 
 		private string GetTwoPaneActions(SubWorkWithObject subWorkWithObject)
 		{
-		    string actions = ((IK2BESComponent)subWorkWithObject.IGridElement).Actions.FormStandaloneActions("TwoPane");
+		    string actions = subWorkWithObject.IGridElement.Actions.FormStandaloneActions("TwoPane");
 
 		    return string.IsNullOrEmpty(actions) ? null : actions;
         }

@@ -79,7 +79,7 @@ namespace GarmeLin.GarroTix.Helpers.ObjectLayoutHelper
 
         private string GetTwoPaneActions(WorkWithObject workWithObject)
         {
-            string actions = ((IK2BESComponent)workWithObject.IGridElement).Actions.FormStandaloneActions("TwoPane");
+            string actions = workWithObject.IGridElement.Actions.FormStandaloneActions("TwoPane");
 
             return string.IsNullOrEmpty(actions) ? null : actions;
         }

@@ -59,11 +59,11 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
                 {
                     attributeClassString = theme.Transaction.DateTimeAttribute;
                 }
-                else if (((PropertiesObject)attr.Attribute).GetPropertyValue<int>("ControlType") == (int)eControlType.CHECK_BOX)
+                else if (attr.Attribute.GetPropertyValue<int>("ControlType") == (int)eControlType.CHECK_BOX)
                 {
                     attributeClassString = theme.Transaction.CheckBox;
                 }
-                else if (((PropertiesObject)attr.Attribute).GetPropertyValue<int>("ControlType") == (int)eControlType.LIST_BOX)
+                else if (attr.Attribute.GetPropertyValue<int>("ControlType") == (int)eControlType.LIST_BOX)
                 {
                     attributeClassString = theme.Transaction.CheckBox;
                 }
@@ -132,11 +132,11 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
                 {
                     attributeClassString = theme.Transaction.DateTimeAttribute;
                 }
-                else if (((PropertiesObject)attr.Attribute).GetPropertyValue<int>("ControlType") == (int)eControlType.CHECK_BOX)
+                else if (attr.Attribute.GetPropertyValue<int>("ControlType") == (int)eControlType.CHECK_BOX)
                 {
                     attributeClassString = theme.Transaction.CheckBox;
                 }
-                else if (((PropertiesObject)attr.Attribute).GetPropertyValue<int>("ControlType") == (int)eControlType.LIST_BOX)
+                else if (attr.Attribute.GetPropertyValue<int>("ControlType") == (int)eControlType.LIST_BOX)
                 {
                     attributeClassString = theme.Transaction.CheckBox;
                 }
