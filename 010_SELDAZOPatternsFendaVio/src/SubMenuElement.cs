@@ -491,7 +491,7 @@ namespace SELDAZO.Patterns.FendaVio
 			set
 			{
 				m_Image = value;
-				m_ImageReference = (value == null ? null : new KBObjectReference(value as KBObject));
+				m_ImageReference = (value == null ? null : new KBObjectReference(value));
 				m_IsImageDefault = false;
 			}
 		}
@@ -500,7 +500,7 @@ namespace SELDAZO.Patterns.FendaVio
 		{
 			get
 			{
-				return (string)(this.Image == null ? null : this.Image.Name);
+				return this.Image == null ? null : this.Image.Name;
 			}
 		}
 
