@@ -407,7 +407,7 @@ namespace GarmeLin.RaltaVio
         {
             // A hard cast through Parent: with no parent this throws, and a parent whose instance
             // is not a RaltaVioInstance gives an InvalidCastException.
-            get { return (RaltaVioInstance)((IRaltaVioInstanceElement)Parent).Instance; }
+            get { return ((IRaltaVioInstanceElement)Parent).Instance; }
         }
 
         #endregion

@@ -639,81 +639,81 @@ namespace GarmeLin.RaltaVio
             this.m_ElementName = element.Name;
 
             // Main
-            m_AttributeReference = ((PropertiesObject)element.Attributes).GetPropertyValue<KBObjectReference>("attributeReference");
-            m_IsAttributeDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("attribute");
+            m_AttributeReference = element.Attributes.GetPropertyValue<KBObjectReference>("attributeReference");
+            m_IsAttributeDefault = element.Attributes.IsPropertyDefault("attribute");
 
-            m_Description = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("description");
-            m_IsDescriptionDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("description");
+            m_Description = element.Attributes.GetPropertyValue<string>("description");
+            m_IsDescriptionDefault = element.Attributes.IsPropertyDefault("description");
 
-            m_Visible = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("visible");
-            m_IsVisibleDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("visible");
+            m_Visible = element.Attributes.GetPropertyValue<bool>("visible");
+            m_IsVisibleDefault = element.Attributes.IsPropertyDefault("visible");
 
-            m_Tooltip = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("tooltip");
-            m_IsTooltipDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("tooltip");
+            m_Tooltip = element.Attributes.GetPropertyValue<string>("tooltip");
+            m_IsTooltipDefault = element.Attributes.IsPropertyDefault("tooltip");
 
-            m_LeftText = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("leftText");
-            m_IsLeftTextDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("leftText");
+            m_LeftText = element.Attributes.GetPropertyValue<string>("leftText");
+            m_IsLeftTextDefault = element.Attributes.IsPropertyDefault("leftText");
 
-            m_RightText = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("rightText");
-            m_IsRightTextDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("rightText");
+            m_RightText = element.Attributes.GetPropertyValue<string>("rightText");
+            m_IsRightTextDefault = element.Attributes.IsPropertyDefault("rightText");
 
-            m_ContextualHelpValue = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("contextualHelpValue");
-            m_IsContextualHelpValueDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("contextualHelpValue");
+            m_ContextualHelpValue = element.Attributes.GetPropertyValue<string>("contextualHelpValue");
+            m_IsContextualHelpValueDefault = element.Attributes.IsPropertyDefault("contextualHelpValue");
 
-            m_Format = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("format");
-            m_IsFormatDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("format");
+            m_Format = element.Attributes.GetPropertyValue<string>("format");
+            m_IsFormatDefault = element.Attributes.IsPropertyDefault("format");
 
-            m_AlternateText = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("alternateText");
-            m_IsAlternateTextDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("alternateText");
+            m_AlternateText = element.Attributes.GetPropertyValue<string>("alternateText");
+            m_IsAlternateTextDefault = element.Attributes.IsPropertyDefault("alternateText");
 
-            m_HorizontalAlignment = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("horizontalAlignment");
-            m_IsHorizontalAlignmentDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("horizontalAlignment");
+            m_HorizontalAlignment = element.Attributes.GetPropertyValue<string>("horizontalAlignment");
+            m_IsHorizontalAlignmentDefault = element.Attributes.IsPropertyDefault("horizontalAlignment");
 
-            m_Autolink = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("autolink");
-            m_IsAutolinkDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("autolink");
+            m_Autolink = element.Attributes.GetPropertyValue<bool>("autolink");
+            m_IsAutolinkDefault = element.Attributes.IsPropertyDefault("autolink");
 
-            m_AutomaticSummaryPopOver = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("automaticSummaryPopOver");
-            m_IsAutomaticSummaryPopOverDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("automaticSummaryPopOver");
+            m_AutomaticSummaryPopOver = element.Attributes.GetPropertyValue<bool>("automaticSummaryPopOver");
+            m_IsAutomaticSummaryPopOverDefault = element.Attributes.IsPropertyDefault("automaticSummaryPopOver");
 
-            m_SelectedKey = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("selectedKey");
-            m_IsSelectedKeyDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("selectedKey");
+            m_SelectedKey = element.Attributes.GetPropertyValue<bool>("selectedKey");
+            m_IsSelectedKeyDefault = element.Attributes.IsPropertyDefault("selectedKey");
 
-            m_DatePicker = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("datePicker");
-            m_IsDatePickerDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("datePicker");
+            m_DatePicker = element.Attributes.GetPropertyValue<bool>("datePicker");
+            m_IsDatePickerDefault = element.Attributes.IsPropertyDefault("datePicker");
 
-            m_DisplayFlat = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("displayFlat");
-            m_IsDisplayFlatDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("displayFlat");
+            m_DisplayFlat = element.Attributes.GetPropertyValue<bool>("displayFlat");
+            m_IsDisplayFlatDefault = element.Attributes.IsPropertyDefault("displayFlat");
 
-            m_ReturnOnClick = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("returnOnClick");
-            m_IsReturnOnClickDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("returnOnClick");
+            m_ReturnOnClick = element.Attributes.GetPropertyValue<bool>("returnOnClick");
+            m_IsReturnOnClickDefault = element.Attributes.IsPropertyDefault("returnOnClick");
 
-            m_AllowRuntimeColumnSelection = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("AllowRuntimeColumnSelection");
-            m_IsAllowRuntimeColumnSelectionDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("AllowRuntimeColumnSelection");
+            m_AllowRuntimeColumnSelection = element.Attributes.GetPropertyValue<bool>("AllowRuntimeColumnSelection");
+            m_IsAllowRuntimeColumnSelectionDefault = element.Attributes.IsPropertyDefault("AllowRuntimeColumnSelection");
 
-            m_SelectedByDefault = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("SelectedByDefault");
-            m_IsSelectedByDefaultDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("SelectedByDefault");
+            m_SelectedByDefault = element.Attributes.GetPropertyValue<bool>("SelectedByDefault");
+            m_IsSelectedByDefaultDefault = element.Attributes.IsPropertyDefault("SelectedByDefault");
 
-            m_ThemeClass = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("themeClass");
-            m_IsThemeClassDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("themeClass");
+            m_ThemeClass = element.Attributes.GetPropertyValue<string>("themeClass");
+            m_IsThemeClassDefault = element.Attributes.IsPropertyDefault("themeClass");
 
-            m_DescriptionThemeClass = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("descriptionThemeClass");
-            m_IsDescriptionThemeClassDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("descriptionThemeClass");
+            m_DescriptionThemeClass = element.Attributes.GetPropertyValue<string>("descriptionThemeClass");
+            m_IsDescriptionThemeClassDefault = element.Attributes.IsPropertyDefault("descriptionThemeClass");
 
-            m_Display = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("display");
-            m_IsDisplayDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("display");
+            m_Display = element.Attributes.GetPropertyValue<string>("display");
+            m_IsDisplayDefault = element.Attributes.IsPropertyDefault("display");
 
             // Layout
-            m_ShowInExtraSmall = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("showInExtraSmall");
-            m_IsShowInExtraSmallDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("showInExtraSmall");
+            m_ShowInExtraSmall = element.Attributes.GetPropertyValue<bool>("showInExtraSmall");
+            m_IsShowInExtraSmallDefault = element.Attributes.IsPropertyDefault("showInExtraSmall");
 
-            m_ShowInSmall = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("showInSmall");
-            m_IsShowInSmallDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("showInSmall");
+            m_ShowInSmall = element.Attributes.GetPropertyValue<bool>("showInSmall");
+            m_IsShowInSmallDefault = element.Attributes.IsPropertyDefault("showInSmall");
 
-            m_ShowInMedium = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("showInMedium");
-            m_IsShowInMediumDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("showInMedium");
+            m_ShowInMedium = element.Attributes.GetPropertyValue<bool>("showInMedium");
+            m_IsShowInMediumDefault = element.Attributes.IsPropertyDefault("showInMedium");
 
-            m_ShowInLarge = ((PropertiesObject)element.Attributes).GetPropertyValue<bool>("showInLarge");
-            m_IsShowInLargeDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("showInLarge");
+            m_ShowInLarge = element.Attributes.GetPropertyValue<bool>("showInLarge");
+            m_IsShowInLargeDefault = element.Attributes.IsPropertyDefault("showInLarge");
             
             // Children
             foreach (PatternInstanceElement childElement in element.Children)

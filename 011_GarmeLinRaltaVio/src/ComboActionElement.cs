@@ -72,12 +72,12 @@ namespace GarmeLin.RaltaVio
 		{
 			// Throws when Parent is unset, for example on a fresh clone; the explicit
 			// IK2BInstanceElement version returns null instead.
-			get { return (RaltaVioInstance)this.Parent.Instance; }
+			get { return Parent.Instance; }
 		}
 
 		IK2BInstance IK2BInstanceElement.Instance
 		{
-			get { return (IK2BInstance)(this.Parent == null ? null : this.Parent.Instance); }
+			get { return this.Parent == null ? null : this.Parent.Instance; }
 		}
 
 		public T GetInstance<T>() where T : class
@@ -267,7 +267,7 @@ namespace GarmeLin.RaltaVio
 				{
 					foreach (ActionInComboElement actionInComboElement in this.ActionInComboes)
 					{
-						PatternInstanceElement actionInComboNode = (PatternInstanceElement)element.Children.AddNewElement("actionInCombo");
+						PatternInstanceElement actionInComboNode = element.Children.AddNewElement("actionInCombo");
 						actionInComboElement.SaveTo(actionInComboNode);
 					}
 				}
@@ -316,7 +316,7 @@ namespace GarmeLin.RaltaVio
 
 			foreach (var item in this.ActionInComboes)
 			{
-				clonedComboAction.ActionInComboes.Add((ActionInComboElement)item.Clone());
+				clonedComboAction.ActionInComboes.Add(item.Clone());
 			}
 
 			return clonedComboAction;

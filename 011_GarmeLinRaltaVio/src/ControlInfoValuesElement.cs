@@ -217,7 +217,7 @@ namespace GarmeLin.RaltaVio
 			{
 				foreach (ControlInfoValueElement value in m_ControlInfoValues)
 				{
-					PatternInstanceElement child = (PatternInstanceElement)element.Children.AddNewElement("controlInfoValue");
+					PatternInstanceElement child = element.Children.AddNewElement("controlInfoValue");
 					value.SaveTo(child);
 				}
 			}
@@ -249,7 +249,7 @@ namespace GarmeLin.RaltaVio
 
 			foreach (ControlInfoValueElement cells in this.ControlInfoValues)
 			{
-				copy.ControlInfoValues.Add((ControlInfoValueElement)cells.Clone());
+				copy.ControlInfoValues.Add(cells.Clone());
 			}
 			return copy;
 		}

@@ -1337,7 +1337,7 @@ namespace GarmeLin.RaltaVio
 		public System.Collections.Generic.IEnumerable<IPopOverGenerator> GetPopOverGenerators()
 		{
 			// Attributes is the only popover generator listed here.
-			yield return Attributes as IPopOverGenerator;
+			yield return Attributes;
 		}
 
 		public System.Collections.Generic.IEnumerable<IPopOverNode> GetPopOverDirectElements()
@@ -1643,12 +1643,12 @@ namespace GarmeLin.RaltaVio
 
 		public ISettingsContext GetISettingsContext()
 		{
-			return RaltaVioSettings.Get(Instance.Model).Context as ISettingsContext;
+			return RaltaVioSettings.Get(Instance.Model).Context;
 		}
 
 		public IPaginationLabelsSettings GetPaginationLabelsSettings()
 		{
-			return RaltaVioSettings.Get(Instance.Model).Labels as IPaginationLabelsSettings;
+			return RaltaVioSettings.Get(Instance.Model).Labels;
 		}
 
 		public bool GetPersistSelectedRows()

@@ -162,8 +162,8 @@ namespace GarmeLin.RaltaVio
 			// resolver returns.
 			layoutProp.ConverterTypeName = typeof(StandardValuesConverter).AssemblyQualifiedName;
 			ActionLayoutResolver layoutResolver = new ActionLayoutResolver();
-			layoutProp.Resolvers.Add((IDefaultResolver)layoutResolver);
-			layoutProp.Resolvers.Add((IValuesResolver)layoutResolver);
+			layoutProp.Resolvers.Add(layoutResolver);
+			layoutProp.Resolvers.Add(layoutResolver);
 			properties.Properties.Add(layoutProp);
 
 			// The "Never" default given here applies only when the resolver, which is also a
@@ -174,9 +174,9 @@ namespace GarmeLin.RaltaVio
 			MoveToOverflowMenuValuesResolver moveResolver = new MoveToOverflowMenuValuesResolver();
 			// One resolver object decides whether the setting is visible, which values are allowed
 			// and what the default is.
-			menuProp.Resolvers.Add((IVisibleResolver)moveResolver);
-			menuProp.Resolvers.Add((IValuesResolver)moveResolver);
-			menuProp.Resolvers.Add((IDefaultResolver)moveResolver);
+			menuProp.Resolvers.Add(moveResolver);
+			menuProp.Resolvers.Add(moveResolver);
+			menuProp.Resolvers.Add(moveResolver);
 			properties.Properties.Add(menuProp);
 		}
 
@@ -191,8 +191,8 @@ namespace GarmeLin.RaltaVio
 				"genericFilterConditionAttributes", typeof(Jalnora.SELDAZO.Common.Types.AttributeReferenceList), "", "Generic Filter Condition Attributes");
 			genFilterConditionAttProp.DisplayName = "Generic Filter Condition Attributes";
 			GenericFilterConditionAttributesResolver gfcaResolver = new GenericFilterConditionAttributesResolver();
-			genFilterConditionAttProp.Resolvers.Add((IVisibleResolver)gfcaResolver);
-			genFilterConditionAttProp.Resolvers.Add((IDefaultResolver)gfcaResolver);
+			genFilterConditionAttProp.Resolvers.Add(gfcaResolver);
+			genFilterConditionAttProp.Resolvers.Add(gfcaResolver);
 			KBObjectReferenceSettingsAttribute refSettings = new KBObjectReferenceSettingsAttribute(new[] { ObjClass.Attribute });
 			// References are not declared, so choosing attributes here adds no dependency from
 			// this object to them.
@@ -242,8 +242,8 @@ namespace GarmeLin.RaltaVio
 			PropDefinition conditionAttributesProp = new PropDefinition("conditionAttributes", typeof(Jalnora.SELDAZO.Common.Types.AttributeReferenceList), "", "Condition Attributes");
 			conditionAttributesProp.DisplayName = "Condition Attributes";
 			ConditionAttributesResolver caResolver = new ConditionAttributesResolver();
-			conditionAttributesProp.Resolvers.Add((IVisibleResolver)caResolver);
-			conditionAttributesProp.Resolvers.Add((IDefaultResolver)caResolver);
+			conditionAttributesProp.Resolvers.Add(caResolver);
+			conditionAttributesProp.Resolvers.Add(caResolver);
 			// Same reference settings as the generic filter list: nothing declared, empty allowed,
 			// and names must resolve.
 			KBObjectReferenceSettingsAttribute refSettings = new KBObjectReferenceSettingsAttribute(new[] { ObjClass.Attribute });
@@ -258,7 +258,7 @@ namespace GarmeLin.RaltaVio
 			PropDefinition semanticDateRangeProp = new PropDefinition("semanticDateRangeSet", typeof(Jalnora.SELDAZO.Common.Types.FilterSemanticDateSet), "Date Range Filter", "Semantic Date Range Set");
 			semanticDateRangeProp.DisplayName = "Semantic Date Range Set";
 			SemanticDateRangeSetResolver semanticDateResolver = new SemanticDateRangeSetResolver();
-			semanticDateRangeProp.Resolvers.Add((IVisibleResolver)semanticDateResolver);
+			semanticDateRangeProp.Resolvers.Add(semanticDateResolver);
 			semanticDateRangeProp.EditorTypeName = "K2B.Packages.Editors.UI.FilterSemanticDateSetEditor";
 			semanticDateRangeProp.Category = "Date Range Filter";
 			properties.Properties.Add(semanticDateRangeProp);
@@ -281,7 +281,7 @@ namespace GarmeLin.RaltaVio
 			PropDefinition componentObjectProp = new PropDefinition("MasterPageObject", typeof(Artech.Genexus.Common.CustomTypes.WebPanelReference), String.Empty, "MasterPageObject");
 			componentObjectProp.DisplayName = "MasterPage";
 			MasterPageResolver gridComponentResolver = new MasterPageResolver();
-			componentObjectProp.Resolvers.Add((IDefaultResolver)gridComponentResolver);
+			componentObjectProp.Resolvers.Add(gridComponentResolver);
 			properties.Properties.Add(componentObjectProp);
 		}
 

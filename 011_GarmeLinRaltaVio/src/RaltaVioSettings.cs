@@ -447,14 +447,14 @@ namespace GarmeLin.RaltaVio
       newSettings.Theme = Theme.Clone();
       newSettings.Labels = Labels.Clone();
       newSettings.Grid = Grid.Clone();
-      newSettings.StandardActions = StandardActions.Clone() as SettingsStandardActionsElement;
+      newSettings.StandardActions = StandardActions.Clone();
 
       foreach (SettingsContextVariableElement var in this.Context)
       {
         newSettings.Context.Add(var.Clone());
       }
 
-      newSettings.Layout = Layout.Clone() as SettingsLayoutElement;
+      newSettings.Layout = Layout.Clone();
       return newSettings;
     }
 

@@ -78,7 +78,7 @@ namespace GarmeLin.RaltaVio
             // only the first.
             foreach (var div in PromptObjectLayoutHelper.sections)
             {
-                section = xmlDoc.SelectSingleNode(String.Format("//DIV[@id=\"{0}\"]", div as string));
+                section = xmlDoc.SelectSingleNode(String.Format("//DIV[@id=\"{0}\"]", div));
                 if (section != null)
                 {
                     // Detaching a found section from the parsed copy does not change the web panel

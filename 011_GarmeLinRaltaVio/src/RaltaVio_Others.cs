@@ -220,10 +220,10 @@ namespace GarmeLin.RaltaVio
 			// arguments held before.
 			this.Initialize();
 			this.m_ElementName = element.Name;
-			m_Hidden = ((Artech.Common.Properties.PropertiesObject)element.Attributes).GetPropertyValue<String>("hidden");
+			m_Hidden = element.Attributes.GetPropertyValue<String>("hidden");
 			// The default flag is copied from the stored element so that a reload followed by a
 			// save keeps attributes that were never set unset.
-			this.m_IsHiddenDefault = ((Artech.Common.Properties.PropertiesObject)element.Attributes).IsPropertyDefault("hidden");
+			this.m_IsHiddenDefault = element.Attributes.IsPropertyDefault("hidden");
 
 			foreach (PatternInstanceElement elem in element.Children)
 			{
@@ -246,7 +246,7 @@ namespace GarmeLin.RaltaVio
 			// The target element is reset first, so saving replaces its children instead of
 			// appending to them.
 			element.Initialize();
-			((Artech.Common.Properties.PropertiesObject)element.Attributes).SilentSetPropertyValue("PatternInstanceElementIsSerializing", true);
+			element.Attributes.SilentSetPropertyValue("PatternInstanceElementIsSerializing", true);
 			SaveAttribute(element, "hidden", m_Hidden, this.m_IsHiddenDefault);
 
 			if (this.m_Arguments != null)
@@ -259,7 +259,7 @@ namespace GarmeLin.RaltaVio
 			}
 
 			this.InternalPath = element.InternalPath;
-			((Artech.Common.Properties.PropertiesObject)element.Attributes).SilentResetProperty("PatternInstanceElementIsSerializing");
+			element.Attributes.SilentResetProperty("PatternInstanceElementIsSerializing");
 		}
 
 		void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, String attName, object attValue, Boolean isAttDefault)
@@ -267,7 +267,7 @@ namespace GarmeLin.RaltaVio
 			// Default or null values are skipped, so the stored element keeps the framework's
 			// default for them.
 			if (!isAttDefault && attValue != null)
-				((Artech.Common.Properties.PropertiesObject)element.Attributes).SilentSetPropertyValue(attName, attValue);
+				element.Attributes.SilentSetPropertyValue(attName, attValue);
 		}
 
 		public GarmeLin.RaltaVio.ArgumentsElement Clone()
@@ -473,10 +473,10 @@ namespace GarmeLin.RaltaVio
 
 			this.Initialize();
 			this.m_ElementName = element.Name;
-			m_Value = ((Artech.Common.Properties.PropertiesObject)element.Attributes).GetPropertyValue<String>("value");
+			m_Value = element.Attributes.GetPropertyValue<String>("value");
 			// Keeps whether "value" was ever set, so that a load followed by a save writes it back
 			// only if it was set.
-			this.m_IsValueDefault = ((Artech.Common.Properties.PropertiesObject)element.Attributes).IsPropertyDefault("value");
+			this.m_IsValueDefault = element.Attributes.IsPropertyDefault("value");
 		}
 
 		internal void SaveTo(Artech.Packages.Patterns.Objects.PatternInstanceElement element)
@@ -485,17 +485,17 @@ namespace GarmeLin.RaltaVio
 			if (element.Type != "Argument") throw new Artech.Packages.Patterns.PatternInstanceException(String.Format("Objects of class '{0}' can only be saved to elements of type '{1}'", this.GetType().FullName, "Argument"));
 
 			element.Initialize();
-			((Artech.Common.Properties.PropertiesObject)element.Attributes).SilentSetPropertyValue("PatternInstanceElementIsSerializing", true);
+			element.Attributes.SilentSetPropertyValue("PatternInstanceElementIsSerializing", true);
 			SaveAttribute(element, "value", m_Value, this.m_IsValueDefault);
 
 			this.InternalPath = element.InternalPath;
-			((Artech.Common.Properties.PropertiesObject)element.Attributes).SilentResetProperty("PatternInstanceElementIsSerializing");
+			element.Attributes.SilentResetProperty("PatternInstanceElementIsSerializing");
 		}
 
 		void SaveAttribute(Artech.Packages.Patterns.Objects.PatternInstanceElement element, String attName, object attValue, Boolean isAttDefault)
 		{
 			if (!isAttDefault && attValue != null)
-				((Artech.Common.Properties.PropertiesObject)element.Attributes).SilentSetPropertyValue(attName, attValue);
+				element.Attributes.SilentSetPropertyValue(attName, attValue);
 		}
 
 		public GarmeLin.RaltaVio.ArgumentElement Clone()

@@ -933,7 +933,7 @@ namespace GarmeLin.RaltaVio
 		/// base type chain changes.
 		/// </summary>
 		public override ITypedObject GetTypeInfo()
-		{ return ((BaseItemElement)this).TypeInfo; }
+		{ return this.TypeInfo; }
 
 		public override string GetDescription()
 		{ return Description; }

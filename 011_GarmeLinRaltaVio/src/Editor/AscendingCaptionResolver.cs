@@ -27,7 +27,7 @@ namespace GarmeLin.RaltaVio.Editor
 
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
-			KBModel currentModel = ((((PropertyManager)(properties as PropertyManager)).Owner as PatternInstanceElementAttributes).Element.Instance as PatternInstance).Model;
+			KBModel currentModel = (((properties as PropertyManager).Owner as PatternInstanceElementAttributes).Element.Instance as PatternInstance).Model;
 			SELDAZOGeneralSettings settings = SELDAZOGeneralSettings.Get(currentModel);
 			// Requires attributeReference to resolve to an Attribute. A missing reference throws
 			// here.

@@ -47,7 +47,7 @@ namespace GarmeLin.RaltaVio.Editor
         private int GetNodePageId(PatternInstanceElement baseElement)
         {
             string type;
-            type = (string) baseElement.Type;
+            type = baseElement.Type;
             // Matching is on the exact, case-sensitive type string, so a renamed or new node type
             // falls to the default and its command is disabled until a case is added here.
             switch (type)

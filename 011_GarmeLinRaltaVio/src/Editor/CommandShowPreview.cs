@@ -24,7 +24,7 @@ namespace GarmeLin.RaltaVio.Editor
 		{
 			// The provider is built on the current element, so the preview reflects the element
 			// the editor has open.
-			LanviRaPreviewWindow.GetPreviewWindow(new RaltaVioPatternPreviewProvider((PatternInstanceElement)BaseElement));
+			LanviRaPreviewWindow.GetPreviewWindow(new RaltaVioPatternPreviewProvider(BaseElement));
 		}
 
 		public override void Query(CommandData cmdData, CommandStatus status)
@@ -32,7 +32,7 @@ namespace GarmeLin.RaltaVio.Editor
 			base.Query(cmdData, status);
 			// The command is shown only when the edited element's type is in supportedElements;
 			// other elements of the pattern never see it.
-			status.Visible(supportedElements.Contains(((PatternInstanceElement)BaseElement).Type));
+			status.Visible(supportedElements.Contains(BaseElement.Type));
 		}
 	}
 }

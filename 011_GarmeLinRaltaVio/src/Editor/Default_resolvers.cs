@@ -64,7 +64,7 @@ namespace GarmeLin.RaltaVio.Editor
         {
             // The comparison below is by the language reference's object name, so a renamed or
             // custom language falls through to English.
-            string language = (model.KB.Properties as PropertiesObject).GetPropertyValue<LanguageReference>("TranslateToLanguageId").ObjName;
+            string language = model.KB.Properties.GetPropertyValue<LanguageReference>("TranslateToLanguageId").ObjName;
 
             if (language == "Spanish")
             {

@@ -29,7 +29,7 @@ namespace GarmeLin.RaltaVio.Editor
 
 		public bool IsVisible(IPropertyBag properties)
 		{
-			PatternInstanceElementAttributes attribute = ((PropertyManager)(properties as PropertyManager)).Owner as PatternInstanceElementAttributes;
+			PatternInstanceElementAttributes attribute = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 			int gridPage = attribute.GetPropertyValue<int>("page");
 			return gridPage > 0;
 		}

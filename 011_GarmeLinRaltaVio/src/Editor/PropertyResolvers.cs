@@ -26,7 +26,7 @@ namespace GarmeLin.RaltaVio.Editor
 		{
 			PatternInstanceElement action = Element(properties);
 			string name = action?.Attributes.GetPropertyValue<string>("name");
-			value = name == "Insert" ? RaltaVioSettings.Get(((KBObject)action.Instance).Model).StandardActions.Insert.Layout : "Bottom";
+			value = name == "Insert" ? RaltaVioSettings.Get(action.Instance.Model).StandardActions.Insert.Layout : "Bottom";
 			return true;
 		}
 
@@ -36,7 +36,7 @@ namespace GarmeLin.RaltaVio.Editor
 			while (element != null && element.Type != "Prompt")
 				element = element.Parent;
 			KBObjectReference layout = (element?.Attributes)?.GetPropertyValue<KBObjectReference>("LayoutObjectReference");
-			IEnumerable<string> regions = layout == null ? Enumerable.Empty<string>() : Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(layout.EntityKey, ((KBObject)element.Instance).Model).AvailableActionsRegions;
+			IEnumerable<string> regions = layout == null ? Enumerable.Empty<string>() : Jalnora.SELDAZO.Common.LayoutObjectCache.GetLayoutObject(layout.EntityKey, element.Instance.Model).AvailableActionsRegions;
 			return regions.Select(r => new ValuesItem(r, r));
 		}
 

@@ -39,7 +39,7 @@ namespace GarmeLin.RaltaVio.Editor
 
 		public bool IsVisible(IPropertyBag properties)
 		{
-			PatternInstanceElementAttributes attribute = ((PropertyManager)(properties as PropertyManager)).Owner as PatternInstanceElementAttributes;
+			PatternInstanceElementAttributes attribute = (properties as PropertyManager).Owner as PatternInstanceElementAttributes;
 			string pagingMode = attribute.GetPropertyValue<string>("pagingMode");
 			return pagingMode == "InfiniteScrolling";
 		}

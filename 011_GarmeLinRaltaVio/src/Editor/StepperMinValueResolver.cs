@@ -25,19 +25,19 @@ namespace GarmeLin.RaltaVio.Editor
 			string type = localVariableElement.Parent.Type;
 			if (type == "Variable")
 			{
-				return ((PropertiesObject)localVariableElement.Parent.Attributes).GetPropertyValue<KBObject>("basedOn");
+				return localVariableElement.Parent.Attributes.GetPropertyValue<KBObject>("basedOn");
 			}
 			if (type == "Attribute")
 			{
-				return ((PropertiesObject)localVariableElement.Parent.Attributes).GetPropertyValue<KBObject>("attribute");
+				return localVariableElement.Parent.Attributes.GetPropertyValue<KBObject>("attribute");
 			}
 			if (type == "FilterAttribute")
 			{
-				return ((PropertiesObject)localVariableElement.Parent.Attributes).GetPropertyValue<KBObject>("basedOn");
+				return localVariableElement.Parent.Attributes.GetPropertyValue<KBObject>("basedOn");
 			}
 			if (type == "VariableInFormSection")
 			{
-				return ((PropertiesObject)localVariableElement.Parent.Attributes).GetPropertyValue<KBObject>("basedOn");
+				return localVariableElement.Parent.Attributes.GetPropertyValue<KBObject>("basedOn");
 			}
 			// Any other parent type gives null.
 			return null;
