@@ -68,11 +68,11 @@ namespace GarmeLin.ValriRex
 			DescriptionLayoutValue result;
 			if(this.GetParent<AttributesInFormSectionElement>() != null)
 			{
-				result = this.GetParent<AttributesInFormSectionElement>().DescriptionsLayout.ValidValue(((PropertiesObject)SELDAZOGeneralSettings.Get(this.Instance.Model)).GetPropertyValue<string>("TransactionDescriptionsLayout")).ToDescriptionLayoutValue();
+				result = this.GetParent<AttributesInFormSectionElement>().DescriptionsLayout.ValidValue(SELDAZOGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout")).ToDescriptionLayoutValue();
 			}
 			else
 			{
-				result = ((PropertiesObject)SELDAZOGeneralSettings.Get(this.Instance.Model)).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue(); 
+				result = SELDAZOGeneralSettings.Get(this.Instance.Model).GetPropertyValue<string>("TransactionDescriptionsLayout").ToDescriptionLayoutValue(); 
 			}
 			return result;
 		}
@@ -269,7 +269,7 @@ namespace GarmeLin.ValriRex
 			{
 				// This assumes the model's PROMPT_IMAGE property resolves to an Image; if it does
 				// not, image is null and image.Key throws.
-				Artech.Genexus.Common.Objects.Image image = ((KBObjectReference)((PropertiesObject)this.Instance.Model).GetPropertyValue<LocalizableImageReference>("PROMPT_IMAGE")).GetKBObject(this.Instance.Model) as Artech.Genexus.Common.Objects.Image;
+				Artech.Genexus.Common.Objects.Image image = Instance.Model.GetPropertyValue<LocalizableImageReference>("PROMPT_IMAGE").GetKBObject(this.Instance.Model) as Artech.Genexus.Common.Objects.Image;
 		        string imageDescriptionToRender = Artech.Genexus.Common.Helpers.WebForm.Image("ImagePrompt" + this.AttributeName, 
 		                                                                                       "gx-prompt Image", 
 		                                                                                       image.Key.ToString());

@@ -199,12 +199,12 @@ namespace GarmeLin.ValriRex
 		/// </summary>
 		public ValriRexInstance Instance
 		{
-			get { return (ValriRexInstance)Parent.Instance; }
+			get { return Parent.Instance; }
 		}
 
 		IK2BInstance IK2BInstanceElement.Instance
 		{
-			get { return (IK2BInstance)Parent?.Instance; }
+			get { return Parent?.Instance; }
 		}
 
 		public TData GetInstance<TData>() where TData : class
@@ -226,7 +226,7 @@ namespace GarmeLin.ValriRex
 
 		IK2BInstanceElement IK2BInstanceElement.Parent
 		{
-			get { return (IK2BInstanceElement)this.Parent; }
+			get { return Parent; }
 		}
 
 		IK2BInstanceElement IK2BInstanceElement.Clone()

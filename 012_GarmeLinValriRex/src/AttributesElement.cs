@@ -324,7 +324,7 @@ namespace GarmeLin.ValriRex {
 		/// </summary>
 		public AttributeElement FindAttribute(Artech.Genexus.Common.Objects.Attribute attribute) {
 			return Attributes.Find(delegate(AttributeElement attributeElement) {
-				return (KBObject)attributeElement.Attribute == (KBObject)attribute;
+				return attributeElement.Attribute == attribute;
 			});
 		}
 		void Attributes_ItemAdded(object sender, CollectionItemEventArgs<AttributeElement> e) {

@@ -258,7 +258,7 @@ namespace GarmeLin.ValriRex
             {
                 // The interface version returns null instead when the parent is not an
                 // IK2BInstanceElement.
-                if ((Parent as IK2BInstanceElement) != null)
+                if (Parent != null)
                     return (Parent as IK2BInstanceElement).Instance;
                 return null;
             }

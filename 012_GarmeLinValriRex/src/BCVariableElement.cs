@@ -336,7 +336,7 @@ namespace GarmeLin.ValriRex
 			ITabularSectionThemeHelper itemHelper = GetIGetItemHelper().GetItemHelper(this);
 
 			GetPropertiesAndThemeForControl(itemHelper, properties, out themeClass, out intProp);
-			string bcVariableName = ((AttributesInFormSectionElement)FindParent(this)).GetBusinessComponentVariableName();
+			string bcVariableName = FindParent(this).GetBusinessComponentVariableName();
 
 			TabularWebFormHelper.GenerateRequiredDescriptionAndTheme(((IBaseItem)this).IsRequired(), ref themeClass);
 
@@ -459,7 +459,7 @@ namespace GarmeLin.ValriRex
 
 			GetPropertiesAndThemeForControl(itemHelper, properties, out themeClass, out intProp);
 
-			string bcVariableName = ((AttributesInFormSectionElement)FindParent(this)).GetBusinessComponentVariableName();
+			string bcVariableName = FindParent(this).GetBusinessComponentVariableName();
 
 			if (!intProp.ContainsKey("USE_DATEPICKER"))
 			{

@@ -194,7 +194,7 @@ namespace GarmeLin.ValriRex
 		public override Artech.Genexus.Common.ITypedObject GetTypedObject()
 		{
 			if (this.Parent is AttributeElement)
-				return ((AttributeElement)this.Parent).Attribute as Artech.Genexus.Common.ITypedObject;
+				return ((AttributeElement)Parent).Attribute;
 			
 			if (this.Parent is VariableElement)
 				return ((VariableElement)this.Parent).BasedOn as Artech.Genexus.Common.ITypedObject;

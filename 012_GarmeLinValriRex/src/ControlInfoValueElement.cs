@@ -74,7 +74,7 @@ namespace GarmeLin.ValriRex
                 // Assumes a parent is set and that its instance is an ValriRexInstance; a detached
                 // clone has no parent here, unlike the explicit IK2BInstanceElement getter, which
                 // returns null.
-                return (ValriRexInstance)Parent.Instance;
+                return Parent.Instance;
             }
         }
         SELDAZO.Common.IK2BInstance SELDAZO.Common.IK2BInstanceElement.Instance

@@ -41,7 +41,7 @@ namespace GarmeLin.ValriRex
 			// Throws when Parent is null, unlike the explicit IK2BInstanceElement version below,
 			// which returns null.
 			[Obfuscation(Exclude = true)]
-			get { return (ValriRexInstance)((IValriRexInstanceElement)Parent).Instance; }
+			get { return ((IValriRexInstanceElement)Parent).Instance; }
 		}
 
 		IK2BInstance IK2BInstanceElement.Instance
@@ -146,8 +146,8 @@ namespace GarmeLin.ValriRex
 			m_ElementName = element.Name;
 			// Read the default flag before the value; SaveTo writes "hidden" back only when it was
 			// not default, so a stored definition that never set it stays without it.
-			m_IsHiddenDefault = ((PropertiesObject)element.Attributes).IsPropertyDefault("hidden");
-			m_Hidden = ((PropertiesObject)element.Attributes).GetPropertyValue<string>("hidden");
+			m_IsHiddenDefault = element.Attributes.IsPropertyDefault("hidden");
+			m_Hidden = element.Attributes.GetPropertyValue<string>("hidden");
 			foreach (PatternInstanceElement child in element.Children)
 			{
 				string elementName = child.Name;
@@ -173,20 +173,20 @@ namespace GarmeLin.ValriRex
 			// The target element is wiped first, so every child value is rewritten from this list
 			// and removed values do not linger.
 			element.Initialize();
-			((PropertiesObject)element.Attributes).SilentSetPropertyValue("PatternInstanceElementIsSerializing", true);
+			element.Attributes.SilentSetPropertyValue("PatternInstanceElementIsSerializing", true);
 			SaveAttribute(element, "hidden", m_Hidden, m_IsHiddenDefault);
 
 			if (m_ControlInfoValues != null)
 			{
 				foreach (ControlInfoValueElement controlInfoValue in ControlInfoValues)
 				{
-					PatternInstanceElement controlInfoValueElement = (PatternInstanceElement)element.Children.AddNewElement("controlInfoValue");
+					PatternInstanceElement controlInfoValueElement = element.Children.AddNewElement("controlInfoValue");
 					controlInfoValue.SaveTo(controlInfoValueElement);
 				}
 			}
 
 			InternalPath = element.InternalPath;
-			((PropertiesObject)element.Attributes).SilentResetProperty("PatternInstanceElementIsSerializing");
+			element.Attributes.SilentResetProperty("PatternInstanceElementIsSerializing");
 		}
 
 		[Obfuscation(Exclude = true)]
@@ -198,7 +198,7 @@ namespace GarmeLin.ValriRex
 			{
 				if (attValue != null)
 				{
-					((PropertiesObject)element.Attributes).SilentSetPropertyValue(attName, attValue);
+					element.Attributes.SilentSetPropertyValue(attName, attValue);
 				}
 			}
 		}

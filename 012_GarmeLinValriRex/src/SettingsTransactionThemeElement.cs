@@ -131,7 +131,7 @@ namespace GarmeLin.ValriRex
 			foreach (string name in Names)
 			{
 				if (!element.Attributes.IsPropertyDefault(name))
-					m_Values[name] = name == "BigButtonLength" ? (object)element.Attributes.GetPropertyValue<int>(name) : element.Attributes.GetPropertyValue<string>(name);
+					m_Values[name] = name == "BigButtonLength" ? element.Attributes.GetPropertyValue<int>(name) : element.Attributes.GetPropertyValue<string>(name);
 			}
 		}
 

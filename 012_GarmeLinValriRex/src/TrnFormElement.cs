@@ -326,13 +326,13 @@ namespace GarmeLin.ValriRex
 			StringBuilder xml = new StringBuilder();
 			// Grid levels are written before free-style levels, whatever their order in the
 			// instance.
-			foreach (PatternInstanceElement element in ((PatternInstancePart)patternInstance.PatternPart).SelectElements("//levelGrid"))
+			foreach (PatternInstanceElement element in patternInstance.PatternPart.SelectElements("//levelGrid"))
 			{
 				LevelGridElement levelGrid = Instance.GetElement<LevelGridElement>(element);
 				levelGrid.GenrarateGridRowsSettingsContent(xml);
 			}
 
-			foreach (PatternInstanceElement element in ((PatternInstancePart)patternInstance.PatternPart).SelectElements("//levelFreeStyle"))
+			foreach (PatternInstanceElement element in patternInstance.PatternPart.SelectElements("//levelFreeStyle"))
 			{
 				LevelFreeStyleElement levelFreeStyle = Instance.GetElement<LevelFreeStyleElement>(element);
 				levelFreeStyle.GenrarateGridRowsSettingsContent(xml);
@@ -355,8 +355,8 @@ namespace GarmeLin.ValriRex
 
 			// Only variables of type VariableInFormSection count as required controls; every
 			// attribute is a candidate. Both still need required and visible set.
-			return ((PatternInstancePart)patternInstance.PatternPart).SelectElements("//attribute")
-				.Concat(((PatternInstancePart)patternInstance.PatternPart).SelectElements("//variable")
+			return patternInstance.PatternPart.SelectElements("//attribute")
+				.Concat(patternInstance.PatternPart.SelectElements("//variable")
 				.Where(e => e.Type == "VariableInFormSection"))
 				.Where(att => att.Attributes.GetPropertyValue<bool>("required") && att.Attributes.GetPropertyValue<bool>("visible"));
 		}
@@ -415,7 +415,7 @@ namespace GarmeLin.ValriRex
 		{
 			PatternInstance patternInstance = PatternInstance.Get(this.Instance.ParentObject, ValriRexPattern.Id);
 			StringBuilder rules = new StringBuilder();
-			foreach (PatternInstanceElement element in ((PatternInstancePart)patternInstance.PatternPart).SelectElements("//attribute"))
+			foreach (PatternInstanceElement element in patternInstance.PatternPart.SelectElements("//attribute"))
 			{
 				AttributeElement att = Instance.GetElement<AttributeElement>(element);
 
@@ -427,7 +427,7 @@ namespace GarmeLin.ValriRex
 				}
 			}
 
-			foreach (PatternInstanceElement element in ((PatternInstancePart)patternInstance.PatternPart).SelectElements("//variable"))
+			foreach (PatternInstanceElement element in patternInstance.PatternPart.SelectElements("//variable"))
 			{
 				if (element.Type == "VariableInFormSection")
 				{
@@ -445,11 +445,11 @@ namespace GarmeLin.ValriRex
 			PatternInstance patternInstance = PatternInstance.Get(this.Instance.ParentObject, ValriRexPattern.Id);
 
 			ValriRexSettings presentationPatternSettings = ValriRexSettings.Get(Instance.Model);
-			IEnumerable<VariableInFormSectionElement> variablesInFormSection = ((PatternInstancePart)patternInstance.PatternPart).SelectElements("//variable")
+			IEnumerable<VariableInFormSectionElement> variablesInFormSection = patternInstance.PatternPart.SelectElements("//variable")
 				.Where(element => element.Type == "VariableInFormSection")
 				.Select(element => Instance.GetElement<VariableInFormSectionElement>(element))
 				.Where(var => var.Visible && !var.ReadOnly);
-			IEnumerable<VariableElement> variables = ((PatternInstancePart)patternInstance.PatternPart).SelectElements("//variable")
+			IEnumerable<VariableElement> variables = patternInstance.PatternPart.SelectElements("//variable")
 				.Where(element => element.Type == "Variable")
 				.Select(element => Instance.GetElement<VariableElement>(element))
 				.Where(var => var.Visible && !var.ReadOnly);
@@ -609,7 +609,7 @@ namespace GarmeLin.ValriRex
 		{
 			PatternInstance patternInstance = PatternInstance.Get(this.Instance.ParentObject, ValriRexPattern.Id);
 			int greatestUserRegionNumber = 0;
-			foreach (PatternInstanceElement element in ((PatternInstancePart)patternInstance.PatternPart).SelectElements("//userRegion"))
+			foreach (PatternInstanceElement element in patternInstance.PatternPart.SelectElements("//userRegion"))
 			{
 				var userRegion = Instance.GetElement<UserRegionElement>(element);
 				// Regions with an empty name are skipped; any other name must be "UserRegion" plus

@@ -422,10 +422,10 @@ namespace GarmeLin.ValriRex
 
             m_Id = instance.Id;
             m_Name = instance.Name;
-            m_Module = ((KBObject)instance).Module;
+            m_Module = instance.Module;
             LoadFrom(instance.PatternPart.RootElement);
 
-            ParentObject = (Transaction)(KBObject)instance.KBObject;
+            ParentObject = (Transaction)instance.KBObject;
         }
 
         public void SaveTo(PatternInstance instance)
@@ -536,7 +536,7 @@ namespace GarmeLin.ValriRex
             return new ValriRexInstance(Model)
             {
                 Theme = Theme,
-                TrnForm = TrnForm.Clone() as TrnFormElement,
+                TrnForm = TrnForm.Clone(),
             };
         }
 

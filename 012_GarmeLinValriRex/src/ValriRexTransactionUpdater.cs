@@ -1082,7 +1082,7 @@ namespace GarmeLin.ValriRex
 
 		static Variable AddVariable(Transaction transaction, string name)
 		{
-			Variable variable = (Variable)transaction.Variables.GetVariable(name);
+			Variable variable = transaction.Variables.GetVariable(name);
 			if (variable == null)
 			{
 				variable = new Variable(transaction.Variables);
@@ -1216,7 +1216,7 @@ namespace GarmeLin.ValriRex
 			}
 			else
 			{
-				return basedOn.Name + ", " + ((Entity)basedOn.Module).Name;
+				return basedOn.Name + ", " + basedOn.Module.Name;
 			}
 		}
 
@@ -1224,11 +1224,11 @@ namespace GarmeLin.ValriRex
 		{
 			if (trn.Variables.GetVariable(attsWithBC.GetBusinessComponentVariableName()) == null)
 			{
-				((PropertiesObject)AddVariable(trn, attsWithBC.GetBusinessComponentVariableName())).SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(attsWithBC.BusinessComponent, eDBType.GX_NONE_NOGEN));
+				AddVariable(trn, attsWithBC.GetBusinessComponentVariableName()).SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(attsWithBC.BusinessComponent, eDBType.GX_NONE_NOGEN));
 			}
 			else
 			{
-				((PropertiesObject)AddVariable(trn, attsWithBC.GetBusinessComponentVariableName())).SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(attsWithBC.BusinessComponent, eDBType.GX_NONE_NOGEN));
+				AddVariable(trn, attsWithBC.GetBusinessComponentVariableName()).SetPropertyValue("ATTCUSTOMTYPE", AttCustomType.CreateFromObject(attsWithBC.BusinessComponent, eDBType.GX_NONE_NOGEN));
 			}
 		}
 
@@ -1244,7 +1244,7 @@ namespace GarmeLin.ValriRex
 		{
 			if (trnFormInstance.TrnForm.ShouldGenerateContextualHelpUserControl(trnFormInstance.IsGeneratingResponsive))
 			{
-				Variable variableControlsList = (Variable)trn.Variables.GetVariable("ControlsList");
+				Variable variableControlsList = trn.Variables.GetVariable("ControlsList");
 				if (variableControlsList == null)
 				{
 					variableControlsList = AddVariable(trn, "ControlsList");
@@ -1257,7 +1257,7 @@ namespace GarmeLin.ValriRex
 				}
 
 				//Créatin of the variables ControlsListItem
-				Variable variableControlsListItem = (Variable)trn.Variables.GetVariable("ControlsListItem");
+				Variable variableControlsListItem = trn.Variables.GetVariable("ControlsListItem");
 				if (variableControlsListItem == null)
 				{
 					variableControlsListItem = AddVariable(trn, "ControlsListItem");
@@ -1330,7 +1330,7 @@ namespace GarmeLin.ValriRex
 		/// </summary>
 		private static void DefineInstanceVariable(Transaction trn, IBaseItem var)
 		{
-			Variable variable = (Variable)trn.Variables.GetVariable(var.GetId());
+			Variable variable = trn.Variables.GetVariable(var.GetId());
 
 			if (variable == null)
 			{

@@ -875,7 +875,7 @@ namespace GarmeLin.ValriRex
 		public override ITypedObject GetTypeInfo ()
 		{
 			// The type info comes from the BaseItemElement view of this object, not from BasedOn.
-			return ((BaseItemElement)this).TypeInfo;
+			return this.TypeInfo;
 		}
 
 		public override string GetDescription ()

@@ -610,9 +610,9 @@ namespace GarmeLin.ValriRex
         private void OnLoadedFrom(PatternInstanceElement element)
         {
             // Inicializa el atributo ElementRelativePosition
-            ElementRelativePosition = (ElementRelativePositionEnum)ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
+            ElementRelativePosition = ElementRelativePositionProperty.Instance.GetValue(element.Attributes);
             // Inicializa el atributo IsCollection
-            this.IsCollection = (bool)VariableIsCollectionProperty.Instance.GetValue(element.Attributes);
+            this.IsCollection = VariableIsCollectionProperty.Instance.GetValue(element.Attributes);
             this.LoadPropertiesFromElement(element);
         }
 

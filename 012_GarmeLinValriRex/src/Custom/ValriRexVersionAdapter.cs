@@ -498,13 +498,13 @@ namespace GarmeLin.ValriRex.Custom
 		/// </summary>
 		private void ConvertDefaultDescriptions(PatternInstance instance)
 		{
-			foreach (PatternInstanceElement nodeWithDescription in ((PatternInstancePart)instance.PatternPart).SelectElements(@"//attribute | //variable"))
+			foreach (PatternInstanceElement nodeWithDescription in instance.PatternPart.SelectElements(@"//attribute | //variable"))
 			{
-				if (((PropertiesObject)nodeWithDescription.Attributes).GetProperty("description") != null && ((PropertiesObject)nodeWithDescription.Attributes).GetProperty("description").IsDefault)
+				if (nodeWithDescription.Attributes.GetProperty("description") != null && nodeWithDescription.Attributes.GetProperty("description").IsDefault)
 				{
 					string oldDescription = GetOldDescription(instance.Parent as Transaction, nodeWithDescription);
 
-					if (oldDescription != DynamicDescriptionResolver.GetDescriptionValue(((PropertiesObject)nodeWithDescription.Attributes).GetPropertyValue<string>("description"), instance.Model))
+					if (oldDescription != DynamicDescriptionResolver.GetDescriptionValue(nodeWithDescription.Attributes.GetPropertyValue<string>("description"), instance.Model))
 					{
 						((PropertiesObject)nodeWithDescription.Attributes)["description"] = oldDescription;
 					}
@@ -520,7 +520,7 @@ namespace GarmeLin.ValriRex.Custom
 		{
 			if (nodeWithDescription.Type == "Attribute")
 			{
-				Attribute attriButeReference = ((PropertiesObject)nodeWithDescription.Attributes).GetPropertyValue<Attribute>("attribute");
+				Attribute attriButeReference = nodeWithDescription.Attributes.GetPropertyValue<Attribute>("attribute");
 				if (GarmeLin.ValriRex.Editor.TrnFormResolverHelper.IsInsideGrid(nodeWithDescription.Attributes))
 				{
 					return VersionAdapterDescriptionResolver.GetAttributeDescription(mainTransaction, attriButeReference, nodeWithDescription.Instance.Model, false);
@@ -532,7 +532,7 @@ namespace GarmeLin.ValriRex.Custom
 			}
 			else if (nodeWithDescription.Type == "Variable")
 			{
-				object basedOn = ((PropertiesObject)nodeWithDescription.Attributes).GetPropertyValue<object>("basedOn");
+				object basedOn = nodeWithDescription.Attributes.GetPropertyValue<object>("basedOn");
 
 				if (basedOn is Attribute)
 				{
@@ -561,7 +561,7 @@ namespace GarmeLin.ValriRex.Custom
 			string entityName = instance.Parent.Name;
 
 			converted = true;
-			foreach (PatternInstanceElement levelNode in ((PatternInstancePart)instance.PatternPart).SelectElements(@"//TrnForm | //levelFreeStyle"))
+			foreach (PatternInstanceElement levelNode in instance.PatternPart.SelectElements(@"//TrnForm | //levelFreeStyle"))
 			{
 				if (levelNode.Name == "levelFreeStyle")
 				{
@@ -585,7 +585,7 @@ namespace GarmeLin.ValriRex.Custom
 						jump.Add(nameAux);
 						((PropertiesObject)levelChildNode.Attributes)["name"] = nameAux;
 					}
-					else if (((PropertiesObject)levelChildNode.Attributes).ContainsPropertyDefinition("name"))
+					else if (levelChildNode.Attributes.ContainsPropertyDefinition("name"))
 					{
 						entityName = ((PropertiesObject)levelChildNode.Attributes)["name"].ToString();
 						name = "Summary";

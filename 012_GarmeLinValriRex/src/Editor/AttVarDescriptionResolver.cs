@@ -17,7 +17,7 @@ namespace GarmeLin.ValriRex.Editor
 		{
 			PatternInstanceElementAttributes attributes = ((PropertyManager)properties).Owner as PatternInstanceElementAttributes;
 
-			Artech.Genexus.Common.Objects.Transaction trn = ((KBObject)attributes.Element.Instance).Parent as Artech.Genexus.Common.Objects.Transaction;
+			Artech.Genexus.Common.Objects.Transaction trn = attributes.Element.Instance.Parent as Artech.Genexus.Common.Objects.Transaction;
 
 			value = null;
 

@@ -15,7 +15,7 @@ namespace GarmeLin.ValriRex.Editor
 		{
 			PatternInstanceElementAttributes attributes = ((PropertyManager)properties).Owner as PatternInstanceElementAttributes;
 
-			Artech.Genexus.Common.Objects.Transaction trn = ((KBObject)attributes.Element.Instance).Parent as Artech.Genexus.Common.Objects.Transaction;
+			Artech.Genexus.Common.Objects.Transaction trn = attributes.Element.Instance.Parent as Artech.Genexus.Common.Objects.Transaction;
 
 			value = true;
 
@@ -25,7 +25,7 @@ namespace GarmeLin.ValriRex.Editor
 
 				// The null check comes first so a root without a description attribute never
 				// matches a null attribute.
-				if (trn.Structure.Root.DescriptionAttribute != null && (KBObject)(Attribute)trn.Structure.Root.DescriptionAttribute == (KBObject)att)
+				if (trn.Structure.Root.DescriptionAttribute != null && (Attribute)trn.Structure.Root.DescriptionAttribute == att)
 				{
 					value = false;
 				}

@@ -25,7 +25,7 @@ namespace GarmeLin.ValriRex.Editor
         /// </summary>
         protected override KBObject GetTypedObject(IPropertyBag properties)
         {
-            PatternInstanceElement selectedElement = (PatternInstanceElement)ResolversHelper.GetPatternElement(properties);
+            PatternInstanceElement selectedElement = ResolversHelper.GetPatternElement(properties);
             string elementType = selectedElement.Parent.Type;
 
             // An attribute control points straight at its attribute.
@@ -61,7 +61,7 @@ namespace GarmeLin.ValriRex.Editor
         protected override KBObject GetTypedObject(IPropertyBag properties)
         {
             // Expects a pattern element with a parent, as the minimum resolver does.
-            PatternInstanceElement selectedElement = (PatternInstanceElement)ResolversHelper.GetPatternElement(properties);
+            PatternInstanceElement selectedElement = ResolversHelper.GetPatternElement(properties);
             string elementType = selectedElement.Parent.Type;
 
             if (elementType == "Attribute")

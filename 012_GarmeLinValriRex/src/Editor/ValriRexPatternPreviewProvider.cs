@@ -125,13 +125,13 @@ namespace GarmeLin.ValriRex.Editor
 		{
 			// "//" searches the whole instance document, not just this element's subtree; Union
 			// also removes duplicate names.
-			return m_element.SelectElements("//attribute").Where(v => !(bool)v.Attributes.GetPropertyValue<bool>("visible"))
+			return m_element.SelectElements("//attribute").Where(v => !v.Attributes.GetPropertyValue<bool>("visible"))
 				.SelectMany(v => new string[] { v.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute").Name, "LanviRaTable_AttributeContainer" + v.Attributes.GetPropertyValue<Artech.Genexus.Common.Objects.Attribute>("attribute").Name })
 				.Union(
-				m_element.SelectElements("//variable").Where(v => !(bool)v.Attributes.GetPropertyValue<bool>("visible"))
+				m_element.SelectElements("//variable").Where(v => !v.Attributes.GetPropertyValue<bool>("visible"))
 				.SelectMany(v => new string[] { "&" + v.Attributes.GetPropertyValue<string>("name"), "LanviRaTable_VariableContainer" + v.Attributes.GetPropertyValue<string>("name") })
 				).Union(
-				m_element.SelectElements("//bcVariable").Where(v => !(bool)v.Attributes.GetPropertyValue<bool>("visible"))
+				m_element.SelectElements("//bcVariable").Where(v => !v.Attributes.GetPropertyValue<bool>("visible"))
 				.SelectMany(v => new string[] { "&" + v.Attributes.GetPropertyValue<string>("name"), "LanviRaTable_BCVarContainer" + v.Attributes.GetPropertyValue<string>("name") })
 				)
 				.ToList();
