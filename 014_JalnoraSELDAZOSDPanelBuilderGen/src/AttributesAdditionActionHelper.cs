@@ -87,13 +87,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetStructureInference(object a)
         {
-            return (object)ObjectStructureHelper.GetStructureInference((KBObject)a);
+            return ObjectStructureHelper.GetStructureInference((KBObject)a);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetFormDesignerPart(object a)
         {
-            return (object)((BaseDesignerNode)a).FormDesignerPart;
+            return ((BaseDesignerNode)a).FormDesignerPart;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -132,7 +132,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetDynamicLayoutObject(object a)
         {
-            return (object)((DynamicLayoutDefinition)a).DynamicLayoutObject;
+            return ((DynamicLayoutDefinition)a).DynamicLayoutObject;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -28,7 +28,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
             // One inferer serves both the grid content and the filters, so both come from the same
             // selected object.
             structureInferer = ObjectStructureHelper.GetStructureInference(selectedKBObj);
-            renderedGridNode = (BaseGridNode)GenerateGridNode(node, selectedSource, selectedKBObj, gridRender, generateAttributes, layoutDefinition, structureInferer);
+            renderedGridNode = GenerateGridNode(node, selectedSource, selectedKBObj, gridRender, generateAttributes, layoutDefinition, structureInferer);
             // Filters are attached after the grid node exists and is linked into the tree, because
             // their parent is the grid and its FormDesignerPart.
             UpdateFilters(structureInferer, selectedSource, renderedGridNode);
@@ -39,7 +39,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void UpdateFilters(object structureInfererer, Datasource_Enum selectedSource, object grid)
         {
-            SDPanelDesignerSettings settings = ((FormDesignerPart)(((BaseDesignerNode)grid).FormDesignerPart)).GetSettingsProperties<SDPanelDesignerSettings>();
+            SDPanelDesignerSettings settings = ((BaseDesignerNode)grid).FormDesignerPart.GetSettingsProperties<SDPanelDesignerSettings>();
             List<AbstractFilter> candidateFilters;
             KBModel model;
 
@@ -51,8 +51,8 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
             {
                 if (candidateFilters.Count > 0)
                 {
-                    model = (KBModel)(((KBObjectPart)((FormDesignerPart)(((BaseDesignerNode)grid).FormDesignerPart))).Model);
-                    FiltersNode filtersNode = new FiltersNode((BaseDesignerNode)grid, (FormDesignerPart)(((BaseDesignerNode)grid).FormDesignerPart));
+                    model = ((BaseDesignerNode)grid).FormDesignerPart.Model;
+                    FiltersNode filtersNode = new FiltersNode((BaseDesignerNode)grid, ((BaseDesignerNode)grid).FormDesignerPart);
 
                     foreach (AbstractFilter filter in candidateFilters)
                     {
@@ -60,7 +60,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                         // pair; query and procedure sources keep a single filter even for dates.
                         if (selectedSource == Datasource_Enum.Transaction && (filter.BasedOn.IsDate(model) || filter.BasedOn.IsDateTime(model)))
                         {
-                            FilterNode nodeFrom = new FilterNode(filtersNode, (FormDesignerPart)(((BaseDesignerNode)filtersNode).FormDesignerPart));
+                            FilterNode nodeFrom = new FilterNode(filtersNode, filtersNode.FormDesignerPart);
                             nodeFrom.Description = settings.LabelDateFrom + " " + filter.Description;
                             if (!string.IsNullOrEmpty(filter.CandidateInternalName))
                             {
@@ -73,7 +73,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                             nodeFrom.FilterType = FilterTypeEnum.Standard;
                             filtersNode.AddNewChild(nodeFrom);
 
-                            FilterNode nodeTo = new FilterNode(filtersNode, (FormDesignerPart)(((BaseDesignerNode)filtersNode).FormDesignerPart));
+                            FilterNode nodeTo = new FilterNode(filtersNode, filtersNode.FormDesignerPart);
                             nodeTo.Description = settings.LabelDateTo + " " + filter.Description;
                             if (!string.IsNullOrEmpty(filter.CandidateInternalName))
                             {
@@ -88,7 +88,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                         }
                         else
                         {
-                            FilterNode node = new FilterNode(filtersNode, (FormDesignerPart)(((BaseDesignerNode)filtersNode).FormDesignerPart));
+                            FilterNode node = new FilterNode(filtersNode, filtersNode.FormDesignerPart);
                             node.Description = filter.Description;
                             if (!string.IsNullOrEmpty(filter.CandidateInternalName))
                             {
@@ -114,7 +114,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
             // adds nothing; the cast in GenerateGridStructure then passes null to UpdateFilters.
             if (gridRender == GridRenderEnum.FreeStyleGrid)
             {
-                gridNode = new FreeStyleGridNode(node, (FormDesignerPart)(((BaseDesignerNode)node).FormDesignerPart));
+                gridNode = new FreeStyleGridNode(node, node.FormDesignerPart);
                 gridNode.CandidateInternalName = structureInferer.GetCandidateInternalName();
                 // The grid is added to its parent before its source and content are set, so the
                 // inferred content is built on a node already in the tree.
@@ -142,13 +142,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                         }
                 }
 
-                FreeStyleSectionNode section = new FreeStyleSectionNode(gridNode, (FormDesignerPart)(((BaseDesignerNode)gridNode).FormDesignerPart));
+                FreeStyleSectionNode section = new FreeStyleSectionNode(gridNode, gridNode.FormDesignerPart);
                 gridNode.AddNewChild(section);
                 section.InferGridContentFromAttributes(structureInferer.GetCandidateAttributes(), useAttributes);
             }
             else if (gridRender == GridRenderEnum.DynamicLayout)
             {
-                gridNode = new LayoutGridNode(node, (FormDesignerPart)(((BaseDesignerNode)node).FormDesignerPart));
+                gridNode = new LayoutGridNode(node, node.FormDesignerPart);
                 gridNode.CandidateInternalName = structureInferer.GetCandidateInternalName();
                 node.AddNewChild(gridNode);
 
@@ -171,7 +171,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen
                         }
                 }
 
-                LayoutContentNode layoutNode = new LayoutContentNode(gridNode, (FormDesignerPart)(((BaseDesignerNode)gridNode).FormDesignerPart));
+                LayoutContentNode layoutNode = new LayoutContentNode(gridNode, gridNode.FormDesignerPart);
                 // The layout default source follows the same attribute-versus-variable choice made
                 // for free-style grids.
                 layoutNode.DefaultSource = useAttributes ? DynamicLayoutVariableSourceEnum.Attribute : DynamicLayoutVariableSourceEnum.Variable;

@@ -58,7 +58,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
         public void Exec(BaseDesignerNode node, CommandData cmdData)
         {
             //We first ask user for Resource version
-            if (!CheckResourcesVersion((KBModel)node.FormDesignerPart.Model))
+            if (!CheckResourcesVersion(node.FormDesignerPart.Model))
                 return;
 
             // Stays false unless the transaction grid dialog is shown, so non-transaction sources
@@ -83,7 +83,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
                 if (selectObj.ShowDialog() != DialogResult.OK)
                     return;
 
-                selectedOjbect = (KBObject)selectObj.SelectedObject;
+                selectedOjbect = selectObj.SelectedObject;
                 if (selectedOjbect == null)
                     return;
             }
@@ -91,7 +91,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
             {
                 // Layout choices are read from the same model, so this runs after the resource
                 // check may have updated it.
-                SelectAttributesRenderDialog renderDialog = new SelectAttributesRenderDialog((KBModel)node.FormDesignerPart.Model);
+                SelectAttributesRenderDialog renderDialog = new SelectAttributesRenderDialog(node.FormDesignerPart.Model);
 
                 if (renderDialog.ShowDialog() != DialogResult.OK)
                     return;

@@ -72,7 +72,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
             searchDialog.ShowDialog();
             if (searchDialog.DialogResult == DialogResult.OK)
             {
-                selectedObject = (KBObject)searchDialog.SelectedObject;
+                selectedObject = searchDialog.SelectedObject;
                 // An OK result with nothing selected ends the command silently, the same as
                 // Cancel.
                 if (selectedObject != null)

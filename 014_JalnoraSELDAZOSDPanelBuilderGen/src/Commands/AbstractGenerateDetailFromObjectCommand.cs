@@ -76,7 +76,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
             FormDesignerPart formDesignerPart = objectCandidate.Parts.Get<FormDesignerPart>();
             // The generator manager has to be set before GenerateAttributesStructure fills the
             // root element.
-            formDesignerPart.SetGeneratorManager(formDesignerPart.GeneratorManagers.GetGeneratorManager(SDPanelDesignerEntryPoint._Id) as IGeneratorManager);
+            formDesignerPart.SetGeneratorManager(formDesignerPart.GeneratorManagers.GetGeneratorManager(SDPanelDesignerEntryPoint._Id));
 
             AttributesAdditionActionHelper.GenerateAttributesStructure(formDesignerPart.RootElement, SelectedDatasource, obj, generateAttributes, useStandardAttributes, dynamicLayoutDefinition);
 
@@ -94,7 +94,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 
             Guid id = SDPanelDesignerEntryPoint._Id;
 
-            gxSDManager = package.GetIGeneratorsManagers().GetGeneratorManager(id) as IGeneratorManager;
+            gxSDManager = package.GetIGeneratorsManagers().GetGeneratorManager(id);
 
             // Declining the warning returns false, so Execute stops and the resources stay as they
             // were.

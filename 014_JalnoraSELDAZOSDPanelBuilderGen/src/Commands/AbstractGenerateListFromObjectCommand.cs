@@ -52,7 +52,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
 				if (selectGridRenderDialog.ShowDialog() == DialogResult.OK)
 				{
 					gridRenderEnum = selectGridRenderDialog.GridRender;
-					dynamicLayoutDefinition = (DynamicLayoutDefinition)selectGridRenderDialog.SelectedLayout;
+					dynamicLayoutDefinition = selectGridRenderDialog.SelectedLayout;
 				}
 				else
 					return;

@@ -47,13 +47,13 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Commands
                     }
                     else
                     {
-                        KBObjectReference newSelectedLayoutObj = (KBObjectReference)gridRenderDialog.SelectedLayout.DynamicLayoutObject;
+                        KBObjectReference newSelectedLayoutObj = gridRenderDialog.SelectedLayout.DynamicLayoutObject;
                         ConvertToLayoutGrid(grid, newSelectedLayoutObj);
                     }
                 }
                 else if (currentRenderType != GridRenderEnum.FreeStyleGrid)
                 {
-                    KBObjectReference newSelectedLayoutObj = (KBObjectReference)gridRenderDialog.SelectedLayout.DynamicLayoutObject;
+                    KBObjectReference newSelectedLayoutObj = gridRenderDialog.SelectedLayout.DynamicLayoutObject;
                     // A null layout selection leaves the current layout untouched rather than
                     // clearing it.
                     if (newSelectedLayoutObj != null)

@@ -114,7 +114,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 		internal static SDT GetSDTFromReference(KBModel model, KBObjectReference objref)
 		{
 			SDT sDT;
-			if (objref != (KBObjectReference)null)
+			if (objref != null)
 			{
 				sDT = (objref.GetKBObject(model) as SDT);
 				if (sDT != null)
@@ -138,7 +138,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 				if (node.Parent is AttributesNode)
 				{
 					AttributesNode basedOnSDT = (node.Parent as AttributesNode);
-					if (basedOnSDT.BasedOnSDT != (KBObjectReference)null)
+					if (basedOnSDT.BasedOnSDT != null)
 					{
 						levelSDT = basedOnSDT.BasedOnSDTLevel;
 						sdt = basedOnSDT.BasedOnSDT;
@@ -147,7 +147,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 				else if (node.Parent is BaseGridNode)
 				{
 					BaseGridNode baseGridNode = node.Parent as BaseGridNode;
-					if (baseGridNode.GridSDT != (KBObjectReference)null)
+					if (baseGridNode.GridSDT != null)
 					{
 						levelSDT = baseGridNode.LevelGridSDT;
 						sdt = baseGridNode.GridSDT;
@@ -158,7 +158,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 					// Layout content has no type of its own. It borrows the type from its direct
 					// grid parent, if there is one.
 					BaseGridNode baseGridNode2 = node.Parent.Parent as BaseGridNode;
-					if (baseGridNode2 != null && baseGridNode2.GridSDT != (KBObjectReference)null)
+					if (baseGridNode2 != null && baseGridNode2.GridSDT != null)
 					{
 						levelSDT = baseGridNode2.LevelGridSDT;
 						sdt = baseGridNode2.GridSDT;
@@ -166,7 +166,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Helpers
 				}
 				// When this ancestor supplies nothing, the search climbs one more level. It stops
 				// when a node's Parent is null.
-				if (sdt == (KBObjectReference)null)
+				if (sdt == null)
 				{
 					SDTHandlingHelper.GetSDTReference(node.Parent, out sdt, out levelSDT);
 				}

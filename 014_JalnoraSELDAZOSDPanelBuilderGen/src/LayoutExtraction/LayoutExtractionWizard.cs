@@ -43,7 +43,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 
                 SDPanel layout = InitializeLayout(layoutObjectName, kbo);
 
-                LayoutDefinitionUIElementsNode uiElementsNode = new LayoutDefinitionUIElementsNode((BaseDesignerNode)layout.GetPart<FormDesignerPart>().RootElement, layout.GetPart<FormDesignerPart>());
+                LayoutDefinitionUIElementsNode uiElementsNode = new LayoutDefinitionUIElementsNode(layout.GetPart<FormDesignerPart>().RootElement, layout.GetPart<FormDesignerPart>());
 
 				layout.GetPart<FormDesignerPart>().RootElement.Children.Add(uiElementsNode);
 
@@ -108,7 +108,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 				throw new SDPanelDesignerException(Messages.SDObjectNotFound);
 
 			XmlDocument doc = new XmlDocument();
-			XmlElement detail = (XmlElement)doc.CreateElement("detail");
+			XmlElement detail = doc.CreateElement("detail");
 			sdPanel.PatternPart.PanelElement.ToXml(detail, SerializationFormat.Internal);
 			doc.AppendChild(detail);
 			return doc;
@@ -212,14 +212,14 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 			VariablesPart layoutVariables = layout.GetPart<VariablesPart>();
 
 			XmlDocument xmlDetail = new XmlDocument();
-			XmlElement detail = (XmlElement)xmlDetail.CreateElement("detail");
+			XmlElement detail = xmlDetail.CreateElement("detail");
 
 			foreach (XmlNode var in doc.SelectNodes("//data"))
 			{
 				// Data nodes store variables as "&Name"; the ampersand is stripped because the
 				// variables part looks names up without it. For "&Customer" the lookup key is
 				// "Customer".
-				string variableName = ((string)var.Attributes["attribute"].Value.Replace("&", ""));
+				string variableName = var.Attributes["attribute"].Value.Replace("&", "");
 				// Copies each referenced variable from the source panel only once; names already
 				// present in the layout, including the abstracted ones, are kept as they are.
 				if (layoutVariables.GetVariable(variableName) == null)
@@ -233,12 +233,12 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.LayoutExtraction
 			}
 
 			xmlDetail.AppendChild(detail);
-			(layout.PatternPart.PanelElement as PatternInstanceElement).ToXml(xmlDetail.DocumentElement, SerializationFormat.Internal);
+			layout.PatternPart.PanelElement.ToXml(xmlDetail.DocumentElement, SerializationFormat.Internal);
 			// Overwrites whatever the new panel serialized with the edited copy of the source
 			// panel's detail, so the layout takes the abstracted controls, renamed variables and
 			// pruned layouts.
 			xmlDetail.DocumentElement.InnerXml = doc.DocumentElement.InnerXml;
-			(layout.PatternPart.PanelElement as PatternInstanceElement).FromXml(xmlDetail.DocumentElement, SerializationFormat.Internal);
+			layout.PatternPart.PanelElement.FromXml(xmlDetail.DocumentElement, SerializationFormat.Internal);
 
 			f.UpdateObject(true);
 		}

@@ -166,7 +166,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					// Splits camel case at each lower-to-upper boundary, so an InternalName of
 					// "SaveOrder" gives the caption "Save Order"; runs of capitals such as "URL"
 					// stay joined.
-					value = Regex.Replace((string)properties.GetPropertyValue<string>("InternalName"), @"([a-z])([A-Z])", "$1 $2");
+					value = Regex.Replace(properties.GetPropertyValue<string>("InternalName"), @"([a-z])([A-Z])", "$1 $2");
 					break;
 				case "ConfirmMessage":
 					// Any non-null settings value, including an empty string, counts as a default

@@ -197,7 +197,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
                 // Native mode searches with the root's shared SearchText variable; other modes use
                 // this filter's own variable.
-                string filterVarName = ((Parent as FiltersNode).VisualizationMode == VisualizationModeEnum.Native) ? ((BaseDesignerNode)FormDesignerPart.RootElement).GetVariableNameFromId("SearchText") : GetVariableNameFromId(VariablesId.FilterVariable);
+                string filterVarName = ((Parent as FiltersNode).VisualizationMode == VisualizationModeEnum.Native) ? FormDesignerPart.RootElement.GetVariableNameFromId("SearchText") : GetVariableNameFromId(VariablesId.FilterVariable);
                 List<string> filterParts = new List<string>();
                 foreach (Artech.Architecture.Common.Objects.KBObjectReference aRef in ConditionAttributes.ReferencedAttributes)
                 {
@@ -276,7 +276,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 
             // The variable is replaced before the attribute, so both placeholders are filled in
             // one pass each.
-            conditions = conditions.Replace("<varName>", ((BaseDesignerNode)FormDesignerPart.RootElement).GetVariableNameFromId("SearchText"));
+            conditions = conditions.Replace("<varName>", FormDesignerPart.RootElement.GetVariableNameFromId("SearchText"));
             conditions = conditions.Replace("<attName>", att.Name);
 
             return conditions;
@@ -337,7 +337,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
             }
             else
             {
-                return ((BaseDesignerNode)FormDesignerPart.RootElement).GetVariableNameFromId("SearchText");
+                return FormDesignerPart.RootElement.GetVariableNameFromId("SearchText");
             }
         }
 

@@ -698,7 +698,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                 variableNameMap["&" + var.Name] = "&" + GetVariableNameFromId(var.Name);
             }
 
-            SDPanel sdPanel = layout as SDPanel;
+            SDPanel sdPanel = layout;
             XmlDocument dynamicLayoutFrom = GetDynamicLayoutFrom(sdPanel);
             foreach (XmlNode node in dynamicLayoutFrom.SelectNodes("//*[@controlName][@controlName!=\"\"]"))
             {
@@ -817,7 +817,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
         {
             ICollection<VariableDefAttribute> varDefs = new List<VariableDefAttribute>();
 
-            LayoutDefinitionRootNode rootNode = ((KBObject)(DynamicLayout.GetKBObject(FormDesignerPart.Model)))
+            LayoutDefinitionRootNode rootNode = DynamicLayout.GetKBObject(FormDesignerPart.Model)
                 .Parts.Get<FormDesignerPart>().RootElement as LayoutDefinitionRootNode;
             foreach (Variable var in GetAuxiliarVariables(rootNode))
             {

@@ -170,9 +170,9 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
                     // The start and end markers use the same layout name so the inserted block can
                     // be found as a unit. The name is resolved against the model of the owning
                     // part.
-                    sb.AppendLine(string.Format("//+ Code inherited form layout {0} start", content.DynamicLayout.GetName(((KBObjectPart)FormDesignerPart).Model)));
+                    sb.AppendLine(string.Format("//+ Code inherited form layout {0} start", content.DynamicLayout.GetName(FormDesignerPart.Model)));
                     sb.AppendLine(generatedCode);
-                    sb.AppendLine(string.Format("//- Code inherited form layout {0} end", content.DynamicLayout.GetName(((KBObjectPart)FormDesignerPart).Model)));
+                    sb.AppendLine(string.Format("//- Code inherited form layout {0} end", content.DynamicLayout.GetName(FormDesignerPart.Model)));
                 }
             }
         }

@@ -502,7 +502,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 					n.Attributes["attribute"].Value = GetAttributeValue();
 					SDLayoutHelper.SetProperty(n, "labelCaption", Description);
 					if (this.Source == DynamicLayoutVariableSourceEnum.SDT)
-						SDLayoutHelper.SetProperty(n, "fieldSpecifier", KBObjectUtils.StructureObject.GetFieldSpecifier((KBObject)SDTHandlingHelper.GetSDTFromReference(FormDesignerPart.Model, this.SDT), this.FieldSpecifier));
+						SDLayoutHelper.SetProperty(n, "fieldSpecifier", KBObjectUtils.StructureObject.GetFieldSpecifier(SDTHandlingHelper.GetSDTFromReference(FormDesignerPart.Model, this.SDT), this.FieldSpecifier));
 					// Rewritten nodes are collected for the caller; removed nodes are not added.
 					modifiedNodes.Add(n);
 				}

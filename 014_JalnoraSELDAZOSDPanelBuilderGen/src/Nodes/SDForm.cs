@@ -434,7 +434,7 @@ namespace Jalnora.SELDAZO.SDPanelBuilderGen.Nodes
 				StringBuilder sbFloatingActionsTable = new StringBuilder();
 				foreach (var node in SelectElements<ActionNode>(@"//Action[@ButtonType=""Level1""]"))
 				{
-					var actionNode = node as ActionNode;
+					var actionNode = node;
 
 					if (!actionNode.IsIncludedInToolbar())
 					{
