@@ -32,7 +32,7 @@ namespace SELDAZO.Packages.Editors.UI.Editor
                     // Depth-first walk of the whole control tree, starting at the containing form,
                     // looking for a control whose Tag holds the browser.
                     Stack<Control> stack = new Stack<Control>();
-                    stack.Push((Control)FindForm());
+                    stack.Push(FindForm());
 
                     while (stack.Count > 0)
                     {
