@@ -270,7 +270,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
             DesignSystemCfgSettings.Instance.ColorScheme.Name = WizardResult.SelectedColorSchemeName;
             DesignSystemCfgSettings.Instance.ColorScheme.ChangedColors = new List<HtmlColorMap>(
-				WizardResult.SelectedColorSchemeColors.Values.Where(x => x.NeedsToBeSaved).Select(x=>(HtmlColorMap)x.CloneToSave()));
+				WizardResult.SelectedColorSchemeColors.Values.Where(x => x.NeedsToBeSaved).Select(x=> x.CloneToSave()));
 
 			DesignSystemCfgSettings.Instance.SelectedWebLayoutSetDescription = WizardResult.SelectedWebLayoutSet.Description;
 

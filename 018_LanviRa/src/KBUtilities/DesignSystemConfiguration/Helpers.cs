@@ -137,7 +137,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 					foreach (Control.ConfigProperty prop in control.Properties) {
 						// The first control whose name matches is used; if none matches, GxControl
 						// is null.
-						prop.GxControl = form.Handler.GetControls(webFormPart, form.RootElement, false).FirstOrDefault(x => ((Property<string>)ControlNameProperty.Instance).GetValue(x.Properties) == prop.ControlName);
+						prop.GxControl = form.Handler.GetControls(webFormPart, form.RootElement, false).FirstOrDefault(x => ControlNameProperty.Instance.GetValue(x.Properties) == prop.ControlName);
 					}
 				}
 			}
@@ -280,7 +280,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 		/// </summary>
 		public static string GetPreviewHtml(State result) {
 			var model = Context.Model;
-			XmlNode bodyNode = ((LanviRaPreviewProvider)result.PreviewProvider).HtmlBodyDocument;
+			XmlNode bodyNode = result.PreviewProvider.HtmlBodyDocument;
 
 			// Calculate images with selected colors
 			// Need to calculate with colors checking property selections
@@ -359,7 +359,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
                 }
             }
 
-			return ((LanviRaPreviewProvider)result.PreviewProvider).WrapHtmlBody(model, bodyNode.OuterXml, newCSS.Content);
+			return result.PreviewProvider.WrapHtmlBody(model, bodyNode.OuterXml, newCSS.Content);
 		}
 
 		/// <summary>

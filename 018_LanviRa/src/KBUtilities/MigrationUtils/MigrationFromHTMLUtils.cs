@@ -205,7 +205,7 @@ namespace LanviRa.KBUtilities.MigrationUtils
 					SELDAZOOutput.Warning($"{w.QualifiedName} contains references to user regions in event code. They were commented and should be checked manually.");
 				}
 				//force part save, since we may not change it
-				(w.Parts.Get<FormDesignerPart>() as Entity).Dirty = true;
+				w.Parts.Get<FormDesignerPart>().Dirty = true;
 				SELDAZOOutput.Warning($"{w.QualifiedName} contains user region nodes. Their contents were migrated, but they should be checked manually.");
 				return true;
 			}
