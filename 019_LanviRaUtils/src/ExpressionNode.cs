@@ -301,7 +301,7 @@ namespace LanviRa.Utils
 			{
 				// The cast needs the solved object to be an Entity.
 				if (node.KBObject != null)
-					yield return new EntityReference(referer.Model, referer.Key, ((Entity) node.KBObject).Key, 1, ReferenceType.Hard);
+					yield return new EntityReference(referer.Model, referer.Key, node.KBObject.Key, 1, ReferenceType.Hard);
 			}
 		}
 

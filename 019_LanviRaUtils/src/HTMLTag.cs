@@ -258,7 +258,7 @@ namespace LanviRa.Utils
 			{
 				// A null bool goes through AddCustomProperty, which ignores null, so nothing is
 				// stored.
-				AddCustomProperty<bool?>(key, (bool?)value);
+				AddCustomProperty<bool?>(key, value);
 				return;
 			}
 			// Booleans are stored as the GX constant's text, so they survive the string round trip
@@ -297,7 +297,7 @@ namespace LanviRa.Utils
 			if (!value.HasValue)
 			{
 				// Stores a null value, which startHTMLTag skips when writing.
-				AddProperty<bool?>(key, (bool?)value);
+				AddProperty<bool?>(key, value);
 				return;
 			}
 			AddProperty<string>(key, value.Value ? Constants.GXBooleanProperty.True.ToString() : Constants.GXBooleanProperty.False.ToString());

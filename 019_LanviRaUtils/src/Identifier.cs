@@ -134,7 +134,7 @@ namespace LanviRa.Utils
 		}
 
 		public Identifier(KBObject kbObject, TokenPosition position)
-			: this(kbObject.QualifiedNameString, position, ((Entity) kbObject).Type)
+			: this(kbObject.QualifiedNameString, position, kbObject.Type)
 		{
 			SolvedObject = kbObject;
 			m_isKBObjectSet = true;

@@ -93,7 +93,7 @@ namespace LanviRa.Utils
             // items.
             if (!found)
             {
-                ImageItem ii = (ImageItem)img.DefaultImageReference;
+                ImageItem ii = img.DefaultImageReference;
                 if (ii != null)
                     yield return ii;
                 else

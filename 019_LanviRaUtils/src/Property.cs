@@ -322,7 +322,7 @@ namespace LanviRa.Utils
 			if (DisplayName != null) pd.DisplayName = DisplayName;
 			if (Category != null) pd.Category = Category;
 			if (ReadOnly) pd.Resolvers.Add(Artech.Genexus.Common.Services.ControlsResolversFactory.ReadOnly);
-			if (IsVersionProperty) pd.Resolvers.Add((IVisibleResolver)new Artech.Genexus.Common.Resolvers.OnlyDesignModelVisibleResolver());
+			if (IsVersionProperty) pd.Resolvers.Add(new Artech.Genexus.Common.Resolvers.OnlyDesignModelVisibleResolver());
 			if (Hidden) pd.Resolvers.Add(Artech.Genexus.Common.Services.ControlsResolversFactory.NoVisible);
 			if (DefaultResolver != null) pd.Resolvers.Add(DefaultResolver);
 
@@ -379,7 +379,7 @@ namespace LanviRa.Utils
 				pd.EditorTypeName = EditorTypeName;
 
 			if (m_Attributes != null)
-				pd.Attributes = (System.Attribute[])System.Linq.Enumerable.ToArray(m_Attributes);
+				pd.Attributes = System.Linq.Enumerable.ToArray(m_Attributes);
 			return pd;
 		}
 

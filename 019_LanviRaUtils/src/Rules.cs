@@ -63,7 +63,7 @@ namespace LanviRa.Utils
                 {
                     // Reference comparison: if the same instance appears again later in the array
                     // it is also written with a space, not a comma.
-                    if ((object) (lastParam) == (object) (param))
+                    if (lastParam == param)
                     {
                         Source.Append(" ");
                     }

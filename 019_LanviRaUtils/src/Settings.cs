@@ -232,7 +232,7 @@ namespace LanviRa.Utils
 			{
 				if (Context.IsOpen && !PropertiesDefinition.ColorSchemeProperty.Instance.IsDefault(Context.Model))
 				{
-					ColorScheme.Name = PropertiesDefinition.ColorSchemeProperty.Instance.GetValue((IPropertyBag)Context.Model);
+					ColorScheme.Name = PropertiesDefinition.ColorSchemeProperty.Instance.GetValue(Context.Model);
 					Dictionary<string, string> themeColors = PropertiesDefinition.ThemeColorsProperty.GetColors(Context.Model);
 					if (themeColors != null)
 					{
@@ -246,7 +246,7 @@ namespace LanviRa.Utils
 							}));
 						}
 					}
-					KBObjectReference themeReference = PropertiesDefinition.ThemeProperty.Instance.GetValue((IPropertyBag)Context.ActiveVersion);
+					KBObjectReference themeReference = PropertiesDefinition.ThemeProperty.Instance.GetValue(Context.ActiveVersion);
 					if (themeReference != null)
 						ActualThemeName = themeReference.GetFullQualifiedName(Context.Model);
 					// The reset comes after the copy, so the scheme value is read before it is

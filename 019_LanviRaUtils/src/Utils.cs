@@ -98,7 +98,7 @@ namespace LanviRa.Utils
                         case Microsoft.Web.Administration.ProcessModelIdentityType.ApplicationPoolIdentity:
                             // Pool identities are named after the pool itself, in the form IIS
                             // AppPool\DefaultAppPool.
-                            retVal = (string)("IIS AppPool\\" + selectedAppPool.Name);
+                            retVal = "IIS AppPool\\" + selectedAppPool.Name;
                             break;
                     }
                 }

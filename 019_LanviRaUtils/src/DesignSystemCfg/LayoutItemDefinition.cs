@@ -63,7 +63,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 		public override string ValueAsString
 		{
 			get { return Value?.ToString(); }
-			set { Value = (T) Property<T>.ConvertTo(value, PropertyInfo?.Name); }
+			set { Value = Property<T>.ConvertTo(value, PropertyInfo?.Name); }
 		}
 
 		public T Value

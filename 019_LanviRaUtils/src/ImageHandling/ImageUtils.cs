@@ -282,8 +282,8 @@ namespace LanviRa.Utils.ImageHandling
             var doc = SvgDocument.FromSvg<SvgDocument>(svg);
 
             //calulate scale value (smaller value from width or height)
-            var scaleVal1 = (float)width / doc.ViewBox.Width;
-            var scaleVal2 = (float)height / doc.ViewBox.Height;
+            var scaleVal1 = width / doc.ViewBox.Width;
+            var scaleVal2 = height / doc.ViewBox.Height;
 
             var scaleVal = Math.Min(scaleVal1, scaleVal2);
 

@@ -104,7 +104,7 @@ namespace LanviRa.Utils.Preview
             {
                 if (value != LocalizableImageReference.None)
                 {
-                    Image image = Image.Get(Model, value.EntityKey) as Image;
+                    Image image = Image.Get(Model, value.EntityKey);
 
                     if (image != null)
                     {

@@ -68,7 +68,7 @@ namespace LanviRa.Utils.PropertiesDefinition
 					obj = (obj as PatternInstance).KBObject;
 					if (obj != null)
 					{
-						value = Instance.GetValue(obj as KBObject);
+						value = Instance.GetValue(obj);
 						return true;
 					}
 				}

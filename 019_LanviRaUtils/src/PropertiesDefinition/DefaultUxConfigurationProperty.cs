@@ -23,7 +23,7 @@ namespace LanviRa.Utils.PropertiesDefinition
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			value = null;
-			KBModel model = (KBModel)ResolverHelper.GetModel(properties);
+			KBModel model = ResolverHelper.GetModel(properties);
 			if (model == null)
 			{
 				return value != null;

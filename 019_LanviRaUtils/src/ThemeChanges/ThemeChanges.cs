@@ -411,7 +411,7 @@ namespace LanviRa.Utils.ThemeChanges
                 Name = style.Parent.Name,
                 GuidStr = style.Parent.EntityGuid.ToString(),
                 FullName = style.Parent.GetFullName(),
-                Class = GetType((object)style.Parent)
+                Class = GetType(style.Parent)
             };
             ClassParent last = first;
             // Appends each further ancestor to the tail, keeping first as the head to return.
@@ -422,7 +422,7 @@ namespace LanviRa.Utils.ThemeChanges
                     Name = crt.Name,
                     GuidStr = crt.EntityGuid.ToString(),
                     FullName = crt.GetFullName(),
-                    Class = GetType((object)crt)
+                    Class = GetType(crt)
                 };
                 last = last.parent;
             }
