@@ -67,7 +67,7 @@ namespace LanviRa.Utils.UI
 
 			public static void Reset()
 			{
-				((Artech.FrameworkDE.AbstractToolWindow)ToolWindow).Reset();
+				ToolWindow.Reset();
 			}
 
 			public static Type KBPropertiesItemType

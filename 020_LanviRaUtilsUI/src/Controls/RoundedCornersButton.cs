@@ -30,7 +30,7 @@ namespace LanviRa.Utils.UI.Controls
             float borderMid;
 
             diameter = (int)(Math.Min(CornerRadius, Math.Min(ClientRectangle.Width, ClientRectangle.Height)) - borderWidth);
-            diameter = (int)Math.Max(diameter, 1);
+            diameter = Math.Max(diameter, 1);
             halfDiameter = diameter / 2f;
             borderMid = borderWidth / 2;
 

@@ -158,13 +158,13 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
                         {
                             if (selectBaseObject.SelectedObject != null)
                             {
-                                ((InteractionSelectionPage)Page).SetSelectedObject((KBObject)selectBaseObject.SelectedObject);
+                                ((InteractionSelectionPage)Page).SetSelectedObject(selectBaseObject.SelectedObject);
 
                                 ChangeBaseObject(interactionName);
 
                                 if (currentState != ((Page)Page).IsValid())
                                 {
-                                    ((Container)((Page)Page).Container).ValidationChanged();
+                                    ((Page)Page).Container.ValidationChanged();
                                 }
                             }
                         }
@@ -180,17 +180,17 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
                 // "SelectedObjectName2" and "SelectBaseObjectButton2".
                 if (((InteractionSelectionPage)Page).m_Result.BaseObject != null)
                 {
-                    ((LanviRa.Utils.UI.Controls.WebPage)Page).SetText(string.Format("SelectedObjectName{0}", interactionName), ((InteractionSelectionPage)Page).m_Result.BaseObject.QualifiedNameString, ((Container)((Page)Page).Container).ContentPage((Page)Page));
-                    ((LanviRa.Utils.UI.Controls.WebPage)Page).SetText(string.Format("SelectBaseObjectButton{0}", interactionName), "Change Base Object", ((Container)((Page)Page).Container).ContentPage((Page)Page));
+                    ((LanviRa.Utils.UI.Controls.WebPage)Page).SetText(string.Format("SelectedObjectName{0}", interactionName), ((InteractionSelectionPage)Page).m_Result.BaseObject.QualifiedNameString, ((Page)Page).Container.ContentPage((Page)Page));
+                    ((LanviRa.Utils.UI.Controls.WebPage)Page).SetText(string.Format("SelectBaseObjectButton{0}", interactionName), "Change Base Object", ((Page)Page).Container.ContentPage((Page)Page));
 
                     var icon = GetIconValueForObjectType();
 
-                    ((LanviRa.Utils.UI.Controls.WebPage)Page).SetFieldPropertyValue(string.Format("SelectedObjectName{0}", interactionName), "icon", icon, ((Container)((Page)Page).Container).ContentPage((Page)Page));
+                    ((LanviRa.Utils.UI.Controls.WebPage)Page).SetFieldPropertyValue(string.Format("SelectedObjectName{0}", interactionName), "icon", icon, ((Page)Page).Container.ContentPage((Page)Page));
                 }
                 else
                 {
-                    ((LanviRa.Utils.UI.Controls.WebPage)Page).SetText(string.Format("SelectedObjectName{0}", interactionName), "", ((Container)((Page)Page).Container).ContentPage((Page)Page));
-                    ((LanviRa.Utils.UI.Controls.WebPage)Page).SetText(string.Format("SelectBaseObjectButton{0}", interactionName), "Select Base Object", ((Container)((Page)Page).Container).ContentPage((Page)Page));
+                    ((LanviRa.Utils.UI.Controls.WebPage)Page).SetText(string.Format("SelectedObjectName{0}", interactionName), "", ((Page)Page).Container.ContentPage((Page)Page));
+                    ((LanviRa.Utils.UI.Controls.WebPage)Page).SetText(string.Format("SelectBaseObjectButton{0}", interactionName), "Select Base Object", ((Page)Page).Container.ContentPage((Page)Page));
                 }
                 #endregion
             }
@@ -199,7 +199,7 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
             {
                 // This assumes BaseObject is not null. ChangeBaseObject calls it only inside its
                 // non-null branch.
-                var baseObject = (KBObject)((InteractionSelectionPage)Page).m_Result.BaseObject;
+                var baseObject = ((InteractionSelectionPage)Page).m_Result.BaseObject;
                 var prefix = "objects/";
                 if (baseObject.Type == Artech.Genexus.Common.ObjClass.DataProvider)
                     return prefix + "data-provider";
@@ -236,7 +236,7 @@ namespace LanviRa.Utils.UI.HtmlWizard.InteractionSelection
 
                 if (currentState != ((Page)Page).IsValid())
                 {
-                    ((Container)((Page)Page).Container).ValidationChanged();
+                    ((Page)Page).Container.ValidationChanged();
                 }
             }
 
