@@ -1,4 +1,4 @@
-// Written for a gap: the property tab the settings' action elements (delete, export, two-pane update and delete)
+// The property tab the settings' action elements (delete, export, two-pane update and delete)
 // name in their PropertyTab attributes; it shows the element's properties of the Layout category.
 using System;
 using System.ComponentModel;

@@ -143,8 +143,7 @@ namespace GarmeLin.GarroTix
         /// </summary>
         protected virtual void DefineSpecificVariableSecondsChilds(IDictionary<String, String> varDefinitions) { }
 
-        // Joined from ExportObject.cs (an older export object left out of the build): every report and export loops over
-        // its rows, with no extra row condition.
+        // Every report and export loops over its rows, with no extra row condition.
         public virtual bool GenerateForEach()
         {
             return true;

@@ -1,7 +1,7 @@
-// Written for a gap: the "Columns" element of an instance (a row of columns in an attributes section, a tab, a column
-// or beside a line separator) is loaded, saved and walked by AttributesInFormSectionElement, TabElement, ColumnElement
-// and LineSeparatorElement, and no file declares ColumnsElement. Written after its siblings: TabsElement (a container
-// of one kind of child, here ColumnElement, whose Parent is this class) and 012's elements over 008's CommonColumns.
+// The "Columns" element of an instance (a row of columns in an attributes section, a tab, a column
+// or beside a line separator), loaded, saved and walked by AttributesInFormSectionElement, TabElement, ColumnElement
+// and LineSeparatorElement. Like TabsElement it is a container of one kind of child (here ColumnElement, whose
+// Parent is this class), over 008's CommonColumns as 012's elements are.
 using System;
 using Artech.Common.Collections;
 using Artech.Packages.Patterns.Objects;

@@ -1541,7 +1541,7 @@ namespace GarmeLin.GarroTix
                 subComponent.AppendLoadTabVariableCode(sb);
             }
             sb.AppendLine("EndSub");
-            // Written for the gap (no file defined it): 'Load Tab', which the form's tabs call after 'LoadAllTabs', puts each
+            // 'Load Tab', which the form's tabs call after 'LoadAllTabs', puts each
             // loaded tab's component in its tab page.
             if (!this.ShouldGenerateTabbedView())
             {

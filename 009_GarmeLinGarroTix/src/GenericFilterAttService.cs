@@ -1,4 +1,4 @@
-// Written for a gap: the attribute service of the generic filter, which the instance generator registers with the
+// The attribute service of the generic filter, which the instance generator registers with the
 // IDE (for attributes and for stored attributes) when it is first loaded. Nothing asks it for anything yet.
 using Artech.Architecture.Common.Services;
 

@@ -1,5 +1,5 @@
-// Written for the gap: 001's Jalnora.SELDAZO.Common.Entities.GlobalSettings reads the pattern's global settings through
-// GarmeLin.GarroTix.GlobalSettings (by name, from this assembly), which no file declared, and this part's export generators
+// 001's Jalnora.SELDAZO.Common.Entities.GlobalSettings reads the pattern's global settings through
+// GarmeLin.GarroTix.GlobalSettings (by name, from this assembly), and this part's export generators
 // call it; each member hands on the model's pattern settings (GarroTixSettings), as the pattern's own generation reads them.
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Entities;

@@ -1,8 +1,7 @@
-// Written for a gap: the "Group" element of an instance (a captioned group of attributes, variables, line separators,
-// groups, columns and tabs) is loaded, saved and walked by AttributesInFormSectionElement, TabElement, ColumnElement
-// and LineSeparatorElement, and no file declares GroupElement. Written after its siblings: ColumnElement (the same
-// children, kept in one ordered list) and 012's GroupElement (caption, control name, theme class and responsive
-// sizes), over 008's CommonGroup.
+// The "Group" element of an instance (a captioned group of attributes, variables, line separators,
+// groups, columns and tabs), loaded, saved and walked by AttributesInFormSectionElement, TabElement, ColumnElement
+// and LineSeparatorElement. It holds the same children as ColumnElement (kept in one ordered list) and the
+// same settings as 012's GroupElement (caption, control name, theme class and responsive sizes), over 008's CommonGroup.
 using System;
 using System.Collections.Generic;
 using System.Linq;

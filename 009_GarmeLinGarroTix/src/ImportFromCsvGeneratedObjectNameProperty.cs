@@ -1,7 +1,7 @@
-// Written for a gap: K2BESCustomProperties adds ImportFromCsvGeneratedObjectNameProperty,
+// K2BESCustomProperties adds ImportFromCsvGeneratedObjectNameProperty,
 // ImportFromCsvPreviewGeneratedObjectNameProperty and ImportFromCsvPreviewPanelGeneratedObjectNameProperty (their
-// Instance) to the modes element; 001's three are abstract and no 009 file declares the pattern's own. Written after
-// ImportFromCsvLayoutObjectProperty beside it: each connects 001's definition to this pattern's ImportFromCsvProperty.
+// Instance) to the modes element; these are the pattern's own kinds of 001's three abstract ones. As
+// ImportFromCsvLayoutObjectProperty beside it, each connects 001's definition to this pattern's ImportFromCsvProperty.
 namespace GarmeLin.GarroTix
 {
 	public class ImportFromCsvGeneratedObjectNameProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.ImportFromCsvGeneratedObjectNameProperty

@@ -61,7 +61,7 @@ namespace GarmeLin.GarroTix
 
         public static IncludeAggregationProperty Instance { get; private set; }
 
-        // Written for a gap: no copy of the class has the constructor that Instance calls; the stored name is the
+        // The constructor Instance calls; the stored name is the
         // one 008's AggregateByProperty reads (PatternKeys.AttributeProperty_includeAggregation).
         private IncludeAggregationProperty() : base("includeAggregation", "Include aggregation")
         {

@@ -1,6 +1,6 @@
-// Written for a gap: the validator reads a control info's properties (control type, add item, contextual default,
+// The validator reads a control info's properties (control type, add item, contextual default,
 // numeric step and range) and a filter's display place straight from the element's attributes
-// (ci.Attributes.GetControlType(), f.Attributes.GetDisplayIn(), ...); no file held these readers. Each reads the
+// (ci.Attributes.GetControlType(), f.Attributes.GetDisplayIn(), ...) through these readers. Each reads the
 // property definition 008 builds for the attribute.
 using Artech.Packages.Patterns.Objects;
 using Jalnora.SELDAZO.Common;

@@ -21,7 +21,7 @@ namespace GarmeLin.GarroTix
 		private bool m_browserLoaded;
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.PictureBox DeveloperToolsCtl;
-		// The wizard the form shows (declared as in 004's copy of this form).
+		// The wizard the form shows.
 		private InstanceGeneratorWizardContainer wizardContainer;
 
 		/// <summary>

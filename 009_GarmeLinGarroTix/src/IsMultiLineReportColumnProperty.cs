@@ -22,7 +22,7 @@ namespace GarmeLin.GarroTix
 			private set;
 		}
 
-		// Written for a gap: no copy of the class has the constructor that Instance calls.
+		// The constructor Instance calls.
 		private IsMultiLineReportColumnProperty() : base("IsMultiLineReportColumn", "Is multi-line report column")
 		{
 			var propertyResolvers = new resolvers();

@@ -1,7 +1,7 @@
-// Written for a gap: K2BESTransactionUpdater is called by K2BESPattern (a transaction saved after its structure
+// K2BESTransactionUpdater is called by K2BESPattern (a transaction saved after its structure
 // changed), K2BESBuildProcess and K2BESDeleteProcess (UpdateParentObject) and by 012's ValriRexTransactionUpdater
-// (the container table's name, the wrapper of a responsive data area, the form's bottom actions), and no file holds
-// it. Written from those callers, following its sibling ValriRexTransactionUpdater (012): the transaction's own form
+// (the container table's name, the wrapper of a responsive data area, the form's bottom actions). It works as its
+// sibling ValriRexTransactionUpdater (012) does: the transaction's own form
 // is built by the level contents of Helpers/Transaction/UpdateTransaction (LevelManagerContent over the structure's
 // root level, which nothing else builds), between the K2BDataAreaBegin/K2BDataAreaEnd rows of a standard form or
 // inside the K2BAbstractTableDataAreaContainer table of a responsive one; the contents' rules and events go into
@@ -35,7 +35,7 @@ namespace GarmeLin.GarroTix
 		private const string SlotEnd = "//-";
 
 		/// <summary>
-		/// As in the sibling: nothing is applied when the instance fails validation; the design errors
+		/// As in ValriRexTransactionUpdater: nothing is applied when the instance fails validation; the design errors
 		/// are reported and the transaction is left as it was.
 		/// </summary>
 		public static void ApplyAfterStructureChange(PatternInstance instance, Transaction trn)

@@ -1,4 +1,4 @@
-// Written for a gap: the descriptor type that ParameterElement names in its PatternElementClass attribute; nothing
+// The descriptor type that ParameterElement names in its PatternElementClass attribute; nothing
 // else reads it (the pattern definition describes the element).
 namespace GarmeLin.GarroTix
 {

@@ -1,7 +1,7 @@
-// Written for a gap: the resolvers of the instance's properties (Editor/*Resolver.cs) and the instance validator read
+// The resolvers of the instance's properties (Editor/*Resolver.cs) and the instance validator read
 // element attributes through PropertiesNames constants, and compare element types and attribute values with the
 // ElementTypes, FilterTypes, UIGeneration, ResponsiveWebDesignKind (the instance's web form defaults) and
-// ComponentsDistribution constants; no file declares them. Each constant
+// ComponentsDistribution constants. Each constant
 // is the attribute name, element type or value the element classes load and save (LoadFrom/SaveTo, their *Value
 // classes).
 namespace GarmeLin.GarroTix

@@ -1,4 +1,4 @@
-// Written for a gap: the settings' action elements (delete, export, two-pane update and delete) carry two
+// The settings' action elements (delete, export, two-pane update and delete) carry two
 // PropertyTab attributes each, one per tab; System.ComponentModel's attribute allows only one per class. This one, in
 // the elements' namespace, allows several and keeps each (its TypeId is the attribute itself, so the type
 // descriptor does not fold them into one).

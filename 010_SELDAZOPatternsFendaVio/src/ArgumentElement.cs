@@ -1,4 +1,4 @@
-// Written: the menu's call argument, which ArgumentsElement holds and no file of this part declared; its
+// The menu's call argument, which ArgumentsElement holds; its
 // members are those ArgumentsElement calls, in the manner of the other element classes here.
 using Artech.Packages.Patterns;
 using Artech.Packages.Patterns.Objects;

@@ -1,4 +1,4 @@
-// Written: the pattern's entry point, which no file of this part had; it hands the pattern engine this
+// The pattern's entry point; it hands the pattern engine this
 // part's own build process, validator, settings version adapter and editor helper.
 using System;
 

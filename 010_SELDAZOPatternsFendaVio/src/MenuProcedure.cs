@@ -1,5 +1,5 @@
-// Written: the kind of menu procedure the menu code is generated for, which the element classes take
-// as a parameter and no file declared. Its members are those the elements call; the two kinds are the
+// The kind of menu procedure the menu code is generated for, which the element classes take
+// as a parameter. Its members are those the elements call; the two kinds are the
 // procedures the menu's resolvers name: the static load procedure (procedureName), which builds the
 // menu and leaves out the programs the user may not run, and the initialization procedure
 // (initializationProcedureName), which builds the whole menu with no security call. Each kind is the template of

@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): an action of the prompt ("action": its standard Insert and Cancel
-// and the user's), over 008's CommonAction, after its sibling in 009 and 011's ActionInComboElement: its values
+// An action of the prompt ("action": its standard Insert and Cancel
+// and the user's), over 008's CommonAction, like its sibling in 009 and 011's ActionInComboElement: its values
 // with their defaults, its arguments, the grid it is in.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): the actions of the prompt ("actions"), over 008's CommonActions,
-// after its sibling in 009: its actions and combo actions in the order they were added (action groups, which no
+// The actions of the prompt ("actions"), over 008's CommonActions,
+// like its sibling in 009: its actions and combo actions in the order they were added (action groups, which no
 // 011 file reads, are kept as stored); what it asks of the grid comes from the prompt.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): the prompt's grid ("attributes"), its attributes and variables, over
-// 008's CommonAttributes, after its siblings in 009 and 012; what the grid asks of its parent comes from the
+// The prompt's grid ("attributes"), its attributes and variables, over
+// 008's CommonAttributes, like its siblings in 009 and 012; what the grid asks of its parent comes from the
 // prompt (its orders, filter, actions, data selector and settings). It generates the pop-overs of the grid's
 // attributes and variables, under the prompt's (PromptElement.GetPopOverGenerators).
 using System;

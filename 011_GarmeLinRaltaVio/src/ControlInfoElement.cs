@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): the control of an attribute, variable or filter of the prompt
-// ("controlInfo"), over 008's CommonControlInfo, after its sibling in 009: the base reads its values from the
+// The control of an attribute, variable or filter of the prompt
+// ("controlInfo"), over 008's CommonControlInfo, like its sibling in 009: the base reads its values from the
 // stored element, and they are saved back as loaded.
 using System.Collections.Generic;
 using Artech.Architecture.Common.Objects;

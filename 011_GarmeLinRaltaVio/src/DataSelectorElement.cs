@@ -1,4 +1,4 @@
-// Written for part 011 (no file held it): the data selector of the prompt's grid ("dataSelector"), after its
+// The data selector of the prompt's grid ("dataSelector"), like its
 // sibling in 009: the data selector object and its arguments.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): the attribute values of the prompt's instance elements that no file
-// of 011 held (AttributesElement, FilterElement, OrdersElement, ActionsElement, ...). As the generated elements
+// The attribute values of the prompt's instance elements that are not generated
+// (AttributesElement, FilterElement, OrdersElement, ActionsElement, ...). As the generated elements
 // keep a value and its "is default" flag per attribute, a value read before it is set is the element's
 // default; loading takes the stored element's attributes, saving writes only those set, and a KB object is
 // kept as a reference to it (the attribute name + "Reference", as the instance stores it).

@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): a filter of the prompt's grid ("filterAttribute"), over 008's
-// CommonFilterAttribute, after its sibling in 009: its values with their defaults, its control info and prompt,
+// A filter of the prompt's grid ("filterAttribute"), over 008's
+// CommonFilterAttribute, like its sibling in 009: its values with their defaults, its control info and prompt,
 // the filter it is in.
 using System.Collections.Generic;
 using Artech.Architecture.Common.Objects;

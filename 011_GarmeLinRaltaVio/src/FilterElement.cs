@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): the filters of the prompt's grid ("filter"), over 008's CommonFilter,
-// after its sibling in 009: its filter attributes (the other children it names are kept as stored), its
+// The filters of the prompt's grid ("filter"), over 008's CommonFilter,
+// like its sibling in 009: its filter attributes (the other children it names are kept as stored), its
 // generic filter and summary values; what it asks of the grid comes from the prompt.
 using System.Collections.Generic;
 using System.Linq;

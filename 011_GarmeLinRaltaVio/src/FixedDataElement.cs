@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): the prompt's fixed data (the attributes shown above the grid), over
-// 008's CommonFixedData, and its "attributes" section over CommonAttributesInFormSection, after their siblings
+// The prompt's fixed data (the attributes shown above the grid), over
+// 008's CommonFixedData, and its "attributes" section over CommonAttributesInFormSection, like their siblings
 // in 009; the section holds the prompt's attribute elements (other children it names are kept as stored).
 using System.Collections.Generic;
 using System.Linq;

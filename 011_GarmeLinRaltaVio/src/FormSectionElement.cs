@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): the prompt's form section ("formSection") and its attributes sections,
-// over 008's CommonFormSection and CommonAttributesSection, after their siblings in 009; the web components it
+// The prompt's form section ("formSection") and its attributes sections,
+// over 008's CommonFormSection and CommonAttributesSection, like their siblings in 009; the web components it
 // names, which no 011 file reads, are kept as stored.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): a compound order of the prompt's grid ("order") and its attributes,
-// over 008's CommonOrder and CommonOrderAttribute, after their siblings in 009.
+// A compound order of the prompt's grid ("order") and its attributes,
+// over 008's CommonOrder and CommonOrderAttribute, like their siblings in 009.
 using System.Collections.Generic;
 using System.Linq;
 using Artech.Architecture.Common.Objects;

@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): the orders of the prompt's grid ("orders"), over 008's CommonOrders,
-// after its sibling in 009: its simple orders and compound orders, in the order they were added.
+// The orders of the prompt's grid ("orders"), over 008's CommonOrders,
+// like its sibling in 009: its simple orders and compound orders, in the order they were added.
 using System.Collections.Generic;
 using System.Linq;
 using Artech.Common.Collections;

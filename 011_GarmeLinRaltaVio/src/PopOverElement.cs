@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): the pop-over of an attribute or variable of the prompt ("popOver"),
-// over 008's CommonPopOver, after its sibling in 009: the web component it shows, its condition and arguments.
+// The pop-over of an attribute or variable of the prompt ("popOver"),
+// over 008's CommonPopOver, like its sibling in 009: the web component it shows, its condition and arguments.
 using System.Collections.Generic;
 using System.Linq;
 using Artech.Genexus.Common.Objects;

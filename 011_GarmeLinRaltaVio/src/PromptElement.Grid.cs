@@ -1,4 +1,4 @@
-// Written for part 011: the members of 001's IGrid, IFilterContext and IReportGenerator that PromptElement lacked.
+// PromptElement (partial): its members of 001's IGrid, IFilterContext and IReportGenerator.
 // The prompt's grid has no exports, imports or grid views and generates no report; its parameters are its in/out
 // parameters, its order is chosen in &OrderedBy, and its variables are those of its grid.
 using System.Collections.Generic;

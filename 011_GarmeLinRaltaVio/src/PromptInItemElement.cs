@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): the prompt of a variable or filter ("prompt" of an item), over 008's
-// CommonPromptInItem, after its sibling in 009: the web panel called and its arguments.
+// The prompt of a variable or filter ("prompt" of an item), over 008's
+// CommonPromptInItem, like its sibling in 009: the web panel called and its arguments.
 using System.Collections.Generic;
 using System.Linq;
 using Artech.Genexus.Common.Objects;

@@ -1,5 +1,5 @@
-// Written for part 011: the prompt pattern's instance validator, which RaltaVioPattern.GetInstanceValidator creates and
-// no file held. Written from its siblings (009's K2BESInstanceValidator, 012's ValriRexInstanceValidator): the base
+// The prompt pattern's instance validator, which RaltaVioPattern.GetInstanceValidator creates.
+// It works as its siblings (009's K2BESInstanceValidator, 012's ValriRexInstanceValidator): the base
 // checks, then the licence check inside the IDE (the protection batch, else the free tier's instance limit), then the
 // instance is loaded, a malformed one or one whose parent is not a transaction reported.
 using Artech.Architecture.Common.Services;

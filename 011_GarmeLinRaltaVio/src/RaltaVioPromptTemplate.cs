@@ -1,4 +1,4 @@
-// Written for part 011 (no file held it): the template of the prompt web panel's parts that the definition names
+// The template of the prompt web panel's parts that the definition names
 // (RaltaVio.pattern.xml), over the code the prompt element gives for each: its web form (by its layout helper, the
 // responsive one when the instance generates responsive forms), its rules, its variables, its conditions (when it puts
 // them in the conditions part), and its events (Start and Refresh around the code the element gives for them, then its

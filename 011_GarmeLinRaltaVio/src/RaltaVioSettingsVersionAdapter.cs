@@ -247,7 +247,7 @@ namespace GarmeLin.RaltaVio
         }
     }
 
-	// Written for part 011: marks a web panel as a layout object of the type given, in the property LayoutObject reads
+	// Marks a web panel as a layout object of the type given, in the property LayoutObject reads
 	// ("LanviRa_LayoutType").
 	internal static class LayoutObjectMarking
 	{

@@ -1,5 +1,5 @@
-// Written for part 011: the prompt settings' context variable (SettingsContextElement's items), which no file held.
-// Written as its sibling in 009 (GarmeLin.GarroTix.SettingsContextVariableElement), with the members 011 calls:
+// The prompt settings' context variable (SettingsContextElement's items), like its sibling in 009
+// (GarmeLin.GarroTix.SettingsContextVariableElement), with the members 011 calls:
 // SettingsContextElement defines each variable and appends its load call to the generated code.
 using System;
 using System.Collections.Generic;

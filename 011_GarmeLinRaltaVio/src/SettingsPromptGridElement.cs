@@ -1,4 +1,4 @@
-// Written for part 011: the prompt settings' grid (SettingsGridElement.PromptGrid), which no file held; written in the
+// The prompt settings' grid (SettingsGridElement.PromptGrid), in the
 // form of the other settings elements (RaltaVioSettings.Objects.cs) with the attributes SettingsAttributes.PromptGrid
 // names (a page of 10 rows, images as references to image objects).
 using System;

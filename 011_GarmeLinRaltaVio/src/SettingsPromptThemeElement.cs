@@ -1,4 +1,4 @@
-// Written for part 011: the prompt settings' theme classes (SettingsThemeElement.Prompt), which no file held; written in
+// The prompt settings' theme classes (SettingsThemeElement.Prompt), in
 // the form of the other settings elements (RaltaVioSettings.Objects.cs) with the attributes SettingsAttributes.PromptTheme
 // names (theme class names, empty unless the settings set them).
 using System;

@@ -1,5 +1,5 @@
-// Written for part 011: the prompt settings' standard actions (RaltaVioSettings.StandardActions), which no file held;
-// written in the form of the other settings elements (RaltaVioSettings.Objects.cs) with the children that
+// The prompt settings' standard actions (RaltaVioSettings.StandardActions),
+// in the form of the other settings elements (RaltaVioSettings.Objects.cs) with the children that
 // SettingsChildren.StandardActions names, each a SettingsActionElement (element type "Action").
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// Written for part 011: a class of the prompt settings' layout rules that no file held (SettingsLayoutRuleElement's
-// transformations), written as its sibling in 009 (GarmeLin.GarroTix.SettingsWebFormTransformationElement).
+// A class of the prompt settings' layout rules (SettingsLayoutRuleElement's
+// transformations), like its sibling in 009 (GarmeLin.GarroTix.SettingsWebFormTransformationElement).
 using Artech.Packages.Patterns.Objects;
 using Artech.Common.Diagnostics;
 using System;

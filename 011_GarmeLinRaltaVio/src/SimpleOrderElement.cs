@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): an order of the prompt's grid on one attribute ("simpleOrder"), over
-// 008's CommonSimpleOrder, after its sibling in 009.
+// An order of the prompt's grid on one attribute ("simpleOrder"), over
+// 008's CommonSimpleOrder, like its sibling in 009.
 using System.Collections.Generic;
 using Artech.Genexus.Common.Objects;
 using Artech.Packages.Patterns;

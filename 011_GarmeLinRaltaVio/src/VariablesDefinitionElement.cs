@@ -1,5 +1,5 @@
-// Written for part 011 (no file held it): the variables the prompt defines ("variables") and each of them, over
-// 008's CommonVariablesDefinition and CommonVariableDefinition, after their siblings in 009; the SDT, business
+// The variables the prompt defines ("variables") and each of them, over
+// 008's CommonVariablesDefinition and CommonVariableDefinition, like their siblings in 009; the SDT, business
 // component and SDT item definitions it names, which no 011 file reads, are kept as stored.
 using System.Collections.Generic;
 using System.Linq;

@@ -303,7 +303,7 @@ namespace GarmeLin.ValriRex
         }
 
 		/// <summary>
-		/// Written for the gap IBaseItem leaves: a business component variable stands in a form section, never as a grid column (as
+		/// Required by IBaseItem: a business component variable stands in a form section, never as a grid column (as
 		/// LevelGridElement's text block answers).
 		/// </summary>
 		public string GetGridColumnControlName(bool shouldGenerateGridWithoutBaseTable)

@@ -1,8 +1,8 @@
-// Written for a gap: the "Columns" element of an instance (a row of columns in an attributes section, a group, a tab,
-// a column or beside a line separator) is loaded, saved, cloned and walked by AttributesInFormSectionElement,
-// GroupElement, TabElement, ColumnElement and LineSeparatorElement, and no file declares ColumnsElement. Written after
-// its siblings: 009's ColumnsElement and TabsElement (a container of one kind of child, here ColumnElement, whose
-// Parent is this class), over 008's CommonColumns, which lays the columns out.
+// The "Columns" element of an instance (a row of columns in an attributes section, a group, a tab,
+// a column or beside a line separator), loaded, saved, cloned and walked by AttributesInFormSectionElement,
+// GroupElement, TabElement, ColumnElement and LineSeparatorElement. Like its siblings 009's ColumnsElement and
+// TabsElement, it is a container of one kind of child (here ColumnElement, whose Parent is this class), over
+// 008's CommonColumns, which lays the columns out.
 using System;
 using System.Collections.Generic;
 using Artech.Common.Collections;

@@ -1,5 +1,5 @@
-// Written for gaps: the interfaces that every element of the instance (and the instance itself) and every element of
-// the settings implement; used in some 20 files of this part and declared in none. The instance's extends 008's
+// The interfaces that every element of the instance (and the instance itself) and every element of
+// the settings implement; used in some 20 files of this part. The instance's extends 008's
 // IK2BInstanceElement with this pattern's typed Instance, Parent and Clone, as 011's IRaltaVioInstanceElement does;
 // the settings' gives the settings, the parent and a copy, as 011's IRaltaVioSettingsElement does.
 using GarmeLin.SELDAZO.Common;

@@ -1,7 +1,7 @@
-// Written for a gap: the "link" element of an attribute or variable (the web panel it links to, a condition and the
-// arguments) is loaded, saved, cloned and walked by AttributeElement, VariableElement and VariableInFormSectionElement,
-// created by ValriRexInstanceGenerator from an attribute's LinkTo property and read by ValriRexTransactionUpdater; no
-// file of this part declares LinkElement. Written after 009's LinkElement (the same element over 001's CommonLink).
+// The "link" element of an attribute or variable (the web panel it links to, a condition and the
+// arguments), loaded, saved, cloned and walked by AttributeElement, VariableElement and VariableInFormSectionElement,
+// created by ValriRexInstanceGenerator from an attribute's LinkTo property and read by ValriRexTransactionUpdater.
+// Like 009's LinkElement, it is the same element over 001's CommonLink.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

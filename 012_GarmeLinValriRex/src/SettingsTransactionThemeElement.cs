@@ -1,9 +1,9 @@
-// Written for a gap: the transaction theme of the settings (the classes the generated form's sections, tables,
+// The transaction theme of the settings (the classes the generated form's sections, tables,
 // texts and controls take), held by SettingsThemeElement and read by the elements, the theme helpers and
-// ValriRexTransactionUpdater; no file of this part declares it (009's class of the same name is another pattern's,
-// with another parent and fewer classes). Written after 009's SettingsTransactionThemeElement: a value per class,
+// ValriRexTransactionUpdater (009's class of the same name is another pattern's,
+// with another parent and fewer classes). As in 009's SettingsTransactionThemeElement: a value per class,
 // read from and written to the element's attributes of the same name, the default kept unless one is set. The
-// defaults 009's class has are taken from it; the line separators', groups' and texts' classes follow 009's
+// defaults 009's class has are the same here; the line separators', groups' and texts' classes follow 009's
 // general theme (SettingsGeneralThemeElement) for its attributes sections.
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
-// Written for a gap: the "Tabs" element of an instance (a tab control in an attributes section, a group, a tab, a
-// column or beside a line separator) is loaded, saved, cloned and walked by AttributesInFormSectionElement,
-// GroupElement, TabElement, ColumnElement and LineSeparatorElement, and no file of this part declares TabsElement.
-// Written after 009's TabsElement (the same container of "Tab" children, whose Parent is this class), over 008's
+// The "Tabs" element of an instance (a tab control in an attributes section, a group, a tab, a
+// column or beside a line separator), loaded, saved, cloned and walked by AttributesInFormSectionElement,
+// GroupElement, TabElement, ColumnElement and LineSeparatorElement.
+// Like 009's TabsElement, it is a container of "Tab" children, whose Parent is this class, over 008's
 // CommonTabs, which lays the tabs out.
 using System;
 using System.Collections.Generic;

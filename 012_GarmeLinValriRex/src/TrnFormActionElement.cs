@@ -276,7 +276,7 @@ namespace GarmeLin.ValriRex
 		}
 		
 		/// <summary>
-		/// Written for the gap IBaseItem leaves: a form action stands in a form section, never as a grid column (as
+		/// Required by IBaseItem: a form action stands in a form section, never as a grid column (as
 		/// LevelGridElement's text block answers).
 		/// </summary>
 		public string GetGridColumnControlName(bool shouldGenerateGridWithoutBaseTable)

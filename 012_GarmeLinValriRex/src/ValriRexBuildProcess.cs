@@ -1,4 +1,4 @@
-// Written for a gap: ValriRexPattern.GetBuildProcess creates it and no file declared it. The pattern generates no
+// ValriRexPattern.GetBuildProcess creates it. The pattern generates no
 // objects of its own: applying an instance writes its parent transaction's form, and with it the variables, rules
 // and events the form needs, through ValriRexTransactionUpdater.Apply (as the siblings' build processes update
 // their parent object in UpdateParentObject).

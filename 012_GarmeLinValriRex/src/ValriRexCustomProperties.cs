@@ -1,4 +1,4 @@
-// Written for a gap: ValriRexPattern.GetCustomProperties creates it and no file declared it. It adds to each
+// ValriRexPattern.GetCustomProperties creates it. It adds to each
 // element type the property definitions that this part's elements read from their attributes and that the
 // pattern's own element definitions do not hold (as the siblings' RaltaVioCustomProperties and
 // K2BESCustomProperties do): the grid columns' size (this part's AutoResize, Width and Height), the form

@@ -17,8 +17,7 @@ namespace GarmeLin.GarroTix.Editor
 {
     public abstract class GarroTixPreviewProvider : PatternPreviewProvider
     {
-        // Joined from GarroTixPreviewProviders.cs (left out): the element previewed, its instance's key, and the
-        // constructor the entity manager and grid previews call.
+        // The element previewed, its instance's key, and the constructor the entity manager and grid previews call.
         protected readonly PatternInstanceElement m_element;
         protected readonly EntityKey m_instanceKey;
 

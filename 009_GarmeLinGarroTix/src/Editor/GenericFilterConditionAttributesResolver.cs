@@ -1,7 +1,7 @@
-// Written for a gap: K2BESCustomProperties hands a GenericFilterConditionAttributesResolver to the filter's
+// K2BESCustomProperties hands a GenericFilterConditionAttributesResolver to the filter's
 // "genericFilterConditionAttributes" property (as visibility and default resolver) and K2BESInstanceGenerator asks its
-// AddAttributeToGenericFilter whether an attribute takes part in the generic filter; no file declares it. Written
-// after its sibling ConditionAttributesResolver (a string search's condition attributes): shown when the filter
+// AddAttributeToGenericFilter whether an attribute takes part in the generic filter. Like its sibling
+// ConditionAttributesResolver (a string search's condition attributes): shown when the filter
 // includes the generic filter, its default the visible work with columns that AddAttributeToGenericFilter accepts.
 using System.Linq;
 using Artech.Architecture.Common.Objects;

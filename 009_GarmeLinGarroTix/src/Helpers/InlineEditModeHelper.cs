@@ -1,4 +1,4 @@
-// Written for a gap: the code of the inline edit mode of a grid (edit mode "Inline"), which GarroTixInstance gives the
+// The code of the inline edit mode of a grid (edit mode "Inline"), which GarroTixInstance gives the
 // grid's standard actions (insert, update, delete and the in-grid save and cancel) and BaseGridObject's variables. The
 // row is written through the related transaction as a business component: &<Transaction> is loaded from the row's
 // key, takes the row's attributes and is saved; the messages of a failed save are shown in the grid's message control.

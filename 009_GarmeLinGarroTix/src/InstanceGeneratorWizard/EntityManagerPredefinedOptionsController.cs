@@ -14,8 +14,7 @@ namespace GarmeLin.GarroTix.InstanceGeneratorWizard
 {
     public partial class EntityManagerPredefinedOptionsController : PredefinedOptionsController
     {
-        // The element and the constructor the wizard container calls (as in 004's copy of this class,
-        // GarmeLin/GarroTix/InstanceGeneratorWizard/PredefinedOptionsController.cs), which this file lacked.
+        // The element and the constructor the wizard container calls.
         private readonly PatternInstanceElement _entityManagerElement;
 
         public EntityManagerPredefinedOptionsController(KBModel model, PatternInstanceElement entityManagerElement) : base(entityManagerElement.Instance.Parent, model)

@@ -8,8 +8,7 @@ namespace GarmeLin.GarroTix.InstanceGeneratorWizard
 {
     public partial class InstanceGeneratorWizardContainer : Container
     {
-        // The fields (from InstanceGeneratorWizardContainer.3.cs) and the constructors (as in 004's copy of this class,
-        // EntityServices/InstanceGeneratorWizard/InstanceGeneratorWizardContainer.cs), which this file lacked.
+        // The wizard's result, instance, work with and entity manager elements and option controllers, and its constructors.
         private PatternResult m_Result;
         private readonly PatternInstance m_EsInstance;
         private readonly PatternInstanceElement _entityManagerElement;

@@ -26,8 +26,7 @@ namespace GarmeLin.GarroTix.InstanceGeneratorWizard
     /// </summary>
     public class WorkWithPredefinedOptionsController : PredefinedOptionsController
     {
-        // The element and the constructor the wizard container calls (as in 004's copy of this class,
-        // GarmeLin/GarroTix/InstanceGeneratorWizard/PredefinedOptionsController.cs), which this file lacked.
+        // The element and the constructor the wizard container calls.
         private readonly PatternInstanceElement _workWithElement;
 
         public WorkWithPredefinedOptionsController(KBModel model, PatternInstanceElement workWithInstanceElement) : base(workWithInstanceElement.Instance.Parent, model)

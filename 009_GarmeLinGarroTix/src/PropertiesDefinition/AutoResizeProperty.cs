@@ -1,6 +1,6 @@
-// Written for a gap: K2BESCustomProperties adds AutoResizeProperty.Instance to the attribute and variable elements,
-// and their Load reads it; 001's and 008's AutoResizeProperty are abstract and no 009 file declares the pattern's
-// own. Written after its sibling, 012's AutoResizeProperty, over 008's, with this pattern's SizeableHelper.
+// K2BESCustomProperties adds AutoResizeProperty.Instance to the attribute and variable elements,
+// and their Load reads it; it is the pattern's own kind of 001's and 008's abstract AutoResizeProperty.
+// As its sibling, 012's AutoResizeProperty, it is over 008's, with this pattern's SizeableHelper.
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 

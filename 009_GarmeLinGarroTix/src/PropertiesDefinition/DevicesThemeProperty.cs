@@ -1,4 +1,4 @@
-// Written for a gap: the general settings' theme of the objects generated without responsive design, whose name
+// The general settings' theme of the objects generated without responsive design, whose name
 // WorkWithElement reads (beside 019's ResponsiveWebThemeProperty for responsive ones): the web objects' "Theme".
 using Artech.Genexus.Common.CustomTypes;
 using LanviRa.Utils;

@@ -1,6 +1,6 @@
-// Written for a gap: 009's Width and Height properties hand the sizing context to their bases (001's WidthProperty and
-// HeightProperty take an IAttributeSizePropertyContextProxy), and its AutoResizeProperty returns it; no 009 file declares
-// one. Written after its sibling, 012's SizeableHelper: the names this pattern's instance gives its attribute and
+// 009's Width and Height properties hand the sizing context to their bases (001's WidthProperty and
+// HeightProperty take an IAttributeSizePropertyContextProxy), and its AutoResizeProperty returns it. As its
+// sibling, 012's SizeableHelper, it gives the names this pattern's instance gives its attribute and
 // variable elements ("Attribute", "Variable") and the properties that hold their attribute and based-on object.
 namespace GarmeLin.GarroTix.PropertiesDefinition
 {

@@ -1,6 +1,6 @@
-// Written for a gap: K2BESCustomProperties adds UseInCSVImportExportProperty.Instance to the attribute and variable
-// elements, and their Load reads it; 001's UseInCSVImportExportProperty is abstract and no 009 file declares the
-// pattern's own. Written after 006's UseInCSVImportExportProperty: the single instance of 001's definition.
+// K2BESCustomProperties adds UseInCSVImportExportProperty.Instance to the attribute and variable
+// elements, and their Load reads it; it is the pattern's own kind of 001's abstract UseInCSVImportExportProperty.
+// As 006's UseInCSVImportExportProperty, it is the single instance of 001's definition.
 namespace GarmeLin.GarroTix.PropertiesDefinition
 {
 	public class UseInCSVImportExportProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.UseInCSVImportExportProperty

@@ -1,4 +1,4 @@
-// Written for part 009 (no file held it): the pattern's view of the entity manager web panel (its parts, as
+// The pattern's view of the entity manager web panel (its parts, as
 // GarroTixWebPanelTemplate writes them from the entity manager's helper, EntityManagerObject): the Start event sets up the
 // items, the title with the fixed data, the components' titles, the panel's line separators and pop-up (and, without the
 // smooth experience, loads the context and the tabs), then the components; the element's Refresh event; the helper's

@@ -1,4 +1,4 @@
-// Written for part 009 (no file held it): the pattern's view of the parts of a web panel it generates (the template class
+// The pattern's view of the parts of a web panel it generates (the template class
 // the definition, GarroTix.pattern.xml, names in the parts' generator=): each part as the element's own helper object
 // writes it: the web form by the helper's layout helper (the responsive one when the instance generates responsive
 // forms), the variables, the conditions (when the helper puts them in the conditions part), the element's rules, and the

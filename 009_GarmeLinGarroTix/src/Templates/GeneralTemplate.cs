@@ -1,4 +1,4 @@
-// Written for part 009 (no file held it): the pattern's view of the entity manager's tabular component (the general
+// The pattern's view of the entity manager's tabular component (the general
 // component, or a parallel transaction's; its parts, as GarroTixWebPanelTemplate writes them from the helper,
 // GeneralObject): its Start, Refresh and Load events, the helper's events and the actions' events; the standard actions
 // whose events the template defines (update, delete) call the entity manager in their mode.

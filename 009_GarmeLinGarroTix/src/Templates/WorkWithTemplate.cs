@@ -1,4 +1,4 @@
-// Written for part 009 (no file held it): the pattern's view of a work with web panel (its parts, as
+// The pattern's view of a work with web panel (its parts, as
 // GarroTixWebPanelTemplate writes them from the grid object helper, WorkWithObject or SubWorkWithObject): the Start event
 // checks the list's security, sets the caption and sets up the items, actions, paging, filters and grid; the Refresh event
 // the items, the grid's container and the row actions; then the helper's events, the actions' and the report's events, and

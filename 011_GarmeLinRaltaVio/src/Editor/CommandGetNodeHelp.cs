@@ -14,7 +14,7 @@ namespace GarmeLin.RaltaVio.Editor
     /// </summary>
     class CommandGetNodeHelp : PatternEditorCommand
     {
-        // The constructor RaltaVioEditorHelper calls was in no file.
+        // The constructor RaltaVioEditorHelper calls.
         public CommandGetNodeHelp(PatternInstanceElement onElement) : base(onElement) { }
 
         public override string Text

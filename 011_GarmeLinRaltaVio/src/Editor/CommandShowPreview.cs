@@ -12,7 +12,7 @@ namespace GarmeLin.RaltaVio.Editor
 {
 	internal class CommandShowPreview : PatternEditorCommand
 	{
-		// The element types and constructor were in no file (written as in 012's CommandShowPreview): the preview
+		// The element types and constructor, as in 012's CommandShowPreview: the preview
 		// shows the prompt's web form.
 		private readonly string[] supportedElements = new string[] { "Prompt" };
 

@@ -1,5 +1,5 @@
-// Written for part 011 (no file held them): the resolvers RaltaVioCustomProperties gives the properties it adds
-// (an action's position and overflow menu, a filter's condition attributes, the generic filter's attributes), after
+// The resolvers RaltaVioCustomProperties gives the properties it adds
+// (an action's position and overflow menu, a filter's condition attributes, the generic filter's attributes), like
 // their siblings in 009 and 006's generic filter: a standard action's position is the settings' one, any other
 // action's "Bottom", and the positions offered are the action regions of the prompt's layout object.
 using System.Collections.Generic;

@@ -15,7 +15,7 @@ namespace GarmeLin.RaltaVio.Editor
 {
     public partial class RaltaVioPatternPreviewProvider : PatternPreviewProvider
     {
-		// The fields and constructor were in no file (written as in 012's ValriRexPatternPreviewProvider).
+		// The fields and constructor, as in 012's ValriRexPatternPreviewProvider.
 		private readonly PatternInstanceElement m_element;
 		private readonly EntityKey m_instanceKey;
 

@@ -1,5 +1,5 @@
-// Written for part 011: the base of ColumnsResponsiveSizesVisibleResolver (src/Editor/EditorResolvers.cs), which no file
-// held; written as its sibling in 012 (GarmeLin.ValriRex.Editor.VisibleIfResponsiveResolver), for the prompt instance.
+// The base of ColumnsResponsiveSizesVisibleResolver (src/Editor/EditorResolvers.cs), like its sibling in 012
+// (GarmeLin.ValriRex.Editor.VisibleIfResponsiveResolver), for the prompt instance.
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 

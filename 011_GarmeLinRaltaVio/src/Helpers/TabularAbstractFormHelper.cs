@@ -1,6 +1,6 @@
-// Written for part 011 (no file held it): the items of a table of the prompt's form (a grid, a fixed data or a form
+// The items of a table of the prompt's form (a grid, a fixed data or a form
 // section's attributes, a filter) as instance elements, which the responsive sizes editor and resolver lay out;
-// after 012's. The kinds no 011 element holds (groups, columns, tabs, line separators) are left out.
+// like 012's. The kinds no 011 element holds (groups, columns, tabs, line separators) are left out.
 using Artech.Common.Collections;
 using Artech.Packages.Patterns.Objects;
 using GarmeLin.SELDAZO.Common;

@@ -1,4 +1,4 @@
-// Written for part 011 (no file held it): the arguments of the prompt's standard Insert action, which calls the
+// The arguments of the prompt's standard Insert action, which calls the
 // prompt's transaction (RaltaVioInstance.PrepareAll): the insert mode, then the transaction's key, passed in the
 // prompt's in/out parameter variables of the same names (RaltaVioInstanceGenerator.AddParameters).
 using Artech.Genexus.Common.Objects;

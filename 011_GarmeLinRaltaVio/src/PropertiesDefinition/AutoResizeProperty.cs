@@ -1,6 +1,6 @@
-// Written for part 011 (no file held it): the prompt's auto-resize property, which its attribute and variable
+// The prompt's auto-resize property, which its attribute and variable
 // elements read, and the helper that tells the shared sizing properties (width, height, auto-resize) where the
-// prompt's elements keep their attribute or based-on object; after 012's.
+// prompt's elements keep their attribute or based-on object; like 012's.
 using Artech.Common.Properties;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 

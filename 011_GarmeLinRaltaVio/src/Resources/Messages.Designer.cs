@@ -1,5 +1,5 @@
-// Written for part 011: the pattern's own resource class (GarmeLin.RaltaVio.Resources.Messages), which 011's editor
-// commands read and no file held; its form is that of the other patterns' Messages classes (009, 010, 012), with the
+// The pattern's own resource class (GarmeLin.RaltaVio.Resources.Messages), which 011's editor
+// commands read; its form is that of the other patterns' Messages classes (009, 010, 012), with the
 // strings 011 reads (captions of the editor commands) in Messages.resx beside it.
 namespace GarmeLin.RaltaVio.Resources {
     /// <summary>

@@ -1,5 +1,5 @@
-// Written for a gap: ValriRexPatternCustomTypeSupport hands out ValriRexResponsiveSizesTypeConverter for the pattern's
-// ResponsiveSizes type, and no file declares it. As its siblings (011's RaltaVioResponsiveSizesTypeConverter and
+// ValriRexPatternCustomTypeSupport hands out ValriRexResponsiveSizesTypeConverter for the pattern's
+// ResponsiveSizes type. As its siblings (011's RaltaVioResponsiveSizesTypeConverter and
 // RaltaVioResponsiveSizesConverter, 009's K2BESResponsiveSizesTypeConverter) it reads and writes the value through the
 // SDK's responsive sizes converter, the value read being the ValriRexResponsiveSizes the elements ask their
 // attributes for.

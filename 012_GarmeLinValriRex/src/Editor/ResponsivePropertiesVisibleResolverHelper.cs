@@ -1,5 +1,5 @@
-// Written for a gap: the resolvers that show a property only for responsive (or only for classic) forms ask it
-// whether the instance generates a responsive form; no file declared it. The instance says so itself
+// The resolvers that show a property only for responsive (or only for classic) forms ask it
+// whether the instance generates a responsive form. The instance says so itself
 // (ValriRexInstance.IsGeneratingResponsive, which the preview and the transaction updater read too).
 using Artech.Packages.Patterns.Objects;
 

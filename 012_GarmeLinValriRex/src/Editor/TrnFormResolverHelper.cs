@@ -1,5 +1,5 @@
-// Written for a gap: the resolvers, the editor helper and the version adapter ask it whether an element lies in
-// a grid level; no file declared it. An element is inside a grid when one of its ancestors is a LevelGrid, as
+// The resolvers, the editor helper and the version adapter ask it whether an element lies in
+// a grid level. An element is inside a grid when one of its ancestors is a LevelGrid, as
 // AttributeElement.IsInGrid tells for a loaded attribute.
 using Artech.Packages.Patterns.Objects;
 

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared ElementKeys; its caller is ElementRelativePositionProperty (element type names of the pattern definition, spelled as the SELDAZO copies compare them: "Filter", "Attributes", ...).
+// Element type names of the pattern definition, spelled as the SELDAZO versions of ElementRelativePositionProperty compare them ("Filter", "Attributes", ...); its caller is ElementRelativePositionProperty.
 namespace GarmeLin.SELDAZO.Common
 {
     public static class ElementKeys

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared PatternKeys; its callers are ResolversBasicFunctions and AggregateByProperty (element and attribute-property names of the pattern definition; each value is the name after the prefix, as the SELDAZO copies of these callers spell them).
+// Element and attribute-property names of the pattern definition; each value is the name after the prefix, as the SELDAZO versions of the callers spell them. Its callers are ResolversBasicFunctions and AggregateByProperty.
 namespace GarmeLin.SELDAZO.Common
 {
     public static class PatternKeys

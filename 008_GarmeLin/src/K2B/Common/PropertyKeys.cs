@@ -1,4 +1,4 @@
-// Written for the gap: no file declared PropertyKeys; its caller is ElementRelativePositionProperty (property names of the pattern definition, spelled as the SELDAZO copies read them: "displayIn").
+// Property names of the pattern definition, spelled as the SELDAZO versions of ElementRelativePositionProperty read them ("displayIn"); its caller is ElementRelativePositionProperty.
 namespace GarmeLin.SELDAZO.Common
 {
     public static class PropertyKeys

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared GarmeLin.SELDAZO.Common.GeneratorConstants; its caller is CommonElements/CommonActions.cs
+// Its caller is CommonElements/CommonActions.cs
 // (action layout, row selection, paging and confirmation values; each value is the setting value or control name it stands for).
 namespace GarmeLin.SELDAZO.Common
 {

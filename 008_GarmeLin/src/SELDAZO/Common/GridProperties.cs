@@ -1,4 +1,4 @@
-// Written for the gap: no file declared GarmeLin.SELDAZO.Common.GridProperties; its callers are CommonElements/CommonAttributes.cs (grid column property keys and the general setting that names the check-box column's class).
+// Its callers are CommonElements/CommonAttributes.cs (grid column property keys and the general setting that names the check-box column's class).
 namespace GarmeLin.SELDAZO.Common
 {
 	public static class GridProperties

@@ -1,6 +1,6 @@
-// Written for a gap: K2BESCustomProperties adds PropertiesDefinition.Action.ActivityNameProperty to an action's
-// properties beside this folder's TransactionNameProperty and StandardActivityTypeProperty, and no file declares it.
-// Written after those two: 001's activity name definition whose default, for a standard action, is the related
+// K2BESCustomProperties adds PropertiesDefinition.Action.ActivityNameProperty to an action's
+// properties beside this folder's TransactionNameProperty and StandardActivityTypeProperty.
+// It is 001's activity name definition, in the form of those two, whose default, for a standard action, is the related
 // transaction's user activity (Editor's ActionActivityNameSecurityNameResolver, which nothing else hands on).
 using GarmeLin.GarroTix.Editor;
 

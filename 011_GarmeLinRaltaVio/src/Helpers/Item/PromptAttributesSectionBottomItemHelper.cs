@@ -1,4 +1,4 @@
-// Written for part 011 (no file held it): the theme classes of the items of a form section placed below the grid,
+// The theme classes of the items of a form section placed below the grid,
 // which RaltaVioInstance.GetItemHelper hands out; the twin of PromptAttributesSectionTopItemHelper with the
 // prompt theme's bottom section classes (the line separators and groups are the sections' own).
 using System.Collections.Generic;

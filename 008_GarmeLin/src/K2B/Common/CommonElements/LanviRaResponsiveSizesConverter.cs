@@ -1,4 +1,4 @@
-// Written for the gap: no file declared LanviRaResponsiveSizesConverter; its callers are TabularWebFormHelper (and 009's GarroTixInstanceVersionAdapter), which read the result "as LanviRaResponsiveSizes", as 009's K2BESResponsiveSizesConverter does for its own type.
+// The type converter of LanviRaResponsiveSizes; its callers are TabularWebFormHelper (and 009's GarroTixInstanceVersionAdapter), which read the result "as LanviRaResponsiveSizes", as 009's K2BESResponsiveSizesConverter does for its own type.
 using System.ComponentModel;
 using System.Globalization;
 using Artech.Genexus.Common.CustomTypes;

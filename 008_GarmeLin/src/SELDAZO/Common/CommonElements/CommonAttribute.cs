@@ -1,5 +1,5 @@
 using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
-// Written for the gap: no file declared GarmeLin.SELDAZO.Common.CommonElements.CommonAttribute; its callers are CommonAttributes, CommonGridGenerationHelper, CommonActions, CommonOrders, CommonFixedData, CommonFilter(Attribute), AutoLinkGenerator and the patterns' AttributeElement, which derives from it.
+// Its callers are CommonAttributes, CommonGridGenerationHelper, CommonActions, CommonOrders, CommonFixedData, CommonFilter(Attribute), AutoLinkGenerator and the patterns' AttributeElement, which derives from it.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

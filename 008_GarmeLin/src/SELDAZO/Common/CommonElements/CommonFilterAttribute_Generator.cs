@@ -1,4 +1,4 @@
-// Joined into the built copy of this class: the members of src/K2B/Common/CommonElements/CommonFilterAttribute_Generator.cs (the same partial class, namespace spelled GarmeLin.K2B there), which this copy lacked.
+// CommonFilterAttribute (partial): the code generated for the filter: its range click, update and slider events and subroutines, its control info methods, its data source readers and the names of its generation variables.
 using System.Linq;
 using System.Text;
 using Artech.Architecture.Common.Objects;

@@ -1,4 +1,4 @@
-// Joined into the built copy of this class: the members of src/K2B/Common/CommonElements/CommonFilterAttribute.cs (the same partial class, namespace spelled GarmeLin.K2B there), which this copy lacked.
+// CommonFilterAttribute (partial): the filter's settings as its element gives them, its previous-value variables and its control in the classic and abstract form (plain, multiple, date range and numeric range filters).
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Diagnostics;
 using Artech.Common.Helpers;

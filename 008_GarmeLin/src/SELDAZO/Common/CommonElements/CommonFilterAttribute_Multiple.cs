@@ -1,5 +1,5 @@
-// Written for gaps: members of CommonFilterAttribute that its other files (and CommonFilter) call and no file
-// declares: what kind of multiple filter it is, the names of its multiple-filter events, its action controls in the
+// CommonFilterAttribute (partial): members its other files (and CommonFilter) call: what kind of multiple
+// filter it is, the names of its multiple-filter events, its action controls in the
 // classic form, the multiple combo in the classic form and the tags collection in the abstract form, and the events
 // and subroutine that keep a multiple filter's selection (the collection of selected values) up to date.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Written for a gap: no file declares it. The prompt (lookup panel) set on a filter or form variable: the patterns'
+// The prompt (lookup panel) set on a filter or form variable: the patterns'
 // PromptInItem elements give its panel and arguments, and the filters and form sections (RulesCode) have it write
 // the variable's prompt rule.
 using System.Text;

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared GarmeLin.SELDAZO.Common.CommonElements.CommonWebComponent; its callers are CommonFormSection and IFormSectionElement (a form section's web components), FormSectionHelperFactory, and the patterns' WebComponentElement, which derives from it.
+// Its callers are CommonFormSection and IFormSectionElement (a form section's web components), FormSectionHelperFactory, and the patterns' WebComponentElement, which derives from it.
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common;
 

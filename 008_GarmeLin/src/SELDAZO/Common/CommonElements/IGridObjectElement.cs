@@ -1,4 +1,4 @@
-// Written for a gap: no file declares it. The element that owns a grid (a work with's list, a prompt): what the
+// The element that owns a grid (a work with's list, a prompt): what the
 // grid generation helper (CommonGridGenerationHelper) and the grid's attributes (CommonAttributes) read from it;
 // the patterns' WorkWith, SubWorkWith and Prompt elements implement it.
 using System.Collections.Generic;

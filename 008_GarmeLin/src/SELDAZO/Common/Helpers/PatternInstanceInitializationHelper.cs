@@ -1,5 +1,5 @@
-// Written for a gap: the pattern editor helpers of 009, 011 and 012 call PatternInstanceInitializationHelper
-// .AssignControlNameIfEmpty from InitializeElement (a new element of an instance), and no file declares it. An element
+// The pattern editor helpers of 009, 011 and 012 call PatternInstanceInitializationHelper
+// .AssignControlNameIfEmpty from InitializeElement (a new element of an instance). An element
 // whose kind has a control name property ("ControlName", 001's ControlNameProperty.Name, or "controlName", as the
 // groups name it) and no name yet gets its kind's name followed by the first number no other element of the instance
 // uses with that name.

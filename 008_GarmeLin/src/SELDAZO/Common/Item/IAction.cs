@@ -1,4 +1,4 @@
-// Written for the gap: no file declared GarmeLin.SELDAZO.Common.Item.IAction; its callers are CommonElements/CommonActions.cs, Helpers/Actions and the actions CommonAction and CommonActionInCombo that implement it.
+// Its callers are CommonElements/CommonActions.cs, Helpers/Actions and the actions CommonAction and CommonActionInCombo that implement it.
 using System.Collections.Generic;
 using Artech.Architecture.Common.Objects;
 using GarmeLin.SELDAZO.Common.CommonElements;

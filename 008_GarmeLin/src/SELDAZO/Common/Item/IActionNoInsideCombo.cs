@@ -1,4 +1,4 @@
-// Written for the gap: no file declared GarmeLin.SELDAZO.Common.Item.IActionNoInsideCombo; its callers are CommonElements/CommonActions.cs and CommonAction, which implements it (an action placed on its own, not inside a combo).
+// Its callers are CommonElements/CommonActions.cs and CommonAction, which implements it (an action placed on its own, not inside a combo).
 namespace GarmeLin.SELDAZO.Common.Item
 {
 	/// <summary>

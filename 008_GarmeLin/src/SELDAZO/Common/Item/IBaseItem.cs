@@ -1,4 +1,4 @@
-// Written for the gap: no file declared GarmeLin.SELDAZO.Common.Item.IBaseItem; its callers are the form items (CommonFilterAttribute, CommonVariableInFormSection, the pattern elements), their containers and Helper.
+// Its callers are the form items (CommonFilterAttribute, CommonVariableInFormSection, the pattern elements), their containers and Helper.
 using System.Text;
 using Artech.Genexus.Common;
 

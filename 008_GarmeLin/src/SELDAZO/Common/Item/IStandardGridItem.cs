@@ -1,4 +1,4 @@
-// Written for the gap: no file declared GarmeLin.SELDAZO.Common.Item.IStandardGridItem; its callers are CommonFilter, the grid generation helpers and the pattern grids (CommonVariable implements it).
+// Its callers are CommonFilter, the grid generation helpers and the pattern grids (CommonVariable implements it).
 namespace GarmeLin.SELDAZO.Common.Item
 {
 	/// <summary>

@@ -20,7 +20,6 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 	{ 
 		private static readonly FilterAttributeAssociatedColumnProperty instance = new FilterAttributeAssociatedColumnProperty();
 
-		// Joined from the src/K2B copy of this class (left out of the build): the name and the resolvers it wires.
 		private FilterAttributeAssociatedColumnProperty() : base("associatedColumn")
 		{
 			VisibleResolver = new LocalVisibleResolver();

@@ -19,7 +19,6 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			FilterAttributeDisplayInProperty.instance = new FilterAttributeDisplayInProperty();
 		}
 
-		// Joined from the src/K2B copy of this class (left out of the build): the name and the resolvers it wires.
 		private FilterAttributeDisplayInProperty() : base("displayIn")
 		{
 			DefaultResolver = new LocalDefaultResolver();

@@ -18,7 +18,6 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			FilterAttributeRangeSelectorControlProperty.instance = new FilterAttributeRangeSelectorControlProperty();
 		}
 
-		// Joined from the src/K2B copy of this class (left out of the build): the name, category and resolvers it wires.
 		private FilterAttributeRangeSelectorControlProperty() : base("rangeSelectorControl")
 		{
 			Category = "item\\Date/Numeric Range Filter";

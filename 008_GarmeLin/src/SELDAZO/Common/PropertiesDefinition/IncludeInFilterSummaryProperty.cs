@@ -15,7 +15,6 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 			IncludeInFilterSummaryProperty.instance = new IncludeInFilterSummaryProperty();
 		}
 
-		// Joined from the src/K2B copy of this class (left out of the build): the resolver it is built with.
 		private IncludeInFilterSummaryProperty() : base(new IncludeInFilterSummaryDefaultResolver())
 		{
 		}
@@ -30,7 +29,7 @@ namespace GarmeLin.SELDAZO.Common.PropertiesDefinition
 	}
 
 	/// <summary>
-	/// Joined from the src/K2B copy: reads visibility from this pattern's "visible" property.
+	/// Reads visibility from this pattern's "visible" property.
 	/// </summary>
 	public class IncludeInFilterSummaryDefaultResolver : Jalnora.SELDAZO.Common.PropertyDefinitions.FilterAttribute.IncludeInFilterSummaryDefaultResolver
 	{

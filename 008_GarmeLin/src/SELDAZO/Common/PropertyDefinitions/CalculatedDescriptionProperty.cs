@@ -17,7 +17,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
 			CalculatedDescriptionProperty.instance = new CalculatedDescriptionProperty();
 		}
 
-		// Joined from the src/K2B copy of this class (left out of the build): binds the base to the description property.
+		// Binds the base to the description property.
 		private CalculatedDescriptionProperty() : base(LanviRa.Utils.PatternInstanceAttributes.Attribute.Description)
 		{
 		}

@@ -1,4 +1,4 @@
-// Written for the gap: no file of 008 declared ResolversHelper (GarmeLin.GarroTix.Editor has its own copy in 009); its callers are the property definitions and proxies under PropertyDefinitions and PropertiesDefinition.
+// 008's ResolversHelper (GarmeLin.GarroTix.Editor has its own in 009); its callers are the property definitions and proxies under PropertyDefinitions and PropertiesDefinition.
 using Artech.Common.Properties;
 using Artech.Packages.Patterns.Objects;
 
@@ -8,7 +8,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers
 	{
 		/// <summary>
 		/// The pattern element whose attributes own the bag; throws if the bag is not a
-		/// PropertyManager owned by a pattern element's attributes (as the 009 copy does).
+		/// PropertyManager owned by a pattern element's attributes (as 009's ResolversHelper does).
 		/// </summary>
 		public static PatternInstanceElement GetPatternElement(IPropertyBag properties)
 		{

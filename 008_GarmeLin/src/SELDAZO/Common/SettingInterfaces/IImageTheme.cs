@@ -1,4 +1,4 @@
-// Written for the gap: no file declared GarmeLin.SELDAZO.Common.SettingInterfaces.IImageTheme; its callers are Helpers/Actions/GridImageAction (GridAction) and K2B Helpers/Actions/StandaloneImageAction (Action), and the pattern's theme settings elements implement it.
+// Its callers are Helpers/Actions/GridImageAction (GridAction) and K2B Helpers/Actions/StandaloneImageAction (Action), and the pattern's theme settings elements implement it.
 namespace GarmeLin.SELDAZO.Common.SettingInterfaces
 {
 	/// <summary>

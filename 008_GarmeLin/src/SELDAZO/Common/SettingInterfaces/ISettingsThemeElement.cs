@@ -1,4 +1,4 @@
-// Written for the gap: no file declared GarmeLin.SELDAZO.Common.SettingInterfaces.ISettingsThemeElement; its callers are the theme settings interfaces (ITitleTheme, IFormSectionTheme, IGridObjectTheme …) and the actions that read an object's theme.
+// Its callers are the theme settings interfaces (ITitleTheme, IFormSectionTheme, IGridObjectTheme …) and the actions that read an object's theme.
 namespace GarmeLin.SELDAZO.Common.SettingInterfaces
 {
 	public interface ISettingsThemeElement

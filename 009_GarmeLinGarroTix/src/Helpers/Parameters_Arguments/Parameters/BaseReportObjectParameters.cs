@@ -1,4 +1,4 @@
-// Project gap written from its callers (ReportObject, BaseReportObject) and from BaseReportObjectArguments, whose
+// Called by ReportObject and BaseReportObject; it matches BaseReportObjectArguments, whose
 // argument list it receives: a report-like procedure takes the parameters of its grid object, then the filter values
 // (multiple-value filters as their JSON variable), then &OrderedBy when the user chooses the order.
 using System.Collections.Generic;

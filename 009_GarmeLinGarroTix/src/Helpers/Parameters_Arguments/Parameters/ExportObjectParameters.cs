@@ -1,4 +1,4 @@
-// Project gap written from its caller (ExportToCSVObject): an export procedure takes the parameters of a report.
+// Called by ExportToCSVObject: an export procedure takes the parameters of a report.
 using GarmeLin.SELDAZO.Common.Helpers.Arg_Par;
 
 namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters

@@ -1,4 +1,4 @@
-// Project gap written from its caller (BaseReportObject's For Each over the related fixed data): the fixed data's
+// Called by BaseReportObject's For Each over the related fixed data: the fixed data's
 // parameters restricted to those the grid object receives, so the For Each is constrained by the values at hand.
 using System.Collections.Generic;
 using Artech.Architecture.Common.Objects;

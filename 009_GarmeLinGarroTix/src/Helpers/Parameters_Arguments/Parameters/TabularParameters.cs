@@ -1,4 +1,4 @@
-// Written for a gap: the parameters of a tabular (parallel transaction) component that has parameters of its own
+// The parameters of a tabular (parallel transaction) component that has parameters of its own
 // (ParalelTransactionElement creates it; one without uses the entity manager's). As TabularArguments passes the mode
 // first, the component's parameters are &Mode and then the element's own.
 using System.Collections.Generic;

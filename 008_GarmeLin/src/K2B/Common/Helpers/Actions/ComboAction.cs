@@ -224,8 +224,8 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         /// <summary>
-        /// Joined from ActionGroup (the later variant of this class, whose IActionImplementation
-        /// requires it): the combo counts as visible while it has items.
+        /// Required by IActionImplementation (as in ActionGroup, the other variant of this class):
+        /// the combo counts as visible while it has items.
         /// </summary>
         public string GetVisibilityCheckCondition()
         {

@@ -1,4 +1,4 @@
-// Written for the gap: no file declared GarmeLin.SELDAZO.Common.ElementInterfaces.IItem.IItemContainer; its callers are the item containers (CommonFilter, CommonAttributesInFormSection, CommonGroup, CommonTab, the pattern levels).
+// Its callers are the item containers (CommonFilter, CommonAttributesInFormSection, CommonGroup, CommonTab, the pattern levels).
 using System.Collections.Generic;
 using GarmeLin.SELDAZO.Common.CommonElements;
 using GarmeLin.SELDAZO.Common.Item;

@@ -132,7 +132,7 @@ namespace GarmeLin.SELDAZO.Common.Helpers.Actions
 		#endregion Content Methods
 
 		/// <summary>
-		/// Written for the gap: IActionImplementation asks for it, but only actions placed in an
+		/// IActionImplementation asks for it, but only actions placed in an
 		/// actions region are checked (CommonActions); a grid action is never in one, so, as in
 		/// AttributeLinkAction, it is not supported.
 		/// </summary>

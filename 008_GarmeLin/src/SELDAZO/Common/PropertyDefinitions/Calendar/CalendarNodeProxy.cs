@@ -46,7 +46,7 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar
 		static public ItemIdProperty Instance { get; } = new ItemIdProperty();
 	}
 
-	// Written for gaps: the calendar's id, description and data source as CommonCalendarNode and 009's editor helper
+	// The calendar's id, description and data source as CommonCalendarNode and 009's editor helper
 	// read them from a calendar element, with one shared instance each like the item properties above.
 	public class CalendarIdProperty : LanviRa.Utils.Property<string>
 	{

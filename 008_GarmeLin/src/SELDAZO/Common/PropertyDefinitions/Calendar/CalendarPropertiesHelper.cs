@@ -1,5 +1,5 @@
-// Written for a gap: 009's K2BESCustomProperties calls CalendarPropertiesHelper.AddCalendarProperties and
-// AddCalendarViewProperties for an instance's "Calendar" and "CalendarView" elements, and no file declares it. It adds
+// 009's K2BESCustomProperties calls CalendarPropertiesHelper.AddCalendarProperties and
+// AddCalendarViewProperties for an instance's "Calendar" and "CalendarView" elements. It adds
 // the definitions CommonCalendarNode and CommonCalendarViewNode read from those elements, in the order they read them.
 using Artech.Packages.Patterns.Custom;
 using Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar;

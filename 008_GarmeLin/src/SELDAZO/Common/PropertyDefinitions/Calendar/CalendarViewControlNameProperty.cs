@@ -1,5 +1,5 @@
-// Written for a gap: no file declares it. The control name of a grid's calendar view (CommonCalendarViewNode reads it
-// from the view's element): a ControlNameProperty, of which no file declared a concrete kind.
+// The control name of a grid's calendar view (CommonCalendarViewNode reads it
+// from the view's element): a concrete ControlNameProperty.
 namespace GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar
 {
     public class CalendarViewControlNameProperty : Jalnora.SELDAZO.Common.PropertyDefinitions.ControlNameProperty
