@@ -228,8 +228,8 @@ namespace GarmeLin.GarroTix
 				// Uses the existing "attributes" child rather than adding a new one, unlike the
 				// web component. It relies on that child still being there after
 				// element.Initialize().
-				PatternInstanceElement element2 = element.Children["attributes"];
-				m_Attributes.SaveTo(element2);
+				PatternInstanceElement attributesElement = element.Children["attributes"];
+				m_Attributes.SaveTo(attributesElement);
 			}
 			InternalPath = element.InternalPath;
 			element.Attributes.SilentResetProperty("PatternInstanceElementIsSerializing");

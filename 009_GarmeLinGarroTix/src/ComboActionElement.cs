@@ -356,8 +356,8 @@ namespace GarmeLin.GarroTix
             {
                 foreach (ActionInComboElement inCombo in (IEnumerable<ActionInComboElement>)this.ActionInComboes)
                 {
-                    Artech.Packages.Patterns.Objects.PatternInstanceElement element1 = element.Children.AddNewElement("actionInCombo");
-                    inCombo.SaveTo(element1);
+                    Artech.Packages.Patterns.Objects.PatternInstanceElement actionInComboElement = element.Children.AddNewElement("actionInCombo");
+                    inCombo.SaveTo(actionInComboElement);
                 }
             }
            

@@ -91,9 +91,9 @@ namespace GarmeLin.GarroTix
 				// web components, in the order they were added.
 				foreach (IGarroTixInstanceElement item in (IEnumerable<IGarroTixInstanceElement>)m_Items)
 				{
-					if (item is WebComponentElement item2)
+					if (item is WebComponentElement webComponent)
 					{
-						baseCollection.Add(item2);
+						baseCollection.Add(webComponent);
 					}
 				}
 				return baseCollection.AsReadOnly();
@@ -107,9 +107,9 @@ namespace GarmeLin.GarroTix
 				BaseCollection<AttributesSectionElement> baseCollection = new BaseCollection<AttributesSectionElement>();
 				foreach (IGarroTixInstanceElement item in (IEnumerable<IGarroTixInstanceElement>)m_Items)
 				{
-					if (item is AttributesSectionElement item2)
+					if (item is AttributesSectionElement attributesSection)
 					{
-						baseCollection.Add(item2);
+						baseCollection.Add(attributesSection);
 					}
 				}
 				return baseCollection.AsReadOnly();
@@ -272,8 +272,8 @@ namespace GarmeLin.GarroTix
 				}
 				else if (item is AttributesSectionElement)
 				{
-					PatternInstanceElement patternInstanceElement2 = element.Children.AddNewElement("attributesSection");
-					((AttributesSectionElement)(object)item).SaveTo(patternInstanceElement2);
+					PatternInstanceElement patternInstanceElement = element.Children.AddNewElement("attributesSection");
+					((AttributesSectionElement)(object)item).SaveTo(patternInstanceElement);
 				}
 			}
 			// The path is taken after saving, which keeps InternalPath in line with the element

@@ -71,8 +71,8 @@ namespace GarmeLin.GarroTix
 							break;
 						}
 
-						foreach (Control c2 in ctl.Controls)
-							c.Push(c2);
+						foreach (Control child in ctl.Controls)
+							c.Push(child);
 					}
 				}
 

@@ -281,20 +281,20 @@ namespace GarmeLin.GarroTix
         // from the base transaction, the "could be inferred" hints for the whole view are
         // suppressed.
         bool needsContextualDefaultsFromBaseTrn = false;
-        List<Artech.Genexus.Common.Objects.Attribute> source1 = new List<Artech.Genexus.Common.Objects.Attribute>();
-        foreach (PatternInstanceElement element1 in element.SelectElements(".//calendar"))
+        List<Artech.Genexus.Common.Objects.Attribute> inferableAttributes = new List<Artech.Genexus.Common.Objects.Attribute>();
+        foreach (PatternInstanceElement calendar in element.SelectElements(".//calendar"))
         {
-          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarValidations.Validate((IPropertyBag) element1.Attributes, isGeneratingResponsive, (IPosition) new PatternElementPosition(element1), output))
+          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.CalendarValidations.Validate((IPropertyBag) calendar.Attributes, isGeneratingResponsive, (IPosition) new PatternElementPosition(calendar), output))
             flag = false;
           // Only editable calendars fed from an attribute list are checked for inferable dates.
           // The read-only flag is read from the view, not from the calendar.
-          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.ReadonlyProperty.Instance.GetValue((IPropertyBag) element.Attributes) && GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromProperty.Instance.GetValue((IPropertyBag) element1.Attributes) == Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.Attributes)
+          if (!Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.ReadonlyProperty.Instance.GetValue((IPropertyBag) element.Attributes) && GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromProperty.Instance.GetValue((IPropertyBag) calendar.Attributes) == Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar.DataSourceFromValues.Attributes)
           {
-            Artech.Genexus.Common.Objects.Attribute att1 = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateFromProperty.Instance.GetValue((IPropertyBag) element1.Attributes)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute;
-            Artech.Genexus.Common.Objects.Attribute att2 = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateToProperty.Instance.GetValue((IPropertyBag) element1.Attributes)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute;
-            if (att1 != null && att2 != null)
+            Artech.Genexus.Common.Objects.Attribute dateFromAttribute = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateFromProperty.Instance.GetValue((IPropertyBag) calendar.Attributes)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute;
+            Artech.Genexus.Common.Objects.Attribute dateToAttribute = GarmeLin.SELDAZO.Common.PropertyDefinitions.Calendar.ItemDateToProperty.Instance.GetValue((IPropertyBag) calendar.Attributes)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute;
+            if (dateFromAttribute != null && dateToAttribute != null)
             {
-              if (ContextualDefault.HasContextualDefault(att1, trn) && ContextualDefault.HasContextualDefault(att2, trn))
+              if (ContextualDefault.HasContextualDefault(dateFromAttribute, trn) && ContextualDefault.HasContextualDefault(dateToAttribute, trn))
               {
                 needsContextualDefaultsFromBaseTrn = true;
               }
@@ -303,10 +303,10 @@ namespace GarmeLin.GarroTix
                 // An attribute is suggested only if it lacks a contextual default and belongs to
                 // the transaction's root level. An attribute found on both the from and to side
                 // can be listed twice.
-                if (!ContextualDefault.HasContextualDefault(att1, trn) && trn.Structure.Root.Attributes.Any<TransactionAttribute>((Func<TransactionAttribute, bool>) (tAtt => (KBObject) tAtt.Attribute == (KBObject) att1)))
-                  source1.Add(att1);
-                if (!ContextualDefault.HasContextualDefault(att2, trn) && trn.Structure.Root.Attributes.Any<TransactionAttribute>((Func<TransactionAttribute, bool>) (tAtt => (KBObject) tAtt.Attribute == (KBObject) att2)))
-                  source1.Add(att2);
+                if (!ContextualDefault.HasContextualDefault(dateFromAttribute, trn) && trn.Structure.Root.Attributes.Any<TransactionAttribute>((Func<TransactionAttribute, bool>) (tAtt => (KBObject) tAtt.Attribute == (KBObject) dateFromAttribute)))
+                  inferableAttributes.Add(dateFromAttribute);
+                if (!ContextualDefault.HasContextualDefault(dateToAttribute, trn) && trn.Structure.Root.Attributes.Any<TransactionAttribute>((Func<TransactionAttribute, bool>) (tAtt => (KBObject) tAtt.Attribute == (KBObject) dateToAttribute)))
+                  inferableAttributes.Add(dateToAttribute);
               }
             }
           }
@@ -314,7 +314,7 @@ namespace GarmeLin.GarroTix
         if (!needsContextualDefaultsFromBaseTrn)
         {
           // These are informational messages. They never change the result of this method.
-          foreach (Artech.Genexus.Common.Objects.Attribute attribute in source1)
+          foreach (Artech.Genexus.Common.Objects.Attribute attribute in inferableAttributes)
             output.Add((BaseMessage) new OutputError(string.Format(Messages.CalendarAttributeCouldBeInferredFromContext, (object) attribute.Name), MessageLevel.Message, (IPosition) new PatternElementPosition(element), (IPosition) new UrlPosition("http://wiki.docs.example/help/servlet/hwikibypageid?22564", Messages.MoreInformation)));
         }
       }
@@ -340,13 +340,13 @@ namespace GarmeLin.GarroTix
           // Inside a SubWorkWith the related transaction is read from relatedTransactionReference.
           // Otherwise the nearest Transaction ancestor's transactionReference is used. Either one
           // can be missing, which gives a null transaction to Validate.
-          PatternInstanceElement ancestor1 = Jalnora.SELDAZO.Common.PatternHelpers.GetAncestor(element, "SubWorkWith");
-          if (ancestor1 == null)
+          PatternInstanceElement ancestor = Jalnora.SELDAZO.Common.PatternHelpers.GetAncestor(element, "SubWorkWith");
+          if (ancestor == null)
           {
             key = "transactionReference";
-            ancestor1 = Jalnora.SELDAZO.Common.PatternHelpers.GetAncestor(element, "Transaction");
+            ancestor = Jalnora.SELDAZO.Common.PatternHelpers.GetAncestor(element, "Transaction");
           }
-          Artech.Genexus.Common.Objects.Transaction related = ancestor1?.Attributes.GetPropertyValue<KBObjectReference>(key)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Transaction;
+          Artech.Genexus.Common.Objects.Transaction related = ancestor?.Attributes.GetPropertyValue<KBObjectReference>(key)?.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Transaction;
           if (!Jalnora.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForPropertyBase.Validate(valueOrDefault.GetKBObject(instance.Model) as Artech.Genexus.Common.Objects.Attribute, related, (IPosition) new PatternElementPropertyPosition(element, GarmeLin.SELDAZO.Common.PropertyDefinitions.SetAsContextualDefaultForProperty.Name), output))
             return false;
         }
@@ -400,9 +400,9 @@ namespace GarmeLin.GarroTix
       OutputMessages output)
     {
       bool flag = true;
-      IEnumerable<PatternInstanceElement> patternInstanceElements1 = ((PatternInstancePart) instance.PatternPart).SelectElements("//controlInfo");
+      IEnumerable<PatternInstanceElement> controlInfos = ((PatternInstancePart) instance.PatternPart).SelectElements("//controlInfo");
       Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.SplitDatepickerLanviRa);
-      foreach (PatternInstanceElement element in patternInstanceElements1.Where<PatternInstanceElement>(predicate))
+      foreach (PatternInstanceElement element in controlInfos.Where<PatternInstanceElement>(predicate))
       {
         // Split datepickers are rejected outside responsive generation, but their own settings are
         // still checked, so both errors can appear.
@@ -423,9 +423,9 @@ namespace GarmeLin.GarroTix
       OutputMessages output)
     {
       bool flag = true;
-      IEnumerable<PatternInstanceElement> patternInstanceElements1 = ((PatternInstancePart) instance.PatternPart).SelectElements("//controlInfo");
+      IEnumerable<PatternInstanceElement> controlInfos = ((PatternInstancePart) instance.PatternPart).SelectElements("//controlInfo");
       Func<PatternInstanceElement, bool> predicate = (Func<PatternInstanceElement, bool>) (ci => GarmeLin.SELDAZO.Common.PropertyDefinitions.ControlTypeProperty.Instance.GetValue((IPropertyBag) ci.Attributes) == LanviRaControlType_Enum.ImageRegionSelectorLanviRa);
-      foreach (PatternInstanceElement element in patternInstanceElements1.Where<PatternInstanceElement>(predicate))
+      foreach (PatternInstanceElement element in controlInfos.Where<PatternInstanceElement>(predicate))
       {
         // Image region selectors follow the same rule: a critical error outside responsive
         // generation, with the data provider still checked.

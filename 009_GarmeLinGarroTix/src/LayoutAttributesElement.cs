@@ -408,14 +408,14 @@ namespace GarmeLin.GarroTix
 				switch (child.Name)
 				{
 					case "attribute":
-						AttributeElement item1 = new AttributeElement();
-						item1.LoadFrom(child);
-						Add(item1);
+						AttributeElement newAttributeElement = new AttributeElement();
+						newAttributeElement.LoadFrom(child);
+						Add(newAttributeElement);
 						break;
 					case "variable":
-						VariableInFormSectionElement item2 = new VariableInFormSectionElement();
-						item2.LoadFrom(child);
-						Add(item2);
+						VariableInFormSectionElement newVariableElement = new VariableInFormSectionElement();
+						newVariableElement.LoadFrom(child);
+						Add(newVariableElement);
 						break;
 					default:
 						break;

@@ -493,29 +493,29 @@ namespace GarmeLin.GarroTix
 						this.Add(item);
 						break;					
 					case "variable":
-						VariableInFormSectionElement item1 = new VariableInFormSectionElement();
-						item1.LoadFrom(child);
-						this.Add(item1);
+						VariableInFormSectionElement newVariableElement = new VariableInFormSectionElement();
+						newVariableElement.LoadFrom(child);
+						this.Add(newVariableElement);
 						break;					
 					case "lineSeparator":
-						LineSeparatorElement item2 = new LineSeparatorElement();
-						item2.LoadFrom(child);
-						this.Add(item2);
+						LineSeparatorElement newLineSeparatorElement = new LineSeparatorElement();
+						newLineSeparatorElement.LoadFrom(child);
+						this.Add(newLineSeparatorElement);
 						break;					
 					case "Group":
-						GroupElement item3 = new GroupElement();
-						item3.LoadFrom(child);
-						this.Add(item3);
+						GroupElement newGroupElement = new GroupElement();
+						newGroupElement.LoadFrom(child);
+						this.Add(newGroupElement);
 						break;					
 					case "Columns":
-						ColumnsElement item4 = new ColumnsElement();
-						item4.LoadFrom(child);
-						this.Add(item4);
+						ColumnsElement newColumnsElement = new ColumnsElement();
+						newColumnsElement.LoadFrom(child);
+						this.Add(newColumnsElement);
 						break;					
 					case "Tabs":
-						TabsElement item5 = new TabsElement();
-						item5.LoadFrom(child);
-						this.Add(item5);
+						TabsElement newTabsElement = new TabsElement();
+						newTabsElement.LoadFrom(child);
+						this.Add(newTabsElement);
 						break;					
 				}
 			}

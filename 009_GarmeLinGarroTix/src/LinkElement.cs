@@ -352,20 +352,20 @@ namespace GarmeLin.GarroTix
          if (path.Count == 0)
             return this;
 
-         System.String path0;
-         int index0;
-         GarroTixInstance.ParseChildPath(path[0], out path0, out index0);
+         System.String childName;
+         int childIndex;
+         GarroTixInstance.ParseChildPath(path[0], out childName, out childIndex);
          path.RemoveAt(0);         
 
          // Only "arguments" is a valid child; any other name throws, while a missing arguments
          // collection returns null.
-         if (path0 == "arguments")
+         if (childName == "arguments")
          {
             if (Arguments != null)
                return Arguments.GetElement(path); ;
             return null;
          }
-         throw new Artech.Packages.Patterns.PatternInstanceException(System.String.Format("Child '{0}' not found in '{1}'.", path0, this.GetType()));         
+         throw new Artech.Packages.Patterns.PatternInstanceException(System.String.Format("Child '{0}' not found in '{1}'.", childName, this.GetType()));         
       }
 
       public override string ToString()

@@ -180,16 +180,16 @@ namespace GarmeLin.GarroTix
 			AbstractLayoutCleanupHelper.CleanupEmptyRows(xmlDocument, new string[0]);
 			AbstractLayoutCleanupHelper.CleanupEmptyCells(xmlDocument);
 			AbstractLayoutCleanupHelper.CleanupRedundantTables(xmlDocument, new string[0]);
-			StringBuilder sb2 = new StringBuilder();
-			sb2.AppendLine(WebMultiForm.BeginMultiForm(1));
-			sb2.AppendLine(WebMultiForm.BeginLayoutForm(1));
-			sb2.Append(WebLayoutHelper.BeginLayout());
-			sb2.Append(globalActionBarNode.OuterXml);
-			sb2.Append(WebLayoutHelper.EndLayout());
-			sb2.AppendLine(WebMultiForm.EndLayoutForm());
-			sb2.AppendLine(WebMultiForm.EndMultiForm());
+			StringBuilder layoutForm = new StringBuilder();
+			layoutForm.AppendLine(WebMultiForm.BeginMultiForm(1));
+			layoutForm.AppendLine(WebMultiForm.BeginLayoutForm(1));
+			layoutForm.Append(WebLayoutHelper.BeginLayout());
+			layoutForm.Append(globalActionBarNode.OuterXml);
+			layoutForm.Append(WebLayoutHelper.EndLayout());
+			layoutForm.AppendLine(WebMultiForm.EndLayoutForm());
+			layoutForm.AppendLine(WebMultiForm.EndMultiForm());
 
-			return sb2.ToString();
+			return layoutForm.ToString();
 		}
 
 		/// <summary>

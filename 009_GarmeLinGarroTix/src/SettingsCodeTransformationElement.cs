@@ -511,9 +511,9 @@ namespace GarmeLin.GarroTix
 					this.Add(tmpEl);
 					break;
 				case "PatternCondition":
-					SettingsPatternConditionElement tmpEl2 = new SettingsPatternConditionElement();
-					tmpEl2.LoadFrom(childEl);
-					this.Add(tmpEl2);
+					SettingsPatternConditionElement patternCondition = new SettingsPatternConditionElement();
+					patternCondition.LoadFrom(childEl);
+					this.Add(patternCondition);
 					break;
 				}
 			}
@@ -542,13 +542,13 @@ namespace GarmeLin.GarroTix
 			
 			foreach (IGarroTixSettingsElement el in m_Items) {
 				if (el is SettingsConditionOpElement) {
-					PatternInstanceElement element2;
-					element2 = element.Children.AddNewElement("ConditionOp");
-					((SettingsConditionOpElement)el).SaveTo(element2);
+					PatternInstanceElement childElement;
+					childElement = element.Children.AddNewElement("ConditionOp");
+					((SettingsConditionOpElement)el).SaveTo(childElement);
 				} else if (el is SettingsPatternConditionElement){
-					PatternInstanceElement element2;
-					element2 = element.Children.AddNewElement("PatternCondition");
-					((SettingsPatternConditionElement)el).SaveTo(element2);
+					PatternInstanceElement childElement;
+					childElement = element.Children.AddNewElement("PatternCondition");
+					((SettingsPatternConditionElement)el).SaveTo(childElement);
 				}
 			}
 			InternalPath = element.InternalPath;

@@ -818,36 +818,36 @@ namespace GarmeLin.GarroTix
             // Children are written in their order in Items, so interleaved fields, separators,
             // groups, columns and nested tabs keep their relative order across a save and load.
             // Any other item type is skipped.
-            foreach (IGarroTixInstanceElement element2 in this.m_Items)
+            foreach (IGarroTixInstanceElement item in this.m_Items)
             {
-                if (element2 is FilterAttributeElement)
+                if (item is FilterAttributeElement)
                 {
                     PatternInstanceElement elementFilter = element.Children.AddNewElement("filterAttribute");
-                    ((FilterAttributeElement)element2).SaveTo(elementFilter);
+                    ((FilterAttributeElement)item).SaveTo(elementFilter);
                     continue;
                 }
-                if (element2 is LineSeparatorFiltersElement)
+                if (item is LineSeparatorFiltersElement)
                 {
                     PatternInstanceElement elementFilter = element.Children.AddNewElement("lineSeparator");
-                    ((LineSeparatorFiltersElement)element2).SaveTo(elementFilter);
+                    ((LineSeparatorFiltersElement)item).SaveTo(elementFilter);
                     continue;
                 }
-                if (element2 is GroupFiltersElement)
+                if (item is GroupFiltersElement)
                 {
                     PatternInstanceElement elementFilter = element.Children.AddNewElement("Group");
-                    ((GroupFiltersElement)element2).SaveTo(elementFilter);
+                    ((GroupFiltersElement)item).SaveTo(elementFilter);
                     continue;
                 }
-                if (element2 is ColumnsFiltersElement)
+                if (item is ColumnsFiltersElement)
                 {
                     PatternInstanceElement elementFilter = element.Children.AddNewElement("Columns");
-                    ((ColumnsFiltersElement)element2).SaveTo(elementFilter);
+                    ((ColumnsFiltersElement)item).SaveTo(elementFilter);
                     continue;
                 }
-                if (element2 is TabsFiltersElement)
+                if (item is TabsFiltersElement)
                 {
                     PatternInstanceElement elementFilter = element.Children.AddNewElement("Tabs");
-                    ((TabsFiltersElement)element2).SaveTo(elementFilter);
+                    ((TabsFiltersElement)item).SaveTo(elementFilter);
                     continue;
                 }
             }

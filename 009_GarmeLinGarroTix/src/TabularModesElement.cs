@@ -465,9 +465,9 @@ namespace GarmeLin.GarroTix
             return this;
          else
          {
-            System.String path0 = path[0];
+            System.String childName = path[0];
 
-            throw new Artech.Packages.Patterns.PatternInstanceException(System.String.Format("Child '{0}' not found in '{1}'.", path0, this.GetType()));
+            throw new Artech.Packages.Patterns.PatternInstanceException(System.String.Format("Child '{0}' not found in '{1}'.", childName, this.GetType()));
          }
       }
 

@@ -276,8 +276,8 @@ namespace GarmeLin.GarroTix
 			SaveAttribute(element, "align", m_Align, m_IsAlignDefault);
 			if (m_Arguments != null)
 			{
-				PatternInstanceElement element2 = element.Children.AddNewElement("arguments");
-				m_Arguments.SaveTo(element2);
+				PatternInstanceElement argumentsElement = element.Children.AddNewElement("arguments");
+				m_Arguments.SaveTo(argumentsElement);
 			}
 			InternalPath = element.InternalPath;
 			element.Attributes.SilentResetProperty("PatternInstanceElementIsSerializing");

@@ -439,15 +439,15 @@ namespace GarmeLin.GarroTix
 			{
 				yield return item;
 			}
-			foreach (VariableDefinition item2 in FilterHelper.DefineFiltersForReports(Filter, GetModel()))
+			foreach (VariableDefinition item in FilterHelper.DefineFiltersForReports(Filter, GetModel()))
 			{
-				yield return item2;
+				yield return item;
 			}
 			if (Orders != null)
 			{
-				foreach (VariableDefinition item3 in Orders.Variables(false, false))
+				foreach (VariableDefinition item in Orders.Variables(false, false))
 				{
-					yield return item3;
+					yield return item;
 				}
 			}
 		}
@@ -1343,11 +1343,10 @@ namespace GarmeLin.GarroTix
 		public string RulesCode()
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			StringBuilder stringBuilder2 = stringBuilder;
 			string text = ParametersHelper.GenerateParameters(true, "in: ");
 			if (text != string.Empty)
 			{
-				stringBuilder2.AppendLine($"parm({text});");
+				stringBuilder.AppendLine($"parm({text});");
 			}
 			Rules?.RulesCode(stringBuilder);
 			Filter?.RulesCode(stringBuilder);

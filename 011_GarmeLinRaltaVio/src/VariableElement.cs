@@ -667,24 +667,24 @@ namespace GarmeLin.RaltaVio
 				switch (child.Name)
 				{
 					case "link":
-						LinkElement o1 = new LinkElement();
-						o1.LoadFrom(child);
-						Link = o1;
+						LinkElement link = new LinkElement();
+						link.LoadFrom(child);
+						Link = link;
 						break;
 					case "popOver":
-						PopOverElement o2 = new PopOverElement();
-						o2.LoadFrom(child);
-						PopOver = o2;
+						PopOverElement popOver = new PopOverElement();
+						popOver.LoadFrom(child);
+						PopOver = popOver;
 						break;
 					case "controlInfo":
-						ControlInfoElement o3 = new ControlInfoElement();
-						o3.LoadFrom(child);
-						ControlInfo = o3;
+						ControlInfoElement controlInfo = new ControlInfoElement();
+						controlInfo.LoadFrom(child);
+						ControlInfo = controlInfo;
 						break;
 					case "prompt":
-						PromptInItemElement o4 = new PromptInItemElement();
-						o4.LoadFrom(child);
-						Prompt = o4;
+						PromptInItemElement prompt = new PromptInItemElement();
+						prompt.LoadFrom(child);
+						Prompt = prompt;
 						break;
 				}
 			}

@@ -281,7 +281,7 @@ namespace GarmeLin.ValriRex
 			// Only attributes at the root level of the structure are searched, with an exact,
 			// case-sensitive name match. A field that belongs to a subordinate level is reported
 			// as not included.
-			TransactionAttribute att = bc.Structure.Root.Attributes.FirstOrDefault(att1 => att1.Name == Field);
+			TransactionAttribute att = bc.Structure.Root.Attributes.FirstOrDefault(trnAttribute => trnAttribute.Name == Field);
 			if (att != null)
 			{
 				return att.Attribute;

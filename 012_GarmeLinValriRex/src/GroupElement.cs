@@ -728,74 +728,74 @@ namespace GarmeLin.ValriRex
 				switch (elementName)
 				{
 					case "attribute":
-						AttributeElement element1 = new AttributeElement();
-						element1.LoadFrom(child);
+						AttributeElement newAttributeElement = new AttributeElement();
+						newAttributeElement.LoadFrom(child);
 						// Each child is loaded fully before Add, so Items_ItemAdded sees a
 						// complete element when it sets Parent.
-						Add(element1);
+						Add(newAttributeElement);
 						break;
 					case "variable":
-						VariableInFormSectionElement element2 = new VariableInFormSectionElement();
-						element2.LoadFrom(child);
-						Add(element2);
+						VariableInFormSectionElement newVariableElement = new VariableInFormSectionElement();
+						newVariableElement.LoadFrom(child);
+						Add(newVariableElement);
 						break;
 					case "bcVariable":
-						BCVariableElement element3 = new BCVariableElement();
-						element3.LoadFrom(child);
-						Add(element3);
+						BCVariableElement newBCVariableElement = new BCVariableElement();
+						newBCVariableElement.LoadFrom(child);
+						Add(newBCVariableElement);
 						break;
 					case "lineSeparator":
-						LineSeparatorElement element4 = new LineSeparatorElement();
-						element4.LoadFrom(child);
-						Add(element4);
+						LineSeparatorElement newLineSeparatorElement = new LineSeparatorElement();
+						newLineSeparatorElement.LoadFrom(child);
+						Add(newLineSeparatorElement);
 						break;
 					// These names are case-sensitive: "Group", "Columns" and "Tabs" are
 					// capitalised, and the others are not. They must match the names written in
 					// SaveTo and read in GetElement.
 					case "Group":
-						GroupElement element5 = new GroupElement();
-						element5.LoadFrom(child);
-						Add(element5);
+						GroupElement newGroupElement = new GroupElement();
+						newGroupElement.LoadFrom(child);
+						Add(newGroupElement);
 						break;
 					case "Columns":
-						ColumnsElement element6 = new ColumnsElement();
-						element6.LoadFrom(child);
-						Add(element6);
+						ColumnsElement newColumnsElement = new ColumnsElement();
+						newColumnsElement.LoadFrom(child);
+						Add(newColumnsElement);
 						break;
 					case "Tabs":
-						TabsElement element7 = new TabsElement();
-						element7.LoadFrom(child);
-						Add(element7);
+						TabsElement newTabsElement = new TabsElement();
+						newTabsElement.LoadFrom(child);
+						Add(newTabsElement);
 						break;
 					case "levelGrid":
-						LevelGridElement element8 = new LevelGridElement();
-						element8.LoadFrom(child);
-						Add(element8);
+						LevelGridElement newLevelGridElement = new LevelGridElement();
+						newLevelGridElement.LoadFrom(child);
+						Add(newLevelGridElement);
 						break;
 					case "levelFreeStyle":
-						LevelFreeStyleElement element9 = new LevelFreeStyleElement();
-						element9.LoadFrom(child);
-						Add(element9);
+						LevelFreeStyleElement newLevelFreeStyleElement = new LevelFreeStyleElement();
+						newLevelFreeStyleElement.LoadFrom(child);
+						Add(newLevelFreeStyleElement);
 						break;
 					case "webComponent":
-						TrnWebComponentElement element10 = new TrnWebComponentElement();
-						element10.LoadFrom(child);
-						Add(element10);
+						TrnWebComponentElement newWebComponentElement = new TrnWebComponentElement();
+						newWebComponentElement.LoadFrom(child);
+						Add(newWebComponentElement);
 						break;
 					case "action":
-						TrnFormActionElement element11 = new TrnFormActionElement();
-						element11.LoadFrom(child);
-						Add(element11);
+						TrnFormActionElement newActionElement = new TrnFormActionElement();
+						newActionElement.LoadFrom(child);
+						Add(newActionElement);
 						break;
 					case "textblock":
-						TextblockElement element12 = new TextblockElement();
-						element12.LoadFrom(child);
-						Add(element12);
+						TextblockElement newTextblockElement = new TextblockElement();
+						newTextblockElement.LoadFrom(child);
+						Add(newTextblockElement);
 						break;
 					case "userRegion":
-						UserRegionElement element13 = new UserRegionElement();
-						element13.LoadFrom(child);
-						Add(element13);
+						UserRegionElement newUserRegionElement = new UserRegionElement();
+						newUserRegionElement.LoadFrom(child);
+						Add(newUserRegionElement);
 						break;
 				}
 			}

@@ -231,10 +231,10 @@ namespace GarmeLin.GarroTix.Editor
 					if (element.Attributes.GetPropertyValue<string>("source") == "Attribute")
 					{
 						icon = ((!string.IsNullOrEmpty(propertyValue)) ? LanviRa.Utils.UI.Icons.IconResolver.GetIcon("Attribute") : LanviRa.Utils.UI.Icons.IconResolver.GetIcon("InvisibleAtt"));
-						KBObjectReference propertyValue2 = element.Attributes.GetPropertyValue<KBObjectReference>("attributeReference");
+						KBObjectReference attributeReference = element.Attributes.GetPropertyValue<KBObjectReference>("attributeReference");
 						// Falls back to the literal "Attribute" when no attribute reference is
 						// set.
-						text = ((propertyValue2 != null) ? propertyValue2.GetName(element.Instance.Model) : "Attribute");
+						text = ((attributeReference != null) ? attributeReference.GetName(element.Instance.Model) : "Attribute");
 					}
 					else
 					{

@@ -168,11 +168,11 @@ namespace GarmeLin.GarroTix.Editor
 				foreach (List<List<IK2BInstanceElement>> item in tableRows)
 				{
 					array[num] = new string[item.Count];
-					int num2 = 0;
-					foreach (List<IK2BInstanceElement> item2 in item)
+					int cellIndex = 0;
+					foreach (List<IK2BInstanceElement> cell in item)
 					{
-						array[num][num2] = TryGetCellDescription(item2, descriptionLayout, model);
-						num2++;
+						array[num][cellIndex] = TryGetCellDescription(cell, descriptionLayout, model);
+						cellIndex++;
 					}
 					num++;
 				}

@@ -27,16 +27,16 @@ namespace GarmeLin.GarroTix.Editor
         public bool IsVisible(IPropertyBag properties)
         {
             PatternInstanceElement element = GetPatternElement(properties);
-            PatternInstanceElement element2 = element.Parent;
+            PatternInstanceElement entityManagerElement = element.Parent;
             // Walks up to the nearest entityManager ancestor. The walk stops at the root and may
             // yield null.
-            while (element2 != null && element2.Name != "entityManager")
+            while (entityManagerElement != null && entityManagerElement.Name != "entityManager")
             {
-                element2 = element2.Parent;
+                entityManagerElement = entityManagerElement.Parent;
             }
             // With no entityManager ancestor, the componentsUIGeneration check is skipped and only
             // the card distribution decides.
-            return (element2 == null || element2.Attributes.GetPropertyValue<string>("componentsUIGeneration") == "DefinedInComponents") && element.Attributes.GetPropertyValue<string>("componentDistribution") == "Cards";
+            return (entityManagerElement == null || entityManagerElement.Attributes.GetPropertyValue<string>("componentsUIGeneration") == "DefinedInComponents") && element.Attributes.GetPropertyValue<string>("componentDistribution") == "Cards";
         }
 
         private static PatternInstanceElement GetPatternElement(IPropertyBag properties)

@@ -19,12 +19,12 @@ namespace GarmeLin.GarroTix.Editor
         {
             // Starts from the parent, so the given element itself is never returned even if it is
             // named entityManager. Returns null when no ancestor matches.
-            PatternInstanceElement element2 = element.Parent;
-            while (element2 != null && element2.Name != "entityManager")
+            PatternInstanceElement entityManagerElement = element.Parent;
+            while (entityManagerElement != null && entityManagerElement.Name != "entityManager")
             {
-                element2 = element2.Parent;
+                entityManagerElement = entityManagerElement.Parent;
             }
-            return element2;
+            return entityManagerElement;
         }
     }
 }

@@ -373,24 +373,24 @@ namespace GarmeLin.ValriRex.Custom
 				List<List<XmlNode>> result = GetTableRows(parent);
 
 				int[] totalDataRows = result.Select(list => list.Count).ToArray();
-				LanviRaResponsiveSizes value2 = null;
+				LanviRaResponsiveSizes responsiveSizes = null;
 
 				if (parent.Attributes["responsiveSizes"] != null)
 				{
-					value2 = (LanviRaResponsiveSizes)new LanviRaResponsiveSizesConverter().ConvertFrom(parent.Attributes["responsiveSizes"].Value);
+					responsiveSizes = (LanviRaResponsiveSizes)new LanviRaResponsiveSizesConverter().ConvertFrom(parent.Attributes["responsiveSizes"].Value);
 				}
 				else
 				{
-					value2 = new LanviRaResponsiveSizes();
+					responsiveSizes = new LanviRaResponsiveSizes();
 				}
 
 				// Fills in defaults for every row length (for example [2,1,1]) so that the row and
 				// column indexes below line up with existing cells.
-				value2.PropagateDefaults(totalDataRows);
+				responsiveSizes.PropagateDefaults(totalDataRows);
 
 				GetItemPositionInParent(node, result, out int rowIndex, out int rowColumnIndex);
 
-				foreach (ResponsiveScaleValues responsiveScaleValues in value2.Values.Where(sv => sv.Scale != ResponsiveScale.xs))
+				foreach (ResponsiveScaleValues responsiveScaleValues in responsiveSizes.Values.Where(sv => sv.Scale != ResponsiveScale.xs))
 				{
 					// Positions beyond the rows or cells of a scale are skipped silently.
 					if (rowIndex < responsiveScaleValues.Rows.Count)
@@ -409,7 +409,7 @@ namespace GarmeLin.ValriRex.Custom
 				{
 					parent.Attributes.Append(document.CreateAttribute("responsiveSizes"));
 				}
-				parent.Attributes["responsiveSizes"].Value = new LanviRaResponsiveSizesConverter().ConvertToString(value2);
+				parent.Attributes["responsiveSizes"].Value = new LanviRaResponsiveSizesConverter().ConvertToString(responsiveSizes);
 			}
 
 			return true;

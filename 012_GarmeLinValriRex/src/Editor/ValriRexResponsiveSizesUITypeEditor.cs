@@ -76,23 +76,23 @@ namespace GarmeLin.ValriRex.Editor
 				// dereferences null.
 				string labelLayout = (GetNoSkipContainer(element).Attributes as PropertiesObject)["descriptionsLayout"] as string;
 				var model = element.Instance.Model;
-				var table2 = new string[table.Count][];
+				var cellDescriptions = new string[table.Count][];
 				int rI = 0;
 
 				foreach (var row in table)
 				{
-					table2[rI] = new string[row.Count];
+					cellDescriptions[rI] = new string[row.Count];
 					int cI = 0;
 
 					foreach (var cell in row)
 					{
-						table2[rI][cI] = TryGetCellDescription(cell, labelLayout, model);
+						cellDescriptions[rI][cI] = TryGetCellDescription(cell, labelLayout, model);
 
 						++cI;
 					}
 					++rI;
 				}
-				return table2;
+				return cellDescriptions;
 			}
 			return null;
 		}

@@ -327,11 +327,11 @@ namespace GarmeLin.SELDAZO.Common
         /// Linear search that matches when CompareTo returns 0, so matching follows the items'
         /// comparison rather than Equals.
         /// </summary>
-        public static bool PlainContains<TData>(this IEnumerable<IComparable<TData>> coll, TData elem2)
+        public static bool PlainContains<TData>(this IEnumerable<IComparable<TData>> coll, TData value)
         {
             foreach (IComparable<TData> item in coll)
             {
-                if (item.CompareTo(elem2) == 0)
+                if (item.CompareTo(value) == 0)
                     return true;
             }
 

@@ -53,17 +53,17 @@ namespace GarmeLin.GarroTix.Helpers.Item
 
         public string StandardDescriptionThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            bool webFormDefaults1;
+            bool compatibilityMode;
             // This is an exact, case-sensitive match. Any other value, including null, disables
             // the block variant. A non-matching Instance type gives null and throws on the
             // property read.
-            webFormDefaults1 = ((item as IK2BInstanceElement).Instance as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
+            compatibilityMode = ((item as IK2BInstanceElement).Instance as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
 
             // The "_Block" suffix requires all of a relative-position item, the Column layout and
             // the legacy-compatible defaults. For example, with the setting "LeftDesc" and all
             // three true, the result is "LeftDesc_Block".
             if ((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top) &&
-                webFormDefaults1)
+                compatibilityMode)
             {
                 return ((item as IK2BInstanceElement).GetInstance<GarroTixInstance>()).Settings.Theme.SubWorkWith.AttributesSectionLeftDescription + "_Block";
             }

@@ -53,17 +53,17 @@ namespace GarmeLin.GarroTix.Helpers.Item
 
         public string StandardDescriptionThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            bool webFormDefaults1;
+            bool compatibilityMode;
             // This uses a case-sensitive, exact string comparison. A null or differently worded
             // WebFormDefaults gives false. If Instance is not a GarroTixInstance, the
             // cast gives null and the property read throws.
-            webFormDefaults1 = ((item as IK2BInstanceElement).Instance as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
+            compatibilityMode = ((item as IK2BInstanceElement).Instance as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
 
             // The suffix is added only when the item is positional, laid out in Column, and the
             // defaults are "Previous versions compatible". For example, the setting "RightDesc"
             // becomes "RightDesc_Block" in that case and stays "RightDesc" otherwise.
             if ((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top) &&
-                webFormDefaults1)
+                compatibilityMode)
             {
                 return ((item as IK2BInstanceElement).GetInstance<GarroTixInstance>()).Settings.Theme.SubWorkWith.AttributesSectionRightDescription + "_Block";
             }

@@ -52,19 +52,19 @@ namespace GarmeLin.GarroTix.Helpers.Item
 
         public string StandardDescriptionThemeClass(Dictionary<string, object> parameters, IBaseItem item)
         {
-            bool webFormDefaults1;
+            bool compatibilityMode;
             // The comparison uses ==, so it is an exact, case-sensitive string match. Any other
             // spelling, or a null WebFormDefaults, counts as false. If Instance is not a
             // GarroTixInstance, the "as" cast yields null and reading WebFormDefaults
             // throws NullReferenceException.
-            webFormDefaults1 = ((item as IK2BInstanceElement).Instance as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
+            compatibilityMode = ((item as IK2BInstanceElement).Instance as GarroTixInstance).WebFormDefaults == "Previous versions compatible";
 
             // All three conditions must hold for the "_Block" suffix: a relative-position item,
             // the Column layout, and the "Previous versions compatible" defaults. Unlike the
             // bottom helper, forms with any other defaults keep the plain class even in column
             // layout. For example, "Desc" becomes "Desc_Block" only in that combined case.
             if ((item is IElementRelativePositionItem) && ((item as IElementRelativePositionItem).DescriptionLayout() == Jalnora.SELDAZO.Common.Resolvers.DescriptionLayoutValue.Top) &&
-                webFormDefaults1)
+                compatibilityMode)
             {
                 return ((item as IK2BInstanceElement).GetInstance<GarroTixInstance>()).Settings.Theme.SubWorkWith.AttributesSectionTopDescription + "_Block";
             }

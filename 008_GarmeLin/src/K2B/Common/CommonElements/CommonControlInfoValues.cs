@@ -23,17 +23,17 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
             {
                 StringBuilder methodArguments = new StringBuilder();
                 bool first = true;
-                foreach (CommonControlInfoValue item1 in GetControlInfoValues())
+                foreach (CommonControlInfoValue controlInfoValue in GetControlInfoValues())
                 {
                     // The comma goes before every item except the first, which avoids a trailing
                     // separator.
                     if (!first)
                     {
-                        methodArguments.Append(string.Format(",{0}:{1}", item1.GetName(), item1.GetValue()));
+                        methodArguments.Append(string.Format(",{0}:{1}", controlInfoValue.GetName(), controlInfoValue.GetValue()));
                     }
                     else
                     {
-                        methodArguments.Append(string.Format("{0}:{1}", item1.GetName(), item1.GetValue()));
+                        methodArguments.Append(string.Format("{0}:{1}", controlInfoValue.GetName(), controlInfoValue.GetValue()));
                     }
                     first = false;
                 }

@@ -601,11 +601,11 @@ namespace GarmeLin.SELDAZO.Common.CommonElements {
 					ISearchButtonTheme objectTheme = GetISearchButtonTheme();
 					return Artech.Genexus.Common.Helpers.WebForm.Button("SearchButton", objectTheme.SearchButton, gridSettings.SearchButtonCaption, SearchButtonEvent);
 				} else {
-					Dictionary<string, object> pars2 = new Dictionary<string, object>();
+					Dictionary<string, object> imageProperties = new Dictionary<string, object>();
 					if (!string.IsNullOrEmpty(gridSettings.SearchButtonTooltip)) {
-						pars2.Add("alt", gridSettings.SearchButtonTooltip);
+						imageProperties.Add("alt", gridSettings.SearchButtonTooltip);
 					}
-					return Artech.Genexus.Common.Helpers.WebForm.Image("SearchButton", null, gridSettings.SearchButtonImageName, SearchButtonEvent, gridSettings.SearchButtonTooltip, pars2);
+					return Artech.Genexus.Common.Helpers.WebForm.Image("SearchButton", null, gridSettings.SearchButtonImageName, SearchButtonEvent, gridSettings.SearchButtonTooltip, imageProperties);
 				}
 			}
 			return String.Empty;
@@ -656,7 +656,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements {
 				} else {
 					IButtonTheme objectTheme = GetIButtonTheme();
 
-					Dictionary<string, object> pars2 = new Dictionary<string, object>()
+					Dictionary<string, object> imageProperties = new Dictionary<string, object>()
 					{
 						["eventGX"] = SearchButtonEvent,
 						["title"] = gridSettings.SearchButtonTooltip,
@@ -664,7 +664,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements {
 					};
 					// In the abstract layout, the image is referenced by its key. The HTML variant
 					// uses the image name instead.
-					return WebLayoutHelper.Image("SearchButton", objectTheme.Button, gridSettings.SearchButtonImage.Key.ToString(), pars2);
+					return WebLayoutHelper.Image("SearchButton", objectTheme.Button, gridSettings.SearchButtonImage.Key.ToString(), imageProperties);
 				}
 			}
 			return String.Empty;

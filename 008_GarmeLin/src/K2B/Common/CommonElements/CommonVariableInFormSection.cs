@@ -554,7 +554,7 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                 {
                     sb.AppendLine($"Event {ControlName}.CreateItem");
 
-                    CommonControlInfo controlInfo2 = GetControlInfo();
+                    CommonControlInfo addItemControlInfo = GetControlInfo();
                     LanviRaExtendedControlsHelper.CreateItemCodeParameters createItemParameters = new LanviRaExtendedControlsHelper.CreateItemCodeParameters();
                     // ModalWindowOrigin records which control opened the shared modal window.
                     // AppendModalConfirmedCode later checks it against this VariableName to route
@@ -563,10 +563,10 @@ namespace GarmeLin.SELDAZO.Common.CommonElements
                     createItemParameters.createItemOriginVariableName = "ModalWindowOrigin";
                     createItemParameters.modalWindowControlName = "K2BT_ModalWindow";
                     createItemParameters.modalWebComponentControlName = "K2BT_ModalWindowComponent";
-                    createItemParameters.ModalWindowTitle = controlInfo2.AddItemComponentTitle;
-                    createItemParameters.WebComponent = controlInfo2.AddItemComponent?.GetKBObject(this.Model);
-                    createItemParameters.WebComponentParameters = ((ParseableString)controlInfo2.AddItemParameters)?.Data;
-                    createItemParameters.SetAsContextualDefaultForAttribute = controlInfo2.SetAsContextualDefaultForAttribute;
+                    createItemParameters.ModalWindowTitle = addItemControlInfo.AddItemComponentTitle;
+                    createItemParameters.WebComponent = addItemControlInfo.AddItemComponent?.GetKBObject(this.Model);
+                    createItemParameters.WebComponentParameters = ((ParseableString)addItemControlInfo.AddItemParameters)?.Data;
+                    createItemParameters.SetAsContextualDefaultForAttribute = addItemControlInfo.SetAsContextualDefaultForAttribute;
                     // The text typed in the control, its Prefix, is offered as the contextual
                     // default for the new item.
                     createItemParameters.ContextualValueExpression = $"{ControlName}.Prefix";

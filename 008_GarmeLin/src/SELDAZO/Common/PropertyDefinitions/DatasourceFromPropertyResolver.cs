@@ -32,11 +32,11 @@ namespace GarmeLin.SELDAZO.Common.PropertyDefinitions
                 if (element.Parent == null)
                     return null;
 
-                PropertiesObject obj2 = element.Parent.Attributes;
+                PropertiesObject parentAttributes = element.Parent.Attributes;
                 // A parent with no attributes leaves the result null.
-                if (obj2 != null)
+                if (parentAttributes != null)
                 {
-                    dep = obj2.GetPropertyValue<ITypedObject>("attribute");
+                    dep = parentAttributes.GetPropertyValue<ITypedObject>("attribute");
                 }
             }
 

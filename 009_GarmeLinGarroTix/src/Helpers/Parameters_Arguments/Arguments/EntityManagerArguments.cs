@@ -58,23 +58,23 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 				else
 				{
 					int parameterIndex = 0;
-					foreach (Parameter current2 in relatedTransaction.Rules.Signatures[0].Parameters)
+					foreach (Parameter parameter in relatedTransaction.Rules.Signatures[0].Parameters)
 					{
 						// Incremented before use, so the index in the error message is 1-based.
 						parameterIndex++;
-						ArgumentElement argumentElement2 = new ArgumentElement();
-						if (current2.IsAttribute)
+						ArgumentElement argumentElement = new ArgumentElement();
+						if (parameter.IsAttribute)
 						{
-							argumentElement2.Value = (current2.Object as Artech.Genexus.Common.Objects.Attribute).Name;
-							result.Add(argumentElement2);
+							argumentElement.Value = (parameter.Object as Artech.Genexus.Common.Objects.Attribute).Name;
+							result.Add(argumentElement);
 						}
 						else
 						{
-							if (current2.Object == null)
+							if (parameter.Object == null)
 							{
 								throw new ApplicationException(string.Format(Messages.VariableNotDefinedExceptionMessage, relatedTransaction.Name, parameterIndex.ToString()));
 							}
-							Variable variable = current2.Object as Variable;
+							Variable variable = parameter.Object as Variable;
 							// Mode is left out here because the overload taking properties always
 							// puts the mode argument first itself.
 							if (string.Compare(variable.Name, "Mode", true) != 0)
@@ -84,13 +84,13 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 								// Variables.VariableName.
 								if (variable.AttributeBasedOn != null && string.Compare(variable.AttributeBasedOn.Name, variable.Name, true) == 0)
 								{
-									argumentElement2.Value = variable.Name;
+									argumentElement.Value = variable.Name;
 								}
 								else
 								{
-									argumentElement2.Value = Variables.VariableName(variable.Name);
+									argumentElement.Value = Variables.VariableName(variable.Name);
 								}
-								result.Add(argumentElement2);
+								result.Add(argumentElement);
 							}
 						}
 					}
@@ -98,11 +98,11 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 			}
 			else
 			{
-				foreach (string current3 in entityManagerParameters)
+				foreach (string parameterName in entityManagerParameters)
 				{
-					ArgumentElement argumentElement3 = new ArgumentElement();
-					argumentElement3.Value = current3;
-					result.Add(argumentElement3);
+					ArgumentElement argumentElement = new ArgumentElement();
+					argumentElement.Value = parameterName;
+					result.Add(argumentElement);
 				}
 			}
 			return result;

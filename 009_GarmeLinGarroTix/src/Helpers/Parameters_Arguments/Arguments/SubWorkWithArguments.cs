@@ -22,11 +22,11 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 			{
 				if (subWorkWith.EntityManagerElement.Parameters != null)
 				{
-					foreach (ParameterElement current2 in subWorkWith.EntityManagerElement.Parameters.Parameters)
+					foreach (ParameterElement parameter in subWorkWith.EntityManagerElement.Parameters.Parameters)
 					{
-						ArgumentElement argumentElement2 = new ArgumentElement();
-						argumentElement2.Value = current2.Name;
-						_arguments.Add(argumentElement2);
+						ArgumentElement argumentElement = new ArgumentElement();
+						argumentElement.Value = parameter.Name;
+						_arguments.Add(argumentElement);
 					}
 				}
 			}

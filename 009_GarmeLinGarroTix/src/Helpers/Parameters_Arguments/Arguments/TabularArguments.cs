@@ -49,60 +49,60 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 						argumentElement.Value = string.Format("{0}.{1}", "K2BTrnMode", _trnActionName);
 					}
 					baseCollection.Add(argumentElement);
-					foreach (TransactionAttribute current2 in this._transaction.Structure.Root.PrimaryKey)
+					foreach (TransactionAttribute keyAttribute in this._transaction.Structure.Root.PrimaryKey)
 					{
 						argumentElement = new ArgumentElement();
 						// For Insert each key is wrapped in nullValue(), e.g. CustomerId becomes
 						// nullValue(CustomerId), since no existing record is addressed.
 						if (_trnActionName != null && _trnActionName == "Insert")
 						{
-							argumentElement.Value = string.Format("nullValue({0})", current2.Name);
+							argumentElement.Value = string.Format("nullValue({0})", keyAttribute.Name);
 						}
 						else
 						{
-							argumentElement.Value = current2.Name;
+							argumentElement.Value = keyAttribute.Name;
 						}
 						baseCollection.Add(argumentElement);
 					}
 				}
 				else
 				{
-					foreach (Parameter current3 in this._transaction.Rules.Signatures[0].Parameters)
+					foreach (Parameter parameter in this._transaction.Rules.Signatures[0].Parameters)
 					{
-						ArgumentElement argumentElement2 = new ArgumentElement();
-						if (current3.IsAttribute)
+						ArgumentElement argumentElement = new ArgumentElement();
+						if (parameter.IsAttribute)
 						{
-							argumentElement2.Value = (current3.Object as Artech.Genexus.Common.Objects.Attribute).Name;
-							baseCollection.Add(argumentElement2);
+							argumentElement.Value = (parameter.Object as Artech.Genexus.Common.Objects.Attribute).Name;
+							baseCollection.Add(argumentElement);
 						}
 						else
 						{
 							// Unlike EntityManagerArguments, a parameter with no object is not
 							// reported here; a null variable fails on the Name access.
-							Variable variable = current3.Object as Variable;
+							Variable variable = parameter.Object as Variable;
 							if (string.Compare(variable.Name, "Mode", true) == 0)
 							{
 								if (_trnActionName == null)
 								{
-									argumentElement2.Value = "&Mode";
+									argumentElement.Value = "&Mode";
 								}
 								else
 								{
-									argumentElement2.Value = string.Format("{0}.{1}", "K2BTrnMode", _trnActionName);
+									argumentElement.Value = string.Format("{0}.{1}", "K2BTrnMode", _trnActionName);
 								}
-								baseCollection.Add(argumentElement2);
+								baseCollection.Add(argumentElement);
 							}
 							else
 							{
 								if (variable.AttributeBasedOn != null && string.Compare(variable.AttributeBasedOn.Name, variable.Name, true) == 0)
 								{
-									argumentElement2.Value = variable.Name;
+									argumentElement.Value = variable.Name;
 								}
 								else
 								{
-									argumentElement2.Value = Variables.VariableName(variable.Name);
+									argumentElement.Value = Variables.VariableName(variable.Name);
 								}
-								baseCollection.Add(argumentElement2);
+								baseCollection.Add(argumentElement);
 							}
 						}
 					}
@@ -111,23 +111,23 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Arguments
 			else
 			{
 				// With user parameters the mode is always &Mode, whatever the action name.
-				ArgumentElement argumentElement3 = new ArgumentElement();
-				argumentElement3.Value = "&Mode";
-				baseCollection.Add(argumentElement3);
+				ArgumentElement modeArgument = new ArgumentElement();
+				modeArgument.Value = "&Mode";
+				baseCollection.Add(modeArgument);
 				if (_entityManagerElement.Parameters != null)
 				{
-					foreach (ParameterElement current4 in _entityManagerElement.Parameters.Parameters)
+					foreach (ParameterElement parameter in _entityManagerElement.Parameters.Parameters)
 					{
-						ArgumentElement argumentElement4 = new ArgumentElement();
-						argumentElement4.Value = current4.Name;
-						baseCollection.Add(argumentElement4);
+						ArgumentElement argumentElement = new ArgumentElement();
+						argumentElement.Value = parameter.Name;
+						baseCollection.Add(argumentElement);
 					}
 				}
 			}
 			// The tab code is always the last argument, in every branch.
-			ArgumentElement argumentElement5 = new ArgumentElement();
-			argumentElement5.Value = "&Tab.Code";
-			baseCollection.Add(argumentElement5);
+			ArgumentElement tabCodeArgument = new ArgumentElement();
+			tabCodeArgument.Value = "&Tab.Code";
+			baseCollection.Add(tabCodeArgument);
 			return baseCollection;
 		}
 		public string TrasactionActionName

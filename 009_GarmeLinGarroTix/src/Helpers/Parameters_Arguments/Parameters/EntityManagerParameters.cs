@@ -139,24 +139,24 @@ namespace GarmeLin.GarroTix.Helpers.Parameters_Arguments.Parameters
                     }
                 }
 
-                ValueDataType param2 = new ValueDataType();
+                ValueDataType parameterValue = new ValueDataType();
                 if (onlyVariables)
                 {
-                    param2.SetValue(string.Format("{0}{1}{2}", prefix, paramName.StartsWith("&") ? string.Empty : "&", paramName));
+                    parameterValue.SetValue(string.Format("{0}{1}{2}", prefix, paramName.StartsWith("&") ? string.Empty : "&", paramName));
                 }
                 else
                 {
                     if (paramName.StartsWith("&"))
                     {
-                        param2.SetValue(string.Format("{0}{1}", prefix, paramName));
+                        parameterValue.SetValue(string.Format("{0}{1}", prefix, paramName));
                     }
                     else
                     {
-                        param2.SetValue(paramName);
+                        parameterValue.SetValue(paramName);
                     }
 
                 }
-                parameters.Add(param2);
+                parameters.Add(parameterValue);
             }
             return parameters;
         }

@@ -58,7 +58,7 @@ namespace GarmeLin.GarroTix.Helpers.Transaction.UpdateTransaction
                                 // Removes every attribute whose name equals the described
                                 // attribute, including duplicates; the outer loop enumerates a
                                 // snapshot of the collection.
-                                trnAttributes.RemoveAll(trnAtt2 => trnAtt2.Name == attributeDesc);
+                                trnAttributes.RemoveAll(trnAttribute => trnAttribute.Name == attributeDesc);
                             }
                             break;
                     }
