@@ -21,7 +21,7 @@ namespace GarmeLin.GarroTix
 		private bool m_browserLoaded;
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.PictureBox DeveloperToolsCtl;
-		// The wizard the form shows (declared as in 004's copy of this form).
+		// The wizard the form shows.
 		private InstanceGeneratorWizardContainer wizardContainer;
 
 		/// <summary>
@@ -71,8 +71,8 @@ namespace GarmeLin.GarroTix
 							break;
 						}
 
-						foreach (Control c2 in ctl.Controls)
-							c.Push(c2);
+						foreach (Control child in ctl.Controls)
+							c.Push(child);
 					}
 				}
 

@@ -281,7 +281,7 @@ namespace GarmeLin.ValriRex
 			// Only attributes at the root level of the structure are searched, with an exact,
 			// case-sensitive name match. A field that belongs to a subordinate level is reported
 			// as not included.
-			TransactionAttribute att = bc.Structure.Root.Attributes.FirstOrDefault(att1 => att1.Name == Field);
+			TransactionAttribute att = bc.Structure.Root.Attributes.FirstOrDefault(trnAttribute => trnAttribute.Name == Field);
 			if (att != null)
 			{
 				return att.Attribute;
@@ -303,7 +303,7 @@ namespace GarmeLin.ValriRex
         }
 
 		/// <summary>
-		/// Written for the gap IBaseItem leaves: a business component variable stands in a form section, never as a grid column (as
+		/// Required by IBaseItem: a business component variable stands in a form section, never as a grid column (as
 		/// LevelGridElement's text block answers).
 		/// </summary>
 		public string GetGridColumnControlName(bool shouldGenerateGridWithoutBaseTable)
