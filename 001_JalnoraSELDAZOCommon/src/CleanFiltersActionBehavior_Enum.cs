@@ -7,10 +7,8 @@ namespace Jalnora.SELDAZO.Common
 	{
 		EmptyFilters,
 		ResetFilters,
-		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		LoadDefaultValue,
 		OnlyDetailedFilters,
-		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 		UseInitialValue
 	}
 }

@@ -10,7 +10,6 @@ namespace Jalnora.SELDAZO.Common
         Collapsed,
         OpenIfInUse,
         Open,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Closed
     }
 }

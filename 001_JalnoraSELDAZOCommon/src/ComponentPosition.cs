@@ -7,9 +7,7 @@ namespace Jalnora.SELDAZO.Common
 	{
 		NewRow,
 		SameRowAsPrevious,
-		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 		None,
-		// Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
 		NewColumn,
 		Bottom,
 		Right

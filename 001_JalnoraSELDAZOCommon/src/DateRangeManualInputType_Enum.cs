@@ -7,7 +7,6 @@ namespace Jalnora.SELDAZO.Common
 	{
 		TwoFields,
 		OneField,
-		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		Calendar,
 		Slider
 	}

@@ -8,7 +8,6 @@ namespace Jalnora.SELDAZO.Common
 		Manual,
 		Semantic,
 		DynamicRangeSet,
-		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		Dynamic,
 		NoAllowManual,
 		NonDynamic,
@@ -18,7 +17,6 @@ namespace Jalnora.SELDAZO.Common
 		QUICKDATE,
 		RANGESET,
 		Slider,
-		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 		CommomDate
 	}
 }

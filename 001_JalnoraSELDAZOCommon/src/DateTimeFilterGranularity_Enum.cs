@@ -7,7 +7,6 @@ namespace Jalnora.SELDAZO.Common
 	{
 		Date,
 		DateTime,
-		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		Day,
 		MM_DD_YYYY
 	}

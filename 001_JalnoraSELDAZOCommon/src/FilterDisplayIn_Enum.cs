@@ -7,7 +7,6 @@ namespace Jalnora.SELDAZO.Common
 	{
 		DetailedFiltersSection,
 		Column,
-		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		AdvancedFilters,
 		Both,
 		DetailsFormAndToolbar,
@@ -18,7 +17,6 @@ namespace Jalnora.SELDAZO.Common
 		Txbfromattribute,
 		FilterBar,
 		None,
-		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 		ColumnHeader,
 		Columns,
 		DetailedSection,

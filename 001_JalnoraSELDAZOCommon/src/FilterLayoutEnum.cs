@@ -10,7 +10,6 @@ namespace Jalnora.SELDAZO.Common
 		OnlyDetailed,
 		Combined,
 		OnlyOffSection,
-		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		OnlyColumns
 	}
 }

@@ -7,14 +7,11 @@ namespace Jalnora.SELDAZO.Common
 	{
 		Text,
 		Tags,
-		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		Text_Pills,
-		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 		Description,
 		Tag,
-		// Added for part 009 (GarmeLin.GarroTix), whose summary generator resolver uses this value.
+		// DefinedCustom: used by the summary generator resolver of part 009 (GarmeLin.GarroTix).
 		DefinedCustom,
-		// Added for part 011 (GarmeLin.RaltaVio), whose code uses these values.
 		None
 	}
 }

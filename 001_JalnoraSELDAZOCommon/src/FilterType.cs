@@ -10,7 +10,6 @@ namespace Jalnora.SELDAZO.Common
 		Multiple,
 		DateRange,
 		NumericRange,
-		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		Collection,
 		DateTimeRange,
 		ENUMERATED_DOMAIN,
@@ -22,7 +21,6 @@ namespace Jalnora.SELDAZO.Common
 		None,
 		Range,
 		TextBox,
-		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 		Contains,
 		Date,
 		DateInterval,
@@ -33,9 +31,8 @@ namespace Jalnora.SELDAZO.Common
 		Normal,
 		Variable,
 		VariableRange,
-		// Added for part 018 (LanviRa.KBUtilities): a web form condition "C when P" becomes a filter with that condition.
+		// FreeStyle: in part 018 (LanviRa.KBUtilities) a web form condition "C when P" becomes a filter with that condition.
 		FreeStyle,
-		// Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
 		SimpleList,
 		SpecificFilter
 	}

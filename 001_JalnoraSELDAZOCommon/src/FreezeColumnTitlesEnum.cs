@@ -14,11 +14,8 @@ namespace Jalnora.SELDAZO.Common
 		Always,
 		Runtime,
 		Never,
-		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		Freezeatstart,
-		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 		Off,
-		// Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
 		DoNotFreezeColumnTitles
 	}
 }

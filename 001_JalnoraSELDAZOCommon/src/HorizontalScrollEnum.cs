@@ -8,16 +8,13 @@ namespace Jalnora.SELDAZO.Common
     {
         Unset,
 		Scroll,
-		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		Enable,
 		FixedWidth,
 		FullScrool,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Auto,
         No,
-        // Added for part 009 (GarmeLin.GarroTix), whose instance generator uses this value.
+        // Yes: used by the instance generator of part 009 (GarmeLin.GarroTix).
         Yes,
-        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
         NoHorizontalScroll
 	}
 }

@@ -8,7 +8,6 @@ namespace Jalnora.SELDAZO.Common
         MultipleCombo,
         TagsCollection,
         MultipleList,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         AdvancedGrid,
         CheckboxList,
         Tags,

@@ -7,7 +7,6 @@ namespace Jalnora.SELDAZO.Common
     {
         Manual,
         DynamicRangeSet,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         Dynamic,
         NoNumericRange,
         Range,

@@ -1,6 +1,6 @@
-// Written for a gap: no file declares it. Part 008's filters (CommonFilterAttribute) call it with themselves to have
-// their range filters generated: it reads the filter (IFilterAttribute, which declares every value and name these need)
-// and hands them on to the range filter generation of CommonGenerationHelpers.Filters.
+// Part 008's filters (CommonFilterAttribute) call it with themselves to have their range filters generated: it reads
+// the filter (IFilterAttribute, which declares every value and name these need) and hands them on to the range filter
+// generation of CommonGenerationHelpers.Filters.
 using System.Collections.Generic;
 using System.Text;
 using Artech.Architecture.Common.Objects;

@@ -264,14 +264,13 @@ namespace Jalnora.SELDAZO.Common
     {
         Combo,
         List,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         Ascending,
         NativeControl,
         None,
         RangeSlider,
         UserControl,
         SELDAZORangeSelectorUserControl,
-        // Added for part 009 (GarmeLin.GarroTix), whose validator uses this value.
+        // Ranges: used by the validator of part 009 (GarmeLin.GarroTix).
         Ranges
     }
 

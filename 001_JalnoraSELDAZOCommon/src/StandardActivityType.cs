@@ -12,7 +12,7 @@ namespace Jalnora.SELDAZO.Common
 		Update,
 		Delete,
 		None,
-		// Added for part 009 (GarmeLin.GarroTix), whose actions and elements use these values (Write: an action's default
+		// Used by the actions and elements of part 009 (GarmeLin.GarroTix) (Write: an action's default
 		// activity type when it is not a standard one).
 		Export,
 		EntityInlineAction,

@@ -1,8 +1,8 @@
-// Written for a gap: LanviRaCommonUIPackage.Initialize adds a CommandManager as its command target, and no file
-// held one. It joins each key of CommandKeys to the code of the parts that does its work, run on the model open in
-// the IDE; a command that names objects gets their names as its parameters. The keys whose work exists in no file
-// (the links, the folder, security, the transaction's default, converting old
-// attribute nodes, the two reference searches) are not added: the README names them.
+// LanviRaCommonUIPackage.Initialize adds a CommandManager as its command target. It joins each key of CommandKeys to
+// the code of the parts that does its work, run on the model open in the IDE; a command that names objects gets their
+// names as its parameters. The keys whose work no code of the parts does (the links, the folder, security, the
+// transaction's default, converting old attribute nodes, the two reference searches) are not added: the README names
+// them.
 // The design system wizard (ChangeInteraction) opens as a dialog; once it is closed its preview's temporary domains go.
 using System;
 using System.Diagnostics;

@@ -1,6 +1,6 @@
-// Written for gaps: the base class of the SpacingPageHtml text template, which no file held, as every other
-// template base of the project is written (020's ContainerHtmlBase, 004's MasterPagesPageHtmlBase): the shared text
-// transformation; and IPage, which MasterPagesPageHtml implements: the wizard page a template renders.
+// The base class of the SpacingPageHtml text template, like every other template base of the project (020's
+// ContainerHtmlBase, 004's MasterPagesPageHtmlBase): the shared text transformation; and IPage, which
+// MasterPagesPageHtml implements: the wizard page a template renders.
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
     public class SpacingPageHtmlBase : global::LanviRa.Utils.Wizard.HtmlTransormation
@@ -18,7 +18,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
     using System.Collections.Generic;
     using LanviRa.Utils;
 
-    // Written for gaps: the base of the page templates no file held (colors, themes, options, form, work with, and the
+    // The base of the page templates (colors, themes, options, form, work with, and the
     // mobile wizard's themes, colors, menu and options), with the writing they share: the page's head (its scripts given),
     // its settings column, the preview frame the page sends its preview to, and the controls that call the page's script
     // methods (namespace.method(value)).

@@ -1,5 +1,5 @@
-// Written for the gap: no file declared Jalnora.SELDAZO.Common.CommonGenerationHelpers.Actions; its callers
-// (part 008's CommonActions.FormConfirmAbstract, part 006's web form nodes) append the confirm dialog to an abstract form; 006's and 008's action groups name their grid column's class.
+// Its callers (part 008's CommonActions.FormConfirmAbstract, part 006's web form nodes) append the confirm dialog to an
+// abstract form; 006's and 008's action groups name their grid column's class.
 using System.Text;
 using Artech.Architecture.Common.Objects;
 using Jalnora.SELDAZO.Common.Helpers;

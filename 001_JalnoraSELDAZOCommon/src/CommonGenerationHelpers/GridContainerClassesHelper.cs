@@ -1,8 +1,8 @@
-// Written for the gap: no file declared Jalnora.SELDAZO.Common.CommonGenerationHelpers.GridContainerClassesHelper; its caller
-// (part 006's GridNode.ApplyFreezeColumnTitles) writes the code that, at run time, keeps the freeze-column-titles theme class
-// in the grid container's class collection while the user's freeze setting is on. Part 008's grid generation (CommonGridGenerationHelper,
-// CommonAttributes, CommonActions) also has it give the container's classes: in the form, or at run time through the class
-// collection (its static classes, the selecting class while rows are selected), and set the collection to the container.
+// Its caller (part 006's GridNode.ApplyFreezeColumnTitles) writes the code that, at run time, keeps the
+// freeze-column-titles theme class in the grid container's class collection while the user's freeze setting is on. Part
+// 008's grid generation (CommonGridGenerationHelper, CommonAttributes, CommonActions) also has it give the container's
+// classes: in the form, or at run time through the class collection (its static classes, the selecting class while rows
+// are selected), and set the collection to the container.
 using System.Text;
 using Jalnora.SELDAZO.Common.ThemesManagment;
 

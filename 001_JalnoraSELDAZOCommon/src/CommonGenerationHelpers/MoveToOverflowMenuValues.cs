@@ -1,6 +1,5 @@
-// Written for the gap: no file declared Jalnora.SELDAZO.Common.CommonGenerationHelpers.MoveToOverflowMenuValues; its callers
-// (part 006's ActionNode, part 009's MoveToOverflowMenuValuesResolver) offer AllValues for an in-grid action's MoveToOverflowMenu
-// property; the values are those WebLayoutHelper.GetResponsiveColumnClassesForAction reads.
+// Its callers (part 006's ActionNode, part 009's MoveToOverflowMenuValuesResolver) offer AllValues for an in-grid
+// action's MoveToOverflowMenu property; the values are those WebLayoutHelper.GetResponsiveColumnClassesForAction reads.
 namespace Jalnora.SELDAZO.Common.CommonGenerationHelpers
 {
     public static class MoveToOverflowMenuValues

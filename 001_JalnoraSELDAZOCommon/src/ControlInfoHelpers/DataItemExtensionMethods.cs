@@ -1,5 +1,4 @@
-// Written for the gap: no file declared DataItemExtensionMethods; its callers are in parts 008, 009, 011 and 012
-// (IsLanviRaControlWithCreateItemOption on an IDataItemWithControlInfo).
+// Its callers are in parts 008, 009, 011 and 012 (IsLanviRaControlWithCreateItemOption on an IDataItemWithControlInfo).
 using System.Linq;
 
 namespace Jalnora.SELDAZO.Common.ControlInfoHelpers

@@ -1,5 +1,5 @@
-// Project gap written from its callers (CfgItem, SizableItem): the kinds of sizable design system items,
-// stored by name in the configuration file's "type" attribute.
+// The kinds of sizable design system items (read by CfgItem and SizableItem), stored by name in the configuration
+// file's "type" attribute.
 namespace Jalnora.SELDAZO.Common.DesignSystemCfg
 {
 	public enum SizableItemTypes

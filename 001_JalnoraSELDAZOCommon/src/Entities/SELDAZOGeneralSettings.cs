@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.Common.Entities
     [KBObjectDescriptor("", "SELDAZOGeneralSettings", ".inc", ObjectType = Artech.Architecture.Common.ObjectTypeFlags.Publicable | Artech.Architecture.Common.ObjectTypeFlags.ModuleAssociation | Artech.Architecture.Common.ObjectTypeFlags.Referenceable | Artech.Architecture.Common.ObjectTypeFlags.Enabled, ModuleAssociation = Artech.Architecture.Common.ModuleAssociation.External, Description = "Settings")]
     public class SELDAZOGeneralSettings : KBObject
     {
-        // Joined from piece SELDAZOGeneralSettings.8.cs: the shared Instance, its cache and the static DefaultUXConfiguration that callers use.
+        // The shared Instance, its cache and the static DefaultUXConfiguration that callers use.
         public static SingleInstanceObject<SELDAZOGeneralSettings> InstanceCache => instance;
 
         /// <summary>

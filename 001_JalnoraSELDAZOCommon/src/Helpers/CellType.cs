@@ -8,11 +8,9 @@ namespace Jalnora.SELDAZO.Common.Helpers
         OneDescriptionInCell,
         SimpleItem,
         MultipleItems,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         MoreItems,
         SingleItemJoinedDescription,
         SingleItemSeparateDescription,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         MultipleCell,
         NoSkipDescriptionAbove,
         SingleCell

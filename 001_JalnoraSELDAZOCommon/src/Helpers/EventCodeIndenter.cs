@@ -1,6 +1,6 @@
-// Project gap written from its callers (here, in 002 and in 009, which starts from a base level): re-indents generated event source, one tab per
-// open block (Event, Sub, If/Else, For, Do while, Do case/Case/Otherwise, New), leaving comments and
-// blank lines as they are.
+// Re-indents generated event source (for its callers here, in 002 and in 009, which starts from a base level), one tab
+// per open block (Event, Sub, If/Else, For, Do while, Do case/Case/Otherwise, New), leaving comments and blank lines as
+// they are.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -243,13 +243,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         }
 
         /// <summary>
-        /// Same name rule as BeginTable; the responsive sizes are passed through unchanged.
-        /// </summary>
-        /// <summary>
-        /// Without a theme class. Added for part 008 (GarmeLin.SELDAZO.Common).
-        /// </summary>
-        /// <summary>
-        /// Named only, without sizes or theme class (called with the argument name tableNaming). Added for part 009
+        /// Named only, without sizes or theme class (called with the argument name tableNaming). Used by part 009
         /// (GarmeLin.GarroTix).
         /// </summary>
         public static string BeginResponsiveTable(string tableNaming)
@@ -257,11 +251,17 @@ namespace Jalnora.SELDAZO.Common.Helpers
             return BeginResponsiveTable(null, tableNaming, null);
         }
 
+        /// <summary>
+        /// Without a theme class. Used by part 008 (GarmeLin.SELDAZO.Common).
+        /// </summary>
         public static string BeginResponsiveTable(ResponsiveSizes sizes, string name)
         {
             return BeginResponsiveTable(sizes, name, null);
         }
 
+        /// <summary>
+        /// Same name rule as BeginTable; the responsive sizes are passed through unchanged.
+        /// </summary>
         public static string BeginResponsiveTable(ResponsiveSizes sizes, string name, string themeClass)
         {
             themeClass = GetValidThemeClass(themeClass);
@@ -290,7 +290,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         }
 
         /// <summary>
-        /// Without extra properties. Added for part 008 (GarmeLin.SELDAZO.Common).
+        /// Without extra properties. Used by part 008 (GarmeLin.SELDAZO.Common).
         /// </summary>
         public static string BeginFlexTable(string name, string themeClass, Artech.Genexus.Common.Properties.FlexClassThemeStyle.AlignItems_Enum alignItems)
         {
@@ -352,7 +352,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         }
 
         /// <summary>
-        /// Named only, without a theme class. Added for part 009 (GarmeLin.GarroTix).
+        /// Named only, without a theme class. Used by part 009 (GarmeLin.GarroTix).
         /// </summary>
         public static string BeginTableCell(string name)
         {
@@ -423,7 +423,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         }
 
         /// <summary>
-        /// Without control info, like the overload taking one. Added for part 008 (GarmeLin.SELDAZO.Common).
+        /// Without control info, like the overload taking one. Used by part 008 (GarmeLin.SELDAZO.Common).
         /// </summary>
         public static string Variable(string name, string themeClass, Dictionary<string, object> properties)
         {
@@ -640,7 +640,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
         }
 
         /// <summary>
-        /// Without a theme class. Added for part 008 (GarmeLin.SELDAZO.Common).
+        /// Without a theme class. Used by part 008 (GarmeLin.SELDAZO.Common).
         /// </summary>
         public static string BeginTab(string name)
         {
@@ -934,7 +934,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 		#endregion
 
 		/// <summary>
-		/// A web component whose object is set at run time. Added for part 009 (GarmeLin.GarroTix).
+		/// A web component whose object is set at run time. Used by part 009 (GarmeLin.GarroTix).
 		/// </summary>
 		public static string WebComponent(string name)
 		{

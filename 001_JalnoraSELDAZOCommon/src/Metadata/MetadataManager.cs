@@ -194,7 +194,7 @@ namespace Jalnora.SELDAZO.Common.Metadata
 
     /// <summary>
     /// The transaction whose description attribute is named attributeName, or null when no
-    /// instance holds such a transaction. Added for part 008 (GarmeLin.SELDAZO.Common).
+    /// instance holds such a transaction. Used by part 008 (GarmeLin.SELDAZO.Common).
     /// </summary>
     public Transaction GetTransactionFromDA(string attributeName, KBModel model)
     {

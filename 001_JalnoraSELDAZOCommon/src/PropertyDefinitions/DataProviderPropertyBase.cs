@@ -39,7 +39,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
 		}
 
 		/// <summary>
-		/// Same, reading the Data Provider under dataProviderPropertyName. Added for part 008
+		/// Same, reading the Data Provider under dataProviderPropertyName. Used by part 008
 		/// (GarmeLin.SELDAZO.Common), whose properties use their own names.
 		/// </summary>
 		public static string GetReturnSDTName(IPropertyBag properties, string dataProviderPropertyName)

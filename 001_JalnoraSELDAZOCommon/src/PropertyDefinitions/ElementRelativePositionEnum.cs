@@ -8,7 +8,6 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         NewRow=0,
         NewCell=1,
         SameCell=2,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         Above = 3,
         DontHaveRelativePosition = 4,
         FirstInLastElementCell = 5,
@@ -19,7 +18,6 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         NextToPrevious = 10,
         None = 11,
         Right = 12,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Automatic = 13,
         Default = 14,
         InitiateColumn = 15,
@@ -29,13 +27,10 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         Null = 19,
         SameLine = 20,
         Side = 21,
-        // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
         AnotherCell = 22,
         FromSDT = 23,
         FromBAViewSDT = 24,
-        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
         FloatLeft = 25,
-        // Added for part 011 (GarmeLin.RaltaVio), whose code uses these values.
         FilterToAttribute = 26
     }
 }

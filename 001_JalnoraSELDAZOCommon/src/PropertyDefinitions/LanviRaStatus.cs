@@ -8,7 +8,6 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         Inactive,
         Active,
         UpdatingResources,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         Ok
     }
 }

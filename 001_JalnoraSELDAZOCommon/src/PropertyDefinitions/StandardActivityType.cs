@@ -13,7 +13,6 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         Update,
         Delete,
         None,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Custom
     }
 }

@@ -9,7 +9,6 @@ namespace Jalnora.SELDAZO.Common.Report
 		Export,
 		ExportToCsv,
 		ImportFromCsv,
-		// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 		Excel,
 		SpreadSheet,
 		XLS

@@ -7,10 +7,7 @@ namespace Jalnora.SELDAZO.Common.Resolvers
 	/// Where a description sits relative to its control.
 	/// </summary>
 	public enum DescriptionLayoutValue { Left, Top,
-		// Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
 		Simple, Tabular,
-		// Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
 		Block, Vertical, Column, AboveControl, BOTTOM,
-		// Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
 		Auto, NoDescriptionLayout }
 }

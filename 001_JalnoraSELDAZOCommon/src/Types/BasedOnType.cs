@@ -9,9 +9,7 @@ namespace Jalnora.SELDAZO.Common.Types
         Domain,
         Attribute,
         SD,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         TableAttribute,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         TransactionAttribute
     }
 }

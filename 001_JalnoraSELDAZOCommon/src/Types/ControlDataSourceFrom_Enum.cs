@@ -9,13 +9,10 @@ namespace Jalnora.SELDAZO.Common.Types
         DataProvider = 1,
         Values = 2,
         Domain = 400,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         ControlInfoAttributes = 401,
         DefinedInForm = 402,
         DefinedInGeneratedCode = 403,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         StaticValues = 404,
-        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
         None = 405
     }
 }

@@ -64,7 +64,6 @@ namespace Jalnora.SELDAZO.Common.Types
         FCKHtmlEditor = 412,
         [Description("Split Datepicker LanviRa")]
         SplitDatepickerLanviRa = 413,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         [Description("AutoComplete")]
         AutoComplete = 414,
         [Description("AutocompleteText")]
@@ -91,7 +90,6 @@ namespace Jalnora.SELDAZO.Common.Types
         Automatic = 425,
         [Description("HTMLSelect")]
         HTMLSelect = 426,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         [Description("AutoCompleteGeneXus")]
         AutoCompleteGeneXus = 427,
         [Description("CheckBoxesCombo")]
@@ -128,10 +126,9 @@ namespace Jalnora.SELDAZO.Common.Types
         SELDAZOSliderWeb = 443,
         [Description("SELDAZOSplitDateInput")]
         SELDAZOSplitDateInput = 444,
-        // Added for part 008 (GarmeLin.SELDAZO.Common): the radio buttons a filter's dynamic values fill, turned into static ones.
+        // DynamicRadioButton, of part 008 (GarmeLin.SELDAZO.Common): the radio buttons a filter's dynamic values fill, turned into static ones.
         [Description("Dynamic Radio Button")]
         DynamicRadioButton = 445,
-        // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
         [Description("ComboColored")]
         ComboColored = 446,
         [Description("ComboWithSearch")]
@@ -140,10 +137,9 @@ namespace Jalnora.SELDAZO.Common.Types
         Error = 448,
         [Description("Mapview")]
         Mapview = 449,
-        // Added for part 009 (GarmeLin.GarroTix): the older dynamic combo its validator still recognises.
+        // K2BDynamicCombo_old: the older dynamic combo that the validator of part 009 (GarmeLin.GarroTix) still recognises.
         [Description("K2BDynamicCombo_old")]
         K2BDynamicCombo_old = 450,
-        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
         [Description("Toggle Checkbox")]
         K2BToggleCheckbox = 451,
         [Description("Suggest Edit")]
@@ -166,7 +162,7 @@ namespace Jalnora.SELDAZO.Common.Types
         LanviRaWWDynamicComboElement = 460,
         [Description("Data Viewer")]
         DataViewer = 461,
-        // Added for part 011 (GarmeLin.RaltaVio): the get controls whose values are not items (the prompt defines their value variables).
+        // Part 011 (GarmeLin.RaltaVio) uses these: the get controls whose values are not items (the prompt defines their value variables).
         [Description("Extended Get LanviRa")]
         LanviRaExtendedGet = 462,
         [Description("Extended Image Get LanviRa")]

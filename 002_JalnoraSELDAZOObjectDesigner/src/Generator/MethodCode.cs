@@ -15,7 +15,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         Standard,
         Trigger,
         FormEvent,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Data,
         EventHandler,
         EventImplementer,
@@ -53,7 +52,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         Private,
         Standard,
         System,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Always,
         Control,
         ExternalInvocation,

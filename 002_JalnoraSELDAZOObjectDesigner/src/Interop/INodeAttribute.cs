@@ -1,4 +1,5 @@
-// Written for the gap: no file declared INodeAttribute; its caller (006 WebPanelDesignerVersionAdapter) takes the names of a stored node's XML attributes from its members with nameof.
+// Its caller (006 WebPanelDesignerVersionAdapter) takes the names of a stored node's XML attributes from its members
+// with nameof.
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop
 {
     /// <summary>

@@ -35,7 +35,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         SuffixFormName,
         Visible,
         VisibleNotInInsidePrompt,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         DefinedByPaint,
         DependsOnKeyControls,
         DesignTime,
@@ -74,7 +73,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         ProtectedInBackend,
         Public,
         SuffixFormName,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         DependsOnKeyControls,
         Dynamic,
         Genexus,
@@ -104,7 +102,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
         PanelsGroup,
         Table,
         TableLayoutControl,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Action,
         ContainerTable,
         Custom,
@@ -146,7 +143,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         SDT,
         Procedure,
         BusinessComponent,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Base,
         CollectionDataProvider,
         CollectionTransaction,
@@ -158,10 +154,9 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         Structure,
         Table,
         WebDataProvider,
-        // Added for part 007 (Jalnora.SELDAZO.WebPanelBuilderGen.UI), whose code uses these values.
         ModeMember,
         NoDatasource,
-        // Added for part 009 (GarmeLin.GarroTix), whose create summary panel command uses this value.
+        // Csharp: used by the create summary panel command of part 009 (GarmeLin.GarroTix).
         Csharp,
     }
 

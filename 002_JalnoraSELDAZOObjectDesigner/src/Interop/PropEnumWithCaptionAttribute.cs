@@ -1,5 +1,5 @@
-// Written for the gap: no file declared PropEnumWithCaptionAttribute; 006's node enums PagingMode and ScrollBar carry it
-// (with an empty caption) to mark an enum whose values are shown with captions in the property grid.
+// 006's node enums PagingMode and ScrollBar carry it (with an empty caption) to mark an enum whose values are shown
+// with captions in the property grid.
 using System;
 
 namespace Jalnora.SELDAZO.ObjectDesigner.Interop

@@ -7,7 +7,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
     {
         Responsive,
         PreviousVersionsCompatible,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Abstract,
         acWWizardFlow,
         Adaptive,
@@ -54,7 +53,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Interop
         WebPanelGenerator,
         WorkWith,
         WWPBA,
-        // Added for part 009 (GarmeLin.GarroTix), whose editor commands use these values.
+        // Used by the editor commands of part 009 (GarmeLin.GarroTix).
         Cells,
         Table,
         BootstrapStructure

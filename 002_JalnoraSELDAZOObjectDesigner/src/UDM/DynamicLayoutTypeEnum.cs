@@ -7,7 +7,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
     {
         Grid,
         Detail,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         SmartDevices,
         StaticCode,
         WhereClause

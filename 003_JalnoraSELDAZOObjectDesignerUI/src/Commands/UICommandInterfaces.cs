@@ -1,5 +1,5 @@
-// Written for the gap: no file declared the UI side of the designer's command interfaces (icon names, IsAvailableForNode);
-// their callers are the command classes and UI entry points of the generators' UI parts, and the two managers of this namespace.
+// The UI side of the designer's command interfaces (icon names, IsAvailableForNode); their callers are the command
+// classes and UI entry points of the generators' UI parts, and the two managers of this namespace.
 using System;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Framework.Commands;

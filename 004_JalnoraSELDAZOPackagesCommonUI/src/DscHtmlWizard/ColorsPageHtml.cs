@@ -1,6 +1,6 @@
-// Written for a gap: the colors page's template (ColorsPage renders it; no file held it): the theme's color schemes,
-// variants and base colors (and their defaults where the user may choose them), and each visible color of the theme
-// with its reset; colorSchemeChanged and reset take what the page sends back.
+// The colors page's template (ColorsPage renders it): the theme's color schemes, variants and base colors (and their
+// defaults where the user may choose them), and each visible color of the theme with its reset; colorSchemeChanged and
+// reset take what the page sends back.
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
     using System.Linq;

@@ -107,11 +107,11 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			ThemeChanged = true;
 		}
 
-		// Written for a gap: the wizard form creates its container with its browser, and no file held that constructor,
-		// the state the pages share (Result), the theme change flag the pages clear, nor the adding of the pages. The
-		// state is made for the open model; the pages follow the order of the design choices: theme, colors, master
-		// page and its headers and footers, options, then the sizes pages and the work with layout. The pages with no icon
-		// of their own stand in a group, under a separator (the icons' step list shows a group's icons at its heading).
+		// The wizard form creates its container with its browser; the constructor makes the state the pages share
+		// (Result), sets the theme change flag the pages clear and adds the pages. The state is made for the open
+		// model; the pages follow the order of the design choices: theme, colors, master page and its headers and
+		// footers, options, then the sizes pages and the work with layout. The pages with no icon of their own stand in
+		// a group, under a separator (the icons' step list shows a group's icons at its heading).
 		public Container(LanviRa.Utils.UI.Controls.WebBrowser browser) : base("Design System", browser, false, true)
 		{
 			Result = new State(Context.Model);

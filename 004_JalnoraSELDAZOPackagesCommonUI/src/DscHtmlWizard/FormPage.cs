@@ -13,10 +13,10 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
 	public partial class FormPage : Page
 	{
-		// Written for a gap: the page takes the wizard's state like its siblings; no file held its constructor.
+		// The page takes the wizard's state like its siblings.
 		public FormPage(State result) : base(result, new JavascriptMethods()) { }
 
-		// Written for a gap: the page's template, which Html reads and no file declared.
+		// The page's template, which Html reads.
 		private FormPageHtml FormPageHtml => new FormPageHtml(this);
 
 		#region Overriden Methods
@@ -49,7 +49,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 		private partial class JavascriptMethods : IJavascriptMethods
 		{
-			// Written for a gap: the page the script methods serve, set through Parent and read by every method; no file declared it.
+			// The page the script methods serve, set through Parent and read by every method.
 			private FormPage Page;
 			public string JsNamespace
 			{

@@ -1,5 +1,4 @@
-// Written for a gap: the form page's template (FormPage renders it; no file held it): the panel title and the
-// position of the field labels.
+// The form page's template (FormPage renders it): the panel title and the position of the field labels.
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
     public class FormPageHtml : DscPageHtmlBase

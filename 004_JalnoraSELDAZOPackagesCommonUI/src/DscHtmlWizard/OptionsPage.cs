@@ -10,7 +10,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 	public partial class OptionsPage : Page
 	{
-		// Written for a gap: the page's template, set by the constructor and read by Html; no file declared it.
+		// The page's template, set by the constructor and read by Html.
 		private readonly OptionsPageHtml OptionsPageHtml;
 
 		/// <summary>
@@ -41,7 +41,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 		private partial class JavascriptMethods : WebPage.IJavascriptMethods
 		{
-			// Written for a gap: the page the script methods serve, set through Parent and read by every method; no file declared it.
+			// The page the script methods serve, set through Parent and read by every method.
 			private OptionsPage OptionsPage;
 			public string JsNamespace
 			{

@@ -1,5 +1,5 @@
-// Written for a gap: the options page's template (OptionsPage renders it; no file held it): the master page the
-// wizard writes (name, description, overwrite, set as default), the theme as default and the style's reset.
+// The options page's template (OptionsPage renders it): the master page the wizard writes (name, description,
+// overwrite, set as default), the theme as default and the style's reset.
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
     public class OptionsPageHtml : DscPageHtmlBase

@@ -4,8 +4,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 	public abstract partial class Page : LanviRa.Utils.UI.HtmlWizard.Page
 	{
-		// Written for a gap: every page of the wizard hands its base the wizard's state (and its script methods, when
-		// it has any), and reads it back as Result; no file held this constructor.
+		// Every page of the wizard hands its base the wizard's state (and its script methods, when it has any), and
+		// reads it back as Result.
 		protected Page(LanviRa.KBUtilities.DesignSystemConfiguration.State result, IJavascriptMethods javascriptMethods = null)
 			: base(javascriptMethods)
 		{

@@ -12,11 +12,11 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
 	public abstract partial class SpacingPage : Page
 	{
-		// Written for a gap: the sizes pages (buttons, controls, grids, ...) hand their state to this base, which no
-		// file gave a constructor; it joins the page to its script methods, as the other pages do.
+		// The sizes pages (buttons, controls, grids, ...) hand their state to this base; it joins the page to its
+		// script methods, as the other pages do.
 		protected SpacingPage(State result) : base(result, new JavascriptMethods()) { }
 
-		// Written for a gap: the page's template, which Html reads and no file declared.
+		// The page's template, which Html reads.
 		private SpacingPageHtml SpacingPageHtml => new SpacingPageHtml(this);
 
 		public override string Html
@@ -36,7 +36,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 			}
 		}
 
-		// From SpacingPage.4.cs, declared as the spacing pages override it: the groups each page shows.
+		// Abstract, as the spacing pages override it: the groups each page shows.
 		public abstract System.Collections.Generic.IEnumerable<ItemsGroup> ItemsGroups
 		{
 			get;
@@ -90,7 +90,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 		
 		private partial class JavascriptMethods : IJavascriptMethods
 		{
-			// Joined from SpacingPage.2.2.cs: the page the script methods serve (set through Parent).
+			// The page the script methods serve (set through Parent).
 			private SpacingPage Page;
 			public string JsNamespace
 			{

@@ -13,8 +13,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
 	public partial class ThemesPage : Page
 	{
-		// Written for a gap: the page's template, its text and its themes, kept until ShowDeprecatedStyles clears them;
-		// no file declared them (showDeprecatedStyles is themesPage.3.cs's).
+		// The page's template, its text and its themes, kept until ShowDeprecatedStyles clears them.
 		private readonly ThemesPageHtml HtmlPage;
 		private string m_html;
 		private List<DscTheme> m_themes;
@@ -126,9 +125,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 
 		private partial class JavascriptMethods : WebPage.IJavascriptMethods
 		{
-			// Written for a gap: the page the script methods serve, set through Parent and read by every method; no file declared it.
+			// The page the script methods serve, set through Parent and read by every method.
 			private ThemesPage Page;
-			// Written for a gap: the number (from 1) of the theme shown, which ClickTheme and ChangeToTheme read and set.
+			// The number (from 1) of the theme shown, which ClickTheme and ChangeToTheme read and set.
 			private int SelectedThemeNo;
 			public string JsNamespace => "dscTheme";
 

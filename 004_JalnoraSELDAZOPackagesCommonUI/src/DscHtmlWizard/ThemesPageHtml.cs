@@ -1,6 +1,6 @@
-// Written for a gap: the themes page's template (ThemesPage renders it as PageText; no file held it): the themes
-// offered, numbered from 1 as the page's script methods take them, the choice to show the deprecated ones, and the
-// selected theme's sample images, which setDesignSystemPreviews shows.
+// The themes page's template (ThemesPage renders it as PageText): the themes offered, numbered from 1 as the page's
+// script methods take them, the choice to show the deprecated ones, and the selected theme's sample images, which
+// setDesignSystemPreviews shows.
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
     using System.Collections.Generic;

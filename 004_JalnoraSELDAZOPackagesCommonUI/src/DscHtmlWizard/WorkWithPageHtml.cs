@@ -1,5 +1,5 @@
-// Written for a gap: the work with page's template (WorkWithPage renders it; no file held it): the layout set, the
-// positions of the actions, the labels and the overflow menu, and the actions and grid options offered.
+// The work with page's template (WorkWithPage renders it): the layout set, the positions of the actions, the labels and
+// the overflow menu, and the actions and grid options offered.
 namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
 {
     using System.Linq;

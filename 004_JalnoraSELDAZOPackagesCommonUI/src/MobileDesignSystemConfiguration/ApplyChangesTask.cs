@@ -1,7 +1,7 @@
-// Written for a gap: the mobile wizard's container queues an ApplyChangesTask with the options it collected when it
-// closes, and no file held the task. As the web wizard's changes are applied by 018's ApplyChanges in the background,
-// it applies the options to the open model through 014's MobileDSCController.ApplyChanges (the options saved in the
-// SD panel designer's settings, the theme objects imported and recolored, the main program, the platforms' theme).
+// The mobile wizard's container queues an ApplyChangesTask with the options it collected when it closes. As the web
+// wizard's changes are applied by 018's ApplyChanges in the background, it applies the options to the open model
+// through 014's MobileDSCController.ApplyChanges (the options saved in the SD panel designer's settings, the theme
+// objects imported and recolored, the main program, the platforms' theme).
 using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;
 using LanviRa.Utils;
 

@@ -1,6 +1,6 @@
-// Written for a gap: the template of the mobile wizard's ColorsPage, which no file held (no template text survived).
-// Built as the other page templates are: the color schemes of the chosen theme (ColorSchemeClicked), each theme color
-// with its value (ColorItemChanged), the handler of the page's colorSchemeChanged event and the preview frame.
+// The template of the mobile wizard's ColorsPage, built as the other page templates are: the color schemes of the
+// chosen theme (ColorSchemeClicked), each theme color with its value (ColorItemChanged), the handler of the page's
+// colorSchemeChanged event and the preview frame.
 using System.Linq;
 using System.Net;
 using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;

@@ -19,10 +19,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 	{
         public MobileDSCOptions Result { get; set; }
 
-		// Written for a gap: the wizard's form creates its container with its browser, and no file held that
-		// constructor, the flag the pages clear, nor the adding of the pages. The options start from those last saved
-		// in the open model (else the first preset's); the pages follow the choices: preset, colors, menu, options,
-		// listed as a menu (they name no icons).
+		// The wizard's form creates its container with its browser; the constructor sets the flag the pages clear and
+		// adds the pages. The options start from those last saved in the open model (else the first preset's); the
+		// pages follow the choices: preset, colors, menu, options, listed as a menu (they name no icons).
 		public Container(LanviRa.Utils.UI.Controls.WebBrowser browser) : base("Mobile Design System", browser, false, false)
 		{
 			Result = MobileDSCController.GetLastSavedOptions(Context.Model);

@@ -1,6 +1,6 @@
-// Written for a gap: the template of the mobile wizard's MenuPage, which no file held (no template text survived).
-// Built as the other page templates are: the menu variants of the chosen theme (SelectMenu), the application icon's
-// choice from a file or from the knowledge base (SelectImageFromFile, SelectImageFromKB) and the preview frame.
+// The template of the mobile wizard's MenuPage, built as the other page templates are: the menu variants of the chosen
+// theme (SelectMenu), the application icon's choice from a file or from the knowledge base (SelectImageFromFile,
+// SelectImageFromKB) and the preview frame.
 using System.Net;
 using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;
 using LanviRa.Utils;

@@ -1,6 +1,6 @@
-// Written for a gap: the template of the mobile wizard's OptionsPage, which no file held (no template text survived).
-// Built as the other page templates are: the main program's name and description, whether an existing one is
-// overwritten, and whether the security objects are imported, each handed to the page's script method.
+// The template of the mobile wizard's OptionsPage, built as the other page templates are: the main program's name and
+// description, whether an existing one is overwritten, and whether the security objects are imported, each handed to
+// the page's script method.
 using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;
 
 namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration

@@ -7,8 +7,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
 {
     public abstract partial class Page : LanviRa.Utils.UI.HtmlWizard.Page
     {
-        // Written for a gap: every page of the mobile wizard hands its base the container and its script methods; no
-        // file held this constructor. The page belongs to the container from the start, so it reaches its Result.
+        // Every page of the mobile wizard hands its base the container and its script methods. The page belongs to the
+        // container from the start, so it reaches its Result.
         protected Page(Container container, IJavascriptMethods javascriptMethods) : base(javascriptMethods)
         {
             Container = container;

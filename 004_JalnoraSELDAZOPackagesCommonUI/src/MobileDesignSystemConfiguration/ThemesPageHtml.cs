@@ -1,6 +1,6 @@
-// Written for a gap: the template of the mobile wizard's ThemesPage, which no file held (no template text survived).
-// Built as the other page templates are: the presets MobileDSCController offers, each selected through the page's
-// script method SelectPreset, the chosen preset's description (presetDescription) and the preview frame.
+// The template of the mobile wizard's ThemesPage, built as the other page templates are: the presets
+// MobileDSCController offers, each selected through the page's script method SelectPreset, the chosen preset's
+// description (presetDescription) and the preview frame.
 using System.Linq;
 using System.Net;
 using Jalnora.SELDAZO.SDPanelBuilderGen.MobileDesignSystemConfiguration;

@@ -7,9 +7,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Calendar
     {
         Attributes,
         Dataprovider,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         Transaction,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         CurrentAttributes
     }
 }

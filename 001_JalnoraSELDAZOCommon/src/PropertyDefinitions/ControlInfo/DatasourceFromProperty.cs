@@ -67,7 +67,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
         }
 
         /// <summary>
-        /// Without a proxy, for a subclass that overrides GetBasedOn. Added for part 008
+        /// Without a proxy, for a subclass that overrides GetBasedOn. Used by part 008
         /// (GarmeLin.SELDAZO.Common), whose resolver reads the based-on type from the pattern element.
         /// </summary>
         protected DatasourceFromPropertyResolver()

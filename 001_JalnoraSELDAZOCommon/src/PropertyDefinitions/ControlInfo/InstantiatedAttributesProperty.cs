@@ -44,7 +44,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
         /// <summary>
         /// The datasource property a subclass reads the data source from; null (the default) reads the
-        /// value stored under DatasourceFromProperty.PropertyName. Added for part 008 (GarmeLin.SELDAZO.Common).
+        /// value stored under DatasourceFromProperty.PropertyName. Used by part 008 (GarmeLin.SELDAZO.Common).
         /// </summary>
         protected virtual DatasourceFromProperty GetDatasourceFromProperty()
         {

@@ -157,7 +157,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 		}
 
 		/// <summary>
-		/// Same, reading the reference under dataProviderPropertyName. Added for part 008
+		/// Same, reading the reference under dataProviderPropertyName. Used by part 008
 		/// (GarmeLin.SELDAZO.Common).
 		/// </summary>
 		protected static DataProvider GetDataProvider(IPropertyBag properties, string dataProviderPropertyName)
@@ -168,7 +168,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
 		/// <summary>
 		/// The data provider property a subclass reads the provider from; null (the default) reads
-		/// it under "DataProvider". Added for part 008 (GarmeLin.SELDAZO.Common).
+		/// it under "DataProvider". Used by part 008 (GarmeLin.SELDAZO.Common).
 		/// </summary>
 		protected virtual DatasourceDataProviderProperty GetDatasourceDataproviderProperty()
 		{
@@ -185,7 +185,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
 		/// <summary>
 		/// The datasource property a subclass reads the data source from; null (the default) reads the
-		/// value stored under DatasourceFromProperty.PropertyName. Added for part 008 (GarmeLin.SELDAZO.Common).
+		/// value stored under DatasourceFromProperty.PropertyName. Used by part 008 (GarmeLin.SELDAZO.Common).
 		/// </summary>
 		protected virtual DatasourceFromProperty GetDatasourceFromProperty()
 		{

@@ -33,7 +33,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
 		/// <summary>
 		/// Names the control type and data source are read under; a subclass may use its own.
-		/// Added for part 008 (GarmeLin.SELDAZO.Common).
+		/// Used by part 008 (GarmeLin.SELDAZO.Common).
 		/// </summary>
 		protected virtual string GetControlTypePropertyName()
 		{
@@ -104,7 +104,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 		}
 		/// <summary>
 		/// The data provider property a subclass reads the provider from; null (the default) reads
-		/// it under GetDataProviderPropertyName(). Added for part 008 (GarmeLin.SELDAZO.Common).
+		/// it under GetDataProviderPropertyName(). Used by part 008 (GarmeLin.SELDAZO.Common).
 		/// </summary>
 		protected virtual DatasourceDataProviderProperty GetDataProviderProperty()
 		{

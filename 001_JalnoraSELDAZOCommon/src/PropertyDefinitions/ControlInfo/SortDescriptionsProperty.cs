@@ -46,7 +46,7 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions.ControlInfo
 
 		/// <summary>
 		/// Without a proxy, for a subclass that overrides GetSuggestValue; the data source is then
-		/// read from the bag under DatasourceFromProperty.PropertyName. Added for part 008
+		/// read from the bag under DatasourceFromProperty.PropertyName. Used by part 008
 		/// (GarmeLin.SELDAZO.Common).
 		/// </summary>
 		protected SortDescriptionsVisibleResolver()

@@ -1,5 +1,5 @@
-// Written for the gap: no file declared Jalnora.SELDAZO.Common.PropertyDefinitions.Grid.PropertyNames; its callers
-// (part 008's CommonAttributes, part 006) name the grid properties set for the paging mode; likewise PropertyValues.
+// Its callers (part 008's CommonAttributes, part 006) name the grid properties set for the paging mode; likewise
+// PropertyValues.
 namespace Jalnora.SELDAZO.Common.PropertyDefinitions.Grid
 {
 	/// <summary>

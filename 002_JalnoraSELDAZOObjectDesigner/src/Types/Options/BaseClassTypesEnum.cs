@@ -17,7 +17,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Types.Options
         Control,
         ControlClass,
         ThemeClass,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Block,
         ClassPicture,
         DynamicControlDescriptionClassFilter,

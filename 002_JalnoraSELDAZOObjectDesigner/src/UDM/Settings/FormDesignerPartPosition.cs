@@ -8,7 +8,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM.Settings
         First,
         FirstIfActive,
         Last,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Left
     }
 }

@@ -1,4 +1,4 @@
-// Written for the gap: no file of 005 declared the list generators; their caller is SDPanelDesignerEntryPoint.GetGenerateFromKBObjectImplementation, and they end in ObjectCreationService.CreateListSDPanel (014), which had no caller.
+// The list generators; their caller is SDPanelDesignerEntryPoint.GetGenerateFromKBObjectImplementation, and they end in ObjectCreationService.CreateListSDPanel (014).
 using System;
 using Artech.Packages.Patterns.WorkWithDevices.Objects;
 using Jalnora.SELDAZO.ObjectDesigner;

@@ -1,4 +1,4 @@
-// Written for the gap: no file of 005 declared the data provider and SDT variants of GenerateDetailFromTransactionCommand; their caller is SDPanelDesignerEntryPoint.GetGenerateFromKBObjectImplementation.
+// The data provider and SDT variants of GenerateDetailFromTransactionCommand; their caller is SDPanelDesignerEntryPoint.GetGenerateFromKBObjectImplementation.
 using System;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Artech.Genexus.Common;

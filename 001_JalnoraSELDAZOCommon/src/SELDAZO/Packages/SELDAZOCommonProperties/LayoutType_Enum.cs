@@ -14,7 +14,6 @@ namespace SELDAZO.Packages.SELDAZOCommonProperties
         Prompt,
         WebPanelDesigner,
         WizardLayout,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         ResponsiveLayout,
         Wizard
     }
