@@ -19,16 +19,13 @@ namespace LanviRa.Utils
     ObjectParameters,
     GridSelectionKey,
     None,
-    // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
     Attributes,
     Filters,
     GTL,
     NotSet,
-    // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
     Default,
     DoNotInclude,
     Include,
-    // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
     PerspectiveActionExecution
 }
 }

@@ -8,20 +8,16 @@ namespace LanviRa.Utils
     {
         Disabled = 0,
         Enabled = 1,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         Element = 2,
         Never = 3,
         NotSet = 4,
         Queue = 5,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         ActivityLogOn = 6,
         Include = 7,
         None = 8,
         Yes = 9,
-        // Added for part 009 (GarmeLin.GarroTix), whose code uses these values.
         FULL = 10,
         Generation = 11,
-        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
         UserAndClientInformation = 12
     }
 }

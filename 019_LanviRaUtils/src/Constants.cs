@@ -245,11 +245,10 @@ namespace LanviRa.Utils
             GridSettings = 9,
             ImportPreview = 10,
             CollectionView = 11,
-			// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 			BasicPELRETEC_500 = 12,
-			// Added for part 011 (GarmeLin.RaltaVio), whose settings adapter marks old rule layouts with it.
+			// KBViewTable: the settings adapter of part 011 (GarmeLin.RaltaVio) marks old rule layouts with it.
 			KBViewTable = 13,
-			// Added for part 018 (LanviRa.KBUtilities): its layout preview shows a sample laid out as a form or a grid.
+			// Form and Grid: the layout preview of part 018 (LanviRa.KBUtilities) shows a sample laid out as a form or a grid.
 			Form = 14,
 			Grid = 15
 		}

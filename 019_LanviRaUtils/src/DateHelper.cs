@@ -1,5 +1,5 @@
-// Written for a gap: 004's theme version list shows a version's timestamp through DateHelper.ToLocalString, which no
-// file held. A timestamp is kept in UTC and shown in local time.
+// 004's theme version list shows a version's timestamp through DateHelper.ToLocalString. A timestamp is kept in UTC and
+// shown in local time.
 using System;
 
 namespace LanviRa.Utils

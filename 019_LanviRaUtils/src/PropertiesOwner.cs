@@ -8,7 +8,6 @@ namespace LanviRa.Utils
         Object,
         WebForm,
         Action,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         BaseGrid,
         BaseTransaction
     }

@@ -142,7 +142,6 @@ namespace LanviRa.Utils
 			ActualValue = 0,
 			WhenInvisible = 1,
 			WhenReadOnly = 2,
-			// Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
 			Inmediate = 3,
 			OnResolverSet = 4
 		}

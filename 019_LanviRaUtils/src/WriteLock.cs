@@ -55,7 +55,7 @@ namespace LanviRa.Utils
 			return ret;
 		}
 		/// <summary>
-		/// Locks the whole KB, like GetWriterLock(model, false): no reload. Added for part 008
+		/// Locks the whole KB, like GetWriterLock(model, false): no reload. Used by part 008
 		/// (GarmeLin.SELDAZO.Common), which holds the lock as a WriteLock.
 		/// </summary>
 		public static WriteLock GetWriterLock(KBModel model)

@@ -3,9 +3,8 @@ using System.Text;
 
 namespace SELDAZO.Packages.Editors.UI.Editor
 {
-    // Written for the build: the page template of ChangeDefaultReportTemplateWebPage, which no file
-    // of the part declares. One entry per layout procedure the page lists; choosing one sends its
-    // key to confirmDialog, Cancel calls cancelDialog.
+    // The page template of ChangeDefaultReportTemplateWebPage. One entry per layout procedure the
+    // page lists; choosing one sends its key to confirmDialog, Cancel calls cancelDialog.
     public class ChangeReportLayoutHTML
     {
         readonly ChangeDefaultReportTemplateWebPage m_page;

@@ -7,9 +7,8 @@ using Newtonsoft.Json;
 
 namespace SELDAZO.Packages.Editors.UI.Editor
 {
-    // Written for the build: the page template of ConditionalThemeClassesWebPage, which no file of
-    // the part declares. A table of condition / class rows; OK sends the rows back as the JSON the
-    // property stores, Cancel closes the dialog.
+    // The page template of ConditionalThemeClassesWebPage. A table of condition / class rows; OK
+    // sends the rows back as the JSON the property stores, Cancel closes the dialog.
     public class ConditionalThemeClassesHTMLContent
     {
         public WebPage Page { get; set; }

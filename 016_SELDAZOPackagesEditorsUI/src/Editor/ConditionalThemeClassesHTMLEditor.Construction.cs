@@ -3,7 +3,7 @@ using Jalnora.SELDAZO.Common.Types;
 
 namespace SELDAZO.Packages.Editors.UI.Editor
 {
-    // Written for the build: no file of the part declares the constructor that
+    // The constructors of the editor form, among them the one that
     // ConditionalThemeClassesAbstractEditor.EditValue calls.
     public partial class ConditionalThemeClassesHTMLEditor
     {
@@ -11,8 +11,8 @@ namespace SELDAZO.Packages.Editors.UI.Editor
 
         readonly ConditionalThemeClassesWebPage Page;
 
-        // Joined from piece ConditionalThemeClassesHTMLEditor.17.cs. SELDAZOForm's parameterless
-        // constructor is private, so this one passes the form id as the constructor below does.
+        // SELDAZOForm's parameterless constructor is private, so this one passes the form id as the
+        // constructor below does.
         public ConditionalThemeClassesHTMLEditor() : base(FormIdentifier)
         {
             InitializeComponent();

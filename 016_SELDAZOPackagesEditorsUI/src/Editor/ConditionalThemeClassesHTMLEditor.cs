@@ -16,7 +16,7 @@ namespace SELDAZO.Packages.Editors.UI.Editor
 
         public string[] AvailableClasses { get; set; }
 
-        // Joined from piece ConditionalThemeClassesHTMLEditor.3.cs: the cache the Browser property fills.
+        // The cache the Browser property fills.
         private LanviRa.Utils.UI.Controls.WebBrowser m_browser;
         private bool m_browserLoaded;
 
@@ -140,7 +140,7 @@ namespace SELDAZO.Packages.Editors.UI.Editor
         }
         #endregion //DESIGNER
 
-        // Joined from ConditionalThemeClassesHTMLEditor.2.Designer.cs, whose Dispose and InitializeComponent stand above.
+        // The designer fields that Dispose and InitializeComponent above use.
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.PictureBox DeveloperToolsCtl;
     }

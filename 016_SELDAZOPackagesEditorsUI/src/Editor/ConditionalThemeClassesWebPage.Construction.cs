@@ -5,8 +5,7 @@ using LanviRa.Utils.UI.Controls;
 
 namespace SELDAZO.Packages.Editors.UI.Editor
 {
-    // Written for the build: the page's template field (joined from piece ConditionalThemeClassesWebPage.2.cs),
-    // its constructor and the methods its page calls, which no file of the part declares.
+    // The page's template field, its constructor and the methods its page calls.
     public partial class ConditionalThemeClassesWebPage
     {
         ConditionalThemeClassesHTMLContent content = new ConditionalThemeClassesHTMLContent();

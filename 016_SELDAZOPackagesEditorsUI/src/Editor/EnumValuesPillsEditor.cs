@@ -8,9 +8,8 @@ using Jalnora.SELDAZO.Common.PropertyDefinitions.Pills;
 
 namespace SELDAZO.Packages.Editors.UI.Editor
 {
-    // Written for the build: LanviRaEditorsUIPackage registers this editor for EnumValuesPills, but
-    // no file of the project declares it. A modal grid of the pills (enum value name, text, class):
-    // OK gives the rows as the new value, Cancel keeps the old one.
+    // LanviRaEditorsUIPackage registers this editor for EnumValuesPills. A modal grid of the pills
+    // (enum value name, text, class): OK gives the rows as the new value, Cancel keeps the old one.
     public class EnumValuesPillsEditor : UITypeEditor
     {
         public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)

@@ -2170,10 +2170,10 @@ namespace LanviRa.WebFormToFormDesigner
         #endregion
 
         #region ProcessWebNode
-        // Written for a gap: the walk that every ProcessWeb* method hands a container's children to was
-        // missing. Each child is sent to the method of its control type with the position NextState
-        // gives it; the node a method returns is the parent of the siblings that follow, and the last
-        // one is returned. A container of no other kind is walked through, other controls are skipped.
+        // The walk that every ProcessWeb* method hands a container's children to. Each child is sent to the method of
+        // its control type with the position NextState gives it; the node a method returns is the parent of the
+        // siblings that follow, and the last one is returned. A container of no other kind is walked through, other
+        // controls are skipped.
         private BaseDesignerNode ProcessWebNode(HTMLContainerTag Container, BaseDesignerNode ParentNode, ElementPosition NoSkip)
         {
             BaseDesignerNode current = ParentNode;
@@ -2204,7 +2204,7 @@ namespace LanviRa.WebFormToFormDesigner
             return current;
         }
 
-        // Written for a gap: the nearest node of type T from Node up through its parents, or null.
+        // The nearest node of type T from Node up through its parents, or null.
         private static T GetParentNode<T>(BaseDesignerNode Node) where T : BaseDesignerNode
         {
             for (; Node != null; Node = Node.Parent)

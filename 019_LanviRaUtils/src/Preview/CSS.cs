@@ -1,7 +1,7 @@
-// Written for a gap: the style sheet of a design system theme as the design system wizards edit it (018's State and
-// Helpers, 004's DscHtmlWizard pages), declared nowhere. It starts from the style's CSS as StyleObject writes it (its
-// tokens as variables of :root, then one rule per selector); a value set goes into the rule of its selector, or into
-// :root as the variable its item binds, and the preview renders the text.
+// The style sheet of a design system theme as the design system wizards edit it (018's State and Helpers, 004's
+// DscHtmlWizard pages). It starts from the style's CSS as StyleObject writes it (its tokens as variables of :root, then
+// one rule per selector); a value set goes into the rule of its selector, or into :root as the variable its item binds,
+// and the preview renders the text.
 using System.Text.RegularExpressions;
 using LanviRa.Utils.DesignSystemCfg;
 

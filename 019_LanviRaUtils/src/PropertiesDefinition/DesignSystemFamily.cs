@@ -13,16 +13,14 @@ namespace LanviRa.Utils.PropertiesDefinition
         Legacy,
         Bootstrap,
         Modern3_2_0,
-        // Added for part 008 (GarmeLin.SELDAZO.Common), whose code uses these values.
         Gamified,
-        // Added for part 006 (Jalnora.SELDAZO.WebPanelBuilderGen), whose code uses these values.
         Classic,
         None,
         PCSmartDevices,
         Reef,
         Windows,
         SmoothUX,
-        // Added for part 009 (GarmeLin.GarroTix), whose resolvers use these values.
+        // Bootstrap3 to ResponsiveDesign: used by the resolvers of part 009 (GarmeLin.GarroTix).
         Bootstrap3,
         NextGeneration,
         Deprecated,
@@ -37,7 +35,6 @@ namespace LanviRa.Utils.PropertiesDefinition
         LegacyCore,
         OAF,
         ResponsiveDesign,
-        // Added for part 011 (GarmeLin.RaltaVio), whose code uses these values.
         EvoSentillo,
         Unanimo,
         EvoTravolta,

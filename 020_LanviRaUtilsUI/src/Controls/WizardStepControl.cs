@@ -1,5 +1,5 @@
-// Written for a gap: a step of a wizard's step bar (004's Wizard adds one per page and moves to the page of the step
-// clicked), declared nowhere: the step's number in a box, then the step's text, each with its own colors and font.
+// A step of a wizard's step bar (004's Wizard adds one per page and moves to the page of the step clicked): the step's
+// number in a box, then the step's text, each with its own colors and font.
 using System.Drawing;
 using System.Windows.Forms;
 

@@ -293,8 +293,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
         }
 
         /// <summary>
-        /// Written for the gap (the design-system wizard calls it when it closes): runs Do on a
-        /// background thread, as the wizard's earlier ApplyChangesBackground did.
+        /// Runs Do on a background thread; the design-system wizard calls it when it closes.
         /// </summary>
         public static bool Background(DscWizardResult WizardResult, KBModel model)
         {

@@ -1,9 +1,9 @@
-// Written for the gap: the converter ConvertWebPanelDesignerComponentsTask and TextblocksFromNonRWDConverterTask call, which
-// no file declared. A non-responsive form labels an attribute with a text block of its own, named TextBlock<attribute> (as
-// 008's TabularWebFormHelper.GetDescriptionTextBlockControlId names it); in the web panel designer that label is a control of
-// the attribute's node (TextBlock_var_<internal name>). In each web panel of the web panel designer, the events' and rules'
-// references to such a text block that no node of the panel is named after are pointed at the label of the attribute's node,
-// and the panel is saved.
+// The converter ConvertWebPanelDesignerComponentsTask and TextblocksFromNonRWDConverterTask call. A non-responsive form
+// labels an attribute with a text block of its own, named TextBlock<attribute> (as 008's
+// TabularWebFormHelper.GetDescriptionTextBlockControlId names it); in the web panel designer that label is a control of
+// the attribute's node (TextBlock_var_<internal name>). In each web panel of the web panel designer, the events' and
+// rules' references to such a text block that no node of the panel is named after are pointed at the label of the
+// attribute's node, and the panel is saved.
 using System;
 using System.Collections.Generic;
 using System.Linq;
