@@ -433,8 +433,8 @@ namespace Jalnora.SELDAZO.Common
 
 		private static string GetModuleMinorVersionUpgradePathForUXConfiguration(string moduleName, DesignSystemFamily dsFamily, Version v)
 		{
-			string moduleName2 = Path.GetFileNameWithoutExtension(GetModulePathForUXConfiguration(moduleName, dsFamily));
-			return PathHelper.PackagesPath + @"\LanviRa\" + moduleName2 + "_" + v.ToString().Trim() + ".xml";
+			string moduleFileName = Path.GetFileNameWithoutExtension(GetModulePathForUXConfiguration(moduleName, dsFamily));
+			return PathHelper.PackagesPath + @"\LanviRa\" + moduleFileName + "_" + v.ToString().Trim() + ".xml";
 		}
 
 		private static object GetModuleDescription(string moduleName)

@@ -650,20 +650,20 @@ namespace Jalnora.SELDAZO.Common.Helpers
 					// For a collection, the item value is first parsed into the typed item
 					// variable so that IndexOf compares typed values rather than text; a single
 					// value is compared as trimmed text instead.
-					string condition1 = isCollection ? "&" + pendingValuesVariableName + ".IndexOf(&" + collectionItemVariableName + ") <> 0" : attVarControlName + ".ToString().Trim() = &" + dynamicComboValue + ".value.Trim()";
+					string pendingValueCondition = isCollection ? "&" + pendingValuesVariableName + ".IndexOf(&" + collectionItemVariableName + ") <> 0" : attVarControlName + ".ToString().Trim() = &" + dynamicComboValue + ".value.Trim()";
 					string caseSensitiveCast = ci.CaseSensitive ? "" : ".ToLower()";
 					string filterCheck = ci.FilterOperator == ATT.FilterOperator_Enum.StartWith ? "StartsWith" : "Contains";
-					string condition2 = "&" + matchCountVariableName + " > 0 and &" + dynamicComboValue + ".description" + caseSensitiveCast + "." + filterCheck + "(" + (ci.CaseSensitive ? attVarControlName + ".Prefix" : "lower(" + attVarControlName + ".Prefix)") + ")";
+					string prefixMatchCondition = "&" + matchCountVariableName + " > 0 and &" + dynamicComboValue + ".description" + caseSensitiveCast + "." + filterCheck + "(" + (ci.CaseSensitive ? attVarControlName + ".Prefix" : "lower(" + attVarControlName + ".Prefix)") + ")";
 					// An item is kept if it is one of the still-pending selected values or if it
 					// matches the prefix while the budget lasts; either way the iterator advances
 					// past it. Any other item is removed in place, so the next item slides into
 					// the current position.
-					sb.AppendLine("If (" + condition1 + ") or (" + condition2 + ")");
+					sb.AppendLine("If (" + pendingValueCondition + ") or (" + prefixMatchCondition + ")");
 					sb.AppendLine("&" + iteratorVariableName + " += 1");
 					// A kept selected value is dropped from the pending list, so a later duplicate
 					// value no longer counts as selected and the loop can end once all selections
 					// are found.
-					sb.AppendLine("If (" + condition1 + ")");
+					sb.AppendLine("If (" + pendingValueCondition + ")");
 					if (isCollection)
 					{
 						sb.AppendLine("&" + pendingValuesVariableName + ".Remove(&" + pendingValuesVariableName + ".IndexOf(&" + collectionItemVariableName + "))");
@@ -676,7 +676,7 @@ namespace Jalnora.SELDAZO.Common.Helpers
 					// The budget drops only for prefix matches, so selected values that also match
 					// still count against it. For example, with SuggestMaxItems 10 and three
 					// selected values that also match, seven other matches remain.
-					sb.AppendLine("If " + condition2);
+					sb.AppendLine("If " + prefixMatchCondition);
 					sb.AppendLine("&" + matchCountVariableName + " -= 1");
 					sb.AppendLine("EndIf");
 					sb.AppendLine("Else");
@@ -750,8 +750,8 @@ namespace Jalnora.SELDAZO.Common.Helpers
 			sb.AppendLine($"For &{dataProviderOutputItemVariableName} in {dp.QualifiedName}.Udp({(parameters ?? String.Empty).ToString().Trim()})");
 			if (ci.ControlType == LanviRaControlType_Enum.SuggestLanviRa)
 			{
-				string condition1;
-				condition1 = "&" + pendingValuesVariableName + ".IndexOf(&" + dataProviderOutputItemVariableName + "." + itemValues + ") <> 0";
+				string pendingValueCondition;
+				pendingValueCondition = "&" + pendingValuesVariableName + ".IndexOf(&" + dataProviderOutputItemVariableName + "." + itemValues + ") <> 0";
 				// Non-string description fields are converted with ToString before Trim. If the
 				// description field cannot be found in the output structure, NUMERIC is assumed,
 				// so the conversion is still applied.
@@ -760,15 +760,15 @@ namespace Jalnora.SELDAZO.Common.Helpers
 				string filterCheck = ci.FilterOperator == ATT.FilterOperator_Enum.StartWith ? "StartsWith" : "Contains";
 				// The prefix is always lowered and trimmed here, while the description is lowered
 				// only when the search is not case sensitive.
-				string condition2 = "&" + matchCountVariableName + " > 0 and &" + dataProviderOutputItemVariableName + "." + itemDescriptions + trimCondition + ".Trim()" + caseSensitiveCast + "." + filterCheck + "(lower(trim(" + attVarControlName + ".Prefix)))";
+				string prefixMatchCondition = "&" + matchCountVariableName + " > 0 and &" + dataProviderOutputItemVariableName + "." + itemDescriptions + trimCondition + ".Trim()" + caseSensitiveCast + "." + filterCheck + "(lower(trim(" + attVarControlName + ".Prefix)))";
 				// Each provider row passes when it is a pending selected value or a prefix match
 				// within the budget; the matching EndIf is emitted after the item is added, so
 				// rows that fail are never added.
-				sb.AppendLine("If (" + condition1 + ") or (" + condition2 + ")");
-				sb.AppendLine("If (" + condition2 + ")");
+				sb.AppendLine("If (" + pendingValueCondition + ") or (" + prefixMatchCondition + ")");
+				sb.AppendLine("If (" + prefixMatchCondition + ")");
 				sb.AppendLine("&" + matchCountVariableName + " -= 1");
 				sb.AppendLine("EndIf");
-				sb.AppendLine("If (" + condition1 + ")");
+				sb.AppendLine("If (" + pendingValueCondition + ")");
 				sb.AppendLine("&" + pendingValuesVariableName + ".Remove(&" + pendingValuesVariableName + ".IndexOf(&" + dataProviderOutputItemVariableName + "." + itemValues + "))");
 				sb.AppendLine("EndIf");
 			}

@@ -306,13 +306,13 @@ namespace Jalnora.SELDAZO.Common.ModulesHelper
             return referencedAttributes;
         }
 
-        private static bool IsSameProcedureText(string v1, string v2)
+        private static bool IsSameProcedureText(string savedSource, string generatedSource)
         {
             // The saved source is compared with CR characters stripped from the freshly generated
             // text, so a regeneration that differs only in line endings is treated as unchanged
             // and the object is not saved again. The stored text is not normalised, so a stored
             // source that still contains CR never compares equal and is rewritten on every run.
-            return v1 == v2.Replace("\r", "");
+            return savedSource == generatedSource.Replace("\r", "");
         }
 
         private static void UpdateAttributeParameterRealmProcedures(KBModel model, List<Artech.Genexus.Common.Objects.Attribute> referencedAttributes)

@@ -337,18 +337,16 @@ public class ExportToExcel : ReportBase
 		else
 		{
 			IFiltersComponent filters = grid.Filters;
-			int? num2;
+			int? filterCount;
 			if (filters == null)
 			{
-				num2 = null;
+				filterCount = null;
 			}
 			else
 			{
-				num2 = new int?(Enumerable.Count(filters.GetAllFilters()));
+				filterCount = new int?(Enumerable.Count(filters.GetAllFilters()));
 			}
-			int? num3 = num2;
-			int num4 = 0;
-			num = (num3.GetValueOrDefault() > num4 && num3 != null);
+			num = (filterCount.GetValueOrDefault() > 0 && filterCount != null);
 		}
 		if (num)
 		{
@@ -556,8 +554,8 @@ public class ExportToExcel : ReportBase
 					KeyValuePair<string, string> keyValuePair = enumerator.Current;
 					// String-typed filters compare against quoted literals. Other types compare
 					// against the value as written.
-					string text2 = Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringITypedObject(filterAttribute.TypedObject) ? ("\"" + keyValuePair.Value + "\"") : keyValuePair.Value;
-					result.AppendLine("Case &" + filterAttribute.Name + " = " + text2);
+					string valueLiteral = Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringITypedObject(filterAttribute.TypedObject) ? ("\"" + keyValuePair.Value + "\"") : keyValuePair.Value;
+					result.AppendLine("Case &" + filterAttribute.Name + " = " + valueLiteral);
 					result.AppendLine("&Filter_" + filterAttribute.Name + " = \"" + keyValuePair.Key + "\"");
 				}
 			}
@@ -628,9 +626,9 @@ public class ExportToExcel : ReportBase
 			string dataProviderItemValue = filter.GetDataProviderItemValue();
 			string dataProviderItemDescription = filter.GetDataProviderItemDescription();
 			Artech.Genexus.Common.Objects.DataProvider valuesDataProvider = filter.GetValuesDataProvider();
-			string text2 = filter.GetDataProviderParameters();
+			string dataProviderParameters = filter.GetDataProviderParameters();
 			// Trimmed data provider parameters. Null becomes empty.
-			text2 = ((text2 != null) ? text2.Trim() : null) ?? string.Empty;
+			dataProviderParameters = ((dataProviderParameters != null) ? dataProviderParameters.Trim() : null) ?? string.Empty;
 			if (Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.ControlTypeSupportsExtendedControlSDT((controlInfo != null) ? new Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum?(controlInfo.ControlType) : null) && Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.DataProviderOutputIsExtendedControlSDT(((controlInfo != null) ? controlInfo.ValuesDataProvider.GetKBObject(kbmodel) : null) as Artech.Genexus.Common.Objects.DataProvider))
 			{
 				if (controlInfo != null && controlInfo.ControlType == Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.SuggestLanviRa && Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.DataProviderHasParametersForSuggestControlType(((controlInfo != null) ? controlInfo.ValuesDataProvider.GetKBObject(kbmodel) : null) as Artech.Genexus.Common.Objects.DataProvider))
@@ -638,15 +636,15 @@ public class ExportToExcel : ReportBase
 					// The pending values are a clone of the selection, so the provider call works
 					// on a separate collection from the filter variable.
 					sb.AppendLine("&" + filter.GetSuggestPendingValuesVariableName() + " = &" + filter.Name + ".Clone()");
-					text2 = Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.GetDataProviderParametersForSuggestControlType(valuesDataProvider, "\"\"", filter.GetSuggestPendingValuesVariableName(), "0");
+					dataProviderParameters = Jalnora.SELDAZO.Common.Helpers.LanviRaExtendedControlsHelper.GetDataProviderParametersForSuggestControlType(valuesDataProvider, "\"\"", filter.GetSuggestPendingValuesVariableName(), "0");
 				}
-				sb.AppendLine(string.Format("&{0} = {1}.Udp({2})", text, valuesDataProvider.QualifiedName, text2));
-				string text3 = "K2BT_GetValueFromExtendedControlValuesSDT(&" + text + ", &" + filter.GetMultipleFilterGetItemDescriptionIdVariableName() + ".ToString())";
+				sb.AppendLine(string.Format("&{0} = {1}.Udp({2})", text, valuesDataProvider.QualifiedName, dataProviderParameters));
+				string itemDescriptionExpression = "K2BT_GetValueFromExtendedControlValuesSDT(&" + text + ", &" + filter.GetMultipleFilterGetItemDescriptionIdVariableName() + ".ToString())";
 				sb.AppendLine("For &" + filter.GetMultipleFilterGetItemDescriptionIdVariableName() + " in &" + filter.GetMultipleFilterSelectedItemsCollectionVariableName());
 				sb.AppendLine("If &" + FilterHelper.MultipleFilterReportValueToShowVariable(filter.Name) + ".IsEmpty()");
-				sb.AppendLine("&" + FilterHelper.MultipleFilterReportValueToShowVariable(filter.Name) + " = " + text3);
+				sb.AppendLine("&" + FilterHelper.MultipleFilterReportValueToShowVariable(filter.Name) + " = " + itemDescriptionExpression);
 				sb.AppendLine("Else");
-				sb.AppendLine("&" + FilterHelper.MultipleFilterReportValueToShowVariable(filter.Name) + " += !\", \" + " + text3);
+				sb.AppendLine("&" + FilterHelper.MultipleFilterReportValueToShowVariable(filter.Name) + " += !\", \" + " + itemDescriptionExpression);
 				sb.AppendLine("EndIf");
 				// The text is trimmed after each append. The first value is assigned directly, and
 				// later values are joined with ", ".
@@ -657,7 +655,7 @@ public class ExportToExcel : ReportBase
 			// The outer loop runs over the provider items and the inner loop over the selected
 			// ids. Ids and values are compared as trimmed strings, so numeric and character keys
 			// match. The output order follows the provider's order.
-			sb.AppendLine(string.Format("For &{0} in {1}.Udp({2})", dataProviderItemVariableName, valuesDataProvider.QualifiedName, text2));
+			sb.AppendLine(string.Format("For &{0} in {1}.Udp({2})", dataProviderItemVariableName, valuesDataProvider.QualifiedName, dataProviderParameters));
 			sb.AppendLine("For &" + filter.GetMultipleFilterGetItemDescriptionIdVariableName() + " in &" + filter.GetMultipleFilterSelectedItemsCollectionVariableName());
 			sb.AppendLine(string.Concat(new string[]
 			{
@@ -751,14 +749,14 @@ public class ExportToExcel : ReportBase
 			sb.AppendLine("Where " + itemValue.Name + " = &" + filterAttribute.GetMultipleFilterGetItemDescriptionIdVariableName());
 			// Non-string descriptions are converted with ToString before Trim.
 			string text = Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringDataType(itemDescription.Type) ? "" : ".ToString()";
-			string text2 = itemDescription.Name + text + ".Trim()";
-			ExportToExcel.GenerateConcatMultipleFilterVariableValueToShowCode(sb, text2, filterAttribute);
+			string descriptionExpression = itemDescription.Name + text + ".Trim()";
+			ExportToExcel.GenerateConcatMultipleFilterVariableValueToShowCode(sb, descriptionExpression, filterAttribute);
 			sb.AppendLine("EndFor");
 			return;
 		}
-		string text3 = Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringDataType(filterAttribute.TypedObject.Type) ? "" : ".ToString()";
-		string text4 = "&" + filterAttribute.GetMultipleFilterGetItemDescriptionIdVariableName() + text3 + ".Trim()";
-		ExportToExcel.GenerateConcatMultipleFilterVariableValueToShowCode(sb, text4, filterAttribute);
+		string idToString = Jalnora.SELDAZO.Common.Helpers.Helpers.IsStringDataType(filterAttribute.TypedObject.Type) ? "" : ".ToString()";
+		string idExpression = "&" + filterAttribute.GetMultipleFilterGetItemDescriptionIdVariableName() + idToString + ".Trim()";
+		ExportToExcel.GenerateConcatMultipleFilterVariableValueToShowCode(sb, idExpression, filterAttribute);
 	}
 
 	/// <summary>

@@ -60,7 +60,7 @@ namespace Jalnora.SELDAZO.Common.Types
             {
                 arrayList.Add(new BasedOnReference(current.Key));
             }
-            foreach (Artech.Genexus.Common.Objects.Attribute current2 in Artech.Genexus.Common.Objects.Attribute.GetAll(modelFromContext))
+            foreach (Artech.Genexus.Common.Objects.Attribute modelAttribute in Artech.Genexus.Common.Objects.Attribute.GetAll(modelFromContext))
             {
 
                 // A null here means the edited object is not an attribute, so every attribute is
@@ -69,10 +69,10 @@ namespace Jalnora.SELDAZO.Common.Types
 
                 // Display attribute only if the attribute is different than the current attribute to avoid a cycle
                 if (attribute == null
-                        || attribute.Key.Id != current2.Key.Id
-                        || attribute.Model.Key.Id != current2.Model.Key.Id)
+                        || attribute.Key.Id != modelAttribute.Key.Id
+                        || attribute.Model.Key.Id != modelAttribute.Model.Key.Id)
                 {
-                    BasedOnReference item = new BasedOnReference(current2.Key);
+                    BasedOnReference item = new BasedOnReference(modelAttribute.Key);
                     arrayList.Add(item);
                 }
             }
@@ -219,29 +219,29 @@ namespace Jalnora.SELDAZO.Common.Types
                 {
                     if ((array[1].ToLowerInvariant() == "domain") || (array[1].ToLowerInvariant() == "attribute"))
                     {
-                        string text2 = array[0];
+                        string name = array[0];
                         array[0] = array[1];
-                        array[1] = text2;
+                        array[1] = name;
                     }
                 }
                 if (array[0].ToLowerInvariant() == "domain")
                 {
-                    Domain domain2 = Domain.Get(modelFromContext, GetQualifiedNameFromDomainFullName(array[1]));
-                    if (domain2 != null)
+                    Domain domainByName = Domain.Get(modelFromContext, GetQualifiedNameFromDomainFullName(array[1]));
+                    if (domainByName != null)
                     {
-                        return new BasedOnReference(domain2.Key);
+                        return new BasedOnReference(domainByName.Key);
                     }
                     // A domain name that does not resolve is retried as an attribute name.
                     array[0] = "attribute";
                 }
                 if (array[0].ToLowerInvariant() == "attribute")
                 {
-                    Artech.Genexus.Common.Objects.Attribute attribute2 = Artech.Genexus.Common.Objects.Attribute.Get(modelFromContext, array[1]);
-                    if (attribute2 == null)
+                    Artech.Genexus.Common.Objects.Attribute attributeByName = Artech.Genexus.Common.Objects.Attribute.Get(modelFromContext, array[1]);
+                    if (attributeByName == null)
                     {
                         return null;
                     }
-                    return new BasedOnReference(attribute2.Key);
+                    return new BasedOnReference(attributeByName.Key);
                 }
             }
             return null;

@@ -255,14 +255,14 @@ namespace Jalnora.SELDAZO.ObjectDesigner.Generator
 			for (; i < lines.Length; ++i)
 			{
 				string unused;
-				string unused2;
-				string eventName2;
+				string unusedParameters;
+				string lineEventName;
 				bool hasParentheses;
-				if (IsEventStart(lines[i], out eventName2, out unused, out unused2, out hasParentheses))
+				if (IsEventStart(lines[i], out lineEventName, out unused, out unusedParameters, out hasParentheses))
 				{
 					// Names compare case-insensitively with the invariant culture; quotes are part
 					// of the name, so 'X' does not match X.
-					if (string.Compare(eventName, eventName2, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+					if (string.Compare(eventName, lineEventName, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
 					{
 						return true;
 					}

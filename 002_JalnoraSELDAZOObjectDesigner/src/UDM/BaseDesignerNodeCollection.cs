@@ -129,26 +129,26 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UDM
 			return rootNode;
 		}
 
-		private BaseDesignerNode GetCommonRootOf(BaseDesignerNode ec1, BaseDesignerNode ec2)
+		private BaseDesignerNode GetCommonRootOf(BaseDesignerNode first, BaseDesignerNode second)
 		{
 			// Both nodes are first brought to the same depth, then both step up together until
 			// they meet. For example, depths 5 and 3 give two steps up for the first node, then
 			// paired steps.
-			while (ec1.Depth > ec2.Depth)
-				ec1 = ec1.Parent;
+			while (first.Depth > second.Depth)
+				first = first.Parent;
 
-			while (ec2.Depth > ec1.Depth)
-				ec2 = ec2.Parent;
+			while (second.Depth > first.Depth)
+				second = second.Parent;
 
-			while (ec1 != ec2)
+			while (first != second)
 			{
 				// If the nodes lie in different trees both walks reach null, and the assertion
 				// reports it before Parent is read from null.
-				Trace.Assert(ec1 != null && ec2 != null, "Nodes have not common root.");
-				ec1 = ec1.Parent;
-				ec2 = ec2.Parent;
+				Trace.Assert(first != null && second != null, "Nodes have not common root.");
+				first = first.Parent;
+				second = second.Parent;
 			}
-			return ec1;
+			return first;
 		}
 
 		/// <summary>
