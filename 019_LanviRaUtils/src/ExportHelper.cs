@@ -145,8 +145,8 @@ namespace LanviRa.Utils {
         private static void RemoveReferences(XmlDocument doc) {
             // The node list is copied first because removing nodes while iterating a live
             // XmlNodeList would skip entries.
-            var refs1 = doc.SelectNodes("//Reference").Cast<XmlNode>().ToList();
-            foreach (var refNode in refs1) {
+            var references = doc.SelectNodes("//Reference").Cast<XmlNode>().ToList();
+            foreach (var refNode in references) {
                 refNode.ParentNode.RemoveChild(refNode);
             }
         }
@@ -185,8 +185,8 @@ namespace LanviRa.Utils {
             if (result) {
                 var xml = new XmlDocument();
                 using (var fs = new FileStream(GetXmlOutputFile(fileName), FileMode.Open)) {
-                    using (var sr1 = new StreamReader(fs, Encoding.UTF8)) {
-                        xml.LoadXml(sr1.ReadToEnd());
+                    using (var reader = new StreamReader(fs, Encoding.UTF8)) {
+                        xml.LoadXml(reader.ReadToEnd());
                         var nodesToRemove = new List<XmlNode>();
 
                         // Removals are collected and done after the loop so the node list is not

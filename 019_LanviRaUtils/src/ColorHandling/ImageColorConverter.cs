@@ -40,9 +40,9 @@ namespace LanviRa.Utils.ColorHandling
 					decoded.Hue *= hueRatio;
 					decoded.Saturation *= saturationRatio;
 					decoded.Luminosity *= luminosityRatio;
-					Color color2 = (Color)decoded;
-					color2 = Color.FromArgb(previousColor.A, color2);
-					bm.SetPixel(x, y, color2);
+					Color shiftedColor = (Color)decoded;
+					shiftedColor = Color.FromArgb(previousColor.A, shiftedColor);
+					bm.SetPixel(x, y, shiftedColor);
 				}
 			}
 

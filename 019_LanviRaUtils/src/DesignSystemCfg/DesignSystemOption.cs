@@ -46,12 +46,12 @@ namespace LanviRa.Utils.DesignSystemCfg
                     }
                     else if (Definitions.Length == 2)
                     {
-                        var definition1 = Definitions[0];
-                        var definition2 = Definitions[1];
-                        foreach (var value1 in definition1.OptionValues)
-                        foreach (var value2 in definition2.OptionValues)
+                        var firstDefinition = Definitions[0];
+                        var secondDefinition = Definitions[1];
+                        foreach (var firstValue in firstDefinition.OptionValues)
+                        foreach (var secondValue in secondDefinition.OptionValues)
                         {
-                            m_OptionValues.Add(DesignSystemOptionValue(Parent, new [] {(definition1.OptionName, value1), (definition2.OptionName, value2)}));
+                            m_OptionValues.Add(DesignSystemOptionValue(Parent, new [] {(firstDefinition.OptionName, firstValue), (secondDefinition.OptionName, secondValue)}));
                         }
                     }
                     else

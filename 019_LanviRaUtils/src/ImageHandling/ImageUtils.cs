@@ -282,10 +282,10 @@ namespace LanviRa.Utils.ImageHandling
             var doc = SvgDocument.FromSvg<SvgDocument>(svg);
 
             //calulate scale value (smaller value from width or height)
-            var scaleVal1 = (float)width / doc.ViewBox.Width;
-            var scaleVal2 = (float)height / doc.ViewBox.Height;
+            var widthScale = (float)width / doc.ViewBox.Width;
+            var heightScale = (float)height / doc.ViewBox.Height;
 
-            var scaleVal = Math.Min(scaleVal1, scaleVal2);
+            var scaleVal = Math.Min(widthScale, heightScale);
 
             //calulate adjusted width and height based on scaleValue
             var drawingWidth = doc.ViewBox.Width * scaleVal;

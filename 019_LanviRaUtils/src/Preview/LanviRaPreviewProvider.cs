@@ -952,29 +952,29 @@ namespace LanviRa.Utils.Preview
                     tabClasses.AddClass(attributeValues.itemClass);
                     html.Append("<div class=\"gx_usercontrol " + tabClasses.GetValueForWebFormProperty() + "\" data-gx-class=\"" + tabClasses.GetValueForWebFormProperty() + "\">");
                     html.Append("<ul class=\"nav nav-tabs\">");
-                    int index2 = 0;
+                    int tabPosition = 0;
                     // The XPath is relative to this tab, so only its own titles and panels are
                     // collected.
                     foreach (XmlNode tabProperty in node.SelectNodes("./container[starts-with(@containerId, 'title')]"))
                     {
                         // Only the first tab title and the first panel are marked active, so the
                         // preview shows the first page.
-                        string className = (index2 == 0) ? "active" : string.Empty;
+                        string className = (tabPosition == 0) ? "active" : string.Empty;
                         html.Append("<li class=\"" + className + "\">");
                         this.XmlFormToHtml(tabProperty.SelectSingleNode("./gxTextBlock"), variables, style, styleName, colorVariant, invisibleControlList, sampleWebPanel, html);
                         html.Append("</li>");
-                        index2++;
+                        tabPosition++;
                     }
                     html.Append("</ul>");
                     html.Append("<div class=\"tab-content\">");
-                    index2 = 0;
+                    tabPosition = 0;
                     foreach (XmlNode tagProperty in node.SelectNodes("./container[starts-with(@containerId, 'panel')]"))
                     {
-                        string className = "tab-pane" + ((index2 == 0) ? " active" : string.Empty);
+                        string className = "tab-pane" + ((tabPosition == 0) ? " active" : string.Empty);
                         html.Append("<div class=\"" + className + "\">");                        
                         this.XmlFormToHtml(tagProperty.SelectSingleNode("./div"), variables, style, styleName, colorVariant, invisibleControlList, sampleWebPanel, html);
                         html.Append("</div>");
-                        index2++;
+                        tabPosition++;
                     }
                     html.Append("</div>");
                     html.Append("</div>");
@@ -1364,16 +1364,16 @@ namespace LanviRa.Utils.Preview
                             string expression = this.CheckCaptionExpressionIsDynamicDescription(capDoc);
                             if (expression == null)
                             {
-                                XmlNode node1 = capDoc.SelectSingleNode("//Data");
-                                if (node1 != null)
+                                XmlNode captionDataNode = capDoc.SelectSingleNode("//Data");
+                                if (captionDataNode != null)
                                 {
-                                    if (node1.Value != null)
+                                    if (captionDataNode.Value != null)
                                     {
-                                        expression = node1.Value;
+                                        expression = captionDataNode.Value;
                                     }
-                                    else if (node1.FirstChild != null && node1.FirstChild.Value != null)
+                                    else if (captionDataNode.FirstChild != null && captionDataNode.FirstChild.Value != null)
                                     {
-                                        expression = node1.FirstChild.Value;
+                                        expression = captionDataNode.FirstChild.Value;
                                     }
                                 }
                             }

@@ -526,8 +526,8 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 					return webPanelDesignerSettings.LayoutWebPanel;
 
 				case Constants.LayoutType_Enum.WizardLayout:
-					WebPanelDesignerSettings webPanelDesignerSettings2 = WebPanelDesignerSettings.Get(layoutWebPanel.Model);
-					return webPanelDesignerSettings2.WizardMainLayoutWebPanel;
+					WebPanelDesignerSettings webPanelDesignerSettingsForWizard = WebPanelDesignerSettings.Get(layoutWebPanel.Model);
+					return webPanelDesignerSettingsForWizard.WizardMainLayoutWebPanel;
 
 				case Constants.LayoutType_Enum.Prompt:
 					RaltaVioSettings raltaVioSettings = RaltaVioSettings.Get(layoutWebPanel.Model);

@@ -384,12 +384,12 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 											// First() throws if an option value lacks a base color
 											// or color variant entry; every option value is
 											// expected to carry both.
-											var v1 = optionValue.OptionValues.First(o => o.Item1 == DesignSystemOptions.Definitions.BaseColor.OptionName).Item2;
-											var v2 = optionValue.OptionValues.First(o => o.Item1 == DesignSystemOptions.Definitions.ColorVariant.OptionName).Item2;
+											var baseColor = optionValue.OptionValues.First(o => o.Item1 == DesignSystemOptions.Definitions.BaseColor.OptionName).Item2;
+											var colorVariant = optionValue.OptionValues.First(o => o.Item1 == DesignSystemOptions.Definitions.ColorVariant.OptionName).Item2;
 											// GetColorState takes the variant first and then the
 											// base color, which is the reverse of the order read
 											// above.
-											p.UpdateDefault(optionValue.DesignSystemOptionValues, colorMap.GetColorState(v2, v1).SelectedHtmlColor);
+											p.UpdateDefault(optionValue.DesignSystemOptionValues, colorMap.GetColorState(colorVariant, baseColor).SelectedHtmlColor);
 										}
 
 									}
