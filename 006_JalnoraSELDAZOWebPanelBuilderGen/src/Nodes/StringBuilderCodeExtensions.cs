@@ -1,4 +1,4 @@
-// Written for the gap: no file declared the StringBuilder helpers AppendCmdLine/AppendLineFormat; their callers are the WebFormNode start-event and initialization code generators (WebFormNode_Events.cs, WebFormNode.2.10.cs).
+// Written for the gap: no file declared the StringBuilder helpers AppendCmdLine/AppendLineFormat; their callers are the WebFormNode start-event and initialization code generators (WebFormNode_Events.cs, WebFormNode.Initialization.cs).
 using System.Text;
 
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
