@@ -23,7 +23,7 @@ namespace GarmeLin.ValriRex
 	/// </summary>
 	public class ValriRexSettings : ISavePatternSettings , IValriRexSettingsElement
 	{
-		// Written for a gap: the settings elements (ValriRexSettings.2.cs) and the settings version adapter name their
+		// Written for a gap: the settings elements (ValriRexSettings.TemplateThemeGridLabels.cs) and the settings version adapter name their
 		// elements and attributes through these, which no file declared; the element names are the ones LoadFrom and
 		// SaveTo below use, the attribute names those of the properties they hold.
 		public const string ELEMENT_Template = "Template";
