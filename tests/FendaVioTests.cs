@@ -1,4 +1,4 @@
-// Part 010 (the menu pattern): left out of the test build until 010 builds (see tests/Tests.csproj).
+// Part 010 (the menu pattern).
 using System;
 using System.IO;
 using System.Linq;

@@ -136,8 +136,7 @@ namespace Tests
         public void SelectionSummary_OfFieldsBoundToNoGridField_DeclaresTheirEmptyVariables()
         {
             // Fields of a summary rendered through a layout, one for a slot that prefers no item, one for a slot the layout lacks:
-            // each declares the empty variable that the summary's load code clears and its layout's slot is mapped to (none
-            // was, and the missing slot threw).
+            // each declares the empty variable that the summary's load code clears and its layout's slot is mapped to.
             string variables = InStart(d => d.GenerateWithSummaryOfUnboundFields(true))[1];
             Assert.Contains(",EmptyVariable_SelectionSummaryField,EmptyVariable_SelectionSummaryField1", variables);
         }
@@ -166,7 +165,7 @@ namespace Tests
         [Fact]
         public void WizardNext_RaisesTheEventThatItsStepsHandle()
         {
-            // The wizard's next raises the global confirm event that each step's form handles (it raised another, so no step answered).
+            // The wizard's next raises the global confirm event that each step's form handles.
             string[] events = InStart(d => d.WizardNextAndStepConfirm());
             Assert.Equal(events[1] + "()", events[0]);
         }
@@ -175,7 +174,7 @@ namespace Tests
         public void ConditionalConfirm_OfAnActionAndOfAWizard_CallsItsRequiredConfirmSubroutine()
         {
             // An action and a wizard whose confirmation is conditional: each calls its own RequiredConfirm subroutine, which
-            // the save defines (generation stopped on the method it had not declared).
+            // the save defines.
             string[] events = InStart(d => d.GenerateWithConditionalConfirm());
             Assert.Contains("Do 'U_RequiredConfirm(Action)'", events[0]);
             Assert.Empty(CodeChecks.Undefined(events[0]));
@@ -194,7 +193,7 @@ namespace Tests
         [Fact]
         public void WizardStep_WithoutItsWebComponent_IsLoadedWithoutCreatingOne()
         {
-            // A step added before its web component is chosen: the wizard's load-step subroutine is generated (it threw),
+            // A step added before its web component is chosen: the wizard's load-step subroutine is generated,
             // the step's Case sets the buttons and creates no component.
             string loadStep = InStart(d => d.GenerateWizardLoadStep())[0];
             Assert.Matches(@"Case &WizardStep_\w+ = 1\s+Previous_\w+\.Visible = False", loadStep);
@@ -351,7 +350,7 @@ namespace Tests
         public void ImageAction_OfTheEnterEventType_IsBoundToEnter()
         {
             // An image action on the panel whose event type is Enter has no event of its own: its image raises Enter, as a
-            // button's does (it raised its own event, which is not generated).
+            // button's does.
             string form = InStart(d => d.GenerateImageActionOfTheEnterEventType())[0];
             Assert.Matches("<image controlName=\"Action\"[^>]*eventGX=\"Enter\"", form);
         }
@@ -360,7 +359,7 @@ namespace Tests
         public void AdvancedFilter_OfAVariableBasedOnNothing_IsGeneratedWithItsAddAndDeleteEvents()
         {
             // The advanced filter's variable stands for a variable of the panel (based on nothing): its row is emptied on
-            // add, on restoring a saved filter and on delete, as the grid's refresh empties it (generation threw).
+            // add, on restoring a saved filter and on delete, as the grid's refresh empties it.
             string events = InStart(d => d.GenerateAdvancedFilterOfAnUnbasedVariable())[0];
             Assert.Matches(@"Event 'E_AdvancedFilters_AddFilter'[^']*&Search_OptionalFilter1\.SetEmpty\(\)", events);
             Assert.Matches(@"Sub 'E_AdvancedFilters_AddSavedFilter'[^']*&Search_OptionalFilter1\.SetEmpty\(\)", events);
@@ -378,7 +377,7 @@ namespace Tests
         public void ActionGroup_WithoutActionsYet_IsGeneratedHiddenByItsVisibilitySubroutine()
         {
             // A group outside any grid (the start event initializes it) hides itself while none of its actions shows: with no
-            // actions yet its condition is False (generation threw on the start event, and the If had no condition).
+            // actions yet its condition is False.
             string events = InStart(d => d.GenerateActionGroupWithoutActions())[0];
             Assert.Matches(@"Sub 'UpdateVisibility_ActionGroup'\s+If False\s", events);
         }
@@ -386,11 +385,10 @@ namespace Tests
         [Fact]
         public void GridColumn_OnAnObjectDeletedSince_IsGenerated()
         {
-            // A column on an attribute deleted since takes the grid's attribute class (the save threw reading the deleted
-            // attribute's type for it).
+            // A column on an attribute deleted since takes the grid's attribute class.
             Assert.Contains("<item class=\"Attribute_Grid\"", InStart(d => d.GenerateGridColumnAfterDeleting("InvoiceDate", "InvoiceDate"))[0]);
             // A grid whose base transaction was deleted since has no description attribute to show at extra small widths, so its
-            // column hides there (the save threw reading the deleted transaction's structure for that default).
+            // column hides there.
             Assert.Matches("<item class=\"Attribute_Grid\" attribute=\"CustomerName\"[^>]* ColumnClass=\"LanviRaGridColumn InvisibleInExtraSmallColumn\"",
                 InStart(d => d.GenerateGridColumnAfterDeleting("CustomerName", "Customer"))[0]);
         }
@@ -416,7 +414,7 @@ namespace Tests
         {
             // A grid of variables whose rows are selected the current way: the single-selection action stops with a message
             // when no row or more than one is selected, and turns the grid's Reload off first, as the multiple-selection
-            // action does (it showed both messages with Reload left on).
+            // action does.
             string events = InStart(d => d.GenerateSingleSelectionActionOnAGridOfVariables())[0];
             Assert.Matches(@"Event 'E_Action'\s[^']*If &SelectedRows_Grid = 0\s+&Reload_Grid = False\s+LanviRaMsg", events);
             Assert.Matches(@"Event 'E_Action'\s[^']*If &SelectedRows_Grid > 1\s+&Reload_Grid = False\s+LanviRaMsg", events);
@@ -426,7 +424,7 @@ namespace Tests
         public void ConditionalConfirmAction_InAGridOfVariables_RunsItsEventOnTheFirstMatchingLineOnly()
         {
             // A row action confirmed on condition in a grid of variables: once confirmed, its row-position subroutine runs the
-            // event on the line whose key matches and leaves the loop, as with a base table (it ran it on every matching line).
+            // event on the line whose key matches and leaves the loop, as with a base table.
             string events = InStart(d => d.GenerateConditionalConfirmActionInAGridOfVariables())[0];
             Assert.Matches(@"Sub 'E_SetRowPosition\(Action\)'\s[^']*If &Code = &GridKey_Code\s+Do 'U_Action'\s+Exit\s+EndIf", events);
         }
@@ -435,7 +433,7 @@ namespace Tests
         public void GridWithExport_OnAConditionOfTwoTerms_ShowsItsButtonOnlyWhenAuthorized()
         {
             // The export button of a grid on a secured transaction shows when the security check and the whole export
-            // condition hold (without brackets, an Or in the condition let it show to whoever was not authorized).
+            // condition hold (the condition bracketed, so that an Or in it shows the button to no one who is not authorized).
             string events = InStart(d => d.GenerateWebPanel(export: true, exportCondition: "CustomerId > 0 Or CustomerName <> ''"))[1];
             Assert.Matches(@"If \S.* And \(CustomerId > 0 Or CustomerName <> ''\)\s+Export_Grid\.Visible = True", events);
         }
@@ -444,7 +442,7 @@ namespace Tests
         public void AdvancedFilterCombo_OnADataProviderNotChosenOrWithoutAnSDTOutput_IsSavedWithItsListRefreshed()
         {
             // A data-source combo among the advanced filters, its data provider not chosen yet or returning no SDT (the sample's):
-            // the save writes the row's refresh, which clears the list and keeps the value (it threw before).
+            // the save writes the row's refresh, which clears the list and keeps the value.
             foreach (string dataProvider in new[] { null, "CustomerData" })
                 Assert.Matches(@"&Search = &Search_OptionalFilter1\s+&Search_OptionalFilter1\.Clear\(\)\s+&Search_OptionalFilter1 = &Search",
                     InStart(d => d.GenerateAdvancedFilterComboOnADataProvider(dataProvider))[0]);
@@ -454,15 +452,14 @@ namespace Tests
         public void GridFilter_OnANumericRangeBySlider_OutsideTheSmoothUX_CallsOnlyDefinedSubroutines()
         {
             // The subroutine that keeps a slider's range within its bounds is written under the smooth UX alone, and so is
-            // its call (the refresh called it on every other panel too, where the events did not define it).
+            // its call.
             Assert.Empty(CodeChecks.Undefined(InStart(d => d.GenerateWithNumericRangeSliderFilter())[0]));
         }
 
         [Fact]
         public void MultipleSelection_OfDragAndDrop_IsSavedWithItsAddSubroutine_ItsKeyDropped_AndHiddenInTheSelectedGrid()
         {
-            // Its add and drop events call its add subroutine, which the save defines (it stopped on the method it had not
-            // declared); the drop takes the key as well as the column shown, as its body reads both; the selected grid of the
+            // Its add and drop events call its add subroutine, which the save defines; the drop takes the key as well as the column shown, as its body reads both; the selected grid of the
             // responsive form hides the key not marked to show there, as the classic form does.
             string[] parts = InStart(d => d.GenerateMultipleSelection(false));
             Assert.Contains("Sub 'U_AddMultipleSelection(MultipleSelection)'", parts[1]);
@@ -475,8 +472,7 @@ namespace Tests
         [Fact]
         public void MultipleSelection_WhoseAttributesComeBeforeItsGrid_IsSaved()
         {
-            // Its children are in no order: its grid, after its attributes, is still its source grid (the save took its first child
-            // for the grid, and failed).
+            // Its children are in no order: its grid, after its attributes, is still its source grid.
             string form = InStart(d => d.GenerateMultipleSelection(true))[0];
             Assert.Contains("ControlName=\"Attributes\"", form);
             Assert.Contains("<simplegrid controlName=\"SelectedGrid_MultipleSelection\"", form);
@@ -495,7 +491,7 @@ namespace Tests
         public void LayoutContentKeyVariable_LeftOut_ShowsTheLeftOutIcon_AndIsSavedUndeclared()
         {
             // The key variable a content on a transaction adds fills no slot: left out, the designer's tree shows its left-out icon,
-            // and it is not declared (the tree and the save's validation met its missing slot); the slot's variable is.
+            // and it is not declared; the slot's variable is.
             Assert.Equal("InvisibleVar", InStart(d => d.LeftOutKeyVariableOfALayoutContent(false))[0]);
             string[] variables = InStart(d => d.LeftOutKeyVariableOfALayoutContent(true));
             Assert.Contains("CustomerName", variables);
@@ -531,7 +527,7 @@ namespace Tests
         [Fact]
         public void UpdateRelatedPanels_OfAWebLayout_UpdatesItsContentBesideContentsWithoutALayout()
         {
-            // A web layout changed since its panel's content followed it; the panel also holds a content of a deleted layout and one of no layout yet (the command threw).
+            // A web layout changed since its panel's content followed it; the panel also holds a content of a deleted layout and one of no layout yet.
             int layout = File.ReadAllText(Path.Combine(StartDomain.HostDir, "sample.kb.xml")).Split(new[] { "<Object " }, StringSplitOptions.None).Length;
             const string Key = "a7e1c0de-0000-4000-8000-000000000011:";
             string Node(string type, string attributes, string children = "") => $"<Jalnora.SELDAZO.WebPanelBuilderGen.{type} {attributes}>{children}</Jalnora.SELDAZO.WebPanelBuilderGen.{type}>";
@@ -554,15 +550,15 @@ namespace Tests
         [Fact]
         public void LineSeparator_OfASmartphoneForm_TitlesItsControlWithItsWholeTitle()
         {
-            // A separator whose title holds quotes: its start code sets the title as one string (the quotes ended the string).
+            // A separator whose title holds quotes: its start code sets the title as one string.
             Assert.Contains(".Title = \"Say \" + '\"' + \"hi\" + '\"' + \"\"", InStart(d => d.GenerateSmartphoneLineSeparator("Say \"hi\""))[0]);
         }
 
         [Fact]
         public void QueryViewer_OfADeletedQuery_IsSavedWithItsTitlesWhole()
         {
-            // Its object deleted, the save leaves out its name (reading it failed), in the markup and in the responsive layout; titles
-            // and refresh group holding quotes and ampersands are escaped in the markup's attributes (they ended them).
+            // Its object deleted, the save leaves out its name, in the markup and in the responsive layout; titles
+            // and refresh group holding quotes and ampersands are escaped in the markup's attributes.
             string[] forms = InStart(d => d.GenerateQueryViewerOfADeletedQuery());
             Assert.Contains("XAxisTitle=\"Say &quot;hi&quot;\" YAxisTitle=\"Sales &amp; costs\" AutoRefreshGroup=\"A&amp;B\"", forms[0]);
             Assert.Contains("Object=", forms[0]);
@@ -574,7 +570,7 @@ namespace Tests
         [Fact]
         public void PopOver_WhoseArgumentsEndWithANewLine_LinksItsComponentWithTheseArgumentsAlone()
         {
-            // An argument a line, the last line ended as editors end it: its link takes no empty argument (it ended with a comma).
+            // An argument a line, the last line ended as editors end it: its link takes no empty argument.
             Assert.Contains("CustomerSelection.Link(A,B)", InStart(d => d.GeneratePopOver("A" + Environment.NewLine + "B" + Environment.NewLine))[0]);
         }
 
@@ -582,16 +578,15 @@ namespace Tests
         public void SDTVariable_WithControlInfo_WhoseClassWasCleared_IsSaved()
         {
             // A field of an attributes section on a business component, with control info and its class cleared (the class's list
-            // offers an empty first entry): the save writes it without a class (it threw reading the class it had not checked).
+            // offers an empty first entry): the save writes it without a class.
             Assert.Contains("<data class=\"\" attribute=\"&amp;Attributes_SDT\"", InStart(d => d.GenerateSDTVariableWithout("class"))[0]);
         }
 
         [Fact]
         public void SDTVariable_WithoutADescriptionClass_OrADeletedCategory_IsSaved()
         {
-            // A field of an attributes section whose description class was cleared is described (the save threw asking whether
-            // its class differs from the default); a dynamic combo box whose category attribute was deleted since declares its
-            // values without a category (the save threw reading the deleted category's name).
+            // A field of an attributes section whose description class was cleared is described; a dynamic combo box whose
+            // category attribute was deleted since declares its values without a category.
             Assert.Contains("<textblock controlName=\"TextBlock_var_SDTVariable\" class=\"K2BT_LabelLeft\" caption=\"Customer name\" />", InStart(d => d.GenerateSDTVariableWithout("description class"))[0]);
             Assert.EndsWith(",Attributes_SDT,SDTVariable_DynamicComboValues,SDTVariable_DynamicComboValue", InStart(d => d.GenerateSDTVariableWithout("category"))[1]);
         }
@@ -599,7 +594,7 @@ namespace Tests
         [Fact]
         public void SDTVariable_OfADeletedBusinessComponent_IsRefused()
         {
-            // Its save is refused with the error that says why (it threw reading the deleted structure's field type).
+            // Its save is refused with the error that says why.
             var refused = Assert.Throws<InvalidOperationException>(() => InStart(d => d.GenerateSDTVariableWithout("business component")));
             Assert.Contains("SDT Object does not exist in tree.", refused.Message);
         }
@@ -608,8 +603,7 @@ namespace Tests
         public void SDTVariable_OfASelectableGrid_OnAnItemRemovedSince_IsRefused()
         {
             // A column of a grid on a business component whose rows are selectable is saved with its row selection variable; on an
-            // attribute removed from the transaction since, the save is refused with the error that says why (it threw on the
-            // missing item's type, declaring the variable and writing the column).
+            // attribute removed from the transaction since, the save is refused with the error that says why.
             Assert.Contains("S_SDTVariable", InStart(d => d.GenerateSelectableGridOfAnSDTItem(false)));
             var refused = Assert.Throws<InvalidOperationException>(() => InStart(d => d.GenerateSelectableGridOfAnSDTItem(true)));
             Assert.Contains("SDT used by this variable does not contain element mentioned in this rule.", refused.Message);

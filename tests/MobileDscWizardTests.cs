@@ -75,8 +75,7 @@ namespace Tests
             public static void Answer(Form dialog) => MainProgramMobileMain.Drive(dialog, true);
         }
 
-        // The colors edited by hand stay when their page is shown again (it showed the scheme's colors again, and those
-        // were applied).
+        // The colors edited by hand stay when their page is shown again.
         [Fact]
         public void MobileDSC_ColorsPageShownAgain_KeepsTheEditedColors()
         {

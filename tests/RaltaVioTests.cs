@@ -102,8 +102,7 @@ namespace Tests
         }
 
         // Built for previous versions (not responsive) on the sample's PromptLayoutFlat, whose form has none of the sections the
-        // prompt's layout helper fills: 008's BaseObjectLayoutHelper reports the node it misses and the layout (it threw a
-        // FormatException, its message given fewer values than it took, which stopped the build).
+        // prompt's layout helper fills: 008's BaseObjectLayoutHelper reports the node it misses and the layout.
         [Fact]
         public void Build_OnALayoutWithoutItsSections_ReportsTheMissingNode()
         {
@@ -158,7 +157,7 @@ namespace Tests
     
         // The editor's commands on a grid attribute of the prompt: its order exists already, so adding one is disabled; adding
         // a filter for it adds a filter attribute based on it to the prompt's filter; beside a filter attribute whose attribute
-        // is not chosen yet, adding a filter stays enabled (its status query threw).
+        // is not chosen yet, adding a filter stays enabled.
         [Fact]
         public void EditorCommands_OnAGridAttribute_AddItsFilter()
         {

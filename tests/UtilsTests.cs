@@ -245,7 +245,7 @@ namespace Tests
             Assert.Equal(expected, CacheToFile.StyleImageNameFromFileName(model, inCache ? cacheDir + "\\" + relative : relative));
         }
 
-        // ---- issue 53: colours and recoloured images ----
+        // ---- colour maps and recoloured images ----
 
         [Theory]
         [InlineData(0x8F, "#8F8F8F")]
@@ -300,7 +300,7 @@ namespace Tests
             Assert.Contains("========== Outer failed ==========", lines);
         }
 
-        // ---- issue 53 ----
+        // ---- variables, expressions, files, sources, import, output capture and context ----
 
         [Fact]
         public void VariablesCopy_GivesTheTargetItsOwnVariable()

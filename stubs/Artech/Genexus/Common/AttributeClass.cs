@@ -10,7 +10,7 @@ namespace Artech.Genexus.Common
         Autonumber,
         SDTKeyField,
         SDTSimpleField,
-        // Added for part 011: media attributes.
+        // Media attributes (used by 011's code).
         Image,
         Video
     }

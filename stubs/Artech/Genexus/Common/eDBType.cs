@@ -74,7 +74,7 @@ namespace Artech.Genexus.Common
         STYPE_INTDATETIMEWITHMS = 64,
         STYPE_INTDATETIMEWITHNOMS = 65,
         UDT = 66,
-        // Named by part 009 (GarmeLin.GarroTix).
+        // Named in 009's code (GarmeLin.GarroTix).
         LONGVARCHAR_GX7 = 67,
         GX_BLOB_LONGVARCHAR = 68,
         INT64 = 69,
@@ -85,7 +85,7 @@ namespace Artech.Genexus.Common
         DATETIME_MS = 74,
         INT = 75,
         SHORTINTEGER = 76,
-        // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+        // Used by 012's code (GarmeLin.ValriRex).
         GX_NONE_NOGEN = 77
     }
 }

@@ -50,7 +50,7 @@ namespace Artech.Genexus.Common.Properties
             Read = 3,
             HIDDEN = 4,
             Counter = 5,
-            // Added for part 012 (GarmeLin.ValriRex), whose code uses these values.
+            // Used by 012's code (GarmeLin.ValriRex).
             SingleLineEdit = 6
         }
 
