@@ -230,7 +230,7 @@ namespace GarmeLin.ValriRex
 					if (e.Attributes.GetProperty(ElementRelativePositionProperty.Instance.Name).IsDefault)
 						continue;
 
-					output.Add(new OutputError(Messages.ElementRelativePositionUIHTmlWarning, MessageLevel.Warning, new PatternElementPosition(e), new UrlPosition(LanviRaPatternsConstants.WikiLinks.GetLinkForPageId(22347), Messages.MoreInformation)));
+					output.Add(new OutputError(Messages.ElementRelativePositionUIHTmlWarning, MessageLevel.Warning, new PatternElementPosition(e), new UrlPosition(LanviRaPatternsConstants.WikiLinks.GetLinkForPageId(LanviRaPatternsConstants.WikiLinks.ELEMENT_RELATIVE_POSITION_SAME_CELL_WARNING), Messages.MoreInformation)));
 				}
 			}
 		}

@@ -140,7 +140,7 @@ namespace SELDAZO.Packages.Editors.UI
 		{
 			// The literal "URL" in the template is replaced by the wiki link.
 			return System.IO.File.ReadAllText(PathHelper.StartupPath + "Packages\\LanviRa\\preview\\" + "nopreview.html")
-				.Replace("URL", LanviRaPatternsConstants.WikiLinks.GetLinkForPageId(22123));
+				.Replace("URL", LanviRaPatternsConstants.WikiLinks.GetLinkForPageId(LanviRaPatternsConstants.WikiLinks.SELECT_AN_OBJECT_TO_PREVIEW_PAGEID));
 		}
 
 		string GetPrevewCannotBeLoaded()

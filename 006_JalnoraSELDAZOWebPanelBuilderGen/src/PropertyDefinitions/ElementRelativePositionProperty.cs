@@ -90,7 +90,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.PropertyDefinitions
                         new IPosition[]
                             {
                                     new FormDesignerPosition(node),
-                                    new UrlPosition(LanviRaPatternsConstants.WikiLinks.GetLinkForPageId(22347), Messages.MoreInformation)
+                                    new UrlPosition(LanviRaPatternsConstants.WikiLinks.GetLinkForPageId(LanviRaPatternsConstants.WikiLinks.ELEMENT_RELATIVE_POSITION_SAME_CELL_WARNING), Messages.MoreInformation)
                             }));
             }
         }
