@@ -1,6 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Text;
+using System.Xml;
 using Artech.Architecture.Common.Descriptors;
 using Artech.Architecture.Common.Objects;
 using Artech.Common.Diagnostics;
@@ -145,6 +151,50 @@ namespace Tests
             panel.SetPropertyValue("LanviRa_LayoutType", type);
             Assert.Equal(eventsCodeVisible, panel.GetPropertyDefinition(PropertiesConstants.LayoutHasEventsCode).Resolvers.Visible.IsVisible(panel));
             Assert.Equal(gridSettingsVisible, panel.GetPropertyDefinition(PropertiesConstants.GridSettingsLayoutObject).Resolvers.Visible.IsVisible(panel));
+        }
+
+        // A grid of a layout and a business analysis view, no field list: the layout's container, which the
+        // switch events show and hide, is rendered among the secondary views.
+        [Fact]
+        public void GridWithoutFields_RendersTheLayoutContainerItsSwitchEventsName()
+        {
+            var layout = Fake.Of<IGridElementContent>(new() { ["GetCode"] = "Layout", ["GetContainerControlName"] = "LayoutContainer", ["GetControlsRelatedToGridView"] = new string[0] });
+            var analysis = Fake.Of<IGridElementContent>(new() { ["GetCode"] = "Analysis", ["GetContainerControlName"] = "AnalysisContainer", ["GetControlsRelatedToGridView"] = new string[0], ["WebComponentControlName"] = "AnalysisComponent" });
+            var grid = Fake.Of<IGrid>(new() { ["ControlName"] = "Grid1", ["LayoutContent"] = layout, ["BusinessAnalysisView"] = analysis });
+
+            var events = new StringBuilder();
+            Grid.AlternateGridViewsEvents(grid, "SelectedContentView", events);
+            Assert.Contains("LayoutContainer.Visible = True", events.ToString());
+            string views = Grid.AbstractBusinessAnalysisViewContent(grid, new XmlDocument()).OuterXml;
+            Assert.Contains("\"AnalysisContainer\"", views);
+            Assert.Contains("\"LayoutContainer\"", views);
+        }
+
+        // The query code's not-empty check is run again when the query chosen changes.
+        [Fact]
+        public void QueryCode_IsValidatedAgainWhenTheQueryChanges()
+        {
+            var valid = QueryCodeProperty.PropertyDefinition.Resolvers.Get<Artech.Common.Properties.IValidResolver>();
+            Assert.Equal(new[] { QueryObjectProperty.Instance.Name }, valid.GetDependencies());
+        }
+
+        // An object of any interface for the code under test: each member gives the value named for it, else its type's default.
+        class Fake : RealProxy, IRemotingTypeInfo
+        {
+            readonly Dictionary<string, object> m_values;
+            Fake(Type type, Dictionary<string, object> values) : base(type) { m_values = values; }
+            public static T Of<T>(Dictionary<string, object> values) => (T)new Fake(typeof(T), values).GetTransparentProxy();
+            public string TypeName { get; set; }
+            public bool CanCastTo(Type type, object o) => type.IsInterface;
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var method = (System.Reflection.MethodInfo)call.MethodBase;
+                string name = method.Name.StartsWith("get_") ? method.Name.Substring(4) : method.Name;
+                Type type = method.ReturnType;
+                object value = m_values.TryGetValue(name, out object v) ? v : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+            }
         }
     }
 }

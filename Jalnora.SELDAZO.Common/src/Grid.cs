@@ -72,8 +72,8 @@ namespace Jalnora.SELDAZO.Common
 		public static XmlNode AbstractBusinessAnalysisViewContent(IGrid grid, XmlDocument xmlDocumentForm)
 		{
 			StringBuilder sb;
-			// The layout view is only rendered alongside a field list, matching the condition used
-			// when collecting view options.
+			// The layout view is rendered whenever the container is, as the view options, toolbar
+			// and switch events name it with or without a field list.
 			if (grid.BusinessAnalysisView != null || (grid.StandardGridContent != null && grid.LayoutContent != null))
 			{
 				sb = new StringBuilder();
@@ -88,7 +88,7 @@ namespace Jalnora.SELDAZO.Common
 				}
 
 				// Layout content control
-				if (grid.StandardGridContent != null && grid.LayoutContent != null)
+				if (grid.LayoutContent != null)
 				{
 					sb.Append(WebLayoutHelper.BeginSectionItem());
 					sb.Append(GetLayoutViewHtml(grid.LayoutContent));

@@ -20,13 +20,13 @@ namespace Jalnora.SELDAZO.Common
 			ValidResolver = new NotEmptyStringPropertyValidResolver(dependencies);
 		}
 
-		public static QueryCodeProperty Instance { get; } = new QueryCodeProperty();
-
 		/// <summary>
-		/// This static field is initialized after Instance, so the constructor runs while it is
-		/// still null and the valid resolver receives null dependencies.
+		/// This static field is initialized before Instance, so the constructor's valid resolver
+		/// receives the query dependency.
 		/// </summary>
 		static string[] dependencies = new[] { QueryObjectProperty.Instance.Name };
+
+		public static QueryCodeProperty Instance { get; } = new QueryCodeProperty();
 		class LocalDefaultResolver : IDefaultResolver
 		{
 			public bool GetDefaultValue(IPropertyBag properties, out object value)

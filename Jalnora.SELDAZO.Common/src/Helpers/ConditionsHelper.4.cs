@@ -42,13 +42,13 @@ namespace Jalnora.SELDAZO.Common.Helpers
 
                     Variable variable = base.GetVariable(name);
 
-                    // Generic search and filter variables are typed as numeric, and this check
-                    // comes before the context variable lookup.
+                    // Generic search and filter variables are typed as text (VARCHAR, as they are
+                    // declared), and this check comes before the context variable lookup.
                     foreach (var varPrefix in GenericSearchFieldVariableNamePrefixes)
                     {
                         if (name.StartsWith(varPrefix, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            variable.Type = eDBType.NUMERIC;
+                            variable.Type = eDBType.VARCHAR;
                             return variable;
                         }
                     }

@@ -25,6 +25,8 @@ namespace Jalnora.SELDAZO.Common.PropertyDefinitions
         {
         }
 
+        public readonly static ActivityNameProperty Instance;
+
         static ActivityNameProperty()
         {
             // Runs once, before first use of the type, so Instance is set before any caller reads
