@@ -101,13 +101,13 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		{
 			// Re-entrancy guard: GenerateObjectContent also checks this flag, so generation
 			// triggered while resources are being imported returns early instead of recursing into
-			// another import. The flag is static, so it is shared by every part. If an import
-			// throws, the reset at the end is never reached and later imports and generations are
-			// skipped.
+			// another import. The flag is static, so it is shared by every part. It is reset in
+			// finally, so an import that throws does not skip later imports and generations.
 			if (_importingResources) return;
 			if (IsExternalPatternObject(part.Model)) return;
 			_importingResources = true;
-
+			try
+			{
 			part.GetGeneratorManager().ImportK2BResources(part);
 
 			// Resources whose role is CommonFunctionsAndSD are left out here; definitions with no
@@ -123,7 +123,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 				    continue;
 				part.GetGeneratorManager().ImportResources(part.Model, i);
 			}
-			_importingResources = false;
+			}
+			finally
+			{
+				_importingResources = false;
+			}
         }
 
 		public static void OnSaveKBObject(FormDesignerPart part, BaseCollection<Guid> importedWebPanels)

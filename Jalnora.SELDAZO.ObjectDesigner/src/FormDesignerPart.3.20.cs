@@ -86,12 +86,10 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             }
             catch(GxException) 
             {
-                // A GxException from eviction or the first delete leads to one more delete here
-                // and then a full recursive attempt, which evicts and deletes again.
+                // A GxException from eviction or the first delete leads to one more delete here.
                 objectToRemove.Delete();
                 // If Delete fails again, the exception escapes this retry; RemoveGeneratedObjects
                 // swallows it per object so the remaining objects are still processed.
-                RemoveGeneratedObject(part, objectToRemove);
             }
         }
 

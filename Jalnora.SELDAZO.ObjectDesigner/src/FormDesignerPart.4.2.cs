@@ -122,6 +122,15 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			doc.InnerXml = xml.ToString();
 			VirtualLayoutPart vLayout = sdp.Parts.Get<VirtualLayoutPart>();
 
+			OutputMessages messages = new OutputMessages();
+			// This check runs before the layout is written and saved. On failure the collection
+			// buffers are cleared before the exception propagates.
+			if (!((FormDesignerPart)part).KBObject.IsValidVersionToSave(messages))
+			{
+				((FormDesignerPart)part).ReleaseCollectControls();
+				throw new ValidationException(MsgList.K2BDESIGNER_INCOMPATIBLE_VERSION(((FormDesignerPart)part).KBObject.Name), messages);
+			}
+
 			SaveXml(vLayout.Source, doc, SerializationFormat.SDStructure);
 			((FormDesignerPart)part).KBObject.Save();
 
@@ -140,15 +149,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 					}
 					part2.GetPartMemento(true);
 				}
-			}
-
-			OutputMessages messages = new OutputMessages();
-			// This check runs after Save. On failure the collection buffers are cleared before the
-			// exception propagates.
-			if (!((FormDesignerPart)part).KBObject.IsValidVersionToSave(messages))
-			{
-				((FormDesignerPart)part).ReleaseCollectControls();
-				throw new ValidationException(MsgList.K2BDESIGNER_INCOMPATIBLE_VERSION(((FormDesignerPart)part).KBObject.Name), messages);
 			}
 		}
 

@@ -167,16 +167,16 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			// Root Element        
 			XmlElement FormDesignerData = (XmlElement)doc.AppendChild( doc.CreateElement( "FormDesignerData" ) );
 
-			SerializeDataTo( FormDesignerData, SerializationFormat.Internal );
-
-			// GeneratorManager is dereferenced here before the null check below. Serializing a
-			// part that has no generator therefore fails at this line.
-			FormDesignerData.SetAttribute(
-				"GeneratorId",
-				this.GeneratorManager.Guid.ToString( "D" ) );
-
+			// A part that has no generator stores the bare FormDesignerData element, which loads
+			// back with no generator.
 			if ( GeneratorManager != null )
 			{
+				SerializeDataTo( FormDesignerData, SerializationFormat.Internal );
+
+				FormDesignerData.SetAttribute(
+					"GeneratorId",
+					this.GeneratorManager.Guid.ToString( "D" ) );
+
 				FormDesignerData.SetAttribute(
 					"GeneratorVersion",
 					this.GetGeneratorManager().GetGeneratorVersion().ToString() );

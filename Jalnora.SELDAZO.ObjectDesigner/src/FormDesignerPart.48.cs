@@ -124,12 +124,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 		/// </summary>
 		public void ReleaseObject()
 		{
-			// Only a part that has an owner is marked dirty and loses its generator. The root node
-			// is always dropped.
-			if (GeneratorManagerGuid != null)
-			{
+			// Only a part that has an owner is marked dirty and loses its generator. The base
+			// release runs and the root node is dropped always.
 			base.ReleaseObject();
 
+			if (GeneratorManagerGuid != null)
+			{
 			this.SetDirty(Mode.Update);
 
 			GeneratorManagerGuid = null;
