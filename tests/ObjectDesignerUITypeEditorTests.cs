@@ -73,5 +73,15 @@ namespace Tests
             Assert.Throws<FormDesignerUIException>(() => Edit(item, null));
             Assert.Empty(Application.OpenForms.OfType<ResponsiveSizesEditorControl>());
         }
+
+        [Fact]
+        public void ConditionOfANode_ConvertsToTheSpecStringOfItsText()
+        {
+            // As the property grid shows a node's condition: its converter (002's) gives the trimmed text; no condition gives the default.
+            TypeConverter converter = TypeDescriptor.GetConverter(typeof(Jalnora.SELDAZO.ObjectDesigner.Types.ConditionType));
+            var condition = new Jalnora.SELDAZO.ObjectDesigner.Types.ConditionType(m_part.KBObject, " CustomerId > 0 ");
+            Assert.Equal("CustomerId > 0", Assert.IsType<SpecString>(converter.ConvertTo(condition, typeof(SpecString))).Value);
+            Assert.Same(SpecString.Default, converter.ConvertTo(null, typeof(SpecString)));
+        }
     }
 }

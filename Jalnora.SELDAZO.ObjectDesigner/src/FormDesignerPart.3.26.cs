@@ -234,9 +234,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner
             string prefix = KBObjectDesigner.GetPrefix();
 
             RulesPart rulesPart = formDesignerPart.KBObject.Parts.Get<RulesPart>();
-            // Rules are always cleared first, so with no prefix the part ends up empty and earlier
-            // staging rules are removed.
-            rulesPart.Source = string.Empty;
 
             if (string.IsNullOrEmpty(prefix))
                 return;

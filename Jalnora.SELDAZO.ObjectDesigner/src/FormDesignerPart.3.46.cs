@@ -198,7 +198,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner
         {
             string variablesRules = null;
             RulesPart rulesPart = formDesignerPart.KBObject.Parts.Get<RulesPart>();
-            string lastGeneratedRules = rulesPart.Source;
+            string lastGeneratedRules = ((BaseDesignerRootNode)formDesignerPart.RootElement).LastGeneratedRules();
             string currentRules = null;
             bool isComplexPanel = (formDesignerPart.KBObject is WebPanel || formDesignerPart.KBObject is GarmeLin.WorkWithDevices.Objects.SDPanel);
             if (isComplexPanel)

@@ -54,11 +54,11 @@ namespace Jalnora.SELDAZO.ObjectDesigner
 			lastEvents = ((BaseDesignerRootNode)((FormDesignerPart)part).RootElement).LastGeneratedEvents();
 
 			((FormDesignerPart)part).StartCollectControls();
-			// Rules are serialised between StartCollectControls and EndCollectControls because
+			// The layout is generated between StartCollectControls and EndCollectControls because
 			// BeforeReturnGetControlNameFromId records control names only while
-			// _insideWebFormGenerator is true; serialising outside this window would leave the
+			// _insideWebFormGenerator is true; generating it outside this window would leave the
 			// control collections empty.
-			string layout = ((ISDRootLayoutGenerator)((FormDesignerPart)part).RootElement).SerializeRules();
+			string layout = ((ISDRootLayoutGenerator)((FormDesignerPart)part).RootElement).GetLayout();
 			((FormDesignerPart)part).EndCollectControls();
 
 			BaseCollection<CodeFragment> codeFragments;

@@ -296,11 +296,6 @@ namespace Jalnora.SELDAZO.ObjectDesigner
                                         preMethodCode += Resources.LIGHTMODAL + ";" + this.GetSourceCode().EndOfLine;
                                     }
                                 }
-                                // The header is handled completely on this line, so methodStarted
-                                // is reset at once. The flag set just above is therefore never
-                                // still true on the next line, and closing-brace handling never
-                                // runs.
-                                methodStarted = false;
                             }
                         }
                         else if (methodStarted)

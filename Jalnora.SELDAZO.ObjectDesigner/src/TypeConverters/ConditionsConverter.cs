@@ -102,7 +102,7 @@ namespace Jalnora.SELDAZO.ObjectDesigner.TypeConverters
             {
                 if (value == null)
                     return SpecString.Default;
-                return convertedValue;
+                return new SpecString(parseable.Data?.Trim());
             }
             throw new GxException(Messages.FormatECannotConvertTypeToType(value.GetType().Name, destinationType.Name));
 
