@@ -141,6 +141,19 @@ namespace Tests
             Assert.False(outliner.IsSelected(items[0]));
         }
 
+        // A node moved under another parent shows in the outliner under that parent, not under the old one.
+        [Fact]
+        public void Outliner_ShowsAMovedNodeUnderItsNewParent()
+        {
+            Exec(DesignerKeys.AddTreeNode, typeof(TestItemNode), Root);
+            Exec(DesignerKeys.AddTreeNode, typeof(TestItemNode), Root);
+            Exec(DesignerKeys.ChangeParent, Root.Children[2], Root.Children[1]);
+
+            IOutlinerItem[] items = m_editor.OutlinerSelectionResolver.SelectionRoot.Children;
+            Assert.Equal(new[] { "Header", "Item" }, items.Select(i => i.Text).ToArray());
+            Assert.Equal(new[] { "Item" }, items[1].Children.Select(i => i.Text).ToArray());
+        }
+
         // The object a node generated opens from the node selected in the tree; before the node holds it, the command is off.
         [Fact]
         public void OpenGeneratedObject_OpensWhatTheSelectedNodeGenerated()

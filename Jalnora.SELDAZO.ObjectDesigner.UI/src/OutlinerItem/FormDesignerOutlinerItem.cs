@@ -55,13 +55,17 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem
 		}
 
 		/// <summary>
-		/// This runs on the moved node's own item and uses the parent from before the move. The new
-		/// item is therefore inserted into that old parent's list at the node's new index.
+		/// This runs on the moved node's own item. The new item is inserted, at the node's new
+		/// index, into the list of the new parent's item, found from the root of the mirror.
 		/// </summary>
 		private void DataNode_AfterParentChange(object sender, OnParentChangeArgs e)
 		{
 			//Insert new DataNode
-            this.Parent._outlinerItems.Insert(e.Node.Index, new FormDesignerOutlinerItem(e.Node, _editor, this.Parent));
+			FormDesignerOutlinerItem newParent = this.Parent;
+			while (newParent.Parent != null)
+				newParent = newParent.Parent;
+			newParent = newParent.Find(e.NewParentNode);
+            newParent._outlinerItems.Insert(e.Node.Index, new FormDesignerOutlinerItem(e.Node, _editor, newParent));
             Detach();
 
             e.Node.Attributes.ResetProperty("OnParentChange");
@@ -111,6 +115,19 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem
 		internal BaseDesignerNode DataNode
 		{
 			get { return _dataNode; }
+		}
+
+		private FormDesignerOutlinerItem Find(BaseDesignerNode node)
+		{
+			if (_dataNode == node)
+				return this;
+			foreach (FormDesignerOutlinerItem child in _outlinerItems)
+			{
+				FormDesignerOutlinerItem found = child.Find(node);
+				if (found != null)
+					return found;
+			}
+			return null;
 		}
 
 		private void Detach()

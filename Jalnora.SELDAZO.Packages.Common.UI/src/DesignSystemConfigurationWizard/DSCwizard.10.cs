@@ -63,10 +63,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
         #region "Color Scheme Colors Button Event Handlers"
         private void RestoreColorsDefaultsCtl_Click(object sender, EventArgs e)
         {
-            // Rebuilds the map keyed by each color's Target, so every entry is re-keyed to its
-            // default name; the grid is then reloaded and the preview redrawn. If two colors share
-            // a Target, ToDictionary throws.
-            WizardResult.SelectedColorSchemeColors = WizardResult.SelectedColorSchemeColors.Select(Color => Color.Value).ToDictionary(HtmlColorMapInterface => HtmlColorMapInterface.Target);
+            // Rebuilds the map with each color's selection set back to the default it was built
+            // with (GetColorMap); the grid is then reloaded and the preview redrawn.
+            WizardResult.SelectedColorSchemeColors = WizardResult.SelectedColorSchemeColors.ToDictionary(Color => Color.Key, Color => new HtmlColorMap(Color.Value.Name, Color.Value.DefaultHtmlColor, Color.Value.StoredHtmlColor, Color.Value.DefaultHtmlColor));
             this.ColorSchemeColorsList_Reload();
             this.RefreshThemeColorsPreview();
         }

@@ -45,12 +45,12 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 		private NumericUpDown CreateSizeControl(CSS cSS, SizableItem item, SizeCfgProperty sizeCfgProperty)
 		{
 			NumericUpDown numberCtl = new NumericUpDown();
-			// Value is set before Minimum and Maximum, so it must already lie within
-			// NumericUpDown's default range of 0 to 100 or the setter throws.
+			// Maximum is raised before Value is set, so a stored size up to 9999 fits; Value is set
+			// before Minimum, so it must not be negative or the setter throws.
+			numberCtl.Maximum = 9999;
 			numberCtl.Value = sizeCfgProperty.DecimalValue;
 			// A MinSize of zero or below falls back to 0, so sizes are never negative.
 			numberCtl.Minimum = item.MinSize > 0 ? item.MinSize : 0;
-			numberCtl.Maximum = 9999;
 			numberCtl.Dock = DockStyle.Fill;
 			// Wide enough for four digits plus the spin buttons, matching the Maximum of 9999.
 			numberCtl.Width = GetTextWidth("9999", numberCtl.Font) + SystemInformation.VerticalScrollBarWidth;

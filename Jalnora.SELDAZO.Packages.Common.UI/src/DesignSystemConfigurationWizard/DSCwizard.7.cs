@@ -50,8 +50,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
             }
 
             // First throws if no layout in the selected set has this name, so the selector items
-            // must match the WebLayouts names of the current set. After SelectedLayout_Changed
-            // clears that list, this lookup fails until it is filled again.
+            // must match the WebLayouts names of the current set.
             Jalnora.SELDAZO.Common.DesignSystemCfg.WebLayout LayoutToDisplay = WizardResult.SelectedWebLayoutSet.Value.WebLayouts.First(L => L.Name == (string)previewSelector.SelectedItem);
             PagePreviewProvider.SetLayout(LayoutToDisplay.GetTabsContainer(UIServices.KB.CurrentModel));
             PagePreviewProvider.SetLayoutName(LayoutToDisplay.GetRelativeName(UIServices.KB.CurrentModel));
@@ -79,9 +78,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DesignSystemConfigurationWizard
 			if (!WizardResult.SelectedWebLayoutSet.IsModified)
 				return false;
 
-			// A newly chosen layout set starts with an empty WebLayouts list. Layouts of the
-			// previous choice must not carry over.
-			WizardResult.SelectedWebLayoutSet.Value.WebLayouts.Clear();
+			// The preview selectors are rebuilt from the newly chosen set's layouts, so the
+			// previous choice's previews do not carry over.
+			InitializePreviewSelectors();
 			return true;
 		}
 
