@@ -128,4 +128,29 @@ namespace Tests
             Assert.True(output.Contains("Page Headers and footers\nPage Options") && output.Contains("Finished OK, done"), output);
         }
     }
+
+    // The sizes pages' script: the items-changed event, given a font item, fills each of the font's hidden fields from
+    // the font's own property of that name (the text transform field from the text transform, not the weight).
+    public class DscWizardSpacingScriptTests
+    {
+        public static class ReadSpacingScript
+        {
+            public static void Answer(Form dialog)
+            {
+                Container wizard = ContainerOf(dialog);
+                Js(wizard.Pages[0], "ClickTheme", 1);
+                var page = wizard.Pages.First(p => p.GetType().BaseType.Name == "SpacingPage");
+                foreach (Match field in Regex.Matches(page.Html, @"\+ (\w+)_SUFFIX\)\.value = element\.font\.(\w+)\.value"))
+                    Console.WriteLine("Font field " + field.Groups[1].Value + " <- " + field.Groups[2].Value);
+                dialog.DialogResult = DialogResult.Cancel;
+            }
+        }
+
+        [Fact]
+        public void FontItemChanged_FillsEachFieldFromItsOwnProperty()
+        {
+            string output = StartDomain.Run(typeof(ReadSpacingScript), "", out _, "command", "ChangeInteraction");
+            Assert.True(output.Contains("Font field WEIGHT <- weight") && output.Contains("Font field TT <- textTransform"), output);
+        }
+    }
 }

@@ -37,6 +37,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
         public const string SizePty = "size";
         public const string StylePty = "style";
         public const string WeightPty = "weight";
+        public const string TextTransformPty = "textTransform";
 
         public SpacingPageHtml(SpacingPage spacingPage)
         {
@@ -212,7 +213,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.DscHtmlWizard
             Write(" + TT_SUFFIX).value = element.");
             WriteValue(FontPty);
             Write(".");
-            WriteValue(WeightPty);
+            WriteValue(TextTransformPty);
             Write(".");
             WriteValue(ValuePty);
             Write(";\r\n\t\t\t\t\tcsharp.javascriptErrorMessage('Font property '+element.");
