@@ -56,15 +56,12 @@ namespace Jalnora.SELDAZO.ObjectDesigner.UI.OutlinerItem
 
 		/// <summary>
 		/// This runs on the moved node's own item. The new item is inserted, at the node's new
-		/// index, into the list of the new parent's item, found from the root of the mirror.
+		/// index, into the list of the new parent's item, found from the outliner's root item.
 		/// </summary>
 		private void DataNode_AfterParentChange(object sender, OnParentChangeArgs e)
 		{
 			//Insert new DataNode
-			FormDesignerOutlinerItem newParent = this.Parent;
-			while (newParent.Parent != null)
-				newParent = newParent.Parent;
-			newParent = newParent.Find(e.NewParentNode);
+			FormDesignerOutlinerItem newParent = ((FormDesignerOutlinerItem)_editor.OutlinerSelectionResolver.SelectionRoot).Find(e.NewParentNode);
             newParent._outlinerItems.Insert(e.Node.Index, new FormDesignerOutlinerItem(e.Node, _editor, newParent));
             Detach();
 
