@@ -58,7 +58,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
         public string GetObjectName()
         {
-            return _gridNode.GeneratedExportObjectName;
+            return _exportObject.GeneratedObjectName;
         }
 
         public Guid GetObjectClass()

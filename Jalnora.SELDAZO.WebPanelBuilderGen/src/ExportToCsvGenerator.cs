@@ -55,7 +55,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
         public override bool ShouldBeGenerated
         {
-            get { return GridNode.ExportToCsv; }
+            get { return GridNode.ExportToCsv && GridNode.IsExportSupported(); }
         }
 
         public override string ControlId

@@ -22,7 +22,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 		/// </summary>
 		public override IEnumerable<IObjectGenerator> GetGeneratedObjects()
 		{
-			yield return new ImportExportProcedureGenerator(ImportFromCsv, ReportTypes.CSV.ToString(), this);
+			yield return new ImportExportProcedureGenerator(ImportFromCsv, ReportTypes.ImportFromCsv.ToString(), this);
 			yield return new ImportExportProcedureGenerator(ImportFromCsvPreview, "ImportFromCSVPreview", this);
 			yield return ImportFromCsvPreviewPanelGenerator;
 		}
@@ -30,7 +30,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen
 
 		public override ReportTypes Id
 		{
-			get { return ReportTypes.CSV; }
+			get { return ReportTypes.ImportFromCsv; }
 		}
 
 		public override string GetObjectName()
