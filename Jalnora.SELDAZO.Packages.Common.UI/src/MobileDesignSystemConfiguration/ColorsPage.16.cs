@@ -102,6 +102,9 @@ namespace Jalnora.SELDAZO.Packages.Common.UI.MobileDesignSystemConfiguration
                 // options never point at an unknown scheme.
                 if (MobileDSCController.GetColorSchemes(this.ColorsPage.ThemeName).Find(x => x.Name == colorSchemeName) == null)
                     return;
+                // The new scheme's colors replace the selection before SetColorScheme reads it.
+                this.ColorsPage.Result.ColorSchemeName = colorSchemeName;
+                this.ColorsPage.Result.SetColorsFromScheme();
                 this.SetColorScheme(colorSchemeName);
             }
 
