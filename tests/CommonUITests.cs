@@ -241,4 +241,30 @@ namespace Tests
             }
         }
     }
+
+    // The design system's layouts kept in the designers' settings (018's PropertyHelpers, as its wizard's state and
+    // changes store them).
+    public class DesignSystemLayoutSettingsTests
+    {
+        // A web panel of the web panel designer's layout kind, stored as the design system's layout, is the one read back.
+        [Fact]
+        public void MasterPageLayout_StoredInTheDesignerSettings_IsReadBack()
+        {
+            Assert.Contains("stored True, read back MasterLayout", StartDomain.Run(null, "", typeof(MasterPageLayoutStored), out _));
+        }
+
+        public static class MasterPageLayoutStored
+        {
+            public static string Run()
+            {
+                KBModel model = UIServices.KB.CurrentModel;
+                var layout = (Artech.Genexus.Common.Objects.WebPanel)KBObject.Create(model, Artech.Architecture.Common.Descriptors.KBObjectDescriptor.Get<Artech.Genexus.Common.Objects.WebPanel>().Id);
+                layout.Name = "MasterLayout";
+                layout.SetPropertyValue("LanviRa_LayoutType", LanviRa.Utils.Constants.LayoutType_Enum.WebPanelDesigner);
+                layout.Save();
+                bool stored = LanviRa.KBUtilities.DesignSystemConfiguration.PropertyHelpers.SetLayoutPropertyValue(layout);
+                return $"stored {stored}, read back {LanviRa.KBUtilities.DesignSystemConfiguration.PropertyHelpers.GetLayoutPropertyValue(layout)?.Name}";
+            }
+        }
+    }
 }

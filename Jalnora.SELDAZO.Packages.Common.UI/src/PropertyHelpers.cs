@@ -51,7 +51,7 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
                 case LayoutType_Enum.PromptLayout:
                     return RaltaVioSettings.Instance.Layout.ResponsivePromptLayout;
                 case LayoutType_Enum.MasterPageLayout:
-                    return WebPanelDesignerSettings.Instance.LayoutWebPanel;
+                    return WebPanelDesignerSettings.Instance.ResponsiveLayoutObject?.GetKBObject(layoutWebPanel.Model) as WebPanel;
                 case LayoutType_Enum.VerticalTabsLayout:
                     return WebPanelDesignerSettings.Instance.WizardMainLayoutWebPanel;
                 // Kinds with no slot produce a warning and null, so callers must handle a null
@@ -133,8 +133,8 @@ namespace Jalnora.SELDAZO.Packages.Common.UI
                 case LayoutType_Enum.MasterPageLayout:
                     {
                         // This kind stores a KBObjectReference built from the screen in
-                        // ResponsiveLayoutObject, while the getter reads LayoutWebPanel. The
-                        // comparison is made against a newly built reference.
+                        // ResponsiveLayoutObject, which the getter reads back. The comparison is
+                        // made against a newly built reference.
                         ret = WebPanelDesignerSettings.Instance.ResponsiveLayoutObject != new KBObjectReference(layoutWebPanel);
                         WebPanelDesignerSettings.Instance.ResponsiveLayoutObject = new KBObjectReference(layoutWebPanel);
                     }

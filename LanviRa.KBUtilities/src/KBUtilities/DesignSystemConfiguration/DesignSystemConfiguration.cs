@@ -523,7 +523,7 @@ namespace LanviRa.KBUtilities.DesignSystemConfiguration
 
 				case Constants.LayoutType_Enum.WebPanelDesigner:
 					WebPanelDesignerSettings webPanelDesignerSettings = WebPanelDesignerSettings.Get(layoutWebPanel.Model);
-					return webPanelDesignerSettings.LayoutWebPanel;
+					return webPanelDesignerSettings.ResponsiveLayoutObject?.GetKBObject(layoutWebPanel.Model) as WebPanel;
 
 				case Constants.LayoutType_Enum.WizardLayout:
 					WebPanelDesignerSettings webPanelDesignerSettingsForWizard = WebPanelDesignerSettings.Get(layoutWebPanel.Model);
