@@ -156,19 +156,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					|| ControlType == LanviRaControlType_Enum.TreeView
 					|| (ControlType == LanviRaControlType_Enum.EditBox && InputType == ATT.InputType_Enum.Descriptions)))
 			{
-				KBObjectReference dataProviderReference = DataProvider;
+				// A reference to another object type or to a deleted object resolves to null and
+				// is reported as a missing data provider.
+				Artech.Genexus.Common.Objects.DataProvider dataProvider = DataProvider?.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.DataProvider;
 
-				if (dataProviderReference == null)
+				if (dataProvider == null)
 				{
 					output.Add(new OutputError(Messages.DataProviderPropertyCannotBeEmpty, MessageLevel.Error, new IPosition[] { new FormDesignerPosition(this) }));
 					bOk = false;
 				}
 				else
 				{
-					// The reference is assumed to resolve to a DataProvider. A reference to
-					// another object type or a deleted object gives null, and the next line would
-					// then throw.
-					Artech.Genexus.Common.Objects.DataProvider dataProvider = dataProviderReference.GetKBObject(FormDesignerPart.Model) as Artech.Genexus.Common.Objects.DataProvider;
 					// This reads the provider's output SDT through its "OutputSDT" property, and
 					// it may be null when that type cannot be found.
 					SDT dataProviderSDT = dataProvider.GetPropertyValue<KBObjectReference>("OutputSDT").GetKBObject(dataProvider.Model) as SDT;

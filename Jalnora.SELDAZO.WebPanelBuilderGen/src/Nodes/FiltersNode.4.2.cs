@@ -113,13 +113,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 if (!this.ShouldIncludeGenericFilter() || attributesListWithRegularFilter.Count > 0)
                 {
                     AddStringSearchDomainInitializationCode(sbStart, attributesListWithRegularFilter);
-                    // Each variable gets its domain-filter initialization first and its default
-                    // value second. This order is kept for every variable.
+                    // Each variable gets only its domain-filter initialization here: its default
+                    // value was assigned before the state was loaded, and assigning it again would
+                    // overwrite the restored value.
                     foreach (var var in SelectElements<VariableNode>(".//Variable"))
                     {
                         AppendDomainFilterAttributeInitializationCode(var, sbStart);
-
-                        AppendLocalVariableDefaultValueAssignment(var, sbStart);
                     }
                 }
                 else

@@ -301,10 +301,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// filters.
 				if (grid1Filters == null)
 					return;
-				MethodDefAttribute method = GetType().GetCustomAttribute<MethodDefAttribute>();
+				MethodDefAttribute method = GetType().GetCustomAttributes<MethodDefAttribute>().First(m => m.InternalId == "GridSearch");
 				NodeDefinitionAttribute nodeDefinition = GetType().GetCustomAttribute<NodeDefinitionAttribute>();
-				// The method name comes from this class's MethodDef attribute template, with the
-				// parent token replaced by the grid's internal name.
+				// The method name comes from the template of this class's GridSearch MethodDef, with
+				// the parent token replaced by the grid's internal name.
 				string methodName = method.DefaultName.Replace(Constants.ParentInternalNameToken, baseGridNode.InternalName);
 				string fullQualifiedMethodName = $"{nodeDefinition.DefaultName}.{methodName}";
 				methodsGenerator.CallMethod(baseGridNode, fullQualifiedMethodName, "Search", UDMHelper.GetResultParameter("Boolean"));
