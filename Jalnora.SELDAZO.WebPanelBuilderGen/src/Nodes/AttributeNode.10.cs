@@ -70,11 +70,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
     public partial class AttributeNode : BaseDesignerNode, IElementRelativePosition, IWebFormGenerator, IAbstractWebFormGenerator, INodeIsVisibleProperty, IGridAttributeNode, IGridItem, IGetAvailableConditionalColumnClasses, IVariablesGenerator, INodeGetDefaultValue, IDataItem, ICustomizableColumn, IStandardGridDataColumn, IStandardGridColumn
     {
         /// <summary>
-        /// Passes the parent both as the parent node and, cast, as the owning FormDesignerPart. The
-        /// cast throws InvalidCastException when the parent is not a FormDesignerPart.
+        /// Passes the parent as the parent node and the parent's FormDesignerPart as the owning
+        /// part.
         /// </summary>
         public AttributeNode(BaseDesignerNode parentNode)
-            : this(parentNode, (FormDesignerPart)parentNode)
+            : this(parentNode, parentNode.FormDesignerPart)
         {
         }
 

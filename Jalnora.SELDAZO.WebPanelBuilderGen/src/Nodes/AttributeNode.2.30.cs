@@ -214,14 +214,10 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			get
             {
-				// GetFirstAttribute() is spliced into the text that is then used as a format
-				// string.
+				// GetFirstAttribute() is spliced into the text block's control name.
 				string attTextBlock = string.Format("TextBlock_att_{0}", this.GetFirstAttribute());
 				string withThemeString = string.Format("{0}", (this.DescriptionTheme != null) ? this.DescriptionTheme.ToString() : string.Empty);
-				// attTextBlock is the format string here, so {0} takes the theme and {1} the
-				// description; a placeholder of another index, or a brace in the attribute name,
-				// makes string.Format throw.
-				return string.Format(attTextBlock, withThemeString, this.Description);
+				return Artech.Genexus.Common.Helpers.WebForm.TextBlock(attTextBlock, withThemeString, this.Description);
             }
 		}
 
