@@ -14,6 +14,7 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.ObjectDesigner;
 using Jalnora.SELDAZO.ObjectDesigner.UDM;
 using Xunit;
+using Web = Jalnora.SELDAZO.WebPanelBuilderGen.Nodes;
 using static Tests.WizardPages;
 
 namespace Tests
@@ -343,6 +344,48 @@ namespace Tests
             string output = StartDomain.Run(null, CustomerGrid, typeof(ReadGridProperties), out string _);
 
             Assert.Contains("ExportToCsvGeneratedObjectName=,", output);
+        }
+    }
+
+    // The web panel designer's save of the sample's panel, run in the start as its knowledge base closes.
+    public class WebPanelAdvancedFiltersUITests
+    {
+        // The CustomerList panel, of the smooth UX, with a grid of Customer whose advanced filter Search is a data-source combo
+        // whose items are the attributes CustomerId and CustomerName, saved by the designer's save: its events.
+        public static class SaveAdvancedFilterComboOnAttributes
+        {
+            static string events;
+
+            public static void BeforeStart() => LanviRa.Utils.Context.Closed += model =>
+            {
+                var panel = (Artech.Genexus.Common.Objects.WebPanel)model.Objects.GetByName("CustomerList").First();
+                FormDesignerPart part = panel.Parts.Get<FormDesignerPart>();
+                Func<BaseDesignerNode, Type, BaseDesignerNode> add = (parent, type) => part.GeneratorManager.CreateNode(parent, type, true, out int _);
+                part.RootElement.Attributes.SetPropertyValue("WebUX", "SMOOTH");
+                var grid = (Web.GridNode)add(part.RootElement, typeof(Web.GridNode));
+                grid.BaseTrn = new Artech.Architecture.Common.Objects.KBObjectReference(model.Objects.GetByName("Customer").First());
+                BaseDesignerNode search = add(add(add(grid, typeof(Web.FiltersNode)), typeof(Web.AdvancedFilters)), typeof(Web.VariableNode));
+                search.InternalName = "Search";
+                var combo = (Web.ControlInfoNode)add(search, typeof(Web.ControlInfoNode));
+                combo.ControlType = Jalnora.SELDAZO.Common.Types.LanviRaControlType_Enum.DataSourceComboBox;
+                combo.DataSourceFrom = Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum.Attributes;
+                combo.ItemValues = new Jalnora.SELDAZO.Common.Types.BasedOnReference(model.Objects.GetByName("CustomerId").First().Key);
+                combo.ItemDescriptions = new Jalnora.SELDAZO.Common.Types.BasedOnReference(model.Objects.GetByName("CustomerName").First().Key);
+                FormDesignerPart.GenerateObjectContent(part);
+                events = panel.Events.Source;
+            };
+
+            public static string Run() => events;
+        }
+
+        [Fact]
+        public void AdvancedFilterCombo_OnAttributes_IsSavedWithItsListRefilledFromThem()
+        {
+            // The start run in a domain not named as the IDE, so the save runs just behind the licence check that refuses it there.
+            string output = StartDomain.RunIn("Start", null, "", typeof(SaveAdvancedFilterComboOnAttributes), out string _);
+
+            // The row's combo, once cleared, is filled again by a For Each over the item attributes.
+            Assert.Matches(@"&Search_OptionalFilter1\.Clear\(\)\s[^']*?For Each\s+(order CustomerName\s+)?&Search_OptionalFilter1\.AddItem\(CustomerId,CustomerName(\.ToString\(\))?\)\s+EndFor", output);
         }
     }
 }

@@ -468,7 +468,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             ControlDataSourceFrom_Enum dataSource = cinode.DataSourceFrom;
 
-            if (dataSource == ControlDataSourceFrom_Enum.Attribute)
+            if (dataSource == ControlDataSourceFrom_Enum.Attributes)
             {
                 Jalnora.Genexus.Common.Objects.Attribute itemValue = cinode.ItemValues.GetTypedObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
                 Jalnora.Genexus.Common.Objects.Attribute itemDescription = cinode.ItemDescriptions.GetTypedObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;

@@ -402,9 +402,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				sb.AppendLine("&" + filterVariable + ".AddItem(nullvalue(&" + filterVariable + "), \"" + control.EmptyItemText + "\")");
 			}
 			ControlDataSourceFrom_Enum from = control.DataSourceFrom;
-			if (from == ControlDataSourceFrom_Enum.ItemsList)
+			if (from == ControlDataSourceFrom_Enum.Attributes)
 			{
-				// For an items list, the item descriptions attribute is used both to sort and to
+				// For an attributes source, the item descriptions attribute is used both to sort and to
 				// supply the description text. If the description is not a string type, it is
 				// converted with ToString().
 				Jalnora.Genexus.Common.Objects.Attribute value = control.ItemValues.GetTypedObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;

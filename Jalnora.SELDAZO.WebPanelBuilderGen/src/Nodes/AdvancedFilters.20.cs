@@ -458,7 +458,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
                 Jalnora.SELDAZO.Common.ControlDataSourceFrom_Enum dataSource = controlInfo.DataSourceFrom;
 	
-                if (dataSource == Jalnora.SELDAZO.Common.ControlDataSourceFrom_Enum.QueryField)
+                if (dataSource == Jalnora.SELDAZO.Common.ControlDataSourceFrom_Enum.Attributes)
                 {
                     Jalnora.Genexus.Common.Objects.Attribute stringItemValueDataSource = controlInfo.ItemValues.GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
                     Jalnora.Genexus.Common.Objects.Attribute stringItemDescriptionDataSource = controlInfo.ItemDescriptions.GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;

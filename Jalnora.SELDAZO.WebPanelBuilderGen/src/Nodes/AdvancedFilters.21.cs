@@ -398,7 +398,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
 
             ControlDataSourceFrom_Enum dataSourceFrom = control.DataSourceFrom;
-            if (dataSourceFrom == ControlDataSourceFrom_Enum.DataBase)
+            if (dataSourceFrom == ControlDataSourceFrom_Enum.Attributes)
             {
                 Jalnora.Genexus.Common.Objects.Attribute itemValue = control.ItemValues.GetTypedObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
                 Jalnora.Genexus.Common.Objects.Attribute itemDescription = control.ItemDescriptions.GetTypedObject(FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;

@@ -416,7 +416,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 				ControlDataSourceFrom_Enum dataSource = controlInfoNode.DataSourceFrom;
 
-				if (dataSource == ControlDataSourceFrom_Enum.Values)
+				if (dataSource == ControlDataSourceFrom_Enum.Attributes)
 				{
 					Genexus.Common.Objects.Attribute itemValues = controlInfoNode.ItemValues.GetTypedObject(FormDesignerPart.Model) as Genexus.Common.Objects.Attribute;
 					Genexus.Common.Objects.Attribute itemDescriptions = controlInfoNode.ItemDescriptions.GetTypedObject(FormDesignerPart.Model) as Genexus.Common.Objects.Attribute;

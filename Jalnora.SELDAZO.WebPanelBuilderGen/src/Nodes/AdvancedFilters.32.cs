@@ -439,7 +439,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 				
 			var dataSourceFrom = controlInfo.DataSourceFrom;
-			if (dataSourceFrom == DataSourceFrom_Enum.Attribute)
+			if (dataSourceFrom == DataSourceFrom_Enum.Attributes)
 			{
 				var attribute = ((BasedOnReference)controlInfo.ItemValues).GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
 				var description = ((BasedOnReference)controlInfo.ItemDescriptions).GetTypedObject(this.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;

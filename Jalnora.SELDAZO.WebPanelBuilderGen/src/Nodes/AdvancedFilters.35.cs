@@ -388,7 +388,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}));
 			}
 			DataSourceFrom_Enum dataSourceFrom_Enum = controlInfo.DataSourceFrom;
-			if (dataSourceFrom_Enum == DataSourceFrom_Enum.Attribute)
+			if (dataSourceFrom_Enum == DataSourceFrom_Enum.Attributes)
 			{
 				Jalnora.Genexus.Common.Objects.Attribute valueAttribute = controlInfo.ItemValues.GetTypedObject(base.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;
 				Jalnora.Genexus.Common.Objects.Attribute descriptionAttribute = controlInfo.ItemDescriptions.GetTypedObject(base.FormDesignerPart.Model) as Jalnora.Genexus.Common.Objects.Attribute;

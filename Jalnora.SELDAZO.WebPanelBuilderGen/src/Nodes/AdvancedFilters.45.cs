@@ -450,7 +450,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             ATT.DataSourceFrom_Enum source = control.DataSourceFrom;
 
-            if (source == ATT.DataSourceFrom_Enum.AttributesList)
+            if (source == ATT.DataSourceFrom_Enum.Attributes)
             {
                 Attribute atrDSource = control.ItemValues.GetTypedObject(this.FormDesignerPart.Model) as Attribute;
                 Attribute atrDescription = control.ItemDescriptions.GetTypedObject(this.FormDesignerPart.Model) as Attribute;

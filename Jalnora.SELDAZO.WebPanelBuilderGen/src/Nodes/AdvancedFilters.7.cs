@@ -469,12 +469,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					sb.AppendLine(string.Format("&{0}.AddItem(nullvalue(&{0}), \"{1}\")", var.GetVariableNameFromId(var.GetVariableInternalIdForOptionalFilter(row)), controlInfoNode.EmptyItemText));
 				}
 
-				// Model reads items with a For Each over attributes, and DataProvider iterates the
+				// Attributes reads items with a For Each over attributes, and DataProvider iterates the
 				// provider's output collection. Any other source adds no items beyond the optional
 				// empty item.
 				Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum dataSourceFrom = controlInfoNode.DataSourceFrom;
 				// define the combo box values
-				if (dataSourceFrom == Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum.Model)
+				if (dataSourceFrom == Jalnora.SELDAZO.Common.Types.ControlDataSourceFrom_Enum.Attributes)
 				{
 					var valuesAtt = controlInfoNode.ItemValues.GetTypedObject(((FormDesignerPart)this.FormDesignerPart).Model) as Jalnora.Genexus.Common.Objects.Attribute;
 					var descriptionsAtt = controlInfoNode.ItemDescriptions.GetTypedObject(((FormDesignerPart)this.FormDesignerPart).Model) as Jalnora.Genexus.Common.Objects.Attribute;

@@ -411,7 +411,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				// The empty item uses the null value of the row variable's own type as its key.
 				sb.AppendLine("&" + optionalFilterName + ".AddItem(nullvalue(&" + optionalFilterName + "), \"" + childByType.EmptyItemText + "\")");
 			}
-			if (childByType.DataSourceFrom == ControlDataSourceFrom_Enum.Static)
+			if (childByType.DataSourceFrom == ControlDataSourceFrom_Enum.Attributes)
 			{
 				Artech.Genexus.Common.Objects.Attribute attribute = childByType.ItemValues.GetTypedObject(base.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
 				Artech.Genexus.Common.Objects.Attribute attribute2 = childByType.ItemDescriptions.GetTypedObject(base.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;

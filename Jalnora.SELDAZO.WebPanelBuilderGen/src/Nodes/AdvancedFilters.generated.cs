@@ -445,7 +445,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
             ControlDataSourceFrom_Enum dataSourceFrom = controlInfo.DataSourceFrom;
 
-            if (dataSourceFrom == ControlDataSourceFrom_Enum.StaticValues)
+            if (dataSourceFrom == ControlDataSourceFrom_Enum.Attributes)
             {
                 Artech.Genexus.Common.Objects.Attribute itemValueAtt = controlInfo.ItemValues.GetTypedObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
                 Artech.Genexus.Common.Objects.Attribute itemDescAtt = controlInfo.ItemDescriptions.GetTypedObject(this.FormDesignerPart.Model) as Artech.Genexus.Common.Objects.Attribute;
