@@ -211,4 +211,35 @@ namespace Tests
             Assert.Empty(m_ops);
         }
     }
+
+    // The default activity-log items the designer lists for an action of the sample's web panel, in a domain of the start's
+    // folder as GenerationTests runs 006: an action's log entry carries no object parameters, so they are not offered.
+    [Collection("Designer")]
+    public class ActionActivityLogDefaultItemsTests
+    {
+        [Fact]
+        public void Action_OffersTheActionsDefaultItems_WithoutObjectParameters()
+        {
+            var start = (ActionActivityLogDomain)AppDomain.CreateDomain("ActionActivityLog", null, new AppDomainSetup { ApplicationBase = StartDomain.HostDir })
+                .CreateInstanceFromAndUnwrap(StartDomain.CopyOfTests(), typeof(ActionActivityLogDomain).FullName);
+            string[] offered = start.DefaultItemsOfferedForAnAction();
+            Assert.Contains("Include", offered);
+            Assert.DoesNotContain("ObjectParameters", offered);
+        }
+    }
+
+    /// <summary>GenerationTests' domain of the start's folder, listing the values of an action's property.</summary>
+    public class ActionActivityLogDomain : GenerationDomain
+    {
+        // The sample opened as the start opens it, an action added to its web panel: the values its activity-log default items
+        // property offers, as the property's list of values gives them.
+        public string[] DefaultItemsOfferedForAnAction()
+        {
+            OpenSample();
+            FormDesignerPart part = ((Artech.Genexus.Common.Objects.WebPanel)Get("CustomerList")).Parts.Get<FormDesignerPart>();
+            BaseDesignerNode action = Add(part.RootElement, typeof(Jalnora.SELDAZO.WebPanelBuilderGen.Nodes.ActionNode));
+            return action.Attributes.GetPropertyDefinition("ActivityLogDefaultItems").ValuesResolver.GetValues(action.Attributes)
+                .Select(item => item.Value.ToString()).ToArray();
+        }
+    }
 }

@@ -100,12 +100,12 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 			}
 
 			/// <summary>
-			/// The property bag is ignored. The offered items always come from the Transaction
+			/// The property bag is ignored. The offered items always come from the Action
 			/// owner's activity-log list.
 			/// </summary>
 			public IEnumerable<ValuesItem> GetValues(IPropertyBag properties)
 			{
-				return ActivityLog.GetValues(PropertiesOwner.Transaction);
+				return ActivityLog.GetValues(PropertiesOwner.Action);
 			}
 		}
 

@@ -351,7 +351,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
             }
             public IEnumerable<ValuesItem> GetValues(IPropertyBag properties)
             {
-                return ActivityLog.GetValues(PropertiesOwner.BaseGrid | PropertiesOwner.BaseTransaction);
+                return ActivityLog.GetValues(PropertiesOwner.Action);
             }
         }
 
