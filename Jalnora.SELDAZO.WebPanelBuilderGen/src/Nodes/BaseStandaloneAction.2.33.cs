@@ -85,13 +85,13 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						sb.AppendLine("EndFor");
 						return sb.ToString();
 					case BaseGridNode.GridType_Enum.SDTGrid:
-						// Only items that are SDTVariableNode are kept; each one contributes the
-						// name built by GetFullyQualifiedNameWithArrayCSharp, and those names are
-						// joined with " and ".
+						// Only key items that are SDTVariableNode are kept; each one compares the
+						// name built by GetFullyQualifiedNameWithArrayCSharp with its grid key
+						// variable, and those comparisons are joined with " and ".
 						IEnumerable<string> gridSDTVariableNodeEquateExpressions = baseGridNode.GridSDTVariables
-							.Where(gridSDTVariable => gridSDTVariable is SDTVariableNode)
+							.Where(gridSDTVariable => gridSDTVariable.IsKey && gridSDTVariable is SDTVariableNode)
 							.Cast<SDTVariableNode>()
-							.Select(sdtVariable => Jalnora.SELDAZO.ObjectDesigner.Helper.SDTGeneratorHelper.GetFullyQualifiedNameWithArrayCSharp(sdtVariable));
+							.Select(sdtVariable => String.Format("{0} = &{1}", Jalnora.SELDAZO.ObjectDesigner.Helper.SDTGeneratorHelper.GetFullyQualifiedNameWithArrayCSharp(sdtVariable), sdtVariable.GridKeyVariableName));
 
 						sb = new StringBuilder();
 						sb.AppendLine("For Each line in " + GetParent<BaseGridNode>().GetItemName("Grid"));

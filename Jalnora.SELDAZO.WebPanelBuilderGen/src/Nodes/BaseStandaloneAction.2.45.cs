@@ -104,7 +104,30 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					}
 					userEventBuilder.AppendFormat("\r\n\tmsg(\"{0}\")", ErrorNoSelectLineMessage);
 					userEventBuilder.Append("\r\nElse");
-					AppendSelectedRowsConfirmation(userEventBuilder, formNode, gridNode, gridType);
+					if (Confirm == ConfirmTypeEnum.Conditional)
+					{
+						userEventBuilder.AppendFormat("\r\n\t&{0} = {1}", formNode.GetVariableName("ConfirmMessage"), ConfirmMessage);
+						userEventBuilder.AppendFormat("\r\n\tDo {0}", GetMethodName("RequiredConfirm"));
+						userEventBuilder.AppendFormat("\r\n\tIf &{0} = True", formNode.GetVariableName("ConfirmationRequired"));
+						userEventBuilder.AppendFormat("\r\n\t\t&{0} = !\"{1}\"", formNode.GetVariableName("ConfirmationSubId"), GetMethodName("UserSub"));
+						if (gridType == BaseGridNode.GridType_Enum.WithoutBaseTable || gridType == BaseGridNode.GridType_Enum.Sdt)
+						{
+							userEventBuilder.AppendFormat("\r\n\t\t&{0} = False", gridNode.GetVariableName("Reload"));
+						}
+						if (NeedSetRowPositionSubrutine)
+						{
+							gridNode.GenerateSetRowPositionCall(userEventBuilder);
+						}
+						userEventBuilder.AppendFormat("\r\n\t\t{0}.Visible=True", formNode.GetControlName("TableConditionalConfirm"));
+						userEventBuilder.Append("\r\n\tElse");
+						DoUserEvent(userEventBuilder);
+						userEventBuilder.Append("\r\n\tEndIf");
+					}
+					else
+					{
+						DoUserEvent(userEventBuilder);
+					}
+					userEventBuilder.Append("\r\nEndIf");
 				}
 				else if (effectiveRowSelection == RowSelectionEnum.Single)
 				{

@@ -93,7 +93,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				IEnumerable<string> sbSearch = baseGridNode.GridSDTVariables
 					.Where(gridSdtVar => gridSdtVar.ScanPos)
 					.Cast<SDTVariableNode>()
-					.Select(gridSdtVar => $"{ObjectUtils.ValueSetExpression(gridSdtVar)} = .F.");
+					.Select(gridSdtVar => $"{ObjectUtils.ValueSetExpression(gridSdtVar)} = {ObjectUtils.ValueSetExpression(gridSdtVar.GridVariableReference)}");
 						
 				StringBuilder sbRet = new StringBuilder();
 				sbRet.AppendLine("For Each line in " + baseGridNode.Grid);
