@@ -208,7 +208,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 FormVariable selectedColumnOrder = new FormVariable("&" + this.SelectedOrderVariable.Value, "Int16", RuntimeTypeAssemblyHelper.GetAssemblyQualifiedName("System.Int16"), FormVariableUsage.Declare, "0");
                 codePartVariables = FormVariableCodeCompletionHelper.InsertVariable(codePartVariables, selectedColumnOrder);
 
-                FormVariable columnOrder = new FormVariable("&" + this.GridOrderVariable.Value, "CollOrder");
+                FormVariable columnOrder = new FormVariable("&" + this.SelectedColumnOrderVariable.Value, "CollOrder");
                 codePartVariables = FormVariableCodeCompletionHelper.InsertVariable(codePartVariables, columnOrder);
             }
 

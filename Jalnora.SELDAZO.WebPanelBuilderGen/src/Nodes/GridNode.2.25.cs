@@ -112,8 +112,8 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				case PropertyNames.ExportCondition:
 				case PropertyNames.ExportLayout:
 					// The export object name, condition and layout are shown only when at least
-					// one export generator of the OpenApi_v3 report type exists.
-					return this.ExportGenerators.Count(ReportTypes.OpenApi_v3) > 0;
+					// one export generator of the Export report type exists.
+					return this.ExportGenerators.Count(ReportTypes.Export) > 0;
 				default:
 					return base.IsVisibleProperty(propertyName, propertyBag);
 			}

@@ -91,7 +91,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				}
 			}
 			StringBuilder stringBuilder = new StringBuilder();
-			string text = this.GetType().ToString();
+			string text = this.Theme.ToString();
 			if (this.AllowSelection)
 			{
 				text = "Grid_AllowSelection " + text;

@@ -128,16 +128,14 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 
 					if (child is AttributeNode gridAttNode)
 					{
-						gridAscIdx = ((OrdersNode)GetChildByType<OrdersNode>()).GecyviLorptions().FindIndex((or) => gridAttNode.Attribute == or.Attribute);
-						// The descending index uses the same attribute match as the ascending one,
-						// so both indexes are the first order option on this attribute and are
-						// always equal.
-						gridDescIdx = ((OrdersNode)GetChildByType<OrdersNode>()).GecyviLorptions().FindIndex((or) => gridAttNode.Attribute == or.Attribute);
+						gridAscIdx = ((OrdersNode)GetChildByType<OrdersNode>()).GecyviLorptions().FindIndex((or) => gridAttNode.Attribute == or.Attribute && or.Ascending);
+						// The descending index is the first descending order option on this attribute.
+						gridDescIdx = ((OrdersNode)GetChildByType<OrdersNode>()).GecyviLorptions().FindIndex((or) => gridAttNode.Attribute == or.Attribute && !or.Ascending);
 					}
 					else if (child is VariableNode gridVarNode)
 					{
-						gridAscIdx = ((OrdersNode)GetChildByType<OrdersNode>()).GecyviLorptions().FindIndex((or) => gridVarNode.Variable == or.Variable);
-						gridDescIdx = ((OrdersNode)GetChildByType<OrdersNode>()).GecyviLorptions().FindIndex((or) => gridVarNode.Variable == or.Variable);
+						gridAscIdx = ((OrdersNode)GetChildByType<OrdersNode>()).GecyviLorptions().FindIndex((or) => gridVarNode.Variable == or.Variable && or.Ascending);
+						gridDescIdx = ((OrdersNode)GetChildByType<OrdersNode>()).GecyviLorptions().FindIndex((or) => gridVarNode.Variable == or.Variable && !or.Ascending);
 					}
 
 					// Columns that no order option sorts on are skipped and do not advance colIdx,

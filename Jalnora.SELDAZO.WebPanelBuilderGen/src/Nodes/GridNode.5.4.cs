@@ -15,6 +15,7 @@ using Jalnora.SELDAZO.Common;
 using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.Interop;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
+using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 using Jalnora.SELDAZO.ObjectDesigner.Interop;
 using Jalnora.SELDAZO.ObjectDesigner.Generator;
 using Jalnora.SELDAZO.ObjectDesigner.Nodes;
@@ -146,12 +147,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 StringBuilder code = new StringBuilder();
                 WebFormNode webFormNode = (Parent as WebFormNode);
                 // Copies the frozen-titles setting from the loaded grid configuration into the
-                // grid's FreezeColumnTitles variable.
+                // grid's FreezeColumnTitles variable, then applies it to the class collection.
                 code.AppendLine("&" + FreezeColumnTitles + " = &" + webFormNode.GetPropertyValue("GridConfiguration") + ".FreezeColumnTitles");
-                // After the line is built, every occurrence of the FreezeColumnTitles text in it
-                // is replaced with ClassCollection. Because Replace works on the whole buffer, any
-                // other part of the line that happens to contain that same text is changed too.
-                code.Replace(FreezeColumnTitles, ClassCollection);
+                GridContainerClassesHelper.AppendFreezeColumnTitlesInRuntime(code, FreezeColumnTitles, ClassCollection);
                 return code.ToString();
             }
 

@@ -61,9 +61,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
         internal override IEnumerable<IGridVariableNode> GetMultirowSDTVariables()
         {                                                          
             string code = Script;
-            string rowIfExpr = "for (each|each row inside)\\s*\\q((\\q)|(\\w+))";
+            string rowIfExpr = "for (each|each row inside)\\s*&{0}\\b";
             IEnumerable<IGridVariableNode> multiRowVarLeaves = GridVariables.Where(vn => vn.ClassForColumns._Type._Type == ClassType.SDT)
-                                                                           .Where(vn => Regex.IsMatch(code, string.Format(code, rowIfExpr, vn.Name, vn.Parent.InternalName)));
+                                                                           .Where(vn => Regex.IsMatch(code, string.Format(rowIfExpr, vn.Name, vn.Parent.InternalName)));
             foreach (IGridVariableNode var in multiRowVarLeaves)
                 yield return var;
         }

@@ -7,6 +7,7 @@ using Jalnora.SELDAZO.Common.CodeParseHelper;
 using Jalnora.SELDAZO.Common.PropertyDefinitions;
 using Jalnora.SELDAZO.Common.Interop;
 using Jalnora.SELDAZO.Common.WizardHelpers;
+using Jalnora.SELDAZO.Common.CommonGenerationHelpers;
 namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 {
     // The attributes below declare the events, subroutines, controls and variables for each grid.
@@ -126,7 +127,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                 StringBuilder sb = new StringBuilder();
                 WebFormNode nodeWebForm = this.FirstAncestorOfType<WebFormNode>();
                 sb.AppendLine(KBConstants.Operators.Variable + GetVariableName("FreezeColumnTitles") + " = " + KBConstants.Operators.Variable + nodeWebForm.GetVariableName(VariableData.GridConfiguration) + ".FreezeColumnTitles");
-                sb.AppendLine(GetVariableName("FreezeColumnTitles") + GetVariableName("ClassCollection"));
+                GridContainerClassesHelper.AppendFreezeColumnTitlesInRuntime(sb, GetVariableName("FreezeColumnTitles"), GetVariableName("ClassCollection"));
                 return sb.ToString();
             }
 

@@ -145,17 +145,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     // load works on a list that already holds every selectable column.
                     sb.AppendLine("Do " + LoadAvailableColumns);
                 }
-                // The root node name is passed as a literal key, so every grid of the same object
-                // reads its settings under that one name.
-                sb.AppendLine("K2BLoadGridConfiguration.Call(&Pgmname,!\"" + RootNode.Name + "\",&" + webForm.GridConfiguration + ")");
+                // The grid's internal name is passed as a literal key, so each grid of the object
+                // reads its own settings.
+                sb.AppendLine("K2BLoadGridConfiguration.Call(&Pgmname,!\"" + InternalName + "\",&" + webForm.GridConfiguration + ")");
                 if (LegacyFromMetadataSelectionMode)
                 {
                     // The subroutine name is built from InternalName here and must match the name
                     // declared for ApplyFreezeColumnTitles on this class.
                     sb.AppendLine("Do 'E_ApplyFreezeColumnTitles(" + InternalName + ")'");
                 }
-                // The saved column order is copied only when runtime reordering is None.
-                if (GetAllowRuntimeColumnOrderCustomizationEffectiveValue() == RuntimeColumnReorderValue.None)
+                // The saved column order is copied only when runtime reordering is allowed.
+                if (GetAllowRuntimeColumnOrderCustomizationEffectiveValue() == RuntimeColumnReorderValue.Yes)
                 {
                     sb.AppendLine("&" + SelectedColumnOrder + " = &" + webForm.GridConfiguration + ".GridColumnsOrder");
                 }

@@ -112,7 +112,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes {
 				// The GridColumn and GridConfiguration property values of the parent web form name
 				// the generated loop and configuration variables, so webform must be found for any
 				// code to be produced.
-				WebFormNode webform = FindParentByType(this.NodeType) as WebFormNode;
+				WebFormNode webform = FindParentByType(typeof(WebFormNode)) as WebFormNode;
 				// Every column is first made visible and only afterwards hidden by the Do Case
 				// below, so a column that is absent from the saved configuration stays shown.
 				caseStatementIn.AppendLine("// Snyc columns (important if the program changed from the last time the columns were saved)");
