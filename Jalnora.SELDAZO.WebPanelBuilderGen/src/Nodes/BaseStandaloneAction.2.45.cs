@@ -120,12 +120,17 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 						}
 						userEventBuilder.AppendFormat("\r\n\t\t{0}.Visible=True", formNode.GetControlName("TableConditionalConfirm"));
 						userEventBuilder.Append("\r\n\tElse");
-						DoUserEvent(userEventBuilder);
-						userEventBuilder.Append("\r\n\tEndIf");
 					}
-					else
+					// The emptiness check advanced the iterator, so it is reset before the user
+					// event when there is no selection checkbox.
+					if (!gridNode.HasSelectionCheckbox)
 					{
-						DoUserEvent(userEventBuilder);
+						userEventBuilder.AppendFormat("\r\n\tDo {0}", gridNode.GetMethodName("ResetMultirowIterator"));
+					}
+					DoUserEvent(userEventBuilder);
+					if (Confirm == ConfirmTypeEnum.Conditional)
+					{
+						userEventBuilder.Append("\r\n\tEndIf");
 					}
 					userEventBuilder.Append("\r\nEndIf");
 				}
