@@ -377,7 +377,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                     sb.AppendLine("&" + this.GridTotal + ".Caption = \"" + caption + "\"");
                     // The total is taken from the column's aggregation variable and passed to the
                     // control as a formatted string.
-                    sb.AppendLine("&" + this.GridTotal + ".Value = &" + ((IGridItem)node).ItemSelected() + ".ToFormattedString()");
+                    sb.AppendLine("&" + this.GridTotal + ".Value = &" + ((IGridItem)node).AggregationVariableName + ".ToFormattedString()");
                     sb.AppendLine("&" + this.GridTotals + ".Add(&" + this.GridTotal + ")");
                 }
                 i = i + 1;

@@ -235,9 +235,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					continue;
 				}
 
-				// Only Totalize and Average columns get a total entry; any other aggregation value
+				// Only Sum and Average columns get a total entry; any other aggregation value
 				// emits nothing but still advances the index.
-				if (((IGridItem)node).IncludeAggregation == IncludeAggregation_Enum.Totalize || ((IGridItem)node).IncludeAggregation == IncludeAggregation_Enum.Average)
+				if (((IGridItem)node).IncludeAggregation == IncludeAggregation_Enum.Sum || ((IGridItem)node).IncludeAggregation == IncludeAggregation_Enum.Average)
 				{
 					string suffix = "K2BT_ColumnAggregation_Sum";
 
@@ -251,10 +251,9 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 					sb.AppendLine("&".Add(GridTotal) + " = new()");
 					sb.AppendLine("&{0}.ColumnIndex = {1}".NF(GridTotal, columnIndex));
 					sb.AppendLine("&{0}.Caption = \"{1}\"".NF(GridTotal, suffix));
-					// The value is read from a variable named after the column's description, so
-					// that variable must exist in the generated code and hold the column's
-					// aggregate.
-					sb.AppendLine("&{0}.Value = &{1}.ToFormattedString()".NF(GridTotal, ((IGridItem)node).Description.ToString()));
+					// The value is read from the column's aggregation variable, which holds the
+					// column's aggregate.
+					sb.AppendLine("&{0}.Value = &{1}.ToFormattedString()".NF(GridTotal, ((IGridItem)node).AggregationVariableName));
 					sb.AppendLine("&".Add(GridTotals) + ".Add(&".Add(GridTotal) + ")");
 				}
 

@@ -253,7 +253,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                         sb.AppendLine("&" + GridTotal + " = new()");
                         sb.AppendLine(string.Format("&{0}.ColumnIndex = {1}", this.GridTotal, ind));
                         sb.AppendLine("&" + this.GridTotal + ".Caption = \"" + summAvg + "\"");
-                        sb.AppendLine("&" + this.GridTotal + ".Value = &" + (node as IGridItem) + ".ToFormattedString()");
+                        sb.AppendLine("&" + this.GridTotal + ".Value = &" + gridItem.AggregationVariableName + ".ToFormattedString()");
                         sb.AppendLine("&" + this.GridTotals + ".Add(&" + this.GridTotal + ")");
                     }
                 }

@@ -239,11 +239,11 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
 				orderByUcProps.Add("ColAutoResize", false);
 				orderByUcProps.Add("ColWidth", 20);
 			}
-			else if (!webPanelSettings.EnableGridSorting)
+			else if (!webPanelSettings.GenerateColumnHeaderSortingInServer)
 			{
-				// With grid sorting disabled in settings, Sortable follows
-				// EnableRuntimeColumnSelection rather than being forced off.
-				gridProps.Add("Sortable", webPanelSettings.EnableRuntimeColumnSelection);
+				// When column-header sorting is not generated in the server, Sortable follows
+				// ActivateSortableGrids rather than being forced off.
+				gridProps.Add("Sortable", webPanelSettings.ActivateSortableGrids);
 			}
 			else
 			{

@@ -297,7 +297,7 @@ namespace Jalnora.SELDAZO.WebPanelBuilderGen.Nodes
                   RowGeneratorHelper.AppendLineIfEmpty(sb, "&{0} = new()", Name("GridTotal"));
                   RowGeneratorHelper.AppendLineIfEmpty(sb, "&{0}.ColumnIndex = {1}", Name("GridTotal"), colIndex);
                   RowGeneratorHelper.AppendLineIfEmpty(sb, "&{0}.Caption = \"{1}\"", Name("GridTotal"), typeStr);
-                  RowGeneratorHelper.AppendLineIfEmpty(sb, "&{0}.Value = &{1}.ToFormattedString()", Name("GridTotal"), (child as IGridItem));
+                  RowGeneratorHelper.AppendLineIfEmpty(sb, "&{0}.Value = &{1}.ToFormattedString()", Name("GridTotal"), (child as IGridItem).AggregationVariableName);
                   RowGeneratorHelper.AppendLineIfEmpty(sb, "&{0}.Add(&{1})", Name("GridTotals"), Name("GridTotal"));
                }
             }
